@@ -1,0 +1,93 @@
+using System.Windows.Media.Imaging;
+using Autodesk.Revit.UI;
+using Environment;
+
+/// <summary>
+/// Button for creating an axis from selected points; icons do not follow the theme.
+/// </summary>
+internal sealed class ExportCommandButton : RibbonButtonBase {
+	public string ButtonText {
+		get {
+			return "Создать ось";
+		}
+	}
+
+	public string Description {
+		get {
+			return TranslationHelper.GetTranslator().Translate("Создает ось по выделенным точкам");
+		}
+	}
+
+	public string RevitButtonName {
+		get {
+			return "Создать ось";
+		}
+	}
+
+	public string ClassName {
+		get {
+			return "Заметок нет";
+		}
+	}
+
+	/// <summary>
+	/// Notes is not empty here, unlike most buttons, so the builder receives the same text as
+	/// ClassName.
+	/// </summary>
+	public string Notes {
+		get {
+			return "Заметок нет";
+		}
+	}
+
+	public BitmapImage SmallImage {
+		get {
+			return Environment.ResourceImages.ResourceImage027();
+		}
+	}
+
+	public BitmapImage LargeImage {
+		get {
+			return Environment.ResourceImages.ResourceImage028();
+		}
+	}
+
+	public ContextualHelp ContextualHelp {
+		get {
+			return new ContextualHelp(ContextualHelpType.Url, "https://plugin-help.example/category/environment-help/axis/");
+		}
+	}
+
+	public string ToolTipText {
+		get {
+			return TranslationHelper.GetTranslator().Translate("Create axis help page");
+		}
+	}
+
+	public string LongDescriptionText {
+		get {
+			return TranslationHelper.GetTranslator().Translate("Открыть страницу с описанием скрипта на сайте разработчика");
+		}
+	}
+
+	public BitmapImage PreviewImage {
+		get {
+			return null;
+		}
+	}
+
+	public string FolderName {
+		get {
+			return "";
+		}
+	}
+
+	/// <summary>
+	/// Arguments are ignored; the path is always resolved beside the assembly with a fixed
+	/// "Environment.dll".
+	/// </summary>
+	public PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
+		string path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, "", "Environment.dll");
+		return new PushButtonBuilder().BuildPushButton(this, path);
+	}
+}

@@ -1,0 +1,84 @@
+using System.Windows.Media.Imaging;
+using Autodesk.Revit.UI;
+using Environment;
+
+/// <summary>
+/// Button with fixed icons; its command path is looked up in a version folder named by FolderName.
+/// </summary>
+internal sealed class ExportRibbonButton : RibbonButtonBase
+{
+    public ExportRibbonButton()
+    {
+    }
+
+    public string Title
+    {
+        get { return StringDecoder.Decode(1483190112); }
+    }
+
+    public string Description
+    {
+        get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483190026)); }
+    }
+
+    public string RevitButtonName
+    {
+        get { return StringDecoder.Decode(1483190071); }
+    }
+
+    public string ClassName
+    {
+        get { return StringDecoder.Decode(1483189471); }
+    }
+
+    public string AvailabilityClassName
+    {
+        get { return string.Empty; }
+    }
+
+    public BitmapImage Image
+    {
+        get { return ResourceImages.ResourceImage171(); }
+    }
+
+    public BitmapImage LargeImage
+    {
+        get { return ResourceImages.ResourceImage172(); }
+    }
+
+    public ContextualHelp ContextualHelp
+    {
+        get { return new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483201049)); }
+    }
+
+    public string ToolTipText
+    {
+        get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483189476)); }
+    }
+
+    public string LongDescriptionText
+    {
+        get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483189432)); }
+    }
+
+    public BitmapImage PreviewImage
+    {
+        get { return null; }
+    }
+
+    public string FolderName
+    {
+        get { return StringDecoder.Decode(1483189328); }
+    }
+
+    /// <summary>
+    /// The default assembly name must match this assembly's file name, or the folder path built
+    /// from it is wrong.
+    /// </summary>
+    public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+    {
+        // The version passed in picks which version subfolder supplies the command assembly.
+        string path = new ResourcePathFinder().ResolvePath(this, version, assemblyName);
+        return new PushButtonBuilder().BuildPushButton(this, path);
+    }
+}

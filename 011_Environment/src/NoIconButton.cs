@@ -1,0 +1,89 @@
+using System;
+using System.Windows.Media.Imaging;
+using Autodesk.Revit.UI;
+using Environment;
+using Microsoft.VisualBasic.CompilerServices;
+using Process = System.Diagnostics.Process;
+
+/// <summary>
+/// Ribbon button with no preview image, resolved like the other fixed-path buttons.
+/// </summary>
+internal sealed class NoIconButton : RibbonButtonBase
+{
+    public NoIconButton()
+    {
+    }
+
+    public string GetResourceName()
+    {
+        return StringDecoder.jb(1483194815);
+    }
+
+    public string GetTooltipText()
+    {
+        return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483194715));
+    }
+
+    public string RevitButtonName
+    {
+        get { return StringDecoder.jb(1483194744); }
+    }
+
+    public string ClassName
+    {
+        get { return StringDecoder.jb(1483194734); }
+    }
+
+    public string AvailabilityClassName
+    {
+        get { return string.Empty; }
+    }
+
+    public BitmapImage GetSmallImage()
+    {
+        return ResourceImages.ResourceImage013();
+    }
+
+    public BitmapImage GetLargeImage()
+    {
+        return ResourceImages.ResourceImage014();
+    }
+
+    public ContextualHelp GetContextualHelp()
+    {
+        return new(ContextualHelpType.Url, StringDecoder.jb(1483194679));
+    }
+
+    public string ToolTipText
+    {
+        get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483210473)); }
+    }
+
+    public string LongDescriptionText
+    {
+        get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483210381)); }
+    }
+
+    /// <summary>
+    /// A null preview means the extended tooltip shows text only.
+    /// </summary>
+    public BitmapImage PreviewImage
+    {
+        get { return null; }
+    }
+
+    public string FolderName
+    {
+        get { return string.Empty; }
+    }
+
+    /// <summary>
+    /// Both parameters are unused; the path comes from the assembly-location resolver with an empty
+    /// version.
+    /// </summary>
+    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    {
+        var path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
+        return new PushButtonBuilder().BuildPushButton(this, path);
+    }
+}

@@ -1,0 +1,271 @@
+using Autodesk.Revit.UI;
+using System.Windows.Media.Imaging;
+using Environment;
+
+/// <summary>
+/// Theme-aware button whose library is found through ResourcePathFinder below FolderName.
+/// </summary>
+internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
+{
+    public ThemedLabelButton()
+    {
+        // Picks icons for the theme active at creation; a later theme change needs another
+        // UpdateIcon call.
+        UpdateIcon(UIThemeManager.CurrentTheme);
+    }
+
+    public BitmapImage SmallImage
+    {
+        get
+        {
+            return SmallIcon;
+        }
+    }
+
+    public BitmapImage LargeImage
+    {
+        get
+        {
+            return LargeIcon;
+        }
+    }
+
+    public BitmapImage SmallIcon { get; set; }
+
+    public BitmapImage LargeIcon { get; set; }
+
+    public void UpdateIcon(UITheme theme)
+    {
+        // Light uses one icon pair, all other themes use the other.
+        if (theme == UITheme.Light)
+        {
+            SmallIcon = ResourceImages.ResourceImage091();
+            LargeIcon = ResourceImages.ResourceImage092();
+            return;
+        }
+        SmallIcon = ResourceImages.ResourceImage089();
+        LargeIcon = ResourceImages.ResourceImage090();
+    }
+
+    public string AssemblyName
+    {
+        get
+        {
+            return StringDecoder.Decode(1483199476);
+        }
+    }
+
+    public string RevitButtonToolTip
+    {
+        get
+        {
+            return (TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483192292)));
+        }
+    }
+
+    public string RevitButtonName
+    {
+        get
+        {
+            return StringDecoder.Decode(1483192206);
+        }
+    }
+
+    public string ClassName
+    {
+        get
+        {
+            return StringDecoder.Decode(1483192241);
+        }
+    }
+
+    public string GuideID
+    {
+        get
+        {
+            return string.Empty;
+        }
+    }
+
+    public ContextualHelp ToolTipImage
+    {
+        get
+        {
+            return (new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483192231)));
+        }
+    }
+
+    public string ToolTipText
+    {
+        get
+        {
+            return (TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483192082)));
+        }
+    }
+
+    public string LongDescriptionText
+    {
+        get
+        {
+            return (TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483192115)));
+        }
+    }
+
+    public BitmapImage PreviewImage
+    {
+        get
+        {
+            return (null);
+        }
+    }
+
+    public string FolderName
+    {
+        get
+        {
+            return StringDecoder.Decode(1483198676);
+        }
+    }
+
+    public PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
+    {
+        var folderOfPackage = new ResourcePathFinder().ResolvePath(this, sVersion, sAppPath);
+        return (new PushButtonBuilder().BuildPushButton(this, folderOfPackage));
+    }
+}
+
+/// <summary>
+/// Theme-aware button with no tooltip or long description text.
+/// </summary>
+internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
+{
+    public ThemedPlainButton()
+    {
+        // Sets icons now so the builder never reads null images.
+        UpdateIcon(UIThemeManager.CurrentTheme);
+    }
+
+    public BitmapImage SmallImage
+    {
+        get
+        {
+            return SmallIcon;
+        }
+    }
+
+    public BitmapImage LargeImage
+    {
+        get
+        {
+            return LargeIcon;
+        }
+    }
+
+    public BitmapImage SmallIcon { get; set; }
+
+    public BitmapImage LargeIcon { get; set; }
+
+    public void UpdateIcon(UITheme theme)
+    {
+        if (theme == UITheme.Light)
+        {
+            SmallIcon = ResourceImages.ResourceImage047();
+            LargeIcon = ResourceImages.ResourceImage048();
+            return;
+        }
+        SmallIcon = ResourceImages.ResourceImage049();
+        LargeIcon = ResourceImages.ResourceImage050();
+    }
+
+    public string AssemblyName
+    {
+        get
+        {
+            // Same name that CreateButton passes to the resolver as the file name, so the two must
+            // match.
+            return StringDecoder.Decode(1483168793);
+        }
+    }
+
+    public string RevitButtonToolTip
+    {
+        get
+        {
+            return (TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483195826)));
+        }
+    }
+
+    public string RevitButtonName
+    {
+        get
+        {
+            return StringDecoder.Decode(1483195737);
+        }
+    }
+
+    public string ClassName
+    {
+        get
+        {
+            return StringDecoder.Decode(1483195721);
+        }
+    }
+
+    public string GuideID
+    {
+        get
+        {
+            return string.Empty;
+        }
+    }
+
+    public ContextualHelp ToolTipImage
+    {
+        get
+        {
+            return (new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483201826)));
+        }
+    }
+
+    public string ToolTipText
+    {
+        get
+        {
+            // Empty tooltip and long description leave the button with its name and help link
+            // only.
+            return string.Empty;
+        }
+    }
+
+    public string LongDescriptionText
+    {
+        get
+        {
+            return string.Empty;
+        }
+    }
+
+    public BitmapImage PreviewImage
+    {
+        get
+        {
+            return (null);
+        }
+    }
+
+    public string FolderName
+    {
+        get
+        {
+            return string.Empty;
+        }
+    }
+
+    public PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
+    {
+        // Version and app path arguments are ignored; the resolver always receives this button's
+        // own assembly name.
+        var folderOfPackage = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.Decode(1483168793));
+        return (new PushButtonBuilder().BuildPushButton(this, folderOfPackage));
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using RevitFloorHoleCaps.Entities.Holes.Profiles;
+
+internal interface IHoleProfileOffsetter
+{
+    /// <summary>
+    /// Offsets every profile by the same distance.
+    /// </summary>
+    IReadOnlyCollection<IHoleProfile> OffsetProfiles(Document document, IReadOnlyCollection<IHoleProfile> profiles, double offset);
+}

@@ -1,0 +1,7 @@
+internal interface IInitializer
+{
+    /// <summary>
+    /// Runs one-time setup for the implementer.
+    /// </summary>
+    void Initialize();
+}

@@ -1,0 +1,7 @@
+internal interface IRefreshable
+{
+    /// <summary>
+    /// Reloads state from its source.
+    /// </summary>
+    void Refresh();
+}

@@ -1,0 +1,14 @@
+using Autodesk.Revit.DB;
+
+namespace RevitFloorHoleCaps.Entities
+{
+    public interface IFloorsFactory
+    {
+        /// <summary>
+        /// Wraps an element with its own transform.
+        /// </summary>
+        IFloor Create(HostObject elem, Transform transform);
+
+        IFloor Create(Document document, ElementId id);
+    }
+}

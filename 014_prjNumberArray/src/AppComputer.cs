@@ -1,0 +1,15 @@
+using Microsoft.VisualBasic.Devices;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+
+[GeneratedCode("MyTemplate", "11.0.0.0")]
+[EditorBrowsable(EditorBrowsableState.Never)]
+internal sealed class AppComputer : Computer
+{
+	[DebuggerHidden]
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public AppComputer()
+	{
+	}
+}

@@ -1,0 +1,16 @@
+namespace WalEditorAdvanced.Enums
+
+{
+
+    /// <summary>
+    /// Whether existing FF are deleted.
+    /// </summary>
+    enum IsDeleteExistFF
+
+    {
+
+        On, Off
+
+    }
+
+}

@@ -1,0 +1,18 @@
+namespace WalEditorAdvanced.Enums
+
+{
+
+    /// <summary>
+    /// The start or end of a wall.
+    /// </summary>
+    enum StartEnd
+
+    {
+
+        Start, End
+
+
+
+    }
+
+}

@@ -1,0 +1,18 @@
+namespace WalEditorAdvanced.Enums
+
+{
+
+    /// <summary>
+    /// Whether work runs inside its own transaction.
+    /// </summary>
+    enum TransactionRegim
+
+    {
+
+        On, Off
+
+
+
+    }
+
+}

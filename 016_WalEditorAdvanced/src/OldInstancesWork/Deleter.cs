@@ -1,0 +1,34 @@
+using Autodesk.Revit.DB;
+
+namespace WalEditorAdvanced.OldInstancesWork
+{
+   public static class Deleter
+   {
+      /// <summary>
+      /// Removes placeholder types whose name contains "Empty" from the given family, but only
+      /// while the family has more than one type.
+      /// </summary>
+      public static void delFamilyType(Document doc, Family familyMain)
+      {
+         using var transaction = new Transaction( doc, "Delete family types" );
+         transaction.Start();
+         ICollection<FamilySymbol> familySymbols = new FilteredElementCollector( doc )
+            .OfCategory( BuiltInCategory.OST_GenericModel)
+            .OfClass( typeof( FamilySymbol ) )
+            .Cast<FamilySymbol>()
+            .Where( f => f.FamilyName == familyMain.Name )
+            .ToList();
+         foreach(FamilySymbol symbol in familySymbols)
+         {
+            // The count is taken once before deleting, so with two placeholder types both are
+            // removed.
+            if(familySymbols.Count > 1 && symbol.Name.Contains( "Empty" ))
+            {
+               doc.Delete( symbol.Id );
+            }
+         }
+         transaction.Commit();
+      }
+
+   }
+}

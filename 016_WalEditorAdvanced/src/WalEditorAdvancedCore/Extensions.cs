@@ -1,0 +1,83 @@
+using Autodesk.Revit.DB;
+
+using System;
+
+
+
+using WalEditorAdvanced.BlindsWork;
+
+using WalEditorAdvanced.Common;
+
+using WalEditorAdvanced.Core;
+
+using WalEditorAdvanced.DontAskAnymoreWork;
+
+using WalEditorAdvanced.Enums;
+
+using WalEditorAdvanced.FamilyWork;
+
+using WalEditorAdvanced.FreeFormWork;
+
+using WalEditorAdvanced.OpeningWork;
+
+using WalEditorAdvanced.ParametersUpdater;
+
+using WalEditorAdvanced.PointsWork;
+
+using WalEditorAdvanced.PointsWork.MaxMinPoints;
+
+using WalEditorAdvanced.PointsWork.StoreAndRestore;
+
+using WalEditorAdvanced.StorageWork;
+
+using WalEditorAdvanced.Updaters;
+
+using WalEditorAdvanced.WallWork;
+
+using WalEditorAdvancedServices.FindSolids;
+
+
+
+
+
+namespace WalEditorAdvancedCore
+
+{
+    /// <summary>
+    /// String helpers for the stored ids.
+    /// </summary>
+    static class Extensions
+
+    {
+
+        /// <summary>
+        /// Any parse failure, including null, empty or non-numeric text, returns InvalidElementId
+        /// and throws nothing.
+        /// </summary>
+        public static ElementId StringToElementId(this string s)
+
+        {
+
+            try
+
+            {
+
+                return new ElementId(long.Parse(s));
+
+            }
+
+            catch (Exception)
+
+            {
+
+            }
+
+
+
+            return ElementId.InvalidElementId;
+
+        }
+
+    }
+
+}

@@ -1,0 +1,10 @@
+namespace MELDEMEX.RevitFloorIsogypsumGenerator.Services
+{
+    public interface IFloorIsogypsumsAutomaticalUpdateDialog
+    {
+        /// <summary>
+        /// Returns true when the user agrees to update existing isogypsums after floor changes.
+        /// </summary>
+        bool PromptIsogypsumsUpdate();
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using MELDEMEX.RevitFloorIsogypsumGenerator.Entities;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace MELDEMEX.RevitFloorIsogypsumGenerator.Services
+{
+    public interface IIsogypsumsCreationOptionDialog
+    {
+        /// <summary>
+        /// The allowEmpty flag decides whether the step may finish with no elements chosen;
+        /// preselected references seed the dialog's initial selection.
+        /// </summary>
+        IsogypsumsCreationOptionsDialogResult PromptIsogypsumStep(
+            UIApplication uiApplication,
+            IsogypsumsCreationDefaults defaults,
+            bool allowEmpty,
+            IEnumerable<Reference> preselectedElements);
+    }
+}

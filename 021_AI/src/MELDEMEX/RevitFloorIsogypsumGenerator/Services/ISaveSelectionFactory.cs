@@ -1,0 +1,14 @@
+using System;
+using Autodesk.Revit.UI.Selection;
+
+namespace MELDEMEX.RevitFloorIsogypsumGenerator.Services
+{
+    public interface ISaveSelectionFactory
+    {
+        /// <summary>
+        /// Disposing the returned object ends the saved-selection scope, so wrap its use in a using
+        /// block.
+        /// </summary>
+        IDisposable SaveSelection(Selection selection);
+    }
+}

@@ -1,0 +1,12 @@
+using Autodesk.Revit.UI;
+
+namespace MELDEMEX.RevitFloorIsogypsumGenerator.Services
+{
+    public interface IUpdatersFactory
+    {
+        /// <summary>
+        /// Takes the controlled application because updaters are created during add-in startup.
+        /// </summary>
+        IElementUpdater CreateFloorsUpdater(UIControlledApplication application);
+    }
+}

@@ -1,0 +1,13 @@
+namespace MELDEMEX.RevitFloorIsogypsumGenerator.Views
+{
+    public enum WindowState
+    {
+        /// <summary>
+        /// Default state before any button is pressed, so closing the window counts as neither OK
+        /// nor Cancel.
+        /// </summary>
+        None,
+        IsOkPressed,
+        IsCancelPressed
+    }
+}

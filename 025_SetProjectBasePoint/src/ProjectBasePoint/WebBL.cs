@@ -1,0 +1,9 @@
+namespace SetProjectBasePoint.ProjectBasePoint
+{
+	/// <summary>
+	/// Holds no members.
+	/// </summary>
+	public static class WebBL
+	{
+	}
+}

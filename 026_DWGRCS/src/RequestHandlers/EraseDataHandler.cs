@@ -1,0 +1,85 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using DWGR;
+using DWGRCS.MVVM.VM;
+using System;
+
+namespace DWGRCS.RequestHandlers
+{
+    /// <summary>
+    /// Runs on the Revit API thread when its external event is raised, so model changes can be made
+    /// from the WPF window's requests.
+    /// </summary>
+    class EraseDataHandler : IExternalEventHandler
+    {
+        private Autodesk.Revit.DB.Document doc;
+        private UIDocument uidoc;
+
+        public EraseDataHandler()
+        {
+        }
+
+        public void Execute(UIApplication uiapp)
+        {
+            uidoc = uiapp.ActiveUIDocument;
+            doc = ViewModelManager.GetDocument();
+
+            using (TransactionGroup trGroup = new TransactionGroup(doc))
+            {
+                trGroup.Start(Properties.Lang.langu.transactGrClearDataText);
+                try
+                {
+                    // EraseData rolls back its own transaction on failure, so an exception rarely
+                    // reaches this group rollback.
+                    EraseData(doc);
+                }
+                catch (Exception)
+                {
+                    trGroup.RollBack();
+                }
+                // Merges the inner transaction into a single undo entry under the group's
+                // localized name.
+                trGroup.Assimilate();
+            }
+        }
+
+        public string GetName()
+        {
+            return "Erase data";
+        }
+
+        public static void EraseData(Autodesk.Revit.DB.Document doc)
+        {
+            using (Transaction t1 = new Transaction(doc, "Erasing blocks"))
+            {
+                try
+                {
+                    t1.Start();
+                    // Each block removes its own elements inside the same transaction, so one
+                    // failure rolls back every erase.
+                    for (int i = 0; i <= MainViewModel.lstRes.Count - 1; i++)
+                    {
+                        MainViewModel.lstRes[i].EraseBlock(doc);
+                    }
+
+                    if (clBlocks.gs is not null)
+                    {
+                        clBlocks.gs = null;
+                    }
+
+                    t1.Commit();
+                }
+                catch (Exception ex)
+                {
+                    string s = ex.ToString();
+                    t1.RollBack();
+                }
+            }
+
+            // The lists are cleared even when the transaction rolled back, so blocks whose
+            // elements survived are no longer tracked.
+            MainViewModel.lstRes.Clear();
+            MainViewModel.lstBlocks.Clear();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+internal class Module1
+{
+    private static void fn()
+    {
+    }
+}

@@ -1,0 +1,458 @@
+using System.ComponentModel;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Windows;
+using System.Windows.Media;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Excavation;
+using ResultingSurfaceIoC.Entities.MultilangManagerNS;
+using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.View;
+using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.ViewModel;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS;
+
+/// <summary>
+/// view model of the main window
+/// </summary>
+internal sealed partial class ExistingSurfaceViewModel : INotifyPropertyChanged
+{
+    private IUnitConverter _unitConverter;
+    private string _existingSurfaceText;
+    private bool _isExistingSelectionEnabled;
+    private ExistingTopographyMode _creationMode;
+    private bool _isImageVisible;
+    private string _hideShowString;
+    private int _elementsCount;
+    private bool _isSomethingSelected;
+    private Brush _filterSectionBrush;
+    private Brush _textBoxBrush;
+    private double _horizontalOffset;
+    private bool _isOkEnabled;
+    private double _verticalOffset;
+    private bool _isVerticalOffsetValid;
+    private bool _isHorizontalOffsetValid;
+    private bool _enableSlopeConnection;
+    private double _slope;
+    private bool _isSlopeValid;
+    private bool _isSelectionInProgress;
+    private ISettingApplier _filterSelection;
+    private IPressKey _pressKeyViewModel;
+    private bool _isEnabled;
+    private Document _document;
+    private Brush _selectionLabelBrush;
+    private FontWeight _selectionLabelFontWeight;
+    private string _slopeString;
+    private double _maxSlope;
+    private Brush _greenBrush;
+    private ElementId _existingSurfaceId;
+    private readonly UIApplication _uiApplication;
+    private int _windowHandle;
+    private Visibility _connectToExistingLabelVisibility;
+    private Visibility _modifyExistingLabelVisibility;
+    private Visibility _specifyExistingLabelVisibility;
+    private IMultilingualTextProvider _multiLan;
+    private string _windowTitle;
+
+    /// <summary>
+    /// Takes the handle as an int, matching the int _windowHandle field.
+    /// </summary>
+    [DllImport("user32.dll", EntryPoint = "SetForegroundWindow")]
+    public static extern int SetForegroundWindow(int hWnd);
+
+    [DllImport("user32.dll", EntryPoint = "GetForegroundWindow")]
+    private static extern nint GetForegroundWindow();
+
+    [DllImport("user32.dll", EntryPoint = "GetWindowText", CharSet = CharSet.Auto, SetLastError = true)]
+    private static extern int GetWindowText(nint hWnd, StringBuilder text, int maxCount);
+
+    [DllImport("user32.dll", EntryPoint = "GetWindowTextLength", CharSet = CharSet.Auto, SetLastError = true)]
+    private static extern int GetWindowTextLength(nint hWnd);
+
+    /// <summary>
+    /// details of how and where to create the new toposurface: create from scratch, connect to existing, or modify existing
+    /// </summary>
+    public ExistingTopographyMode CreationMode
+    {
+        get => _creationMode;
+        set
+        {
+            _creationMode = value;
+            // Existing-surface selection is allowed in every mode except IgnoreExisting.
+            IsExistingSelectionEnabled = !CreationMode.Equals(ExistingTopographyMode.IgnoreExisting);
+
+            SetConnectToExistingLabelVisibility();
+            UpdateIsOkEnabled();
+            SetSpecifyExistingLabelVisibility();
+            SetExistingSurfaceText();
+
+            // Changing the mode cancels any selection still running: the filter selection gets Esc
+            // first, then an Esc key press is sent to Revit. Both objects must already exist when
+            // this setter first runs.
+            _filterSelection.Apply(ResultSetting.Esc);
+        
+            _pressKeyViewModel.Esc();
+
+            OnPropertyChanged();
+        }
+    }
+
+    /// <summary>
+    /// true if the image associated with the selection mode should be shown or not
+    /// </summary>
+    public bool IsImageVisible => _isImageVisible;
+    
+    /// <summary>
+    /// Each read of a command property builds a new command instance, so bindings get a fresh
+    /// object every time.
+    /// </summary>
+    public RelayCommand HideShowCommand => new RelayCommand(HideShow);
+
+    public RelayCommand<ICloseable> OkCommand => new RelayCommand<ICloseable>(Ok);
+    
+    public RelayCommand<ICloseable> CancelCommand => new RelayCommand<ICloseable>(Cancel);
+    
+    public RelayCommand ShowFilterWindowCommand => new RelayCommand(ShowFilterWindow);
+    
+    public RelayCommand SelectExistingSurfaceCommand => new RelayCommand(SelectExistingSurface);
+    
+    public RelayCommand SetFocusToRevitCommand => new RelayCommand(SetFocusToRevit);
+    
+    public RelayCommand UninstallPluginCommand => new RelayCommand(Uninstall);
+
+    /// <summary>
+    /// takes the message software needs to be shown in a label about selecting an existing surface to connect to or modifying an existing 
+    /// </summary>
+    public string ExistingSurfaceText
+    {
+        get => _existingSurfaceText;
+        set
+        {
+            _existingSurfaceText = value;
+            OnPropertyChanged(nameof(ExistingSurfaceText));
+        }
+    }
+    
+    public bool IsExistingSelectionEnabled
+    {
+        get => _isExistingSelectionEnabled;
+        set
+        {
+            _isExistingSelectionEnabled = value;
+            OnPropertyChanged(nameof(IsExistingSelectionEnabled));
+        }
+    }
+
+    public string HideShowButtonText
+    {
+        get => _hideShowString;
+        set
+        {
+            _hideShowString = value;
+            OnPropertyChanged(nameof(HideShowButtonText));
+        }
+    }
+
+    /// <summary>
+    /// number of elements selected in the filter window
+    /// </summary>
+    public int ElementsCount
+    {
+        get => _elementsCount;
+        set
+        {
+            _elementsCount = value;
+            // A count of zero or less counts as nothing selected, and OK availability is
+            // recomputed from it.
+            IsSomethingSelected = ElementsCount > 0;
+            UpdateIsOkEnabled();
+            OnPropertyChanged(nameof(ElementsCount));
+        }
+    }
+
+    /// <summary>
+    /// true if something is selected in the filter window
+    /// </summary>
+    public bool IsSomethingSelected
+    {
+        get => _isSomethingSelected;
+        set
+        {
+            _isSomethingSelected = value;
+            // When nothing is selected, the label turns red and bold and the filter section goes
+            // back to WhiteSmoke. When something is selected, the section is highlighted with
+            // _greenBrush.
+            SelectionLabelBrush = IsSomethingSelected ? Brushes.Black : Brushes.Red;
+            SelectionLabelFontWeight = IsSomethingSelected ? FontWeights.Normal : FontWeights.Bold;
+            FilterSectionBrush = IsSomethingSelected ? _greenBrush : Brushes.WhiteSmoke;
+            OnPropertyChanged(nameof(IsSomethingSelected));
+        }
+    }
+
+    /// <summary>
+    /// color of the filter section, highlighted when something is selected
+    /// </summary>
+    public Brush FilterSectionBrush
+    {
+        get => _filterSectionBrush;
+        set
+        {
+            _filterSectionBrush = value;
+            OnPropertyChanged(nameof(FilterSectionBrush));
+        }
+    }
+
+    /// <summary>
+    /// background of the text box
+    /// </summary>
+    public Brush TextBoxBrush
+    {
+        get => _textBoxBrush;
+        set
+        {
+            _textBoxBrush = value;
+            OnPropertyChanged(nameof(TextBoxBrush));
+        }
+    }
+
+    /// <summary>
+    /// the horizontal offset
+    /// </summary>
+    public double HorizontalOffset
+    {
+        get => _horizontalOffset;
+        set
+        {
+            _horizontalOffset = value;
+            // Every offset, slope and validity setter re-runs UpdateIsOkEnabled, so the OK state
+            // follows each edit.
+            UpdateIsOkEnabled();
+            OnPropertyChanged(nameof(HorizontalOffset));
+        }
+    }
+    
+    /// <summary>
+    /// true if the ok button should be enabled
+    /// </summary>
+    public bool IsOkEnabled
+    {
+        get => _isOkEnabled;
+        set
+        {
+            _isOkEnabled = value;
+            OnPropertyChanged(nameof(IsOkEnabled));
+        }
+    }
+    
+    /// <summary>
+    /// the vertical offset
+    /// </summary>
+    public double VerticalOffset
+    {
+        get => _verticalOffset;
+        set
+        {
+            _verticalOffset = value;
+            UpdateIsOkEnabled();
+            OnPropertyChanged(nameof(VerticalOffset));
+        }
+    }
+    
+    public bool IsVerticalOffsetValid
+    {
+        get => _isVerticalOffsetValid;
+        set
+        {
+            _isVerticalOffsetValid = value;
+            UpdateIsOkEnabled();
+            OnPropertyChanged(nameof(IsVerticalOffsetValid));
+        }
+    }
+    
+    public bool IsHorizontalOffsetValid
+    {
+        get => _isHorizontalOffsetValid;
+        set
+        {
+            _isHorizontalOffsetValid = value;
+            UpdateIsOkEnabled();
+            OnPropertyChanged(nameof(IsHorizontalOffsetValid));
+        }
+    }
+
+    /// <summary>
+    /// true if the slope should be used in new topo creation
+    /// </summary>
+    public bool EnableSlopeConnection
+    {
+        get => _enableSlopeConnection;
+        set
+        {
+            _enableSlopeConnection = value;
+            UpdateIsOkEnabled();
+            OnPropertyChanged(nameof(EnableSlopeConnection));
+        }
+    }
+
+    /// <summary>
+    /// the value of the slope
+    /// </summary>
+    public double Slope
+    {
+        get => _slope;
+        set
+        {
+            _slope = value;
+            UpdateIsOkEnabled();
+            OnPropertyChanged(nameof(Slope));
+        }
+    }
+    
+    /// <summary>
+    /// true if the slope is valid
+    /// </summary>
+    public bool IsSlopeValid
+    {
+        get => _isSlopeValid;
+        set
+        {
+            _isSlopeValid = value;
+            UpdateIsOkEnabled();
+            OnPropertyChanged(nameof(IsSlopeValid));
+        }
+    }
+
+    public bool IsEnabled
+    {
+        get => _isEnabled;
+        set
+        {
+            _isEnabled = value;
+            OnPropertyChanged(nameof(IsEnabled));
+        }
+    }
+    
+    public Document Document
+    {
+        get => _document;
+        set
+        {
+            _document = value;
+            OnPropertyChanged(nameof(Document));
+        }
+    }
+    
+    public Brush SelectionLabelBrush
+    {
+        get => _selectionLabelBrush;
+        set
+        {
+            _selectionLabelBrush = value;
+            OnPropertyChanged(nameof(SelectionLabelBrush));
+        }
+    }
+    
+    public FontWeight SelectionLabelFontWeight
+    {
+        get => _selectionLabelFontWeight;
+        set
+        {
+            _selectionLabelFontWeight = value;
+            OnPropertyChanged(nameof(SelectionLabelFontWeight));
+        }
+    }
+
+    /// <summary>
+    /// the string user can enter some max slope as text input
+    /// </summary>
+    public string MaxSlopeString
+    {
+        get => _slopeString;
+        set
+        {
+            _slopeString = value;
+            OnPropertyChanged(nameof(MaxSlopeString));
+        }
+    }
+
+    public event PropertyChangedEventHandler? PropertyChanged;
+
+    public Visibility ConnectToExistingLabelVisibility
+    {
+        get => _connectToExistingLabelVisibility;
+        set
+        {
+            _connectToExistingLabelVisibility = value;
+            OnPropertyChanged(nameof(ConnectToExistingLabelVisibility));
+        }
+    }
+
+    public Visibility ModifyExistingLabelVisibility
+    {
+        get => _modifyExistingLabelVisibility;
+        set
+        {
+            _modifyExistingLabelVisibility = value;
+            OnPropertyChanged(nameof(ModifyExistingLabelVisibility));
+        }
+    }
+
+    public Visibility SpecifyExistingLabelVisibility
+    {
+        get => _specifyExistingLabelVisibility;
+        set
+        {
+            _specifyExistingLabelVisibility = value;
+            OnPropertyChanged(nameof(SpecifyExistingLabelVisibility));
+        }
+    }
+
+    public string WindowTitle
+    {
+        get => _windowTitle;
+        set
+        {
+            _windowTitle = value;
+            OnPropertyChanged(nameof(WindowTitle));
+        }
+    }
+
+    /// <summary>
+    /// constructor for the view model
+    /// </summary>
+    /// <param name="revitUiApplication">revit uiApplication</param>
+    /// <param name="savedSettings"></param>
+    public ExistingSurfaceViewModel(
+        UIApplication revitUiApplication,
+        ElementSettings savedSettings
+    )
+    {
+        _uiApplication = revitUiApplication;
+        // Requires an open active document; the view model keeps that Document for its whole life.
+        Document = revitUiApplication.ActiveUIDocument.Document;
+        // Runs before the title is built, because the title line reads _multiLan.
+        InitiaiteStrings(savedSettings);
+
+        // The window title is the localized excavation title with a fixed version suffix.
+        WindowTitle = _multiLan.GetText(MultiLangKey.TltCreateExcavation) + " > Version 15.2.0";
+        HorizontalOffset = savedSettings.HorizontalOffset;
+        // Saved settings are marked valid here without being checked again.
+        IsHorizontalOffsetValid = true;
+
+        VerticalOffset = savedSettings.BottomOffset;
+        IsVerticalOffsetValid = true;
+
+        EnableSlopeConnection = savedSettings.EnableSlopeConnection;
+        Slope = savedSettings.SlopeForView;
+        IsSlopeValid = true;
+        // Set through the field because IsImageVisible has no setter and raises no change event.
+        _isImageVisible = false;
+        
+        // Goes through the CreationMode setter, so this also sends Esc to the selection objects
+        // and refreshes labels and OK state.
+        CreationMode = ExistingTopographyMode.IgnoreExisting;
+        // No existing surface is chosen at start, and the label text is built for that empty
+        // choice.
+        _existingSurfaceId = ElementId.InvalidElementId;
+        SetExistingSurfaceText(_existingSurfaceId);
+    }
+}

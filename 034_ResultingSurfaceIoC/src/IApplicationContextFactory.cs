@@ -1,0 +1,6 @@
+using Autodesk.Revit.UI;
+
+internal interface IApplicationContextFactory
+{
+  TypeLevelResult GetContext(UIApplication uiApp);
+}

@@ -1,0 +1,6 @@
+using Autodesk.Revit.UI;
+
+internal interface IApplicationInitializer2
+{
+  void Initialize(UIControlledApplication application);
+}

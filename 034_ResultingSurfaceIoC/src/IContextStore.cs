@@ -1,0 +1,10 @@
+using Autodesk.Revit.DB;
+
+/// <summary>
+/// Keeps the chosen type and level for each document, so that the next run can start from them.
+/// </summary>
+internal interface IContextStore
+{
+  void Store(Document doc, TypeLevelResult result);
+  TypeLevelResult Load(Document doc);
+}

@@ -1,0 +1,7 @@
+using Autodesk.Revit.DB;
+
+internal interface IDocumentTask
+{
+  void Reset();
+  bool Check(Document doc);
+}

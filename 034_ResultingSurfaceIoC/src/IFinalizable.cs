@@ -1,0 +1,4 @@
+internal interface IFinalizable
+{
+  void Finish();
+}

@@ -1,0 +1,11 @@
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+
+internal interface IPointSampler
+{
+  /// <summary>
+  /// index and count give the element's position in the selection, which is used for progress
+  /// reporting.
+  /// </summary>
+  IList<TriangleBorderSet> SamplePoints(Element element, SamplingOptions options, int index, int count);
+}

@@ -1,0 +1,4 @@
+internal interface IRunnerFactory
+{
+  IExcavationRunner CreateRunner(ExcavationOptions options);
+}

@@ -1,0 +1,4 @@
+internal interface IStateValidator
+{
+  bool IsValid();
+}

@@ -1,0 +1,6 @@
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+
+internal interface ITriangleComparer
+{
+  bool IsSameTriangle(ITriangle first, ITriangle second);
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+/// <inheritdoc />
+internal sealed class IntAscendingComparer : IComparer<int>
+{
+    #region Overridden Methods
+
+    public int Compare(int x, int y)
+    {
+        // Equal values return 0 before the ordering test, so sorting keeps them as ties.
+        if (x == y)
+        {
+            return 0;
+        }
+
+        // Only the sign matters here, which avoids the overflow that subtracting x - y could
+        // cause.
+        return x > y ? 1 : -1;
+    }
+
+    #endregion
+}

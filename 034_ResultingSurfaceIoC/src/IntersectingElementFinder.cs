@@ -1,0 +1,29 @@
+using Autodesk.Revit.DB;
+using ResultingSurfaceIoC.Entities.NewLoggerNS;
+
+/// <inheritdoc />
+internal sealed class IntersectingElementFinder : IElementDeleter
+{
+    #region Fields
+
+    private readonly SurfaceElementSource _surfaceElementSource;
+    private readonly INewLogger _logger;
+    /// <summary>
+    /// Document of the current run, null until assigned.
+    /// </summary>
+    private Document? _doc;
+
+    #endregion
+
+    #region Constructors
+
+    /// <inheritdoc />
+    public IntersectingElementFinder(SurfaceElementSource surfaceElementSource, INewLogger logger)
+    {
+        // The element source provides the candidate surfaces checked for intersection.
+        _surfaceElementSource = surfaceElementSource;
+        _logger = logger;
+    }
+
+    #endregion
+}

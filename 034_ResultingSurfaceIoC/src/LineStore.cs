@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using ResultingSurfaceIoC.Entities.LineNS;
+
+/// <summary>
+/// Keeps one TriangleLineCollector per IRevitLine, keyed by the line object.
+/// </summary>
+internal sealed class LineStore : ILineSession, IDisposable
+{
+    private Dictionary<IRevitLine, TriangleLineCollector> _collectors;
+
+    public LineStore()
+    {
+    }
+
+    /// <summary>
+    /// Dispose replaces the map with a new empty one instead of setting it to null, so code using
+    /// it after disposal finds no collectors rather than a null map.
+    /// </summary>
+    public void Dispose()
+    {
+        _collectors = new Dictionary<IRevitLine, TriangleLineCollector>();
+    }
+}

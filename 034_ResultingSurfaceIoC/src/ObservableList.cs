@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+
+internal sealed partial class ObservableList : INotifyPropertyChanged
+{
+    /// <summary>
+    /// Keeps the batch entries shown in the bound view.
+    /// </summary>
+    private IList<BatchEntry> _items;
+
+    /// <summary>
+    /// Setting the items through the property also raises PropertyChanged once during construction.
+    /// </summary>
+    public ObservableList(IList<BatchEntry> items)
+    {
+        Items = items;
+    }
+
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    /// <summary>
+    /// The change notice fires only when the list is replaced; adding or removing entries in the
+    /// same list raises nothing.
+    /// </summary>
+    public IList<BatchEntry> Items
+    {
+        get
+        {
+            return _items;
+        }
+        set
+        {
+            _items = value;
+            // The property name comes from the lookup and must match this property's name,
+            // otherwise bound views will not refresh.
+            OnPropertyChanged(StringLookup.fsm(-502852562));
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ResultingSurfaceIoC.Entities.ResourceFactoryNS;
+
+public interface IResourceFactory
+{
+  string GetPathForResultingStartProject(string version);
+}

@@ -1,0 +1,6 @@
+namespace ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.View;
+
+public interface ICloseable
+{
+  void Close();
+}

@@ -1,0 +1,7 @@
+internal interface IInitializer
+{
+    /// <summary>
+    /// One-time setup entry point.
+    /// </summary>
+    void Initialize();
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using ExportLandXmlIoC.Common;
+
+namespace ExportLandXmlIoC.Entities.RevitWindowNS.MVVM.View;
+
+[SuppressMessage("ReSharper", "ExplicitCallerInfoArgument")]
+[SuppressMessage("ReSharper", "RedundantNameQualifier")]
+public partial class SelectionWindow : Window, IClosableWindow
+{
+    private void OnWindowClosed(object sender, EventArgs e)
+    {
+        // The flag is cleared first so a new window can open even if later steps throw.
+        ServiceContainer.GetCurrentStorage().IsMainWindowActive = false;
+        // Closing without choosing export counts as cancel, so the view model always receives a
+        // final action.
+        if (ServiceContainer.GetCurrentStorage().CurrentAction != Common.Action.Export)
+            ServiceContainer.GetCurrentStorage().CurrentAction = Common.Action.Cancel;
+
+        (DataContext as ExportViewModel)?.OnWindowClosed(ServiceContainer.GetCurrentStorage().CurrentAction);
+    }
+
+    void IClosableWindow.CloseWindow() => Close();
+}

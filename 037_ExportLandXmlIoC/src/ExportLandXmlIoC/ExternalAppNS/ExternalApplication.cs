@@ -1,0 +1,22 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using ExportLandXmlIoC.Common;
+
+namespace ExportLandXmlIoC.ExternalAppNS;
+
+public class ExternalApplication : IExternalApplication
+{
+    /// <summary>
+    ///     Add-In'in aktif olma fonksiyonu
+    /// </summary>
+    /// <param name="application">UIControlledApplication</param>
+    /// <returns>Result</returns>
+    public Result OnStartup(UIControlledApplication application)
+    {
+        // The export runs at Revit startup, not from a ribbon command.
+        ServiceContainer.GetMasterHost().ExportToLandXml();
+        return Result.Succeeded;
+    }
+
+    public Result OnShutdown(UIControlledApplication application) => Result.Succeeded;
+}

@@ -1,0 +1,22 @@
+namespace ImportList.UI.Views.DataBaseView.Images;
+
+using System.Windows;
+using System.Windows.Controls;
+
+/// <summary>
+/// Interaction logic for freezeDisabledImage.xaml
+/// </summary>
+public partial class freezeDisabledImage : UserControl
+{
+    #region Public Constructors
+
+    /// <summary>
+    /// Icon made only of XAML paths; it has no logic or properties of its own.
+    /// </summary>
+    public freezeDisabledImage()
+    {
+        this.InitializeComponent();
+    }
+    #endregion
+
+}

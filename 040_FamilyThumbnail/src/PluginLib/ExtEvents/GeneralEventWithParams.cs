@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.UI;
+using PluginLib.Utils;
+
+namespace PluginLib.ExtEvents
+{
+    public class GeneralEventWithParams : IExternalEventHandler
+    {
+        private List<Tuple<Action<UIDocument, object[]>, object[]>> mActionToExecute;
+        private Action<UIApplication, object[]> function2;
+        private Action<UIDocument, object[]> _function;
+        private object[] param = null;
+
+        /// <summary>
+        /// Both stored functions run on each raise; an exception is logged so the event loop
+        /// continues.
+        /// </summary>
+        public void Execute(UIApplication app)
+        {
+            try
+            {
+                UIDocument uiDoc = app.ActiveUIDocument;
+                // Function is never cleared after it runs, so a later raise through the
+                // UIApplication overload runs it again.
+                Function?.Invoke(uiDoc, Params);
+                if (Function2 != null)
+                {
+                    Function2?.Invoke(app, Params);
+                }
+            }
+            catch (Exception e)
+            {
+                e.LogError();
+            }
+        }
+
+        public string GetName()
+        {
+            return "General Event";
+        }
+
+        public Action<UIApplication, object[]> Function2
+        {
+            get => function2;
+            set => function2 = value;
+        }
+
+        private Action<UIDocument, object[]> Function
+        {
+            get => _function;
+            set => _function = value;
+        }
+
+        public object[] Params
+        {
+            get => param;
+            set => param = value;
+        }
+
+        /// <summary>
+        /// Raise only queues the event; the function runs later, when the application handles its
+        /// external events.
+        /// </summary>
+        public void RunFunc(Action<UIDocument, object[]> function, ExternalEvent runningEvent, params object[] parameters)
+        {
+            Function = function;
+            Params = parameters;
+            runningEvent.Raise();
+        }
+
+        public void RunFunc(Action<UIApplication, object[]> function, ExternalEvent runningEvent, params object[] parameters)
+        {
+            Function2 = function;
+            Params = parameters;
+            runningEvent.Raise();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.AddLine.Down
+{
+    public partial class AddLineDownView
+    {
+        public AddLineDownView()
+        {
+            InitializeComponent();
+        }
+    }
+}

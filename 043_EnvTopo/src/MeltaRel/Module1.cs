@@ -1,0 +1,26 @@
+using System.Windows.Forms;
+using RTree;
+using Autodesk.Revit.Utility;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.IFC;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.DB.Analysis;
+using MeltaRel.Locale;
+
+namespace MeltaRel
+{
+    /// <summary>
+    /// Holds no fields or state; its only member is one private static method.
+    /// </summary>
+    internal class Module1
+    {
+        /// <summary>
+        /// Empty body, so calling this has no effect and returns immediately.
+        /// </summary>
+        private static void ex()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Autodesk.Revit.DB;
+
+namespace ArrangeWalls.Common.CurvesUtils
+{
+    /// <summary>
+    /// Plain holder pairing a line with its projection. Both fields start null.
+    /// </summary>
+    public class ProjectionLine
+    {
+        public Line Source;
+        public Line Projection;
+    }
+}

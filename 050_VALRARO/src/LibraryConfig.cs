@@ -1,0 +1,8 @@
+internal static partial class LibraryConfig
+{
+    /// <summary>
+    /// This path starts as null, unlike the site value, which starts as an empty string.
+    /// </summary>
+    private static string txtReferenceSheetPath;
+    private static string txtReferenceSheetSite = string.Empty;
+}

@@ -1,0 +1,10 @@
+namespace VALRARO.MVVM.VM
+{
+    /// <summary>
+    /// Lets a view model close its window without referencing WPF window types.
+    /// </summary>
+    public interface ICloseable
+    {
+        void Close();
+    }
+}

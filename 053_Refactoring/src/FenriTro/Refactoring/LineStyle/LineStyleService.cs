@@ -1,0 +1,61 @@
+namespace FenriTro.Refactoring.LineStyle;
+
+using UIRevit.Constants;
+using Autodesk.Revit.DB;
+
+public static class LineStyleService
+{
+    /// <summary>
+    /// Returns the Lines subcategory named StyleName, creating it with weight 5, the given colour
+    /// and a pattern if none exists.
+    /// </summary>
+    public static GraphicsStyle FindOrCreateLineStyle(Document doc, Color col, string StyleName,
+        string patternName = "")
+    {
+        var lp = new FilteredElementCollector(doc)
+            .OfClass(typeof(LinePatternElement));
+
+        ElementId id;
+        if (patternName == string.Empty)
+        {
+            // With no pattern name, the first pattern element in the document is used, or solid if
+            // there is none.
+            var Linepatternelement = lp.Cast<LinePatternElement>().FirstOrDefault();
+            if (Linepatternelement == null)
+                id = LinePatternElement.GetSolidPatternId();
+            else
+                id = Linepatternelement.Id;
+        }
+        else
+        {
+            var Pattern = lp.Cast<LinePatternElement>().Where(l => l.Name == patternName);
+            var Linepatternelement = Pattern.FirstOrDefault();
+            // An unknown name or the solid-style name both fall back to the solid pattern id.
+            if (Linepatternelement == null || patternName == RevitLineStyle.Solid)
+                id = LinePatternElement.GetSolidPatternId();
+            else
+                id = Linepatternelement.Id;
+        }
+
+        lp.Cast<LinePatternElement>();
+        var categories = doc.Settings.Categories;
+        var category = categories[BuiltInCategory.OST_Lines];
+        var name = StyleName;
+        foreach (Category c in category.SubCategories)
+        {
+            // An existing style is matched by the full StyleName and returned as is, so colour and
+            // pattern are not updated.
+            if (c.Name != name) continue;
+            return c.GetGraphicsStyle(GraphicsStyleType.Projection);
+        }
+
+        // The new subcategory takes the name with these tokens removed, so a name containing them
+        // will not match next time and another creation is attempted.
+        var sub = categories.NewSubcategory(category,
+            name.Replace("BlackDashDot", string.Empty).Replace("BlackDash", string.Empty));
+        sub.SetLineWeight(5, GraphicsStyleType.Projection);
+        sub.LineColor = col;
+        sub.SetLinePatternId(id, GraphicsStyleType.Projection);
+        return sub.GetGraphicsStyle(GraphicsStyleType.Projection);
+    }
+}

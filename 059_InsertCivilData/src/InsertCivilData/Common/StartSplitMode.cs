@@ -1,0 +1,11 @@
+namespace InsertCivilData.Common
+{
+    /// <summary>
+    /// Whether splitting begins afresh or continues with the next region.
+    /// </summary>
+    internal enum StartSplitMode
+    {
+        Start,
+        Next,
+    }
+}

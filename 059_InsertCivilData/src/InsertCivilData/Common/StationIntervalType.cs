@@ -1,0 +1,11 @@
+namespace InsertCivilData.Common
+{
+    /// <summary>
+    /// Whether stations cover the whole length or fixed intervals.
+    /// </summary>
+    internal enum StationIntervalType
+    {
+        Whole,
+        Intervals,
+    }
+}

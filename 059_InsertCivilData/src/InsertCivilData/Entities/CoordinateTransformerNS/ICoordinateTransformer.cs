@@ -1,0 +1,15 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using System.Drawing;
+
+namespace InsertCivilData.Entities.CoordinateTransformerNS
+{
+    /// <summary>
+    /// Maps a model point to screen pixels; meant for floor plan views.
+    /// </summary>
+    internal interface ICoordinateTransformer
+    {
+        Point FromRevitToScreenOnFloorPlans(UIDocument uiDoc, XYZ revitPoint);
+    }
+
+}

@@ -1,0 +1,39 @@
+using Autodesk.Revit.DB;
+using System;
+using System.Collections.Generic;
+
+namespace AlignmentCreator.Extensions;
+public static class GeneralExtensions
+{
+    public static IEnumerable<XYZ> GetEnumerator(this Curve curve, double segmentLength)
+    {
+        if (curve.Length > segmentLength)
+        {
+            double endParam = curve.GetEndParameter(0);
+            double endParam2 = curve.GetEndParameter(1);
+            // This splits the parameter range into Length / segmentLength steps. For example, the
+            // range 0..1 with Length 10 and segmentLength 2 gives a step of 0.2.
+            double step = (endParam2 - endParam) / (curve.Length / segmentLength);
+            double i = endParam;
+            do
+            {
+                yield return curve.Evaluate(i, normalized: false);
+                i += step;
+            }
+            while (i < endParam2);
+
+            // The loop never evaluates at endParam2. The end point is added only when the last
+            // step overshoots it by more than 0.001.
+            if (Math.Abs(i - endParam2) > 0.001)
+            {
+                yield return curve.GetEndPoint(1);
+            }
+        }
+        else
+        {
+            // A curve no longer than segmentLength gives just its two end points.
+            yield return curve.GetEndPoint(0);
+            yield return curve.GetEndPoint(1);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+
+namespace AlignmentCreator.MVVM.Views.Icons
+{
+    /// <summary>
+    /// Represents the engineering view icon, which consists of multiple path objects. User control can be used as an user 
+    /// control and as a window icon.
+    /// </summary>
+    public partial class EngineeringViewIcon : UserControl
+    {
+        /// <summary>
+        /// Creates the instance for <see cref="EngineeringViewIcon"/>
+        /// </summary>
+        public EngineeringViewIcon()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+
+namespace AlignmentCreator.MVVM.Views.Icons
+{
+    /// <summary>
+    /// Represents the Flip Alignment icon, which consists of multiple path objects. User control can be used as an user 
+    /// control and as a window icon.
+    /// </summary>
+    public partial class FlipAlignmentIcon : UserControl
+    {
+        /// <summary>
+        /// Creates the instance for <see cref="FlipAlignmentIcon"/>
+        /// </summary>
+        public FlipAlignmentIcon()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,313 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using Autodesk.Revit.DB;
+using AlignmentCreator.Common.AlignmentCreation;
+using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
+using AlignmentCreator.Common.Modes.CrossSectionsMode.Management;
+using AlignmentCreator.MVVM.ViewModels.CrossSectionsViewModels;
+
+internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChanged
+{
+    #region Private properties
+
+    /// <summary>
+    /// Event to be called when property changed
+    /// </summary>
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    private Document _doc;
+    private CrossSectionsMode _mode;
+    private CrossSectionProfileType _selectedProfileType;
+
+    #endregion
+
+    #region Fields
+
+    /// <summary>
+    /// Copy of the profile taken before the profile type is changed
+    /// </summary>
+    internal CrossProfile CrossProfileBackup;
+
+    internal double DefaultWidth = 1;
+
+    internal double SlopeTolerance = 0.1;
+
+    private ObservableCollection<CrossSectionProfileType> _profileTypes = new ObservableCollection<CrossSectionProfileType>();
+
+    private double _width;
+
+    private double _slope;
+
+    private double _station;
+
+    private bool _maintainTransitionShape;
+
+    private bool _alignToEdgeModeIsActive;
+
+    private bool _isFirstRunning = true;
+
+    private bool _enableWidthField;
+
+    private bool _enableStationField = false;
+
+    #endregion
+
+    #region Constructors
+
+    public CrossSectionEditorViewModel(Document doc, CrossSectionsMode mode)
+    {
+        _doc = doc;
+        _mode = mode;
+
+        //Create default ProfileTypes
+        //Crossslope
+        CrossSectionProfileType crossSlopeProfileType = new CrossSectionProfileType
+        {
+            ProfileType = AlignmentCreator.Common.Data.Enums.ProfileType.CrossSlope,
+            ProfileTypeName = LocalizationHelper.Translate(
+                EnvironmentTextBox.Names.EnvironmentTextBox_Crossslope),
+            IconKey = @"Slope_v12",
+        };
+        ProfileTypes.Add(crossSlopeProfileType);
+
+        //BreakPoint
+        CrossSectionProfileType breakPointProfileType = new CrossSectionProfileType
+        {
+            ProfileType = AlignmentCreator.Common.Data.Enums.ProfileType.BreakPoint,
+            ProfileTypeName = LocalizationHelper.Translate(
+                EnvironmentTextBox.Names.EnvironmentTextBox_BreakPoint),
+            IconKey = @"BreakPoint_v12",
+        };
+        ProfileTypes.Add(breakPointProfileType);
+
+        //AlignToAdge
+        CrossSectionProfileType alignToEdgeProfileType = new CrossSectionProfileType
+        {
+            ProfileType = AlignmentCreator.Common.Data.Enums.ProfileType.AlignToEdge,
+            ProfileTypeName = LocalizationHelper.Translate(
+                EnvironmentTextBox.Names.EnvironmentTextBox_AlignToEdge),
+            IconKey = @"AlignToEdge_v12",
+        };
+        ProfileTypes.Add(alignToEdgeProfileType);
+
+        //Found Families
+        //Header
+        CrossSectionProfileType headerProfileType = new CrossSectionProfileType
+        {
+            ProfileType = AlignmentCreator.Common.Data.Enums.ProfileType.None,
+            IsHeader = true,
+            IsEnabled = false,
+            ProfileTypeName = EnvironmentTextBox.Names.EnvironmentTextBox_FoundFamilies
+        };
+        ProfileTypes.Add(headerProfileType);
+
+        //FamilyTypes
+        if (_mode.CrossProfiles.Any())
+        {
+            // Family profiles are listed by element name, and a symbol id that resolves to no
+            // element sorts as an empty name, which puts it first.
+            foreach (CrossProfile crossProfile in _mode.CrossProfiles.OrderBy(x =>
+                         _doc.GetElement(x.SymbolId)?.Name ?? ""))
+            {
+                //Add profile found in the drawing
+                CrossSectionProfileType foundedFamilies = new CrossSectionProfileType
+                {
+                    ProfileType = AlignmentCreator.Common.Data.Enums.ProfileType.FamilySymbolProfile,
+                    FamilySymbolId = crossProfile.SymbolId,
+                    ProfileTypeName = _doc.GetElement(crossProfile.SymbolId).Name,
+                    IconKey = @"TrLine_v12"
+                };
+                ProfileTypes.Add(foundedFamilies);
+            }
+        }
+        else
+        {
+            // With no family profiles in the model, a single disabled placeholder row takes their
+            // place so the found-families header is never left empty.
+            CrossSectionProfileType foundedFamilies = new CrossSectionProfileType
+            {
+                ProfileType = AlignmentCreator.Common.Data.Enums.ProfileType.None,
+                IsHeader = false,
+                IsEnabled = false,
+                ProfileTypeName = EnvironmentTextBox.Names.EnvironmentTextBox_ThereAreNoSuitableFamiliesInTheDrawing
+            };
+            ProfileTypes.Add(foundedFamilies);
+        }
+
+        //Default select first profile
+        SelectedProfileType = ProfileTypes?.FirstOrDefault();
+    }
+
+    #endregion
+
+    #region Properties
+    
+    public ObservableCollection<CrossSectionProfileType> ProfileTypes
+    {
+        get => _profileTypes;
+        set => _profileTypes = value;
+    }
+
+    public double Width
+    {
+        get => _width;
+        set
+        {
+            _width = value;
+            // Width is kept in internal units. If no connector is set, the converted value falls
+            // back to 0, but the text line below still calls the connector.
+            var width = RevitGlobals.Connector?.ConvertFromInternalUnits(_doc, value, InternalUnitType.Length) ?? 0;
+            // A comma decimal separator is swapped for a point before the text is reformatted in
+            // project units.
+            _mode.crossSectionsPanel.TbCrossSectionWidth.Text = RevitGlobals.Connector.ChangeTextToExternalUnitFormat(width.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+            // The width box is editable only while the selected section still has a valid Revit
+            // element.
+            _mode.crossSectionsPanel.TbCrossSectionWidth.IsEnabled = _mode.GetSelectedCrossSection()?.Element?.IsValidObject == true;
+        }
+    }
+
+    public double Slope
+    {
+        get => _slope;
+        set
+        {
+            _slope = value;
+            _mode.crossSectionsPanel.TbProfileSlope.Text =
+                UnitFormatUtils.Format(RevitGlobals.ProjectUnits, SpecTypeId.Slope, _slope, true);
+            _mode.crossSectionsPanel.TbProfileSlope.IsEnabled = _mode.GetSelectedCrossSection()?.Element?.IsValidObject == true;
+        }
+    }
+
+    public double Station
+    {
+        get => _station;
+        set
+        {
+            _station = value;
+            ChangeHandleValue(_station);
+        }
+    }
+
+    public bool MaintainTransitionShape
+    {
+        get => _maintainTransitionShape;
+        set
+        {
+            _maintainTransitionShape = value; 
+            NotifyPropertyChanged(nameof(MaintainTransitionShape));
+            // These two assignments only re-run the setters so the enabled state of the fields is
+            // recomputed and the view is notified.
+            IsEnabledWidthField = _enableWidthField;
+            IsEnabledStationField = _enableStationField;
+            if (_mode.GetSelectedCrossSection()?.Element?.IsValidObject != true)
+                return;
+            _mode.GetSelectedCrossSection().Profile.MaintainTransitionShape = _maintainTransitionShape;
+            if (_mode.GetSelectedCrossSection().Profile.ProfileType.Equals(AlignmentCreator.Common.Data.Enums.ProfileType.BreakPoint))
+            {
+                if (_mode.GetSelectedCrossSection().Profile.MaintainTransitionShape == false)
+                {
+                    // When shape maintenance is turned off, a break point copies the AlignToEdge
+                    // section with the highest parameter along the alignment; if there is none, it
+                    // falls back to a flat break-point shape.
+                    var transitionSection = _mode.alignment.CrossSections
+                        .OrderBy(x => x.Parameter)
+                        .LastOrDefault(x =>
+                            x.Profile.ProfileType.Equals(AlignmentCreator.Common.Data.Enums.ProfileType.AlignToEdge));
+                    if (transitionSection != null)
+                    {
+                        _mode.GetSelectedCrossSection().Profile.Slope = transitionSection.Profile.Slope;
+                        _mode.GetSelectedCrossSection().Profile.SymbolId = transitionSection.Profile.SymbolId;
+                        // The loop is copied so that later edits to this section's loop do not
+                        // change the source section.
+                        _mode.GetSelectedCrossSection().Profile.ProfileLoop =
+                            CurveLoop.CreateViaCopy(transitionSection.Profile.ProfileLoop);
+                        _mode.GetSelectedCrossSection().Profile.Width =
+                            transitionSection.Profile.Width;
+                    }
+                    else
+                    {
+                        _mode.GetSelectedCrossSection().Profile = ProfileLookup.CalculateBreakPointFlatShape(Width, 0,
+                            MaintainTransitionShape);
+                    }
+                }
+                else
+                {
+                    // With shape maintenance on, the break-point profile is rebuilt from the
+                    // section's normalized position and the current width and slope.
+                    _mode.GetSelectedCrossSection()
+                        .Profile = _mode.CalculateMainTransitionShape(_mode.GetSelectedCrossSection()
+                                .NormalizedParameter, Width, Slope);
+                }
+            }
+            
+            // Setting the selected section again pushes the changed profile back through the mode.
+            _mode.SetSelectedCrossSection(_mode.selectedCrossSection);
+        }
+    }
+
+    public CrossSectionProfileType SelectedProfileType
+    {
+        get => _selectedProfileType;
+        set
+        {
+            // Only the first assignment takes effect: _isFirstRunning starts true and nothing here
+            // clears it, so later selections from the list are ignored.
+            if (!_isFirstRunning)
+                return;
+            _selectedProfileType = value;
+            NotifyPropertyChanged(nameof(SelectedProfileType));
+            // Assigning these flags runs their setters, which recompute them from the new profile
+            // type; the value passed in is ignored.
+            IsEnabledWidthField = _enableWidthField;
+            IsEnabledStationField = _enableStationField;
+            if (_mode.GetSelectedCrossSection()?.Element?.IsValidObject != true)
+                return;
+            // The selected section's profile is cloned into CrossProfileBackup before its type and
+            // symbol are overwritten, so the earlier profile stays available.
+            CrossProfileBackup = _mode.GetSelectedCrossSection().Profile.Clone();
+            _mode.GetSelectedCrossSection().Profile.ProfileType = SelectedProfileType.ProfileType;
+            _mode.GetSelectedCrossSection().Profile.SymbolId = SelectedProfileType.FamilySymbolId;
+            _mode.SetSelectedCrossSection(_mode.selectedCrossSection);
+        }
+    }
+
+    public bool IsEnabledWidthField
+    {
+        get => _enableWidthField;
+        set
+        {
+            var typeCross = SelectedProfileType?.ProfileType.Equals(AlignmentCreator.Common.Data.Enums.ProfileType.CrossSlope) == true;
+            var typeAlign = SelectedProfileType?.ProfileType.Equals(AlignmentCreator.Common.Data.Enums.ProfileType.AlignToEdge) == true;
+
+            // Width can be edited only for the CrossSlope and AlignToEdge types; with no selection
+            // the field is disabled.
+            _enableWidthField = typeCross || typeAlign;
+            NotifyPropertyChanged(nameof(IsEnabledWidthField));
+        }
+    }
+
+    public bool IsEnabledStationField
+    {
+        get => _enableStationField;
+        set
+        {
+            // The station is locked only for AlignToEdge. Unlike the width rule, this line throws
+            // if no profile type is selected.
+            _enableStationField = !SelectedProfileType.ProfileType.Equals(AlignmentCreator.Common.Data.Enums.ProfileType.AlignToEdge);
+            NotifyPropertyChanged(nameof(IsEnabledStationField));
+        }
+    }
+
+    public bool AlignToEdgeModeIsActive
+    {
+        get => _alignToEdgeModeIsActive;
+        set
+        {
+            _alignToEdgeModeIsActive = value;
+            NotifyPropertyChanged(nameof(AlignToEdgeModeIsActive));
+        }
+    }
+
+    #endregion
+}

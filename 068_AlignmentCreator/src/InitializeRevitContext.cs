@@ -1,0 +1,620 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using AlignmentCreator.Common.UIController;
+using AlignmentCreator.Extensions;
+
+public static partial class FailureEventHandlers
+{
+    /// <summary>
+    /// Site failures in this list are left out of the set that GeometryFailurePreprocessor
+    /// resolves, so they never force ProceedWithCommit on their own.
+    /// </summary>
+    private static List<Autodesk.Revit.DB.FailureDefinitionId> _ignoredSiteFailures = new List<Autodesk.Revit.DB.FailureDefinitionId>
+    {
+        Autodesk.Revit.DB.BuiltInFailures.SiteFailures.PointNotInSurface,
+        Autodesk.Revit.DB.BuiltInFailures.InaccurateFailures.InaccurateSketchLine,
+    };
+
+    /// <summary>
+    /// Groups the sketch "no loops" failures; none of the preprocessors shown here read this list.
+    /// </summary>
+    private static List<Autodesk.Revit.DB.FailureDefinitionId> _sketchLoopFailures = new List<Autodesk.Revit.DB.FailureDefinitionId>
+    {
+        Autodesk.Revit.DB.BuiltInFailures.SketchFailures.NoLoops,
+        Autodesk.Revit.DB.BuiltInFailures.SketchFailures.NoLoopsError,
+        Autodesk.Revit.DB.BuiltInFailures.SketchFailures.NoLoopsPath3d,
+    };
+
+    /// <summary>
+    /// Starts empty, so TransactionSuccessPreprocessor resolves every failure that remains after
+    /// warnings are deleted.
+    /// </summary>
+    private static List<Autodesk.Revit.DB.FailureDefinitionId> _ignoredTransactionFailures =
+        new List<Autodesk.Revit.DB.FailureDefinitionId>();
+
+    internal sealed partial class GeometryFailurePreprocessor : Autodesk.Revit.DB.IFailuresPreprocessor
+    {
+        private Autodesk.Revit.DB.Document _document = null;
+
+        public List<Autodesk.Revit.DB.XYZ> FailurePoints { get; set; }
+
+        /// <summary>
+        /// Warnings are deleted before the messages are read, so the filtered list holds only what
+        /// survives that step.
+        /// </summary>
+        public Autodesk.Revit.DB.FailureProcessingResult PreprocessFailures(Autodesk.Revit.DB.FailuresAccessor failuresAccessor)
+        {
+            failuresAccessor.DeleteAllWarnings();
+
+            var failureMessages = failuresAccessor.GetFailureMessages();
+
+            var failures = failureMessages
+                .Where(fa => !_ignoredSiteFailures.Contains(fa.GetFailureDefinitionId()))
+                .ToList();
+
+            // With nothing left to resolve, Continue lets Revit handle the transaction normally
+            // and skips ProcessFailures.
+            if (!failures.Any())
+                return Autodesk.Revit.DB.FailureProcessingResult.Continue;
+
+            // ProcessFailures runs on the filtered list before ResolveFailures, so it sees each
+            // failure while it is still unresolved.
+            ProcessFailures(ProcessFailures(failures));
+
+            // Only the filtered failures are resolved; the ignored site failures are not passed to
+            // ResolveFailures.
+            failuresAccessor.ResolveFailures(failures);
+
+            // ProceedWithCommit makes Revit run failure processing again after the resolutions
+            // instead of returning the failures to the user.
+            return Autodesk.Revit.DB.FailureProcessingResult.ProceedWithCommit;
+        }
+    }
+
+    /// <summary>
+    /// Reads the failure messages but always returns Continue, so it never deletes or resolves
+    /// anything.
+    /// </summary>
+    internal sealed class MassFailurePreprocessor : Autodesk.Revit.DB.IFailuresPreprocessor
+    {
+        public Autodesk.Revit.DB.FailureProcessingResult PreprocessFailures(Autodesk.Revit.DB.FailuresAccessor failuresAccessor)
+        {
+            var failureMessages = failuresAccessor.GetFailureMessages();
+
+            var hasFailures = failureMessages.Any();
+
+            return Autodesk.Revit.DB.FailureProcessingResult.Continue;
+        }
+    }
+
+    internal sealed class TransactionSuccessPreprocessor : Autodesk.Revit.DB.IFailuresPreprocessor
+    {
+        /// <summary>
+        /// Deletes all warnings first and then resolves every other failure, so a transaction under
+        /// this preprocessor commits without failure dialogs.
+        /// </summary>
+        public Autodesk.Revit.DB.FailureProcessingResult PreprocessFailures(Autodesk.Revit.DB.FailuresAccessor failuresAccessor)
+        {
+            failuresAccessor.DeleteAllWarnings();
+            var failureMessages = failuresAccessor.GetFailureMessages();
+
+            var failures = failureMessages
+                .Where(fa => !_ignoredTransactionFailures.Contains(fa.GetFailureDefinitionId()))
+                .ToList();
+
+            if (!failures.Any())
+                return Autodesk.Revit.DB.FailureProcessingResult.Continue;
+
+            failuresAccessor.ResolveFailures(failures);
+            return Autodesk.Revit.DB.FailureProcessingResult.ProceedWithCommit;
+        }
+    }
+}
+
+/// <summary>
+/// Equality uses the IsAlmostEqualTo tolerance, but the hash uses exact coordinates. Points within
+/// tolerance but not bit-identical can hash differently, so hashed collections may keep both.
+/// </summary>
+internal sealed class XyzComparer : IEqualityComparer<Autodesk.Revit.DB.XYZ>
+{
+    public bool Equals(Autodesk.Revit.DB.XYZ first, Autodesk.Revit.DB.XYZ second)
+    {
+        return first.IsAlmostEqualTo(second);
+    }
+
+    public int GetHashCode(Autodesk.Revit.DB.XYZ point)
+    {
+        unchecked
+        {
+            // XOR of the three coordinate hashes gives the same hash for points whose coordinates
+            // are permuted, for example (1,2,3) and (3,2,1).
+            return point.X.GetHashCode() ^ point.Y.GetHashCode() ^ point.Z.GetHashCode();
+        }
+    }
+}
+
+/// <summary>
+/// Distance and Parameter default to 0 until a sampler sets them.
+/// </summary>
+internal sealed class SampledPoint
+{
+    public Autodesk.Revit.DB.XYZ Point { get; set; }
+    public double Distance { get; set; } = 0;
+    public double Parameter { get; set; } = 0;
+}
+
+internal static class ViewPlaneProvider
+{
+}
+
+internal sealed partial class LineCreationMode : AlignmentCreator.Common.Modes.Core.IAlignmentMode
+{
+    private Autodesk.Revit.DB.Document _document;
+    private Autodesk.Revit.UI.UIDocument _uiDocument;
+    private AlignmentCreator.MVVM.Views.UserControls.Panels.DefaultModePanel _panel;
+    private Autodesk.Revit.DB.DirectShape _directShape;
+    /// <summary>
+    /// When this is set and still valid, Start uses it directly and skips the interactive pick. It
+    /// is cleared when building the alignment from it fails.
+    /// </summary>
+    public static Autodesk.Revit.DB.DirectShape PreselectedShape;
+
+    public LineCreationMode(Autodesk.Revit.DB.Document document)
+    {
+        _document = document;
+        _uiDocument = new Autodesk.Revit.UI.UIDocument(document);
+        _panel = new AlignmentCreator.MVVM.Views.UserControls.Panels.DefaultModePanel(document);
+    }
+
+    public AlignmentCreator.Common.Modes.Core.Handles.GizmoArrows GetGizmoArrows()
+    {
+        return null;
+    }
+
+    public AlignmentCreator.Common.Modes.Core.Handles.VertexHandles GetVertexHandles()
+    {
+        return null;
+    }
+
+    public AlignmentCreator.Common.Data.Enums.UIAlignmentModes GetUIModeDefinition()
+    {
+        return AlignmentCreator.Common.Data.Enums.UIAlignmentModes.DefaultMode;
+    }
+
+    public void SetUIPanel(System.Windows.Controls.UserControl panel)
+    {
+        AlignmentCreator.Common.UIController.UIControlHandler.ViewModel?.SetModePanel(panel, false);
+    }
+
+    /// <summary>
+    /// Each pass obtains a shape, either preselected or picked, then tries to build an alignment. A
+    /// failed build clears the preselection and loops back to picking. The edit state is
+    /// initialised even when no alignment results.
+    /// </summary>
+    public void Start()
+    {
+        AlignmentCreator.Common.Data.Entities.AlignmentData.EnvAlignment alignment;
+
+        while (true)
+        {
+            if (!(PreselectedShape?.IsValidObject ?? false))
+            {
+                SetUIPanel(_panel);
+                // The pick loop ends only when EscSentProgrammatically becomes true, either from a
+                // valid pick below or from another part of the UI. It is reset first so that a
+                // stale true does not skip picking.
+                AlignmentCreator.Common.UIController.UIControlHandler.EscSentProgrammatically = false;
+
+                while (!AlignmentCreator.Common.UIController.UIControlHandler.EscSentProgrammatically)
+                {
+                    try
+                    {
+                        // PickObject needs a graphical view to be active.
+                        _uiDocument?.SetGraphicalView();
+
+                        Reference reference = _uiDocument.Selection.PickObject(
+                            Autodesk.Revit.UI.Selection.ObjectType.Element,
+                            new SelectionFilters.AlignmentShapeFilter(),
+                            LocalizationHelper.Translate("Select a Directshape")
+                        );
+
+                        _directShape = _document.GetElement(reference) as Autodesk.Revit.DB.DirectShape;
+
+                        if (_directShape?.IsValidObject ?? false)
+                        {
+                            AlignmentCreator.Common.UIController.UIControlHandler.EscSentProgrammatically = true;
+                        }
+                    }
+                    catch { /* no selection */ }
+                }
+
+                // The flag is reset so later checks of it do not see the value used only to leave
+                // the pick loop.
+                AlignmentCreator.Common.UIController.UIControlHandler.EscSentProgrammatically = false;
+
+                // Closing the window also ends the pick loop. Returning here skips state
+                // initialisation and StartEditing.
+                if (AlignmentCreator.Common.UIController.UIControlHandler.IsClosing)
+                    return;
+            }
+            else
+            {
+                _directShape = PreselectedShape;
+            }
+
+            alignment = null;
+
+            // A closed pick loop without a valid shape ends Start's loop with alignment still
+            // null.
+            if (!(_directShape?.IsValidObject ?? false))
+                break;
+
+            // The window is disabled while the alignment is built, and re-enabled on both the
+            // success and the failure path.
+            AlignmentCreator.Common.UIController.UIControlHandler.Window?.Disable();
+
+            try
+            {
+                var alignmentSource = AlignmentCreator.Common.AlignmentCreation.AlignmentFactory.Get(_directShape);
+                alignment = new AlignmentCreator.Common.Data.Entities.AlignmentData.EnvAlignment(alignmentSource);
+            }
+            catch (Exception)
+            {
+                AlignmentCreator.Common.UIController.UIControlHandler.Window?.Enable();
+                PreselectedShape = null;
+                continue;
+            }
+
+            RevitGlobals.StatusText =
+                _document.GetElement(_directShape.GetTypeId()).Name;
+
+            AlignmentCreator.Common.UIController.UIControlHandler.Window?.Enable();
+            AlignmentCreator.Common.UIController.UIControlHandler.ActiveMode =
+                AlignmentCreator.Common.Data.Enums.UIAlignmentModes.EditMode;
+
+            RevitGlobals.RaiseEnvironmentToolsEvent(
+                AlignmentCreator.Common.UIController
+                    .UIControlHandler.Instance.Raise());
+            break;
+        }
+
+        // If no alignment was built, an empty EnvAlignment is used so InitialState is never null,
+        // although StartEditing still receives null.
+        AlignmentCreator.Common.States.AlignmentStates.AlignmentStatesManager.InitialState =
+            new AlignmentCreator.Common.States.AlignmentStates.AlignmentState(
+                alignment ?? new AlignmentCreator.Common.Data.Entities.AlignmentData.EnvAlignment(),
+                AlignmentCreator.Common.Data.Enums.AlignmentGeometryOperations.Initial);
+
+        AlignmentCreator.Common.States.AlignmentStates.AlignmentStatesManager.ActiveState =
+            AlignmentCreator.Common.States.AlignmentStates.AlignmentStatesManager.InitialState;
+
+        StartEditing(alignment);
+    }
+
+    public void Stop()
+    {
+        AlignmentCreator.Common.UIController.UIControlHandler.EscSentProgrammatically = false;
+    }
+}
+
+/// <summary>
+/// Stores two points and their difference. For example, (1,2) to (4,6) gives DeltaX 3 and DeltaY 4.
+/// </summary>
+internal readonly struct Transformation
+{
+    public readonly double X1;
+    public readonly double Y1;
+    public readonly double X2;
+    public readonly double Y2;
+    public readonly double DeltaX;
+    public readonly double DeltaY;
+
+    public Transformation(double x1, double y1, double x2, double y2)
+    {
+        X1 = x1;
+        Y1 = y1;
+        X2 = x2;
+        Y2 = y2;
+
+        DeltaX = x2 - x1;
+        DeltaY = y2 - y1;
+    }
+}
+
+/// <summary>
+/// The radius is kept squared, so containment tests can compare squared distances without a square
+/// root.
+/// </summary>
+internal readonly struct Circle
+{
+    public readonly double CenterX;
+    public readonly double CenterY;
+    public readonly double RadiusSquared;
+
+    public Circle(double centerX, double centerY, double radiusSquared)
+    {
+        CenterX = centerX;
+        CenterY = centerY;
+        RadiusSquared = radiusSquared;
+    }
+
+    /// <summary>
+    /// Circumcircle through three points. It solves 2x·a + 2y·b + c = −(x²+y²) for each point, so
+    /// the centre is (−a, −b).
+    /// </summary>
+    public Circle(Point2 first, Point2 second, Point2 third)
+    {
+        double x1 = first.X, y1 = first.Y;
+        double x2 = second.X, y2 = second.Y;
+        double x3 = third.X, y3 = third.Y;
+
+        // Solve linear system: M * C = Rhs
+        var matrix = new Matrix3(
+            2.0 * x1, 2.0 * y1, 1.0,
+            2.0 * x2, 2.0 * y2, 1.0,
+            2.0 * x3, 2.0 * y3, 1.0);
+
+        // Collinear or repeated points make the matrix singular; all three fields become NaN
+        // instead of throwing.
+        if (!matrix.TryInvert(out var inverse))
+        {
+            CenterX = CenterY = RadiusSquared = double.NaN;
+            return;
+        }
+
+        var solution = inverse * new Point2(
+            -(x1 * x1 + y1 * y1),
+            -(x2 * x2 + y2 * y2),
+            -(x3 * x3 + y3 * y3),
+            false);
+
+        CenterX = -solution.X;
+        CenterY = -solution.Y;
+
+        double dx = CenterX - x1;
+        double dy = CenterY - y1;
+        // The radius is measured from the solved centre to the first point. For example, points
+        // (0,0), (2,0), (0,2) give centre (1,1) and RadiusSquared 2.
+        RadiusSquared = dx * dx + dy * dy;
+    }
+
+    /// <summary>
+    /// Smallest circle through two points: the centre is their midpoint and the radius is half
+    /// their distance. For example, (0,0) and (2,0) give centre (1,0) and RadiusSquared 1.
+    /// </summary>
+    public Circle(Point2 first, Point2 second)
+    {
+        CenterX = (first.X + second.X) * 0.5;
+        CenterY = (first.Y + second.Y) * 0.5;
+
+        double dx = first.X - second.X;
+        double dy = first.Y - second.Y;
+
+        RadiusSquared = 0.25 * (dx * dx + dy * dy);
+    }
+}
+
+internal sealed partial class GraphNode
+{
+    public uint StartIndex;
+    public uint EndIndex;
+    public Autodesk.Revit.DB.XYZ Start;
+    public Autodesk.Revit.DB.XYZ End;
+
+    public GraphNode(Autodesk.Revit.DB.XYZ start, Autodesk.Revit.DB.XYZ end, uint startIndex, uint endIndex)
+    {
+        Start = start;
+        End = end;
+        StartIndex = startIndex;
+        EndIndex = endIndex;
+    }
+
+    /// <summary>
+    /// The product of the two indices ignores direction, so (a,b) and (b,a) share a hash. Any node
+    /// with index 0 hashes to 0.
+    /// </summary>
+    public override int GetHashCode() => (int)(StartIndex * EndIndex);
+
+    public override bool Equals(object obj) =>
+        obj != null && ((object)this == obj || obj.GetType().Equals(GetType()) && IsEqual((GraphNode)obj));
+}
+
+internal static class RevitContext
+{
+    public static Autodesk.Revit.DB.Document ActiveDocument;
+    public static Autodesk.Revit.UI.UIDocument ActiveUIDocument;
+    public static Autodesk.Revit.UI.UIApplication Application;
+
+    private static List<Autodesk.Revit.DB.ElementId> _elementIds = new List<Autodesk.Revit.DB.ElementId>();
+
+    public static bool IsBusy = false;
+}
+
+internal sealed partial class MultiVertexViewModel : System.ComponentModel.INotifyPropertyChanged
+{
+    private System.Collections.ObjectModel.ObservableCollection<AlignmentCreator.MVVM.ViewModels.EditModeViewModels.ElevationBase>
+        _elevationBases =
+            new System.Collections.ObjectModel.ObservableCollection<
+                AlignmentCreator.MVVM.ViewModels.EditModeViewModels.ElevationBase>();
+
+    private System.Collections.ObjectModel.ObservableCollection<AlignmentCreator.Common.Data.Entities.CurveSettingsData
+        .AssociatedCurveTypeItem> _associatedCurveTypes =
+        new System.Collections.ObjectModel.ObservableCollection<
+            AlignmentCreator.Common.Data.Entities.CurveSettingsData.AssociatedCurveTypeItem>();
+
+    /// <summary>
+    /// Cleared around programmatic selection changes in the constructor so the initial selection is
+    /// not treated as a user change.
+    /// </summary>
+    public bool NotifySelectionChanges = true;
+    private bool _canChangeCurveType = true;
+    public bool ApplyCurveTypeOnSelection = true;
+
+    private AlignmentCreator.Common.Data.Entities.CurveSettings _curveSettings;
+    private Autodesk.Revit.DB.Document _document;
+    private AlignmentCreator.Common.Modes.EditMode.Management.EditMode _editMode;
+
+    private System.ComponentModel.ICollectionView _filteredItems;
+
+    private AlignmentCreator.MVVM.ViewModels.EditModeViewModels.ElevationBase _selectedElevationBase;
+    private AlignmentCreator.Common.Data.Entities.CurveSettingsData.AssociatedCurveTypeItem _selectedAssociatedCurveType;
+    private bool _isClothoidSettingsVisible = false;
+    private bool _isEnabledCurveSettings = false;
+
+    public MultiVertexViewModel(Autodesk.Revit.DB.Document document,
+        AlignmentCreator.Common.Modes.EditMode.Management.EditMode editMode)
+    {
+        _document = document;
+        _editMode = editMode;
+
+        var elevationBases = AlignmentCreator.MVVM.ViewModels.EditModeViewModels.ElevationBase.Get(document);
+        elevationBases.ForEach(AddElevationBase);
+
+        SelectedElevationBase = ElevationBases.FirstOrDefault(elevationBase => elevationBase != null);
+
+        // Only curve types visible at construction are copied. The filter below then also hides
+        // items whose IsVisible later becomes false.
+        AssociatedCurveTypes = new System.Collections.ObjectModel.ObservableCollection<
+            AlignmentCreator.Common.Data.Entities.CurveSettingsData.AssociatedCurveTypeItem>(
+            AlignmentCreator.Common.Data.Entities.CurveSettingsData.AllAssociatedCurveTypes.CurveTypes
+                .Where(cb => cb.IsVisible));
+
+        FilteredItems = System.Windows.Data.CollectionViewSource.GetDefaultView(AssociatedCurveTypes);
+        FilteredItems.Filter = cb => ((AlignmentCreator.Common.Data.Entities.CurveSettingsData
+            .AssociatedCurveTypeItem)cb).IsVisible;
+
+        // The first item is selected while NotifySelectionChanges is false.
+        // ApplyCurveTypeOnSelection is still true here, so UpdateCurveType still runs.
+        NotifySelectionChanges = false;
+        SelectedAssociatedCurveType = AssociatedCurveTypes?.FirstOrDefault();
+        NotifySelectionChanges = true;
+
+        _curveSettings = new AlignmentCreator.Common.Data.Entities.CurveSettings();
+    }
+
+    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+    public System.Collections.ObjectModel.ObservableCollection<AlignmentCreator.MVVM.ViewModels.EditModeViewModels
+        .ElevationBase> ElevationBases
+    {
+        get => _elevationBases;
+
+        set => _elevationBases = value;
+    }
+
+    public System.Collections.ObjectModel.ObservableCollection<AlignmentCreator.Common.Data.Entities
+        .CurveSettingsData.AssociatedCurveTypeItem> AssociatedCurveTypes
+    {
+        get => _associatedCurveTypes;
+
+        set => _associatedCurveTypes = value;
+    }
+
+    public System.ComponentModel.ICollectionView FilteredItems
+    {
+        get => _filteredItems;
+
+        set => _filteredItems = value;
+    }
+
+    public AlignmentCreator.MVVM.ViewModels.EditModeViewModels.ElevationBase SelectedElevationBase
+    {
+        get => _selectedElevationBase;
+        set
+        {
+            _selectedElevationBase = value;
+            OnPropertyChanged("SelectedElevationBase");
+
+            // Setting the elevation base refreshes the panel's elevation field from the
+            // controller's current vertex elevation.
+            _editMode?._editModeMultiVertexPanel?.UpdateElevationField(
+                _editMode._controller.VertexElevation.ToString(), false);
+        }
+    }
+
+    public bool IsClothoidSettingsVisible
+    {
+        get => _isClothoidSettingsVisible;
+        set
+        {
+            _isClothoidSettingsVisible = value;
+            OnPropertyChanged("IsClothoidSettingsVisible");
+        }
+    }
+
+    public bool IsEnabledCurveSettings
+    {
+        get => _isEnabledCurveSettings;
+        set
+        {
+            _isEnabledCurveSettings = value;
+            OnPropertyChanged("IsEnabledCurveSettings");
+        }
+    }
+
+    public AlignmentCreator.Common.Data.Entities.CurveSettingsData.AssociatedCurveTypeItem SelectedAssociatedCurveType
+    {
+        get => _selectedAssociatedCurveType;
+        set
+        {
+            // Refreshing the view can make the bound selection write back into this setter. The
+            // guard ignores those writes, so they cannot re-enter and overwrite the value.
+            if (_canChangeCurveType)
+            {
+                var handleItem = AssociatedCurveTypes.FirstOrDefault(b => b.IsHandle);
+
+                if (handleItem != null)
+                {
+                    // The handle item is shown only while the selected type is Various. A null
+                    // value throws here and below.
+                    handleItem.IsVisible = value.CurveType
+                        .Equals(AlignmentCreator.Common.Data.Enums.AssociatedSpiralType.Various);
+
+                    _canChangeCurveType = false;
+                    FilteredItems?.Refresh();
+                    _canChangeCurveType = true;
+                }
+
+                _selectedAssociatedCurveType = value;
+
+                // Clothoid settings are hidden only for Arc; every other spiral type shows them.
+                IsClothoidSettingsVisible =
+                    !_selectedAssociatedCurveType.CurveType.Equals(AlignmentCreator.Common.Data.Enums.AssociatedSpiralType.Arc);
+
+                OnPropertyChanged("SelectedAssociatedCurveType");
+
+                if (ApplyCurveTypeOnSelection)
+                {
+                    UpdateCurveType(value.CurveType);
+                }
+            }
+        }
+    }
+}
+
+internal static class FailureDefinitions
+{
+    public static readonly Guid FirstFailureGuid = new Guid("d98f5665-6fd2-4e8f-8322-28072f3f4b38");
+    public static readonly Guid SecondFailureGuid = new Guid("cec184ae-e3c6-4541-bc8c-20414c324df4");
+
+    /// <summary>
+    /// Set elsewhere from the GUIDs above; these stay null until then.
+    /// </summary>
+    public static Autodesk.Revit.DB.FailureDefinitionId FirstFailureId;
+    public static Autodesk.Revit.DB.FailureDefinitionId SecondFailureId;
+}
+
+internal static class CurveFactory
+{
+}
+
+internal static partial class LocalizationHelper
+{
+    private static string _activeSubmenuKey = "PT_ACTIVE_SUBMENU";
+    private static string _activeLanguageKey = "PT_ACTIVE_LANGUAGE";
+
+    public static MultiLan MultiLanguage;
+}

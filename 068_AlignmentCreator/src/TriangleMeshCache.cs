@@ -1,0 +1,25 @@
+using AlignmentCreator.Geometry.Triangulation.Delaunay.Geometry;
+using g3;
+using Autodesk.Revit.DB.Architecture;
+using DotNetOffsetLibraryTest;
+using Autodesk.Revit.DB.Mechanical;
+using MultilanguageClassLibrary.Data.Enums;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.DB;
+using gs = AlignmentCreator.Common.Data.Info.GeomSurround;
+using ClipperLib = Clipper2Lib;
+using trr = TriangulationResult.TriangleResult;
+using pts = TriangulationResult.Point;
+using vs = TriangulationResult.Vector;
+using edt = TriangulationResult.EdgeDictionary;
+using li = AlignmentCreator.Lines.LineIntersector;
+using TriangulationResult;
+using Curve = Autodesk.Revit.DB.Curve;
+using Autodesk.Revit.DB.DirectContext3D;
+
+/// <summary>
+/// Holds no members in this part of the class.
+/// </summary>
+internal static class TriangleMeshCache
+{
+}

@@ -1,0 +1,6 @@
+internal sealed class ArcDrawerBase : CurveCommandBase
+{
+    public ArcDrawerBase()
+    {
+    }
+}

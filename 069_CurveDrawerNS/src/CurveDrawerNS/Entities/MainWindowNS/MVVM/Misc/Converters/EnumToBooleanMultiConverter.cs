@@ -1,0 +1,44 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Data;
+
+namespace CurveDrawerNS.Entities.MainWindowNS.MVVM.Misc.Converters
+{
+    /// <summary>
+    /// True when the value's text matches any colon-separated name in the parameter, e.g.
+    /// "Draw:Offset".
+    /// </summary>
+    public class EnumToBooleanMultiConverter : IValueConverter
+    {
+        public bool Invert { get; set; }
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Null value or parameter gives false before Invert is applied, so Invert never turns
+            // null into true.
+            if (value is null || parameter is null)
+            {
+                return false;
+            }
+            var result = parameter.ToString()
+                .Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(element => element)
+                .Any(valueSplit => valueSplit == value.ToString());
+            if (Invert)
+            {
+                result = !result;
+            }
+
+            return result ? true : false;
+        }
+
+        /// <summary>
+        /// One-way only; a two-way binding throws here.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace CurveDrawerNS.Entities.MainWindowNS.MVVM.View.AdditionalViews
+{
+    public partial class DrawAdditionalView : UserControl
+    {
+        /// <summary>
+        /// Loads the markup-defined content.
+        /// </summary>
+        public DrawAdditionalView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+internal sealed class CurveFilterCache
+{
+    public CurveFilterCache()
+    {
+    }
+}

@@ -1,0 +1,4 @@
+internal sealed class CurveFilterService : CurveTreeBase
+{
+	private readonly IGeometryIndex geometryIndex;
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Element selector with no members of its own.
+/// </summary>
+internal sealed class CurveToolbarItem: IElementSelector
+{
+}

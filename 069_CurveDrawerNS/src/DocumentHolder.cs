@@ -1,0 +1,10 @@
+using Autodesk.Revit.DB;
+
+internal sealed class DocumentHolder : DocumentBase
+{
+	private Document document;
+
+	public DocumentHolder()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+internal sealed class SplineFilter : CurveSettings2
+{
+	public SplineFilter()
+	{
+	}
+}

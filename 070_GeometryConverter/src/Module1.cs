@@ -1,0 +1,8 @@
+using GeometryConverter;
+using System.ComponentModel.Design;
+using System.Windows.Forms;
+
+internal class Module1
+{
+    private static void df() { }
+}

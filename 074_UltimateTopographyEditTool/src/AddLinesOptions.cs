@@ -1,0 +1,53 @@
+using ToolModes;
+using UltimateTopographyEditTool.Common.EnumsNS;
+
+/// <summary>
+/// Immutable settings for adding lines; UseLinesFromLinks is never set by the constructor, so it
+/// stays false.
+/// </summary>
+internal sealed class AddLinesOptions
+{
+    private readonly PointInputMode snapMethod;
+    private readonly AddLinesTesCurveOption curveOption;
+    private readonly int segmentCount;
+    private readonly double tolerance;
+    private readonly bool useLinesFromLinks;
+
+
+    public AddLinesOptions(
+        PointInputMode snap,
+        AddLinesTesCurveOption option,
+        int segments,
+        double toleranceValue)
+    {
+        snapMethod = snap;
+        curveOption = option;
+        segmentCount = segments;
+        tolerance = toleranceValue;
+    }
+
+
+    public PointInputMode GetSnapMethod() => snapMethod;
+
+
+    public AddLinesTesCurveOption GetCurveOption() => curveOption;
+
+
+    public int GetSegmentCount() => segmentCount;
+
+
+    public double GetTolerance() => tolerance;
+
+
+    public bool UseLinesFromLinks => useLinesFromLinks;
+
+
+    /// <summary>
+    /// Defaults: smart point snapping, spacing by distance between points, 5 segments and tolerance
+    /// 10.0.
+    /// </summary>
+    public static AddLinesOptions CreateDefault()
+    {
+        return new AddLinesOptions(PointInputMode.SmartPoint, AddLinesTesCurveOption.DistanceBetweenPoints, 5, 10.0);
+    }
+}

@@ -1,0 +1,35 @@
+using System.Diagnostics;
+using System.Windows;
+using Autodesk.Revit.UI;
+using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.FilterWindowNS.MVVM.View;
+
+internal sealed class FilterWindowCommand : IAppInitializer
+{
+    /// <summary>
+    /// Shows the filter dialog modally over the host window and returns when it closes.
+    /// </summary>
+    public void Initialize(UIApplication i)
+    {           
+        var vm = new FilterViewModel(i.ActiveUIDocument.Document);
+        var w = new FilterWindowView
+        {
+            DataContext = vm,
+        };
+        // The owner must be set before the centring, because CenterOwner relies on it.
+        SetRevitAsFather(w, i);
+        SetCenterPosition(w);
+        w.ShowDialog();
+    }
+
+    private void SetRevitAsFather(Window i, UIApplication x)
+    {
+        var helper = new System.Windows.Interop.WindowInteropHelper(i);
+        // Uses the process main window handle rather than the UIApplication handle that is passed
+        // in.
+        helper.Owner = Process.GetCurrentProcess().MainWindowHandle;
+    }
+    private void SetCenterPosition(Window i)
+    {
+        i.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+/// <summary>
+/// Applied once per module to carry an integer index.
+/// </summary>
+[AttributeUsage(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
+internal sealed class ModuleIndexAttribute : Attribute {
+    public readonly int Index;
+    public ModuleIndexAttribute(int index) {
+        Index = index;
+    }
+}

@@ -1,0 +1,35 @@
+using ToolModes;
+using UltimateTopographyEditTool.Common.EnumsNS;
+
+/// <summary>
+/// Immutable pairing of the slope-fix mode with the elevation reference.
+/// </summary>
+internal sealed class OperationConfig
+{
+    private readonly SlopeFixMode _currentPlacementMethod;
+    private readonly ElevationType _currentElevationReference;
+
+    public OperationConfig(SlopeFixMode currentPlacementMethod, ElevationType currentElevationReference)
+    {
+        _currentPlacementMethod = currentPlacementMethod;
+        _currentElevationReference = currentElevationReference;
+    }
+
+    public SlopeFixMode GetOperation()
+    {
+        return _currentPlacementMethod;
+    }
+
+    public ElevationType GetElevationType()
+    {
+        return _currentElevationReference;
+    }
+
+    /// <summary>
+    /// The default is FixSlope measured from the internal origin.
+    /// </summary>
+    public static OperationConfig CreateDefault()
+    {
+        return new OperationConfig(SlopeFixMode.FixSlope, ElevationType.InternalOrigin);
+    }
+}

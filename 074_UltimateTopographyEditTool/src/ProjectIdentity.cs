@@ -1,0 +1,9 @@
+using System;
+
+internal sealed class ProjectIdentity
+{
+    /// <summary>
+    /// The project identifier is read from the resource cache once, when the instance is created.
+    /// </summary>
+    private Guid projectId = new Guid(ResourceCache.GetString(2099176352));
+}

@@ -1,0 +1,17 @@
+internal sealed partial class ToolContext : IRectSelector
+{
+    private readonly IPointPicker2 _pointPicker;
+    private readonly ISelectionFilterFactory _selectionFilterFactory;
+    private readonly IPointProjector _pointProjector;
+    /// <summary>
+    /// Not set by the constructor and stays null until assigned elsewhere.
+    /// </summary>
+    private ChainCache _chainCache;
+
+    public ToolContext(IPointPicker2 pointPicker, ISelectionFilterFactory selectionFilterFactory, IPointProjector pointProjector)
+    {
+        _pointPicker = pointPicker;
+        _selectionFilterFactory = selectionFilterFactory;
+        _pointProjector = pointProjector;
+    }
+}

@@ -1,0 +1,19 @@
+using Autodesk.Revit.DB;
+
+namespace WalEditorAdvancedData
+{
+    /// <summary>
+    /// Says which of a wall's top and bottom sides are flat.
+    /// </summary>
+    public class WallFlatness
+    {
+        public Wall wall;
+        public FlatnessSides flatnessSides;
+
+    }
+
+    public enum FlatnessSides
+    {
+        TopFlat, BottomFlat, BothFlat,NonFlatSides
+    }
+}

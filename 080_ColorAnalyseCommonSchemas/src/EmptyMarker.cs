@@ -1,0 +1,6 @@
+/// <summary>
+/// Has no members. It is only used as a type marker.
+/// </summary>
+internal sealed class EmptyMarker
+{
+}

@@ -1,0 +1,9 @@
+using Autodesk.Revit.DB;
+
+namespace DisperseElementsNew.FindMyHostManagerNS.HostElementsCollectorNS.ExportHostElementCollectorNS.ExporterFactoryNS
+{
+    public interface IExporterFactory
+    {
+        ExporterInstance Get(View view);
+    }
+}

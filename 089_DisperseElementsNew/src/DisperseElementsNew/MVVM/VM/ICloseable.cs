@@ -1,0 +1,7 @@
+namespace DisperseElementsNew.MVVM.VM
+{
+    public interface ICloseable
+    {
+        void Close();
+    }
+}

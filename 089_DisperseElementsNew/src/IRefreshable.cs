@@ -1,0 +1,7 @@
+/// <summary>
+/// Implementers update their state on demand.
+/// </summary>
+internal interface IRefreshable
+{
+    void Refresh();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Supplies the next task to run.
+/// </summary>
+internal interface ITaskProvider
+{
+    ITask GetTask();
+}

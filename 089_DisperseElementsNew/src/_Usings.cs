@@ -1,0 +1,18 @@
+global using Autodesk.Revit.Attributes;
+global using Autodesk.Revit.DB;
+global using Autodesk.Revit.UI;
+global using DisperseElementsNew.Common;
+global using System;
+global using System.Collections;
+global using System.Collections.Generic;
+global using System.ComponentModel;
+global using System.Diagnostics;
+global using System.IO;
+global using System.Linq;
+global using System.Threading.Tasks;
+global using System.Windows;
+global using System.Windows.Controls;
+global using System.Windows.Input;
+global using System.Windows.Media;
+global using System.Windows.Media.Imaging;
+global using View = Autodesk.Revit.DB.View;

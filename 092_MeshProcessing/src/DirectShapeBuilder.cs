@@ -1,0 +1,20 @@
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+
+internal sealed class DirectShapeBuilder : HostContext
+{
+    private DirectShape _directShape;
+    public void CreateShape(Document document)
+    {
+        _directShape = DirectShape.CreateElement(document, new ElementId(BuiltInCategory.OST_GenericModel));
+    }
+
+    /// <summary>
+    /// CreateShape must run first; until then _directShape is null and this call throws
+    /// NullReferenceException.
+    /// </summary>
+    public void SetGeometry(IList<GeometryObject> geometryObjects)
+    {
+        _directShape.SetShape(geometryObjects);
+    }
+}

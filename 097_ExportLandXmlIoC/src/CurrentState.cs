@@ -1,0 +1,15 @@
+using Autodesk.Revit.DB;
+using ExportLandXmlIoC.Entities.CurrentStateNS;
+using EnvLicenseManager;
+
+
+internal sealed class CurrentState : ICurrentState
+{
+  public ExportLandXmlIoC.Common.Action CurrentAction { get; set; }
+  public bool IsMainWindowActive { get; set; }
+
+  /// <summary>
+  /// Shapes this add-in creates are placed in the generic model category.
+  /// </summary>
+  public BuiltInCategory DirectShapeCategory => BuiltInCategory.OST_GenericModel;
+}

@@ -1,0 +1,4 @@
+internal sealed class OptionalCountSetting : IApplicationGate
+{
+    private int? _count;
+}

@@ -1,0 +1,4 @@
+internal sealed class SettingsManager : ILifecycleHandler
+{
+    private KeyInterception.KeyInterception _keyboardHook;
+}

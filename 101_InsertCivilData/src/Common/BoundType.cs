@@ -1,0 +1,11 @@
+namespace InsertCivilData.Common
+{
+    /// <summary>
+    /// Says which end a bound is measured from.
+    /// </summary>
+    internal enum BoundType
+    {
+        FromEnd,
+        FromStart
+    }
+}

@@ -1,0 +1,9 @@
+namespace InsertCivilData.Common
+{
+    internal enum ElementWithNameAndIdType
+    {
+        Regular,
+        ByType,
+        ByCategory
+    }
+}

@@ -1,0 +1,9 @@
+namespace InsertCivilData.Common
+{
+    internal enum ExplodeAction
+    {
+        Explode,
+        ExplodeWithView,
+        Cancel
+    }
+}

@@ -1,0 +1,8 @@
+namespace InsertCivilData.Common
+{
+    internal enum InternalUnitType
+    {
+        Length,
+        Slope
+    }
+}

@@ -1,0 +1,8 @@
+namespace InsertCivilData.Common
+{
+    internal enum ProfileType
+    {
+        Existed,
+        Design
+    }
+}

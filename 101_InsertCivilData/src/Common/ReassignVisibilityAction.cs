@@ -1,0 +1,10 @@
+namespace InsertCivilData.Common
+{
+    internal enum ReassignVisibilityAction
+    {
+        Delete,
+        DeleteCrossSections,
+        Reload,
+        Nothing
+    }
+}

@@ -1,0 +1,9 @@
+namespace InsertCivilData.Common
+{
+    internal enum RemoveAction
+    {
+        Delete,
+        Unload,
+        Nothing
+    }
+}

@@ -1,0 +1,9 @@
+namespace InsertCivilData.Common
+{
+    public enum RotationType
+    {
+        Clockwise,
+        CounterClockwise,
+        Undefined
+    }
+}

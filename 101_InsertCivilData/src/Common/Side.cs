@@ -1,0 +1,9 @@
+namespace InsertCivilData.Common
+{
+    internal enum Side
+    {
+        Right,
+        Left,
+        None
+    }
+}

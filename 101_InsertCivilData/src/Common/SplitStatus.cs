@@ -1,0 +1,10 @@
+namespace InsertCivilData.Common
+{
+    internal enum SplitStatus
+    {
+        CutBorders,
+        StartSplitting,
+        PasteLines,
+        FinishSketchMode
+    }
+}

@@ -1,0 +1,9 @@
+namespace InsertCivilData.Common
+{
+    internal enum StartMode
+    {
+        Start,
+        RestartMaterials,
+        RestartAddNew
+    }
+}

@@ -1,0 +1,9 @@
+namespace InsertCivilData.Common
+{
+    internal enum StartPointStatus
+    {
+        Start,
+        End,
+        Undefined
+    }
+}

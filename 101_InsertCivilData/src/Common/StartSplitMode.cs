@@ -1,0 +1,8 @@
+namespace InsertCivilData.Common
+{
+    internal enum StartSplitMode
+    {
+        Start,
+        Next
+    }
+}

@@ -1,0 +1,8 @@
+namespace InsertCivilData.Common
+{
+    internal enum StationIntervalType
+    {
+        Whole,
+        Intervals
+    }
+}

@@ -1,0 +1,11 @@
+namespace InsertCivilData.Common
+{
+    internal enum Status
+    {
+        Complete,
+        Incomplete,
+        Deleted,
+        Undefined,
+        UnLoaded
+    }
+}

@@ -1,0 +1,10 @@
+namespace InsertCivilData.Common
+{
+    internal enum VerticalCurveFillet
+    {
+        Circular,
+        Parabolic,
+        Asymmetric,
+        Undefined
+    }
+}

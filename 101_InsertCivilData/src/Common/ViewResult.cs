@@ -1,0 +1,10 @@
+namespace InsertCivilData.Common
+{
+    internal enum ViewResult
+    {
+        Succeed,
+        NotSucceed,
+        RestartToMaterialBrowser,
+        CloseAndStartTopoSplitter
+    }
+}

@@ -1,0 +1,10 @@
+namespace InsertCivilData.Common
+{
+    internal enum WindowMode
+    {
+        ResetMaterials,
+        Explode,
+        AddNew,
+        ReassignVisible
+    }
+}

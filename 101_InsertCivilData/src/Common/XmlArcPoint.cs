@@ -1,0 +1,10 @@
+namespace InsertCivilData.Common
+{
+    internal enum XmlArcPoint
+    {
+        Center,
+        Start,
+        End,
+        PI
+    }
+}

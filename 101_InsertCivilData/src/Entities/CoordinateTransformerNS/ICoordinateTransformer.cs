@@ -1,0 +1,11 @@
+using System.Drawing;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace InsertCivilData.Entities.CoordinateTransformerNS
+{
+    internal interface ICoordinateTransformer
+    {
+        Point FromRevitToScreenOnFloorPlans(UIDocument uiDoc, XYZ revitPoint);
+    }
+}

@@ -1,0 +1,8 @@
+namespace InsertCivilData.Entities.IdCounterNS
+{
+    internal interface IIdCounter
+    {
+        void Init();
+        int Get();
+    }
+}

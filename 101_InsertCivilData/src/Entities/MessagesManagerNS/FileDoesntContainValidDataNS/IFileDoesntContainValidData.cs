@@ -1,0 +1,7 @@
+namespace InsertCivilData.Entities.MessagesManagerNS.FileDoesntContainValidDataNS
+{
+    internal interface IFileDoesntContainValidData
+    {
+        void Post();
+    }
+}

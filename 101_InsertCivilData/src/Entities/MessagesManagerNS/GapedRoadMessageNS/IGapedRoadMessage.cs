@@ -1,0 +1,7 @@
+namespace InsertCivilData.Entities.MessagesManagerNS.GapedRoadMessageNS
+{
+    internal interface IGapedRoadMessage
+    {
+        void Post();
+    }
+}

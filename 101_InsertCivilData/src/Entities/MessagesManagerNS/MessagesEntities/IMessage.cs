@@ -1,0 +1,8 @@
+namespace InsertCivilData.Entities.MessagesManagerNS.MessagesEntities
+{
+    public interface IMessage
+    {
+        void Post();
+        void Init();
+    }
+}

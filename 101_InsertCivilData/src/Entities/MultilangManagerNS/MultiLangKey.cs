@@ -1,0 +1,132 @@
+namespace InsertCivilData.Entities.MultilangManagerNS
+{
+    /// <summary>
+    /// Members take implicit integer values in declaration order, starting at zero.
+    /// </summary>
+    public enum MultiLangKey
+    {
+        /// <summary>
+        /// Add new keys at the end to keep the existing numbers unchanged.
+        /// </summary>
+        TitleAddNewLinkFile,
+        LbPath,
+        BtnBrowse,
+        LbVisibleElements,
+        HdCoordinateSystemBasis,
+        GrBxShared,
+        GrBxInternal,
+        BtnCancel,
+        BtnOk,
+        MsgChangePathView,
+        BtnCheckAll,
+        BtnCheckNone,
+        TxtBlCivilElement,
+        TxtBlMaterial,
+        TxtBlCategory,
+        BtnApply,
+        NmByType,
+        NmByCategory,
+        TransactionPrefix,
+        TransactionAddNewCivilData,
+        TitleMainWindow,
+        LbDisplayStyle,
+        ToolTipRebuild,
+        ToolTipChangeMaterial,
+        ToolTipElementComment,
+        ToolTipDelete,
+        ToolTipExplode,
+        ToolTipReassignVisibility,
+        BtnAddMoreCivilData,
+        LbSavedPath,
+        BtnReloadFrom,
+        BtnReload,
+        BtnUnload,
+        BtnRemove,
+        MsgDoesntExist,
+        TskExplodeMainMessage,
+        TskExplodeCurCategory,
+        TskExplodeAssignCategory,
+        TskExplodeCancel,
+        TskExplodeCancelSupportContent,
+        DisplayStyleWireframe,
+        DisplayStyleHiddenLine,
+        DisplayStyleShaded,
+        DisplayStyleFlatColors,
+        DisplayStyleRealistic,
+        TransactionResetComments,
+        TitleChangeComments,
+        LbPrevious,
+        LbNew,
+        /// <summary>
+        /// The station interval title is split into a first and second part, so callers compose it
+        /// from two keys.
+        /// </summary>
+        TitleStationIntervalFirstPart,
+        TitleStationIntervalSecondPart,
+        LbStartAt,
+        LbEndAt,
+        LinkElementTypeTopo,
+        LinkElementTypeRoadway,
+        LinkElementTypeAlignment,
+        StatusComplete,
+        StatusIncomplete,
+        StatusDeleted,
+        StatusUnloaded,
+        StationIntervalTypeWhole,
+        StationIntervalTypeIntervals,
+        MsgFileDoesntContainValidData,
+        MsgGapedRoadMessage,
+        MsgLinkFileWillBeDeleted,
+        /// <summary>
+        /// The remove, unload and unload-support messages sit beside MsgLinkFileWillBeDeleted and
+        /// are looked up separately from it.
+        /// </summary>
+        LinkFileWillBeDeletedMessageRemove,
+        LinkFileWillBeDeletedMessageUnload,
+        LinkFileWillBeDeletedMessageUnloadSupport,
+        MsgLinkFileDelete,
+        TransactionDeleteTopo,
+        TransactionPrepareTopo,
+        TransactionReload,
+        CaptionDeleteTaskDialog,
+        InstructionDeleteTaskDialog,
+        OkDeleteTaskDialog,
+        CancelDeleteTaskDialog,
+        TransactionDelete,
+        NameForTopoInRoadway,
+        NameForTopoInTopo,
+        NoneElementsSelected,
+        AllElementsSelected,
+        AsSelected,
+        GroupNameAlignment,
+        GroupNameRoadways,
+        GroupNameTopos,
+        VariesName,
+        NotSetname,
+        TransactionChangeMaterials,
+        TransactionRebuild,
+        GroupNameExisted,
+        GroupNameDesign,
+        TransactionFinishTopoExploding,
+        TransactionCreateTopoBorderLines,
+        TransactionIsolateTopoAndBorders,
+        MainInstructionTopoAssistant,
+        LaunchTopoAssistant,
+        SplitManualy,
+        TransactionUnload,
+        TitleSetVisibleElements,
+        TitleSetCategories,
+        TitleSetMaterials,
+        TitleFileContent,
+        NoContentSelected,
+        TransactionExplode,
+        TransactionChangeVisibility,
+        /// <summary>
+        /// The three coordinate system keys are labels for the coordinate choices offered when a
+        /// link file is added.
+        /// </summary>
+        CoordSysCenterToCenter,
+        CoordSysProjectInternal,
+        CoordSysShared
+    }
+}

@@ -1,0 +1,80 @@
+using Autodesk.Revit.UI;
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace InsertCivilData.Entities.PressKeyNS;
+
+/// <summary>
+/// Simulates keyboard input with global key events; they go to whichever window has focus, not to
+/// the stored handle.
+/// </summary>
+internal class PressKey : IPressKey
+{
+    private IntPtr _handle;
+
+    [DllImport("user32.dll", SetLastError = false)]
+    private static extern bool PostMessage(IntPtr hWnd, uint msg, int wParam, int lParam);
+
+    [DllImport("user32.dll", SetLastError = true)]
+    private static extern void keybd_event(byte bVk, byte bScan, int dwFlags, int dwExtraInfo);
+
+    private const int WM_CHAR = 0x0102;
+    private const uint WmKeydown = 0x0100;
+    private const uint WM_KEYUP = 0x0101;
+    private const int KEYEVENTF_KEYUP = 2;
+    private const int VK_MENU = 0x12;
+    public const int VK_LCONTROL = 0xA2;
+        
+    public PressKey()
+    {
+        _handle = IntPtr.Zero;
+    }
+        
+    public void Init(UIApplication uiapp)
+    {
+        _handle = uiapp.MainWindowHandle;
+    }
+
+    public void SendString(string text)
+    {
+        // Each ASCII byte is sent as a virtual-key code, so only characters whose code matches
+        // their key (upper-case letters, digits) type as expected; non-ASCII characters become
+        // '?'.
+        var characterArray = Encoding.ASCII.GetBytes(text);
+
+        foreach (var character in characterArray)
+        {
+            keybd_event(character, 0, 0, 0);
+            keybd_event(character, 0, KEYEVENTF_KEYUP, 0);
+        }
+    }
+
+    /// <summary>
+    /// Ctrl stays down until ReleaseCtrl is called; each press must be paired with a release or the
+    /// key remains held.
+    /// </summary>
+    public void PressCtrl()
+    {
+        keybd_event(VK_LCONTROL, 0, 0, 0);
+    }
+
+    public void ReleaseCtrl()
+    {
+        keybd_event(VK_LCONTROL, 0, KEYEVENTF_KEYUP, 0);
+    }
+
+    /// <summary>
+    /// Alt stays down until ReleaseAlt; pair each call the same way.
+    /// </summary>
+    public void PressAlt()
+    {
+        keybd_event(VK_MENU, 0, 0, 0);
+    }
+
+    public void ReleaseAlt()
+    {
+        keybd_event(VK_MENU, 0, KEYEVENTF_KEYUP, 0);
+    }
+
+}

@@ -1,0 +1,14 @@
+using System.Windows;
+
+namespace InsertCivilData.Entities.Views.Misc.Converters;
+
+/// <summary>
+/// True maps to Visible, false to Collapsed, so hidden controls take no layout space.
+/// </summary>
+public class BooleanToVisibilityConverter : BooleanConverter<Visibility>
+{
+  public BooleanToVisibilityConverter()
+    : base(Visibility.Visible, Visibility.Collapsed)
+  {
+  }
+}

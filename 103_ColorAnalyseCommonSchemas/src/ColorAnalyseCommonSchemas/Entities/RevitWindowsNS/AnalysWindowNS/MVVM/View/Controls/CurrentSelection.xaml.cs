@@ -1,0 +1,15 @@
+using Microsoft.Xaml.Behaviors;
+using System.Windows.Controls;
+
+namespace ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.View.Controls
+{
+    public partial class CurrentSelection : UserControl
+    {
+        public CurrentSelection()
+        {
+            // Makes Microsoft.Xaml.Behaviors load before the XAML that uses it is parsed.
+            var trigger = new DefaultTriggerAttribute(typeof(System.Windows.Trigger), typeof(Microsoft.Xaml.Behaviors.TriggerBase), null);
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using ColorAnalyseCommonSchemas.Entities.ExtensibleStorages.InitialSchemaStorageNS;
+
+internal sealed class SlopeRangeSchemaHolder
+{
+    private Schema _schema;
+
+    private Guid _schemaGuid = new Guid(ProjectGuid.SimpleSlopeRangeStorageGuid);
+}

@@ -1,0 +1,95 @@
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.DB;
+using ModifyTopography.Common.Entities;
+using ModifyTopography.Common.Settings;
+using ModifyTopography.Extensions;
+using ModifyTopography.Geometry.Entities;
+using ModifyTopography.UI.Windows.Alerts;
+using System.Collections.Generic;
+using System.Linq;
+using System;
+using static ModifyTopography.Common.Entities.ModifyTopographyEntities;
+using ModifyTopography.Common.Structures;
+using ModifyTopography.Geometry.Triangulation.Enums;
+using ModifyTopography.Geometry.Extensions;
+using System.Security.Principal;
+using Autodesk.Revit.Exceptions;
+using System.Windows;
+using ModifyTopography.Geometry.Triangulation.Delaunay;
+using ModifyTopography.UI.Windows.Main;
+using ModifyTopography.Common.Enums;
+using ModifyTopography.Extensions.Math;
+using System.Windows.Media.Media3D;
+using ModifyTopography.Common.Structures.Results;
+using ModifyTopography.Geometry.Triangulation.Coordinates;
+using ModifyTopography.Geometry.Seamstresses;
+using ModifyTopography.Geometry.Triangulation.DatasetPreparation;
+using ModifyTopography.Common.Settings.EditingSettings;
+using ModifyTopography.Geometry.Triangulation.Delaunay.Interfaces;
+using ModifyTopography.Geometry.Triangulation.Delaunay.Models;
+using ModifyTopography.Common.Structures.Ascii_Grid;
+using ModifyTopography.Geometry.Triangulation.Enums.Region;
+
+namespace ModifyTopography.Geometry.ToposolidCreation
+{
+    /// <summary>
+    /// Utilize this tool to create rebuild an existing ModifyTopography Toposolid
+    /// </summary>
+    internal static class ToposolidRebuilder
+    {
+        /// <summary>
+        /// Main rebuilder method
+        /// </summary>
+        public static Element
+            RebuildingToposolid(List<XYZ> newInteriorPoints, List<XYZ> newBoundaryPoints, Element toposolid = default, bool isFinish = false)
+        {
+            return null;
+        }
+
+        public static List<XYZ> CollectVertices(List<XYZ> newInteriorPoints, List<XYZ> newBoundaryPoints, ToposolidMT toposolidMT)
+        {
+            // An empty new boundary list falls back to the existing boundary, so callers pass an
+            // empty list to keep it.
+            var bps = newBoundaryPoints.Any() ? newBoundaryPoints : toposolidMT.BoundaryPoints;
+
+            var pointsTriangleVertices = new List<XYZ>();
+            pointsTriangleVertices.AddRange(bps);
+
+            // Without a region, every new interior point is used and the existing interior points
+            // are dropped.
+            if (EditingSettings.GridSettings.Region != null)
+            {
+                // Keeps old interior points inside the region when InvertRegion is false, or
+                // outside it when true, so untouched ground survives.
+                var regionPoints = toposolidMT.InteriorPoints.Where(x =>
+                        PolygonFunctions.PointInPolygon(x, EditingSettings.GridSettings.Region).
+                        Equals(EditingSettings.GridSettings.InvertRegion)).ToList();
+
+                // Takes the opposite test from the old points, so new points only fill the part of
+                // the region being edited.
+                newInteriorPoints =
+                    newInteriorPoints.Where(x => !PolygonFunctions.PointInPolygon(x, EditingSettings.GridSettings.Region)
+                      .Equals(EditingSettings.GridSettings.InvertRegion)).ToList();
+
+                pointsTriangleVertices.AddRange(regionPoints);
+            }
+
+            pointsTriangleVertices.AddRange(newInteriorPoints);
+
+            // Drops exact 3D duplicates at 9 decimals, then points sharing an XY position at 3
+            // decimals. Two points with the same plan position but different heights would make
+            // the surface ambiguous. Order matters because boundary points come first and the
+            // first occurrence is likely the one kept.
+            pointsTriangleVertices =
+                pointsTriangleVertices.DistinctXYZ(9)
+                .DistinctXY(3).ToList();
+
+            return pointsTriangleVertices;
+        }
+
+        public static void InsertPoints(this Element toposolid, List<XYZ> points)
+        {
+
+        }
+    }
+}

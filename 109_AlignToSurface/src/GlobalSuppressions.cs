@@ -1,0 +1,3 @@
+using System.Diagnostics.CodeAnalysis;
+
+[assembly: SuppressMessage("Correctness", "SEC1000:The correctness of the cryptographic service provider must be verified. (CspParameters An object that serves as a container for cryptographic service provider (CSP) parameters. These parameters are passed to the constructor of a cryptographic class such as <see cref=\"T:System.Security.Cryptography.RSACryptoServiceProvider\"/> or <see cref=\"T:System.Security.Cryptography.DSACryptoServiceProvider\"/> to specify the key container into which the key should be stored.)", Justification = "<Pending>", Scope = "member", Target = "~M:NetAddinRun.PressKey.PostMessage(System.IntPtr,System.UInt32,System.Int32,System.Int32)~System.Boolean")]

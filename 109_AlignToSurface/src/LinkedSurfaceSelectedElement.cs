@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using AlignToSurface.Entities.SelectedElement;
+using System.Linq;
+using Autodesk.Revit.DB.Architecture;
+internal sealed partial class LinkedSurfaceSelectedElement : ISelectedElement {private Reference reference;private ElementId highlightElementId;private Document document;public LinkedSurfaceSelectedElement(Document doc,Reference userPickedReference){document=doc;reference=userPickedReference;}public Reference Reference{get{return reference;}}public void Highlite(HighliteOptions options){CreateHighlight();CreateHighlight(options);}public void Unhighlite(HighliteOptions options){document.Delete(highlightElementId);}public IList<Reference>GetConnectedElementReferences(){RevitLinkInstance linkInstance=document.GetElement(reference)as RevitLinkInstance;Document linkDocument=linkInstance.GetLinkDocument();TopographySurface surface=linkDocument.GetElement(reference.LinkedElementId)as TopographySurface;if(surface is null){return new List<Reference>();}if(surface.IsSiteSubRegion||surface.IsAssociatedWithBuildingPad){return new List<Reference>();}return surface.GetHostedSubRegionIds().Select(linkDocument.GetElement).Select(element=>new Reference(element)).Select(subRegionReference=>subRegionReference.CreateLinkReference(linkInstance)).ToList();}}

@@ -1,0 +1,47 @@
+using FilledRegionMy.Entities;
+using FilledRegionMy.Entities.Geometry;
+using FilledRegionMy.Entities.Selection;
+using FilledRegionMy.Entities.Transactions;
+using FilledRegionMy.Services;
+using FilledRegionMy.Services.Implementation;
+using Microsoft.Practices.Unity;
+using System;
+
+namespace FilledRegionMy.IoC
+{
+    /// <summary>
+    /// A process-wide Unity container built once through Lazy, which makes first use thread-safe.
+    /// </summary>
+    public class IoCContainer
+    {
+        private readonly IUnityContainer _container;
+        private IoCContainer()
+        {
+            _container = new UnityContainer();
+            RegisterAll();
+        }
+
+        private static readonly Lazy<IoCContainer> _instance = new Lazy<IoCContainer>(() => new IoCContainer());
+
+        private T Resolve<T>()
+        {
+            return _container.Resolve<T>();
+        }
+
+        /// <summary>
+        /// Types registered with ContainerControlledLifetimeManager are single shared instances.
+        /// All the others are built anew on each Resolve.
+        /// </summary>
+        private void RegisterAll()
+        {
+            _container.RegisterType<IDocumentSelectorPrototype, RevitDocumentSelector>();
+            _container.RegisterType<ISelectionFiltersFactory, RevitSelectionFiltersFactory>();
+            _container.RegisterType<IFloorsFactory, FloorsFactory>();
+            _container.RegisterType<IFilledRegionGenerator, RevitFilledRegionGenerator>();
+            _container.RegisterType<IElementGeometryFactory, RevitElementGeometryFactory>();
+            _container.RegisterType<ITransactionFactory, RevitTransactionFactory>();
+            _container.RegisterType<IStartupHandler, SharedParametersHandler>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IApplicationFacade, RevitApplicationFacade>(new ContainerControlledLifetimeManager());
+        }
+    }
+}

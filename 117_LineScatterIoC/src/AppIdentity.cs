@@ -1,0 +1,10 @@
+using Autodesk.Revit.DB;
+using System;
+
+static class AppIdentity
+{
+    /// <summary>
+    /// Fixed identifier; changing it would lose the link to data already stored under it.
+    /// </summary>
+    public static Guid ApplicationGuid = new Guid("c1314fbd-a40c-4fde-a6e5-f8f82c38d08d");
+}

@@ -1,0 +1,9 @@
+using System;
+
+internal static class ApplicationGuids
+{
+    /// <summary>
+    /// Fixed application id; changing it makes Revit treat the add-in as a different application.
+    /// </summary>
+    public static Guid ApplicationId = new Guid("{5A7AE495-87B9-4141-9C04-9835249D09CE}");
+}

@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+internal static class DirectShapeFactory
+{
+    /// <summary>
+    /// Returns null for empty input or when no object is valid for a DirectShape; in that case the
+    /// created shape stays in the document without geometry.
+    /// </summary>
+    public static DirectShape CreateDirectShape(List<GeometryObject> x,
+        Document doc)
+    {
+        if (!CollectionHelper.HasItems(x))
+        {
+            return null;
+        }
+
+        var builtInCategory = new ElementId(
+            BuiltInCategory.OST_GenericModel
+        );
+
+        var target = DirectShape.CreateElement(
+            doc,
+            builtInCategory
+        );
+        var geometryObjectList = FilterNonSolidsOrMeshes(
+            target,
+            x
+        );
+        if (!geometryObjectList.Any())
+        {
+            return null;
+        }
+
+        target.SetShape(
+            geometryObjectList
+        );
+        return target;
+    }
+
+    private static IList<GeometryObject> FilterNonSolidsOrMeshes(
+        DirectShape _DirectShape,
+        List<GeometryObject> input)
+    {
+        return input.Where(
+                        _ => _DirectShape.IsValidGeometry(
+                            _
+                        )
+                    )
+                    .ToList();
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+/// <summary>
+/// One per module; holds the Revit version number the module requires.
+/// </summary>
+[AttributeUsage(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
+internal sealed class ModuleVersionAttribute : Attribute
+{
+    public readonly int Version;
+    public ModuleVersionAttribute(int requiredRevitVersion)
+    {
+        Version = requiredRevitVersion;
+    }
+
+}

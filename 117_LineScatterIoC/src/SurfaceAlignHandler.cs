@@ -1,0 +1,28 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using LineScatterIoC.Entities.FindMyHostManagerNS.SurfaceAlignerNS;
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed class SurfaceAlignHandler : PlacementBase
+{
+    private readonly CollectorBase _referenceCollector;
+    private readonly ISurfaceAligner _surfaceAligner;
+
+    public SurfaceAlignHandler(CollectorBase referenceCollector, ISurfaceAligner surfaceAligner)
+    {
+        _referenceCollector = referenceCollector;
+        _surfaceAligner = surfaceAligner;
+    }
+
+    public void AlignSurfaces(Document doc, IList<ElementId> elementIds, double surfaceOffset)
+    {
+        // References come from the active graphical view, so the user's picked surfaces must be
+        // visible there.
+        var selectionReferences = _referenceCollector.CollectReferences(new UIDocument(doc).ActiveGraphicalView);
+
+        var elements = elementIds.Select(id => doc.GetElement(id)).ToList();
+
+        _surfaceAligner.Align(doc, elements, selectionReferences, surfaceOffset);
+    }
+}

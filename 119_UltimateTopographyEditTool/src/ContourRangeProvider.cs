@@ -1,0 +1,66 @@
+using Autodesk.Revit.DB;
+using System;
+using System.Collections.Generic;
+using UltimateTopographyEditTool.Entities.CommonToolsNS;
+using UltimateTopographyEditTool.Entities.TopoStyleNS;
+
+/// <summary>
+/// Lists the contour ranges a toposolid type shows. A missing or wrong-type id gives an empty list.
+/// </summary>
+internal sealed class ContourRangeProvider : IPointRangeProvider
+{
+    public IList<ToleranceSet> GetPointRange(Document doc, ElementId topoTypeId ,int vertScale, int horScale)
+    {
+
+        var res = new List<ToleranceSet>();
+        var topoType = doc.GetElement(topoTypeId) as ToposolidType;
+        if (topoType == null)
+            return new List<ToleranceSet>();
+        var contourSetting = topoType.GetContourSetting();
+        foreach (var item in contourSetting.GetContourSettingItems())
+        {
+            if (GetIfItsVisible(contourSetting, item))
+            {
+                var boundedType = GetBoundedType(item);
+                // The contour item's subcategory id is treated as a built-in category value.
+                var cat = (BuiltInCategory)item.SubCategoryId.Value;
+                var thickness = doc.Settings.Categories[cat].LineColor;
+                var tr = new ToleranceSet(item.Start, item.Stop, item.Step, boundedType, cat);
+                res.Add(tr);
+            }
+
+        }
+        return res;
+
+    }
+    TopographyEnums.ExtentKind GetBoundedType(ContourSettingItem a)
+    {
+
+        // The line-style kind is read through reflection. If the property is absent the range
+        // counts as Bounded, and unknown values count as Single.
+        var pi = typeof(ContourSettingItem).GetProperty("ContourLineStyleType", System.Reflection.BindingFlags.Public| System.Reflection.BindingFlags.Instance);
+        if (pi == null)
+            return TopographyEnums.ExtentKind.Bounded;
+        var typNum = (int)pi.GetValue(a);
+        switch (typNum)
+        {
+            case 0 :
+                return TopographyEnums.ExtentKind.Single;
+            case 1:
+                return TopographyEnums.ExtentKind.Unbounded;
+            case 2:
+                return TopographyEnums.ExtentKind.Bounded;
+            default:
+                return TopographyEnums.ExtentKind.Single;
+        }
+    }
+    bool GetIfItsVisible(ContourSetting a, ContourSettingItem item)
+    {
+        // Visibility is read through reflection; if the method is absent every item counts as
+        // visible.
+        var anMtd = typeof(ContourSetting).GetMethod("GetVisibilityAtScale", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public);
+        if (anMtd == null)
+            return true;
+        return (bool)anMtd.Invoke(a, new object[] { item  });
+    }
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// Adds no members; it exists so the CurveConverterBase behaviour can be supplied where an
+/// ICurveSplitResultProvider is required.
+/// </summary>
+internal sealed class CurveConverterBase2
+    : CurveConverterBase,
+    ICurveSplitResultProvider
+{
+    public CurveConverterBase2(
+        )
+    {
+    }
+}

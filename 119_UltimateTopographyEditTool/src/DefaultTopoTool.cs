@@ -1,0 +1,7 @@
+internal sealed class DefaultTopoTool : IDataCopierFactory
+{
+
+    public DefaultTopoTool()
+    {
+    }
+}

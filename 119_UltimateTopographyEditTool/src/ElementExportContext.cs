@@ -1,0 +1,13 @@
+using Autodesk.Revit.DB;
+
+/// <inheritdoc />
+internal sealed class ElementExportContext : ReferenceExportContext, IModelExportContext {
+    public ElementExportContext(Document doc, ElementFilter exclusionFilter) : base(doc, exclusionFilter) { }
+
+    /// <summary>
+    /// Proceed lets the export keep walking into point nodes instead of skipping them.
+    /// </summary>
+    public RenderNodeAction OnPoint(PointNode node) {
+        return RenderNodeAction.Proceed;
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+/// <summary>
+/// Splits the points by kind and hands each group to its own writer.
+/// </summary>
+internal sealed class GraphicsWriter : ICurveWriter
+{
+    public GraphicsWriter()
+    {
+    }
+
+    public void WriteProfilePoints(Document document, IList<IProfilePoint> points)
+    {
+        foreach (var group in GroupByKind(points))
+        {
+            GetWriter(group.Key).WriteProfilePoints(document, group.ToList());
+        }
+    }
+
+    private ICurveWriter GetWriter(GraphicKind kind)
+    {
+        switch (kind)
+        {
+            case GraphicKind.DirectShape:
+                return new ElementDeleter();
+            case GraphicKind.TemporaryGraphic:
+                return new SelectedPointRemover();
+            default:
+                // Any kind other than DirectShape or TemporaryGraphic throws.
+                throw new ArgumentOutOfRangeException(StringResolver.Lookup2(-1193607514), kind, null);
+        }
+    }
+
+    private IList<IGrouping<GraphicKind, IProfilePoint>> GroupByKind(IList<IProfilePoint> points)
+    {
+        return points.GroupBy(point => point.Kind).ToList();
+    }
+}

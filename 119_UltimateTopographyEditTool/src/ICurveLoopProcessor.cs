@@ -1,0 +1,8 @@
+/// <summary>
+/// Processes curve loops; Reset clears the processor's state.
+/// </summary>
+internal interface ICurveLoopProcessor
+{
+    void Reset();
+    void Process(System.Collections.Generic.IList<Autodesk.Revit.DB.CurveLoop> loops);
+}

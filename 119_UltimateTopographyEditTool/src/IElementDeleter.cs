@@ -1,0 +1,8 @@
+/// <summary>
+/// Deletes everything, or only the given ids in a document.
+/// </summary>
+internal interface IElementDeleter
+{
+    void DeleteAll();
+    void DeleteElements(Autodesk.Revit.DB.Document document, System.Collections.Generic.IList<Autodesk.Revit.DB.ElementId> elementIds);
+}

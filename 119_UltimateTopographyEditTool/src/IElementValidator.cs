@@ -1,0 +1,7 @@
+/// <summary>
+/// Validates element ids within one document.
+/// </summary>
+internal interface IElementValidator
+{
+    bool ValidateElements(Autodesk.Revit.DB.Document document, System.Collections.Generic.IList<Autodesk.Revit.DB.ElementId> elementIds);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Single argumentless completion hook.
+/// </summary>
+internal interface IFinalizer
+{
+    void Finish();
+}

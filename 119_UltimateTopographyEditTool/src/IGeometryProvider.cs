@@ -1,0 +1,8 @@
+/// <summary>
+/// Initialize comes before geometry is fetched.
+/// </summary>
+internal interface IGeometryProvider
+{
+    void Initialize(Autodesk.Revit.UI.UIApplication uiApplication);
+    System.Collections.Generic.IList<Autodesk.Revit.DB.GeometryObject> GetGeometry(Autodesk.Revit.DB.Reference reference, Autodesk.Revit.DB.ElementId elementId);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Initializes against an application.
+/// </summary>
+internal interface IInitializer
+{
+    void Initialize(Autodesk.Revit.UI.UIApplication uiApplication);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Single argumentless invalidation hook.
+/// </summary>
+internal interface IInvalidatable
+{
+    void Invalidate();
+}

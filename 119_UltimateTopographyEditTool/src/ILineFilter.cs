@@ -1,0 +1,7 @@
+/// <summary>
+/// Filters split lines against a curve tree relative to an origin.
+/// </summary>
+internal interface ILineFilter
+{
+    System.Collections.Generic.IList<SplitLine2> FilterLines(Autodesk.Revit.DB.Document document, System.Collections.Generic.IList<SplitLine2> lines, RTree.RTree<Autodesk.Revit.DB.Curve> curveTree, Autodesk.Revit.DB.XYZ origin);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Generates one mesh from curves.
+/// </summary>
+internal interface IMeshGenerator
+{
+    Autodesk.Revit.DB.Mesh GenerateMesh(Autodesk.Revit.DB.Document document, System.Collections.Generic.IList<Autodesk.Revit.DB.Curve> curves);
+}

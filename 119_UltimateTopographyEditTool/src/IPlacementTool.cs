@@ -1,0 +1,12 @@
+/// <summary>
+/// Placement session: Begin, then place and move points, then finish or cancel.
+/// </summary>
+internal interface IPlacementTool
+{
+    void Begin(Autodesk.Revit.UI.UIDocument uiDocument);
+    void PlacePoint(Autodesk.Revit.DB.XYZ point);
+    void MovePoint(Autodesk.Revit.DB.XYZ point);
+    void FinishPlacement();
+    void CancelPlacement();
+    bool PlaceElement(Autodesk.Revit.DB.Element element);
+}

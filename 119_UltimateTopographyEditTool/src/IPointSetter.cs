@@ -1,0 +1,7 @@
+/// <summary>
+/// Sets points on a toposolid.
+/// </summary>
+internal interface IPointSetter
+{
+    void SetPoints(Autodesk.Revit.DB.Toposolid toposolid, System.Collections.Generic.IList<Autodesk.Revit.DB.XYZ> points);
+}

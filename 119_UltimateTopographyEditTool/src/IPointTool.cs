@@ -1,0 +1,16 @@
+/// <summary>
+/// Point tool: Activate before use and Deactivate after; it handles points, curves and elements and
+/// keeps its own undo and redo.
+/// </summary>
+internal interface IPointTool
+{
+    void Activate(Autodesk.Revit.UI.UIApplication uiApplication);
+    void HandlePoint(Autodesk.Revit.DB.XYZ point, TopographyEnums.CurveKinds curveKinds);
+    void Deactivate();
+    void HandlePlanarPoint(IProfilePoint point);
+    void HandleCurve(Autodesk.Revit.DB.Curve curve);
+    void ClearPoints();
+    bool HandleElement(Autodesk.Revit.DB.Element element);
+    void Undo();
+    void Redo();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Transforms points in a document context.
+/// </summary>
+internal interface IPointTransformer
+{
+    System.Collections.Generic.IList<Autodesk.Revit.DB.XYZ> TransformPoints(Autodesk.Revit.DB.Document document, System.Collections.Generic.IList<Autodesk.Revit.DB.XYZ> points);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Writes points onto a toposolid.
+/// </summary>
+internal interface IPointWriter
+{
+    void WritePoints(Autodesk.Revit.DB.Toposolid toposolid, System.Collections.Generic.IList<Autodesk.Revit.DB.XYZ> points);
+}

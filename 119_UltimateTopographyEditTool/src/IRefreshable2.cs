@@ -1,0 +1,7 @@
+/// <summary>
+/// Single argumentless refresh hook.
+/// </summary>
+internal interface IRefreshable2
+{
+    void Refresh();
+}

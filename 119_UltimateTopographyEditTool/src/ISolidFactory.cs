@@ -1,0 +1,8 @@
+internal interface ISolidFactory
+{
+    /// <summary>
+    /// The second factory method takes an extra flag.
+    /// </summary>
+    ITopographyElement CreateSolid(Autodesk.Revit.DB.Document document, Autodesk.Revit.DB.Toposolid toposolid, bool flag);
+    ITopographyElement CreateSolidWithFlags(Autodesk.Revit.DB.Document document, Autodesk.Revit.DB.Toposolid toposolid, bool flag, bool secondFlag);
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Formats and parses values by internal unit type using the units that were set.
+/// </summary>
+internal interface IUnitFormatter
+{
+    string FormatValue(double value, InternalUnitType unitType);
+    /// <summary>
+    /// Follows the Try pattern: returns false rather than throwing when text does not parse.
+    /// </summary>
+    bool TryParseValue(string text, InternalUnitType unitType, out double value);
+    void SetUnits(Autodesk.Revit.DB.Units units);
+}

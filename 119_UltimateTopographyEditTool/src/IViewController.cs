@@ -1,0 +1,11 @@
+/// <summary>
+/// Opens and closes views by document, view model, name or index.
+/// </summary>
+internal interface IViewController
+{
+    void ShowView(Autodesk.Revit.UI.UIDocument uiDocument);
+    void ShowViewWith(UndoRedoViewModel viewModel);
+    void CloseView();
+    void ShowViewByName(Autodesk.Revit.DB.Document document, string name);
+    void ShowViewAt(int index);
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Exists only to satisfy IValidatable and holds no state.
+/// </summary>
+internal sealed class PlaceholderProvider : IValidatable
+{
+}

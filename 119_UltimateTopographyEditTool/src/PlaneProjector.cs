@@ -1,0 +1,59 @@
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed class PlaneProjector : IPlaneCutter
+{
+	private Plane plane;
+
+	private Transform transform;
+
+	public PlaneProjector()
+	{
+	}
+
+	public void SetPlane(XYZ normal, XYZ origin)
+	{
+		plane = Plane.CreateByNormalAndOrigin(normal, origin);
+		transform = CreateTransform(plane);
+	}
+
+	/// <summary>
+	/// Both ends of the unbound line are mapped into plane coordinates, where the plane is Z = 0,
+	/// and ordered by Z. A Z gap under 1e-5 counts as parallel and gives null. Otherwise the
+	/// parameter is interpolated linearly to Z = 0: for Z values -2 and 2 it is 0.5.
+	/// </summary>
+	public XYZ IntersectLine(XYZ origin, XYZ direction)
+	{
+		Line unbound = Line.CreateUnbound(origin, direction);
+		List<XYZ> list = (from point in Enumerable.Range(0, 2).Select((int index) => unbound.GetEndPoint(index))
+			select transform.Inverse.OfPoint(point) into point
+			orderby point.Z
+			select point).ToList();
+		if (System.Math.Abs(list[1].Z - list[0].Z) < 0.00001)
+		{
+			return null;
+		}
+		double parameter = (0.0 - list[0].Z) / (list[1].Z - list[0].Z);
+		return ((Curve)unbound).Evaluate(parameter, false);
+	}
+
+	public void CutWithPlane(Plane cuttingPlane)
+	{
+		plane = cuttingPlane;
+		transform = CreateTransform(cuttingPlane);
+	}
+
+	/// <summary>
+	/// Local frame: plane origin, with its X and Y vectors, and the normal as Z.
+	/// </summary>
+	private Transform CreateTransform(Plane sourcePlane)
+	{
+		Transform identity = Transform.Identity;
+		identity.Origin = sourcePlane.Origin;
+		identity.BasisX = sourcePlane.XVec;
+		identity.BasisY = sourcePlane.YVec;
+		identity.BasisZ = sourcePlane.Normal;
+		return identity;
+	}
+}

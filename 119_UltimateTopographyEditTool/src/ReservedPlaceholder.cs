@@ -1,0 +1,6 @@
+/// <summary>
+/// Holds no members and no behavior.
+/// </summary>
+internal sealed class ReservedPlaceholder
+{
+}

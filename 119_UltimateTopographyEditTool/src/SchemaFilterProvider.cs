@@ -1,0 +1,17 @@
+using System;
+using Autodesk.Revit.DB.ExtensibleStorage;
+
+/// <summary>
+/// Builds a storage filter keyed to one fixed schema GUID, resolved once per instance.
+/// </summary>
+internal sealed class SchemaFilterProvider : IFilterProvider
+{
+	private readonly ExtensibleStorageFilter storageFilter;
+
+	private readonly Guid schemaGuid = new Guid(StringResolver.Lookup2(-1193607493));
+
+	public SchemaFilterProvider()
+	{
+		storageFilter = new ExtensibleStorageFilter(schemaGuid);
+	}
+}

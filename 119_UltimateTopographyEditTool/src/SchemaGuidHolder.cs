@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Holds one fixed schema GUID, resolved when the object is built.
+/// </summary>
+internal sealed class SchemaGuidHolder
+{
+	private readonly Guid schemaGuid = new Guid(StringResolver.Lookup2(-1193622949));
+}

@@ -1,0 +1,52 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+[Transaction(TransactionMode.Manual)]
+internal sealed partial class SplitLineImporter : IExternalCommand
+{
+    private IList<XYZ> ReadPoints()
+    {
+        // Splits on '\n' only, so any '\r' stays at the end of a line and is passed to the number
+        // parser.
+        return File.ReadAllText(StringResolver.Lookup2(-1193628844))
+            .Split(new[] { '\n' })
+            .Select(ParsePoint)
+            .Where(ParserDelegates.NonEmptyPredicate ?? (ParserDelegates.NonEmptyPredicate = ParserDelegates.Instance.IsNotNull))
+            .ToList();
+    }
+
+    private XYZ ParsePoint(string line)
+    {
+        // Blank lines become null and are removed by the filter in ReadPoints.
+        if (string.IsNullOrWhiteSpace(line))
+            return null;
+
+        // Commas become dots, so a decimal comma is accepted. This also means a comma cannot
+        // separate values; values are separated by single spaces.
+        var values = line.Replace(',', '.')
+            .Split(new[] { ' ' })
+            .Select(ParserDelegates.ParseNumber ?? (ParserDelegates.ParseNumber = ParserDelegates.Instance.ParseValue))
+            .ToList();
+        // Each non-blank line needs at least three values, or the list indexer throws. Values
+        // after the third are ignored.
+        return new XYZ(values[0], values[1], values[2]);
+    }
+
+    [Serializable]
+    private sealed partial class ParserDelegates
+    {
+        public static Func<XYZ, bool> NonEmptyPredicate;
+        public static Func<string, double> ParseNumber;
+        public static readonly ParserDelegates Instance = new ParserDelegates();
+    }
+
+    private static class PointConverter
+    {
+        public static Func<XYZ, Point> ToPoint;
+    }
+}

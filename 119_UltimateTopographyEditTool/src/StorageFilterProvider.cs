@@ -1,0 +1,16 @@
+using Autodesk.Revit.DB.ExtensibleStorage;
+
+internal sealed partial class StorageFilterProvider
+    : ILineWriter
+{
+    private readonly ExtensibleStorageFilter _extensibleStorageFilter;
+
+    /// <summary>
+    /// The filter is fixed at construction, so it matches only elements carrying data for the
+    /// schema GetSchemaGuid returns at that time.
+    /// </summary>
+    public StorageFilterProvider()
+    {
+        _extensibleStorageFilter = new ExtensibleStorageFilter(GetSchemaGuid());
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+
+using UltimateTopographyEditTool.Tests.Common;
+
+/// <summary>
+/// Holds test results for binding; only replacing the whole list raises a change notification.
+/// </summary>
+internal sealed class TestResultsViewModel : INotifyPropertyChanged
+{
+    private IList<TestResult> _items;
+
+    public IList<TestResult> Items
+    {
+        get => _items;
+        set
+        {
+            _items = value;
+            OnPropertyChanged();
+        }
+    }
+
+    public TestResultsViewModel(IList<TestResult> items)
+    {
+        Items = items;
+    }
+
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
+    {
+        this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+internal sealed class ToolIdentity
+{
+    /// <summary>
+    /// The identifying string is resolved at construction time and must parse as a Guid.
+    /// </summary>
+    private Guid toolGuid = new Guid(StringResolver.Lookup2(-1193623430));
+
+    public ToolIdentity()
+    {
+    }
+}

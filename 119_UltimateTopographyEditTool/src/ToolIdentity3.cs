@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Holds a fixed GUID that identifies this tool.
+/// </summary>
+internal sealed class ToolIdentity3
+{
+    private Guid _toolGuid = new Guid(StringResolver.Lookup2(-1193622874));
+}

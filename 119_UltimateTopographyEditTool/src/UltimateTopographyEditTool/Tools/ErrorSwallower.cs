@@ -1,0 +1,33 @@
+using Autodesk.Revit.DB;
+
+namespace UltimateTopographyEditTool.Tools
+{
+    public class ErrorSwallower : IFailuresPreprocessor
+    {
+
+        public Autodesk.Revit.DB.FailureProcessingResult PreprocessFailures(Autodesk.Revit.DB.FailuresAccessor failuresAccessor)
+        {
+            foreach (FailureMessageAccessor failure in failuresAccessor.GetFailureMessages())
+            {
+                // Severity is read from the accessor as a whole, not per message, so every message
+                // in one pass gets the same branch.
+                FailureSeverity failureSeverity = failuresAccessor.GetSeverity();
+                FailureDefinitionId id = failure.GetFailureDefinitionId();
+
+                if (failureSeverity == FailureSeverity.Warning)
+                {
+                    // Warnings are deleted so that no dialog appears and the loop carries on.
+                    failuresAccessor.DeleteWarning(failure);
+                }
+                else
+                {
+                    // The first non-warning failure is resolved, and the method returns at once,
+                    // leaving the rest to the next processing pass.
+                    failuresAccessor.ResolveFailure(failure);
+                    return FailureProcessingResult.ProceedWithCommit;
+                }
+            }
+            return FailureProcessingResult.Continue;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+using Autodesk.Revit.DB;
+namespace ML.Entities.IsogypsumNotes;
+    
+public interface IIsogypsumElevationTextNoteStorage
+{
+    // Set Data
+    void SetData(TextNote elevationNote, ModelCurve isogypsum, string elevationBaseId);
+    void SetData(TextNote elevationNote, ModelCurve isogypsum);
+
+    // Get Data
+    string GetText(Element elevationNote);
+    Guid GetTextNoteIsogypsumIdentity(Element elevationNote);
+    /// <summary>
+    /// One identity is read from a note and the other from the curve; both are Guids, so they can
+    /// be compared.
+    /// </summary>
+    Guid GetIsogypsumIdentity(Element isogypsum);
+
+    Guid UpdateIdentity(ModelCurve isogypsum);
+}

@@ -1,0 +1,15 @@
+namespace ShapeByTopography.My
+{
+  [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.8.1.0")]
+  [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+  internal sealed class MySettings : global::System.Configuration.ApplicationSettingsBase
+  {
+    
+    private static MySettings defaultInstance = ((MySettings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new MySettings())));
+    
+    public static MySettings GetInstance()
+    {
+      return defaultInstance;
+    }
+  }
+}

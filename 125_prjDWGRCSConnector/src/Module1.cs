@@ -1,0 +1,9 @@
+/// <summary>
+/// Empty entry point; the project only needs one to build, and nothing runs here.
+/// </summary>
+internal class Module1
+{
+  private static void Main()
+  {
+  }
+}

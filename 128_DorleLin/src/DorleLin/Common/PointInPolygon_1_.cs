@@ -1,0 +1,65 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DorleLin.Common
+{
+    public partial class PointInPolygon
+    {
+        public PointInPolygon()
+        {
+
+        }
+        //Check if the point is located inside a polygon defined by a 3d closed curveloop  
+        public bool IsInside(XYZ point, CurveLoop curveLoop)
+        {
+            return IsInside(point, curveLoop.ToList());
+        }
+
+        //Check if the point is located inside a polygon defined by a 3d closed curveloop  
+        public bool IsInside(XYZ point, IReadOnlyCollection<Curve> curveLoop)
+        {
+            // Casts a ray from the point toward each loop vertex; rays that touch a boundary are
+            // ignored and the first clean result decides. If all touch, the point counts as
+            // inside.
+            return curveLoop.Select(c => c.GetEndPoint(0)).Select(p => IsInside(point, (p - point).Normalize(), curveLoop)).Where(p => !p.Equals(Inside.Boundary)).DefaultIfEmpty(Inside.Yes).First().Equals(Inside.Yes);
+        }
+        private static Inside IsInside(XYZ origin, XYZ direction, IEnumerable<Curve> curveLoop)
+        {
+            int totalIntersections = 0;
+            int levelIntersections = 0;
+            // 1000000 feet stands in for an endless ray.
+            Line line = Line.CreateBound(origin, origin + 1000000 * direction);
+            foreach (Curve curve in curveLoop)
+            {
+                if (curve.Intersect(line, out IntersectionResultArray iRA) == SetComparisonResult.Disjoint)
+                    continue;
+                if (curve.Intersect(line, out iRA) == SetComparisonResult.Overlap)
+                    foreach (IntersectionResult item in iRA)
+                    {
+                        // Hits within 1 mm of a curve end fall on a shared vertex and are seen by
+                        // both adjacent curves, so they are counted apart and halved below.
+                        if (Enumerable.Range(0, 2).Select(curve.GetEndPoint).Any(p => item.XYZPoint.DistanceTo(p) < 1.0 / 304.8))
+                        {
+                            levelIntersections++;
+                        }
+                        else
+                        {
+                            totalIntersections++;
+
+                        }
+                    }
+                else
+                    return Inside.Boundary;
+            }
+            // Odd crossing count means inside, e.g. 1 clean hit plus 2 vertex hits gives 1 + 1 =
+            // 2, so outside.
+            if (((totalIntersections + levelIntersections / 2) & 1) == 1)
+                return Inside.Yes;
+            return Inside.No;
+        }
+    }
+}

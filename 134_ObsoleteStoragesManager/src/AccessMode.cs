@@ -1,0 +1,5 @@
+internal enum AccessMode : int
+{
+    Read = 1,
+    Write = 2
+}

@@ -1,0 +1,6 @@
+internal struct HuffmanCode
+{
+    public int Symbol;
+
+    public int Code;
+}

@@ -1,0 +1,8 @@
+using System;
+using System.Collections.Generic;
+
+namespace ObsoleteStoragesManager.Interfaces;
+public interface ICleanerForObsoleteStorages
+{
+    public List<Guid> GetGuidsForCleaner();
+}

@@ -1,0 +1,6 @@
+internal struct TypedValue
+{
+    public ValueKind Kind;
+
+    public object Payload;
+}

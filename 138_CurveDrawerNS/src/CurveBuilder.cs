@@ -1,0 +1,7 @@
+/// <summary>
+/// Builds curves backed by the repository.
+/// </summary>
+internal sealed class CurveBuilder : CurveBuilderBase
+    {
+        private readonly CurveRepository _repository;
+    }

@@ -1,0 +1,94 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace CurveDrawerNS.Entities.MainWindowNS.MVVM.Misc.UserControlsNS;
+
+public partial class EnvMenuItem : MenuItem {
+	/// <summary>
+	/// Style the control uses when active, settable from XAML.
+	/// </summary>
+	public static readonly DependencyProperty EnableStyleProperty = DependencyProperty.Register(ResourceDecoder.atp(-359538356), typeof(Style), typeof(EnvMenuItem), new PropertyMetadata(null));
+
+	public static readonly DependencyProperty DisableStyleProperty = DependencyProperty.Register(ResourceDecoder.atp(-359538342), typeof(Style), typeof(EnvMenuItem), new PropertyMetadata(null));
+
+	/// <summary>
+	/// The metadata default is null while the getter casts to bool, so IsActive should be set
+	/// before it is read.
+	/// </summary>
+	public static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register(ResourceDecoder.atp(-359538263), typeof(bool), typeof(EnvMenuItem), new PropertyMetadata(null));
+
+	/// <summary>
+	/// Text shown as the item's label.
+	/// </summary>
+	public static readonly DependencyProperty LabelTextProperty = DependencyProperty.Register(ResourceDecoder.atp(-359538248), typeof(string), typeof(EnvMenuItem), new PropertyMetadata(null));
+
+	/// <summary>
+	/// Untyped mode value, such as an enum member, that bindings can compare against.
+	/// </summary>
+	public static readonly DependencyProperty ModeProperty = DependencyProperty.Register(ResourceDecoder.atp(-359538296), typeof(object), typeof(EnvMenuItem), new PropertyMetadata(null));
+
+	public Style EnableStyle
+	{
+		get
+		{
+			return (Style)GetValue(EnableStyleProperty);
+		}
+		set
+		{
+			SetValue(EnableStyleProperty, value);
+		}
+	}
+
+	public Style DisableStyle
+	{
+		get
+		{
+			return (Style)GetValue(DisableStyleProperty);
+		}
+		set
+		{
+			SetValue(DisableStyleProperty, value);
+		}
+	}
+
+	public bool IsActive
+	{
+		get
+		{
+			return (bool)GetValue(IsActiveProperty);
+		}
+		set
+		{
+			SetValue(IsActiveProperty, value);
+		}
+	}
+
+	public string LabelText
+	{
+		get
+		{
+			return (string)GetValue(LabelTextProperty);
+		}
+		set
+		{
+			SetValue(LabelTextProperty, value);
+		}
+	}
+
+	public object Mode
+	{
+		get
+		{
+			return GetValue(ModeProperty);
+		}
+		set
+		{
+			SetValue(ModeProperty, value);
+		}
+	}
+
+	public EnvMenuItem()
+	{
+		InitializeComponent();
+	}
+}

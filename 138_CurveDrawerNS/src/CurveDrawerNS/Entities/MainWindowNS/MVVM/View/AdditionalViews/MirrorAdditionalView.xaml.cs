@@ -1,0 +1,13 @@
+using System.Windows.Controls;
+
+namespace CurveDrawerNS.Entities.MainWindowNS.MVVM.View.AdditionalViews;
+
+public partial class MirrorAdditionalView : UserControl {
+	/// <summary>
+	/// Layout lives in the XAML; this just loads it.
+	/// </summary>
+	public MirrorAdditionalView()
+	{
+		InitializeComponent();
+	}
+}

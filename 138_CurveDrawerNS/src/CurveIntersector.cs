@@ -1,0 +1,6 @@
+/// <summary>
+/// Behaviour comes from CurveIntersectorBase.
+/// </summary>
+internal sealed class CurveIntersector : CurveIntersectorBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Behaviour comes from CurveNameProviderBase.
+/// </summary>
+internal class CurveNameProvider : CurveNameProviderBase
+{
+}

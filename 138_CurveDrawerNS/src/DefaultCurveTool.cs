@@ -1,0 +1,6 @@
+/// <summary>
+/// Behaviour comes from DefaultCurveToolBase.
+/// </summary>
+internal sealed class DefaultCurveTool : DefaultCurveToolBase
+{
+}

@@ -1,0 +1,4 @@
+/// <inheritdoc/>
+internal sealed class DefaultSketchHandler : SketchHandlerBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Behaviour comes from SpiralToolBase.
+/// </summary>
+internal sealed class SpiralTool : SpiralToolBase
+{
+}

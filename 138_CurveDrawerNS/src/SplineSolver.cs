@@ -1,0 +1,6 @@
+/// <summary>
+/// Spline solving comes entirely from SplineBase.
+/// </summary>
+internal sealed class SplineSolver : SplineBase
+    {
+    }

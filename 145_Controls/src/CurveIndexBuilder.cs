@@ -1,0 +1,19 @@
+using Autodesk.Revit.DB;
+using RTree;
+
+/// <summary>
+/// Builds a spatial index of curves so lookups avoid scanning every curve.
+/// </summary>
+internal sealed class CurveIndexBuilder : ICurveGrouper2
+{
+    readonly IRTreeIndexer treeIndexer;
+    /// <summary>
+    /// Stays null until a tree is built; code that reads it must handle that.
+    /// </summary>
+    RTree<Curve> curveTree;
+
+    public CurveIndexBuilder(IRTreeIndexer indexer) : base()
+    {
+        treeIndexer = indexer;
+    }
+}

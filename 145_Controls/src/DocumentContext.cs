@@ -1,0 +1,14 @@
+using Autodesk.Revit.DB;
+
+/// <summary>
+/// Element writer tied to a Revit Document. As shown, it only holds the document reference.
+/// </summary>
+internal sealed class DocumentContext : IElementWriter
+{
+    /// <summary>
+    /// Nothing shown here assigns this field, so it stays null after construction.
+    /// </summary>
+    private Document _document;
+
+    public DocumentContext() { }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Groups faces by edge relationships.
+/// </summary>
+internal sealed class EdgeFaceQueries: IFaceGrouper
+{
+}

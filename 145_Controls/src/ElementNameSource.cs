@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Name provider whose source identifier is decoded from a constant.
+/// </summary>
+internal sealed class ElementNameSource : NameProviderBase
+{
+    private Guid _SourceId = new Guid(ConstantDecoder.Decode(609436434));
+}

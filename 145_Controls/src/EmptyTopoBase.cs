@@ -1,0 +1,6 @@
+/// <summary>
+/// Finisher with no members of its own.
+/// </summary>
+internal sealed class EmptyTopoBase : IFinisher
+{
+}

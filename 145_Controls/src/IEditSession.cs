@@ -1,0 +1,11 @@
+/// <summary>
+/// Deactivate ends the session that IsActive reports on.
+/// </summary>
+internal interface IEditSession
+{
+    bool IsActive();
+
+    object GetState();
+
+    void Deactivate();
+}

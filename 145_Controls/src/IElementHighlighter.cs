@@ -1,0 +1,15 @@
+using Autodesk.Revit.DB;
+
+/// <summary>
+/// Highlight is overloaded for panel states, references or a whole document.
+/// </summary>
+internal interface IElementHighlighter
+{
+    void Highlight(IList<IPanelState> states, HighlightAction action);
+
+    void Highlight(IList<Reference> references, HighlightAction action);
+
+    void Highlight(Document doc);
+
+    void Highlight(IList<IPanelState> states);
+}

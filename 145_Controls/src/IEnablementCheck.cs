@@ -1,0 +1,9 @@
+using Autodesk.Revit.UI;
+
+internal interface IEnablementCheck
+{
+    /// <summary>
+    /// Takes no arguments.
+    /// </summary>
+    bool IsEnabled();
+}

@@ -1,0 +1,7 @@
+internal interface IFilterMatcher
+{
+    /// <summary>
+    /// Checks a single element kind.
+    /// </summary>
+    bool MatchesFilter(Controls.SelectedElementKind p0);
+}

@@ -1,0 +1,9 @@
+using Autodesk.Revit.DB;
+
+internal interface IFinisher
+{
+    /// <summary>
+    /// Takes no arguments.
+    /// </summary>
+    void Finish();
+}

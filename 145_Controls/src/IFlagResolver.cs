@@ -1,0 +1,10 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+/// <summary>
+/// Returns two named flags together from one call.
+/// </summary>
+internal interface IFlagResolver
+{
+    (bool need_to_restore_at_the_end, bool intercept_shortcut_keys) ResolveFlags(UIApplication p0);
+}

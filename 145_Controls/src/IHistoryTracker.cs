@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+internal interface IHistoryTracker
+{
+    void TrackHistory(Document p0);
+    /// <summary>
+    /// Takes two anchors, an anchor list and curves.
+    /// </summary>
+    void TrackHistory(CurveAnchor p0, CurveAnchor p1, IList<CurveAnchor> p2, IList<Curve> p3);
+    void TrackHistory();
+    void ClearHistory();
+}

@@ -1,0 +1,11 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+internal interface IPointSetter
+{
+    /// <summary>
+    /// One overload needs the application, the other only a point.
+    /// </summary>
+    void SetPoint(UIApplication p0, XYZ p1);
+    void SetPoint(XYZ p0);
+}

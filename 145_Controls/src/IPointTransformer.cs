@@ -1,0 +1,18 @@
+using Autodesk.Revit.DB;
+
+/// <summary>
+/// The inverse methods undo the forward ones; TransformBySettings changes the transform they all
+/// use.
+/// </summary>
+internal interface IPointTransformer
+{
+    XYZ TransformPoint(XYZ point);
+
+    XYZ InverseTransformPoint(XYZ point);
+
+    Curve TransformCurve(Curve curve);
+
+    Curve InverseTransformCurve(Curve curve);
+
+    void TransformBySettings(TransformSettings settings);
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+internal interface IProfileSampler
+{
+    /// <summary>
+    /// The two integers come after the element id.
+    /// </summary>
+    IList<PointSample> SampleProfiles(Document p0, ElementId p1, int p2, int p3);
+}

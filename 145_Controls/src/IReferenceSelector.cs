@@ -1,0 +1,13 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+/// <summary>
+/// StartSelection takes the UI application; GetSelectedReference has no arguments, so it reads the
+/// result of an earlier selection.
+/// </summary>
+internal interface IReferenceSelector
+{
+    void StartSelection(UIApplication uiapp);
+
+    Reference GetSelectedReference();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Refreshes the object's state.
+/// </summary>
+internal interface IRefreshable2
+{
+    void Refresh();
+}

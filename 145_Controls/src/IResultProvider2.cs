@@ -1,0 +1,7 @@
+internal interface IResultProvider2
+{
+    /// <summary>
+    /// Chooses the handler from the kind argument.
+    /// </summary>
+    IFailureHandler ProvideResult(Controls.TopoKind p0);
+}

@@ -1,0 +1,14 @@
+using Autodesk.Revit.DB;
+
+internal interface IScaleSetter
+{
+    void SetScale(Autodesk.Revit.UI.UIApplication p0);
+    void SetScale(double p0);
+    void SetScale();
+    void RefreshScale(Autodesk.Revit.UI.UIApplication p0);
+    void ResetScale(Autodesk.Revit.UI.UIApplication p0);
+    /// <summary>
+    /// Takes two points and returns a point, unlike the other void overloads.
+    /// </summary>
+    XYZ SetScale(XYZ p0, XYZ p1);
+}

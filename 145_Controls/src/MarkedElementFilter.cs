@@ -1,0 +1,20 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Selection;
+
+/// <summary>
+/// Accepts an element if it is either marked or styled.
+/// </summary>
+internal sealed class MarkedElementFilter : ISelectionFilter
+{
+    private readonly IElementMarker elementMarker;
+    private readonly IElementStyler elementStyler;
+    private int count;
+    public bool AllowElement(Element elem)
+    {
+        // Counts how many times the selection tool asks about an element.
+        count++;
+        return elementMarker.IsMarked(elem) || elementStyler.HasStyle(elem);
+    }
+
+    public bool AllowReference(Reference result, XYZ xyz) => true;
+}

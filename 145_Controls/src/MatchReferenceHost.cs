@@ -1,0 +1,14 @@
+internal sealed class MatchReferenceHost : IUIHost
+{
+    private readonly ISettingsValues existingFloorTextureAligner;
+    private readonly IToolHost existingReferenceFloorPicker;
+    /// <summary>
+    /// The match-reference window is not created by the constructor and stays null until assigned.
+    /// </summary>
+    private UltimateTopographyEditTool.Entities.MatchReferenceIndividualNS.MatchReferenceWindowNS.MVVM.View.MatchReferenceSeparateWindow matchReferenceWindow;
+    public MatchReferenceHost(ISettingsValues existingFloorTextureAligner, IToolHost existingReferenceFloorPicker)
+    {
+        this.existingFloorTextureAligner = existingFloorTextureAligner;
+        this.existingReferenceFloorPicker = existingReferenceFloorPicker;
+    }
+}

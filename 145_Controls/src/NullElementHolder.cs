@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Controls;
+using MeshProcessing.Entities.DirectContextVisualisatorNS;
+
+/// <summary>
+/// Stands in for an element wrapper when there is no element: its kind is Invalid, its id is
+/// InvalidElementId and its document is null.
+/// </summary>
+internal sealed class NullElementHolder : ITopoElementWrapper
+{
+    readonly ElementId id;
+    Action<PointRole, IList<VisualisationData>> visualisationHandler;
+
+    public NullElementHolder() : base()
+    {
+    }
+
+    public TopoKind Type
+    {
+        // Always returns Invalid, and the setter ignores any assigned value.
+        get
+        {
+            return TopoKind.Invalid;
+        }
+        set
+        {
+        }
+    }
+
+    public ElementId Id
+        => ElementId.InvalidElementId;
+
+    /// <summary>
+    /// Callers must check for null before using the document.
+    /// </summary>
+    public Document Document
+        => null;
+}

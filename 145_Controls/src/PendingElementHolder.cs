@@ -1,0 +1,16 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Common.StringNameConstants;
+using Microsoft.Win32;
+
+internal sealed partial class PendingElementHolder
+{
+    private ElementId solidsOriginalStyle;
+    /// <summary>
+    /// The style is read once when the holder is built, so it can be restored later.
+    /// </summary>
+    public PendingElementHolder(ElementId ElementId)
+    {
+        SetSolidsOriginalStyle(ElementId);
+    }
+}

@@ -1,0 +1,19 @@
+using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.RegistryManagerNS;
+
+internal sealed class PointsSelectorState : IMessageNotifier
+{
+    /// <summary>
+    /// Injected registry manager; the tool key starts unset and is nullable.
+    /// </summary>
+    private readonly IRegistryManager _registryManager;
+    private string? _toolKey;
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="PointsSelectorState"/> class with the specified base registry manager.
+    /// </summary>
+    /// <param name="registryManager">The base registry manager.</param>
+    public PointsSelectorState(IRegistryManager registryManager)
+    {
+        _registryManager = registryManager;
+    }
+}

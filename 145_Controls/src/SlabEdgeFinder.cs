@@ -1,0 +1,11 @@
+/// <summary>
+/// Adjusts contour points using the injected R-tree indexer.
+/// </summary>
+internal sealed class SlabEdgeFinder : IContourPointAdjuster
+{
+    private readonly IRTreeIndexer treeIndexer;
+    public SlabEdgeFinder(IRTreeIndexer treeIndexer)
+    {
+        this.treeIndexer = treeIndexer;
+    }
+}

@@ -1,0 +1,24 @@
+using Autodesk.Revit.DB;
+
+/// <summary>
+/// Handles one step of a slab edit preview for a Toposolid.
+/// </summary>
+internal sealed class SlabEditPreview : IStepHandler
+{
+    private readonly IElementProcessor elementProcessor;
+    private readonly ContourStorage contourStorage;
+    private readonly ElementResolver elementResolver;
+    /// <summary>
+    /// elementId, document and toposolid are null until a step sets them.
+    /// </summary>
+    private ElementId elementId;
+    private Document document;
+    private Toposolid toposolid;
+
+    public SlabEditPreview(IElementProcessor elementProcessor, ContourStorage contourStorage, ElementResolver elementResolver)
+    {
+        this.elementProcessor = elementProcessor;
+        this.contourStorage = contourStorage;
+        this.elementResolver = elementResolver;
+    }
+}

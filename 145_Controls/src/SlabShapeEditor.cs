@@ -1,0 +1,18 @@
+using Autodesk.Revit.DB;
+
+/// <summary>
+/// Toposolid handler; the document field is not set by the constructor.
+/// </summary>
+internal sealed class SlabShapeEditor : IToposolidHandler
+{
+    private readonly IElementProcessor _ElementProcessor;   
+    private readonly IToposolidResolver _ToposolidResolver;
+    private readonly ElementResolver _ElementResolver;
+    private Document _Doc;
+    public SlabShapeEditor(IElementProcessor elementProcessor, IToposolidResolver toposolidResolver, ElementResolver elementResolver)
+    {                   
+        _ElementProcessor = elementProcessor;     
+        _ToposolidResolver = toposolidResolver;
+        _ElementResolver = elementResolver;
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Static converter holder for slab vertex values.
+/// </summary>
+internal static class SlabVertexConverters
+{
+}

@@ -1,0 +1,18 @@
+/// <summary>
+/// Holds a string value with a lock object so reads and writes can be serialized.
+/// </summary>
+internal sealed class ThreadSafeStringHolder : IInputProcessor
+{
+    readonly IFlagProvider flagProvider;
+    string value;
+    /// <summary>
+    /// Used as the lock target for value; code touching value from several threads should lock on
+    /// it.
+    /// </summary>
+    object syncRoot = new object();
+
+    public ThreadSafeStringHolder(IFlagProvider provider) : base()
+    {
+        flagProvider = provider;
+    }
+}

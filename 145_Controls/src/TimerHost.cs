@@ -1,0 +1,8 @@
+internal sealed class TimerHost : IStatusHandler
+{
+    /// <summary>
+    /// A System.Timers timer fires on a thread-pool thread, so calls into the Revit API from it
+    /// need to be passed to the API context.
+    /// </summary>
+    private System.Timers.Timer timer;
+}

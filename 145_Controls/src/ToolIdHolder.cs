@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Holds the tool's identifier, built once per instance from a decoded constant.
+/// </summary>
+internal sealed class ToolIdHolder
+{
+    private Guid _ToolId = new Guid(ConstantDecoder.Decode(609442152));
+}

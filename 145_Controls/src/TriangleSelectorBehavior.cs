@@ -1,0 +1,6 @@
+internal sealed class TriangleSelectorBehavior : IEdgeJoiner
+{
+    public TriangleSelectorBehavior() : base()
+    {
+    }
+}

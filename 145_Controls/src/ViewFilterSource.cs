@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+/// <summary>
+/// Copies view elements, limited to the categories listed below.
+/// </summary>
+internal sealed class ViewFilterSource : IViewElementCopier
+{
+    private IList<View> views;
+    private Document document;
+    private IList<ElementId> sourceIds;
+    private IList<ElementId> copiedIds;
+    /// <summary>
+    /// Only elements in the Lines and Generic Model categories are considered.
+    /// </summary>
+    private IList<ElementId> categoryIds = new List<ElementId>()
+    {
+        new ElementId(BuiltInCategory.OST_Lines),
+        new ElementId(BuiltInCategory.OST_GenericModel)
+    };
+
+    public ViewFilterSource()
+    {
+    }
+}

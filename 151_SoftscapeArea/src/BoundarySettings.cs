@@ -1,0 +1,15 @@
+using SoftscapeArea.Entities.Groups;
+
+internal sealed class BoundarySettings
+{
+    public string MixGuid;
+    private BoundaryStyleType borderType;
+    private double borderGap;
+
+    /// <summary>
+    /// Serialized as the enum name rather than its number.
+    /// </summary>
+    [Newtonsoft.Json.JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
+    public BoundaryStyleType BoundaryStyle { get => borderType; set => borderType = value; }
+    public double BoundaryGap { get => borderGap; set => borderGap = value; }
+}

@@ -1,0 +1,17 @@
+using System;
+using Autodesk.Revit.DB;
+
+/// <summary>
+/// Plain field bag describing one segment.
+/// </summary>
+internal class SegmentData
+{
+    public XYZ StartPoint;
+    public XYZ EndPoint;
+    public Guid UniqueId;
+    public int Index;
+    public ElementId TargetId;
+    public double Thickness;
+    public double Spacing;
+    public LoopNode Profile;
+}

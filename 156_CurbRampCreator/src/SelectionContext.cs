@@ -1,0 +1,8 @@
+/// <summary>
+/// Holds the outcome of the latest pick; any value other than None makes the ramp data read as
+/// null.
+/// </summary>
+internal sealed class SelectionContext : IHostService
+{
+    public PickStatus Status { get; set; }
+}

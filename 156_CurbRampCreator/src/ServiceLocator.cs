@@ -1,0 +1,60 @@
+using System;
+using Microsoft.Practices.Unity;
+
+/// <summary>
+/// class providing facilities for registering and resolving the services of the add-in
+/// </summary>
+internal sealed class ServiceLocator
+{
+    #region attributes
+
+    private readonly IUnityContainer _unityContainer;
+
+    #endregion
+
+    #region constructor
+
+    /// <summary>
+    /// The constructor is private, so the only instance is the lazy singleton below.
+    /// </summary>
+    private ServiceLocator()
+    {
+        _unityContainer = new UnityContainer();
+        RegisterServices();
+    }
+
+    #endregion
+
+    #region singleton
+
+    /// <summary>
+    /// Lazy&lt;T&gt; creates the instance on first access and does so once, even across threads.
+    /// </summary>
+    private static readonly Lazy<ServiceLocator> Instance = new Lazy<ServiceLocator>(()=> new ServiceLocator());
+
+    #endregion
+
+    private T Resolve<T>()
+    {
+        var returnValue = _unityContainer.Resolve<T>();
+
+        return returnValue;
+    }
+
+    private void RegisterServices()
+    {
+        // The types registered with ContainerControlledLifetimeManager are shared, one per
+        // container. The rest give a new instance on each resolve.
+        _unityContainer
+            .RegisterType<IHostService, SelectionContext>(new ContainerControlledLifetimeManager())
+            .RegisterType<IRegenerationService, DirectShapeBuilder>(new ContainerControlledLifetimeManager())
+            .RegisterType<SelectionFilterBase, MulticategorySelectionFilter>()
+            .RegisterType<IFilterService, CurveStyleApplier>(new ContainerControlledLifetimeManager())
+            .RegisterType<IRefresher, WindowKeySender>(new ContainerControlledLifetimeManager())
+            .RegisterType<IGraphicsService, SketchPlaneViewHandler>(new ContainerControlledLifetimeManager())
+            .RegisterType<ISelectionStore, RampPickCommand>()
+            .RegisterType<RampDataProvider, RampSelectionHandler>(new ContainerControlledLifetimeManager())
+            .RegisterType<IOverrideApplier, ViewCategoryCleaner>()
+            .RegisterType<IDocumentService, SelectionRunner>(new ContainerControlledLifetimeManager());
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace UltimateTopographyEditTool.Common.Compareres;
+/// <summary>
+/// Two points are equal when they are closer than the tolerance, so this relation is not
+/// transitive.
+/// </summary>
+public class XYZComparer : IEqualityComparer<XYZ>
+{
+
+    private readonly double _tolerance;
+    public XYZComparer(double tolerance)
+    {
+        _tolerance = tolerance;
+    }
+
+    public bool Equals(XYZ x, XYZ y)
+    {
+        // A null point never equals anything, not even another null.
+        if (x == null || y == null) return false;
+
+        return x.DistanceTo(y) < _tolerance;
+    }
+
+    public int GetHashCode(XYZ obj)
+    {
+        // Truncating each coordinate gives nearby points the same hash in most cases, but points
+        // on either side of a whole unit can hash differently while still being within tolerance.
+        return (int)obj.X + (int)obj.Y + (int)obj.Z;
+    }
+}

@@ -1,0 +1,11 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// How a face is added: the whole face, or a specified mesh.
+    /// </summary>
+    internal enum AddFaceMode
+    {
+        WholeFace = 0,
+        SpecifyMesh = 1
+    }
+}

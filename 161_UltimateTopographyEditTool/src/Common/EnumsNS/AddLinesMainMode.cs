@@ -1,0 +1,11 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// Choice between smart points and custom settings for adding lines.
+    /// </summary>
+    internal enum AddLinesMainMode
+    {
+        SmartPoint = 0,
+        CustomSettings = 1
+    }
+}

@@ -1,0 +1,26 @@
+using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
+using UltimateTopographyEditTool.IoC;
+
+using System;
+
+namespace UltimateTopographyEditTool.Common.EnumsNS;
+
+/// <summary>
+/// Gives display names for filter window categories.
+/// </summary>
+internal static class FilterWindowCategoriesExtensions
+{
+    public static string GetName(this FilterWindowCategories category)
+    {
+        // The name comes from the multi-language manager, so it follows the current interface
+        // language.
+        IMultiLangManager lang = IoCContainer.ResolveMain<IMultiLangManager>();
+        return category switch
+        {
+            FilterWindowCategories.InternalPoints => lang.GetValue(MultiLangKey.GROUP_OF_POINTS),
+            FilterWindowCategories.BorderPoints => lang.GetValue(MultiLangKey.BORDER_POINTS),
+            FilterWindowCategories.SplitLines => lang.GetValue(MultiLangKey.SPLIT_LINES),
+            _ => throw new ArgumentOutOfRangeException(nameof(category), category, null),
+        };
+    }
+}

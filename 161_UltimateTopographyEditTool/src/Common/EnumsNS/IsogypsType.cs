@@ -1,0 +1,12 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// Contour line kinds: single, bounded or unbounded.
+    /// </summary>
+    internal enum IsogypsType
+    {
+        Single = 0,
+        Bounded = 1,
+        Unbounded = 2
+    }
+}

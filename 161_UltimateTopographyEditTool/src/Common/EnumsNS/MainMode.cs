@@ -1,0 +1,28 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// Top-level editing mode of the tool.
+    /// </summary>
+    internal enum MainMode
+    {
+        /// <summary>
+        /// Values are explicit, so a new mode should take a new number instead of renumbering.
+        /// </summary>
+        Start = 0,
+        PickPoints = 1,
+        AddPoints = 2,
+        AddFace = 3,
+        SlopePath = 4,
+        InsertMidPoints = 5,
+        SurfaceFromEdge = 6,
+        AddLines = 7,
+        EditSketch = 8,
+        MainProperties = 9,
+        EditToposolidType = 10,
+        MatchReferenceSurface = 11,
+        ChangeTopoElementType = 12,
+        SplitLine = 13,
+        Simplify = 14,
+        ResetSketch = 15
+    }
+}

@@ -1,0 +1,12 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// Which way a normal points; Zero covers the case with no vertical component.
+    /// </summary>
+    internal enum NormalOrientation
+    {
+        Up = 0,
+        Down = 1,
+        Zero = 2
+    }
+}

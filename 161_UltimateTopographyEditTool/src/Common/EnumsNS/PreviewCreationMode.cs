@@ -1,0 +1,11 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// Whether a preview is modified in place or rebuilt.
+    /// </summary>
+    internal enum PreviewCreationMode
+    {
+        Modify = 0,
+        Rebuild = 1
+    }
+}

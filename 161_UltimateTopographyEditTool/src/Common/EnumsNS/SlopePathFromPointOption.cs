@@ -1,0 +1,11 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// Whether a slope path keeps its end elevation or its slope.
+    /// </summary>
+    internal enum SlopePathFromPointOption
+    {
+        FixEndElevation = 0,
+        FixSlope = 1
+    }
+}

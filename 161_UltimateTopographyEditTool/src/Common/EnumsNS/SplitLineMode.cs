@@ -1,0 +1,11 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// Whether split lines follow the surface or use absolute elevations.
+    /// </summary>
+    internal enum SplitLineMode
+    {
+        AlongSurface = 0,
+        Absolute = 1
+    }
+}

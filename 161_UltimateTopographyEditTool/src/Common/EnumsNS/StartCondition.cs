@@ -1,0 +1,11 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// Whether work starts on a new element or modifies one.
+    /// </summary>
+    internal enum StartCondition
+    {
+        New = 0,
+        Modify = 1
+    }
+}

@@ -1,0 +1,11 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// Whether an edge or a point is picked for surface-from-edge.
+    /// </summary>
+    internal enum SurfaceFromEdgeSelectionMode
+    {
+        Edge = 0,
+        Point = 1
+    }
+}

@@ -1,0 +1,11 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// How a topo point is displayed: as a direct shape or as temporary graphics.
+    /// </summary>
+    internal enum TopoPointType
+    {
+        DirectShape = 0,
+        TemporaryGraphic = 1
+    }
+}

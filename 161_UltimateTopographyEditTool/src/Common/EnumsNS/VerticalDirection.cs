@@ -1,0 +1,12 @@
+namespace UltimateTopographyEditTool.Common.EnumsNS
+{
+    /// <summary>
+    /// Vertical direction; Undefined is the default.
+    /// </summary>
+    internal enum VerticalDirection
+    {
+        Undefined = 0,
+        Up = 1,
+        Down = 2
+    }
+}

@@ -1,0 +1,25 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Selection;
+using UltimateTopographyEditTool.IoC;
+
+namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
+/// <summary>
+/// Lets the user pick only elements that pass the toposolid mark filter; any reference on an
+/// allowed element is accepted.
+/// </summary>
+internal class MarkedToposolidSelectionFilter
+    : ISelectionFilter {
+    private readonly ElementFilter _filter;
+
+    public MarkedToposolidSelectionFilter() {
+        // The filter is fetched once, so marks set after construction are seen only if the
+        // returned filter reads them at test time.
+        _filter = IoCContainer.ResolveMain<ToposolidMarkStorageNS.IToposolidMarkStorage>().GetFilter();
+    }
+
+    public bool AllowElement(Autodesk.Revit.DB.Element elem)
+        => _filter.PassesFilter(elem);
+
+    public bool AllowReference(Reference reference, XYZ position)
+        => true;
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+using Autodesk.Revit.DB;
+
+using UltimateTopographyEditTool.Common.ExtensionsNS;
+
+namespace UltimateTopographyEditTool.Entities.CommonToolsNS.LineEqualityComparerNS
+{
+    /// <summary>
+    /// Drops repeated segments, each given as a begin and end point.
+    /// </summary>
+    internal interface ILineEqualityComparer
+    {
+        IList<(XYZ begin, XYZ end)> Distinct(IList<(XYZ begin, XYZ end)> lines);
+    }
+}

@@ -1,0 +1,22 @@
+using Autodesk.Revit.DB;
+
+namespace UltimateTopographyEditTool.Entities.CommonToolsNS.UnitsConverter
+{
+    internal interface IUnitsConverter
+    {
+        /// <summary>
+        /// Formats the value in the units of the document.
+        /// </summary>
+        string Format(double value, InternalUnitType internalUnitType);
+
+        /// <summary>
+        /// Returns false when the text cannot be parsed.
+        /// </summary>
+        bool Parse(string text, InternalUnitType internalUnitType, out double value);
+
+        /// <summary>
+        /// Sets the units used by Format and Parse.
+        /// </summary>
+        void SetUnits(Units units);
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Drawing;
+using Autodesk.Revit.DB;
+
+namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.BoundingBoxIntersectorNS
+{
+    /// <summary>
+    /// Returns elements under a screen rectangle in the view.
+    /// </summary>
+    interface IBoundingBoxIntersector
+    {
+        IList<Element> GetUnderRectangle(View view, (Point firstPoint, Point secondPont) rectanglePoints);
+    }
+}

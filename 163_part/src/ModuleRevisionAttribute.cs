@@ -1,0 +1,12 @@
+using System;
+
+[AttributeUsage(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
+internal sealed class ModuleRevisionAttribute : Attribute
+{
+    /// <summary>
+    /// Only one instance is allowed per module.
+    /// </summary>
+    public readonly int Revision;
+
+    public ModuleRevisionAttribute(int revision) => this.Revision = revision;
+}

@@ -1,0 +1,21 @@
+using Autodesk.Revit.DB;
+
+/// <summary>
+///     Autodesk.Revit.DB.DuplicateTypeNamesHandler
+/// </summary>
+internal sealed class KeepDestinationDuplicateHandler : IDuplicateTypeNamesHandler
+{
+    #region implement
+
+    /// <summary>
+    ///     implement interface of IDuplicateTypeNamesHandler
+    /// </summary>
+    public DuplicateTypeAction OnDuplicateTypeNamesFound(DuplicateTypeNamesHandlerArgs args)
+    {
+        // When type names clash during a copy, the types already in the destination are kept and
+        // the incoming ones are not used.
+        return DuplicateTypeAction.UseDestinationTypes;
+    }
+
+    #endregion
+}

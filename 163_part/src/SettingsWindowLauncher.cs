@@ -1,0 +1,43 @@
+using Autodesk.Revit.UI;
+using PlantingAreaSchedule.Entities.SettingsWindowNS.MVVM.View;
+using System.Windows;
+using System.Windows.Interop;
+
+internal sealed class SettingsWindowLauncher : ISettingsWindowLauncher
+{
+    private readonly SettingsStorageBase settingsStorage;
+
+    public SettingsWindowLauncher(SettingsStorageBase settingsStorage) => this.settingsStorage = settingsStorage;
+
+    public ScheduleOptions ShowSettings(UIApplication uiApplication)
+    {
+        // The window is bound to settings loaded from the active document, so an active document
+        // is required.
+        ScheduleOptionsViewModel settingsWindowViewModel = new ScheduleOptionsViewModel(this.settingsStorage.Load(uiApplication.ActiveUIDocument.Document));
+        SettingsWindowView settingsWindowView = new SettingsWindowView()
+        {
+            DataContext = (object) settingsWindowViewModel
+        };
+        // Owning the dialog by the host's main window keeps it above the host and modal to it.
+        this.SetOwner((Window) settingsWindowView, uiApplication);
+        this.SetLocation((Window) settingsWindowView, uiApplication);
+        // ShowDialog blocks until the window closes; the settings are built from the view model
+        // whatever way it was closed.
+        settingsWindowView.ShowDialog();
+        return settingsWindowViewModel.BuildSettings();
+    }
+
+    private void SetLocation(Window window, UIApplication uiApplication)
+    {
+        System.Drawing.Point locationPoint = NordeZa.InterfaceTools.WindowTools.WindowProvider.GetLocationPoint(uiApplication);
+        // Manual startup location is required, or WPF ignores the Left and Top values set below.
+        window.WindowStartupLocation = WindowStartupLocation.Manual;
+        window.Left = (double) locationPoint.X;
+        window.Top = (double) locationPoint.Y;
+    }
+
+    private void SetOwner(Window window, UIApplication uiApplication)
+    {
+        new WindowInteropHelper(window).Owner = uiApplication.MainWindowHandle;
+    }
+}

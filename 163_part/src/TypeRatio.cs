@@ -1,0 +1,36 @@
+internal sealed class TypeRatio
+{
+    private string _typeId;
+    private int _ratioAmount;
+    private double _ratioPercent;
+    private double _noOverlap;
+    private double _density;
+
+    public TypeRatio() { }
+
+    public string TypeId
+    {
+        get { return _typeId; }
+        set { _typeId = value; }
+    }
+    public int RatioAmount
+    {
+        get { return _ratioAmount; }
+        set { _ratioAmount = value; }
+    }
+    public double RatioPercent
+    {
+        get { return _ratioPercent; }
+        set { _ratioPercent = value; }
+    }
+    public double NoOverlap
+    {
+        get { return _noOverlap; }
+        set { _noOverlap = value; }
+    }
+    public double Density
+    {
+        get { return _density; }
+        set { _density = value; }
+    }
+}

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+/// <summary>
+///     座標許容差比較
+/// </summary>
+internal sealed class XyzToleranceComparer : IEqualityComparer<XYZ>
+{
+    private readonly double command_Tolerance;
+
+    /// <summary>
+    ///     構築関数
+    /// </summary>
+    /// <param name="tolerance"></param>
+    public XyzToleranceComparer(double tolerance)
+    {
+        command_Tolerance = tolerance;
+    }
+
+    #region implement
+
+    /// <summary>
+    ///     基準比較
+    /// </summary>
+    /// <param name="left"></param>
+    /// <param name="right"></param>
+    /// <returns></returns>
+    public bool Equals(XYZ? left, XYZ? right)
+    {
+        // Two points are equal only when they are closer than the tolerance. A null on either side
+        // is never equal, even null compared with null.
+        return left != null && right != null && left.DistanceTo(right) < command_Tolerance;
+    }
+
+    /// <summary>
+    ///     ハッシュ値計算
+    /// </summary>
+    /// <param name="obj"></param>
+    /// <returns></returns>
+    public int GetHashCode(XYZ obj)
+    {
+        // Each coordinate is truncated toward zero and the three are summed. For example, (1.9,
+        // 2.2, -0.5) gives 1 + 2 + 0 = 3.
+        return ( int ) obj.X + ( int ) obj.Y + ( int ) obj.Z;
+    }
+
+    #endregion
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+#if REVIT2021
+using Autodesk.Revit.DB;
+#else
+using Autodesk.Revit.DB;
+#endif
+
+namespace AI.RevitFloorIsogypsumGenerator.Entities
+{
+    public interface ICurveLoopsFactory
+    {
+        IEnumerable<CurveLoop> CreateLoops(IEnumerable<Curve> curves);
+    }
+}

@@ -1,0 +1,30 @@
+using AI.RevitFloorIsogypsumGenerator.IoC;
+using Autodesk.Revit.UI;
+
+namespace AI.RevitFloorIsogypsumGenerator
+{
+    public class RevitApplication : IExternalApplication
+    {
+        public RevitApplication()
+        {
+        }
+
+        public Result OnStartup(UIControlledApplication application)
+        {
+            AppPaths.ResolveLanguageFilePath();
+            // The language file path is resolved before the facade starts, so texts loaded during
+            // startup see it. This is also the first access that builds the container.
+            IoCContainer.ApplicationFacade.Start(application);
+
+            return Result.Succeeded;
+        }
+
+        /// <summary>
+        /// Returns success without any cleanup of its own.
+        /// </summary>
+        public Result OnShutdown(UIControlledApplication application)
+        {
+            return Result.Succeeded;
+        }
+    }
+}

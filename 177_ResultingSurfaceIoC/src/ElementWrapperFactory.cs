@@ -1,0 +1,24 @@
+#region Namespaces
+
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+
+#endregion
+
+/// <summary>
+///     Фабрика обёрток элементов Ревит
+/// </summary>
+internal sealed class ElementWrapperFactory : ElementFactoryBase
+{
+    /// <summary>
+    /// Topography surfaces get a dedicated wrapper; every other element, including a null lookup
+    /// result, gets the generic one.
+    /// </summary>
+    public ElementWrapper Create(Document doc, ElementId id)
+    {
+        Element element = doc.GetElement(id);
+        if (element is TopographySurface surface)
+            return new SurfaceWrapper(surface);
+        return new GenericWrapper(element);
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+internal static class EnumExtensions
+{
+    /// <summary>
+    /// Any value other than the two listed returns an empty string.
+    /// </summary>
+    public static string ToStringText(this SelectionMode processType)
+    {
+        switch (processType)
+        {
+            case SelectionMode.IgnoreExisting:
+                return "IgnoreExisting";
+            case SelectionMode.ConsiderExisting:
+                return "ConsiderExisting";
+            default:
+                return String.Empty;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using ResultingSurfaceIoC.Entities.LineNS;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+
+/// <summary>
+/// Builds lines between two EnvPoint values as EnvLine.
+/// </summary>
+internal sealed class EnvLineFactory : ILineFactory
+{
+    public EnvLineFactory()
+    {
+    }
+
+    public IRevitLine CreateLine(EnvPoint start, EnvPoint end)
+    {
+        return new EnvLine(start, end);
+    }
+}

@@ -1,0 +1,27 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+internal sealed class FallbackTestCase : INamed
+{
+    private readonly UIApplication application_;
+    private readonly int index_;
+    private Document document_;
+
+    public FallbackTestCase(UIApplication application, int index)
+    {
+        this.application_ = application;
+        this.index_ = index;
+    }
+
+    public string Name => ResourceStrings.GetString(81277262) + index_.ToString();
+
+    private void InitDocument()
+    {
+        // This throws if no document is active, since there is no fallback here.
+        document_ = application_.ActiveUIDocument.Document;
+    }
+
+    public void ReleaseResources()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Chooses an ISurfaceBuilder based on the current SurfaceSelection.
+/// </summary>
+internal interface IBuilderFactory
+{
+    ISurfaceBuilder CreateBuilder(SurfaceSelection selection);
+}

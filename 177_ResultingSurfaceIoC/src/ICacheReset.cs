@@ -1,0 +1,7 @@
+internal interface ICacheReset
+{
+    /// <summary>
+    /// Clears the cached state.
+    /// </summary>
+    void ClearCache();
+}

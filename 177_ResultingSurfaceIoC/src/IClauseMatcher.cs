@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+
+/// <summary>
+/// Tests whether a triangle satisfies a clause against a set of triangles.
+/// </summary>
+internal interface IClauseMatcher
+{
+    bool Matches(ITriangle triangle, IList<SurfaceTriangle2> triangles);
+}

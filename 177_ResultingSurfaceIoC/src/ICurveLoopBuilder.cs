@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+using Autodesk.Revit.DB;
+
+using ResultingSurfaceIoC.Entities.LineNS;
+
+internal interface ICurveLoopBuilder
+{
+    /// <summary>
+    /// lineGroups has three levels of nesting; the result is a single flat list of lines.
+    /// </summary>
+    IList<EnvLine> BuildCurveLoops(Document document, IList<IList<IList<EnvLine>>> lineGroups, bool flag);
+
+    /// <summary>
+    /// Builds one Revit CurveLoop from an ordered list of lines.
+    /// </summary>
+    CurveLoop ToCurveLoop(IList<EnvLine> lines);
+}

@@ -1,0 +1,11 @@
+using Autodesk.Revit.UI;
+
+/// <summary>
+/// Handles a UI document or runs without one.
+/// </summary>
+internal interface IDocumentHandler
+{
+    void Handle(UIDocument document);
+
+    void Handle();
+}

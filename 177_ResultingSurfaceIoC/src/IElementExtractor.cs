@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using ResultingSurfaceIoC.Entities.LineNS;
+
+/// <summary>
+/// Creates document elements from nested line groups in the given view.
+/// </summary>
+internal interface IElementExtractor
+{
+    IList<Element> CreateElements(Document document, View view, IList<IList<IList<EnvLine>>> lines);
+}

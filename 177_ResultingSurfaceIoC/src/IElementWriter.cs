@@ -1,0 +1,7 @@
+/// <summary>
+/// Writes a joint for the selection through the given session.
+/// </summary>
+internal interface IElementWriter
+{
+    void Write(CornerJoint joint, SurfaceSelection selection, IElementSession session);
+}

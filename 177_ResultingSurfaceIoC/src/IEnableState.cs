@@ -1,0 +1,4 @@
+internal interface IEnableState
+{
+    bool IsEnabled();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Exposes a display name.
+/// </summary>
+internal interface INamed
+{
+    string Name { get; }
+}

@@ -1,0 +1,11 @@
+using Autodesk.Revit.DB;
+
+using System.Collections.Generic;
+
+internal interface INeighborFinder
+{
+    /// <summary>
+    /// startIndex and count select a range of neighbours to search.
+    /// </summary>
+    IList<HostedTriangleSet> FindNeighbors(Element element, DocumentContext context, int startIndex, int count);
+}

@@ -1,0 +1,7 @@
+internal interface IReleasable
+{
+    /// <summary>
+    /// Releases held state.
+    /// </summary>
+    void Release();
+}

@@ -1,0 +1,14 @@
+internal interface IResultApplier
+{
+    /// <summary>
+    /// The overloads are chosen by argument type. A bare int goes to the int overload, not the enum
+    /// ones.
+    /// </summary>
+    void Apply(LineSource source);
+
+    void Apply(HighlightMode mode);
+
+    void Apply(ScanOptions options);
+
+    void Apply(int value);
+}

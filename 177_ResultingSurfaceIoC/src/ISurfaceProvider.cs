@@ -1,0 +1,11 @@
+/// <summary>
+/// Surface source that can report readiness, expose its state and be reset.
+/// </summary>
+internal interface ISurfaceProvider
+{
+    bool IsReady();
+
+    object GetState();
+
+    void Reset();
+}

@@ -1,0 +1,17 @@
+using Autodesk.Revit.DB;
+
+using ResultingSurfaceIoC.Entities.LineNS;
+
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+
+using System.Collections.Generic;
+
+internal interface ITriangleBuilder
+{
+    /// <summary>
+    /// The entry pairs a triangle with points grouped by line.
+    /// </summary>
+    IList<ITriangle> BuildTriangles(Document document, KeyValuePair<ITriangle, Dictionary<IRevitLine, List<EnvPoint>>> entry);
+}

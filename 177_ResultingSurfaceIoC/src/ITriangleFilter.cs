@@ -1,0 +1,18 @@
+using Autodesk.Revit.DB;
+
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+
+using System.Collections.Generic;
+
+internal interface ITriangleFilter
+{
+    /// <summary>
+    /// Filters triangles using a specific element id.
+    /// </summary>
+    IList<ITriangle> Filter(Document document, IList<ITriangle> triangles, ElementId elementId);
+
+    /// <summary>
+    /// Same input as above, but the flag replaces the element id.
+    /// </summary>
+    IList<ITriangle> Filter(Document document, IList<ITriangle> triangles, bool flag);
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using ResultingSurfaceIoC.Entities.LineNS;
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+
+/// <summary>
+/// Clips triangles against the given lines.
+/// </summary>
+internal interface ITriangleLineClipper
+{
+    IList<ITriangle> Clip(Document document, IList<ITriangle> triangles, IList<EnvLine> lines);
+}

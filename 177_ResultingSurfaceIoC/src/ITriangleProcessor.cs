@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+
+using Autodesk.Revit.DB;
+
+using Autodesk.Revit.UI;
+
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+
+internal interface ITriangleProcessor
+{
+    void Run(UIApplication uiApplication);
+
+    /// <summary>
+    /// Processes triangles in the context of one element id.
+    /// </summary>
+    IList<ITriangle> ProcessTriangles(IList<ITriangle> triangles, ElementId elementId);
+
+    void Reset();
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using ResultingSurfaceIoC.Entities.LineNS;
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+
+/// <summary>
+/// Refines triangles or lines. It is disposable, so its owner must dispose it.
+/// </summary>
+internal interface ITriangleRefiner : IDisposable
+{
+    IList<ITriangle> Refine(IList<ITriangle> triangles, double value, bool flag);
+
+    IList<IRevitLine> Refine(IList<IRevitLine> lines);
+}

@@ -1,0 +1,4 @@
+internal interface IVersionLabel
+{
+    string GetLabel();
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed class ItemDeque
+{
+    private LinkedList<EdgeNode> items = new();
+
+    public ItemDeque(EdgeNode node) => items.AddFirst(node);
+
+    /// <summary>
+    /// The constructor always adds one node and nothing removes any, so First and Last are never
+    /// null here.
+    /// </summary>
+    public EdgeNode GetLast() => items.Last.Value;
+
+    public EdgeNode GetFirst() => items.First.Value;
+
+    public int CountItems() => items.Count;
+
+    public void AddLast(EdgeNode node) => items.AddLast(node);
+
+    public void AddFirst(EdgeNode node) => items.AddFirst(node);
+
+    /// <summary>
+    /// Returns a copy in order from first to last, so later changes to the deque do not affect it.
+    /// </summary>
+    public IList<EdgeNode> ToList() => items.ToList();
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Static holder with no members.
+/// </summary>
+internal static class IteratorHolder
+{
+}

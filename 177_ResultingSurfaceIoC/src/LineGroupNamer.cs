@@ -1,0 +1,25 @@
+using Autodesk.Revit.DB;
+using ResultingSurfaceIoC.Entities.LineNS;
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+using ResultingSurfaceIoC.Utils;
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed class LineGroupNamer : IVisibilityController
+{
+    public LineGroupNamer()
+    {
+
+    }
+    public void SetFamilliesToWalls(Document doc, IList<PlanarFace> faces, bool infiniteProtectionFamily = false)
+    {
+        foreach (var face in faces)
+        {
+            var lines = face.GetLines().Cast<IRevitLine>().ToList();
+            // Only the first created element per face is named, with the face's material id as
+            // text. First throws if nothing is created.
+            var walls = new GeometryHelpers().CreateLineElements(doc, lines, false).First();
+            walls.Name = face.GetMaterialId().ToString();
+        }
+    }
+}

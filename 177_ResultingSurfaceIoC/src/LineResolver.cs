@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+internal sealed partial class LineResolver : INeighborFinder
+{
+    /// <summary>
+    /// Hands off to the finder chosen for this element, passing index and count unchanged.
+    /// </summary>
+    public IList<HostedTriangleSet> FindNeighbors(Element element, DocumentContext context, int index, int count)
+    {
+        return GetFinder(element).FindNeighbors(element, context, index, count);
+    }
+}

@@ -1,0 +1,33 @@
+using Autodesk.Revit.DB;
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+using ResultingSurfaceIoC.Utils;
+using RevitTopographyHandling.Utils;
+
+internal sealed class NamedElementRef
+{
+    private readonly string name;
+    private readonly ElementId topoElementId;
+
+    /// <summary>
+    /// Name and id are captured at construction, so a later rename of the element is not reflected.
+    /// </summary>
+    public NamedElementRef(Element topo)
+    {
+        name = topo.Name;
+        topoElementId = topo.Id;
+    }
+
+    public NamedElementRef(string surfaceName,ElementId topoId)
+    {
+        name = surfaceName;
+        topoElementId = topoId;
+    }
+
+    public string Name => name;
+
+    public ElementId GetElementId()
+    {
+        return topoElementId;
+    }
+
+}

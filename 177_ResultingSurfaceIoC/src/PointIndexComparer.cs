@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+
+internal sealed class PointIndexComparer : IComparer<int>
+{
+    /// <summary>
+    /// Plain ascending order of indices; equal indices compare as 0.
+    /// </summary>
+    public int Compare(int x, int y)
+    {
+        return x == y ? 0 : x > y ? 1 : -1;
+    }
+}

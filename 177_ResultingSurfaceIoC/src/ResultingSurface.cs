@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.Linq;
+using ResultingSurfaceIoC.Entities.LineNS;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+
+internal sealed partial class ResultingSurface
+{
+    private readonly IList<IRevitLine> _lines;
+    private readonly WindingOrder _windingOrder;
+    private readonly RTree.Rectangle _boundingBox;
+    private RTree.RTree<IRevitLine> _tree;
+
+    public ResultingSurface(IList<IRevitLine> lines)
+    {
+        _lines = PrepareLines(lines);
+        _windingOrder = ComputeWindingOrder();
+        _boundingBox = ComputeBoundingBox();
+    }
+
+    public IList<IRevitLine> GetLines()
+    {
+        return _lines;
+    }
+
+    public WindingOrder GetWindingOrder()
+    {
+        return _windingOrder;
+    }
+
+    public RTree.Rectangle GetBoundingBox()
+    {
+        return _boundingBox;
+    }
+
+    /// <summary>
+    /// This is the shoelace-style sum over consecutive start points, with the last point wrapping
+    /// to the first. With the value y increasing downward-free axes, a positive sum means
+    /// clockwise. For the square (0,0),(0,1),(1,1),(1,0) the sum is 2, so it is Clockwise.
+    /// </summary>
+    private WindingOrder ComputeWindingOrder()
+    {
+        var points = GetLines().Select(line => line.StartPoint).ToList();
+        var sum = 0d;
+        for (var ii = 0; ii < points.Count; ii++)
+        {
+            var nextIndex = ii == points.Count - 1 ? 0 : ii + 1;
+            var current = points[ii];
+            var next = points[nextIndex];
+            sum += (next.X - current.X) * (next.Y + current.Y);
+        }
+
+        // A zero sum, for example fewer than three distinct points, falls to CounterClockwise.
+        return sum > 0d ? WindingOrder.Clockwise : WindingOrder.CounterClockwise;
+    }
+
+    /// <summary>
+    /// The point test runs against the R-tree of the lines, which GetTree supplies.
+    /// </summary>
+    public bool ContainsPoint(EnvPoint point)
+    {
+        var tree = GetTree();
+        return new GeometryHelpers().IsPointInsideLines(point, tree, 10);
+    }
+}

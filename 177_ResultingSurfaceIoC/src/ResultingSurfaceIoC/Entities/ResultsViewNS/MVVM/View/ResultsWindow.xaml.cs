@@ -1,0 +1,20 @@
+using System.Windows;
+using ResultingSurfaceIoC.Services.CommonMath;
+using ResultingSurfaceIoC.Services.UI;
+
+namespace ResultingSurfaceIoC.Entities.ResultsViewNS.MVVM.View
+{
+    /// <summary>
+    /// Логика взаимодействия для ResultsWindow.xaml
+    /// </summary>
+    public partial class ResultsWindow : Window
+    {
+        /// <summary>
+        /// This constructor only loads the XAML layout.
+        /// </summary>
+        public ResultsWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+
+namespace ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.ViewModel
+{
+    public class EnumBooleanConverter : IValueConverter
+    {
+        #region Methods
+
+        /// <summary>
+        /// Checks a radio-style binding: returns true only when the bound enum value equals the
+        /// enum member named by the parameter string.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            string parameterString = parameter as string;
+            if (parameterString == null)
+                return DependencyProperty.UnsetValue;
+
+            // An undefined enum value yields UnsetValue before Enum.Parse runs, so the binding
+            // falls back instead of comparing.
+            if (Enum.IsDefined(value.GetType(), value) == false)
+                return DependencyProperty.UnsetValue;
+
+            // Throws if the parameter names no member of the enum type.
+            object parameterValue = Enum.Parse(value.GetType(), parameterString);
+
+            return parameterValue.Equals(value);
+        }
+
+        /// <summary>
+        /// Ignores the incoming bool and always returns the member named by the parameter, so a
+        /// false from an unchecked button still writes that member back.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            string parameterString = parameter as string;
+            if (parameterString == null)
+                return DependencyProperty.UnsetValue;
+
+            return Enum.Parse(targetType, parameterString);
+        }
+
+        #endregion
+    }
+}

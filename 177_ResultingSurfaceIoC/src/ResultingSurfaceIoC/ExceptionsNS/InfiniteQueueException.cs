@@ -1,0 +1,12 @@
+namespace ResultingSurfaceIoC.ExceptionsNS
+{
+    /// <summary>
+    /// Signals a queue that would not drain.
+    /// </summary>
+    public class InfiniteQueueException : ResultingException
+    {
+        public InfiniteQueueException()
+        {
+        }
+    }
+}

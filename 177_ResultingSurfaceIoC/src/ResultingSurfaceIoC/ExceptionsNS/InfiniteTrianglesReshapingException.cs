@@ -1,0 +1,12 @@
+namespace ResultingSurfaceIoC.ExceptionsNS
+{
+    /// <summary>
+    /// Signals reshaping of triangles that would not terminate.
+    /// </summary>
+    public class InfiniteTrianglesReshapingException : ResultingException
+    {
+        public InfiniteTrianglesReshapingException()
+        {
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+internal sealed class SelectionCommand : IRevitExternalCommand
+{
+    private readonly IElementSelectionFilter _selectionFilter;
+    private readonly IResultApplier _resultApplier;
+    private readonly IElementDisplay _elementDisplay;
+    private readonly HighlightSettings _highlightSettings;
+    private Autodesk.Revit.UI.Selection.Selection _selection;
+    private Document _document;
+
+    public SelectionCommand(IElementSelectionFilter selectionFilter, IResultApplier resultApplier, IElementDisplay elementDisplay, HighlightSettings highlightSettings)
+    {
+        _selectionFilter = selectionFilter;
+        _resultApplier = resultApplier;
+        _elementDisplay = elementDisplay;
+        _highlightSettings = highlightSettings;
+    }
+
+    /// <summary>
+    /// Only captures the active selection and document; it selects nothing by itself.
+    /// </summary>
+    public void Execute(UIApplication application)
+    {
+        _selection = application.ActiveUIDocument.Selection;
+        _document = application.ActiveUIDocument.Document;
+    }
+
+    /// <summary>
+    /// Showing an element and updating the highlight settings change the model, so they run inside
+    /// one transaction.
+    /// </summary>
+    private void ShowElement(ElementId elementId)
+    {
+        using (var transaction = new Transaction(_document))
+        {
+            transaction.Start(ResourceStrings.Get(81269337));
+            _elementDisplay.ShowElement(elementId);
+            // The count is taken after ShowElement, so it includes the element just shown.
+            _highlightSettings.Update(_elementDisplay.GetShownElements().Count);
+            _highlightSettings.Update(elementId);
+            transaction.Commit();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Undefined is 0, so a default value means no side has been chosen.
+/// </summary>
+internal enum Side
+{
+    Undefined = 0,
+    Left = 1,
+    Right = 2,
+}

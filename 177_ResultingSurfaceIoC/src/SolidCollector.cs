@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+/// <summary>
+/// Collects the solids of an element's geometry, including those inside geometry instances.
+/// </summary>
+internal sealed class SolidCollector : ISolidProvider
+{
+    public IList<Solid> __n9b806bc749b0d7c319cefe8a(Element element)
+    {
+        var geometry = element.get_Geometry(new Options());
+        return __n9b806bc749b0d7c319cefe8a(geometry);
+    }
+
+    /// <summary>
+    /// Flattens the geometry recursively. Nested geometry elements and instances are expanded, and
+    /// anything that is not a solid is dropped.
+    /// </summary>
+    public IList<Solid> __n9b806bc749b0d7c319cefe8a(GeometryElement geometry)
+    {
+        return geometry.SelectMany<GeometryObject, Solid>(CollectFromObject).ToList();
+    }
+
+    private IList<Solid> CollectFromObject(GeometryObject geometryObject)
+    {
+        switch (geometryObject)
+        {
+            case GeometryElement geometryElement:
+                return __n9b806bc749b0d7c319cefe8a(geometryElement);
+            case GeometryInstance geometryInstance:
+                // The instance geometry is already transformed into model coordinates, so the
+                // solids need no further transform.
+                return __n9b806bc749b0d7c319cefe8a(geometryInstance.GetInstanceGeometry());
+            case Solid solid:
+                return new List<Solid> { solid };
+            default:
+                return new List<Solid>();
+        }
+    }
+}

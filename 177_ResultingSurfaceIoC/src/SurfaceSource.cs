@@ -1,0 +1,8 @@
+/// <summary>
+/// Selection is 0, which makes it the default value.
+/// </summary>
+internal enum SurfaceSource
+{
+    Selection = 0,
+    ExistingSurface = 1,
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+#pragma warning disable 1591
+
+/// <summary>
+/// Equality within a tolerance is not transitive, so grouping results depend on input order.
+/// </summary>
+internal sealed class ToleranceComparer : IEqualityComparer<double>
+{
+  private readonly double myTolerance;
+
+  public ToleranceComparer(double fTolerance)
+  {
+    myTolerance = fTolerance;
+  }
+
+  public bool Equals(double fFirst, double fSecond)
+  {
+    return Math.Abs(fFirst - fSecond) < myTolerance;
+  }
+
+  public int GetHashCode(double fValue)
+  {
+    // The hash is the value rounded to an integer. Two values within tolerance that straddle a
+    // rounding boundary, such as 0.4999 and 0.5001, get different hashes and are never compared
+    // with Equals.
+    return Convert.ToInt32(fValue);
+  }
+}

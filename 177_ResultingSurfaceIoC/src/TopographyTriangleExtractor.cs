@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+
+internal sealed class TopographyTriangleExtractor : ITopographyConverter
+{
+    public IList<ITriangle> ConvertTopography(TopographySurface topography)
+    {
+        var mesh = GetTopographyMesh(topography);
+        return Enumerable.Range(0, mesh.NumTriangles).Select(mesh.get_Triangle).Select(triangle => new SurfaceTriangle(triangle)).Cast<ITriangle>()
+            .ToList();
+    }
+
+    private Mesh GetTopographyMesh(TopographySurface topography)
+    {
+        // Returns null when the geometry holds no Mesh, so ConvertTopography would then throw.
+        return topography.get_Geometry(new Options()).FirstOrDefault(geoObject => geoObject is Mesh) as Mesh;
+    }
+}

@@ -1,0 +1,45 @@
+using Autodesk.Revit.DB;
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+using ResultingSurfaceIoC.Services.Common;
+
+internal sealed class TriangleComparer : ITriangleAdjacency
+{
+    public bool AreAdjacent(ITriangle x, ITriangle y)
+    {
+        // Two bottoms of the same excavation surface are never treated as adjacent.
+        if (IsResultingBottom(x) && IsResultingBottom(y))
+        {
+            return false;
+        }
+        if (IsExistingBottom(x) && IsExistingBottom(y))
+        {
+            return false;
+        }
+        // Triangles that share a valid cap host are not adjacent; an invalid id on either one
+        // never counts as a match.
+        if (HasSameCapHost(x, y))
+        {
+            return false;
+        }
+        return true;
+    }
+
+    private bool IsResultingBottom(ITriangle x)
+    {
+        return x.ExcavationType == ExcavationType.Resulting && x.Type == TriType.Bottom;
+    }
+
+    private bool IsExistingBottom(ITriangle x)
+    {
+        return x.ExcavationType == ExcavationType.Existing && x.Type == TriType.Bottom;
+    }
+
+    private bool HasSameCapHost(ITriangle x, ITriangle y)
+    {
+        if (x.CapHostId == ElementId.InvalidElementId || y.CapHostId == ElementId.InvalidElementId)
+        {
+            return false;
+        }
+        return x.CapHostId == y.CapHostId;
+    }
+}

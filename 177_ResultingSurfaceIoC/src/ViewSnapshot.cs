@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+internal sealed partial class ViewSnapshot : IDocumentHandler
+{
+    /// <summary>
+    /// Fields only; the empty constructor sets none of them, so each stays null until assigned
+    /// elsewhere.
+    /// </summary>
+    private UIView uiView;
+    private IList<XYZ> viewCorners;
+    private ViewOrientation3D orientation;
+    private ViewState state;
+    private View view;
+
+    public ViewSnapshot()
+    {
+    }
+}

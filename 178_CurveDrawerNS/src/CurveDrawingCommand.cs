@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using CurveDrawerNS.Entities.CurveElementManagerNS;
+
+internal sealed partial class CurveDrawingCommand : IReferenceConsumer
+{
+    private readonly ICurveTypeSelector _curveTypeSelector;
+    private readonly IElementReferenceManager _referenceObjectSelector;
+    private Document _document;
+    private UIApplication _uiApplication;
+    private readonly IPluginHost _windowVisibilityAssistant;
+    private readonly IToolConfigurator _toolConfigurator;
+    private readonly IDirectShapeManager _directShapeManager;
+    private readonly ILocalizedStrings _focusedElementManager;
+    private readonly ChangeNotifier _curveElementsManager;
+    
+    public void Consume(IList<Reference> selectedReferences)
+    {
+        var createdElements = selectedReferences.Select(_document.GetElement).ToList();
+        // An empty selection falls through to an interactive pick over the document rather than
+        // converting nothing.
+        var selectedAnyElement = selectedReferences.Any();
+        if (selectedAnyElement)
+        {
+            ConvertElementsViaContextMenu(createdElements);
+        }
+        else
+        {
+            ConvertDocumentViaContextMenu();
+        }
+    }
+
+    private void ConvertDocumentViaContextMenu()
+    {
+        _windowVisibilityAssistant.SetVisible();
+        // Blocks part of the host UI while picking is allowed; the finally block below always
+        // re-enables it, even after an exception.
+        InputSession disableRevitUiBlockingOption = new InputSession(new List<ArrowKey>() { ArrowKey.SelectionAllowed }, _uiApplication.MainWindowHandle.ToInt64());
+        disableRevitUiBlockingOption.InitializeActionForRevit(AllowBlockSelectionInRevit);
+        disableRevitUiBlockingOption.WaitForEndBlockingInRevit();
+        disableRevitUiBlockingOption.InitializeActionForRevit();
+        _focusedElementManager.Reset();
+        try
+        {
+            _curveTypeSelector.Apply(PickStatus.None);
+            IList<Element> convertedElements = GetConvertedElementsFromSelectedObjects();
+            ConvertElementsViaContextMenu(convertedElements);
+        }
+        finally
+        {
+            _focusedElementManager.Clear();
+            disableRevitUiBlockingOption.FinishWindowRunWithEnableRevitUi();
+        }
+    }
+
+    private IList<Element> GetConvertedElementsFromSelectedObjects()
+    {
+        List<Element> convertedElements = _referenceObjectSelector
+            .Configure(new List<Reference>(), false)
+            .Select(_document.GetElement)
+            .ToList();
+        PickStatus pickStatus = _curveTypeSelector.Apply();
+        // A pick status of None discards everything gathered by the selector.
+        IList<Element> createdElements = pickStatus.Equals(PickStatus.None) ? new List<Element>() : convertedElements;
+        return createdElements;
+    }
+
+    private void ConvertElementsViaContextMenu(IList<Element> convertedElements)
+    {
+        // Nothing selected means no transaction and no tool reconfiguration.
+        if (!convertedElements.Any()) return;
+        Transaction transaction = new Transaction(_document);
+        try
+        {
+            transaction.Start("CreateCurvesViaContextMenu");
+            // Curves are created and registered inside one transaction; an exception skips Commit,
+            // and disposing an uncommitted transaction rolls it back.
+            List<EnvCurveElement> createdElements = convertedElements.Select(x => new Reference(x)).Select(CreateCurvesForReference).ToList();
+            _curveElementsManager.AddOrUpdateCurves(createdElements);
+            _directShapeManager.UpdateShape(convertedElements.Select(x => x.Id).ToList());
+            transaction.Commit();
+        }
+        finally
+        {
+            transaction.Dispose();
+        }
+
+        // Runs only after a successful commit.
+        _toolConfigurator.Configure();
+    }
+
+    private EnvCurveElement CreateCurvesForReference(Reference reference)
+    {
+        var createdElement = _directShapeManager.UpdateShape(reference);
+        return createdElement;
+    }
+}

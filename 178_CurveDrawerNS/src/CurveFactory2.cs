@@ -1,0 +1,32 @@
+using Autodesk.Revit.DB;
+using CurveDrawerNS.Misc;
+using System.Collections.Generic;
+
+sealed partial class CurveFactory2
+{
+    private readonly IList<XYZ> points;
+    private readonly EnvCurveType curveType;
+
+    public CurveFactory2(IList<XYZ> x, EnvCurveType y)
+    {
+        points = x;
+        curveType = y;
+    }
+
+    /// <summary>
+    /// Builds a curve of the chosen type from the stored points. Any other type value returns null.
+    /// </summary>
+    public Curve CreateCurve()
+    {
+        switch (curveType)
+        {
+            case EnvCurveType.Hermite:
+                return CreateHermite();
+
+            case EnvCurveType.Nurb:
+                return CreateNurbs();
+        }
+
+        return null;
+    }
+}

@@ -1,0 +1,20 @@
+using CurveDrawerNS.Entities.Data;
+using RevitWpfControlCollection.Pallete_ControlsSample;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed class CurveListSummary
+{
+    public List<CurveChain> items = new List<CurveChain> { };
+
+    public string summary = string.Empty;
+    
+    public CurveListSummary(IList<CurveChain> chains)
+    {
+        // Copies the list so later changes to the caller's list do not alter items.
+        items = chains.Select(x => x).ToList();
+        // Chains are joined with the translated separator text, in input order.
+        summary = String.Join("".deTr(), items.Select(x => x.ToString()));
+    }
+}

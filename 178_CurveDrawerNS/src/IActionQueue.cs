@@ -1,0 +1,14 @@
+using System;
+
+/// <summary>
+/// Queues actions to run later, outside the current call.
+/// </summary>
+internal interface IActionQueue
+{
+    void Enqueue(Action action);
+    /// <summary>
+    /// Schedule lets the host choose when the action runs.
+    /// </summary>
+    void Schedule(Action action);
+    void Enqueue();
+}

@@ -1,0 +1,17 @@
+using System;
+
+/// <summary>
+/// Runs work asynchronously, with an optional completion callback.
+/// </summary>
+internal interface IAsyncRunner
+{
+    void Run();
+    void RunWithCallback();
+    void Run(Action action);
+    void RunWithCallback(Action callback);
+    /// <summary>
+    /// Stop ends the current run; its callbacks may not be called.
+    /// </summary>
+    void Stop();
+    void Run(bool value);
+}

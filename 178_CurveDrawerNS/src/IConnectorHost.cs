@@ -1,0 +1,32 @@
+using Autodesk.Revit.UI;
+using RevitWPFConnector.Model.Common;
+using System.Windows;
+
+/// <summary>
+/// Attaches WPF content to Revit views.
+/// </summary>
+internal interface IConnectorHost
+{
+    /// <summary>
+    /// Attaching to a document should be paired with Detach on the same document.
+    /// </summary>
+    void Attach(UIDocument uiDocument);
+    void Detach(UIDocument uiDocument);
+    void Attach();
+    /// <summary>
+    /// Adds a connector shape; Detach with the same shape removes it.
+    /// </summary>
+    void Attach(RevitWPFConnectorShape shape);
+    void Detach(RevitWPFConnectorShape shape);
+    void Detach();
+    void Attach(bool value);
+    /// <summary>
+    /// Adds a WPF element to the overlay.
+    /// </summary>
+    void Attach(UIElement element);
+    void Detach(UIElement element);
+    /// <summary>
+    /// Updates everything that is attached.
+    /// </summary>
+    void Refresh();
+}

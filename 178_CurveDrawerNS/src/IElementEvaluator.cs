@@ -1,0 +1,13 @@
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+
+/// <summary>
+/// Evaluates elements and returns a summary result.
+/// </summary>
+internal interface IElementEvaluator
+{
+    /// <summary>
+    /// The result describes the whole list, not each element separately.
+    /// </summary>
+    ElementResult Evaluate(Document document, IList<Element> elements);
+}

@@ -1,0 +1,14 @@
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+
+/// <summary>
+/// Deletes elements from a document.
+/// </summary>
+internal interface IElementRemover
+{
+    void RemoveElements();
+    /// <summary>
+    /// Deletes the listed ids; this must run inside an open transaction.
+    /// </summary>
+    void RemoveElements(Document document, IList<ElementId> elementIds);
+}

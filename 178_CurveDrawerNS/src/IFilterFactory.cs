@@ -1,0 +1,13 @@
+using Autodesk.Revit.UI;
+using CurveDrawerNS.Misc;
+
+/// <summary>
+/// Creates an endpoint filter for a curve type.
+/// </summary>
+internal interface IFilterFactory
+{
+    /// <summary>
+    /// The filter depends on both the application state and the curve type.
+    /// </summary>
+    IElementSelectionFilter CreateFilter(UIApplication uiApplication, EnvCurveType curveType);
+}

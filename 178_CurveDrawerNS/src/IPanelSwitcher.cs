@@ -1,0 +1,13 @@
+using Autodesk.Revit.UI;
+using System.Windows.Controls;
+
+/// <summary>
+/// Replaces one panel with another in the host window.
+/// </summary>
+internal interface IPanelSwitcher
+{
+    /// <summary>
+    /// The current panel is removed and then the next panel is shown.
+    /// </summary>
+    void SwitchPanel(UIApplication uiApplication, UserControl currentPanel, UserControl nextPanel);
+}

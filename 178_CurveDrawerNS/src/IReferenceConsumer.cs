@@ -1,0 +1,13 @@
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+
+/// <summary>
+/// Receives a list of references once picking is finished.
+/// </summary>
+internal interface IReferenceConsumer
+{
+    /// <summary>
+    /// The list may be empty when the user picked nothing.
+    /// </summary>
+    void Consume(IList<Reference> references);
+}

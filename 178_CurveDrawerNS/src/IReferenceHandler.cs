@@ -1,0 +1,14 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using System.Collections.Generic;
+
+/// <summary>
+/// Handles picked references when the user presses an arrow key.
+/// </summary>
+internal interface IReferenceHandler
+{
+    /// <summary>
+    /// The arrow key picks the direction or step applied to the references.
+    /// </summary>
+    void HandleReferences(UIApplication uiApplication, IList<Reference> references, ArrowKey arrowKey);
+}

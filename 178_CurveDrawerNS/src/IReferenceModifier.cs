@@ -1,0 +1,16 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using CurveDrawerNS.Misc;
+using System.Collections.Generic;
+
+/// <summary>
+/// Applies a modify operation, such as move or copy, to references.
+/// </summary>
+internal interface IReferenceModifier
+{
+    void ModifyReferences(UIApplication uiApplication);
+    /// <summary>
+    /// The modify type passed in decides which operation runs.
+    /// </summary>
+    void ModifyReferences(IList<Reference> references, ModifyType modifyType);
+}

@@ -1,0 +1,14 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using System.Collections.Generic;
+
+/// <summary>
+/// Builds solids around a curve.
+/// </summary>
+internal interface ISolidGenerator
+{
+    /// <summary>
+    /// Size sets the thickness of the solids.
+    /// </summary>
+    IList<Solid> GenerateSolids(UIApplication uiApplication, Curve curve, double size);
+}

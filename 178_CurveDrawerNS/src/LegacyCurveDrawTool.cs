@@ -1,0 +1,6 @@
+/// <summary>
+/// A class with no members that only implements IEnableState.
+/// </summary>
+internal sealed class LegacyCurveDrawTool : IEnableState
+{
+}

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using CurveDrawerNS.Entities.CurveElementManagerNS;
+
+internal sealed class RevitCurveBuilder : IReferenceConsumer
+{
+    private readonly Document document;
+    private readonly IDirectShapeManager shapeManager;
+    private readonly ChangeNotifier changeNotifier;
+    private readonly ICurveSource curveSource;
+    private readonly IToolConfigurator toolConfigurator;
+
+    public void Consume(IList<Reference> references)
+    {
+        // An empty list returns before any transaction, notification or reconfiguration.
+        if (!references.Any())
+        {
+            return;
+        }
+
+        // ToCurveElement already calls UpdateShape per reference here, before the transaction
+        // below is opened.
+        List<EnvCurveElement> curveElements = references.Select(ToCurveElement).ToList();
+        List<Curve> curves = curveElements.Select(element => element.Curve).ToList();
+
+        using (Transaction transaction = new Transaction(document))
+        {
+            transaction.Start("Transaction");
+            // Only this batch update of all element ids is wrapped in the transaction.
+            shapeManager.UpdateShape(references.Select(reference => reference.ElementId).ToList());
+            transaction.Commit();
+        }
+
+        // Listeners are notified after the commit, then curves load and the tool is reconfigured,
+        // in that order.
+        changeNotifier.Notify(curveElements);
+        curveSource.LoadCurves(curves);
+        toolConfigurator.Configure();
+    }
+
+    private EnvCurveElement ToCurveElement(Reference reference)
+    {
+        return shapeManager.UpdateShape(reference);
+    }
+}

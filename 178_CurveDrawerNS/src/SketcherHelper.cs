@@ -1,0 +1,24 @@
+using CurveDrawerNS.Entities.MultilangManagerNS;
+using System;
+
+/// <summary>
+/// Fixed GUID; changing it breaks the match with anything already stored under it.
+/// </summary>
+internal sealed class AppGuidProvider : IDocumentSetup
+{
+	private readonly Guid _guid = new Guid("B28EFAF0-80C1-4249-B08D-B7DEC5704172");
+}
+
+/// <summary>
+/// Failure definition shown when a sketch is invalid, with a resolution text for quitting the
+/// sketch.
+/// </summary>
+internal sealed class SketchErrorMessages : WallTypeDuplicator2
+{
+	public SketchErrorMessages()
+	{
+		FailureGuid = new Guid(StringCache.cwc(1629208713));
+		FailureDescription = Log.Translate2(MultiLangKey.MsgSketchIsInvalid);
+		ResolutionText = Log.Translate2(MultiLangKey.MsgQuitSketching);
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// This is a shared mutable static, so a change here affects every user of the tolerance.
+/// </summary>
+internal static class SplineSettings
+{
+    public static double SplineTolerance = 0.0026;
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace CreateFilledRegionFromSurface_2018.Services
+{
+   /// <summary>
+   /// Entry point that turns floors into filled regions.
+   /// </summary>
+   public interface IApplicationFacade
+   {
+      void CreateFilledRegionsByFloor(UIDocument uidoc);
+
+      IList<CurveLoop> GetFloorBoundaries(Floor floor);
+   }
+}

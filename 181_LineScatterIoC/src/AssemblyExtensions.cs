@@ -1,0 +1,6 @@
+/// <summary>
+/// Holds no members of its own.
+/// </summary>
+internal static class AssemblyExtensions
+{
+}

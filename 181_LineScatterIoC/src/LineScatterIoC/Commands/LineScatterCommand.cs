@@ -1,0 +1,106 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using CheckMulti;
+using System;
+using System.Linq;
+using System.Reflection;
+using LineScatterIoC.Commands.Common;
+using MS = LineScatterIoC.Commands.Common.ProjectGuid;
+
+namespace LineScatterIoC.Commands
+{
+    /// <inheritdoc />
+    /// <summary>
+    ///     Точка входа в плагин - внешняя Revit-команда.
+    /// </summary>
+    [Transaction(TransactionMode.Manual)]
+    // ReSharper disable once InconsistentNaming
+    public class LineScatterCommand : IExternalCommand
+    {
+        /// <summary>
+        ///     Основной метод, выполняющий действия на старте плагина.
+        /// </summary>
+        /// <returns>Результат выполнения - Успех/Отмена/Ошибка.</returns>
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            new clCheck(commandData.Application, Assembly.GetExecutingAssembly().Location);
+            try
+            {
+                var uiDoc = commandData.Application.ActiveUIDocument;
+                if (uiDoc == null || !uiDoc.IsValidObject) return Result.Cancelled;
+                var doc = uiDoc.Document;
+                if (doc.IsFamilyDocument) return Result.Cancelled;
+
+                // Called with no key before any dialog text is looked up below.
+                ResourceStrings.th();
+                // The family is found by its type name being exactly "Scatter Element"; a renamed
+                // type makes the command cancel.
+                var scatterElements = new FilteredElementCollector(uiDoc.Document)
+                    .OfClass(typeof(FamilySymbol))
+                    .Where(q => q.Name == "Scatter Element").ToList();
+                // Cancels before any placement starts if the family is missing, showing a
+                // translated error.
+                if (!scatterElements.Any())
+                {
+                    TaskDialog.Show(ResourceStrings.th("Error"),
+                        ResourceStrings.th(MS.ScatterElementDoesntExistErrorMessage));
+                    return Result.Cancelled;
+                }
+
+                var levels = new FilteredElementCollector(doc)
+                    .OfClass(typeof(Level))
+                    .ToList();
+                // Placement needs at least one Level, so a project without one is cancelled with a
+                // warning.
+                if (!levels.Any())
+                {
+                    var dialog = new TaskDialog(ResourceStrings.th("Error"))
+                    {
+                        MainIcon = TaskDialogIcon.TaskDialogIconWarning,
+                        MainContent = ResourceStrings.th(MS.LevelDoesntExistErrorMessage),
+                        TitleAutoPrefix = false
+                    };
+
+                    dialog.Show();
+                    return Result.Cancelled;
+                }
+
+                var ids = uiDoc.Selection
+                    .GetElementIds();
+                if (ids.Any())
+                {
+                    var selectionFilter = new ExtensibleStorageSelectionFilter();
+                    try
+                    {
+                        // Takes the first selected element the filter accepts; if none is
+                        // accepted, element is null.
+                        var element = ids.Select(doc.GetElement)
+                            .Where(el => selectionFilter.AllowElement(el))
+                            .FirstOrDefault();
+                        // Any exception building the reference is swallowed, so a bad selection
+                        // never stops the command.
+                        ExternalEventHandler.pickedReference = new Reference(element);
+                    }
+                    catch (Exception)
+                    {
+                        // ignored
+                    }
+                }
+
+                // The document is passed before the external event is raised.
+                DrawingDefaults.xt(doc);
+                DrawingDefaults.xt(ExternalEventHandler.externalEvent.Raise());
+
+                return Result.Succeeded;
+            }
+            catch (Exception e)
+            {
+                // Any failure above is reported with its stack trace and returns Failed instead of
+                // escaping to Revit.
+                TaskDialog.Show(ResourceStrings.th("Error"), e.Message + "\n\n" + e.StackTrace);
+                return Result.Failed;
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace LineScatterIoC.Entities.RevitWindowNS.MVVM.UserControls.Panels.SelectAssemblyMode
+{
+    /// <inheritdoc />
+    public partial class SelectAssemblyModePanel
+    {
+        /// <summary>
+        /// Holds only the SelectButton.
+        /// </summary>
+        public SelectAssemblyModePanel()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Selection;
+
+internal sealed class ElementSelectionFilter:ISelectionFilter {
+    private readonly IFloorFilterRules rules;
+    private readonly ElementFilter elementFilter;
+
+    public ElementSelectionFilter(IFloorFilterRules floorFilterRules) {
+        rules=floorFilterRules;
+        elementFilter=floorFilterRules.__nba1a3e24865f2aaa8e98f991();
+    }
+
+
+    public bool AllowElement(Element element) {
+        // Accepts an element only if it passes the rule's element filter and the rule's own
+        // per-element check returns false.
+        return elementFilter.PassesFilter(element)&&!rules.__nba1a3e24865f2aaa8e98f991(element);
+    }
+
+
+    /// <summary>
+    /// References are always accepted; filtering happens per element.
+    /// </summary>
+    public bool AllowReference(Reference reference,XYZ position) {
+        return true;
+    }
+}

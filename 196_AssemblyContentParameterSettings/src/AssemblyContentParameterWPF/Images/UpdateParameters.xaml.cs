@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace AssemblyContentParameterSettings.AssemblyContentParameterWPF.Images {
+    public partial class UpdateParameters : UserControl {
+        /// <summary>
+        /// Loads the icon drawing from its XAML.
+        /// </summary>
+        public UpdateParameters() {
+            InitializeComponent();
+        }
+    }
+}

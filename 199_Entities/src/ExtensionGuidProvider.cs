@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Holds the extension GUID for the key-value store.
+/// </summary>
+internal sealed class ExtensionGuidProvider : IKeyValueStore
+{
+    private Guid _extensionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+}

@@ -1,0 +1,7 @@
+internal interface ICommandRunner
+{
+    /// <summary>
+    /// Single entry point for running a command.
+    /// </summary>
+    void Execute();
+}

@@ -1,0 +1,7 @@
+internal interface IStartable
+{
+    /// <summary>
+    /// Starts the component.
+    /// </summary>
+    void Start();
+}

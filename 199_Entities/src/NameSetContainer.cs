@@ -1,0 +1,6 @@
+/// <summary>
+/// Holds sets of names.
+/// </summary>
+internal sealed class NameSetContainer
+{
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Maps type sets to parameters using the key-value store.
+/// </summary>
+internal sealed class ParameterMappingBuilder : ITypeSetProcessor
+{
+    private readonly IKeyValueStore _store;
+
+    public ParameterMappingBuilder(IKeyValueStore store)
+    {
+        _store = store;
+    }
+}

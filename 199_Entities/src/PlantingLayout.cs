@@ -1,0 +1,9 @@
+internal enum PlantingLayout
+{
+    /// <summary>
+    /// Layout patterns that can be chosen for working out plant counts from spacing.
+    /// </summary>
+    Dense = 0,
+    Triangular = 1,
+    Rectangular = 2,
+}

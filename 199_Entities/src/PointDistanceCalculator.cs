@@ -1,0 +1,6 @@
+/// <summary>
+/// Computes distances between points.
+/// </summary>
+internal sealed class PointDistanceCalculator
+{
+}

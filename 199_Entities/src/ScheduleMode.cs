@@ -1,0 +1,9 @@
+internal enum ScheduleMode
+{
+    /// <summary>
+    /// CreateNew adds a new schedule, while RebuildCurrent rebuilds the schedule that already
+    /// exists.
+    /// </summary>
+    CreateNew = 0,
+    RebuildCurrent = 1,
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Processes schedule table sections.
+/// </summary>
+internal sealed class TableSectionExporter : IScheduleProcessor
+{
+}

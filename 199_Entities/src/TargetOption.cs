@@ -1,0 +1,14 @@
+internal enum TargetOption
+{
+    /// <summary>
+    /// The members carry only numeric identity, and the values start at 1 rather than 0.
+    /// </summary>
+    Target1 = 1,
+    Target2 = 2,
+    Target3 = 3,
+    Target4 = 4,
+    Target5 = 5,
+    Target6 = 6,
+    Target7 = 7,
+    Target8 = 8,
+}
