@@ -1,0 +1,16 @@
+// Stand-in for the host (Revit API): says when the host regenerates for a command.
+using System;
+
+namespace Autodesk.Revit.Attributes
+{
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public class RegenerationAttribute : Attribute
+    {
+        public RegenerationAttribute(RegenerationOption option)
+        {
+            Option = option;
+        }
+
+        public RegenerationOption Option { get; }
+    }
+}

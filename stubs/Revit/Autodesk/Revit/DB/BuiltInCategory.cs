@@ -1,0 +1,13 @@
+// Stand-in for the host (Revit API): ids of the host's own categories (only those the callers name).
+namespace Autodesk.Revit.DB
+{
+    public enum BuiltInCategory
+    {
+        INVALID = -1,
+        OST_Floors = -2000032,
+        OST_GenericModel = -2000151,
+        OST_Lines = -2000051,
+        OST_Topography = -2001340,
+        OST_Walls = -2000011,
+    }
+}

@@ -1,0 +1,72 @@
+// Stand-in for the host (Revit API): a curve between two parameters, computed for real by its subclasses.
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public abstract class Curve : GeometryObject
+    {
+        protected double StartParameter;
+        protected double EndParameter;
+
+        public double ApproximateLength => Length;
+
+        public Curve Clone() => CreateTransformed(Transform.Identity);
+
+        public double ComputeNormalizedParameter(double rawParameter) => (rawParameter - StartParameter) / (EndParameter - StartParameter);
+
+        public double ComputeRawParameter(double normalizedParameter) => StartParameter + normalizedParameter * (EndParameter - StartParameter);
+
+        public abstract Curve CreateReversed();
+
+        public abstract Curve CreateTransformed(Transform transform);
+
+        public double Distance(XYZ point) => Project(point).Distance;
+
+        public XYZ Evaluate(double parameter, bool normalized) => PointAt(normalized ? ComputeRawParameter(parameter) : parameter);
+
+        public double GetEndParameter(int index) => index == 0 ? StartParameter : EndParameter;
+
+        public XYZ GetEndPoint(int index) => PointAt(index == 0 ? StartParameter : EndParameter);
+
+        public bool IsBound { get; protected set; } = true;
+
+        public abstract double Length { get; }
+
+        protected abstract XYZ PointAt(double parameter);
+
+        public IntersectionResult Project(XYZ point)
+        {
+            // Samples the curve, then refines around the nearest sample.
+            const int samples = 64;
+            double best = StartParameter, bestDistance = double.MaxValue;
+            double step = (EndParameter - StartParameter) / samples;
+            for (int i = 0; i <= samples; i++)
+            {
+                double t = StartParameter + i * step;
+                double d = PointAt(t).DistanceTo(point);
+                if (d < bestDistance)
+                {
+                    best = t;
+                    bestDistance = d;
+                }
+            }
+            double low = Math.Max(StartParameter, best - step), high = Math.Min(EndParameter, best + step);
+            for (int i = 0; i < 60; i++)
+            {
+                double a = low + (high - low) / 3, b = high - (high - low) / 3;
+                if (PointAt(a).DistanceTo(point) < PointAt(b).DistanceTo(point))
+                    high = b;
+                else
+                    low = a;
+            }
+            best = (low + high) / 2;
+            XYZ nearest = PointAt(best);
+            return new IntersectionResult { Parameter = best, XYZPoint = nearest, Distance = nearest.DistanceTo(point) };
+        }
+
+        public Reference Reference { get; set; }
+
+        public virtual IList<XYZ> Tessellate() => new List<XYZ> { GetEndPoint(0), GetEndPoint(1) };
+    }
+}

@@ -1,0 +1,57 @@
+// Stand-in for the host (Revit API): a parameter of an element; it stores the value it is set to and returns it.
+using System;
+using System.Globalization;
+
+namespace Autodesk.Revit.DB
+{
+    public class Parameter
+    {
+        private object _value;
+
+        public Parameter(Definition definition, StorageType storageType)
+        {
+            Definition = definition;
+            StorageType = storageType;
+        }
+
+        public double AsDouble() => _value is double d ? d : _value is int i ? i : 0.0;
+
+        public ElementId AsElementId() => _value as ElementId ?? ElementId.InvalidElementId;
+
+        public int AsInteger() => _value is int i ? i : 0;
+
+        public string AsString() => _value as string;
+
+        public string AsValueString() => _value is double d ? d.ToString(CultureInfo.CurrentCulture) : _value?.ToString();
+
+        public Definition Definition { get; }
+
+        public Element Element { get; internal set; }
+
+        public Guid GUID { get; set; }
+
+        public bool HasValue => _value != null;
+
+        public bool IsReadOnly { get; set; }
+
+        public bool IsShared => GUID != Guid.Empty;
+
+        public bool Set(double value) => Store(value, StorageType.Double);
+
+        public bool Set(ElementId value) => Store(value, StorageType.ElementId);
+
+        public bool Set(int value) => Store(value, StorageType.Integer);
+
+        public bool Set(string value) => Store(value, StorageType.String);
+
+        public StorageType StorageType { get; }
+
+        private bool Store(object value, StorageType storageType)
+        {
+            if (IsReadOnly || storageType != StorageType)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The parameter is read-only or of another storage type.");
+            _value = value;
+            return true;
+        }
+    }
+}

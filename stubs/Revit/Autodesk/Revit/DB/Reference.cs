@@ -1,0 +1,19 @@
+// Stand-in for the host (Revit API): a reference to an element (or to a piece of its geometry).
+namespace Autodesk.Revit.DB
+{
+    public class Reference
+    {
+        public Reference(Element element)
+        {
+            ElementId = element.Id;
+        }
+
+        public ElementId ElementId { get; }
+
+        public XYZ GlobalPoint { get; set; }
+
+        public ElementId LinkedElementId { get; set; } = ElementId.InvalidElementId;
+
+        public UV UVPoint { get; set; }
+    }
+}

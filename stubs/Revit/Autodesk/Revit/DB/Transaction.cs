@@ -1,0 +1,76 @@
+// Stand-in for the host (Revit API): a transaction on a document; it starts, commits, or rolls back what was added or deleted.
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public class Transaction : IDisposable
+    {
+        private readonly Document _document;
+        private IDictionary<long, Element> _snapshot;
+        private TransactionStatus _status = TransactionStatus.Uninitialized;
+
+        public Transaction(Document document)
+        {
+            _document = document;
+        }
+
+        public Transaction(Document document, string name) : this(document)
+        {
+            Name = name;
+        }
+
+        public TransactionStatus Commit()
+        {
+            if (_status != TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has not been started.");
+            _document.OpenTransaction = null;
+            _document.IsModified = true;
+            return _status = TransactionStatus.Committed;
+        }
+
+        public void Dispose()
+        {
+            if (_status == TransactionStatus.Started)
+                RollBack();
+        }
+
+        public string GetName() => Name;
+
+        public TransactionStatus GetStatus() => _status;
+
+        public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
+
+        public bool HasStarted() => _status != TransactionStatus.Uninitialized;
+
+        public bool IsValidObject => true;
+
+        public string Name { get; private set; }
+
+        public TransactionStatus RollBack()
+        {
+            if (_status != TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has not been started.");
+            _document.Restore(_snapshot);
+            _document.OpenTransaction = null;
+            return _status = TransactionStatus.RolledBack;
+        }
+
+        public void SetName(string name) => Name = name;
+
+        public TransactionStatus Start()
+        {
+            if (_document.OpenTransaction != null)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("Another transaction is open in the document.");
+            _snapshot = _document.Snapshot();
+            _document.OpenTransaction = this;
+            return _status = TransactionStatus.Started;
+        }
+
+        public TransactionStatus Start(string name)
+        {
+            Name = name;
+            return Start();
+        }
+    }
+}

@@ -1,0 +1,80 @@
+// Stand-in for the host (Revit API): an affine transform (origin and three basis vectors), computed for real.
+using System;
+
+namespace Autodesk.Revit.DB
+{
+    public class Transform
+    {
+        public Transform(Transform source)
+        {
+            Origin = source.Origin;
+            BasisX = source.BasisX;
+            BasisY = source.BasisY;
+            BasisZ = source.BasisZ;
+        }
+
+        private Transform() { }
+
+        public XYZ BasisX { get; set; } = XYZ.BasisX;
+
+        public XYZ BasisY { get; set; } = XYZ.BasisY;
+
+        public XYZ BasisZ { get; set; } = XYZ.BasisZ;
+
+        public static Transform CreateRotation(XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, XYZ.Zero);
+
+        public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
+        {
+            XYZ u = axis.Normalize();
+            double c = Math.Cos(angle), s = Math.Sin(angle), t = 1 - c;
+            var rotation = new Transform
+            {
+                BasisX = new XYZ(t * u.X * u.X + c, t * u.X * u.Y + s * u.Z, t * u.X * u.Z - s * u.Y),
+                BasisY = new XYZ(t * u.X * u.Y - s * u.Z, t * u.Y * u.Y + c, t * u.Y * u.Z + s * u.X),
+                BasisZ = new XYZ(t * u.X * u.Z + s * u.Y, t * u.Y * u.Z - s * u.X, t * u.Z * u.Z + c),
+            };
+            rotation.Origin = origin - rotation.OfVector(origin);
+            return rotation;
+        }
+
+        public static Transform CreateTranslation(XYZ vector) => new Transform { Origin = vector };
+
+        public double Determinant => BasisX.TripleProduct(BasisY, BasisZ);
+
+        public static Transform Identity => new Transform();
+
+        public Transform Inverse
+        {
+            get
+            {
+                double d = Determinant;
+                var inverse = new Transform
+                {
+                    BasisX = new XYZ(BasisY.Y * BasisZ.Z - BasisZ.Y * BasisY.Z, BasisZ.Y * BasisX.Z - BasisX.Y * BasisZ.Z, BasisX.Y * BasisY.Z - BasisY.Y * BasisX.Z) / d,
+                    BasisY = new XYZ(BasisZ.X * BasisY.Z - BasisY.X * BasisZ.Z, BasisX.X * BasisZ.Z - BasisZ.X * BasisX.Z, BasisY.X * BasisX.Z - BasisX.X * BasisY.Z) / d,
+                    BasisZ = new XYZ(BasisY.X * BasisZ.Y - BasisZ.X * BasisY.Y, BasisZ.X * BasisX.Y - BasisX.X * BasisZ.Y, BasisX.X * BasisY.Y - BasisY.X * BasisX.Y) / d,
+                };
+                inverse.Origin = -inverse.OfVector(Origin);
+                return inverse;
+            }
+        }
+
+        public bool IsIdentity => Origin.IsZeroLength() && BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
+
+        public Transform Multiply(Transform right) => this * right;
+
+        public XYZ OfPoint(XYZ point) => Origin + OfVector(point);
+
+        public XYZ OfVector(XYZ vector) => BasisX * vector.X + BasisY * vector.Y + BasisZ * vector.Z;
+
+        public XYZ Origin { get; set; } = XYZ.Zero;
+
+        public static Transform operator *(Transform left, Transform right) => new Transform
+        {
+            Origin = left.OfPoint(right.Origin),
+            BasisX = left.OfVector(right.BasisX),
+            BasisY = left.OfVector(right.BasisY),
+            BasisZ = left.OfVector(right.BasisZ),
+        };
+    }
+}

@@ -1,0 +1,34 @@
+// Stand-in for the host (Revit API): a 2D point or vector on a surface, computed for real.
+using System;
+
+namespace Autodesk.Revit.DB
+{
+    public class UV
+    {
+        public UV() { }
+
+        public UV(double u, double v)
+        {
+            U = u;
+            V = v;
+        }
+
+        public double DistanceTo(UV source) => Math.Sqrt((U - source.U) * (U - source.U) + (V - source.V) * (V - source.V));
+
+        public double GetLength() => Math.Sqrt(U * U + V * V);
+
+        public bool IsAlmostEqualTo(UV source) => DistanceTo(source) <= 1e-9;
+
+        public double U { get; }
+
+        public double V { get; }
+
+        public static UV Zero => new UV(0, 0);
+
+        public static UV operator +(UV left, UV right) => new UV(left.U + right.U, left.V + right.V);
+
+        public static UV operator -(UV left, UV right) => new UV(left.U - right.U, left.V - right.V);
+
+        public static UV operator *(UV left, double value) => new UV(left.U * value, left.V * value);
+    }
+}

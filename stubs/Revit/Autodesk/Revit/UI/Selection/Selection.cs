@@ -1,0 +1,40 @@
+// Stand-in for the host (Revit API): the user's selection; with no user here, every pick is cancelled as by Esc.
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI.Selection
+{
+    public class Selection
+    {
+        private readonly Document _document;
+        private List<ElementId> _ids = new List<ElementId>();
+
+        public Selection(Document document)
+        {
+            _document = document;
+        }
+
+        public ICollection<ElementId> GetElementIds() => _ids.Where(id => _document.GetElement(id) != null).ToList();
+
+        public Reference PickObject(ObjectType objectType) => throw new Autodesk.Revit.Exceptions.OperationCanceledException();
+
+        public Reference PickObject(ObjectType objectType, string statusPrompt) => PickObject(objectType);
+
+        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter) => PickObject(objectType);
+
+        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) => PickObject(objectType);
+
+        public IList<Reference> PickObjects(ObjectType objectType) => throw new Autodesk.Revit.Exceptions.OperationCanceledException();
+
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter) => PickObjects(objectType);
+
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) => PickObjects(objectType);
+
+        public XYZ PickPoint() => throw new Autodesk.Revit.Exceptions.OperationCanceledException();
+
+        public XYZ PickPoint(string statusPrompt) => PickPoint();
+
+        public void SetElementIds(ICollection<ElementId> elementIds) => _ids = elementIds.ToList();
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for the host (Revit API): a message dialog; with no user here it prints itself and answers its default.
+using System;
+
+namespace Autodesk.Revit.UI
+{
+    public class TaskDialog
+    {
+        public TaskDialog(string title)
+        {
+            Title = title;
+        }
+
+        public TaskDialogCommonButtons CommonButtons { get; set; } = TaskDialogCommonButtons.Close;
+
+        public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;
+
+        public string MainContent { get; set; }
+
+        public string MainInstruction { get; set; }
+
+        public TaskDialogResult Show()
+        {
+            Console.WriteLine($"TaskDialog [{Title}] {MainInstruction} {MainContent}".TrimEnd());
+            if (DefaultButton != TaskDialogResult.None)
+                return DefaultButton;
+            if (CommonButtons.HasFlag(TaskDialogCommonButtons.Ok))
+                return TaskDialogResult.Ok;
+            if (CommonButtons.HasFlag(TaskDialogCommonButtons.Yes))
+                return TaskDialogResult.Yes;
+            return CommonButtons.HasFlag(TaskDialogCommonButtons.Cancel) ? TaskDialogResult.Cancel : TaskDialogResult.Close;
+        }
+
+        public static TaskDialogResult Show(string title, string mainInstruction) => new TaskDialog(title) { MainInstruction = mainInstruction }.Show();
+
+        public static TaskDialogResult Show(string title, string mainInstruction, TaskDialogCommonButtons buttons) =>
+            new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = buttons }.Show();
+
+        public string Title { get; set; }
+    }
+}

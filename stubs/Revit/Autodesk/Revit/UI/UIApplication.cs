@@ -1,0 +1,23 @@
+// Stand-in for the host (Revit API): the host's user interface, with its application and active document.
+using System;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI
+{
+    public class UIApplication
+    {
+        public UIApplication(Application application)
+        {
+            Application = application;
+        }
+
+        public UIDocument ActiveUIDocument { get; set; }
+
+        public Application Application { get; }
+
+        public IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
+
+        public Rectangle MainWindowExtents { get; set; } = new Rectangle(0, 0, 1920, 1040);
+    }
+}

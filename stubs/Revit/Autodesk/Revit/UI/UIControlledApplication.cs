@@ -1,0 +1,54 @@
+// Stand-in for the host (Revit API): what the host hands an application at startup; ribbon calls record what was added.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+
+namespace Autodesk.Revit.UI
+{
+    public class UIControlledApplication
+    {
+        /// <summary>The tab that panels created without a tab name go to.</summary>
+        public const string AddInsTab = "Add-Ins";
+
+        private readonly List<RibbonPanel> _panels = new List<RibbonPanel>();
+
+        public UIControlledApplication() : this(new ControlledApplication()) { }
+
+        public UIControlledApplication(ControlledApplication controlledApplication)
+        {
+            ControlledApplication = controlledApplication;
+        }
+
+        public ControlledApplication ControlledApplication { get; }
+
+        public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel(AddInsTab, panelName);
+
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
+        {
+            if (tabName != AddInsTab && !RibbonTabs.Contains(tabName))
+                throw new Autodesk.Revit.Exceptions.ArgumentException($"No tab named {tabName}.");
+            if (_panels.Any(p => p.TabName == tabName && p.Name == panelName))
+                throw new Autodesk.Revit.Exceptions.ArgumentException($"A panel named {panelName} is already in {tabName}.");
+            var panel = new RibbonPanel(tabName, panelName);
+            _panels.Add(panel);
+            return panel;
+        }
+
+        public void CreateRibbonTab(string tabName)
+        {
+            if (RibbonTabs.Contains(tabName))
+                throw new Autodesk.Revit.Exceptions.ArgumentException($"A tab named {tabName} already exists.");
+            RibbonTabs.Add(tabName);
+        }
+
+        public List<RibbonPanel> GetRibbonPanels() => GetRibbonPanels(AddInsTab);
+
+        public List<RibbonPanel> GetRibbonPanels(string tabName) => _panels.Where(p => p.TabName == tabName).ToList();
+
+        public IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
+
+        /// <summary>Stand-in only: the tabs created so far, in order.</summary>
+        public IList<string> RibbonTabs { get; } = new List<string>();
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for the host (Revit API): a document as the user interface shows it, with its selection and open views.
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Selection;
+
+namespace Autodesk.Revit.UI
+{
+    public class UIDocument
+    {
+        private readonly List<UIView> _openViews = new List<UIView>();
+
+        public UIDocument(Document document)
+        {
+            Document = document;
+            Selection = new Selection.Selection(document);
+        }
+
+        public View ActiveGraphicalView => Document.ActiveView;
+
+        public View ActiveView
+        {
+            get => Document.ActiveView;
+            set => Document.ActiveView = value;
+        }
+
+        public Document Document { get; }
+
+        public IList<UIView> GetOpenUIViews()
+        {
+            if (_openViews.Count == 0 && Document.ActiveView != null)
+                _openViews.Add(new UIView(Document.ActiveView.Id));
+            return _openViews;
+        }
+
+        public void RefreshActiveView() { }
+
+        public Selection.Selection Selection { get; }
+    }
+}
