@@ -58,6 +58,14 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: every element the document holds, in id order.</summary>
         public IEnumerable<Element> Elements => _elements.Values;
 
+        /// <summary>Takes the schema's entities off every element and erases the schema from the session.</summary>
+        public void EraseSchemaAndAllEntities(ExtensibleStorage.Schema schema)
+        {
+            foreach (var element in _elements.Values)
+                element.DeleteEntity(schema);
+            ExtensibleStorage.Schema.Erase(schema);
+        }
+
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
 
         public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);

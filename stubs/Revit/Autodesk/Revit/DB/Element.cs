@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
 {
     public class Element : IDisposable
     {
+        private readonly Dictionary<Guid, ExtensibleStorage.Entity> _entities = new Dictionary<Guid, ExtensibleStorage.Entity>();
         private readonly List<Parameter> _parameters = new List<Parameter>();
 
         public Element() { }
@@ -18,11 +19,18 @@ namespace Autodesk.Revit.DB
 
         public Category Category { get; set; }
 
+        public bool DeleteEntity(ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
+
         public virtual void Dispose() { }
 
         public Document Document { get; internal set; }
 
         public ElementId GetTypeId() => TypeId ?? ElementId.InvalidElementId;
+
+        /// <summary>The element's entity of the schema, or an entity that is not valid when it carries none.</summary>
+        public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema) => _entities.TryGetValue(schema.GUID, out var entity) ? entity : new ExtensibleStorage.Entity();
+
+        public IList<Guid> GetEntitySchemaGuids() => _entities.Keys.ToList();
 
         public IList<Parameter> GetOrderedParameters() => _parameters.ToList();
 
@@ -50,6 +58,13 @@ namespace Autodesk.Revit.DB
         }
 
         public bool Pinned { get; set; }
+
+        public void SetEntity(ExtensibleStorage.Entity entity)
+        {
+            if (!entity.IsValid())
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The entity is not valid.");
+            _entities[entity.Schema.GUID] = entity;
+        }
 
         public ElementId TypeId { get; set; }
 

@@ -1,0 +1,54 @@
+// Stand-in for the host (Revit API): a group of transactions on a document; it starts, assimilates (or commits) them, or rolls back what was added or deleted.
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public class TransactionGroup : IDisposable
+    {
+        private readonly Document _document;
+        private IDictionary<long, Element> _snapshot;
+        private TransactionStatus _status = TransactionStatus.Uninitialized;
+
+        public TransactionGroup(Document document)
+        {
+            _document = document;
+        }
+
+        public TransactionStatus Assimilate() => Commit();
+
+        public TransactionStatus Commit()
+        {
+            if (_status != TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction group has not been started.");
+            return _status = TransactionStatus.Committed;
+        }
+
+        public void Dispose()
+        {
+            if (_status == TransactionStatus.Started)
+                RollBack();
+        }
+
+        public TransactionStatus GetStatus() => _status;
+
+        public string Name { get; private set; }
+
+        public TransactionStatus RollBack()
+        {
+            if (_status != TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction group has not been started.");
+            _document.Restore(_snapshot);
+            return _status = TransactionStatus.RolledBack;
+        }
+
+        public TransactionStatus Start(string name)
+        {
+            if (_status == TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction group has already been started.");
+            Name = name;
+            _snapshot = _document.Snapshot();
+            return _status = TransactionStatus.Started;
+        }
+    }
+}
