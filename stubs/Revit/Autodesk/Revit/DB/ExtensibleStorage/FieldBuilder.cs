@@ -22,10 +22,10 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         internal Field Finish() => new Field(_name, _containerType, _keyType, _valueType, _spec, _subSchemaGuid);
 
+        public bool NeedsSubSchemaGUID() => _valueType == typeof(Entity);
+
         /// <summary>Floating-point and vector values carry units; the other value types don't.</summary>
         public bool NeedsUnits() => _valueType == typeof(double) || _valueType == typeof(float) || _valueType == typeof(XYZ) || _valueType == typeof(UV);
-
-        public bool NeedsSubSchemaGUID() => _valueType == typeof(Entity);
 
         public FieldBuilder SetSpec(ForgeTypeId specTypeId)
         {
