@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Windows.Forms;
 using Autodesk.Windows;
+using EnvironmentTextBox;
 using Screen = System.Windows.Forms.Screen;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;

@@ -64,6 +64,10 @@ namespace Autodesk.Revit.DB
 
         public Element GetElement(string uniqueId) => _elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
 
+        private readonly Units _units = new Units();
+
+        public Units GetUnits() => _units;
+
         public bool IsClosed { get; private set; }
 
         public bool IsFamilyDocument { get; set; }

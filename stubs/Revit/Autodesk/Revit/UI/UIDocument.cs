@@ -23,6 +23,8 @@ namespace Autodesk.Revit.UI
             set => Document.ActiveView = value;
         }
 
+        public UIApplication Application => new UIApplication(Document.Application) { ActiveUIDocument = this };
+
         public Document Document { get; }
 
         public IList<UIView> GetOpenUIViews()

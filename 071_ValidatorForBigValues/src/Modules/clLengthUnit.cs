@@ -1,0 +1,25 @@
+namespace ValidatorForBigValues.Modules
+{
+    /// <summary>
+    /// A length unit handed to the validator's conversion delegate (ConvertMet): the unit converted from or to.
+    /// </summary>
+    public partial class clLengthUnit
+    {
+        public clLengthUnit(UnitsName unitName)
+        {
+            UnitName = unitName;
+        }
+
+        public UnitsName UnitName { get; }
+
+        public enum UnitsName
+        {
+            Foot,
+            Inch,
+            Meter,
+            Decimeter,
+            Centimeter,
+            Milimeter
+        }
+    }
+}
