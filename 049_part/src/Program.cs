@@ -11,7 +11,8 @@ internal static class Program
 		Application.SetCompatibleTextRenderingDefault(false);
 		Application.ThreadException += new ThreadExceptionEventHandler(Program.OnThreadException);
 		Program.mainForm = new UpdateProgressForm();
-		Application.Run(Program.mainForm);
+		if (!Program.mainForm.IsDisposed) // a download already complete installs and closes the form in its constructor
+			Application.Run(Program.mainForm);
 	}
 
 	private static void OnThreadException(object sender, ThreadExceptionEventArgs e)
