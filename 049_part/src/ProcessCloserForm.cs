@@ -5,8 +5,8 @@ public sealed class ProcessCloserForm : Form
 {
 	public ProcessCloserForm()
 	{
-		Button okButton = new Button { Text = TranslationHost.GetTranslator().Translate(CallerProbe.GetString(440008634)), DialogResult = DialogResult.OK, Dock = DockStyle.Left };
-		Button cancelButton = new Button { Text = TranslationHost.GetTranslator().Translate(CallerProbe.GetString(440008288)), DialogResult = DialogResult.Cancel, Dock = DockStyle.Right };
+		Button okButton = new Button { Text = DialogResult.OK.ToString(), DialogResult = DialogResult.OK, Dock = DockStyle.Left };
+		Button cancelButton = new Button { Text = DialogResult.Cancel.ToString(), DialogResult = DialogResult.Cancel, Dock = DockStyle.Right };
 		base.Controls.Add(okButton);
 		base.Controls.Add(cancelButton);
 		base.AcceptButton = okButton;
@@ -14,6 +14,5 @@ public sealed class ProcessCloserForm : Form
 		base.ClientSize = new System.Drawing.Size(240, 24);
 		base.FormBorderStyle = FormBorderStyle.FixedDialog;
 		base.StartPosition = FormStartPosition.CenterParent;
-		base.Text = TranslationHost.GetTranslator().Translate(CallerProbe.GetString(440008234));
 	}
 }
