@@ -2,4 +2,6 @@
 internal sealed partial class ResourceStrings
 {
     internal static string GetString(int key) => "#" + key;
+
+    internal static string LookupString(int key) => "#" + key;
 }

@@ -19,7 +19,7 @@ internal sealed class LinkAwareSelectionFilter : ISelectionFilter {
 		this.document = document;
 		this.host = host;
 		this.selectionFilter = selectionFilter;
-		options = host.GetOptions();
+		options = host.GetPickProcessorOptions();
 	}
 
 	/// <summary>
@@ -35,7 +35,7 @@ internal sealed class LinkAwareSelectionFilter : ISelectionFilter {
 		}
 		
 		if (options?.UseLinks ?? false) {
-			return result || element is RevitLinkInstance || (element is DirectShape ds && ds.Name.Equals(WizardPickObjectOptions.WizardDefaultDesiredName));
+			return result || element is RevitLinkInstance || (element is DirectShape ds && ds.Name.Equals(WizardPickObjectOptions.DirectShapeName));
 		}
 		
 		return result;
@@ -57,7 +57,7 @@ internal sealed class LinkAwareSelectionFilter : ISelectionFilter {
 
 				// Rejects an element whose linked id or host id matches an already picked pair, so
 				// the same item cannot be picked twice.
-				if (host?.GetPickedLinkElements()?.Any(elements => elements.Link == reference.LinkedElementId || elements.Host == reference.ElementId) ?? false) return false;
+				if (host?.GetDirectShapesCorrelations()?.Any(elements => elements.linkedElementId == reference.LinkedElementId || elements.baseLinkedElementId == reference.ElementId) ?? false) return false;
 
 				// The inner filter sees the linked element and a reference converted into the link
 				// document, not the host-side reference.
@@ -70,7 +70,7 @@ internal sealed class LinkAwareSelectionFilter : ISelectionFilter {
 				return result;
 			}
 			
-			if (element is DirectShape ds && ds.Name.Equals(WizardPickObjectOptions.WizardDefaultDesiredName)) {
+			if (element is DirectShape ds && ds.Name.Equals(WizardPickObjectOptions.DirectShapeName)) {
 				return true;
 			}
 		}
@@ -85,10 +85,10 @@ internal sealed class LinkAwareSelectionFilter : ISelectionFilter {
 		// Depending on the option, these are curve-located elements or DirectShapes.
 		if (result && options?.IteratingOverElementsByTab == true) {
 			if (!options.UseDirectShapeCurvesIterating && element.Location is LocationCurve) {
-				host?.AddIteratedElement(element);
+				host?.SetHighlightedElement(element);
 			}
 			else if (options.UseDirectShapeCurvesIterating && element is DirectShape) {
-				host?.AddIteratedElement(element);
+				host?.SetHighlightedElement(element);
 			}
 		}
 
@@ -199,7 +199,7 @@ internal sealed class PlanarCurveProjector
 		XYZ[] array = localBorderPoints;
 
 		// Without borders every piece is kept.
-		if (!CollectionHelper.HasElements(array)) {
+		if (!CollectionHelper.HasItems(array)) {
 			return true;
 		}
 

@@ -132,5 +132,7 @@ internal static partial class DirectShapeBuilder
 		}
 
 		public DirectShape Shape;
+
+		public bool IsValidGeometry(GeometryObject geometry) => !(geometry is Solid solid) || solid.Faces.Size > 0;
 	}
 }

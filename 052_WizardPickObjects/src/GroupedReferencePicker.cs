@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using WizardPickObjects;
+using MultiPickObject = WizardPickObjects.MultiPickObject;
 
 /// <summary>
 /// References must be in host file coordinates.
@@ -23,7 +23,7 @@ internal sealed class GroupedReferencePicker : PickProcessorBase
     /// Follows the chain from the picked curve's start point, then from its end point, and merges
     /// both results.
     /// </summary>
-    public IList<List<Reference>> GetGroupedReferences(Reference reference)
+    public override IList<List<Reference>> GetGroupedReferences(Reference reference)
     {
         List<List<Reference>> resultRerencesList = new List<List<Reference>>();
 
@@ -80,7 +80,7 @@ internal sealed class GroupedReferencePicker : PickProcessorBase
     /// </summary>
     private void DetectConnectedElements(Element originalElement, List<Reference> originalReferences, List<List<Reference>> globalResultReferencesList, List<Reference> resultRerencesList, GroupSlot mode)
     {
-        ReferenceComparer comparer = new ReferenceComparer2(_doc).Comparer;
+        ReferenceComparer2 comparer = new ReferenceComparer2(_doc);
 
         // Candidates already in the chain or among the siblings are dropped; this is what stops
         // cycles between connected curves.
@@ -95,7 +95,7 @@ internal sealed class GroupedReferencePicker : PickProcessorBase
             elementsResult = elementsResult.Where(x => x.GroupId == ElementId.InvalidElementId).ToList();
 
         var elements1Erferences = elementsResult.Select(x => new Reference(x)).ToList();
-        if (!elementsResult.IsNullOrEmpty())
+        if (CollectionHelper.HasItems(elementsResult))
         {
             // The prefix is added before descending, so a chain may appear both in shortened and
             // in extended form.

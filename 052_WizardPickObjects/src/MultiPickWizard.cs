@@ -5,6 +5,7 @@ using Autodesk.Revit.UI.Selection;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using WizardPickObjects;
 using WizardPickObjects.MultiPickObject;
 using WizardPickObjects.MultiPickObject.Entities;
 using WizardPickObjects.MultiPickObject.Resources;
@@ -359,7 +360,7 @@ internal sealed class MultiPickWizard : ApplicationHost
             {
                 IList<Element> elements = Highlighter?.GetCurrentElements().Where(w => w.IsValidObject).ToList();
                 // Falls back to the clicked element if the chain is empty.
-                if (!elements.SafeAny())
+                if (!CollectionHelper.HasItems(elements))
                 {
                     elements = new List<Element>() { pickResult.element };
                 }
@@ -378,7 +379,7 @@ internal sealed class MultiPickWizard : ApplicationHost
             // least one element.
             bool close = PickProcessorOptions.CloseAfterPickObjectSelection.Equals(ActionAfterSelection.CloseAfterSelection)
                 || (PickProcessorOptions.CloseAfterPickObjectSelection.Equals(ActionAfterSelection.CloseAfterSelectionIfThereAreSelectedElements)
-                && pickResults.SafeAny());
+                && CollectionHelper.HasItems(pickResults));
 
             if (close)
             {
@@ -440,7 +441,7 @@ internal sealed class MultiPickWizard : ApplicationHost
 
             bool close = PickProcessorOptions.CloseAfterRectangleSelection.Equals(ActionAfterSelection.CloseAfterSelection)
                 || (PickProcessorOptions.CloseAfterRectangleSelection.Equals(ActionAfterSelection.CloseAfterSelectionIfThereAreSelectedElements)
-                && pickResults.SafeAny());
+                && CollectionHelper.HasItems(pickResults));
 
             if (close)
             {

@@ -19,7 +19,7 @@ internal sealed class PickGroupProcessor : PickProcessorBase
     /// Получить коллекцию для выбора (Формат [[{выбор1,выбор2,выбор3}],[выбор1]])
     /// </summary>
     /// <param name="reference"></param>
-    public IList<List<Reference>> BuildReferenceGroups(Reference reference)
+    public override IList<List<Reference>> GetGroupedReferences(Reference reference)
     {
         // результирующий список
         var listOfLists = new List<List<Reference>>();
@@ -40,11 +40,11 @@ internal sealed class PickGroupProcessor : PickProcessorBase
 
         // The start end and the end end are searched separately so each side gives its own set of
         // chains; they are paired up afterwards.
-        GetCollectionsRecursive(refLine, listOfLists.First(), listOfLists, new List<Reference>(), GroupSlot.OnlyStart);
+        GetCollectionsRecursive(refLine, listOfLists.First(), listOfLists, new List<Reference>(), GroupSlot.BeforeOrigin);
         var listOfListsStart = listOfLists.ToList();
         // Reset to a fresh list so the end-side chains do not include the start-side ones.
         listOfLists = new List<List<Reference>>() { new List<Reference>() { reference2 } };
-        GetCollectionsRecursive(refLine, listOfLists.First(), listOfLists, new List<Reference>(), GroupSlot.OnlyEnd);
+        GetCollectionsRecursive(refLine, listOfLists.First(), listOfLists, new List<Reference>(), GroupSlot.AfterOrigin);
         var listOfListsEnd = listOfLists.ToList();
         var mergedListOfLists = MergeTwoCollections(listOfListsStart, listOfListsEnd);
 
@@ -171,7 +171,7 @@ internal sealed class PickGroupProcessor : PickProcessorBase
                 basedCollectionX,
                 collectionT,
                 references,
-                GroupSlot.All
+                GroupSlot.BeforeAndAfter
                 );
         }
     }
@@ -235,13 +235,13 @@ internal sealed class PickGroupProcessor : PickProcessorBase
     {
         switch (conditions)
         {
-            case GroupSlot.OnlyStart:
+            case GroupSlot.BeforeOrigin:
                 // 0 is the start of the location curve and 1 is its end, as get_ElementsAtJoin
                 // expects.
                 return Enumerable.Range(0, 1);
-            case GroupSlot.OnlyEnd:
+            case GroupSlot.AfterOrigin:
                 return Enumerable.Range(1, 1);
-            case GroupSlot.All:
+            case GroupSlot.BeforeAndAfter:
                 return Enumerable.Range(0, 2);
             default:
                 return new List<int>();

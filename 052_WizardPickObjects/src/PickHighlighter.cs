@@ -3,6 +3,7 @@ using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using WizardPickObjects;
 using WizardPickObjects.DirectContext.Management;
 using WizardPickObjects.MultiPickObject;
 
@@ -235,23 +236,23 @@ internal sealed class PickHighlighter
     {
         // remove bad ones
         items = items.Where(a => a != null).ToList();
-        if (!CollectionHelper.AnyOrNotNull(items))
+        if (!CollectionHelper.HasItems(items))
         {
             return;
         }
 
         switch (mode)
         {
-            case PickMode.Up:
+            case PickMode.Simple:
                 this.ReplaceSelection(items);
                 break;
-            case PickMode.Down:
+            case PickMode.Ctrl:
                 AddToSelection(items);
                 break;
-            case PickMode.UpSame:
+            case PickMode.Shift:
                 RemoveFromSelection(items);
                 break;
-            case PickMode.DownSame:
+            case PickMode.ShiftCtrl:
                 ToggleSelection(items);
                 break;
         }
@@ -303,7 +304,7 @@ internal sealed class PickHighlighter
     private void ReplaceSelection(List<SelectedElement> items)
     {
         items = items.Where(a => a.element != null).ToList();
-        if (!CollectionHelper.AnyOrNotNull(items))
+        if (!CollectionHelper.HasItems(items))
         {
             return;
         }
@@ -319,7 +320,7 @@ internal sealed class PickHighlighter
 
         // Every current pick is removed through RemoveItem so that each element's graphics are
         // restored before the new items are added.
-        while (CollectionHelper.AnyOrNotNull(m_elementsList))
+        while (CollectionHelper.HasItems(m_elementsList))
         {
             RemoveItem(m_elementsList.First());
         }
@@ -342,7 +343,7 @@ internal sealed class PickHighlighter
     private void AddToSelection(List<SelectedElement> items)
     {
         items = items.Where(a => a.element != null).ToList();
-        if (!CollectionHelper.AnyOrNotNull(items))
+        if (!CollectionHelper.HasItems(items))
         {
             return;
         }
@@ -381,7 +382,7 @@ internal sealed class PickHighlighter
     private void RemoveFromSelection(List<SelectedElement> items)
     {
         items = items.Where(a => a.element != null).ToList();
-        if (!CollectionHelper.AnyOrNotNull(items))
+        if (!CollectionHelper.HasItems(items))
         {
             return;
         }
@@ -418,7 +419,7 @@ internal sealed class PickHighlighter
     private void ToggleSelection(List<SelectedElement> items)
     {
         items = items.Where(a => a.element != null).ToList();
-        if (!CollectionHelper.AnyOrNotNull(items))
+        if (!CollectionHelper.HasItems(items))
         {
             return;
         }
@@ -493,7 +494,7 @@ internal sealed class PickHighlighter
             eTR.Start();
         }
 
-        while (CollectionHelper.AnyOrNotNull(m_elementsList))
+        while (CollectionHelper.HasItems(m_elementsList))
         {
             RemoveItem(m_elementsList.First());
         }
@@ -514,7 +515,7 @@ internal sealed class PickHighlighter
         // Only valid elements with a LocationCurve get highlighted. In curve-server mode no view
         // overrides are written, and the server draws the curves instead.
         elements = elements.Where(a => a.IsValidObject && a.Location is LocationCurve).ToList();
-        if (!CollectionHelper.AnyOrNotNull(elements))
+        if (!CollectionHelper.HasItems(elements))
         {
             return;
         }
@@ -560,7 +561,7 @@ internal sealed class PickHighlighter
         // Only elements with a LocationCurve are restored. This is the same filter
         // HighlightElements uses, so the two calls stay paired.
         elements = elements.Where(a => a.Location is LocationCurve).ToList();
-        if (!CollectionHelper.AnyOrNotNull(elements))
+        if (!CollectionHelper.HasItems(elements))
         {
             return;
         }
@@ -699,7 +700,7 @@ internal sealed class PickHighlighter
         // The groups are rebuilt when the hovered element differs from the previous one or when no
         // groups exist yet. PreviousElement must therefore be set before this point, because its
         // Id is read here.
-        if (!CurrentElement.IsValidObject || !CurrentElement.Id.Equals(PreviousElement.Id) || !CollectionHelper.AnyOrNotNull(m_referenceGroups))
+        if (!CurrentElement.IsValidObject || !CurrentElement.Id.Equals(PreviousElement.Id) || !CollectionHelper.HasItems(m_referenceGroups))
         {
             m_stepIteration = 0;
             // Groups are ordered by size, smallest first, and empty groups are dropped. A group
@@ -734,7 +735,7 @@ internal sealed class PickHighlighter
                 : 0;
         }
 
-        if (!CollectionHelper.AnyOrNotNull(m_referenceGroups))
+        if (!CollectionHelper.HasItems(m_referenceGroups))
         {
             return;
         }
@@ -765,7 +766,7 @@ internal sealed class PickHighlighter
     private void PreviewElements(List<Element> elements)
     {
         elements = elements.Where(a => a != null).ToList();
-        if (!CollectionHelper.AnyOrNotNull(elements))
+        if (!CollectionHelper.HasItems(elements))
         {
             return;
         }

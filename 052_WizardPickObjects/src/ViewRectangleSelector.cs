@@ -76,7 +76,7 @@ internal sealed class ViewRectangleSelector
 
             // The optional filter runs after the geometric test, so it only sees elements already
             // inside the rectangle.
-            var filter = _applicationHost?.WindowUI()?.RectangleSelectionFilter;
+            var filter = _applicationHost?.GetPickProcessorOptions()?.RectangleSelectionFilter;
             if (filter != null)
                 selectedElements = selectedElements
                     .Where(e => filter.AllowElement(e))

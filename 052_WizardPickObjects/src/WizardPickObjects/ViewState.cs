@@ -1,14 +1,12 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace WizardPickObjects
 {
     sealed partial class ViewState
     {
-        /// <summary>
-        /// The fields start null and are set by other parts of this partial class.
-        /// </summary>
         private Autodesk.Revit.UI.UIView uiView = null;
 
         private IList<XYZ> corners = null;
@@ -18,5 +16,30 @@ namespace WizardPickObjects
         private ViewSnapshot snapshot = null;
 
         private View view = null;
+
+        /// <summary>
+        /// Keeps the view with its zoom and, for a 3D view, its orientation.
+        /// </summary>
+        public void SetActiveView(UIDocument uiDocument, View activeView)
+        {
+            view = activeView;
+            uiView = uiDocument.GetOpenUIViews().FirstOrDefault(x => x.ViewId.Equals(activeView.Id));
+            corners = uiView?.GetZoomCorners();
+            orientation = (activeView as View3D)?.GetOrientation();
+        }
+
+        /// <summary>
+        /// Makes the kept view active again, with its zoom and orientation.
+        /// </summary>
+        public void SetActiveView()
+        {
+            if (view?.IsValidObject != true)
+                return;
+            new UIDocument(view.Document).ActiveView = view;
+            if (orientation != null && view is View3D view3D)
+                view3D.SetOrientation(orientation);
+            if (corners?.Count > 1)
+                uiView?.ZoomAndCenterRectangle(corners[0], corners[1]);
+        }
     }
 }

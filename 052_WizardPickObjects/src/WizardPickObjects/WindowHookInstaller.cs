@@ -103,7 +103,7 @@ namespace WizardPickObjects
         {
             // Negative codes and any state other than picking must be passed on unchanged, or
             // other hooks stop seeing keys.
-            if (nCode < 0 || this.host?.GetCurrentMode()?.Equals(ActivationMode.Picking) != true)
+            if (nCode < 0 || this.host?.GetPickState().Equals(MultiPickObject.ActivationMode.SelectObject) != true)
             {
                 return InputState.CallNextHookEx(this.hookHandle, nCode, wParam, lParam);
             }
@@ -122,7 +122,7 @@ namespace WizardPickObjects
                 this.isHandling = true;
                 try
                 {
-                    this.host?.GetCurrentMode()?.Cancel();
+                    this.host?.GetHighlighter()?.UpdateSelection();
                 }
                 finally
                 {

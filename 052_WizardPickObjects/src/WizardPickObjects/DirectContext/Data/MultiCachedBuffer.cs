@@ -12,7 +12,7 @@ namespace WizardPickObjects.DirectContext.Data
         /// <summary>
         /// The outline covers all data, including pieces whose mesh was dropped.
         /// </summary>
-        public MultiCachedBuffer(IList<VisualisationData> visualisationDatas, bool isTransparent, Color color, double? transparency)
+        public MultiCachedBuffer(IList<VisualisationData> visualisationDatas, bool isTransparent, Color color, double? transparency = null)
         {
             this.outline = CalculateOutline(visualisationDatas);
             // Meshes that come back null are dropped, so the buffer count can be lower than the
@@ -23,10 +23,10 @@ namespace WizardPickObjects.DirectContext.Data
 
         private Outline CalculateOutline(IList<VisualisationData> visualisationDatas)
         {
-            var outlines = visualisationDatas.Select(visualisationData => visualisationData.Outline).Where(o => o != null).ToList();
+            var outlines = visualisationDatas.Select(visualisationData => visualisationData.GetOutline()).Where(o => o != null).ToList();
             // Pieces without an outline are skipped; if none have one, the group has no bounds and
             // GetOutline returns null.
-            if (outlines.IsNullOrEmpty())
+            if (!CollectionHelper.HasItems(outlines))
                 return null;
             if (outlines.Count == 1)
                 return outlines[0];
@@ -48,6 +48,11 @@ namespace WizardPickObjects.DirectContext.Data
         }
 
         /// <summary> Отрисовывает все буферы. </summary>
+        private DirectDrawMesh CreateCachedBuffer(VisualisationData visualisationData, bool isTransparent, Color color, double? transparency)
+        {
+            return CollectionHelper.HasItems(visualisationData?.Vertices) ? new DirectDrawMesh(visualisationData, isTransparent, color, transparency) : null;
+        }
+
         public void FlushBuffers()
         {
             foreach (var buffer in this.buffers)

@@ -1,15 +1,29 @@
 // Stand-in for the host (Revit API): a category of elements.
 using System;
+using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
     public class Category
     {
+        private readonly Dictionary<GraphicsStyleType, (int? Weight, ElementId PatternId)> _lineStyles = new Dictionary<GraphicsStyleType, (int?, ElementId)>();
+        private readonly Dictionary<GraphicsStyleType, GraphicsStyle> _graphicsStyles = new Dictionary<GraphicsStyleType, GraphicsStyle>();
+
         public Category(BuiltInCategory builtInCategory)
         {
             BuiltInCategory = builtInCategory;
             Id = new ElementId(builtInCategory);
             Name = builtInCategory.ToString().Replace("OST_", string.Empty);
+        }
+
+        internal Category(Category parent, string name, GraphicsStyle projectionStyle, GraphicsStyle cutStyle)
+        {
+            Parent = parent;
+            BuiltInCategory = BuiltInCategory.INVALID;
+            Id = projectionStyle.Id;
+            Name = name;
+            _graphicsStyles[GraphicsStyleType.Projection] = projectionStyle;
+            _graphicsStyles[GraphicsStyleType.Cut] = cutStyle;
         }
 
         public BuiltInCategory BuiltInCategory { get; }
@@ -19,8 +33,22 @@ namespace Autodesk.Revit.DB
         public static Category GetCategory(Document document, ElementId categoryId) =>
             Enum.IsDefined(typeof(BuiltInCategory), (int)categoryId.Value) ? new Category((BuiltInCategory)(int)categoryId.Value) : null;
 
+        public GraphicsStyle GetGraphicsStyle(GraphicsStyleType graphicsStyleType) => _graphicsStyles.TryGetValue(graphicsStyleType, out var style) ? style : null;
+
+        public ElementId GetLinePatternId(GraphicsStyleType graphicsStyleType) => _lineStyles.TryGetValue(graphicsStyleType, out var style) ? style.PatternId : ElementId.InvalidElementId;
+
+        public int? GetLineWeight(GraphicsStyleType graphicsStyleType) => _lineStyles.TryGetValue(graphicsStyleType, out var style) ? style.Weight : null;
+
         public ElementId Id { get; }
 
+        public Color LineColor { get; set; } = new Color(0, 0, 0);
+
         public string Name { get; set; }
+
+        public Category Parent { get; }
+
+        public void SetLinePatternId(ElementId linePatternId, GraphicsStyleType graphicsStyleType) => _lineStyles[graphicsStyleType] = (GetLineWeight(graphicsStyleType), linePatternId);
+
+        public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) => _lineStyles[graphicsStyleType] = (lineWeight, GetLinePatternId(graphicsStyleType));
     }
 }

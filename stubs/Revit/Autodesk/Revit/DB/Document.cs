@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly SortedDictionary<long, Element> _elements = new SortedDictionary<long, Element>();
         private long _nextId = 1;
+        private Settings _settings;
 
         public Document() : this(new Application()) { }
 
@@ -38,6 +39,9 @@ namespace Autodesk.Revit.DB
             IsClosed = true;
             return true;
         }
+
+        /// <summary>The creation methods of the document.</summary>
+        public Autodesk.Revit.Creation.Document Create => new Autodesk.Revit.Creation.Document(this);
 
         public ICollection<ElementId> Delete(ElementId elementId)
         {
@@ -93,6 +97,8 @@ namespace Autodesk.Revit.DB
                 _elements[pair.Key] = pair.Value;
             }
         }
+
+        public Settings Settings => _settings ?? (_settings = new Settings(this));
 
         internal IDictionary<long, Element> Snapshot() => new Dictionary<long, Element>(_elements);
 

@@ -28,6 +28,8 @@ namespace Autodesk.Revit.DB
 
         public IList<Parameter> GetParameters(string name) => _parameters.Where(p => p.Definition.Name == name).ToList();
 
+        public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
+
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
 
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
@@ -54,6 +56,32 @@ namespace Autodesk.Revit.DB
         public ElementId TypeId { get; set; }
 
         public string UniqueId { get; internal set; } = Guid.NewGuid().ToString();
+
+        public BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            var points = get_Geometry(new Options()).SelectMany(GeometryPoints).ToList();
+            if (Location is LocationCurve locationCurve)
+                points.AddRange(locationCurve.Curve.Tessellate());
+            if (Location is LocationPoint locationPoint)
+                points.Add(locationPoint.Point);
+            if (points.Count == 0)
+                return null;
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
+            };
+        }
+
+        /// <summary>The element's geometry; a plain element holds none, a direct shape holds what it was given.</summary>
+        public virtual GeometryElement get_Geometry(Options options) => new GeometryElement(new List<GeometryObject>());
+
+        private static IEnumerable<XYZ> GeometryPoints(GeometryObject geometry) =>
+            geometry is Curve curve ? curve.Tessellate()
+            : geometry is Mesh mesh ? mesh.Vertices
+            : geometry is Solid solid ? solid.Faces.SelectMany(f => f.Outline)
+            : geometry is PolyLine polyLine ? polyLine.GetCoordinates()
+            : Enumerable.Empty<XYZ>();
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 

@@ -1,8 +1,12 @@
 // Stand-in for the host (Revit API): the location of an element drawn along a curve.
+using System.Collections.Generic;
+
 namespace Autodesk.Revit.DB
 {
     public class LocationCurve : Location
     {
+        private readonly Dictionary<int, ElementArray> _joins = new Dictionary<int, ElementArray>();
+
         public LocationCurve(Curve curve)
         {
             Curve = curve;
@@ -10,10 +14,14 @@ namespace Autodesk.Revit.DB
 
         public Curve Curve { get; set; }
 
+        public ElementArray get_ElementsAtJoin(int end) => _joins.TryGetValue(end, out var elements) ? elements : new ElementArray();
+
         public override bool Move(XYZ translation)
         {
             Curve = Curve.CreateTransformed(Transform.CreateTranslation(translation));
             return true;
         }
+
+        public void set_ElementsAtJoin(int end, ElementArray elements) => _joins[end] = elements;
     }
 }

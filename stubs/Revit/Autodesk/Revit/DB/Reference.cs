@@ -8,6 +8,18 @@ namespace Autodesk.Revit.DB
             ElementId = element.Id;
         }
 
+        private Reference(ElementId elementId, ElementId linkedElementId)
+        {
+            ElementId = elementId;
+            LinkedElementId = linkedElementId;
+        }
+
+        /// <summary>A reference through the link instance to the element this reference points at inside the link.</summary>
+        public Reference CreateLinkReference(RevitLinkInstance revitLinkInstance) => new Reference(revitLinkInstance.Id, ElementId);
+
+        /// <summary>The reference inside the linked document of a reference through a link instance.</summary>
+        public Reference CreateReferenceInLink() => new Reference(LinkedElementId, ElementId.InvalidElementId);
+
         public ElementId ElementId { get; }
 
         public XYZ GlobalPoint { get; set; }

@@ -2,6 +2,7 @@
 using System;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Events;
 
 namespace Autodesk.Revit.UI
 {
@@ -19,5 +20,9 @@ namespace Autodesk.Revit.UI
         public IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
 
         public Rectangle MainWindowExtents { get; set; } = new Rectangle(0, 0, 1920, 1040);
+
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated;
+
+        public event EventHandler<ViewActivatingEventArgs> ViewActivating;
     }
 }

@@ -8,12 +8,16 @@ namespace Autodesk.Revit.UI
     public class UIDocument
     {
         private readonly List<UIView> _openViews = new List<UIView>();
+        private UIApplication _application;
 
         public UIDocument(Document document)
         {
             Document = document;
             Selection = new Selection.Selection(document);
         }
+
+        /// <summary>The user interface of the host that shows this document.</summary>
+        public UIApplication Application => _application ?? (_application = new UIApplication(Document.Application) { ActiveUIDocument = this });
 
         public View ActiveGraphicalView => Document.ActiveView;
 
@@ -35,5 +39,8 @@ namespace Autodesk.Revit.UI
         public void RefreshActiveView() { }
 
         public Selection.Selection Selection { get; }
+
+        /// <summary>No screen here: the views are drawn when they are next shown.</summary>
+        public void UpdateAllOpenViews() { }
     }
 }

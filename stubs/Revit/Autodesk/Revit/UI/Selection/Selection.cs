@@ -17,6 +17,14 @@ namespace Autodesk.Revit.UI.Selection
 
         public ICollection<ElementId> GetElementIds() => _ids.Where(id => _document.GetElement(id) != null).ToList();
 
+        public IList<Element> PickElementsByRectangle() => throw new Autodesk.Revit.Exceptions.OperationCanceledException();
+
+        public IList<Element> PickElementsByRectangle(string statusPrompt) => PickElementsByRectangle();
+
+        public IList<Element> PickElementsByRectangle(ISelectionFilter selectionFilter) => PickElementsByRectangle();
+
+        public IList<Element> PickElementsByRectangle(ISelectionFilter selectionFilter, string statusPrompt) => PickElementsByRectangle();
+
         public Reference PickObject(ObjectType objectType) => throw new Autodesk.Revit.Exceptions.OperationCanceledException();
 
         public Reference PickObject(ObjectType objectType, string statusPrompt) => PickObject(objectType);

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// Checks on collections that may be null.
+/// </summary>
+internal static class CollectionHelper
+{
+    public static bool HasItems<T>(IEnumerable<T> items) => items != null && items.Any();
+}

@@ -1,0 +1,13 @@
+// Stand-in for the host (Revit API): the host's built-in external services.
+using System;
+
+namespace Autodesk.Revit.DB.ExternalService
+{
+    public static class ExternalServices
+    {
+        public static class BuiltInExternalServices
+        {
+            public static ExternalServiceId DirectContext3DService { get; } = new ExternalServiceId(new Guid("8f7aa5e6-8d6b-4a3b-9c40-0a3b6b9b1d31"));
+        }
+    }
+}

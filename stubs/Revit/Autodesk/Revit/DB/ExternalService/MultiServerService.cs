@@ -1,0 +1,23 @@
+// Stand-in for the host (Revit API): an external service that runs several active servers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB.ExternalService
+{
+    public class MultiServerService : ExternalService
+    {
+        private List<Guid> _activeServerIds = new List<Guid>();
+
+        internal MultiServerService(ExternalServiceId serviceId) : base(serviceId) { }
+
+        public IList<Guid> GetActiveServerIds() => _activeServerIds.ToList();
+
+        public void SetActiveServers(IList<Guid> serverIds)
+        {
+            if (serverIds.Any(id => !IsRegisteredServerId(id)))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A server is not registered.");
+            _activeServerIds = serverIds.Distinct().ToList();
+        }
+    }
+}

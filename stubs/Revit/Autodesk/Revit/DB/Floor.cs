@@ -1,0 +1,19 @@
+// Stand-in for the host (Revit API): a floor drawn from boundary loops, held as an element.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Floor : Element
+    {
+        public static Floor Create(Document document, IList<CurveLoop> profile, ElementId typeId, ElementId levelId)
+        {
+            return document.AddElement(new Floor { Profile = profile.ToList(), TypeId = typeId, LevelId = levelId });
+        }
+
+        public ElementId LevelId { get; private set; }
+
+        /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>
+        public IList<CurveLoop> Profile { get; private set; }
+    }
+}

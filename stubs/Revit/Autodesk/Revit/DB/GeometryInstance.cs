@@ -1,0 +1,25 @@
+// Stand-in for the host (Revit API): an instance of symbol geometry placed by a transform.
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class GeometryInstance : GeometryObject
+    {
+        public GeometryInstance(GeometryElement symbolGeometry, Transform transform)
+        {
+            SymbolGeometry = symbolGeometry;
+            Transform = transform;
+        }
+
+        /// <summary>The symbol geometry placed by the transform (curves, meshes and solids are moved; other kinds are kept).</summary>
+        public GeometryElement GetInstanceGeometry() => new GeometryElement(SymbolGeometry.Select(g =>
+            g is Curve curve ? curve.CreateTransformed(Transform)
+            : g is Mesh mesh ? mesh.get_Transformed(Transform)
+            : g is Solid solid ? SolidUtils.CreateTransformed(solid, Transform)
+            : g));
+
+        public GeometryElement SymbolGeometry { get; }
+
+        public Transform Transform { get; }
+    }
+}

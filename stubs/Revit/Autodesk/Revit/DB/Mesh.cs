@@ -1,0 +1,26 @@
+// Stand-in for the host (Revit API): a triangle mesh: vertices and triangles by vertex index.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Mesh : GeometryObject
+    {
+        private readonly List<MeshTriangle> _triangles;
+
+        public Mesh(IList<XYZ> vertices, IEnumerable<(int, int, int)> triangles)
+        {
+            Vertices = vertices.ToList();
+            _triangles = triangles.Select(t => new MeshTriangle(this, (uint)t.Item1, (uint)t.Item2, (uint)t.Item3)).ToList();
+        }
+
+        public int NumTriangles => _triangles.Count;
+
+        public IList<XYZ> Vertices { get; }
+
+        public Mesh get_Transformed(Transform transform) =>
+            new Mesh(Vertices.Select(transform.OfPoint).ToList(), _triangles.Select(t => ((int)t.get_Index(0), (int)t.get_Index(1), (int)t.get_Index(2))));
+
+        public MeshTriangle get_Triangle(int index) => _triangles[index];
+    }
+}

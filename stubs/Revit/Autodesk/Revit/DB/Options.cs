@@ -1,0 +1,12 @@
+// Stand-in for the host (Revit API): the options of a geometry request.
+namespace Autodesk.Revit.DB
+{
+    public class Options
+    {
+        public bool ComputeReferences { get; set; }
+
+        public bool IncludeNonVisibleObjects { get; set; }
+
+        public View View { get; set; }
+    }
+}

@@ -1,0 +1,54 @@
+// Stand-in for the host (Revit API): the graphic overrides of an element in a view; the setters store their values.
+namespace Autodesk.Revit.DB
+{
+    public class OverrideGraphicSettings
+    {
+        public OverrideGraphicSettings() { }
+
+        public OverrideGraphicSettings(OverrideGraphicSettings other)
+        {
+            ProjectionLineColor = other.ProjectionLineColor;
+            ProjectionLinePatternId = other.ProjectionLinePatternId;
+            ProjectionLineWeight = other.ProjectionLineWeight;
+            SurfaceBackgroundPatternColor = other.SurfaceBackgroundPatternColor;
+            SurfaceBackgroundPatternId = other.SurfaceBackgroundPatternId;
+            SurfaceForegroundPatternColor = other.SurfaceForegroundPatternColor;
+            SurfaceForegroundPatternId = other.SurfaceForegroundPatternId;
+            Transparency = other.Transparency;
+        }
+
+        public bool IsValidObject => true;
+
+        public Color ProjectionLineColor { get; private set; } = Color.InvalidColorValue;
+
+        public ElementId ProjectionLinePatternId { get; private set; } = ElementId.InvalidElementId;
+
+        public int ProjectionLineWeight { get; private set; } = -1;
+
+        public OverrideGraphicSettings SetProjectionLineColor(Color color) { ProjectionLineColor = color; return this; }
+
+        public OverrideGraphicSettings SetProjectionLinePatternId(ElementId patternId) { ProjectionLinePatternId = patternId; return this; }
+
+        public OverrideGraphicSettings SetProjectionLineWeight(int weight) { ProjectionLineWeight = weight; return this; }
+
+        public OverrideGraphicSettings SetSurfaceBackgroundPatternColor(Color color) { SurfaceBackgroundPatternColor = color; return this; }
+
+        public OverrideGraphicSettings SetSurfaceBackgroundPatternId(ElementId patternId) { SurfaceBackgroundPatternId = patternId; return this; }
+
+        public OverrideGraphicSettings SetSurfaceForegroundPatternColor(Color color) { SurfaceForegroundPatternColor = color; return this; }
+
+        public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId patternId) { SurfaceForegroundPatternId = patternId; return this; }
+
+        public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { Transparency = transparency; return this; }
+
+        public Color SurfaceBackgroundPatternColor { get; private set; } = Color.InvalidColorValue;
+
+        public ElementId SurfaceBackgroundPatternId { get; private set; } = ElementId.InvalidElementId;
+
+        public Color SurfaceForegroundPatternColor { get; private set; } = Color.InvalidColorValue;
+
+        public ElementId SurfaceForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
+
+        public int Transparency { get; private set; }
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for the host (Revit API): a chain of points.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class PolyLine : GeometryObject
+    {
+        private readonly List<XYZ> _coordinates;
+
+        private PolyLine(IEnumerable<XYZ> coordinates)
+        {
+            _coordinates = coordinates.ToList();
+        }
+
+        public static PolyLine Create(IList<XYZ> coordinates) => new PolyLine(coordinates);
+
+        public IList<XYZ> GetCoordinates() => _coordinates.ToList();
+
+        public PolyLine GetTransformed(Transform transform) => new PolyLine(_coordinates.Select(transform.OfPoint));
+    }
+}

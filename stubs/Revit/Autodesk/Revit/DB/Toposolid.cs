@@ -1,0 +1,19 @@
+// Stand-in for the host (Revit API): a toposolid drawn from boundary loops, held as an element.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Toposolid : Element
+    {
+        public static Toposolid Create(Document document, IList<CurveLoop> profile, ElementId typeId, ElementId levelId)
+        {
+            return document.AddElement(new Toposolid { Profile = profile.ToList(), TypeId = typeId, LevelId = levelId });
+        }
+
+        public ElementId LevelId { get; private set; }
+
+        /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>
+        public IList<CurveLoop> Profile { get; private set; }
+    }
+}

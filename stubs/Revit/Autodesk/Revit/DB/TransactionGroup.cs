@@ -1,0 +1,64 @@
+// Stand-in for the host (Revit API): a group of transactions; rolling it back restores what its transactions added or deleted.
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public class TransactionGroup : IDisposable
+    {
+        private readonly Document _document;
+        private IDictionary<long, Element> _snapshot;
+        private TransactionStatus _status = TransactionStatus.Uninitialized;
+
+        public TransactionGroup(Document document)
+        {
+            _document = document;
+        }
+
+        public TransactionGroup(Document document, string name) : this(document)
+        {
+            Name = name;
+        }
+
+        public TransactionStatus Assimilate() => Commit();
+
+        public TransactionStatus Commit()
+        {
+            if (_status != TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction group has not been started.");
+            return _status = TransactionStatus.Committed;
+        }
+
+        public void Dispose()
+        {
+            if (_status == TransactionStatus.Started)
+                RollBack();
+        }
+
+        public TransactionStatus GetStatus() => _status;
+
+        public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
+
+        public bool HasStarted() => _status != TransactionStatus.Uninitialized;
+
+        public string Name { get; private set; }
+
+        public TransactionStatus RollBack()
+        {
+            if (_status != TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction group has not been started.");
+            if (_document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("A transaction is still open in the group.");
+            _document.Restore(_snapshot);
+            return _status = TransactionStatus.RolledBack;
+        }
+
+        public TransactionStatus Start()
+        {
+            if (_document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("A transaction is open in the document.");
+            _snapshot = _document.Snapshot();
+            return _status = TransactionStatus.Started;
+        }
+    }
+}

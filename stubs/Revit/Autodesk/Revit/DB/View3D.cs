@@ -1,0 +1,29 @@
+// Stand-in for the host (Revit API): a 3D view with its orientation and section box.
+namespace Autodesk.Revit.DB
+{
+    public class View3D : View
+    {
+        private BoundingBoxXYZ _sectionBox = new BoundingBoxXYZ();
+
+        public View3D()
+        {
+            ViewType = ViewType.ThreeD;
+        }
+
+        public ViewOrientation3D GetOrientation() => new ViewOrientation3D(Origin, UpDirection, ViewDirection.Negate());
+
+        public BoundingBoxXYZ GetSectionBox() => _sectionBox;
+
+        public bool IsSectionBoxActive { get; set; }
+
+        public void SetOrientation(ViewOrientation3D newViewOrientation3D)
+        {
+            Origin = newViewOrientation3D.EyePosition;
+            UpDirection = newViewOrientation3D.UpDirection;
+            ViewDirection = newViewOrientation3D.ForwardDirection.Negate();
+            RightDirection = UpDirection.CrossProduct(ViewDirection);
+        }
+
+        public void SetSectionBox(BoundingBoxXYZ boundingBoxXYZ) => _sectionBox = boundingBoxXYZ;
+    }
+}
