@@ -10,7 +10,7 @@ internal static class HighlightHelper
         var firstFillPatternElement = new FilteredElementCollector(doc)
             .OfClass(typeof(FillPatternElement))
             .Cast<FillPatternElement>()
-            .FirstOrDefault(x => x.GetFillPattern().Target == FillPatternTarget.Drafting);
+            .FirstOrDefault(x => x.GetFillPattern().IsSolidFill && x.GetFillPattern().Target == FillPatternTarget.Drafting);
         var elementId = firstFillPatternElement is null
             ? ElementId.InvalidElementId
             : firstFillPatternElement.Id;

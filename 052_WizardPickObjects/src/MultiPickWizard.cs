@@ -142,6 +142,12 @@ internal sealed class MultiPickWizard : ApplicationHost
             {
                 HookInstaller = new WindowHookInstaller(this);
                 HookInstaller?.InstallHook();
+            }
+
+            // The highlighter draws picked curves through its direct-context server, which exists
+            // with sub-transactions only.
+            if (PickProcessorOptions?.UseSubTransactions == true)
+            {
                 Highlighter?.Resume();
             }
 

@@ -39,11 +39,12 @@ internal static partial class RevitExtensions
     }
 
     /// <summary>
-    /// Each clip plane keeps the parts of the curve inside its borders, dropped onto it from above.
+    /// Each clip plane keeps the parts of the curve inside its borders, lifted onto it as a plan's
+    /// viewer sees them from above.
     /// </summary>
     public static IEnumerable<Curve> Intersect(this Curve curve, IList<PlanarCurveProjector> clipPlanes)
     {
-        return clipPlanes.SelectMany(plane => plane.SplitAndFilterCurves(curve, XYZ.BasisZ.Negate()));
+        return clipPlanes.SelectMany(plane => plane.SplitAndFilterCurves(curve, XYZ.BasisZ));
     }
 
     public static bool IsSupportedView(View view) => view != null && !view.IsTemplate && supportedViewTypes.Contains(view.ViewType);

@@ -9,6 +9,9 @@ namespace Autodesk.Revit.DB
             Target = target;
         }
 
+        /// <summary>Stand-in only: settable; the host's solid fill is the pattern without grid lines.</summary>
+        public bool IsSolidFill { get; set; }
+
         public string Name { get; set; }
 
         public FillPatternTarget Target { get; set; }

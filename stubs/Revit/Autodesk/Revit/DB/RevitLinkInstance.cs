@@ -11,7 +11,7 @@ namespace Autodesk.Revit.DB
 
         public Document GetLinkDocument() => LinkDocument;
 
-        public Transform GetTotalTransform() => TotalTransform;
+        public Transform GetTotalTransform() => new Transform(TotalTransform);
 
         private Document LinkDocument { get; }
 
