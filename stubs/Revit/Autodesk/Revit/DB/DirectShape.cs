@@ -15,8 +15,6 @@ namespace Autodesk.Revit.DB
             return document.AddElement(shape);
         }
 
-        public override GeometryElement get_Geometry(Options options) => new GeometryElement(_shape);
-
         public DirectShapeOptions GetOptions() => _options;
 
         public void SetName(string name) => Name = name;
@@ -24,5 +22,7 @@ namespace Autodesk.Revit.DB
         public void SetOptions(DirectShapeOptions options) => _options = options;
 
         public void SetShape(IList<GeometryObject> shape) => _shape = shape.ToList();
+
+        public override GeometryElement get_Geometry(Options options) => new GeometryElement(_shape);
     }
 }

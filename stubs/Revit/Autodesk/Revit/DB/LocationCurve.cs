@@ -14,13 +14,13 @@ namespace Autodesk.Revit.DB
 
         public Curve Curve { get; set; }
 
-        public ElementArray get_ElementsAtJoin(int end) => _joins.TryGetValue(end, out var elements) ? elements : new ElementArray();
-
         public override bool Move(XYZ translation)
         {
             Curve = Curve.CreateTransformed(Transform.CreateTranslation(translation));
             return true;
         }
+
+        public ElementArray get_ElementsAtJoin(int end) => _joins.TryGetValue(end, out var elements) ? elements : new ElementArray();
 
         public void set_ElementsAtJoin(int end, ElementArray elements) => _joins[end] = elements;
     }

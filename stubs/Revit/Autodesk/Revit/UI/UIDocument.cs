@@ -16,9 +16,6 @@ namespace Autodesk.Revit.UI
             Selection = new Selection.Selection(document);
         }
 
-        /// <summary>The user interface of the host that shows this document.</summary>
-        public UIApplication Application => _application ?? (_application = new UIApplication(Document.Application) { ActiveUIDocument = this });
-
         public View ActiveGraphicalView => Document.ActiveView;
 
         public View ActiveView
@@ -26,6 +23,9 @@ namespace Autodesk.Revit.UI
             get => Document.ActiveView;
             set => Document.ActiveView = value;
         }
+
+        /// <summary>The user interface of the host that shows this document.</summary>
+        public UIApplication Application => _application ?? (_application = new UIApplication(Document.Application) { ActiveUIDocument = this });
 
         public Document Document { get; }
 

@@ -23,6 +23,9 @@ namespace Autodesk.Revit.DB.DirectContext3D
 
         public VertexStreamPositionNormalColored GetVertexStreamPositionNormalColored() => new VertexStreamPositionNormalColored(this);
 
+        /// <summary>Stand-in only: whether the buffer is mapped for writing.</summary>
+        public bool IsMapped { get; private set; }
+
         public bool IsValid() => true;
 
         public void Map(int sizeInFloats)
@@ -32,9 +35,6 @@ namespace Autodesk.Revit.DB.DirectContext3D
             IsMapped = true;
             _vertices.Clear();
         }
-
-        /// <summary>Stand-in only: whether the buffer is mapped for writing.</summary>
-        public bool IsMapped { get; private set; }
 
         public int SizeInFloats { get; }
 

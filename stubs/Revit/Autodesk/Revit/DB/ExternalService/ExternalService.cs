@@ -21,9 +21,9 @@ namespace Autodesk.Revit.DB.ExternalService
             _servers[server.GetServerId()] = server;
         }
 
-        public IExternalServer GetServer(Guid serverId) => _servers.TryGetValue(serverId, out var server) ? server : null;
-
         public IList<Guid> GetRegisteredServerIds() => _servers.Keys.ToList();
+
+        public IExternalServer GetServer(Guid serverId) => _servers.TryGetValue(serverId, out var server) ? server : null;
 
         public bool IsRegisteredServerId(Guid serverId) => _servers.ContainsKey(serverId);
 
