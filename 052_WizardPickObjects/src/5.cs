@@ -57,7 +57,7 @@ internal sealed class LinkAwareSelectionFilter : ISelectionFilter {
 
 				// Rejects an element whose linked id or host id matches an already picked pair, so
 				// the same item cannot be picked twice.
-				if (host?.GetDirectShapesCorrelations()?.Any(elements => elements.linkedElementId == reference.LinkedElementId || elements.baseLinkedElementId == reference.ElementId) ?? false) return false;
+				if (host?.GetDirectShapesCorrelations()?.Any(elements => elements.linkedElementId == reference.LinkedElementId || elements.directShapeId == reference.ElementId) ?? false) return false;
 
 				// The inner filter sees the linked element and a reference converted into the link
 				// document, not the host-side reference.
