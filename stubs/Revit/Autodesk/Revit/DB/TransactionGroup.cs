@@ -15,6 +15,11 @@ namespace Autodesk.Revit.DB
             _document = document;
         }
 
+        public TransactionGroup(Document document, string name) : this(document)
+        {
+            Name = name;
+        }
+
         public TransactionStatus Assimilate() => Commit();
 
         public TransactionStatus Commit()
@@ -32,23 +37,36 @@ namespace Autodesk.Revit.DB
 
         public TransactionStatus GetStatus() => _status;
 
+        public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
+
+        public bool HasStarted() => _status != TransactionStatus.Uninitialized;
+
         public string Name { get; private set; }
 
         public TransactionStatus RollBack()
         {
             if (_status != TransactionStatus.Started)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction group has not been started.");
+            if (_document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("A transaction is still open in the group.");
             _document.Restore(_snapshot);
             return _status = TransactionStatus.RolledBack;
         }
 
-        public TransactionStatus Start(string name)
+        public TransactionStatus Start()
         {
             if (_status == TransactionStatus.Started)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction group has already been started.");
-            Name = name;
+            if (_document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("A transaction is open in the document.");
             _snapshot = _document.Snapshot();
             return _status = TransactionStatus.Started;
+        }
+
+        public TransactionStatus Start(string name)
+        {
+            Name = name;
+            return Start();
         }
     }
 }

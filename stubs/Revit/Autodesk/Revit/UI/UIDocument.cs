@@ -8,6 +8,7 @@ namespace Autodesk.Revit.UI
     public class UIDocument
     {
         private readonly List<UIView> _openViews = new List<UIView>();
+        private UIApplication _application;
 
         public UIDocument(Document document)
         {
@@ -23,7 +24,8 @@ namespace Autodesk.Revit.UI
             set => Document.ActiveView = value;
         }
 
-        public UIApplication Application => new UIApplication(Document.Application) { ActiveUIDocument = this };
+        /// <summary>The user interface of the host that shows this document.</summary>
+        public UIApplication Application => _application ?? (_application = new UIApplication(Document.Application) { ActiveUIDocument = this });
 
         public Document Document { get; }
 
@@ -37,5 +39,8 @@ namespace Autodesk.Revit.UI
         public void RefreshActiveView() { }
 
         public Selection.Selection Selection { get; }
+
+        /// <summary>No screen here: the views are drawn when they are next shown.</summary>
+        public void UpdateAllOpenViews() { }
     }
 }
