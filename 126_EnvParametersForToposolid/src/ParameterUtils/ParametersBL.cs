@@ -360,7 +360,7 @@ namespace EnvParametersForToposolid.ParameterUtils
 
             //We create the parameter EarthWork out
             ExternalDefinition ExternalDefinitionParameterNm =
-              doc.Application.OpenSharedParameterFile().Groups.Where(x => x.Name == "TempGroup1").First().
+              doc.Application.OpenSharedParameterFile().Groups.Create("TempGroup1").
                 Definitions.Create(ExternalDefinitionCreationOptions2) as ExternalDefinition;
 
             //We set options for create the shared parameter of soil Volume
@@ -377,7 +377,7 @@ namespace EnvParametersForToposolid.ParameterUtils
 
             //We create the parameter Volume of soil
             ExternalDefinition ExternalDefinitionParameterVol =
-              doc.Application.OpenSharedParameterFile().Groups.Where(x => x.Name == "TempGroup2").First().
+              doc.Application.OpenSharedParameterFile().Groups.Create("TempGroup2").
                 Definitions.Create(ExternalDefinitionCreationOptions3) as ExternalDefinition;
 
 
@@ -397,7 +397,7 @@ namespace EnvParametersForToposolid.ParameterUtils
             //We create the parameter of depth of soil
             //2.- Access the Definitions of the created parameter
             ExternalDefinition ExternalDefinitionParameterDepths =
-              doc.Application.OpenSharedParameterFile().Groups.Where(x => x.Name == "TempGroup3").First().
+              doc.Application.OpenSharedParameterFile().Groups.Create("TempGroup3").
                 Definitions.Create(ExternalDefinitionCreationOptions4) as ExternalDefinition;
 
             //We set options for create the shared parameter of spot earth work to estimate
@@ -414,7 +414,7 @@ namespace EnvParametersForToposolid.ParameterUtils
             //We create the parameter spot earth work to estimate
             //2.- Access the Definitions of the created parameter
             ExternalDefinition ExternalDefinitionParameterSpot =
-              doc.Application.OpenSharedParameterFile().Groups.Where(x => x.Name == "TempGroup4").First().
+              doc.Application.OpenSharedParameterFile().Groups.Create("TempGroup4").
                 Definitions.Create(ExternalDefinitionCreationOptions5) as ExternalDefinition;
 
             //Once the parameters have been created, we are going to tell the document what the correct parameters are

@@ -6,10 +6,22 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
     {
+        public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
         public IList<Document> Documents { get; } = new List<Document>();
+        public event System.EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 
+        public DefinitionFile OpenSharedParameterFile() => string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : DefinitionFile.Open(SharedParametersFilename);
+        /// <summary>Stand-in only: raises FailuresProcessing with the given failures, as the host does when a transaction commits.</summary>
+        public FailureProcessingResult RaiseFailuresProcessing(FailuresAccessor accessor)
+        {
+            var args = new Autodesk.Revit.DB.Events.FailuresProcessingEventArgs(accessor);
+            FailuresProcessing?.Invoke(this, args);
+            return args.GetProcessingResult();
+        }
+        public string SharedParametersFilename { get; set; } = string.Empty;
+        public double ShortCurveTolerance => 0.00256026455729167;
         public string Username { get; set; } = System.Environment.UserName;
 
         public string VersionBuild { get; set; } = "25.0.0.0";

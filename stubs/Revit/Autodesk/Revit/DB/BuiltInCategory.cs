@@ -7,7 +7,9 @@ namespace Autodesk.Revit.DB
         OST_Floors = -2000032,
         OST_GenericModel = -2000151,
         OST_Lines = -2000051,
+        OST_StructuralFoundation = -2001300,
         OST_Topography = -2001340,
+        OST_Toposolid = -2001352,
         OST_Walls = -2000011,
     }
 }

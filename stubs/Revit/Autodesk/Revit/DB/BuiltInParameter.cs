@@ -6,5 +6,8 @@ namespace Autodesk.Revit.DB
         INVALID = -1,
         ALL_MODEL_INSTANCE_COMMENTS = -1010106,
         ELEM_TYPE_PARAM = -1002052,
+        HOST_COMPARISON_AREAS_ID = -1018460,
+        SYMBOL_ID_PARAM = -1002050,
+        UNIT_TYPE_ID = -1002200,
     }
 }

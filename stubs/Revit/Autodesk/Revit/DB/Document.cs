@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
     public class Document : IDisposable
     {
         private readonly SortedDictionary<long, Element> _elements = new SortedDictionary<long, Element>();
+        private BindingMap _bindings;
         private long _nextId = 1;
 
         public Document() : this(new Application()) { }
@@ -54,6 +55,7 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> Delete(ICollection<ElementId> elementIds) => elementIds.ToList().SelectMany(Delete).ToList();
 
         public void Dispose() { }
+        public Document EditFamily(Family loadedFamily) => loadedFamily.FamilyDocument;
 
         /// <summary>Stand-in only: every element the document holds, in id order.</summary>
         public IEnumerable<Element> Elements => _elements.Values;
@@ -76,8 +78,19 @@ namespace Autodesk.Revit.DB
 
         public bool IsWorkshared { get; set; }
 
+        public bool LoadFamily(string filename, out Family family)
+        {
+            family = null;
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            if (!System.IO.File.Exists(filename))
+                return false;
+            family = AddElement(new Family { Name = System.IO.Path.GetFileNameWithoutExtension(filename) });
+            return true;
+        }
         internal Transaction OpenTransaction { get; set; }
 
+        public BindingMap ParameterBindings => _bindings ?? (_bindings = new BindingMap(this));
         public string PathName { get; set; } = string.Empty;
 
         public void Regenerate() { }
@@ -94,6 +107,7 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        public Settings Settings { get; } = new Settings();
         internal IDictionary<long, Element> Snapshot() => new Dictionary<long, Element>(_elements);
 
         public string Title { get; set; } = "Project1";

@@ -32,6 +32,7 @@ namespace Autodesk.Revit.DB
 
         public bool HasValue => _value != null;
 
+        public ElementId Id { get; set; } = ElementId.InvalidElementId;
         public bool IsReadOnly { get; set; }
 
         public bool IsShared => GUID != Guid.Empty;

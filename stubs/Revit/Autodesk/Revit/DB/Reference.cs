@@ -10,6 +10,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId ElementId { get; }
 
+        /// <summary>Stand-in only: the index of the referenced face in the element's first solid (-1: the element itself).</summary>
+        public int GeometryIndex { get; set; } = -1;
         public XYZ GlobalPoint { get; set; }
 
         public ElementId LinkedElementId { get; set; } = ElementId.InvalidElementId;

@@ -12,6 +12,7 @@ namespace Autodesk.Revit.UI
             Application = application;
         }
 
+        public AddInId ActiveAddInId { get; set; } = new AddInId(new System.Guid("6d1f1c2a-0000-4000-8000-000000000126"));
         public UIDocument ActiveUIDocument { get; set; }
 
         public Application Application { get; }

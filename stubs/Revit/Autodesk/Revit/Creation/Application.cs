@@ -1,0 +1,10 @@
+// Stand-in for the host (Revit API): the host's factory of application-level objects.
+using Autodesk.Revit.DB;
+namespace Autodesk.Revit.Creation
+{
+    public class Application
+    {
+        public CategorySet NewCategorySet() => new CategorySet();
+        public InstanceBinding NewInstanceBinding(CategorySet categories) => new InstanceBinding(categories);
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the host (Revit API): the order in which the host runs updaters.
+namespace Autodesk.Revit.DB
+{
+    public enum ChangePriority
+    {
+        Annotations,
+        DetailComponents,
+        FillPatterns,
+        FloorsRoofsStructuralWalls,
+        GridsLevelsReferencePlanes,
+        MEPAccessoriesFittingsSegmentsWires,
+        MEPCalculations,
+        MEPFixtures,
+        MEPSystems,
+        Rebar,
+        RoomsSpacesZones,
+        Structure,
+        Topography,
+        Views
+    }
+}

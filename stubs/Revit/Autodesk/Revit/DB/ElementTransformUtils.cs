@@ -1,0 +1,10 @@
+// Stand-in for the host (Revit API): copies and moves elements.
+using System.Collections.Generic;
+namespace Autodesk.Revit.DB
+{
+    public static class ElementTransformUtils
+    {
+        public static ICollection<ElementId> CopyElement(Document document, ElementId elementToCopy, XYZ translation) =>
+            throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in does not copy elements.");
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the host (Revit API): the options a shared parameter definition is created with.
+using System;
+namespace Autodesk.Revit.DB
+{
+    public class ExternalDefinitionCreationOptions
+    {
+        public ExternalDefinitionCreationOptions(string name, ForgeTypeId dataType)
+        {
+            Name = name;
+            DataType = dataType;
+        }
+        public ForgeTypeId DataType { get; }
+        public string Description { get; set; } = string.Empty;
+        public Guid GUID { get; set; } = Guid.NewGuid();
+        public bool HideWhenNoValue { get; set; }
+        public string Name { get; }
+        public bool UserModifiable { get; set; } = true;
+        public bool Visible { get; set; } = true;
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for the host (Revit API): a face of a solid: here a planar polygon with holes, computed for real.
+using System.Collections.Generic;
+using System.Linq;
+namespace Autodesk.Revit.DB
+{
+    public abstract class Face : GeometryObject
+    {
+        protected Face(IList<CurveLoop> loops)
+        {
+            Loops = loops.ToList();
+        }
+        public double Area
+        {
+            get
+            {
+                double area = 0;
+                foreach (var loop in Loops)
+                {
+                    var p = loop.Select(c => c.GetEndPoint(0)).ToList();
+                    XYZ sum = XYZ.Zero;
+                    for (int i = 0; i < p.Count; i++)
+                        sum += p[i].CrossProduct(p[(i + 1) % p.Count]);
+                    area += (Loops.IndexOf(loop) == 0 ? 1 : -1) * sum.GetLength() / 2;
+                }
+                return area;
+            }
+        }
+        public EdgeArrayArray EdgeLoops
+        {
+            get
+            {
+                var result = new EdgeArrayArray();
+                foreach (var loop in Loops)
+                {
+                    var edges = new EdgeArray();
+                    edges.AddRange(loop.Select(c => new Edge(c)));
+                    result.Add(edges);
+                }
+                return result;
+            }
+        }
+        public IList<CurveLoop> GetEdgesAsCurveLoops() => Loops.ToList();
+        public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
+        public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
+        protected List<CurveLoop> Loops { get; }
+        public Reference Reference { get; set; }
+    }
+}

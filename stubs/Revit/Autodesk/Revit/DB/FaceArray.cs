@@ -1,0 +1,9 @@
+// Stand-in for the host (Revit API): the faces of a solid.
+using System.Collections.Generic;
+namespace Autodesk.Revit.DB
+{
+    public class FaceArray : List<Face>
+    {
+        public int Size => Count;
+    }
+}

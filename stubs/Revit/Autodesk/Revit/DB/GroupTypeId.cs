@@ -1,0 +1,8 @@
+// Stand-in for the host (Revit API): ids of the host's parameter groups (only those the callers name).
+namespace Autodesk.Revit.DB
+{
+    public static class GroupTypeId
+    {
+        public static ForgeTypeId Geometry { get; } = new ForgeTypeId("autodesk.parameter.group:geometry-1.0.0");
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the host (Revit API): finds the top and bottom faces of a host.
+using System.Collections.Generic;
+using System.Linq;
+namespace Autodesk.Revit.DB
+{
+    public static class HostObjectUtils
+    {
+        private static IList<Reference> Faces(HostObject host, double sign)
+        {
+            var solid = host.get_Geometry(new Options())?.OfType<Solid>().FirstOrDefault();
+            var references = new List<Reference>();
+            for (int i = 0; solid != null && i < solid.Faces.Count; i++)
+                if (solid.Faces[i] is PlanarFace face && face.FaceNormal.Z * sign > 0.5)
+                    references.Add(new Reference(host) { GeometryIndex = i });
+            return references;
+        }
+        public static IList<Reference> GetBottomFaces(HostObject host) => Faces(host, -1);
+        public static IList<Reference> GetTopFaces(HostObject host) => Faces(host, 1);
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the host (Revit API): the results of an intersection.
+using System.Collections.Generic;
+namespace Autodesk.Revit.DB
+{
+    public class IntersectionResultArray : List<IntersectionResult>
+    {
+        public int Size => Count;
+        public IntersectionResult get_Item(int index) => this[index];
+    }
+}

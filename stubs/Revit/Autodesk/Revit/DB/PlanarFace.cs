@@ -1,0 +1,49 @@
+// Stand-in for the host (Revit API): a planar face of a solid, computed for real.
+using System.Collections.Generic;
+using System.Linq;
+namespace Autodesk.Revit.DB
+{
+    public class PlanarFace : Face
+    {
+        public PlanarFace(IList<CurveLoop> loops) : base(loops)
+        {
+            var p = Loops[0].Select(c => c.GetEndPoint(0)).ToList();
+            XYZ n = XYZ.Zero;
+            for (int i = 0; i < p.Count; i++)
+                n += p[i].CrossProduct(p[(i + 1) % p.Count]);
+            FaceNormal = n.Normalize();
+            Origin = p[0];
+        }
+        public XYZ FaceNormal { get; }
+        public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
+        {
+            results = new IntersectionResultArray();
+            XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
+            double da = (a - Origin).DotProduct(FaceNormal), db = (b - Origin).DotProduct(FaceNormal);
+            if (da * db > 0 || da == db)
+                return SetComparisonResult.Disjoint;
+            XYZ hit = a + (b - a) * (da / (da - db));
+            if (!Inside(hit))
+                return SetComparisonResult.Disjoint;
+            results.Add(new IntersectionResult { XYZPoint = hit });
+            return SetComparisonResult.Overlap;
+        }
+        private bool Inside(XYZ point)
+        {
+            XYZ u = Loops[0].First().GetEndPoint(1) - Origin;
+            u = u.Normalize();
+            XYZ v = FaceNormal.CrossProduct(u);
+            bool inside = false;
+            foreach (var loop in Loops)
+            {
+                var p = loop.Select(c => c.GetEndPoint(0) - Origin).Select(q => new UV(q.DotProduct(u), q.DotProduct(v))).ToList();
+                var t = new UV((point - Origin).DotProduct(u), (point - Origin).DotProduct(v));
+                for (int i = 0, j = p.Count - 1; i < p.Count; j = i++)
+                    if ((p[i].V > t.V) != (p[j].V > t.V) && t.U < (p[j].U - p[i].U) * (t.V - p[i].V) / (p[j].V - p[i].V) + p[i].U)
+                        inside = !inside;
+            }
+            return inside;
+        }
+        public XYZ Origin { get; }
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the host (Revit API): the element that holds a shared parameter in a document.
+using System;
+namespace Autodesk.Revit.DB
+{
+    public class SharedParameterElement : Element
+    {
+        private readonly ExternalDefinition _definition;
+        public SharedParameterElement(ExternalDefinition definition)
+        {
+            _definition = definition;
+            Name = definition.Name;
+        }
+        public ExternalDefinition GetDefinition() => _definition;
+        public Guid GuidValue => _definition.GUID;
+    }
+}

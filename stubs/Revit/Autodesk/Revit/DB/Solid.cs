@@ -1,0 +1,58 @@
+// Stand-in for the host (Revit API): a closed solid held as planar faces; volume, areas, box and line crossings are computed for real.
+using System.Collections.Generic;
+using System.Linq;
+namespace Autodesk.Revit.DB
+{
+    public class Solid : GeometryObject
+    {
+        public Solid(IEnumerable<Face> faces)
+        {
+            Faces = new FaceArray();
+            Faces.AddRange(faces);
+        }
+        public FaceArray Faces { get; }
+        public BoundingBoxXYZ GetBoundingBox()
+        {
+            var points = Points().ToList();
+            if (points.Count == 0)
+                return new BoundingBoxXYZ();
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
+            };
+        }
+        public IEnumerable<SolidCurveIntersection> IntersectWithCurve(Curve curve, SolidCurveIntersectionOptions options)
+        {
+            XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
+            double length = a.DistanceTo(b);
+            var hits = new List<double>();
+            foreach (var face in Faces)
+                if (face.Intersect(curve, out var results) != SetComparisonResult.Disjoint)
+                    hits.AddRange(results.Select(r => r.XYZPoint.DistanceTo(a) / length));
+            hits = hits.OrderBy(t => t).Aggregate(new List<double>(), (list, t) => { if (list.Count == 0 || t - list.Last() > 1e-9) list.Add(t); return list; });
+            var segments = new List<SolidCurveIntersection>();
+            for (int i = 0; i + 1 < hits.Count; i += 2)
+                segments.Add(new SolidCurveIntersection(Line.CreateBound(a + (b - a) * hits[i], a + (b - a) * hits[i + 1])));
+            return segments;
+        }
+        private IEnumerable<XYZ> Points() => Faces.SelectMany(f => f.GetEdgesAsCurveLoops()).SelectMany(l => l).Select(c => c.GetEndPoint(0));
+        public double SurfaceArea => Faces.Sum(f => f.Area);
+        public double Volume
+        {
+            get
+            {
+                double volume = 0;
+                foreach (var loop in Faces.SelectMany(f => f.GetEdgesAsCurveLoops()))
+                {
+                    var p = loop.Select(c => c.GetEndPoint(0)).ToList();
+                    XYZ area = XYZ.Zero;
+                    for (int i = 0; i < p.Count; i++)
+                        area += p[i].CrossProduct(p[(i + 1) % p.Count]);
+                    volume += p[0].DotProduct(area) / 6;
+                }
+                return volume;
+            }
+        }
+    }
+}

@@ -1,0 +1,41 @@
+// Stand-in for the host (Revit API): a sub-transaction inside an open transaction; rolling it back undoes what it added or deleted.
+using System;
+using System.Collections.Generic;
+namespace Autodesk.Revit.DB
+{
+    public class SubTransaction : IDisposable
+    {
+        private readonly Document _document;
+        private IDictionary<long, Element> _snapshot;
+        private TransactionStatus _status = TransactionStatus.Uninitialized;
+        public SubTransaction(Document document)
+        {
+            _document = document;
+        }
+        public TransactionStatus Commit()
+        {
+            if (_status != TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The sub-transaction has not been started.");
+            return _status = TransactionStatus.Committed;
+        }
+        public void Dispose()
+        {
+            if (_status == TransactionStatus.Started)
+                RollBack();
+        }
+        public TransactionStatus RollBack()
+        {
+            if (_status != TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The sub-transaction has not been started.");
+            _document.Restore(_snapshot);
+            return _status = TransactionStatus.RolledBack;
+        }
+        public TransactionStatus Start()
+        {
+            if (!_document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("A sub-transaction needs an open transaction.");
+            _snapshot = _document.Snapshot();
+            return _status = TransactionStatus.Started;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for the host (Revit API): the type of a toposolid.
+using System.Collections.Generic;
+namespace Autodesk.Revit.DB
+{
+    public class ToposolidType : HostObjAttributes
+    {
+        public ToposolidType() { }
+        /// <summary>Stand-in only: a type whose structure is one layer of the given width.</summary>
+        public ToposolidType(double width, bool variable)
+        {
+            var structure = CompoundStructure.CreateSimpleCompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer { Width = width } });
+            structure.VariableLayerIndex = variable ? 0 : -1;
+            SetCompoundStructure(structure);
+        }
+        public ElementType Duplicate(string name)
+        {
+            var copy = new ToposolidType { Name = name };
+            var layers = GetCompoundStructure()?.GetLayers() ?? new List<CompoundStructureLayer>();
+            copy.SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(layers));
+            return Document.AddElement(copy);
+        }
+    }
+}

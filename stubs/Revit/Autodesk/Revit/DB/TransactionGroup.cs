@@ -1,0 +1,40 @@
+// Stand-in for the host (Revit API): a group of transactions; rolling it back undoes what its transactions added or deleted.
+using System;
+using System.Collections.Generic;
+namespace Autodesk.Revit.DB
+{
+    public class TransactionGroup : IDisposable
+    {
+        private readonly Document _document;
+        private IDictionary<long, Element> _snapshot;
+        private TransactionStatus _status = TransactionStatus.Uninitialized;
+        public TransactionGroup(Document document)
+        {
+            _document = document;
+        }
+        public TransactionStatus Assimilate() => Commit();
+        public TransactionStatus Commit()
+        {
+            if (_status != TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The group has not been started.");
+            return _status = TransactionStatus.Committed;
+        }
+        public void Dispose()
+        {
+            if (_status == TransactionStatus.Started)
+                RollBack();
+        }
+        public TransactionStatus RollBack()
+        {
+            if (_status != TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The group has not been started.");
+            _document.Restore(_snapshot);
+            return _status = TransactionStatus.RolledBack;
+        }
+        public TransactionStatus Start(string name)
+        {
+            _snapshot = _document.Snapshot();
+            return _status = TransactionStatus.Started;
+        }
+    }
+}
