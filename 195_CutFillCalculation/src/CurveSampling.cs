@@ -10,7 +10,7 @@ using System.Linq;
 using CGALPoint3d = CGALDotNetGeometry.Numerics.Point3d;
 using EIK = CGALDotNet.EIK;
 
-internal static class CurveSampling
+internal static partial class CurveSampling
 {
     public static UV CloneUV(this UV curve) =>
         new UV(curve.U, curve.V);

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-internal sealed class SolidGeometryTools
+internal static class SolidGeometryTools
 {
     /// <summary>
     /// Revit reports volume in cubic feet; one cubic foot is 0.0283168 cubic metres, so 100 ft³
@@ -25,7 +25,7 @@ internal sealed class SolidGeometryTools
     /// measured. Throws if no solid with nonzero volume remains, because Min and Max need at least
     /// one point.
     /// </summary>
-    public static double GetFaceExtent(List<Solid> solids, bool maximum)
+    public static double GetFaceExtent(this List<Solid> solids, bool maximum)
     {
         // Solids with zero volume still carry faces, and skipping them keeps their points out of
         // the extent.
@@ -52,7 +52,7 @@ internal sealed class SolidGeometryTools
     /// <summary>
     /// Throws on an empty list or on faces without edges, since no points are left for Min or Max.
     /// </summary>
-    public static double GetFaceExtent(List<Face> faces, bool maximum)
+    public static double GetFaceExtent(this List<Face> faces, bool maximum)
     {
         List<XYZ> points = faces
         .SelectMany(face => face.GetEdgesAsCurveLoops())
@@ -75,7 +75,7 @@ internal sealed class SolidGeometryTools
     /// </summary>
     public static List<Solid> CreateSolidsFromLoops(List<CurveLoop> loops, XYZ direction, double distance)
     {
-        List<List<CurveLoop>> loopGroups = CurveLoopBuilding.ChainCurvesIntoLoops(loops);
+        List<List<CurveLoop>> loopGroups = CurveLoopBuilding.GroupLoopsByNesting(loops);
 
         List<Solid> solids = new List<Solid>();
 
@@ -151,7 +151,7 @@ internal sealed class SolidGeometryTools
                         .Select(edge => edge.AsCurve())
                         .ToList();
 
-            var faceLoops = CurveLoopBuilding.ChainCurvesIntoLoops(CurveLoopBuilding.ChainCurvesIntoLoops(boundaryCurves).ToList())
+            var faceLoops = CurveLoopBuilding.GroupLoopsByNesting(CurveLoopBuilding.ChainCurvesIntoLoops(boundaryCurves).ToList())
                         .Where(group => group.Any())
                         .SelectMany(group => group)
                         .ToList();
@@ -162,7 +162,7 @@ internal sealed class SolidGeometryTools
         loops = loops.Select(loop => CurveSampling.FlattenLoop(loop, 0)).ToList();
         var boundary = CurveSampling.GetBoundaryLoops(topo).Select(loop => CurveSampling.FlattenLoop(loop, 0)).ToList(); // loops only contains the topo's boundary
 
-        boundary = CurveLoopBuilding.ChainCurvesIntoLoops(boundary).Where(group => group.Any()).SelectMany(group => group).ToList();
+        boundary = CurveLoopBuilding.GroupLoopsByNesting(boundary).Where(group => group.Any()).SelectMany(group => group).ToList();
 
         var innerLoops = new List<CurveLoop>();
 

@@ -6,7 +6,7 @@ using System.Linq;
 
 internal static class ToposolidOutlines
 {
-    public static List<CurveLoop> ExtractCurveLoops(Toposolid topo)
+    public static List<CurveLoop> ExtractCurveLoops(this Toposolid topo)
     {
         var list_faces = new List<List<Face>>
             {

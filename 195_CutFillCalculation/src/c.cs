@@ -12,7 +12,7 @@ internal static partial class CurveLoopOffsetter
     /// then a Clipper2 inflate of the loop's distinct points, and finally the input loop unchanged
     /// if both fail or give nothing.
     /// </summary>
-    public static Autodesk.Revit.DB.CurveLoop OffsetCurveLoop(Autodesk.Revit.DB.CurveLoop loop, double distance, bool positiveNormal)
+    public static Autodesk.Revit.DB.CurveLoop OffsetCurveLoop(this Autodesk.Revit.DB.CurveLoop loop, double distance, bool positiveNormal)
     {
         Autodesk.Revit.DB.CurveLoop result = null;
         try

@@ -17,21 +17,20 @@ namespace EnvParametersForToposolid.Updaters
       private const string ID = "cd410d02-73b7-4ae5-87ee-42452594690b";
 
       /// <summary>
-      /// Builds the updater id from the add-in id and a fixed guid, then sets triggers before
-      /// registering. The id is static, so the last constructed instance determines it.
+      /// Builds the updater id from the add-in id and a fixed guid, registers the updater, then
+      /// sets its triggers. The id is static, so the last constructed instance determines it.
       /// </summary>
       public ToposolidAdditionOrDeletionUpdater(AddInId addInId)
       {
          Updater_id = new UpdaterId(addInId, new Guid(ID));
-         RegisterTriggers();
          RegisterUpdater();
+         RegisterTriggers();
       }
 
       public void RegisterUpdater()
       {
          // Any earlier registration under the same id is removed with its triggers, so
-         // constructing this class again replaces rather than fails; the triggers set just before
-         // are dropped too.
+         // constructing this class again replaces rather than fails.
          if (UpdaterRegistry.IsUpdaterRegistered(Updater_id))
          {
             UpdaterRegistry.RemoveAllTriggers(Updater_id);

@@ -1,13 +1,9 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using Autodesk.Revit.DB.Visual;
 using Autodesk.Revit.UI;
-using EnvParametersForToposolid.Commands;
 using EnvParametersForToposolid.Entities;
 using EnvParametersForToposolid.Events;
-using EnvParametersForToposolid.Models;
 using EnvParametersForToposolid.Storages;
-using EnvParametersForToposolid.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -276,7 +276,7 @@ namespace CutFillCalculation.Calculation
                 new XYZ(bbox.Max.X, bbox.Min.Y, 0)
             };
 
-            return searchPoint.IsInsideCurves(pointsList);
+            return PolygonContainment.IsInsidePoints(searchPoint, pointsList);
         }
 
         /// <summary>

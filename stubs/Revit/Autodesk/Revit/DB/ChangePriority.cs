@@ -8,13 +8,15 @@ namespace Autodesk.Revit.DB
         FillPatterns,
         FloorsRoofsStructuralWalls,
         GridsLevelsReferencePlanes,
-        MEPAccessoriesFittingsSegmentsWires,
+        MassingAndSite,
+    MEPAccessoriesFittingsSegmentsWires,
         MEPCalculations,
         MEPFixtures,
         MEPSystems,
         Rebar,
         RoomsSpacesZones,
         Structure,
+    StructuralAnalysis,
         Topography,
         Views
     }

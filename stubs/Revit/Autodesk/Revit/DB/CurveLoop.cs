@@ -24,7 +24,13 @@ namespace Autodesk.Revit.DB
         public static CurveLoop CreateViaOffset(CurveLoop original, double offsetDist, XYZ normal) =>
             throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in does not offset loops.");
         public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform) => Create(loop.Select(c => c.CreateTransformed(transform)).ToList());
-        public IEnumerator<Curve> GetEnumerator() => _curves.GetEnumerator();
+        public void Flip()
+    {
+        var reversed = _curves.Select(c => c.CreateReversed()).Reverse().ToList();
+        _curves.Clear();
+        _curves.AddRange(reversed);
+    }
+    public IEnumerator<Curve> GetEnumerator() => _curves.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public double GetExactLength() => _curves.Sum(c => c.Length);
         public Plane GetPlane()
@@ -37,7 +43,15 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The loop is not planar.");
             return Plane.CreateByNormalAndOrigin(normal, points[0]);
         }
-        public bool IsOpen() => _curves.Count == 0 || _curves.Last().GetEndPoint(1).DistanceTo(_curves.First().GetEndPoint(0)) > 1e-6;
+        public bool IsCounterclockwise(XYZ normal)
+    {
+        var points = _curves.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
+        XYZ area = XYZ.Zero;
+        for (int i = 0; i < points.Count; i++)
+            area += points[i].CrossProduct(points[(i + 1) % points.Count]);
+        return area.DotProduct(normal) > 0;
+    }
+    public bool IsOpen() => _curves.Count == 0 || _curves.Last().GetEndPoint(1).DistanceTo(_curves.First().GetEndPoint(0)) > 1e-6;
         public int NumberOfCurves() => _curves.Count;
     }
 }

@@ -33,13 +33,20 @@ namespace Autodesk.Revit.DB
                 foreach (var loop in Loops)
                 {
                     var edges = new EdgeArray();
-                    edges.AddRange(loop.Select(c => new Edge(c)));
+                    edges.AddRange(loop.Select(c => new Edge(c) { Id = EdgeId(c) }));
                     result.Add(edges);
                 }
                 return result;
             }
         }
-        public IList<CurveLoop> GetEdgesAsCurveLoops() => Loops.ToList();
+        /// <summary>Stand-in only: an edge id that the same segment gets in every face (its rounded end points, either way round).</summary>
+    private static int EdgeId(Curve curve)
+    {
+        string Key(XYZ p) => $"{System.Math.Round(p.X, 6)},{System.Math.Round(p.Y, 6)},{System.Math.Round(p.Z, 6)}";
+        var ends = new[] { Key(curve.GetEndPoint(0)), Key(curve.GetEndPoint(1)) }.OrderBy(k => k, System.StringComparer.Ordinal);
+        return string.Join("|", ends).GetHashCode() & int.MaxValue;
+    }
+    public IList<CurveLoop> GetEdgesAsCurveLoops() => Loops.ToList();
         public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
         public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
         protected List<CurveLoop> Loops { get; }

@@ -24,6 +24,13 @@ namespace Autodesk.Revit.DB
 
         public string AsValueString() => _value is double d ? d.ToString(CultureInfo.CurrentCulture) : _value?.ToString();
 
+        public bool ClearValue()
+        {
+            if (IsReadOnly)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The parameter is read-only.");
+            _value = null;
+            return true;
+        }
         public Definition Definition { get; }
 
         public Element Element { get; internal set; }

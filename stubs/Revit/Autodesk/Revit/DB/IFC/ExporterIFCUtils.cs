@@ -1,0 +1,46 @@
+// Stand-in for the host (Revit API): loop utilities of the host's IFC exporter; areas and nesting are computed for real.
+using System.Collections.Generic;
+using System.Linq;
+namespace Autodesk.Revit.DB.IFC
+{
+    public static class ExporterIFCUtils
+    {
+        private static double SignedArea(CurveLoop loop)
+        {
+            var p = loop.Select(c => c.GetEndPoint(0)).ToList();
+            double area = 0;
+            for (int i = 0; i < p.Count; i++)
+                area += p[i].X * p[(i + 1) % p.Count].Y - p[(i + 1) % p.Count].X * p[i].Y;
+            return area / 2;
+        }
+        public static double ComputeAreaOfCurveLoops(IList<CurveLoop> curveLoops)
+        {
+            var areas = curveLoops.Select(l => System.Math.Abs(SignedArea(l))).ToList();
+            return areas.Count == 0 ? 0 : areas.Max() * 2 - areas.Sum();
+        }
+        private static bool Contains(CurveLoop outer, XYZ point)
+        {
+            var p = outer.Select(c => c.GetEndPoint(0)).ToList();
+            bool inside = false;
+            for (int i = 0, j = p.Count - 1; i < p.Count; j = i++)
+                if ((p[i].Y > point.Y) != (p[j].Y > point.Y) && point.X < (p[j].X - p[i].X) * (point.Y - p[i].Y) / (p[j].Y - p[i].Y) + p[i].X)
+                    inside = !inside;
+            return inside;
+        }
+        public static IList<IList<CurveLoop>> SortCurveLoops(IList<CurveLoop> loops)
+        {
+            var ordered = loops.OrderByDescending(l => System.Math.Abs(SignedArea(l))).ToList();
+            var groups = new List<IList<CurveLoop>>();
+            foreach (var loop in ordered)
+            {
+                var point = loop.First().GetEndPoint(0);
+                var owner = groups.FirstOrDefault(g => Contains(g[0], point) && !g.Skip(1).Any(h => Contains(h, point)));
+                if (owner != null)
+                    owner.Add(loop);
+                else
+                    groups.Add(new List<CurveLoop> { loop });
+            }
+            return groups;
+        }
+    }
+}
