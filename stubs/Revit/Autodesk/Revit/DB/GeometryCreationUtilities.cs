@@ -10,6 +10,11 @@ namespace Autodesk.Revit.DB
             if (profileLoops == null || profileLoops.Count == 0 || extrusionDist <= 0)
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The loops or the distance are not valid.");
             XYZ d = extrusionDir.Normalize() * extrusionDist;
+            if (System.Math.Abs(System.Math.Abs(extrusionDir.Normalize().Z) - 1) < 1e-9)
+            {
+                double z = profileLoops[0].First().GetEndPoint(0).Z;
+                return PrismCells.ToSolid(PrismCells.FromLoops(profileLoops, System.Math.Min(z, z + d.Z), System.Math.Max(z, z + d.Z)));
+            }
             var faces = new List<Face>();
             var bottom = new List<CurveLoop>();
             var top = new List<CurveLoop>();
@@ -31,8 +36,8 @@ namespace Autodesk.Revit.DB
                     faces.Add(new PlanarFace(new List<CurveLoop> { Polygon(new List<XYZ> { a, b, b + d, a + d }) }));
                 }
             }
-            faces.Add(new PlanarFace(bottom));
-            faces.Add(new PlanarFace(top));
+            faces.Insert(0, new PlanarFace(top));
+            faces.Insert(0, new PlanarFace(bottom));
             return new Solid(faces);
         }
         public static Solid CreateLoftGeometry(IList<CurveLoop> profileLoops, SolidOptions options)

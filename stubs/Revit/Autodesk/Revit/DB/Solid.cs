@@ -37,11 +37,15 @@ namespace Autodesk.Revit.DB
             return segments;
         }
         private IEnumerable<XYZ> Points() => Faces.SelectMany(f => f.GetEdgesAsCurveLoops()).SelectMany(l => l).Select(c => c.GetEndPoint(0));
+        /// <summary>Stand-in only: the vertical prisms the solid is made of, when it is made of them (booleans need them).</summary>
+        internal PrismCells Prisms { get; set; }
         public double SurfaceArea => Faces.Sum(f => f.Area);
         public double Volume
         {
             get
             {
+                if (Prisms != null)
+                    return Prisms.Volume;
                 double volume = 0;
                 foreach (var loop in Faces.SelectMany(f => f.GetEdgesAsCurveLoops()))
                 {
