@@ -37,7 +37,8 @@ namespace EnvLoader.Tests
         [Fact]
         public void Calculation_LoweringTheGroundGivesTheExcavatedVolumeAsCut()
         {
-            var (_, existing, newTopo) = Site(newTop: 7);
+            var (doc, existing, newTopo) = Site(newTop: 7);
+            var typeId = existing.GetTypeId();
 
             var calculation = new CutFillProcessing(newTopo);
 
@@ -47,6 +48,9 @@ namespace EnvLoader.Tests
             Assert.Equal(1200, calculation.CutValue, 6);
             Assert.Equal(0, calculation.FillValue, 6);
             Assert.Equal(-1200, calculation.NetCuttFill, 6);
+            // The variable type and the type changes are rolled back.
+            Assert.Equal(typeId, existing.GetTypeId());
+            Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(ToposolidType)));
         }
 
         [Fact]

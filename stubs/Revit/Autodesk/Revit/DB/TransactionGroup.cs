@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a group of transactions; rolling it back undoes what its transactions added or deleted.
+// Stand-in for the host (Revit API): a group of transactions; rolling it back undoes what its transactions added or deleted and the type changes.
 using System;
 using System.Collections.Generic;
 namespace Autodesk.Revit.DB
@@ -8,6 +8,7 @@ namespace Autodesk.Revit.DB
         private readonly Document _document;
         private IDictionary<long, Element> _snapshot;
         private TransactionStatus _status = TransactionStatus.Uninitialized;
+        private Dictionary<long, ElementId> _types;
         public TransactionGroup(Document document)
         {
             _document = document;
@@ -29,11 +30,15 @@ namespace Autodesk.Revit.DB
             if (_status != TransactionStatus.Started)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The group has not been started.");
             _document.Restore(_snapshot);
+            foreach (var element in _document.Elements)
+                if (_types.TryGetValue(element.Id.Value, out var typeId) && element.TypeId != typeId)
+                    element.ChangeTypeId(typeId);
             return _status = TransactionStatus.RolledBack;
         }
         public TransactionStatus Start(string name)
         {
             _snapshot = _document.Snapshot();
+            _types = System.Linq.Enumerable.ToDictionary(_document.Elements, e => e.Id.Value, e => e.TypeId);
             return _status = TransactionStatus.Started;
         }
     }
