@@ -11,11 +11,9 @@ namespace Autodesk.Revit.DB
         {
             _document = document;
         }
-        public bool Contains(Definition definition) => _bindings.ContainsKey(definition);
         /// <summary>Stand-in only: the bound definitions whose bindings name a category.</summary>
         public IList<Definition> DefinitionsFor(BuiltInCategory category) =>
             _bindings.Where(b => b.Value is ElementBinding e && e.Categories.Any(c => c.BuiltInCategory == category)).Select(b => b.Key).ToList();
-        public Binding get_Item(Definition definition) => _bindings.TryGetValue(definition, out var binding) ? binding : null;
         public bool Insert(Definition definition, Binding binding, ForgeTypeId groupTypeId)
         {
             if (!_document.IsModifiable)
@@ -27,6 +25,5 @@ namespace Autodesk.Revit.DB
                 _document.AddElement(new SharedParameterElement(external));
             return true;
         }
-        public int Size => _bindings.Count;
     }
 }

@@ -17,7 +17,5 @@ namespace Autodesk.Revit.DB
             _items.Add(category);
             return true;
         }
-        public bool IsEmpty => _items.Count == 0;
-        public int Size => _items.Count;
     }
 }

@@ -52,6 +52,5 @@ namespace Autodesk.Revit.DB
         return area.DotProduct(normal) > 0;
     }
     public bool IsOpen() => _curves.Count == 0 || _curves.Last().GetEndPoint(1).DistanceTo(_curves.First().GetEndPoint(0)) > 1e-6;
-        public int NumberOfCurves() => _curves.Count;
     }
 }

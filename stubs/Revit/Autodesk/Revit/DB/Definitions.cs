@@ -17,6 +17,5 @@ namespace Autodesk.Revit.DB
         }
         public IEnumerator<Definition> GetEnumerator() => _items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        public int Size => _items.Count;
     }
 }

@@ -4,6 +4,5 @@ namespace Autodesk.Revit.DB
 {
     public class EdgeArray : List<Edge>
     {
-        public int Size => Count;
     }
 }

@@ -4,6 +4,5 @@ namespace Autodesk.Revit.DB
 {
     public class EdgeArrayArray : List<EdgeArray>
     {
-        public int Size => Count;
     }
 }

@@ -8,16 +8,10 @@ namespace Autodesk.Revit.DB
         {
             Name = options.Name;
             DataType = options.DataType;
-            Description = options.Description;
             GUID = options.GUID;
-            UserModifiable = options.UserModifiable;
-            Visible = options.Visible;
         }
         private ForgeTypeId DataType { get; }
-        public string Description { get; }
         public ForgeTypeId GetDataType() => DataType;
         public Guid GUID { get; }
-        public bool UserModifiable { get; }
-        public bool Visible { get; }
     }
 }

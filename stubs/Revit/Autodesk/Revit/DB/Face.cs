@@ -50,6 +50,5 @@ namespace Autodesk.Revit.DB
         public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
         public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
         protected List<CurveLoop> Loops { get; }
-        public Reference Reference { get; set; }
     }
 }

@@ -4,7 +4,5 @@ namespace Autodesk.Revit.DB
 {
     public class IntersectionResultArray : List<IntersectionResult>
     {
-        public int Size => Count;
-        public IntersectionResult get_Item(int index) => this[index];
     }
 }

@@ -3,6 +3,5 @@ namespace Autodesk.Revit.DB
 {
     public class Sketch : Element
     {
-        public CurveArrArray Profile { get; set; } = new CurveArrArray();
     }
 }

@@ -39,7 +39,6 @@ namespace Autodesk.Revit.DB
         private IEnumerable<XYZ> Points() => Faces.SelectMany(f => f.GetEdgesAsCurveLoops()).SelectMany(l => l).Select(c => c.GetEndPoint(0));
         /// <summary>Stand-in only: the vertical prisms the solid is made of, when it is made of them (booleans need them).</summary>
         internal PrismCells Prisms { get; set; }
-        public double SurfaceArea => Faces.Sum(f => f.Area);
         public double Volume
         {
             get

@@ -12,6 +12,5 @@ namespace Autodesk.Revit.DB
         }
         public IEnumerator<Curve> GetEnumerator() => ((IEnumerable<Curve>)new[] { _segment }).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        public int SegmentCount => 1;
     }
 }

@@ -19,6 +19,5 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> GetDeletedElementIds() => _deleted;
         public Document GetDocument() => _document;
         public ICollection<ElementId> GetModifiedElementIds() => _modified;
-        public bool IsChangeTriggered(ElementId id, ChangeType changeType) => _modified.Contains(id) || _added.Contains(id);
     }
 }

@@ -21,6 +21,5 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Schema Finish() => new Schema(_guid, _name, _fields);
         public void SetReadAccessLevel(AccessLevel accessLevel) { }
         public void SetSchemaName(string schemaName) => _name = schemaName;
-        public void SetWriteAccessLevel(AccessLevel accessLevel) { }
     }
 }
