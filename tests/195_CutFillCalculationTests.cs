@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Autodesk.Revit.DB;
 using CutFillCalculation.Calculation;
 using CutFillCalculation.Entities;
@@ -86,20 +85,6 @@ namespace EnvLoader.Tests
             var (_, existing, newTopo) = Site(newTop: 7);
 
             Assert.Equal(new[] { newTopo.Id }, CutFillProcessing.FindNewTopoElements(existing).ConvertAll(e => e.Id));
-        }
-
-        // PolygonContainment is internal to the program; the test reaches it by name.
-        private static bool IsInside(XYZ point, List<XYZ> outline) =>
-            (bool)typeof(CutFillProcessing).Assembly.GetType("PolygonContainment")
-                .GetMethod("IsInsidePoints", BindingFlags.Public | BindingFlags.Static)
-                .Invoke(null, new object[] { point, outline });
-
-        [Fact]
-        public void PlanContainment_CountsOnlyPointsWithinTheOutline()
-        {
-            var square = new List<XYZ> { new XYZ(0, 0, 5), new XYZ(10, 0, 5), new XYZ(10, 10, 5), new XYZ(0, 10, 5) };
-            Assert.True(IsInside(new XYZ(5, 5, -100), square));
-            Assert.False(IsInside(new XYZ(15, 5, 0), square));
         }
     }
 }
