@@ -76,7 +76,7 @@ namespace EnvLoader.Tests
         {
             var (doc, _, _) = NewDocument();
             var linkDoc = new Document();
-            var linked = DirectShape.CreateElement(linkDoc, new ElementId(BuiltInCategory.OST_GenericModel));
+            var linked = linkDoc.AddElement(new DirectShape { Category = new Category(BuiltInCategory.OST_GenericModel) });
             linked.SetShape(new List<GeometryObject> { Line.CreateBound(XYZ.Zero, new XYZ(5, 0, 0)) });
             var link = doc.AddElement(new RevitLinkInstance(linkDoc, Transform.CreateTranslation(new XYZ(0, 100, 0))));
             var linkReference = new Reference(linked).CreateLinkReference(link);
@@ -116,7 +116,7 @@ namespace EnvLoader.Tests
         public void WithSubTransactionsPickedCurvesAreDrawnThroughTheDirectContextServer()
         {
             var (doc, view, _) = NewDocument();
-            var shape = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+            var shape = doc.AddElement(new DirectShape { Category = new Category(BuiltInCategory.OST_GenericModel) });
             shape.SetShape(new List<GeometryObject> { Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)) });
             var processor = new PickProcessor(doc, new PickProcessorOptions { UseSubTransactions = true }, SelectionMode.Add);
             var draws = new List<DrawContext.DrawCall>();

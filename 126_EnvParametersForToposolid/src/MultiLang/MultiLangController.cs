@@ -1,9 +1,10 @@
 using EnvParametersForToposolid.Settings;
 using System.IO;
-using MultiLan = MultiLangDll.Localization;
 
 namespace EnvParametersForToposolid.MultiLang
 {
+    using MultiLan = MultiLangDll.Localization; // inside the namespace: the global namespace MultiLan (the maker's other translator) is in the build too
+
     /// <summary>
     /// Методы по работе с мульти-языковой поддержкой
     /// </summary>

@@ -7,12 +7,30 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class ControlledApplication
     {
+        public event EventHandler<DocumentCreatedEventArgs> DocumentCreated;
+
         public event EventHandler<DocumentOpenedEventArgs> DocumentOpened;
+
+        public event EventHandler<DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral;
+
+        public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 
+        /// <summary>Stand-in only: raises DocumentCreated, as the host does after a new project.</summary>
+        public void RaiseDocumentCreated(Document document) => DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(document));
+
         /// <summary>Stand-in only: the host has opened a document and tells the DocumentOpened handlers.</summary>
         public void RaiseDocumentOpened(Document document) => DocumentOpened?.Invoke(this, new DocumentOpenedEventArgs(document));
+
+        /// <summary>Stand-in only: raises the two sync events around a sync with central.</summary>
+        public void RaiseSynchronizing(Document document, bool finished)
+        {
+            if (finished)
+                DocumentSynchronizedWithCentral?.Invoke(this, new DocumentSynchronizedWithCentralEventArgs(document));
+            else
+                DocumentSynchronizingWithCentral?.Invoke(this, new DocumentSynchronizingWithCentralEventArgs(document));
+        }
 
         public string VersionBuild { get; set; } = "25.0.0.0";
 

@@ -10,6 +10,8 @@ namespace Autodesk.Revit.DB
             _document = document;
         }
 
+        public Category get_Item(BuiltInCategory category) => new Category(category);
+
         public Category NewSubcategory(Category parentCategory, string name)
         {
             var projection = _document.AddElement(new GraphicsStyle { GraphicsStyleType = GraphicsStyleType.Projection, Name = name });

@@ -9,10 +9,13 @@ namespace Autodesk.Revit.DB
         private DirectShapeOptions _options = new DirectShapeOptions();
         private List<GeometryObject> _shape = new List<GeometryObject>();
 
+        internal override IEnumerable<GeometryObject> BuildGeometry() => _shape.ToList();
+
         public static DirectShape CreateElement(Document document, ElementId categoryId)
         {
-            var shape = new DirectShape { Category = Category.GetCategory(document, categoryId) };
-            return document.AddElement(shape);
+            if (!document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            return document.AddElement(new DirectShape { Category = Category.GetCategory(document, categoryId) });
         }
 
         public DirectShapeOptions GetOptions() => _options;
@@ -21,8 +24,10 @@ namespace Autodesk.Revit.DB
 
         public void SetOptions(DirectShapeOptions options) => _options = options;
 
-        public void SetShape(IList<GeometryObject> shape) => _shape = shape.ToList();
-
-        public override GeometryElement get_Geometry(Options options) => new GeometryElement(_shape);
+        public void SetShape(IList<GeometryObject> shape)
+        {
+            _shape = shape.ToList();
+            ResetGeometry();
+        }
     }
 }

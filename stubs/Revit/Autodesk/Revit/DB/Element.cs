@@ -8,6 +8,7 @@ namespace Autodesk.Revit.DB
     public class Element : IDisposable
     {
         private readonly Dictionary<Guid, ExtensibleStorage.Entity> _entities = new Dictionary<Guid, ExtensibleStorage.Entity>();
+        private List<GeometryObject> _geometry;
         private readonly List<Parameter> _parameters = new List<Parameter>();
 
         public Element() { }
@@ -17,7 +18,16 @@ namespace Autodesk.Revit.DB
             document.AddElement(this);
         }
 
+        /// <summary>Stand-in only: the geometry the element is made of (none for a plain element).</summary>
+        internal virtual IEnumerable<GeometryObject> BuildGeometry() => null;
+
         public Category Category { get; set; }
+
+        public void ChangeTypeId(ElementId typeId)
+        {
+            TypeId = typeId;
+            ResetGeometry();
+        }
 
         public bool DeleteEntity(ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
 
@@ -25,16 +35,25 @@ namespace Autodesk.Revit.DB
 
         public Document Document { get; internal set; }
 
-        public ElementId GetTypeId() => TypeId ?? ElementId.InvalidElementId;
+        public ICollection<ElementId> GetDependentElements(ElementFilter filter) =>
+            Document.Elements.Where(e => e is Opening o && o.Host == this).Where(e => filter == null || filter.PassesFilter(e)).Select(e => e.Id).ToList();
 
         /// <summary>The element's entity of the schema, or an entity that is not valid when it carries none.</summary>
         public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema) => _entities.TryGetValue(schema.GUID, out var entity) ? entity : new ExtensibleStorage.Entity();
 
         public IList<Guid> GetEntitySchemaGuids() => _entities.Keys.ToList();
 
+        public GeometryObject GetGeometryObjectFromReference(Reference reference)
+        {
+            var solid = get_Geometry(new Options())?.OfType<Solid>().FirstOrDefault();
+            return solid == null || reference.GeometryIndex < 0 ? null : solid.Faces[reference.GeometryIndex];
+        }
+
         public IList<Parameter> GetOrderedParameters() => _parameters.ToList();
 
         public IList<Parameter> GetParameters(string name) => _parameters.Where(p => p.Definition.Name == name).ToList();
+
+        public ElementId GetTypeId() => TypeId ?? ElementId.InvalidElementId;
 
         public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
 
@@ -60,6 +79,9 @@ namespace Autodesk.Revit.DB
         }
 
         public bool Pinned { get; set; }
+
+        /// <summary>Stand-in only: the element's geometry is built anew at the next get_Geometry.</summary>
+        internal void ResetGeometry() => _geometry = null;
 
         public void SetEntity(ExtensibleStorage.Entity entity)
         {
@@ -88,8 +110,13 @@ namespace Autodesk.Revit.DB
             };
         }
 
-        /// <summary>The element's geometry; a plain element holds none, a direct shape holds what it was given.</summary>
-        public virtual GeometryElement get_Geometry(Options options) => new GeometryElement(new List<GeometryObject>());
+        /// <summary>The element's geometry, built once (until its type or shape changes); a plain element holds none.</summary>
+        public GeometryElement get_Geometry(Options options)
+        {
+            if (_geometry == null)
+                _geometry = BuildGeometry()?.ToList();
+            return new GeometryElement(_geometry ?? new List<GeometryObject>());
+        }
 
         private static IEnumerable<XYZ> GeometryPoints(GeometryObject geometry) =>
             geometry is Curve curve ? curve.Tessellate()

@@ -3,5 +3,7 @@ namespace Autodesk.Revit.DB
 {
     public class Family : Element
     {
+        /// <summary>Stand-in only: the family document that EditFamily opens.</summary>
+        internal Document FamilyDocument { get; } = new Document { IsFamilyDocument = true };
     }
 }

@@ -10,6 +10,10 @@ namespace Autodesk.Revit.DB
             TypeId = typeId;
         }
 
+        public override bool Equals(object obj) => obj is ForgeTypeId other && other.TypeId == TypeId;
+
+        public override int GetHashCode() => (TypeId ?? string.Empty).GetHashCode();
+
         public string TypeId { get; }
     }
 }

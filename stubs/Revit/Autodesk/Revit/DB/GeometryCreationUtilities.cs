@@ -1,31 +1,58 @@
-// Stand-in for the host (Revit API): creation of solids, computed as polygon faces.
+// Stand-in for the host (Revit API): creates solids; extrusions of planar loops are built for real.
 using System.Collections.Generic;
 using System.Linq;
-
 namespace Autodesk.Revit.DB
 {
     public static class GeometryCreationUtilities
     {
-        /// <summary>Extrudes each loop (tessellated to a polygon): a bottom face, a top face and one side face per edge.</summary>
-        public static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDirection, double extrusionDistance)
+        public static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDir, double extrusionDist)
         {
-            XYZ offset = extrusionDirection.Normalize() * extrusionDistance;
-            var faces = new List<Face>();
-            foreach (CurveLoop loop in profileLoops)
+            if (profileLoops == null || profileLoops.Count == 0 || extrusionDist <= 0)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The loops or the distance are not valid.");
+            XYZ d = extrusionDir.Normalize() * extrusionDist;
+            if (System.Math.Abs(System.Math.Abs(extrusionDir.Normalize().Z) - 1) < 1e-9)
             {
-                List<XYZ> bottom = new List<XYZ>();
-                foreach (Curve curve in loop)
-                    bottom.AddRange(curve.Tessellate().Take(curve.Tessellate().Count - 1));
-                List<XYZ> top = bottom.Select(p => p + offset).ToList();
-                faces.Add(new Face(bottom));
-                faces.Add(new Face(top));
-                for (int i = 0; i < bottom.Count; i++)
+                double z = profileLoops[0].First().GetEndPoint(0).Z;
+                return PrismCells.ToSolid(PrismCells.FromLoops(profileLoops, System.Math.Min(z, z + d.Z), System.Math.Max(z, z + d.Z)));
+            }
+            var faces = new List<Face>();
+            var bottom = new List<CurveLoop>();
+            var top = new List<CurveLoop>();
+            for (int k = 0; k < profileLoops.Count; k++)
+            {
+                var p = profileLoops[k].SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
+                XYZ area = XYZ.Zero;
+                for (int i = 0; i < p.Count; i++)
+                    area += p[i].CrossProduct(p[(i + 1) % p.Count]);
+                if ((area.DotProduct(d) > 0) != (k == 0))
+                    p.Reverse();
+                top.Add(Polygon(p.Select(q => q + d).ToList()));
+                var reversed = p.ToList();
+                reversed.Reverse();
+                bottom.Add(Polygon(reversed));
+                for (int i = 0; i < p.Count; i++)
                 {
-                    int next = (i + 1) % bottom.Count;
-                    faces.Add(new Face(new List<XYZ> { bottom[i], bottom[next], top[next], top[i] }));
+                    XYZ a = p[i], b = p[(i + 1) % p.Count];
+                    faces.Add(new PlanarFace(new List<CurveLoop> { Polygon(new List<XYZ> { a, b, b + d, a + d }) }));
                 }
             }
+            faces.Insert(0, new PlanarFace(top));
+            faces.Insert(0, new PlanarFace(bottom));
             return new Solid(faces);
+        }
+        public static Solid CreateLoftGeometry(IList<CurveLoop> profileLoops, SolidOptions options)
+        {
+            var first = profileLoops.First();
+            var last = profileLoops.Last();
+            XYZ shift = last.First().GetEndPoint(0) - first.First().GetEndPoint(0);
+            return CreateExtrusionGeometry(new List<CurveLoop> { first }, shift, shift.GetLength());
+        }
+        private static CurveLoop Polygon(IList<XYZ> points)
+        {
+            var loop = new CurveLoop();
+            for (int i = 0; i < points.Count; i++)
+                loop.Append(Line.CreateBound(points[i], points[(i + 1) % points.Count]));
+            return loop;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a sub-transaction inside an open transaction; rolling back restores what was added or deleted.
+// Stand-in for the host (Revit API): a sub-transaction inside an open transaction; rolling it back undoes what it added or deleted and the type changes.
 using System;
 using System.Collections.Generic;
 
@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
         private readonly Document _document;
         private IDictionary<long, Element> _snapshot;
         private TransactionStatus _status = TransactionStatus.Uninitialized;
+        private Dictionary<long, ElementId> _types;
 
         public SubTransaction(Document document)
         {
@@ -39,6 +40,9 @@ namespace Autodesk.Revit.DB
             if (_status != TransactionStatus.Started)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The sub-transaction has not been started.");
             _document.Restore(_snapshot);
+            foreach (var element in _document.Elements)
+                if (_types.TryGetValue(element.Id.Value, out var typeId) && element.TypeId != typeId)
+                    element.ChangeTypeId(typeId);
             return _status = TransactionStatus.RolledBack;
         }
 
@@ -47,6 +51,7 @@ namespace Autodesk.Revit.DB
             if (!_document.IsModifiable)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("A sub-transaction needs an open transaction.");
             _snapshot = _document.Snapshot();
+            _types = System.Linq.Enumerable.ToDictionary(_document.Elements, e => e.Id.Value, e => e.TypeId);
             return _status = TransactionStatus.Started;
         }
     }

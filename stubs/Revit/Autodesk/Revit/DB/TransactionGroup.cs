@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a group of transactions on a document; it starts, assimilates (or commits) them, or rolls back what was added or deleted.
+// Stand-in for the host (Revit API): a group of transactions on a document; it starts, assimilates (or commits) them, or rolls back what they added or deleted and the type changes.
 using System;
 using System.Collections.Generic;
 
@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
         private readonly Document _document;
         private IDictionary<long, Element> _snapshot;
         private TransactionStatus _status = TransactionStatus.Uninitialized;
+        private Dictionary<long, ElementId> _types;
 
         public TransactionGroup(Document document)
         {
@@ -50,6 +51,9 @@ namespace Autodesk.Revit.DB
             if (_document.IsModifiable)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("A transaction is still open in the group.");
             _document.Restore(_snapshot);
+            foreach (var element in _document.Elements)
+                if (_types.TryGetValue(element.Id.Value, out var typeId) && element.TypeId != typeId)
+                    element.ChangeTypeId(typeId);
             return _status = TransactionStatus.RolledBack;
         }
 
@@ -60,6 +64,7 @@ namespace Autodesk.Revit.DB
             if (_document.IsModifiable)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("A transaction is open in the document.");
             _snapshot = _document.Snapshot();
+            _types = System.Linq.Enumerable.ToDictionary(_document.Elements, e => e.Id.Value, e => e.TypeId);
             return _status = TransactionStatus.Started;
         }
 

@@ -1,0 +1,8 @@
+// Stand-in for the host (Revit API): the results of an intersection.
+using System.Collections.Generic;
+namespace Autodesk.Revit.DB
+{
+    public class IntersectionResultArray : List<IntersectionResult>
+    {
+    }
+}
