@@ -207,6 +207,8 @@ internal sealed partial class TopoSimplifier : ITopoSimplifier
         {
             _Idx = x;
         }
+
+        public int GetIndex() => _Idx;
     }
 
     private sealed partial class TriangleIndices
@@ -217,6 +219,8 @@ internal sealed partial class TopoSimplifier : ITopoSimplifier
         {
             _indices = x;
         }
+
+        public IList<int> GetIndices() => _indices;
     }
 
     #endregion

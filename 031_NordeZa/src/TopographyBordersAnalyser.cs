@@ -6,6 +6,7 @@ using Autodesk.Revit.DB.Architecture;
 using NordeZa.InnerToolsNS;
 using NordeZa.TopographyTools.TopoAnalyseToolsNS.TopoBordersDefinerNS;
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 /// <summary>
 /// Traces the outer edge loops of a topography surface by collecting every triangle edge,

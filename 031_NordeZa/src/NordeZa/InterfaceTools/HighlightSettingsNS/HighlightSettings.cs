@@ -10,7 +10,7 @@ namespace NordeZa.InterfaceTools.HighlightSettingsNS
         {
         }
 
-        public (Color selectionColor, bool selectionSemitransparent) Get()
+        public (Color, bool) Get()
         {
             var res = ColorOptions.GetColorOptions();
             return (res.SelectionColor, res.SelectionSemitransparent);

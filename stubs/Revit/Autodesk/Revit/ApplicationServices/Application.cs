@@ -1,12 +1,18 @@
 // Stand-in for the host (Revit API): the host application (version, language, its documents).
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Visual;
 
 namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
     {
         public IList<Document> Documents { get; } = new List<Document>();
+
+        /// <summary>Stand-in only: the rendering assets the host ships.</summary>
+        public IList<Asset> Assets { get; } = new List<Asset>();
+
+        public IList<Asset> GetAssets(AssetType assetType) => Assets;
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 

@@ -22,6 +22,9 @@ namespace Autodesk.Revit.DB
 
         public Document Document { get; internal set; }
 
+        /// <summary>Stand-in only: the element's geometry objects, which get_Geometry hands out.</summary>
+        public IList<GeometryObject> Geometry { get; } = new List<GeometryObject>();
+
         public ElementId GetTypeId() => TypeId ?? ElementId.InvalidElementId;
 
         public IList<Parameter> GetOrderedParameters() => _parameters.ToList();
@@ -54,6 +57,8 @@ namespace Autodesk.Revit.DB
         public ElementId TypeId { get; set; }
 
         public string UniqueId { get; internal set; } = Guid.NewGuid().ToString();
+
+        public virtual GeometryElement get_Geometry(Options options) => new GeometryElement(Geometry);
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 

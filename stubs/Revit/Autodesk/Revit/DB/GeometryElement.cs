@@ -1,0 +1,38 @@
+// Stand-in for the host (Revit API): the geometry objects of an element.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
+    {
+        private readonly List<GeometryObject> _objects;
+
+        /// <summary>Stand-in only: geometry made of the given objects.</summary>
+        public GeometryElement(IEnumerable<GeometryObject> objects)
+        {
+            _objects = objects.ToList();
+        }
+
+        public IEnumerator<GeometryObject> GetEnumerator() => _objects.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        public GeometryElement GetTransformed(Transform transform) => new GeometryElement(_objects.Select(o => Transformed(o, transform)));
+
+        internal static GeometryObject Transformed(GeometryObject geometry, Transform transform)
+        {
+            switch (geometry)
+            {
+                case Face face: return face.Transformed(transform);
+                case Mesh mesh: return mesh.Transformed(transform);
+                case Solid solid: return solid.Transformed(transform);
+                case Curve curve: return curve.CreateTransformed(transform);
+                case GeometryElement element: return element.GetTransformed(transform);
+                case GeometryInstance instance: return new GeometryInstance(instance.GetInstanceGeometry(transform));
+                default: return geometry;
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for the host (Revit API): what a shape builder made.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public class TessellatedShapeBuilderResult
+    {
+        private readonly IList<GeometryObject> _objects;
+
+        internal TessellatedShapeBuilderResult(IList<GeometryObject> objects)
+        {
+            _objects = objects;
+        }
+
+        public bool AreObjectsAvailable => _objects.Count > 0;
+
+        public IList<GeometryObject> GetGeometricalObjects() => _objects;
+    }
+}
