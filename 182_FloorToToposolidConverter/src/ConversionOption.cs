@@ -16,7 +16,7 @@ internal sealed class ConversionOption {
         name=element.Name;
         elementId=element.Id;
         kind=FloorGroupKind.SpecificLevel;
-        category=LevelGroupExtensions.vq(LevelGroupKind.Level);
+        category=LevelGroupExtensions.ToUi(LevelGroupKind.Level);
     }
 
 
@@ -27,8 +27,8 @@ internal sealed class ConversionOption {
     public ConversionOption(FloorGroupKind groupKind) {
         kind=groupKind;
         elementId=ElementId.InvalidElementId;
-        name=FloorGroupExtensions.tu(groupKind);
-        category=LevelGroupExtensions.vq(LevelGroupKind.Other);
+        name=FloorGroupExtensions.ToUi(groupKind);
+        category=LevelGroupExtensions.ToUi(LevelGroupKind.Other);
     }
 
 

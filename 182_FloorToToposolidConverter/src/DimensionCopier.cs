@@ -7,7 +7,7 @@ internal sealed class DimensionCopier : DimensionCopierBase
     /// Reads the dimension data attached to the source and tries to recreate it on the receiver.
     /// Any failure is swallowed, so the conversion goes on without dimensions.
     /// </summary>
-    public void SplitCas(Element source, Element receiver)
+    public void CopyDimensions(Element source, Element receiver)
     {
         try
         {

@@ -41,11 +41,11 @@ internal sealed class ElementChangeDispatcher : ElementCopier
     initial.Document.Regenerate() ;
   }
 
-  private void ResolveDependencies( Element initial, Element final ) { _dependencyResolver.Resolve( initial, final ) ; }
+  private void ResolveDependencies( Element initial, Element final ) { _dependencyResolver.JoinAndCut( initial, final ) ; }
 
   private void CopyElements( Element initial, Element final ) { _copier.Copy( initial, final ) ; }
 
-  private void CopyDimensions( Element initial, Element final ) { _dimensionCopier.Copy( initial, final ) ; }
+  private void CopyDimensions( Element initial, Element final ) { _dimensionCopier.CopyDimensions( initial, final ) ; }
 
   private void CopyViewOverrides( Element initial, Element final ) { _overrideCopier.CopyViewOverrides( initial, final ) ; }
 

@@ -7,14 +7,14 @@ internal sealed class ElementSelectionFilter:ISelectionFilter {
 
     public ElementSelectionFilter(IFloorFilterRules floorFilterRules) {
         rules=floorFilterRules;
-        elementFilter=floorFilterRules.__nba1a3e24865f2aaa8e98f991();
+        elementFilter=floorFilterRules.CreateFloorFilter();
     }
 
 
     public bool AllowElement(Element element) {
         // Accepts an element only if it passes the rule's element filter and the rule's own
         // per-element check returns false.
-        return elementFilter.PassesFilter(element)&&!rules.__nba1a3e24865f2aaa8e98f991(element);
+        return elementFilter.PassesFilter(element)&&!rules.IsEligibleFloor(element);
     }
 
 

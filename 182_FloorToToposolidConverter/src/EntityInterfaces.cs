@@ -134,6 +134,8 @@ System.Collections.Generic.IList<Autodesk.Revit.DB.Curve> GetCurves(Autodesk.Rev
 }
 
 internal interface CacheService {
+void Reset();
+
 void UpdateOpenings(Autodesk.Revit.DB.Element source, Autodesk.Revit.DB.Element target);
 
 }

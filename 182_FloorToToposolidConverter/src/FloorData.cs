@@ -26,7 +26,7 @@ internal sealed class FloorData
         // Empty records skip the opening check, so IsEligible stays false for them.
         if (doc == null) return;
         _isContainsOpenings = IoCContainer.MainResolve<IDependencyResolver>()
-            .IsFloorContainingOpenings(doc.GetElement(floorId) as Floor);
+            .HasFloorOpenings(doc.GetElement(floorId) as Floor);
     }
 
     public IList<XYZ> GetBoundaryPoints()
@@ -85,7 +85,7 @@ internal sealed class FloorData
     {
         Floor floor = _doc.GetElement(GetFloorId()) as Floor;
         ICurveLoopProvider parameterConverter = IoCContainer.MainResolve<IFloorStrategyFactory>().CreateStrategy(floor, rebuildPointsMode);
-        SetCurveLoops(parameterConverter.RebuildParameter(floor));
+        SetCurveLoops(parameterConverter.GetCurveLoops(floor));
     }
 
     public bool HasGeometry()

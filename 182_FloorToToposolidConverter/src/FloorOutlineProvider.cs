@@ -8,7 +8,7 @@ using Autodesk.Revit.DB;
 /// </summary>
 internal sealed class FloorOutlineProvider : ICurveLoopProvider
 {
-  public IList<CurveLoop> Provide( Floor floor )
+  public IList<CurveLoop> GetCurveLoops( Floor floor )
   {
     return GetSolids( floor ).SelectMany( GetExtrBases ).ToList() ;
   }

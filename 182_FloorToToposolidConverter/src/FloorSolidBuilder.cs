@@ -18,7 +18,7 @@ internal sealed class FloorSolidBuilder:ICurveLoopProvider {
     /// Returns the floor's bottom outline minus its openings as loops at Z = 0, or an empty list
     /// when the sketch is missing or the extrusion fails.
     /// </summary>
-    public IList<CurveLoop> __nf680ed02dc9f6308fbfed1c0(Floor floor) {
+    public IList<CurveLoop> GetCurveLoops(Floor floor) {
         SetDocument(floor);
         IList<CurveLoop> openingLoops=GetOpeningLoops(floor);
         IList<CurveLoop> profileLoops=GetProfileLoops(floor);
@@ -50,7 +50,7 @@ internal sealed class FloorSolidBuilder:ICurveLoopProvider {
 
     private void ReportSolids(List<Solid> solids) {
         foreach(Solid solid in solids) {
-            settings.__n33a51a8a3d36044136e65a79(solid);
+            settings.CreateShapeFromGeometry(solid);
         }
     }
 
@@ -127,7 +127,7 @@ internal sealed class FloorSolidBuilder:ICurveLoopProvider {
 
 
     private IList<CurveLoop> GetOpeningLoops(Floor floor) {
-        return dependencyResolver.__n566f9f8fc236c7748b510de2(floor).SelectMany(GetOpeningSketchLoops).ToList();
+        return dependencyResolver.GetFloorOpenings(floor).SelectMany(GetOpeningSketchLoops).ToList();
     }
 
 

@@ -18,7 +18,7 @@ internal sealed class FloorStrategyFactory : IFloorStrategyFactory
     public ICurveLoopProvider CreateStrategy(Floor floor, FloorMode rebuildMode)
     {
         if(rebuildMode.Equals(FloorMode.DesignFloorMode)) return new FloorProfileProvider();
-        else if (_dependencyResolver.IsFloorContainingOpenings(floor))
+        else if (_dependencyResolver.HasFloorOpenings(floor))
             return new FloorSolidBuilder(_dependencyResolver, _floorSettings);
         return new FloorProfileProvider();
     }

@@ -84,7 +84,7 @@ internal sealed class FloorViewModel : INotifyPropertyChanged
 
   private GroupItem FindType( ConversionContext context )
   {
-    return Types.Cast<GroupItem>().FirstOrDefault( t => t.GetElementId() == context.TypeId ) ??
+    return Types.Cast<GroupItem>().FirstOrDefault( t => t.GetElementId() == context.GetTypeId() ) ??
            Types.Cast<GroupItem>().FirstOrDefault() ;
   }
 
@@ -116,7 +116,7 @@ internal sealed class FloorViewModel : INotifyPropertyChanged
 
   private ConversionOption FindLevel( ConversionContext context )
   {
-    return Levels.Cast<ConversionOption>().FirstOrDefault( t => t.GetElementId() == context.LevelId ) ??
+    return Levels.Cast<ConversionOption>().FirstOrDefault( t => t.GetElementId() == context.GetLevelId() ) ??
            Levels.Cast<ConversionOption>().FirstOrDefault() ;
   }
 

@@ -12,7 +12,7 @@ using System.Reflection;
 /// </summary>
 internal sealed class MultiLangLocalizer : ILocalizer
 {
-    private MultiLan _multilan;
+    private MultiLan.MultiLan _multilan;
     private readonly Dictionary<MultiLangKey, string> _mainTranslatorDictionary = new Dictionary<MultiLangKey, string>
     {
         {MultiLangKey.WindowTitle, Translator.FloorToToposolidConverter},
@@ -42,7 +42,7 @@ internal sealed class MultiLangLocalizer : ILocalizer
     public void Initialize()
     {
         string assemblyDir = GetAssemblyDir();
-        _multilan = new MultiLan(Path.Combine(assemblyDir, Translator.MultlangFileName));
+        _multilan = new MultiLan.MultiLan(Path.Combine(assemblyDir, Translator.MultlangFileName));
     }
 
     /// <summary>

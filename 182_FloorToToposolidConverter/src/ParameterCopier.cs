@@ -7,7 +7,7 @@ internal sealed class ParameterCopier : CopierBase
     /// Copies a fixed set of built-in parameters; one missing on either side is skipped, and a
     /// failed set is swallowed so the remaining parameters still get copied.
     /// </summary>
-    public void CopyAllVisibleParameters(Element source, Element receiver)
+    public void Copy(Element source, Element receiver)
     {
         foreach (var paramName in GetCommonParameters())
         {

@@ -8,7 +8,7 @@ internal sealed class RailingHostReassigner:ElementComparer {
     /// Every railing hosted by source is moved to target; the lookup runs before any HostId
     /// changes.
     /// </summary>
-    public void __nabbae970b44850527106b5a4(Element source,Element target) {
+    public void Compare(Element source,Element target) {
         foreach(Railing railing in GetHostedRailings(source)) {
             railing.HostId=target.Id;
         }

@@ -7,7 +7,7 @@ internal sealed class RebuildSketchDialogPresenter:IRuleFactory {
     /// Only the first command link, rebuild, returns Ok; the second link and closing the dialog
     /// both return UserAbort.
     /// </summary>
-    public FloorMode __n1fdbe24f30961d6319142d32() {
+    public FloorMode GetFloorMode() {
         ILocalizer localizer=IoCContainer.MainResolve<ILocalizer>();
         string mainText=localizer.Translate2(MultiLangKey.MsgRebuildSketchMessageMain);
         string rebuildText=localizer.Translate2(MultiLangKey.MsgRebuildSketchMessageRebuild);

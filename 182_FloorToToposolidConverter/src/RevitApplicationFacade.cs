@@ -102,8 +102,8 @@ internal sealed class RevitApplicationFacade : IApplicationFacade
     {
         _uiApplication = uiApplication;
         _document = uiApplication.ActiveUIDocument.Document;
-        _cacheService.Initialize();
-        _floorSettings.Initialize(_document);
+        _cacheService.Reset();
+        _floorSettings.SetDocument(_document);
     }
 
     /// <summary>
@@ -170,19 +170,19 @@ internal sealed class RevitApplicationFacade : IApplicationFacade
     
     private FloorMode GetFloorMode(IList<FloorData> toposolidAndFloorBases)
     {
-        if (!toposolidAndFloorBases.Any(t => t is GenerateToposolid))
+        if (!toposolidAndFloorBases.Any(t => t.IsEligible()))
         {
             return FloorMode.Default;
         }
         
-        return _ruleFactory.Read();
+        return _ruleFactory.GetFloorMode();
     }
 
     private void GenerateNewToposolid(IList<FloorData> toposolidAndFloorBases, ConversionContext entry)
     {
         // Nothing is deleted or created unless at least one item is a ToposolidAndDemolitionFloor,
         // yet the whole list is processed once that holds.
-        var toposolidAndFloorD = toposolidAndFloorBases.Where(t => t is ToposolidAndDemolitionFloor).ToList();
+        var toposolidAndFloorD = toposolidAndFloorBases.Where(t => t.HasGeometry()).ToList();
         if(!CollectionHelper.HasAny(toposolidAndFloorD))
         {
             return;
@@ -241,13 +241,13 @@ internal sealed class RevitApplicationFacade : IApplicationFacade
     private IEnumerable<ElementId> GetElementIds(FloorData toposolidAndFloorBase)
     {
         var element = _document.GetElement(toposolidAndFloorBase.GetFloorId());
-        var elementIds = _dependencyResolver.GetElementIdsOfToposolids(element);
+        var elementIds = _dependencyResolver.GetRelatedIds(element);
         return elementIds;
     }
 
     private IList<FloorData> GetToposolidFromAppropriateToProcess(IList<Element> elements)
     {
-        return _toposolidFilter.GetToposolidFromAppropriateToProcess(elements);
+        return _toposolidFilter.ExtractSlabData(elements);
     }
 
     private void RunConversion(IList<FloorData> toposolidAndFloorBases, ConversionContext entry)
@@ -273,7 +273,7 @@ internal sealed class RevitApplicationFacade : IApplicationFacade
     
     private void OverrideGraphicSettingsFromBase(Transaction transaction)
     {
-        _hostLocator.Initialize(transaction);
+        _hostLocator.LocateHosts(transaction);
     }
     
     private void OverrideGraphicSettingsFromBase(ConversionContext entry)
@@ -283,16 +283,16 @@ internal sealed class RevitApplicationFacade : IApplicationFacade
     
     private void ChangeIdToFamilyInstance(IList<FloorData> toposolidAndFloorBases)
     {
-        _elementTransform.Run(_document, toposolidAndFloorBases);
+        _elementTransform.Convert(_document, toposolidAndFloorBases);
     }
 
     private ConversionContext GetEntry()
     {
-        return _mainWindowFacade.GetEntry(_uiApplication);
+        return _mainWindowFacade.ShowOptionsDialog(_uiApplication);
     }
 
     private IList<Element> GetToposolidAndFloorBase()
     {
-        return _floorBaseImporter.Execute(_uiApplication);
+        return _floorBaseImporter.PickFloors(_uiApplication);
     }
 }

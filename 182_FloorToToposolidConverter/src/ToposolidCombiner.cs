@@ -29,7 +29,7 @@ internal sealed class ToposolidCombiner : IToposolidCombiner
         // Only the collected points and an invalid id are passed; the ordered loops are computed
         // but not used.
         var parameters = new FloorData(_doc, points, ElementId.InvalidElementId);
-        return _updater.Set(_doc, parameters);
+        return _updater.Create(_doc, parameters);
     }
     private IList<CurveLoop> OrderedCurveLoops(IList<Toposolid> toposolids)
     {

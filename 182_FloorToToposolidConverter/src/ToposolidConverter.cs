@@ -44,7 +44,7 @@ internal sealed class ToposolidConverter : IElementCleaner
     {
         SetFields(doc);
         ExecuteInSubTransaction(floorToProfileConvertParams);
-        _typeHolder.Execute();
+        _typeHolder.DeleteType();
     }
 
     private void ExecuteInSubTransaction(IList<FloorData> floorToProfileConvertParams)
@@ -73,7 +73,7 @@ internal sealed class ToposolidConverter : IElementCleaner
     private void AddOpenings(Toposolid toposolid, FloorData floorParams)
     {
         Floor baseFloor = _doc.GetElement(floorParams.GetFloorId()) as Floor;
-        _floorLinker.CutOpeningsFromSolid(toposolid, baseFloor);
+        _floorLinker.AlignToFloor(toposolid, baseFloor);
     }
 
     private void SetProperties(Toposolid toposolid, FloorData floorParams)
@@ -210,17 +210,17 @@ internal sealed class ToposolidConverter : IElementCleaner
     private void CopyToposolidMappedParameters(Toposolid toposolid, FloorData floorParams)
     {
         Element floor = _doc.GetElement(floorParams.GetFloorId());
-        _elementCopier.Execute(floor, toposolid);
+        _elementCopier.Copy(floor, toposolid);
     }
 
     private Toposolid GetToposolid(FloorData floorParams)
     {
-        return _toposolidFactory.Get(_doc, floorParams);
+        return _toposolidFactory.Create(_doc, floorParams);
     }
 
     private void SetFields(Document doc)
     {
         _doc = doc;
-        _typeHolder.Execute(_doc);
+        _typeHolder.SetDocument(_doc);
     }
 }

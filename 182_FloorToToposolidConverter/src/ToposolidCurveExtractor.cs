@@ -7,7 +7,7 @@ using System.Linq;
 /// </summary>
 internal sealed class ToposolidCurveExtractor : GeometryCombiner
 {
-    public IList<Curve> Execute(Toposolid toposolid)
+    public IList<Curve> GetCurves(Toposolid toposolid)
     {
         var faces = GetFaces(toposolid);
         var edgeOutlines = GetEdgeOutlines(faces);

@@ -49,7 +49,7 @@ internal sealed class ToposolidFactory : IToposolidFactory
   private void Setup( Document document )
   {
     _document = document ;
-    _typeId   = _typeProvider.Provide() ;
+    _typeId   = _typeProvider.GetToposolidTypeForNewToposolidId() ;
   }
 
   private Toposolid CreateWithOffset( FloorData floor )

@@ -38,7 +38,7 @@ internal sealed class ToposolidFloorAligner : FloorLinker
     }
     private void SetToposolidExtrusionDirection(Toposolid toposolid, double extrusionAdj)
     {
-        _extrudeMinZUpdater.Set(toposolid, extrusionAdj);
+        _extrudeMinZUpdater.UpdateShiftedOpenings(toposolid, extrusionAdj);
     }
 
     /// <summary>

@@ -11,9 +11,17 @@ internal sealed class ToposolidInfo
     /// </summary>
     public ToposolidInfo(Toposolid toposolid)
     {
+        Toposolid = toposolid;
         _toposolidId = toposolid.Id;
         _centroid = CalculateCentroid(toposolid);
     }
+
+    /// <summary>
+    /// The first shape vertex of the toposolid; null when it has none.
+    /// </summary>
+    public XYZ Start { get; set; }
+
+    public Toposolid Toposolid { get; }
 
     public ElementId GetToposolidId()
     {
@@ -27,6 +35,6 @@ internal sealed class ToposolidInfo
 
     private XYZ CalculateCentroid(Toposolid toposolid)
     {
-        return IoCContainer.MainResolve<ICenterCalculator>().GetCenter(toposolid);
+        return IoCContainer.MainResolve<ICenterCalculator>().CalculateCenter(toposolid);
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using FloorToToposolidConverter.Entities.RectangleCreatorNS;
 using FloorToToposolidConverter.Entities.XYZComparerNS;
+using FloorToToposolidConverter.Tools;
 internal sealed class ToposolidMerger : OptionsProvider
 {
     private readonly IRectangleCreator _rectangleFactory;
@@ -34,12 +35,16 @@ internal sealed class ToposolidMerger : OptionsProvider
         var trees = curveLoops.Select(x => RTreeExtensionMethods.AddRange(new RTree.RTree<Curve>(), x)).ToList();
         // Keeps toposolids whose first vertex lies in none of the loop trees, or is tolerated by
         // fewer than two of them.
-        return f.Where(x => trees.Any(tree => tree.Any(j => x.Contains(j.Start))) == false ||
-                            trees.Count(tree => tree.Any(z => x.Tolerated(z.Start))) >= 2 == false)
+        return f.Where(x => trees.Any(tree => IsInside(x.Start, tree)) == false ||
+                            trees.Count(tree => IsInside(x.Start, tree)) >= 2 == false)
             .Select(x => x.Toposolid)
             .Where(x => x is Toposolid)
             .Cast<Toposolid>()
             .ToList();
+    }
+    private bool IsInside(XYZ point, RTree.RTree<Curve> tree)
+    {
+        return point != null && GeomUtils.IsPointInsideBoundaries(point, tree);
     }
     private IList<ToposolidInfo> GetCombinables(IList<Toposolid> toposolids)
     {

@@ -87,7 +87,7 @@ internal sealed class ToposolidOpeningUpdater : CacheService
     _document.Delete( ids ) ;
   }
 
-  private IList<Toposolid> MergeSplittedShapes( List<Toposolid> toposolids, IList<CurveLoop> cloops ) { return _optionsProvider.Combine( toposolids, cloops ) ; }
+  private IList<Toposolid> MergeSplittedShapes( List<Toposolid> toposolids, IList<CurveLoop> cloops ) { return _optionsProvider.Merge( toposolids, cloops ) ; }
 
   private void Setup( Element first ) { _document = first.Document ; }
 

@@ -8,7 +8,7 @@ internal sealed class TransactionFailureConfigurator : HostLocator
     /// Turns off forced modal handling and installs the preprocessor, so transaction warnings do
     /// not surface as dialogs.
     /// </summary>
-    public void Configure(Transaction transaction)
+    public void LocateHosts(Transaction transaction)
     {
         var failureHandlingOptions = transaction.GetFailureHandlingOptions();
         failureHandlingOptions.SetForcedModalHandling(false);

@@ -10,7 +10,15 @@ namespace RTree
 
         public void Add(Rectangle rectangle, T item) => _entries.Add(new KeyValuePair<Rectangle, T>(rectangle, item));
 
+        /// <summary>The items whose boxes lie wholly inside the rectangle.</summary>
+        public List<T> Contains(Rectangle rectangle) => _entries.Where(e => rectangle.Contains(e.Key)).Select(e => e.Value).ToList();
+
         public int Count => _entries.Count;
+
+        /// <summary>The box around every item, or null when the tree is empty.</summary>
+        public Rectangle getBounds() => _entries.Count == 0 ? null : new Rectangle(
+            _entries.Min(e => e.Key.Min[0]), _entries.Min(e => e.Key.Min[1]), _entries.Max(e => e.Key.Max[0]),
+            _entries.Max(e => e.Key.Max[1]), _entries.Min(e => e.Key.Min[2]), _entries.Max(e => e.Key.Max[2]));
 
         public List<T> Intersects(Rectangle rectangle) => _entries.Where(e => e.Key.Intersects(rectangle)).Select(e => e.Value).ToList();
     }

@@ -32,6 +32,16 @@ namespace FloorToToposolidConverter.IoC
         }
 
         /// <summary>
+        /// Resolves a type from the one container of the tool.
+        /// </summary>
+        internal static T MainResolve<T>()
+        {
+            return lazy.Value.Resolve<T>();
+        }
+
+        internal static IApplicationFacade ApplicationFacade => MainResolve<IApplicationFacade>();
+
+        /// <summary>
         /// Types registered with ContainerControlledLifetimeManager resolve to one shared instance
         /// for the life of the container. The others get a new instance on every Resolve.
         /// </summary>
@@ -51,6 +61,7 @@ namespace FloorToToposolidConverter.IoC
                 .RegisterType<CacheService, ToposolidOpeningUpdater>(new ContainerControlledLifetimeManager())
                 .RegisterType<GeometryCombiner, ToposolidCurveExtractor>()
                 .RegisterType<ICurveSorter, CurveSorter>()
+                .RegisterType<ICenterCalculator, ToposolidCenterCalculator>()
                 .RegisterType<IToposolidCombiner, ToposolidCombiner>()
                 .RegisterType<IRectangleCreator, RectangleCreator>()
                 .RegisterType<IToposolidFactory, ToposolidFactory>()

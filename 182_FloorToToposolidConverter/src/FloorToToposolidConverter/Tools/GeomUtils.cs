@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using FloorToToposolidConverter.Entities.XYZComparerNS;
 using FloorToToposolidConverter.IoC;
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 namespace FloorToToposolidConverter.Tools;
 
@@ -59,7 +60,7 @@ public static class GeomUtils
   /// Each returned list is one chain; unmatched curves start new chains. Fewer than two curves come
   /// back unchanged as a single list.
   /// </summary>
-  public static IList<IList<Curve>> OrderCurves2(IList<Curve> iniCurves)
+  public static IList<IList<Curve>> OrderCurves2(this IList<Curve> iniCurves)
   {
     if (iniCurves.Count < 2)
       return new List<IList<Curve>>

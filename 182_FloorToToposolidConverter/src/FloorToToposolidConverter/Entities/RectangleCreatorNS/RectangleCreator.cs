@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB;
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 namespace FloorToToposolidConverter.Entities.RectangleCreatorNS
 {

@@ -1,6 +1,7 @@
 // Stand-in for the host (Revit API): a curve between two parameters, computed for real by its subclasses.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -28,6 +29,22 @@ namespace Autodesk.Revit.DB
         public double GetEndParameter(int index) => index == 0 ? StartParameter : EndParameter;
 
         public XYZ GetEndPoint(int index) => PointAt(index == 0 ? StartParameter : EndParameter);
+
+        /// <summary>Meets the two curves' straight pieces; touching pieces count as meeting.</summary>
+        public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
+        {
+            resultArray = new IntersectionResultArray();
+            var mine = Tessellate();
+            var other = curve.Tessellate();
+            for (var i = 0; i + 1 < mine.Count; i++)
+                for (var j = 0; j + 1 < other.Count; j++)
+                {
+                    var hit = SegmentsMeet(mine[i], mine[i + 1], other[j], other[j + 1]);
+                    if (hit != null && !resultArray.Cast<IntersectionResult>().Any(r => r.XYZPoint.IsAlmostEqualTo(hit, 1e-9)))
+                        resultArray.Append(new IntersectionResult { XYZPoint = hit, Parameter = Project(hit).Parameter, Distance = 0 });
+                }
+            return resultArray.Size > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
+        }
 
         public bool IsBound { get; protected set; } = true;
 
@@ -66,6 +83,20 @@ namespace Autodesk.Revit.DB
         }
 
         public Reference Reference { get; set; }
+
+        private static XYZ SegmentsMeet(XYZ p1, XYZ p2, XYZ q1, XYZ q2)
+        {
+            // Closest points of the two segments; they meet when those are within 1e-9.
+            XYZ d1 = p2 - p1, d2 = q2 - q1, r = p1 - q1;
+            double a = d1.DotProduct(d1), e = d2.DotProduct(d2), f = d2.DotProduct(r), c = d1.DotProduct(r), b = d1.DotProduct(d2);
+            double denominator = a * e - b * b;
+            double s = denominator > 1e-18 ? Math.Max(0, Math.Min(1, (b * f - c * e) / denominator)) : 0;
+            double t = e > 1e-18 ? (b * s + f) / e : 0;
+            if (t < 0) { t = 0; s = a > 1e-18 ? Math.Max(0, Math.Min(1, -c / a)) : 0; }
+            else if (t > 1) { t = 1; s = a > 1e-18 ? Math.Max(0, Math.Min(1, (b - c) / a)) : 0; }
+            XYZ onP = p1 + d1 * s, onQ = q1 + d2 * t;
+            return onP.DistanceTo(onQ) < 1e-9 ? onP : null;
+        }
 
         public virtual IList<XYZ> Tessellate() => new List<XYZ> { GetEndPoint(0), GetEndPoint(1) };
     }

@@ -18,12 +18,27 @@ namespace Autodesk.Revit.DB
 
         public Category Category { get; set; }
 
+        public ElementId ChangeTypeId(ElementId typeId)
+        {
+            TypeId = typeId;
+            return Id;
+        }
+
+        /// <summary>Stand-in only: the element this one depends on (a sketch on its floor, an opening on its host).</summary>
+        public ElementId DependsOnId { get; set; } = ElementId.InvalidElementId;
+
         public virtual void Dispose() { }
 
         public Document Document { get; internal set; }
 
         /// <summary>Stand-in only: the element's geometry objects, which get_Geometry hands out.</summary>
         public IList<GeometryObject> Geometry { get; } = new List<GeometryObject>();
+
+        /// <summary>The elements of the document that depend on this one, passing the filter (all of them with no filter).</summary>
+        public IList<ElementId> GetDependentElements(ElementFilter filter) =>
+            Document.Elements.Where(e => e.DependsOnId == Id && (filter == null || filter.PassesFilter(e))).Select(e => e.Id).ToList();
+
+        public GeometryObject GetGeometryObjectFromReference(Reference reference) => reference.GeometryObject;
 
         public ElementId GetTypeId() => TypeId ?? ElementId.InvalidElementId;
 
@@ -33,7 +48,11 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
 
+        public bool IsHidden(View view) => view.HiddenElementIds.Contains(Id);
+
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
+
+        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
 
         public Location Location { get; set; }
 

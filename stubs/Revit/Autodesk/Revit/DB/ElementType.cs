@@ -3,6 +3,20 @@ namespace Autodesk.Revit.DB
 {
     public class ElementType : Element
     {
+        /// <summary>Copies the type under a new name into its document.</summary>
+        public virtual ElementType Duplicate(string name)
+        {
+            var copy = (ElementType)System.Activator.CreateInstance(GetType());
+            copy.Name = name;
+            copy.Category = Category;
+            copy.FamilyName = FamilyName;
+            CopyTo(copy);
+            return Document.AddElement(copy);
+        }
+
+        /// <summary>Stand-in only: copies what a subclass holds into a duplicate.</summary>
+        protected virtual void CopyTo(ElementType copy) { }
+
         public string FamilyName { get; set; } = string.Empty;
     }
 }

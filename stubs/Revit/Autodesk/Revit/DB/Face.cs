@@ -15,6 +15,62 @@ namespace Autodesk.Revit.DB
 
         public XYZ ComputeNormal(UV point) => Normal;
 
+        public EdgeArrayArray EdgeLoops
+        {
+            get
+            {
+                var loops = new EdgeArrayArray();
+                foreach (var loop in Loops)
+                {
+                    var edges = new EdgeArray();
+                    for (var i = 0; i < loop.Count; i++)
+                        edges.Append(new Edge(loop[i], loop[(i + 1) % loop.Count]));
+                    loops.Append(edges);
+                }
+                return loops;
+            }
+        }
+
+        public IList<CurveLoop> GetEdgesAsCurveLoops() =>
+            Loops.Select(l => CurveLoop.Create(Enumerable.Range(0, l.Count).Select(i => (Curve)Line.CreateBound(l[i], l[(i + 1) % l.Count])).ToList())).ToList();
+
+        /// <summary>Meets the curve's straight pieces with the face's plane, and keeps the points inside the outer loop and outside the inner ones.</summary>
+        public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
+        {
+            results = new IntersectionResultArray();
+            var normal = Normal;
+            var points = curve.Tessellate();
+            for (var i = 0; i + 1 < points.Count; i++)
+            {
+                var a = points[i];
+                var b = points[i + 1];
+                var da = (a - Loops[0][0]).DotProduct(normal);
+                var db = (b - Loops[0][0]).DotProduct(normal);
+                if (da * db > 0 || System.Math.Abs(da - db) < 1e-12)
+                    continue;
+                var hit = a + (b - a) * (da / (da - db));
+                if (Inside(Loops[0], hit, normal) && Loops.Skip(1).All(l => !Inside(l, hit, normal)))
+                    results.Append(new IntersectionResult { XYZPoint = hit, Parameter = i + da / (da - db), Distance = 0 });
+            }
+            return results.Size > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
+        }
+
+        private static bool Inside(IList<XYZ> loop, XYZ point, XYZ normal)
+        {
+            // Even-odd test in the plane's two largest coordinates.
+            int u = 0, v = 1;
+            if (System.Math.Abs(normal.X) > System.Math.Abs(normal.Z) && System.Math.Abs(normal.X) >= System.Math.Abs(normal.Y)) { u = 1; v = 2; }
+            else if (System.Math.Abs(normal.Y) > System.Math.Abs(normal.Z)) { u = 0; v = 2; }
+            var inside = false;
+            for (int i = 0, j = loop.Count - 1; i < loop.Count; j = i++)
+            {
+                double yi = loop[i][v], yj = loop[j][v], xi = loop[i][u], xj = loop[j][u];
+                if ((yi > point[v]) != (yj > point[v]) && point[u] < (xj - xi) * (point[v] - yi) / (yj - yi) + xi)
+                    inside = !inside;
+            }
+            return inside;
+        }
+
         /// <summary>Stand-in only: the face's boundary loops, outer loop first.</summary>
         public IList<IList<XYZ>> Loops { get; }
 

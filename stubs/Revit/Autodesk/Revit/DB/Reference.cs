@@ -8,7 +8,15 @@ namespace Autodesk.Revit.DB
             ElementId = element.Id;
         }
 
+        /// <summary>Stand-in only: a reference to a piece of the element's geometry.</summary>
+        public Reference(Element element, GeometryObject geometryObject) : this(element)
+        {
+            GeometryObject = geometryObject;
+        }
+
         public ElementId ElementId { get; }
+
+        internal GeometryObject GeometryObject { get; }
 
         public XYZ GlobalPoint { get; set; }
 

@@ -16,6 +16,16 @@ namespace Autodesk.Revit.DB
 
         public FaceArray Faces { get; }
 
+        public BoundingBoxXYZ GetBoundingBox()
+        {
+            var points = Faces.Cast<Face>().SelectMany(f => f.Loops.SelectMany(l => l)).ToList();
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
+            };
+        }
+
         public double SurfaceArea => Faces.Cast<Face>().Sum(f => f.Area);
 
         internal Solid Transformed(Transform transform) => new Solid(Faces.Cast<Face>().Select(f => f.Transformed(transform)));

@@ -1,6 +1,7 @@
 // Stand-in for the host (Revit API): a transaction on a document; it starts, commits, or rolls back what was added or deleted.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -8,6 +9,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly Document _document;
         private IDictionary<long, Element> _snapshot;
+        private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
         private TransactionStatus _status = TransactionStatus.Uninitialized;
 
         public Transaction(Document document)
@@ -20,10 +22,17 @@ namespace Autodesk.Revit.DB
             Name = name;
         }
 
+        /// <summary>The posted failures go to the preprocessor first; what is left answers its default: warnings close, errors take their first resolution.</summary>
         public TransactionStatus Commit()
         {
             if (_status != TransactionStatus.Started)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has not been started.");
+            var accessor = new FailuresAccessor(_document.PostedFailures);
+            if (_failureHandlingOptions.Preprocessor?.PreprocessFailures(accessor) == FailureProcessingResult.ProceedWithRollBack)
+                return RollBack();
+            foreach (var failure in accessor.GetFailureMessages().Where(f => f.GetSeverity() != FailureSeverity.Warning))
+                accessor.ResolveFailure(failure);
+            _document.PostedFailures.Clear();
             _document.OpenTransaction = null;
             _document.IsModified = true;
             return _status = TransactionStatus.Committed;
@@ -34,6 +43,8 @@ namespace Autodesk.Revit.DB
             if (_status == TransactionStatus.Started)
                 RollBack();
         }
+
+        public FailureHandlingOptions GetFailureHandlingOptions() => _failureHandlingOptions;
 
         public string GetName() => Name;
 
@@ -52,9 +63,12 @@ namespace Autodesk.Revit.DB
             if (_status != TransactionStatus.Started)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has not been started.");
             _document.Restore(_snapshot);
+            _document.PostedFailures.Clear();
             _document.OpenTransaction = null;
             return _status = TransactionStatus.RolledBack;
         }
+
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
 
         public void SetName(string name) => Name = name;
 

@@ -5,9 +5,20 @@ namespace Autodesk.Revit.DB
     {
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
 
+        private readonly System.Collections.Generic.Dictionary<ElementId, OverrideGraphicSettings> _overrides = new System.Collections.Generic.Dictionary<ElementId, OverrideGraphicSettings>();
+
+        public OverrideGraphicSettings GetElementOverrides(ElementId elementId) => _overrides.TryGetValue(elementId, out var settings) ? settings : new OverrideGraphicSettings();
+
+        /// <summary>Stand-in only: the elements hidden in this view.</summary>
+        public System.Collections.Generic.ISet<ElementId> HiddenElementIds { get; } = new System.Collections.Generic.HashSet<ElementId>();
+
+        public void HideElements(System.Collections.Generic.ICollection<ElementId> elementIds) => HiddenElementIds.UnionWith(elementIds);
+
         public bool IsTemplate { get; set; }
 
         public XYZ Origin { get; set; } = XYZ.Zero;
+
+        public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) => _overrides[elementId] = overrideGraphicSettings;
 
         public XYZ RightDirection { get; set; } = XYZ.BasisX;
 

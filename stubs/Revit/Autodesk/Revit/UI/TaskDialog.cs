@@ -10,6 +10,10 @@ namespace Autodesk.Revit.UI
             Title = title;
         }
 
+        private readonly System.Collections.Generic.List<TaskDialogCommandLinkId> _commandLinks = new System.Collections.Generic.List<TaskDialogCommandLinkId>();
+
+        public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => _commandLinks.Add(id);
+
         public TaskDialogCommonButtons CommonButtons { get; set; } = TaskDialogCommonButtons.Close;
 
         public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;
@@ -23,6 +27,8 @@ namespace Autodesk.Revit.UI
             Console.WriteLine($"TaskDialog [{Title}] {MainInstruction} {MainContent}".TrimEnd());
             if (DefaultButton != TaskDialogResult.None)
                 return DefaultButton;
+            if (_commandLinks.Count > 0)
+                return (TaskDialogResult)(int)_commandLinks[0];
             if (CommonButtons.HasFlag(TaskDialogCommonButtons.Ok))
                 return TaskDialogResult.Ok;
             if (CommonButtons.HasFlag(TaskDialogCommonButtons.Yes))

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// Small checks on lists that may be null.
+/// </summary>
+internal static class CollectionHelper
+{
+    internal static bool Exist<T>(IEnumerable<T> items) => IsNotNullOrEmpty(items);
+
+    internal static bool HasAny<T>(IEnumerable<T> items) => IsNotNullOrEmpty(items);
+
+    internal static bool IsNotNullOrEmpty<T>(IEnumerable<T> items) => items != null && items.Any();
+}

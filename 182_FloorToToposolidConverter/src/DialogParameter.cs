@@ -1,0 +1,7 @@
+/// <summary>
+/// A dialog that the view model can close.
+/// </summary>
+internal interface DialogParameter
+{
+    void Close();
+}

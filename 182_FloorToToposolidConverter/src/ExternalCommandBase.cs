@@ -1,0 +1,6 @@
+using Autodesk.Revit.UI;
+
+internal interface ExternalCommandBase
+{
+    ConversionContext ShowOptionsDialog(UIApplication uiapp);
+}

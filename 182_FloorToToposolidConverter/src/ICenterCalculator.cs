@@ -1,0 +1,6 @@
+using Autodesk.Revit.DB;
+
+internal interface ICenterCalculator
+{
+    XYZ CalculateCenter(Toposolid toposolid);
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+internal interface ICurveSorter
+{
+    IList<Curve> SortCurves(IList<Curve> curves);
+}

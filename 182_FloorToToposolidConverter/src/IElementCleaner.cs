@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+internal interface IElementCleaner
+{
+    void Convert(Document doc, IList<FloorData> floorToProfileConvertParams);
+}

@@ -1,0 +1,6 @@
+using Autodesk.Revit.DB;
+
+internal interface IElevationShifter
+{
+    void UpdateShiftedOpenings(Toposolid source, double delta);
+}

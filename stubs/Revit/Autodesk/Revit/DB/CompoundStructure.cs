@@ -1,0 +1,37 @@
+// Stand-in for the host (Revit API): the layers of a host type.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class CompoundStructure
+    {
+        private List<CompoundStructureLayer> _layers = new List<CompoundStructureLayer>();
+
+        internal CompoundStructure Copy() => new CompoundStructure { _layers = _layers.Select(l => new CompoundStructureLayer(l.Width, l.Function, l.MaterialId)).ToList(), EndCap = EndCap, VariableLayerIndex = VariableLayerIndex };
+
+        public static CompoundStructure CreateSimpleCompoundStructure(IList<CompoundStructureLayer> layers) => new CompoundStructure { _layers = layers.ToList() };
+
+        public static CompoundStructure CreateSingleLayerCompoundStructure(MaterialFunctionAssignment layerFunction, double width, ElementId materialId) =>
+            CreateSimpleCompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer(width, layerFunction, materialId) });
+
+        public EndCapCondition EndCap { get; set; }
+
+        public IList<CompoundStructureLayer> GetLayers() => _layers.ToList();
+
+        public double GetLayerWidth(int layerIdx) => _layers[layerIdx].Width;
+
+        /// <summary>1/32 inch, in feet.</summary>
+        public static double GetMinimumLayerThickness() => 1.0 / 384;
+
+        public double GetWidth() => _layers.Sum(l => l.Width);
+
+        public bool IsEqual(CompoundStructure otherStructure) =>
+            otherStructure != null && VariableLayerIndex == otherStructure.VariableLayerIndex && _layers.Count == otherStructure._layers.Count &&
+            _layers.Zip(otherStructure._layers, (a, b) => System.Math.Abs(a.Width - b.Width) < 1e-9 && a.Function == b.Function && a.MaterialId == b.MaterialId).All(x => x);
+
+        public int LayerCount => _layers.Count;
+
+        public int VariableLayerIndex { get; set; } = -1;
+    }
+}

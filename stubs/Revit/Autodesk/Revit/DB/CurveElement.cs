@@ -1,0 +1,9 @@
+// Stand-in for the host (Revit API): an element drawn as a curve (a model line).
+
+namespace Autodesk.Revit.DB
+{
+    public class CurveElement : Element
+    {
+        public Curve GeometryCurve { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for the host (Revit API): how a transaction handles the failures posted in it.
+
+namespace Autodesk.Revit.DB
+{
+    public class FailureHandlingOptions
+    {
+        public bool ForcedModalHandling { get; private set; } = true;
+
+        public IFailuresPreprocessor Preprocessor { get; private set; }
+
+        public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor)
+        {
+            Preprocessor = preprocessor;
+            return this;
+        }
+
+        public FailureHandlingOptions SetForcedModalHandling(bool value)
+        {
+            ForcedModalHandling = value;
+            return this;
+        }
+    }
+}

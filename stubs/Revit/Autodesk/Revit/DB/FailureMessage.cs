@@ -1,0 +1,37 @@
+// Stand-in for the host (Revit API): a failure posted in a document.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class FailureMessage
+    {
+        private readonly List<(FailureResolutionType Type, FailureResolution Resolution)> _resolutions = new List<(FailureResolutionType, FailureResolution)>();
+        private List<ElementId> _failingElements = new List<ElementId>();
+
+        public FailureMessage(FailureDefinitionId id)
+        {
+            FailureDefinitionId = id;
+        }
+
+        public FailureMessage AddResolution(FailureResolutionType type, FailureResolution resolution)
+        {
+            _resolutions.Add((type, resolution));
+            return this;
+        }
+
+        public FailureDefinitionId FailureDefinitionId { get; }
+
+        public ICollection<ElementId> GetFailingElements() => _failingElements.ToList();
+
+        internal FailureResolution GetResolution() => _resolutions.Select(r => r.Resolution).FirstOrDefault();
+
+        public FailureSeverity GetSeverity() => FailureDefinition.Find(FailureDefinitionId)?.Severity ?? FailureSeverity.Warning;
+
+        public FailureMessage SetFailingElements(ICollection<ElementId> ids)
+        {
+            _failingElements = ids.ToList();
+            return this;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for the host (Revit API): the failures posted in a transaction, for a failure handler.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class FailuresAccessor
+    {
+        private readonly List<FailureMessage> _messages;
+
+        internal FailuresAccessor(List<FailureMessage> messages)
+        {
+            _messages = messages;
+        }
+
+        public void DeleteWarning(FailureMessageAccessor failure) => _messages.Remove(failure.Message);
+
+        public IList<FailureMessageAccessor> GetFailureMessages() => _messages.Select(m => new FailureMessageAccessor(m)).ToList();
+
+        /// <summary>The worst severity among the failures left.</summary>
+        public FailureSeverity GetSeverity() => _messages.Select(m => m.GetSeverity()).DefaultIfEmpty(FailureSeverity.None).Max();
+
+        public void ResolveFailure(FailureMessageAccessor failure)
+        {
+            failure.Message.GetResolution()?.Apply();
+            _messages.Remove(failure.Message);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the host (Revit API): a floor, made from its sketch loops.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Floor : HostObject
+    {
+        public static Floor Create(Document document, IList<CurveLoop> profile, ElementId floorTypeId, ElementId levelId)
+        {
+            var floor = new Floor { TypeId = floorTypeId, LevelId = levelId };
+            var thickness = (document.GetElement(floorTypeId) as HostObjAttributes)?.GetCompoundStructure()?.GetWidth() ?? 1.0;
+            floor.SetProfile(document, profile, thickness > 0 ? thickness : 1.0);
+            return floor;
+        }
+
+        public SlabShapeEditor GetSlabShapeEditor() => GetSlabShapeEditorOfHost();
+
+        public ElementId SketchId => SketchIdOfHost;
+    }
+}
