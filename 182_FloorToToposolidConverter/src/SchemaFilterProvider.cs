@@ -3,13 +3,12 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
 internal sealed class SchemaFilterProvider:CommandBuilder {
-    private readonly ExtensibleStorageFilter storageFilter;
-    private readonly Guid schemaGuid=new Guid(StringResources.pw(1176461610));
+    // The schema GUID is a hidden string; it is read when the filter is first used, not when the
+    // tool starts.
+    private readonly Lazy<ExtensibleStorageFilter> storageFilter=new Lazy<ExtensibleStorageFilter>(() => new ExtensibleStorageFilter(new Guid(StringResources.pw(1176461610))));
     private ConversionContext lastContext;
 
     public SchemaFilterProvider() {
-        // The schema GUID field is initialised before the constructor body, so it is ready here.
-        storageFilter=new ExtensibleStorageFilter(schemaGuid);
     }
 
 
