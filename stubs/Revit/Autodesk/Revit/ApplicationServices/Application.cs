@@ -7,10 +7,10 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
     {
-        public IList<Document> Documents { get; } = new List<Document>();
-
         /// <summary>Stand-in only: the rendering assets the host ships.</summary>
         public IList<Asset> Assets { get; } = new List<Asset>();
+
+        public IList<Document> Documents { get; } = new List<Document>();
 
         public IList<Asset> GetAssets(AssetType assetType) => Assets;
 

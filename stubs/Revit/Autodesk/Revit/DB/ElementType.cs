@@ -3,6 +3,9 @@ namespace Autodesk.Revit.DB
 {
     public class ElementType : Element
     {
+        /// <summary>Stand-in only: copies what a subclass holds into a duplicate.</summary>
+        protected virtual void CopyTo(ElementType copy) { }
+
         /// <summary>Copies the type under a new name into its document.</summary>
         public virtual ElementType Duplicate(string name)
         {
@@ -13,9 +16,6 @@ namespace Autodesk.Revit.DB
             CopyTo(copy);
             return Document.AddElement(copy);
         }
-
-        /// <summary>Stand-in only: copies what a subclass holds into a duplicate.</summary>
-        protected virtual void CopyTo(ElementType copy) { }
 
         public string FamilyName { get; set; } = string.Empty;
     }

@@ -18,11 +18,11 @@ namespace Autodesk.Revit.DB
 
         public XYZ Origin { get; set; } = XYZ.Zero;
 
-        public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) => _overrides[elementId] = overrideGraphicSettings;
-
         public XYZ RightDirection { get; set; } = XYZ.BasisX;
 
         public int Scale { get; set; } = 100;
+
+        public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) => _overrides[elementId] = overrideGraphicSettings;
 
         public XYZ UpDirection { get; set; } = XYZ.BasisY;
 

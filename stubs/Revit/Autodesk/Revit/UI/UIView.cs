@@ -11,11 +11,14 @@ namespace Autodesk.Revit.UI
             ViewId = viewId;
         }
 
-        public IList<XYZ> GetZoomCorners() => new List<XYZ> { ZoomCorner1, ZoomCorner2 };
-
         public Rectangle GetWindowRectangle() => WindowRectangle;
 
+        public IList<XYZ> GetZoomCorners() => new List<XYZ> { ZoomCorner1, ZoomCorner2 };
+
         public ElementId ViewId { get; }
+
+        /// <summary>Stand-in only: where the view's window stands on the screen.</summary>
+        public Rectangle WindowRectangle { get; set; } = new Rectangle(300, 200, 1900, 1000);
 
         public void ZoomAndCenterRectangle(XYZ viewCorner1, XYZ viewCorner2)
         {
@@ -28,8 +31,5 @@ namespace Autodesk.Revit.UI
 
         /// <summary>Stand-in only: the model corners the window shows.</summary>
         public XYZ ZoomCorner2 { get; private set; } = new XYZ(50, 50, 0);
-
-        /// <summary>Stand-in only: where the view's window stands on the screen.</summary>
-        public Rectangle WindowRectangle { get; set; } = new Rectangle(300, 200, 1900, 1000);
     }
 }
