@@ -4,7 +4,7 @@ using System.Linq;
 /// <summary>
 /// Checks on collections that may be null.
 /// </summary>
-internal static class CollectionHelper
+internal static partial class CollectionHelper
 {
     public static bool HasItems<T>(IEnumerable<T> items) => items != null && items.Any();
 }

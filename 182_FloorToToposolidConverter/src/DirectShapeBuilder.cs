@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+
+namespace FloorToToposolidConverter; // 052_WizardPickObjects holds another global DirectShapeBuilder
+
 internal sealed class DirectShapeBuilder : FloorSettings
 {
     private Document _doc;

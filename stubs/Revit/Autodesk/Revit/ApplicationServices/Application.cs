@@ -1,14 +1,20 @@
 // Stand-in for the host (Revit API): the host application (version, language, its documents).
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Visual;
 
 namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
     {
+        /// <summary>Stand-in only: the rendering assets the host ships.</summary>
+        public IList<Asset> Assets { get; } = new List<Asset>();
+
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
         public IList<Document> Documents { get; } = new List<Document>();
         public event System.EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
+
+        public IList<Asset> GetAssets(AssetType assetType) => Assets;
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 

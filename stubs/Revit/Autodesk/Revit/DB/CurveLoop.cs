@@ -52,7 +52,22 @@ namespace Autodesk.Revit.DB
                 normal += points[i].CrossProduct(points[(i + 1) % points.Count]);
             if (normal.IsZeroLength())
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The loop is not planar.");
+            if (_curves.SelectMany(c => c.Tessellate()).Any(p => System.Math.Abs((p - points[0]).DotProduct(normal.Normalize())) > 1e-9))
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The loop is not planar.");
             return Plane.CreateByNormalAndOrigin(normal, points[0]);
+        }
+
+        public bool HasPlane()
+        {
+            try
+            {
+                GetPlane();
+                return true;
+            }
+            catch (Autodesk.Revit.Exceptions.InvalidOperationException)
+            {
+                return false;
+            }
         }
 
         public bool IsCounterclockwise(XYZ normal)
@@ -65,5 +80,7 @@ namespace Autodesk.Revit.DB
         }
 
         public bool IsOpen() => _curves.Count == 0 || _curves.Last().GetEndPoint(1).DistanceTo(_curves.First().GetEndPoint(0)) > 1e-6;
+
+        public int NumberOfCurves() => _curves.Count;
     }
 }

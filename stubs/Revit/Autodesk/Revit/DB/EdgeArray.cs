@@ -4,5 +4,8 @@ namespace Autodesk.Revit.DB
 {
     public class EdgeArray : List<Edge>
     {
+        public int Size => Count;
+
+        public void Append(Edge edge) => Add(edge);
     }
 }

@@ -4,5 +4,8 @@ namespace Autodesk.Revit.DB
 {
     public class EdgeArrayArray : List<EdgeArray>
     {
+        public int Size => Count;
+
+        public void Append(EdgeArray loop) => Add(loop);
     }
 }

@@ -23,20 +23,28 @@ namespace Autodesk.Revit.DB
 
         public Category Category { get; set; }
 
-        public void ChangeTypeId(ElementId typeId)
+        public ElementId ChangeTypeId(ElementId typeId)
         {
             TypeId = typeId;
             ResetGeometry();
+            return Id;
         }
 
         public bool DeleteEntity(ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
+
+        /// <summary>Stand-in only: the element this one depends on (a sketch on its floor, an opening on its host).</summary>
+        public ElementId DependsOnId { get; set; } = ElementId.InvalidElementId;
 
         public virtual void Dispose() { }
 
         public Document Document { get; internal set; }
 
-        public ICollection<ElementId> GetDependentElements(ElementFilter filter) =>
-            Document.Elements.Where(e => e is Opening o && o.Host == this).Where(e => filter == null || filter.PassesFilter(e)).Select(e => e.Id).ToList();
+        /// <summary>Stand-in only: the geometry objects handed to the element (used when its kind builds none of its own).</summary>
+        public IList<GeometryObject> Geometry { get; } = new List<GeometryObject>();
+
+        /// <summary>The elements of the document that depend on this one, passing the filter (all of them with no filter).</summary>
+        public IList<ElementId> GetDependentElements(ElementFilter filter) =>
+            Document.Elements.Where(e => e.DependsOnId == Id && (filter == null || filter.PassesFilter(e))).Select(e => e.Id).ToList();
 
         /// <summary>The element's entity of the schema, or an entity that is not valid when it carries none.</summary>
         public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema) => _entities.TryGetValue(schema.GUID, out var entity) ? entity : new ExtensibleStorage.Entity();
@@ -45,6 +53,8 @@ namespace Autodesk.Revit.DB
 
         public GeometryObject GetGeometryObjectFromReference(Reference reference)
         {
+            if (reference.GeometryObject != null)
+                return reference.GeometryObject;
             var solid = get_Geometry(new Options())?.OfType<Solid>().FirstOrDefault();
             return solid == null || reference.GeometryIndex < 0 ? null : solid.Faces[reference.GeometryIndex];
         }
@@ -59,7 +69,11 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
 
+        public bool IsHidden(View view) => view.HiddenElementIds.Contains(Id);
+
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
+
+        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
 
         public Location Location { get; set; }
 
@@ -110,12 +124,12 @@ namespace Autodesk.Revit.DB
             };
         }
 
-        /// <summary>The element's geometry, built once (until its type or shape changes); a plain element holds none.</summary>
+        /// <summary>The element's geometry, built once (until its type or shape changes); a plain element holds what was handed to it.</summary>
         public GeometryElement get_Geometry(Options options)
         {
             if (_geometry == null)
                 _geometry = BuildGeometry()?.ToList();
-            return new GeometryElement(_geometry ?? new List<GeometryObject>());
+            return new GeometryElement(_geometry ?? Geometry);
         }
 
         private static IEnumerable<XYZ> GeometryPoints(GeometryObject geometry) =>

@@ -6,6 +6,9 @@ namespace Autodesk.Revit.DB
         BothCapped,
         NoneCapped,
         TopCapped,
-        BottomCapped
+        BottomCapped,
+        NoEndCap,
+        Exterior,
+        Interior
     }
 }

@@ -28,6 +28,8 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        public XYZ ComputeNormal(UV point) => Normal;
+
         /// <summary>Stand-in only: an edge id that the same segment gets in every face (its rounded end points, either way round).</summary>
         private static int EdgeId(Curve curve)
         {
@@ -59,8 +61,30 @@ namespace Autodesk.Revit.DB
 
         protected List<CurveLoop> Loops { get; }
 
+        /// <summary>Newell's normal of the outer loop.</summary>
+        internal XYZ Normal
+        {
+            get
+            {
+                var loop = Outline;
+                double x = 0, y = 0, z = 0;
+                for (var i = 0; i < loop.Count; i++)
+                {
+                    var a = loop[i];
+                    var b = loop[(i + 1) % loop.Count];
+                    x += (a.Y - b.Y) * (a.Z + b.Z);
+                    y += (a.Z - b.Z) * (a.X + b.X);
+                    z += (a.X - b.X) * (a.Y + b.Y);
+                }
+                var n = new XYZ(x, y, z);
+                return n.IsZeroLength() ? XYZ.Zero : n.Normalize();
+            }
+        }
+
         /// <summary>Stand-in only: the corners of the outer loop, in order.</summary>
         public IList<XYZ> Outline => Loops.Count == 0 ? new List<XYZ>() : Loops[0].SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
+
+        internal abstract Face Transformed(Transform transform);
 
         /// <summary>A fan of triangles over the outer loop.</summary>
         public Mesh Triangulate()
@@ -68,5 +92,8 @@ namespace Autodesk.Revit.DB
             var outline = Outline;
             return new Mesh(outline, Enumerable.Range(1, System.Math.Max(0, outline.Count - 2)).Select(i => (0, i, i + 1)));
         }
+
+        /// <summary>The level of detail does not change a flat face.</summary>
+        public Mesh Triangulate(double levelOfDetail) => Triangulate();
     }
 }

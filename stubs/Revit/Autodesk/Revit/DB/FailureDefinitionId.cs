@@ -1,13 +1,18 @@
 // Stand-in for the host (Revit API): the id of a failure definition.
-using System;
+
 namespace Autodesk.Revit.DB
 {
     public class FailureDefinitionId
     {
-        public FailureDefinitionId(Guid guid)
+        public FailureDefinitionId(System.Guid guid)
         {
             Guid = guid;
         }
-        public Guid Guid { get; }
+
+        public override bool Equals(object obj) => obj is FailureDefinitionId other && other.Guid == Guid;
+
+        public override int GetHashCode() => Guid.GetHashCode();
+
+        public System.Guid Guid { get; }
     }
 }

@@ -1,16 +1,21 @@
-// Stand-in for the host (Revit API): one failure message of a transaction.
+// Stand-in for the host (Revit API): one failure message of a transaction, as a failure handler sees it.
+using System.Collections.Generic;
+
 namespace Autodesk.Revit.DB
 {
     public class FailureMessageAccessor
     {
-        private readonly FailureDefinitionId _id;
-        private readonly FailureSeverity _severity;
-        public FailureMessageAccessor(FailureDefinitionId id, FailureSeverity severity)
+        internal FailureMessageAccessor(FailureMessage message)
         {
-            _id = id;
-            _severity = severity;
+            Message = message;
         }
-        public FailureDefinitionId GetFailureDefinitionId() => _id;
-        public FailureSeverity GetSeverity() => _severity;
+
+        public FailureDefinitionId GetFailureDefinitionId() => Message.FailureDefinitionId;
+
+        public ICollection<ElementId> GetFailingElementIds() => Message.GetFailingElements();
+
+        public FailureSeverity GetSeverity() => Message.GetSeverity();
+
+        internal FailureMessage Message { get; }
     }
 }

@@ -1,19 +1,24 @@
-// Stand-in for the host (Revit API): a floor drawn from boundary loops, held as an element.
+// Stand-in for the host (Revit API): a floor drawn from boundary loops: its sketch and its slab, held as an element.
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class Floor : Element
+    public class Floor : HostObject
     {
-        public static Floor Create(Document document, IList<CurveLoop> profile, ElementId typeId, ElementId levelId)
+        public static Floor Create(Document document, IList<CurveLoop> profile, ElementId floorTypeId, ElementId levelId)
         {
-            return document.AddElement(new Floor { Profile = profile.ToList(), TypeId = typeId, LevelId = levelId });
+            var floor = new Floor { Profile = profile.ToList(), TypeId = floorTypeId, LevelId = levelId };
+            var thickness = (document.GetElement(floorTypeId) as HostObjAttributes)?.GetCompoundStructure()?.GetWidth() ?? 1.0;
+            floor.SetProfile(document, profile, thickness > 0 ? thickness : 1.0);
+            return floor;
         }
 
-        public ElementId LevelId { get; private set; }
+        public SlabShapeEditor GetSlabShapeEditor() => GetSlabShapeEditorOfHost();
 
         /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>
         public IList<CurveLoop> Profile { get; private set; }
+
+        public ElementId SketchId => SketchIdOfHost;
     }
 }

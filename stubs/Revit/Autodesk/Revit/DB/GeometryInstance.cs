@@ -5,6 +5,9 @@ namespace Autodesk.Revit.DB
 {
     public class GeometryInstance : GeometryObject
     {
+        /// <summary>Stand-in only: an instance whose placed geometry is the given one.</summary>
+        public GeometryInstance(GeometryElement geometry) : this(geometry, Transform.Identity) { }
+
         public GeometryInstance(GeometryElement symbolGeometry, Transform transform)
         {
             SymbolGeometry = symbolGeometry;
@@ -17,6 +20,8 @@ namespace Autodesk.Revit.DB
             : g is Mesh mesh ? mesh.get_Transformed(Transform)
             : g is Solid solid ? SolidUtils.CreateTransformed(solid, Transform)
             : g));
+
+        public GeometryElement GetInstanceGeometry(Transform transform) => GetInstanceGeometry().GetTransformed(transform);
 
         public GeometryElement SymbolGeometry { get; }
 

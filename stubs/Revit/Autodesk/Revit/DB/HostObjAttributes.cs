@@ -4,7 +4,11 @@ namespace Autodesk.Revit.DB
     public class HostObjAttributes : ElementType
     {
         private CompoundStructure _structure;
-        public CompoundStructure GetCompoundStructure() => _structure;
-        public void SetCompoundStructure(CompoundStructure structure) => _structure = structure;
+
+        protected override void CopyTo(ElementType copy) => ((HostObjAttributes)copy)._structure = _structure?.Copy();
+
+        public CompoundStructure GetCompoundStructure() => _structure?.Copy();
+
+        public void SetCompoundStructure(CompoundStructure structure) => _structure = structure?.Copy();
     }
 }

@@ -11,7 +11,7 @@ namespace Autodesk.Revit.DB
             var references = new List<Reference>();
             for (int i = 0; solid != null && i < solid.Faces.Count; i++)
                 if (solid.Faces[i] is PlanarFace face && face.FaceNormal.Z * sign > 0.5)
-                    references.Add(new Reference(host) { GeometryIndex = i });
+                    references.Add(new Reference(host, face) { GeometryIndex = i });
             return references;
         }
         public static IList<Reference> GetBottomFaces(HostObject host) => Faces(host, -1);

@@ -4,5 +4,8 @@ namespace Autodesk.Revit.DB
 {
     public class IntersectionResultArray : List<IntersectionResult>
     {
+        public void Append(IntersectionResult result) => Add(result);
+
+        public int Size => Count;
     }
 }

@@ -14,6 +14,9 @@ namespace Autodesk.Revit.DB
             _triangles = triangles.Select(t => new MeshTriangle(this, (uint)t.Item1, (uint)t.Item2, (uint)t.Item3)).ToList();
         }
 
+        /// <summary>Stand-in only: a mesh of the given vertices and triangles (three vertex indices each).</summary>
+        public Mesh(IList<XYZ> vertices, IList<int[]> triangles) : this(vertices, triangles.Select(t => (t[0], t[1], t[2]))) { }
+
         public int NumTriangles => _triangles.Count;
 
         public IList<XYZ> Vertices { get; }

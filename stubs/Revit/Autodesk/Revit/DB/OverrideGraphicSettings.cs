@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
 
         public OverrideGraphicSettings(OverrideGraphicSettings other)
         {
+            Halftone = other.Halftone;
             ProjectionLineColor = other.ProjectionLineColor;
             ProjectionLinePatternId = other.ProjectionLinePatternId;
             ProjectionLineWeight = other.ProjectionLineWeight;
@@ -17,6 +18,8 @@ namespace Autodesk.Revit.DB
             Transparency = other.Transparency;
         }
 
+        public bool Halftone { get; private set; }
+
         public bool IsValidObject => true;
 
         public Color ProjectionLineColor { get; private set; } = Color.InvalidColorValue;
@@ -24,6 +27,8 @@ namespace Autodesk.Revit.DB
         public ElementId ProjectionLinePatternId { get; private set; } = ElementId.InvalidElementId;
 
         public int ProjectionLineWeight { get; private set; } = -1;
+
+        public OverrideGraphicSettings SetHalftone(bool halftone) { Halftone = halftone; return this; }
 
         public OverrideGraphicSettings SetProjectionLineColor(Color color) { ProjectionLineColor = color; return this; }
 

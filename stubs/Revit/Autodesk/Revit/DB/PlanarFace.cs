@@ -14,6 +14,9 @@ namespace Autodesk.Revit.DB
             FaceNormal = n.Normalize();
             Origin = p[0];
         }
+        /// <summary>Stand-in only: a flat face bounded by the given polygons (their corners in order).</summary>
+        public PlanarFace(IList<IList<XYZ>> loops) : this(loops.Select(l => CurveLoop.Create(Enumerable.Range(0, l.Count).Select(i => (Curve)Line.CreateBound(l[i], l[(i + 1) % l.Count])).ToList())).ToList()) { }
+
         public XYZ FaceNormal { get; }
         public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
         {
@@ -45,5 +48,8 @@ namespace Autodesk.Revit.DB
             return inside;
         }
         public XYZ Origin { get; }
+
+        internal override Face Transformed(Transform transform) =>
+            new PlanarFace(Loops.Select(l => CurveLoop.CreateViaTransform(l, transform)).ToList());
     }
 }

@@ -8,6 +8,12 @@ namespace Autodesk.Revit.DB
             ElementId = element.Id;
         }
 
+        /// <summary>Stand-in only: a reference to a piece of the element's geometry.</summary>
+        public Reference(Element element, GeometryObject geometryObject) : this(element)
+        {
+            GeometryObject = geometryObject;
+        }
+
         private Reference(ElementId elementId, ElementId linkedElementId)
         {
             ElementId = elementId;
@@ -24,6 +30,10 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Stand-in only: the index of the referenced face in the element's first solid (-1: the element itself).</summary>
         public int GeometryIndex { get; set; } = -1;
+
+        /// <summary>Stand-in only: the piece of geometry referenced, when the reference was made from it.</summary>
+        internal GeometryObject GeometryObject { get; }
+
         public XYZ GlobalPoint { get; set; }
 
         public ElementId LinkedElementId { get; set; } = ElementId.InvalidElementId;

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a toposolid: its sketch loops extruded down from its level by its type's thickness, with the parameters bound to its category.
+// Stand-in for the host (Revit API): a toposolid: its sketch loops extruded down from its level by its type's thickness, with its shape points and the parameters bound to its category.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -21,26 +21,56 @@ namespace Autodesk.Revit.DB
             return new[] { GeometryCreationUtilities.CreateExtrusionGeometry(loops, XYZ.BasisZ, width) };
         }
 
-        public static Toposolid Create(Document document, IList<CurveLoop> profileLoops, ElementId typeId, ElementId levelId)
+        public static Toposolid Create(Document document, IList<CurveLoop> profileLoops, ElementId typeId, ElementId levelId) =>
+            Create(document, profileLoops, new List<XYZ>(), typeId, levelId);
+
+        /// <summary>The loop is the plan outline of the points (their bounding rectangle at the lowest point).</summary>
+        public static Toposolid Create(Document document, IList<XYZ> points, ElementId topoTypeId, ElementId levelId)
+        {
+            var z = points.Min(p => p.Z);
+            var corners = new[] { new XYZ(points.Min(p => p.X), points.Min(p => p.Y), z), new XYZ(points.Max(p => p.X), points.Min(p => p.Y), z), new XYZ(points.Max(p => p.X), points.Max(p => p.Y), z), new XYZ(points.Min(p => p.X), points.Max(p => p.Y), z) };
+            var loop = CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(corners[i], corners[(i + 1) % 4])).ToList());
+            return Create(document, new List<CurveLoop> { loop }, points, topoTypeId, levelId);
+        }
+
+        public static Toposolid Create(Document document, IList<CurveLoop> profiles, IList<XYZ> points, ElementId topoTypeId, ElementId levelId)
         {
             if (!document.IsModifiable)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
-            if (!(document.GetElement(typeId) is ToposolidType))
+            if (!(document.GetElement(topoTypeId) is ToposolidType))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The type is not a toposolid type.");
-            var toposolid = document.AddElement(new Toposolid(profileLoops) { TypeId = typeId, LevelId = levelId });
+            var toposolid = new Toposolid(profiles) { TypeId = topoTypeId, LevelId = levelId };
+            var thickness = (document.GetElement(topoTypeId) as HostObjAttributes)?.GetCompoundStructure()?.GetWidth() ?? 1.0;
+            toposolid.SetProfile(document, profiles, thickness > 0 ? thickness : 1.0);
             toposolid.AddParameter(new Parameter(new InternalDefinition("Existing", BuiltInParameter.HOST_COMPARISON_AREAS_ID), StorageType.ElementId));
+            toposolid.AddParameter(new Parameter(new InternalDefinition("Height Above Level", BuiltInParameter.TOPOSOLID_HEIGHTABOVELEVEL_PARAM), StorageType.Double)).Set(0.0);
+            toposolid.AddParameter(new Parameter(new InternalDefinition("Thickness", BuiltInParameter.TOPOSOLID_THICKNESS), StorageType.Double)).Set(thickness);
             foreach (var definition in document.ParameterBindings.DefinitionsFor(BuiltInCategory.OST_Toposolid).OfType<ExternalDefinition>())
             {
                 var dataType = definition.GetDataType();
                 var storage = dataType.Equals(SpecTypeId.Volume) ? StorageType.Double : dataType.Equals(SpecTypeId.String.Text) ? StorageType.String : StorageType.Integer;
                 toposolid.AddParameter(new Parameter(definition, storage) { GUID = definition.GUID, Id = document.Elements.OfType<SharedParameterElement>().FirstOrDefault(x => x.GuidValue == definition.GUID)?.Id ?? ElementId.InvalidElementId });
             }
+            var editor = toposolid.GetSlabShapeEditor();
+            foreach (var point in points)
+                editor.DrawPoint(point);
             return toposolid;
         }
 
-        public ElementId LevelId { get; set; }
+        public SlabShapeEditor GetSlabShapeEditor() => GetSlabShapeEditorOfHost();
 
         /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>
         public IList<CurveLoop> Profile { get; }
+
+        public ElementId SketchId => SketchIdOfHost;
+
+        /// <summary>Each loop cuts out a new toposolid of its own; the original stays as the rest. Returns the ids of all the pieces.</summary>
+        public IList<ElementId> Split(IList<CurveLoop> curveLoops)
+        {
+            var ids = new List<ElementId> { Id };
+            foreach (var loop in curveLoops)
+                ids.Add(Create(Document, new List<CurveLoop> { loop }, TypeId, LevelId).Id);
+            return ids;
+        }
     }
 }

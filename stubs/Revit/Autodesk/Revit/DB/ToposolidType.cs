@@ -12,12 +12,5 @@ namespace Autodesk.Revit.DB
             structure.VariableLayerIndex = variable ? 0 : -1;
             SetCompoundStructure(structure);
         }
-        public ElementType Duplicate(string name)
-        {
-            var copy = new ToposolidType { Name = name };
-            var layers = GetCompoundStructure()?.GetLayers() ?? new List<CompoundStructureLayer>();
-            copy.SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(layers));
-            return Document.AddElement(copy);
-        }
     }
 }

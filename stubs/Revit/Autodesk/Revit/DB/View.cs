@@ -14,6 +14,11 @@ namespace Autodesk.Revit.DB
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
 
+        /// <summary>Stand-in only: the elements hidden in this view.</summary>
+        public ISet<ElementId> HiddenElementIds { get; } = new HashSet<ElementId>();
+
+        public void HideElements(ICollection<ElementId> elementIds) => HiddenElementIds.UnionWith(elementIds);
+
         public bool IsTemplate { get; set; }
 
         public XYZ Origin { get; set; } = XYZ.Zero;

@@ -14,6 +14,8 @@ namespace Autodesk.Revit.DB
 
         public BoundingBoxXYZ GetSectionBox() => _sectionBox;
 
+        public bool IsLocked { get; set; }
+
         public bool IsSectionBoxActive { get; set; }
 
         public void SetOrientation(ViewOrientation3D newViewOrientation3D)

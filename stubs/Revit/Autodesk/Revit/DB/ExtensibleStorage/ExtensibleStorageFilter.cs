@@ -5,13 +5,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     public class ExtensibleStorageFilter : ElementFilter
     {
-        private readonly Guid _schemaGuid;
-
         public ExtensibleStorageFilter(Guid schemaGuid)
         {
-            _schemaGuid = schemaGuid;
+            SchemaGuid = schemaGuid;
         }
 
-        protected override bool Passes(Element element) => element.GetEntitySchemaGuids().Contains(_schemaGuid);
+        protected override bool Passes(Element element) => element.GetEntitySchemaGuids().Contains(SchemaGuid);
+
+        public Guid SchemaGuid { get; }
     }
 }
