@@ -12,12 +12,15 @@ namespace updtr.CommonNS
         public static string RegisterParameterBytesRecievedName;
         public static string Hundred100Value;
         public static string ErrorValue;
+        // What a registry read returns for a value that isn't recorded.
+        public static string NOFIELD = null;
         public static string MSIWebPath;
 		public static string MSIName;
 		public static string MSIFullWebName;
         public static string DonwnloadFolder;
 		public static string UpdtrExecFullPath;
 		public static string UpdtrMBFullPath;
+		public static string WebSharedManagement;
 
 		public static bool CheckFileExists(string url)
         {
