@@ -1,9 +1,39 @@
 // Stand-in for the host (Revit API): the host application as an application sees it at startup.
+using System;
+using Autodesk.Revit.DB.Events;
+
 namespace Autodesk.Revit.ApplicationServices
 {
     public class ControlledApplication
     {
+        public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized;
+
+        public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
+
+        public event EventHandler<DocumentClosedEventArgs> DocumentClosed;
+
+        public event EventHandler<DocumentCreatedEventArgs> DocumentCreated;
+
+        public event EventHandler<DocumentOpenedEventArgs> DocumentOpened;
+
+        public event EventHandler<DocumentSavingEventArgs> DocumentSaving;
+
         public LanguageType Language { get; set; } = LanguageType.English_USA;
+
+        /// <summary>Stand-in only: the handlers subscribed now, per event name.</summary>
+        public int SubscriberCount(string eventName)
+        {
+            switch (eventName)
+            {
+                case nameof(ApplicationInitialized): return ApplicationInitialized?.GetInvocationList().Length ?? 0;
+                case nameof(DocumentChanged): return DocumentChanged?.GetInvocationList().Length ?? 0;
+                case nameof(DocumentClosed): return DocumentClosed?.GetInvocationList().Length ?? 0;
+                case nameof(DocumentCreated): return DocumentCreated?.GetInvocationList().Length ?? 0;
+                case nameof(DocumentOpened): return DocumentOpened?.GetInvocationList().Length ?? 0;
+                case nameof(DocumentSaving): return DocumentSaving?.GetInvocationList().Length ?? 0;
+                default: return 0;
+            }
+        }
 
         public string VersionBuild { get; set; } = "25.0.0.0";
 

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.UI.Events;
 
 namespace Autodesk.Revit.UI
 {
@@ -32,6 +33,7 @@ namespace Autodesk.Revit.UI
                 throw new Autodesk.Revit.Exceptions.ArgumentException($"A panel named {panelName} is already in {tabName}.");
             var panel = new RibbonPanel(tabName, panelName);
             _panels.Add(panel);
+            Autodesk.Windows.ComponentManager.Ribbon.FindTab(tabName)?.Panels.Add(new Autodesk.Windows.RibbonPanel { Source = new Autodesk.Windows.RibbonPanelSource { Id = panelName, Title = panelName } });
             return panel;
         }
 
@@ -40,15 +42,40 @@ namespace Autodesk.Revit.UI
             if (RibbonTabs.Contains(tabName))
                 throw new Autodesk.Revit.Exceptions.ArgumentException($"A tab named {tabName} already exists.");
             RibbonTabs.Add(tabName);
+            Autodesk.Windows.ComponentManager.Ribbon.Tabs.Add(new Autodesk.Windows.RibbonTab { Id = tabName, Name = tabName, Title = tabName });
         }
+
+        public event EventHandler<DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
+
+        public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
 
         public List<RibbonPanel> GetRibbonPanels() => GetRibbonPanels(AddInsTab);
 
         public List<RibbonPanel> GetRibbonPanels(string tabName) => _panels.Where(p => p.TabName == tabName).ToList();
 
+        public event EventHandler<IdlingEventArgs> Idling;
+
         public IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
 
         /// <summary>Stand-in only: the tabs created so far, in order.</summary>
         public IList<string> RibbonTabs { get; } = new List<string>();
+
+        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
+
+        /// <summary>Stand-in only: the handlers subscribed now, per event name.</summary>
+        public int SubscriberCount(string eventName)
+        {
+            switch (eventName)
+            {
+                case nameof(DockableFrameFocusChanged): return DockableFrameFocusChanged?.GetInvocationList().Length ?? 0;
+                case nameof(DockableFrameVisibilityChanged): return DockableFrameVisibilityChanged?.GetInvocationList().Length ?? 0;
+                case nameof(Idling): return Idling?.GetInvocationList().Length ?? 0;
+                case nameof(SelectionChanged): return SelectionChanged?.GetInvocationList().Length ?? 0;
+                case nameof(ViewActivated): return ViewActivated?.GetInvocationList().Length ?? 0;
+                default: return ControlledApplication.SubscriberCount(eventName);
+            }
+        }
+
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated;
     }
 }

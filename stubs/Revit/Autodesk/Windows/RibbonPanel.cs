@@ -1,0 +1,28 @@
+// Stand-in for the host (Autodesk.Windows): a panel on a ribbon tab; it tells when a property such as IsVisible changes.
+using System.ComponentModel;
+
+namespace Autodesk.Windows
+{
+    public class RibbonPanel : INotifyPropertyChanged
+    {
+        private bool _isVisible = true;
+
+        public string Cookie { get; set; } = string.Empty;
+
+        public bool IsVisible
+        {
+            get => _isVisible;
+            set
+            {
+                if (_isVisible == value)
+                    return;
+                _isVisible = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsVisible)));
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public RibbonPanelSource Source { get; set; } = new RibbonPanelSource();
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the host (Autodesk.Windows): a row of items inside a ribbon panel.
+using System.Collections.ObjectModel;
+
+namespace Autodesk.Windows
+{
+    public class RibbonRowPanel : RibbonItem
+    {
+        public ObservableCollection<RibbonItem> Items { get; } = new ObservableCollection<RibbonItem>();
+    }
+}
