@@ -7,12 +7,37 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class ControlledApplication
     {
+        public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized;
+
+        public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
+
+        public event EventHandler<DocumentClosedEventArgs> DocumentClosed;
+
+        public event EventHandler<DocumentCreatedEventArgs> DocumentCreated;
+
         public event EventHandler<DocumentOpenedEventArgs> DocumentOpened;
+
+        public event EventHandler<DocumentSavingEventArgs> DocumentSaving;
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 
         /// <summary>Stand-in only: the host has opened a document and tells the DocumentOpened handlers.</summary>
         public void RaiseDocumentOpened(Document document) => DocumentOpened?.Invoke(this, new DocumentOpenedEventArgs(document));
+
+        /// <summary>Stand-in only: the handlers subscribed now, per event name.</summary>
+        public int SubscriberCount(string eventName)
+        {
+            switch (eventName)
+            {
+                case nameof(ApplicationInitialized): return ApplicationInitialized?.GetInvocationList().Length ?? 0;
+                case nameof(DocumentChanged): return DocumentChanged?.GetInvocationList().Length ?? 0;
+                case nameof(DocumentClosed): return DocumentClosed?.GetInvocationList().Length ?? 0;
+                case nameof(DocumentCreated): return DocumentCreated?.GetInvocationList().Length ?? 0;
+                case nameof(DocumentOpened): return DocumentOpened?.GetInvocationList().Length ?? 0;
+                case nameof(DocumentSaving): return DocumentSaving?.GetInvocationList().Length ?? 0;
+                default: return 0;
+            }
+        }
 
         public string VersionBuild { get; set; } = "25.0.0.0";
 

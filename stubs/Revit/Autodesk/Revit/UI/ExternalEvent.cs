@@ -8,11 +8,10 @@ namespace Autodesk.Revit.UI
     public class ExternalEvent : IDisposable
     {
         private static readonly List<ExternalEvent> Raised = new List<ExternalEvent>();
-        private readonly IExternalEventHandler _handler;
 
         private ExternalEvent(IExternalEventHandler handler)
         {
-            _handler = handler;
+            Handler = handler;
         }
 
         public static ExternalEvent Create(IExternalEventHandler handler) => new ExternalEvent(handler);
@@ -33,9 +32,13 @@ namespace Autodesk.Revit.UI
                 Raised.Clear();
             }
             foreach (var externalEvent in raised)
-                externalEvent._handler.Execute(application);
+                externalEvent.Handler.Execute(application);
         }
 
+        /// <summary>Stand-in only: the handler the event runs.</summary>
+        public IExternalEventHandler Handler { get; }
+
+        /// <summary>Stand-in only: true while a raise waits for the host to run the handler.</summary>
         public bool IsPending
         {
             get
@@ -54,6 +57,17 @@ namespace Autodesk.Revit.UI
                 Raised.Add(this);
                 return ExternalEventRequest.Accepted;
             }
+        }
+
+        /// <summary>Stand-in only: what the host does when idle: runs this event's queued handler once.</summary>
+        public void RunPending(UIApplication app)
+        {
+            lock (Raised)
+            {
+                if (!Raised.Remove(this))
+                    return;
+            }
+            Handler.Execute(app);
         }
     }
 }
