@@ -8,7 +8,6 @@ using SetProjectBasePoint.Handlers;
 using SetProjectBasePoint.PressKeyNS;
 using SetProjectBasePoint.WPF;
 using SetProjectBasePoint.ProjectBasePoint;
-using SetProjectBasePoint.Utils;
 using SetProjectBasePoint.SelectionFilters;
 using SetProjectBasePoint.MultiLang;
 

@@ -18,15 +18,15 @@ namespace SetProjectBasePoint.Common
             global::UIFrameworkServices.RibbonControlService
             .getRevitLanguageName();
             // Starts as English so the result is English even before the switch assigns a value.
-            CurLanguage language = CurLanguage.English;
+            CurLanguage language = CurLanguage.EnglishUSA;
 
             switch (LanguageByUser)
             {
                 case "E":
-                    language = CurLanguage.English;
+                    language = CurLanguage.EnglishUSA;
                     break;
                 case "C":
-                    language = CurLanguage.ChineseSimplify;
+                    language = CurLanguage.SimplChinese;
                     break;
                 case "K":
                     language = CurLanguage.Korean;
@@ -49,13 +49,13 @@ namespace SetProjectBasePoint.Common
                     language = CurLanguage.Japanese;
                     break;
                 case "P":
-                    language = CurLanguage.English_GB;
+                    language = CurLanguage.EnglishBrit;
                     break;
                 case "S":
                     language = CurLanguage.Spanish;
                     break;
                 case "T":
-                    language = CurLanguage.ChineseTraditional;
+                    language = CurLanguage.TraditChinese;
                     break;
                 case "D":
                     language = CurLanguage.Czech;
@@ -64,10 +64,10 @@ namespace SetProjectBasePoint.Common
                     language = CurLanguage.Polish;
                     break;
                 case "N":
-                    language = CurLanguage.Brasilian;
+                    language = CurLanguage.BrazilianPortug;
                     break;
                 default:
-                    language = CurLanguage.English;
+                    language = CurLanguage.EnglishUSA;
                     break;
             }
 

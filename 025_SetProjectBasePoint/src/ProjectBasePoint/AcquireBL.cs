@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using SetProjectBasePoint.Handlers;
-using SetProjectBasePoint.Modes;
 using SetProjectBasePoint.MultiLang;
 using SetProjectBasePoint.SelectionFilters;
 using System;

@@ -4,9 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using Autodesk.Revit.DB;
-using SetProjectBasePoint.Base;
-using SetProjectBasePoint.DataBase;
-using SetProjectBasePoint.EnvironmentLanguage;
 using System.Globalization;
 using SetProjectBasePoint.SelectionFilters;
 

@@ -1,7 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Plumbing;
 using SetProjectBasePoint.Common;
 using SetProjectBasePoint.Handlers;
 using SetProjectBasePoint.SelectionFilters;
@@ -92,8 +90,8 @@ namespace SetProjectBasePoint.ProjectBasePoint
         {
             MovingElement[] result = null;
             result = movingElements
-                .Where(x => !(x.BoundingBoxMinZNew != -10 && x.BoundingBoxMinZOld != -10))
-                .Where(x => x.BoundingBoxDelta != transV.Z.RoundDown(6))
+                .Where(x => x.BoundingBoxMinZNew != -10 && x.BoundingBoxMinZOld != -10)
+                .Where(x => x.BoundingBoxDelta != (double)transV.Z.RoundDown(6))
                 .ToArray();
             return result;
         }
@@ -123,7 +121,7 @@ namespace SetProjectBasePoint.ProjectBasePoint
                         continue;
                     }
                     movEl.BoundingBoxMinZNew = elt.get_BoundingBox(null).Min.Z;
-                    movEl.BoundingBoxDelta = (movEl.BoundingBoxMinZNew - movEl.BoundingBoxMinZOld).RoundDown(6);
+                    movEl.BoundingBoxDelta = (double)(movEl.BoundingBoxMinZNew - movEl.BoundingBoxMinZOld).RoundDown(6);
                 }
             }
         }

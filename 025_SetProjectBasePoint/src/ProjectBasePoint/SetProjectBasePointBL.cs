@@ -1,7 +1,5 @@
 using Autodesk.Revit.DB;
-using SetProjectBasePoint.Extensions;
 using SetProjectBasePoint.Handlers;
-using SetProjectBasePoint.Utils;
 using System;
 using System.Globalization;
 using clLengthUnit;

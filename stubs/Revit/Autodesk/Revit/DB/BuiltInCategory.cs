@@ -7,7 +7,11 @@ namespace Autodesk.Revit.DB
         OST_Floors = -2000032,
         OST_GenericModel = -2000151,
         OST_Lines = -2000051,
+        OST_ProjectBasePoint = -2001271,
+        OST_SharedBasePoint = -2001272,
+        OST_TextNotes = -2000300,
         OST_Topography = -2001340,
+        OST_Viewers = -2000279,
         OST_Walls = -2000011,
     }
 }

@@ -21,6 +21,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; }
 
+        public bool IsVisibleInUI { get; set; } = true;
+
         public string Name { get; set; }
     }
 }

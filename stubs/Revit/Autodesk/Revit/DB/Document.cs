@@ -92,6 +92,18 @@ namespace Autodesk.Revit.DB
 
         public string PathName { get; set; } = string.Empty;
 
+        public void PostFailure(FailureMessage message)
+        {
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has no open transaction.");
+            if (FailureDefinition.Find(message.GetFailureDefinitionId()) == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The failure definition is not registered.");
+            PostedFailures.Add(message);
+        }
+
+        /// <summary>Stand-in only: the failures posted to the document, in the order posted.</summary>
+        public List<FailureMessage> PostedFailures { get; } = new List<FailureMessage>();
+
         public void Regenerate() { }
 
         internal void Restore(IDictionary<long, Element> snapshot)

@@ -17,6 +17,9 @@ namespace Autodesk.Revit.DB
             document.AddElement(this);
         }
 
+        /// <summary>Stand-in only: the box the element's geometry takes up in the model, or null when it has none.</summary>
+        public BoundingBoxXYZ BoundingBox { get; set; }
+
         public Category Category { get; set; }
 
         public bool DeleteEntity(ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
@@ -69,6 +72,8 @@ namespace Autodesk.Revit.DB
         public ElementId TypeId { get; set; }
 
         public string UniqueId { get; internal set; } = Guid.NewGuid().ToString();
+
+        public BoundingBoxXYZ get_BoundingBox(View view) => BoundingBox;
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 

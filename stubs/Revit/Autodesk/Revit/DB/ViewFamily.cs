@@ -1,0 +1,10 @@
+// Stand-in for the host (Revit API): the families of views.
+namespace Autodesk.Revit.DB
+{
+    public enum ViewFamily
+    {
+        Invalid = 0,
+        FloorPlan = 110,
+        Rendering = 114
+    }
+}
