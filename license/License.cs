@@ -35,6 +35,7 @@ namespace license
 
 		public class ExportState
 		{
+			public bool connect;
 			public string email;
 			public DateTime endDate;
 			public bool isActive;

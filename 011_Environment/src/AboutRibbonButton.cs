@@ -11,69 +11,69 @@ internal sealed class AboutRibbonButton : RibbonButtonBase
     {
     }
 
-    public string Title
+    public override string AssemblyName
     {
         get { return StringDecoder.Decode(1483188387); }
     }
 
-    public string Description
+    public override string RevitButtonToolTip
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483188307)); }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.Decode(1483188337); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.Decode(1483188248); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         // Reusing the command class name means that class must also implement the availability
         // check.
         get { return StringDecoder.Decode(1483188248); }
     }
 
-    public BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get { return ResourceImages.ResourceImage225(); }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get { return ResourceImages.ResourceImage226(); }
     }
 
-    public ContextualHelp ContextualHelp
+    public override ContextualHelp ContextualHelp
     {
         get { return new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483183395)); }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483188231)); }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483188700)); }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return string.Empty; }
     }
 
-    public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
     {
         // The version is ignored; the path always comes from this assembly's own location.
         string path = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.Decode(1483168793));

@@ -12,67 +12,67 @@ internal sealed class AddinRibbonButton : RibbonButtonBase
     {
     }
 
-    public string Title
+    public override string AssemblyName
     {
         get { return StringDecoder.Decode(1483178977); }
     }
 
-    public string Description
+    public override string RevitButtonToolTip
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483178881)); }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.Decode(1483210069); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.Decode(1483178925); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
 
-    public BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get { return ResourceImages.ResourceImage157(); }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get { return ResourceImages.ResourceImage158(); }
     }
 
-    public ContextualHelp ContextualHelp
+    public override ContextualHelp ContextualHelp
     {
         get { return new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483201304)); }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483178817)); }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483178852)); }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return StringDecoder.Decode(1483210069); }
     }
 
-    public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
     {
         // The path comes from the version folder search, so the version passed in decides which
         // copy of the command assembly is used.

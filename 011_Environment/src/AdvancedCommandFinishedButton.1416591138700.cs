@@ -19,7 +19,7 @@ internal sealed class ThemedRevitButton : RibbonButtonBase, IThemeButton
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -27,7 +27,7 @@ internal sealed class ThemedRevitButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get
         {
@@ -76,7 +76,7 @@ internal sealed class ThemedRevitButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string InternalName
+    public override string AssemblyName
     {
         get
         {
@@ -84,12 +84,15 @@ internal sealed class ThemedRevitButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string GetDescription()
+    public override string RevitButtonToolTip
     {
-        return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483180384));
+        get
+        {
+            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483180384));
+        }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -97,7 +100,7 @@ internal sealed class ThemedRevitButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -108,7 +111,7 @@ internal sealed class ThemedRevitButton : RibbonButtonBase, IThemeButton
     /// <summary>
     /// An empty availability class name means no availability class is supplied for this button.
     /// </summary>
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get
         {
@@ -116,12 +119,15 @@ internal sealed class ThemedRevitButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public ContextualHelp GetContextualHelp()
+    public override ContextualHelp ContextualHelp
     {
-        return new ContextualHelp(ContextualHelpType.Url, StringDecoder.jb(1483201049));
+        get
+        {
+            return new ContextualHelp(ContextualHelpType.Url, StringDecoder.jb(1483201049));
+        }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -129,7 +135,7 @@ internal sealed class ThemedRevitButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -137,7 +143,7 @@ internal sealed class ThemedRevitButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -145,7 +151,7 @@ internal sealed class ThemedRevitButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -157,7 +163,7 @@ internal sealed class ThemedRevitButton : RibbonButtonBase, IThemeButton
     /// Builds the push button from the add-in assembly path; version and assembly name are passed
     /// through to ResolvePath.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
     {
         ResourcePathFinder pathFinder = new ResourcePathFinder();
         // Ordinal string comparison, not numeric: a version sorting after the cap is clamped down

@@ -18,7 +18,7 @@ internal sealed class AlternateThemedRevitButton : RibbonButtonBase, IThemeButto
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -26,7 +26,7 @@ internal sealed class AlternateThemedRevitButton : RibbonButtonBase, IThemeButto
         }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get
         {
@@ -75,7 +75,7 @@ internal sealed class AlternateThemedRevitButton : RibbonButtonBase, IThemeButto
         }
     }
 
-    public string InternalName
+    public override string AssemblyName
     {
         get
         {
@@ -83,12 +83,15 @@ internal sealed class AlternateThemedRevitButton : RibbonButtonBase, IThemeButto
         }
     }
 
-    public string GetDescription()
+    public override string RevitButtonToolTip
     {
-        return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483185247));
+        get
+        {
+            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483185247));
+        }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -96,7 +99,7 @@ internal sealed class AlternateThemedRevitButton : RibbonButtonBase, IThemeButto
         }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -108,7 +111,7 @@ internal sealed class AlternateThemedRevitButton : RibbonButtonBase, IThemeButto
     /// Availability uses the same class name as ClassName, so one class both runs the command and
     /// decides when the button is enabled.
     /// </summary>
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get
         {
@@ -116,12 +119,15 @@ internal sealed class AlternateThemedRevitButton : RibbonButtonBase, IThemeButto
         }
     }
 
-    public ContextualHelp GetContextualHelp()
+    public override ContextualHelp ContextualHelp
     {
-        return new ContextualHelp(ContextualHelpType.Url, StringDecoder.jb(1483183395));
+        get
+        {
+            return new ContextualHelp(ContextualHelpType.Url, StringDecoder.jb(1483183395));
+        }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -129,7 +135,7 @@ internal sealed class AlternateThemedRevitButton : RibbonButtonBase, IThemeButto
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -137,7 +143,7 @@ internal sealed class AlternateThemedRevitButton : RibbonButtonBase, IThemeButto
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -145,7 +151,7 @@ internal sealed class AlternateThemedRevitButton : RibbonButtonBase, IThemeButto
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -156,7 +162,7 @@ internal sealed class AlternateThemedRevitButton : RibbonButtonBase, IThemeButto
     /// <summary>
     /// The version is passed through without the upper cap that ThemedRevitButton applies.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
     {
         string buttonPath = new ResourcePathFinder().ResolvePath(this, version, assemblyName);
         return new PushButtonBuilder().BuildPushButton(this, buttonPath);

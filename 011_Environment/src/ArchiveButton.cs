@@ -14,65 +14,80 @@ internal sealed class ArchiveButton : RibbonButtonBase
     {
     }
 
-    public string GetResourceName()
+    public override string AssemblyName
     {
-        return StringDecoder.jb(1483200948);
+        get
+        {
+            return StringDecoder.jb(1483200948);
+        }
     }
 
-    public string GetTooltipText()
+    public override string RevitButtonToolTip
     {
-        return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483191155));
+        get
+        {
+            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483191155));
+        }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.jb(1483191070); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.jb(1483191055); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
 
-    public BitmapImage GetSmallImage()
+    public override BitmapImage SmallImage
     {
-        return ResourceImages.ResourceImage187();
+        get
+        {
+            return ResourceImages.ResourceImage187();
+        }
     }
 
-    public BitmapImage GetLargeImage()
+    public override BitmapImage LargeImage
     {
-        return ResourceImages.ResourceImage188();
+        get
+        {
+            return ResourceImages.ResourceImage188();
+        }
     }
 
     /// <summary>
     /// This help link differs from the one shared by several other buttons.
     /// </summary>
-    public ContextualHelp GetContextualHelp()
+    public override ContextualHelp ContextualHelp
     {
-        return new(ContextualHelpType.Url, StringDecoder.jb(1483210712));
+        get
+        {
+            return new(ContextualHelpType.Url, StringDecoder.jb(1483210712));
+        }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483190522)); }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483190428)); }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return StringDecoder.jb(1483200064); }
     }
@@ -81,7 +96,7 @@ internal sealed class ArchiveButton : RibbonButtonBase
     /// Same resolution as ResourceButton; the result depends on which subfolders exist under this
     /// button's folder.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
         var path = ((PathResolverBase)new ResourcePathFinder()).ResolvePath(this, version, assemblyFileName);
         return new PushButtonBuilder().BuildPushButton(this, path);

@@ -11,7 +11,7 @@ internal sealed class BasicRevitButton : RibbonButtonBase
     {
     }
 
-    public string InternalName
+    public override string AssemblyName
     {
         get
         {
@@ -19,12 +19,15 @@ internal sealed class BasicRevitButton : RibbonButtonBase
         }
     }
 
-    public string GetDescription()
+    public override string RevitButtonToolTip
     {
-        return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483181393));
+        get
+        {
+            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483181393));
+        }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -32,7 +35,7 @@ internal sealed class BasicRevitButton : RibbonButtonBase
         }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -40,7 +43,7 @@ internal sealed class BasicRevitButton : RibbonButtonBase
         }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get
         {
@@ -52,7 +55,7 @@ internal sealed class BasicRevitButton : RibbonButtonBase
     /// A new image is fetched from resources on every read, so the getter returns a fresh call each
     /// time rather than a cached field.
     /// </summary>
-    public BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -60,7 +63,7 @@ internal sealed class BasicRevitButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get
         {
@@ -68,12 +71,15 @@ internal sealed class BasicRevitButton : RibbonButtonBase
         }
     }
 
-    public ContextualHelp GetContextualHelp()
+    public override ContextualHelp ContextualHelp
     {
-        return new ContextualHelp(ContextualHelpType.Url, StringDecoder.jb(1483181369));
+        get
+        {
+            return new ContextualHelp(ContextualHelpType.Url, StringDecoder.jb(1483181369));
+        }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -81,7 +87,7 @@ internal sealed class BasicRevitButton : RibbonButtonBase
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -89,7 +95,7 @@ internal sealed class BasicRevitButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -101,7 +107,7 @@ internal sealed class BasicRevitButton : RibbonButtonBase
     /// Reuses the same encoded string as RevitButtonName, so the folder name always equals the
     /// button name.
     /// </summary>
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -113,7 +119,7 @@ internal sealed class BasicRevitButton : RibbonButtonBase
     /// Unlike the themed button, the version is not capped here; whatever the caller passes goes
     /// straight to ResolvePath.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
     {
         string buttonPath = new ResourcePathFinder().ResolvePath(this, version, assemblyName);
         return new PushButtonBuilder().BuildPushButton(this, buttonPath);

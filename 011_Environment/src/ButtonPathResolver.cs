@@ -13,7 +13,7 @@ internal sealed class ButtonPathResolver : PathResolverBase
     {
     }
 
-    public override string ResolvePath(RibbonButtonBase button, string configuration = "", string assemblyName = "Environment.dll")
+    public string ResolvePath(RibbonButtonBase button, string configuration = "", string assemblyName = "Environment.dll")
     {
         // Two configuration values are mapped onto a third before searching.
         if ((Operators.CompareString(configuration, StringDecoder.jb(1483168950), false) == 0) | (Operators.CompareString(configuration, StringDecoder.jb(1483168929), false) == 0))
@@ -28,7 +28,7 @@ internal sealed class ButtonPathResolver : PathResolverBase
             configuration = StringDecoder.jb(1483168834);
         }
 
-        string text = button.Name.Replace(StringDecoder.jb(1483198093), string.Empty);
+        string text = button.AssemblyName.Replace(StringDecoder.jb(1483198093), string.Empty);
         // The add-in directory is taken by removing assemblyName from this assembly's path, so
         // assemblyName must match its file name.
         string path = Assembly.GetExecutingAssembly().Location.Replace(assemblyName, string.Empty) + button.FolderName + StringDecoder.jb(1483168893);
@@ -58,7 +58,7 @@ internal sealed class ButtonPathResolver : PathResolverBase
         else
         {
             // A missing base folder yields the button name instead of a path.
-            result = button.Name;
+            result = button.AssemblyName;
         }
         return result;
     }

@@ -70,7 +70,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage SmallImage
+    public override System.Windows.Media.Imaging.BitmapImage SmallImage
     {
         get
         {
@@ -78,7 +78,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage LargeImage
+    public override System.Windows.Media.Imaging.BitmapImage LargeImage
     {
         get
         {
@@ -89,7 +89,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// полный путь к dll (строка)
     /// </summary>
-    public string ExecutingAssembly
+    public override string AssemblyName
     {
         get
         {
@@ -102,7 +102,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст во всплывающей подсказке при наведении
     /// </summary>
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -113,7 +113,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage PreviewImage
+    public override System.Windows.Media.Imaging.BitmapImage PreviewImage
     {
         get
         {
@@ -125,7 +125,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// CommandName
     /// </summary>
-    public string CommandName
+    public override string GuideID
     {
         get
         {
@@ -133,7 +133,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -143,7 +143,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.ContextualHelp ContextualHelp
+    public override Autodesk.Revit.UI.ContextualHelp ContextualHelp
     {
         get
         {
@@ -153,7 +153,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -164,7 +164,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст на кнопку.
     /// </summary>
-    public string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -175,7 +175,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// ClassName
     /// </summary>
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -185,7 +185,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -193,7 +193,7 @@ internal sealed class ThemedButtonPrimary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
+    public override Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
     {
         // The optional arguments are ignored. Resolution always uses an empty version name and the
         // default library file.
@@ -221,7 +221,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
     /// <summary>
     /// полный путь к dll (строка)
     /// </summary>
-    public string ExecutingAssembly
+    public override string AssemblyName
     {
         get
         {
@@ -232,7 +232,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
     /// <summary>
     /// Текст во всплывающей подсказке при наведении
     /// </summary>
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -243,7 +243,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
     /// <summary>
     /// CommandName
     /// </summary>
-    public string CommandName
+    public override string GuideID
     {
         get
         {
@@ -251,7 +251,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -259,7 +259,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
         }
     }
 
-    public Autodesk.Revit.UI.ContextualHelp ContextualHelp
+    public override Autodesk.Revit.UI.ContextualHelp ContextualHelp
     {
         get
         {
@@ -267,7 +267,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -278,7 +278,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
     /// <summary>
     /// Текст на кнопку.
     /// </summary>
-    public string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -286,7 +286,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -297,7 +297,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
     /// <summary>
     /// ClassName
     /// </summary>
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -308,7 +308,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
     /// <summary>
     /// Большая иконка.
     /// </summary>
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         // A new image is fetched from resources on each read, not cached.
         get
@@ -320,7 +320,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
     /// <summary>
     /// Маленькая иконка.
     /// </summary> 
-    public BitmapImage SmallImage
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -328,7 +328,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -336,7 +336,7 @@ internal sealed class PlainImageButton : RibbonButtonBase
         }
     }
 
-    public Autodesk.Revit.UI.PushButtonData CreateButton(string szProjectName = "", string String1 = "Environment.dll")
+    public override Autodesk.Revit.UI.PushButtonData CreateButton(string szProjectName = "", string String1 = "Environment.dll")
     {
         // Unlike the themed buttons, this one resolves through ResourcePathFinder and forwards
         // both caller arguments.
@@ -414,7 +414,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage SmallImage
+    public override System.Windows.Media.Imaging.BitmapImage SmallImage
     {
         get
         {
@@ -422,7 +422,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage LargeImage
+    public override System.Windows.Media.Imaging.BitmapImage LargeImage
     {
         get
         {
@@ -433,7 +433,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
     /// <summary>
     /// полный путь к dll (строка)
     /// </summary>
-    public string ExecutingAssembly
+    public override string AssemblyName
     {
         get
         {
@@ -444,7 +444,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст во всплывающей подсказке при наведении
     /// </summary>
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -456,7 +456,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
     /// <summary>
     /// CommandName
     /// </summary>
-    public string CommandName
+    public override string GuideID
     {
         get
         {
@@ -464,7 +464,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -472,7 +472,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.ContextualHelp ContextualHelp
+    public override Autodesk.Revit.UI.ContextualHelp ContextualHelp
     {
         get
         {
@@ -480,7 +480,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -491,7 +491,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст на кнопку.
     /// </summary>
-    public string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -502,7 +502,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
     /// <summary>
     /// ClassName
     /// </summary>
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -510,7 +510,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -518,7 +518,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -526,7 +526,7 @@ internal sealed class ThemedButtonRegistered : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
+    public override Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
     {
         // The caller's arguments are ignored, and fixed values are passed to the resolver.
         string button_path = new AssemblyLocationResolver().ResolvePath(this, string.Empty, "Environment.dll");
@@ -594,7 +594,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage SmallImage
+    public override System.Windows.Media.Imaging.BitmapImage SmallImage
     {
         get
         {
@@ -602,7 +602,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage LargeImage
+    public override System.Windows.Media.Imaging.BitmapImage LargeImage
     {
         get
         {
@@ -613,7 +613,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// полный путь к dll (строка)
     /// </summary>
-    public string ExecutingAssembly
+    public override string AssemblyName
     {
         get
         {
@@ -624,7 +624,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст во всплывающей подсказке при наведении
     /// </summary>
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -635,7 +635,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// CommandName
     /// </summary>
-    public string CommandName
+    public override string GuideID
     {
         get
         {
@@ -644,7 +644,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -652,7 +652,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.ContextualHelp ContextualHelp
+    public override Autodesk.Revit.UI.ContextualHelp ContextualHelp
     {
         get
         {
@@ -660,7 +660,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -671,7 +671,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст на кнопку.
     /// </summary>
-    public string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -682,7 +682,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// ClassName
     /// </summary>
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -690,7 +690,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -698,7 +698,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -706,7 +706,7 @@ internal sealed class ThemedButtonSecondary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
+    public override Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
     {
         // Both caller arguments are forwarded to the resolver here, unlike the other
         // AssemblyLocationResolver buttons, which pass fixed values.
@@ -774,7 +774,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage SmallImage
+    public override System.Windows.Media.Imaging.BitmapImage SmallImage
     {
         get
         {
@@ -782,7 +782,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage LargeImage
+    public override System.Windows.Media.Imaging.BitmapImage LargeImage
     {
         get
         {
@@ -793,7 +793,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// полный путь к dll (строка)
     /// </summary>
-    public string ExecutingAssembly
+    public override string AssemblyName
     {
         get
         {
@@ -804,7 +804,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст во всплывающей подсказке при наведении
     /// </summary>
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -815,7 +815,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// CommandName
     /// </summary>
-    public string CommandName
+    public override string GuideID
     {
         get
         {
@@ -823,7 +823,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -831,7 +831,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.ContextualHelp ContextualHelp
+    public override Autodesk.Revit.UI.ContextualHelp ContextualHelp
     {
         get
         {
@@ -839,7 +839,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -850,7 +850,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст на кнопку.
     /// </summary>
-    public string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -861,7 +861,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
     /// <summary>
     /// ClassName
     /// </summary>
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -869,7 +869,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -877,7 +877,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -885,7 +885,7 @@ internal sealed class ThemedButtonTertiary : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
+    public override Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
     {
         // The caller's arguments are ignored, and fixed values are passed to the resolver.
         string button_path = new AssemblyLocationResolver().ResolvePath(this, string.Empty, "Environment.dll");
@@ -953,7 +953,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage SmallImage
+    public override System.Windows.Media.Imaging.BitmapImage SmallImage
     {
         get
         {
@@ -961,7 +961,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage LargeImage
+    public override System.Windows.Media.Imaging.BitmapImage LargeImage
     {
         get
         {
@@ -972,7 +972,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
     /// <summary>
     /// полный путь к dll (строка)
     /// </summary>
-    public string ExecutingAssembly
+    public override string AssemblyName
     {
         get
         {
@@ -983,7 +983,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст во всплывающей подсказке при наведении
     /// </summary>
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -994,7 +994,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
     /// <summary>
     /// CommandName
     /// </summary>
-    public string CommandName
+    public override string GuideID
     {
         get
         {
@@ -1002,7 +1002,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -1010,7 +1010,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.ContextualHelp ContextualHelp
+    public override Autodesk.Revit.UI.ContextualHelp ContextualHelp
     {
         get
         {
@@ -1018,7 +1018,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -1029,7 +1029,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст на кнопку.
     /// </summary>
-    public string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -1040,7 +1040,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
     /// <summary>
     /// ClassName
     /// </summary>
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -1048,7 +1048,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -1056,7 +1056,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -1066,7 +1066,7 @@ internal sealed class ThemedButtonWithDllPath : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
+    public override Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
     {
         // Only this button resolves through AssemblyPathResolver. Its non-empty FolderName makes
         // the resolver search the btnCopyParams folder beside the add-in, and both arguments are
@@ -1101,7 +1101,7 @@ internal sealed class AssemblyPathResolver : PathResolverBase
         DirectoryInfo buttonFolder;
         string resultPath;
         DirectoryInfo versionFolder = null;
-        string fileName = button.ExecutingAssembly.Replace("", string.Empty);
+        string fileName = button.AssemblyName.Replace("", string.Empty);
         // The button folder is this add-in's own location with assemblyFile removed, followed by
         // the button's FolderName. If assemblyFile does not occur in the location, the full
         // location is kept as the prefix.
@@ -1135,13 +1135,13 @@ internal sealed class AssemblyPathResolver : PathResolverBase
                 }
                 else
                 {
-                    resultPath = button.ExecutingAssembly;
+                    resultPath = button.AssemblyName;
                 }
             }
         }
         else
         {
-            resultPath = button.ExecutingAssembly;
+            resultPath = button.AssemblyName;
         }
 
         return resultPath;
@@ -1205,7 +1205,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage SmallImage
+    public override System.Windows.Media.Imaging.BitmapImage SmallImage
     {
         get
         {
@@ -1213,7 +1213,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage LargeImage
+    public override System.Windows.Media.Imaging.BitmapImage LargeImage
     {
         get
         {
@@ -1224,7 +1224,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
     /// <summary>
     /// полный путь к dll (строка)
     /// </summary>
-    public string ExecutingAssembly
+    public override string AssemblyName
     {
         get
         {
@@ -1235,7 +1235,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст во всплывающей подсказке при наведении
     /// </summary>
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -1247,7 +1247,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
     /// <summary>
     /// CommandName
     /// </summary>
-    public string CommandName
+    public override string GuideID
     {
         get
         {
@@ -1255,7 +1255,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -1263,7 +1263,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.ContextualHelp ContextualHelp
+    public override Autodesk.Revit.UI.ContextualHelp ContextualHelp
     {
         get
         {
@@ -1271,7 +1271,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -1282,7 +1282,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст на кнопку.
     /// </summary>
-    public string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -1293,7 +1293,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
     /// <summary>
     /// ClassName
     /// </summary>
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -1301,7 +1301,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -1309,7 +1309,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -1317,7 +1317,7 @@ internal sealed class ThemedHelpButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
+    public override Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
     {
         // The caller's arguments are ignored, and fixed values are passed to the resolver.
         string button_path = new AssemblyLocationResolver().ResolvePath(this, string.Empty, "Environment.dll");
@@ -1385,7 +1385,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage SmallImage
+    public override System.Windows.Media.Imaging.BitmapImage SmallImage
     {
         get
         {
@@ -1393,7 +1393,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public System.Windows.Media.Imaging.BitmapImage LargeImage
+    public override System.Windows.Media.Imaging.BitmapImage LargeImage
     {
         get
         {
@@ -1404,7 +1404,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
     /// <summary>
     /// полный путь к dll (строка)
     /// </summary>
-    public string ExecutingAssembly
+    public override string AssemblyName
     {
         get
         {
@@ -1415,7 +1415,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст во всплывающей подсказке при наведении
     /// </summary>
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -1426,7 +1426,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
     /// <summary>
     /// CommandName
     /// </summary>
-    public string CommandName
+    public override string GuideID
     {
         get
         {
@@ -1435,7 +1435,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -1443,7 +1443,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.ContextualHelp ContextualHelp
+    public override Autodesk.Revit.UI.ContextualHelp ContextualHelp
     {
         get
         {
@@ -1451,7 +1451,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -1462,7 +1462,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
     /// <summary>
     /// Текст на кнопку.
     /// </summary>
-    public string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -1473,7 +1473,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
     /// <summary>
     /// ClassName
     /// </summary>
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -1481,7 +1481,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -1489,7 +1489,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -1497,7 +1497,7 @@ internal sealed class ThemedIconButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
+    public override Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
     {
         // The caller's arguments are ignored, and fixed values are passed to the resolver.
         string button_path = new AssemblyLocationResolver().ResolvePath(this, string.Empty, "Environment.dll");
@@ -1522,7 +1522,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
     /// <summary>
     /// полный путь к dll (строка)
     /// </summary>
-    public string ExecutingAssembly
+    public override string AssemblyName
     {
         get
         {
@@ -1533,7 +1533,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
     /// <summary>
     /// Текст во всплывающей подсказке при наведении
     /// </summary>
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -1547,7 +1547,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
     /// <summary>
     /// CommandName
     /// </summary>
-    public string CommandName
+    public override string GuideID
     {
         get
         {
@@ -1556,7 +1556,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -1567,7 +1567,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
     /// <summary>
     /// Маленькая иконка.
     /// </summary>
-    public BitmapImage SmallImage
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -1578,7 +1578,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
     /// <summary>
     /// Большая иконка.
     /// </summary>
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get
         {
@@ -1586,7 +1586,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
         }
     }
 
-    public Autodesk.Revit.UI.ContextualHelp ContextualHelp
+    public override Autodesk.Revit.UI.ContextualHelp ContextualHelp
     {
         get
         {
@@ -1594,7 +1594,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -1605,7 +1605,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
     /// <summary>
     /// Текст на кнопку.
     /// </summary>
-    public string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -1616,7 +1616,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
     /// <summary>
     /// ClassName
     /// </summary>
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -1624,7 +1624,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -1632,7 +1632,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -1640,7 +1640,7 @@ internal sealed class ImageOnlyButton : RibbonButtonBase
         }
     }
 
-    public Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
+    public override Autodesk.Revit.UI.PushButtonData CreateButton(string xlsxTable = "", string String1 = "Environment.dll")
     {
         // The caller's arguments are ignored, and fixed values are passed to the resolver.
         string button_path = new AssemblyLocationResolver().ResolvePath(this, string.Empty, "Environment.dll");

@@ -14,12 +14,12 @@ internal sealed class CommandThemeButton : RibbonButtonBase, IThemeButton
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get { return SmallIcon; }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get { return LargeIcon; }
     }
@@ -44,57 +44,57 @@ internal sealed class CommandThemeButton : RibbonButtonBase, IThemeButton
         LargeIcon = ResourceImages.ResourceImage008();
     }
 
-    public string Title
+    public override string AssemblyName
     {
         get { return StringDecoder.Decode(1483200114); }
     }
 
-    public string Description
+    public override string RevitButtonToolTip
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483200029)); }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.Decode(1483200062); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.Decode(1483200472); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
 
-    public ContextualHelp ContextualHelp
+    public override ContextualHelp ContextualHelp
     {
         get { return new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483200502)); }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483200427)); }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483200323)); }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return string.Empty; }
     }
 
-    public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
     {
         // The version and assembly name arguments are ignored; the path always comes from this
         // assembly's own location.

@@ -9,21 +9,21 @@ using Environment;
 /// </summary>
 internal sealed class DefaultRibbonButton2 : RibbonButtonBase
 {
-    public override string ButtonName => StringDecoder.Decode(1483189318);
+    public override string AssemblyName => StringDecoder.Decode(1483189318);
 
-    public override string ButtonText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483185264));
+    public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483185264));
 
     public override string RevitButtonName => StringDecoder.Decode(1483189274);
 
     public override string ClassName => StringDecoder.Decode(1483189248);
 
-    public override string AvaiblabilityClassName => StringDecoder.Decode(1483189248);
+    public override string GuideID => StringDecoder.Decode(1483189248);
 
-    public override BitmapImage SmallBitmap => ResourceImages.ResourceImage215;
+    public override BitmapImage SmallImage => ResourceImages.ResourceImage215();
 
-    public override BitmapImage LargeBitmap => ResourceImages.ResourceImage216;
+    public override BitmapImage LargeImage => ResourceImages.ResourceImage216();
 
-    public override ContextualHelp ContexHelp =>
+    public override ContextualHelp ContextualHelp =>
         new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483183395));
 
     public override string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483189725));

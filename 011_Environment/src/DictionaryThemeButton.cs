@@ -22,7 +22,7 @@ internal sealed class DictionaryThemeButton : RibbonButtonBase, IThemeButton
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public override string Name
+    public override string AssemblyName
     {
         get
         {
@@ -30,7 +30,7 @@ internal sealed class DictionaryThemeButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public override string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -54,7 +54,7 @@ internal sealed class DictionaryThemeButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public override string AvailabilityClassName
+    public override string GuideID
     {
         get
         {
@@ -62,7 +62,7 @@ internal sealed class DictionaryThemeButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public override BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get
         {

@@ -8,67 +8,67 @@ using Microsoft.VisualBasic.CompilerServices;
 /// icons are fixed and do not follow the theme.
 /// </summary>
 internal sealed class MainCommandButton : RibbonButtonBase {
-    public BitmapImage SmallImage {
+    public override BitmapImage SmallImage {
         get {
             return ResourceImages.ResourceImage264();
         }
     }
-    public BitmapImage LargeImage {
+    public override BitmapImage LargeImage {
         get {
             return ResourceImages.ResourceImage265();
         }
     }
-    public string ButtonText {
+    public override string AssemblyName {
         get {
             return "Сохранить AIR";
         }
     }
-    public string Description {
+    public override string RevitButtonToolTip {
         get {
             return TranslationHelper.GetTranslator().Translate("Записать параметры активного проекта в excel файл");
         }
     }
-    public string RevitButtonName {
+    public override string RevitButtonName {
         get {
             return "SaveAIR";
         }
     }
-    public string ClassName {
+    public override string ClassName {
         get {
             return "Название: Сохранить AIR\r\n\r\n\r\n\r\nНаписать автору: example-author@mail.example";
         }
     }
-    public string Notes {
+    public override string GuideID {
         get {
             return "";
         }
     }
-    public ContextualHelp ContextualHelp {
+    public override ContextualHelp ContextualHelp {
         get {
             return new ContextualHelp(ContextualHelpType.Url, "https://plugin-help.example/category/environment-help/saveair/");
         }
     }
-    public string ToolTipText {
+    public override string ToolTipText {
         get {
             return TranslationHelper.GetTranslator().Translate("SaveAIR help");
         }
     }
-    public string LongDescriptionText {
+    public override string LongDescriptionText {
         get {
             return TranslationHelper.GetTranslator().Translate("Открыть страницу с описанием скрипта на сайте разработчика");
         }
     }
-    public BitmapImage PreviewImage {
+    public override BitmapImage PreviewImage {
         get {
             return null;
         }
     }
-    public string FolderName {
+    public override string FolderName {
         get {
             return "SaveAIR";
         }
     }
-    public PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
+    public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
         ResourcePathFinder resolver = new ResourcePathFinder();
         // The VB ordinal comparison returns a positive value only when folder sorts after
         // "save-air", so such folders are replaced; an empty or earlier-sorting folder passes

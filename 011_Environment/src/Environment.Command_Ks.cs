@@ -7,37 +7,37 @@ using Environment;
 /// under either theme.
 /// </summary>
 internal sealed class AltCommandButton : RibbonButtonBase {
-    public string ButtonText {
+    public override string AssemblyName {
         get {
             return "MarkdownGenerator";
         }
     }
-    public string Description {
+    public override string RevitButtonToolTip {
         get {
             return TranslationHelper.GetTranslator().Translate("Create a table with the addresses of the selected views");
         }
     }
-    public string RevitButtonName {
+    public override string RevitButtonName {
         get {
             return "MarkdownGenerator";
         }
     }
-    public string ClassName {
+    public override string ClassName {
         get {
             return "Name: MarkdownGenerator\n\nNote for the author of the script: example-author@mail.example\n";
         }
     }
-    public string Notes {
+    public override string GuideID {
         get {
             return "";
         }
     }
-    public BitmapImage SmallImage {
+    public override BitmapImage SmallImage {
         get {
             return ResourceImages.ResourceImage169();
         }
     }
-    public BitmapImage LargeImage {
+    public override BitmapImage LargeImage {
         get {
             return ResourceImages.ResourceImage170();
         }
@@ -46,27 +46,27 @@ internal sealed class AltCommandButton : RibbonButtonBase {
     /// This help link is the same one PlainCommandButton uses, so changing the target here does not
     /// change it there.
     /// </summary>
-    public ContextualHelp ContextualHelp {
+    public override ContextualHelp ContextualHelp {
         get {
             return new ContextualHelp(ContextualHelpType.Url, "https://github.com/example-dev/environment_web/tree/main");
         }
     }
-    public string ToolTipText {
+    public override string ToolTipText {
         get {
             return TranslationHelper.GetTranslator().Translate("MarkdownGenerator help");
         }
     }
-    public string LongDescriptionText {
+    public override string LongDescriptionText {
         get {
             return TranslationHelper.GetTranslator().Translate("Open the script description page on the developer's website");
         }
     }
-    public BitmapImage PreviewImage {
+    public override BitmapImage PreviewImage {
         get {
             return null;
         }
     }
-    public string FolderName {
+    public override string FolderName {
         get {
             return "MarkdownGenerator";
         }
@@ -75,7 +75,7 @@ internal sealed class AltCommandButton : RibbonButtonBase {
     /// Unlike the save-AIR button, folder and assemblyName are passed on unchanged, so an empty
     /// folder reaches the resolver as given.
     /// </summary>
-    public PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
+    public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
         string path = ((PathResolverBase)new ResourcePathFinder()).ResolvePath(this, folder, assemblyName);
         return new PushButtonBuilder().BuildPushButton(this, path);
     }

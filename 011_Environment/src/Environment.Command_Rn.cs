@@ -21,12 +21,12 @@ internal sealed class ThemedCommandButton : RibbonButtonBase, IThemeButton {
     /// <summary>
     /// SmallImage and LargeImage read the fields, so they reflect whichever theme was last applied.
     /// </summary>
-    public BitmapImage SmallImage {
+    public override BitmapImage SmallImage {
         get {
             return SmallIcon;
         }
     }
-    public BitmapImage LargeImage {
+    public override BitmapImage LargeImage {
         get {
             return LargeIcon;
         }
@@ -61,42 +61,42 @@ internal sealed class ThemedCommandButton : RibbonButtonBase, IThemeButton {
         SmallIcon = ResourceImages.ResourceImage243();
         LargeIcon = ResourceImages.ResourceImage244();
     }
-    public string ButtonText {
+    public override string AssemblyName {
         get {
             return "Поиск тегов";
         }
     }
-    public string Description {
+    public override string RevitButtonToolTip {
         get {
             return TranslationHelper.GetTranslator().Translate("Поиск отсутствующих тегов на видах и в легендах");
         }
     }
-    public string RevitButtonName {
+    public override string RevitButtonName {
         get {
             return "Поиск тегов";
         }
     }
-    public string ClassName {
+    public override string ClassName {
         get {
             return "Заметок нет";
         }
     }
-    public string Notes {
+    public override string GuideID {
         get {
             return "";
         }
     }
-    public ContextualHelp ContextualHelp {
+    public override ContextualHelp ContextualHelp {
         get {
             return new ContextualHelp(ContextualHelpType.Url, "https://github.com/example-author/scripts/wiki/%D0%9F%D0%BE%D0%B8%D1%81%D0%BA-%D1%82%D0%B5%D0%B3%D0%BE%D0%B2");
         }
     }
-    public string ToolTipText {
+    public override string ToolTipText {
         get {
             return TranslationHelper.GetTranslator().Translate("Tag Searcher help page");
         }
     }
-    public string LongDescriptionText {
+    public override string LongDescriptionText {
         get {
             return TranslationHelper.GetTranslator().Translate("Открыть страницу с описанием скрипта на сайте разработчика");
         }
@@ -105,12 +105,12 @@ internal sealed class ThemedCommandButton : RibbonButtonBase, IThemeButton {
     /// This is the only one of these buttons besides PlainCommandButton that supplies a preview
     /// image.
     /// </summary>
-    public BitmapImage PreviewImage {
+    public override BitmapImage PreviewImage {
         get {
             return ResourceImages.ResourceImage268();
         }
     }
-    public string FolderName {
+    public override string FolderName {
         get {
             return "";
         }
@@ -119,7 +119,7 @@ internal sealed class ThemedCommandButton : RibbonButtonBase, IThemeButton {
     /// Both parameters are ignored; the path always comes from the assembly-location resolver with
     /// an empty folder and "Environment.dll".
     /// </summary>
-    public PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
+    public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
         string path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, "", "Environment.dll");
         return new PushButtonBuilder().BuildPushButton(this, path);
     }

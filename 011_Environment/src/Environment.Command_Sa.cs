@@ -37,13 +37,13 @@ internal sealed class ThemedCreateButton : RibbonButtonBase, IThemeButton {
 		}
 	}
 
-	public BitmapImage SmallImage {
+	public override BitmapImage SmallImage {
 		get {
 			return SmallIcon;
 		}
 	}
 
-	public BitmapImage LargeImage {
+	public override BitmapImage LargeImage {
 		get {
 			return LargeIcon;
 		}
@@ -63,55 +63,55 @@ internal sealed class ThemedCreateButton : RibbonButtonBase, IThemeButton {
 		}
 	}
 
-	public string ButtonText {
+	public override string AssemblyName {
 		get {
 			return "Нумерация эвакуационных уровней";
 		}
 	}
 
-	public string Description {
+	public override string RevitButtonToolTip {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Нумерация эвакуационных уровней в помещениях по выбранной нумерации");
 		}
 	}
 
-	public string RevitButtonName {
+	public override string RevitButtonName {
 		get {
 			return "Нумерация эвак. уровней";
 		}
 	}
 
-	public string ClassName {
+	public override string ClassName {
 		get {
 			return "Заметок нет";
 		}
 	}
 
-	public string Notes {
+	public override string GuideID {
 		get {
 			return "";
 		}
 	}
 
-	public ContextualHelp ContextualHelp {
+	public override ContextualHelp ContextualHelp {
 		get {
 			return new ContextualHelp(ContextualHelpType.Url, "https://github.com/example-author/scripts/wiki/%D0%9D%D1%83%D0%BC%D0%B5%D1%80%D0%B0%D1%86%D0%B8%D1%8F-%D1%8D%D0%B2%D0%B0%D0%BA%D1%83%D0%B0%D1%86%D0%B8%D0%BE%D0%BD%D0%BD%D1%8B%D1%85-%D1%83%D1%80%D0%BE%D0%B2%D0%BD%D0%B5%D0%B9");
 		}
 	}
 
-	public string ToolTipText {
+	public override string ToolTipText {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Нумерация эвак. уровней help page");
 		}
 	}
 
-	public string LongDescriptionText {
+	public override string LongDescriptionText {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Открыть страницу с описанием скрипта на сайте разработчика");
 		}
 	}
 
-	public BitmapImage PreviewImage {
+	public override BitmapImage PreviewImage {
 		get {
 			return null;
 		}
@@ -121,7 +121,7 @@ internal sealed class ThemedCreateButton : RibbonButtonBase, IThemeButton {
 	/// Unlike most buttons here the folder name is not empty, so ResourcePathFinder receives a
 	/// non-empty FolderName from this instance.
 	/// </summary>
-	public string FolderName {
+	public override string FolderName {
 		get {
 			return StringDecoder.Decode(1483200909);
 		}
@@ -131,7 +131,7 @@ internal sealed class ThemedCreateButton : RibbonButtonBase, IThemeButton {
 	/// Folder and assembly name come from the caller unchanged, so an override of the defaults
 	/// alters the resolved path.
 	/// </summary>
-	public PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
+	public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
 		string path = ((PathResolverBase)new ResourcePathFinder()).ResolvePath(this, folder, assemblyName);
 		return new PushButtonBuilder().BuildPushButton(this, path);
 	}

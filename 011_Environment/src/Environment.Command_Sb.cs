@@ -6,25 +6,25 @@ using Environment;
 /// Button for creating an axis from selected points; icons do not follow the theme.
 /// </summary>
 internal sealed class ExportCommandButton : RibbonButtonBase {
-	public string ButtonText {
+	public override string AssemblyName {
 		get {
 			return "Создать ось";
 		}
 	}
 
-	public string Description {
+	public override string RevitButtonToolTip {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Создает ось по выделенным точкам");
 		}
 	}
 
-	public string RevitButtonName {
+	public override string RevitButtonName {
 		get {
 			return "Создать ось";
 		}
 	}
 
-	public string ClassName {
+	public override string ClassName {
 		get {
 			return "Заметок нет";
 		}
@@ -34,49 +34,49 @@ internal sealed class ExportCommandButton : RibbonButtonBase {
 	/// Notes is not empty here, unlike most buttons, so the builder receives the same text as
 	/// ClassName.
 	/// </summary>
-	public string Notes {
+	public override string GuideID {
 		get {
 			return "Заметок нет";
 		}
 	}
 
-	public BitmapImage SmallImage {
+	public override BitmapImage SmallImage {
 		get {
 			return Environment.ResourceImages.ResourceImage027();
 		}
 	}
 
-	public BitmapImage LargeImage {
+	public override BitmapImage LargeImage {
 		get {
 			return Environment.ResourceImages.ResourceImage028();
 		}
 	}
 
-	public ContextualHelp ContextualHelp {
+	public override ContextualHelp ContextualHelp {
 		get {
 			return new ContextualHelp(ContextualHelpType.Url, "https://plugin-help.example/category/environment-help/axis/");
 		}
 	}
 
-	public string ToolTipText {
+	public override string ToolTipText {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Create axis help page");
 		}
 	}
 
-	public string LongDescriptionText {
+	public override string LongDescriptionText {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Открыть страницу с описанием скрипта на сайте разработчика");
 		}
 	}
 
-	public BitmapImage PreviewImage {
+	public override BitmapImage PreviewImage {
 		get {
 			return null;
 		}
 	}
 
-	public string FolderName {
+	public override string FolderName {
 		get {
 			return "";
 		}
@@ -86,7 +86,7 @@ internal sealed class ExportCommandButton : RibbonButtonBase {
 	/// Arguments are ignored; the path is always resolved beside the assembly with a fixed
 	/// "Environment.dll".
 	/// </summary>
-	public PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
+	public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
 		string path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, "", "Environment.dll");
 		return new PushButtonBuilder().BuildPushButton(this, path);
 	}

@@ -6,43 +6,43 @@ using Environment;
 /// Button for numbering rooms from an Excel file; fixed icons, no preview image.
 /// </summary>
 internal sealed class ListCommandButton : RibbonButtonBase {
-	public string ButtonText {
+	public override string AssemblyName {
 		get {
 			return "Нумерация помещений";
 		}
 	}
 
-	public string Description {
+	public override string RevitButtonToolTip {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Нумерация помещений из файла Excel");
 		}
 	}
 
-	public string RevitButtonName {
+	public override string RevitButtonName {
 		get {
 			return "Нумерация рум из Excel";
 		}
 	}
 
-	public string ClassName {
+	public override string ClassName {
 		get {
 			return "Заметок нет";
 		}
 	}
 
-	public string Notes {
+	public override string GuideID {
 		get {
 			return "Заметок нет";
 		}
 	}
 
-	public BitmapImage SmallImage {
+	public override BitmapImage SmallImage {
 		get {
 			return Environment.ResourceImages.ResourceImage231();
 		}
 	}
 
-	public BitmapImage LargeImage {
+	public override BitmapImage LargeImage {
 		get {
 			return Environment.ResourceImages.ResourceImage232();
 		}
@@ -52,31 +52,31 @@ internal sealed class ListCommandButton : RibbonButtonBase {
 	/// The help link holds unencoded Cyrillic text, while the other wiki links here are
 	/// percent-encoded.
 	/// </summary>
-	public ContextualHelp ContextualHelp {
+	public override ContextualHelp ContextualHelp {
 		get {
 			return new ContextualHelp(ContextualHelpType.Url, "https://github.com/example-author/scripts/wiki/Скрипт-нумерации-помещений-из-Excel");
 		}
 	}
 
-	public string ToolTipText {
+	public override string ToolTipText {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Нумерация рум из Excel help page");
 		}
 	}
 
-	public string LongDescriptionText {
+	public override string LongDescriptionText {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Открыть страницу с описанием скрипта на сайте разработчика");
 		}
 	}
 
-	public BitmapImage PreviewImage {
+	public override BitmapImage PreviewImage {
 		get {
 			return null;
 		}
 	}
 
-	public string FolderName {
+	public override string FolderName {
 		get {
 			return "";
 		}
@@ -86,7 +86,7 @@ internal sealed class ListCommandButton : RibbonButtonBase {
 	/// Folder and assemblyName are ignored, so callers cannot redirect this button to another
 	/// library.
 	/// </summary>
-	public PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
+	public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
 		string path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, "", "Environment.dll");
 		return new PushButtonBuilder().BuildPushButton(this, path);
 	}

@@ -36,13 +36,13 @@ internal sealed class ThemedExportButton : RibbonButtonBase, IThemeButton {
 		}
 	}
 
-	public BitmapImage SmallImage {
+	public override BitmapImage SmallImage {
 		get {
 			return SmallIcon;
 		}
 	}
 
-	public BitmapImage LargeImage {
+	public override BitmapImage LargeImage {
 		get {
 			return LargeIcon;
 		}
@@ -67,61 +67,61 @@ internal sealed class ThemedExportButton : RibbonButtonBase, IThemeButton {
 	/// Label and ribbon name are the same underscore-joined text, so renaming one alone makes them
 	/// differ.
 	/// </summary>
-	public string ButtonText {
+	public override string AssemblyName {
 		get {
 			return "Рабочая_плоскость";
 		}
 	}
 
-	public string Description {
+	public override string RevitButtonToolTip {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Создание и перемещение рабочих плоскостей по выделенным точкам");
 		}
 	}
 
-	public string RevitButtonName {
+	public override string RevitButtonName {
 		get {
 			return "Рабочая_плоскость";
 		}
 	}
 
-	public string ClassName {
+	public override string ClassName {
 		get {
 			return "Заметок нет";
 		}
 	}
 
-	public string Notes {
+	public override string GuideID {
 		get {
 			return "";
 		}
 	}
 
-	public ContextualHelp ContextualHelp {
+	public override ContextualHelp ContextualHelp {
 		get {
 			return new ContextualHelp(ContextualHelpType.Url, "https://github.com/example-author/scripts/wiki/sketch-plane");
 		}
 	}
 
-	public string ToolTipText {
+	public override string ToolTipText {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Рабочая_плоскость help page");
 		}
 	}
 
-	public string LongDescriptionText {
+	public override string LongDescriptionText {
 		get {
 			return TranslationHelper.GetTranslator().Translate("Открыть страницу с описанием скрипта на сайте разработчика");
 		}
 	}
 
-	public BitmapImage PreviewImage {
+	public override BitmapImage PreviewImage {
 		get {
 			return null;
 		}
 	}
 
-	public string FolderName {
+	public override string FolderName {
 		get {
 			return "";
 		}
@@ -131,7 +131,7 @@ internal sealed class ThemedExportButton : RibbonButtonBase, IThemeButton {
 	/// Both parameters are ignored in favour of an empty folder and "Environment.dll" beside the
 	/// assembly.
 	/// </summary>
-	public PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
+	public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
 		string path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, "", "Environment.dll");
 		return new PushButtonBuilder().BuildPushButton(this, path);
 	}

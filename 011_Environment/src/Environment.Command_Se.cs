@@ -41,13 +41,13 @@ internal sealed class ThemedRegisteredButton : RibbonButtonBase, IThemeButton {
 		}
 	}
 
-	public BitmapImage SmallImage {
+	public override BitmapImage SmallImage {
 		get {
 			return SmallIcon;
 		}
 	}
 
-	public BitmapImage LargeImage {
+	public override BitmapImage LargeImage {
 		get {
 			return LargeIcon;
 		}
@@ -67,37 +67,37 @@ internal sealed class ThemedRegisteredButton : RibbonButtonBase, IThemeButton {
 		}
 	}
 
-	public string ButtonText {
+	public override string AssemblyName {
 		get {
 			return StringDecoder.Decode(1483168793);
 		}
 	}
 
-	public string Description {
+	public override string RevitButtonToolTip {
 		get {
 			return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483181898));
 		}
 	}
 
-	public string RevitButtonName {
+	public override string RevitButtonName {
 		get {
 			return StringDecoder.Decode(1483181948);
 		}
 	}
 
-	public string ClassName {
+	public override string ClassName {
 		get {
 			return StringDecoder.Decode(1483181943);
 		}
 	}
 
-	public string Notes {
+	public override string GuideID {
 		get {
 			return "";
 		}
 	}
 
-	public ContextualHelp ContextualHelp {
+	public override ContextualHelp ContextualHelp {
 		get {
 			return new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483201826));
 		}
@@ -106,25 +106,25 @@ internal sealed class ThemedRegisteredButton : RibbonButtonBase, IThemeButton {
 	/// <summary>
 	/// Tooltip and long description are empty here, unlike the other buttons that translate them.
 	/// </summary>
-	public string ToolTipText {
+	public override string ToolTipText {
 		get {
 			return "";
 		}
 	}
 
-	public string LongDescriptionText {
+	public override string LongDescriptionText {
 		get {
 			return "";
 		}
 	}
 
-	public BitmapImage PreviewImage {
+	public override BitmapImage PreviewImage {
 		get {
 			return null;
 		}
 	}
 
-	public string FolderName {
+	public override string FolderName {
 		get {
 			return "";
 		}
@@ -133,7 +133,7 @@ internal sealed class ThemedRegisteredButton : RibbonButtonBase, IThemeButton {
 	/// <summary>
 	/// Arguments are ignored; the path is always resolved for "Environment.dll" with no folder.
 	/// </summary>
-	public PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
+	public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
 		string path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, "", "Environment.dll");
 		return new PushButtonBuilder().BuildPushButton(this, path);
 	}

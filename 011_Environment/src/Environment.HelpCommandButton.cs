@@ -6,7 +6,7 @@ using Environment;
 /// Help button whose text, link and tooltips all come from StringDecoder.
 /// </summary>
 internal sealed class HelpCommandButton : RibbonButtonBase {
-	public string ButtonText {
+	public override string AssemblyName {
 		get {
 			return StringDecoder.Decode(1483194529);
 		}
@@ -16,7 +16,7 @@ internal sealed class HelpCommandButton : RibbonButtonBase {
 	/// Only the outer two parts are translated; the middle decoded part is joined untranslated
 	/// between them.
 	/// </summary>
-	public string Description {
+	public override string RevitButtonToolTip {
 		get {
 			return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483194445))
 				+ StringDecoder.Decode(1483194483)
@@ -24,19 +24,19 @@ internal sealed class HelpCommandButton : RibbonButtonBase {
 		}
 	}
 
-	public string RevitButtonName {
+	public override string RevitButtonName {
 		get {
 			return StringDecoder.Decode(1483194388);
 		}
 	}
 
-	public string ClassName {
+	public override string ClassName {
 		get {
 			return StringDecoder.Decode(1483194429);
 		}
 	}
 
-	public string Notes {
+	public override string GuideID {
 		get {
 			return "";
 		}
@@ -45,19 +45,19 @@ internal sealed class HelpCommandButton : RibbonButtonBase {
 	/// <summary>
 	/// Small and large icons use resources in descending order, unlike the other buttons.
 	/// </summary>
-	public BitmapImage SmallImage {
+	public override BitmapImage SmallImage {
 		get {
 			return Environment.ResourceImages.ResourceImage254();
 		}
 	}
 
-	public BitmapImage LargeImage {
+	public override BitmapImage LargeImage {
 		get {
 			return Environment.ResourceImages.ResourceImage253();
 		}
 	}
 
-	public ContextualHelp ContextualHelp {
+	public override ContextualHelp ContextualHelp {
 		get {
 			return new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483194839));
 		}
@@ -66,25 +66,25 @@ internal sealed class HelpCommandButton : RibbonButtonBase {
 	/// <summary>
 	/// Tooltip and long description share one decoded value and are not translated.
 	/// </summary>
-	public string ToolTipText {
+	public override string ToolTipText {
 		get {
 			return StringDecoder.Decode(1483194854);
 		}
 	}
 
-	public string LongDescriptionText {
+	public override string LongDescriptionText {
 		get {
 			return StringDecoder.Decode(1483194854);
 		}
 	}
 
-	public BitmapImage PreviewImage {
+	public override BitmapImage PreviewImage {
 		get {
 			return null;
 		}
 	}
 
-	public string FolderName {
+	public override string FolderName {
 		get {
 			return "";
 		}
@@ -93,7 +93,7 @@ internal sealed class HelpCommandButton : RibbonButtonBase {
 	/// <summary>
 	/// Parameters are ignored; resolution always uses an empty folder and "Environment.dll".
 	/// </summary>
-	public PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
+	public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
 		string path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, "", "Environment.dll");
 		return new PushButtonBuilder().BuildPushButton(this, path);
 	}

@@ -6,25 +6,25 @@ using Environment;
 /// Button with fixed icons and a preview image; its text comes from StringDecoder.
 /// </summary>
 internal sealed class PlainCommandButton : RibbonButtonBase {
-	public string ButtonText {
+	public override string AssemblyName {
 		get {
 			return StringDecoder.Decode(1483193059);
 		}
 	}
 
-	public string Description {
+	public override string RevitButtonToolTip {
 		get {
 			return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483184763));
 		}
 	}
 
-	public string RevitButtonName {
+	public override string RevitButtonName {
 		get {
 			return StringDecoder.Decode(1483192969);
 		}
 	}
 
-	public string ClassName {
+	public override string ClassName {
 		get {
 			return StringDecoder.Decode(1483192967);
 		}
@@ -33,49 +33,49 @@ internal sealed class PlainCommandButton : RibbonButtonBase {
 	/// <summary>
 	/// Notes reuses the same decoded value as ClassName, so both always show identical text.
 	/// </summary>
-	public string Notes {
+	public override string GuideID {
 		get {
 			return StringDecoder.Decode(1483192967);
 		}
 	}
 
-	public BitmapImage SmallImage {
+	public override BitmapImage SmallImage {
 		get {
 			return Environment.ResourceImages.ResourceImage163();
 		}
 	}
 
-	public BitmapImage LargeImage {
+	public override BitmapImage LargeImage {
 		get {
 			return Environment.ResourceImages.ResourceImage164();
 		}
 	}
 
-	public ContextualHelp ContextualHelp {
+	public override ContextualHelp ContextualHelp {
 		get {
 			return new ContextualHelp(ContextualHelpType.Url, "https://github.com/example-dev/environment_web/tree/main");
 		}
 	}
 
-	public string ToolTipText {
+	public override string ToolTipText {
 		get {
 			return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483192997));
 		}
 	}
 
-	public string LongDescriptionText {
+	public override string LongDescriptionText {
 		get {
 			return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483192897));
 		}
 	}
 
-	public BitmapImage PreviewImage {
+	public override BitmapImage PreviewImage {
 		get {
 			return Environment.ResourceImages.ResourceImage262();
 		}
 	}
 
-	public string FolderName {
+	public override string FolderName {
 		get {
 			return "";
 		}
@@ -85,7 +85,7 @@ internal sealed class PlainCommandButton : RibbonButtonBase {
 	/// Folder and assemblyName are ignored; the resolver always gets an empty folder and
 	/// "Environment.dll".
 	/// </summary>
-	public PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
+	public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
 		string path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, "", "Environment.dll");
 		return new PushButtonBuilder().BuildPushButton(this, path);
 	}

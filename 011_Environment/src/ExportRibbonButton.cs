@@ -11,62 +11,62 @@ internal sealed class ExportRibbonButton : RibbonButtonBase
     {
     }
 
-    public string Title
+    public override string AssemblyName
     {
         get { return StringDecoder.Decode(1483190112); }
     }
 
-    public string Description
+    public override string RevitButtonToolTip
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483190026)); }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.Decode(1483190071); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.Decode(1483189471); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
 
-    public BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get { return ResourceImages.ResourceImage171(); }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get { return ResourceImages.ResourceImage172(); }
     }
 
-    public ContextualHelp ContextualHelp
+    public override ContextualHelp ContextualHelp
     {
         get { return new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483201049)); }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483189476)); }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483189432)); }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return StringDecoder.Decode(1483189328); }
     }
@@ -75,7 +75,7 @@ internal sealed class ExportRibbonButton : RibbonButtonBase
     /// The default assembly name must match this assembly's file name, or the folder path built
     /// from it is wrong.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
     {
         // The version passed in picks which version subfolder supplies the command assembly.
         string path = new ResourcePathFinder().ResolvePath(this, version, assemblyName);

@@ -22,7 +22,7 @@ internal sealed class FileLocator : PathResolverBase
 
         string path;
         DirectoryInfo versionDirectory = null;
-        string fileName = button.Title.Replace(StringDecoder.Decode(1483198093), string.Empty);
+        string fileName = button.AssemblyName.Replace(StringDecoder.Decode(1483198093), string.Empty);
         string folderPath = string.Concat(Assembly.GetExecutingAssembly().Location.Replace(assemblyName, string.Empty), button.FolderName, StringDecoder.Decode(1483168893));
         DirectoryInfo folder = new DirectoryInfo(folderPath);
 
@@ -51,7 +51,7 @@ internal sealed class FileLocator : PathResolverBase
         else
         {
             // Without the folder the bare title is returned as the path.
-            path = button.Title;
+            path = button.AssemblyName;
         }
         return path;
     }

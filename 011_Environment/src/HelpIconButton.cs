@@ -17,27 +17,33 @@ internal sealed class HelpIconButton : RibbonButtonBase
     {
     }
 
-    public string GetResourceName()
+    public override string AssemblyName
     {
-        return StringDecoder.jb(1483183471);
+        get
+        {
+            return StringDecoder.jb(1483183471);
+        }
     }
 
-    public string GetTooltipText()
+    public override string RevitButtonToolTip
     {
-        return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483186106));
+        get
+        {
+            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483186106));
+        }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.jb(1483186068); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.jb(1483183369); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
@@ -45,30 +51,39 @@ internal sealed class HelpIconButton : RibbonButtonBase
     /// <summary>
     /// Small and large icons are fixed, so this button does not follow the light or dark theme.
     /// </summary>
-    public BitmapImage GetSmallImage()
+    public override BitmapImage SmallImage
     {
-        return ResourceImages.ResourceImage189();
+        get
+        {
+            return ResourceImages.ResourceImage189();
+        }
     }
 
-    public BitmapImage GetLargeImage()
+    public override BitmapImage LargeImage
     {
-        return ResourceImages.ResourceImage190();
+        get
+        {
+            return ResourceImages.ResourceImage190();
+        }
     }
 
     /// <summary>
     /// Help opens as a URL when the user presses F1 over the button.
     /// </summary>
-    public ContextualHelp GetContextualHelp()
+    public override ContextualHelp ContextualHelp
     {
-        return new(ContextualHelpType.Url, StringDecoder.jb(1483183395));
+        get
+        {
+            return new(ContextualHelpType.Url, StringDecoder.jb(1483183395));
+        }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483182818)); }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483182726)); }
     }
@@ -77,12 +92,12 @@ internal sealed class HelpIconButton : RibbonButtonBase
     /// This button supplies a preview image for the extended tooltip; most other buttons return
     /// null here.
     /// </summary>
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return ResourceImages.ResourceImage263(); }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return string.Empty; }
     }
@@ -91,7 +106,7 @@ internal sealed class HelpIconButton : RibbonButtonBase
     /// The version and assemblyFileName arguments are ignored; the resolver always gets an empty
     /// version and a fixed file name.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
         var path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
         return new PushButtonBuilder().BuildPushButton(this, path);

@@ -18,21 +18,37 @@ internal interface IRefreshable
     void Refresh();
 }
 
-internal interface RibbonButtonBase
+/// <summary>
+/// One ribbon button of the loader: what PushButtonBuilder turns into PushButtonData and what the
+/// path resolvers read to find the command's assembly.
+/// </summary>
+internal abstract class RibbonButtonBase
 {
-    PushButtonData CreateButton(string name, string text);
+    public abstract string AssemblyName { get; }
 
-    string ClassName();
+    public abstract string ClassName { get; }
 
-    string ButtonText();
+    public abstract ContextualHelp ContextualHelp { get; }
 
-    string ToolTipText();
+    public abstract PushButtonData CreateButton(string subFolder = "", string assemblyName = "Environment.dll");
 
-    string LongDescriptionText();
+    public abstract string FolderName { get; }
 
-    BitmapImage PreviewImage();
+    public abstract string GuideID { get; }
 
-    string FolderName();
+    public abstract BitmapImage LargeImage { get; }
+
+    public abstract string LongDescriptionText { get; }
+
+    public abstract BitmapImage PreviewImage { get; }
+
+    public abstract string RevitButtonName { get; }
+
+    public abstract string RevitButtonToolTip { get; }
+
+    public abstract BitmapImage SmallImage { get; }
+
+    public abstract string ToolTipText { get; }
 }
 
 /// <summary>

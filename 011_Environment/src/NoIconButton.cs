@@ -14,52 +14,67 @@ internal sealed class NoIconButton : RibbonButtonBase
     {
     }
 
-    public string GetResourceName()
+    public override string AssemblyName
     {
-        return StringDecoder.jb(1483194815);
+        get
+        {
+            return StringDecoder.jb(1483194815);
+        }
     }
 
-    public string GetTooltipText()
+    public override string RevitButtonToolTip
     {
-        return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483194715));
+        get
+        {
+            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483194715));
+        }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.jb(1483194744); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.jb(1483194734); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
 
-    public BitmapImage GetSmallImage()
+    public override BitmapImage SmallImage
     {
-        return ResourceImages.ResourceImage013();
+        get
+        {
+            return ResourceImages.ResourceImage013();
+        }
     }
 
-    public BitmapImage GetLargeImage()
+    public override BitmapImage LargeImage
     {
-        return ResourceImages.ResourceImage014();
+        get
+        {
+            return ResourceImages.ResourceImage014();
+        }
     }
 
-    public ContextualHelp GetContextualHelp()
+    public override ContextualHelp ContextualHelp
     {
-        return new(ContextualHelpType.Url, StringDecoder.jb(1483194679));
+        get
+        {
+            return new(ContextualHelpType.Url, StringDecoder.jb(1483194679));
+        }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483210473)); }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483210381)); }
     }
@@ -67,12 +82,12 @@ internal sealed class NoIconButton : RibbonButtonBase
     /// <summary>
     /// A null preview means the extended tooltip shows text only.
     /// </summary>
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return string.Empty; }
     }
@@ -81,7 +96,7 @@ internal sealed class NoIconButton : RibbonButtonBase
     /// Both parameters are unused; the path comes from the assembly-location resolver with an empty
     /// version.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
         var path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
         return new PushButtonBuilder().BuildPushButton(this, path);

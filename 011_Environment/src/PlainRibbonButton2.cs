@@ -7,21 +7,21 @@ using Environment;
 /// </summary>
 internal sealed class PlainRibbonButton2 : RibbonButtonBase
 {
-    public override string ButtonName => StringDecoder.Decode(1483195638);
+    public override string AssemblyName => StringDecoder.Decode(1483195638);
 
-    public override string ButtonText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483195539));
+    public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483195539));
 
     public override string RevitButtonName => StringDecoder.Decode(1483195581);
 
     public override string ClassName => StringDecoder.Decode(1483195552);
 
-    public override string AvaiblabilityClassName => string.Empty;
+    public override string GuideID => string.Empty;
 
-    public override BitmapImage SmallBitmap => ResourceImages.ResourceImage009;
+    public override BitmapImage SmallImage => ResourceImages.ResourceImage009();
 
-    public override BitmapImage LargeBitmap => ResourceImages.ResourceImage010;
+    public override BitmapImage LargeImage => ResourceImages.ResourceImage010();
 
-    public override ContextualHelp ContexHelp =>
+    public override ContextualHelp ContextualHelp =>
         new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483195414));
 
     public override string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483195859));

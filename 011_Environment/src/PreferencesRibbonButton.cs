@@ -14,12 +14,12 @@ internal sealed class PreferencesRibbonButton : RibbonButtonBase, IThemeButton
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get { return SmallIcon; }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get { return LargeIcon; }
     }
@@ -43,57 +43,57 @@ internal sealed class PreferencesRibbonButton : RibbonButtonBase, IThemeButton
         LargeIcon = ResourceImages.ResourceImage240();
     }
 
-    public string Title
+    public override string AssemblyName
     {
         get { return StringDecoder.Decode(1483192753); }
     }
 
-    public string Description
+    public override string RevitButtonToolTip
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483185129)); }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.Decode(1483192665); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.Decode(1483192654); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
 
-    public ContextualHelp ContextualHelp
+    public override ContextualHelp ContextualHelp
     {
         get { return new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483192679)); }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483192613)); }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483192007)); }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return string.Empty; }
     }
 
-    public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
     {
         // The version and assembly name arguments are ignored here.
         string path = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.Decode(1483168793));

@@ -23,12 +23,12 @@ internal sealed class RegisteredThemeButton : RibbonButtonBase, IThemeButton
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get { return SmallIcon; }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get { return LargeIcon; }
     }
@@ -52,57 +52,57 @@ internal sealed class RegisteredThemeButton : RibbonButtonBase, IThemeButton
         LargeIcon = ResourceImages.ResourceImage070();
     }
 
-    public string Title
+    public override string AssemblyName
     {
         get { return StringDecoder.Decode(1483168793); }
     }
 
-    public string Description
+    public override string RevitButtonToolTip
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483180893)); }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.Decode(1483180865); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.Decode(1483180926); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
 
-    public ContextualHelp ContextualHelp
+    public override ContextualHelp ContextualHelp
     {
         get { return new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483201826)); }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return string.Empty; }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return string.Empty; }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return string.Empty; }
     }
 
-    public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
     {
         // The version is ignored, and the decoded title is passed as the name to replace, so the
         // resolver swaps the title for itself.

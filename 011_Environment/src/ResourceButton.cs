@@ -14,62 +14,77 @@ internal sealed class ResourceButton : RibbonButtonBase
     {
     }
 
-    public string GetResourceName()
+    public override string AssemblyName
     {
-        return StringDecoder.jb(1483200287);
+        get
+        {
+            return StringDecoder.jb(1483200287);
+        }
     }
 
-    public string GetTooltipText()
+    public override string RevitButtonToolTip
     {
-        return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483200317));
+        get
+        {
+            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483200317));
+        }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.jb(1483200294); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.jb(1483199688); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
 
-    public BitmapImage GetSmallImage()
+    public override BitmapImage SmallImage
     {
-        return ResourceImages.ResourceImage137();
+        get
+        {
+            return ResourceImages.ResourceImage137();
+        }
     }
 
-    public BitmapImage GetLargeImage()
+    public override BitmapImage LargeImage
     {
-        return ResourceImages.ResourceImage138();
+        get
+        {
+            return ResourceImages.ResourceImage138();
+        }
     }
 
-    public ContextualHelp GetContextualHelp()
+    public override ContextualHelp ContextualHelp
     {
-        return new(ContextualHelpType.Url, StringDecoder.jb(1483201304));
+        get
+        {
+            return new(ContextualHelpType.Url, StringDecoder.jb(1483201304));
+        }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483199717)); }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483199621)); }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return StringDecoder.jb(1483199577); }
     }
@@ -78,7 +93,7 @@ internal sealed class ResourceButton : RibbonButtonBase
     /// The version is passed through unchanged; an empty version matches no named folder and falls
     /// back to the last subfolder.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
         var path = ((PathResolverBase)new ResourcePathFinder()).ResolvePath(this, version, assemblyFileName);
         return new PushButtonBuilder().BuildPushButton(this, path);

@@ -17,7 +17,7 @@ internal sealed class ResourcePathFinder : PathResolverBase
         DirectoryInfo versionDirectory = null;
         // The separator is stripped from the resource name so it can be used inside a file search
         // pattern.
-        var resourceName = button.GetResourceName().Replace(StringDecoder.jb(1483198093), string.Empty);
+        var resourceName = button.AssemblyName.Replace(StringDecoder.jb(1483198093), string.Empty);
         var folderPath = string.Concat(System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(assemblyFileName, string.Empty),
             button.FolderName, StringDecoder.jb(1483168893));
         var folder = new DirectoryInfo(folderPath);
@@ -42,7 +42,7 @@ internal sealed class ResourcePathFinder : PathResolverBase
         }
         else
         {
-            result = button.GetResourceName();
+            result = button.AssemblyName;
         }
 
         return result;

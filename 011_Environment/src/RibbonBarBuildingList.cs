@@ -12,7 +12,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
     {
     }
 
-    public string AssemblyName
+    public override string AssemblyName
     {
         get
         {
@@ -20,7 +20,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
         }
     }
 
-    public string RevitButtonToolTip
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -30,7 +30,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -38,7 +38,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
         }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -46,7 +46,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
         }
     }
 
-    public string GuideID
+    public override string GuideID
     {
         get
         {
@@ -56,7 +56,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage SmallImage
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -64,7 +64,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get
         {
@@ -72,7 +72,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
         }
     }
 
-    public ContextualHelp ToolTipImage
+    public override ContextualHelp ContextualHelp
     {
         get
         {
@@ -80,7 +80,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
         }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -88,7 +88,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -96,7 +96,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -105,7 +105,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -117,7 +117,7 @@ internal sealed class BasicRibbonButton : RibbonButtonBase
     /// sVersion and sAppPath are handed to the resolver unchanged; sAppPath must match this
     /// add-in's file name for the folder lookup to work.
     /// </summary>
-    public PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
+    public override PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
     {
         var folderOfPackage = new ResourcePathFinder().ResolvePath(this, sVersion, sAppPath);
         return (new PushButtonBuilder().BuildPushButton(this, folderOfPackage));
@@ -138,7 +138,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         _revitVersion = revitVersion;
     }
 
-    public string AssemblyName
+    public override string AssemblyName
     {
         get
         {
@@ -171,7 +171,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public string RevitButtonToolTip
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -179,7 +179,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -187,7 +187,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -195,7 +195,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public string GuideID
+    public override string GuideID
     {
         get
         {
@@ -203,7 +203,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage SmallImage
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -211,7 +211,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get
         {
@@ -219,7 +219,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public ContextualHelp ToolTipImage
+    public override ContextualHelp ContextualHelp
     {
         get
         {
@@ -227,7 +227,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -235,7 +235,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -243,7 +243,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -251,7 +251,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -259,7 +259,7 @@ internal sealed class VersionRibbonButton : RibbonButtonBase
         }
     }
 
-    public PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
+    public override PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
     {
         // Ignores sVersion and sAppPath and always passes a fixed file name, so callers cannot
         // redirect this button's lookup.

@@ -14,7 +14,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public BitmapImage SmallImage
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -22,7 +22,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get
         {
@@ -47,7 +47,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         LargeIcon = ResourceImages.ResourceImage090();
     }
 
-    public string AssemblyName
+    public override string AssemblyName
     {
         get
         {
@@ -55,7 +55,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonToolTip
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -63,7 +63,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -71,7 +71,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -79,7 +79,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string GuideID
+    public override string GuideID
     {
         get
         {
@@ -87,7 +87,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public ContextualHelp ToolTipImage
+    public override ContextualHelp ContextualHelp
     {
         get
         {
@@ -95,7 +95,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -103,7 +103,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -111,7 +111,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -119,7 +119,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -127,7 +127,7 @@ internal sealed class ThemedLabelButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
+    public override PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
     {
         var folderOfPackage = new ResourcePathFinder().ResolvePath(this, sVersion, sAppPath);
         return (new PushButtonBuilder().BuildPushButton(this, folderOfPackage));
@@ -145,7 +145,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public BitmapImage SmallImage
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -153,7 +153,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get
         {
@@ -177,7 +177,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         LargeIcon = ResourceImages.ResourceImage050();
     }
 
-    public string AssemblyName
+    public override string AssemblyName
     {
         get
         {
@@ -187,7 +187,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonToolTip
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -195,7 +195,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -203,7 +203,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -211,7 +211,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string GuideID
+    public override string GuideID
     {
         get
         {
@@ -219,7 +219,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public ContextualHelp ToolTipImage
+    public override ContextualHelp ContextualHelp
     {
         get
         {
@@ -227,7 +227,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -237,7 +237,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -245,7 +245,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -253,7 +253,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -261,7 +261,7 @@ internal sealed class ThemedPlainButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
+    public override PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
     {
         // Version and app path arguments are ignored; the resolver always receives this button's
         // own assembly name.

@@ -12,7 +12,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
     {
     }
 
-    public string AssemblyName
+    public override string AssemblyName
     {
         get
         {
@@ -20,7 +20,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
         }
     }
 
-    public string RevitButtonToolTip
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -28,7 +28,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -36,7 +36,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
         }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -44,7 +44,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
         }
     }
 
-    public string GuideID
+    public override string GuideID
     {
         get
         {
@@ -53,7 +53,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage SmallImage
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -61,7 +61,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get
         {
@@ -69,7 +69,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
         }
     }
 
-    public ContextualHelp ToolTipImage
+    public override ContextualHelp ContextualHelp
     {
         get
         {
@@ -77,7 +77,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
         }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -85,7 +85,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -93,7 +93,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -101,7 +101,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -113,7 +113,7 @@ internal sealed class SecondaryRibbonButton : RibbonButtonBase
     /// Resolved through InstallDirectoryResolver, unlike the other buttons; changing the resolver
     /// changes where the library is looked for.
     /// </summary>
-    public PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
+    public override PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
     {
         var folderOfPackage = new InstallDirectoryResolver().ResolvePath(this, sVersion, sAppPath);
         return (new PushButtonBuilder().BuildPushButton(this, folderOfPackage));
@@ -130,7 +130,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
     {
     }
 
-    public string AssemblyName
+    public override string AssemblyName
     {
         get
         {
@@ -138,7 +138,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public string RevitButtonToolTip
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -146,7 +146,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -154,7 +154,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -162,7 +162,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public string GuideID
+    public override string GuideID
     {
         get
         {
@@ -172,7 +172,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage SmallImage
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -180,7 +180,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get
         {
@@ -188,7 +188,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public ContextualHelp ToolTipImage
+    public override ContextualHelp ContextualHelp
     {
         get
         {
@@ -196,7 +196,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -204,7 +204,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -212,7 +212,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -220,7 +220,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -228,7 +228,7 @@ internal sealed class ReferenceRibbonButton : RibbonButtonBase
         }
     }
 
-    public PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
+    public override PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
     {
         // Path lookup uses the version and app file name handed in by the caller.
         var folderOfPackage = new AssemblyPathResolver().ResolvePath(this, sVersion, sAppPath);

@@ -11,7 +11,7 @@ internal sealed class SecondaryButton : RibbonButtonBase
     {
     }
 
-    public override string Name
+    public override string AssemblyName
     {
         get
         {
@@ -19,7 +19,7 @@ internal sealed class SecondaryButton : RibbonButtonBase
         }
     }
 
-    public override string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -43,7 +43,7 @@ internal sealed class SecondaryButton : RibbonButtonBase
         }
     }
 
-    public override string AvailabilityClassName
+    public override string GuideID
     {
         get
         {
@@ -51,7 +51,7 @@ internal sealed class SecondaryButton : RibbonButtonBase
         }
     }
 
-    public override BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get
         {

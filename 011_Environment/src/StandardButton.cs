@@ -12,7 +12,7 @@ internal sealed class StandardButton : RibbonButtonBase
     {
     }
 
-    public override string Name
+    public override string AssemblyName
     {
         get
         {
@@ -20,7 +20,7 @@ internal sealed class StandardButton : RibbonButtonBase
         }
     }
 
-    public override string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -44,7 +44,7 @@ internal sealed class StandardButton : RibbonButtonBase
         }
     }
 
-    public override string AvailabilityClassName
+    public override string GuideID
     {
         get
         {
@@ -54,7 +54,7 @@ internal sealed class StandardButton : RibbonButtonBase
         }
     }
 
-    public override BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get
         {

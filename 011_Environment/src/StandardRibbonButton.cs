@@ -7,24 +7,24 @@ using System.Windows.Media.Imaging;
 /// </summary>
 sealed class StandardRibbonButton : RibbonButtonBase
 {
-    public string AssemblyName => StringDecoder.Decode(1483194996);
+    public override string AssemblyName => StringDecoder.Decode(1483194996);
 
-    public string ButtonText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483194910));
+    public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483194910));
 
-    public string RevitButtonName => StringDecoder.Decode(1483194939);
+    public override string RevitButtonName => StringDecoder.Decode(1483194939);
 
-    public string ClassName => StringDecoder.Decode(1483194913);
+    public override string ClassName => StringDecoder.Decode(1483194913);
 
     /// <summary>
     /// Empty means no availability class is attached to the button.
     /// </summary>
-    public string AvailabilityClassName => string.Empty;
+    public override string GuideID => string.Empty;
 
-    public BitmapImage Image => Environment.ResourceImages.ResourceImage011();
+    public override BitmapImage SmallImage => Environment.ResourceImages.ResourceImage011();
 
-    public BitmapImage LargeImage => Environment.ResourceImages.ResourceImage012();
+    public override BitmapImage LargeImage => Environment.ResourceImages.ResourceImage012();
 
-    public ContextualHelp ContextualHelp
+    public override ContextualHelp ContextualHelp
     {
         get
         {
@@ -32,22 +32,22 @@ sealed class StandardRibbonButton : RibbonButtonBase
         }
     }
 
-    public string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483195272));
+    public override string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483195272));
 
-    public string LongDescriptionText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483195308));
+    public override string LongDescriptionText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483195308));
 
     /// <summary>
     /// No preview image; the tooltip shows only text.
     /// </summary>
-    public BitmapImage PreviewImage => null;
+    public override BitmapImage PreviewImage => null;
 
-    public string FolderName => StringDecoder.Decode(1483194939);
+    public override string FolderName => StringDecoder.Decode(1483194939);
 
     /// <summary>
     /// The resolved path feeds PushButtonBuilder, so a wrong folder or version yields a button
     /// bound to the wrong library.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
         var path = new ResourcePathFinder().ResolvePath(this, version, assemblyFileName);
         return new PushButtonBuilder().BuildPushButton(this, path);

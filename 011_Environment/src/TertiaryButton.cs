@@ -11,7 +11,7 @@ internal sealed class TertiaryButton : RibbonButtonBase
     {
     }
 
-    public override BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -27,7 +27,7 @@ internal sealed class TertiaryButton : RibbonButtonBase
         }
     }
 
-    public override string Name
+    public override string AssemblyName
     {
         get
         {
@@ -35,7 +35,7 @@ internal sealed class TertiaryButton : RibbonButtonBase
         }
     }
 
-    public override string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -59,7 +59,7 @@ internal sealed class TertiaryButton : RibbonButtonBase
         }
     }
 
-    public override string AvailabilityClassName
+    public override string GuideID
     {
         get
         {

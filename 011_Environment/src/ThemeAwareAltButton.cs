@@ -18,7 +18,7 @@ internal sealed class ThemeAwareAltButton : RibbonButtonBase, IThemeButton
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public override BitmapImage Image
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -75,7 +75,7 @@ internal sealed class ThemeAwareAltButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public override string Name
+    public override string AssemblyName
     {
         get
         {
@@ -83,7 +83,7 @@ internal sealed class ThemeAwareAltButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public override string Text
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -107,7 +107,7 @@ internal sealed class ThemeAwareAltButton : RibbonButtonBase, IThemeButton
         }
     }
 
-    public override string AvailabilityClassName
+    public override string GuideID
     {
         get
         {

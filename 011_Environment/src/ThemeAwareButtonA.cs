@@ -29,14 +29,20 @@ internal sealed class ThemeAwareButtonA : RibbonButtonBase, IThemeButton
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public BitmapImage GetSmallImage()
+    public override BitmapImage SmallImage
     {
-        return SmallIcon;
+        get
+        {
+            return SmallIcon;
+        }
     }
 
-    public BitmapImage GetLargeImage()
+    public override BitmapImage LargeImage
     {
-        return LargeIcon;
+        get
+        {
+            return LargeIcon;
+        }
     }
 
     public BitmapImage SmallIcon
@@ -68,60 +74,69 @@ internal sealed class ThemeAwareButtonA : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string GetResourceName()
+    public override string AssemblyName
     {
-        return StringDecoder.jb(1483168793);
+        get
+        {
+            return StringDecoder.jb(1483168793);
+        }
     }
 
-    public string GetTooltipText()
+    public override string RevitButtonToolTip
     {
-        return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483181856));
+        get
+        {
+            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483181856));
+        }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.jb(1483181260); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.jb(1483181297); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
 
-    public ContextualHelp GetContextualHelp()
+    public override ContextualHelp ContextualHelp
     {
-        return new(ContextualHelpType.Url, StringDecoder.jb(1483201826));
+        get
+        {
+            return new(ContextualHelpType.Url, StringDecoder.jb(1483201826));
+        }
     }
 
     /// <summary>
     /// Empty tooltip and long description mean this button shows only its short tooltip text.
     /// </summary>
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return string.Empty; }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return string.Empty; }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return string.Empty; }
     }
 
-    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
         var path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
         return new PushButtonBuilder().BuildPushButton(this, path);

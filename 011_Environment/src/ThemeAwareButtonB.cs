@@ -20,14 +20,20 @@ internal sealed class ThemeAwareButtonB : RibbonButtonBase, IThemeButton
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public BitmapImage GetSmallImage()
+    public override BitmapImage SmallImage
     {
-        return SmallIcon;
+        get
+        {
+            return SmallIcon;
+        }
     }
 
-    public BitmapImage GetLargeImage()
+    public override BitmapImage LargeImage
     {
-        return LargeIcon;
+        get
+        {
+            return LargeIcon;
+        }
     }
 
     public BitmapImage SmallIcon
@@ -56,52 +62,61 @@ internal sealed class ThemeAwareButtonB : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.jb(1483186087); }
     }
 
-    public string GetResourceName()
+    public override string AssemblyName
     {
-        return StringDecoder.jb(1483178811);
+        get
+        {
+            return StringDecoder.jb(1483178811);
+        }
     }
 
-    public string GetTooltipText()
+    public override string RevitButtonToolTip
     {
-        return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483185998));
+        get
+        {
+            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483185998));
+        }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.jb(1483178202); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
 
-    public ContextualHelp GetContextualHelp()
+    public override ContextualHelp ContextualHelp
     {
-        return new(ContextualHelpType.Url, StringDecoder.jb(1483201304));
+        get
+        {
+            return new(ContextualHelpType.Url, StringDecoder.jb(1483201304));
+        }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483178136)); }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483178173)); }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return StringDecoder.jb(1483210069); }
     }
@@ -110,7 +125,7 @@ internal sealed class ThemeAwareButtonB : RibbonButtonBase, IThemeButton
     /// The version is reduced to one of two folder names: values that compare at or below the first
     /// threshold use it, and all higher values use the second.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
         // CompareString compares strings in ordinal order, not numerically, so version strings
         // must have the same width for the threshold to hold.

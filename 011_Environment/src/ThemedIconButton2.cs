@@ -14,7 +14,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         UpdateIcon(UIThemeManager.CurrentTheme);
     }
 
-    public BitmapImage SmallImage
+    public override BitmapImage SmallImage
     {
         get
         {
@@ -22,7 +22,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage LargeImage
+    public override BitmapImage LargeImage
     {
         get
         {
@@ -47,7 +47,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         LargeIcon = ResourceImages.ResourceImage228();
     }
 
-    public string AssemblyName
+    public override string AssemblyName
     {
         get
         {
@@ -55,7 +55,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonToolTip
+    public override string RevitButtonToolTip
     {
         get
         {
@@ -63,7 +63,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get
         {
@@ -71,7 +71,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get
         {
@@ -79,7 +79,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string GuideID
+    public override string GuideID
     {
         get
         {
@@ -89,7 +89,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         }
     }
 
-    public ContextualHelp ToolTipImage
+    public override ContextualHelp ContextualHelp
     {
         get
         {
@@ -97,7 +97,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get
         {
@@ -105,7 +105,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get
         {
@@ -113,7 +113,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get
         {
@@ -122,7 +122,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get
         {
@@ -130,7 +130,7 @@ internal sealed class ThemedIconButton2 : RibbonButtonBase, IThemeButton
         }
     }
 
-    public PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
+    public override PushButtonData CreateButton(string sVersion = "", string sAppPath = "Environment.dll")
     {
         var folderOfPackage = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.Decode(1483168793));
         return (new PushButtonBuilder().BuildPushButton(this, folderOfPackage));

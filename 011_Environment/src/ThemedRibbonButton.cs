@@ -23,9 +23,9 @@ sealed class ThemedRibbonButton : RibbonButtonBase, Environment.IThemeButton
     /// Image and LargeImage read the themed backing fields, so after UpdateIcon they return the new
     /// icons.
     /// </summary>
-    public BitmapImage Image => SmallIcon;
+    public override BitmapImage SmallImage => SmallIcon;
 
-    public BitmapImage LargeImage => LargeIcon;
+    public override BitmapImage LargeImage => LargeIcon;
 
     public BitmapImage SmallIcon { get => this.smallIcon; set => this.smallIcon = value; }
 
@@ -48,17 +48,17 @@ sealed class ThemedRibbonButton : RibbonButtonBase, Environment.IThemeButton
         }
     }
 
-    public string AssemblyName => StringDecoder.Decode(1483179393);
+    public override string AssemblyName => StringDecoder.Decode(1483179393);
 
-    public string ButtonText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483184978));
+    public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483184978));
 
-    public string RevitButtonName => StringDecoder.Decode(1483185056);
+    public override string RevitButtonName => StringDecoder.Decode(1483185056);
 
-    public string ClassName => StringDecoder.Decode(1483179434);
+    public override string ClassName => StringDecoder.Decode(1483179434);
 
-    public string AvailabilityClassName => string.Empty;
+    public override string GuideID => string.Empty;
 
-    public ContextualHelp ContextualHelp
+    public override ContextualHelp ContextualHelp
     {
         get
         {
@@ -66,22 +66,22 @@ sealed class ThemedRibbonButton : RibbonButtonBase, Environment.IThemeButton
         }
     }
 
-    public string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483179274));
+    public override string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483179274));
 
-    public string LongDescriptionText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483179305));
+    public override string LongDescriptionText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483179305));
 
     /// <summary>
     /// This is the only button shown with a preview image in its tooltip.
     /// </summary>
-    public BitmapImage PreviewImage => Environment.ResourceImages.ResourceImage255();
+    public override BitmapImage PreviewImage => Environment.ResourceImages.ResourceImage255();
 
-    public string FolderName => string.Empty;
+    public override string FolderName => string.Empty;
 
     /// <summary>
     /// Like the compact button, it ignores both arguments and resolves with an empty version and a
     /// fixed decoded file name.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
         var path = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.Decode(1483168793));
         return new PushButtonBuilder().BuildPushButton(this, path);

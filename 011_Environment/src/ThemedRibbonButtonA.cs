@@ -18,10 +18,10 @@ internal sealed class ThemedRibbonButtonA : RibbonButtonBase, IThemeButton
     }
 
     // Implement the SmallBitmap property
-    public override BitmapImage SmallBitmap => this.SmallIcon;
+    public override BitmapImage SmallImage => this.SmallIcon;
 
     // Implement the LargeBitmap property
-    public override BitmapImage LargeBitmap => this.LargeIcon;
+    public override BitmapImage LargeImage => this.LargeIcon;
 
     /// <summary>
     /// Any theme other than Light gets the dark icon pair, so a new theme value falls back to the
@@ -31,19 +31,19 @@ internal sealed class ThemedRibbonButtonA : RibbonButtonBase, IThemeButton
     {
         if (theme == UITheme.Light)
         {
-            this.SmallIcon = ResourceImages.ResourceImage161;
-            this.LargeIcon = ResourceImages.ResourceImage162;
+            this.SmallIcon = ResourceImages.ResourceImage161();
+            this.LargeIcon = ResourceImages.ResourceImage162();
         }
         else
         {
-            this.SmallIcon = ResourceImages.ResourceImage159;
-            this.LargeIcon = ResourceImages.ResourceImage160;
+            this.SmallIcon = ResourceImages.ResourceImage159();
+            this.LargeIcon = ResourceImages.ResourceImage160();
         }
     }
 
-    public override string ButtonName => StringDecoder.Decode(1483193581);
+    public override string AssemblyName => StringDecoder.Decode(1483193581);
 
-    public override string ButtonText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483205099));
+    public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483205099));
 
     public override string RevitButtonName => StringDecoder.Decode(1483198328);
 
@@ -52,9 +52,9 @@ internal sealed class ThemedRibbonButtonA : RibbonButtonBase, IThemeButton
     /// <summary>
     /// An empty availability class leaves the button without an availability check.
     /// </summary>
-    public override string AvaiblabilityClassName => string.Empty;
+    public override string GuideID => string.Empty;
 
-    public override ContextualHelp ContexHelp =>
+    public override ContextualHelp ContextualHelp =>
         new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483201049));
 
     public override string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483193430));

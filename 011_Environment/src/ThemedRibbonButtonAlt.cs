@@ -22,9 +22,9 @@ sealed class ThemedRibbonButtonAlt : RibbonButtonBase, Environment.IThemeButton
     /// Image and LargeImage forward to the mutable icon properties, so they follow later theme
     /// updates.
     /// </summary>
-    public BitmapImage Image => SmallIcon;
+    public override BitmapImage SmallImage => SmallIcon;
 
-    public BitmapImage LargeImage => LargeIcon;
+    public override BitmapImage LargeImage => LargeIcon;
 
     public BitmapImage SmallIcon { get => this.smallIcon; set => this.smallIcon = value; }
 
@@ -47,17 +47,17 @@ sealed class ThemedRibbonButtonAlt : RibbonButtonBase, Environment.IThemeButton
         }
     }
 
-    public string AssemblyName => StringDecoder.Decode(1483180825);
+    public override string AssemblyName => StringDecoder.Decode(1483180825);
 
-    public string ButtonText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483179605));
+    public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483179605));
 
-    public string RevitButtonName => StringDecoder.Decode(1483179634);
+    public override string RevitButtonName => StringDecoder.Decode(1483179634);
 
-    public string ClassName => StringDecoder.Decode(1483179617);
+    public override string ClassName => StringDecoder.Decode(1483179617);
 
-    public string AvailabilityClassName => string.Empty;
+    public override string GuideID => string.Empty;
 
-    public ContextualHelp ContextualHelp
+    public override ContextualHelp ContextualHelp
     {
         get
         {
@@ -65,22 +65,22 @@ sealed class ThemedRibbonButtonAlt : RibbonButtonBase, Environment.IThemeButton
         }
     }
 
-    public string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483179989));
+    public override string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483179989));
 
-    public string LongDescriptionText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483180011));
+    public override string LongDescriptionText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483180011));
 
     /// <summary>
     /// No preview image for the tooltip.
     /// </summary>
-    public BitmapImage PreviewImage => null;
+    public override BitmapImage PreviewImage => null;
 
-    public string FolderName => StringDecoder.Decode(1483209104);
+    public override string FolderName => StringDecoder.Decode(1483209104);
 
     /// <summary>
     /// Unlike the other themed buttons, it passes version and assemblyFileName through, so the
     /// library found depends on the host version.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
         var path = new VersionedPathFinder().ResolvePath(this, version, assemblyFileName);
         return new PushButtonBuilder().BuildPushButton(this, path);

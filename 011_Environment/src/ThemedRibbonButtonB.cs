@@ -19,10 +19,10 @@ internal sealed class ThemedRibbonButtonB : RibbonButtonBase, IThemeButton
     }
 
     // Implement the SmallBitmap property
-    public override BitmapImage SmallBitmap => this.SmallIcon;
+    public override BitmapImage SmallImage => this.SmallIcon;
 
     // Implement the LargeBitmap property
-    public override BitmapImage LargeBitmap => this.LargeIcon;
+    public override BitmapImage LargeImage => this.LargeIcon;
 
     /// <summary>
     /// Light gets its own pair, and every other theme uses the dark pair.
@@ -31,27 +31,27 @@ internal sealed class ThemedRibbonButtonB : RibbonButtonBase, IThemeButton
     {
         if (theme == UITheme.Light)
         {
-            this.SmallIcon = ResourceImages.ResourceImage249;
-            this.LargeIcon = ResourceImages.ResourceImage250;
+            this.SmallIcon = ResourceImages.ResourceImage249();
+            this.LargeIcon = ResourceImages.ResourceImage250();
         }
         else
         {
-            this.SmallIcon = ResourceImages.ResourceImage247;
-            this.LargeIcon = ResourceImages.ResourceImage248;
+            this.SmallIcon = ResourceImages.ResourceImage247();
+            this.LargeIcon = ResourceImages.ResourceImage248();
         }
     }
 
-    public override string ButtonName => StringDecoder.Decode(1483188725);
+    public override string AssemblyName => StringDecoder.Decode(1483188725);
 
-    public override string ButtonText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483188624));
+    public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483188624));
 
     public override string RevitButtonName => StringDecoder.Decode(1483188670);
 
     public override string ClassName => StringDecoder.Decode(1483188645);
 
-    public override string AvaiblabilityClassName => string.Empty;
+    public override string GuideID => string.Empty;
 
-    public override ContextualHelp ContexHelp =>
+    public override ContextualHelp ContextualHelp =>
         new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483188598));
 
     public override string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483188535));

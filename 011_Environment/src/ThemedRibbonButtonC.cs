@@ -18,10 +18,10 @@ internal sealed class ThemedRibbonButtonC : RibbonButtonBase, IThemeButton
     }
 
     // Implement the SmallBitmap property
-    public override BitmapImage SmallBitmap => this.SmallIcon;
+    public override BitmapImage SmallImage => this.SmallIcon;
 
     // Implement the LargeBitmap property
-    public override BitmapImage LargeBitmap => this.LargeIcon;
+    public override BitmapImage LargeImage => this.LargeIcon;
 
     /// <summary>
     /// Non-Light themes share the dark icon pair.
@@ -30,27 +30,27 @@ internal sealed class ThemedRibbonButtonC : RibbonButtonBase, IThemeButton
     {
         if (theme == UITheme.Light)
         {
-            this.SmallIcon = ResourceImages.ResourceImage113;
-            this.LargeIcon = ResourceImages.ResourceImage114;
+            this.SmallIcon = ResourceImages.ResourceImage113();
+            this.LargeIcon = ResourceImages.ResourceImage114();
         }
         else
         {
-            this.SmallIcon = ResourceImages.ResourceImage111;
-            this.LargeIcon = ResourceImages.ResourceImage112;
+            this.SmallIcon = ResourceImages.ResourceImage111();
+            this.LargeIcon = ResourceImages.ResourceImage112();
         }
     }
 
-    public override string ButtonName => StringDecoder.Decode(1483191967);
+    public override string AssemblyName => StringDecoder.Decode(1483191967);
 
-    public override string ButtonText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483191997));
+    public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483191997));
 
     public override string RevitButtonName => StringDecoder.Decode(1483191896);
 
     public override string ClassName => StringDecoder.Decode(1483191884);
 
-    public override string AvaiblabilityClassName => string.Empty;
+    public override string GuideID => string.Empty;
 
-    public override ContextualHelp ContexHelp =>
+    public override ContextualHelp ContextualHelp =>
         new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483191918));
 
     public override string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483191852));

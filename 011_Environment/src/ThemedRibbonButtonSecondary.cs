@@ -20,9 +20,9 @@ sealed class ThemedRibbonButtonSecondary : RibbonButtonBase, Environment.IThemeB
     /// <summary>
     /// Image and LargeImage read through the icon properties and follow theme updates.
     /// </summary>
-    public BitmapImage Image => SmallIcon;
+    public override BitmapImage SmallImage => SmallIcon;
 
-    public BitmapImage LargeImage => LargeIcon;
+    public override BitmapImage LargeImage => LargeIcon;
 
     public BitmapImage SmallIcon { get => this.smallIcon; set => this.smallIcon = value; }
 
@@ -46,17 +46,17 @@ sealed class ThemedRibbonButtonSecondary : RibbonButtonBase, Environment.IThemeB
         }
     }
 
-    public string AssemblyName => StringDecoder.Decode(1483200671);
+    public override string AssemblyName => StringDecoder.Decode(1483200671);
 
-    public string ButtonText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483200698));
+    public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483200698));
 
-    public string RevitButtonName => StringDecoder.Decode(1483200678);
+    public override string RevitButtonName => StringDecoder.Decode(1483200678);
 
-    public string ClassName => StringDecoder.Decode(1483200588);
+    public override string ClassName => StringDecoder.Decode(1483200588);
 
-    public string AvailabilityClassName => string.Empty;
+    public override string GuideID => string.Empty;
 
-    public ContextualHelp ContextualHelp
+    public override ContextualHelp ContextualHelp
     {
         get
         {
@@ -64,22 +64,22 @@ sealed class ThemedRibbonButtonSecondary : RibbonButtonBase, Environment.IThemeB
         }
     }
 
-    public string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483200979));
+    public override string ToolTipText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483200979));
 
-    public string LongDescriptionText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483201014));
+    public override string LongDescriptionText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483201014));
 
     /// <summary>
     /// No tooltip preview image.
     /// </summary>
-    public BitmapImage PreviewImage => null;
+    public override BitmapImage PreviewImage => null;
 
-    public string FolderName => StringDecoder.Decode(1483200909);
+    public override string FolderName => StringDecoder.Decode(1483200909);
 
     /// <summary>
     /// Version and assemblyFileName pass through, so this button's path depends on the host
     /// version.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
         var path = new ResourcePathFinder().ResolvePath(this, version, assemblyFileName);
         return new PushButtonBuilder().BuildPushButton(this, path);

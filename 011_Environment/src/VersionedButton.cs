@@ -14,62 +14,77 @@ internal sealed class VersionedButton : RibbonButtonBase
     {
     }
 
-    public string GetResourceName()
+    public override string AssemblyName
     {
-        return StringDecoder.jb(1483180825);
+        get
+        {
+            return StringDecoder.jb(1483180825);
+        }
     }
 
-    public string GetTooltipText()
+    public override string RevitButtonToolTip
     {
-        return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483180862));
+        get
+        {
+            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483180862));
+        }
     }
 
-    public string RevitButtonName
+    public override string RevitButtonName
     {
         get { return StringDecoder.jb(1483180241); }
     }
 
-    public string ClassName
+    public override string ClassName
     {
         get { return StringDecoder.jb(1483180285); }
     }
 
-    public string AvailabilityClassName
+    public override string GuideID
     {
         get { return string.Empty; }
     }
 
-    public BitmapImage GetSmallImage()
+    public override BitmapImage SmallImage
     {
-        return ResourceImages.ResourceImage147();
+        get
+        {
+            return ResourceImages.ResourceImage147();
+        }
     }
 
-    public BitmapImage GetLargeImage()
+    public override BitmapImage LargeImage
     {
-        return ResourceImages.ResourceImage148();
+        get
+        {
+            return ResourceImages.ResourceImage148();
+        }
     }
 
-    public ContextualHelp GetContextualHelp()
+    public override ContextualHelp ContextualHelp
     {
-        return new(ContextualHelpType.Url, StringDecoder.jb(1483201304));
+        get
+        {
+            return new(ContextualHelpType.Url, StringDecoder.jb(1483201304));
+        }
     }
 
-    public string ToolTipText
+    public override string ToolTipText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483180204)); }
     }
 
-    public string LongDescriptionText
+    public override string LongDescriptionText
     {
         get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483180102)); }
     }
 
-    public BitmapImage PreviewImage
+    public override BitmapImage PreviewImage
     {
         get { return null; }
     }
 
-    public string FolderName
+    public override string FolderName
     {
         get { return StringDecoder.jb(1483209104); }
     }
@@ -77,7 +92,7 @@ internal sealed class VersionedButton : RibbonButtonBase
     /// <summary>
     /// The version goes into VersionedPathFinder, which maps it to a folder name before searching.
     /// </summary>
-    public PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
+    public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
         var path = ((PathResolverBase)new VersionedPathFinder()).ResolvePath(this, version, assemblyFileName);
         return new PushButtonBuilder().BuildPushButton(this, path);

@@ -26,7 +26,7 @@ internal sealed class VersionedPathFinder : PathResolverBase
 
         string result;
         DirectoryInfo versionDirectory = null;
-        var resourceName = button.GetResourceName().Replace(StringDecoder.jb(1483198093), string.Empty);
+        var resourceName = button.AssemblyName.Replace(StringDecoder.jb(1483198093), string.Empty);
         var folderPath = string.Concat(System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(assemblyFileName, string.Empty),
             button.FolderName, StringDecoder.jb(1483168893));
         var folder = new DirectoryInfo(folderPath);
@@ -49,7 +49,7 @@ internal sealed class VersionedPathFinder : PathResolverBase
         }
         else
         {
-            result = button.GetResourceName();
+            result = button.AssemblyName;
         }
 
         return result;

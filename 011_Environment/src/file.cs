@@ -18,13 +18,13 @@ internal sealed class ThemedContextButton : RibbonButtonBase, IThemeButton
 		UpdateIcon(UIThemeManager.CurrentTheme);
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483201434);
+	public override string AssemblyName => StringDecoder.Decode(1483201434);
 
 	/// <summary>
 	/// Caption is translated on each read, which also triggers loading of the translation file the
 	/// first time.
 	/// </summary>
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483201411));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483201411));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483201455);
 
@@ -33,7 +33,7 @@ internal sealed class ThemedContextButton : RibbonButtonBase, IThemeButton
 	/// <summary>
 	/// An empty availability class name means no availability check is attached to this button.
 	/// </summary>
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	/// <summary>
 	/// Returns the current icon property, so a theme switch through UpdateIcon is seen on the next
@@ -98,15 +98,15 @@ internal sealed class ThemedContextButton : RibbonButtonBase, IThemeButton
 /// </summary>
 internal sealed class PlainButton : RibbonButtonBase
 {
-	public override string GetClassName => StringDecoder.Decode(1483188100);
+	public override string AssemblyName => StringDecoder.Decode(1483188100);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483188139));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483188139));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483209854);
 
 	public override string ClassName => StringDecoder.Decode(1483188052);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	/// <summary>
 	/// A new image is fetched on every read rather than cached.
@@ -161,15 +161,15 @@ internal sealed class ThemedButtonB : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage094();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483191403);
+	public override string AssemblyName => StringDecoder.Decode(1483191403);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483185950));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483185950));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483186028);
 
 	public override string ClassName => StringDecoder.Decode(1483191298);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483191806));
 
@@ -218,15 +218,15 @@ internal sealed class ThemedButtonC : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage108();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483190578);
+	public override string AssemblyName => StringDecoder.Decode(1483190578);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483185566));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483185566));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483189976);
 
 	public override string ClassName => StringDecoder.Decode(1483189973);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483195120));
 
@@ -278,15 +278,15 @@ internal sealed class ThemedButtonD : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage257();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483178278);
+	public override string AssemblyName => StringDecoder.Decode(1483178278);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483194048));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483194048));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483194095);
 
 	public override string ClassName => StringDecoder.Decode(1483193993);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483178619));
 
@@ -334,9 +334,9 @@ internal sealed class ThemedButtonE : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage218();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483188786);
+	public override string AssemblyName => StringDecoder.Decode(1483188786);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483189215));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483189215));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483189247);
 
@@ -346,7 +346,7 @@ internal sealed class ThemedButtonE : RibbonButtonBase, IThemeButton
 	/// The availability class is the same type as the command class, so one class serves both
 	/// roles.
 	/// </summary>
-	public override string AvailabilityClassName => StringDecoder.Decode(1483189146);
+	public override string GuideID => StringDecoder.Decode(1483189146);
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483199120));
 
@@ -400,15 +400,15 @@ internal sealed class ThemedButtonF : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage166();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483192929);
+	public override string AssemblyName => StringDecoder.Decode(1483192929);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483184800));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483184800));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483192841);
 
 	public override string ClassName => StringDecoder.Decode(1483192893);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483201304));
 
@@ -456,15 +456,15 @@ internal sealed class ThemedButtonG : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage080();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483199476);
+	public override string AssemblyName => StringDecoder.Decode(1483199476);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483199457));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483199457));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483199373);
 
 	public override string ClassName => StringDecoder.Decode(1483199411);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483199323));
 
@@ -489,15 +489,15 @@ internal sealed class ThemedButtonG : RibbonButtonBase, IThemeButton
 /// </summary>
 internal sealed class PlainButtonB : RibbonButtonBase
 {
-	public override string GetClassName => StringDecoder.Decode(1483183786);
+	public override string AssemblyName => StringDecoder.Decode(1483183786);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483183700));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483183700));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483183731);
 
 	public override string ClassName => StringDecoder.Decode(1483183719);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override BitmapImage SmallImage => ResourceImages.ResourceImage117();
 

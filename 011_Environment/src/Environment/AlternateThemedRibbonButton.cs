@@ -14,7 +14,7 @@ namespace Environment
 
 		private BitmapImage largeIcon;
 
-		public BitmapImage Image
+		public override BitmapImage SmallImage
 		{
 			get
 			{
@@ -22,7 +22,7 @@ namespace Environment
 			}
 		}
 
-		public BitmapImage LargeImage
+		public override BitmapImage LargeImage
 		{
 			get
 			{
@@ -76,7 +76,7 @@ namespace Environment
 			}
 		}
 
-		public string ButtonText
+		public override string AssemblyName
 		{
 			get
 			{
@@ -84,7 +84,7 @@ namespace Environment
 			}
 		}
 
-		public string ButtonTooltip
+		public override string RevitButtonToolTip
 		{
 			get
 			{
@@ -92,7 +92,7 @@ namespace Environment
 			}
 		}
 
-		public string RevitButtonName
+		public override string RevitButtonName
 		{
 			get
 			{
@@ -100,7 +100,7 @@ namespace Environment
 			}
 		}
 
-		public string ClassName
+		public override string ClassName
 		{
 			get
 			{
@@ -108,7 +108,7 @@ namespace Environment
 			}
 		}
 
-		public string AvailabilityClassName
+		public override string GuideID
 		{
 			get
 			{
@@ -116,7 +116,7 @@ namespace Environment
 			}
 		}
 
-		public ContextualHelp ContextualHelp
+		public override ContextualHelp ContextualHelp
 		{
 			get
 			{
@@ -124,7 +124,7 @@ namespace Environment
 			}
 		}
 
-		public string ToolTipText
+		public override string ToolTipText
 		{
 			get
 			{
@@ -132,7 +132,7 @@ namespace Environment
 			}
 		}
 
-		public string LongDescriptionText
+		public override string LongDescriptionText
 		{
 			get
 			{
@@ -140,7 +140,7 @@ namespace Environment
 			}
 		}
 
-		public BitmapImage PreviewImage
+		public override BitmapImage PreviewImage
 		{
 			get
 			{
@@ -148,7 +148,7 @@ namespace Environment
 			}
 		}
 
-		public string FolderName
+		public override string FolderName
 		{
 			get
 			{
@@ -160,7 +160,7 @@ namespace Environment
 		/// Path is resolved by ResourcePathFinder with the caller's tail and assembly name
 		/// unchanged.
 		/// </summary>
-		public PushButtonData CreateButton(string rbExtraTail = "", string dllName = "Environment.dll")
+		public override PushButtonData CreateButton(string rbExtraTail = "", string dllName = "Environment.dll")
 		{
 			string buttonTail = new ResourcePathFinder().ResolvePath(this, rbExtraTail, dllName);
 			return new PushButtonBuilder().BuildPushButton(this, buttonTail);

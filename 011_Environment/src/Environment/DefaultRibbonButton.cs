@@ -10,7 +10,7 @@ namespace Environment
 	/// </summary>
 	internal sealed class DefaultRibbonButton : RibbonButtonBase
 	{
-		public string ButtonText
+		public override string AssemblyName
 		{
 			get
 			{
@@ -18,7 +18,7 @@ namespace Environment
 			}
 		}
 
-		public string ButtonTooltip
+		public override string RevitButtonToolTip
 		{
 			get
 			{
@@ -26,7 +26,7 @@ namespace Environment
 			}
 		}
 
-		public string RevitButtonName
+		public override string RevitButtonName
 		{
 			get
 			{
@@ -34,7 +34,7 @@ namespace Environment
 			}
 		}
 
-		public string ClassName
+		public override string ClassName
 		{
 			get
 			{
@@ -42,7 +42,7 @@ namespace Environment
 			}
 		}
 
-		public string AvailabilityClassName
+		public override string GuideID
 		{
 			get
 			{
@@ -50,7 +50,7 @@ namespace Environment
 			}
 		}
 
-		public BitmapImage Image
+		public override BitmapImage SmallImage
 		{
 			get
 			{
@@ -58,7 +58,7 @@ namespace Environment
 			}
 		}
 
-		public BitmapImage LargeImage
+		public override BitmapImage LargeImage
 		{
 			get
 			{
@@ -66,7 +66,7 @@ namespace Environment
 			}
 		}
 
-		public ContextualHelp ContextualHelp
+		public override ContextualHelp ContextualHelp
 		{
 			get
 			{
@@ -74,7 +74,7 @@ namespace Environment
 			}
 		}
 
-		public string ToolTipText
+		public override string ToolTipText
 		{
 			get
 			{
@@ -82,7 +82,7 @@ namespace Environment
 			}
 		}
 
-		public string LongDescriptionText
+		public override string LongDescriptionText
 		{
 			get
 			{
@@ -90,7 +90,7 @@ namespace Environment
 			}
 		}
 
-		public BitmapImage PreviewImage
+		public override BitmapImage PreviewImage
 		{
 			get
 			{
@@ -98,7 +98,7 @@ namespace Environment
 			}
 		}
 
-		public string FolderName
+		public override string FolderName
 		{
 			get
 			{
@@ -110,7 +110,7 @@ namespace Environment
 		/// rbExtraTail and dllName pass straight to the path finder; dllName must match the
 		/// assembly file name for the path to resolve.
 		/// </summary>
-		public PushButtonData CreateButton(string rbExtraTail = "", string dllName = "Environment.dll")
+		public override PushButtonData CreateButton(string rbExtraTail = "", string dllName = "Environment.dll")
 		{
 			string buttonTail = new ResourcePathFinder().ResolvePath(this, rbExtraTail, dllName);
 			return new PushButtonBuilder().BuildPushButton(this, buttonTail);

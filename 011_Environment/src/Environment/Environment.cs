@@ -31,7 +31,7 @@ namespace Environment
             UpdateIcon(UIThemeManager.CurrentTheme);
         }
 
-        public override BitmapImage Image
+        public override BitmapImage SmallImage
         {
             get { return SmallIcon; }
         }
@@ -82,17 +82,17 @@ namespace Environment
             }
         }
 
-        public override string ButtonName
+        public override string AssemblyName
         {
             get { return StringDecoder.jb(1483191403); }
         }
 
-        public override string ButtonText
+        public override string RevitButtonToolTip
         {
             get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483185962)); }
         }
 
-        public string RevitButtonName
+        public override string RevitButtonName
         {
             get { return StringDecoder.jb(1483185976); }
         }
@@ -102,12 +102,12 @@ namespace Environment
             get { return StringDecoder.jb(1483190928); }
         }
 
-        public override string BundleName
+        public override string GuideID
         {
             get { return string.Empty; }
         }
 
-        public override ContextualHelp HelpContext
+        public override ContextualHelp ContextualHelp
         {
             get { return new ContextualHelp(ContextualHelpType.Url, StringDecoder.jb(1483191806)); }
         }
@@ -162,7 +162,7 @@ namespace Environment
             UpdateIcon(UIThemeManager.CurrentTheme);
         }
 
-        public override BitmapImage Image
+        public override BitmapImage SmallImage
         {
             get { return SmallIcon; }
         }
@@ -210,17 +210,17 @@ namespace Environment
             }
         }
 
-        public override string ButtonName
+        public override string AssemblyName
         {
             get { return StringDecoder.jb(1483201890); }
         }
 
-        public override string ButtonText
+        public override string RevitButtonToolTip
         {
             get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483190180)); }
         }
 
-        public string RevitButtonName
+        public override string RevitButtonName
         {
             get { return StringDecoder.jb(1483190089); }
         }
@@ -230,12 +230,12 @@ namespace Environment
             get { return StringDecoder.jb(1483190087); }
         }
 
-        public override string BundleName
+        public override string GuideID
         {
             get { return string.Empty; }
         }
 
-        public override ContextualHelp HelpContext
+        public override ContextualHelp ContextualHelp
         {
             get { return new ContextualHelp(ContextualHelpType.Url, StringDecoder.jb(1483201826)); }
         }
@@ -287,7 +287,7 @@ namespace Environment
             UpdateIcon(UIThemeManager.CurrentTheme);
         }
 
-        public override BitmapImage Image
+        public override BitmapImage SmallImage
         {
             get { return SmallIcon; }
         }
@@ -335,17 +335,17 @@ namespace Environment
             }
         }
 
-        public override string ButtonName
+        public override string AssemblyName
         {
             get { return StringDecoder.jb(1483193877); }
         }
 
-        public override string ButtonText
+        public override string RevitButtonToolTip
         {
             get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483194195)); }
         }
 
-        public string RevitButtonName
+        public override string RevitButtonName
         {
             get { return StringDecoder.jb(1483200064); }
         }
@@ -355,12 +355,12 @@ namespace Environment
             get { return StringDecoder.jb(1483194228); }
         }
 
-        public override string BundleName
+        public override string GuideID
         {
             get { return string.Empty; }
         }
 
-        public override ContextualHelp HelpContext
+        public override ContextualHelp ContextualHelp
         {
             get { return new ContextualHelp(ContextualHelpType.Url, StringDecoder.jb(1483200214)); }
         }
@@ -408,7 +408,7 @@ namespace Environment
             UpdateIcon(UIThemeManager.CurrentTheme);
         }
 
-        public override BitmapImage Image
+        public override BitmapImage SmallImage
         {
             get { return SmallIcon; }
         }
@@ -456,17 +456,17 @@ namespace Environment
             }
         }
 
-        public override string ButtonName
+        public override string AssemblyName
         {
             get { return StringDecoder.jb(1483192411); }
         }
 
-        public override string ButtonText
+        public override string RevitButtonToolTip
         {
             get { return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483184860)); }
         }
 
-        public string RevitButtonName
+        public override string RevitButtonName
         {
             get { return StringDecoder.jb(1483192440); }
         }
@@ -476,12 +476,12 @@ namespace Environment
             get { return StringDecoder.jb(1483192429); }
         }
 
-        public override string BundleName
+        public override string GuideID
         {
             get { return string.Empty; }
         }
 
-        public override ContextualHelp HelpContext
+        public override ContextualHelp ContextualHelp
         {
             get { return new ContextualHelp(ContextualHelpType.Url, StringDecoder.jb(1483192377)); }
         }

@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
-using Updater;
+using updtr;
 
 namespace Environment
 {

@@ -24,7 +24,7 @@ namespace Environment
 			{
 				TestExtraTail = StringDecoder.jb(1483168834);
 			}
-			string value = ThisButton.ButtonText.Replace(StringDecoder.jb(1483198093), string.Empty);
+			string value = ThisButton.AssemblyName.Replace(StringDecoder.jb(1483198093), string.Empty);
 			// The install folder is the assembly path with dllName removed, so dllName must match
 			// the real file name.
 			string text = Assembly.GetExecutingAssembly().Location.Replace(dllName, string.Empty) + ThisButton.FolderName + StringDecoder.jb(1483168893);
@@ -52,7 +52,7 @@ namespace Environment
 			else
 			{
 				// With no folder, the button text itself is returned as the path.
-				result = ThisButton.ButtonText;
+				result = ThisButton.AssemblyName;
 			}
 			return result;
 		}

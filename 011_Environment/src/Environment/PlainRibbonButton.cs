@@ -9,7 +9,7 @@ namespace Environment
 	/// </summary>
 	internal sealed class PlainRibbonButton : RibbonButtonBase
 	{
-		public string ButtonText
+		public override string AssemblyName
 		{
 			get
 			{
@@ -17,7 +17,7 @@ namespace Environment
 			}
 		}
 
-		public string ButtonTooltip
+		public override string RevitButtonToolTip
 		{
 			get
 			{
@@ -25,7 +25,7 @@ namespace Environment
 			}
 		}
 
-		public string RevitButtonName
+		public override string RevitButtonName
 		{
 			get
 			{
@@ -33,7 +33,7 @@ namespace Environment
 			}
 		}
 
-		public string ClassName
+		public override string ClassName
 		{
 			get
 			{
@@ -41,7 +41,7 @@ namespace Environment
 			}
 		}
 
-		public string AvailabilityClassName
+		public override string GuideID
 		{
 			get
 			{
@@ -49,7 +49,7 @@ namespace Environment
 			}
 		}
 
-		public BitmapImage Image
+		public override BitmapImage SmallImage
 		{
 			get
 			{
@@ -57,7 +57,7 @@ namespace Environment
 			}
 		}
 
-		public BitmapImage LargeImage
+		public override BitmapImage LargeImage
 		{
 			get
 			{
@@ -65,7 +65,7 @@ namespace Environment
 			}
 		}
 
-		public ContextualHelp ContextualHelp
+		public override ContextualHelp ContextualHelp
 		{
 			get
 			{
@@ -73,7 +73,7 @@ namespace Environment
 			}
 		}
 
-		public string ToolTipText
+		public override string ToolTipText
 		{
 			get
 			{
@@ -81,7 +81,7 @@ namespace Environment
 			}
 		}
 
-		public string LongDescriptionText
+		public override string LongDescriptionText
 		{
 			get
 			{
@@ -89,7 +89,7 @@ namespace Environment
 			}
 		}
 
-		public BitmapImage PreviewImage
+		public override BitmapImage PreviewImage
 		{
 			get
 			{
@@ -97,7 +97,7 @@ namespace Environment
 			}
 		}
 
-		public string FolderName
+		public override string FolderName
 		{
 			get
 			{
@@ -109,7 +109,7 @@ namespace Environment
 		/// Ignores both arguments; AssemblyLocationResolver is always given an empty tail and a
 		/// fixed assembly name.
 		/// </summary>
-		public PushButtonData CreateButton(string rbExtraTail = "", string dllName = "Environment.dll")
+		public override PushButtonData CreateButton(string rbExtraTail = "", string dllName = "Environment.dll")
 		{
 			string buttonTail = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
 			return new PushButtonBuilder().BuildPushButton(this, buttonTail);

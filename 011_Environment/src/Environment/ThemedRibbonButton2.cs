@@ -14,7 +14,7 @@ namespace Environment
 
 		private BitmapImage largeIcon;
 
-		public BitmapImage Image
+		public override BitmapImage SmallImage
 		{
 			get
 			{
@@ -22,7 +22,7 @@ namespace Environment
 			}
 		}
 
-		public BitmapImage LargeImage
+		public override BitmapImage LargeImage
 		{
 			get
 			{
@@ -77,7 +77,7 @@ namespace Environment
 			}
 		}
 
-		public string ButtonText
+		public override string AssemblyName
 		{
 			get
 			{
@@ -85,7 +85,7 @@ namespace Environment
 			}
 		}
 
-		public string ButtonTooltip
+		public override string RevitButtonToolTip
 		{
 			get
 			{
@@ -93,7 +93,7 @@ namespace Environment
 			}
 		}
 
-		public string RevitButtonName
+		public override string RevitButtonName
 		{
 			get
 			{
@@ -101,7 +101,7 @@ namespace Environment
 			}
 		}
 
-		public string ClassName
+		public override string ClassName
 		{
 			get
 			{
@@ -109,7 +109,7 @@ namespace Environment
 			}
 		}
 
-		public string AvailabilityClassName
+		public override string GuideID
 		{
 			get
 			{
@@ -117,7 +117,7 @@ namespace Environment
 			}
 		}
 
-		public ContextualHelp ContextualHelp
+		public override ContextualHelp ContextualHelp
 		{
 			get
 			{
@@ -125,7 +125,7 @@ namespace Environment
 			}
 		}
 
-		public string ToolTipText
+		public override string ToolTipText
 		{
 			get
 			{
@@ -133,7 +133,7 @@ namespace Environment
 			}
 		}
 
-		public string LongDescriptionText
+		public override string LongDescriptionText
 		{
 			get
 			{
@@ -141,7 +141,7 @@ namespace Environment
 			}
 		}
 
-		public BitmapImage PreviewImage
+		public override BitmapImage PreviewImage
 		{
 			get
 			{
@@ -149,7 +149,7 @@ namespace Environment
 			}
 		}
 
-		public string FolderName
+		public override string FolderName
 		{
 			get
 			{
@@ -161,7 +161,7 @@ namespace Environment
 		/// Uses InstallDirectoryResolver, which looks in a versioned subfolder under FolderName
 		/// instead of ResourcePathFinder.
 		/// </summary>
-		public PushButtonData CreateButton(string rbExtraTail = "", string dllName = "Environment.dll")
+		public override PushButtonData CreateButton(string rbExtraTail = "", string dllName = "Environment.dll")
 		{
 			string buttonTail = new InstallDirectoryResolver().ResolvePath(this, rbExtraTail, dllName);
 			return new PushButtonBuilder().BuildPushButton(this, buttonTail);

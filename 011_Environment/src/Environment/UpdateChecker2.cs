@@ -375,7 +375,7 @@ namespace Environment
 		}
 		internal void RunUpdater()
 		{
-			Updater.Runner.RunUpdtrExec();
+			updtr.Runner.RunUpdtrExec();
 		}
 	}
 }

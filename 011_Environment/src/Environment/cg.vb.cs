@@ -24,15 +24,21 @@ namespace Environment
         }
 
         [SpecialName]
-        public BitmapImage GetSmallIcon()
+        public override BitmapImage SmallImage
         {
-            return SmallIcon;
+            get
+            {
+                return SmallIcon;
+            }
         }
 
         [SpecialName]
-        public BitmapImage GetLargeIcon()
+        public override BitmapImage LargeImage
         {
-            return LargeIcon;
+            get
+            {
+                return LargeIcon;
+            }
         }
 
         public BitmapImage SmallIcon
@@ -78,39 +84,57 @@ namespace Environment
         }
 
         [SpecialName]
-        public string GetResourceName()
+        public override string AssemblyName
         {
-            return StringDecoder.jb(1483191403);
+            get
+            {
+                return StringDecoder.jb(1483191403);
+            }
         }
 
         [SpecialName]
-        public string GetButtonText()
+        public override string RevitButtonToolTip
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483185401));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483185401));
+            }
         }
 
         [SpecialName]
-        public string get_RevitButtonName()
+        public override string RevitButtonName
         {
-            return StringDecoder.jb(1483185354);
+            get
+            {
+                return StringDecoder.jb(1483185354);
+            }
         }
 
         [SpecialName]
-        public string ClassName()
+        public override string ClassName
         {
-            return StringDecoder.jb(1483191666);
+            get
+            {
+                return StringDecoder.jb(1483191666);
+            }
         }
 
         [SpecialName]
-        public string GetAvailabilityClassName()
+        public override string GuideID
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         [SpecialName]
-        public ContextualHelp GetContextualHelp()
+        public override ContextualHelp ContextualHelp
         {
-            return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483191806));
+            get
+            {
+                return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483191806));
+            }
         }
 
         /// <summary>
@@ -118,34 +142,46 @@ namespace Environment
         /// follow the current language.
         /// </summary>
         [SpecialName]
-        public string ToolTipText()
+        public override string ToolTipText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483191598));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483191598));
+            }
         }
 
         [SpecialName]
-        public string LongDescriptionText()
+        public override string LongDescriptionText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483190981));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483190981));
+            }
         }
 
         [SpecialName]
-        public BitmapImage PreviewImage()
+        public override BitmapImage PreviewImage
         {
-            return null;
+            get
+            {
+                return null;
+            }
         }
 
         [SpecialName]
-        public string FolderName()
+        public override string FolderName
         {
-            return StringDecoder.jb(1483210235);
+            get
+            {
+                return StringDecoder.jb(1483210235);
+            }
         }
 
         /// <summary>
         /// Unlike the fixed-path buttons, this passes version and assemblyName through. A different
         /// version can therefore resolve a different class path.
         /// </summary>
-        public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+        public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
         {
             string className = new ResourcePathFinder().ResolvePath(this, version, assemblyName);
             return new PushButtonBuilder().BuildPushButton(this, className);

@@ -11,85 +11,121 @@ namespace Environment
     internal sealed class PlainIconButton : RibbonButtonBase
     {
         [SpecialName]
-        public string GetResourceName()
+        public override string AssemblyName
         {
-            return StringDecoder.jb(1483189938);
+            get
+            {
+                return StringDecoder.jb(1483189938);
+            }
         }
 
         [SpecialName]
-        public string GetButtonText()
+        public override string RevitButtonToolTip
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483186130));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483186130));
+            }
         }
 
         [SpecialName]
-        public string get_RevitButtonName()
+        public override string RevitButtonName
         {
-            return StringDecoder.jb(1483189851);
+            get
+            {
+                return StringDecoder.jb(1483189851);
+            }
         }
 
         [SpecialName]
-        public string ClassName()
+        public override string ClassName
         {
-            return StringDecoder.jb(1483189838);
+            get
+            {
+                return StringDecoder.jb(1483189838);
+            }
         }
 
         [SpecialName]
-        public string GetAvailabilityClassName()
+        public override string GuideID
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         /// <summary>
         /// A new image is requested on every call. Nothing is cached here.
         /// </summary>
         [SpecialName]
-        public System.Windows.Media.Imaging.BitmapImage GetSmallIcon()
+        public override System.Windows.Media.Imaging.BitmapImage SmallImage
         {
-            return ResourceImages.ResourceImage033();
+            get
+            {
+                return ResourceImages.ResourceImage033();
+            }
         }
 
         [SpecialName]
-        public System.Windows.Media.Imaging.BitmapImage GetLargeIcon()
+        public override System.Windows.Media.Imaging.BitmapImage LargeImage
         {
-            return ResourceImages.ResourceImage034();
+            get
+            {
+                return ResourceImages.ResourceImage034();
+            }
         }
 
         [SpecialName]
-        public ContextualHelp GetContextualHelp()
+        public override ContextualHelp ContextualHelp
         {
-            return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483189858));
+            get
+            {
+                return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483189858));
+            }
         }
 
         [SpecialName]
-        public string ToolTipText()
+        public override string ToolTipText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483189807));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483189807));
+            }
         }
 
         [SpecialName]
-        public string LongDescriptionText()
+        public override string LongDescriptionText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483190223));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483190223));
+            }
         }
 
         [SpecialName]
-        public System.Windows.Media.Imaging.BitmapImage PreviewImage()
+        public override System.Windows.Media.Imaging.BitmapImage PreviewImage
         {
-            return null;
+            get
+            {
+                return null;
+            }
         }
 
         [SpecialName]
-        public string FolderName()
+        public override string FolderName
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         /// <summary>
         /// The version and assemblyName arguments are ignored. An empty version and a fixed name
         /// are always used, whatever the panel builder passes.
         /// </summary>
-        public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+        public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
         {
             string className = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
             return new PushButtonBuilder().BuildPushButton(this, className);

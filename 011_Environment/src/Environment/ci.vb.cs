@@ -23,15 +23,21 @@ namespace Environment
         }
 
         [SpecialName]
-        public BitmapImage GetSmallIcon()
+        public override BitmapImage SmallImage
         {
-            return SmallIcon;
+            get
+            {
+                return SmallIcon;
+            }
         }
 
         [SpecialName]
-        public BitmapImage GetLargeIcon()
+        public override BitmapImage LargeImage
         {
-            return LargeIcon;
+            get
+            {
+                return LargeIcon;
+            }
         }
 
         public BitmapImage SmallIcon
@@ -77,57 +83,84 @@ namespace Environment
         }
 
         [SpecialName]
-        public string GetResourceName()
+        public override string AssemblyName
         {
-            return StringDecoder.jb(1483193877);
+            get
+            {
+                return StringDecoder.jb(1483193877);
+            }
         }
 
         [SpecialName]
-        public string GetButtonText()
+        public override string RevitButtonToolTip
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483185154));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483185154));
+            }
         }
 
         [SpecialName]
-        public string get_RevitButtonName()
+        public override string RevitButtonName
         {
-            return StringDecoder.jb(1483193915);
+            get
+            {
+                return StringDecoder.jb(1483193915);
+            }
         }
 
         [SpecialName]
-        public string ClassName()
+        public override string ClassName
         {
-            return StringDecoder.jb(1483193888);
+            get
+            {
+                return StringDecoder.jb(1483193888);
+            }
         }
 
         [SpecialName]
-        public string GetAvailabilityClassName()
+        public override string GuideID
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         [SpecialName]
-        public ContextualHelp GetContextualHelp()
+        public override ContextualHelp ContextualHelp
         {
-            return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483194314));
+            get
+            {
+                return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483194314));
+            }
         }
 
         [SpecialName]
-        public string ToolTipText()
+        public override string ToolTipText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483194271));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483194271));
+            }
         }
 
         [SpecialName]
-        public string LongDescriptionText()
+        public override string LongDescriptionText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483194303));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483194303));
+            }
         }
 
         [SpecialName]
-        public BitmapImage PreviewImage()
+        public override BitmapImage PreviewImage
         {
-            return null;
+            get
+            {
+                return null;
+            }
         }
 
         /// <summary>
@@ -135,16 +168,19 @@ namespace Environment
         /// builder with this instance.
         /// </summary>
         [SpecialName]
-        public string FolderName()
+        public override string FolderName
         {
-            return StringDecoder.jb(1483200064);
+            get
+            {
+                return StringDecoder.jb(1483200064);
+            }
         }
 
         /// <summary>
         /// The version is forwarded, so each application version can map to its own resolved class
         /// path.
         /// </summary>
-        public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+        public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
         {
             string className = new ResourcePathFinder().ResolvePath(this, version, assemblyName);
             return new PushButtonBuilder().BuildPushButton(this, className);

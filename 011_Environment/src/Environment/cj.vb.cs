@@ -23,15 +23,21 @@ namespace Environment
         }
 
         [SpecialName]
-        public BitmapImage GetSmallIcon()
+        public override BitmapImage SmallImage
         {
-            return SmallIcon;
+            get
+            {
+                return SmallIcon;
+            }
         }
 
         [SpecialName]
-        public BitmapImage GetLargeIcon()
+        public override BitmapImage LargeImage
         {
-            return LargeIcon;
+            get
+            {
+                return LargeIcon;
+            }
         }
 
         public BitmapImage SmallIcon
@@ -73,27 +79,39 @@ namespace Environment
         }
 
         [SpecialName]
-        public string GetResourceName()
+        public override string AssemblyName
         {
-            return StringDecoder.jb(1483189110);
+            get
+            {
+                return StringDecoder.jb(1483189110);
+            }
         }
 
         [SpecialName]
-        public string GetButtonText()
+        public override string RevitButtonToolTip
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483189008));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483189008));
+            }
         }
 
         [SpecialName]
-        public string get_RevitButtonName()
+        public override string RevitButtonName
         {
-            return StringDecoder.jb(1483189042);
+            get
+            {
+                return StringDecoder.jb(1483189042);
+            }
         }
 
         [SpecialName]
-        public string ClassName()
+        public override string ClassName
         {
-            return StringDecoder.jb(1483188447);
+            get
+            {
+                return StringDecoder.jb(1483188447);
+            }
         }
 
         /// <summary>
@@ -101,46 +119,64 @@ namespace Environment
         /// and its availability check.
         /// </summary>
         [SpecialName]
-        public string GetAvailabilityClassName()
+        public override string GuideID
         {
-            return StringDecoder.jb(1483188447);
+            get
+            {
+                return StringDecoder.jb(1483188447);
+            }
         }
 
         [SpecialName]
-        public ContextualHelp GetContextualHelp()
+        public override ContextualHelp ContextualHelp
         {
-            return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483199120));
+            get
+            {
+                return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483199120));
+            }
         }
 
         [SpecialName]
-        public string ToolTipText()
+        public override string ToolTipText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483188477));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483188477));
+            }
         }
 
         [SpecialName]
-        public string LongDescriptionText()
+        public override string LongDescriptionText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483188374));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483188374));
+            }
         }
 
         [SpecialName]
-        public BitmapImage PreviewImage()
+        public override BitmapImage PreviewImage
         {
-            return null;
+            get
+            {
+                return null;
+            }
         }
 
         [SpecialName]
-        public string FolderName()
+        public override string FolderName
         {
-            return StringDecoder.jb(1483199010);
+            get
+            {
+                return StringDecoder.jb(1483199010);
+            }
         }
 
         /// <summary>
         /// Resolution depends on the caller's version and assembly name, so changing either changes
         /// the class path.
         /// </summary>
-        public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+        public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
         {
             string className = new ResourcePathFinder().ResolvePath(this, version, assemblyName);
             return new PushButtonBuilder().BuildPushButton(this, className);

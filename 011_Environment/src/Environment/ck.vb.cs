@@ -11,85 +11,121 @@ namespace Environment
     internal sealed class PlainIconButtonTwo : RibbonButtonBase
     {
         [SpecialName]
-        public string GetResourceName()
+        public override string AssemblyName
         {
-            return StringDecoder.jb(1483193223);
+            get
+            {
+                return StringDecoder.jb(1483193223);
+            }
         }
 
         [SpecialName]
-        public string GetButtonText()
+        public override string RevitButtonToolTip
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483193252));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483193252));
+            }
         }
 
         [SpecialName]
-        public string get_RevitButtonName()
+        public override string RevitButtonName
         {
-            return StringDecoder.jb(1483193156);
+            get
+            {
+                return StringDecoder.jb(1483193156);
+            }
         }
 
         [SpecialName]
-        public string ClassName()
+        public override string ClassName
         {
-            return StringDecoder.jb(1483193197);
+            get
+            {
+                return StringDecoder.jb(1483193197);
+            }
         }
 
         [SpecialName]
-        public string GetAvailabilityClassName()
+        public override string GuideID
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         /// <summary>
         /// Each call fetches the image again, and the same pair is used in every theme.
         /// </summary>
         [SpecialName]
-        public System.Windows.Media.Imaging.BitmapImage GetSmallIcon()
+        public override System.Windows.Media.Imaging.BitmapImage SmallImage
         {
-            return ResourceImages.ResourceImage125();
+            get
+            {
+                return ResourceImages.ResourceImage125();
+            }
         }
 
         [SpecialName]
-        public System.Windows.Media.Imaging.BitmapImage GetLargeIcon()
+        public override System.Windows.Media.Imaging.BitmapImage LargeImage
         {
-            return ResourceImages.ResourceImage126();
+            get
+            {
+                return ResourceImages.ResourceImage126();
+            }
         }
 
         [SpecialName]
-        public ContextualHelp GetContextualHelp()
+        public override ContextualHelp ContextualHelp
         {
-            return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483193143));
+            get
+            {
+                return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483193143));
+            }
         }
 
         [SpecialName]
-        public string ToolTipText()
+        public override string ToolTipText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483192553));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483192553));
+            }
         }
 
         [SpecialName]
-        public string LongDescriptionText()
+        public override string LongDescriptionText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483192448));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483192448));
+            }
         }
 
         [SpecialName]
-        public System.Windows.Media.Imaging.BitmapImage PreviewImage()
+        public override System.Windows.Media.Imaging.BitmapImage PreviewImage
         {
-            return null;
+            get
+            {
+                return null;
+            }
         }
 
         [SpecialName]
-        public string FolderName()
+        public override string FolderName
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         /// <summary>
         /// Both arguments are ignored. An empty version and a fixed name decide the class path,
         /// whatever the caller supplies.
         /// </summary>
-        public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+        public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
         {
             string className = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
             return new PushButtonBuilder().BuildPushButton(this, className);

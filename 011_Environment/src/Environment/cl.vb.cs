@@ -23,15 +23,21 @@ namespace Environment
         }
 
         [SpecialName]
-        public BitmapImage GetSmallIcon()
+        public override BitmapImage SmallImage
         {
-            return SmallIcon;
+            get
+            {
+                return SmallIcon;
+            }
         }
 
         [SpecialName]
-        public BitmapImage GetLargeIcon()
+        public override BitmapImage LargeImage
         {
-            return LargeIcon;
+            get
+            {
+                return LargeIcon;
+            }
         }
 
         public BitmapImage SmallIcon
@@ -77,70 +83,100 @@ namespace Environment
         }
 
         [SpecialName]
-        public string GetResourceName()
+        public override string AssemblyName
         {
-            return StringDecoder.jb(1483168793);
+            get
+            {
+                return StringDecoder.jb(1483168793);
+            }
         }
 
         [SpecialName]
-        public string GetButtonText()
+        public override string RevitButtonToolTip
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483198669));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483198669));
+            }
         }
 
         [SpecialName]
-        public string get_RevitButtonName()
+        public override string RevitButtonName
         {
-            return StringDecoder.jb(1483198698);
+            get
+            {
+                return StringDecoder.jb(1483198698);
+            }
         }
 
         [SpecialName]
-        public string ClassName()
+        public override string ClassName
         {
-            return StringDecoder.jb(1483198608);
+            get
+            {
+                return StringDecoder.jb(1483198608);
+            }
         }
 
         [SpecialName]
-        public string GetAvailabilityClassName()
+        public override string GuideID
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         [SpecialName]
-        public ContextualHelp GetContextualHelp()
+        public override ContextualHelp ContextualHelp
         {
-            return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483201826));
+            get
+            {
+                return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483201826));
+            }
         }
 
         [SpecialName]
-        public string ToolTipText()
+        public override string ToolTipText
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         [SpecialName]
-        public string LongDescriptionText()
+        public override string LongDescriptionText
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         [SpecialName]
-        public BitmapImage PreviewImage()
+        public override BitmapImage PreviewImage
         {
-            return null;
+            get
+            {
+                return null;
+            }
         }
 
         [SpecialName]
-        public string FolderName()
+        public override string FolderName
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         /// <summary>
         /// The version and assemblyName are discarded. The resolver always receives an empty
         /// version and the fixed name.
         /// </summary>
-        public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+        public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
         {
             string className = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
             return new PushButtonBuilder().BuildPushButton(this, className);

@@ -6,7 +6,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using Newtonsoft.Json;
-using Environment.Properties;
 using System.Net.Http;
 
 namespace Environment

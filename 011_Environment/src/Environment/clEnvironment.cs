@@ -1329,11 +1329,11 @@ namespace Environment
                 // When the updater executable was launched and the status check reports false, the
                 // named process is stopped and restarted, the plug-ins are unloaded and shutdown
                 // ends.
-                if (Updater.clPermitionToNewVersion.isUpdtrExecLaunched && !SharedState.statusReporter.IsRevitRunning())
+                if (updtr.clPermitionToNewVersion.isUpdtrExecLaunched && !SharedState.statusReporter.IsRevitRunning())
                 {
                     try
                     {
-                        Updater.Other.KillProcess(StringDecoder.jb(1483205768));
+                        updtr.Other.KillProcess(StringDecoder.jb(1483205768));
                         Process proc = new Process()
                         {
                             StartInfo =
@@ -1360,7 +1360,7 @@ namespace Environment
                 // registry entry never triggers this branch.
                 if (Operators.CompareString(RegistryStore.ReadStringValue(StringDecoder.jb(1483205756), StringDecoder.jb(1483169222), StringDecoder.jb(1483169257)), StringDecoder.jb(1483169249), false) == 0)
                 {
-                    Updater.RegistryQ.DeleteDownloadFolderName();
+                    updtr.RegistryQ.DeleteDownloadFolderName();
                     // The flags are reset before the update dialog opens, so an interrupted run
                     // will not repeat the same branch.
                     RegistryStore.WriteValue(StringDecoder.jb(1483205658), StringDecoder.jb(1483169222), StringDecoder.jb(1483169257));

@@ -2,7 +2,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CheckMulti;
-using Finder;
 using license;
 using Newtonsoft.Json;
 using System;

@@ -10,85 +10,121 @@ namespace Environment
     internal sealed class PlainIconButtonThree : RibbonButtonBase
     {
         [SpecialName]
-        public string GetResourceName()
+        public override string AssemblyName
         {
-            return StringDecoder.jb(1483182977);
+            get
+            {
+                return StringDecoder.jb(1483182977);
+            }
         }
 
         [SpecialName]
-        public string GetButtonText()
+        public override string RevitButtonToolTip
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483183013));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483183013));
+            }
         }
 
         [SpecialName]
-        public string get_RevitButtonName()
+        public override string RevitButtonName
         {
-            return StringDecoder.jb(1483182972);
+            get
+            {
+                return StringDecoder.jb(1483182972);
+            }
         }
 
         [SpecialName]
-        public string ClassName()
+        public override string ClassName
         {
-            return StringDecoder.jb(1483182876);
+            get
+            {
+                return StringDecoder.jb(1483182876);
+            }
         }
 
         [SpecialName]
-        public string GetAvailabilityClassName()
+        public override string GuideID
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         /// <summary>
         /// The same image is returned in every theme, with no caching.
         /// </summary>
         [SpecialName]
-        public System.Windows.Media.Imaging.BitmapImage GetSmallIcon()
+        public override System.Windows.Media.Imaging.BitmapImage SmallImage
         {
-            return ResourceImages.ResourceImage143();
+            get
+            {
+                return ResourceImages.ResourceImage143();
+            }
         }
 
         [SpecialName]
-        public System.Windows.Media.Imaging.BitmapImage GetLargeIcon()
+        public override System.Windows.Media.Imaging.BitmapImage LargeImage
         {
-            return ResourceImages.ResourceImage144();
+            get
+            {
+                return ResourceImages.ResourceImage144();
+            }
         }
 
         [SpecialName]
-        public ContextualHelp GetContextualHelp()
+        public override ContextualHelp ContextualHelp
         {
-            return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483182291));
+            get
+            {
+                return new ContextualHelp(ContextualHelpType.ChmFile, StringDecoder.jb(1483182291));
+            }
         }
 
         [SpecialName]
-        public string ToolTipText()
+        public override string ToolTipText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483182232));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483182232));
+            }
         }
 
         [SpecialName]
-        public string LongDescriptionText()
+        public override string LongDescriptionText
         {
-            return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483182262));
+            get
+            {
+                return TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483182262));
+            }
         }
 
         [SpecialName]
-        public System.Windows.Media.Imaging.BitmapImage PreviewImage()
+        public override System.Windows.Media.Imaging.BitmapImage PreviewImage
         {
-            return null;
+            get
+            {
+                return null;
+            }
         }
 
         [SpecialName]
-        public string FolderName()
+        public override string FolderName
         {
-            return string.Empty;
+            get
+            {
+                return string.Empty;
+            }
         }
 
         /// <summary>
         /// The caller already passes an empty version. Here both arguments are replaced anyway by
         /// an empty version and the fixed name.
         /// </summary>
-        public PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
+        public override PushButtonData CreateButton(string version = "", string assemblyName = "Environment.dll")
         {
             string className = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
             return new PushButtonBuilder().BuildPushButton(this, className);

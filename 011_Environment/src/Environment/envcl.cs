@@ -24,6 +24,11 @@ namespace Environment
         /// Large icon
         /// </summary>
         BitmapImage LargeIcon { get; set; }
+
+        /// <summary>
+        /// Name of the ribbon item the button creates
+        /// </summary>
+        string RevitButtonName { get; }
     }
 
     /// <summary>

@@ -59,15 +59,15 @@ namespace Environment
             // and rollback.
             if (permissionToUpdate == true)
             {
-                Updater.clPermitionToNewVersion.isUpdtrExecLaunched = false;
+                updtr.clPermitionToNewVersion.isUpdtrExecLaunched = false;
                 Close();
             }
             else
             {
-                // The flag is set before bdf() so that the state is already in place when bdf()
+                // The flag is set before RunUpdater() so that the state is already in place when it
                 // runs.
-                Updater.clPermitionToNewVersion.isUpdtrExecLaunched = true;
-                SharedState.statusReporter.bdf();
+                updtr.clPermitionToNewVersion.isUpdtrExecLaunched = true;
+                SharedState.statusReporter.RunUpdater();
                 Close();
             }
         }

@@ -1,10 +1,14 @@
-// Stand-in for the host (Autodesk.Windows): an element of a ribbon panel.
+// Stand-in for the host (Autodesk.Windows): an element of a ribbon panel; it tells when a property changes.
+using System;
+using System.ComponentModel;
 using System.Windows.Media;
 
 namespace Autodesk.Windows
 {
-    public class RibbonItem
+    public class RibbonItem : INotifyPropertyChanged
     {
+        public Uri HelpSource { get; set; }
+
         public string Id { get; set; }
 
         public ImageSource Image { get; set; }
@@ -16,6 +20,11 @@ namespace Autodesk.Windows
         public ImageSource LargeImage { get; set; }
 
         public string Name { get; set; }
+
+        /// <summary>Stand-in only: tells the listeners that a property changed, as the host's items do.</summary>
+        protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public bool ShowText { get; set; } = true;
 

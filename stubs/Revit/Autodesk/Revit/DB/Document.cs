@@ -74,6 +74,8 @@ namespace Autodesk.Revit.DB
 
         public bool IsReadOnly { get; set; }
 
+        public bool IsValidObject => !IsClosed;
+
         public bool IsWorkshared { get; set; }
 
         internal Transaction OpenTransaction { get; set; }
