@@ -23,6 +23,12 @@ namespace license
 			return -1;
 		}
 
+		// Refused: -1, as for any other request that did not go through; 1 would be a signed-out user.
+		public static int Logout()
+		{
+			return -1;
+		}
+
 		public static void sessionExit(Action done)
 		{
 			done?.Invoke();

@@ -2065,7 +2065,7 @@ namespace Environment
             var application = sender as Autodesk.Revit.ApplicationServices.Application;
             if (Convert.ToInt32(RevitVers) >= 2024 && application != null)
             {
-                EnvFtt.ftt.Init(new UIApplication(application));
+                EnvFtt.ViewEventRegistrar.Init(new UIApplication(application));
             }
         }
 

@@ -43,7 +43,7 @@ namespace Environment
 			// licensed non-trial users reach frmRegistration2.
 			if (state.isTrial | (!state.isLicense & !state.isTrial))
 			{
-				frmRegistration frm = new frmRegistration(state, App);
+				frmRegistration2 frm = new frmRegistration2(state, App);
 				// Positions the dialog relative to the Revit window before showing it modally.
 				frm.Location = WindowLocationProvider.GetLocationPoint(App);
 				frm.ShowDialog();

@@ -39,7 +39,7 @@ namespace Environment
         /// Snapshot of the licence taken by the caller. It is replaced with License.GetState()
         /// after a sign-in or sign-out, so the display is only as fresh as the last call.
         /// </summary>
-        private License.ExportState licenseState;
+        private license.License.ExportState licenseState;
 
         /// <summary>
         /// Set to true here and again in the constructor, and never read in this class.
@@ -54,7 +54,7 @@ namespace Environment
         /// </summary>
         private bool _loginSuccess;
 
-        public frmRegistration2(License.ExportState st, UIApplication uiapp)
+        public frmRegistration2(license.License.ExportState st, UIApplication uiapp)
         {
             // Both Load handlers are attached before InitializeComponent. They run in this order
             // when the form is first shown, after every control exists.
@@ -892,7 +892,7 @@ namespace Environment
                 {
                     // After a successful sign-in, the state is fetched again and the signed-in
                     // layout is redrawn.
-                    this.licenseState = License.GetState();
+                    this.licenseState = license.License.GetState();
 
                     this.frmRegistration2_Load1();
                 }
@@ -901,7 +901,7 @@ namespace Environment
             }
             else
             {
-                var result = License.Logout();
+                var result = license.License.Logout();
 
                 // A Logout result of 1 is treated as success. Any other value is reported and then
                 // shown raw so that it can be passed to support.
@@ -919,7 +919,7 @@ namespace Environment
                 // of the licence state, not the stored email, decides sign-in.
                 SharedState.isUpdateChecked = true;
                 new clCheck(uiApp, Assembly.GetExecutingAssembly().Location);
-                this.licenseState = License.GetState();
+                this.licenseState = license.License.GetState();
                 Is_Login = licenseState.login;
                 // Only a state that reports logged out is shown as signed out. If the service
                 // still reports a login after a successful Logout, the error message is shown.

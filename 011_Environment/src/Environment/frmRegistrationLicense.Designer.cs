@@ -233,7 +233,7 @@ namespace Environment
 
         private void ContinueButton_Click(object sender, EventArgs e)
         {
-            switch (License.setLicense(this.GetLicenseKeyBox().Text))
+            switch (license.License.setLicense(this.GetLicenseKeyBox().Text))
             {
                 case -5:
                     {

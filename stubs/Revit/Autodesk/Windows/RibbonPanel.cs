@@ -1,5 +1,8 @@
 // Stand-in for the host (Autodesk.Windows): a panel on a ribbon tab; it tells when a property such as IsVisible changes.
 using System.ComponentModel;
+using System.Linq;
+using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace Autodesk.Windows
 {
@@ -8,6 +11,12 @@ namespace Autodesk.Windows
         private bool _isVisible = true;
 
         public string Cookie { get; set; } = string.Empty;
+
+        public Brush CustomPanelBackground { get; set; }
+
+        public RibbonItem FindItem(string id) => Source.FindItem(id, false);
+
+        public Orientation FloatingOrientation { get; set; } = Orientation.Horizontal;
 
         public bool IsVisible
         {

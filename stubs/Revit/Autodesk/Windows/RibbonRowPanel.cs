@@ -5,6 +5,8 @@ namespace Autodesk.Windows
 {
     public class RibbonRowPanel : RibbonItem
     {
+        public bool IsTopJustified { get; set; }
+
         public ObservableCollection<RibbonItem> Items { get; } = new ObservableCollection<RibbonItem>();
     }
 }

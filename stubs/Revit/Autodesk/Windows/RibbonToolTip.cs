@@ -1,4 +1,6 @@
 // Stand-in for the host (Autodesk.Windows): the tool tip of a ribbon item.
+using System;
+
 namespace Autodesk.Windows
 {
     public class RibbonToolTip
@@ -6,6 +8,8 @@ namespace Autodesk.Windows
         public object Content { get; set; }
 
         public string ExpandedContent { get; set; }
+
+        public Uri ExpandedVideo { get; set; }
 
         public string Title { get; set; }
     }

@@ -24,6 +24,12 @@ namespace Autodesk.Revit.UI
 
         public void AddSeparator() { }
 
+        /// <summary>Items added after this call go to the panel's slide-out area.</summary>
+        public void AddSlideOut()
+        {
+            SlideOutIndex = _items.Count;
+        }
+
         public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2) => new[] { AddItem(item1), AddItem(item2) }.ToList();
 
         public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2, RibbonItemData item3) =>
@@ -34,6 +40,9 @@ namespace Autodesk.Revit.UI
         public IList<RibbonItem> GetItems() => _items.ToList();
 
         public string Name { get; }
+
+        /// <summary>Stand-in only: the index of the first slide-out item, or -1 when the panel has no slide-out.</summary>
+        public int SlideOutIndex { get; private set; } = -1;
 
         public string TabName { get; }
 

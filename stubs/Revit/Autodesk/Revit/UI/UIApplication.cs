@@ -2,6 +2,7 @@
 using System;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Events;
 
 namespace Autodesk.Revit.UI
 {
@@ -16,8 +17,23 @@ namespace Autodesk.Revit.UI
 
         public Application Application { get; }
 
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => Ribbon.CreateRibbonPanel(tabName, panelName);
+
+        public void CreateRibbonTab(string tabName) => Ribbon.CreateRibbonTab(tabName);
+
+        public event EventHandler<DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
+
+        public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
+
         public IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
 
         public Rectangle MainWindowExtents { get; set; } = new Rectangle(0, 0, 1920, 1040);
+
+        /// <summary>Stand-in only: the ribbon this user interface adds its tabs and panels to.</summary>
+        public UIControlledApplication Ribbon { get; set; } = new UIControlledApplication();
+
+        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
+
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated;
     }
 }
