@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+// The host's part: reads the manifest beside it, starts each application on the stand-in, prints the
+// ribbon that was built, and with "run <FullClassName>" runs that command on a new stand-in document.
+internal static class Program
+{
+    private static int Main(string[] args)
+    {
+        string folder = AppDomain.CurrentDomain.BaseDirectory;
+        var addIns = XDocument.Load(Path.Combine(folder, "EnvLoader.addin")).Root.Elements("AddIn").ToList();
+        var uiControlled = new UIControlledApplication();
+        var started = new System.Collections.Generic.List<IExternalApplication>();
+        foreach (var addIn in addIns.Where(a => (string)a.Attribute("Type") == "Application"))
+        {
+            Type type = FindType(folder, addIn);
+            if (type == null)
+            {
+                Console.WriteLine($"Application {addIn.Element("FullClassName").Value}: not in {addIn.Element("Assembly").Value}");
+                continue;
+            }
+            var application = (IExternalApplication)Activator.CreateInstance(type);
+            Console.WriteLine($"Application {type.FullName}: OnStartup -> {application.OnStartup(uiControlled)}");
+            started.Add(application);
+        }
+        PrintRibbon(uiControlled);
+
+        int exitCode = 0;
+        if (args.Length == 2 && args[0] == "run")
+        {
+            var addIn = addIns.FirstOrDefault(a => a.Element("FullClassName")?.Value == args[1]);
+            Type type = addIn == null ? null : FindType(folder, addIn);
+            if (type == null)
+            {
+                Console.WriteLine($"Command {args[1]}: not in the manifest or not in its assembly");
+                exitCode = 1;
+            }
+            else
+            {
+                var document = new Document();
+                var uiApplication = new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(document) };
+                string message = string.Empty;
+                try
+                {
+                    var command = (IExternalCommand)Activator.CreateInstance(type);
+                    Result result = command.Execute(new ExternalCommandData(uiApplication), ref message, new ElementSet());
+                    Console.WriteLine($"Command {type.FullName}: {result} {message}");
+                }
+                catch (Exception ex)
+                {
+                    // The host reports a command that throws as failed, with the exception's message.
+                    Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
+                    Console.WriteLine($"Command {type.FullName}: Failed {inner.GetType().Name}: {inner.Message}");
+                    exitCode = 2;
+                }
+            }
+        }
+        foreach (var application in started)
+            Console.WriteLine($"Application {application.GetType().FullName}: OnShutdown -> {application.OnShutdown(uiControlled)}");
+        return exitCode;
+    }
+
+    private static Type FindType(string folder, XElement addIn)
+    {
+        Assembly assembly = Assembly.LoadFrom(Path.Combine(folder, addIn.Element("Assembly").Value));
+        return assembly.GetType(addIn.Element("FullClassName").Value);
+    }
+
+    private static void PrintRibbon(UIControlledApplication uiControlled)
+    {
+        foreach (string tab in new[] { UIControlledApplication.AddInsTab }.Concat(uiControlled.RibbonTabs))
+        {
+            var panels = uiControlled.GetRibbonPanels(tab);
+            if (tab == UIControlledApplication.AddInsTab && panels.Count == 0)
+                continue;
+            Console.WriteLine($"Tab {tab}");
+            foreach (var panel in panels)
+            {
+                Console.WriteLine($"  Panel {panel.Name}");
+                foreach (var item in panel.GetItems())
+                    PrintItem(item, "    ");
+            }
+        }
+    }
+
+    private static void PrintItem(RibbonItem item, string indent)
+    {
+        string command = item is PushButton push ? " -> " + push.ClassName : string.Empty;
+        Console.WriteLine($"{indent}{item.GetType().Name} {item.Name} \"{item.ItemText}\"{command}");
+        if (item is PulldownButton pulldown)
+            foreach (var child in pulldown.GetItems())
+                PrintItem(child, indent + "  ");
+    }
+}
