@@ -7,17 +7,29 @@ namespace Autodesk.Windows
 {
     public class RibbonItem : INotifyPropertyChanged
     {
+        // Held as object so that the type loads where WPF is missing (Mono); only a caller that uses the value needs WPF.
+        private object _largeImage;
+        private object _image;
+
         public Uri HelpSource { get; set; }
 
         public string Id { get; set; }
 
-        public ImageSource Image { get; set; }
+        public ImageSource Image
+        {
+            get => (ImageSource)_image;
+            set => _image = value;
+        }
 
         public bool IsEnabled { get; set; } = true;
 
         public bool IsVisible { get; set; } = true;
 
-        public ImageSource LargeImage { get; set; }
+        public ImageSource LargeImage
+        {
+            get => (ImageSource)_largeImage;
+            set => _largeImage = value;
+        }
 
         public string Name { get; set; }
 

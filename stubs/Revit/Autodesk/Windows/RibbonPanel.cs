@@ -8,15 +8,27 @@ namespace Autodesk.Windows
 {
     public class RibbonPanel : INotifyPropertyChanged
     {
+        // Held as object so that the type loads where WPF is missing (Mono); only a caller that uses the value needs WPF.
+        private object _floatingOrientation;
+        private object _customPanelBackground;
+
         private bool _isVisible = true;
 
         public string Cookie { get; set; } = string.Empty;
 
-        public Brush CustomPanelBackground { get; set; }
+        public Brush CustomPanelBackground
+        {
+            get => (Brush)_customPanelBackground;
+            set => _customPanelBackground = value;
+        }
 
         public RibbonItem FindItem(string id) => Source.FindItem(id, false);
 
-        public Orientation FloatingOrientation { get; set; } = Orientation.Horizontal;
+        public Orientation FloatingOrientation
+        {
+            get => _floatingOrientation == null ? Orientation.Horizontal : (Orientation)_floatingOrientation;
+            set => _floatingOrientation = value;
+        }
 
         public bool IsVisible
         {

@@ -5,13 +5,16 @@ namespace Autodesk.Revit.UI
 {
     public abstract class RibbonItem
     {
+        // Held as object so that the type loads where WPF is missing (Mono); only a caller that uses the value needs WPF.
+        private object _toolTipImage;
+
         protected RibbonItem(RibbonItemData data)
         {
             Name = data.Name;
             ItemText = data.Text;
             ToolTip = data.ToolTip;
             LongDescription = data.LongDescription;
-            ToolTipImage = data.ToolTipImage;
+            _toolTipImage = data._toolTipImage;
             ContextualHelp = data.ContextualHelp;
         }
 
@@ -31,7 +34,11 @@ namespace Autodesk.Revit.UI
 
         public string ToolTip { get; set; }
 
-        public ImageSource ToolTipImage { get; set; }
+        public ImageSource ToolTipImage
+        {
+            get => (ImageSource)_toolTipImage;
+            set => _toolTipImage = value;
+        }
 
         public bool Visible { get; set; } = true;
     }

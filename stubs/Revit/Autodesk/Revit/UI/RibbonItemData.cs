@@ -5,6 +5,11 @@ namespace Autodesk.Revit.UI
 {
     public abstract class RibbonItemData
     {
+        // Held as object so that the type loads where WPF is missing (Mono); only a caller that uses the value needs WPF.
+        internal object _image;
+        internal object _toolTipImage;
+        internal object _largeImage;
+
         protected RibbonItemData(string name)
         {
             Name = name;
@@ -12,7 +17,11 @@ namespace Autodesk.Revit.UI
 
         internal abstract RibbonItem CreateItem();
 
-        public ImageSource LargeImage { get; set; }
+        public ImageSource LargeImage
+        {
+            get => (ImageSource)_largeImage;
+            set => _largeImage = value;
+        }
 
         public string Name { get; }
 
@@ -24,10 +33,18 @@ namespace Autodesk.Revit.UI
 
         public string ToolTip { get; set; }
 
-        public ImageSource ToolTipImage { get; set; }
+        public ImageSource ToolTipImage
+        {
+            get => (ImageSource)_toolTipImage;
+            set => _toolTipImage = value;
+        }
 
         public string LongDescription { get; set; }
 
-        public ImageSource Image { get; set; }
+        public ImageSource Image
+        {
+            get => (ImageSource)_image;
+            set => _image = value;
+        }
     }
 }

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Form = System.Windows.Forms.Form;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Environment;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    public class EnvironmentTests
+    {
+        private static ExternalCommandData CommandData() =>
+            new ExternalCommandData(new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(new Document()) });
+
+        [Theory]
+        [InlineData(typeof(clAbout))]
+        [InlineData(typeof(clConfigure))]
+        [InlineData(typeof(clCheckForUpdates))]
+        public void LoaderCommand_RunsToItsResult(Type commandType)
+        {
+            var command = (IExternalCommand)Activator.CreateInstance(commandType);
+            string message = string.Empty;
+
+            Assert.Equal(Result.Succeeded, command.Execute(CommandData(), ref message, new ElementSet()));
+        }
+
+        [Fact]
+        public void HelpLinks_GoToTheButtonsTheyName_InSplitButtonsToo()
+        {
+            // The loader reads the links from a file one folder above itself, under hidden folder and file names.
+            string folder = Path.Combine(Directory.GetParent(Path.GetDirectoryName(typeof(HelpLinksManager).Assembly.Location)).FullName, "#1483168783");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "#1483168384"), "{ \"btnAbout\": \"https://help.example/about\", \"btnChild\": \"https://help.example/child\" }");
+            var app = new UIControlledApplication();
+            app.CreateRibbonTab("Env");
+            RibbonPanel panel = app.CreateRibbonPanel("Env", "Info");
+            var about = (PushButton)panel.AddItem(new PushButtonData("btnAbout", "About", "EnvLoader.dll", "Environment.clAbout"));
+            var other = (PushButton)panel.AddItem(new PushButtonData("btnOther", "Other", "EnvLoader.dll", "Environment.clConfigure"));
+            var split = (SplitButton)panel.AddItem(new SplitButtonData("split", "Split"));
+            PushButton child = split.AddPushButton(new PushButtonData("btnChild", "Child", "EnvLoader.dll", "Environment.clHelp"));
+            try
+            {
+                HelpLinksManager.ApplyHelpLinksToTab(app, "Env");
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+
+            Assert.Equal("https://help.example/about", about.GetContextualHelp().HelpPath);
+            Assert.Equal("https://help.example/child", child.GetContextualHelp().HelpPath);
+            Assert.Null(other.GetContextualHelp());
+        }
+
+        [Fact]
+        public void FloorToTopoPanel_MovesToTheOtherTab()
+        {
+            var app = new UIControlledApplication();
+            app.CreateRibbonTab("Source");
+            app.CreateRibbonTab("Target");
+            app.CreateRibbonPanel("Source", "Coordinate");
+
+            EnvFtt.clUIWork.MovePanel("Source", "Coordinate", "Target");
+
+            Assert.Empty(Autodesk.Windows.ComponentManager.Ribbon.FindTab("Source").Panels);
+            Assert.Equal("Coordinate", Autodesk.Windows.ComponentManager.Ribbon.FindTab("Target").Panels.Single().Source.Id);
+        }
+
+        [Fact]
+        public void LoaderWindows_OpenAndClose()
+        {
+            var forms = new List<Form>
+            {
+                new frmMessage(), new frmRevitProcessesList(), new frmSettings(), new frmUpdateSettings(),
+                new frmSignInCheckEmail("user@example.com"), new frmSignInPassword("user@example.com"), new updtr.frmProgress()
+            };
+            forms.Add(new frmSignInEmail(forms[0]));
+            foreach (Form form in forms)
+            {
+                form.Show();
+                System.Windows.Forms.Application.DoEvents();
+                Assert.True(form.Visible, form.GetType().Name);
+                form.Close();
+                Assert.True(form.IsDisposed, form.GetType().Name);
+            }
+        }
+    }
+}
