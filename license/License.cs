@@ -23,6 +23,12 @@ namespace license
 			return -1;
 		}
 
+		// Refused: -1, as for any other request that did not go through; 1 would be a signed-out user.
+		public static int Logout()
+		{
+			return -1;
+		}
+
 		public static void sessionExit(Action done)
 		{
 			done?.Invoke();
@@ -35,6 +41,7 @@ namespace license
 
 		public class ExportState
 		{
+			public bool connect;
 			public string email;
 			public DateTime endDate;
 			public bool isActive;

@@ -1,11 +1,14 @@
-// Stand-in for the host (Revit API): a failure that an application registers, in the session's registry.
+// Stand-in for the host (Revit API): a registered kind of failure; an id can be registered once only.
+using System;
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
     public class FailureDefinition
     {
-        private static readonly Dictionary<FailureDefinitionId, FailureDefinition> Registry = new Dictionary<FailureDefinitionId, FailureDefinition>();
+        private static readonly Dictionary<Guid, FailureDefinition> Registry = new Dictionary<Guid, FailureDefinition>();
+
+        private readonly Dictionary<FailureResolutionType, Type> _resolutions = new Dictionary<FailureResolutionType, Type>();
 
         private FailureDefinition(FailureDefinitionId id, FailureSeverity severity, string messageString)
         {
@@ -14,22 +17,38 @@ namespace Autodesk.Revit.DB
             MessageString = messageString;
         }
 
-        public static FailureDefinition CreateFailureDefinition(FailureDefinitionId id, FailureSeverity severity, string messageString)
+        public FailureDefinition AddResolutionType(FailureResolutionType type, string caption, Type classOfResolution)
         {
-            lock (Registry)
-                return Registry[id] = new FailureDefinition(id, severity, messageString);
+            _resolutions[type] = classOfResolution;
+            return this;
         }
 
-        /// <summary>Stand-in only: the registered definition of the id, or null.</summary>
-        public static FailureDefinition Find(FailureDefinitionId id)
+        public static FailureDefinition CreateFailureDefinition(FailureDefinitionId id, FailureSeverity severity, string messageString)
         {
-            lock (Registry)
-                return Registry.TryGetValue(id, out var definition) ? definition : null;
+            if (Registry.ContainsKey(id.Guid))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A failure definition with this id is already registered.");
+            var definition = new FailureDefinition(id, severity, messageString);
+            Registry.Add(id.Guid, definition);
+            return definition;
         }
+
+        public FailureResolutionType DefaultResolutionType { get; private set; } = FailureResolutionType.Invalid;
+
+        /// <summary>Stand-in only: the registered definition of the id, or null.</summary>
+        public static FailureDefinition Find(FailureDefinitionId id) => Registry.TryGetValue(id.Guid, out var definition) ? definition : null;
 
         public FailureDefinitionId Id { get; }
 
+        public bool HasResolutionOfType(FailureResolutionType type) => _resolutions.ContainsKey(type);
+
         public string MessageString { get; }
+
+        public void SetDefaultResolutionType(FailureResolutionType type)
+        {
+            if (!_resolutions.ContainsKey(type))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The failure definition has no resolution of this type.");
+            DefaultResolutionType = type;
+        }
 
         public FailureSeverity Severity { get; }
     }

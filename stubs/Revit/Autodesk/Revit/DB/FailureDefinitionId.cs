@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): the id of a failure definition, a GUID.
+// Stand-in for the host (Revit API): the id of a kind of failure (warning or error) an add-in registers.
 using System;
 
 namespace Autodesk.Revit.DB
@@ -9,10 +9,6 @@ namespace Autodesk.Revit.DB
         {
             Guid = guid;
         }
-
-        public override bool Equals(object obj) => obj is FailureDefinitionId other && other.Guid == Guid;
-
-        public override int GetHashCode() => Guid.GetHashCode();
 
         public Guid Guid { get; }
     }

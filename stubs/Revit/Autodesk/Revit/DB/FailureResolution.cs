@@ -1,7 +1,7 @@
-// Stand-in for the host (Revit API): a way of resolving a posted failure.
+// Stand-in for the host (Revit API): a way of resolving a failure.
 namespace Autodesk.Revit.DB
 {
-    public class FailureResolution : object
+    public abstract class FailureResolution
     {
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): how severe a failure is.
+// Stand-in for the host (Revit API): how serious a registered failure is.
 namespace Autodesk.Revit.DB
 {
     public enum FailureSeverity
