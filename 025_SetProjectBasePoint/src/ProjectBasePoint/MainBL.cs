@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using System.Xml;
 using Autodesk.Revit.DB;
 using System.Globalization;
+using clLengthUnit;
+using prjOldConnector;
 using SetProjectBasePoint.SelectionFilters;
 
 namespace SetProjectBasePoint.ProjectBasePoint

@@ -6,9 +6,13 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
     {
+        public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
+
         public IList<Document> Documents { get; } = new List<Document>();
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
+
+        public string PointCloudsRootPath { get; set; } = string.Empty;
 
         public string Username { get; set; } = System.Environment.UserName;
 

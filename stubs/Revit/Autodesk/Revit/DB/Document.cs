@@ -18,6 +18,23 @@ namespace Autodesk.Revit.DB
             Application = application;
         }
 
+        public void AcquireCoordinates(ElementId linkInstanceId)
+        {
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has no open transaction.");
+            if (!(GetElement(linkInstanceId) is RevitLinkInstance || GetElement(linkInstanceId) is ImportInstance))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not a linked model.");
+        }
+
+        /// <summary>The location in use; a document starts with one, named Internal.</summary>
+        public ProjectLocation ActiveProjectLocation
+        {
+            get => _activeProjectLocation ?? (_activeProjectLocation = AddElement(new ProjectLocation { Name = "Internal" }));
+            set => _activeProjectLocation = value;
+        }
+
+        private ProjectLocation _activeProjectLocation;
+
         public View ActiveView { get; set; }
 
         /// <summary>Stand-in only: puts an element into the document and hands it the next id, as the host's Create methods do.</summary>
@@ -106,6 +123,15 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the failures posted to the document, in the order posted.</summary>
         public List<FailureMessage> PostedFailures { get; } = new List<FailureMessage>();
 
+        public ProjectLocationSet ProjectLocations
+        {
+            get
+            {
+                var active = ActiveProjectLocation;
+                return new ProjectLocationSet(_elements.Values.OfType<ProjectLocation>());
+            }
+        }
+
         public void Regenerate() { }
 
         internal void Restore(IDictionary<long, Element> snapshot)
@@ -119,6 +145,8 @@ namespace Autodesk.Revit.DB
                 _elements[pair.Key] = pair.Value;
             }
         }
+
+        public SiteLocation SiteLocation => _elements.Values.OfType<SiteLocation>().FirstOrDefault() ?? AddElement(new SiteLocation());
 
         internal IDictionary<long, Element> Snapshot() => new Dictionary<long, Element>(_elements);
 
