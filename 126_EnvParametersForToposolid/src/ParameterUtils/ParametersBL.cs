@@ -329,10 +329,10 @@ namespace EnvParametersForToposolid.ParameterUtils
                 UserModifiable = true,
                 HideWhenNoValue = false,
                 Description = MultiLangController.GetStringValueByVariableName("ParameterDESC") + ": "
-                    + MultiLangController.GetStringValueByVariableName("parameterPASNORM2INFO") + Environment.NewLine
+                    + MultiLangController.GetStringValueByVariableName("parameterPASNORM2INFO") + System.Environment.NewLine
                     + MultiLangController.GetStringValueByVariableName("parameterPASNORM2RESULT")
-                    + Environment.NewLine + Environment.NewLine + MultiLangController.GetStringValueByVariableName("parameterPASNORM2RESULT2")
-                    + Environment.NewLine + Environment.NewLine + MultiLangController.GetStringValueByVariableName("parameterPASNORM2RESULT3")
+                    + System.Environment.NewLine + System.Environment.NewLine + MultiLangController.GetStringValueByVariableName("parameterPASNORM2RESULT2")
+                    + System.Environment.NewLine + System.Environment.NewLine + MultiLangController.GetStringValueByVariableName("parameterPASNORM2RESULT3")
             };
 
             // Create an new ExternalDefinition instance
@@ -354,7 +354,7 @@ namespace EnvParametersForToposolid.ParameterUtils
                   UserModifiable = false,
                   HideWhenNoValue = true,
                   Description = MultiLangController.GetStringValueByVariableName("ParameterDESC") + ": "
-                    + MultiLangController.GetStringValueByVariableName("parameterPASNORM2RESULT") + Environment.NewLine
+                    + MultiLangController.GetStringValueByVariableName("parameterPASNORM2RESULT") + System.Environment.NewLine
                     + MultiLangController.GetStringValueByVariableName("parameterPASNORM2RESULT2")
               };
 

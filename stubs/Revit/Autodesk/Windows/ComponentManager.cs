@@ -1,4 +1,4 @@
-// Stand-in for the host (Autodesk.Windows): the host's user interface manager, holding its main window and ribbon.
+// Stand-in for the host (Autodesk.Windows): the host's user interface manager, holding its main window and ribbon, and the event raised when a ribbon element is used.
 using System;
 
 namespace Autodesk.Windows
@@ -7,6 +7,11 @@ namespace Autodesk.Windows
     {
         public static IntPtr ApplicationWindow { get; set; } = IntPtr.Zero;
 
+        /// <summary>Stand-in only: raises UIElementActivated as the host does when an element is clicked.</summary>
+        public static void RaiseUIElementActivated(RibbonItem item) => UIElementActivated?.Invoke(null, new UIElementActivatedEventArgs(item));
+
         public static RibbonControl Ribbon { get; set; } = new RibbonControl();
+
+        public static event EventHandler<UIElementActivatedEventArgs> UIElementActivated;
     }
 }

@@ -1,4 +1,7 @@
-// Stand-in for the host (Autodesk.Windows): the host's ribbon, with its active tab and laid-out height.
+// Stand-in for the host (Autodesk.Windows): the host's ribbon, holding its tabs, with its active tab and laid-out height.
+using System.Collections.ObjectModel;
+using System.Linq;
+
 namespace Autodesk.Windows
 {
     public class RibbonControl
@@ -12,5 +15,9 @@ namespace Autodesk.Windows
 
         /// <summary>Height of the ribbon as laid out on the screen, in pixels.</summary>
         public double ActualHeight { get; set; } = 120;
+
+        public RibbonTab FindTab(string id) => Tabs.FirstOrDefault(t => t.Id == id);
+
+        public ObservableCollection<RibbonTab> Tabs { get; } = new ObservableCollection<RibbonTab>();
     }
 }

@@ -29,15 +29,25 @@ namespace Autodesk.Revit.DB
             return Registry[id] = new FailureDefinition(id, severity, messageString);
         }
 
+        public FailureResolutionType DefaultResolutionType { get; private set; } = FailureResolutionType.Invalid;
+
         public string Description => MessageString;
 
-        internal static FailureDefinition Find(FailureDefinitionId id) => Registry.TryGetValue(id, out var definition) ? definition : null;
+        /// <summary>Stand-in only: the registered definition of the id, or null.</summary>
+        public static FailureDefinition Find(FailureDefinitionId id) => Registry.TryGetValue(id, out var definition) ? definition : null;
 
         public IList<FailureResolutionType> GetApplicableResolutionTypes() => _resolutionTypes.ToList();
 
         public FailureDefinitionId Id { get; }
 
         public string MessageString { get; }
+
+        public void SetDefaultResolutionType(FailureResolutionType type)
+        {
+            if (!_resolutionTypes.Contains(type))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The failure definition has no resolution of this type.");
+            DefaultResolutionType = type;
+        }
 
         public FailureSeverity Severity { get; }
     }

@@ -1,7 +1,7 @@
 // Stand-in for the host (Revit API): an instance of a linked model, placed by a transform.
 namespace Autodesk.Revit.DB
 {
-    public class RevitLinkInstance : Element
+    public class RevitLinkInstance : Instance
     {
         public RevitLinkInstance(Document linkDocument, Transform totalTransform)
         {
