@@ -14,6 +14,29 @@ using Xunit;
 
 namespace Updtr.Tests
 {
+    // Mono's Windows Forms posts awaits to the first thread that ran a message loop: every test that shows a form runs it on this one thread.
+    internal static class UiThread
+    {
+        public static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+
+        static UiThread()
+        {
+            var ui = new Thread(() => { foreach (Action run in Work.GetConsumingEnumerable()) run(); }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+        }
+
+        public static void Run(Action body)
+        {
+            Exception fault = null;
+            var done = new ManualResetEventSlim();
+            Work.Add(() => { try { body(); } catch (Exception e) { fault = e; } finally { done.Set(); } });
+            done.Wait();
+            if (fault != null)
+                throw fault;
+        }
+    }
+
     // The program's runs share one UI thread, and its installer step lists all processes: no other tests run beside them.
     [CollectionDefinition("updtr", DisableParallelization = true)]
     public class UpdaterCollection { }
@@ -37,9 +60,6 @@ namespace Updtr.Tests
             File.WriteAllText(installer, "#!/bin/sh\necho \"$@\" > '" + installed + "'\n");
             File.WriteAllText(Transmitter.UpdtrExecFullPath, "#!/bin/sh\necho \"$@\" > '" + restarted + "'\n");
             System.Diagnostics.Process.Start("chmod", "+x \"" + installer + "\" " + Transmitter.UpdtrExecFullPath).WaitForExit();
-            var ui = new Thread(() => { foreach (Action run in uiWork.GetConsumingEnumerable()) run(); }) { IsBackground = true };
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
         }
 
         public UpdaterTests()
@@ -64,13 +84,10 @@ namespace Updtr.Tests
         // The downloaded installer in the recorded download folder.
         private static void Download() => RegistryWork.saveValueToRegistry(Transmitter.RegisterParameterDownloadFolderName, folder, Transmitter.RegisterFolderPath);
 
-        // Mono's Windows Forms posts awaits to the first thread that ran a message loop: every run goes to that one thread.
-        private static readonly BlockingCollection<Action> uiWork = new BlockingCollection<Action>();
-
         private ManualResetEventSlim Start(Action body)
         {
             var done = new ManualResetEventSlim();
-            uiWork.Add(() => { try { body(); } catch (Exception e) { programFault = e; } finally { done.Set(); } });
+            UiThread.Work.Add(() => { try { body(); } catch (Exception e) { programFault = e; } finally { done.Set(); } });
             return done;
         }
 

@@ -18,13 +18,13 @@ internal sealed class ThemedContextButton : RibbonButtonBase, IThemeButton
 		UpdateIcon(UIThemeManager.CurrentTheme);
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483201434);
+	public override string AssemblyName => StringDecoder.Decode(1483201434);
 
 	/// <summary>
 	/// Caption is translated on each read, which also triggers loading of the translation file the
 	/// first time.
 	/// </summary>
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483201411));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483201411));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483201455);
 
@@ -33,7 +33,7 @@ internal sealed class ThemedContextButton : RibbonButtonBase, IThemeButton
 	/// <summary>
 	/// An empty availability class name means no availability check is attached to this button.
 	/// </summary>
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	/// <summary>
 	/// Returns the current icon property, so a theme switch through UpdateIcon is seen on the next
@@ -98,15 +98,15 @@ internal sealed class ThemedContextButton : RibbonButtonBase, IThemeButton
 /// </summary>
 internal sealed class PlainButton : RibbonButtonBase
 {
-	public override string GetClassName => StringDecoder.Decode(1483188100);
+	public override string AssemblyName => StringDecoder.Decode(1483188100);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483188139));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483188139));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483209854);
 
 	public override string ClassName => StringDecoder.Decode(1483188052);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	/// <summary>
 	/// A new image is fetched on every read rather than cached.
@@ -161,15 +161,15 @@ internal sealed class ThemedButtonB : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage094();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483191403);
+	public override string AssemblyName => StringDecoder.Decode(1483191403);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483185950));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483185950));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483186028);
 
 	public override string ClassName => StringDecoder.Decode(1483191298);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483191806));
 
@@ -218,15 +218,15 @@ internal sealed class ThemedButtonC : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage108();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483190578);
+	public override string AssemblyName => StringDecoder.Decode(1483190578);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483185566));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483185566));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483189976);
 
 	public override string ClassName => StringDecoder.Decode(1483189973);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483195120));
 
@@ -278,15 +278,15 @@ internal sealed class ThemedButtonD : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage257();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483178278);
+	public override string AssemblyName => StringDecoder.Decode(1483178278);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483194048));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483194048));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483194095);
 
 	public override string ClassName => StringDecoder.Decode(1483193993);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483178619));
 
@@ -334,9 +334,9 @@ internal sealed class ThemedButtonE : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage218();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483188786);
+	public override string AssemblyName => StringDecoder.Decode(1483188786);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483189215));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483189215));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483189247);
 
@@ -346,7 +346,7 @@ internal sealed class ThemedButtonE : RibbonButtonBase, IThemeButton
 	/// The availability class is the same type as the command class, so one class serves both
 	/// roles.
 	/// </summary>
-	public override string AvailabilityClassName => StringDecoder.Decode(1483189146);
+	public override string GuideID => StringDecoder.Decode(1483189146);
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483199120));
 
@@ -400,15 +400,15 @@ internal sealed class ThemedButtonF : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage166();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483192929);
+	public override string AssemblyName => StringDecoder.Decode(1483192929);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483184800));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483184800));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483192841);
 
 	public override string ClassName => StringDecoder.Decode(1483192893);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483201304));
 
@@ -456,15 +456,15 @@ internal sealed class ThemedButtonG : RibbonButtonBase, IThemeButton
 		LargeIcon = ResourceImages.ResourceImage080();
 	}
 
-	public override string GetClassName => StringDecoder.Decode(1483199476);
+	public override string AssemblyName => StringDecoder.Decode(1483199476);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483199457));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483199457));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483199373);
 
 	public override string ClassName => StringDecoder.Decode(1483199411);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override ContextualHelp ContextualHelp => new ContextualHelp(ContextualHelpType.Url, StringDecoder.Decode(1483199323));
 
@@ -484,90 +484,20 @@ internal sealed class ThemedButtonG : RibbonButtonBase, IThemeButton
 }
 
 /// <summary>
-/// Holds one MultiLan per process, created lazily from the translation file on first use and reused
-/// by every button.
-/// </summary>
-internal sealed class TranslationHelper
-{
-	private static MultiLan translator;
-
-	private static readonly object SyncRoot = new object();
-
-	public static MultiLan GetTranslator()
-	{
-		// The null check outside the lock is the fast path; two threads can both see null here, so
-		// Initialize re-checks under SyncRoot before creating the translator.
-		if (translator == null)
-		{
-			Initialize();
-		}
-		return translator;
-	}
-
-	private static void Initialize()
-	{
-		string languageFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + StringDecoder.Decode(1483168437);
-		// The concatenation always yields a non-empty string, even when GetDirectoryName returns
-		// null, so the throwing branch below is never reached from this check.
-		if (!string.IsNullOrEmpty(languageFolder))
-		{
-			string folder = languageFolder;
-			// When the language folder is not beside the assembly, the lookup falls back to a
-			// folder under the assembly's parent directory.
-			if (!Directory.Exists(folder))
-			{
-				string assemblyFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-				// If the assembly sits at a root, GetParent returns null and Path.Combine receives
-				// null, which throws ArgumentNullException.
-				folder = Path.Combine(Directory.GetParent(assemblyFolder)?.FullName, StringDecoder.Decode(1483168417));
-			}
-			lock (SyncRoot)
-			{
-				// Second check inside the lock ensures only one MultiLan is ever assigned, even
-				// when several callers reach Initialize at once.
-				if (translator == null)
-				{
-					// The translation file name is combined with whichever folder was chosen
-					// above; MultiLan receives the full path.
-					translator = new MultiLan(Path.Combine(folder, StringDecoder.Decode(1483168348)));
-				}
-			}
-		}
-		else
-		{
-			throw new Exception(StringDecoder.Decode(1483168323));
-		}
-	}
-
-	/// <summary>
-	/// Unlike GetTranslator, this does not initialize on demand; it throws until GetTranslator has
-	/// run at least once.
-	/// </summary>
-	public static string Translate(string text)
-	{
-		if (translator == null)
-		{
-			throw new InvalidOperationException(StringDecoder.Decode(1483168374));
-		}
-		return translator.Translate(text);
-	}
-}
-
-/// <summary>
 /// Button with fixed icons whose command path comes from InstallDirectoryResolver instead of the
 /// resolvers used by the other buttons.
 /// </summary>
 internal sealed class PlainButtonB : RibbonButtonBase
 {
-	public override string GetClassName => StringDecoder.Decode(1483183786);
+	public override string AssemblyName => StringDecoder.Decode(1483183786);
 
-	public override string GetDisplayText => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483183700));
+	public override string RevitButtonToolTip => TranslationHelper.GetTranslator().Translate(StringDecoder.Decode(1483183700));
 
 	public override string RevitButtonName => StringDecoder.Decode(1483183731);
 
 	public override string ClassName => StringDecoder.Decode(1483183719);
 
-	public override string AvailabilityClassName => string.Empty;
+	public override string GuideID => string.Empty;
 
 	public override BitmapImage SmallImage => ResourceImages.ResourceImage117();
 

@@ -92,7 +92,7 @@ namespace AfterRevit2020
 
                 // The settings file path depends on the current user name and the host version
                 // number.
-                var settingsPath = ResourceStrings.LookupString(10996) + Environment.UserName + ResourceStrings.LookupString(11002) + app.VersionNumber + ResourceStrings.LookupString(10794);
+                var settingsPath = ResourceStrings.LookupString(10996) + System.Environment.UserName + ResourceStrings.LookupString(11002) + app.VersionNumber + ResourceStrings.LookupString(10794);
 
                 if (!File.Exists(settingsPath))
                 {

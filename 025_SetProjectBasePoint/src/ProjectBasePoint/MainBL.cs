@@ -4,10 +4,9 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using Autodesk.Revit.DB;
-using SetProjectBasePoint.Base;
-using SetProjectBasePoint.DataBase;
-using SetProjectBasePoint.EnvironmentLanguage;
 using System.Globalization;
+using clLengthUnit;
+using prjOldConnector;
 using SetProjectBasePoint.SelectionFilters;
 
 namespace SetProjectBasePoint.ProjectBasePoint

@@ -26,6 +26,8 @@ namespace Autodesk.Revit.ApplicationServices
             FailuresProcessing?.Invoke(this, args);
             return args.GetProcessingResult();
         }
+        public string PointCloudsRootPath { get; set; } = string.Empty;
+
         public string SharedParametersFilename { get; set; } = string.Empty;
         public double ShortCurveTolerance => 0.00256026455729167;
         public string Username { get; set; } = System.Environment.UserName;

@@ -41,6 +41,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; }
 
+        public bool IsVisibleInUI { get; set; } = true;
+
         public Color LineColor { get; set; } = new Color(0, 0, 0);
 
         public string Name { get; set; }

@@ -20,6 +20,23 @@ namespace Autodesk.Revit.DB
             Application = application;
         }
 
+        public void AcquireCoordinates(ElementId linkInstanceId)
+        {
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has no open transaction.");
+            if (!(GetElement(linkInstanceId) is RevitLinkInstance || GetElement(linkInstanceId) is ImportInstance))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not a linked model.");
+        }
+
+        /// <summary>The location in use; a document starts with one, named Internal.</summary>
+        public ProjectLocation ActiveProjectLocation
+        {
+            get => _activeProjectLocation ?? (_activeProjectLocation = AddElement(new ProjectLocation { Name = "Internal" }));
+            set => _activeProjectLocation = value;
+        }
+
+        private ProjectLocation _activeProjectLocation;
+
         public View ActiveView { get; set; }
 
         /// <summary>Stand-in only: puts an element into the document and hands it the next id, as the host's Create methods do.</summary>
@@ -92,6 +109,8 @@ namespace Autodesk.Revit.DB
 
         public bool IsReadOnly { get; set; }
 
+        public bool IsValidObject => !IsClosed;
+
         public bool IsWorkshared { get; set; }
 
         public bool LoadFamily(string filename, out Family family)
@@ -110,13 +129,28 @@ namespace Autodesk.Revit.DB
         public string PathName { get; set; } = string.Empty;
 
         /// <summary>The failures posted in the open transaction, handled when it commits.</summary>
-        internal List<FailureMessage> PostedFailures { get; } = new List<FailureMessage>();
+        internal List<FailureMessage> PendingFailures { get; } = new List<FailureMessage>();
 
         public void PostFailure(FailureMessage failure)
         {
             if (OpenTransaction == null)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("Failures are posted only in an open transaction.");
+            if (FailureDefinition.Find(failure.FailureDefinitionId) == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The failure definition is not registered.");
+            PendingFailures.Add(failure);
             PostedFailures.Add(failure);
+        }
+
+        /// <summary>Stand-in only: the failures posted to the document, in the order posted.</summary>
+        public List<FailureMessage> PostedFailures { get; } = new List<FailureMessage>();
+
+        public ProjectLocationSet ProjectLocations
+        {
+            get
+            {
+                var active = ActiveProjectLocation;
+                return new ProjectLocationSet(_elements.Values.OfType<ProjectLocation>());
+            }
         }
 
         public void Regenerate() { }
@@ -134,6 +168,8 @@ namespace Autodesk.Revit.DB
         }
 
         public Settings Settings => _settings ?? (_settings = new Settings(this));
+
+        public SiteLocation SiteLocation => _elements.Values.OfType<SiteLocation>().FirstOrDefault() ?? AddElement(new SiteLocation());
 
         internal IDictionary<long, Element> Snapshot() => new Dictionary<long, Element>(_elements);
 

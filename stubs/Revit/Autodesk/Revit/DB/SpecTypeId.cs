@@ -3,6 +3,7 @@ namespace Autodesk.Revit.DB
 {
     public static class SpecTypeId
     {
+        public static ForgeTypeId Length { get; } = new ForgeTypeId("autodesk.spec.aec:length-2.0.0");
         public static ForgeTypeId Volume { get; } = new ForgeTypeId("autodesk.spec.aec:volume-2.0.0");
         public static class Boolean
         {

@@ -27,12 +27,12 @@ namespace Autodesk.Revit.DB
         {
             if (_status != TransactionStatus.Started)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has not been started.");
-            var accessor = new FailuresAccessor(_document.PostedFailures);
+            var accessor = new FailuresAccessor(_document.PendingFailures);
             if (_failureHandlingOptions.Preprocessor?.PreprocessFailures(accessor) == FailureProcessingResult.ProceedWithRollBack)
                 return RollBack();
             foreach (var failure in accessor.GetFailureMessages().Where(f => f.GetSeverity() != FailureSeverity.Warning))
                 accessor.ResolveFailure(failure);
-            _document.PostedFailures.Clear();
+            _document.PendingFailures.Clear();
             _document.OpenTransaction = null;
             _document.IsModified = true;
             return _status = TransactionStatus.Committed;
@@ -63,7 +63,7 @@ namespace Autodesk.Revit.DB
             if (_status != TransactionStatus.Started)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has not been started.");
             _document.Restore(_snapshot);
-            _document.PostedFailures.Clear();
+            _document.PendingFailures.Clear();
             _document.OpenTransaction = null;
             return _status = TransactionStatus.RolledBack;
         }

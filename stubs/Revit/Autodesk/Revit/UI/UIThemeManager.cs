@@ -4,5 +4,7 @@ namespace Autodesk.Revit.UI
     public static class UIThemeManager
     {
         public static UITheme CurrentCanvasTheme { get; set; } = UITheme.Light;
+
+        public static UITheme CurrentTheme { get; set; } = UITheme.Light;
     }
 }
