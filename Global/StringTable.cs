@@ -2,4 +2,6 @@
 internal static partial class StringTable
 {
     internal static string ay(int key) => "#" + key;
+
+    internal static string GetString(int key) => "#" + key;
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;

@@ -8,7 +8,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using TestExtractingScetchLines.Common;
 using TestExtractingScetchLines.Common.TopoElementNS;
-using TestExtractingScetchLines.Common.Windows;
 using TestExtractingScetchLines.ExtensibleStorage;
 
 namespace TestExtractingScetchLines.Updaters

@@ -4,7 +4,6 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using TestExtractingScetchLines.Common;
-using TestExtractingScetchLines.Common.Windows;
 using TestExtractingScetchLines.ExtensibleStorage;
 using Autodesk.Revit.DB.Events;
 using TestExtractingScetchLines.Common.TopoElementNS;

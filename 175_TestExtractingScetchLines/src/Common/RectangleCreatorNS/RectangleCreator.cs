@@ -8,6 +8,7 @@ namespace TestExtractingScetchLines.Common.RectangleCreatorNS
     using RTree;
 
     using RTree = global::RTree.RTree<Autodesk.Revit.DB.Curve>;
+    using Rectangle = global::RTree.Rectangle;
 
     /// <summary>
     /// Builds R-tree rectangles and Revit outlines around geometry, widening every bound by the

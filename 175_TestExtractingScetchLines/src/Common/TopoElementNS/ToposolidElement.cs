@@ -22,7 +22,7 @@ namespace TestExtractingScetchLines.Common.TopoElementNS
             // Built once at construction, so later changes to the toposolid are not seen by the
             // tree.
             var topFaces = CreteTopFacesTree(toposolid);
-            _topFaceTree = new RectangleCreator().GetTree(topFaces);
+            _topFaceTree = new RectangleCreator(0.01f).GetTree(topFaces);
         }
 
         private IList<Face> CreteTopFacesTree(Autodesk.Revit.DB.Toposolid toposolid)
@@ -69,7 +69,7 @@ namespace TestExtractingScetchLines.Common.TopoElementNS
 
         private bool IsLieOnTop(Curve curve)
         {
-            var rectangle = new RectangleCreator().GetRectangle(curve);
+            var rectangle = new RectangleCreator(0.01f).GetRectangle(curve);
             var tesselation = curve.Tessellate();
             var facesToCheck = _topFaceTree.Intersects(rectangle).ToList();
 

@@ -13,6 +13,14 @@ namespace Autodesk.Revit.Creation
             _document = document;
         }
 
+        /// <summary>A detail line in the view, drawn on a sketch plane that the view owns.</summary>
+        public DetailCurve NewDetailCurve(View view, Curve geometryCurve)
+        {
+            var sketchPlane = SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(view.ViewDirection, view.Origin));
+            sketchPlane.OwnerViewId = view.Id;
+            return _document.AddElement(new DetailCurve { GeometryCurve = geometryCurve, Location = new LocationCurve(geometryCurve), OwnerViewId = view.Id, SketchPlane = sketchPlane });
+        }
+
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType)
         {
             return _document.AddElement(new FamilyInstance
@@ -25,5 +33,8 @@ namespace Autodesk.Revit.Creation
                 Category = symbol.Category
             });
         }
+
+        public ModelCurve NewModelCurve(Curve geometryCurve, SketchPlane sketchPlane) =>
+            _document.AddElement(new ModelCurve { GeometryCurve = geometryCurve, Location = new LocationCurve(geometryCurve), SketchPlane = sketchPlane });
     }
 }

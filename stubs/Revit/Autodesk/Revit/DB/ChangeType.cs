@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
             ParameterId = parameterId;
         }
         public static ChangeType ConcatenateChangeTypes(ChangeType a, ChangeType b) => new ChangeType(a.Kind + "|" + b.Kind, a.ParameterId ?? b.ParameterId);
+        internal static ChangeType GetChangeTypeAny() => new ChangeType("Any", null);
         public static ChangeType GetChangeTypeElementAddition() => new ChangeType("Addition", null);
         public static ChangeType GetChangeTypeElementDeletion() => new ChangeType("Deletion", null);
         public static ChangeType GetChangeTypeGeometry() => new ChangeType("Geometry", null);

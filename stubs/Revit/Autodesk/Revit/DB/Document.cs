@@ -109,6 +109,16 @@ namespace Autodesk.Revit.DB
         public BindingMap ParameterBindings => _bindings ?? (_bindings = new BindingMap(this));
         public string PathName { get; set; } = string.Empty;
 
+        /// <summary>The failures posted in the open transaction, handled when it commits.</summary>
+        internal List<FailureMessage> PostedFailures { get; } = new List<FailureMessage>();
+
+        public void PostFailure(FailureMessage failure)
+        {
+            if (OpenTransaction == null)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("Failures are posted only in an open transaction.");
+            PostedFailures.Add(failure);
+        }
+
         public void Regenerate() { }
 
         internal void Restore(IDictionary<long, Element> snapshot)

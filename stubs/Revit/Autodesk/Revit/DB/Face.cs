@@ -57,6 +57,9 @@ namespace Autodesk.Revit.DB
 
         public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
 
+        /// <summary>The point of the face nearest to the given point, or null when the point does not project onto the face.</summary>
+        public virtual IntersectionResult Project(XYZ point) => null;
+
         protected List<CurveLoop> Loops { get; }
 
         /// <summary>Stand-in only: the corners of the outer loop, in order.</summary>

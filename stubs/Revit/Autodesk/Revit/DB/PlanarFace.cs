@@ -15,6 +15,12 @@ namespace Autodesk.Revit.DB
             Origin = p[0];
         }
         public XYZ FaceNormal { get; }
+        public override IntersectionResult Project(XYZ point)
+        {
+            double distance = (point - Origin).DotProduct(FaceNormal);
+            XYZ projected = point - FaceNormal * distance;
+            return Inside(projected) ? new IntersectionResult { XYZPoint = projected, Distance = System.Math.Abs(distance) } : null;
+        }
         public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
         {
             results = new IntersectionResultArray();

@@ -10,6 +10,16 @@ namespace Autodesk.Revit.DB
             Faces = new FaceArray();
             Faces.AddRange(faces);
         }
+        /// <summary>The edges of the solid, each shared edge once.</summary>
+        public EdgeArray Edges
+        {
+            get
+            {
+                var edges = new EdgeArray();
+                edges.AddRange(Faces.SelectMany(f => f.EdgeLoops.Cast<EdgeArray>().SelectMany(l => l.Cast<Edge>())).GroupBy(e => e.Id).Select(g => g.First()));
+                return edges;
+            }
+        }
         public FaceArray Faces { get; }
         public BoundingBoxXYZ GetBoundingBox()
         {

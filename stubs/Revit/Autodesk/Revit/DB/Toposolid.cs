@@ -38,6 +38,9 @@ namespace Autodesk.Revit.DB
             return toposolid;
         }
 
+        /// <summary>Whether the toposolid may be edited (its shape is not driven by something else).</summary>
+        public bool IsModifiable { get; set; } = true;
+
         public ElementId LevelId { get; set; }
 
         /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>

@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
     public class Transaction : IDisposable
     {
         private readonly Document _document;
+        private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
         private IDictionary<long, Element> _snapshot;
         private TransactionStatus _status = TransactionStatus.Uninitialized;
 
@@ -35,6 +36,8 @@ namespace Autodesk.Revit.DB
                 RollBack();
         }
 
+        public FailureHandlingOptions GetFailureHandlingOptions() => _failureHandlingOptions;
+
         public string GetName() => Name;
 
         public TransactionStatus GetStatus() => _status;
@@ -55,6 +58,8 @@ namespace Autodesk.Revit.DB
             _document.OpenTransaction = null;
             return _status = TransactionStatus.RolledBack;
         }
+
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
 
         public void SetName(string name) => Name = name;
 

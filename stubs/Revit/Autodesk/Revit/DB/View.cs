@@ -11,6 +11,22 @@ namespace Autodesk.Revit.DB
 
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
 
+        public ElementId Duplicate(ViewDuplicateOption duplicateOption)
+        {
+            var copy = (View)System.Activator.CreateInstance(GetType(), true);
+            copy.Name = Name + " Copy 1";
+            copy.Origin = Origin;
+            copy.RightDirection = RightDirection;
+            copy.Scale = Scale;
+            copy.UpDirection = UpDirection;
+            copy.ViewDirection = ViewDirection;
+            copy.ViewTemplateId = ViewTemplateId;
+            copy.ViewType = ViewType;
+            foreach (var parameter in GetOrderedParameters())
+                copy.AddParameter(new Parameter(parameter.Definition, parameter.StorageType));
+            return Document.AddElement(copy).Id;
+        }
+
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
 
@@ -25,9 +41,13 @@ namespace Autodesk.Revit.DB
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) =>
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);
 
+        public TemporaryViewModes TemporaryViewModes { get; } = new TemporaryViewModes();
+
         public XYZ UpDirection { get; set; } = XYZ.BasisY;
 
         public XYZ ViewDirection { get; set; } = XYZ.BasisZ;
+
+        public ElementId ViewTemplateId { get; set; } = ElementId.InvalidElementId;
 
         public ViewType ViewType { get; set; } = ViewType.FloorPlan;
     }

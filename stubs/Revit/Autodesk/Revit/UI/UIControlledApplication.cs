@@ -20,6 +20,8 @@ namespace Autodesk.Revit.UI
             ControlledApplication = controlledApplication;
         }
 
+        public Autodesk.Revit.DB.AddInId ActiveAddInId { get; set; } = new Autodesk.Revit.DB.AddInId(new Guid("6d1f1c2a-0000-4000-8000-000000000175"));
+
         public ControlledApplication ControlledApplication { get; }
 
         public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel(AddInsTab, panelName);

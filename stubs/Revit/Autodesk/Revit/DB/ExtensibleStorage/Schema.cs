@@ -28,6 +28,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Guid GUID { get; }
 
+        public bool IsValidObject => Lookup(GUID) == this;
+
         public IList<Field> ListFields() => _fields.ToList();
 
         public static IList<Schema> ListSchemas()

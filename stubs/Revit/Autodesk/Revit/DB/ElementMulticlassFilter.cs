@@ -1,0 +1,19 @@
+// Stand-in for the host (Revit API): passes the elements of any of several classes (or their subclasses).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class ElementMulticlassFilter : ElementFilter
+    {
+        private readonly List<Type> _types;
+
+        public ElementMulticlassFilter(IList<Type> types)
+        {
+            _types = types.ToList();
+        }
+
+        protected override bool Passes(Element element) => _types.Any(t => t.IsInstanceOfType(element));
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the host (Revit API): the plane a sketch is drawn on.
+
+namespace Autodesk.Revit.DB
+{
+    public class SketchPlane : Element
+    {
+        private readonly Plane _plane;
+
+        internal SketchPlane(Plane plane)
+        {
+            _plane = plane;
+        }
+
+        public static SketchPlane Create(Document document, Plane plane) => document.AddElement(new SketchPlane(plane));
+
+        public Plane GetPlane() => _plane;
+    }
+}
