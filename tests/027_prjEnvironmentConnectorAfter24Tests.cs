@@ -11,6 +11,7 @@ using Xunit;
 
 namespace EnvLoader.Tests
 {
+    [Collection("Surface profile storage")] // the storage schemas are registered once per session
     public class EnvironmentConnectorAfter24Tests
     {
         private static Toposolid NewToposolid(Document doc)

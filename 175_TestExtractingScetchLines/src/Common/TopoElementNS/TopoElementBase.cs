@@ -9,10 +9,7 @@ namespace TestExtractingScetchLines.Common.TopoElementNS
     {
         public abstract Element GetElement();
         public abstract List<List<Curve>> GetTopLoops(Options opt);
-        /// <summary>
-        /// Never assigned in the shown types, so it keeps its default.
-        /// </summary>
-        public ElementId Id { get; }
+        public ElementId Id => GetElement()?.Id;
     }
 
     /// <summary>

@@ -19,7 +19,8 @@ namespace Autodesk.Revit.DB
         {
             double distance = (point - Origin).DotProduct(FaceNormal);
             XYZ projected = point - FaceNormal * distance;
-            return Inside(projected) ? new IntersectionResult { XYZPoint = projected, Distance = System.Math.Abs(distance) } : null;
+            bool onFace = Inside(projected) || Loops.Any(loop => loop.Any(c => c.Distance(projected) < 1e-9));
+            return onFace ? new IntersectionResult { XYZPoint = projected, Distance = System.Math.Abs(distance) } : null;
         }
         public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
         {
