@@ -57,13 +57,13 @@ namespace Autodesk.Revit.DB
 
         public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
 
-        /// <summary>The point of the face nearest to the given point, or null when the point does not project onto the face.</summary>
-        public virtual IntersectionResult Project(XYZ point) => null;
-
         protected List<CurveLoop> Loops { get; }
 
         /// <summary>Stand-in only: the corners of the outer loop, in order.</summary>
         public IList<XYZ> Outline => Loops.Count == 0 ? new List<XYZ>() : Loops[0].SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
+
+        /// <summary>The point of the face nearest to the given point, or null when the point does not project onto the face.</summary>
+        public virtual IntersectionResult Project(XYZ point) => null;
 
         /// <summary>A fan of triangles over the outer loop.</summary>
         public Mesh Triangulate()

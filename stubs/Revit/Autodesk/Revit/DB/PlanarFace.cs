@@ -15,13 +15,6 @@ namespace Autodesk.Revit.DB
             Origin = p[0];
         }
         public XYZ FaceNormal { get; }
-        public override IntersectionResult Project(XYZ point)
-        {
-            double distance = (point - Origin).DotProduct(FaceNormal);
-            XYZ projected = point - FaceNormal * distance;
-            bool onFace = Inside(projected) || Loops.Any(loop => loop.Any(c => c.Distance(projected) < 1e-9));
-            return onFace ? new IntersectionResult { XYZPoint = projected, Distance = System.Math.Abs(distance) } : null;
-        }
         public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
         {
             results = new IntersectionResultArray();
@@ -52,5 +45,12 @@ namespace Autodesk.Revit.DB
             return inside;
         }
         public XYZ Origin { get; }
+        public override IntersectionResult Project(XYZ point)
+        {
+            double distance = (point - Origin).DotProduct(FaceNormal);
+            XYZ projected = point - FaceNormal * distance;
+            bool onFace = Inside(projected) || Loops.Any(loop => loop.Any(c => c.Distance(projected) < 1e-9));
+            return onFace ? new IntersectionResult { XYZPoint = projected, Distance = System.Math.Abs(distance) } : null;
+        }
     }
 }
