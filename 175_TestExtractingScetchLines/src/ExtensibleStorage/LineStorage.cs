@@ -79,7 +79,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
             // dropped.
             return curveElementList.Select(GetTopo)
                 .Where(x => x != null)
-                .Distinct(new ElementComparer())
+                .Distinct(new Common.ElementComparer())
                 .Select(s=>factory.Get(s))
                 .Where(x=>x != null)
                 .ToList();

@@ -136,7 +136,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
                     return viewSection;
                 })
                 .Where(x=>x!=null)
-                .Distinct(new ElementComparer())
+                .Distinct(new Common.ElementComparer())
                 .Cast<ViewSection>()
                 .ToList();
 

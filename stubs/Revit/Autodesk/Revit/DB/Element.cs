@@ -42,6 +42,12 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the geometry objects handed to the element (used when its kind builds none of its own).</summary>
         public IList<GeometryObject> Geometry { get; } = new List<GeometryObject>();
 
+        public static ChangeType GetChangeTypeAny() => ChangeType.GetChangeTypeAny();
+
+        public static ChangeType GetChangeTypeElementAddition() => ChangeType.GetChangeTypeElementAddition();
+
+        public static ChangeType GetChangeTypeElementDeletion() => ChangeType.GetChangeTypeElementDeletion();
+
         /// <summary>The elements of the document that depend on this one, passing the filter (all of them with no filter).</summary>
         public IList<ElementId> GetDependentElements(ElementFilter filter) =>
             Document.Elements.Where(e => e.DependsOnId == Id && (filter == null || filter.PassesFilter(e))).Select(e => e.Id).ToList();
@@ -80,6 +86,8 @@ namespace Autodesk.Revit.DB
         public Parameter LookupParameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
 
         public virtual string Name { get; set; } = string.Empty;
+
+        public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
 
         public ParameterSet Parameters
         {

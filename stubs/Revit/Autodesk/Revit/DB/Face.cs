@@ -84,6 +84,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the corners of the outer loop, in order.</summary>
         public IList<XYZ> Outline => Loops.Count == 0 ? new List<XYZ>() : Loops[0].SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
 
+        /// <summary>The point of the face nearest to the given point, or null when the point does not project onto the face.</summary>
+        public virtual IntersectionResult Project(XYZ point) => null;
+
         internal abstract Face Transformed(Transform transform);
 
         /// <summary>A fan of triangles over the outer loop.</summary>

@@ -49,6 +49,14 @@ namespace Autodesk.Revit.DB
         }
         public XYZ Origin { get; }
 
+        public override IntersectionResult Project(XYZ point)
+        {
+            double distance = (point - Origin).DotProduct(FaceNormal);
+            XYZ projected = point - FaceNormal * distance;
+            bool onFace = Inside(projected) || Loops.Any(loop => loop.Any(c => c.Distance(projected) < 1e-9));
+            return onFace ? new IntersectionResult { XYZPoint = projected, Distance = System.Math.Abs(distance) } : null;
+        }
+
         internal override Face Transformed(Transform transform) =>
             new PlanarFace(Loops.Select(l => CurveLoop.CreateViaTransform(l, transform)).ToList());
     }

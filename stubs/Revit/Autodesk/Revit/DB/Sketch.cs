@@ -9,6 +9,13 @@ namespace Autodesk.Revit.DB
         /// <summary>The elements drawn in the sketch (its model lines).</summary>
         public IList<ElementId> GetAllElements() => GetDependentElements(null);
 
+        /// <summary>The element the sketch belongs to: the element it depends on.</summary>
+        public ElementId OwnerId
+        {
+            get => DependsOnId;
+            set => DependsOnId = value;
+        }
+
         public CurveArrArray Profile { get; } = new CurveArrArray();
 
         public SketchPlane SketchPlane { get; set; }

@@ -59,6 +59,9 @@ namespace Autodesk.Revit.DB
 
         public SlabShapeEditor GetSlabShapeEditor() => GetSlabShapeEditorOfHost();
 
+        /// <summary>Whether the toposolid may be edited (its shape is not driven by something else).</summary>
+        public bool IsModifiable { get; set; } = true;
+
         /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>
         public IList<CurveLoop> Profile { get; }
 

@@ -8,8 +8,8 @@ namespace Autodesk.Revit.DB
     public class Transaction : IDisposable
     {
         private readonly Document _document;
-        private IDictionary<long, Element> _snapshot;
         private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
+        private IDictionary<long, Element> _snapshot;
         private TransactionStatus _status = TransactionStatus.Uninitialized;
 
         public Transaction(Document document)
