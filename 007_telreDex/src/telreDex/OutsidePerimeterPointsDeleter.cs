@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using ICurves;
 using System.Collections.Generic;
 using System.Linq;
 using static GeometryUtil;

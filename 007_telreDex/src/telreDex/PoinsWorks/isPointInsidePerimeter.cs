@@ -1,4 +1,3 @@
-using ICurves;
 
 using Autodesk.Revit.DB;
 using System.Collections.Generic;

@@ -54,11 +54,11 @@ namespace ShapeByTopography.Common.MultilangManagerNS
             string resPath = GetResourceMainPath();
             // The file name is the prefix joined to the file name, giving "commonMultiLang.ini"
             // inside the res folder.
-            _multiLang = new MultiLan(Path.Combine(resPath, (string.Format(@"{0}{1}", CommonName, MultiLangTxt))));
+            _multiLang = new MultiLan.MultiLan(Path.Combine(resPath, (string.Format(@"{0}{1}", CommonName, MultiLangTxt))));
         }
         #region private fields 
 
-        private static MultiLan _multiLang;
+        private static MultiLan.MultiLan _multiLang;
 
         #endregion private fields 
 

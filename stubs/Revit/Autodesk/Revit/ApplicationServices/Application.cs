@@ -10,6 +10,8 @@ namespace Autodesk.Revit.ApplicationServices
         public IList<Document> Documents { get; } = new List<Document>();
         public event System.EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
 
+        public static FailureDefinitionRegistry GetFailureDefinitionRegistry() => new FailureDefinitionRegistry();
+
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 
         public DefinitionFile OpenSharedParameterFile() => string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : DefinitionFile.Open(SharedParametersFilename);

@@ -29,6 +29,26 @@ namespace Autodesk.Revit.DB
 
         public XYZ GetEndPoint(int index) => PointAt(index == 0 ? StartParameter : EndParameter);
 
+        public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
+        {
+            resultArray = new IntersectionResultArray();
+            IList<XYZ> a = Tessellate(), b = curve.Tessellate();
+            for (int i = 0; i + 1 < a.Count; i++)
+                for (int j = 0; j + 1 < b.Count; j++)
+                {
+                    XYZ u = a[i + 1] - a[i], v = b[j + 1] - b[j], w = a[i] - b[j];
+                    double uu = u.DotProduct(u), uv = u.DotProduct(v), vv = v.DotProduct(v), uw = u.DotProduct(w), vw = v.DotProduct(w);
+                    double d = uu * vv - uv * uv;
+                    if (Math.Abs(d) < 1e-12) continue;
+                    double s = (uv * vw - vv * uw) / d, t = (uu * vw - uv * uw) / d;
+                    if (s < -1e-9 || s > 1 + 1e-9 || t < -1e-9 || t > 1 + 1e-9) continue;
+                    XYZ p = a[i] + u * s;
+                    if (p.DistanceTo(b[j] + v * t) > 1e-6 || resultArray.Exists(r => r.XYZPoint.IsAlmostEqualTo(p))) continue;
+                    resultArray.Add(new IntersectionResult { XYZPoint = p });
+                }
+            return resultArray.Count > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
+        }
+
         public bool IsBound { get; protected set; } = true;
 
         public abstract double Length { get; }

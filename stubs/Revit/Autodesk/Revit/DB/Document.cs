@@ -109,6 +109,18 @@ namespace Autodesk.Revit.DB
         public BindingMap ParameterBindings => _bindings ?? (_bindings = new BindingMap(this));
         public string PathName { get; set; } = string.Empty;
 
+        public void PostFailure(FailureMessage message)
+        {
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            if (FailureDefinition.Find(message.FailureDefinitionId) == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The failure definition is not registered.");
+            PostedFailures.Add(message);
+        }
+
+        /// <summary>Stand-in only: the failures posted to this document.</summary>
+        public IList<FailureMessage> PostedFailures { get; } = new List<FailureMessage>();
+
         public void Regenerate() { }
 
         internal void Restore(IDictionary<long, Element> snapshot)

@@ -8,6 +8,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly Document _document;
         private IDictionary<long, Element> _snapshot;
+        private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
         private TransactionStatus _status = TransactionStatus.Uninitialized;
 
         public Transaction(Document document)
@@ -35,6 +36,8 @@ namespace Autodesk.Revit.DB
                 RollBack();
         }
 
+        public FailureHandlingOptions GetFailureHandlingOptions() => _failureHandlingOptions;
+
         public string GetName() => Name;
 
         public TransactionStatus GetStatus() => _status;
@@ -55,6 +58,8 @@ namespace Autodesk.Revit.DB
             _document.OpenTransaction = null;
             return _status = TransactionStatus.RolledBack;
         }
+
+        public FailureHandlingOptions SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
 
         public void SetName(string name) => Name = name;
 
