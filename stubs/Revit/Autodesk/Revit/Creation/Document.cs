@@ -25,5 +25,13 @@ namespace Autodesk.Revit.Creation
                 Category = symbol.Category
             });
         }
+
+        public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
+        {
+            ModelCurve modelCurve = curve is Line ? new ModelLine() : curve is Arc ? new ModelArc() : curve is Ellipse ? new ModelEllipse() : curve is HermiteSpline ? new ModelHermiteSpline() : new ModelCurve();
+            modelCurve.GeometryCurve = curve;
+            modelCurve.SketchPlane = sketchPlane;
+            return _document.AddElement(modelCurve);
+        }
     }
 }

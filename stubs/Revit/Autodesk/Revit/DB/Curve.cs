@@ -1,6 +1,7 @@
 // Stand-in for the host (Revit API): a curve between two parameters, computed for real by its subclasses.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -16,6 +17,12 @@ namespace Autodesk.Revit.DB
         public double ComputeNormalizedParameter(double rawParameter) => (rawParameter - StartParameter) / (EndParameter - StartParameter);
 
         public double ComputeRawParameter(double normalizedParameter) => StartParameter + normalizedParameter * (EndParameter - StartParameter);
+
+        public Curve CreateOffset(double offsetDist, XYZ referenceVector)
+        {
+            XYZ tangent = (GetEndPoint(1) - GetEndPoint(0)).Normalize();
+            return CreateTransformed(Transform.CreateTranslation(tangent.CrossProduct(referenceVector).Normalize() * offsetDist));
+        }
 
         public abstract Curve CreateReversed();
 
@@ -49,9 +56,24 @@ namespace Autodesk.Revit.DB
             return resultArray.Count > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
         }
 
+        public CurveIntersectResult Intersect(Curve curve, CurveIntersectResultOption option)
+        {
+            SetComparisonResult result = Intersect(curve, out IntersectionResultArray points);
+            return new CurveIntersectResult(result, points.Select(p => new CurveOverlapPoint(p.XYZPoint)).ToList());
+        }
+
         public bool IsBound { get; protected set; } = true;
 
+        public bool IsCyclic => this is Arc || this is Ellipse;
+
         public abstract double Length { get; }
+
+        public void MakeUnbound()
+        {
+            IsBound = false;
+            StartParameter = IsCyclic ? 0 : -1e6;
+            EndParameter = IsCyclic ? 2 * Math.PI : 1e6;
+        }
 
         protected abstract XYZ PointAt(double parameter);
 

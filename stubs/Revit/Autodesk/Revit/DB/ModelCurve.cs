@@ -1,7 +1,7 @@
 // Stand-in for the host (Revit API): a model line.
 namespace Autodesk.Revit.DB
 {
-    public class ModelCurve : Element
+    public class ModelCurve : CurveElement
     {
     }
 }
