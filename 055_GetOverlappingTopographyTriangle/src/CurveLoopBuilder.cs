@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using GetOverlappingTopographyTriangles;
 
 /// <summary>
 /// Groups curves into loops and rebuilds or offsets them; inputs are Revit curves or topography

@@ -6,7 +6,7 @@ using System.Linq;
 
 #endregion Namespaces
 
-internal static class DirectShapeFactory
+internal static partial class DirectShapeFactory
 {
     #region Public Methods
 

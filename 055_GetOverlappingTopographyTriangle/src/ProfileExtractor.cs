@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using GetOverlappingTopographyTriangles;
 
 internal static class ProfileExtractor
 {
@@ -70,7 +71,7 @@ internal static class ProfileExtractor
 		where u != null
 		select u).ToList<CurveLoop>();
 		// Falls back to the sketch profile when the solid gives no usable loop.
-		bool flag = !CollectionHelper.cm(list);
+		bool flag = !CollectionHelper.HasItems(list);
 		List<CurveLoop> result;
 		if (flag)
 		{

@@ -56,7 +56,7 @@ internal static class ViewBuilder
 			.Cast<Element>()
 			.Where((Element e) => e.IsHidden(view3D))
 			.ToList<Element>();
-		bool flag4 = CollectionHelper.cm(list2);
+		bool flag4 = CollectionHelper.HasItems(list2);
 		if (flag4)
 		{
 			try

@@ -60,7 +60,7 @@ internal sealed class SelectionFilters
 /// undoable step. The return value is null if CreateElement failed. If a later step failed, the
 /// shape is returned with its shape or name possibly unset.
 /// </summary>
-internal static class DirectShapeFactory
+internal static partial class DirectShapeFactory
 {
     public static DirectShape CreateDirectShape(Document document, IList<GeometryObject> geometry, string name, BuiltInCategory category)
     {

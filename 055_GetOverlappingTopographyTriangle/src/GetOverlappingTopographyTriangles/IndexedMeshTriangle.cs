@@ -12,6 +12,10 @@ namespace GetOverlappingTopographyTriangles
         public string MeshId = string.Empty;
         public string Id = string.Empty;
 
+        public string groupId => MeshId;
+        public MeshTriangle triangle => MeshTriangle;
+        public uint get_Index(int index) => MeshTriangle.get_Index(index);
+
         public IndexedMeshTriangle(MeshTriangle MeshTriangle)
         {
             // Two GUIDs around a fixed separator give an Id that is new for every instance.

@@ -289,7 +289,7 @@ namespace GetOverlappingTopographyTriangles
 
             #region panel internale depanel brep
             // Curves that cannot be extruded come back as null and are dropped.
-            var polygons = curves.Select(d => d.SetCurveElevation(minLocZ))
+            var polygons = curves.Select(d => MeshGeometryExtensions.SetCurveElevation(d, minLocZ))
                 .Select(d => SolidBuilder.ExtrudeCurveToSolid(d, heightBox, XYZ.BasisZ))
                 .Where(d => d != null)
                 .ToList();
@@ -384,7 +384,7 @@ namespace GetOverlappingTopographyTriangles
             }
 
             #region panel internale depanel brep
-            var polygons = curves.Select(d => d.SetCurveElevation(minLocZ))
+            var polygons = curves.Select(d => MeshGeometryExtensions.SetCurveElevation(d, minLocZ))
                 .Select(d => SolidBuilder.ExtrudeCurveToSolid(d, heightBox, XYZ.BasisZ))
                 .Where(d => d != null)
                 .ToList();

@@ -25,6 +25,10 @@ namespace GetOverlappingTopographyTriangles
 
         public List<IndexedMeshTriangle> triangles = new List<IndexedMeshTriangle>();
 
+        // TopoLines reads the identity as the mesh group and the triangle under triInt.
+        public string groupId => label;
+        public IndexedMeshTriangle triInt => triangle;
+
         public TopographyEdge(
             XYZ location1,  XYZ location2,
             uint index1, uint index2,

@@ -36,7 +36,7 @@ namespace Autodesk.Revit.DB
         public Document Document { get; internal set; }
 
         public ICollection<ElementId> GetDependentElements(ElementFilter filter) =>
-            Document.Elements.Where(e => e is Opening o && o.Host == this).Where(e => filter == null || filter.PassesFilter(e)).Select(e => e.Id).ToList();
+            Document.Elements.Where(e => e is Opening o && o.Host == this || e is Sketch s && s.OwnerId == Id).Where(e => filter == null || filter.PassesFilter(e)).Select(e => e.Id).ToList();
 
         /// <summary>The element's entity of the schema, or an entity that is not valid when it carries none.</summary>
         public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema) => _entities.TryGetValue(schema.GUID, out var entity) ? entity : new ExtensibleStorage.Entity();

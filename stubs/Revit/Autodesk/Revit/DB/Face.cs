@@ -62,6 +62,8 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the corners of the outer loop, in order.</summary>
         public IList<XYZ> Outline => Loops.Count == 0 ? new List<XYZ>() : Loops[0].SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
 
+        /// <summary>The reference to the face, when the geometry came with references.</summary>
+        public Reference Reference { get; set; }
         /// <summary>A fan of triangles over the outer loop.</summary>
         public Mesh Triangulate()
         {

@@ -13,5 +13,6 @@ namespace Autodesk.Revit.DB
         public void DeleteAllWarnings() => _messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
         public void DeleteWarning(FailureMessageAccessor message) => _messages.Remove(message);
         public IList<FailureMessageAccessor> GetFailureMessages() => _messages.ToList();
+        public void ResolveFailure(FailureMessageAccessor message) => _messages.Remove(message);
     }
 }

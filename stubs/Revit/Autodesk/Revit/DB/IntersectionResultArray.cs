@@ -4,5 +4,8 @@ namespace Autodesk.Revit.DB
 {
     public class IntersectionResultArray : List<IntersectionResult>
     {
+        public void Append(IntersectionResult item) => Add(item);
+
+        public IntersectionResult get_Item(int index) => this[index];
     }
 }

@@ -28,6 +28,13 @@ namespace Autodesk.Revit.DB
 
         public XYZ Origin { get; }
 
+        public void Project(XYZ point, out UV uv, out double distance)
+        {
+            XYZ d = point - Origin;
+            uv = new UV(d.DotProduct(XVec), d.DotProduct(YVec));
+            distance = System.Math.Abs(d.DotProduct(Normal));
+        }
+
         public XYZ XVec { get; }
 
         public XYZ YVec { get; }

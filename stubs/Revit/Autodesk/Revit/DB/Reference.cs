@@ -20,6 +20,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The reference inside the linked document of a reference through a link instance.</summary>
         public Reference CreateReferenceInLink() => new Reference(LinkedElementId, ElementId.InvalidElementId);
 
+        public string ConvertToStableRepresentation(Document document) => $"{ElementId.Value}:{GeometryIndex}";
         public ElementId ElementId { get; }
 
         /// <summary>Stand-in only: the index of the referenced face in the element's first solid (-1: the element itself).</summary>

@@ -3,5 +3,8 @@ namespace Autodesk.Revit.DB
 {
     public class Sketch : Element
     {
+        public ElementId OwnerId { get; set; } = ElementId.InvalidElementId;
+
+        public CurveArrArray Profile { get; set; } = new CurveArrArray();
     }
 }

@@ -10,6 +10,28 @@ namespace Autodesk.Revit.DB
             Faces = new FaceArray();
             Faces.AddRange(faces);
         }
+        /// <summary>Each segment of the faces' loops once, with the faces on either side.</summary>
+        public EdgeArray Edges
+        {
+            get
+            {
+                var edges = new EdgeArray();
+                var found = new Dictionary<int, Edge>();
+                foreach (Face face in Faces)
+                    foreach (Edge edge in face.EdgeLoops.SelectMany(l => l))
+                    {
+                        if (found.TryGetValue(edge.Id, out Edge first))
+                            first.SetFaces(first.GetFace(0), face);
+                        else
+                        {
+                            edge.SetFaces(face, null);
+                            found[edge.Id] = edge;
+                            edges.Add(edge);
+                        }
+                    }
+                return edges;
+            }
+        }
         public FaceArray Faces { get; }
         public BoundingBoxXYZ GetBoundingBox()
         {
@@ -22,7 +44,7 @@ namespace Autodesk.Revit.DB
                 Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
             };
         }
-        public IEnumerable<SolidCurveIntersection> IntersectWithCurve(Curve curve, SolidCurveIntersectionOptions options)
+        public SolidCurveIntersection IntersectWithCurve(Curve curve, SolidCurveIntersectionOptions options)
         {
             XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
             double length = a.DistanceTo(b);
@@ -31,10 +53,10 @@ namespace Autodesk.Revit.DB
                 if (face.Intersect(curve, out var results) != SetComparisonResult.Disjoint)
                     hits.AddRange(results.Select(r => r.XYZPoint.DistanceTo(a) / length));
             hits = hits.OrderBy(t => t).Aggregate(new List<double>(), (list, t) => { if (list.Count == 0 || t - list.Last() > 1e-9) list.Add(t); return list; });
-            var segments = new List<SolidCurveIntersection>();
+            var segments = new List<Curve>();
             for (int i = 0; i + 1 < hits.Count; i += 2)
-                segments.Add(new SolidCurveIntersection(Line.CreateBound(a + (b - a) * hits[i], a + (b - a) * hits[i + 1])));
-            return segments;
+                segments.Add(Line.CreateBound(a + (b - a) * hits[i], a + (b - a) * hits[i + 1]));
+            return new SolidCurveIntersection(segments);
         }
         private IEnumerable<XYZ> Points() => Faces.SelectMany(f => f.GetEdgesAsCurveLoops()).SelectMany(l => l).Select(c => c.GetEndPoint(0));
         /// <summary>Stand-in only: the vertical prisms the solid is made of, when it is made of them (booleans need them).</summary>

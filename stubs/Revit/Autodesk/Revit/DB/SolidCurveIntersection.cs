@@ -5,12 +5,14 @@ namespace Autodesk.Revit.DB
 {
     public class SolidCurveIntersection : IEnumerable<Curve>
     {
-        private readonly Curve _segment;
-        public SolidCurveIntersection(Curve segment)
+        private readonly IList<Curve> _segments;
+        public SolidCurveIntersection(IList<Curve> segments)
         {
-            _segment = segment;
+            _segments = segments;
         }
-        public IEnumerator<Curve> GetEnumerator() => ((IEnumerable<Curve>)new[] { _segment }).GetEnumerator();
+        public Curve GetCurveSegment(int index) => _segments[index];
+        public IEnumerator<Curve> GetEnumerator() => _segments.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        public int SegmentCount => _segments.Count;
     }
 }

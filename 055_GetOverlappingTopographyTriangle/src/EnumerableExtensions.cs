@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using System.Linq;
+
+internal static class EnumerableExtensions
+{
+    /// <summary>
+    /// Whether the sequence holds at least one item; a null sequence holds none.
+    /// </summary>
+    public static bool IsNotEmpty<T>(this IEnumerable<T> items) => items != null && items.Any();
+}

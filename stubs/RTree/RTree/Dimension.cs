@@ -1,0 +1,9 @@
+// Stand-in for the RTree library: the extent of a rectangle along one axis.
+namespace RTree
+{
+    public struct Dimension
+    {
+        public float max;
+        public float min;
+    }
+}

@@ -1,0 +1,75 @@
+// Stand-in for geometry3Sharp (g3): an indexed triangle mesh whose vertices and triangles can be removed.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace g3
+{
+    public class DMesh3
+    {
+        private readonly List<Vector3d?> _vertices = new List<Vector3d?>();
+        private readonly List<Index3i?> _triangles = new List<Index3i?>();
+
+        internal int AppendTriangle(Index3i t)
+        {
+            _triangles.Add(t);
+            return _triangles.Count - 1;
+        }
+
+        internal int AppendVertex(Vector3d v)
+        {
+            _vertices.Add(v);
+            return _vertices.Count - 1;
+        }
+
+        private List<Index4i> Edges()
+        {
+            var edges = new Dictionary<(int, int), Index4i>();
+            foreach (int tid in TriangleIndices())
+            {
+                Index3i t = _triangles[tid].Value;
+                foreach (var (p, q) in new[] { (t.a, t.b), (t.b, t.c), (t.c, t.a) })
+                {
+                    var key = p < q ? (p, q) : (q, p);
+                    edges[key] = edges.TryGetValue(key, out Index4i e) ? new Index4i(e.a, e.b, e.c, tid) : new Index4i(key.Item1, key.Item2, tid, -1);
+                }
+            }
+            return edges.Values.ToList();
+        }
+
+        public IEnumerable<int> EdgeIndices() => Enumerable.Range(0, Edges().Count);
+
+        public Index4i GetEdge(int eid) => Edges()[eid];
+
+        public Vector3d GetTriNormal(int tid)
+        {
+            Index3i t = _triangles[tid].Value;
+            Vector3d a = GetVertex(t.a), b = GetVertex(t.b), c = GetVertex(t.c);
+            return (b - a).Cross(c - a).Normalized;
+        }
+
+        public Vector3d GetVertex(int vid) => _vertices[vid].Value;
+
+        /// <summary>Adds to triangles the ids of the triangles that use the vertex.</summary>
+        public void GetVtxTriangles(int vid, List<int> triangles, bool bUseOrientation) =>
+            triangles.AddRange(TriangleIndices().Where(tid => Uses(_triangles[tid].Value, vid)));
+
+        public bool IsBoundaryVertex(int vid) => Edges().Any(e => e.d == -1 && (e.a == vid || e.b == vid));
+
+        /// <summary>Removes the vertex with the triangles that use it.</summary>
+        public void RemoveVertex(int vid, bool bRemoveAllTriangles = true, bool bPreserveManifold = false)
+        {
+            for (int tid = 0; tid < _triangles.Count; tid++)
+                if (_triangles[tid].HasValue && Uses(_triangles[tid].Value, vid))
+                    _triangles[tid] = null;
+            _vertices[vid] = null;
+        }
+
+        private IEnumerable<int> TriangleIndices() => Enumerable.Range(0, _triangles.Count).Where(i => _triangles[i].HasValue);
+
+        private static bool Uses(Index3i t, int vid) => t.a == vid || t.b == vid || t.c == vid;
+
+        public IEnumerable<int> VertexIndices() => Enumerable.Range(0, _vertices.Count).Where(i => _vertices[i].HasValue);
+
+        public IEnumerable<Vector3d> Vertices() => VertexIndices().Select(GetVertex);
+    }
+}

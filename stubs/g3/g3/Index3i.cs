@@ -1,0 +1,17 @@
+// Stand-in for geometry3Sharp (g3): three indices (a triangle's vertices).
+namespace g3
+{
+    public struct Index3i
+    {
+        public int a;
+        public int b;
+        public int c;
+
+        public Index3i(int a, int b, int c)
+        {
+            this.a = a;
+            this.b = b;
+            this.c = c;
+        }
+    }
+}

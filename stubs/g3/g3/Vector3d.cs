@@ -1,0 +1,37 @@
+// Stand-in for geometry3Sharp (g3): a 3D vector of doubles.
+using System;
+
+namespace g3
+{
+    public struct Vector3d : IEquatable<Vector3d>
+    {
+        public double x;
+        public double y;
+        public double z;
+
+        public Vector3d(double x, double y, double z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public Vector3d Cross(Vector3d v) => new Vector3d(y * v.z - z * v.y, z * v.x - x * v.z, x * v.y - y * v.x);
+
+        public bool Equals(Vector3d other) => x == other.x && y == other.y && z == other.z;
+
+        public override bool Equals(object obj) => obj is Vector3d other && Equals(other);
+
+        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
+
+        public double Length => Math.Sqrt(x * x + y * y + z * z);
+
+        public Vector3d Normalized => Length > 0 ? new Vector3d(x / Length, y / Length, z / Length) : this;
+
+        public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.x - b.x, a.y - b.y, a.z - b.z);
+
+        public static bool operator ==(Vector3d a, Vector3d b) => a.Equals(b);
+
+        public static bool operator !=(Vector3d a, Vector3d b) => !a.Equals(b);
+    }
+}
