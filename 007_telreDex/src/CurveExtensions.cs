@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
 
-internal static class CurveExtensions
+internal static partial class CurveExtensions
 {
     public static IList<XYZ> IntersectCurves(this Curve p, Curve @as)
     {

@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 /// <summary>
 /// Carries a curve's graphics style over to the curves cut from it.
 /// </summary>
-internal static class CurveExtensions
+internal static partial class CurveExtensions
 {
     internal static void ApplyParameters(this Curve curve, Curve source)
     {

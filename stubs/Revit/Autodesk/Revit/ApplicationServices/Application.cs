@@ -16,6 +16,8 @@ namespace Autodesk.Revit.ApplicationServices
 
         public IList<Asset> GetAssets(AssetType assetType) => Assets;
 
+        public static FailureDefinitionRegistry GetFailureDefinitionRegistry() => new FailureDefinitionRegistry();
+
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 
         public DefinitionFile OpenSharedParameterFile() => string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : DefinitionFile.Open(SharedParametersFilename);

@@ -34,7 +34,13 @@ namespace Autodesk.Revit.Creation
             });
         }
 
-        public ModelCurve NewModelCurve(Curve geometryCurve, SketchPlane sketchPlane) =>
-            _document.AddElement(new ModelCurve { GeometryCurve = geometryCurve, Location = new LocationCurve(geometryCurve), SketchPlane = sketchPlane });
+        public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
+        {
+            ModelCurve modelCurve = curve is Line ? new ModelLine() : curve is Arc ? new ModelArc() : curve is Ellipse ? new ModelEllipse() : curve is HermiteSpline ? new ModelHermiteSpline() : new ModelCurve();
+            modelCurve.GeometryCurve = curve;
+            modelCurve.Location = new LocationCurve(curve);
+            modelCurve.SketchPlane = sketchPlane;
+            return _document.AddElement(modelCurve);
+        }
     }
 }

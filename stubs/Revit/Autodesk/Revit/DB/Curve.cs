@@ -18,6 +18,12 @@ namespace Autodesk.Revit.DB
 
         public double ComputeRawParameter(double normalizedParameter) => StartParameter + normalizedParameter * (EndParameter - StartParameter);
 
+        public Curve CreateOffset(double offsetDist, XYZ referenceVector)
+        {
+            XYZ tangent = (GetEndPoint(1) - GetEndPoint(0)).Normalize();
+            return CreateTransformed(Transform.CreateTranslation(tangent.CrossProduct(referenceVector).Normalize() * offsetDist));
+        }
+
         public abstract Curve CreateReversed();
 
         public abstract Curve CreateTransformed(Transform transform);
@@ -46,9 +52,24 @@ namespace Autodesk.Revit.DB
             return resultArray.Size > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
         }
 
+        public CurveIntersectResult Intersect(Curve curve, CurveIntersectResultOption option)
+        {
+            SetComparisonResult result = Intersect(curve, out IntersectionResultArray points);
+            return new CurveIntersectResult(result, points.Select(p => new CurveOverlapPoint(p.XYZPoint)).ToList());
+        }
+
         public bool IsBound { get; protected set; } = true;
 
+        public bool IsCyclic => this is Arc || this is Ellipse;
+
         public abstract double Length { get; }
+
+        public void MakeUnbound()
+        {
+            IsBound = false;
+            StartParameter = IsCyclic ? 0 : -1e6;
+            EndParameter = IsCyclic ? 2 * Math.PI : 1e6;
+        }
 
         protected abstract XYZ PointAt(double parameter);
 

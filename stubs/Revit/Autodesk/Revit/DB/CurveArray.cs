@@ -1,21 +1,16 @@
 // Stand-in for the host (Revit API): a list of curves.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class CurveArray : System.Collections.IEnumerable
+    public class CurveArray : List<Curve>
     {
-        private readonly List<Curve> _curves = new List<Curve>();
+        public void Append(Curve curve) => Add(curve);
 
-        public void Append(Curve curve) => _curves.Add(curve);
+        public bool IsEmpty => Count == 0;
 
-        public System.Collections.IEnumerator GetEnumerator() => _curves.GetEnumerator();
+        public int Size => Count;
 
-        public bool IsEmpty => _curves.Count == 0;
-
-        public int Size => _curves.Count;
-
-        public Curve get_Item(int index) => _curves[index];
+        public Curve get_Item(int index) => this[index];
     }
 }

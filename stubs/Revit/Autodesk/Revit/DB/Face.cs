@@ -87,6 +87,9 @@ namespace Autodesk.Revit.DB
         /// <summary>The point of the face nearest to the given point, or null when the point does not project onto the face.</summary>
         public virtual IntersectionResult Project(XYZ point) => null;
 
+        /// <summary>The reference to the face, when the geometry came with references.</summary>
+        public Reference Reference { get; set; }
+
         internal abstract Face Transformed(Transform transform);
 
         /// <summary>A fan of triangles over the outer loop.</summary>

@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
     public class FailureDefinition
     {
         private static readonly Dictionary<FailureDefinitionId, FailureDefinition> Registry = new Dictionary<FailureDefinitionId, FailureDefinition>();
+        private readonly Dictionary<FailureResolutionType, string> _captions = new Dictionary<FailureResolutionType, string>();
         private readonly List<FailureResolutionType> _resolutionTypes = new List<FailureResolutionType>();
 
         private FailureDefinition(FailureDefinitionId id, FailureSeverity severity, string messageString)
@@ -19,6 +20,7 @@ namespace Autodesk.Revit.DB
         public FailureDefinition AddResolutionType(FailureResolutionType type, string caption, System.Type resolutionClass)
         {
             _resolutionTypes.Add(type);
+            _captions[type] = caption;
             return this;
         }
 
@@ -37,6 +39,10 @@ namespace Autodesk.Revit.DB
         public static FailureDefinition Find(FailureDefinitionId id) => Registry.TryGetValue(id, out var definition) ? definition : null;
 
         public IList<FailureResolutionType> GetApplicableResolutionTypes() => _resolutionTypes.ToList();
+
+        public FailureResolutionType GetDefaultResolutionType() => DefaultResolutionType;
+
+        public string GetResolutionCaption(FailureResolutionType type) => _captions.TryGetValue(type, out var caption) ? caption : string.Empty;
 
         public FailureDefinitionId Id { get; }
 

@@ -28,6 +28,8 @@ namespace Autodesk.Revit.DB
 
         public FailureSeverity GetSeverity() => FailureDefinition.Find(FailureDefinitionId)?.Severity ?? FailureSeverity.Warning;
 
+        public bool HasResolutions() => _resolutions.Count > 0;
+
         public FailureMessage SetFailingElements(ICollection<ElementId> ids)
         {
             _failingElements = ids.ToList();

@@ -6,9 +6,17 @@ namespace Autodesk.Revit.DB
     {
         Invalid = -1,
         Default = 0,
+        FixElements = 1,
+        DetachElements = 2,
+        QuitEditMode = 3,
+        SetValue = 4,
         DeleteElements = 5,
         SkipElements = 6,
+        SaveDocument = 7,
+        ShowElements = 8,
         UnlockConstraints = 9,
+        CreateElements = 10,
+        MoveElements = 11,
         Others = 63
     }
 }

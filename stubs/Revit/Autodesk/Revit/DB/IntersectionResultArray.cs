@@ -6,6 +6,8 @@ namespace Autodesk.Revit.DB
     {
         public void Append(IntersectionResult result) => Add(result);
 
+        public IntersectionResult get_Item(int index) => this[index];
+
         public int Size => Count;
     }
 }

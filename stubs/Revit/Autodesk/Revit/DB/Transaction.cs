@@ -68,7 +68,7 @@ namespace Autodesk.Revit.DB
             return _status = TransactionStatus.RolledBack;
         }
 
-        public void SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
+        public FailureHandlingOptions SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
 
         public void SetName(string name) => Name = name;
 
