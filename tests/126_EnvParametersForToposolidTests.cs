@@ -15,6 +15,7 @@ using Xunit;
 
 namespace EnvLoader.Tests
 {
+    [Collection("Host idle events and cut/fill")] // ExternalEvent.ExecutePending runs every raised event, and CutFillProcessing keeps its variable type in a static field
     public class EnvParametersForToposolidTests
     {
         private static Document ProjectWithToposolidType()

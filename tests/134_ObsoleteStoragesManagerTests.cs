@@ -47,6 +47,7 @@ namespace EnvLoader.Tests
         }
     }
 
+    [Collection("Host idle events and cut/fill")] // ExternalEvent.ExecutePending runs every raised event, and CutFillProcessing keeps its variable type in a static field
     public class ObsoleteStoragesManagerTests
     {
         private static readonly string[] PlugIns = { "missing.dll", typeof(PairsPlugIn).Assembly.Location };

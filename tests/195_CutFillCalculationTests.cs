@@ -6,6 +6,7 @@ using Xunit;
 
 namespace EnvLoader.Tests
 {
+    [Collection("Host idle events and cut/fill")] // ExternalEvent.ExecutePending runs every raised event, and CutFillProcessing keeps its variable type in a static field
     public class CutFillCalculationTests
     {
         private static CurveLoop Square(double x0, double y0, double size)

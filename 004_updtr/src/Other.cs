@@ -10,8 +10,8 @@ namespace updtr
         public static void KillProcess(string processName)
         {
             Process.GetProcesses()
-                .Where(x => x.ProcessName.ToLower()
-                .Contains(processName.ToLower()))
+                .Where(x => { try { return x.ProcessName.ToLower()
+                .Contains(processName.ToLower()); } catch (System.InvalidOperationException) { return false; } }) // a process that ended since the listing has no name to read
                 .ToList().ForEach(x => x.Kill());
         }
 

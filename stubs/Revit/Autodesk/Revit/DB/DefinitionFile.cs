@@ -11,6 +11,10 @@ namespace Autodesk.Revit.DB
         }
         public string Filename { get; }
         public DefinitionGroups Groups { get; } = new DefinitionGroups();
-        internal static DefinitionFile Open(string filename) => _open.TryGetValue(filename, out var file) ? file : _open[filename] = new DefinitionFile(filename);
+        internal static DefinitionFile Open(string filename)
+        {
+            lock (_open)
+                return _open.TryGetValue(filename, out var file) ? file : _open[filename] = new DefinitionFile(filename);
+        }
     }
 }

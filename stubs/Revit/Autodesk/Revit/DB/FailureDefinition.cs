@@ -26,9 +26,12 @@ namespace Autodesk.Revit.DB
 
         public static FailureDefinition CreateFailureDefinition(FailureDefinitionId id, FailureSeverity severity, string messageString)
         {
-            if (Registry.ContainsKey(id))
-                throw new Autodesk.Revit.Exceptions.ArgumentException("A failure definition with this id already exists.");
-            return Registry[id] = new FailureDefinition(id, severity, messageString);
+            lock (Registry)
+            {
+                if (Registry.ContainsKey(id))
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("A failure definition with this id already exists.");
+                return Registry[id] = new FailureDefinition(id, severity, messageString);
+            }
         }
 
         public FailureResolutionType DefaultResolutionType { get; private set; } = FailureResolutionType.Invalid;
@@ -36,7 +39,11 @@ namespace Autodesk.Revit.DB
         public string Description => MessageString;
 
         /// <summary>Stand-in only: the registered definition of the id, or null.</summary>
-        public static FailureDefinition Find(FailureDefinitionId id) => Registry.TryGetValue(id, out var definition) ? definition : null;
+        public static FailureDefinition Find(FailureDefinitionId id)
+        {
+            lock (Registry)
+                return Registry.TryGetValue(id, out var definition) ? definition : null;
+        }
 
         public IList<FailureResolutionType> GetApplicableResolutionTypes() => _resolutionTypes.ToList();
 

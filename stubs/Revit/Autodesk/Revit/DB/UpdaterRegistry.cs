@@ -9,33 +9,55 @@ namespace Autodesk.Revit.DB
         private static readonly Dictionary<UpdaterId, List<(ElementFilter Filter, ChangeType Change)>> _triggers = new Dictionary<UpdaterId, List<(ElementFilter, ChangeType)>>();
         public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change)
         {
-            if (!_updaters.ContainsKey(id))
-                throw new Autodesk.Revit.Exceptions.ArgumentException("The updater is not registered.");
-            _triggers[id].Add((filter, change));
+            lock (_updaters)
+            {
+                if (!_updaters.ContainsKey(id))
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("The updater is not registered.");
+                _triggers[id].Add((filter, change));
+            }
         }
         /// <summary>Stand-in only: the registered updaters, in no order.</summary>
-        public static IList<IUpdater> GetRegisteredUpdaters() => _updaters.Values.ToList();
+        public static IList<IUpdater> GetRegisteredUpdaters()
+        {
+            lock (_updaters)
+                return _updaters.Values.ToList();
+        }
         /// <summary>Stand-in only: the triggers added for an updater.</summary>
-        public static IList<(ElementFilter Filter, ChangeType Change)> GetTriggers(UpdaterId id) => _triggers.TryGetValue(id, out var t) ? t.ToList() : new List<(ElementFilter, ChangeType)>();
-        public static bool IsUpdaterRegistered(UpdaterId id) => id != null && _updaters.ContainsKey(id);
+        public static IList<(ElementFilter Filter, ChangeType Change)> GetTriggers(UpdaterId id)
+        {
+            lock (_updaters)
+                return _triggers.TryGetValue(id, out var t) ? t.ToList() : new List<(ElementFilter, ChangeType)>();
+        }
+        public static bool IsUpdaterRegistered(UpdaterId id)
+        {
+            lock (_updaters)
+                return id != null && _updaters.ContainsKey(id);
+        }
         public static void RegisterUpdater(IUpdater updater, bool isOptional)
         {
             var id = updater.GetUpdaterId();
-            if (_updaters.ContainsKey(id))
-                throw new Autodesk.Revit.Exceptions.ArgumentException("The updater is already registered.");
-            _updaters[id] = updater;
-            _triggers[id] = new List<(ElementFilter, ChangeType)>();
+            lock (_updaters)
+            {
+                if (_updaters.ContainsKey(id))
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("The updater is already registered.");
+                _updaters[id] = updater;
+                _triggers[id] = new List<(ElementFilter, ChangeType)>();
+            }
         }
         public static void RegisterUpdater(IUpdater updater, Document document, bool isOptional) => RegisterUpdater(updater, isOptional);
         public static void RemoveAllTriggers(UpdaterId id)
         {
-            if (_triggers.ContainsKey(id))
-                _triggers[id].Clear();
+            lock (_updaters)
+                if (_triggers.ContainsKey(id))
+                    _triggers[id].Clear();
         }
         public static void UnregisterUpdater(UpdaterId id)
         {
-            _updaters.Remove(id);
-            _triggers.Remove(id);
+            lock (_updaters)
+            {
+                _updaters.Remove(id);
+                _triggers.Remove(id);
+            }
         }
     }
 }
