@@ -4,6 +4,10 @@ using System.Linq;
 
 internal static class CurveExtensions
 {
+    public static XYZ NewXYZ(double x, double y, double z) => mFun.NewXYZ(x, y, z);
+
+    public static iCurve NiC(this Curve c) => mFun.NiC(c);
+
     public static IList<XYZ> IntersectCurves(this Curve p, Curve @as)
     {
         // Revit reports crossing points only when the result is Overlap; any other result yields

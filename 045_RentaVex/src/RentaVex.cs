@@ -106,6 +106,21 @@ namespace RentaVex
             return refPoints;
         }
 
+        /// <summary>
+        /// The curve loop through the reference points of the polyline: the points on straight runs
+        /// are dropped and each run between kept points becomes a line. The flag asks for the points
+        /// to be taken as they are, without that filtering.
+        /// </summary>
+        public CurveLoop ToCurveLoop(List<XYZ> originPoints, bool isKeepAllPoints)
+        {
+            List<XYZ> refPoints = isKeepAllPoints ? originPoints : FilterRefPoints(originPoints);
+            var points = new Points(refPoints);
+            var builder = new CurveBuilder { result = new CurveLoop() };
+            for (int i = 0; i + 1 < refPoints.Count; i++)
+                builder.AddCurve(points.Get(i), points.Get(i + 1));
+            return builder.result;
+        }
+
         private sealed class CurveBuilder
         {
             public CurveLoop result;

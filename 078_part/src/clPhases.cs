@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.VisualBasic;
 
-using ArrangeFunctionAfter24;
 
 public class clPhases
 {

@@ -117,7 +117,7 @@ namespace ShapeByTopography
                 var list2 = parameters.ToList();
                 // Lines whose crossing parameters fail this check are skipped entirely and
                 // contribute no pieces.
-                if (!CollectionHelper.eq(list2))
+                if (!CollectionHelper.HasItems(list2))
                 {
                     continue;
                 }

@@ -6,7 +6,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using RTree;
 using ShapeByTopography.Entitites.CompoundStructureManagerNS;
-using RtreeManager = ShapeByTopography.Common.RtreeNS.RtreeManager;
+using RtreeManager = ShapeByTopography.RtreeManager;
 
 namespace ShapeByTopography
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using RTree;
-using RtreeManager = prjShapeProgress.RtreeManager;
+using RtreeManager = ShapeByTopography.RtreeManager;
 using ShapeByTopography.Entitites.CurveIntersectorNS;
 using ShapeByTopography.Entitites;
 
@@ -55,7 +55,7 @@ namespace ShapeByTopography
         {
           var intersectCurveInstance = intersectionCurve;
 
-          IList<XYZ> lineList = CurveIntersector.IntersectEnv(lineFromSamplePointToMiddlePointBoundary, intersectCurveInstance);
+          IList<XYZ> lineList = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(lineFromSamplePointToMiddlePointBoundary, intersectCurveInstance);
 
           if (lineList.Any())
           {

@@ -7,13 +7,24 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 namespace ShapeByTopography
 {
 
     public class RtreeManager
     {
+        /// <summary>
+        /// The box half-size used to look up a point projected onto the terrain.
+        /// </summary>
+        public static double toleranceProjection = 0.001;
+
         public RtreeManager() { }
+
+        public Rectangle CreateRectFromCenter(XYZ center, double tolerance)
+        {
+            return GetRectangle(center, tolerance);
+        }
 
         public RTree<Curve> CreateRTreeFromCurves(
            IList<Curve> curves,

@@ -387,7 +387,7 @@ namespace ShapeByTopography
             // Each pass either adds the whole remaining list and stops, or skips past the failing
             // point and retries with the tail; the loop ends on success, cancellation, an
             // unparsable error or a failure at the last index.
-            while (CollectionHelper.eq(points))
+            while (CollectionHelper.HasItems(points))
             {
                 try
                 {

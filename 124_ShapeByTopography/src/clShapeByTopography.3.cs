@@ -152,7 +152,7 @@ namespace ShapeByTopography
                     }, 0.1);
                     List<Autodesk.Revit.DB.XYZ> list2 = atreeFromPoints.Intersects(rectangleFromPoints).ToList();
                     // CollectionHelper.eq decides whether the nearby-point list is used at all.
-                    if (CollectionHelper.eq(list2))
+                    if (CollectionHelper.HasItems(list2))
                     {
                         iCurve c = new iCurve((Autodesk.Revit.DB.Curve)uSLs[num2], 0.0, (Document)null);
                         if (c.C != null)
@@ -462,7 +462,7 @@ namespace ShapeByTopography
                                     while (j <= num6)
                                     {
                                         Autodesk.Revit.DB.Line line = Autodesk.Revit.DB.Line.CreateUnbound(intersection[j], new Autodesk.Revit.DB.XYZ(0.0, 0.0, 1.0));
-                                        Autodesk.Revit.DB.XYZ xyzpoint = CurveIntersector.IntersectEnv(crvs[num5], line).FirstOrDefault<Autodesk.Revit.DB.XYZ>();
+                                        Autodesk.Revit.DB.XYZ xyzpoint = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(crvs[num5], line).FirstOrDefault<Autodesk.Revit.DB.XYZ>();
                                         if (xyzpoint != null)
                                         {
                                             list2.Add(new Autodesk.Revit.DB.XYZ(intersection[j].X, intersection[j].Y, xyzpoint.Z));
@@ -595,7 +595,7 @@ namespace ShapeByTopography
                 int num3 = 0;
                 while (num3 <= num2)
                 {
-                    int count = CurveIntersector.IntersectEnv(GeometryHelpers.BuildFlatCurve(curve[num3], 0.0, StringDecoder.fb(-1035159017)), boundaryLine).Count;
+                    int count = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(GeometryHelpers.BuildFlatCurve(curve[num3], 0.0, StringDecoder.fb(-1035159017)), boundaryLine).Count;
                     num += count;
                     num3++;
                 }

@@ -350,7 +350,7 @@ namespace ShapeByTopography
                     // match, the list built so far is returned at once, so the result can be
                     // shorter than the input. Callers pair consecutive vertices only, so a missing
                     // end simply yields no segment.
-                    if (CollectionHelper.eq(vertexCandidates))
+                    if (CollectionHelper.HasItems(vertexCandidates))
                     {
                         lstSlabShapeVertex.Add(vertexCandidates.First());
                         continue;

@@ -7,7 +7,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using iCurve;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using prjShapeProgress;
@@ -174,10 +173,10 @@ public partial class clShapeByTopography : IExternalCommand, IExternalCommandAva
         return pf1 != null;
     }
 
-    public iCurve.iCurve ProlongCurve(XYZ p0, XYZ p1, iCurve.iCurve iCrv)
+    public iCurve ProlongCurve(XYZ p0, XYZ p1, iCurve iCrv)
     {
-        iCurve.iCurve result = iCrv;
-        if (iCrv.isLine()) result = new iCurve.iCurve(p0, p1);
+        iCurve result = iCrv;
+        if (iCrv.isLine()) result = new iCurve(p0, p1);
 
         // An arc is rebuilt through the new ends and its second tessellation point to keep its
         // bulge side.
@@ -281,7 +280,7 @@ public partial class clShapeByTopography : IExternalCommand, IExternalCommandAva
                             for (j = 0; j <= loopTo2; j++)
                             {
                                 var cr = withBlock3[j].NiC();
-                                iCurve.iCurve iCrv;
+                                iCurve iCrv;
                                 try
                                 {
                                     var sp = new XYZ(cr.GetEndPoint(0).X, cr.GetEndPoint(0).Y, 0);
@@ -310,7 +309,7 @@ public partial class clShapeByTopography : IExternalCommand, IExternalCommandAva
                                 {
                                     if (!Information.IsNothing(intres))
                                     {
-                                        var lstP = CurveIntersector.IntersectEnv(
+                                        var lstP = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(
                                             Line.CreateUnbound(intres.XYZPoint, CurveExtensions.NewXYZ(0d, 0d, 1d)), cr.C);
                                         var ip = lstP.FirstOrDefault();
                                         if (ip != null)
@@ -345,7 +344,7 @@ public partial class clShapeByTopography : IExternalCommand, IExternalCommandAva
                             maxXPt = Math.Max(maxXPt, c2.StartPoint().X);
                             maxXPt = Math.Max(maxXPt, c3.StartPoint().X);
                             maxXPt += 1000;
-                            var l = new iCurve.iCurve(GeometryHelpers.ProjectToXY(point), CurveExtensions.NewXYZ(maxXPt, point.Y, 0d));
+                            var l = new iCurve(GeometryHelpers.ProjectToXY(point), CurveExtensions.NewXYZ(maxXPt, point.Y, 0d));
                             if (l.IsIntersection(c1)) cnt += 1;
                             if (l.IsIntersection(c2)) cnt += 1;
                             if (l.IsIntersection(c3)) cnt += 1;
@@ -378,7 +377,7 @@ public partial class clShapeByTopography : IExternalCommand, IExternalCommandAva
                             maxZ = Math.Max(maxZ, c2.StartPoint().Z);
                             maxZ = Math.Max(maxZ, c3.StartPoint().Z);
                             maxZ = maxZ + _maxNormalToleranceGrad;
-                            var l = new iCurve.iCurve(CurveExtensions.NewXYZ(point.X, point.Y, minZ), CurveExtensions.NewXYZ(point.X, point.Y, maxZ));
+                            var l = new iCurve(CurveExtensions.NewXYZ(point.X, point.Y, minZ), CurveExtensions.NewXYZ(point.X, point.Y, maxZ));
                             var newPoint = l.IntersectPlane(pl);
 
                             isExistEarth = true;
@@ -443,19 +442,19 @@ public partial class clShapeByTopography : IExternalCommand, IExternalCommandAva
             // A vertical line through the point is intersected with the line first; if they do not
             // meet, a point lying within 0.5 of the line in plan takes the closest point on the
             // line in 3D.
-            var ls = CurveIntersector.IntersectEnv(
+            var ls = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(
                 Line.CreateUnbound(point, new XYZ(0, 0, -1)), line);
             if (ls.Any())
                 return ls.FirstOrDefault();
 
-            var l = new iCurve.iCurve(line);
+            var l = new iCurve(line);
             var sdist = new XYZ(l.StartPoint().X, l.StartPoint().Y, 0).DistanceTo(
                 new XYZ(l.EndPoint().X, l.EndPoint().Y, 0));
             // Lines shorter than 0.1 in plan would give an unreliable plan distance, so the point
             // is returned as is.
             if (sdist < 0.1) return point;
 
-            var r = new iCurve.iCurve(line).C.Project(GeometryHelpers.ProjectToXY(point));
+            var r = new iCurve(line).C.Project(GeometryHelpers.ProjectToXY(point));
             if (!Information.IsNothing(r))
                 if (r.Distance < 0.5)
                     return line.Project(point).XYZPoint;

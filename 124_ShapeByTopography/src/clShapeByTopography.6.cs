@@ -12,20 +12,14 @@ using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using ShapeByTopography.Common;
 using ShapeByTopography.Entitites.FiltersFactoryNS;
-using ShapeByTopography.Entitites.ShapeFromToposolidNS;
 using prjShapeProgress;
 using prjOldConnector;
 using GetOverlappingTopographyTriangles;
-using clPhases;
 using telreDex;
-using WindowLocationProvider;
 using RTree;
-using iCurve;
 using RentaVex;
 using ShapeByTopography.Common.MultilangManagerNS;
-using ShapeByTopography.Entitites.DistanceToOriginNS;
 using ShapeByTopography.Entitites.CurveIntersectorNS;
-using ShapeByTopography.Entitites.SegmentsNS;
 using EnvDimensionManager;
 
 namespace ShapeByTopography
@@ -60,7 +54,7 @@ namespace ShapeByTopography
                     {
                         // The first contour line hit ends the search (break), so the order of
                         // TopoLine decides which Z is used when several lines hit.
-                        var insPnts = CurveIntersector.IntersectEnv(unboundLine, TopoLine[j]);
+                        var insPnts = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(unboundLine, TopoLine[j]);
                         if (!insPnts.Any())
                         {
                             // If there is no vertical hit, a short plan-view diagonal through the
@@ -75,7 +69,7 @@ namespace ShapeByTopography
                                 "#3852219-4");
                             if (line != null)
                             {
-                                var insPnts1 = CurveIntersector.IntersectEnv(line, leftNullHoletLine);
+                                var insPnts1 = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(line, leftNullHoletLine);
                                 if (insPnts1.Any())
                                 {
                                     var p = insPnts1.FirstOrDefault();
@@ -101,7 +95,7 @@ namespace ShapeByTopography
                                     var proj = ic.C.Project(pntSource);
                                     if (proj != null)
                                     {
-                                        var insPnts2 = CurveIntersector.IntersectEnv(Line.CreateUnbound(proj.XYZPoint, CurveExtensions.NewXYZ(0, 0, 1)), TopoLine[j]);
+                                        var insPnts2 = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(Line.CreateUnbound(proj.XYZPoint, CurveExtensions.NewXYZ(0, 0, 1)), TopoLine[j]);
                                         if (insPnts2.Any())
                                         {
                                             ptEarth = insPnts2.FirstOrDefault();
@@ -159,6 +153,8 @@ namespace ShapeByTopography
         {
             return IsHorizontal(f.FaceNormal);
         }
+
+        const double _eps = 1.0e-9;
 
         /// <summary>
         /// Both X and Y must be within _eps of zero; the sign of Z is not checked.

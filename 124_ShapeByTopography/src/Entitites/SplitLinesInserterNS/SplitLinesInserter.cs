@@ -32,7 +32,7 @@ public class SplitLinesInserter
             List<Autodesk.Revit.DB.SlabShapeVertex> fittedvertices = tree.Intersects(rectangle).Where(f => IsOnLine(f, line))
                                       .OrderBy(f => GetParameter(f, line)).
                                       ToList();
-            if (!CollectionHelper.eq(fittedvertices))
+            if (!CollectionHelper.HasItems(fittedvertices))
             {
                 continue;
             }

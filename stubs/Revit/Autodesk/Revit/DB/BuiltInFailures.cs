@@ -7,5 +7,10 @@ namespace Autodesk.Revit.DB
         {
             public static FailureDefinitionId InaccurateSketchLine { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000a001"));
         }
+        public static class SlabShapeFailures
+        {
+            public static FailureDefinitionId SlabShapeEditFailedError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000b001"));
+            public static FailureDefinitionId SlabShapeWarnVerticesDeleted { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000b002"));
+        }
     }
 }

@@ -72,6 +72,9 @@ namespace Autodesk.Revit.DB
             ExtensibleStorage.Schema.Erase(schema);
         }
 
+        /// <summary>The default type of the group: the stand-in holds no defaults, so none is set.</summary>
+        public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => ElementId.InvalidElementId;
+
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
 
         public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);

@@ -8,6 +8,8 @@ namespace Autodesk.Revit.DB
         {
             Guid = guid;
         }
+        public override bool Equals(object obj) => obj is FailureDefinitionId other && other.Guid == Guid;
+        public override int GetHashCode() => Guid.GetHashCode();
         public Guid Guid { get; }
     }
 }

@@ -13,6 +13,14 @@ namespace Autodesk.Revit.DB
         public void DeleteAllWarnings() => _messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
         public void DeleteWarning(FailureMessageAccessor message) => _messages.Remove(message);
         public IList<FailureMessageAccessor> GetFailureMessages() => _messages.ToList();
+        public IList<FailureMessageAccessor> GetFailureMessages(FailureSeverity severity) => _messages.Where(m => m.GetSeverity() == severity).ToList();
+        /// <summary>The highest severity among the failures.</summary>
+        public FailureSeverity GetSeverity() => _messages.Count == 0 ? FailureSeverity.None : _messages.Max(m => m.GetSeverity());
         public void ResolveFailure(FailureMessageAccessor message) => _messages.Remove(message);
+        public void ResolveFailures(IList<FailureMessageAccessor> messages)
+        {
+            foreach (var message in messages.ToList())
+                _messages.Remove(message);
+        }
     }
 }

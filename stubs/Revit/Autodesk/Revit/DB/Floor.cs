@@ -4,16 +4,26 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class Floor : Element
+    public class Floor : HostObject
     {
+        private SlabShapeEditor _slabShapeEditor;
+        /// <summary>Stand-in only: the solid of the floor, its loops extruded down by the type's width (1 without one).</summary>
+        internal override IEnumerable<GeometryObject> BuildGeometry()
+        {
+            double width = (Document?.GetElement(GetTypeId()) as HostObjAttributes)?.GetCompoundStructure()?.GetWidth() ?? 1;
+            var loops = Profile.Select(l => CurveLoop.CreateViaTransform(l, Transform.CreateTranslation(-XYZ.BasisZ * width))).ToList();
+            return new[] { GeometryCreationUtilities.CreateExtrusionGeometry(loops, XYZ.BasisZ, width) };
+        }
         public static Floor Create(Document document, IList<CurveLoop> profile, ElementId typeId, ElementId levelId)
         {
             return document.AddElement(new Floor { Profile = profile.ToList(), TypeId = typeId, LevelId = levelId });
         }
 
+        public SlabShapeEditor GetSlabShapeEditor() => _slabShapeEditor ?? (_slabShapeEditor = new SlabShapeEditor(() => Profile.SelectMany(l => l).Select(c => c.GetEndPoint(0))));
         public ElementId LevelId { get; private set; }
 
         /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>
         public IList<CurveLoop> Profile { get; private set; }
+        public SlabShapeEditor SlabShapeEditor => GetSlabShapeEditor();
     }
 }

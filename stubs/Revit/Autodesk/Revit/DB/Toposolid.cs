@@ -6,6 +6,7 @@ namespace Autodesk.Revit.DB
 {
     public class Toposolid : HostObject
     {
+        private SlabShapeEditor _slabShapeEditor;
         private Toposolid(IList<CurveLoop> loops)
         {
             Profile = loops.ToList();
@@ -38,6 +39,11 @@ namespace Autodesk.Revit.DB
             return toposolid;
         }
 
+        public SlabShapeEditor GetSlabShapeEditor() => _slabShapeEditor ?? (_slabShapeEditor = new SlabShapeEditor(() =>
+        {
+            double top = (Document.GetElement(LevelId) as Level)?.Elevation ?? 0;
+            return Profile.SelectMany(l => l).Select(c => c.GetEndPoint(0)).Select(p => new XYZ(p.X, p.Y, top));
+        }));
         public ElementId LevelId { get; set; }
 
         /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>

@@ -1,0 +1,8 @@
+// Stand-in for the host (Revit API): the groups of element types that have a default type.
+namespace Autodesk.Revit.DB
+{
+    public enum ElementTypeGroup
+    {
+        TextNoteType
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the host (Revit API): a shape-editing point of a slab.
+namespace Autodesk.Revit.DB
+{
+    public class SlabShapeVertex
+    {
+        internal SlabShapeVertex(XYZ position, SlabShapeVertexType vertexType)
+        {
+            Position = position;
+            VertexType = vertexType;
+        }
+
+        public XYZ Position { get; internal set; }
+
+        public SlabShapeVertexType VertexType { get; }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host (Revit API): how a text note is made.
+namespace Autodesk.Revit.DB
+{
+    public class TextNoteOptions
+    {
+        public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
+    }
+}
