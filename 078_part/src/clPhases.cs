@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.VisualBasic;
+using ArrangeFunctionAfter24;
 
 
 public class clPhases

@@ -16,6 +16,46 @@ namespace ShapeByTopography
     /// </summary>
     public class EditorWithSSEFControl
     {
+        #region public methods
+
+        /// <summary>
+        /// Adds the points to the slab's shape: first the slab is lifted to the lowest point, then
+        /// the points go in, as many at a time as the editor accepts; a point that the editor refuses
+        /// is skipped. Drawing adds them one by one, else they are added together.
+        /// </summary>
+        public void AddPoints(Element element, List<XYZ> points, bool isDrawingNeeded, ref Result result, bool isSlabShapeEditorDisposable)
+        {
+            _document = element.Document;
+            NeedToDisableSlabShapeEditor = isSlabShapeEditorDisposable;
+            if (points.Count == 0)
+                return;
+            ModificationOfSlabShape(element, points);
+            var rest = points.ToList();
+            while (rest.Count > 0 && !result.Equals(Result.Cancelled))
+            {
+                IList<XYZ> added = TryAddPoints(element, rest, !isDrawingNeeded, ref result);
+                rest = rest.Skip(Math.Max(added.Count, 1)).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Draws the split lines on the slab's shape, as many at a time as the editor accepts; a line
+        /// that the editor refuses is skipped.
+        /// </summary>
+        public void AddSpliLines(Element element, List<LineSegment> splitLines, ref Result result, bool isSlabShapeEditorDisposable)
+        {
+            _document = element.Document;
+            NeedToDisableSlabShapeEditor = isSlabShapeEditorDisposable;
+            var rest = splitLines.ToList();
+            while (rest.Count > 0 && !result.Equals(Result.Cancelled))
+            {
+                IList<LineSegment> added = TryAddSplitLines(element, rest, ref result);
+                rest = rest.Skip(Math.Max(added.Count, 1)).ToList();
+            }
+        }
+
+        #endregion public methods
+
         #region private methods
         private Document _document;
 

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using prjShapeProgress;
 using RTree;
+using Rectangle = RTree.Rectangle;
 using ShapeByTopography.Common.DimensionCopierNS;
 using ShapeByTopography.Entitites.CompoundStructureManagerNS;
 using ShapeByTopography.Entitites.FiltersFactoryNS;

@@ -235,7 +235,7 @@ namespace ShapeByTopography
                     // distinct filter. A triangle edge can be added once for every matching
                     // segment.
                     list2 = src2.ThenBy(keySelector2).ToList();
-                    list2 = list2.Distinct(new CurveEqualityComparer()).ToList();
+                    list2 = list2.Distinct<Autodesk.Revit.DB.Line>(new CurveEqualityComparer()).ToList();
                     if (list2.Count == 2)
                     {
                         // Except works with default equality, so the remaining edge is found by

@@ -187,7 +187,7 @@ namespace ShapeByTopography
                     Line mySL = (Line)GeometryHelpers.BuildFlatCurve(SL, 0.0, StringDecoder.fb(-1035160210));
                     Curve myBL = GeometryHelpers.BuildFlatCurve(CV, 0.0, StringDecoder.fb(-1035160254));
                     if (
-                        CurveIntersector
+                        global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector
                             .IntersectEnv(mySL, myBL)
                             .ToList<XYZ>()
                             .Count() > 0

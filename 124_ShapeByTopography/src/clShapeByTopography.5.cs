@@ -29,7 +29,7 @@ public partial class clShapeByTopography : IExternalCommand, IExternalCommandAva
         // One meshTopo is built per triangle index, each given the box limits and the progress
         // form. Their triangles and topolines are appended to the caller's lists.
         var qq = from i in Enumerable.Range(0, loMeshi.NumTriangles)
-            select new meshTopo(loMeshi.get_Triangle(i), loMeshi, i, MinX, MaxX, MinY, MaxY, frm);
+            select TriangleTopolineLinqInit(loMeshi.get_Triangle(i), MinX, MaxX, MinY, MaxY, frm);
 
         var mts = qq.Where(a => !Information.IsNothing(a)).ToList();
 

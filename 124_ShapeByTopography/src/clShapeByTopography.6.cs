@@ -13,7 +13,6 @@ using Microsoft.VisualBasic.CompilerServices;
 using ShapeByTopography.Common;
 using ShapeByTopography.Entitites.FiltersFactoryNS;
 using prjShapeProgress;
-using prjOldConnector;
 using GetOverlappingTopographyTriangles;
 using telreDex;
 using RTree;
@@ -266,14 +265,14 @@ namespace ShapeByTopography
             // The length is converted through the connector from Revit's internal feet to the
             // document's units.
             return new clOldConnector(doc).ConvertFromInternalUnits(doc, val,
-                InternalUnitType.LENGTH);
+                InternalUnitType.Length);
 
         }
 
         public static double ConvertToFeetUnits(Document doc, double val)
         {
             return new clOldConnector(doc).ConvertToInternalUnits(doc, val,
-                InternalUnitType.LENGTH);
+                InternalUnitType.Length);
         }
     }
 }

@@ -38,6 +38,11 @@ namespace ShapeByTopography
         }
 
         /// <summary>
+        /// The corners: the start point of each curve.
+        /// </summary>
+        public List<XYZ> lstXYZ => lstiCurve.Select(a => a.GetEndPoint(0)).ToList();
+
+        /// <summary>
         /// Uses the start point of the first three curves as the triangle's corners, so lstiCurve
         /// needs at least three curves joined end to start; fewer throws, and collinear corners
         /// make Plane.CreateByThreePoints fail.

@@ -51,6 +51,20 @@ namespace ShapeByTopography
             return ShapeFloor(uiApp, false, floorIds, meshes, 0.0, doc.ActiveView.Id);
         }
 
+        /// <summary>
+        /// The progress window's cancel: rolls back the open transaction and its group, and marks the
+        /// command cancelled.
+        /// </summary>
+        private System.Windows.Forms.DialogResult RollbackTransaction(Transaction transaction, TransactionGroup group)
+        {
+            if (transaction != null && transaction.HasStarted() && !transaction.HasEnded())
+                transaction.RollBack();
+            if (group != null && group.HasStarted() && !group.HasEnded())
+                group.RollBack();
+            commandResult = Result.Cancelled;
+            return System.Windows.Forms.DialogResult.Cancel;
+        }
+
         public bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories) => applicationData.ActiveUIDocument != null;
     }
 }

@@ -12,6 +12,7 @@ using GetOverlappingTopographyTriangles;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using RTree;
+using Dimension = Autodesk.Revit.DB.Dimension;
 using prjShapeProgress;
 using telreDex;
 using telreDex.PoinsWorks;
@@ -76,9 +77,9 @@ namespace ShapeByTopography
             View view = (View) doc.GetElement(WorkViewId);
             if (!isOtherApplicationExecute)
             {
-                using (var frmFloorSettings = new frmFloorSettings(doc))
+                using (var settingsForm = new frmFloorSettings(doc))
                 {
-                    if (frmFloorSettings.ShowDialog() != DialogResult.OK)
+                    if (settingsForm.ShowDialog() != DialogResult.OK)
                     {
                         return Result.Cancelled;
                     }
@@ -87,10 +88,10 @@ namespace ShapeByTopography
 
             if (!isOtherApplicationExecute)
             {
-                var clOldConnector = new clOldConnector(doc);
+                var oldConnector = new clOldConnector(doc);
                 AdditionalHeight =
                     GetValueFromReestr(@"ADDITIONAL_HEIGHT_PARAMETER", folderPath,
-                        clOldConnector.ConvertFromInternalUnits(doc, 1.0, InternalUnitType.Length));
+                        oldConnector.ConvertFromInternalUnits(doc, 1.0, InternalUnitType.Length));
                 isProjectToSide = GetValueFromReestr(@"IS_PROJECT_TO_SIDE", folderPath, 1.0) == 1.0
                     ? true
                     : false;

@@ -43,13 +43,14 @@ namespace GetOverlappingTopographyTriangles
             var heightBox = Math.Abs(maxLocZ - minLocZ);
 
             var box = elem.get_BoundingBox(null);
-            var boxZ = 0.0;
+            // The search box spans the terrain's padded height, since the trees hold the meshes
+            // and triangles by their 3D boxes.
             var listptCurve = new List<XYZ>
             {
-                new XYZ(box.Min.X, box.Min.Y, boxZ),
-                new XYZ(box.Min.X, box.Max.Y, boxZ),
-                new XYZ(box.Max.X, box.Max.Y, boxZ),
-                new XYZ(box.Max.X, box.Min.Y, boxZ)
+                new XYZ(box.Min.X, box.Min.Y, minLocZ),
+                new XYZ(box.Min.X, box.Max.Y, minLocZ),
+                new XYZ(box.Max.X, box.Max.Y, maxLocZ),
+                new XYZ(box.Max.X, box.Min.Y, maxLocZ)
             };
             var rectangle = ToRTreeRectangle(listptCurve, 0);
             var meshesIn3dOBB = new List<Mesh>();
@@ -113,14 +114,14 @@ namespace GetOverlappingTopographyTriangles
                 }
             });
 
-            // Every edge of a mesh group gets the full list of that group's triangles appended.
+            // Every edge gets the triangles that share it.
             var hhhsh = segments.GroupBy(c => c.groupId);
             foreach (var ddd in hhhsh)
             {
                 var ddd2 = ddd.ToList();
                 ddd2.ForEach(d => d.triangles.AddRange(from f in ddd select new IndexedMeshTriangle(f.triInt.triangle, f.triInt.groupId)));
             }
-            // Only the first edge of each mesh group is kept for the intersection test.
+            // Each edge is tested once, however many triangles share it.
             var hhh = segments.GroupBy(c => c.groupId).Select(d => d.First()).ToList();
             frmProgress.prbTopo.Increment(20); frmProgress.Refresh();
 
@@ -128,7 +129,7 @@ namespace GetOverlappingTopographyTriangles
 
             // The host loops are moved to minLocZ and extruded upward by heightBox, so the solid
             // covers the padded terrain height.
-            var curveLoops = ProfileExtractor.GetHostLoops(hostObj).Select(d => d.ZeroLoopElevation(minLocZ)).ToList();
+            var curveLoops = ProfileExtractor.GetHostLoops(hostObj).Select(d => d.SetLoopElevation(minLocZ)).ToList();
 
             Solid PanelSolid = null;
             try
@@ -139,7 +140,7 @@ namespace GetOverlappingTopographyTriangles
             {
                 // If the extrusion of the host loops throws, the profile loops are extruded
                 // instead. An exception from this call is not caught.
-                PanelSolid = GeometryCreationUtilities.CreateExtrusionGeometry((from d in ProfileExtractor.GetProfileLoops(hostObj) select d.ZeroLoopElevation(minLocZ)).ToList(), XYZ.BasisZ, heightBox);
+                PanelSolid = GeometryCreationUtilities.CreateExtrusionGeometry((from d in ProfileExtractor.GetProfileLoops(hostObj) select d.SetLoopElevation(minLocZ)).ToList(), XYZ.BasisZ, heightBox);
             }
 
             var points1 = new ConcurrentBag<XYZ>();

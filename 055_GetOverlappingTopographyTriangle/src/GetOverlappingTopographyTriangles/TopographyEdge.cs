@@ -25,8 +25,9 @@ namespace GetOverlappingTopographyTriangles
 
         public List<IndexedMeshTriangle> triangles = new List<IndexedMeshTriangle>();
 
-        // TopoLines reads the identity as the mesh group and the triangle under triInt.
-        public string groupId => label;
+        // TopoLines groups the edges by their direction-free key, so an edge shared by two
+        // triangles is one group, and reads the edge's triangle under triInt.
+        public string groupId => sortedKey;
         public IndexedMeshTriangle triInt => triangle;
 
         public TopographyEdge(

@@ -21,11 +21,11 @@ public class SplitLinesInserter
                                         ToList();
         // The tree, built with a 1E-03 tolerance, only narrows candidates by box; the exact
         // on-line test below decides.
-        RTree<Autodesk.Revit.DB.SlabShapeVertex> tree = brtreeManager.CreateRTreeFromSlabVertices(allvertices, accuracy: 1E-03);
+        RTree<Autodesk.Revit.DB.SlabShapeVertex> tree = brtreeManager.CreateRTreeFromSlabVertices(allvertices, 1E-03);
         IList<IList<Autodesk.Revit.DB.SlabShapeVertex>> points = new List<IList<Autodesk.Revit.DB.SlabShapeVertex>>();
         foreach (Autodesk.Revit.DB.Line line in splitLines)
         {
-            Rectangle rectangle = brtreeManager.GetRectangle(line, accuracy: 1E-03);
+            Rectangle rectangle = brtreeManager.GetRectangle(line, 1E-03);
             // Sorting by projection parameter makes consecutive vertices neighbours, so each drawn
             // segment links adjacent points, e.g. three vertices at 0, 2 and 5 give segments 0–2
             // and 2–5.

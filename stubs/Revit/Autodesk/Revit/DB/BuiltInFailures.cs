@@ -3,9 +3,33 @@ namespace Autodesk.Revit.DB
 {
     public static class BuiltInFailures
     {
+        public static class CutFailures
+        {
+            public static FailureDefinitionId CutoutNotCuttingAnything { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c001"));
+            public static FailureDefinitionId CutoutNotCuttingAnythingDeleteOpening { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c002"));
+        }
+        public static class DimensionFailures
+        {
+            public static FailureDefinitionId SpotDimensionFormerSetMoribundCall { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000d001"));
+            public static FailureDefinitionId SpotDimensionReferencesNoLongerHorizontal { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000d002"));
+            public static FailureDefinitionId SpotElevationLostEdgeReferences { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000d003"));
+            public static FailureDefinitionId SpotElevationMissesReference { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000d004"));
+        }
         public static class InaccurateFailures
         {
             public static FailureDefinitionId InaccurateSketchLine { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000a001"));
+        }
+        public static class InfillFailures
+        {
+            public static FailureDefinitionId InPlaceFamilyNotCuttingHost { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e001"));
+        }
+        public static class JoinElementsFailures
+        {
+            public static FailureDefinitionId JoiningDisjointWarn { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e002"));
+        }
+        public static class OverlapFailures
+        {
+            public static FailureDefinitionId CurvesOverlap { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e003"));
         }
         public static class SlabShapeFailures
         {

@@ -11,7 +11,6 @@ namespace Autodesk.Revit.DB
             return document.AddElement(new Ceiling { Profile = profile.ToList(), TypeId = typeId, LevelId = levelId });
         }
 
-        public ElementId LevelId { get; private set; }
 
         /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>
         public IList<CurveLoop> Profile { get; private set; }

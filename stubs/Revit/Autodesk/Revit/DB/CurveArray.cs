@@ -5,5 +5,7 @@ namespace Autodesk.Revit.DB
     public class CurveArray : List<Curve>
     {
         public void Append(Curve curve) => Add(curve);
+
+        public int Size => Count;
     }
 }

@@ -112,6 +112,16 @@ namespace Autodesk.Revit.DB
         public BindingMap ParameterBindings => _bindings ?? (_bindings = new BindingMap(this));
         public string PathName { get; set; } = string.Empty;
 
+        public PhaseArray Phases
+        {
+            get
+            {
+                var phases = new PhaseArray();
+                phases.AddRange(_elements.Values.OfType<Phase>());
+                return phases;
+            }
+        }
+
         public void PostFailure(FailureMessage message)
         {
             if (!IsModifiable)

@@ -20,6 +20,7 @@ namespace Autodesk.Revit.DB
             return _curve.CreateReversed();
         }
         public Face GetFace(int index) => _faces[index];
+        public System.Collections.Generic.IList<XYZ> Tessellate() => _curve.Tessellate();
         /// <summary>Stand-in only: the faces on either side of the edge.</summary>
         internal void SetFaces(Face face0, Face face1) => _faces = new[] { face0, face1 };
     }

@@ -23,6 +23,8 @@ namespace Autodesk.Revit.DB
 
         public Category Category { get; set; }
 
+        public ElementId CreatedPhaseId { get; set; } = ElementId.InvalidElementId;
+
         public void ChangeTypeId(ElementId typeId)
         {
             TypeId = typeId;
@@ -30,6 +32,8 @@ namespace Autodesk.Revit.DB
         }
 
         public bool DeleteEntity(ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
+
+        public ElementId DemolishedPhaseId { get; set; } = ElementId.InvalidElementId;
 
         public virtual void Dispose() { }
 
@@ -60,6 +64,11 @@ namespace Autodesk.Revit.DB
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
 
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
+
+        /// <summary>Whether the element is hidden in the view.</summary>
+        public bool IsHidden(View view) => view.IsElementHidden(Id);
+
+        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
 
         public Location Location { get; set; }
 
@@ -115,6 +124,9 @@ namespace Autodesk.Revit.DB
         {
             if (_geometry == null)
                 _geometry = BuildGeometry()?.ToList();
+            if (options != null && options.ComputeReferences && _geometry?.OfType<Solid>().FirstOrDefault() is Solid solid)
+                for (int i = 0; i < solid.Faces.Count; i++)
+                    solid.Faces[i].Reference = new Reference(this) { GeometryIndex = i };
             return new GeometryElement(_geometry ?? new List<GeometryObject>());
         }
 

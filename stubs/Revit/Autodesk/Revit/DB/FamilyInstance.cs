@@ -5,7 +5,6 @@ namespace Autodesk.Revit.DB
 {
     public class FamilyInstance : Element
     {
-        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
 
         public StructuralType StructuralType { get; set; }
 

@@ -20,10 +20,10 @@ namespace Autodesk.Revit.DB
         }
 
         public SlabShapeEditor GetSlabShapeEditor() => _slabShapeEditor ?? (_slabShapeEditor = new SlabShapeEditor(() => Profile.SelectMany(l => l).Select(c => c.GetEndPoint(0))));
-        public ElementId LevelId { get; private set; }
 
         /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>
         public IList<CurveLoop> Profile { get; private set; }
+        public ElementId SketchId => Document.Elements.OfType<Sketch>().FirstOrDefault(s => s.OwnerId == Id)?.Id ?? ElementId.InvalidElementId;
         public SlabShapeEditor SlabShapeEditor => GetSlabShapeEditor();
     }
 }

@@ -3,6 +3,7 @@ namespace Autodesk.Revit.DB
 {
     public class Opening : Element
     {
+        public CurveArray BoundaryCurves { get; set; } = new CurveArray();
         public Element Host { get; set; }
     }
 }

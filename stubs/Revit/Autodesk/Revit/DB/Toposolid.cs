@@ -44,9 +44,9 @@ namespace Autodesk.Revit.DB
             double top = (Document.GetElement(LevelId) as Level)?.Elevation ?? 0;
             return Profile.SelectMany(l => l).Select(c => c.GetEndPoint(0)).Select(p => new XYZ(p.X, p.Y, top));
         }));
-        public ElementId LevelId { get; set; }
 
         /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>
         public IList<CurveLoop> Profile { get; }
+        public ElementId SketchId => Document.Elements.OfType<Sketch>().FirstOrDefault(s => s.OwnerId == Id)?.Id ?? ElementId.InvalidElementId;
     }
 }

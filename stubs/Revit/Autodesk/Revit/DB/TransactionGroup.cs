@@ -42,6 +42,8 @@ namespace Autodesk.Revit.DB
 
         public bool HasStarted() => _status != TransactionStatus.Uninitialized;
 
+        public bool IsFailureHandlingForcedModal { get; set; } = true;
+
         public string Name { get; private set; }
 
         public TransactionStatus RollBack()

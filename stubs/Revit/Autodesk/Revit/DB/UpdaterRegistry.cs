@@ -6,6 +6,7 @@ namespace Autodesk.Revit.DB
     public static class UpdaterRegistry
     {
         private static readonly Dictionary<UpdaterId, IUpdater> _updaters = new Dictionary<UpdaterId, IUpdater>();
+        private static readonly HashSet<UpdaterId> _disabled = new HashSet<UpdaterId>();
         private static readonly Dictionary<UpdaterId, List<(ElementFilter Filter, ChangeType Change)>> _triggers = new Dictionary<UpdaterId, List<(ElementFilter, ChangeType)>>();
         public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change)
         {
@@ -13,10 +14,18 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The updater is not registered.");
             _triggers[id].Add((filter, change));
         }
+        public static void DisableUpdater(UpdaterId id)
+        {
+            if (!_updaters.ContainsKey(id))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The updater is not registered.");
+            _disabled.Add(id);
+        }
+        public static void EnableUpdater(UpdaterId id) => _disabled.Remove(id);
         /// <summary>Stand-in only: the registered updaters, in no order.</summary>
         public static IList<IUpdater> GetRegisteredUpdaters() => _updaters.Values.ToList();
         /// <summary>Stand-in only: the triggers added for an updater.</summary>
         public static IList<(ElementFilter Filter, ChangeType Change)> GetTriggers(UpdaterId id) => _triggers.TryGetValue(id, out var t) ? t.ToList() : new List<(ElementFilter, ChangeType)>();
+        public static bool IsUpdaterEnabled(UpdaterId id) => IsUpdaterRegistered(id) && !_disabled.Contains(id);
         public static bool IsUpdaterRegistered(UpdaterId id) => id != null && _updaters.ContainsKey(id);
         public static void RegisterUpdater(IUpdater updater, bool isOptional)
         {

@@ -5,6 +5,7 @@ namespace Autodesk.Revit.DB
 {
     public class View : Element
     {
+        private readonly HashSet<ElementId> _hidden = new HashSet<ElementId>();
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
@@ -13,6 +14,15 @@ namespace Autodesk.Revit.DB
 
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
+
+        public void HideElements(ICollection<ElementId> elementIdSet)
+        {
+            foreach (ElementId id in elementIdSet)
+                _hidden.Add(id);
+        }
+
+        /// <summary>Stand-in only: whether the element is hidden in this view.</summary>
+        internal bool IsElementHidden(ElementId id) => _hidden.Contains(id);
 
         public bool IsTemplate { get; set; }
 
@@ -24,6 +34,12 @@ namespace Autodesk.Revit.DB
 
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) =>
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);
+
+        public void UnhideElements(ICollection<ElementId> elementIdSet)
+        {
+            foreach (ElementId id in elementIdSet)
+                _hidden.Remove(id);
+        }
 
         public XYZ UpDirection { get; set; } = XYZ.BasisY;
 
