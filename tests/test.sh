@@ -5,4 +5,8 @@ cd "$(dirname "$0")/.."
 dotnet build tests/EnvLoader.Tests.csproj -c Release -nologo -v q || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 export MONO_IOMAP=all
+# Each run gets its own temp folder and Mono registry: other runs of the suite on this machine write the same updater keys and files.
+run_dir=$(mktemp -d)
+trap 'rm -rf "$run_dir"' EXIT
+export TMPDIR="$run_dir" MONO_REGISTRY_PATH="$run_dir/registry"
 xvfb-run -a mono "$runner" tests/bin/Release/net48/EnvLoader.Tests.dll -noshadow -xml tests/TestResults/results.xml "$@"

@@ -5,8 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.VisualBasic;
-
 using ArrangeFunctionAfter24;
+
 
 public class clPhases
 {

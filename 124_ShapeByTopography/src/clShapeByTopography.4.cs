@@ -187,7 +187,7 @@ namespace ShapeByTopography
                     Line mySL = (Line)GeometryHelpers.BuildFlatCurve(SL, 0.0, StringDecoder.fb(-1035160210));
                     Curve myBL = GeometryHelpers.BuildFlatCurve(CV, 0.0, StringDecoder.fb(-1035160254));
                     if (
-                        CurveIntersector
+                        global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector
                             .IntersectEnv(mySL, myBL)
                             .ToList<XYZ>()
                             .Count() > 0
@@ -350,7 +350,7 @@ namespace ShapeByTopography
                     // match, the list built so far is returned at once, so the result can be
                     // shorter than the input. Callers pair consecutive vertices only, so a missing
                     // end simply yields no segment.
-                    if (CollectionHelper.eq(vertexCandidates))
+                    if (CollectionHelper.HasItems(vertexCandidates))
                     {
                         lstSlabShapeVertex.Add(vertexCandidates.First());
                         continue;

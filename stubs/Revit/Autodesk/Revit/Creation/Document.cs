@@ -1,6 +1,7 @@
 // Stand-in for the host (Revit API): the creation methods of a document.
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
+using System.Linq;
 
 namespace Autodesk.Revit.Creation
 {
@@ -42,5 +43,9 @@ namespace Autodesk.Revit.Creation
             modelCurve.SketchPlane = sketchPlane;
             return _document.AddElement(modelCurve);
         }
+
+        /// <summary>An opening cut through the host by the profile, sketched on a level plane.</summary>
+        public Opening NewOpening(Element hostElement, CurveArray profile, bool bPerpendicularFace) =>
+            Opening.Create(_document, hostElement, profile.ToList(), XYZ.BasisZ);
     }
 }

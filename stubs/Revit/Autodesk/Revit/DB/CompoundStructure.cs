@@ -17,6 +17,12 @@ namespace Autodesk.Revit.DB
 
         public EndCapCondition EndCap { get; set; }
 
+        /// <summary>The first core layer: the structural layer when one is set, else the first layer.</summary>
+        public int GetFirstCoreLayerIndex() => StructuralMaterialIndex >= 0 ? StructuralMaterialIndex : 0;
+
+        /// <summary>The last core layer: the structural layer when one is set, else the last layer.</summary>
+        public int GetLastCoreLayerIndex() => StructuralMaterialIndex >= 0 ? StructuralMaterialIndex : _layers.Count - 1;
+
         public IList<CompoundStructureLayer> GetLayers() => _layers.ToList();
 
         public double GetLayerWidth(int layerIdx) => _layers[layerIdx].Width;

@@ -89,6 +89,9 @@ namespace Autodesk.Revit.DB
             ExtensibleStorage.Schema.Erase(schema);
         }
 
+        /// <summary>The default type of the group: the stand-in holds no defaults, so none is set.</summary>
+        public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => ElementId.InvalidElementId;
+
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
 
         public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);
@@ -130,6 +133,16 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The failures posted in the open transaction, handled when it commits.</summary>
         internal List<FailureMessage> PendingFailures { get; } = new List<FailureMessage>();
+
+        public PhaseArray Phases
+        {
+            get
+            {
+                var phases = new PhaseArray();
+                phases.AddRange(_elements.Values.OfType<Phase>());
+                return phases;
+            }
+        }
 
         public void PostFailure(FailureMessage failure)
         {

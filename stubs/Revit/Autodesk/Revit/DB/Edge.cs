@@ -33,5 +33,7 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Stand-in only: the faces on either side of the edge.</summary>
         internal void SetFaces(Face face0, Face face1) => _faces = new[] { face0, face1 };
+
+        public System.Collections.Generic.IList<XYZ> Tessellate() => _curve.Tessellate();
     }
 }

@@ -30,7 +30,11 @@ namespace Autodesk.Revit.DB
             return Id;
         }
 
+        public ElementId CreatedPhaseId { get; set; } = ElementId.InvalidElementId;
+
         public bool DeleteEntity(ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
+
+        public ElementId DemolishedPhaseId { get; set; } = ElementId.InvalidElementId;
 
         /// <summary>Stand-in only: the element this one depends on (a sketch on its floor, an opening on its host).</summary>
         public ElementId DependsOnId { get; set; } = ElementId.InvalidElementId;
@@ -137,6 +141,9 @@ namespace Autodesk.Revit.DB
         {
             if (_geometry == null)
                 _geometry = BuildGeometry()?.ToList();
+            if (options != null && options.ComputeReferences && _geometry?.OfType<Solid>().FirstOrDefault() is Solid solid)
+                for (int i = 0; i < solid.Faces.Count; i++)
+                    solid.Faces[i].Reference = new Reference(this) { GeometryIndex = i };
             return new GeometryElement(_geometry ?? Geometry);
         }
 

@@ -7,6 +7,9 @@ namespace Autodesk.Revit.DB
         public static ICollection<ElementId> CopyElement(Document document, ElementId elementToCopy, XYZ translation) =>
             throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in does not copy elements.");
 
+        public static void MoveElement(Document document, ElementId elementToMove, XYZ translation) =>
+            MoveElements(document, new List<ElementId> { elementToMove }, translation);
+
         public static void MoveElements(Document document, ICollection<ElementId> elementsToMove, XYZ translation)
         {
             foreach (var id in elementsToMove)

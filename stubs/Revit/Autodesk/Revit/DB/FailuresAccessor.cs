@@ -19,6 +19,8 @@ namespace Autodesk.Revit.DB
 
         public IList<FailureMessageAccessor> GetFailureMessages() => _messages.Select(m => new FailureMessageAccessor(m)).ToList();
 
+        public IList<FailureMessageAccessor> GetFailureMessages(FailureSeverity severity) => GetFailureMessages().Where(m => m.GetSeverity() == severity).ToList();
+
         /// <summary>The worst severity among the failures left.</summary>
         public FailureSeverity GetSeverity() => _messages.Select(m => m.GetSeverity()).DefaultIfEmpty(FailureSeverity.None).Max();
 
@@ -26,6 +28,12 @@ namespace Autodesk.Revit.DB
         {
             failure.Message.GetResolution()?.Apply();
             _messages.Remove(failure.Message);
+        }
+
+        public void ResolveFailures(IList<FailureMessageAccessor> failures)
+        {
+            foreach (var failure in failures.ToList())
+                ResolveFailure(failure);
         }
     }
 }

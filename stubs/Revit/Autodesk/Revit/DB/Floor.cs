@@ -20,5 +20,7 @@ namespace Autodesk.Revit.DB
         public IList<CurveLoop> Profile { get; private set; }
 
         public ElementId SketchId => SketchIdOfHost;
+
+        public SlabShapeEditor SlabShapeEditor => GetSlabShapeEditor();
     }
 }

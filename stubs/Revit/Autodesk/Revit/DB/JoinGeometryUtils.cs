@@ -19,5 +19,8 @@ namespace Autodesk.Revit.DB
             if (!AreElementsJoined(document, firstElement, secondElement))
                 Joins.Add((document, firstElement.Id, secondElement.Id));
         }
+
+        public static void UnjoinGeometry(Document document, Element firstElement, Element secondElement) =>
+            Joins.RemoveAll(j => j.Document == document && (j.First == firstElement.Id && j.Second == secondElement.Id || j.First == secondElement.Id && j.Second == firstElement.Id));
     }
 }

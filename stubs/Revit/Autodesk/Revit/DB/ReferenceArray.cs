@@ -3,16 +3,12 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-    public class ReferenceArray : System.Collections.IEnumerable
+    public class ReferenceArray : List<Reference>
     {
-        private readonly List<Reference> _references = new List<Reference>();
+        public void Append(Reference reference) => Add(reference);
 
-        public void Append(Reference reference) => _references.Add(reference);
+        public int Size => Count;
 
-        public System.Collections.IEnumerator GetEnumerator() => _references.GetEnumerator();
-
-        public int Size => _references.Count;
-
-        public Reference get_Item(int index) => _references[index];
+        public Reference get_Item(int index) => this[index];
     }
 }

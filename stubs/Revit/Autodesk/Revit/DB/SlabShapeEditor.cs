@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): edits the points of a slab shape; once enabled it holds the corners of the sketch, at the top of the slab.
+// Stand-in for the host (Revit API): edits the points of a slab shape; once enabled it holds the corners of the sketch, at the top of the slab, with the points and split lines drawn.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
     public class SlabShapeEditor : System.IDisposable
     {
         private readonly HostObject _host;
+        private SlabShapeCreaseArray _creases = new SlabShapeCreaseArray();
         private readonly List<SlabShapeVertex> _vertices = new List<SlabShapeVertex>();
 
         internal SlabShapeEditor(HostObject host)
@@ -14,13 +15,28 @@ namespace Autodesk.Revit.DB
             _host = host;
         }
 
+        public void AddPoints(IList<XYZ> points)
+        {
+            foreach (XYZ point in points)
+                DrawPoint(point);
+        }
+
         public void Dispose() { }
 
         public SlabShapeVertex DrawPoint(XYZ location)
         {
-            var vertex = new SlabShapeVertex(location);
+            var vertex = new SlabShapeVertex(location, SlabShapeVertexType.Interior);
             _vertices.Add(vertex);
             return vertex;
+        }
+
+        public SlabShapeCreaseArray DrawSplitLine(SlabShapeVertex startVertex, SlabShapeVertex endVertex)
+        {
+            if (startVertex.Position.IsAlmostEqualTo(endVertex.Position, 1e-6))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The vertices are at one place.");
+            var crease = new SlabShapeCrease(startVertex, endVertex, SlabShapeCreaseType.UserDrawn);
+            _creases.Add(crease);
+            return new SlabShapeCreaseArray { crease };
         }
 
         public void Enable()
@@ -30,7 +46,7 @@ namespace Autodesk.Revit.DB
             IsEnabled = true;
             var top = _host.TopElevation;
             foreach (var point in _host.ProfilePoints().Where(p => _vertices.All(v => !v.Position.IsAlmostEqualTo(new XYZ(p.X, p.Y, top), 1e-9))))
-                _vertices.Add(new SlabShapeVertex(new XYZ(point.X, point.Y, top)));
+                _vertices.Add(new SlabShapeVertex(new XYZ(point.X, point.Y, top), SlabShapeVertexType.Corner));
         }
 
         public bool IsEnabled { get; private set; }
@@ -40,6 +56,15 @@ namespace Autodesk.Revit.DB
         {
             vertex.Position = new XYZ(vertex.Position.X, vertex.Position.Y, _host.BaseElevation + offset);
         }
+
+        public void ResetSlabShape()
+        {
+            _vertices.Clear();
+            _creases = new SlabShapeCreaseArray();
+            IsEnabled = false;
+        }
+
+        public SlabShapeCreaseArray SlabShapeCreases => _creases;
 
         public SlabShapeVertexArray SlabShapeVertices => new SlabShapeVertexArray(_vertices);
     }

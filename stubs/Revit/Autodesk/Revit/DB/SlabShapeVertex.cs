@@ -4,11 +4,14 @@ namespace Autodesk.Revit.DB
 {
     public class SlabShapeVertex
     {
-        internal SlabShapeVertex(XYZ position)
+        internal SlabShapeVertex(XYZ position, SlabShapeVertexType vertexType)
         {
             Position = position;
+            VertexType = vertexType;
         }
 
         public XYZ Position { get; internal set; }
+
+        public SlabShapeVertexType VertexType { get; }
     }
 }

@@ -1,20 +1,14 @@
 // Stand-in for the host (Revit API): the points of a slab shape.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class SlabShapeVertexArray : System.Collections.IEnumerable
+    public class SlabShapeVertexArray : List<SlabShapeVertex>
     {
-        private readonly IList<SlabShapeVertex> _vertices;
+        public SlabShapeVertexArray() { }
 
-        internal SlabShapeVertexArray(IList<SlabShapeVertex> vertices)
-        {
-            _vertices = vertices;
-        }
+        internal SlabShapeVertexArray(IEnumerable<SlabShapeVertex> vertices) : base(vertices) { }
 
-        public System.Collections.IEnumerator GetEnumerator() => _vertices.GetEnumerator();
-
-        public int Size => _vertices.Count;
+        public int Size => Count;
     }
 }

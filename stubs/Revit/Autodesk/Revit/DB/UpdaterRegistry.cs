@@ -6,6 +6,7 @@ namespace Autodesk.Revit.DB
     public static class UpdaterRegistry
     {
         private static readonly Dictionary<UpdaterId, IUpdater> _updaters = new Dictionary<UpdaterId, IUpdater>();
+        private static readonly HashSet<UpdaterId> _disabled = new HashSet<UpdaterId>();
         private static readonly Dictionary<UpdaterId, List<(ElementFilter Filter, ChangeType Change)>> _triggers = new Dictionary<UpdaterId, List<(ElementFilter, ChangeType)>>();
         public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change)
         {
@@ -15,6 +16,20 @@ namespace Autodesk.Revit.DB
                     throw new Autodesk.Revit.Exceptions.ArgumentException("The updater is not registered.");
                 _triggers[id].Add((filter, change));
             }
+        }
+        public static void DisableUpdater(UpdaterId id)
+        {
+            lock (_updaters)
+            {
+                if (!_updaters.ContainsKey(id))
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("The updater is not registered.");
+                _disabled.Add(id);
+            }
+        }
+        public static void EnableUpdater(UpdaterId id)
+        {
+            lock (_updaters)
+                _disabled.Remove(id);
         }
         /// <summary>Stand-in only: the registered updaters, in no order.</summary>
         public static IList<IUpdater> GetRegisteredUpdaters()
@@ -27,6 +42,11 @@ namespace Autodesk.Revit.DB
         {
             lock (_updaters)
                 return _triggers.TryGetValue(id, out var t) ? t.ToList() : new List<(ElementFilter, ChangeType)>();
+        }
+        public static bool IsUpdaterEnabled(UpdaterId id)
+        {
+            lock (_updaters)
+                return IsUpdaterRegistered(id) && !_disabled.Contains(id);
         }
         public static bool IsUpdaterRegistered(UpdaterId id)
         {

@@ -48,6 +48,8 @@ namespace Autodesk.Revit.DB
 
         public TemporaryViewModes TemporaryViewModes { get; } = new TemporaryViewModes();
 
+        public void UnhideElements(ICollection<ElementId> elementIdSet) => HiddenElementIds.ExceptWith(elementIdSet);
+
         public XYZ UpDirection { get; set; } = XYZ.BasisY;
 
         public XYZ ViewDirection { get; set; } = XYZ.BasisZ;
