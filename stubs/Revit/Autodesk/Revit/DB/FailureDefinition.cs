@@ -20,11 +20,18 @@ namespace Autodesk.Revit.DB
         }
         public static FailureDefinition CreateFailureDefinition(FailureDefinitionId id, FailureSeverity severity, string messageString)
         {
-            if (_registry.ContainsKey(id.Guid))
-                throw new Autodesk.Revit.Exceptions.ArgumentException("A failure definition with this id already exists.");
-            return _registry[id.Guid] = new FailureDefinition(id, severity, messageString);
+            lock (_registry)
+            {
+                if (_registry.ContainsKey(id.Guid))
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("A failure definition with this id already exists.");
+                return _registry[id.Guid] = new FailureDefinition(id, severity, messageString);
+            }
         }
-        internal static FailureDefinition Find(FailureDefinitionId id) => _registry.TryGetValue(id.Guid, out var definition) ? definition : null;
+        internal static FailureDefinition Find(FailureDefinitionId id)
+        {
+            lock (_registry)
+                return _registry.TryGetValue(id.Guid, out var definition) ? definition : null;
+        }
         public FailureResolutionType GetDefaultResolutionType() => _defaultResolution;
         public string GetResolutionCaption(FailureResolutionType type) => _captions.TryGetValue(type, out var caption) ? caption : string.Empty;
         public FailureDefinitionId Id { get; }
