@@ -45,14 +45,14 @@ namespace EnvLoader.Tests
             Assert.False(doc.IsModifiable);
         }
 
-        private static List<Curve> Square(double size, double z = 0)
+        internal static List<Curve> Square(double size, double z = 0)
         {
             XYZ a = new XYZ(0, 0, z), b = new XYZ(size, 0, z), c = new XYZ(size, size, z), d = new XYZ(0, size, z);
             return new List<Curve> { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, d), Line.CreateBound(d, a) };
         }
 
         // A floor 10 x 10 at Z 0 and a terrain of two triangles over (-5,-3)..(15,17) at Z = 10 + x / 10.
-        private static (Document doc, Floor floor, List<Mesh> terrain) FloorOverTerrain()
+        internal static (Document doc, Floor floor, List<Mesh> terrain) FloorOverTerrain()
         {
             var doc = new Document();
             Floor floor;
@@ -65,27 +65,6 @@ namespace EnvLoader.Tests
             XYZ P(double x, double y) => new XYZ(x, y, 10 + x / 10);
             var terrain = new Mesh(new List<XYZ> { P(-5, -3), P(15, -3), P(15, 17), P(-5, 17) }, new[] { (0, 1, 2), (0, 2, 3) });
             return (doc, floor, new List<Mesh> { terrain });
-        }
-
-        [Fact]
-        public void TopoLines_GiveTheTerrainEdgesOverTheFloorAndItsTriangles()
-        {
-            var (doc, floor, terrain) = FloorOverTerrain();
-            var triangles = new List<GetOverlappingTopographyTriangles.clTriangle>();
-            var points = new List<XYZ>();
-            var loops = new List<CurveLoop>();
-
-            using (var progress = new frmProgress())
-            {
-                List<Line> lines = TopoLines.GetTopoLinesFromListOfMesh(doc, floor.Id, progress, terrain, ref triangles, ref points, ref loops, null);
-
-                // Only the diagonal edge crosses the floor; it is cut at the floor's sides.
-                Line line = Assert.Single(lines);
-                var ends = new[] { line.GetEndPoint(0), line.GetEndPoint(1) }.OrderBy(p => p.X).ToList();
-                Assert.True(ends[0].IsAlmostEqualTo(new XYZ(0, 2, 10), 1e-6));
-                Assert.True(ends[1].IsAlmostEqualTo(new XYZ(8, 10, 10.8), 1e-6));
-                Assert.Equal(2, triangles.Count);
-            }
         }
 
         [Fact]
@@ -133,6 +112,35 @@ namespace EnvLoader.Tests
             OutsidePerimeterPointsDeleter.Run(points, perimeter, 10);
 
             Assert.True(new XYZ(5, 5, 3).IsAlmostEqualTo(Assert.Single(points)));
+        }
+    }
+
+    // The terrain reading of the shaping shows its progress window (Windows Forms): it runs after the updater's forms, alone.
+    [CollectionDefinition("zz-shape-progress", DisableParallelization = true)]
+    public class ShapeProgressCollection { }
+
+    [Collection("zz-shape-progress")]
+    public class ShapeByTopographyProgressTests
+    {
+        [Fact]
+        public void TopoLines_GiveTheTerrainEdgesOverTheFloorAndItsTriangles()
+        {
+            var (doc, floor, terrain) = ShapeByTopographyTests.FloorOverTerrain();
+            var triangles = new List<GetOverlappingTopographyTriangles.clTriangle>();
+            var points = new List<XYZ>();
+            var loops = new List<CurveLoop>();
+
+            using (var progress = new frmProgress())
+            {
+                List<Line> lines = TopoLines.GetTopoLinesFromListOfMesh(doc, floor.Id, progress, terrain, ref triangles, ref points, ref loops, null);
+
+                // Only the diagonal edge crosses the floor; it is cut at the floor's sides.
+                Line line = Assert.Single(lines);
+                var ends = new[] { line.GetEndPoint(0), line.GetEndPoint(1) }.OrderBy(p => p.X).ToList();
+                Assert.True(ends[0].IsAlmostEqualTo(new XYZ(0, 2, 10), 1e-6));
+                Assert.True(ends[1].IsAlmostEqualTo(new XYZ(8, 10, 10.8), 1e-6));
+                Assert.Equal(2, triangles.Count);
+            }
         }
     }
 }
