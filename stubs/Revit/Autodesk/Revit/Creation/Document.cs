@@ -26,10 +26,6 @@ namespace Autodesk.Revit.Creation
             });
         }
 
-        /// <summary>An opening cut through the host by the profile.</summary>
-        public Opening NewOpening(Element hostElement, CurveArray profile, bool bPerpendicularFace) =>
-            _document.AddElement(new Opening { Host = hostElement, BoundaryCurves = profile });
-
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {
             ModelCurve modelCurve = curve is Line ? new ModelLine() : curve is Arc ? new ModelArc() : curve is Ellipse ? new ModelEllipse() : curve is HermiteSpline ? new ModelHermiteSpline() : new ModelCurve();
@@ -37,5 +33,9 @@ namespace Autodesk.Revit.Creation
             modelCurve.SketchPlane = sketchPlane;
             return _document.AddElement(modelCurve);
         }
+
+        /// <summary>An opening cut through the host by the profile.</summary>
+        public Opening NewOpening(Element hostElement, CurveArray profile, bool bPerpendicularFace) =>
+            _document.AddElement(new Opening { Host = hostElement, BoundaryCurves = profile });
     }
 }

@@ -5,11 +5,11 @@ namespace Autodesk.Revit.DB
     public class Edge : GeometryObject
     {
         private readonly Curve _curve;
+        private Face[] _faces = new Face[2];
         public Edge(Curve curve)
         {
             _curve = curve;
         }
-        private Face[] _faces = new Face[2];
         public Curve AsCurve() => _curve;
         /// <summary>The edge's curve in the direction that the face's loop runs it.</summary>
         public Curve AsCurveFollowingFace(Face face)
@@ -20,8 +20,8 @@ namespace Autodesk.Revit.DB
             return _curve.CreateReversed();
         }
         public Face GetFace(int index) => _faces[index];
-        public System.Collections.Generic.IList<XYZ> Tessellate() => _curve.Tessellate();
         /// <summary>Stand-in only: the faces on either side of the edge.</summary>
         internal void SetFaces(Face face0, Face face1) => _faces = new[] { face0, face1 };
+        public System.Collections.Generic.IList<XYZ> Tessellate() => _curve.Tessellate();
     }
 }
