@@ -1,5 +1,7 @@
 // The maker's hidden-string table (global class): the encrypted strings are not shipped, so each key comes back as text.
 internal static partial class StringTable
 {
+    internal static string ak(int key) => "#" + key;
+
     internal static string ay(int key) => "#" + key;
 }

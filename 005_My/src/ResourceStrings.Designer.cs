@@ -11,7 +11,7 @@ using System.CodeDom.Compiler;
 [HideModuleName]
 [DebuggerNonUserCode]
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
-internal sealed class ResourceStrings
+internal sealed partial class ResourceStrings
 {
     private static ResourceManager resourceMan;
     private static CultureInfo resourceCulture;

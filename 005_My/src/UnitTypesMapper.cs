@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 
-public class UnitTypesMapper
+public partial class UnitTypesMapper
 {
     /// <summary>
     /// Single source of truth for both lookup directions; the two dictionaries below are built from
@@ -54,6 +54,7 @@ public class UnitTypesMapper
         // example two rows both using SpecTypeId.Length) would throw here, so the table must stay
         // one-to-one.
         _mapForgeInternal = _map.ToDictionary(u => u.Item2, u => u.Item1);
+        MapUnitTypes();
     }
 
     /// What unit type corresponds to this id?

@@ -1,3 +1,5 @@
+using ValidatorForBigValues.Enums;
+using clLengthUnit = ValidatorForBigValues.Modules.clLengthUnit;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
@@ -306,22 +308,22 @@ public class clFunction22
 
         if (string.Compare(curCatalogStringInLengthFormat, UnitTypeId.UsSurveyFeet.TypeId) == 0)
         {
-            return CurrentLengthUnit.UsSurveyFeet;
+            return CurrentLengthUnit.USStandartFeet_US_Foot;
         }
 
         if (string.Compare(curCatalogStringInLengthFormat, UnitTypeId.FeetFractionalInches.TypeId) == 0)
         {
-            return CurrentLengthUnit.FeetFractionalInches;
+            return CurrentLengthUnit.PoundsAndFractionalInches_Foot_Inch;
         }
 
         if (string.Compare(curCatalogStringInLengthFormat, UnitTypeId.FractionalInches.TypeId) == 0)
         {
-            return CurrentLengthUnit.FractionalInches;
+            return CurrentLengthUnit.FractionalInches_Inch;
         }
 
         if (string.Compare(curCatalogStringInLengthFormat, UnitTypeId.MetersCentimeters.TypeId) == 0)
         {
-            return CurrentLengthUnit.MetersCentimeters;
+            return CurrentLengthUnit.MetersAndCentimeters;
         }
 
         return CurrentLengthUnit.Meters;
@@ -333,52 +335,52 @@ public class clFunction22
         var currentUnitString = units.GetFormatOptions(SpecTypeId.Length).GetSymbolTypeId().TypeId;
         if (string.Compare(currentUnitString, SymbolTypeId.Meter.TypeId) == 0)
         {
-            return CurrentUnitSymbol.Meter;
+            return CurrentUnitSymbol.None;
         }
 
         if (string.Compare(currentUnitString, SymbolTypeId.Cm.TypeId) == 0)
         {
-            return CurrentUnitSymbol.Centimeters;
+            return CurrentUnitSymbol.None;
         }
 
         if (string.Compare(currentUnitString, SymbolTypeId.Mm.TypeId) == 0)
         {
-            return CurrentUnitSymbol.Millimetres;
+            return CurrentUnitSymbol.None;
         }
 
         if (string.Compare(currentUnitString, SymbolTypeId.Dm.TypeId) == 0)
         {
-            return CurrentUnitSymbol.Decimetres;
+            return CurrentUnitSymbol.None;
         }
 
         if (string.Compare(currentUnitString, SymbolTypeId.FootSingleQuote.TypeId) == 0)
         {
-            return CurrentUnitSymbol.Footquote;
+            return CurrentUnitSymbol.FeetFOOT;
         }
 
         if (string.Compare(currentUnitString, SymbolTypeId.Ft.TypeId) == 0)
         {
-            return CurrentUnitSymbol.FT;
+            return CurrentUnitSymbol.Feetft;
         }
 
         if (string.Compare(currentUnitString, SymbolTypeId.Lf.TypeId) == 0)
         {
-            return CurrentUnitSymbol.LF;
+            return CurrentUnitSymbol.FeetLF;
         }
 
         if (string.Compare(currentUnitString, SymbolTypeId.In.TypeId) == 0)
         {
-            return CurrentUnitSymbol.IN;
+            return CurrentUnitSymbol.Inchin;
         }
 
         if (string.Compare(currentUnitString, SymbolTypeId.InchDoubleQuote.TypeId) == 0)
         {
-            return CurrentUnitSymbol.Inchquote;
+            return CurrentUnitSymbol.Inchpo;
         }
 
         if (string.Compare(currentUnitString, SymbolTypeId.Usft.TypeId) == 0)
         {
-            return CurrentUnitSymbol.USFi;
+            return CurrentUnitSymbol.None;
         }
 
         return CurrentUnitSymbol.None;

@@ -6,14 +6,14 @@ using Autodesk.Revit.DB;
 /// <summary>
 /// Two-way lookup between the add-in's own unit categories and the platform's unit types.
 /// </summary>
-public class UnitTypesMapper
+public partial class UnitTypesMapper
 {
-    private readonly IList<Tuple<InternalUnitType, UnitType>> _internalUnitTypesCollection;
-    private readonly Dictionary<InternalUnitType, UnitType> _internalUnitTypesDictionary;
-    private readonly Dictionary<UnitType, InternalUnitType> _unitTypesDictionary;
+    private IList<Tuple<InternalUnitType, UnitType>> _internalUnitTypesCollection;
+    private Dictionary<InternalUnitType, UnitType> _internalUnitTypesDictionary;
+    private Dictionary<UnitType, InternalUnitType> _unitTypesDictionary;
 
-    public UnitTypesMapper()
-        : base()
+    // Built by the constructor (in 005_My's half of this class) beside the spec id map.
+    private void MapUnitTypes()
     {
         // Each pair must be unique on both sides, because both dictionaries below are built from
         // this list and ToDictionary throws on a duplicate key.

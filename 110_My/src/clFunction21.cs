@@ -1,11 +1,11 @@
+using ValidatorForBigValues.Enums;
+using clLengthUnit = ValidatorForBigValues.Modules.clLengthUnit;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Microsoft.VisualBasic;
-using NordeZa.GeometryTools.FaceTools;
-using NordeZa.TopographyTools.TopoCreationTools;
 using Microsoft.VisualBasic.CompilerServices;
 
 public class clFunction21
@@ -273,7 +273,7 @@ public class clFunction21
 
     public static object GetTopFaces(Element el, Options op, Transform trans)
     {
-        return FaceAnalyser.GetTopFaces(el, op, trans);
+        return NordeZa.GeometryTools.FaceTools.FaceAnalyser.GetTopFaces(el, op, trans);
     }
 
     public static InternalUnitType GetInternalUnitType(Autodesk.Revit.DB.Parameter parameter)
@@ -297,47 +297,47 @@ public class clFunction21
         // Null type ids compare as empty strings so the equality test never fails on null.
         if ((currentUnit ?? "") == (UnitTypeId.Centimeters.TypeId ?? ""))
         {
-            returnValue = CurrentLengthUnit.CENTIMETERS;
+            returnValue = CurrentLengthUnit.Centimeters;
         }
         else if ((currentUnit ?? "") == (UnitTypeId.Decimeters.TypeId ?? ""))
         {
-            returnValue = CurrentLengthUnit.DECIMETERS;
+            returnValue = CurrentLengthUnit.Decimeters;
         }
         else if ((currentUnit ?? "") == (UnitTypeId.Feet.TypeId ?? ""))
         {
-            returnValue = CurrentLengthUnit.FEET;
+            returnValue = CurrentLengthUnit.Feet;
         }
         else if ((currentUnit ?? "") == (UnitTypeId.Inches.TypeId ?? ""))
         {
-            returnValue = CurrentLengthUnit.INCHES;
+            returnValue = CurrentLengthUnit.Inches;
         }
         else if ((currentUnit ?? "") == (UnitTypeId.Meters.TypeId ?? ""))
         {
-            returnValue = CurrentLengthUnit.METERS;
+            returnValue = CurrentLengthUnit.Meters;
         }
         else if ((currentUnit ?? "") == (UnitTypeId.Millimeters.TypeId ?? ""))
         {
-            returnValue = CurrentLengthUnit.MILLIMETERS;
+            returnValue = CurrentLengthUnit.Millimeters;
         }
         else if ((currentUnit ?? "") == (UnitTypeId.UsSurveyFeet.TypeId ?? ""))
         {
-            returnValue = CurrentLengthUnit.USFEET;
+            returnValue = CurrentLengthUnit.USStandartFeet_US_Foot;
         }
         else if ((currentUnit ?? "") == (UnitTypeId.FeetFractionalInches.TypeId ?? ""))
         {
-            returnValue = CurrentLengthUnit.FEETFRACTIONALINCHES;
+            returnValue = CurrentLengthUnit.PoundsAndFractionalInches_Foot_Inch;
         }
         else if ((currentUnit ?? "") == (UnitTypeId.FractionalInches.TypeId ?? ""))
         {
-            returnValue = CurrentLengthUnit.FRACTIONALINCHES;
+            returnValue = CurrentLengthUnit.FractionalInches_Inch;
         }
         else if ((currentUnit ?? "") == (UnitTypeId.MetersCentimeters.TypeId ?? ""))
         {
-            returnValue = CurrentLengthUnit.METERSCENTIMETERS;
+            returnValue = CurrentLengthUnit.MetersAndCentimeters;
         }
         else
         {
-            returnValue = CurrentLengthUnit.METERS;
+            returnValue = CurrentLengthUnit.Meters;
         }
 
         return returnValue;
@@ -352,43 +352,43 @@ public class clFunction21
         var currentUnitSymbol = units.GetFormatOptions(SpecTypeId.Length).GetSymbolTypeId().TypeId;
         if ((currentUnitSymbol ?? "") == (SymbolTypeId.Meter.TypeId ?? ""))
         {
-            returnValue = CurrentUnitSymbol.METER;
+            returnValue = CurrentUnitSymbol.None;
         }
         else if ((currentUnitSymbol ?? "") == (SymbolTypeId.Cm.TypeId ?? ""))
         {
-            returnValue = CurrentUnitSymbol.CM;
+            returnValue = CurrentUnitSymbol.None;
         }
         else if ((currentUnitSymbol ?? "") == (SymbolTypeId.Mm.TypeId ?? ""))
         {
-            returnValue = CurrentUnitSymbol.MM;
+            returnValue = CurrentUnitSymbol.None;
         }
         else if ((currentUnitSymbol ?? "") == (SymbolTypeId.Dm.TypeId ?? ""))
         {
-            returnValue = CurrentUnitSymbol.DM;
+            returnValue = CurrentUnitSymbol.None;
         }
         else if ((currentUnitSymbol ?? "") == (SymbolTypeId.FootSingleQuote.TypeId ?? ""))
         {
-            returnValue = CurrentUnitSymbol.FOOTSINGLEQUOTE;
+            returnValue = CurrentUnitSymbol.FeetFOOT;
         }
         else if ((currentUnitSymbol ?? "") == (SymbolTypeId.Ft.TypeId ?? ""))
         {
-            returnValue = CurrentUnitSymbol.FT;
+            returnValue = CurrentUnitSymbol.Feetft;
         }
         else if ((currentUnitSymbol ?? "") == (SymbolTypeId.Lf.TypeId ?? ""))
         {
-            returnValue = CurrentUnitSymbol.LF;
+            returnValue = CurrentUnitSymbol.FeetLF;
         }
         else if ((currentUnitSymbol ?? "") == (SymbolTypeId.In.TypeId ?? ""))
         {
-            returnValue = CurrentUnitSymbol.IN;
+            returnValue = CurrentUnitSymbol.Inchin;
         }
         else if ((currentUnitSymbol ?? "") == (SymbolTypeId.InchDoubleQuote.TypeId ?? ""))
         {
-            returnValue = CurrentUnitSymbol.INCHDOUBLEQUOTE;
+            returnValue = CurrentUnitSymbol.Inchpo;
         }
         else if ((currentUnitSymbol ?? "") == (SymbolTypeId.Usft.TypeId ?? ""))
         {
-            returnValue = CurrentUnitSymbol.USFOOT;
+            returnValue = CurrentUnitSymbol.None;
         }
         else
         {

@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using EnumsD;
-using clLengthUnit;
+using ValidatorForBigValues.Enums;
+using clLengthUnit = ValidatorForBigValues.Modules.clLengthUnit;
 
 using System;
 using System.Collections.Generic;

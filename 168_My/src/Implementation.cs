@@ -4,11 +4,8 @@ using System.Linq;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using EnumsD;
-using clLengthUnit;
-using clFunction22;
-using clFunction21;
-using clFunction20;
+using ValidatorForBigValues.Enums;
+using clLengthUnit = ValidatorForBigValues.Modules.clLengthUnit;
 
 /// <summary>
 /// Реализует проверенные методы для 2018-2020 версий ревита
@@ -117,9 +114,8 @@ public class clImpliment20 : iOldConnector
 	bool iOldConnector.TryParse(string text, Units units, InternalUnitType internalUnitType, ref double value)
 	{
 		// Explicit interface implementation: callable only through iOldConnector, which is how
-		// clOldConnector holds it. The caller's ref value is passed as out, so the incoming value
-		// is always overwritten.
-		return clFunction20.TryParse(text, units, (int)internalUnitType, out value);
+		// clOldConnector holds it.
+		return clFunction20.TryParse(text, units, (int)internalUnitType, ref value);
 	}
 	/// <summary>
 	/// Преобразует значение из внутренних единиц измерения Revit в блок, выбранный пользователем, для заданного типа единицы.
@@ -149,7 +145,7 @@ public class clImpliment20 : iOldConnector
 	{
 		// Cast throws InvalidCastException if any returned item is not a Face; ToList gives the
 		// caller a new list it may change freely.
-		return clFunction20.GetTopFaces(el, op, tr).Cast<Face>().ToList();
+		return ((IEnumerable<Face>)clFunction20.GetTopFaces(el, op, tr)).Cast<Face>().ToList();
 	}
 	/// <summary>
 	/// Выводит текущую единицу длины измерения в текущем документе
@@ -285,9 +281,8 @@ public class clImpliment21 : iOldConnector
 	/// <returns></returns>
 	bool iOldConnector.TryParse(string text, Units units, InternalUnitType internalUnitType, ref double value)
 	{
-		// Explicit interface implementation: callable only through iOldConnector. The caller's ref
-		// value is passed as out, so the incoming value is always overwritten.
-		return clFunction21.TryParse(text, units, (int)internalUnitType, out value);
+		// Explicit interface implementation: callable only through iOldConnector.
+		return clFunction21.TryParse(text, units, (int)internalUnitType, ref value);
 	}
 	/// <summary>
 	/// Преобразует значение из внутренних единиц измерения Revit в блок, выбранный пользователем, для заданного типа единицы.
@@ -317,7 +312,7 @@ public class clImpliment21 : iOldConnector
 	{
 		// Cast throws InvalidCastException if any returned item is not a Face; ToList gives the
 		// caller a new list.
-		return clFunction21.GetTopFaces(el, op, tr).Cast<Face>().ToList();
+		return ((IEnumerable<Face>)clFunction21.GetTopFaces(el, op, tr)).Cast<Face>().ToList();
 	}
 	/// <summary>
 	/// Выводит текущую единицу длины измерения в текущем документе
@@ -453,9 +448,8 @@ public class clImpliment22 : iOldConnector
 	/// <returns></returns>
 	bool iOldConnector.TryParse(string text, Units units, InternalUnitType internalUnitType, ref double value)
 	{
-		// Explicit interface implementation: callable only through iOldConnector. The caller's ref
-		// value is passed as out, so the incoming value is always overwritten.
-		return clFunction22.TryParse(text, units, (int)internalUnitType, out value);
+		// Explicit interface implementation: callable only through iOldConnector.
+		return clFunction22.TryParse(text, units, (int)internalUnitType, ref value);
 	}
 	/// <summary>
 	/// Преобразует значение из внутренних единиц измерения Revit в блок, выбранный пользователем, для заданного типа единицы.
@@ -485,7 +479,7 @@ public class clImpliment22 : iOldConnector
 	{
 		// Cast throws InvalidCastException if any returned item is not a Face; ToList gives the
 		// caller a new list.
-		return clFunction22.GetTopFaces(el, op, tr).Cast<Face>().ToList();
+		return ((IEnumerable<Face>)clFunction22.GetTopFaces(el, op, tr)).Cast<Face>().ToList();
 	}
 	/// <summary>
 	/// Выводит текущую единицу длины измерения в текущем документе

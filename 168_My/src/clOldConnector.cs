@@ -5,8 +5,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using System.Globalization;
-using EnumsD;
-using clLengthUnit;
+using ValidatorForBigValues.Enums;
+using clLengthUnit = ValidatorForBigValues.Modules.clLengthUnit;
 
 /// <summary>
 /// Connector для версий Revit 2018-2024

@@ -3,6 +3,11 @@ namespace Autodesk.Revit.DB
 {
     public abstract class Definition
     {
+        /// <summary>The spec of the parameter's values (none unless the definition says).</summary>
+        public virtual ForgeTypeId GetDataType() => new ForgeTypeId();
+
         public virtual string Name { get; protected set; }
+
+        public UnitType UnitType => GetDataType().Equals(SpecTypeId.Length) ? UnitType.UT_Length : UnitType.UT_Undefined;
     }
 }

@@ -11,7 +11,7 @@ namespace Autodesk.Revit.DB
             GUID = options.GUID;
         }
         private ForgeTypeId DataType { get; }
-        public ForgeTypeId GetDataType() => DataType;
+        public override ForgeTypeId GetDataType() => DataType;
         public Guid GUID { get; }
     }
 }

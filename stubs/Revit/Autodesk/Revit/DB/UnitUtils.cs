@@ -1,6 +1,7 @@
 // Stand-in for the host (Revit API): converts values between the internal units (feet) and the length units.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -11,23 +12,57 @@ namespace Autodesk.Revit.DB
             [DisplayUnitType.DUT_DECIMAL_FEET] = 1,
             [DisplayUnitType.DUT_METERS] = 0.3048,
             [DisplayUnitType.DUT_CENTIMETERS] = 30.48,
-            [DisplayUnitType.DUT_MILLIMETERS] = 304.8
+            [DisplayUnitType.DUT_MILLIMETERS] = 304.8,
+            [DisplayUnitType.DUT_DECIMETERS] = 3.048,
+            [DisplayUnitType.DUT_DECIMAL_INCHES] = 12,
+            [DisplayUnitType.DUT_FEET_FRACTIONAL_INCHES] = 1,
+            [DisplayUnitType.DUT_FRACTIONAL_INCHES] = 12,
+            [DisplayUnitType.DUT_METERS_CENTIMETERS] = 0.3048,
+            [DisplayUnitType.DUT_DECIMAL_US_SURVEY_FEET] = 0.3048 * 3937 / 1200
         };
+
+        /// <summary>Stand-in only: each unit id (longer names first, so "meters" does not take "metersCentimeters") with its display unit.</summary>
+        private static readonly (ForgeTypeId Unit, DisplayUnitType DisplayUnit)[] UnitIds =
+        {
+            (UnitTypeId.FeetFractionalInches, DisplayUnitType.DUT_FEET_FRACTIONAL_INCHES), (UnitTypeId.Feet, DisplayUnitType.DUT_DECIMAL_FEET),
+            (UnitTypeId.MetersCentimeters, DisplayUnitType.DUT_METERS_CENTIMETERS), (UnitTypeId.Meters, DisplayUnitType.DUT_METERS),
+            (UnitTypeId.Centimeters, DisplayUnitType.DUT_CENTIMETERS), (UnitTypeId.Millimeters, DisplayUnitType.DUT_MILLIMETERS),
+            (UnitTypeId.Decimeters, DisplayUnitType.DUT_DECIMETERS), (UnitTypeId.Inches, DisplayUnitType.DUT_DECIMAL_INCHES),
+            (UnitTypeId.FractionalInches, DisplayUnitType.DUT_FRACTIONAL_INCHES), (UnitTypeId.UsSurveyFeet, DisplayUnitType.DUT_DECIMAL_US_SURVEY_FEET)
+        };
+
+        public static double Convert(double value, DisplayUnitType currentDisplayUnit, DisplayUnitType desiredDisplayUnit) =>
+            ConvertFromInternalUnits(ConvertToInternalUnits(value, currentDisplayUnit), desiredDisplayUnit);
+
+        public static double Convert(double value, ForgeTypeId currentUnitTypeId, ForgeTypeId desiredUnitTypeId) =>
+            Convert(value, ToDisplayUnitType(currentUnitTypeId), ToDisplayUnitType(desiredUnitTypeId));
 
         public static double ConvertFromInternalUnits(double value, DisplayUnitType displayUnit) =>
             PerFoot.TryGetValue(displayUnit, out double factor) ? value * factor : throw new Autodesk.Revit.Exceptions.ArgumentException("The unit is not a length unit.");
 
         public static double ConvertFromInternalUnits(double value, ForgeTypeId unitTypeId) => ConvertFromInternalUnits(value, ToDisplayUnitType(unitTypeId));
 
-        /// <summary>Stand-in only: the display unit of a unit id, by the unit's name.</summary>
+        public static double ConvertToInternalUnits(double value, DisplayUnitType displayUnit) =>
+            PerFoot.TryGetValue(displayUnit, out double factor) ? value / factor : throw new Autodesk.Revit.Exceptions.ArgumentException("The unit is not a length unit.");
+
+        public static double ConvertToInternalUnits(double value, ForgeTypeId unitTypeId) => ConvertToInternalUnits(value, ToDisplayUnitType(unitTypeId));
+
+        /// <summary>The unit's name in type catalogs: its display unit without the DUT_ prefix.</summary>
+        public static string GetTypeCatalogStringForUnit(ForgeTypeId unitTypeId) => ToDisplayUnitType(unitTypeId).ToString().Substring(4);
+
+        /// <summary>Stand-in only: the display unit of a unit id.</summary>
         internal static DisplayUnitType ToDisplayUnitType(ForgeTypeId unitTypeId)
         {
             string id = unitTypeId?.TypeId ?? string.Empty;
-            if (id.StartsWith("autodesk.unit.unit:feet", StringComparison.Ordinal)) return DisplayUnitType.DUT_DECIMAL_FEET;
-            if (id.StartsWith("autodesk.unit.unit:meters", StringComparison.Ordinal)) return DisplayUnitType.DUT_METERS;
-            if (id.StartsWith("autodesk.unit.unit:centimeters", StringComparison.Ordinal)) return DisplayUnitType.DUT_CENTIMETERS;
-            if (id.StartsWith("autodesk.unit.unit:millimeters", StringComparison.Ordinal)) return DisplayUnitType.DUT_MILLIMETERS;
+            foreach (var pair in UnitIds)
+                if (id.StartsWith(pair.Unit.TypeId.Substring(0, pair.Unit.TypeId.LastIndexOf('-')), StringComparison.Ordinal)) return pair.DisplayUnit;
             return DisplayUnitType.DUT_UNDEFINED;
         }
+
+        /// <summary>Stand-in only: the spec of a unit type (length only; the others have none).</summary>
+        internal static ForgeTypeId ToSpecTypeId(UnitType unitType) => unitType == UnitType.UT_Length ? SpecTypeId.Length : new ForgeTypeId("UT:" + unitType);
+
+        /// <summary>Stand-in only: the unit id of a display unit.</summary>
+        internal static ForgeTypeId ToUnitTypeId(DisplayUnitType displayUnit) => UnitIds.FirstOrDefault(p => p.DisplayUnit == displayUnit).Unit;
     }
 }
