@@ -5,8 +5,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Autodesk.Revit.DB;
 using System.Globalization;
-using clLengthUnit;
-using prjOldConnector;
+using clLengthUnit = ValidatorForBigValues.Modules.clLengthUnit;
 using SetProjectBasePoint.SelectionFilters;
 
 namespace SetProjectBasePoint.ProjectBasePoint
@@ -533,13 +532,13 @@ namespace SetProjectBasePoint.ProjectBasePoint
                     switch (i)
                     {
                         case 0:
-                            lenTargetUnit = new clLengthUnit(clLengthUnit.UnitsName.lnfMillimeters);
-                            lenSourceUnit = new clLengthUnit(clLengthUnit.UnitsName.lnfMeters);
+                            lenTargetUnit = new clLengthUnit(clLengthUnit.UnitsName.Milimeter);
+                            lenSourceUnit = new clLengthUnit(clLengthUnit.UnitsName.Meter);
                             modLN = cl.Convert(modLN, lenSourceUnit, lenTargetUnit);
                             break;
                         case 1:
-                            lenTargetUnit = new clLengthUnit(clLengthUnit.UnitsName.lnfMillimeters);
-                            lenSourceUnit = new clLengthUnit(clLengthUnit.UnitsName.lnfMeters);
+                            lenTargetUnit = new clLengthUnit(clLengthUnit.UnitsName.Milimeter);
+                            lenSourceUnit = new clLengthUnit(clLengthUnit.UnitsName.Meter);
                             modLT = cl.Convert(modLT, lenSourceUnit, lenTargetUnit);
                             break;
                     }

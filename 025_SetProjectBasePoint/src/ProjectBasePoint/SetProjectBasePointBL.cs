@@ -2,8 +2,7 @@ using Autodesk.Revit.DB;
 using SetProjectBasePoint.Handlers;
 using System;
 using System.Globalization;
-using clLengthUnit;
-using prjOldConnector;
+using clLengthUnit = ValidatorForBigValues.Modules.clLengthUnit;
 
 namespace SetProjectBasePoint.ProjectBasePoint
 {
@@ -40,8 +39,8 @@ namespace SetProjectBasePoint.ProjectBasePoint
 				// becomes 1234.5.
 				if (unit != _to)
 				{
-					clLengthUnit from = new clLengthUnit(clLengthUnit.UnitsName.UnitMilimetrs);
-					clLengthUnit to = new clLengthUnit(clLengthUnit.UnitsName.UnitFoot);
+					clLengthUnit from = new clLengthUnit(clLengthUnit.UnitsName.Milimeter);
+					clLengthUnit to = new clLengthUnit(clLengthUnit.UnitsName.Foot);
 
 					y = oldConnector.Convert(y, from, to);
 					x = oldConnector.Convert(x, from, to);
