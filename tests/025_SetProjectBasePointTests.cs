@@ -61,5 +61,14 @@ namespace EnvLoader.Tests
             Assert.Equal(RequestId.MainMode, request.Take());
             Assert.Equal(RequestId.None, request.Take());
         }
+
+        [Fact]
+        public void CoordinatesInMetresAreShownInMillimetresThroughTheUnitConnector()
+        {
+            var point = new BasePointLocation { EastWest = 1.5, NorthSouth = -2 };
+            var (lon, lat) = MainBL.GetPointInCSUnits(new Document(), "УУ метры", point);
+            Assert.Equal(1500, lon, 6);
+            Assert.Equal(-2000, lat, 6);
+        }
     }
 }
