@@ -10,6 +10,16 @@ namespace SetProjectBasePoint
     {
         private static RequestHandler reqHandler;
         private static ExternalEvent exEv;
+        /// <summary>
+        /// Starts a run of the tool: settings from a clean state, then the request that opens the
+        /// main window.
+        /// </summary>
+        public static void Start(UIApplication uiapp)
+        {
+            ApplicationSettings.ResetAllSettings();
+            ApplicationSettings.CloseWithOK = true;
+            MakeRequestWithoutForm(RequestId.SetProjectBasePoint);
+        }
         public static void MakeRequestWithoutForm(RequestId request)
             {
                 if (reqHandler == null) reqHandler = new RequestHandler();

@@ -95,6 +95,20 @@ namespace SetProjectBasePoint
             // when isLicenseExpire is true.
             WindowHandler.CancelSelection();
         }
+        /// <summary>
+        /// Fills the captions from the language resources, each under its control's name.
+        /// </summary>
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            Title = MultiLangController.GetStringValueByVariableName("windowSetCoordinates");
+            grpPreferences.Header = MultiLangController.GetStringValueByVariableName("grpPreferences");
+            grpSeaLevel.Header = MultiLangController.GetStringValueByVariableName("grpSeaLevel");
+            txtBlockKeepInternalOrigin.Text = MultiLangController.GetStringValueByVariableName("txtBlockKeepInternalOrigin");
+            txtBlockSeaLevel.Text = MultiLangController.GetStringValueByVariableName("txtBlockSeaLevel");
+            txtBlockSelectSeaLevel.Text = MultiLangController.GetStringValueByVariableName("txtBlockSelectSeaLevel");
+            btnOK.Content = MultiLangController.GetStringValueByVariableName("btnOk");
+            btnCancel.Content = MultiLangController.GetStringValueByVariableName("btnCancel");
+        }
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             WindowHandler.CancelSelection();

@@ -104,8 +104,8 @@ namespace SetProjectBasePoint.Handlers
                 // Any exception from a mode aborts the whole request; the message is built from
                 // localized strings plus the full exception text for diagnosis.
                 string message = string.Empty;
-                message += MultiLangController.GetStringValueByVariableName("Application_was_canceled_or_terminated") + Environment.NewLine;
-                message += Environment.NewLine;
+                message += MultiLangController.GetStringValueByVariableName("Application_was_canceled_or_terminated") + System.Environment.NewLine;
+                message += System.Environment.NewLine;
                 message += MultiLangController.GetStringValueByVariableName("Error_message_MRP") + "ExecuteRequestHandler-基準点取得: ";
 
                 message += ex.ToString();

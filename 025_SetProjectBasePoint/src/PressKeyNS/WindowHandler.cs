@@ -12,6 +12,8 @@ using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
 using Screen = System.Windows.Forms.Screen;
 using SetProjectBasePoint.SelectionFilters;
+using CurbRampCreator.PressKeyNS;
+using EnvironmentTextBox;
 
 namespace SetProjectBasePoint.PressKeyNS
 {
@@ -234,7 +236,7 @@ namespace SetProjectBasePoint.PressKeyNS
 
             var ribbon = ribbonTab.RibbonControl;
             // ActualHeight is in WPF units, so callers multiply it by the scale.
-            var heightArea = ((FrameworkElement) ribbon).ActualHeight;
+            var heightArea = ribbon.ActualHeight;
 
 
             return heightArea;

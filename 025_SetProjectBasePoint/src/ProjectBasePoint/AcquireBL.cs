@@ -116,8 +116,8 @@ namespace SetProjectBasePoint.ProjectBasePoint
                     }
                     if (!pointCloudSet)
                         ApplicationSettings.ResetPickPointCloudSettings();
-                    UserForm.SetCurrentLink();
-                    UserForm.btnOK.IsEnabled = true;
+                    Modes.UserForm.SetCurrentLink();
+                    Modes.UserForm.btnOK.IsEnabled = true;
                 }
                 catch (Exception e)
                 {

@@ -96,6 +96,25 @@ namespace SetProjectBasePoint.ProjectBasePoint
             ApplicationFacade.MakeRequestWithoutForm(ApplicationSettings.CurrentState);
         }
 
+        /// <summary>
+        /// Posts the host's Acquire Coordinates command; PickAcquireMultipleMode runs once its
+        /// dialog has closed.
+        /// </summary>
+        public static void AcquirePostableMultipleCommand(UIApplication uiapp)
+        {
+            RevitCommandId commandClass = RevitCommandId.LookupPostableCommandId(PostableCommand.AcquireCoordinates);
+            if (commandClass == null)
+            {
+                return;
+            }
+
+            HookCBT.Activate(uiapp, true);
+
+            uiapp.PostCommand(commandClass);
+
+            ApplicationFacade.MakeRequestWithoutForm(RequestId.AcquireMultipleCSFromLink);
+        }
+
         public static void WaitMode(UIApplication uiapp)
         {
             UIDocument uidoc = uiapp.ActiveUIDocument;
@@ -1395,7 +1414,7 @@ namespace SetProjectBasePoint.ProjectBasePoint
                     if (string.Equals(acquired, "SBPr2"))
                     {
                         TaskDialog.Show(MultiLangController.GetStringValueByVariableName("SBPP005"), MultiLangController.GetStringValueByVariableName("SBPn10") +
-                            Environment.NewLine + MultiLangController.GetStringValueByVariableName("SBPn41"));
+                            System.Environment.NewLine + MultiLangController.GetStringValueByVariableName("SBPn41"));
 
                         var res = ApplicationSettings.CurrentState;
 
@@ -1691,7 +1710,7 @@ namespace SetProjectBasePoint.ProjectBasePoint
                         var toleranceValueString = connector.ChangeTextToExternalUnitFormat(fitTolerance.ToString().Replace('.', ','), doc.GetUnits(), InternalUnitType.Length);
                         var localization = MultiLangController.GetStringValueByVariableName("SBPf1");
 
-                        content = content + Environment.NewLine + localization + ": " + toleranceValueString;
+                        content = content + System.Environment.NewLine + localization + ": " + toleranceValueString;
                     }
 
                     TaskDialog.Show(MultiLangController.GetStringValueByVariableName("SBPn7"), content);

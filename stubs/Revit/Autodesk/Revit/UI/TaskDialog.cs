@@ -10,6 +10,8 @@ namespace Autodesk.Revit.UI
             Title = title;
         }
 
+        public bool AllowCancellation { get; set; }
+
         private readonly System.Collections.Generic.List<TaskDialogCommandLinkId> _commandLinks = new System.Collections.Generic.List<TaskDialogCommandLinkId>();
 
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => _commandLinks.Add(id);
@@ -21,6 +23,8 @@ namespace Autodesk.Revit.UI
         public string MainContent { get; set; }
 
         public string MainInstruction { get; set; }
+
+        public TaskDialogIcon MainIcon { get; set; }
 
         public TaskDialogResult Show()
         {

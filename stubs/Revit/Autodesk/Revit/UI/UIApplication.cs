@@ -30,6 +30,11 @@ namespace Autodesk.Revit.UI
 
         public Rectangle MainWindowExtents { get; set; } = new Rectangle(0, 0, 1920, 1040);
 
+        public void PostCommand(RevitCommandId commandId) => PostedCommands.Add(commandId);
+
+        /// <summary>Commands posted to run after the current API call, in order; the host runs them, this stand-in keeps them.</summary>
+        public System.Collections.Generic.List<RevitCommandId> PostedCommands { get; } = new System.Collections.Generic.List<RevitCommandId>();
+
         /// <summary>Stand-in only: the ribbon this user interface adds its tabs and panels to.</summary>
         public UIControlledApplication Ribbon { get; set; } = new UIControlledApplication();
 

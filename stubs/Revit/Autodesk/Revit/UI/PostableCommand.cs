@@ -1,0 +1,9 @@
+// Stand-in for the host (Revit API): the host's own commands that an add-in may post.
+namespace Autodesk.Revit.UI
+{
+    public enum PostableCommand
+    {
+        AcquireCoordinates,
+        Location
+    }
+}
