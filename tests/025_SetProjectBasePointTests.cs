@@ -17,6 +17,52 @@ namespace EnvLoader.Tests
             return doc.AddElement(element);
         }
 
+        // The host starts the App once a session; its start registers the failure definitions.
+        private static readonly System.Lazy<(SetProjectBasePoint.App, Autodesk.Revit.UI.UIControlledApplication, Autodesk.Revit.UI.Result)> Started =
+            new System.Lazy<(SetProjectBasePoint.App, Autodesk.Revit.UI.UIControlledApplication, Autodesk.Revit.UI.Result)>(() =>
+            {
+                var app = new SetProjectBasePoint.App();
+                var host = new Autodesk.Revit.UI.UIControlledApplication();
+                return (app, host, app.OnStartup(host));
+            });
+
+        [Fact]
+        public void AppSubscribesToViewActivationAtStartupAndLetsGoAtShutdown()
+        {
+            var (app, host, result) = Started.Value;
+
+            Assert.Equal(Autodesk.Revit.UI.Result.Succeeded, result);
+            Assert.Equal(1, host.SubscriberCount("ViewActivated"));
+            Assert.EndsWith("Lang.json", ApplicationSettings.LangJsonFile);
+            Assert.Equal(Autodesk.Revit.UI.Result.Succeeded, app.OnShutdown(host));
+            Assert.Equal(0, host.SubscriberCount("ViewActivated"));
+        }
+
+        [Fact]
+        public void CommandStopsAtTheLicenceRefusalWithTheDocumentUnchanged()
+        {
+            var doc = new Document();
+            Placed(doc, new Element(), BuiltInCategory.OST_Walls, 0);
+            var uiapp = new Autodesk.Revit.UI.UIApplication(new Autodesk.Revit.ApplicationServices.Application()) { ActiveUIDocument = new Autodesk.Revit.UI.UIDocument(doc) };
+            var message = string.Empty;
+            var count = doc.Elements.Count();
+
+            Assert.Throws<System.UnauthorizedAccessException>(() =>
+                new SetProjectBasePoint.Command().Execute(new Autodesk.Revit.UI.ExternalCommandData(uiapp), ref message, new ElementSet()));
+            Assert.Equal(count, doc.Elements.Count());
+            Assert.Equal(RequestId.None, ApplicationSettings.CurrentState);
+        }
+
+        [Fact]
+        public void WithNoCoordinateServerTheConversionIsRefused()
+        {
+            WebBL.ServerAddress = null;
+            var result = WebBL.ConvertBackToWGS("6677", (1000.0, 2000.0));
+
+            Assert.False(WebBL.IsCorrectDataFromServer(result));
+            Assert.False(WebBL.IsCorrectDataFromServer(WebBL.WorkWithCoords(new CoordinateSystem { code = "6677" }, (139.7, 35.6))));
+        }
+
         [Fact]
         public void MovingTheBasePointLiftsModelAndViewsButNotTheBasePoint()
         {
@@ -43,7 +89,7 @@ namespace EnvLoader.Tests
             var doc = new Document();
             Placed(doc, new Element(), BuiltInCategory.OST_Walls, 0);
             var stuck = Placed(doc, new Element(), BuiltInCategory.OST_Floors, 0, new Location());
-            FailureMessages.RegisterShowWrongElementsMessage();
+            _ = Started.Value;
 
             MovingElement[] wrong = MovingBL.MoveElements(doc, 2.5);
             MovingBL.ShowWrongElementsMessage(doc, wrong);
