@@ -1,6 +1,8 @@
 // The maker's hidden-string table (global class): the encrypted strings are not shipped, so each key comes back as text.
 internal static partial class StringTable
 {
+    internal static string ak(int key) => "#" + key;
+
     internal static string ay(int key) => "#" + key;
 
     internal static string GetString(int key) => "#" + key;

@@ -68,6 +68,19 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void Command_StopsAtTheLicenceRefusalWithTheDocumentUnchanged()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()) { ActiveUIDocument = new UIDocument(doc) };
+            var message = string.Empty;
+            var count = doc.Elements.Count();
+
+            Assert.Equal(Result.Failed, new clShapeByTopography().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            Assert.Contains("licence", message);
+            Assert.Equal(count, doc.Elements.Count());
+        }
+
+        [Fact]
         public void TopoLines_GiveTheTerrainEdgesOverTheFloorAndItsTriangles()
         {
             var (doc, floor, terrain) = FloorOverTerrain();

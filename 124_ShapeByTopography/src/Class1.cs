@@ -92,6 +92,7 @@ internal sealed class TopographyAligner {
 	}
 }
 
+namespace ShapeByTopography {
 [Microsoft.VisualBasic.CompilerServices.StandardModule]
 [Microsoft.VisualBasic.HideModuleName]
 [System.Diagnostics.DebuggerNonUserCode]
@@ -104,7 +105,6 @@ internal sealed class SettingsAccessor {
 	}
 }
 
-namespace ShapeByTopography {
 	public class AlignFaceItem {
 		private string name = string.Empty;
 		private AlignFaceType alignFaceItemType = AlignFaceType.FinishFaceTop;

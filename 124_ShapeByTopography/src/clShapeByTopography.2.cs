@@ -569,7 +569,7 @@ namespace ShapeByTopography
             filtersFactory = new FiltersFactory(a_p_uiapp);
             versionChecker = new VersionChecker(a_p_uiapp);
             isRunning = false;
-            dimensionCopier = new DimensionCopier(a_p_uiapp.ActiveUIDocument.Document);
+            dimensionCopier = new Common.DimensionCopierNS.DimensionCopier(a_p_uiapp.ActiveUIDocument.Document);
         }
 
          /// <summary>

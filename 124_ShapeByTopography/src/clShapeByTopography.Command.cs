@@ -24,7 +24,7 @@ namespace ShapeByTopography
         private const double _maxNormalToleranceGrad = 10.0;
 
         private Result commandResult;
-        private DimensionCopier dimensionCopier;
+        private Common.DimensionCopierNS.DimensionCopier dimensionCopier;
         private Document document;
         private FiltersFactory filtersFactory;
         public string folderPath = @"Software\ShapeByTopography";

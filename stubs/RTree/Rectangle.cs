@@ -5,6 +5,10 @@ namespace RTree
 {
     public class Rectangle
     {
+        public Rectangle() : this(0, 0, 0, 0, 0, 0)
+        {
+        }
+
         public Rectangle(float x1, float y1, float x2, float y2, float z1, float z2)
         {
             Min = new[] { Math.Min(x1, x2), Math.Min(y1, y2), Math.Min(z1, z2) };
