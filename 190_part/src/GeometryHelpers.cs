@@ -9,7 +9,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Architecture;
 
-public static class GeometryHelpers
+public static partial class GeometryHelpers
 {
     public static XYZ CopyWithZ(XYZ p, double Z)
     {

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using System.Linq;
-using WalEditorAdvanced.Interfaces;
 using static WalEditorAdvanced.Translate.Keys;
 
 namespace WalEditorAdvanced.FamilyWork

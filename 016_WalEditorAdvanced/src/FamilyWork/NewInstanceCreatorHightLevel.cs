@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using WalEditorAdvanced.Enums;
-using WalEditorAdvanced.Factories_Builders;
-using WalEditorAdvanced.FamilyTypes;
 using WalEditorAdvanced.OldInstancesWork;
 using static WalEditorAdvanced.Translate.Keys;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using VSTOTransaction = WalEditorAdvanced.Common.VTransaction;
+using VSTOTransaction = VTransaction;
 
 namespace WalEditorAdvanced.FreeFormWork;
 

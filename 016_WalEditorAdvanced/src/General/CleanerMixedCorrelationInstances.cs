@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
-using WalEditorAdvanced.Comparers;
 using WalEditorAdvanced.Enums;
 using WalEditorAdvanced.FamilyWork;
 

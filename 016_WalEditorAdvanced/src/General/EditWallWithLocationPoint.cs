@@ -1,10 +1,10 @@
+using System.Linq;
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using WalEditorAdvanced;
-using WalEditorAdvanced.Command;
 using WalEditorAdvanced.FreeFormWork;
 using WalEditorAdvanced.StorageWork;
 using WalEditorAdvanced.TestDataWork;
-using WalEditorAdvanced.WindowCreator.ViewModel;
 using WalEditorAdvanced.LineWall;
 using Autodesk.Revit.UI;
 using WalEditorAdvancedCore;

@@ -1,9 +1,10 @@
+using System.Linq;
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using WalEditorAdvancedData;
 
 #if DEBUG
 
-using WalEditorAdvanced.WindowCreator.ViewModel;
 #endif
 
 namespace WalEditorAdvanced.General

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using WalEditorAdvanced.Enums;
 using WalEditorAdvanced.TestDataWork;

@@ -5,7 +5,6 @@ using WalEditorAdvanced.Enums;
 using WalEditorAdvanced.Forms;
 using WalEditorAdvanced.ParameterWork;
 using WalEditorAdvanced.PointsWork;
-using WalEditorAdvanced.UsefullTools;
 using WalEditorAdvancedData;
 
 namespace WalEditorAdvanced.General

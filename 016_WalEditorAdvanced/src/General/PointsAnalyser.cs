@@ -1,9 +1,7 @@
-using ApplicationServices;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using WalEditorAdvanced.FamilyWork;
 using WalEditorAdvanced.PointsWork;
-using WalEditorAdvanced.UsefullTools;
 using WalEditorAdvancedData;
 
 namespace WalEditorAdvanced.General

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WalEditorAdvanced.FamilyWork;
 using WalEditorAdvanced.StorageWork;
-using WalEditorAdvanced.UsefullTools;
 using WalEditorAdvancedCore;
 
 namespace WalEditorAdvanced.General

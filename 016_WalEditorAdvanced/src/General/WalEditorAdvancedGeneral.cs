@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Finder;
 using System.Windows.Forms;
 using WalEditorAdvanced.Enums;
 using WalEditorAdvanced.FamilyWork;

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WalEditorAdvanced.Comparers;
 #nullable disable
 namespace WalEditorAdvanced.OldInstancesWork;
 

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 
 using WalEditorAdvanced.Enums;
 
-using static Fn;
+using static GeometryHelpers;
 
 namespace WalEditorAdvanced.PointsWork
 {

@@ -1,4 +1,4 @@
-using static Fn;
+using static GeometryHelpers;
 using Autodesk.Revit.DB;
 
 namespace WalEditorAdvanced.PointsWork

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 
 using System.Collections.Generic;
 using System.Linq;
-using static Fn;
+using static GeometryHelpers;
 
 namespace WalEditorAdvanced.PointsWork
 {

@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 
 using WalEditorAdvancedData;
 
-using static Fn;
+using static GeometryHelpers;
 
 namespace WalEditorAdvanced.PointsWork
 {

@@ -9,9 +9,7 @@ using WalEditorAdvanced.Common;
 
 using WalEditorAdvanced.Enums;
 
-using WalEditorAdvanced.PointsWork.StoreAndRestore;
 
-using WalEditorAdvancedDataStorage;
 
 using WallData = WalEditorAdvancedData.WallData;
 

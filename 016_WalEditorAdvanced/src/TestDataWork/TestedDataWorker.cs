@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using WalEditorAdvanced.ConstNames;
 
 namespace WalEditorAdvanced.TestDataWork
 {

@@ -4,13 +4,10 @@ using System;
 
 
 
-using WalEditorAdvanced.BlindsWork;
 
 using WalEditorAdvanced.Common;
 
-using WalEditorAdvanced.Core;
 
-using WalEditorAdvanced.DontAskAnymoreWork;
 
 using WalEditorAdvanced.Enums;
 
@@ -18,15 +15,12 @@ using WalEditorAdvanced.FamilyWork;
 
 using WalEditorAdvanced.FreeFormWork;
 
-using WalEditorAdvanced.OpeningWork;
 
-using WalEditorAdvanced.ParametersUpdater;
 
 using WalEditorAdvanced.PointsWork;
 
 using WalEditorAdvanced.PointsWork.MaxMinPoints;
 
-using WalEditorAdvanced.PointsWork.StoreAndRestore;
 
 using WalEditorAdvanced.StorageWork;
 
@@ -34,7 +28,6 @@ using WalEditorAdvanced.Updaters;
 
 using WalEditorAdvanced.WallWork;
 
-using WalEditorAdvancedServices.FindSolids;
 
 
 

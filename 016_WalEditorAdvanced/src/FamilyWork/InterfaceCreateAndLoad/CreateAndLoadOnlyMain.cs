@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WalEditorAdvanced.Enums;
 using WalEditorAdvancedData;
-using WalEditorAdvanced.FreeForm;
 
 namespace WalEditorAdvanced.FamilyWork.InterfaceCreateAndLoad
 {

@@ -2,14 +2,8 @@ using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
 using WalEditorAdvanced.Enums;
-using WalEditorAdvanced.Factories_Builders;
 using WalEditorAdvancedData;
-using WalEditorAdvanced.FreeForm;
-using WalEditorAdvanced.Printer;
-using WalEditorAdvanced.Services.Parameters;
 using static WalEditorAdvanced.Translate.Keys;
-using WalEditorAdvanced.FamilyTypes.Objects;
-using WalEditorAdvanced.FamilyTypes;
 using System;
 
 namespace WalEditorAdvanced.FamilyWork.InterfaceCreateAndLoad
@@ -77,6 +71,24 @@ namespace WalEditorAdvanced.FamilyWork.InterfaceCreateAndLoad
                 }
 
             }
+
+            FFVoidCreator.Run(lstPairSolid, _docMain, _doc);
+        }
+
+        public void FFCreator((Wall, List<Solid>, List<Solid>) item)
+        {
+            FFCreator(new List<(Wall, List<Solid>, List<Solid>)> { item });
+        }
+
+        public void FFCreator(Solid solid, bool isTop)
+        {
+            LstPairSolid lstPairSolid = new LstPairSolid();
+            PairSolid pair = new PairSolid();
+            if (isTop)
+                pair.solidTop = solid;
+            else
+                pair.solidBot = solid;
+            lstPairSolid.Add(pair);
 
             FFVoidCreator.Run(lstPairSolid, _docMain, _doc);
         }

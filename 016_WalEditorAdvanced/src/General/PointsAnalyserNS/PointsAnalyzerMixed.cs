@@ -1,10 +1,7 @@
-using ApplicationServices;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
-using WalEditorAdvanced.Comparers;
 using WalEditorAdvanced.FamilyWork;
-using WalEditorAdvanced.General.UnionWallsForMixedByGeometry;
 using WalEditorAdvanced.StorageWork;
 using WalEditorAdvancedCore;
 using WalEditorAdvancedData;

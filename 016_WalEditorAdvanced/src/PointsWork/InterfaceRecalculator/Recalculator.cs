@@ -2,9 +2,8 @@ using Autodesk.Revit.DB;
 
 using System.Collections.Generic;
 using System.Linq;
-using static Fn;
+using static GeometryHelpers;
 
-using static Fn_StAc;
 
 using WalEditorAdvancedData;
 

@@ -1,7 +1,6 @@
 using System.Linq;
 
 using WalEditorAdvancedData;
-using WalEditorAdvancedData.WallFamilyClasses;
 
 namespace WalEditorAdvanced.PointsWork.MaxMinPoints
 {

@@ -1,11 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.IO;
-using WalEditorAdvanced.Environment.Right;
-using WalEditorAdvanced.Environment.Right.FamilyCreator.Api;
-using WalEditorAdvanced.Environment.Right.FamilyCreator;
-using WalEditorAdvanced.Extensions;
-using WalEditorAdvanced.Types;
 
 namespace WalEditorAdvanced.Updaters.FamilyInstanceDeleteUpdater
 {

@@ -4,9 +4,7 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 
-using Finder;
 
-using ObsoleteStoragesManager;
 
 using WalEditorAdvanced.Common;
 using WalEditorAdvanced.Enums;

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using Finder;
 
 using WalEditorAdvanced.General;
 using WalEditorAdvanced.StorageWork;

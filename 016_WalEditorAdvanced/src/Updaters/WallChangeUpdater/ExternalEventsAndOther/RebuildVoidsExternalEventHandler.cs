@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Finder;
 using System.Collections.Generic;
 
 namespace WalEditorAdvanced.Updaters.WallChangeUpdater.ExternalEventsAndOther

@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
 {
     public class Element : IDisposable
     {
+        private readonly Dictionary<Guid, Autodesk.Revit.DB.ExtensibleStorage.Entity> _entities = new Dictionary<Guid, Autodesk.Revit.DB.ExtensibleStorage.Entity>();
         private readonly List<Parameter> _parameters = new List<Parameter>();
 
         public Element() { }
@@ -20,7 +21,23 @@ namespace Autodesk.Revit.DB
 
         public virtual void Dispose() { }
 
+        public bool DeleteEntity(Autodesk.Revit.DB.ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
+
         public Document Document { get; internal set; }
+
+        public static ChangeType GetChangeTypeAny() => new ChangeType("Any");
+
+        public static ChangeType GetChangeTypeElementAddition() => new ChangeType("ElementAddition");
+
+        public static ChangeType GetChangeTypeElementDeletion() => new ChangeType("ElementDeletion");
+
+        public static ChangeType GetChangeTypeGeometry() => new ChangeType("Geometry");
+
+        public static ChangeType GetChangeTypeParameter(ElementId parameterId) => new ChangeType("Parameter:" + parameterId);
+
+        public Autodesk.Revit.DB.ExtensibleStorage.Entity GetEntity(Autodesk.Revit.DB.ExtensibleStorage.Schema schema) => schema != null && _entities.TryGetValue(schema.GUID, out var entity) ? entity.Copy() : new Autodesk.Revit.DB.ExtensibleStorage.Entity();
+
+        public IList<Guid> GetEntitySchemaGuids() => _entities.Keys.ToList();
 
         public ElementId GetTypeId() => TypeId ?? ElementId.InvalidElementId;
 
@@ -50,6 +67,13 @@ namespace Autodesk.Revit.DB
         }
 
         public bool Pinned { get; set; }
+
+        public void SetEntity(Autodesk.Revit.DB.ExtensibleStorage.Entity entity)
+        {
+            if (!entity.IsValid())
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The entity is not valid.");
+            _entities[entity.Schema.GUID] = entity.Copy();
+        }
 
         public ElementId TypeId { get; set; }
 

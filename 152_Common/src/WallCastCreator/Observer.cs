@@ -1,0 +1,14 @@
+namespace WallCastCreator
+{
+    /// <summary>
+    /// The kinds of change the observers report.
+    /// </summary>
+    public static class Observer
+    {
+        public enum CurveChangeType
+        {
+            Identical,
+            Moved,
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Microsoft.Practices.Unity: the container interface the callers use, served by Unity 5.
+namespace Microsoft.Practices.Unity
+{
+    public interface IUnityContainer
+    {
+        IUnityContainer RegisterType<TFrom, TTo>(LifetimeManager lifetimeManager = null) where TTo : TFrom;
+
+        T Resolve<T>();
+    }
+}

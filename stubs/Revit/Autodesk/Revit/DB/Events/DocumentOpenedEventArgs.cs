@@ -1,0 +1,9 @@
+// Stand-in for the host (Revit API): what the host hands the DocumentOpened handlers.
+using System;
+
+namespace Autodesk.Revit.DB.Events
+{
+    public class DocumentOpenedEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the host (Revit API): a model line drawn in a document.
+namespace Autodesk.Revit.DB
+{
+    public class ModelCurve : Element
+    {
+    }
+}
