@@ -97,13 +97,13 @@ namespace WalEditorAdvancedData
         /// </summary>
         private bool Change(PairLftRght pairTop)
         {
-            iCurve ic1 = new iCurve(GeometryUtils.ZeroElem(lftTop), GeometryUtils.LastElem(lftTop));
-            iCurve ic2 = new iCurve(GeometryUtils.ZeroElem(rghtTop), GeometryUtils.LastElem(rghtTop));
+            iCurve ic1 = new iCurve(GeometryHelpers.ZeroElem(lftTop), GeometryHelpers.LastElem(lftTop));
+            iCurve ic2 = new iCurve(GeometryHelpers.ZeroElem(rghtTop), GeometryHelpers.LastElem(rghtTop));
             iCurve ic3 = new iCurve(pairTop.lftTop.ZeroElem(), pairTop.lftTop.LastElem());
-            var place1 = GeometryUtils.TouchPlace(ic1, ic3);
-            var place2 = GeometryUtils.TouchPlace(ic2, ic3);
+            var place1 = GeometryHelpers.TouchPlace(ic1, ic3);
+            var place2 = GeometryHelpers.TouchPlace(ic2, ic3);
             //Если начало одного и конец другого то группу перед ней
-            if (place1 == GeometryUtils.TouchPlaceValue.StartEnd && place2 != GeometryUtils.TouchPlaceValue.StartEnd)
+            if (place1 == GeometryHelpers.TouchPlaceValue.StartEnd && place2 != GeometryHelpers.TouchPlaceValue.StartEnd)
             { return true; }
             else return false;
         }

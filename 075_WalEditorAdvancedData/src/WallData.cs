@@ -25,7 +25,7 @@ namespace WalEditorAdvancedData
             crv = new iCurve(wall).iCurveUp().C;
             // Makes the profile start at the end point of the base curve, compared in plan, by
             // reversing it when the first point does not match within the document tolerance.
-            if (!GeometryUtils.isTolerance(wall.Document, GeometryUtils.Z0(points[0]), GeometryUtils.NiC(BaseCurve).EndPoint()))
+            if (!GeometryHelpers.isTolerance(wall.Document, GeometryHelpers.Z0(points[0]), GeometryHelpers.NiC(BaseCurve).EndPoint()))
             { points.Reverse(); }
 
         }

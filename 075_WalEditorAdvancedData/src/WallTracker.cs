@@ -25,7 +25,7 @@ namespace WalEditorAdvancedData
             iCurve icurve = new iCurve(loc.Curve);
 
             if (icurve.isArc())
-            { pnts = GeometryUtils.GetThreeWallPoint(wall); }
+            { pnts = GeometryHelpers.GetThreeWallPoint(wall); }
             else if (icurve.isEllipse())
             {
                 Ellipse el = loc.Curve as Ellipse;

@@ -497,13 +497,13 @@ public class iCurve
         // Reads back the points written by CurveWatching. Both sides use the current culture for
         // numbers, so they must run under the same culture. The empty item after the trailing "|"
         // is skipped.
-        string[] p = CurveWatching().Split("|");
+        string[] p = CurveWatching().Split('|');
         var lp = new List<XYZ>();
         foreach (string item in p)
         {
             if (item !="")
             {
-                string[] ii = item.Split(";");
+                string[] ii = item.Split(';');
                 string pX = Conversions.ToString(Convert.ToDouble(ii[0].Replace(";", "").Replace("|", "")));
                 string pY = Conversions.ToString(Convert.ToDouble(ii[1].Replace(";", "").Replace("|", "")));
                 string pZ = Conversions.ToString(Convert.ToDouble(ii[2].Replace(";", "").Replace("|", "")));

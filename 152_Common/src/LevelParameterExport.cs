@@ -30,6 +30,14 @@ internal sealed class LevelParameterExport
 			// Lower-cased so string comparisons against stored IDs do not depend on case.
 			ProjectGuid = ExporterIFCUtils.CreateProjectLevelGUID(element.Document, IFCProjectLevelGUIDType.Building).ToLower();
 		}
+
+		/// <summary>
+		/// True when the other snapshot is of the same element in the same project.
+		/// </summary>
+		public bool ld(ElementExportInfo other)
+		{
+			return other != null && SourceElement.Id == other.SourceElement.Id && ProjectGuid == other.ProjectGuid;
+		}
 	}
 
 	public sealed class ParameterValueInfo

@@ -13,6 +13,16 @@ internal sealed class WallJoinInfo
 	public List<Wall> JoinedWalls;
 
 	/// <summary>
+	/// An empty slot: no join read yet.
+	/// </summary>
+	public WallJoinInfo()
+	{
+		JoinIndex = -1;
+		WallJoinType = (JoinType)(-1);
+		JoinedWalls = new List<Wall>();
+	}
+
+	/// <summary>
 	/// Captures the join state of one wall end as it stands now; later edits to the wall are not
 	/// reflected.
 	/// </summary>

@@ -470,16 +470,17 @@ public static partial class GeometryHelpers
         return lst;
     }
 
-    public enum TouchPlaceValue { EndToStart, EndToEnd, StartToEnd, StartToStart, noConnect }; //Где точки соприкосновения
+    public enum TouchPlaceValue { EndToStart, EndToEnd, StartToEnd, StartToStart, noConnect,
+        EndStart = EndToStart, EndEnd = EndToEnd, StartEnd = StartToEnd, StartStart = StartToStart, NONE = noConnect, NoTouch = noConnect, NotTouch = noConnect }; //Где точки соприкосновения
 
-    public static TouchPlaceValue TouchPlace(this iCurve iCurve1, iCurve iCurve2, int digit = 3, bool fict = false)
+    public static TouchPlaceValue TouchPlace(this iCurve iCurve1, iCurve iCurve2, int digit = 3, bool noLog = false)
     {
-        // The fict parameter exists only to separate this extension overload from the static one
+        // The noLog parameter exists only to separate this extension overload from the static one
         // below, and it is ignored.
         return TouchPlace(iCurve1, iCurve2, digit);
     }
 
-    public static TouchPlaceValue TouchPlace(iCurve iCurve1, iCurve iCurve2, int digit = 3)
+    public static TouchPlaceValue TouchPlace(iCurve iCurve1, iCurve iCurve2, int digit)
     {
         // The checks run in a fixed order and the first match wins. When two curves touch at both
         // ends, the result is EndToStart or EndToEnd before any start-based value.

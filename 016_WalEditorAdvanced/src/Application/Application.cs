@@ -273,7 +273,7 @@ static class HandlerDocumentClosing
     {
         if (idx != -1)
         {
-            Transmitter.listUpdaterController.luc.RemoveAt(idx);
+            Transmitter.listUpdaterController.Controllers.RemoveAt(idx);
         }
     }
 }
@@ -345,9 +345,9 @@ public static class HandlerDocumentOpenedOrCreated
         if (idx == -1) // если Document нет в списке обработанных
         {
             UpdaterController uc = new UpdaterController(doc);
-            Transmitter.listUpdaterController.luc.Add(uc);
+            Transmitter.listUpdaterController.Controllers.Add(uc);
 
-            Transmitter.listUpdaterController.luc[Transmitter.listUpdaterController.luc.Count - 1]
+            Transmitter.listUpdaterController.Controllers[Transmitter.listUpdaterController.Controllers.Count - 1]
                 .Run(true);
         }
     }
@@ -356,7 +356,7 @@ public static class HandlerDocumentOpenedOrCreated
     {
         if (idx == -1)
         {
-            Transmitter.listUpdaterController.luc[Transmitter.listUpdaterController.luc.Count - 1].Run(true);
+            Transmitter.listUpdaterController.Controllers[Transmitter.listUpdaterController.Controllers.Count - 1].Run(true);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace WalEditorAdvanced.Enums
 
     {
 
-        On, Off
+        inside, notInside
 
 
 

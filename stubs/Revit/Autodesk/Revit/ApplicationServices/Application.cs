@@ -6,9 +6,17 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
     {
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs> DocumentChanged;
+
+        public event System.EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
+
         public IList<Document> Documents { get; } = new List<Document>();
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
+
+        public Document NewFamilyDocument(string templateFileName) => new Document(this) { IsFamilyDocument = true, PathName = templateFileName };
+
+        public double ShortCurveTolerance => 1.0 / 384;
 
         public string Username { get; set; } = System.Environment.UserName;
 

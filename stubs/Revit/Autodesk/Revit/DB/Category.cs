@@ -14,6 +14,8 @@ namespace Autodesk.Revit.DB
 
         public BuiltInCategory BuiltInCategory { get; }
 
+        public CategoryType CategoryType => BuiltInCategory.ToString().Contains("Tags") || BuiltInCategory.ToString().Contains("Dimensions") ? CategoryType.Annotation : CategoryType.Model;
+
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => new Category(categoryId);
 
         public static Category GetCategory(Document document, ElementId categoryId) =>

@@ -15,5 +15,7 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public int Size => _curves.Count;
+
+    public Curve this[int index] => _curves[index];
     }
 }

@@ -39,6 +39,19 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        public DetailCurveArray ConvertModelToDetailCurves(View view, ModelCurveArray modelCurves)
+        {
+            var result = new DetailCurveArray();
+            foreach (var modelCurve in modelCurves)
+            {
+                Delete(modelCurve.Id);
+                result.Append(AddElement(new DetailCurve { GeometryCurve = modelCurve.GeometryCurve, OwnerView = view, Location = new LocationCurve(modelCurve.GeometryCurve) }));
+            }
+            return result;
+        }
+
+        public Autodesk.Revit.Creation.Document Create => new Autodesk.Revit.Creation.Document(this);
+
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             var deleted = new List<ElementId>();
@@ -58,6 +71,19 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: every element the document holds, in id order.</summary>
         public IEnumerable<Element> Elements => _elements.Values;
 
+        public Document EditFamily(Family loadedFamily)
+        {
+            if (IsFamilyDocument || loadedFamily == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The family cannot be edited from this document.");
+            return new Document(Application) { IsFamilyDocument = true, OwnerFamily = new Family { Name = loadedFamily.Name }, Title = loadedFamily.Name };
+        }
+
+        public void EraseSchemaAndAllEntities(Autodesk.Revit.DB.ExtensibleStorage.Schema schema)
+        {
+            foreach (var element in _elements.Values)
+                element.DeleteEntity(schema);
+        }
+
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
 
         public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);
@@ -74,11 +100,17 @@ namespace Autodesk.Revit.DB
 
         public bool IsReadOnly { get; set; }
 
+        public bool IsValidObject => !IsClosed;
+
         public bool IsWorkshared { get; set; }
 
         internal Transaction OpenTransaction { get; set; }
 
+        public Family OwnerFamily { get; set; }
+
         public string PathName { get; set; } = string.Empty;
+
+        public ProjectInfo ProjectInformation => _elements.Values.OfType<ProjectInfo>().FirstOrDefault() ?? AddElement(new ProjectInfo());
 
         public void Regenerate() { }
 

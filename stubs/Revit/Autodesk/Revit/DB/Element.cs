@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
 {
     public class Element : IDisposable
     {
+        private List<GeometryObject> _geometry = new List<GeometryObject>();
         private readonly Dictionary<Guid, Autodesk.Revit.DB.ExtensibleStorage.Entity> _entities = new Dictionary<Guid, Autodesk.Revit.DB.ExtensibleStorage.Entity>();
         private readonly List<Parameter> _parameters = new List<Parameter>();
 
@@ -39,6 +40,8 @@ namespace Autodesk.Revit.DB
 
         public IList<Guid> GetEntitySchemaGuids() => _entities.Keys.ToList();
 
+        public virtual GeometryElement get_Geometry(Options options) => new GeometryElement(_geometry);
+
         public ElementId GetTypeId() => TypeId ?? ElementId.InvalidElementId;
 
         public IList<Parameter> GetOrderedParameters() => _parameters.ToList();
@@ -67,6 +70,9 @@ namespace Autodesk.Revit.DB
         }
 
         public bool Pinned { get; set; }
+
+        /// <summary>Stand-in only: the geometry that get_Geometry hands out.</summary>
+        public void SetGeometry(IEnumerable<GeometryObject> geometry) => _geometry = geometry.ToList();
 
         public void SetEntity(Autodesk.Revit.DB.ExtensibleStorage.Entity entity)
         {

@@ -40,6 +40,8 @@ namespace Autodesk.Revit.DB
 
         protected override XYZ PointAt(double parameter) => Center + XDirection * (RadiusX * Math.Cos(parameter)) + YDirection * (RadiusY * Math.Sin(parameter));
 
+        public XYZ Normal => XDirection.CrossProduct(YDirection);
+
         public double RadiusX { get; }
 
         public double RadiusY { get; }

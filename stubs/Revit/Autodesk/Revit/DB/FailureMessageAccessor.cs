@@ -3,5 +3,17 @@ namespace Autodesk.Revit.DB
 {
     public class FailureMessageAccessor
     {
+        private readonly FailureDefinitionId _id;
+        private readonly FailureSeverity _severity;
+
+        public FailureMessageAccessor(FailureDefinitionId id, FailureSeverity severity)
+        {
+            _id = id;
+            _severity = severity;
+        }
+
+        public FailureDefinitionId GetFailureDefinitionId() => _id;
+
+        public FailureSeverity GetSeverity() => _severity;
     }
 }

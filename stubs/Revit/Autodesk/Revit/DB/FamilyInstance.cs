@@ -3,5 +3,8 @@ namespace Autodesk.Revit.DB
 {
     public class FamilyInstance : Element
     {
+        public Element Host { get; set; }
+
+        public FamilySymbol Symbol { get; set; }
     }
 }

@@ -3,5 +3,10 @@ namespace Autodesk.Revit.DB
 {
     public class ModelCurve : Element
     {
+        public Curve GeometryCurve { get; set; }
+
+        public Element LineStyle { get; set; }
+
+        public SketchPlane SketchPlane { get; set; }
     }
 }

@@ -3,5 +3,10 @@ namespace Autodesk.Revit.DB
 {
     public class Options
     {
+        public bool ComputeReferences { get; set; }
+
+        public bool IncludeNonVisibleObjects { get; set; }
+
+        public View View { get; set; }
     }
 }

@@ -35,6 +35,10 @@ namespace Autodesk.Revit.DB
                 RollBack();
         }
 
+        private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
+
+        public FailureHandlingOptions GetFailureHandlingOptions() => _failureHandlingOptions;
+
         public string GetName() => Name;
 
         public TransactionStatus GetStatus() => _status;
@@ -55,6 +59,8 @@ namespace Autodesk.Revit.DB
             _document.OpenTransaction = null;
             return _status = TransactionStatus.RolledBack;
         }
+
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
 
         public void SetName(string name) => Name = name;
 

@@ -13,6 +13,8 @@ namespace Autodesk.Revit.DB
 
         public int Scale { get; set; } = 100;
 
+        public SketchPlane SketchPlane { get; set; }
+
         public XYZ UpDirection { get; set; } = XYZ.BasisY;
 
         public XYZ ViewDirection { get; set; } = XYZ.BasisZ;

@@ -16,6 +16,8 @@ namespace Autodesk.Revit.UI
 
         public string MainContent { get; set; }
 
+        public TaskDialogIcon MainIcon { get; set; }
+
         public string MainInstruction { get; set; }
 
         public TaskDialogResult Show()

@@ -20,6 +20,8 @@ namespace Autodesk.Revit.UI
             ControlledApplication = controlledApplication;
         }
 
+        public Autodesk.Revit.DB.AddInId ActiveAddInId { get; set; } = new Autodesk.Revit.DB.AddInId(Guid.NewGuid());
+
         public ControlledApplication ControlledApplication { get; }
 
         public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel(AddInsTab, panelName);

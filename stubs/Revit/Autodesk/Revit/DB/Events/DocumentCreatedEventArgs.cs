@@ -5,5 +5,11 @@ namespace Autodesk.Revit.DB.Events
 {
     public class DocumentCreatedEventArgs : EventArgs
     {
+        public DocumentCreatedEventArgs(Document document)
+        {
+            Document = document;
+        }
+
+        public Document Document { get; }
     }
 }

@@ -5,5 +5,11 @@ namespace Autodesk.Revit.DB.Events
 {
     public class DocumentOpenedEventArgs : EventArgs
     {
+        public DocumentOpenedEventArgs(Document document)
+        {
+            Document = document;
+        }
+
+        public Document Document { get; }
     }
 }

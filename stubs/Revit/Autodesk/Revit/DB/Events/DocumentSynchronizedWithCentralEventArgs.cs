@@ -5,5 +5,11 @@ namespace Autodesk.Revit.DB.Events
 {
     public class DocumentSynchronizedWithCentralEventArgs : EventArgs
     {
+        public DocumentSynchronizedWithCentralEventArgs(Document document)
+        {
+            Document = document;
+        }
+
+        public Document Document { get; }
     }
 }

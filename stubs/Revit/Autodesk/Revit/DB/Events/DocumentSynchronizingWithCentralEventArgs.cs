@@ -5,5 +5,11 @@ namespace Autodesk.Revit.DB.Events
 {
     public class DocumentSynchronizingWithCentralEventArgs : EventArgs
     {
+        public DocumentSynchronizingWithCentralEventArgs(Document document)
+        {
+            Document = document;
+        }
+
+        public Document Document { get; }
     }
 }

@@ -1,0 +1,10 @@
+// Stand-in for the host (Revit API): a curve drawn in one view.
+namespace Autodesk.Revit.DB
+{
+    public class DetailCurve : Element
+    {
+        public Curve GeometryCurve { get; set; }
+
+        public View OwnerView { get; set; }
+    }
+}

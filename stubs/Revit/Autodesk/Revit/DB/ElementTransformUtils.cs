@@ -1,0 +1,36 @@
+// Stand-in for the host (Revit API): copies and rotates elements.
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public static class ElementTransformUtils
+    {
+        public static ICollection<ElementId> CopyElements(Document sourceDocument, ICollection<ElementId> elementsToCopy, Document destinationDocument, Transform transform, CopyPasteOptions options)
+        {
+            var copies = new List<ElementId>();
+            foreach (var id in elementsToCopy)
+            {
+                var source = sourceDocument.GetElement(id);
+                if (source == null)
+                    continue;
+                var copy = (Element)Activator.CreateInstance(source.GetType());
+                copy.Name = source.Name;
+                copy.Category = source.Category;
+                copy.Location = source.Location is LocationPoint p ? new LocationPoint(transform == null ? p.Point : transform.OfPoint(p.Point)) : source.Location;
+                copies.Add(destinationDocument.AddElement(copy).Id);
+            }
+            return copies;
+        }
+
+        public static void RotateElement(Document document, ElementId elementId, Line axis, double angle)
+        {
+            var element = document.GetElement(elementId);
+            var rotation = Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin);
+            if (element?.Location is LocationPoint p)
+                element.Location = new LocationPoint(rotation.OfPoint(p.Point)) { Rotation = p.Rotation + angle };
+            else if (element?.Location is LocationCurve c)
+                c.Curve = c.Curve.CreateTransformed(rotation);
+        }
+    }
+}

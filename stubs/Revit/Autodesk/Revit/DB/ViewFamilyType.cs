@@ -1,0 +1,8 @@
+// Stand-in for the host (Revit API): a type of views.
+namespace Autodesk.Revit.DB
+{
+    public class ViewFamilyType : ElementType
+    {
+        public ViewFamily ViewFamily { get; set; }
+    }
+}

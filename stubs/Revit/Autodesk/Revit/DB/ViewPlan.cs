@@ -1,0 +1,16 @@
+// Stand-in for the host (Revit API): a plan view on a level.
+namespace Autodesk.Revit.DB
+{
+    public class ViewPlan : View
+    {
+        public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
+        {
+            double elevation = (document.GetElement(levelId) as Level)?.ProjectElevation ?? 0;
+            var view = document.AddElement(new ViewPlan { GenLevelId = levelId });
+            view.SketchPlane = SketchPlane.Create(document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, elevation)));
+            return view;
+        }
+
+        public ElementId GenLevelId { get; private set; }
+    }
+}
