@@ -225,10 +225,13 @@ sealed class ObjectDiffer
         return identical;
     }
 
+    /// <summary>
+    /// Keeps the fields whose declared type is not one of the ignored types.
+    /// </summary>
     private bool filterByType(FieldInfo k)
     {
-        Type f = k.GetType();
-        return IgnoredTypes.Any(x => f == x);
+        Type f = k.FieldType;
+        return !IgnoredTypes.Any(x => f == x);
     }
 }
 

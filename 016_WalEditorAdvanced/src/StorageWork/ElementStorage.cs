@@ -164,9 +164,8 @@ namespace WalEditorAdvanced.StorageWork
             _entity.Set<T>(field, value);
             _element.SetEntity(_entity);
             CommitTransaction(ref t);
-            // After a save this flag reads true even though data now exists, so VRead returns
-            // empty on this object until it is constructed again.
-            noStorageToRead = true;
+            // The element now holds the entity, so VRead reads it back.
+            noStorageToRead = false;
         }
         /// <summary>
         /// The transaction object is created in both modes but is only started when no outer

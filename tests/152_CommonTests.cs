@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using WallCastCreator;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    public class CommonTests
+    {
+        private static Wall AddWall(Document doc, double height)
+        {
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            return doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, null, height));
+        }
+
+        [Fact]
+        public void WallCastCreatorApplication_WithoutItsHiddenUpdaterIds_FailsToStart_AndShutsDown()
+        {
+            var app = new WallCastCreatorApplication();
+            var uiApp = new UIControlledApplication();
+
+            Assert.Equal(Result.Failed, app.OnStartup(uiApp));
+            Assert.DoesNotContain(UpdaterRegistrar.RegisteredUpdaters, u => u.GetUpdaterId().AddInId.GetGUID() == uiApp.ActiveAddInId.GetGUID());
+            Assert.Equal(Result.Succeeded, app.OnShutdown(uiApp));
+        }
+
+        [Fact]
+        public void ParameterUpdater_RegistersDisabled_ListensWhenStarted_AndUnregistersOnShutdown()
+        {
+            var uiApp = new UIControlledApplication();
+            var updater = new ParameterUpdater(uiApp, ChangePriority.Views, "walls", Guid.NewGuid(), null,
+                new ElementClassFilter(typeof(Wall)), Element.GetChangeTypeAny(), new List<BuiltInParameter> { BuiltInParameter.WALL_BASE_OFFSET });
+            var id = UpdaterRegistrar.RegisteredUpdaters.Last().GetUpdaterId();
+
+            Assert.True(UpdaterRegistry.IsUpdaterRegistered(id));
+            Assert.Single(UpdaterRegistry.GetTriggers(id));
+            Assert.False(UpdaterRegistry.IsUpdaterEnabled(id));
+            updater.StartListening();
+            Assert.True(UpdaterRegistry.IsUpdaterEnabled(id));
+            updater.Shutdown();
+            Assert.False(UpdaterRegistry.IsUpdaterRegistered(id));
+        }
+
+        [Fact]
+        public void ElementUpdater_RunsItsActionWithTheChangedWalls()
+        {
+            var doc = new Document();
+            var wall = AddWall(doc, 10);
+            ICollection<ElementId> seen = null;
+            var updater = new ElementUpdater(new UIControlledApplication(), Guid.NewGuid(), ChangePriority.Views, data => seen = data.GetModifiedElementIds(), "walls");
+
+            updater.Execute(new UpdaterData(doc, null, new List<ElementId> { wall.Id }, null));
+
+            Assert.Equal(new[] { wall.Id }, seen);
+        }
+
+        [Fact]
+        public void ObjectDiffer_ReportsTheChangedBaseOffset_AndNothingWithoutABaseline()
+        {
+            var doc = new Document();
+            var wall = AddWall(doc, 10);
+            var before = Snapshot(wall);
+            wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).Set(2.0);
+            var after = Snapshot(wall);
+
+            var changes = new ObjectDiffer { IgnoredTypes = new List<Type> { typeof(double?) } }.CompareObjects(before, after);
+
+            Assert.Equal(new[] { new ElementId(BuiltInParameter.WALL_BASE_OFFSET).ToString() }, changes.Keys.ToArray());
+            Assert.Empty(new ObjectDiffer().CompareObjects(null, after));
+            Assert.True(after.ld(before));
+        }
+
+        private static LevelParameterExport.ElementExportInfo Snapshot(Wall wall)
+        {
+            var info = new LevelParameterExport.ElementExportInfo(wall);
+            info.ParameterValues.Add(new LevelParameterExport.ParameterValueInfo(wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET), BuiltInParameter.WALL_BASE_OFFSET));
+            return info;
+        }
+    }
+}
