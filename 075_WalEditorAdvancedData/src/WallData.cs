@@ -13,7 +13,7 @@ namespace WalEditorAdvancedData
         internal List<ExpandedSegment> LeftSegm = new List<ExpandedSegment>();
         internal List<ExpandedSegment> RightSegm = new List<ExpandedSegment>();
         internal List<XYZ> TopoProfile; // Профиль стены для создания стены с кривизной
-        internal VoidGeometryData VoidGeometry;
+        internal VoidGeometryData VGD;
         /// <summary>
         /// The given points list is kept by reference and may be reversed in place, so the caller
         /// sees the new order.
@@ -32,9 +32,12 @@ namespace WalEditorAdvancedData
 
         internal Curve BaseCurve => crv;
 
+        /// <summary>The wall's curve, which iCurveUp already put at height 0.</summary>
+        internal Curve CrvZ0 => crv;
+
         internal class ExpandedSegment
         {
-            public XYZ StartPoint, EndPoint2;
+            public XYZ p0, p1;
         }
     }
 

@@ -1,12 +1,26 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 // Members of the geometry helpers that their callers name and no part holds.
 public static partial class GeometryHelpers
 {
+    /// <summary>True when the list is there and holds at least one item.</summary>
+    public static bool AnyAndNotNull<T>(this IEnumerable<T> items) => items != null && items.Any();
+
+    /// <summary>The location as the kind of location the caller expects, or null.</summary>
+    public static T As<T>(this Location location) where T : Location => location as T;
+
     /// <summary>True when the curve runs straight up or down (its ends share X and Y).</summary>
     public static bool isVertical(this iCurve iC) => XYCompare(iC.C.GetEndPoint(0), iC.C.GetEndPoint(1), 9);
 
     public static iCurve NiC(Curve c) => mFun.NiC(c);
 
     public static XYZ Z0(XYZ p) => ProjectToZeroPlane(p);
+
+    /// <summary>The point in plan: the same X and Y at height 0.</summary>
+    public static XYZ Z00(this XYZ p) => new XYZ(p.X, p.Y, 0);
+
+    /// <summary>The point raised (or lowered) to height z, X and Y kept.</summary>
+    public static XYZ ZUpp(this XYZ p, double z) => new XYZ(p.X, p.Y, z);
 }

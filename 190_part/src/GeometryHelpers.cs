@@ -783,7 +783,7 @@ public static partial class GeometryHelpers
         return res;
     }
 
-    public static bool XYCompare(XYZ p1, XYZ p2, int znak = 10)
+    public static bool XYCompare(this XYZ p1, XYZ p2, int znak = 10)
     {
         int a = Math.Round(p1.X, znak) == Math.Round(p2.X, znak) ? 1 : 0;
         int b = Math.Round(p1.Y, znak) == Math.Round(p2.Y, znak) ? 1 : 0;

@@ -53,6 +53,8 @@ namespace Autodesk.Revit.DB
         public override Curve CreateTransformed(Transform transform) =>
             new Arc(transform.OfPoint(Center), Radius, StartParameter, EndParameter, transform.OfVector(XDirection), transform.OfVector(YDirection));
 
+        public override bool IsCyclic => true;
+
         public override double Length => Radius * (EndParameter - StartParameter);
 
         public XYZ Normal => XDirection.CrossProduct(YDirection);

@@ -26,6 +26,8 @@ namespace Autodesk.Revit.DB
         public override Curve CreateTransformed(Transform transform) =>
             new Ellipse(transform.OfPoint(Center), RadiusX, RadiusY, transform.OfVector(XDirection), transform.OfVector(YDirection), StartParameter, EndParameter);
 
+        public override bool IsCyclic => true;
+
         public override double Length
         {
             get
