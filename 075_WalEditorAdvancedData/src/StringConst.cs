@@ -6,5 +6,8 @@ namespace WalEditorAdvancedData
     public static class StringConst
     {
         public static string runUpdaterName = nameof(runUpdaterName);
+
+        /// <summary>The stored "yes" answer; DontAskParameter reads it when nothing is stored.</summary>
+        public static string sYes = "Yes";
     }
 }

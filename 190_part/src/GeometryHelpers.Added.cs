@@ -19,8 +19,19 @@ public static partial class GeometryHelpers
     public static XYZ Z0(XYZ p) => ProjectToZeroPlane(p);
 
     /// <summary>The point in plan: the same X and Y at height 0.</summary>
-    public static XYZ Z00(this XYZ p) => new XYZ(p.X, p.Y, 0);
+    public static XYZ Z00(XYZ p) => new XYZ(p.X, p.Y, 0);
 
     /// <summary>The point raised (or lowered) to height z, X and Y kept.</summary>
-    public static XYZ ZUpp(this XYZ p, double z) => new XYZ(p.X, p.Y, z);
+    public static XYZ ZUpp(XYZ p, double z) => new XYZ(p.X, p.Y, z);
+}
+
+/// <summary>
+/// The plan and height helpers as extensions of a point; "using static GeometryHelpers" doesn't
+/// bring extension methods in by their simple names, so they stand here.
+/// </summary>
+public static class PointHeightExtensions
+{
+    public static XYZ Z00(this XYZ p) => GeometryHelpers.Z00(p);
+
+    public static XYZ ZUpp(this XYZ p, double z) => GeometryHelpers.ZUpp(p, z);
 }

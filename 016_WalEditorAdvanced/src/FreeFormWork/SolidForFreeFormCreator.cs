@@ -148,9 +148,9 @@ namespace WalEditorAdvanced.FreeFormWork
 
         internal static string Draw(List<List<XYZ>> data, int id)
         {
-            iCurve iCurve1 = new iCurve(data[id][0], data[id][1], null, 1.0 / 10000.0);
-            iCurve iCurve2 = new iCurve(data[id][1], data[id][2], null, 1.0 / 10000.0);
-            iCurve iCurve3 = new iCurve(data[id][2], data[id][0], null, 1.0 / 10000.0);
+            iCurve iCurve1 = new iCurve(data[id][0], data[id][1], (Document)null, 1.0 / 10000.0);
+            iCurve iCurve2 = new iCurve(data[id][1], data[id][2], (Document)null, 1.0 / 10000.0);
+            iCurve iCurve3 = new iCurve(data[id][2], data[id][0], (Document)null, 1.0 / 10000.0);
             return iCurve1.CurveWatching() + Environment.NewLine + iCurve2.CurveWatching() + Environment.NewLine + iCurve3.CurveWatching() + Environment.NewLine;
         }
     }

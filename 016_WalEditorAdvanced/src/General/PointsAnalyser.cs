@@ -16,8 +16,8 @@ namespace WalEditorAdvanced.General
         {
             // Fewer than two walls have no direction to compare.
             if (walls.Count < 2) return;
-            iCurve fistWall = new iCurve(walls.ZeroElem().ToiCurve().MidPoint().Z00(), walls.LastElem().ToiCurve().MidPoint().Z00(), null, 0.0001);
-            iCurve firstPoints = new iCurve(list.ZeroElem().Z00(), list.LastElem().Z00(), null, 0.0001);
+            iCurve fistWall = new iCurve(walls.ZeroElem().ToiCurve().MidPoint().Z00(), walls.LastElem().ToiCurve().MidPoint().Z00(), (Document)null, 0.0001);
+            iCurve firstPoints = new iCurve(list.ZeroElem().Z00(), list.LastElem().Z00(), (Document)null, 0.0001);
 
             XYZ vector1 = fistWall.GetVector(true);
             XYZ vector2 = firstPoints.GetVector(true);
