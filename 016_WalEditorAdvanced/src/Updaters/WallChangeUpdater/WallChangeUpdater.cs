@@ -67,7 +67,7 @@ internal class WallChangeUpdater : IUpdater
         {
             // Any exception while reading the view or the state is treated as a reason to skip.
             if (document.ActiveView == null) return;
-            if (Transmitter.listUpdaterController.GetState(document) == UpdaterState.Stoped) return;
+            if (Transmitter.listUpdaterController.GetState(document) == UpdaterState.Stopped) return;
         }
         catch (Exception ex)
         {

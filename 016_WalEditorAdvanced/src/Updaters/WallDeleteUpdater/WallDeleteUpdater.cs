@@ -49,7 +49,7 @@ namespace WalEditorAdvanced.Updaters.WallDeleteUpdater
             var doc = data.GetDocument();
             // Passive mode turns the updater off completely, including the deletion of hosted
             // instances below.
-            if (Transmitter.listUpdaterController.GetState(doc, false) == UpdaterState.PassiveMode)
+            if (Transmitter.listUpdaterController.GetState(doc, false) == UpdaterState.Stopped)
             {
                 return;
             }
