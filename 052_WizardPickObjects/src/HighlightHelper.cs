@@ -10,7 +10,7 @@ internal static class HighlightHelper
         var firstFillPatternElement = new FilteredElementCollector(doc)
             .OfClass(typeof(FillPatternElement))
             .Cast<FillPatternElement>()
-            .FirstOrDefault(x => x.GetFillPattern().Target == FillPatternTarget.Drafting);
+            .FirstOrDefault(x => x.GetFillPattern().IsSolidFill && x.GetFillPattern().Target == FillPatternTarget.Drafting);
         var elementId = firstFillPatternElement is null
             ? ElementId.InvalidElementId
             : firstFillPatternElement.Id;
@@ -36,7 +36,7 @@ internal static class HighlightHelper
             Color selectionColor = null;
             Color preselectionColor = null;
             bool? selectionSemitransparent = null;
-            string settingPath = @"C:\Users\" + Environment.UserName + @"\AppData\Roaming\Dynamo\Revit\" + doc.Application.VersionNumber + @"\WizardPickElements.ini";
+            string settingPath = @"C:\Users\" + System.Environment.UserName + @"\AppData\Roaming\Dynamo\Revit\" + doc.Application.VersionNumber + @"\WizardPickElements.ini";
             bool fileNotExist = !File.Exists(settingPath);
             // With no file present, both colours default to the same blue and semitransparency is
             // on.

@@ -129,27 +129,27 @@ internal static class GeometryExtensions
         return println;
     }
 
-    public static Point ToPoint(this XYZ xyz)
+    public static Point ToPoint(XYZ xyz)
     {
         return Point.Create(xyz);
     }
 
-    public static List<Point> ToPoints(this List<XYZ> xyz)
+    public static List<Point> ToPoints(List<XYZ> xyz)
     {
         return xyz.Select(x => x.ToPoint()).ToList();
     }
 
-    public static double RoundToThousandths(this double x)
+    public static double RoundToThousandths(double x)
     {
         return Math.Round(x,3);
     }
 
-    public static double RoundTo(this double x, int decimalPlaces)
+    public static double RoundTo(double x, int decimalPlaces)
     {
         return Math.Round(x, decimalPlaces);
     }
 
-    public static XYZ WithZ(this XYZ doc, double value)
+    public static XYZ WithZ(XYZ doc, double value)
     {
         return new XYZ(doc.X, doc.Y, value);
     }

@@ -1536,7 +1536,7 @@ public static partial class GeometryHelpers
         foreach (XYZ p in lst)
         {
             curveWatchingh += new iCurve(p, Z).CurveWatching();
-            curveWatchingh += Environment.NewLine;
+            curveWatchingh += System.Environment.NewLine;
         }
         return curveWatchingh;
     }
@@ -1546,7 +1546,7 @@ public static partial class GeometryHelpers
         string curveWatching = string.Empty;
         for (int i = 0; i < lst.Count; i++)
         {
-            curveWatching += lst[i].CurveWatching() + Environment.NewLine;
+            curveWatching += lst[i].CurveWatching() + System.Environment.NewLine;
         }
         return curveWatching;
     }
@@ -1556,7 +1556,7 @@ public static partial class GeometryHelpers
         string curveWatching = string.Empty;
         for (int i = 0; i < lst.Count; i++)
         {
-            curveWatching += lst[i].CurveWatching() + Environment.NewLine;
+            curveWatching += lst[i].CurveWatching() + System.Environment.NewLine;
         }
         return curveWatching;
     }
@@ -1576,7 +1576,7 @@ public static partial class GeometryHelpers
         string curveWatching = string.Empty;
         for (int i = 0; i < lst.Count; i++)
         {
-            curveWatching += new iCurve(lst[i], Z).CurveWatching() + Environment.NewLine;
+            curveWatching += new iCurve(lst[i], Z).CurveWatching() + System.Environment.NewLine;
         }
         return curveWatching;
     }
@@ -1588,7 +1588,7 @@ public static partial class GeometryHelpers
         // used.
         for (int i = 0; i < lst.Count - 1; i++)
         {
-            curveWatching += new iCurve(lst[i], lst[i + 1], (Document)null, eps: 0.0001).CurveWatching() + Environment.NewLine;
+            curveWatching += new iCurve(lst[i], lst[i + 1], (Document)null, eps: 0.0001).CurveWatching() + System.Environment.NewLine;
         }
         return curveWatching;
     }
@@ -1598,11 +1598,11 @@ public static partial class GeometryHelpers
         string curveWatching = string.Empty;
         for (int i = 0; i < lst.Count - 1; i++)
         {
-            curveWatching += new iCurve(lst[i], lst[i + 1], (Document)null, eps: 0.0001).CurveWatching() + Environment.NewLine;
+            curveWatching += new iCurve(lst[i], lst[i + 1], (Document)null, eps: 0.0001).CurveWatching() + System.Environment.NewLine;
         }
         // A closing segment from the last point back to the first point is added, so the printed
         // outline is closed.
-        curveWatching += new iCurve(lst.LastElem(), lst.ZeroElem(), (Document)null, eps: 0.0001).CurveWatching() + Environment.NewLine;
+        curveWatching += new iCurve(lst.LastElem(), lst.ZeroElem(), (Document)null, eps: 0.0001).CurveWatching() + System.Environment.NewLine;
         return curveWatching;
     }
     #endregion

@@ -19,10 +19,10 @@ namespace WalEditorAdvanced.TestDataWork
             // The return value replaces path, but only tsPath is used after this.
             path = DirectoryWork(path, out string tsPath, out string tsName);
             string sLinesOfDoc = "#LinesOfDoc5" + lw.ToPathsString() +  "#";
-            string sRessult = "#Result6" + Lines.ToPointsString() + Environment.NewLine + "#";
-            string sModResult = "#ModResult" + Rines.ToPointsString() + Environment.NewLine + "#";
-            string sCenterLine = "#CneterLine" + s.ToPointsString() + Environment.NewLine + "#";
-            string sStartPoint = "#StartPoint" + f.ToPointsString() + Environment.NewLine + "#";
+            string sRessult = "#Result6" + Lines.ToPointsString() + System.Environment.NewLine + "#";
+            string sModResult = "#ModResult" + Rines.ToPointsString() + System.Environment.NewLine + "#";
+            string sCenterLine = "#CneterLine" + s.ToPointsString() + System.Environment.NewLine + "#";
+            string sStartPoint = "#StartPoint" + f.ToPointsString() + System.Environment.NewLine + "#";
             // The file name is built from the current time to the second, so two calls within the
             // same second write to the same path and the later file replaces the earlier.
             using (StreamWriter sw = new StreamWriter(tsPath))
@@ -34,16 +34,16 @@ namespace WalEditorAdvanced.TestDataWork
                 sw.WriteLine("            //the only Document " + lw[0].Document.PathName + " must be open in REVIT");
                 sw.WriteLine("            //the results save in AppData");
                 sw.WriteLine("///Act");
-                sw.WriteLine(sLinesOfDoc + Environment.NewLine);
-                sw.WriteLine(sStartPoint + Environment.NewLine);
-                sw.WriteLine(sCenterLine + Environment.NewLine);
-                sw.WriteLine(sRessult + Environment.NewLine);
-                sw.WriteLine(sModResult + Environment.NewLine);
+                sw.WriteLine(sLinesOfDoc + System.Environment.NewLine);
+                sw.WriteLine(sStartPoint + System.Environment.NewLine);
+                sw.WriteLine(sCenterLine + System.Environment.NewLine);
+                sw.WriteLine(sRessult + System.Environment.NewLine);
+                sw.WriteLine(sModResult + System.Environment.NewLine);
                 sw.WriteLine("///Asserts");
                 sw.WriteLine("Assert.IsTrue(clps.Success);");
-                sw.WriteLine("Assert.IsTrue(clps.StartPointEqualsResultedStartPoint);" + Environment.NewLine);
-                sw.WriteLine("Assert.IsTrue(clps.CenterLinePointIsOnTheResultRange);" + Environment.NewLine);
-                sw.WriteLine("Assert.IsTrue(clps.ResultHasZeroLenght);" + Environment.NewLine);
+                sw.WriteLine("Assert.IsTrue(clps.StartPointEqualsResultedStartPoint);" + System.Environment.NewLine);
+                sw.WriteLine("Assert.IsTrue(clps.CenterLinePointIsOnTheResultRange);" + System.Environment.NewLine);
+                sw.WriteLine("Assert.IsTrue(clps.ResultHasZeroLenght);" + System.Environment.NewLine);
                 sw.WriteLine("Assert.IsTrue(clps.DirectionVectorCoincidesWithResultDirection);");
                 sw.WriteLine("Assert.IsTrue(res);");
 
@@ -58,8 +58,8 @@ namespace WalEditorAdvanced.TestDataWork
 
             path = DirectoryWork(path, out string tsPath, out string tsName);
             string sLinesOfDoc = "#LinesOfDoc5" + lw.ToPathsString() + "#";
-            string sRessult = "#Result5" + s.ToPointsString() + Environment.NewLine + "#";            
-            string sStartPoint = "#StartPoint" + f.ToPointsString() + Environment.NewLine + "#";
+            string sRessult = "#Result5" + s.ToPointsString() + System.Environment.NewLine + "#";            
+            string sStartPoint = "#StartPoint" + f.ToPointsString() + System.Environment.NewLine + "#";
             using (StreamWriter sw = new StreamWriter(tsPath))
             {
                 WriteCustomServicesAndOptions(lw, tsName, sw);
@@ -68,9 +68,9 @@ namespace WalEditorAdvanced.TestDataWork
                 sw.WriteLine("///Act");
                 sw.WriteLine(sLinesOfDoc );
                 sw.WriteLine(sRessult);
-                sw.WriteLine(sStartPoint + Environment.NewLine);
+                sw.WriteLine(sStartPoint + System.Environment.NewLine);
                 sw.WriteLine("///Asserts");
-                sw.WriteLine("Assert.IsTrue(clps.Success);" + Environment.NewLine);
+                sw.WriteLine("Assert.IsTrue(clps.Success);" + System.Environment.NewLine);
                 sw.WriteLine("Assert.IsTrue(clps.DirectionVectorCoincidesWithResultDirection);");
                 sw.WriteLine("Assert.IsTrue(res);");
 
@@ -108,7 +108,7 @@ namespace WalEditorAdvanced.TestDataWork
             sw.WriteLine("namespace WallTest");
             sw.WriteLine("{\n");
             sw.WriteLine("    [TestClass]\n    public class UnitTest0\n    {");
-            sw.WriteLine("        [TestMethod]\n        public void TestMethod()\n        {" + Environment.NewLine);
+            sw.WriteLine("        [TestMethod]\n        public void TestMethod()\n        {" + System.Environment.NewLine);
             sw.WriteLine("            //the only Document " + es[0].Document.PathName);
             sw.WriteLine("            //here is the ids of the elements:");
             sw.WriteLine("            //IDs");
@@ -117,10 +117,10 @@ namespace WalEditorAdvanced.TestDataWork
             sw.WriteLine("            //IDs");
             sw.WriteLine("            //here must be services data, must be collected auto");
             sw.WriteLine("            var options = TestSettings.Settings;");
-            sw.WriteLine("            //Comming soon" + Environment.NewLine);
+            sw.WriteLine("            //Comming soon" + System.Environment.NewLine);
             sw.WriteLine("            var testm = TestingMethods.GetNew();");
             sw.WriteLine("            testm.Method(options);");
-            sw.WriteLine("            //Comming soon" + Environment.NewLine);
+            sw.WriteLine("            //Comming soon" + System.Environment.NewLine);
             sw.WriteLine("            //here the test result");
             sw.WriteLine("            var res = testm.Result.IsAllChecked;");
             sw.WriteLine("            //here is the checks for the options and SOPs");
@@ -144,7 +144,7 @@ namespace WalEditorAdvanced.TestDataWork
             {
                 // Each id gets a leading "|", a newline and a closing "}"; only the first "|" is
                 // removed afterwards.
-                result = result + "|"+Environment.NewLine +"" + item.Id.ToString() + "}";
+                result = result + "|"+System.Environment.NewLine +"" + item.Id.ToString() + "}";
             }
             // Removes the leading "|" so the list does not begin with a separator.
             if (result != string.Empty) result = result.Remove(0, 1);
@@ -159,7 +159,7 @@ namespace WalEditorAdvanced.TestDataWork
             {
                 // The parentheses of XYZ.ToString are stripped, and each point is wrapped as "{x,
                 // y, z)".
-                result = result + "|" + Environment.NewLine+ "{"  + item.ToString().Replace(@"(", string.Empty).Replace(@")", string.Empty) + @")";
+                result = result + "|" + System.Environment.NewLine+ "{"  + item.ToString().Replace(@"(", string.Empty).Replace(@")", string.Empty) + @")";
             }
             if (result != string.Empty) result = result.Remove(0, 1);
 

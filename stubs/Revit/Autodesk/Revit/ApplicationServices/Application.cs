@@ -1,23 +1,35 @@
 // Stand-in for the host (Revit API): the host application (version, language, its documents).
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Visual;
 
 namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
     {
-        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs> DocumentChanged;
+        /// <summary>Stand-in only: the rendering assets the host ships.</summary>
+        public IList<Asset> Assets { get; } = new List<Asset>();
 
+        public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
+        public IList<Document> Documents { get; } = new List<Document>();
         public event System.EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
 
-        public IList<Document> Documents { get; } = new List<Document>();
+        public IList<Asset> GetAssets(AssetType assetType) => Assets;
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 
-        public Document NewFamilyDocument(string templateFileName) => new Document(this) { IsFamilyDocument = true, PathName = templateFileName };
+        public DefinitionFile OpenSharedParameterFile() => string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : DefinitionFile.Open(SharedParametersFilename);
+        /// <summary>Stand-in only: raises FailuresProcessing with the given failures, as the host does when a transaction commits.</summary>
+        public FailureProcessingResult RaiseFailuresProcessing(FailuresAccessor accessor)
+        {
+            var args = new Autodesk.Revit.DB.Events.FailuresProcessingEventArgs(accessor);
+            FailuresProcessing?.Invoke(this, args);
+            return args.GetProcessingResult();
+        }
+        public string PointCloudsRootPath { get; set; } = string.Empty;
 
-        public double ShortCurveTolerance => 1.0 / 384;
-
+        public string SharedParametersFilename { get; set; } = string.Empty;
+        public double ShortCurveTolerance => 0.00256026455729167;
         public string Username { get; set; } = System.Environment.UserName;
 
         public string VersionBuild { get; set; } = "25.0.0.0";

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): the factory of a document: it puts new model lines and family instances into it.
+// Stand-in for the host (Revit API): the creation methods of a document.
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 
@@ -8,13 +8,23 @@ namespace Autodesk.Revit.Creation
     {
         private readonly Autodesk.Revit.DB.Document _document;
 
-        public Document(Autodesk.Revit.DB.Document document)
+        internal Document(Autodesk.Revit.DB.Document document)
         {
             _document = document;
         }
 
-        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType) =>
-            _document.AddElement(new FamilyInstance { Symbol = symbol, TypeId = symbol?.Id, Name = symbol?.Name ?? string.Empty, Category = symbol?.Category, Location = new LocationPoint(location) });
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType)
+        {
+            return _document.AddElement(new FamilyInstance
+            {
+                Location = new LocationPoint(location),
+                Symbol = symbol,
+                TypeId = symbol.Id,
+                LevelId = level?.Id ?? ElementId.InvalidElementId,
+                StructuralType = structuralType,
+                Category = symbol.Category
+            });
+        }
 
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {

@@ -1,17 +1,14 @@
 // Stand-in for the host (Revit API): the id of an add-in.
 using System;
-
 namespace Autodesk.Revit.DB
 {
     public class AddInId
     {
-        private readonly Guid _guid;
-
-        public AddInId(Guid guid)
+        public AddInId(Guid value)
         {
-            _guid = guid;
+            Value = value;
         }
-
-        public Guid GetGUID() => _guid;
+        public Guid GetGUID() => Value;
+        private Guid Value { get; }
     }
 }

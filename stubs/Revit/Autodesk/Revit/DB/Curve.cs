@@ -7,11 +7,6 @@ namespace Autodesk.Revit.DB
 {
     public abstract class Curve : GeometryObject
     {
-        protected double StartParameter;
-        protected double EndParameter;
-
-        public double ApproximateLength => Length;
-
         public Transform ComputeDerivatives(double parameter, bool normalized)
         {
             double t = normalized ? ComputeRawParameter(parameter) : parameter;
@@ -22,17 +17,43 @@ namespace Autodesk.Revit.DB
             return transform;
         }
 
-        public Curve Clone() => CreateTransformed(Transform.Identity);
-
-        public double ComputeNormalizedParameter(double rawParameter) => (rawParameter - StartParameter) / (EndParameter - StartParameter);
-
-        public double ComputeRawParameter(double normalizedParameter) => StartParameter + normalizedParameter * (EndParameter - StartParameter);
-
         public Curve CreateOffset(double offsetDist, XYZ referenceVector)
         {
             var tangent = ComputeDerivatives(0.5, true).BasisX.Normalize();
             return CreateTransformed(Transform.CreateTranslation(tangent.CrossProduct(referenceVector).Normalize() * offsetDist));
         }
+
+        public double GetEndPointParameter(int index) => GetEndParameter(index);
+
+        public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
+
+        public CurveIntersectResult Intersect(Curve curve, CurveIntersectResultOption option)
+        {
+            var result = Intersect(curve, out IntersectionResultArray points);
+            return new CurveIntersectResult(result, points.Select(p => new CurveOverlapPoint(p.XYZPoint, p.Parameter, curve.Project(p.XYZPoint).Parameter)));
+        }
+
+        public virtual bool IsCyclic => false;
+
+        public void MakeBound(double startParameter, double endParameter)
+        {
+            StartParameter = startParameter;
+            EndParameter = endParameter;
+            IsBound = true;
+        }
+
+        public void MakeUnbound() => IsBound = false;
+
+        protected double StartParameter;
+        protected double EndParameter;
+
+        public double ApproximateLength => Length;
+
+        public Curve Clone() => CreateTransformed(Transform.Identity);
+
+        public double ComputeNormalizedParameter(double rawParameter) => (rawParameter - StartParameter) / (EndParameter - StartParameter);
+
+        public double ComputeRawParameter(double normalizedParameter) => StartParameter + normalizedParameter * (EndParameter - StartParameter);
 
         public abstract Curve CreateReversed();
 
@@ -44,36 +65,25 @@ namespace Autodesk.Revit.DB
 
         public double GetEndParameter(int index) => index == 0 ? StartParameter : EndParameter;
 
-        public double GetEndPointParameter(int index) => GetEndParameter(index);
-
         public XYZ GetEndPoint(int index) => PointAt(index == 0 ? StartParameter : EndParameter);
 
-        public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
-
+        /// <summary>Meets the two curves' straight pieces; touching pieces count as meeting.</summary>
         public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
         {
             resultArray = new IntersectionResultArray();
-            var first = Tessellate();
-            var second = curve.Tessellate();
-            for (int i = 0; i < first.Count - 1; i++)
-                for (int j = 0; j < second.Count - 1; j++)
+            var mine = Tessellate();
+            var other = curve.Tessellate();
+            for (var i = 0; i + 1 < mine.Count; i++)
+                for (var j = 0; j + 1 < other.Count; j++)
                 {
-                    var point = SegmentIntersection(first[i], first[i + 1], second[j], second[j + 1]);
-                    if (point != null && !resultArray.Any(r => r.XYZPoint.IsAlmostEqualTo(point, 1e-9)))
-                        resultArray.Append(new IntersectionResult { XYZPoint = point, Parameter = Project(point).Parameter });
+                    var hit = SegmentsMeet(mine[i], mine[i + 1], other[j], other[j + 1]);
+                    if (hit != null && !resultArray.Cast<IntersectionResult>().Any(r => r.XYZPoint.IsAlmostEqualTo(hit, 1e-9)))
+                        resultArray.Append(new IntersectionResult { XYZPoint = hit, Parameter = Project(hit).Parameter, Distance = 0 });
                 }
-            return resultArray.IsEmpty ? SetComparisonResult.Disjoint : SetComparisonResult.Overlap;
-        }
-
-        public CurveIntersectResult Intersect(Curve curve, CurveIntersectResultOption option)
-        {
-            var result = Intersect(curve, out IntersectionResultArray points);
-            return new CurveIntersectResult(result, points.Select(p => new CurveOverlapPoint(p.XYZPoint, p.Parameter, curve.Project(p.XYZPoint).Parameter)));
+            return resultArray.Size > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
         }
 
         public bool IsBound { get; protected set; } = true;
-
-        public virtual bool IsCyclic => false;
 
         public abstract double Length { get; }
 
@@ -111,28 +121,18 @@ namespace Autodesk.Revit.DB
 
         public Reference Reference { get; set; }
 
-        public void MakeBound(double startParameter, double endParameter)
+        private static XYZ SegmentsMeet(XYZ p1, XYZ p2, XYZ q1, XYZ q2)
         {
-            StartParameter = startParameter;
-            EndParameter = endParameter;
-            IsBound = true;
-        }
-
-        public void MakeUnbound() => IsBound = false;
-
-        private static XYZ SegmentIntersection(XYZ a, XYZ b, XYZ c, XYZ d)
-        {
-            XYZ r = b - a, s = d - c;
-            var n = r.CrossProduct(s);
-            double nn = n.DotProduct(n);
-            if (nn < 1e-18)
-                return null;
-            double t = (c - a).CrossProduct(s).DotProduct(n) / nn;
-            double u = (c - a).CrossProduct(r).DotProduct(n) / nn;
-            if (t < -1e-9 || t > 1 + 1e-9 || u < -1e-9 || u > 1 + 1e-9)
-                return null;
-            XYZ p = a + r * t, q = c + s * u;
-            return p.DistanceTo(q) < 1e-6 ? p : null;
+            // Closest points of the two segments; they meet when those are within 1e-9.
+            XYZ d1 = p2 - p1, d2 = q2 - q1, r = p1 - q1;
+            double a = d1.DotProduct(d1), e = d2.DotProduct(d2), f = d2.DotProduct(r), c = d1.DotProduct(r), b = d1.DotProduct(d2);
+            double denominator = a * e - b * b;
+            double s = denominator > 1e-18 ? Math.Max(0, Math.Min(1, (b * f - c * e) / denominator)) : 0;
+            double t = e > 1e-18 ? (b * s + f) / e : 0;
+            if (t < 0) { t = 0; s = a > 1e-18 ? Math.Max(0, Math.Min(1, -c / a)) : 0; }
+            else if (t > 1) { t = 1; s = a > 1e-18 ? Math.Max(0, Math.Min(1, (b - c) / a)) : 0; }
+            XYZ onP = p1 + d1 * s, onQ = q1 + d2 * t;
+            return onP.DistanceTo(onQ) < 1e-9 ? onP : null;
         }
 
         public virtual IList<XYZ> Tessellate() => new List<XYZ> { GetEndPoint(0), GetEndPoint(1) };

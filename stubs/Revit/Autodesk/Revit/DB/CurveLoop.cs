@@ -1,5 +1,4 @@
-// Stand-in for the host (Revit API): a loop of curves, kept in order.
-using System;
+// Stand-in for the host (Revit API): a chain of curves, open or closed.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +11,12 @@ namespace Autodesk.Revit.DB
 
         public CurveLoop() { }
 
-        public void Append(Curve curve) => _curves.Add(curve);
+        public void Append(Curve curve)
+        {
+            if (_curves.Count > 0 && _curves.Last().GetEndPoint(1).DistanceTo(curve.GetEndPoint(0)) > 1e-6)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The curve does not start where the loop ends.");
+            _curves.Add(curve);
+        }
 
         public static CurveLoop Create(IList<Curve> curves)
         {
@@ -21,6 +25,9 @@ namespace Autodesk.Revit.DB
                 loop.Append(curve);
             return loop;
         }
+
+        public static CurveLoop CreateViaOffset(CurveLoop original, double offsetDist, XYZ normal) =>
+            throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in does not offset loops.");
 
         public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform) => Create(loop.Select(c => c.CreateTransformed(transform)).ToList());
 
@@ -39,27 +46,41 @@ namespace Autodesk.Revit.DB
 
         public Plane GetPlane()
         {
-            var points = _curves.SelectMany(c => c.Tessellate()).ToList();
-            var normal = XYZ.Zero;
+            var points = _curves.Select(c => c.GetEndPoint(0)).ToList();
+            XYZ normal = XYZ.Zero;
             for (int i = 0; i < points.Count; i++)
-                normal = normal + points[i].CrossProduct(points[(i + 1) % points.Count]);
-            if (normal.IsZeroLength() && _curves.Count > 0)
+                normal += points[i].CrossProduct(points[(i + 1) % points.Count]);
+            if (normal.IsZeroLength())
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The loop is not planar.");
+            if (_curves.SelectMany(c => c.Tessellate()).Any(p => System.Math.Abs((p - points[0]).DotProduct(normal.Normalize())) > 1e-9))
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The loop is not planar.");
+            return Plane.CreateByNormalAndOrigin(normal, points[0]);
+        }
+
+        public bool HasPlane()
+        {
+            try
             {
-                var direction = _curves[0].GetEndPoint(1) - _curves[0].GetEndPoint(0);
-                normal = direction.CrossProduct(Math.Abs(direction.Normalize().Z) > 0.99 ? XYZ.BasisX : XYZ.BasisZ).CrossProduct(direction);
+                GetPlane();
+                return true;
             }
-            return Plane.CreateByNormalAndOrigin(normal.Normalize(), points.FirstOrDefault() ?? XYZ.Zero);
+            catch (Autodesk.Revit.Exceptions.InvalidOperationException)
+            {
+                return false;
+            }
         }
 
         public bool IsCounterclockwise(XYZ normal)
         {
-            var points = _curves.SelectMany(c => c.Tessellate()).ToList();
-            var sum = XYZ.Zero;
+            var points = _curves.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
+            XYZ area = XYZ.Zero;
             for (int i = 0; i < points.Count; i++)
-                sum = sum + points[i].CrossProduct(points[(i + 1) % points.Count]);
-            return sum.DotProduct(normal) > 0;
+                area += points[i].CrossProduct(points[(i + 1) % points.Count]);
+            return area.DotProduct(normal) > 0;
         }
 
-        public bool IsOpen() => _curves.Count == 0 || !_curves.Last().GetEndPoint(1).IsAlmostEqualTo(_curves.First().GetEndPoint(0), 1e-6);
+        public bool IsOpen() => _curves.Count == 0 || _curves.Last().GetEndPoint(1).DistanceTo(_curves.First().GetEndPoint(0)) > 1e-6;
+
+        public int NumberOfCurves() => _curves.Count;
     }
 }

@@ -1,10 +1,8 @@
 // Stand-in for the host (Revit API): a curve drawn in one view.
 namespace Autodesk.Revit.DB
 {
-    public class DetailCurve : Element
+    public class DetailCurve : CurveElement
     {
-        public Curve GeometryCurve { get; set; }
-
         public View OwnerView { get; set; }
     }
 }

@@ -1,16 +1,33 @@
-// Stand-in for the host (Revit API): an element whose shape is given directly as geometry.
+// Stand-in for the host (Revit API): an element holding geometry that the caller hands in.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
     public class DirectShape : Element
     {
+        private DirectShapeOptions _options = new DirectShapeOptions();
+        private List<GeometryObject> _shape = new List<GeometryObject>();
+
+        internal override IEnumerable<GeometryObject> BuildGeometry() => _shape.ToList();
+
         public static DirectShape CreateElement(Document document, ElementId categoryId)
         {
-            var shape = new DirectShape { Category = Category.GetCategory(document, categoryId) };
-            return document.AddElement(shape);
+            if (!document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            return document.AddElement(new DirectShape { Category = Category.GetCategory(document, categoryId) });
         }
 
-        public void SetShape(IList<GeometryObject> shape) => SetGeometry(shape);
+        public DirectShapeOptions GetOptions() => _options;
+
+        public void SetName(string name) => Name = name;
+
+        public void SetOptions(DirectShapeOptions options) => _options = options;
+
+        public void SetShape(IList<GeometryObject> shape)
+        {
+            _shape = shape.ToList();
+            ResetGeometry();
+        }
     }
 }

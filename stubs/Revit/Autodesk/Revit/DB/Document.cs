@@ -9,7 +9,9 @@ namespace Autodesk.Revit.DB
     public class Document : IDisposable
     {
         private readonly SortedDictionary<long, Element> _elements = new SortedDictionary<long, Element>();
+        private BindingMap _bindings;
         private long _nextId = 1;
+        private Settings _settings;
 
         public Document() : this(new Application()) { }
 
@@ -17,6 +19,23 @@ namespace Autodesk.Revit.DB
         {
             Application = application;
         }
+
+        public void AcquireCoordinates(ElementId linkInstanceId)
+        {
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has no open transaction.");
+            if (!(GetElement(linkInstanceId) is RevitLinkInstance || GetElement(linkInstanceId) is ImportInstance))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not a linked model.");
+        }
+
+        /// <summary>The location in use; a document starts with one, named Internal.</summary>
+        public ProjectLocation ActiveProjectLocation
+        {
+            get => _activeProjectLocation ?? (_activeProjectLocation = AddElement(new ProjectLocation { Name = "Internal" }));
+            set => _activeProjectLocation = value;
+        }
+
+        private ProjectLocation _activeProjectLocation;
 
         public View ActiveView { get; set; }
 
@@ -39,6 +58,7 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        /// <summary>The creation methods of the document.</summary>
         public DetailCurveArray ConvertModelToDetailCurves(View view, ModelCurveArray modelCurves)
         {
             var result = new DetailCurveArray();
@@ -67,21 +87,17 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> Delete(ICollection<ElementId> elementIds) => elementIds.ToList().SelectMany(Delete).ToList();
 
         public void Dispose() { }
+        public Document EditFamily(Family loadedFamily) => loadedFamily.FamilyDocument;
 
         /// <summary>Stand-in only: every element the document holds, in id order.</summary>
         public IEnumerable<Element> Elements => _elements.Values;
 
-        public Document EditFamily(Family loadedFamily)
-        {
-            if (IsFamilyDocument || loadedFamily == null)
-                throw new Autodesk.Revit.Exceptions.ArgumentException("The family cannot be edited from this document.");
-            return new Document(Application) { IsFamilyDocument = true, OwnerFamily = new Family { Name = loadedFamily.Name }, Title = loadedFamily.Name };
-        }
-
-        public void EraseSchemaAndAllEntities(Autodesk.Revit.DB.ExtensibleStorage.Schema schema)
+        /// <summary>Takes the schema's entities off every element and erases the schema from the session.</summary>
+        public void EraseSchemaAndAllEntities(ExtensibleStorage.Schema schema)
         {
             foreach (var element in _elements.Values)
                 element.DeleteEntity(schema);
+            ExtensibleStorage.Schema.Erase(schema);
         }
 
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
@@ -89,6 +105,10 @@ namespace Autodesk.Revit.DB
         public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);
 
         public Element GetElement(string uniqueId) => _elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
+
+        private readonly Units _units = new Units();
+
+        public Units GetUnits() => _units;
 
         public bool IsClosed { get; private set; }
 
@@ -104,11 +124,47 @@ namespace Autodesk.Revit.DB
 
         public bool IsWorkshared { get; set; }
 
+        public bool LoadFamily(string filename, out Family family)
+        {
+            family = null;
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            if (!System.IO.File.Exists(filename))
+                return false;
+            family = AddElement(new Family { Name = System.IO.Path.GetFileNameWithoutExtension(filename) });
+            return true;
+        }
         internal Transaction OpenTransaction { get; set; }
 
         public Family OwnerFamily { get; set; }
 
+        public BindingMap ParameterBindings => _bindings ?? (_bindings = new BindingMap(this));
         public string PathName { get; set; } = string.Empty;
+
+        /// <summary>The failures posted in the open transaction, handled when it commits.</summary>
+        internal List<FailureMessage> PendingFailures { get; } = new List<FailureMessage>();
+
+        public void PostFailure(FailureMessage failure)
+        {
+            if (OpenTransaction == null)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("Failures are posted only in an open transaction.");
+            if (FailureDefinition.Find(failure.FailureDefinitionId) == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The failure definition is not registered.");
+            PendingFailures.Add(failure);
+            PostedFailures.Add(failure);
+        }
+
+        /// <summary>Stand-in only: the failures posted to the document, in the order posted.</summary>
+        public List<FailureMessage> PostedFailures { get; } = new List<FailureMessage>();
+
+        public ProjectLocationSet ProjectLocations
+        {
+            get
+            {
+                var active = ActiveProjectLocation;
+                return new ProjectLocationSet(_elements.Values.OfType<ProjectLocation>());
+            }
+        }
 
         public ProjectInfo ProjectInformation => _elements.Values.OfType<ProjectInfo>().FirstOrDefault() ?? AddElement(new ProjectInfo());
 
@@ -125,6 +181,10 @@ namespace Autodesk.Revit.DB
                 _elements[pair.Key] = pair.Value;
             }
         }
+
+        public Settings Settings => _settings ?? (_settings = new Settings(this));
+
+        public SiteLocation SiteLocation => _elements.Values.OfType<SiteLocation>().FirstOrDefault() ?? AddElement(new SiteLocation());
 
         internal IDictionary<long, Element> Snapshot() => new Dictionary<long, Element>(_elements);
 

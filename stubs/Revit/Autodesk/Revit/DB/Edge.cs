@@ -1,23 +1,20 @@
-// Stand-in for the host (Revit API): an edge of a solid, with its curve and face.
+// Stand-in for the host (Revit API): an edge of a face.
 namespace Autodesk.Revit.DB
 {
     public class Edge : GeometryObject
     {
         private readonly Curve _curve;
-        private readonly Face _face;
 
-        public Edge(Curve curve, Face face)
+        public Edge(Curve curve)
         {
             _curve = curve;
-            _face = face;
         }
+
+        /// <summary>Stand-in only: the straight edge from one corner to the next.</summary>
+        internal Edge(XYZ start, XYZ end) : this(Line.CreateBound(start, end)) { }
 
         public double ApproximateLength => _curve.Length;
 
         public Curve AsCurve() => _curve;
-
-        public XYZ Evaluate(double parameter) => _curve.Evaluate(parameter, true);
-
-        public Face GetFace(int index) => _face;
     }
 }

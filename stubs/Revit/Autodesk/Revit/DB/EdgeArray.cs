@@ -1,19 +1,11 @@
-// Stand-in for the host (Revit API): a list of edges.
-using System.Collections;
+// Stand-in for the host (Revit API): the edges of one loop of a face.
 using System.Collections.Generic;
-
 namespace Autodesk.Revit.DB
 {
-    public class EdgeArray : IEnumerable<Edge>
+    public class EdgeArray : List<Edge>
     {
-        private readonly List<Edge> _edges = new List<Edge>();
+        public int Size => Count;
 
-        public void Append(Edge edge) => _edges.Add(edge);
-
-        public IEnumerator<Edge> GetEnumerator() => _edges.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        public int Size => _edges.Count;
+        public void Append(Edge edge) => Add(edge);
     }
 }

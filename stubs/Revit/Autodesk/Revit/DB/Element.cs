@@ -7,8 +7,8 @@ namespace Autodesk.Revit.DB
 {
     public class Element : IDisposable
     {
-        private List<GeometryObject> _geometry = new List<GeometryObject>();
-        private readonly Dictionary<Guid, Autodesk.Revit.DB.ExtensibleStorage.Entity> _entities = new Dictionary<Guid, Autodesk.Revit.DB.ExtensibleStorage.Entity>();
+        private readonly Dictionary<Guid, ExtensibleStorage.Entity> _entities = new Dictionary<Guid, ExtensibleStorage.Entity>();
+        private List<GeometryObject> _geometry;
         private readonly List<Parameter> _parameters = new List<Parameter>();
 
         public Element() { }
@@ -18,39 +18,72 @@ namespace Autodesk.Revit.DB
             document.AddElement(this);
         }
 
+        /// <summary>Stand-in only: the geometry the element is made of (none for a plain element).</summary>
+        internal virtual IEnumerable<GeometryObject> BuildGeometry() => null;
+
         public Category Category { get; set; }
+
+        public ElementId ChangeTypeId(ElementId typeId)
+        {
+            TypeId = typeId;
+            ResetGeometry();
+            return Id;
+        }
+
+        public bool DeleteEntity(ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
+
+        /// <summary>Stand-in only: the element this one depends on (a sketch on its floor, an opening on its host).</summary>
+        public ElementId DependsOnId { get; set; } = ElementId.InvalidElementId;
 
         public virtual void Dispose() { }
 
-        public bool DeleteEntity(Autodesk.Revit.DB.ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
-
         public Document Document { get; internal set; }
+
+        /// <summary>Stand-in only: the geometry objects handed to the element (used when its kind builds none of its own).</summary>
+        public IList<GeometryObject> Geometry { get; } = new List<GeometryObject>();
 
         public static ChangeType GetChangeTypeAny() => new ChangeType("Any");
 
-        public static ChangeType GetChangeTypeElementAddition() => new ChangeType("ElementAddition");
+        public static ChangeType GetChangeTypeElementAddition() => ChangeType.GetChangeTypeElementAddition();
 
-        public static ChangeType GetChangeTypeElementDeletion() => new ChangeType("ElementDeletion");
+        public static ChangeType GetChangeTypeElementDeletion() => ChangeType.GetChangeTypeElementDeletion();
 
-        public static ChangeType GetChangeTypeGeometry() => new ChangeType("Geometry");
+        public static ChangeType GetChangeTypeGeometry() => ChangeType.GetChangeTypeGeometry();
 
-        public static ChangeType GetChangeTypeParameter(ElementId parameterId) => new ChangeType("Parameter:" + parameterId);
+        public static ChangeType GetChangeTypeParameter(ElementId parameterId) => ChangeType.GetChangeTypeParameter(parameterId);
 
-        public Autodesk.Revit.DB.ExtensibleStorage.Entity GetEntity(Autodesk.Revit.DB.ExtensibleStorage.Schema schema) => schema != null && _entities.TryGetValue(schema.GUID, out var entity) ? entity.Copy() : new Autodesk.Revit.DB.ExtensibleStorage.Entity();
+        /// <summary>The elements of the document that depend on this one, passing the filter (all of them with no filter).</summary>
+        public IList<ElementId> GetDependentElements(ElementFilter filter) =>
+            Document.Elements.Where(e => e.DependsOnId == Id && (filter == null || filter.PassesFilter(e))).Select(e => e.Id).ToList();
+
+        /// <summary>The element's entity of the schema, or an entity that is not valid when it carries none.</summary>
+        public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema) => _entities.TryGetValue(schema.GUID, out var entity) ? entity : new ExtensibleStorage.Entity();
 
         public IList<Guid> GetEntitySchemaGuids() => _entities.Keys.ToList();
 
-        public virtual GeometryElement get_Geometry(Options options) => new GeometryElement(_geometry);
-
-        public ElementId GetTypeId() => TypeId ?? ElementId.InvalidElementId;
+        public GeometryObject GetGeometryObjectFromReference(Reference reference)
+        {
+            if (reference.GeometryObject != null)
+                return reference.GeometryObject;
+            var solid = get_Geometry(new Options())?.OfType<Solid>().FirstOrDefault();
+            return solid == null || reference.GeometryIndex < 0 ? null : solid.Faces[reference.GeometryIndex];
+        }
 
         public IList<Parameter> GetOrderedParameters() => _parameters.ToList();
 
         public IList<Parameter> GetParameters(string name) => _parameters.Where(p => p.Definition.Name == name).ToList();
 
+        public ElementId GetTypeId() => TypeId ?? ElementId.InvalidElementId;
+
+        public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
+
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
 
+        public bool IsHidden(View view) => view.HiddenElementIds.Contains(Id);
+
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
+
+        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
 
         public Location Location { get; set; }
 
@@ -71,19 +104,50 @@ namespace Autodesk.Revit.DB
 
         public bool Pinned { get; set; }
 
-        /// <summary>Stand-in only: the geometry that get_Geometry hands out.</summary>
-        public void SetGeometry(IEnumerable<GeometryObject> geometry) => _geometry = geometry.ToList();
+        /// <summary>Stand-in only: the element's geometry is built anew at the next get_Geometry.</summary>
+        internal void ResetGeometry() => _geometry = null;
 
-        public void SetEntity(Autodesk.Revit.DB.ExtensibleStorage.Entity entity)
+        public void SetEntity(ExtensibleStorage.Entity entity)
         {
             if (!entity.IsValid())
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The entity is not valid.");
-            _entities[entity.Schema.GUID] = entity.Copy();
+            _entities[entity.Schema.GUID] = entity;
         }
 
         public ElementId TypeId { get; set; }
 
         public string UniqueId { get; internal set; } = Guid.NewGuid().ToString();
+
+        public BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            var points = get_Geometry(new Options()).SelectMany(GeometryPoints).ToList();
+            if (Location is LocationCurve locationCurve)
+                points.AddRange(locationCurve.Curve.Tessellate());
+            if (Location is LocationPoint locationPoint)
+                points.Add(locationPoint.Point);
+            if (points.Count == 0)
+                return null;
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
+            };
+        }
+
+        /// <summary>The element's geometry, built once (until its type or shape changes); a plain element holds what was handed to it.</summary>
+        public GeometryElement get_Geometry(Options options)
+        {
+            if (_geometry == null)
+                _geometry = BuildGeometry()?.ToList();
+            return new GeometryElement(_geometry ?? Geometry);
+        }
+
+        private static IEnumerable<XYZ> GeometryPoints(GeometryObject geometry) =>
+            geometry is Curve curve ? curve.Tessellate()
+            : geometry is Mesh mesh ? mesh.Vertices
+            : geometry is Solid solid ? solid.Faces.SelectMany(f => f.Outline)
+            : geometry is PolyLine polyLine ? polyLine.GetCoordinates()
+            : Enumerable.Empty<XYZ>();
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 

@@ -14,6 +14,8 @@ namespace Autodesk.Revit.DB
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
+        public bool IsEmpty => _elements.Count == 0;
+
         public int Size => _elements.Count;
     }
 }

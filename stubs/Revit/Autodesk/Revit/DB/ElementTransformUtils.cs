@@ -1,11 +1,12 @@
-// Stand-in for the host (Revit API): copies and rotates elements.
-using System;
+// Stand-in for the host (Revit API): copies and moves elements; a moved element's box follows its location, unless that location cannot move.
 using System.Collections.Generic;
-
 namespace Autodesk.Revit.DB
 {
     public static class ElementTransformUtils
     {
+        public static ICollection<ElementId> CopyElement(Document document, ElementId elementToCopy, XYZ translation) =>
+            throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in does not copy elements.");
+
         public static ICollection<ElementId> CopyElements(Document sourceDocument, ICollection<ElementId> elementsToCopy, Document destinationDocument, Transform transform, CopyPasteOptions options)
         {
             var copies = new List<ElementId>();
@@ -14,13 +15,22 @@ namespace Autodesk.Revit.DB
                 var source = sourceDocument.GetElement(id);
                 if (source == null)
                     continue;
-                var copy = (Element)Activator.CreateInstance(source.GetType());
+                var copy = (Element)System.Activator.CreateInstance(source.GetType());
                 copy.Name = source.Name;
                 copy.Category = source.Category;
                 copy.Location = source.Location is LocationPoint p ? new LocationPoint(transform == null ? p.Point : transform.OfPoint(p.Point)) : source.Location;
                 copies.Add(destinationDocument.AddElement(copy).Id);
             }
             return copies;
+        }
+
+        public static void MoveElements(Document document, ICollection<ElementId> elementsToMove, XYZ translation)
+        {
+            foreach (var id in elementsToMove)
+            {
+                var element = document.GetElement(id) ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not in the document.");
+                element.Location?.Move(translation);
+            }
         }
 
         public static void RotateElement(Document document, ElementId elementId, Line axis, double angle)

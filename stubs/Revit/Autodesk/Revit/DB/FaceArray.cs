@@ -1,19 +1,16 @@
-// Stand-in for the host (Revit API): a list of faces.
-using System.Collections;
+// Stand-in for the host (Revit API): the faces of a solid.
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-    public class FaceArray : IEnumerable<Face>
+    public class FaceArray : List<Face>
     {
-        private readonly List<Face> _faces = new List<Face>();
+        public void Append(Face face) => Add(face);
 
-        public void Append(Face face) => _faces.Add(face);
+        public bool IsEmpty => Count == 0;
 
-        public IEnumerator<Face> GetEnumerator() => _faces.GetEnumerator();
+        public int Size => Count;
 
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        public int Size => _faces.Count;
+        public Face get_Item(int index) => this[index];
     }
 }

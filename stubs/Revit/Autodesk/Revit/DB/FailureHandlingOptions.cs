@@ -1,17 +1,22 @@
-// Stand-in for the host (Revit API): how a transaction handles its failures.
+// Stand-in for the host (Revit API): how a transaction handles the failures posted in it.
+
 namespace Autodesk.Revit.DB
 {
     public class FailureHandlingOptions
     {
-        public IFailuresPreprocessor GetFailuresPreprocessor() => Preprocessor;
+        public bool ForcedModalHandling { get; private set; } = true;
 
-        private IFailuresPreprocessor Preprocessor { get; set; }
-
-        public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) => this;
+        public IFailuresPreprocessor Preprocessor { get; private set; }
 
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor)
         {
             Preprocessor = preprocessor;
+            return this;
+        }
+
+        public FailureHandlingOptions SetForcedModalHandling(bool value)
+        {
+            ForcedModalHandling = value;
             return this;
         }
     }

@@ -1,11 +1,11 @@
-// Stand-in for the host (Revit API): what a failures preprocessor tells the host to do.
+// Stand-in for the host (Revit API): what failure processing tells the host to do next.
 namespace Autodesk.Revit.DB
 {
     public enum FailureProcessingResult
     {
-        Continue = 0,
-        ProceedWithCommit = 1,
-        WaitForUserInput = 2,
-        ProceedWithRollBack = 3,
+        Continue,
+        ProceedWithCommit,
+        ProceedWithRollBack,
+        WaitForUserInput
     }
 }

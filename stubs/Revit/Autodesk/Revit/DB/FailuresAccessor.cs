@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): the failures a transaction raised, as a preprocessor sees them.
+// Stand-in for the host (Revit API): what failure processing sees of a transaction's failures.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,17 +6,26 @@ namespace Autodesk.Revit.DB
 {
     public class FailuresAccessor
     {
-        private readonly List<FailureMessageAccessor> _messages;
+        private readonly List<FailureMessage> _messages;
 
-        public FailuresAccessor(IEnumerable<FailureMessageAccessor> messages)
+        internal FailuresAccessor(List<FailureMessage> messages)
         {
-            _messages = messages.ToList();
+            _messages = messages;
         }
 
         public void DeleteAllWarnings() => _messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
 
-        public void DeleteWarning(FailureMessageAccessor failure) => _messages.Remove(failure);
+        public void DeleteWarning(FailureMessageAccessor failure) => _messages.Remove(failure.Message);
 
-        public IList<FailureMessageAccessor> GetFailureMessages() => _messages.ToList();
+        public IList<FailureMessageAccessor> GetFailureMessages() => _messages.Select(m => new FailureMessageAccessor(m)).ToList();
+
+        /// <summary>The worst severity among the failures left.</summary>
+        public FailureSeverity GetSeverity() => _messages.Select(m => m.GetSeverity()).DefaultIfEmpty(FailureSeverity.None).Max();
+
+        public void ResolveFailure(FailureMessageAccessor failure)
+        {
+            failure.Message.GetResolution()?.Apply();
+            _messages.Remove(failure.Message);
+        }
     }
 }

@@ -8,7 +8,7 @@ namespace Autodesk.Revit.DB
         public static FreeFormElement Create(Document document, Solid solid)
         {
             var element = document.AddElement(new FreeFormElement());
-            element.SetGeometry(new List<GeometryObject> { solid });
+            element.Geometry.Add(solid);
             element.AddParameter(new Parameter(new InternalDefinition("Cutting", BuiltInParameter.ELEMENT_IS_CUTTING), StorageType.Integer)).Set(0);
             element.AddParameter(new Parameter(new InternalDefinition("Visible", BuiltInParameter.IS_VISIBLE_PARAM), StorageType.Integer)).Set(1);
             return element;

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): the geometry of an element: its geometry objects.
+// Stand-in for the host (Revit API): the geometry of an element, a list of geometry objects.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,5 +17,21 @@ namespace Autodesk.Revit.DB
         public IEnumerator<GeometryObject> GetEnumerator() => _objects.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        public GeometryElement GetTransformed(Transform transform) => new GeometryElement(_objects.Select(o => Transformed(o, transform)));
+
+        internal static GeometryObject Transformed(GeometryObject geometry, Transform transform)
+        {
+            switch (geometry)
+            {
+                case Face face: return face.Transformed(transform);
+                case Mesh mesh: return mesh.get_Transformed(transform);
+                case Solid solid: return SolidUtils.CreateTransformed(solid, transform);
+                case Curve curve: return curve.CreateTransformed(transform);
+                case GeometryElement element: return element.GetTransformed(transform);
+                case GeometryInstance instance: return new GeometryInstance(instance.SymbolGeometry, transform.Multiply(instance.Transform));
+                default: return geometry;
+            }
+        }
     }
 }

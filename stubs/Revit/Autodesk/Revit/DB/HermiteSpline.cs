@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a spline through its control points, evaluated piecewise between them.
+// Stand-in for the host (Revit API): a smooth curve through points; this stand-in runs straight from point to point.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,44 +6,29 @@ namespace Autodesk.Revit.DB
 {
     public class HermiteSpline : Curve
     {
-        private readonly List<XYZ> _points;
+        private readonly IList<XYZ> _points;
 
-        private HermiteSpline(IList<XYZ> controlPoints, bool periodic)
+        private HermiteSpline(IList<XYZ> points)
         {
-            _points = controlPoints.ToList();
-            IsPeriodic = periodic;
+            _points = points.ToList();
             StartParameter = 0;
-            EndParameter = 1;
+            EndParameter = _points.Count - 1;
         }
+
+        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) => new HermiteSpline(controlPoints);
 
         public IList<XYZ> ControlPoints => _points.ToList();
 
-        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic)
-        {
-            if (controlPoints == null || controlPoints.Count < 2)
-                throw new Autodesk.Revit.Exceptions.ArgumentException("A spline needs at least two control points.");
-            return new HermiteSpline(controlPoints, periodic);
-        }
+        public override Curve CreateReversed() => new HermiteSpline(_points.Reverse().ToList());
 
-        public override Curve CreateReversed() => new HermiteSpline(Enumerable.Reverse(_points).ToList(), IsPeriodic);
+        public override Curve CreateTransformed(Transform transform) => new HermiteSpline(_points.Select(transform.OfPoint).ToList());
 
-        public override Curve CreateTransformed(Transform transform) => new HermiteSpline(_points.Select(transform.OfPoint).ToList(), IsPeriodic);
-
-        public bool IsPeriodic { get; }
-
-        public override double Length => Enumerable.Range(1, _points.Count - 1).Sum(i => _points[i - 1].DistanceTo(_points[i]));
+        public override double Length => Enumerable.Range(1, _points.Count - 1).Sum(i => _points[i].DistanceTo(_points[i - 1]));
 
         protected override XYZ PointAt(double parameter)
         {
-            double target = parameter * Length, walked = 0;
-            for (int i = 1; i < _points.Count; i++)
-            {
-                double segment = _points[i - 1].DistanceTo(_points[i]);
-                if (walked + segment >= target || i == _points.Count - 1)
-                    return segment < 1e-12 ? _points[i] : _points[i - 1] + (_points[i] - _points[i - 1]) * ((target - walked) / segment);
-                walked += segment;
-            }
-            return _points[0];
+            var i = System.Math.Min((int)System.Math.Floor(parameter), _points.Count - 2);
+            return _points[i] + (_points[i + 1] - _points[i]) * (parameter - i);
         }
 
         public override IList<XYZ> Tessellate() => _points.ToList();

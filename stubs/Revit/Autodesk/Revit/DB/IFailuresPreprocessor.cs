@@ -1,4 +1,5 @@
-// Stand-in for the host (Revit API): a handler of the warnings a transaction raises.
+// Stand-in for the host (Revit API): a handler of the failures posted in a transaction, before it commits.
+
 namespace Autodesk.Revit.DB
 {
     public interface IFailuresPreprocessor

@@ -1,12 +1,8 @@
-// Stand-in for the host (Revit API): a model line drawn in a document.
+// Stand-in for the host (Revit API): a model line.
 namespace Autodesk.Revit.DB
 {
-    public class ModelCurve : Element
+    public class ModelCurve : CurveElement
     {
-        public Curve GeometryCurve { get; set; }
-
         public Element LineStyle { get; set; }
-
-        public SketchPlane SketchPlane { get; set; }
     }
 }

@@ -1,60 +1,55 @@
-// Stand-in for the host (Revit API): a planar polygonal face, computed from its vertices.
+// Stand-in for the host (Revit API): a planar face of a solid, computed for real.
 using System.Collections.Generic;
 using System.Linq;
-
 namespace Autodesk.Revit.DB
 {
     public class PlanarFace : Face
     {
-        public PlanarFace(IList<XYZ> vertices)
+        public PlanarFace(IList<CurveLoop> loops) : base(loops)
         {
-            Vertices = vertices.ToList();
-            var n = XYZ.Zero;
-            for (int i = 0; i < Vertices.Count; i++)
-                n = n + Vertices[i].CrossProduct(Vertices[(i + 1) % Vertices.Count]);
-            Area = n.GetLength() / 2;
-            FaceNormal = n.IsZeroLength() ? XYZ.BasisZ : n.Normalize();
-            Origin = Vertices[0];
-            XVector = (Vertices[1] - Vertices[0]).Normalize();
-            YVector = FaceNormal.CrossProduct(XVector);
+            var p = Loops[0].Select(c => c.GetEndPoint(0)).ToList();
+            XYZ n = XYZ.Zero;
+            for (int i = 0; i < p.Count; i++)
+                n += p[i].CrossProduct(p[(i + 1) % p.Count]);
+            FaceNormal = n.Normalize();
+            Origin = p[0];
         }
-
-        public override double Area { get; }
-
-        public override XYZ ComputeNormal(UV point) => FaceNormal;
-
-        public override EdgeArrayArray EdgeLoops
-        {
-            get
-            {
-                var loop = new EdgeArray();
-                for (int i = 0; i < Vertices.Count; i++)
-                    loop.Append(new Edge(Line.CreateBound(Vertices[i], Vertices[(i + 1) % Vertices.Count]), this));
-                var loops = new EdgeArrayArray();
-                loops.Append(loop);
-                return loops;
-            }
-        }
-
-        public override XYZ Evaluate(UV point) => Origin + XVector * point.U + YVector * point.V;
+        /// <summary>Stand-in only: a flat face bounded by the given polygons (their corners in order).</summary>
+        public PlanarFace(IList<IList<XYZ>> loops) : this(loops.Select(l => CurveLoop.Create(Enumerable.Range(0, l.Count).Select(i => (Curve)Line.CreateBound(l[i], l[(i + 1) % l.Count])).ToList())).ToList()) { }
 
         public XYZ FaceNormal { get; }
-
+        public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
+        {
+            results = new IntersectionResultArray();
+            XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
+            double da = (a - Origin).DotProduct(FaceNormal), db = (b - Origin).DotProduct(FaceNormal);
+            if (da * db > 0 || da == db)
+                return SetComparisonResult.Disjoint;
+            XYZ hit = a + (b - a) * (da / (da - db));
+            if (!Inside(hit))
+                return SetComparisonResult.Disjoint;
+            results.Add(new IntersectionResult { XYZPoint = hit });
+            return SetComparisonResult.Overlap;
+        }
+        private bool Inside(XYZ point)
+        {
+            XYZ u = Loops[0].First().GetEndPoint(1) - Origin;
+            u = u.Normalize();
+            XYZ v = FaceNormal.CrossProduct(u);
+            bool inside = false;
+            foreach (var loop in Loops)
+            {
+                var p = loop.Select(c => c.GetEndPoint(0) - Origin).Select(q => new UV(q.DotProduct(u), q.DotProduct(v))).ToList();
+                var t = new UV((point - Origin).DotProduct(u), (point - Origin).DotProduct(v));
+                for (int i = 0, j = p.Count - 1; i < p.Count; j = i++)
+                    if ((p[i].V > t.V) != (p[j].V > t.V) && t.U < (p[j].U - p[i].U) * (t.V - p[i].V) / (p[j].V - p[i].V) + p[i].U)
+                        inside = !inside;
+            }
+            return inside;
+        }
         public XYZ Origin { get; }
 
-        public override IntersectionResult Project(XYZ point)
-        {
-            var v = point - Origin;
-            var uv = new UV(v.DotProduct(XVector), v.DotProduct(YVector));
-            var onPlane = Evaluate(uv);
-            return new IntersectionResult { UVPoint = uv, XYZPoint = onPlane, Distance = onPlane.DistanceTo(point) };
-        }
-
-        /// <summary>Stand-in only: the corners of the face, in order.</summary>
-        public IList<XYZ> Vertices { get; }
-
-        public XYZ XVector { get; }
-
-        public XYZ YVector { get; }
+        internal override Face Transformed(Transform transform) =>
+            new PlanarFace(Loops.Select(l => CurveLoop.CreateViaTransform(l, transform)).ToList());
     }
 }

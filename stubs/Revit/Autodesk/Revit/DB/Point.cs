@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a point as a geometry object.
+// Stand-in for the host (Revit API): a point as geometry.
 namespace Autodesk.Revit.DB
 {
     public class Point : GeometryObject
@@ -7,9 +7,7 @@ namespace Autodesk.Revit.DB
         {
             Coord = coord;
         }
-
         public XYZ Coord { get; }
-
         public static Point Create(XYZ coord) => new Point(coord);
     }
 }

@@ -8,7 +8,31 @@ namespace Autodesk.Revit.DB
             ElementId = element.Id;
         }
 
+        /// <summary>Stand-in only: a reference to a piece of the element's geometry.</summary>
+        public Reference(Element element, GeometryObject geometryObject) : this(element)
+        {
+            GeometryObject = geometryObject;
+        }
+
+        private Reference(ElementId elementId, ElementId linkedElementId)
+        {
+            ElementId = elementId;
+            LinkedElementId = linkedElementId;
+        }
+
+        /// <summary>A reference through the link instance to the element this reference points at inside the link.</summary>
+        public Reference CreateLinkReference(RevitLinkInstance revitLinkInstance) => new Reference(revitLinkInstance.Id, ElementId);
+
+        /// <summary>The reference inside the linked document of a reference through a link instance.</summary>
+        public Reference CreateReferenceInLink() => new Reference(LinkedElementId, ElementId.InvalidElementId);
+
         public ElementId ElementId { get; }
+
+        /// <summary>Stand-in only: the index of the referenced face in the element's first solid (-1: the element itself).</summary>
+        public int GeometryIndex { get; set; } = -1;
+
+        /// <summary>Stand-in only: the piece of geometry referenced, when the reference was made from it.</summary>
+        internal GeometryObject GeometryObject { get; }
 
         public XYZ GlobalPoint { get; set; }
 

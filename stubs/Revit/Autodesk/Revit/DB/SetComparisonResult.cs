@@ -1,15 +1,15 @@
-// Stand-in for the host (Revit API): how two sets (curves, faces) compare.
+// Stand-in for the host (Revit API): how two geometries relate.
 namespace Autodesk.Revit.DB
 {
     public enum SetComparisonResult
     {
-        LeftEmpty = 1,
-        RightEmpty = 2,
-        BothEmpty = 3,
-        Subset = 4,
-        Superset = 8,
-        Overlap = 16,
+        LeftEmpty = 2,
+        RightEmpty = 4,
+        BothEmpty = 6,
+        Subset = 8,
+        Superset = 16,
+        Equal = 24,
         Disjoint = 32,
-        Equal = 64,
+        Overlap = 64
     }
 }

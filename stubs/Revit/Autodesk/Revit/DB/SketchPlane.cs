@@ -1,12 +1,18 @@
-// Stand-in for the host (Revit API): a plane that model lines are drawn on.
+// Stand-in for the host (Revit API): the plane a sketch is drawn on.
+
 namespace Autodesk.Revit.DB
 {
     public class SketchPlane : Element
     {
-        public static SketchPlane Create(Document document, Plane plane) => document.AddElement(new SketchPlane { Plane = plane });
+        private readonly Plane _plane;
 
-        public Plane GetPlane() => Plane;
+        internal SketchPlane(Plane plane)
+        {
+            _plane = plane;
+        }
 
-        private Plane Plane { get; set; }
+        public static SketchPlane Create(Document document, Plane plane) => document.AddElement(new SketchPlane(plane));
+
+        public Plane GetPlane() => _plane;
     }
 }

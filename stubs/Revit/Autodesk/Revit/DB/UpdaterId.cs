@@ -1,26 +1,18 @@
-// Stand-in for the host (Revit API): the id of an updater: the add-in id and the updater guid.
+// Stand-in for the host (Revit API): the id of an updater (add-in id and updater GUID).
 using System;
-
 namespace Autodesk.Revit.DB
 {
-    public class UpdaterId : IEquatable<UpdaterId>
+    public class UpdaterId
     {
-        public UpdaterId(AddInId addInId, Guid guid)
+        public UpdaterId(AddInId addInId, Guid updaterGuid)
         {
             AddInId = addInId;
-            Guid = guid;
+            Guid = updaterGuid;
         }
-
         public AddInId AddInId { get; }
-
-        public override bool Equals(object obj) => Equals(obj as UpdaterId);
-
-        public bool Equals(UpdaterId other) => other != null && other.Guid == Guid && Equals(other.AddInId?.GetGUID(), AddInId?.GetGUID());
-
-        public override int GetHashCode() => Guid.GetHashCode();
-
+        public override bool Equals(object obj) => obj is UpdaterId other && other.Guid == Guid && other.AddInId.GetGUID() == AddInId.GetGUID();
         public Guid GetGUID() => Guid;
-
-        public Guid Guid { get; }
+        public override int GetHashCode() => Guid.GetHashCode();
+        private Guid Guid { get; }
     }
 }

@@ -1,12 +1,13 @@
-// Stand-in for the host (Revit API): the kinds of views.
+// Stand-in for the host (Revit API): the families of views.
 namespace Autodesk.Revit.DB
 {
     public enum ViewFamily
     {
         Invalid = 0,
-        ThreeDimensional = 102,
-        FloorPlan = 109,
-        CeilingPlan = 110,
+        CeilingPlan = 111,
+        FloorPlan = 110,
+        Rendering = 114,
         Section = 113,
+        ThreeDimensional = 102
     }
 }

@@ -1,8 +1,10 @@
-// Stand-in for the host (Revit API): a plan view on a level.
+// Stand-in for the host (Revit API): a plan view with its view range.
 namespace Autodesk.Revit.DB
 {
     public class ViewPlan : View
     {
+        private PlanViewRange _viewRange = new PlanViewRange();
+
         public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
         {
             double elevation = (document.GetElement(levelId) as Level)?.ProjectElevation ?? 0;
@@ -12,5 +14,9 @@ namespace Autodesk.Revit.DB
         }
 
         public ElementId GenLevelId { get; private set; }
+
+        public PlanViewRange GetViewRange() => _viewRange;
+
+        public void SetViewRange(PlanViewRange newViewRange) => _viewRange = newViewRange;
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the host (Revit API): a wall along its location line, with its type, level, width and height; its geometry is the box along a straight line.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -19,13 +20,12 @@ namespace Autodesk.Revit.DB
             AddParameter(new Parameter(new InternalDefinition("Top Offset", BuiltInParameter.WALL_TOP_OFFSET), StorageType.Double)).Set(0.0);
         }
 
-        public bool Flipped { get; set; }
-
-        public override GeometryElement get_Geometry(Options options)
+        /// <summary>Stand-in only: the box along a straight location line, from the level and base offset up by the unconnected height.</summary>
+        internal override IEnumerable<GeometryObject> BuildGeometry()
         {
             var line = (Location as LocationCurve)?.Curve as Line;
             if (line == null)
-                return base.get_Geometry(options);
+                return null;
             double baseZ = (Document?.GetElement(LevelId) as Level)?.ProjectElevation ?? 0;
             baseZ += get_Parameter(BuiltInParameter.WALL_BASE_OFFSET)?.AsDouble() ?? 0;
             double height = get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0;
@@ -33,10 +33,11 @@ namespace Autodesk.Revit.DB
             XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
             var z = new XYZ(0, 0, baseZ - a.Z);
             var polygon = new List<XYZ> { a - side + z, b - side + z, b + side + z, a + side + z };
-            return new GeometryElement(new List<GeometryObject> { Solid.CreateExtrusion(polygon, height) });
+            var loop = CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(polygon[i], polygon[(i + 1) % 4])).ToList());
+            return new List<GeometryObject> { GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, height) };
         }
 
-        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
+        public bool Flipped { get; set; }
 
         public XYZ Orientation
         {

@@ -1,7 +1,8 @@
-// Stand-in for the host (Revit API): a wall type with its width.
+// Stand-in for the host (Revit API): the type of a wall.
+
 namespace Autodesk.Revit.DB
 {
-    public class WallType : ElementType
+    public class WallType : HostObjAttributes
     {
         public double Width { get; set; }
     }

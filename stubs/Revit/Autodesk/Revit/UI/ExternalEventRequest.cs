@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): what raising an external event answers.
+// Stand-in for the host (Revit API): the host's answer to a raised external event.
 namespace Autodesk.Revit.UI
 {
     public enum ExternalEventRequest

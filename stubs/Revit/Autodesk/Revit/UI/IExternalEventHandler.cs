@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): the work an external event runs when the host raises it.
+// Stand-in for the host (Revit API): the work that an external event runs when the host calls it.
 namespace Autodesk.Revit.UI
 {
     public interface IExternalEventHandler

@@ -1,25 +1,15 @@
-// Stand-in for the host (Revit API): what the host hands the DocumentChanged handlers.
+// Stand-in for the host (Revit API): tells that a document was changed by a transaction.
 using System;
-using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB.Events
 {
     public class DocumentChangedEventArgs : EventArgs
     {
-        private readonly Document _document;
-        private readonly IList<string> _transactionNames;
-
-        public DocumentChangedEventArgs(Document document, UndoOperation operation, IList<string> transactionNames)
+        public DocumentChangedEventArgs(Autodesk.Revit.DB.Document document)
         {
-            _document = document;
-            Operation = operation;
-            _transactionNames = transactionNames;
+            Document = document;
         }
 
-        public Document GetDocument() => _document;
-
-        public IList<string> GetTransactionNames() => _transactionNames;
-
-        public UndoOperation Operation { get; }
+        public Autodesk.Revit.DB.Document Document { get; }
     }
 }

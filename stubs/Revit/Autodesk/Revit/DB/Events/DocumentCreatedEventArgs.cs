@@ -1,15 +1,12 @@
-// Stand-in for the host (Revit API): what the host hands the DocumentCreated handlers.
-using System;
-
+// Stand-in for the host (Revit API): the host's event data after a document is created.
 namespace Autodesk.Revit.DB.Events
 {
-    public class DocumentCreatedEventArgs : EventArgs
+    public class DocumentCreatedEventArgs : System.EventArgs
     {
         public DocumentCreatedEventArgs(Document document)
         {
             Document = document;
         }
-
         public Document Document { get; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): what the host hands the DocumentOpened handlers.
+// Stand-in for the host (Revit API): what the host hands the handlers of its DocumentOpened event.
 using System;
 
 namespace Autodesk.Revit.DB.Events

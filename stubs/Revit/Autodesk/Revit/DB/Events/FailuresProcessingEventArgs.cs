@@ -1,22 +1,16 @@
-// Stand-in for the host (Revit API): what the host hands the FailuresProcessing handlers.
-using System;
-
+// Stand-in for the host (Revit API): the host's event data while failures of a transaction are processed.
 namespace Autodesk.Revit.DB.Events
 {
-    public class FailuresProcessingEventArgs : EventArgs
+    public class FailuresProcessingEventArgs : System.EventArgs
     {
-        private readonly FailuresAccessor _accessor;
-
         public FailuresProcessingEventArgs(FailuresAccessor accessor)
         {
-            _accessor = accessor;
+            Accessor = accessor;
         }
-
-        public FailuresAccessor GetFailuresAccessor() => _accessor;
-
-        public void SetProcessingResult(FailureProcessingResult result) => ProcessingResult = result;
-
-        /// <summary>Stand-in only: what the handlers set.</summary>
-        public FailureProcessingResult ProcessingResult { get; private set; }
+        private FailuresAccessor Accessor { get; }
+        public FailuresAccessor GetFailuresAccessor() => Accessor;
+        public FailureProcessingResult GetProcessingResult() => Result;
+        private FailureProcessingResult Result { get; set; } = FailureProcessingResult.Continue;
+        public void SetProcessingResult(FailureProcessingResult result) => Result = result;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): who may read or write the data of a schema.
+// Stand-in for the host (Revit API): who may read or write the entities of a schema.
 namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     public enum AccessLevel

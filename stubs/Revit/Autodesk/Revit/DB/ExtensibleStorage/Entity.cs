@@ -1,4 +1,5 @@
-// Stand-in for the host (Revit API): the data of one schema that an element holds: one value per field.
+// Stand-in for the host (Revit API): the data of one schema on an element; fields store and return their values.
+using System;
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB.ExtensibleStorage
@@ -7,6 +8,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     {
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
+        /// <summary>An entity of no schema: it holds no data and is not valid.</summary>
         public Entity() { }
 
         public Entity(Schema schema)
@@ -14,45 +16,46 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             Schema = schema;
         }
 
-        internal Entity Copy()
-        {
-            var copy = new Entity(Schema);
-            foreach (var pair in _values)
-                copy._values[pair.Key] = pair.Value;
-            return copy;
-        }
-
-        public T Get<T>(Field field) => Get<T>(field?.FieldName);
-
+        /// <summary>A field that was never set gives its default: an empty list or map for containers.</summary>
         public T Get<T>(string fieldName)
         {
-            if (Schema == null || Schema.GetField(fieldName) == null)
-                throw new Autodesk.Revit.Exceptions.ArgumentException($"No field named {fieldName} in the entity's schema.");
+            var field = GetFieldOrThrow(fieldName);
             if (_values.TryGetValue(fieldName, out var value))
                 return (T)value;
-            if (typeof(T) == typeof(string))
-                return (T)(object)string.Empty;
-            if (typeof(T) == typeof(ElementId))
-                return (T)(object)ElementId.InvalidElementId;
-            if (typeof(T) == typeof(IList<ElementId>))
-                return (T)(object)new List<ElementId>();
+            if (field.ContainerType == ContainerType.Array)
+                return (T)Activator.CreateInstance(typeof(List<>).MakeGenericType(field.ValueType));
+            if (field.ContainerType == ContainerType.Map)
+                return (T)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(field.KeyType, field.ValueType));
             return default(T);
+        }
+
+        public T Get<T>(Field field) => Get<T>(field.FieldName);
+
+        /// <summary>Values are kept in the unit they are set in; a caller that reads in the unit it wrote gets the value back.</summary>
+        public T Get<T>(string fieldName, ForgeTypeId unitTypeId) => Get<T>(fieldName);
+
+        private Field GetFieldOrThrow(string fieldName)
+        {
+            var field = Schema?.GetField(fieldName);
+            if (field == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException($"The schema has no field named {fieldName}.");
+            return field;
         }
 
         public bool IsValid() => Schema != null;
 
-        public Schema Schema { get; }
+        public bool IsValidObject => true;
 
-        public void Set<T>(Field field, T value) => Set(field?.FieldName, value);
+        public Schema Schema { get; }
 
         public void Set<T>(string fieldName, T value)
         {
-            var field = Schema?.GetField(fieldName);
-            if (field == null)
-                throw new Autodesk.Revit.Exceptions.ArgumentException($"No field named {fieldName} in the entity's schema.");
-            if (value != null && !(field.IsArray ? typeof(IList<>).MakeGenericType(field.ValueType) : field.ValueType).IsInstanceOfType(value))
-                throw new Autodesk.Revit.Exceptions.ArgumentException($"The field {fieldName} does not hold values of type {typeof(T).Name}.");
+            GetFieldOrThrow(fieldName);
             _values[fieldName] = value;
         }
+
+        public void Set<T>(string fieldName, T value, ForgeTypeId unitTypeId) => Set(fieldName, value);
+
+        public void Set<T>(Field field, T value) => Set(field.FieldName, value);
     }
 }

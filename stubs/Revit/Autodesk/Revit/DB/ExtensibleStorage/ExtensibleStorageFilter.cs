@@ -1,6 +1,5 @@
-// Stand-in for the host (Revit API): passes the elements that hold data of one schema.
+// Stand-in for the host (Revit API): passes the elements that carry an entity of one schema.
 using System;
-using System.Linq;
 
 namespace Autodesk.Revit.DB.ExtensibleStorage
 {

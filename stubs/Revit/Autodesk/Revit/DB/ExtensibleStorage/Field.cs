@@ -1,22 +1,31 @@
-// Stand-in for the host (Revit API): a field of a schema: its name and value type.
+// Stand-in for the host (Revit API): one field of a schema, as its builder described it.
 using System;
 
 namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     public class Field
     {
-        internal Field(string fieldName, Type valueType, bool isArray)
+        internal Field(string fieldName, ContainerType containerType, Type keyType, Type valueType, ForgeTypeId spec, Guid subSchemaGuid)
         {
             FieldName = fieldName;
+            ContainerType = containerType;
+            KeyType = keyType;
             ValueType = valueType;
-            IsArray = isArray;
+            Spec = spec;
+            SubSchemaGUID = subSchemaGuid;
         }
+
+        public ContainerType ContainerType { get; }
 
         public string FieldName { get; }
 
-        public bool IsArray { get; }
+        public ForgeTypeId GetSpecTypeId() => Spec;
 
-        public Schema Schema { get; internal set; }
+        public Type KeyType { get; }
+
+        private ForgeTypeId Spec { get; }
+
+        public Guid SubSchemaGUID { get; }
 
         public Type ValueType { get; }
     }

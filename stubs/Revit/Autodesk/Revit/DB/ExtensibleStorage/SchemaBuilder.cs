@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): builds a schema of extensible storage from its fields.
+// Stand-in for the host (Revit API): builds a schema field by field and registers it for the session.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,37 +7,51 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     public class SchemaBuilder
     {
-        private readonly List<Field> _fields = new List<Field>();
+        private readonly List<FieldBuilder> _fields = new List<FieldBuilder>();
         private readonly Guid _guid;
-        private string _name = string.Empty;
+        private AccessLevel _readAccessLevel = AccessLevel.Public;
+        private string _schemaName;
 
         public SchemaBuilder(Guid guid)
         {
             _guid = guid;
         }
 
-        public FieldBuilder AddArrayField(string fieldName, Type elementType) => Add(new Field(fieldName, elementType, true));
-
-        private FieldBuilder Add(Field field)
+        private FieldBuilder Add(FieldBuilder field)
         {
-            if (_fields.Any(f => f.FieldName == field.FieldName))
-                throw new Autodesk.Revit.Exceptions.ArgumentException($"A field named {field.FieldName} is already in the schema.");
             _fields.Add(field);
-            return new FieldBuilder(field);
+            return field;
         }
 
-        public FieldBuilder AddSimpleField(string fieldName, Type fieldType) => Add(new Field(fieldName, fieldType, false));
+        public FieldBuilder AddArrayField(string fieldName, Type fieldType) => Add(new FieldBuilder(fieldName, ContainerType.Array, null, fieldType));
 
-        public Schema Finish() => Schema.Lookup(_guid) ?? new Schema(_guid, _name, _fields);
+        public FieldBuilder AddMapField(string fieldName, Type keyType, Type valueType) => Add(new FieldBuilder(fieldName, ContainerType.Map, keyType, valueType));
 
-        public SchemaBuilder SetReadAccessLevel(AccessLevel accessLevel) => this;
+        public FieldBuilder AddSimpleField(string fieldName, Type fieldType) => Add(new FieldBuilder(fieldName, ContainerType.Simple, null, fieldType));
 
-        public SchemaBuilder SetSchemaName(string schemaName)
+        public Schema Finish()
         {
-            _name = schemaName;
+            var schema = new Schema(_guid, _schemaName, _readAccessLevel, _fields.Select(f => f.Finish()));
+            // The host hands back the schema it holds when the same one is built again; only a different one under the GUID is refused.
+            var existing = Schema.Lookup(_guid);
+            if (existing != null && existing.SchemaName == schema.SchemaName && existing.ListFields().Select(f => f.FieldName).SequenceEqual(schema.ListFields().Select(f => f.FieldName)))
+                return existing;
+            Schema.Register(schema);
+            return schema;
+        }
+
+        public SchemaBuilder SetReadAccessLevel(AccessLevel readAccessLevel)
+        {
+            _readAccessLevel = readAccessLevel;
             return this;
         }
 
-        public SchemaBuilder SetWriteAccessLevel(AccessLevel accessLevel) => this;
+        public SchemaBuilder SetSchemaName(string schemaName)
+        {
+            _schemaName = schemaName;
+            return this;
+        }
+
+        public SchemaBuilder SetWriteAccessLevel(AccessLevel writeAccessLevel) => this;
     }
 }

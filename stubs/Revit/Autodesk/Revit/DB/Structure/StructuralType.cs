@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): the structural kind of a family instance.
+// Stand-in for the host (Revit API): the structural kinds of a family instance.
 namespace Autodesk.Revit.DB.Structure
 {
     public enum StructuralType
@@ -8,6 +8,6 @@ namespace Autodesk.Revit.DB.Structure
         Brace = 2,
         Column = 3,
         Footing = 4,
-        UnknownFraming = 5,
+        UnknownFraming = 5
     }
 }

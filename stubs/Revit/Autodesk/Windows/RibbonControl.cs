@@ -1,0 +1,23 @@
+// Stand-in for the host (Autodesk.Windows): the host's ribbon, holding its tabs, with its active tab and laid-out height.
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace Autodesk.Windows
+{
+    public class RibbonControl
+    {
+        public RibbonControl()
+        {
+            ActiveTab = new RibbonTab(this);
+        }
+
+        public RibbonTab ActiveTab { get; set; }
+
+        /// <summary>Height of the ribbon as laid out on the screen, in pixels.</summary>
+        public double ActualHeight { get; set; } = 120;
+
+        public RibbonTab FindTab(string id) => Tabs.FirstOrDefault(t => t.Id == id);
+
+        public ObservableCollection<RibbonTab> Tabs { get; } = new ObservableCollection<RibbonTab>();
+    }
+}
