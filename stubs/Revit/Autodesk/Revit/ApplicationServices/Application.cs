@@ -11,6 +11,8 @@ namespace Autodesk.Revit.ApplicationServices
         public IList<Asset> Assets { get; } = new List<Asset>();
 
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs> DocumentChanged;
+
         public IList<Document> Documents { get; } = new List<Document>();
         public event System.EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
 

@@ -11,6 +11,8 @@ namespace Autodesk.Revit.ApplicationServices
 
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
 
+        public event EventHandler<DocumentClosingEventArgs> DocumentClosing;
+
         public event EventHandler<DocumentClosedEventArgs> DocumentClosed;
 
         public event EventHandler<DocumentCreatedEventArgs> DocumentCreated;

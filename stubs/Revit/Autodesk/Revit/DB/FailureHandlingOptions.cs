@@ -6,7 +6,11 @@ namespace Autodesk.Revit.DB
     {
         public bool ForcedModalHandling { get; private set; } = true;
 
+        public IFailuresPreprocessor GetFailuresPreprocessor() => Preprocessor;
+
         public IFailuresPreprocessor Preprocessor { get; private set; }
+
+        public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) => this;
 
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor)
         {

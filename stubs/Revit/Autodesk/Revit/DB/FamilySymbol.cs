@@ -3,6 +3,10 @@ namespace Autodesk.Revit.DB
 {
     public class FamilySymbol : ElementType
     {
+        public void Activate() => IsActive = true;
+
         public Family Family { get; set; }
+
+        public bool IsActive { get; private set; }
     }
 }

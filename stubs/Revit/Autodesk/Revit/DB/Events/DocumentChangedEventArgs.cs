@@ -1,5 +1,6 @@
 // Stand-in for the host (Revit API): tells that a document was changed by a transaction.
 using System;
+using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB.Events
 {
@@ -10,6 +11,20 @@ namespace Autodesk.Revit.DB.Events
             Document = document;
         }
 
+        public DocumentChangedEventArgs(Autodesk.Revit.DB.Document document, UndoOperation operation, IList<string> transactionNames) : this(document)
+        {
+            Operation = operation;
+            _transactionNames = transactionNames;
+        }
+
+        private readonly IList<string> _transactionNames = new List<string>();
+
         public Autodesk.Revit.DB.Document Document { get; }
+
+        public Autodesk.Revit.DB.Document GetDocument() => Document;
+
+        public IList<string> GetTransactionNames() => _transactionNames;
+
+        public UndoOperation Operation { get; }
     }
 }
