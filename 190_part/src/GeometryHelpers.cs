@@ -471,7 +471,7 @@ public static partial class GeometryHelpers
     }
 
     public enum TouchPlaceValue { EndToStart, EndToEnd, StartToEnd, StartToStart, noConnect,
-        EndStart = EndToStart, EndEnd = EndToEnd, StartEnd = StartToEnd, StartStart = StartToStart, NONE = noConnect, NoTouch = noConnect, NotTouch = noConnect }; //Где точки соприкосновения
+        EndStart = EndToStart, EndEnd = EndToEnd, StartEnd = StartToEnd, StartStart = StartToStart, NONE = noConnect, NoTouch = noConnect, NotTouch = noConnect, chainBreak = noConnect }; //Где точки соприкосновения
 
     public static TouchPlaceValue TouchPlace(this iCurve iCurve1, iCurve iCurve2, int digit = 3, bool noLog = false)
     {

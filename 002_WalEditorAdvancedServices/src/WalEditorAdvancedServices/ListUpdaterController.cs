@@ -27,7 +27,7 @@ namespace WalEditorAdvancedServices
         /// Calling GetState can start the updater as a side effect if the controller is not yet
         /// initialized.
         /// </summary>
-        internal UpdaterState GetState(Autodesk.Revit.DB.Document doc, bool useTransaction)
+        internal UpdaterState GetState(Autodesk.Revit.DB.Document doc, bool useTransaction = true)
         {
             int idx = GetIdx(doc);
             return Controllers[idx].GetState(useTransaction);

@@ -45,7 +45,7 @@ internal class WallChangeUpdater : IUpdater
     /// </summary>
     public WallChangeUpdater(UIControlledApplication app)
     {
-        updaterId = new UpdaterId(app.ActiveAddInId, new Guid("dkdljf44-5126-4668-b353-ebd31abe3939"));
+        updaterId = new UpdaterId(app.ActiveAddInId, new Guid("d0d10f44-5126-4668-b353-ebd31abe3939"));
 
         app.ControlledApplication.DocumentSynchronizingWithCentral += Application_DocumentSynchronizingWithCentral;
         app.ControlledApplication.DocumentSynchronizedWithCentral += Application_DocumentSynchronizedWithCentral;
