@@ -4,6 +4,8 @@ using Autodesk.Revit.UI;
 using WalEditorAdvanced.Commands;
 using WalEditorAdvanced.ParameterWork;
 using WalEditorAdvanced.StorageWork;
+using WalEditorAdvanced.Updaters.WallChangeUpdater;
+using WalEditorAdvancedData;
 using WalEditorAdvancedServices;
 using Xunit;
 
@@ -63,6 +65,27 @@ namespace EnvLoader.Tests
             Assert.Equal(UpdaterState.Working, list.GetState(doc, true));
             list.Stop(doc);
             Assert.Equal(UpdaterState.Stopped, list.GetState(doc, true));
+        }
+
+        [Fact]
+        public void WallChangeUpdaterHandler_GroupsTheChainThatAChangedWallsInstanceServes()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var w1 = doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, null, 3));
+            var w2 = doc.AddElement(new Wall(Line.CreateBound(new XYZ(10, 0, 0), new XYZ(10, 10, 0)), type, null, 3));
+            var fi = doc.AddElement(new FamilyInstance { Name = "Wall cast", DependsOnId = w1.Id });
+            doc.AddElement(new FamilyInstance { Name = "Not stored", DependsOnId = w1.Id });
+            new ElementStorage(fi).Save<IList<ElementId>>(SFN.FI.wallIds, new List<ElementId> { w1.Id, w2.Id });
+
+            WallChangeUpdaterHandler.Run(doc, new List<ElementId> { w1.Id }, out CuttingManager groups);
+
+            var cutting = Assert.Single(groups.listCutting);
+            Assert.Equal(new[] { w1.Id, w2.Id }, cutting.wallAndFis.ConvertAll(t => t.wall.Id));
+            Assert.Equal(2, cutting.wallAndFis[0].fis.Count);
+            Assert.Empty(cutting.wallAndFis[1].fis);
+            WallChangeUpdaterHandler.Run(doc, new List<ElementId> { w2.Id }, out groups);
+            Assert.Empty(groups.listCutting);
         }
     }
 }

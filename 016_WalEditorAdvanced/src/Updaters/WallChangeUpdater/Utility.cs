@@ -15,7 +15,8 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater
     {
         /// <summary>
         /// One cutting per chain of walls that an instance of a changed wall serves (the ids its storage
-        /// holds, in chain order); each wall comes with the instances that depend on it. A chain is added once.
+        /// holds, in chain order, "@" between them); each wall comes with the instances that depend on it.
+        /// An instance with no stored walls is passed over; a chain is added once.
         /// </summary>
         internal static void GenerateWallInstanceList(CuttingManager groups, Document doc, List<Wall> damaged)
         {
@@ -23,8 +24,9 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater
             foreach (var fi in damaged.SelectMany(w => w.GetDependentElements(filter)).Distinct()
                          .Select(doc.GetElement).OfType<FamilyInstance>())
             {
-                var walls = Fn.ToElements(Fn.ToListOfString(new ElementStorage(fi).VRead(SFN.FI.wallIds), ','), doc)
-                    .OfType<Wall>().ToList();
+                var ids = new ElementStorage(fi).VRead(SFN.FI.wallIds);
+                if (ids == string.Empty) continue;
+                var walls = Fn.ToElements(Fn.ToListOfString(ids, '@'), doc).OfType<Wall>().ToList();
                 if (walls.Count == 0 || groups.GetWalls().Any(w => w.Id == walls[0].Id)) continue;
                 var cutting = new Cutting();
                 walls.ForEach(w => cutting.wallAndFis.Add((w, w.GetDependentElements(filter)
