@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using WallCastCreator;
+using WallCastCreator.Common;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -14,6 +15,24 @@ namespace EnvLoader.Tests
         {
             var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
             return doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, null, height));
+        }
+
+        [Fact]
+        public void WallProfileCreator_TracesTheWallsBottomAndTop_WithSidesHalfThePaddingAway()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var wall = doc.AddElement(new Wall(Line.CreateBound(new XYZ(1, 0, 0), new XYZ(11, 0, 0)), type, null, 10));
+
+            var profile = new WallProfileCreator(new List<Wall> { wall });
+
+            Assert.NotEmpty(profile.BottomLocationProfile);
+            Assert.All(profile.BottomLocationProfile, p => Assert.Equal(0, p.Z, 6));
+            Assert.All(profile.TopLocationProfile, p => Assert.Equal(10, p.Z, 6));
+            Assert.Equal(1, profile.BottomLocationProfile.Min(p => p.X), 6);
+            Assert.Equal(11, profile.BottomLocationProfile.Max(p => p.X), 6);
+            Assert.Equal(profile.BottomLocationProfile.Count, profile.LeftBottomProfile.Count);
+            Assert.All(profile.LeftBottomProfile.Concat(profile.RightBottomProfile), p => Assert.Equal((0.66 + 0.1) / 2, Math.Abs(p.Y), 6));
         }
 
         [Fact]

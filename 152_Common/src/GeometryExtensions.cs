@@ -421,4 +421,33 @@ internal static class GeometryExtensions
             Z = Math.Round(p.Z, numDec)
         }).Select(g => g.First()).ToList();
     }
+
+    /// <summary>
+    /// The end points of the loop's curves (their tessellation), rounded to the given number of
+    /// decimals.
+    /// </summary>
+    public static List<XYZ> GetExactPoints(this CurveLoop loop, int numDec)
+    {
+        return loop.SelectMany(c => c.Tessellate())
+            .Select(p => new XYZ(Math.Round(p.X, numDec), Math.Round(p.Y, numDec), Math.Round(p.Z, numDec))).ToList();
+    }
+
+    /// <summary>A vertical direction pointing down; Z is compared rounded to two places.</summary>
+    public static bool IsHorDown(this XYZ direction) => Math.Round(direction.Z, 2).Equals(-1.0);
+
+    /// <summary>A vertical direction pointing up; Z is compared rounded to two places.</summary>
+    public static bool IsHorUp(this XYZ direction) => Math.Round(direction.Z, 2).Equals(1.0);
+
+    public static bool IsVerticalDirection(this XYZ direction) => direction.IsHorUp() || direction.IsHorDown();
+
+    /// <summary>
+    /// count points spread evenly over the normalized range start..end, each end moved inward by
+    /// offset; (0, 1, 0, 2) gives the curve's two end points.
+    /// </summary>
+    public static List<XYZ> GetSamplePoints(this Curve curve, double start, double end, double offset, int count)
+    {
+        double from = start + offset, to = end - offset;
+        return Enumerable.Range(0, count)
+            .Select(i => curve.Evaluate(count == 1 ? from : from + (to - from) * i / (count - 1), true)).ToList();
+    }
 }

@@ -295,6 +295,10 @@ sealed class WallGeometry
 
 
     }
+
+    /// <summary>The solids of the wall that hosts this segment.</summary>
+    public List<Solid> FindHostingSolids() => GeometryExtensions.GetSolidsByVolume(Wall);
+
     List<XYZ> GetAdjustedCorners(Wall wall)
     {
         // The trimmed curve gives the ends after wall joins are applied. The Z value is set to 0,

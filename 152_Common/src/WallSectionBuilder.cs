@@ -84,7 +84,7 @@ internal sealed class WallSectionBuilder
         foreach (Face item in faces)
         {
             double z = RevitGeometry.GetFaceElevation(item);
-            Curve curve = GeometryExtensions.FlattenToElevation(mySettings.Inner.BaseCurve.Clone(), z);
+            Curve curve = GeometryExtensions.FlattenToElevation(mySettings.Inner.FittedCurve.Clone(), z);
             if (item.Intersect(curve, out IntersectionResultArray results) == SetComparisonResult.Overlap)
             {
                 IntersectionResult intersectionResult = results.Cast<IntersectionResult>().First();

@@ -1,4 +1,6 @@
 // Stand-in for the host (Revit API): an edge of a face.
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public class Edge : GeometryObject
@@ -16,5 +18,15 @@ namespace Autodesk.Revit.DB
         public double ApproximateLength => _curve.Length;
 
         public Curve AsCurve() => _curve;
+
+        /// <summary>The curve runs the way the face's loop runs it: reversed for the second face of the edge.</summary>
+        public Curve AsCurveFollowingFace(Face face) => face == null || face == Face ? _curve : _curve.CreateReversed();
+
+        /// <summary>Stand-in only: the face whose loop this edge was read from.</summary>
+        internal Face Face { get; set; }
+
+        /// <summary>0: the face the edge was read from; 1: the other face of its solid that has the same edge.</summary>
+        public Face GetFace(int index) => index == 0 ? Face
+            : Face?.Solid?.Faces.FirstOrDefault(f => f != Face && f.EdgeLoops.SelectMany(l => l).Any(e => e.Id == Id));
     }
 }

@@ -46,11 +46,31 @@ namespace Autodesk.Revit.DB
                 foreach (var loop in Loops)
                 {
                     var edges = new EdgeArray();
-                    edges.AddRange(loop.Select(c => new Edge(c) { Id = EdgeId(c) }));
+                    edges.AddRange(loop.Select(c => new Edge(c) { Id = EdgeId(c), Face = this }));
                     result.Add(edges);
                 }
                 return result;
             }
+        }
+
+        public XYZ Evaluate(UV point)
+        {
+            var (origin, u, v) = Frame();
+            return origin + u * point.U + v * point.V;
+        }
+
+        /// <summary>Stand-in only: the face's UV frame: the outer loop's first corner, its first edge and the normal crossed with it.</summary>
+        private (XYZ Origin, XYZ U, XYZ V) Frame()
+        {
+            var outline = Outline;
+            var u = (outline[1] - outline[0]).Normalize();
+            return (outline[0], u, Normal.CrossProduct(u));
+        }
+
+        public BoundingBoxUV GetBoundingBox()
+        {
+            var uvs = Loops.SelectMany(l => l).Select(c => ToUV(c.GetEndPoint(0))).ToList();
+            return new BoundingBoxUV(uvs.Min(p => p.U), uvs.Min(p => p.V), uvs.Max(p => p.U), uvs.Max(p => p.V));
         }
 
         public IList<CurveLoop> GetEdgesAsCurveLoops() => Loops.ToList();
@@ -58,6 +78,29 @@ namespace Autodesk.Revit.DB
         public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
 
         public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
+
+        /// <summary>Two flat faces meet along the line of their planes, where it runs inside both.</summary>
+        public FaceIntersectionFaceResult Intersect(Face face, out Curve result)
+        {
+            result = null;
+            XYZ n1 = Normal, n2 = face.Normal, d = n1.CrossProduct(n2);
+            if (d.GetLength() < 1e-9)
+                return FaceIntersectionFaceResult.NonIntersecting;
+            double h1 = n1.DotProduct(Outline[0]), h2 = n2.DotProduct(face.Outline[0]);
+            var point = (n2.CrossProduct(d) * h1 + d.CrossProduct(n1) * h2) / d.DotProduct(d);
+            d = d.Normalize();
+            foreach (var a in Spans(point, d))
+                foreach (var b in face.Spans(point, d))
+                {
+                    double start = System.Math.Max(a.Start, b.Start), end = System.Math.Min(a.End, b.End);
+                    if (end - start > 1e-9)
+                    {
+                        result = Line.CreateBound(point + d * start, point + d * end);
+                        return FaceIntersectionFaceResult.Intersecting;
+                    }
+                }
+            return FaceIntersectionFaceResult.NonIntersecting;
+        }
 
         protected List<CurveLoop> Loops { get; }
 
@@ -81,8 +124,58 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Stand-in only: whether the point lies on one of the face's edges.</summary>
+        internal bool OnBoundary(XYZ point) => Loops.SelectMany(l => l).Any(c => c.Project(point).Distance < 1e-6);
+
         /// <summary>Stand-in only: the corners of the outer loop, in order.</summary>
         public IList<XYZ> Outline => Loops.Count == 0 ? new List<XYZ>() : Loops[0].SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
+
+        /// <summary>The point dropped onto the face's plane; outside the face, the nearest point of its edges.</summary>
+        public IntersectionResult Project(XYZ point)
+        {
+            var uv = ToUV(point);
+            var onPlane = Evaluate(uv);
+            var hits = Spans(onPlane, Frame().U);
+            if (!hits.Any(s => s.Start <= 1e-9 && s.End >= -1e-9))
+            {
+                onPlane = Loops.SelectMany(l => l).Select(c => c.Project(point).XYZPoint).OrderBy(p => p.DistanceTo(point)).First();
+                uv = ToUV(onPlane);
+            }
+            return new IntersectionResult { XYZPoint = onPlane, UVPoint = uv, Distance = onPlane.DistanceTo(point) };
+        }
+
+        /// <summary>Stand-in only: the spans of the line point + t * direction (in the face's plane) that lie inside the face, as t ranges.</summary>
+        private List<(double Start, double End)> Spans(XYZ point, XYZ direction)
+        {
+            var (origin, u, v) = Frame();
+            double pu = (point - origin).DotProduct(u), pv = (point - origin).DotProduct(v), du = direction.DotProduct(u), dv = direction.DotProduct(v);
+            var ts = new List<double>();
+            foreach (var c in Loops.SelectMany(l => l))
+            {
+                UV a = ToUV(c.GetEndPoint(0)), b = ToUV(c.GetEndPoint(1));
+                double eu = b.U - a.U, ev = b.V - a.V, den = du * ev - dv * eu;
+                if (System.Math.Abs(den) < 1e-12)
+                    continue;
+                double t = ((a.U - pu) * ev - (a.V - pv) * eu) / den, s = ((a.U - pu) * dv - (a.V - pv) * du) / den;
+                if (s >= -1e-9 && s < 1 - 1e-9)
+                    ts.Add(t);
+            }
+            ts.Sort();
+            var spans = new List<(double, double)>();
+            for (int i = 0; i + 1 < ts.Count; i += 2)
+                spans.Add((ts[i], ts[i + 1]));
+            return spans;
+        }
+
+        /// <summary>Stand-in only: the solid the face belongs to.</summary>
+        internal Solid Solid { get; set; }
+
+        /// <summary>Stand-in only: the point in the face's UV frame.</summary>
+        private UV ToUV(XYZ point)
+        {
+            var (origin, u, v) = Frame();
+            return new UV((point - origin).DotProduct(u), (point - origin).DotProduct(v));
+        }
 
         internal abstract Face Transformed(Transform transform);
 

@@ -20,13 +20,18 @@ namespace Autodesk.Revit.DB
             return this;
         }
 
+        /// <summary>Stand-in only: the resolution a handler chose (FailureMessageAccessor.SetCurrentResolutionType).</summary>
+        internal FailureResolutionType CurrentResolutionType { get; set; } = FailureResolutionType.Default;
+
         public FailureDefinitionId FailureDefinitionId { get; }
 
         public ICollection<ElementId> GetFailingElements() => _failingElements.ToList();
 
-        internal FailureResolution GetResolution() => _resolutions.Select(r => r.Resolution).FirstOrDefault();
+        internal FailureResolution GetResolution() => _resolutions.Where(r => r.Type == CurrentResolutionType).Concat(_resolutions).Select(r => r.Resolution).FirstOrDefault();
 
         public FailureSeverity GetSeverity() => FailureDefinition.Find(FailureDefinitionId)?.Severity ?? FailureSeverity.Warning;
+
+        public bool HasResolutionOfType(FailureResolutionType type) => _resolutions.Any(r => r.Type == type);
 
         public FailureMessage SetFailingElements(ICollection<ElementId> ids)
         {

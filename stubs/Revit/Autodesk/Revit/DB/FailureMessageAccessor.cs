@@ -16,6 +16,10 @@ namespace Autodesk.Revit.DB
 
         public FailureSeverity GetSeverity() => Message.GetSeverity();
 
+        public bool HasResolutionOfType(FailureResolutionType type) => Message.HasResolutionOfType(type);
+
         internal FailureMessage Message { get; }
+
+        public void SetCurrentResolutionType(FailureResolutionType type) => Message.CurrentResolutionType = type;
     }
 }

@@ -28,11 +28,13 @@ namespace Autodesk.Revit.DB
             XYZ hit = a + (b - a) * (da / (da - db));
             if (!Inside(hit))
                 return SetComparisonResult.Disjoint;
-            results.Add(new IntersectionResult { XYZPoint = hit });
+            results.Add(new IntersectionResult { XYZPoint = hit, Parameter = curve.Project(hit).Parameter });
             return SetComparisonResult.Overlap;
         }
         private bool Inside(XYZ point)
         {
+            if (OnBoundary(point))
+                return true;
             XYZ u = Loops[0].First().GetEndPoint(1) - Origin;
             u = u.Normalize();
             XYZ v = FaceNormal.CrossProduct(u);

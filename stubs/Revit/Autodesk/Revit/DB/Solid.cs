@@ -9,6 +9,8 @@ namespace Autodesk.Revit.DB
         {
             Faces = new FaceArray();
             Faces.AddRange(faces);
+            foreach (var face in Faces)
+                face.Solid = this;
         }
         public EdgeArray Edges
         {

@@ -15,5 +15,7 @@ namespace Autodesk.Revit.DB
         public bool AreObjectsAvailable => _objects.Count > 0;
 
         public IList<GeometryObject> GetGeometricalObjects() => _objects;
+
+        public TessellatedShapeBuilderOutcome Outcome => _objects.Count == 0 ? TessellatedShapeBuilderOutcome.Nothing : TessellatedShapeBuilderOutcome.Solid;
     }
 }

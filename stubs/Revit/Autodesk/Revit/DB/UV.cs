@@ -13,11 +13,15 @@ namespace Autodesk.Revit.DB
             V = v;
         }
 
+        public UV Add(UV source) => this + source;
+
         public double DistanceTo(UV source) => Math.Sqrt((U - source.U) * (U - source.U) + (V - source.V) * (V - source.V));
 
         public double GetLength() => Math.Sqrt(U * U + V * V);
 
         public bool IsAlmostEqualTo(UV source) => DistanceTo(source) <= 1e-9;
+
+        public UV Multiply(double value) => this * value;
 
         public double U { get; }
 
@@ -30,5 +34,7 @@ namespace Autodesk.Revit.DB
         public static UV operator -(UV left, UV right) => new UV(left.U - right.U, left.V - right.V);
 
         public static UV operator *(UV left, double value) => new UV(left.U * value, left.V * value);
+
+        public static UV operator /(UV left, double value) => new UV(left.U / value, left.V / value);
     }
 }
