@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using WalEditorAdvanced.Forms;
 using WalEditorAdvanced.StorageWork;
 using WalEditorAdvancedData;
+using WallCastCreator.Common;
 
 namespace WalEditorAdvanced.Updaters.WallChangeUpdater
 {
@@ -34,6 +35,10 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater
                 groups.Add(cutting);
             }
         }
+
+        /// <summary>The wall profile of each cutting's chain of walls, in the cuttings' order.</summary>
+        internal static List<WallProfileCreator> GetPoints(CuttingManager cuttingManager) =>
+            cuttingManager.listCutting.Select(c => new WallProfileCreator(c.wallAndFis.Select(w => w.wall).ToList())).ToList();
 
         /// <summary>The free start of the chain of walls.</summary>
         internal static XYZ GetInsertPoint(List<Wall> walls) => Fn.GetStartPoint(walls);

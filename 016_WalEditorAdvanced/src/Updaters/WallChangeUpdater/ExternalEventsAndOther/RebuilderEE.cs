@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using WalEditorAdvanced.Common;
+using WalEditorAdvanced.General;
 using WalEditorAdvanced.Forms;
 
 using WalEditorAdvancedData;
@@ -53,7 +54,7 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater.ExternalEventsAndOther
             // Profile points are read before the walls are saved, so they reflect the state before
             // SaveAll runs.
             List<WallProfileCreator> pnts = Utility.GetPoints(cutting);
-            cutting.listCutting.ForEach(c => c.wallAndFis.Select(w => w.Item1).ToList().ForEach(SaveAll));
+            cutting.listCutting.ForEach(c => c.wallAndFis.Select(w => w.Item1).ToList().ForEach(SaveWallTrackerParametersToStorage.SaveToStorage));
             return pnts;
         }
     }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using WalEditorAdvanced.Common;
+using WalEditorAdvanced.General;
 using WalEditorAdvanced.StorageWork;
 using WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers;
 
@@ -23,7 +24,7 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers
         internal static void Run(CuttingManager cuttingManager, out List<WallProfileCreator> pnts)
         {
             pnts = Utility.GetPoints(cuttingManager);
-            cuttingManager.listCutting.ForEach(c => c.wallAndFis.Select(w => w.Item1).ToList().ForEach(SaveAll));
+            cuttingManager.listCutting.ForEach(c => c.wallAndFis.Select(w => w.Item1).ToList().ForEach(SaveWallTrackerParametersToStorage.SaveToStorage));
         }
     }
 }
