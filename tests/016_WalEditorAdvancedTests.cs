@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using WalEditorAdvanced.Commands;
 using WalEditorAdvanced.ParameterWork;
 using WalEditorAdvanced.StorageWork;
 using WalEditorAdvanced.Updaters.WallChangeUpdater;
+using WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers;
 using WalEditorAdvancedData;
 using WalEditorAdvancedServices;
 using Xunit;
@@ -86,6 +88,24 @@ namespace EnvLoader.Tests
             Assert.Empty(cutting.wallAndFis[1].fis);
             WallChangeUpdaterHandler.Run(doc, new List<ElementId> { w2.Id }, out groups);
             Assert.Empty(groups.listCutting);
+        }
+    
+        [Fact]
+        public void OneWallShapeChangedHandler_ReadsEachCuttingsProfile_ThenSavesTheWallsTrackers()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var wall = doc.AddElement(new Wall(Line.CreateBound(new XYZ(1, 0, 0), new XYZ(11, 0, 0)), type, null, 3));
+            var cutting = new Cutting();
+            cutting.wallAndFis.Add((wall, new List<FamilyInstance>()));
+            var manager = new CuttingManager();
+            manager.Add(cutting);
+            Assert.Equal(string.Empty, new ElementStorage(wall).VRead(SFN.Wll.tracker));
+
+            OneWallShapeChangedHandler.Run(manager, out var profiles);
+
+            Assert.Equal(3, Assert.Single(profiles).TopLocationProfile.Max(p => p.Z), 6);
+            Assert.Equal(new WallTracker(wall).ToString(), new ElementStorage(wall).VRead(SFN.Wll.tracker));
         }
     }
 }

@@ -36,6 +36,16 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void DistinctPointsByDistance_KeepsTheEdgePointOfACloseNeighbourPair_AndTheEarlierOfTwoInnerOnes()
+        {
+            var points = new List<(bool, XYZ)> { (false, new XYZ(1, 0, 0)), (true, new XYZ(1.001, 0, 0)), (false, new XYZ(5, 0, 0)), (false, new XYZ(5.001, 0, 0)) };
+
+            var kept = WallProfileCreator.DistinctPointsByDistance(points, 0.01);
+
+            Assert.Equal(new[] { (true, 1.001), (false, 5.0) }, kept.Select(p => (p.IsEdge, p.xyz.X)).ToArray());
+        }
+
+        [Fact]
         public void WallCastCreatorApplication_WithoutItsHiddenUpdaterIds_FailsToStart_AndShutsDown()
         {
             var app = new WallCastCreatorApplication();
