@@ -16,7 +16,7 @@ namespace Autodesk.Revit.DB
             var objects = _faceSets.Where(s => s.Any(f => f.IsValidObject))
                 .Select(s => (GeometryObject)new Solid(s.Where(f => f.IsValidObject).Select(f => new PlanarFace(f.GetBoundaryLoops()))))
                 .ToList();
-            _result = new TessellatedShapeBuilderResult(objects);
+            _result = new TessellatedShapeBuilderResult(objects, _faceSets.Any(s => s.Any(f => !f.IsValidObject)));
         }
 
         public void CloseConnectedFaceSet() { }

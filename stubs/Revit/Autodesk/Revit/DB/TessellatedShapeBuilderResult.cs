@@ -7,14 +7,18 @@ namespace Autodesk.Revit.DB
     {
         private readonly IList<GeometryObject> _objects;
 
-        internal TessellatedShapeBuilderResult(IList<GeometryObject> objects)
+        internal TessellatedShapeBuilderResult(IList<GeometryObject> objects, bool hasInvalidData = false)
         {
             _objects = objects;
+            HasInvalidData = hasInvalidData;
         }
 
         public bool AreObjectsAvailable => _objects.Count > 0;
 
         public IList<GeometryObject> GetGeometricalObjects() => _objects;
+
+        /// <summary>Some face given to the builder was not valid and was left out.</summary>
+        public bool HasInvalidData { get; }
 
         public TessellatedShapeBuilderOutcome Outcome => _objects.Count == 0 ? TessellatedShapeBuilderOutcome.Nothing : TessellatedShapeBuilderOutcome.Solid;
     }
