@@ -1,12 +1,8 @@
 using Autodesk.Revit.DB;
 
+// Clone(this XYZ) is 190's GeometryHelpers.Clone.
 public static class XYZExtensions
 {
-    /// <summary>
-    /// A new point with the same coordinates.
-    /// </summary>
-    public static XYZ Clone(this XYZ p) => new XYZ(p.X, p.Y, p.Z);
-
     /// <summary>
     /// The point dropped onto the plane Z = 0.
     /// </summary>

@@ -81,7 +81,7 @@ sealed class FileLogger
         }
 
         // The message text has a decoded substring replaced so each entry stays one line.
-        this.buffer = this.buffer + StringDecoder.Decode(1483180707) + Conversions.ToString(DateTime.Now) + StringDecoder.Decode(1483180624) + Conversions.ToString(Information.Err().Number) + StringDecoder.Decode(1483180616) + Strings.Replace(exception.Message, StringDecoder.Decode(1483195188), StringDecoder.Decode(1483207635)) + StringDecoder.Decode(1483180624) + source;
+        this.buffer = this.buffer + StringDecoder.Decode(1483180707) + Conversions.ToString(DateTime.Now) + StringDecoder.Decode(1483180624) + Conversions.ToString(Information.Err().Number) + StringDecoder.Decode(1483180616) + Microsoft.VisualBasic.Strings.Replace(exception.Message, StringDecoder.Decode(1483195188), StringDecoder.Decode(1483207635)) + StringDecoder.Decode(1483180624) + source;
         if (this.AutoFlush)
         {
             this.Flush();
@@ -90,7 +90,7 @@ sealed class FileLogger
 
     public void LogMessage(string message, string source)
     {
-        this.buffer = this.buffer + StringDecoder.Decode(1483180610) + Conversions.ToString(DateTime.Now) + StringDecoder.Decode(1483180624) + Strings.Replace(message, StringDecoder.Decode(1483194483), StringDecoder.Decode(1483207635)) + StringDecoder.Decode(1483180624) + source;
+        this.buffer = this.buffer + StringDecoder.Decode(1483180610) + Conversions.ToString(DateTime.Now) + StringDecoder.Decode(1483180624) + Microsoft.VisualBasic.Strings.Replace(message, StringDecoder.Decode(1483194483), StringDecoder.Decode(1483207635)) + StringDecoder.Decode(1483180624) + source;
         if (this.AutoFlush)
         {
             this.Flush();
@@ -136,7 +136,7 @@ sealed class FileLogger
             header = StringDecoder.Decode(1483180657);
             header += StringDecoder.Decode(1483180574);
             // Shows the version as major, separator, then minor formatted by a decoded pattern.
-            header = header + StringDecoder.Decode(1483180607) + Conversions.ToString(MyServices2.CurrentApplication.Info.Version.Major) + StringDecoder.Decode(1483168576) + Strings.Format(MyServices2.CurrentApplication.Info.Version.Minor, StringDecoder.Decode(1483180581)) + StringDecoder.Decode(1483194483);
+            header = header + StringDecoder.Decode(1483180607) + Conversions.ToString(MyServices2.CurrentApplication.Info.Version.Major) + StringDecoder.Decode(1483168576) + Microsoft.VisualBasic.Strings.Format(MyServices2.CurrentApplication.Info.Version.Minor, StringDecoder.Decode(1483180581)) + StringDecoder.Decode(1483194483);
             result = header + StringDecoder.Decode(1483181022);
         }
         catch (Exception ex)

@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Microsoft.VisualBasic;
 
-internal static class GeometryHelpers
+static partial class GeometryHelpers
 {
     public static string DescribeCurve(Curve c)
     {

@@ -225,10 +225,13 @@ sealed class ObjectDiffer
         return identical;
     }
 
+    /// <summary>
+    /// Keeps the fields whose declared type is not one of the ignored types.
+    /// </summary>
     private bool filterByType(FieldInfo k)
     {
-        Type f = k.GetType();
-        return IgnoredTypes.Any(x => f == x);
+        Type f = k.FieldType;
+        return !IgnoredTypes.Any(x => f == x);
     }
 }
 
@@ -292,6 +295,10 @@ sealed class WallGeometry
 
 
     }
+
+    /// <summary>The solids of the wall that hosts this segment.</summary>
+    public List<Solid> FindHostingSolids() => GeometryExtensions.GetSolidsByVolume(Wall);
+
     List<XYZ> GetAdjustedCorners(Wall wall)
     {
         // The trimmed curve gives the ends after wall joins are applied. The Z value is set to 0,

@@ -4,7 +4,7 @@ using System.Linq;
 /// <summary>
 /// Checks its callers make before they read a list: present and not empty.
 /// </summary>
-internal static class CollectionChecks
+internal static partial class CollectionChecks
 {
     public static bool HasItems<T>(IEnumerable<T> items) => items != null && items.Any();
 

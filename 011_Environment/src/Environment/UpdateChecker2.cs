@@ -4,7 +4,6 @@ using Environment;
 using Microsoft.VisualBasic.CompilerServices;
 using Interaction = Microsoft.VisualBasic.Interaction;
 using Process = System.Diagnostics.Process;
-using Strings = Microsoft.VisualBasic.Strings;
 namespace Environment
 {
 	/// <summary>
@@ -92,7 +91,7 @@ namespace Environment
 					text = text.Substring(checked(text.IndexOf(StringDecoder.jb(1483184235)) + 1));
 					text = text.Substring(0, text.IndexOf(StringDecoder.jb(1483184227)));
 				}
-				text = Strings.Trim(text);
+				text = Microsoft.VisualBasic.Strings.Trim(text);
 			}
 			catch (Exception)
 			{

@@ -45,7 +45,7 @@ internal class WallChangeUpdater : IUpdater
     /// </summary>
     public WallChangeUpdater(UIControlledApplication app)
     {
-        updaterId = new UpdaterId(app.ActiveAddInId, new Guid("dkdljf44-5126-4668-b353-ebd31abe3939"));
+        updaterId = new UpdaterId(app.ActiveAddInId, new Guid("d0d10f44-5126-4668-b353-ebd31abe3939"));
 
         app.ControlledApplication.DocumentSynchronizingWithCentral += Application_DocumentSynchronizingWithCentral;
         app.ControlledApplication.DocumentSynchronizedWithCentral += Application_DocumentSynchronizedWithCentral;
@@ -67,7 +67,7 @@ internal class WallChangeUpdater : IUpdater
         {
             // Any exception while reading the view or the state is treated as a reason to skip.
             if (document.ActiveView == null) return;
-            if (Transmitter.listUpdaterController.GetState(document) == UpdaterState.Stoped) return;
+            if (Transmitter.listUpdaterController.GetState(document) == UpdaterState.Stopped) return;
         }
         catch (Exception ex)
         {

@@ -3,6 +3,11 @@ namespace Autodesk.Revit.DB
 {
     public static class BuiltInFailures
     {
+        public static class ColumnInsideWallFailures
+        {
+            public static FailureDefinitionId ColumnInsideWall { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f001"));
+        }
+
         public static class CutFailures
         {
             public static FailureDefinitionId CutoutNotCuttingAnything { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c001"));
@@ -22,8 +27,15 @@ namespace Autodesk.Revit.DB
             public static FailureDefinitionId AllInvisibleInViewWarn { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000a002"));
         }
 
+        public static class FamilyFailures
+        {
+            public static FailureDefinitionId CannotMakeTypeCB { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f002"));
+        }
+
         public static class InaccurateFailures
         {
+            public static FailureDefinitionId InaccurateLine { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f004"));
+
             public static FailureDefinitionId InaccurateSketchLine { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000a001"));
         }
         public static class InfillFailures
@@ -37,6 +49,8 @@ namespace Autodesk.Revit.DB
         public static class OverlapFailures
         {
             public static FailureDefinitionId CurvesOverlap { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e003"));
+
+            public static FailureDefinitionId WallsOverlap { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f003"));
         }
         public static class SlabShapeFailures
         {

@@ -4,10 +4,12 @@ namespace Autodesk.Revit.DB
     public enum ChangePriority
     {
         Annotations,
+        Connections,
         DetailComponents,
         DoorsOpeningsWindows,
         FillPatterns,
         FloorsRoofsStructuralWalls,
+        FreeStandingComponents,
         GridsLevelsReferencePlanes,
         InteriorWalls,
         MassingAndSite,

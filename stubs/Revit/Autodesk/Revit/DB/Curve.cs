@@ -14,6 +14,16 @@ namespace Autodesk.Revit.DB
 
         public Curve Clone() => CreateTransformed(Transform.Identity);
 
+        public Transform ComputeDerivatives(double parameter, bool normalized)
+        {
+            double t = normalized ? ComputeRawParameter(parameter) : parameter;
+            double h = 1e-6 * Math.Max(1, Math.Abs(EndParameter - StartParameter));
+            var derivative = (PointAt(t + h) - PointAt(t - h)) / (2 * h);
+            var transform = Transform.CreateTranslation(PointAt(t));
+            transform.BasisX = derivative;
+            return transform;
+        }
+
         public double ComputeNormalizedParameter(double rawParameter) => (rawParameter - StartParameter) / (EndParameter - StartParameter);
 
         public double ComputeRawParameter(double normalizedParameter) => StartParameter + normalizedParameter * (EndParameter - StartParameter);
@@ -35,6 +45,10 @@ namespace Autodesk.Revit.DB
         public double GetEndParameter(int index) => index == 0 ? StartParameter : EndParameter;
 
         public XYZ GetEndPoint(int index) => PointAt(index == 0 ? StartParameter : EndParameter);
+
+        public double GetEndPointParameter(int index) => GetEndParameter(index);
+
+        public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
 
         /// <summary>Meets the two curves' straight pieces; touching pieces count as meeting.</summary>
         public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
@@ -63,6 +77,13 @@ namespace Autodesk.Revit.DB
         public bool IsCyclic => this is Arc || this is Ellipse;
 
         public abstract double Length { get; }
+
+        public void MakeBound(double startParameter, double endParameter)
+        {
+            StartParameter = startParameter;
+            EndParameter = endParameter;
+            IsBound = true;
+        }
 
         public void MakeUnbound()
         {

@@ -59,6 +59,17 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>The creation methods of the document.</summary>
+        public DetailCurveArray ConvertModelToDetailCurves(View view, ModelCurveArray modelCurves)
+        {
+            var result = new DetailCurveArray();
+            foreach (var modelCurve in modelCurves)
+            {
+                Delete(modelCurve.Id);
+                result.Append(AddElement(new DetailCurve { GeometryCurve = modelCurve.GeometryCurve, OwnerView = view, Location = new LocationCurve(modelCurve.GeometryCurve) }));
+            }
+            return result;
+        }
+
         public Autodesk.Revit.Creation.Document Create => new Autodesk.Revit.Creation.Document(this);
 
         public ICollection<ElementId> Delete(ElementId elementId)
@@ -128,6 +139,8 @@ namespace Autodesk.Revit.DB
         }
         internal Transaction OpenTransaction { get; set; }
 
+        public Family OwnerFamily { get; set; }
+
         public BindingMap ParameterBindings => _bindings ?? (_bindings = new BindingMap(this));
         public string PathName { get; set; } = string.Empty;
 
@@ -165,6 +178,8 @@ namespace Autodesk.Revit.DB
                 return new ProjectLocationSet(_elements.Values.OfType<ProjectLocation>());
             }
         }
+
+        public ProjectInfo ProjectInformation => _elements.Values.OfType<ProjectInfo>().FirstOrDefault() ?? AddElement(new ProjectInfo());
 
         public void Regenerate() { }
 

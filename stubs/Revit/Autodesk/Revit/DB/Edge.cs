@@ -29,7 +29,12 @@ namespace Autodesk.Revit.DB
             return _curve.CreateReversed();
         }
 
-        public Face GetFace(int index) => _faces[index];
+        /// <summary>Stand-in only: the face whose loop this edge was read from.</summary>
+        internal Face Face { get; set; }
+
+        /// <summary>The faces on either side as the solid's edges set them; for an edge read from a face's loop, 0: that face, 1: the other face of its solid that has the same edge.</summary>
+        public Face GetFace(int index) => _faces[index] ?? (index == 0 ? Face
+            : Face?.Solid?.Faces.FirstOrDefault(f => f != Face && f.EdgeLoops.SelectMany(l => l).Any(e => e.Id == Id)));
 
         /// <summary>Stand-in only: the faces on either side of the edge.</summary>
         internal void SetFaces(Face face0, Face face1) => _faces = new[] { face0, face1 };

@@ -1,9 +1,19 @@
 // Stand-in for the host (Revit API): a loaded family, the element its types belong to.
+using System.Collections.Generic;
+using System.Linq;
+
+
 namespace Autodesk.Revit.DB
 {
     public class Family : Element
     {
+        public Category FamilyCategory { get; set; }
+
         /// <summary>Stand-in only: the family document that EditFamily opens.</summary>
         internal Document FamilyDocument { get; } = new Document { IsFamilyDocument = true };
+
+        public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(Document == null ? new List<ElementId>() : Document.Elements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
+
+        public bool IsShared { get; set; }
     }
 }

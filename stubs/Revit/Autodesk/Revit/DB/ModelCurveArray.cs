@@ -4,5 +4,8 @@ namespace Autodesk.Revit.DB
 {
     public class ModelCurveArray : List<ModelCurve>
     {
+        public void Append(ModelCurve curve) => Add(curve);
+
+        public int Size => Count;
     }
 }

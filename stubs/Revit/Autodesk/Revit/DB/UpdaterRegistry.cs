@@ -8,6 +8,8 @@ namespace Autodesk.Revit.DB
         private static readonly Dictionary<UpdaterId, IUpdater> _updaters = new Dictionary<UpdaterId, IUpdater>();
         private static readonly HashSet<UpdaterId> _disabled = new HashSet<UpdaterId>();
         private static readonly Dictionary<UpdaterId, List<(ElementFilter Filter, ChangeType Change)>> _triggers = new Dictionary<UpdaterId, List<(ElementFilter, ChangeType)>>();
+        public static void AddTrigger(UpdaterId id, Document document, ElementFilter filter, ChangeType change) => AddTrigger(id, filter, change);
+        public static void AddTrigger(UpdaterId id, Document document, ICollection<ElementId> elements, ChangeType change) => AddTrigger(id, new ElementIdSetFilter(elements), change);
         public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change)
         {
             lock (_updaters)
@@ -53,6 +55,8 @@ namespace Autodesk.Revit.DB
             lock (_updaters)
                 return id != null && _updaters.ContainsKey(id);
         }
+        public static bool IsUpdaterRegistered(UpdaterId id, Document document) => IsUpdaterRegistered(id);
+        public static void RegisterUpdater(IUpdater updater) => RegisterUpdater(updater, false);
         public static void RegisterUpdater(IUpdater updater, bool isOptional)
         {
             var id = updater.GetUpdaterId();
@@ -77,7 +81,9 @@ namespace Autodesk.Revit.DB
             {
                 _updaters.Remove(id);
                 _triggers.Remove(id);
+                _disabled.Remove(id);
             }
         }
+        public static void UnregisterUpdater(UpdaterId id, Document document) => UnregisterUpdater(id);
     }
 }

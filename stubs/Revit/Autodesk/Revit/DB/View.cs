@@ -46,6 +46,8 @@ namespace Autodesk.Revit.DB
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) =>
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);
 
+        public SketchPlane SketchPlane { get; set; }
+
         public TemporaryViewModes TemporaryViewModes { get; } = new TemporaryViewModes();
 
         public void UnhideElements(ICollection<ElementId> elementIdSet) => HiddenElementIds.ExceptWith(elementIdSet);

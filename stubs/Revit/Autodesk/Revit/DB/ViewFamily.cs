@@ -4,7 +4,10 @@ namespace Autodesk.Revit.DB
     public enum ViewFamily
     {
         Invalid = 0,
+        CeilingPlan = 111,
         FloorPlan = 110,
-        Rendering = 114
+        Rendering = 114,
+        Section = 113,
+        ThreeDimensional = 102
     }
 }

@@ -5,6 +5,16 @@ namespace Autodesk.Revit.DB
     {
         private PlanViewRange _viewRange = new PlanViewRange();
 
+        public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
+        {
+            double elevation = (document.GetElement(levelId) as Level)?.ProjectElevation ?? 0;
+            var view = document.AddElement(new ViewPlan { GenLevelId = levelId });
+            view.SketchPlane = SketchPlane.Create(document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, elevation)));
+            return view;
+        }
+
+        public ElementId GenLevelId { get; private set; }
+
         public PlanViewRange GetViewRange() => _viewRange;
 
         public void SetViewRange(PlanViewRange newViewRange) => _viewRange = newViewRange;

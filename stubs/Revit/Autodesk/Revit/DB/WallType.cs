@@ -2,5 +2,8 @@
 
 namespace Autodesk.Revit.DB
 {
-    public class WallType : HostObjAttributes { }
+    public class WallType : HostObjAttributes
+    {
+        public double Width { get; set; }
+    }
 }

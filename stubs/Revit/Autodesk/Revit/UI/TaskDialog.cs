@@ -22,9 +22,9 @@ namespace Autodesk.Revit.UI
 
         public string MainContent { get; set; }
 
-        public string MainInstruction { get; set; }
-
         public TaskDialogIcon MainIcon { get; set; }
+
+        public string MainInstruction { get; set; }
 
         public TaskDialogResult Show()
         {

@@ -13,6 +13,13 @@ namespace Autodesk.Revit.DB.IFC
                 area += p[i].X * p[(i + 1) % p.Count].Y - p[(i + 1) % p.Count].X * p[i].Y;
             return area / 2;
         }
+        public static bool AreSolidsEqual(Solid solid1, Solid solid2, ref Transform transform)
+        {
+            var box1 = solid1.GetBoundingBox();
+            var box2 = solid2.GetBoundingBox();
+            transform = Transform.CreateTranslation(box2.Min - box1.Min);
+            return System.Math.Abs(solid1.Volume - solid2.Volume) < 1e-9 && (box2.Max - box2.Min).IsAlmostEqualTo(box1.Max - box1.Min, 1e-9);
+        }
         public static double ComputeAreaOfCurveLoops(IList<CurveLoop> curveLoops)
         {
             var areas = curveLoops.Select(l => System.Math.Abs(SignedArea(l))).ToList();
@@ -27,6 +34,12 @@ namespace Autodesk.Revit.DB.IFC
                     inside = !inside;
             return inside;
         }
+        public static string CreateProjectLevelGUID(Document document, IFCProjectLevelGUIDType guidType)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return new System.Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(document.Title + "/" + guidType))).ToString().ToUpper();
+        }
+        public static Curve GetWallTrimmedCurve(Wall wall) => (wall.Location as LocationCurve)?.Curve;
         public static IList<IList<CurveLoop>> SortCurveLoops(IList<CurveLoop> loops)
         {
             var ordered = loops.OrderByDescending(l => System.Math.Abs(SignedArea(l))).ToList();

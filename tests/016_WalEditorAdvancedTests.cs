@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using WalEditorAdvanced.Commands;
+using WalEditorAdvanced.ParameterWork;
+using WalEditorAdvanced.StorageWork;
+using WalEditorAdvanced.Updaters.WallChangeUpdater;
+using WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers;
+using WalEditorAdvancedData;
+using WalEditorAdvancedServices;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    public class WalEditorAdvancedTests
+    {
+        private static FamilyInstance Instance(Document doc) => doc.AddElement(new FamilyInstance { Name = "Wall cast" });
+
+        [Fact]
+        public void SelectedWallsCommand_WithNothingSelected_Fails()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            string message = string.Empty;
+
+            var result = new GetSelectedWallsCommand().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+
+            Assert.Equal(Result.Failed, result);
+        }
+
+        [Fact]
+        public void InstanceStorage_SavedWallIds_ReadBackOnSameAndNewStorage()
+        {
+            var doc = new Document();
+            var instance = Instance(doc);
+            var storage = new ElementStorage(instance);
+            Assert.Equal(string.Empty, storage.VRead(SFN.FI.wallIds));
+
+            storage.Save<IList<ElementId>>(SFN.FI.wallIds, new List<ElementId> { new ElementId(5), new ElementId(7) });
+
+            Assert.Equal("5@7", storage.VRead(SFN.FI.wallIds));
+            Assert.Equal("5@7", new ElementStorage(instance).VRead(SFN.FI.wallIds));
+            Assert.Equal(string.Empty, new ElementStorage(Instance(doc)).VRead(SFN.FI.wallIds));
+        }
+
+        [Fact]
+        public void DontAskParameter_DefaultsToYes_AndKeepsTheWrittenAnswer()
+        {
+            var doc = new Document();
+            Assert.Equal("Yes", new DontAskParameter(doc, true).Read());
+
+            new DontAskParameter(doc, true).Write("No");
+
+            Assert.Equal("No", new DontAskParameter(doc, true).Read());
+        }
+
+        [Fact]
+        public void UpdaterControllers_FoundPerDocument_AndStartOnFirstQuery()
+        {
+            var list = new ListUpdaterController();
+            var doc = new Document();
+            list.Controllers.Add(new UpdaterController(doc));
+
+            Assert.Equal(0, list.GetIdx(doc));
+            Assert.Equal(-1, list.GetIdx(new Document()));
+            Assert.Equal(UpdaterState.Working, list.GetState(doc, true));
+            list.Stop(doc);
+            Assert.Equal(UpdaterState.Stopped, list.GetState(doc, true));
+        }
+
+        [Fact]
+        public void WallChangeUpdaterHandler_GroupsTheChainThatAChangedWallsInstanceServes()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var w1 = doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, null, 3));
+            var w2 = doc.AddElement(new Wall(Line.CreateBound(new XYZ(10, 0, 0), new XYZ(10, 10, 0)), type, null, 3));
+            var fi = doc.AddElement(new FamilyInstance { Name = "Wall cast", DependsOnId = w1.Id });
+            doc.AddElement(new FamilyInstance { Name = "Not stored", DependsOnId = w1.Id });
+            new ElementStorage(fi).Save<IList<ElementId>>(SFN.FI.wallIds, new List<ElementId> { w1.Id, w2.Id });
+
+            WallChangeUpdaterHandler.Run(doc, new List<ElementId> { w1.Id }, out CuttingManager groups);
+
+            var cutting = Assert.Single(groups.listCutting);
+            Assert.Equal(new[] { w1.Id, w2.Id }, cutting.wallAndFis.ConvertAll(t => t.wall.Id));
+            Assert.Equal(2, cutting.wallAndFis[0].fis.Count);
+            Assert.Empty(cutting.wallAndFis[1].fis);
+            WallChangeUpdaterHandler.Run(doc, new List<ElementId> { w2.Id }, out groups);
+            Assert.Empty(groups.listCutting);
+        }
+    
+        [Fact]
+        public void OneWallShapeChangedHandler_ReadsEachCuttingsProfile_ThenSavesTheWallsTrackers()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var wall = doc.AddElement(new Wall(Line.CreateBound(new XYZ(1, 0, 0), new XYZ(11, 0, 0)), type, null, 3));
+            var cutting = new Cutting();
+            cutting.wallAndFis.Add((wall, new List<FamilyInstance>()));
+            var manager = new CuttingManager();
+            manager.Add(cutting);
+            Assert.Equal(string.Empty, new ElementStorage(wall).VRead(SFN.Wll.tracker));
+
+            OneWallShapeChangedHandler.Run(manager, out var profiles);
+
+            Assert.Equal(3, Assert.Single(profiles).TopLocationProfile.Max(p => p.Z), 6);
+            Assert.Equal(new WallTracker(wall).ToString(), new ElementStorage(wall).VRead(SFN.Wll.tracker));
+        }
+    }
+}
