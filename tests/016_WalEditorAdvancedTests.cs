@@ -1,10 +1,13 @@
+using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using WalEditorAdvanced.Commands;
 using WalEditorAdvanced.ParameterWork;
 using WalEditorAdvanced.StorageWork;
+using WalEditorAdvanced.IoC;
 using WalEditorAdvanced.Updaters.WallChangeUpdater;
+using WalEditorAdvanced.Updaters.WallChangeUpdater.VariantsCheckers;
 using WalEditorAdvancedData;
 using WalEditorAdvancedServices;
 using Xunit;
@@ -86,6 +89,36 @@ namespace EnvLoader.Tests
             Assert.Empty(cutting.wallAndFis[1].fis);
             WallChangeUpdaterHandler.Run(doc, new List<ElementId> { w2.Id }, out groups);
             Assert.Empty(groups.listCutting);
+        }
+
+        [Fact]
+        public void Recalculator_TakesPointsToPlan_RelativeToTheOrigin()
+        {
+            var points = IoCContainer.Recalculator.Recalculate(new List<XYZ> { new XYZ(3, 4, 7), new XYZ(-1, 2, -5) }, new XYZ(1, 1, 0));
+
+            Assert.True(points[0].IsAlmostEqualTo(new XYZ(2, 3, 0)));
+            Assert.True(points[1].IsAlmostEqualTo(new XYZ(-2, 1, 0)));
+        }
+
+        [Fact]
+        public void PositionChecker_TakesAMovedChain_AndRefusesAReshapedOne()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            Wall ArcWall(XYZ center, double radius) =>
+                doc.AddElement(new Wall(Arc.Create(center, radius, 0, Math.PI / 2, XYZ.BasisX, XYZ.BasisY), type, null, 3));
+            var wall = ArcWall(new XYZ(20, 5, 0), 10);
+            var fi = doc.AddElement(new FamilyInstance { Name = "Wall cast", DependsOnId = wall.Id });
+            new ElementStorage(fi).Save<IList<ElementId>>(SFN.FI.wallIds, new List<ElementId> { wall.Id });
+            WallChangeUpdaterHandler.Run(doc, new List<ElementId> { wall.Id }, out CuttingManager groups);
+
+            new ElementStorage(wall).Save(SFN.Wll.tracker, new WallTracker(ArcWall(XYZ.Zero, 10)).ToString());
+            Assert.True(PositionChecker.Run(groups, out CuttingManager singles));
+            Assert.Single(singles.listCutting);
+
+            new ElementStorage(wall).Save(SFN.Wll.tracker, new WallTracker(ArcWall(XYZ.Zero, 12)).ToString());
+            Assert.False(PositionChecker.Run(groups, out singles));
+            Assert.Empty(singles.listCutting);
         }
     }
 }

@@ -51,9 +51,8 @@ namespace WalEditorAdvancedData
             dict.TryGetValue(TrackerElementsName.thickness, out var item0);
             thickness = ToDouble(item0);
             dict.TryGetValue(TrackerElementsName.pnts, out var item1);
-            // Points are separated by ';', so the point text itself must not contain that
-            // character.
-            pnts = item1.Split(';').Select(x => x.ToXYZ()).ToList();
+            // Points are parted by '@', as ToStringXYZ writes them.
+            pnts = item1.Split('@').Select(x => x.ToXYZ()).ToList();
 
             if (dict.TryGetValue(TrackerElementsName.center, out var item2))
             {

@@ -35,6 +35,7 @@ namespace Autodesk.Revit.DB
             _document.PendingFailures.Clear();
             _document.OpenTransaction = null;
             _document.IsModified = true;
+            UIFrameworkServices.QuickAccessToolBarService.Record(Name);
             return _status = TransactionStatus.Committed;
         }
 
