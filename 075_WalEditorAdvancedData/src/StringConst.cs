@@ -9,5 +9,8 @@ namespace WalEditorAdvancedData
 
         /// <summary>The stored "yes" answer; DontAskParameter reads it when nothing is stored.</summary>
         public static string sYes = "Yes";
+
+        /// <summary>The family template the wall editor builds its families from.</summary>
+        public static string templateName = nameof(templateName);
     }
 }

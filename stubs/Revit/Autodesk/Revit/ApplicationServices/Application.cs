@@ -7,6 +7,8 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
     {
+        private int _newFamilyCount;
+
         /// <summary>Stand-in only: the rendering assets the host ships.</summary>
         public IList<Asset> Assets { get; } = new List<Asset>();
 
@@ -19,6 +21,17 @@ namespace Autodesk.Revit.ApplicationServices
         public IList<Asset> GetAssets(AssetType assetType) => Assets;
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
+
+        /// <summary>Opens a new family document from a template file; like the host's, it is titled FamilyN, N counting the session's new families.</summary>
+        public Document NewFamilyDocument(string templateFileName)
+        {
+            if (string.IsNullOrEmpty(templateFileName) || !System.IO.File.Exists(templateFileName))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The family template " + templateFileName + " does not exist.");
+            string title = "Family" + (++_newFamilyCount);
+            var document = new Document(this) { IsFamilyDocument = true, Title = title, OwnerFamily = new Family { Name = title } };
+            Documents.Add(document);
+            return document;
+        }
 
         public DefinitionFile OpenSharedParameterFile() => string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : DefinitionFile.Open(SharedParametersFilename);
         /// <summary>Stand-in only: raises FailuresProcessing with the given failures, as the host does when a transaction commits.</summary>

@@ -26,6 +26,8 @@ namespace Autodesk.Revit.Creation
             });
         }
 
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType) => NewFamilyInstance(location, symbol, null, structuralType);
+
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {
             ModelCurve modelCurve = curve is HermiteSpline ? new ModelHermiteSpline() : curve is Ellipse ? new ModelEllipse() : new ModelCurve();

@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly SortedDictionary<long, Element> _elements = new SortedDictionary<long, Element>();
         private BindingMap _bindings;
+        private FamilyManager _familyManager;
         private long _nextId = 1;
         private Settings _settings;
 
@@ -87,7 +88,13 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> Delete(ICollection<ElementId> elementIds) => elementIds.ToList().SelectMany(Delete).ToList();
 
         public void Dispose() { }
-        public Document EditFamily(Family loadedFamily) => loadedFamily.FamilyDocument;
+        public Document EditFamily(Family loadedFamily)
+        {
+            if (IsFamilyDocument && OwnerFamily == null || loadedFamily.Document != this)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The family is not loaded in this document.");
+            loadedFamily.FamilyDocument.IsClosed = false;
+            return loadedFamily.FamilyDocument;
+        }
 
         /// <summary>Stand-in only: every element the document holds, in id order.</summary>
         public IEnumerable<Element> Elements => _elements.Values;
@@ -99,6 +106,10 @@ namespace Autodesk.Revit.DB
                 element.DeleteEntity(schema);
             ExtensibleStorage.Schema.Erase(schema);
         }
+
+        public Autodesk.Revit.Creation.FamilyItemFactory FamilyCreate => IsFamilyDocument ? new Autodesk.Revit.Creation.FamilyItemFactory(this) : null;
+
+        public FamilyManager FamilyManager => IsFamilyDocument ? _familyManager ?? (_familyManager = new FamilyManager(this)) : null;
 
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
 
@@ -123,6 +134,38 @@ namespace Autodesk.Revit.DB
         public bool IsValidObject => !IsClosed;
 
         public bool IsWorkshared { get; set; }
+
+        /// <summary>Loads this family document into the target: a family of the owner family's name, one symbol per type, each symbol holding its type's values as parameters. An existing family of that name is kept unless the options answer to overwrite it.</summary>
+        public Family LoadFamily(Document targetDocument, IFamilyLoadOptions familyLoadOptions)
+        {
+            if (!IsFamilyDocument)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("This document is not a family document.");
+            if (targetDocument == null || targetDocument == this || targetDocument.IsReadOnly)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The target document can't take the family.");
+            string name = string.IsNullOrEmpty(OwnerFamily?.Name) ? Title : OwnerFamily.Name;
+            var family = targetDocument.Elements.OfType<Family>().FirstOrDefault(f => f.Name == name);
+            if (family != null && (familyLoadOptions == null || !familyLoadOptions.OnFamilyFound(true, out _)))
+                return family;
+            family = family ?? targetDocument.AddElement(new Family { Name = name, FamilyCategory = OwnerFamily?.FamilyCategory });
+            family.FamilyDocument = this;
+            var types = FamilyManager.Types.ToList();
+            foreach (var type in types.Count == 0 ? new List<FamilyType> { new FamilyType(name) } : types)
+            {
+                var symbol = targetDocument.Elements.OfType<FamilySymbol>().FirstOrDefault(s => s.Family == family && s.Name == type.Name)
+                    ?? targetDocument.AddElement(new FamilySymbol { Name = type.Name, Family = family, Category = family.FamilyCategory });
+                foreach (var value in type.Values)
+                {
+                    var parameter = symbol.LookupParameter(value.Key);
+                    if (parameter == null)
+                        parameter = symbol.AddParameter(new Parameter(new InternalDefinition(value.Key), value.Value is ElementId ? StorageType.ElementId : StorageType.String));
+                    if (value.Value is ElementId id) parameter.Set(id); else parameter.Set(value.Value?.ToString());
+                }
+            }
+            targetDocument.IsModified = true;
+            return family;
+        }
+
+        public Family LoadFamily(Document targetDocument) => LoadFamily(targetDocument, null);
 
         public bool LoadFamily(string filename, out Family family)
         {

@@ -10,9 +10,11 @@ namespace Autodesk.Revit.DB
         public Category FamilyCategory { get; set; }
 
         /// <summary>Stand-in only: the family document that EditFamily opens.</summary>
-        internal Document FamilyDocument { get; } = new Document { IsFamilyDocument = true };
+        internal Document FamilyDocument { get; set; } = new Document { IsFamilyDocument = true };
 
         public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(Document == null ? new List<ElementId>() : Document.Elements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
+
+        public bool IsInPlace { get; set; }
 
         public bool IsShared { get; set; }
     }

@@ -3,5 +3,17 @@ namespace Autodesk.Revit.DB
 {
     public class FamilyParameter
     {
+        internal FamilyParameter(string name, bool isInstance, ElementId id)
+        {
+            Definition = new InternalDefinition(name);
+            Id = id;
+            IsInstance = isInstance;
+        }
+
+        public Definition Definition { get; }
+
+        public ElementId Id { get; }
+
+        public bool IsInstance { get; }
     }
 }

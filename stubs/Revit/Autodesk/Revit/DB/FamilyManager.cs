@@ -1,0 +1,77 @@
+// Stand-in for the host (Revit API): the types and parameters of a family document; values are stored per type.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class FamilyManager
+    {
+        internal FamilyManager(Document document)
+        {
+            _document = document;
+        }
+
+        public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, Category familyCategory, bool isInstance)
+        {
+            RequireTransaction();
+            if (get_Parameter(parameterName) != null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A parameter named " + parameterName + " already exists.");
+            var parameter = new FamilyParameter(parameterName, isInstance, new ElementId(-(_parameters.Count + 1)));
+            _parameters.Add(parameter);
+            return parameter;
+        }
+
+        public FamilyType CurrentType
+        {
+            get => _currentType;
+            set
+            {
+                RequireTransaction();
+                _currentType = value;
+            }
+        }
+
+        public FamilyType NewType(string typeName)
+        {
+            RequireTransaction();
+            if (_types.Any(t => t.Name == typeName))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A type named " + typeName + " already exists.");
+            var type = new FamilyType(typeName);
+            if (_currentType != null)
+                foreach (var pair in _currentType.Values)
+                    type.Values[pair.Key] = pair.Value;
+            _types.Add(type);
+            _currentType = type;
+            return type;
+        }
+
+        public IList<FamilyParameter> Parameters => _parameters.ToList();
+
+        public void Set(FamilyParameter familyParameter, ElementId value) => Store(familyParameter, value);
+
+        public void Set(FamilyParameter familyParameter, string value) => Store(familyParameter, value);
+
+        public FamilyTypeSet Types => new FamilyTypeSet(_types);
+
+        public FamilyParameter get_Parameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
+
+        private void RequireTransaction()
+        {
+            if (!_document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The family document is not in a transaction.");
+        }
+
+        private void Store(FamilyParameter familyParameter, object value)
+        {
+            RequireTransaction();
+            if (_currentType == null)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The family has no current type.");
+            _currentType.Values[familyParameter.Definition.Name] = value;
+        }
+
+        private FamilyType _currentType;
+        private readonly Document _document;
+        private readonly List<FamilyParameter> _parameters = new List<FamilyParameter>();
+        private readonly List<FamilyType> _types = new List<FamilyType>();
+    }
+}
