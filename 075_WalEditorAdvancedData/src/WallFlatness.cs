@@ -14,6 +14,7 @@ namespace WalEditorAdvancedData
 
     public enum FlatnessSides
     {
-        TopFlat, BottomFlat, BothFlat,NonFlatSides
+        TopFlat, BottomFlat, BothFlat,NonFlatSides,
+        Top = TopFlat, Bottom = BottomFlat, Both = BothFlat
     }
 }

@@ -9,7 +9,7 @@ namespace WalEditorAdvanced.Enums
 
     {
 
-        On, Off
+        On, Off, Yes = On, No = Off
 
     }
 

@@ -10,6 +10,23 @@ namespace Autodesk.Revit.DB
             Faces = new FaceArray();
             Faces.AddRange(faces);
         }
+        /// <summary>Volume centroid, summed over the tetrahedra that the faces' loops fan to the origin.</summary>
+        public XYZ ComputeCentroid()
+        {
+            double volume = 0;
+            XYZ moment = XYZ.Zero;
+            foreach (var loop in Faces.SelectMany(f => f.GetEdgesAsCurveLoops()))
+            {
+                var p = loop.Select(c => c.GetEndPoint(0)).ToList();
+                for (int i = 1; i + 1 < p.Count; i++)
+                {
+                    double v = p[0].DotProduct(p[i].CrossProduct(p[i + 1])) / 6;
+                    volume += v;
+                    moment += (p[0] + p[i] + p[i + 1]) * (v / 4);
+                }
+            }
+            return System.Math.Abs(volume) < 1e-12 ? XYZ.Zero : moment / volume;
+        }
         public EdgeArray Edges
         {
             get

@@ -39,6 +39,12 @@ namespace Autodesk.Revit.DB
             return _status = TransactionStatus.Committed;
         }
 
+        public TransactionStatus Commit(FailureHandlingOptions options)
+        {
+            SetFailureHandlingOptions(options);
+            return Commit();
+        }
+
         public void Dispose()
         {
             if (_status == TransactionStatus.Started)
