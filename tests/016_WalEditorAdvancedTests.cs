@@ -3,6 +3,11 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using WalEditorAdvanced.Commands;
+using WalEditorAdvanced.Common;
+using WalEditorAdvanced.Enums;
+using WalEditorAdvanced.FamilyWork.InterfaceCreateAndLoad;
+using WalEditorAdvanced.OldInstancesWork;
+using WalEditorAdvanced.Sequence;
 using WalEditorAdvanced.ParameterWork;
 using WalEditorAdvanced.StorageWork;
 using WalEditorAdvanced.IoC;
@@ -119,6 +124,87 @@ namespace EnvLoader.Tests
             new ElementStorage(wall).Save(SFN.Wll.tracker, new WallTracker(ArcWall(XYZ.Zero, 12)).ToString());
             Assert.False(PositionChecker.Run(groups, out singles));
             Assert.Empty(singles.listCutting);
+        }
+
+        [Fact]
+        public void Sequences_ArcWallsOfOneCircle_FormOneChain_AnotherCircleItsOwn()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            Wall ArcWall(XYZ center, double start, double end) =>
+                doc.AddElement(new Wall(Arc.Create(center, 10, start, end, XYZ.BasisX, XYZ.BasisY), type, null, 3));
+            var q1 = ArcWall(XYZ.Zero, 0, Math.PI / 2);
+            var q2 = ArcWall(XYZ.Zero, Math.PI / 2, Math.PI);
+            var other = ArcWall(new XYZ(100, 0, 0), 0, Math.PI / 2);
+
+            var chains = Sequences.GetWallSecuences(new List<Wall> { q1, q2, other });
+
+            Assert.Equal(2, chains.Count);
+            Assert.Equal(new[] { q1, q2 }, chains[0]);
+            Assert.Equal(new[] { other }, chains[1]);
+        }
+
+        [Fact]
+        public void Copier_LoadsANewFamilyFromTheTemplate_AndFailsWithoutIt()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            var walls = new List<Wall> { doc.AddElement(new Wall()) };
+            TransmitterInit.Run(uiapp);
+            Assert.Throws<Autodesk.Revit.Exceptions.ArgumentException>(() => Copier.GetFam(walls));
+
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(WalEditorAdvanced.Transmitter.pathToRFT));
+            System.IO.File.WriteAllText(WalEditorAdvanced.Transmitter.pathToRFT, string.Empty);
+            try
+            {
+                var family = Copier.GetFam(walls);
+
+                Assert.Same(family, doc.GetElement(family.Id));
+                Assert.Single(family.GetFamilySymbolIds());
+            }
+            finally { System.IO.File.Delete(WalEditorAdvanced.Transmitter.pathToRFT); }
+        }
+
+        [Fact]
+        public void Copier_ReusesTheFamilyWhoseTypeNamesTheWall()
+        {
+            var doc = new Document();
+            var wall = doc.AddElement(new Wall());
+            Family Loaded(string wallId)
+            {
+                var famDoc = new Document { IsFamilyDocument = true, Title = "Hueco-" + wallId };
+                using (var t = new Transaction(famDoc, "types"))
+                {
+                    t.Start();
+                    var p = famDoc.FamilyManager.AddParameter("BldrWallId", GroupTypeId.Geometry, null, false);
+                    famDoc.FamilyManager.NewType("Hueco-" + wallId);
+                    famDoc.FamilyManager.Set(p, wallId);
+                    t.Commit();
+                }
+                var family = famDoc.LoadFamily(doc);
+                family.AddParameter(new Parameter(new InternalDefinition("BldrIsNew"), StorageType.Integer)).Set(1);
+                return family;
+            }
+            Loaded("999");
+            var target = Loaded(wall.Id.ToString());
+
+            Copier.CopyElementsFromAnotherSequences(doc, new List<Wall> { wall }, out Family found);
+
+            Assert.Same(target, found);
+        }
+
+        [Fact]
+        public void CreateAndLoad_MakesCuttingVoids_AndTheCleanerRemovesThem()
+        {
+            var famDoc = new Document { IsFamilyDocument = true };
+            var loader = new CreateAndLoadOnlyMain(famDoc, string.Empty);
+
+            loader.FFCreator(new Solid(new List<Face>()), true);
+            var voids = new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).ToElements();
+            Assert.Equal(1, Assert.Single(voids).get_Parameter(BuiltInParameter.ELEMENT_IS_CUTTING).AsInteger());
+
+            loader.FFCleaner(true, IsDeleteExistFF.Yes);
+            Assert.Empty(new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).ToElements());
         }
     }
 }
