@@ -1,12 +1,20 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using WalEditorAdvanced.Commands;
+using WalEditorAdvanced.Common;
+using WalEditorAdvanced.Enums;
+using WalEditorAdvanced.FamilyWork.InterfaceCreateAndLoad;
+using WalEditorAdvanced.OldInstancesWork;
+using WalEditorAdvanced.Sequence;
 using WalEditorAdvanced.ParameterWork;
 using WalEditorAdvanced.StorageWork;
+using WalEditorAdvanced.IoC;
 using WalEditorAdvanced.Updaters.WallChangeUpdater;
 using WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers;
+using WalEditorAdvanced.Updaters.WallChangeUpdater.VariantsCheckers;
 using WalEditorAdvancedData;
 using WalEditorAdvancedServices;
 using Xunit;
@@ -106,6 +114,117 @@ namespace EnvLoader.Tests
 
             Assert.Equal(3, Assert.Single(profiles).TopLocationProfile.Max(p => p.Z), 6);
             Assert.Equal(new WallTracker(wall).ToString(), new ElementStorage(wall).VRead(SFN.Wll.tracker));
+        }
+
+        [Fact]
+        public void Recalculator_TakesPointsToPlan_RelativeToTheOrigin()
+        {
+            var points = IoCContainer.Recalculator.Recalculate(new List<XYZ> { new XYZ(3, 4, 7), new XYZ(-1, 2, -5) }, new XYZ(1, 1, 0));
+
+            Assert.True(points[0].IsAlmostEqualTo(new XYZ(2, 3, 0)));
+            Assert.True(points[1].IsAlmostEqualTo(new XYZ(-2, 1, 0)));
+        }
+
+        [Fact]
+        public void PositionChecker_TakesAMovedChain_AndRefusesAReshapedOne()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            Wall ArcWall(XYZ center, double radius) =>
+                doc.AddElement(new Wall(Arc.Create(center, radius, 0, Math.PI / 2, XYZ.BasisX, XYZ.BasisY), type, null, 3));
+            var wall = ArcWall(new XYZ(20, 5, 0), 10);
+            var fi = doc.AddElement(new FamilyInstance { Name = "Wall cast", DependsOnId = wall.Id });
+            new ElementStorage(fi).Save<IList<ElementId>>(SFN.FI.wallIds, new List<ElementId> { wall.Id });
+            WallChangeUpdaterHandler.Run(doc, new List<ElementId> { wall.Id }, out CuttingManager groups);
+
+            new ElementStorage(wall).Save(SFN.Wll.tracker, new WallTracker(ArcWall(XYZ.Zero, 10)).ToString());
+            Assert.True(PositionChecker.Run(groups, out CuttingManager singles));
+            Assert.Single(singles.listCutting);
+
+            new ElementStorage(wall).Save(SFN.Wll.tracker, new WallTracker(ArcWall(XYZ.Zero, 12)).ToString());
+            Assert.False(PositionChecker.Run(groups, out singles));
+            Assert.Empty(singles.listCutting);
+        }
+
+        [Fact]
+        public void Sequences_ArcWallsOfOneCircle_FormOneChain_AnotherCircleItsOwn()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            Wall ArcWall(XYZ center, double start, double end) =>
+                doc.AddElement(new Wall(Arc.Create(center, 10, start, end, XYZ.BasisX, XYZ.BasisY), type, null, 3));
+            var q1 = ArcWall(XYZ.Zero, 0, Math.PI / 2);
+            var q2 = ArcWall(XYZ.Zero, Math.PI / 2, Math.PI);
+            var other = ArcWall(new XYZ(100, 0, 0), 0, Math.PI / 2);
+
+            var chains = Sequences.GetWallSecuences(new List<Wall> { q1, q2, other });
+
+            Assert.Equal(2, chains.Count);
+            Assert.Equal(new[] { q1, q2 }, chains[0]);
+            Assert.Equal(new[] { other }, chains[1]);
+        }
+
+        [Fact]
+        public void Copier_LoadsANewFamilyFromTheTemplate_AndFailsWithoutIt()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            var walls = new List<Wall> { doc.AddElement(new Wall()) };
+            TransmitterInit.Run(uiapp);
+            Assert.Throws<Autodesk.Revit.Exceptions.ArgumentException>(() => Copier.GetFam(walls));
+
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(WalEditorAdvanced.Transmitter.pathToRFT));
+            System.IO.File.WriteAllText(WalEditorAdvanced.Transmitter.pathToRFT, string.Empty);
+            try
+            {
+                var family = Copier.GetFam(walls);
+
+                Assert.Same(family, doc.GetElement(family.Id));
+                Assert.Single(family.GetFamilySymbolIds());
+            }
+            finally { System.IO.File.Delete(WalEditorAdvanced.Transmitter.pathToRFT); }
+        }
+
+        [Fact]
+        public void Copier_ReusesTheFamilyWhoseTypeNamesTheWall()
+        {
+            var doc = new Document();
+            var wall = doc.AddElement(new Wall());
+            Family Loaded(string wallId)
+            {
+                var famDoc = new Document { IsFamilyDocument = true, Title = "Hueco-" + wallId };
+                using (var t = new Transaction(famDoc, "types"))
+                {
+                    t.Start();
+                    var p = famDoc.FamilyManager.AddParameter("BldrWallId", GroupTypeId.Geometry, null, false);
+                    famDoc.FamilyManager.NewType("Hueco-" + wallId);
+                    famDoc.FamilyManager.Set(p, wallId);
+                    t.Commit();
+                }
+                var family = famDoc.LoadFamily(doc);
+                family.AddParameter(new Parameter(new InternalDefinition("BldrIsNew"), StorageType.Integer)).Set(1);
+                return family;
+            }
+            Loaded("999");
+            var target = Loaded(wall.Id.ToString());
+
+            Copier.CopyElementsFromAnotherSequences(doc, new List<Wall> { wall }, out Family found);
+
+            Assert.Same(target, found);
+        }
+
+        [Fact]
+        public void CreateAndLoad_MakesCuttingVoids_AndTheCleanerRemovesThem()
+        {
+            var famDoc = new Document { IsFamilyDocument = true };
+            var loader = new CreateAndLoadOnlyMain(famDoc, string.Empty);
+
+            loader.FFCreator(new Solid(new List<Face>()), true);
+            var voids = new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).ToElements();
+            Assert.Equal(1, Assert.Single(voids).get_Parameter(BuiltInParameter.ELEMENT_IS_CUTTING).AsInteger());
+
+            loader.FFCleaner(true, IsDeleteExistFF.Yes);
+            Assert.Empty(new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).ToElements());
         }
     }
 }

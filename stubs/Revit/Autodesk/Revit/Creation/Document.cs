@@ -35,6 +35,8 @@ namespace Autodesk.Revit.Creation
             });
         }
 
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType) => NewFamilyInstance(location, symbol, null, structuralType);
+
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {
             ModelCurve modelCurve = curve is Line ? new ModelLine() : curve is Arc ? new ModelArc() : curve is Ellipse ? new ModelEllipse() : curve is HermiteSpline ? new ModelHermiteSpline() : new ModelCurve();

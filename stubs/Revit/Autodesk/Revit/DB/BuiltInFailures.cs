@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
 
         public static class CutFailures
         {
+            public static FailureDefinitionId CannotCutInstanceOutGenError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c003"));
             public static FailureDefinitionId CutoutNotCuttingAnything { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c001"));
             public static FailureDefinitionId CutoutNotCuttingAnythingDeleteOpening { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c002"));
         }

@@ -12,6 +12,23 @@ namespace Autodesk.Revit.DB
             foreach (var face in Faces)
                 face.Solid = this;
         }
+        /// <summary>Volume centroid, summed over the tetrahedra that the faces' loops fan to the origin.</summary>
+        public XYZ ComputeCentroid()
+        {
+            double volume = 0;
+            XYZ moment = XYZ.Zero;
+            foreach (var loop in Faces.SelectMany(f => f.GetEdgesAsCurveLoops()))
+            {
+                var p = loop.Select(c => c.GetEndPoint(0)).ToList();
+                for (int i = 1; i + 1 < p.Count; i++)
+                {
+                    double v = p[0].DotProduct(p[i].CrossProduct(p[i + 1])) / 6;
+                    volume += v;
+                    moment += (p[0] + p[i] + p[i + 1]) * (v / 4);
+                }
+            }
+            return System.Math.Abs(volume) < 1e-12 ? XYZ.Zero : moment / volume;
+        }
         /// <summary>The edges of the solid, each shared edge once.</summary>
         public EdgeArray Edges
         {
