@@ -1233,7 +1233,7 @@ namespace Environment
             {
                 // Replaces every occurrence, starting at position 1, using case-sensitive binary
                 // comparison, to build the subkey name from the title.
-                var x = Strings.Replace(MultiLan.ResourceConfigurator.Title, StringDecoder.jb(1483206527), StringDecoder.jb(1483206505), 1, -1, CompareMethod.Binary);
+                var x = Microsoft.VisualBasic.Strings.Replace(MultiLan.ResourceConfigurator.Title, StringDecoder.jb(1483206527), StringDecoder.jb(1483206505), 1, -1, CompareMethod.Binary);
                 var boolKey = baseKey.OpenSubKey("SOFTWARE\\EnVi-Constructor\\EnViConstructor" + str + "\\" + x + "\\", false);
                 if (!Information.IsNothing(boolKey))
                 {
