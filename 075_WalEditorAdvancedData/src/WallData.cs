@@ -13,7 +13,7 @@ namespace WalEditorAdvancedData
         internal List<ExpandedSegment> LeftSegm = new List<ExpandedSegment>();
         internal List<ExpandedSegment> RightSegm = new List<ExpandedSegment>();
         internal List<XYZ> TopoProfile; // Профиль стены для создания стены с кривизной
-        internal VoidGeometryData VoidGeometry;
+        internal VoidGeometryData VGD;
         /// <summary>
         /// The given points list is kept by reference and may be reversed in place, so the caller
         /// sees the new order.
@@ -25,16 +25,19 @@ namespace WalEditorAdvancedData
             crv = new iCurve(wall).iCurveUp().C;
             // Makes the profile start at the end point of the base curve, compared in plan, by
             // reversing it when the first point does not match within the document tolerance.
-            if (!GeometryUtils.isTolerance(wall.Document, GeometryUtils.Z0(points[0]), GeometryUtils.NiC(BaseCurve).EndPoint()))
+            if (!GeometryHelpers.isTolerance(wall.Document, GeometryHelpers.Z0(points[0]), GeometryHelpers.NiC(BaseCurve).EndPoint()))
             { points.Reverse(); }
 
         }
 
         internal Curve BaseCurve => crv;
 
+        /// <summary>The wall's curve, which iCurveUp already put at height 0.</summary>
+        internal Curve CrvZ0 => crv;
+
         internal class ExpandedSegment
         {
-            public XYZ StartPoint, EndPoint2;
+            public XYZ p0, p1;
         }
     }
 

@@ -9,7 +9,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Architecture;
 
-public static class GeometryHelpers
+public static partial class GeometryHelpers
 {
     public static XYZ CopyWithZ(XYZ p, double Z)
     {
@@ -470,16 +470,17 @@ public static class GeometryHelpers
         return lst;
     }
 
-    public enum TouchPlaceValue { EndToStart, EndToEnd, StartToEnd, StartToStart, noConnect }; //Где точки соприкосновения
+    public enum TouchPlaceValue { EndToStart, EndToEnd, StartToEnd, StartToStart, noConnect,
+        EndStart = EndToStart, EndEnd = EndToEnd, StartEnd = StartToEnd, StartStart = StartToStart, NONE = noConnect, NoTouch = noConnect, NotTouch = noConnect, chainBreak = noConnect }; //Где точки соприкосновения
 
-    public static TouchPlaceValue TouchPlace(this iCurve iCurve1, iCurve iCurve2, int digit = 3, bool fict = false)
+    public static TouchPlaceValue TouchPlace(this iCurve iCurve1, iCurve iCurve2, int digit = 3, bool noLog = false)
     {
-        // The fict parameter exists only to separate this extension overload from the static one
+        // The noLog parameter exists only to separate this extension overload from the static one
         // below, and it is ignored.
         return TouchPlace(iCurve1, iCurve2, digit);
     }
 
-    public static TouchPlaceValue TouchPlace(iCurve iCurve1, iCurve iCurve2, int digit = 3)
+    public static TouchPlaceValue TouchPlace(iCurve iCurve1, iCurve iCurve2, int digit)
     {
         // The checks run in a fixed order and the first match wins. When two curves touch at both
         // ends, the result is EndToStart or EndToEnd before any start-based value.
@@ -782,7 +783,7 @@ public static class GeometryHelpers
         return res;
     }
 
-    public static bool XYCompare(XYZ p1, XYZ p2, int znak = 10)
+    public static bool XYCompare(this XYZ p1, XYZ p2, int znak = 10)
     {
         int a = Math.Round(p1.X, znak) == Math.Round(p2.X, znak) ? 1 : 0;
         int b = Math.Round(p1.Y, znak) == Math.Round(p2.Y, znak) ? 1 : 0;
@@ -1535,7 +1536,7 @@ public static class GeometryHelpers
         foreach (XYZ p in lst)
         {
             curveWatchingh += new iCurve(p, Z).CurveWatching();
-            curveWatchingh += Environment.NewLine;
+            curveWatchingh += System.Environment.NewLine;
         }
         return curveWatchingh;
     }
@@ -1545,7 +1546,7 @@ public static class GeometryHelpers
         string curveWatching = string.Empty;
         for (int i = 0; i < lst.Count; i++)
         {
-            curveWatching += lst[i].CurveWatching() + Environment.NewLine;
+            curveWatching += lst[i].CurveWatching() + System.Environment.NewLine;
         }
         return curveWatching;
     }
@@ -1555,7 +1556,7 @@ public static class GeometryHelpers
         string curveWatching = string.Empty;
         for (int i = 0; i < lst.Count; i++)
         {
-            curveWatching += lst[i].CurveWatching() + Environment.NewLine;
+            curveWatching += lst[i].CurveWatching() + System.Environment.NewLine;
         }
         return curveWatching;
     }
@@ -1575,7 +1576,7 @@ public static class GeometryHelpers
         string curveWatching = string.Empty;
         for (int i = 0; i < lst.Count; i++)
         {
-            curveWatching += new iCurve(lst[i], Z).CurveWatching() + Environment.NewLine;
+            curveWatching += new iCurve(lst[i], Z).CurveWatching() + System.Environment.NewLine;
         }
         return curveWatching;
     }
@@ -1587,7 +1588,7 @@ public static class GeometryHelpers
         // used.
         for (int i = 0; i < lst.Count - 1; i++)
         {
-            curveWatching += new iCurve(lst[i], lst[i + 1], (Document)null, eps: 0.0001).CurveWatching() + Environment.NewLine;
+            curveWatching += new iCurve(lst[i], lst[i + 1], (Document)null, eps: 0.0001).CurveWatching() + System.Environment.NewLine;
         }
         return curveWatching;
     }
@@ -1597,11 +1598,11 @@ public static class GeometryHelpers
         string curveWatching = string.Empty;
         for (int i = 0; i < lst.Count - 1; i++)
         {
-            curveWatching += new iCurve(lst[i], lst[i + 1], (Document)null, eps: 0.0001).CurveWatching() + Environment.NewLine;
+            curveWatching += new iCurve(lst[i], lst[i + 1], (Document)null, eps: 0.0001).CurveWatching() + System.Environment.NewLine;
         }
         // A closing segment from the last point back to the first point is added, so the printed
         // outline is closed.
-        curveWatching += new iCurve(lst.LastElem(), lst.ZeroElem(), (Document)null, eps: 0.0001).CurveWatching() + Environment.NewLine;
+        curveWatching += new iCurve(lst.LastElem(), lst.ZeroElem(), (Document)null, eps: 0.0001).CurveWatching() + System.Environment.NewLine;
         return curveWatching;
     }
     #endregion

@@ -8,6 +8,10 @@ namespace Autodesk.Revit.DB
             Kind = kind;
             ParameterId = parameterId;
         }
+
+
+        internal ChangeType(string kind) : this(kind, null) { }
+
         public static ChangeType ConcatenateChangeTypes(ChangeType a, ChangeType b) => new ChangeType(a.Kind + "|" + b.Kind, a.ParameterId ?? b.ParameterId);
         internal static ChangeType GetChangeTypeAny() => new ChangeType("Any", null);
         public static ChangeType GetChangeTypeElementAddition() => new ChangeType("Addition", null);

@@ -3,5 +3,6 @@ namespace Autodesk.Revit.DB
 {
     public class DetailCurve : CurveElement
     {
+        public View OwnerView { get; set; }
     }
 }

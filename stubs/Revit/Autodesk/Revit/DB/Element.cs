@@ -52,6 +52,10 @@ namespace Autodesk.Revit.DB
 
         public static ChangeType GetChangeTypeElementDeletion() => ChangeType.GetChangeTypeElementDeletion();
 
+        public static ChangeType GetChangeTypeGeometry() => ChangeType.GetChangeTypeGeometry();
+
+        public static ChangeType GetChangeTypeParameter(ElementId parameterId) => ChangeType.GetChangeTypeParameter(parameterId);
+
         /// <summary>The elements of the document that depend on this one, passing the filter (all of them with no filter).</summary>
         public IList<ElementId> GetDependentElements(ElementFilter filter) =>
             Document.Elements.Where(e => e.DependsOnId == Id && (filter == null || filter.PassesFilter(e))).Select(e => e.Id).ToList();

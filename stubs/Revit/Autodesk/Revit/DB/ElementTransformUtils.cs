@@ -7,6 +7,22 @@ namespace Autodesk.Revit.DB
         public static ICollection<ElementId> CopyElement(Document document, ElementId elementToCopy, XYZ translation) =>
             throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in does not copy elements.");
 
+        public static ICollection<ElementId> CopyElements(Document sourceDocument, ICollection<ElementId> elementsToCopy, Document destinationDocument, Transform transform, CopyPasteOptions options)
+        {
+            var copies = new List<ElementId>();
+            foreach (var id in elementsToCopy)
+            {
+                var source = sourceDocument.GetElement(id);
+                if (source == null)
+                    continue;
+                var copy = (Element)System.Activator.CreateInstance(source.GetType());
+                copy.Name = source.Name;
+                copy.Category = source.Category;
+                copy.Location = source.Location is LocationPoint p ? new LocationPoint(transform == null ? p.Point : transform.OfPoint(p.Point)) : source.Location;
+                copies.Add(destinationDocument.AddElement(copy).Id);
+            }
+            return copies;
+        }
         public static void MoveElement(Document document, ElementId elementToMove, XYZ translation) =>
             MoveElements(document, new List<ElementId> { elementToMove }, translation);
 
@@ -17,6 +33,16 @@ namespace Autodesk.Revit.DB
                 var element = document.GetElement(id) ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not in the document.");
                 element.Location?.Move(translation);
             }
+        }
+
+        public static void RotateElement(Document document, ElementId elementId, Line axis, double angle)
+        {
+            var element = document.GetElement(elementId);
+            var rotation = Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin);
+            if (element?.Location is LocationPoint p)
+                element.Location = new LocationPoint(rotation.OfPoint(p.Point)) { Rotation = p.Rotation + angle };
+            else if (element?.Location is LocationCurve c)
+                c.Curve = c.Curve.CreateTransformed(rotation);
         }
     }
 }

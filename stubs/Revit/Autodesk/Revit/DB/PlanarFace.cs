@@ -28,11 +28,13 @@ namespace Autodesk.Revit.DB
             XYZ hit = a + (b - a) * (da / (da - db));
             if (!Inside(hit))
                 return SetComparisonResult.Disjoint;
-            results.Add(new IntersectionResult { XYZPoint = hit });
+            results.Add(new IntersectionResult { XYZPoint = hit, Parameter = curve.Project(hit).Parameter });
             return SetComparisonResult.Overlap;
         }
         private bool Inside(XYZ point)
         {
+            if (OnBoundary(point))
+                return true;
             XYZ u = Loops[0].First().GetEndPoint(1) - Origin;
             u = u.Normalize();
             XYZ v = FaceNormal.CrossProduct(u);
@@ -54,7 +56,7 @@ namespace Autodesk.Revit.DB
             double distance = (point - Origin).DotProduct(FaceNormal);
             XYZ projected = point - FaceNormal * distance;
             bool onFace = Inside(projected) || Loops.Any(loop => loop.Any(c => c.Distance(projected) < 1e-9));
-            return onFace ? new IntersectionResult { XYZPoint = projected, Distance = System.Math.Abs(distance) } : null;
+            return onFace ? new IntersectionResult { XYZPoint = projected, UVPoint = ToUV(projected), Distance = System.Math.Abs(distance) } : null;
         }
 
         internal override Face Transformed(Transform transform) =>

@@ -35,7 +35,14 @@ namespace Autodesk.Revit.DB
             _document.PendingFailures.Clear();
             _document.OpenTransaction = null;
             _document.IsModified = true;
+            UIFrameworkServices.QuickAccessToolBarService.Record(Name);
             return _status = TransactionStatus.Committed;
+        }
+
+        public TransactionStatus Commit(FailureHandlingOptions options)
+        {
+            SetFailureHandlingOptions(options);
+            return Commit();
         }
 
         public void Dispose()

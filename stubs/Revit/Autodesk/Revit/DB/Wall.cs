@@ -1,7 +1,58 @@
-// Stand-in for the host (Revit API): a wall, held as an element.
+// Stand-in for the host (Revit API): a wall along its location line, with its type, level, width and height; its geometry is the box along a straight line.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public class Wall : HostObject
     {
+        public Wall() { }
+
+        public Wall(Curve curve, WallType wallType, ElementId levelId, double height)
+        {
+            Location = new LocationCurve(curve);
+            WallType = wallType;
+            TypeId = wallType?.Id;
+            LevelId = levelId ?? ElementId.InvalidElementId;
+            AddParameter(new Parameter(new InternalDefinition("Base Offset", BuiltInParameter.WALL_BASE_OFFSET), StorageType.Double)).Set(0.0);
+            AddParameter(new Parameter(new InternalDefinition("Unconnected Height", BuiltInParameter.WALL_USER_HEIGHT_PARAM), StorageType.Double)).Set(height);
+            AddParameter(new Parameter(new InternalDefinition("Top Constraint", BuiltInParameter.WALL_HEIGHT_TYPE), StorageType.ElementId)).Set(ElementId.InvalidElementId);
+            AddParameter(new Parameter(new InternalDefinition("Top Offset", BuiltInParameter.WALL_TOP_OFFSET), StorageType.Double)).Set(0.0);
+        }
+
+        /// <summary>Stand-in only: the box along a straight location line, from the level and base offset up by the unconnected height.</summary>
+        internal override IEnumerable<GeometryObject> BuildGeometry()
+        {
+            var line = (Location as LocationCurve)?.Curve as Line;
+            if (line == null)
+                return null;
+            double baseZ = (Document?.GetElement(LevelId) as Level)?.ProjectElevation ?? 0;
+            baseZ += get_Parameter(BuiltInParameter.WALL_BASE_OFFSET)?.AsDouble() ?? 0;
+            double height = get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0;
+            var side = XYZ.BasisZ.CrossProduct(line.Direction).Normalize() * (Width / 2);
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
+            var z = new XYZ(0, 0, baseZ - a.Z);
+            var polygon = new List<XYZ> { a - side + z, b - side + z, b + side + z, a + side + z };
+            var loop = CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(polygon[i], polygon[(i + 1) % 4])).ToList());
+            return new List<GeometryObject> { GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, height) };
+        }
+
+        public bool Flipped { get; set; }
+
+        public XYZ Orientation
+        {
+            get
+            {
+                var curve = (Location as LocationCurve)?.Curve;
+                if (curve == null)
+                    return XYZ.BasisY;
+                var normal = (curve.GetEndPoint(1) - curve.GetEndPoint(0)).CrossProduct(XYZ.BasisZ).Normalize();
+                return Flipped ? normal.Negate() : normal;
+            }
+        }
+
+        public WallType WallType { get; set; }
+
+        public double Width => WallType?.Width ?? 0;
     }
 }

@@ -32,6 +32,10 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Schema Finish()
         {
             var schema = new Schema(_guid, _schemaName, _readAccessLevel, _fields.Select(f => f.Finish()));
+            // The host hands back the schema it holds when the same one is built again; only a different one under the GUID is refused.
+            var existing = Schema.Lookup(_guid);
+            if (existing != null && existing.SchemaName == schema.SchemaName && existing.ListFields().Select(f => f.FieldName).SequenceEqual(schema.ListFields().Select(f => f.FieldName)))
+                return existing;
             Schema.Register(schema);
             return schema;
         }
@@ -47,5 +51,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             _schemaName = schemaName;
             return this;
         }
+
+        public SchemaBuilder SetWriteAccessLevel(AccessLevel writeAccessLevel) => this;
     }
 }

@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using WalEditorAdvanced.Commands;
+using WalEditorAdvanced.Common;
+using WalEditorAdvanced.Enums;
+using WalEditorAdvanced.FamilyWork.InterfaceCreateAndLoad;
+using WalEditorAdvanced.OldInstancesWork;
+using WalEditorAdvanced.Sequence;
+using WalEditorAdvanced.ParameterWork;
+using WalEditorAdvanced.StorageWork;
+using WalEditorAdvanced.IoC;
+using WalEditorAdvanced.Updaters.WallChangeUpdater;
+using WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers;
+using WalEditorAdvanced.Updaters.WallChangeUpdater.VariantsCheckers;
+using WalEditorAdvancedData;
+using WalEditorAdvancedServices;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    public class WalEditorAdvancedTests
+    {
+        private static FamilyInstance Instance(Document doc) => doc.AddElement(new FamilyInstance { Name = "Wall cast" });
+
+        [Fact]
+        public void SelectedWallsCommand_WithNothingSelected_Fails()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            string message = string.Empty;
+
+            var result = new GetSelectedWallsCommand().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+
+            Assert.Equal(Result.Failed, result);
+        }
+
+        [Fact]
+        public void InstanceStorage_SavedWallIds_ReadBackOnSameAndNewStorage()
+        {
+            var doc = new Document();
+            var instance = Instance(doc);
+            var storage = new ElementStorage(instance);
+            Assert.Equal(string.Empty, storage.VRead(SFN.FI.wallIds));
+
+            storage.Save<IList<ElementId>>(SFN.FI.wallIds, new List<ElementId> { new ElementId(5), new ElementId(7) });
+
+            Assert.Equal("5@7", storage.VRead(SFN.FI.wallIds));
+            Assert.Equal("5@7", new ElementStorage(instance).VRead(SFN.FI.wallIds));
+            Assert.Equal(string.Empty, new ElementStorage(Instance(doc)).VRead(SFN.FI.wallIds));
+        }
+
+        [Fact]
+        public void DontAskParameter_DefaultsToYes_AndKeepsTheWrittenAnswer()
+        {
+            var doc = new Document();
+            Assert.Equal("Yes", new DontAskParameter(doc, true).Read());
+
+            new DontAskParameter(doc, true).Write("No");
+
+            Assert.Equal("No", new DontAskParameter(doc, true).Read());
+        }
+
+        [Fact]
+        public void UpdaterControllers_FoundPerDocument_AndStartOnFirstQuery()
+        {
+            var list = new ListUpdaterController();
+            var doc = new Document();
+            list.Controllers.Add(new UpdaterController(doc));
+
+            Assert.Equal(0, list.GetIdx(doc));
+            Assert.Equal(-1, list.GetIdx(new Document()));
+            Assert.Equal(UpdaterState.Working, list.GetState(doc, true));
+            list.Stop(doc);
+            Assert.Equal(UpdaterState.Stopped, list.GetState(doc, true));
+        }
+
+        [Fact]
+        public void WallChangeUpdaterHandler_GroupsTheChainThatAChangedWallsInstanceServes()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var w1 = doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, null, 3));
+            var w2 = doc.AddElement(new Wall(Line.CreateBound(new XYZ(10, 0, 0), new XYZ(10, 10, 0)), type, null, 3));
+            var fi = doc.AddElement(new FamilyInstance { Name = "Wall cast", DependsOnId = w1.Id });
+            doc.AddElement(new FamilyInstance { Name = "Not stored", DependsOnId = w1.Id });
+            new ElementStorage(fi).Save<IList<ElementId>>(SFN.FI.wallIds, new List<ElementId> { w1.Id, w2.Id });
+
+            WallChangeUpdaterHandler.Run(doc, new List<ElementId> { w1.Id }, out CuttingManager groups);
+
+            var cutting = Assert.Single(groups.listCutting);
+            Assert.Equal(new[] { w1.Id, w2.Id }, cutting.wallAndFis.ConvertAll(t => t.wall.Id));
+            Assert.Equal(2, cutting.wallAndFis[0].fis.Count);
+            Assert.Empty(cutting.wallAndFis[1].fis);
+            WallChangeUpdaterHandler.Run(doc, new List<ElementId> { w2.Id }, out groups);
+            Assert.Empty(groups.listCutting);
+        }
+    
+        [Fact]
+        public void OneWallShapeChangedHandler_ReadsEachCuttingsProfile_ThenSavesTheWallsTrackers()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var wall = doc.AddElement(new Wall(Line.CreateBound(new XYZ(1, 0, 0), new XYZ(11, 0, 0)), type, null, 3));
+            var cutting = new Cutting();
+            cutting.wallAndFis.Add((wall, new List<FamilyInstance>()));
+            var manager = new CuttingManager();
+            manager.Add(cutting);
+            Assert.Equal(string.Empty, new ElementStorage(wall).VRead(SFN.Wll.tracker));
+
+            OneWallShapeChangedHandler.Run(manager, out var profiles);
+
+            Assert.Equal(3, Assert.Single(profiles).TopLocationProfile.Max(p => p.Z), 6);
+            Assert.Equal(new WallTracker(wall).ToString(), new ElementStorage(wall).VRead(SFN.Wll.tracker));
+        }
+
+        [Fact]
+        public void Recalculator_TakesPointsToPlan_RelativeToTheOrigin()
+        {
+            var points = IoCContainer.Recalculator.Recalculate(new List<XYZ> { new XYZ(3, 4, 7), new XYZ(-1, 2, -5) }, new XYZ(1, 1, 0));
+
+            Assert.True(points[0].IsAlmostEqualTo(new XYZ(2, 3, 0)));
+            Assert.True(points[1].IsAlmostEqualTo(new XYZ(-2, 1, 0)));
+        }
+
+        [Fact]
+        public void PositionChecker_TakesAMovedChain_AndRefusesAReshapedOne()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            Wall ArcWall(XYZ center, double radius) =>
+                doc.AddElement(new Wall(Arc.Create(center, radius, 0, Math.PI / 2, XYZ.BasisX, XYZ.BasisY), type, null, 3));
+            var wall = ArcWall(new XYZ(20, 5, 0), 10);
+            var fi = doc.AddElement(new FamilyInstance { Name = "Wall cast", DependsOnId = wall.Id });
+            new ElementStorage(fi).Save<IList<ElementId>>(SFN.FI.wallIds, new List<ElementId> { wall.Id });
+            WallChangeUpdaterHandler.Run(doc, new List<ElementId> { wall.Id }, out CuttingManager groups);
+
+            new ElementStorage(wall).Save(SFN.Wll.tracker, new WallTracker(ArcWall(XYZ.Zero, 10)).ToString());
+            Assert.True(PositionChecker.Run(groups, out CuttingManager singles));
+            Assert.Single(singles.listCutting);
+
+            new ElementStorage(wall).Save(SFN.Wll.tracker, new WallTracker(ArcWall(XYZ.Zero, 12)).ToString());
+            Assert.False(PositionChecker.Run(groups, out singles));
+            Assert.Empty(singles.listCutting);
+        }
+
+        [Fact]
+        public void Sequences_ArcWallsOfOneCircle_FormOneChain_AnotherCircleItsOwn()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            Wall ArcWall(XYZ center, double start, double end) =>
+                doc.AddElement(new Wall(Arc.Create(center, 10, start, end, XYZ.BasisX, XYZ.BasisY), type, null, 3));
+            var q1 = ArcWall(XYZ.Zero, 0, Math.PI / 2);
+            var q2 = ArcWall(XYZ.Zero, Math.PI / 2, Math.PI);
+            var other = ArcWall(new XYZ(100, 0, 0), 0, Math.PI / 2);
+
+            var chains = Sequences.GetWallSecuences(new List<Wall> { q1, q2, other });
+
+            Assert.Equal(2, chains.Count);
+            Assert.Equal(new[] { q1, q2 }, chains[0]);
+            Assert.Equal(new[] { other }, chains[1]);
+        }
+
+        [Fact]
+        public void Copier_LoadsANewFamilyFromTheTemplate_AndFailsWithoutIt()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            var walls = new List<Wall> { doc.AddElement(new Wall()) };
+            TransmitterInit.Run(uiapp);
+            Assert.Throws<Autodesk.Revit.Exceptions.ArgumentException>(() => Copier.GetFam(walls));
+
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(WalEditorAdvanced.Transmitter.pathToRFT));
+            System.IO.File.WriteAllText(WalEditorAdvanced.Transmitter.pathToRFT, string.Empty);
+            try
+            {
+                var family = Copier.GetFam(walls);
+
+                Assert.Same(family, doc.GetElement(family.Id));
+                Assert.Single(family.GetFamilySymbolIds());
+            }
+            finally { System.IO.File.Delete(WalEditorAdvanced.Transmitter.pathToRFT); }
+        }
+
+        [Fact]
+        public void Copier_ReusesTheFamilyWhoseTypeNamesTheWall()
+        {
+            var doc = new Document();
+            var wall = doc.AddElement(new Wall());
+            Family Loaded(string wallId)
+            {
+                var famDoc = new Document { IsFamilyDocument = true, Title = "Hueco-" + wallId };
+                using (var t = new Transaction(famDoc, "types"))
+                {
+                    t.Start();
+                    var p = famDoc.FamilyManager.AddParameter("BldrWallId", GroupTypeId.Geometry, null, false);
+                    famDoc.FamilyManager.NewType("Hueco-" + wallId);
+                    famDoc.FamilyManager.Set(p, wallId);
+                    t.Commit();
+                }
+                var family = famDoc.LoadFamily(doc);
+                family.AddParameter(new Parameter(new InternalDefinition("BldrIsNew"), StorageType.Integer)).Set(1);
+                return family;
+            }
+            Loaded("999");
+            var target = Loaded(wall.Id.ToString());
+
+            Copier.CopyElementsFromAnotherSequences(doc, new List<Wall> { wall }, out Family found);
+
+            Assert.Same(target, found);
+        }
+
+        [Fact]
+        public void CreateAndLoad_MakesCuttingVoids_AndTheCleanerRemovesThem()
+        {
+            var famDoc = new Document { IsFamilyDocument = true };
+            var loader = new CreateAndLoadOnlyMain(famDoc, string.Empty);
+
+            loader.FFCreator(new Solid(new List<Face>()), true);
+            var voids = new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).ToElements();
+            Assert.Equal(1, Assert.Single(voids).get_Parameter(BuiltInParameter.ELEMENT_IS_CUTTING).AsInteger());
+
+            loader.FFCleaner(true, IsDeleteExistFF.Yes);
+            Assert.Empty(new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).ToElements());
+        }
+    }
+}
