@@ -17,6 +17,10 @@ internal static class Program
         var addIns = XDocument.Load(Path.Combine(folder, "EnvLoader.addin")).Root.Elements("AddIn").ToList();
         var uiControlled = new UIControlledApplication();
         var started = new System.Collections.Generic.List<IExternalApplication>();
+        // A dialog that an application opens answers its default: a timer on this thread prints it and presses its default button.
+        var dialogs = new System.Windows.Forms.Timer { Interval = 200 };
+        dialogs.Tick += (sender, e) => AnswerDialogs();
+        dialogs.Start();
         foreach (var addIn in addIns.Where(a => (string)a.Attribute("Type") == "Application"))
         {
             Type type = FindType(folder, addIn);
@@ -64,6 +68,20 @@ internal static class Program
         foreach (var application in started)
             Console.WriteLine($"Application {application.GetType().FullName}: OnShutdown -> {application.OnShutdown(uiControlled)}");
         return exitCode;
+    }
+
+    private static void AnswerDialogs()
+    {
+        foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
+        {
+            // Mono's message box holds its text in a private field; other forms show their title.
+            object text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form);
+            Console.WriteLine($"Dialog \"{form.Text}\": {text ?? form.Text} -> default");
+            if (form.AcceptButton != null)
+                form.AcceptButton.PerformClick();
+            else
+                form.Close();
+        }
     }
 
     private static Type FindType(string folder, XElement addIn)
