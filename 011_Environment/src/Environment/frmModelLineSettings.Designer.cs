@@ -41,7 +41,7 @@ namespace Environment
 		[DebuggerStepThrough]
 		private void InitializeComponent()
 		{
-			System.Windows.Forms.ComponentResourceManager resources = new System.Windows.Forms.ComponentResourceManager(typeof(frmModelLineSettings));
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(frmModelLineSettings));
 			this.ColorGroup(new System.Windows.Forms.GroupBox());
 			this.ColorButton(new System.Windows.Forms.Button());
 			this.ColorPreview(new System.Windows.Forms.PictureBox());
