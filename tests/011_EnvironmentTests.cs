@@ -7,6 +7,7 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Environment;
+using Storage;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -90,6 +91,46 @@ namespace EnvLoader.Tests
                     Assert.True(form.IsDisposed, form.GetType().Name);
                 }
             });
+        }
+
+        [Fact]
+        public void ModelLineSettings_OkKeepsTheStoredSettings()
+        {
+            var document = new Document();
+            document.AddElement(new TextNoteType { Name = "2.5mm" });
+            document.AddElement(new TextNoteType { Name = "3.5mm" });
+            var storage = new ClDataStorage(document);
+            storage.WriteField(StringDecoder.jb(1483198554), System.Drawing.Color.Red.ToArgb().ToString());
+            storage.WriteField(StringDecoder.jb(1483103911), "3.5mm");
+            storage.WriteBoolField(StringDecoder.jb(1483103823), true);
+            var data = new ExternalCommandData(new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(document) });
+            Result result = Result.Failed;
+            int answered = 0;
+            Updtr.Tests.UiThread.Run(() =>
+            {
+                // As the host: the settings dialog answers its default (OK), which writes back what it loaded.
+                using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+                {
+                    timer.Tick += (sender, e) =>
+                    {
+                        foreach (frmModelLineSettings form in System.Windows.Forms.Application.OpenForms.OfType<frmModelLineSettings>().ToList())
+                        {
+                            answered++;
+                            form.AcceptButton.PerformClick();
+                        }
+                    };
+                    timer.Start();
+                    string message = string.Empty;
+                    result = new ComModelLine1().Execute(data, ref message, new ElementSet());
+                }
+            });
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Equal(1, answered);
+            storage = new ClDataStorage(document);
+            Assert.Equal(System.Drawing.Color.Red.ToArgb().ToString(), storage.ReadField(StringDecoder.jb(1483198554), string.Empty));
+            Assert.Equal("3.5mm", storage.ReadField(StringDecoder.jb(1483103911), string.Empty));
+            Assert.True(storage.ReadBoolField(StringDecoder.jb(1483103823), false));
         }
     }
 }
