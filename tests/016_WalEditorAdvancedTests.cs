@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using WalEditorAdvanced.Commands;
 using WalEditorAdvanced.Common;
 using WalEditorAdvanced.Enums;
+using WalEditorAdvanced.FamilyWork;
 using WalEditorAdvanced.FamilyWork.InterfaceCreateAndLoad;
 using WalEditorAdvanced.OldInstancesWork;
 using WalEditorAdvanced.Sequence;
@@ -225,6 +226,27 @@ namespace EnvLoader.Tests
 
             loader.FFCleaner(true, IsDeleteExistFF.Yes);
             Assert.Empty(new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).ToElements());
+        }
+
+        [Fact]
+        public void SolidLocations_SplitEachWallSetIntoItsSide_AndNameTheirStorageField()
+        {
+            var top = new Solid(new List<Face>());
+            var bot = new Solid(new List<Face>());
+            var sets = new List<(Wall wall, List<Solid> solidTop, List<Solid> solidBot)>
+            {
+                (new Wall(), new List<Solid> { top }, new List<Solid> { bot }),
+                (new Wall(), null, new List<Solid> { bot }),
+            };
+            ISolidLocation upper = new TopSolidLocation(), lower = new BottomSolidLocation();
+
+            Assert.Equal(new[] { 1, 0 }, upper.GetList(sets).Select(x => x.solidTop.Count + x.solidBot.Count));
+            Assert.Equal(new[] { 1, 1 }, lower.GetList(sets).Select(x => x.solidBot.Count));
+            Assert.Same(bot, lower.GetList(sets)[0].solidBot.Single());
+            Assert.True(upper.HasSolids(sets));
+            Assert.False(upper.HasSolids(sets.Skip(1).ToList()));
+            Assert.Equal(SFN.Wll.TopInstanceId, upper.InstanceId);
+            Assert.Equal(SFN.Wll.BottomInstanceId, lower.InstanceId);
         }
     }
 }

@@ -15,6 +15,8 @@ namespace WalEditorAdvancedData
     public enum FlatnessSides
     {
         TopFlat, BottomFlat, BothFlat,NonFlatSides,
-        Top = TopFlat, Bottom = BottomFlat, Both = BothFlat
+        Top = TopFlat, Bottom = BottomFlat, Both = BothFlat,
+        // GetNewOrExistorMixedFi's names: solids on both sides, only bottom ones, only top ones, none.
+        TOP_BOT = Both, LEFT0 = Bottom, LEFT1 = Top, NONE = NonFlatSides + 1
     }
 }

@@ -11,6 +11,7 @@ using WalEditorAdvanced.PointsWork;
 using WalEditorAdvanced.PointsWork.InterfaceRecalculator;
 using WalEditorAdvanced.Sequence;
 using WalEditorAdvancedData;
+using Finder;
 
 namespace WalEditorAdvanced.General
 {

@@ -44,6 +44,11 @@ namespace WalEditorAdvancedCore
     {
 
         /// <summary>
+        /// Whether the text is a whole number, the form in which ids are stored.
+        /// </summary>
+        public static bool IsInt(this string s) => long.TryParse(s?.Trim(), out _);
+
+        /// <summary>
         /// Any parse failure, including null, empty or non-numeric text, returns InvalidElementId
         /// and throws nothing.
         /// </summary>

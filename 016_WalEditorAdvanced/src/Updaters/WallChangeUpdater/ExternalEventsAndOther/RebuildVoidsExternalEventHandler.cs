@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
+using Finder;
 
 namespace WalEditorAdvanced.Updaters.WallChangeUpdater.ExternalEventsAndOther
 {
