@@ -248,5 +248,28 @@ namespace EnvLoader.Tests
             Assert.Equal(SFN.Wll.TopInstanceId, upper.InstanceId);
             Assert.Equal(SFN.Wll.BottomInstanceId, lower.InstanceId);
         }
+
+        [Fact]
+        public void VoidWallCutter_CutsTheWall_OnlyByAnInstanceWhoseFamilyHoldsVoids()
+        {
+            var doc = new Document();
+            var wall = doc.AddElement(new Wall());
+            FamilyInstance Placed(bool withVoid)
+            {
+                var famDoc = new Document { IsFamilyDocument = true, Title = withVoid ? "Void" : "Plain" };
+                if (withVoid) new CreateAndLoadOnlyMain(famDoc, string.Empty).FFCreator(new Solid(new List<Face>()), true);
+                var instance = doc.AddElement(new FamilyInstance { Name = "cut" });
+                instance.Symbol = new FamilySymbol { Family = famDoc.LoadFamily(doc) };
+                return instance;
+            }
+            var cutting = Placed(true);
+            var empty = Placed(false);
+
+            WalEditorAdvanced.WallWork.VoidWallCutter.Cut(cutting, wall);
+            WalEditorAdvanced.WallWork.VoidWallCutter.Cut(empty, wall);
+
+            Assert.True(InstanceVoidCutUtils.InstanceVoidCutExists(wall, cutting));
+            Assert.False(InstanceVoidCutUtils.InstanceVoidCutExists(wall, empty));
+        }
     }
 }
