@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using WalEditorAdvanced.Commands;
 using WalEditorAdvanced.Common;
 using WalEditorAdvanced.Enums;
+using WalEditorAdvanced.FamilyWork;
 using WalEditorAdvanced.FamilyWork.InterfaceCreateAndLoad;
 using WalEditorAdvanced.OldInstancesWork;
 using WalEditorAdvanced.Sequence;
@@ -225,6 +226,50 @@ namespace EnvLoader.Tests
 
             loader.FFCleaner(true, IsDeleteExistFF.Yes);
             Assert.Empty(new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).ToElements());
+        }
+
+        [Fact]
+        public void SolidLocations_SplitEachWallSetIntoItsSide_AndNameTheirStorageField()
+        {
+            var top = new Solid(new List<Face>());
+            var bot = new Solid(new List<Face>());
+            var sets = new List<(Wall wall, List<Solid> solidTop, List<Solid> solidBot)>
+            {
+                (new Wall(), new List<Solid> { top }, new List<Solid> { bot }),
+                (new Wall(), null, new List<Solid> { bot }),
+            };
+            ISolidLocation upper = new TopSolidLocation(), lower = new BottomSolidLocation();
+
+            Assert.Equal(new[] { 1, 0 }, upper.GetList(sets).Select(x => x.solidTop.Count + x.solidBot.Count));
+            Assert.Equal(new[] { 1, 1 }, lower.GetList(sets).Select(x => x.solidBot.Count));
+            Assert.Same(bot, lower.GetList(sets)[0].solidBot.Single());
+            Assert.True(upper.HasSolids(sets));
+            Assert.False(upper.HasSolids(sets.Skip(1).ToList()));
+            Assert.Equal(SFN.Wll.TopInstanceId, upper.InstanceId);
+            Assert.Equal(SFN.Wll.BottomInstanceId, lower.InstanceId);
+        }
+
+        [Fact]
+        public void VoidWallCutter_CutsTheWall_OnlyByAnInstanceWhoseFamilyHoldsVoids()
+        {
+            var doc = new Document();
+            var wall = doc.AddElement(new Wall());
+            FamilyInstance Placed(bool withVoid)
+            {
+                var famDoc = new Document { IsFamilyDocument = true, Title = withVoid ? "Void" : "Plain" };
+                if (withVoid) new CreateAndLoadOnlyMain(famDoc, string.Empty).FFCreator(new Solid(new List<Face>()), true);
+                var instance = doc.AddElement(new FamilyInstance { Name = "cut" });
+                instance.Symbol = new FamilySymbol { Family = famDoc.LoadFamily(doc) };
+                return instance;
+            }
+            var cutting = Placed(true);
+            var empty = Placed(false);
+
+            WalEditorAdvanced.WallWork.VoidWallCutter.Cut(cutting, wall);
+            WalEditorAdvanced.WallWork.VoidWallCutter.Cut(empty, wall);
+
+            Assert.True(InstanceVoidCutUtils.InstanceVoidCutExists(wall, cutting));
+            Assert.False(InstanceVoidCutUtils.InstanceVoidCutExists(wall, empty));
         }
     }
 }
