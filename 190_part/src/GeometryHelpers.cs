@@ -470,8 +470,11 @@ public static partial class GeometryHelpers
         return lst;
     }
 
+    // InstanceStorageSaver's names: the second curve meets the first one's start, by its end (start)
+    // or by its own start (overlap).
     public enum TouchPlaceValue { EndToStart, EndToEnd, StartToEnd, StartToStart, noConnect,
-        EndStart = EndToStart, EndEnd = EndToEnd, StartEnd = StartToEnd, StartStart = StartToStart, NONE = noConnect, NoTouch = noConnect, NotTouch = noConnect, chainBreak = noConnect }; //Где точки соприкосновения
+        EndStart = EndToStart, EndEnd = EndToEnd, StartEnd = StartToEnd, StartStart = StartToStart, NONE = noConnect, NoTouch = noConnect, NotTouch = noConnect, chainBreak = noConnect,
+        non = noConnect, start = StartToEnd, overlap = StartToStart }; //Где точки соприкосновения
 
     public static TouchPlaceValue TouchPlace(this iCurve iCurve1, iCurve iCurve2, int digit = 3, bool noLog = false)
     {

@@ -13,5 +13,7 @@ namespace Autodesk.Revit.DB
         public static ICollection<ElementId> GetCuttingVoidInstances(Element element) => Cuts.Where(c => c.Document == element.Document && c.Element == element.Id).Select(c => c.Cutting).ToList();
 
         public static bool InstanceVoidCutExists(Element element, Element cuttingInstance) => Cuts.Any(c => c.Document == element.Document && c.Element == element.Id && c.Cutting == cuttingInstance.Id);
+
+        public static void RemoveInstanceVoidCut(Document document, Element element, Element cuttingInstance) => Cuts.RemoveAll(c => c.Document == document && c.Element == element.Id && c.Cutting == cuttingInstance.Id);
     }
 }
