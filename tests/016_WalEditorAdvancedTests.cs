@@ -13,6 +13,7 @@ using WalEditorAdvanced.ParameterWork;
 using WalEditorAdvanced.StorageWork;
 using WalEditorAdvanced.IoC;
 using WalEditorAdvanced.Updaters.WallChangeUpdater;
+using WalEditorAdvanced.Updaters.WallChangeUpdater.ExternalEventsAndOther;
 using WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers;
 using WalEditorAdvanced.Updaters.WallChangeUpdater.VariantsCheckers;
 using WalEditorAdvancedData;
@@ -114,6 +115,33 @@ namespace EnvLoader.Tests
 
             Assert.Equal(3, Assert.Single(profiles).TopLocationProfile.Max(p => p.Z), 6);
             Assert.Equal(new WallTracker(wall).ToString(), new ElementStorage(wall).VRead(SFN.Wll.tracker));
+        }
+
+        [Fact]
+        public void RebuilderEE_ReplacesTheInstancesVoidsFromTheNewProfile_AndCutsTheWall()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            WalEditorAdvanced.Transmitter.listUpdaterController.Controllers.Add(new UpdaterController(doc));
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var wall = doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, null, 3));
+            doc.AddElement(new Material { Name = "Concrete" });
+            var famDoc = new Document { IsFamilyDocument = true, Title = "Hueco-" + wall.Id };
+            var family = famDoc.LoadFamily(doc);
+            var fi = doc.AddElement(new FamilyInstance { Symbol = doc.GetElement(family.GetFamilySymbolIds().First()) as FamilySymbol, DependsOnId = wall.Id });
+            var oldVoids = new CreateAndLoadOnlyMain(famDoc, string.Empty);
+            oldVoids.FFCreator(new Solid(new List<Face>()), true);
+            var oldVoid = new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).FirstElementId();
+            var manager = new CuttingManager();
+            manager.Add(new Cutting());
+            manager.listCutting[0].wallAndFis.Add((wall, new List<FamilyInstance> { fi }));
+
+            new RebuilderEE(manager, Utility.GetPoints(manager), null).Execute(uiapp);
+
+            var voids = new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).ToElementIds();
+            Assert.NotEmpty(voids);
+            Assert.DoesNotContain(oldVoid, voids);
+            Assert.True(InstanceVoidCutUtils.InstanceVoidCutExists(wall, fi));
         }
 
         [Fact]
