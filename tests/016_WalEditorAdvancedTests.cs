@@ -144,6 +144,31 @@ namespace EnvLoader.Tests
             Assert.True(InstanceVoidCutUtils.InstanceVoidCutExists(wall, fi));
         }
 
+        private class Side : WalEditorAdvanced.FamilyWork.ISolidLocation
+        {
+            public string Name => "Top";
+            public bool IsTop => true;
+            public string InstanceId => throw new NotSupportedException();
+            public List<(Wall wall, List<Solid> solidTop, List<Solid> solidBot)> GetList(List<(Wall wall, List<Solid> solidTop, List<Solid> solidBot)> lst) => throw new NotSupportedException();
+            public bool HasSolids(List<(Wall wall, List<Solid> solidTop, List<Solid> solidBot)> lst) => throw new NotSupportedException();
+            public List<Solid> GetSolids((Wall wall, List<Solid> solidTop, List<Solid> solidBot) wallset) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void InstanceStorageSaver_PutsAWallMeetingTheChainsStartInFront_AndAnUntouchingOneLast()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            Wall W(double x0, double x1) => doc.AddElement(new Wall(Line.CreateBound(new XYZ(x0, 0, 0), new XYZ(x1, 0, 0)), type, null, 3));
+            var (w1, w0, far) = (W(10, 20), W(0, 10), W(50, 60));
+            var fi = Instance(doc);
+            InstanceStorageSaver.SaveWallDataToEmptyStorage(w1, fi);
+
+            InstanceStorageSaver.SaveWallDataToFilledStorage(new List<Wall> { w0, far }, fi, new Side());
+
+            Assert.Equal($"{w0.Id}@{w1.Id}@{far.Id}", new ElementStorage(fi).VRead(SFN.FI.wallIds));
+        }
+
         [Fact]
         public void Recalculator_TakesPointsToPlan_RelativeToTheOrigin()
         {

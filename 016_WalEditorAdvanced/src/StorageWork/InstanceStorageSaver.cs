@@ -37,9 +37,9 @@ namespace WalEditorAdvanced.StorageWork
             }
             Document doc = w.Document;
             list = new List<string>();
-            // The stored ids come back as one comma-separated string and are split back into
+            // The stored ids come back as one "@"-separated string and are split back into
             // strings here; an empty field yields an empty list.
-            list = Fn.ToListOfString(storage.Read(SFN.FI.wallIds), ',').Trim();
+            list = Fn.ToListOfString(storage.Read(SFN.FI.wallIds), '@').Trim();
             if (list.Count == 0)
             {
                 SaveWallDataToEmptyStorage(w, instance);
@@ -91,7 +91,7 @@ namespace WalEditorAdvanced.StorageWork
                 }
                 Document doc = w.Document;
                 list = new List<string>();
-                list = Fn.ToListOfString(storage.Read(SFN.FI.wallIds), ',').Trim();
+                list = Fn.ToListOfString(storage.Read(SFN.FI.wallIds), '@').Trim();
                 if (list.Count == 0)
                 {
                     SaveWallDataToEmptyStorage(w, instances[i]);

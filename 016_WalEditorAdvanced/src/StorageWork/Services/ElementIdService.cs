@@ -16,7 +16,7 @@ namespace WalEditorAdvanced.StorageWork.Services
 
         public string ReadStorageData(Entity s, Schema v)
         {
-            // The ids are read back as one string; InstanceStorageSaver splits it on commas.
+            // The ids are read back as one string, "@" between them.
             return Fn.ElementIdsToString(s.Get<IList<ElementId>>(v.GetField(_val)));
         }
     }
