@@ -14,6 +14,7 @@ using WalEditorAdvanced.ParameterWork;
 using WalEditorAdvanced.StorageWork;
 using WalEditorAdvanced.IoC;
 using WalEditorAdvanced.Updaters.WallChangeUpdater;
+using WalEditorAdvanced.Updaters.WallChangeUpdater.ExternalEventsAndOther;
 using WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers;
 using WalEditorAdvanced.Updaters.WallChangeUpdater.VariantsCheckers;
 using WalEditorAdvancedData;
@@ -115,6 +116,58 @@ namespace EnvLoader.Tests
 
             Assert.Equal(3, Assert.Single(profiles).TopLocationProfile.Max(p => p.Z), 6);
             Assert.Equal(new WallTracker(wall).ToString(), new ElementStorage(wall).VRead(SFN.Wll.tracker));
+        }
+
+        [Fact]
+        public void RebuilderEE_ReplacesTheInstancesVoidsFromTheNewProfile_AndCutsTheWall()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            WalEditorAdvanced.Transmitter.listUpdaterController.Controllers.Add(new UpdaterController(doc));
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var wall = doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, null, 3));
+            doc.AddElement(new Material { Name = "Concrete" });
+            var famDoc = new Document { IsFamilyDocument = true, Title = "Hueco-" + wall.Id };
+            var family = famDoc.LoadFamily(doc);
+            var fi = doc.AddElement(new FamilyInstance { Symbol = doc.GetElement(family.GetFamilySymbolIds().First()) as FamilySymbol, DependsOnId = wall.Id });
+            var oldVoids = new CreateAndLoadOnlyMain(famDoc, string.Empty);
+            oldVoids.FFCreator(new Solid(new List<Face>()), true);
+            var oldVoid = new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).FirstElementId();
+            var manager = new CuttingManager();
+            manager.Add(new Cutting());
+            manager.listCutting[0].wallAndFis.Add((wall, new List<FamilyInstance> { fi }));
+
+            new RebuilderEE(manager, Utility.GetPoints(manager), null).Execute(uiapp);
+
+            var voids = new FilteredElementCollector(famDoc).OfClass(typeof(FreeFormElement)).ToElementIds();
+            Assert.NotEmpty(voids);
+            Assert.DoesNotContain(oldVoid, voids);
+            Assert.True(InstanceVoidCutUtils.InstanceVoidCutExists(wall, fi));
+        }
+
+        private class Side : WalEditorAdvanced.FamilyWork.ISolidLocation
+        {
+            public string Name => "Top";
+            public bool IsTop => true;
+            public string InstanceId => throw new NotSupportedException();
+            public List<(Wall wall, List<Solid> solidTop, List<Solid> solidBot)> GetList(List<(Wall wall, List<Solid> solidTop, List<Solid> solidBot)> lst) => throw new NotSupportedException();
+            public bool HasSolids(List<(Wall wall, List<Solid> solidTop, List<Solid> solidBot)> lst) => throw new NotSupportedException();
+            public List<Solid> GetSolids((Wall wall, List<Solid> solidTop, List<Solid> solidBot) wallset) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void InstanceStorageSaver_PutsAWallMeetingTheChainsStartInFront_AndAnUntouchingOneLast()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            Wall W(double x0, double x1) => doc.AddElement(new Wall(Line.CreateBound(new XYZ(x0, 0, 0), new XYZ(x1, 0, 0)), type, null, 3));
+            var (w1, w0, far) = (W(10, 20), W(0, 10), W(50, 60));
+            var fi = Instance(doc);
+            InstanceStorageSaver.SaveWallDataToEmptyStorage(w1, fi);
+
+            InstanceStorageSaver.SaveWallDataToFilledStorage(new List<Wall> { w0, far }, fi, new Side());
+
+            Assert.Equal($"{w0.Id}@{w1.Id}@{far.Id}", new ElementStorage(fi).VRead(SFN.FI.wallIds));
         }
 
         [Fact]
