@@ -17,12 +17,14 @@ using WalEditorAdvanced.Updaters.WallChangeUpdater;
 using WalEditorAdvanced.Updaters.WallChangeUpdater.ExternalEventsAndOther;
 using WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers;
 using WalEditorAdvanced.Updaters.WallChangeUpdater.VariantsCheckers;
+using WalEditorAdvanced.General;
 using WalEditorAdvancedData;
 using WalEditorAdvancedServices;
 using Xunit;
 
 namespace EnvLoader.Tests
 {
+    [Collection("Host idle events and cut/fill")] // ExternalEvent.ExecutePending runs every raised event
     public class WalEditorAdvancedTests
     {
         private static FamilyInstance Instance(Document doc) => doc.AddElement(new FamilyInstance { Name = "Wall cast" });
@@ -323,6 +325,55 @@ namespace EnvLoader.Tests
 
             Assert.True(InstanceVoidCutUtils.InstanceVoidCutExists(wall, cutting));
             Assert.False(InstanceVoidCutUtils.InstanceVoidCutExists(wall, empty));
+        }
+            /// <summary>A chain of three tracked arc walls (the instance of the middle one stores the chain) whose middle wall was moved off the chain.</summary>
+        private static (Document doc, Wall[] walls, FamilyInstance fi) BrokenChain()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var walls = new[] { 0, 1, 2 }.Select(i => doc.AddElement(new Wall(Arc.Create(XYZ.Zero, 10, i * Math.PI / 6, (i + 1) * Math.PI / 6, XYZ.BasisX, XYZ.BasisY), type, null, 3))).ToArray();
+            SaveWallTrackerParametersToStorage.Run(walls.ToList());
+            var fi = doc.AddElement(new FamilyInstance { Name = "Wall cast", DependsOnId = walls[1].Id });
+            new ElementStorage(fi).Save<IList<ElementId>>(SFN.FI.wallIds, walls.Select(w => w.Id).ToList());
+            walls[1].Location.Move(new XYZ(5, 5, 0));
+            return (doc, walls, fi);
+        }
+
+        [Fact]
+        public void WallChangeUpdater_OnABrokenChain_DeletesTheMovedWallsInstance_AndRestartsItself()
+        {
+            var (doc, walls, fi) = BrokenChain();
+            doc.ActiveView = doc.AddElement(new View());
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            WalEditorAdvanced.Transmitter.listUpdaterController.Controllers.Add(new UpdaterController(doc));
+            ExternalEvent.ExecutePending(uiapp);
+
+            new WallChangeUpdater(new UIControlledApplication()).Execute(new UpdaterData(doc, null, new List<ElementId> { walls[1].Id }, null));
+
+            Assert.Equal(UpdaterState.Stopped, WalEditorAdvanced.Transmitter.listUpdaterController.GetState(doc));
+            Assert.Equal(new WallTracker(walls[1]).ToString(), new ElementStorage(walls[1]).VRead(SFN.Wll.tracker));
+            ExternalEvent.ExecutePending(uiapp);
+            Assert.Null(doc.GetElement(fi.Id));
+            Assert.Equal(UpdaterState.Working, WalEditorAdvanced.Transmitter.listUpdaterController.GetState(doc));
+        }
+
+        [Fact]
+        public void ChainBreakHandler_SplitsAtTheMovedWall_AndResetsTheLaterPiecesInstanceIds()
+        {
+            var (doc, walls, fi) = BrokenChain();
+            var first = doc.AddElement(new FamilyInstance { Name = "Wall cast", DependsOnId = walls[0].Id });
+            new ElementStorage(walls[2]).Save<IList<ElementId>>(SFN.Wll.TopInstanceId, new List<ElementId> { fi.Id });
+            WallChangeUpdaterHandler.Run(doc, new List<ElementId> { walls[0].Id, walls[1].Id }, out var groups);
+
+            var split = ChainBreakMetamorphosisHandler.Run(doc, groups, out var profiles);
+
+            Assert.Equal(2, split.listCutting.Count);
+            Assert.Empty(profiles);
+            Assert.Equal(string.Join("@", walls.Select(w => w.Id)), new ElementStorage(first).VRead(SFN.FI.wallIds));
+            Assert.Equal(string.Empty, new ElementStorage(walls[2]).VRead(SFN.Wll.TopInstanceId));
+            ExternalEvent.ExecutePending(new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) });
+            Assert.Null(doc.GetElement(fi.Id));
+            Assert.Same(first, doc.GetElement(first.Id));
         }
     }
 }

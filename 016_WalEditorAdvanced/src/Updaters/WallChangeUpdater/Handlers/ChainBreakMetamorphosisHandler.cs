@@ -66,7 +66,7 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers
                 var topMainInstance = MainSolidGetter.Get(topWall, solid);
                 if (topMainInstance == null) return;
                 var storage = new ElementStorage(topMainInstance);
-                storage.Save(solid.InstanceId, ElementId.InvalidElementId);
+                storage.Save<IList<ElementId>>(solid.InstanceId, new List<ElementId>());
             });
         }
 
@@ -94,8 +94,8 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers
                     var wallParameters = new ElementStorage(cut.wallAndFis[j].Item1);
                     ISolidLocation topLocator = new TopSolidLocation();
                     ISolidLocation bottomLocator = new BottomSolidLocation();
-                    wallParameters.Save(topLocator.InstanceId, ElementId.InvalidElementId);
-                    wallParameters.Save(bottomLocator.InstanceId, ElementId.InvalidElementId);
+                    wallParameters.Save<IList<ElementId>>(topLocator.InstanceId, new List<ElementId>());
+                    wallParameters.Save<IList<ElementId>>(bottomLocator.InstanceId, new List<ElementId>());
                 }
             }
         }
