@@ -81,10 +81,10 @@ public class iCurve
         return lRet;
     }
 
-    public iCurve(Curve crv, Document drawdoc = null)
+    public iCurve(Curve crv, Document doc = null)
     {
         C = crv;
-        ConstructorDraw(drawdoc);
+        ConstructorDraw(doc);
     }
 
     /// <summary>
@@ -808,6 +808,12 @@ public class iCurve
     {
         return C.Tessellate()[C.Tessellate().Count - 1];
     }
+
+    /// <summary>The start point (short name).</summary>
+    public XYZ SP => StartPoint();
+
+    /// <summary>The end point (short name).</summary>
+    public XYZ EP => EndPoint();
 
     /// <summary>
     /// The middle tessellation point, for example index 2 of 5. With only two points, the average

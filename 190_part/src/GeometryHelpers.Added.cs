@@ -5,13 +5,28 @@ using Autodesk.Revit.DB;
 // Members of the geometry helpers that their callers name and no part holds.
 public static partial class GeometryHelpers
 {
+    /// <summary>True when the points lie within the tolerance of each other in X and in Y (Z is not looked at).</summary>
+    public static bool AreEqual_XY(XYZ p0, XYZ p1, double tolerance) =>
+        System.Math.Abs(p0.X - p1.X) < tolerance && System.Math.Abs(p0.Y - p1.Y) < tolerance;
+
     /// <summary>The location as the kind of location the caller expects, or null.</summary>
     public static T As<T>(this Location location) where T : Location => location as T;
 
     /// <summary>True when the curve runs straight up or down (its ends share X and Y).</summary>
     public static bool isVertical(this iCurve iC) => XYCompare(iC.C.GetEndPoint(0), iC.C.GetEndPoint(1), 9);
 
+    /// <summary>True when the two points coincide within the host's default tolerance.</summary>
+    public static bool IsEqual(this XYZ p, XYZ q) => p.IsAlmostEqualTo(q);
+
     public static iCurve NiC(Curve c) => mFun.NiC(c);
+
+    /// <summary>The point dropped onto the unbounded line through a and b.</summary>
+    public static IntersectionResult Project(this XYZ p, XYZ a, XYZ b)
+    {
+        var d = (b - a).Normalize();
+        var q = a + d * (p - a).DotProduct(d);
+        return new IntersectionResult { XYZPoint = q, Distance = p.DistanceTo(q), Parameter = (q - a).DotProduct(d) };
+    }
 
     public static XYZ Z0(XYZ p) => ProjectToZeroPlane(p);
 

@@ -445,7 +445,7 @@ public static partial class GeometryHelpers
         }
     }
 
-    public static List<XYZ> MagicTessellateEqualSegment(this iCurve iC, double SegmentLenth)
+    public static List<XYZ> MagicTessellateEqualSegment(iCurve iC, double SegmentLenth)
     {
         //calc
         double h = iC.Length() / Math.Round(iC.Length() / SegmentLenth);

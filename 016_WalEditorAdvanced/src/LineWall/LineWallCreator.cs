@@ -90,7 +90,7 @@ internal static class LineWallCreator
         Transaction t = new Transaction(doc);
         try
         {
-            TransactionOptionsFn.SetSwallowOption(t);
+            GeometryHelpers.SetSwallowOption(t);
             t.Start("1");
 
             JoinType j1;
@@ -133,7 +133,7 @@ internal static class LineWallCreator
         Transaction t = new Transaction(doc);
         try
         {
-            TransactionOptionsFn.SetSwallowOption(t);
+            GeometryHelpers.SetSwallowOption(t);
             t.Start("1");
 
             JoinType j1;

@@ -29,6 +29,8 @@ namespace Autodesk.Revit.DB
             return _curve.CreateReversed();
         }
 
+        public XYZ Evaluate(double param) => _curve.Evaluate(param, true);
+
         /// <summary>Stand-in only: the face whose loop this edge was read from.</summary>
         internal Face Face { get; set; }
 

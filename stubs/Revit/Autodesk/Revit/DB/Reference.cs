@@ -29,6 +29,12 @@ namespace Autodesk.Revit.DB
         public string ConvertToStableRepresentation(Document document) => $"{ElementId.Value}:{GeometryIndex}";
         public ElementId ElementId { get; }
 
+        /// <summary>What the reference points at: a face, an edge, or the element itself.</summary>
+        public ElementReferenceType ElementReferenceType =>
+            GeometryObject is Face ? ElementReferenceType.REFERENCE_TYPE_SURFACE
+            : GeometryObject is Edge ? ElementReferenceType.REFERENCE_TYPE_LINEAR
+            : ElementReferenceType.REFERENCE_TYPE_NONE;
+
         /// <summary>Stand-in only: the index of the referenced face in the element's first solid (-1: the element itself).</summary>
         public int GeometryIndex { get; set; } = -1;
 

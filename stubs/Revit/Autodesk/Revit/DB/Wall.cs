@@ -26,6 +26,12 @@ namespace Autodesk.Revit.DB
             var line = (Location as LocationCurve)?.Curve as Line;
             if (line == null)
                 return null;
+            if (Profile != null)
+            {
+                var half = Transform.CreateTranslation(XYZ.BasisZ.CrossProduct(line.Direction).Normalize() * (-Width / 2));
+                var shifted = CurveLoop.Create(Profile.Select(c => c.CreateTransformed(half)).ToList());
+                return new List<GeometryObject> { GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { shifted }, XYZ.BasisZ.CrossProduct(line.Direction).Normalize(), Width) };
+            }
             double baseZ = (Document?.GetElement(LevelId) as Level)?.ProjectElevation ?? 0;
             baseZ += get_Parameter(BuiltInParameter.WALL_BASE_OFFSET)?.AsDouble() ?? 0;
             double height = get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0;
@@ -35,6 +41,19 @@ namespace Autodesk.Revit.DB
             var polygon = new List<XYZ> { a - side + z, b - side + z, b + side + z, a + side + z };
             var loop = CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(polygon[i], polygon[(i + 1) % 4])).ToList());
             return new List<GeometryObject> { GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, height) };
+        }
+
+        /// <summary>A wall whose shape is the given closed profile in a vertical plane; its location line runs along the profile's foot.</summary>
+        public static Wall Create(Document document, IList<Curve> profile, ElementId wallTypeId, ElementId levelId, bool structural)
+        {
+            var points = profile.Select(c => c.GetEndPoint(0)).ToList();
+            double minZ = points.Min(p => p.Z), maxZ = points.Max(p => p.Z);
+            var pairs = points.SelectMany(p => points.Select(q => (p, q)));
+            var (a, b) = pairs.OrderByDescending(x => new XYZ(x.p.X - x.q.X, x.p.Y - x.q.Y, 0).GetLength()).First();
+            var wall = new Wall(Line.CreateBound(new XYZ(a.X, a.Y, minZ), new XYZ(b.X, b.Y, minZ)), document.GetElement(wallTypeId) as WallType, levelId, maxZ - minZ);
+            wall.Profile = profile.ToList();
+            wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).Set(minZ - ((document.GetElement(levelId) as Level)?.ProjectElevation ?? 0));
+            return document.AddElement(wall);
         }
 
         public bool Flipped { get; set; }
@@ -50,6 +69,9 @@ namespace Autodesk.Revit.DB
                 return Flipped ? normal.Negate() : normal;
             }
         }
+
+        /// <summary>Stand-in only: the closed profile of a wall made by Create from curves.</summary>
+        internal List<Curve> Profile { get; set; }
 
         public WallType WallType { get; set; }
 
