@@ -13,6 +13,8 @@ using WalEditorAdvanced.Sequence;
 using WalEditorAdvanced.ParameterWork;
 using WalEditorAdvanced.StorageWork;
 using WalEditorAdvanced.IoC;
+using WalEditorAdvanced.LineWall;
+using WalEditorAdvanced.PointsWork;
 using WalEditorAdvanced.Updaters.WallChangeUpdater;
 using WalEditorAdvanced.Updaters.WallChangeUpdater.ExternalEventsAndOther;
 using WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers;
@@ -323,6 +325,51 @@ namespace EnvLoader.Tests
 
             Assert.True(InstanceVoidCutUtils.InstanceVoidCutExists(wall, cutting));
             Assert.False(InstanceVoidCutUtils.InstanceVoidCutExists(wall, empty));
+        }
+
+        [Fact]
+        public void LineWallCreator_CreateTwoSide_ReplacesTheWallByItsProfile()
+        {
+            var doc = new Document();
+            var level = Level.Create(doc, 0);
+            var type = doc.AddElement(new WallType { Width = 0.5 });
+            var wall = doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, level.Id, 3));
+            var upps = new List<XYZ> { new XYZ(0, 0, 5), new XYZ(0.05, 0, 5), new XYZ(5, 0, 6), new XYZ(10, 0, 5) };
+            var dowws = new List<XYZ> { new XYZ(0, 0, 1), new XYZ(10, 0, 2) };
+            var newWalls = new List<Wall>();
+
+            LineWallCreator.CreateTwoSide(new List<Wall> { wall }, upps, dowws, ref newWalls);
+
+            var created = Assert.Single(newWalls);
+            Assert.Null(doc.GetElement(wall.Id));
+            Assert.Same(created, doc.GetElement(created.Id));
+            Assert.Equal(1, created.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble(), 9);
+            Assert.Equal(5, created.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDouble(), 9);
+        }
+
+        [Fact]
+        public void PointsCorrector_Run_TakesXYOfTheReferenceAndThrowsWithoutMatch()
+        {
+            var points = new List<XYZ> { new XYZ(1.000001, 2, 7), new XYZ(5, 5, 3) };
+
+            PointsCorrector.Run(new List<XYZ> { new XYZ(1, 2, 0) }, points);
+
+            Assert.True(points[0].IsAlmostEqualTo(new XYZ(1, 2, 7)));
+            Assert.Throws<Exception>(() => PointsCorrector.Run(new List<XYZ> { new XYZ(9, 9, 0) }, points));
+        }
+
+        [Fact]
+        public void Distincter_Distinct_DropsPointsWithinTheShortCurveTolerance()
+        {
+            var doc = new Document();
+            var wall = doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), null, Level.Create(doc, 0).Id, 3));
+            var data = new WallData(wall, new List<XYZ> { new XYZ(10, 0, 0) });
+            data.pnts.AddRange(new[] { XYZ.Zero, new XYZ(0.001, 0, 0), new XYZ(1, 0, 0) });
+            var datas = new List<WallData> { data };
+
+            Distincter.Distinct(doc, ref datas);
+
+            Assert.Equal(2, datas[0].pnts.Count);
         }
     }
 }
