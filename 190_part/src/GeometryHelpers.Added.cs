@@ -12,6 +12,23 @@ public static partial class GeometryHelpers
     /// <summary>The location as the kind of location the caller expects, or null.</summary>
     public static T As<T>(this Location location) where T : Location => location as T;
 
+    /// <summary>
+    /// Which side of its location curve the wall faces: right when its orientation (flip included)
+    /// points to the right of the curve's direction seen from above. Written from its one caller
+    /// (PointsPreparatorLocationToVGD), which takes the left or right side points by it.
+    /// </summary>
+    public static WallDir GetDirWall(Wall wall)
+    {
+        var c = ((LocationCurve)wall.Location).Curve;
+        return new WallDir(wall.Orientation.DotProduct(RightAt(c, c.GetEndPoint(0))) > 0);
+    }
+
+    /// <summary>The wall's left side points: its location curve's points (all tessellated, or only its ends) moved half its width to the left.</summary>
+    public static List<XYZ> GetLftPnts(Wall wall, bool tessellated) => SidePoints(wall, tessellated, -1);
+
+    /// <summary>The wall's right side points: its location curve's points (all tessellated, or only its ends) moved half its width to the right.</summary>
+    public static List<XYZ> GetRghtPnts(Wall wall, bool tessellated) => SidePoints(wall, tessellated, 1);
+
     /// <summary>True when the curve runs straight up or down (its ends share X and Y).</summary>
     public static bool isVertical(this iCurve iC) => XYCompare(iC.C.GetEndPoint(0), iC.C.GetEndPoint(1), 9);
 
@@ -26,6 +43,17 @@ public static partial class GeometryHelpers
         var d = (b - a).Normalize();
         var q = a + d * (p - a).DotProduct(d);
         return new IntersectionResult { XYZPoint = q, Distance = p.DistanceTo(q), Parameter = (q - a).DotProduct(d) };
+    }
+
+    /// <summary>The unit vector pointing to the right of the curve's direction at the point, in plan.</summary>
+    private static XYZ RightAt(Curve c, XYZ p) =>
+        c.ComputeDerivatives(c.Project(p).Parameter, false).BasisX.CrossProduct(XYZ.BasisZ).Normalize();
+
+    private static List<XYZ> SidePoints(Wall wall, bool tessellated, int side)
+    {
+        var c = ((LocationCurve)wall.Location).Curve;
+        var pnts = tessellated ? c.Tessellate() : new List<XYZ> { c.GetEndPoint(0), c.GetEndPoint(1) };
+        return pnts.Select(p => p + RightAt(c, p) * (side * wall.Width / 2)).ToList();
     }
 
     public static XYZ Z0(XYZ p) => ProjectToZeroPlane(p);
