@@ -324,5 +324,21 @@ namespace EnvLoader.Tests
             Assert.True(InstanceVoidCutUtils.InstanceVoidCutExists(wall, cutting));
             Assert.False(InstanceVoidCutUtils.InstanceVoidCutExists(wall, empty));
         }
+
+        [Fact]
+        public void SaveToStorageAfterCreate_LinksTheWallToItsTopAndBottomInstances_BothWays()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var wall = doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, null, 3));
+            var (top, bottom) = (Instance(doc), Instance(doc));
+
+            WalEditorAdvanced.General.SaveToStorageAfterCreateInstanceNewOrExist.Run(wall, new List<FamilyInstance> { top }, new List<FamilyInstance> { bottom });
+
+            Assert.Equal(top.Id.ToString(), new ElementStorage(wall).VRead(SFN.Wll.TopInstanceId));
+            Assert.Equal(bottom.Id.ToString(), new ElementStorage(wall).VRead(SFN.Wll.BottomInstanceId));
+            Assert.Equal(wall.Id.ToString(), new ElementStorage(top).VRead(SFN.FI.wallIds));
+            Assert.Equal(wall.Id.ToString(), new ElementStorage(bottom).VRead(SFN.FI.wallIds));
+        }
     }
 }
