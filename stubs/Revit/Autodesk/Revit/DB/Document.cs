@@ -180,6 +180,17 @@ namespace Autodesk.Revit.DB
             family = AddElement(new Family { Name = System.IO.Path.GetFileNameWithoutExtension(filename) });
             return true;
         }
+
+        /// <summary>Loads the family file; a family of that name already loaded is taken again only when the options answer to overwrite it.</summary>
+        public bool LoadFamily(string filename, IFamilyLoadOptions familyLoadOptions, out Family family)
+        {
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            family = Elements.OfType<Family>().FirstOrDefault(f => f.Name == System.IO.Path.GetFileNameWithoutExtension(filename));
+            if (family == null || !System.IO.File.Exists(filename))
+                return LoadFamily(filename, out family);
+            return familyLoadOptions != null && familyLoadOptions.OnFamilyFound(true, out _);
+        }
         internal Transaction OpenTransaction { get; set; }
 
         public Family OwnerFamily { get; set; }
@@ -236,6 +247,19 @@ namespace Autodesk.Revit.DB
                 pair.Value.Document = this;
                 _elements[pair.Key] = pair.Value;
             }
+        }
+
+        public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
+
+        /// <summary>Writes the document's title into the file (the stand-in's whole file format), then the document carries that path and file name.</summary>
+        public void SaveAs(string filepath, SaveAsOptions options)
+        {
+            if (System.IO.File.Exists(filepath) && !options.OverwriteExistingFile)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The file " + filepath + " already exists.");
+            Title = System.IO.Path.GetFileNameWithoutExtension(filepath);
+            System.IO.File.WriteAllText(filepath, Title);
+            PathName = filepath;
+            IsModified = false;
         }
 
         public Settings Settings => _settings ?? (_settings = new Settings(this));

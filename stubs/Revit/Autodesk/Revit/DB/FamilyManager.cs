@@ -31,6 +31,15 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        public void DeleteCurrentType()
+        {
+            RequireTransaction();
+            if (_currentType == null)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The family has no current type.");
+            _types.Remove(_currentType);
+            _currentType = _types.FirstOrDefault();
+        }
+
         public FamilyType NewType(string typeName)
         {
             RequireTransaction();
@@ -46,6 +55,16 @@ namespace Autodesk.Revit.DB
         }
 
         public IList<FamilyParameter> Parameters => _parameters.ToList();
+
+        public void RenameCurrentType(string typeName)
+        {
+            RequireTransaction();
+            if (_currentType == null)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The family has no current type.");
+            if (_types.Any(t => t != _currentType && t.Name == typeName))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A type named " + typeName + " already exists.");
+            _currentType.Name = typeName;
+        }
 
         public void Set(FamilyParameter familyParameter, ElementId value) => Store(familyParameter, value);
 

@@ -15,5 +15,8 @@ namespace Autodesk.Revit.DB
         public ElementId Id { get; }
 
         public bool IsInstance { get; }
+
+        /// <summary>True for a shared parameter; those added by name are not shared.</summary>
+        public bool IsShared { get; internal set; }
     }
 }
