@@ -340,5 +340,38 @@ namespace EnvLoader.Tests
             Assert.Equal(wall.Id.ToString(), new ElementStorage(top).VRead(SFN.FI.wallIds));
             Assert.Equal(wall.Id.ToString(), new ElementStorage(bottom).VRead(SFN.FI.wallIds));
         }
+
+        [Fact]
+        public void GetNewOrExistorMixedFi_PlacesOneTypePerSolidOfTheWall_AndFitsTheWallBetweenTheVoids()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var wall = doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, Level.Create(doc, 0).Id, 3));
+            wall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).IsReadOnly = true;
+            Solid Box(double z0, double z1) => GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(new List<Curve>
+            {
+                Line.CreateBound(new XYZ(0, -1, z0), new XYZ(10, -1, z0)), Line.CreateBound(new XYZ(10, -1, z0), new XYZ(10, 1, z0)),
+                Line.CreateBound(new XYZ(10, 1, z0), new XYZ(0, 1, z0)), Line.CreateBound(new XYZ(0, 1, z0), new XYZ(0, -1, z0)),
+            }) }, XYZ.BasisZ, z1 - z0);
+            TransmitterInit.Run(uiapp);
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(WalEditorAdvanced.Transmitter.pathToRFT));
+            System.IO.File.WriteAllText(WalEditorAdvanced.Transmitter.pathToRFT, string.Empty);
+            try
+            {
+                var family = Copier.GetFam(new List<Wall> { wall });
+
+                WalEditorAdvanced.General.GetNewOrExistorMixedFi.Run(ref family, (wall, new List<Solid> { Box(2.5, 4) }, new List<Solid> { Box(-1, 0.5) }),
+                    XYZ.Zero, Correlation.New, out var top, out var bottom);
+
+                var placed = top.Concat(bottom).Select(fi => fi.Symbol).ToList();
+                Assert.Equal(2, placed.Count);
+                Assert.All(placed, s => Assert.Same(family, s.Family));
+                Assert.Equal(2, placed.Select(s => s.Name).Where(n => n.StartsWith(wall.Id.ToString())).Distinct().Count());
+                Assert.Equal(0.3, wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble(), 6);
+                Assert.Equal(2.4, wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble(), 6);
+            }
+            finally { System.IO.File.Delete(WalEditorAdvanced.Transmitter.pathToRFT); }
+        }
     }
 }

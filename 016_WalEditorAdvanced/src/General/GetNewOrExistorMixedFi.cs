@@ -36,12 +36,12 @@ namespace WalEditorAdvanced.General
             if (flatness.flatnessSides == FlatnessSides.NONE)
                 return;
             Wall wall = pairSolid.wall;
-            // The wall spans from 0.2 above the highest bottom solid to 0.2 below the lowest top
-            // solid. With a bottom max of 3.0 and a top min of 10.0 it becomes 3.2 to 9.8. A
-            // missing side reads as 0.
+            // The wall reaches 0.2 into the voids: from 0.2 below the highest bottom solid to 0.2
+            // above the lowest top solid. With a bottom max of 3.0 and a top min of 10.0 it becomes
+            // 2.8 to 10.2. A missing side reads as 0 and is left as it is.
             WallResizer.Change(wall,
-                pairSolid.botSolidList.GetMaxZ() - 0.2,
                 pairSolid.topSolidList.GetMinZ() + 0.2,
+                pairSolid.botSolidList.GetMaxZ() - 0.2,
                 flatness);
             // Cutting comes after the resize so the voids act on the final wall size.
             VoidWallCutter.Cut(fibis, wall);
