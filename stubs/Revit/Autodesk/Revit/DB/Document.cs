@@ -251,12 +251,14 @@ namespace Autodesk.Revit.DB
 
         public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
 
-        /// <summary>Writes the document's title into the file (the stand-in's whole file format), then the document carries that path and file name.</summary>
+        /// <summary>Writes the document's title into the file (the stand-in's whole file format), then the document, and a family document's family, carry that path and file name.</summary>
         public void SaveAs(string filepath, SaveAsOptions options)
         {
             if (System.IO.File.Exists(filepath) && !options.OverwriteExistingFile)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The file " + filepath + " already exists.");
             Title = System.IO.Path.GetFileNameWithoutExtension(filepath);
+            if (OwnerFamily != null)
+                OwnerFamily.Name = Title;
             System.IO.File.WriteAllText(filepath, Title);
             PathName = filepath;
             IsModified = false;
