@@ -32,6 +32,24 @@ namespace EnvLoader.Tests
         private static FamilyInstance Instance(Document doc) => doc.AddElement(new FamilyInstance { Name = "Wall cast" });
 
         [Fact]
+        public void ExternalApplication_StartupRegistersItsFourUpdaters_ShutdownUnregistersThem()
+        {
+            var uiApp = new UIControlledApplication();
+            var before = UpdaterRegistry.GetRegisteredUpdaters();
+            // As the loader sets it when its file list doesn't name the updaters off.
+            var app = new WalEditorAdvanced.Application.ExternalApplication { isRunUpdaters = true };
+
+            Assert.Equal(Result.Succeeded, app.OnStartup(uiApp));
+            var ours = UpdaterRegistry.GetRegisteredUpdaters().Except(before).ToList();
+            Assert.Equal(new[] { "FamilyInstanceDeleteUpdater", "SelectOldWallsUpdater", "WallChangeUpdater", "WallDeleteUpdater" },
+                ours.Select(u => u.GetType().Name).OrderBy(n => n));
+            Assert.All(ours, u => Assert.Single(UpdaterRegistry.GetTriggers(u.GetUpdaterId())));
+
+            Assert.Equal(Result.Succeeded, app.OnShutdown(uiApp));
+            Assert.Equal(before.Count, UpdaterRegistry.GetRegisteredUpdaters().Count);
+        }
+
+        [Fact]
         public void SelectedWallsCommand_WithNothingSelected_Fails()
         {
             var doc = new Document();
