@@ -489,5 +489,55 @@ namespace EnvLoader.Tests
             }
             finally { System.IO.File.Delete(WalEditorAdvanced.Transmitter.pathToRFT); }
         }
+
+        // A wall's edge points from x0 to x1: left at y 0, right at y 1; top and bottom heights at each end.
+        private static PairLftRght Pair(double x0, double x1, double top0, double top1, double bot0, double bot1)
+        {
+            List<XYZ> Edge(double y, double z0, double z1) => new List<XYZ> { new XYZ(x0, y, z0), new XYZ(x1, y, z1) };
+            return new PairLftRght(Edge(0, top0, top1), Edge(1, top0, top1), Edge(0, bot0, bot1), Edge(1, bot0, bot1));
+        }
+
+        [Fact]
+        public void WallFlatnessGetter_RecordsTheFlatSide_AndClearsItsPoints()
+        {
+            var flatTop = Pair(0, 10, 3, 3, 0, 1);
+            var flatBoth = Pair(10, 20, 3, 3, 0, 0);
+
+            var flatness = WallFlatnessGetter.GetFlatnessAndDeleteFlatPoints(new List<Wall> { null, null }, new List<PairLftRght> { flatTop, flatBoth });
+
+            Assert.Equal(new[] { FlatnessSides.Top, FlatnessSides.Both }, flatness.Select(f => f.flatnessSides).ToArray());
+            Assert.Empty(flatTop.lftTop);
+            Assert.Equal(2, flatTop.lftBot.Count);
+            Assert.Empty(flatBoth.lftBot);
+        }
+
+        [Fact]
+        public void RemoverPointsByFlatSide_ClearsThePointsOfTheSidesThatAreNotFlat()
+        {
+            var flatBottom = Pair(0, 10, 3, 4, 0, 0);
+            var skewed = Pair(10, 20, 4, 5, 0, 1);
+
+            RemoverPointsByFlatSide.Run(FlatnessSides.FlatByLeft, new List<PairLftRght> { flatBottom });
+            RemoverPointsByFlatSide.Run(FlatnessSides.NotFlat, new List<PairLftRght> { skewed });
+
+            Assert.Empty(flatBottom.rghtTop);
+            Assert.Equal(2, flatBottom.rghtBot.Count);
+            Assert.Empty(skewed.lftTop);
+            Assert.Empty(skewed.rghtBot);
+        }
+
+        [Fact]
+        public void PairsCombainer_MergesTheTouchingFlatEdgesOfNeighbours_IntoTheFirst()
+        {
+            var first = Pair(0, 10, 3, 3, 0, 0);
+            var second = Pair(10, 20, 3, 3, 0, 0);
+            var flat = new List<WallFlatness> { new WallFlatness { flatnessSides = FlatnessSides.Flat }, new WallFlatness { flatnessSides = FlatnessSides.Flat } };
+
+            PairsCombainer.Run(new List<PairLftRght> { first, second }, flat);
+
+            Assert.Equal(new[] { 0.0, 10, 20 }, first.lftTop.Select(p => p.X));
+            Assert.Equal(new[] { 0.0, 10, 20 }, first.rghtBot.Select(p => p.X));
+            Assert.Empty(second.lftTop);
+        }
     }
 }

@@ -52,6 +52,7 @@ namespace EnvLoader.Tests
             var uiApp = new UIControlledApplication { ActiveAddInId = new AddInId(Guid.NewGuid()) };
 
             Assert.Equal(Result.Failed, app.OnStartup(uiApp));
+            Assert.NotNull(WallEditEventHandler.ExternalEvent);
             Assert.DoesNotContain(UpdaterRegistrar.RegisteredUpdaters, u => u.GetUpdaterId().AddInId.GetGUID() == uiApp.ActiveAddInId.GetGUID());
             Assert.Equal(Result.Succeeded, app.OnShutdown(uiApp));
         }
@@ -107,6 +108,21 @@ namespace EnvLoader.Tests
             var info = new LevelParameterExport.ElementExportInfo(wall);
             info.ParameterValues.Add(new LevelParameterExport.ParameterValueInfo(wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET), BuiltInParameter.WALL_BASE_OFFSET));
             return info;
+        }
+
+        [Fact]
+        public void WallSolidBuilder_NormalizeCurve_TurnsAnArcIntoTheFullCircle_OpenOppositeItsMidpoint()
+        {
+            var doc = new Document();
+            var builder = new WallSolidBuilder(WallCastCreator.Data.WallChangeType.Start, AddWall(doc, 10));
+            var arc = Arc.Create(new XYZ(1, 0, 2), new XYZ(-1, 0, 2), new XYZ(0, 1, 2));
+
+            var circle = (Arc)builder.NormalizeCurve(arc);
+
+            Assert.Equal(1, circle.Radius, 6);
+            Assert.Equal(2 * Math.PI - 0.002, circle.Length, 6);
+            Assert.True(circle.GetEndPoint(0).DistanceTo(new XYZ(0, -1, 0)) < 0.002);
+            Assert.True(circle.GetEndPoint(1).DistanceTo(new XYZ(0, -1, 0)) < 0.002);
         }
     }
 }

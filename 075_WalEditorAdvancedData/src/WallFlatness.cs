@@ -17,6 +17,8 @@ namespace WalEditorAdvancedData
         TopFlat, BottomFlat, BothFlat,NonFlatSides,
         Top = TopFlat, Bottom = BottomFlat, Both = BothFlat,
         // GetNewOrExistorMixedFi's names: solids on both sides, only bottom ones, only top ones, none.
-        TOP_BOT = Both, LEFT0 = Bottom, LEFT1 = Top, NONE = NonFlatSides + 1
+        TOP_BOT = Both, LEFT0 = Bottom, LEFT1 = Top, NONE = NonFlatSides + 1,
+        // RemoverPointsByFlatSide's, PairsCombainer's and WallFlatStateGetter's names.
+        Flat = Both, FlatByLeft = Bottom, FlatByRight = Top, NotFlat = NonFlatSides, Defect = Both, Skewness = NonFlatSides
     }
 }

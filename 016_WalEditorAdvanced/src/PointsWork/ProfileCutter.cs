@@ -62,7 +62,7 @@ namespace WalEditorAdvanced.PointsWork
         /// </summary>
         private static void Gather(iCurve baseCrv, List<XYZ> points, List<Points3D2D> mergered, List<PointsiCurve> personalPoints, List<XYZ> strictPoints)
         {
-            var pc = personalPoints.Where(i => baseCrv.isEqual(i.iC)).First();
+            var pc = personalPoints.Where(i => baseCrv.IsEqual(i.iC)).First();
             for (int j = 0; j < pc.points.Count; j++)
             {
                 var pnt = Fn.Z00(pc.points[j]);
@@ -188,15 +188,15 @@ namespace WalEditorAdvanced.PointsWork
 
             for (int i = 0; i < crvsSource.Count; i++)
             {
-                resultCurve.Add (Fn.D3ToD2(crvsSource[i], crvsSource[i].iCurveUp(0,string.Empty), k));
+                resultCurve.Add (Fn.ProjectCurveTo2D(crvsSource[i], crvsSource[i].iCurveUp(0,string.Empty), k));
 
                 // Only the first group that matches each curve is used.
-                var pnts3D = crvsRes.Where(c => c.iC.isEqual(crvsSource[i])).Select(c => c.points).ToList();
+                var pnts3D = crvsRes.Where(c => c.iC.IsEqual(crvsSource[i])).Select(c => c.points).ToList();
                 List<XYZ> pnts2D;
                 if (pnts3D.Count > 0)
                 {
                     pnts2D = new List<XYZ>();
-                    pnts2D.AddRange(Fn.D3ToD2(pnts3D[0], crvsSource[i], k));
+                    pnts2D.AddRange(Fn.ProjectProfileTo2D(pnts3D[0], crvsSource[i], k));
                     newPoints.AddRange(pnts2D);
                     for (int j = 0; j < pnts3D[0].Count; j++)
                     {
@@ -233,7 +233,7 @@ namespace WalEditorAdvanced.PointsWork
                     if (crvs[j].iCurveUp(0, string.Empty).Distance(Fn.Z00(pnts[i]))< sensitivity)
                     {
                         // 3 check if this pnts already placed
-                        var sameCrvIndxs = result.Select((pt, idx) => new { idx, pt }).Where(x => x.pt.iC.isEqual( crvs[j])).ToList();
+                        var sameCrvIndxs = result.Select((pt, idx) => new { idx, pt }).Where(x => x.pt.iC.IsEqual( crvs[j])).ToList();
                         if (sameCrvIndxs.Count > 0)
                         {
                             result[sameCrvIndxs[0].idx].points.Add(pnts[i]);

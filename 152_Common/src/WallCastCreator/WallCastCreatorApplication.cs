@@ -5,7 +5,8 @@ namespace WallCastCreator
 {
     /// <summary>
     /// The wall cast creator as the loader starts it: at startup it sets up the wall updater that
-    /// watches the walls carrying the cast schema; at shutdown it resets it.
+    /// watches the walls carrying the cast schema, and the external event that rebuilds the casts of
+    /// the pending walls; at shutdown it resets the updater.
     /// </summary>
     public class WallCastCreatorApplication : IExternalApplication
     {
@@ -17,6 +18,7 @@ namespace WallCastCreator
         /// </summary>
         public Result OnStartup(UIControlledApplication application)
         {
+            WallEditEventHandler.ExternalEvent = ExternalEvent.Create(new WallEditEventHandler());
             try
             {
                 _wallUpdater = new WallUpdater(application);

@@ -47,6 +47,22 @@ namespace Autodesk.Revit.DB
             XYZ shift = last.First().GetEndPoint(0) - first.First().GetEndPoint(0);
             return CreateExtrusionGeometry(new List<CurveLoop> { first }, shift, shift.GetLength());
         }
+        /// <summary>Blends each profile into the next, joining their vertices in order (the loops stand where they are on the path); ends are capped.</summary>
+        public static Solid CreateSweptBlendGeometry(Curve pathCurve, IList<double> pathParams, IList<CurveLoop> profileLoops, ICollection<VertexPair> vertexPairs)
+        {
+            var rings = profileLoops.Select(l => l.Select(c => c.GetEndPoint(0)).ToList()).ToList();
+            if (rings.Count < 2 || pathParams.Count != rings.Count || rings.Any(r => r.Count != rings[0].Count))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The profiles do not match the path parameters or each other.");
+            var faces = new List<Face> { new PlanarFace(new List<CurveLoop> { profileLoops.First() }), new PlanarFace(new List<CurveLoop> { profileLoops.Last() }) };
+            for (int k = 0; k + 1 < rings.Count; k++)
+                for (int i = 0; i < rings[k].Count; i++)
+                {
+                    int j = (i + 1) % rings[k].Count;
+                    faces.Add(new PlanarFace(new List<CurveLoop> { Polygon(new List<XYZ> { rings[k][i], rings[k][j], rings[k + 1][j] }) }));
+                    faces.Add(new PlanarFace(new List<CurveLoop> { Polygon(new List<XYZ> { rings[k][i], rings[k + 1][j], rings[k + 1][i] }) }));
+                }
+            return new Solid(faces);
+        }
         private static CurveLoop Polygon(IList<XYZ> points)
         {
             var loop = new CurveLoop();
