@@ -82,6 +82,9 @@ namespace EnvLoader.Tests
                     new frmSignInCheckEmail("user@example.com"), new frmSignInPassword("user@example.com"), new updtr.frmProgress()
                 };
                 forms.Add(new frmSignInEmail(forms[0]));
+                // The registration windows: the licence service answers an empty state (nobody signed in).
+                var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+                forms.AddRange(new Form[] { new frmRegistration2(license.License.GetState(), uiapp), new frmRegistrationLicense(uiapp), new frmRegistrationLicense2() });
                 foreach (Form form in forms)
                 {
                     form.Show();
