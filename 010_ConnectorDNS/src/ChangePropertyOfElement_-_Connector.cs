@@ -1,5 +1,6 @@
 using System;
 using ConnectorDNS;
+using EnumsD;
 
 /// <summary>
 /// Gives the connector one set of calls whatever the release. Each method must be given the model's

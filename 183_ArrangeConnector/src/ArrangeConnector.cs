@@ -52,9 +52,9 @@ namespace ArrangeConnector
         /// </summary>
         public ArrangeConnector(int revitVersion)
         {
-            // Values of 24 and above take the After24 implementation. Every lower value, including
-            // zero or a negative, falls through to Before24.
-            if (revitVersion >= 24)
+            // Versions 2024 and above take the After24 implementation. Every lower value falls
+            // through to Before24.
+            if (revitVersion >= 2024)
             {
                 impl = new ImplementationAfter24();
             }

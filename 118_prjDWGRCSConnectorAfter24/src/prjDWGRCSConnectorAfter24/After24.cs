@@ -1,7 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
 
-using Caltevia.RevitJsonSchema.Interfaces;
 
 using prjDWGRCSConnectorAfter24;
 

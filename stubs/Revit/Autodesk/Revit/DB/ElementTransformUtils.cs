@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): copies and moves elements; a moved element's box follows its location, unless that location cannot move.
+// Stand-in for the host (Revit API): copies, moves and rotates elements; a moved element's box follows its location, unless that location cannot move; a rotated toposolid turns its shape.
 using System.Collections.Generic;
 namespace Autodesk.Revit.DB
 {
@@ -43,6 +43,8 @@ namespace Autodesk.Revit.DB
                 element.Location = new LocationPoint(rotation.OfPoint(p.Point)) { Rotation = p.Rotation + angle };
             else if (element?.Location is LocationCurve c)
                 c.Curve = c.Curve.CreateTransformed(rotation);
+            else if (element is Toposolid toposolid)
+                toposolid.TransformShape(rotation);
         }
     }
 }

@@ -9,6 +9,11 @@ namespace Autodesk.Revit.DB
             Name = name;
             DataType = dataType;
         }
+
+        /// <summary>The form of hosts before 2023: the parameter type is held as its spec.</summary>
+        public ExternalDefinitionCreationOptions(string name, ParameterType parameterType) : this(name, parameterType == ParameterType.Text ? SpecTypeId.String.Text : new ForgeTypeId())
+        {
+        }
         public ForgeTypeId DataType { get; }
         public string Description { get; set; } = string.Empty;
         public Guid GUID { get; set; } = Guid.NewGuid();

@@ -29,7 +29,7 @@ namespace Autodesk.Revit.DB
                 case Solid solid: return SolidUtils.CreateTransformed(solid, transform);
                 case Curve curve: return curve.CreateTransformed(transform);
                 case GeometryElement element: return element.GetTransformed(transform);
-                case GeometryInstance instance: return new GeometryInstance(instance.SymbolGeometry, transform.Multiply(instance.Transform));
+                case GeometryInstance instance: return new GeometryInstance(instance.Symbol, instance.SymbolGeometry, transform.Multiply(instance.Transform));
                 default: return geometry;
             }
         }

@@ -14,6 +14,15 @@ namespace Autodesk.Revit.DB
             Transform = transform;
         }
 
+        /// <summary>Stand-in only: an instance of the given symbol (an element type that a document holds).</summary>
+        public GeometryInstance(Element symbol, GeometryElement symbolGeometry, Transform transform) : this(symbolGeometry, transform)
+        {
+            Symbol = symbol;
+        }
+
+        /// <summary>The document that holds the symbol (null for geometry made without one).</summary>
+        public Document GetDocument() => Symbol?.Document;
+
         /// <summary>The symbol geometry placed by the transform (curves, meshes and solids are moved; other kinds are kept).</summary>
         public GeometryElement GetInstanceGeometry() => new GeometryElement(SymbolGeometry.Select(g =>
             g is Curve curve ? curve.CreateTransformed(Transform)
@@ -22,6 +31,11 @@ namespace Autodesk.Revit.DB
             : g));
 
         public GeometryElement GetInstanceGeometry(Transform transform) => GetInstanceGeometry().GetTransformed(transform);
+
+        public SymbolGeometryId GetSymbolGeometryId() => new SymbolGeometryId(Symbol?.Id ?? ElementId.InvalidElementId);
+
+        /// <summary>The symbol's element, as hosts before 2024 hand it out.</summary>
+        public Element Symbol { get; }
 
         public GeometryElement SymbolGeometry { get; }
 

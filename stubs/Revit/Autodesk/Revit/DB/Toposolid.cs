@@ -75,5 +75,19 @@ namespace Autodesk.Revit.DB
                 ids.Add(Create(Document, new List<CurveLoop> { loop }, TypeId, LevelId).Id);
             return ids;
         }
+
+        /// <summary>Stand-in only: moves the loops, the sketch and the shape points by the transform, as the host does when the toposolid is rotated.</summary>
+        internal void TransformShape(Transform transform)
+        {
+            for (int i = 0; i < Profile.Count; i++)
+                Profile[i] = CurveLoop.CreateViaTransform(Profile[i], transform);
+            if (Document.GetElement(SketchIdOfHost) is Sketch sketch)
+                foreach (CurveArray loop in sketch.Profile)
+                    for (int i = 0; i < loop.Count; i++)
+                        loop[i] = loop[i].CreateTransformed(transform);
+            foreach (var vertex in GetSlabShapeEditor().SlabShapeVertices)
+                vertex.Position = transform.OfPoint(vertex.Position);
+            ResetGeometry();
+        }
     }
 }
