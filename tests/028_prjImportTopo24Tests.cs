@@ -6,7 +6,7 @@ using Xunit;
 
 namespace EnvLoader.Tests
 {
-    public class prjImportTopo24Tests
+    public class ImportTopo24Tests
     {
         private static readonly List<XYZ> Survey = new List<XYZ> { new XYZ(10, 0, 1), new XYZ(20, 0, 2), new XYZ(20, 10, 3), new XYZ(10, 10, 2) };
 

@@ -29,7 +29,7 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void From2024ASymbolThatNoDocumentHoldsCannotBeNamed()
+        public void TheSymbolIsReadDirectlyUntil2023AndThroughItsDocumentFrom2024()
         {
             var doc = new Document();
             var loose = InstanceOf(new ElementType { Name = "loose" });
