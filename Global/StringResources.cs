@@ -4,4 +4,7 @@ internal static partial class StringResources
     internal static string Get(int key) => "#" + key;
 
     internal static string pw(int key) => "#" + key;
+
+    // 193_part's GetString reads a key that its cache lacks through here.
+    private static string Decrypt(int key, bool cacheResult) => "#" + key;
 }

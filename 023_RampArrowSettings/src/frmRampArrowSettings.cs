@@ -82,7 +82,7 @@ namespace RampArrowSettings
             // millimetres.
             text = Math.Round(convertFromFeetToUnits(cdoc, Convert.ToDouble(ReplaceValue(text))), 3, MidpointRounding.AwayFromZero).ToString().Replace(',', '.');
             var clOldConnector = new clOldConnector(cdoc);
-            GetSizeTextBox().Text = clOldConnector.ChangeTextToExternalUnitFormat(text, cdoc.GetUnits(), InternalUnitType.UT_Length);
+            GetSizeTextBox().Text = clOldConnector.ChangeTextToExternalUnitFormat(text, cdoc.GetUnits(), InternalUnitType.Length);
             GetExtensionCheckBox().Checked = rampArrowDataStorage.ReadBoolField("UseFilledStyle", false);
             GetShowArrowsCheckBox().Checked = rampArrowDataStorage.ReadBoolField("ViewProjection", false);
             GetCombineCheckBox().Checked = rampArrowDataStorage.ReadBoolField("UnionArrows", false);
@@ -134,7 +134,7 @@ namespace RampArrowSettings
                 SetSizeTextBox(txt);
                 // An unparsable size yields 0.0 rather than failing. Reading this property also
                 // rewrites the size box, so it has a side effect on the form.
-                double result = new clOldConnector(cdoc).TryParse(GetSizeTextBox().Text, cdoc.GetUnits(), InternalUnitType.UT_Length, ref num) ? num : 0.0;
+                double result = new clOldConnector(cdoc).TryParse(GetSizeTextBox().Text, cdoc.GetUnits(), InternalUnitType.Length, ref num) ? num : 0.0;
                 return result;
             }
         }
@@ -177,7 +177,7 @@ namespace RampArrowSettings
                 }
             }
 
-            if (new clOldConnector(cdoc).TryParse(GetSizeTextBox().Text, cdoc.GetUnits(), InternalUnitType.UT_Length, ref resultHeight) == false)
+            if (new clOldConnector(cdoc).TryParse(GetSizeTextBox().Text, cdoc.GetUnits(), InternalUnitType.Length, ref resultHeight) == false)
             {
                 var mainText = MultiLangManager.GetValue(MultiLangKey.MsgCaptionMessage);
                 var commonText = MultiLangManager.GetValue(MultiLangKey.MsgInputCorrectValueText);
@@ -321,11 +321,11 @@ namespace RampArrowSettings
         {
             if (save())
             {
-                // The apply step finds a loaded assembly whose name starts with "RampArrow" and
-                // calls its CreateLines.UpdateRampArrow by reflection. The argument order here
-                // must match that method's parameters.
+                // The apply step finds the loaded assembly that holds the ramp arrow and calls its
+                // CreateLines.UpdateRampArrow by reflection. The argument order here must match
+                // that method's parameters.
                 var assemblies = AppDomain.CurrentDomain.GetAssemblies();
-                var assembly = assemblies.FirstOrDefault((fa) => fa.GetName().Name.StartsWith("RampArrow"));
+                var assembly = assemblies.FirstOrDefault((fa) => fa.GetType("RampArrow.CreateLines") != null);
                 const string methodName = "UpdateRampArrow";
                 var type = assembly.GetType("RampArrow.CreateLines");
                 if (type != null)
@@ -384,12 +384,12 @@ namespace RampArrowSettings
         public double convertToFeet(Document doc, double val)
         {
             var connector = new clOldConnector(doc);
-            return connector.ConvertToInternalUnits(doc, val, InternalUnitType.UT_Length);
+            return connector.ConvertToInternalUnits(doc, val, InternalUnitType.Length);
         }
         public double convertFromFeetToUnits(Document doc, double val)
         {
             var connector = new clOldConnector(doc);
-            return connector.ConvertFromInternalUnits(doc, val, InternalUnitType.UT_Length);
+            return connector.ConvertFromInternalUnits(doc, val, InternalUnitType.Length);
         }
         private void txtSizeArrow_LostFocus(object sender, EventArgs e)
         {
@@ -400,7 +400,7 @@ namespace RampArrowSettings
             var connector = new clOldConnector(cdoc);
             // On leaving the box, the text is reformatted in the project's length units with a
             // point separator, so what the user sees matches what is parsed.
-            textBox.Text = connector.ChangeTextToExternalUnitFormat(textBox.Text.Replace(',', '.'), cdoc.GetUnits(), InternalUnitType.UT_Length);
+            textBox.Text = connector.ChangeTextToExternalUnitFormat(textBox.Text.Replace(',', '.'), cdoc.GetUnits(), InternalUnitType.Length);
         }
     }
 }

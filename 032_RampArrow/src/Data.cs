@@ -24,25 +24,21 @@ namespace RampArrow
         /// so each must parse as a Guid and stay fixed across releases to find stored data.
         /// </summary>
         public static string RampSchemaGUID 
-            => "635fd2fa-1kd0-42ea-8061-27e2df221efa";
+            => "635fd2fa-1ad0-42ea-8061-27e2df221efa";
         public static string DirectShapeSchemaGUID 
             => "635fd2fa-1ad0-42ea-8062-27e2df221efa";
         public static string RampUpdaterGuid 
-            => "635fd2fa-1hb0-42ea-8063-27e2df221efa";
+            => "635fd2fa-1ab0-42ea-8063-27e2df221efa";
         public static string DirectShapeUpdaterGUID 
-            => "635fd2fa-1kd0-42ea-8064-27e2df221efa";
+            => "635fd2fa-1ad0-42ea-8064-27e2df221efa";
 
         // Messages:
         public static string MessageExtendedArrowIsNotAllowedGUID 
             => "6f0c9b5c-bb41-4f2c-b191-186dd9f8f71b";
-        /// <summary>
-        /// Shares its id with the other two messages, so all three are treated as one message kind
-        /// wherever the id is used.
-        /// </summary>
         public static string MessagePointIsOutOfBoundaryGUID 
-            => "6f0c9b5c-bb41-4f2c-b191-186dd9f8f71b";
+            => "6f0c9b5c-bb41-4f2c-b191-186dd9f8f71c";
         public static string MessageArrowInvisibleGUID 
-            => "6f0c9b5c-bb41-4f2c-b191-186dd9f8f71b";
+            => "6f0c9b5c-bb41-4f2c-b191-186dd9f8f71d";
         public static string MessageExtendedArrowIsNotAllowedText 
             => Localizer.Translate2(MultiLangKey.MsgMessageExtendedArrowIsNotAllowedText);
         public static string MessagePointIsOutText 

@@ -4,4 +4,14 @@ internal static partial class ApplicationState
     /// Nullable, so "not set yet" stays distinct from any real state value.
     /// </summary>
     private static int? state;
+
+    /// <summary>
+    /// The host's application that the ramp arrow started with.
+    /// </summary>
+    private static Autodesk.Revit.UI.UIControlledApplication application;
+
+    internal static void SetApplication(Autodesk.Revit.UI.UIControlledApplication uiControlledApplication)
+    {
+        application = uiControlledApplication;
+    }
 }

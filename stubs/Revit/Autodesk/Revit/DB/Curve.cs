@@ -126,6 +126,8 @@ namespace Autodesk.Revit.DB
 
         public Reference Reference { get; set; }
 
+        public void SetGraphicsStyleId(ElementId id) => GraphicsStyleId = id;
+
         private static XYZ SegmentsMeet(XYZ p1, XYZ p2, XYZ q1, XYZ q2)
         {
             // Closest points of the two segments; they meet when those are within 1e-9.

@@ -1,5 +1,6 @@
-// Stand-in for the host (Revit API): copies and moves elements; a moved element's box follows its location, unless that location cannot move.
+// Stand-in for the host (Revit API): copies and moves elements; a moved element's box follows its location, unless that location cannot move; a direct shape's curves move with it.
 using System.Collections.Generic;
+using System.Linq;
 namespace Autodesk.Revit.DB
 {
     public static class ElementTransformUtils
@@ -32,6 +33,8 @@ namespace Autodesk.Revit.DB
             {
                 var element = document.GetElement(id) ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not in the document.");
                 element.Location?.Move(translation);
+                if (element is DirectShape shape)
+                    shape.SetShape(shape.get_Geometry(new Options()).Select(g => g is Curve c ? c.CreateTransformed(Transform.CreateTranslation(translation)) : g).ToList());
             }
         }
 

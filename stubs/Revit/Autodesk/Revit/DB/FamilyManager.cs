@@ -11,6 +11,9 @@ namespace Autodesk.Revit.DB
             _document = document;
         }
 
+        public FamilyParameter AddParameter(string parameterName, BuiltInParameterGroup parameterGroup, ParameterType parameterType, bool isInstance) =>
+            AddParameter(parameterName, new ForgeTypeId(parameterGroup.ToString()), (Category)null, isInstance);
+
         public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, Category familyCategory, bool isInstance)
         {
             RequireTransaction();

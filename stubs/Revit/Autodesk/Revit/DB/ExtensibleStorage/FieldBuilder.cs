@@ -33,6 +33,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return this;
         }
 
+        /// <summary>The units of a field before specs replaced them: a length field gets the length spec.</summary>
+        public FieldBuilder SetUnitType(UnitType unitType)
+        {
+            _spec = unitType == UnitType.UT_Length ? SpecTypeId.Length : new ForgeTypeId();
+            return this;
+        }
+
         public FieldBuilder SetSubSchemaGUID(Guid guid)
         {
             _subSchemaGuid = guid;

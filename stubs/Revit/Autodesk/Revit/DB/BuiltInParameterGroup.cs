@@ -1,0 +1,9 @@
+// Stand-in for the host (Revit API): the groups of parameters before group ids replaced them (only those the callers name).
+namespace Autodesk.Revit.DB
+{
+    public enum BuiltInParameterGroup
+    {
+        INVALID = -1,
+        PG_CONSTRAINTS = -5000000,
+    }
+}
