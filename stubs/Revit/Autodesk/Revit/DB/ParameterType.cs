@@ -4,6 +4,7 @@ namespace Autodesk.Revit.DB
     public enum ParameterType
     {
         Invalid = 0,
-        Text = 1
+        Text = 1,
+        Length = 2,
     }
 }
