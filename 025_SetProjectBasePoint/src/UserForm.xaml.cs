@@ -25,7 +25,7 @@ namespace SetProjectBasePoint
             Icon = (ImageSource)MultiLan.ResourceConfigurator.Icon;
             activeUIApp = uiapp;
         }
-        internal void Show(ElevationViewModel elevationViewModel)
+        internal void Show(WPF.ElevationViewModel elevationViewModel)
         {
             Show();
             this.txtElevation.DataContext = elevationViewModel;

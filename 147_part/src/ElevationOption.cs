@@ -74,6 +74,8 @@ internal sealed class ElevationOption
         return _elevationCategoryName;
     }
 
+    public string CategoryName => _elevationCategoryName;
+
     public bool IsValid => _isValid;
 
 
@@ -95,7 +97,7 @@ internal sealed class ElevationOption
 
         var oldconn = new clOldConnector(lvl.Document);
         
-        string zFormatted = oldconn.Format(lvl.Document.GetUnits(), InternalUnitType.UT_Length, z);
+        string zFormatted = oldconn.Format(lvl.Document.GetUnits(), InternalUnitType.Length, z);
 
         return name + " - " + zFormatted;
 

@@ -9,7 +9,7 @@ using SnapSketchPlan.Entities.MultilangManagerNS;
 /// </summary>
 internal sealed class TranslationService : ILocalizationService
 {
-    private MultiLan? _multiLanguage;
+    private MultiLan.MultiLan? _multiLanguage;
 
     /// <summary>
     /// English text used when the file gives no non-blank entry for a key.
@@ -40,7 +40,7 @@ internal sealed class TranslationService : ILocalizationService
     public void Initialize()
     {
         var directory = GetDirectory();
-        _multiLanguage = new MultiLan(Path.Combine(directory, "Multilang.txt"));
+        _multiLanguage = new MultiLan.MultiLan(Path.Combine(directory, "Multilang.txt"));
     }
 
     /// <summary>

@@ -51,7 +51,7 @@ namespace SetProjectBasePoint.ProjectBasePoint
         {
             userForm = new UserForm(uiapp);
 
-            ElevationViewModel viewModel = new ElevationViewModel(userForm, uiapp.ActiveUIDocument.Document);
+            WPF.ElevationViewModel viewModel = new WPF.ElevationViewModel(userForm, uiapp.ActiveUIDocument.Document);
 
             userForm.Show(viewModel);
 

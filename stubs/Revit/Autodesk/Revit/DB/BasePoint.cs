@@ -1,8 +1,18 @@
-// Stand-in for the host (Revit API): the project base point or the survey point.
+// Stand-in for the host (Revit API): the project base point or the survey point, found by its category.
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public class BasePoint : Element
     {
         public bool Clipped { get; set; }
+
+        public static BasePoint GetProjectBasePoint(Document document) =>
+            document.Elements.OfType<BasePoint>().FirstOrDefault(p => p.Category?.BuiltInCategory == BuiltInCategory.OST_ProjectBasePoint);
+
+        public static BasePoint GetSurveyPoint(Document document) =>
+            document.Elements.OfType<BasePoint>().FirstOrDefault(p => p.Category?.BuiltInCategory == BuiltInCategory.OST_SharedBasePoint);
+
+        public XYZ Position { get; set; } = XYZ.Zero;
     }
 }

@@ -6,6 +6,7 @@ namespace Autodesk.Revit.DB
         INVALID = -1,
         OST_Floors = -2000032,
         OST_GenericModel = -2000151,
+        OST_IOSSketchGrid = -2000510,
         OST_Lines = -2000051,
         OST_ProjectBasePoint = -2001271,
         OST_SharedBasePoint = -2001272,

@@ -17,7 +17,7 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector(Document document, ElementId viewId) : this(document)
         {
-            _elements = _elements.Where(e => !(e is View) && !(e is ElementType));
+            _elements = _elements.Where(e => !(e is View) && !(e is ElementType) && (e.OwnerViewId == ElementId.InvalidElementId || e.OwnerViewId == viewId));
         }
 
         public FilteredElementCollector(Document document, ICollection<ElementId> elementIds)

@@ -1,5 +1,6 @@
 // Stand-in for the host (Revit API): a view of the model, held as an element.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -33,6 +34,13 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the elements hidden in this view.</summary>
         public ISet<ElementId> HiddenElementIds { get; } = new HashSet<ElementId>();
 
+        /// <summary>Removes the view's work plane grid (the element of category OST_IOSSketchGrid that the view owns).</summary>
+        public void HideActiveWorkPlane()
+        {
+            foreach (var grid in WorkPlaneGrids())
+                Document.Delete(grid.Id);
+        }
+
         public void HideElements(ICollection<ElementId> elementIds) => HiddenElementIds.UnionWith(elementIds);
 
         public bool IsTemplate { get; set; }
@@ -48,6 +56,13 @@ namespace Autodesk.Revit.DB
 
         public SketchPlane SketchPlane { get; set; }
 
+        /// <summary>Shows the work plane as a grid element of category OST_IOSSketchGrid that the view owns.</summary>
+        public void ShowActiveWorkPlane()
+        {
+            if (!WorkPlaneGrids().Any())
+                Document.AddElement(new Element { Category = new Category(BuiltInCategory.OST_IOSSketchGrid), OwnerViewId = Id });
+        }
+
         public TemporaryViewModes TemporaryViewModes { get; } = new TemporaryViewModes();
 
         public void UnhideElements(ICollection<ElementId> elementIdSet) => HiddenElementIds.ExceptWith(elementIdSet);
@@ -59,5 +74,8 @@ namespace Autodesk.Revit.DB
         public ElementId ViewTemplateId { get; set; } = ElementId.InvalidElementId;
 
         public ViewType ViewType { get; set; } = ViewType.FloorPlan;
+
+        private IEnumerable<Element> WorkPlaneGrids() =>
+            Document.Elements.Where(e => e.OwnerViewId == Id && e.Category?.BuiltInCategory == BuiltInCategory.OST_IOSSketchGrid).ToList();
     }
 }

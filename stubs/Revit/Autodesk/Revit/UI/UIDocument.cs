@@ -36,6 +36,10 @@ namespace Autodesk.Revit.UI
             return _openViews;
         }
 
+        /// <summary>The user places instances of the type until Esc; no one places any here, so the placement is cancelled as by Esc.</summary>
+        public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol) =>
+            throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the placement.");
+
         public void RefreshActiveView() { }
 
         public Selection.Selection Selection { get; }
