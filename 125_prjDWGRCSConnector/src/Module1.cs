@@ -1,7 +1,7 @@
 /// <summary>
 /// Empty entry point; the project only needs one to build, and nothing runs here.
 /// </summary>
-internal class Module1
+internal partial class Module1
 {
   private static void Main()
   {

@@ -1,6 +1,6 @@
 using System;
 
-internal class Module1
+internal partial class Module1
 {
 	/// <summary>
 	/// Returns squared horizontal distance with no square root, so compare it against a squared
