@@ -7,7 +7,7 @@ namespace ViewRangeControl.Common
 {
     internal static class MLService
     {
-        public static MultiLan ML;
+        public static MultiLan.MultiLan ML;
 
         private static string _langFolderName = "Lang";
         private static string _jsonFile = "ViewRangeControl.json";
@@ -22,7 +22,7 @@ namespace ViewRangeControl.Common
                 if (langDir?.Exists == true) {
                     string jsonPath = Path.Combine(langDir.FullName, _jsonFile);
                     if (File.Exists(jsonPath)) {
-                        ML = new MultiLan(jsonPath);
+                        ML = new MultiLan.MultiLan(jsonPath);
                     }
                 }
             }
@@ -35,7 +35,7 @@ namespace ViewRangeControl.Common
                     if (dir?.Exists == true) {
                         string jsonPath = Path.Combine(dir.FullName, _langFolderName, _jsonFile);
                         if (File.Exists(jsonPath)) {
-                            ML = new MultiLan(jsonPath);
+                            ML = new MultiLan.MultiLan(jsonPath);
                         }
                     }
                 }

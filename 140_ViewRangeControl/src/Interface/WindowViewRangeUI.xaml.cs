@@ -222,7 +222,7 @@ namespace ViewRangeControl.Interface
                 TextBoxOffsetTop.Text = MLService.Translate("textVaries");
             else
                 TextBoxOffsetTop.Text = connector.ChangeTextToExternalUnitFormat(ConvertFromInternalUnits(topValue)
-                .ToString().Replace(",", "."), units, InternalUnitType.LENGTH);
+                .ToString().Replace(",", "."), units, InternalUnitType.Length);
 
             //Fill CutPlane
             ElementId cutplaneElem = pvr.GetLevelId(PlanViewPlane.CutPlane);
@@ -297,7 +297,7 @@ namespace ViewRangeControl.Interface
                 TextBoxOffsetCutPlane.Text = MLService.Translate("textVaries");
             else
                 TextBoxOffsetCutPlane.Text = connector.ChangeTextToExternalUnitFormat(ConvertFromInternalUnits(cutPlaneValue)
-                    .ToString().Replace(",", "."), units, InternalUnitType.LENGTH);
+                    .ToString().Replace(",", "."), units, InternalUnitType.Length);
 
             //Fill Bottom
             ElementId bottomElem = pvr.GetLevelId(PlanViewPlane.BottomClipPlane);
@@ -379,7 +379,7 @@ namespace ViewRangeControl.Interface
                 TextBoxOffsetBottom.Text = MLService.Translate("textVaries");
             else
                 TextBoxOffsetBottom.Text = connector.ChangeTextToExternalUnitFormat(ConvertFromInternalUnits(bottomValue)
-                .ToString().Replace(",", "."), units, InternalUnitType.LENGTH);
+                .ToString().Replace(",", "."), units, InternalUnitType.Length);
 
             //Fill ViewDepth
             ElementId viewDepthElem = pvr.GetLevelId(PlanViewPlane.ViewDepthPlane);
@@ -460,7 +460,7 @@ namespace ViewRangeControl.Interface
                 TextBoxOffsetViewDepth.Text = MLService.Translate("textVaries");
             else
                 TextBoxOffsetViewDepth.Text = connector.ChangeTextToExternalUnitFormat(ConvertFromInternalUnits(viewDepthValue)
-                .ToString().Replace(",", "."), units, InternalUnitType.LENGTH);
+                .ToString().Replace(",", "."), units, InternalUnitType.Length);
         }
 
         /// <summary>
@@ -538,13 +538,13 @@ namespace ViewRangeControl.Interface
 
             double evaluatedResult = 0;
             // TryParse returns false on bad input. That false is turned into an exception here.
-            if (!connector.TryParse(expression, doc.GetUnits(), InternalUnitType.LENGTH, out evaluatedResult))
+            if (!connector.TryParse(expression, doc.GetUnits(), InternalUnitType.Length, ref evaluatedResult))
             {
                 throw new Exception("Wrong data");
             }
             else
             {
-                evaluatedResult = connector.ConvertFromInternalUnits(doc, evaluatedResult, InternalUnitType.LENGTH);
+                evaluatedResult = connector.ConvertFromInternalUnits(doc, evaluatedResult, InternalUnitType.Length);
                 return evaluatedResult;
             }
         }
@@ -552,7 +552,7 @@ namespace ViewRangeControl.Interface
         private double ConvertFromInternalUnits(double value)
         {
             clOldConnector connector = new clOldConnector(GlobalVars.Doc);
-            return connector.ConvertFromInternalUnits(GlobalVars.Doc, value, InternalUnitType.LENGTH);
+            return connector.ConvertFromInternalUnits(GlobalVars.Doc, value, InternalUnitType.Length);
         }
 
         /// <summary>
@@ -562,7 +562,7 @@ namespace ViewRangeControl.Interface
         private double ConvertToInternalUnits(double value)
         {
             clOldConnector connector = new clOldConnector(GlobalVars.Doc);
-            return connector.ConvertToInternalUnits(GlobalVars.Doc, value, InternalUnitType.LENGTH);
+            return connector.ConvertToInternalUnits(GlobalVars.Doc, value, InternalUnitType.Length);
         }
 
         private void ButtonClose_Click(object sender, RoutedEventArgs e)
@@ -734,15 +734,15 @@ namespace ViewRangeControl.Interface
             {
                 clOldConnector connector = new clOldConnector(GlobalVars.Doc);
                 tb.Text = connector.ChangeTextToExternalUnitFormat(tb.Text.Replace(",", "."),
-                    GlobalVars.Doc.GetUnits(), InternalUnitType.LENGTH);
+                    GlobalVars.Doc.GetUnits(), InternalUnitType.Length);
             }
             catch { }
         }
 
         /// <summary>
         /// Builds one ViewRangeManagement entry per plane and stores the four together in
-        /// ViewRangeSettings.ListViewRange. The entries are in the order Top, CutPlane, Bottom,
-        /// ViewDepth.
+        /// ViewRangeSettings.ListViewRange. The entries are in the order Top, Bottom, CutPlane,
+        /// ViewDepth, the order ViewRangeSetter reads them in.
         /// </summary>
         public void ApplyChangesViewRange()
         {
@@ -834,7 +834,6 @@ namespace ViewRangeControl.Interface
                 }
                 catch { }
             }
-            list.Add(vrmCP);
 
             string bottomKey = ((TextBlock)ComboBoxBottom.SelectedItem).Tag.ToString();
 
@@ -866,6 +865,7 @@ namespace ViewRangeControl.Interface
                 catch { }
             }
             list.Add(vrmB);
+            list.Add(vrmCP);
 
             string viewDepthKey = ((TextBlock)ComboBoxViewDepth.SelectedItem).Tag.ToString();
 

@@ -7,8 +7,6 @@ using System.Windows.Media.Imaging;
 
 using Language = MultiLan.ResourceConfigurator;
 
-using AbstractionLanLoader = MultiLan.LanManager;
-using EnvironmentColor = Autodesk.Windows.ColorTheme;
 using License = license.License;
 
 namespace Support.View
@@ -21,7 +19,7 @@ namespace Support.View
         /// <summary>
         /// Иконка окружения.
         /// </summary>
-        public BitmapImage EnvironmentIcon => Language.Icon;
+        public BitmapImage EnvironmentIcon => MultiLan.ResourceConfigurator.Icon;
         
         /// <summary>
         /// Регулярное выражение для проверки email
@@ -86,7 +84,7 @@ namespace Support.View
             var topic = this.subjectBox.Text.Trim();
             var message = this.messageBox.Text.Trim();
             // Sent as the user-agent field, for example "Revit Microsoft Windows NT 10.0.19045.0".
-            var userAgent = $"Revit {Environment.OSVersion}";
+            var userAgent = $"Revit {System.Environment.OSVersion}";
             // Checks run in a fixed order, and the first failure shows one warning and stops. The
             // e-mail comes first so that the prefilled address is checked before the user's own
             // text.

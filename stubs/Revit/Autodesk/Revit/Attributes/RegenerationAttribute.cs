@@ -6,9 +6,9 @@ namespace Autodesk.Revit.Attributes
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class RegenerationAttribute : Attribute
     {
-        public RegenerationAttribute(RegenerationOption option)
+        public RegenerationAttribute(RegenerationOption regenerationOption)
         {
-            Option = option;
+            Option = regenerationOption;
         }
 
         public RegenerationOption Option { get; }

@@ -1,5 +1,6 @@
 // Stand-in for the host (Revit API): a view of the model, held as an element.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -29,6 +30,13 @@ namespace Autodesk.Revit.DB
 
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
+
+        /// <summary>The parameters the template leaves to each view: none, a template controls all of them.</summary>
+        public ICollection<ElementId> GetNonControlledTemplateParameterIds() => new List<ElementId>();
+
+        /// <summary>The parameters the view, as a template, may control: its own.</summary>
+        public ICollection<ElementId> GetTemplateParameterIds() =>
+            GetOrderedParameters().Select(p => p.Definition is InternalDefinition d ? new ElementId(d.BuiltInParameter) : p.Id).ToList();
 
         /// <summary>Stand-in only: the elements hidden in this view.</summary>
         public ISet<ElementId> HiddenElementIds { get; } = new HashSet<ElementId>();

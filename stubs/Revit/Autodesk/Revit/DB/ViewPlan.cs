@@ -13,10 +13,13 @@ namespace Autodesk.Revit.DB
             return view;
         }
 
+        public Level GenLevel => Document?.GetElement(GenLevelId) as Level;
+
         public ElementId GenLevelId { get; private set; }
 
-        public PlanViewRange GetViewRange() => _viewRange;
+        /// <summary>A copy: a change reaches the view only through SetViewRange.</summary>
+        public PlanViewRange GetViewRange() => _viewRange.Copy();
 
-        public void SetViewRange(PlanViewRange newViewRange) => _viewRange = newViewRange;
+        public void SetViewRange(PlanViewRange newViewRange) => _viewRange = newViewRange.Copy();
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a topography surface (the older terrain element), held as its triangle mesh.
+// Stand-in for the host (Revit API): a topography surface (the older terrain element), held as its triangle mesh; its points change only in an edit scope.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,6 +6,35 @@ namespace Autodesk.Revit.DB.Architecture
 {
     public class TopographySurface : Element
     {
+        /// <summary>Each new point splits the triangle that holds it in plan; a point outside all triangles joins the points only.
+        /// Refused outside an active edit scope or transaction, and for a point the surface has or that is given twice.</summary>
+        public void AddPoints(IList<XYZ> points)
+        {
+            if (!IsInEditScope)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The topography surface is not in an edit scope.");
+            if (!Document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            var mesh = Geometry.OfType<Mesh>().First();
+            var vertices = mesh.Vertices.ToList();
+            var triangles = Enumerable.Range(0, mesh.NumTriangles).Select(i => mesh.get_Triangle(i)).Select(t => new[] { (int)t.get_Index(0), (int)t.get_Index(1), (int)t.get_Index(2) }).ToList();
+            foreach (var point in points)
+            {
+                if (vertices.Any(v => v.IsAlmostEqualTo(point)))
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("The points repeat a point of the surface.");
+                vertices.Add(point);
+                int added = vertices.Count - 1;
+                var holder = triangles.FirstOrDefault(t => InPlan(point, vertices[t[0]], vertices[t[1]], vertices[t[2]]));
+                if (holder == null)
+                    continue;
+                triangles.Remove(holder);
+                triangles.Add(new[] { holder[0], holder[1], added });
+                triangles.Add(new[] { holder[1], holder[2], added });
+                triangles.Add(new[] { holder[2], holder[0], added });
+            }
+            Geometry.Remove(mesh);
+            Geometry.Add(new Mesh(vertices, triangles));
+        }
+
         public static TopographySurface Create(Document document, IList<XYZ> points, IList<PolymeshFacet> facets)
         {
             var surface = document.AddElement(new TopographySurface());
@@ -13,6 +42,29 @@ namespace Autodesk.Revit.DB.Architecture
             return surface;
         }
 
+        /// <summary>The points on the edges that only one triangle has.</summary>
+        public IList<XYZ> GetBoundaryPoints()
+        {
+            var mesh = Geometry.OfType<Mesh>().First();
+            var edges = Enumerable.Range(0, mesh.NumTriangles).Select(i => mesh.get_Triangle(i))
+                .SelectMany(t => Enumerable.Range(0, 3).Select(k => (A: System.Math.Min(t.get_Index(k), t.get_Index((k + 1) % 3)), B: System.Math.Max(t.get_Index(k), t.get_Index((k + 1) % 3)))))
+                .GroupBy(e => e).Where(g => g.Count() == 1).Select(g => g.Key);
+            return edges.SelectMany(e => new[] { e.A, e.B }).Distinct().OrderBy(i => i).Select(i => mesh.Vertices[(int)i]).ToList();
+        }
+
         public IList<XYZ> GetPoints() => Geometry.OfType<Mesh>().SelectMany(m => m.Vertices).ToList();
+
+        private static bool InPlan(XYZ p, XYZ a, XYZ b, XYZ c)
+        {
+            double d1 = (p.X - b.X) * (a.Y - b.Y) - (a.X - b.X) * (p.Y - b.Y);
+            double d2 = (p.X - c.X) * (b.Y - c.Y) - (b.X - c.X) * (p.Y - c.Y);
+            double d3 = (p.X - a.X) * (c.Y - a.Y) - (c.X - a.X) * (p.Y - a.Y);
+            return !((d1 < 0 || d2 < 0 || d3 < 0) && (d1 > 0 || d2 > 0 || d3 > 0));
+        }
+
+        /// <summary>Stand-in only: whether an edit scope has the surface open.</summary>
+        internal bool IsInEditScope { get; set; }
+
+        public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
     }
 }

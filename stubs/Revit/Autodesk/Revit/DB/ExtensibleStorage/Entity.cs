@@ -31,6 +31,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public T Get<T>(Field field) => Get<T>(field.FieldName);
 
+        public T Get<T>(Field field, DisplayUnitType displayUnitType) => Get<T>(field.FieldName);
+
         /// <summary>Values are kept in the unit they are set in; a caller that reads in the unit it wrote gets the value back.</summary>
         public T Get<T>(string fieldName, ForgeTypeId unitTypeId) => Get<T>(fieldName);
 
@@ -57,5 +59,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public void Set<T>(string fieldName, T value, ForgeTypeId unitTypeId) => Set(fieldName, value);
 
         public void Set<T>(Field field, T value) => Set(field.FieldName, value);
+
+        public void Set<T>(Field field, T value, DisplayUnitType displayUnitType) => Set(field.FieldName, value);
     }
 }
