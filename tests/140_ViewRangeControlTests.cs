@@ -9,13 +9,12 @@ using Xunit;
 
 namespace EnvLoader.Tests
 {
-    [Collection("Host idle events and cut/fill")] // ExternalEvent.ExecutePending runs every raised event
     public class ViewRangeControlTests
     {
         private static ViewRangeManagement Plane(PlanViewPlane plane, ElementId levelId, double? offset = null, bool associated = false) =>
             new ViewRangeManagement { PlanViewPlane = plane, LevelId = levelId, Offset = offset ?? 0, SetOffset = offset.HasValue, AssociatedLevel = associated };
 
-        // What the range window hands on (the plans and the four planes: top, bottom, cut, depth), then the host's idle moment runs the event.
+        // What the range window hands on (the plans and the four planes: top, bottom, cut, depth), then the host runs the command's event handler.
         private static void Apply(Document doc, List<ViewPlan> plans, params ViewRangeManagement[] planes)
         {
             var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
@@ -24,9 +23,7 @@ namespace EnvLoader.Tests
             ViewRangeSettings.ListViewRange = new List<ViewRangeManagement>(planes);
             try
             {
-                ViewRangeSettings.ExternalEvent = ExternalEvent.Create(new ViewRangeExternalHandler());
-                ViewRangeSettings.ExternalEvent.Raise();
-                ExternalEvent.ExecutePending(uiapp);
+                new ViewRangeExternalHandler().Execute(uiapp);
             }
             finally
             {
