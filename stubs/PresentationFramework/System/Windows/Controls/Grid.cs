@@ -1,7 +1,7 @@
-// Stand-in for WPF's PresentationFramework under Mono: the type of the snap tool's options panel host's grid (OptionsDialogHost.HostGrid), which Mono resolves when the tool's application starts; nothing of it is called here.
+// Stand-in for WPF's PresentationFramework under Mono: a grid that lays out a window's elements (also the snap tool's options panel host's grid, which Mono resolves when the tool's application starts).
 namespace System.Windows.Controls
 {
-    public class Grid
+    public class Grid : FrameworkElement
     {
     }
 }
