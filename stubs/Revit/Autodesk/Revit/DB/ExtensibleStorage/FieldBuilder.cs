@@ -45,8 +45,5 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             _subSchemaGuid = guid;
             return this;
         }
-
-        /// <summary>The kind of value of the field in the older units settings; kept as no spec, values stay in the unit they are set in.</summary>
-        public FieldBuilder SetUnitType(UnitType unitType) => this;
     }
 }
