@@ -9,4 +9,5 @@ export MONO_IOMAP=all
 run_dir=$(mktemp -d)
 trap 'rm -rf "$run_dir"' EXIT
 export TMPDIR="$run_dir" MONO_REGISTRY_PATH="$run_dir/registry"
-xvfb-run -a mono "$runner" tests/bin/Release/net48/EnvLoader.Tests.dll -noshadow -xml tests/TestResults/results.xml "$@"
+# Tests run one at a time: windows, host events and registered schemas are shared by the whole process.
+xvfb-run -a mono "$runner" tests/bin/Release/net48/EnvLoader.Tests.dll -noshadow -parallel none -xml tests/TestResults/results.xml "$@"
