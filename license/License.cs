@@ -7,6 +7,30 @@ namespace license
 	{
 		private static string key;
 
+		// Refused: -1, no device is activated.
+		public static int activateMe(Action done)
+		{
+			return -1;
+		}
+
+		// The multi-seat check: no licence, so the refusal's continuation runs.
+		public static void CheckMulti(Action onAllowed, Action onRefused)
+		{
+			onRefused();
+		}
+
+		// The quick check a command makes before it starts: no licence, so it refuses.
+		public static void fastCheck(string assemblyPath = null)
+		{
+			throw new UnauthorizedAccessException("No valid licence.");
+		}
+
+		// No licence server: no other device holds a seat.
+		public static string getActiveFriends()
+		{
+			return string.Empty;
+		}
+
 		public static ExportState GetState()
 		{
 			return new ExportState();
@@ -18,6 +42,12 @@ namespace license
 		}
 
 		// Refused: -1, the callers' code for a request that did not go through.
+		// Refused: -1, no device is released.
+		public static int kickActiveFriend(string friendName, Action done)
+		{
+			return -1;
+		}
+
 		public static int Login(string email, string password)
 		{
 			return -1;

@@ -12,7 +12,7 @@ using Microsoft.VisualBasic.MyServices.Internal;
 [StandardModule]
 [HideModuleName]
 [GeneratedCode("MyTemplate", "11.0.0.0")]
-internal sealed class MyServices2
+internal sealed partial class MyServices2
 {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	[ComVisible(false)]

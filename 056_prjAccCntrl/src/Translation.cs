@@ -7,11 +7,11 @@ using Microsoft.VisualBasic.CompilerServices;
 
 public class Translation
 {
-	private static MultiLan translator;
+	private static MultiLan.MultiLan translator;
 
 	private static readonly object syncRoot = RuntimeHelpers.GetObjectValue(new object());
 
-	public static MultiLan GetTranslator()
+	public static MultiLan.MultiLan GetTranslator()
 	{
 		if (translator == null)
 		{
@@ -44,7 +44,7 @@ public class Translation
 				// one instance should exist.
 				if (translator == null)
 				{
-					translator = new MultiLan(Path.Combine(path, StringCache.GetString(758051418)));
+					translator = new MultiLan.MultiLan(Path.Combine(path, StringCache.GetString(758051418)));
 				}
 			}
 			finally

@@ -10,13 +10,16 @@ namespace clChooseRailingType
 	/// </summary>
 	public class clReestrParam
 	{
+		// The program's own folder in the user's registry (the key the updater's code names).
+		public static string putProg = "Software\\Evderio";
+
 		public clReestrParam()
 		{
 		}
 
 		public static RegistryKey MakeReestrFolder(string sFolderPath)
 		{
-			RegistryKey registryKey = MyProject.Computer.Registry.CurrentUser;
+			RegistryKey registryKey = MyServices2.Computer.Registry.CurrentUser;
 			RegistryKey registryKey2 = registryKey.OpenSubKey(sFolderPath, true);
 			// A missing subkey is created and then reopened for writing, so callers get a writable
 			// key.
@@ -30,7 +33,7 @@ namespace clChooseRailingType
 
 		public static void GetValueToTextBox(string parName, TextBox tb, string sFolderPath, string defaultValue = "1")
 		{
-			RegistryKey registryKey = MyProject.Computer.Registry.CurrentUser;
+			RegistryKey registryKey = MyServices2.Computer.Registry.CurrentUser;
 			RegistryKey registryKey2 = registryKey.OpenSubKey(sFolderPath, true);
 			// A missing folder is created empty, so the default is shown and nothing is stored
 			// yet.
@@ -52,7 +55,7 @@ namespace clChooseRailingType
 
 		public static void GetValueToCheckBox(string parName, CheckBox cb, string sFolderPath, bool defaultValue = false)
 		{
-			RegistryKey registryKey = MyProject.Computer.Registry.CurrentUser;
+			RegistryKey registryKey = MyServices2.Computer.Registry.CurrentUser;
 			RegistryKey registryKey2 = registryKey.OpenSubKey(sFolderPath, true);
 			if (Information.IsNothing(registryKey2))
 			{
@@ -84,7 +87,7 @@ namespace clChooseRailingType
 		/// </summary>
 		public static void saveValueToReestr(string parName, string sFolderPath, string Value)
 		{
-			RegistryKey registryKey = MyProject.Computer.Registry.CurrentUser;
+			RegistryKey registryKey = MyServices2.Computer.Registry.CurrentUser;
 			RegistryKey registryKey2 = registryKey.OpenSubKey(sFolderPath, true);
 			if (Information.IsNothing(registryKey2))
 			{
@@ -97,7 +100,7 @@ namespace clChooseRailingType
 		{
 			// Returns the default whenever the folder or the value is absent.
 			string result = defaultValue;
-			RegistryKey registryKey = MyProject.Computer.Registry.CurrentUser;
+			RegistryKey registryKey = MyServices2.Computer.Registry.CurrentUser;
 			RegistryKey registryKey2 = registryKey.OpenSubKey(sFolderPath, true);
 			if (Information.IsNothing(registryKey2))
 			{

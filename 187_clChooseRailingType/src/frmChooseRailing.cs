@@ -566,9 +566,9 @@ namespace clChooseRailingType
             }
             else
             {
-                // The check box is stored as "Да" or "0" rather than as a boolean, so whatever
-                // reads "ShowInstanceForm" back must match these exact strings.
-                string isChecked = Conversions.ToString(Interaction.IIf(chbShowInstanceForm.Checked, "Да", "0"));
+                // The check box is stored as "1" or "0", the value GetValueToCheckBox reads back
+                // as checked or not.
+                string isChecked = Conversions.ToString(Interaction.IIf(chbShowInstanceForm.Checked, "1", "0"));
 
                 // The type name is saved even when the combo box has no selection, in which case
                 // an empty string is written.

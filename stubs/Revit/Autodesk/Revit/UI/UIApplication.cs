@@ -26,6 +26,8 @@ namespace Autodesk.Revit.UI
 
         public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
 
+        public System.Collections.Generic.List<RibbonPanel> GetRibbonPanels(string tabName) => Ribbon.GetRibbonPanels(tabName);
+
         public IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
 
         public Rectangle MainWindowExtents { get; set; } = new Rectangle(0, 0, 1920, 1040);
