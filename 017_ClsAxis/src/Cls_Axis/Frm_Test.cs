@@ -492,5 +492,76 @@ namespace Cls_Axis
             return;
         }
 
+        /// <summary>
+        /// Button1 and Button2 start disabled in the designer, as Button5 and Button6 do.
+        /// </summary>
+        private void Button1_Click(object sender, System.EventArgs e)
+        {
+        }
+
+        private void Button2_Click(object sender, System.EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Makes the axis family of the grid chosen in the list (Cls_Axis.Grid_modify), then shows it in the labels.
+        /// </summary>
+        private void Button3_Click(object sender, System.EventArgs e)
+        {
+            Mdl_Axis.GridListItem item = LsBx_Grids.SelectedItem as Mdl_Axis.GridListItem;
+            if (item == null) return;
+
+            Autodesk.Revit.DB.ElementId familyId = null;
+            new Cls_Axis().Grid_modify(Rvt_Doc, Rvt_UIApp, item.Obj_Elm.Id, ref familyId);
+
+            Lbl_Update();
+        }
+
+        /// <summary>
+        /// Hides the grid lines in the active view while any of them shows, else shows them all again.
+        /// </summary>
+        private void Bttn_Test_Click(object sender, System.EventArgs e)
+        {
+            Autodesk.Revit.DB.View view = Rvt_Doc.ActiveView;
+            global::System.Collections.Generic.List<Autodesk.Revit.DB.ElementId> grids = new global::System.Collections.Generic.List<Autodesk.Revit.DB.ElementId>();
+            bool anyShown = false;
+            foreach (Autodesk.Revit.DB.Element grid in new Autodesk.Revit.DB.FilteredElementCollector(Rvt_Doc).OfClass(typeof(Autodesk.Revit.DB.Grid)))
+            {
+                grids.Add(grid.Id);
+                anyShown |= !grid.IsHidden(view);
+            }
+            if (grids.Count == 0) return;
+
+            using (Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(Rvt_Doc, Bttn_Test.Text))
+            {
+                transaction.Start();
+                if (anyShown)
+                    view.HideElements(grids);
+                else
+                    view.UnhideElements(grids);
+                transaction.Commit();
+            }
+        }
+
+        /// <summary>
+        /// Lists the document's grids.
+        /// </summary>
+        private void Frm_Load()
+        {
+            LsBx_Grids.Items.Clear();
+            foreach (Autodesk.Revit.DB.Element grid in new Autodesk.Revit.DB.FilteredElementCollector(Rvt_Doc).OfClass(typeof(Autodesk.Revit.DB.Grid)))
+            {
+                LsBx_Grids.Items.Add(new Mdl_Axis.GridListItem(grid, Rvt_Doc));
+            }
+        }
+
+        /// <summary>
+        /// Shows the current axis family and the default path it is made from.
+        /// </summary>
+        private void Lbl_Update()
+        {
+            Lbl_CF_Name.Text = Mdl_Axis.Axis_Cur.Ax_AltName;
+            Lbl_CF_Path.Text = Mdl_Axis.Str_DefPath;
+        }
     }
 }

@@ -24,13 +24,14 @@ namespace Autodesk.Revit.ApplicationServices
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 
-        /// <summary>Opens a new family document from a template file; like the host's, it is titled FamilyN, N counting the session's new families.</summary>
+        /// <summary>Opens a new family document from a template file; like the host's, it is titled FamilyN, N counting the session's new families, and its active view is the template's plan view.</summary>
         public Document NewFamilyDocument(string templateFileName)
         {
             if (string.IsNullOrEmpty(templateFileName) || !System.IO.File.Exists(templateFileName))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The family template " + templateFileName + " does not exist.");
             string title = "Family" + (++_newFamilyCount);
             var document = new Document(this) { IsFamilyDocument = true, Title = title, OwnerFamily = new Family { Name = title } };
+            document.ActiveView = document.AddElement(new ViewPlan { Name = "Ref. Level" });
             Documents.Add(document);
             return document;
         }

@@ -1,0 +1,38 @@
+// Stand-in for the host (Revit API): a grid line, with its vertical extents and the leaders of its ends in views.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public class Grid : Element
+    {
+        private readonly Dictionary<(DatumEnds, ElementId), Leader> _leaders = new Dictionary<(DatumEnds, ElementId), Leader>();
+
+        /// <summary>A leader from the end of the grid to a third of its length inwards, its elbow at the middle.</summary>
+        public void AddLeader(DatumEnds datumEnd, View view)
+        {
+            XYZ end = Curve.GetEndPoint(datumEnd == DatumEnds.End0 ? 0 : 1), other = Curve.GetEndPoint(datumEnd == DatumEnds.End0 ? 1 : 0);
+            XYZ anchor = end + (other - end) / 3;
+            _leaders[(datumEnd, view.Id)] = new Leader { Anchor = anchor, Elbow = (anchor + end) / 2, End = end };
+        }
+
+        public static Grid Create(Document document, Line line) => document.AddElement(new Grid { Curve = line, TypeId = document.GetDefaultElementTypeId(ElementTypeGroup.GridType) });
+
+        public Curve Curve { get; private set; }
+
+        public Leader GetLeader(DatumEnds datumEnd, View view) => _leaders.TryGetValue((datumEnd, view.Id), out Leader leader) ? leader : null;
+
+        public void SetLeader(DatumEnds datumEnd, View view, Leader leader) => _leaders[(datumEnd, view.Id)] = leader;
+
+        public void SetVerticalExtents(double bottom, double top)
+        {
+            VerticalExtentsBottom = bottom;
+            VerticalExtentsTop = top;
+        }
+
+        /// <summary>Stand-in only: the vertical extents set last.</summary>
+        public double VerticalExtentsBottom { get; private set; }
+
+        /// <summary>Stand-in only: the vertical extents set last.</summary>
+        public double VerticalExtentsTop { get; private set; }
+    }
+}
