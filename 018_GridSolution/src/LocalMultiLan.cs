@@ -4,6 +4,8 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 
+namespace MultiLan
+{
 public sealed class LocalMultiLan
 {
     /// <summary>
@@ -11,10 +13,10 @@ public sealed class LocalMultiLan
     /// callers may each resolve the folder path but only one creates the instance.
     /// </summary>
     private static readonly object _lock = new object(); // Lock objekt a szálbiztonság érdekében
-    private static MultiLan.MultiLan _multiLan;            // MultiLan példány
+    private static MultiLan _multiLan;            // MultiLan példány
 
     // Publikus singleton tulajdonság, amely szálbiztos inicializálással éri el a példányt
-    public static MultiLan.MultiLan Instance
+    public static MultiLan Instance
     {
         get
         {
@@ -50,7 +52,7 @@ public sealed class LocalMultiLan
             {
                 if (_multiLan == null)
                 {
-                    _multiLan = new MultiLan.MultiLan(Path.Combine(pat, "hulang.config"));
+                    _multiLan = new MultiLan(Path.Combine(pat, "hulang.config"));
                 }
             }
         }
@@ -71,4 +73,5 @@ public sealed class LocalMultiLan
         }
         return _multiLan.Translate(key);
     }
+}
 }

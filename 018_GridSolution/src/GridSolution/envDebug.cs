@@ -7,7 +7,6 @@ using MultiLan;
 
 using Grid = Autodesk.Revit.DB.Grid;
 using View = Autodesk.Revit.DB.View;
-using Prj_ChooseGrid;
 using System.Security.Permissions;
 
 
@@ -22,7 +21,7 @@ namespace GridSolution
             string assName = $"{subcaption}:{maintext}";
 
             string otp = subcaption + ":" + maintext;
-            string path = Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + @"\" + assName + ".txt";
+            string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + @"\" + assName + ".txt";
 
             string sysInfo = "SystInfo.txt";
 
@@ -44,7 +43,7 @@ namespace GridSolution
             // visszajelzes 
             if (onScreen)
                 TaskDialog.Show(caption, $@"{subcaption}: {sysInfo} 
-{Environment.NewLine}Hibadokumentuma elkészült a következő helyen: {Environment.NewLine}'{path}' {Environment.NewLine} Beállítások menüpontjában a hibaelküldéshez");
+{System.Environment.NewLine}Hibadokumentuma elkészült a következő helyen: {System.Environment.NewLine}'{path}' {System.Environment.NewLine} Beállítások menüpontjában a hibaelküldéshez");
 
         }
         public static string systemInfo()
