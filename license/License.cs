@@ -41,13 +41,13 @@ namespace license
 			key = licenseKey;
 		}
 
-		// Refused: -1, the callers' code for a request that did not go through.
 		// Refused: -1, no device is released.
 		public static int kickActiveFriend(string friendName, Action done)
 		{
 			return -1;
 		}
 
+		// Refused: -1, the callers' code for a request that did not go through.
 		public static int Login(string email, string password)
 		{
 			return -1;
