@@ -13,7 +13,7 @@ using Microsoft.VisualBasic.MyServices.Internal;
 [StandardModule]
 [HideModuleName]
 [GeneratedCode("MyTemplate", "11.0.0.0")]
-internal sealed partial class MyServices2
+internal sealed class MyServices2
 {
     private static readonly MyServices2.ContextValueHolder<MyComputer> computerHolder = new MyServices2.ContextValueHolder<MyComputer>();
 
