@@ -6,4 +6,6 @@ internal sealed partial class ResourceStrings
     internal static string GetString(int key) => "#" + key;
 
     internal static string LookupString(int key) => "#" + key;
+
+    internal static string ResolveString(int key) => "#" + key;
 }

@@ -7,4 +7,10 @@ using System.Linq;
 internal static class CollectionHelpers
 {
     internal static bool Any<T>(IEnumerable<T> items) => items != null && items.Any();
+
+    internal static bool Exists<T>(IEnumerable<T> items) => items != null && items.Any();
+
+    internal static bool HasAny<T>(IEnumerable<T> items) => items != null && items.Any();
+
+    internal static bool HasItems<T>(IEnumerable<T> items) => items != null && items.Any();
 }

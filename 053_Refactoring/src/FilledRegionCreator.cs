@@ -58,11 +58,11 @@ internal static class FilledRegionCreator
 		{
 			// On an exception the factory is called once more with a fresh flag. A second failure
 			// propagates to the catch in CreateFilledRegion.
-			filledRegionType = FilledRegionTypeFactory.Create(material, ref isChange);
+			filledRegionType = FilledRegionTypeFactory.Create(material, out isChange);
 		}
 		catch (Exception)
 		{
-			filledRegionType = FilledRegionTypeFactory.Create(material, ref isChange1);
+			filledRegionType = FilledRegionTypeFactory.Create(material, out isChange1);
 		}
 
 		FilledRegionType result = filledRegionType;

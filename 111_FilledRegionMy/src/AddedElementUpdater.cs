@@ -13,7 +13,7 @@ using System.Linq;
 
 using System;
 using Autodesk.Revit.DB;
-using FilledRegionMy;
+using Common = FilledRegionMy.Common;
 
 #endregion
 

@@ -12,7 +12,7 @@ sealed class ErrorLogger
     {
         String StrSource = StrMessage + "\n" + StrMessageErr;
         String StackInfo = GetLogUserName();
-        String StrCommonData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+        String StrCommonData = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
         String strFile = StrCommonData + "\\LANNORIOExceptionLog.txt";
         // Logging failures are ignored so reporting an error can never raise a new one.
         try

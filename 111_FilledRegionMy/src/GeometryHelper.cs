@@ -6,7 +6,7 @@ using Autodesk.Revit.DB;
 /// <summary>
 /// Extracts geometry and outlines from host elements to build filled-region boundaries.
 /// </summary>
-sealed class GeometryHelper : IElementMeasurer
+sealed class LoopGeometryBuilder : IElementMeasurer
 {
     public List<GeometryObject> GetGeometry(Element e)
     {
@@ -32,8 +32,7 @@ sealed class GeometryHelper : IElementMeasurer
 
     public List<CurveLoop> GetBoundary(Element arl)
     {
-        CreateEmptyCurveLoops(arl, out var outList);
-        return outList;
+        return GetCurveLoops(arl).ToList();
     }
 
     public void CreateEmptyCurveLoops(Element arl, out List<CurveLoop> outList)
@@ -183,7 +182,7 @@ sealed class GeometryHelper : IElementMeasurer
         points = points.Select(x => x.ToRounded())
             .ToList();
 
-        CoordinateExtensions.RemoveShortSegments(points, doc);
+        CurveSampling.RemoveShortSegments(points, doc);
 
         var list = new List<Curve>();
         for (var i = 0; i < points.Count; i++)

@@ -6,7 +6,7 @@ using Autodesk.Revit.DB;
 /// <summary>
 /// Методы для работы с объемным телом Solid
 /// </summary>
-internal static class GeometryHelpers
+static partial class GeometryHelpers
 {
     #region Public methods
     /// <summary>
@@ -69,6 +69,17 @@ internal static class GeometryHelpers
         }
 
         return null;
-    } 
+    }
+
+    /// <summary>
+    /// The point with each coordinate moved to the nearest multiple of the tolerance, so that
+    /// points closer than it mostly fall together.
+    /// </summary>
+    public static XYZ Round(this XYZ point, double tolerance)
+    {
+        return new XYZ(Math.Round(point.X / tolerance) * tolerance,
+            Math.Round(point.Y / tolerance) * tolerance,
+            Math.Round(point.Z / tolerance) * tolerance);
+    }
     #endregion
 }

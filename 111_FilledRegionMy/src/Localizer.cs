@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using FilledRegionMy.Common;
 using FilledRegionMy.Properties;
-using MultiLan.Lib;
 
 /// <summary>
 /// 语言工具
@@ -14,7 +13,7 @@ internal static class Localizer
     /// <summary>
     /// 语言文件夹
     /// </summary>
-    public static MultiLan.Lib.MultiLan Translator;
+    public static MultiLan.MultiLan Translator;
 
     /// <summary>
     /// 语言目录名称
@@ -53,7 +52,7 @@ internal static class Localizer
                     string langPath = Path.Combine(dirInfoLang.FullName, _langFileName);
                     if (File.Exists(langPath))
                     {
-                        Translator = new MultiLan.Lib.MultiLan(langPath);
+                        Translator = new MultiLan.MultiLan(langPath);
                     }
                 }
             }
@@ -61,7 +60,7 @@ internal static class Localizer
             //如果语言不存在
             if (Translator == null)
             {
-                string oldPath = Environment.GetEnvironmentVariable(CommonUtils.OldEnvPath);
+                string oldPath = System.Environment.GetEnvironmentVariable(CommonUtils.OldEnvPath);
                 if (!string.IsNullOrWhiteSpace(oldPath))
                 {
                     // The parent of the variable's path is taken, so the variable is expected to
@@ -75,7 +74,7 @@ internal static class Localizer
                         //如果存在
                         if (File.Exists(langPath))
                         {
-                            Translator = new MultiLan.Lib.MultiLan(langPath);
+                            Translator = new MultiLan.MultiLan(langPath);
                         }
                     }
                 }

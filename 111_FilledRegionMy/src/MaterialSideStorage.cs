@@ -14,7 +14,7 @@ using System.Linq;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using FilledRegionMy;
+using Common = FilledRegionMy.Common;
 
 #endregion
 

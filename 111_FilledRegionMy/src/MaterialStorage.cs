@@ -15,7 +15,7 @@ using System;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using FilledRegionMy;
+using Common = FilledRegionMy.Common;
 
 #endregion
 

@@ -278,7 +278,7 @@ internal sealed class MaterialUpdater : IUpdater
 		// Duplicates the first fill region type in the document and names it after the material,
 		// so the name must be unused.
 		var newType = parent.Duplicate(material.Name) as FilledRegionType;
-		ParametersSetter.SetParamsToFilledRegionType(newType, material.Name, Data.UniqueIdName);
+		ParametersSetter.SetParamsToFilledRegionType(newType, material.Name, Data.DefaultAreaName);
 		ParametersSetter.SetTypeModifiable(newType, 1);
 		newType.IsMasking = false;
 		newType.BackgroundPatternId = GetValidPatternIdByColor(material.SurfaceBackgroundPatternId) ;

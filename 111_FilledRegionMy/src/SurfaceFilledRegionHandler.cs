@@ -147,7 +147,7 @@ internal sealed class SurfaceFilledRegionHandler : IExternalEventHandler
 
     private List<Element> GetFilledRegionTypeElements(List<FilledRegion> listFilledRegion)
     {
-        List<Element> listKhxhTemplate = listFilledRegion.Where(x => x.ViewSpecific).Select(x => x.GetTypeId()).
+        List<Element> listKhxhTemplate = listFilledRegion.Where(x => x.ViewSpecific).Select(x => x.OwnerViewId).
             Select(x => _document.GetElement(x)).ToList();
         return listKhxhTemplate;
     }

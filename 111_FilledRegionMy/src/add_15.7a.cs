@@ -13,7 +13,7 @@ using System.Linq;
 
 using System;
 using Autodesk.Revit.DB;
-using FilledRegionMy;
+using Common = FilledRegionMy.Common;
 
 #endregion
 
@@ -115,7 +115,7 @@ internal sealed class FloorTypeChangeUpdater : IUpdater
         {
             if (!(d is FilledRegion r)) return;
 
-            r.SetTypeId(fillRegionType.Id);
+            r.ChangeTypeId(fillRegionType.Id);
         }
     }
 

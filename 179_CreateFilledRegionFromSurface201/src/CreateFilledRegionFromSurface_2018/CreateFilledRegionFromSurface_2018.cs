@@ -8,8 +8,8 @@ namespace CreateFilledRegionFromSurface_2018
     using Autodesk.Revit.UI;
     using System.Collections.Generic;
     using System.Linq;
-    using global::CreateFilledRegionFromSurface_2018.Entities;
-    using global::CreateFilledRegionFromSurface_2018.IoC;
+    using global::CreateFilledRegionFromSurface_2019.Command;
+    using global::FilledRegionMy.IoC;
 
     /// <summary>
     /// Regeneration and transactions are manual, so every model change below runs inside an
@@ -381,7 +381,7 @@ namespace CreateFilledRegionFromSurface_2018
 
                             try
                             {
-                                boundsId = GetLayer.floorMaterialList(m_doc, flr).First().Id;
+                                boundsId = GetLayer.MaterialList(m_doc, flr.FloorType).First().Id;
                             }
                             catch (Exception)
                             {
@@ -473,7 +473,7 @@ namespace CreateFilledRegionFromSurface_2018
                     // Every failure in the loop ends here, is logged with the version and build,
                     // and the command still returns Succeeded.
                     string text = "Archivo Revit " + app.VersionNumber.ToString() + " - Versión: " + app.VersionBuild.ToString() + ": Se ha producido un error.";
-                    DiagnosticLogger.WriteLogEntry("El Error", text + "\nAPP Message:\n\n", ex.ToString(), true);
+                    ErrorLogger.LogError("El Error", text + "\nAPP Message:\n\n", ex.ToString(), true);
                 }
             }
             else

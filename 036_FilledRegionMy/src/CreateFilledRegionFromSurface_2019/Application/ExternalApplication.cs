@@ -30,13 +30,13 @@ namespace CreateFilledRegionFromSurface_2019.Application
             #region Update
             // Resources are loaded before any updater is registered, so they are already in place
             // when an updater first fires.
-            AppResources.Initialize();
+            Localizer.Initialize();
             // Registration runs before the container handler is configured; an exception here
             // returns from OnStartup before Configure is reached.
             ActivateDoubleParameterUpdater(application);
             Loc();
             IoCContainer.MainResolve<IStartupHandler>()
-                .Configure(application.ControlledApplication);
+                .OnStartup(application.ControlledApplication);
             #endregion
             return Result.Succeeded;
         }
@@ -215,7 +215,7 @@ namespace CreateFilledRegionFromSurface_2019.Application
         private IUpdater ActivateModificateMaterialElementAdditionUpdater(UIControlledApplication application)
         {
             var name = application.ActiveAddInId;
-            var updater = new MaterialDuplicateUpdater(name);
+            var updater = new DuplicateMaterialUpdater(name);
             UpdaterRegistry.RegisterUpdater(updater, true);
 
             var filter = new LogicalAndFilter(
@@ -241,7 +241,7 @@ namespace CreateFilledRegionFromSurface_2019.Application
         private IUpdater ActivateModificateMaterialElementDeleteUpdater(UIControlledApplication application)
         {
             var name = application.ActiveAddInId;
-            var updater = new MaterialDeleteUpdater(name);
+            var updater = new MaterialUpdater(name);
             UpdaterRegistry.RegisterUpdater(updater, true);
 
             var filter = new LogicalAndFilter(
@@ -316,13 +316,13 @@ namespace CreateFilledRegionFromSurface_2019.Application
             var updaterOrphanedMaterial = new OrphanedMaterialUpdater(aname);
             UpdaterRegistry.UnregisterUpdater(updaterOrphanedMaterial.GetUpdaterId());
 
-            var updaterMaterialDuplicate = new MaterialDuplicateUpdater(aname);
+            var updaterMaterialDuplicate = new DuplicateMaterialUpdater(aname);
             UpdaterRegistry.UnregisterUpdater(updaterMaterialDuplicate.GetUpdaterId());
 
             var updaterMaterialChange = new MaterialChangeUpdater(aname);
             UpdaterRegistry.UnregisterUpdater(updaterMaterialChange.GetUpdaterId());
 
-            var updaterMaterialDelete = new MaterialDeleteUpdater(aname);
+            var updaterMaterialDelete = new MaterialUpdater(aname);
             UpdaterRegistry.UnregisterUpdater(updaterMaterialDelete.GetUpdaterId());
 
             var updaterTopoMaterialChange = new TopoMaterialChangeUpdater(aname);

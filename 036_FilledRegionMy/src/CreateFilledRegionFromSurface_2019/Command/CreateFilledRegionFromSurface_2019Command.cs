@@ -7,10 +7,10 @@ using System.Threading.Tasks;
 using RentaVex;
 using CheckMulti;
 using CreateFilledRegionFromSurface_2019;
+using CreateFilledRegionFromSurface_2018;
 using FilledRegionMy.Common;
 using FilledRegionMy.Entities;
 using FilledRegionMy.MessagesNS.MessagePosterNS;
-using GetParameters;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
@@ -80,8 +80,8 @@ namespace CreateFilledRegionFromSurface_2019.Command
                                          element is Toposolid;
             if (!isSomethingToBePlaced)
             {
-                TaskDialog.Show(AppResources.Translate("FilledRegion4Revit"),
-                    AppResources.Translate("Please select objects created from Floor, TopographySurface"));
+                TaskDialog.Show(Localizer.Translate("FilledRegion4Revit"),
+                    Localizer.Translate("Please select objects created from Floor, TopographySurface"));
                 return;
             }
 
@@ -218,19 +218,19 @@ namespace CreateFilledRegionFromSurface_2019.Command
                     }
 
 
-                    GraphicsStyleQueries.AddSharedParametersToModelCurve(filledRegion);
-                    ElementMigrator.SetRelatedElementId(filledRegion, element);
+                    FilledRegionExtensions.ApplyLineStyle(filledRegion);
+                    IdentityStorage.RecordHostedElement(filledRegion, element);
                     // The links are written in both directions, so each side can find the other.
-                    ElementMigrator.SetRelatedElementId(element, filledRegion);
+                    IdentityStorage.RecordHostedElement(element, filledRegion);
                     ParametersSetter.SetParamsToFilledRegion(filledRegion, element, 1);
                     SetParamsToModificationFilledRegion(filledRegion);
                 }
 
-                ElementProcessor.SetRelatedMaterialId(element, material.Id);
-                ElementProcessor.SetRelatedMaterialId(material, material.Id);
+                MaterialStorage.SetMaterialId(element, material.Id);
+                MaterialStorage.SetMaterialId(material, material.Id);
 
 
-                SchemaStorage.SetAreaByFilledRegionAreaType(element, curvePoints);
+                BorderPointsStorage.SetBorderPoints(element, curvePoints);
 
                 transaction.Commit();
             }
@@ -265,7 +265,7 @@ namespace CreateFilledRegionFromSurface_2019.Command
 
 
                     document.Regenerate();
-                    curveLoops = new LoopBuilder().BuildCurveLoops(element);
+                    curveLoops = new FloorGeometryReader().GetBoundaryLoops(element);
 
                     // The rollback also undoes the parameter change; the loops built inside the
                     // transaction are kept and used after it closes.
@@ -354,9 +354,9 @@ namespace CreateFilledRegionFromSurface_2019.Command
                         transaction.Start("31415 FilledRegion");
                     }
 
-                    GraphicsStyleQueries.AddSharedParametersToModelCurve(filledRegion);
-                    ElementMigrator.SetRelatedElementId(filledRegion, element);
-                    ElementMigrator.SetRelatedElementId(element, filledRegion);
+                    FilledRegionExtensions.ApplyLineStyle(filledRegion);
+                    IdentityStorage.RecordHostedElement(filledRegion, element);
+                    IdentityStorage.RecordHostedElement(element, filledRegion);
                     ParametersSetter.SetParamsToFilledRegion(filledRegion, element, 1);
                     SetParamsToModificationFilledRegion(filledRegion);
                     if (transaction.HasStarted())
@@ -372,15 +372,15 @@ namespace CreateFilledRegionFromSurface_2019.Command
                     transaction.Start("Create FilledRegion");
                 }
 
-                ElementProcessor.SetRelatedMaterialId(element, material.Id);
-                ElementProcessor.SetRelatedMaterialId(material, material.Id);
-                ElementUpdateService.SetAreaByFilledRegionType(element, element.GetTypeId());
-                ElementUpdateService.SetAreaByFilledRegionType(
+                MaterialStorage.SetMaterialId(element, material.Id);
+                MaterialStorage.SetMaterialId(material, material.Id);
+                SchemaStore.SetStoredElementId(element, element.GetTypeId());
+                SchemaStore.SetStoredElementId(
                     document.GetElement(element.GetTypeId()), element.GetTypeId());
 
-                ExtensibleSchemaHelpers.SetRelatedStatus(document.GetElement(element.GetTypeId()),
+                TypeNameStorage.SetTypeName(document.GetElement(element.GetTypeId()),
                     document.GetElement(element.GetTypeId()).Name);
-                ExtensibleSchemaHelpers.SetRelatedStatus(filledRegionType, element.Name);
+                TypeNameStorage.SetTypeName(filledRegionType, element.Name);
                 if (transaction.HasStarted())
                 {
                     transaction.Commit();
@@ -411,7 +411,7 @@ namespace CreateFilledRegionFromSurface_2019.Command
                     }
 
                     document.Regenerate();
-                    curveLoops = new LoopGeometryBuilder().BuildCurveLoops(element);
+                    curveLoops = new LoopGeometryBuilder().GetBoundary(element);
 
                     transaction.RollBack();
                 }
@@ -488,9 +488,9 @@ namespace CreateFilledRegionFromSurface_2019.Command
                         transaction.Start("31415 FilledRegion");
                     }
 
-                    GraphicsStyleQueries.AddSharedParametersToModelCurve(filledRegion);
-                    ElementMigrator.SetRelatedElementId(filledRegion, element);
-                    ElementMigrator.SetRelatedElementId(element, filledRegion);
+                    FilledRegionExtensions.ApplyLineStyle(filledRegion);
+                    IdentityStorage.RecordHostedElement(filledRegion, element);
+                    IdentityStorage.RecordHostedElement(element, filledRegion);
                     ParametersSetter.SetParamsToFilledRegion(filledRegion, element, 1);
                     SetParamsToModificationFilledRegion(filledRegion);
                     if (transaction.HasStarted())
@@ -506,15 +506,15 @@ namespace CreateFilledRegionFromSurface_2019.Command
                     transaction.Start("Create FilledRegion");
                 }
 
-                ElementProcessor.SetRelatedMaterialId(element, material.Id);
-                ElementProcessor.SetRelatedMaterialId(material, material.Id);
-                SchemaCache.SetAreaByFilledRegion(element, element.GetTypeId());
-                SchemaCache.SetAreaByFilledRegion(
+                MaterialStorage.SetMaterialId(element, material.Id);
+                MaterialStorage.SetMaterialId(material, material.Id);
+                ToposolidTypeIdSchema.SetStoredTypeId(element, element.GetTypeId());
+                ToposolidTypeIdSchema.SetStoredTypeId(
                     document.GetElement(element.GetTypeId()), element.GetTypeId());
 
-                ExtensibleSchemaHelpers.SetRelatedStatus(document.GetElement(element.GetTypeId()),
+                TypeNameStorage.SetTypeName(document.GetElement(element.GetTypeId()),
                     document.GetElement(element.GetTypeId()).Name);
-                ExtensibleSchemaHelpers.SetRelatedStatus(filledRegionType, element.Name);
+                TypeNameStorage.SetTypeName(filledRegionType, element.Name);
                 if (transaction.HasStarted())
                 {
                     transaction.Commit();
@@ -616,9 +616,9 @@ namespace CreateFilledRegionFromSurface_2019.Command
                 var point0 = triangle.get_Vertex(0);
                 var point1 = triangle.get_Vertex(1);
                 var point2 = triangle.get_Vertex(2);
-                var line1 = new TriangleEdge(point0, point1);
-                var line2 = new TriangleEdge(point1, point2);
-                var line3 = new TriangleEdge(point2, point0);
+                var line1 = new TriangleEdge(point0, point1, triangle.get_Index(0), triangle.get_Index(1), new MeshTriangleCustom(triangle, f));
+                var line2 = new TriangleEdge(point1, point2, triangle.get_Index(1), triangle.get_Index(2), new MeshTriangleCustom(triangle, f));
+                var line3 = new TriangleEdge(point2, point0, triangle.get_Index(2), triangle.get_Index(0), new MeshTriangleCustom(triangle, f));
 
                 // The lock is needed because List is not thread-safe and Parallel.For adds to it
                 // from several threads.
@@ -757,7 +757,7 @@ namespace CreateFilledRegionFromSurface_2019.Command
             }
 
             var currentMaterial =
-                document.GetElement(ElementProcessor.GetRelatedMaterialId(filledRegionType)) as
+                document.GetElement(MaterialStorage.GetMaterialId(filledRegionType)) as
                     Material;
             if (currentMaterial == null) return;
             using (var transaction = new Transaction(document))
@@ -841,7 +841,7 @@ namespace CreateFilledRegionFromSurface_2019.Command
                 material.SurfaceBackgroundPatternColor = new Color(255, 255, 255);
                 material.SurfaceForegroundPatternId = filledRegionDefaultType.Id;
                 material.SurfaceForegroundPatternColor = new Color(255, 255, 255);
-                ElementProcessor.SetRelatedMaterialId(material, materialId);
+                MaterialStorage.SetMaterialId(material, materialId);
                 transaction.Commit();
             }
 
@@ -877,27 +877,27 @@ namespace CreateFilledRegionFromSurface_2019.Command
                 filledRegionType = new FilteredElementCollector(document)
                     .OfClass(typeof(FilledRegionType))
                     .Cast<FilledRegionType>()
-                    .FirstOrDefault(m => ExtensibleSchemaHelpers
-                                             .GetRelatedStatusValue(m) == false
-                                         && ElementUpdateService.GetRelatedId(m) == elementId
+                    .FirstOrDefault(m => DocumentGuard
+                                             .IsFlagSet(m) == false
+                                         && SchemaStore.GetStoredElementId(m) == elementId
                                          && (m.ForegroundPatternId == ElementId.InvalidElementId ||
                                              m.ForegroundPatternId == material.SurfaceForegroundPatternId));
             else if (parentType.Equals(ParentType.Topo))
                 filledRegionType = new FilteredElementCollector(document)
                     .OfClass(typeof(FilledRegionType))
                     .Cast<FilledRegionType>()
-                    .FirstOrDefault(m => ExtensibleSchemaHelpers
-                                             .GetRelatedStatusValue(m) == false
-                                         && SchemaStorage.GetRelatedId(m) == elementId
+                    .FirstOrDefault(m => DocumentGuard
+                                             .IsFlagSet(m) == false
+                                         && SchemaStore.GetStoredElementId(m) == elementId
                                          && (m.ForegroundPatternId == ElementId.InvalidElementId ||
                                              m.ForegroundPatternId == material.SurfaceForegroundPatternId));
             else if (parentType.Equals(ParentType.Toposolid))
                 filledRegionType = new FilteredElementCollector(document)
                     .OfClass(typeof(FilledRegionType))
                     .Cast<FilledRegionType>()
-                    .FirstOrDefault(m => ExtensibleSchemaHelpers
-                                             .GetRelatedStatusValue(m) == false
-                                         && SchemaCache.GetRelatedId(m) == elementId
+                    .FirstOrDefault(m => DocumentGuard
+                                             .IsFlagSet(m) == false
+                                         && ToposolidTypeIdSchema.GetStoredTypeId(m) == elementId
                                          && (m.ForegroundPatternId == ElementId.InvalidElementId ||
                                              m.ForegroundPatternId == material.SurfaceForegroundPatternId));
 
@@ -910,8 +910,8 @@ namespace CreateFilledRegionFromSurface_2019.Command
             var filledRegionType = new FilteredElementCollector(document)
                 .OfClass(typeof(FilledRegionType))
                 .Cast<FilledRegionType>()
-                .FirstOrDefault(m => ExtensibleSchemaHelpers
-                                         .GetRelatedStatusValue(m) == false &&
+                .FirstOrDefault(m => DocumentGuard
+                                         .IsFlagSet(m) == false &&
                                      m.Name.Equals(name) && m.ForegroundPatternId ==
                                      material.SurfaceForegroundPatternId);
             return filledRegionType;
@@ -958,19 +958,19 @@ namespace CreateFilledRegionFromSurface_2019.Command
                 filledRegionType.ForegroundPatternColor =
                     material.SurfaceForegroundPatternId.Equals(ElementId.InvalidElementId) ? material.Color : material.SurfaceForegroundPatternColor;
 
-                ElementProcessor.SetRelatedMaterialId(filledRegionType, material.Id);
+                MaterialStorage.SetMaterialId(filledRegionType, material.Id);
 
                 // For topography types, the default area name is stored in place of the type name.
                 var typeName = placedOnType.Equals(ParentType.Topo) ? Data.DefaultAreaName : name;
                 ParametersSetter.SetParamsToFilledRegionType(filledRegionType, material.Name, typeName);
                 ParametersSetter.SetTypeModifiable(filledRegionType, 1);
-                StorageSchemaHolder
-                    .SetRelatedStatus(filledRegionType, placedOnType);
+                ParentTypeStorage
+                    .SetParentType(filledRegionType, placedOnType);
 
                 if (placedOnType.Equals(ParentType.Floor))
-                    ElementUpdateService.SetAreaByFilledRegionType(filledRegionType, elementId);
+                    SchemaStore.SetStoredElementId(filledRegionType, elementId);
                 if (placedOnType.Equals(ParentType.Toposolid))
-                    SchemaCache.SetAreaByFilledRegion(filledRegionType, elementId);
+                    ToposolidTypeIdSchema.SetStoredTypeId(filledRegionType, elementId);
 
                 transaction.Commit();
             }
@@ -1017,16 +1017,16 @@ namespace CreateFilledRegionFromSurface_2019.Command
         {
             new clCheck(commandData.Application, Assembly.GetExecutingAssembly().Location);
 
-            ServiceFlags.IsRegistered = false;
+            SyncState.IsSynchronizing = false;
 
-            commandData.Application.Application.DocumentSynchronizingWithCentral += ServiceFlags.DocumentSynchronizing;
-            commandData.Application.Application.DocumentSynchronizedWithCentral += ServiceFlags.DocumentSynchronized;
+            commandData.Application.Application.DocumentSynchronizingWithCentral += SyncState.OnDocumentSynchronizing;
+            commandData.Application.Application.DocumentSynchronizedWithCentral += SyncState.OnDocumentSynchronized;
 
-            AppResources.Initialize();
+            Localizer.Initialize();
 
 
             var UIapp = commandData.Application;
-            Application app = UIapp.Application;
+            Autodesk.Revit.ApplicationServices.Application app = UIapp.Application;
             var doc = UIapp.ActiveUIDocument.Document;
             // This static state persists between runs and is reset here before each command.
             GetJoin.curveLoops.Clear();
@@ -1042,8 +1042,8 @@ namespace CreateFilledRegionFromSurface_2019.Command
             // Unlike the later checks, this happens outside the try block.
             if (int.Parse(app.VersionNumber) < 2019)
             {
-                TaskDialog.Show(AppResources.Translate("FilledRegion4Revit"),
-                    AppResources.Translate("Revit 2019 or later is required"));
+                TaskDialog.Show(Localizer.Translate("FilledRegion4Revit"),
+                    Localizer.Translate("Revit 2019 or later is required"));
                 return Result.Succeeded;
             }
 
@@ -1052,8 +1052,8 @@ namespace CreateFilledRegionFromSurface_2019.Command
             if (viewForPlace.ViewType != ViewType.FloorPlan && viewForPlace.ViewType != ViewType.CeilingPlan &&
                 viewForPlace.ViewType != ViewType.EngineeringPlan)
             {
-                TaskDialog.Show(AppResources.Translate("FilledRegion4Revit"),
-                    AppResources.Translate("Active view type must be plan or 3D view"));
+                TaskDialog.Show(Localizer.Translate("FilledRegion4Revit"),
+                    Localizer.Translate("Active view type must be plan or 3D view"));
                 return Result.Succeeded;
             }
 
@@ -1063,14 +1063,14 @@ namespace CreateFilledRegionFromSurface_2019.Command
                 var selectionIds = selection.GetElementIds();
                 if (selectionIds.Count < 1)
                 {
-                    TaskDialog.Show(AppResources.Translate("FilledRegion4Revit"),
-                        AppResources.Translate("Please select one or more valid elements"));
+                    TaskDialog.Show(Localizer.Translate("FilledRegion4Revit"),
+                        Localizer.Translate("Please select one or more valid elements"));
                     return Result.Succeeded;
                 }
 
                 using (var group = new TransactionGroup(doc))
                 {
-                    group.Start(AppResources.Translate("FilledRegion4Revit"));
+                    group.Start(Localizer.Translate("FilledRegion4Revit"));
 
                     foreach (var elementId in selectionIds)
 
@@ -1097,7 +1097,7 @@ namespace CreateFilledRegionFromSurface_2019.Command
             {
                 var description =
                     $"Not supported version of revit.\r\n{app.VersionNumber}.{app.VersionBuild}\r\nSee debug report.";
-                UnusedHolder.Show(AppResources.Translate("FilledRegion4Revit"), $"{description}", e.ToString(), true);
+                ErrorLogger.LogError(Localizer.Translate("FilledRegion4Revit"), $"{description}", e.ToString(), true);
             }
 
             return Result.Succeeded;

@@ -34,7 +34,7 @@ namespace FilledRegionMy.Common
                 app = elem.Document.Application;
                 // The startup handler is configured with the application for the duration of the
                 // work, and reset in finally even when the work throws.
-                startupHandler.Configure(elem.Document.Application);
+                startupHandler.OnStartup(elem.Document.Application);
                 Definition paramDefinition = GetDefinition(elem, Data.ParamModifiableGUID);
                 _ = elem.get_Parameter(paramDefinition)?.Set(isModifiable);
                 Definition hostParamDefinition = GetDefinition(elem, Data.ParamHostElementGUID);
@@ -46,7 +46,7 @@ namespace FilledRegionMy.Common
             }
             finally
             {
-                startupHandler.Configure();
+                startupHandler.OnStartup();
             }
         }
 
@@ -58,7 +58,7 @@ namespace FilledRegionMy.Common
             var startupHandler = IoCContainer.MainResolve<IStartupHandler>();
             try
             {
-                startupHandler.Configure(elemType.Document.Application);
+                startupHandler.OnStartup(elemType.Document.Application);
                 doc = elemType.Document;
                 app = elemType.Document.Application;
                 Definition materialParamDefinition = GetDefinition(elemType, Data.ParamHostedMaterialGUID);
@@ -68,7 +68,7 @@ namespace FilledRegionMy.Common
             }
             finally
             {
-                startupHandler.Configure();
+                startupHandler.OnStartup();
             }
         }
 
@@ -199,7 +199,7 @@ namespace FilledRegionMy.Common
             var startupHandler = IoCContainer.MainResolve<IStartupHandler>();
             try
             {
-                startupHandler.Configure(elemType.Document.Application);
+                startupHandler.OnStartup(elemType.Document.Application);
                 Definition paramDefinition = GetDefinition(elemType, Data.ParamUpdatePatternGUID);
                 // This check comes after elemType has already been used above, so a null argument
                 // fails before reaching it.
@@ -212,7 +212,7 @@ namespace FilledRegionMy.Common
             }
             finally
             {
-                startupHandler.Configure();
+                startupHandler.OnStartup();
             }
         }
 
@@ -319,7 +319,7 @@ namespace FilledRegionMy.Common
         }
         private static Element FindParentElement(FilledRegion region)
         {
-            Element parentElement = ElementMigrator.GetNearestByCentralPointAndMaterial(region)
+            Element parentElement = IdentityStorage.GetHostedElements(region)
                                                         .FirstOrDefault();
             return parentElement;
         }
@@ -373,7 +373,7 @@ namespace FilledRegionMy.Common
 
         private static string GetTypeName(FilledRegionType regionType)
         {
-            string typeName = ExtensibleSchemaHelpers.GetTypeName(regionType);
+            string typeName = TypeNameStorage.GetTypeName(regionType);
             return typeName;
         }
 
@@ -382,7 +382,7 @@ namespace FilledRegionMy.Common
         /// </summary>
         private static string GetMaterialName(FilledRegionType filledRegionType)
         {
-            ElementId materialId = ElementProcessor.GetMaterialId(filledRegionType);
+            ElementId materialId = MaterialStorage.GetMaterialId(filledRegionType);
             if (materialId.Equals(ElementId.InvalidElementId))
             {
                 return string.Empty;

@@ -162,7 +162,11 @@ namespace FilledRegionMy.Command
             }
             else
             {
-                elements.ForEach(room => surfacesList.Add(IdentityStorage.RecordFilledRegionsInView(room, _doc.ActiveView)));
+                elements.ForEach(room =>
+                {
+                    IdentityStorage.RecordFilledRegionsInView(room, _doc.ActiveView);
+                    surfacesList.Add(IdentityStorage.GetHostedElements(room).Select(region => _doc.GetElement(region.OwnerViewId)).Distinct().ToList());
+                });
             }
             return surfacesList;
         }
@@ -195,7 +199,7 @@ namespace FilledRegionMy.Command
             var regionElements = new FilteredElementCollector(_doc).WherePasses(storageFilter).Where(IsElementFilledRegion).ToList();
             if (!_shouldAddToTransactionGroupParameters)
             {
-                regionElements = regionElements.Cast<FilledRegion>().Where(x => x.Mark.Equals(" "))
+                regionElements = regionElements.Cast<FilledRegion>().Where(x => (x.get_Parameter(BuiltInParameter.ALL_MODEL_MARK)?.AsString() ?? string.Empty).Equals(" "))
                                  .Where(CheckActiveViewThatContainsElement).Cast<Element>().ToList();
             }
             if (regionElements.Any())

@@ -198,6 +198,17 @@ namespace FilledRegionMy.Common
         /// Guid схемы extensible storage, содержащей привязку штриховки к какой-либо из её сторон элемента-хоста
         /// </summary>
         public static string MaterialSideStorageGuid => "1B8C9B38-7510-42CE-8F08-1A7EDC38BDF0";
+
+        /// <summary>
+        /// GUID of the extensible-storage schema of the document tracker, whose flag turns the updaters
+        /// off for the document
+        /// </summary>
+        public static string DocumentTrackerGuid => "F713F4E7-E902-4F44-A90C-FAD28E22DD56";
+
+        /// <summary>
+        /// Field of the document tracker that holds the flag ("true" turns the updaters off)
+        /// </summary>
+        public static string TraversedByAppName => "TraversedByApp";
         #endregion
 
         #region Параметры
@@ -257,6 +268,29 @@ namespace FilledRegionMy.Common
         /// Имя стандартного типа штриховки
         /// </summary>
         public static string DefaultMaterialName => "Дефолтный_тип_штриховки_MyMod_2024";
+
+        /// <summary>
+        /// Host type name written on filled region types made for topography surfaces, which have no type
+        /// </summary>
+        public static string DefaultAreaName => "Топоповерхность";
+
+        /// <summary>
+        /// Suffix of the name of a region type drawn for the exterior side of its host
+        /// </summary>
+        public static string ExteriorSideName => "_Наружная";
+
+        /// <summary>
+        /// Suffix of the name of a region type drawn for the interior side of its host
+        /// </summary>
+        public static string InteriorSideName => "_Внутренняя";
+
+        /// <summary>
+        /// Names under which the host holds its solid fill pattern (Russian and English templates)
+        /// </summary>
+        public static List<string> GetSolidPatternNames()
+        {
+            return new List<string> { "<Сплошная заливка>", "<Solid fill>" };
+        }
         #endregion
 
         /// <summary>

@@ -61,14 +61,3 @@ sealed class ParentTypeStorage
     }
 }
 
-namespace FilledRegionMy.Common
-{
-    public enum ParentType
-    {
-        /// <summary>
-        /// Undefined must stay 0 because it is the fallback for missing data.
-        /// </summary>
-        Undefined = 0,
-        ArLin,
-    }
-}

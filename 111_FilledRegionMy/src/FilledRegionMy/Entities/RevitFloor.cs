@@ -53,9 +53,9 @@ namespace FilledRegionMy.Entities
 
         IEnumerable<Curve> CurveLoopsForCreaetFloorNoLinesRepeats()
         {
-            // Keys are element ids as strings, so any face whose reference belongs to the floor
-            // element counts as a top face.
-            HashSet<string> Faces = new HashSet<string>(HostObjectUtils.GetTopFaces(_floor).Select(path => path.ElementId.IntegerValue.ToString()));
+            // Keys are the stable representations of the top faces' references, so a face counts as
+            // a top face only when it is one of them.
+            HashSet<string> Faces = new HashSet<string>(HostObjectUtils.GetTopFaces(_floor).Select(path => path.ConvertToStableRepresentation(doc)));
             var curves = _floorSolid.Edges.Cast<Edge>().ToList().Select(edge => GetCurveFromEdge(edge, Faces)).Where(curve => curve != null).ToList();
             return curves;
         }
@@ -80,9 +80,7 @@ namespace FilledRegionMy.Entities
 
             bool IsTopFace(Face face)
             {          
-                var FloorHandle = _floor.FloorType.Document.GetElement(face.Reference.ElementId) as Element;
-
-                return Faces.Contains(FloorHandle.Id.IntegerValue.ToString());
+                return Faces.Contains(face.Reference.ConvertToStableRepresentation(doc));
             }
         }
 
@@ -106,7 +104,7 @@ namespace FilledRegionMy.Entities
             var xLoops = sourceCurves.Select(curve => curve.Tessellate().ToList()).ToList();
             xLoops.ForEach(xLoop => points.AddRange(xLoop));
             points = points.Select(point => new XYZ(point.X, point.Y, 0)).ToList();
-            CoordinateExtensions.RemoveShortSegments(points, doc);
+            CurveSampling.RemoveShortSegments(points, doc);
             var retval = new List<Curve>();
             for (int i = 0; i < points.Count; i++)
             {

@@ -29,6 +29,20 @@ namespace FilledRegionMy.IoC
         }
 
         /// <summary>
+        /// The facade is registered with a container-controlled lifetime, so every call returns the
+        /// same instance.
+        /// </summary>
+        public static IApplicationFacade ApplicationFacade
+        {
+            get { return _instance.Value.Resolve<IApplicationFacade>(); }
+        }
+
+        public static T MainResolve<T>()
+        {
+            return _instance.Value.Resolve<T>();
+        }
+
+        /// <summary>
         /// Types registered with ContainerControlledLifetimeManager are single shared instances.
         /// All the others are built anew on each Resolve.
         /// </summary>
@@ -41,7 +55,7 @@ namespace FilledRegionMy.IoC
             _container.RegisterType<IElementGeometryFactory, RevitElementGeometryFactory>();
             _container.RegisterType<ITransactionFactory, RevitTransactionFactory>();
             _container.RegisterType<IStartupHandler, SharedParametersHandler>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<IApplicationFacade, RevitApplicationFacade>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IApplicationFacade, Services.Implementation.RevitApplicationFacade>(new ContainerControlledLifetimeManager());
         }
     }
 }

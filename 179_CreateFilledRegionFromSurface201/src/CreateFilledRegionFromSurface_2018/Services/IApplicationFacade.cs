@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-namespace CreateFilledRegionFromSurface_2018.Services
+namespace FilledRegionMy.Services
 {
    /// <summary>
    /// Entry point that turns floors into filled regions.

@@ -1,5 +1,7 @@
 namespace FenriTro.Refactoring.FoundationNS;
 
+using System.Collections.Generic;
+
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
@@ -53,10 +55,10 @@ public class Foundation
         var thirdPointHere = finalPoint.ZUpp(finalPoint.Z - footingThickness);
         var fourthPointHere = finalPoint;
 
-        Frame3D.Add(new iCurve(firstPointHere, secondPointHere, null, 0.0001).C);
-        Frame3D.Add(new iCurve(secondPointHere, thirdPointHere, null, 0.0001).C);
-        Frame3D.Add(new iCurve(thirdPointHere, fourthPointHere, null, 0.0001).C);
-        Frame3D.Add(new iCurve(fourthPointHere, firstPointHere, null, 0.0001).C);
+        Frame3D.Add(new iCurve(firstPointHere, secondPointHere, (Document)null, 0.0001).C);
+        Frame3D.Add(new iCurve(secondPointHere, thirdPointHere, (Document)null, 0.0001).C);
+        Frame3D.Add(new iCurve(thirdPointHere, fourthPointHere, (Document)null, 0.0001).C);
+        Frame3D.Add(new iCurve(fourthPointHere, firstPointHere, (Document)null, 0.0001).C);
     }
 
     private static void GetFrames(Wall wall, ref XYZ firstCurvePoint, ref XYZ secondCurvePoint)

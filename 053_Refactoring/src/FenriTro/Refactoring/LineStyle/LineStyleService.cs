@@ -1,5 +1,7 @@
 namespace FenriTro.Refactoring.LineStyle;
 
+using System.Linq;
+
 using UIRevit.Constants;
 using Autodesk.Revit.DB;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
+using CurveConversion = GeometryHelpers;
 
 namespace FenriTro.Refactoring.SmallFunction
 {

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-namespace CreateFilledRegionFromSurface_2018.Entities.Transactions
+namespace FilledRegionMy.Entities.Transactions
 {
    public interface ITransactionFactory
    {

@@ -16,11 +16,18 @@ namespace Autodesk.Revit.ApplicationServices
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs> DocumentChanged;
 
         public IList<Document> Documents { get; } = new List<Document>();
+
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral;
+
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
         public event System.EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
 
         public IList<Asset> GetAssets(AssetType assetType) => Assets;
 
         public static FailureDefinitionRegistry GetFailureDefinitionRegistry() => new FailureDefinitionRegistry();
+
+        /// <summary>The session's application object stays valid for the whole session.</summary>
+        public bool IsValidObject => true;
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 

@@ -6,6 +6,7 @@ namespace Autodesk.Revit.Creation
     {
         public CategorySet NewCategorySet() => new CategorySet();
         public InstanceBinding NewInstanceBinding(CategorySet categories) => new InstanceBinding(categories);
+        public TypeBinding NewTypeBinding(CategorySet categories) => new TypeBinding(categories);
         public ProjectPosition NewProjectPosition(double eastWest, double northSouth, double elevation, double angle) => new ProjectPosition(eastWest, northSouth, elevation, angle);
     }
 }

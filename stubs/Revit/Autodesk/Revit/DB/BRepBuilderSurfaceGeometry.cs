@@ -8,7 +8,7 @@ namespace Autodesk.Revit.DB
             Surface = surface;
         }
 
-        public static BRepBuilderSurfaceGeometry Create(RuledSurface surface, object surfaceEnvelope) => new BRepBuilderSurfaceGeometry(surface);
+        public static BRepBuilderSurfaceGeometry Create(Surface surface, object surfaceEnvelope) => new BRepBuilderSurfaceGeometry((RuledSurface)surface);
 
         internal RuledSurface Surface { get; }
     }

@@ -14,6 +14,11 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the bound definitions whose bindings name a category.</summary>
         public IList<Definition> DefinitionsFor(BuiltInCategory category) =>
             _bindings.Where(b => b.Value is ElementBinding e && e.Categories.Any(c => c.BuiltInCategory == category)).Select(b => b.Key).ToList();
+        /// <summary>Stand-in only: whether the definition is bound to the element's category: a type binding to its types, an instance binding to the rest.</summary>
+        internal bool Binds(Definition definition, Element element) =>
+            _bindings.TryGetValue(definition, out var binding) && binding is ElementBinding e && (binding is TypeBinding) == (element is ElementType)
+            && element.Category != null && e.Categories.Any(c => c.BuiltInCategory == element.Category.BuiltInCategory);
+
         public bool Insert(Definition definition, Binding binding, ForgeTypeId groupTypeId)
         {
             if (!_document.IsModifiable)
@@ -24,6 +29,27 @@ namespace Autodesk.Revit.DB
             if (definition is ExternalDefinition external && !_document.Elements.OfType<SharedParameterElement>().Any(s => s.GuidValue == external.GUID))
                 _document.AddElement(new SharedParameterElement(external));
             return true;
+        }
+
+        /// <summary>Removes the definition's binding; the elements lose its parameter.</summary>
+        public bool Remove(Definition definition)
+        {
+            if (!_document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            if (definition == null || !_bindings.Remove(definition))
+                return false;
+            foreach (var element in _document.Elements)
+                element.RemoveParameters(definition);
+            return true;
+        }
+
+        /// <summary>Stand-in only: how a parameter of the definition stores its value: yes/no as an integer, text as a string, the rest as a number.</summary>
+        internal static StorageType StorageTypeOf(Definition definition)
+        {
+            var dataType = definition.GetDataType();
+            return dataType.Equals(SpecTypeId.String.Text) ? StorageType.String
+                : dataType.Equals(SpecTypeId.Boolean.YesNo) ? StorageType.Integer
+                : StorageType.Double;
         }
     }
 }

@@ -47,6 +47,9 @@ namespace Autodesk.Revit.DB
 
         public Color LineColor { get; set; } = new Color(0, 0, 0);
 
+        /// <summary>The material the category's elements take when they have none of their own; none until set.</summary>
+        public Material Material { get; set; }
+
         public string Name { get; set; }
 
         public Category Parent { get; }
@@ -54,5 +57,7 @@ namespace Autodesk.Revit.DB
         public void SetLinePatternId(ElementId linePatternId, GraphicsStyleType graphicsStyleType) => _lineStyles[graphicsStyleType] = (GetLineWeight(graphicsStyleType), linePatternId);
 
         public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) => _lineStyles[graphicsStyleType] = (lineWeight, GetLinePatternId(graphicsStyleType));
+
+        public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
     }
 }

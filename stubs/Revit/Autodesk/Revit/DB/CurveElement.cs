@@ -8,6 +8,15 @@ namespace Autodesk.Revit.DB
     {
         public Curve GeometryCurve { get; set; }
 
+        /// <summary>The curve elements of the document whose start or end touches the given end (0 or 1) of this one.</summary>
+        public ISet<ElementId> GetAdjoinedCurveElements(int end)
+        {
+            var point = GeometryCurve.GetEndPoint(end);
+            return new HashSet<ElementId>(Document.Elements.OfType<CurveElement>()
+                .Where(c => c != this && c.GeometryCurve != null && (c.GeometryCurve.GetEndPoint(0).IsAlmostEqualTo(point) || c.GeometryCurve.GetEndPoint(1).IsAlmostEqualTo(point)))
+                .Select(c => c.Id));
+        }
+
         /// <summary>The line styles the curve may take: the graphics styles the document holds.</summary>
         public ICollection<ElementId> GetLineStyleIds() => Document == null ? new List<ElementId>() : Document.Elements.OfType<GraphicsStyle>().Select(s => s.Id).ToList();
 

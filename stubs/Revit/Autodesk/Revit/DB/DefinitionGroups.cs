@@ -17,5 +17,7 @@ namespace Autodesk.Revit.DB
         }
         public IEnumerator<DefinitionGroup> GetEnumerator() => _items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        /// <summary>The group of the name; null when the file has none.</summary>
+        public DefinitionGroup this[string name] => _items.FirstOrDefault(g => g.Name == name);
     }
 }

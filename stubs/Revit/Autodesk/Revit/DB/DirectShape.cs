@@ -18,6 +18,13 @@ namespace Autodesk.Revit.DB
             return document.AddElement(new DirectShape { Category = Category.GetCategory(document, categoryId) });
         }
 
+        /// <summary>Adds the geometry to the shape the element already has.</summary>
+        public void AppendShape(IList<GeometryObject> shape)
+        {
+            _shape.AddRange(shape);
+            ResetGeometry();
+        }
+
         public DirectShapeOptions GetOptions() => _options;
 
         public void SetName(string name) => Name = name;

@@ -124,6 +124,9 @@ namespace Autodesk.Revit.DB
 
         public string UniqueId { get; internal set; } = Guid.NewGuid().ToString();
 
+        /// <summary>An element drawn in one view only (a filled region, a detail line) is view specific.</summary>
+        public bool ViewSpecific => OwnerViewId != null && OwnerViewId != ElementId.InvalidElementId;
+
         public BoundingBoxXYZ get_BoundingBox(View view)
         {
             var points = get_Geometry(new Options()).SelectMany(GeometryPoints).ToList();
@@ -161,6 +164,21 @@ namespace Autodesk.Revit.DB
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 
         public Parameter get_Parameter(Guid guid) => _parameters.FirstOrDefault(p => p.GUID == guid);
+
+        /// <summary>The element's parameter of the definition; a definition the document binds to the element's category comes with it, as the host adds a bound parameter to every element of the category.</summary>
+        public Parameter get_Parameter(Definition definition)
+        {
+            var parameter = _parameters.FirstOrDefault(p => p.Definition == definition || definition is ExternalDefinition e && p.GUID == e.GUID && p.GUID != Guid.Empty);
+            if (parameter != null || definition == null || Document == null || !Document.ParameterBindings.Binds(definition, this))
+                return parameter;
+            parameter = AddParameter(new Parameter(definition, BindingMap.StorageTypeOf(definition)));
+            if (definition is ExternalDefinition external)
+                parameter.GUID = external.GUID;
+            return parameter;
+        }
+
+        /// <summary>Stand-in only: takes the parameters of a definition off this element, as the host does when the definition's binding is removed.</summary>
+        internal void RemoveParameters(Definition definition) => _parameters.RemoveAll(p => p.Definition == definition);
 
         /// <summary>Stand-in only: adds a parameter to this element, as the host does when it loads a family or binds a shared parameter.</summary>
         public Parameter AddParameter(Parameter parameter)

@@ -3,6 +3,7 @@ namespace Autodesk.Revit.DB
 {
     public enum ElementTypeGroup
     {
+        FilledRegionType,
         TextNoteType
     }
 }

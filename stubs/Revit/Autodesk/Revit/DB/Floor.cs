@@ -14,6 +14,8 @@ namespace Autodesk.Revit.DB
             return floor;
         }
 
+        public FloorType FloorType => Document?.GetElement(GetTypeId()) as FloorType;
+
         public SlabShapeEditor GetSlabShapeEditor() => GetSlabShapeEditorOfHost();
 
         /// <summary>Stand-in only: the boundary loops the element was drawn from.</summary>

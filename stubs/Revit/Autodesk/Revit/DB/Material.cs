@@ -1,12 +1,40 @@
 // Stand-in for the host (Revit API): a material element with its colour and surface patterns.
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public class Material : Element
     {
         public Color Color { get; set; }
+
+        /// <summary>Adds a material of the given name to the document.</summary>
+        public static ElementId Create(Document document, string name)
+        {
+            if (!document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            if (document.Elements.OfType<Material>().Any(m => m.Name == name))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The name is already in use.");
+            return document.AddElement(new Material { Name = name, Color = new Color(127, 127, 127) }).Id;
+        }
         public Color SurfaceBackgroundPatternColor { get; set; }
         public ElementId SurfaceBackgroundPatternId { get; set; } = ElementId.InvalidElementId;
         public Color SurfaceForegroundPatternColor { get; set; }
         public ElementId SurfaceForegroundPatternId { get; set; } = ElementId.InvalidElementId;
+
+        /// <summary>The older host's name of the surface foreground pattern colour.</summary>
+        public Color SurfacePatternColor
+        {
+            get => SurfaceForegroundPatternColor;
+            set => SurfaceForegroundPatternColor = value;
+        }
+
+        /// <summary>The older host's name of the surface foreground pattern.</summary>
+        public ElementId SurfacePatternId
+        {
+            get => SurfaceForegroundPatternId;
+            set => SurfaceForegroundPatternId = value;
+        }
+
+        public bool UseRenderAppearanceForShading { get; set; }
     }
 }

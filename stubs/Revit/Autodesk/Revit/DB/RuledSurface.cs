@@ -1,7 +1,7 @@
 // Stand-in for the host (Revit API): the surface swept by a straight line between two curves.
 namespace Autodesk.Revit.DB
 {
-    public class RuledSurface
+    public class RuledSurface : Surface
     {
         private RuledSurface(Curve profileCurve1, Curve profileCurve2)
         {

@@ -35,6 +35,10 @@ namespace Autodesk.Revit.DB
 
         public void HideElements(ICollection<ElementId> elementIds) => HiddenElementIds.UnionWith(elementIds);
 
+        public void IsolateElementTemporary(ElementId elementId) => IsolateElementsTemporary(new List<ElementId> { elementId });
+
+        public void IsolateElementsTemporary(ICollection<ElementId> elementIds) => TemporarilyIsolatedElementIds = new HashSet<ElementId>(elementIds);
+
         public bool IsTemplate { get; set; }
 
         public XYZ Origin { get; set; } = XYZ.Zero;
@@ -47,6 +51,9 @@ namespace Autodesk.Revit.DB
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);
 
         public SketchPlane SketchPlane { get; set; }
+
+        /// <summary>Stand-in only: the elements the view shows alone for now; none while no isolation is on.</summary>
+        public ISet<ElementId> TemporarilyIsolatedElementIds { get; private set; } = new HashSet<ElementId>();
 
         public TemporaryViewModes TemporaryViewModes { get; } = new TemporaryViewModes();
 
