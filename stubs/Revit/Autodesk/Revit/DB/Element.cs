@@ -148,7 +148,7 @@ namespace Autodesk.Revit.DB
         {
             if (_geometry == null)
                 _geometry = BuildGeometry()?.ToList();
-            if (options != null && options.ComputeReferences && _geometry?.OfType<Solid>().FirstOrDefault() is Solid solid)
+            if (options != null && options.ComputeReferences && (_geometry ?? Geometry).OfType<Solid>().FirstOrDefault() is Solid solid)
                 for (int i = 0; i < solid.Faces.Count; i++)
                     solid.Faces[i].Reference = new Reference(this) { GeometryIndex = i };
             return new GeometryElement(_geometry ?? Geometry);

@@ -9,8 +9,15 @@ namespace Autodesk.Revit.DB
         {
             Faces = new FaceArray();
             Faces.AddRange(faces);
+            // Like the host's geometry objects, each face has an id of its own within the solid.
+            int index = 0;
             foreach (var face in Faces)
+            {
                 face.Solid = this;
+                if (face.Id < 0)
+                    face.Id = index;
+                index++;
+            }
         }
         /// <summary>Volume centroid, summed over the tetrahedra that the faces' loops fan to the origin.</summary>
         public XYZ ComputeCentroid()
