@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using Autodesk.Revit.UI;
+using CreateFilledRegionFromSurface_2019.Command;
+using FilledRegionMy.Common;
+using Xunit;
+using static EnvLoader.Tests.FilledRegionMyTests;
+
+namespace EnvLoader.Tests
+{
+    [Collection("Host idle events and cut/fill")] // ExternalEvent.ExecutePending runs every raised event; the filled-region tools keep static state
+    public class FilledRegionMy111Tests
+    {
+        private static readonly AddInId AddIn = new AddInId(new System.Guid("6d1f1c2a-0000-4000-8000-000000000111"));
+
+        // A project with a floor drawn as a filled region in the given views.
+        private static (Document doc, Floor floor) DrawnFloor(int views)
+        {
+            var (doc, view) = Project();
+            var ids = new List<ElementId> { view.Id };
+            for (int i = 1; i < views; i++)
+                ids.Add(doc.AddElement(new ViewPlan { ViewType = ViewType.FloorPlan }).Id);
+            var floor = NewFloor(doc, "Slab 200", NewMaterial(doc, "Concrete", ElementId.InvalidElementId));
+            CreateFilledRegionFromSurface_2019Command.CreateFilledRegion(doc, ids, floor.Id);
+            return (doc, floor);
+        }
+
+        private static void Run(IUpdater updater, Document doc, ICollection<ElementId> added, ICollection<ElementId> modified, ICollection<ElementId> deleted)
+        {
+            using (var t = new Transaction(doc))
+            {
+                t.Start();
+                updater.Execute(new UpdaterData(doc, added, modified, deleted));
+                t.Commit();
+            }
+        }
+
+        [Fact]
+        public void ModifyAll_RecordsOfASurfaceOnlyItsRegionsInTheActiveView()
+        {
+            var (doc, floor) = DrawnFloor(2);
+            Assert.Equal(2, IdentityStorage.GetHostedElements(floor).Count);
+
+            using (var t = new Transaction(doc))
+            {
+                t.Start();
+                IdentityStorage.RecordFilledRegionsInView(floor, doc.ActiveView);
+                t.Commit();
+            }
+
+            Assert.Equal(doc.ActiveView.Id, IdentityStorage.GetHostedElements(floor).Single().OwnerViewId);
+        }
+
+        [Fact]
+        public void ModifiedRegions_AreUnlinkedFromTheirHost()
+        {
+            var (doc, floor) = DrawnFloor(1);
+            var region = doc.Elements.OfType<FilledRegion>().Single();
+
+            Run(new OrphanedElementsUpdater(AddIn), doc, new List<ElementId>(), new List<ElementId> { region.Id }, new List<ElementId>());
+
+            Assert.Empty(IdentityStorage.GetHostedElements(region));
+        }
+
+        [Fact]
+        public void DeletedHost_ItsRegionsStay_WhenTheQuestionIsAnsweredNo()
+        {
+            var (doc, floor) = DrawnFloor(1);
+            var region = doc.Elements.OfType<FilledRegion>().Single();
+
+            Run(new ElementDeleteUpdater(AddIn), doc, new List<ElementId>(), new List<ElementId>(), new List<ElementId> { floor.Id });
+
+            Assert.True(region.IsValidObject);
+            Assert.Empty(IdentityStorage.GetHostedElements(region));
+        }
+
+        [Fact]
+        public void FloorTypeChange_MovesTheFloorsRegionsToATypeNamedAfterTheNewFloorType()
+        {
+            var (doc, floor) = DrawnFloor(1);
+            var other = doc.AddElement(new FloorType { Name = "Slab 300" });
+            other.SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer(0.3, MaterialFunctionAssignment.Structure, NewMaterial(doc, "Screed", ElementId.InvalidElementId).Id) }));
+            floor.TypeId = other.Id;
+
+            Run(new FloorTypeChangeUpdater(AddIn), doc, new List<ElementId>(), new List<ElementId> { floor.Id }, new List<ElementId>());
+
+            var region = doc.Elements.OfType<FilledRegion>().Single();
+            Assert.Equal("Slab 300", doc.GetElement(region.GetTypeId()).Name);
+        }
+
+        [Fact]
+        public void DisabledDocument_UpdatersDoNothing()
+        {
+            var (doc, floor) = DrawnFloor(1);
+            var region = doc.Elements.OfType<FilledRegion>().Single();
+            var builder = new SchemaBuilder(DocumentGuard.storageGuid);
+            builder.SetSchemaName("DocumentTracker");
+            builder.AddSimpleField(Data.TraversedByAppName, typeof(string));
+            var schema = Schema.Lookup(DocumentGuard.storageGuid) ?? builder.Finish();
+            var tracker = DataStorage.Create(doc);
+            var entity = new Entity(schema);
+            entity.Set(Data.TraversedByAppName, "True");
+            tracker.SetEntity(entity);
+
+            Run(new OrphanedElementsUpdater(AddIn), doc, new List<ElementId>(), new List<ElementId> { region.Id }, new List<ElementId>());
+
+            Assert.True(DocumentGuard.IsDocumentDisabled(doc));
+            Assert.Equal(floor.Id, IdentityStorage.GetHostedElements(region).Single().Id);
+        }
+
+        [Fact]
+        public void FloorGeometryChange_RedrawsItsRegionsInTheirViews_OnceUpdatesAreAllowed()
+        {
+            var (doc, floor) = DrawnFloor(1);
+            var old = doc.Elements.OfType<FilledRegion>().Single();
+            Data.savedStatusModify = true;
+            try
+            {
+                Run(new FloorGeometryUpdater(AddIn), doc, new List<ElementId>(), new List<ElementId> { floor.Id }, new List<ElementId>());
+                ExternalEvent.ExecutePending(new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) });
+            }
+            finally
+            {
+                Data.savedStatusModify = null;
+            }
+
+            var region = doc.Elements.OfType<FilledRegion>().Single();
+            Assert.False(old.IsValidObject);
+            Assert.Equal(doc.ActiveView.Id, region.OwnerViewId);
+        }
+    }
+}
