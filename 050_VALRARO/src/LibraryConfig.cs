@@ -5,4 +5,13 @@ internal static partial class LibraryConfig
     /// </summary>
     private static string txtReferenceSheetPath;
     private static string txtReferenceSheetSite = string.Empty;
+    private static string parentLibName;
+
+    /// <summary>
+    /// The library file of the program that opens the window.
+    /// </summary>
+    public static void SetParentLibName(string name)
+    {
+        parentLibName = name;
+    }
 }

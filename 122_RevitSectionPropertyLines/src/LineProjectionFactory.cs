@@ -28,7 +28,7 @@ internal sealed class LineProjectionFactory : ISectionPropertyLineProjectionFact
         // Each crossing becomes a vertical line spanning viewRange, ordered by distance from the
         // crop origin so callers can pair them with existing lines by index.
         return points.Select(point =>
-                Line.CreateBound(new XYZ(point.X, point.Y, viewRange.Min), new XYZ(point.X, point.Y, viewRange.Max)))
+                Line.CreateBound(new XYZ(point.X, point.Y, viewRange.Start), new XYZ(point.X, point.Y, viewRange.End)))
             .OrderBy(l => l.GetEndPoint(0).DistanceTo(cropTransform.Origin));
     }
 }

@@ -1,3 +1,5 @@
+namespace RevitSectionPropertyLines;
+
 /// <summary>
 ///   A strongly-typed resource class, for looking up localized strings, etc.
 /// </summary>

@@ -9,6 +9,10 @@ public enum InternalUnitType : int
 	/// </summary>
 	Undefined = -1,
 	Length = 0,
+	/// <summary>
+	/// The name under which the wall layout window (050_VALRARO) reads Length.
+	/// </summary>
+	UT_Length = Length,
 	Angle = 1,
 	Slope = 2,
 	Area = 3,

@@ -19,7 +19,10 @@ namespace ValidatorForBigValues.Modules
             Meter,
             Decimeter,
             Centimeter,
-            Milimeter
+            Milimeter,
+            // The names under which the wall layout window (050_VALRARO) reads Meter and Foot.
+            METER = Meter,
+            FEET = Foot
         }
     }
 }

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using VALRARO.MVVM.Model;
 using VALRARO.MVVM.VM;
 using Newtonsoft.Json;
 using System;

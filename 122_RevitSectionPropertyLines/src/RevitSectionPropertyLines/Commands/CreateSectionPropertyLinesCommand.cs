@@ -1,10 +1,8 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using MultiLanguageForCS;
 using RevitSectionPropertyLines.Entities;
 using RevitSectionPropertyLines.Entities.Storage.LineStyleStorageNS;
-using RevitSectionPropertyLines.Entities.Utility;
 using RevitSectionPropertyLines.IoC;
 using System;
 using System.Linq;

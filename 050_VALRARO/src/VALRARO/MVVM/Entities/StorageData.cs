@@ -134,6 +134,12 @@ namespace VALRARO.MVVM.Entities
             this.name = string.Empty;
         }
 
+        public EnvLineStyle(Element lineStyle)
+        {
+            this.id = lineStyle.Id;
+            this.name = lineStyle.Name;
+        }
+
         #endregion
 
         #region Clone
@@ -202,6 +208,12 @@ namespace VALRARO.MVVM.Entities
         {
             this.id = ElementId.InvalidElementId;
             this.name = string.Empty;
+        }
+
+        public EnvSpotElevationType(SpotDimensionType spotElevationType)
+        {
+            this.id = spotElevationType.Id;
+            this.name = spotElevationType.Name;
         }
 
         #endregion

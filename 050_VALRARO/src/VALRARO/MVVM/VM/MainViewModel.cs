@@ -11,6 +11,7 @@ using VALRARO.MVVM.Entities;
 using VALRARO.MVVM.View;
 using VALRARO.Storage;
 using Newtonsoft.Json;
+using ValidatorForBigValues.Modules;
 using LinkLang;
 using static LinkLang.l;
 
@@ -93,7 +94,7 @@ namespace VALRARO.MVVM.VM
 			// The grouping must be added again here, because a new ListCollectionView does not
 			// carry over the parent's GroupDescriptions.
 			_verticalScaleElevationBaseLevels = new ListCollectionView(((CollectionView)mainViewModelToClone.VerticalScaleElevationBaseLevels).SourceCollection.Cast<EnvElevationType>().Select(x => x).ToList());
-			((CollectionView)_verticalScaleElevationBaseLevels).GroupDescriptions.Add(new PropertyGroupDescription(nameof(EnvElevationType.Group)));
+			((CollectionView)_verticalScaleElevationBaseLevels).GroupDescriptions.Add(new PropertyGroupDescription(nameof(EnvElevationType.GroupName)));
 			// Yields null if the parent's selected base is not in the copied list. The spot
 			// elevation type below falls back to the first entry, but this selection does not.
 			_verticalScaleSelectedElevationBase = ((CollectionView)_verticalScaleElevationBaseLevels).SourceCollection.Cast<EnvElevationType>().Where(p=>p.Id.Equals(mainViewModelToClone.VerticalScaleSelectedElevationBase.Id)).FirstOrDefault();
@@ -1120,7 +1121,7 @@ namespace VALRARO.MVVM.VM
 			}
 
 			VerticalScaleElevationBaseLevels = new ListCollectionView(scaleStepSelectedElevationBases);
-			((CollectionView)VerticalScaleElevationBaseLevels).GroupDescriptions.Add(new PropertyGroupDescription(nameof(EnvElevationType.Group)));
+			((CollectionView)VerticalScaleElevationBaseLevels).GroupDescriptions.Add(new PropertyGroupDescription(nameof(EnvElevationType.GroupName)));
 			
 			if (storageVerticalScaleData != null)
 			{
@@ -1140,10 +1141,10 @@ namespace VALRARO.MVVM.VM
 				}
 
 				VerticalScaleSelectedElevationBase = scaleStepSelectedElevationBases.Where( p => p.Id == storageVerticalScaleData.VertivalScaleElevationBaseLevelId ).FirstOrDefault();
-				VerticalScaleSelectedLineStyle = VerticalScaleLineStyles.Where( p => p.Id == storageVerticalScaleData.VerticalScaleLineStyleId ).FirstOrDefault();
+				VerticalScaleSelectedLineStyle = VerticalScaleLineStyles.Where( p => p.Id.ToString() == storageVerticalScaleData.VerticalScaleLineStyleId ).FirstOrDefault();
 				VerticalScaleLeftSpotElevation = storageVerticalScaleData.VerticalScaleLeftSpotElevation;
 				VerticalScaleRightSpotElevation = storageVerticalScaleData.VerticalScaleRightSpotElevation;
-				VerticalScaleSelectedSpotElevationType = VerticalScaleSpotElevationTypes.Where( p => p.Id == storageVerticalScaleData.VerticalScaleSpotElevationTypeId ).FirstOrDefault();
+				VerticalScaleSelectedSpotElevationType = VerticalScaleSpotElevationTypes.Where( p => p.Id.ToString() == storageVerticalScaleData.VerticalScaleSpotElevationTypeId ).FirstOrDefault();
 				if (VerticalScaleSelectedSpotElevationType == null)
 				{
 					VerticalScaleSelectedSpotElevationType = VerticalScaleSpotElevationTypes.FirstOrDefault();
@@ -1228,7 +1229,7 @@ namespace VALRARO.MVVM.VM
 			}
 
 			VerticalScaleElevationBaseLevels = new ListCollectionView(scaleStepSelectedElevationBases);
-			((CollectionView)VerticalScaleElevationBaseLevels).GroupDescriptions.Add(new PropertyGroupDescription(nameof(EnvElevationType.Group)));
+			((CollectionView)VerticalScaleElevationBaseLevels).GroupDescriptions.Add(new PropertyGroupDescription(nameof(EnvElevationType.GroupName)));
 			
 			if (storageVerticalScaleData != null)
 			{
@@ -1262,10 +1263,10 @@ namespace VALRARO.MVVM.VM
 				}
 
 				VerticalScaleSelectedElevationBase = scaleStepSelectedElevationBases.Where( p => p.Id == storageVerticalScaleData.VertivalScaleElevationBaseLevelId ).FirstOrDefault();
-				VerticalScaleSelectedLineStyle = VerticalScaleLineStyles.Where( p => p.Id == storageVerticalScaleData.VerticalScaleLineStyleId ).FirstOrDefault();
+				VerticalScaleSelectedLineStyle = VerticalScaleLineStyles.Where( p => p.Id.ToString() == storageVerticalScaleData.VerticalScaleLineStyleId ).FirstOrDefault();
 				VerticalScaleLeftSpotElevation = storageVerticalScaleData.VerticalScaleLeftSpotElevation;
 				VerticalScaleRightSpotElevation = storageVerticalScaleData.VerticalScaleRightSpotElevation;
-				VerticalScaleSelectedSpotElevationType = VerticalScaleSpotElevationTypes.Where( p => p.Id == storageVerticalScaleData.VerticalScaleSpotElevationTypeId ).FirstOrDefault();
+				VerticalScaleSelectedSpotElevationType = VerticalScaleSpotElevationTypes.Where( p => p.Id.ToString() == storageVerticalScaleData.VerticalScaleSpotElevationTypeId ).FirstOrDefault();
 				if (VerticalScaleSelectedSpotElevationType == null)
 				{
 					VerticalScaleSelectedSpotElevationType = VerticalScaleSpotElevationTypes.FirstOrDefault();

@@ -14,12 +14,18 @@ namespace Autodesk.Revit.Creation
             _document = document;
         }
 
-        /// <summary>A detail line in the view, drawn on a sketch plane that the view owns.</summary>
+        /// <summary>A detail line in the view (of the Lines category), drawn on a sketch plane that the view owns.</summary>
         public DetailCurve NewDetailCurve(View view, Curve geometryCurve)
         {
             var sketchPlane = SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(view.ViewDirection, view.Origin));
             sketchPlane.OwnerViewId = view.Id;
-            return _document.AddElement(new DetailCurve { GeometryCurve = geometryCurve, Location = new LocationCurve(geometryCurve), OwnerViewId = view.Id, SketchPlane = sketchPlane });
+            DetailCurve detailCurve = geometryCurve is Line ? new DetailLine() : new DetailCurve();
+            detailCurve.GeometryCurve = geometryCurve;
+            detailCurve.Location = new LocationCurve(geometryCurve);
+            detailCurve.OwnerViewId = view.Id;
+            detailCurve.SketchPlane = sketchPlane;
+            detailCurve.Category = new Category(BuiltInCategory.OST_Lines);
+            return _document.AddElement(detailCurve);
         }
 
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType)

@@ -39,6 +39,9 @@ namespace Autodesk.Revit.DB
 
         public static ElementId InvalidElementId => new ElementId(-1);
 
+        /// <summary>The id written by ToString, read back.</summary>
+        public static ElementId Parse(string value) => new ElementId(long.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
+
         public override string ToString() => Value.ToString();
 
         public long Value { get; }

@@ -1,0 +1,6 @@
+using Autodesk.Revit.UI;
+
+internal interface IVersionGate
+{
+    void CheckVersion(UIControlledApplication application);
+}

@@ -1,0 +1,9 @@
+using Autodesk.Revit.DB;
+
+namespace RevitSectionPropertyLines.Entities.Dimensions
+{
+    public interface IPropertyLineVerticalDimensionsFactory
+    {
+        Range FindDimensions(View view);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace RevitSectionPropertyLines.Entities.Transactions
+{
+    public interface ITransaction : IDisposable
+    {
+        void Commit();
+    }
+}
