@@ -188,25 +188,33 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void RemoveOrphans_DeletesUnlinkedLinesAndTheStyleMarkerOfAViewLeftEmpty()
+        public void DeleteUpdater_RemovesUnlinkedLinesAndTheStyleMarkerOfAViewLeftEmpty()
         {
             var project = new Project();
-            var storage = IoCContainer.MainResolve<ISectionPropertyProjectionLineStorage>();
+            DetailCurve orphan, plain;
             using (var transaction = new Transaction(project.Doc, "setup"))
             {
                 transaction.Start();
                 LineStyleStorage.SetToView(project.Section, project.Style.Id);
-                var orphan = project.Doc.Create.NewDetailCurve(project.Section, Line.CreateBound(new XYZ(5, 0, 0), new XYZ(5, 0, 10)));
-                storage.SetEntity(orphan, ElementId.InvalidElementId);
-                var plain = project.Doc.Create.NewDetailCurve(project.Section, Line.CreateBound(new XYZ(6, 0, 0), new XYZ(6, 0, 10)));
-
-                IoCContainer.MainResolve<ISectionLineBuilder>().RemoveOrphanedSectionPropertyLinesFromAllViews(project.Doc);
-
-                Assert.False(orphan.IsValidObject);
-                Assert.True(plain.IsValidObject);
-                Assert.Equal(ElementId.InvalidElementId, LineStyleStorage.GetFromView(project.Section));
+                orphan = project.Doc.Create.NewDetailCurve(project.Section, Line.CreateBound(new XYZ(5, 0, 0), new XYZ(5, 0, 10)));
+                IoCContainer.MainResolve<ISectionPropertyProjectionLineStorage>().SetEntity(orphan, ElementId.InvalidElementId);
+                plain = project.Doc.Create.NewDetailCurve(project.Section, Line.CreateBound(new XYZ(6, 0, 0), new XYZ(6, 0, 10)));
                 transaction.Commit();
             }
+            var delete = new RevitSectionPropertyLines.Entities.Updaters.UpdatersEntities.PropertyLineDeleteUpdater();
+            delete.Register(new UIControlledApplication(new ControlledApplication()));
+            try
+            {
+                Run(project.Doc, Updater("Fire property lines delete updater."));
+            }
+            finally
+            {
+                delete.Unregister();
+            }
+
+            Assert.False(orphan.IsValidObject);
+            Assert.True(plain.IsValidObject);
+            Assert.Equal(ElementId.InvalidElementId, LineStyleStorage.GetFromView(project.Section));
         }
 
         [Fact]
