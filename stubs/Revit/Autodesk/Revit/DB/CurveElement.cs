@@ -6,7 +6,19 @@ namespace Autodesk.Revit.DB
 {
     public class CurveElement : Element
     {
-        public Curve GeometryCurve { get; set; }
+        private Curve _geometryCurve;
+
+        /// <summary>The element's curve: its location's curve where it has one, so that moving either moves both.</summary>
+        public Curve GeometryCurve
+        {
+            get => Location is LocationCurve locationCurve ? locationCurve.Curve : _geometryCurve;
+            set
+            {
+                _geometryCurve = value;
+                if (Location is LocationCurve locationCurve)
+                    locationCurve.Curve = value;
+            }
+        }
 
         /// <summary>The curve elements of the document whose start or end touches the given end (0 or 1) of this one.</summary>
         public ISet<ElementId> GetAdjoinedCurveElements(int end)
