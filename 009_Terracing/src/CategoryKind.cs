@@ -1,8 +1,10 @@
+namespace Terracing.Entities;
+
 /// <summary>
 /// The numeric values match the order of cbxCategory items, which the dialog casts back from
 /// SelectedIndex.
 /// </summary>
-internal enum CategoryKind
+internal enum ProductCategory
 {
     Floor = 0,
     Roof = 1,

@@ -4,7 +4,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Terracing.Common;
-using Terracing.Forms;
 using Terracing.Settings;
 using Terracing.TerracingManager;
 using Terracing.Entities;

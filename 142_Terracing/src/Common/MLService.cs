@@ -14,7 +14,7 @@ namespace Terracing.Common
         private static string _langFolderName = "Lang";
         private static string _jsonFile = "Terracing.json";
 
-        public static MultiLan ML;
+        public static MultiLan.MultiLan ML;
 
         // 1) Loads lang from: .../Revit/Addins/<year>/Environment/Lang/Terracing.json
         // 2) Falls back to Dropbox lang: Dropbox/Lang/Terracing.json
@@ -33,14 +33,14 @@ namespace Terracing.Common
                     string jsonPath = Path.Combine(langDir.FullName, _jsonFile);
                     // If the file is missing, ML stays null and the fallback below runs.
                     if (File.Exists(jsonPath))
-                        ML = new MultiLan(jsonPath);
+                        ML = new MultiLan.MultiLan(jsonPath);
                 }
             }
 
             // 2) Fallback to Dropbox: DROPBOX_PATH is typically ...\Dropbox\Apps
             if (ML == null)
             {
-                string dropboxApps = Environment.GetEnvironmentVariable("DROPBOX_PATH");
+                string dropboxApps = System.Environment.GetEnvironmentVariable("DROPBOX_PATH");
                 if (!string.IsNullOrWhiteSpace(dropboxApps))
                 {
                     // The language folder is looked for one level above the folder the variable
@@ -50,7 +50,7 @@ namespace Terracing.Common
                     {
                         string jsonPath = Path.Combine(rootDir.FullName, _langFolderName, _jsonFile);
                         if (File.Exists(jsonPath))
-                            ML = new MultiLan(jsonPath);
+                            ML = new MultiLan.MultiLan(jsonPath);
                     }
                 }
             }

@@ -10,7 +10,7 @@ namespace Terracing.CurveFunctions
     /// Static geometry helpers for closed outlines and loose edges. Most loop builders rebuild the
     /// outline from its vertices as straight lines, so arcs and splines come back as chords.
     /// </summary>
-    internal class CurveFunctions
+    internal static class CurveFunctions
     {
         /// <summary>
         /// Returns a unit normal of the plane the curve lies in, or null when every tessellated
@@ -283,7 +283,7 @@ namespace Terracing.CurveFunctions
         /// Merges collinear edges, then thins the vertices, then lets Clipper split the outline
         /// into simple polygons. This can yield more than one loop.
         /// </summary>
-        public static List<CurveLoop> SimplificationCurveLoop(CurveLoop curveLoop)
+        public static List<CurveLoop> SimplificationCurveLoop(this CurveLoop curveLoop)
         {
             curveLoop = SimplificationStraightLines(curveLoop);
             curveLoop = CurveFunctionsNamespace.CurveFunctions.SimplificationPoints(curveLoop);
@@ -526,7 +526,7 @@ namespace Terracing.CurveFunctions
         /// printed precision are merged. The first occurrence of each point is kept, in order.
         /// Every surviving point is parsed back from that text and so may be rounded.
         /// </summary>
-        public static List<XYZ> DistinctPoints(List<XYZ> points)
+        public static List<XYZ> DistinctPoints(this List<XYZ> points)
         {
             var s = points.AsParallel().Select(x => x.ToString()).ToList();
             s = s.Distinct().Select(x => x.Replace("(", string.Empty).Replace(")", string.Empty)).
@@ -785,13 +785,13 @@ namespace Terracing.CurveFunctions
         /// <summary>
         /// Ensures the loop runs counterclockwise seen from +Z, reversing it if needed.
         /// </summary>
-        public static CurveLoop ReverseCurveLoop(CurveLoop curveLoop)
+        public static CurveLoop ReverseCurveLoop(this CurveLoop curveLoop)
         {
             if (!curveLoop.IsCounterclockwise(XYZ.BasisZ)) curveLoop = CreateReversed(curveLoop);
             return curveLoop;
         }
 
-        public static double GetArea(CurveLoop curveLoop)
+        public static double GetArea(this CurveLoop curveLoop)
         {
             var area = Autodesk.Revit.DB.IFC.ExporterIFCUtils.
                 ComputeAreaOfCurveLoops(new List<CurveLoop>() { curveLoop });

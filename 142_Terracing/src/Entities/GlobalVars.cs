@@ -1,7 +1,6 @@
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using clOldConnector = EvroNia.Connection.Connectors.clOldConnector;
 
 namespace Terracing.Entities
 {

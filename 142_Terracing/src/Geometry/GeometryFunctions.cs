@@ -6,7 +6,7 @@ using Terracing.Entities;
 
 namespace Terracing.Geometry
 {
-    class GeometryFunctions
+    static class GeometryFunctions
     {
         public static List<Face> GetTopFaces(Element element)
         {
@@ -231,7 +231,7 @@ namespace Terracing.Geometry
             return bx;
         }
 
-        public static List<CurveLoop> GetContourByFloor(Floor floor)
+        public static List<CurveLoop> GetContourByFloor(this Floor floor)
         {
             // The floor's boundary is read from its sketch: among sketches dependent on the floor,
             // the one that lists this floor as its own dependent is taken.

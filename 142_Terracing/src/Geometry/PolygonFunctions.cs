@@ -75,7 +75,7 @@ namespace Terracing.Geometry
             return (winding_num == 4 || winding_num == -4);            
         }
 
-        public static bool PointInPolygon(XYZ point3d, CurveLoop curveLoop)
+        public static bool PointInPolygon(this XYZ point3d, CurveLoop curveLoop)
         {
             var pnt1 = new UV(point3d.X, point3d.Y);
             // Only start points are used, so each curve is treated as a straight edge, and Z is
@@ -113,7 +113,7 @@ namespace Terracing.Geometry
             return pointIntersect;
         }
 
-        public static bool PointInsideFrame(double Z, double minZ, double maxZ)
+        public static bool PointInsideFrame(this double Z, double minZ, double maxZ)
         {
             // Rounding to 9 decimals makes values that differ only by float noise compare equal,
             // so Z = 1.0000000000004 counts as inside [0, 1].

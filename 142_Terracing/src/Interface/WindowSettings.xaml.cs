@@ -39,10 +39,10 @@ namespace Terracing.Interface
             int ver = Int32.Parse(GlobalVars.App.VersionNumber);
             if (ver < 2022) cbxCategory.Items.RemoveAt(cbxCategory.Items.Count - 1);
 
-            txbTerracingStep.Text = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, Settings.TerracingSettings.Step, InternalUnitType.INTERNAL_UNIT).ToString();
-            txbHeightRoundOff.Text = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, Settings.TerracingSettings.HeightRoundOff, InternalUnitType.INTERNAL_UNIT).ToString();
-            txbOffsetFromStepElevation.Text = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, Settings.TerracingSettings.OffsetFromStepElevation, InternalUnitType.INTERNAL_UNIT).ToString();
-            txbOverlapping.Text = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, Settings.TerracingSettings.Overlapping, InternalUnitType.INTERNAL_UNIT).ToString();
+            txbTerracingStep.Text = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, Settings.TerracingSettings.Step, InternalUnitType.Length).ToString();
+            txbHeightRoundOff.Text = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, Settings.TerracingSettings.HeightRoundOff, InternalUnitType.Length).ToString();
+            txbOffsetFromStepElevation.Text = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, Settings.TerracingSettings.OffsetFromStepElevation, InternalUnitType.Length).ToString();
+            txbOverlapping.Text = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, Settings.TerracingSettings.Overlapping, InternalUnitType.Length).ToString();
 
             // The category may be the removed one on older versions, which would leave an index
             // past the combo's end; the combo then falls back to the first item.
@@ -194,8 +194,8 @@ namespace Terracing.Interface
             string input = txbTerracingStep.Text.Replace(",", ".");
 
             double parseDouble = 0;
-            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseDouble);
-            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.INTERNAL_UNIT);
+            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.Length, ref parseDouble);
+            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.Length);
             txbTerracingStep.Text = varValue.ToString().Replace(",", ".");
             txbTerracingStep.CaretIndex = txbTerracingStep.Text.Length;
         }
@@ -205,7 +205,7 @@ namespace Terracing.Interface
             string input = txbTerracingStep.Text.Replace(",", ".");
 
             double parseDouble = 0;
-            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseDouble);
+            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.Length, ref parseDouble);
 
             // The clamp works in internal units: 1000 and 0.1 are internal values, not values in
             // the displayed unit.
@@ -213,12 +213,12 @@ namespace Terracing.Interface
             if (parseDouble > max) parseDouble = max;
             else if (parseDouble < 0.1) parseDouble = 0.1;
 
-            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.INTERNAL_UNIT);
-            double parsedBackToInt = GlobalVars.clOldConnector.ConvertToInternalUnits(GlobalVars.Doc, varValue, InternalUnitType.INTERNAL_UNIT);
+            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.Length);
+            double parsedBackToInt = GlobalVars.clOldConnector.ConvertToInternalUnits(GlobalVars.Doc, varValue, InternalUnitType.Length);
 
             // The displayed text is re-formatted from the clamped value; TerracingSettings parses
             // this text again later.
-            txbTerracingStep.Text = GlobalVars.clOldConnector.ChangeTextToExternalUnitFormat(varValue.ToString().Replace(",", "."), GlobalVars.Units, InternalUnitType.INTERNAL_UNIT);
+            txbTerracingStep.Text = GlobalVars.clOldConnector.ChangeTextToExternalUnitFormat(varValue.ToString().Replace(",", "."), GlobalVars.Units, InternalUnitType.Length);
         }
         #endregion
 
@@ -240,8 +240,8 @@ namespace Terracing.Interface
             string input = txbHeightRoundOff.Text.Replace(",", ".");
 
             double parseDouble = 0;
-            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseDouble);
-            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.INTERNAL_UNIT);
+            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.Length, ref parseDouble);
+            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.Length);
             txbHeightRoundOff.Text = varValue.ToString().Replace(",", ".");
             txbHeightRoundOff.CaretIndex = txbHeightRoundOff.Text.Length;
         }
@@ -257,12 +257,12 @@ namespace Terracing.Interface
             string input = txbHeightRoundOff.Text.Replace(",", ".");
 
             double parseDouble = 0;
-            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseDouble);
+            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.Length, ref parseDouble);
 
-            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.INTERNAL_UNIT);
-            double parsedBackToInt = GlobalVars.clOldConnector.ConvertToInternalUnits(GlobalVars.Doc, varValue, InternalUnitType.INTERNAL_UNIT);
+            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.Length);
+            double parsedBackToInt = GlobalVars.clOldConnector.ConvertToInternalUnits(GlobalVars.Doc, varValue, InternalUnitType.Length);
 
-            txbHeightRoundOff.Text = GlobalVars.clOldConnector.ChangeTextToExternalUnitFormat(varValue.ToString().Replace(",", "."), GlobalVars.Units, InternalUnitType.INTERNAL_UNIT);
+            txbHeightRoundOff.Text = GlobalVars.clOldConnector.ChangeTextToExternalUnitFormat(varValue.ToString().Replace(",", "."), GlobalVars.Units, InternalUnitType.Length);
         }
         #endregion
 
@@ -286,8 +286,8 @@ namespace Terracing.Interface
             string input = txbOffsetFromStepElevation.Text.Replace(",", ".");
 
             double parseDouble = 0;
-            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseDouble);
-            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.INTERNAL_UNIT);
+            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.Length, ref parseDouble);
+            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.Length);
             txbOffsetFromStepElevation.Text = varValue.ToString().Replace(",", ".");
             txbOffsetFromStepElevation.CaretIndex = txbOffsetFromStepElevation.Text.Length;
         }
@@ -302,12 +302,12 @@ namespace Terracing.Interface
             string input = txbOffsetFromStepElevation.Text.Replace(",", ".");
 
             double parseDouble = 0;
-            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseDouble);
+            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.Length, ref parseDouble);
 
-            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.INTERNAL_UNIT);
-            double parsedBackToInt = GlobalVars.clOldConnector.ConvertToInternalUnits(GlobalVars.Doc, varValue, InternalUnitType.INTERNAL_UNIT);
+            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.Length);
+            double parsedBackToInt = GlobalVars.clOldConnector.ConvertToInternalUnits(GlobalVars.Doc, varValue, InternalUnitType.Length);
 
-            txbOffsetFromStepElevation.Text = GlobalVars.clOldConnector.ChangeTextToExternalUnitFormat(varValue.ToString().Replace(",", "."), GlobalVars.Units, InternalUnitType.INTERNAL_UNIT);
+            txbOffsetFromStepElevation.Text = GlobalVars.clOldConnector.ChangeTextToExternalUnitFormat(varValue.ToString().Replace(",", "."), GlobalVars.Units, InternalUnitType.Length);
         }
         #endregion
 
@@ -330,8 +330,8 @@ namespace Terracing.Interface
             string input = txbOverlapping.Text.Replace(",", ".");
 
             double parseDouble = 0;
-            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseDouble);
-            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.INTERNAL_UNIT);
+            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.Length, ref parseDouble);
+            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.Length);
             txbOverlapping.Text = varValue.ToString().Replace(",", ".");
             txbOverlapping.CaretIndex = txbOverlapping.Text.Length;
         }
@@ -346,12 +346,12 @@ namespace Terracing.Interface
             string input = txbOverlapping.Text.Replace(",", ".");
 
             double parseDouble = 0;
-            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseDouble);
+            GlobalVars.clOldConnector.TryParse(input, GlobalVars.Units, InternalUnitType.Length, ref parseDouble);
 
-            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.INTERNAL_UNIT);
-            double parsedBackToInt = GlobalVars.clOldConnector.ConvertToInternalUnits(GlobalVars.Doc, varValue, InternalUnitType.INTERNAL_UNIT);
+            var varValue = GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, parseDouble, InternalUnitType.Length);
+            double parsedBackToInt = GlobalVars.clOldConnector.ConvertToInternalUnits(GlobalVars.Doc, varValue, InternalUnitType.Length);
 
-            txbOverlapping.Text = GlobalVars.clOldConnector.ChangeTextToExternalUnitFormat(varValue.ToString().Replace(",", "."), GlobalVars.Units, InternalUnitType.INTERNAL_UNIT);
+            txbOverlapping.Text = GlobalVars.clOldConnector.ChangeTextToExternalUnitFormat(varValue.ToString().Replace(",", "."), GlobalVars.Units, InternalUnitType.Length);
         }
         #endregion
 

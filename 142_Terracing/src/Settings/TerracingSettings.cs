@@ -73,16 +73,16 @@ namespace Terracing.Settings
                 // writing to it, the field takes the previous field's value.
                 double parseValue = 0;
 
-                GlobalVars.clOldConnector.TryParse(windowSettings.txbTerracingStep.Text, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseValue);
+                GlobalVars.clOldConnector.TryParse(windowSettings.txbTerracingStep.Text, GlobalVars.Units, InternalUnitType.Length, ref parseValue);
                 Step = parseValue;
 
-                GlobalVars.clOldConnector.TryParse(windowSettings.txbHeightRoundOff.Text, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseValue);
+                GlobalVars.clOldConnector.TryParse(windowSettings.txbHeightRoundOff.Text, GlobalVars.Units, InternalUnitType.Length, ref parseValue);
                 HeightRoundOff = parseValue;
 
-                GlobalVars.clOldConnector.TryParse(windowSettings.txbOffsetFromStepElevation.Text, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseValue);
+                GlobalVars.clOldConnector.TryParse(windowSettings.txbOffsetFromStepElevation.Text, GlobalVars.Units, InternalUnitType.Length, ref parseValue);
                 OffsetFromStepElevation = parseValue;
 
-                GlobalVars.clOldConnector.TryParse(windowSettings.txbOverlapping.Text, GlobalVars.Units, InternalUnitType.INTERNAL_UNIT, ref parseValue);
+                GlobalVars.clOldConnector.TryParse(windowSettings.txbOverlapping.Text, GlobalVars.Units, InternalUnitType.Length, ref parseValue);
                 Overlapping = parseValue;
             }
             catch { return false; }

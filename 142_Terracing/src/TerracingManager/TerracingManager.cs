@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.DB;
 
-using Terracing.Entities.Points;
 using Terracing.Entities;
 using Terracing.Common;
 using Terracing.Tools;

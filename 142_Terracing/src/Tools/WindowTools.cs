@@ -1,7 +1,7 @@
 using System.Drawing.Imaging;
 using System.IO;
 using Autodesk.Revit.UI;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Interop;

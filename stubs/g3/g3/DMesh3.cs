@@ -47,6 +47,14 @@ namespace g3
             return (b - a).Cross(c - a).Normalized;
         }
 
+        public void GetTriVertices(int tID, ref Vector3d v0, ref Vector3d v1, ref Vector3d v2)
+        {
+            Index3i t = _triangles[tID].Value;
+            v0 = GetVertex(t.a);
+            v1 = GetVertex(t.b);
+            v2 = GetVertex(t.c);
+        }
+
         public Vector3d GetVertex(int vid) => _vertices[vid].Value;
 
         /// <summary>Adds to triangles the ids of the triangles that use the vertex.</summary>
@@ -64,7 +72,7 @@ namespace g3
             _vertices[vid] = null;
         }
 
-        private IEnumerable<int> TriangleIndices() => Enumerable.Range(0, _triangles.Count).Where(i => _triangles[i].HasValue);
+        public IEnumerable<int> TriangleIndices() => Enumerable.Range(0, _triangles.Count).Where(i => _triangles[i].HasValue);
 
         private static bool Uses(Index3i t, int vid) => t.a == vid || t.b == vid || t.c == vid;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Terracing.Entities;
+using Terracing.Settings;
 
 namespace Terracing.Build
 {
@@ -17,22 +18,22 @@ namespace Terracing.Build
 			if (contoursOnLevel.Count == 0)
 				return;
 
-			using (Transaction transaction = new Transaction(RevitContext.Document)) {
+			using (Transaction transaction = new Transaction(GlobalVars.Doc)) {
 				transaction.Start(TransactionLabels.Get(-556112328));
-				FloorType floorType = DefaultHostTypes.SelectedType as FloorType;
+				FloorType floorType = TerracingSettings.ProductType as FloorType;
 
 				Level level = null;
 				if (sourceElement is Floor && sourceElement.LevelId != ElementId.InvalidElementId)
-					level = RevitContext.Document.GetElement(sourceElement.LevelId) as Level;
+					level = GlobalVars.Doc.GetElement(sourceElement.LevelId) as Level;
 				// Falls back to the first level the collector returns when the source is not a
 				// floor or has no usable level.
 				if (level == null)
-					level = new FilteredElementCollector(RevitContext.Document).OfClass(typeof(Level)).FirstOrDefault() as Level;
+					level = new FilteredElementCollector(GlobalVars.Doc).OfClass(typeof(Level)).FirstOrDefault() as Level;
 
 				List<Floor> floors = new List<Floor>();
 				foreach (ContourLevel contourLevel in contoursOnLevel) {
-					// Item2 marks an outer loop; Item1 is the loop itself.
-					List<CurveLoop> outerLoops = contourLevel.Contours.Where(c => c.Item2).Select(c => c.Item1).ToList();
+					// Item2 marks a hole; Item1 is the loop itself.
+					List<CurveLoop> outerLoops = contourLevel.Contours.Where(c => !c.Item2).Select(c => c.Item1).ToList();
 					foreach (CurveLoop loop in outerLoops) {
 						try {
 							// Each loop gets its own floor, so a loop that fails to create is
@@ -50,7 +51,7 @@ namespace Terracing.Build
 					} catch {
 					}
 
-					List<CurveLoop> holeLoops = contourLevel.Contours.Where(c => !c.Item2).Select(c => c.Item1).ToList();
+					List<CurveLoop> holeLoops = contourLevel.Contours.Where(c => c.Item2).Select(c => c.Item1).ToList();
 					foreach (CurveLoop loop in holeLoops) {
 						CurveArray profile = new CurveArray();
 						foreach (Curve curve in loop)
@@ -81,19 +82,19 @@ namespace Terracing.Build
 			if (contoursOnLevel.Count == 0)
 				return;
 
-			using (Transaction transaction = new Transaction(RevitContext.Document)) {
+			using (Transaction transaction = new Transaction(GlobalVars.Doc)) {
 				transaction.Start(TransactionLabels.Get(-556112340));
-				RoofType roofType = DefaultHostTypes.SelectedType as RoofType;
+				RoofType roofType = TerracingSettings.ProductType as RoofType;
 
 				Level level = null;
 				if (sourceElement is Floor && sourceElement.LevelId != ElementId.InvalidElementId)
-					level = RevitContext.Document.GetElement(sourceElement.LevelId) as Level;
+					level = GlobalVars.Doc.GetElement(sourceElement.LevelId) as Level;
 				if (level == null)
-					level = new FilteredElementCollector(RevitContext.Document).OfClass(typeof(Level)).FirstOrDefault() as Level;
+					level = new FilteredElementCollector(GlobalVars.Doc).OfClass(typeof(Level)).FirstOrDefault() as Level;
 
 				List<FootPrintRoof> roofs = new List<FootPrintRoof>();
 				foreach (ContourLevel contourLevel in contoursOnLevel) {
-					List<CurveLoop> outerLoops = contourLevel.Contours.Where(c => c.Item2).Select(c => c.Item1).ToList();
+					List<CurveLoop> outerLoops = contourLevel.Contours.Where(c => !c.Item2).Select(c => c.Item1).ToList();
 					foreach (CurveLoop loop in outerLoops) {
 						CurveArray footprint = new CurveArray();
 						foreach (Curve curve in loop)
@@ -127,7 +128,7 @@ namespace Terracing.Build
 				// Holes are cut in a second pass after all roofs exist, so every hole is tried
 				// against every roof.
 				foreach (ContourLevel contourLevel in contoursOnLevel) {
-					List<CurveLoop> holeLoops = contourLevel.Contours.Where(c => !c.Item2).Select(c => c.Item1).ToList();
+					List<CurveLoop> holeLoops = contourLevel.Contours.Where(c => c.Item2).Select(c => c.Item1).ToList();
 					foreach (CurveLoop loop in holeLoops) {
 						CurveArray profile = new CurveArray();
 						foreach (Curve curve in loop)
@@ -150,19 +151,19 @@ namespace Terracing.Build
 			if (contoursOnLevel.Count == 0)
 				return;
 
-			using (Transaction transaction = new Transaction(RevitContext.Document)) {
+			using (Transaction transaction = new Transaction(GlobalVars.Doc)) {
 				transaction.Start(TransactionLabels.Get(-556112303));
-				CeilingType ceilingType = DefaultHostTypes.SelectedType as CeilingType;
+				CeilingType ceilingType = TerracingSettings.ProductType as CeilingType;
 
 				Level level = null;
 				if (sourceElement is Floor && sourceElement.LevelId != ElementId.InvalidElementId)
-					level = RevitContext.Document.GetElement(sourceElement.LevelId) as Level;
+					level = GlobalVars.Doc.GetElement(sourceElement.LevelId) as Level;
 				if (level == null)
-					level = new FilteredElementCollector(RevitContext.Document).OfClass(typeof(Level)).FirstOrDefault() as Level;
+					level = new FilteredElementCollector(GlobalVars.Doc).OfClass(typeof(Level)).FirstOrDefault() as Level;
 
 				List<Ceiling> ceilings = new List<Ceiling>();
 				foreach (ContourLevel contourLevel in contoursOnLevel) {
-					List<CurveLoop> outerLoops = contourLevel.Contours.Where(c => c.Item2).Select(c => c.Item1).ToList();
+					List<CurveLoop> outerLoops = contourLevel.Contours.Where(c => !c.Item2).Select(c => c.Item1).ToList();
 					foreach (CurveLoop loop in outerLoops) {
 						try {
 							Ceiling ceiling = Ceiling.Create(sourceElement.Document, new List<CurveLoop> { loop }, ceilingType.Id, level.Id);
@@ -187,7 +188,7 @@ namespace Terracing.Build
 				}
 
 				foreach (ContourLevel contourLevel in contoursOnLevel) {
-					List<CurveLoop> holeLoops = contourLevel.Contours.Where(c => !c.Item2).Select(c => c.Item1).ToList();
+					List<CurveLoop> holeLoops = contourLevel.Contours.Where(c => c.Item2).Select(c => c.Item1).ToList();
 					foreach (CurveLoop loop in holeLoops) {
 						CurveArray profile = new CurveArray();
 						foreach (Curve curve in loop)
@@ -214,11 +215,11 @@ namespace Terracing.Build
 		/// </summary>
 		public static double HeightRoundOff(Document doc, double height) {
 			int digits = 9;
-			height = Math.Round(RevitContext.UnitConverter.ConvertFromInternalUnits(doc, height, InternalUnitType.Length), digits);
-			double step = Math.Round(RevitContext.UnitConverter.ConvertFromInternalUnits(doc, DefaultHostTypes.HeightStep, InternalUnitType.Length), digits);
+			height = Math.Round(GlobalVars.clOldConnector.ConvertFromInternalUnits(doc, height, InternalUnitType.Length), digits);
+			double step = Math.Round(GlobalVars.clOldConnector.ConvertFromInternalUnits(doc, TerracingSettings.HeightRoundOff, InternalUnitType.Length), digits);
 			double rounded = Math.Ceiling(height / step);
 			rounded *= step;
-			return RevitContext.UnitConverter.ConvertToInternalUnits(doc, rounded, InternalUnitType.Length);
+			return GlobalVars.clOldConnector.ConvertToInternalUnits(doc, rounded, InternalUnitType.Length);
 		}
 	}
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Terracing.Entities;
+using Terracing.Settings;
 
 namespace Terracing.Build
 {
@@ -21,20 +22,20 @@ namespace Terracing.Build
                 return new List<Floor>();
 
             var listCreatedObjects = new List<Floor>();
-            using (var trans = new Transaction(RevitContext.ActiveDocument, ConstString.TransactionName))
+            using (var trans = new Transaction(GlobalVars.Doc, ConstString.TransactionName))
             {
                 trans.Start();
 
-                FloorType floorType = TerracingSession.DefaultElementType as FloorType;
+                FloorType floorType = TerracingSettings.ProductType as FloorType;
 
                 Level level = null;
                 if (sourceElement is Floor)
                 {
                     if (sourceElement.LevelId != ElementId.InvalidElementId)
-                        level = RevitContext.ActiveDocument.GetElement(sourceElement.LevelId) as Level;
+                        level = GlobalVars.Doc.GetElement(sourceElement.LevelId) as Level;
                 }
                 if (level == null)
-                    level = new FilteredElementCollector(RevitContext.ActiveDocument).OfClass(typeof(Level)).FirstOrDefault() as Level;
+                    level = new FilteredElementCollector(GlobalVars.Doc).OfClass(typeof(Level)).FirstOrDefault() as Level;
 
                 Floor floor = null;
 
@@ -52,7 +53,7 @@ namespace Terracing.Build
                         {
                             // floor is not reset per loop, so if creation fails here, the previous
                             // loop's floor is moved again and gets this loop's holes.
-                            floor = RevitContext.ActiveDocument.Create.NewFloor(mainSource, floorType, level, false);
+                            floor = GlobalVars.Doc.Create.NewFloor(mainSource, floorType, level, false);
                         }
                         catch (Exception) { }
 
@@ -60,7 +61,7 @@ namespace Terracing.Build
                         {
                             // The floor is moved to the step height before its openings are cut,
                             // so the openings are made at its final position.
-                            TranslationObject(floor, currentZ);
+                            BuildDynamicMesh.TranslationObject(floor, currentZ);
 
                             foreach (var holeLoop in holeCurveLoop)
                             {
@@ -71,13 +72,13 @@ namespace Terracing.Build
                                 {
                                     // The new or moved floor is regenerated before each opening so
                                     // its geometry is current.
-                                    RevitContext.ActiveDocument.Regenerate();
+                                    GlobalVars.Doc.Regenerate();
                                 }
                                 catch { }
 
                                 try
                                 {
-                                    RevitContext.ActiveDocument.Create.NewOpening(floor, outSource, false);
+                                    GlobalVars.Doc.Create.NewOpening(floor, outSource, false);
                                 }
                                 catch { }
 
@@ -94,13 +95,13 @@ namespace Terracing.Build
 
                         try
                         {
-                            floor = RevitContext.ActiveDocument.Create.NewFoundationSlab(mainSource, floorType, level, false, XYZ.BasisZ);
+                            floor = GlobalVars.Doc.Create.NewFoundationSlab(mainSource, floorType, level, false, XYZ.BasisZ);
                         }
                         catch (Exception) { }
 
                         if (floor != null)
                         {
-                            TranslationObject(floor, currentZ);
+                            BuildDynamicMesh.TranslationObject(floor, currentZ);
 
                             foreach (var holeLoop in holeCurveLoop)
                             {
@@ -109,13 +110,13 @@ namespace Terracing.Build
                                     outSource.Append(cEach);
                                 try
                                 {
-                                    RevitContext.ActiveDocument.Regenerate();
+                                    GlobalVars.Doc.Regenerate();
                                 }
                                 catch { }
 
                                 try
                                 {
-                                    RevitContext.ActiveDocument.Create.NewOpening(floor, outSource, false);
+                                    GlobalVars.Doc.Create.NewOpening(floor, outSource, false);
                                 }
                                 catch { }
 
@@ -143,22 +144,22 @@ namespace Terracing.Build
                 return new List<FootPrintRoof>();
 
             var listCreatedObjects = new List<FootPrintRoof>();
-            using (Transaction trans = new Transaction(RevitContext.ActiveDocument, ConstString.TransactionName))
+            using (Transaction trans = new Transaction(GlobalVars.Doc, ConstString.TransactionName))
             {
                 trans.Start();
 
                 // Получение стиля перекрытия
-                RoofType roofType = TerracingSession.DefaultElementType as RoofType;
+                RoofType roofType = TerracingSettings.ProductType as RoofType;
 
                 // Получение уровня, на котором будут создаваться полигоны
                 Level level = null;
                 if (sourceElement is Floor)
                 {
                     if (sourceElement.LevelId != ElementId.InvalidElementId)
-                        level = RevitContext.ActiveDocument.GetElement(sourceElement.LevelId) as Level;
+                        level = GlobalVars.Doc.GetElement(sourceElement.LevelId) as Level;
                 }
                 if (level == null)
-                    level = new FilteredElementCollector(RevitContext.ActiveDocument).OfClass(typeof(Level)).FirstOrDefault() as Level;
+                    level = new FilteredElementCollector(GlobalVars.Doc).OfClass(typeof(Level)).FirstOrDefault() as Level;
                 
                 // Создание полигонов
                 FootPrintRoof floor = null;
@@ -175,13 +176,13 @@ namespace Terracing.Build
 
                         // The out ModelCurveArray replaces the array set on the line above; the
                         // roof is built on the chosen level and then moved up.
-                        floor = RevitContext.ActiveDocument.Create.NewFootPrintRoof(mainSource, level, roofType, out mcArrArray);
+                        floor = GlobalVars.Doc.Create.NewFootPrintRoof(mainSource, level, roofType, out mcArrArray);
                     }
                     catch (Exception) { }
 
                     if (floor != null)
                     {
-                        TranslationObject(floor, currentZ);
+                        BuildDynamicMesh.TranslationObject(floor, currentZ);
 
                         foreach (var holeLoop in holeCurveLoop)
                         {
@@ -191,14 +192,14 @@ namespace Terracing.Build
 
                             try
                             {
-                                RevitContext.ActiveDocument.Regenerate();
+                                GlobalVars.Doc.Regenerate();
                             }
                             catch
                             {
                             }
                             try
                             {
-                                RevitContext.ActiveDocument.Create.NewOpening(floor, outSource, false);
+                                GlobalVars.Doc.Create.NewOpening(floor, outSource, false);
                             }
                             catch (Exception) { }
                         }
@@ -215,8 +216,7 @@ namespace Terracing.Build
         }
 
         /// <summary>
-        /// ceiling is never assigned, so this method always commits an empty transaction and
-        /// returns an empty list.
+        /// One ceiling of all the loops (outer and hole loops together), set to the step height.
         /// </summary>
         public static List<Ceiling> CreateCeilings(Element sourceElement, List<(CurveLoop, List<CurveLoop>)> nestedContours, double currentZ)
         {
@@ -224,22 +224,22 @@ namespace Terracing.Build
                 return new List<Ceiling>();
 
             var listCreatedObjects = new List<Ceiling>();
-            using (Transaction trans = new Transaction(RevitContext.ActiveDocument, ConstString.TransactionName))
+            using (Transaction trans = new Transaction(GlobalVars.Doc, ConstString.TransactionName))
             {
                 trans.Start();
 
                 // Получение стиля перекрытия
-                var ceilingType = TerracingSession.DefaultElementType;
+                var ceilingType = TerracingSettings.ProductType;
 
                 // Получение уровня, на котором будут создаваться полигоны
                 Level level = null;
                 if (sourceElement is Floor)
                 {
                     if (sourceElement.LevelId != ElementId.InvalidElementId)
-                        level = RevitContext.ActiveDocument.GetElement(sourceElement.LevelId) as Level;
+                        level = GlobalVars.Doc.GetElement(sourceElement.LevelId) as Level;
                 }
                 if (level == null)
-                    level = new FilteredElementCollector(RevitContext.ActiveDocument).OfClass(typeof(Level)).FirstOrDefault() as Level;
+                    level = new FilteredElementCollector(GlobalVars.Doc).OfClass(typeof(Level)).FirstOrDefault() as Level;
 
                 Ceiling ceiling = null;
 
@@ -254,12 +254,18 @@ namespace Terracing.Build
                 sources = sources.Where(item => item != null).ToList();
                 var countCurveLoops = sources.Count;
 
+                try
+                {
+                    ceiling = Ceiling.Create(GlobalVars.Doc, sources, ceilingType.Id, level.Id);
+                }
+                catch (Exception) { }
+
                 if (ceiling != null)
                 {
                     /// Регенерация проекта чтобы ориентировать плоскость
                     try
                     {
-                        RevitContext.ActiveDocument.Regenerate();
+                        GlobalVars.Doc.Regenerate();
                     }
                     catch { }
 
@@ -276,15 +282,15 @@ namespace Terracing.Build
                     /// Регенерация проекта чтобы сместить плоскость на высоту
                     try
                     {
-                        RevitContext.ActiveDocument.Regenerate();
+                        GlobalVars.Doc.Regenerate();
                     }
                     catch { }
 
                     /// Смещение создаёться объект вверх на виаличину смещения
-                    if (!TerracingSession.OffsetFromStepElevation.Equals(0d))
+                    if (!TerracingSettings.OffsetFromStepElevation.Equals(0d))
                     {
-                        var moveXYZ = TerracingSession.OffsetFromStepElevation * XYZ.BasisZ;
-                        ElementTransformUtils.MoveElement(RevitContext.ActiveDocument, ceiling.Id, moveXYZ);
+                        var moveXYZ = TerracingSettings.OffsetFromStepElevation * XYZ.BasisZ;
+                        ElementTransformUtils.MoveElement(GlobalVars.Doc, ceiling.Id, moveXYZ);
                     }
                 }
 
@@ -302,12 +308,12 @@ namespace Terracing.Build
         public static double HeightRoundOff(double height)
         {
             int troundValue = 9;    //параметр округления
-            height = System.Math.Round(RevitContext.Connector.ConvertFromInternalUnits(RevitContext.ActiveDocument, height, InternalUnitType.Millimeters), troundValue);
-            double baseH = System.Math.Round(RevitContext.Connector.ConvertFromInternalUnits(RevitContext.ActiveDocument, TerracingSession.HeightRoundOff, InternalUnitType.Millimeters), troundValue);
+            height = System.Math.Round(GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, height, InternalUnitType.Length), troundValue);
+            double baseH = System.Math.Round(GlobalVars.clOldConnector.ConvertFromInternalUnits(GlobalVars.Doc, TerracingSettings.HeightRoundOff, InternalUnitType.Length), troundValue);
             double H = height / baseH;
             double A = System.Math.Ceiling(H);
             A *= baseH;
-            A = RevitContext.Connector.ConvertToInternalUnits(RevitContext.ActiveDocument, A, InternalUnitType.Millimeters);
+            A = GlobalVars.clOldConnector.ConvertToInternalUnits(GlobalVars.Doc, A, InternalUnitType.Length);
             return A;
 
         }

@@ -5,7 +5,6 @@ namespace Terracing.CurveFunctions.Clipper
     using System.Collections.Generic;
     using System.Linq;
     using Autodesk.Revit.DB;
-    using CurveFunctions;
     using Entities;
     using ClipperLib;
 
@@ -65,7 +64,7 @@ namespace Terracing.CurveFunctions.Clipper
             // Only the first polygon Clipper returns is used, so an offset that splits the outline
             // keeps just one piece. Square joins cut sharp corners off instead of extending them.
             List<IntPoint> offsettedPoints =
-                Clipper.OffsetPolygons(polys, scaledValue, JoinType.jtSquare).FirstOrDefault();
+                Clipper.OffsetPolygons(polys, scaledValue, ClipperLib.JoinType.jtSquare).FirstOrDefault();
 
             // With no polygon back, for example when an inward offset consumes the whole shape,
             // the input loop is returned unchanged.

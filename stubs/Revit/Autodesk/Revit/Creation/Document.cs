@@ -1,6 +1,7 @@
 // Stand-in for the host (Revit API): the creation methods of a document.
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Autodesk.Revit.Creation
@@ -37,6 +38,24 @@ namespace Autodesk.Revit.Creation
 
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType) => NewFamilyInstance(location, symbol, null, structuralType);
 
+        /// <summary>A floor of the profile drawn on the level: its top at the level's elevation.</summary>
+        public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural) =>
+            Floor.Create(_document, new List<CurveLoop> { OnLevel(profile, level) }, floorType.Id, level.Id);
+
+        /// <summary>A roof of the footprint drawn on the level, flat, its top at the level's elevation plus its thickness; the footprint's model curves are not drawn.</summary>
+        public FootPrintRoof NewFootPrintRoof(CurveArray footPrint, Level level, RoofType roofType, out ModelCurveArray footPrintToModelCurvesMapping)
+        {
+            footPrintToModelCurvesMapping = new ModelCurveArray();
+            var roof = new FootPrintRoof { TypeId = roofType.Id, LevelId = level.Id };
+            var thickness = roofType.GetCompoundStructure()?.GetWidth() ?? 1.0;
+            roof.SetProfile(_document, new List<CurveLoop> { CurveLoop.CreateViaTransform(OnLevel(footPrint, level), Transform.CreateTranslation(XYZ.BasisZ * thickness)) }, thickness > 0 ? thickness : 1.0);
+            return roof;
+        }
+
+        /// <summary>A foundation slab is drawn as a floor of its type.</summary>
+        public Floor NewFoundationSlab(CurveArray profile, FloorType floorType, Level level, bool structural, XYZ normal) =>
+            NewFloor(profile, floorType, level, structural);
+
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {
             ModelCurve modelCurve = curve is Line ? new ModelLine() : curve is Arc ? new ModelArc() : curve is Ellipse ? new ModelEllipse() : curve is HermiteSpline ? new ModelHermiteSpline() : new ModelCurve();
@@ -49,5 +68,12 @@ namespace Autodesk.Revit.Creation
         /// <summary>An opening cut through the host by the profile, sketched on a level plane.</summary>
         public Opening NewOpening(Element hostElement, CurveArray profile, bool bPerpendicularFace) =>
             Opening.Create(_document, hostElement, profile.ToList(), XYZ.BasisZ);
+
+        /// <summary>The profile as one loop, moved to the level's elevation.</summary>
+        private static CurveLoop OnLevel(CurveArray profile, Level level)
+        {
+            var loop = CurveLoop.Create(profile.Cast<Curve>().ToList());
+            return CurveLoop.CreateViaTransform(loop, Transform.CreateTranslation(XYZ.BasisZ * (level.ProjectElevation - loop.First().GetEndPoint(0).Z)));
+        }
     }
 }

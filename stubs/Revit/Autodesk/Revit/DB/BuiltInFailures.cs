@@ -13,6 +13,12 @@ namespace Autodesk.Revit.DB
             public static FailureDefinitionId CannotCutInstanceOutGenError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c003"));
             public static FailureDefinitionId CutoutNotCuttingAnything { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c001"));
             public static FailureDefinitionId CutoutNotCuttingAnythingDeleteOpening { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c002"));
+            public static FailureDefinitionId HostCutoutForInsertionFailure { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c004"));
+        }
+
+        public static class CreationFailures
+        {
+            public static FailureDefinitionId CannotCreateCutoutError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c005"));
         }
 
         public static class DimensionFailures
@@ -56,6 +62,10 @@ namespace Autodesk.Revit.DB
         public static class SiteFailures
         {
             public static FailureDefinitionId PointNotInSurface { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f005"));
+        }
+        public static class SlabFailures
+        {
+            public static FailureDefinitionId CantileverValueTooBig { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000b003"));
         }
         public static class SlabShapeFailures
         {

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): copies, moves and rotates elements; a moved element's box follows its location, unless that location cannot move; a direct shape's curves move with it; a rotated toposolid turns its shape.
+// Stand-in for the host (Revit API): copies, moves and rotates elements; a moved element's box follows its location, unless that location cannot move; a host's sketch and solid move with it; a direct shape's curves move with it; a rotated toposolid turns its shape.
 using System.Collections.Generic;
 using System.Linq;
 namespace Autodesk.Revit.DB
@@ -33,6 +33,8 @@ namespace Autodesk.Revit.DB
             {
                 var element = document.GetElement(id) ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not in the document.");
                 element.Location?.Move(translation);
+                if (element is HostObject host)
+                    host.MoveShape(translation);
                 if (element is DirectShape shape)
                     shape.SetShape(shape.get_Geometry(new Options()).Select(g => g is Curve c ? c.CreateTransformed(Transform.CreateTranslation(translation)) : g).ToList());
             }

@@ -2,5 +2,8 @@
 
 namespace Autodesk.Revit.DB
 {
-    public class FloorType : HostObjAttributes { }
+    public class FloorType : HostObjAttributes
+    {
+        public bool IsFoundationSlab { get; set; }
+    }
 }

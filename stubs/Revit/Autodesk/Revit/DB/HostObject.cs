@@ -14,6 +14,22 @@ namespace Autodesk.Revit.DB
         public IList<ElementId> FindInserts(bool addRectOpenings, bool includeShadows, bool includeEmbeddedWalls, bool includeSharedEmbeddedInserts) =>
             GetDependentElements(null).Where(id => !(Document.GetElement(id) is Sketch || Document.GetElement(id) is SketchPlane || Document.GetElement(id) is CurveElement)).ToList();
 
+        /// <summary>Stand-in only: moves the sketch and the solid with the element, as the host does.</summary>
+        internal void MoveShape(XYZ translation)
+        {
+            var move = Transform.CreateTranslation(translation);
+            if (Document?.GetElement(SketchIdOfHost) is Sketch sketch)
+            {
+                var moved = sketch.Profile.Select(a => { var m = new CurveArray(); foreach (Curve c in a) m.Append(c.CreateTransformed(move)); return m; }).ToList();
+                sketch.Profile.Clear();
+                sketch.Profile.AddRange(moved);
+            }
+            for (int i = 0; i < Geometry.Count; i++)
+                if (Geometry[i] is Solid solid)
+                    Geometry[i] = SolidUtils.CreateTransformed(solid, move);
+            ResetGeometry();
+        }
+
         internal SlabShapeEditor GetSlabShapeEditorOfHost() => _slabShapeEditor ??= new SlabShapeEditor(this);
 
         /// <summary>The corners of the sketch's loops.</summary>

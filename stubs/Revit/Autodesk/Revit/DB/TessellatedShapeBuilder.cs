@@ -21,6 +21,9 @@ namespace Autodesk.Revit.DB
 
         public void CloseConnectedFaceSet() { }
 
+        /// <summary>Whether the face has at least one loop and each of its loops at least three corners.</summary>
+        public bool DoesFaceHaveEnoughLoopsAndVertices(TessellatedFace face) => face.GetBoundaryLoops().Count > 0 && face.GetBoundaryLoops().All(l => l.Count >= 3);
+
         public TessellatedShapeBuilderFallback Fallback { get; set; } = TessellatedShapeBuilderFallback.Mesh;
 
         public TessellatedShapeBuilderResult GetBuildResult() => _result;

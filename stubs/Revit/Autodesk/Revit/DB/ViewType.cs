@@ -16,5 +16,6 @@ namespace Autodesk.Revit.DB
         DrawingSheet = 6,
         Legend = 11,
         DraftingView = 10,
+        Walkthrough = 125,
     }
 }

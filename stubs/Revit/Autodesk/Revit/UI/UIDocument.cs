@@ -42,6 +42,9 @@ namespace Autodesk.Revit.UI
 
         public void RefreshActiveView() { }
 
+        /// <summary>The document is open, so the object stands.</summary>
+        public bool IsValidObject => Document != null;
+
         public Selection.Selection Selection { get; }
 
         /// <summary>No screen here: the views are drawn when they are next shown.</summary>
