@@ -6,13 +6,13 @@ using SplitSpline.Common.MultilangManagerNS;
 
 internal static class TranslationLookup
 {
-    private static MultiLan? multiLan;
+    private static MultiLan.MultiLan? multiLan;
 
     public static void Initialize()
     {
         // With no localization folder found, the path is just the file name, relative to the
         // working directory.
-        multiLan = new MultiLan(Path.Combine(GetCommonLocalizationFolder(), StringResources.ar(-479588570)));
+        multiLan = new MultiLan.MultiLan(Path.Combine(GetCommonLocalizationFolder(), StringResources.ar(-479588570)));
     }
 
     /// <summary>

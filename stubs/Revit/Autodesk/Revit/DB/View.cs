@@ -33,6 +33,8 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the elements hidden in this view.</summary>
         public ISet<ElementId> HiddenElementIds { get; } = new HashSet<ElementId>();
 
+        public void HideElementTemporary(ElementId elementId) => TemporarilyHiddenElementIds.Add(elementId);
+
         public void HideElements(ICollection<ElementId> elementIds) => HiddenElementIds.UnionWith(elementIds);
 
         public bool IsTemplate { get; set; }
@@ -49,6 +51,9 @@ namespace Autodesk.Revit.DB
         public SketchPlane SketchPlane { get; set; }
 
         public TemporaryViewModes TemporaryViewModes { get; } = new TemporaryViewModes();
+
+        /// <summary>Stand-in only: the elements hidden in this view until its temporary mode ends.</summary>
+        public ISet<ElementId> TemporarilyHiddenElementIds { get; } = new HashSet<ElementId>();
 
         public void UnhideElements(ICollection<ElementId> elementIdSet) => HiddenElementIds.ExceptWith(elementIdSet);
 
