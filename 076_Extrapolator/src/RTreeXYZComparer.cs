@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RTree;
 using Autodesk.Revit.DB;
+using Rectangle = RTree.Rectangle;
 
 namespace Extrapolator
 {
