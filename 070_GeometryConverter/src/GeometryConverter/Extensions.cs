@@ -69,6 +69,14 @@ internal static class Extensions
         return flag;
     }
 
+    /// <summary>
+    /// Square feet to square metres.
+    /// </summary>
+    public static double Sqft2MeterSquare(this double value)
+    {
+        return value * 0.09290304;
+    }
+
     public static CurveArray ToCurveArray(this CurveLoop curveLoop)
     {
         CurveArray curveArray = new CurveArray();

@@ -2,9 +2,8 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.DB.IFC;
-using GeometryConverter.Geometry.MinimalBoundingBox;
+using AlignmentCreator.Others.MinimumBoundingBox;
 using GeometryConverter.MeshFunctions;
-using GeometryConverter.StructuralQuantities;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.IFC;
-using GeometryConverter.Extensions;
+using static GeometryConverter.Extensions;
 
 namespace GeometryConverter.MeshFunctions
 {
@@ -180,8 +180,9 @@ namespace GeometryConverter.MeshFunctions
                 return hash;
             }
 
-            private bool Equals(MeshEdge other)
+            public override bool Equals(object obj)
             {
+                var other = (MeshEdge)obj;
                 return ((StartVertexIndex == other.EndVertexIndex && EndVertexIndex == other.StartVertexIndex) ||
                         (StartVertexIndex == other.StartVertexIndex && EndVertexIndex == other.EndVertexIndex));
             }

@@ -7,7 +7,7 @@ namespace GeometryConverter.MeshFunctions
 {
 	internal static class MeshFunctions
 	{
-		public static Solid CreateSolid(Mesh mesh, out bool isSheetSolid)
+		public static Solid CreateSolid(this Mesh mesh, out bool isSheetSolid)
 		{
 			isSheetSolid = false;
 			Solid result;

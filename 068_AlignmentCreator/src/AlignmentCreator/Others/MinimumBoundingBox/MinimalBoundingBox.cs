@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace AlignmentCreator.Others.MinimumBoundingBox;
@@ -63,7 +66,7 @@ public static class MinimalBoundingBox
             }
         }
 
-        return new Polygon2d { Points = mbr.Points.Select(p => RotatePoint(p, minYaw)).ToList() };
+        return new Polygon2d { Points = mbr.Points.Select(p => RotatePoint(p, -minYaw)).ToList() };
     }
 
     private static double GetAngle(Segment2d segment)

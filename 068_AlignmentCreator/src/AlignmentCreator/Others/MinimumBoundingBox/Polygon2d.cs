@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace AlignmentCreator.Others.MinimumBoundingBox;
 
 /// <summary>

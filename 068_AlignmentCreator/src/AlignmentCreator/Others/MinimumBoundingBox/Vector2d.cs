@@ -1,3 +1,5 @@
+using System;
+
 namespace AlignmentCreator.Others.MinimumBoundingBox;
 
 /// <summary>

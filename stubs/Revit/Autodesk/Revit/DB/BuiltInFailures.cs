@@ -33,6 +33,11 @@ namespace Autodesk.Revit.DB
             public static FailureDefinitionId CannotMakeTypeCB { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f002"));
         }
 
+        public static class FloorFailures
+        {
+            public static FailureDefinitionId FloorSlopeExceedsThreshold { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f005"));
+        }
+
         public static class InaccurateFailures
         {
             public static FailureDefinitionId InaccurateLine { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f004"));

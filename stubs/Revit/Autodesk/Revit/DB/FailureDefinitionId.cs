@@ -2,17 +2,10 @@
 
 namespace Autodesk.Revit.DB
 {
-    public class FailureDefinitionId
+    public class FailureDefinitionId : GuidEnum
     {
-        public FailureDefinitionId(System.Guid guid)
+        public FailureDefinitionId(System.Guid guid) : base(guid)
         {
-            Guid = guid;
         }
-
-        public override bool Equals(object obj) => obj is FailureDefinitionId other && other.Guid == Guid;
-
-        public override int GetHashCode() => Guid.GetHashCode();
-
-        public System.Guid Guid { get; }
     }
 }

@@ -11,6 +11,7 @@ namespace Autodesk.Revit.DB
             var floor = new Floor { Profile = profile.ToList(), TypeId = floorTypeId, LevelId = levelId };
             var thickness = (document.GetElement(floorTypeId) as HostObjAttributes)?.GetCompoundStructure()?.GetWidth() ?? 1.0;
             floor.SetProfile(document, profile, thickness > 0 ? thickness : 1.0);
+            floor.AddParameter(new Parameter(new InternalDefinition("Height Offset From Level", BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM), StorageType.Double)).Set(0.0);
             return floor;
         }
 

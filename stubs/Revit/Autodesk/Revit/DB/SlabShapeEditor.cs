@@ -51,6 +51,8 @@ namespace Autodesk.Revit.DB
 
         public bool IsEnabled { get; private set; }
 
+        public bool IsValidObject => true;
+
         /// <summary>The offset is taken from the level elevation plus the slab's height above its level.</summary>
         public void ModifySubElement(SlabShapeVertex vertex, double offset)
         {

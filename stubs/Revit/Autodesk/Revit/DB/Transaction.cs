@@ -22,13 +22,15 @@ namespace Autodesk.Revit.DB
             Name = name;
         }
 
-        /// <summary>The posted failures go to the preprocessor first; what is left answers its default: warnings close, errors take their first resolution.</summary>
+        /// <summary>The posted failures go to the preprocessor first, then to the application's FailuresProcessing handlers; what is left answers its default: warnings close, errors take their first resolution.</summary>
         public TransactionStatus Commit()
         {
             if (_status != TransactionStatus.Started)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has not been started.");
             var accessor = new FailuresAccessor(_document.PendingFailures);
             if (_failureHandlingOptions.Preprocessor?.PreprocessFailures(accessor) == FailureProcessingResult.ProceedWithRollBack)
+                return RollBack();
+            if (_document.Application?.RaiseFailuresProcessing(accessor) == FailureProcessingResult.ProceedWithRollBack)
                 return RollBack();
             foreach (var failure in accessor.GetFailureMessages().Where(f => f.GetSeverity() != FailureSeverity.Warning))
                 accessor.ResolveFailure(failure);
