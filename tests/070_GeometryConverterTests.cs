@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using GeometryConverter;
 using GeometryConverter.Geometry;
@@ -27,15 +26,14 @@ namespace EnvLoader.Tests
             var level = Level.Create(doc, 1);
             var floorType = doc.AddElement(new FloorType());
             var box = Box(2, 1, new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(10, 4, 0), new XYZ(0, 4, 0));
-            var bar = new ProgressBar();
 
-            var floor = new Converter(doc, box).TryCreateFloor(floorType, level, bar);
+            // A closed solid is not a sheet: no points are drawn, so no progress bar is needed.
+            var floor = new Converter(doc, box).TryCreateFloor(floorType, level, null);
 
             Assert.NotNull(floor);
             var corners = floor.Profile.Single().Select(c => c.GetEndPoint(0)).ToList();
             Assert.Equal(40, corners.Max(p => p.X) * corners.Max(p => p.Y) - corners.Min(p => p.X) * corners.Min(p => p.Y), 6);
             Assert.Equal(2, floor.get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM).AsDouble(), 6);
-            Assert.Equal(0, bar.Value);
         }
 
         [Fact]

@@ -9,16 +9,36 @@ namespace g3
         private readonly List<Vector3d?> _vertices = new List<Vector3d?>();
         private readonly List<Index3i?> _triangles = new List<Index3i?>();
 
-        internal int AppendTriangle(Index3i t)
+        public int AppendTriangle(Index3i t)
         {
             _triangles.Add(t);
             return _triangles.Count - 1;
         }
 
-        internal int AppendVertex(Vector3d v)
+        public int AppendTriangle(int v0, int v1, int v2) => AppendTriangle(new Index3i(v0, v1, v2));
+
+        public int AppendVertex(Vector3d v)
         {
             _vertices.Add(v);
             return _vertices.Count - 1;
+        }
+
+        /// <summary>The position only: normals are not kept.</summary>
+        public int AppendVertex(NewVertexInfo info) => AppendVertex(info.v);
+
+        /// <summary>Stand-in only: merges vertex b into a at their midpoint, dropping the triangles that used both.</summary>
+        internal void CollapseEdge(int a, int b)
+        {
+            Vector3d pa = GetVertex(a), pb = GetVertex(b);
+            _vertices[a] = new Vector3d((pa.x + pb.x) / 2, (pa.y + pb.y) / 2, (pa.z + pb.z) / 2);
+            for (int tid = 0; tid < _triangles.Count; tid++)
+            {
+                if (!_triangles[tid].HasValue || !Uses(_triangles[tid].Value, b))
+                    continue;
+                Index3i t = _triangles[tid].Value;
+                _triangles[tid] = Uses(t, a) ? (Index3i?)null : new Index3i(t.a == b ? a : t.a, t.b == b ? a : t.b, t.c == b ? a : t.c);
+            }
+            _vertices[b] = null;
         }
 
         private List<Index4i> Edges()
@@ -64,9 +84,13 @@ namespace g3
             _vertices[vid] = null;
         }
 
+        public int TriangleCount => TriangleIndices().Count();
+
         private IEnumerable<int> TriangleIndices() => Enumerable.Range(0, _triangles.Count).Where(i => _triangles[i].HasValue);
 
         private static bool Uses(Index3i t, int vid) => t.a == vid || t.b == vid || t.c == vid;
+
+        public IEnumerable<Index3i> Triangles() => TriangleIndices().Select(tid => _triangles[tid].Value);
 
         public IEnumerable<int> VertexIndices() => Enumerable.Range(0, _vertices.Count).Where(i => _vertices[i].HasValue);
 

@@ -17,6 +17,15 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: a mesh of the given vertices and triangles (three vertex indices each).</summary>
         public Mesh(IList<XYZ> vertices, IList<int[]> triangles) : this(vertices, triangles.Select(t => (t[0], t[1], t[2]))) { }
 
+        /// <summary>The normal at a vertex: the mean of the normals of the triangles that use it.</summary>
+        public XYZ GetNormal(int index)
+        {
+            var sum = _triangles.Where(t => Enumerable.Range(0, 3).Any(i => t.get_Index(i) == index))
+                .Select(t => (t.get_Vertex(1) - t.get_Vertex(0)).CrossProduct(t.get_Vertex(2) - t.get_Vertex(0)).Normalize())
+                .Aggregate(XYZ.Zero, (a, n) => a + n);
+            return sum.IsZeroLength() ? sum : sum.Normalize();
+        }
+
         public int NumTriangles => _triangles.Count;
 
         public IList<XYZ> Vertices { get; }

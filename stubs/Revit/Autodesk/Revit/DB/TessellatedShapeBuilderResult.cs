@@ -7,10 +7,13 @@ namespace Autodesk.Revit.DB
     {
         private readonly IList<GeometryObject> _objects;
 
-        internal TessellatedShapeBuilderResult(IList<GeometryObject> objects, bool hasInvalidData = false)
+        private readonly bool _isSheet;
+
+        internal TessellatedShapeBuilderResult(IList<GeometryObject> objects, bool hasInvalidData = false, bool isSheet = false)
         {
             _objects = objects;
             HasInvalidData = hasInvalidData;
+            _isSheet = isSheet;
         }
 
         public bool AreObjectsAvailable => _objects.Count > 0;
@@ -20,6 +23,6 @@ namespace Autodesk.Revit.DB
         /// <summary>Some face given to the builder was not valid and was left out.</summary>
         public bool HasInvalidData { get; }
 
-        public TessellatedShapeBuilderOutcome Outcome => _objects.Count == 0 ? TessellatedShapeBuilderOutcome.Nothing : TessellatedShapeBuilderOutcome.Solid;
+        public TessellatedShapeBuilderOutcome Outcome => _objects.Count == 0 ? TessellatedShapeBuilderOutcome.Nothing : _isSheet ? TessellatedShapeBuilderOutcome.Sheet : TessellatedShapeBuilderOutcome.Solid;
     }
 }
