@@ -47,7 +47,7 @@ class JapaneseCubicSpiral : SpiralBase
 
             if (spline == null) return new List<Vector2d>();
 
-            var splineLength = spline.Length();
+            var splineLength = spline.ArcLength;
             if (Math.Abs(splineLength - length) < 1.0e-10)
                 return ordinates;
             

@@ -18,6 +18,8 @@ namespace g3
 
         public Vector3d Cross(Vector3d v) => new Vector3d(y * v.z - z * v.y, z * v.x - x * v.z, x * v.y - y * v.x);
 
+        public double Dot(Vector3d v) => x * v.x + y * v.y + z * v.z;
+
         public bool Equals(Vector3d other) => x == other.x && y == other.y && z == other.z;
 
         public override bool Equals(object obj) => obj is Vector3d other && Equals(other);
@@ -27,6 +29,12 @@ namespace g3
         public double Length => Math.Sqrt(x * x + y * y + z * z);
 
         public Vector3d Normalized => Length > 0 ? new Vector3d(x / Length, y / Length, z / Length) : this;
+
+        public static readonly Vector3d Zero = new Vector3d(0, 0, 0);
+
+        public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.x + b.x, a.y + b.y, a.z + b.z);
+
+        public static Vector3d operator *(double f, Vector3d v) => new Vector3d(v.x * f, v.y * f, v.z * f);
 
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.x - b.x, a.y - b.y, a.z - b.z);
 
