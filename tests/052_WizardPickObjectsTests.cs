@@ -12,6 +12,7 @@ namespace EnvLoader.Tests
     /// <summary>
     /// The pick-objects wizard on stand-in documents, where every pick is cancelled as by Esc.
     /// </summary>
+    [Collection("Direct context servers")] // the host's direct-context service, and the servers active in it, are one per process
     public class WizardPickObjectsTests
     {
         private static (Document doc, ViewPlan view, Element wall) NewDocument()

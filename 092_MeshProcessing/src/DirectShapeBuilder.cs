@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 
+namespace MeshProcessing; // 052_WizardPickObjects holds another global DirectShapeBuilder
+
 internal sealed class DirectShapeBuilder : HostContext
 {
     private DirectShape _directShape;

@@ -78,11 +78,11 @@ internal sealed class GeometryToolCommand : BaseTask
         {
             tr.Start();
 
-            _artificialTinDeserializer.SearchFamily(_doc);
+            _artificialTinDeserializer.CreateShape(_doc);
 
             var points = GetInputPts();
 
-            _drawingChanger.CreateFamilyInstance(points);
+            _drawingChanger.SetPoints(points);
 
             tr.Commit();
         }
@@ -126,7 +126,7 @@ internal sealed class GeometryToolCommand : BaseTask
     /// </summary>
     private bool TaskIsFinished()
     {
-        switch (_context.GetState())
+        switch (_context.Session)
         {
             case SessionContext.None:
                 return true;
@@ -180,10 +180,10 @@ internal sealed class GeometryToolCommand : BaseTask
         }
         catch (Exception ex)
         {
-            if (_context.GetState() != SessionContext.TriangleDel)
+            if (_context.Session != SessionContext.TriangleDel)
                 return null;
 
-            _context.SetState(SessionContext.None);
+            _context.Session = SessionContext.None;
 
             return null;
         }
@@ -191,7 +191,7 @@ internal sealed class GeometryToolCommand : BaseTask
 
     private void DelPts()
     {
-        var pt = GetAPointReference(_context.GetState());
+        var pt = GetAPointReference(_context.Session);
         if (pt is null)
             return;
 
@@ -208,7 +208,7 @@ internal sealed class GeometryToolCommand : BaseTask
             // otherwise, and reading Coord then throws inside the open transaction.
             var gPt = _doc.GetElement(edgePt).get_Geometry(new Options()).OfType<Point>().FirstOrDefault().Coord;
 
-            _drawingChanger.CreateFamilyInstance(gPt);
+            _drawingChanger.RemovePoint(gPt);
             tr.Commit();
         }
     }
@@ -217,11 +217,11 @@ internal sealed class GeometryToolCommand : BaseTask
     {
         // Line mode needs two picked points. Cancelling either pick ends this step without opening
         // a transaction.
-        var edgeFirstPt = GetAPointReference(_context.GetState());
+        var edgeFirstPt = GetAPointReference(_context.Session);
         if (edgeFirstPt is null)
             return;
 
-        var edgeSecondPt = GetAPointReference(_context.GetState());
+        var edgeSecondPt = GetAPointReference(_context.Session);
         if (edgeSecondPt is null)
             return;
 
@@ -250,14 +250,14 @@ internal sealed class GeometryToolCommand : BaseTask
             var rv = triangle.Triangulate();
             var pts = rv.Vertices;
 
-            _drawingChanger.CreateFamilyInstance(pts);
+            _drawingChanger.SetPoints(pts);
             tr.Commit();
         }
     }
 
     private void MakePts()
     {
-        var pt = GetValidMousePointInModel(_context.GetState());
+        var pt = GetValidMousePointInModel(_context.Session);
         if (pt is null)
             return;
 
@@ -274,10 +274,10 @@ internal sealed class GeometryToolCommand : BaseTask
         }
         catch (Exception ex)
         {
-            if (_context.GetState() != dirState)
+            if (_context.Session != dirState)
                 return null;
 
-            _context.SetState(SessionContext.None);
+            _context.Session = SessionContext.None;
 
             return null;
         }
@@ -289,7 +289,7 @@ internal sealed class GeometryToolCommand : BaseTask
         {
             tr.Start();
 
-            _drawingChanger.CreateFamilyInstance(new List<XYZ> { newPt });
+            _drawingChanger.SetPoints(new List<XYZ> { newPt });
             tr.Commit();
         }
     }
@@ -304,10 +304,10 @@ internal sealed class GeometryToolCommand : BaseTask
         }
         catch (Exception ex)
         {
-            if (_context.GetState() != dirState)
+            if (_context.Session != dirState)
                 return null;
 
-            _context.SetState(SessionContext.None);
+            _context.Session = SessionContext.None;
 
             return null;
         }
@@ -322,10 +322,10 @@ internal sealed class GeometryToolCommand : BaseTask
         }
         catch (Exception ex)
         {
-            if (_context.GetState() != dirState)
+            if (_context.Session != dirState)
                 return null;
 
-            _context.SetState(SessionContext.None);
+            _context.Session = SessionContext.None;
 
             return null;
         }
@@ -340,8 +340,8 @@ internal sealed class GeometryToolCommand : BaseTask
     {
         _uiApp = uIApplication;
         _doc = uIApplication.ActiveUIDocument.Document;
-        _drawingChanger.Init(_uiApp.ActiveUIDocument);
-        _context.SetState(SessionContext.MakePt);
+        _drawingChanger.UpdateUIDocument(_uiApp.ActiveUIDocument);
+        _context.Session = SessionContext.MakePt;
         _sel = uIApplication.ActiveUIDocument.Selection;
         WindowKeySender.CaptureWindowHandle(uIApplication);
 
@@ -358,50 +358,50 @@ internal sealed class GeometryToolCommand : BaseTask
     {
         if (obj == 'A')
         {
-            _context.SetState(SessionContext.MakePt);
+            _context.Session = SessionContext.MakePt;
             WindowKeySender.SendEscape();
         }
 
         if (obj == 'D')
         {
-            _context.SetState(SessionContext.PtChangeElev);
+            _context.Session = SessionContext.PtChangeElev;
             WindowKeySender.SendEscape();
         }
 
         if (obj == 'E')
         {
-            _context.SetState(SessionContext.PtElevUp);
+            _context.Session = SessionContext.PtElevUp;
             WindowKeySender.SendEscape();
         }
 
         if (obj == 'F')
         {
-            _context.SetState(SessionContext.TriangleDel);
+            _context.Session = SessionContext.TriangleDel;
             WindowKeySender.SendEscape();
         }
 
         if (obj == 'M')
         {
-            _context.SetState(SessionContext.PtMoveHorizontal);
+            _context.Session = SessionContext.PtMoveHorizontal;
             WindowKeySender.SendEscape();
         }
 
         if (obj == 'R')
         {
-            _context.SetState(SessionContext.DelPt);
+            _context.Session = SessionContext.DelPt;
             WindowKeySender.SendEscape();
         }
 
         if (obj == 'S')
         {
-            _context.SetState(SessionContext.Line);
+            _context.Session = SessionContext.Line;
             WindowKeySender.SendEscape();
         }
     }
 
     private void LowerWithSinglePt()
     {
-        var pt = GetASinglePoint(_context.GetState());
+        var pt = GetASinglePoint(_context.Session);
         if (pt is null)
             return;
 
@@ -410,16 +410,16 @@ internal sealed class GeometryToolCommand : BaseTask
 
     private void MoveHorizontalBetweenTwoPts()
     {
-        var pt = GetASinglePoint(_context.GetState());
+        var pt = GetASinglePoint(_context.Session);
         if (pt is null)
             return;
 
         // The offset is toPt - fromPt. Example: from (1,1,0) to (4,5,0) moves by (3,4,0).
-        var fromPt = GetValidMousePointInModel(_context.GetState());
+        var fromPt = GetValidMousePointInModel(_context.Session);
         if (fromPt is null)
             return;
 
-        var toPt = GetValidMousePointInModel(_context.GetState());
+        var toPt = GetValidMousePointInModel(_context.Session);
         if (toPt is null)
             return;
 
@@ -427,14 +427,14 @@ internal sealed class GeometryToolCommand : BaseTask
         {
             tr.Start();
 
-            _drawingChanger.CreateFamilyInstance(new List<XYZ> { pt }, toPt - fromPt);
+            _drawingChanger.MovePoints(new List<XYZ> { pt }, toPt - fromPt);
             tr.Commit();
         }
     }
 
     private void UpdateWithSinglePt()
     {
-        var pt = GetASinglePoint(_context.GetState());
+        var pt = GetASinglePoint(_context.Session);
         if (pt is null)
             return;
 
@@ -447,7 +447,7 @@ internal sealed class GeometryToolCommand : BaseTask
         {
             tr.Start();
 
-            _drawingChanger.ChangeElevation(new List<XYZ> { pt }, -10);
+            _drawingChanger.SetElevation(new List<XYZ> { pt }, -10);
             tr.Commit();
         }
     }
@@ -458,7 +458,7 @@ internal sealed class GeometryToolCommand : BaseTask
         {
             tr.Start();
 
-            _drawingChanger.CreateFamilyInstance(new List<XYZ> { pt }, 10);
+            _drawingChanger.RaisePoints(new List<XYZ> { pt }, 10);
             tr.Commit();
         }
     }
@@ -469,7 +469,7 @@ internal sealed class GeometryToolCommand : BaseTask
         {
             tr.Start();
 
-            _drawingChanger.CreateFamilyInstance(pt1, pt2);
+            _drawingChanger.AddSplitLine(pt1, pt2);
             tr.Commit();
         }
     }

@@ -20,7 +20,7 @@ internal sealed class PointFileStore : GeometryStoreBase
 
         File.Create(fileName).Dispose();
         List<string> pointStrings = points.Select(ConvertPointString).ToList();
-        string pointsString = string.Join(Environment.NewLine, pointStrings);
+        string pointsString = string.Join(System.Environment.NewLine, pointStrings);
         File.AppendAllText(fileName, pointsString);
     }
 
@@ -59,7 +59,7 @@ internal sealed class PointFileStore : GeometryStoreBase
                 string.Join("#", Enumerable.Range(0, 2).Select(line.GetEndPoint)
                     .Select(ConvertLineString1)
                     .ToList())
-                + Environment.NewLine);
+                + System.Environment.NewLine);
         }
     }
 

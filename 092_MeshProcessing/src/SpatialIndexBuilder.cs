@@ -98,24 +98,24 @@ internal sealed class SpatialIndexBuilder : SpatialBoundsFactory
     /// <summary>
     /// Z spans 0 to 1 to match the flattened rectangles.
     /// </summary>
-    public RTree.Rectangle GetBoundsFromPoint2d(CGALDotNetGeometry.Numerics.Point2d point, double area = 0.001)
+    public RTree.Rectangle GetBoundingBox(CGALDotNetGeometry.Numerics.Point2d point, double area = 0.001)
     {
         return new RTree.Rectangle((float)(point.x - area), (float)(point.y - area), (float)(point.x + area), (float)(point.y + area), 0, 1);
     }
 
-    public RTree.Rectangle GetBoundsFromSegment2d(CGALDotNetGeometry.Shapes.Segment2d segment, double area)
+    public RTree.Rectangle GetBoundingBox(CGALDotNetGeometry.Shapes.Segment2d segment, double area)
     {
         var points = new[] { segment.A, segment.B };
         return GetBoundingBox(points, area);
     }
 
-    public RTree.Rectangle GetBoundsFromTriangle3d(CGALDotNetGeometry.Shapes.Triangle3d triangle, double area)
+    public RTree.Rectangle GetBoundingBox(CGALDotNetGeometry.Shapes.Triangle3d triangle, double area)
     {
         var points = new[] { triangle.A, triangle.B, triangle.C };
         return GetBoundingBox(points, area);
     }
 
-    public RTree.Rectangle GetBoundsFromSegment3d(CGALDotNetGeometry.Shapes.Segment3d segment, double area)
+    public RTree.Rectangle GetBoundingBox(CGALDotNetGeometry.Shapes.Segment3d segment, double area)
     {
         var points = new[] { segment.A, segment.B };
         return GetBoundingBox(points, area);

@@ -86,7 +86,7 @@ internal sealed class TriangulationEditor : EditToolBase
         // enumerating it would throw.
         foreach (Point2d point in triangleFaces.Where(t => !currentPoints2D.Contains(t.Key)).Select(static x => x.Key).ToList())
         {
-            triangleFaces[point].OnDispose(temporaryGraphicsManager);
+            triangleFaces[point].RemoveFrom(temporaryGraphicsManager);
             triangleFaces.Remove(point);
         }
 

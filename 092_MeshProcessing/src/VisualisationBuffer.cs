@@ -220,6 +220,11 @@ internal sealed class VisualisationBuffer
     #endregion
 
     #region Public
+    /// <summary>
+    /// A buffer with something to draw.
+    /// </summary>
+    public bool IsValid => _primitiveCount > 0;
+
     public void Draw()
     {
         if (_primitiveCount <= 0)

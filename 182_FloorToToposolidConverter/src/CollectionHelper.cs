@@ -8,7 +8,7 @@ internal static partial class CollectionHelper
 {
     internal static bool Exist<T>(IEnumerable<T> items) => IsNotNullOrEmpty(items);
 
-    internal static bool HasAny<T>(IEnumerable<T> items) => IsNotNullOrEmpty(items);
+    internal static bool HasAny<T>(this IEnumerable<T> items) => IsNotNullOrEmpty(items);
 
-    internal static bool IsNotNullOrEmpty<T>(IEnumerable<T> items) => items != null && items.Any();
+    internal static bool IsNotNullOrEmpty<T>(this IEnumerable<T> items) => items != null && items.Any();
 }

@@ -15,6 +15,16 @@ namespace RTree
 
         public int Count => _entries.Count;
 
+        /// <summary>Removes the item stored under that box; false when there is none.</summary>
+        public bool Delete(Rectangle rectangle, T item)
+        {
+            var index = _entries.FindIndex(e => EqualityComparer<T>.Default.Equals(e.Value, item) && e.Key.Contains(rectangle) && rectangle.Contains(e.Key));
+            if (index < 0)
+                return false;
+            _entries.RemoveAt(index);
+            return true;
+        }
+
         /// <summary>The box around every item, or null when the tree is empty.</summary>
         public Rectangle getBounds() => _entries.Count == 0 ? null : new Rectangle(
             _entries.Min(e => e.Key.Min[0]), _entries.Min(e => e.Key.Min[1]), _entries.Max(e => e.Key.Max[0]),

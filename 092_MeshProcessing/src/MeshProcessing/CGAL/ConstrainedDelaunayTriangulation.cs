@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using Line = Autodesk.Revit.DB.Line;
 using MeshProcessing.IoCContainerNS;
 using RTree;
+using Rectangle = RTree.Rectangle;
 using CGALDotNetGeometry.Numerics;
 using CGALDotNetGeometry.Shapes;
 using EEK = CGALDotNet.EEK;
@@ -63,7 +64,7 @@ namespace MeshProcessing.CGAL
 
     public ConstrainedDelaunayTriangulation(IList<Point3d> points)
     {
-      _idGenerator.Initialize();
+      _idGenerator.Reset();
       _geomExt = IoCContainer.MainResolve<SpatialBoundsFactory>();
       // ToDictionary throws on two input points with the same x, y, so the input must not repeat a
       // plan position.
@@ -169,7 +170,7 @@ namespace MeshProcessing.CGAL
         })
         .Where(x => x.minDist >= 0 && x.minDist <= 1)
         .ToList();
-      if (!segments.HasValue())
+      if (!segments.HasAny())
         return null;
       return segments.Aggregate((x, y) => x.minDist < y.minDist ? x : y).Item1;
     }
@@ -286,7 +287,7 @@ namespace MeshProcessing.CGAL
       var listCloseBy = _pointsRTree.Intersects(boundingBox)
         .Select(x => (x, x.DistanceTo(pos2d)))
         .Where(x => x.Item2 < tolerance).ToList();
-      if (!listCloseBy.HasValue())
+      if (!listCloseBy.HasAny())
         return null;
       return listCloseBy.Aggregate((x, y) => x.Item2 < y.Item2 ? x : y).Item1;
     }
@@ -296,7 +297,7 @@ namespace MeshProcessing.CGAL
       var listCloseBy = _pointsRTree.Intersects(boundingBox)
         .Select(x => (x, x.DistanceTo(pos2d)))
         .Where(x => x.Item2 < Tolerance).ToList();
-      if (!listCloseBy.HasValue())
+      if (!listCloseBy.HasAny())
         return null;
       var result = listCloseBy.Aggregate((x, y) => x.Item2 < y.Item2 ? x : y);
       return new Point3d(result.Item1.x, result.Item1.y, _point2dToElevation[result.Item1]);
@@ -564,10 +565,10 @@ namespace MeshProcessing.CGAL
 
     private Line GetLineFromEdge(TopologyEdge e)
     {
-      var end0Elevation = _point2dToElevation[e.start];
-      var end1Elevation = _point2dToElevation[e.end];
-      var lineEnd0 = new XYZ(e.start.x, e.start.y, end0Elevation);
-      var lineEnd1 = new XYZ(e.end.x, e.end.y, end1Elevation);
+      var end0Elevation = _point2dToElevation[e.Start];
+      var end1Elevation = _point2dToElevation[e.End];
+      var lineEnd0 = new XYZ(e.Start.x, e.Start.y, end0Elevation);
+      var lineEnd1 = new XYZ(e.End.x, e.End.y, end1Elevation);
       if (lineEnd0.DistanceTo(lineEnd1) < Tolerance)
         return null;
       return Autodesk.Revit.DB.Line.CreateBound(lineEnd0, lineEnd1);
@@ -594,7 +595,7 @@ namespace MeshProcessing.CGAL
       foreach (var seg in remainingSegments)
       {
         if(!_splitLines.ContainsKey(seg))
-          _splitLines.Add(seg, _idGenerator.NextId());
+          _splitLines.Add(seg, _idGenerator.Next());
       }
       // Ids of constraints that no longer exist are dropped, while kept constraints keep their
       // ids.
@@ -643,8 +644,8 @@ namespace MeshProcessing.CGAL
       var borders = new HashSet<Point2d>();
       foreach (var edge in lines)
       {
-        borders.Add(edge.start);
-        borders.Add(edge.end);
+        borders.Add(edge.Start);
+        borders.Add(edge.End);
       }
       return borders;
     }
@@ -688,7 +689,7 @@ namespace MeshProcessing.CGAL
         .Select(xyz => (xyz,xyz.DistanceTo(point)))
         .Where(xyz => xyz.Item2<Tolerance) 
         .ToList();
-      if (!closePoint.HasValue())
+      if (!closePoint.HasAny())
         return null;
       return closePoint.Aggregate((x,y) => x.Item2 < y.Item2 ? x : y).xyz;
     }
@@ -699,8 +700,8 @@ namespace MeshProcessing.CGAL
     }
     private Curve GetFlatLineFromEdge(TopologyEdge e)
     {
-      var lineEnd0 = new XYZ(e.start.x, e.start.y, 0d);
-      var lineEnd1 = new XYZ(e.end.x, e.end.y, 0d);
+      var lineEnd0 = new XYZ(e.Start.x, e.Start.y, 0d);
+      var lineEnd1 = new XYZ(e.End.x, e.End.y, 0d);
       if (lineEnd0.DistanceTo(lineEnd1) < Tolerance)
         return null;
       return Line.CreateBound(lineEnd0, lineEnd1);
@@ -890,7 +891,7 @@ namespace MeshProcessing.CGAL
         .Select(a => (a, IntersectRayTriangle(a, origin, direction)))
         .Where(t => t.Item2 != null)
         .Select(t => (t.a, t.Item2.Value)).ToList();
-      if (!listCloseBy.HasValue())
+      if (!listCloseBy.HasAny())
         return (null,null);
 
       // Picks the hit closest to the ray origin.
@@ -964,11 +965,11 @@ namespace MeshProcessing.CGAL
 
     private Line GetLine(TopologyEdge line)
     {
-      if (line.start.DistanceTo(line.end) < Tolerance)
+      if (line.Start.DistanceTo(line.End) < Tolerance)
         return null;
       return Line.CreateBound(
-        new XYZ(line.start.x, line.start.y, _point2dToElevation[line.start]),
-        new XYZ(line.end.x, line.end.y, _point2dToElevation[line.end]));
+        new XYZ(line.Start.x, line.Start.y, _point2dToElevation[line.Start]),
+        new XYZ(line.End.x, line.End.y, _point2dToElevation[line.End]));
     }
 
     private RTree<Triangle3d>  _deepCopy(RTree<Triangle3d> tree)

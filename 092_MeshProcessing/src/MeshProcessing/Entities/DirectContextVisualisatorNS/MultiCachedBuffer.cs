@@ -17,7 +17,7 @@ namespace MeshProcessing.Entities.DirectContextVisualisatorNS
 
         private Outline MergeOutlines(IList<VisualisationData> datas)
         {
-            var outlines = datas.Select(_ => _.Outline).Where(_=>_!=null).ToList();
+            var outlines = datas.Select(_ => _.GetOutline()).Where(_=>_!=null).ToList();
             // With no non-null outlines the whole object reports a null outline, so callers must
             // handle null.
             if (!outlines.HasAny())
@@ -49,7 +49,7 @@ namespace MeshProcessing.Entities.DirectContextVisualisatorNS
         {
             foreach (var singleCachedBuffer in _singleCachedBuffers)
             {
-                singleCachedBuffer.FlushBuffer();
+                singleCachedBuffer.Draw();
             }
         }
 

@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
         OST_Lines = -2000051,
         OST_ProjectBasePoint = -2001271,
         OST_SharedBasePoint = -2001272,
+        OST_SketchLines = -2000045,
         OST_StructuralFoundation = -2001300,
         OST_TextNotes = -2000300,
         OST_Topography = -2001340,

@@ -1,0 +1,30 @@
+// Stand-in for the host (Revit API): the in-canvas controls shown over a document's views; it keeps them by id.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public class TemporaryGraphicsManager
+    {
+        private static readonly Dictionary<Document, TemporaryGraphicsManager> Managers = new Dictionary<Document, TemporaryGraphicsManager>();
+        private readonly Dictionary<int, InCanvasControlData> _controls = new Dictionary<int, InCanvasControlData>();
+        private int _nextId;
+
+        public int AddControl(InCanvasControlData data, ElementId viewId)
+        {
+            _controls[_nextId] = data;
+            return _nextId++;
+        }
+
+        /// <summary>Stand-in only: the controls shown, by id.</summary>
+        public IReadOnlyDictionary<int, InCanvasControlData> Controls => _controls;
+
+        public static TemporaryGraphicsManager GetTemporaryGraphicsManager(Document document)
+        {
+            if (!Managers.TryGetValue(document, out var manager))
+                Managers[document] = manager = new TemporaryGraphicsManager();
+            return manager;
+        }
+
+        public void RemoveControl(int index) => _controls.Remove(index);
+    }
+}
