@@ -148,6 +148,24 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void Copy_IsEditedApart_FromTheTriangulationItCameFrom()
+        {
+            var cdt = Square();
+            cdt.AddSplitLine(new Point3d(0, 0, 0), new Point3d(10, 10, 10));
+            cdt.UpdateGeometryData();
+
+            var copy = cdt.Copy();
+            copy.RemovePoints(new List<Point3d> { new Point3d(0, 0, 0) });
+            copy.UpdateGeometryData();
+
+            Assert.Equal(5, cdt.GetVertices().Count);
+            Assert.Equal(2, cdt.GetConstraints().Count);
+            Assert.Equal(4, copy.GetVertices().Count);
+            Assert.Single(copy.GetConstraints());
+            Assert.Equal(1, cdt.GetInteriorPointsCount());
+        }
+
+        [Fact]
         public void TriangulationEditor_MarksEachPoint_RaisesByTheOffset_AndKeepsOneShapePerBreakLine()
         {
             var doc = new Document();

@@ -972,6 +972,28 @@ namespace MeshProcessing.CGAL
         new XYZ(line.End.x, line.End.y, _point2dToElevation[line.End]));
     }
 
+    /// <summary>
+    /// An independent copy: the triangulation, the elevations, the trees and the caches are copied;
+    /// the id generator is shared, so split-line ids stay unique across the copies.
+    /// </summary>
+    public ConstrainedDelaunayTriangulation Copy()
+    {
+      return new ConstrainedDelaunayTriangulation(CDT.Copy())
+      {
+        _point2dToElevation = _deepCopy(_point2dToElevation),
+        _pointsRTree = _deepCopy(_pointsRTree),
+        _segmentsRTree = _deepCopy(_segmentsRTree),
+        _trianglesRTree = _deepCopy(_trianglesRTree),
+        _borderPoints = new HashSet<Point2d>(_borderPoints),
+        _borders = _borders.ToList(),
+        _edges = _edges.ToList(),
+        _triangles = new HashSet<Triangle3d>(_triangles),
+        _splitLines = _deepCopy(_splitLines),
+        _segments = new HashSet<Segment2d>(_segments),
+        _idGenerator = _idGenerator
+      };
+    }
+
     private RTree<Triangle3d>  _deepCopy(RTree<Triangle3d> tree)
     {
       var res=  new RTree<Triangle3d>();
