@@ -48,6 +48,8 @@ namespace Autodesk.Revit.DB
                 Document.Delete(grid.Id);
         }
 
+        public void HideElementTemporary(ElementId elementId) => TemporarilyHiddenElementIds.Add(elementId);
+
         public void HideElements(ICollection<ElementId> elementIds) => HiddenElementIds.UnionWith(elementIds);
 
         public void IsolateElementTemporary(ElementId elementId) => IsolateElementsTemporary(new List<ElementId> { elementId });
@@ -73,10 +75,14 @@ namespace Autodesk.Revit.DB
             if (!WorkPlaneGrids().Any())
                 Document.AddElement(new Element { Category = new Category(BuiltInCategory.OST_IOSSketchGrid), OwnerViewId = Id });
         }
+
         /// <summary>Stand-in only: the elements the view shows alone for now; none while no isolation is on.</summary>
         public ISet<ElementId> TemporarilyIsolatedElementIds { get; private set; } = new HashSet<ElementId>();
 
         public TemporaryViewModes TemporaryViewModes { get; } = new TemporaryViewModes();
+
+        /// <summary>Stand-in only: the elements hidden in this view until its temporary mode ends.</summary>
+        public ISet<ElementId> TemporarilyHiddenElementIds { get; } = new HashSet<ElementId>();
 
         public void UnhideElements(ICollection<ElementId> elementIdSet) => HiddenElementIds.ExceptWith(elementIdSet);
 
