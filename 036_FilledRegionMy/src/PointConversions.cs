@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
-internal static class PointConversions
+internal static partial class PointConversions
 {
     /// <summary>
     /// True when the closed polygon through the points runs clockwise seen from above (+Z): its

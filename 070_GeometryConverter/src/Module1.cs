@@ -2,7 +2,7 @@ using GeometryConverter;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
 
-internal class Module1
+internal partial class Module1
 {
     private static void df() { }
 }

@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 using CGALDotNetGeometry.Numerics;
 using CGALDotNetGeometry.Shapes;
 
-internal static class PointConversions
+internal static partial class PointConversions
 {
     /// <summary>
     /// Drops Z and projects onto the XY plane.

@@ -1,24 +1,27 @@
 using System;
 using SplitSpline.Common.MultilangManagerNS;
 
-internal sealed class MultiLangKeyConverter : System.Windows.Data.IValueConverter
+namespace SplitSpline.Common
 {
-    /// <summary>
-    /// The key comes from the binding's ConverterParameter, not the bound value; any non-key
-    /// parameter gives null.
-    /// </summary>
-    public object? Convert(object? value, System.Type targetType, object? parameter, System.Globalization.CultureInfo culture)
+    internal sealed class MultiLangKeyConverter : System.Windows.Data.IValueConverter
     {
-        if (parameter is null) return null;
-        if (parameter is not MultiLangKey key) return null;
-        return TranslationLookup.Translate2(key);
-    }
+        /// <summary>
+        /// The key comes from the binding's ConverterParameter, not the bound value; any non-key
+        /// parameter gives null.
+        /// </summary>
+        public object? Convert(object? value, System.Type targetType, object? parameter, System.Globalization.CultureInfo culture)
+        {
+            if (parameter is null) return null;
+            if (parameter is not MultiLangKey key) return null;
+            return TranslationLookup.Translate2(key);
+        }
 
-    /// <summary>
-    /// One-way only; two-way bindings through this converter throw.
-    /// </summary>
-    public object ConvertBack(object? value, System.Type targetType, object? parameter, System.Globalization.CultureInfo culture)
-    {
-        throw new System.NotSupportedException();
+        /// <summary>
+        /// One-way only; two-way bindings through this converter throw.
+        /// </summary>
+        public object ConvertBack(object? value, System.Type targetType, object? parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

@@ -142,8 +142,6 @@ namespace Autodesk.Revit.DB
             return onP.DistanceTo(onQ) < 1e-9 ? onP : null;
         }
 
-        public void SetGraphicsStyleId(ElementId id) => GraphicsStyleId = id;
-
         public virtual IList<XYZ> Tessellate() => new List<XYZ> { GetEndPoint(0), GetEndPoint(1) };
     }
 }
