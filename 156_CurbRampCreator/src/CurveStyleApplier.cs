@@ -5,6 +5,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class CurveStyleApplier : IFilterService
 {
     private readonly IOverrideApplier overrideApplier;
@@ -28,7 +30,7 @@ internal sealed partial class CurveStyleApplier : IFilterService
         StoreApplication(application);
         colorSettings = ReadColorSettings(application);
         styles = CreateStyles();
-        overrideApplier.ApplyOverrides(document,
+        overrideApplier.ApplyToViews(document,
                                        new List<View> { application.ActiveUIDocument.ActiveGraphicalView },
                                        GetStyleIds());
     }
@@ -102,7 +104,7 @@ internal sealed partial class CurveStyleApplier : IFilterService
     /// </summary>
     public (Color, Color, bool) ReadColorSettings(UIApplication application)
     {
-        string userName = Environment.UserName;
+        string userName = System.Environment.UserName;
         Color firstColor = null;
         Color secondColor = null;
         bool? isEnabled = null;

@@ -3,6 +3,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// selection filter that rejects cameras, section boxes and viewers
 /// </summary>

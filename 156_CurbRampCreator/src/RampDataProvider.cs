@@ -3,6 +3,8 @@ using Autodesk.Revit.UI;
 using CurbRampCreator.Entities;
 using CurbRampCreator.Main.Selection;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// The contract between the selection filter and the ramp builder: selection state goes in through
 /// SetSelection and the point calls, and BuildRamp turns it into geometry.

@@ -9,6 +9,8 @@ using CurbRampCreator.Handlers;
 using CurbRampCreator.Main.Selection;
 using CurbRampCreator.Main.Selection.ManualSelection.Entities.FiltersFactory.SelectionFilters;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Picks points one at a time until four corners are collected or a pick ends the loop.
 /// </summary>
@@ -38,7 +40,7 @@ internal sealed class RampPickCommand : ISelectionStore
     /// </summary>
     private DataFromSelection CurveLoop => _selectionContext.Status != PickStatus.None
         ? null
-        : _rampDataProvider.CreateDataFromSelection();
+        : _rampDataProvider.ReceiveDataFromSelection();
 
     private RampSelectionFilter RampFilter => (RampSelectionFilter) _singleFilter;
 
@@ -60,19 +62,19 @@ internal sealed class RampPickCommand : ISelectionStore
                 // face mode after each pick.
                 if( RampFilter.GetAnyMode() )
                 {
-                    _rampDataProvider.CreateDataFromGeneralModel( selectionManager, pickedRef );
+                    _rampDataProvider.SetSelection( selectionManager, pickedRef );
                 }
                 else if( RampFilter.GetEdgeMode() )
                 {
-                    _rampDataProvider.CreateDataFromSelection().UpdateDataFromTemp( RampFilter.GetTempData() );
-                    _rampDataProvider.AddCapPoint();
+                    _rampDataProvider.ReceiveDataFromSelection().UpdateDataFromTemp( RampFilter.GetTempData() );
+                    _rampDataProvider.BuildRamp();
                 }
                 else
                 {
                     // Face picks mark the first point as set and turn corner snapping off after
                     // one use.
                     RampFilter.SetFirstPointFlag( true );
-                    _rampDataProvider.CreateDataFromGeneralModel( RampFilter.GetTempData() );
+                    _rampDataProvider.ApplyTempData( RampFilter.GetTempData() );
 
                     if( RampFilter.GetSnapToCorners() )
                     {
@@ -96,7 +98,7 @@ internal sealed class RampPickCommand : ISelectionStore
             // outline and do not cross.
             if( dataFromSelection.Points.Count == 4 )
             {
-                if( _rampDataProvider.CreateDataFromSelection().DirectShapeSolidData.NeedToSwapPointsAfterPickObject )
+                if( _rampDataProvider.ReceiveDataFromSelection().DirectShapeSolidData.NeedToSwapPointsAfterPickObject )
                 {
                     // For example, points A, B, C, D become A, B, D, C.
                     var newOrderPoints = new List<XYZ>();
@@ -146,7 +148,7 @@ internal sealed class RampPickCommand : ISelectionStore
     {
         _rampDataProvider.Initialize( uiApp );
         _doc = uiApp.ActiveUIDocument.Document;
-        _singleFilter = _selectionFilterBase.CreateCaptureLinesFilter( uiApp.ActiveUIDocument, _rampDataProvider );
+        _singleFilter = _selectionFilterBase.CreateSelectionFilter( uiApp.ActiveUIDocument, _rampDataProvider );
         _uiDoc = uiApp.ActiveUIDocument;
     }
 

@@ -8,6 +8,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Picking filter with three mutually exclusive modes: any host, edge (second point on the first
 /// host), and face (top faces of the picked host only). AllowReference also redraws the live

@@ -7,6 +7,8 @@ using CurbRampCreator.Common;
 using CurbRampCreator.Entities;
 using CurbRampCreator.Main.Selection;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class RampSelectionHandler : RampDataProvider
 {
     private DataFromSelection _dataFromSelection;
@@ -163,7 +165,7 @@ internal sealed partial class RampSelectionHandler : RampDataProvider
     private void DeleteModelElements(IList<ElementId> ids)
     {
         List<ElementId> validIds = ids.Where(AreElementIdsValid).ToList();
-        bool thereAreNoGoodIds = !CollectionHelper.AnyItem(validIds);
+        bool thereAreNoGoodIds = !CollectionHelper.HasItems(validIds);
         if (thereAreNoGoodIds)
         {
             return;

@@ -4,6 +4,8 @@ using System.Drawing;
 using System.Globalization;
 using System.Resources;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
 [DebuggerNonUserCode]
 internal sealed class Resources2

@@ -2,6 +2,8 @@ using Autodesk.Revit.UI;
 using CurbRampCreator.Entities;
 using CurbRampCreator.Main.Selection;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Static entry point that hands picking and reset to the selection service.
 /// </summary>
@@ -15,12 +17,12 @@ internal sealed class SelectionBridge
 
     public static DataFromSelection PickRampData( UIApplication uiApp, SelectionManager selectionManager )
     {
-        var dataFromSelection = ServiceLocator.GetSelectionService().PickRampData( uiApp, selectionManager );
+        var dataFromSelection = ServiceLocator.GetSelectionService().RunSelection( uiApp, selectionManager );
         return dataFromSelection;
     }
 
     public static void ResetSelection()
     {
-        ServiceLocator.GetSelectionService().ResetSelection();
+        ServiceLocator.GetSelectionService().FinishSelection();
     }
 }

@@ -4,6 +4,8 @@ using Autodesk.Revit.UI;
 using CurbRampCreator.Entities;
 using CurbRampCreator.Main.Selection;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 internal sealed class SelectionRunner : IDocumentService
 {
     private readonly ISelectionStore selectionStore;
@@ -41,7 +43,7 @@ internal sealed class SelectionRunner : IDocumentService
         {
             // Any exception, including a cancelled pick, gives null instead of reaching the
             // caller.
-            data = selectionStore.GetSelection(application, selectionManager);
+            data = selectionStore.PickRampData(application, selectionManager);
         }
         catch (Exception)
         {
@@ -56,8 +58,8 @@ internal sealed class SelectionRunner : IDocumentService
 
     public void FinishSelection()
     {
-        hostService.SetPickStatus(PickStatus.Completed);
-        refresher.Refresh();
+        hostService.Status = PickStatus.Completed;
+        refresher.PostEscape();
     }
 
     /// <summary>
@@ -69,7 +71,7 @@ internal sealed class SelectionRunner : IDocumentService
     {
         Document document = application.ActiveUIDocument.Document;
         regenerationService.SetDocument(document);
-        refresher.Initialize(application);
+        refresher.CaptureMainWindow(application);
         graphicsService.Initialize(application);
         graphicsService.Subscribe(application);
         // Curve styles and view overrides change the model, so they need an open transaction.

@@ -1,6 +1,8 @@
 using System;
 using Microsoft.Practices.Unity;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// class providing facilities for registering and resolving the services of the add-in
 /// </summary>
@@ -33,6 +35,22 @@ internal sealed class ServiceLocator
     private static readonly Lazy<ServiceLocator> Instance = new Lazy<ServiceLocator>(()=> new ServiceLocator());
 
     #endregion
+
+    /// <summary>
+    /// The selection runner of the four-point mode, one per container.
+    /// </summary>
+    public static IDocumentService GetSelectionService()
+    {
+        return Instance.Value.Resolve<IDocumentService>();
+    }
+
+    /// <summary>
+    /// The curve styler of the pick, one per container.
+    /// </summary>
+    public static IFilterService GetFilterService()
+    {
+        return Instance.Value.Resolve<IFilterService>();
+    }
 
     private T Resolve<T>()
     {

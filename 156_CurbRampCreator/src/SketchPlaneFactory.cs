@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using CurbRampCreator.Main.Selection.ManualSelection.Entities.SketchPlaneManagerNS.SketchPlaneFactoriesNS;
+using VelveRa.Entities.SketchPlaneManagerNS.SketchPlaneFactoriesNS;
+
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// factory for a horizontal sketch plane in a 3D view, placed at an elevation

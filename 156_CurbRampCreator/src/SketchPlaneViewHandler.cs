@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
-using CurbRampCreator.Main.Selection.ManualSelection.Entities.SketchPlaneManagerNS.SketchPlaneFactoriesNS;
+using VelveRa.Entities.SketchPlaneManagerNS.SketchPlaneFactoriesNS;
+
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Keeps one work-plane helper per view id, made lazily when a view is first readied for picking.
@@ -44,8 +46,8 @@ internal sealed class SketchPlaneViewHandler : IGraphicsService
     /// </summary>
     private void OnViewActivated(object sender, ViewActivatedEventArgs args)
     {
-        hostService.SetPickStatus(PickStatus.None);
-        refresher.Refresh();
+        hostService.Status = PickStatus.None;
+        refresher.PostEscape();
     }
 
     private ISketchPlaneFactory CreateFactory(View view)

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class ViewCategoryCleaner : IOverrideApplier
 {
     private IList<View> _views;

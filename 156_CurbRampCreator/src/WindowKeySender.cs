@@ -2,6 +2,8 @@ using System;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.UI;
 
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// sends the escape key to the revit main window
 /// </summary>

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using CurbRampCreator.Main.Selection.ManualSelection.Entities.SketchPlaneManagerNS.SketchPlaneFactoriesNS;
+using VelveRa.Entities.SketchPlaneManagerNS.SketchPlaneFactoriesNS;
+
+namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class WorkPlaneManager : ISketchPlaneFactory
 {

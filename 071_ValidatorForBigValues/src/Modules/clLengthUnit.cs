@@ -22,7 +22,10 @@ namespace ValidatorForBigValues.Modules
             Milimeter,
             // The names under which the wall layout window (050_VALRARO) reads Meter and Foot.
             METER = Meter,
-            FEET = Foot
+            FEET = Foot,
+            // The names under which the curb ramp window (156_CurbRampCreator) reads Centimeter and Milimeter.
+            Centimeters = Centimeter,
+            Millimeters = Milimeter
         }
     }
 }

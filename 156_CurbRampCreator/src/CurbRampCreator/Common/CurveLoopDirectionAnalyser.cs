@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using CurbRampCreator.Filters.CommonFilters;
 using System.Collections.Generic;
 using System.Linq;
 #pragma warning disable CS0618

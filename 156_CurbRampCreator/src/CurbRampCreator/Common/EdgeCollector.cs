@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CurbRampCreator.Filters.CommonFilters;
+using static CurbRampCreator.Main.Selection.ManualSelection.Entities.FiltersFactory.CommonFilters;
 using Autodesk.Revit.DB.Architecture;
 
 namespace CurbRampCreator.Common

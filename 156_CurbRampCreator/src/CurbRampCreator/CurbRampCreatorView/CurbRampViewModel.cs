@@ -16,6 +16,8 @@ using CurbRampCreator.Storage;
 using CurbRampCreator.CurbRampCreatorView.ViewEntities;
 using CurbRampCreator.CurbRampCreatorView.Controls;
 using CurbRampCreator.CurbRampCreatorView.Parsers;
+using ValidatorForBigValues.Modules;
+using WindowHandler = CurbRampCreator.PressKeyNS.WindowHandler;
 
 namespace CurbRampCreator.CurbRampCreatorView
 {

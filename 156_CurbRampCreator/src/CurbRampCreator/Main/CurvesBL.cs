@@ -2,7 +2,6 @@ using Autodesk.Revit.DB.Architecture;
 using CurbRampCreator.Common;
 using CurbRampCreator.Entities;
 using CurbRampCreator.Main.Selection.Highlight;
-using CurbRampCreator.Models;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CurbRampCreator.Params;
@@ -12,7 +11,7 @@ using System.Linq;
 
 namespace CurbRampCreator.Main
 {
-	public static class CurvesBL
+	public static partial class CurvesBL
 	{
 		public static Curve GetBoundaryForCurrentPoint(Document doc, Curve currentCurve,
 			List<Curve> boundaryLoops)

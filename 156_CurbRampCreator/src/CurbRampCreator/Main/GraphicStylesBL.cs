@@ -125,7 +125,7 @@ namespace CurbRampCreator.Main
         /// </summary>
         public static Color GetSelectionColor(string version)
         {
-            string userName = Environment.UserName;
+            string userName = System.Environment.UserName;
             Color selectionColor = null;
             string filePath = @"C:\Users\" + userName + @"\AppData\Roaming\Autodesk\Revit\Autodesk Revit " + version + @"\UserGraphicsColors.txt";
             bool found = !File.Exists(filePath);

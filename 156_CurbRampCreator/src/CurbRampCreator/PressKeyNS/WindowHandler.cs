@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows;
 using SD = System.Drawing;
 using SW = System.Windows;
+using EnvironmentTextBox;
 
 namespace CurbRampCreator.PressKeyNS
 {

@@ -115,7 +115,7 @@ namespace CurbRampCreator.SelectionFilters
                     {
                         // Keeps only faces of the solid whose stable reference matches a top face
                         // of the host.
-                        var topmostFace = faces.ToList().Where(x => topFaces.Contains(x.ConvertToStableRepresentation(_doc))).ToList();
+                        var topmostFace = faces.ToList().Where(x => topFaces.Contains(x.Reference.ConvertToStableRepresentation(_doc))).ToList();
                         // Edges on those top faces, paired with their stable reference strings in
                         // Item2.
                         var sortedEdgesReferences = SolidBL.GetEdgesByRepresentation(_doc, topmostFace);

@@ -1,4 +1,3 @@
-using Autodesk.Revit.DB.Electrical;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;

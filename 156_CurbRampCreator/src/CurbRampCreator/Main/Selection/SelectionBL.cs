@@ -5,17 +5,12 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using CurbRampCreator.Common;
-using CurbRampCreator.Constants;
 using CurbRampCreator.Entities;
 using CurbRampCreator.Filters.SelectionFilters;
-using CurbRampCreator.Forms.FormRefactorEnv;
-using CurbRampCreator.Forms.FormRefactorEnv.ViewModel;
 using CurbRampCreator.Handlers;
 using CurbRampCreator.Main.Selection.ManualSelection;
 using CurbRampCreator.Main.Selection.ManualSelection.Entities;
-using CurbRampCreator.Main.Selection.ManualSelection.Entities.Interaction;
 using CurbRampCreator.Main.Selection.ManualSelection.Entities.FiltersFactory.SelectionFilters;
-using static CurbRampCreator.Constants.DirectShapeConstants;
 using Exception = System.Exception;
 
 namespace CurbRampCreator.Main.Selection

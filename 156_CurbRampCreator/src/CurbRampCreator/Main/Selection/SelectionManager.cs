@@ -5,12 +5,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using CurbRampCreator.Common;
-using CurbRampCreator.Constants;
 using CurbRampCreator.Entities;
-using CurbRampCreator.Filters;
+using CurbRampCreator.Main.Selection.ManualSelection.Entities.FiltersFactory;
 using CurbRampCreator.Handlers;
 using CurbRampCreator.Main.Selection.Highlight;
-using static CurbRampCreator.Constants.DirectShapeConstants;
 using Exception = System.Exception;
 
 namespace CurbRampCreator.Main.Selection
@@ -197,7 +195,7 @@ namespace CurbRampCreator.Main.Selection
         public IList<CurbCurve> GetCurbCurves()
         {
             var curveList = GetHighlightedCurves()
-                .SelectMany(highlightedCurve => highlightedCurve.subCurves)
+                .SelectMany(highlightedCurve => highlightedCurve.GetCurbCurves())
                 .ToList();
 
             return curveList;

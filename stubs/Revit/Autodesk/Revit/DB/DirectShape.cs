@@ -31,6 +31,8 @@ namespace Autodesk.Revit.DB
 
         public void SetOptions(DirectShapeOptions options) => _options = options;
 
+        public void SetShape(WireframeBuilder shapeBuilder) => SetShape(shapeBuilder.Curves);
+
         public void SetShape(IList<GeometryObject> shape)
         {
             _shape = shape.ToList();

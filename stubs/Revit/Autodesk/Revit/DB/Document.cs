@@ -211,6 +211,12 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Paints the face of the element with the material (kept in PaintedFaces).</summary>
+        public void Paint(ElementId elementId, Face face, ElementId materialId) => PaintedFaces[face] = materialId;
+
+        /// <summary>Stand-in only: the material painted on each face.</summary>
+        internal Dictionary<Face, ElementId> PaintedFaces { get; } = new Dictionary<Face, ElementId>();
+
         public void PostFailure(FailureMessage failure)
         {
             if (OpenTransaction == null)

@@ -41,6 +41,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the faces on either side of the edge.</summary>
         internal void SetFaces(Face face0, Face face1) => _faces = new[] { face0, face1 };
 
+        /// <summary>A reference to the edge, when it was read with one.</summary>
+        public Reference Reference { get; set; }
+
         public System.Collections.Generic.IList<XYZ> Tessellate() => _curve.Tessellate();
     }
 }

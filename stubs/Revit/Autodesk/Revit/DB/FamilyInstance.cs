@@ -5,6 +5,13 @@ namespace Autodesk.Revit.DB
 {
     public class FamilyInstance : Instance
     {
+        /// <summary>Stand-in only: the adaptive point elements of the instance.</summary>
+        internal System.Collections.Generic.List<ReferencePoint> AdaptivePoints { get; } = new System.Collections.Generic.List<ReferencePoint>();
+
+        /// <summary>The instance's placement points, named after its adaptive points.</summary>
+        public System.Collections.Generic.IList<FamilyPointPlacementReference> GetFamilyPointPlacementReferences() =>
+            AdaptivePoints.ConvertAll(p => new FamilyPointPlacementReference(p.Name, p.Position));
+
         public Element Host { get; set; }
 
         public ElementId LevelId { get; set; } = ElementId.InvalidElementId;

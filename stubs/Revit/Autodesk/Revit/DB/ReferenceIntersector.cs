@@ -17,6 +17,9 @@ namespace Autodesk.Revit.DB
             _view = view3d;
         }
 
+        /// <summary>The nearest face of the target crossed by the ray, or null.</summary>
+        public ReferenceWithContext FindNearest(XYZ origin, XYZ direction) => Find(origin, direction).FirstOrDefault();
+
         /// <summary>Every face of the target crossed by the ray from origin along direction, nearest first (faces only are looked for here).</summary>
         public IList<ReferenceWithContext> Find(XYZ origin, XYZ direction)
         {

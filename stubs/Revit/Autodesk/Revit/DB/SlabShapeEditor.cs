@@ -57,6 +57,7 @@ namespace Autodesk.Revit.DB
         public void ModifySubElement(SlabShapeVertex vertex, double offset)
         {
             vertex.Position = new XYZ(vertex.Position.X, vertex.Position.Y, _host.BaseElevation + offset);
+            vertex.HasModifiedSubElements = true;
         }
 
         public void ResetSlabShape()

@@ -10,6 +10,9 @@ namespace Autodesk.Revit.DB
             VertexType = vertexType;
         }
 
+        /// <summary>Whether the editor has moved the point.</summary>
+        public bool HasModifiedSubElements { get; internal set; }
+
         public XYZ Position { get; internal set; }
 
         public SlabShapeVertexType VertexType { get; }

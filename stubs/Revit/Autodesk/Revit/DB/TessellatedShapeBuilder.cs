@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class TessellatedShapeBuilder
+    public class TessellatedShapeBuilder : System.IDisposable
     {
         private readonly List<List<TessellatedFace>> _faceSets = new List<List<TessellatedFace>>();
         private TessellatedShapeBuilderResult _result;
@@ -54,6 +54,8 @@ namespace Autodesk.Revit.DB
         public void CloseConnectedFaceSet() { }
 
         /// <summary>Whether the face has at least one loop and each of its loops at least three corners.</summary>
+        public void Dispose() { }
+
         public bool DoesFaceHaveEnoughLoopsAndVertices(TessellatedFace face) => face.GetBoundaryLoops().Count > 0 && face.GetBoundaryLoops().All(l => l.Count >= 3);
 
         public TessellatedShapeBuilderFallback Fallback { get; set; } = TessellatedShapeBuilderFallback.Mesh;

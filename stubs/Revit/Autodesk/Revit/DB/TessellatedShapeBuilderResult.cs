@@ -20,6 +20,9 @@ namespace Autodesk.Revit.DB
 
         public IList<GeometryObject> GetGeometricalObjects() => _objects;
 
+        /// <summary>One object is made from each face set.</summary>
+        public int GetNumberOfFaceSets() => _objects.Count;
+
         /// <summary>Some face given to the builder was not valid and was left out.</summary>
         public bool HasInvalidData { get; }
 

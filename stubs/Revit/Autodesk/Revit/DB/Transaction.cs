@@ -77,6 +77,12 @@ namespace Autodesk.Revit.DB
             return _status = TransactionStatus.RolledBack;
         }
 
+        public TransactionStatus RollBack(FailureHandlingOptions options)
+        {
+            SetFailureHandlingOptions(options);
+            return RollBack();
+        }
+
         public FailureHandlingOptions SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
 
         public void SetName(string name) => Name = name;

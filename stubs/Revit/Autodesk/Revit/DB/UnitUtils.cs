@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): converts values between the internal units (feet) and the length units.
+// Stand-in for the host (Revit API): converts values between the internal units (feet, slopes as rise over run) and the length and slope units.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,13 +37,18 @@ namespace Autodesk.Revit.DB
         public static double Convert(double value, ForgeTypeId currentUnitTypeId, ForgeTypeId desiredUnitTypeId) =>
             Convert(value, ToDisplayUnitType(currentUnitTypeId), ToDisplayUnitType(desiredUnitTypeId));
 
+        /// <summary>Lengths scale from feet; a slope (internally rise over run) reads as a percentage or as degrees.</summary>
         public static double ConvertFromInternalUnits(double value, DisplayUnitType displayUnit) =>
-            PerFoot.TryGetValue(displayUnit, out double factor) ? value * factor : throw new Autodesk.Revit.Exceptions.ArgumentException("The unit is not a length unit.");
+            displayUnit == DisplayUnitType.DUT_PERCENTAGE ? value * 100
+            : displayUnit == DisplayUnitType.DUT_SLOPE_DEGREES ? Math.Atan(value) * 180 / Math.PI
+            : PerFoot.TryGetValue(displayUnit, out double factor) ? value * factor : throw new Autodesk.Revit.Exceptions.ArgumentException("The unit is not a length unit.");
 
         public static double ConvertFromInternalUnits(double value, ForgeTypeId unitTypeId) => ConvertFromInternalUnits(value, ToDisplayUnitType(unitTypeId));
 
         public static double ConvertToInternalUnits(double value, DisplayUnitType displayUnit) =>
-            PerFoot.TryGetValue(displayUnit, out double factor) ? value / factor : throw new Autodesk.Revit.Exceptions.ArgumentException("The unit is not a length unit.");
+            displayUnit == DisplayUnitType.DUT_PERCENTAGE ? value / 100
+            : displayUnit == DisplayUnitType.DUT_SLOPE_DEGREES ? Math.Tan(value * Math.PI / 180)
+            : PerFoot.TryGetValue(displayUnit, out double factor) ? value / factor : throw new Autodesk.Revit.Exceptions.ArgumentException("The unit is not a length unit.");
 
         public static double ConvertToInternalUnits(double value, ForgeTypeId unitTypeId) => ConvertToInternalUnits(value, ToDisplayUnitType(unitTypeId));
 

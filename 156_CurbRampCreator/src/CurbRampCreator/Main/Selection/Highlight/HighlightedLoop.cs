@@ -29,8 +29,8 @@ namespace CurbRampCreator.Main.Selection.Highlight
             _fullCurveAsSpline = null;
         }
 
-        public bool IsFullyHighlighted => _highlightedCurves.All(curve => curve.IsFully());
-        public bool IsAnyHighlighted => _highlightedCurves.Any(curve => curve.IsHighlighted());
+        public bool IsFullyHighlighted => _highlightedCurves.All(curve => curve.IsFullyHighlighted());
+        public bool IsAnyHighlighted => _highlightedCurves.Any(curve => curve.IsAnyPartHighlighted);
         public Curve FullEdgeAsSpline
         {
             get => _fullCurveAsSpline;
@@ -346,7 +346,7 @@ namespace CurbRampCreator.Main.Selection.Highlight
         private double SumLenght(TemporarySet temporarySet)
         {
             var indexList = temporarySet.Indexes.ToList().GetRange(1, temporarySet.Indexes.Count - 2);
-            double sum = indexList.Select(GetCurveByIndex2).Sum(x => x.Length);
+            double sum = indexList.Select(GetCurveByIndex2).Sum(x => x.Curve.Length);
             sum += CurvesBL.MakeSplit(_highlightedCurves[temporarySet.Indexes[0]].Curve,
                     _highlightedCurves[temporarySet.Indexes[0]].Curve.Evaluate(temporarySet.StartParam, true), 1)?.Length ?? 0;
             sum += CurvesBL.MakeSplit(
@@ -406,7 +406,7 @@ namespace CurbRampCreator.Main.Selection.Highlight
         {
             // Nearest curve wins; when two are at the same distance, the earlier one in the list
             // is chosen, since OrderBy keeps the original order on ties.
-            HighlightedCurve ret = _highlightedCurves.OrderBy(curve => curve.GetDistance(point)).FirstOrDefault();
+            HighlightedCurve ret = _highlightedCurves.OrderBy(curve => curve.Curve.Distance(point)).FirstOrDefault();
             return ret;
         }
 
@@ -458,7 +458,7 @@ namespace CurbRampCreator.Main.Selection.Highlight
 
         public IList<HighlightedCurve> GetHighlightedCurvesWithParts()
         {
-            return _highlightedCurves.Where(item => item.IsFully() || item.IsHighlighted()).ToList();
+            return _highlightedCurves.Where(item => item.IsFullyHighlighted() || item.IsAnyPartHighlighted).ToList();
         }
 
         /// <summary>

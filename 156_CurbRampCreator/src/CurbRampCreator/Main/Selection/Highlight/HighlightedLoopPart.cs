@@ -19,7 +19,7 @@ namespace CurbRampCreator.Main.Selection.Highlight
             _highlightedCurves = highlightedCurves;
         }
 
-        public bool IsFullyHighlighted => _highlightedCurves.All(curve => curve.IsFully());
+        public bool IsFullyHighlighted => _highlightedCurves.All(curve => curve.IsFullyHighlighted());
 
         public double MinDistance(XYZ point)
         {

@@ -54,7 +54,7 @@ namespace CurbRampCreator.Main.Selection.Highlight
         /// </summary>
         public HighlightedLoop GetNearestLoop(XYZ point)
         {
-            var nearestLoop = _highlightedLoops.OrderBy(highlightedLoop => highlightedLoop.DistanceTo(point)).FirstOrDefault();
+            var nearestLoop = _highlightedLoops.OrderBy(highlightedLoop => highlightedLoop.MinDistance(point)).FirstOrDefault();
             return nearestLoop;
         }
 
@@ -63,7 +63,7 @@ namespace CurbRampCreator.Main.Selection.Highlight
         /// </summary>
         public IList<HighlightedCurve> GetHighlightedCurvesWithParts()
         {
-            var highlightedCurves = _highlightedLoops.SelectMany(highlightedLoop => highlightedLoop.GetHighlightedCurves())
+            var highlightedCurves = _highlightedLoops.SelectMany(highlightedLoop => highlightedLoop.GetHighlightedCurvesWithParts())
                 .ToList();
 
             return highlightedCurves;
