@@ -43,7 +43,7 @@ internal sealed class RampSelectionFilter : ISelectionFilter
     /// </summary>
     public bool AllowElement(Element element)
     {
-        bool allow = FiltersFactory.CommonFilters.HostFilter.PassesFilter(element);
+        bool allow = Main.Selection.ManualSelection.Entities.FiltersFactory.CommonFilters.HostFilter.PassesFilter(element);
         if (!allow)
         {
             return false;

@@ -52,6 +52,14 @@ internal sealed class ServiceLocator
         return Instance.Value.Resolve<IFilterService>();
     }
 
+    /// <summary>
+    /// The direct shape builder of the pick, one per container.
+    /// </summary>
+    public static IRegenerationService GetRegenerationService()
+    {
+        return Instance.Value.Resolve<IRegenerationService>();
+    }
+
     private T Resolve<T>()
     {
         var returnValue = _unityContainer.Resolve<T>();

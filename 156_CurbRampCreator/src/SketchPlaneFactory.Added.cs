@@ -1,8 +1,31 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
 namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
 
-// The other half of SketchPlaneFactory: the work plane's view settings, which Reset puts back.
+// The other half of SketchPlaneFactory: the helper points that frame the new work plane, the
+// height of the view's own sketch plane, and the work plane's view settings, which Reset puts back.
 internal sealed partial class SketchPlaneFactory
 {
+    /// <summary>
+    /// A point shape at each clip point (inside the caller's transaction); their ids are deleted
+    /// once the work plane shows.
+    /// </summary>
+    private IList<ElementId> CreateHelperElements()
+    {
+        IRegenerationService shapes = ServiceLocator.GetRegenerationService();
+        return GetClipPoints().Select(point => shapes.CreateShape(Point.Create(point))).ToList();
+    }
+
+    /// <summary>
+    /// The height of the sketch plane the view had before; 0 without one.
+    /// </summary>
+    private double GetPlaneElevationOffset()
+    {
+        return _originalSketchPlane?.GetPlane().Origin.Z ?? 0;
+    }
+
     /// <summary>
     /// Keeps the plane element's overrides for Reset, then makes it see-through in the view.
     /// </summary>

@@ -4,6 +4,7 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         INVALID = -1,
+        OST_Cameras = -2000500,
         OST_CurveArray = -2000200,
         OST_CurveArraySketch = -2000201,
         OST_DetailComponents = -2002000,
@@ -22,6 +23,7 @@ namespace Autodesk.Revit.DB
         OST_Lines = -2000051,
         OST_ProjectBasePoint = -2001271,
         OST_Ramps = -2000180,
+        OST_SectionBox = -2000301,
         OST_SharedBasePoint = -2001272,
         OST_SketchLines = -2000045,
         OST_StairsSketchBoundaryLines = -2000067,

@@ -21,6 +21,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the geometry the element is made of (none for a plain element).</summary>
         internal virtual IEnumerable<GeometryObject> BuildGeometry() => null;
 
+        /// <summary>An element can be hidden in a view that it is not the view of.</summary>
+        public bool CanBeHidden(View view) => view.Id != Id;
+
         public Category Category { get; set; }
 
         public ElementId ChangeTypeId(ElementId typeId)

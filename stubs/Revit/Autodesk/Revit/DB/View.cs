@@ -70,6 +70,10 @@ namespace Autodesk.Revit.DB
 
         public void IsolateElementsTemporary(ICollection<ElementId> elementIds) => TemporarilyIsolatedElementIds = new HashSet<ElementId>(elementIds);
 
+        public bool IsInTemporaryViewMode(TemporaryViewMode mode) =>
+            mode == TemporaryViewMode.TemporaryHideIsolate ? TemporarilyHiddenElementIds.Count > 0 || TemporarilyIsolatedElementIds.Count > 0
+            : TemporaryViewModes.RevealHiddenElements;
+
         public bool IsTemplate { get; set; }
 
         public XYZ Origin { get; set; } = XYZ.Zero;
