@@ -11,9 +11,27 @@ using PasteCurb.Common.MultilangManagerNS;
 using PasteCurb.Common.RailingTypeManagerNS;
 using PasteCurb.Common.WpfItems;
 using PasteCurb.Entities.CurbCreationWindowNS.ViewModel;
+using PasteCurb.IoC;
 
 internal sealed class CurbCreationViewModel : INotifyPropertyChanged
 {
+	public CurbCreationViewModel(Document doc)
+	{
+		this._doc = doc;
+		this._multilang = IoCContainer.MainResolve<ILocalizationService>();
+		this.PreviewVisibility = Visibility.Collapsed;
+		this.ShowHidePreview = new RelayCommand<ICloseable>(this.ShowHidePreviewMethod);
+		this.CloseWindowCommand = new RelayCommand<ICloseable>(this.CloseWindow);
+		this.CreateCommand = new RelayCommand<ICloseable>(this.Create);
+		this.LoadDefaultCommand = new RelayCommand(obj => this.CloseWindow(obj as ICloseable));
+		this.PreviewButtonText = "> " + this._multilang.Translate2(MultiLangKey.btnPreviewxxText);
+		// The list and selection are filled before the existing names, as the name checks read them afterwards.
+		this.ItemList = RailingTypeManager.CollectSuitableProfiles(doc).Select(profile => new MyProfileType(profile)).ToList();
+		this.SelectedItem = this.ItemList.FirstOrDefault();
+		this._GetExistingNametYPES = RailingTypeManager.CollectAllExistedTypes(doc).Select(type => type.Name).ToList();
+		this.NewTypeName = this.GetDefaultNewTypeName();
+	}
+
 	public RelayCommand<ICloseable> ShowHidePreview { get; private set; }
 
 	public event PropertyChangedEventHandler PropertyChanged;
@@ -204,11 +222,11 @@ internal sealed class CurbCreationViewModel : INotifyPropertyChanged
 		if (this.PreviewVisibility.Equals(Visibility.Collapsed))
 		{
 			this.PreviewVisibility = Visibility.Visible;
-			this.PreviewButtonText = this._multilang.__n9a676be5b1914e1e93397308(MultiLangKey.btnPreviewxxText) + " <";
+			this.PreviewButtonText = this._multilang.Translate2(MultiLangKey.btnPreviewxxText) + " <";
 			return;
 		}
 		this.PreviewVisibility = Visibility.Collapsed;
-		this.PreviewButtonText = "> " + this._multilang.__n9a676be5b1914e1e93397308(MultiLangKey.btnPreviewxxText);
+		this.PreviewButtonText = "> " + this._multilang.Translate2(MultiLangKey.btnPreviewxxText);
 	}
 
 	private bool CheckNameValidity(string name)
@@ -222,23 +240,23 @@ internal sealed class CurbCreationViewModel : INotifyPropertyChanged
 	{
 		if (!this.SelectedItemIsNotNull())
 		{
-			MessageBox.Show(this._multilang.__n9a676be5b1914e1e93397308(MultiLangKey.msgSelectSomeProfile));
+			MessageBox.Show(this._multilang.Translate2(MultiLangKey.msgSelectSomeProfile));
 			return;
 		}
 		// Null is checked first because NamingUtils.IsValidName is then called on the name.
 		if (this.NewTypeName == null)
 		{
-			MessageBox.Show(this._multilang.__n9a676be5b1914e1e93397308(MultiLangKey.msgSetValidNameForNewType));
+			MessageBox.Show(this._multilang.Translate2(MultiLangKey.msgSetValidNameForNewType));
 			return;
 		}
 		if (!NamingUtils.IsValidName(this.NewTypeName))
 		{
-			MessageBox.Show(this._multilang.__n9a676be5b1914e1e93397308(MultiLangKey.msgSetValidNameForNewType));
+			MessageBox.Show(this._multilang.Translate2(MultiLangKey.msgSetValidNameForNewType));
 			return;
 		}
 		if (!this.CheckNameValidity(this.NewTypeName))
 		{
-			MessageBox.Show(this._multilang.__n9a676be5b1914e1e93397308(MultiLangKey.msgNameIsAlreadyInUse));
+			MessageBox.Show(this._multilang.Translate2(MultiLangKey.msgNameIsAlreadyInUse));
 			return;
 		}
 		this.NewRailingType = RailingTypeManager.CreateNewType(this.NewTypeName, this.SelectedItem.FamilySymbol);

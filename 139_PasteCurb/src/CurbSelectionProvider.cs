@@ -65,7 +65,7 @@ internal sealed class CurbSelectionProvider : ISelectionProvider, IExternalEvent
         using (var tg = new TransactionGroup(_doc))
         {
             _transactionManager.AvailableWarningsAsModeless(tg);
-            tg.Start(_multiLanguageManager.Localize(MultiLangKey.transactGrCurbSelectionText));
+            tg.Start(_multiLanguageManager.Translate2(MultiLangKey.transactGrCurbSelectionText));
 
             SetViewsVisibility();
             ResetCurbCurveHighlights();
@@ -225,7 +225,7 @@ internal sealed class CurbSelectionProvider : ISelectionProvider, IExternalEvent
     {
         var curbHostRef = _uiDoc.Selection.PickObject(ObjectType.PointOnElement,
             FiltersFactory.CurbHostSelectionFilter,
-            _multiLanguageManager.Localize(MultiLangKey.SelectHostText));
+            _multiLanguageManager.Translate2(MultiLangKey.SelectHostText));
         _selectionManager.LoopSelection(_doc, curbHostRef);
     }
 
@@ -233,10 +233,10 @@ internal sealed class CurbSelectionProvider : ISelectionProvider, IExternalEvent
     {
         var first = _uiDoc.Selection.PickObject(ObjectType.PointOnElement, 
                                                                     FiltersFactory.CurbHostSelectionFilter,
-                                                                    _multiLanguageManager.Localize(MultiLangKey.SelectFirstPointText));
+                                                                    _multiLanguageManager.Translate2(MultiLangKey.SelectFirstPointText));
         var second = _uiDoc.Selection.PickObject(ObjectType.PointOnElement,
                                                                      FiltersFactory.CurbHostSelectionFilter,
-                                                                     _multiLanguageManager.Localize(MultiLangKey.SelectSecondPointText));
+                                                                     _multiLanguageManager.Translate2(MultiLangKey.SelectSecondPointText));
 
         _selectionManager.PartEdgeSelection(_doc, first, second);
     }
@@ -245,7 +245,7 @@ internal sealed class CurbSelectionProvider : ISelectionProvider, IExternalEvent
     {
         var selectResult = _uiDoc.Selection.PickObject(ObjectType.PointOnElement,
                                                                        FiltersFactory.CurbHostSelectionFilter,
-                                                                       _multiLanguageManager.Localize(MultiLangKey.SelectEdgeText));
+                                                                       _multiLanguageManager.Translate2(MultiLangKey.SelectEdgeText));
         _selectionManager.WholeEdgeSelection(_doc, selectResult);
     }
 

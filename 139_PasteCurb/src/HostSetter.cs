@@ -40,7 +40,7 @@ internal sealed class HostSetter : IHostSetter
         _document = railings.First().Document;
         // Ids are captured before the group runs so elements can be re-fetched afterwards.
         var railingIds = railings.Select(railing => railing.Id).ToList();
-        using (var tg = new TransactionGroup(_document, _multiLanguageManager.Localize(MultiLangKey.transactGrSetHostText)))
+        using (var tg = new TransactionGroup(_document, _multiLanguageManager.Translate2(MultiLangKey.transactGrSetHostText)))
         {
             tg.Start();
 

@@ -99,6 +99,6 @@ internal sealed class RailingOpeningUpdater : IRevitUpdater, IUpdater
     public string GetAdditionalInformation()
     {
         return IoCContainer.MainResolve<ILocalizationService>()
-                           .GetTranslation(MultiLangKey.DeleteOpeningsName);
+                           .Translate2(MultiLangKey.DeleteOpeningsName);
     }
 }

@@ -13,6 +13,7 @@ using PasteCurb.Entities.StoragesClearerNS;
 using PasteCurb.Entities.Storages;
 using PasteCurb.Messages;
 using PasteCurb.Utils.TransactionManagerNS;
+using PasteCurb.IoC;
 
 /// <summary>
 /// Runs as an external event. SetUpdateData must be called before the event is raised, because
@@ -148,7 +149,7 @@ internal sealed class RailingPasteHandler : IExternalEventHandler
             // Modal warnings are turned off for this transaction.
             TransactionManager.SetModalWarnings(transaction, false);
 
-            transaction.Start(MultiLangKey.ChangeRailingOpeningHeightCommandName);
+            transaction.Start(IoCContainer.MainResolve<ILocalizationService>().Translate2(MultiLangKey.ChangeRailingOpeningHeightCommandName));
 
             // Curbs are reshaped before the invalid types are cleared. Both changes share one
             // transaction, so they commit or fail together.
@@ -248,7 +249,7 @@ internal sealed class RailingPasteHandler : IExternalEventHandler
 
         RailingToOpeningIdentityStorageV2.LinkElements(railing, newOpenings.ToList());
 
-        newOpenings.ToList().ForEach(opening => OpeningSizeInfoStorage.Set(opening, infoPairs[profileId].CurrentInfo));
+        newOpenings.ToList().ForEach(opening => RailingProfileStorage.Set(opening, infoPairs[profileId].CurrentInfo));
     }
 
     public void SetUpdateData(UpdaterData data)

@@ -201,6 +201,6 @@ internal sealed class RailingUpdater : IRevitUpdater, IUpdater
 
     public string GetAdditionalInformation()
     {
-        return IoCContainer.MainResolve<ILocalizationService>().Localize(MultiLangKey.PreventCurbName);
+        return IoCContainer.MainResolve<ILocalizationService>().Translate2(MultiLangKey.PreventCurbName);
     }
 }

@@ -86,7 +86,7 @@ internal sealed class RailingUpdater3 : IUpdater, IRevitUpdater
 
 	public string GetAdditionalInformation()
 	{
-		return IoCContainer.MainResolve<ILocalizationService>().__n9a676be5b1914e1e93397308(MultiLangKey.HandleChangesName);
+		return IoCContainer.MainResolve<ILocalizationService>().Translate2(MultiLangKey.HandleChangesName);
 	}
 
 	private readonly UpdaterId id;

@@ -1,6 +1,7 @@
 using System;
 using Autodesk.Revit.UI;
 using Microsoft.Practices.Unity;
+using PasteCurb.Common.MultilangManagerNS;
 using PasteCurb.Common.RailingTypeManagerNS;
 using PasteCurb.Entities.CurbCreationWindowNS.CurbCreationWindowEventNS;
 using PasteCurb.Entities.CurbCreatorNS;
@@ -45,6 +46,13 @@ namespace PasteCurb.IoC
             RegisterAll();
         }
 
+        public static Services.IApplicationFacade ApplicationFacade => lazy.Value.Resolve<Services.IApplicationFacade>();
+
+        public static T MainResolve<T>()
+        {
+            return lazy.Value.Resolve<T>();
+        }
+
         private T Resolve<T>()
         {
             return _container.Resolve<T>();
@@ -55,7 +63,7 @@ namespace PasteCurb.IoC
             // Types registered with ContainerControlledLifetimeManager resolve to one shared
             // instance for the container's lifetime. The others return a new instance on every
             // Resolve.
-            _container.RegisterType<Services.IApplicationFacade, ApplicationFacade2>(new ContainerControlledLifetimeManager())
+            _container.RegisterType<Services.IApplicationFacade, Services.ApplicationFacade2>(new ContainerControlledLifetimeManager())
                 .RegisterType<ILocalizationService, MultiLangManager>(new ContainerControlledLifetimeManager())
                 .RegisterType<IMessageSink, RevitVersion>(new ContainerControlledLifetimeManager())
                 .RegisterType<ISynchronisationManager, SynchronisationManager>(new ContainerControlledLifetimeManager())

@@ -288,7 +288,7 @@ public class SelectionManager : ISelectionManager
     public IList<CurbCurve> GetCurbCurves()
     {
         return GetHighlightedCurves()
-            .SelectMany(c => c.CurbCurves)
+            .SelectMany(c => c.GetCurbCurves())
             .ToList();
     }
 
@@ -301,7 +301,7 @@ public class SelectionManager : ISelectionManager
     {
         return _setsDict
             .Select(kvp => kvp.Value)
-            .SelectMany(s => s.HighlightedCurves)
+            .SelectMany(s => s.GetHighlightedCurvesWithParts())
             .ToList();
     }
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using PasteCurb.Utils.CurvesSplitterNS;
+using PasteCurb.Utils.GeomUtilsNS;
 
 namespace PasteCurb.Common.DTOClasses
 {
@@ -70,7 +70,7 @@ namespace PasteCurb.Common.DTOClasses
             var point2 = Curve.Evaluate(hPart.End, true);
             // The curve is first cut at the start point, keeping the far side, and then cut at the
             // end point. If the first cut fails, the whole curve is used for the second cut.
-            Curve partCurve = CurvesSplitter.MakeSplit(CurvesSplitter.MakeSplit(Curve, point1, 1) ?? Curve, point2, 0); 
+            Curve partCurve = GeomUtils.MakeSplit(GeomUtils.MakeSplit(Curve, point1, 1) ?? Curve, point2, 0); 
             return partCurve;
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using PasteCurb.Utils.CurvesSplitterNS;
 using PasteCurb.Utils.GeomUtilsNS;
 
 namespace PasteCurb.Common.DTOClasses
@@ -75,8 +74,8 @@ namespace PasteCurb.Common.DTOClasses
             // Interior curves count their full length, and the two end curves count only their
             // partial pieces. A split that fails adds 0 to the total.
             return set.Indexes.ToList().GetRange(1, set.Indexes.Count - 2).Select(GetHCurveForIndex).Sum(h => h.Curve.Length)
-                + (CurvesSplitter.MakeSplit(_highlightedCurves[set.Indexes[0]].Curve, _highlightedCurves[set.Indexes[0]].Curve.Evaluate(set.StartParam, true), 1)?.Length ?? 0)
-                + (CurvesSplitter.MakeSplit(_highlightedCurves[set.Indexes.Last()].Curve, _highlightedCurves[set.Indexes.Last()].Curve.Evaluate(set.EndParam, true), 0)?.Length ?? 0);
+                + (GeomUtils.MakeSplit(_highlightedCurves[set.Indexes[0]].Curve, _highlightedCurves[set.Indexes[0]].Curve.Evaluate(set.StartParam, true), 1)?.Length ?? 0)
+                + (GeomUtils.MakeSplit(_highlightedCurves[set.Indexes.Last()].Curve, _highlightedCurves[set.Indexes.Last()].Curve.Evaluate(set.EndParam, true), 0)?.Length ?? 0);
         }
 
         private TemporarySet GetLoopSet(XYZ firstPoint, XYZ secondPoint)

@@ -31,7 +31,7 @@ namespace PasteCurb.Common.DTOClasses
         {
             // Returns the loop closest to the point, or null when the host yielded no loops
             // (invalid or unsupported element).
-            var highlightedLoop = _highlightedLoops.OrderBy(loop => loop.DistanceTo(point)).FirstOrDefault();
+            var highlightedLoop = _highlightedLoops.OrderBy(loop => loop.MinDistance(point)).FirstOrDefault();
             return highlightedLoop;
         }
         public IList<HighlightedCurve> GetHighlightedCurvesWithParts()

@@ -189,7 +189,7 @@ namespace PasteCurb.Common.EdgeCollectorNS
         public bool IsCurvePresent(Curve curve)
         {
             // Matches only geometrically identical curves, not overlapping or reversed ones.
-            return _loops.Any(loop => loop.Exists(cur => cur.IsIdenticalTo(curve)));
+            return _loops.Any(loop => loop.Exists(cur => GeomUtils.CompareCurves(cur, curve)));
         }
 
         #endregion

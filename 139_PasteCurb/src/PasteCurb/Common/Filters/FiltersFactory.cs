@@ -59,7 +59,7 @@ namespace PasteCurb.Common.Filters
             var countsListV1 = new List<System.Type> {typeof(Floor), typeof(TopographySurface), typeof(RoofBase)};
             var hostFilter = new ElementMulticlassFilter(countsListV1);
             var unityContainer = IoCContainer.MainResolve<IMessageSink>();
-            if (!unityContainer.IsToposolidAvailable())
+            if (!unityContainer.Is2024Plus())
             {
                 return hostFilter;
             }

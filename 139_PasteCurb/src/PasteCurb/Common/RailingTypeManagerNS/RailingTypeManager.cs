@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using PasteCurb.Common.Constants;
 using PasteCurb.Common.DTOClasses;
-using PasteCurb.Common.ElementsN;
 using PasteCurb.Common.Enumerations;
 using PasteCurb.Utils.GeomUtilsNS;
 using FamilyType = Autodesk.Revit.DB.FamilyType;
@@ -243,7 +242,7 @@ public static class RailingTypeManager
             var info = newRailingType.RailStructure.AddNonContinuousRail(RC.ProfileNode,
                 RC.ProfileHeightInFeet, RC.ProfileStartOffsetInFeet);
 
-            if (info.IsValidNonContinuousRailProfile(selectedItemFamilySymbol.Id))
+            if (newRailingType.RailStructure.IsValidNonContinuousRailProfile(selectedItemFamilySymbol.Id))
             {
                 info.ProfileId = selectedItemFamilySymbol.Id;
 
@@ -415,14 +414,14 @@ public static class RailingTypeManager
         }
 
         famDoc.Close(false);
-        return new ProfileInfo(width, sideIsZero ? ProfileSide.Side0 : ProfileSide.Side1);
+        return new ProfileInfo(width, sideIsZero ? ProfileSide.Positive : ProfileSide.Negative);
     }
 
     /// <summary>
     /// Shares the height rules of the suitability check: any raised rail, or no rail at height
     /// zero, gives InvalidElementId.
     /// </summary>
-    public static ElementId GetProfileId(RailingType railingType)
+    public static ElementId GetProfileId(this RailingType railingType)
     {
 
         var railStructure = railingType.RailStructure;
@@ -451,4 +450,9 @@ public static class RailingTypeManager
         
         return GetInfo(profileFam);
     }
+
+    /// <summary>
+    /// True when the type, with its profile as it now is, can no longer carry a curb.
+    /// </summary>
+    public static bool IsExistsProfileInHost(this RailingType railingType) => !IsSuitableType(railingType);
 }

@@ -84,7 +84,7 @@ namespace PasteCurb.Entities.CurbCreatorNS
 
                 using (TransactionGroup transGroup = new TransactionGroup(Doc))
                 {
-                    transGroup.Start(Localization.Translate(MultiLangKey.transactGrPasteCurbText));
+                    transGroup.Start(Localization.Translate2(MultiLangKey.transactGrPasteCurbText));
                     // Non-modal failure handling for the group, so warnings raised inside the
                     // nested transactions don't block with a modal dialog while the group is open.
                     transGroup.IsFailureHandlingForcedModal = false;
@@ -407,7 +407,7 @@ namespace PasteCurb.Entities.CurbCreatorNS
             CurbFailureResult failureAction = FailureProcessor.GetResult();
 
             using TransactionGroup transGroup = new TransactionGroup(Doc);
-            transGroup.Start(Localization.Translate(MultiLangKey.transactGrShowMessageText));
+            transGroup.Start(Localization.Translate2(MultiLangKey.transactGrShowMessageText));
 
             InterfaceManager.SetViewsVisibility(UIApplication);
 
@@ -460,7 +460,7 @@ namespace PasteCurb.Entities.CurbCreatorNS
         private IEnumerable<Element> CreateCurbWithOrigin(KeyValuePair<ElementId, List<CurveLoop>> curveLoopsWithOrigin)
         {
             return curveLoopsWithOrigin.Value
-                .Select(cl => RailingCreator.Create(cl, curveLoopsWithOrigin.Key));
+                .Select(cl => RailingCreator.Create(new RailingCreationOptions(CurbCreationInfo, curveLoopsWithOrigin.Key, cl)));
         }
 
         /// <summary>
@@ -535,7 +535,7 @@ namespace PasteCurb.Entities.CurbCreatorNS
         private bool AskToAnswerQuestionAboutOppositeDirection(in List<CurveLoop> curveLoops)
         {
             using TransactionGroup transGroup = new TransactionGroup(Doc);
-            transGroup.Start(Localization.Translate(MultiLangKey.transactGrShowMessageGroupText));
+            transGroup.Start(Localization.Translate2(MultiLangKey.transactGrShowMessageGroupText));
 
             InterfaceManager.SetViewsVisibility(UIApplication);
 

@@ -88,7 +88,7 @@ public class CurveLoopDirectionAnalyser : ICurveLoopDirectionAnalyser
     /// </summary>
     private List<Curve> GetReversed(List<Curve> randomCurveLoop)
     {
-        return randomCurveLoop.Select(z => z.CreateReverse())
+        return randomCurveLoop.Select(z => z.CreateReversed())
            .Reverse()
            .ToList();
     }

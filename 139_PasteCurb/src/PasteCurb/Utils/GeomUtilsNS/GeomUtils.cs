@@ -12,6 +12,7 @@ using System.Linq;
 
 using PasteCurb.Common.MultilangManagerNS;
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 namespace PasteCurb.Utils.GeomUtilsNS
 {
@@ -868,7 +869,7 @@ namespace PasteCurb.Utils.GeomUtilsNS
                 // No loop could be found at the outer level, for example when loops contain each
                 // other, so the pass fails instead of looping forever.
                 if (!curvesByNestingLevel.IsNotNullOrEmpty())
-                    throw new Exception(IoCContainer.MainResolve<ILocalizationService>().GetText(MultiLangKey.exceptCantAnalyseHostText));
+                    throw new Exception(IoCContainer.MainResolve<ILocalizationService>().Translate2(MultiLangKey.exceptCantAnalyseHostText));
                 var buf = curvesByNestingLevel.Select(curveList => count % 2 == 0 ? OrderCounterClockwise(curveList) : OrderClockwise(curveList));
                 var gfbuf = buf.Select(x => x.ToList()).ToList();
 

@@ -68,6 +68,11 @@ namespace Autodesk.Revit.DB
         {
             public static FailureDefinitionId PointNotInSurface { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f005"));
         }
+        public static class SketchFailures
+        {
+            public static FailureDefinitionId VarSketchInElementFailure { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e101"));
+        }
+
         public static class SlabFailures
         {
             public static FailureDefinitionId CantileverValueTooBig { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000b003"));
@@ -76,6 +81,13 @@ namespace Autodesk.Revit.DB
         {
             public static FailureDefinitionId SlabShapeEditFailedError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000b001"));
             public static FailureDefinitionId SlabShapeWarnVerticesDeleted { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000b002"));
+        }
+
+        public static class StairRampFailures
+        {
+            public static FailureDefinitionId BadRailingsError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e102"));
+
+            public static FailureDefinitionId CannotCreateRailGeom { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e103"));
         }
     }
 }

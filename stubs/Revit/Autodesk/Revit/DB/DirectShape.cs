@@ -31,6 +31,8 @@ namespace Autodesk.Revit.DB
 
         public void SetOptions(DirectShapeOptions options) => _options = options;
 
+        public void SetShape(ShapeBuilder shapeBuilder) => SetShape(shapeBuilder.GetGeometry());
+
         public void SetShape(IList<GeometryObject> shape)
         {
             _shape = shape.ToList();

@@ -8,14 +8,19 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<FailureMessage> _messages;
 
-        internal FailuresAccessor(List<FailureMessage> messages)
+        private readonly Document _document;
+
+        internal FailuresAccessor(List<FailureMessage> messages, Document document = null)
         {
             _messages = messages;
+            _document = document;
         }
 
         public void DeleteAllWarnings() => _messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
 
         public void DeleteWarning(FailureMessageAccessor failure) => _messages.Remove(failure.Message);
+
+        public Document GetDocument() => _document;
 
         public IList<FailureMessageAccessor> GetFailureMessages() => _messages.Select(m => new FailureMessageAccessor(m)).ToList();
 

@@ -6,6 +6,10 @@ namespace Autodesk.Revit.DB
 {
     public class FormatOptions
     {
+        public FormatOptions(ForgeTypeId unitTypeId) : this(unitTypeId, 1)
+        {
+        }
+
         public FormatOptions(ForgeTypeId unitTypeId, double accuracy)
         {
             UnitTypeId = unitTypeId;

@@ -15,7 +15,11 @@ namespace Autodesk.Revit.DB
 
         public static PolyLine Create(IList<XYZ> coordinates) => new PolyLine(coordinates);
 
+        public XYZ GetCoordinate(int index) => _coordinates[index];
+
         public IList<XYZ> GetCoordinates() => _coordinates.ToList();
+
+        public int NumberOfCoordinates => _coordinates.Count;
 
         public PolyLine GetTransformed(Transform transform) => new PolyLine(_coordinates.Select(transform.OfPoint));
     }

@@ -27,7 +27,7 @@ namespace Autodesk.Revit.DB
         {
             if (_status != TransactionStatus.Started)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has not been started.");
-            var accessor = new FailuresAccessor(_document.PendingFailures);
+            var accessor = new FailuresAccessor(_document.PendingFailures, _document);
             if (_failureHandlingOptions.Preprocessor?.PreprocessFailures(accessor) == FailureProcessingResult.ProceedWithRollBack)
                 return RollBack();
             if (_document.Application?.RaiseFailuresProcessing(accessor) == FailureProcessingResult.ProceedWithRollBack)

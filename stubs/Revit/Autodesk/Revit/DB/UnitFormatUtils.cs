@@ -27,10 +27,12 @@ namespace Autodesk.Revit.DB
 
         public static string Format(Units units, UnitType unitType, double value, bool maxAccuracy, bool forEditing, FormatValueOptions options) => Format(units, UnitUtils.ToSpecTypeId(unitType), value, forEditing, options);
 
-        public static bool TryParse(Units units, ForgeTypeId specTypeId, string stringToParse, out double value)
+        public static bool TryParse(Units units, ForgeTypeId specTypeId, string stringToParse, out double value) => TryParse(units, specTypeId, stringToParse, null, out value);
+
+        public static bool TryParse(Units units, ForgeTypeId specTypeId, string stringToParse, ValueParsingOptions valueParsingOptions, out double value)
         {
             value = 0;
-            FormatOptions format = units.GetFormatOptions(specTypeId);
+            FormatOptions format = valueParsingOptions?.GetFormatOptions() ?? units.GetFormatOptions(specTypeId);
             string text = (stringToParse ?? string.Empty).Trim();
             ForgeTypeId unit = format.GetUnitTypeId();
             var suffix = SymbolTypeId.Known.OrderByDescending(k => k.Text.Length).FirstOrDefault(k => text.EndsWith(k.Text, StringComparison.OrdinalIgnoreCase));

@@ -10,6 +10,9 @@ namespace Autodesk.Revit.DB
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
+        /// <summary>Every category can be hidden here but an invalid one.</summary>
+        public bool CanCategoryBeHidden(ElementId categoryId) => categoryId != null && categoryId != ElementId.InvalidElementId;
+
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
 
         public ElementId Duplicate(ViewDuplicateOption duplicateOption)
@@ -32,6 +35,8 @@ namespace Autodesk.Revit.DB
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
 
         /// <summary>The parameters the template leaves to each view: none, a template controls all of them.</summary>
+        public bool GetCategoryHidden(ElementId categoryId) => HiddenCategoryIds.Contains(categoryId);
+
         public ICollection<ElementId> GetNonControlledTemplateParameterIds() => new List<ElementId>();
 
         /// <summary>The parameters the view, as a template, may control: its own.</summary>
@@ -39,6 +44,9 @@ namespace Autodesk.Revit.DB
             GetOrderedParameters().Select(p => p.Definition is InternalDefinition d ? new ElementId(d.BuiltInParameter) : p.Id).ToList();
 
         /// <summary>Stand-in only: the elements hidden in this view.</summary>
+        /// <summary>Stand-in only: the categories hidden in the view.</summary>
+        public ISet<ElementId> HiddenCategoryIds { get; } = new HashSet<ElementId>();
+
         public ISet<ElementId> HiddenElementIds { get; } = new HashSet<ElementId>();
 
         /// <summary>Removes the view's work plane grid (the element of category OST_IOSSketchGrid that the view owns).</summary>
@@ -63,6 +71,14 @@ namespace Autodesk.Revit.DB
         public XYZ RightDirection { get; set; } = XYZ.BasisX;
 
         public int Scale { get; set; } = 100;
+
+        public void SetCategoryHidden(ElementId categoryId, bool hide)
+        {
+            if (hide)
+                HiddenCategoryIds.Add(categoryId);
+            else
+                HiddenCategoryIds.Remove(categoryId);
+        }
 
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) =>
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);

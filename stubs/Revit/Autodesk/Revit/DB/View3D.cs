@@ -10,6 +10,8 @@ namespace Autodesk.Revit.DB
             ViewType = ViewType.ThreeD;
         }
 
+        public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId) => document.AddElement(new View3D());
+
         public ViewOrientation3D GetOrientation() => new ViewOrientation3D(Origin, UpDirection, ViewDirection.Negate());
 
         public BoundingBoxXYZ GetSectionBox() => _sectionBox;

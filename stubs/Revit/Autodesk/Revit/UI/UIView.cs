@@ -24,6 +24,10 @@ namespace Autodesk.Revit.UI
 
         public void ZoomAndCenterRectangle(XYZ viewCorner1, XYZ viewCorner2) => ZoomCorners = (viewCorner1, viewCorner2);
 
+        public void ZoomToFit()
+        {
+        }
+
         /// <summary>Stand-in only: the model corners that the view's window shows (bottom left, top right).</summary>
         public (XYZ, XYZ) ZoomCorners { get; set; } = (new XYZ(-50, -25, 0), new XYZ(50, 25, 0));
     }

@@ -32,7 +32,7 @@ namespace PasteCurb.Entities.CurbCreatorNS.CurbCurvesSorterNS
             // Null entries are skipped; each element id maps to its own list of loops.
             return curbCurves
                 .Where(f => f != null)
-                .GroupBy(f => f.ElementId)
+                .GroupBy(f => f.HostId)
                 .ToDictionary(f => f.Key, f => SortByLoops(f.ToList(), simplifyType));
         }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using PasteCurb.Services;
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 namespace PasteCurb.Common.Comparers.RTreeLineComparerNS
 {

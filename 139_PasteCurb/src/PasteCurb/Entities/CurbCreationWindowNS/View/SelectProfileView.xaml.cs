@@ -4,6 +4,7 @@ using PasteCurb.Entities.CurbCreationWindowNS.ViewModel;
 using PasteCurb.Common.WpfItems;
 using Autodesk.Revit.UI;
 using PasteCurb.IoC;
+using PasteCurb.Common.MultilangManagerNS;
 
 namespace PasteCurb.Entities.CurbCreationWindowNS.View
 {
@@ -17,7 +18,7 @@ namespace PasteCurb.Entities.CurbCreationWindowNS.View
             // The container must be able to resolve the localization service before the window is
             // constructed, because the icon is set before InitializeComponent.
             ILocalizationService localizationService = IoCContainer.MainResolve<ILocalizationService>();
-            Icon = localizationService.GetIconSource();
+            Icon = localizationService.GetIcon();
             InitializeComponent();
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using PasteCurb.Common.Enumerations;
-using static PasteCurb.Common.Enumerations.SimplifyType;
 
 namespace PasteCurb.Entities.CurbCreatorNS.CurveSimplifierNS
 {

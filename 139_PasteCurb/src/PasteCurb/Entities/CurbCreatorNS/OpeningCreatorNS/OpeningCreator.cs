@@ -97,7 +97,7 @@ public class OpeningCreator : IOpeningCreator
             var opening = doc.Create.NewOpening(
                 doc.GetElement(hostId),
                 curveArray,
-                splitCurve: false);
+                false);
 
             //после создания проема возвращаем на место, чтобы не было смещения и нахлеста
             MoveOpeningReverse(opening);

@@ -1,6 +1,5 @@
 using System;
 using Autodesk.Revit.DB;
-using PasteCurb.Common.DataProviders;
 using PasteCurb.Common.MultilangManagerNS;
 using PasteCurb.Entities.Dependency;
 using PasteCurb.IoC;
@@ -28,8 +27,8 @@ public class ChangeToConformError : IChangeToConformError, IRevitWarningMessage
     public void Initialise()
     {
         var multiLangMan = IoCContainer.MainResolve<ILocalizationService>();
-        var caption = multiLangMan.GetMessageForKey(MultiLangKey.fdGeometryIsTooComplexText);
-        var result = multiLangMan.GetMessageForKey(MultiLangKey.fdSetToConformText);
+        var caption = multiLangMan.Translate2(MultiLangKey.fdGeometryIsTooComplexText);
+        var result = multiLangMan.Translate2(MultiLangKey.fdSetToConformText);
         FailureDefinition.CreateFailureDefinition(
             new FailureDefinitionId(GetId()),
             FailureSeverity.Error,

@@ -1,6 +1,5 @@
 using System;
 using Autodesk.Revit.DB;
-using PasteCurb.Common.DataProviders;
 using PasteCurb.Common.MultilangManagerNS;
 using PasteCurb.Entities.Dependency;
 using PasteCurb.IoC;
@@ -25,8 +24,8 @@ public class TessellateToLineMessage : ITessellateToLineMessage, IRevitWarningMe
     public void Initialise()
     {
         var multiLangMan = IoCContainer.MainResolve<ILocalizationService>();
-        var caption = multiLangMan.GetMessageForKey(MultiLangKey.fdUnableSetRailingHostText);
-        var result = multiLangMan.GetMessageForKey(MultiLangKey.fdCaptionConvertBoundary);
+        var caption = multiLangMan.Translate2(MultiLangKey.fdUnableSetRailingHostText);
+        var result = multiLangMan.Translate2(MultiLangKey.fdCaptionConvertBoundary);
         FailureDefinition.CreateFailureDefinition(
             new FailureDefinitionId(GetId()),
             FailureSeverity.Error,

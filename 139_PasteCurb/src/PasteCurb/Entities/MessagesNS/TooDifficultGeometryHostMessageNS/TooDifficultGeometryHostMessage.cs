@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using PasteCurb.Common.DataProviders;
 using PasteCurb.Common.MultilangManagerNS;
 using PasteCurb.Entities.Dependency;
 using PasteCurb.IoC;
@@ -24,7 +23,7 @@ public class TooDifficultGeometryHostMessage : ITooDifficultGeometryHostMessage,
     public void Initialise()
     {
         var multiLangMan = IoCContainer.MainResolve<ILocalizationService>();
-        var caption = multiLangMan.GetMessageForKey(MultiLangKey.fdHostGeometryIsTooComplexText);
+        var caption = multiLangMan.Translate2(MultiLangKey.fdHostGeometryIsTooComplexText);
         FailureDefinition.CreateFailureDefinition(
             new FailureDefinitionId(GetId()),
             FailureSeverity.Warning,

@@ -20,7 +20,7 @@ namespace Autodesk.Revit.DB.Architecture
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The edit scope is not active.");
             if (_document.IsModifiable)
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("A transaction is still open.");
-            var result = failuresPreprocessor.PreprocessFailures(new FailuresAccessor(_document.PendingFailures));
+            var result = failuresPreprocessor.PreprocessFailures(new FailuresAccessor(_document.PendingFailures, _document));
             _document.PendingFailures.Clear();
             End();
             return result == FailureProcessingResult.ProceedWithRollBack ? TransactionStatus.RolledBack : TransactionStatus.Committed;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Windows;
 using System.Windows.Media;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
@@ -312,7 +313,7 @@ namespace PasteCurb.Entities.SelectionWindowNS.MainWindow.ViewModel
             RailingTypeList = GetRailingTypes();
             if (RailingTypeList.Any())
             {
-                SelectedType = RailingTypeList.FirstOrDefault(e => e.Name == options.RailingTypeName) ?? RailingTypeList.First();
+                SelectedType = RailingTypeList.FirstOrDefault(e => e.Id == options.RailingTypeId) ?? RailingTypeList.First();
             }
         }
 

@@ -24,8 +24,8 @@ public class ErrorDialogCorruptOffset : IErrorDialogCorruptOffset
     {
         var multiLanrgManager = IoCContainer.MainResolve<ILocalizationService>();
 
-        var caption = multiLanrgManager.GetMessage(MultiLangKey.fdCaptionSkip);
-        var mainText = multiLanrgManager.GetMessage(MultiLangKey.fdCantOffsetText);
+        var caption = multiLanrgManager.Translate2(MultiLangKey.fdCaptionSkip);
+        var mainText = multiLanrgManager.Translate2(MultiLangKey.fdCantOffsetText);
         FailureDefinition.CreateFailureDefinition(
                 new FailureDefinitionId(GetGuid()),
                 FailureSeverity.Error,

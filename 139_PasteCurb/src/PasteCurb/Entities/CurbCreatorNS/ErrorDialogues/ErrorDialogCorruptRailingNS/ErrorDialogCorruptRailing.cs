@@ -21,8 +21,8 @@ public class ErrorDialogCorruptRailing : IErrorDialogCorruptRailing
     public void Register()
     {
         var localizationService = IoCContainer.MainResolve<ILocalizationService>();
-        var text = localizationService.GetMessage(MultiLangKey.fdCantCreateRailingText);
-        var caption = localizationService.GetMessage(MultiLangKey.fdCaptionSkip);
+        var text = localizationService.Translate2(MultiLangKey.fdCantCreateRailingText);
+        var caption = localizationService.Translate2(MultiLangKey.fdCaptionSkip);
         FailureDefinition.CreateFailureDefinition(
                 new FailureDefinitionId(GetGuid()),
                 FailureSeverity.Error,

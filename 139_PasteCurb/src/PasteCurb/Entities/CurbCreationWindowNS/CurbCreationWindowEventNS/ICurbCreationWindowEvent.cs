@@ -1,0 +1,9 @@
+namespace PasteCurb.Entities.CurbCreationWindowNS.CurbCreationWindowEventNS
+{
+    public interface ICurbCreationWindowEvent
+    {
+        void Init();
+
+        void Raise();
+    }
+}

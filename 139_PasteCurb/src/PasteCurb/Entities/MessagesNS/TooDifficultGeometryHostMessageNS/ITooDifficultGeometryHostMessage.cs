@@ -1,0 +1,8 @@
+using PasteCurb.Entities.Dependency;
+
+namespace PasteCurb.Entities.MessagesNS.TooDifficultGeometryHostMessageNS
+{
+    public interface ITooDifficultGeometryHostMessage : IRevitWarningMessage
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Autodesk.Revit.UI;
+
+namespace PasteCurb.Entities.SelectionProviderNS
+{
+    public interface ISelectionProvider
+    {
+        void Start(UIApplication uiApp);
+
+        void InitEvent();
+    }
+}
