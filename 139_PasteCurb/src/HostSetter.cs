@@ -11,8 +11,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 /// <summary>
-/// Rehosts railings onto curbs whose ids are stored in each railing's second intermediate rail
-/// profile parameter, then clears that parameter.
+/// Rehosts railings onto the hosts whose ids RailingCreator stored in each railing's comments, then
+/// clears that parameter.
 /// </summary>
 internal sealed class HostSetter : IHostSetter
 {
@@ -93,7 +93,7 @@ internal sealed class HostSetter : IHostSetter
                     continue;
                 }
 
-                element.get_Parameter(BuiltInParameter.RAILING_INTERMEDIATE_RAIL_PROFILE_2_PARAM).Set(string.Empty);
+                element.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).Set(string.Empty);
             }
 
             tx.Commit();
@@ -179,7 +179,7 @@ internal sealed class HostSetter : IHostSetter
             tx.Start("Change railing host to curb");
             // The parameter is expected to hold an integer element id; a non-numeric or empty
             // value makes int.Parse throw.
-            var curbId = new ElementId(int.Parse(railing.get_Parameter(BuiltInParameter.RAILING_INTERMEDIATE_RAIL_PROFILE_2_PARAM).AsString()));
+            var curbId = new ElementId(int.Parse(railing.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).AsString()));
             ((Railing)railing).HostId = curbId;
             tx.Commit();
         }

@@ -11,6 +11,7 @@ namespace Autodesk.Revit.DB.Architecture
         public static Railing Create(Document document, CurveLoop curveLoop, ElementId railingTypeId, ElementId baseLevelId)
         {
             var railing = document.AddElement(new Railing { TypeId = railingTypeId, LevelId = baseLevelId });
+            railing.AddParameter(new Parameter(new InternalDefinition("Comments", BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS), StorageType.String));
             railing.SetPath(curveLoop);
             return railing;
         }
