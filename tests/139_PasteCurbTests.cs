@@ -5,11 +5,14 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using PasteCurb.Commands;
+using PasteCurb.Common.DTOClasses;
 using PasteCurb.Common.Enumerations;
 using PasteCurb.Common.Filters;
 using PasteCurb.Common.MultilangManagerNS;
 using PasteCurb.Common.RailingTypeManagerNS;
 using PasteCurb.Entities.CurbCreatorNS.HostSetterNS;
+using PasteCurb.Entities.CurbCreatorNS.OpeningCreatorNS;
+using PasteCurb.Entities.CurbCreatorNS.RailingCreatorNS;
 using PasteCurb.Entities.StorageSubstituteManagerNS;
 using PasteCurb.Entities.Storages;
 using PasteCurb.Entities.Storages.Obsolete;
@@ -70,20 +73,65 @@ namespace EnvLoader.Tests
             Assert.False(synchronisation.IsSynchronisationActive);
         }
 
-        // After creation the railings are rehosted on the hosts written into their comments; an empty list rolls back.
+        // A curb type: one rail at height 0 whose profile family draws a 0.5 wide outline right of its axis.
+        private static RailingType CurbType(Document doc)
+        {
+            var family = doc.AddElement(new Family());
+            var familyDoc = doc.EditFamily(family);
+            using (var transaction = new Transaction(familyDoc, "Type"))
+            {
+                transaction.Start();
+                familyDoc.FamilyManager.NewType("0");
+                transaction.Commit();
+            }
+            var p = new[] { new XYZ(0, 0, 0), new XYZ(0.2, 0, 0), new XYZ(0.2, 0.5, 0), new XYZ(0, 0.5, 0) };
+            foreach (var i in Enumerable.Range(0, 4))
+                familyDoc.AddElement(new CurveElement { GeometryCurve = Line.CreateBound(p[i], p[(i + 1) % 4]) });
+            var profile = doc.AddElement(new FamilySymbol { Family = family, Category = new Category(BuiltInCategory.OST_GenericModel) });
+            var type = doc.AddElement(new RailingType());
+            type.RailStructure.AddNonContinuousRail("", 0, 0).ProfileId = profile.Id;
+            return type;
+        }
+
+        // What Apply makes of a picked loop: a curb of the chosen type on the host's level, hosted through its comments,
+        // and openings of the profile's width cut along it in the host.
         [Fact]
-        public void RailingsAreRehostedOnTheHostsInTheirComments()
+        public void ACurbRunsAlongThePickedLoopWithOpeningsCutInItsHost()
         {
             var doc = new Document();
-            var floor = doc.AddElement(new Floor());
-            var railing = Railing.Create(doc, Square(0), ElementId.InvalidElementId, ElementId.InvalidElementId);
-            railing.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).Set(floor.Id.ToString());
-            var hostSetter = IoCContainer.MainResolve<IHostSetter>();
+            var level = doc.AddElement(new Level());
+            var floor = doc.AddElement(new Floor { LevelId = level.Id });
+            var type = CurbType(doc);
+            var info = new CurbCreationInfo(doc, type.Id, new List<CurbCurve>(), false);
+            Assert.Equal(0.5, info.ProfileInfo.Width, 6);
+            Assert.Equal(ProfileSide.Positive, info.ProfileInfo.Side);
 
+            Railing curb;
+            IList<Element> openings;
+            using (var transaction = new Transaction(doc, "Curbs Creation"))
+            {
+                transaction.Start();
+                curb = (Railing)new RailingCreator().Create(new RailingCreationOptions(info, floor.Id, Square(0)));
+                transaction.Commit();
+            }
+            Assert.Equal(floor.Id.ToString(), curb.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).AsString());
+            var hostSetter = IoCContainer.MainResolve<IHostSetter>();
             Assert.Equal(CurbCreationResult.Rollback, hostSetter.SetHosts(new List<Element>()));
-            Assert.Equal(CurbCreationResult.Succeed, hostSetter.SetHosts(new List<Element> { railing }));
-            Assert.Equal(floor.Id, railing.HostId);
-            Assert.Equal(string.Empty, railing.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).AsString());
+            Assert.Equal(CurbCreationResult.Succeed, hostSetter.SetHosts(new List<Element> { curb }));
+            using (var transaction = new Transaction(doc, "Curbs Binding"))
+            {
+                transaction.Start();
+                openings = new OpeningCreator().Create(curb, info.ProfileInfo.Width);
+                transaction.Commit();
+            }
+
+            Assert.Equal(type.Id, curb.GetTypeId());
+            Assert.Equal(level.Id, curb.LevelId);
+            Assert.Equal(floor.Id, curb.HostId);
+            Assert.Equal(string.Empty, curb.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).AsString());
+            Assert.Equal(4, curb.GetPath().Count);
+            Assert.NotEmpty(openings);
+            Assert.All(openings, o => Assert.Equal(floor.Id, ((Opening)o).Host.Id));
         }
 
         // A curb whose type changes to one that can't carry a curb loses its openings and data; a curb of its stored type is left.

@@ -26,8 +26,34 @@ namespace Autodesk.Revit.DB
             return loop;
         }
 
-        public static CurveLoop CreateViaOffset(CurveLoop original, double offsetDist, XYZ normal) =>
-            throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in does not offset loops.");
+        /// <summary>Loops of lines only: each line moves by the distance along its tangent crossed with the normal,
+        /// and neighbouring lines meet where their moved lines cross (an open loop keeps its two free ends moved).</summary>
+        public static CurveLoop CreateViaOffset(CurveLoop original, double offsetDist, XYZ normal)
+        {
+            var lines = original._curves.Select(c => c as Line).ToList();
+            if (lines.Count == 0 || lines.Any(l => l == null))
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in offsets loops of lines only.");
+            var moved = lines.Select(l => (Line)l.CreateOffset(offsetDist, normal)).ToList();
+            bool closed = !original.IsOpen();
+            var corners = new XYZ[moved.Count + 1];
+            for (int i = 0; i <= moved.Count; i++)
+            {
+                var before = i == 0 ? (closed ? moved[moved.Count - 1] : null) : moved[i - 1];
+                var after = i == moved.Count ? (closed ? moved[0] : null) : moved[i];
+                corners[i] = before == null ? after.GetEndPoint(0) : after == null ? before.GetEndPoint(1) : Meet(before, after, normal);
+            }
+            return Create(Enumerable.Range(0, moved.Count).Select(i => (Curve)Line.CreateBound(corners[i], corners[i + 1])).ToList());
+        }
+
+        /// <summary>Where the lines through two segments cross in the plane of the normal (the end of the first when they run parallel).</summary>
+        private static XYZ Meet(Line first, Line second, XYZ normal)
+        {
+            XYZ d1 = first.Direction, d2 = second.Direction, p1 = first.GetEndPoint(0), p2 = second.GetEndPoint(0);
+            double denominator = d1.CrossProduct(d2).DotProduct(normal);
+            if (System.Math.Abs(denominator) < 1e-12)
+                return first.GetEndPoint(1);
+            return p1 + d1 * ((p2 - p1).CrossProduct(d2).DotProduct(normal) / denominator);
+        }
 
         public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform) => Create(loop.Select(c => c.CreateTransformed(transform)).ToList());
 
