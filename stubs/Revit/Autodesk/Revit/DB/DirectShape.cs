@@ -31,7 +31,7 @@ namespace Autodesk.Revit.DB
 
         public void SetOptions(DirectShapeOptions options) => _options = options;
 
-        public void SetShape(WireframeBuilder shapeBuilder) => SetShape(shapeBuilder.Curves);
+        public void SetShape(ShapeBuilder shapeBuilder) => SetShape(shapeBuilder.GetGeometry());
 
         public void SetShape(IList<GeometryObject> shape)
         {
