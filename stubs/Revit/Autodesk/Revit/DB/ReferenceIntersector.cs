@@ -34,7 +34,5 @@ namespace Autodesk.Revit.DB
                         hits.Add(new ReferenceWithContext(new Reference(element, face) { GlobalPoint = r.XYZPoint }, r.XYZPoint.DistanceTo(origin)));
             return hits.OrderBy(h => h.Proximity).ToList();
         }
-
-        public ReferenceWithContext FindNearest(XYZ origin, XYZ direction) => Find(origin, direction).FirstOrDefault();
     }
 }

@@ -8,20 +8,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
 
-        private readonly HashSet<ElementId> _hiddenCategories = new HashSet<ElementId>();
-
-        public bool CanCategoryBeHidden(ElementId categoryId) => true;
-
-        public bool GetCategoryHidden(ElementId categoryId) => _hiddenCategories.Contains(categoryId);
-
-        public void SetCategoryHidden(ElementId categoryId, bool hide)
-        {
-            if (hide)
-                _hiddenCategories.Add(categoryId);
-            else
-                _hiddenCategories.Remove(categoryId);
-        }
-
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
         /// <summary>Every category can be hidden here but an invalid one.</summary>
