@@ -11,6 +11,7 @@ using PlantMixParameterSettings.Entities;
 using PlantMixParameterSettings.Entities.JsonEntities;
 using PlantMixParameterSettings.ParametersBL;
 using Parameter = Autodesk.Revit.DB.Parameter;
+using ParameterType = PlantMixParameterSettings.ParametersBL.ParameterType;
 
 
 namespace PlantMixParameterSettings.Common;
@@ -38,8 +39,7 @@ public static partial class ParameterUtils
 
         if (allJsonGroups == null)
             return;
-        var allGroups = allJsonGroups.Select(x => new EnvPlantingGroup(x)).ToList();
-        var currentMix = allGroups.FirstOrDefault(x => x.Guid == mixGuid);
+        var currentMix = allJsonGroups.FirstOrDefault(x => x.GuidValue == mixGuid);
         if (currentMix == null)
             return;
         var floot = activeDoc.GetElement(currentMix.FloorId) as HostObjAttributes;
@@ -158,7 +158,7 @@ public static partial class ParameterUtils
 
                     if (indexOfSpacing >= 0)
                     {
-                        var spacingRatio = t.Spacing;
+                        var spacingRatio = t.NoOverlap;
                         var converter = new clOldConnector(activeDoc);
                         string formattedLength = converter.Format(activeDoc.GetUnits(), InternalUnitType.UT_Length,
                             spacingRatio, 0.01);
@@ -185,9 +185,9 @@ public static partial class ParameterUtils
                             else
                             {
                                 if (lines.Count > 1)
-                                    targetString += Environment.NewLine + string.Join(separator, lines);
+                                    targetString += System.Environment.NewLine + string.Join(separator, lines);
                                 else
-                                    targetString += Environment.NewLine + lines.First();
+                                    targetString += System.Environment.NewLine + lines.First();
                             }
                     }
                 }
@@ -209,6 +209,38 @@ public static partial class ParameterUtils
                 param.Set(targetString);
                 if (!isUpdater) t1!.Commit();
             }
+    }
+
+    /// <summary>
+    /// Finds the parameter for attribute i on a plant type (from 148's GetParameter). A custom
+    /// attribute (family, shared or project parameter) is looked up by name on the type: of several
+    /// with that name, the first with a non-empty value wins, else the first with any value. A
+    /// general attribute is read through its built-in parameter; coverage, density and spacing come
+    /// from the mix, so they give null.
+    /// </summary>
+    private static Parameter? GetParameterFromSymbol(Document doc, Element element, int i, List<string> attr,
+        List<FamlParameter> allParams, List<string>? types = null)
+    {
+        string? type = null;
+        if (types != null && i < types.Count)
+            type = types[i];
+
+        if (type != null && type.StartsWith(GlobalType.Custom.ToString()))
+        {
+            var parameters = element.GetParameters(attr[i]).Where(p => p != null && p.HasValue).ToList();
+            return parameters.FirstOrDefault(p => !string.IsNullOrEmpty(p.AsValueString() ?? p.AsString()))
+                   ?? parameters.FirstOrDefault(p => (p.AsValueString() ?? p.AsString()) != null);
+        }
+
+        // The attribute name must match a general parameter name exactly, because First() throws
+        // when nothing matches.
+        var param = allParams.Where(a => a.ParameterType == ParameterType.General).First(a => a.Name == attr[i]);
+        if (param.GeneralParametersName == GeneralParameters.None ||
+            param.GeneralParametersName == GeneralParameters.Coverage ||
+            param.GeneralParametersName == GeneralParameters.Density ||
+            param.GeneralParametersName == GeneralParameters.Spacing)
+            return null;
+        return (element as ElementType)?.get_Parameter(param.BuiltInName);
     }
 
     /// <summary>

@@ -53,7 +53,7 @@ namespace PlantMixParameterSettings.Handlers
 			}
 			catch (Exception ex)
 			{
-				System.Windows.Forms.MessageBox.Show(Localizer.GetLocalizedText("1151") + Environment.NewLine + Environment.NewLine + Localizer.GetLocalizedText("1152") + Environment.NewLine + ex.ToString(), Localizer.GetLocalizedText("1180"),
+				System.Windows.Forms.MessageBox.Show(Localizer.GetLocalizedText("1151") + System.Environment.NewLine + System.Environment.NewLine + Localizer.GetLocalizedText("1152") + System.Environment.NewLine + ex.ToString(), Localizer.GetLocalizedText("1180"),
 					MessageBoxButtons.OK, MessageBoxIcon.Error);
 				ApplicationSettings.ResetAllSettings();
 			}

@@ -9,7 +9,6 @@ using PlantMixParameterSettings.Entities.JsonEntities;
 using PlantMixParameterSettings.ParametersBL;
 using PlantMixParameterSettings.Common;
 using PlantMixParameterSettings.Entities;
-using PlantMixParameterSettings.Exceptions;
 using PlantMixParameterSettings.Handlers;
 using PlantMixParameterSettings.MultilanguageSupport;
 using Newtonsoft.Json;
@@ -158,7 +157,7 @@ namespace PlantMixParameterSettings.MainBL
                     {
                         #region Получаем из схемы кэш значений
                         
-                        string jsonGroups = ParameterStorage.GetValue(activeDoc,
+                        string jsonGroups = StorageUtils.GetFromDocument(activeDoc,
                             MultiNamesModule.BaseNameGroup);
                         // These early returns leave the group without calling Assimilate, so
                         // disposing it rolls back anything started inside it.
@@ -181,7 +180,7 @@ namespace PlantMixParameterSettings.MainBL
                         foreach (string typeName in typeNamesWithMixParam)
                         {
                             string groupVal = jsonGroupsDes
-                                .FirstOrDefault(gr => gr.TypeName == typeName)?.GuidValue;
+                                .FirstOrDefault(gr => activeDoc.GetElement(gr.FloorId)?.Name == typeName)?.GuidValue;
                             if (groupVal != null)
                             {
                                 ParameterUtils.SetParameterValue(activeDoc, groupVal, false);

@@ -98,7 +98,7 @@ namespace PlantMixParameterSettings.ParametersBL
             using (Transaction transaction = new Transaction(document))
             {
                 transaction.Start(Localizer.GetLocalizedText(Properties.Resources.ProjectCustomParametersName));
-                SecondaryParameterStorage.SetValue(document, CacheManager.ProjectCustomParameters, customParamsJson);
+                StorageUtils.SetToDocument(document, CacheManager.ProjectCustomParameters, customParamsJson, true);
                 transaction.Commit();
             }
             var sharedParametersFromCache = GetProjectParameters(document);
@@ -141,7 +141,7 @@ namespace PlantMixParameterSettings.ParametersBL
         List<FamlParameter> GetCustomParametersFromCache(Document doc)
         {
             List<FamlParameter> customParametersFromCache = null;
-            string locCustomParametersFromCacheString = SecondaryParameterStorage.GetValue(doc, CacheManager.ProjectCustomParameters);
+            string locCustomParametersFromCacheString = StorageUtils.GetFromDocument(doc, CacheManager.ProjectCustomParameters);
             if (!string.IsNullOrEmpty(locCustomParametersFromCacheString))
             {
                 customParametersFromCache = JsonConvert.DeserializeObject<List<FamlParameter>>(locCustomParametersFromCacheString);
@@ -516,7 +516,7 @@ namespace PlantMixParameterSettings.ParametersBL
         {
             allParameters = allParameters.Where(ChecksParameters.IsParameterValue).ToList();
             allParameters = allParameters.GroupBy(p => p.Name).Select(p => p.FirstOrDefault()).ToList();
-            allParameters = allParameters.OrderBy(p => p.ParameterOrder).ToList();
+            allParameters = allParameters.OrderBy(p => p.SortRatio).ToList();
         }
 
         List<FamlParameter> GetFamilyParameters()

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using PlantMixParameterSettings.Common;
 using PlantMixParameterSettings.ParametersBL;
 using MultiLan;
 using System;
@@ -16,7 +17,7 @@ namespace PlantMixParameterSettings.PlantMixParameterWPF
     public partial class ParameterCustomizationForm : Window
     {
         private ListCollectionView _allParametersListCollectionView = null;
-        private List<ParameterOptions> _comboBoxListSource = null;
+        private List<ColumnEntry> _comboBoxListSource = null;
         private Document _DOCUMENT = null;
         private ParametersUploader _parametersUploader = null;
         /// <summary>
@@ -55,7 +56,7 @@ namespace PlantMixParameterSettings.PlantMixParameterWPF
 
             // A null or empty value means the job has no stored parameter sets, so Update stays
             // disabled.
-            var jsonName = SecondaryParameterStorage.GetValue(this._DOCUMENT, "Parameters_json");
+            var jsonName = StorageUtils.GetFromDocument(this._DOCUMENT, CacheManager.ProjectCustomParameters);
             if (!string.IsNullOrEmpty(jsonName)) // jobs with parameters
             {
                 this.applyButton.IsEnabled = true;
@@ -68,7 +69,7 @@ namespace PlantMixParameterSettings.PlantMixParameterWPF
             // Only a user click prompts; the programmatic check in the constructor does not.
             if (!this._bLoaded)
             {
-                var jsonName = SecondaryParameterStorage.GetValue(this._DOCUMENT, "Parameters_json");
+                var jsonName = StorageUtils.GetFromDocument(this._DOCUMENT, CacheManager.ProjectCustomParameters);
                 if (string.IsNullOrEmpty(jsonName))
                 {
                     var resultUpdateParameters = MessageBox.Show(Localizer.GetLocalizedText("You_not_have_parameters_do_you_want_to_update_parameters"),

@@ -142,7 +142,7 @@ namespace PlantMixParameterSettings.PlantMixParameterWPF
                 TextBox newNewParamPanel = new TextBox();
                 TextBox currentTextBox = currentStackPanel.Children[0] as TextBox;
                 var bindingExpression = currentTextBox.GetBindingExpression(TextBox.TextProperty);
-                // The parent binding is reused, so the new text box shows the Display of whatever
+                // The parent binding is reused, so the new text box shows the Name of whatever
                 // FamlParameter is later set as its DataContext.
                 newNewParamPanel.SetBinding(TextBox.TextProperty, bindingExpression.ParentBinding);
                 newNewParamPanel.Height = currentTextBox.Height;
@@ -280,9 +280,9 @@ namespace PlantMixParameterSettings.PlantMixParameterWPF
                 }
                 if (!errorOccured)
                 {
-                    // Duplicates are detected by Display text, not by reference, so two different
-                    // parameters with the same Display also count as a repeat.
-                    var valids = famlParams.GroupBy(a => a.Display).Select(g => g.First());
+                    // Duplicates are detected by Name text, not by reference, so two different
+                    // parameters with the same Name also count as a repeat.
+                    var valids = famlParams.GroupBy(a => a.Name).Select(g => g.First());
                     if (valids.Count() != famlParams.Count)
                     {
                         errorOccured = true;
@@ -479,7 +479,7 @@ namespace PlantMixParameterSettings.PlantMixParameterWPF
                                     // below.
                                     if (types[index].Split('-').Count() > 1)
                                     {
-                                        var namedOnly = succesfulyForChosenCategoryParamsList.Where(x => x.Section != GlobalTexts.Type && x.Section != GlobalTexts.Instance).Where(y => y.Display == attributes[index]).ToList();
+                                        var namedOnly = succesfulyForChosenCategoryParamsList.Where(x => x.GlobalType.ToString() != GlobalTexts.Type && x.GlobalType.ToString() != GlobalTexts.Instance).Where(y => y.Name == attributes[index]).ToList();
                                         if (namedOnly.Any())
                                         {
                                             Border fullBorder = mainStackPanel.Children[index] as Border;
@@ -491,7 +491,7 @@ namespace PlantMixParameterSettings.PlantMixParameterWPF
                                     }
                                     else if (types[index] == GlobalTexts.Type)
                                     {
-                                        var typed = succesfulyForChosenCategoryParamsList.Where(x => x.Section == GlobalTexts.Type).Where(y => y.Display == attributes[index]).ToList();
+                                        var typed = succesfulyForChosenCategoryParamsList.Where(x => x.GlobalType.ToString() == GlobalTexts.Type).Where(y => y.Name == attributes[index]).ToList();
                                         if (typed.Any())
                                         {
                                             Border fullBorder = mainStackPanel.Children[index] as Border;
@@ -503,12 +503,12 @@ namespace PlantMixParameterSettings.PlantMixParameterWPF
                                     }
                                 }
                             }
-                            // Fallback: match by Display among Family-section parameters. If
+                            // Fallback: match by Name among Family-section parameters. If
                             // nothing matches, the row keeps a null DataContext, which Operate
                             // later reports as an empty row.
                             if (correctValue == false)
                             {
-                                var famed = succesfulyForChosenCategoryParamsList.Where(x => x.Section == GlobalTexts.Family).Where(y => y.Display == attributes[index]).ToList();
+                                var famed = succesfulyForChosenCategoryParamsList.Where(x => x.GlobalType.ToString() == GlobalTexts.Family).Where(y => y.Name == attributes[index]).ToList();
                                 if (famed.Any())
                                 {
                                     Border fullBorder = mainStackPanel.Children[index] as Border;

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using DisperseElementsNew.Common;
+using DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses;
 using PlantMixParameterSettings.Common;
 
 namespace PlantMixParameterSettings.Entities.JsonEntities

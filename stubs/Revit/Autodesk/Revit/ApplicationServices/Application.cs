@@ -17,10 +17,14 @@ namespace Autodesk.Revit.ApplicationServices
 
         public IList<Document> Documents { get; } = new List<Document>();
 
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosingEventArgs> DocumentClosing;
+
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral;
 
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
         public event System.EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
+
+        public event System.EventHandler<Autodesk.Revit.DB.Events.FamilyLoadedIntoDocumentEventArgs> FamilyLoadedIntoDocument;
 
         public IList<Asset> GetAssets(AssetType assetType) => Assets;
 

@@ -19,6 +19,12 @@ namespace Autodesk.Revit.DB
             _bindings.TryGetValue(definition, out var binding) && binding is ElementBinding e && (binding is TypeBinding) == (element is ElementType)
             && element.Category != null && e.Categories.Any(c => c.BuiltInCategory == element.Category.BuiltInCategory);
 
+        /// <summary>Walks the bound definitions and their bindings.</summary>
+        public DefinitionBindingMapIterator ForwardIterator() => new DefinitionBindingMapIterator(_bindings.ToList());
+
+        /// <summary>Binds the definition in the default parameter group.</summary>
+        public bool Insert(Definition definition, Binding binding) => Insert(definition, binding, new ForgeTypeId());
+
         public bool Insert(Definition definition, Binding binding, ForgeTypeId groupTypeId)
         {
             if (!_document.IsModifiable)
@@ -43,11 +49,13 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        public int Size => _bindings.Count;
+
         /// <summary>Stand-in only: how a parameter of the definition stores its value: yes/no as an integer, text as a string, the rest as a number.</summary>
         internal static StorageType StorageTypeOf(Definition definition)
         {
             var dataType = definition.GetDataType();
-            return dataType.Equals(SpecTypeId.String.Text) ? StorageType.String
+            return dataType.Equals(SpecTypeId.String.Text) || dataType.Equals(SpecTypeId.String.MultilineText) ? StorageType.String
                 : dataType.Equals(SpecTypeId.Boolean.YesNo) ? StorageType.Integer
                 : StorageType.Double;
         }

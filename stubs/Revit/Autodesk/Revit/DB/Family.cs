@@ -14,6 +14,9 @@ namespace Autodesk.Revit.DB
 
         public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(Document == null ? new List<ElementId>() : Document.Elements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
 
+        /// <summary>Whether the family can be opened for editing (a loadable family, set when it is made).</summary>
+        public bool IsEditable { get; set; } = true;
+
         public bool IsInPlace { get; set; }
 
         public bool IsShared { get; set; }

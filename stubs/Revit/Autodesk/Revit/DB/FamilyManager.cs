@@ -57,6 +57,9 @@ namespace Autodesk.Revit.DB
             return type;
         }
 
+        /// <summary>The family's parameters in the order they were added.</summary>
+        public IList<FamilyParameter> GetParameters() => _parameters.ToList();
+
         public IList<FamilyParameter> Parameters => _parameters.ToList();
 
         public void RenameCurrentType(string typeName)

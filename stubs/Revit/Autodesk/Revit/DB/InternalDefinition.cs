@@ -10,5 +10,11 @@ namespace Autodesk.Revit.DB
         }
 
         public BuiltInParameter BuiltInParameter { get; }
+
+        /// <summary>The type of the parameter's values (its data type).</summary>
+        public ForgeTypeId GetTypeId() => GetDataType();
+
+        /// <summary>The id of the element that holds the definition (invalid for a built-in one).</summary>
+        public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
     }
 }

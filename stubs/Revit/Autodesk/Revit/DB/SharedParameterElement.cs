@@ -2,7 +2,7 @@
 using System;
 namespace Autodesk.Revit.DB
 {
-    public class SharedParameterElement : Element
+    public class SharedParameterElement : ParameterElement
     {
         private readonly ExternalDefinition _definition;
         public SharedParameterElement(ExternalDefinition definition)
@@ -10,7 +10,6 @@ namespace Autodesk.Revit.DB
             _definition = definition;
             Name = definition.Name;
         }
-        public ExternalDefinition GetDefinition() => _definition;
         public Guid GuidValue => _definition.GUID;
     }
 }

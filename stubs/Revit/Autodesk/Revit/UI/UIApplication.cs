@@ -28,6 +28,15 @@ namespace Autodesk.Revit.UI
 
         public System.Collections.Generic.List<RibbonPanel> GetRibbonPanels(string tabName) => Ribbon.GetRibbonPanels(tabName);
 
+        /// <summary>Makes the session's document saved at the path the active one.</summary>
+        public UIDocument OpenAndActivateDocument(string fileName)
+        {
+            Document document = System.Linq.Enumerable.FirstOrDefault(Application.Documents, d => d.PathName == fileName)
+                ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The file " + fileName + " does not exist.");
+            ActiveUIDocument = new UIDocument(document);
+            return ActiveUIDocument;
+        }
+
         public IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
 
         public Rectangle MainWindowExtents { get; set; } = new Rectangle(0, 0, 1920, 1040);

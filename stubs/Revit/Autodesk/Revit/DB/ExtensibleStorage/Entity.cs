@@ -26,6 +26,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
                 return (T)Activator.CreateInstance(typeof(List<>).MakeGenericType(field.ValueType));
             if (field.ContainerType == ContainerType.Map)
                 return (T)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(field.KeyType, field.ValueType));
+            // Like the host's, a text field that was never set reads as empty text.
+            if (field.ValueType == typeof(string))
+                return (T)(object)string.Empty;
             return default(T);
         }
 
