@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): checks of names the user gives to elements.
+// Stand-in for the host (Revit API): the host's rules for names; a valid name is not empty and holds none of the prohibited characters.
 namespace Autodesk.Revit.DB
 {
     public static class NamingUtils
