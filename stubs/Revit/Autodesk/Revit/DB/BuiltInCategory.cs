@@ -44,7 +44,6 @@ namespace Autodesk.Revit.DB
         OST_WallsStructure = -2000023,
         OST_WallsSubstrate = -2000024,
         OST_FloorTags = -2000643,
-        OST_GenericAnnotation = -2000150,
         OST_Hardscape = -2001375,
         OST_Planting = -2001360,
         OST_PlantingTags = -2005014,
