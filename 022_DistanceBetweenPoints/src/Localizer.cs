@@ -9,7 +9,7 @@ using DistanceBetweenPoints.Common.MultilangManagerNS;
 /// </summary>
 internal static class Localizer
 {
-	private static MultiLan multiLangManager;
+	private static MultiLan.MultiLan multiLangManager;
 
 	private static readonly Dictionary<MultiLangKey, string> multiLangRussian = new Dictionary<MultiLangKey, string>
 	{
@@ -45,7 +45,7 @@ internal static class Localizer
 
 	public static void Initialize()
 	{
-		multiLangManager = new MultiLan(Path.Combine(GetLocalizationFilePath(), "Loclanaliz.xml"));
+		multiLangManager = new MultiLan.MultiLan(Path.Combine(GetLocalizationFilePath(), "Loclanaliz.xml"));
 	}
 
 	/// <summary>

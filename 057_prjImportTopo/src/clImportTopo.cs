@@ -18,6 +18,7 @@ using MBImportTopo.Command;
 using MBImportTopo.MVVM.VM;
 using Microsoft.VisualBasic.CompilerServices;
 using prjImportTopo24;
+using ValidatorForBigValues.Modules;
 using WindowLocationProviderNS;
 
 namespace prjImportTopo
@@ -112,7 +113,7 @@ namespace prjImportTopo
                     additionalZ = 0.0;
                     if (!(clShow.mainViewModel.SelectedLevel is null))
                     {
-                        additionalZ = clShow.mainViewModel.SelectedLevel.Z;
+                        additionalZ = clShow.mainViewModel.SelectedLevel.Elevation;
                     }
                     bool coordinatesFromFile = getCoordinatesFromFile(ref fPoints, xyz, false);
                     // Exact duplicate points are removed so the same spot doesn't get two family
@@ -418,7 +419,7 @@ namespace prjImportTopo
             {
                 s = s.Replace("'", string.Empty);
                 s = s.Replace("\"", string.Empty);
-                string[] coords = s.Split(",", StringSplitOptions.None);
+                string[] coords = s.Split(new[] { "," }, StringSplitOptions.None);
                 string xString = coords[0].Replace(",", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                 string text = coords[1].Replace(",", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                 string text2 = "0";

@@ -274,7 +274,7 @@ namespace DistanceBetweenPoints
 
             // The value is formatted with the document's own length settings, so the tmp and
             // tmpOption objects built above have no effect on the result.
-            var labeledValue = UnitFormatUtils.Format(units, SpecTypeId.Length, xyzCoord, maxAccuracy: false);
+            var labeledValue = UnitFormatUtils.Format(units, SpecTypeId.Length, xyzCoord, false);
 
             var units1 = formatOptions.GetSymbolTypeId();
 

@@ -1,5 +1,6 @@
 using System.Reflection;
 using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using DistanceBetweenPoints.Common;
 using DistanceBetweenPoints.Common.LocationProviderNS;

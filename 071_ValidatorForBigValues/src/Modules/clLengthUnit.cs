@@ -12,14 +12,18 @@ namespace ValidatorForBigValues.Modules
 
         public UnitsName UnitName { get; }
 
+        /// <summary>
+        /// In the order that the import's units dialog (057's FrmUnits) numbers them.
+        /// </summary>
         public enum UnitsName
         {
+            Milimeter,
+            Centimeter,
+            Decimeter,
+            Meter,
             Foot,
             Inch,
-            Meter,
-            Decimeter,
-            Centimeter,
-            Milimeter
+            Foots = Foot
         }
     }
 }

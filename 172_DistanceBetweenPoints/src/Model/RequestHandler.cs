@@ -222,7 +222,7 @@ namespace DistanceBetweenPoints.Model
             while (true)
             {
                 bool anyLines = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance))
-                                 .OfCategory(BuiltInCategory.OST_GenericAnnotation)
+                                 .OfCategory(BuiltInCategory.OST_GenericModel)
                                  .Cast<FamilyInstance>()
                                  .Any(q => q.Symbol.FamilyName == Data.FamilyName);
                 if (anyLines == true)
@@ -326,7 +326,7 @@ namespace DistanceBetweenPoints.Model
             int countTests = ViewModel.Mode == Mode.Distance ? 2 : 1;
             // Search total num of placed Family Instances
             familyInstances = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance))
-                                          .OfCategory(BuiltInCategory.OST_GenericAnnotation)
+                                          .OfCategory(BuiltInCategory.OST_GenericModel)
                                           .Cast<FamilyInstance>()
                                           .Where(q => q.Symbol.FamilyName == Data.FamilyName)
                                           .ToList();                                          
@@ -347,7 +347,7 @@ namespace DistanceBetweenPoints.Model
             // FamilyInstance чтобы узнать координаты и мы видим, что 2 FamilyInstance всё еще здесь. Свои значения мы заменяем значениями предыдущих.
             // Search and use values of the Family instance's points
             List<FamilyInstance> familyInstances = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance))
-                                              .OfCategory(BuiltInCategory.OST_GenericAnnotation)
+                                              .OfCategory(BuiltInCategory.OST_GenericModel)
                                               .Cast<FamilyInstance>()
                                               .Where(q => q.Symbol.FamilyName == Data.FamilyName)
                                               .ToList();

@@ -54,6 +54,18 @@ namespace prjImportTopo.My.Resources
 			}
 		}
 
+		/// <summary>
+		///   The button's image: built in as its own resource, as the build writes no images into
+		///   this class's resources.
+		/// </summary>
+		public static System.Drawing.Bitmap aa_icon_TopoImport
+		{
+			get
+			{
+				return new System.Drawing.Bitmap(typeof(langu).Assembly.GetManifestResourceStream("prjImportTopo.aa_icon_TopoImport.png"));
+			}
+		}
+
 		public static string btnCancelText
 		{
 			get

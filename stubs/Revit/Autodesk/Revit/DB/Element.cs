@@ -108,6 +108,8 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        public ParameterMap ParametersMap => new ParameterMap(_parameters);
+
         public bool Pinned { get; set; }
 
         /// <summary>Stand-in only: the element's geometry is built anew at the next get_Geometry.</summary>

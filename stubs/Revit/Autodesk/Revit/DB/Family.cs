@@ -9,6 +9,8 @@ namespace Autodesk.Revit.DB
     {
         public Category FamilyCategory { get; set; }
 
+        public FamilyPlacementType FamilyPlacementType { get; set; } = FamilyPlacementType.OneLevelBased;
+
         /// <summary>Stand-in only: the family document that EditFamily opens.</summary>
         internal Document FamilyDocument { get; set; } = new Document { IsFamilyDocument = true };
 

@@ -6,6 +6,9 @@ namespace Autodesk.Revit.DB
 {
     public class FormatOptions
     {
+        /// <summary>The unit alone: the rounding starts as the stand-in's document length rounding.</summary>
+        public FormatOptions(ForgeTypeId unitTypeId) : this(unitTypeId, 1.0 / 256) { }
+
         public FormatOptions(ForgeTypeId unitTypeId, double accuracy)
         {
             UnitTypeId = unitTypeId;

@@ -3,6 +3,12 @@ namespace Autodesk.Revit.DB
 {
     public class LinePatternElement : Element
     {
+        public static LinePatternElement Create(Document document, LinePattern linePattern) =>
+            document.AddElement(new LinePatternElement { Name = linePattern.Name, LinePattern = linePattern });
+
+        /// <summary>Stand-in only: the pattern the element was created with.</summary>
+        internal LinePattern LinePattern { get; private set; }
+
         /// <summary>The host's solid line pattern is built in: it has a fixed id and no element.</summary>
         public static ElementId GetSolidPatternId() => new ElementId(-3000010);
     }

@@ -5,9 +5,13 @@ namespace Autodesk.Revit.DB
 {
     public class View : Element
     {
+        private readonly HashSet<ElementId> _hiddenCategoryIds = new HashSet<ElementId>();
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
+
+        /// <summary>A view that a template controls takes no category visibility of its own.</summary>
+        public bool CanCategoryBeHidden(ElementId elementId) => ViewTemplateId == ElementId.InvalidElementId;
 
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
 
@@ -27,6 +31,11 @@ namespace Autodesk.Revit.DB
             return Document.AddElement(copy).Id;
         }
 
+        /// <summary>The level the view is associated with (null for views without one).</summary>
+        public Level GenLevel { get; set; }
+
+        public bool GetCategoryHidden(ElementId categoryId) => _hiddenCategoryIds.Contains(categoryId);
+
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
 
@@ -42,6 +51,16 @@ namespace Autodesk.Revit.DB
         public XYZ RightDirection { get; set; } = XYZ.BasisX;
 
         public int Scale { get; set; } = 100;
+
+        public void SetCategoryHidden(ElementId categoryId, bool hide)
+        {
+            if (!CanCategoryBeHidden(categoryId))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The view's template controls its category visibility.");
+            if (hide)
+                _hiddenCategoryIds.Add(categoryId);
+            else
+                _hiddenCategoryIds.Remove(categoryId);
+        }
 
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) =>
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);

@@ -36,6 +36,9 @@ namespace Autodesk.Revit.UI
             return _openViews;
         }
 
+        /// <summary>The user places instances until Esc; with no user here, the placement is cancelled as by Esc.</summary>
+        public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol) => throw new Autodesk.Revit.Exceptions.OperationCanceledException();
+
         public void RefreshActiveView() { }
 
         public Selection.Selection Selection { get; }

@@ -6,6 +6,9 @@ namespace Autodesk.Revit.DB.Architecture
 {
     public class TopographySurface : Element
     {
+        /// <summary>From points alone: the host triangulates them; the stand-in keeps them as the mesh's vertices, with no triangles.</summary>
+        public static TopographySurface Create(Document document, IList<XYZ> points) => Create(document, points, new List<PolymeshFacet>());
+
         public static TopographySurface Create(Document document, IList<XYZ> points, IList<PolymeshFacet> facets)
         {
             var surface = document.AddElement(new TopographySurface());
