@@ -40,6 +40,7 @@ namespace EnvLoader.Tests
         public static List<Line> Lines(DirectShape shape) => shape.get_Geometry(new Options()).OfType<Line>().ToList();
     }
 
+    [Collection("Ramp arrow storage")] // the ramp arrow's schemas are registered once per session
     public class RampArrowTests
     {
         private static void AssertPoint(XYZ expected, XYZ actual) => Assert.True(expected.DistanceTo(actual) < 1e-9, $"{expected} != {actual}");

@@ -10,6 +10,7 @@ using Xunit;
 
 namespace EnvLoader.Tests
 {
+    [Collection("Ramp arrow storage")] // the ramp arrow's schemas are registered once per session
     public class RampSlopePathUpdaterTests
     {
         [Fact]

@@ -31,7 +31,7 @@ namespace DorleLin.Common
                 var loop1 = loops[loops.Count - 1];
                 loops.Remove( loop1 );
                 var pointInLoop = loop1.First().GetEndPoint( 0 );
-                if (loops.Any( other => pip.isInside( pointInLoop, other ) ))
+                if (loops.Any( other => pip.IsInside( pointInLoop, other ) ))
                     floor.AddInner( loop1 );
                 else
                     floor.AddOuter( loop1 );

@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
         OST_ProjectBasePoint = -2001271,
         OST_Ramps = -2000180,
         OST_SharedBasePoint = -2001272,
+        OST_Sketch = -2000045,
         OST_StairsSketchBoundaryLines = -2000067,
         OST_StairsSketchRiserLines = -2000068,
         OST_StructuralFoundation = -2001300,

@@ -43,6 +43,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; }
 
+        public bool IsId(BuiltInCategory builtInCategory) => Id == new ElementId(builtInCategory);
+
         public bool IsVisibleInUI { get; set; } = true;
 
         public Color LineColor { get; set; } = new Color(0, 0, 0);

@@ -26,6 +26,8 @@ namespace Autodesk.Revit.DB
             return loop;
         }
 
+        public static CurveLoop CreateViaCopy(CurveLoop original) => Create(original.ToList());
+
         public static CurveLoop CreateViaOffset(CurveLoop original, double offsetDist, XYZ normal) =>
             throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in does not offset loops.");
 

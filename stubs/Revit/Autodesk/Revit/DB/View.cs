@@ -10,8 +10,13 @@ namespace Autodesk.Revit.DB
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
+        public bool CanBePrinted => !IsTemplate && ViewType != ViewType.Schedule && ViewType != ViewType.Undefined;
+
         /// <summary>A view that a template controls takes no category visibility of its own.</summary>
         public bool CanCategoryBeHidden(ElementId elementId) => ViewTemplateId == ElementId.InvalidElementId;
+
+        /// <summary>Temporary hiding and isolating work in views that show the model (not in schedules or sheets).</summary>
+        public bool CanUseTemporaryVisibilityModes() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
 
