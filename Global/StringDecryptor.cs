@@ -2,4 +2,5 @@
 internal static class StringDecryptor
 {
     internal static string kb(int key) => "#" + key;
+    internal static string GetString(int key) => "#" + key;
 }

@@ -12,20 +12,24 @@ namespace ValidatorForBigValues.Modules
 
         public UnitsName UnitName { get; }
 
+        /// <summary>
+        /// In the order that the import's units dialog (057's FrmUnits) numbers them.
+        /// </summary>
         public enum UnitsName
         {
+            Milimeter,
+            Centimeter,
+            Decimeter,
+            Meter,
             Foot,
             Inch,
-            Meter,
-            Decimeter,
-            Centimeter,
-            Milimeter,
             // The names under which the wall layout window (050_VALRARO) reads Meter and Foot.
             METER = Meter,
             FEET = Foot,
             // The names under which the curb ramp window (156_CurbRampCreator) reads Centimeter and Milimeter.
             Centimeters = Centimeter,
-            Millimeters = Milimeter
+            Millimeters = Milimeter,
+            Foots = Foot
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for WPF's PresentationFramework under Mono: a window; shown as a dialog, it prints itself and closes at once, as cancelled.
+// Stand-in for WPF's PresentationFramework under Mono: a window; shown as a dialog, it prints itself and closes at once, as cancelled; shown modeless, it draws nothing.
 namespace System.Windows
 {
     public class Window : Controls.ContentControl
@@ -6,6 +6,10 @@ namespace System.Windows
         public bool Activate() => true;
 
         public void Close()
+        {
+        }
+
+        public void Show()
         {
         }
 

@@ -54,6 +54,10 @@ namespace Autodesk.Revit.DB
                 return first.GetEndPoint(1);
             return p1 + d1 * ((p2 - p1).CrossProduct(d2).DotProduct(normal) / denominator);
         }
+        public static CurveLoop CreateViaCopy(CurveLoop original) => Create(original.ToList());
+
+        public static CurveLoop CreateViaOffset(CurveLoop original, double offsetDist, XYZ normal) =>
+            throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in does not offset loops.");
 
         public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform) => Create(loop.Select(c => c.CreateTransformed(transform)).ToList());
 

@@ -6,9 +6,8 @@ namespace Autodesk.Revit.DB
 {
     public class FormatOptions
     {
-        public FormatOptions(ForgeTypeId unitTypeId) : this(unitTypeId, 1)
-        {
-        }
+        /// <summary>The unit alone: the rounding starts as the stand-in's document length rounding.</summary>
+        public FormatOptions(ForgeTypeId unitTypeId) : this(unitTypeId, 1.0 / 256) { }
 
         public FormatOptions(ForgeTypeId unitTypeId, double accuracy)
         {

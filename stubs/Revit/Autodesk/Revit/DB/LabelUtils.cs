@@ -1,8 +1,10 @@
-// Stand-in for the host (Revit API): the user-visible names of the host's enumerations; a category's is its name without the OST_ prefix.
+// Stand-in for the host (Revit API): the labels that the user interface shows for the host's enumerations, units and symbols; a category's is its name without the OST_ prefix.
 namespace Autodesk.Revit.DB
 {
     public static class LabelUtils
     {
         public static string GetLabelFor(BuiltInCategory category) => category.ToString().Replace("OST_", string.Empty);
+
+        public static string GetLabelForSymbol(ForgeTypeId symbolTypeId) => SymbolTypeId.Text(symbolTypeId);
     }
 }

@@ -10,8 +10,13 @@ namespace Autodesk.Revit.DB
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
-        /// <summary>Every category can be hidden here but an invalid one.</summary>
-        public bool CanCategoryBeHidden(ElementId categoryId) => categoryId != null && categoryId != ElementId.InvalidElementId;
+        public bool CanBePrinted => !IsTemplate && ViewType != ViewType.Schedule && ViewType != ViewType.Undefined;
+
+        /// <summary>Every category can be hidden here but an invalid one, unless a template controls the view's category visibility.</summary>
+        public bool CanCategoryBeHidden(ElementId categoryId) => categoryId != null && categoryId != ElementId.InvalidElementId && ViewTemplateId == ElementId.InvalidElementId;
+
+        /// <summary>Temporary hiding and isolating work in views that show the model (not in schedules or sheets).</summary>
+        public bool CanUseTemporaryVisibilityModes() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
 
@@ -31,22 +36,25 @@ namespace Autodesk.Revit.DB
             return Document.AddElement(copy).Id;
         }
 
+        /// <summary>The level the view is associated with (null for views without one).</summary>
+        public Level GenLevel { get; set; }
+
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
 
-        /// <summary>The parameters the template leaves to each view: none, a template controls all of them.</summary>
         public bool GetCategoryHidden(ElementId categoryId) => HiddenCategoryIds.Contains(categoryId);
 
+        /// <summary>The parameters the template leaves to each view: none, a template controls all of them.</summary>
         public ICollection<ElementId> GetNonControlledTemplateParameterIds() => new List<ElementId>();
 
         /// <summary>The parameters the view, as a template, may control: its own.</summary>
         public ICollection<ElementId> GetTemplateParameterIds() =>
             GetOrderedParameters().Select(p => p.Definition is InternalDefinition d ? new ElementId(d.BuiltInParameter) : p.Id).ToList();
 
-        /// <summary>Stand-in only: the elements hidden in this view.</summary>
         /// <summary>Stand-in only: the categories hidden in the view.</summary>
         public ISet<ElementId> HiddenCategoryIds { get; } = new HashSet<ElementId>();
 
+        /// <summary>Stand-in only: the elements hidden in this view.</summary>
         public ISet<ElementId> HiddenElementIds { get; } = new HashSet<ElementId>();
 
         /// <summary>Removes the view's work plane grid (the element of category OST_IOSSketchGrid that the view owns).</summary>
@@ -78,6 +86,8 @@ namespace Autodesk.Revit.DB
 
         public void SetCategoryHidden(ElementId categoryId, bool hide)
         {
+            if (!CanCategoryBeHidden(categoryId))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The view's template controls its category visibility.");
             if (hide)
                 HiddenCategoryIds.Add(categoryId);
             else
