@@ -3,6 +3,8 @@ using System.IO;
 using System.Reflection;
 using DistanceBetweenPoints.Common.MultilangManagerNS;
 
+namespace DistanceBetweenPoints; // the distance tool's own localizer: other parts hold global classes of the same name
+
 /// <summary>
 /// Looks up UI strings from an XML file and falls back to built-in Russian text when a key is
 /// missing or blank.

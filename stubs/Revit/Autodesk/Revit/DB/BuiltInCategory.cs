@@ -29,7 +29,6 @@ namespace Autodesk.Revit.DB
         OST_SharedBasePoint = -2001272,
         OST_Sketch = -2000095,
         OST_SketchLines = -2000045,
-        OST_Sketch = -2000045,
         OST_StairsSketchBoundaryLines = -2000067,
         OST_StairsSketchRiserLines = -2000068,
         OST_StructuralFoundation = -2001300,

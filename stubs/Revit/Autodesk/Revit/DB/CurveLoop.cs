@@ -26,6 +26,8 @@ namespace Autodesk.Revit.DB
             return loop;
         }
 
+        public static CurveLoop CreateViaCopy(CurveLoop original) => Create(original.ToList());
+
         /// <summary>Loops of lines only: each line moves by the distance along its tangent crossed with the normal,
         /// and neighbouring lines meet where their moved lines cross (an open loop keeps its two free ends moved).</summary>
         public static CurveLoop CreateViaOffset(CurveLoop original, double offsetDist, XYZ normal)
@@ -54,10 +56,6 @@ namespace Autodesk.Revit.DB
                 return first.GetEndPoint(1);
             return p1 + d1 * ((p2 - p1).CrossProduct(d2).DotProduct(normal) / denominator);
         }
-        public static CurveLoop CreateViaCopy(CurveLoop original) => Create(original.ToList());
-
-        public static CurveLoop CreateViaOffset(CurveLoop original, double offsetDist, XYZ normal) =>
-            throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in does not offset loops.");
 
         public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform) => Create(loop.Select(c => c.CreateTransformed(transform)).ToList());
 
