@@ -6,4 +6,6 @@ internal static partial class StringTable
     internal static string ay(int key) => "#" + key;
 
     internal static string GetString(int key) => "#" + key;
+
+    internal static string ik(int key) => "#" + key;
 }

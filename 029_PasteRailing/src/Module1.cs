@@ -1,4 +1,4 @@
-internal class Module1
+internal partial class Module1
 {
     private static void fn()
     {

@@ -18,9 +18,9 @@ internal static class CurveIntersection
     private static readonly System.Reflection.PropertyInfo secondParameterProperty;
     private static readonly System.Reflection.MethodInfo setPointMethod;
     private static readonly System.Reflection.MethodInfo setUvPointMethod;
-    private static readonly System.Reflection.MethodInfo legacyIntersectMethod;
+    private static readonly System.Reflection.MethodInfo legacyIntersectMethod = typeof(Curve).GetMethod("Intersect", new Type[] { typeof(Curve), typeof(IntersectionResultArray).MakeByRefType() });
     private static readonly bool hasOptionApi;
-    private static readonly bool hasLegacyApi;
+    private static readonly bool hasLegacyApi = legacyIntersectMethod != null;
 
     /// <summary>
     /// Prefers the overload that takes an options object. If neither overload exists, returns

@@ -570,6 +570,31 @@ internal sealed partial class RailingBuilder
         this.unhostedIds.Add(new ElementId((int) a));
     }
 
+    /// <summary>
+    /// Replaces the first two neighbouring curves of the path that overlap (one intersection
+    /// where one holds the other) by one curve from the first's start to the second's end, and
+    /// drops the second's host. False when no such pair is left.
+    /// </summary>
+    private bool MergeOverlappingCurves(ref System.ValueTuple<CurveLoop, List<long>> a)
+    {
+        var curves = a.Item1.ToList();
+        for (var i = 0; i + 1 < curves.Count; i++)
+        {
+            if (!this.HasSingleIntersection(curves[i], curves[i + 1]))
+            {
+                continue;
+            }
+
+            curves[i] = JoinCurves(curves[i], curves[i + 1]);
+            curves.RemoveAt(i + 1);
+            a.Item2.RemoveAt(i + 1);
+            a.Item1 = CurveLoop.Create(curves);
+            return true;
+        }
+
+        return false;
+    }
+
     internal static Curve JoinCurves(Curve a, Curve x)
     {
         var flag = a is Arc;

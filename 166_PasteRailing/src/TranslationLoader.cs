@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using PasteRailing.Properties;
 
 /// <summary>
 /// Resolves where interface text comes from. It first looks for a language file near the add-in
@@ -10,7 +11,7 @@ using System.Reflection;
 /// </summary>
 internal static class TranslationLoader
 {
-    public static MultiLan Translator;
+    public static MultiLan.MultiLan Translator;
     private static string languageFolderName = StringTable.ik(1298266439);
     private static string languageFileName = StringTable.ik(1298266444);
 
@@ -33,7 +34,7 @@ internal static class TranslationLoader
                 bool fileExists = File.Exists(filePath);
                 if (fileExists)
                 {
-                    Translator = new MultiLan(filePath);
+                    Translator = new MultiLan.MultiLan(filePath);
                 }
             }
         }
@@ -42,7 +43,7 @@ internal static class TranslationLoader
         bool notLoaded = Translator == null;
         if (notLoaded)
         {
-            string variableValue = Environment.GetEnvironmentVariable(StringTable.ik(1298266553));
+            string variableValue = System.Environment.GetEnvironmentVariable(StringTable.ik(1298266553));
             bool hasValue = !string.IsNullOrWhiteSpace(variableValue);
             if (hasValue)
             {
@@ -57,7 +58,7 @@ internal static class TranslationLoader
                     bool fallbackExists = File.Exists(fallbackPath);
                     if (fallbackExists)
                     {
-                        Translator = new MultiLan(fallbackPath);
+                        Translator = new MultiLan.MultiLan(fallbackPath);
                     }
                 }
             }

@@ -52,7 +52,7 @@ internal sealed partial class WallJoinTrimmer
         // Flattens a copy of the wall curve to zero elevation. The unbound copy made from it
         // extends past both ends, so edges of joined walls beyond the wall's own length can still
         // be hit.
-        this.NormalizedCurve = GeometryExtensions.ZeroCurveElevation(this.WallCurve.Clone());
+        this.NormalizedCurve = GeometryExtensions.FlattenToGround(this.WallCurve.Clone());
         this.UnboundCurve = this.NormalizedCurve.Clone();
         this.UnboundCurve.MakeUnbound();
         this.Faces = WallFaceExtractor.GetUpFacingWallFaces(this.Wall);
@@ -375,7 +375,7 @@ internal sealed partial class WallJoinTrimmer
         List<ValueTuple<double, Curve>> list2 = new List<ValueTuple<double, Curve>>();
         foreach (Curve curve in list)
         {
-            List<XYZ> list3 = Enumerable.ToList(Enumerable.Select(curve.Tessellate(), (XYZ p0) => p0));
+            List<XYZ> list3 = Enumerable.ToList(Enumerable.Select(curve.Tessellate(), (XYZ p0) => GeometryExtensions.WithZ(p0, 0.0)));
             XYZ xyz = Enumerable.First(list3);
             // Walks the tessellation in chords of increasing length anchored at the first point.
             // After a miss, the anchor moves to the current point, and the loop stops at the first
@@ -505,6 +505,14 @@ internal sealed partial class WallJoinTrimmer
         this.JoinIntersections = list;
     }
 
+    /// <summary>
+    /// Lowest first, so that the first end point is the lowest one.
+    /// </summary>
+    private static int CompareXyz(XYZ a, XYZ b)
+    {
+        return a.Z.CompareTo(b.Z);
+    }
+
     private sealed partial class JoinContext
     {
         public List<Face> Faces;
@@ -518,5 +526,33 @@ internal sealed partial class WallJoinTrimmer
         public Action<WallJoinTrimmer> StartHandler;
 
         public Action<WallJoinTrimmer> EndHandler;
+
+        /// <summary>
+        /// Adds the faces of the wall joined at the start, when the session holds it.
+        /// </summary>
+        public void AddStartJoinFaces(long wallId)
+        {
+            this.Faces = this.Faces.Concat(this.Owner.Session.segments.Where(s => s.WallId == wallId).SelectMany(s => s.Faces)).ToList();
+        }
+
+        /// <summary>
+        /// Adds the faces of the wall joined at the end, when the session holds it.
+        /// </summary>
+        public void AddEndJoinFaces(long wallId)
+        {
+            this.Faces = this.Faces.Concat(this.Owner.Session.segments.Where(s => s.WallId == wallId).SelectMany(s => s.Faces)).ToList();
+        }
+
+        /// <summary>
+        /// Adds the points where the vertical line through the wall end crosses the face.
+        /// </summary>
+        public void AddFacePoints(Face face)
+        {
+            IntersectionResultArray intersectionResults;
+            if (face.Intersect(this.JoinLine, out intersectionResults) == SetComparisonResult.Overlap)
+            {
+                this.EndPoints.AddRange(intersectionResults.Cast<IntersectionResult>().Select(r => r.XYZPoint));
+            }
+        }
     }
 }

@@ -97,6 +97,15 @@ namespace PasteRailing.Storages.Obsolete
             return wallRailingOptions;
         }
 
+        /// <summary>
+        /// The options of the first record whose walls hold the wall; null when none does.
+        /// </summary>
+        public static WallRailingOptions GetOptions(Document doc, IList<Entity> entities, ElementId wallId)
+        {
+            var entity = entities.FirstOrDefault(e => GetWallIds(e).Contains(wallId));
+            return entity == null ? null : GetOptions(doc, entity);
+        }
+
         public static ElementId GetRailingId(Entity entity)
         {
             // Builds an ElementId from the stored integer. The element it names may since have

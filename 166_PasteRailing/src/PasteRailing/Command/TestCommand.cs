@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -146,7 +149,7 @@ public class TestCommand : IExternalCommand
             {
                 // First throws if the journal holds no options for a railing.
                 WallRailingOptions currentOptions = RailingJournalV2.CollectAllOptions(doc, new List<string> { x }).First();
-                return options.EqualMainProperty(currentOptions);
+                return options.Equal(currentOptions);
             }).ToList();
 
         IEnumerable<string> allWalls = RailingJournalV2.GetWallsConnectedToRailings(doc, toCombine)

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Interop;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PasteRailing.Common.Colors;

@@ -36,6 +36,8 @@ namespace PasteRailing.MainLogic
 
         public bool DeleteExisting { get; set; } = false;
 
+        public CreationOption CreationOption;
+
         public bool Equal(WallRailingOptions options)
         {
             // DeleteExisting is left out of the comparison. Offsets count as equal within 0.00001.

@@ -278,7 +278,7 @@ namespace PasteRailing.Storages
                 .Where(w =>
                     ents.Any(e =>
                         RailingExtendedOptionsStorageV2.GetWallIds(e).Contains(w) &&
-                        RailingExtendedOptionsStorageV2.GetOptions(e).Equals(options)))
+                        RailingExtendedOptionsStorageV2.GetOptions(e).Equal(options)))
                 .ToList();
 
             return filteredWallIds;

@@ -264,7 +264,7 @@ namespace PasteRailing.Updaters {
           .CollectAllOptions(_doc, new List<string> { id });
       var result
         = relativeOptions
-          .Any(opt => options.Any(option => option == opt));
+          .Any(opt => options.Any(option => option.Equal(opt)));
 
       return result;
     }

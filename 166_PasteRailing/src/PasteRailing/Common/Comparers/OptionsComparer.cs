@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using PasteRailing.MainLogic;
 
 namespace PasteRailing.Common.Comparers;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
+using ObsoleteStoragesManager.Model;
 
 
 namespace PasteRailing.Storages.Obsolete

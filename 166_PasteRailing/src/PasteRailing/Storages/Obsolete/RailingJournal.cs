@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
+using ObsoleteStoragesManager.Model;
 using PasteRailing.Common.Comparers;
 using PasteRailing.MainLogic;
 
@@ -194,7 +195,7 @@ namespace PasteRailing.Storages.Obsolete
 
             // Walls with no stored options give null, and "== true" turns that into false, so they
             // are dropped.
-            var result = wallIds.Where(w => RailingExtendedOptionsStorage.GetOptions(doc, entities, w)?.Equals(options) == true).ToList();
+            var result = wallIds.Where(w => RailingExtendedOptionsStorage.GetOptions(doc, entities, w)?.Equal(options) == true).ToList();
             return result;
         }
 

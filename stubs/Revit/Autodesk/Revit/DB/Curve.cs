@@ -61,7 +61,7 @@ namespace Autodesk.Revit.DB
                 {
                     var hit = SegmentsMeet(mine[i], mine[i + 1], other[j], other[j + 1]);
                     if (hit != null && !resultArray.Cast<IntersectionResult>().Any(r => r.XYZPoint.IsAlmostEqualTo(hit, 1e-9)))
-                        resultArray.Append(new IntersectionResult { XYZPoint = hit, Parameter = Project(hit).Parameter, Distance = 0 });
+                        resultArray.Append(new IntersectionResult { XYZPoint = hit, Parameter = Project(hit).Parameter, UVPoint = new UV(Project(hit).Parameter, curve.Project(hit).Parameter), Distance = 0 });
                 }
             return resultArray.Size > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
         }

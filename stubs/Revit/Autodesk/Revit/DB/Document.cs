@@ -111,8 +111,10 @@ namespace Autodesk.Revit.DB
 
         public FamilyManager FamilyManager => IsFamilyDocument ? _familyManager ?? (_familyManager = new FamilyManager(this)) : null;
 
-        /// <summary>The default type of the group: the stand-in holds no defaults, so none is set.</summary>
-        public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => ElementId.InvalidElementId;
+        private readonly Dictionary<ElementTypeGroup, ElementId> _defaultTypeIds = new Dictionary<ElementTypeGroup, ElementId>();
+
+        /// <summary>The default type of the group: the one set with SetDefaultElementTypeId, else none.</summary>
+        public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => _defaultTypeIds.TryGetValue(defaultTypeId, out var id) ? id : ElementId.InvalidElementId;
 
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
 
@@ -263,6 +265,8 @@ namespace Autodesk.Revit.DB
             PathName = filepath;
             IsModified = false;
         }
+
+        public void SetDefaultElementTypeId(ElementTypeGroup defaultTypeId, ElementId typeId) => _defaultTypeIds[defaultTypeId] = typeId;
 
         public Settings Settings => _settings ?? (_settings = new Settings(this));
 

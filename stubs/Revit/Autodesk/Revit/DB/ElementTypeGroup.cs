@@ -4,6 +4,7 @@ namespace Autodesk.Revit.DB
     public enum ElementTypeGroup
     {
         GridType,
+        StairsRailingType,
         TextNoteType
     }
 }

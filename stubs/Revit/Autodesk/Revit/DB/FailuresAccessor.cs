@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
     public class FailuresAccessor
     {
         private readonly List<FailureMessage> _messages;
+        private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
 
         internal FailuresAccessor(List<FailureMessage> messages)
         {
@@ -16,6 +17,8 @@ namespace Autodesk.Revit.DB
         public void DeleteAllWarnings() => _messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
 
         public void DeleteWarning(FailureMessageAccessor failure) => _messages.Remove(failure.Message);
+
+        public FailureHandlingOptions GetFailureHandlingOptions() => _failureHandlingOptions;
 
         public IList<FailureMessageAccessor> GetFailureMessages() => _messages.Select(m => new FailureMessageAccessor(m)).ToList();
 
@@ -35,5 +38,7 @@ namespace Autodesk.Revit.DB
             foreach (var failure in failures.ToList())
                 ResolveFailure(failure);
         }
+
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
     }
 }

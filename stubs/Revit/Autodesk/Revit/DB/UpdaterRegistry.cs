@@ -8,6 +8,7 @@ namespace Autodesk.Revit.DB
         private static readonly Dictionary<UpdaterId, IUpdater> _updaters = new Dictionary<UpdaterId, IUpdater>();
         private static readonly HashSet<UpdaterId> _disabled = new HashSet<UpdaterId>();
         private static readonly Dictionary<UpdaterId, List<(ElementFilter Filter, ChangeType Change)>> _triggers = new Dictionary<UpdaterId, List<(ElementFilter, ChangeType)>>();
+        private static readonly List<(UpdaterId First, UpdaterId Second)> _executionOrder = new List<(UpdaterId, UpdaterId)>();
         public static void AddTrigger(UpdaterId id, Document document, ElementFilter filter, ChangeType change) => AddTrigger(id, filter, change);
         public static void AddTrigger(UpdaterId id, Document document, ICollection<ElementId> elements, ChangeType change) => AddTrigger(id, new ElementIdSetFilter(elements), change);
         public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change)
@@ -74,6 +75,16 @@ namespace Autodesk.Revit.DB
             lock (_updaters)
                 if (_triggers.ContainsKey(id))
                     _triggers[id].Clear();
+        }
+        /// <summary>The first updater runs before the second when both are triggered by one change.</summary>
+        public static void SetExecutionOrder(UpdaterId first, UpdaterId second)
+        {
+            lock (_updaters)
+            {
+                if (!_updaters.ContainsKey(first) || !_updaters.ContainsKey(second))
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("The updater is not registered.");
+                _executionOrder.Add((first, second));
+            }
         }
         public static void UnregisterUpdater(UpdaterId id)
         {

@@ -46,5 +46,12 @@ namespace Autodesk.Revit.UI
             new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = buttons }.Show();
 
         public string Title { get; set; }
+
+        public bool TitleAutoPrefix { get; set; } = true;
+
+        public string VerificationText { get; set; }
+
+        /// <summary>With no user here the verification box is never ticked.</summary>
+        public bool WasVerificationChecked() => false;
     }
 }

@@ -1,0 +1,10 @@
+namespace PasteRailing.MainLogic
+{
+    /// <summary>
+    /// How a railing's options came about; the type-change updater rebuilds only automatically created railings.
+    /// </summary>
+    public enum CreationOption
+    {
+        Automatic
+    }
+}
