@@ -169,7 +169,7 @@ internal static class LoopJoiner
         PathLoop loop = a;
         List<Fragment> forwardFragments = x.Where(delegate (Fragment fragment)
         {
-            bool touches = ContainsPoint(fragment.end0, ref loop);
+            bool touches = loop.End(fragment.end0);
             return touches;
         }).ToList();
         bool hasForward = forwardFragments.Count != 0;
@@ -213,7 +213,7 @@ internal static class LoopJoiner
         {
             List<Fragment> backwardFragments = x.Where(delegate (Fragment fragment)
             {
-                bool touches = ContainsPoint(fragment.end1, ref loop);
+                bool touches = loop.End(fragment.end1);
                 return touches;
             }).ToList();
             bool hasBackward = backwardFragments.Count != 0;
@@ -262,7 +262,7 @@ internal static class LoopJoiner
         PathLoop loop = a;
         List<Fragment> forwardFragments = x.Where(delegate (Fragment fragment)
         {
-            bool touches = ContainsPoint(fragment.end0, ref loop);
+            bool touches = loop.End(fragment.end1);
             return touches;
         }).ToList();
         bool hasForward = forwardFragments.Count != 0;
@@ -283,8 +283,8 @@ internal static class LoopJoiner
                     IEnumerator<Curve> enumerator = a.path.GetEnumerator();
                     CurveLoop joinedLoop = new CurveLoop();
                     joinedLoop.Append(fragment.path);
-                    joinedLoop.Append(enumerator.Current);
                     enumerator.MoveNext();
+                    joinedLoop.Append(enumerator.Current);
                     while (enumerator.MoveNext())
                     {
                         Curve current = enumerator.Current;
@@ -316,7 +316,7 @@ internal static class LoopJoiner
         {
             List<Fragment> backwardFragments = x.Where(delegate (Fragment fragment)
             {
-                bool touches = ContainsPoint(fragment.end1, ref loop);
+                bool touches = loop.End(fragment.end0);
                 return touches;
             }).ToList();
             bool hasBackward = backwardFragments.Count != 0;
@@ -337,8 +337,8 @@ internal static class LoopJoiner
                         IEnumerator<Curve> enumerator = a.path.GetEnumerator();
                         CurveLoop joinedLoop = new CurveLoop();
                         joinedLoop.Append(reversedPath);
-                        joinedLoop.Append(enumerator.Current);
                         enumerator.MoveNext();
+                        joinedLoop.Append(enumerator.Current);
                         while (enumerator.MoveNext())
                         {
                             Curve current = enumerator.Current;

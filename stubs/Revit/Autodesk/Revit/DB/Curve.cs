@@ -61,7 +61,7 @@ namespace Autodesk.Revit.DB
                 {
                     var hit = SegmentsMeet(mine[i], mine[i + 1], other[j], other[j + 1]);
                     if (hit != null && !resultArray.Cast<IntersectionResult>().Any(r => r.XYZPoint.IsAlmostEqualTo(hit, 1e-9)))
-                        resultArray.Append(new IntersectionResult { XYZPoint = hit, Parameter = Project(hit).Parameter, UVPoint = new UV(Project(hit).Parameter, curve.Project(hit).Parameter), Distance = 0 });
+                        resultArray.Append(new IntersectionResult { XYZPoint = hit, Parameter = Project(hit).Parameter, UVPoint = new UV(ParameterOf(hit), curve.ParameterOf(hit)), Distance = 0 });
                 }
             return resultArray.Size > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
         }
@@ -91,6 +91,9 @@ namespace Autodesk.Revit.DB
             StartParameter = IsCyclic ? 0 : -1e6;
             EndParameter = IsCyclic ? 2 * Math.PI : 1e6;
         }
+
+        /// <summary>The parameter of a point on the curve: exact on a line, else the projection's.</summary>
+        private double ParameterOf(XYZ point) => this is Line line ? (point - line.Origin).DotProduct(line.Direction) : Project(point).Parameter;
 
         protected abstract XYZ PointAt(double parameter);
 
