@@ -106,5 +106,19 @@ internal static partial class ArrangeDataWriter
         /// Single shared instance whose predicates are passed to Any for the category checks.
         /// </summary>
         public static readonly CategoryPredicates Instance = new CategoryPredicates();
+
+        // The flags are the loader's older fields: walls (topography and its second category), stairs and ramps,
+        // roofs, and floors.
+        public bool IsWallCategoryOne(BuiltInCategory category) => category == BuiltInCategory.OST_Topography;
+
+        public bool IsWallCategoryTwo(BuiltInCategory category) => category == (BuiltInCategory)(-2001341);
+
+        public bool IsFloorCategoryOne(BuiltInCategory category) => category == BuiltInCategory.OST_Stairs;
+
+        public bool IsFloorCategoryTwo(BuiltInCategory category) => category == BuiltInCategory.OST_Ramps;
+
+        public bool IsRoofCategory(BuiltInCategory category) => category == BuiltInCategory.OST_Roofs;
+
+        public bool IsCeilingCategory(BuiltInCategory category) => category == BuiltInCategory.OST_Floors;
     }
 }

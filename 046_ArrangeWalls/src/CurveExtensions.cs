@@ -8,7 +8,7 @@ using System.Reflection;
 /// <summary>
 /// Compares curves through whichever Curve.Intersect overload is found by reflection at load time.
 /// </summary>
-internal static class CurveExtensions
+internal static partial class CurveExtensions
 {
     private static readonly MethodInfo intersectMethod;
 

@@ -209,4 +209,20 @@ internal static class CurveGeometry
 
         return false;
     }
+
+    /// <summary>
+    /// Joins two arcs of one circle that follow each other into one arc through their shared
+    /// point; for other curves result is null.
+    /// </summary>
+    public static bool JoinCurves(Curve first, Curve second, out Curve result)
+    {
+        result = null;
+        if (first is Arc a && second is Arc b && a.Center.IsAlmostEqualTo(b.Center) && System.Math.Abs(a.Radius - b.Radius) < Tolerance
+            && a.GetEndPoint(1).DistanceTo(b.GetEndPoint(0)) < Tolerance)
+        {
+            result = Arc.Create(a.GetEndPoint(0), b.GetEndPoint(1), a.GetEndPoint(1));
+        }
+
+        return result != null;
+    }
 }

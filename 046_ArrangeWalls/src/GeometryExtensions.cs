@@ -8,7 +8,7 @@ using Point = System.Windows.Point;
 /// <summary>
 /// 形状処理の拡張メソッド
 /// </summary>
-internal static class GeometryExtensions
+internal static partial class GeometryExtensions
 {
     /// <summary>
     /// バウンディングボックスの8頂点を取得
@@ -125,11 +125,6 @@ internal static class GeometryExtensions
         return new RTree.Rectangle(minX - margin, minY - margin, maxX + margin, maxY + margin, 0f, 0f);
     }
 
-    public static Autodesk.Revit.DB.Point ToPoint(this XYZ point)
-    {
-        return Autodesk.Revit.DB.Point.Create(point);
-    }
-
     /// <summary>
     /// 曲線を指定の高さへ移動
     /// </summary>
@@ -138,11 +133,6 @@ internal static class GeometryExtensions
         // Shifts by the difference from the start point's Z, so a sloped curve keeps its slope and
         // only the start lands at z.
         return curve.CreateTransformed(Transform.CreateTranslation(XYZ.BasisZ * (z - curve.GetEndPoint(0).Z)));
-    }
-
-    public static XYZ WithZ(this XYZ point, double z)
-    {
-        return new XYZ(point.X, point.Y, z);
     }
 
     /// <summary>
@@ -329,6 +319,50 @@ internal static class GeometryExtensions
         return new Point(point.X, y);
     }
 
+    /// <summary>
+    /// The curve's two end points on the plane Z = 0.
+    /// </summary>
+    public static IEnumerable<XYZ> GetEndPointsXy(this Curve curve)
+    {
+        return Enumerable.Range(0, 2).Select(i => WithZ(curve.GetEndPoint(i), 0d));
+    }
+
+    /// <summary>
+    /// The face of the host element that the reference points to, or null.
+    /// </summary>
+    public static Face GetRefFace(this Reference reference, Element host)
+    {
+        return host.GetGeometryObjectFromReference(reference) as Face;
+    }
+
+    /// <summary>
+    /// Whether the point lies inside the box in plan (X and Y, in model coordinates).
+    /// </summary>
+    public static bool IsPointInYXBox(this BoundingBoxXYZ box, XYZ point)
+    {
+        var corners = GetCorners(box, true);
+        return point.X >= corners.Min(c => c.X) && point.X <= corners.Max(c => c.X)
+            && point.Y >= corners.Min(c => c.Y) && point.Y <= corners.Max(c => c.Y);
+    }
+
+    /// <summary>
+    /// Points along the curve every step of length, from its start.
+    /// </summary>
+    public static IEnumerable<XYZ> SampleCurve(Curve curve, double step)
+    {
+        double length = curve.Length;
+        if (step <= 0 || length <= 0)
+        {
+            yield return curve.GetEndPoint(0);
+            yield break;
+        }
+
+        for (double distance = 0d; distance <= length; distance += step)
+        {
+            yield return curve.Evaluate(distance / length, true);
+        }
+    }
+
     public static bool IsDownward(this Arc arc)
     {
         return arc.Normal.Z < 0d;
@@ -382,16 +416,6 @@ internal static class GeometryExtensions
         }
     }
 
-    public static g3.Vector3d ToVector3d(this XYZ point)
-    {
-        return new g3.Vector3d(point.X, point.Y, point.Z);
-    }
-
-    public static XYZ ToXYZ(this g3.Vector3d vector)
-    {
-        return new XYZ(vector.x, vector.y, vector.z);
-    }
-
     private static IList<g3.Vector3d> GetVertices(Mesh mesh)
     {
         return mesh.Vertices.Select(v => v.ToVector3d()).ToList();
@@ -403,12 +427,6 @@ internal static class GeometryExtensions
             .Select(i => mesh.get_Triangle(i))
             .Select(t => t.ToIndex3i())
             .ToList();
-    }
-
-    public static g3.Index3i ToIndex3i(this MeshTriangle triangle)
-    {
-        var indices = Enumerable.Range(0, 3).Select(i => triangle.get_Index(i)).ToList();
-        return new g3.Index3i((int)indices[0], (int)indices[1], (int)indices[2]);
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ using System.Reflection;
 /// </summary>
 internal static class LocalizationHelper
 {
-    public static MultiLan Localizer;
+    public static MultiLan.MultiLan Localizer;
     private static string baseFolder = StringPool.Get2(-430928139);
     private static string langFile = StringPool.Get2(-430928130);
 
@@ -30,14 +30,14 @@ internal static class LocalizationHelper
                     var file = Path.Combine(path, langFile);
                     if (File.Exists(file))
                     {
-                        Localizer = new MultiLan(file);
+                        Localizer = new MultiLan.MultiLan(file);
                     }
                 }
             }
 
             if (Localizer is null)
             {
-                var str = Environment.GetEnvironmentVariable(StringPool.Get2(-430928216));
+                var str = System.Environment.GetEnvironmentVariable(StringPool.Get2(-430928216));
                 if (!string.IsNullOrWhiteSpace(str))
                 {
                     var pDir = Directory.GetParent(str);
@@ -46,7 +46,7 @@ internal static class LocalizationHelper
                         var path = Path.Combine(pDir.FullName, baseFolder, langFile);
                         if (File.Exists(path))
                         {
-                            Localizer = new MultiLan(path);
+                            Localizer = new MultiLan.MultiLan(path);
                         }
                     }
                 }

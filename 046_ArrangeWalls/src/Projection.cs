@@ -2,6 +2,7 @@ using ArrangeWalls.Common;
 using Autodesk.Revit.DB;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// A sample point on the path, flattened to Z = 0, with its normalized path parameter and a height
@@ -26,4 +27,14 @@ internal sealed class Projection
     public double? StartParameter = null;
 
     public double? EndParameter = null;
+
+    /// <summary>
+    /// The sample's point on the exterior side (its first layer point), or the path point when it has none.
+    /// </summary>
+    public XYZ GetJDs() => LayerPoints.FirstOrDefault() ?? Origin;
+
+    /// <summary>
+    /// The sample's point on the interior side (its last layer point), or the path point when it has none.
+    /// </summary>
+    public XYZ GetBoundaries() => LayerPoints.LastOrDefault() ?? Origin;
 }

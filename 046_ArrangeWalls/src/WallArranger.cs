@@ -29,11 +29,11 @@ internal sealed partial class WallArranger
         this.walls = walls;
         pathData = new WallArranger2(this.walls, arrangeData);
 
-        if (pathData.Projections.Any(p => p.BottomLevel.HasValue))
-            LowestCutLevel = pathData.Projections.Where(p => p.BottomLevel.HasValue).Min(p => p.BottomLevel.Value);
+        if (pathData.Projections.Any(p => p.StartParameter.HasValue))
+            LowestCutLevel = pathData.Projections.Where(p => p.StartParameter.HasValue).Min(p => p.StartParameter.Value);
 
-        if (pathData.Projections.Any(p => p.TopLevel.HasValue))
-            HighestCutLevel = pathData.Projections.Where(p => p.TopLevel.HasValue).Max(p => p.TopLevel.Value);
+        if (pathData.Projections.Any(p => p.EndParameter.HasValue))
+            HighestCutLevel = pathData.Projections.Where(p => p.EndParameter.HasValue).Max(p => p.EndParameter.Value);
     }
 
     #endregion
@@ -49,7 +49,7 @@ internal sealed partial class WallArranger
 
         foreach (var group in groups)
         {
-            var levels = group.SelectMany(p => new[] { p.BottomLevel, p.TopLevel })
+            var levels = group.SelectMany(p => new[] { p.StartParameter, p.EndParameter })
                 .Where(v => v.HasValue)
                 .Select(v => v.Value)
                 .OrderBy(v => v);
@@ -439,6 +439,32 @@ internal sealed partial class WallArranger
             {
                 index++;
             }
+        }
+    }
+
+    /// <summary>
+    /// Gives each profile a bend at every X where the other profile has one, at its own height
+    /// there (the height of its bend before), so that every wall break has a bottom and a top.
+    /// The added bends are not active, so RemoveCloseOffsets drops them first.
+    /// </summary>
+    private void RefinePolylines(List<PolylineData> polylines)
+    {
+        foreach (var polyline in polylines)
+        {
+            var opposite = polylines.FirstOrDefault(p => !p.IsClosed.Equals(polyline.IsClosed));
+            if (opposite == null || !polyline.Bends.Any())
+                continue;
+
+            foreach (var bend in opposite.Bends)
+            {
+                if (polyline.Bends.Any(p => Math.Round(p.Location.X, 9).Equals(Math.Round(bend.Location.X, 9))))
+                    continue;
+
+                var previous = polyline.Bends.TakeWhile(p => p.Location.X <= bend.Location.X).LastOrDefault() ?? polyline.Bends.First();
+                polyline.Bends.Add(new PointAnchor(new Point(bend.Location.X, previous.Location.Y)) { IsActive = false });
+            }
+
+            polyline.Bends = polyline.Bends.OrderBy(p => p.Location.X).ToList();
         }
     }
 

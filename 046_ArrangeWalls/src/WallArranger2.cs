@@ -386,6 +386,42 @@ internal sealed partial class WallArranger2
         CollectionHelper.HasItems(this.References);
     }
 
+    /// <summary>
+    /// One curve along all the walls on the plane Z = 0: for lines, the line between the two
+    /// extreme end points; for arcs, the arc from the chain's first start to its last end through
+    /// the point where the first curve ends (or its middle); any other curve as it is.
+    /// </summary>
+    private Curve CreatePathCurve()
+    {
+        List<Curve> curves = this.walls
+            .Select(wall => (wall.Location as LocationCurve)?.Curve)
+            .Where(curve => curve != null)
+            .Select(curve => GeometryExtensions.TranslateToLevel(curve, 0d))
+            .ToList();
+        if (!curves.Any())
+        {
+            return null;
+        }
+
+        Line first = curves.First() as Line;
+        if (first != null)
+        {
+            Line axis = Line.CreateUnbound(first.GetEndPoint(0), first.Direction);
+            List<XYZ> ends = curves.SelectMany(curve => new[] { curve.GetEndPoint(0), curve.GetEndPoint(1) }).ToList();
+            XYZ start = ends.OrderBy(point => axis.Project(point).Parameter).First();
+            XYZ end = ends.OrderBy(point => axis.Project(point).Parameter).Last();
+            return Line.CreateBound(axis.Project(start).XYZPoint, axis.Project(end).XYZPoint);
+        }
+
+        List<Curve> chain = CurveGeometry.ChainCurves(curves);
+        if (chain.Count > 1 && chain.All(curve => curve is Arc))
+        {
+            return Arc.Create(chain.First().GetEndPoint(0), chain.Last().GetEndPoint(1), chain.First().GetEndPoint(1));
+        }
+
+        return chain.First();
+    }
+
     private Element GetViewElement(UIView uiView)
     {
         return this.document.GetElement(uiView.ViewId);

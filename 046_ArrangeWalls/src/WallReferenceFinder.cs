@@ -1,6 +1,7 @@
 using ArrangeWalls.BL;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using ArrangeWalls.Common.CurvesUtils;
 using RTree;
 using System.Collections.Generic;
 using System.Linq;
@@ -354,6 +355,57 @@ internal sealed class WallReferenceFinder
         {
             projection.StartParameter = layers.First();
         }
+    }
+
+    /// <summary>
+    /// The edges of the referenced elements (host or linked) inside the walls' bounds, each with its
+    /// line on the plane Z = 0 on the given side: its start point is where the path is sampled, so
+    /// that the pattern breaks where an element's edge ends. Near the projections only, when there
+    /// are any; curves given are used instead of the elements' own.
+    /// </summary>
+    public IEnumerable<ProjectionLine> ProjectReferences(List<Reference> references, List<Projection> projections, bool isExterior, BoundingBoxXYZ wallBounds, IEnumerable<Curve> curves)
+    {
+        if (curves == null)
+        {
+            var found = new List<Curve>();
+            foreach (var reference in references)
+            {
+                var element = _doc.GetElement(reference);
+                var transform = Transform.Identity;
+                if (element is RevitLinkInstance link)
+                {
+                    element = link.GetLinkDocument()?.GetElement(reference.LinkedElementId);
+                    transform = link.GetTotalTransform();
+                }
+
+                if (element == null)
+                    continue;
+
+                found.AddRange(GetCachedCurves(element, wallBounds).Select(c => c.CreateTransformed(transform)));
+            }
+
+            curves = found;
+        }
+
+        if (projections != null && projections.Any())
+            curves = CurveExtractor.FilterCurvesNearPoints(projections, curves);
+
+        var lines = new List<ProjectionLine>();
+        foreach (var curve in curves)
+        {
+            XYZ start = isExterior ? curve.GetEndPoint(0) : curve.GetEndPoint(1);
+            XYZ end = isExterior ? curve.GetEndPoint(1) : curve.GetEndPoint(0);
+            if (start.DistanceTo(end) < _tol || GeometryExtensions.WithZ(start, 0d).DistanceTo(GeometryExtensions.WithZ(end, 0d)) < _tol)
+                continue;
+
+            lines.Add(new ProjectionLine
+            {
+                Source = Line.CreateBound(start, end),
+                Projection = Line.CreateBound(GeometryExtensions.WithZ(start, 0d), GeometryExtensions.WithZ(end, 0d))
+            });
+        }
+
+        return lines;
     }
 
     bool IsVisible(Element ele) => !ele.IsHidden(_uiDoc.ActiveGraphicalView);

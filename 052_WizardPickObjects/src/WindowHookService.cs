@@ -97,7 +97,7 @@ internal sealed class WindowHookService
             else
             {
                 dragEnd = point;
-                if (host.GetPickState() == ActivationMode.SelectObject && (dragEnd - dragStart).Length > DragDistance)
+                if (host.GetPickState() == ActivationMode.SelectObject && host.GetPickProcessorOptions()?.UsePickObjectToRectangleSwitch != false && (dragEnd - dragStart).Length > DragDistance)
                 {
                     host.SetSelectionMode(PostAction.RectangleSelection);
                     host.Finish();

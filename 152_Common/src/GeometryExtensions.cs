@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Autodesk.Revit.DB;
 
-internal static class GeometryExtensions
+internal static partial class GeometryExtensions
 {
     public static ProfileLoop ToCurveLoopModel(this CurveLoop curveLoop)
     {

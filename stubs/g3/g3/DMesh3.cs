@@ -21,7 +21,7 @@ namespace g3
             return _vertices.Count - 1;
         }
 
-        private List<Index4i> Edges()
+        public List<Index4i> Edges()
         {
             var edges = new Dictionary<(int, int), Index4i>();
             foreach (int tid in TriangleIndices())

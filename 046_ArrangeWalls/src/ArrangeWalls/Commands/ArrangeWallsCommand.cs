@@ -6,7 +6,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CheckMulti;
-using prjOldConnector;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

@@ -46,6 +46,11 @@ namespace WizardPickObjects.MultiPickObject
 
         public bool UseLinks { get; set; }
 
+        /// <summary>
+        /// Whether a click pick that the mouse drags turns into a rectangle selection (the window hook does it).
+        /// </summary>
+        public bool UsePickObjectToRectangleSwitch { get; set; } = true;
+
         public bool UseSubTransactions { get; set; }
 
         /// <summary>

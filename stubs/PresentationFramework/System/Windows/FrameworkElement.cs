@@ -1,7 +1,8 @@
-// Stand-in for WPF's PresentationFramework under Mono: an element laid out in a window.
+// Stand-in for WPF's PresentationFramework under Mono: an element laid out in a window, with the data its bindings read.
 namespace System.Windows
 {
     public class FrameworkElement : UIElement
     {
+        public object DataContext { get; set; }
     }
 }

@@ -182,8 +182,8 @@ namespace ArrangeWalls.BL.UIControl
             var options = new PickProcessorOptions()
             {
                 ObjectType = ObjectType.PointOnElement,
-                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.NoReaction,
-                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.NoReaction,
+                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
+                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
                 PickObjectSelectionFilter = _currentFilter,
                 RectangleSelectionFilter = _currentFilter,
                 PromptPickObject = LocalizationHelper.Translate(MessageResources.SelectWalls),
@@ -246,8 +246,8 @@ namespace ArrangeWalls.BL.UIControl
             var options = new PickProcessorOptions()
             {
                 ObjectType = ObjectType.PointOnElement,
-                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.NoReaction,
-                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.NoReaction,
+                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
+                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
                 PickObjectSelectionFilter = _currentFilter,
                 RectangleSelectionFilter = _currentFilter,
                 PromptPickObject = LocalizationHelper.Translate(MessageResources.SelectWalls),

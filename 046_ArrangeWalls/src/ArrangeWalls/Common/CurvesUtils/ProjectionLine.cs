@@ -9,5 +9,10 @@ namespace ArrangeWalls.Common.CurvesUtils
     {
         public Line Source;
         public Line Projection;
+
+        /// <summary>
+        /// Where the projected line starts: the point that the path samples.
+        /// </summary>
+        public XYZ XYZPoint => Projection?.GetEndPoint(0);
     }
 }

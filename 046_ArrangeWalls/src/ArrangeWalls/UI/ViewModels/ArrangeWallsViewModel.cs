@@ -5,7 +5,6 @@ using ArrangeWalls.UI.Views;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using EnvironmentTextBox;
-using prjOldConnector;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -87,13 +86,13 @@ namespace ArrangeWalls.UI.ViewModels
             CountSelectedWalls = 0;
 			GetDefaultArrangeParameters();
 
-            (Window.TbMinWallHeightPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, MinimumHeight, InternalUnitType.INTERNAL_UNIT).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.INTERNAL_UNIT);
-            (Window.TbWallDimensionsPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, Depth, InternalUnitType.INTERNAL_UNIT).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.INTERNAL_UNIT);
-            (Window.TbFormationStepPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, StepOffset, InternalUnitType.INTERNAL_UNIT).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.INTERNAL_UNIT);
-            (Window.TbFormationStepRoundingPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, StepRoundOff, InternalUnitType.INTERNAL_UNIT).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.INTERNAL_UNIT);
-            (Window.TbReferencedBottomPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, DistanceToReference, InternalUnitType.INTERNAL_UNIT).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.INTERNAL_UNIT);
-            (Window.TbMasterPartPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, MainPart, InternalUnitType.INTERNAL_UNIT).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.INTERNAL_UNIT);
-            (Window.TbResidualPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, LeftOver, InternalUnitType.INTERNAL_UNIT).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.INTERNAL_UNIT);
+            (Window.TbMinWallHeightPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, MinimumHeight, InternalUnitType.Length).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.Length);
+            (Window.TbWallDimensionsPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, Depth, InternalUnitType.Length).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.Length);
+            (Window.TbFormationStepPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, StepOffset, InternalUnitType.Length).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.Length);
+            (Window.TbFormationStepRoundingPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, StepRoundOff, InternalUnitType.Length).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.Length);
+            (Window.TbReferencedBottomPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, DistanceToReference, InternalUnitType.Length).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.Length);
+            (Window.TbMasterPartPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, MainPart, InternalUnitType.Length).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.Length);
+            (Window.TbResidualPattern as TextBox).Text = _oldConnector.ChangeTextToExternalUnitFormat(_oldConnector.ConvertFromInternalUnits(_doc, LeftOver, InternalUnitType.Length).ToString().Replace(',', '.'), _doc.GetUnits(), InternalUnitType.Length);
         }
 		
 		private void GetDefaultArrangeParameters()
@@ -423,10 +422,10 @@ namespace ArrangeWalls.UI.ViewModels
                         double? minJoinLevel = null;
                         double? maxJoinLevel = null;
 
-                        if (changes.Any(c => c.IsJoinUp))
-                            minJoinLevel = changes.Where(c => c.IsJoinUp).Min(c => c.JoinProp);
-                        if (changes.Any(c => c.IsJoinDown))
-                            maxJoinLevel = changes.Where(c => c.IsJoinDown).Max(c => c.JoinProp);
+                        if (changes.Any(c => c.LowestCutLevel.HasValue))
+                            minJoinLevel = changes.Where(c => c.LowestCutLevel.HasValue).Min(c => c.LowestCutLevel.Value);
+                        if (changes.Any(c => c.HighestCutLevel.HasValue))
+                            maxJoinLevel = changes.Where(c => c.HighestCutLevel.HasValue).Max(c => c.HighestCutLevel.Value);
 
                         // A sequence with no join in either direction cannot be arranged, and that
                         // aborts the whole run.

@@ -22,6 +22,8 @@ namespace Autodesk.Revit.ApplicationServices
 
         public static FailureDefinitionRegistry GetFailureDefinitionRegistry() => new FailureDefinitionRegistry();
 
+        public bool IsValidObject => true;
+
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 
         /// <summary>Opens a new family document from a template file; like the host's, it is titled FamilyN, N counting the session's new families, and its active view is the template's plan view.</summary>

@@ -8,6 +8,13 @@ namespace Autodesk.Revit.DB
             public static FailureDefinitionId ColumnInsideWall { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f001"));
         }
 
+        public static class CreationFailures
+        {
+            public static FailureDefinitionId CannotDrawWalls { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e202"));
+            public static FailureDefinitionId CannotDrawWallsError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e203"));
+            public static FailureDefinitionId CannotMakeWall { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e201"));
+        }
+
         public static class CutFailures
         {
             public static FailureDefinitionId CannotCutInstanceOutGenError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c003"));

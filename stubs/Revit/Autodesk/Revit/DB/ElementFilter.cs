@@ -5,6 +5,8 @@ namespace Autodesk.Revit.DB
     {
         public bool Inverted { get; protected set; }
 
+        public bool IsValidObject => true;
+
         public bool PassesFilter(Element element) => Passes(element) != Inverted;
 
         protected abstract bool Passes(Element element);

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): casts a ray against the faces of the targeted element's solids in the view's document.
+// Stand-in for the host (Revit API): casts a ray against the faces of the targeted element's solids (or of the elements that pass its filter) in the view's document.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,6 +6,7 @@ namespace Autodesk.Revit.DB
 {
     public class ReferenceIntersector
     {
+        private readonly ElementFilter _filter;
         private readonly ElementId _targetElementId;
         private readonly FindReferenceTarget _targetType;
         private readonly View3D _view;
@@ -17,19 +18,37 @@ namespace Autodesk.Revit.DB
             _view = view3d;
         }
 
+        public ReferenceIntersector(ElementFilter filter, FindReferenceTarget targetType, View3D view3d)
+        {
+            _filter = filter;
+            _targetType = targetType;
+            _view = view3d;
+        }
+
         /// <summary>Every face of the target crossed by the ray from origin along direction, nearest first (faces only are looked for here).</summary>
         public IList<ReferenceWithContext> Find(XYZ origin, XYZ direction)
         {
             var hits = new List<ReferenceWithContext>();
-            var element = _view.Document.GetElement(_targetElementId);
-            if (element == null || (_targetType != FindReferenceTarget.Face && _targetType != FindReferenceTarget.All))
+            var elements = _targetElementId != null
+                ? new[] { _view.Document.GetElement(_targetElementId) }.Where(e => e != null)
+                : _view.Document.Elements.Where(e => _filter == null || _filter.PassesFilter(e)).ToList();
+            if (_targetType != FindReferenceTarget.Face && _targetType != FindReferenceTarget.All)
                 return hits;
             var ray = Line.CreateBound(origin, origin + direction.Normalize() * 1e6);
-            foreach (var face in element.get_Geometry(new Options()).OfType<Solid>().SelectMany(s => s.Faces))
-                if (face.Intersect(ray, out var results) == SetComparisonResult.Overlap)
-                    foreach (IntersectionResult r in results)
-                        hits.Add(new ReferenceWithContext(new Reference(element, face) { GlobalPoint = r.XYZPoint }, r.XYZPoint.DistanceTo(origin)));
+            foreach (var element in elements)
+                foreach (var face in element.get_Geometry(new Options())?.OfType<Solid>().SelectMany(s => s.Faces) ?? Enumerable.Empty<Face>())
+                    if (face.Intersect(ray, out var results) == SetComparisonResult.Overlap)
+                        foreach (IntersectionResult r in results)
+                            hits.Add(new ReferenceWithContext(new Reference(element, face) { GlobalPoint = r.XYZPoint }, r.XYZPoint.DistanceTo(origin)));
             return hits.OrderBy(h => h.Proximity).ToList();
         }
+
+        /// <summary>The nearest face crossed by the ray, or null.</summary>
+        public ReferenceWithContext FindNearest(XYZ origin, XYZ direction) => Find(origin, direction).FirstOrDefault();
+
+        /// <summary>Linked documents are not searched by the stand-in.</summary>
+        public bool FindReferencesInRevitLinks { get; set; }
+
+        public bool IsValidObject => true;
     }
 }

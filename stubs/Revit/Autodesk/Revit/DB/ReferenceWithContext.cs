@@ -13,6 +13,8 @@ namespace Autodesk.Revit.DB
 
         public Reference GetReference() => _reference;
 
+        public bool IsValidObject => true;
+
         public double Proximity { get; }
     }
 }

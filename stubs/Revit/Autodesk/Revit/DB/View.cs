@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
     public class View : Element
     {
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
+        private readonly HashSet<ElementId> _hiddenCategoryIds = new HashSet<ElementId>();
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
@@ -27,6 +28,8 @@ namespace Autodesk.Revit.DB
                 copy.AddParameter(new Parameter(parameter.Definition, parameter.StorageType));
             return Document.AddElement(copy).Id;
         }
+
+        public bool GetCategoryHidden(ElementId categoryId) => _hiddenCategoryIds.Contains(categoryId);
 
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
@@ -57,6 +60,14 @@ namespace Autodesk.Revit.DB
         public XYZ RightDirection { get; set; } = XYZ.BasisX;
 
         public int Scale { get; set; } = 100;
+
+        public void SetCategoryHidden(ElementId categoryId, bool hide)
+        {
+            if (hide)
+                _hiddenCategoryIds.Add(categoryId);
+            else
+                _hiddenCategoryIds.Remove(categoryId);
+        }
 
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) =>
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);

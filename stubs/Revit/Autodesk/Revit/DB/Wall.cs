@@ -43,6 +43,15 @@ namespace Autodesk.Revit.DB
             return new List<GeometryObject> { GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, height) };
         }
 
+        /// <summary>A wall along the curve, of the type, from the level plus the base offset up by the height.</summary>
+        public static Wall Create(Document document, Curve curve, ElementId wallTypeId, ElementId levelId, double height, double offset, bool flip, bool structural)
+        {
+            var wall = new Wall(curve, document.GetElement(wallTypeId) as WallType, levelId, height) { Flipped = flip };
+            wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).Set(offset);
+            wall.AddParameter(new Parameter(new InternalDefinition("Structural", BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT), StorageType.Integer)).Set(structural ? 1 : 0);
+            return document.AddElement(wall);
+        }
+
         /// <summary>A wall whose shape is the given closed profile in a vertical plane; its location line runs along the profile's foot.</summary>
         public static Wall Create(Document document, IList<Curve> profile, ElementId wallTypeId, ElementId levelId, bool structural)
         {

@@ -37,6 +37,8 @@ namespace Autodesk.Revit.UI
         }
 
         /// <summary>The user places instances of the type until Esc; no one places any here, so the placement is cancelled as by Esc.</summary>
+        public bool IsValidObject => Document.IsValidObject;
+
         public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol) =>
             throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the placement.");
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace ArrangeWalls.BL.Arrange.Data
@@ -11,5 +12,10 @@ namespace ArrangeWalls.BL.Arrange.Data
     {
         public List<List<Wall>> WallGroupsByPrimitives = new List<List<Wall>>();
         public List<Wall> Sequence = new List<Wall>();
+
+        /// <summary>
+        /// The chain can still be arranged: it holds walls and all are still in the document.
+        /// </summary>
+        public bool IsValidObject => Sequence.Count > 0 && Sequence.All(w => w.IsValidObject);
     }
 }

@@ -54,6 +54,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Schema Schema { get; }
 
+        public Guid SchemaGUID => Schema?.GUID ?? Guid.Empty;
+
         public void Set<T>(string fieldName, T value)
         {
             GetFieldOrThrow(fieldName);
