@@ -10,6 +10,7 @@ using PasteRailing.Common.UnitConverterNS;
 using PasteRailing.MainLogic;
 using PasteRailing.Messages;
 using PasteRailing.Storages;
+using PasteRailing.StorageSubstituteManagerNS;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -208,6 +209,38 @@ namespace EnvLoader.Tests
             RailingIdentityStorageV2.Remove(new List<Element> { wall });
             Assert.Empty(RailingIdentityStorageV2.Get(wall));
             Assert.True(RailingIdentityStorageV2.IsRailingWallPluginElement(wall));
+        }
+
+        // The plug-in that the storage manager finds: options saved in the older schema (104's) move to the current
+        // storage, and the old entity goes.
+        [Fact]
+        public void StorageSubstitution_MovesTheOlderOptionsToTheCurrentStorage()
+        {
+            var doc = Project(out var type);
+            var oldSchema = Autodesk.Revit.DB.ExtensibleStorage.Schema.Lookup(new Guid(PasteRailing.Storages.Obsolete.OptionsStorage.Guid))
+                ?? PasteRailing.Storages.Obsolete.OptionsStorage.CreateSchema();
+            var manager = new StorageSubstituteManager();
+            Assert.False(manager.DoObsoleteStoragesExist(doc));
+
+            using (var transaction = new Transaction(doc))
+            {
+                transaction.Start("Old options");
+                var old = new Autodesk.Revit.DB.ExtensibleStorage.Entity(oldSchema);
+                old.Set("railingTypeUniqueId", type.Id.IntegerValue);
+                old.Set("offsetEnd", 2.0, DisplayUnitType.DUT_DECIMAL_FEET);
+                old.Set("offsetPath", 0.5, DisplayUnitType.DUT_DECIMAL_FEET);
+                old.Set("joinRailing", true);
+                old.Set("deleteExisting", false);
+                Autodesk.Revit.DB.ExtensibleStorage.DataStorage.Create(doc).SetEntity(old);
+                Assert.True(manager.DoObsoleteStoragesExist(doc));
+
+                manager.SubstituteObsoleteStoragesWithNewOnes(doc);
+                transaction.Commit();
+            }
+
+            Assert.False(manager.DoObsoleteStoragesExist(doc));
+            WallRailingOptions moved = OptionsStorageV2.Get(doc);
+            Assert.Equal((0.5, 2.0, true, type.UniqueId), (moved.OffsetPath, moved.OffsetEnd, moved.JoinRailing, moved.RailingTypeUniqueId));
         }
 
         // The options kept on a railing: the offsets and join choice it was placed with, and its type as it is now.

@@ -5,7 +5,7 @@ using System.Linq;
 /// <summary>
 /// 造型类
 /// </summary>
-internal static class DirectShapeFactory
+internal static partial class DirectShapeFactory
 {
     /// <summary>
     /// 创建形状

@@ -8,7 +8,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using Autodesk.Revit.UI;
 internal static class NativeWindowHelper
 {

@@ -3,6 +3,8 @@ namespace Autodesk.Revit.DB
 {
     public class SaveAsOptions
     {
+        public int MaximumBackups { get; set; } = 20;
+
         public bool OverwriteExistingFile { get; set; }
     }
 }
