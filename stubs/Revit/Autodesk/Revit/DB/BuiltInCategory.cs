@@ -29,11 +29,15 @@ namespace Autodesk.Revit.DB
         OST_SharedBasePoint = -2001272,
         OST_Sketch = -2000095,
         OST_SketchLines = -2000045,
+        OST_Roads = -2001360,
+        OST_Roofs = -2000035,
+        OST_Stairs = -2000120,
         OST_StairsSketchBoundaryLines = -2000067,
         OST_StairsSketchRiserLines = -2000068,
         OST_StructuralFoundation = -2001300,
         OST_TextNotes = -2000300,
         OST_Topography = -2001340,
+        OST_TopographyHiddenLines = -2001341,
         OST_Toposolid = -2001352,
         OST_Viewers = -2000279,
         OST_Views = -2000278,
@@ -47,7 +51,6 @@ namespace Autodesk.Revit.DB
         OST_Hardscape = -2001375,
         OST_Planting = -2001360,
         OST_PlantingTags = -2005014,
-        OST_Roofs = -2000035,
         OST_SitePropertyLineSegmentTags = -2005026,
     }
 }

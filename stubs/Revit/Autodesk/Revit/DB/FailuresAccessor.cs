@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
     public class FailuresAccessor
     {
         private readonly List<FailureMessage> _messages;
+        private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
 
         private readonly Document _document;
 
@@ -21,6 +22,8 @@ namespace Autodesk.Revit.DB
         public void DeleteWarning(FailureMessageAccessor failure) => _messages.Remove(failure.Message);
 
         public Document GetDocument() => _document;
+
+        public FailureHandlingOptions GetFailureHandlingOptions() => _failureHandlingOptions;
 
         public IList<FailureMessageAccessor> GetFailureMessages() => _messages.Select(m => new FailureMessageAccessor(m)).ToList();
 
@@ -40,5 +43,7 @@ namespace Autodesk.Revit.DB
             foreach (var failure in failures.ToList())
                 ResolveFailure(failure);
         }
+
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
     }
 }
