@@ -165,9 +165,10 @@ namespace EnvLoader.Tests
         {
             var doc = new Document();
             var opening = doc.AddElement(new FamilyInstance());
-            var original = Curb(doc, ElementId.InvalidElementId, opening);
+            var type = doc.AddElement(new RailingType()).Id;
+            var original = Curb(doc, type, opening);
             StorageMarkCurbV2.Set(original);
-            var copy = Curb(doc, ElementId.InvalidElementId, opening);
+            var copy = Curb(doc, type, opening);
             StorageMarkCurbV2.SetToElem(copy, original.UniqueId);
 
             new CurbCreateUpdater(new AddInId(Guid.NewGuid())).Execute(new UpdaterData(doc, new List<ElementId> { original.Id, copy.Id }, new List<ElementId>(), new List<ElementId>()));

@@ -1,4 +1,4 @@
-static class UnitConversion
+static partial class UnitConversion
 {
     /// <summary>
     /// Static and writable, so a change here affects every reader.

@@ -1,7 +1,7 @@
 /// <summary>
 /// Единицы измерения и допуски
 /// </summary>
-internal static class UnitConversion
+internal static partial class UnitConversion
 {
     /// <summary>
     ///     Допуск

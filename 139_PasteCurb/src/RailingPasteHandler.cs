@@ -15,6 +15,8 @@ using PasteCurb.Messages;
 using PasteCurb.Utils.TransactionManagerNS;
 using PasteCurb.IoC;
 
+namespace PasteCurb; // the paste curb tool's own handler: 046 holds another global class of the same name
+
 /// <summary>
 /// Runs as an external event. SetUpdateData must be called before the event is raised, because
 /// Execute reads the stored ids and document.

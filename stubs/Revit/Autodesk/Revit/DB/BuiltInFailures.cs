@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
 
         public static class CreationFailures
         {
+            public static FailureDefinitionId CannotCreateCutoutError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c005"));
             public static FailureDefinitionId CannotDrawWalls { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e202"));
             public static FailureDefinitionId CannotDrawWallsError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e203"));
             public static FailureDefinitionId CannotMakeWall { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e201"));
@@ -21,11 +22,6 @@ namespace Autodesk.Revit.DB
             public static FailureDefinitionId CutoutNotCuttingAnything { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c001"));
             public static FailureDefinitionId CutoutNotCuttingAnythingDeleteOpening { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c002"));
             public static FailureDefinitionId HostCutoutForInsertionFailure { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c004"));
-        }
-
-        public static class CreationFailures
-        {
-            public static FailureDefinitionId CannotCreateCutoutError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c005"));
         }
 
         public static class DimensionFailures

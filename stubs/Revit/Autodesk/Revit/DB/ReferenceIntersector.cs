@@ -46,9 +46,6 @@ namespace Autodesk.Revit.DB
             return hits.OrderBy(h => h.Proximity).ToList();
         }
 
-        /// <summary>The nearest face crossed by the ray, or null.</summary>
-        public ReferenceWithContext FindNearest(XYZ origin, XYZ direction) => Find(origin, direction).FirstOrDefault();
-
         /// <summary>Linked documents are not searched by the stand-in.</summary>
         public bool FindReferencesInRevitLinks { get; set; }
 

@@ -7,7 +7,6 @@ namespace Autodesk.Revit.DB
     public class View : Element
     {
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
-        private readonly HashSet<ElementId> _hiddenCategoryIds = new HashSet<ElementId>();
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 

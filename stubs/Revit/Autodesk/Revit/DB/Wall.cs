@@ -65,14 +65,6 @@ namespace Autodesk.Revit.DB
             return document.AddElement(wall);
         }
 
-        /// <summary>A straight wall of the given height along the curve, its base offset from the level.</summary>
-        public static Wall Create(Document document, Curve curve, ElementId wallTypeId, ElementId levelId, double height, double offset, bool flip, bool structural)
-        {
-            var wall = new Wall(curve, document.GetElement(wallTypeId) as WallType, levelId, height) { Flipped = flip };
-            wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).Set(offset);
-            return document.AddElement(wall);
-        }
-
         public bool Flipped { get; set; }
 
         public XYZ Orientation

@@ -36,16 +36,13 @@ namespace Autodesk.Revit.UI
             return _openViews;
         }
 
-        /// <summary>The user places instances of the type until Esc; no one places any here, so the placement is cancelled as by Esc.</summary>
         public bool IsValidObject => Document.IsValidObject;
 
+        /// <summary>The user places instances of the type until Esc; no one places any here, so the placement is cancelled as by Esc.</summary>
         public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol) =>
             throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the placement.");
 
         public void RefreshActiveView() { }
-
-        /// <summary>The document is open, so the object stands.</summary>
-        public bool IsValidObject => Document != null;
 
         public Selection.Selection Selection { get; }
 
