@@ -272,7 +272,7 @@ namespace EnvLoader.Tests
                 using (var t = new Transaction(famDoc, "types"))
                 {
                     t.Start();
-                    var p = famDoc.FamilyManager.AddParameter("BldrWallId", GroupTypeId.Geometry, null, false);
+                    var p = famDoc.FamilyManager.AddParameter("BldrWallId", GroupTypeId.Geometry, (Category)null, false);
                     famDoc.FamilyManager.NewType("Hueco-" + wallId);
                     famDoc.FamilyManager.Set(p, wallId);
                     t.Commit();

@@ -11,7 +11,7 @@ namespace RevitLegendGenerator.Entities.Geometry
         {
             // Default Options are used, so geometry comes at the default detail level with no
             // view.
-            return ConverterSolid(element.get_Geometry(new Options()));
+            return ConverterSolid(element.get_Geometry(new Autodesk.Revit.DB.Options()));
         }
 
         #endregion

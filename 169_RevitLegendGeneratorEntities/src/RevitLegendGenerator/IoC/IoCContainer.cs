@@ -34,6 +34,11 @@ public class IoCContainer {
     private T Resolve<T>() {
         return _container.Resolve<T>();
     }
+
+    /// <summary>
+    /// The legend generator's shared facade, resolved from the single container.
+    /// </summary>
+    public static IApplicationFacade ApplicationFacade => LazyInstance.Value.Resolve<IApplicationFacade>();
     
     private void RegisterTypes() {
         // These registrations are transient, so each resolve builds a new instance. Only
@@ -54,7 +59,7 @@ public class IoCContainer {
             .RegisterType<ILegendView, RevitLegendView>()
             .RegisterType<ILegendComponentsUpdater, RevitLegendComponentsUpdater>()
             .RegisterType<IIdentityStorage, IdentityStorage>()
-            .RegisterType<IApplicationFacade, RevitApplicationFacade>(
+            .RegisterType<IApplicationFacade, RevitLegendGenerator.Services.RevitApplicationFacade>(
                 new ContainerControlledLifetimeManager()
             );
     }

@@ -1,5 +1,6 @@
 // Stand-in for the host (Revit API): the host application (version, language, its documents).
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Visual;
 
@@ -31,6 +32,21 @@ namespace Autodesk.Revit.ApplicationServices
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The family template " + templateFileName + " does not exist.");
             string title = "Family" + (++_newFamilyCount);
             var document = new Document(this) { IsFamilyDocument = true, Title = title, OwnerFamily = new Family { Name = title } };
+            Documents.Add(document);
+            return document;
+        }
+
+        /// <summary>Opens a document saved to a file (the stand-in's file holds the document's title); a family file (.rfa) opens as a family document. A document already open from that file is handed back.</summary>
+        public Document OpenDocumentFile(string modelPath)
+        {
+            if (string.IsNullOrEmpty(modelPath) || !System.IO.File.Exists(modelPath))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The file " + modelPath + " does not exist.");
+            var open = Documents.FirstOrDefault(d => d.PathName == modelPath && !d.IsClosed);
+            if (open != null)
+                return open;
+            string title = System.IO.File.ReadAllText(modelPath);
+            bool isFamily = string.Equals(System.IO.Path.GetExtension(modelPath), ".rfa", System.StringComparison.OrdinalIgnoreCase);
+            var document = new Document(this) { Title = title, PathName = modelPath, IsFamilyDocument = isFamily, OwnerFamily = isFamily ? new Family { Name = title } : null };
             Documents.Add(document);
             return document;
         }

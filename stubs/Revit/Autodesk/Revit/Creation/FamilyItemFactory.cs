@@ -1,8 +1,30 @@
 // Stand-in for the host (Revit API): the creation methods of a family document.
+using Autodesk.Revit.DB;
+
 namespace Autodesk.Revit.Creation
 {
     public class FamilyItemFactory : Document
     {
-        internal FamilyItemFactory(Autodesk.Revit.DB.Document document) : base(document) { }
+        private readonly Autodesk.Revit.DB.Document _familyDocument;
+
+        internal FamilyItemFactory(Autodesk.Revit.DB.Document document) : base(document)
+        {
+            _familyDocument = document;
+        }
+
+        /// <summary>Locks the two references together: a dimension between them that holds them aligned.</summary>
+        public Dimension NewAlignment(View view, Reference reference1, Reference reference2)
+        {
+            var references = new ReferenceArray();
+            references.Append(reference1);
+            references.Append(reference2);
+            return _familyDocument.AddElement(new Dimension(view, null, references) { OwnerViewId = view?.Id ?? ElementId.InvalidElementId });
+        }
+
+        public Dimension NewDimension(View view, Line line, ReferenceArray references) =>
+            _familyDocument.AddElement(new Dimension(view, line, references) { OwnerViewId = view?.Id ?? ElementId.InvalidElementId });
+
+        public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) =>
+            _familyDocument.AddElement(new ReferencePlane { BubbleEnd = bubbleEnd, FreeEnd = freeEnd, CutVector = cutVec });
     }
 }

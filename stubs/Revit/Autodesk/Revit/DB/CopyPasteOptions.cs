@@ -3,5 +3,10 @@ namespace Autodesk.Revit.DB
 {
     public class CopyPasteOptions
     {
+        private IDuplicateTypeNamesHandler _duplicateTypeNamesHandler;
+
+        public IDuplicateTypeNamesHandler GetDuplicateTypeNamesHandler() => _duplicateTypeNamesHandler;
+
+        public void SetDuplicateTypeNamesHandler(IDuplicateTypeNamesHandler handler) => _duplicateTypeNamesHandler = handler;
     }
 }

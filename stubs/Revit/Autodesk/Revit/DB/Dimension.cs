@@ -19,6 +19,8 @@ namespace Autodesk.Revit.DB
 
         public Curve Curve { get; }
 
+        public FamilyParameter FamilyLabel { get; set; }
+
         public ReferenceArray References { get; }
 
         public View View { get; }

@@ -24,6 +24,28 @@ namespace Autodesk.Revit.DB
             }
             return copies;
         }
+        /// <summary>Copies view-specific elements from one view into another: each copy keeps its kind, name, category and parameter values, stands in the destination view, moved by the transform.</summary>
+        public static ICollection<ElementId> CopyElements(View sourceView, ICollection<ElementId> elementsToCopy, View destinationView, Transform additionalTransform, CopyPasteOptions options)
+        {
+            var copies = new List<ElementId>();
+            foreach (var id in elementsToCopy)
+            {
+                var source = sourceView.Document.GetElement(id);
+                if (source == null)
+                    continue;
+                var copy = (Element)System.Activator.CreateInstance(source.GetType());
+                copy.Name = source.Name;
+                copy.Category = source.Category;
+                copy.TypeId = source.TypeId;
+                copy.OwnerViewId = destinationView.Id;
+                copy.Location = source.Location is LocationPoint p ? new LocationPoint(additionalTransform == null ? p.Point : additionalTransform.OfPoint(p.Point)) : source.Location;
+                foreach (var parameter in source.GetOrderedParameters())
+                    copy.AddParameter(parameter.Copy());
+                copies.Add(destinationView.Document.AddElement(copy).Id);
+            }
+            return copies;
+        }
+
         public static void MoveElement(Document document, ElementId elementToMove, XYZ translation) =>
             MoveElements(document, new List<ElementId> { elementToMove }, translation);
 

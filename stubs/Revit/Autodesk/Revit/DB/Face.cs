@@ -60,7 +60,7 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>Stand-in only: the face's UV frame: the outer loop's first corner, its first edge and the normal crossed with it.</summary>
-        private (XYZ Origin, XYZ U, XYZ V) Frame()
+        internal (XYZ Origin, XYZ U, XYZ V) Frame()
         {
             var outline = Outline;
             var u = (outline[1] - outline[0]).Normalize();

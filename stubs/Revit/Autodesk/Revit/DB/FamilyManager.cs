@@ -24,6 +24,18 @@ namespace Autodesk.Revit.DB
             return parameter;
         }
 
+        public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, ForgeTypeId specTypeId, bool isInstance) =>
+            AddParameter(parameterName, groupTypeId, (Category)null, isInstance);
+
+        /// <summary>Ties an element's parameter in the family to a family parameter (recorded; the family drives it).</summary>
+        public void AssociateElementParameterToFamilyParameter(Parameter elementParameter, FamilyParameter familyParameter)
+        {
+            RequireTransaction();
+            if (elementParameter == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The element parameter is null.");
+            _associations[elementParameter] = familyParameter;
+        }
+
         public FamilyType CurrentType
         {
             get => _currentType;
@@ -42,6 +54,9 @@ namespace Autodesk.Revit.DB
             _types.Remove(_currentType);
             _currentType = _types.FirstOrDefault();
         }
+
+        public FamilyParameter GetAssociatedFamilyParameter(Parameter elementParameter) =>
+            _associations.TryGetValue(elementParameter, out var familyParameter) ? familyParameter : null;
 
         public FamilyType NewType(string typeName)
         {
@@ -69,6 +84,8 @@ namespace Autodesk.Revit.DB
             _currentType.Name = typeName;
         }
 
+        public void Set(FamilyParameter familyParameter, double value) => Store(familyParameter, value);
+
         public void Set(FamilyParameter familyParameter, ElementId value) => Store(familyParameter, value);
 
         public void Set(FamilyParameter familyParameter, string value) => Store(familyParameter, value);
@@ -91,6 +108,7 @@ namespace Autodesk.Revit.DB
             _currentType.Values[familyParameter.Definition.Name] = value;
         }
 
+        private readonly Dictionary<Parameter, FamilyParameter> _associations = new Dictionary<Parameter, FamilyParameter>();
         private FamilyType _currentType;
         private readonly Document _document;
         private readonly List<FamilyParameter> _parameters = new List<FamilyParameter>();

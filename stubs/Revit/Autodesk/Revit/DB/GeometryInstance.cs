@@ -32,6 +32,8 @@ namespace Autodesk.Revit.DB
 
         public GeometryElement GetInstanceGeometry(Transform transform) => GetInstanceGeometry().GetTransformed(transform);
 
+        public GeometryElement GetSymbolGeometry() => SymbolGeometry;
+
         public SymbolGeometryId GetSymbolGeometryId() => new SymbolGeometryId(Symbol?.Id ?? ElementId.InvalidElementId);
 
         /// <summary>The symbol's element, as hosts before 2024 hand it out.</summary>

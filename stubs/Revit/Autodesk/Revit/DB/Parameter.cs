@@ -31,6 +31,9 @@ namespace Autodesk.Revit.DB
             _value = null;
             return true;
         }
+        /// <summary>Stand-in only: a parameter of the same definition holding the same value, for a copied element.</summary>
+        internal Parameter Copy() => new Parameter(Definition, StorageType) { _value = _value, GUID = GUID, Id = Id, IsReadOnly = IsReadOnly };
+
         public Definition Definition { get; }
 
         public Element Element { get; internal set; }

@@ -61,5 +61,11 @@ namespace Autodesk.Revit.DB
 
         internal override Face Transformed(Transform transform) =>
             new PlanarFace(Loops.Select(l => CurveLoop.CreateViaTransform(l, transform)).ToList());
+
+        /// <summary>The face's U direction: along its outer loop's first edge.</summary>
+        public XYZ XVector => Frame().U;
+
+        /// <summary>The face's V direction: the normal crossed with the U direction.</summary>
+        public XYZ YVector => Frame().V;
     }
 }

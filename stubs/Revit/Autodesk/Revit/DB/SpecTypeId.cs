@@ -33,6 +33,10 @@ namespace Autodesk.Revit.DB
         {
             public static ForgeTypeId YesNo { get; } = new ForgeTypeId("autodesk.spec:spec.bool-1.0.0");
         }
+        public static class Reference
+        {
+            public static ForgeTypeId Material { get; } = new ForgeTypeId("autodesk.spec.aec:material-1.0.0");
+        }
         public static class String
         {
             public static ForgeTypeId Text { get; } = new ForgeTypeId("autodesk.spec:spec.string-2.0.0");

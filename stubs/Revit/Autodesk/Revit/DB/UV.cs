@@ -35,6 +35,8 @@ namespace Autodesk.Revit.DB
 
         public static UV operator *(UV left, double value) => new UV(left.U * value, left.V * value);
 
+        public static UV operator *(double value, UV right) => right * value;
+
         public static UV operator /(UV left, double value) => new UV(left.U / value, left.V / value);
     }
 }

@@ -1,0 +1,9 @@
+namespace RevitLegendGenerator.Entities.Embedded
+{
+    public interface IRevitResourcesFactory
+    {
+        string GetSourceLegendFamily(string targetFamilyName);
+
+        string GetSourceLegendProject();
+    }
+}

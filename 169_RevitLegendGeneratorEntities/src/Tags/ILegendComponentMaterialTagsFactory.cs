@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using RevitLegendGenerator.Entities.Options;
+
+namespace RevitLegendGenerator.Entities.Tags
+{
+    public interface ILegendComponentMaterialTagsFactory
+    {
+        IReadOnlyCollection<ElementId> TagComponent(Element legendComponent, TagCreationOptions tagCreationOptions);
+    }
+}

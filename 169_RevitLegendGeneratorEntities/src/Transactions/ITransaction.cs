@@ -1,0 +1,11 @@
+using System;
+
+namespace RevitLegendGenerator.Entities.Transactions
+{
+    public interface ITransaction : IDisposable
+    {
+        void Commit();
+
+        void RollBack();
+    }
+}
