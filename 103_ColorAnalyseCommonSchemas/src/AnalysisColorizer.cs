@@ -7,7 +7,7 @@ using ColorAnalyseCommonSchemas.Misc;
 /// <summary>
 /// Groups mesh triangles into faces per range element, choosing the grouper by analysis type.
 /// </summary>
-internal sealed class AnalysisColorizer : IColorMapBuilder
+internal sealed class AnalysisColorizer : IAnalysisColorizer
 {
     public Dictionary<EnvRangeElementNew, IList<SlopedFace>> BuildColorMap(
         IList<MeshTriangle> triangles,
@@ -25,7 +25,7 @@ internal sealed class AnalysisColorizer : IColorMapBuilder
                 m => new List<SlopedFace>());
         }
 
-        return faceGrouper.GroupFaces(triangles, rangeElements, source);
+        return faceGrouper.GroupFacesByElement(triangles, rangeElements, source);
     }
 
     private IFaceGrouper? GetFaceGrouper(AnalysType analysType)

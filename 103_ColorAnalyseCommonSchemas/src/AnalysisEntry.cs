@@ -58,6 +58,11 @@ internal sealed class AnalysisEntry
         return m_AnalysisRecord;
     }
 
+    public bool IsSlopeFigure()
+    {
+        return m_AnalysType == AnalysType.Slope;
+    }
+
     #region PrivateHelperMethods
     private string GetListItemName(Autodesk.Revit.DB.Element element, AnalysisRecord record)
     {
@@ -87,7 +92,7 @@ internal sealed class AnalysisEntry
 
     private string GetAnalysTypeShortName(AnalysisRecord record)
     {
-        return CommonIoCContainer.ResolveMain<IRangeService>().GetSchemaName(record.SchemaUniqueId);
+        return CommonIoCContainer.ResolveMain<IRangeService>().GetNameOfCurrentSchema(record.SchemaUniqueId);
     }
 
     private string GetElementTypeName(AnalysisRecord record)

@@ -41,4 +41,6 @@ internal sealed class AnalysisRecordPrompt : IRecordLoader
         // it.
         return default;
     }
+
+    AnalysisRecord IRecordLoader.LoadRecord(AnalysisSource source) => GetAnalysisRecord(source);
 }

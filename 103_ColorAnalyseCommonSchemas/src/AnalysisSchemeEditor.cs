@@ -10,7 +10,7 @@ using ColorAnalyseCommonSchemas.Entities.PressKeyNS;
 using ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.ViewModel;
 using ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.EditAnalysSchemeWindowNS.MVVM.View;
 using ColorAnalyseCommonSchemas.Misc;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 
 /// <summary>
 /// Opens the scheme editor modelessly and keeps its view model so later calls can query or change
@@ -37,7 +37,7 @@ internal sealed class AnalysisSchemeEditor : IAnalysisLauncher
 
         EditAnalysSchemeWindowView editAnalysSchemeWindowView = new EditAnalysSchemeWindowView();
         _editAnalysSchemeViewModel = new ColorSchemeEditorViewModel(uiApp,type,isCustomAnalysis,_ranges.GetRanges().
-            Select(e => new EnvRangeSchema(e)).ToList());
+            Select(e => e.Clone()).ToList());
         // Reset before showing, so a window closed any other way reports false from IsClosedByOk.
         _editAnalysSchemeViewModel.IsClosedByOk = false;
         editAnalysSchemeWindowView.DataContext = _editAnalysSchemeViewModel;
@@ -56,9 +56,9 @@ internal sealed class AnalysisSchemeEditor : IAnalysisLauncher
     /// </summary>
     private void EditAnalysSchemeWindowView_Closing()
     {
-        if (_prevData.GetPhase().Equals(AnalysisPhase.Wireframe))
+        if (_prevData.GetPhase().Equals(AnalysisPhase.UpdateRangesAndEdit))
             return;
-        _prevData.Register(AnalysisPhase.Shading);
+        _prevData.Register(AnalysisPhase.EditAnalysis);
         _pressKey.Esc();
     }
 

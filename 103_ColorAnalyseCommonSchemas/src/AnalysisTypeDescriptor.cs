@@ -39,8 +39,8 @@ internal sealed class AnalysisTypeDescriptor
     {
         switch (analysType)
         {
-            case ColorAnalyseCommonSchemas.Misc.AnalysType.Slope: return InternalUnitType.INCLINE_RADIANS;
-            case ColorAnalyseCommonSchemas.Misc.AnalysType.Elevation: return InternalUnitType.LENGTH;
+            case ColorAnalyseCommonSchemas.Misc.AnalysType.Slope: return InternalUnitType.Slope;
+            case ColorAnalyseCommonSchemas.Misc.AnalysType.Elevation: return InternalUnitType.Length;
             default:
                 throw new ArgumentOutOfRangeException(nameof(analysType), analysType, null);
         }

@@ -63,7 +63,7 @@ internal sealed class AnalysisValueCalculator : ICalculationService
         switch (analysType)
         {
             case AnalysType.Slope:
-                return _templateLifecycle.Start(analysisSource);
+                return _templateLifecycle.GetMinMaxSlope(analysisSource);
             case AnalysType.Elevation:
                 return analysisSource.GetValueRange();
             default:

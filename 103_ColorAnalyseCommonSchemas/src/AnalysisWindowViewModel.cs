@@ -65,7 +65,7 @@ internal sealed class AnalysisWindowViewModel : INotifyPropertyChanged
 
         // ReSharper disable once ArrangeMethodOrOperatorBody
         SelectedRangeSchema =
-            RangeSchemas.FirstOrDefault(x => x.Description == initialSchemaName) ??
+            RangeSchemas.FirstOrDefault(x => x.Guid == initialSchemaName) ??
             RangeSchemas.FirstOrDefault();
     }
 
@@ -91,7 +91,7 @@ internal sealed class AnalysisWindowViewModel : INotifyPropertyChanged
     private void Ok(IRefreshCommand window)
     {
         _isNeedCloseAnal = true;
-        _filterRegistry.Register(AnalysisPhase.Finish);
+        _filterRegistry.Register(AnalysisPhase.ApplyColors);
         _pressKey.Esc();
         window.Execute();
     }
@@ -101,7 +101,7 @@ internal sealed class AnalysisWindowViewModel : INotifyPropertyChanged
     /// </summary>
     private void ApplyHandler(object parameter)
     {
-        _filterRegistry.Register(AnalysisPhase.Finish);
+        _filterRegistry.Register(AnalysisPhase.ApplyColors);
         _pressKey.Esc();
     }
 
@@ -109,7 +109,7 @@ internal sealed class AnalysisWindowViewModel : INotifyPropertyChanged
     private void OpenEditWin(IRefreshCommand window)
     {
         _isNeedCloseAnal = true;
-        _filterRegistry.Register(AnalysisPhase.EditScheme);
+        _filterRegistry.Register(AnalysisPhase.OpenAnalysisWindow);
         _pressKey.Esc();
         window.Execute();
     }
@@ -120,7 +120,7 @@ internal sealed class AnalysisWindowViewModel : INotifyPropertyChanged
     private void Cancel(IRefreshCommand window)
     {
         _isNeedCloseAnal = true;
-        _filterRegistry.Register(AnalysisPhase.Cancel);
+        _filterRegistry.Register(AnalysisPhase.Completed);
         _pressKey.Esc();
         if (window != null)
         {
@@ -162,7 +162,7 @@ internal sealed class AnalysisWindowViewModel : INotifyPropertyChanged
     {
         if (analysType.Equals(AnalysType.Slope))
         {
-            return InternalUnitType.SLOPE;
+            return InternalUnitType.Slope;
         }
 
         return default;
@@ -286,7 +286,7 @@ internal sealed class AnalysisWindowViewModel : INotifyPropertyChanged
     private ListCollectionView GetElevationBases()
     {
         var collectionView =
-            new ListCollectionView(IoCContainer.ResolveMain<ITopoExporter>().GetAllColorAnalisysObjects().ToList());
+            new ListCollectionView(IoCContainer.ResolveMain<ITopoExporter>().GetPoints().ToList());
         collectionView.GroupDescriptions?.Add(new PropertyGroupDescription("Caption"));
         return collectionView;
     }
@@ -318,7 +318,7 @@ internal sealed class AnalysisWindowViewModel : INotifyPropertyChanged
             OnCloseAnalysisHandler(_maxValue);
             AfterCloseAnalysisHandler(_minValue);
             ElevationBaseDescription = IoCContainer.ResolveMain<ITopoExporter>()
-                .GetAllColorAnalisysObjects(SelectedRangeSchema.ElevationBaseElementGuid);
+                .GetLevelName(SelectedRangeSchema.ElevationBaseElementGuid);
             OnPropertyChanged(nameof(SelectedRangeSchema));
         }
     }
@@ -356,7 +356,7 @@ internal sealed class AnalysisWindowViewModel : INotifyPropertyChanged
             return;
         }
 
-        _filterRegistry.Register(AnalysisPhase.Cancel);
+        _filterRegistry.Register(AnalysisPhase.Completed);
         _pressKey.Esc();
     }
 
@@ -367,7 +367,7 @@ internal sealed class AnalysisWindowViewModel : INotifyPropertyChanged
     {
         // ReSharper disable once ArrangeMethodOrOperatorBody
         SelectedRangeSchema =
-            RangeSchemas.FirstOrDefault(x => x.Description == schemaName);
+            RangeSchemas.FirstOrDefault(x => x.Name == schemaName);
     }
 
     public void SetIsFinished(bool param)

@@ -77,7 +77,7 @@ internal sealed class AnalysisWorkflow : AnalysisNavigator
     }
 
 
-    public void RunAnalysis(UIApplication uiApplication, AnalysisSource jsonData, string analysisContoursUniqueId)
+    public override void RunAnalysis(UIApplication uiApplication, AnalysisSource jsonData, string analysisContoursUniqueId)
             {
             SetRequiredData(uiApplication, jsonData, analysisContoursUniqueId);
             // The group gathers every inner transaction into one undo step, titled after the
@@ -171,7 +171,7 @@ internal sealed class AnalysisWorkflow : AnalysisNavigator
     {
         while (true)
         {
-            switch (_filterRegistry.Register())
+            switch (_filterRegistry.GetPhase())
             {
                 case AnalysisPhase.Idle:
                     PickEmptyObject();
@@ -182,7 +182,7 @@ internal sealed class AnalysisWorkflow : AnalysisNavigator
                 case AnalysisPhase.EditAnalysis:
                     // A second Register call here reads the status; only a completed status ends
                     // the loop, otherwise the edit is cancelled and the loop goes on.
-                    if (_filterRegistry.Register().Equals(AnalysisStatus.Completed))
+                    if (_filterRegistry.GetStatus().Equals(AnalysisStatus.Editing))
                         return;
 
                     CancelTransactionGroup();
@@ -278,7 +278,7 @@ internal sealed class AnalysisWorkflow : AnalysisNavigator
 
     private bool CheckAllAreWithMeshes()
     {
-        return _flagProvider.IsSet();
+        return _flagProvider.GetFlag();
     }
 
     private void ProceedWithAllSchemesAndEdit()
@@ -292,7 +292,7 @@ internal sealed class AnalysisWorkflow : AnalysisNavigator
        // Run and Finish wrap the range update; an exception in between skips Finish.
        EnvLicenseManagerProvider.GetInstance().Run(_uiApplication, Assembly.GetExecutingAssembly().Location);
 
-       var allRanges = _analysisLauncher.GetSelectedRanges();
+       var allRanges = _analysisLauncher.GetRanges();
        var defaultSchemas = _rangesManager.GetRanges(_analysType);
        
        _rangesManager.SetRanges(
@@ -302,7 +302,7 @@ internal sealed class AnalysisWorkflow : AnalysisNavigator
        var currentAreElevationRanges = allRanges.Where(m => IsElevatioRange(m, _analysType)).ToList();
        var allBuiltInIds = _rangeMerger.MergeRanges(currentAreElevationRanges, defaultSchemas);
        
-       _languageLoader.LoadLanguages(_uiApplication, allBuiltInIds.Select(m => m.UniqueId).ToList());
+       _languageLoader.LoadLanguages(_uiApplication, allBuiltInIds.Select(m => m.Guid).ToList());
        _filterRegistry.Register(AnalysisPhase.Idle);
 
        EnvLicenseManagerProvider.GetInstance().Finish(_uiApplication, Assembly.GetExecutingAssembly().Location);
@@ -323,18 +323,18 @@ internal sealed class AnalysisWorkflow : AnalysisNavigator
     {
        EnvLicenseManagerProvider.GetInstance().Run(_uiApplication, Assembly.GetExecutingAssembly().Location);
         
-        _elementColorizer.Colorize(_settingsWriter.GetRangeSchema(), _jsonData,
+        _elementColorizer.Colorize(_settingsWriter.GetSelectedRangeSchema(), _jsonData,
             _analysisContoursId);
         // The next phase is Completed only when the settings report applied; otherwise the loop
         // returns to Idle.
-        var result = _settingsWriter.IsApplied() ? AnalysisPhase.Completed : AnalysisPhase.Idle;
+        var result = _settingsWriter.IsClosing() ? AnalysisPhase.Completed : AnalysisPhase.Idle;
         _filterRegistry.Register(result);
 
        var transferedElementUniqueId = _analysisRecordsJournal.GetColorAnalysElementUniqueId(_analysisContoursId);
        // Assumes the colour element recorded for the contours exists; GetElement returning null
        // would throw here.
        var transferedElementId = _document.GetElement(transferedElementUniqueId).Id;
-        _selectionHandler.ShowInView(_uiApplication, new List<ElementId>() { transferedElementId });
+        _selectionHandler.HandleSelection(_uiApplication, new List<ElementId>() { transferedElementId });
 
 
        EnvLicenseManagerProvider.GetInstance().Finish(_uiApplication, Assembly.GetExecutingAssembly().Location);
@@ -345,12 +345,12 @@ internal sealed class AnalysisWorkflow : AnalysisNavigator
         _settingsWriter.Apply(_uiApplication, _analysisContoursId,
             _jsonData);
 
-        if (_analysisLauncher.IsConfirmed())
+        if (_analysisLauncher.IsClosedByOk())
         {
             // Stored ranges are written first, then the selected ranges, only when the launcher
             // reports confirmation.
             _settingsWriter.Apply(_rangesManager.GetRanges(_analysType));
-            _settingsWriter.Apply(_analysisLauncher.GetSelectedRanges());
+            _settingsWriter.Apply(_analysisLauncher.GetRanges());
         }
 
         _filterRegistry.Register(AnalysisPhase.Idle);
@@ -360,7 +360,7 @@ internal sealed class AnalysisWorkflow : AnalysisNavigator
     {
         // The window is opened first, then given the currently selected name.
         _analysisLauncher.Launch(_uiApplication, _analysType, false);
-        _analysisLauncher.Launch(_settingsWriter.GetSelectedName());
+        _analysisLauncher.Launch(_settingsWriter.GetSelectedSchemaName());
         _filterRegistry.Register(AnalysisPhase.Idle);
     }
 
@@ -390,7 +390,7 @@ internal sealed class AnalysisWorkflow : AnalysisNavigator
         _geometryBuilder.Build(_document);
 
         // The view is refreshed only when no analysis status is registered yet.
-        if (_filterRegistry.Register().Equals(AnalysisStatus.None))
+        if (_filterRegistry.GetStatus().Equals(AnalysisStatus.None))
         {
             _viewUpdater.UpdateView(uiApplication, _uiApplication.ActiveUIDocument.ActiveGraphicalView);
         }
@@ -409,7 +409,7 @@ internal sealed class AnalysisWorkflow : AnalysisNavigator
     private IEnumerable<string> ColorAnalysisElementUniqueIdsForSchema(string schemaUniqueId)
     {
         var allSchemes = _analysisRecordsJournal.GetRangeLegendData(schemaUniqueId);
-        var result = allSchemes.Select(m => m.ElementUniqueId);
+        var result = allSchemes.Select(m => m.RangeLegendUniqueId);
         return result;
     }
 

@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using App.Views;
+using ColorAnalyseCommonSchemas.App.Views;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
@@ -494,17 +494,17 @@ internal sealed class TagPositionMapper
     {
         switch (style)
         {
-            case Style.Vertical_Left:
+            case Style.VertLeft:
                 return TagPosition.Left;
-            case Style.Vertical_Right:
+            case Style.VertRight:
                 return TagPosition.Right;
-            case Style.Horizontal_Top:
+            case Style.HorTop:
                 return TagPosition.Top;
-            case Style.Horizontal_Bottom:
+            case Style.HorBottom:
                 return TagPosition.Bottom;
-            case Style.Horizontal_Center:
+            case Style.HorCenter:
                 return TagPosition.Top;
-            case Style.Vertical_Center:
+            case Style.VertCenter:
                 return TagPosition.Left;
         }
         // Any Style value not listed above throws.
@@ -676,7 +676,7 @@ internal sealed class DeletedElementUpdater : IDocumentChangeUpdater, IUpdater
 
     private string GetGroupKey(Element element)
     {
-        return filterProvider.GetElementValue(element);
+        return filterProvider.ReadValue(element);
     }
 }
 
@@ -692,6 +692,8 @@ internal sealed class DialogService : IExporterResolver
         dialog.ShowDialog();
         return dialog.GetResult();
     }
+
+    AnalysisSelection IExporterResolver.GetSelection(UIApplication uiapp) => Resolve(uiapp);
 
     private void SetStartupLocation(UIApplication uiapp, System.Windows.Window window)
     {

@@ -23,11 +23,11 @@ internal sealed class ColorSchemeProvider : IColorPalette
     }
     public ColorScheme GetContrastScheme()
     {
-        return _colorSchemes.FirstOrDefault(a => a is ContrastColorScheme);
+        return _colorSchemes.FirstOrDefault(a => a.ColorSchemeType == ColorSchemeKind.Three);
     }
     public ColorScheme GetDefaultScheme()
     {
-        return _colorSchemes.FirstOrDefault(a => a is DefaultColorScheme);
+        return _colorSchemes.FirstOrDefault(a => a.ColorSchemeType == ColorSchemeKind.Default);
     }
     public IList<ColorScheme> GetAllSchemes()
     {
@@ -116,7 +116,7 @@ internal sealed class ColorSchemeProvider : IColorPalette
             Создать2РозовыхОттенка()
         };
         // Ordering by key fixes the listed order regardless of the creation order above.
-        var sorted = colors.OrderBy(a => a.Key).ToList();
+        var sorted = colors.OrderBy(a => a.UniqueId).ToList();
         return sorted;
     }
     private ColorScheme СоздатьДефолтнуюСхему()
@@ -220,14 +220,17 @@ internal sealed class ColorSchemeProvider : IColorPalette
         _colorSchemes = null;
     }
     /// <summary>
-    /// Returns the first active scheme, or null if none is active.
+    /// Returns the user's own (custom) scheme.
     /// </summary>
     public ColorScheme GetPalette()
     {
-        return _colorSchemes.FirstOrDefault(a => a.IsActive);
+        return _colorSchemes.FirstOrDefault(a => a.IsCustom);
     }
+    /// <summary>
+    /// The scheme of that unique id, or null.
+    /// </summary>
     public ColorScheme GetPalette(string name)
     {
-        return _colorSchemes.FirstOrDefault(a => a.ClrSchemeName == name);
+        return _colorSchemes.FirstOrDefault(a => a.UniqueId == name);
     }
 }

@@ -29,4 +29,6 @@ internal sealed class DeleteSchemeDialog : IFlagProvider
 
         return dialog.Show().Equals(TaskDialogResult.Ok);
     }
+
+    bool IFlagProvider.GetFlag() => CheckDeletionWarning();
 }

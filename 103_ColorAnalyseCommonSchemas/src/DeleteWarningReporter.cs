@@ -32,4 +32,8 @@ internal sealed class DeleteWarningReporter : IDocumentUpdater
     {
         doc.PostFailure(new FailureMessage(new FailureDefinitionId(msgDirectShapeDeleteGuid)));
     }
+
+    void IDocumentUpdater.Update() => CreateFailure();
+
+    void IDocumentUpdater.Update(Document document) => PostFailure(document);
 }

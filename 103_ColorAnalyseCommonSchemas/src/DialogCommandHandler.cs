@@ -1,5 +1,5 @@
 using System.Windows;
-using App.Views;
+using ColorAnalyseCommonSchemas.App.Views;
 
 /// <summary>
 /// Сервис отображения диалога выбора параметров

@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 
+namespace ColorAnalyseCommonSchemas.Entities.SelectionFiltersNS;
+
 /// <summary>
 /// Picking filter that checks the picked element itself, even one inside a linked model, against
 /// the provider's filter.

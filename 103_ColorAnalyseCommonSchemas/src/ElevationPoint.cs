@@ -45,6 +45,17 @@ internal sealed class ElevationPoint
         m_UniqueId = level.UniqueId;
     }
 
+    /// <summary>
+    /// The base points a document holds one of each; levels and relative surfaces come from
+    /// elsewhere.
+    /// </summary>
+    public static bool IsSupported(ElevationType elevationType)
+    {
+        return elevationType == ElevationType.ProjectBasePoint
+            || elevationType == ElevationType.SurveyPoint
+            || elevationType == ElevationType.InternalOrigin;
+    }
+
     public ElevationType GetElevationType()
     {
         return m_ElevationType;

@@ -3,7 +3,6 @@ using ColorAnalyseCommonSchemas.Entities.MultilangManagerNS;
 using ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.ViewModel;
 using ColorAnalyseCommonSchemas.Misc;
 using ColorAnalyseCommonSchemas.Resources;
-using prjOldConnector;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,7 +34,7 @@ internal sealed class EnvRangeSchemaManager : IRangeService
         this.doc = doc;
         // Stored schemas take priority. Any type that already has at least one saved schema gets
         // no default added.
-        defaultSchemas = GetAllSchemas(doc).GroupBy(s => s.Type).ToDictionary(g => g.Key, g => (IList<EnvRangeSchema>)g.ToList());
+        defaultSchemas = GetAllSchemas(doc).GroupBy(s => s.AnalysType).ToDictionary(g => g.Key, g => (IList<EnvRangeSchema>)g.ToList());
 
         foreach (var type in new[] { AnalysType.Elevation, AnalysType.Slope })
         {
@@ -71,7 +70,7 @@ internal sealed class EnvRangeSchemaManager : IRangeService
         // Produces nRange - 1 starts, one fewer than the colours, stepping by rangeMax. For
         // imperial units this gives -50, -30, -10, 10, 30, 50.
         var rangeStart = Enumerable.Range(0, nRange - 1).Select(i => rangeMin + i * rangeMax).ToList();
-        var styleGuide = this.colorPalette.GetPalette();
+        var styleGuide = this.colorPalette.GetDefaultScheme();
         colors = GetColors(styleGuide.Colors, nRange);
 
         var defaultFlags = Enumerable.Range(0, nRange).Select(i => false).ToList();
@@ -124,7 +123,7 @@ internal sealed class EnvRangeSchemaManager : IRangeService
         // 1.
         List<double> rangeStarts = new List<double>() { 0.02, 0.05, 1.0 / 12, 0.125, 1.0 / 6, 1.0 / 3, 1.0 / 2, 1 };
         int n = rangeStarts.Count + 1;
-        var styleGuide = this.colorPalette.GetCurrentStyleGuide();
+        var styleGuide = this.colorPalette.GetDefaultScheme();
         var colors = GetColors(styleGuide.Colors, n);
 
         var defaultFlags = Enumerable.Range(0, n).Select(i => false).ToList();
@@ -141,7 +140,7 @@ internal sealed class EnvRangeSchemaManager : IRangeService
 
     private IList<EnvRangeSchema> GetAllSchemas(Document doc)
     {
-        return this.rangeStore.GetAllSchemas(doc);
+        return this.rangeStore.LoadRanges(doc);
     }
 
     public IList<EnvRangeSchema> GetRanges(AnalysType x)
@@ -151,14 +150,14 @@ internal sealed class EnvRangeSchemaManager : IRangeService
         {
             return GetRanges(AnalysType.Slope).Concat(GetRanges(AnalysType.Elevation)).ToList();
         }
-        return defaultSchemas[x].Select(s => s.Value).ToList();
+        return defaultSchemas[x].Select(s => s).ToList();
     }
 
     public IList<EnvRangeSchema> GetRanges()
     {
         return
             defaultSchemas.SelectMany(kvp => kvp.Value)
-                .OrderBy(s => s.Type + s.Name).ToList();
+                .OrderBy(s => s.AnalysType + s.Name).ToList();
     }
 
     /// <summary>
@@ -167,8 +166,8 @@ internal sealed class EnvRangeSchemaManager : IRangeService
     /// </summary>
     public void SetRanges(IList<EnvRangeSchema> value)
     {
-        var slopeSchemas = value.Where(s => s.Type.Equals(AnalysType.Slope)).ToList();
-        var elevationSchemas = value.Where(s => s.Type.Equals(AnalysType.Elevation)).ToList();
+        var slopeSchemas = value.Where(s => s.AnalysType.Equals(AnalysType.Slope)).ToList();
+        var elevationSchemas = value.Where(s => s.AnalysType.Equals(AnalysType.Elevation)).ToList();
 
         defaultSchemas[AnalysType.Slope] = slopeSchemas;
         defaultSchemas[AnalysType.Elevation] = elevationSchemas;
@@ -180,13 +179,13 @@ internal sealed class EnvRangeSchemaManager : IRangeService
     public void Validate(Document doc)
     {
         var schemasToSave = defaultSchemas.SelectMany(kvp => kvp.Value).ToList();
-        rangeStore.SaveSchemas(doc, schemasToSave);
+        rangeStore.SaveRanges(doc, schemasToSave);
     }
 
     public string GetNameOfCurrentSchema(string uniqueId)
     {
         return
-               defaultSchemas.SelectMany(kvp => kvp.Value).FirstOrDefault(s => s.UniqueId.Equals(uniqueId))?.Name
+               defaultSchemas.SelectMany(kvp => kvp.Value).FirstOrDefault(s => s.Guid.Equals(uniqueId))?.Name
                ?? string.Empty;
     }
 
@@ -199,13 +198,13 @@ internal sealed class EnvRangeSchemaManager : IRangeService
         if (!importedEnvRanges.AnyNoNull())
             return;
         var schemas = GetAllSchemas(doc).Concat(importedEnvRanges).ToList();
-        rangeStore.SaveSchemas(doc, schemas);
+        rangeStore.SaveRanges(doc, schemas);
     }
 
     public EnvRangeSchema GetSchemaByUniqueId(string uniqueId)
     {
         // Returns null when no schema has that id. GetNameOfCurrentSchema returns an empty string
         // instead.
-        return defaultSchemas.SelectMany(kvp => kvp.Value).FirstOrDefault(s => s.UniqueId.Equals(uniqueId));
+        return defaultSchemas.SelectMany(kvp => kvp.Value).FirstOrDefault(s => s.Guid.Equals(uniqueId));
     }
 }

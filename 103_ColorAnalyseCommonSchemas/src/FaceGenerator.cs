@@ -13,7 +13,7 @@ using ColorAnalyseCommonSchemas.Misc;
 /// </summary>
 internal sealed class FaceGenerator : IGeometryProvider
 {
-    private readonly IvnwService ivnwService;
+    private readonly IAnalysisColorizer ivnwService;
     private readonly IMaterialsManager materialsManager;
     private readonly IGeometryBuilder geometryBuilder;
     private readonly ICalculationService calculationService;
@@ -23,7 +23,7 @@ internal sealed class FaceGenerator : IGeometryProvider
     private AnalysType analysType;
     private ElementId currentViewId;
 
-    public FaceGenerator(IvnwService ivnwService, IMaterialsManager materialsManager, IGeometryBuilder geometryBuilder, ICalculationService calculationService)
+    public FaceGenerator(IAnalysisColorizer ivnwService, IMaterialsManager materialsManager, IGeometryBuilder geometryBuilder, ICalculationService calculationService)
     {
         this.ivnwService = ivnwService;
         this.materialsManager = materialsManager;
@@ -95,14 +95,14 @@ internal sealed class FaceGenerator : IGeometryProvider
     /// </summary>
     private IList<TessellatedFace> GetTessellatedFaceFromMapping(KeyValuePair<EnvRangeElementNew, IList<SlopedFace>> keyValuePairs)
     {
-        var materialId = materialsManager.GetMaterialId(keyValuePairs.Key, analysType, currentViewId);
-        var tessellatedFaces = keyValuePairs.Value.Select(x => x.ToTessellatedFace(materialId));
+        var materialId = materialsManager.GetBimAnalysisMaterial(keyValuePairs.Key, analysType, currentViewId);
+        var tessellatedFaces = keyValuePairs.Value.Select(x => x.CreateTessellatedFace(materialId));
         return tessellatedFaces.Where(x => x.IsValidObject).ToList();
     }
 
     private Dictionary<EnvRangeElementNew, IList<SlopedFace>> GetTrianglesMapping(IList<MeshTriangle> distributeTriangle, IList<EnvRangeElementNew> uniqueElements, AnalysType analysType)
     {
-        return ivnwService.GetTrianglesMapping(distributeTriangle, uniqueElements, analysType, analysisSource);
+        return ivnwService.BuildColorMap(distributeTriangle, uniqueElements, analysType, analysisSource);
     }
 
     /// <summary>

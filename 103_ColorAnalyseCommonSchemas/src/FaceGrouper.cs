@@ -17,7 +17,7 @@ internal sealed class FaceGrouper : GroupingBase, IFaceGrouper
     /// face goes to the first element, in list order, whose range contains its slope. Faces that
     /// match no element are dropped.
     /// </summary>
-    public Dictionary<EnvRangeElementNew, IList<SlopedFace>> GroupFacesByElement(IList<MeshTriangle> triangles, IList<EnvRangeElementNew> elements, AnalysisSource source)
+    public override Dictionary<EnvRangeElementNew, IList<SlopedFace>> GroupFacesByElement(IList<MeshTriangle> triangles, IList<EnvRangeElementNew> elements, AnalysisSource source)
     {
         // Every element starts with an empty list, so elements with no faces still appear in the
         // result.
@@ -26,7 +26,7 @@ internal sealed class FaceGrouper : GroupingBase, IFaceGrouper
         foreach (var face in faceCache.GetFaces(source))
         {
             var angle = face.GetSlope();
-            var curEl = elements.FirstOrDefault(rngEl => rngEl.Between(angle));
+            var curEl = elements.FirstOrDefault(rngEl => rngEl.IsValueInside(angle));
 
             if (curEl != null)
             {

@@ -40,4 +40,8 @@ internal sealed class FailureService : IDocumentInitializer
         FailureMessage fm = new FailureMessage(new FailureDefinitionId(GetGuidForFailureDefinition()));
         doc.PostFailure(fm);
     }
+
+    void IDocumentInitializer.Initialize() => CreateFailureDefinition();
+
+    void IDocumentInitializer.Initialize(Document document) => PostFailureMessage(document);
 }

@@ -3,9 +3,10 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using ColorAnalyseCommonSchemas.Entities.ExtensibleStorages.InitialSchemaStorageNS;
 
 /// <summary>
-/// Holds only a schema GUID and an unset schema field, and exposes no members.
+/// One analysis type of the first storage on an analysis shape: the type, the element it was made
+/// on, its area and its ranges (the readers are in FullSlopeRangeStorage.Reader.cs).
 /// </summary>
-internal sealed class FullSlopeRangeStorage
+internal sealed partial class FullSlopeRangeStorage
 {
     Schema schema;
     Guid schemaGUID = new Guid(ProjectGuid.FullSlopeRangeStorageGuid);

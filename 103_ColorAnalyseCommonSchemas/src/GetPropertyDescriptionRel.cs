@@ -6,7 +6,7 @@ using ColorAnalyseCommonSchemas.Entities.ParametersManagerNS;
 using ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.ViewModel;
 using ColorAnalyseCommonSchemas.Entities.SchemaRecordsJournalNS;
 using ColorAnalyseCommonSchemas.Misc;
-using Dependencies.JetBrainsNS.Annotations;
+using JetBrains.Annotations;
 using RevitLegendGenerator.Entities.ExtensibleStorage;
 using System;
 using System.Collections.Generic;
@@ -114,12 +114,14 @@ internal sealed class
 
         if (analysisRecords.Any())
         {
-            _analysisRecordsJournal.__ne57517d6114cd556171f90f3(analysisRecords);
+            _analysisRecordsJournal.AddRecords(analysisRecords);
         }
         // Old storage is erased last, after the new ranges and records are saved, and runs even
         // when nothing was converted.
         _initialSchemaStorage.EraseOldStorages(_currentHost);
     }
+
+    void IDocumentCleaner.Clean(Document document) => __nf680ed02dc9f6308fbfed1c0(document);
 
     private void BindMaterialsToHosts()
     {
@@ -172,10 +174,10 @@ internal sealed class
         // The last range contributes only its colour, not a value: N ranges give N-1 boundaries,
         // e.g. 4 ranges give 3 values and 4 colours. A single range yields no boundaries, so no
         // schema is built for it.
-        var valuesForRanges = ranges.Take(ranges.Count - 1).Select(q => q.Value).ToList();
+        var valuesForRanges = ranges.Take(ranges.Count - 1).Select(q => q.EndValueDouble).ToList();
         if (!valuesForRanges.Any())
             return null;
-        var allColors = ranges.Select(q => q.Color).ToList();
+        var allColors = ranges.Select(q => q.RevitColor).ToList();
 
         // One flag per colour, all set, so every colour in the scheme counts as defined.
         var colorDefinition = Enumerable.Range(0, allColors.Count).Select(q => true).ToList();

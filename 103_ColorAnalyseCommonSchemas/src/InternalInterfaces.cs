@@ -14,10 +14,6 @@ internal interface IDocumentState
     void Reset();
 }
 
-internal interface IRefreshable
-{
-    void Refresh();
-}
 
 /// <summary>
 /// Registered as a single shared instance, so ranges computed by Recalculate stay until Clear is
@@ -26,13 +22,15 @@ internal interface IRefreshable
 internal interface ICalculationService
 {
     void Recalculate();
-    (double, double) GetRange(AnalysisSource source, AnalysType analysType);
+    (double x, double y) GetRange(AnalysisSource source, AnalysType analysType);
     void Clear();
 }
 
 internal interface IMultilangProvider
 {
     string GetText(MultiLangKey key);
+    void BuildTranslationLib();
+    System.Windows.Media.ImageSource GetIcon();
 }
 
 internal interface IDocumentUpdater
@@ -57,6 +55,8 @@ internal interface IElementFilterProvider
     void SetElementValue(Element element, string value);
     ElementFilter GetFilter();
     string ReadValue(Element element);
+    bool HasStorage(Element element);
+    bool IsConnectedAnalysColorSlopeIncludedInExtensibleStorage(Element element, string analysisElementUniqueId);
 }
 
 internal interface IAnalysisRunner
@@ -120,6 +120,8 @@ internal interface IRangeService
     /// Takes a List rather than an IList, unlike SetRanges, so callers must pass a concrete list.
     /// </summary>
     void SaveRanges(Document document, List<EnvRangeSchema> ranges);
+    string GetNameOfCurrentSchema(string uniqueId);
+    EnvRangeSchema GetSchemaByUniqueId(string uniqueId);
 }
 
 internal interface IRangeMerger
@@ -138,6 +140,11 @@ internal interface ISettingsWriter
     void Apply(UIApplication uiApp, string name, AnalysisSource source);
     void Apply(string name);
     void Apply(IList<EnvRangeSchema> ranges);
+    double GetBaseElevation();
+    EnvRangeSchema GetSelectedRangeSchema();
+    string GetSelectedSchemaName();
+    bool IsClosing();
+    void Reset();
 }
 
 internal interface IRecordProvider
@@ -158,10 +165,17 @@ internal interface IColorPalette
     IList<Color> ApplyPalette(IList<Color> colors, int count);
     ColorScheme GetPalette();
     ColorScheme GetPalette(string name);
+    void ClearSchemes();
+    IList<ColorScheme> GetAllSchemes();
+    ColorScheme GetDefaultScheme();
+    void LoadSchemes();
 }
 
 internal interface IFilterRegistry
 {
+    AnalysisPhase GetPhase();
+    AnalysisStatus GetStatus();
+
     void Register(AnalysisPhase phase);
     void Register(AnalysisStatus status);
 }
@@ -169,6 +183,7 @@ internal interface IFilterRegistry
 internal interface IElementFilterFactory
 {
     ElementFilter CreateFilter();
+    void CreateFilter(Element element);
 }
 
 internal interface IDefaultTemplateResolver
@@ -176,16 +191,21 @@ internal interface IDefaultTemplateResolver
     ElementId ResolveDefaultTemplateId(UIApplication uiApp);
 }
 
-internal interface ISelectionFilterProvider
+namespace ColorAnalyseCommonSchemas.Entities.SelectionFiltersNS
 {
-    ISelectionFilter CreateSelectionFilter(UIApplication uiApp, SelectionFilterKind kind);
-    ElementFilter CreateFilter();
+    internal interface ISelectionFilterProvider
+    {
+        ISelectionFilter CreateSelectionFilter(UIApplication uiApp, SelectionFilterKind kind);
+        ElementFilter CreateFilter();
+    }
 }
 
 internal interface ITopoExporter
 {
     void Load(Document document);
     IList<ElevationPoint> GetPoints();
+    double GetElevation(string targetValue);
+    string GetLevelName(string targetName);
 }
 
 /// <summary>
@@ -262,6 +282,8 @@ internal interface ITemplateLifecycle
 {
     void Start();
     void Stop();
+    IList<SlopedFace> GetFaces(AnalysisSource source);
+    (double, double) GetMinMaxSlope(AnalysisSource source);
 }
 
 internal interface ISelectionHandler
@@ -283,6 +305,9 @@ internal interface IAnalysisLauncher
     void Launch(string name);
     string GetSelectedName();
     void SetSelectedName(string name);
+    void CloseEditAnalysSchemeWindow();
+    IList<EnvRangeSchema> GetRanges();
+    bool IsClosedByOk();
 }
 
 internal interface IItemResolver

@@ -82,6 +82,21 @@ internal sealed class LegendItem : INotifyPropertyChanged
         set => _textVisibility = value;
     }
 
+    private Visibility _isVisible;
+
+    /// <summary>
+    /// Whether the row's range is shown in the analysis window (it meets the surface's values).
+    /// </summary>
+    public Visibility IsVisible
+    {
+        get => _isVisible;
+        set
+        {
+            _isVisible = value;
+            OnPropertyChanged(nameof(IsVisible));
+        }
+    }
+
     private bool _isValid;
     private bool _hasStartValue;
     private bool _hasEndValue;

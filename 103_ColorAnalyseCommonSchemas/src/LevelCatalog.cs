@@ -22,17 +22,19 @@ internal sealed class LevelCatalog : ITopoExporter
         return levels ?? new List<ElevationPoint>();
     }
 
+    IList<ElevationPoint> ITopoExporter.GetPoints() => GetLevels();
+
     public double GetElevation(string targetValue)
     {
-        // An unknown name gives elevation 0, which cannot be told apart from a level that really
-        // sits at 0.
-        return levels.FirstOrDefault(x => x.Name == targetValue)?.GetElevation() ?? 0d;
+        // The base is named by its unique id, as the schemes store it. An unknown id gives
+        // elevation 0, which cannot be told apart from a level that really sits at 0.
+        return levels.FirstOrDefault(x => x.GetUniqueId() == targetValue)?.GetElevation() ?? 0d;
     }
 
     public string GetLevelName(string targetName)
     {
-        // Returns the name only when it matches exactly, and an empty string otherwise.
-        return levels.FirstOrDefault(x => x.Name == targetName)?.Name ?? string.Empty;
+        // The name of the base with that unique id, and an empty string for an unknown id.
+        return levels.FirstOrDefault(x => x.GetUniqueId() == targetName)?.Name ?? string.Empty;
     }
 
     private IList<ElevationPoint> CollectLevels(Document document)
@@ -49,7 +51,7 @@ internal sealed class LevelCatalog : ITopoExporter
         return Enum.GetValues(typeof(ElevationType))
             .Cast<ElevationType>()
             .Where(x => ElevationPoint.IsSupported(x))
-            .Select(x => new ElevationPoint(x, document))
+            .Select(x => new ElevationPoint(document, x))
             .ToList();
     }
 

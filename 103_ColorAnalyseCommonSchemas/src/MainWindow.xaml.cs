@@ -86,14 +86,14 @@ internal sealed class ColorSchemeEditorViewModel : INotifyPropertyChanged
     private void Apply(IRefreshCommand obj)
     {
         IsApplyEnabled = false;
-        _filterRegistry.Register(AnalysisPhase.UpdateScheme);
+        _filterRegistry.Register(AnalysisPhase.UpdateRanges);
         _pressKey.Esc();
     }
 
     private void AcceptAndClose(IRefreshCommand x)
     {
         IsClosedByOk = true;
-        _filterRegistry.Register(AnalysisPhase.AcceptAndClose);
+        _filterRegistry.Register(AnalysisPhase.UpdateRangesAndEdit);
         _pressKey.Esc();
         x?.Execute();
     }
@@ -348,7 +348,7 @@ internal sealed class ColorSchemeEditorViewModel : INotifyPropertyChanged
     {
         if (CurrentSchemas.Count > 1)
         {
-            _filterRegistry.Register(AnalysisPhase.RemoveScheme);
+            _filterRegistry.Register(AnalysisPhase.DeleteAnalysis);
             _pressKey.Esc();
         }
     }
@@ -461,9 +461,9 @@ internal sealed class ColorSchemeEditorViewModel : INotifyPropertyChanged
         _schemeCache = schemes1;
         ElevationBaseItems = CreateElevationBaseItems();
 
-        ColorSchemes = _colorPalette.GetColorSchemes();
+        ColorSchemes = _colorPalette.GetAllSchemes();
 
-        _userColorScheme_ = ColorSchemes.FirstOrDefault(x => x.IsProxy);
+        _userColorScheme_ = ColorSchemes.FirstOrDefault(x => x.IsCustom);
 
         AnalysTypeElements = CreateAnalysTypeElements();
 
@@ -490,7 +490,7 @@ internal sealed class ColorSchemeEditorViewModel : INotifyPropertyChanged
     private ListCollectionView CreateElevationBaseItems()
     {
         var list = new ListCollectionView(IoCContainer.ResolveMain<ITopoExporter>()
-            .GetElevationBases().ToList());
+            .GetPoints().ToList());
 
         // Elevation bases are grouped in the drop-down by their TypeName property.
         list.GroupDescriptions?.Add(new PropertyGroupDescription("TypeName"));

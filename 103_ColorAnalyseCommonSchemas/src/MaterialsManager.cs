@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Visual;
+using ColorAnalyseCommonSchemas;
 using ColorAnalyseCommonSchemas.Entities.ExtensibleStorages.InitialSchemaStorageNS;
 using ColorAnalyseCommonSchemas.Entities.MaterialsManagerNS;
 using ColorAnalyseCommonSchemas.Entities.ParametersManagerNS;
@@ -167,7 +168,7 @@ internal sealed class MaterialsManager : IMaterialsManager
     /// </summary>
     private bool IsMaterialOfProgramm(Material arg)
     {
-        var uniqId = _extensibleStorageUtilities.GetUniqueId(arg);
+        var uniqId = _extensibleStorageUtilities.ReadValue(arg);
         return IsActualElement(_doc.GetElement(uniqId));
     }
 
@@ -192,7 +193,7 @@ internal sealed class MaterialsManager : IMaterialsManager
     public IList<Element> GetConnectedMaterials(Element analysElement)
     {
         var materials = new FilteredElementCollector(analysElement.Document).OfClass(typeof(Material))
-            .Where(m => _extensibleStorageUtilities.HasStorageEntity(m))
+            .Where(m => _extensibleStorageUtilities.HasStorage(m))
             .Where(m => _extensibleStorageUtilities.IsConnectedAnalysColorSlopeIncludedInExtensibleStorage(m, analysElement.UniqueId))
             .ToList();
         return materials;
@@ -249,7 +250,7 @@ internal sealed class MaterialsManager : IMaterialsManager
 
     private bool IsMaterialWithStorage(Material material)
     {
-        return _extensibleStorageUtilities.HasStorageEntity(material);
+        return _extensibleStorageUtilities.HasStorage(material);
     }
 
     public IList<Material> GetMaterialsConnectedToColorAnalysElement(string elementUniqueId)

@@ -25,14 +25,14 @@ internal sealed class PublicColorSchemeService : IColorSchemePublicManager
     
     public void Init(Document doc)
     {
-        topoExporter.SetDocument(doc);
-        colorPalette.LoadPalettes();
+        topoExporter.Load(doc);
+        colorPalette.LoadSchemes();
         rangeService.Prepare(doc);
     }
 
     public void Dispose()
     {
-        colorPalette.Release();
+        colorPalette.ClearSchemes();
     }
 
     /// <summary>

@@ -234,7 +234,7 @@ internal sealed class RangeLegendWriter : IElementColorizer
     {
         if (!analysType.Equals(AnalysType.Elevation)) return height;
 
-        double baseElevation = settingsWriter.Apply();
+        double baseElevation = settingsWriter.GetBaseElevation();
         return height - baseElevation;
     }
 
@@ -298,7 +298,7 @@ internal sealed class RangeLegendWriter : IElementColorizer
 
             // Elements without an order value sort last, because GetOrder returns int.MaxValue for
             // them.
-            List<ElementId> elementIds = rangeElementNews.Select(rangeElement => rangeElement.ThumbnailUniqueId).Where(e => e != null).Select(id => doc.GetElement(id)).OrderBy(e => parametersManager.GetOrder(e)).Select(e => e.Id).ToList();
+            List<ElementId> elementIds = rangeElementNews.Select(rangeElement => materialsManager.GetBimAnalysisMaterial(rangeElement, schema.AnalysType, directShapeId)).Where(e => e != null).Select(id => doc.GetElement(id)).OrderBy(e => parametersManager.GetOrder(e)).Select(e => e.Id).ToList();
             foreach (ElementId id in elementIds)
             {
                 config.AddThumbnail(id);

@@ -45,6 +45,6 @@ internal sealed class RangeSchemaList
     /// </summary>
     public IList<EnvRangeSchema> GetRangeSchemas(Document document)
     {
-        return Schemas.Select(x => new EnvRangeSchema(document, x)).ToList();
+        return Schemas.Select(x => x.ToEnvRangeSchema(document)).ToList();
     }
 }

@@ -53,12 +53,16 @@ internal sealed partial class RangeSchemaStore : IRangeStore
         var storage = GetElementWithStorage(curDoc, schema);
         var entity = new Entity(schema);
 
-        RangeSchemaList serRng = new RangeSchemaList(ranges.Select(x => x.ToEnvRangeSchemaToSerialize()).ToList());
+        RangeSchemaList serRng = new RangeSchemaList(ranges.Select(x => new RangeSchemaModel(x)).ToList());
         string rng = serRng.Serialize();
 
         entity.Set(TagSchema_RangesTag, rng);
         storage.SetEntity(entity);
     }
+
+    IList<EnvRangeSchema> IRangeStore.LoadRanges(Document document) => GetRangesInDocument(document);
+
+    void IRangeStore.SaveRanges(Document document, IList<EnvRangeSchema> ranges) => SaveRangesInDocument(document, ranges);
 
     private Element GetElementWithStorage(Document curDoc, Schema schema)
     {

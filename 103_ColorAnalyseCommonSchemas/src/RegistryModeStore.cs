@@ -49,6 +49,10 @@ internal sealed class RegistryModeStore : IEnvironmentHolder
         }
     }
 
+    TemplateDecision IEnvironmentHolder.GetDecision() => GetTemplateDecision();
+
+    void IEnvironmentHolder.SetDecision(TemplateDecision decision) => SetTemplateDecision(decision);
+
     public void SetTemplateDecision(TemplateDecision decision)
     {
         try

@@ -110,20 +110,20 @@ internal sealed class RevitFacade : IRevitFacade
     private void ClassDisposer()
     {
         _colorPalette.ClearSchemes();
-        _settingsWriter.Clear();
-        _analysisLauncher.Reset();
+        _settingsWriter.Reset();
+        _analysisLauncher.CloseEditAnalysSchemeWindow();
         _templateLifecycle.Stop();
         _legendManager.Clear();
         _materialsManager.Dispose();
-        _analysisRecordsJournal.Clear();
+        _analysisRecordsJournal.InitFromCollectedDataStorageSchemas();
         _calculationService.Clear();
         _analysisRunner.Reset();
     }
     public void OnStartUp(UIControlledApplication app)
     {
-        _multilangProvider.LoadTexts();
+        _multilangProvider.BuildTranslationLib();
         _documentChangeUpdater.Initialize(app);
-        _documentUpdater.Register();
+        _documentUpdater.Update();
         _documentInitializer.Initialize();
     }
     /// <summary>
@@ -170,7 +170,7 @@ internal sealed class RevitFacade : IRevitFacade
         _filterRegistry.Register(AnalysisStatus.Editing);
         // Launches with Elevation even though the access check above used Slope.
         _analysisLauncher.Launch(_uiapp, AnalysType.Elevation, true);
-        _analysisNavigator.Show(_uiapp, null, string.Empty);
+        _analysisNavigator.RunAnalysis(_uiapp, null, string.Empty);
     }
     private void CancelAnalys(UIApplication uiapp)
     {
@@ -191,7 +191,7 @@ internal sealed class RevitFacade : IRevitFacade
         if (!ПолучитьАнализируемыеМоделиОстальныеКатегории(analysisRecord.AnalysType)) return;
         _filterRegistry.Register(AnalysisStatus.Analysing);
         _settingsWriter.Apply(_uiapp, analysisRecord.UniqueId, selectedRoom);
-        _analysisNavigator.Show(_uiapp, selectedRoom, analysisRecord.UniqueId);
+        _analysisNavigator.RunAnalysis(_uiapp, selectedRoom, analysisRecord.UniqueId);
     }
     private string Получить_Имя_Трансакционной_Группы(AnalysType analysType)
     {
@@ -218,7 +218,7 @@ internal sealed class RevitFacade : IRevitFacade
     private AnalysisRecord Создать_Если_Нет_И_Получить_Запись_О_Том_Какие_Были_Анализы(AnalysisSource selectedRoom, AnalysType analysType)
     {
         AnalysisRecord record = _analysisRecordsJournal.FindRecords(selectedRoom.GetName(), selectedRoom.GetUnit()).FirstOrDefault(a => a.AnalysType.Equals(analysType));
-        if (record.Equals(default(AnalysisRecord)))
+        if (record == null)
         {
             var newRecord = Получить_Запись_О_Том_Какие_Были_Анализы(selectedRoom, analysType);
             _analysisRecordsJournal.AddRecords(new List<AnalysisRecord> {newRecord});
@@ -267,8 +267,8 @@ internal sealed class RevitFacade : IRevitFacade
     {
         _colorPalette.LoadSchemes();
         _analysisRunner.Run(_uiapp);
-        _topoExporter.Prepare(_doc);
-        _filterRegistry.Register(AnalysisPhase.Preparing);
+        _topoExporter.Load(_doc);
+        _filterRegistry.Register(AnalysisPhase.Idle);
         _legendManager.Prepare();
         _parametersManager.Init(_uiapp);
         _analysisRecordsJournal.InitFromDocument(_doc);

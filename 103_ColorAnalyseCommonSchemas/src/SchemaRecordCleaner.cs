@@ -45,7 +45,7 @@ internal sealed class SchemaRecordCleaner : ILanguageLoader
         // throws.
         var elementList = schemeUniqueIds.SelectMany(ПолучитьЗаписиПоУникальномуID).Select(a => _analysisRecordsJournal.GetColorAnalysElementUniqueId(a)).Select(e => _document.GetElement(e).Id).ToList();
         if (!CollectionHelper.IsNotNullOrEmpty(elementList)) return;
-        _selectionHandler.DeleteElements(_uiApplication, elementList);
+        _selectionHandler.HandleSelection(_uiApplication, elementList);
     }
     private void ИнитПермененные(UIApplication uiApplication)
     {
@@ -68,7 +68,7 @@ internal sealed class SchemaRecordCleaner : ILanguageLoader
         var roomRelatedUniqueId = _analysisRecordsJournal.GetSourceElementUniqueId(elementUniqueID);
         var linkInstanceUniqueId = _analysisRecordsJournal.GetSourceElementLinkInstanceUniqueId(elementUniqueID);
         var currChangedElement = _itemResolver.ResolveItem(_document, roomRelatedUniqueId, linkInstanceUniqueId);
-        EnvRangeSchema envRangeSchema = _rangeService.GetRangeBySchemeUniqueId(zis_schemeUniqueId);
+        EnvRangeSchema envRangeSchema = _rangeService.GetSchemaByUniqueId(zis_schemeUniqueId);
         _elementColorizer.Colorize(envRangeSchema, currChangedElement, elementUniqueID);
     }
     private IEnumerable<string> ПолучитьЗаписиПоУникальномуID(string zis_schemeUniqueId)

@@ -27,7 +27,7 @@ internal sealed class SchemeChooser : IRecordProvider
     {
         SetRequeriredNoIfYesData(uiApplication);
         // Only records matching the input's name and unit are offered.
-        var allDocumentSchemeIds = _analysisRecordsJournal.GetAnalysisRecords(jsonData.GetName(), jsonData.GetUnit());
+        var allDocumentSchemeIds = _analysisRecordsJournal.FindRecords(jsonData.GetName(), jsonData.GetUnit());
         
         var chooseAlreadyCreatedSchemeToEditWindowView = new ChooseAlreadyCreatedSchemeToEditWindowView();
         var mainWindowVieModel = new AnalysisViewModel(uiApplication, allDocumentSchemeIds);
@@ -43,16 +43,18 @@ internal sealed class SchemeChooser : IRecordProvider
 
         switch (mainWindowVieModel.GetDialogState())
         {
-            case DialogState.ProceedWithSelectedSchema: 
+            case DialogState.Ok: 
                 return mainWindowVieModel.GetSelectedRecord();
-            case DialogState.AddNew: 
+            case DialogState.Create: 
                 // Null tells the caller to create a new scheme; callers must check for it.
                 return default!;
-            case DialogState.NoIfYes: return SetNoIfYesData(jsonData);
+            case DialogState.Nothing: return SetNoIfYesData(jsonData);
             // Any other dialog state throws.
             default: throw new ArgumentOutOfRangeException();
         }
     }
+
+    AnalysisRecord IRecordProvider.GetRecord(UIApplication uiApp, AnalysisSource source) => AddNewSchemaMethod(uiApp, source);
 
     private AnalysisRecord SetNoIfYesData(AnalysisSource jsonData)
     {

@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using ColorAnalyseCommonSchemas.Entities.ExtensibleStorages.InitialSchemaStorageNS;
 
-internal sealed class SlopeRangeSchemaHolder
+internal sealed partial class SlopeRangeSchemaHolder
 {
     private Schema _schema;
 

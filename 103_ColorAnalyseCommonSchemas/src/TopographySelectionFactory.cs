@@ -3,6 +3,8 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI.Selection;
 using System.Collections.Generic;
 
+namespace ColorAnalyseCommonSchemas.Entities.SelectionFiltersNS;
+
 internal sealed class TopographySelectionFactory : ISelectionFilterProvider
 {
     public TopographySelectionFactory()
@@ -10,13 +12,13 @@ internal sealed class TopographySelectionFactory : ISelectionFilterProvider
     }
 
     /// <summary>
-    /// Only SelectionFilterKind.Faced is supported, and any other kind throws.
+    /// Only SelectionFilterKind.TopoElemSelectionFilter is supported, and any other kind throws.
     /// </summary>
     public ISelectionFilter CreateSelectionFilter(Autodesk.Revit.UI.UIApplication uiApp, SelectionFilterKind filter)
     {
         switch (filter)
         {
-            case SelectionFilterKind.Faced:
+            case SelectionFilterKind.TopoElemSelectionFilter:
                 {
                     return new ElementSelectionFilter(uiApp, this);
                 }

@@ -17,7 +17,7 @@ using UIApplication = Autodesk.Revit.UI.UIApplication;
 internal sealed class TopographySurfacePicker : IItemProvider
 {
     private readonly IMultilangProvider _multiLangManager;
-    private readonly ISelectionFilterProvider _selectionFilterProvider;
+    private readonly ColorAnalyseCommonSchemas.Entities.SelectionFiltersNS.ISelectionFilterProvider _selectionFilterProvider;
     private readonly IItemResolver _itemResolver;
     private readonly ViewConfigurator _elementDeleter;
     private readonly IAnalysisRecordsJournal _analysisRecordsJournal;
@@ -26,7 +26,7 @@ internal sealed class TopographySurfacePicker : IItemProvider
     private Document _doc;
     private UIDocument _uidoc;
 
-    public TopographySurfacePicker(IMultilangProvider multiLangManager, ISelectionFilterProvider selectionFilterProvider,
+    public TopographySurfacePicker(IMultilangProvider multiLangManager, ColorAnalyseCommonSchemas.Entities.SelectionFiltersNS.ISelectionFilterProvider selectionFilterProvider,
         IItemResolver itemResolver, ViewConfigurator elementDeleter,
         IAnalysisRecordsJournal analysisRecordsJournal)
     {
@@ -122,7 +122,7 @@ internal sealed class TopographySurfacePicker : IItemProvider
 
     private void DeleteTopodAnalysedSurface()
     {
-        var elementIds = _analysisRecordsJournal.GetBimAnalysElementsIds();
+        var elementIds = _analysisRecordsJournal.GetElementIds();
         // With no recorded elements, no transaction is opened.
         if (!elementIds.Any())
         {

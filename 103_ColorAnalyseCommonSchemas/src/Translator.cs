@@ -9,13 +9,15 @@ using System.Windows.Media.Imaging;
 using ColorAnalyseCommonSchemas;
 using ColorAnalyseCommonSchemas.Entities.MultilangManagerNS;
 
+namespace ColorAnalyseCommonSchemas;
+
 /// <summary>
 /// Texts come from the language file next to the add-in, with built-in English texts for missing or
 /// blank entries.
 /// </summary>
 internal sealed class Translator : IMultilangProvider
 {
-    private MultiLan _multiLan = null;
+    private MultiLan.MultiLan _multiLan = null;
 
     /// <summary>
     /// The English defaults; ExportDefaults writes them as "Key=Value" lines, one per key, e.g.
@@ -138,7 +140,7 @@ internal sealed class Translator : IMultilangProvider
         string currentLang = GetLangCode();
         // When no language directory is found the code is empty, so the path is just the file
         // name.
-        _multiLan = new MultiLan($"{Path.Combine(currentLang, Constants.LanguageFile)}");
+        _multiLan = new MultiLan.MultiLan($"{Path.Combine(currentLang, Constants.LanguageFile)}");
     }
 
 

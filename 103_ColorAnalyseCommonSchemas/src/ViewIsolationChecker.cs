@@ -47,7 +47,7 @@ internal sealed class ViewIsolationChecker : ISelectionHandler
 			failureHandlingOptions.SetForcedModalHandling(false);
 			transaction.SetFailureHandlingOptions(failureHandlingOptions);
 			transaction.Start("HideElementByCategory");
-			_applyOverrideGraphicsSettingsForMainElements.SetColorOnTheModel(_document);
+			_applyOverrideGraphicsSettingsForMainElements.Initialize(_document);
 			transaction.Commit();
 		}
 	}
@@ -73,6 +73,8 @@ internal sealed class ViewIsolationChecker : ISelectionHandler
 			});
 		}
 	}
+
+	void ISelectionHandler.HandleSelection(UIApplication application, IList<ElementId> elementIds) => IsolateElementsByCategory(application, elementIds);
 
 	#endregion
 

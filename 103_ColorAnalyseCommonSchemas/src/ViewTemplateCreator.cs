@@ -188,7 +188,7 @@ internal sealed class ViewTemplateCreator : IViewUpdater
 
     private Boolean CheckNetEnabled()
     {
-        var storageValue = _displayStyleStorageManger.GetCurrentValue();
+        var storageValue = _displayStyleStorageManger.GetDecision();
         switch (storageValue)
         {
             // The decision is computed only once, and the result is stored only when the checker's
@@ -212,7 +212,7 @@ internal sealed class ViewTemplateCreator : IViewUpdater
             var storageValue = displayStyleExists
                 ? TemplateDecision.True
                 : TemplateDecision.False;
-            _displayStyleStorageManger.SetValue(storageValue);
+            _displayStyleStorageManger.SetDecision(storageValue);
         }
         return displayStyleExists;
     }

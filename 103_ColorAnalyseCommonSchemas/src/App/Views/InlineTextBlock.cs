@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 
-namespace App.Views
+namespace ColorAnalyseCommonSchemas.App.Views
 {
     /// <summary>
     /// Кастомизированный TextBlock для отрисовки текст с теги-вставками, например картинками.

@@ -4,7 +4,7 @@ using System.Xaml;
 using ColorAnalyseCommonSchemas.Entities.MultilangManagerNS;
 using ColorAnalyseCommonSchemas.IoCContainerNS;
 
-namespace App.Views
+namespace ColorAnalyseCommonSchemas.App.Views
 {
     using System;
     using System.Windows.Data;

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using ColorAnalyseCommonSchemas.IoCContainerNS;
 
-namespace App.Views
+namespace ColorAnalyseCommonSchemas.App.Views
 {
     /// <summary>
     /// Логика взаимодействия для PromptDialog.xaml
@@ -20,7 +20,7 @@ namespace App.Views
         {
             // Needs an IMultilangProvider to be resolvable from the container whenever the dialog
             // is constructed.
-            Icon = IoCContainer.ResolveMain<IMultilangProvider>().GetBitmapSourceIconSix();
+            Icon = IoCContainer.ResolveMain<IMultilangProvider>().GetIcon();
             InitializeComponent();
             SetResult(AnalysisSelection.None);
         }

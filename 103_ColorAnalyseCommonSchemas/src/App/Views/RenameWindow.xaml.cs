@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ColorAnalyseCommonSchemas.IoCContainerNS;
 
-namespace App.Views
+namespace ColorAnalyseCommonSchemas.App.Views
 {
     internal sealed partial class ChoiceDialog : Window
     {
@@ -13,7 +13,7 @@ namespace App.Views
             // Constructing this attribute ties the behaviors assembly to the dialog; its value is
             // thrown away.
             new Microsoft.Xaml.Behaviors.DefaultTriggerAttribute(typeof(System.Windows.Trigger), typeof(Microsoft.Xaml.Behaviors.TriggerBase), null);
-            Icon = IoCContainer.ResolveMain<IMultilangProvider>().GetColorAnalyseIcon();
+            Icon = IoCContainer.ResolveMain<IMultilangProvider>().GetIcon();
             InitializeComponent();
             // The choice stays None unless OK is clicked, so closing the window any other way
             // counts as not confirmed.

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 
-namespace App.Views
+namespace ColorAnalyseCommonSchemas.App.Views
 {
     [ValueConversion(typeof(bool), typeof(Visibility))]
     internal sealed class VisibilityConverter : IValueConverter

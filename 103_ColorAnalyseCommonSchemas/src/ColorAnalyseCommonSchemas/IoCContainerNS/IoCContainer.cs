@@ -47,6 +47,11 @@ namespace ColorAnalyseCommonSchemas.IoCContainerNS
         {
             return _unityContainer.Resolve<T>();
         }
+
+        /// <summary>
+        /// Resolves from the single container.
+        /// </summary>
+        public static T ResolveMain<T>() => lazy.Value.Resolve<T>();
         
         /// <summary>
         /// Регистрация в контейнере типов пользовательской оболочки
@@ -73,7 +78,7 @@ namespace ColorAnalyseCommonSchemas.IoCContainerNS
                 .RegisterType<IStringLocalizer, RenameDialogService>()
                 .RegisterType<ISettingsNameSetter, TaskDialogNotifier>()
                 .RegisterType<IFilterRegistry, SchemeBindingHolder>(new ContainerControlledLifetimeManager())
-                .RegisterType<ISelectionFilterProvider, TopographySelectionFactory>()
+                .RegisterType<ColorAnalyseCommonSchemas.Entities.SelectionFiltersNS.ISelectionFilterProvider, ColorAnalyseCommonSchemas.Entities.SelectionFiltersNS.TopographySelectionFactory>()
                 .RegisterType<IResourceReleaser, InfoDialog>()
                 .RegisterType<IPressKey, KeyboardSimulator>()
                 .RegisterType<GroupingBase, FaceGrouper>()

@@ -10,7 +10,7 @@ using System.Windows.Interop;
 using ColorAnalyseCommonSchemas.Entities.ExtensibleStorages;
 using RangeLegend.Views.RangeLegendSettings.VM;
 using RangeLegend.Views.RangeLegendSettings.View;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using System.Drawing;
 using ColorAnalyseCommonSchemas.Misc;
 

@@ -30,7 +30,7 @@ namespace ColorAnalyseCommonSchemas.Entities.ExtensibleStorages
             DistToTag = distToTag;
             // Only the two centred styles produce a tag without a leader. HasLeader is derived
             // once here, so changing Style later does not update it.
-            HasLeader = !style.Equals(Style.Horizontal_Center) && !style.Equals(Style.Vertical_Center);
+            HasLeader = !style.Equals(Style.HorCenter) && !style.Equals(Style.VertCenter);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace ColorAnalyseCommonSchemas.Entities.ExtensibleStorages
             double gap = isImperial ? 5.0 : 3.280839895013123;         //Расстояние (пустой промежуток) между легендами.
             double distToTag = isImperial ? 0.1 : 0.09842519685039369; //С какого расстояния по-умолчанию располагать тег.
 
-            return new LegendSettings(Style.Vertical_Left, width, height, gap, defaultMaterialTagUniqueId, distToTag);
+            return new LegendSettings(Style.VertLeft, width, height, gap, defaultMaterialTagUniqueId, distToTag);
         }
 
         private static bool IsDocImperial(Document doc)

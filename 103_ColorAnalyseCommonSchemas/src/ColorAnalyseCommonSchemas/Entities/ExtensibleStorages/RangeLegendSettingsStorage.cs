@@ -5,6 +5,7 @@ using ColorAnalyseCommonSchemas.Entities.MultilangManagerNS;
 using ColorAnalyseCommonSchemas.IoCContainerNS;
 using System;
 using System.Linq;
+using ColorAnalyseCommonSchemas.Misc;
 
 namespace ColorAnalyseCommonSchemas.Entities.ExtensibleStorages
 {

@@ -13,6 +13,7 @@ namespace Autodesk.Revit.DB
         DUT_DECIMAL_INCHES = 6,
         DUT_METERS_CENTIMETERS = 7,
         DUT_DECIMETERS = 8,
-        DUT_DECIMAL_US_SURVEY_FEET = 9
+        DUT_DECIMAL_US_SURVEY_FEET = 9,
+        DUT_SLOPE_DEGREES = 10
     }
 }

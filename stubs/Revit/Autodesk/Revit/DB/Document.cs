@@ -170,6 +170,8 @@ namespace Autodesk.Revit.DB
 
         public Family LoadFamily(Document targetDocument) => LoadFamily(targetDocument, null);
 
+        public bool LoadFamily(string filename) => LoadFamily(filename, out _);
+
         public bool LoadFamily(string filename, out Family family)
         {
             family = null;

@@ -21,6 +21,8 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the geometry the element is made of (none for a plain element).</summary>
         internal virtual IEnumerable<GeometryObject> BuildGeometry() => null;
 
+        public bool CanBeHidden(View view) => Category == null || view.CanCategoryBeHidden(Category.Id);
+
         public Category Category { get; set; }
 
         public ElementId ChangeTypeId(ElementId typeId)
@@ -157,6 +159,8 @@ namespace Autodesk.Revit.DB
             : geometry is Solid solid ? solid.Faces.SelectMany(f => f.Outline)
             : geometry is PolyLine polyLine ? polyLine.GetCoordinates()
             : Enumerable.Empty<XYZ>();
+
+        public WorksetId WorksetId { get; set; } = WorksetId.InvalidWorksetId;
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 

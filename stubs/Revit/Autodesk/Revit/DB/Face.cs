@@ -104,6 +104,8 @@ namespace Autodesk.Revit.DB
 
         protected List<CurveLoop> Loops { get; }
 
+        public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
+
         /// <summary>Newell's normal of the outer loop.</summary>
         internal XYZ Normal
         {

@@ -8,5 +8,7 @@ namespace Autodesk.Revit.DB
         public int Id { get; set; } = -1;
 
         public bool IsElementGeometry { get; set; }
+
+        public bool IsValidObject => true;
     }
 }

@@ -16,6 +16,9 @@ namespace Autodesk.Revit.DB
             MaterialId = materialId;
         }
 
+        /// <summary>The corners of the outer loop.</summary>
+        public IList<XYZ> GetVertices() => _loops.Count == 0 ? new List<XYZ>() : _loops[0].ToList();
+
         public IList<IList<XYZ>> GetBoundaryLoops() => _loops.Select(l => (IList<XYZ>)l.ToList()).ToList();
 
         /// <summary>A face is valid when its outer loop has at least three corners that span an area.</summary>

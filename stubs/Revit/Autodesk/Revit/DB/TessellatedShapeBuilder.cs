@@ -14,7 +14,7 @@ namespace Autodesk.Revit.DB
         public void Build()
         {
             var objects = _faceSets.Where(s => s.Any(f => f.IsValidObject))
-                .Select(s => (GeometryObject)new Solid(s.Where(f => f.IsValidObject).Select(f => new PlanarFace(f.GetBoundaryLoops()))))
+                .Select(s => (GeometryObject)new Solid(s.Where(f => f.IsValidObject).Select(f => new PlanarFace(f.GetBoundaryLoops()) { MaterialElementId = f.MaterialId })) { GraphicsStyleId = GraphicsStyleId })
                 .ToList();
             _result = new TessellatedShapeBuilderResult(objects, _faceSets.Any(s => s.Any(f => !f.IsValidObject)));
         }
@@ -24,6 +24,8 @@ namespace Autodesk.Revit.DB
         public TessellatedShapeBuilderFallback Fallback { get; set; } = TessellatedShapeBuilderFallback.Mesh;
 
         public TessellatedShapeBuilderResult GetBuildResult() => _result;
+
+        public ElementId GraphicsStyleId { get; set; } = ElementId.InvalidElementId;
 
         public void OpenConnectedFaceSet(bool isSolid) => _faceSets.Add(new List<TessellatedFace>());
 

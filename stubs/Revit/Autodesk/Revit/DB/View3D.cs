@@ -10,6 +10,14 @@ namespace Autodesk.Revit.DB
             ViewType = ViewType.ThreeD;
         }
 
+        /// <summary>An isometric view, looking down from the south-east corner.</summary>
+        public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
+        {
+            var view = document.AddElement(new View3D());
+            view.SetOrientation(new ViewOrientation3D(XYZ.Zero, new XYZ(-1, 1, 2).Normalize(), new XYZ(-1, 1, -1).Normalize()));
+            return view;
+        }
+
         public ViewOrientation3D GetOrientation() => new ViewOrientation3D(Origin, UpDirection, ViewDirection.Negate());
 
         public BoundingBoxXYZ GetSectionBox() => _sectionBox;

@@ -24,6 +24,13 @@ namespace Autodesk.Revit.UI
 
         public void ZoomAndCenterRectangle(XYZ viewCorner1, XYZ viewCorner2) => ZoomCorners = (viewCorner1, viewCorner2);
 
+        /// <summary>Stand-in only: counts the zooms to fit (the stand-in draws nothing to fit).</summary>
+        public void ZoomToFit() => ZoomToFitCount++;
+
+        /// <summary>Stand-in only: how often the view was zoomed to fit.</summary>
+        public int ZoomToFitCount { get; private set; }
+
+
         /// <summary>Stand-in only: the model corners that the view's window shows (bottom left, top right).</summary>
         public (XYZ, XYZ) ZoomCorners { get; set; } = (new XYZ(-50, -25, 0), new XYZ(50, 25, 0));
     }

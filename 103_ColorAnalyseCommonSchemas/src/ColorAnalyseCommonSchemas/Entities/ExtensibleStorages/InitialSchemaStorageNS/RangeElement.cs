@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using ColorAnalyseCommonSchemas.Misc;
-using ColorAnalyseCommonSchemas.Utils;
 
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

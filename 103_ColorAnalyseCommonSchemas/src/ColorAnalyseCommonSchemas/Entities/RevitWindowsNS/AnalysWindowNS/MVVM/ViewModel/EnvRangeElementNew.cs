@@ -96,6 +96,17 @@ namespace ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.
             StartValueChanged?.Invoke(finalValue, index);
         }
 
+        /// <summary>
+        /// The row that shows this range in the analysis window: visible when the range meets the
+        /// values the surface takes, from minValue to maxValue.
+        /// </summary>
+        internal LegendItem ToEnvViewShape(Document doc, double minValue, double maxValue)
+        {
+            var display = CreateDisplay(doc);
+            display.IsVisible = AreLimitsIntersecting(minValue, maxValue) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            return display;
+        }
+
         public bool AreLimitsIntersecting(double minValue, double maxValue)
         {
             return rangeToUser
@@ -150,9 +161,9 @@ namespace ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.
             switch (parameter)
             {
                 case AnalysType.Levels:
-                    return InternalUnitType.UT_Volume;
+                    return InternalUnitType.Volume;
                 default:
-                    return InternalUnitType.UT_Length;
+                    return InternalUnitType.Length;
             }
         }
 
@@ -222,6 +233,6 @@ namespace ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.
         private readonly int index;
         private LegendItem control;
         private double baseElevation;
-        private readonly RangeLimit rangeToUser;
+        private RangeLimit rangeToUser;
     }
 }

@@ -62,7 +62,7 @@ namespace ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.
 			ElevationBaseElementGuid = elevationBaseElementGuid;
 			// Must run before CreateRanges, because each range element is built with
 			// elevationBase.
-			elevationBase = IoCContainer.ResolveMain<ITopoExporter>().GetRevitElevationFromIfcElementUniqueId(ElevationBaseElementGuid);
+			elevationBase = IoCContainer.ResolveMain<ITopoExporter>().GetElevation(ElevationBaseElementGuid);
 			ranges = CreateRanges(values, colors, isValidList);
 			// A null guid means a new scheme; Duplicate relies on this to get a fresh identity,
 			// while Clone keeps the same one.
@@ -252,18 +252,18 @@ namespace ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.
 		}
 
 		/// <summary>
-		/// The third argument, start + end, is passed exactly as written.
+		/// The ranges whose limits meet the values from start to end.
 		/// </summary>
 		internal IList<EnvRangeElementNew> GetElementsInRange(Document activeDocument, double start, double end)
 		{
 			return ranges
-				.Where(x => x.LineBetweenTwoPlanes(start, end, start + end))
+				.Where(x => x.AreLimitsIntersecting(start, end))
 				.ToList();
 		}
 
 		internal IList<LegendItem> CollectAllElements(Document activeDocument)
 		{
-			return ranges.Select(x => x.ToStrRange()).ToList();
+			return ranges.Select(x => x.CreateDisplay(activeDocument)).ToList();
 		}
 
 		public EnvRangeSchema Clone()
@@ -649,7 +649,7 @@ namespace ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.
 			// Invalid ranges are skipped, so a value inside a hidden range, or outside every
 			// range, gives null.
 			EnvRangeElementNew currentRangeElement =
-				ranges.Where(x => x.IsValid).FirstOrDefault(x => x.IsWithin(value));
+				ranges.Where(x => x.IsValid).FirstOrDefault(x => x.IsValueInside(value));
 
 			return currentRangeElement?.GetColor();
 		}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Which analyses the list of already made analyses shows.
+/// </summary>
+internal enum DisplayAnalysType
+{
+    All,
+    Slope,
+    Elevation
+}

@@ -1,0 +1,10 @@
+// Stand-in for the host (Revit API): the kinds of segment of a line pattern.
+namespace Autodesk.Revit.DB
+{
+    public enum LinePatternSegmentType
+    {
+        Dash,
+        Space,
+        Dot
+    }
+}
