@@ -7,6 +7,7 @@ using Autodesk.Revit.UI;
 using ColorAnalyseCommonSchemas;
 using ColorAnalyseCommonSchemas.Entities.ColorAnalyseCreatorNS.PreliminaryShapesGrouperNS.ElevationPreliminaryShapesGrouperNS;
 using ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.ViewModel;
+using ColorAnalyseCommonSchemas.Entities.SchemaRecordsJournalNS;
 using ColorAnalyseCommonSchemas.IoCContainerNS;
 using ColorAnalyseCommonSchemas.Misc;
 using ColorAnalyseCommonSchemas.TestExternalCommands;
@@ -32,6 +33,28 @@ namespace EnvLoader.Tests
         {
             IoCContainer.ResolveMain<ITopoExporter>().Load(doc);
             IoCContainer.ResolveMain<IColorPalette>().LoadSchemes();
+        }
+
+        // What an analysis leaves in the document: the coloured direct shape and, in the journal's storage, its record.
+        public static AnalysisRecord Analysis(Document doc, Element source, double area, string schemeId = "scheme", params string[] legendIds)
+        {
+            var shape = doc.AddElement(new DirectShape { Category = new Category(BuiltInCategory.OST_GenericModel) });
+            return new AnalysisRecord
+            {
+                UniqueId = System.Guid.NewGuid().ToString(), AnalysType = AnalysType.Slope, ColorAnalyseElementUniqueId = shape.UniqueId,
+                ElementUniqueId = source?.UniqueId ?? "gone", LinkInstanceUniqueId = string.Empty, MainElementArea = area, SchemaUniqueId = schemeId,
+                RangeLegendData = legendIds.Select(id => new RangeLegendData { RangeLegendUniqueId = id }).ToList()
+            };
+        }
+
+        public static void Store(Document doc, params AnalysisRecord[] records)
+        {
+            using (var t = new Transaction(doc, "store"))
+            {
+                t.Start();
+                IoCContainer.ResolveMain<IAnalysisRecordsJournal>().SaveRecords(doc, records);
+                t.Commit();
+            }
         }
 
         public static EnvRangeSchema Schema(IList<double> values, IList<bool> shown, params Color[] colors) =>
@@ -119,6 +142,33 @@ namespace EnvLoader.Tests
             Assert.Equal(Rgb(B), Rgb(slope.Colors[1]));
             Assert.Equal("Steep", ranges.GetNameOfCurrentSchema(stored.Guid));
             Assert.Single(ranges.GetRanges(AnalysType.Elevation));
+        }
+
+        [Fact]
+        public void Journal_DropsRecordsOfDeletedShapesAndLegends_AndSavesOnlyRecordsColouredByAScheme()
+        {
+            var doc = new Document();
+            var legend = doc.AddElement(new View { ViewType = ViewType.Legend });
+            var kept = StandInColorAnalysis.Analysis(doc, null, 10, "scheme", legend.UniqueId, "deleted legend");
+            var shapeGone = StandInColorAnalysis.Analysis(doc, null, 10);
+            var uncoloured = StandInColorAnalysis.Analysis(doc, null, 10, schemeId: string.Empty);
+            StandInColorAnalysis.Store(doc, kept, shapeGone, uncoloured);
+            doc.Delete(doc.GetElement(shapeGone.ColorAnalyseElementUniqueId).Id);
+            var journal = IoCContainer.ResolveMain<IAnalysisRecordsJournal>();
+
+            journal.InitFromDocument(doc);
+
+            Assert.Equal(new[] { kept.UniqueId, uncoloured.UniqueId }, journal.GetAllRecordsIds());
+            Assert.Equal(new[] { legend.UniqueId }, journal.GetRangeLegendData(kept.UniqueId).Select(d => d.RangeLegendUniqueId));
+            Assert.Equal(kept.UniqueId, journal.GetRecordByColorAnalysUniqueId(kept.ColorAnalyseElementUniqueId));
+            Assert.Equal(10.0, journal.GetArea(kept.UniqueId));
+            using (var t = new Transaction(doc, "save"))
+            {
+                t.Start();
+                journal.SaveToDocument();
+                t.Commit();
+            }
+            Assert.Equal(new[] { kept.UniqueId }, journal.GetAllSavedRecords(doc).Select(r => r.UniqueId));
         }
 
         [Fact]

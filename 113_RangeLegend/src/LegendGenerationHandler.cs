@@ -99,13 +99,12 @@ internal sealed class LegendGenerationHandler
                 records.GetRangeLegendData(legendId)
                     .Where(
                         data =>
-                            this.IsElementValid(this._doc.GetElement(data.ThumbnailId))
-                            || this.IsElementValid(this._doc.GetElement(data.ViewId)))
+                            this.IsElementValid(this._doc.GetElement(data.RangeLegendUniqueId)))
                     .Select(
                         data =>
                             {
                                 // Changes the record object in place and returns that same object.
-                                data.Settings = rangeSettings;
+                                data.LegendSettings = rangeSettings;
 
                                 return data;
                             })

@@ -30,7 +30,7 @@ static class LocalizationManager
     {
         try
         {
-            var bi3 = MultiLan.MultiLan.ResourceConfigurator.Icon;
+            var bi3 = MultiLan.ResourceConfigurator.Icon;
             var bi3_freeze = new BitmapImage();
 
             bi3_freeze.BeginInit();
@@ -110,7 +110,9 @@ static class LocalizationManager
         { MultiLangKey.ThumbStyleVerticalCenter, "Vertical center"},
         { MultiLangKey.ViewInNotLegend, "The active view is not a Range Legend"},
         { MultiLangKey.BtnNewLegend, "Create new legend" },
-        { MultiLangKey.WarningTitle, "Warning"}
+        { MultiLangKey.WarningTitle, "Warning"},
+        { MultiLangKey.SaveSettingsEventName, "Save Range Legend settings"},
+        { MultiLangKey.TransactGrCreateRangeLegend, "Create Range Legend"}
     };
 
 

@@ -8,7 +8,6 @@ namespace ColorAnalyseCommonSchemas.Entities.SchemaRecordsJournalNS
     /// the direct shape that shows the colours, the scheme used and the legends made of it.
     /// </summary>
     public class AnalysisRecord
-
     {
         public AnalysType AnalysType { get; set; }
 
@@ -24,7 +23,7 @@ namespace ColorAnalyseCommonSchemas.Entities.SchemaRecordsJournalNS
 
         public string ProjectNameInformation { get; set; }
 
-        public List<RangeLegendData> RangeLegendData { get; set; }
+        public List<RangeLegendData> RangeLegendData { get; set; } = new List<RangeLegendData>();
 
         public string SchemaUniqueId { get; set; }
 

@@ -4,6 +4,7 @@ using Autodesk.Revit.UI;
 using ColorAnalyseCommonSchemas.Entities.ExtensibleStorages;
 using LicenseManager;
 using RangeLegend.Common.MultilangManagerNS;
+using RangeLegend.Extensions;
 
 namespace RangeLegend.EventsItems.Handlers {
     public class SaveSettingsHandler: IExternalEventHandler {

@@ -32,5 +32,7 @@ public enum MultiLangKey
 	ThumbStyleVerticalCenter,
 	ViewInNotLegend,
 	BtnNewLegend,
-	WarningTitle
+	WarningTitle,
+	SaveSettingsEventName,
+	TransactGrCreateRangeLegend
 }

@@ -24,6 +24,7 @@ namespace Autodesk.Revit.DB
         OST_TopographyContours = -2001341,
         OST_Toposolid = -2001352,
         OST_Viewers = -2000279,
+        OST_Views = -2000278,
         OST_Walls = -2000011,
     }
 }

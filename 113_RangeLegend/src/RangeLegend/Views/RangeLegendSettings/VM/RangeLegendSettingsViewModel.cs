@@ -342,7 +342,7 @@ namespace RangeLegend.Views.RangeLegendSettings.VM
         /// </summary>
         private Element GetMatTagFromSettings(LegendSettings legendSettings)
         {
-            return MaterialTagList.FirstOrDefault(mt => mt.UniqueId.Equals(legendSettings.MatUid)) ?? MaterialTagList.FirstOrDefault();
+            return MaterialTagList.FirstOrDefault(mt => mt.UniqueId.Equals(legendSettings.MatTagUniqueId)) ?? MaterialTagList.FirstOrDefault();
         }
 
         /// <summary>
@@ -407,7 +407,7 @@ namespace RangeLegend.Views.RangeLegendSettings.VM
             {
                 // The handler receives the UI document before the event is raised, because the
                 // event carries no arguments of its own.
-                LegendEventHolder.GetLegendHandler().bv(_uiDoc);
+                LegendEventHolder.GetLegendHandler().SetUiDocument(_uiDoc);
                 LegendEventHolder.GetLegendEvent().Raise();
             }
         }

@@ -42,7 +42,7 @@ namespace RangeLegend.Views.RangeLegendWin.VM
 		/// Может быть null, если вид был удален с момента платчередного определения вида,
 		/// соответствующего прямоугольной форме.
 		/// </summary>
-		private View _view;
+		private Autodesk.Revit.DB.View _view;
 		/// <summary>
 		/// Документ, в котором размещена прямоугольная форма.
 		/// </summary>
@@ -127,7 +127,7 @@ namespace RangeLegend.Views.RangeLegendWin.VM
 		/// Вид 3D, соответствующий прмоугольной форме.
 		/// Не может быть null.
 		/// </summary>
-		public View View {
+		public Autodesk.Revit.DB.View View {
 			// Assigning a view immediately isolates this shape in it, which modifies the model. A
 			// Revit transaction must therefore be open when the setter runs.
 			set {
@@ -176,7 +176,7 @@ namespace RangeLegend.Views.RangeLegendWin.VM
 		/// Если указанный рабочий набор скрыт, то корректирует его данные для 
 		/// корректного отображения элемента в указанном виде.
 		/// </summary>
-		private void SetWorksetOfDirectShapeVisible(View view, WorksetId worksetId) {
+		private void SetWorksetOfDirectShapeVisible(Autodesk.Revit.DB.View view, WorksetId worksetId) {
 
 			// Documents without worksharing report InvalidWorksetId, so they have no workset
 			// visibility to change.
@@ -211,7 +211,7 @@ namespace RangeLegend.Views.RangeLegendWin.VM
 			var paramOrignalDetails = originElement.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).AsString();
 
 			if (!string.IsNullOrWhiteSpace(paramOrignalDetails))
-				builder.Append($"{Environment.NewLine}{paramOrignalDetails}");
+				builder.Append($"{System.Environment.NewLine}{paramOrignalDetails}");
 
 			// The journal record is found by the UniqueId of the current shape element, so that
 			// element must still exist in the document.
@@ -226,7 +226,7 @@ namespace RangeLegend.Views.RangeLegendWin.VM
 			// area of 100 and a current area of 98.5 give 0.015, so the warning is shown. Both
 			// areas are in Revit internal units.
 			if (Math.Abs((directShapeArea - originalElementArea) / directShapeArea) > 0.01)
-				builder.Append($"{Environment.NewLine}{Environment.NewLine}Площадь исходного элемента была изменена;");
+				builder.Append($"{System.Environment.NewLine}{System.Environment.NewLine}Площадь исходного элемента была изменена;");
 
 			return builder.ToString();
 		}

@@ -2,7 +2,6 @@ using RangeLegend.Views.RangeLegendWin.VM;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using ColorAnalyseCommonSchemas.Entities;
-using RevitLegendGenerator.Exceptions;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Xaml.Behaviors;
