@@ -14,7 +14,6 @@ internal interface IDocumentState
     void Reset();
 }
 
-
 /// <summary>
 /// Registered as a single shared instance, so ranges computed by Recalculate stay until Clear is
 /// called.
