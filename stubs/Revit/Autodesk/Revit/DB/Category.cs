@@ -61,5 +61,7 @@ namespace Autodesk.Revit.DB
         public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) => _lineStyles[graphicsStyleType] = (lineWeight, GetLinePatternId(graphicsStyleType));
 
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
+
+        public bool get_Visible(View view) => !view.GetCategoryHidden(Id);
     }
 }

@@ -21,8 +21,8 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the geometry the element is made of (none for a plain element).</summary>
         internal virtual IEnumerable<GeometryObject> BuildGeometry() => null;
 
-        /// <summary>An element can be hidden in a view that it is not the view of.</summary>
-        public bool CanBeHidden(View view) => view.Id != Id;
+        /// <summary>An element can be hidden in a view that it is not the view of, if its category can be hidden there.</summary>
+        public bool CanBeHidden(View view) => view.Id != Id && (Category == null || view.CanCategoryBeHidden(Category.Id));
 
         public Category Category { get; set; }
 
@@ -165,6 +165,8 @@ namespace Autodesk.Revit.DB
             : geometry is Solid solid ? solid.Faces.SelectMany(f => f.Outline)
             : geometry is PolyLine polyLine ? polyLine.GetCoordinates()
             : Enumerable.Empty<XYZ>();
+
+        public WorksetId WorksetId { get; set; } = WorksetId.InvalidWorksetId;
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 

@@ -5,6 +5,11 @@ namespace Autodesk.Revit.DB
     {
         public XYZ BubbleEnd { get; set; } = XYZ.Zero;
 
+        /// <summary>Stand-in only: the vector the plane was drawn with, in its plane.</summary>
+        public XYZ CutVector { get; set; }
+
         public XYZ FreeEnd { get; set; } = XYZ.BasisX;
+
+        public XYZ Normal => (FreeEnd - BubbleEnd).CrossProduct(CutVector ?? XYZ.BasisZ).Normalize();
     }
 }

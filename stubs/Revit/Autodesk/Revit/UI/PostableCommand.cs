@@ -6,6 +6,7 @@ namespace Autodesk.Revit.UI
         AcquireCoordinates,
         Location,
         ModelLine,
-        PlacePoint
+        PlacePoint,
+        ProjectUnits
     }
 }
