@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using FilledRegionMy.Common;
 
 // Members of FloorRegionUpdater that its callers name and no part holds.
 internal sealed partial class FloorRegionUpdater

@@ -5,6 +5,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using FilledRegionMy.Common;
 
+namespace FilledRegionMy.Common; // the filled-region tool's own storage: 121 holds another class of the same name
+
 /// <summary>
 /// Keeps, on each host element, a string array of UniqueIds of the elements hosted on it, under one
 /// extensible-storage schema.

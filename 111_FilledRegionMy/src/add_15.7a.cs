@@ -14,6 +14,7 @@ using System.Linq;
 using System;
 using Autodesk.Revit.DB;
 using Common = FilledRegionMy.Common;
+using FilledRegionMy.Common;
 
 #endregion
 

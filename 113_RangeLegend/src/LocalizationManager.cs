@@ -5,6 +5,8 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using RangeLegend.Common.MultilangManagerNS;
 
+namespace RangeLegend; // the range legend's own texts: 122 holds another global class of the same name
+
 /// <summary>
 /// Supplies interface text. It uses MultiLan when that has been initialized and falls back to
 /// built-in English text.

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Resources;
 
+namespace RevitLegendGenerator; // the legend generator's own resource accessor: other parts hold global classes of the same name
+
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
 [DebuggerNonUserCode]
 internal sealed class LocalizedStrings

@@ -3,21 +3,16 @@ namespace Autodesk.Revit.DB
 {
     public class LinePatternElement : Element
     {
-        public static LinePatternElement Create(Document document, LinePattern linePattern) =>
-            document.AddElement(new LinePatternElement { Name = linePattern.Name, LinePattern = linePattern });
-
-        /// <summary>Stand-in only: the pattern the element was created with.</summary>
-        internal LinePattern LinePattern { get; private set; }
-
-        /// <summary>The host's solid line pattern is built in: it has a fixed id and no element.</summary>
         /// <summary>A line pattern element of the pattern's name, holding the pattern.</summary>
         public static LinePatternElement Create(Document document, LinePattern linePattern) =>
             document.AddElement(new LinePatternElement { Name = linePattern.Name, LinePattern = linePattern });
 
         public LinePattern GetLinePattern() => LinePattern;
 
+        /// <summary>The host's solid line pattern is built in: it has a fixed id and no element.</summary>
         public static ElementId GetSolidPatternId() => new ElementId(-3000010);
 
-        private LinePattern LinePattern { get; set; }
+        /// <summary>Stand-in only: the pattern the element was created with.</summary>
+        internal LinePattern LinePattern { get; private set; }
     }
 }
