@@ -1,3 +1,5 @@
+namespace ML; // the isogypsum tools' own resources: 124's global AppResources is another class
+
 /// <summary>
 ///   Класс ресурса со строгой типизацией для поиска локализованных строк и пр.
 /// </summary>

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Events;
-using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using ML.NewPickObjectAndOptionsBar.ExternalEvents;
 using ML.NewPickObjectAndOptionsBar.Handlers;
@@ -27,10 +25,9 @@ namespace ML
         /// </summary>
         public static void UnColor(object sender, RevitAPIPreDocEventArgs args)
         {
-            // Entries are matched by document title, so two open documents with the same title
-            // share log entries.
-            var setalist = ChangeLog.Where(s => s.DocTitle == args.Document.Title);
-            var checkslist = setalist.Where(x => x.name.Contains(LC.GetUI(1034)));
+            // Entries are matched by the document hash they were logged with.
+            var setalist = ChangeLog.Where(s => s.docHash == args.Document.GetHashCode());
+            var checkslist = setalist.Where(x => x.el.Name.Contains(LC.GetUI(1034)));
             // Zero means every logged highlight for this document carries the marker, so there is
             // nothing to offer and the save continues untouched.
             if (setalist.Count() - checkslist.Count() == 0)
@@ -57,12 +54,12 @@ namespace ML
             }
             // Removal happens after the loop because setalist is a lazy query over ChangeLog and
             // would be invalidated by modifying the list while enumerating it.
-            ChangeLog.RemoveAll(x => x.DocTitle == args.Document.Title);
+            ChangeLog.RemoveAll(x => x.docHash == args.Document.GetHashCode());
             ts.Commit();
         }
         public static void MLStartup(UIControlledApplication a)
         {
-            ApplicationSettings.zy(a);
+            ApplicationSettings.SetRevitVersion(a);
             ApplicationSettings.InitializeMultilangFilePath();
             IoCContainer.ApplicationFacade.Start(a);
 

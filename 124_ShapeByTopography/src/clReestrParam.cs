@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Microsoft.Win32;
+using TextBox = System.Windows.Forms.TextBox; // the host's Autodesk.Revit.UI has a TextBox too
 
 namespace ShapeByTopography
 {

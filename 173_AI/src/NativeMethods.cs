@@ -8,6 +8,8 @@ using Autodesk.Revit.DB;
 using System.Windows.Controls;
 using System.Windows;
 
+namespace AI.RevitFloorIsogypsumGenerator; // the generator's own native calls: 046's global NativeMethods is another class
+
 /// <summary>
 /// Raw user32 imports for sending or posting window messages and for bringing a window to the
 /// foreground.

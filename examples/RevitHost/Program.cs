@@ -30,7 +30,16 @@ internal static class Program
                 continue;
             }
             var application = (IExternalApplication)Activator.CreateInstance(type);
-            Console.WriteLine($"Application {type.FullName}: OnStartup -> {application.OnStartup(uiControlled)}");
+            try
+            {
+                Console.WriteLine($"Application {type.FullName}: OnStartup -> {application.OnStartup(uiControlled)}");
+            }
+            catch (Exception ex)
+            {
+                // The host reports an application whose start throws as failed, with the exception's message, and does not shut it down.
+                Console.WriteLine($"Application {type.FullName}: OnStartup -> Failed {ex.GetType().Name}: {ex.Message}");
+                continue;
+            }
             started.Add(application);
         }
         PrintRibbon(uiControlled);

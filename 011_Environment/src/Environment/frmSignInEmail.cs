@@ -13,6 +13,7 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
+using TextBox = System.Windows.Forms.TextBox; // the host's Autodesk.Revit.UI has a TextBox too
 
 #nullable disable
 namespace Environment;

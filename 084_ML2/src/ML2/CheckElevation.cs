@@ -2,7 +2,7 @@ using System.Reflection;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using ML2.IoC;
+using ML.IoC;
 
 namespace ML2
 {

@@ -1,7 +1,7 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using ML2.IoC;
+using ML.IoC;
 
 namespace ML2
 {

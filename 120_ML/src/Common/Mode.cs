@@ -13,6 +13,16 @@ namespace ML.Common
         /// <summary>
         /// Работа
         /// </summary>
-        User
+        User,
+
+        /// <summary>
+        /// Changes by the host (elements added)
+        /// </summary>
+        Revit,
+
+        /// <summary>
+        /// Changes by the tools (elements deleted)
+        /// </summary>
+        ML
     }
 }

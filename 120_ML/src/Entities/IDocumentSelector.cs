@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using ML.Entities.Selection;
 using ML.Entities.Selection.Filters;
-using ML.Exceptions;
 namespace ML.Entities;
 
 /// <summary>

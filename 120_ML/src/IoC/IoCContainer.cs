@@ -14,6 +14,8 @@ using System;
 
 namespace ML.IoC
 {
+    using RevitApplicationFacade = ML.Services.Implementation.RevitApplicationFacade; // 182's global RevitApplicationFacade is another class
+
     /// <summary>
     /// Singleton wrapper around a Unity container; the constructor is private, so the only instance
     /// is the lazily created one below.
@@ -31,6 +33,10 @@ namespace ML.IoC
         /// type registrations run exactly once per process.
         /// </summary>
         private static readonly Lazy<IoCContainer> lazy = new Lazy<IoCContainer>(() => new IoCContainer());
+        /// <summary>
+        /// The application facade, one for the container's life: the commands and the application start through it.
+        /// </summary>
+        public static IApplicationFacade ApplicationFacade => lazy.Value.Resolve<IApplicationFacade>();
         /// <summary>
         /// Resolution failures from Unity propagate to the caller; nothing here catches them.
         /// </summary>

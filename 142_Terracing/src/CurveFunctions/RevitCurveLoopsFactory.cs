@@ -8,7 +8,7 @@ namespace Terracing.CurveFunctions
     /// <summary>
     /// Factory for <see cref="CurveLoop" />s.
     /// </summary>
-    public class RevitCurveLoopsFactory
+    public class RevitCurveLoopsFactory : AI.RevitFloorIsogypsumGenerator.Entities.ICurveLoopsFactory // the floor isogypsum generator's curve loop factory too
     {
         /// <summary>
         /// Creates a list of <see cref="CurveLoop" />s from <see cref="Curve"/>s.

@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.IFC;
 using View = Autodesk.Revit.DB.View;
 
-namespace ML2.Common
+namespace ML.Common
 {
     /// <summary>
     /// Process-wide mode flag. ElevationUpdater skips one run when the flag is not User, resets it
@@ -40,8 +40,8 @@ namespace ML2.Common
         /// and the plan's top clip height. Views that are not plans come back unfiltered, as a
         /// copy.
         /// </summary>
-        public static List<ML2.Entities.CrossLine.CrossLineIntersection>
-            RemoveUnderLyingIntersections(List<ML2.Entities.CrossLine.CrossLineIntersection> intersectionList, View view)
+        public static List<ML.Entities.CrossLine.CrossLineIntersection>
+            RemoveUnderLyingIntersections(List<ML.Entities.CrossLine.CrossLineIntersection> intersectionList, View view)
         {
             var viewPlan = view as ViewPlan;
             if (viewPlan == null) return intersectionList.ToList();
@@ -84,7 +84,7 @@ namespace ML2.Common
         /// Casts a ray straight up (+Z) from the intersection point and hits floor faces only.
         /// Returns true, so the point is kept, when no qualifying floor is found.
         /// </summary>
-        private static bool IsUnderlie(ML2.Entities.CrossLine.CrossLineIntersection isogypsumIntersection,
+        private static bool IsUnderlie(ML.Entities.CrossLine.CrossLineIntersection isogypsumIntersection,
             View3D view, double secondElevation, Document document, FilteredElementCollector filteredCollector)
         {
             var firstIntersectionPoint = isogypsumIntersection.Point;

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using ML.Entities.Ribbon;
 using ML.Infrastructure.Enums;
 using ML.Infrastructure.Extensions;
-using ML.Infrastructure.Wrappers;
 using ML.Services;
 
 namespace ML.Entities.Elevations

@@ -19,4 +19,14 @@ public interface IIsogypsumElevationTextNoteStorage
     Guid GetIsogypsumIdentity(Element isogypsum);
 
     Guid UpdateIdentity(ModelCurve isogypsum);
+
+    /// <summary>
+    /// The note is hidden in the view it stands in.
+    /// </summary>
+    bool IsHided(TextNote elevationNote);
+
+    /// <summary>
+    /// The note stands on the contour (see <see cref="RevitTextNote.IntersectsWith"/>).
+    /// </summary>
+    bool BelongsToIsogypsum(RevitTextNote elevationNote, RevitModelCurve isogypsum);
 }

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 using ML.Entities.Ribbon;
-using ML.NewPickObjectAndOptionsBar.StorageUtils;
+using IXROREL.NewPickObjectAndOptionsBar.StorageUtils;
 
 namespace ML.Entities.IsogypsumNotes
 {

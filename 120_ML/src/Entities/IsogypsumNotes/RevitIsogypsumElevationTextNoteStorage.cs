@@ -270,6 +270,18 @@ namespace ML.Entities.IsogypsumNotes
 			return guid;
 		}
 
+		/// <inheritdoc />
+		public bool IsHided(TextNote elevationNote)
+		{
+			return elevationNote.IsHidden((View)elevationNote.Document.GetElement(elevationNote.OwnerViewId));
+		}
+
+		/// <inheritdoc />
+		public bool BelongsToIsogypsum(RevitTextNote elevationNote, RevitModelCurve isogypsum)
+		{
+			return elevationNote.IntersectsWith(isogypsum.GeometryCurve);
+		}
+
 		/// <summary>
 		/// Reuses the existing identity so that notes already linked to this contour stay linked. A
 		/// new GUID is created only when none is stored.

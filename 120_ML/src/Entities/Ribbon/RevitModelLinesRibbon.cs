@@ -3,20 +3,17 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using ML.Entities.IsogypsumNotes;
-using ML.Entities.IsogypsumNotes.Updaters;
-using ML.Entities.UI;
-using ML.Entities.UI.Data;
-using ML.Entities.UserStorage;
 using ML.Utils.Extensions;
 using ML.NewPickObjectAndOptionsBar.Common;
 using ML.Common;
 using ML.NewPickObjectAndOptionsBar.View;
 using ML.NewPickObjectAndOptionsBar.Handlers;
 using ML.NewPickObjectAndOptionsBar.View.ViewEvents;
-using ML.NewPickObjectAndOptionsBar.StorageUtils;
+using IXROREL.NewPickObjectAndOptionsBar.StorageUtils;
 
 namespace ML.Entities.Ribbon
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Grid = System.Windows.Controls.Grid;
@@ -69,6 +70,14 @@ namespace ML.NewPickObjectAndOptionsBar.Common
             
             return null;
         }
+        /// <summary>
+        /// The first child of the type in document order, whatever its name.
+        /// </summary>
+        public static T FindVisualChild<T>(FrameworkElement element) where T : Visual
+        {
+            return GetVisualChildCollection<T>(element).FirstOrDefault();
+        }
+
         public static List<T> GetVisualChildCollection<T>(object parent) where T : Visual
         {
             var visualCollection = new List<T>();

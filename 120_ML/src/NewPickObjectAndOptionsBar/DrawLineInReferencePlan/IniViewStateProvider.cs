@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Electrical;
-using Autodesk.Revit.DB.Mechanical;
 using ML.NewPickObjectAndOptionsBar.Common;
 
 namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan

@@ -7,6 +7,7 @@ using Autodesk.Revit.UI;
 
 namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
 {
+    using View = Autodesk.Revit.DB.View;
     /// <summary>
     /// Holds the document, the highlight colours read from the user's settings file and the
     /// graphics styles given to preview curves. Init must run before SetLineStyle or
@@ -123,7 +124,7 @@ namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
             UIApplication uiApplication)
         {
             var str = string.Empty;
-            var userName = Environment.UserName;
+            var userName = System.Environment.UserName;
             Color interfaceHighlightColor = null,
                 activeReferencePlaneBackgroundColor = null;
             bool? isActivateTransparency = null;

@@ -8,6 +8,7 @@ using ML.NewPickObjectAndOptionsBar.Handlers;
 
 namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
 {
+    using View = Autodesk.Revit.DB.View;
     /// <summary>
     /// Keeps one sketch plane factory per view id, so returning to a view reuses its plane. Only 3D
     /// views and plan views get a factory; other views map to null.

@@ -7,6 +7,7 @@ using ML.NewPickObjectAndOptionsBar.Handlers;
 
 namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
 {
+    using View = Autodesk.Revit.DB.View;
 	public partial class ViewPlanSketchPlaneFactory : ISketchPlaneFactory
 	{
 		/// <summary>

@@ -74,6 +74,8 @@ namespace ML.NewPickObjectAndOptionsBar.Handlers
 			return revitVersion;
 		}
 
+		internal static int RevitVersion => revitVersion;
+
 		internal static void SetRevitVersion(int version)
 		{
 			revitVersion = version;

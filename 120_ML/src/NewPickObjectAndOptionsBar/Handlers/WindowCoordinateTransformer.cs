@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Point = System.Drawing.Point;
 
 namespace ML.NewPickObjectAndOptionsBar.Handlers
 {
@@ -36,7 +37,7 @@ namespace ML.NewPickObjectAndOptionsBar.Handlers
 			Line top = Line.CreateUnbound(viewportTopRight, view.UpDirection.Negate());
 			// get the intersection between the lines
 			XYZ locationInRevitDoc = null;
-			locationInRevitDoc = CurveIntersection.GetIntersectionPoint(top, left);
+			locationInRevitDoc = WELBEBEX.CurveIntersections.GetIntersectionPoint(top, left);
 			if (locationInRevitDoc == null)
 				return null;
 			// bring back the distances

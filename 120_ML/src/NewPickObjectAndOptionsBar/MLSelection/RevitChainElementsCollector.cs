@@ -6,6 +6,9 @@ using Autodesk.Revit.DB;
 
 namespace ML.NewPickObjectAndOptionsBar.MLSelection
 {
+    using ML.NewPickObjectAndOptionsBar.Handlers;
+    using ML.NewPickObjectAndOptionsBar.MultipleLinesSelection;
+
     /// <summary>
     /// Caches the chain variants per picked element; mSelectionLevel chooses which variant of the
     /// current collection is returned.

@@ -6,10 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using ML.NewPickObjectAndOptionsBar.Handlers;
-using NewPickObjectAndOptionsBar.Extensions;
 using System;
 using System.Windows;
-using ML.Entities.SetElevation;
 
 namespace ML.NewPickObjectAndOptionsBar.Main
 {
@@ -19,7 +17,7 @@ namespace ML.NewPickObjectAndOptionsBar.Main
         /// Получает список элементов с которыми есть пересечение на выбранном виде
         /// </summary>
         public static List<CrossLineIntersection> GetCurvesByCrossing(Document doc, Line lineForSearch,
-            ref XYZ savedViewDirection, bool forCreation)
+            ref XYZ savedViewDirection, bool forCreation = false)
         { 
             var pointStart = lineForSearch.GetEndPoint(0);
             var pointEnd = lineForSearch.GetEndPoint(1);
@@ -124,7 +122,7 @@ namespace ML.NewPickObjectAndOptionsBar.Main
                                 Line line2 = Line.CreateUnbound(point, viewDirection.Negate());
 
                                 XYZ project = null;
-                                project = line2.PointCrossing(lineForSearch);
+                                project = WELBEBEX.CurveIntersections.GetOverlapPoint(line2, lineForSearch);
 
                                 if (project != null)
                                 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using ML.NewPickObjectAndOptionsBar.Handlers.ApplicationSettings;
+using ML.NewPickObjectAndOptionsBar.Handlers;
 
 namespace ML.NewPickObjectAndOptionsBar.MultipleLinesSelection
 {
@@ -35,12 +35,12 @@ namespace ML.NewPickObjectAndOptionsBar.MultipleLinesSelection
 
             // The first list entry is the seed chain. Chains that end with no further join are
             // appended after it.
-            CollectChains(locationCurve, list.First(), list, new List<Reference>(), CurveEnd.FirstEnd);
+            CollectChains(locationCurve, list.First(), list, new List<Reference>(), CrolineEnd.FirstEnd);
             List<List<Reference>> first = list.ToList();
             // Start a fresh list for the second end so its chains stay separate from the first
             // end's chains.
             list = new List<List<Reference>> { new List<Reference> { reference2 } };
-            CollectChains(locationCurve, list.First(), list, new List<Reference>(), CurveEnd.SecondEnd);
+            CollectChains(locationCurve, list.First(), list, new List<Reference>(), CrolineEnd.SecondEnd);
             List<List<Reference>> second = list.ToList();
             var collection = CombineChains(first, second);
             var orderedLists = OrderChains(collection.ToList());
@@ -165,7 +165,7 @@ namespace ML.NewPickObjectAndOptionsBar.MultipleLinesSelection
         /// previous step.
         /// </summary>
         private void CollectChains(LocationCurve locationCurve, List<Reference> lists, List<List<Reference>> list3,
-            List<Reference> list4, CurveEnd curveEnd)
+            List<Reference> list4, CrolineEnd curveEnd)
         {
             ElementFilter modelCurveFilter = new CurveElementFilter(CurveElementType.ModelCurve);
             // Lines already on the path are skipped, so a closed loop ends instead of recursing
@@ -192,23 +192,23 @@ namespace ML.NewPickObjectAndOptionsBar.MultipleLinesSelection
                 List<Reference> list6 = lists.Append(new Reference(item)).ToList();
                 // After the first step both ends are searched; the line just left is excluded
                 // because it is already on the path.
-                CollectChains(item2, list6, list3, list5, CurveEnd.BothEnds);
+                CollectChains(item2, list6, list3, list5, CrolineEnd.BothEnds);
             }
         }
 
         /// <summary>
         /// Curve end indices are 0 for the start and 1 for the end.
         /// </summary>
-        private IEnumerable<int> GetEndIndices(CurveEnd curveEnd)
+        private IEnumerable<int> GetEndIndices(CrolineEnd curveEnd)
         {
-            CurveEnd n2 = curveEnd;
+            CrolineEnd n2 = curveEnd;
             switch (n2)
             {
-                case CurveEnd.FirstEnd:
+                case CrolineEnd.FirstEnd:
                     return Enumerable.Range(0, 1);
-                case CurveEnd.SecondEnd:
+                case CrolineEnd.SecondEnd:
                     return Enumerable.Range(1, 1);
-                case CurveEnd.BothEnds:
+                case CrolineEnd.BothEnds:
                     return Enumerable.Range(0, 2);
                 default:
                     throw new ArgumentOutOfRangeException("curveEnd", curveEnd, null);

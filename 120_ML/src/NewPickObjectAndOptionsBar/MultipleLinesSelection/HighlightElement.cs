@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 
 namespace ML.NewPickObjectAndOptionsBar.MultipleLinesSelection
 {
+    using View = Autodesk.Revit.DB.View;
     public class HighlightElement
     {
         private Dictionary<ElementId, OverrideGraphicSettings> originalOverrides;

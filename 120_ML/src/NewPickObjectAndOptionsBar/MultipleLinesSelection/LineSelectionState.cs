@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 
 namespace ML.NewPickObjectAndOptionsBar.MultipleLinesSelection
 {
+    using View = Autodesk.Revit.DB.View;
     /// <summary>
     /// Shared picking state for one line-selection session: which step runs next, the current pick
     /// mode and the open views and document it works against.

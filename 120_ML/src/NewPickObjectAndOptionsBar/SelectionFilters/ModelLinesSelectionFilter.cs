@@ -2,14 +2,13 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using ML.NewPickObjectAndOptionsBar.Exceptions;
 using ML.NewPickObjectAndOptionsBar.Handlers;
-using ML.NewPickObjectAndOptionsBar.WorkingWithRevit;
 using System;
 using System.Collections.Generic;
 
 namespace ML.NewPickObjectAndOptionsBar.SelectionFilters
 {
+    using View = Autodesk.Revit.DB.View;
     /// <summary>
     /// Permits picking only in floor plan or 3D views and rejects every element when the active
     /// view faces sideways. It sets ApplicationSettings.IsFrontOrBackView for the caller to read.

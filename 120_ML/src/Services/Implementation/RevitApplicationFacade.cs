@@ -14,6 +14,7 @@ using ML.Localization;
 using ML.NewPickObjectAndOptionsBar.Main;
 using ML.Services.Implementation;
 using ML.Utils.Extensions;
+using WELBEBEX;
 
 namespace ML.Services.Implementation
 {
@@ -90,7 +91,7 @@ namespace ML.Services.Implementation
             _updaterRegistrator.RegisterUpdater(application, brokenElevationTextNotesUpdater);
             
             //используется чтобы удалить присоединенные ModelLines, если очень быстро изначально удалить TextNote
-            var updater = new IsogypsumExternalEventUpdater(application.ActiveAddInId, _modelQueryFactory);
+            var updater = new ElementModificationUpdater(application.ActiveAddInId, _modelQueryFactory);
             _updaterRegistrator.RegisterUpdater(application, updater);
             
             //обновляет выноску отметки, если ее сместили
@@ -178,7 +179,8 @@ namespace ML.Services.Implementation
                     // Ids already handled in this pass. A chain reached by several crossings gets
                     // its elevations set only once.
                     var newIsogypsumIds = new HashSet<ElementId>();
-                    var crossLines = CrossSearchBL.GetCurvesByCrossing(document, line, out var intersectXYZ, true);
+                    XYZ intersectXYZ = null;
+                    var crossLines = CrossSearchBL.GetCurvesByCrossing(document, line, ref intersectXYZ, true);
                     if (crossLines == null)
                         break;
                     // Contours that cannot be moved are skipped, and so is any contour already
@@ -252,7 +254,8 @@ namespace ML.Services.Implementation
                         continue;
                     }
 
-                    var crossLines = CrossSearchBL.GetCurvesByCrossing(document, line, out var intersectXYZ, true);
+                    XYZ intersectXYZ = null;
+                    var crossLines = CrossSearchBL.GetCurvesByCrossing(document, line, ref intersectXYZ, true);
                     if (crossLines != null && crossLines.Any())
                     {
                         using (var transNew = new Transaction(document))

@@ -11,6 +11,9 @@ namespace AI.RevitFloorIsogypsumGenerator
 
         public Result OnStartup(UIControlledApplication application)
         {
+            // The licence is validated before the facade starts (048's version of this class), so no
+            // service is resolved and nothing is attached to the Revit UI until that check returns.
+            LorriRenLicenser.Validate();
             AppPaths.ResolveLanguageFilePath();
             // The language file path is resolved before the facade starts, so texts loaded during
             // startup see it. This is also the first access that builds the container.

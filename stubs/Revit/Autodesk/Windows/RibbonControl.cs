@@ -1,14 +1,16 @@
-// Stand-in for the host (Autodesk.Windows): the host's ribbon, holding its tabs, with its active tab and laid-out height.
+// Stand-in for the host (Autodesk.Windows): the host's ribbon (a control of its main window), holding its tabs (the host's own Modify tab among
+// them, under the id the callers name), with its active tab and laid-out height.
 using System.Collections.ObjectModel;
 using System.Linq;
 
 namespace Autodesk.Windows
 {
-    public class RibbonControl
+    public class RibbonControl : System.Windows.Controls.Control
     {
         public RibbonControl()
         {
             ActiveTab = new RibbonTab(this);
+            Tabs.Add(new RibbonTab(this) { Id = "CustomCtrl_%CustomCtrl_%MODIFY\">TAB_Modify", Name = "Modify", Title = "Modify" });
         }
 
         public RibbonTab ActiveTab { get; set; }

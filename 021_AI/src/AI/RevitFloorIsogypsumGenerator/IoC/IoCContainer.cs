@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using AI.RevitFloorIsogypsumGenerator.Entities;
-using AI.RevitFloorIsogypsumGenerator.Entities.Curves;
+using Terracing.CurveFunctions;
 using AI.RevitFloorIsogypsumGenerator.Entities.Isogypsums;
 using AI.RevitFloorIsogypsumGenerator.Entities.Model;
 using AI.RevitFloorIsogypsumGenerator.Entities.ModelSelection;
@@ -10,11 +10,12 @@ using AI.RevitFloorIsogypsumGenerator.Services;
 using AI.RevitFloorIsogypsumGenerator.Services.Implementation;
 using Unity;
 using Unity.Lifetime;
-using RevitApplicationFacade = AI.RevitFloorIsogypsumGenerator.Services.Implementation.RevitApplicationFacade;
 
 
 namespace AI.RevitFloorIsogypsumGenerator.IoC
 {
+    using RevitApplicationFacade = AI.RevitFloorIsogypsumGenerator.Services.Implementation.RevitApplicationFacade; // inside the namespace: 182's global RevitApplicationFacade is another class
+
     /// <summary>
     ///     The container class for Inversion of Control pattern.
     /// </summary>

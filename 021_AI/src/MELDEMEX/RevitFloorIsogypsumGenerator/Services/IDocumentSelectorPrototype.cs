@@ -1,7 +1,7 @@
-using MELDEMEX.RevitFloorIsogypsumGenerator.Entities;
+using AI.RevitFloorIsogypsumGenerator.Entities;
 using Autodesk.Revit.UI;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Services
+namespace AI.RevitFloorIsogypsumGenerator.Services
 {
     public interface IDocumentSelectorPrototype
     {

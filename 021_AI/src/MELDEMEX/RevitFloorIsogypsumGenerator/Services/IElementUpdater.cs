@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Services
+namespace AI.RevitFloorIsogypsumGenerator.Services
 {
     public interface IElementUpdater : IUpdater
     {

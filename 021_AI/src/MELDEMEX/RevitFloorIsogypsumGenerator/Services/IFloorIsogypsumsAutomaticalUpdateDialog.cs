@@ -1,4 +1,4 @@
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Services
+namespace AI.RevitFloorIsogypsumGenerator.Services
 {
     public interface IFloorIsogypsumsAutomaticalUpdateDialog
     {

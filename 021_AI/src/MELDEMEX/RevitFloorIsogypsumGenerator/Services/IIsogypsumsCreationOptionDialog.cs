@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using MELDEMEX.RevitFloorIsogypsumGenerator.Entities;
+using AI.RevitFloorIsogypsumGenerator.Entities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Services
+namespace AI.RevitFloorIsogypsumGenerator.Services
 {
     public interface IIsogypsumsCreationOptionDialog
     {

@@ -1,7 +1,7 @@
 using System;
 using Autodesk.Revit.UI.Selection;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Services
+namespace AI.RevitFloorIsogypsumGenerator.Services
 {
     public interface ISaveSelectionFactory
     {

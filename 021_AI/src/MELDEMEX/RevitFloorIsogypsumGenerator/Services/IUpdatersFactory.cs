@@ -1,6 +1,6 @@
 using Autodesk.Revit.UI;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Services
+namespace AI.RevitFloorIsogypsumGenerator.Services
 {
     public interface IUpdatersFactory
     {

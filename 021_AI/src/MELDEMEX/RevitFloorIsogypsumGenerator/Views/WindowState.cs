@@ -1,4 +1,4 @@
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Views
+namespace AI.RevitFloorIsogypsumGenerator.Views
 {
     public enum WindowState
     {

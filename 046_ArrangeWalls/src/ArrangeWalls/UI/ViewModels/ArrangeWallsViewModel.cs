@@ -12,6 +12,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
+using TextBox = System.Windows.Controls.TextBox; // the host's Autodesk.Revit.UI has a TextBox too
 
 namespace ArrangeWalls.UI.ViewModels
 {

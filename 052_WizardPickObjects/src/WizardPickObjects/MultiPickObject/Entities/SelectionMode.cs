@@ -7,6 +7,7 @@ namespace WizardPickObjects.MultiPickObject.Entities
     {
         Add,
         Replace,
-        Multiple
+        Multiple,
+        ElementsInBothFilters
     }
 }

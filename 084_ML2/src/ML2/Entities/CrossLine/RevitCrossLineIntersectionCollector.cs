@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using ML2.Entities.Selection;
+using ML.Entities.Selection;
 using View = Autodesk.Revit.DB.View;
 
-namespace ML2.Entities.CrossLine
+namespace ML.Entities.CrossLine
 {
     /// <summary>
     /// Finds where a section line in plan crosses contour model curves visible in a view.
@@ -20,7 +20,7 @@ namespace ML2.Entities.CrossLine
             _selectionFiltersFactory = selectionFiltersFactory;
         }
 
-        public IReadOnlyCollection<ML2.Entities.CrossLine.CrossLineIntersection> FindIsogypsums(ReferencePlane crossline)
+        public IReadOnlyCollection<CrossLineIntersection> FindIsogypsums(ReferencePlane crossline)
         {
             var currentDocument = crossline.Document;
             var currentView = currentDocument.ActiveView;
@@ -30,7 +30,7 @@ namespace ML2.Entities.CrossLine
             return intersectionList;
         }
 
-        public IReadOnlyCollection<ML2.Entities.CrossLine.CrossLineIntersection> FindIsogypsums(View view, XYZ startPoint, XYZ endPoint)
+        public IReadOnlyCollection<CrossLineIntersection> FindIsogypsums(View view, XYZ startPoint, XYZ endPoint)
         {
             // Results are sorted from lowest to highest elevation. CreateBound throws if the two
             // endpoints coincide.
@@ -74,11 +74,11 @@ namespace ML2.Entities.CrossLine
 
             if (isVersionSupported)
             {
-                intersectionList = ElevationSelectors.GetIntersections(curve.GeometryCurve, transformedProfile);
+                intersectionList = WELBEBEX.CurveIntersections.GetOverlapPoints(curve.GeometryCurve, transformedProfile);
             }
             else
             {
-                intersectionList = ElevationSelectors.GetIntersectionsCompatible(curve.GeometryCurve, transformedProfile);
+                intersectionList = WELBEBEX.CurveIntersections.GetOverlapPoints(curve.GeometryCurve, transformedProfile);
             }
 
             if (!intersectionList.Any()) return new List<CrossLineIntersection>();

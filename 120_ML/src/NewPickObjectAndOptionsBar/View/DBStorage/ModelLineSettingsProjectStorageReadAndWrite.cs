@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using ML.Entities.IsogypsumNotes;
 using ML.NewPickObjectAndOptionsBar.View.Entities;
 using ML.NewPickObjectAndOptionsBar.View.ViewModels;
-using ML.NewPickObjectAndOptionsBar.StorageUtils;
+using IXROREL.NewPickObjectAndOptionsBar.StorageUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

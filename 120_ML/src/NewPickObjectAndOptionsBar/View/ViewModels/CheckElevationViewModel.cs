@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ML.NewPickObjectAndOptionsBar.View.Entities;
-using ML.NewPickObjectAndOptionsBar.View.Utilities;
 using System.Runtime;
 using System.Windows.Data;
 using System.Windows.Media;
@@ -61,6 +60,11 @@ namespace ML.NewPickObjectAndOptionsBar.View.ViewModels
         public List<clLineType> LineTypeList
         {
             get { return _lineTypeList; }
+            set
+            {
+                _lineTypeList = value;
+                OnPropertyChanged("LineTypeList");
+            }
         }
 
         public clLineType SelectedLineType

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ML.NewPickObjectAndOptionsBar.Handlers;
 using ML.NewPickObjectAndOptionsBar.View.Entities;
-using ML.NewPickObjectAndOptionsBar.View.Utilities;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -91,6 +90,11 @@ namespace ML.NewPickObjectAndOptionsBar.View.ViewModels
         public List<clLineType> LineTypeList
         {
             get { return _lineTypeList; }
+            set
+            {
+                _lineTypeList = value;
+                OnPropertyChanged("LineTypeList");
+            }
         }
 
         public clLineType SelectedLineType

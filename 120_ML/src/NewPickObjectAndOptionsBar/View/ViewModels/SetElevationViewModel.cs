@@ -5,11 +5,11 @@ using System.Windows.Data;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ML.NewPickObjectAndOptionsBar.View.Entities;
-using ML.NewPickObjectAndOptionsBar.View.Utilities;
 using System.Runtime;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
+using ColorConverter = IXROREL.NewPickObjectAndOptionsBar.View.ColorConverter;
 
 namespace ML.NewPickObjectAndOptionsBar.View.ViewModels
 {
@@ -90,6 +90,11 @@ namespace ML.NewPickObjectAndOptionsBar.View.ViewModels
         public List<clLineType> LineTypeList
         {
             get { return _lineTypeList; }
+            set
+            {
+                _lineTypeList = value;
+                OnPropertyChanged("LineTypeList");
+            }
         }
 
         public clLineType SelectedLineType

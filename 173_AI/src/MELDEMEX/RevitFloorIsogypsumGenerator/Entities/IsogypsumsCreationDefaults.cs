@@ -3,9 +3,9 @@ using System.Diagnostics;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
-using MELDEMEX.RevitFloorIsogypsumGenerator.Properties;
+using AI.RevitFloorIsogypsumGenerator.Properties;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Entities;
+namespace AI.RevitFloorIsogypsumGenerator.Entities;
 
 /// <summary>
 /// Settings read back from an existing contour line, used to regenerate lines with the same

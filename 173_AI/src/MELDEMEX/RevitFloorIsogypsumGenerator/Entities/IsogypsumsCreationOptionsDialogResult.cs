@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using Autodesk.Revit.DB;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Entities
+namespace AI.RevitFloorIsogypsumGenerator.Entities
 {
     /// <summary>
     /// Immutable outcome of the options dialog; create it only through Success or Cancel.

@@ -57,5 +57,8 @@ namespace Autodesk.Revit.DB
         OST_Planting = -2001360,
         OST_PlantingTags = -2005014,
         OST_SitePropertyLineSegmentTags = -2005026,
+        OST_CLines = -2000191,
+        OST_CurvesMediumLines = -2000079,
+        OST_ElevationMarks = -2000536
     }
 }

@@ -23,6 +23,9 @@ namespace Autodesk.Revit.DB
         Structure,
     StructuralAnalysis,
         Topography,
-        Views
+        Views,
+        Elevations,
+        MEPCoordination,
+        ViewPrivate
     }
 }

@@ -97,6 +97,9 @@ namespace Autodesk.Revit.DB
 
         protected abstract XYZ PointAt(double parameter);
 
+        /// <summary>The parameter period of a closed curve (a circle or ellipse goes round in 2 pi).</summary>
+        public double Period => IsCyclic ? 2 * Math.PI : 0.0;
+
         public IntersectionResult Project(XYZ point)
         {
             // Samples the curve, then refines around the nearest sample.

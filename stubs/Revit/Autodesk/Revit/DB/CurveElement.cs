@@ -34,6 +34,24 @@ namespace Autodesk.Revit.DB
 
         public Element LineStyle { get; set; }
 
-        public SketchPlane SketchPlane { get; set; }
+        private SketchPlane _sketchPlane;
+
+        /// <summary>The plane the curve is drawn on; a new plane takes the curve along its normal onto it.</summary>
+        public SketchPlane SketchPlane
+        {
+            get => _sketchPlane;
+            set
+            {
+                var curve = GeometryCurve;
+                if (_sketchPlane != null && value != null && curve != null)
+                {
+                    var plane = value.GetPlane();
+                    var offset = (plane.Origin - curve.GetEndPoint(0)).DotProduct(plane.Normal) * plane.Normal;
+                    if (!offset.IsZeroLength())
+                        GeometryCurve = curve.CreateTransformed(Transform.CreateTranslation(offset));
+                }
+                _sketchPlane = value;
+            }
+        }
     }
 }

@@ -34,6 +34,8 @@ namespace Autodesk.Revit.DB
         public bool HasResolutionOfType(FailureResolutionType type) => _resolutions.Any(r => r.Type == type);
         public bool HasResolutions() => _resolutions.Count > 0;
 
+        public FailureMessage SetFailingElement(ElementId id) => SetFailingElements(new List<ElementId> { id });
+
         public FailureMessage SetFailingElements(ICollection<ElementId> ids)
         {
             _failingElements = ids.ToList();

@@ -17,6 +17,9 @@ namespace Autodesk.Revit.DB
 
         public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) => new HermiteSpline(controlPoints);
 
+        /// <summary>The end tangents shape the host's spline; this stand-in's runs straight through the points all the same.</summary>
+        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic, HermiteSplineTangents tangents) => new HermiteSpline(controlPoints);
+
         public IList<XYZ> ControlPoints => _points.ToList();
 
         public override Curve CreateReversed() => new HermiteSpline(_points.Reverse().ToList());

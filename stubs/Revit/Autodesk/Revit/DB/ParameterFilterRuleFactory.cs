@@ -6,6 +6,9 @@ namespace Autodesk.Revit.DB
         public static FilterRule CreateBeginsWithRule(ElementId parameter, string value) =>
             new FilterStringRule(parameter, actual => actual.StartsWith(value, System.StringComparison.OrdinalIgnoreCase));
 
+        public static FilterRule CreateBeginsWithRule(ElementId parameter, string value, bool caseSensitive) =>
+            new FilterStringRule(parameter, actual => actual.StartsWith(value, caseSensitive ? System.StringComparison.Ordinal : System.StringComparison.OrdinalIgnoreCase));
+
         public static FilterRule CreateContainsRule(ElementId parameter, string value) =>
             new FilterStringRule(parameter, actual => actual.IndexOf(value, System.StringComparison.OrdinalIgnoreCase) >= 0);
 

@@ -1,15 +1,52 @@
-// Stand-in for the host (Revit API): a text note in a view, held as an element.
+// Stand-in for the host (Revit API): a text note in a view, held as an element at its point; turning it (about the view's normal) turns its
+// text directions; its box on the sheet is as high as its type's text size and as wide as its characters.
+using System;
+
 namespace Autodesk.Revit.DB
 {
     public class TextNote : Element
     {
-        public XYZ Coord { get; private set; }
+        public TextNote()
+        {
+            Location = new LocationPoint(XYZ.Zero);
+        }
+
+        /// <summary>The text's direction: the view's right direction, turned as the note was turned.</summary>
+        public XYZ BaseDirection => new XYZ(Math.Cos(Rotation), Math.Sin(Rotation), 0);
+
+        public XYZ Coord => ((LocationPoint)Location).Point;
 
         public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, TextNoteOptions options) =>
-            document.AddElement(new TextNote { Coord = position, Text = text, TypeId = options.TypeId, OwnerViewId = viewId });
+            document.AddElement(new TextNote
+            {
+                Location = new LocationPoint(position),
+                Text = text,
+                TypeId = options.TypeId,
+                OwnerViewId = viewId,
+                HorizontalAlignment = options.HorizontalAlignment,
+                KeepRotatedTextReadable = options.KeepRotatedTextReadable,
+                VerticalAlignment = options.VerticalAlignment
+            });
 
-        public ElementId OwnerViewId { get; private set; }
+        /// <summary>The height of the text on the sheet: the type's text size (3/32 inch without one).</summary>
+        public double Height => TextNoteType?.get_Parameter(BuiltInParameter.TEXT_SIZE)?.AsDouble() ?? 0.0078125;
+
+        public HorizontalTextAlignment HorizontalAlignment { get; set; } = HorizontalTextAlignment.Left;
+
+        public bool KeepRotatedTextReadable { get; set; }
+
+        private double Rotation => ((LocationPoint)Location).Rotation;
 
         public string Text { get; set; }
+
+        public TextNoteType TextNoteType => Document?.GetElement(TypeId) as TextNoteType;
+
+        /// <summary>The text's up direction, square to its direction in the view's plane.</summary>
+        public XYZ UpDirection => new XYZ(-Math.Sin(Rotation), Math.Cos(Rotation), 0);
+
+        public VerticalTextAlignment VerticalAlignment { get; set; } = VerticalTextAlignment.Top;
+
+        /// <summary>The width of the text on the sheet: its characters, each as wide as the text is high.</summary>
+        public double Width => (Text?.Length ?? 0) * Height;
     }
 }

@@ -3,6 +3,12 @@ namespace Autodesk.Revit.DB
 {
     public class TextNoteOptions
     {
+        public HorizontalTextAlignment HorizontalAlignment { get; set; } = HorizontalTextAlignment.Left;
+
+        public bool KeepRotatedTextReadable { get; set; }
+
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
+
+        public VerticalTextAlignment VerticalAlignment { get; set; } = VerticalTextAlignment.Top;
     }
 }

@@ -11,6 +11,8 @@ namespace Autodesk.Revit.DB
         private List<ElementId> _nonControlledTemplateParameterIds = new List<ElementId>();
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
 
+        public bool AreAnnotationCategoriesHidden { get; set; }
+
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
         public bool CanBePrinted => !IsTemplate && ViewType != ViewType.Schedule && ViewType != ViewType.Undefined;

@@ -7,6 +7,7 @@ namespace Autodesk.Revit.UI
         Location,
         ModelLine,
         PlacePoint,
-        ProjectUnits
+        ProjectUnits,
+        ReferencePlane
     }
 }

@@ -12,6 +12,14 @@ namespace Autodesk.Revit.UI
             Name = "ID_" + command.ToString().ToUpperInvariant();
         }
 
+        private RevitCommandId(string name)
+        {
+            Name = name;
+        }
+
+        /// <summary>The host command of the name (every command name the callers give is one of the host's).</summary>
+        public static RevitCommandId LookupCommandId(string name) => name == null ? null : new RevitCommandId(name);
+
         public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand)
         {
             if (!_ids.TryGetValue(postableCommand, out var id))

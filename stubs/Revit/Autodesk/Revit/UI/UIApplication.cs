@@ -28,6 +28,8 @@ namespace Autodesk.Revit.UI
 
         public System.Collections.Generic.List<RibbonPanel> GetRibbonPanels(string tabName) => Ribbon.GetRibbonPanels(tabName);
 
+        public event EventHandler<IdlingEventArgs> Idling;
+
         /// <summary>Makes the session's document saved at the path the active one.</summary>
         public UIDocument OpenAndActivateDocument(string fileName)
         {

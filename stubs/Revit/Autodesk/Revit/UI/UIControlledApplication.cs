@@ -47,6 +47,8 @@ namespace Autodesk.Revit.UI
             Autodesk.Windows.ComponentManager.Ribbon.Tabs.Add(new Autodesk.Windows.RibbonTab { Id = tabName, Name = tabName, Title = tabName });
         }
 
+        public event EventHandler<DialogBoxShowingEventArgs> DialogBoxShowing;
+
         public event EventHandler<DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
 
         public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
@@ -54,6 +56,8 @@ namespace Autodesk.Revit.UI
         public List<RibbonPanel> GetRibbonPanels() => GetRibbonPanels(AddInsTab);
 
         public List<RibbonPanel> GetRibbonPanels(string tabName) => _panels.Where(p => p.TabName == tabName).ToList();
+
+        public List<RibbonPanel> GetRibbonPanels(Tab tab) => GetRibbonPanels(tab == Tab.AddIns ? AddInsTab : tab.ToString());
 
         public event EventHandler<IdlingEventArgs> Idling;
 
@@ -69,6 +73,7 @@ namespace Autodesk.Revit.UI
         {
             switch (eventName)
             {
+                case nameof(DialogBoxShowing): return DialogBoxShowing?.GetInvocationList().Length ?? 0;
                 case nameof(DockableFrameFocusChanged): return DockableFrameFocusChanged?.GetInvocationList().Length ?? 0;
                 case nameof(DockableFrameVisibilityChanged): return DockableFrameVisibilityChanged?.GetInvocationList().Length ?? 0;
                 case nameof(Idling): return Idling?.GetInvocationList().Length ?? 0;

@@ -13,7 +13,7 @@ namespace AI.RevitFloorIsogypsumGenerator.Entities.Model
     /// Finds contour lines by the line category plus an extensible-storage entity of the schema,
     /// and reads the parent host id and elevation stored on each.
     /// </summary>
-    public class RevitIsogypsumsCollector : Services.IIsogypsumsCollector
+    public class RevitIsogypsumsCollector : IIsogypsumsCollector
     {
         private readonly IModelQueryFactory modelQueryFactory;
 
@@ -70,7 +70,7 @@ namespace AI.RevitFloorIsogypsumGenerator.Entities.Model
         /// Builds one entry per parent host from the first line found for it; later lines of the
         /// same host are skipped, so their stored settings are taken to match.
         /// </summary>
-        public Services.IIsogypsumsParentFloorsCollection FindIsogypsumsParentFloors(Document document)
+        public IIsogypsumsParentFloorsCollection FindIsogypsumsParentFloors(Document document)
         {
             var result = new IsogypsumsParentFloorsCollection();
             var schema = Schema.Lookup(new System.Guid(Resources.IsogypsumSchemaId));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AI.RevitFloorIsogypsumGenerator.Raw;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
@@ -9,10 +8,10 @@ namespace AI.RevitFloorIsogypsumGenerator.Entities.Model
 {
     public class RevitModelQueryFactory : IModelQueryFactory
     {
-        private readonly Services.IIsogypsumReferencePlaneName isogypsumReferencePlaneName;
+        private readonly IIsogypsumReferencePlaneName isogypsumReferencePlaneName;
 
 
-        public RevitModelQueryFactory(Services.IIsogypsumReferencePlaneName isogypsumReferencePlaneName)
+        public RevitModelQueryFactory(IIsogypsumReferencePlaneName isogypsumReferencePlaneName)
         {
             this.isogypsumReferencePlaneName = isogypsumReferencePlaneName;
         }

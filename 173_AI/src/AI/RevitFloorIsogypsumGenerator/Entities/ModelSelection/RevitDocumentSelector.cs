@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using AI.RevitFloorIsogypsumGenerator.Raw;
 using AI.RevitFloorIsogypsumGenerator.Services;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;

@@ -13,7 +13,7 @@ using AI.RevitFloorIsogypsumGenerator.Views;
 using AI.RevitFloorIsogypsumGenerator.Views.WPF;
 using WizardPickObjects.MultiPickObject;
 using WizardPickObjects.MultiPickObject.Entities;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using WindowState = AI.RevitFloorIsogypsumGenerator.Views.WindowState;
 
 namespace AI.RevitFloorIsogypsumGenerator.Services.Implementation
@@ -113,7 +113,7 @@ namespace AI.RevitFloorIsogypsumGenerator.Services.Implementation
         private IsogypsumsCreationOptionsDialogResult PromptIsogypsumStep(
             IsogypsumsCreationDefaults isogypsumsCreationDefaults,
             IReadOnlyCollection<LineStyleViewModel> lineStylesRead,
-            IList<clLevelType> levelsRead,
+            List<clLevelType> levelsRead,
             UIApplication uiApplication,
             IEnumerable<Reference> preSelectedElements)
         {
@@ -135,7 +135,7 @@ namespace AI.RevitFloorIsogypsumGenerator.Services.Implementation
             ListCollectionView view = new ListCollectionView(levelsRead);
             // The levels are grouped by Content, so the special options and real levels show as
             // separate groups in the combobox.
-            view.GroupDescriptions.Add(new PropertyGroupDescription(nameof(clLevelType.Content)));
+            view.GroupDescriptions.Add(new PropertyGroupDescription(nameof(clLevelType.GroupName)));
             window.LineStyleComboBox.ItemsSource = view;
 
             //Если значение было до этого, то вставим его
@@ -179,8 +179,8 @@ namespace AI.RevitFloorIsogypsumGenerator.Services.Implementation
                 IteratingOverElementsByTab = true,
                 PickObjectSelectionFilter = selectionFilter,
                 RectangleSelectionFilter = selectionFilter,
-                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.Continue,
-                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.Continue,
+                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
+                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
                 UsePickObjectToRectangleSwitch = true
             };
             var processor = default(PickProcessor);
@@ -251,9 +251,9 @@ namespace AI.RevitFloorIsogypsumGenerator.Services.Implementation
             var window = new IsogypsumsUpdateWindow();
             SetWindowLocation(window, uiApplication);
 
-            foreach (var lineStyle in lineStylesRead)
+            foreach (var lineStyleRead in lineStylesRead)
             {
-                window.LineStyleComboBox.Items.Add(lineStyle);
+                window.LineStyleComboBox.Items.Add(lineStyleRead);
             }
 
             // The blank entry goes first so the default selection at index 0 means no level
@@ -261,7 +261,7 @@ namespace AI.RevitFloorIsogypsumGenerator.Services.Implementation
             levelsRead.Insert(0, new clLevelType(string.Empty, string.Empty, string.Empty));
 
             var view = new ListCollectionView(levelsRead);
-            view.GroupDescriptions.Add(new PropertyGroupDescription(nameof(clLevelType.Content)));
+            view.GroupDescriptions.Add(new PropertyGroupDescription(nameof(clLevelType.GroupName)));
             window.UnitsComboBox.ItemsSource = view;
 
             //Выбор уровня
@@ -271,7 +271,7 @@ namespace AI.RevitFloorIsogypsumGenerator.Services.Implementation
             // creation dialog, which starts at 1.
             window.StepTextBox.InternalValue = 0;
 
-            window.StepTextBox.PositiveNegative = NumberType.PositiveZeroNegative;
+            window.StepTextBox.PositiveNegative = NumberType.All;
 
             //Количество знаков после запятой в документе
             window.StepTextBox.RevitDocument = uiApplication.ActiveUIDocument.Document;
@@ -287,8 +287,8 @@ namespace AI.RevitFloorIsogypsumGenerator.Services.Implementation
                 IteratingOverElementsByTab = true,
                 PickObjectSelectionFilter = selectionFilter,
                 RectangleSelectionFilter = selectionFilter,
-                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.Continue,
-                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.Continue,
+                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
+                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
                 UsePickObjectToRectangleSwitch = true
             };
             var processor = default(PickProcessor);

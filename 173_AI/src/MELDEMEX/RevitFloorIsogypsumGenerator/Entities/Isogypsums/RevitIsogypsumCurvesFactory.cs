@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Entities.Isogypsums
+namespace AI.RevitFloorIsogypsumGenerator.Entities.Isogypsums
 {
     /// <summary>
     /// Cuts the triangulated top faces of a floor with horizontal planes and returns one collection
@@ -43,7 +43,7 @@ namespace MELDEMEX.RevitFloorIsogypsumGenerator.Entities.Isogypsums
         {
             // Sections are joined into loops first, then loops are joined again with a 0.01
             // tolerance; each loop edge becomes a bound line.
-            var curves = _isogypsumTriangleSectionLoopFactory.Create(_isogypsumTriangleSectionLoopFactory.Create(triangleSections), 0.01).SelectMany(loop => loop.Select(lines => Line.CreateBound(lines.Start, lines.End))).ToList<Curve>();
+            var curves = _isogypsumTriangleSectionLoopFactory.Create(_isogypsumTriangleSectionLoopFactory.Create(triangleSections), 0.01).SelectMany(loop => loop.Select(lines => Line.CreateBound(lines.StartPoint, lines.EndPoint))).ToList<Curve>();
             var isogypsum = new IsogypsumsCollection(curves, elevation);
             return isogypsum;
         }

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Entities.Isogypsums
+namespace AI.RevitFloorIsogypsumGenerator.Entities.Isogypsums
 {
     /// <summary>
     /// Builds the display name for a generated level.

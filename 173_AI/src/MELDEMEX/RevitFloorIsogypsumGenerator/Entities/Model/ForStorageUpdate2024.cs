@@ -3,7 +3,7 @@ using ObsoleteStoragesManager.Interfaces;
 using System;
 using System.Collections.Generic;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Entities.Model
+namespace AI.RevitFloorIsogypsumGenerator.Entities.Model
 {
     /// <summary>
     /// Maps the contour schema id to the one used from Revit 2024, so stored data can be moved to

@@ -4,11 +4,11 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
-using static MELDEMEX.RevitFloorIsogypsumGenerator.Entities.Isogypsums.RevitIsogypsumReferencePlaneName;
+using static AI.RevitFloorIsogypsumGenerator.Entities.Isogypsums.RevitIsogypsumReferencePlaneName;
 
 using ObsoleteStoragesManager.Attributes;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Entities.Model;
+namespace AI.RevitFloorIsogypsumGenerator.Entities.Model;
 
     /// <summary>
     /// Данные о названии GUID схем

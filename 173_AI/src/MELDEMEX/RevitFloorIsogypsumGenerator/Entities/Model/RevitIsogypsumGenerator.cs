@@ -3,9 +3,9 @@ using System.Linq;
 
 using Autodesk.Revit.DB;
 
-using MELDEMEX.RevitFloorIsogypsumGenerator.Entities.Isogypsums;
+using AI.RevitFloorIsogypsumGenerator.Entities.Isogypsums;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Entities.Model;
+namespace AI.RevitFloorIsogypsumGenerator.Entities.Model;
 
 public class RevitIsogypsumGenerator : IIsogypsumGenerator
 {

@@ -1,9 +1,9 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
-using MELDEMEX.RevitFloorIsogypsumGenerator.Properties;
+using AI.RevitFloorIsogypsumGenerator.Properties;
 
-namespace MELDEMEX.RevitFloorIsogypsumGenerator.Entities.Model;
+namespace AI.RevitFloorIsogypsumGenerator.Entities.Model;
 
 public class RevitIsogypsumSourceSchemaBuilder : IIsogypsumSourceSchemaBuilder
 {

@@ -1,15 +1,10 @@
 // Stand-in for the host (Revit API): tells that a document is about to be saved.
-using System;
-
 namespace Autodesk.Revit.DB.Events
 {
-    public class DocumentSavingEventArgs : EventArgs
+    public class DocumentSavingEventArgs : RevitAPIPreDocEventArgs
     {
-        public DocumentSavingEventArgs(Autodesk.Revit.DB.Document document)
+        public DocumentSavingEventArgs(Autodesk.Revit.DB.Document document) : base(document)
         {
-            Document = document;
         }
-
-        public Autodesk.Revit.DB.Document Document { get; }
     }
 }
