@@ -1,6 +1,6 @@
 /* Stand-in for the Windows display calls (User32.dll MonitorFromPoint, Shcore.dll GetDpiForMonitor), which don't
    exist off Windows: one monitor, shown at the standard 96 DPI (scale 1), as the X virtual screen the tests run on;
-   and for User32.dll's keyboard hook calls: a hook installs, on a keyboard that nobody presses here.
+   and for User32.dll's keyboard hook calls: a hook installs, on a keyboard that nobody presses here; a simulated key press goes nowhere.
    Built into libUser32.so and libShcore.so, which Mono loads for "User32.dll" and "Shcore.dll". */
 #include <stdint.h>
 
@@ -22,6 +22,8 @@ intptr_t SetWindowsHookExW(int32_t idHook, HOOKPROC proc, intptr_t module, uint3
 int32_t UnhookWindowsHookEx(intptr_t hook) { return 1; }
 
 intptr_t CallNextHookEx(intptr_t hook, int32_t code, intptr_t wParam, intptr_t lParam) { return 0; }
+
+void keybd_event(uint8_t vk, uint8_t scan, uint32_t flags, uintptr_t extraInfo) { }
 
 uint32_t GetWindowThreadProcessId(intptr_t window, uint32_t *processId)
 {

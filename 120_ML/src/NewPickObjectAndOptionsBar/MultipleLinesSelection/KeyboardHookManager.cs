@@ -50,13 +50,13 @@ namespace ML.NewPickObjectAndOptionsBar.MultipleLinesSelection
             return CallNextHookEx(_hook, nCode, wParam, lParam);
         }
 
-        [DllImport("user32.dll", SetLastError = true)]
+        [DllImport("User32.dll", EntryPoint = "SetWindowsHookExW", SetLastError = true)]
         private static extern IntPtr SetWindowsHookEx(int idHook, LowLevelKeyboardProc lpfn, IntPtr hMod, uint dwThreadId);
 
-        [DllImport("user32.dll", SetLastError = true)]
+        [DllImport("User32.dll", SetLastError = true)]
         private static extern bool UnhookWindowsHookEx(IntPtr hhk);
 
-        [DllImport("user32.dll")]
+        [DllImport("User32.dll")]
         private static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
     }
 }

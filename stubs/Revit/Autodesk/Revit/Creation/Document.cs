@@ -68,6 +68,7 @@ namespace Autodesk.Revit.Creation
             modelCurve.GeometryCurve = curve;
             modelCurve.Location = new LocationCurve(curve);
             modelCurve.SketchPlane = sketchPlane;
+            modelCurve.Category = new Category(BuiltInCategory.OST_Lines);
             return _document.AddElement(modelCurve);
         }
 

@@ -81,6 +81,8 @@ namespace Autodesk.Revit.DB
                 _elements.Remove(elementId.Value);
                 element.Document = null;
                 deleted.Add(elementId);
+                foreach (var entity in _elements.Values.SelectMany(e => e.Entities))
+                    entity.ForgetElement(elementId);
             }
             return deleted;
         }

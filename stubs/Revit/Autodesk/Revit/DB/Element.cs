@@ -46,6 +46,9 @@ namespace Autodesk.Revit.DB
 
         public Document Document { get; internal set; }
 
+        /// <summary>Stand-in only: the data of each schema the element holds.</summary>
+        internal IEnumerable<ExtensibleStorage.Entity> Entities => _entities.Values;
+
         /// <summary>Stand-in only: the geometry objects handed to the element (used when its kind builds none of its own).</summary>
         public IList<GeometryObject> Geometry { get; } = new List<GeometryObject>();
 

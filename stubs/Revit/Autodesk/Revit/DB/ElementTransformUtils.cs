@@ -49,9 +49,10 @@ namespace Autodesk.Revit.DB
         public static void MoveElement(Document document, ElementId elementToMove, XYZ translation) =>
             MoveElements(document, new List<ElementId> { elementToMove }, translation);
 
+        /// <summary>Moves each element once, however often the collection names it.</summary>
         public static void MoveElements(Document document, ICollection<ElementId> elementsToMove, XYZ translation)
         {
-            foreach (var id in elementsToMove)
+            foreach (var id in elementsToMove.Distinct())
             {
                 var element = document.GetElement(id) ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not in the document.");
                 element.Location?.Move(translation);

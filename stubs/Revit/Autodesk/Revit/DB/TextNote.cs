@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a text note in a view, held as an element at its point; turning it (about the view's normal) turns its
+// Stand-in for the host (Revit API): a text note in a view (in the text notes category), held as an element at its point; turning it (about the view's normal) turns its
 // text directions; its box on the sheet is as high as its type's text size and as wide as its characters.
 using System;
 
@@ -19,6 +19,7 @@ namespace Autodesk.Revit.DB
         public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, TextNoteOptions options) =>
             document.AddElement(new TextNote
             {
+                Category = new Category(BuiltInCategory.OST_TextNotes),
                 Location = new LocationPoint(position),
                 Text = text,
                 TypeId = options.TypeId,

@@ -1,6 +1,7 @@
 // Stand-in for the host (Revit API): the data of one schema on an element; fields store and return their values.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB.ExtensibleStorage
 {
@@ -14,6 +15,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Entity(Schema schema)
         {
             Schema = schema;
+        }
+
+        /// <summary>Stand-in only: like the host's, an id field that names a deleted element reads as no element from then on.</summary>
+        internal void ForgetElement(ElementId id)
+        {
+            foreach (var name in _values.Where(v => id.Equals(v.Value)).Select(v => v.Key).ToList())
+                _values[name] = ElementId.InvalidElementId;
         }
 
         /// <summary>A field that was never set gives its default: an empty list or map for containers.</summary>
