@@ -10,11 +10,12 @@ using RevitWPFConnector.Common.UITools;
 using RevitWPFConnector.IntermediateModel.UI.Windows;
 using RevitWPFConnector.Model.Interaction.CheckBoxElementsSelection;
 using Forms = System.Windows.Forms;
+using Point = System.Windows.Point;
 
 /// <summary>
 /// Управляет выводом флажков поверх виртуального 3DX вида для выбора элементов из перспективы интересующего вида
 /// </summary>
-internal sealed class CheckBoxPanelManager : INotifyPropertyChanged
+internal sealed partial class CheckBoxPanelManager : INotifyPropertyChanged
 {
     public event PropertyChangedEventHandler PropertyChanged;
 

@@ -138,7 +138,10 @@ internal sealed class ViewportFitter : IDisposable
                 {
                     // FirstOrDefault yields null when the active view has no open UI view; the
                     // resulting exception is swallowed and the empty list skips fitting.
-                    zoomCorners = _uiDocument.GetOpenUIViews().FirstOrDefault(viewFilter).GetZoomCorners();
+                    var uiView = _uiDocument.GetOpenUIViews().FirstOrDefault(viewFilter);
+                    zoomCorners = uiView.GetZoomCorners();
+                    ScreenRect = uiView.GetWindowRectangle();
+                    _chachedViewportRect = ScreenRect.ToRect(true);
                 }
                 catch
                 {
@@ -149,6 +152,8 @@ internal sealed class ViewportFitter : IDisposable
                 {
                     FitCamera(zoomCorners, _chachedViewportRect, viewVolumePinnedTo3DView);
                 }
+
+                _action?.Invoke();
             }, DispatcherPriority.Render);
         }
     }

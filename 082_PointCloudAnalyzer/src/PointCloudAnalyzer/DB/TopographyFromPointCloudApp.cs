@@ -1,10 +1,7 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB.Events;
-using PointCloudAnalyzer.PointCloudToTopography.Handlers;
 
 namespace PointCloudAnalyzer.DB
 {

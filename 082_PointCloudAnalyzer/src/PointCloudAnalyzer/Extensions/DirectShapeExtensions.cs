@@ -1,7 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
 using System.Reflection;
-using PointCloudAnalyzer.PointCloudToTopography.Handlers;
 namespace PointCloudAnalyzer.Extensions
 {
     public static class DirectShapeExtensions

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using geometry3Sharp;
 
 namespace PointCloudAnalyzer.UI
 {

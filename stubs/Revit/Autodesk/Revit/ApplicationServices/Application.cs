@@ -13,6 +13,9 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>Stand-in only: the rendering assets the host ships.</summary>
         public IList<Asset> Assets { get; } = new List<Asset>();
 
+        /// <summary>The background colour of the host's views (white, as the host's default).</summary>
+        public Color BackgroundColor { get; set; } = new Color(255, 255, 255);
+
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs> DocumentChanged;
 

@@ -39,6 +39,8 @@ namespace Autodesk.Revit.DB
 
         public static ElementId InvalidElementId => new ElementId(-1);
 
+        public bool IsValidObject => true;
+
         /// <summary>The id written by ToString, read back.</summary>
         public static ElementId Parse(string value) => new ElementId(long.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
 

@@ -5,7 +5,6 @@ using RevitWPFConnector.Common.Extensions;
 using RevitWPFConnector.Common.UITools;
 using RevitWPFConnector.IntermediateModel.UI.ViewModels.Common;
 using RevitWPFConnector.IntermediateModel.UI.Windows;
-using RevitWPFConnector.IntermediateModel.UI.Windows.UserControls;
 using RevitWPFConnector.Model.Common;
 using SharpDX;
 

@@ -41,6 +41,8 @@ namespace Autodesk.Revit.UI.Selection
 
         public XYZ PickPoint() => throw new Autodesk.Revit.Exceptions.OperationCanceledException();
 
+        public XYZ PickPoint(ObjectSnapTypes snapSettings) => PickPoint();
+
         public XYZ PickPoint(string statusPrompt) => PickPoint();
 
         public void SetElementIds(ICollection<ElementId> elementIds) => _ids = elementIds.ToList();

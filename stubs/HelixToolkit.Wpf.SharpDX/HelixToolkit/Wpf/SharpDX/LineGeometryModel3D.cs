@@ -1,0 +1,12 @@
+// HelixToolkit.Wpf.SharpDX stand-in: a line element: its colour and thickness.
+using System.Windows.Media;
+
+namespace HelixToolkit.Wpf.SharpDX
+{
+    public class LineGeometryModel3D : GeometryModel3D
+    {
+        public Color Color { get; set; } = Colors.Black;
+
+        public double Thickness { get; set; } = 1;
+    }
+}

@@ -1,0 +1,7 @@
+// HelixToolkit.Wpf.SharpDX stand-in: a material of a mesh.
+namespace HelixToolkit.Wpf.SharpDX
+{
+    public abstract class Material
+    {
+    }
+}
