@@ -74,16 +74,16 @@ namespace RevitWPFConnector.Common.Hooks
             return CallNextHookEx(_hook, code, wParam, lParam);
         }
 
-        [DllImport("user32.dll")]
+        [DllImport("User32.dll")]
         private static extern IntPtr CallNextHookEx(IntPtr hook, int code, IntPtr wParam, IntPtr lParam);
 
         [DllImport("user32.dll")]
         private static extern IntPtr GetForegroundWindow();
 
-        [DllImport("user32.dll")]
+        [DllImport("User32.dll", EntryPoint = "SetWindowsHookExW")]
         private static extern IntPtr SetWindowsHookEx(int hookId, HookProcedure procedure, IntPtr module, uint threadId);
 
-        [DllImport("user32.dll")]
+        [DllImport("User32.dll")]
         private static extern bool UnhookWindowsHookEx(IntPtr hook);
     }
 }

@@ -27,7 +27,7 @@ namespace Autodesk.Revit.DB.ExternalService
 
         public bool IsRegisteredServerId(Guid serverId) => _servers.ContainsKey(serverId);
 
-        public void RemoveServer(Guid serverId) => _servers.Remove(serverId);
+        public virtual void RemoveServer(Guid serverId) => _servers.Remove(serverId);
 
         public ExternalServiceId ServiceId { get; }
     }

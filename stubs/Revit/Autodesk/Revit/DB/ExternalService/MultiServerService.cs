@@ -13,6 +13,13 @@ namespace Autodesk.Revit.DB.ExternalService
 
         public IList<Guid> GetActiveServerIds() => _activeServerIds.ToList();
 
+        /// <summary>A removed server is no longer active either.</summary>
+        public override void RemoveServer(Guid serverId)
+        {
+            base.RemoveServer(serverId);
+            _activeServerIds.Remove(serverId);
+        }
+
         public void SetActiveServers(IList<Guid> serverIds)
         {
             if (serverIds.Any(id => !IsRegisteredServerId(id)))
