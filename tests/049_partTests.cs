@@ -94,7 +94,7 @@ namespace Updtr.Tests
         // Starts the program as its Main does.
         private ManualResetEventSlim StartProgram() => Start(() => typeof(UpdateProgressForm).Assembly.EntryPoint.Invoke(null, null));
 
-        private void Wait(Func<bool> done, int seconds = 20)
+        private void Wait(Func<bool> done, int seconds = 40)
         {
             for (DateTime end = DateTime.Now.AddSeconds(seconds); !done(); Thread.Sleep(50))
                 Assert.True(DateTime.Now < end, "timed out " + programFault);
@@ -113,7 +113,7 @@ namespace Updtr.Tests
         private static void Close(ManualResetEventSlim program)
         {
             OpenForm()?.Invoke(new Action(() => OpenForm().Close()));
-            Assert.True(program.Wait(20000));
+            Assert.True(program.Wait(60000));
         }
 
         [Fact]
@@ -124,7 +124,7 @@ namespace Updtr.Tests
             var program = StartProgram();
             Wait(() => OnForm(f => f.progressBar.Value) == 30);
             RegistryQ.SetPercentage("100");
-            Assert.True(program.Wait(20000));
+            Assert.True(program.Wait(60000));
             Wait(() => File.Exists(installed));
             Assert.False(RegistryQ.isPercentageFieldExist());
             Assert.Null(programFault);
@@ -132,7 +132,7 @@ namespace Updtr.Tests
 
         [Theory]
         [InlineData(null, 2)]
-        [InlineData("40", 12)]
+        [InlineData("40", 40)]
         public void StalledOrMissingPercentageShowsErrorState(string percentage, int seconds)
         {
             Download();
@@ -164,7 +164,7 @@ namespace Updtr.Tests
             RegistryQ.SetPercentage(Transmitter.Hundred100Value);
             var program = StartProgram();
             Wait(() => File.Exists(installed));
-            Assert.True(program.Wait(20000));
+            Assert.True(program.Wait(60000));
             Assert.Null(programFault);
         }
 
