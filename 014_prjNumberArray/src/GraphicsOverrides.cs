@@ -24,7 +24,7 @@ internal static class GraphicsOverrides
 		int colorValue = 16739117;
 		if (File.Exists(path))
 		{
-			StreamReader streamReader = ah.lo.FileSystem.OpenTextFileReader(path);
+			StreamReader streamReader = MyServices2.Computer.FileSystem.OpenTextFileReader(path);
 			// Reading stops at the first enabled line that parses or at end of file, so colour
 			// lines after a valid enabled line are ignored.
 			while (true)

@@ -3,14 +3,14 @@ using System.Windows.Forms;
 using Microsoft.VisualBasic.CompilerServices;
 using Microsoft.Win32;
 
-internal static class RegistryHelper
+internal sealed partial class RegistryHelper
 {
 	/// <summary>
 	/// Returns a writable key under HKEY_CURRENT_USER, creating it first if it is missing.
 	/// </summary>
 	public static RegistryKey OpenOrCreateKey(string keyPath)
 	{
-		RegistryKey registryKey = ah.lo.Registry.CurrentUser;
+		RegistryKey registryKey = MyServices2.Computer.Registry.CurrentUser;
 		RegistryKey registryKey2 = registryKey.OpenSubKey(keyPath, writable: true);
 		if (Microsoft.VisualBasic.Information.IsNothing(registryKey2))
 		{
@@ -27,7 +27,7 @@ internal static class RegistryHelper
 	/// </summary>
 	public static void LoadTextBoxValue(string valueName, TextBox textBox, string keyPath, string defaultValue)
 	{
-		RegistryKey registryKey = ah.lo.Registry.CurrentUser;
+		RegistryKey registryKey = MyServices2.Computer.Registry.CurrentUser;
 		RegistryKey registryKey2 = registryKey.OpenSubKey(keyPath, writable: true);
 		if (Microsoft.VisualBasic.Information.IsNothing(registryKey2))
 		{
@@ -51,7 +51,7 @@ internal static class RegistryHelper
 	public static string ReadStringValue(string valueName, string keyPath, string defaultValue)
 	{
 		string result = defaultValue;
-		RegistryKey registryKey = ah.lo.Registry.CurrentUser;
+		RegistryKey registryKey = MyServices2.Computer.Registry.CurrentUser;
 		RegistryKey registryKey2 = registryKey.OpenSubKey(keyPath, writable: true);
 		if (Microsoft.VisualBasic.Information.IsNothing(registryKey2))
 		{

@@ -6,16 +6,16 @@ using Microsoft.VisualBasic.CompilerServices;
 
 internal static class TranslatorProvider
 {
-		private static MultiLan translator;
+		private static MultiLan.MultiLan translator;
 		private static readonly object SyncRoot = RuntimeHelpers.GetObjectValue(new object());
 
 		/// <summary>
 		/// Builds the translator on first call from ru.xml in a Resource folder, so Translate only
 		/// works after this has run once.
 		/// </summary>
-		public static MultiLan GetTranslator()
+		public static MultiLan.MultiLan GetTranslator()
 		{
-			MultiLan result;
+			MultiLan.MultiLan result;
 			if (translator == null)
 			{
 				Initialize();
@@ -48,7 +48,7 @@ internal static class TranslatorProvider
 				// one translator.
 				if (translator == null)
 				{
-					translator = new MultiLan(Path.Combine(text, "ru.xml"));
+					translator = new MultiLan.MultiLan(Path.Combine(text, "ru.xml"));
 				}
 			}
 		}

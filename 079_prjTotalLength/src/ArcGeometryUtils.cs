@@ -1082,7 +1082,7 @@ sealed class ArcGeometryUtils
     public static double ConvertFromInternalLength(Document document, double value)
     {
         clOldConnector connector = new clOldConnector(document);
-        return connector.ConvertFromInternalUnits(document, value, InternalUnitType.DE);
+        return connector.ConvertFromInternalUnits(document, value, InternalUnitType.Length);
     }
 
     /// <summary>

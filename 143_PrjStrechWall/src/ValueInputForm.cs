@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Document = Autodesk.Revit.DB.Document;
-using prjOldConnector;
 using Microsoft.VisualBasic.CompilerServices;
 
 internal sealed class ValueInputForm : Form
@@ -396,7 +395,7 @@ internal sealed class ValueInputForm : Form
             clOldConnector connector = new clOldConnector(this.document);
             // Both boxes parse into the same variable; the parsed number is discarded and only
             // success matters here, the caller reads the texts afterwards.
-            if (!connector.TryParse(this.GetValueTwoBox().Text, this.document.GetUnits(), InternalUnitType.LENGTH, ref length))
+            if (!connector.TryParse(this.GetValueTwoBox().Text, this.document.GetUnits(), InternalUnitType.Length, ref length))
             {
                 // Focus returns to the failing box so the user can correct it; the second box is
                 // not checked until the first parses.
@@ -404,7 +403,7 @@ internal sealed class ValueInputForm : Form
                 this.GetValueTwoBox().Focus();
                 return false;
             }
-            if (!connector.TryParse(this.GetValueOneBox().Text, this.document.GetUnits(), InternalUnitType.LENGTH, ref length))
+            if (!connector.TryParse(this.GetValueOneBox().Text, this.document.GetUnits(), InternalUnitType.Length, ref length))
             {
                 MessageBox.Show(TranslatorHolder.GetTranslator().Translate(StringResolver.bu(1845481063)));
                 this.GetValueOneBox().Focus();
@@ -461,7 +460,7 @@ internal sealed class ValueInputForm : Form
         clOldConnector connector = new clOldConnector(this.document);
         // Commas become points before formatting, e.g. "2,5" is passed on as "2.5", then rewritten
         // in the document's length unit format.
-        box.Text = connector.ChangeTextToExternalUnitFormat(box.Text.Replace(',', '.'), this.document.GetUnits(), InternalUnitType.LENGTH);
+        box.Text = connector.ChangeTextToExternalUnitFormat(box.Text.Replace(',', '.'), this.document.GetUnits(), InternalUnitType.Length);
     }
 
     private void ValueTwoBox_LostFocus(object sender, EventArgs e)

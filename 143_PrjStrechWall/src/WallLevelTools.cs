@@ -163,8 +163,8 @@ internal static class WallLevelTools
         double offset_input_Din = 0.0;
         double exHigh_input_Din = 0.0;
         clOldConnector clds = new clOldConnector(curDoc);
-        clds.TryParse(extrusion, curDoc.GetUnits(), InternalUnitType.UT_Length, ref exHigh_input_Din);
-        clds.TryParse(overhight, curDoc.GetUnits(), InternalUnitType.UT_Length, ref offset_input_Din);
+        clds.TryParse(extrusion, curDoc.GetUnits(), InternalUnitType.Length, ref exHigh_input_Din);
+        clds.TryParse(overhight, curDoc.GetUnits(), InternalUnitType.Length, ref offset_input_Din);
         bool result2 = false;
         try
         {

@@ -1,6 +1,6 @@
 using Microsoft.Win32;
 
-internal sealed class RegistryHelper
+internal sealed partial class RegistryHelper
 {
     public static bool RegistryKeyExists(string subkey)
     {

@@ -13,8 +13,6 @@ using Microsoft.VisualBasic.CompilerServices;
 using Microsoft.Win32;
 using MultiLan;
 using CheckMulti;
-using iCurve;
-using prjOldConnector;
 
 namespace prjTotalLength
 {
@@ -121,7 +119,7 @@ namespace prjTotalLength
                 // Remove vertical curves
                 for (i = list.Count - 1; i >= 0; i += -1)
                 {
-                    var aa = new iCurve.iCurve(list[i], null);
+                    var aa = new iCurve(list[i], null);
                     // The argument 5 is passed through to iCurve unchanged. Curves it reports as
                     // vertical add nothing to the total.
                     if (aa.IsVertical(5) == true)
@@ -136,11 +134,11 @@ namespace prjTotalLength
                     // are counted twice there. This branch also runs when the list is empty.
                     double total2 = CurveJoiner.GetUnionLength(list, 500, 0.00001);
                     var ooldConnector = new clOldConnector(document);
-                    total = ooldConnector.ConvertFromInternalUnits(document, total2, InternalUnitType.UT_Length);
+                    total = ooldConnector.ConvertFromInternalUnits(document, total2, InternalUnitType.Length);
                     // Any comma in the culture-formatted number is turned into a dot before it is
                     // formatted into project units.
                     length = total.ToString().Replace(',', '.');
-                    LengthText = ooldConnector.ChangeTextToExternalUnitFormat(length, document.GetUnits(), InternalUnitType.UT_Length);
+                    LengthText = ooldConnector.ChangeTextToExternalUnitFormat(length, document.GetUnits(), InternalUnitType.Length);
                     MessageBox.Show(DBXClass.GetTransLator().Translate("Length") + DBXClass.vbCrLf + LengthText, DBXClass.GetTransLator().Translate("RpjLength"));
                     functionReturnValue = Result.Succeeded;
                 }
@@ -163,9 +161,9 @@ namespace prjTotalLength
                         }
                         {
                             var ooldConnector = new clOldConnector(document);
-                            total = ooldConnector.ConvertFromInternalUnits(document, total, InternalUnitType.UT_Length);
+                            total = ooldConnector.ConvertFromInternalUnits(document, total, InternalUnitType.Length);
                             length = total.ToString().Replace(',', '.');
-                            LengthText = ooldConnector.ChangeTextToExternalUnitFormat(length, document.GetUnits(), InternalUnitType.UT_Length);
+                            LengthText = ooldConnector.ChangeTextToExternalUnitFormat(length, document.GetUnits(), InternalUnitType.Length);
                             var options = new TextNoteOptions();
                             {
                                 var withBlock = options;

@@ -3,7 +3,7 @@
 [global::Microsoft.VisualBasic.CompilerServices.StandardModuleAttribute()]
 [global::System.CodeDom.Compiler.GeneratedCodeAttribute("MyTemplate", "11.0.0.0")]
 [global::Microsoft.VisualBasic.HideModuleNameAttribute()]
-internal static class MyServices2 {
+internal sealed partial class MyServices2 {
 
   private static readonly global::MyServices2.ContextInstance<global::Microsoft.VisualBasic.Devices.Computer> computerInstance = new global::MyServices2.ContextInstance<global::Microsoft.VisualBasic.Devices.Computer>();
 
@@ -97,6 +97,7 @@ internal static class MyServices2 {
   }
 }
 
+namespace prjTotalLength {
 [global::Microsoft.VisualBasic.CompilerServices.StandardModuleAttribute()]
 [global::Microsoft.VisualBasic.HideModuleNameAttribute()]
 [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -108,6 +109,7 @@ internal static class SettingsAccessor {
       return global::prjTotalLength.My.MySettings.GetDefault();
     }
   }
+}
 }
 
 namespace prjTotalLength.My {
@@ -134,7 +136,7 @@ internal sealed class MyApplication : global::Microsoft.VisualBasic.ApplicationS
   }
 }
 
-internal sealed class RegistryHelper {
+internal sealed partial class RegistryHelper {
 
   public RegistryHelper() {
   }

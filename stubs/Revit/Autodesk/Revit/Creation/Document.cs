@@ -19,7 +19,13 @@ namespace Autodesk.Revit.Creation
         {
             var sketchPlane = SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(view.ViewDirection, view.Origin));
             sketchPlane.OwnerViewId = view.Id;
-            return _document.AddElement(new DetailCurve { GeometryCurve = geometryCurve, Location = new LocationCurve(geometryCurve), OwnerViewId = view.Id, SketchPlane = sketchPlane });
+            DetailCurve detailCurve = geometryCurve is Line ? new DetailLine() : geometryCurve is Arc ? new DetailArc() : geometryCurve is Ellipse ? new DetailEllipse() : geometryCurve is NurbSpline ? new DetailNurbSpline() : new DetailCurve();
+            detailCurve.Category = new Category(BuiltInCategory.OST_Lines);
+            detailCurve.GeometryCurve = geometryCurve;
+            detailCurve.Location = new LocationCurve(geometryCurve);
+            detailCurve.OwnerViewId = view.Id;
+            detailCurve.SketchPlane = sketchPlane;
+            return _document.AddElement(detailCurve);
         }
 
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType)
@@ -39,7 +45,8 @@ namespace Autodesk.Revit.Creation
 
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {
-            ModelCurve modelCurve = curve is Line ? new ModelLine() : curve is Arc ? new ModelArc() : curve is Ellipse ? new ModelEllipse() : curve is HermiteSpline ? new ModelHermiteSpline() : new ModelCurve();
+            ModelCurve modelCurve = curve is Line ? new ModelLine() : curve is Arc ? new ModelArc() : curve is Ellipse ? new ModelEllipse() : curve is HermiteSpline ? new ModelHermiteSpline() : curve is NurbSpline ? new ModelNurbSpline() : new ModelCurve();
+            modelCurve.Category = new Category(BuiltInCategory.OST_Lines);
             modelCurve.GeometryCurve = curve;
             modelCurve.Location = new LocationCurve(curve);
             modelCurve.SketchPlane = sketchPlane;

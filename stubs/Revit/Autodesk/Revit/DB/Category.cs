@@ -54,5 +54,7 @@ namespace Autodesk.Revit.DB
         public void SetLinePatternId(ElementId linePatternId, GraphicsStyleType graphicsStyleType) => _lineStyles[graphicsStyleType] = (GetLineWeight(graphicsStyleType), linePatternId);
 
         public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) => _lineStyles[graphicsStyleType] = (lineWeight, GetLinePatternId(graphicsStyleType));
+
+        public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
     }
 }

@@ -3,6 +3,8 @@ namespace Autodesk.Revit.DB
 {
     public class TextNoteOptions
     {
+        public HorizontalTextAlignment HorizontalAlignment { get; set; } = HorizontalTextAlignment.Left;
+
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
     }
 }

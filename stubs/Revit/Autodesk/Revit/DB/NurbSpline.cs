@@ -1,0 +1,40 @@
+// Stand-in for the host (Revit API): a spline by control points and weights; this stand-in runs straight from point to point, as HermiteSpline does.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class NurbSpline : Curve
+    {
+        private readonly IList<XYZ> _points;
+        private readonly IList<double> _weights;
+
+        private NurbSpline(IList<XYZ> points, IList<double> weights)
+        {
+            _points = points.ToList();
+            _weights = weights.ToList();
+            StartParameter = 0;
+            EndParameter = _points.Count - 1;
+        }
+
+        public static Curve CreateCurve(IList<XYZ> controlPoints, IList<double> weights) => new NurbSpline(controlPoints, weights);
+
+        public override Curve CreateReversed() => new NurbSpline(_points.Reverse().ToList(), _weights.Reverse().ToList());
+
+        public override Curve CreateTransformed(Transform transform) => new NurbSpline(_points.Select(transform.OfPoint).ToList(), _weights);
+
+        public IList<XYZ> CtrlPoints => _points.ToList();
+
+        public override double Length => Enumerable.Range(1, _points.Count - 1).Sum(i => _points[i].DistanceTo(_points[i - 1]));
+
+        protected override XYZ PointAt(double parameter)
+        {
+            var i = System.Math.Min((int)System.Math.Floor(parameter), _points.Count - 2);
+            return _points[i] + (_points[i + 1] - _points[i]) * (parameter - i);
+        }
+
+        public override IList<XYZ> Tessellate() => _points.ToList();
+
+        public IList<double> Weights => _weights.ToList();
+    }
+}
