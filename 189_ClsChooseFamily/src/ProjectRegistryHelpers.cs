@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Microsoft.VisualBasic;
 using Storage;
+using Cls_ChooseFamily;
 
 /// <summary>
 /// Project list and user settings live under two separate HKEY_CURRENT_USER subkeys named by these

@@ -2,58 +2,61 @@ using System;
 using System.IO;
 using System.Reflection;
 
-internal sealed class Translator
+namespace Cls_ChooseFamily
 {
-    private static MultiLan _translator;
-    private static readonly object _lock = new object();
-
-    /// <summary>
-    /// Lazily creates the shared translator on first use; the lock with a second null check keeps
-    /// concurrent first calls from building two instances.
-    /// </summary>
-    public static MultiLan GetTranslator()
+    internal sealed class Translator
     {
-        if (_translator == null)
-        {
-            Initialize();
-        }
-        return _translator;
-    }
+        private static MultiLan.MultiLan _translator;
+        private static readonly object _lock = new object();
 
-    private static void Initialize()
-    {
-        string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "";
-        if (!string.IsNullOrEmpty(path))
+        /// <summary>
+        /// Lazily creates the shared translator on first use; the lock with a second null check keeps
+        /// concurrent first calls from building two instances.
+        /// </summary>
+        public static MultiLan.MultiLan GetTranslator()
         {
-            string folder = path;
-            if (!Directory.Exists(folder))
+            if (_translator == null)
             {
-                string assemblyFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                folder = Path.Combine(Directory.GetParent(assemblyFolder)?.FullName, "");
+                Initialize();
             }
-            lock (_lock)
+            return _translator;
+        }
+
+        private static void Initialize()
+        {
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "";
+            if (!string.IsNullOrEmpty(path))
             {
-                if (_translator == null)
+                string folder = path;
+                if (!Directory.Exists(folder))
                 {
-                    _translator = new MultiLan(Path.Combine(folder, ""));
+                    string assemblyFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                    folder = Path.Combine(Directory.GetParent(assemblyFolder)?.FullName, "");
+                }
+                lock (_lock)
+                {
+                    if (_translator == null)
+                    {
+                        _translator = new MultiLan.MultiLan(Path.Combine(folder, ""));
+                    }
                 }
             }
+            else
+            {
+                throw new Exception("");
+            }
         }
-        else
-        {
-            throw new Exception("");
-        }
-    }
 
-    /// <summary>
-    /// Unlike GetTranslator, this never initializes, so it throws until GetTranslator has run once.
-    /// </summary>
-    public static string Translate(string text)
-    {
-        if (_translator == null)
+        /// <summary>
+        /// Unlike GetTranslator, this never initializes, so it throws until GetTranslator has run once.
+        /// </summary>
+        public static string Translate(string text)
         {
-            throw new InvalidOperationException("");
+            if (_translator == null)
+            {
+                throw new InvalidOperationException("");
+            }
+            return _translator.Translate(text);
         }
-        return _translator.Translate(text);
     }
 }

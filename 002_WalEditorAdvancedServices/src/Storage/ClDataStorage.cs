@@ -42,11 +42,19 @@ namespace Storage
             return storage == null ? new Dictionary<string, string>() : storage.GetEntity(FieldsSchema()).Get<IDictionary<string, string>>(FieldsName);
         }
 
+        /// <summary>
+        /// A list field is kept as one text field (its items as JSON); a missing one reads as an empty list.
+        /// </summary>
+        public IList<string> ReadArrayField(string name) =>
+            ReadFields().TryGetValue(name, out string text) ? Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(text) : new List<string>();
+
         public bool ReadBoolField(string name, bool defaultValue) =>
             ReadFields().TryGetValue(name, out string text) && bool.TryParse(text, out bool value) ? value : defaultValue;
 
         public string ReadField(string name, string defaultValue) =>
             ReadFields().TryGetValue(name, out string text) ? text : defaultValue;
+
+        public void WriteArrayField(string name, IList<string> values) => WriteField(name, Newtonsoft.Json.JsonConvert.SerializeObject(values));
 
         public void WriteBoolField(string name, bool value) => WriteField(name, value.ToString());
 

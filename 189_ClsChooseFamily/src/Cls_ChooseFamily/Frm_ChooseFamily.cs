@@ -739,7 +739,7 @@ namespace Cls_ChooseFamily
         {
             try
             {
-                string myDocumentsPath = Environment.GetFolderPath(System.Environment.SpecialFolder.CommonDocuments);
+                string myDocumentsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonDocuments);
                 // The folder is in the all-users Documents and is named with the version suffix.
                 // It is created empty if missing, so the reads below do not throw.
                 DirectoryInfo directoryInfo = new DirectoryInfo(myDocumentsPath + "\\MELREREL_components_Revit"+"_"+ RevitVer);

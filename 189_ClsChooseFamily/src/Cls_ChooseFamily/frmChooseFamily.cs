@@ -9,6 +9,7 @@ using Autodesk.Revit.DB;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using MultiLan;
+using Point = System.Drawing.Point;
 
 namespace Cls_ChooseFamily
 {

@@ -9,10 +9,14 @@ namespace Autodesk.Revit.DB
     {
         public Category FamilyCategory { get; set; }
 
+        public FamilyPlacementType FamilyPlacementType { get; set; } = FamilyPlacementType.OneLevelBased;
+
         /// <summary>Stand-in only: the family document that EditFamily opens.</summary>
         internal Document FamilyDocument { get; set; } = new Document { IsFamilyDocument = true };
 
         public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(Document == null ? new List<ElementId>() : Document.Elements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
+
+        public bool IsEditable { get; set; } = true;
 
         public bool IsInPlace { get; set; }
 

@@ -9,6 +9,8 @@ namespace Autodesk.Revit.DB
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
+        public bool CanBePrinted => !IsTemplate && ViewType != ViewType.Schedule && ViewType != ViewType.Undefined;
+
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
 
         public ElementId Duplicate(ViewDuplicateOption duplicateOption)
