@@ -5,5 +5,7 @@ internal static partial class StringTable
 
     internal static string ay(int key) => "#" + key;
 
+    internal static string ba(int key) => "#" + key;
+
     internal static string GetString(int key) => "#" + key;
 }

@@ -10,7 +10,7 @@ internal static class Localizer
 
 	private static string languageFile = StringTable.ba(-1552261571);
 
-	public static MultiLan Translator;
+	public static MultiLan.MultiLan Translator;
 
 	/// <summary>
 	/// Prefers a language folder found upward from the add-in matching the current culture;
@@ -27,13 +27,13 @@ internal static class Localizer
 				string text = Path.Combine(directoryInfo.FullName, languageFile);
 				if (File.Exists(text))
 				{
-					Translator = new MultiLan(text);
+					Translator = new MultiLan.MultiLan(text);
 				}
 			}
 		}
 		if (Translator == null)
 		{
-			string environmentVariable = Environment.GetEnvironmentVariable(StringTable.ba(-1552261624));
+			string environmentVariable = System.Environment.GetEnvironmentVariable(StringTable.ba(-1552261624));
 			if (!string.IsNullOrWhiteSpace(environmentVariable))
 			{
 				DirectoryInfo directoryInfo2 = Directory.GetParent(environmentVariable);
@@ -42,7 +42,7 @@ internal static class Localizer
 					string text2 = Path.Combine(directoryInfo2.FullName, languageFolder, languageFile);
 					if (File.Exists(text2))
 					{
-						Translator = new MultiLan(text2);
+						Translator = new MultiLan.MultiLan(text2);
 					}
 				}
 			}

@@ -34,7 +34,7 @@ internal sealed class RotateElementHandler : IExternalEventHandler
 
 	private RotateElementViewModel viewModel;
 
-	private ElementSelectionFilter filter;
+	private RotateElement.Common.ElementSelectionFilter filter;
 
 	public static PickProcessor ActivePicker;
 
@@ -50,7 +50,7 @@ internal sealed class RotateElementHandler : IExternalEventHandler
 	{
 		document = revitDocument;
 		uiDocument = new UIDocument(revitDocument);
-		filter = new ElementSelectionFilter();
+		filter = new RotateElement.Common.ElementSelectionFilter();
 		viewModel = model;
 		Progress = 0;
 	}
@@ -91,7 +91,7 @@ internal sealed class RotateElementHandler : IExternalEventHandler
 				UIFrameworkServices.QuickAccessToolBarService.collectUndoRedoItems(false).ToList();
 				try
 				{
-					ViewStateSaver viewStateSaver = new ViewStateSaver();
+					WizardPickObjects.ViewState viewStateSaver = new WizardPickObjects.ViewState();
 					switch (CurrentStep)
 					{
 					case RotationAction.Pick:
@@ -111,12 +111,12 @@ internal sealed class RotateElementHandler : IExternalEventHandler
 						break;
 					case RotationAction.Reject:
 						flag = true;
-						viewStateSaver = new ViewStateSaver();
+						viewStateSaver = new WizardPickObjects.ViewState();
 						// View state is captured before the rollback and restored after it, so
 						// discarding changes does not move the user's view.
-						viewStateSaver.dp(uiDocument);
+						viewStateSaver.SetActiveView(uiDocument, uiDocument.ActiveView);
 						transactionGroup.RollBack();
-						viewStateSaver.dp();
+						viewStateSaver.SetActiveView();
 						ReleaseExternalEvent();
 						try
 						{
@@ -218,7 +218,7 @@ internal sealed class RotateElementHandler : IExternalEventHandler
 		// Both lists are cleaned of nulls because either can gain them after elements are deleted.
 		viewModel.States.ElementRotations = viewModel.States.ElementRotations.Where(w => w != null).ToList();
 		elements = elements.Where(w => w != null).ToList();
-		if (!k.cf(elements))
+		if (!CollectionChecks.HasElements(elements))
 		{
 			return;
 		}

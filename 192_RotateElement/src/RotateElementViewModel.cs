@@ -12,7 +12,7 @@ internal sealed class RotateElementViewModel : INotifyPropertyChanged
 
 	public StatesManager States;
 
-	public ElementSelectionFilter SelectionFilter;
+	public RotateElement.Common.ElementSelectionFilter SelectionFilter;
 
 	private clOldConnector unitConnector;
 
@@ -142,7 +142,7 @@ internal sealed class RotateElementViewModel : INotifyPropertyChanged
 		Window = window;
 		unitConnector = new clOldConnector(document);
 		States = window.hl?.GetStatesManager();
-		SelectionFilter = new ElementSelectionFilter();
+		SelectionFilter = new RotateElement.Common.ElementSelectionFilter();
 		// Seeds one rotation record for every rotatable family instance in the document, so later
 		// runs find a record by id.
 		foreach (FamilyInstance item in (from w in new FilteredElementCollector(revitDocument).OfClass(typeof(FamilyInstance))

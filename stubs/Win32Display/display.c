@@ -1,5 +1,7 @@
 /* Stand-in for the Windows display calls (User32.dll MonitorFromPoint, Shcore.dll GetDpiForMonitor), which don't
-   exist off Windows: one monitor, shown at the standard 96 DPI (scale 1), as the X virtual screen the tests run on.
+   exist off Windows: one monitor, shown at the standard 96 DPI (scale 1), as the X virtual screen the tests run on;
+   and the keyboard and window-message calls that the rotate tool makes to end a pick (User32.dll SetForegroundWindow,
+   GetAsyncKeyState, keybd_event, PostMessage): no key is held, and no host window is there to take a key or message.
    Built into libUser32.so and libShcore.so, which Mono loads for "User32.dll" and "Shcore.dll". */
 #include <stdint.h>
 
@@ -13,3 +15,11 @@ int32_t GetDpiForMonitor(intptr_t monitor, int32_t dpiType, uint32_t *dpiX, uint
     *dpiY = 96;
     return 0;
 }
+
+int32_t SetForegroundWindow(intptr_t window) { return 1; }
+
+int16_t GetAsyncKeyState(int32_t virtualKey) { return 0; }
+
+void keybd_event(int32_t virtualKey, uint8_t scan, uint32_t flags, int32_t extraInfo) { }
+
+int32_t PostMessage(intptr_t window, uint32_t message, uint32_t wParam, uint32_t lParam) { return 0; }

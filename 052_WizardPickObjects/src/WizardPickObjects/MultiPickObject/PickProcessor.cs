@@ -22,6 +22,11 @@ namespace WizardPickObjects.MultiPickObject
         }
 
         /// <summary>
+        /// Ends the running session, keeping what was picked so far.
+        /// </summary>
+        public void Close() => _wizard?.Finish();
+
+        /// <summary>
         /// Called by the session with the references picked so far.
         /// </summary>
         public void FinishAction(List<Reference> references)

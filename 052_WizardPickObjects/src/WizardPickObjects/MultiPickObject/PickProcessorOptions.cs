@@ -46,6 +46,11 @@ namespace WizardPickObjects.MultiPickObject
 
         public bool UseLinks { get; set; }
 
+        /// <summary>
+        /// Whether the user may switch from picking single elements to a rectangle within the session.
+        /// </summary>
+        public bool UsePickObjectToRectangleSwitch { get; set; }
+
         public bool UseSubTransactions { get; set; }
 
         /// <summary>

@@ -1,7 +1,8 @@
-// Stand-in for WPF's PresentationCore under Mono: the base of every WPF element that a Windows Forms host holds.
+// Stand-in for WPF's PresentationCore under Mono: the base of every WPF element (the one a Windows Forms host holds, a window's controls); it keeps whether it is enabled.
 namespace System.Windows
 {
     public class UIElement
     {
+        public bool IsEnabled { get; set; } = true;
     }
 }

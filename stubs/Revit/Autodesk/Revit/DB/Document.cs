@@ -249,6 +249,9 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Stand-in only: the ids the user has selected in the document.</summary>
+        internal List<ElementId> SelectedIds { get; set; } = new List<ElementId>();
+
         public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
 
         /// <summary>Writes the document's title into the file (the stand-in's whole file format), then the document, and a family document's family, carry that path and file name.</summary>

@@ -40,7 +40,7 @@ namespace Autodesk.Revit.DB
             var element = document.GetElement(elementId);
             var rotation = Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin);
             if (element?.Location is LocationPoint p)
-                element.Location = new LocationPoint(rotation.OfPoint(p.Point)) { Rotation = p.Rotation + angle };
+                element.Location = new LocationPoint(rotation.OfPoint(p.Point)) { Rotation = p.Rotation + (axis.Direction.Z < 0 ? -angle : angle) };
             else if (element?.Location is LocationCurve c)
                 c.Curve = c.Curve.CreateTransformed(rotation);
         }

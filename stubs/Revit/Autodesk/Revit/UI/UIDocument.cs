@@ -36,6 +36,8 @@ namespace Autodesk.Revit.UI
             return _openViews;
         }
 
+        public bool IsValidObject => Document != null && !Document.IsClosed;
+
         public void RefreshActiveView() { }
 
         public Selection.Selection Selection { get; }

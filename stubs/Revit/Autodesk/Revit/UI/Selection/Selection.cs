@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): the user's selection; with no user here, every pick is cancelled as by Esc.
+// Stand-in for the host (Revit API): the user's selection, one per document whichever UIDocument shows it; with no user here, every pick is cancelled as by Esc.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -8,14 +8,13 @@ namespace Autodesk.Revit.UI.Selection
     public class Selection
     {
         private readonly Document _document;
-        private List<ElementId> _ids = new List<ElementId>();
 
         public Selection(Document document)
         {
             _document = document;
         }
 
-        public ICollection<ElementId> GetElementIds() => _ids.Where(id => _document.GetElement(id) != null).ToList();
+        public ICollection<ElementId> GetElementIds() => _document.SelectedIds.Where(id => _document.GetElement(id) != null).ToList();
 
         public IList<Element> PickElementsByRectangle() => throw new Autodesk.Revit.Exceptions.OperationCanceledException();
 
@@ -43,6 +42,6 @@ namespace Autodesk.Revit.UI.Selection
 
         public XYZ PickPoint(string statusPrompt) => PickPoint();
 
-        public void SetElementIds(ICollection<ElementId> elementIds) => _ids = elementIds.ToList();
+        public void SetElementIds(ICollection<ElementId> elementIds) => _document.SelectedIds = elementIds.ToList();
     }
 }
