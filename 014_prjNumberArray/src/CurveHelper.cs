@@ -348,7 +348,7 @@ internal sealed class CurveHelper
         // A curve that is vertical within the tolerance passed as 5, or an arc whose start and end
         // share X or Y within 0.0001, counts as not slanted. Only slanted curves are kept in the
         // branch that flattens on Y.
-        iCurve iCurve = CurveFactory.NiC(e);
+        iCurve iCurve = mFun.NiC(e);
         bool result;
         if (iCurve.IsVertical(5))
         {

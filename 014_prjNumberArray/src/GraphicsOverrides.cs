@@ -20,7 +20,7 @@ internal static class GraphicsOverrides
 		Application.LocalUserAppDataPath.ToString();
 		Application.UserAppDataRegistry.ToString();
 		string text;
-		string path = string.Format(StringResolver.dj(1772140994), Environment.UserName, fileName);
+		string path = string.Format(StringResolver.dj(1772140994), System.Environment.UserName, fileName);
 		int colorValue = 16739117;
 		if (File.Exists(path))
 		{

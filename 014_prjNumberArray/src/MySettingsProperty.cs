@@ -13,5 +13,5 @@ internal sealed class MySettingsProperty
 	/// Gives the add-in's stored settings through the shared MySettings instance.
 	/// </summary>
 	[HelpKeyword("My.Settings")]
-	internal static MySettings AppSettings => MySettings.io();
+	internal static MySettings AppSettings => MySettings.GetDefaultInstance();
 }

@@ -147,7 +147,7 @@ internal sealed class NumberingForm : Form
         var elements = collector.ToList().ToList();
 
         var markedElements = elements.Where(new Func<Element, bool>(HasMarkParameter)).ToList();
-        bool hasMarked = ListHelper.cz<Element>(markedElements);
+        bool hasMarked = CollectionChecks.HasElements(markedElements);
 
         // The mark name comes from the first element in the view that has the mark parameter. If
         // there is none, markParameterName stays null and later lookups by name find nothing.
@@ -911,7 +911,7 @@ internal sealed class NumberingForm : Form
             return missing;
         })).ToList();
 
-        if (ListHelper.cz<Element>(lacking))
+        if (CollectionChecks.HasElements(lacking))
         {
             result = false;
         }
@@ -950,7 +950,7 @@ internal sealed class NumberingForm : Form
 
         // Normalizing and trimming here is written back into the box, so later checks and the
         // stored value both see the cleaned text.
-        StartValueBox().Text = Strings.Trim(NormalizeDecimal(StartValueBox().Text));
+        StartValueBox().Text = Microsoft.VisualBasic.Strings.Trim(NormalizeDecimal(StartValueBox().Text));
 
         bool isEmpty = Operators.CompareString(StartValueBox().Text, string.Empty, false) == 0;
         if (isEmpty)
@@ -982,7 +982,7 @@ internal sealed class NumberingForm : Form
 
         // An increment is only allowed when the start value ends in a digit. A letter-ending value
         // must leave the increment box blank.
-        bool incrementNotAllowed = !Versioned.IsNumeric(lastChar) & Operators.CompareString(Strings.Trim(IncrementBox().Text), string.Empty, false) != 0;
+        bool incrementNotAllowed = !Versioned.IsNumeric(lastChar) & Operators.CompareString(Microsoft.VisualBasic.Strings.Trim(IncrementBox().Text), string.Empty, false) != 0;
         if (incrementNotAllowed)
         {
             MessageBox.Show(TranslatorProvider.GetTranslator().Translate(StringResolver.dj(1772139159)));
@@ -1059,7 +1059,7 @@ internal sealed class NumberingForm : Form
             NumberingInfo.EditableParameter = ModeComboBox().Text;
         }
 
-        bool noIncrement = Operators.CompareString(Strings.Trim(IncrementBox().Text), string.Empty, false) == 0;
+        bool noIncrement = Operators.CompareString(Microsoft.VisualBasic.Strings.Trim(IncrementBox().Text), string.Empty, false) == 0;
         if (noIncrement)
         {
             NumberingInfo.Increment = null;
@@ -1462,7 +1462,7 @@ internal sealed class NumberingForm : Form
 
         // This rewrites the increment box as a side effect, so that what the user sees matches the
         // separator-normalized value that gets saved.
-        IncrementBox().Text = Strings.Trim(NormalizeDecimal(IncrementBox().Text));
+        IncrementBox().Text = Microsoft.VisualBasic.Strings.Trim(NormalizeDecimal(IncrementBox().Text));
         int lastIndex = text.Length - 1;
 
         // Suffixes are tried from the longest to the shortest, so the longest parsable tail wins.

@@ -47,7 +47,9 @@ internal static class Program
             }
             else
             {
+                // A project opens on a floor plan, the view a command starts in.
                 var document = new Document();
+                document.ActiveView = document.AddElement(new ViewPlan { Name = "Level 1" });
                 var uiApplication = new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(document) };
                 string message = string.Empty;
                 try
@@ -70,17 +72,33 @@ internal static class Program
         return exitCode;
     }
 
+    // The dialogs answered so far, with the ticks each has stayed open since.
+    private static readonly System.Collections.Generic.Dictionary<System.Windows.Forms.Form, int> Answered = new System.Collections.Generic.Dictionary<System.Windows.Forms.Form, int>();
+
     private static void AnswerDialogs()
     {
         foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
         {
+            // A dialog that refuses its default answer (it asks for input first) is closed a second later, as by Esc.
+            if (Answered.TryGetValue(form, out int ticks))
+            {
+                Answered[form] = ++ticks;
+                if (ticks == 5)
+                {
+                    Console.WriteLine($"Dialog \"{form.Text}\": still open -> closed");
+                    form.BeginInvoke(new Action(form.Close));
+                }
+                continue;
+            }
+            Answered[form] = 0;
             // Mono's message box holds its text in a private field; other forms show their title.
             object text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form);
             Console.WriteLine($"Dialog \"{form.Text}\": {text ?? form.Text} -> default");
+            // The answer runs after this tick, so that a dialog it opens in turn is answered by the next ticks.
             if (form.AcceptButton != null)
-                form.AcceptButton.PerformClick();
+                form.BeginInvoke(new Action(form.AcceptButton.PerformClick));
             else
-                form.Close();
+                form.BeginInvoke(new Action(form.Close));
         }
     }
 

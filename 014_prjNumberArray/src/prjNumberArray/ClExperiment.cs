@@ -150,7 +150,7 @@ namespace prjNumberArray
 			bubbleEnd = new XYZ(bubbleEnd.X, bubbleEnd.Y, bubbleEnd.Z);
 			XYZ freeEnd = crossLine.FreeEnd;
 			freeEnd = new XYZ(freeEnd.X, freeEnd.Y, freeEnd.Z);
-			iCurve result = new iCurve(bubbleEnd, freeEnd, null, 0.0001);
+			iCurve result = new iCurve(bubbleEnd, freeEnd, (Document)null, 0.0001);
 			return result;
 		}
 

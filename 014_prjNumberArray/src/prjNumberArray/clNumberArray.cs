@@ -399,12 +399,12 @@ public class clNumberArray : IExternalCommand, IExternalCommandAvailability
         if (list.Count == 0)
         {
             string location = Assembly.GetExecutingAssembly().Location;
-            location = Strings.Replace(location, Assembly.GetExecutingAssembly().ManifestModule.Name, string.Empty);
+            location = Microsoft.VisualBasic.Strings.Replace(location, Assembly.GetExecutingAssembly().ManifestModule.Name, string.Empty);
             location = Path.Combine(location, "mdlSymGen iu" + uiApplication.Application.VersionNumber + "_test.rfa");
             if (!File.Exists(location))
             {
                 location = Assembly.GetExecutingAssembly().Location;
-                location = Strings.Replace(location, Assembly.GetExecutingAssembly().ManifestModule.Name, string.Empty);
+                location = Microsoft.VisualBasic.Strings.Replace(location, Assembly.GetExecutingAssembly().ManifestModule.Name, string.Empty);
                 location = Path.Combine(location, "_test.rfa");
             }
             Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(Doc, "Создать");
@@ -1264,7 +1264,7 @@ public class clNumberArray : IExternalCommand, IExternalCommandAvailability
         }
         FilteredElementCollector levels = new FilteredElementCollector(uiApp.ActiveUIDocument.Document).OfClass(typeof(Level));
         List<Element> sameName = levels.Where(level => level.Name == scriptAdditionString).ToList();
-        if (ListHelper.cz(sameName))
+        if (CollectionChecks.HasElements(sameName))
         {
             if (!isRename)
             {
@@ -1393,7 +1393,7 @@ public class clNumberArray : IExternalCommand, IExternalCommandAvailability
         }
         FilteredElementCollector grids = new FilteredElementCollector(Doc).OfClass(typeof(Grid));
         List<Element> sameName = grids.Where(grid => grid.Name == scriptAdditionString).ToList();
-        if (ListHelper.cz(sameName))
+        if (CollectionChecks.HasElements(sameName))
         {
             if (!isRename)
             {
@@ -1430,7 +1430,7 @@ public class clNumberArray : IExternalCommand, IExternalCommandAvailability
     {
         string freeName = TranslatorProvider.GetTranslator().Translate("_") + name;
         List<Element> taken = collector.Where(candidate => candidate.Name == freeName).ToList();
-        while (ListHelper.cz(taken))
+        while (CollectionChecks.HasElements(taken))
         {
             // taken[0].Name equals freeName here, so each pass adds one more "_".
             freeName = TranslatorProvider.GetTranslator().Translate("_") + taken[0].Name;
@@ -1447,7 +1447,7 @@ public class clNumberArray : IExternalCommand, IExternalCommandAvailability
     {
         string freeValue = TranslatorProvider.GetTranslator().Translate("_") + currentValue;
         List<Element> taken = collector.Where(candidate => candidate.LookupParameter(parameterName).AsString() == freeValue).ToList();
-        while (ListHelper.cz(taken))
+        while (CollectionChecks.HasElements(taken))
         {
             freeValue = TranslatorProvider.GetTranslator().Translate("_") + taken[0].Name;
             taken = collector.Where(candidate => candidate.LookupParameter(parameterName).AsString() == freeValue).ToList();

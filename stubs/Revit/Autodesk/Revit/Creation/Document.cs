@@ -53,6 +53,10 @@ namespace Autodesk.Revit.Creation
             return _document.AddElement(modelCurve);
         }
 
+        /// <summary>A reference plane in the view, in its category, named as the host names a new one.</summary>
+        public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) =>
+            _document.AddElement(new ReferencePlane { BubbleEnd = bubbleEnd, FreeEnd = freeEnd, Category = new Category(BuiltInCategory.OST_CLines), Name = "Reference Plane", OwnerViewId = pView?.Id ?? ElementId.InvalidElementId });
+
         /// <summary>An opening cut through the host by the profile, sketched on a level plane.</summary>
         public Opening NewOpening(Element hostElement, CurveArray profile, bool bPerpendicularFace) =>
             Opening.Create(_document, hostElement, profile.ToList(), XYZ.BasisZ);

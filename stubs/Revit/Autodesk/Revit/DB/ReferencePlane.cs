@@ -1,7 +1,10 @@
-// Stand-in for the host (Revit API): a reference plane through two points in a view.
+// Stand-in for the host (Revit API): a reference plane drawn in a view from its bubble end to its free end.
 namespace Autodesk.Revit.DB
 {
     public class ReferencePlane : Element
     {
+        public XYZ BubbleEnd { get; set; }
+
+        public XYZ FreeEnd { get; set; }
     }
 }

@@ -3,6 +3,13 @@ namespace Autodesk.Revit.DB
 {
     public class TextNoteOptions
     {
+        public TextNoteOptions() { }
+
+        public TextNoteOptions(ElementId typeId)
+        {
+            TypeId = typeId;
+        }
+
         public HorizontalTextAlignment HorizontalAlignment { get; set; } = HorizontalTextAlignment.Left;
 
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;

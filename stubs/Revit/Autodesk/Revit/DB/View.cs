@@ -29,15 +29,26 @@ namespace Autodesk.Revit.DB
             return Document.AddElement(copy).Id;
         }
 
+        /// <summary>Categories are shown unless hidden; no call here hides one.</summary>
+        public bool GetCategoryHidden(ElementId categoryId) => false;
+
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
 
         /// <summary>Stand-in only: the elements hidden in this view.</summary>
         public ISet<ElementId> HiddenElementIds { get; } = new HashSet<ElementId>();
 
+        public void HideActiveWorkPlane() => IsWorkPlaneShown = false;
+
         public void HideElements(ICollection<ElementId> elementIds) => HiddenElementIds.UnionWith(elementIds);
 
+        /// <summary>Temporary modes hide nothing here: an element is visible unless the view hides it.</summary>
+        public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId elementId) => !HiddenElementIds.Contains(elementId);
+
         public bool IsTemplate { get; set; }
+
+        /// <summary>Stand-in only: whether the view shows its active work plane.</summary>
+        public bool IsWorkPlaneShown { get; private set; }
 
         public XYZ Origin { get; set; } = XYZ.Zero;
 
@@ -47,6 +58,8 @@ namespace Autodesk.Revit.DB
 
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) =>
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);
+
+        public void ShowActiveWorkPlane() => IsWorkPlaneShown = true;
 
         public SketchPlane SketchPlane { get; set; }
 

@@ -16,6 +16,8 @@ namespace Autodesk.Revit.DB
 
         public bool IsLocked { get; set; }
 
+        public bool IsPerspective { get; set; }
+
         public bool IsSectionBoxActive { get; set; }
 
         public void SetOrientation(ViewOrientation3D newViewOrientation3D)

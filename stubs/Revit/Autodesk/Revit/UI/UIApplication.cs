@@ -26,6 +26,8 @@ namespace Autodesk.Revit.UI
 
         public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
 
+        public event EventHandler<IdlingEventArgs> Idling;
+
         public IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
 
         public Rectangle MainWindowExtents { get; set; } = new Rectangle(0, 0, 1920, 1040);
@@ -34,6 +36,9 @@ namespace Autodesk.Revit.UI
 
         /// <summary>Commands posted to run after the current API call, in order; the host runs them, this stand-in keeps them.</summary>
         public System.Collections.Generic.List<RevitCommandId> PostedCommands { get; } = new System.Collections.Generic.List<RevitCommandId>();
+
+        /// <summary>Stand-in only: the host's idle moment, in which it raises Idling.</summary>
+        public void RaiseIdling() => Idling?.Invoke(this, new IdlingEventArgs());
 
         /// <summary>Stand-in only: the ribbon this user interface adds its tabs and panels to.</summary>
         public UIControlledApplication Ribbon { get; set; } = new UIControlledApplication();

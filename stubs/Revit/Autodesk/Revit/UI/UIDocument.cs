@@ -38,6 +38,9 @@ namespace Autodesk.Revit.UI
 
         public bool IsValidObject => Document != null && !Document.IsClosed;
 
+        /// <summary>With no user here, the placement prompt is cancelled as by Esc.</summary>
+        public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol) => throw new Autodesk.Revit.Exceptions.OperationCanceledException("The placement was cancelled.");
+
         public void RefreshActiveView() { }
 
         public Selection.Selection Selection { get; }

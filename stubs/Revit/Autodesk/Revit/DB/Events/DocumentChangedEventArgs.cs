@@ -17,9 +17,18 @@ namespace Autodesk.Revit.DB.Events
             _transactionNames = transactionNames;
         }
 
+        public DocumentChangedEventArgs(Autodesk.Revit.DB.Document document, UndoOperation operation, IList<string> transactionNames, ICollection<ElementId> addedElementIds) : this(document, operation, transactionNames)
+        {
+            _addedElementIds = addedElementIds;
+        }
+
+        private readonly ICollection<ElementId> _addedElementIds = new List<ElementId>();
+
         private readonly IList<string> _transactionNames = new List<string>();
 
         public Autodesk.Revit.DB.Document Document { get; }
+
+        public ICollection<ElementId> GetAddedElementIds() => _addedElementIds;
 
         public Autodesk.Revit.DB.Document GetDocument() => Document;
 
