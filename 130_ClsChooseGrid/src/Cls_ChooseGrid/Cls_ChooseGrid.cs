@@ -66,7 +66,7 @@ namespace Cls_ChooseGrid
             {
                 // An OK result alone is not enough; the form's own flag must also be true, or the
                 // log is closed.
-                if (!Convert.ToBoolean(frm.Bln_Ok))
+                if (!Convert.ToBoolean(frm.OkFlag))
                 {
                     c.Close();
                 }

@@ -12,7 +12,6 @@ using Cls_ErrorLog;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using MultiLan;
-using Revit_ChooseGridAdvanced;
 using WindowLocationProviderNS;
 
 namespace Cls_ChooseGrid

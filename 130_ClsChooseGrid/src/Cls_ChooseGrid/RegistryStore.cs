@@ -91,7 +91,7 @@ namespace Cls_ChooseGrid
         {
             bool Bool_Return = false;
             RegistryKey Rgstr_ProgramKey = null;
-            Rgstr_ProgramKey = My.MyProject.Computer.Registry.CurrentUser.OpenSubKey(Str_FolderPath, false);
+            Rgstr_ProgramKey = global::MyServices2.Computer.Registry.CurrentUser.OpenSubKey(Str_FolderPath, false);
             if (Information.IsNothing(Rgstr_ProgramKey))
             {
                 Bool_Return = false;
@@ -111,7 +111,7 @@ namespace Cls_ChooseGrid
         /// </summary>
         public static bool Folder_Create(string Str_FolderPath)
         {
-            RegistryKey Rgstr_UserKey = My.MyProject.Computer.Registry.CurrentUser;
+            RegistryKey Rgstr_UserKey = global::MyServices2.Computer.Registry.CurrentUser;
             RegistryKey Rgstr_ProgramKey = Rgstr_UserKey.OpenSubKey(Str_FolderPath, true);
             if (Folder_Exist(Str_FolderPath))
             {
@@ -132,7 +132,7 @@ namespace Cls_ChooseGrid
         public static bool Value_Get(string Str_FolderPath, string Str_PrmName, ref string Str_Value)
         {
             bool Bool_Return = false;
-            RegistryKey Rgstr_UserKey = My.MyProject.Computer.Registry.CurrentUser;
+            RegistryKey Rgstr_UserKey = global::MyServices2.Computer.Registry.CurrentUser;
             RegistryKey Rgstr_ProgramKey = Rgstr_UserKey.OpenSubKey(Str_FolderPath, false);
             if (Folder_Exist(Str_FolderPath))
             {
@@ -165,7 +165,7 @@ namespace Cls_ChooseGrid
         public static bool Names_Get(string Str_FolderPath, ref string[] Str_Res)
         {
             bool Bool_Return = false;
-            RegistryKey Rgstr_UserKey = My.MyProject.Computer.Registry.CurrentUser;
+            RegistryKey Rgstr_UserKey = global::MyServices2.Computer.Registry.CurrentUser;
             RegistryKey Rgstr_ProgramKey = Rgstr_UserKey.OpenSubKey(Str_FolderPath, false);
             if (Folder_Exist(Str_FolderPath))
             {
@@ -194,7 +194,7 @@ namespace Cls_ChooseGrid
         /// </summary>
         public static bool Value_Delete(string Str_FolderPath, string Str_PrmName)
         {
-            RegistryKey Rgstr_UserKey = My.MyProject.Computer.Registry.CurrentUser;
+            RegistryKey Rgstr_UserKey = global::MyServices2.Computer.Registry.CurrentUser;
             RegistryKey Rgstr_ProgramKey = Rgstr_UserKey.OpenSubKey(Str_FolderPath, true);
             if (Folder_Exist(Str_FolderPath))
             {
@@ -220,7 +220,7 @@ namespace Cls_ChooseGrid
         public static bool Value_Set(string Str_FolderPath, string Str_PrmName, string Str_Value)
         {
             bool Bool_Return = false;
-            RegistryKey Rgstr_UserKey = My.MyProject.Computer.Registry.CurrentUser;
+            RegistryKey Rgstr_UserKey = global::MyServices2.Computer.Registry.CurrentUser;
             RegistryKey Rgstr_ProgramKey = Rgstr_UserKey.OpenSubKey(Str_FolderPath, true);
             if (Folder_Exist(Str_FolderPath))
             {
