@@ -20,11 +20,11 @@ internal static class GraphicsOverrides
 		Application.LocalUserAppDataPath.ToString();
 		Application.UserAppDataRegistry.ToString();
 		string text;
-		string path = string.Format(StringResolver.dj(1772140994), Environment.UserName, fileName);
+		string path = string.Format(StringResolver.dj(1772140994), System.Environment.UserName, fileName);
 		int colorValue = 16739117;
 		if (File.Exists(path))
 		{
-			StreamReader streamReader = ah.lo.FileSystem.OpenTextFileReader(path);
+			StreamReader streamReader = MyServices2.Computer.FileSystem.OpenTextFileReader(path);
 			// Reading stops at the first enabled line that parses or at end of file, so colour
 			// lines after a valid enabled line are ignored.
 			while (true)

@@ -20,12 +20,12 @@ namespace Autodesk.Revit.Creation
         {
             var sketchPlane = SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(view.ViewDirection, view.Origin));
             sketchPlane.OwnerViewId = view.Id;
-            DetailCurve detailCurve = geometryCurve is Line ? new DetailLine() : new DetailCurve();
+            DetailCurve detailCurve = geometryCurve is Line ? new DetailLine() : geometryCurve is Arc ? new DetailArc() : geometryCurve is Ellipse ? new DetailEllipse() : geometryCurve is NurbSpline ? new DetailNurbSpline() : new DetailCurve();
+            detailCurve.Category = new Category(BuiltInCategory.OST_Lines);
             detailCurve.GeometryCurve = geometryCurve;
             detailCurve.Location = new LocationCurve(geometryCurve);
             detailCurve.OwnerViewId = view.Id;
             detailCurve.SketchPlane = sketchPlane;
-            detailCurve.Category = new Category(BuiltInCategory.OST_Lines);
             return _document.AddElement(detailCurve);
         }
 
@@ -64,12 +64,17 @@ namespace Autodesk.Revit.Creation
 
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {
-            ModelCurve modelCurve = curve is Line ? new ModelLine() : curve is Arc ? new ModelArc() : curve is Ellipse ? new ModelEllipse() : curve is HermiteSpline ? new ModelHermiteSpline() : new ModelCurve();
+            ModelCurve modelCurve = curve is Line ? new ModelLine() : curve is Arc ? new ModelArc() : curve is Ellipse ? new ModelEllipse() : curve is HermiteSpline ? new ModelHermiteSpline() : curve is NurbSpline ? new ModelNurbSpline() : new ModelCurve();
+            modelCurve.Category = new Category(BuiltInCategory.OST_Lines);
             modelCurve.GeometryCurve = curve;
             modelCurve.Location = new LocationCurve(curve);
             modelCurve.SketchPlane = sketchPlane;
             return _document.AddElement(modelCurve);
         }
+
+        /// <summary>A reference plane in the view, in its category, named as the host names a new one.</summary>
+        public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) =>
+            _document.AddElement(new ReferencePlane { BubbleEnd = bubbleEnd, FreeEnd = freeEnd, Category = new Category(BuiltInCategory.OST_CLines), Name = "Reference Plane", OwnerViewId = pView?.Id ?? ElementId.InvalidElementId });
 
         /// <summary>An opening cut through the host by the profile, sketched on a level plane.</summary>
         public Opening NewOpening(Element hostElement, CurveArray profile, bool bPerpendicularFace) =>
