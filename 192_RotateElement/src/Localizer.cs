@@ -4,6 +4,8 @@ using RotateElement.Properties;
 using System.IO;
 using System.Linq;
 
+namespace RotateElement; // the rotate tool's own localizer: other parts hold global classes of the same name
+
 internal static class Localizer
 {
 	private static string languageFolder = StringTable.ba(-1552261578);

@@ -63,18 +63,6 @@ namespace Autodesk.Revit.ApplicationServices
             return document;
         }
 
-        /// <summary>Opens a file saved by SaveAs (the stand-in's file format is the document's title); a family file opens as a family document.</summary>
-        public Document OpenDocumentFile(string fileName)
-        {
-            if (string.IsNullOrEmpty(fileName) || !System.IO.File.Exists(fileName))
-                throw new Autodesk.Revit.Exceptions.ArgumentException("The file " + fileName + " does not exist.");
-            string title = System.IO.Path.GetFileNameWithoutExtension(fileName);
-            bool family = string.Equals(System.IO.Path.GetExtension(fileName), ".rfa", System.StringComparison.OrdinalIgnoreCase);
-            var document = new Document(this) { IsFamilyDocument = family, Title = title, PathName = fileName, OwnerFamily = family ? new Family { Name = title } : null };
-            Documents.Add(document);
-            return document;
-        }
-
         public DefinitionFile OpenSharedParameterFile() => string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : DefinitionFile.Open(SharedParametersFilename);
         /// <summary>Stand-in only: raises FailuresProcessing with the given failures, as the host does when a transaction commits.</summary>
         public FailureProcessingResult RaiseFailuresProcessing(FailuresAccessor accessor)
