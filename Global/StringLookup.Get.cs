@@ -2,4 +2,8 @@
 internal static partial class StringLookup
 {
     internal static string Get(int key) => "#" + key;
+
+    internal static string GetString(int key) => "#" + key;
+
+    internal static string ak(int key) => "#" + key;
 }

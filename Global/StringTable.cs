@@ -5,6 +5,8 @@ internal static partial class StringTable
 
     internal static string ay(int key) => "#" + key;
 
+    internal static string fg(int key) => "#" + key;
+
     internal static string GetString(int key) => "#" + key;
 
     internal static string ik(int key) => "#" + key;

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using ValidatorForBigValues.Modules;
 
 /// <summary>
 /// Converting measurement units

@@ -198,7 +198,7 @@ internal sealed partial class FamilyImporter
     /// <returns></returns>
     private bool ValidityCheckInDataFromDatabase()
     {
-        return _dataFromDatabase.All(ValidityCheckInListRow);
+        return !_dataFromDatabase.Any(Locker);
     }
 
     /// <summary>
@@ -212,11 +212,11 @@ internal sealed partial class FamilyImporter
 
         // Columns are recognised by the integer value of a built-in parameter id, compared as
         // text.
-        if (!cellFromDatabases.Any(cell => cell.ColumnParameterId.Id.ToString().Equals("-1006010")))
+        if (!cellFromDatabases.Any(cell => cell.Parameter.Id.ToString().Equals("-1006010")))
         {
             warning = "Не выделен или неправильно выделен столбец, содержащий габариты !";
         }
-        else if (!cellFromDatabases.Any(cell => cell.ColumnParameterId.Id.ToString().Equals("-1160010")))
+        else if (!cellFromDatabases.Any(cell => cell.Parameter.Id.ToString().Equals("-1160010")))
         {
             warning = "Не выделен или неправильно выделен столбец, содержащий высотные отметки !";
         }

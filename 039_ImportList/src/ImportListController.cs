@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.UI.Selection;
+using ImportList;
 using ImportList.Common;
 using ImportList.Commands;
 using ImportList.UI.Views.Windows;

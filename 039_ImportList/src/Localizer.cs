@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using ImportList.Properties;
+
+namespace ImportList; // the import list's own localizer: other parts hold global classes of the same name
 
 /// <summary>
 /// Localization Library Class
@@ -22,7 +25,7 @@ internal static class Localizer
     /// <summary>
     /// Reference to localization class
     /// </summary>
-    public static MultiLan translations;
+    public static MultiLan.MultiLan translations;
 
     public static void LoadTranslationFile()
     {
@@ -34,7 +37,7 @@ internal static class Localizer
             {
                 DirectoryInfo diSourceFolder = diAssemblyFolder.GetDirectories().FirstOrDefault(_v => (_v.Name.Equals(strDataFolderName))); if (diSourceFolder != null) if (diSourceFolder.Exists)
                     {
-                        string strResourcePath = Path.Combine(diSourceFolder.FullName, strDataFileName); if (File.Exists(strResourcePath)) translations = new MultiLan(strResourcePath);
+                        string strResourcePath = Path.Combine(diSourceFolder.FullName, strDataFileName); if (File.Exists(strResourcePath)) translations = new MultiLan.MultiLan(strResourcePath);
                     }
             }
         // Check environment variable path
@@ -42,7 +45,7 @@ internal static class Localizer
         {
             // This is tried only when the first lookup found no file; the variable holds an
             // assembly path whose parent folder contains the data folder.
-            string strAssemblyPath = Environment.GetEnvironmentVariable("ArchExtentions-13.2.0.0");
+            string strAssemblyPath = System.Environment.GetEnvironmentVariable("ArchExtentions-13.2.0.0");
             if (string.IsNullOrWhiteSpace(strAssemblyPath) == false)
             {
                 DirectoryInfo diAssemblyFolderEnvironment = Directory.GetParent(strAssemblyPath);
@@ -51,7 +54,7 @@ internal static class Localizer
                     string strResourcePath = Path.Combine(diAssemblyFolderEnvironment.FullName, strDataFolderName, strDataFileName);
                     if (File.Exists(strResourcePath))
                     {
-                        translations = new MultiLan(strResourcePath);
+                        translations = new MultiLan.MultiLan(strResourcePath);
                     }
                 }
             }

@@ -213,9 +213,9 @@ internal static class PlantingParameterHelper
         }
 
 
-        // Built-in parameters have negative ids, so this filter also drops the coordinate entries
-        // with ids -100, -200 and -300.
-        var fsParametersWithoutBuiltIn = fsParameters.Where(x => !x.IsBuiltIn && x.Id.IntegerValue > 0).ToList();
+        // Built-in parameters (negative ids) are dropped; the coordinate entries (ids -100, -200
+        // and -300) are kept, as they are what the rows are placed by.
+        var fsParametersWithoutBuiltIn = fsParameters.Where(x => x.IsStructuralFraming || !x.IsBuiltIn && x.Id.IntegerValue > 0).ToList();
         return fsParametersWithoutBuiltIn;
     }
 }

@@ -280,7 +280,7 @@ internal static class TableReader
                 {
                     // A quoted value still open at the line end continues on the next line, so the
                     // lost line break is put back.
-                    sbValue.Append(Environment.NewLine);
+                    sbValue.Append(System.Environment.NewLine);
                 }
                 for (int i = 0; i < line.Length; i++)
                 {

@@ -8,6 +8,8 @@ using ImportList.Common;
 using ImportList.UI.Views.DataBaseView.ViewEntities;
 using ImportList.UI.Views.DataBaseView.ViewModels;
 
+namespace ImportList; // beside the import list's own localizer, which it reads (other parts hold global classes named Localizer)
+
 /// <summary>
 /// Class for creating topography from a data base.
 /// </summary>
@@ -261,7 +263,7 @@ internal sealed class TopographyCreator
 
             // Cells with data.
             var evnCells = _dataFromDatabase[i].DatabaseRow.Where
-                ((eNCell) => ((eNCell.Value != string.Empty) && (eNCell.Parameter?.IsReadOnly == false)));
+                ((eNCell) => ((eNCell.Value != string.Empty) && (eNCell.Parameter?.ReadOnlyParameter == false)));
             // Checking value on the contents for suitability of type.
             foreach (var eNCell in evnCells)
             {

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using ImportList.UI.Utils;
 
 internal static class WindowPlacement

@@ -5,6 +5,8 @@ using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System.Resources;
 
+namespace My; // 110's own resource accessor: other parts hold global classes named LocalizedStrings
+
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
 [DebuggerNonUserCode]
 [HideModuleName]

@@ -29,7 +29,12 @@ namespace ValidatorForBigValues.Modules
             // The names under which the curb ramp window (156_CurbRampCreator) reads Centimeter and Milimeter.
             Centimeters = Centimeter,
             Millimeters = Milimeter,
-            Foots = Foot
+            Foots = Foot,
+            // The names under which the import list (039_ImportList) reads Meter, Centimeter, Foot and Inch.
+            Meters = Meter,
+            Santimeter = Centimeter,
+            Feet = Foot,
+            Inchs = Inch
         }
     }
 }

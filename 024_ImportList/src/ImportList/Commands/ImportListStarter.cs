@@ -31,7 +31,7 @@ namespace ImportList.Commands
 
 		public bool Init()
 		{
-			LocalizationStrings.Localize();
+			Localizer.LoadTranslationFile();
 
 			// Families are placed on one level, so a project with no levels cannot be imported
 			// into. The user is told, and the command stops.
@@ -39,8 +39,8 @@ namespace ImportList.Commands
 			if (!levels.Any())
 			{
 				TaskDialog.Show(
-					LocalizationStrings.Localize(StringLookup.GetString(98262439)),
-					LocalizationStrings.Localize(StringLookup.GetString(98262463)));
+					Localizer.Translate(StringLookup.GetString(98262439)),
+					Localizer.Translate(StringLookup.GetString(98262463)));
 				return false;
 			}
 

@@ -133,7 +133,7 @@ namespace ImportList.Common
         /// <typeparam name="T">Тип возвращаемых визуально дочерних объектов.</typeparam>
         /// <param name="parent">Родительский визуальный элемент.</param>
         /// <returns>Все визуально дочерние объекты указанного типа.</returns>
-        public static List<T> GetVisualChildCollection<T>(object parent) where T : Visual
+        public static List<T> GetVisualChildCollection<T>(this object parent) where T : Visual
         {
             // The result is empty when nothing matches. Duplicates cannot occur because each
             // visual child is visited once.
@@ -175,7 +175,7 @@ namespace ImportList.Common
         /// <param name="column">Объект столбца.</param>
         /// <param name="reference">Объект определенного столбца.</param>
         /// <returns>DataGridColumnHeader cell.</returns>
-        public static DataGridColumnHeader GetHeader(DataGridColumn column, DependencyObject reference)
+        public static DataGridColumnHeader GetHeader(this DataGridColumn column, DependencyObject reference)
         {
             // Headers are matched to the column by reference. The first header found depth-first
             // under the reference element is returned, or null if none is found.

@@ -60,20 +60,20 @@ namespace ImportList.Modes
                 .ToList();
 
             var filteredRow = traversedDataRow
-                .Where(i => i.Parameter.ParameterType == EnvParameterType.InstanceParameter);
+                .Where(i => i.Parameter.EnvParameterType == EnvParameterType.InstanceParameter);
 
             this.InstanceParameters = traversedDataRow
                 .Where(i => filteredRow.Contains(i))
-                .Where(i => i.Parameter.ParameterType == EnvParameterType.InstanceParameter)
+                .Where(i => i.Parameter.EnvParameterType == EnvParameterType.InstanceParameter)
                 .ToList();
 
             this.TypeParameters = traversedDataRow
-                .Where(i => i.Parameter.ParameterType == EnvParameterType.TypeParameter)
+                .Where(i => i.Parameter.EnvParameterType == EnvParameterType.TypeParameter)
                 .ToList();
 
             // Перенести столбец Семейство в Типовые параметры
             var typeNameParameter = this.InstanceParameters
-                .FirstOrDefault(i => i.Parameter.Id == BuiltInParameter.SYMBOL_NAME_PARAM);
+                .FirstOrDefault(i => i.Parameter.Id == new ElementId(BuiltInParameter.SYMBOL_NAME_PARAM));
 
             // The family/type name cell is classified as an instance parameter. It is moved after
             // both lists are built so it is applied together with the type parameters. Moving it
@@ -111,7 +111,7 @@ namespace ImportList.Modes
                 try
                 {
                     double num = 0;
-                    if (ImportListController.OldConnector.TryParseBig(this._doc, item.Value, out num))
+                    if (ImportListController.OldConnector.TryParseBig(this._doc, item.Value, ref num))
                     {
                         if (item.Parameter.Id.Equals(PlantingParameterHelper.CoordinateXId))
                         {

@@ -1,4 +1,4 @@
-using clLengthUnit;
+using static ValidatorForBigValues.Modules.clLengthUnit;
 using System.Diagnostics;
 
 namespace ImportList.Common.Data

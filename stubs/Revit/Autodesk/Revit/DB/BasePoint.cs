@@ -14,5 +14,8 @@ namespace Autodesk.Revit.DB
             document.Elements.OfType<BasePoint>().FirstOrDefault(p => p.Category?.BuiltInCategory == BuiltInCategory.OST_SharedBasePoint);
 
         public XYZ Position { get; set; } = XYZ.Zero;
+
+        /// <summary>The point's position in the shared coordinates.</summary>
+        public XYZ SharedPosition { get; set; } = XYZ.Zero;
     }
 }

@@ -73,6 +73,9 @@ namespace Autodesk.Revit.DB
         }
         public static class SketchFailures
         {
+            public static FailureDefinitionId NoLoops { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e102"));
+            public static FailureDefinitionId NoLoopsError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e103"));
+            public static FailureDefinitionId NoLoopsPath3d { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e104"));
             public static FailureDefinitionId VarSketchInElementFailure { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e101"));
         }
 

@@ -5,5 +5,8 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         PG_CONSTRAINTS = -5000000,
+        PG_GENERAL = -5000104,
+        PG_IMAGE = -5000199,
+        PG_MECHANICAL_FLOW = -5000108,
     }
 }

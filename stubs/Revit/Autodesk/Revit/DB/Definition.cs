@@ -8,6 +8,9 @@ namespace Autodesk.Revit.DB
 
         public virtual string Name { get; protected set; }
 
+        /// <summary>The group the parameter is shown in (none unless the definition says).</summary>
+        public BuiltInParameterGroup ParameterGroup { get; set; } = BuiltInParameterGroup.INVALID;
+
         public UnitType UnitType => GetDataType().Equals(SpecTypeId.Length) ? UnitType.UT_Length : UnitType.UT_Undefined;
     }
 }

@@ -122,7 +122,7 @@ namespace Autodesk.Revit.DB
 
         public Element GetElement(string uniqueId) => _elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
 
-        private readonly Units _units = new Units();
+        private Units _units = new Units();
 
         public Units GetUnits() => _units;
 
@@ -275,6 +275,14 @@ namespace Autodesk.Revit.DB
         }
 
         public void SetDefaultElementTypeId(ElementTypeGroup defaultTypeId, ElementId typeId) => _defaultTypeIds[defaultTypeId] = typeId;
+
+        /// <summary>Replaces the project's units; only inside a transaction (rolling it back does not bring the old ones back here).</summary>
+        public void SetUnits(Units units)
+        {
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            _units = units ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException("units");
+        }
 
         public Settings Settings => _settings ?? (_settings = new Settings(this));
 

@@ -16,6 +16,8 @@ namespace Autodesk.Revit.DB
 
         public bool IsInstance { get; }
 
+        public bool IsReadOnly { get; internal set; }
+
         /// <summary>True for a shared parameter; those added by name are not shared.</summary>
         public bool IsShared { get; internal set; }
     }

@@ -14,6 +14,11 @@ namespace Autodesk.Revit.DB
 
         public override int GetHashCode() => (TypeId ?? string.Empty).GetHashCode();
 
+        /// <summary>The same id whatever its version (the part before the last '-').</summary>
+        public bool NameEquals(ForgeTypeId other) => other != null && Name(TypeId) == Name(other.TypeId);
+
+        private static string Name(string typeId) => typeId != null && typeId.LastIndexOf('-') > 0 ? typeId.Substring(0, typeId.LastIndexOf('-')) : typeId;
+
         public string TypeId { get; }
     }
 }

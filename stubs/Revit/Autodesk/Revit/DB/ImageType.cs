@@ -12,6 +12,12 @@ namespace Autodesk.Revit.DB
             return document.AddElement(new ImageType { Path = options.Path, Name = System.IO.Path.GetFileName(options.Path) });
         }
 
+        /// <summary>The picture read from its file (none when the file is gone).</summary>
+        public System.Drawing.Bitmap GetImage() => File.Exists(Path) ? new System.Drawing.Bitmap(Path) : null;
+
         public string Path { get; private set; }
+
+        /// <summary>The stand-in keeps the path as it was given.</summary>
+        public PathType PathType => System.IO.Path.IsPathRooted(Path ?? string.Empty) ? PathType.Absolute : PathType.Relative;
     }
 }

@@ -55,6 +55,19 @@ namespace Autodesk.Revit.DB
 
         public bool Set(string value) => Store(value, StorageType.String);
 
+        /// <summary>Parses the text as a value in the document's display units of the parameter's spec; false when the parameter holds no number or the text is not one.</summary>
+        public bool SetValueString(string valueString)
+        {
+            if (StorageType != StorageType.Double || Element?.Document == null)
+                return false;
+            var spec = Definition.GetDataType();
+            double value;
+            if (UnitUtils.IsMeasurableSpec(spec) ? !UnitFormatUtils.TryParse(Element.Document.GetUnits(), spec, valueString, out value)
+                : !double.TryParse(valueString, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+                return false;
+            return Set(value);
+        }
+
         public StorageType StorageType { get; }
 
         private bool Store(object value, StorageType storageType)

@@ -35,6 +35,7 @@ namespace Autodesk.Revit.DB
         }
         public static class Reference
         {
+            public static ForgeTypeId Image { get; } = new ForgeTypeId("autodesk.spec.reference:image-1.0.0");
             public static ForgeTypeId Material { get; } = new ForgeTypeId("autodesk.spec.aec:material-1.0.0");
         }
         public static class String

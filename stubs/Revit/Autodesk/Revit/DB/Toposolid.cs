@@ -57,6 +57,10 @@ namespace Autodesk.Revit.DB
             return toposolid;
         }
 
+        /// <summary>A toposolid of the surface's points (see Create from points).</summary>
+        public static Toposolid CreateFromTopographySurface(Document document, ElementId topoSurfaceId, ElementId topoTypeId, ElementId levelId) =>
+            Create(document, (document.GetElement(topoSurfaceId) as Architecture.TopographySurface)?.GetPoints() ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not a topography surface."), topoTypeId, levelId);
+
         public SlabShapeEditor GetSlabShapeEditor() => GetSlabShapeEditorOfHost();
 
         /// <summary>Whether the toposolid may be edited (its shape is not driven by something else).</summary>

@@ -52,6 +52,11 @@ namespace Autodesk.Revit.DB
 
         public static double ConvertToInternalUnits(double value, ForgeTypeId unitTypeId) => ConvertToInternalUnits(value, ToDisplayUnitType(unitTypeId));
 
+        /// <summary>Whether the spec's values have units (lengths, areas, angles, slopes ...); numbers, texts and references have none.</summary>
+        public static bool IsMeasurableSpec(ForgeTypeId specTypeId) =>
+            specTypeId?.TypeId != null && specTypeId.TypeId.StartsWith("autodesk.spec.aec:", StringComparison.Ordinal)
+            && !specTypeId.NameEquals(SpecTypeId.Number) && !specTypeId.NameEquals(SpecTypeId.Reference.Material);
+
         /// <summary>The unit's name in type catalogs: its display unit without the DUT_ prefix.</summary>
         public static string GetTypeCatalogStringForUnit(ForgeTypeId unitTypeId) => ToDisplayUnitType(unitTypeId).ToString().Substring(4);
 

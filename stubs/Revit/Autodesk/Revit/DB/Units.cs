@@ -7,6 +7,16 @@ namespace Autodesk.Revit.DB
     {
         private readonly Dictionary<string, FormatOptions> _formats = new Dictionary<string, FormatOptions> { [SpecTypeId.Length.TypeId] = new FormatOptions(UnitTypeId.Feet, 1.0 / 256) };
 
+        /// <summary>Stand-in only: the units a new document starts with (lengths in feet).</summary>
+        internal Units() { }
+
+        /// <summary>Lengths in feet for the imperial system, in millimetres for the metric one.</summary>
+        public Units(UnitSystem unitSystem)
+        {
+            if (unitSystem == UnitSystem.Metric)
+                _formats[SpecTypeId.Length.TypeId] = new FormatOptions(UnitTypeId.Millimeters, 1);
+        }
+
         public DecimalSymbol DecimalSymbol { get; set; } = DecimalSymbol.Dot;
 
         public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) => specTypeId != null && _formats.TryGetValue(specTypeId.TypeId, out FormatOptions format) ? format.Copy() : throw new Autodesk.Revit.Exceptions.ArgumentException("The spec has no format options.");

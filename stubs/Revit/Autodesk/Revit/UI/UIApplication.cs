@@ -18,9 +18,14 @@ namespace Autodesk.Revit.UI
 
         public Application Application { get; }
 
+        /// <summary>Every command can be posted here.</summary>
+        public bool CanPostCommand(RevitCommandId commandId) => commandId != null;
+
         public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => Ribbon.CreateRibbonPanel(tabName, panelName);
 
         public void CreateRibbonTab(string tabName) => Ribbon.CreateRibbonTab(tabName);
+
+        public event EventHandler<DialogBoxShowingEventArgs> DialogBoxShowing;
 
         public event EventHandler<DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
 

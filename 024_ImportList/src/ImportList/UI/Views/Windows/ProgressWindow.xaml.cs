@@ -22,7 +22,7 @@ namespace ImportList.UI.Views.Windows
             InitializeComponent();
             Title = F2.f98262907;
             SetWindowIcon();
-            WindowStyleNative.UseCustomWindowChrome(uiapp, this, false);
+            WindowPlacement.PlaceWindow(uiapp, this, false);
         }
         private void SetWindowIcon()
         {

@@ -1,11 +1,10 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using clLengthUnit;
+using static ValidatorForBigValues.Modules.clLengthUnit;
 using ImportList.Common;
 using ImportList.Common.Data;
 using ImportList.UI.Views.DataBaseView.ViewModels;
 using ImportList.UI.Views.DataBaseView.ViewModels.Common;
-using ImportList.UI.Views.ImportListView.Models;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

@@ -13,7 +13,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
     /// back. Each setter keeps the value seen before the first edit, and WasModified stays true
     /// until GetParameterWithValue clears it.
     /// </summary>
-    public class EnvPlantingParameter : INotifyPropertyChanged
+    public partial class EnvPlantingParameter : INotifyPropertyChanged
     {
         private Document _doc;
         private ElementId _id;
@@ -60,7 +60,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
         {
             _doc = familySymbol.Document;
             IsInstanceParameter = isInstanceParameter;
-            EnvParameterType = isInstanceParameter ? EnvParameterType.FamilyInstance : EnvParameterType.FamilyType;
+            EnvParameterType = isInstanceParameter ? EnvParameterType.InstanceParameter : EnvParameterType.TypeParameter;
             clOldConnector olcApp = new clOldConnector(_doc);
 
             _isLengthAreaVolumeSlopeOrAngle = false;
