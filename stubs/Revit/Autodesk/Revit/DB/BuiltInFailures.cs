@@ -69,7 +69,7 @@ namespace Autodesk.Revit.DB
         }
         public static class SiteFailures
         {
-            public static FailureDefinitionId PointNotInSurface { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f005"));
+            public static FailureDefinitionId PointNotInSurface { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f006"));
         }
         public static class SketchFailures
         {

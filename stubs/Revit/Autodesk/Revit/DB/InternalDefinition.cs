@@ -3,13 +3,19 @@ namespace Autodesk.Revit.DB
 {
     public class InternalDefinition : Definition
     {
-        public InternalDefinition(string name, BuiltInParameter builtInParameter = BuiltInParameter.INVALID)
+        public InternalDefinition(string name, BuiltInParameter builtInParameter = BuiltInParameter.INVALID, ForgeTypeId dataType = null)
         {
             Name = name;
             BuiltInParameter = builtInParameter;
+            _dataType = dataType;
         }
 
         public BuiltInParameter BuiltInParameter { get; }
+
+        private readonly ForgeTypeId _dataType;
+
+        /// <summary>The spec it was made with, if any.</summary>
+        public override ForgeTypeId GetDataType() => _dataType ?? base.GetDataType();
 
         /// <summary>The type of the parameter's values (its data type).</summary>
         public ForgeTypeId GetTypeId() => GetDataType();
