@@ -1,4 +1,4 @@
-// Stand-in for WPF's PresentationFramework under Mono: a block of text.
+// Stand-in for WPF's PresentationFramework under Mono: a piece of text, the type only (a window's fields name it; nothing is drawn here).
 namespace System.Windows.Controls
 {
     public class TextBlock : FrameworkElement

@@ -1,9 +1,12 @@
-// Stand-in for the host (Revit API): the kinds of temporary display a view can be in.
+// Stand-in for the host (Revit API): the temporary display modes a view can be in.
 namespace Autodesk.Revit.DB
 {
     public enum TemporaryViewMode
     {
-        TemporaryHideIsolate = 0,
-        RevealHiddenElements = 1
+        RevealHiddenElements = 1,
+        TemporaryHideIsolate = 2,
+        WorksharingDisplay = 3,
+        RevealConstraints = 4,
+        TemporaryViewProperties = 5,
     }
 }
