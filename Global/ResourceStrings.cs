@@ -3,6 +3,8 @@ internal sealed partial class ResourceStrings
 {
     internal static string Decrypt(int key) => "#" + key;
 
+    internal static string dj(int key) => "#" + key;
+
     internal static string ev(int key) => "#" + key;
 
     internal static string GetString(int key) => "#" + key;

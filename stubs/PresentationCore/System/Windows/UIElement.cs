@@ -1,4 +1,4 @@
-// Stand-in for WPF's PresentationCore under Mono: an element of a window, which keeps whether it takes input.
+// Stand-in for WPF's PresentationCore under Mono: the base of every WPF element (the one a Windows Forms host holds, a window's controls); it keeps whether it is enabled.
 namespace System.Windows
 {
     public class UIElement : Media.Visual

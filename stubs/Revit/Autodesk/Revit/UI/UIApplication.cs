@@ -18,9 +18,14 @@ namespace Autodesk.Revit.UI
 
         public Application Application { get; }
 
+        /// <summary>Every command can be posted here.</summary>
+        public bool CanPostCommand(RevitCommandId commandId) => commandId != null;
+
         public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => Ribbon.CreateRibbonPanel(tabName, panelName);
 
         public void CreateRibbonTab(string tabName) => Ribbon.CreateRibbonTab(tabName);
+
+        public event EventHandler<DialogBoxShowingEventArgs> DialogBoxShowing;
 
         public event EventHandler<DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
 
@@ -37,6 +42,8 @@ namespace Autodesk.Revit.UI
             return ActiveUIDocument;
         }
 
+        public event EventHandler<IdlingEventArgs> Idling;
+
         public IntPtr MainWindowHandle { get; set; } = IntPtr.Zero;
 
         public Rectangle MainWindowExtents { get; set; } = new Rectangle(0, 0, 1920, 1040);
@@ -45,6 +52,9 @@ namespace Autodesk.Revit.UI
 
         /// <summary>Commands posted to run after the current API call, in order; the host runs them, this stand-in keeps them.</summary>
         public System.Collections.Generic.List<RevitCommandId> PostedCommands { get; } = new System.Collections.Generic.List<RevitCommandId>();
+
+        /// <summary>Stand-in only: the host's idle moment, in which it raises Idling.</summary>
+        public void RaiseIdling() => Idling?.Invoke(this, new IdlingEventArgs());
 
         /// <summary>Stand-in only: the ribbon this user interface adds its tabs and panels to.</summary>
         public UIControlledApplication Ribbon { get; set; } = new UIControlledApplication();
