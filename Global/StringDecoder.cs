@@ -6,6 +6,11 @@ internal static class StringDecoder
 		return "#" + key;
 	}
 
+	internal static string ce(int key)
+	{
+		return "#" + key;
+	}
+
 	internal static string fb(int key)
 	{
 		return "#" + key;

@@ -162,7 +162,7 @@ public class ExtCommand : IExternalCommand, IExternalApplication, IExternalComma
 
         Data.EscSender = EscSender.User;
         // While link management is running, the window is built but not shown.
-        if (clDWGR.IsManageLinksRun)
+        if (DwgCommand.IsManageLinksRun)
             return;
 
         startWindow.Show();

@@ -6,7 +6,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using DWGR;
 using DWGRCS.Common;
-using DWGRCS.Common.Data;
 using DWGRCS.Common.Filters;
 using DWGRCS.MVVM.Models;
 using DWGRCS.MVVM.VM;
@@ -267,7 +266,7 @@ public class BlocksSelectionHandler : IExternalEventHandler
         {
             // A pick on a known reference stands for its whole block. All instances sharing that
             // name are taken in the next step.
-            var itemsFromList = MainViewModel.lstBlocks.Where(m => m.BlockRef.UniqueId == acquireItem.UniqueId).ToList();
+            var itemsFromList = MainViewModel.lstBlocks.Where(m => acquireItem.ConvertToStableRepresentation(_doc).Contains(m.UniqID)).ToList();
             bool weAlreadySurePickedInstanceExist = itemsFromList.Count > 0;
             if (weAlreadySurePickedInstanceExist)
             {
@@ -282,7 +281,7 @@ public class BlocksSelectionHandler : IExternalEventHandler
             // and it is left out of the items to add.
             var itemsToRemove = MainViewModel
                 .lstRes
-                .Where(m => m.BlockRef.UniqueId == acquireItem.UniqueId)
+                .Where(m => acquireItem.ConvertToStableRepresentation(_doc).Contains(m.UniqID))
                 .ToList();
             foreach (var itemToRemove in itemsToRemove)
             {

@@ -4,7 +4,6 @@ using Autodesk.Revit.UI.Selection;
 using DWGR;
 using DWGRCS.Common.Filters;
 using DWGRCS.MVVM.DataValidation;
-using DWGRCS.MVVM.Utilities;
 using DWGRCS.MVVM.VM;
 using DWGRCS.SharedParameterFileManagerNS;
 using System;
@@ -143,7 +142,7 @@ namespace DWGRCS.RequestHandlers
                             {
                                 setForBlock.isLocateByBlockCener = true;
                             }
-                            MainViewModel.lstRes[i].CreateInstance(doc, setForBlock, attributes);
+                            MainViewModel.lstRes[i].CreateInstance(doc, setForBlock, Convert.ToInt32(MainViewModel.RevitVersion), attributes);
                             transaction0.Commit();
                         }
 
@@ -165,7 +164,7 @@ namespace DWGRCS.RequestHandlers
                                         continue;
                                     }
                                     var block_revitParameters = parameters
-                                        .Where(p => p.FamilyName == nameToFind)
+                                        .Where(p => p.BlockName == nameToFind)
                                         .FirstOrDefault();
 
                                     if (block_revitParameters == null)
@@ -222,7 +221,7 @@ namespace DWGRCS.RequestHandlers
                                             instance.Symbol = newType;
                                         }
                                         var setForBlock = parameters
-                                        .Where(p => p.FamilyName == nameToFind)
+                                        .Where(p => p.BlockName == nameToFind)
                                         .FirstOrDefault();
 
                                         if (setForBlock != null)

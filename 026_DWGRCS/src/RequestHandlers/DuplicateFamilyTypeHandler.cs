@@ -99,7 +99,7 @@ namespace DWGRCS.RequestHandlers
                                     famDoc.SaveAs(outPath, saveOpt);
                                     item.PathToFamSymFile = outPath;
 
-                                    var _options = new FLO();
+                                    var _options = new FamilyLoadOptions();
                                     transaction.Start("DWGRCS: change family");
                                     // Reloads the edited family into the project through the FLO
                                     // load options; the family document is closed afterwards.
@@ -165,7 +165,7 @@ namespace DWGRCS.RequestHandlers
                 return;
             }
 
-            var matching = MainViewModel.lstBlocks.Where(item => item.UniqID == reference.ElementId).ToList();
+            var matching = MainViewModel.lstBlocks.Where(item => reference.ConvertToStableRepresentation(_doc).Contains(item.UniqID)).ToList();
 
             if (matching.Count > 0)
             {

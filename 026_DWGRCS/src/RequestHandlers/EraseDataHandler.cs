@@ -62,9 +62,9 @@ namespace DWGRCS.RequestHandlers
                         MainViewModel.lstRes[i].EraseBlock(doc);
                     }
 
-                    if (clBlocks.gs is not null)
+                    if (clBlocks.LineGraphicsStyle is not null)
                     {
-                        clBlocks.gs = null;
+                        clBlocks.LineGraphicsStyle = null;
                     }
 
                     t1.Commit();

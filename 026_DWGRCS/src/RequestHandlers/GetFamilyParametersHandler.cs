@@ -86,7 +86,7 @@ namespace DWGRCS.RequestHandlers
 
                     // Numeric parameters are only offered when at least one imported block has no
                     // attributes to map from.
-                    bool isEmpty = MainViewModel.lstRes.Any(item => item.attributes.Count == 0);
+                    bool isEmpty = MainViewModel.lstRes.Any(item => item.AcadAttributes.Count == 0);
 
                     foreach (Parameter p in instance.Parameters)
                     {

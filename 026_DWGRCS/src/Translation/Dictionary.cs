@@ -20,7 +20,7 @@ namespace DWGRCS.Translation
     /// The path is built from the literal folder, not from LANG_PATH, so changing that constant
     /// does not move this file.
     /// </summary>
-    public static MultiLan multiLan = new MultiLan(System.IO.Path.Combine(@"..\Lang", "DWGConvertor.lang"));
+    public static MultiLan.MultiLan multiLan = new MultiLan.MultiLan(System.IO.Path.Combine(@"..\Lang", "DWGConvertor.lang"));
 
 
 

@@ -8,5 +8,7 @@ namespace DWGR
         Dbl = 0,
         Str = 1,
         Int = 2,
+        Length = 3,
+        Area = 4,
     }
 }

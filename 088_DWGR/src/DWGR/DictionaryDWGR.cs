@@ -9,7 +9,7 @@ namespace DWGR
         /// The language file path is relative, so it resolves against the process working
         /// directory, not the add-in folder.
         /// </summary>
-        public static MultiLan multiLan = new MultiLan(Path.Combine(LANG_PATH, "Multi_DWGR.lang"));
+        public static MultiLan.MultiLan multiLan = new MultiLan.MultiLan(Path.Combine(LANG_PATH, "Multi_DWGR.lang"));
 
         /// <summary>
         /// Each property translates on every read rather than caching, so the text follows whatever

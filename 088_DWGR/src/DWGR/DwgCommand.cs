@@ -10,6 +10,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Microsoft.VisualBasic.CompilerServices;
+using ObjectType = Autodesk.Revit.UI.Selection.ObjectType;
 
 #endregion
 

@@ -25,7 +25,7 @@ public class ImageCreator
         {
             transaction.Start();
 
-            var tempLogFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Autodesk\Revit\Addins\2022\Converter\Logs\DBXLog.txt");
+            var tempLogFilePath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), @"Autodesk\Revit\Addins\2022\Converter\Logs\DBXLog.txt");
             clDxfParser.AddLineToFile(tempLogFilePath, "Start creating image in phts.");
 
             var v = CreateIsometricView(doc, boundingBox);

@@ -16,7 +16,7 @@ namespace DWGR
     /// the family instance placed for it. EraseBlock removes only what this object recorded in
     /// DirectShapeId and lineIds.
     /// </summary>
-    public class clBlocks
+    public partial class clBlocks
     {
 
         public string Name;
@@ -182,7 +182,7 @@ namespace DWGR
         public void SetElementIn3DView(Document doc)
         {
             FilteredElementCollector filteredElementCollector = new FilteredElementCollector(doc);
-            if (CollectionHelper.bs<Element>(filteredElementCollector.OfClass(typeof(FamilyInstance)).ToList<Element>().Where<Element>((Autodesk.Revit.DB.Element elem) =>
+            if (CollectionHelper.IsNotNullOrEmptyList(filteredElementCollector.OfClass(typeof(FamilyInstance)).ToList<Element>().Where<Element>((Autodesk.Revit.DB.Element elem) =>
             {
                 bool flag = elem.Id == DirectShapeId;
                 return flag;

@@ -41,7 +41,7 @@ namespace DWGR
     {
         DirectShape DirectShapeRet;
         // Returns null when the helper rejects the list; callers then receive null.
-        if (CollectionHelper.bs<GeometryObject>(geometryObjectList) == false)
+        if (CollectionHelper.IsNotNullOrEmptyList(geometryObjectList) == false)
         {
             DirectShapeRet = null;
         }
@@ -96,7 +96,7 @@ namespace DWGR
     public static Autodesk.Revit.DB.Color GetHiliteColor(string RevitVersion, ref bool isSemiTransparent)
     {
         string nextSettingString;
-        var fileName = string.Format(StringDecoder.ce(-177202073), Environment.UserName, RevitVersion);
+        var fileName = string.Format(StringDecoder.ce(-177202073), System.Environment.UserName, RevitVersion);
         var Color = 0xFF6B2D;
         if (File.Exists(fileName))
         {

@@ -52,7 +52,7 @@ namespace DWGR
 			Stream manifestResourceStream = executingAssembly.GetManifestResourceStream("DWGR.Aspose.Total.lic");
 			Aspose.CAD.License license = new Aspose.CAD.License();
 			license.SetLicense(manifestResourceStream);
-			string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+			string folderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
 			string filePath = Path.Combine(folderPath, "randomFileNameForTest.txt");
 			bool flag = !Directory.Exists(Path.Combine(folderPath, "DWGR"));
 			if (flag)
@@ -68,9 +68,9 @@ namespace DWGR
 		/// </summary>
 		public static string DwgToDxf(string filename)
 		{
-			string tempPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+			string tempPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
 			string filePath = Path.Combine(tempPath, "randomFileNameForTest.txt");
-			bool flag = Strings.LCase(Path.GetExtension(filename)) == ".dxf";
+			bool flag = Microsoft.VisualBasic.Strings.LCase(Path.GetExtension(filename)) == ".dxf";
 			string result;
 			if (flag)
 			{
@@ -178,7 +178,7 @@ namespace DWGR
 		{
 			List<clAcadEntity> list = new List<clAcadEntity>();
 			string fnOutDXF = DwgToDxf(filename);
-			string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+			string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
 			string text = Path.Combine(path, "randomFileNameForTest.txt");
 			frmProgressBar frmProgressBar = new frmProgressBar();
 			checked

@@ -13,7 +13,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.ApplicationServices;
 
-using AllplanConnector.Library.CAD.Shared;
 using VELRORIA;
 #endregion
 
@@ -271,7 +270,7 @@ namespace DWGR
         private static DefinitionGroup GetSharedParameterGroup(DefinitionFile definitionFile)
         {
             // All definitions made here go into this one group, created on first use.
-            var groupSharedParameter = definitionFile.Groups.get_Item("CADbyVELRORIA");
+            var groupSharedParameter = definitionFile.Groups["CADbyVELRORIA"];
             if (groupSharedParameter == null)
             {
                 groupSharedParameter = definitionFile.Groups.Create("CADbyVELRORIA");

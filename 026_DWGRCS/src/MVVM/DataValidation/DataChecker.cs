@@ -4,7 +4,7 @@ using DWGR;
 
 namespace DWGRCS.MVVM.DataValidation;
 
-public class DataChecker : IDataChecker
+public class DataChecker : IOriginChecker
 {
     private List<clBlocks> acadBlocks;
 
@@ -30,7 +30,7 @@ public class DataChecker : IDataChecker
                 // A block always matches itself, so a count above one means it shares its position
                 // with another block.
                 var elementsWithSameColes = acadBlocks
-                    .Where(x => x.Coordinate_X_mm == block.Coordinate_X_mm && x.Coordinate_Y_mm == block.Coordinate_Y_mm)
+                    .Where(x => x.Origin.X == block.Origin.X && x.Origin.Y == block.Origin.Y)
                     .ToList();
 
                 if (elementsWithSameColes != null && elementsWithSameColes.Count() > 1 && !WrongOrigins.Contains(block))

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using DWGR;
@@ -23,7 +22,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using WindowLocationProvider;
 using ARDB = Autodesk.Revit.DB;
 using Brush = System.Windows.Media.Brush;
 using ComboBox = System.Windows.Controls.ComboBox;
@@ -46,7 +44,7 @@ namespace DWGRCS.MVVM.VM
     /// raises the external events that do the model work. Many lists are static, so they are shared
     /// by every instance and outlive a single window.
     /// </summary>
-    public class MainViewModel : INotifyPropertyChanged
+    public partial class MainViewModel : INotifyPropertyChanged
     {
         private UIDocument _uidoc;
         private Document _doc;
@@ -824,10 +822,10 @@ namespace DWGRCS.MVVM.VM
                 OnPropertyChanged("SelectBlockWidth");
                 _wrongOriginsMessage = wrongOriginsMessage;
 
-                lstBlocks = clDWGR.GetBlocks(_doc, _uidoc.Application, HostReferenceList[0].ElementId);
+                lstBlocks = DwgCommand.GetBlocks(_doc, _uidoc.Application, HostReferenceList[0].ElementId);
                 // A null block list from a non-DWG source triggers the not-supported dialog. Any
                 // other null result returns without a message.
-                if (lstBlocks == null && !clDWGR.IsDWGFormat)
+                if (lstBlocks == null && !DwgCommand.IsDWGFormat)
                 {
                     TaskDialog taskDialog = new TaskDialog(Dictionary.msgNotSupportedCADTitle);
                     taskDialog.MainInstruction = Dictionary.msgNotSupportedCADMain;
@@ -854,7 +852,7 @@ namespace DWGRCS.MVVM.VM
                     return;
                 }
 
-                if (clDWGR.IsDWGExists)
+                if (DwgCommand.IsDWGExists)
                 {
                     IsRadionButtonsEnabled = true;
                     OnPropertyChanged("IsRadionButtonsEnabled");
@@ -1227,7 +1225,7 @@ namespace DWGRCS.MVVM.VM
                         // Duplicates across several families therefore collapse into one entry.
                         if (param.StorageType == StorageType.String
                             && InstancesParametersList.Where(
-                                    p => p.ParameterName.ToLower() == param.Definition.Name.ToLower().Trim())
+                                    p => p.Name.ToLower() == param.Definition.Name.ToLower().Trim())
                                 .Count() == 0
                             && !param.IsReadOnly)
                         {
@@ -1330,7 +1328,7 @@ namespace DWGRCS.MVVM.VM
                     // Blocks sharing one Location are reduced to the first of them, so the same
                     // insertion point yields one instance. This runs before the duplicate check,
                     // so lstRes stays reduced even when Apply then stops.
-                    lstRes = lstRes.GroupBy(z => z.Location).Select(e => e.First()).ToList();
+                    lstRes = lstRes.GroupBy(z => z.Origin).Select(e => e.First()).ToList();
                     if (duplicates.Count() > 0)
                     {
                         MessageBox.Show(DWGRCS.Properties.Lang.langu.txtDuplicateMessage, Strings.GenericMessage);
@@ -1342,7 +1340,7 @@ namespace DWGRCS.MVVM.VM
                         // IsMarkSelected is true when the chosen parameter is one of the listed
                         // instance parameters. The list includes the "As in attribute" and "As
                         // name" entries added in UpdateAttributeGrid.
-                        if (InstancesParametersList.Where(a => a.ParameterName == atrInst.SelectedParameter.Name)
+                        if (InstancesParametersList.Where(a => a.Name == atrInst.SelectedParameter.Name)
                                 .Count() > 0)
                         {
                             atrInst.IsMarkSelected = true;
@@ -1795,8 +1793,8 @@ namespace DWGRCS.MVVM.VM
                         // after sorting by key. Example: W=10,H=5 and H=5,W=10 share a type, while
                         // W=20,H=5 gets a new one.
                         bool isContain1 = !typesInBlock.Any(x =>
-                            x.ParamsAndValues.OrderBy(z => z.Key)
-                                .SequenceEqual(typeParams.ParamsAndValues.OrderBy(z => z.Key)));
+                            x.ParamValues.OrderBy(z => z.Key)
+                                .SequenceEqual(typeParams.ParamValues.OrderBy(z => z.Key)));
                         if (isContain1)
                         {
                             typeParams.Blocks.Add(block2);
@@ -1805,8 +1803,8 @@ namespace DWGRCS.MVVM.VM
                         else
                         {
                             typeParams = typesInBlock.Where(x =>
-                                x.ParamsAndValues.OrderBy(z => z.Key)
-                                    .SequenceEqual(typeParams.ParamsAndValues.OrderBy(z => z.Key))).FirstOrDefault();
+                                x.ParamValues.OrderBy(z => z.Key)
+                                    .SequenceEqual(typeParams.ParamValues.OrderBy(z => z.Key))).FirstOrDefault();
                             typeParams.Blocks.Add(block2);
                         }
                     }
@@ -2117,7 +2115,7 @@ namespace DWGRCS.MVVM.VM
                     {
                         lstStringAttributes =
                         lstRes.Where(x => x.Name == block).Select(y => y.AcadAttributes)
-                            .FirstOrDefault().Where(x => x.Type == AcadParameterTypes.String).OrderBy(a => a.Name).ToList();
+                            .FirstOrDefault().Where(x => x.Type == AttrTypes.Str).OrderBy(a => a.Name).ToList();
                     }
                     else
                     {
@@ -3045,12 +3043,12 @@ namespace DWGRCS.MVVM.VM
                 if (!String.IsNullOrEmpty(a))
                 {
                     InstanceProperty instPar =
-                        acadAtr.InstancesParameters.Where(x => x.ParameterName.ToLower() == a.ToLower()).FirstOrDefault();
+                        acadAtr.InstancesParameters.Where(x => x.Name.ToLower() == a.ToLower()).FirstOrDefault();
                     if (instPar == null)
                     {
                         instPar =
                         acadAtr.InstancesParameters.Where(x =>
-                            x.ParameterName.ToLower() == Strings.As_in_attribute.ToLower()).FirstOrDefault();
+                            x.Name.ToLower() == Strings.As_in_attribute.ToLower()).FirstOrDefault();
                     }
 
                     acadAtr.SelectedParameter = instPar;
@@ -3059,7 +3057,7 @@ namespace DWGRCS.MVVM.VM
                 {
                     InstanceProperty instPar =
                         acadAtr.InstancesParameters.Where(x =>
-                            x.ParameterName.ToLower() == Strings.As_Name.ToLower()).FirstOrDefault();
+                            x.Name.ToLower() == Strings.As_Name.ToLower()).FirstOrDefault();
                     acadAtr.SelectedParameter = instPar;
                 }
             }

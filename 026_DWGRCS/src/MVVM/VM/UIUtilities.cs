@@ -3,24 +3,22 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Grid = System.Windows.Controls.Grid;
 
 namespace DWGRCS.MVVM.VM
 {
     /// <summary>
     /// helper class that has different function for convenniens work with controls of UI
     /// </summary>
-    public class UIUtilities
+    public static class UIUtilities
     {
-        public UIUtilities()
-        {
-        }
 
         /// <summary>
         /// Find parent window
         /// </summary>
         /// <param name="Uielement"></param>
         /// <returns></returns>
-        public static DependencyObject GetTopElement(DependencyObject Uielement)
+        public static DependencyObject GetTopElement(this DependencyObject Uielement)
         {
             DependencyObject parent = VisualTreeHelper.GetParent(Uielement);
             // The search stops at the first AdjustTypeWindow above the element and returns null
@@ -38,7 +36,7 @@ namespace DWGRCS.MVVM.VM
         /// <param name="grid"></param>
         /// <param name="rowIndex"></param>
         /// <returns></returns>
-        public static List<UIElement> GetAllInRow(Grid grid, int rowIndex)
+        public static List<UIElement> GetAllInRow(this Grid grid, int rowIndex)
         {
             List<UIElement> lstControls = new List<UIElement>();
             foreach (UIElement item in grid.Children)
@@ -58,7 +56,7 @@ namespace DWGRCS.MVVM.VM
         /// </summary>
         /// <param name="grid"></param>
         /// <returns></returns>
-        public static bool IsMeasuablearningVisible(Grid grid)
+        public static bool IsMeasuablearningVisible(this Grid grid)
         {
             // Only row 0 is searched, starting from the last column, so only the final column's
             // combobox is checked.
@@ -84,7 +82,7 @@ namespace DWGRCS.MVVM.VM
         /// <param name="grid"></param>
         /// <param name="rowIndex"></param>
         /// <returns></returns>
-        public static List<UIElement> GetFromInRow(Grid grid, int rowIndex, int colIndex)
+        public static List<UIElement> GetFromInRow(this Grid grid, int rowIndex, int colIndex)
         {
             List<UIElement> lstControls = new List<UIElement>();
             foreach (UIElement item in grid.Children)
@@ -128,7 +126,7 @@ namespace DWGRCS.MVVM.VM
         /// <param name="rowIndex"></param>
         /// <param name="colIndex"></param>
         /// <returns></returns>
-        public static UIElement GetElementInPosition(Grid grid, int rowIndex, int colIndex)
+        public static UIElement GetElementInPosition(this Grid grid, int rowIndex, int colIndex)
         {
             foreach (UIElement item in grid.Children)
             {

@@ -95,7 +95,7 @@ namespace DWGRCS.MVVM.VM
         {
             // The radio buttons can only be enabled while a DWG exists; otherwise they stay
             // disabled whatever value is passed.
-            if (clDWGR.IsDWGExists)
+            if (DwgCommand.IsDWGExists)
             {
                 _mainViewModel.IsRadionButtonsEnabled = enable;
             }

@@ -1,6 +1,6 @@
 using DWGR;
 using DWGRCS.MVVM.VM;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using MultiLan;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using DWGRCS.MVVM.VM;
 using MultiLan;
 using System;

@@ -12,7 +12,7 @@ namespace DWGRCS.Properties.Lang {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    public class langu {
+    public partial class langu {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

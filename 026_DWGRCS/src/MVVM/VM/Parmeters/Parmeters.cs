@@ -96,7 +96,7 @@ namespace DWGRCS.MVVM.VM.Parmeters
             // any block.
             foreach (KeyValuePair<string, string> param in ParamValues)
             {
-                if (block.AcadAttributes.Where(item => item.Key == param.Key && item.Type.ToString() == param.Value).Count() == 0)
+                if (block.AcadAttributes.Where(item => item.Name == param.Key && item.Type.ToString() == param.Value).Count() == 0)
                 {
                     return false;
                 }

@@ -25,6 +25,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Binds the definition in the default parameter group.</summary>
         public bool Insert(Definition definition, Binding binding) => Insert(definition, binding, new ForgeTypeId());
 
+        /// <summary>The group as the hosts before group ids name it.</summary>
+        public bool Insert(Definition definition, Binding binding, BuiltInParameterGroup parameterGroup) => Insert(definition, binding, new ForgeTypeId(parameterGroup.ToString()));
+
         public bool Insert(Definition definition, Binding binding, ForgeTypeId groupTypeId)
         {
             if (!_document.IsModifiable)

@@ -57,5 +57,6 @@ namespace Autodesk.Revit.DB
         OST_Planting = -2001360,
         OST_PlantingTags = -2005014,
         OST_SitePropertyLineSegmentTags = -2005026,
+        OST_Underlays = -2000950,
     }
 }

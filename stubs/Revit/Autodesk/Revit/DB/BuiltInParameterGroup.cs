@@ -5,5 +5,6 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         PG_CONSTRAINTS = -5000000,
+        PG_IDENTITY_DATA = -5000100,
     }
 }

@@ -26,6 +26,9 @@ namespace Autodesk.Revit.DB
             _graphicsStyles[GraphicsStyleType.Cut] = cutStyle;
         }
 
+        /// <summary>Model categories take bound parameters; annotation categories do not.</summary>
+        public bool AllowsBoundParameters => CategoryType == CategoryType.Model;
+
         public BuiltInCategory BuiltInCategory { get; }
 
         public CategoryType CategoryType => BuiltInCategory.ToString().Contains("Tags") || BuiltInCategory.ToString().Contains("Dimensions") ? CategoryType.Annotation : CategoryType.Model;

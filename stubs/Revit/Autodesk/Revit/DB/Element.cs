@@ -68,6 +68,12 @@ namespace Autodesk.Revit.DB
 
         public IList<Guid> GetEntitySchemaGuids() => _entities.Keys.ToList();
 
+        /// <summary>The file the element was loaded from (a CAD link's type); null for an element of no file.</summary>
+        public ExternalFileReference GetExternalFileReference() => FileReference;
+
+        /// <summary>Stand-in only: the file the element was loaded from.</summary>
+        public ExternalFileReference FileReference { get; set; }
+
         public GeometryObject GetGeometryObjectFromReference(Reference reference)
         {
             if (reference.GeometryObject != null)
@@ -85,6 +91,8 @@ namespace Autodesk.Revit.DB
         public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
 
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
+
+        public bool IsExternalFileReference() => FileReference != null;
 
         public bool IsHidden(View view) => view.HiddenElementIds.Contains(Id);
 

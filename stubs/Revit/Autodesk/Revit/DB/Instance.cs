@@ -3,5 +3,10 @@ namespace Autodesk.Revit.DB
 {
     public class Instance : Element
     {
+        /// <summary>The transform that places the instance's symbol geometry.</summary>
+        public Transform GetTransform() => new Transform(Placement);
+
+        /// <summary>Stand-in only: where the instance is placed (the identity until set).</summary>
+        public Transform Placement { get; set; } = Transform.Identity;
     }
 }

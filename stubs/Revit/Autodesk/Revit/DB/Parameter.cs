@@ -36,7 +36,13 @@ namespace Autodesk.Revit.DB
 
         public Definition Definition { get; }
 
+        /// <summary>The display unit of the parameter's value, before unit ids replaced display units.</summary>
+        public DisplayUnitType DisplayUnitType => UnitUtils.ToDisplayUnitType(GetUnitTypeId());
+
         public Element Element { get; internal set; }
+
+        /// <summary>The unit that the document's units give values of the parameter's spec.</summary>
+        public ForgeTypeId GetUnitTypeId() => Element.Document.GetUnits().GetFormatOptions(Definition.GetDataType()).GetUnitTypeId();
 
         public Guid GUID { get; set; }
 

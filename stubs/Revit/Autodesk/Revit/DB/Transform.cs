@@ -69,6 +69,9 @@ namespace Autodesk.Revit.DB
 
         public XYZ Origin { get; set; } = XYZ.Zero;
 
+        /// <summary>The scale of a uniformly scaled transform: the length of its first basis vector.</summary>
+        public double Scale => BasisX.GetLength();
+
         public static Transform operator *(Transform left, Transform right) => new Transform
         {
             Origin = left.OfPoint(right.Origin),

@@ -55,6 +55,9 @@ namespace Autodesk.Revit.DB
         /// <summary>The unit's name in type catalogs: its display unit without the DUT_ prefix.</summary>
         public static string GetTypeCatalogStringForUnit(ForgeTypeId unitTypeId) => ToDisplayUnitType(unitTypeId).ToString().Substring(4);
 
+        /// <summary>Specs of quantities (lengths, areas, numbers ...) are measurable; yes/no and text specs are not.</summary>
+        public static bool IsMeasurableSpec(ForgeTypeId specTypeId) => specTypeId.TypeId.StartsWith("autodesk.spec.aec:", StringComparison.Ordinal);
+
         /// <summary>Stand-in only: the display unit of a unit id.</summary>
         internal static DisplayUnitType ToDisplayUnitType(ForgeTypeId unitTypeId)
         {
