@@ -102,7 +102,7 @@ namespace Autodesk.Revit.DB
 
         public Location Location { get; set; }
 
-        public Parameter LookupParameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
+        public Parameter LookupParameter(string name) => WithBoundParameters().FirstOrDefault(p => p.Definition.Name == name);
 
         public virtual string Name { get; set; } = string.Empty;
 
@@ -113,7 +113,7 @@ namespace Autodesk.Revit.DB
             get
             {
                 var set = new ParameterSet();
-                foreach (var parameter in _parameters)
+                foreach (var parameter in WithBoundParameters())
                     set.Insert(parameter);
                 return set;
             }
@@ -190,6 +190,15 @@ namespace Autodesk.Revit.DB
             if (definition is ExternalDefinition external)
                 parameter.GUID = external.GUID;
             return parameter;
+        }
+
+        /// <summary>Stand-in only: the element's parameters, with those of the definitions the document binds to its category, as the host adds them to every element of the category.</summary>
+        private List<Parameter> WithBoundParameters()
+        {
+            if (Document != null && Category != null)
+                foreach (Definition definition in Document.ParameterBindings.DefinitionsFor(Category.BuiltInCategory))
+                    get_Parameter(definition);
+            return _parameters;
         }
 
         /// <summary>Stand-in only: takes the parameters of a definition off this element, as the host does when the definition's binding is removed.</summary>
