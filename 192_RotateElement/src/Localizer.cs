@@ -4,13 +4,15 @@ using RotateElement.Properties;
 using System.IO;
 using System.Linq;
 
+namespace RotateElement; // the rotate tool's own localizer: other parts hold global classes of the same name
+
 internal static class Localizer
 {
 	private static string languageFolder = StringTable.ba(-1552261578);
 
 	private static string languageFile = StringTable.ba(-1552261571);
 
-	public static MultiLan Translator;
+	public static MultiLan.MultiLan Translator;
 
 	/// <summary>
 	/// Prefers a language folder found upward from the add-in matching the current culture;
@@ -27,13 +29,13 @@ internal static class Localizer
 				string text = Path.Combine(directoryInfo.FullName, languageFile);
 				if (File.Exists(text))
 				{
-					Translator = new MultiLan(text);
+					Translator = new MultiLan.MultiLan(text);
 				}
 			}
 		}
 		if (Translator == null)
 		{
-			string environmentVariable = Environment.GetEnvironmentVariable(StringTable.ba(-1552261624));
+			string environmentVariable = System.Environment.GetEnvironmentVariable(StringTable.ba(-1552261624));
 			if (!string.IsNullOrWhiteSpace(environmentVariable))
 			{
 				DirectoryInfo directoryInfo2 = Directory.GetParent(environmentVariable);
@@ -42,7 +44,7 @@ internal static class Localizer
 					string text2 = Path.Combine(directoryInfo2.FullName, languageFolder, languageFile);
 					if (File.Exists(text2))
 					{
-						Translator = new MultiLan(text2);
+						Translator = new MultiLan.MultiLan(text2);
 					}
 				}
 			}

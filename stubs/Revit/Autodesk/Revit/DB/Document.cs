@@ -122,7 +122,7 @@ namespace Autodesk.Revit.DB
 
         public Element GetElement(string uniqueId) => _elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
 
-        private readonly Units _units = new Units();
+        private Units _units = new Units();
 
         public Units GetUnits() => _units;
 
@@ -259,6 +259,9 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Stand-in only: the ids the user has selected in the document.</summary>
+        internal List<ElementId> SelectedIds { get; set; } = new List<ElementId>();
+
         public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
 
         /// <summary>Writes the document's title into the file (the stand-in's whole file format), then the document, and a family document's family, carry that path and file name.</summary>
@@ -275,6 +278,14 @@ namespace Autodesk.Revit.DB
         }
 
         public void SetDefaultElementTypeId(ElementTypeGroup defaultTypeId, ElementId typeId) => _defaultTypeIds[defaultTypeId] = typeId;
+
+        /// <summary>Replaces the project's units; only inside a transaction (rolling it back does not bring the old ones back here).</summary>
+        public void SetUnits(Units units)
+        {
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            _units = units ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException("units");
+        }
 
         public Settings Settings => _settings ?? (_settings = new Settings(this));
 

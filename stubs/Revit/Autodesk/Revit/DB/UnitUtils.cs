@@ -52,11 +52,13 @@ namespace Autodesk.Revit.DB
 
         public static double ConvertToInternalUnits(double value, ForgeTypeId unitTypeId) => ConvertToInternalUnits(value, ToDisplayUnitType(unitTypeId));
 
+        /// <summary>Whether the spec's values have units (lengths, areas, angles, slopes ...); numbers, texts and references have none.</summary>
+        public static bool IsMeasurableSpec(ForgeTypeId specTypeId) =>
+            specTypeId?.TypeId != null && specTypeId.TypeId.StartsWith("autodesk.spec.aec:", StringComparison.Ordinal)
+            && !specTypeId.NameEquals(SpecTypeId.Number) && !specTypeId.NameEquals(SpecTypeId.Reference.Material);
+
         /// <summary>The unit's name in type catalogs: its display unit without the DUT_ prefix.</summary>
         public static string GetTypeCatalogStringForUnit(ForgeTypeId unitTypeId) => ToDisplayUnitType(unitTypeId).ToString().Substring(4);
-
-        /// <summary>Specs of quantities (lengths, areas, numbers ...) are measurable; yes/no and text specs are not.</summary>
-        public static bool IsMeasurableSpec(ForgeTypeId specTypeId) => specTypeId.TypeId.StartsWith("autodesk.spec.aec:", StringComparison.Ordinal);
 
         /// <summary>Stand-in only: the display unit of a unit id.</summary>
         internal static DisplayUnitType ToDisplayUnitType(ForgeTypeId unitTypeId)

@@ -101,6 +101,11 @@ namespace Autodesk.Revit.DB
 
         public void IsolateElementsTemporary(ICollection<ElementId> elementIds) => TemporarilyIsolatedElementIds = new HashSet<ElementId>(elementIds);
 
+        /// <summary>An element is visible unless the view hides it, hides it for now, or isolates others.</summary>
+        public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId elementId) =>
+            !HiddenElementIds.Contains(elementId) && !TemporarilyHiddenElementIds.Contains(elementId)
+            && (TemporarilyIsolatedElementIds.Count == 0 || TemporarilyIsolatedElementIds.Contains(elementId));
+
         public bool IsInTemporaryViewMode(TemporaryViewMode mode) =>
             mode == TemporaryViewMode.TemporaryHideIsolate ? TemporarilyHiddenElementIds.Count > 0 || TemporarilyIsolatedElementIds.Count > 0
             : TemporaryViewModes.RevealHiddenElements;
@@ -108,6 +113,9 @@ namespace Autodesk.Revit.DB
         public bool IsWorksetVisible(WorksetId worksetId) => !_hiddenWorksets.Contains(worksetId.IntegerValue);
 
         public bool IsTemplate { get; set; }
+
+        /// <summary>Stand-in only: whether the view shows its active work plane.</summary>
+        public bool IsWorkPlaneShown => WorkPlaneGrids().Any();
 
         public XYZ Origin { get; set; } = XYZ.Zero;
 

@@ -9,6 +9,8 @@ namespace Autodesk.Revit.UI
     {
         public PreviewControl(Document document, ElementId viewId)
         {
+            Document = document;
+            ViewId = viewId;
             UIView = new UIView(viewId);
         }
 
@@ -16,6 +18,11 @@ namespace Autodesk.Revit.UI
         {
         }
 
+        /// <summary>Stand-in only: the document whose view is shown.</summary>
+        public Document Document { get; }
+
         public UIView UIView { get; }
+
+        public ElementId ViewId { get; }
     }
 }
