@@ -1,5 +1,7 @@
 namespace FenriTro.Refactoring.Earth;
 
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Links;
 using UIRevit;

@@ -1,5 +1,9 @@
 namespace FenriTro.Refactoring.Entities;
 
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Collections.Concurrent;
 using Autodesk.Revit.DB;
 using Filters;
@@ -150,7 +154,7 @@ public class BaseLocationCurve
             if (check == null) return;
             // Walls for which CheckForOpeningInWalls returns true are skipped.
             if (FilterClass.CheckForOpeningInWalls(wall)) return;
-            wallsWithinSolid.Add(check.Value);
+            wallsWithinSolid.Add(check);
         });
 
         var wallsIds = wallsWithinSolid.ToList();

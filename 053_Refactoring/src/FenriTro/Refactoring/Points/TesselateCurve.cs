@@ -9,7 +9,7 @@ namespace FenriTro.Refactoring.Points
         /// For a line, returns 10 points close to the ends: normalized parameters 0.001 to 0.005
         /// and 0.995 to 0.999. The endpoints and the middle are never sampled.
         /// </summary>
-        public static List<XYZ> Tesselate(Curve curve)
+        public static List<XYZ> Tesselate(this Curve curve)
         {
             List<XYZ> tessPoints = new List<XYZ>();
             if (curve is Line)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Autodesk.Revit.DB;
+using CurveConversion = GeometryHelpers;
 
 namespace FenriTro.Refactoring.Railing
 {
@@ -196,7 +197,7 @@ namespace FenriTro.Refactoring.Railing
             {
                 // A collinear curve gives no single closest point to the vertical, so it is
                 // skipped.
-                if (!CurveConversion.ToiCurve(top).IsCollinear(CurveConversion.ToiCurve(vertLine1), 0.1))
+                if (!(bool)CurveConversion.ToiCurve(top).IsCollinear(CurveConversion.ToiCurve(vertLine1), 0.1))
                 {
                     var fromTopCrv = CurveConversion.ToiCurve(top).CurveUp(0, string.Empty);
                     // Closest points are taken on a copy of the curve and then projected back onto

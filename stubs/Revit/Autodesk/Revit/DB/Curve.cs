@@ -24,6 +24,28 @@ namespace Autodesk.Revit.DB
             return transform;
         }
 
+        /// <summary>The closest points between the two curves' straight pieces; a line not held to its bounds reaches far beyond them.</summary>
+        public void ComputeClosestPoints(Curve otherCurve, bool withinFirstCurveBounds, bool withinSecondCurveBounds, bool returnAllSolutions, out IList<ClosestPointsPairBetweenTwoCurves> resultList)
+        {
+            var mine = Pieces(this, withinFirstCurveBounds);
+            var other = Pieces(otherCurve, withinSecondCurveBounds);
+            XYZ best = null;
+            double bestDistance = double.MaxValue;
+            for (var i = 0; i + 1 < mine.Count; i++)
+                for (var j = 0; j + 1 < other.Count; j++)
+                {
+                    var (onP, onQ) = ClosestOnSegments(mine[i], mine[i + 1], other[j], other[j + 1]);
+                    if (onP.DistanceTo(onQ) < bestDistance)
+                    {
+                        bestDistance = onP.DistanceTo(onQ);
+                        best = onP;
+                    }
+                }
+            resultList = new List<ClosestPointsPairBetweenTwoCurves>();
+            if (best != null)
+                resultList.Add(new ClosestPointsPairBetweenTwoCurves { XYZPointOnFirstCurve = best });
+        }
+
         public double ComputeNormalizedParameter(double rawParameter) => (rawParameter - StartParameter) / (EndParameter - StartParameter);
 
         public double ComputeRawParameter(double normalizedParameter) => StartParameter + normalizedParameter * (EndParameter - StartParameter);
@@ -130,6 +152,25 @@ namespace Autodesk.Revit.DB
         public Reference Reference { get; set; }
 
         public void SetGraphicsStyleId(ElementId id) => GraphicsStyleId = id;
+
+        private static IList<XYZ> Pieces(Curve curve, bool withinBounds)
+        {
+            if (withinBounds || !(curve is Line line))
+                return curve.Tessellate();
+            return new List<XYZ> { line.GetEndPoint(0) - line.Direction * 1e4, line.GetEndPoint(1) + line.Direction * 1e4 };
+        }
+
+        private static (XYZ, XYZ) ClosestOnSegments(XYZ p1, XYZ p2, XYZ q1, XYZ q2)
+        {
+            XYZ d1 = p2 - p1, d2 = q2 - q1, r = p1 - q1;
+            double a = d1.DotProduct(d1), e = d2.DotProduct(d2), f = d2.DotProduct(r), c = d1.DotProduct(r), b = d1.DotProduct(d2);
+            double denominator = a * e - b * b;
+            double s = denominator > 1e-18 ? Math.Max(0, Math.Min(1, (b * f - c * e) / denominator)) : 0;
+            double t = e > 1e-18 ? (b * s + f) / e : 0;
+            if (t < 0) { t = 0; s = a > 1e-18 ? Math.Max(0, Math.Min(1, -c / a)) : 0; }
+            else if (t > 1) { t = 1; s = a > 1e-18 ? Math.Max(0, Math.Min(1, (b - c) / a)) : 0; }
+            return (p1 + d1 * s, q1 + d2 * t);
+        }
 
         private static XYZ SegmentsMeet(XYZ p1, XYZ p2, XYZ q1, XYZ q2)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): casts a ray against the faces of the targeted element's solids (or of the elements that pass its filter) in the view's document.
+// Stand-in for the host (Revit API): casts a ray against the faces of the targeted elements' solids (or of the elements that pass its filter) in the view's document.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -8,8 +8,16 @@ namespace Autodesk.Revit.DB
     {
         private readonly ElementFilter _filter;
         private readonly ElementId _targetElementId;
+        private readonly ICollection<ElementId> _targetElementIds;
         private readonly FindReferenceTarget _targetType;
         private readonly View3D _view;
+
+        public ReferenceIntersector(ICollection<ElementId> targetElementIds, FindReferenceTarget targetType, View3D view3d)
+        {
+            _targetElementIds = targetElementIds;
+            _targetType = targetType;
+            _view = view3d;
+        }
 
         public ReferenceIntersector(ElementId targetElementId, FindReferenceTarget targetType, View3D view3d)
         {
@@ -32,8 +40,8 @@ namespace Autodesk.Revit.DB
         public IList<ReferenceWithContext> Find(XYZ origin, XYZ direction)
         {
             var hits = new List<ReferenceWithContext>();
-            var elements = _targetElementId != null
-                ? new[] { _view.Document.GetElement(_targetElementId) }.Where(e => e != null)
+            var elements = _targetElementId != null || _targetElementIds != null
+                ? (_targetElementIds ?? new[] { _targetElementId }).Select(id => _view.Document.GetElement(id)).Where(e => e != null)
                 : _view.Document.Elements.Where(e => _filter == null || _filter.PassesFilter(e)).ToList();
             if (_targetType != FindReferenceTarget.Face && _targetType != FindReferenceTarget.All)
                 return hits;

@@ -42,6 +42,18 @@ namespace Autodesk.Revit.DB
             return Document.AddElement(template);
         }
 
+        /// <summary>Ends a temporary mode: hide/isolate shows again what it hid; properties mode ends.</summary>
+        public void DisableTemporaryViewMode(TemporaryViewMode mode)
+        {
+            if (mode == TemporaryViewMode.TemporaryHideIsolate)
+            {
+                TemporarilyHiddenElementIds.Clear();
+                TemporarilyIsolatedElementIds = new HashSet<ElementId>();
+            }
+            if (mode == TemporaryViewMode.TemporaryViewProperties)
+                TemporaryViewPropertiesId = ElementId.InvalidElementId;
+        }
+
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
 
         public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;
@@ -64,6 +76,13 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The level the view is associated with (null for views without one).</summary>
         public Level GenLevel { get; set; }
+
+        /// <summary>Shows the view for now with the properties of the given view (a template or the view itself).</summary>
+        public bool EnableTemporaryViewPropertiesMode(ElementId templateId)
+        {
+            TemporaryViewPropertiesId = templateId;
+            return true;
+        }
 
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
@@ -168,6 +187,9 @@ namespace Autodesk.Revit.DB
         public ISet<ElementId> TemporarilyIsolatedElementIds { get; private set; } = new HashSet<ElementId>();
 
         public TemporaryViewModes TemporaryViewModes { get; } = new TemporaryViewModes();
+
+        /// <summary>Stand-in only: the view whose properties the view shows for now (invalid outside that mode).</summary>
+        public ElementId TemporaryViewPropertiesId { get; private set; } = ElementId.InvalidElementId;
 
         /// <summary>Stand-in only: the elements hidden in this view until its temporary mode ends.</summary>
         public ISet<ElementId> TemporarilyHiddenElementIds { get; } = new HashSet<ElementId>();

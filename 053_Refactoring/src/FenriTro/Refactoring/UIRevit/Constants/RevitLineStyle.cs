@@ -1,4 +1,4 @@
-namespace UIRevit.Constants
+namespace FenriTro.Refactoring.UIRevit.Constants
 {
     /// <summary>
     /// Names of the host's line patterns that the line-style tools ask for by name.

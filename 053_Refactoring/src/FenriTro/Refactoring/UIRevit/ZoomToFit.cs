@@ -1,0 +1,4 @@
+namespace FenriTro.Refactoring.UIRevit
+{
+    public static class ZoomToFit { }
+}
