@@ -12,7 +12,7 @@ namespace prjUE
         /// <summary>
         /// Atributo Instancia de la libreria de multidioma
         /// </summary>
-        private static MultiLan multilanDll = null;
+        private static MultiLan.MultiLan multilanDll = null;
         #endregion
 
         #region STATIC
@@ -32,7 +32,7 @@ namespace prjUE
                 {
                     // Created once with the path current at that moment; a later change to
                     // LangJsonFile is not picked up while the file still exists.
-                    multilanDll = new MultiLan(ApplicationSettings.LangJsonFile);
+                    multilanDll = new MultiLan.MultiLan(ApplicationSettings.LangJsonFile);
                 }
 
                 // Obtención del texto traducido desde el valor de la clave.

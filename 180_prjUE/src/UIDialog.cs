@@ -15,8 +15,8 @@ namespace prjUE
             // инициирую TaskDialog
             TaskDialog mainDialog = new(MultiLangController.GetStringValueByVariableName("taskDialogWarning"))
             {
-                MainContent = MultiLangController.GetStringValueByVariableName("msgPhasesAreDifferent") + Environment.NewLine +
-                Environment.NewLine + MultiLangController.GetStringValueByVariableName("msgWantToContinue"),
+                MainContent = MultiLangController.GetStringValueByVariableName("msgPhasesAreDifferent") + System.Environment.NewLine +
+                System.Environment.NewLine + MultiLangController.GetStringValueByVariableName("msgWantToContinue"),
 
                 AllowCancellation = true,
                 MainIcon = TaskDialogIcon.TaskDialogIconWarning,

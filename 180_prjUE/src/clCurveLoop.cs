@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
-using iCurve;
+using static iCurve;
 using Microsoft.VisualBasic;
 using Exception = System.Exception;
 

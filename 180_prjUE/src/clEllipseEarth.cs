@@ -1,15 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Microsoft.VisualBasic;
-using iCurve;
+using static iCurve;
 
 namespace prjUE;
 
 public class clEllipseEarth
 {
-    private iCurve.iCurve WLC;
+    private iCurve WLC;
     private List<clXYZEarth> HillPoint;
-    private iCurve.iCurve CCR;
-    private iCurve.iCurve crv;
+    private iCurve CCR;
+    private iCurve crv;
     private Document doc;
 
     public clEllipseEarth(Document doc1, Curve wlc1, List<clXYZEarth> HillPoint1, Curve CorrectCurveReference1,

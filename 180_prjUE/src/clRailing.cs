@@ -6,15 +6,13 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using RentaVex;
-using RentaVex.ModUtility;
 using Cls_Axis;
-using clPhases;
+using static clPhases;
 using EnvDimensionManager;
 using MatInform;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using prjUE;
-using Revit.Core;
 using FenriTro.Refactoring.Railing;
 
 namespace prjUE

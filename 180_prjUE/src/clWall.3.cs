@@ -1,8 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
-using BIGDATA;
-using BIM.IO;
 using CrossSection;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
@@ -10,8 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FenriTro.Refactoring.FoundationNS;
-using static BIM.IO.clParameterSet;
-using static prjUE.mMixAllFuncs;
 using static Microsoft.VisualBasic.Interaction;
 
 namespace prjUE

@@ -9,7 +9,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.Attributes;
-using static prjUE.SPerimetriRooting;
 using static Autodesk.Revit.DB.SpecTypeId;
 using Reference = Autodesk.Revit.DB.Reference;
 using static Autodesk.Revit.DB.SpecTypeId.Reference;

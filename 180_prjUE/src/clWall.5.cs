@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using prjUE.Cl3DMetrica;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 

@@ -13,7 +13,7 @@ using FenriTro.Refactoring.Earth;
 using FenriTro.Refactoring.Links;
 using FenriTro.Refactoring.LineStyle;
 using FenriTro.Refactoring.SmallFunction;
-using FenriTro.Refactoring.UESettings;
+using static FenriTro.Refactoring.UESettings;
 
 namespace prjUE
 {

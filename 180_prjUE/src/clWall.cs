@@ -4,14 +4,10 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
-using iCurve;
+using static iCurve;
 using Microsoft.VisualBasic.CompilerServices;
 using Microsoft.VisualBasic;
 using FenriTro.Refactoring.FoundationNS;
-using FenriTro.Revit;
-using FenriTro.Refactoring.MaterialNS;
-using FenriTro.Sup;
-using static FenriTro.Refactoring.FoundationNS.Utils;
 
 namespace prjUE
 {

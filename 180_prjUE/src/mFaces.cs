@@ -142,7 +142,7 @@ namespace prjUE
             return false;
         }
 
-        public static List<Face> RemoveHorFacesFromList(List<Face> lf)
+        public static List<Face> RemoveHorFacesFromList(this List<Face> lf)
         {
             // The normal's Z is rounded to two decimals, so a face counts as vertical when |Z| is
             // below 0.005, e.g. 0.004 keeps it and 0.006 drops it.

@@ -32,7 +32,6 @@ using Application = Autodesk.Revit.ApplicationServices.Application;
 
 using Autodesk.Revit.UI.Events;
 
-using Autodesk.Revit.DB.Mechanical;
 using static MultiLan.MultiLan;
 using Autodesk.Revit.Creation;
 
@@ -674,14 +673,14 @@ namespace prjUE
         }
 
 
-        public static XYZ ZUp(XYZ p, double Z)
+        public static XYZ ZUp(this XYZ p, double Z)
         {
             return new XYZ(p.X, p.Y, Z);
         }
 
 
 
-        public static Curve CurveUp(Curve crv, double Z, string from)
+        public static Curve CurveUp(this Curve crv, double Z, string from)
         {
             if (crv.GetType() == typeof(Ellipse))
             {
@@ -814,7 +813,7 @@ namespace prjUE
 
         }
 
-        public static XYZ Z0(XYZ p)
+        public static XYZ Z0(this XYZ p)
         {
             return new XYZ(p.X, p.Y, 0D);
         }
@@ -958,7 +957,7 @@ namespace prjUE
 
         }
 
-        public static CurveLoop ListOfCurvToCurveLoop(List<Curve> loc, bool bXYChange = false)
+        public static CurveLoop ListOfCurvToCurveLoop(this List<Curve> loc, bool bXYChange = false)
         {
 
             var curveLoop = new CurveLoop();
@@ -1140,7 +1139,7 @@ namespace prjUE
             }
         }
 
-        public static Curve CurveYZChange(Curve c)
+        public static Curve CurveYZChange(this Curve c)
         {
             var p0 = PointYZChange(c.GetEndPoint(0));
             var p1 = PointYZChange(c.GetEndPoint(1));

@@ -1831,6 +1831,28 @@ namespace prjUE
                 }
             }
         }
+    
+    /// <summary>
+    /// True when p lies inside (or on) the rectangle bl, br, tr, tl in plan: on the inner side of
+    /// each of its four edges taken in that order.
+    /// </summary>
+    public static bool IsPointInRectangle(XYZ bl, XYZ br, XYZ tr, XYZ tl, XYZ p)
+    {
+        XYZ[] corners = { bl, br, tr, tl };
+        int sign = 0;
+        for (int i = 0; i < 4; i++)
+        {
+            XYZ a = corners[i], b = corners[(i + 1) % 4];
+            double cross = (b.X - a.X) * (p.Y - a.Y) - (b.Y - a.Y) * (p.X - a.X);
+            if (Math.Abs(cross) < 1e-9)
+                continue;
+            int side = cross > 0 ? 1 : -1;
+            if (sign != 0 && side != sign)
+                return false;
+            sign = side;
+        }
+        return true;
     }
+}
 
 }

@@ -14,7 +14,7 @@ namespace prjUE
         /// <summary>
         /// Wraps a plain XYZ so the planar comparisons can be called on it.
         /// </summary>
-        public static iXYZ NiX(XYZ p)
+        public static iXYZ NiX(this XYZ p)
         {
             iXYZ NiXYZ = new iXYZ(p);
             return NiXYZ;

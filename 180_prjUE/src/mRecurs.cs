@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using static Cls_Axis.mBasicVoid;
 namespace prjUE{
     internal static class mRecurs{
         /// <summary>

@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using FenriTro.Refactoring.UESettings;
+using static FenriTro.Refactoring.UESettings;
 using FenriTro.Refactoring.SmallFunction;
 using FenriTro.Refactoring.LineStyle;
 using System;
@@ -440,7 +440,7 @@ namespace prjUE
 
             // The ini path is built from the current user name and the version string, under the
             // roaming application data folder.
-            string lgLine = string.Format(@"C:\Users\{0}\AppData\Roaming\Autodesk\Revit\Autodesk Revit {1}\Revit.ini", Environment.UserName, revitVersion);
+            string lgLine = string.Format(@"C:\Users\{0}\AppData\Roaming\Autodesk\Revit\Autodesk Revit {1}\Revit.ini", System.Environment.UserName, revitVersion);
             // This is the default colour used when the file is missing or the key is absent.
             int defInt = 0x00FF6B2D;
 

@@ -10,21 +10,15 @@ using Autodesk.Revit.Attributes;
 using System.Diagnostics;
 using System.Data;
 
-using mDeclar;
-using mGeometric;
-using prjUE.MCurveReference;
 using Microsoft.Win32;
 using FenriTro.Refactoring;
-using static FenriTro.FenriTrotoring;
-using FenriTro.SerializationSettigs;
 using Autodesk.Revit.ApplicationServices;
-using iCurve;
+using static iCurve;
 using Cls_Axis;
 using MatInform;
 
 
 using System.Diagnostics.Eventing.Reader;
-using mRevitFinF;
 using Microsoft.VisualBasic;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 

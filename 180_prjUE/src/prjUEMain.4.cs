@@ -14,24 +14,12 @@ using System.IO;
 using System.Collections.Generic;
 using System.Windows.Media;
 using Autodesk.Revit.DB.IFC;
-using FrmsLib;
-using CrossSection.ObteZoIntComProject;
 using CheckMulti;
-using iCurve;
+using static iCurve;
 using System.Windows;
-using Autodesk.Revit.DB.Electrical;
-using Autodesk.Revit.DB.Lighting;
-using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
-using CrossSection.My;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using static CrossSection.ObteZoIntComProject.mFunction;
-using static CrossSection.ObteZoIntComProject.mTypeConvertor;
-using static CrossSection.ObteZoIntComProject.mTypeConvertor.mXYZ;
-using static CrossSection.ObteZoIntComProject.mTypeConvertor.mWall;
-using static CrossSection.ObteZoIntComProject.mTypeConvertor.mDoc;
-using static CrossSection.ObteZoIntComProject.mGeometricG;
 
 namespace prjUE
     {
@@ -300,7 +288,7 @@ namespace prjUE
                 if (!lW[v1].FirstWallAboveSecondWall(lW[checked(v1 + 1)]))
                     try
                     {
-                        mGeometricG.CrossCorrection(doc, v1, ref lW);
+                        CrossCorrection(doc, v1, ref lW);
                     }
                     catch (Exception ex)
                     {

@@ -4,7 +4,7 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using RentaVex;
 using CheckMulti;
-using iCurve;
+using static iCurve;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System;
@@ -14,8 +14,6 @@ using FenriTro;
 
 namespace prjUE
 {
-    [TransactionAttribute(TransactionMode.Manual)]
-    [RegenerationAttribute(RegenerationOption.Manual)]
     public partial class prjUEMain : IExternalCommand, IExternalCommandAvailability
     {
         internal static object SplitArcHbrdFce2(bool bUhod, Arc cirline, Arc c, XYZ stkl)

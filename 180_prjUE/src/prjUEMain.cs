@@ -8,28 +8,10 @@ using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using WizardPickObjects;
 using Architecture = Autodesk.Revit.DB.Architecture;
-using FenriTro.Refactoring.Enums;
-using UESettings;
 using FenriTro.Refactoring.Points;
-using FenriTro.Refactoring.Enums;
-using FloorPhaseComboBox;
 using System.Windows.Controls;
-using FenriTro.Refactoring.WorkOnWalls;
-using FenriTro.Refactoring.Data;
-using FenriTro.Refactoring.PreparationTerrains;
-using FenriTro.Refactoring.Utilities;
-using FenriTro.Refactoring.ConstructMesh;
-using FenriTro.Parsers;
-using FenriTro.Refactoring.ProjectTriangles;
-using FenriTro.Refactoring.WorkFloors;
-using FenriTro.Refactoring.WorkRoads;
-using FenriTro.Refactoring.WorkShapedTopography;
-using FenriTro.Refactoring.WorkToposolid;
 using FenriTro.Refactoring.Links;
-using FenriTro.Refactoring.ToposolidBoundariesController;
-using FenriTro.Refactoring.ForProjectTriangles;
-using FenriTro.Refactoring.Extensions;
-using FenriTro.Refactoring.UESettings;
+using static FenriTro.Refactoring.UESettings;
 
 namespace prjUE
 {
@@ -176,7 +158,7 @@ namespace prjUE
         #endregion
 
         #region Client
-        public void OnSelectionChanged(object sender, MultiPickObject.SelectionChangedEventArgs e)
+        public void OnSelectionChanged(object sender, WizardPickObjects.MultiPickObject.SelectionChangedEventArgs e)
         {
             VALRARO.MVVM.VM.ViewModelManager.SetWallsCount(e.References.Count);
         }

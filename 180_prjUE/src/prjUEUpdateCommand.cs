@@ -31,7 +31,7 @@ using FenriTro.Refactoring.Entities;
 using FenriTro.Refactoring.Links;
 using FenriTro.Refactoring.Points;
 using FenriTro.Refactoring.SmallFunction;
-using FenriTro.Refactoring.UESettings;
+using static FenriTro.Refactoring.UESettings;
 using FenriTro.Refactoring.UIRevit;
 
 using Visibility = System.Windows.Visibility;
@@ -94,10 +94,10 @@ public class prjUEUpdateCommand : IExternalCommand, IExternalCommandAvailability
             failOpt.SetFailuresPreprocessor(new WarningSwallower());
             trCutTmp.SetFailureHandlingOptions(failOpt);
 
-            IEnumerable<ElementId> collectAllFilledRegionsFromView = CommonUtils.GetAllFilledRegionsFromView(doc, viewSection);
-            IEnumerable<ElementId> collectAllCurvesFromView1 = CommonUtils.GetAllCurvesFromView(doc, viewSection, MultiLangController.GetStringValueByVariableName("textBehindFrontLineName"));
-            IEnumerable<ElementId> collectAllCurvesFromView2 = CommonUtils.GetAllCurvesFromView(doc, viewSection, MultiLangController.GetStringValueByVariableName("textBehindBackLineName"));
-            IEnumerable<ElementId> collectAllCurvesFromView3 = CommonUtils.GetAllCurvesFromView(doc, viewSection, MultiLangController.GetStringValueByVariableName("textBehindExistingLineName"));
+            IEnumerable<ElementId> collectAllFilledRegionsFromView = FenriTro.Refactoring.SmallFunction.CommonUtils.GetAllFilledRegionsFromView(doc, viewSection);
+            IEnumerable<ElementId> collectAllCurvesFromView1 = FenriTro.Refactoring.SmallFunction.CommonUtils.GetAllCurvesFromView(doc, viewSection, MultiLangController.GetStringValueByVariableName("textBehindFrontLineName"));
+            IEnumerable<ElementId> collectAllCurvesFromView2 = FenriTro.Refactoring.SmallFunction.CommonUtils.GetAllCurvesFromView(doc, viewSection, MultiLangController.GetStringValueByVariableName("textBehindBackLineName"));
+            IEnumerable<ElementId> collectAllCurvesFromView3 = FenriTro.Refactoring.SmallFunction.CommonUtils.GetAllCurvesFromView(doc, viewSection, MultiLangController.GetStringValueByVariableName("textBehindExistingLineName"));
 
             dimensionsDataUpdate =
                 DimensionManager.GetAllDimensionsDataFromElementsWallLayout(
@@ -117,7 +117,7 @@ public class prjUEUpdateCommand : IExternalCommand, IExternalCommandAvailability
 
             // The view is cleaned only after the old dimension references have been read; swapping
             // these two steps would leave nothing to collect.
-            CommonUtils.CleanView(doc, viewSection);
+            FenriTro.Refactoring.SmallFunction.CommonUtils.CleanView(doc, viewSection);
 
             string keyRcp = keyRDP;
             double thicknessLeft = ViewModelManager.MainViewModel.DistanceToFrontLineInternal;

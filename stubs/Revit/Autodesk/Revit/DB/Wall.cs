@@ -65,6 +65,8 @@ namespace Autodesk.Revit.DB
             return document.AddElement(wall);
         }
 
+        public WallCrossSection CrossSection { get; set; } = WallCrossSection.Vertical;
+
         public bool Flipped { get; set; }
 
         public XYZ Orientation
