@@ -5,6 +5,8 @@ using Autodesk.Revit.UI;
 using FenriTro.Refactoring.Earth;
 using FenriTro.Refactoring.LineStyle;
 using FenriTro.Refactoring.Links;
+using FenriTro.Refactoring.Points;
+using FilledRegionMy_2024;
 using Xunit;
 using static EnvLoader.Tests.FilledRegionMyTests;
 
@@ -66,6 +68,33 @@ namespace EnvLoader.Tests
 
             Assert.Equal(new[] { 12.0, 3.0, 9.0 }, main.Select(p => p.Point.Z));
             Assert.All(main, p => Assert.True(p.OnEarth));
+        }
+            [Fact]
+        public void GetPointsOnElementsNearWalls_DropsEachPointOntoTheTopOfTheElements_AndKeepsAMissFlaggedOffTheGround()
+        {
+            var (doc, _) = Project();
+            var floor = NewFloor(doc, "Slab", NewMaterial(doc, "Concrete", ElementId.InvalidElementId));
+            var view3D = doc.AddElement(new View3D());
+
+            var points = GetPointsOnElementsNearWalls.Run(new List<ElementId> { floor.Id }, view3D, 20,
+                new List<XYZ> { new XYZ(2, 3, 0), new XYZ(30, 30, 5) }, new List<ElementsInLink>(), new VisibilityForLinks(true, false, true, false, false, false, false));
+
+            Assert.True(points[0].OnEarth);
+            Assert.Equal(floor.get_BoundingBox(view3D).Max.Z, points[0].Point.Z, 6);
+            Assert.Equal(2, points[0].Point.X, 6);
+            Assert.False(points[1].OnEarth);
+            Assert.Equal(5, points[1].Point.Z);
+        }
+
+        [Fact]
+        public void GetLevelElevationNewForCheck_ReadsALevelById_AndTakesSeaLevelOrTextForZero()
+        {
+            var doc = new Document();
+            var level = doc.AddElement(new Level { Name = "L2", Elevation = 12.5 });
+
+            Assert.Equal(12.5, ElevationBaseBL.GetLevelElevationNewForCheck(doc, level.Id.IntegerValue.ToString()));
+            Assert.Equal(0, ElevationBaseBL.GetLevelElevationNewForCheck(doc, ParamStrings_2024.ElBaseElBase_MeterOverSeaLevelEa));
+            Assert.Equal(0, ElevationBaseBL.GetLevelElevationNewForCheck(doc, "TOP_OF_DESIGNED_WALL"));
         }
     }
 }
