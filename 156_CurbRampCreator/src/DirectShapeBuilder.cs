@@ -74,6 +74,7 @@ internal sealed partial class DirectShapeBuilder : IRegenerationService
             HermiteSpline.Create(secondHalf, false)
         };
         curves.ForEach(part => CopySourceStyle(curve, part));
+        curves.ForEach(BoundDegeneratePart);
         return curves;
     }
 }

@@ -60,6 +60,14 @@ internal sealed class ServiceLocator
         return Instance.Value.Resolve<IRegenerationService>();
     }
 
+    /// <summary>
+    /// The pick filter of the four-point mode, a new one on each call.
+    /// </summary>
+    public static SelectionFilterBase GetSelectionFilter()
+    {
+        return Instance.Value.Resolve<SelectionFilterBase>();
+    }
+
     private T Resolve<T>()
     {
         var returnValue = _unityContainer.Resolve<T>();

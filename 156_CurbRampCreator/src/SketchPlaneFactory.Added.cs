@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 namespace CurbRampCreator; // the curb ramp tool's own classes: other parts hold global classes of the same names
 
 // The other half of SketchPlaneFactory: the helper points that frame the new work plane, the
-// height of the view's own sketch plane, and the work plane's view settings, which Reset puts back.
+// height over the elements in view, and the work plane's view settings, which Reset puts back.
 internal sealed partial class SketchPlaneFactory
 {
     /// <summary>
@@ -19,11 +19,19 @@ internal sealed partial class SketchPlaneFactory
     }
 
     /// <summary>
-    /// The height of the sketch plane the view had before; 0 without one.
+    /// One unit above the top of the merged boxes of the elements the pick filter allows and the
+    /// view shows (as 135's copy has it); the view must show at least one such element.
     /// </summary>
     private double GetPlaneElevationOffset()
     {
-        return _originalSketchPlane?.GetPlane().Origin.Z ?? 0;
+        SelectionFilterBase filter = ServiceLocator.GetSelectionFilter();
+        return new FilteredElementCollector(_activeDoc, _view3D.Id)
+            .WhereElementIsNotElementType()
+            .Where(filter.AllowElement)
+            .Where(IsElementIsolatedOrHidden)
+            .Select(GetElementBoudingBox)
+            .Where(box => box != null)
+            .Aggregate(AddElementBboxExtnents).Max.Z + 1;
     }
 
     /// <summary>
