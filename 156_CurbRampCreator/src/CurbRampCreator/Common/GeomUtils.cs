@@ -112,11 +112,11 @@ namespace CurbRampCreator.Common
 
                 var result0 = rTree.Intersects(intersection);
                 var result1 = rTree.Contains(intersection);
-                var final = result0.Union(result1);
+                var final = result0.Union(result1).Where(x => !sortedSet.Contains(x));
 
                 // Curves are only joined end to start within 0.001 feet. The candidates come from
-                // the box query, so a curve whose padded box misses the current one is never
-                // considered.
+                // the box query among the curves not yet placed, so a closed loop ends and the next
+                // loop starts; a curve whose padded box misses the current one is never considered.
                 Curve nextCurve = final.ToList().FirstOrDefault(x => (currentCurve.GetEndPoint(1) - x.GetEndPoint(0)).GetLength() < 0.001);
 
 

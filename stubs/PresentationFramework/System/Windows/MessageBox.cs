@@ -12,5 +12,11 @@ namespace System.Windows
             Console.WriteLine($"MessageBox {messageBoxText}");
             return MessageBoxResult.OK;
         }
+
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
+        {
+            Console.WriteLine($"MessageBox [{caption}] {messageBoxText}");
+            return MessageBoxResult.OK;
+        }
     }
 }
