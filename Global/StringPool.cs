@@ -3,5 +3,7 @@ internal static class StringPool
 {
     internal static string Get(int key) => "#" + key;
 
+    internal static string Get2(int key) => "#" + key;
+
     internal static string nr(int key) => "#" + key;
 }

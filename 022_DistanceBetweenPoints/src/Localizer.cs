@@ -3,13 +3,15 @@ using System.IO;
 using System.Reflection;
 using DistanceBetweenPoints.Common.MultilangManagerNS;
 
+namespace DistanceBetweenPoints; // the distance tool's own localizer: other parts hold global classes of the same name
+
 /// <summary>
 /// Looks up UI strings from an XML file and falls back to built-in Russian text when a key is
 /// missing or blank.
 /// </summary>
 internal static class Localizer
 {
-	private static MultiLan multiLangManager;
+	private static MultiLan.MultiLan multiLangManager;
 
 	private static readonly Dictionary<MultiLangKey, string> multiLangRussian = new Dictionary<MultiLangKey, string>
 	{
@@ -45,7 +47,7 @@ internal static class Localizer
 
 	public static void Initialize()
 	{
-		multiLangManager = new MultiLan(Path.Combine(GetLocalizationFilePath(), "Loclanaliz.xml"));
+		multiLangManager = new MultiLan.MultiLan(Path.Combine(GetLocalizationFilePath(), "Loclanaliz.xml"));
 	}
 
 	/// <summary>

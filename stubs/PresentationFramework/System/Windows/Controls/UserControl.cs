@@ -1,7 +1,7 @@
-// Stand-in for WPF's PresentationFramework under Mono: a control made of other controls (the curb ramp window's undo/redo buttons).
+// Stand-in for WPF's PresentationFramework under Mono: the base of the program's own controls; it draws nothing.
 namespace System.Windows.Controls
 {
-    public class UserControl : ContentControl
+    public class UserControl : FrameworkElement
     {
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the host (Revit API): the host application (version, language, its documents).
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Visual;
 
@@ -12,15 +13,22 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>Stand-in only: the rendering assets the host ships.</summary>
         public IList<Asset> Assets { get; } = new List<Asset>();
 
+        /// <summary>The background colour of the host's views (white, as the host's default).</summary>
+        public Color BackgroundColor { get; set; } = new Color(255, 255, 255);
+
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs> DocumentChanged;
 
         public IList<Document> Documents { get; } = new List<Document>();
 
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosingEventArgs> DocumentClosing;
+
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral;
 
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
         public event System.EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
+
+        public event System.EventHandler<Autodesk.Revit.DB.Events.FamilyLoadedIntoDocumentEventArgs> FamilyLoadedIntoDocument;
 
         public IList<Asset> GetAssets(AssetType assetType) => Assets;
 
@@ -39,6 +47,21 @@ namespace Autodesk.Revit.ApplicationServices
             string title = "Family" + (++_newFamilyCount);
             var document = new Document(this) { IsFamilyDocument = true, Title = title, OwnerFamily = new Family { Name = title } };
             document.ActiveView = document.AddElement(new ViewPlan { Name = "Ref. Level" });
+            Documents.Add(document);
+            return document;
+        }
+
+        /// <summary>Opens a document saved to a file (the stand-in's file holds the document's title); a family file (.rfa) opens as a family document. A document already open from that file is handed back.</summary>
+        public Document OpenDocumentFile(string modelPath)
+        {
+            if (string.IsNullOrEmpty(modelPath) || !System.IO.File.Exists(modelPath))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The file " + modelPath + " does not exist.");
+            var open = Documents.FirstOrDefault(d => d.PathName == modelPath && !d.IsClosed);
+            if (open != null)
+                return open;
+            string title = System.IO.File.ReadAllText(modelPath);
+            bool isFamily = string.Equals(System.IO.Path.GetExtension(modelPath), ".rfa", System.StringComparison.OrdinalIgnoreCase);
+            var document = new Document(this) { Title = title, PathName = modelPath, IsFamilyDocument = isFamily, OwnerFamily = isFamily ? new Family { Name = title } : null };
             Documents.Add(document);
             return document;
         }

@@ -8,17 +8,20 @@ namespace Autodesk.Revit.DB
             public static FailureDefinitionId ColumnInsideWall { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f001"));
         }
 
+        public static class CreationFailures
+        {
+            public static FailureDefinitionId CannotCreateCutoutError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c005"));
+            public static FailureDefinitionId CannotDrawWalls { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e202"));
+            public static FailureDefinitionId CannotDrawWallsError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e203"));
+            public static FailureDefinitionId CannotMakeWall { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e201"));
+        }
+
         public static class CutFailures
         {
             public static FailureDefinitionId CannotCutInstanceOutGenError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c003"));
             public static FailureDefinitionId CutoutNotCuttingAnything { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c001"));
             public static FailureDefinitionId CutoutNotCuttingAnythingDeleteOpening { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c002"));
             public static FailureDefinitionId HostCutoutForInsertionFailure { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c004"));
-        }
-
-        public static class CreationFailures
-        {
-            public static FailureDefinitionId CannotCreateCutoutError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000c005"));
         }
 
         public static class DimensionFailures
@@ -66,8 +69,16 @@ namespace Autodesk.Revit.DB
         }
         public static class SiteFailures
         {
-            public static FailureDefinitionId PointNotInSurface { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f005"));
+            public static FailureDefinitionId PointNotInSurface { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f006"));
         }
+        public static class SketchFailures
+        {
+            public static FailureDefinitionId NoLoops { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e102"));
+            public static FailureDefinitionId NoLoopsError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e103"));
+            public static FailureDefinitionId NoLoopsPath3d { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e104"));
+            public static FailureDefinitionId VarSketchInElementFailure { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e101"));
+        }
+
         public static class SlabFailures
         {
             public static FailureDefinitionId CantileverValueTooBig { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000b003"));
@@ -76,6 +87,13 @@ namespace Autodesk.Revit.DB
         {
             public static FailureDefinitionId SlabShapeEditFailedError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000b001"));
             public static FailureDefinitionId SlabShapeWarnVerticesDeleted { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000b002"));
+        }
+
+        public static class StairRampFailures
+        {
+            public static FailureDefinitionId BadRailingsError { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e102"));
+
+            public static FailureDefinitionId CannotCreateRailGeom { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e103"));
         }
     }
 }

@@ -26,6 +26,9 @@ namespace Autodesk.Revit.DB
             _graphicsStyles[GraphicsStyleType.Cut] = cutStyle;
         }
 
+        /// <summary>Model categories take bound parameters; annotation categories do not.</summary>
+        public bool AllowsBoundParameters => CategoryType == CategoryType.Model;
+
         public BuiltInCategory BuiltInCategory { get; }
 
         public CategoryType CategoryType => BuiltInCategory.ToString().Contains("Tags") || BuiltInCategory.ToString().Contains("Dimensions") ? CategoryType.Annotation : CategoryType.Model;
@@ -43,6 +46,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; }
 
+        public bool IsId(BuiltInCategory builtInCategory) => Id == new ElementId(builtInCategory);
+
         public bool IsVisibleInUI { get; set; } = true;
 
         public Color LineColor { get; set; } = new Color(0, 0, 0);
@@ -59,5 +64,7 @@ namespace Autodesk.Revit.DB
         public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) => _lineStyles[graphicsStyleType] = (lineWeight, GetLinePatternId(graphicsStyleType));
 
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
+
+        public bool get_Visible(View view) => !view.GetCategoryHidden(Id);
     }
 }

@@ -21,8 +21,8 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the geometry the element is made of (none for a plain element).</summary>
         internal virtual IEnumerable<GeometryObject> BuildGeometry() => null;
 
-        /// <summary>An element can be hidden in a view that it is not the view of.</summary>
-        public bool CanBeHidden(View view) => view.Id != Id;
+        /// <summary>An element can be hidden in a view that it is not the view of, if its category can be hidden there.</summary>
+        public bool CanBeHidden(View view) => view.Id != Id && (Category == null || view.CanCategoryBeHidden(Category.Id));
 
         public Category Category { get; set; }
 
@@ -68,6 +68,12 @@ namespace Autodesk.Revit.DB
 
         public IList<Guid> GetEntitySchemaGuids() => _entities.Keys.ToList();
 
+        /// <summary>The file the element was loaded from (a CAD link's type); null for an element of no file.</summary>
+        public ExternalFileReference GetExternalFileReference() => FileReference;
+
+        /// <summary>Stand-in only: the file the element was loaded from.</summary>
+        public ExternalFileReference FileReference { get; set; }
+
         public GeometryObject GetGeometryObjectFromReference(Reference reference)
         {
             if (reference.GeometryObject != null)
@@ -86,6 +92,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
 
+        public bool IsExternalFileReference() => FileReference != null;
+
         public bool IsHidden(View view) => view.HiddenElementIds.Contains(Id);
 
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
@@ -94,7 +102,7 @@ namespace Autodesk.Revit.DB
 
         public Location Location { get; set; }
 
-        public Parameter LookupParameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
+        public Parameter LookupParameter(string name) => WithBoundParameters().FirstOrDefault(p => p.Definition.Name == name);
 
         public virtual string Name { get; set; } = string.Empty;
 
@@ -105,11 +113,13 @@ namespace Autodesk.Revit.DB
             get
             {
                 var set = new ParameterSet();
-                foreach (var parameter in _parameters)
+                foreach (var parameter in WithBoundParameters())
                     set.Insert(parameter);
                 return set;
             }
         }
+
+        public ParameterMap ParametersMap => new ParameterMap(_parameters);
 
         public bool Pinned { get; set; }
 
@@ -164,6 +174,8 @@ namespace Autodesk.Revit.DB
             : geometry is PolyLine polyLine ? polyLine.GetCoordinates()
             : Enumerable.Empty<XYZ>();
 
+        public WorksetId WorksetId { get; set; } = WorksetId.InvalidWorksetId;
+
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 
         public Parameter get_Parameter(Guid guid) => _parameters.FirstOrDefault(p => p.GUID == guid);
@@ -178,6 +190,15 @@ namespace Autodesk.Revit.DB
             if (definition is ExternalDefinition external)
                 parameter.GUID = external.GUID;
             return parameter;
+        }
+
+        /// <summary>Stand-in only: the element's parameters, with those of the definitions the document binds to its category, as the host adds them to every element of the category.</summary>
+        private List<Parameter> WithBoundParameters()
+        {
+            if (Document != null && Category != null)
+                foreach (Definition definition in Document.ParameterBindings.DefinitionsFor(Category.BuiltInCategory))
+                    get_Parameter(definition);
+            return _parameters;
         }
 
         /// <summary>Stand-in only: takes the parameters of a definition off this element, as the host does when the definition's binding is removed.</summary>

@@ -6,11 +6,13 @@ namespace Autodesk.Revit.DB
 {
     public class ElementMulticategoryFilter : ElementFilter
     {
-        private readonly List<ElementId> _categoryIds;
+        private readonly HashSet<ElementId> _categoryIds;
+
+        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories) : this(categories, false) { }
 
         public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted)
         {
-            _categoryIds = categories.Select(c => new ElementId(c)).ToList();
+            _categoryIds = new HashSet<ElementId>(categories.Select(c => new ElementId(c)));
             Inverted = inverted;
         }
 

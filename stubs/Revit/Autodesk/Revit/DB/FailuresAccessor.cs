@@ -7,15 +7,23 @@ namespace Autodesk.Revit.DB
     public class FailuresAccessor
     {
         private readonly List<FailureMessage> _messages;
+        private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
 
-        internal FailuresAccessor(List<FailureMessage> messages)
+        private readonly Document _document;
+
+        internal FailuresAccessor(List<FailureMessage> messages, Document document = null)
         {
             _messages = messages;
+            _document = document;
         }
 
         public void DeleteAllWarnings() => _messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
 
         public void DeleteWarning(FailureMessageAccessor failure) => _messages.Remove(failure.Message);
+
+        public Document GetDocument() => _document;
+
+        public FailureHandlingOptions GetFailureHandlingOptions() => _failureHandlingOptions;
 
         public IList<FailureMessageAccessor> GetFailureMessages() => _messages.Select(m => new FailureMessageAccessor(m)).ToList();
 
@@ -35,5 +43,7 @@ namespace Autodesk.Revit.DB
             foreach (var failure in failures.ToList())
                 ResolveFailure(failure);
         }
+
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
     }
 }

@@ -5,6 +5,8 @@ namespace Autodesk.Revit.DB
 {
     public class Material : Element
     {
+        public ElementId AppearanceAssetId { get; set; } = ElementId.InvalidElementId;
+
         public Color Color { get; set; }
 
         /// <summary>Adds a material of the given name to the document.</summary>

@@ -15,7 +15,8 @@ namespace Autodesk.Revit.DB
         {
             var sets = _faceSets.Select(s => s.Where(f => f.IsValidObject).ToList()).Where(s => s.Any()).ToList();
             var objects = sets
-                .Select(s => Target == TessellatedShapeBuilderTarget.Mesh ? (GeometryObject)ToMesh(s) : new Solid(s.Select(f => new PlanarFace(f.GetBoundaryLoops()))))
+                .Select(s => Target == TessellatedShapeBuilderTarget.Mesh ? (GeometryObject)ToMesh(s)
+                    : new Solid(s.Select(f => new PlanarFace(f.GetBoundaryLoops()) { MaterialElementId = f.MaterialId })) { GraphicsStyleId = GraphicsStyleId })
                 .ToList();
             _result = new TessellatedShapeBuilderResult(objects, _faceSets.Any(s => s.Any(f => !f.IsValidObject)), sets.Any(IsOpen));
         }
@@ -61,6 +62,8 @@ namespace Autodesk.Revit.DB
         public TessellatedShapeBuilderFallback Fallback { get; set; } = TessellatedShapeBuilderFallback.Mesh;
 
         public TessellatedShapeBuilderResult GetBuildResult() => _result;
+
+        public ElementId GraphicsStyleId { get; set; } = ElementId.InvalidElementId;
 
         public void OpenConnectedFaceSet(bool isSolid) => _faceSets.Add(new List<TessellatedFace>());
 

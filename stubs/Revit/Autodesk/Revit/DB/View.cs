@@ -6,25 +6,45 @@ namespace Autodesk.Revit.DB
 {
     public class View : Element
     {
+        private readonly List<ElementId> _filters = new List<ElementId>();
+        private readonly HashSet<int> _hiddenWorksets = new HashSet<int>();
+        private List<ElementId> _nonControlledTemplateParameterIds = new List<ElementId>();
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
-
-        private readonly HashSet<ElementId> _hiddenCategories = new HashSet<ElementId>();
-
-        public bool CanCategoryBeHidden(ElementId categoryId) => true;
-
-        public bool GetCategoryHidden(ElementId categoryId) => _hiddenCategories.Contains(categoryId);
-
-        public void SetCategoryHidden(ElementId categoryId, bool hide)
-        {
-            if (hide)
-                _hiddenCategories.Add(categoryId);
-            else
-                _hiddenCategories.Remove(categoryId);
-        }
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
+        public bool CanBePrinted => !IsTemplate && ViewType != ViewType.Schedule && ViewType != ViewType.Undefined;
+
+        /// <summary>Every category can be hidden here but an invalid one, unless a template controls the view's category visibility or the view is a schedule or sheet.</summary>
+        public bool CanCategoryBeHidden(ElementId categoryId) =>
+            categoryId != null && categoryId != ElementId.InvalidElementId && ViewTemplateId == ElementId.InvalidElementId && AreGraphicsOverridesAllowed();
+
+        /// <summary>Temporary hiding and isolating work in views that show the model (not in schedules or sheets).</summary>
+        public bool CanUseTemporaryVisibilityModes() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
+
+        /// <summary>Makes the temporary isolation lasting: every other element of the document is hidden in the view.</summary>
+        public void ConvertTemporaryHideIsolateToPermanent()
+        {
+            if (!TemporarilyIsolatedElementIds.Any())
+                return;
+            HiddenElementIds.UnionWith(Document.Elements.Where(e => e != this && !TemporarilyIsolatedElementIds.Contains(e.Id)).Select(e => e.Id));
+            TemporarilyIsolatedElementIds = new HashSet<ElementId>();
+        }
+
+        /// <summary>A template made of the view: a view template element holding the view's settings.</summary>
+        public View CreateViewTemplate()
+        {
+            var template = (View)System.Activator.CreateInstance(GetType(), true);
+            template.IsTemplate = true;
+            template.Name = Name;
+            template.ViewType = ViewType;
+            template.DisplayStyle = DisplayStyle;
+            return Document.AddElement(template);
+        }
+
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
+
+        public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;
 
         public ElementId Duplicate(ViewDuplicateOption duplicateOption)
         {
@@ -42,15 +62,26 @@ namespace Autodesk.Revit.DB
             return Document.AddElement(copy).Id;
         }
 
+        /// <summary>The level the view is associated with (null for views without one).</summary>
+        public Level GenLevel { get; set; }
+
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
 
-        /// <summary>The parameters the template leaves to each view: none, a template controls all of them.</summary>
-        public ICollection<ElementId> GetNonControlledTemplateParameterIds() => new List<ElementId>();
+        public bool GetCategoryHidden(ElementId categoryId) => HiddenCategoryIds.Contains(categoryId);
+
+        /// <summary>The filters applied to the view.</summary>
+        public ICollection<ElementId> GetFilters() => _filters.ToList();
+
+        /// <summary>The parameters the template leaves to each view: none until they are set, a template controls all of them.</summary>
+        public ICollection<ElementId> GetNonControlledTemplateParameterIds() => _nonControlledTemplateParameterIds.ToList();
 
         /// <summary>The parameters the view, as a template, may control: its own.</summary>
         public ICollection<ElementId> GetTemplateParameterIds() =>
             GetOrderedParameters().Select(p => p.Definition is InternalDefinition d ? new ElementId(d.BuiltInParameter) : p.Id).ToList();
+
+        /// <summary>Stand-in only: the categories hidden in the view.</summary>
+        public ISet<ElementId> HiddenCategoryIds { get; } = new HashSet<ElementId>();
 
         /// <summary>Stand-in only: the elements hidden in this view.</summary>
         public ISet<ElementId> HiddenElementIds { get; } = new HashSet<ElementId>();
@@ -70,20 +101,55 @@ namespace Autodesk.Revit.DB
 
         public void IsolateElementsTemporary(ICollection<ElementId> elementIds) => TemporarilyIsolatedElementIds = new HashSet<ElementId>(elementIds);
 
+        /// <summary>An element is visible unless the view hides it, hides it for now, or isolates others.</summary>
+        public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId elementId) =>
+            !HiddenElementIds.Contains(elementId) && !TemporarilyHiddenElementIds.Contains(elementId)
+            && (TemporarilyIsolatedElementIds.Count == 0 || TemporarilyIsolatedElementIds.Contains(elementId));
+
         public bool IsInTemporaryViewMode(TemporaryViewMode mode) =>
             mode == TemporaryViewMode.TemporaryHideIsolate ? TemporarilyHiddenElementIds.Count > 0 || TemporarilyIsolatedElementIds.Count > 0
             : TemporaryViewModes.RevealHiddenElements;
 
+        public bool IsWorksetVisible(WorksetId worksetId) => !_hiddenWorksets.Contains(worksetId.IntegerValue);
+
         public bool IsTemplate { get; set; }
 
+        /// <summary>Stand-in only: whether the view shows its active work plane.</summary>
+        public bool IsWorkPlaneShown => WorkPlaneGrids().Any();
+
         public XYZ Origin { get; set; } = XYZ.Zero;
+
+        public void RemoveFilter(ElementId filterElementId) => _filters.Remove(filterElementId);
 
         public XYZ RightDirection { get; set; } = XYZ.BasisX;
 
         public int Scale { get; set; } = 100;
 
+        public void SetCategoryHidden(ElementId categoryId, bool hide)
+        {
+            if (!CanCategoryBeHidden(categoryId))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The view's template controls its category visibility.");
+            if (hide)
+                HiddenCategoryIds.Add(categoryId);
+            else
+                HiddenCategoryIds.Remove(categoryId);
+        }
+
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) =>
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);
+
+        /// <summary>The parameters that a template applied to the view does not control.</summary>
+        public void SetNonControlledTemplateParameterIds(ICollection<ElementId> newSet) => _nonControlledTemplateParameterIds = newSet.ToList();
+
+        public void SetWorksetVisibility(WorksetId worksetId, WorksetVisibility visible)
+        {
+            if (visible == WorksetVisibility.Hidden)
+                _hiddenWorksets.Add(worksetId.IntegerValue);
+            else
+                _hiddenWorksets.Remove(worksetId.IntegerValue);
+        }
+
+        public int ShadowIntensity { get; set; }
 
         public SketchPlane SketchPlane { get; set; }
 
@@ -93,6 +159,10 @@ namespace Autodesk.Revit.DB
             if (!WorkPlaneGrids().Any())
                 Document.AddElement(new Element { Category = new Category(BuiltInCategory.OST_IOSSketchGrid), OwnerViewId = Id });
         }
+
+        public SunAndShadowSettings SunAndShadowSettings { get; } = new SunAndShadowSettings();
+
+        public int SunlightIntensity { get; set; }
 
         /// <summary>Stand-in only: the elements the view shows alone for now; none while no isolation is on.</summary>
         public ISet<ElementId> TemporarilyIsolatedElementIds { get; private set; } = new HashSet<ElementId>();

@@ -1,13 +1,15 @@
-// Stand-in for the host (Revit API): collects the curves of a wireframe shape for a direct shape.
+// Stand-in for the host (Revit API): builds the curves of a wireframe direct shape.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class WireframeBuilder
+    public class WireframeBuilder : ShapeBuilder
     {
-        public void AddCurve(Curve curve) => Curves.Add(curve);
+        private readonly List<Curve> _curves = new List<Curve>();
 
-        /// <summary>Stand-in only: the curves added.</summary>
-        internal List<GeometryObject> Curves { get; } = new List<GeometryObject>();
+        public void AddCurve(Curve curve) => _curves.Add(curve);
+
+        internal override IList<GeometryObject> GetGeometry() => _curves.Cast<GeometryObject>().ToList();
     }
 }

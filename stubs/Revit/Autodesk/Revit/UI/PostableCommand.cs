@@ -5,6 +5,9 @@ namespace Autodesk.Revit.UI
     {
         AcquireCoordinates,
         Location,
-        ModelLine
+        ModelLine,
+        PlacePoint,
+        ProjectUnits,
+        ReferencePlane
     }
 }

@@ -26,6 +26,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
                 return (T)Activator.CreateInstance(typeof(List<>).MakeGenericType(field.ValueType));
             if (field.ContainerType == ContainerType.Map)
                 return (T)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(field.KeyType, field.ValueType));
+            // Like the host's, a text field that was never set reads as empty text.
+            if (field.ValueType == typeof(string))
+                return (T)(object)string.Empty;
             return default(T);
         }
 
@@ -34,6 +37,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public T Get<T>(Field field, DisplayUnitType displayUnitType) => Get<T>(field.FieldName);
 
         public T Get<T>(Field field, ForgeTypeId unitTypeId) => Get<T>(field.FieldName);
+
+        public T Get<T>(string fieldName, DisplayUnitType displayUnitType) => Get<T>(fieldName);
 
         /// <summary>Values are kept in the unit they are set in; a caller that reads in the unit it wrote gets the value back.</summary>
         public T Get<T>(string fieldName, ForgeTypeId unitTypeId) => Get<T>(fieldName);
@@ -52,11 +57,15 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Schema Schema { get; }
 
+        public Guid SchemaGUID => Schema?.GUID ?? Guid.Empty;
+
         public void Set<T>(string fieldName, T value)
         {
             GetFieldOrThrow(fieldName);
             _values[fieldName] = value;
         }
+
+        public void Set<T>(string fieldName, T value, DisplayUnitType displayUnitType) => Set(fieldName, value);
 
         public void Set<T>(string fieldName, T value, ForgeTypeId unitTypeId) => Set(fieldName, value);
 
