@@ -6,6 +6,8 @@ using AssemblyContentParameterSettings;
 
 namespace Converters
 {
+    using Localizer = AssemblyContentParameterSettings.Localizer; // inside the namespace: the global Localizer (111's) is in the build too
+
     internal sealed partial class TextConverter : IValueConverter
     {
         public TextConverter() { }

@@ -12,6 +12,7 @@ using System.Dynamic;
 using System.IO;
 using System.Linq;
 using Parameter = Autodesk.Revit.DB.Parameter;
+using ParameterType = AssemblyContentParameterSettings.ParametersBL.ParameterType;
 
 namespace AssemblyContentParameterSettings.Common
 {
@@ -147,11 +148,11 @@ namespace AssemblyContentParameterSettings.Common
                     {
                         if (resultList.Count > 1)
                         {
-                            valuesSequence = valuesSequence + Environment.NewLine + string.Join(tabSeparator, resultList);
+                            valuesSequence = valuesSequence + System.Environment.NewLine + string.Join(tabSeparator, resultList);
                         }
                         else
                         {
-                            valuesSequence = valuesSequence + Environment.NewLine + resultList.First();
+                            valuesSequence = valuesSequence + System.Environment.NewLine + resultList.First();
                         }
                     }
                 }
@@ -296,7 +297,7 @@ namespace AssemblyContentParameterSettings.Common
                                 {
                                     if (resultList.Count > 1)
                                     {
-                                        valuesSequence = valuesSequence + Environment.NewLine + string.Join(tabSeparator, resultList);
+                                        valuesSequence = valuesSequence + System.Environment.NewLine + string.Join(tabSeparator, resultList);
                                     }
                                     else
                                     {
@@ -305,7 +306,7 @@ namespace AssemblyContentParameterSettings.Common
                                         // nothing, later one-value lines are dropped.
                                         if (valuesSequence != string.Empty)
                                         {
-                                            valuesSequence = valuesSequence + Environment.NewLine + resultList.First();
+                                            valuesSequence = valuesSequence + System.Environment.NewLine + resultList.First();
                                         }
                                     }
                                 }
@@ -326,7 +327,7 @@ namespace AssemblyContentParameterSettings.Common
             if (isUpdater == false)
             {
                 t = new Transaction(activeDoc);
-                t.Start(MultiLanguage.Translate("Nswer"));
+                t.Start(Localizer.Translate("Nswer"));
             }
             if (valuesSequence == string.Empty)
             {
@@ -689,7 +690,7 @@ namespace AssemblyContentParameterSettings.Common
         {
             var list = new List<FamlParameter>();
             var general = new FamlParameter();
-            general.Name = MultiLanguage.Translate("Amount");
+            general.Name = Localizer.Translate("Amount");
             general.GeneralParametersName = GeneralParameters.Amount;
             general.ParameterType = ParameterType.General;
             general.GlobalType = GlobalType.General;
@@ -756,7 +757,7 @@ namespace AssemblyContentParameterSettings.Common
             var tg = new TransactionGroup(doc);
             try
             {
-                tg.Start((MultiLanguage.Translate("Proverka parametra assemblikontent ustanovlen summa vseh maxkolichestvo")));
+                tg.Start((Localizer.Translate("Proverka parametra assemblikontent ustanovlen summa vseh maxkolichestvo")));
                 AssemblyInstance assemblyAdsk = null;
 
                 Wall dummyWall = null;
@@ -766,7 +767,7 @@ namespace AssemblyContentParameterSettings.Common
                     // The warning handler is attached only while the wall is created and is
                     // removed right after the commit.
                     doc.Application.FailuresProcessing += AssemblyContentParameterSettings.Messages.DeleteWarning.DeleteDummyWallWarn;
-                    t.Start(MultiLanguage.Translate("Sozdanie dummywall"));
+                    t.Start(Localizer.Translate("Sozdanie dummywall"));
                     dummyWall = CreateDummyWall(doc);
                     t.Commit();
                     doc.Application.FailuresProcessing -= AssemblyContentParameterSettings.Messages.DeleteWarning.DeleteDummyWallWarn;
@@ -902,7 +903,7 @@ namespace AssemblyContentParameterSettings.Common
 
             Transaction t = null;
             t = new Transaction(doc);
-            t.Start(MultiLanguage.Translate("Nswnp"));
+            t.Start(Localizer.Translate("Nswnp"));
             // Binding happens inside a transaction, and Regenerate makes the new parameter visible
             // to later reads in the same session.
             doc.ParameterBindings.Insert(definition, binding);

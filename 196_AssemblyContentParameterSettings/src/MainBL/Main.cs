@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Parameter = Autodesk.Revit.DB.Parameter;
 
 namespace AssemblyContentParameterSettings.MainBL
 {

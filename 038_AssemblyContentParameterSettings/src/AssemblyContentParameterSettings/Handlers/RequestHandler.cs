@@ -63,7 +63,7 @@ namespace AssemblyContentParameterSettings.Handlers
             }
             catch (Exception ex)
             {
-                MessageBox.Show(Localizer.Translate(AppMessages.ExceptionHandling) + Environment.NewLine + Environment.NewLine + Localizer.Translate(AppMessages.DEVELOPER) + ApplicationConstants.DEVEXTENTION + ex.ToString(), Localizer.Translate(AppMessages.AdditionalManuallyTitle), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(Localizer.Translate(AppMessages.ExceptionHandling) + System.Environment.NewLine + System.Environment.NewLine + Localizer.Translate(AppMessages.DEVELOPER) + ApplicationConstants.DEVEXTENTION + ex.ToString(), Localizer.Translate(AppMessages.AdditionalManuallyTitle), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // After a failure, all shared state goes back to the Main request with documents
                 // cleared, so the next run starts fresh.
                 ApplicationSettings.ResetAllSettings();

@@ -10,6 +10,13 @@ namespace AssemblyContentParameterSettings.ParametersBL
     public class FamlParameter : INotifyPropertyChanged
     {
         /// <summary>
+        /// The name of the general description parameter, the one the assembly tag's description stands for.
+        /// </summary>
+        public static string DS_ASSEMBLY_DESCRIPTION_NAME
+        {
+            get { return Localizer.Translate(HelperStrings.DescriptionLocale); }
+        }
+        /// <summary>
         /// Событие изменения свойств класса.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
@@ -273,6 +280,13 @@ namespace AssemblyContentParameterSettings.ParametersBL
         {
             get { return familyName; }
             set { familyName = value; }
+        }
+        /// <summary>
+        /// Whether the parameter is a shared parameter (taken from its type).
+        /// </summary>
+        public bool IsShared
+        {
+            get { return parameterType == ParameterType.Shared; }
         }
         /// <summary>
         /// Нужно для понимания, нужно ли будет отделять от других параметров.

@@ -15,12 +15,16 @@ namespace Autodesk.Revit.ApplicationServices
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs> DocumentChanged;
 
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosingEventArgs> DocumentClosing;
+
         public IList<Document> Documents { get; } = new List<Document>();
 
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral;
 
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
         public event System.EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
+
+        public event System.EventHandler<Autodesk.Revit.DB.Events.FamilyLoadedIntoDocumentEventArgs> FamilyLoadedIntoDocument;
 
         public IList<Asset> GetAssets(AssetType assetType) => Assets;
 
@@ -42,6 +46,13 @@ namespace Autodesk.Revit.ApplicationServices
             Documents.Add(document);
             return document;
         }
+
+        /// <summary>Stand-in only: raises DocumentClosing, as the host does before it closes a document.</summary>
+        public void RaiseDocumentClosing(Document document) => DocumentClosing?.Invoke(this, new Autodesk.Revit.DB.Events.DocumentClosingEventArgs(document));
+
+        /// <summary>Stand-in only: raises FamilyLoadedIntoDocument, as the host does after a family file is loaded into a document.</summary>
+        public void RaiseFamilyLoadedIntoDocument(Document document, string familyName, string familyPath) =>
+            FamilyLoadedIntoDocument?.Invoke(this, new Autodesk.Revit.DB.Events.FamilyLoadedIntoDocumentEventArgs(document, familyName, familyPath));
 
         public DefinitionFile OpenSharedParameterFile() => string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : DefinitionFile.Open(SharedParametersFilename);
         /// <summary>Stand-in only: raises FailuresProcessing with the given failures, as the host does when a transaction commits.</summary>

@@ -25,6 +25,8 @@ namespace Autodesk.Revit.ApplicationServices
 
         public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
 
+        public event EventHandler<FamilyLoadedIntoDocumentEventArgs> FamilyLoadedIntoDocument;
+
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 
         /// <summary>Stand-in only: raises DocumentCreated, as the host does after a new project.</summary>
@@ -53,6 +55,7 @@ namespace Autodesk.Revit.ApplicationServices
                 case nameof(DocumentCreated): return DocumentCreated?.GetInvocationList().Length ?? 0;
                 case nameof(DocumentOpened): return DocumentOpened?.GetInvocationList().Length ?? 0;
                 case nameof(DocumentSaving): return DocumentSaving?.GetInvocationList().Length ?? 0;
+                case nameof(FamilyLoadedIntoDocument): return FamilyLoadedIntoDocument?.GetInvocationList().Length ?? 0;
                 default: return 0;
             }
         }

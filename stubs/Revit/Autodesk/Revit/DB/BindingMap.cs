@@ -19,6 +19,11 @@ namespace Autodesk.Revit.DB
             _bindings.TryGetValue(definition, out var binding) && binding is ElementBinding e && (binding is TypeBinding) == (element is ElementType)
             && element.Category != null && e.Categories.Any(c => c.BuiltInCategory == element.Category.BuiltInCategory);
 
+        /// <summary>Stand-in only: the bound shared definition of the GUID, or null.</summary>
+        internal Definition DefinitionOf(System.Guid guid) => _bindings.Keys.OfType<ExternalDefinition>().FirstOrDefault(d => d.GUID == guid);
+
+        public bool Insert(Definition definition, Binding binding) => Insert(definition, binding, null);
+
         public bool Insert(Definition definition, Binding binding, ForgeTypeId groupTypeId)
         {
             if (!_document.IsModifiable)
@@ -47,7 +52,7 @@ namespace Autodesk.Revit.DB
         internal static StorageType StorageTypeOf(Definition definition)
         {
             var dataType = definition.GetDataType();
-            return dataType.Equals(SpecTypeId.String.Text) ? StorageType.String
+            return dataType.Equals(SpecTypeId.String.Text) || dataType.Equals(SpecTypeId.String.MultilineText) ? StorageType.String
                 : dataType.Equals(SpecTypeId.Boolean.YesNo) ? StorageType.Integer
                 : StorageType.Double;
         }

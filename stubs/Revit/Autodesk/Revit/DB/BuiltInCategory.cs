@@ -4,6 +4,8 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         INVALID = -1,
+        OST_Assemblies = -2000267,
+        OST_AssemblyTags = -2000268,
         OST_CurveArray = -2000200,
         OST_CurveArraySketch = -2000201,
         OST_DetailComponents = -2002000,
@@ -18,6 +20,7 @@ namespace Autodesk.Revit.DB
         OST_GenericModel = -2000151,
         OST_IOSSketchGrid = -2000510,
         OST_IOSAreaSchemeLines = -2000290,
+        OST_Levels = -2000240,
         OST_Lines = -2000051,
         OST_ProjectBasePoint = -2001271,
         OST_Ramps = -2000180,

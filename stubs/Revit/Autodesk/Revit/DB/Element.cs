@@ -18,6 +18,9 @@ namespace Autodesk.Revit.DB
             document.AddElement(this);
         }
 
+        /// <summary>The assembly the element is a member of, or invalid.</summary>
+        public ElementId AssemblyInstanceId { get; internal set; } = ElementId.InvalidElementId;
+
         /// <summary>Stand-in only: the geometry the element is made of (none for a plain element).</summary>
         internal virtual IEnumerable<GeometryObject> BuildGeometry() => null;
 
@@ -163,7 +166,9 @@ namespace Autodesk.Revit.DB
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 
-        public Parameter get_Parameter(Guid guid) => _parameters.FirstOrDefault(p => p.GUID == guid);
+        /// <summary>The element's parameter of the shared GUID; one the document binds to the element's category comes with it.</summary>
+        public Parameter get_Parameter(Guid guid) => _parameters.FirstOrDefault(p => p.GUID == guid)
+            ?? (Document?.ParameterBindings.DefinitionOf(guid) is Definition definition ? get_Parameter(definition) : null);
 
         /// <summary>The element's parameter of the definition; a definition the document binds to the element's category comes with it, as the host adds a bound parameter to every element of the category.</summary>
         public Parameter get_Parameter(Definition definition)

@@ -14,6 +14,8 @@ namespace Autodesk.Revit.DB
 
         public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(Document == null ? new List<ElementId>() : Document.Elements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
 
+        public bool IsEditable { get; set; } = true;
+
         public bool IsInPlace { get; set; }
 
         public bool IsShared { get; set; }

@@ -35,6 +35,7 @@ namespace Autodesk.Revit.DB
         }
         public static class String
         {
+            public static ForgeTypeId MultilineText { get; } = new ForgeTypeId("autodesk.spec:spec.multilineText-2.0.0");
             public static ForgeTypeId Text { get; } = new ForgeTypeId("autodesk.spec:spec.string-2.0.0");
         }
     }

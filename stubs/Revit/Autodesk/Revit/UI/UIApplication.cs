@@ -32,6 +32,15 @@ namespace Autodesk.Revit.UI
 
         public Rectangle MainWindowExtents { get; set; } = new Rectangle(0, 0, 1920, 1040);
 
+        /// <summary>Makes the session's document saved at the path the active one (the stand-in opens no files of its own).</summary>
+        public UIDocument OpenAndActivateDocument(string fileName)
+        {
+            var document = System.Linq.Enumerable.FirstOrDefault(Application.Documents, d => d.PathName == fileName);
+            if (document == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The document " + fileName + " is not open in the session.");
+            return ActiveUIDocument = new UIDocument(document);
+        }
+
         public void PostCommand(RevitCommandId commandId) => PostedCommands.Add(commandId);
 
         /// <summary>Commands posted to run after the current API call, in order; the host runs them, this stand-in keeps them.</summary>

@@ -1,0 +1,10 @@
+namespace AssemblyContentParameterSettings.AssemblyContentParameterWPF
+{
+    /// <summary>
+    /// A window that can be closed from outside.
+    /// </summary>
+    public interface ICloseable
+    {
+        void Close();
+    }
+}

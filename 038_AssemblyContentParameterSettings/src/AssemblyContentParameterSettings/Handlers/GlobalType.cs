@@ -1,0 +1,10 @@
+namespace AssemblyContentParameterSettings.Handlers
+{
+    /// <summary>
+    /// Type of the current active command.
+    /// </summary>
+    public enum GlobalType
+    {
+        Run
+    }
+}

@@ -1,0 +1,45 @@
+// Stand-in for the host (Revit API): an assembly of member elements, in the Assemblies category; its name is its type's.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class AssemblyInstance : Element
+    {
+        private readonly List<ElementId> _memberIds = new List<ElementId>();
+
+        public string AssemblyTypeName { get; set; }
+
+        /// <summary>Creates the assembly of the members (their document must be in a transaction); the members know their assembly, and the type is named after the naming category, numbered in the document.</summary>
+        public static AssemblyInstance Create(Document document, ICollection<ElementId> assemblyMemberIds, ElementId namingCategoryId)
+        {
+            if (!document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            if (assemblyMemberIds == null || assemblyMemberIds.Count == 0 || assemblyMemberIds.Any(id => document.GetElement(id) == null))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The members are not elements of the document.");
+            var naming = document.Settings.Categories.Cast<Category>().FirstOrDefault(c => c.Id == namingCategoryId);
+            int number = document.Elements.OfType<AssemblyInstance>().Count() + 1;
+            var assembly = new AssemblyInstance
+            {
+                Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Assemblies),
+                NamingCategoryId = namingCategoryId,
+                AssemblyTypeName = (naming?.Name ?? "Assembly") + " " + number
+            };
+            assembly._memberIds.AddRange(assemblyMemberIds);
+            document.AddElement(assembly);
+            foreach (var id in assemblyMemberIds)
+                document.GetElement(id).AssemblyInstanceId = assembly.Id;
+            return assembly;
+        }
+
+        public ICollection<ElementId> GetMemberIds() => _memberIds.Where(id => Document?.GetElement(id) != null).ToList();
+
+        public override string Name
+        {
+            get => AssemblyTypeName;
+            set => AssemblyTypeName = value;
+        }
+
+        public ElementId NamingCategoryId { get; set; } = ElementId.InvalidElementId;
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the host (Revit API): what the host hands the FamilyLoadedIntoDocument handlers: the document loaded into, and the family's name and folder.
+using System;
+
+namespace Autodesk.Revit.DB.Events
+{
+    public class FamilyLoadedIntoDocumentEventArgs : EventArgs
+    {
+        public FamilyLoadedIntoDocumentEventArgs(Document document, string familyName, string familyPath)
+        {
+            Document = document;
+            FamilyName = familyName;
+            FamilyPath = familyPath;
+        }
+
+        public Document Document { get; }
+
+        public string FamilyName { get; }
+
+        public string FamilyPath { get; }
+    }
+}
