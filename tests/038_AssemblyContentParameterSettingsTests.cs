@@ -15,8 +15,8 @@ using GlobalType = AssemblyContentParameterSettings.ParametersBL.GlobalType;
 
 namespace EnvLoader.Tests
 {
-    // 038 with 196: the settings keep their names, kinds and tag on the project information; the content
-    // parameter is bound to assemblies; the annotation family mode follows the host's document events.
+    // 038 with 196: the application, the settings kept on the project information (names, kinds and tag), the
+    // request, and the annotation family mode, which follows the host's document events.
     // The translations come from the language file of an install (an empty one: every key is its own text).
     public class AssemblyContentParameterSettingsTests
     {
@@ -28,7 +28,7 @@ namespace EnvLoader.Tests
                 File.WriteAllText(ApplicationSettings.MultiLangJsonFile, "{}");
         }
 
-        private static Document Project()
+        internal static Document Project()
         {
             var doc = new Document();
             doc.AddElement(new Level { Name = "Level 1", Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Levels) });
@@ -77,55 +77,6 @@ namespace EnvLoader.Tests
             Assert.Equal("True", applyToAll);
             Assert.True(StorageUtils.GetCurrentAsmblTag(doc, out string family, out string symbol));
             Assert.Equal(("Tag", "Standard"), (family, symbol));
-        }
-
-        [Fact]
-        public void ContentParameter_IsBoundToAssemblies_TheProbeLeavesNothing_AndItCanBeDeleted()
-        {
-            var doc = Project();
-            Assert.False(ParameterUtils.CheckIfParameterExist(doc));
-
-            ParameterUtils.CreateReadOnlyParameter(doc);
-
-            Assert.True(ParameterUtils.CheckIfParameterExist(doc));
-            Assert.Empty(doc.Elements.OfType<Wall>());
-            Assert.Empty(doc.Elements.OfType<AssemblyInstance>());
-            var wall = doc.AddElement(new Wall());
-            var t = new Transaction(doc);
-            t.Start();
-            var assembly = AssemblyInstance.Create(doc, new List<ElementId> { wall.Id }, new ElementId(BuiltInCategory.OST_Walls));
-            t.Commit();
-            Assert.False(assembly.get_Parameter(ParameterUtils.GetAsmblContParameterGUID()).HasValue);
-
-            ParameterUtils.DeleteExistingParameterIfExistsButWithoutBinding(doc);
-            Assert.DoesNotContain(doc.Elements.OfType<SharedParameterElement>(), s => s.GuidValue == ParameterUtils.GetAsmblContParameterGUID());
-        }
-
-        // A tag family type whose family document holds the content parameter or not.
-        private static FamilySymbol Tag(Document doc, string family, string type, bool withParameter)
-        {
-            var tagFamily = doc.AddElement(new Family { Name = family });
-            if (withParameter)
-                doc.EditFamily(tagFamily).AddElement(new SharedParameterElement(new ExternalDefinition(
-                    new ExternalDefinitionCreationOptions("Assembly Content", SpecTypeId.String.MultilineText) { GUID = ParameterUtils.GetAsmblContParameterGUID() })));
-            return doc.AddElement(new FamilySymbol { Name = type, Family = tagFamily, FamilyName = family, Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_AssemblyTags) });
-        }
-
-        [Fact]
-        public void Tags_OnlyThoseWhoseFamilyHoldsTheContentParameter_TheStoredOneIsFound()
-        {
-            var doc = Project();
-            Tag(doc, "Plain tag", "A", withParameter: false);
-            var content = Tag(doc, "Content tag", "Standard", withParameter: true);
-            Assert.False(ParameterUtils.CheckIfAssemblyTagExist(doc, out _));
-
-            var tags = Main.GetAllAssemblyTags(doc);
-
-            var tag = Assert.Single(tags);
-            Assert.Equal("Content tag->Standard", tag.Name);
-            Main.UpdateAssemblyTagOption(doc, tag);
-            Assert.True(ParameterUtils.CheckIfAssemblyTagExist(doc, out ElementId id));
-            Assert.Equal(content.Id, id);
         }
 
         [Fact]

@@ -1,25 +1,28 @@
 using System.IO;
 using TreeAreaOutline.Settings;
 
-static class LocalizationHelper
+namespace TreeAreaOutline
 {
-  private static MultiLan multiLan;
-
-  internal static string Localize(string key)
+  static class LocalizationHelper
   {
-    string text = string.Empty;
-    // The shared translation file takes priority over the built-in resources and is loaded once,
-    // on first use.
-    if (File.Exists(GlobalSettings.MultiLangJsonFile))
+    private static MultiLan.MultiLan multiLan;
+
+    internal static string Localize(string key)
     {
-      if (multiLan == null)
-        multiLan = new MultiLan(GlobalSettings.MultiLangJsonFile);
-      // The file's presence is checked on every call, so deleting it later switches back to the
-      // built-in resources.
-      text = multiLan.Translate(key);
+      string text = string.Empty;
+      // The shared translation file takes priority over the built-in resources and is loaded once,
+      // on first use.
+      if (File.Exists(GlobalSettings.MultiLangJsonFile))
+      {
+        if (multiLan == null)
+          multiLan = new MultiLan.MultiLan(GlobalSettings.MultiLangJsonFile);
+        // The file's presence is checked on every call, so deleting it later switches back to the
+        // built-in resources.
+        text = multiLan.Translate(key);
+      }
+      else
+        text = LocalizedResources.GetResourceManager().GetString(key);
+      return text;
     }
-    else
-      text = LocalizedResources.GetResourceManager().GetString(key);
-    return text;
   }
 }

@@ -132,6 +132,28 @@ namespace TreeAreaOutline.Common
         /// Builds a new list without every entry that has the given id. The input list is left
         /// unchanged, and a null input gives an empty list.
         /// </summary>
+        /// <summary>
+        /// The plan view as the window lists it: its id, name and the name of its type.
+        /// </summary>
+        public static EnvRevitView ToRevitViewEntity(this ViewPlan view)
+        {
+            return new EnvRevitView
+            {
+                ViewId = view.Id,
+                Name = view.Name,
+                ViewType = view.Document.GetElement(view.GetTypeId())?.Name ?? string.Empty,
+                BaseLevelElevation = view.GenLevel?.Elevation ?? 0
+            };
+        }
+
+        /// <summary>
+        /// The filled region type as the window lists it.
+        /// </summary>
+        public static EnvRevitType ToRevitTypeEntity(this FilledRegionType type)
+        {
+            return new EnvRevitType { Id = type.Id, Name = type.Name };
+        }
+
         public static List<PickedElement> EnvRemove(this List<PickedElement> list, PickedElement element)
         {
             List<PickedElement> newList = new List<PickedElement>();

@@ -61,6 +61,16 @@ namespace TreeAreaOutline.Entities
             }
         }
 
+        /// <summary>
+        /// The name of the view's type.
+        /// </summary>
+        public string ViewType { get; set; }
+
+        /// <summary>
+        /// The elevation of the plan's level.
+        /// </summary>
+        public double BaseLevelElevation { get; set; }
+
         public int SortRatio
         {
             get { return _sortRatio; }

@@ -27,6 +27,16 @@ namespace TreeAreaOutline.Entities
         /// Kept separately from Element, and the list helpers compare by this id. The two must be
         /// kept in step by the caller.
         /// </summary>
+        /// <summary>
+        /// The element as picked; a filled region is marked as one.
+        /// </summary>
+        public PickedElement(Element element) : this()
+        {
+            _element = element;
+            _id = element.Id;
+            _isFilledRegion = element is FilledRegion;
+        }
+
         public ElementId ElementId
         {
             get

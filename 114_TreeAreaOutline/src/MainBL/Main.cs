@@ -498,7 +498,7 @@ namespace TreeAreaOutline.MainBL
                         // For the AssemblyName type, createdAssembly must not be null here.
                         curByn.Set(createdAssembly.Name);
                     }
-                    else if (typeArg == "AssemblyContentParameter")
+                    else if (typeArg == "Assembly.Content.")
                     {
                         if (createdAssembly
                                 .get_Parameter(assmblParameterGUID) != null)

@@ -86,7 +86,7 @@ namespace TreeAreaOutline.MainBL
             Document doc = uidoc.Document;
             
             List<Element> filledRegions = new List<Element>();
-            filledRegions = GlobalSettings.ViewDataModel.PoolOfPickedElements.Select(x => x.ElementAsElement).ToList();
+            filledRegions = GlobalSettings.ViewDataModel.PoolOfPickedElements.Select(x => x.Element).ToList();
             bool isNotUniqueWarning = false;
             // Expands the pick to every region sharing plantings with the picked ones; the out
             // flag reports overlaps, shown as a warning only after all outlines are rebuilt.

@@ -17,6 +17,7 @@ using System.Windows.Controls;
 using TreeAreaOutline.Settings;
 using System.Windows.Media;
 using EnvironmentTextBox;
+using WindowHandler = TreeAreaOutline.Handlers.WindowsHandlers.WindowHandler; // EnvironmentTextBox holds a WindowHandler too
 
 
 namespace TreeAreaOutline.PlantingRegionWPF
@@ -156,7 +157,7 @@ namespace TreeAreaOutline.PlantingRegionWPF
             {
                 _viewDataModel.SelectedViews = _viewDataModel.AppliedViews
                     .Where(r => r.IsSelected)
-                    .Select(e => e.Id)
+                    .Select(e => e.ViewId)
                     .ToList();
                 var isNotPoolOfPickedElementsEmpty = _viewDataModel.PoolOfPickedElements != null;
                 if (isNotPoolOfPickedElementsEmpty)
@@ -248,7 +249,7 @@ namespace TreeAreaOutline.PlantingRegionWPF
             {
                 _viewDataModel.SelectedViews = _viewDataModel.AppliedViews
                             .Where( r => r.IsSelected)
-                            .Select(e => e.Id)
+                            .Select(e => e.ViewId)
                             .ToList();
 
                 var uidoc = new UIApplication(_doc.Application);

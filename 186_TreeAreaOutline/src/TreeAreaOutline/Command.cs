@@ -37,8 +37,8 @@ namespace TreeAreaOutline
         // The title text is shown twice: as the caption and again at the start of the body,
         // followed by the support address and the full exception.
         WinForms.MessageBox.Show(LocalizationHelper.Localize("error_MessageBox_Title") +
-          Environment.NewLine +
-          Environment.NewLine + 
+          System.Environment.NewLine +
+          System.Environment.NewLine + 
           LocalizationHelper.Localize("error_MessageBox") + " support@company.example" + exc.ToString(),
           LocalizationHelper.Localize("error_MessageBox_Title"),
           WinForms.MessageBoxButtons.OK, 

@@ -37,12 +37,13 @@ namespace AssemblyContentParameterSettings.Common
         public const string AmountParameterName = GENERALPARAMETERAMOUNT;
         public const string TypeParameterName = GENERALPARAMETERTYPE;
 
-        // The planting region storages: the assembly's map of its regions, and the region's choice of
-        // what its comment shows (the assembly name, or the assembly's content parameter).
+        // The planting region storages that the planting region tool (TreeAreaOutline) writes: the
+        // assembly's map of its regions, and the region's kind of comment, stored as that tool names
+        // it (EnvCommentType.ToStringName): the assembly's name, or the assembly's content parameter.
         public const string EntityFullName = "PipeNets";
         public const string FieldName = "WhoDominates";
-        public const string EntityFieldInstanceValue = "Assembly";
-        public const string EntityFieldTypeValue = "Element";
+        public const string EntityFieldInstanceValue = "AssemblyName";
+        public const string EntityFieldTypeValue = "Assembly.Content.";
 
         /// <summary>
         /// Undo names of the settings' transactions.

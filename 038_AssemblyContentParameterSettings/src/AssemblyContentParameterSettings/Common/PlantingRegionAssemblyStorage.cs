@@ -2,7 +2,7 @@ namespace AssemblyContentParameterSettings.Common
 {
     /// <summary>
     /// The storage that the planting region tool (TreeAreaOutline) writes on an assembly: the map of
-    /// its planting regions (field PipeNets).
+    /// its planting regions (field Constants.EntityFullName).
     /// </summary>
     public static class PlantingRegionAssemblyStorage
     {

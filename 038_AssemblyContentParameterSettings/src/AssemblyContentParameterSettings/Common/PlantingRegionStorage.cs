@@ -2,7 +2,7 @@ namespace AssemblyContentParameterSettings.Common
 {
     /// <summary>
     /// The storage that the planting region tool (TreeAreaOutline) writes on a planting region: which
-    /// name its comment takes (field WhoDominates).
+    /// name its comment takes (field Constants.FieldName).
     /// </summary>
     public static class PlantingRegionStorage
     {

@@ -3,7 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI.Selection;
-using TreeAreaOutline.Handlers;
+using ApplicationHandlers = TreeAreaOutline.Handlers.ApplicationHandlers;
 using TreeAreaOutline.Settings;
 using TreeAreaOutline.StorageUtils;
 

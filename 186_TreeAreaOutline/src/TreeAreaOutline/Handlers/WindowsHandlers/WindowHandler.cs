@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using Autodesk.Windows;
+using EnvironmentTextBox; // ScreenExtensions: GetScale, GetAngScale
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
 using View = Autodesk.Revit.DB.View;

@@ -22,6 +22,7 @@ namespace Autodesk.Revit.DB
         OST_IOSAreaSchemeLines = -2000290,
         OST_Levels = -2000240,
         OST_Lines = -2000051,
+        OST_Planting = -2001360,
         OST_ProjectBasePoint = -2001271,
         OST_Ramps = -2000180,
         OST_SharedBasePoint = -2001272,

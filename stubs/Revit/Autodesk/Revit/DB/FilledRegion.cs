@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a filled region (a detail item): closed boundary loops drawn in one view with a filled region type.
+// Stand-in for the host (Revit API): a filled region (a detail item): closed boundary loops drawn in one view with a filled region type, and its comments.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -19,6 +19,7 @@ namespace Autodesk.Revit.DB
             if (boundaries == null || boundaries.Count == 0 || boundaries.Any(loop => loop == null || loop.IsOpen()))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The boundaries are not closed loops.");
             var region = new FilledRegion { TypeId = typeId, OwnerViewId = viewId, Category = new Category(BuiltInCategory.OST_DetailComponents) };
+            region.AddParameter(new Parameter(new InternalDefinition("Comments", BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS), StorageType.String));
             region._boundaries = boundaries.ToList();
             return document.AddElement(region);
         }

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a smooth curve through points; this stand-in runs straight from point to point.
+// Stand-in for the host (Revit API): a smooth curve through points; this stand-in runs straight from point to point, and a periodic one closes back to its first point.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,7 +15,8 @@ namespace Autodesk.Revit.DB
             EndParameter = _points.Count - 1;
         }
 
-        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) => new HermiteSpline(controlPoints);
+        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) =>
+            new HermiteSpline(periodic ? controlPoints.Concat(new[] { controlPoints[0] }).ToList() : controlPoints);
 
         public IList<XYZ> ControlPoints => _points.ToList();
 

@@ -17,5 +17,6 @@ namespace Autodesk.Revit.DB
         Legend = 11,
         DraftingView = 10,
         Walkthrough = 125,
+        Internal = 214,
     }
 }

@@ -5,6 +5,7 @@ namespace Autodesk.Revit.UI
     {
         AcquireCoordinates,
         Location,
-        ModelLine
+        ModelLine,
+        TypeProperties
     }
 }
