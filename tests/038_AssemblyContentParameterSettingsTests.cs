@@ -91,7 +91,7 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void FamilyMode_SavesTheTagFamily_AnotherLoadWarns_ClosingTheProjectEndsIt()
+        public void FamilyRequest_SavesTheTagFamily_AnotherLoadWarns_ClosingTheProjectEndsIt()
         {
             string template = Path.Combine(Path.GetDirectoryName(typeof(App).Assembly.Location), HelperStrings.TemplateFileForFamily);
             if (!File.Exists(template))
@@ -104,7 +104,11 @@ namespace EnvLoader.Tests
             Console.SetOut(output);
             try
             {
-                TagEditorBL.EditFamilyMode(project, familyPath);
+                // As the settings window's family button asks: the request handler runs the annotation family mode.
+                ApplicationSettings.PathForFamily = familyPath;
+                ApplicationFacade.MakeRequestWithoutForm(RequestId.CreateFamily);
+                ExternalEvent.ExecutePending(new UIApplication(app) { ActiveUIDocument = new UIDocument(project) });
+                ApplicationFacade.CloseHandlers();
 
                 Assert.True(File.Exists(familyPath));
                 Assert.Same(project, ApplicationSettings.LastDocument);

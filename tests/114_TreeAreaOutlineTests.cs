@@ -41,6 +41,7 @@ namespace EnvLoader.Tests
             model.SelectedCommentType = model.TypesOfCommentToFilledRegion.Single(c => c.CommentTypeName == CommentTypeName.AssemblyName);
 
             Modes.WorkWithFilledRegions(Open(doc));
+            ApplicationFacade.CloseHandlers(); // the next pick round it asks for
 
             var region = Assert.Single(doc.Elements.OfType<FilledRegion>());
             Assert.Equal(assembly.Name, region.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).AsString());
@@ -61,6 +62,7 @@ namespace EnvLoader.Tests
             placing.Commit();
             Picked(doc, view, type, a, b);
             Modes.WorkWithFilledRegions(Open(doc));
+            ApplicationFacade.CloseHandlers(); // the next pick round it asks for
             var old = Assert.Single(doc.Elements.OfType<FilledRegion>());
             // The second tree is moved away; the edited region follows it.
             b.Location = new LocationPoint(new XYZ(20, 0, 0));
@@ -68,6 +70,7 @@ namespace EnvLoader.Tests
             Picked(doc, view, type, old);
 
             Modes.WorkWithFilledRegions(Open(doc));
+            ApplicationFacade.CloseHandlers(); // the next pick round it asks for
 
             Assert.Null(doc.GetElement(old.Id));
             var regions = doc.Elements.OfType<FilledRegion>().ToList();

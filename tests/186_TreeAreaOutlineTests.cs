@@ -139,5 +139,33 @@ namespace EnvLoader.Tests
             Assert.False(plants.AllowElement(mixed));
             Assert.False(plants.AllowElement(outline));
         }
+
+        [Fact]
+        public void Highlights_AClickTogglesATree_AnAssemblyTakesOverItsMembersWithABox()
+        {
+            var (doc, view, type, placing) = Site();
+            var a = Tree(doc, 0, 3);
+            var b = Tree(doc, 10, 3);
+            var assembly = AssemblyInstance.Create(doc, new List<ElementId> { a.Id }, new ElementId(BuiltInCategory.OST_GenericModel));
+            GlobalSettings.Doc = doc;
+            GlobalSettings.Uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            var highlights = new HighlightManager(Picked(doc, view, type));
+            var selection = ColorOptions.GetColorOptions().SelectionColor;
+
+            highlights.ProcessHighlightingPoints(new List<PickedElement> { new PickedElement(a), new PickedElement(b) }, HighlightAction.Invert);
+            Assert.Equal(2, highlights.GetNumberOfSelectedElements());
+            Assert.True(view.GetElementOverrides(b.Id).ProjectionLineColor.IsValid);
+            Assert.Equal(selection.Blue, view.GetElementOverrides(b.Id).ProjectionLineColor.Blue);
+            highlights.ProcessHighlightingPoints(new List<PickedElement> { new PickedElement(b) }, HighlightAction.Invert);
+            Assert.False(view.GetElementOverrides(b.Id).ProjectionLineColor.IsValid);
+
+            highlights.ProcessHighlightingPoints(new List<PickedElement> { new PickedElement(assembly) }, HighlightAction.AddToHighlighted);
+            var picked = Assert.Single(highlights.GetSelectedElements());
+            Assert.Same(assembly, picked.Element);
+            Assert.IsType<DirectShape>(doc.GetElement(picked.DirectShapeId));
+            highlights.SetHighlightedElements(new List<PickedElement>());
+            Assert.Null(doc.GetElement(picked.DirectShapeId));
+            Assert.Equal(0, highlights.GetNumberOfSelectedElements());
+        }
     }
 }

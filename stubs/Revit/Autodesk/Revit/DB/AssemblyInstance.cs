@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): an assembly of member elements, in the Assemblies category; its name is its type's.
+// Stand-in for the host (Revit API): an assembly of member elements, in the Assemblies category, drawn as its members; its name is its type's.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,6 +9,10 @@ namespace Autodesk.Revit.DB
         private readonly List<ElementId> _memberIds = new List<ElementId>();
 
         public string AssemblyTypeName { get; set; }
+
+        /// <summary>Stand-in only: an assembly is drawn as its members.</summary>
+        internal override IEnumerable<GeometryObject> BuildGeometry() =>
+            GetMemberIds().SelectMany(id => Document.GetElement(id).get_Geometry(new Options())).ToList();
 
         /// <summary>Creates the assembly of the members (their document must be in a transaction); the members know their assembly, and the type is named after the naming category, numbered in the document.</summary>
         public static AssemblyInstance Create(Document document, ICollection<ElementId> assemblyMemberIds, ElementId namingCategoryId)

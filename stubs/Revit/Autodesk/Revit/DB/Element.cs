@@ -162,6 +162,7 @@ namespace Autodesk.Revit.DB
             : geometry is Mesh mesh ? mesh.Vertices
             : geometry is Solid solid ? solid.Faces.SelectMany(f => f.Outline)
             : geometry is PolyLine polyLine ? polyLine.GetCoordinates()
+            : geometry is GeometryInstance instance ? instance.GetInstanceGeometry().SelectMany(GeometryPoints)
             : Enumerable.Empty<XYZ>();
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
