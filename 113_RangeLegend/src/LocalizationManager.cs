@@ -5,6 +5,8 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using RangeLegend.Common.MultilangManagerNS;
 
+namespace RangeLegend; // the range legend's own texts: 122 holds another global class of the same name
+
 /// <summary>
 /// Supplies interface text. It uses MultiLan when that has been initialized and falls back to
 /// built-in English text.
@@ -30,7 +32,7 @@ static class LocalizationManager
     {
         try
         {
-            var bi3 = MultiLan.MultiLan.ResourceConfigurator.Icon;
+            var bi3 = MultiLan.ResourceConfigurator.Icon;
             var bi3_freeze = new BitmapImage();
 
             bi3_freeze.BeginInit();
@@ -110,7 +112,9 @@ static class LocalizationManager
         { MultiLangKey.ThumbStyleVerticalCenter, "Vertical center"},
         { MultiLangKey.ViewInNotLegend, "The active view is not a Range Legend"},
         { MultiLangKey.BtnNewLegend, "Create new legend" },
-        { MultiLangKey.WarningTitle, "Warning"}
+        { MultiLangKey.WarningTitle, "Warning"},
+        { MultiLangKey.SaveSettingsEventName, "Save Range Legend settings"},
+        { MultiLangKey.TransactGrCreateRangeLegend, "Create Range Legend"}
     };
 
 

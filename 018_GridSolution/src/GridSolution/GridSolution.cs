@@ -770,7 +770,7 @@ namespace GridSolution
                     MultiLan.LocalMultiLan.Instance.Translate(StringTableLoader.GetString(19511)) + gridTypeName +
                     MultiLan.LocalMultiLan.Instance.Translate(StringTableLoader.GetString(19519)));
 
-                userChoice.EX1(commandData.Application, document, false);
+                userChoice.LoadChooseGridFamilies(commandData.Application, document, false);
 
                 return Result.Succeeded;
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using TreeAreaOutline.Handlers;
 using TreeAreaOutline.Handlers.WindowsHandlers;
 
 namespace TreeAreaOutline.Utilities
@@ -21,7 +20,7 @@ namespace TreeAreaOutline.Utilities
         /// </summary>
         public void PressEscape(IntPtr window)
         {
-            PressKey.PostMessage(window, NativeMethods.WM_KEYDOWN, VK_ESCAPE, 0);
+            PressKey.PostMessage(window, Handlers.NativeMethods.WM_KEYDOWN, VK_ESCAPE, 0);
         }
 
         /// <summary>

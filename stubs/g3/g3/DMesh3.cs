@@ -41,7 +41,7 @@ namespace g3
             _vertices[b] = null;
         }
 
-        private List<Index4i> Edges()
+        public List<Index4i> Edges()
         {
             var edges = new Dictionary<(int, int), Index4i>();
             foreach (int tid in TriangleIndices())

@@ -1,4 +1,4 @@
-// Stand-in for WPF's PresentationFramework under Mono: what a window whose templates carry event handlers implements (its generated code hooks them up).
+// Stand-in for WPF's PresentationFramework under Mono: what a window's compiled XAML implements to hook the events that its styles name (the import list's window has such styles).
 namespace System.Windows.Markup
 {
     public interface IStyleConnector

@@ -22,7 +22,11 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the bound shared definition of the GUID, or null.</summary>
         internal Definition DefinitionOf(System.Guid guid) => _bindings.Keys.OfType<ExternalDefinition>().FirstOrDefault(d => d.GUID == guid);
 
-        public bool Insert(Definition definition, Binding binding) => Insert(definition, binding, null);
+        /// <summary>Walks the bound definitions and their bindings.</summary>
+        public DefinitionBindingMapIterator ForwardIterator() => new DefinitionBindingMapIterator(_bindings.ToList());
+
+        /// <summary>Binds the definition in the default parameter group.</summary>
+        public bool Insert(Definition definition, Binding binding) => Insert(definition, binding, new ForgeTypeId());
 
         public bool Insert(Definition definition, Binding binding, ForgeTypeId groupTypeId)
         {
@@ -47,6 +51,8 @@ namespace Autodesk.Revit.DB
                 element.RemoveParameters(definition);
             return true;
         }
+
+        public int Size => _bindings.Count;
 
         /// <summary>Stand-in only: how a parameter of the definition stores its value: yes/no as an integer, text as a string, the rest as a number.</summary>
         internal static StorageType StorageTypeOf(Definition definition)

@@ -43,6 +43,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; }
 
+        public bool IsId(BuiltInCategory builtInCategory) => Id == new ElementId(builtInCategory);
+
         public bool IsVisibleInUI { get; set; } = true;
 
         public Color LineColor { get; set; } = new Color(0, 0, 0);
@@ -59,5 +61,7 @@ namespace Autodesk.Revit.DB
         public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) => _lineStyles[graphicsStyleType] = (lineWeight, GetLinePatternId(graphicsStyleType));
 
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
+
+        public bool get_Visible(View view) => !view.GetCategoryHidden(Id);
     }
 }

@@ -111,8 +111,10 @@ namespace Autodesk.Revit.DB
 
         public FamilyManager FamilyManager => IsFamilyDocument ? _familyManager ?? (_familyManager = new FamilyManager(this)) : null;
 
-        /// <summary>The default type of the group: the stand-in holds no defaults, so none is set.</summary>
-        public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => ElementId.InvalidElementId;
+        private readonly Dictionary<ElementTypeGroup, ElementId> _defaultTypeIds = new Dictionary<ElementTypeGroup, ElementId>();
+
+        /// <summary>The default type of the group: the one set with SetDefaultElementTypeId, else none.</summary>
+        public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => _defaultTypeIds.TryGetValue(defaultTypeId, out var id) ? id : ElementId.InvalidElementId;
 
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
 
@@ -120,7 +122,7 @@ namespace Autodesk.Revit.DB
 
         public Element GetElement(string uniqueId) => _elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
 
-        private readonly Units _units = new Units();
+        private Units _units = new Units();
 
         public Units GetUnits() => _units;
 
@@ -170,6 +172,8 @@ namespace Autodesk.Revit.DB
 
         public Family LoadFamily(Document targetDocument) => LoadFamily(targetDocument, null);
 
+        public bool LoadFamily(string filename) => LoadFamily(filename, out _);
+
         public bool LoadFamily(string filename, out Family family)
         {
             family = null;
@@ -211,6 +215,12 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Paints the face of the element with the material (kept in PaintedFaces).</summary>
+        public void Paint(ElementId elementId, Face face, ElementId materialId) => PaintedFaces[face] = materialId;
+
+        /// <summary>Stand-in only: the material painted on each face.</summary>
+        internal Dictionary<Face, ElementId> PaintedFaces { get; } = new Dictionary<Face, ElementId>();
+
         public void PostFailure(FailureMessage failure)
         {
             if (OpenTransaction == null)
@@ -249,6 +259,9 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Stand-in only: the ids the user has selected in the document.</summary>
+        internal List<ElementId> SelectedIds { get; set; } = new List<ElementId>();
+
         public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
 
         /// <summary>Writes the document's title into the file (the stand-in's whole file format), then the document, and a family document's family, carry that path and file name.</summary>
@@ -262,6 +275,16 @@ namespace Autodesk.Revit.DB
             System.IO.File.WriteAllText(filepath, Title);
             PathName = filepath;
             IsModified = false;
+        }
+
+        public void SetDefaultElementTypeId(ElementTypeGroup defaultTypeId, ElementId typeId) => _defaultTypeIds[defaultTypeId] = typeId;
+
+        /// <summary>Replaces the project's units; only inside a transaction (rolling it back does not bring the old ones back here).</summary>
+        public void SetUnits(Units units)
+        {
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            _units = units ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException("units");
         }
 
         public Settings Settings => _settings ?? (_settings = new Settings(this));

@@ -24,6 +24,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the geometry the element is made of (none for a plain element).</summary>
         internal virtual IEnumerable<GeometryObject> BuildGeometry() => null;
 
+        /// <summary>An element can be hidden in a view that it is not the view of, if its category can be hidden there.</summary>
+        public bool CanBeHidden(View view) => view.Id != Id && (Category == null || view.CanCategoryBeHidden(Category.Id));
+
         public Category Category { get; set; }
 
         public ElementId ChangeTypeId(ElementId typeId)
@@ -111,6 +114,8 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        public ParameterMap ParametersMap => new ParameterMap(_parameters);
+
         public bool Pinned { get; set; }
 
         /// <summary>Stand-in only: the element's geometry is built anew at the next get_Geometry.</summary>
@@ -164,6 +169,8 @@ namespace Autodesk.Revit.DB
             : geometry is PolyLine polyLine ? polyLine.GetCoordinates()
             : geometry is GeometryInstance instance ? instance.GetInstanceGeometry().SelectMany(GeometryPoints)
             : Enumerable.Empty<XYZ>();
+
+        public WorksetId WorksetId { get; set; } = WorksetId.InvalidWorksetId;
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 

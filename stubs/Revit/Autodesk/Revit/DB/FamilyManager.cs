@@ -24,6 +24,18 @@ namespace Autodesk.Revit.DB
             return parameter;
         }
 
+        public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, ForgeTypeId specTypeId, bool isInstance) =>
+            AddParameter(parameterName, groupTypeId, (Category)null, isInstance);
+
+        /// <summary>Ties an element's parameter in the family to a family parameter (recorded; the family drives it).</summary>
+        public void AssociateElementParameterToFamilyParameter(Parameter elementParameter, FamilyParameter familyParameter)
+        {
+            RequireTransaction();
+            if (elementParameter == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The element parameter is null.");
+            _associations[elementParameter] = familyParameter;
+        }
+
         public FamilyType CurrentType
         {
             get => _currentType;
@@ -43,6 +55,9 @@ namespace Autodesk.Revit.DB
             _currentType = _types.FirstOrDefault();
         }
 
+        public FamilyParameter GetAssociatedFamilyParameter(Parameter elementParameter) =>
+            _associations.TryGetValue(elementParameter, out var familyParameter) ? familyParameter : null;
+
         public FamilyType NewType(string typeName)
         {
             RequireTransaction();
@@ -57,6 +72,9 @@ namespace Autodesk.Revit.DB
             return type;
         }
 
+        /// <summary>The family's parameters in the order they were added.</summary>
+        public IList<FamilyParameter> GetParameters() => _parameters.ToList();
+
         public IList<FamilyParameter> Parameters => _parameters.ToList();
 
         public void RenameCurrentType(string typeName)
@@ -68,6 +86,8 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.ArgumentException("A type named " + typeName + " already exists.");
             _currentType.Name = typeName;
         }
+
+        public void Set(FamilyParameter familyParameter, double value) => Store(familyParameter, value);
 
         public void Set(FamilyParameter familyParameter, ElementId value) => Store(familyParameter, value);
 
@@ -91,6 +111,7 @@ namespace Autodesk.Revit.DB
             _currentType.Values[familyParameter.Definition.Name] = value;
         }
 
+        private readonly Dictionary<Parameter, FamilyParameter> _associations = new Dictionary<Parameter, FamilyParameter>();
         private FamilyType _currentType;
         private readonly Document _document;
         private readonly List<FamilyParameter> _parameters = new List<FamilyParameter>();

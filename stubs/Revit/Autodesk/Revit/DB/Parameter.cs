@@ -31,6 +31,9 @@ namespace Autodesk.Revit.DB
             _value = null;
             return true;
         }
+        /// <summary>Stand-in only: a parameter of the same definition holding the same value, for a copied element.</summary>
+        internal Parameter Copy() => new Parameter(Definition, StorageType) { _value = _value, GUID = GUID, Id = Id, IsReadOnly = IsReadOnly };
+
         public Definition Definition { get; }
 
         public Element Element { get; internal set; }
@@ -51,6 +54,19 @@ namespace Autodesk.Revit.DB
         public bool Set(int value) => Store(value, StorageType.Integer);
 
         public bool Set(string value) => Store(value, StorageType.String);
+
+        /// <summary>Parses the text as a value in the document's display units of the parameter's spec; false when the parameter holds no number or the text is not one.</summary>
+        public bool SetValueString(string valueString)
+        {
+            if (StorageType != StorageType.Double || Element?.Document == null)
+                return false;
+            var spec = Definition.GetDataType();
+            double value;
+            if (UnitUtils.IsMeasurableSpec(spec) ? !UnitFormatUtils.TryParse(Element.Document.GetUnits(), spec, valueString, out value)
+                : !double.TryParse(valueString, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+                return false;
+            return Set(value);
+        }
 
         public StorageType StorageType { get; }
 

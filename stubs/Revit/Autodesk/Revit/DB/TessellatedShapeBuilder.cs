@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class TessellatedShapeBuilder
+    public class TessellatedShapeBuilder : System.IDisposable
     {
         private readonly List<List<TessellatedFace>> _faceSets = new List<List<TessellatedFace>>();
         private TessellatedShapeBuilderResult _result;
@@ -15,7 +15,8 @@ namespace Autodesk.Revit.DB
         {
             var sets = _faceSets.Select(s => s.Where(f => f.IsValidObject).ToList()).Where(s => s.Any()).ToList();
             var objects = sets
-                .Select(s => Target == TessellatedShapeBuilderTarget.Mesh ? (GeometryObject)ToMesh(s) : new Solid(s.Select(f => new PlanarFace(f.GetBoundaryLoops()))))
+                .Select(s => Target == TessellatedShapeBuilderTarget.Mesh ? (GeometryObject)ToMesh(s)
+                    : new Solid(s.Select(f => new PlanarFace(f.GetBoundaryLoops()) { MaterialElementId = f.MaterialId })) { GraphicsStyleId = GraphicsStyleId })
                 .ToList();
             _result = new TessellatedShapeBuilderResult(objects, _faceSets.Any(s => s.Any(f => !f.IsValidObject)), sets.Any(IsOpen));
         }
@@ -54,11 +55,15 @@ namespace Autodesk.Revit.DB
         public void CloseConnectedFaceSet() { }
 
         /// <summary>Whether the face has at least one loop and each of its loops at least three corners.</summary>
+        public void Dispose() { }
+
         public bool DoesFaceHaveEnoughLoopsAndVertices(TessellatedFace face) => face.GetBoundaryLoops().Count > 0 && face.GetBoundaryLoops().All(l => l.Count >= 3);
 
         public TessellatedShapeBuilderFallback Fallback { get; set; } = TessellatedShapeBuilderFallback.Mesh;
 
         public TessellatedShapeBuilderResult GetBuildResult() => _result;
+
+        public ElementId GraphicsStyleId { get; set; } = ElementId.InvalidElementId;
 
         public void OpenConnectedFaceSet(bool isSolid) => _faceSets.Add(new List<TessellatedFace>());
 

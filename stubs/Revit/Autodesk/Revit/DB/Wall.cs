@@ -43,6 +43,15 @@ namespace Autodesk.Revit.DB
             return new List<GeometryObject> { GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, height) };
         }
 
+        /// <summary>A wall along the curve, of the type, from the level plus the base offset up by the height.</summary>
+        public static Wall Create(Document document, Curve curve, ElementId wallTypeId, ElementId levelId, double height, double offset, bool flip, bool structural)
+        {
+            var wall = new Wall(curve, document.GetElement(wallTypeId) as WallType, levelId, height) { Flipped = flip };
+            wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).Set(offset);
+            wall.AddParameter(new Parameter(new InternalDefinition("Structural", BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT), StorageType.Integer)).Set(structural ? 1 : 0);
+            return document.AddElement(wall);
+        }
+
         /// <summary>A wall whose shape is the given closed profile in a vertical plane; its location line runs along the profile's foot.</summary>
         public static Wall Create(Document document, IList<Curve> profile, ElementId wallTypeId, ElementId levelId, bool structural)
         {
@@ -53,14 +62,6 @@ namespace Autodesk.Revit.DB
             var wall = new Wall(Line.CreateBound(new XYZ(a.X, a.Y, minZ), new XYZ(b.X, b.Y, minZ)), document.GetElement(wallTypeId) as WallType, levelId, maxZ - minZ);
             wall.Profile = profile.ToList();
             wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).Set(minZ - ((document.GetElement(levelId) as Level)?.ProjectElevation ?? 0));
-            return document.AddElement(wall);
-        }
-
-        /// <summary>A straight wall of the given height along the curve, its base offset from the level.</summary>
-        public static Wall Create(Document document, Curve curve, ElementId wallTypeId, ElementId levelId, double height, double offset, bool flip, bool structural)
-        {
-            var wall = new Wall(curve, document.GetElement(wallTypeId) as WallType, levelId, height) { Flipped = flip };
-            wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).Set(offset);
             return document.AddElement(wall);
         }
 

@@ -6,6 +6,9 @@ namespace Autodesk.Revit.UI
         AcquireCoordinates,
         Location,
         ModelLine,
+        PlacePoint,
+        ProjectUnits,
+        ReferencePlane,
         TypeProperties
     }
 }

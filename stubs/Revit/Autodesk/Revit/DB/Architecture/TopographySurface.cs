@@ -38,6 +38,8 @@ namespace Autodesk.Revit.DB.Architecture
             Geometry.Remove(mesh);
             Geometry.Add(new Mesh(vertices, triangles));
         }
+        /// <summary>From points alone: the host triangulates them; the stand-in keeps them as the mesh's vertices, with no triangles.</summary>
+        public static TopographySurface Create(Document document, IList<XYZ> points) => Create(document, points, new List<PolymeshFacet>());
 
         public static TopographySurface Create(Document document, IList<XYZ> points, IList<PolymeshFacet> facets)
         {

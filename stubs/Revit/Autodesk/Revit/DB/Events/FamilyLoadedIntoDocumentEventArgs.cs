@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): what the host hands the FamilyLoadedIntoDocument handlers: the document loaded into, and the family's name and folder.
+// Stand-in for the host (Revit API): what the host hands the FamilyLoadedIntoDocument handlers.
 using System;
 
 namespace Autodesk.Revit.DB.Events
