@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
 
-internal static class CurveIntersections
+internal static partial class CurveIntersections
 {
     public static IList<XYZ> GetIntersectionPoints(this Curve thisCurve, Curve otherCurve)
     {

@@ -25,6 +25,8 @@ namespace Autodesk.Revit.ApplicationServices
 
         public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
 
+        public event EventHandler<FamilyLoadedIntoDocumentEventArgs> FamilyLoadedIntoDocument;
+
         public event EventHandler<FailuresProcessingEventArgs> FailuresProcessing;
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
@@ -56,6 +58,7 @@ namespace Autodesk.Revit.ApplicationServices
                 case nameof(DocumentOpened): return DocumentOpened?.GetInvocationList().Length ?? 0;
                 case nameof(DocumentSaving): return DocumentSaving?.GetInvocationList().Length ?? 0;
                 case nameof(FailuresProcessing): return FailuresProcessing?.GetInvocationList().Length ?? 0;
+                case nameof(FamilyLoadedIntoDocument): return FamilyLoadedIntoDocument?.GetInvocationList().Length ?? 0;
                 default: return 0;
             }
         }

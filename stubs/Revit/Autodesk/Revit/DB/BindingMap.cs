@@ -19,6 +19,9 @@ namespace Autodesk.Revit.DB
             _bindings.TryGetValue(definition, out var binding) && binding is ElementBinding e && (binding is TypeBinding) == (element is ElementType)
             && element.Category != null && e.Categories.Any(c => c.BuiltInCategory == element.Category.BuiltInCategory);
 
+        /// <summary>Stand-in only: the bound shared definition of the GUID, or null.</summary>
+        internal Definition DefinitionOf(System.Guid guid) => _bindings.Keys.OfType<ExternalDefinition>().FirstOrDefault(d => d.GUID == guid);
+
         /// <summary>Walks the bound definitions and their bindings.</summary>
         public DefinitionBindingMapIterator ForwardIterator() => new DefinitionBindingMapIterator(_bindings.ToList());
 
