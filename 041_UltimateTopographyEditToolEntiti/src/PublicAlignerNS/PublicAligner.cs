@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using ResultingSurfaceIoC.Entities.IoCNS.UnityContainerFactories;
 using ResultingSurfaceIoC.Entities.NewLoggerNS.EnvStepNS;
 using System;
 using System.Collections.Generic;

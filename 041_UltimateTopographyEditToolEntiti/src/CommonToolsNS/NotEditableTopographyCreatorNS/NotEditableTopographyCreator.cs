@@ -3,7 +3,6 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.NotEditableTopograph
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.Architecture;
-using ResultingSurfaceIoC.PublicClassesNS.MeshCutterNS;
 using StartModeNS.PointsAlignManagerNS.PointsAlignerNS;
 using TopographyTopFacesDefinerNS;
 using CurveIntersectorNS;

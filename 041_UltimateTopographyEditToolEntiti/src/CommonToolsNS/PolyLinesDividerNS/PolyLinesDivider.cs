@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsDivideCalculatorNS;
 using UltimateTopographyEditTool.Tools;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PolyLinesDividerNS;

@@ -1,5 +1,4 @@
 using Autodesk.Revit.UI;
-using UltimateTopographyEditTool.Entities.ThinLinesManagerNS;
 
 namespace UltimateTopographyEditTool.Entities.ThinLinesManager
 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.ParametersCopierNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonTools.ParametersCopier
 {

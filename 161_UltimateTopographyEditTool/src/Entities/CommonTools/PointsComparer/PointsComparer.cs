@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using UltimateTopographyEditTool.Entities.CommonTools.XYZComparer;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsComparerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonTools.PointsComparer
 {

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using System;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS;
 

@@ -1,4 +1,3 @@
-using UltimateTopographyEditTool.UI.LinearDimensionSetControllerNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.KeyInterceptionNS;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.DB;
 
-using UltimateTopographyEditTool.Common.ExtensionsNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.LineEqualityComparerNS
 {

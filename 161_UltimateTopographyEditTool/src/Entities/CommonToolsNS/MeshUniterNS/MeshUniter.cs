@@ -21,7 +21,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.MeshUniterNS
             _rTreeXyzComparer = rTreeXyzComparer;
         }
 
-        public (IList<XYZ> vertPoints, IList<PolymeshFacet> facets) Unite(Document doc, IList<Mesh> meshes)
+        public (IList<XYZ> vertices, IList<PolymeshFacet> facets) Unite(Document doc, IList<Mesh> meshes)
         {
 
             if (!meshes.Any())

@@ -4,6 +4,7 @@ using RTree;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Rectangle = RTree.Rectangle;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS
 {

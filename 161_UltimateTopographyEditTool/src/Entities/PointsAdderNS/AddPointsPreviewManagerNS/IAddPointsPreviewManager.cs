@@ -1,6 +1,7 @@
 using System.Drawing;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Point = System.Drawing.Point;
 
 namespace UltimateTopographyEditTool.Entities.PointsAdderNS.AddPointsPreviewManagerNS
 {

@@ -10,6 +10,8 @@ namespace Autodesk.Revit.DB
             Message = message;
         }
 
+        public string GetDescriptionText() => FailureDefinition.Find(Message.FailureDefinitionId)?.Description ?? string.Empty;
+
         public FailureDefinitionId GetFailureDefinitionId() => Message.FailureDefinitionId;
 
         public ICollection<ElementId> GetFailingElementIds() => Message.GetFailingElements();

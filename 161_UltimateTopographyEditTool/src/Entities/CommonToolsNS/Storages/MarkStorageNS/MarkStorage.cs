@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
+using System;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Storages.MarkStorageNS;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using Autodesk.Revit.DB;
+using Point = System.Drawing.Point;
 
 namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.BoundingBoxIntersectorNS
 {

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using UltimateTopographyEditTool.Entities.OperationsWithCursorNS;
 using UltimateTopographyEditTool.Properties;
 using Point = System.Drawing.Point;
 

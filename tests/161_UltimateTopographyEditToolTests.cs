@@ -1,0 +1,34 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
+using UltimateTopographyEditTool.TestCommandsNS;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    public class UltimateTopographyEditToolTests
+    {
+        [Fact]
+        public void TestCommand_HandsTheDocumentToTheImportListStarter_WhichStopsWithoutLevels()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            var message = string.Empty;
+
+            var result = new TestCommand().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+
+            Assert.Equal(Result.Succeeded, result);
+        }
+
+        [Fact]
+        public void MultiLangManager_BeforeInit_GivesTheEmptyDefault_AfterInitTheTranslatorsTextForTheKeyName()
+        {
+            var manager = new MultiLangManager();
+
+            Assert.Equal(string.Empty, manager.GetValue(MultiLangKey.TitleMainWindow));
+            manager.Init();
+            // No language file here: the translator gives the key's name back, which is not blank.
+            Assert.Equal("TitleMainWindow", manager.GetValue(MultiLangKey.TitleMainWindow));
+        }
+    }
+}
