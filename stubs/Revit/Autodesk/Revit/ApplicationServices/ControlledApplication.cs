@@ -27,6 +27,8 @@ namespace Autodesk.Revit.ApplicationServices
 
         public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
 
+        public event EventHandler<FamilyLoadedIntoDocumentEventArgs> FamilyLoadedIntoDocument;
+
         public event EventHandler<FailuresProcessingEventArgs> FailuresProcessing;
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
@@ -59,6 +61,7 @@ namespace Autodesk.Revit.ApplicationServices
                 case nameof(DocumentSaving): return DocumentSaving?.GetInvocationList().Length ?? 0;
                 case nameof(DocumentSavingAs): return DocumentSavingAs?.GetInvocationList().Length ?? 0;
                 case nameof(FailuresProcessing): return FailuresProcessing?.GetInvocationList().Length ?? 0;
+                case nameof(FamilyLoadedIntoDocument): return FamilyLoadedIntoDocument?.GetInvocationList().Length ?? 0;
                 default: return 0;
             }
         }

@@ -19,11 +19,17 @@ namespace Autodesk.Revit.DB
             _bindings.TryGetValue(definition, out var binding) && binding is ElementBinding e && (binding is TypeBinding) == (element is ElementType)
             && element.Category != null && e.Categories.Any(c => c.BuiltInCategory == element.Category.BuiltInCategory);
 
+        /// <summary>Stand-in only: the bound shared definition of the GUID, or null.</summary>
+        internal Definition DefinitionOf(System.Guid guid) => _bindings.Keys.OfType<ExternalDefinition>().FirstOrDefault(d => d.GUID == guid);
+
         /// <summary>Walks the bound definitions and their bindings.</summary>
         public DefinitionBindingMapIterator ForwardIterator() => new DefinitionBindingMapIterator(_bindings.ToList());
 
         /// <summary>Binds the definition in the default parameter group.</summary>
         public bool Insert(Definition definition, Binding binding) => Insert(definition, binding, new ForgeTypeId());
+
+        /// <summary>The group as the hosts before group ids name it.</summary>
+        public bool Insert(Definition definition, Binding binding, BuiltInParameterGroup parameterGroup) => Insert(definition, binding, new ForgeTypeId(parameterGroup.ToString()));
 
         public bool Insert(Definition definition, Binding binding, ForgeTypeId groupTypeId)
         {

@@ -4,6 +4,8 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         INVALID = -1,
+        OST_Assemblies = -2000267,
+        OST_AssemblyTags = -2000268,
         OST_Cameras = -2000500,
         OST_CurtainWallMullions = -2000171,
         OST_CurveArray = -2000200,
@@ -11,6 +13,7 @@ namespace Autodesk.Revit.DB
         OST_DetailComponents = -2002000,
         OST_FabricReinforcement = -2009000,
         OST_FilledRegion = -2000606,
+        OST_CLines = -2000530,
         OST_Floors = -2000032,
         OST_FloorsFinish1 = -2000066,
         OST_FloorsFinish2 = -2000067,
@@ -21,6 +24,7 @@ namespace Autodesk.Revit.DB
         OST_GenericModel = -2000151,
         OST_IOSSketchGrid = -2000510,
         OST_IOSAreaSchemeLines = -2000290,
+        OST_Levels = -2000240,
         OST_Lines = -2000051,
         OST_ProfileFamilies = -2003000,
         OST_LegendComponents = -2000575,
@@ -38,6 +42,8 @@ namespace Autodesk.Revit.DB
         OST_Site = -2001260,
         OST_StairsSketchBoundaryLines = -2000067,
         OST_StairsSketchRiserLines = -2000068,
+        OST_Materials = -2000700,
+        OST_Rooms = -2000160,
         OST_StructuralFoundation = -2001300,
         OST_TextNotes = -2000300,
         OST_Topography = -2001340,
@@ -57,7 +63,7 @@ namespace Autodesk.Revit.DB
         OST_Planting = -2001360,
         OST_PlantingTags = -2005014,
         OST_SitePropertyLineSegmentTags = -2005026,
-        OST_CLines = -2000191,
+        OST_Underlays = -2000950,
         OST_CurvesMediumLines = -2000079,
         OST_ElevationMarks = -2000536
     }

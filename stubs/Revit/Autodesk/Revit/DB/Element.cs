@@ -18,6 +18,9 @@ namespace Autodesk.Revit.DB
             document.AddElement(this);
         }
 
+        /// <summary>The assembly the element is a member of, or invalid.</summary>
+        public ElementId AssemblyInstanceId { get; internal set; } = ElementId.InvalidElementId;
+
         /// <summary>Stand-in only: the geometry the element is made of (none for a plain element).</summary>
         internal virtual IEnumerable<GeometryObject> BuildGeometry() => null;
 
@@ -71,6 +74,12 @@ namespace Autodesk.Revit.DB
 
         public IList<Guid> GetEntitySchemaGuids() => _entities.Keys.ToList();
 
+        /// <summary>The file the element was loaded from (a CAD link's type); null for an element of no file.</summary>
+        public ExternalFileReference GetExternalFileReference() => FileReference;
+
+        /// <summary>Stand-in only: the file the element was loaded from.</summary>
+        public ExternalFileReference FileReference { get; set; }
+
         public GeometryObject GetGeometryObjectFromReference(Reference reference)
         {
             if (reference.GeometryObject != null)
@@ -89,6 +98,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
 
+        public bool IsExternalFileReference() => FileReference != null;
+
         public bool IsHidden(View view) => view.HiddenElementIds.Contains(Id);
 
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
@@ -97,7 +108,7 @@ namespace Autodesk.Revit.DB
 
         public Location Location { get; set; }
 
-        public Parameter LookupParameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
+        public Parameter LookupParameter(string name) => WithBoundParameters().FirstOrDefault(p => p.Definition.Name == name);
 
         public virtual string Name { get; set; } = string.Empty;
 
@@ -108,7 +119,7 @@ namespace Autodesk.Revit.DB
             get
             {
                 var set = new ParameterSet();
-                foreach (var parameter in _parameters)
+                foreach (var parameter in WithBoundParameters())
                     set.Insert(parameter);
                 return set;
             }
@@ -167,13 +178,16 @@ namespace Autodesk.Revit.DB
             : geometry is Mesh mesh ? mesh.Vertices
             : geometry is Solid solid ? solid.Faces.SelectMany(f => f.Outline)
             : geometry is PolyLine polyLine ? polyLine.GetCoordinates()
+            : geometry is GeometryInstance instance ? instance.GetInstanceGeometry().SelectMany(GeometryPoints)
             : Enumerable.Empty<XYZ>();
 
         public WorksetId WorksetId { get; set; } = WorksetId.InvalidWorksetId;
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 
-        public Parameter get_Parameter(Guid guid) => _parameters.FirstOrDefault(p => p.GUID == guid);
+        /// <summary>The element's parameter of the shared GUID; one the document binds to the element's category comes with it.</summary>
+        public Parameter get_Parameter(Guid guid) => _parameters.FirstOrDefault(p => p.GUID == guid)
+            ?? (Document?.ParameterBindings.DefinitionOf(guid) is Definition definition ? get_Parameter(definition) : null);
 
         /// <summary>The element's parameter of the definition; a definition the document binds to the element's category comes with it, as the host adds a bound parameter to every element of the category.</summary>
         public Parameter get_Parameter(Definition definition)
@@ -185,6 +199,15 @@ namespace Autodesk.Revit.DB
             if (definition is ExternalDefinition external)
                 parameter.GUID = external.GUID;
             return parameter;
+        }
+
+        /// <summary>Stand-in only: the element's parameters, with those of the definitions the document binds to its category, as the host adds them to every element of the category.</summary>
+        private List<Parameter> WithBoundParameters()
+        {
+            if (Document != null && Category != null)
+                foreach (Definition definition in Document.ParameterBindings.DefinitionsFor(Category.BuiltInCategory))
+                    get_Parameter(definition);
+            return _parameters;
         }
 
         /// <summary>Stand-in only: takes the parameters of a definition off this element, as the host does when the definition's binding is removed.</summary>

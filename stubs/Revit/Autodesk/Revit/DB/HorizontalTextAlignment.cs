@@ -1,10 +1,10 @@
-// Stand-in for the host (Revit API): how a text note's lines are aligned across.
+// Stand-in for the host (Revit API): how a text note's lines line up.
 namespace Autodesk.Revit.DB
 {
     public enum HorizontalTextAlignment
     {
-        Left = 1,
-        Center = 2,
-        Right = 4
+        Left = 0,
+        Center = 1,
+        Right = 2,
     }
 }

@@ -8,6 +8,7 @@ namespace Autodesk.Revit.UI
         ModelLine,
         PlacePoint,
         ProjectUnits,
-        ReferencePlane
+        ReferencePlane,
+        TypeProperties
     }
 }

@@ -7,11 +7,6 @@ namespace Autodesk.Revit.UI
     {
         private static readonly Dictionary<PostableCommand, RevitCommandId> _ids = new Dictionary<PostableCommand, RevitCommandId>();
 
-        private RevitCommandId(PostableCommand command)
-        {
-            Name = "ID_" + command.ToString().ToUpperInvariant();
-        }
-
         private RevitCommandId(string name)
         {
             Name = name;
@@ -23,7 +18,7 @@ namespace Autodesk.Revit.UI
         public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand)
         {
             if (!_ids.TryGetValue(postableCommand, out var id))
-                _ids[postableCommand] = id = new RevitCommandId(postableCommand);
+                _ids[postableCommand] = id = new RevitCommandId("ID_" + postableCommand.ToString().ToUpperInvariant());
             return id;
         }
 

@@ -1,9 +1,9 @@
-// Stand-in for the host (Revit API): tells that the host is about to show one of its dialogs, named by its id.
-using Autodesk.Revit.DB.Events;
+// Stand-in for the host (Revit API): raised when the host is about to show one of its own dialogs; DialogId names it.
+using System;
 
 namespace Autodesk.Revit.UI.Events
 {
-    public class DialogBoxShowingEventArgs : RevitAPIEventArgs
+    public class DialogBoxShowingEventArgs : EventArgs
     {
         public DialogBoxShowingEventArgs(string dialogId)
         {
