@@ -64,5 +64,7 @@ namespace Autodesk.Revit.DB
         OST_PlantingTags = -2005014,
         OST_SitePropertyLineSegmentTags = -2005026,
         OST_Underlays = -2000950,
+        OST_CurvesMediumLines = -2000079,
+        OST_ElevationMarks = -2000536
     }
 }

@@ -18,6 +18,9 @@ namespace Autodesk.Revit.DB
         public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) =>
             new HermiteSpline(periodic ? controlPoints.Concat(new[] { controlPoints[0] }).ToList() : controlPoints);
 
+        /// <summary>The end tangents shape the host's spline; this stand-in's runs straight through the points all the same.</summary>
+        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic, HermiteSplineTangents tangents) => new HermiteSpline(controlPoints);
+
         public IList<XYZ> ControlPoints => _points.ToList();
 
         public override Curve CreateReversed() => new HermiteSpline(_points.Reverse().ToList());
