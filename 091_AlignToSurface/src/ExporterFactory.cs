@@ -3,6 +3,8 @@ using AlignToSurface.Entities.Filters;
 using AlignToSurface.Entities.RevitExporterNS;
 using AlignToSurface.Entities.RevitExporterNS.ExporterFactoryNS;
 
+namespace AlignToSurface; // the alignment tool's own factory: other parts hold global classes of the same name
+
 /// <inheritdoc/>
 internal sealed class ExporterFactory : IExporterFactory
 {

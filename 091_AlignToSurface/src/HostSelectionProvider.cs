@@ -301,7 +301,7 @@ internal sealed class HostSelectionProvider : ISelectionProvider
         {
             transaction.Start("ACCHSLiveHide");
             var rf = uIDocument.Selection.PickObject(ObjectType.PointOnElement, filterFactory.HostFilter(),
-                multiLangManager.GetString(MultiLangKey.FilterSelectHostElements));
+                multiLangManager.Translate2(MultiLangKey.FilterSelectHostElements));
             // Picking an already selected host toggles it off together with its selected connected
             // elements.
             if (IsElementAlreadyInSelectionList(rf))
@@ -367,7 +367,7 @@ internal sealed class HostSelectionProvider : ISelectionProvider
     private void UpdateSelectionText()
     {
 
-        elementCountAccessor.SetElementCount(selectedElements.Count.ToString());
+        elementCountAccessor.SetElementsCountString(selectedElements.Count.ToString());
     }
 
     private void AddElementToReferenceCollection(ISelectedElement elem)

@@ -58,7 +58,7 @@ internal sealed class LinkedElementHighlighter : ISelectedElement
         bool flag = topoSurf != null && !this.IsSmallMesh(topoSurf);
         if (flag)
         {
-            IList<GeometryObject> geometryObjects = new TopoSimplifier().Simplify(topoSurf, 3000);
+            IList<GeometryObject> geometryObjects = new AlignToSurface.Entities.TopoSimplifierNS.TopoSimplifier().Simplify(topoSurf, 3000);
             // Simplified geometry is still in link coordinates, so each solid is transformed here.
             return this.ToSolids(geometryObjects).Select((Solid solid) => SolidUtils.CreateTransformed(solid, transform)).Cast<GeometryObject>().ToList<GeometryObject>();
         }

@@ -11,7 +11,7 @@ using System.Windows.Media.Imaging;
 /// </summary>
 internal sealed class MultiLangResources : IMultiLangManager
 {
-    private MultiLan _multiLan;
+    private MultiLan.MultiLan _multiLan;
     private Dictionary<MultiLangKey, string> _dict = new Dictionary<MultiLangKey, string>()
     {
         { MultiLangKey.FilterSelectElementsToAlign, "ACTION_FilterSelectElementsToAlign_474952607_VisualTranslationHinted"},
@@ -37,7 +37,7 @@ internal sealed class MultiLangResources : IMultiLangManager
         var path = GetLibraryWithResourcesPath();
         // If the base folder is not found, the path is empty and "MultiLang" is resolved relative
         // to the working directory.
-        _multiLan = new MultiLan(Path.Combine(path, "MultiLang"));
+        _multiLan = new MultiLan.MultiLan(Path.Combine(path, "MultiLang"));
     }
 
     /// <inheritdoc/>

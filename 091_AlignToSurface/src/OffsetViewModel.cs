@@ -79,7 +79,7 @@ internal sealed class OffsetViewModel : INotifyPropertyChanged
             }
             if (num == 0)
             {
-                return this.multiLangManager.Get(MultiLangKey.NoText);
+                return this.multiLangManager.Translate2(MultiLangKey.NoText);
             }
             return this.elementsCountString;
         }

@@ -16,6 +16,8 @@ using Autodesk.Revit.UI.Selection;
 using LicenseManager;
 using MultiLan;
 
+namespace AlignToSurface; // the alignment tool's own facade: other parts hold global classes of the same name
+
 /// <summary>
 /// Entry point of the command: selects elements to align, then hands off to the selection window
 /// and provider.
@@ -96,12 +98,12 @@ internal sealed class RevitApplicationFacade : IApplicationFacade
 
     private void InitializeVersionInfo(UIControlledApplication application)
     {
-        revitVersionInfo.Init(application);
+        revitVersionInfo.ReadVersionNumber(application);
     }
 
     private void InitializeMultiLang()
     {
-        multiLangManager.Init();
+        multiLangManager.InitTranslator();
     }
 
     private void InitializeMessages()
@@ -135,7 +137,7 @@ internal sealed class RevitApplicationFacade : IApplicationFacade
         {
             return uIDocument.Selection
                 .PickObjects(ObjectType.Element, filterFactory.ScatterElementFilter(),
-                    multiLangManager.GetString(MultiLangKey.FilterSelectElementsToAlign))
+                    multiLangManager.Translate2(MultiLangKey.FilterSelectElementsToAlign))
                 .Select(document.GetElement).ToList();
         }
         catch

@@ -77,7 +77,7 @@ internal sealed class SelectedElementHighlighter2 : ISelectedElement
         }
         // This path assumes a TopographySurface; any other large element arrives here as null from
         // the cast.
-        IList<GeometryObject> simplified = new TopoSimplifier().Simplify(this.document.GetElement(this.elementId) as TopographySurface, 3000);
+        IList<GeometryObject> simplified = new AlignToSurface.Entities.TopoSimplifierNS.TopoSimplifier().Simplify(this.document.GetElement(this.elementId) as TopographySurface, 3000);
         // The simplifier may return meshes, so they are extruded into solids before the
         // DirectShape is built; objects that are neither solid nor mesh are dropped.
         DirectShape directShape = GeomUtils.CreateDirectShape(this.ToSolids(simplified).Cast<GeometryObject>().ToList<GeometryObject>(), this.document, true);

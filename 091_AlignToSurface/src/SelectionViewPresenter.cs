@@ -2,7 +2,7 @@ using AlignToSurface.Entities.Common;
 using AlignToSurface.Entities.ExtensibleStorage;
 using AlignToSurface.Entities.View;
 using AlignToSurface.Entities.View.MVVM.View;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using Autodesk.Revit.UI;
 using System.Windows;
 using System.Windows.Interop;

@@ -93,7 +93,7 @@ namespace AlignToSurface.Tools
 
         private static Color GetColorFromTxt(string version)
         {
-            string userName = Environment.UserName;
+            string userName = System.Environment.UserName;
             Color result = null; 
             // Relative path, so the file is looked up in the process working directory.
             string path = "MyThisUser_" + userName + "_" + version + ".txt";

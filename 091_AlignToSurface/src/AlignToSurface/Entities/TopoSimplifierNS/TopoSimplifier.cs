@@ -5,6 +5,7 @@ namespace AlignToSurface.Entities.TopoSimplifierNS
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Architecture;
     using RTree;
+    using Rectangle = RTree.Rectangle;
 
     public partial class TopoSimplifier : ITopoSimplifier
     {

@@ -65,7 +65,7 @@ public class HighliteOptions
         Color color = null;
         // The folder above APPDATA is taken and "\Roaming" is appended again. The path depends on
         // the Revit version number passed in.
-        string install_Path = Path.GetDirectoryName(Environment.GetEnvironmentVariable("APPDATA")) + @"\Roaming\Autodesk\Revit\Addins\" + years + @"\ArchiNovaSetup\HighliteOptions.ini";
+        string install_Path = Path.GetDirectoryName(System.Environment.GetEnvironmentVariable("APPDATA")) + @"\Roaming\Autodesk\Revit\Addins\" + years + @"\ArchiNovaSetup\HighliteOptions.ini";
 
         if (!File.Exists(install_Path)) return null;
         using (var reader = new StreamReader(install_Path))

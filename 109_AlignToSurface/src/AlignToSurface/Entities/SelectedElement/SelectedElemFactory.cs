@@ -16,9 +16,9 @@ public partial class SelectedElemFactory : ISelectedElemFactory
         this.doc = doc;
         return GetSelecteElementType(reference) switch
         {
-            SelectionKind.RealTopography => new LocalElement(reference),
-            SelectionKind.FamilyTopography => new TopographyElement(doc, reference),
-            SelectionKind.RevitLinkTopography => new LinkedSurfaceElement(doc, reference),
+            SelectionKind.RealTopography => new SelectedElementHighlighter(reference),
+            SelectionKind.FamilyTopography => new SelectedElementHighlighter2(doc, reference),
+            SelectionKind.RevitLinkTopography => new LinkedElementHighlighter(doc, reference),
             _ => throw new ArgumentOutOfRangeException()
         };
     }

@@ -14,6 +14,7 @@ namespace Autodesk.Revit.DB
         OST_FabricReinforcement = -2009000,
         OST_FilledRegion = -2000606,
         OST_CLines = -2000530,
+        OST_Cornices = -2000125,
         OST_Floors = -2000032,
         OST_FloorsFinish1 = -2000066,
         OST_FloorsFinish2 = -2000067,

@@ -27,6 +27,12 @@ namespace Autodesk.Revit.DB
 
         public DirectShapeOptions GetOptions() => _options;
 
+        /// <summary>A model category can hold direct shapes.</summary>
+        public static bool IsValidCategoryId(ElementId categoryId, Document document) => Category.GetCategory(document, categoryId)?.CategoryType == CategoryType.Model;
+
+        /// <summary>Solids, meshes, curves and points can be a shape.</summary>
+        public bool IsValidGeometry(GeometryObject geometryObject) => geometryObject is Solid || geometryObject is Mesh || geometryObject is Curve || geometryObject is Point;
+
         public void SetName(string name) => Name = name;
 
         public void SetOptions(DirectShapeOptions options) => _options = options;

@@ -249,6 +249,9 @@ namespace Autodesk.Revit.DB
 
         public void Regenerate() { }
 
+        /// <summary>Takes the paint off the face of the element.</summary>
+        public void RemovePaint(ElementId elementId, Face face) => PaintedFaces.Remove(face);
+
         internal void Restore(IDictionary<long, Element> snapshot)
         {
             foreach (var element in _elements.Values.Where(e => !snapshot.ContainsKey(e.Id.Value)))

@@ -1,7 +1,7 @@
 // Stand-in for the host (Revit API): what an export calls as it walks a view.
 namespace Autodesk.Revit.DB
 {
-    public interface IExportContext
+    public interface IExportContext : IExportContextBase
     {
         void Finish();
 

@@ -7,6 +7,8 @@ namespace Autodesk.Revit.DB
 
         public OverrideGraphicSettings(OverrideGraphicSettings other)
         {
+            CutForegroundPatternColor = other.CutForegroundPatternColor;
+            CutForegroundPatternId = other.CutForegroundPatternId;
             Halftone = other.Halftone;
             ProjectionLineColor = other.ProjectionLineColor;
             ProjectionLinePatternId = other.ProjectionLinePatternId;
@@ -18,6 +20,10 @@ namespace Autodesk.Revit.DB
             Transparency = other.Transparency;
         }
 
+        public Color CutForegroundPatternColor { get; private set; } = Color.InvalidColorValue;
+
+        public ElementId CutForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
+
         public bool Halftone { get; private set; }
 
         public bool IsValidObject => true;
@@ -27,6 +33,10 @@ namespace Autodesk.Revit.DB
         public ElementId ProjectionLinePatternId { get; private set; } = ElementId.InvalidElementId;
 
         public int ProjectionLineWeight { get; private set; } = -1;
+
+        public OverrideGraphicSettings SetCutForegroundPatternColor(Color color) { CutForegroundPatternColor = color; return this; }
+
+        public OverrideGraphicSettings SetCutForegroundPatternId(ElementId patternId) { CutForegroundPatternId = patternId; return this; }
 
         public OverrideGraphicSettings SetHalftone(bool halftone) { Halftone = halftone; return this; }
 

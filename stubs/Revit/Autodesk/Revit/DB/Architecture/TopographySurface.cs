@@ -81,6 +81,10 @@ namespace Autodesk.Revit.DB.Architecture
             return GetPoints().Where(p => !boundary.Contains(p)).ToList();
         }
 
+        /// <summary>The topography surfaces that stand for the subregions on this surface.</summary>
+        public IList<ElementId> GetHostedSubRegionIds() =>
+            Document.Elements.OfType<TopographySurface>().Where(t => t.IsSiteSubRegion && t.AsSiteSubRegion().HostId == Id).Select(t => t.Id).ToList();
+
         public IList<XYZ> GetPoints() => Geometry.OfType<Mesh>().SelectMany(m => m.Vertices).ToList();
 
         private static bool InPlan(XYZ p, XYZ a, XYZ b, XYZ c)
@@ -93,6 +97,9 @@ namespace Autodesk.Revit.DB.Architecture
 
         /// <summary>Stand-in only: whether an edit scope has the surface open.</summary>
         internal bool IsInEditScope { get; set; }
+
+        /// <summary>A building pad of the stand-in cuts into a surface without a surface of its own, so none is the pad's.</summary>
+        public bool IsAssociatedWithBuildingPad => false;
 
         public bool IsSiteSubRegion => _subRegion != null;
 
