@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
 /// <summary>
-/// The wall layout's half: joining the pieces of a railing's top path.
+/// The wall layout's half: joining the pieces of a railing's top path, and the points along a curve.
 /// </summary>
 internal static partial class CurveExtensions
 {
@@ -30,4 +30,9 @@ internal static partial class CurveExtensions
                 i++;
         }
     }
+
+    /// <summary>
+    /// The points along the curve (its tessellation, from its start to its end).
+    /// </summary>
+    public static List<XYZ> Pts(this Curve curve) => new List<XYZ>(curve.Tessellate());
 }

@@ -42,7 +42,7 @@ namespace prjUE
             {
                 // Used when the file is missing; GetString returns null for an unknown key, so
                 // callers may receive null.
-                text = Resources.MultiLangResources.ResourceManager.GetString(varName);
+                text = My.Resources.MultiLangResources.ResourceManager.GetString(varName);
             }
 
             return text;

@@ -198,7 +198,7 @@ namespace prjUE
             IList<ElementId> backCurveElements = new List<ElementId>();
 
 
-            backCurveElements = collector_backCurveElements.WherePasses(elementOwnerFilter_backCurveElements).OfClass(typeof(CurveElement)).ToElementIds();
+            backCurveElements = collector_backCurveElements.WherePasses(elementOwnerFilter_backCurveElements).OfClass(typeof(CurveElement)).ToElementIds().ToList();
             if (backCurveElements.Count == 0)
                 return null;
 

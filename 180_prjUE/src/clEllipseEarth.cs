@@ -82,7 +82,7 @@ public class clEllipseEarth
     {
         // The sort key is the X of the matching point in the list sorted along the curve, so hp
         // order follows corCurveRef, not survey order.
-        var listPointsByCurve = mFunction.SortListPointsByCurve(doc, hp, corCurveRef);
+        var listPointsByCurve = mFunction.SortListPointsByCurve(doc, hp, corCurveRef, 0);
         var zipped = hp
             .Select(f =>
                 new { Item = f, Ind = Count(hp, f.p), Len = listPointsByCurve[Count(hp, f.p)].p.X })

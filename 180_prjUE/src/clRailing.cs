@@ -1323,7 +1323,7 @@ namespace prjUE
 			Family result = null;
 			Transaction transaction = new Transaction(doc, "Create Family");
 			transaction.Start();
-			FamilyOption myFamilyOption = new FamilyOption();
+			clTypeRailingDel.CustomFamilyLoadOption myFamilyOption = new clTypeRailingDel.CustomFamilyLoadOption();
 			bool overwriteParameterValues = true;
 			// This only sets the out flag locally. The empty transaction around it changes nothing
 			// in the document.
@@ -1434,7 +1434,7 @@ namespace prjUE
 					select M).ToList().FirstOrDefault();
 				familyCreate.NewDetailCurveArray(obj, curveArray);
 				transaction2.Commit();
-				Family fam = document2.LoadFamily(document, new FamilyOption());
+				Family fam = document2.LoadFamily(document, new clTypeRailingDel.CustomFamilyLoadOption());
 				Transaction transaction3 = new Transaction(document, "Add Detail Curves2");
 				transaction3.Start();
 				FamilySymbol symbol = (FamilySymbol)document.GetElement((from fe in fam.GetFamilySymbolIds()

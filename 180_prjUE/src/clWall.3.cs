@@ -238,7 +238,7 @@ namespace prjUE
             if (!Information.IsNothing(WW))
             {
                 var lstAllRailingsInProject = (from Railing f in new FilteredElementCollector(doc, V3D1.Id).OfClass(typeof(Railing))
-                                               where NiC(f.GetPath()) is not null
+                                               where f.GetPath() is not null
                                                select f).ToList();
                 
                 List<Railing> lstRailingToHost = new List<Railing>();

@@ -92,11 +92,11 @@ public partial class clWall
             XYZ onEarth = GetPointOnTopoSurface.Run(list2[i], -1, boundaryTop, ExistsElementIds, V3D);
             if (Information.IsNothing(onEarth))
             {
-                allPs.Add(new EarthPoint(list2[i], isOnEarth: false));
+                allPs.Add(new EarthPoint(list2[i], onEarth: false));
             }
             else
             {
-                allPs.Add(new EarthPoint(onEarth, isOnEarth: true));
+                allPs.Add(new EarthPoint(onEarth, onEarth: true));
             }
         }
         // Element visibility is rolled back before linked elements are probed; topography edges
@@ -152,7 +152,7 @@ public partial class clWall
                     // that pair.
                     curve = mGeometricG.CreateEllipseBy2Points(doc, mFunction.Z0(XYZEarth[j].p), mFunction.Z0(XYZEarth[checked(j + 1)].p), mGeometricG.NiC(C14));
                     iCurve iCurve2 = mGeometricG.NiC(curve);
-                    curve = iCurve2.ToSpline();
+                    curve = (Curve)iCurve2.ToSpline();
                 }
                 catch (Exception ex)
                 {
@@ -166,7 +166,7 @@ public partial class clWall
                 }
                 // The spline is projected onto the wall spline from pStartXExist. Its end points
                 // then get back the two sample heights, and a straight chord is stored.
-                HermiteSpline hermiteSpline = (HermiteSpline)mFunction.PointsFromCrvToLn(doc, curve, mGeometricG.NiC(C14).ToSpline(), pStartXExist);
+                HermiteSpline hermiteSpline = (HermiteSpline)mFunction.PointsFromCrvToLn(doc, curve, (Curve)mGeometricG.NiC(C14).ToSpline(), pStartXExist);
                 XYZ p = new XYZ(((HermiteSpline)hermiteSpline).GetEndPoint(0).X, ((HermiteSpline)hermiteSpline).GetEndPoint(0).Y, XYZEarth[j].p.Z);
                 XYZ p2 = new XYZ(((HermiteSpline)hermiteSpline).GetEndPoint(1).X, ((HermiteSpline)hermiteSpline).GetEndPoint(1).Y, XYZEarth[checked(j + 1)].p.Z);
                 Line line2 = Line.CreateBound(p, p2);

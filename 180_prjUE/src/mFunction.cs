@@ -673,14 +673,14 @@ namespace prjUE
         }
 
 
-        public static XYZ ZUp(this XYZ p, double Z)
+        public static XYZ ZUp(this XYZ p, double Z = 0)
         {
             return new XYZ(p.X, p.Y, Z);
         }
 
 
 
-        public static Curve CurveUp(this Curve crv, double Z, string from)
+        public static Curve CurveUp(this Curve crv, double Z = 0, string from = "")
         {
             if (crv.GetType() == typeof(Ellipse))
             {

@@ -1211,7 +1211,7 @@ namespace prjUE
         for (int i = 0; i <= iCount; i++)
             if (P[i].DistanceTo(P[i + 1]) > 0.17d)
             {
-                iCurve crv = new(P[i], P[i + 1], null, 0.0001d);
+                iCurve crv = new(P[i], P[i + 1], (Document)null, 0.0001d);
                 List<XYZ> points = crv.MagicTessellate(0.5d);
                 if (points[points.Count - 2].DistanceTo(points[points.Count - 1]) < 0.1d) points.RemoveAt(points.Count - 2);
                 if (i != 0) points.RemoveAt(0);

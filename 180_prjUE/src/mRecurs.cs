@@ -266,7 +266,7 @@ namespace prjUE{
                     continue;
                 iCurve i1 = new iCurve(WAMp[idx].CrvZ0);
                 iCurve i2 = new iCurve(WAMp[i].CrvZ0);
-                if (!Convert.ToBoolean(i1.IsCollinear(i2, Epsilon: 0.1)))
+                if (!Convert.ToBoolean(i1.IsCollinear(i2, eps: 0.1)))
                     continue;
                 // Collinear walls count as nested when the shorter one's start lies within 45% of
                 // the wider wall's thickness from the longer one. The shorter curve is then moved
@@ -921,13 +921,13 @@ namespace prjUE{
                 if (ret.Count() > 0)
                 {
                     iCurve ic;
-                    var d = ret.ElementAtOrDefault(i - 1).GetEndPoint(1).DistanceTo(lst[i].GetEndPoint());
+                    var d = ret.ElementAtOrDefault(i - 1).GetEndPoint(1).DistanceTo(lst[i].GetEndPoint(0));
                     if (d < 0.001)
                         ic = lst[i];
                     else
                     {
                         ic = (iCurve)lst[i].CreateReversed();
-                        d = ret.ElementAtOrDefault(i - 1).GetEndPoint(1).DistanceTo(lst[i].GetEndPoint());
+                        d = ret.ElementAtOrDefault(i - 1).GetEndPoint(1).DistanceTo(lst[i].GetEndPoint(0));
                     }
                     if (d == 0.0d)
                         ret.Append(ic.C);

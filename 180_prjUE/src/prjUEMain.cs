@@ -8,10 +8,21 @@ using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using WizardPickObjects;
 using Architecture = Autodesk.Revit.DB.Architecture;
+using Railing = Autodesk.Revit.DB.Architecture.Railing;
 using FenriTro.Refactoring.Points;
 using System.Windows.Controls;
 using FenriTro.Refactoring.Links;
 using static FenriTro.Refactoring.UESettings;
+using Autodesk.Revit.UI.Selection;
+using CheckMulti;
+using CrossSection;
+using FenriTro.Refactoring.Entities;
+using FenriTro.Refactoring.SmallFunction;
+using VALRARO.Command;
+using VALRARO.MVVM.Entities;
+using VALRARO.MVVM.VM;
+using WizardPickObjects.MultiPickObject;
+using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace prjUE
 {
@@ -34,6 +45,821 @@ namespace prjUE
         }
 
         #region Main
+        /// <summary>
+        /// The wall layout: after the licence check, the settings window opens (modeless) while the walls
+        /// and then a face of one of them are picked; applied, the walls' unfolded elevation is drawn in a
+        /// new elevation view, as the update command redraws it, and the settings are stored on that view.
+        /// </summary>
+        public Result Execute(ExternalCommandData revit, ref string message, ElementSet elements)
+        {
+            var clCheck = new clCheck(revit.Application, System.Reflection.Assembly.GetExecutingAssembly().Location);
+            UIApplication uiapp = revit.Application;
+            iCurve.Init(uiapp);
+            Autodesk.Revit.ApplicationServices.Application app = uiapp.Application;
+            UIDocument uidoc = uiapp.ActiveUIDocument;
+            var isTextBehind = false;
+            Document doc = uidoc.Document;
+            double ddz = 1.51;
+
+            if (!(doc.ActiveView is View3D view3D))
+            {
+                MessageBox.Show(MultiLangController.GetStringValueByVariableName("msgSelect3DviewText"),
+                    MultiLangController.GetStringValueByVariableName("msgCaptionMessage"));
+                return Result.Cancelled;
+            }
+
+            List<clAnaliticModel> lWallAnalitic = new List<clAnaliticModel>();
+            List<Curve> lForwardEarth = new List<Curve>();
+            List<ElementId> listOfNewFr = new List<ElementId>();
+            List<ElementId> listOfNewFe = new List<ElementId>();
+            List<ElementId> listOfNewFh = new List<ElementId>();
+            List<ElementId> deleted = new List<ElementId>();
+            string keyRDP = "SOFTWARE\\IT\\ABT\\";
+
+            clShow clShow = new clShow(uiapp, uidoc, ApplicationSettings.LibraryFileName);
+            clShow.CreateAndSetupWindow();
+            // While the window is open the walls are picked, then a face of one of them (the window's
+            // button switches between the two); each ended pick starts again until the window is
+            // applied or closed.
+            ViewModelManager.SetPickMode(true);
+            List<Reference> pickedWalls = new List<Reference>();
+            List<Reference> pickedFaces = new List<Reference>();
+            WallFaceFilter wallFaceFilter = new WallFaceFilter(doc);
+            while (!ViewModelManager.GetApply() && !ViewModelManager.GetCloseButton())
+            {
+                bool pickWalls = ViewModelManager.GetPickMode();
+                wallFaceFilter.SelectedWallsIds = pickedWalls.Select(r => r.ElementId).Distinct().ToList();
+                ISelectionFilter filter = pickWalls ? new WallSelectionFilter() : wallFaceFilter;
+                PickProcessorOptions options = new PickProcessorOptions
+                {
+                    ObjectType = pickWalls ? Autodesk.Revit.UI.Selection.ObjectType.Element : Autodesk.Revit.UI.Selection.ObjectType.Face,
+                    PickObjectSelectionFilter = filter,
+                    RectangleSelectionFilter = filter,
+                    PromptPickObject = MultiLangController.GetStringValueByVariableName(pickWalls ? "pickObjectSelectWalls" : "msgClickToFaceOfSelectedWallsText"),
+                    PromptPickRectangle = MultiLangController.GetStringValueByVariableName(pickWalls ? "msgSelectWallsText" : "msgClickToFaceOfSelectedWallsText"),
+                    CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
+                    CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.StayActive
+                };
+                PickProcessor pickProcessor = new PickProcessor(doc, options, WizardPickObjects.MultiPickObject.Entities.SelectionMode.Multiple);
+                if (pickWalls)
+                {
+                    pickProcessor.SelectionChanged += OnSelectionChanged;
+                    pickProcessor.Start(pickedWalls);
+                    pickedWalls = pickProcessor.GetSelectedElements();
+                }
+                else
+                {
+                    pickProcessor.Start(pickedFaces);
+                    pickedFaces = pickProcessor.GetSelectedElements();
+                }
+                ViewModelManager.SetOkEnabled(pickedWalls.Any() && pickedFaces.Any());
+            }
+            if (!ViewModelManager.GetApply())
+                return Result.Cancelled;
+            if (!pickedFaces.Any())
+            {
+                MessageBox.Show(MultiLangController.GetStringValueByVariableName("msgNoneSelectedFacesText"),
+                    MultiLangController.GetStringValueByVariableName("msgCaptionMessage"));
+                return Result.Cancelled;
+            }
+            Reference firstWallReference = pickedFaces.First();
+            List<ElementId> wallsId = pickedWalls.Select(r => r.ElementId).Distinct().ToList();
+
+            using TransactionGroup tg = new(doc);
+            tg.IsFailureHandlingForcedModal = false;
+            tg.Start(MultiLangController.GetStringValueByVariableName("windowWallLayout"));
+
+            Transaction trCutTmp = new(doc, "Unfolded Edit");
+            FailureHandlingOptions failOpt = trCutTmp.GetFailureHandlingOptions();
+            failOpt.SetFailuresPreprocessor(new WarningSwallower());
+            trCutTmp.SetFailureHandlingOptions(failOpt);
+
+            string keyRcp = keyRDP;
+            double thicknessLeft = ViewModelManager.MainViewModel.DistanceToFrontLineInternal;
+            double thicknessRight = ViewModelManager.MainViewModel.DistanceToBackLineInternal;
+            bool cutWallRegionByFrontLine = ViewModelManager.MainViewModel.CutWallRegionByFrontLine;
+            bool bExceptionSet = Conversions.ToBoolean(Interaction.IIf(Operators.CompareString(clReestrParam.GetValue("bExceptionSet", keyRcp, "1"), "1", false) == 0, true, false));
+
+            VisibilitySettingsBySurfaceType visibilitySettingsBySurfaceType = new VisibilitySettingsBySurfaceType(
+                ViewModelManager.MainViewModel.AdjacentCategoryToposurface,
+                ViewModelManager.MainViewModel.AdjacentCategoryToposolid,
+                ViewModelManager.MainViewModel.AdjacentCategoryFloor,
+                ViewModelManager.MainViewModel.AdjacentCategoryRoof,
+                ViewModelManager.MainViewModel.AdjacentCategoryStairsRamp,
+                ViewModelManager.MainViewModel.AdjacentCategoryRoad,
+                ViewModelManager.MainViewModel.AdjacentCategoryHardscape);
+
+            bool joinRegions = ViewModelManager.MainViewModel.JoinWallRegions;
+            bool checkPreviousPhase = ViewModelManager.MainViewModel.AlwaysShowThePreviousPhase;
+
+            double maxDistance = Math.Max(thicknessLeft, thicknessRight);
+
+            bool showElevationScale = ViewModelManager.MainViewModel.ShowVerticalScale;
+            string baseLevelForElevationScaleId = ViewModelManager.MainViewModel.VerticalScaleSelectedElevationBase.Id;
+            double elevationScaleStep = ViewModelManager.MainViewModel.VerticalScaleStepInternal;
+            bool showElevationScaleRightSpotElevation = ViewModelManager.MainViewModel.VerticalScaleRightSpotElevation;
+            bool showElevationScaleLeftSpotElevation = ViewModelManager.MainViewModel.VerticalScaleLeftSpotElevation;
+            ElementId elevationScaleLineStyle = ViewModelManager.MainViewModel.VerticalScaleSelectedLineStyle.Id;
+            ElementId elevationScaleSpotElevationType = ViewModelManager.MainViewModel.VerticalScaleSelectedSpotElevationType.Id;
+            bool isAnalyzeAdjacentSurfacesFromLinks = ViewModelManager.MainViewModel.AnalyzeAdjacentSurfacesFromLinks;
+
+            if (Versioned.IsNumeric(uiapp.Application.VersionNumber) &&
+                Convert.ToInt32(uiapp.Application.VersionNumber) >= 2022)
+            {
+                for (int i = 0; i <= wallsId.Count - 1; i++)
+                {
+                    if (ClCrossSection.IsTapered(doc, wallsId[i]))
+                    {
+                        TaskDialog.Show(MultiLangController.GetStringValueByVariableName("msgCaptionMessage"), MultiLangController.GetStringValueByVariableName("msgDoesNotWorkWithTaperedText"));
+                        tg.RollBack();
+                        return Result.Cancelled;
+                    }
+                }
+            }
+
+            List<clWallAnaliticModel> lwam = new List<clWallAnaliticModel>();
+            List<Wall> lWall = new List<Wall>();
+
+            ICollection<ElementId> wallsCollection = wallsId;
+            ExtractStackedMemberidsInsteadStackedWall(doc, ref wallsCollection, ref lwam);
+            wallsId = (List<ElementId>)wallsCollection;
+            for (int i = 0; i <= wallsId.Count - 1; i++)
+            {
+                Element ddr = doc.GetElement(wallsId[i]);
+                if (ddr.GetType() == typeof(Autodesk.Revit.DB.Wall))
+                {
+                    Wall w = (Wall)doc.GetElement(wallsId[i]);
+                    if (Versioned.IsNumeric(revit.Application.Application.VersionNumber) &&
+                        Convert.ToInt32(revit.Application.Application.VersionNumber) >= 2021)
+                    {
+                        if (ClCrossSection.HasCrossSection(doc, wallsId[i]))
+                        {
+                            TaskDialog.Show(MultiLangController.GetStringValueByVariableName("msgCaptionMessage"),
+                                MultiLangController.GetStringValueByVariableName("msgDoesNotWorkWithSlantedText"));
+                            tg.RollBack();
+                            return Result.Cancelled;
+                        }
+                    }
+
+                    lWall.Add(w);
+
+                    AddToWamp(doc, lwam, w);
+                }
+            }
+
+            if (lWall.Count > 0)
+            {
+                ddz = lWall.Max(f => f.Width) / 2 + 0.01;
+            }
+
+            List<List<clSection>>
+                wallsize = null;
+
+            List<List<clSection>> subWallList = mRecurs.GetWallLists(doc, ref lwam, ref wallsize, ddz);
+
+            mGeometricG.ParseLoL(ref subWallList, ref lwam);
+            mGeometricG.UNIONLOL(doc, ref subWallList, ref lwam);
+            List<clOldFace> oldFace = new List<clOldFace>();
+            clAnaliticModel analiticModel = null;
+            // The picked walls' faces are painted with the selection colour while the layout is built.
+            Material newMaterial;
+            using (Transaction trMaterial = new Transaction(doc, "Create Material"))
+            {
+                trMaterial.Start();
+                newMaterial = CreateMaterialForSelectingFace(doc, app.VersionNumber);
+                trMaterial.Commit();
+            }
+            InitLOAM(doc, uiapp, uidoc, ddz, ref isTextBehind, ref analiticModel,
+                ref lWallAnalitic, ref lForwardEarth, trCutTmp, wallsId, lwam, lWall, subWallList, ref oldFace,
+                firstWallReference, newMaterial);
+
+            ViewSection viewSection = createElevationView(uidoc, doc, ref analiticModel);
+            View view = viewSection;
+
+            bool isXYChange = analiticModel.isXYChange;
+            bool allFrontLinesAreFound = true;
+
+            List<clWarningRailingTransfer> wList = new List<clWarningRailingTransfer>();
+
+            double maxDistanceToGrid = 0;
+            for (int i = 0; i <= lWallAnalitic.Count - 1; i++)
+            {
+                double md = maxDistanceToGrid;
+                maxDistanceToGrid = Math.Max(md,
+                    lWallAnalitic[i].lWall
+                        .Where(f => !Information.IsNothing(f)).Select(f => f.WallWidth)
+                        .ToList().Max());
+            }
+
+            double space = 0.1;
+            thicknessRight = thicknessRight + maxDistanceToGrid / 2 + space;
+            thicknessLeft = thicknessLeft + maxDistanceToGrid / 2 + space;
+            maxDistance = Math.Max(thicknessLeft, thicknessRight);
+
+            List<Curve> liner = new List<Curve>();
+            try
+            {
+                liner = getSumCurves(lWallAnalitic, lForwardEarth);
+
+                liner = liner.Distinct(new CurveComparerRentaVex()).ToList();
+                for (int i = 0; i <= liner.Count - 2; i++)
+                {
+                    iCurve curv1 = mGeometricG.NiC(liner[i]);
+                    iCurve curv2 = mGeometricG.NiC(liner[i + 1]);
+                    if (curv1.EndPoint().DistanceTo(curv2.StartPoint()) > 0.01)
+                    {
+                        iCurve newI = new iCurve(curv1.EndPoint(), curv2.StartPoint());
+                        liner.Insert(i + 1,
+                            newI.C);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+
+            List<Curve> locationCurveBreaks = getSumOfWallLocationCurves(lWallAnalitic);
+            List<Curve> centerLines = lWallAnalitic.SelectMany(x => x.lWall
+                .Where(w => w.BaseFrame3D != null)
+                .SelectMany(w => w.BaseFrame3D)).ToList();
+            BaseLocationCurve analyticModelBaseLocationCurve = new BaseLocationCurve(doc, locationCurveBreaks, liner,
+                centerLines);
+
+            for (int i = 0; i <= lWallAnalitic.Count - 1; i++)
+            {
+                analiticModel = lWallAnalitic[i];
+                analiticModel.Shift(liner, maxDistanceToGrid);
+            }
+
+            CreateTorcWallBetweenAM(doc, revit.Application, ref lWallAnalitic);
+
+            List<ElementsInLink> cll = GetRevitLinks(doc, liner, view3D, isAnalyzeAdjacentSurfacesFromLinks);
+
+            if (cll.Any())
+            {
+                bool boolCheckLinksPhase = LinksBL.CheckLinksPhaseMapping(doc, cll);
+                if (!boolCheckLinksPhase)
+                {
+                    var taskDialogResult = UIDialog.GetDialogResult();
+
+                    switch (taskDialogResult)
+                    {
+                        case Autodesk.Revit.UI.TaskDialogResult.Cancel:
+                            tg.RollBack();
+                            return Result.Cancelled;
+                        case Autodesk.Revit.UI.TaskDialogResult.CommandLink1:
+                        {
+                            tg.RollBack();
+                            uidoc.Selection.SetElementIds(new List<ElementId>() { cll.First().LinkId });
+                            RevitCommandId postableCommandId = RevitCommandId.LookupPostableCommandId(PostableCommand.ElementTypeProperties);
+                            if (postableCommandId != null)
+                            {
+                                revit.Application.PostCommand(postableCommandId);
+                            }
+
+                            return Result.Cancelled;
+                        }
+                    }
+                }
+            }
+
+            ElementId currentPhaseId = null;
+
+            for (int p = 0; p <= lWallAnalitic.Count - 1; p++)
+            {
+                lWallAnalitic[p].isXYChange = isXYChange;
+                trCutTmp.Start();
+                bool checkRailingOnOffset = CheckRailingOnOffset(doc, wallsId);
+
+                formProgressWPF formProgress = ShowForm(uiapp, tg, trCutTmp, keyRDP);
+                ExtremumCoords extremumCoords = new ExtremumCoords();
+                MinMaxXYWork(lWallAnalitic[p], maxDistance, ref extremumCoords);
+                formProgress = SetProgressBar(formProgress, 1);
+                if (FunctionResult == Result.Cancelled)
+                {
+                    return Result.Cancelled;
+                }
+
+                List<ElementId> toDelete = AddExistElements(doc, visibilitySettingsBySurfaceType);
+                List<ElementId> preBoundingBoxCollection = GetVisibleElementIds(doc, visibilitySettingsBySurfaceType, view3D);
+                if (cll.Any())
+                {
+                    GetExistsElementsInLink(doc, view3D, cll, visibilitySettingsBySurfaceType);
+                }
+
+                if (checkPreviousPhase)
+                {
+                    toDelete = GetVisibleIdsFromPreviousPhase(doc, visibilitySettingsBySurfaceType);
+                }
+                else
+                {
+                    toDelete = toDelete.Where(preBoundingBoxCollection.Contains).ToList();
+                }
+
+                formProgress = SetProgressBar(formProgress, 2);
+                if (FunctionResult == Result.Cancelled)
+                {
+                    return Result.Cancelled;
+                }
+
+                preBoundingBoxCollection = preBoundingBoxCollection.Except(toDelete).ToList();
+
+                DeleteUnBoundingBoxElement(doc, ref preBoundingBoxCollection, view3D);
+
+                preBoundingBoxCollection = GetElementsInBox(doc, preBoundingBoxCollection, extremumCoords,
+                    lWallAnalitic[p].lWall, maxDistance, view3D);
+
+                DeleteUnBoundingBoxElement(doc, ref toDelete, view3D);
+
+                toDelete = GetElementsInBox(doc, toDelete, extremumCoords, lWallAnalitic[p].lWall, maxDistance, view3D);
+
+                formProgress = SetProgressBar(formProgress, 3);
+                if (FunctionResult == Result.Cancelled)
+                {
+                    return Result.Cancelled;
+                }
+
+                bool checkPreviousElements = true;
+
+                for (int j = 0; j <= lWallAnalitic[p].lWall.Count - 1; j++)
+                {
+                    if (FunctionResult == Result.Cancelled)
+                    {
+                        return Result.Cancelled;
+                    }
+
+                    if (!lWallAnalitic[p].lWall[j].isTorc)
+                    {
+                        try
+                        {
+                            clFB directionEarthVector = lWallAnalitic[p].lWall[j].GetForwardBackwardDirection();
+                            XYZ previousForward = null;
+                            XYZ previousBackward = null;
+                            GetPreviousWallPoint(lWallAnalitic[p], j, ref previousForward,
+                                ref previousBackward);
+
+                            lWallAnalitic[p].lWall[j].SetEarthLine(
+                                doc,
+                                directionEarthVector.ForwardDirection * thicknessLeft,
+                                preBoundingBoxCollection,
+                                true,
+                                ref checkPreviousElements,
+                                previousForward,
+                                view3D,
+                                cll,
+                                visibilitySettingsBySurfaceType);
+
+                            lWallAnalitic[p].lWall[j].SetEarthLine(
+                                doc,
+                                directionEarthVector.BackwardDirection * thicknessRight,
+                                preBoundingBoxCollection,
+                                false,
+                                ref checkPreviousElements,
+                                previousBackward,
+                                view3D,
+                                cll,
+                                visibilitySettingsBySurfaceType);
+                        }
+                        catch (Exception ex) when (bExceptionSet)
+                        {
+                            ex.Message.ToString();
+                        }
+                    }
+                }
+
+                formProgress = SetProgressBar(formProgress, 4);
+                if (FunctionResult == Result.Cancelled)
+                {
+                    return Result.Cancelled;
+                }
+
+                try
+                {
+                    if (FunctionResult == Result.Cancelled)
+                    {
+                        return Result.Cancelled;
+                    }
+
+                    if (checkPreviousPhase)
+                    {
+                        currentPhaseId =
+                            ((Element)view3D).get_Parameter(BuiltInParameter.VIEW_PHASE).AsElementId();
+                        List<ElementId> lphsOld = clPhases.listOfPhasesIdBeforeCurrentPhase(doc);
+
+                        if (lphsOld.Count > 0)
+                        {
+                            ((Element)view3D)
+                                .get_Parameter(BuiltInParameter.VIEW_PHASE)
+                                .Set(lphsOld[lphsOld.Count - 1]);
+                            doc.Regenerate();
+                        }
+                    }
+
+                    for (int j = 0; j <= lWallAnalitic[p].lWall.Count - 1; j++)
+                    {
+                        if (FunctionResult == Result.Cancelled)
+                        {
+                            return Result.Cancelled;
+                        }
+
+                        if (!lWallAnalitic[p].lWall[j].isTorc)
+                        {
+                            lWallAnalitic[p].lWall[j].SetEarthExistingLine(doc, toDelete, view3D, cll,
+                                checkPreviousPhase);
+                        }
+                    }
+                }
+                catch (Exception ex) when (bExceptionSet)
+                {
+                    ex.ToString();
+                }
+                finally
+                {
+                    try
+                    {
+                        if (!Information.IsNothing(currentPhaseId))
+                        {
+                            ((Element)view3D).get_Parameter(BuiltInParameter.VIEW_PHASE)
+                                .Set(currentPhaseId);
+                            doc.Regenerate();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        ProjectData.SetProjectError(ex);
+                        ex.ToString();
+                        ProjectData.ClearProjectError();
+                    }
+                }
+
+                formProgress = SetMaximumProgressBar(formProgress);
+                for (int j = 0; j <= lWallAnalitic[p].lWall.Count - 1; j++)
+                {
+                    if (FunctionResult == Result.Cancelled)
+                    {
+                        return Result.Cancelled;
+                    }
+
+                    lWallAnalitic[p].lWall[j].DistinctForwardEarth();
+                    lWallAnalitic[p].lWall[j].ForwardEarth = lWallAnalitic[p].lWall[j].ForwardEarth
+                        .Select(f => f.CreateTransformed(lWallAnalitic[p].transfMove)).ToList();
+                    lWallAnalitic[p].lWall[j].BackwardEarth = lWallAnalitic[p].lWall[j].BackwardEarth
+                        .Select(f => f.CreateTransformed(lWallAnalitic[p].transfMove)).ToList();
+                    lWallAnalitic[p].lWall[j].ExistingEarth = lWallAnalitic[p].lWall[j].ExistingEarth
+                        .Select(f => f.CreateTransformed(lWallAnalitic[p].transfMove)).ToList();
+                }
+
+                for (int b = 0; b <= lWallAnalitic[p].lWall.Count - 1; b++)
+                {
+                    if (!lWallAnalitic[p].lWall[b].isTorc)
+                    {
+                        if (!lWallAnalitic[p].lWall[b].SetFrontEarthAllRight())
+                        {
+                            allFrontLinesAreFound = false;
+                        }
+                    }
+
+                    if (FunctionResult == Result.Cancelled)
+                    {
+                        return Result.Cancelled;
+                    }
+                }
+
+                for (int b = 1; b <= lWallAnalitic[p].lWall.Count - 2; b++)
+                {
+                    if (FunctionResult == Result.Cancelled)
+                    {
+                        return Result.Cancelled;
+                    }
+
+                    if (lWallAnalitic[p].lWall[b].isTorc)
+                    {
+                        if (lWallAnalitic[p].lWall[b - 1].ForwardEarth.Count > 0)
+                        {
+                            if (lWallAnalitic[p].lWall[b + 1].ForwardEarth.Count > 0)
+                            {
+                                XYZ p1 = lWallAnalitic[p].lWall[b - 1].ForwardEarth[lWallAnalitic[p].lWall[b - 1].ForwardEarth.Count - 1].GetEndPoint(1);
+                                XYZ p2 = lWallAnalitic[p].lWall[b + 1].ForwardEarth[0].GetEndPoint(0);
+                                Line newLine = Line.CreateBound(p1, p2);
+                                if (lWallAnalitic[p].lWall[b - 1].isFrontEarthAllRight && lWallAnalitic[p].lWall[b + 1].isFrontEarthAllRight)
+                                {
+                                    lWallAnalitic[p].lWall[b].ForwardEarth.Add(newLine);
+                                    lWallAnalitic[p].lWall[b].isFrontEarthAllRight = true;
+                                }
+                            }
+                        }
+
+                        if (lWallAnalitic[p].lWall[b - 1].BackwardEarth.Count > 0)
+                        {
+                            if (lWallAnalitic[p].lWall[b + 1].BackwardEarth.Count > 0)
+                            {
+                                XYZ p1 = lWallAnalitic[p].lWall[b - 1].BackwardEarth[lWallAnalitic[p].lWall[b - 1].BackwardEarth.Count - 1].GetEndPoint(1);
+                                XYZ p2 = lWallAnalitic[p].lWall[b + 1].BackwardEarth[0].GetEndPoint(0);
+                                Line newLine = Line.CreateBound(p1, p2);
+                                lWallAnalitic[p].lWall[b - 1].BackwardEarth.Add(newLine);
+                            }
+                        }
+                    }
+                }
+
+                if (FunctionResult == Result.Cancelled)
+                {
+                    return Result.Cancelled;
+                }
+
+                ProgressBar prbRailing = formProgress.prbRailing;
+                lWallAnalitic[p].RailingInitialization(ref prbRailing,
+                    checkRailingOnOffset, ref wList, view3D);
+                formProgress.prbRailing = prbRailing;
+
+                for (int i = 0; i <= lWallAnalitic[p].lWall.Count - 1; i++)
+                {
+                    lWallAnalitic[p].lWall[i].DistinctForwardEarth();
+                    if (FunctionResult == Result.Cancelled)
+                    {
+                        return Result.Cancelled;
+                    }
+                }
+
+                if (cutWallRegionByFrontLine)
+                {
+                    for (int i = 0; i <= lWallAnalitic[p].lWall.Count - 1; i++)
+                    {
+                        lWallAnalitic[p].Earth.AddRange(lWallAnalitic[p].lWall[i].ForwardEarth);
+                        if (FunctionResult == Result.Cancelled)
+                        {
+                            return Result.Cancelled;
+                        }
+                    }
+
+                    for (int i = 0; i <= lWallAnalitic[p].lWall.Count - 1; i++)
+                    {
+                        lWallAnalitic[p].lWall[i].Earth = lWallAnalitic[p].Earth;
+                        if (FunctionResult == Result.Cancelled)
+                        {
+                            return Result.Cancelled;
+                        }
+                    }
+                }
+
+                if (joinRegions)
+                {
+                    for (int i = 0; i <= lWallAnalitic[p].lWall.Count - 2; i++)
+                    {
+                        if (FunctionResult == Result.Cancelled)
+                        {
+                            return Result.Cancelled;
+                        }
+
+                        int kk = i + 1;
+                        for (; kk <= lWallAnalitic[p].lWall.Count - 2; kk++)
+                        {
+                            if (lWallAnalitic[p].lWall[kk].isRegionDraw)
+                            {
+                                break;
+                            }
+                        }
+
+                        if (!lWallAnalitic[p].lWall[i].isWarning & !lWallAnalitic[p].lWall[kk].isWarning)
+                            if (Operators.CompareString(lWallAnalitic[p].lWall[i].patternName,
+                                    lWallAnalitic[p].lWall[kk].patternName, false) == 0)
+                                if (lWallAnalitic[p].lWall[i].isFrontEarthAllRight ==
+                                    lWallAnalitic[p].lWall[kk].isFrontEarthAllRight)
+                                    if (!mGeometricG.IsVerticalGap(lWallAnalitic[p].lWall[i].BaseFrame,
+                                            lWallAnalitic[p].lWall[kk].BaseFrame))
+                                        if (!mGeometricG.IsVerticalGap(lWallAnalitic[p].lWall[kk].BaseFrame,
+                                                lWallAnalitic[p].lWall[i].BaseFrame))
+                                        {
+                                            CurveLoop cl1 =
+                                                mFunction.ListOfCurvToCurveLoop(lWallAnalitic[p].lWall[i].BaseFrame);
+                                            CurveLoop cl2 =
+                                                mFunction.ListOfCurvToCurveLoop(lWallAnalitic[p].lWall[kk].BaseFrame);
+                                            try
+                                            {
+                                                lWallAnalitic[p].lWall[kk].BaseFrame =
+                                                    clCurveLoop.JoinCurveLoop(doc, cl1, cl2).ToList();
+                                                if (lWallAnalitic[p].lWall[i].OpeningFrames.Count > 0)
+                                                {
+                                                    lWallAnalitic[p].lWall[kk].OpeningFrames
+                                                        .AddRange(lWallAnalitic[p].lWall[i].OpeningFrames);
+                                                }
+
+                                                if (lWallAnalitic[p].lWall[i].PaintFrames.Count > 0)
+                                                {
+                                                    lWallAnalitic[p].lWall[kk].PaintFrames
+                                                        .AddRange(lWallAnalitic[p].lWall[i].PaintFrames);
+                                                }
+
+                                                lWallAnalitic[p].lWall[i].isRegionDraw = false;
+                                            }
+                                            catch (Exception ex)
+                                            {
+                                                ProjectData.SetProjectError(ex);
+                                                ex.ToString();
+                                                ProjectData.ClearProjectError();
+                                            }
+                                        }
+                    }
+                }
+
+
+                trCutTmp.Commit();
+                lWallAnalitic[p].GridInitialization();
+                formProgress.prbDraw.Minimum = 0.0;
+                formProgress.prbDraw.Value = 0.0;
+                formProgress.prbDraw.Maximum = lWallAnalitic[p].lWall.Count;
+
+                for (int i = 0; i <= lWallAnalitic[p].lWall.Count - 1; i++)
+                {
+                    formProgress.prbDraw.Value += 1.0;
+                    System.Windows.Forms.Application.DoEvents();
+
+                    try
+                    {
+                        if (lWallAnalitic[p].lWall[i].isRegionDraw)
+                        {
+                            listOfNewFr.AddRange(lWallAnalitic[p].lWall[i].Draw2DWall(viewSection, lWallAnalitic[p], Convert.ToInt32(app.VersionNumber), cutWallRegionByFrontLine, failOpt));
+                            FenriTro.Refactoring.UIRevit.ZoomToFit.Run(doc, uidoc);
+                        }
+                    }
+                    catch (Exception ex) when (bExceptionSet)
+                    {
+                        ex.ToString();
+                    }
+
+                    Transaction tr = new Transaction(doc, "Draw");
+
+                    tr.SetFailureHandlingOptions(failOpt);
+
+                    tr.Start();
+
+                    if (!Information.IsNothing(lWallAnalitic[p].lWall[i].foundation))
+                    {
+                        ElementId foundationId = lWallAnalitic[p].lWall[i].foundation.Draw(uidoc, failOpt, viewSection, lWallAnalitic[p].isXYChange);
+                        if (foundationId != ElementId.InvalidElementId)
+                        {
+                            listOfNewFr.Add(foundationId);
+                        }
+                    }
+
+                    if (!Information.IsNothing(lWallAnalitic[p].lWall[i].lRailing))
+                    {
+                        foreach (clRailing cRailing in lWallAnalitic[p].lWall[i].lRailing)
+                        {
+                            if (FunctionResult == Result.Cancelled)
+                            {
+                                return Result.Cancelled;
+                            }
+
+                            Railing railing = (Railing)doc.GetElement(cRailing.id);
+                            double railingTopZ = railing.get_BoundingBox(view).Max.Z;
+                            double railingBottomZ = railing.get_BoundingBox(view).Min.Z;
+                            listOfNewFr.AddRange(
+                                cRailing.drawRailing(doc, viewSection, lWallAnalitic[p].isXYChange,
+                                    lWallAnalitic[p].lWall[i].pStartXRailing, Convert.ToInt32(app.VersionNumber),
+                                    railing.Name));
+                        }
+                    }
+
+
+                    tr.Commit();
+
+                    if (FunctionResult == Result.Cancelled)
+                    {
+                        return Result.Cancelled;
+                    }
+                }
+
+
+                List<Curve> meForward = new List<Curve>();
+                List<Curve> meBackward = new List<Curve>();
+                List<Curve> meExist = new List<Curve>();
+                for (int i = 0; i <= lWallAnalitic[p].lWall.Count - 1; i++)
+                {
+                    if (FunctionResult == Result.Cancelled)
+                    {
+                        return Result.Cancelled;
+                    }
+
+                    meForward.AddRange(lWallAnalitic[p].lWall[i].ForwardEarth);
+                    meBackward.AddRange(lWallAnalitic[p].lWall[i].BackwardEarth);
+                    meExist.AddRange(lWallAnalitic[p].lWall[i].ExistingEarth);
+                }
+
+                Transaction tr2 = new Transaction(doc, "Draw Earth");
+
+                tr2.SetFailureHandlingOptions(failOpt);
+
+                tr2.Start();
+                lWallAnalitic[p].DrawEarth(viewSection,
+                    lWallAnalitic[p].isXYChange,
+                    bExceptionSet,
+                    meForward,
+                    meBackward,
+                    meExist, ref listOfNewFe, ref listOfNewFh, ref deleted);
+                FenriTro.Refactoring.UIRevit.ZoomToFit.Run(doc, uidoc);
+                tr2.Commit();
+
+                formProgress.prbDraw.Value = formProgress.prbDraw.Maximum;
+                System.Windows.Forms.Application.DoEvents();
+                formProgress.prbDraw.UpdateLayout();
+                formProgress.Close();
+
+                double ukUpper = lWallAnalitic[p].lWall[0].WW.get_BoundingBox(view).Max.Z;
+                double ukLower = lWallAnalitic[p].lWall[0].WW.get_BoundingBox(view).Min.Z;
+
+                for (int i = 0; i <= lWallAnalitic[p].lWall.Count - 1; i++)
+                {
+                    if (FunctionResult == Result.Cancelled)
+                    {
+                        return Result.Cancelled;
+                    }
+
+                    Wall W = lWallAnalitic[p].lWall[i].WW;
+
+                    if (!Information.IsNothing(W))
+                    {
+                        double z1 = W.get_BoundingBox(view).Max.Z;
+                        double z2 = W.get_BoundingBox(view).Min.Z;
+                        ukUpper = Math.Max(ukUpper, z1);
+                        ukLower = Math.Min(ukLower, z2);
+                        for (int kkr = 0; kkr <= lWallAnalitic[p].lWall[i].lRailing.Count - 1; kkr++)
+                        {
+                            Railing rail =
+                                (Railing)doc.GetElement(lWallAnalitic[p].lWall[i].lRailing[kkr].id);
+                            double rz1 = rail.get_BoundingBox(view).Max.Z;
+                            double rz2 = rail.get_BoundingBox(view).Min.Z;
+                            ukUpper = Math.Max(ukUpper, rz1);
+                            ukLower = Math.Min(ukLower, rz2);
+                            FenriTro.Refactoring.UIRevit.ZoomToFit.Run(doc, uidoc);
+                        }
+                    }
+                }
+                List<ElementId> gridsIds = new List<ElementId>();
+                for (int i = 0; i <= lWallAnalitic[p].lWall.Count - 1; i++)
+                {
+                    if (FunctionResult == Result.Cancelled)
+                    {
+                        return Result.Cancelled;
+                    }
+
+                    lWallAnalitic[p].lWall[i].DrawGrid(viewSection, uiapp, lWallAnalitic[p].isXYChange, ukUpper,
+                        ukLower, gridsIds);
+                    gridsIds
+                        .AddRange(lWallAnalitic[p].lWall[i].lGrid.Select(f => f.Id).ToList());
+                    FenriTro.Refactoring.UIRevit.ZoomToFit.Run(doc, uidoc);
+                }
+                if (showElevationScale & elevationScaleStep > 0)
+                {
+                    EnvBoundingBox boundingBoxByView = new EnvBoundingBox(doc, viewSection);
+                    DrawElevationScale(doc, viewSection, boundingBoxByView, elevationScaleStep,
+                        baseLevelForElevationScaleId, elevationScaleLineStyle, elevationScaleSpotElevationType,
+                        showElevationScaleLeftSpotElevation,
+                        showElevationScaleRightSpotElevation);
+                }
+
+                FenriTro.Refactoring.UIRevit.ZoomToFit.Run(doc, uidoc);
+            }
+            RemoveOldFace(doc, oldFace);
+            DeleteMaterial(doc, newMaterial);
+
+
+            ViewModelManager.MainViewModel.ElevationView = new EnvViewForUpdate() { Id = viewSection.Id, Name = viewSection.Name };
+
+            ViewModelManager.MainViewModel.StorageData(
+                view3D,
+                (List<XYZ>)analyticModelBaseLocationCurve.BaseLocationSpline.ControlPoints,
+                analyticModelBaseLocationCurve.ElevationDiff,
+                analyticModelBaseLocationCurve.VectorForSideDetection);
+
+            if (cutWallRegionByFrontLine)
+            {
+                if (!allFrontLinesAreFound)
+                {
+                    clCutByFrontlineMessage.Post(doc);
+                }
+            }
+
+            tg.Assimilate();
+            if (wList.Count > 0)
+            {
+                string mlt = MultiLangController.GetStringValueByVariableName("msgCheckPairsText") + "\r\n";
+                for (int i = 0; i <= wList.Count - 1; i++)
+                {
+                    mlt = mlt + "(" + wList[i].par1 + " ," + wList[i].par2 + ")" + "\r\n";
+                }
+
+                MessageBox.Show(mlt, MultiLangController.GetStringValueByVariableName("taskDialogWarning"));
+            }
+
+            if (isTextBehind)
+            {
+                MessageBox.Show(MultiLangController.GetStringValueByVariableName("textBehindSomeWallFacesText"),MultiLangController.GetStringValueByVariableName("msgCaptionMessage"));
+            }
+            return Result.Succeeded;
+        }
+
         /// <summary>
         /// Fills LinkMembers of each link with the ids of the chosen surface types in the link's
         /// document, mapped to this document's phases by the link's phase map. Lists are appended,

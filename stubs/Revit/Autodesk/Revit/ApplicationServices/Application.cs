@@ -30,6 +30,9 @@ namespace Autodesk.Revit.ApplicationServices
 
         public event System.EventHandler<Autodesk.Revit.DB.Events.FamilyLoadedIntoDocumentEventArgs> FamilyLoadedIntoDocument;
 
+        /// <summary>The folder of the family templates (none here).</summary>
+        public string FamilyTemplatePath { get; set; } = string.Empty;
+
         public IList<Asset> GetAssets(AssetType assetType) => Assets;
 
         public static FailureDefinitionRegistry GetFailureDefinitionRegistry() => new FailureDefinitionRegistry();

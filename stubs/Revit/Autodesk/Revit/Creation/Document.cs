@@ -29,6 +29,10 @@ namespace Autodesk.Revit.Creation
             return _document.AddElement(detailCurve);
         }
 
+        /// <summary>A linear dimension in the view along the line, measuring between the references.</summary>
+        public Dimension NewDimension(View view, Line line, ReferenceArray references) =>
+            _document.AddElement(new Dimension(view, line, references) { OwnerViewId = view?.Id ?? ElementId.InvalidElementId });
+
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType)
         {
             return _document.AddElement(new FamilyInstance
@@ -43,6 +47,14 @@ namespace Autodesk.Revit.Creation
         }
 
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType) => NewFamilyInstance(location, symbol, null, structuralType);
+
+        /// <summary>An instance of a view-specific (detail) family placed in the view, which owns it.</summary>
+        public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView)
+        {
+            var instance = NewFamilyInstance(origin, symbol, null, StructuralType.NonStructural);
+            instance.OwnerViewId = specView.Id;
+            return instance;
+        }
 
         /// <summary>A floor of the profile drawn on the level: its top at the level's elevation.</summary>
         public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural) =>
@@ -62,6 +74,16 @@ namespace Autodesk.Revit.Creation
         public Floor NewFoundationSlab(CurveArray profile, FloorType floorType, Level level, bool structural, XYZ normal) =>
             NewFloor(profile, floorType, level, structural);
 
+        /// <summary>A group of the elements, of a new group type.</summary>
+        public Group NewGroup(ICollection<ElementId> elementIds)
+        {
+            var groupType = _document.AddElement(new GroupType { Name = "Group " + (_document.Elements.OfType<GroupType>().Count() + 1) });
+            var group = _document.AddElement(new Group { TypeId = groupType.Id });
+            foreach (var id in elementIds)
+                group.MemberIds.Add(id);
+            return group;
+        }
+
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {
             ModelCurve modelCurve = curve is Line ? new ModelLine() : curve is Arc ? new ModelArc() : curve is Ellipse ? new ModelEllipse() : curve is HermiteSpline ? new ModelHermiteSpline() : curve is NurbSpline ? new ModelNurbSpline() : new ModelCurve();
@@ -70,6 +92,14 @@ namespace Autodesk.Revit.Creation
             modelCurve.Location = new LocationCurve(curve);
             modelCurve.SketchPlane = sketchPlane;
             return _document.AddElement(modelCurve);
+        }
+
+        /// <summary>A spot elevation in the view on the reference, with its leader's origin, bend and end and the point it measures.</summary>
+        public SpotDimension NewSpotElevation(View view, Reference reference, XYZ origin, XYZ bend, XYZ end, XYZ refPt, bool hasLeader)
+        {
+            var spot = new SpotDimension { OwnerViewId = view.Id, Location = new LocationPoint(origin), Category = new Category(BuiltInCategory.OST_SpotElevations) };
+            spot.References.Append(reference);
+            return _document.AddElement(spot);
         }
 
         /// <summary>A reference plane in the view, in its category, named as the host names a new one.</summary>

@@ -21,8 +21,14 @@ namespace Autodesk.Revit.Creation
             return _familyDocument.AddElement(new Dimension(view, null, references) { OwnerViewId = view?.Id ?? ElementId.InvalidElementId });
         }
 
-        public Dimension NewDimension(View view, Line line, ReferenceArray references) =>
-            _familyDocument.AddElement(new Dimension(view, line, references) { OwnerViewId = view?.Id ?? ElementId.InvalidElementId });
+        /// <summary>A detail curve in the view for each curve of the array.</summary>
+        public DetailCurveArray NewDetailCurveArray(View view, CurveArray curves)
+        {
+            var result = new DetailCurveArray();
+            foreach (Curve curve in curves)
+                result.Append(NewDetailCurve(view, curve));
+            return result;
+        }
 
         public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) =>
             _familyDocument.AddElement(new ReferencePlane { BubbleEnd = bubbleEnd, FreeEnd = freeEnd, CutVector = cutVec });

@@ -29,6 +29,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Model categories take bound parameters; annotation categories do not.</summary>
         public bool AllowsBoundParameters => CategoryType == CategoryType.Model;
 
+        /// <summary>Whether the view can hide the category.</summary>
+        public bool get_AllowsVisibilityControl(View view) => view.CanCategoryBeHidden(Id);
+
         public BuiltInCategory BuiltInCategory { get; }
 
         public CategoryType CategoryType => BuiltInCategory.ToString().Contains("Tags") || BuiltInCategory.ToString().Contains("Dimensions") ? CategoryType.Annotation : CategoryType.Model;
@@ -66,5 +69,7 @@ namespace Autodesk.Revit.DB
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
 
         public bool get_Visible(View view) => !view.GetCategoryHidden(Id);
+
+        public void set_Visible(View view, bool visible) => view.SetCategoryHidden(Id, !visible);
     }
 }

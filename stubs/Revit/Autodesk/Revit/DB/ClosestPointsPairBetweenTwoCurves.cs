@@ -3,6 +3,9 @@ namespace Autodesk.Revit.DB
 {
     public class ClosestPointsPairBetweenTwoCurves
     {
+        /// <summary>The distance between the two points.</summary>
+        public double Distance { get; set; }
+
         public XYZ XYZPointOnFirstCurve { get; set; }
     }
 }

@@ -43,7 +43,7 @@ namespace Autodesk.Revit.DB
                 }
             resultList = new List<ClosestPointsPairBetweenTwoCurves>();
             if (best != null)
-                resultList.Add(new ClosestPointsPairBetweenTwoCurves { XYZPointOnFirstCurve = best });
+                resultList.Add(new ClosestPointsPairBetweenTwoCurves { Distance = bestDistance, XYZPointOnFirstCurve = best });
         }
 
         public double ComputeNormalizedParameter(double rawParameter) => (rawParameter - StartParameter) / (EndParameter - StartParameter);

@@ -110,5 +110,12 @@ namespace Autodesk.Revit.DB
         public bool IsOpen() => _curves.Count == 0 || _curves.Last().GetEndPoint(1).DistanceTo(_curves.First().GetEndPoint(0)) > 1e-6;
 
         public int NumberOfCurves() => _curves.Count;
+
+        /// <summary>Moves the loop's curves by the transform, in place.</summary>
+        public void Transform(Transform transform)
+        {
+            for (int i = 0; i < _curves.Count; i++)
+                _curves[i] = _curves[i].CreateTransformed(transform);
+        }
     }
 }

@@ -6,6 +6,12 @@ namespace Autodesk.Revit.DB
         /// <summary>The spec of the parameter's values (none unless the definition says).</summary>
         public virtual ForgeTypeId GetDataType() => new ForgeTypeId();
 
+        /// <summary>The group the parameter is shown in, as a group id (none unless the definition says).</summary>
+        public ForgeTypeId GetGroupTypeId() => GroupTypeId ?? new ForgeTypeId();
+
+        /// <summary>Stand-in only: the group id the parameter was made with.</summary>
+        internal ForgeTypeId GroupTypeId { get; set; }
+
         public virtual string Name { get; protected set; }
 
         /// <summary>The group the parameter is shown in (none unless the definition says).</summary>

@@ -134,6 +134,9 @@ namespace Autodesk.Revit.DB
 
         public bool IsModified { get; internal set; }
 
+        /// <summary>Whether the face of the element was painted (and the paint not removed).</summary>
+        public bool IsPainted(ElementId elementId, Face face) => PaintedFaces.ContainsKey(face);
+
         public bool IsReadOnly { get; set; }
 
         public bool IsValidObject => !IsClosed;
@@ -246,6 +249,9 @@ namespace Autodesk.Revit.DB
         public ProjectInfo ProjectInformation => _elements.Values.OfType<ProjectInfo>().FirstOrDefault() ?? AddElement(new ProjectInfo());
 
         public void Regenerate() { }
+
+        /// <summary>Takes the paint off the face of the element.</summary>
+        public void RemovePaint(ElementId elementId, Face face) => PaintedFaces.Remove(face);
 
         internal void Restore(IDictionary<long, Element> snapshot)
         {

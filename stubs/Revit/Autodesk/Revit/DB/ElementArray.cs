@@ -16,6 +16,8 @@ namespace Autodesk.Revit.DB
 
         public bool IsEmpty => _elements.Count == 0;
 
+        public Element this[int index] => _elements[index];
+
         public int Size => _elements.Count;
     }
 }

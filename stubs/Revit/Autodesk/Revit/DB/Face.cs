@@ -75,6 +75,11 @@ namespace Autodesk.Revit.DB
 
         public IList<CurveLoop> GetEdgesAsCurveLoops() => Loops.ToList();
 
+        /// <summary>The regions the face is split into; no face is split here (the stand-in has no split-face tool), so none.</summary>
+        public IList<Face> GetRegions() => new List<Face>();
+
+        public bool HasRegions => GetRegions().Count > 0;
+
         public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
 
         public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);

@@ -14,18 +14,18 @@ namespace Autodesk.Revit.DB
         public FamilyParameter AddParameter(string parameterName, BuiltInParameterGroup parameterGroup, ParameterType parameterType, bool isInstance) =>
             AddParameter(parameterName, new ForgeTypeId(parameterGroup.ToString()), (Category)null, isInstance);
 
-        public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, Category familyCategory, bool isInstance)
+        public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, Category familyCategory, bool isInstance) =>
+            AddParameter(parameterName, groupTypeId, (ForgeTypeId)null, isInstance);
+
+        public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, ForgeTypeId specTypeId, bool isInstance)
         {
             RequireTransaction();
             if (get_Parameter(parameterName) != null)
                 throw new Autodesk.Revit.Exceptions.ArgumentException("A parameter named " + parameterName + " already exists.");
-            var parameter = new FamilyParameter(parameterName, isInstance, new ElementId(-(_parameters.Count + 1)));
+            var parameter = new FamilyParameter(parameterName, isInstance, new ElementId(-(_parameters.Count + 1)), groupTypeId, specTypeId);
             _parameters.Add(parameter);
             return parameter;
         }
-
-        public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, ForgeTypeId specTypeId, bool isInstance) =>
-            AddParameter(parameterName, groupTypeId, (Category)null, isInstance);
 
         /// <summary>Ties an element's parameter in the family to a family parameter (recorded; the family drives it).</summary>
         public void AssociateElementParameterToFamilyParameter(Parameter elementParameter, FamilyParameter familyParameter)
@@ -77,6 +77,14 @@ namespace Autodesk.Revit.DB
 
         public IList<FamilyParameter> Parameters => _parameters.ToList();
 
+        public void RemoveParameter(FamilyParameter familyParameter)
+        {
+            RequireTransaction();
+            _parameters.Remove(familyParameter);
+            foreach (var type in _types)
+                type.Values.Remove(familyParameter.Definition.Name);
+        }
+
         public void RenameCurrentType(string typeName)
         {
             RequireTransaction();
@@ -92,6 +100,13 @@ namespace Autodesk.Revit.DB
         public void Set(FamilyParameter familyParameter, ElementId value) => Store(familyParameter, value);
 
         public void Set(FamilyParameter familyParameter, string value) => Store(familyParameter, value);
+
+        /// <summary>Sets the formula that drives the parameter (null takes it off).</summary>
+        public void SetFormula(FamilyParameter familyParameter, string formula)
+        {
+            RequireTransaction();
+            familyParameter.Formula = formula;
+        }
 
         public FamilyTypeSet Types => new FamilyTypeSet(_types);
 

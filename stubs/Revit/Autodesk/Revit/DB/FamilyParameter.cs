@@ -3,14 +3,17 @@ namespace Autodesk.Revit.DB
 {
     public class FamilyParameter
     {
-        internal FamilyParameter(string name, bool isInstance, ElementId id)
+        internal FamilyParameter(string name, bool isInstance, ElementId id, ForgeTypeId groupTypeId = null, ForgeTypeId specTypeId = null)
         {
-            Definition = new InternalDefinition(name);
+            Definition = new InternalDefinition(name, BuiltInParameter.INVALID, specTypeId) { GroupTypeId = groupTypeId };
             Id = id;
             IsInstance = isInstance;
         }
 
         public Definition Definition { get; }
+
+        /// <summary>The formula that drives the parameter's value (null: none).</summary>
+        public string Formula { get; internal set; }
 
         public ElementId Id { get; }
 

@@ -11,6 +11,8 @@ namespace Autodesk.Revit.DB
             _types = new List<FamilyType>(types);
         }
 
+        public FamilyTypeSetIterator ForwardIterator() => new FamilyTypeSetIterator(_types);
+
         public IEnumerator<FamilyType> GetEnumerator() => _types.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

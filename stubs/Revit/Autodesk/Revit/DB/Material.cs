@@ -37,6 +37,9 @@ namespace Autodesk.Revit.DB
             set => SurfaceForegroundPatternId = value;
         }
 
+        /// <summary>The transparency of the material's shading, 0 to 100.</summary>
+        public int Transparency { get; set; }
+
         public bool UseRenderAppearanceForShading { get; set; }
     }
 }

@@ -56,6 +56,13 @@ namespace Autodesk.Revit.DB
 
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
 
+        /// <summary>Whether the crop box crops the view.</summary>
+        public bool CropBoxActive { get; set; }
+
+        public bool CropBoxVisible { get; set; }
+
+        public ViewDiscipline Discipline { get; set; } = ViewDiscipline.Architectural;
+
         public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;
 
         public ElementId Duplicate(ViewDuplicateOption duplicateOption)

@@ -5,6 +5,7 @@ namespace Autodesk.Revit.DB
     {
         Invalid = 0,
         CeilingPlan = 111,
+        Elevation = 112,
         FloorPlan = 110,
         Rendering = 114,
         Section = 113,

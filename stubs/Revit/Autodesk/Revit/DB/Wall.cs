@@ -69,6 +69,14 @@ namespace Autodesk.Revit.DB
 
         public bool Flipped { get; set; }
 
+        /// <summary>The walls stacked in this one: those whose stacked wall owner it is.</summary>
+        public IList<ElementId> GetStackedWallMemberIds() =>
+            Document?.Elements.OfType<Wall>().Where(w => w.StackedWallOwnerId == Id).Select(w => w.Id).ToList() ?? new List<ElementId>();
+
+        public bool IsStackedWall => GetStackedWallMemberIds().Count > 0;
+
+        public bool IsStackedWallMember => StackedWallOwnerId != ElementId.InvalidElementId;
+
         public XYZ Orientation
         {
             get
@@ -83,6 +91,9 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Stand-in only: the closed profile of a wall made by Create from curves.</summary>
         internal List<Curve> Profile { get; set; }
+
+        /// <summary>The stacked wall this wall is a member of (invalid when it is none's).</summary>
+        public ElementId StackedWallOwnerId { get; set; } = ElementId.InvalidElementId;
 
         public WallType WallType { get; set; }
 

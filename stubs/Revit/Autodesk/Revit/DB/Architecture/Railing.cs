@@ -58,5 +58,8 @@ namespace Autodesk.Revit.DB.Architecture
             foreach (var curve in _path)
                 Document.AddElement(new CurveElement { GeometryCurve = curve, DependsOnId = Id, Category = new Category(BuiltInCategory.OST_Sketch) });
         }
+
+        /// <summary>The railing's top rail (invalid when it has none).</summary>
+        public ElementId TopRail { get; set; } = ElementId.InvalidElementId;
     }
 }
