@@ -15,9 +15,12 @@ namespace Autodesk.Revit.Creation
             _document = document;
         }
 
-        /// <summary>A detail line in the view (of the Lines category), drawn on a sketch plane that the view owns.</summary>
+        /// <summary>A detail line in the view (of the Lines category), drawn on a sketch plane that the view owns; a curve that leaves the view's plane is refused.</summary>
         public DetailCurve NewDetailCurve(View view, Curve geometryCurve)
         {
+            var heights = geometryCurve.Tessellate().Select(p => p.DotProduct(view.ViewDirection)).ToList();
+            if (heights.Max() - heights.Min() > 1e-9)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The curve does not lie in a plane parallel to the view.");
             var sketchPlane = SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(view.ViewDirection, view.Origin));
             sketchPlane.OwnerViewId = view.Id;
             DetailCurve detailCurve = geometryCurve is Line ? new DetailLine() : geometryCurve is Arc ? new DetailArc() : geometryCurve is Ellipse ? new DetailEllipse() : geometryCurve is NurbSpline ? new DetailNurbSpline() : new DetailCurve();

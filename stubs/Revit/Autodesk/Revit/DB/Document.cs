@@ -12,6 +12,7 @@ namespace Autodesk.Revit.DB
         private BindingMap _bindings;
         private FamilyManager _familyManager;
         private long _nextId = 1;
+        private readonly Dictionary<Face, ElementId> _unpaintedMaterials = new Dictionary<Face, ElementId>();
         private Settings _settings;
 
         public Document() : this(new Application()) { }
@@ -124,6 +125,9 @@ namespace Autodesk.Revit.DB
 
         private Units _units = new Units();
 
+        /// <summary>The material painted on the face of the element (invalid when it is not painted).</summary>
+        public ElementId GetPaintedMaterial(ElementId elementId, Face face) => PaintedFaces.TryGetValue(face, out var materialId) ? materialId : ElementId.InvalidElementId;
+
         public Units GetUnits() => _units;
 
         public bool IsClosed { get; private set; }
@@ -218,8 +222,14 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>Paints the face of the element with the material (kept in PaintedFaces).</summary>
-        public void Paint(ElementId elementId, Face face, ElementId materialId) => PaintedFaces[face] = materialId;
+        /// <summary>Paints the face of the element with the material (kept in PaintedFaces): the face then reports it as its material.</summary>
+        public void Paint(ElementId elementId, Face face, ElementId materialId)
+        {
+            if (!PaintedFaces.ContainsKey(face))
+                _unpaintedMaterials[face] = face.MaterialElementId;
+            PaintedFaces[face] = materialId;
+            face.MaterialElementId = materialId;
+        }
 
         /// <summary>Stand-in only: the material painted on each face.</summary>
         internal Dictionary<Face, ElementId> PaintedFaces { get; } = new Dictionary<Face, ElementId>();
@@ -250,8 +260,12 @@ namespace Autodesk.Revit.DB
 
         public void Regenerate() { }
 
-        /// <summary>Takes the paint off the face of the element.</summary>
-        public void RemovePaint(ElementId elementId, Face face) => PaintedFaces.Remove(face);
+        /// <summary>Takes the paint off the face of the element: it reports its own material again.</summary>
+        public void RemovePaint(ElementId elementId, Face face)
+        {
+            if (PaintedFaces.Remove(face))
+                face.MaterialElementId = _unpaintedMaterials[face];
+        }
 
         internal void Restore(IDictionary<long, Element> snapshot)
         {

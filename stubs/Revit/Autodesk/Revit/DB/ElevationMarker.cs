@@ -8,7 +8,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly Dictionary<int, ElementId> _views = new Dictionary<int, ElementId>();
 
-        /// <summary>An elevation view at the place, drawn from the plan view; place 0 looks along +Y, each next one a quarter turn further (counter-clockwise).</summary>
+        /// <summary>An elevation view at the place, drawn from the plan view, with its clipping switches (off); place 0 looks along +Y, each next one a quarter turn further (counter-clockwise).</summary>
         public ViewSection CreateElevation(Document document, ElementId viewPlanId, int index)
         {
             if (!IsAvailableIndex(index))
@@ -27,6 +27,8 @@ namespace Autodesk.Revit.DB
                 Name = "Elevation " + (document.Elements.Count() + 1),
                 TypeId = GetTypeId()
             });
+            view.AddParameter(new Parameter(new InternalDefinition("Far Clipping", BuiltInParameter.VIEWER_BOUND_ACTIVE_FAR), StorageType.Integer)).Set(0);
+            view.AddParameter(new Parameter(new InternalDefinition("Near Clipping", BuiltInParameter.VIEWER_BOUND_ACTIVE_NEAR), StorageType.Integer)).Set(0);
             _views[index] = view.Id;
             return view;
         }
