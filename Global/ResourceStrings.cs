@@ -3,6 +3,8 @@ internal sealed partial class ResourceStrings
 {
     internal static string ev(int key) => "#" + key;
 
+    internal static string Get(int key) => "#" + key;
+
     internal static string GetString(int key) => "#" + key;
 
     internal static string LookupString(int key) => "#" + key;

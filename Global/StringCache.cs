@@ -3,6 +3,8 @@ internal static class StringCache
 {
     internal static string ai(int key) => "#" + key;
 
+    internal static string dr(int key) => "#" + key;
+
     internal static string GetString(int key) => "#" + key;
 
     internal static string ib(int key) => "#" + key;

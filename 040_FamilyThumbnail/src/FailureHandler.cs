@@ -4,6 +4,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 
+namespace FamilyThumbnail; // the thumbnail tool's own failure handler: 105 holds another global FailureHandler
+
 internal static class FailureHandler
 {
     public static void OnFailuresProcessing(object sender, FailuresProcessingEventArgs args)

@@ -3,9 +3,11 @@ using System.Linq;
 using System.Reflection;
 using System;
 
+namespace FamilyThumbnail; // the thumbnail tool's own translator: 011 holds another global TranslationHelper
+
 internal static class TranslationHelper
 {
-    public static MultiLan Translator;
+    public static MultiLan.MultiLan Translator;
     private static string langFolder = "FamilyThumbnailLanguages";
     private static string langFileName = "FamilyThumbnail.json";
 
@@ -32,7 +34,7 @@ internal static class TranslationHelper
 
                 if (File.Exists(repoWithinUnitylstallFolder))
                 {
-                    Translator = new MultiLan(repoWithinUnitylstallFolder);
+                    Translator = new MultiLan.MultiLan(repoWithinUnitylstallFolder);
                 }
             }
         }
@@ -51,7 +53,7 @@ internal static class TranslationHelper
                     string interopLangFile = Path.Combine(unityNestedInstallPath.FullName, langFolder, langFileName);
                     if (File.Exists(interopLangFile))
                     {
-                        Translator = new MultiLan(interopLangFile);
+                        Translator = new MultiLan.MultiLan(interopLangFile);
                     }
                 }
             }

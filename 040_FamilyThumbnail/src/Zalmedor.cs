@@ -322,6 +322,7 @@ internal static class RevitContext
     #endregion
 }
 
+#if FAMILYTHUMBNAIL_OWN_DIRECTSHAPEFACTORY // built as 055's global DirectShapeFactory (the same CreateFrom... overloads): this copy stays out of the build
 internal static class DirectShapeFactory
 {
     /// <summary>
@@ -657,3 +658,4 @@ internal static class DirectShapeFactory
         return ds;
     }
 }
+#endif

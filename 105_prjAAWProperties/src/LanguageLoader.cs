@@ -9,7 +9,7 @@ using System.Reflection;
 /// </summary>
 internal static class LanguageLoader
 {
-    public static MultiLan Translator = null;
+    public static MultiLan.MultiLan Translator = null;
 
     private static string languageFolder = ReportText.LanguageName;
     private static string languageFile = ReportText.LanguageFile;
@@ -31,7 +31,7 @@ internal static class LanguageLoader
                 string filepath = Path.Combine(list.FullName, languageFile);
                 if (File.Exists(filepath))
                 {
-                    Translator = new MultiLan(filepath);
+                    Translator = new MultiLan.MultiLan(filepath);
                 }
             }
         }
@@ -40,7 +40,7 @@ internal static class LanguageLoader
         // of the folder in the environment variable.
         if (Translator == null)
         {
-            string envdir = Environment.GetEnvironmentVariable(ReportText.LangAAW);
+            string envdir = System.Environment.GetEnvironmentVariable(ReportText.LangAAW);
             if (!string.IsNullOrWhiteSpace(envdir))
             {
                 DirectoryInfo assemblydir = Directory.GetParent(envdir);
@@ -49,7 +49,7 @@ internal static class LanguageLoader
                     string langdir = Path.Combine(assemblydir.FullName, languageFolder, languageFile);
                     if (File.Exists(langdir))
                     {
-                        Translator = new MultiLan(langdir);
+                        Translator = new MultiLan.MultiLan(langdir);
                     }
                 }
             }

@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 
+namespace prjAAWProperties; // the wall path tool's own selection manager: 156 and others hold classes of the same name
+
 /// <summary>
 /// Single shared instance that owns one external event; Initialize must run before GetInstance or
 /// ShowSelection, which otherwise find it null.

@@ -1,6 +1,6 @@
 using System;
 
-internal static class UnitConversion
+internal static partial class UnitConversion
 {
     /// <summary>
     /// Both ',' and '.' become the current culture's currency separator, so "1,234.5" turns into

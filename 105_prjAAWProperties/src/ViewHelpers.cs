@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace prjAAWProperties; // the wall path tool's own view helpers: 195 holds global extensions of the same names (WithZ, ToPoint)
+
 internal static class ViewHelpers
 {
   /// <summary>

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+using prjAAWProperties;
 using prjAAWProperties.ApproximateWallPath;
 using prjAAWProperties.Common.ViewsProcessing;
 using prjAAWProperties.Events;
@@ -92,7 +93,7 @@ internal sealed class WallApproximationHandler : IExtendedExtrenalEventHandler, 
             {
               // With no pending rebuild, the last applied result is already in the group and is
               // kept as it is.
-              if (!ApplicationState.NeedsRebuild)
+              if (!ApplicationState.IsViewModelInitialized)
               {
                 trGroup.Assimilate();
                 break;

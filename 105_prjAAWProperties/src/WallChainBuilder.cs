@@ -1,12 +1,13 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.IFC;
 using PluginLib.Extensions;
+using prjAAWProperties;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 
-internal sealed class WallChainBuilder
+internal sealed partial class WallChainBuilder
 {
   private double _allowedDistanceToConnect;
 

@@ -8,7 +8,8 @@ namespace Storage
 {
     /// <summary>
     /// The base of the services that keep their state for one document. Named fields are kept as text
-    /// in one map on a storage element of the document, made on the first write.
+    /// in one map on a storage element of the document, made on the first write; a service whose
+    /// schema has fields of its own (GetSchema) keeps each named field in its field of that name.
     /// </summary>
     public class ClDataStorage
     {
@@ -33,8 +34,29 @@ namespace Storage
             return builder.Finish();
         }
 
+        public virtual Schema GetSchema() => FieldsSchema();
+
+        private bool HasOwnFields => GetSchema().GUID != FieldsSchemaGuid;
+
         private DataStorage FindStorage() =>
-            new FilteredElementCollector(_doc).OfClass(typeof(DataStorage)).WherePasses(new ExtensibleStorageFilter(FieldsSchemaGuid)).Cast<DataStorage>().FirstOrDefault();
+            new FilteredElementCollector(_doc).OfClass(typeof(DataStorage)).WherePasses(new ExtensibleStorageFilter(GetSchema().GUID)).Cast<DataStorage>().FirstOrDefault();
+
+        private T ReadOwnField<T>(string name, T defaultValue)
+        {
+            Entity entity = FindStorage()?.GetEntity(GetSchema());
+            return entity != null && entity.IsValid() ? entity.Get<T>(name) : defaultValue;
+        }
+
+        private void WriteOwnField<T>(string name, T value)
+        {
+            Schema schema = GetSchema();
+            DataStorage storage = FindStorage() ?? DataStorage.Create(_doc);
+            Entity entity = storage.GetEntity(schema);
+            if (!entity.IsValid())
+                entity = new Entity(schema);
+            entity.Set(name, value);
+            storage.SetEntity(entity);
+        }
 
         private IDictionary<string, string> ReadFields()
         {
@@ -42,16 +64,27 @@ namespace Storage
             return storage == null ? new Dictionary<string, string>() : storage.GetEntity(FieldsSchema()).Get<IDictionary<string, string>>(FieldsName);
         }
 
-        public bool ReadBoolField(string name, bool defaultValue) =>
+        public bool ReadBoolField(string name, bool defaultValue) => HasOwnFields ? ReadOwnField(name, defaultValue) :
             ReadFields().TryGetValue(name, out string text) && bool.TryParse(text, out bool value) ? value : defaultValue;
 
-        public string ReadField(string name, string defaultValue) =>
+        public string ReadField(string name, string defaultValue) => HasOwnFields ? ReadOwnField(name, defaultValue) :
             ReadFields().TryGetValue(name, out string text) ? text : defaultValue;
 
-        public void WriteBoolField(string name, bool value) => WriteField(name, value.ToString());
+        public void WriteBoolField(string name, bool value)
+        {
+            if (HasOwnFields)
+                WriteOwnField(name, value);
+            else
+                WriteField(name, value.ToString());
+        }
 
         public void WriteField(string name, string value)
         {
+            if (HasOwnFields)
+            {
+                WriteOwnField(name, value);
+                return;
+            }
             Schema schema = FieldsSchema();
             DataStorage storage = FindStorage() ?? DataStorage.Create(_doc);
             Entity entity = storage.GetEntity(schema);

@@ -70,9 +70,9 @@ namespace FamilyThumbnail
                     if (results.Count > 0)
                     {
                         string finalMsg = TranslationHelper.Translate("msgImageCreationFinished");
-                        // Any status other than Finished routes to the error report, but only
+                        // Any status other than Success routes to the error report, but only
                         // Failed items are listed in it.
-                        bool allFinishedSuccessfully = results.All(result => result.status == Status.Finished);
+                        bool allFinishedSuccessfully = results.All(result => result.status == Status.Success);
                         if (allFinishedSuccessfully)
                         {
                             TaskDialog.Show(TranslationHelper.Translate("titleEnvironment"), finalMsg);
@@ -169,8 +169,10 @@ namespace FamilyThumbnail
                 List<FamilySymbolModel> symbols = options.Types.Select(x => new FamilySymbolModel(x)).ToList();
                 foreach (FamilySymbolModel familySymbol in symbols)
                 {
-                    familySymbol.SelectedDetailLevel = options.DetailLevel;
-                    familySymbol.SelectedDisplayStyle = options.DisplayStyle;
+                    // The host's detail level and display style are read into the tool's own values
+                    // of the same names.
+                    familySymbol.SelectedDetailLevel = (ViewDetailLevelX)System.Enum.Parse(typeof(ViewDetailLevelX), options.DetailLevel.ToString());
+                    familySymbol.SelectedDisplayStyle = (DisplayStyleX)System.Enum.Parse(typeof(DisplayStyleX), options.DisplayStyle.ToString());
                     // The option value is cast straight across, so both enums must keep matching
                     // underlying values.
                     familySymbol.SelectedViewProjection = (ViewProjection)options.ViewDirection;

@@ -8,6 +8,8 @@ using Application = Autodesk.Revit.ApplicationServices.Application;
 
 namespace FamilyThumbnailRuns
 {
+    using TranslationHelper = global::FamilyThumbnail.TranslationHelper;
+
     /// <summary>
     /// Manual transactions: every helper that creates elements needs an open transaction started by
     /// the code it calls.

@@ -7,7 +7,7 @@ using Geo = MathNet.Spatial.Euclidean;
 
 namespace PluginLib.Extensions
 {
-    public static class CurveExtension
+    public static partial class CurveExtension
     {
         /// <summary>
         /// Lines have no single normal, so the Y axis of a plane built on the line direction is

@@ -22,7 +22,7 @@ namespace PluginLib.Extensions
             {
                 // References are read before the delete below, because the original dimension is
                 // removed either way.
-                var refs = dim.References.CastToList();
+                var refs = dim.References.CastToList<Reference>();
                 Reference reference = refs[0];
                 Element element = doc.GetElement(reference.ElementId);
 

@@ -1,6 +1,5 @@
 using CSharpFunctionalExtensions;
 using PluginLib.Utils;
-using PluginLib.Utils.Revit_utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;

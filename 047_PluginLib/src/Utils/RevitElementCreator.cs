@@ -173,7 +173,7 @@ namespace PluginLib.Utils
         /// created only if it is missing. Its crop, display style and parts settings are reapplied
         /// on every call.
         /// </summary>
-        public static View3D GetView3D(Document doc, string viewName = "", bool clipBoxActive = false)
+        public static View3D GetView3D(this Document doc, string viewName = "", bool clipBoxActive = false)
         {
             if (string.IsNullOrEmpty(viewName))
                 viewName = Glob.TempView3DName;

@@ -7,7 +7,7 @@ namespace UntilRevit2020
     /// <summary>
     /// Calls of the host API before version 2021.
     /// </summary>
-    public static class RevitApiOverrideUntil2020
+    public static partial class RevitApiOverrideUntil2020
     {
         /// <summary>
         /// The host API before 2021 holds no color options: callers read the settings file instead.

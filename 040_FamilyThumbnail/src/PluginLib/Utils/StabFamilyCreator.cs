@@ -7,7 +7,6 @@ using PluginLib.Extensions;
 using PluginLib.Transact;
 using UntilRevit2020;
 using AfterRevit2020;
-using MathNet.Numerics;
 
 namespace PluginLib.Utils
 {

@@ -9,6 +9,10 @@ namespace System.Windows
         {
         }
 
+        public bool? DialogResult { get; set; }
+
+        public Media.ImageSource Icon { get; set; }
+
         public void Show()
         {
         }
@@ -18,5 +22,9 @@ namespace System.Windows
             Console.WriteLine("Window " + GetType().FullName + " -> closed");
             return false;
         }
+
+        public string Title { get; set; }
+
+        public WindowStartupLocation WindowStartupLocation { get; set; }
     }
 }

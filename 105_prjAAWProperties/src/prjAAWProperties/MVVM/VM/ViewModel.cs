@@ -350,7 +350,7 @@ public class ViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
         // The state is set before the Escape key is posted, so code waiting on the selection can
         // read it when the prompt ends.
-        ApplicationState.State = State.Cancel;
+        ApplicationState.CurrentState = State.Cancel;
         PressKey.CancelSelection();
         window?.Close();
     }
@@ -366,7 +366,7 @@ public class ViewModel : INotifyPropertyChanged, IDataErrorInfo
         ViewModelManager.ConnectShortSegments = ViewModelManager.GetIsMergeHords();
         ViewModelManager.SaveToStorage();
         
-        ApplicationState.State = State.Finish;
+        ApplicationState.CurrentState = State.Finish;
         PressKey.CancelSelection();
         window?.Close();
     }
@@ -382,7 +382,7 @@ public class ViewModel : INotifyPropertyChanged, IDataErrorInfo
 
 
         // Unlike Finish, the window stays open so the user can apply again with other values.
-        ApplicationState.State = State.Apply;
+        ApplicationState.CurrentState = State.Apply;
         ApplicationState.IsViewModelInitialized = false;
         PressKey.CancelSelection();
     }
@@ -519,7 +519,7 @@ public class ViewModel : INotifyPropertyChanged, IDataErrorInfo
 
         double result = 0;
         bool isSuccess = man.TryParse(sValue,
-            _doc.GetUnits(), (InternalUnitType)myUnit, out result);
+            _doc.GetUnits(), (InternalUnitType)myUnit, ref result);
         return isSuccess ? (double?)result : null;
     }
 
@@ -625,7 +625,7 @@ public class ViewModel : INotifyPropertyChanged, IDataErrorInfo
         double myValue = 0;
         clOldConnector man = new clOldConnector(_doc);
         man.TryParse(changeStr,
-            _doc.GetUnits(), (InternalUnitType)myUnit, out myValue);
+            _doc.GetUnits(), (InternalUnitType)myUnit, ref myValue);
 
         if (value == errorValue)
         {
@@ -642,11 +642,11 @@ public class ViewModel : INotifyPropertyChanged, IDataErrorInfo
         if (value == nameof(SecondHordeLength))
         {
             man.TryParse(MaximumWallLength,
-                _doc.GetUnits(), (InternalUnitType)myUnit, out myValue);
+                _doc.GetUnits(), (InternalUnitType)myUnit, ref myValue);
 
             double myValue2 = 0;
             man.TryParse(SecondHordeLength,
-                _doc.GetUnits(), (InternalUnitType)myUnit, out myValue2);
+                _doc.GetUnits(), (InternalUnitType)myUnit, ref myValue2);
 
             // A negative spacing is allowed only while its absolute value is at most the maximum
             // segment length. For example, a maximum of 1.0 ft allows spacing down to -1.0 ft, and

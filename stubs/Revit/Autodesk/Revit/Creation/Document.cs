@@ -15,6 +15,10 @@ namespace Autodesk.Revit.Creation
             _document = document;
         }
 
+        /// <summary>A curtain system of the type laid on the faces.</summary>
+        public CurtainSystem NewCurtainSystem(FaceArray faces, CurtainSystemType curtainSystemType) =>
+            _document.AddElement(new CurtainSystem { Faces = faces, TypeId = curtainSystemType.Id });
+
         /// <summary>A detail line in the view (of the Lines category), drawn on a sketch plane that the view owns.</summary>
         public DetailCurve NewDetailCurve(View view, Curve geometryCurve)
         {
@@ -28,6 +32,9 @@ namespace Autodesk.Revit.Creation
             detailCurve.Category = new Category(BuiltInCategory.OST_Lines);
             return _document.AddElement(detailCurve);
         }
+
+        public Dimension NewDimension(View view, Line line, ReferenceArray references) =>
+            _document.AddElement(new Dimension(view, line, references) { OwnerViewId = view?.Id ?? ElementId.InvalidElementId });
 
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType)
         {
@@ -43,6 +50,22 @@ namespace Autodesk.Revit.Creation
         }
 
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType) => NewFamilyInstance(location, symbol, null, structuralType);
+
+        /// <summary>An instance drawn along the curve, on the level.</summary>
+        public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType) =>
+            _document.AddElement(new FamilyInstance { Location = new LocationCurve(curve), Symbol = symbol, TypeId = symbol.Id, LevelId = level?.Id ?? ElementId.InvalidElementId, StructuralType = structuralType, Category = symbol.Category });
+
+        /// <summary>An instance placed on the face at the point, its reference direction along the given one.</summary>
+        public FamilyInstance NewFamilyInstance(Face face, XYZ location, XYZ referenceDirection, FamilySymbol symbol) =>
+            _document.AddElement(new FamilyInstance { Location = new LocationPoint(location), Symbol = symbol, TypeId = symbol.Id, Host = face.Reference?.ElementId == null ? null : _document.GetElement(face.Reference.ElementId), Category = symbol.Category });
+
+        /// <summary>An instance placed at the point in the view (a view-specific family).</summary>
+        public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView) =>
+            _document.AddElement(new FamilyInstance { Location = new LocationPoint(origin), Symbol = symbol, TypeId = symbol.Id, OwnerViewId = specView.Id, Category = symbol.Category });
+
+        /// <summary>An instance placed at the point in the host element.</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, StructuralType structuralType) =>
+            _document.AddElement(new FamilyInstance { Location = new LocationPoint(location), Symbol = symbol, TypeId = symbol.Id, Host = host, LevelId = (host as Level)?.Id ?? host?.LevelId ?? ElementId.InvalidElementId, StructuralType = structuralType, Category = symbol.Category });
 
         /// <summary>A floor of the profile drawn on the level: its top at the level's elevation.</summary>
         public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural) =>

@@ -21,8 +21,8 @@ namespace Autodesk.Revit.Creation
             return _familyDocument.AddElement(new Dimension(view, null, references) { OwnerViewId = view?.Id ?? ElementId.InvalidElementId });
         }
 
-        public Dimension NewDimension(View view, Line line, ReferenceArray references) =>
-            _familyDocument.AddElement(new Dimension(view, line, references) { OwnerViewId = view?.Id ?? ElementId.InvalidElementId });
+        public SymbolicCurve NewSymbolicCurve(Curve curve, SketchPlane sketchPlane) =>
+            _familyDocument.AddElement(new SymbolicCurve { Location = new LocationCurve(curve), SketchPlane = sketchPlane });
 
         public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) =>
             _familyDocument.AddElement(new ReferencePlane { BubbleEnd = bubbleEnd, FreeEnd = freeEnd, CutVector = cutVec });

@@ -37,6 +37,19 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        /// <summary>Binds the definition anew (its categories replaced), binding it if it was not bound.</summary>
+        public bool ReInsert(Definition definition, Binding binding)
+        {
+            if (!_document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            if (definition == null)
+                return false;
+            if (!_bindings.ContainsKey(definition))
+                return Insert(definition, binding);
+            _bindings[definition] = binding;
+            return true;
+        }
+
         /// <summary>Removes the definition's binding; the elements lose its parameter.</summary>
         public bool Remove(Definition definition)
         {

@@ -9,6 +9,9 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<GraphicsStyleType, (int? Weight, ElementId PatternId)> _lineStyles = new Dictionary<GraphicsStyleType, (int?, ElementId)>();
         private readonly Dictionary<GraphicsStyleType, GraphicsStyle> _graphicsStyles = new Dictionary<GraphicsStyleType, GraphicsStyle>();
 
+        /// <summary>Model categories take bound project parameters; annotation ones do not.</summary>
+        public bool AllowsBoundParameters => CategoryType == CategoryType.Model;
+
         public Category(BuiltInCategory builtInCategory)
         {
             BuiltInCategory = builtInCategory;

@@ -17,5 +17,7 @@ namespace Autodesk.Revit.DB
             _items.Add(category);
             return true;
         }
+
+        public int Size => _items.Count;
     }
 }

@@ -33,6 +33,9 @@ namespace Autodesk.Revit.DB
 
         public void SetShape(ShapeBuilder shapeBuilder) => SetShape(shapeBuilder.GetGeometry());
 
+        /// <summary>The shape in every kind of view: the stand-in draws no views, so the kind is not kept.</summary>
+        public void SetShape(IList<GeometryObject> shape, DirectShapeTargetViewType targetViewType) => SetShape(shape);
+
         public void SetShape(IList<GeometryObject> shape)
         {
             _shape = shape.ToList();

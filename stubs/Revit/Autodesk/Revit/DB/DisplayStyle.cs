@@ -11,6 +11,7 @@ namespace Autodesk.Revit.DB
         Rendering = 4,
         Realistic = 5,
         FlatColors = 6,
-        RealisticWithEdges = 7
+        RealisticWithEdges = 7,
+        Textures = 8
     }
 }

@@ -73,6 +73,14 @@ namespace Autodesk.Revit.DB
 
         public Autodesk.Revit.Creation.Document Create => new Autodesk.Revit.Creation.Document(this);
 
+        /// <summary>Writes one picture to the options' file path (a PNG of the pixel size; the stand-in draws no model in it).</summary>
+        public void ExportImage(ImageExportOptions options)
+        {
+            var path = options.FilePath.EndsWith(".png", System.StringComparison.OrdinalIgnoreCase) ? options.FilePath : options.FilePath + ".png";
+            using (var bitmap = new System.Drawing.Bitmap(options.PixelSize, options.PixelSize))
+                bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+        }
+
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             var deleted = new List<ElementId>();
@@ -133,6 +141,8 @@ namespace Autodesk.Revit.DB
         public bool IsModifiable => OpenTransaction != null;
 
         public bool IsModified { get; internal set; }
+
+        public bool IsPainted(ElementId elementId, Face face) => PaintedFaces.ContainsKey(face);
 
         public bool IsReadOnly { get; set; }
 

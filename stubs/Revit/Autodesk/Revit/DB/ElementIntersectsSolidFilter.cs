@@ -7,6 +7,8 @@ namespace Autodesk.Revit.DB
     {
         private readonly Solid _solid;
 
+        public ElementIntersectsSolidFilter(Solid solid) : this(solid, false) { }
+
         public ElementIntersectsSolidFilter(Solid solid, bool inverted)
         {
             _solid = solid;

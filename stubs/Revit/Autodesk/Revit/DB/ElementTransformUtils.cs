@@ -46,6 +46,26 @@ namespace Autodesk.Revit.DB
             return copies;
         }
 
+        /// <summary>Mirrors the elements about the plane: copies of them when mirrorCopies (the originals stay), else the elements themselves.</summary>
+        public static void MirrorElements(Document document, ICollection<ElementId> elementsToMirror, Plane plane, bool mirrorCopies)
+        {
+            var n = plane.Normal.Normalize();
+            XYZ Reflect(XYZ v) => v - n * (2 * v.DotProduct(n));
+            var reflection = new Transform(Transform.Identity) { BasisX = Reflect(XYZ.BasisX), BasisY = Reflect(XYZ.BasisY), BasisZ = Reflect(XYZ.BasisZ), Origin = n * (2 * plane.Origin.DotProduct(n)) };
+            if (mirrorCopies)
+            {
+                CopyElements(document, elementsToMirror, document, reflection, new CopyPasteOptions());
+                return;
+            }
+            foreach (var element in elementsToMirror.Select(document.GetElement))
+            {
+                if (element?.Location is LocationPoint p)
+                    element.Location = new LocationPoint(reflection.OfPoint(p.Point));
+                else if (element?.Location is LocationCurve c)
+                    c.Curve = c.Curve.CreateTransformed(reflection);
+            }
+        }
+
         public static void MoveElement(Document document, ElementId elementToMove, XYZ translation) =>
             MoveElements(document, new List<ElementId> { elementToMove }, translation);
 

@@ -11,6 +11,13 @@ namespace Autodesk.Revit.DB
 
         private readonly Document _document;
 
+        /// <summary>Deletes the elements from the document whose failures are being processed.</summary>
+        public void DeleteElements(IList<ElementId> idsToDelete)
+        {
+            foreach (var id in idsToDelete)
+                _document.Delete(id);
+        }
+
         internal FailuresAccessor(List<FailureMessage> messages, Document document = null)
         {
             _messages = messages;

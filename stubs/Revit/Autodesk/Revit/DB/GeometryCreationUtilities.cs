@@ -47,6 +47,15 @@ namespace Autodesk.Revit.DB
             XYZ shift = last.First().GetEndPoint(0) - first.First().GetEndPoint(0);
             return CreateExtrusionGeometry(new List<CurveLoop> { first }, shift, shift.GetLength());
         }
+        /// <summary>Sweeps the profiles along a path of one straight line: the extrusion of the profiles along the line, by its length (other paths are not swept here).</summary>
+        public static Solid CreateSweptGeometry(CurveLoop sweepPath, int pathAttachmentCrvIdx, double pathAttachmentParam, IList<CurveLoop> profileLoops)
+        {
+            var curves = sweepPath.ToList();
+            if (curves.Count != 1 || !(curves[0] is Line line))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("Only a path of one straight line is swept here.");
+            return CreateExtrusionGeometry(profileLoops, line.Direction, line.Length);
+        }
+
         /// <summary>Blends each profile into the next, joining their vertices in order (the loops stand where they are on the path); ends are capped.</summary>
         public static Solid CreateSweptBlendGeometry(Curve pathCurve, IList<double> pathParams, IList<CurveLoop> profileLoops, ICollection<VertexPair> vertexPairs)
         {

@@ -15,13 +15,15 @@ namespace Autodesk.Revit.DB
             EndParameter = _points.Count - 1;
         }
 
-        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) => new HermiteSpline(controlPoints);
+        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) => new HermiteSpline(controlPoints) { IsPeriodic = periodic };
 
         public IList<XYZ> ControlPoints => _points.ToList();
 
         public override Curve CreateReversed() => new HermiteSpline(_points.Reverse().ToList());
 
         public override Curve CreateTransformed(Transform transform) => new HermiteSpline(_points.Select(transform.OfPoint).ToList());
+
+        public bool IsPeriodic { get; private set; }
 
         public override double Length => Enumerable.Range(1, _points.Count - 1).Sum(i => _points[i].DistanceTo(_points[i - 1]));
 

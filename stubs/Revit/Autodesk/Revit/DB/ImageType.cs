@@ -12,6 +12,9 @@ namespace Autodesk.Revit.DB
             return document.AddElement(new ImageType { Path = options.Path, Name = System.IO.Path.GetFileName(options.Path) });
         }
 
+        /// <summary>The image of the file, as the host API before 2021 made it.</summary>
+        public static ImageType Create(Document document, string path) => Create(document, new ImageTypeOptions(path, false, ImageTypeSource.Import));
+
         public string Path { get; private set; }
     }
 }

@@ -5,6 +5,8 @@ namespace Autodesk.Revit.DB
     {
         public bool ComputeReferences { get; set; }
 
+        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
+
         public bool IncludeNonVisibleObjects { get; set; }
 
         public View View { get; set; }

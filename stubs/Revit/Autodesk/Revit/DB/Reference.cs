@@ -45,6 +45,13 @@ namespace Autodesk.Revit.DB
 
         public ElementId LinkedElementId { get; set; } = ElementId.InvalidElementId;
 
+        /// <summary>The reference that ConvertToStableRepresentation wrote: the element's id, then the geometry's index.</summary>
+        public static Reference ParseFromStableRepresentation(Document document, string representation)
+        {
+            var parts = representation.Split(':');
+            return new Reference(new ElementId(long.Parse(parts[0])), ElementId.InvalidElementId) { GeometryIndex = parts.Length > 1 && int.TryParse(parts[1], out var index) ? index : -1 };
+        }
+
         public UV UVPoint { get; set; }
     }
 }

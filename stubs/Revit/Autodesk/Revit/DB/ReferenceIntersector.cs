@@ -18,6 +18,11 @@ namespace Autodesk.Revit.DB
             _view = view3d;
         }
 
+        public ReferenceIntersector(ICollection<ElementId> targetElementIds, FindReferenceTarget targetType, View3D view3d) : this(new ElementIdSetFilter(targetElementIds), targetType, view3d) { }
+
+        /// <summary>Every element of the view's document is a target, its faces looked for.</summary>
+        public ReferenceIntersector(View3D view3d) : this((ElementFilter)null, FindReferenceTarget.All, view3d) { }
+
         public ReferenceIntersector(ElementFilter filter, FindReferenceTarget targetType, View3D view3d)
         {
             _filter = filter;

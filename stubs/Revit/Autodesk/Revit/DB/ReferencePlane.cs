@@ -10,6 +10,8 @@ namespace Autodesk.Revit.DB
 
         public XYZ FreeEnd { get; set; } = XYZ.BasisX;
 
+        public Reference GetReference() => new Reference(this);
+
         public XYZ Normal => (FreeEnd - BubbleEnd).CrossProduct(CutVector ?? XYZ.BasisZ).Normalize();
     }
 }

@@ -9,7 +9,10 @@ namespace Autodesk.Revit.DB
         private readonly List<ElementId> _filters = new List<ElementId>();
         private readonly HashSet<int> _hiddenWorksets = new HashSet<int>();
         private List<ElementId> _nonControlledTemplateParameterIds = new List<ElementId>();
+        private readonly Dictionary<ElementId, OverrideGraphicSettings> _categoryOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
+
+        public bool AreCoordinationModelHandlesHidden { get; set; }
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
@@ -22,9 +25,11 @@ namespace Autodesk.Revit.DB
         /// <summary>Temporary hiding and isolating work in views that show the model (not in schedules or sheets).</summary>
         public bool CanUseTemporaryVisibilityModes() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
-        /// <summary>Makes the temporary isolation lasting: every other element of the document is hidden in the view.</summary>
+        /// <summary>Makes the temporary hiding and isolation lasting: the temporarily hidden categories are hidden, and with an isolation every other element of the document is hidden in the view.</summary>
         public void ConvertTemporaryHideIsolateToPermanent()
         {
+            HiddenCategoryIds.UnionWith(TemporarilyHiddenCategoryIds);
+            TemporarilyHiddenCategoryIds.Clear();
             if (!TemporarilyIsolatedElementIds.Any())
                 return;
             HiddenElementIds.UnionWith(Document.Elements.Where(e => e != this && !TemporarilyIsolatedElementIds.Contains(e.Id)).Select(e => e.Id));
@@ -43,6 +48,12 @@ namespace Autodesk.Revit.DB
         }
 
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
+
+        public bool CropBoxActive { get; set; }
+
+        public bool CropBoxVisible { get; set; } = true;
+
+        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Coarse;
 
         public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;
 
@@ -65,10 +76,15 @@ namespace Autodesk.Revit.DB
         /// <summary>The level the view is associated with (null for views without one).</summary>
         public Level GenLevel { get; set; }
 
+        public OverrideGraphicSettings GetCategoryOverrides(ElementId categoryId) =>
+            _categoryOverrides.TryGetValue(categoryId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
+
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
 
         public bool GetCategoryHidden(ElementId categoryId) => HiddenCategoryIds.Contains(categoryId);
+
+        public void HideCategoriesTemporary(ICollection<ElementId> elementIds) => TemporarilyHiddenCategoryIds.UnionWith(elementIds);
 
         /// <summary>The filters applied to the view.</summary>
         public ICollection<ElementId> GetFilters() => _filters.ToList();
@@ -79,6 +95,9 @@ namespace Autodesk.Revit.DB
         /// <summary>The parameters the view, as a template, may control: its own.</summary>
         public ICollection<ElementId> GetTemplateParameterIds() =>
             GetOrderedParameters().Select(p => p.Definition is InternalDefinition d ? new ElementId(d.BuiltInParameter) : p.Id).ToList();
+
+        /// <summary>A valid category's graphics can be overridden where the view allows overrides.</summary>
+        public bool IsCategoryOverridable(ElementId elementId) => elementId != null && elementId != ElementId.InvalidElementId && AreGraphicsOverridesAllowed();
 
         /// <summary>Stand-in only: the categories hidden in the view.</summary>
         public ISet<ElementId> HiddenCategoryIds { get; } = new HashSet<ElementId>();
@@ -127,6 +146,9 @@ namespace Autodesk.Revit.DB
                 HiddenCategoryIds.Remove(categoryId);
         }
 
+        public void SetCategoryOverrides(ElementId categoryId, OverrideGraphicSettings overrideGraphicSettings) =>
+            _categoryOverrides[categoryId] = new OverrideGraphicSettings(overrideGraphicSettings);
+
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) =>
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);
 
@@ -158,6 +180,9 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Stand-in only: the elements the view shows alone for now; none while no isolation is on.</summary>
         public ISet<ElementId> TemporarilyIsolatedElementIds { get; private set; } = new HashSet<ElementId>();
+
+        /// <summary>Stand-in only: the categories hidden temporarily.</summary>
+        public ISet<ElementId> TemporarilyHiddenCategoryIds { get; } = new HashSet<ElementId>();
 
         public TemporaryViewModes TemporaryViewModes { get; } = new TemporaryViewModes();
 

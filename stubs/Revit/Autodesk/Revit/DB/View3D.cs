@@ -8,6 +8,7 @@ namespace Autodesk.Revit.DB
         public View3D()
         {
             ViewType = ViewType.ThreeD;
+            AddParameter(new Parameter(new InternalDefinition("Section Box", BuiltInParameter.VIEWER_VOLUME_OF_INTEREST_CROP_ACTIVE), StorageType.Integer)).Set(0);
         }
 
         /// <summary>An isometric view, looking down from the south-east corner.</summary>
@@ -25,6 +26,8 @@ namespace Autodesk.Revit.DB
         public bool IsLocked { get; set; }
 
         public bool IsSectionBoxActive { get; set; }
+
+        public PartsVisibility PartsVisibility { get; set; } = PartsVisibility.ShowPartsAndOriginal;
 
         public void SetOrientation(ViewOrientation3D newViewOrientation3D)
         {

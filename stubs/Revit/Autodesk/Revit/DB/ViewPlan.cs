@@ -17,6 +17,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId GenLevelId { get; private set; }
 
+        public ViewCropRegionShapeManager GetCropRegionShapeManager() => new ViewCropRegionShapeManager(this);
+
         /// <summary>A copy: a change reaches the view only through SetViewRange.</summary>
         public PlanViewRange GetViewRange() => _viewRange.Copy();
 

@@ -18,6 +18,28 @@ namespace Autodesk.Revit.DB
             AddParameter(new Parameter(new InternalDefinition("Unconnected Height", BuiltInParameter.WALL_USER_HEIGHT_PARAM), StorageType.Double)).Set(height);
             AddParameter(new Parameter(new InternalDefinition("Top Constraint", BuiltInParameter.WALL_HEIGHT_TYPE), StorageType.ElementId)).Set(ElementId.InvalidElementId);
             AddParameter(new Parameter(new InternalDefinition("Top Offset", BuiltInParameter.WALL_TOP_OFFSET), StorageType.Double)).Set(0.0);
+            AddParameter(new Parameter(new InternalDefinition("Base Constraint", BuiltInParameter.WALL_BASE_CONSTRAINT), StorageType.ElementId)).Set(LevelId);
+            AddParameter(new Parameter(new InternalDefinition("Location Line", BuiltInParameter.WALL_KEY_REF_PARAM), StorageType.Integer)).Set(0);
+            AddParameter(new Parameter(new InternalDefinition("Length", BuiltInParameter.CURVE_ELEM_LENGTH), StorageType.Double)).Set(curve?.Length ?? 0);
+            AddParameter(new Parameter(new InternalDefinition("Width", BuiltInParameter.WALL_ATTR_WIDTH_PARAM), StorageType.Double)).Set(Width);
+        }
+
+        /// <summary>A wall along a straight line can have its profile edited, unless it has a profile sketch already.</summary>
+        public bool CanHaveProfileSketch() => (Location as LocationCurve)?.Curve is Line && SketchId == ElementId.InvalidElementId;
+
+        /// <summary>A sketch of the wall's profile, in the vertical plane along its location line: its outline as model lines.</summary>
+        public Sketch CreateProfileSketch()
+        {
+            var line = (Location as LocationCurve).Curve as Line;
+            var box = get_BoundingBox(null);
+            var plane = SketchPlane.Create(Document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ.CrossProduct(line.Direction).Normalize(), line.GetEndPoint(0)));
+            var sketch = Document.AddElement(new Sketch { OwnerId = Id, SketchPlane = plane });
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
+            var corners = new List<XYZ> { new XYZ(a.X, a.Y, box.Min.Z), new XYZ(b.X, b.Y, box.Min.Z), new XYZ(b.X, b.Y, box.Max.Z), new XYZ(a.X, a.Y, box.Max.Z) };
+            for (int i = 0; i < corners.Count; i++)
+                Document.Create.NewModelCurve(Line.CreateBound(corners[i], corners[(i + 1) % corners.Count]), plane).DependsOnId = sketch.Id;
+            SketchId = sketch.Id;
+            return sketch;
         }
 
         /// <summary>Stand-in only: the box along a straight location line, from the level and base offset up by the unconnected height.</summary>
@@ -42,6 +64,10 @@ namespace Autodesk.Revit.DB
             var loop = CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(polygon[i], polygon[(i + 1) % 4])).ToList());
             return new List<GeometryObject> { GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, height) };
         }
+
+        /// <summary>A wall along the curve of the document's first wall type, on the level, 10 feet high.</summary>
+        public static Wall Create(Document document, Curve curve, ElementId levelId, bool structural) =>
+            Create(document, curve, document.Elements.OfType<WallType>().FirstOrDefault()?.Id ?? ElementId.InvalidElementId, levelId, 10.0, 0.0, false, structural);
 
         /// <summary>A wall along the curve, of the type, from the level plus the base offset up by the height.</summary>
         public static Wall Create(Document document, Curve curve, ElementId wallTypeId, ElementId levelId, double height, double offset, bool flip, bool structural)
@@ -82,7 +108,20 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the closed profile of a wall made by Create from curves.</summary>
         internal List<Curve> Profile { get; set; }
 
-        public WallType WallType { get; set; }
+        /// <summary>The wall's type; its width parameter follows the type's width.</summary>
+        public WallType WallType
+        {
+            get => _wallType;
+            set
+            {
+                _wallType = value;
+                get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM)?.Set(Width);
+            }
+        }
+
+        private WallType _wallType;
+
+        public ElementId SketchId { get; private set; } = ElementId.InvalidElementId;
 
         public double Width => WallType?.Width ?? 0;
     }

@@ -4,6 +4,8 @@ namespace Autodesk.Revit.DB
 {
     public class WallType : HostObjAttributes
     {
+        public WallKind Kind { get; set; } = WallKind.Basic;
+
         public double Width { get; set; }
     }
 }

@@ -17,5 +17,7 @@ namespace Autodesk.Revit.UI
         }
 
         public UIView UIView { get; }
+
+        public ElementId ViewId => UIView.ViewId;
     }
 }

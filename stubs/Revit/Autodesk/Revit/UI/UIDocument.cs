@@ -1,5 +1,6 @@
 // Stand-in for the host (Revit API): a document as the user interface shows it, with its selection and open views.
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 
@@ -45,6 +46,12 @@ namespace Autodesk.Revit.UI
         public void RefreshActiveView() { }
 
         public Selection.Selection Selection { get; }
+
+        /// <summary>Zooms the views to the elements: here it records them.</summary>
+        public void ShowElements(ICollection<ElementId> elementIds) => ShownElementIds = elementIds.ToList();
+
+        /// <summary>Stand-in only: the elements last shown.</summary>
+        public IList<ElementId> ShownElementIds { get; private set; } = new List<ElementId>();
 
         /// <summary>No screen here: the views are drawn when they are next shown.</summary>
         public void UpdateAllOpenViews() { }

@@ -12,7 +12,7 @@ namespace FamilyThumbnail.UI.ImageCreation.ViewModel
     {
         public static string ActiveParameterName = "ThumbnailPath";
 
-        private static void UpdateParameters(
+        public static void UpdateParameters(
             IEnumerable<FamilyModels.FamilySymbolModel> symbols)
         {
             // Only the first symbol's document is used for the transaction, so every symbol is

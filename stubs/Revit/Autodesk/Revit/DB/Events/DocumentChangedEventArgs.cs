@@ -21,6 +21,9 @@ namespace Autodesk.Revit.DB.Events
 
         public Autodesk.Revit.DB.Document Document { get; }
 
+        /// <summary>The elements the transaction added; the stand-in's transactions report none.</summary>
+        public ICollection<Autodesk.Revit.DB.ElementId> GetAddedElementIds() => new List<Autodesk.Revit.DB.ElementId>();
+
         public Autodesk.Revit.DB.Document GetDocument() => Document;
 
         public IList<string> GetTransactionNames() => _transactionNames;

@@ -25,6 +25,8 @@ namespace Autodesk.Revit.UI.Selection
 
         public IList<Element> PickElementsByRectangle(ISelectionFilter selectionFilter, string statusPrompt) => PickElementsByRectangle();
 
+        public bool IsValidObject => _document.IsValidObject;
+
         public Reference PickObject(ObjectType objectType) => throw new Autodesk.Revit.Exceptions.OperationCanceledException();
 
         public Reference PickObject(ObjectType objectType, string statusPrompt) => PickObject(objectType);

@@ -15,6 +15,10 @@ namespace FamilyThumbnail.UI.ImageCreation.ViewModel.Enums
         Right,
         Left,
         View3D,
-        Section
+        Section,
+        /// <summary>
+        /// The 3D view, which looks at the model from the front left.
+        /// </summary>
+        FrontLeft = View3D
     }
 }

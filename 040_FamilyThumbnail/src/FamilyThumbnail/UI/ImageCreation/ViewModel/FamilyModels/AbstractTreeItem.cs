@@ -16,7 +16,7 @@ namespace FamilyThumbnail.UI.ImageCreation.ViewModel.FamilyModels;
 /// summarised upward into the parent. Checkbox state is tri-state: null means the children are
 /// mixed.
 /// </summary>
-public abstract class AbstractTreeItem : ViewModelBase, ITreeModel
+public abstract partial class AbstractTreeItem : ViewModelBase, ITreeModel
 {
     private string _name;
     private ObservableCollection<AbstractTreeItem> _childs;

@@ -19,6 +19,8 @@ using Material = Autodesk.Revit.DB.Material;
 
 namespace FamilyThumbnail.UI.ImageCreation.ViewModel.FamilyModels
 {
+    using View = Autodesk.Revit.DB.View;
+
     public partial class FamilySymbolModel : AbstractTreeItem, IDisposable
     {
         private Document _document;

@@ -1,0 +1,13 @@
+namespace prjAAWProperties.Common
+{
+    /// <summary>
+    /// The user's choice in the window, which the handler reads when the pick it waits in ends.
+    /// </summary>
+    public enum State
+    {
+        Unknown,
+        Apply,
+        Cancel,
+        Finish
+    }
+}

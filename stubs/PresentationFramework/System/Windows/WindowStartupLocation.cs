@@ -1,0 +1,10 @@
+// Stand-in for WPF's PresentationFramework under Mono: where a window opens.
+namespace System.Windows
+{
+    public enum WindowStartupLocation
+    {
+        Manual,
+        CenterScreen,
+        CenterOwner
+    }
+}

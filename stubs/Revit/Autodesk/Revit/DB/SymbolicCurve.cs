@@ -1,0 +1,5 @@
+// Stand-in for the host (Revit API): a symbolic line of a family, drawn on its sketch plane.
+namespace Autodesk.Revit.DB
+{
+    public class SymbolicCurve : CurveElement { }
+}
