@@ -1,6 +1,7 @@
 /* Stand-in for the Windows display calls (User32.dll MonitorFromPoint, Shcore.dll GetDpiForMonitor), which don't
    exist off Windows: one monitor, shown at the standard 96 DPI (scale 1), as the X virtual screen the tests run on;
-   and for User32.dll's keyboard hook calls: a hook installs, on a keyboard that nobody presses here.
+   and for User32.dll's keyboard hook calls: a hook installs, on a keyboard that nobody presses here; and a message
+   posted to a window (PostMessage) is queued for a window that nobody runs here.
    Built into libUser32.so and libShcore.so, which Mono loads for "User32.dll" and "Shcore.dll". */
 #include <stdint.h>
 
@@ -29,3 +30,5 @@ uint32_t GetWindowThreadProcessId(intptr_t window, uint32_t *processId)
         *processId = 0;
     return 0;
 }
+
+int32_t PostMessage(intptr_t window, uint32_t msg, intptr_t wParam, intptr_t lParam) { return 1; }

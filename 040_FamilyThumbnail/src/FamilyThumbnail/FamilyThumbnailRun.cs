@@ -33,7 +33,7 @@ namespace FamilyThumbnail
             // Subscribed before any work so failures raised while rendering go through the
             // handler; removed at the end of this method.
             application.FailuresProcessing += FailureHandler.OnFailuresProcessing;
-            RevitContext.InitializeFromUIDocument(uidoc);
+            RevitContext.InitializeFromUIApplication(uiapp);
 
             try
             {
@@ -153,7 +153,7 @@ namespace FamilyThumbnail
             try
             {
                 uiapp.Application.FailuresProcessing += FailureHandler.OnFailuresProcessing;
-                RevitContext.InitializeFromUIDocument(uidoc);
+                RevitContext.InitializeFromUIApplication(uiapp);
 
                 PluginLib.ExtEvents.ExtEventStorage.Initiate();
 

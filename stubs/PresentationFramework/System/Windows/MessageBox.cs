@@ -12,5 +12,12 @@ namespace System.Windows
             Console.WriteLine($"MessageBox {messageBoxText}");
             return MessageBoxResult.OK;
         }
+
+        /// <summary>The default answer is the first button's: OK, or Yes.</summary>
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
+        {
+            Console.WriteLine($"MessageBox [{caption}] {messageBoxText}");
+            return button == MessageBoxButton.YesNo || button == MessageBoxButton.YesNoCancel ? MessageBoxResult.Yes : MessageBoxResult.OK;
+        }
     }
 }

@@ -4,6 +4,9 @@ namespace System.Windows
     public enum MessageBoxResult
     {
         None = 0,
-        OK = 1
+        OK = 1,
+        Cancel = 2,
+        Yes = 6,
+        No = 7
     }
 }

@@ -15,6 +15,7 @@ namespace Autodesk.Revit.DB
         DUT_DECIMETERS = 8,
         DUT_DECIMAL_US_SURVEY_FEET = 9,
         DUT_PERCENTAGE = 10,
-        DUT_SLOPE_DEGREES = 11
+        DUT_SLOPE_DEGREES = 11,
+        DUT_RADIANS = 12
     }
 }

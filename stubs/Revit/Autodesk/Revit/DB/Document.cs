@@ -78,7 +78,11 @@ namespace Autodesk.Revit.DB
         {
             var path = options.FilePath.EndsWith(".png", System.StringComparison.OrdinalIgnoreCase) ? options.FilePath : options.FilePath + ".png";
             using (var bitmap = new System.Drawing.Bitmap(options.PixelSize, options.PixelSize))
-                bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+            using (var stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                System.IO.File.WriteAllBytes(path, stream.ToArray());
+            }
         }
 
         public ICollection<ElementId> Delete(ElementId elementId)

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): converts values between the internal units (feet, slopes as rise over run) and the length and slope units.
+// Stand-in for the host (Revit API): converts values between the internal units (feet, slopes as rise over run, angles in radians) and the length, slope and angle units.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,7 +28,8 @@ namespace Autodesk.Revit.DB
             (UnitTypeId.MetersCentimeters, DisplayUnitType.DUT_METERS_CENTIMETERS), (UnitTypeId.Meters, DisplayUnitType.DUT_METERS),
             (UnitTypeId.Centimeters, DisplayUnitType.DUT_CENTIMETERS), (UnitTypeId.Millimeters, DisplayUnitType.DUT_MILLIMETERS),
             (UnitTypeId.Decimeters, DisplayUnitType.DUT_DECIMETERS), (UnitTypeId.Inches, DisplayUnitType.DUT_DECIMAL_INCHES),
-            (UnitTypeId.FractionalInches, DisplayUnitType.DUT_FRACTIONAL_INCHES), (UnitTypeId.UsSurveyFeet, DisplayUnitType.DUT_DECIMAL_US_SURVEY_FEET)
+            (UnitTypeId.FractionalInches, DisplayUnitType.DUT_FRACTIONAL_INCHES), (UnitTypeId.UsSurveyFeet, DisplayUnitType.DUT_DECIMAL_US_SURVEY_FEET),
+            (UnitTypeId.Radians, DisplayUnitType.DUT_RADIANS)
         };
 
         public static double Convert(double value, DisplayUnitType currentDisplayUnit, DisplayUnitType desiredDisplayUnit) =>
@@ -37,16 +38,18 @@ namespace Autodesk.Revit.DB
         public static double Convert(double value, ForgeTypeId currentUnitTypeId, ForgeTypeId desiredUnitTypeId) =>
             Convert(value, ToDisplayUnitType(currentUnitTypeId), ToDisplayUnitType(desiredUnitTypeId));
 
-        /// <summary>Lengths scale from feet; a slope (internally rise over run) reads as a percentage or as degrees.</summary>
+        /// <summary>Lengths scale from feet; a slope (internally rise over run) reads as a percentage or as degrees; an angle (internally radians) reads in radians.</summary>
         public static double ConvertFromInternalUnits(double value, DisplayUnitType displayUnit) =>
-            displayUnit == DisplayUnitType.DUT_PERCENTAGE ? value * 100
+            displayUnit == DisplayUnitType.DUT_RADIANS ? value
+            : displayUnit == DisplayUnitType.DUT_PERCENTAGE ? value * 100
             : displayUnit == DisplayUnitType.DUT_SLOPE_DEGREES ? Math.Atan(value) * 180 / Math.PI
             : PerFoot.TryGetValue(displayUnit, out double factor) ? value * factor : throw new Autodesk.Revit.Exceptions.ArgumentException("The unit is not a length unit.");
 
         public static double ConvertFromInternalUnits(double value, ForgeTypeId unitTypeId) => ConvertFromInternalUnits(value, ToDisplayUnitType(unitTypeId));
 
         public static double ConvertToInternalUnits(double value, DisplayUnitType displayUnit) =>
-            displayUnit == DisplayUnitType.DUT_PERCENTAGE ? value / 100
+            displayUnit == DisplayUnitType.DUT_RADIANS ? value
+            : displayUnit == DisplayUnitType.DUT_PERCENTAGE ? value / 100
             : displayUnit == DisplayUnitType.DUT_SLOPE_DEGREES ? Math.Tan(value * Math.PI / 180)
             : PerFoot.TryGetValue(displayUnit, out double factor) ? value / factor : throw new Autodesk.Revit.Exceptions.ArgumentException("The unit is not a length unit.");
 

@@ -1,0 +1,10 @@
+// Stand-in for WPF's PresentationCore under Mono: the named brushes (the ones the program names); each name is one brush, as WPF's are.
+namespace System.Windows.Media
+{
+    public static class Brushes
+    {
+        public static SolidColorBrush PaleVioletRed { get; } = new SolidColorBrush(new Color { A = 255, R = 219, G = 112, B = 147 });
+
+        public static SolidColorBrush White { get; } = new SolidColorBrush(new Color { A = 255, R = 255, G = 255, B = 255 });
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for WPF's PresentationCore under Mono: a brush of one colour.
+namespace System.Windows.Media
+{
+    public sealed class SolidColorBrush : Brush
+    {
+        public SolidColorBrush(Color color)
+        {
+            Color = color;
+        }
+
+        public Color Color { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for WPF's PresentationFramework under Mono: the buttons of a message box.
+namespace System.Windows
+{
+    public enum MessageBoxButton
+    {
+        OK = 0,
+        OKCancel = 1,
+        YesNoCancel = 3,
+        YesNo = 4
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using PluginLib.ExtEvents;
+using PluginLib.Extensions;
+using PluginLib.Transact;
+using PluginLib.Utils;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    public class PluginLibTests
+    {
+        [Fact]
+        public void Transactions_CommitOrRollBackAsAsked_AndNestInsideAnOpenOne()
+        {
+            var doc = new Document();
+
+            using (doc.StartTransaction("kept", TrAction.Commit))
+                Level.Create(doc, 1);
+            using (doc.StartTransaction("dropped", TrAction.RollBack))
+                Level.Create(doc, 2);
+            using (doc.StartTransaction("outer", TrAction.Commit))
+            {
+                using (doc.StartTransaction("inner", TrAction.RollBack))
+                    Level.Create(doc, 3);
+                Level.Create(doc, 4);
+            }
+
+            Assert.Equal(new[] { 1.0, 4.0 }, doc.Elements.OfType<Level>().Select(l => l.Elevation));
+            Assert.False(TransactionResolver.HaveOpenTransactionsIn(doc));
+        }
+
+        [Fact]
+        public void EventWithParams_RunsOnTheHostsIdleMoment_OnlyTheLastActionAskedFor()
+        {
+            var doc = new Document();
+            var app = new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) };
+            var ran = "";
+            ExtEventStorage.Initiate();
+
+            ExtEventStorage.RunEventWithParams(() => ran += "first");
+            ExtEventStorage.RunEventWithParams(() => ran += "second");
+            Assert.Equal("", ran);
+            ExternalEvent.ExecutePending(app);
+
+            Assert.Equal("second", ran);
+        }
+
+        [Fact]
+        public void Log_AppendsErrorsWithTheirMessage_UntilCleared()
+        {
+            var file = Path.Combine(Log.LogDirectory, "log.txt");
+            Log.ClearLog();
+
+            new InvalidOperationException("broken").LogError("while testing");
+            Log.Debug(new[] { 1, 2 }, "numbers");
+
+            var text = File.ReadAllText(file);
+            Assert.Contains("while testing", text);
+            Assert.Contains("System.InvalidOperationException: broken", text);
+            Assert.Contains($"1{System.Environment.NewLine}2", text);
+            Log.ClearLog();
+            Assert.False(File.Exists(file));
+        }
+    }
+}
