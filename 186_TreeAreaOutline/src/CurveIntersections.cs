@@ -1,7 +1,7 @@
 using System.Linq;
 using Autodesk.Revit.DB;
 
-static class CurveIntersections
+static partial class CurveIntersections
 {
   /// <summary>
   /// Returns the first intersection point only when the curves overlap; any other comparison

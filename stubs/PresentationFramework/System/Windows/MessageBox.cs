@@ -19,5 +19,11 @@ namespace System.Windows
             Console.WriteLine($"MessageBox [{caption}] {messageBoxText}");
             return button == MessageBoxButton.YesNo || button == MessageBoxButton.YesNoCancel ? MessageBoxResult.Yes : MessageBoxResult.OK;
         }
+
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
+        {
+            Console.WriteLine($"MessageBox [{caption}] {messageBoxText}");
+            return MessageBoxResult.OK;
+        }
     }
 }

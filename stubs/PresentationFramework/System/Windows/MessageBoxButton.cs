@@ -1,4 +1,4 @@
-// Stand-in for WPF's PresentationFramework under Mono: the buttons of a message box.
+// Stand-in for WPF's PresentationFramework under Mono: the buttons a message box offers.
 namespace System.Windows
 {
     public enum MessageBoxButton

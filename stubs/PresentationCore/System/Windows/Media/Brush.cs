@@ -1,4 +1,4 @@
-// Stand-in for WPF's PresentationCore under Mono: what an area is painted with.
+// Stand-in for WPF's PresentationCore under Mono: a brush; it paints nothing.
 namespace System.Windows.Media
 {
     public abstract class Brush

@@ -4,6 +4,8 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         INVALID = -1,
+        OST_Assemblies = -2000267,
+        OST_AssemblyTags = -2000268,
         OST_CLines = -2000530,
         OST_Cameras = -2000500,
         OST_CurtainWallMullions = -2000171,
@@ -32,7 +34,7 @@ namespace Autodesk.Revit.DB
         OST_ProjectBasePoint = -2001271,
         OST_Ramps = -2000180,
         OST_SectionBox = -2000301,
-        OST_Sections = -2000201,
+        OST_Sections = -2000202,
         OST_SharedBasePoint = -2001272,
         OST_Sketch = -2000095,
         OST_SketchLines = -2000045,
@@ -42,6 +44,8 @@ namespace Autodesk.Revit.DB
         OST_Site = -2001260,
         OST_StairsSketchBoundaryLines = -2000067,
         OST_StairsSketchRiserLines = -2000068,
+        OST_Materials = -2000700,
+        OST_Rooms = -2000160,
         OST_StructuralFoundation = -2001300,
         OST_TextNotes = -2000300,
         OST_Topography = -2001340,
@@ -61,5 +65,6 @@ namespace Autodesk.Revit.DB
         OST_Planting = -2001360,
         OST_PlantingTags = -2005014,
         OST_SitePropertyLineSegmentTags = -2005026,
+        OST_Underlays = -2000950,
     }
 }

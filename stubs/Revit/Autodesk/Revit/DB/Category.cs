@@ -9,9 +9,6 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<GraphicsStyleType, (int? Weight, ElementId PatternId)> _lineStyles = new Dictionary<GraphicsStyleType, (int?, ElementId)>();
         private readonly Dictionary<GraphicsStyleType, GraphicsStyle> _graphicsStyles = new Dictionary<GraphicsStyleType, GraphicsStyle>();
 
-        /// <summary>Model categories take bound project parameters; annotation ones do not.</summary>
-        public bool AllowsBoundParameters => CategoryType == CategoryType.Model;
-
         public Category(BuiltInCategory builtInCategory)
         {
             BuiltInCategory = builtInCategory;
@@ -28,6 +25,9 @@ namespace Autodesk.Revit.DB
             _graphicsStyles[GraphicsStyleType.Projection] = projectionStyle;
             _graphicsStyles[GraphicsStyleType.Cut] = cutStyle;
         }
+
+        /// <summary>Model categories take bound parameters; annotation categories do not.</summary>
+        public bool AllowsBoundParameters => CategoryType == CategoryType.Model;
 
         public BuiltInCategory BuiltInCategory { get; }
 

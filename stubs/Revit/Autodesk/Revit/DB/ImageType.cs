@@ -15,6 +15,12 @@ namespace Autodesk.Revit.DB
         /// <summary>The image of the file, as the host API before 2021 made it.</summary>
         public static ImageType Create(Document document, string path) => Create(document, new ImageTypeOptions(path, false, ImageTypeSource.Import));
 
+        /// <summary>The picture read from its file (none when the file is gone).</summary>
+        public System.Drawing.Bitmap GetImage() => File.Exists(Path) ? new System.Drawing.Bitmap(Path) : null;
+
         public string Path { get; private set; }
+
+        /// <summary>The stand-in keeps the path as it was given.</summary>
+        public PathType PathType => System.IO.Path.IsPathRooted(Path ?? string.Empty) ? PathType.Absolute : PathType.Relative;
     }
 }

@@ -25,6 +25,8 @@ namespace Autodesk.Revit.DB
 
         public bool IsLocked { get; set; }
 
+        public bool IsPerspective { get; set; }
+
         public bool IsSectionBoxActive { get; set; }
 
         public PartsVisibility PartsVisibility { get; set; } = PartsVisibility.ShowPartsAndOriginal;

@@ -1,11 +1,11 @@
-// Stand-in for the host (Revit API): the kind of a wall type.
+// Stand-in for the host (Revit API): the kinds of wall types.
 namespace Autodesk.Revit.DB
 {
     public enum WallKind
     {
         Unknown = -1,
-        Basic,
-        Curtain,
-        Stacked
+        Basic = 0,
+        Curtain = 1,
+        Stacked = 2,
     }
 }

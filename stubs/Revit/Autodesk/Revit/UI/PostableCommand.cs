@@ -7,6 +7,8 @@ namespace Autodesk.Revit.UI
         Location,
         ModelLine,
         PlacePoint,
-        ProjectUnits
+        ProjectUnits,
+        ReferencePlane,
+        TypeProperties
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a pipe drawn between two points on a level, of a system type, held as an element.
+// Stand-in for the host (Revit API): a pipe drawn along a curve.
 namespace Autodesk.Revit.DB.Plumbing
 {
     public class Pipe : MEPCurve
