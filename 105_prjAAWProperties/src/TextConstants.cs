@@ -1,3 +1,5 @@
+namespace prjAAWProperties; // the wall path tool's own label: 192 holds another global TextConstants
+
 internal static class TextConstants
 {
   /// <summary>
