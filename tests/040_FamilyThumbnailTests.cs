@@ -42,6 +42,14 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void CreateParameters_BindsTheThumbnailParameterThatItsSharedParameterFileNames()
+        {
+            var (doc, wallType) = Project();
+            FamilyThumbnail.UI.ImageCreation.ViewModel.ParameterControl.CreateParameters(doc);
+            Assert.NotNull(wallType.get_Parameter(FamilyThumbnail.UI.ImageCreation.ViewModel.SharedFileReloader.ParGuid));
+        }
+
+        [Fact]
         public void SetImages_RefusesNoTypesAndAMissingFolder()
         {
             var (doc, wallType) = Project();

@@ -8,7 +8,7 @@ namespace FamilyThumbnail.UI.ImageCreation.ViewModel
 {
     public class SharedFileReloader : IDisposable
     {
-        public const string ImageParameterName = "Family Thumbnail";
+        public const string ImageParameterName = "ThumbnailPath";
         public const string ParameterGroupName = "CaltaVan";
         public const string SharedParametersFileName = "FamilyThumbnail.txt";
         public const string ParGuidSring = "39109be2-299e-4931-90d8-b4c4d09543e6";
