@@ -29,6 +29,8 @@ namespace Autodesk.Revit.Creation
                 result.Append(NewDetailCurve(view, curve));
             return result;
         }
+        public SymbolicCurve NewSymbolicCurve(Curve curve, SketchPlane sketchPlane) =>
+            _familyDocument.AddElement(new SymbolicCurve { Location = new LocationCurve(curve), SketchPlane = sketchPlane });
 
         public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) =>
             _familyDocument.AddElement(new ReferencePlane { BubbleEnd = bubbleEnd, FreeEnd = freeEnd, CutVector = cutVec });

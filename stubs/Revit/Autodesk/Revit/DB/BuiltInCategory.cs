@@ -6,15 +6,16 @@ namespace Autodesk.Revit.DB
         INVALID = -1,
         OST_Assemblies = -2000267,
         OST_AssemblyTags = -2000268,
+        OST_CLines = -2000530,
         OST_Cameras = -2000500,
         OST_CurtainWallMullions = -2000171,
         OST_CurveArray = -2000200,
         OST_CurveArraySketch = -2000201,
         OST_DetailComponents = -2002000,
+        OST_Dimensions = -2000260,
         OST_Elev = -2000535,
         OST_FabricReinforcement = -2009000,
         OST_FilledRegion = -2000606,
-        OST_CLines = -2000530,
         OST_Floors = -2000032,
         OST_FloorsFinish1 = -2000066,
         OST_FloorsFinish2 = -2000067,
@@ -34,6 +35,7 @@ namespace Autodesk.Revit.DB
         OST_ProjectBasePoint = -2001271,
         OST_Ramps = -2000180,
         OST_SectionBox = -2000301,
+        OST_Sections = -2000202,
         OST_SharedBasePoint = -2001272,
         OST_Sketch = -2000095,
         OST_SketchLines = -2000045,
@@ -66,5 +68,7 @@ namespace Autodesk.Revit.DB
         OST_PlantingTags = -2005014,
         OST_SitePropertyLineSegmentTags = -2005026,
         OST_Underlays = -2000950,
+        OST_CurvesMediumLines = -2000079,
+        OST_ElevationMarks = -2000536
     }
 }

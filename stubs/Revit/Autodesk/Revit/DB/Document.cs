@@ -74,6 +74,18 @@ namespace Autodesk.Revit.DB
 
         public Autodesk.Revit.Creation.Document Create => new Autodesk.Revit.Creation.Document(this);
 
+        /// <summary>Writes one picture to the options' file path (a PNG of the pixel size; the stand-in draws no model in it).</summary>
+        public void ExportImage(ImageExportOptions options)
+        {
+            var path = options.FilePath.EndsWith(".png", System.StringComparison.OrdinalIgnoreCase) ? options.FilePath : options.FilePath + ".png";
+            using (var bitmap = new System.Drawing.Bitmap(options.PixelSize, options.PixelSize))
+            using (var stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                System.IO.File.WriteAllBytes(path, stream.ToArray());
+            }
+        }
+
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             var deleted = new List<ElementId>();
@@ -82,6 +94,8 @@ namespace Autodesk.Revit.DB
                 _elements.Remove(elementId.Value);
                 element.Document = null;
                 deleted.Add(elementId);
+                foreach (var entity in _elements.Values.SelectMany(e => e.Entities))
+                    entity.ForgetElement(elementId);
             }
             return deleted;
         }

@@ -16,13 +16,18 @@ namespace Autodesk.Revit.DB
         }
 
         public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) =>
-            new HermiteSpline(periodic ? controlPoints.Concat(new[] { controlPoints[0] }).ToList() : controlPoints);
+            new HermiteSpline(periodic ? controlPoints.Concat(new[] { controlPoints[0] }).ToList() : controlPoints) { IsPeriodic = periodic };
+
+        /// <summary>The end tangents shape the host's spline; this stand-in's runs straight through the points all the same.</summary>
+        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic, HermiteSplineTangents tangents) => new HermiteSpline(controlPoints);
 
         public IList<XYZ> ControlPoints => _points.ToList();
 
         public override Curve CreateReversed() => new HermiteSpline(_points.Reverse().ToList());
 
         public override Curve CreateTransformed(Transform transform) => new HermiteSpline(_points.Select(transform.OfPoint).ToList());
+
+        public bool IsPeriodic { get; private set; }
 
         public override double Length => Enumerable.Range(1, _points.Count - 1).Sum(i => _points[i].DistanceTo(_points[i - 1]));
 

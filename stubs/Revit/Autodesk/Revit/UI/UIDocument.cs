@@ -47,7 +47,7 @@ namespace Autodesk.Revit.UI
 
         public Selection.Selection Selection { get; }
 
-        /// <summary>Zooms the view to the elements (recorded in ShownElementIds; no screen here).</summary>
+        /// <summary>Zooms the views to the elements: here it records them.</summary>
         public void ShowElements(ICollection<ElementId> elementIds) => ShownElementIds = elementIds.ToList();
 
         /// <summary>Stand-in only: the elements last shown.</summary>
