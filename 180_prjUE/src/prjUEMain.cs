@@ -821,9 +821,10 @@ namespace prjUE
 
                 FenriTro.Refactoring.UIRevit.ZoomToFit.Run(doc, uidoc);
             }
+
+            // The faces get their own paint back and the selection material goes.
             RemoveOldFace(doc, oldFace);
             DeleteMaterial(doc, newMaterial);
-
 
             ViewModelManager.MainViewModel.ElevationView = new EnvViewForUpdate() { Id = viewSection.Id, Name = viewSection.Name };
 
