@@ -63,11 +63,14 @@ namespace Autodesk.Revit.DB
 
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
 
+        /// <summary>Whether the crop box crops the view.</summary>
         public bool CropBoxActive { get; set; }
 
         public bool CropBoxVisible { get; set; } = true;
 
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Coarse;
+
+        public ViewDiscipline Discipline { get; set; } = ViewDiscipline.Architectural;
 
         public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;
 
