@@ -3,6 +3,9 @@ namespace System.Windows
 {
     public enum MessageBoxButton
     {
-        OK = 0
+        OK = 0,
+        OKCancel = 1,
+        YesNoCancel = 3,
+        YesNo = 4
     }
 }
