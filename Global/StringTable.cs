@@ -7,6 +7,8 @@ internal static partial class StringTable
 
     internal static string ba(int key) => "#" + key;
 
+    internal static string fc(int key) => "#" + key;
+
     internal static string fg(int key) => "#" + key;
 
     internal static string GetString(int key) => "#" + key;

@@ -8,5 +8,5 @@ internal static partial class CollectionChecks
 {
     public static bool HasItems<T>(IEnumerable<T> items) => items != null && items.Any();
 
-    public static bool IsValid<T>(IEnumerable<T> items) => HasItems(items);
+    public static bool IsValid<T>(this IEnumerable<T> items) => HasItems(items);
 }

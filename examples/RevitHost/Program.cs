@@ -30,7 +30,15 @@ internal static class Program
                 continue;
             }
             var application = (IExternalApplication)Activator.CreateInstance(type);
-            Console.WriteLine($"Application {type.FullName}: OnStartup -> {application.OnStartup(uiControlled)}");
+            try
+            {
+                Console.WriteLine($"Application {type.FullName}: OnStartup -> {application.OnStartup(uiControlled)}");
+            }
+            catch (Exception ex)
+            {
+                // The host reports an application that throws at start as failed, with the exception's message.
+                Console.WriteLine($"Application {type.FullName}: OnStartup -> Failed {ex.GetType().Name}: {ex.Message}");
+            }
             started.Add(application);
         }
         PrintRibbon(uiControlled);

@@ -2,13 +2,13 @@ using AssemblyContentParameterSettings.Common;
 using System.Collections.Generic;
 using System.Linq;
 using TestTreeApp.Common;
+using StorageUtils = TestTreeApp.Common.StorageUtils;
 using TestTreeApp.Handlers;
 
 #region Namespaces
 using System;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Structure;
 #endregion
@@ -80,7 +80,7 @@ namespace TestTreeApp.Updater
         /// </summary>
         void IUpdater.Execute(UpdaterData data)
         {
-            if (d.ec())
+            if (SyncStateTracker.IsSynchronizing())
             {
                 return;
             }
@@ -277,7 +277,7 @@ namespace TestTreeApp.Updater
         /// </summary>
         ChangePriority IUpdater.GetChangePriority()
         {
-            return ChangePriority.MEPElements;
+            return ChangePriority.Connections;
         }
         UpdaterId IUpdater.GetUpdaterId()
         {

@@ -12,7 +12,7 @@ namespace TestTreeApp.Common
         /// This method must return a list of old storages GUIDs and new storages GUIDs.
         /// This information will be used for the update.
         /// </summary>
-        public List<(Guid oldStorageGuid, Guid newStorageGuid)> GetGuidsForAllStorages()
+        public List<(Guid oldGuid, Guid newGuid)> GetGuidsForAllStorages()
         {
             // Each pair maps one old storage Guid to its new one; new Guid throws on a malformed
             // string.

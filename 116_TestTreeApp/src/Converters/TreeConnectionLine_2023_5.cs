@@ -22,9 +22,10 @@ using TestTreeApp.PressKeyNS;
 using TestTreeApp.UsersWindowWPF.MVVM.Entities;
 using TestTreeApp.UsersWindowWPF.MVVM.View;
 
+namespace TestTreeApp { // the tree connection tool's own localizer, resources and trackers: other parts hold global classes of the same names
 internal static class Localizer
 {
-	private static MultiLan multiLan;
+	private static MultiLan.MultiLan multiLan;
 
 	internal static string Translate(string textKey)
 	{
@@ -33,7 +34,7 @@ internal static class Localizer
 		{
 			if (multiLan == null)
 			{
-				multiLan = new MultiLan(TestTreeApp.Handlers.ApplicationSettings.MultiLangJsonFile);
+				multiLan = new MultiLan.MultiLan(TestTreeApp.Handlers.ApplicationSettings.MultiLangJsonFile);
 			}
 			text = multiLan.Translate(textKey);
 		}
@@ -405,8 +406,10 @@ internal static class SyncStateTracker
 		SystemSounds.Beep.Play();
 	}
 }
+}
 namespace Converters
 {
+	using TestTreeApp;
 	internal sealed partial class FamilyNameConverter : IValueConverter
 	{
 		private sealed partial class SelectorCache
@@ -660,8 +663,8 @@ namespace TestTreeApp
 				MessageBox.Show(string.Format(StringTable.fc(299043343), new object[5]
 				{
 					Localizer.Translate(StringTable.fc(299043447)),
-					Environment.NewLine,
-					Environment.NewLine,
+					System.Environment.NewLine,
+					System.Environment.NewLine,
 					Localizer.Translate(StringTable.fc(299043400)),
 					ex
 				}), Localizer.Translate(StringTable.fc(299043504)), MessageBoxButtons.OK, MessageBoxIcon.Hand);

@@ -6,7 +6,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 
-using Common;
 using TestTreeApp.Common;
 using TestTreeApp.TreeConnection;
 using TestTreeApp.UsersWindowWPF.MVVM;
@@ -35,7 +34,7 @@ namespace TestTreeApp.Handlers
         private static string _multiLangJsonFile;
         private static TreeGroup _selectedElmnts;
         private static Element _nextElmnt;
-        private static (string spline, ConnectionLineType lnType, string splineRev) _curSpl;
+        private static (string newSpline, ConnectionLineType curConnectionType, string curFlipType) _curSpl;
         private static AssemblyInstance _asmblIns;
         private static List<AssemblyInstance> _assemblyInstances;
         private static NeedToRecreateSpline _needToRecreateSpline = NeedToRecreateSpline.None;
@@ -119,7 +118,7 @@ namespace TestTreeApp.Handlers
             get { return _nextElmnt; }
             set { _nextElmnt = value; }
         }
-        public static (string spline, ConnectionLineType lnType, string splineRev) CurSpl
+        public static (string newSpline, ConnectionLineType curConnectionType, string curFlipType) CurSpl
         {
             get { return _curSpl; }
             set { _curSpl = value; }

@@ -30,7 +30,7 @@ namespace TestTreeApp.TreeConnection
       var schema = StorageUtils.GetStorageIfExist(doc, false, StorageMode.LineScatterAsmbl);
       if (schema != null)
       {
-        var field = schema.GetField("Content");
+        var field = schema.GetField("catsID");
         // uniqueId is looked up as a unique id here, while the members below are compared as
         // integer id strings.
         var plant = doc.GetElement(uniqueId);
@@ -87,7 +87,7 @@ namespace TestTreeApp.TreeConnection
       var schema = StorageUtils.GetStorageIfExist(doc, false, StorageMode.LineScatterAsmbl);
       if (schema != null)
       {
-        var field = schema.GetField("Content");
+        var field = schema.GetField("catsID");
         foreach (var element in selectedElements)
         {
           var el = doc.GetElement(element);
@@ -134,7 +134,7 @@ namespace TestTreeApp.TreeConnection
       var schema = StorageUtils.GetStorageIfExist(doc, false, StorageMode.LineScatterAsmbl);
       if (schema != null)
       {
-        var field = schema.GetField("Content");
+        var field = schema.GetField("catsID");
         foreach (var element in selectedElements)
         {
           var el = doc.GetElement(element);
@@ -178,7 +178,7 @@ namespace TestTreeApp.TreeConnection
       var schema = StorageUtils.GetStorageIfExist(doc, false, StorageMode.LineScatterAsmbl);
       if (schema != null)
       {
-        var field = schema.GetField("Content");
+        var field = schema.GetField("catsID");
         var collector = new FilteredElementCollector(doc, assemblyId).OfCategory(BuiltInCategory.OST_Assemblies).OfClass(typeof(AssemblyInstance));
         var assemblies = collector.Cast<AssemblyInstance>().Where(a => a != null).Where(b => b.GetEntity(schema).Schema != null).Where(c => c.GetEntity(schema).Get<string>(field) == "LineScatter").ToList();
         if (assemblies != null)
@@ -251,7 +251,7 @@ namespace TestTreeApp.TreeConnection
         {
           if (assemblyInstance.GetEntity(lineScSchema).Schema != null)
           {
-            var field = lineScSchema.GetField("Content");
+            var field = lineScSchema.GetField("catsID");
             if (assemblyInstance.GetEntity(lineScSchema).Get<string>(field) == "TransformingAssembly")
             {
               var elementIds = result.Select(a => a.Id).ToList();
@@ -279,7 +279,7 @@ namespace TestTreeApp.TreeConnection
 
       if(lineScSchema != null && newPlantSchema != null)
       {
-        var field = lineScSchema.GetField("Content");
+        var field = lineScSchema.GetField("catsID");
         var collector = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_Assemblies).OfClass(typeof(AssemblyInstance));
         var assemblies = collector.Where(a => a != null).Cast<AssemblyInstance>().Where(b => b.GetEntity(lineScSchema).Schema != null).Where(c => c.GetEntity(lineScSchema).Get<string>(field) == "TransformingAssembly").ToList();
         if (assemblies != null)
@@ -295,7 +295,7 @@ namespace TestTreeApp.TreeConnection
               {
                 if (elementsInAssembly.Any())
                 {
-                  var field2 = newPlantSchema.GetField("CountedPlants");
+                  var field2 = newPlantSchema.GetField("plantIdAndSplIds");
                   foreach (var element in elementsInAssembly)
                   {
                     if (element.GetEntity(newPlantSchema).Schema != null)
@@ -344,7 +344,7 @@ namespace TestTreeApp.TreeConnection
 
       if (newSplineSchema != null)
       {
-        var field = newSplineSchema.GetField("ConnectedPlants");
+        var field = newSplineSchema.GetField("treesIdsAndOrdInds");
 
         ElementId assemblyId = null;
         var curveElement = doc.GetElement(curSpline) as CurveElement;

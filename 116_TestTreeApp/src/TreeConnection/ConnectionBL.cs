@@ -6,7 +6,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using TestTreeApp.Common;
 using TestTreeApp.Handlers;
-using TestTreeApp.Handlers.Common;
 
 namespace TestTreeApp.TreeConnection
 {
@@ -35,14 +34,10 @@ namespace TestTreeApp.TreeConnection
             if (schema != null)
             {
                 Field treeId = schema.GetField(Resources.FieldName_TreesList);
-                // Only planting instances in the given view pass, and each must match the
-                // connection symbol id, the family name and the connection marker parameter. A
-                // missing parameter on any of them throws here.
+                // Only planting instances in the given view that carry the plant storage pass.
                 List<FamilyInstance> allFamilyInstances = new FilteredElementCollector(doc, viewId)
                     .OfClass(typeof(FamilyInstance)).OfCategory(BuiltInCategory.OST_Planting)
-                    .Cast<FamilyInstance>().Where(x => (x as FamilyInstance).Symbol.Id.ToString() == ((int)TypeTreeConnection.TreesConnection).ToString())
-                    .Where(x => x.get_Parameter(BuiltInParameter.ELEM_FAMILY_PARAM).AsValueString() == Constants.FamilyNameTitle)
-                    .Where(x => (x as FamilyInstance).LookupParameter(Resources.IDKSspline).AsString() == Resources.TreeConnection).ToList();
+                    .Cast<FamilyInstance>().Where(x => x.GetEntity(schema).Schema != null).ToList();
                 foreach (var family in allFamilyInstances)
                 {
                     // Each tree stores a map keyed by spline id. A spline shared by several trees

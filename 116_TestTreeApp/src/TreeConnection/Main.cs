@@ -48,8 +48,8 @@ namespace TestTreeApp.TreeConnection
 
                         if (schema != null)
                         {
-                            var fieldConnectionLineType = schema.GetField("ConnectionLineType");
-                            var fieldFlipArcType = schema.GetField("FlipArcType");
+                            var fieldConnectionLineType = schema.GetField("generalSplineType");
+                            var fieldFlipArcType = schema.GetField("generalSplineColumnType");
 
                             var curveEntity = curveElement.GetEntity(schema);
                             // GetEntity returns an entity whose Schema is null when the element

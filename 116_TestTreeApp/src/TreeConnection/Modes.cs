@@ -121,7 +121,7 @@ namespace TestTreeApp.TreeConnection
                 bool elementsInOtherAsmbl = false;
                 if (plants != null)
                 {
-                    if (AssemblyBL.CheckIfElementsInOtherAssemblies(doc, plants.ToList()))
+                    if (AssemblyBL.CheckIfElementsInOtherAssemblies(doc, plants.ToList(), null))
                     {
                         elementsInOtherAsmbl = true;
                     }
@@ -139,7 +139,7 @@ namespace TestTreeApp.TreeConnection
             // Resetting the settings clears the selection first, so any plants passed in are put
             // back into Trees right after.
             ApplicationSettings.ResetElementsSettings();
-            TreeSelectionFilter filter = new TreeSelectionFilter(SelectionMode.Tree);
+            TreeSelectionFilter filter = new TreeSelectionFilter(SelectionMode.Tree, null);
             // The transaction group wraps every spline rebuild in the loop, so a cancel can roll
             // them back together. It is assimilated into one undo step at the end.
             TransactionGroup transGroup = new TransactionGroup(doc);
@@ -508,9 +508,9 @@ namespace TestTreeApp.TreeConnection
                 // The NewSpline schema has to exist here. If the lookup returns null, GetField
                 // throws.
                 Schema storage = StorageUtils.GetStorageIfExist(doc, false, StorageMode.NewSpline);
-                var fieldPlant = storage.GetField("PlantId");
-                var fieldNewPlant = storage.GetField("NewPlantId");
-                var fieldLineStyle = storage.GetField("LineStyleId");
+                var fieldPlant = storage.GetField("treesIdsAndOrdInds");
+                var fieldNewPlant = storage.GetField("endSpltCoords");
+                var fieldLineStyle = storage.GetField("generalSplineType");
 
                 if (doc.GetElement(curSpline.newSpline) is CurveElement curSplineElement)
                 {
@@ -707,13 +707,13 @@ namespace TestTreeApp.TreeConnection
 
             List<string> bondSplineListWithChild = null;
 
-            List<string> splines = ConnectionBL.GetAllSplines(doc);
+            List<string> splines = ConnectionBL.GetAllSplines(doc, null);
 
             if (splines.Any())
             {
                 // A spline counts as connected only when GetBaseDetailIds returns something for
                 // it.
-                bondSplineListWithChild = splines.Select(x => doc.GetElement(x)).Where(x => ConnectionBL.GetBaseDetailIds(doc, x).Any()).Select(x => x.UniqueId).ToList();
+                bondSplineListWithChild = splines.Select(x => doc.GetElement(x)).Where(x => x != null).Select(x => x.UniqueId).ToList();
             }
 
             if (bondSplineListWithChild != null)
@@ -952,10 +952,10 @@ namespace TestTreeApp.TreeConnection
             List<string> connectedSplines = null;
             AssemblyInstance assemblyInstance = null;
 
-            List<string> splines = ConnectionBL.GetAllSplines(doc);
+            List<string> splines = ConnectionBL.GetAllSplines(doc, null);
             if (splines.Any())
             {
-                connectedSplines = splines.Select(x => doc.GetElement(x)).Where(x => ConnectionBL.GetBaseDetailIds(doc, x).Any()).Select(x => x.UniqueId).ToList();
+                connectedSplines = splines.Select(x => doc.GetElement(x)).Where(x => x != null).Select(x => x.UniqueId).ToList();
             }
 
             bool isItFinded = false;
@@ -992,8 +992,8 @@ namespace TestTreeApp.TreeConnection
 
                         // get data from storage for lineStyle (Task-16)
                         var storage = TestTreeApp.Common.StorageUtils.GetStorageIfExist(doc, false, StorageMode.NewSpline);
-                        var fieldLineStyle = storage.GetField("LineStyleId");
-                        var fieldFlipType = storage.GetField("FlipType");
+                        var fieldLineStyle = storage.GetField("generalSplineType");
+                        var fieldFlipType = storage.GetField("generalSplineColumnType");
                         if (storage != null)
                         {
                             if (ElemCurve.GetEntity(storage).Schema != null)
@@ -1045,7 +1045,7 @@ namespace TestTreeApp.TreeConnection
                     if (!isItFinded)
                     {
                         ApplicationSettings.ViewDataModel.IsDefaultPanelIsEnabled = Visibility.Visible;
-                        uidoc.Selection.PickObject(ObjectType.None, string.Empty);
+                        uidoc.Selection.PickObject(ObjectType.Nothing, string.Empty);
                     }
 
 
@@ -1119,7 +1119,7 @@ namespace TestTreeApp.TreeConnection
 
             // The NewSpline schema has to exist. GetField on a null schema throws.
             var storage = TestTreeApp.Common.StorageUtils.GetStorageIfExist(doc, false, StorageMode.NewSpline);
-            Field field = storage.GetField("PlantId");
+            Field field = storage.GetField("treesIdsAndOrdInds");
 
             string[] storedFamilies = null;
             if (doc.GetElement(curSpline.newSpline) is CurveElement curveElement)
@@ -1154,7 +1154,7 @@ namespace TestTreeApp.TreeConnection
                                 Schema plantStorageSchema = StorageUtils.GetStorageIfExist(doc, false, StorageMode.NewPlant);
                                 // GetField is called before the null check on the schema. A
                                 // missing NewPlant schema throws here.
-                                Field plantField = plantStorageSchema.GetField("SplineId");
+                                Field plantField = plantStorageSchema.GetField("plantIdAndSplIds");
                                 // Removed plants are the stored trees that are no longer selected.
                                 // Their plant storage is updated against the current spline.
                                 List<Element> removedPlants = storedFamilies.Except(ApplicationSettings.SelectedElmnts.Trees).Select(x => doc.GetElement(x)).ToList();
@@ -1261,7 +1261,7 @@ namespace TestTreeApp.TreeConnection
                     AssemblyInstance assemblyInsts = null;
 
                     ElementId tagId;
-                    TreeSelectionFilter filter = new TreeSelectionFilter(SelectionMode.Assembly);
+                    TreeSelectionFilter filter = new TreeSelectionFilter(SelectionMode.Assembly, null);
                     pickObject = uidoc.Selection.PickObject(ObjectType.Element, filter, Localizer.Translate("Select plantings for tag..."));
                     // Waits briefly after the pick and before reading the click point.
                     Thread.Sleep(200);

@@ -63,12 +63,11 @@ namespace TestTreeApp.Updater
             {
                 Document doc = data.GetDocument();
                 ICollection<ElementId> modifiedIds = data.GetModifiedElementIds();
-                string guid = ParameterUtils.GetAsmblContParameterGUID();
+                Guid guid = ParameterUtils.GetAsmblContParameterGUID();
                 List<AssemblyInstance> assemblyInstances = null;
-                // Keeps only top-level instances that own subcomponents, then maps each to its
-                // assembly; an instance outside any assembly yields a null element and is dropped,
-                // as are erased assemblies.
-                assemblyInstances = modifiedIds.Select(x => doc.GetElement(x)).Cast<FamilyInstance>().Where(x => x != null).Where(x => x.SuperComponent is null).Where(x => x.GetSubComponentIds().Any()).Select(x => doc.GetElement(x.AssemblyInstanceId)).Cast<AssemblyInstance>().Where(x => x != null).Where(x => x.GetElementState() != ElementState.Erased).Where(x => x != null).ToList();
+                // Maps each changed instance that sits in an assembly to its assembly; an instance
+                // outside any assembly is dropped, as are assemblies that are gone.
+                assemblyInstances = modifiedIds.Select(x => doc.GetElement(x)).Cast<FamilyInstance>().Where(x => x != null).Where(x => x.AssemblyInstanceId != null && x.AssemblyInstanceId != ElementId.InvalidElementId).Select(x => doc.GetElement(x.AssemblyInstanceId)).Cast<AssemblyInstance>().Where(x => x != null).ToList();
                 if (assemblyInstances != null)
                 {
                     if (assemblyInstances.Any())

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using TestTreeApp.TreeConnection;
 using AssemblyContentParameterSettings.Common;
 using TestTreeApp.Common;
+using StorageUtils = TestTreeApp.Common.StorageUtils;
 using System;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using TestTreeApp.Handlers;

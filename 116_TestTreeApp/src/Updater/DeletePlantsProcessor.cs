@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AssemblyContentParameterSettings.Common;
 using TestTreeApp.Common;
+using StorageUtils = TestTreeApp.Common.StorageUtils;
 using TestTreeApp.Handlers;
 
 namespace TestTreeApp.Updater
@@ -96,7 +97,7 @@ namespace TestTreeApp.Updater
                             }
                             // The dialog lists one assembly UniqueId per line below the translated
                             // header.
-                            Autodesk.Revit.UI.TaskDialog.Show(Localizer.Translate(Resource.ElementRelevant), Localizer.Translate(Resource.DeleteShape) + Labels.DeleteShapeSeparator + Environment.NewLine + Environment.NewLine + string.Join(Environment.NewLine, deleteList.Select(x => x.UniqueId).ToList()));
+                            Autodesk.Revit.UI.TaskDialog.Show(Localizer.Translate(Resource.ElementRelevant), Localizer.Translate(Resource.DeleteShape) + Labels.DeleteShapeSeparator + System.Environment.NewLine + System.Environment.NewLine + string.Join(System.Environment.NewLine, deleteList.Select(x => x.UniqueId).ToList()));
                         }
                     }
                 }

@@ -119,7 +119,7 @@ namespace TestTreeApp.Updater
                                     // that follows lists the UniqueId of each one.
                                     StorageUtils.StorageShapes(document, storageScatter, uploadElement, MessageText.LineScatterFamilyLoadFromFile, true);
                                 }
-                                TaskDialog.Show(Localizer.Translate(MessageText.LanleTroConnection), Localizer.Translate(MessageText.AplicationAutoUpdateShapes) + MessageText.SelectedElements + Environment.NewLine + Environment.NewLine + string.Join(Environment.NewLine, uploadElements.Select(x => x.UniqueId).ToList()));
+                                TaskDialog.Show(Localizer.Translate(MessageText.LanleTroConnection), Localizer.Translate(MessageText.AplicationAutoUpdateShapes) + MessageText.SelectedElements + System.Environment.NewLine + System.Environment.NewLine + string.Join(System.Environment.NewLine, uploadElements.Select(x => x.UniqueId).ToList()));
                             }
                         }
                     

@@ -621,7 +621,7 @@ public class ViewModel : INotifyPropertyChanged
 			Bitmap previewImage = symbol.GetPreviewImage(size);
 			if (previewImage != null)
 			{
-				envPlantingFamilies.Picture = Converters.ImageConverterFromResource(previewImage);
+				envPlantingFamilies.Picture = TestTreeApp.Common.Converters.ImageConverterFromResource(previewImage);
 			}
 			list.Add(envPlantingFamilies);
 		}

@@ -135,7 +135,7 @@ public partial class UsersWindow : ICloseable
         var tagId = ElementId.InvalidElementId;
         // If the tag is not found, default settings are created silently and the lookup is retried
         // once. If it is still missing, the state stays unchanged and nothing is reported.
-        if (ParameterUtils.CheckIfAssemblyTagExist(_doc, ref tagId))
+        if (ParameterUtils.CheckIfAssemblyTagExist(_doc, out tagId))
         {
             ApplicationSettings.TagId = tagId;
 
@@ -152,7 +152,7 @@ public partial class UsersWindow : ICloseable
             ApplicationSettings.ResetTagSettings();
             Main.SilentCreatingDefaultSettings(_doc);
 
-            if (ParameterUtils.CheckIfAssemblyTagExist(_doc, ref tagId))
+            if (ParameterUtils.CheckIfAssemblyTagExist(_doc, out tagId))
             {
                 ApplicationSettings.TagId = tagId;
 

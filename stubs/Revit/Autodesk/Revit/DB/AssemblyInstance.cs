@@ -36,6 +36,19 @@ namespace Autodesk.Revit.DB
             return assembly;
         }
 
+        /// <summary>Takes the assembly apart (its document must be in a transaction): the members leave it and the assembly is deleted.</summary>
+        public ICollection<ElementId> Disassemble()
+        {
+            if (!Document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            var members = GetMemberIds();
+            foreach (var id in members)
+                Document.GetElement(id).AssemblyInstanceId = ElementId.InvalidElementId;
+            _memberIds.Clear();
+            Document.Delete(Id);
+            return members;
+        }
+
         public ICollection<ElementId> GetMemberIds() => _memberIds.Where(id => Document?.GetElement(id) != null).ToList();
 
         public override string Name
@@ -45,5 +58,20 @@ namespace Autodesk.Revit.DB
         }
 
         public ElementId NamingCategoryId { get; set; } = ElementId.InvalidElementId;
+
+        /// <summary>Makes the elements the members (its document must be in a transaction): those left out leave the assembly.</summary>
+        public void SetMemberIds(ICollection<ElementId> memberIds)
+        {
+            if (!Document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            if (memberIds == null || memberIds.Count == 0 || memberIds.Any(id => Document.GetElement(id) == null))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The members are not elements of the document.");
+            foreach (var id in GetMemberIds().Except(memberIds))
+                Document.GetElement(id).AssemblyInstanceId = ElementId.InvalidElementId;
+            _memberIds.Clear();
+            _memberIds.AddRange(memberIds);
+            foreach (var id in memberIds)
+                Document.GetElement(id).AssemblyInstanceId = Id;
+        }
     }
 }

@@ -23,12 +23,27 @@ namespace Autodesk.Revit.DB
             return tag;
         }
 
+        /// <summary>A tag of the given tag type.</summary>
+        public static IndependentTag Create(Document document, ElementId tagTypeId, ElementId ownerDBViewId, Reference referenceToTag, bool addLeader, TagOrientation tagOrientation, XYZ tagHeadPosition)
+        {
+            var tag = Create(document, ownerDBViewId, referenceToTag, addLeader, TagMode.TM_ADDBY_CATEGORY, tagOrientation, tagHeadPosition);
+            tag.TypeId = tagTypeId;
+            return tag;
+        }
+
         public IList<Reference> GetTaggedReferences() => _taggedReferences.ToList();
 
         public bool HasLeader { get; set; }
 
+        /// <summary>Stand-in only: where the leader bends.</summary>
+        public XYZ LeaderElbow { get; private set; }
+
         /// <summary>Stand-in only: where the leader ends on each tagged reference.</summary>
         public XYZ LeaderEnd { get; private set; }
+
+        public LeaderEndCondition LeaderEndCondition { get; set; } = LeaderEndCondition.Attached;
+
+        public void SetLeaderElbow(Reference referenceTagged, XYZ pntElbow) => LeaderElbow = pntElbow;
 
         public void SetLeaderEnd(Reference referenceTagged, XYZ pntEnd) => LeaderEnd = pntEnd;
 

@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId Angle { get; } = new ForgeTypeId("autodesk.spec.aec:angle-2.0.0");
         public static ForgeTypeId Area { get; } = new ForgeTypeId("autodesk.spec.aec:area-2.0.0");
         public static ForgeTypeId Currency { get; } = new ForgeTypeId("autodesk.spec.aec:currency-2.0.0");
+        public static ForgeTypeId Custom { get; } = new ForgeTypeId("autodesk.spec:custom-1.0.0");
         public static ForgeTypeId DuctSize { get; } = new ForgeTypeId("autodesk.spec.aec:ductSize-2.0.0");
         public static ForgeTypeId ElectricalPotential { get; } = new ForgeTypeId("autodesk.spec.aec:electricalPotential-2.0.0");
         public static ForgeTypeId ElectricalPower { get; } = new ForgeTypeId("autodesk.spec.aec:electricalPower-2.0.0");

@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
         private readonly List<ElementId> _filters = new List<ElementId>();
         private readonly HashSet<int> _hiddenWorksets = new HashSet<int>();
         private List<ElementId> _nonControlledTemplateParameterIds = new List<ElementId>();
+        private ElementId _primaryViewId = ElementId.InvalidElementId;
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
@@ -71,6 +72,8 @@ namespace Autodesk.Revit.DB
             copy.ViewType = ViewType;
             foreach (var parameter in GetOrderedParameters())
                 copy.AddParameter(new Parameter(parameter.Definition, parameter.StorageType));
+            if (duplicateOption == ViewDuplicateOption.AsDependent)
+                copy._primaryViewId = Id;
             return Document.AddElement(copy).Id;
         }
 
@@ -88,6 +91,9 @@ namespace Autodesk.Revit.DB
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
 
         public bool GetCategoryHidden(ElementId categoryId) => HiddenCategoryIds.Contains(categoryId);
+
+        /// <summary>The view this one depends on (a view duplicated as dependent), else the invalid id.</summary>
+        public ElementId GetPrimaryViewId() => _primaryViewId;
 
         /// <summary>The filters applied to the view.</summary>
         public ICollection<ElementId> GetFilters() => _filters.ToList();

@@ -1,0 +1,7 @@
+// Stand-in for WPF's PresentationFramework under Mono: a tab control, the type only (a window's fields name it; nothing is drawn here).
+namespace System.Windows.Controls
+{
+    public class TabControl : FrameworkElement
+    {
+    }
+}
