@@ -36,8 +36,9 @@ internal static class Program
             }
             catch (Exception ex)
             {
-                // The host reports an application that throws at start as failed, with the exception's message.
+                // The host reports an application whose start throws as failed, with the exception's message, and does not shut it down.
                 Console.WriteLine($"Application {type.FullName}: OnStartup -> Failed {ex.GetType().Name}: {ex.Message}");
+                continue;
             }
             started.Add(application);
         }

@@ -12,6 +12,7 @@ namespace Autodesk.Revit.DB
         private BindingMap _bindings;
         private FamilyManager _familyManager;
         private long _nextId = 1;
+        private readonly Dictionary<Face, ElementId> _unpaintedMaterials = new Dictionary<Face, ElementId>();
         private Settings _settings;
 
         public Document() : this(new Application()) { }
@@ -73,6 +74,18 @@ namespace Autodesk.Revit.DB
 
         public Autodesk.Revit.Creation.Document Create => new Autodesk.Revit.Creation.Document(this);
 
+        /// <summary>Writes one picture to the options' file path (a PNG of the pixel size; the stand-in draws no model in it).</summary>
+        public void ExportImage(ImageExportOptions options)
+        {
+            var path = options.FilePath.EndsWith(".png", System.StringComparison.OrdinalIgnoreCase) ? options.FilePath : options.FilePath + ".png";
+            using (var bitmap = new System.Drawing.Bitmap(options.PixelSize, options.PixelSize))
+            using (var stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                System.IO.File.WriteAllBytes(path, stream.ToArray());
+            }
+        }
+
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             var deleted = new List<ElementId>();
@@ -81,6 +94,8 @@ namespace Autodesk.Revit.DB
                 _elements.Remove(elementId.Value);
                 element.Document = null;
                 deleted.Add(elementId);
+                foreach (var entity in _elements.Values.SelectMany(e => e.Entities))
+                    entity.ForgetElement(elementId);
             }
             return deleted;
         }
@@ -124,6 +139,9 @@ namespace Autodesk.Revit.DB
 
         private Units _units = new Units();
 
+        /// <summary>The material painted on the face of the element (invalid when it is not painted).</summary>
+        public ElementId GetPaintedMaterial(ElementId elementId, Face face) => PaintedFaces.TryGetValue(face, out var materialId) ? materialId : ElementId.InvalidElementId;
+
         public Units GetUnits() => _units;
 
         public bool IsClosed { get; private set; }
@@ -133,6 +151,9 @@ namespace Autodesk.Revit.DB
         public bool IsModifiable => OpenTransaction != null;
 
         public bool IsModified { get; internal set; }
+
+        /// <summary>Whether the face of the element was painted (and the paint not removed).</summary>
+        public bool IsPainted(ElementId elementId, Face face) => PaintedFaces.ContainsKey(face);
 
         public bool IsReadOnly { get; set; }
 
@@ -215,8 +236,14 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>Paints the face of the element with the material (kept in PaintedFaces).</summary>
-        public void Paint(ElementId elementId, Face face, ElementId materialId) => PaintedFaces[face] = materialId;
+        /// <summary>Paints the face of the element with the material (kept in PaintedFaces): the face then reports it as its material.</summary>
+        public void Paint(ElementId elementId, Face face, ElementId materialId)
+        {
+            if (!PaintedFaces.ContainsKey(face))
+                _unpaintedMaterials[face] = face.MaterialElementId;
+            PaintedFaces[face] = materialId;
+            face.MaterialElementId = materialId;
+        }
 
         /// <summary>Stand-in only: the material painted on each face.</summary>
         internal Dictionary<Face, ElementId> PaintedFaces { get; } = new Dictionary<Face, ElementId>();
@@ -246,6 +273,13 @@ namespace Autodesk.Revit.DB
         public ProjectInfo ProjectInformation => _elements.Values.OfType<ProjectInfo>().FirstOrDefault() ?? AddElement(new ProjectInfo());
 
         public void Regenerate() { }
+
+        /// <summary>Takes the paint off the face of the element: it reports its own material again.</summary>
+        public void RemovePaint(ElementId elementId, Face face)
+        {
+            if (PaintedFaces.Remove(face))
+                face.MaterialElementId = _unpaintedMaterials[face];
+        }
 
         internal void Restore(IDictionary<long, Element> snapshot)
         {
