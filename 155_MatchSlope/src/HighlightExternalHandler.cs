@@ -51,7 +51,7 @@ internal sealed partial class HighlightExternalHandler : IExtendedExtrenalEventH
 		// override, direct shape and paint.
 		using (var trg = new TransactionGroup(m_Doc))
 		{
-			trg.Start(LocalizationHelper.GetText(MultiLangKey.TransactGrSelectionText));
+			trg.Start(MatchSlope.LocalizationHelper.GetText(MultiLangKey.TransactGrSelectionText));
 
 			// Views are prepared before elements are highlighted, since the element overrides go
 			// into those same views.

@@ -5,12 +5,14 @@ using System.Reflection;
 using MatchSlope.Common;
 using MatchSlope.Common.MultilangManagerNS;
 
+namespace MatchSlope; // the slope tool's own texts: other parts hold global classes of the same name
+
 /// <summary>
 /// Returns texts from the translation file, falling back to the built-in English table.
 /// </summary>
 internal static class LocalizationHelper
 {
-    private static MultiLan multiLan;
+    private static MultiLan.MultiLan multiLan;
     private static Dictionary<MultiLangKey, string> languagesDictionary =
         new Dictionary<MultiLangKey, string>()
         {
@@ -41,7 +43,7 @@ internal static class LocalizationHelper
     {
         // If the folder search fails, GetThisAssemblyFolder gives an empty string and the path
         // becomes just the relative "Translations/Labels.xml".
-        multiLan = new MultiLan(Path.Combine(GetThisAssemblyFolder(), "Translations/Labels.xml"));
+        multiLan = new MultiLan.MultiLan(Path.Combine(GetThisAssemblyFolder(), "Translations/Labels.xml"));
     }
     /// <summary>
     /// Returns null on any failure, so callers have to accept a window without an icon.

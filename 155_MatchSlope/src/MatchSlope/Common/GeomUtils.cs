@@ -23,7 +23,7 @@ namespace MatchSlope.Common
             // uniform result.
             if (selectedElem is Autodesk.Revit.DB.Architecture.TopographySurface)
                 return selectedElem.get_Geometry(new Options()).GetTransformed(transform).Where(x => x is Mesh).
-                    SelectMany(x => (x as Mesh).ExtractSolids()).Cast<GeometryObject>().ToList();
+                    SelectMany(x => NordeZa.GeometryTools.MeshTools.MeshToSolidCreator.Create(x as Mesh, false)).Cast<GeometryObject>().ToList();
             if (selectedElem.Category.Id.Equals(new ElementId(BuiltInCategory.OST_Rooms)) || selectedElem is Floor || selectedElem is RoofBase || selectedElem is Ceiling || IsToposolid(selectedElem))
                 return selectedElem.get_Geometry(new Options()).GetTransformed(transform).Where(x => x is Solid).ToList();
             // Areas carry no model solid; the active view with hidden objects included is used to
@@ -53,7 +53,7 @@ namespace MatchSlope.Common
         public static DirectShape CreateDirectShape(List<GeometryObject> geometryObjectList, Autodesk.Revit.DB.Document doc)
         {
             // Empty or null input gives null, so callers must check before using the shape.
-            if (!geometryObjectList.HaveElements()) return null;
+            if (!CollectionHelpers.HasItems(geometryObjectList)) return null;
             DirectShape ds;
             ElementId elemId = new ElementId(BuiltInCategory.OST_GenericModel);
             // Must run inside an open transaction, as it creates an element.

@@ -94,7 +94,7 @@ namespace MatchSlope.ExtCommand
                 LicenseManager.EnvLicenseManagerProvider.GetInstance().Cancel(_uiApp, System.Reflection.Assembly.GetExecutingAssembly().Location);
                 return;
             }
-            var validateResult = CollectionHelpers.IsValidCollection(reflist);
+            var validateResult = CollectionHelpers.HasItems(reflist);
             // check validate. If validate false - return
             if (validateResult == false)
             {

@@ -152,8 +152,8 @@ namespace MatchSlope.SettingsWindow.VM
       // The padding space goes after Show and before Hide, so it falls on opposite sides depending
       // on state.
       return visibility.Equals(Visibility.Collapsed)
-          ? MultilangManager.Kit.GetMultilangValue(MultiLangKey.StrShow) + " "
-          : " " + MultilangManager.Kit.GetMultilangValue(MultiLangKey.StrHide);
+          ? LocalizationHelper.GetText(MultiLangKey.StrShow) + " "
+          : " " + LocalizationHelper.GetText(MultiLangKey.StrHide);
     }
 
     public string ButtonText
@@ -310,13 +310,13 @@ namespace MatchSlope.SettingsWindow.VM
         switch (type)
         {
           case ShapeCopyType.TopToBase:
-            return MultilangManager.Kit.GetMultilangValue(MultiLangKey.StrTopToBase);
+            return LocalizationHelper.GetText(MultiLangKey.StrTopToBase);
           case ShapeCopyType.BaseToTop:
-            return MultilangManager.Kit.GetMultilangValue(MultiLangKey.StrBaseToTop);
+            return LocalizationHelper.GetText(MultiLangKey.StrBaseToTop);
           case ShapeCopyType.TopToTop:
-            return MultilangManager.Kit.GetMultilangValue(MultiLangKey.StrTopToTop);
+            return LocalizationHelper.GetText(MultiLangKey.StrTopToTop);
           case ShapeCopyType.BaseToBase:
-            return MultilangManager.Kit.GetMultilangValue(MultiLangKey.StrBaseToBase);
+            return LocalizationHelper.GetText(MultiLangKey.StrBaseToBase);
           default:
             // An unknown type gets an empty name instead of an exception, unlike
             // InitializeIsEnabled.

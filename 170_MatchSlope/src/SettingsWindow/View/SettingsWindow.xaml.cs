@@ -12,7 +12,7 @@ namespace MatchSlope.SettingsWindow.View
     public SettingsWindow()
     {
       // The icon is set before InitializeComponent, so XAML can still replace it.
-      Icon = ImageSources.Slope16;
+      Icon = LocalizationHelper.GetIconSource();
 
       InitializeComponent();
       // Reading this static field runs the EnvTextBox static constructor before the window is

@@ -13,6 +13,8 @@ namespace System.Windows
 
         public Media.ImageSource Icon { get; set; }
 
+        public double Left { get; set; }
+
         public void Show()
         {
         }
@@ -24,6 +26,8 @@ namespace System.Windows
         }
 
         public string Title { get; set; }
+
+        public double Top { get; set; }
 
         public WindowStartupLocation WindowStartupLocation { get; set; }
     }

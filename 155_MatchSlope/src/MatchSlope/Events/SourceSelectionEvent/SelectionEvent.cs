@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Interop;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using Autodesk.Revit.UI;
 using MatchSlope.Common;
 using MatchSlope.MVVM.VM;

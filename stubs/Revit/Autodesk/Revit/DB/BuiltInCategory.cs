@@ -4,10 +4,12 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         INVALID = -1,
+        OST_Areas = -2003200,
         OST_Assemblies = -2000267,
         OST_AssemblyTags = -2000268,
         OST_CLines = -2000530,
         OST_Cameras = -2000500,
+        OST_Constraints = -2000143,
         OST_Cornices = -2000125,
         OST_CurtainWallMullions = -2000171,
         OST_CurveArray = -2000200,
