@@ -3,10 +3,12 @@ using System.Linq;
 
 using Autodesk.Revit.DB;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Curve helpers over the Revit curve intersection API.
 /// </summary>
-internal static class CurveExtensions
+internal static partial class CurveExtensions
 {
     public static IList<Autodesk.Revit.DB.XYZ> IntersectPoints(this Autodesk.Revit.DB.Curve curve, Autodesk.Revit.DB.Curve anotherCurve)
     {

@@ -6,6 +6,8 @@ using Autodesk.Revit.DB.IFC;
 
 using RevitFloorHoleCaps.Entities.Holes.Profiles;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Turns curve loops into hole profiles: each sorted group becomes one profile, with its first loop
 /// as the outline and the rest as openings.

@@ -3,6 +3,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using static System.Math;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Builds DirectShape elements from arbitrary geometry; call SetDocument before any CreateShape
 /// overload.

@@ -7,6 +7,8 @@ using RevitFloorHoleCaps.Entities.Selection;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// This instance is a prototype. Create returns a per-document clone, so the uiDocument and
 /// lastReference of one command do not leak into the registered instance.
@@ -58,7 +60,7 @@ internal sealed class DocumentSelector : IDocumentSelector, IDocumentSelectorPro
         {
             return uiDocument
                 .Selection
-                .PickObjects(ObjectType.Element, filter, textTranslator.Translate(MultiLangKey.FilterSelectFloorsText))
+                .PickObjects(ObjectType.Element, filter, textTranslator.Translate2(MultiLangKey.FilterSelectFloorsText))
                 .Select(uiDocument.Document.GetElement)
                 .Cast<Floor>()
                 .ToList();
@@ -102,7 +104,7 @@ internal sealed class DocumentSelector : IDocumentSelector, IDocumentSelectorPro
             lastReference = uiDocument.Selection.PickObject(
                 ObjectType.LinkedElement,
                 filter,
-                textTranslator.Translate(MultiLangKey.FilterSelectFloorText));
+                textTranslator.Translate2(MultiLangKey.FilterSelectFloorText));
 
             return GetElementFromDocument(lastReference);
         }

@@ -7,6 +7,8 @@ using RevitFloorHoleCaps.IoC;
 using System;
 using System.Linq;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 sealed partial class ExtensibleStorageSettingsStore : ISettingsStorage {
 
 	readonly SideOffsetSettingsFactory cache;

@@ -9,6 +9,8 @@ using System.Linq;
 
 using View = Autodesk.Revit.DB.View;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 sealed class FloorHoleCapsElementCreator : IElementCreator {
 	readonly ICurveSimplifier curveSimplifier;
 	FloorHoleCapsCreationOptions floorOptions;

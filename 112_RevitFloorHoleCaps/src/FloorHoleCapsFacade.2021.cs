@@ -16,6 +16,8 @@ using System;
 using System.Reflection;
 using LicenseManager;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Entry point behind the add-in commands. Each command picks floors and openings, creates covers
 /// inside a transaction or a transaction group, and then selects the covers that were created.

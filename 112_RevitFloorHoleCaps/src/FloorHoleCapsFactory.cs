@@ -12,6 +12,8 @@ using RevitFloorHoleCaps.Entities.FloorCreatorNS;
 using System.Collections.Generic;
 using Autodesk.Revit.UI;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Creates floor caps over hole profiles, optionally with temporary helper slabs that are aligned
 /// first and then deleted.

@@ -14,6 +14,8 @@ using RevitFloorHoleCaps.Entities.Interface.VM;
 using EnvironmentTextBox;
 using System.Windows.Controls;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// View model for the floor hole caps dialog. Each numeric input has a paired validity flag, and
 /// every change to either one recomputes IsOkEnabled.

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using RTree;
+using Rectangle = RTree.Rectangle;
+
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
 
 internal static class GeometryHelpers
 {

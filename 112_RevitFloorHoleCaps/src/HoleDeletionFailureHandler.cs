@@ -6,6 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 internal class HoleDeletionFailureHandler : IStartupHandler
 {
     private readonly Guid _id = new Guid("{33725c6d-2bb9-4bdd-a233-58af5c95ded5}");

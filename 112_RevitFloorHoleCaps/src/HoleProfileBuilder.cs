@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 using RevitFloorHoleCaps.Entities.Holes.Profiles;
 using RevitFloorHoleCaps.IoC;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Grows the floor outline and its openings by a buffer radius, validates the results and turns
 /// them into hole profiles.

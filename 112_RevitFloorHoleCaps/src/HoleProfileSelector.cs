@@ -18,6 +18,8 @@ using RevitFloorHoleCaps.Entities.Selection;
 using RevitFloorHoleCaps.Entities.Transactions;
 using RevitFloorHoleCaps.Utils.Extensions;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Lets the user pick floor openings either by clicking a point inside one or by picking
 /// highlighted preview elements, and for the element path also collects cap settings from a dialog.

@@ -4,12 +4,14 @@ using System.IO;
 using System.Reflection;
 using RevitFloorHoleCaps.Entities.MultilangManagerNS;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Translations come from the resource file, and the built-in key table is only the fallback.
 /// </summary>
 internal class LocalizedTextProvider : ITextTranslator
 {
-    private MultiLan _multiLan;
+    private MultiLan.MultiLan _multiLan;
 
     /// <summary>
     /// ProgressBarTitle deliberately falls back to the same text as CaptionCompleteFloor.
@@ -43,7 +45,7 @@ internal class LocalizedTextProvider : ITextTranslator
         string dll = GetMainDllPath();
         // If no VersionSpecial folder is found, GetMainDllPath returns an empty string and the
         // file path resolves relative to the working directory.
-        _multiLan = new MultiLan(Path.Combine(dll, "Resources.txt"));
+        _multiLan = new MultiLan.MultiLan(Path.Combine(dll, "Resources.txt"));
     }
 
     public System.Windows.Media.ImageSource GetIconSource()

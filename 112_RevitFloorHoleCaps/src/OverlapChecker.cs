@@ -3,6 +3,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using RevitFloorHoleCaps.Utils.Extensions;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Reports whether any non-parallel edges of the given curve loops intersect one another.
 /// </summary>

@@ -6,6 +6,8 @@ using Autodesk.Revit.DB;
 
 using RevitFloorHoleCaps.Entities.Holes.Profiles;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Offsets hole profiles, passing any profile whose own offset fails on to a second processing
 /// step.

@@ -3,6 +3,8 @@ using System.Linq;
 
 using Rectangle = RTree.Rectangle;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Indexes curves in an R-tree by their bounding boxes, enlarged by a buffer so nearby queries also
 /// match.

@@ -2,6 +2,8 @@ using System.Globalization;
 
 using Autodesk.Revit.UI;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Holds the host version; it is null until ReadVersion runs or when the version string is not
 /// numeric.

@@ -2,6 +2,8 @@ using Autodesk.Revit.DB;
 using Newtonsoft.Json;
 using RevitFloorHoleCaps.Annotations;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// JSON-persisted holder for the side offset. The parameterless constructor is there for Newtonsoft
 /// deserialization.

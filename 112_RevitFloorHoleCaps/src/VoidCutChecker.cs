@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 
+namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Accepts a picked outline only when the overlap check passes and its extrusion lies almost
 /// entirely inside the extrusion of the hole contours.
@@ -76,7 +78,7 @@ internal sealed class VoidCutChecker : ProfileValidator
     {
         var arcs = holeLoops.SelectMany(x => x).ToList();
 
-        var r = treeBuilder.__n33a51a8a3d36044136e65a79(arcs, maximumDistance);
+        var r = treeBuilder.BuildTree(arcs, maximumDistance);
 
         var arcPoints = pickedLoops.SelectMany(x => GetPoints(x)).ToList();
 
@@ -84,7 +86,7 @@ internal sealed class VoidCutChecker : ProfileValidator
         {
             // Rectangle hits are only a coarse filter. The exact distance test below decides the
             // result.
-            var rect = treeBuilder.__n33a51a8a3d36044136e65a79(b, maximumDistance);
+            var rect = treeBuilder.GetBounds(b, maximumDistance);
 
             var intersections = r.Intersects(rect);
 
@@ -140,7 +142,7 @@ internal sealed class VoidCutChecker : ProfileValidator
 
     private bool CheckOverlaps(IList<CurveLoop> holeLoops)
     {
-        return overlapChecker.__n9a676be5b1914e1e93397308(document, holeLoops);
+        return overlapChecker.HasNoOverlaps(document, holeLoops);
     }
     private void CreateHoleShape(IList<CurveLoop> holeLoops)
     {

@@ -4,6 +4,8 @@ namespace RevitFloorHoleCaps.Entities
 {
     public interface IFloorsFactory
     {
+        IFloor Create(HostObject floor);
+
         /// <summary>
         /// Wraps an element with its own transform.
         /// </summary>

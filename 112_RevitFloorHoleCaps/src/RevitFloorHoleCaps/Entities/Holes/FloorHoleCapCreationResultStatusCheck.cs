@@ -1,5 +1,6 @@
  using System.Linq;
  using Autodesk.Revit.DB;
+ using RevitFloorHoleCaps.Utils.Extensions;
  using RevitFloorHoleCaps.Entities.Geometry;
 
  namespace RevitFloorHoleCaps.Entities.Holes

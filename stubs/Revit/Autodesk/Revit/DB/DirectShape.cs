@@ -33,6 +33,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Solids, meshes, curves and points can be a shape.</summary>
         public bool IsValidGeometry(GeometryObject geometryObject) => geometryObject is Solid || geometryObject is Mesh || geometryObject is Curve || geometryObject is Point;
 
+        /// <summary>Every object of the shape can be a shape.</summary>
+        public bool IsValidShape(IList<GeometryObject> shape) => shape.All(IsValidGeometry);
+
         public void SetName(string name) => Name = name;
 
         public void SetOptions(DirectShapeOptions options) => _options = options;

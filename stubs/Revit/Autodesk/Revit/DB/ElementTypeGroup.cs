@@ -6,6 +6,7 @@ namespace Autodesk.Revit.DB
         GridType,
         FilledRegionType,
         StairsRailingType,
-        TextNoteType
+        TextNoteType,
+        ViewType3D
     }
 }

@@ -13,6 +13,10 @@ namespace Autodesk.Revit.DB
             _document = document;
         }
 
+        /// <summary>The worksets of the kind: the ids the elements stand on are user worksets; views have none of their own.</summary>
+        public IList<Workset> OfKind(WorksetKind worksetKind) =>
+            worksetKind == WorksetKind.UserWorkset ? ToWorksetIds().Select(id => new Workset(id)).ToList() : new List<Workset>();
+
         public ICollection<WorksetId> ToWorksetIds() =>
             _document.Elements.Select(e => e.WorksetId).Where(id => !id.Equals(WorksetId.InvalidWorksetId)).Distinct().ToList();
     }

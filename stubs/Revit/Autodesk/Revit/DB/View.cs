@@ -13,11 +13,15 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _categoryOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
 
+        public bool AreAnalyticalModelCategoriesHidden { get; set; }
+
         public bool AreAnnotationCategoriesHidden { get; set; }
 
         public bool AreCoordinationModelHandlesHidden { get; set; }
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
+
+        public bool AreModelCategoriesHidden { get; set; }
 
         public bool CanBePrinted => !IsTemplate && ViewType != ViewType.Schedule && ViewType != ViewType.Undefined;
 

@@ -1,0 +1,17 @@
+using Autodesk.Revit.UI;
+
+namespace RevitFloorHoleCaps
+{
+    /// <summary>
+    /// The version of the running host, which decides what the tool may use.
+    /// </summary>
+    internal interface FeatureFlags
+    {
+        void ReadVersion(UIApplication app);
+
+        /// <summary>
+        /// The host's version, or null before ReadVersion or when it is not a number.
+        /// </summary>
+        int? Version();
+    }
+}

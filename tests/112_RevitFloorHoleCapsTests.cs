@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using RevitFloorHoleCaps;
+using RevitFloorHoleCaps.Entities.Geometry;
+using RevitFloorHoleCaps.Entities.Holes;
+using RevitFloorHoleCaps.Entities.Selection;
+using RevitFloorHoleCaps.Entities.Transactions;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    public class RevitFloorHoleCapsTests
+    {
+        private static List<Curve> Square(double x, double y, double size)
+        {
+            var p = new[] { new XYZ(x, y, 0), new XYZ(x + size, y, 0), new XYZ(x + size, y + size, 0), new XYZ(x, y + size, 0) };
+            return Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])).ToList();
+        }
+
+        private static Floor FloorOf(Document doc, List<Curve> outline)
+        {
+            using (var t = new Transaction(doc, "floor"))
+            {
+                t.Start();
+                var floor = Floor.Create(doc, new List<CurveLoop> { CurveLoop.Create(outline) }, ElementId.InvalidElementId, ElementId.InvalidElementId);
+                t.Commit();
+                return floor;
+            }
+        }
+
+        // Loops whose edges cross overlap; loops apart do not.
+        [Fact]
+        public void OverlapChecker_FindsCrossingEdgesOnly()
+        {
+            var checker = new OverlapChecker();
+            var doc = new Document();
+
+            Assert.True(checker.HasNoOverlaps(doc, new List<CurveLoop> { CurveLoop.Create(Square(0, 0, 10)), CurveLoop.Create(Square(20, 0, 10)) }));
+            Assert.False(checker.HasNoOverlaps(doc, new List<CurveLoop> { CurveLoop.Create(Square(0, 0, 10)), CurveLoop.Create(Square(5, 5, 10)) }));
+        }
+
+        // Loose edges are chained end to start into loops, an edge drawn the other way round being turned; the orientation
+        // helpers give a loop either way round.
+        [Fact]
+        public void GeometryHelpers_ChainLooseEdgesIntoLoops_AndTurnThem()
+        {
+            var square = Square(0, 0, 10);
+            var loose = new List<Curve> { square[2], square[0].CreateReversed(), square[3], square[1], Square(50, 50, 1)[0] };
+
+            var chains = RevitFloorHoleCaps.GeometryHelpers.ChainCurves(loose);
+
+            var loop = chains.Single(c => c.Count == 4);
+            Assert.True(Enumerable.Range(0, 4).All(i => loop[i].GetEndPoint(1).IsAlmostEqualTo(loop[(i + 1) % 4].GetEndPoint(0))));
+            Assert.True(RevitFloorHoleCaps.GeometryHelpers.IsClockwise(RevitFloorHoleCaps.GeometryHelpers.ToClockwise(square)));
+            Assert.False(RevitFloorHoleCaps.GeometryHelpers.IsClockwise(RevitFloorHoleCaps.GeometryHelpers.ToCounterClockwise(square)));
+        }
+
+        // A cap whose solid has no volume left was eaten by an opening; one with volume, or one that failed before, stays as it is.
+        [Fact]
+        public void StatusCheck_MarksACapWithoutVolumeAsConsumedByAnOpening()
+        {
+            var doc = new Document();
+            var cap = FloorOf(doc, Square(0, 0, 10));
+            var empty = doc.AddElement(new FamilyInstance());
+            var check = new FloorHoleCapCreationResultStatusCheck(new RevitElementGeometryFactory());
+
+            Assert.Equal(FloorHoleCapCreationStatus.Success,
+                check.Check(doc, new FloorHoleCapCreationResult(cap.Id, ElementId.InvalidElementId, FloorHoleCapCreationStatus.Success)).Status);
+            Assert.Equal(FloorHoleCapCreationStatus.GeometryConsumedByOpening,
+                check.Check(doc, new FloorHoleCapCreationResult(empty.Id, ElementId.InvalidElementId, FloorHoleCapCreationStatus.Success)).Status);
+            Assert.Equal(FloorHoleCapCreationStatus.FailedToCreateShape,
+                check.Check(doc, new FloorHoleCapCreationResult(empty.Id, ElementId.InvalidElementId, FloorHoleCapCreationStatus.FailedToCreateShape)).Status);
+        }
+
+        // A loop inside another sorts after it; of two loops apart, the longer comes first.
+        [Fact]
+        public void NestingOrder_PutsOuterAndLongerLoopsFirst()
+        {
+            var comparer = new CurveLoopByNestingOrderComparer(new PointInPolygon());
+            var outer = CurveLoop.Create(Square(1, 1, 10));
+            var inner = CurveLoop.Create(Square(3, 3, 2));
+            var apart = CurveLoop.Create(Square(50, 1, 3));
+
+            Assert.Equal(new[] { outer, apart, inner }, new List<CurveLoop> { inner, apart, outer }.OrderBy(l => l, comparer).ToList());
+        }
+
+        // Inside an open transaction the tool's steps are sub-transactions of it; otherwise they are transactions of their own.
+        [Fact]
+        public void TransactionFactory_NestsInAnOpenTransaction()
+        {
+            var doc = new Document();
+            var factory = new RevitTransactionFactory();
+
+            using (var own = factory.StartTransaction(doc, "own"))
+            {
+                Assert.IsType<RevitFloorHoleCaps.Entities.Transactions.RevitTransaction>(own);
+                Assert.True(doc.IsModifiable);
+                using (var nested = factory.StartTransaction(doc, "nested"))
+                {
+                    Assert.IsType<RevitFloorHoleCaps.Entities.Transactions.RevitSubTransaction>(nested);
+                    nested.Commit();
+                }
+
+                Assert.True(doc.IsModifiable);
+                own.Commit();
+            }
+
+            Assert.False(doc.IsModifiable);
+        }
+
+        // The floors already selected are taken before any pick; a cancelled pick gives none, and the last reference stays.
+        [Fact]
+        public void DocumentSelector_TakesTheSelectedFloors_AndACancelledPickGivesNone()
+        {
+            var doc = new Document();
+            var floor = FloorOf(doc, Square(0, 0, 10));
+            var uidoc = new UIDocument(doc);
+            var prototype = new DocumentSelector(new RevitSelectionFiltersFactory(), new LocalizedTextProvider());
+
+            var selector = prototype.Create(uidoc);
+            Assert.Empty(selector.SelectFloors());
+            Assert.Null(selector.GetSelectedElements());
+            Assert.Null(selector.SelectFloor());
+
+            uidoc.Selection.SetElementIds(new List<ElementId> { floor.Id, doc.AddElement(new FamilyInstance()).Id });
+            Assert.Equal(floor.Id, Assert.Single(selector.GetSelectedFloors()).Id);
+            Assert.Equal(floor, selector.GetSelectedElements());
+            Assert.Null(selector.SelectFloor());
+            Assert.Equal(floor.Id, selector.GetLastReference().ElementId);
+        }
+
+        // A floor in a link is picked through the link: the link lets the pick in, and its floor, not its other elements, is taken.
+        [Fact]
+        public void LinkFilter_TakesFloorsInsideLinks()
+        {
+            var linkDoc = new Document();
+            var linkedFloor = FloorOf(linkDoc, Square(0, 0, 10));
+            var linkedOther = linkDoc.AddElement(new FamilyInstance());
+            var doc = new Document();
+            var link = doc.AddElement(new RevitLinkInstance(linkDoc, Transform.Identity));
+            var filter = new RevitSelectionFiltersFactory().CreateFloorsSelectionFilterIncludeLinks();
+
+            Assert.True(filter.AllowElement(link));
+            Assert.True(filter.AllowReference(new Reference(linkedFloor).CreateLinkReference(link), XYZ.Zero));
+            Assert.False(filter.AllowReference(new Reference(linkedOther).CreateLinkReference(link), XYZ.Zero));
+            Assert.False(filter.AllowElement(doc.AddElement(new FamilyInstance())));
+        }
+    }
+}
