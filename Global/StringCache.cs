@@ -3,6 +3,12 @@ internal static class StringCache
 {
     internal static string ai(int key) => "#" + key;
 
+    internal static string cwc(int key) => "#" + key;
+
+    internal static string Get(int key) => "#" + key;
+
+    internal static string GetFunctionLabel(int key) => "#" + key;
+
     internal static string GetString(int key) => "#" + key;
 
     internal static string ib(int key) => "#" + key;

@@ -13,4 +13,10 @@ internal static class WizardPickObjectOptions
     /// not taken for a cancel by the user.
     /// </summary>
     public static bool IsEscProgrammatically;
+
+    /// <summary>
+    /// Set by a tool that lets the session go on to a rectangle selection after its picks (the
+    /// curve drawer's alignment tools clear it while they drag points).
+    /// </summary>
+    public static bool SwitchToRectangleSelection;
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Equality comparer for doubles that treats near values as one, for use in distinct or grouping

@@ -5,6 +5,7 @@ using DB = Autodesk.Revit.DB;
 using UI = Autodesk.Revit.UI;
 
 using CurveDrawerNS.Entities.Common.ViewNavigatorNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class ViewStateNavigator : IViewNavigator
 {

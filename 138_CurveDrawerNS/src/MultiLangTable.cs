@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using CurveDrawerNS.Entities.MultilangManagerNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Maps each message key to its localized text, decoded once when the table is built.
 /// </summary>
 internal sealed class MultiLangTable : LanguageTableBase
 {
-    private MultiLan _multiLan;
+    private MultiLan.MultiLan _multiLan;
 
     /// <summary>
     /// The most recently constructed table; each new instance replaces it.
@@ -128,4 +129,11 @@ internal sealed class MultiLangTable : LanguageTableBase
     {
         Instance = this;
     }
+
+    /// <summary>
+    /// The table last built, or a new one when none is.
+    /// </summary>
+    public static MultiLangTable GetInstance() => Instance ?? new MultiLangTable();
+
+    protected override IDictionary<MultiLangKey, string> Texts => _texts;
 }

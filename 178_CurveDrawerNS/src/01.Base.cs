@@ -12,6 +12,7 @@ using Line = Autodesk.Revit.DB.Line;
 using Point = System.Drawing.Point;
 using Point3D = Autodesk.Revit.DB.XYZ;
 #endregion
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Picks a start point, collects further picks with a live preview, and builds one curve of
@@ -19,6 +20,29 @@ using Point3D = Autodesk.Revit.DB.XYZ;
 /// </summary>
 internal sealed class CurveDrawTool : IElementSelectionFilter
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveDrawTool(UIApplication uiApplication, EnvCurveType curveType)
+    {
+        this.selection = uiApplication.ActiveUIDocument.Selection;
+        this.selector = ServiceLocator.Get<ICurveTypeSelector>();
+        this.uiApp = uiApplication;
+        this.curveType = curveType;
+        this.projector = ServiceLocator.Get<IViewProjector>();
+        this.drawerFactory = ServiceLocator.Get<CurveDrawerFactory>();
+        this.mouseHook = ServiceLocator.Get<MouseHookService>();
+        this.localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this.pointConverter = ServiceLocator.Get<IPointConverter>();
+        this.pluginHost = ServiceLocator.Get<IPluginHost>();
+        this.changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this.navigator = ServiceLocator.Get<IViewNavigator>();
+        this.doc = uiApplication.ActiveUIDocument.Document;
+        this.pointWriter = ServiceLocator.Get<DocumentPointWriter>();
+        this.toggleState = ServiceLocator.Get<IToggleState>();
+    }
+
     private Autodesk.Revit.DB.Curve curve;
     private CurveEndpoint endpoint;
     private readonly Selection selection;
@@ -80,7 +104,7 @@ internal sealed class CurveDrawTool : IElementSelectionFilter
 
     private bool IsFreePick()
     {
-        var a = selector.Mode == ModifyMode.DrawCurve;
+        var a = selector.GetModifyMode() == ModifyMode.DrawCurve;
         var b = a && selector.CurveType == curveType;
         return b;
     }
@@ -103,8 +127,8 @@ internal sealed class CurveDrawTool : IElementSelectionFilter
         try
         {
             session.Activate();
-            mouseHook.Start();
-            mouseHook.SubscribeMouseMove(previewLine);
+            mouseHook.Activate();
+            mouseHook.PointChanged += previewLine;
             localizedStrings.Reset();
             session.SetCollapsed(false);
             // Disabled for the whole pick loop and re-enabled in finally, including when an
@@ -131,8 +155,8 @@ internal sealed class CurveDrawTool : IElementSelectionFilter
         {
             toggleState.SetEnabled();
             localizedStrings.Clear();
-            mouseHook.UnSubscribeMouseMove(previewLine);
-            mouseHook.Stop();
+            mouseHook.PointChanged -= previewLine;
+            mouseHook.Deactivate();
             session.Deactivate();
         }
     }
@@ -147,8 +171,8 @@ internal sealed class CurveDrawTool : IElementSelectionFilter
         using (var ts = new Transaction(doc))
         {
             ts.Start("Recalculate curve");
-            pointWriter.Write(doc);
-            pointWriter.Write(uiApp.ActiveUIDocument, point);
+            pointWriter.DeleteCreatedShapes(doc);
+            pointWriter.AddCurvesAt(uiApp.ActiveUIDocument, point);
             ts.Commit();
         }
     }
@@ -176,11 +200,11 @@ internal sealed class CurveDrawTool : IElementSelectionFilter
 
     private void PickForCurveViewPortLine(Point3D resultPoint, CurveShape session, IList<Point3D> resultPoints)
     {
-        var d = pluginHost.Tolerance;
+        var d = pluginHost.GetOffsetValue();
         // The preview curve includes the hovered point but does not add it to resultPoints.
         var w = new CurveFactory2(resultPoints.Append(resultPoint).ToList(), curveType).CreateCurve();
         session.Regenerate(new List<Autodesk.Revit.DB.Curve>() { w }, d);
-        changeNotifier.SetCurves(new List<Autodesk.Revit.DB.Curve>() { w });
+        changeNotifier.RaiseCurvesChanged(new List<Autodesk.Revit.DB.Curve>() { w });
     }
 
     /// <summary>
@@ -213,7 +237,7 @@ internal sealed class CurveDrawTool : IElementSelectionFilter
         {
             selector.Apply(PickStatus.None);
             var v = selection.PickPoint();
-            var selectorState = selector.Status;
+            var selectorState = selector.GetPickStatus();
             if (!selectorState.Equals(PickStatus.Start))
             {
                 return v;
@@ -234,7 +258,7 @@ internal sealed class CurveDrawTool : IElementSelectionFilter
         {
             // A cancelled first pick during draw-curve mode for this type switches the selector
             // back to curve selection.
-            var a = selector.Mode.Equals(ModifyMode.DrawCurve) &&
+            var a = selector.GetModifyMode().Equals(ModifyMode.DrawCurve) &&
                     selector.CurveType.Equals(curveType);
             if (a)
             {

@@ -1,3 +1,4 @@
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 internal sealed class LinearGuideTool
   : CurveShape
 {
@@ -8,13 +9,13 @@ internal sealed class LinearGuideTool
     )
       : base(uiApplication)
     {
-        firstGraphic = CurveModelFactory.Create(CurveKind.Linear, uiApplication.MainWindowHandle);
+        firstGraphic = Options.Create(CurveKind.Linear, uiApplication.MainWindowHandle);
 (firstGraphic as LinearCurveStrategy).ColumnOffset = 0;
 (firstGraphic as LinearCurveStrategy).DepthOffset = 0;
-        secondGraphic = CurveModelFactory.Create(CurveKind.Linear, uiApplication.MainWindowHandle);
+        secondGraphic = Options.Create(CurveKind.Linear, uiApplication.MainWindowHandle);
 (secondGraphic as LinearCurveStrategy).ColumnOffset = 0;
 (secondGraphic as LinearCurveStrategy).DepthOffset = 0;
-SceneRegistry.aag(firstGraphic);
-SceneRegistry.aag(secondGraphic);
+Controller.Register(firstGraphic);
+Controller.Register(secondGraphic);
     }
 }

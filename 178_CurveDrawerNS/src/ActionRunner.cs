@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class ActionRunner : IElementValidator
 {

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using System;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Follows view switches in one document, remembering the previous view and notifying subscribers

@@ -6,6 +6,7 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.UI;
 using CurveDrawerNS.Misc;
 using CurveDrawerNS.Entities.Data;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Drives the tangent-curve pick: the user picks near one end of a curve, then an arc or a
@@ -13,6 +14,26 @@ using CurveDrawerNS.Entities.Data;
 /// </summary>
 internal sealed class AlignmentCurveTool : IElementSelectionFilter
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public AlignmentCurveTool(UIApplication uiApplication)
+    {
+        this._selection = uiApplication.ActiveUIDocument.Selection;
+        this._filter = ServiceLocator.Get<SelectionFilterFactory>();
+        this._document = uiApplication.ActiveUIDocument.Document;
+        this._uiApp = uiApplication;
+        this._curveTypeSelector = ServiceLocator.Get<ICurveTypeSelector>();
+        this._viewProjector = ServiceLocator.Get<IViewProjector>();
+        this._curveDrawerFactory = ServiceLocator.Get<CurveDrawerFactory>();
+        this._pointConverter = ServiceLocator.Get<IPointConverter>();
+        this._localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this._pluginHost = ServiceLocator.Get<IPluginHost>();
+        this._mouseHook = ServiceLocator.Get<MouseHookService>();
+        this._changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+    }
+
     private readonly Selection _selection;
     private readonly SelectionFilterFactory _filter;
     private readonly Document _document;
@@ -39,7 +60,7 @@ internal sealed class AlignmentCurveTool : IElementSelectionFilter
         // The end tangent is reversed so both rays point into the curve; where they cross is the
         // intersection point of the two end tangents, or null if they do not meet.
         Line toLine = Line.CreateUnbound(curve.GetEndPoint(1), lineEnd.Negate());
-        XYZ intersection = CurveIntersector.TryGetIntersection(fromLine, toLine).FirstOrDefault();
+        XYZ intersection = CurveIntersector.GetIntersections(fromLine, toLine).FirstOrDefault();
         return intersection;
     }
 
@@ -108,7 +129,7 @@ internal sealed class AlignmentCurveTool : IElementSelectionFilter
 
             // PickObject throws when the user cancels; the catch below treats that as "no curve
             // picked".
-            var baseCurveReference = _selection.PickObject(ObjectType.PointOnElement, _filter.CreateFilter(_uiApp));
+            var baseCurveReference = _selection.PickObject(ObjectType.PointOnElement, _filter.CreateConnectedPointFilter(_uiApp));
 
             var baseCurve = _document.GetElement(baseCurveReference).GetGeometryObjectFromReference(baseCurveReference) as Curve;
 
@@ -143,7 +164,7 @@ internal sealed class AlignmentCurveTool : IElementSelectionFilter
 
             // On a cancel while drawing a spiral by tangent, the tool switches back to curve
             // selection mode.
-            var v = _curveTypeSelector.GetMode().Equals(ModifyMode.DrawCurve) && _curveTypeSelector.CurveType.Equals(EnvCurveType.SpiralByTangent);
+            var v = _curveTypeSelector.GetModifyMode().Equals(ModifyMode.DrawCurve) && _curveTypeSelector.CurveType.Equals(EnvCurveType.SpiralByTangent);
 
             if (v is true)
             {
@@ -177,8 +198,8 @@ internal sealed class AlignmentCurveTool : IElementSelectionFilter
 
         try
         {
-            _mouseHook.Start();
-            _mouseHook.Subscribe(onMouseMove);
+            _mouseHook.Activate();
+            _mouseHook.PointChanged += onMouseMove;
             shape.Activate();
             shape.SetCollapsed(false);
 
@@ -190,7 +211,7 @@ internal sealed class AlignmentCurveTool : IElementSelectionFilter
         }
         catch
         {
-            var v = _curveTypeSelector.GetMode().Equals(ModifyMode.DrawCurve) && _curveTypeSelector.CurveType.Equals(EnvCurveType.SpiralByTangent);
+            var v = _curveTypeSelector.GetModifyMode().Equals(ModifyMode.DrawCurve) && _curveTypeSelector.CurveType.Equals(EnvCurveType.SpiralByTangent);
 
             if (v is true)
             {
@@ -204,8 +225,8 @@ internal sealed class AlignmentCurveTool : IElementSelectionFilter
         {
             // Unhooking and deactivating in the finally block keeps the preview from outliving the
             // pick, whether it succeeds or is cancelled.
-            _mouseHook.Unsubscribe(onMouseMove);
-            _mouseHook.Stop();
+            _mouseHook.PointChanged -= onMouseMove;
+            _mouseHook.Deactivate();
             shape.Deactivate();
 
             _localizedStrings.Clear();
@@ -261,7 +282,7 @@ internal sealed class AlignmentCurveTool : IElementSelectionFilter
                 return;
             }
 
-            var arcRadiusIsNull = _pluginHost.GetArcRadius();
+            var arcRadiusIsNull = _pluginHost.GetRadiusValue();
 
             var alignmentToolsViewModel = _pluginHost?.Configure((Document)null, Plugin.Ultimate) as AlignmentPanelViewModel;
 
@@ -317,7 +338,7 @@ internal sealed class AlignmentCurveTool : IElementSelectionFilter
 
             curveBuilder.Regenerate(elementCurves, arcRadiusIsNull);
 
-            _changeNotifier.Notify(elementCurves);
+            _changeNotifier.RaiseCurvesChanged(elementCurves);
         }
     }
 

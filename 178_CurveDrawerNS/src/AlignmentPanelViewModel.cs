@@ -15,9 +15,26 @@ using CurveDrawerNS.Entities.CurveElementManagerNS;
 using Color = System.Windows.Media.Color;
 using ComponentManager = Autodesk.Windows.ComponentManager;
 using Point = System.Windows.Point;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class AlignmentPanelViewModel : INotifyPropertyChanged
 {
+	/// <summary>
+	/// The panel of one document and plugin; the services come from the drawer's container, and
+	/// screen points are compared with the window's units one to one (96 DPI).
+	/// </summary>
+	public AlignmentPanelViewModel(Document doc, Plugin plugin)
+	{
+		this._document = doc;
+		this.Plugin = plugin;
+		this._managerAlt = ServiceLocator.Get<IUnitFormatter>();
+		this._eventManager = ServiceLocator.Get<ICurveTypeSelector>();
+		this._externalEventRequestManager = ServiceLocator.Get<IWorkflow>();
+		this._enableState = ServiceLocator.Get<IEnableState>();
+		this._curveTransferHandler = ServiceLocator.Get<ICurveSource>();
+		this._sizeCoef = 1d;
+	}
+
 	private bool _isSelection;
 
 	private readonly IUnitFormatter _managerAlt;
@@ -310,7 +327,7 @@ internal sealed partial class AlignmentPanelViewModel : INotifyPropertyChanged
 	{
 		// Selected curves are kept as a separate list, so copy and cut use the selection as it
 		// stood at this moment. An empty selection disables both buttons.
-		this._selectedCurves = Enumerable.ToList<Curve>(Enumerable.Select<EnvCurveElement, Curve>(curves, (EnvCurveElement x) => x.Curve));
+		this._selectedCurves = Enumerable.ToList<Curve>(Enumerable.Select<EnvCurveElement, Curve>(curves, (EnvCurveElement x) => x.OriginalCurve));
 		this.IsCutToClipboardEnabled = Enumerable.Any<EnvCurveElement>(curves);
 		this.IsCopyToClipboardEnabled = Enumerable.Any<EnvCurveElement>(curves);
 	}
@@ -863,6 +880,9 @@ internal sealed partial class AlignmentPanelViewModel : INotifyPropertyChanged
 		bool flag = point.X / this._sizeCoef >= this.Left && point.X / this._sizeCoef <= this.Left + this.Width && point.Y / this._sizeCoef >= this.Top && point.Y / this._sizeCoef <= this.Top + this.Height;
 		return flag;
 	}
+
+	// the views name the window's rectangle through this field; their bindings go to Top, Height, Left and Width below
+	internal System.Windows.Rect _liveCanvasSize;
 
 	public int Top
 	{

@@ -15,6 +15,7 @@ using RevitWPFConnector.Common.UITools;
 using WizardPickObjects.MultiPickObject;
 using Color = System.Windows.Media.Color;
 using Point = System.Drawing.Point;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Drives point-marker editing of linked alignment curves. It keeps the current chains, their
@@ -76,7 +77,7 @@ internal sealed class AlignmentToolsController {
         CurrentPlugin = plugin;
         selectionProvider = provider;
         directShapeManager = selectionProvider?.GetCurveCreator();
-        alignmentToolsView = (AlignmentPanelViewModel) provider?.GetStatusReporter()?.GetPluginView((Document) null, Plugin.Ultimate);
+        alignmentToolsView = (AlignmentPanelViewModel) provider?.GetStatusReporter()?.Configure((Document) null, Plugin.Ultimate);
         document = alignmentToolsView?.AlignmentToolsViewModel?.Document;
         uiDocument = new UIDocument(document);
         undoHistory = new UndoHistory();
@@ -231,7 +232,7 @@ internal sealed class AlignmentToolsController {
                     return;
                 }
 
-                var envCurveElements = directShapeManager?.UpdateShape() ??
+                var envCurveElements = directShapeManager?.GetAllCurves() ??
                                        new List<EnvCurveElement>();
 
                 if (curveList?.Any() ?? false)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Edit tool for the radius, start and end of an arc
@@ -26,7 +27,7 @@ internal sealed class ArcCurveTool : CurveDrawingTool3
 
         // Either list being non-empty marks the curve as connected, which locks its end points
         // during the radius edit.
-        var (rependList, repepList) = this.drawingSettings.__nd88d4b16a17866df5df85d48(curveComponent);
+        var (rependList, repepList) = this.drawingSettings.SplitElements(curveComponent);
 
         this.hasConnectedElements = rependList.Any() || repepList.Any();
     }
@@ -90,7 +91,7 @@ internal sealed class ArcCurveTool : CurveDrawingTool3
                 
             var points = this.GetEditPoints(arcScenario, curve, icex, arc2D);
 
-            curveType = arc2D ? EnvCurveType.Circle : EnvCurveType.Arc;
+            curveType = arc2D ? EnvCurveType.Circle : EnvCurveType.ArcByThreePoints;
 
             // The offset is passed as 0 and the radius as null, so the radius comes from the
             // points themselves.
@@ -418,7 +419,7 @@ internal sealed class ArcCurveTool : CurveDrawingTool3
             
         // The edit is applied at the arc center, and the regenerate that follows brings the model
         // up to date before it is read again.
-        this.drawingContext.__n2a7d059df632b12fb4755ba4(this.uiApplication.ActiveUIDocument, distance);
+        this.drawingContext.AddCurvesAt(this.uiApplication.ActiveUIDocument, distance);
         this.document.Regenerate();
     }
     #endregion

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
-using CurveDrawerNS.Commands;
 using HelixToolkit.Wpf.SharpDX;
 using RevitWPFConnector.Common;
 using RevitWPFConnector.Common.Extensions;
@@ -9,6 +8,7 @@ using SharpDX;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Draws an angle dimension around a centre point: the arc between two directions, both legs, a
@@ -32,7 +32,7 @@ internal sealed class ArcDrawer : CurveDimensionGraphic
     {
 
         var geometries = GetXYZ(matrixedPoint1, matrixedPoint2, scale, transform);
-        CurveModel.Geometry = GeometryBuilder.CreateGeometry(geometries, GeometryKind.Default, 1);
+        CurveModel.Geometry = GeometryBuilder.BuildGeometry(geometries, GeometryKind.Default, 1);
     }
 
     private IList<Curve> GetXYZ(XYZ matrixedPoint1, XYZ matrixedPoint2, double scale, Transform transform)
@@ -65,7 +65,7 @@ internal sealed class ArcDrawer : CurveDimensionGraphic
             {
                 Origin = point1,
             };
-            var listQ1 = CurveFactory.GetArcCorrition(XYZ.Zero, CrossAxes.HalfCross, scale).Select(x => x.CreateTransformed(StartOrigin)).ToList();
+            var listQ1 = new CurveMarkerFactory().CreateMarker(XYZ.Zero, CrossAxes.HalfCross, scale).Select(x => x.CreateTransformed(StartOrigin)).ToList();
             var angle1 = GetAngle(point1, matrixedPoint, transform);
 
             Transform StartRotation = Transform.CreateRotationAtPoint(transform.BasisZ, angle1, point1);
@@ -75,7 +75,7 @@ internal sealed class ArcDrawer : CurveDimensionGraphic
             {
                 Origin = point2,
             };
-            var listQ2 = CurveFactory.GetArcCorrition(XYZ.Zero, CrossAxes.HalfCross, scale).Select(x => x.CreateTransformed(EndOrigin)).ToList();
+            var listQ2 = new CurveMarkerFactory().CreateMarker(XYZ.Zero, CrossAxes.HalfCross, scale).Select(x => x.CreateTransformed(EndOrigin)).ToList();
             var angle2 = GetAngle(point2, matrixedPoint, transform);
 
             Transform EndRotation = Transform.CreateRotationAtPoint(transform.BasisZ, angle2, point2);
@@ -105,7 +105,7 @@ internal sealed class ArcDrawer : CurveDimensionGraphic
         var dir2 = (point2 - origin).Normalize();
         var angle = dir1.AngleTo(dir2);
 
-        var value = UnitFormatter.GetName(angle, InternalUnitType.Angle);
+        var value = UnitFormatter.Convert(angle, InternalUnitType.Angle);
 
         return value;
     }

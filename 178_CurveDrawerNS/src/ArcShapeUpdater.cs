@@ -1,8 +1,9 @@
+using CurveDrawerNS.Utils;
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.SelectionProviderNS;
-using CurveDrawerNS.Utils;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class ArcShapeUpdater : DirectShapeUpdateBase
 {
@@ -36,8 +37,8 @@ internal sealed class ArcShapeUpdater : DirectShapeUpdateBase
 
             // The old curve is recorded before the shape is replaced, so listeners receive both
             // before and after.
-            args.Add( new CurvesChangedArgs( _directShapeManager.UpdateShape( new Reference( ds ) ),
-                _directShapeManager.UpdateShape( ds.Id ), alignmentLine ) );
+            args.Add( new CurvesChangedArgs( _directShapeManager.FindElement( new Reference( ds ) ),
+                _directShapeManager.GetCurve( ds.Id ), alignmentLine ) );
 
             _directShapeManager.UpdateShape( ds, alignmentLine );
 
@@ -47,9 +48,9 @@ internal sealed class ArcShapeUpdater : DirectShapeUpdateBase
             _ = tr.Commit();
         }
 
-        _changeNotifier.Notify( args );
+        _changeNotifier.RaiseCurvesChanged( args );
 
-        _toolConfigurator.Configure();
+        _toolConfigurator.Complete();
     }
 
     private void ModifyArcAndLine( Element lne, double radius, List<CurvesChangedArgs> args )
@@ -61,8 +62,8 @@ internal sealed class ArcShapeUpdater : DirectShapeUpdateBase
 
         var crvSmblModified = CreateConcentricArc( crvSmblAsArcToModify, radius );
 
-        args.Add( new CurvesChangedArgs( _directShapeManager.UpdateShape( new Reference( lne ) ),
-            _directShapeManager.UpdateShape( lne.Id ), crvSmblModified ) );
+        args.Add( new CurvesChangedArgs( _directShapeManager.FindElement( new Reference( lne ) ),
+            _directShapeManager.GetCurve( lne.Id ), crvSmblModified ) );
 
         _directShapeManager.UpdateShape( lne as DirectShape, crvSmblModified );
     }
@@ -133,5 +134,5 @@ internal sealed class ArcShapeUpdater : DirectShapeUpdateBase
         return Arc.Create( arc.Center, radius, startParam, endParam, arc.XDirection, arc.YDirection );
     }
 
-    private Curve? GetCurve( Element ele ) => _directShapeManager.UpdateShape( ele.Id );
+    private Curve? GetCurve( Element ele ) => _directShapeManager.GetCurve( ele.Id );
 }

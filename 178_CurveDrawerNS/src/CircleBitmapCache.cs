@@ -7,6 +7,7 @@ using System.IO;
 using System.Windows;
 using System.Drawing;
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Builds one bitmap per BitmapType value; Export() must run before Export(BitmapType), which

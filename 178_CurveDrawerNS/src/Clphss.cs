@@ -1,9 +1,20 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class BoundingBox
 {
+	/// <summary>
+	/// The box between two corners; the view's scale comes from the drawer's container.
+	/// </summary>
+	public BoundingBox(XYZ minPoint, XYZ maxPoint)
+	{
+		this.minPoint = minPoint;
+		this.maxPoint = maxPoint;
+		this.pointMapper = ServiceLocator.Get<IPointMapper>();
+	}
+
 	private readonly IPointMapper pointMapper;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -83,7 +94,7 @@ internal sealed partial class BoundingBox
 		{
 			transform = Transform.Identity;
 		}
-		Transform offsetTransform = pointMapper.MapPoint();
+		Transform offsetTransform = pointMapper.GetViewTransform();
 		// OfType<Line> also drops the null results of ProjectLine, so vertical edges that flatten
 		// to a point disappear. Top and bottom edges may then project onto the same segment twice.
 		IList<Autodesk.Revit.DB.Curve> curves = (from line in CreateEdgeLines(margin).Select((Line edge) => ProjectLine(edge, transform)).OfType<Line>()

@@ -1,4 +1,5 @@
 using System;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// 등록된 action들을 한꺼번에 실행한다.

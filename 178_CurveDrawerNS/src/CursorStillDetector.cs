@@ -2,6 +2,7 @@ using System;
 using System.Timers;
 using System.Windows.Forms;
 using System.Drawing;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Polls the screen cursor every 500 ms and raises the stop event once each time the cursor comes

@@ -9,6 +9,7 @@ using Autodesk.Revit.UI.Selection;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
 using CurveDrawerNS.Entities.MultilangManagerNS;
 using CurveDrawerNS.Entities.SelectionProviderNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Picks a straight or arc reference, then aligns picked elements to it one at a time until the
@@ -16,6 +17,34 @@ using CurveDrawerNS.Entities.SelectionProviderNS;
 /// </summary>
 internal sealed class CurveAlignCommand : IReferenceConsumer
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveAlignCommand(UIApplication uiApplication)
+    {
+        this._uiapp = uiApplication;
+        this._pluginHost = ServiceLocator.Get<IPluginHost>();
+        this._uiDocSelector = uiApplication.ActiveUIDocument.Selection;
+        this._drawingContextServer = ServiceLocator.Get<IDrawingContextServer>();
+        this._selectionController = ServiceLocator.Get<SelectionFilterFactory>();
+        this._overlayController = ServiceLocator.Get<OverlayController>();
+        this._curveEventRegistry = ServiceLocator.Get<ICurveEventRegistry>();
+        this._inputHandler = ServiceLocator.Get<IInputHandler>();
+        this._mouseHookService = ServiceLocator.Get<MouseHookService>();
+        this._policyManager = ServiceLocator.Get<ICurveTypeSelector>();
+        this._workflow = ServiceLocator.Get<IWorkflow>();
+        this._uiDoc = uiApplication.ActiveUIDocument;
+        this._doc = uiApplication.ActiveUIDocument.Document;
+        this._directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this._elementRemover = ServiceLocator.Get<IElementRemover>();
+        this._toolConfigurator = ServiceLocator.Get<IToolConfigurator>();
+        this._changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this._alignTransformCalculator = ServiceLocator.Get<AlignTransformCalculator>();
+        this._localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this._translator = ServiceLocator.Get<IMultiLangTranslator>();
+    }
+
     private readonly UIApplication _uiapp;
     private readonly IPluginHost _pluginHost;
     private readonly Autodesk.Revit.UI.Selection.Selection _uiDocSelector;
@@ -67,7 +96,7 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
     {
         // The transform is computed before the transaction opens, from the target's current curve
         // element.
-        var transform = _alignTransformCalculator.CalculateTransform(_doc, alignLine, _directShapeManager.GetCurveElementWithReference(reference));
+        var transform = _alignTransformCalculator.GetTMatr(_doc, alignLine, _directShapeManager.FindCurve(reference));
 
         var curveArgsList = new List<CurvesChangedArgs>();
 
@@ -85,7 +114,7 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
                 var element = item.Item1;
                 var editedCurve = item.Item2;
 
-                EnvCurveElement curveElement = _directShapeManager.GetCurveElementWithReference(new Reference(element));
+                EnvCurveElement curveElement = _directShapeManager.FindElement(new Reference(element));
 
                 // The original curve is captured before UpdateShape changes the element, so the
                 // change record keeps the pre-align geometry.
@@ -100,7 +129,7 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
 
             if (removedElementIds.Any())
             {
-                _elementRemover.RemoveMissCountCurves(_doc, removedElementIds);
+                _elementRemover.RemoveElements(_doc, removedElementIds);
             }
 
             // A failed commit returns early, so states are not refreshed and no notification is
@@ -109,8 +138,8 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
                 return;
         }
 
-        _toolConfigurator.UpdateStates();
-        _changeNotifier.CommitCurveArgsList(curveArgsList);
+        _toolConfigurator.Complete();
+        _changeNotifier.RaiseCurvesChanged(curveArgsList);
     }
 
     private Reference SelectAlignTarget(Curve alignLine)
@@ -135,7 +164,7 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
 
             // The filter is built from the reference curve, so which elements are offered depends
             // on that curve.
-            ISelectionFilter selectFilter = _selectionController.CreateSelectionFilter(_uiapp, alignLine);
+            ISelectionFilter selectFilter = _selectionController.CreateCurveFilter(_uiapp, alignLine);
             string prompt = _translator.Translate2(MultiLangKey.MsgSelectEntityToAlign);
 
             return _uiDocSelector.PickObject(ObjectType.Element, selectFilter, prompt);
@@ -198,7 +227,7 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
 
         Func<Element, bool> elementPredicate = element => categoryFilter.PassesFilter(element);
 
-        ElementSelectionFilter selectFilter = _selectionController.CreateSelectionFilter(_uiapp, elementPredicate, true);
+        ElementSelectionFilter selectFilter = _selectionController.CreateElementSelectionFilter(_uiapp, elementPredicate, true);
 
         InputSession inputSession = new InputSession(new List<ArrowKey>() { ArrowKey.Tab }, _uiapp.MainWindowHandle.ToInt64());
 
@@ -208,32 +237,32 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
             _curveEventRegistry.Configure(false);
 
             inputSession.Begin();
-            inputSession.Attach(new Action(_curveEventRegistry.Configure));
+            inputSession.Attach(new Action(_curveEventRegistry.ConfirmOffset));
 
             _drawingContextServer.Render(true);
-            _drawingContextServer.Activate();
+            _drawingContextServer.SetDisplayOn();
 
             _inputHandler.HandleInput();
 
-            _mouseHookService.AddMouseMove(new Action<System.Drawing.Point>(_inputHandler.HandleInput));
-            _mouseHookService.AddMouseMove(new Action(TakeAlignCurvePreSelection));
+            _mouseHookService.PointChanged += new Action<System.Drawing.Point>(_inputHandler.HandleInput);
+            _mouseHookService.Finished += new Action(TakeAlignCurvePreSelection);
 
             selectFilter.AddCursorHandler(new Action<Reference>(_curveEventRegistry.Configure));
             selectFilter.AddCursorHandler(new Action(_inputHandler.SetCallback));
 
-            _inputHandler.HandleInput(new Action(_curveEventRegistry.Register));
+            _inputHandler.HandleInput(new Action(_curveEventRegistry.Reset));
             _inputHandler.HandleInput(new Action(selectFilter.ResetState));
 
             _curveEventRegistry.Configure(new Action<IList<Curve>, double?>(DrawAlignLinePreview));
 
-            _mouseHookService.RaiseUpdate();
+            _mouseHookService.Activate();
 
             inputSession.Attach();
 
             // Reset before picking. The mouse-move handler sets it once pre-selected curves exist.
             _isIner = false;
 
-            _overlayController.ShowCurveSelectionGuideOverlay();
+            _overlayController.Show();
 
             _localizedStrings.Reset();
 
@@ -241,7 +270,7 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
 
             _uiDocSelector.PickObject(ObjectType.PointOnElement, selectFilter, prompt);
 
-            var selectedCurveList = _curveEventRegistry.GetSelectedCurves();
+            var selectedCurveList = _curveEventRegistry.OrderedUpdatedRevitDashed();
 
             return SelectProperAlignLine(selectedCurveList);
         }
@@ -249,11 +278,11 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
         {
             if (_isIner)
             {
-                var selectedCurveList = _curveEventRegistry.GetSelectedCurves();
+                var selectedCurveList = _curveEventRegistry.OrderedUpdatedRevitDashed();
                 return SelectProperAlignLine(selectedCurveList);
             }
 
-            if (_policyManager.GetPolicy().Equals(ModifyMode.Modify) && _policyManager.GetPolicy().Equals(CurveDrawerNS.Misc.ModifyType.Align))
+            if (_policyManager.GetModifyMode().Equals(ModifyMode.Modify) && _policyManager.GetModifyType().Equals(CurveDrawerNS.Misc.ModifyType.Align))
             {
                 _policyManager.Apply(ModifyMode.CurveSelection);
             }
@@ -267,27 +296,27 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
 
             _localizedStrings.Clear();
 
-            _overlayController.ClearCurveSelectionGuideOverlay();
+            _overlayController.Hide();
 
-            _mouseHookService.RemoveMouseMove(new Action(TakeAlignCurvePreSelection));
+            _mouseHookService.Finished -= new Action(TakeAlignCurvePreSelection);
 
             inputSession.Detach();
             inputSession.End();
-            inputSession.Detach(new Action(_curveEventRegistry.Configure));
+            inputSession.Detach(new Action(_curveEventRegistry.ConfirmOffset));
 
             _drawingContextServer.Deactivate();
             // An empty curve list is rendered so no stale preview stays in the view.
             _drawingContextServer.Render(new List<Curve>());
 
-            _mouseHookService.ExecuteLastMouseMove();
+            _mouseHookService.Deactivate();
 
             _curveEventRegistry.Register(new Action<IList<Curve>, double?>(DrawAlignLinePreview));
 
-            _mouseHookService.RemoveMouseMove(new Action<System.Drawing.Point>(_inputHandler.HandleInput));
+            _mouseHookService.PointChanged -= new Action<System.Drawing.Point>(_inputHandler.HandleInput);
 
             selectFilter.RemoveCursorHandler(new Action(_inputHandler.SetCallback));
 
-            _inputHandler.SetCallback(new Action(_curveEventRegistry.Register));
+            _inputHandler.SetCallback(new Action(_curveEventRegistry.Reset));
 
             selectFilter.RemoveCursorHandler(new Action<Reference>(_curveEventRegistry.Configure));
 
@@ -303,7 +332,7 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
         // cleared.
         IList<Curve> previewCurves = alignLine == null
             ? new List<Curve>()
-            : _curveEventRegistry.GetPreviewCurves();
+            : _curveEventRegistry.OrderedUpdatedDashed();
 
         _drawingContextServer.Render(previewCurves);
     }
@@ -330,7 +359,7 @@ internal sealed class CurveAlignCommand : IReferenceConsumer
         if (_pluginHost.Configure(System.Windows.Forms.Cursor.Position))
             return;
 
-        var curveList = _curveEventRegistry.GetSelectedCurves();
+        var curveList = _curveEventRegistry.OrderedUpdatedRevitDashed();
 
         if (!curveList.Any())
         {

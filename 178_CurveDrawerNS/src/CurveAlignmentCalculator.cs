@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using System;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Finds the transform that maps the second curve onto the first; only line–line and arc–arc pairs
@@ -61,7 +62,7 @@ sealed class CurveAlignmentCalculator : AlignTransformCalculator
 
         //intersection of 2 lines
         var rotationCenter = CurveIntersector
-            .RevitIntersect(lineBig1, lineBig2)
+            .GetIntersections(lineBig1, lineBig2)
             .FirstOrDefault();
 
         // Lines with no intersection found give no transform.

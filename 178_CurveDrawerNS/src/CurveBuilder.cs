@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Integration.EnvironmentGeometryToolkit;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.Data;
 using CurveDrawerNS.Entities.PreviewCurveDrawerNS.DrawersNS.PreviewDrawerInstanceFactoryNS.Instances.EnvCurves;
@@ -9,6 +8,7 @@ using CurveDrawerNS.Misc;
 using BralaVik.Curves.Spirals.InscribedCurves;
 using g3;
 using Line = Autodesk.Revit.DB.Line;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal static class CurveBuilder
 {
@@ -130,15 +130,15 @@ internal static class CurveBuilder
 			point2InLine.MakeUnbound();
 			
 			// The two segments, each shifted inward by radius, cross at the arc centre.
-			var resPointIntersect = CurveIntersector.GetIntersectionPoints(point1InLine, point2InLine).FirstOrDefault();
+			var resPointIntersect = CurveIntersector.GetIntersections(point1InLine, point2InLine).FirstOrDefault();
 			if (resPointIntersect is null) return null;
 
 			// Projecting the centre back onto each segment gives the tangent points where the arc
 			// starts and ends.
-			var intersectionInLine1 = CurveIntersector.GetIntersectionPoints(localListLines.First(), Line.CreateUnbound(resPointIntersect, normalPoint1InLine1.Negate())).FirstOrDefault();
+			var intersectionInLine1 = CurveIntersector.GetIntersections(localListLines.First(), Line.CreateUnbound(resPointIntersect, normalPoint1InLine1.Negate())).FirstOrDefault();
 			if (intersectionInLine1 is null) return null;
 
-			var intersectionInLine2 = CurveIntersector.GetIntersectionPoints(localListLines.Last(), Line.CreateUnbound(resPointIntersect, normalPoint2InLine2.Negate())).FirstOrDefault();
+			var intersectionInLine2 = CurveIntersector.GetIntersections(localListLines.Last(), Line.CreateUnbound(resPointIntersect, normalPoint2InLine2.Negate())).FirstOrDefault();
 			if (intersectionInLine2 is null) return null;
 
 			var midpointInLine = intersectionInLine1.Add(intersectionInLine2).Multiply(0.5);

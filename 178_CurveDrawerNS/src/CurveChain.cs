@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 // ReSharper disable once CheckNamespace
 internal sealed partial class CurveChain
@@ -51,7 +52,7 @@ internal sealed partial class CurveChain
         // Takes the elevation from the first element's start point; this throws if the list is
         // empty.
         SetLength(curveElements.FirstOrDefault().OriginalCurve.GetEndPoint(0).Z);
-        TrajectoryCurves = curveElements.Select(curveElement => curveElement.ApplySettingsGetCurve()).ToList();
+        TrajectoryCurves = curveElements.Select(curveElement => new TrajectoryCurve(curveElement)).ToList();
         InitializeSegments();
         InitializeVertices();
     }
@@ -129,7 +130,7 @@ internal sealed partial class CurveChain
                     });
 
                     var midHeight = (item.GetVertexPoints().First().Position.Z + item.GetVertexPoints().Last().Position.Z) / 2;
-                    item.GetVertexPoints().ForEach(x => x.SetPositionZ(midHeight));
+                    item.GetVertexPoints().ForEach(x => x.SetElevation(midHeight));
                 }
                 else
                 {

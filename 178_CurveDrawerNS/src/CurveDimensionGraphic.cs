@@ -14,6 +14,7 @@ using Transform = Autodesk.Revit.DB.Transform;
 using Line = Autodesk.Revit.DB.Line;
 using Point3D = Autodesk.Revit.DB.XYZ;
 using Media3D = System.Windows.Media.Media3D;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Draws a measured segment as a rotated text label with a framed box and a hit mesh, all inside
@@ -21,6 +22,30 @@ using Media3D = System.Windows.Media.Media3D;
 /// </summary>
 internal class CurveDimensionGraphic
 {
+    /// <summary>
+    /// A dimension of one unit type (a length or an angle) drawn in the window whose handle it is
+    /// given: its line, outline, text and mesh models in one group, and its typed value; the
+    /// services come from the drawer's container.
+    /// </summary>
+    public CurveDimensionGraphic(nint windowHandle, InternalUnitType unitType)
+    {
+        GeometryBuilder = ServiceLocator.Get<IGeometryBuilder>();
+        pointMapper = ServiceLocator.Get<IPointMapper>();
+        UnitFormatter = ServiceLocator.Get<IUnitFormatter>();
+        CurveModel = new LineGeometryModel3D();
+        OutlineModel = new LineGeometryModel3D();
+        MeshModel = new MeshGeometryModel3D();
+        TextLabel = new BillboardSingleText3D();
+        TextModel = new BillboardTextModel3D { Geometry = TextLabel };
+        group = new GroupModel3D();
+        group.Children.Add(CurveModel);
+        group.Children.Add(OutlineModel);
+        group.Children.Add(MeshModel);
+        group.Children.Add(TextModel);
+        AnchorController = new AnchorController(windowHandle, unitType);
+        DimensionVisibility = new CurveMarkerFactory();
+    }
+
     protected readonly LineGeometryModel3D CurveModel;
     protected readonly LineGeometryModel3D OutlineModel;
     protected readonly IGeometryBuilder GeometryBuilder;
@@ -198,8 +223,8 @@ internal class CurveDimensionGraphic
     {
         point = start;
         offsetPoint = end;
-        var t = pointMapper.Transform;
-        var mm = pointMapper.Scale;
+        var t = pointMapper.GetViewTransform();
+        var mm = pointMapper.GetModelUnitsPerPixel();
         if (mm == null) return;
         this.SetPoints(point, offsetPoint, t, mm.Value);
     }
@@ -325,8 +350,8 @@ internal class CurveDimensionGraphic
 
     public void RepaintWholeText3D()
     {
-            var transform = pointMapper.Transform;
-            var length = pointMapper.Scale;
+            var transform = pointMapper.GetViewTransform();
+            var length = pointMapper.GetModelUnitsPerPixel();
             if (length == null) return;
             this.SetPoints(point, offsetPoint, transform, length.Value);
     }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveDirectShapeBuilder : IGeometryShapeBuilder
 {
@@ -30,7 +31,7 @@ internal sealed class CurveDirectShapeBuilder : IGeometryShapeBuilder
 		else
 		{
 			this.ApplyOptions(element as global::Autodesk.Revit.DB.DirectShape, true);
-			this.elementFilterFactory.AddElement(element);
+			this.elementFilterFactory.AttachEntity(element);
 			result = element;
 		}
 		return result;
@@ -71,14 +72,14 @@ internal sealed class CurveDirectShapeBuilder : IGeometryShapeBuilder
 	public void BuildShape(global::Autodesk.Revit.DB.DirectShape directShape, global::System.Collections.Generic.List<global::Autodesk.Revit.DB.GeometryObject> geometry)
 	{
 		// Geometry is prepared first so the preview shows the same curves that get assigned.
-		global::System.Collections.Generic.IList<global::Autodesk.Revit.DB.GeometryObject> preparedGeometry = this.geometryAssigner.PrepareGeometry(geometry);
+		global::System.Collections.Generic.IList<global::Autodesk.Revit.DB.GeometryObject> preparedGeometry = this.geometryAssigner.SplitUnboundCurves(geometry);
 		this.DrawPreview(preparedGeometry.OfType<global::Autodesk.Revit.DB.Curve>().ToList());
 		this.geometryAssigner.AssignGeometry(directShape, preparedGeometry);
 	}
 
 	private void DrawPreview(global::System.Collections.Generic.IList<global::Autodesk.Revit.DB.Curve> curves)
 	{
-		this.lineDrawer.DrawLines(curves, global::CurveDrawerNS.Misc.LineStyle.Preview);
+		this.lineDrawer.Draw(curves, global::CurveDrawerNS.Misc.LineStyle.Preview);
 	}
 
 	private bool IsValidElement(global::Autodesk.Revit.DB.Element element)

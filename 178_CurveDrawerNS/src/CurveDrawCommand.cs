@@ -8,9 +8,37 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.MultilangManagerNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class CurveDrawCommand : IReferenceConsumer
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveDrawCommand(UIApplication uiApplication, bool allow)
+    {
+        this._viewProjector = ServiceLocator.Get<IViewProjector>();
+        this._selection = uiApplication.ActiveUIDocument.Selection;
+        this._doc = uiApplication.ActiveUIDocument.Document;
+        this._allow = allow;
+        this._uiApp = uiApplication;
+        this._pluginHost = ServiceLocator.Get<IPluginHost>();
+        this._toolConfigurator = ServiceLocator.Get<IToolConfigurator>();
+        this._directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this._localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this._pointPicker = ServiceLocator.Get<IPointConverter>();
+        this._mouseHookService = ServiceLocator.Get<MouseHookService>();
+        this._curveTypeSelector = ServiceLocator.Get<ICurveTypeSelector>();
+        this._workflow = ServiceLocator.Get<IWorkflow>();
+        this._activeViewAlignmentRetainer = ServiceLocator.Get<IViewNavigator>();
+        this._lineDrawer = ServiceLocator.Get<ILineDrawer>();
+        this._elementRemover = ServiceLocator.Get<IElementRemover>();
+        this._changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this._workPlaneManager = ServiceLocator.Get<DocumentPointWriter>();
+        this._multilanguageErrorService = ServiceLocator.Get<IMultiLangTranslator>();
+    }
+
     private readonly IViewProjector _viewProjector;
     private readonly Selection _selection;
     private readonly Document _doc;
@@ -63,7 +91,7 @@ internal sealed partial class CurveDrawCommand : IReferenceConsumer
                 break;
             }
 
-            if (!_pluginHost.GetTrigger())
+            if (!_pluginHost.IsChainActive())
             {
                 break;
             }
@@ -199,7 +227,7 @@ internal sealed partial class CurveDrawCommand : IReferenceConsumer
         using (Transaction tx = new Transaction(_doc, "Set work plane"))
         {
             tx.Start();
-            _workPlaneManager.CreateWorkPlane(_uiApp.ActiveUIDocument, point);
+            _workPlaneManager.AddCurvesAt(_uiApp.ActiveUIDocument, point);
             tx.Commit();
         }
     }
@@ -214,10 +242,10 @@ internal sealed partial class CurveDrawCommand : IReferenceConsumer
         {
             previewTool.SetCollapsed(true);
             previewTool.ApplyToUi();
-            previewTool.AddModelChanged(new Action(_mouseHookService.Stop));
-            previewTool.AddModelAdded(new Action<bool>(_mouseHookService.SetSuspended));
-            _mouseHookService.Start();
-            _mouseHookService.AddMouseMoveHandler(onMouseMove);
+            previewTool.AddModelChanged(new Action(_mouseHookService.Deactivate));
+            previewTool.AddModelAdded(new Action<bool>(_mouseHookService.Update));
+            _mouseHookService.Activate();
+            _mouseHookService.PointChanged += onMouseMove;
             previewTool.AddModelChanged(new Action(_localizedStrings.Clear));
             previewTool.AddModelAdded(new Action<bool>(_localizedStrings.Load));
             _localizedStrings.Reset();
@@ -238,8 +266,8 @@ internal sealed partial class CurveDrawCommand : IReferenceConsumer
             // The hook and strings are cleaned up whether the pick succeeded, failed or was
             // cancelled.
             _localizedStrings.Clear();
-            _mouseHookService.RemoveMouseMoveHandler(onMouseMove);
-            _mouseHookService.Stop();
+            _mouseHookService.PointChanged -= onMouseMove;
+            _mouseHookService.Deactivate();
             previewTool.RefreshView();
         }
 
@@ -363,7 +391,7 @@ internal sealed partial class CurveDrawCommand : IReferenceConsumer
                 else
                 {
                     curves.Add(new CurvesChangedArgs(
-                        _directShapeManager.GetCurveElement(new Reference(tuple.Item1)),
+                        _directShapeManager.FindElement(new Reference(tuple.Item1)),
                         _directShapeManager.GetCurve(tuple.Item1.Id),
                         tuple.Item2));
                 }
@@ -383,7 +411,7 @@ internal sealed partial class CurveDrawCommand : IReferenceConsumer
                 else
                 {
                     curves.Add(new CurvesChangedArgs(
-                        _directShapeManager.GetCurveElement(new Reference(tuple.Item1)),
+                        _directShapeManager.FindElement(new Reference(tuple.Item1)),
                         _directShapeManager.GetCurve(tuple.Item1.Id),
                         tuple.Item2));
                 }
@@ -398,15 +426,15 @@ internal sealed partial class CurveDrawCommand : IReferenceConsumer
             var status = ot.Commit();
             if (status.Equals(TransactionStatus.Committed))
             {
-                _toolConfigurator.Configure();
+                _toolConfigurator.Complete();
                 if (curveElement.Any())
                 {
-                    _changeNotifier.AddCurveElements(curveElement);
+                    _changeNotifier.RaiseCurvesChanged(curveElement);
                 }
 
                 if (curves.Any())
                 {
-                    _changeNotifier.AddCurveElements(curves);
+                    _changeNotifier.RaiseCurvesChanged(curves);
                 }
 
                 return result;
@@ -480,11 +508,11 @@ internal sealed partial class CurveDrawCommand : IReferenceConsumer
     {
         if (levelsShouldBeExtended)
         {
-            return _directShapeManager.CreateCurveElement(transformedCurve);
+            return _directShapeManager.CreateElement(transformedCurve);
         }
 
         _directShapeManager.UpdateShape(dsElement, transformedCurve);
-        return _directShapeManager.GetCurveElement(new Reference(dsElement));
+        return _directShapeManager.FindElement(new Reference(dsElement));
     }
 
     /// <summary>
@@ -505,6 +533,22 @@ internal sealed partial class CurveDrawCommand : IReferenceConsumer
         finally
         {
             _localizedStrings.Clear();
+        }
+    }
+
+    /// <summary>
+    /// The drawer's curves picked by the user to move or copy; none when the pick is cancelled.
+    /// </summary>
+    private IList<Element> GetRooms()
+    {
+        try
+        {
+            return _selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, ServiceLocator.Get<SelectionFilterFactory>().CreateReferenceFilter())
+                .Select(_doc.GetElement).ToList();
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        {
+            return new List<Element>();
         }
     }
 }

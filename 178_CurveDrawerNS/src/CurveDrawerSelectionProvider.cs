@@ -10,6 +10,7 @@ using CurveDrawerNS.Entities.PreviewNS.SequencesManagerNS.Entities.Data;
 using CurveDrawerNS.Entities.SelectionProviderNS;
 using CurveDrawerNS.Misc;
 using CurveDrawerNS.PublicClassesNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvider
 {
@@ -27,7 +28,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
   private readonly IPointMapper _pointMapper;
   private readonly SessionManager2 _sessionManager;
   private readonly IReferenceExecutor _referenceExecutor;
-  private readonly SelectionFilterFactory _selectionFilterFactory;
+  private readonly ElementFilterFactory _selectionFilterFactory;
   private readonly IElementEvaluator _elementEvaluator;
   private readonly MarkCleanup _markCleanup;
   private readonly IViewNavigator _viewNavigator;
@@ -98,7 +99,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
       IPointMapper pointMapper,
       SessionManager2 sessionManager,
       IReferenceExecutor referenceExecutor,
-      SelectionFilterFactory selectionFilterFactory,
+      ElementFilterFactory selectionFilterFactory,
       IElementEvaluator elementEvaluator,
       MarkCleanup markCleanup,
       IViewNavigator viewNavigator,
@@ -167,6 +168,16 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
     _changeNotifier = changeNotifier;
   }
 
+  /// <summary>
+  /// Keeps the options of the drawer and gives the option bar the view model of their plugin for
+  /// the active document.
+  /// </summary>
+  public void InitDrawer(Autodesk.Revit.UI.UIApplication uiApp, CurveDrawerManagerOptions? options = null)
+  {
+    Options = options;
+    _pluginHost.Configure(uiApp.ActiveUIDocument?.Document, options?.Plugin ?? Plugin.Ultimate);
+  }
+
   public void AlignmentToolsUndo()
   {
     // When no alignment controller exists, both flags are reported false to the panel.
@@ -207,18 +218,18 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
     finally
     {
       _mouseHookService.Release();
-      _mouseHookService.Stop();
+      _mouseHookService.Deactivate();
       _toolController.Cancel();
       _localizedStrings.Notify(new Action<string>(_pluginHost.Configure));
       _localizedStrings.Clear();
       _localizedStrings.Notify();
       _viewIterator.VisitViews(new Action<View>(NavWindowsActiveViewChanged));
-      _viewIterator.VisitViews(new Action<View>(_viewActivator.Activate));
-      _viewIterator.ForEachView();
+      _viewIterator.VisitViews(new Action<View>(_viewActivator.On));
+      _viewIterator.Detach();
       _actionQueue.Schedule(PublishTransactionChanges);
       DisposeEvents();
       _alignmentToolsController?.Shutdown();
-      _pointMapper.Reset();
+      _pointMapper.StopTracking();
       _drawingContextServer.Render();
     }
   }
@@ -237,8 +248,8 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
     _document = uiApplication.ActiveUIDocument.Document;
     _pointMapper.MapPoint(uiApplication.ActiveUIDocument);
 
-    _mouseHookService.Capture(uiApplication.MainWindowHandle.ToInt64());
-    _mouseHookService.Capture();
+    _mouseHookService.MakePointInfoProducer(uiApplication.MainWindowHandle.ToInt64());
+    _mouseHookService.Reset();
     _toolController.End();
 
     _localizedStrings.Load(new Action<string>(_pluginHost.Configure));
@@ -249,7 +260,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
 
     InitDrawMethodTypes();
     _viewIterator.ForEachView(_uiApplication);
-    _viewIterator.ForEachView(new Action<View>(_viewActivator.Activate));
+    _viewIterator.ForEachView(new Action<View>(_viewActivator.On));
     _viewIterator.ForEachView(new Action<View>(NavWindowsActiveViewChanged));
     _actionQueue.Enqueue(PublishTransactionChanges);
     _drawingContextServer.Render(_uiApplication);
@@ -260,18 +271,18 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
 
   private void MainInit()
   {
-    _changeNotifier.Subscribe(PublishCurveAdded);
-    _changeNotifier.SubscribeRemoving(PublishCurveRemoving);
-    _changeNotifier.Subscribe(PublishCurvesChanged);
-    _changeNotifier.Subscribe(PublishCurveChanged);
+    _changeNotifier.AddCurvesChangedHandler(PublishCurveAdded);
+    _changeNotifier.AddElementsRemovedHandler(PublishCurveRemoving);
+    _changeNotifier.AddCurvesChangedHandler(PublishCurvesChanged);
+    _changeNotifier.AddCurvesChangedHandler(PublishCurveChanged);
   }
 
   private void DisposeEvents()
   {
-    _changeNotifier.Unsubscribe(PublishCurveAdded);
-    _changeNotifier.UnsubscribeRemoving(PublishCurveRemoving);
-    _changeNotifier.Unsubscribe(PublishCurvesChanged);
-    _changeNotifier.Unsubscribe(PublishCurveChanged);
+    _changeNotifier.RemoveCurvesChangedHandler(PublishCurveAdded);
+    _changeNotifier.RemoveElementsRemovedHandler(PublishCurveRemoving);
+    _changeNotifier.RemoveCurvesChangedHandler(PublishCurvesChanged);
+    _changeNotifier.RemoveCurvesChangedHandler(PublishCurveChanged);
   }
 
   private void SelectionProvider_DataContextChanged1()
@@ -318,7 +329,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
   /// </summary>
   private ExitType GetAllCurve(IList<Curve> curvesFormModal, Plane workPlane)
   {
-    var state = _toolConfigurator.GetState();
+    var state = _toolConfigurator.GetCount();
     try
     {
       UpdateDirectShapes();
@@ -400,7 +411,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
 
   private void CleanupMarks()
   {
-    _markCleanup.Cleanup(_document);
+    _markCleanup.OnPurifyTransactionExecuted(_document);
   }
 
   /// <summary>
@@ -516,8 +527,8 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
       var curveDrawing = MainCyclePerformer();
       if (curveDrawing)
       {
-        var accepted = _pluginHost.IsAccepted();
-        _pluginHost.Reset();
+        var accepted = _pluginHost.IsEditorActive();
+        _pluginHost.ClearPointSelection();
         if (!accepted)
         {
           return false;
@@ -563,11 +574,11 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
   {
     // Before handling a drawing or modifying mode, the active view is checked for a usable work
     // plane. If it has none, the mode is forced to CurveSelection.
-    if (IsInDrawType(_curveTypeSelector.GetMode()))
+    if (IsInDrawType(_curveTypeSelector.GetModifyMode()))
     {
-      _curveTypeSelector.Apply(SetWorkPlaneType(_curveTypeSelector.GetMode(), _uiDocument.ActiveGraphicalView));
+      _curveTypeSelector.Apply(SetWorkPlaneType(_curveTypeSelector.GetModifyMode(), _uiDocument.ActiveGraphicalView));
     }
-    var commandMedType = _curveTypeSelector.GetMode();
+    var commandMedType = _curveTypeSelector.GetModifyMode();
     SwitchContexMenu(commandMedType);
     switch (commandMedType)
     {
@@ -609,7 +620,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
     var isSuitableView = _viewProjector.IsSuitableView(currentActiveView);
     if (isSuitableView)
       return false;
-    SetWorkPlaneType(_curveTypeSelector.GetMode(), currentActiveView);
+    SetWorkPlaneType(_curveTypeSelector.GetModifyMode(), currentActiveView);
     return false;
   }
 
@@ -625,7 +636,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
       return nnType;
     ReplacementWorkPlane();
     _viewIterator.ForEachView(false);
-    _uiDocument.ActiveView = _viewIterator.GetTargetView();
+    _uiDocument.ActiveView = _viewIterator.GetPreviousView();
     _viewIterator.ForEachView(true);
     return ModifyMode.CurveSelection;
   }
@@ -665,12 +676,12 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
 
   private bool ModifyWithoutCommandType()
   {
-    var xyzCamera = _elementReferenceManager.GetCameraPosition();
+    var xyzCamera = _elementReferenceManager.GetSample();
     var drawOptions = _elementReferenceManager.GetDrawOptions();
     _modifyingCurves = _references.ToList();
     _referenceAligner.AlignReferences(_uiApplication, _references, xyzCamera, drawOptions);
 
-    if (_curveTypeSelector.GetMode().Equals(ModifyMode.ModifyByControlPoint))
+    if (_curveTypeSelector.GetModifyMode().Equals(ModifyMode.ModifyByControlPoint))
     {
       _curveTypeSelector.Apply(ModifyMode.CurveSelection);
     }
@@ -679,7 +690,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
 
   private bool ModifySelectedCurveType()
   {
-    _curveModifier.Modify(_document, _references.FirstOrDefault(),
+    _curveModifier.UpdateDirectShape(_document, _references.FirstOrDefault(),
       _lineScatterLength, _lineScatterLineType);
     _curveTypeSelector.Apply(ModifyMode.CurveSelection);
     _modifyingCurves = _references.ToList();
@@ -706,9 +717,9 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
   /// </summary>
   private bool ModifySelectionType()
   {
-    while (_curveTypeSelector.GetMode().Equals(ModifyMode.Modify))
+    while (_curveTypeSelector.GetModifyMode().Equals(ModifyMode.Modify))
     {
-      SwitchContexMenu(_curveTypeSelector.GetMode());
+      SwitchContexMenu(_curveTypeSelector.GetModifyMode());
       _referenceModifier.ModifyReferences(_references, _curveTypeSelector.GetModifyType());
     }
 
@@ -722,7 +733,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
   private bool MainTypeInter()
   {
     _references = new List<Reference>();
-    while (_curveTypeSelector.GetMode().Equals(ModifyMode.DrawCurve))
+    while (_curveTypeSelector.GetModifyMode().Equals(ModifyMode.DrawCurve))
       _curveTypeSetter.SetCurveType(_curveTypeSelector.CurveType);
     _curveTypeSetter.SetCurveType();
     return false;
@@ -738,23 +749,23 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
     _pluginHost.Configure(ModifyType.Selection);
 
     var deleteKeys = new InputSession(new List<ArrowKey> { ArrowKey.Delete }, _uiApplication.MainWindowHandle.ToInt64());
-    deleteKeys.AddHandler(ModifyByArrow);
-    _referenceExecutor.Execute(new Action(deleteKeys.OnKeyUp));
-    _referenceExecutor.Execute(new Action<bool>(deleteKeys.OnKeyDown));
-    deleteKeys.FilterUp();
-    deleteKeys.Unlock();
+    deleteKeys.Attach(ModifyByArrow);
+    _referenceExecutor.Execute(new Action(deleteKeys.End));
+    _referenceExecutor.Execute(new Action<bool>(deleteKeys.SetEnabled));
+    deleteKeys.Begin();
+    deleteKeys.Attach();
     _arrowKey = ArrowKey.None;
 
     var arrowKeys = new InputSession(CurveExtensions2.GetArrowKeys(), _uiApplication.MainWindowHandle.ToInt64());
-    arrowKeys.AddHandler(ModifySelectionType2);
-    _referenceExecutor.Execute(new Action(arrowKeys.OnKeyUp));
-    _referenceExecutor.Execute(new Action<bool>(arrowKeys.OnKeyDown));
-    arrowKeys.FilterUp();
-    arrowKeys.Unlock();
+    arrowKeys.Attach(ModifySelectionType2);
+    _referenceExecutor.Execute(new Action(arrowKeys.End));
+    _referenceExecutor.Execute(new Action<bool>(arrowKeys.SetEnabled));
+    arrowKeys.Begin();
+    arrowKeys.Attach();
 
-    _mouseHookService.Prepare();
+    _mouseHookService.Reset();
     _referenceExecutor.Execute(new Action(_mouseHookService.Release));
-    _referenceExecutor.Execute(new Action<bool>(_mouseHookService.Capture));
+    _referenceExecutor.Execute(new Action<bool>(_mouseHookService.Update));
 
     try
     {
@@ -768,18 +779,18 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
         _localizedStrings.Reset();
         _referenceExecutor.Execute(new Action(_localizedStrings.Clear));
         _referenceExecutor.Execute(new Action<bool>(_localizedStrings.Load));
-        _referenceExecutor.OnBegin(StopInfo);
+        _referenceExecutor.AddReleaseHandler(StopInfo);
 
         _references = _elementReferenceManager.Configure(previousReferences, true);
 
         // A selected length means a single curve can be edited in place. The mode switches to
         // ModifySelectedCurve with that length and its options.
-        var ddd = _elementReferenceManager.GetSelectedLength();
+        var ddd = _elementReferenceManager.GetPendingOffset();
         if (ddd.HasValue)
         {
           _curveTypeSelector.Apply(ModifyMode.ModifySelectedCurve);
           _lineScatterLength = ddd;
-          _lineScatterLineType = _elementReferenceManager.GetModifyOptions();
+          _lineScatterLineType = _elementReferenceManager.GetCurveModifyOptions();
         }
       }
       catch
@@ -789,25 +800,25 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
     finally
     {
       _mouseHookService.Release();
-      _mouseHookService.Release(new Action<System.Drawing.Point>(UpdateToolTipDataContext));
+      _mouseHookService.PointChanged -= new Action<System.Drawing.Point>(UpdateToolTipDataContext);
       _referenceExecutor.ExecuteAsync(new Action(_mouseHookService.Release));
-      _referenceExecutor.ExecuteAsync(new Action<bool>(_mouseHookService.Capture));
+      _referenceExecutor.ExecuteAsync(new Action<bool>(_mouseHookService.Update));
       _localizedStrings.Clear();
       _referenceExecutor.ExecuteAsync(new Action(_localizedStrings.Clear));
       _referenceExecutor.ExecuteAsync(new Action<bool>(_localizedStrings.Load));
-      deleteKeys.OnKeyUp();
-      deleteKeys.Lock();
-      _referenceExecutor.ExecuteAsync(new Action(deleteKeys.OnKeyUp));
-      _referenceExecutor.ExecuteAsync(new Action<bool>(deleteKeys.OnKeyDown));
-      deleteKeys.RemoveHandler(ModifyByArrow);
+      deleteKeys.End();
+      deleteKeys.Detach();
+      _referenceExecutor.ExecuteAsync(new Action(deleteKeys.End));
+      _referenceExecutor.ExecuteAsync(new Action<bool>(deleteKeys.SetEnabled));
+      deleteKeys.Detach(ModifyByArrow);
       // This cast assumes the session's pressed key values map directly onto ArrowKey. No key
       // pressed gives the default value.
       _arrowKey = (ArrowKey)arrowKeys.GetPressedKeys().FirstOrDefault();
-      arrowKeys.OnKeyUp();
-      arrowKeys.Lock();
-      _referenceExecutor.ExecuteAsync(new Action(arrowKeys.OnKeyUp));
-      _referenceExecutor.ExecuteAsync(new Action<bool>(arrowKeys.OnKeyDown));
-      arrowKeys.RemoveHandler(ModifySelectionType2);
+      arrowKeys.End();
+      arrowKeys.Detach();
+      _referenceExecutor.ExecuteAsync(new Action(arrowKeys.End));
+      _referenceExecutor.ExecuteAsync(new Action<bool>(arrowKeys.SetEnabled));
+      arrowKeys.Detach(ModifySelectionType2);
       _referenceExecutor.OnCancel(StopInfo);
       _connectorHost.Attach(true);
       _elementReferenceManager.Configure(true);
@@ -920,7 +931,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
     // The hit tolerance is 30 screen pixels converted to model units by the current pixel scale.
     // If GetPixelScale yields no value, the pattern test fails and every projected curve counts as
     // a hit.
-    var k = _pointMapper.GetPixelScale() * 30;
+    var k = _pointMapper.GetModelUnitsPerPixel() * 30;
 
     foreach (var curve in cws)
     {
@@ -982,7 +993,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
     using (var transaction2 = new Transaction(_document))
     {
       transaction2.Start("CurveDrawer_Provider_CreatePlane");
-      _markCleanup.Refresh(_document);
+      _markCleanup.CreateMark(_document);
       transaction2.Commit();
     }
   }
@@ -1006,7 +1017,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
       transaction.Start("CurveDrawer_Provider_SetEnvCurveDrawManager");
       foreach (var curve in fixedCurves)
       {
-        _directShapeManager.UpdateShape(curve);
+        _directShapeManager.CreateElement(curve);
       }
       transaction.Commit();
     }
@@ -1100,7 +1111,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
   public bool IsInEditSketchMode()
   {
     var result =
-        _markCleanup.IsInSketch(_uiApplication.ActiveUIDocument.Document);
+        _markCleanup.OnCommitOrUndo(_uiApplication.ActiveUIDocument.Document);
     return result;
   }
 

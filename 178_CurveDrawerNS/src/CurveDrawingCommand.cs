@@ -3,9 +3,27 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class CurveDrawingCommand : IReferenceConsumer
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveDrawingCommand(UIApplication uiApplication)
+    {
+        this._curveTypeSelector = ServiceLocator.Get<ICurveTypeSelector>();
+        this._referenceObjectSelector = ServiceLocator.Get<IElementReferenceManager>();
+        this._document = uiApplication.ActiveUIDocument.Document;
+        this._uiApplication = uiApplication;
+        this._windowVisibilityAssistant = ServiceLocator.Get<IPluginHost>();
+        this._toolConfigurator = ServiceLocator.Get<IToolConfigurator>();
+        this._directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this._focusedElementManager = ServiceLocator.Get<ILocalizedStrings>();
+        this._curveElementsManager = ServiceLocator.Get<ChangeNotifier>();
+    }
+
     private readonly ICurveTypeSelector _curveTypeSelector;
     private readonly IElementReferenceManager _referenceObjectSelector;
     private Document _document;
@@ -34,13 +52,13 @@ internal sealed partial class CurveDrawingCommand : IReferenceConsumer
 
     private void ConvertDocumentViaContextMenu()
     {
-        _windowVisibilityAssistant.SetVisible();
+        _windowVisibilityAssistant.GetRadiusValue();
         // Blocks part of the host UI while picking is allowed; the finally block below always
         // re-enables it, even after an exception.
         InputSession disableRevitUiBlockingOption = new InputSession(new List<ArrowKey>() { ArrowKey.SelectionAllowed }, _uiApplication.MainWindowHandle.ToInt64());
-        disableRevitUiBlockingOption.InitializeActionForRevit(AllowBlockSelectionInRevit);
-        disableRevitUiBlockingOption.WaitForEndBlockingInRevit();
-        disableRevitUiBlockingOption.InitializeActionForRevit();
+        disableRevitUiBlockingOption.Attach(AllowBlockSelectionInRevit);
+        disableRevitUiBlockingOption.Begin();
+        disableRevitUiBlockingOption.Attach();
         _focusedElementManager.Reset();
         try
         {
@@ -51,7 +69,7 @@ internal sealed partial class CurveDrawingCommand : IReferenceConsumer
         finally
         {
             _focusedElementManager.Clear();
-            disableRevitUiBlockingOption.FinishWindowRunWithEnableRevitUi();
+            disableRevitUiBlockingOption.End();
         }
     }
 
@@ -61,7 +79,7 @@ internal sealed partial class CurveDrawingCommand : IReferenceConsumer
             .Configure(new List<Reference>(), false)
             .Select(_document.GetElement)
             .ToList();
-        PickStatus pickStatus = _curveTypeSelector.Apply();
+        PickStatus pickStatus = _curveTypeSelector.GetPickStatus();
         // A pick status of None discards everything gathered by the selector.
         IList<Element> createdElements = pickStatus.Equals(PickStatus.None) ? new List<Element>() : convertedElements;
         return createdElements;
@@ -78,7 +96,7 @@ internal sealed partial class CurveDrawingCommand : IReferenceConsumer
             // Curves are created and registered inside one transaction; an exception skips Commit,
             // and disposing an uncommitted transaction rolls it back.
             List<EnvCurveElement> createdElements = convertedElements.Select(x => new Reference(x)).Select(CreateCurvesForReference).ToList();
-            _curveElementsManager.AddOrUpdateCurves(createdElements);
+            _curveElementsManager.RaiseCurvesChanged(createdElements);
             _directShapeManager.UpdateShape(convertedElements.Select(x => x.Id).ToList());
             transaction.Commit();
         }
@@ -88,12 +106,12 @@ internal sealed partial class CurveDrawingCommand : IReferenceConsumer
         }
 
         // Runs only after a successful commit.
-        _toolConfigurator.Configure();
+        _toolConfigurator.Complete();
     }
 
     private EnvCurveElement CreateCurvesForReference(Reference reference)
     {
-        var createdElement = _directShapeManager.UpdateShape(reference);
+        var createdElement = _directShapeManager.FindCurve(reference);
         return createdElement;
     }
 }

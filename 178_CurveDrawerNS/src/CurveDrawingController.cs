@@ -3,11 +3,11 @@ using Autodesk.Revit.UI;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
 using CurveDrawerNS.Entities.Data;
 using CurveDrawerNS.Misc;
-using CurveDrawerNS.Misc.Utils;
 using RevitWPFConnector.Common.UITools;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Switches the active curve tool and turns the curves it yields into elements in one transaction.
@@ -40,7 +40,7 @@ internal sealed class CurveDrawingController : ICurveTypeSetter
         _pluginHost.Configure(capabilities);
         var mutipleCurveInTool = creator.AllowSelection(_curveEndpoint);
         // Listeners are cleared with an empty list before the new tool's curves arrive.
-        _changeNotifier.Notify(new List<Curve>());
+        _changeNotifier.RaiseCurvesChanged(new List<Curve>());
         IList<Curve> curves;
         // Uses the non-short-circuit &, so both operands are evaluated; the second is already
         // computed. For this tool with a selection, the endpoint resets and Esc ends the tool.
@@ -55,7 +55,7 @@ internal sealed class CurveDrawingController : ICurveTypeSetter
         {
             // The endpoint is kept only when the host reports it configured; otherwise it starts
             // empty.
-            _curveEndpoint = _pluginHost.Configure() ? creator.GetEndpoint() : CurveEndpoint.CreateEmpty();
+            _curveEndpoint = _pluginHost.GetOffsetValue() ? creator.GetEndpoint() : CurveEndpoint.CreateEmpty();
         }
 
         if (!mutipleCurveInTool)
@@ -72,7 +72,7 @@ internal sealed class CurveDrawingController : ICurveTypeSetter
                 // Highlighting needs an existing controller whose current plugin is AlignmentTools
                 // and a configured host.
                 var needsCurveHighlight = AlignmentToolsController.Instance?.CurrentPlugin.Equals(Plugin.AlignmentTools) == true
-                                          && _pluginHost.Configure();
+                                          && _pluginHost.GetOffsetValue();
                 if (needsCurveHighlight)
                     HighlightCurve(creator, createdElements);
             }
@@ -117,7 +117,7 @@ internal sealed class CurveDrawingController : ICurveTypeSetter
             foreach (var curve in curves)
             {
                 // Shapes that yield no element are skipped and do not move the endpoint.
-                var element = _directShapeManager.UpdateShape(curve);
+                var element = _directShapeManager.CreateElement(curve);
                 if (element == null)
                     continue;
                 createdElements.Add(element);
@@ -127,7 +127,7 @@ internal sealed class CurveDrawingController : ICurveTypeSetter
 
             // Listeners are notified inside the transaction, before commit.
             if (curves.Any())
-                _changeNotifier.Notify(createdElements);
+                _changeNotifier.RaiseCurvesChanged(createdElements);
 
             t.Commit();
         }
@@ -137,7 +137,7 @@ internal sealed class CurveDrawingController : ICurveTypeSetter
             t.Dispose();
         }
         // Runs after the transaction closes, even when no element was created.
-        _toolConfigurator.Configure();
+        _toolConfigurator.Complete();
         return createdElements;
     }
 

@@ -1,3 +1,4 @@
+using CurveDrawerNS.Utils;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
@@ -5,7 +6,7 @@ using System.Linq;
 using Autodesk.Revit.UI;
 using CurveDrawerNS.Entities.Common.XYZComparerNS;
 using CurveDrawerNS.Misc;
-using CurveDrawerNS.Utils;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class CurveDrawingController2 : IReferenceExecutor
 {
@@ -98,7 +99,7 @@ internal sealed partial class CurveDrawingController2 : IReferenceExecutor
     /// <summary>
     /// Returns the default tuple (null diameter) when no guide curve is active.
     /// </summary>
-    public (double? Diameter, hc Placement) GetDiameterAndPlacement()
+    public (double? Diameter, CurveModifyOptions Placement) GetDiameterAndPlacement()
     {
         return _currentGuideCurve?.GetViewState() ?? default;
     }
@@ -157,7 +158,7 @@ internal sealed partial class CurveDrawingController2 : IReferenceExecutor
         if (lineType == EnvCurveType.Undefined) return null;
 
         var selectedWholeCircularConnectedSet = GeomUtils.IsOnlyOneConnectedSet(curves);
-        _currentGuideCurve = _hllFactory.CreateHllGuideCurve(_uiApp, lineType);
+        _currentGuideCurve = _hllFactory.Create(_uiApp, lineType);
         // Only a single picked arc, ellipse, or line whose element has no exits or no entries gets
         // the collapsed, visible state.
         var isSmartDraggWhenHeld = IsSmartDragWhenHeld(references, curves);
@@ -376,7 +377,7 @@ internal sealed partial class CurveDrawingController2 : IReferenceExecutor
 
     private Curve GetCurve(Reference reference)
     {
-        var curve = _shapeManager.UpdateShape(reference);
+        var curve = _shapeManager.FindCurve(reference);
         return curve;
     }
 }

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.Data;
 using CurveDrawerNS.Entities.PreviewNS;
-using CurveDrawerNS.Entities.PreviewNS.AssociatedSpiralsManagerNS.Entities;
 using CurveDrawerNS.Entities.PreviewNS.SequencesManagerNS.Entities;
 using CurveDrawerNS.Entities.PreviewNS.SequencesManagerNS.Entities.Data;
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveDrawingState
 {

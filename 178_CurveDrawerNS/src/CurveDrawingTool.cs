@@ -9,9 +9,32 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Point = System.Drawing.Point;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class CurveDrawingTool : IElementSelectionFilter
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveDrawingTool(UIApplication uiApplication)
+    {
+        this.selection = uiApplication.ActiveUIDocument.Selection;
+        this.doc = uiApplication.ActiveUIDocument.Document;
+        this.uiApp = uiApplication;
+        this.curveTypeSelector = ServiceLocator.Get<ICurveTypeSelector>();
+        this.viewProjector = ServiceLocator.Get<IViewProjector>();
+        this.pluginHost = ServiceLocator.Get<IPluginHost>();
+        this.directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this.pointConverter = ServiceLocator.Get<IPointConverter>();
+        this.localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this.mouseHookService = ServiceLocator.Get<MouseHookService>();
+        this.changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this.pointWriter = ServiceLocator.Get<DocumentPointWriter>();
+        this.viewNavigator = ServiceLocator.Get<IViewNavigator>();
+        this.toggleState = ServiceLocator.Get<IToggleState>();
+    }
+
     /// <summary>
     /// One millimetre expressed in Revit internal units (feet): 1 / 304.8.
     /// </summary>
@@ -62,7 +85,7 @@ internal sealed partial class CurveDrawingTool : IElementSelectionFilter
         if (!CheckDistance(pt1, pt2))
             return false;
         Line curve = GetLine(pt1, pt2);
-        double offset = pluginHost.GetOffset().GetValueOrDefault();
+        double offset = pluginHost.GetOffsetValue().GetValueOrDefault();
         // Offsetting uses the work plane normal, so a positive offset shifts the line to one side
         // within that plane.
         Line curve_Offseted = OffsetLine(curve, offset, viewProjector.Project8().BasisZ);
@@ -73,7 +96,7 @@ internal sealed partial class CurveDrawingTool : IElementSelectionFilter
         // needs cutting back to the intersection.
         if (Math.Abs(offset) > OffsetTolerance)
             lineWS = TrimToPrevious(lineWS, endpoint.GetCurve() as Line, endpoint.GetElement());
-        double? filletRadius = pluginHost.GetFilletRadius();
+        double? filletRadius = pluginHost.GetRadiusValue();
         if (filletRadius.HasValue)
             offsetCurve = MakeFillet(endpoint, filletRadius.Value);
         // The new line becomes the start for the next segment.
@@ -105,7 +128,7 @@ internal sealed partial class CurveDrawingTool : IElementSelectionFilter
         using (Transaction transaction = new Transaction(doc, "#MakeHightlightedPoint"))
         {
             transaction.Start();
-            pointWriter.MakeHighLightedPoint(uiApp.ActiveUIDocument, ptProposed);
+            pointWriter.AddCurvesAt(uiApp.ActiveUIDocument, ptProposed);
             transaction.Commit();
         }
     }
@@ -132,11 +155,11 @@ internal sealed partial class CurveDrawingTool : IElementSelectionFilter
             transaction.Start("#DisplaySymbols");
             List<CurvesChangedArgs> changes = new List<CurvesChangedArgs>
             {
-                new CurvesChangedArgs(directShapeManager.GetCurve(new Reference(endpoint.GetElement())),
-                    directShapeManager.GetCurve(new Reference(endpoint.GetElement())), previousTrimmed)
+                new CurvesChangedArgs(directShapeManager.FindElement(new Reference(endpoint.GetElement())),
+                    directShapeManager.FindCurve(new Reference(endpoint.GetElement())), previousTrimmed)
             };
             directShapeManager.UpdateShape(endpoint.GetElement() as DirectShape, previousTrimmed);
-            changeNotifier.NotifyChanged(changes);
+            changeNotifier.RaiseCurvesChanged(changes);
             transaction.Commit();
         }
         return fillet;
@@ -246,13 +269,13 @@ internal sealed partial class CurveDrawingTool : IElementSelectionFilter
         // Ignores moves smaller than 1 mm from the start point, which would produce a zero-length
         // line.
         if (ptInitial != null && ptProposed.DistanceTo(ptInitial) < Tolerance1mm) return;
-        double? offset = pluginHost.GetOffset();
+        double? offset = pluginHost.GetOffsetValue();
         // The start point may be null before the first pick, so only non-null points are used.
         List<XYZ> points = new List<XYZ> { ptInitial, ptProposed }.Where(p => p != null).ToList();
-        IList<Curve> curves = new EnvironmentCurveFactory(points, EnvCurveType.Line, transform_PickPoint, offset, pluginHost.GetFilletRadius()).CreateCurves();
+        IList<Curve> curves = new EnvironmentCurveFactory(points, EnvCurveType.Line, transform_PickPoint, offset, pluginHost.GetRadiusValue()).CreateCurves();
         List<Curve> availableCurves = curves.Where(c => c != null).ToList();
         curveShape.Regenerate(availableCurves, offset);
-        changeNotifier.NotifyChanged(availableCurves);
+        changeNotifier.RaiseCurvesChanged(availableCurves);
     }
 
     private XYZ GetXYZOnPlane(Point pointMouseUser, UIView uiview)
@@ -331,4 +354,19 @@ internal sealed partial class CurveDrawingTool : IElementSelectionFilter
     }
 
     #endregion IPointCreator
+
+    /// <summary>
+    /// The point picked after a highlighted point; null when the pick is cancelled.
+    /// </summary>
+    private XYZ PickAlignedPoint(XYZ highlighted)
+    {
+        try
+        {
+            return selection.PickPoint();
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        {
+            return null;
+        }
+    }
 }

@@ -6,11 +6,31 @@ using CurveDrawerNS.Misc;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 ///     Get Remote <see cref="Autodesk.Revit.DB.Curve"/>  from the line. It make the 2nd part of the vertical shifting line.
 /// </summary>
 internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveDrawingTool2(UIApplication uiApplication)
+    {
+        this._selection = uiApplication.ActiveUIDocument.Selection;
+        this._document = uiApplication.ActiveUIDocument.Document;
+        this._uiApplication = uiApplication;
+        this._uIController = ServiceLocator.Get<ICurveTypeSelector>();
+        this._viewProjector = ServiceLocator.Get<IViewProjector>();
+        this._appsetting = ServiceLocator.Get<IPluginHost>();
+        this._transactions = ServiceLocator.Get<IDirectShapeManager>();
+        this._pointConverter = ServiceLocator.Get<IPointConverter>();
+        this._taskUserInput = ServiceLocator.Get<ILocalizedStrings>();
+        this._mouseHookService = ServiceLocator.Get<MouseHookService>();
+        this._changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+    }
+
     private Line _remoteLine;
     private readonly Selection _selection;
     private readonly Document _document;
@@ -64,7 +84,7 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
 
         // A missing offset counts as 0, and the offset is applied in the plane whose normal is
         // BasisZ of the projector's transform.
-        double offset = _appsetting.GetOffset().GetValueOrDefault() ;
+        double offset = _appsetting.GetOffsetValue().GetValueOrDefault() ;
         Line revoutPut = GetOffsetLine_React2DrawingPlane( remoteDirectionLine , offset , _viewProjector.Project8().BasisZ ) ;
         if ( revoutPut == null ) { return false ; }
 
@@ -97,7 +117,7 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
         Element curveReferenceElement = null ;
         // A reference element is passed on only when referencing is enabled; otherwise null is
         // used.
-        if ( _appsetting.IsReferenceEnabled() ) {
+        if ( _appsetting.IsChainActive() ) {
             curveReferenceElement = curveOffset.GetElement() ;
         }
 
@@ -141,7 +161,7 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
                         output.secondLine = Line.CreateBound( projection.XYZPoint , output.fourthLine.GetEndPoint( 1 ) ) ;
                         // The base point is the intersection of the full reference line and the
                         // full remote line. Without an intersection, null is returned.
-                        XYZ _2nd_Intersection_Point = CurveIntersector.GetIntersects( output.thirdLine , output.fourthLine ).FirstOrDefault() ;
+                        XYZ _2nd_Intersection_Point = CurveIntersector.GetIntersections( output.thirdLine , output.fourthLine ).FirstOrDefault() ;
                         if ( _2nd_Intersection_Point != null ) {
                             output.basePoint = _2nd_Intersection_Point ;
                             return output ;
@@ -166,7 +186,7 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
         var unbound_line_Hoz = Line.CreateUnbound( line_Hoz.Origin , line_Hoz.Direction ) ;
         var unbound_line_PickedRemote = Line.CreateUnbound( line_pickedRemote.Origin , line_pickedRemote.Direction ) ;
 
-        XYZ pickedPointRemote = CurveIntersector.GetIntersects( unbound_line_Hoz , unbound_line_PickedRemote ).FirstOrDefault() ;
+        XYZ pickedPointRemote = CurveIntersector.GetIntersections( unbound_line_Hoz , unbound_line_PickedRemote ).FirstOrDefault() ;
         if ( pickedPointRemote == null ) return line_Hoz ;
         // A crossing within 1 mm of the offset line's far end would leave a segment too short to
         // build, so null is returned and the caller treats this as failure.
@@ -230,13 +250,13 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
         // No preview is drawn while the cursor is within 1 mm of the base point.
         if ( basePoint != null && projectedPoint.DistanceTo( basePoint ) < 0.0032808398950131233 ) { return ; }
 
-        double? offset = _appsetting.GetOffset() ;
-        IList<Curve> createdCurves = new EnvironmentCurveFactory( new List<XYZ>() { basePoint , projectedPoint }.Where( x => x != null ).ToList() , EnvCurveType.InscribedCurve , transform , offset , _appsetting.IsVisible() ).CreateCurves() ;
+        double? offset = _appsetting.GetOffsetValue() ;
+        IList<Curve> createdCurves = new EnvironmentCurveFactory( new List<XYZ>() { basePoint , projectedPoint }.Where( x => x != null ).ToList() , EnvCurveType.InscribedCurve , transform , offset , _appsetting.GetRadiusValue() ).CreateCurves() ;
         List<Curve> curves = createdCurves.Where( x => x != null ).ToList() ;
 
         AlignmentPanelViewModel appSettingViewModel = _appsetting?.Configure( (Document) null , Plugin.Ultimate ) as AlignmentPanelViewModel ;
         if ( ( referenceElement?.IsValidObject ).GetValueOrDefault() && appSettingViewModel?.AlignmentToolsViewModel?.CurrentCurveSettings != null ) {
-            Curve referenceCurve = _transactions.GetCurve( new Reference( referenceElement ) ) ;
+            Curve referenceCurve = _transactions.FindCurve( new Reference( referenceElement ) ) ;
             if ( referenceCurve != null ) {
                 // The preview curve runs from the reference start through the base point to the
                 // cursor, matching the point order used for the final curve.
@@ -249,7 +269,7 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
         }
 
         curveShape.Regenerate( curves , offset ) ;
-        _changeNotifier.NotifyCurvesChanged( curves ) ;
+        _changeNotifier.RaiseCurvesChanged( curves ) ;
     }
 
     private XYZ GetOffsetPoint( CurveShape curveShape , XYZ point ) {
@@ -268,7 +288,7 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
         try {
             return _selection.PickPoint() ;
         } catch {
-            if ( _uIController.CurrEditCommand().Equals( ModifyMode.DrawCurve ) && _uIController.CurveType.Equals( CurveDrawerNS.Misc.EnvCurveType.InscribedCurve ) ) {
+            if ( _uIController.GetModifyMode().Equals( ModifyMode.DrawCurve ) && _uIController.CurveType.Equals( CurveDrawerNS.Misc.EnvCurveType.InscribedCurve ) ) {
                 _uIController.Apply( ModifyMode.CurveSelection ) ;
             }
             return null ;

@@ -6,6 +6,7 @@ using System.Linq;
 using Autodesk.Revit.UI.Selection;
 using CurveDrawerNS.Entities.Common.ViewNavigatorNS;
 using CurveDrawerNS.Entities.SelectionProviderNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Template for editing curves held in direct shapes: subclasses supply the drawer, the curve
@@ -136,7 +137,7 @@ internal class CurveDrawingTool3
 		}
 
 		// Runs after the commit, outside the transaction.
-		toolConfigurator.Configure();
+		toolConfigurator.Complete();
 	}
 
 	private void UpdateShapes( IList<Reference> references ,
@@ -175,13 +176,13 @@ internal class CurveDrawingTool3
 
 			// The curve is read back after UpdateShape, so both the reference and id lookups give
 			// the stored state.
-			changes.Add( new CurvesChangedArgs( directShapeManager.GetCurve( new Reference( ds ) ) ,
+			changes.Add( new CurvesChangedArgs( directShapeManager.FindElement( new Reference( ds ) ) ,
 												directShapeManager.GetCurve( ds.Id ) ,
 												newCurves[i] ) );
 		}
 
 		if( ListHelper.HasAny( changes ) )
-			changeNotifier.Call( changes );
+			changeNotifier.RaiseCurvesChanged( changes );
 	}
 
 	private XYZ PickPoint( IList<Reference> references ,
@@ -217,15 +218,15 @@ internal class CurveDrawingTool3
 				drawer.AddModelChanged( localizedStrings.Clear );
 				drawer.AddModelAdded( localizedStrings.Load );
 				drawer.AddModelChanged( mouseHookService.Release );
-				drawer.AddModelAdded( mouseHookService.Hook );
+				drawer.AddModelAdded( mouseHookService.Update );
 				drawer.AddModelAdded( OnDrawerToggled );
 				drawer.AddModelChanged( toggleState.Refresh );
 				drawer.AddModelAdded( toggleState.SetEnabled );
 			}
 
 			localizedStrings.Reset();
-			mouseHookService.Install();
-			mouseHookService.Hook( moveHandler );
+			mouseHookService.Activate();
+			mouseHookService.PointChanged +=  moveHandler ;
 
 			// Draw a first preview at the current cursor so it shows before any mouse movement.
 			Preview( System.Windows.Forms.Cursor.Position ,
@@ -259,7 +260,7 @@ internal class CurveDrawingTool3
 			toggleState.SetEnabled();
 			drawer.RemoveModelChanged( toggleState.Refresh );
 			drawer.RemoveModelAdded( toggleState.SetEnabled );
-			mouseHookService.Unhook( moveHandler );
+			mouseHookService.PointChanged -=  moveHandler ;
 			mouseHookService.Release();
 			localizedStrings.Clear();
 
@@ -281,7 +282,7 @@ internal class CurveDrawingTool3
 		{
 			curveTypeSelector.Apply( PickStatus.None );
 			XYZ point = selection.PickPoint();
-			PickStatus status = curveTypeSelector.GetStatus();
+			PickStatus status = curveTypeSelector.GetPickStatus();
 
 			if( !status.Equals( PickStatus.Enter ) ) return point;
 
@@ -411,6 +412,6 @@ internal class CurveDrawingTool3
 
 	private Curve GetCurve( Reference reference )
 	{
-		return directShapeManager.GetCurve( reference );
+		return directShapeManager.FindCurve( reference );
 	}
 }

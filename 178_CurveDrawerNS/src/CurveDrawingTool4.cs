@@ -8,9 +8,33 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Point = System.Drawing.Point;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveDrawingTool4 : IElementSelectionFilter
 {
+    /// <summary>
+    /// The document and the selection come from the application (none without one: the arc builder is
+    /// also used on its own), the services from the drawer's container.
+    /// </summary>
+    public CurveDrawingTool4(UIApplication uiApplication)
+    {
+        this.selection = uiApplication?.ActiveUIDocument?.Selection;
+        this.curveTypeSelector = ServiceLocator.Get<ICurveTypeSelector>();
+        this.doc = uiApplication?.ActiveUIDocument?.Document;
+        this.uiapp = uiApplication;
+        this.viewProjector = ServiceLocator.Get<IViewProjector>();
+        this.drawerFactory = ServiceLocator.Get<CurveDrawerFactory>();
+        this.pluginHost = ServiceLocator.Get<IPluginHost>();
+        this.directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this.pointConverter = ServiceLocator.Get<IPointConverter>();
+        this.localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this.mouseHook = ServiceLocator.Get<MouseHookService>();
+        this.changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this.pointWriter = ServiceLocator.Get<DocumentPointWriter>();
+        this.viewNavigator = ServiceLocator.Get<IViewNavigator>();
+        this.toggleState = ServiceLocator.Get<IToggleState>();
+    }
+
     private const double OneMillimeter = 0.0032808398950131233;
 
     private Curve curve;
@@ -50,10 +74,10 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
         if (tup is null)
             return false;
         var tupUI = viewProjector.Project2(tup);
-        curve = new EnvironmentCurveFactory(new List<XYZ> { stpUI, supUI, tupUI }, EnvCurveType.ArcByThreePoints, viewProjector.Project8(), pluginHost.GetCurveOffset(), default(double?)).CreateCurves().FirstOrDefault();
+        curve = new EnvironmentCurveFactory(new List<XYZ> { stpUI, supUI, tupUI }, EnvCurveType.ArcByThreePoints, viewProjector.Project8(), pluginHost.GetOffsetValue(), default(double?)).CreateCurves().FirstOrDefault();
         if (curve is null)
             return false;
-        double offset = pluginHost.GetCurveOffset().GetValueOrDefault();
+        double offset = pluginHost.GetOffsetValue().GetValueOrDefault();
         // Offsets within 1e-05 count as zero and skip the trim.
         if (Math.Abs(offset) > 1e-05)
             curve = CorrectArcInPossibleOffsetCase(curve, endpoint.GetCurve() as Arc, endpoint.GetElement());
@@ -79,9 +103,9 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
         using (Transaction t = new Transaction(doc))
         {
             t.Start(StringCache.Get(1629212069));
-            var csChangedArgs = new List<CurvesChangedArgs> { new CurvesChangedArgs(directShapeManager.UpdateShape(new Reference(revitSelectionElement)), directShapeManager.UpdateShape(new Reference(revitSelectionElement)), shiftedOriginal) };
+            var csChangedArgs = new List<CurvesChangedArgs> { new CurvesChangedArgs(directShapeManager.FindElement(new Reference(revitSelectionElement)), directShapeManager.FindCurve(new Reference(revitSelectionElement)), shiftedOriginal) };
             directShapeManager.UpdateShape(revitSelectionElement as DirectShape, shiftedOriginal);
-            changeNotifier.Notify(csChangedArgs);
+            changeNotifier.RaiseCurvesChanged(csChangedArgs);
             t.Commit();
         }
         // The caller gets the trimmed new arc; the shifted existing arc has already been written
@@ -113,7 +137,7 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
         using (Transaction t = new Transaction(doc, StringCache.Get(1629213604)))
         {
             t.Start();
-            pointWriter.Write(uiapp.ActiveUIDocument, stp);
+            pointWriter.AddCurvesAt(uiapp.ActiveUIDocument, stp);
             t.Commit();
         }
     }
@@ -137,8 +161,8 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
         using (Transaction t = new Transaction(doc, StringCache.Get(1629213604)))
         {
             t.Start();
-            pointWriter.Write(uiapp.ActiveUIDocument, stp);
-            pointWriter.Write(uiapp.ActiveUIDocument, stp, sup);
+            pointWriter.AddCurvesAt(uiapp.ActiveUIDocument, stp);
+            pointWriter.AddCurvesBetween(uiapp.ActiveUIDocument, stp, sup);
             t.Commit();
         }
     }
@@ -154,18 +178,18 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
         {
             viewDrawer.Activate();
             viewDrawer.ApplyToUi();
-            viewDrawer.AddModelChanged(mouseHook.Stop);
-            viewDrawer.AddModelAdded(mouseHook.Hook);
-            mouseHook.Start();
-            mouseHook.Hook(mouseAction1);
+            viewDrawer.AddModelChanged(mouseHook.Deactivate);
+            viewDrawer.AddModelAdded(mouseHook.Update);
+            mouseHook.Activate();
+            mouseHook.PointChanged += mouseAction1;
             viewDrawer.AddModelChanged(localizedStrings.Clear);
-            viewDrawer.AddModelAdded(localizedStrings.Load);
+            viewDrawer.AddModelAdded(new System.Action<bool>(localizedStrings.Load));
             localizedStrings.Reset();
             toggleState.SetEnabled(uiapp, false);
             viewDrawer.AddModelChanged(toggleState.Refresh);
-            viewDrawer.AddModelAdded(toggleState.SetEnabled);
+            viewDrawer.AddModelAdded(new System.Action<bool>(toggleState.SetEnabled));
             // Hook(5) is only called for the third-point pick, not for the second.
-            mouseHook.Hook(5);
+            mouseHook.Update(5);
             return PickThirdPoint(viewDrawer, stp, sup, ucsTransform);
         }
         catch
@@ -184,7 +208,7 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
                 return null;
             // The preview arc is drawn with the offset applied, so it is shifted back to get the
             // endpoints the user actually picked.
-            var priorArc = GetPriorOffsetArcCreator(arcs, pluginHost.GetCurveOffset());
+            var priorArc = GetPriorOffsetArcCreator(arcs, pluginHost.GetOffsetValue());
             if (priorArc is null)
                 return null;
 
@@ -201,10 +225,10 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
         {
             toggleState.SetEnabled();
             viewDrawer.RemoveModelChanged(toggleState.Refresh);
-            viewDrawer.RemoveModelAdded(toggleState.SetEnabled);
+            viewDrawer.RemoveModelAdded(new System.Action<bool>(toggleState.SetEnabled));
             localizedStrings.Clear();
-            mouseHook.Unhook(mouseAction1);
-            mouseHook.Stop();
+            mouseHook.PointChanged -= mouseAction1;
+            mouseHook.Deactivate();
             viewDrawer.RefreshView();
             viewDrawer.Deactivate();
             uiapp.ActiveUIDocument.UpdateAllOpenViews();
@@ -248,11 +272,11 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
         // left as it was.
         if (!(stp is null) && ptInFront.DistanceTo(stp) < OneMillimeter)
             return;
-        double? curveOffset = pluginHost.GetCurveOffset();
-        var scaledScreenLines = new EnvironmentCurveFactory(new List<XYZ> { stp, sup, ptInFront }.Where(xyz => xyz != null).ToList(), EnvCurveType.ArcByThreePoints, ucsTransform, curveOffset, pluginHost.GetRelativeHeight()).CreateCurves()
+        double? curveOffset = pluginHost.GetOffsetValue();
+        var scaledScreenLines = new EnvironmentCurveFactory(new List<XYZ> { stp, sup, ptInFront }.Where(xyz => xyz != null).ToList(), EnvCurveType.ArcByThreePoints, ucsTransform, curveOffset, pluginHost.GetModifyOffsetValue()).CreateCurves()
             .Where(curve => curve != null).ToList();
         viewDrawer.Regenerate(scaledScreenLines.Where(curve => curve != null).ToList(), curveOffset);
-        changeNotifier.Notify(scaledScreenLines);
+        changeNotifier.RaiseCurvesChanged(scaledScreenLines);
     }
 
     /// <summary>
@@ -353,16 +377,16 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
         {
             viewDrawer.Activate();
             viewDrawer.ApplyToUi();
-            viewDrawer.AddModelChanged(mouseHook.Stop);
-            viewDrawer.AddModelAdded(mouseHook.Hook);
-            mouseHook.Start();
-            mouseHook.Hook(mouseAction1);
+            viewDrawer.AddModelChanged(mouseHook.Deactivate);
+            viewDrawer.AddModelAdded(mouseHook.Update);
+            mouseHook.Activate();
+            mouseHook.PointChanged += mouseAction1;
             viewDrawer.AddModelChanged(localizedStrings.Clear);
-            viewDrawer.AddModelAdded(localizedStrings.Load);
+            viewDrawer.AddModelAdded(new System.Action<bool>(localizedStrings.Load));
             localizedStrings.Reset();
             toggleState.SetEnabled(uiapp, false);
             viewDrawer.AddModelChanged(toggleState.Refresh);
-            viewDrawer.AddModelAdded(toggleState.SetEnabled);
+            viewDrawer.AddModelAdded(new System.Action<bool>(toggleState.SetEnabled));
             return PickSecondPoint(viewDrawer, stp_3, ucsTransform);
         }
         catch
@@ -383,10 +407,10 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
         {
             toggleState.SetEnabled();
             viewDrawer.RemoveModelChanged(toggleState.Refresh);
-            viewDrawer.RemoveModelAdded(toggleState.SetEnabled);
+            viewDrawer.RemoveModelAdded(new System.Action<bool>(toggleState.SetEnabled));
             localizedStrings.Clear();
-            mouseHook.Unhook(mouseAction1);
-            mouseHook.Stop();
+            mouseHook.PointChanged -= mouseAction1;
+            mouseHook.Deactivate();
             viewDrawer.RefreshView();
             viewDrawer.Deactivate();
             uiapp.ActiveUIDocument.UpdateAllOpenViews();
@@ -427,11 +451,11 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
     {
         if (!(stp is null) && sup.DistanceTo(stp) < OneMillimeter)
             return;
-        double? curveOffset = pluginHost.GetCurveOffset();
-        var curves = new EnvironmentCurveFactory(new List<XYZ> { stp, sup }.Where(xyz => xyz != null).ToList(), EnvCurveType.Line, ucsTransform, curveOffset, pluginHost.GetRelativeHeight()).CreateCurves()
+        double? curveOffset = pluginHost.GetOffsetValue();
+        var curves = new EnvironmentCurveFactory(new List<XYZ> { stp, sup }.Where(xyz => xyz != null).ToList(), EnvCurveType.Line, ucsTransform, curveOffset, pluginHost.GetModifyOffsetValue()).CreateCurves()
             .Where(curve => curve != null).ToList();
         viewDrawer.Regenerate(curves, curveOffset);
-        changeNotifier.Notify(curves);
+        changeNotifier.RaiseCurvesChanged(curves);
     }
 
     /// <summary>

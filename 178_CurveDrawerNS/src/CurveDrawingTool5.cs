@@ -8,9 +8,30 @@ using JetBrains.Annotations;
 using CurveDrawerNS.Entities.Data;
 using CurveDrawerNS.Misc;
 using Point = System.Drawing.Point;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveDrawingTool5 : IElementSelectionFilter
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveDrawingTool5(UIApplication uiApplication)
+    {
+        this._selection = uiApplication.ActiveUIDocument.Selection;
+        this._selectionFilterFactory = ServiceLocator.Get<SelectionFilterFactory>();
+        this._document = uiApplication.ActiveUIDocument.Document;
+        this._uiapp = uiApplication;
+        this._curveTypeSelector = ServiceLocator.Get<ICurveTypeSelector>();
+        this._viewProjector = ServiceLocator.Get<IViewProjector>();
+        this._curveDrawerFactory = ServiceLocator.Get<CurveDrawerFactory>();
+        this._pointConverter = ServiceLocator.Get<IPointConverter>();
+        this._localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this._pluginHost = ServiceLocator.Get<IPluginHost>();
+        this._mouseHookService = ServiceLocator.Get<MouseHookService>();
+        this._changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+    }
+
     [CanBeNull]
     private Curve _curve;
 
@@ -102,7 +123,7 @@ internal sealed class CurveDrawingTool5 : IElementSelectionFilter
         try
         {
             _localizedStrings.Reset();
-            var pickedReference = _selection.PickObject(ObjectType.PointOnElement, _selectionFilterFactory.Create(_uiapp));
+            var pickedReference = _selection.PickObject(ObjectType.PointOnElement, _selectionFilterFactory.CreateConnectedPointFilter(_uiapp));
             var curve = _document.GetElement(pickedReference).GetGeometryObjectFromReference(pickedReference) as Curve;
             if (curve == null)
             {
@@ -151,8 +172,8 @@ internal sealed class CurveDrawingTool5 : IElementSelectionFilter
         Action<Point> onMouseMove = point => UpdatePreview(point, preview, startPoint, tangent);
         try
         {
-            _mouseHookService.Start();
-            _mouseHookService.Subscribe(onMouseMove);
+            _mouseHookService.Activate();
+            _mouseHookService.PointChanged += onMouseMove;
             preview.Activate();
             preview.SetCollapsed(false);
             _localizedStrings.Reset();
@@ -173,8 +194,8 @@ internal sealed class CurveDrawingTool5 : IElementSelectionFilter
         }
         finally
         {
-            _mouseHookService.Unsubscribe(onMouseMove);
-            _mouseHookService.Stop();
+            _mouseHookService.PointChanged -= onMouseMove;
+            _mouseHookService.Deactivate();
             preview.Deactivate();
             _localizedStrings.Clear();
         }
@@ -208,14 +229,14 @@ internal sealed class CurveDrawingTool5 : IElementSelectionFilter
             return;
         }
 
-        var offset = _pluginHost.GetOffset();
+        var offset = _pluginHost.GetOffsetValue();
         // A null arc is filtered out, so the preview simply shows nothing.
         var curves = new List<Curve> {new TangentArcBuilder(startPoint, projectedPoint, tangent).BuildArc()}
             .Where(x => x != null)
             .ToList();
 
         preview.Regenerate(curves, offset);
-        _changeNotifier.Notify(curves);
+        _changeNotifier.RaiseCurvesChanged(curves);
     }
 
     public IList<Curve> GetCurves()

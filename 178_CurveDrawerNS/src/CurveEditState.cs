@@ -1,4 +1,5 @@
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Holds the current edit mode, pick status, modify type, curve type and reversal flag; setters

@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Finds the curve elements whose end points coincide with a given point or with either end of a
@@ -22,7 +23,7 @@ internal sealed class CurveElementLocator : IElementSplitter
     private IList<Element> GetEnvCurveElements(IList<EnvCurveElement> curveElements, XYZ ephasisPoint)
     {
         var elements = curveElements
-            .Where(e => hascurve(e.Curve, ephasisPoint))
+            .Where(e => hascurve(e.OriginalCurve, ephasisPoint))
             .Select(e => _document.GetElement(e.ElementId))
             .ToList();
         return elements;
@@ -95,13 +96,13 @@ internal sealed class CurveElementLocator : IElementSplitter
 
     private Curve GetCurve(Element element)
     {
-        var curve=_curveController.CurveCache(element.Id);
+        var curve=_curveController.GetCurve(element.Id);
         return curve;
     }
 
     private IList<EnvCurveElement> GetEnvCurveElements()
     {
-        var curveElements = _curveController.EnvCurveElements();
+        var curveElements = _curveController.GetAllElements();
         return curveElements;
     }
 }

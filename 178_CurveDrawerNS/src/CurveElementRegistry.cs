@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
-using CurveDrawerNS.Entities.RevitCurveToolsNS;
-using EnvShortcutsNS.Entities;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Cache of the add-in's DirectShape curve elements keyed by the numeric element id.
@@ -20,7 +19,7 @@ internal sealed class CurveElementRegistry : IDirectShapeManager
 	public CurveElementRegistry(ElementFilterFactory filterByCategoryEvent)
 	{
 		curveElements = new Dictionary<long, EnvCurveElement>();
-		filter = filterByCategoryEvent.GetFromCategory();
+		filter = filterByCategoryEvent.CreateFilter();
 	}
 
 	/// <summary>

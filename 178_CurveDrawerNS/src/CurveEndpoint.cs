@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Captures the end (parameter 1) of a curve and the tangent there, used as the drag origin and

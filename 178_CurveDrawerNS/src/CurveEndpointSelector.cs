@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Edits one picked curve: dragging its start or end point rotates and scales the whole curve, and
@@ -16,7 +17,7 @@ internal sealed class CurveEndpointSelector : CurveDrawingTool3
 
 	protected override CurveShape CreateDrawer(DrawOptions x)
 	{
-		CurvePreview curvePreview = new CurvePreview(uiApplication);
+		CurveShape curvePreview = new CurveShape(uiApplication);
 		bool flag = x.Equals(DrawOptions.StartPoint) || x.Equals(DrawOptions.EndPoint);
 		// For endpoint drags the preview is created collapsed. The flag uses the same rule as
 		// OnBeforePick.
@@ -197,7 +198,7 @@ internal sealed class CurveEndpointSelector : CurveDrawingTool3
 			IList<XYZ> list = GetPointsToMark(curve, toGetWithoutReference, tool);
 			foreach (XYZ item in list)
 			{
-				drawingContext.MarkPoint(uiApplication.ActiveUIDocument, item);
+				drawingContext.AddCurvesAt(uiApplication.ActiveUIDocument, item);
 			}
 			// Regenerate so the new markers appear before the next pick.
 			document.Regenerate();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
 using CurveDrawerNS.Entities.SelectionProviderNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Hub for four unrelated notifications; each Raise method only invokes its own event and does

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Misc;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 sealed partial class CurveFactory2
 {

@@ -11,6 +11,7 @@ using CurveDrawerNS.Entities.MultilangManagerNS;
 using static CurveDrawerNS.Entities.MultilangManagerNS.MultiLangKey;
 using Line = Autodesk.Revit.DB.Line;
 using Point = System.Drawing.Point;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Fillets two picked straight direct-shape curves and trims both to meet the fillet. The result is
@@ -18,6 +19,29 @@ using Point = System.Drawing.Point;
 /// </summary>
 internal sealed class CurveFilletCommand : IElementSelectionFilter
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveFilletCommand(UIApplication uiApplication)
+    {
+        this._uiApp = uiApplication;
+        this._selection = uiApplication.ActiveUIDocument.Selection;
+        this._document = uiApplication.ActiveUIDocument.Document;
+        this._selectionFilterFactory = ServiceLocator.Get<SelectionFilterFactory>();
+        this._viewProjector = ServiceLocator.Get<IViewProjector>();
+        this._pluginHost = ServiceLocator.Get<IPluginHost>();
+        this._curveTypeSelector = ServiceLocator.Get<ICurveTypeSelector>();
+        this._curveDrawerFactory = ServiceLocator.Get<CurveDrawerFactory>();
+        this._directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this._pointConverter = ServiceLocator.Get<IPointConverter>();
+        this._localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this._mouseHookService = ServiceLocator.Get<MouseHookService>();
+        this._changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this._toggleState = ServiceLocator.Get<IToggleState>();
+        this._translator = ServiceLocator.Get<IMultiLangTranslator>();
+    }
+
     private readonly UIApplication _uiApp;
     private Curve _curve;
     private readonly Selection _selection;
@@ -61,7 +85,7 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
         {
             // A typed radius skips the interactive drag entirely. A radius that yields no fillet
             // (null) fails without offering a pick.
-            var inputedRadius = _pluginHost.GetFilletRadius();
+            var inputedRadius = _pluginHost.GetRadiusValue();
             if (inputedRadius.HasValue)
             {
                 var (_, _, filletCurve) = LineFilletCalculator.ComputeFillet(line1, line2, inputedRadius.Value);
@@ -152,7 +176,7 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
                     .OrderBy(point => startExtension.Project(point).Parameter).LastOrDefault();
                 var trimmedLine1 = Line.CreateBound(farPointOnLine1, fillet.GetEndPoint(0));
                 trimmedLine1.SetGraphicsStyleId(line1.GraphicsStyleId);
-                changes.Add(new CurvesChangedArgs(_directShapeManager.GetCurve(firstReference), _directShapeManager.GetCurve(firstReference), trimmedLine1));
+                changes.Add(new CurvesChangedArgs(_directShapeManager.FindElement(firstReference), _directShapeManager.FindCurve(firstReference), trimmedLine1));
                 _directShapeManager.UpdateShape(_document.GetElement(firstReference) as DirectShape, trimmedLine1);
 
                 // At the fillet end the tangent already points away from the fillet toward line2,
@@ -165,10 +189,10 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
                 // This keeps the chain continuous from line1 through the fillet to line2.
                 var trimmedLine2 = Line.CreateBound(fillet.GetEndPoint(1), farPointOnLine2);
                 trimmedLine2.SetGraphicsStyleId(line2.GraphicsStyleId);
-                changes.Add(new CurvesChangedArgs(_directShapeManager.GetCurve(secondReference), _directShapeManager.GetCurve(secondReference), trimmedLine2));
+                changes.Add(new CurvesChangedArgs(_directShapeManager.FindElement(secondReference), _directShapeManager.FindCurve(secondReference), trimmedLine2));
                 _directShapeManager.UpdateShape(_document.GetElement(secondReference) as DirectShape, trimmedLine2);
 
-                _changeNotifier.NotifyCurvesChanged(changes);
+                _changeNotifier.RaiseCurvesChanged(changes);
                 transaction.Commit();
                 return true;
             }
@@ -182,7 +206,7 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
 
     private Line GetLine(Reference reference)
     {
-        return _directShapeManager.GetCurve(reference) as Line;
+        return _directShapeManager.FindCurve(reference) as Line;
     }
 
     /// <summary>
@@ -196,8 +220,8 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
         Action<Point> onMouseMove = point => UpdatePreviewByPickingPoint(point, drawer, firstLine, secondLine);
         try
         {
-            _mouseHookService.Start();
-            _mouseHookService.AddMouseMoveHandler(onMouseMove);
+            _mouseHookService.Activate();
+            _mouseHookService.PointChanged += onMouseMove;
             _localizedStrings.Reset();
             drawer.Activate();
             _toggleState.SetEnabled(_uiApp, false);
@@ -211,8 +235,8 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
         {
             _toggleState.SetEnabled();
             _localizedStrings.Clear();
-            _mouseHookService.RemoveMouseMoveHandler(onMouseMove);
-            _mouseHookService.Stop();
+            _mouseHookService.PointChanged -= onMouseMove;
+            _mouseHookService.Deactivate();
             drawer.Deactivate();
         }
     }
@@ -226,7 +250,7 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
             _curveTypeSelector.Apply(PickStatus.None);
             var prompt = _translator.Translate2(MsgDragArcRadius);
             var pickedPoint = _selection.PickPoint(prompt);
-            if (!_curveTypeSelector.GetState().Equals(PickStatus.Preview))
+            if (!_curveTypeSelector.GetPickStatus().Equals(PickStatus.Preview))
                 return pickedPoint;
             UpdatePreviewByPickingPoint(pickedPoint, drawer, line1, line2);
         }
@@ -234,7 +258,7 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
 
     private CurveShape CreateCurveShape()
     {
-        return IsArcFillet() ? _curveDrawerFactory.CreateCurveShape(_uiApp, EnvCurveType.Circle) : _curveDrawerFactory.CreateCurveShape(_uiApp, EnvCurveType.Hermite);
+        return IsArcFillet() ? _curveDrawerFactory.Create(_uiApp, EnvCurveType.Circle) : _curveDrawerFactory.Create(_uiApp, EnvCurveType.Hermite);
     }
 
     private void UpdatePreviewByPickingPoint(Point point, CurveShape drawer, Line line1, Line line2)
@@ -256,9 +280,9 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
         }
 
         drawer.SetGroupVisible(true);
-        var offset = _pluginHost.Configure();
+        var offset = _pluginHost.GetOffsetValue();
         drawer.Regenerate(curves, offset);
-        _changeNotifier.NotifyCurvesChanged(curves);
+        _changeNotifier.RaiseCurvesChanged(curves);
     }
 
     /// <summary>
@@ -321,7 +345,7 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
     {
         var firstUnboundLine = Line.CreateUnbound(line1.Origin, line1.Direction);
         var secondUnboundLine = Line.CreateUnbound(line2.Origin, line2.Direction);
-        var intersectionPoint = CurveIntersector.GetLinesIntersectionPoints(firstUnboundLine, secondUnboundLine).FirstOrDefault();
+        var intersectionPoint = CurveIntersector.GetIntersections(firstUnboundLine, secondUnboundLine).FirstOrDefault();
 
         if (intersectionPoint == null)
             return default;
@@ -342,14 +366,14 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
         try
         {
             _localizedStrings.Reset();
-            return _selection.PickObject(ObjectType.Element, _selectionFilterFactory.CreateLineFilter(), prompt);
+            return _selection.PickObject(ObjectType.Element, _selectionFilterFactory.CreateLineSelectionFilter(), prompt);
         }
         catch
         {
             // Cancelling the first pick while in LineFillet draw mode switches back to curve
             // selection, which ends the fillet tool. Cancelling the second pick only aborts this
             // attempt.
-            if (idx == 0 && _curveTypeSelector.GetState().Equals(ModifyMode.DrawCurve) && _curveTypeSelector.CurveType.Equals(EnvCurveType.LineFillet))
+            if (idx == 0 && _curveTypeSelector.GetModifyMode().Equals(ModifyMode.DrawCurve) && _curveTypeSelector.CurveType.Equals(EnvCurveType.LineFillet))
             {
                 _curveTypeSelector.Apply(ModifyMode.CurveSelection);
             }

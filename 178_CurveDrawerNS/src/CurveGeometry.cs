@@ -8,6 +8,7 @@ using Autodesk.Revit.UI.Selection;
 using RevitWPFConnector.Common.Extensions;
 using Point = System.Drawing.Point;
 using Rectangle = Autodesk.Revit.DB.Rectangle;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 // ReSharper disable once CheckNamespace
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveGuideTool : CurveShape
 {
@@ -16,8 +17,8 @@ internal sealed class CurveGuideTool : CurveShape
         _startLabel = new HoverBillboard(DrawOptions.Primary);
         _endLabel = new HoverBillboard(DrawOptions.Secondary);
         
-        GetTool().AddModel(_startLabel);
-        GetTool().AddModel(_endLabel);
+        GetTool().Add(_startLabel);
+        GetTool().Add(_endLabel);
     }
     
     #region Setters
@@ -35,9 +36,9 @@ internal sealed class CurveGuideTool : CurveShape
         var firstLine = newIntermediatesExposed.OfType<Line>().FirstOrDefault();
         if (firstLine is null) { return; }
         
-        _dimensionGraphic.SetHighlighted(firstLine.GetEndPoint(0), firstLine.GetEndPoint(1));
+        _dimensionGraphic.SetPoints(firstLine.GetEndPoint(0), firstLine.GetEndPoint(1));
         
-        Transform transform = Scaler.GetTransform();
+        Transform transform = Scaler.GetViewTransform();
         // The labels are lifted one unit along the view's Z basis so they sit in front of the line
         // ends.
         _startLabel.SetCenter(VectorExtensions.ToVector3(firstLine.GetEndPoint(0) + transform.BasisZ * 1d));
@@ -45,17 +46,17 @@ internal sealed class CurveGuideTool : CurveShape
         
         // A missing view scale counts as 1, so sampling density and extension length fall back to
         // unscaled values.
-        double viewScale = Scaler.GetScale().GetValueOrDefault(1d);
+        double viewScale = Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1d);
         IList<Curve> curves = offsetter.Resample
         (
             newIntermediatesExposed,
             viewScale * DetailLevel,
-            GetTool().GetBillboards().Select(billboard => billboard.GetState()).Where(xyz => xyz != null).ToList()
+            GetTool().GetItems().Select(billboard => billboard.GetState()).Where(xyz => xyz != null).ToList()
         );
 
         HelixToolkit.Wpf.SharpDX.Geometry3D geometry = UseScaledGeometry
-            ? Builder.Build3DGeometry(curves, GeometryKind.Scaled, Scaler.GetScale().GetValueOrDefault(1d))
-            : Builder.Build3DGeometry(curves, GeometryKind.Fixed, 1d);
+            ? Builder.BuildGeometry(curves, GeometryKind.Scaled, Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1d))
+            : Builder.BuildGeometry(curves, GeometryKind.Fixed, 1d);
         CurveModel.Geometry = geometry;
         
         DrawExtensions(firstLine, viewScale);
@@ -75,6 +76,6 @@ internal sealed class CurveGuideTool : CurveShape
         Line after = Line.CreateBound(line.GetEndPoint(1), line.GetEndPoint(1) + line.Direction.Normalize() * length);
         var extensions = new List<Curve> { before, after };
 
-        HandleModel.Geometry = Builder.Build3DGeometry(extensions, GeometryKind.Scaled, scale);
+        HandleModel.Geometry = Builder.BuildGeometry(extensions, GeometryKind.Scaled, scale);
     }
 }

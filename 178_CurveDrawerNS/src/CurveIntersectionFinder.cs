@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Builds candidate chains of curves that touch end to end, starting from the picked curve and
@@ -16,7 +17,7 @@ internal sealed class CurveIntersectionFinder : ICurveChainReader
     public IList<IList<Curve>> ReadChains( Document doc, Reference rf, bool isLookForChainOfArcs )
     {
         var res = new List<IList<Curve>>();
-        var curve = _directShapeManager.UpdateShape( rf );
+        var curve = _directShapeManager.FindCurve( rf );
         res.Add( new List<Curve> { curve } );
 
         // A closed curve has no free ends, so only the picked curve itself is returned.
@@ -87,7 +88,7 @@ internal sealed class CurveIntersectionFinder : ICurveChainReader
 
     private RTree.RTree<Curve> GetCurves( Document doc )
     {
-        var curves = _directShapeManager.UpdateShape();
+        var curves = _directShapeManager.GetAllCurves();
         // Endpoints within the 0.001 tolerance count as touching, so the index uses the same
         // margin.
         var res = _treeBuilder.BuildIndex( curves, 0.001 );

@@ -1,11 +1,11 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using CurveDrawerNS.Commands;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
 using RevitWPFConnector.Common.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Joins curves into a chain one at a time by matching endpoints within minDistance.

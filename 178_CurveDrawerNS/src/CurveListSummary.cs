@@ -1,8 +1,8 @@
 using CurveDrawerNS.Entities.Data;
-using RevitWpfControlCollection.Pallete_ControlsSample;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveListSummary
 {

@@ -1,7 +1,9 @@
+using CurveDrawerNS.Utils;
 using System;
 using System.Linq;
 using CurveDrawerNS.Misc;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Two-way map between tool captions and the drawing or editing action each one triggers; values

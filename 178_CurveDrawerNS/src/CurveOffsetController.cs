@@ -1,3 +1,4 @@
+using CurveDrawerNS.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,10 +14,45 @@ using CurveDrawerNS.Entities.CurveElementManagerNS;
 using CurveDrawerNS.Entities.MultilangManagerNS;
 using CurveDrawerNS.Entities.SelectionProviderNS;
 using CurveDrawerNS.Misc;
-using CurveDrawerNS.Utils;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveOffsetController : IReferenceConsumer
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveOffsetController(UIApplication uiApplication)
+    {
+        this._uiApplication = uiApplication;
+        this._pluginHost = ServiceLocator.Get<IPluginHost>();
+        this._selection = uiApplication.ActiveUIDocument.Selection;
+        this._selectionFilterFactory = ServiceLocator.Get<SelectionFilterFactory>();
+        this._modifierManager = ServiceLocator.Get<ICurveTypeSelector>();
+        this._document = uiApplication.ActiveUIDocument.Document;
+        this._uiDocument = uiApplication.ActiveUIDocument;
+        this._offsetCalculator = ServiceLocator.Get<OffsetCalculator>();
+        this._viewProjector = ServiceLocator.Get<IViewProjector>();
+        this._toolConfigurator = ServiceLocator.Get<IToolConfigurator>();
+        this._directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this._pointConverter = ServiceLocator.Get<IPointConverter>();
+        this._localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this._mouseHook = ServiceLocator.Get<MouseHookService>();
+        this._viewNavigator = ServiceLocator.Get<IViewNavigator>();
+        this._lineDrawer = ServiceLocator.Get<ILineDrawer>();
+        this._elementSplitter = ServiceLocator.Get<IElementSplitter>();
+        this._curvePairTrimmer = ServiceLocator.Get<ICurvePairTrimmer>();
+        this._elementRemover = ServiceLocator.Get<IElementRemover>();
+        this._changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this._toggleState = ServiceLocator.Get<IToggleState>();
+        this._curveEventRegistry = ServiceLocator.Get<ICurveEventRegistry>();
+        this._drawingServer = ServiceLocator.Get<IDrawingContextServer>();
+        this._inputHandler = ServiceLocator.Get<IInputHandler>();
+        this._workflow = ServiceLocator.Get<IWorkflow>();
+        this._overlay = ServiceLocator.Get<OverlayController>();
+        this._translator = ServiceLocator.Get<IMultiLangTranslator>();
+    }
+
     private readonly UIApplication _uiApplication;
     private readonly IPluginHost _pluginHost;
     private readonly Autodesk.Revit.UI.Selection.Selection _selection;
@@ -59,7 +95,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
     {
         _wallEdges = new List<ElementId>();
         pickedReferences.Clear();
-        switch (_pluginHost.GetInputMode())
+        switch (_pluginHost.GetOffsetMode())
         {
             case InputMode.Graphical:
                 ProcessGraphical();
@@ -97,7 +133,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
 
     private void ProcessSelectedLoopCurves(Reference selectedReference, IList<Reference> edgesOfSameSketch)
     {
-        var inner = _pluginHost.IsInnerOffset();
+        var inner = _pluginHost.IsActive();
         if (!inner)
         {
             ProcessSelectedLoopCurveOuter(selectedReference, edgesOfSameSketch);
@@ -115,7 +151,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
     /// </summary>
     private void ProcessSelectedLoopCurveOuter(Reference selectedReference, IList<Reference> edgesOfSameSketch)
     {
-        var selectedCurves = edgesOfSameSketch.Select(a => _directShapeManager.GetOriginalCurve(a))
+        var selectedCurves = edgesOfSameSketch.Select(a => _directShapeManager.FindCurve(a))
             .Where(a => a is not Arc)
             .ToList();
 
@@ -139,13 +175,13 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         transaction.Dispose();
 
         if (ListHelper.HasItems(args))
-            _changeNotifier.NotifyChanged(args);
+            _changeNotifier.RaiseCurvesChanged(args);
         if (ecs.Any())
-            _changeNotifier.NotifyAdded(ecs);
+            _changeNotifier.RaiseCurvesChanged(ecs);
         if (surplus.Any())
-            _changeNotifier.NotifyRemoved(surplus);
+            _changeNotifier.RaiseElementsRemoved(surplus);
 
-        _toolConfigurator.Configure();
+        _toolConfigurator.Complete();
     }
 
     /// <summary>
@@ -182,7 +218,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
 
         for (var index = offsetCurves.Count - dif; index < offsetCurves.Count; index++)
         {
-            output.Add(_directShapeManager.CreateCurveElement(offsetCurves[index]));
+            output.Add(_directShapeManager.CreateElement(offsetCurves[index]));
         }
 
         return output;
@@ -201,7 +237,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         {
             var offsetCurve = offsetCurves[index];
             var selectedReference = selectedReferences[index];
-            var envCurveElement = _directShapeManager.GetORCreateSmartCurveElementByReference(selectedReference);
+            var envCurveElement = _directShapeManager.FindElement(selectedReference);
 
             var originalCurve = envCurveElement.OriginalCurve;
             _directShapeManager.UpdateShape(selectedReference.ElementId, offsetCurve);
@@ -218,7 +254,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
     /// </summary>
     private void ProcessSelectedLoopCurveInner(Reference selectedReference, IList<Reference> edgesOfSameSketch)
     {
-        var selectedCurves = edgesOfSameSketch.Select(a => _directShapeManager.GetOriginalCurve(a))
+        var selectedCurves = edgesOfSameSketch.Select(a => _directShapeManager.FindCurve(a))
             .Where(a => a != null)
             .ToList();
 
@@ -232,14 +268,14 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         using var transaction = new Transaction(_document);
         transaction.Start(MultiLangKey.Modify.Translate());
 
-        var created = offsetCurves.Select(a => _directShapeManager.CreateCurveElement(a)).ToList();
+        var created = offsetCurves.Select(a => _directShapeManager.CreateElement(a)).ToList();
 
         transaction.Commit();
         transaction.Dispose();
 
-        _changeNotifier.NotifyAdded(created);
+        _changeNotifier.RaiseCurvesChanged(created);
 
-        _toolConfigurator.Configure();
+        _toolConfigurator.Complete();
     }
 
     /// <summary>
@@ -260,17 +296,17 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         using var transaction = new Transaction(_document);
         transaction.Start(MultiLangKey.Modify.Translate());
 
-        if (_pluginHost.IsInnerOffset())
+        if (_pluginHost.IsActive())
         {
             var created = CreateDirectshape(offsetCurve);
-            _changeNotifier.NotifyAdded(new List<EnvCurveElement> { created });
+            _changeNotifier.RaiseCurvesChanged(new List<EnvCurveElement> { created });
         }
         else
         {
             // The old curve is captured here, before CreateOffsetCurve replaces the shape, so that
             // the change record holds the pre-offset geometry.
-            messages.Add(new CurvesChangedArgs(_directShapeManager.GetORCreateSmartCurveElementByReference(selectedReference),
-                        _directShapeManager.GetOriginalCurve(selectedReference),
+            messages.Add(new CurvesChangedArgs(_directShapeManager.FindElement(selectedReference),
+                        _directShapeManager.FindCurve(selectedReference),
                         offsetCurve))
                     ;
             CreateOffsetCurve(selectedReference, offsetCurve, messages);
@@ -279,9 +315,9 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         var status = transaction.Commit();
         if (status.Equals(TransactionStatus.Committed))
         {
-            _toolConfigurator.Configure();
+            _toolConfigurator.Complete();
             if (ListHelper.HasItems(messages))
-                _changeNotifier.NotifyChanged(messages);
+                _changeNotifier.RaiseCurvesChanged(messages);
         }
         else
             _directShapeManager.DeleteElements(_wallEdges);
@@ -292,7 +328,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         return state switch
         {
             InputMode.Graphical => GetOffsetCurveGraphical(selectedReference, offsetValue),
-            InputMode.Numerical => _offsetCalculator.GetOffsetCurve(_uiDocument, selectedReference, offsetValue, System.Windows.Forms.Cursor.Position),
+            InputMode.Numerical => _offsetCalculator.FindOffsetCurve(_uiDocument, selectedReference, offsetValue, System.Windows.Forms.Cursor.Position),
             _ => throw new ArgumentOutOfRangeException(nameof(state), state, null)
         };
     }
@@ -305,7 +341,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
     {
         try
         {
-            var curve = _directShapeManager.GetOriginalCurve(selectedReference);
+            var curve = _directShapeManager.FindCurve(selectedReference);
             return curve.CreateOffset(offsetValue, _viewProjector.Project8().BasisZ);
         }
         catch (Exception)
@@ -321,7 +357,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
     private void CreateOffsetCurve(Reference selectedReference, Curve offsetCurve, List<CurvesChangedArgs> args)
     {
         var ds = _document.GetElement(selectedReference) as DirectShape;
-        var originalCurve = _directShapeManager.GetOriginalCurve(selectedReference);
+        var originalCurve = _directShapeManager.FindCurve(selectedReference);
         _directShapeManager.UpdateShape(ds, offsetCurve);
         if (!IsEligible(offsetCurve))
             return;
@@ -343,12 +379,12 @@ internal sealed class CurveOffsetController : IReferenceConsumer
             if (neighbours.Count != 1)
                 continue;
 
-            var cr1 = _directShapeManager.GetOriginalCurve(directShape.Id);
-            var cr2 = _directShapeManager.GetOriginalCurve(neighbours[0].Id);
+            var cr1 = _directShapeManager.GetCurve(directShape.Id);
+            var cr2 = _directShapeManager.GetCurve(neighbours[0].Id);
             var (result1, result2) = _curvePairTrimmer.TrimPair(_document, cr2, cr1, point, cr1.GetEndPoint(index));
             if (result1 is not null)
             {
-                args.Add(new CurvesChangedArgs(_directShapeManager.GetORCreateSmartCurveElementByReference(new Reference(neighbours[0])), _directShapeManager.GetOriginalCurve(neighbours[0].Id), result1));
+                args.Add(new CurvesChangedArgs(_directShapeManager.FindElement(new Reference(neighbours[0])), _directShapeManager.GetCurve(neighbours[0].Id), result1));
                 _directShapeManager.UpdateShape(neighbours[0] as DirectShape, result1);
             }
             else
@@ -356,7 +392,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
 
             if (result2 is not null)
             {
-                args.Add(new CurvesChangedArgs(_directShapeManager.GetORCreateSmartCurveElementByReference(new Reference(directShape)), _directShapeManager.GetOriginalCurve(directShape.Id), result2));
+                args.Add(new CurvesChangedArgs(_directShapeManager.FindElement(new Reference(directShape)), _directShapeManager.GetCurve(directShape.Id), result2));
                 _directShapeManager.UpdateShape(directShape, result2);
             }
             else
@@ -369,7 +405,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
             return;
 
         _wallEdges = _wallEdges.Distinct().ToList();
-        _elementRemover.Remove(_document, _wallEdges);
+        _elementRemover.RemoveElements(_document, _wallEdges);
     }
 
     private bool IsEligible(Curve offsetCurve)
@@ -382,7 +418,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
 
     private EnvCurveElement CreateDirectshape(Curve curve)
     {
-        var envCurveElement = _directShapeManager.CreateCurveElement(curve);
+        var envCurveElement = _directShapeManager.CreateElement(curve);
         return envCurveElement;
     }
 
@@ -396,31 +432,31 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         var preview = new CurveShape(_uiApplication);
         preview.ApplyLineStyle(LineStyle.Dimension, true);
 
-        var filter = _selectionFilterFactory.CreateFilter(_uiApplication, element => element is DirectShape, false);
+        var filter = _selectionFilterFactory.CreateElementSelectionFilter(_uiApplication, element => element is DirectShape, false);
         Action<IList<Curve>> curvesChanged = curves => OnCurvesChanged(curves, preview);
         Action clicked = () => OnClicked(preview);
         // The side is reset on each pick. Until the mouse moves, GetCurveSign returns 0, so no
         // offset preview is produced.
         _offsetSide = 0;
-        Action<int> sideChanged = _ => OnCurvesChanged(_curveEventRegistry.GetCurves(), preview);
+        Action<int> sideChanged = _ => OnCurvesChanged(_curveEventRegistry.GetFinalCurves(), preview);
         var session = new InputSession(new List<ArrowKey> { ArrowKey.Tab }, _uiApplication.MainWindowHandle.ToInt64());
 
         try
         {
             _curveEventRegistry.Configure(true);
-            session.Start();
-            session.Attach(new Action(_curveEventRegistry.Complete));
+            session.Begin();
+            session.Attach(new Action(_curveEventRegistry.ConfirmOffset));
             _drawingServer.Render(true);
-            _drawingServer.Activate();
+            _drawingServer.SetDisplayOn();
             _inputHandler.HandleInput();
-            _mouseHook.Subscribe(new Action<System.Drawing.Point>(OnMouseMoved));
-            _mouseHook.Subscribe(clicked);
+            _mouseHook.PointChanged += new Action<System.Drawing.Point>(OnMouseMoved);
+            _mouseHook.Finished += clicked;
             filter.AddCursorHandler(new Action<Reference>(OnReferenceHovered));
             filter.AddCursorHandler(new Action(_inputHandler.SetCallback));
-            _inputHandler.HandleInput(new Action(_curveEventRegistry.Clear));
+            _inputHandler.HandleInput(new Action(_curveEventRegistry.ClearCaches));
             _inputHandler.HandleInput(new Action(filter.ResetState));
             _curveEventRegistry.Configure(curvesChanged);
-            _mouseHook.Start();
+            _mouseHook.Activate();
             session.Attach();
             _curvesSelected = false;
             _overlay.Show();
@@ -439,9 +475,9 @@ internal sealed class CurveOffsetController : IReferenceConsumer
             // dropped, so the edge list can be shorter than the curve list.
             if (_curvesSelected)
             {
-                var curves = _curveEventRegistry.GetCurves();
-                var references = curves.Select(a => _directShapeManager.GetReference(a)).Where(a => a != null).ToList();
-                return (_curveEventRegistry.GetReference(), references);
+                var curves = _curveEventRegistry.GetFinalCurves();
+                var references = curves.Select(a => _directShapeManager.FindReference(a)).Where(a => a != null).ToList();
+                return (_curveEventRegistry.Boundary(), references);
             }
 
             HandlePickCancelled();
@@ -454,17 +490,17 @@ internal sealed class CurveOffsetController : IReferenceConsumer
             _offsetSideChanged -= sideChanged;
             _localizedStrings.Clear();
             _overlay.Hide();
-            _mouseHook.Unsubscribe(clicked);
+            _mouseHook.Finished -= clicked;
             session.Detach();
-            session.Stop();
-            session.Detach(new Action(_curveEventRegistry.Complete));
-            _mouseHook.Stop();
+            session.End();
+            session.Detach(new Action(_curveEventRegistry.ConfirmOffset));
+            _mouseHook.Deactivate();
             _curveEventRegistry.Register(curvesChanged);
             _drawingServer.Render(new List<Curve>());
             _drawingServer.Deactivate();
-            _mouseHook.Unsubscribe(new Action<System.Drawing.Point>(OnMouseMoved));
+            _mouseHook.PointChanged -= new Action<System.Drawing.Point>(OnMouseMoved);
             filter.RemoveCursorHandler(new Action(_inputHandler.SetCallback));
-            _inputHandler.SetCallback(new Action(_curveEventRegistry.Clear));
+            _inputHandler.SetCallback(new Action(_curveEventRegistry.ClearCaches));
             filter.RemoveCursorHandler(new Action<Reference>(OnReferenceHovered));
             _uiDocument.UpdateAllOpenViews();
         }
@@ -490,18 +526,18 @@ internal sealed class CurveOffsetController : IReferenceConsumer
     /// </summary>
     private int GetOffsetSide()
     {
-        var reference = _curveEventRegistry.GetReference();
+        var reference = _curveEventRegistry.Boundary();
         if (reference == null)
             return 0;
 
         if (_pluginHost.GetOffsetValue() is not { } offsetValue)
             return 0;
 
-        var curve = _directShapeManager.GetOriginalCurve(reference);
+        var curve = _directShapeManager.FindCurve(reference);
         if (curve == null)
             return 0;
 
-        return _offsetCalculator.GetOffsetSign(_uiDocument, curve, offsetValue, System.Windows.Forms.Cursor.Position);
+        return _offsetCalculator.FindOffsetIndex(_uiDocument, curve, offsetValue, System.Windows.Forms.Cursor.Position);
     }
 
     private void OnReferenceHovered(Reference reference)
@@ -528,7 +564,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
     private void OnCurvesChanged(IList<Curve> curves, CurveShape preview)
     {
         _drawingServer.Render(curves);
-        var reference = _curveEventRegistry.GetReference();
+        var reference = _curveEventRegistry.Boundary();
         var offsetCurves = GetOffsetCurves(reference, curves);
         preview.Regenerate(offsetCurves, null);
     }
@@ -546,7 +582,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
             return new List<Curve>();
 
         var orderedCurves = GeomUtils.OrderCurves(curves).FirstOrDefault();
-        var referenceCurve = _directShapeManager.GetOriginalCurve(selectedReference);
+        var referenceCurve = _directShapeManager.FindCurve(selectedReference);
         if (referenceCurve == null)
             return new List<Curve>();
 
@@ -648,7 +684,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
 
     private void HideCurve(Reference reference)
     {
-        _lineDrawer.Hide(_document.GetElement(reference) as DirectShape);
+        _lineDrawer.Draw(_document.GetElement(reference) as DirectShape);
         _document.Regenerate();
     }
 
@@ -659,7 +695,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
     /// </summary>
     private double? MeasureOffset(Reference selectedReference, XYZ startPoint)
     {
-        var curve = _directShapeManager.GetOriginalCurve(selectedReference);
+        var curve = _directShapeManager.FindCurve(selectedReference);
         var workPlane = _viewProjector.Project8();
         var baseDistance = GetSignedDistance(startPoint, curve, workPlane.BasisZ);
         var preview = new DistancePreview(_uiApplication);
@@ -669,10 +705,10 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         {
             preview.Activate();
             preview.ApplyToUi();
-            preview.AddModelChanged(new Action(_mouseHook.Stop));
-            preview.AddModelAdded(new Action<bool>(_mouseHook.SetEnabled));
-            _mouseHook.Start();
-            _mouseHook.Subscribe(mouseMoved);
+            preview.AddModelChanged(new Action(_mouseHook.Deactivate));
+            preview.AddModelAdded(new Action<bool>(_mouseHook.Update));
+            _mouseHook.Activate();
+            _mouseHook.PointChanged += mouseMoved;
             preview.AddModelChanged(new Action(_localizedStrings.Clear));
             preview.AddModelAdded(new Action<bool>(_localizedStrings.Load));
             _localizedStrings.Reset();
@@ -701,8 +737,8 @@ internal sealed class CurveOffsetController : IReferenceConsumer
             preview.RemoveModelChanged(new Action(_toggleState.Refresh));
             preview.RemoveModelAdded(new Action<bool>(_toggleState.SetEnabled));
             _localizedStrings.Clear();
-            _mouseHook.Unsubscribe(mouseMoved);
-            _mouseHook.Stop();
+            _mouseHook.PointChanged -= mouseMoved;
+            _mouseHook.Deactivate();
             preview.RefreshView();
             preview.Deactivate();
         }
@@ -719,7 +755,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
             _modifierManager.Apply(PickStatus.None);
             var message = _translator.Translate2(MultiLangKey.MsgSelectSecondPoint);
             var point = _selection.PickPoint(message);
-            if (!_modifierManager.Get().Equals(PickStatus.Preview))
+            if (!_modifierManager.GetPickStatus().Equals(PickStatus.Preview))
                 return point;
 
             UpdatePreview(point, preview, curve, baseDistance, startPoint, workPlane);
@@ -833,7 +869,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         {
             _modifierManager.Apply(PickStatus.None);
             var message = _translator.Translate2(MultiLangKey.MsgSelectCurve);
-            return _selection.PickObject(ObjectType.Element, _selectionFilterFactory.CreateFilter(), message);
+            return _selection.PickObject(ObjectType.Element, _selectionFilterFactory.CreateReferenceFilter(), message);
         }
         catch (Exception)
         {
@@ -848,13 +884,13 @@ internal sealed class CurveOffsetController : IReferenceConsumer
     /// </summary>
     private void HandlePickCancelled()
     {
-        if (_modifierManager.Get().Equals(PickStatus.Cancelled))
+        if (_modifierManager.GetPickStatus().Equals(PickStatus.Cancelled))
         {
             _modifierManager.Apply(ModifyMode.Modify);
             return;
         }
 
-        if (_modifierManager.Get().Equals(ModifyMode.Modify) && _modifierManager.Get().Equals(ModifyType.Offset))
+        if (_modifierManager.GetModifyMode().Equals(ModifyMode.Modify) && _modifierManager.GetModifyType().Equals(ModifyType.Offset))
         {
             _modifierManager.Apply(ModifyMode.CurveSelection);
         }
@@ -862,6 +898,6 @@ internal sealed class CurveOffsetController : IReferenceConsumer
 
     private EnvCurveElement FindInList(Reference reference)
     {
-        return _directShapeManager.GetORCreateSmartCurveElementByReference(reference);
+        return _directShapeManager.FindElement(reference);
     }
 }

@@ -1,9 +1,10 @@
+using CurveDrawerNS.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using CurveDrawerNS.Utils;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Turns a picked reference into preview curves. Dashed subscribers get the curves as picked. Solid
@@ -145,7 +146,7 @@ internal sealed class CurveOffsetTool : ICurveEventRegistry
 
         // The distance comes from the host, not from _offsetDistance. That field only feeds the
         // direction test below.
-        var offsetDistance = _pluginHost.Configure().GetValueOrDefault();
+        var offsetDistance = _pluginHost.GetOffsetValue().GetValueOrDefault();
         var direction = _viewProjector.Project8().BasisZ;
 
         // Any distance under 1e-05 in size counts as zero, and the curves pass through unchanged.
@@ -305,7 +306,7 @@ internal sealed class CurveOffsetTool : ICurveEventRegistry
 
     private bool CheckIsLink(Reference reference)
     {
-        var xChecked = _elementFilterFactory.IsLinkElement(_document.GetElement(reference));
+        var xChecked = _elementFilterFactory.Filter(_document.GetElement(reference));
         return xChecked;
     }
 
@@ -317,8 +318,8 @@ internal sealed class CurveOffsetTool : ICurveEventRegistry
         // The checks run in order. Link elements come first, then import curves and property lines
         // through the geometry finder, then link instances by recursion, and finally plain element
         // geometry.
-        var geometryObject = _elementFilterFactory.IsLinkElement(element) is true
-            ? new List<Curve> { _directShapeManager.UpdateShape(localHitRef.ElementId) }
+        var geometryObject = _elementFilterFactory.Filter(element) is true
+            ? new List<Curve> { _directShapeManager.GetCurve(localHitRef.ElementId) }
             : IsImportCurve(element, localHitRef) || element is PropertyLine
                 ? GetCondiLocalCurve(cordiDoc, localHitRef, hitGlobalPoint)
                 : element is RevitLinkInstance anotherCondiLinkInstance
@@ -572,7 +573,7 @@ internal sealed class CurveOffsetTool : ICurveEventRegistry
 
     private CurvePairEnumerator CacheRectBoundary(Reference selectByReference)
     {
-        var allCurves = _curveChainBuilder.BuildCurveChains(_document, selectByReference, _useOnlyClosedCurve);
+        var allCurves = _curveChainBuilder.BuildChains(_document, selectByReference, _useOnlyClosedCurve);
 
         // Chains whose resolved side is empty are dropped, so every cached pair has curves to draw
         // as solid.

@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Color = System.Windows.Media.Color;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 sealed class CurveOverlay : CurveShape
 {
@@ -39,9 +40,9 @@ sealed class CurveOverlay : CurveShape
         {
             this.CurveModel?.Geometry?.ClearAllGeometryData();
         }
-        var scale = this.Scaler.GetProjectScale().GetValueOrDefault(1);
-        var resampled = this.offsetter.Resample(curveOnFace, scale * this.DetailLevel, this.GetTool().GetHandles().Select(x => x.GetPT()).Where(x => x != null).ToList());
-        var geo = this.Builder.Create(resampled, GeometryKind.Point, this.Scaler.GetProjectScale().GetValueOrDefault(1));
+        var scale = this.Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1);
+        var resampled = this.offsetter.Resample(curveOnFace, scale * this.DetailLevel, this.GetTool().GetItems().Select(x => x.GetPT()).Where(x => x != null).ToList());
+        var geo = this.Builder.BuildGeometry(resampled, GeometryKind.Point, this.Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1));
         this.CurveModel.Geometry = geo;
         this.CurveModel.Color = this.color;
         this.CurveModel.IsHitTestVisible = false;

@@ -1,5 +1,7 @@
+using CurveDrawerNS.Utils;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Steps through pairs of start and end curve lists. An index of -1 means no current pair, and the

@@ -1,3 +1,4 @@
+using CurveDrawerNS.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,11 +8,36 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using CurveDrawerNS.Entities.Data;
 using CurveDrawerNS.Misc;
-using CurveDrawerNS.Utils;
 using Point = System.Drawing.Point;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurvePickCommand : IElementSelectionFilter
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurvePickCommand(UIApplication uiApplication)
+    {
+        this.profile = uiApplication.ActiveUIDocument.Selection;
+        this.selectionFilterFactory = ServiceLocator.Get<SelectionFilterFactory>();
+        this.app = uiApplication;
+        this.inputAccessor = ServiceLocator.Get<IPluginHost>();
+        this.viewProjector = ServiceLocator.Get<IViewProjector>();
+        this.currContours = ServiceLocator.Get<CurveDrawerFactory>();
+        this.envAppender = ServiceLocator.Get<ICurveTypeSelector>();
+        this.envLinesPicker = ServiceLocator.Get<ICurveEventRegistry>();
+        this.keyHookListener = ServiceLocator.Get<MouseHookService>();
+        this.inputHandler = ServiceLocator.Get<IInputHandler>();
+        this.wallPreview = ServiceLocator.Get<IDrawingContextServer>();
+        this.shortEnterer = ServiceLocator.Get<IWorkflow>();
+        this.changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this.helpPanel = ServiceLocator.Get<OverlayController>();
+        this.elementFilterFactory = ServiceLocator.Get<ElementFilterFactory>();
+        this.pointClosestToClickFinder = ServiceLocator.Get<OffsetCalculator>();
+        this.uiDoc = uiApplication.ActiveUIDocument;
+    }
+
     private IList<Curve> drawn;
     private readonly Selection profile;
     private readonly SelectionFilterFactory selectionFilterFactory;
@@ -56,8 +82,8 @@ internal sealed class CurvePickCommand : IElementSelectionFilter
         // always forwarded.
         currentIndex = 0;
 
-        curveSnapshotBeforePickWall = currContours.__n9a6f9ef244fa2432db10c3a8(app, EnvCurveType.Common);
-        ElementFilter primaryFilter = elementFilterFactory.__ne028f5850d66b4e6e13b77e1();
+        curveSnapshotBeforePickWall = currContours.Create(app, EnvCurveType.Common);
+        ElementFilter primaryFilter = elementFilterFactory.CreateFilter();
         // The true argument inverts the category filter, so planting and site elements are
         // excluded from picking.
         var categoryFilter = new ElementMulticategoryFilter(
@@ -67,40 +93,40 @@ internal sealed class CurvePickCommand : IElementSelectionFilter
                 BuiltInCategory.OST_Site
             }, true);
         Func<Element, bool> passesFilters = element => primaryFilter.PassesFilter(element) && categoryFilter.PassesFilter(element);
-        cornerPointSelectionFilter = selectionFilterFactory.__n5190d5b9988f65b9bedd195c(app, passesFilters, false);
+        cornerPointSelectionFilter = selectionFilterFactory.CreateElementSelectionFilter(app, passesFilters, false);
 
         initialPosThread = new InputSession(new List<ArrowKey> {ArrowKey.Tab}, app.MainWindowHandle.ToInt64());
         try
         {
             envLinesPicker.Configure(true);
-            initialPosThread.act();
-            initialPosThread.acr(new Action(envLinesPicker.Configure));
+            initialPosThread.Begin();
+            initialPosThread.Attach(new Action(envLinesPicker.ConfirmOffset));
             wallPreview.Render(true);
-            wallPreview.__n21a8f5b4d2d2387d6add9043();
+            wallPreview.SetDisplayOn();
             inputHandler.HandleInput();
-            keyHookListener.__nead7179b9f25c4cc84ff9592(new Action<Point>(inputHandler.HandleInput));
-            keyHookListener.__nead7179b9f25c4cc84ff9592(new Action(cornerPointFilter));
-            keyHookListener.__nead7179b9f25c4cc84ff9592(new Action<Point>(currPosToClosestPoint));
+            keyHookListener.PointChanged += new Action<Point>(inputHandler.HandleInput);
+            keyHookListener.Finished += new Action(cornerPointFilter);
+            keyHookListener.PointChanged += new Action<Point>(currPosToClosestPoint);
             curveSnapshotBeforePickWall.Activate();
             drawn = new List<Curve>();
             cornerPointSelectionFilter.AddCursorHandler(new Action<Reference>(envLinesPicker.Configure));
             cornerPointSelectionFilter.AddCursorHandler(new Action(inputHandler.SetCallback));
-            inputHandler.HandleInput(new Action(envLinesPicker.Register));
+            inputHandler.HandleInput(new Action(envLinesPicker.Reset));
             inputHandler.HandleInput(new Action(cornerPointSelectionFilter.ResetState));
             envLinesPicker.Configure(new Action<IList<Curve>, double?>(curveSnapshotBeforePickWall.Regenerate));
             envLinesPicker.Configure(new Action<IList<Curve>>(wallPreview.Render));
-            keyHookListener.__nb896c7b15286d9dd0bd1ca31();
-            initialPosThread.acr();
+            keyHookListener.Activate();
+            initialPosThread.Attach();
             // Reset before picking starts. It is set only by the hook that finishes drawing, and
             // the catch block reads it.
             curveChanged = false;
-            helpPanel.__n07c32274f06dd04c3e3858ee();
+            helpPanel.Show();
 
             // The pick is expected to end by throwing when the drawing is finished through the
             // hook. Reaching the next line is the other way to collect the curves.
             profile.PickObject(ObjectType.PointOnElement, cornerPointSelectionFilter);
             drawn =
-                envLinesPicker.Configure().Select(MoveArcZeroToMiddle).ToList();
+                envLinesPicker.GetFinalCurves().Select(MoveArcZeroToMiddle).ToList();
             return true;
         }
         catch
@@ -111,13 +137,13 @@ internal sealed class CurvePickCommand : IElementSelectionFilter
             if (userWasForcedToFinishPickByClickOnEnd)
             {
                 drawn =
-                    envLinesPicker.Configure().Select(MoveArcZeroToMiddle).ToList();
+                    envLinesPicker.GetFinalCurves().Select(MoveArcZeroToMiddle).ToList();
                 return true;
             }
 
             // On a real cancellation while drawing from a reference, the mode falls back to curve
             // selection.
-            var canPickWall = envAppender.Apply().Equals(ModifyMode.DrawCurve) && envAppender.CurveType.Equals(EnvCurveType.FromReference);
+            var canPickWall = envAppender.GetPickStatus().Equals(ModifyMode.DrawCurve) && envAppender.CurveType.Equals(EnvCurveType.FromReference);
             if (canPickWall) envAppender.Apply(ModifyMode.CurveSelection);
 
             return false;
@@ -125,18 +151,18 @@ internal sealed class CurvePickCommand : IElementSelectionFilter
         finally
         {
             wallPreview.Render(false);
-            helpPanel.__nb84c4b0a305772e1cbcb848b();
-            keyHookListener.__ned37ed85e48a8610195dbc25(new Action(cornerPointFilter));
-            keyHookListener.__ned37ed85e48a8610195dbc25(new Action<Point>(currPosToClosestPoint));
-            initialPosThread.acs();
-            initialPosThread.acv();
-            initialPosThread.acs(new Action(envLinesPicker.Configure));
+            helpPanel.Hide();
+            keyHookListener.Finished -= new Action(cornerPointFilter);
+            keyHookListener.PointChanged -= new Action<Point>(currPosToClosestPoint);
+            initialPosThread.Detach();
+            initialPosThread.End();
+            initialPosThread.Detach(new Action(envLinesPicker.ConfirmOffset));
             wallPreview.Deactivate();
-            keyHookListener.__n0fd449a14b45c2ad00f5e992();
+            keyHookListener.Deactivate();
             envLinesPicker.Register(new Action<IList<Curve>>(wallPreview.Render));
-            keyHookListener.__ned37ed85e48a8610195dbc25(new Action<Point>(inputHandler.HandleInput));
+            keyHookListener.PointChanged -= new Action<Point>(inputHandler.HandleInput);
             cornerPointSelectionFilter.RemoveCursorHandler(new Action(inputHandler.SetCallback));
-            inputHandler.SetCallback(new Action(envLinesPicker.Register));
+            inputHandler.SetCallback(new Action(envLinesPicker.Reset));
             curveSnapshotBeforePickWall.Deactivate();
             cornerPointSelectionFilter.RemoveCursorHandler(new Action<Reference>(envLinesPicker.Configure));
             envLinesPicker.Register(new Action<IList<Curve>, double?>(curveSnapshotBeforePickWall.Regenerate));
@@ -166,10 +192,10 @@ internal sealed class CurvePickCommand : IElementSelectionFilter
         bool nothingDrawn = currSnap == null || !currSnap.Any();
         if (nothingDrawn) return 0;
 
-        double? primaryCornerPoint = inputAccessor.Configure();
+        double? primaryCornerPoint = inputAccessor.GetOffsetValue();
         if (!primaryCornerPoint.HasValue) return 0;
 
-        var returnVal = pointClosestToClickFinder.__n33d7a57f05297c3d97ad4553(uiDoc, currSnap.FirstOrDefault(),
+        var returnVal = pointClosestToClickFinder.FindOffsetIndex(uiDoc, currSnap.FirstOrDefault(),
             primaryCornerPoint.Value, Cursor.Position);
         return returnVal;
     }
@@ -184,7 +210,7 @@ internal sealed class CurvePickCommand : IElementSelectionFilter
         bool userPostponedToAnotherPrimaryCornerPoint = inputAccessor.Configure(Cursor.Position);
         if (userPostponedToAnotherPrimaryCornerPoint) return;
 
-        var currSnapshot = envLinesPicker.Configure();
+        var currSnapshot = envLinesPicker.GetFinalCurves();
         var somethingWasDrawn = currSnapshot.Any();
         if (!somethingWasDrawn) return;
 

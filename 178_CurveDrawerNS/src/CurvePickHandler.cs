@@ -8,6 +8,7 @@ using Autodesk.Revit.UI.Selection;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
 using WizardPickObjects.MultiPickObject;
 using WizardPickObjects.MultiPickObject.Entities;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Provides methods for analysis
@@ -48,7 +49,7 @@ internal sealed class CurvePickHandler : IElementReferenceManager
     {
         _doc = doc;
 
-        _elementSelectionFilter = _selectionFilterFactory.GetElementSelectionFilter();
+        _elementSelectionFilter = _selectionFilterFactory.CreateReferenceFilter();
     }
 
     /// <summary>
@@ -93,12 +94,12 @@ internal sealed class CurvePickHandler : IElementReferenceManager
         }
         finally
         {
-            (_boundingBoxHeight, _curveModifyOptions) = _referenceExecutor.GetStates();
-            _sample = _referenceExecutor.GetSample();
-            _drawOptions = _referenceExecutor.GetDrawOptions();
+            (_boundingBoxHeight, _curveModifyOptions) = _referenceExecutor.GetReferences();
+            _sample = _referenceExecutor.GetSelectedPoint();
+            _drawOptions = _referenceExecutor.GetSelectedOption();
             // This has to come after the three reads above, because clearing first would discard
             // the values being read.
-            _referenceExecutor.ClearMemory();
+            _referenceExecutor.CancelHllGuideCurve();
             OnCursorSelectionChanged(new List<EnvCurveElement>());
         }
     }
@@ -118,15 +119,15 @@ internal sealed class CurvePickHandler : IElementReferenceManager
             {
                 PickObjectSelectionFilter = _elementSelectionFilter,
                 RectangleSelectionFilter = _elementSelectionFilter,
-                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.DoNothing,
-                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.DoNothing,
+                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
+                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
                 UseDirectShapeCurvesIterating = true,
                 IteratingOverElementsByTab = true,
                 ObjectType = ObjectType.PointOnElement,
                 UseSubTransactions = true,
                 DefaultCurvesGraphicStyleId = _lineDrawer.ResolveStyle(LineStyle.Preview),
                 RollbackChangesAfterSelection = _curveDrawerManagerOptions is null || _curveDrawerManagerOptions.RollbackChangesAfterSelection
-            }, SelectionMode.PickPoints);
+            }, SelectionMode.Multiple);
 
         _pickProcessor.SelectionChanged += CursorSelectionChanged;
     }
@@ -154,5 +155,5 @@ internal sealed class CurvePickHandler : IElementReferenceManager
     }
 
     private EnvCurveElement CollectRefElement(Reference r)
-        => _directShapeManager.Handle(r);
+        => _directShapeManager.FindElement(r);
 }    

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>This controller receives curves and projects them onto a plane.</summary>
 internal sealed class CurvePlanarizer : ICurveProjector

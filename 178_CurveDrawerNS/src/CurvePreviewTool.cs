@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Autodesk.Revit.DB;
-using CurveDrawerNS.Entities.Generators;
 using CurveDrawerNS.Misc;
 using HelixToolkit.Wpf.SharpDX;
 using Autodesk.Revit.UI;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurvePreviewTool : CurveShape
 {
@@ -17,7 +17,7 @@ internal sealed class CurvePreviewTool : CurveShape
 
     public CurvePreviewTool(UIApplication application) : base(application)
     {
-        Styler.Apply(CurveModel, LineStyle.Dimension);
+        Styler.Draw(CurveModel, LineStyle.Dimension);
 
         dimensionGraphic = Options.Create(CurveKind.Linear, application.MainWindowHandle);
         Controller.Register(dimensionGraphic);
@@ -55,16 +55,16 @@ internal sealed class CurvePreviewTool : CurveShape
     /// </summary>
     public void RefreshGeometry()
     {
-        double? scale = Scaler.GetScale();
+        double? scale = Scaler.GetModelUnitsPerPixel();
         List<Curve> curves = baseBox
             .GetTransformedCurves(scale ?? 1, null)
             .Concat(movedBox?.GetTransformedCurves(scale ?? 1, null) ?? new List<Curve>())
             .ToList();
-        CurveModel.Geometry = Builder.Build(curves, GeometryKind.NoTessellation, scale ?? 1);
+        CurveModel.Geometry = Builder.BuildGeometry(curves, GeometryKind.NoTessellation, scale ?? 1);
         bool hasMovedBox = movedBox != null;
         if (hasMovedBox)
         {
-            dimensionGraphic.Update(startPoint, endPoint);
+            dimensionGraphic.SetPoints(startPoint, endPoint);
         }
     }
 

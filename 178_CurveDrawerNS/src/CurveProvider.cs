@@ -6,6 +6,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CopyPastemanagerNS.Entities.CopyPasteListenerNS;
 using CopyPastemanagerNS.ProviderNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Supplies curves from a stored list or, when that is empty, from the copy-paste listener's

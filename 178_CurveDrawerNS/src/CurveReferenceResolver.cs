@@ -1,8 +1,10 @@
+using CurveDrawerNS.Utils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveReferenceResolver : IReferenceAligner
 {
@@ -68,14 +70,14 @@ internal sealed class CurveReferenceResolver : IReferenceAligner
         // whose projection onto its curve is nearest to the point along that axis.
         int axisIndex = options.Equals(DrawOptions.AlignToX) ? 0 : 1;
         Reference closest = references
-            .OrderBy(r => Math.Abs(directShapeManager.GetCurve(r).Project(point).XYZPoint[axisIndex] - point[axisIndex]))
+            .OrderBy(r => Math.Abs(directShapeManager.FindCurve(r).Project(point).XYZPoint[axisIndex] - point[axisIndex]))
             .FirstOrDefault();
         return GetTool(closest);
     }
 
     private CurveDrawingTool3 GetTool(Reference reference)
     {
-        Curve curve = directShapeManager.GetCurve(reference);
+        Curve curve = directShapeManager.FindCurve(reference);
         if (curve is Line)
             return new LineEndpointTool();
         if (curve is Arc)

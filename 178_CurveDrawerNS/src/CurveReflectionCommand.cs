@@ -1,3 +1,4 @@
+using CurveDrawerNS.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,11 +10,26 @@ using CurveDrawerNS.Entities.CurveElementManagerNS;
 using CurveDrawerNS.Entities.MultilangManagerNS;
 using CurveDrawerNS.Entities.SelectionProviderNS;
 using CurveDrawerNS.Misc;
-using CurveDrawerNS.Utils;
 using Point = System.Drawing.Point;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class CurveReflectionCommand : IReferenceConsumer
 {
+    /// <summary>
+    /// The mirror tool as the modify chain creates it: the document, selection and services are
+    /// taken from the application and the drawer's container; it runs in Modify mode.
+    /// </summary>
+    public CurveReflectionCommand(UIApplication uiApp, ModifyType modifyType)
+        : this(ServiceLocator.Get<ICurveTypeSelector>(), ServiceLocator.Get<IPluginHost>(), ServiceLocator.Get<IViewProjector>(),
+            ServiceLocator.Get<SelectionFilterFactory>(), ServiceLocator.Get<ICurveResolver>(), uiApp.ActiveUIDocument.Document, uiApp,
+            modifyType, uiApp.ActiveUIDocument.Selection, ModifyMode.Modify, ServiceLocator.Get<IToolConfigurator>(),
+            ServiceLocator.Get<IDirectShapeManager>(), ServiceLocator.Get<ILocalizedStrings>(), ServiceLocator.Get<IPointConverter>(),
+            ServiceLocator.Get<MouseHookService>(), ServiceLocator.Get<IWorkflow>(), ServiceLocator.Get<IViewNavigator>(),
+            ServiceLocator.Get<ILineDrawer>(), ServiceLocator.Get<ChangeNotifier>(), ServiceLocator.Get<DocumentPointWriter>(),
+            ServiceLocator.Get<IToggleState>(), ServiceLocator.Get<IMultiLangTranslator>())
+    {
+    }
+
     private readonly ICurveTypeSelector _curveTypeSelector;
     private readonly IPluginHost _pluginHost;
     private readonly IViewProjector _viewProjector;
@@ -138,7 +154,7 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
     {
         foreach (var curve in selCurves)
         {
-            _lineDrawer.Erase(curve as DirectShape);
+            _lineDrawer.Draw(curve as DirectShape);
         }
 
         _doc.Regenerate();
@@ -194,7 +210,7 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
 
     private void DrawPerpPlane(XYZ point)
     {
-        _pointWriter.Write(_uiApp.ActiveUIDocument, point);
+        _pointWriter.AddCurvesAt(_uiApp.ActiveUIDocument, point);
         _doc.Regenerate();
     }
 
@@ -204,7 +220,7 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
     /// </summary>
     private XYZ PickSecondPoint(XYZ firstPoint)
     {
-        var previewDrawer = new PreviewDrawer(_uiApp);
+        var previewDrawer = new CurveShape(_uiApp);
 
         var transform = _viewProjector.Project8();
 
@@ -216,8 +232,8 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
             previewDrawer.SetCollapsed(false);
             previewDrawer.ApplyLineStyle(LineStyle.Dimension, true);
 
-            _mouseHook.Start();
-            _mouseHook.Subscribe(onMouseMove);
+            _mouseHook.Activate();
+            _mouseHook.PointChanged += onMouseMove;
 
             _localizedStrings.Reset();
 
@@ -227,7 +243,7 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
         }
         catch
         {
-            if (_curveTypeSelector.GetCurrent().Equals(_sketchMode))
+            if (_curveTypeSelector.GetModifyMode().Equals(_sketchMode))
             {
                 _curveTypeSelector.Apply(ModifyMode.CurveSelection);
             }
@@ -240,8 +256,8 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
 
             _localizedStrings.Clear();
 
-            _mouseHook.Unsubscribe(onMouseMove);
-            _mouseHook.Stop();
+            _mouseHook.PointChanged -= onMouseMove;
+            _mouseHook.Deactivate();
 
             previewDrawer.Deactivate();
         }
@@ -265,7 +281,7 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
 
             var pickedPoint = _selection.PickPoint(locale);
 
-            if (!_curveTypeSelector.GetCurrent().Equals(PickStatus.Sketching))
+            if (!_curveTypeSelector.GetPickStatus().Equals(PickStatus.Sketching))
             {
                 return pickedPoint;
             }
@@ -394,7 +410,7 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
 
             var locale = _translator.Translate2(MultiLangKey.MsgPickAxisReflection);
 
-            return _selection.PickObject(ObjectType.PointOnElement, _selectionFilterFactory.CreateFilter(), locale);
+            return _selection.PickObject(ObjectType.PointOnElement, _selectionFilterFactory.CreateReferenceFilter(), locale);
         }
         catch
         {
@@ -441,7 +457,7 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
                 // change notification.
                 if (copy)
                 {
-                    var ring = _directShapeManager.CreateCurveElement(refl2);
+                    var ring = _directShapeManager.CreateElement(refl2);
 
                     divideRings.Add(ring);
                 }
@@ -451,7 +467,7 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
                     // geometry from before the reflection.
                     selCurvesOriginalToFamCurvesChanged.Add(
                         new CurvesChangedArgs(
-                            _directShapeManager.GetCurve(new Reference(ds)),
+                            _directShapeManager.FindElement(new Reference(ds)),
                             _directShapeManager.GetCurve(ds.Id),
                             refl2
                         )
@@ -462,19 +478,19 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
             }
             if (ListHelper.HasItems(divideRings))
             {
-                _changeNotifier.Notify(divideRings);
+                _changeNotifier.RaiseCurvesChanged(divideRings);
             }
 
             if (ListHelper.HasItems(selCurvesOriginalToFamCurvesChanged))
             {
-                _changeNotifier.Notify(selCurvesOriginalToFamCurvesChanged);
+                _changeNotifier.RaiseCurvesChanged(selCurvesOriginalToFamCurvesChanged);
             }
 
             tr.Commit();
         }
 
         // Runs after the transaction is committed, outside it.
-        _toolConfigurator.Configure();
+        _toolConfigurator.Complete();
     }
 
     private Curve GetNativeCurve(DirectShape ds)
@@ -482,5 +498,21 @@ internal sealed partial class CurveReflectionCommand : IReferenceConsumer
         var cv = _directShapeManager.GetCurve(ds.Id);
 
         return cv;
+    }
+
+    /// <summary>
+    /// The curves to mirror, picked by the user among the drawer's curves; none when the pick is
+    /// cancelled.
+    /// </summary>
+    private IList<Reference> PickCurves()
+    {
+        try
+        {
+            return _selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, _selectionFilterFactory.CreateReferenceFilter());
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        {
+            return new List<Reference>();
+        }
     }
 }

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveSelectionFilter4 : ISelectionFilter
 {
@@ -10,12 +11,12 @@ internal sealed class CurveSelectionFilter4 : ISelectionFilter
     /// Only elements that pass the factory check and whose shape is a Line are pickable.
     /// </summary>
     public bool AllowElement( Element elem ) =>
-        _elementFilterFactory.AllowElement( elem )
+        _elementFilterFactory.Filter( elem )
         && IsLine( elem );
 
     private bool IsLine( Element x )
     {
-        var curve = _directShapeManager.UpdateShape( x.Id );
+        var curve = _directShapeManager.GetCurve( x.Id );
         return curve is not null && curve is Line;
     }
 

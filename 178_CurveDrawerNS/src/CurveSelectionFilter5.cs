@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.UI.Selection;
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Preview filter for point picking: each new hover point rebuilds the preview curves from the
@@ -11,6 +12,21 @@ using CurveDrawerNS.Misc;
 /// </summary>
 sealed class CurveSelectionFilter5 : ISelectionFilter
 {
+    /// <summary>
+    /// Previews curves of the type through the two points and the hovered one, in the plane of the
+    /// active view's sketch plane; the option bar comes from the drawer's container. Active at once.
+    /// </summary>
+    public CurveSelectionFilter5(Autodesk.Revit.UI.UIApplication uiApplication, XYZ referencePoint, XYZ pointOnLine, EnvCurveType envCurveType)
+    {
+        _referencePoint = referencePoint;
+        _pointOnLine = pointOnLine;
+        _envCurveType = envCurveType;
+        var plane = uiApplication.ActiveUIDocument.ActiveGraphicalView.SketchPlane?.GetPlane();
+        oT = plane is null ? Transform.Identity : Transform.CreateTranslation(plane.Origin);
+        _pluginHost = ServiceLocator.Get<IPluginHost>();
+        isActive = true;
+    }
+
     readonly XYZ _referencePoint;
     XYZ prevPoint;
     readonly XYZ _pointOnLine;
@@ -41,12 +57,12 @@ sealed class CurveSelectionFilter5 : ISelectionFilter
         // building fails.
         prevPoint = point;
 
-        var scale = _pluginHost.Configure();
+        var scale = _pluginHost.GetOffsetValue();
 
         IList<Curve> curves = new EnvironmentCurveFactory(
                 new List<XYZ> { _referencePoint, _pointOnLine, point }
                     .Where(z => z is not null).ToList(),
-                _envCurveType, oT, scale, _pluginHost.SetVisible())
+                _envCurveType, oT, scale, _pluginHost.GetRadiusValue())
             .CreateCurves();
 
         // Null curves are filtered out before listeners see them; the scale is passed along with

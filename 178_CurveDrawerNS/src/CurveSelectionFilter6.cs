@@ -5,6 +5,7 @@ using System.Threading;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Picking filter that accepts only line, arc or ellipse curves and, when restricted, requires the
@@ -13,6 +14,21 @@ using Autodesk.Revit.UI.Selection;
 /// </summary>
 internal sealed class CurveSelectionFilter6 : ISelectionFilter
 {
+    /// <summary>
+    /// Filter for the curve to trim or extend to, after the first pick; the flag allows only the
+    /// drawer's own curves. The document comes from the application, the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveSelectionFilter6(UIApplication uiApplication, Reference lastReference, bool isPickOnlyRFCurvesAllowed)
+    {
+        this.uiApplication = uiApplication;
+        this.lastReference = lastReference;
+        this.isPickOnlyRFCurvesAllowed = isPickOnlyRFCurvesAllowed;
+        this.document = uiApplication.ActiveUIDocument.Document;
+        this.hasLineOrArc = ServiceLocator.Get<ElementFilterFactory>();
+        this.directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+    }
+
 	private readonly UIApplication uiApplication;
 
 	private readonly Reference lastReference;
@@ -61,7 +77,7 @@ internal sealed class CurveSelectionFilter6 : ISelectionFilter
 	{
 		// The element behind the earlier reference is always rejected, so the same curve cannot be
 		// picked twice.
-		bool result = this.hasLineOrArc.IsElementValidAlgo(element) && !element.Id.Equals(this.lastReference.ElementId);
+		bool result = this.hasLineOrArc.Filter(element) && !element.Id.Equals(this.lastReference.ElementId);
 		if (!result)
 		{
 			this.onCurvesChanged?.Invoke(new List<Curve>(), (double?)null);

@@ -2,9 +2,19 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using JetBrains.Annotations;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveSelectionFilter7 : ISelectionFilter
 {
+    public CurveSelectionFilter7(UIApplication uiApplication, bool useDirectShapeTween)
+    {
+        _uiapp = uiApplication;
+        _useDirectShapeTween = useDirectShapeTween;
+        _actDoc = uiApplication.ActiveUIDocument.Document;
+        _elementTypeGetter = ServiceLocator.Get<ElementFilterFactory>();
+        _readCurve = ServiceLocator.Get<IDirectShapeManager>();
+    }
+
     [NotNull]
     private readonly UIApplication _uiapp;
 
@@ -21,13 +31,13 @@ internal sealed class CurveSelectionFilter7 : ISelectionFilter
 
     public bool AllowElement(Element elem)
     {
-        var result = _elementTypeGetter.IsDirectShape(elem);
+        var result = _elementTypeGetter.Filter(elem);
         return result;
     }
 
     public bool AllowReference(Reference reference, XYZ xyz)
     {
-        var curve = _readCurve.GetCurveFromReference(reference);
+        var curve = _readCurve.FindCurve(reference);
         if (curve == null)
         {
             return false;

@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class CurveSettingsViewModel : global::System.ComponentModel.INotifyPropertyChanged
 {

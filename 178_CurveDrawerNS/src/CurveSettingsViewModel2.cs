@@ -8,6 +8,7 @@ using CurveDrawerNS.Entities.MainWindowNS.MVVM.Misc;
 using CurveDrawerNS.Entities.MainWindowNS.MVVM.View.Others.AlignmentToolsViews.Windows;
 using CurveDrawerNS.Misc;
 using Visibility = System.Windows.Visibility;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Curve settings state for the view; setters keep CurrentCurveSettings, SelectedCurveType and
@@ -261,7 +262,7 @@ internal sealed class CurveSettingsViewModel2 : INotifyPropertyChanged
                                      AssociatedCurveTypes =
                                          new ObservableCollection<AssociatedCurveTypeItem>
                                              (from curv in this.AssociatedCurveTypes
-                                              select curv.HardClone()) ,
+                                              select curv.Clone()) ,
                                      SelectedCurveType_ = this.SelectedCurveType ,
                                      arcRadius = this.ArcRadius ,
                                      isEnabledRadius = this.IsEnabledRadius

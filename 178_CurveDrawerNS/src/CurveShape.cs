@@ -5,9 +5,6 @@ using HelixToolkit.Wpf.SharpDX;
 using Microsoft.Practices.Unity;
 using RevitWPFConnector.Common.UITools;
 using RevitWPFConnector.Model.Common;
-using RevitWPFConnector.ViewModel.Commands.DelegateCommands.ApplicationCommands;
-using RevitWPFConnector.ViewModel.Common;
-using RevitWPFConnector.WindowServices.MouseListeners;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media.Media3D;
 using Viewport3DX = HelixToolkit.Wpf.SharpDX.Viewport3DX;
 using GeometryModel3D = HelixToolkit.Wpf.SharpDX.GeometryModel3D;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Editable curve shape shown in a 3D overlay. It owns the curve line model, the handle model,
@@ -24,6 +22,37 @@ using GeometryModel3D = HelixToolkit.Wpf.SharpDX.GeometryModel3D;
 /// </summary>
 class CurveShape : RevitWPFConnectorShape
 {
+    /// <summary>
+    /// A preview shape in the host's window: its curve line, handle line and extra models gathered
+    /// in one group with its handles, and the services it draws with, from the drawer's container;
+    /// the short-curve tolerance comes from the application.
+    /// </summary>
+    public CurveShape(UIApplication uiApp)
+    {
+        UiApp = uiApp;
+        Builder = ServiceLocator.Get<IGeometryBuilder>();
+        connectorHost = ServiceLocator.Get<IConnectorHost>();
+        Options = ServiceLocator.Get<ICurveFactory>();
+        Context = ServiceLocator.Get<IPointConverter>();
+        Scaler = ServiceLocator.Get<IPointMapper>();
+        Styler = ServiceLocator.Get<ILineDrawer>();
+        offsetter = ServiceLocator.Get<ICurveSampler>();
+        cursorProvider = ServiceLocator.Get<ICursorProvider>();
+        Tolerance = uiApp?.Application.ShortCurveTolerance ?? 0.00256;
+        shapeId = Guid.NewGuid();
+        Curves = new List<Curve>();
+        ExtraModels = new List<GeometryModel3D>();
+        CurveModel = new LineGeometryModel3D();
+        HandleModel = new LineGeometryModel3D();
+        ShapeGroup = new GroupModel3D();
+        ShapeGroup.Children.Add(CurveModel);
+        ShapeGroup.Children.Add(HandleModel);
+        GroupModel = ShapeGroup;
+        Controller = new ShapeController();
+        tool = new OverlayCollection();
+        Styler.Draw(CurveModel, CurveDrawerNS.Misc.LineStyle.Preview);
+    }
+
     protected readonly LineGeometryModel3D CurveModel;
 
     /// <summary>
@@ -423,11 +452,11 @@ class CurveShape : RevitWPFConnectorShape
 
         // When the mapper returns null, the scale defaults to 1. The sample step grows with scale:
         // for example, scale 2 and DetailLevel 5 give 10.
-        var scale = Scaler.MapPoint() ?? 1;
+        var scale = Scaler.GetModelUnitsPerPixel() ?? 1;
 
         var resampled = offsetter.Sample(x,
             scale * DetailLevel,
-            GetTool().GetItems().Select(a => a.GetPosition()).Where(a => a != null).ToList());
+            GetTool().GetItems().Select(a => a.GetCenterPoint()).Where(a => a != null).ToList());
 
         // Scaled mode builds a List geometry with the real scale. Otherwise the Default kind is
         // built at scale 1, whatever the mapped scale is.
@@ -549,7 +578,7 @@ class CurveShape : RevitWPFConnectorShape
 
     public void ApplyLineStyle(LineStyle x, bool y)
     {
-        Styler.ApplyStyle(CurveModel, x);
+        Styler.Draw(CurveModel, x);
 
         // Only the flag is stored here; the geometry keeps its old build until the next
         // Regenerate.

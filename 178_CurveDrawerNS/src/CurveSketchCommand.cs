@@ -7,12 +7,38 @@ using Autodesk.Revit.UI.Selection;
 using CurveDrawerNS.Entities.Common.ViewNavigatorNS;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
 using CurveDrawerNS.Entities.SelectionProviderNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// 선택한 curve들을 회전시키는 기능을 제공한다.
 /// </summary>
 internal sealed partial class CurveSketchCommand : IReferenceConsumer
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveSketchCommand(UIApplication uiApplication)
+    {
+        this.uiApplication = uiApplication;
+        this.curveElementManager = ServiceLocator.Get<IDirectShapeManager>();
+        this.selection = uiApplication.ActiveUIDocument.Selection;
+        this.mouseHookService = ServiceLocator.Get<MouseHookService>();
+        this.pluginHost = ServiceLocator.Get<IPluginHost>();
+        this.pointConverter = ServiceLocator.Get<IPointConverter>();
+        this.viewProjector = ServiceLocator.Get<IViewProjector>();
+        this.curveTypeSelector = ServiceLocator.Get<ICurveTypeSelector>();
+        this.document = uiApplication.ActiveUIDocument.Document;
+        this.changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this.toolConfigurator = ServiceLocator.Get<IToolConfigurator>();
+        this.localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this.elementRemover = ServiceLocator.Get<IElementRemover>();
+        this.workflow = ServiceLocator.Get<IWorkflow>();
+        this.documentPointWriter = ServiceLocator.Get<DocumentPointWriter>();
+        this.viewNavigator = ServiceLocator.Get<IViewNavigator>();
+        this.toggleState = ServiceLocator.Get<IToggleState>();
+    }
+
     private readonly UIApplication uiApplication;
     private readonly IDirectShapeManager curveElementManager;
     private readonly Selection selection;
@@ -52,7 +78,7 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
 
         // A typed angle takes priority over any picked point, so this is checked before the null
         // test on the standard point.
-        if (this.curveTypeSelector.Apply().Equals(PickStatus.AngleEntered))
+        if (this.curveTypeSelector.GetPickStatus().Equals(PickStatus.AngleEntered))
         {
             this.RotateByEnteredAngle(listReferences, centerPoint);
             return;
@@ -68,7 +94,7 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
         this.pluginHost.SetVisible(false);
         var endPoint = this.ChooseEndPoint(boundingBox, standardPoint, centerPoint);
 
-        if (this.curveTypeSelector.Apply().Equals(PickStatus.AngleEntered))
+        if (this.curveTypeSelector.GetPickStatus().Equals(PickStatus.AngleEntered))
         {
             this.RotateByEnteredAngle(listReferences, centerPoint);
             return;
@@ -121,7 +147,7 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
 
     private void RotateByEnteredAngle(IList<Reference> references, XYZ centerPoint)
     {
-        var angle = this.pluginHost.GetEnteredAngle();
+        var angle = this.pluginHost.GetRotateAngleValue();
         if (!angle.HasValue)
         {
             return;
@@ -148,7 +174,7 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
                 this.ShowCenterPoint(centerPoint);
                 var standardPoint = this.ChooseRotatingStandardPoint(overlay);
 
-                switch (this.curveTypeSelector.Apply())
+                switch (this.curveTypeSelector.GetPickStatus())
                 {
                     case PickStatus.ResetCenter:
                         centerPoint = this.ResetCenterPoint(overlay, boundingBoxXYZ);
@@ -186,8 +212,8 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
         trans.Start();
         // The first write clears earlier marks and the second draws the current centre, all in one
         // short transaction inside the caller's rolled-back group.
-        this.documentPointWriter.Write(this.document);
-        this.documentPointWriter.Write(this.uiApplication.ActiveUIDocument, centerPoint);
+        this.documentPointWriter.DeleteCreatedShapes(this.document);
+        this.documentPointWriter.AddCurvesAt(this.uiApplication.ActiveUIDocument, centerPoint);
         trans.Commit();
     }
 
@@ -232,9 +258,9 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
             overlay.SetEndLineVisible(false);
             overlay.SetEndDimensionVisible(false);
             this.localizedStrings.Reset();
-            this.mouseHookService.Start();
-            this.mouseHookService.Hook(onMouseMoveAction);
-            this.mouseHookService.Hook(5);
+            this.mouseHookService.Activate();
+            this.mouseHookService.PointChanged += onMouseMoveAction;
+            this.mouseHookService.Update(5);
             this.toggleState.SetEnabled(this.uiApplication, false);
             // Mouse moves are fed to the preview through the hook until a real click is picked.
             return this.TryPickPoint(overlay);
@@ -249,8 +275,8 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
             // never stay active.
             this.toggleState.SetEnabled();
             this.localizedStrings.Clear();
-            this.mouseHookService.Unhook(onMouseMoveAction);
-            this.mouseHookService.Stop();
+            this.mouseHookService.PointChanged -= onMouseMoveAction;
+            this.mouseHookService.Deactivate();
         }
     }
 
@@ -263,7 +289,7 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
 
             // A pick flagged MouseMoved only updates the preview and the loop asks again; any
             // other status ends the pick.
-            if (!this.curveTypeSelector.Apply().Equals(PickStatus.MouseMoved))
+            if (!this.curveTypeSelector.GetPickStatus().Equals(PickStatus.MouseMoved))
             {
                 return value;
             }
@@ -321,19 +347,19 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
             overlay.ApplyToUi();
             // These handlers pause the hook and text while the model changes and resume them when
             // it is added, and they are removed in the finally block.
-            overlay.AddModelChanged(this.mouseHookService.Stop);
-            overlay.AddModelAdded(this.mouseHookService.Hook);
+            overlay.AddModelChanged(this.mouseHookService.Deactivate);
+            overlay.AddModelAdded(this.mouseHookService.Update);
             overlay.AddModelChanged(this.localizedStrings.Clear);
-            overlay.AddModelAdded(this.localizedStrings.Load);
+            overlay.AddModelAdded(new System.Action<bool>(this.localizedStrings.Load));
             this.localizedStrings.Reset();
             overlay.Activate();
-            this.mouseHookService.Start();
-            this.mouseHookService.Hook(onMouseMoveAction);
-            this.mouseHookService.Hook(5);
+            this.mouseHookService.Activate();
+            this.mouseHookService.PointChanged += onMouseMoveAction;
+            this.mouseHookService.Update(5);
             this.curveTypeSelector.Apply(PickStatus.None);
             this.toggleState.SetEnabled(this.uiApplication, false);
             overlay.AddModelChanged(this.toggleState.Refresh);
-            overlay.AddModelAdded(this.toggleState.SetEnabled);
+            overlay.AddModelAdded(new System.Action<bool>(this.toggleState.SetEnabled));
             return this.GetNewPointFrom(overlay, standardPoint);
         }
         catch
@@ -361,16 +387,16 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
         {
             this.toggleState.SetEnabled();
             overlay.RemoveModelChanged(this.toggleState.Refresh);
-            overlay.RemoveModelAdded(this.toggleState.SetEnabled);
+            overlay.RemoveModelAdded(new System.Action<bool>(this.toggleState.SetEnabled));
             overlay.RemoveModelChanged(this.localizedStrings.Clear);
-            overlay.RemoveModelAdded(this.localizedStrings.Load);
+            overlay.RemoveModelAdded(new System.Action<bool>(this.localizedStrings.Load));
             this.localizedStrings.Clear();
-            overlay.RemoveModelChanged(this.mouseHookService.Stop);
-            overlay.RemoveModelAdded(this.mouseHookService.Hook);
+            overlay.RemoveModelChanged(this.mouseHookService.Deactivate);
+            overlay.RemoveModelAdded(this.mouseHookService.Update);
             overlay.RefreshView();
             overlay.Deactivate();
-            this.mouseHookService.Unhook(onMouseMoveAction);
-            this.mouseHookService.Stop();
+            this.mouseHookService.PointChanged -= onMouseMoveAction;
+            this.mouseHookService.Deactivate();
         }
     }
 
@@ -381,7 +407,7 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
             this.curveTypeSelector.Apply(PickStatus.None);
             var xyValue = this.selection.PickPoint();
 
-            if (!this.curveTypeSelector.Apply().Equals(PickStatus.MouseMoved))
+            if (!this.curveTypeSelector.GetPickStatus().Equals(PickStatus.MouseMoved))
             {
                 return xyValue;
             }
@@ -461,7 +487,7 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
 
             foreach (var (element, curve) in rotatedResults)
             {
-                var referenceCurve = this.curveElementManager.Get(new Reference(element));
+                var referenceCurve = this.curveElementManager.FindElement(new Reference(element));
                 var oldCurve = referenceCurve.OriginalCurve;
 
                 this.curveElementManager.UpdateShape(element as DirectShape, curve);
@@ -475,7 +501,7 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
             {
                 // Elements the batch marks for removal are deleted in the same transaction, so a
                 // rollback brings them back as well.
-                this.elementRemover.Remove(this.document, elementIds);
+                this.elementRemover.RemoveElements(this.document, elementIds);
             }
 
             // When the commit fails, the tool is not reconfigured and nobody is notified.
@@ -485,8 +511,8 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
             }
         }
 
-        this.toolConfigurator.Configure();
-        this.changeNotifier.Notify(informationOfCurvesChanged);
+        this.toolConfigurator.Complete();
+        this.changeNotifier.RaiseCurvesChanged(informationOfCurvesChanged);
     }
 
     private void RotateInPlace(IList<Reference> references, Transform tf)
@@ -499,7 +525,7 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
 
             foreach (var reference in references)
             {
-                var referenceCurve = this.curveElementManager.Get(reference);
+                var referenceCurve = this.curveElementManager.FindElement(reference);
                 var oldCurve = referenceCurve.OriginalCurve;
                 var newCurve = oldCurve.CreateTransformed(tf);
 
@@ -513,8 +539,8 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
             trans.Commit();
         }
 
-        this.toolConfigurator.Configure();
-        this.changeNotifier.Notify(informationOfCurvesChanged);
+        this.toolConfigurator.Complete();
+        this.changeNotifier.RaiseCurvesChanged(informationOfCurvesChanged);
     }
 
     private void RotateCopies(IList<Reference> references, Transform tf)
@@ -527,18 +553,18 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
 
             foreach (var reference in references)
             {
-                var originalCurve = this.curveElementManager.GetCurve(reference);
+                var originalCurve = this.curveElementManager.FindCurve(reference);
                 var transformedCurve = originalCurve.CreateTransformed(tf);
-                var curveElement = this.curveElementManager.CreateShape(transformedCurve);
+                var curveElement = this.curveElementManager.CreateElement(transformedCurve);
                 createdCurveElements.Add(curveElement);
             }
 
             trans.Commit();
         }
 
-        this.toolConfigurator.Configure();
+        this.toolConfigurator.Complete();
         // Copy mode reports only the new elements; the originals are left unchanged.
-        this.changeNotifier.Notify(createdCurveElements);
+        this.changeNotifier.RaiseCurvesChanged(createdCurveElements);
     }
 
     private double GetRotationAngle(XYZ centerPoint, XYZ standardPoint, XYZ endPoint)
@@ -554,6 +580,6 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
 
     private Curve ToCurve(Reference reference)
     {
-        return this.curveElementManager.GetCurve(reference);
+        return this.curveElementManager.FindCurve(reference);
     }
 }

@@ -7,9 +7,33 @@ using Autodesk.Revit.UI.Selection;
 using CurveDrawerNS.Entities.Common.ViewNavigatorNS;
 using CurveDrawerNS.Entities.Data;
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveSketchTool : IElementSelectionFilter
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveSketchTool(UIApplication uiApplication, EnvCurveType curveType)
+    {
+        this.m_doc = uiApplication.ActiveUIDocument.Document;
+        this.m_selection = uiApplication.ActiveUIDocument.Selection;
+        this.m_uiApp = uiApplication;
+        this.m_curveTypeSelector = ServiceLocator.Get<ICurveTypeSelector>();
+        this.curveType = curveType;
+        this.m_drawerFactory = ServiceLocator.Get<CurveDrawerFactory>();
+        this.m_projector = ServiceLocator.Get<IViewProjector>();
+        this.m_host = ServiceLocator.Get<IPluginHost>();
+        this.m_localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this.m_mouseHook = ServiceLocator.Get<MouseHookService>();
+        this.m_pointConverter = ServiceLocator.Get<IPointConverter>();
+        this.m_changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this.m_pointWriter = ServiceLocator.Get<DocumentPointWriter>();
+        this.m_viewNavigator = ServiceLocator.Get<IViewNavigator>();
+        this.m_toggleState = ServiceLocator.Get<IToggleState>();
+    }
+
     /// <summary>
     /// Preview updates closer than this to the start point are skipped, so a zero-length line or
     /// circle is never regenerated while the cursor sits on the first point.
@@ -49,7 +73,7 @@ internal sealed class CurveSketchTool : IElementSelectionFilter
         // skipped.
         if (CaseLinePick())
         {
-            IList<Curve> curves = new EnvironmentCurveFactory(new List<XYZ>{firstPoint}, curveType, m_projector.Project8(), m_host.Configure(), m_host.SetVisible()).CreateCurves();
+            IList<Curve> curves = new EnvironmentCurveFactory(new List<XYZ>{firstPoint}, curveType, m_projector.Project8(), m_host.GetOffsetValue(), m_host.GetRadiusValue()).CreateCurves();
             m_curves = curves.Where(c => c != null).ToList();
             return m_curves.Any();
         }
@@ -63,7 +87,7 @@ internal sealed class CurveSketchTool : IElementSelectionFilter
             // Both points are already non-null here; the filter keeps the list shape shared with
             // the preview path.
             List<XYZ> points = new List<XYZ>{firstPoint, secondPoint}.Where(p => p != null).ToList();
-            IList<Curve> curves = new EnvironmentCurveFactory(points, curveType, m_projector.Project8(), m_host.Configure(), m_host.SetVisible()).CreateCurves();
+            IList<Curve> curves = new EnvironmentCurveFactory(points, curveType, m_projector.Project8(), m_host.GetOffsetValue(), m_host.GetRadiusValue()).CreateCurves();
             m_curves = curves.Where(c => c != null).ToList();
             return m_curves.Any();
         }
@@ -91,7 +115,7 @@ internal sealed class CurveSketchTool : IElementSelectionFilter
         using (Transaction transaction = new Transaction(m_doc, StringCache.GetString(1629213604)))
         {
             transaction.Start();
-            m_pointWriter.Write(m_uiApp.ActiveUIDocument, point);
+            m_pointWriter.AddCurvesAt(m_uiApp.ActiveUIDocument, point);
             transaction.Commit();
         }
     }
@@ -99,7 +123,7 @@ internal sealed class CurveSketchTool : IElementSelectionFilter
     private bool CaseLinePick()
     {
         if (curveType.Equals(EnvCurveType.Circle))
-            return m_host.SetVisible().HasValue;
+            return m_host.GetRadiusValue().HasValue;
         return false;
     }
 
@@ -115,13 +139,13 @@ internal sealed class CurveSketchTool : IElementSelectionFilter
         try
         {
             m_localizedStrings.Reset();
-            m_mouseHook.Start();
+            m_mouseHook.Activate();
             shape.Activate();
             if (curveType.Equals(EnvCurveType.Circle))
                 PrepareShape(shape, startPoint);
-            shape.AddModelChanged(new Action(m_mouseHook.Stop));
-            shape.AddModelAdded(new Action<bool>(m_mouseHook.Attach));
-            m_mouseHook.Attach(onMouseMove);
+            shape.AddModelChanged(new Action(m_mouseHook.Deactivate));
+            shape.AddModelAdded(new Action<bool>(m_mouseHook.Update));
+            m_mouseHook.PointChanged += onMouseMove;
             shape.AddModelChanged(new Action(m_localizedStrings.Clear));
             shape.AddModelAdded(new Action<bool>(m_localizedStrings.Load));
             if (startPoint != null)
@@ -160,8 +184,8 @@ internal sealed class CurveSketchTool : IElementSelectionFilter
             // target and method.
             shape.RemoveModelChanged(new Action(m_toggleState.Refresh));
             shape.RemoveModelAdded(new Action<bool>(m_toggleState.SetEnabled));
-            m_mouseHook.Detach(onMouseMove);
-            m_mouseHook.Stop();
+            m_mouseHook.PointChanged -= onMouseMove;
+            m_mouseHook.Deactivate();
             m_localizedStrings.Clear();
             shape.RefreshView();
             shape.Deactivate();
@@ -206,8 +230,8 @@ internal sealed class CurveSketchTool : IElementSelectionFilter
         if (startPoint != null && point.DistanceTo(startPoint) < MinimalPreviewDistance)
             return;
 
-        double? length = m_host.Configure();
-        double? radius = m_host.SetVisible();
+        double? length = m_host.GetOffsetValue();
+        double? radius = m_host.GetRadiusValue();
         // The shape is shown or hidden only when the radius switches between set and unset, not on
         // every move.
         if (curveType.Equals(EnvCurveType.Circle) && m_lastRadius.HasValue && !radius.HasValue)
@@ -227,7 +251,7 @@ internal sealed class CurveSketchTool : IElementSelectionFilter
         IList<Curve> created = new EnvironmentCurveFactory(points, curveType, transform, length, radius).CreateCurves();
         List<Curve> curves = created.Where(c => c != null).ToList();
         shape.Regenerate(curves, length);
-        m_changeNotifier.Notify(curves);
+        m_changeNotifier.RaiseCurvesChanged(curves);
     }
 
     private void PrepareShape(CurveShape shape, XYZ startPoint)

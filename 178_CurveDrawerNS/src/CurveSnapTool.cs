@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveSnapTool : CurveDrawingTool3
 {
@@ -20,7 +21,7 @@ internal sealed class CurveSnapTool : CurveDrawingTool3
     {
         // _dimensionGraphic is never assigned in this class, so it must be set before this runs,
         // or the call throws.
-        _dimensionGraphic.Update(pickedPoint, pickedPointCurveHoz);
+        _dimensionGraphic.SetPoints(pickedPoint, pickedPointCurveHoz);
         return curves.Select(curve => ctr_get_TransformedCurve(curve, pickedPoint, pickedPointCurveHoz, offsetCurvePlane, installCurveInclination)).ToList();
     }
 
@@ -88,7 +89,7 @@ internal sealed class CurveSnapTool : CurveDrawingTool3
         IList<XYZ> otherEndPoints = GetOtherEndPoints(curves, pickedPoint, offsetCurvePlane);
         foreach (XYZ point in otherEndPoints)
         {
-            drawingContext.PlacePoint(uiApplication.ActiveUIDocument, point);
+            drawingContext.AddCurvesAt(uiApplication.ActiveUIDocument, point);
         }
         // Regenerating after all points are placed makes the new points visible to later geometry
         // queries in the same command.

@@ -6,20 +6,34 @@ using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.UI.Selection;
 using CurveDrawerNS.Entities;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
-using CurveDrawerNS.Entities.ExEvents;
 using CurveDrawerNS.Entities.MultilangManagerNS;
 using CurveDrawerNS.Entities.SelectionProviderNS;
-using CurveDrawerNS.Entities.ShortcutKeyNS;
 using CurveDrawerNS.Misc;
-using Microsoft.Practices.ObjectBuilder2;
-using RevitWPFConnector_NetFramework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class CurveSplitTool : IReferenceConsumer
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public CurveSplitTool(UIApplication uiApplication)
+    {
+        this.curveTypeSelector = ServiceLocator.Get<ICurveTypeSelector>();
+        this.selectionFilterFactory = ServiceLocator.Get<SelectionFilterFactory>();
+        this.selection = uiApplication.ActiveUIDocument.Selection;
+        this.document = uiApplication.ActiveUIDocument.Document;
+        this.toolConfigurator = ServiceLocator.Get<IToolConfigurator>();
+        this.directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this.localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this.changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this.translator = ServiceLocator.Get<IMultiLangTranslator>();
+    }
+
 	/// <summary>
 	/// Any incoming references are discarded; the split works only on the one reference picked
 	/// here.
@@ -65,12 +79,12 @@ internal sealed partial class CurveSplitTool : IReferenceConsumer
 			{
 				// The old curve is read before UpdateShape replaces it, so the change event
 				// carries both old and new geometry.
-				new global::CurveDrawerNS.Entities.SelectionProviderNS.CurvesChangedArgs(this.directShapeManager.GetCurveElement(selectedRef), this.directShapeManager.GetCurve(selectedRef), newCurve_1)
+				new global::CurveDrawerNS.Entities.SelectionProviderNS.CurvesChangedArgs(this.directShapeManager.FindElement(selectedRef), this.directShapeManager.FindCurve(selectedRef), newCurve_1)
 			};
 			this.directShapeManager.UpdateShape(this.document.GetElement(selectedRef) as global::Autodesk.Revit.DB.DirectShape, newCurve_1);
-			global::CurveDrawerNS.Entities.CurveElementManagerNS.EnvCurveElement envCurveElement = this.directShapeManager.CreateCurveElement(newCurve_2);
-			this.changeNotifier.Notify(new global::System.Collections.Generic.List<global::CurveDrawerNS.Entities.CurveElementManagerNS.EnvCurveElement> { envCurveElement });
-			this.changeNotifier.Notify(curvesChangedArgsList);
+			global::CurveDrawerNS.Entities.CurveElementManagerNS.EnvCurveElement envCurveElement = this.directShapeManager.CreateElement(newCurve_2);
+			this.changeNotifier.RaiseCurvesChanged(new global::System.Collections.Generic.List<global::CurveDrawerNS.Entities.CurveElementManagerNS.EnvCurveElement> { envCurveElement });
+			this.changeNotifier.RaiseCurvesChanged(curvesChangedArgsList);
 			transaction.Commit();
 		}
 		finally
@@ -78,7 +92,7 @@ internal sealed partial class CurveSplitTool : IReferenceConsumer
 			((global::System.IDisposable)transaction)?.Dispose();
 		}
 		// Runs after the transaction is disposed, whether or not the commit happened.
-		this.toolConfigurator.Configure();
+		this.toolConfigurator.Complete();
 	}
 
 	private global::System.ValueTuple<global::Autodesk.Revit.DB.Curve, global::Autodesk.Revit.DB.Curve> SplitCurve(global::Autodesk.Revit.DB.Curve curve, global::Autodesk.Revit.DB.XYZ splitPoint)
@@ -269,7 +283,7 @@ internal sealed partial class CurveSplitTool : IReferenceConsumer
 
 	private global::Autodesk.Revit.DB.Curve GetCurve(global::Autodesk.Revit.DB.Reference selectedRef)
 	{
-		return this.directShapeManager.GetCurve(selectedRef);
+		return this.directShapeManager.FindCurve(selectedRef);
 	}
 
 	private global::Autodesk.Revit.DB.Reference PickReference()
@@ -279,13 +293,13 @@ internal sealed partial class CurveSplitTool : IReferenceConsumer
 		{
 			this.localizedStrings.Reset();
 			string prompt = this.translator.Translate2(global::CurveDrawerNS.Entities.MultilangManagerNS.MultiLangKey.MsgSelectElementToSplit);
-			result = this.selection.PickObject(global::Autodesk.Revit.UI.Selection.ObjectType.PointOnElement, this.selectionFilterFactory.CreateFilter(), prompt);
+			result = this.selection.PickObject(global::Autodesk.Revit.UI.Selection.ObjectType.PointOnElement, this.selectionFilterFactory.CreateReferenceFilter(), prompt);
 		}
 		catch
 		{
 			// A cancelled or failed pick while splitting returns the tool to curve selection
 			// instead of repeating the split prompt.
-			bool flag = this.curveTypeSelector.GetMode().Equals(ModifyMode.Modify) && this.curveTypeSelector.GetModifyType().Equals(global::CurveDrawerNS.Misc.ModifyType.Split);
+			bool flag = this.curveTypeSelector.GetModifyMode().Equals(ModifyMode.Modify) && this.curveTypeSelector.GetModifyType().Equals(global::CurveDrawerNS.Misc.ModifyType.Split);
 			if (flag)
 			{
 				this.curveTypeSelector.Apply(ModifyMode.CurveSelection);

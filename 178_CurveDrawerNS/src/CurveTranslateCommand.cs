@@ -9,6 +9,7 @@ using Autodesk.Revit.UI.Selection;
 using CurveDrawerNS.Entities.Common.ViewNavigatorNS;
 using CurveDrawerNS.Entities.MultilangManagerNS;
 using CurveDrawerNS.Entities.SelectionProviderNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Moves the referenced curves by a distance picked in the view. While the point is picked, the
@@ -107,8 +108,8 @@ internal sealed class CurveTranslateCommand : IReferenceSelector
                 // The original curve is read before UpdateShape runs, so the change record keeps
                 // the pre-move geometry.
                 curveArgsList.Add(new CurvesChangedArgs(
-                    _directShapeManager.GetCurveElementWithReference(new Reference(item.Item1)),
-                    _directShapeManager.GetOriginalCurve(item.Item1.Id),
+                    _directShapeManager.FindElement(new Reference(item.Item1)),
+                    _directShapeManager.GetCurve(item.Item1.Id),
                     item.Item2));
 
                 _directShapeManager.UpdateShape(item.Item1 as DirectShape, item.Item2);
@@ -118,17 +119,17 @@ internal sealed class CurveTranslateCommand : IReferenceSelector
 
             if (removedElementIds.Any())
             {
-                _elementRemover.RemoveMissCountCurves(_doc, removedElementIds);
+                _elementRemover.RemoveElements(_doc, removedElementIds);
             }
 
             // Tool states are refreshed and listeners are notified only after a successful commit.
             if (tx.Commit() == TransactionStatus.Committed)
             {
-                _toolConfigurator.UpdateStates();
+                _toolConfigurator.Complete();
 
                 if (ListHelper.HasAny(curveArgsList))
                 {
-                    _changeNotifier.CommitCurveArgsList(curveArgsList);
+                    _changeNotifier.RaiseCurvesChanged(curveArgsList);
                 }
             }
             else
@@ -219,8 +220,8 @@ internal sealed class CurveTranslateCommand : IReferenceSelector
 
         try
         {
-            _mouseHookService.RaiseUpdate();
-            _mouseHookService.AddMouseMove(handler);
+            _mouseHookService.Activate();
+            _mouseHookService.PointChanged += handler;
 
             // Snapping is turned off so the picked point follows the same cursor path as the
             // preview.
@@ -237,8 +238,8 @@ internal sealed class CurveTranslateCommand : IReferenceSelector
             sourcePreview.Deactivate();
             targetPreview.Deactivate();
 
-            _mouseHookService.RemoveMouseMove(handler);
-            _mouseHookService.ExecuteLastMouseMove();
+            _mouseHookService.PointChanged -= handler;
+            _mouseHookService.Deactivate();
         }
     }
 

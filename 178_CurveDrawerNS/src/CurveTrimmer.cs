@@ -2,9 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class CurveTrimmer
 {
+    /// <summary>
+    /// The curve to trim against is the boundary, tried as it is (upper) and, for the fallback, again
+    /// (lower); the shapes come from the drawer's container.
+    /// </summary>
+    public CurveTrimmer(Document doc, Curve boundary)
+    {
+        this.doc = doc;
+        this.upperCurve = boundary;
+        this.lowerCurve = boundary;
+        this.detector = ServiceLocator.Get<IDirectShapeManager>();
+    }
+
     private readonly Document doc;
     private readonly Curve upperCurve, lowerCurve;
     private Curve detected;
@@ -32,7 +45,7 @@ internal sealed partial class CurveTrimmer
 
     private Curve getBoundCurve(Reference tempref)
     {
-        Curve curve = detector.UpdateShape(tempref);
+        Curve curve = detector.FindCurve(tempref);
         return curve;
     }
 
@@ -739,5 +752,20 @@ internal sealed partial class CurveTrimmer
             Arc result = null;
             return result;
         }
+    }
+
+    /// <summary>
+    /// A parameter of the closed boundary brought into its parameter range (one period forward or
+    /// back).
+    /// </summary>
+    private double getInsideParameter(double parameter)
+    {
+        double start = upperCurve.GetEndParameter(0);
+        double end = upperCurve.GetEndParameter(1);
+        double period = end - start;
+        if (period <= 0) return parameter;
+        while (parameter < start) parameter += period;
+        while (parameter > end) parameter -= period;
+        return parameter;
     }
 }

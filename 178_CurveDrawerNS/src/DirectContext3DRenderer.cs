@@ -1,3 +1,4 @@
+using CurveDrawerNS.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,6 +7,7 @@ using Autodesk.Revit.DB.DirectContext3D;
 using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.UI;
 using MeshProcessing.Entities.DirectContextVisualisatorNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class DirectContext3DRenderer : IDrawingContextServer, IDirectContext3DServer
 {
@@ -70,7 +72,7 @@ internal sealed class DirectContext3DRenderer : IDrawingContextServer, IDirectCo
     public void Deactivate()
     {
         _registered = false;
-        _vis.SetSource(new List<Curve>());
+        _vis.Visualise(new List<Curve>());
     }
 
     public Guid GetServerId()
@@ -139,18 +141,18 @@ internal sealed class DirectContext3DRenderer : IDrawingContextServer, IDirectCo
         if (!_registered)
             return;
 
-        var buffer = _vis.GetUpdatedDrawBuffer(view);
+        var buffer = _vis.Visualise(view);
         buffer?.FlushBuffers();
     }
 
     public void Render(IList<Curve> source)
     {
-        _vis.SetSource(source);
+        _vis.Visualise(source);
     }
 
     public void Render(bool visible)
     {
-        _vis.SetVisible(visible);
+        _vis.Visualise(visible);
     }
 
     private bool ServerIdEquals(Guid id)

@@ -1,9 +1,10 @@
+using CurveDrawerNS.Utils;
 using Autodesk.Revit.DB;
 
-using CurveDrawerNS.Utils;
 
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// 由几何对象创建DirectShape，未封闭的曲线会先被拆分

@@ -4,6 +4,7 @@ using CurveDrawerNS.Entities.SelectionProviderNS;
 
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// 调整椭圆形状的大小，并同步修剪或延伸相邻的形状
@@ -54,7 +55,7 @@ internal sealed partial class DirectShapeResizer : DirectShapeUpdateBase
 
             // The change record is captured before UpdateShape so it still carries the old curve.
             changes.Add(new CurvesChangedArgs(
-                this._shapeManager.GetReference(new Reference(shape)),
+                this._shapeManager.FindElement(new Reference(shape)),
                 this._shapeManager.GetCurve(shape.Id),
                 resized));
 
@@ -75,14 +76,14 @@ internal sealed partial class DirectShapeResizer : DirectShapeUpdateBase
             // nothing.
             if (ListHelper.HasItems(changes))
             {
-                this._notifier.Notify(changes);
+                this._notifier.RaiseCurvesChanged(changes);
             }
 
             transaction.Commit();
         }
 
         // Runs after the commit, outside the transaction.
-        this._configurator.Configure();
+        this._configurator.Complete();
     }
 
     /// <summary>
@@ -165,11 +166,11 @@ internal sealed partial class DirectShapeResizer : DirectShapeUpdateBase
             }
 
             changes.Add(new CurvesChangedArgs(
-                this._shapeManager.GetReference(new Reference(shape)),
+                this._shapeManager.FindElement(new Reference(shape)),
                 this._shapeManager.GetCurve(shape.Id),
                 trimmedShape));
             changes.Add(new CurvesChangedArgs(
-                this._shapeManager.GetReference(new Reference(neighbour)),
+                this._shapeManager.FindElement(new Reference(neighbour)),
                 this._shapeManager.GetCurve(neighbour.Id),
                 trimmedNeighbour));
 
@@ -197,11 +198,11 @@ internal sealed partial class DirectShapeResizer : DirectShapeUpdateBase
             }
 
             changes.Add(new CurvesChangedArgs(
-                this._shapeManager.GetReference(new Reference(shape)),
+                this._shapeManager.FindElement(new Reference(shape)),
                 this._shapeManager.GetCurve(shape.Id),
                 trimmedShape));
             changes.Add(new CurvesChangedArgs(
-                this._shapeManager.GetReference(new Reference(neighbour)),
+                this._shapeManager.FindElement(new Reference(neighbour)),
                 this._shapeManager.GetCurve(neighbour.Id),
                 trimmedNeighbour));
 
@@ -224,7 +225,7 @@ internal sealed partial class DirectShapeResizer : DirectShapeUpdateBase
         Curve transformed = new CurveTransformer().RotateAndScaleCurve(curve, from, to);
 
         changes.Add(new CurvesChangedArgs(
-            this._shapeManager.GetReference(new Reference(element)),
+            this._shapeManager.FindElement(new Reference(element)),
             this._shapeManager.GetCurve(element.Id),
             transformed));
 
@@ -243,7 +244,7 @@ internal sealed partial class DirectShapeResizer : DirectShapeUpdateBase
         Curve resized = ScaleEllipse(ellipse, size, options);
 
         changes.Add(new CurvesChangedArgs(
-            this._shapeManager.GetReference(new Reference(element)),
+            this._shapeManager.FindElement(new Reference(element)),
             this._shapeManager.GetCurve(element.Id),
             resized));
 

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Resizes a picked DirectShape through an updater chosen by the type of its curve.
@@ -77,7 +78,7 @@ sealed class DirectShapeUpdater : CurveModifierType
 
     private Curve GetCurve(DirectShape ds)
     {
-        Curve curve = this.elementProcessor.UpdateShape(ds.Id);
+        Curve curve = this.elementProcessor.GetCurve(ds.Id);
         return curve;
     }
 

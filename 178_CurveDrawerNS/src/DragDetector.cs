@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Drawing = System.Drawing;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Watches the cursor from two callbacks and fires a dispatcher action when the pointer is at rest
@@ -44,7 +45,7 @@ internal sealed class DragDetector : IToggleState
         curveTypeSelector = d;
         pluginHost = e;
         asyncRunner.Run(new Action(OnRunnerTick));
-        sessionManager.__n254adb91f9e918c9b381b982(new Action(OnSessionTick));
+        sessionManager.Subscribe(new Action(OnSessionTick));
     }
 
     private void TryTrigger(bool a)
@@ -63,11 +64,11 @@ internal sealed class DragDetector : IToggleState
                 bool by = useAlternateAction;
                 if (by)
                 {
-                    dispatcher.__nb199ef63c35281a441fc79c0();
+                    dispatcher.DispatchAlternate();
                 }
                 else
                 {
-                    dispatcher.__nf511a313cc5cf106b111f4e2();
+                    dispatcher.Dispatch();
                 }
             }
         }
@@ -125,14 +126,14 @@ internal sealed class DragDetector : IToggleState
                         {
                             // A held left button blocks the trigger except in control-point modify
                             // mode.
-                            bool flag6 = IsLeftButtonDown() && !curveTypeSelector.Apply().Equals(ModifyMode.ModifyByControlPoint);
+                            bool flag6 = IsLeftButtonDown() && !curveTypeSelector.GetPickStatus().Equals(ModifyMode.ModifyByControlPoint);
                             if (flag6)
                             {
                                 result = false;
                             }
                             else
                             {
-                                bool flag7 = !curveTypeSelector.Apply().Equals(PickStatus.None);
+                                bool flag7 = !curveTypeSelector.GetPickStatus().Equals(PickStatus.None);
                                 if (flag7)
                                 {
                                     result = false;
@@ -194,7 +195,7 @@ internal sealed class DragDetector : IToggleState
         this.lastPosition = null;
         this.processId = new ProcessIdProvider().ask(((IntPtr)a.MainWindowHandle).ToInt64());
         this.asyncRunner.Run();
-        this.sessionManager.__n254adb91f9e918c9b381b982(a);
+        this.sessionManager.Start(a);
         Autodesk.Revit.DB.View activeView = a.ActiveUIDocument.ActiveGraphicalView;
         // uiView is null when no open UI view matches the active view, and ShouldTrigger would
         // then throw.
@@ -204,19 +205,19 @@ internal sealed class DragDetector : IToggleState
     public void SetEnabled()
     {
         this.asyncRunner.RunWithCallback();
-        this.sessionManager.__n254adb91f9e918c9b381b982();
+        this.sessionManager.Resume();
     }
 
     public void Refresh()
     {
-        this.asyncRunner.__n529d1696804e4ea2cebc22e9();
-        this.sessionManager.__n69888deb6bd47d0202608c79();
+        this.asyncRunner.Stop();
+        this.sessionManager.Stop();
     }
 
     public void SetEnabled(bool a)
     {
         this.asyncRunner.Run(a);
-        this.sessionManager.__n254adb91f9e918c9b381b982(a);
+        this.sessionManager.SetEnabled(a);
     }
 
     private void OnRunnerTick()

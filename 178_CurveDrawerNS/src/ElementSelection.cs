@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Diagnostics;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Pairs a classification kind with the element ids it applies to.

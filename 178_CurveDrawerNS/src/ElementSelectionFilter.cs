@@ -3,6 +3,7 @@ using System.Threading;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Never lets Revit pick anything: AllowReference always returns false. It is used only to follow
@@ -95,7 +96,7 @@ sealed class ElementSelectionFilter : ISelectionFilter
 
     public bool AllowReference(Reference reference, XYZ point)
     {
-        bool flag = !this.selectionFilterFactory.IsValidReference(doc, reference, this.uiapp.ActiveUIDocument.ActiveGraphicalView);
+        bool flag = !this.selectionFilterFactory.IsSupportedReference(doc, reference, this.uiapp.ActiveUIDocument.ActiveGraphicalView);
         bool result;
         if (flag)
         {

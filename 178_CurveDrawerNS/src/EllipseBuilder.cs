@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using System;
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Builds a full ellipse centred on the anchor, or a half ellipse spanning anchor to moved point,

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class EllipseCurveTool : CurveDrawingTool3
 {
@@ -156,7 +157,7 @@ internal sealed class EllipseCurveTool : CurveDrawingTool3
         var xc = ellipse.Center;
         // The zone is centered on the ellipse center, and the document is regenerated so the
         // change shows right away.
-        drawingContext.FitCircularZone(uiApplication.ActiveUIDocument, xc);
+        drawingContext.AddCurvesAt(uiApplication.ActiveUIDocument, xc);
         document.Regenerate();
     }
 }

@@ -6,6 +6,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CurveDrawerNS.Misc;
 using HelixToolkit.Wpf.SharpDX;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Guide drawn over one ellipse being edited: full outline, both axes, extension lines past the X
@@ -30,31 +31,31 @@ internal sealed class EllipseGuideView : CurveShape
         // depth.
         CurveModel.DepthBias = 1;
         _xDirectionModel = new LineGeometryModel3D();
-        Styler.UpdateProperties(_xDirectionModel, LineStyle.AdditionalGeometry);
+        Styler.Draw(_xDirectionModel, LineStyle.AdditionalGeometry);
         ExtraModels.Add(_xDirectionModel);
         _xDirectionModel.DepthBias = 10;
         _xDirectionModel.IsHitTestVisible = false;
         _xDirectionModel.AllowDrop = false;
         _yDirectionModel = new LineGeometryModel3D();
-        Styler.UpdateProperties(_yDirectionModel, LineStyle.AdditionalGeometry);
+        Styler.Draw(_yDirectionModel, LineStyle.AdditionalGeometry);
         ExtraModels.Add(_yDirectionModel);
         _yDirectionModel.IsHitTestVisible = false;
         _yDirectionModel.AllowDrop = false;
         _movablePointMid =
-            Options.MovablePointModelActivator(
+            Options.Create(
                 CurveKind.Linear,
                 commandData.MainWindowHandle);
         // The first handle edits the major radius and the second the minor radius; SetMarkerKind
         // changes only the first.
-        _movablePointMid.SetModifyOption(CurveModifyOptions.MajorRadius);
+        _movablePointMid.SetData(CurveModifyOptions.MajorRadius);
         (_movablePointMid as LinearCurveStrategy).DepthOffset = 0;
         (_movablePointMid as LinearCurveStrategy).ColumnOffset = 0;
         Controller.Register(_movablePointMid);
         _movablePointPerp =
-            Options.MovablePointModelActivator(
+            Options.Create(
                 CurveKind.Linear,
                 commandData.MainWindowHandle);
-        _movablePointPerp.SetModifyOption(CurveModifyOptions.MinorRadius);
+        _movablePointPerp.SetData(CurveModifyOptions.MinorRadius);
         (_movablePointPerp as LinearCurveStrategy).DepthOffset = 0;
         (_movablePointPerp as LinearCurveStrategy).ColumnOffset = 0;
         Controller.Register(_movablePointPerp);
@@ -66,13 +67,13 @@ internal sealed class EllipseGuideView : CurveShape
         _yNegEndPointLogic = new HoverBillboard(DrawOptions.YNegative);
         // The six hover markers are built once here and only repositioned in Regenerate, so their
         // count is fixed.
-        GetTool().AddPostEditProcess(_startPointLogic);
-        GetTool().AddPostEditProcess(_endPointLogic);
-        GetTool().AddPostEditProcess(_xPosEndPointLogic);
-        GetTool().AddPostEditProcess(_xNegEndPointLogic);
-        GetTool().AddPostEditProcess(_yPosEndPointLogic);
-        GetTool().AddPostEditProcess(_yNegEndPointLogic);
-        Styler.UpdateProperties(HandleModel, LineStyle.Dimension);
+        GetTool().Add(_startPointLogic);
+        GetTool().Add(_endPointLogic);
+        GetTool().Add(_xPosEndPointLogic);
+        GetTool().Add(_xNegEndPointLogic);
+        GetTool().Add(_yPosEndPointLogic);
+        GetTool().Add(_yNegEndPointLogic);
+        Styler.Draw(HandleModel, LineStyle.Dimension);
     }
 
     public override void Regenerate(IList<Curve> currentCurves, double? scalingFactor)
@@ -82,31 +83,31 @@ internal sealed class EllipseGuideView : CurveShape
         // although Curves is already replaced.
         Ellipse ellipse = currentCurves.OfType<Ellipse>().FirstOrDefault();
         if (ellipse == null) return;
-        double effStrokeWidth = Scaler.GetThickness().GetValueOrDefault(1.0);
+        double effStrokeWidth = Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1.0);
         Curve c0 = CreateSimpleEllipse(ellipse);
         _xDirectionModel.Geometry = Builder
-            .ProduceEnvCurveLines(
+            .BuildGeometry(
                 new List<Curve> { c0 },
                 GeometryKind.SelectionTValueOnly,
                 effStrokeWidth);
         EnableDisableEllipseArrows(ellipse);
         IList<Curve> zeroSegmentCurves = CreateZeroSegmentEllipseCurves(c0);
         _yDirectionModel.Geometry = Builder
-            .ProduceEnvCurveLines(
+            .BuildGeometry(
                 zeroSegmentCurves,
                 GeometryKind.AdditionalEnvGeometry,
                 effStrokeWidth);
-        double effMovPntThickness = Scaler.GetThickness().GetValueOrDefault(1.0);
+        double effMovPntThickness = Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1.0);
         IList<Curve> movablePntsCrossPatterns = 
             offsetter.ProduceMovablePntsCrossPatterns(
                 currentCurves,
                 effMovPntThickness * DetailLevel,
-                GetTool().GetHandles()
+                GetTool().GetItems()
                     .Select(p => p.Position)
                     .Where(p => p != null)
                     .ToList());
         CurveModel.Geometry = Builder.
-            ProduceEnvCurveLines(
+            BuildGeometry(
                 movablePntsCrossPatterns,
                 GeometryKind.MovablePoints,
                 1.0);
@@ -134,7 +135,7 @@ internal sealed class EllipseGuideView : CurveShape
         Line yLine = Line.CreateBound(defEnd, defEnd + ellipse.XDirection.Normalize() * extensionDistance);
         List<Curve> düz = [xLine, yLine];
         HandleModel.Geometry = Builder
-            .ProduceEnvCurveLines(
+            .BuildGeometry(
                 düz,
                 GeometryKind.SelectionTValueOnly,
                 scalingFactor);
@@ -211,11 +212,11 @@ internal sealed class EllipseGuideView : CurveShape
     {
         // Diameter mode spans from the opposite point (angle + π) to the point at angle; every
         // other mode spans from the centre, giving a radius.
-        XYZ pnt1 = (movablePointVec.GetModifyOption().Equals(CurveModifyOptions.Diameter)
+        XYZ pnt1 = (movablePointVec.GetData().Equals(CurveModifyOptions.Diameter)
             ? ellipse.Evaluate(angle + Math.PI, false)
             : ellipse.Center);
         XYZ pnt2 = ellipse.Evaluate(angle, false);
-        movablePointVec.MakeModelMovablePoints(pnt1, pnt2);
+        movablePointVec.SetPoints(pnt1, pnt2);
     }
 
     public void SetEndMarkerVisible(
@@ -227,11 +228,11 @@ internal sealed class EllipseGuideView : CurveShape
         CurveDimensionGraphic targetMidMovablePnts = movablePointCase.Equals(EndSide.Start) 
             ? _movablePointMid 
             : _movablePointPerp;
-        targetMidMovablePnts.MovablePointModelVisibilityStyle(visibilityType);
+        targetMidMovablePnts.SetVisibility(visibilityType);
     }
 
     public void SetMarkerKind(CurveModifyOptions selectMovablePointType)
     {
-        _movablePointMid.SetModifyOption(selectMovablePointType);
+        _movablePointMid.SetData(selectMovablePointType);
     }
 }

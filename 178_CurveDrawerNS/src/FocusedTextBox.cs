@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 sealed partial class FocusedTextBox
 {

@@ -3,6 +3,7 @@ using CurveDrawerNS.Misc;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class GeometryCurveGrouper
 {
@@ -156,4 +157,25 @@ internal sealed partial class GeometryCurveGrouper
             .Where(candidate => candidate != null)
             .ToList();
     }
+
+    /// <summary>
+    /// Whether a candidate belongs to the element: its geometry is one of the element's.
+    /// </summary>
+    private bool IsComparable(Element element, ReflectionCandidate candidate)
+    {
+        var geometry = candidate.GetGeometry();
+        return geometry != null && element.get_Geometry(new Options()).Any(x => ReferenceEquals(x, geometry) || x.Id == geometry.Id);
+    }
+
+    /// <summary>
+    /// The candidate with its distance to the point (through its projection); none when it has
+    /// no projection of the point.
+    /// </summary>
+    private (ReflectionCandidate, double?) Measure(ReflectionCandidate candidate, XYZ point)
+    {
+        var projected = candidate.ProjectPoint(point);
+        return (candidate, projected?.DistanceTo(point));
+    }
+
+    private IList<Curve> GetCurves(ReflectionCandidate candidate) => candidate.GetCurves();
 }

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using RTree;
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Groups view curves by graphics style and lazily builds an R-tree over all of them.

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using RevitWPFConnector.Model.Common.Templates;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class CurveMarkerTool : CurveShape
 {
@@ -13,7 +14,7 @@ internal sealed class CurveMarkerTool : CurveShape
         // The label stays visible even when the cursor is idle, so the marker does not disappear
         // between hovers.
         _hoverLbl3D.SetHideWhenIdle(false);
-        GetTool().AddModel(_hoverLbl3D);
+        GetTool().Add(_hoverLbl3D);
         SetHandleVisible(true);
         
         HitType = typeof(DraggableBillboardTextModel3D);

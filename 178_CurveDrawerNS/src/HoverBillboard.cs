@@ -6,6 +6,7 @@ using HelixToolkit.Wpf.SharpDX;
 using RevitWPFConnector.Model.Common.Templates;
 using SharpDX;
 using BillboardSingleImage3D = HelixToolkit.Wpf.SharpDX.BillboardSingleImage3D;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Handle icon that swaps to a highlight image on hover and reports its state and centre when
@@ -13,6 +14,19 @@ using BillboardSingleImage3D = HelixToolkit.Wpf.SharpDX.BillboardSingleImage3D;
 /// </summary>
 internal sealed class HoverBillboard
 {
+    /// <summary>
+    /// A point handle of one kind: its pale and bright circle images come from the drawer's image
+    /// cache, and the handle starts with the pale one.
+    /// </summary>
+    public HoverBillboard(DrawOptions state)
+    {
+        _state = state;
+        _iconRetriever = ServiceLocator.Get<IBitmapExporter>();
+        _circleMainGeom = GetBillboardSingleImage3D(state);
+        _circleHoveredGeom = GetFullFill(state);
+        _draggableBillboardTextModel3D = new DraggableBillboardTextModel3D { Geometry = _circleMainGeom };
+    }
+
     /// <summary>
     /// Reads the physical button state directly, so a press that began elsewhere is seen on entry.
     /// </summary>

@@ -1,4 +1,5 @@
 using System;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Queues actions to run later, outside the current call.

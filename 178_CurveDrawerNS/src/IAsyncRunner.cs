@@ -1,4 +1,8 @@
+using System.Drawing;
+using System.Windows.Forms;
+using System.Timers;
 using System;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Runs work asynchronously, with an optional completion callback.
@@ -14,4 +18,6 @@ internal interface IAsyncRunner
     /// </summary>
     void Stop();
     void Run(bool value);
+
+    void Pause();
 }

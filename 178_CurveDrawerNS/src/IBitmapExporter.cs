@@ -1,5 +1,6 @@
 using CurveDrawerNS.Misc;
 using System.IO;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Exports the preview as a bitmap image.

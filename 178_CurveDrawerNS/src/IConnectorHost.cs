@@ -1,6 +1,11 @@
+using RevitWPFConnector.IntermediateModel.Management;
+using RevitWPFConnector.Model;
+using RevitWPFConnector;
+using System;
 using Autodesk.Revit.UI;
 using RevitWPFConnector.Model.Common;
 using System.Windows;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Attaches WPF content to Revit views.
@@ -29,4 +34,8 @@ internal interface IConnectorHost
     /// Updates everything that is attached.
     /// </summary>
     void Refresh();
+
+    void AddChangedHandler(System.Action handler);
+
+    void RemoveChangedHandler(System.Action handler);
 }

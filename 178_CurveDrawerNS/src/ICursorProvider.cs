@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Supplies the mouse cursor for each cursor kind.

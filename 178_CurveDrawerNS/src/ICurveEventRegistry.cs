@@ -1,7 +1,9 @@
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Registers callbacks that receive changed curves.
@@ -26,4 +28,18 @@ internal interface ICurveEventRegistry
     /// Sets an integer option for the registry.
     /// </summary>
     void Configure(int value);
+
+    IList<Curve> OrderedUpdatedDashed();
+
+    IList<Curve> GetFinalCurves();
+
+    IList<Curve> OrderedUpdatedRevitDashed();
+
+    Reference? Boundary();
+
+    void ConfirmOffset();
+
+    void Reset();
+
+    void ClearCaches();
 }

@@ -1,3 +1,4 @@
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 /// <summary>
 /// Creates curve dimension graphics.
 /// </summary>

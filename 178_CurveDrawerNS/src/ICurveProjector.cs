@@ -1,5 +1,8 @@
+using System.Linq;
+using System;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Projects curves onto a plane.
@@ -10,4 +13,6 @@ internal interface ICurveProjector
     /// Returns a new list; curves that cannot be projected may be left out.
     /// </summary>
     IList<Curve> ProjectCurves(IList<Curve> curves, Plane plane);
+
+    IList<Curve> Project(IList<Curve> curves, Plane plane);
 }

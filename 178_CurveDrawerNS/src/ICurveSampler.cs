@@ -1,5 +1,8 @@
+using System.Linq;
+using System;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Reduces curves to samples within a tolerance.
@@ -10,4 +13,6 @@ internal interface ICurveSampler
     /// The points list gives positions that the sampling takes into account.
     /// </summary>
     IList<Curve> Sample(IList<Curve> curves, double tolerance, IList<XYZ> points);
+
+    IList<Autodesk.Revit.DB.Curve> SplitCurveByIntersects(IList<Autodesk.Revit.DB.Curve> curves, double length, IList<XYZ> intersects);
 }

@@ -1,4 +1,5 @@
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Adjusts the selected curve type to the current mode and pick state.
@@ -12,4 +13,14 @@ internal interface ICurveTypeSelector
     EnvCurveType CurveType { get; set; }
     void Apply(PickStatus pickStatus);
     void Apply(ModifyType modifyType);
+
+    ModifyMode GetModifyMode();
+
+    bool IsReversed();
+
+    void SetIsReversed(bool isReversed);
+
+    PickStatus GetPickStatus();
+
+    ModifyType GetModifyType();
 }

@@ -1,7 +1,10 @@
+using Autodesk.Revit.DB.DirectContext3D;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using MeshProcessing.Entities.DirectContextVisualisatorNS;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Shows curves through DirectContext3D.
@@ -18,4 +21,12 @@ internal interface IDirectContextVisualiser
     /// Returns the render buffer cached for this view.
     /// </summary>
     MultiCachedBuffer Visualise(View view);
+
+    void Initialize(UIApplication uiapp);
+
+    void UpdateCurveInfo(IList<Curve> curves);
+
+    void ignoreViewCache(bool ignore);
+
+    MultiCachedBuffer getBuffer(View currentView);
 }

@@ -1,5 +1,7 @@
+using CurveDrawerNS.Entities.CurveElementManagerNS;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Creates, updates and deletes the DirectShape elements used to display curves.
@@ -20,4 +22,22 @@ internal interface IDirectShapeManager
     /// Replaces the geometry of one shape by element id with the given curve.
     /// </summary>
     void UpdateShape(ElementId elementId, Curve curve);
+
+    EnvCurveElement CreateElement(Curve curve);
+
+    IList<Curve> GetAllCurves();
+
+    Curve FindCurve(Reference reference);
+
+    Curve GetCurve(ElementId elementId);
+
+    void DeleteElement(ElementId elementId);
+
+    IList<EnvCurveElement> GetAllElements();
+
+    EnvCurveElement GetElement(ElementId elementId);
+
+    EnvCurveElement FindElement(Reference reference);
+
+    Reference FindReference(Curve candidateCurve);
 }

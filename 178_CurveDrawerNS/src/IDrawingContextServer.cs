@@ -1,8 +1,12 @@
+using MeshProcessing.Entities.DirectContextVisualisatorNS;
+using System.Linq;
+using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.DirectContext3D;
 using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// DirectContext3D server that draws curves in views.
@@ -24,4 +28,30 @@ internal interface IDrawingContextServer : IDirectContext3DServer, IExternalServ
     /// </summary>
     void Deactivate();
     void Render(bool value);
+
+    void SetDisplayOn();
+
+    Guid GetServerId();
+
+    ExternalServiceId GetServiceId();
+
+    string GetName();
+
+    string GetVendorId();
+
+    string GetDescription();
+
+    bool CanExecute(View view);
+
+    string GetApplicationId();
+
+    string GetSourceId();
+
+    bool UsesHandles();
+
+    Outline GetBoundingBox(View view);
+
+    bool UseInTransparentPass(View view);
+
+    void RenderScene(View view, DisplayStyle displayStyle);
 }

@@ -1,8 +1,14 @@
+using WizardPickObjects.MultiPickObject.Entities;
+using WizardPickObjects.MultiPickObject;
+using Autodesk.Revit.UI.Selection;
+using CurveDrawerNS.Misc;
+using System.Linq;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
 using CurveDrawerNS.PublicClassesNS;
 using System;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Keeps the document's references in step with the managed curve elements.
@@ -24,4 +30,14 @@ internal interface IElementReferenceManager
     /// Options must be set before references are managed.
     /// </summary>
     void Configure(CurveDrawerManagerOptions options);
+
+    event Action<IList<EnvCurveElement>> EditingCurvesChanged;
+
+    double? GetPendingOffset();
+
+    CurveModifyOptions GetCurveModifyOptions();
+
+    XYZ GetSample();
+
+    DrawOptions GetDrawOptions();
 }

@@ -1,5 +1,6 @@
 using Autodesk.Revit.UI;
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Creates an endpoint filter for a curve type.

@@ -1,5 +1,7 @@
+using System.Linq;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Writes geometry onto elements.
@@ -19,4 +21,10 @@ internal interface IGeometryAssigner
     /// Replaces the geometry already held by the shape.
     /// </summary>
     void AssignGeometry(DirectShape directShape, IList<GeometryObject> geometry);
+
+    ElementId BuildShape(IList<GeometryObject> geometryObjects);
+
+    ElementId CreateShapeFromObject(GeometryObject geometryObject, ElementId categoryId);
+
+    IList<GeometryObject> SplitUnboundCurves(IList<GeometryObject> geometryObjects);
 }

@@ -1,5 +1,8 @@
+using HelixToolkit.Wpf.SharpDX;
+using System.Linq;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Builds preview geometry from curves.
@@ -14,4 +17,6 @@ internal interface IGeometryBuilder
     /// Returns curves for one input curve in the given kind.
     /// </summary>
     IList<Curve> BuildGeometry(Curve curve, GeometryKind geometryKind, double size);
+
+    Geometry3D BuildSplineGeometry(IList<Curve> curves, double offset);
 }

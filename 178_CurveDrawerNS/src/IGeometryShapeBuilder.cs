@@ -1,5 +1,10 @@
+using System.Reflection;
+using System.Linq;
+using System;
+using CurveDrawerNS.Misc;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Builds a DirectShape element from geometry objects.

@@ -1,4 +1,7 @@
+using System.Windows.Forms;
+using System.Drawing;
 using System;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Handles mouse and keyboard input for tools.

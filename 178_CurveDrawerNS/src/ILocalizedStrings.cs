@@ -1,6 +1,7 @@
 using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Loads translated strings and notifies listeners about changes.

@@ -1,4 +1,5 @@
 using CurveDrawerNS.Entities.MultilangManagerNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Translates interface keys into the current language.

@@ -1,5 +1,6 @@
 using Autodesk.Revit.UI;
 using System.Windows.Controls;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Replaces one panel with another in the host window.

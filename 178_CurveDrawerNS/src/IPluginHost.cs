@@ -1,6 +1,8 @@
+using Converters;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Misc;
 using System.Windows.Controls;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Hosts the plugin's panel and reports its state.
@@ -35,4 +37,30 @@ internal interface IPluginHost
     /// IsActive, IsLoaded and IsRunning report separate states, so one does not imply another.
     /// </summary>
     bool IsRunning();
+
+    void ResetToggleButton();
+
+    bool IsChainActive();
+
+    double? GetOffsetValue();
+
+    double? GetRadiusValue();
+
+    void CheckDeleteButton();
+
+    void SetModifyCopyVisibility(bool x);
+
+    bool IsCopyModify();
+
+    InputMode GetOffsetMode();
+
+    double? GetModifyOffsetValue();
+
+    bool IsMultiple();
+
+    bool IsEditorActive();
+
+    void ClearPointSelection();
+
+    double? GetRotateAngleValue();
 }

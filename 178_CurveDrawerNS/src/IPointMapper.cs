@@ -1,5 +1,11 @@
+using System.Threading;
+using System.Runtime.InteropServices;
+using System.Linq;
+using System;
+using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Maps model points to positions in the WPF overlay.
@@ -11,4 +17,10 @@ internal interface IPointMapper
     /// Returns null when the point has no position in the overlay.
     /// </summary>
     System.Windows.Point? MapPoint(XYZ point);
+
+    Autodesk.Revit.DB.Transform GetViewTransform();
+
+    double? GetModelUnitsPerPixel();
+
+    void StopTracking();
 }

@@ -1,5 +1,10 @@
+using Rectangle = RTree.Rectangle;
+using System.Reflection;
+using System.Linq;
+using RTree;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Builds R-tree indexes and bounding rectangles for points and curves.

@@ -1,7 +1,11 @@
+using CurveDrawerNS.Misc;
+using CurveDrawerNS.Entities.Common.XYZComparerNS;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Runs actions on references and signals completion or cancel.
@@ -26,4 +30,16 @@ internal interface IReferenceExecutor
     /// </summary>
     void OnComplete(Action callback);
     void OnCancel(Action callback);
+
+    IList<Reference> GetReferences();
+
+    void AddReleaseHandler(Action handler);
+
+    (double? Diameter, CurveModifyOptions Placement) GetDiameterAndPlacement();
+
+    void CancelHllGuideCurve();
+
+    DrawOptions GetSelectedOption();
+
+    XYZ GetSelectedPoint();
 }

@@ -1,4 +1,12 @@
+using Drawing = System.Drawing;
+using System.Windows.Forms;
+using System.Linq;
+using System.Drawing;
+using System;
+using Autodesk.Revit.DB.Events;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Enables or disables user interface items and refreshes them.

@@ -1,5 +1,7 @@
+using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.DB;
 using System;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Connects the tool's buttons and numeric value to actions and value getters.
@@ -16,4 +18,8 @@ internal interface IToolConfigurator
     /// </summary>
     void Prepare(Document document);
     void Configure(int value);
+
+    void Complete();
+
+    int GetCount();
 }

@@ -1,3 +1,4 @@
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 /// <summary>
 /// Starts, ends or cancels an interactive tool.
 /// </summary>

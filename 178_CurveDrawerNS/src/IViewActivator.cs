@@ -1,5 +1,8 @@
+using Autodesk.Revit.DB;
+using System.Linq;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Activates views in the user interface.
@@ -11,4 +14,8 @@ internal interface IViewActivator
     /// Activates each view in the list in turn.
     /// </summary>
     void Activate(IList<UIView> uiViews);
+
+    IList<PlanarCurveClipper> GetCropRegions(View view);
+
+    void On(View view);
 }

@@ -1,6 +1,8 @@
+using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Visits the views of an application and runs an action on each one.
@@ -15,4 +17,8 @@ internal interface IViewIterator
     /// </summary>
     void VisitViews(Action<View> action);
     void ForEachView(bool value);
+
+    View GetPreviousView();
+
+    void Detach();
 }

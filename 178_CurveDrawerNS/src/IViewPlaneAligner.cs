@@ -1,4 +1,9 @@
+using System.Linq;
+using System.Collections.Generic;
+using System;
+using Microsoft.Practices.Unity;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Turns a view so that it faces the given plane.
@@ -9,4 +14,6 @@ internal interface IViewPlaneAligner
     /// This changes the view's orientation, which may need a transaction.
     /// </summary>
     void AlignToPlane(View view, Plane plane);
+
+    void Align(View view,Plane plane);
 }

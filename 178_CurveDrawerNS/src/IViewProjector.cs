@@ -1,4 +1,8 @@
+using System.Linq;
+using System.Collections.Generic;
+using System;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Projects points and curves onto a view or sketch plane.
@@ -19,4 +23,6 @@ internal interface IViewProjector
     /// Returns false for views where sketching is not allowed.
     /// </summary>
     bool IsSuitableView(View view);
+
+    void ConfigureDirectShapeOptions(DirectShape directShape, bool paint);
 }

@@ -1,4 +1,6 @@
+using CurveDrawerNS.Utils;
 using Autodesk.Revit.UI;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Controls the life cycle of a sketching session.

@@ -1,9 +1,10 @@
+using CurveDrawerNS.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.Common.XYZComparerNS;
-using CurveDrawerNS.Utils;
 using RTree;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Finds the chain of connected curves inside an imported drawing that touches the picked point.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class LineEndpointTool : CurveDrawingTool3
 {
@@ -89,7 +90,7 @@ internal sealed class LineEndpointTool : CurveDrawingTool3
 
     protected override CurveShape CreateDrawer(DrawOptions options)
     {
-        CurveShape shape = new LinePreviewShape(uiApplication);
+        CurveShape shape = new CurveShape(uiApplication);
         return shape;
     }
 
@@ -109,7 +110,7 @@ internal sealed class LineEndpointTool : CurveDrawingTool3
                                     firstCurve.GetEndPoint(1) :
                                     firstCurve.GetEndPoint(0);
 
-            drawingContext.SetPoint(uiApplication.ActiveUIDocument, firstPoint);
+            drawingContext.AddCurvesAt(uiApplication.ActiveUIDocument, firstPoint);
 
             document.Regenerate();
         }

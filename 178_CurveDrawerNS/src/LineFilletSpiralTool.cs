@@ -9,9 +9,32 @@ using CurveDrawerNS.Entities.SelectionProviderNS;
 using CurveDrawerNS.Entities.MultilangManagerNS;
 using CurveDrawerNS.Misc;
 using Document = Autodesk.Revit.DB.Document;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class LineFilletSpiralTool : IElementSelectionFilter
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public LineFilletSpiralTool(UIApplication uiApplication)
+    {
+        this._uiApplication = uiApplication;
+        this._selection = uiApplication.ActiveUIDocument.Selection;
+        this._document = uiApplication.ActiveUIDocument.Document;
+        this._selectionFilterFactory = ServiceLocator.Get<SelectionFilterFactory>();
+        this._viewProjector = ServiceLocator.Get<IViewProjector>();
+        this._pluginHost = ServiceLocator.Get<IPluginHost>();
+        this._curveTypeSelector = ServiceLocator.Get<ICurveTypeSelector>();
+        this._curveDrawerFactory = ServiceLocator.Get<CurveDrawerFactory>();
+        this._directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this._pointConverter = ServiceLocator.Get<IPointConverter>();
+        this._localizedStrings = ServiceLocator.Get<ILocalizedStrings>();
+        this._mouseHook = ServiceLocator.Get<MouseHookService>();
+        this._changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this._multilangManager = ServiceLocator.Get<IMultiLangTranslator>();
+    }
+
     private readonly UIApplication _uiApplication;
     private Curve _curveInBuild;
     private readonly Selection _selection;
@@ -48,7 +71,7 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
         var nextLine = GetReferenceLine(nextReference)!;
         if (UsesArcFillet())
         {
-            var radius = _pluginHost.GetFilletRadius();
+            var radius = _pluginHost.GetRadiusValue();
             // A typed radius skips the interactive drag and builds the fillet straight from that
             // value.
             if (radius.HasValue)
@@ -151,7 +174,7 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
                     {
                         var firstLine = Line.CreateBound(firstTrimmingPoint, pickedPoint);
                         firstLine.SetGraphicsStyleId(line.GraphicsStyleId);
-                        changedCureves.Add(new CurvesChangedArgs(_directShapeManager.GetCurve(referenceCurve), _directShapeManager.GetCurve(referenceCurve), firstLine));
+                        changedCureves.Add(new CurvesChangedArgs(_directShapeManager.FindElement(referenceCurve), _directShapeManager.FindCurve(referenceCurve), firstLine));
                         _directShapeManager.UpdateShape((_document.GetElement(referenceCurve) as DirectShape)!, firstLine);
                     }
 
@@ -164,7 +187,7 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
                     {
                         var secondLine = Line.CreateBound(secondTrimmingPoint, pickedPoint);
                         secondLine.SetGraphicsStyleId(line2.GraphicsStyleId);
-                        changedCureves.Add(new CurvesChangedArgs(_directShapeManager.GetCurve(referenceCurve2), _directShapeManager.GetCurve(referenceCurve2), secondLine));
+                        changedCureves.Add(new CurvesChangedArgs(_directShapeManager.FindElement(referenceCurve2), _directShapeManager.FindCurve(referenceCurve2), secondLine));
                         _directShapeManager.UpdateShape((_document.GetElement(referenceCurve2) as DirectShape)!, secondLine);
                     }
                     // Commit comes before the control point is recorded, so a failed commit goes
@@ -197,7 +220,7 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
 
     private Line? GetReferenceLine(Reference referenceCurve)
     {
-        var line = _directShapeManager.GetCurve(referenceCurve) as Line;
+        var line = _directShapeManager.FindCurve(referenceCurve) as Line;
         return line;
     }
 
@@ -208,8 +231,8 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
         var action = new Action<System.Drawing.Point>(_ => CreateInBuild(_, gLine, line, line2));
         try
         {
-            _mouseHook.Start();
-            _mouseHook.Subscribe(action);
+            _mouseHook.Activate();
+            _mouseHook.PointChanged += action;
             _localizedStrings.Reset();
             gLine.Activate();
             var prompt = _multilangManager.Translate2(MultiLangKey.MsgDragArcRadius);
@@ -223,8 +246,8 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
         finally
         {
             _localizedStrings.Clear();
-            _mouseHook.Unsubscribe(action);
-            _mouseHook.Stop();
+            _mouseHook.PointChanged -= action;
+            _mouseHook.Deactivate();
             gLine.Deactivate();
         }
     }
@@ -232,8 +255,8 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
     private CurveShape CreateCurveShape()
     {
         return UsesArcFillet()
-            ? _curveDrawerFactory.CreateShape(_uiApplication, EnvCurveType.Circle)
-            : _curveDrawerFactory.CreateShape(_uiApplication, EnvCurveType.Hermite);
+            ? _curveDrawerFactory.Create(_uiApplication, EnvCurveType.Circle)
+            : _curveDrawerFactory.Create(_uiApplication, EnvCurveType.Hermite);
     }
 
     private void CreateInBuild(System.Drawing.Point point, CurveShape gLine, Line line, Line line2)
@@ -249,7 +272,7 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
         gLine.SetGroupVisible(true);
         var t = _pluginHost.GetElevation();
         gLine.Regenerate(inBuild, t);
-        _changeNotifier.NotifyCurvesChanged(inBuild);
+        _changeNotifier.RaiseCurvesChanged(inBuild);
     }
 
     private IList<Curve>? GetInBuild(System.Drawing.Point point, Line line, Line line2)
@@ -319,11 +342,11 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
         try
         {
             _localizedStrings.Reset();
-            return _selection.PickObject(ObjectType.Element, _selectionFilterFactory.CreateFilter(), message);
+            return _selection.PickObject(ObjectType.Element, _selectionFilterFactory.CreateLineSelectionFilter(), message);
         }
         catch (Exception)
         {
-            if (lineNumber == 0 && _curveTypeSelector.GetMode().Equals(ModifyMode.DrawCurve) &&
+            if (lineNumber == 0 && _curveTypeSelector.GetModifyMode().Equals(ModifyMode.DrawCurve) &&
                 _curveTypeSelector.CurveType.Equals(EnvCurveType.LineFilletSpiral))
             {
                 _curveTypeSelector.Apply(ModifyMode.CurveSelection);

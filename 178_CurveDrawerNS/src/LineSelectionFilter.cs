@@ -4,6 +4,7 @@ using Autodesk.Revit.UI.Selection;
 
 using System;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// 选择过程中根据光标位置预览两条直线间的倒角

@@ -1,3 +1,4 @@
+using CurveDrawerNS.Utils;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -5,12 +6,9 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using JetBrains.Annotations;
-using CurveDrawerNS.Entities.DataStorageNS;
-using CurveDrawerNS.Entities.DataStorageNS.StaticDataNS;
-using CurveDrawerNS.Entities.GeomLinesAndCurvesNS.IntersectCalculatorNS;
 using CurveDrawerNS.Entities.PreviewCurveDrawerNS.DrawersNS.PreviewDrawerInstanceFactoryNS.Instances.ReferencePerviewDrawerNS.ReferenceComparerNS;
 using CurveDrawerNS.Misc;
-using CurveDrawerNS.Utils;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class LinkedCurveChainSelector : ICurveChainReader
 {

@@ -2,6 +2,7 @@ using Autodesk.Revit.UI;
 using System.Windows;
 using System.Windows.Controls;
 using CurveDrawerNS.Entities.MainWindowNS.MVVM.View;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 
 internal sealed class MainWindowLauncher : IPanelSwitcher

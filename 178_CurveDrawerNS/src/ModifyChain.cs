@@ -6,6 +6,7 @@ using CurveDrawerNS.Entities.MultilangManagerNS;
 using CurveDrawerNS.Entities.SelectionProviderNS;
 using CurveDrawerNS.Misc;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Routes one chosen edit to its tool: the curve-selection mode is applied and the flags are
@@ -116,6 +117,26 @@ internal sealed class CurveModifyController : IReferenceModifier
 /// </summary>
 internal sealed class TrimExtendCommand : IReferenceConsumer
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public TrimExtendCommand(Autodesk.Revit.UI.UIApplication uiApplication, bool trim)
+    {
+        this._uiApp = uiApplication;
+        this._trim = trim;
+        this._selection = uiApplication.ActiveUIDocument.Selection;
+        this._refAcceptFilterFactory = ServiceLocator.Get<SelectionFilterFactory>();
+        this._doc = uiApplication.ActiveUIDocument.Document;
+        this._stopModifyChain = ServiceLocator.Get<IToolConfigurator>();
+        this._processor = ServiceLocator.Get<IDirectShapeManager>();
+        this._progressBarOperation = ServiceLocator.Get<ILocalizedStrings>();
+        this._viewNavigator = ServiceLocator.Get<IViewNavigator>();
+        this._deleteDirectShape = ServiceLocator.Get<ILineDrawer>();
+        this._offsetTrimManager = ServiceLocator.Get<ChangeNotifier>();
+        this._multilangMng = ServiceLocator.Get<IMultiLangTranslator>();
+    }
+
 	private readonly Autodesk.Revit.UI.UIApplication _uiApp;
 	private readonly bool _trim;
 	private readonly Selection _selection;
@@ -175,7 +196,7 @@ internal sealed class TrimExtendCommand : IReferenceConsumer
 	private void UpdateSelectionCurves(IList<Element> elems)
 	{
 		foreach (var el in elems)
-			_deleteDirectShape.Delete(el as DirectShape);
+			_deleteDirectShape.Draw(el as DirectShape);
 
 		// Regenerate so the removal shows before the boundary pick starts.
 		_doc.Regenerate();
@@ -206,18 +227,18 @@ internal sealed class TrimExtendCommand : IReferenceConsumer
 			// from before the edit.
 			var changedArgs = new List<CurvesChangedArgs>
 			{
-				new CurvesChangedArgs(_processor.UpdateShape(selectedLine),
-					_processor.UpdateShape(selectedLine), selectedCurve),
-				new CurvesChangedArgs(_processor.UpdateShape(boundaryLine),
-					_processor.UpdateShape(boundaryLine), boundaryCurve)
+				new CurvesChangedArgs(_processor.FindElement(selectedLine),
+					_processor.FindCurve(selectedLine), selectedCurve),
+				new CurvesChangedArgs(_processor.FindElement(boundaryLine),
+					_processor.FindCurve(boundaryLine), boundaryCurve)
 			};
 			UpdateSelectionCurve(selectedLine, selectedCurve);
 			UpdateSelectionCurve(boundaryLine, boundaryCurve);
-			_offsetTrimManager.WaitForCurveChanged(changedArgs);
+			_offsetTrimManager.RaiseCurvesChanged(changedArgs);
 			tx.Commit();
 		}
 		// Runs only after a commit; an early return skips it.
-		_stopModifyChain.Configure();
+		_stopModifyChain.Complete();
 	}
 
 	/// <summary>
@@ -232,14 +253,14 @@ internal sealed class TrimExtendCommand : IReferenceConsumer
 			tx.Start(_multilangMng.Translate2(MultiLangKey.MsgSelectLineToTrimExtend));
 			var changedArgs = new List<CurvesChangedArgs>
 			{
-				new CurvesChangedArgs(_processor.UpdateShape(boundaryLine),
-					_processor.UpdateShape(boundaryLine), boundaryCurve)
+				new CurvesChangedArgs(_processor.FindElement(boundaryLine),
+					_processor.FindCurve(boundaryLine), boundaryCurve)
 			};
 			UpdateSelectionCurve(boundaryLine, boundaryCurve);
-			_offsetTrimManager.WaitForCurveChanged(changedArgs);
+			_offsetTrimManager.RaiseCurvesChanged(changedArgs);
 			tx.Commit();
 		}
-		_stopModifyChain.Configure();
+		_stopModifyChain.Complete();
 	}
 
 	private void UpdateSelectionCurve(Reference selectedLine, Curve curve)
@@ -265,7 +286,7 @@ internal sealed class TrimExtendCommand : IReferenceConsumer
 				? _multilangMng.Translate2(MultiLangKey.MsgSelectSecondLineToTrimExtend)
 				: _multilangMng.Translate2(MultiLangKey.MsgSelectLineToTrimExtend);
 			CurveSelectionFilter6 smartSelectFilter =
-				_refAcceptFilterFactory.CreateFilter(_uiApp, selectedLine, _trim);
+				_refAcceptFilterFactory.CreateReferenceCurveFilter(_uiApp, selectedLine, _trim);
 			// The preview regenerates as the filter reports changed curves while the pointer
 			// moves.
 			smartSelectFilter.AddCurvesChanged(curveShape.Regenerate);
@@ -294,7 +315,7 @@ internal sealed class TrimExtendCommand : IReferenceConsumer
 				? _multilangMng.Translate2(MultiLangKey.MsgSelectFirstLineToTrimExtend)
 				: _multilangMng.Translate2(MultiLangKey.MsgSelectReferenceToTrimExtend);
 			return _selection.PickObject(ObjectType.Element,
-				_refAcceptFilterFactory.CreateFilter(_uiApp, _trim), msgReference);
+				_refAcceptFilterFactory.CreateElementFilter(_uiApp, _trim), msgReference);
 		}
 		catch
 		{

@@ -1,4 +1,5 @@
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Flag set per edit type. Offset also sets the mirror flag. Unknown types get all flags false.

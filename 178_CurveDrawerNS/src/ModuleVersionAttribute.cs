@@ -1,4 +1,5 @@
 using System;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Applies to a module, at most once.

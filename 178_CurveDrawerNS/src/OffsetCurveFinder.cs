@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Picks which side of a curve to offset by testing both signs against where the cursor ray meets
@@ -27,7 +28,7 @@ internal sealed class OffsetCurveFinder : OffsetCalculator
         var viewLine = Autodesk.Revit.DB.Line.CreateUnbound(cursorPoint, viewDirection);
         var planePoint = IntersectWithPlane(viewLine, plane);
         if (planePoint == null) return null;
-        var curve = shapeManager.UpdateShape(reference.ElementId);
+        var curve = shapeManager.GetCurve(reference.ElementId);
         if (curve == null) return null;
         // Both signs are tried because which side a positive offset lands on depends on the
         // curve's direction and the plane normal; a sign whose offset throws is dropped.

@@ -1,3 +1,4 @@
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 #nullable enable
 
 using System;
@@ -65,7 +66,7 @@ internal sealed class OptionBarAdapter : IPluginHost
     {
         if (_uiCtrl is null) return false;
 
-        if (!_curveTypeSelector.GetCurrent().Equals(ModifyMode.DrawCurve)) return false;
+        if (!_curveTypeSelector.GetModifyMode().Equals(ModifyMode.DrawCurve)) return false;
 
         return _uiCtrl.IsChainEnabled && _uiCtrl.IsChain;
     }
@@ -78,7 +79,7 @@ internal sealed class OptionBarAdapter : IPluginHost
     {
         if (_uiCtrl!.IsRadiusChecked || !_uiCtrl.OffsetVisibility.Equals(System.Windows.Visibility.Visible)) return null;
 
-        if (!_curveTypeSelector.GetCurrent().Equals(ModifyMode.DrawCurve)) return null;
+        if (!_curveTypeSelector.GetModifyMode().Equals(ModifyMode.DrawCurve)) return null;
 
         var distVal = _uiCtrl?.OffsetValue();
 
@@ -139,7 +140,7 @@ internal sealed class OptionBarAdapter : IPluginHost
 
         if (!_uiCtrl.OffsetMode.Equals(InputMode.Numerical)) return null;
 
-        if (!_curveTypeSelector.GetCurrent().Equals(ModifyType.Offset)) return null;
+        if (!_curveTypeSelector.GetModifyType().Equals(ModifyType.Offset)) return null;
 
         var offsetValue = _uiCtrl.ModifyOffsetValue();
 

@@ -1,13 +1,34 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Linq;
-using CurveDrawerNS.Entities.CurveCreatorNS;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
 using CurveDrawerNS.Entities.Common.ViewNavigatorNS;
 using CurveDrawerNS.Misc;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 sealed partial class PasteCurvesCommand : IReferenceConsumer
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public PasteCurvesCommand(UIApplication uiApplication, ModifyType modifyType)
+    {
+        this._uiapp = uiApplication;
+        this.copiedCurve = ServiceLocator.Get<ICurveSource>();
+        this._doc = uiApplication.ActiveUIDocument.Document;
+        this._directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this._curveTreeCreator = ServiceLocator.Get<ChangeNotifier>();
+        this._mouseHookService = ServiceLocator.Get<MouseHookService>();
+        this._pluginHost = ServiceLocator.Get<IPluginHost>();
+        this._pointConverter = ServiceLocator.Get<IPointConverter>();
+        this._viewProjector = ServiceLocator.Get<IViewProjector>();
+        this._toolConfigurator = ServiceLocator.Get<IToolConfigurator>();
+        this.modifyType = modifyType;
+        this.viewNavigator = ServiceLocator.Get<IViewNavigator>();
+        this.refreshData = ServiceLocator.Get<DocumentPointWriter>();
+    }
+
     readonly UIApplication _uiapp;
     readonly ICurveSource copiedCurve;
     readonly Document _doc;
@@ -93,7 +114,7 @@ sealed partial class PasteCurvesCommand : IReferenceConsumer
         using (Transaction tr = new Transaction(_doc, "wiuofywiuef"))
         {
             tr.Start();
-            refreshData.Do(_uiapp.ActiveUIDocument, thisPoint);
+            refreshData.AddCurvesAt(_uiapp.ActiveUIDocument, thisPoint);
             tr.Commit();
         }
     }
@@ -113,12 +134,12 @@ sealed partial class PasteCurvesCommand : IReferenceConsumer
 
             var envCurves = curvesMatr.Select(x => x.CreateEnvcurve());
 
-            _curveTreeCreator.AddCurveInModel(envCurves.ToList());
+            _curveTreeCreator.RaiseCurvesChanged(envCurves.ToList());
 
             tr.Commit();
         }
         // Runs after commit, outside the transaction.
-        _toolConfigurator.Configure();
+        _toolConfigurator.Complete();
     }
 
     void DirectPastes(System.Drawing.Point point, CurveShape shape, XYZ center, System.Collections.Generic.IList<Curve> curves)
@@ -151,4 +172,38 @@ sealed partial class PasteCurvesCommand : IReferenceConsumer
         shape.Regenerate(curveMoved, null);
     }
 
+    /// <summary>
+    /// The point the copied curves are carried by: the start of the first curve.
+    /// </summary>
+    XYZ GetThisPoint(System.Collections.Generic.IList<Curve> curves)
+    {
+        return curves.First().GetEndPoint(0);
+    }
+
+    /// <summary>
+    /// The point picked for the curves' own point while a preview of them follows the cursor;
+    /// null when the pick is cancelled.
+    /// </summary>
+    XYZ GetPoint(System.Collections.Generic.IList<Curve> curves, XYZ thisPoint)
+    {
+        var shape = new CurveShape(_uiapp);
+        System.Action<System.Drawing.Point> follow = point => DirectPastes(point, shape, thisPoint, curves);
+        _mouseHookService.PointChanged += follow;
+        _mouseHookService.Activate();
+        shape.Activate();
+        try
+        {
+            return _uiapp.ActiveUIDocument.Selection.PickPoint();
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        {
+            return null;
+        }
+        finally
+        {
+            _mouseHookService.Deactivate();
+            _mouseHookService.PointChanged -= follow;
+            shape.Deactivate();
+        }
+    }
 }

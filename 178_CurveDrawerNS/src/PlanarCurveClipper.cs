@@ -1,7 +1,9 @@
+using CurveDrawerNS.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class PlanarCurveClipper
 {
@@ -135,7 +137,7 @@ internal sealed class PlanarCurveClipper
         var wallIntersections = new List<XYZ>();
         foreach (Line wallLine in wallLines)
         {
-            XYZ intersection = CurveIntersector.yt(line, wallLine).FirstOrDefault();
+            XYZ intersection = CurveIntersector.GetIntersections(line, wallLine).FirstOrDefault();
             if (intersection != null) wallIntersections.Add(intersection);
         }
 

@@ -1,7 +1,8 @@
+using CurveDrawerNS.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using CurveDrawerNS.Utils;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Builds one bound line per consecutive coordinate pair of a polyline, skipping pairs closer than

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Rectangle = RTree.Rectangle;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 class RTreeBoundsBuilder : IRTreeBuilder
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Previews an arc with handles at both ends and one on the arc, plus a radius line drawn from the
@@ -17,7 +18,7 @@ sealed class RadialArcCommand : CurveShape
 
     public RadialArcCommand(UIApplication uiapp) : base(uiapp)
     {
-        this.cross3d = this.Options.InstanceCreator(CurveKind.Radial, uiapp.MainWindowHandle);
+        this.cross3d = this.Options.Create(CurveKind.Radial, uiapp.MainWindowHandle);
         this.Controller.SetDefaultCamera(this.cross3d);
         this.pLeft = new HoverBillboard(DrawOptions.Left);
         this.pRight = new HoverBillboard(DrawOptions.Right);
@@ -25,7 +26,7 @@ sealed class RadialArcCommand : CurveShape
         this.GetTool().Add(this.pLeft);
         this.GetTool().Add(this.pRight);
         this.GetTool().Add(this.pArc);
-        this.Styler.Create(this.HandleModel, CurveDrawerNS.Misc.LineStyle.Dimension);
+        this.Styler.Draw(this.HandleModel, CurveDrawerNS.Misc.LineStyle.Dimension);
     }
 
     public override void Regenerate(IList<Curve> curves, double? thickness)
@@ -63,11 +64,11 @@ sealed class RadialArcCommand : CurveShape
         // The radius line is shortened by the thickness; a null thickness counts as 0.
         double distance = firstOrDefault.Center.DistanceTo(p3) - d;
         XYZ pcenterOuter = firstOrDefault.Center + firstOrDefault.XDirection * distance;
-        this.cross3d.ModifyDoubleLine(firstOrDefault.Center, pcenterOuter);
-        double internalScaleFactor = this.Scaler.GetProjectScale().GetValueOrDefault(1);
+        this.cross3d.SetPoints(firstOrDefault.Center, pcenterOuter);
+        double internalScaleFactor = this.Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1);
         // Handle points and the radius-line end are passed to the resampler along with the curves.
-        IList<Curve> resampled = this.offsetter.Resample(curves, internalScaleFactor * this.DetailLevel, this.GetTool().GetHandles().Select(x => x.GetPT()).Where(x => x != null).Append(pcenterOuter).ToList());
-        this.CurveModel.Geometry = this.Builder.Create(resampled, GeometryKind.Point, 1);
+        IList<Curve> resampled = this.offsetter.Sample(curves, internalScaleFactor * this.DetailLevel, this.GetTool().GetItems().Select(x => x.GetPT()).Where(x => x != null).Append(pcenterOuter).ToList());
+        this.CurveModel.Geometry = this.Builder.BuildGeometry(resampled, GeometryKind.Point, 1);
         this.ShowSketchedArc(firstOrDefault, internalScaleFactor);
     }
 
@@ -83,7 +84,7 @@ sealed class RadialArcCommand : CurveShape
             }
             Arc arcDimension = Arc.Create(arc.Center, arc.Radius, 0,
                 6.283185307179586, XYZ.BasisX, XYZ.BasisY);
-            this.HandleModel.Geometry = this.Builder.Create(new List<Curve>
+            this.HandleModel.Geometry = this.Builder.BuildGeometry(new List<Curve>
             {
                 arcDimension
             }, GeometryKind.Line, scale);

@@ -1,5 +1,7 @@
+using CurveDrawerNS.Utils;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Base for a candidate curve: derived types supply projection and curves and set geometry, measure

@@ -1,9 +1,9 @@
+using CurveDrawerNS.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using CurveDrawerNS.Utils;
-using iFixit.RTree.Extensions;
 using RTree;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class RegionBuilder : IElementAnalyzer
 {

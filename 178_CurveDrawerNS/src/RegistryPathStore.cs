@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using CurveDrawerNS.Entities.RegistryManagerNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class RegistryPathStore : IRegistryManager
 {

@@ -1,10 +1,25 @@
+using Autodesk.Revit.UI;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class RevitCurveBuilder : IReferenceConsumer
 {
+    /// <summary>
+    /// Takes the document and the selection from the application and the services from the
+    /// drawer's container.
+    /// </summary>
+    public RevitCurveBuilder(UIApplication uiApplication)
+    {
+        this.document = uiApplication.ActiveUIDocument.Document;
+        this.shapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this.changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+        this.curveSource = ServiceLocator.Get<ICurveSource>();
+        this.toolConfigurator = ServiceLocator.Get<IToolConfigurator>();
+    }
+
     private readonly Document document;
     private readonly IDirectShapeManager shapeManager;
     private readonly ChangeNotifier changeNotifier;
@@ -22,7 +37,7 @@ internal sealed class RevitCurveBuilder : IReferenceConsumer
         // ToCurveElement already calls UpdateShape per reference here, before the transaction
         // below is opened.
         List<EnvCurveElement> curveElements = references.Select(ToCurveElement).ToList();
-        List<Curve> curves = curveElements.Select(element => element.Curve).ToList();
+        List<Curve> curves = curveElements.Select(element => element.OriginalCurve).ToList();
 
         using (Transaction transaction = new Transaction(document))
         {
@@ -34,13 +49,13 @@ internal sealed class RevitCurveBuilder : IReferenceConsumer
 
         // Listeners are notified after the commit, then curves load and the tool is reconfigured,
         // in that order.
-        changeNotifier.Notify(curveElements);
+        changeNotifier.RaiseCurvesChanged(curveElements);
         curveSource.LoadCurves(curves);
-        toolConfigurator.Configure();
+        toolConfigurator.Complete();
     }
 
     private EnvCurveElement ToCurveElement(Reference reference)
     {
-        return shapeManager.UpdateShape(reference);
+        return shapeManager.FindElement(reference);
     }
 }

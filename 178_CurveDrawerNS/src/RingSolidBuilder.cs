@@ -3,6 +3,7 @@ using Autodesk.Revit.UI;
 using CurveDrawerNS.Entities.Common.XYZComparerNS;
 using System;
 using System.Collections.Generic;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Approximates a thin tube along a curve as one extruded circle per tessellated segment.

@@ -5,6 +5,7 @@ using RevitWPFConnector;
 using RevitWPFConnector.Model;
 using RevitWPFConnector.Model.Common;
 using RevitWPFConnector.IntermediateModel.Management;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class ShapeModelPresenter : IConnectorHost
 {

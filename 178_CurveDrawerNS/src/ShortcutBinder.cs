@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Autodesk.Revit.UI;
 using ShortcutManager.ShortcutOrganiserNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Forwards shortcuts from the host listener to subscribed handlers. Every listener call is

@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Maps model points to screen pixels in the active view. Call StopTracking to detach the
@@ -54,7 +55,7 @@ internal sealed class ActiveViewTracker : IPointMapper
 		var activeView = _uiDoc.ActiveGraphicalView;
 		var xLine = Autodesk.Revit.DB.Line.CreateUnbound(origin, activeView.RightDirection);
 		var yLine = Autodesk.Revit.DB.Line.CreateUnbound(anotherCorner, activeView.UpDirection);
-		var intersection = CurveIntersector.yt(xLine, yLine).FirstOrDefault();
+		var intersection = CurveIntersector.GetIntersections(xLine, yLine).FirstOrDefault();
 		if (intersection == null) return null;
 		double dist = intersection.DistanceTo(origin);
 		return dist / width;

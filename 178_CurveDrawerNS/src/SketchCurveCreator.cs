@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class SketchCurveCreator : DocumentPointWriter
 {
@@ -106,7 +107,7 @@ internal sealed class SketchCurveCreator : DocumentPointWriter
 
     private IList<XYZ> GetTangentsAt(XYZ point)
     {
-        IList<Curve> curves = _shapeManager.GetCurves();
+        IList<Curve> curves = _shapeManager.GetAllCurves();
 
         List<XYZ> endTangents = curves
             .Select(curve => GetEndTangent(curve, point))

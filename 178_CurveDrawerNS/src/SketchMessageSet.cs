@@ -1,4 +1,5 @@
 using CurveDrawerNS.Entities.MultilangManagerNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class SketchMessageSet : DeleteFailureReporter
 {
@@ -7,7 +8,7 @@ internal sealed class SketchMessageSet : DeleteFailureReporter
         // Fixed GUID identifying this failure definition; changing it makes it a different failure
         // type.
         FailureGuid = new System.Guid("eb1501fe-e8e4-4ff7-b7ff-25f8979235c1");
-        FailureDescription = LocalizationService.Translate2(MultiLangKey.MsgLinesMustBeClosedLoops);
-        ResolutionText = LocalizationService.Translate2(MultiLangKey.MsgQuitSketching);
+        FailureDescription = ServiceLocator.Get<IMultiLangTranslator>().Translate2(MultiLangKey.MsgLinesMustBeClosedLoops);
+        ResolutionText = ServiceLocator.Get<IMultiLangTranslator>().Translate2(MultiLangKey.MsgQuitSketching);
     }
 }

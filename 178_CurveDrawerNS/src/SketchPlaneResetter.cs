@@ -3,6 +3,7 @@ using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed partial class SketchPlaneResetter : IViewPlaneAligner
 {
@@ -149,5 +150,15 @@ internal sealed partial class SketchPlaneResetter : IViewPlaneAligner
     private static class PointFactories
     {
         public static Func<XYZ, Point> CreatePoint;
+    }
+
+    /// <summary>
+    /// Works on the view's document, with the drawer's line drawer and shape builder.
+    /// </summary>
+    private void PrepareView(View view)
+    {
+        document = view.Document;
+        lineDrawer ??= ServiceLocator.Get<ILineDrawer>();
+        geometryAssigner ??= ServiceLocator.Get<IGeometryAssigner>();
     }
 }

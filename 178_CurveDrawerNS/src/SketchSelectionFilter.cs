@@ -2,9 +2,19 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class SketchSelectionFilter : ISelectionFilter
 {
+    public SketchSelectionFilter(Autodesk.Revit.UI.UIApplication uiApplication)
+    {
+        _uIDocument = uiApplication.ActiveUIDocument;
+        _rVTDocument = _uIDocument.Document;
+        _linearInclination = ServiceLocator.Get<IPluginHost>();
+        _planElementsFactory = ServiceLocator.Get<ElementFilterFactory>();
+        _pickCurveOnSketchPlaneModel = ServiceLocator.Get<OffsetCalculator>();
+    }
+
     #region Fields
 
     private readonly Autodesk.Revit.DB.Document _rVTDocument;
@@ -36,7 +46,7 @@ internal sealed class SketchSelectionFilter : ISelectionFilter
     /// </summary>
     public bool AllowElement(Element elem)
     {
-        bool allowElement = _planElementsFactory.BoundsCheckerOfElem(elem);
+        bool allowElement = _planElementsFactory.Filter(elem);
 
         if (allowElement) { return true; }
 
@@ -51,7 +61,7 @@ internal sealed class SketchSelectionFilter : ISelectionFilter
         // References to non-curve geometry are accepted without notifying listeners.
         if (!isCurve) { return true; }
 
-        double? linear = _linearInclination.Value();
+        double? linear = _linearInclination.GetOffsetValue();
         // Without an inclination value the pick is rejected, and listeners get an empty list.
         if (linear is null)
         {
@@ -59,7 +69,7 @@ internal sealed class SketchSelectionFilter : ISelectionFilter
             return false;
         }
 
-        var curve = _pickCurveOnSketchPlaneModel.PickedCurve(_uIDocument, refer, (double)linear, Cursor.Position);
+        var curve = _pickCurveOnSketchPlaneModel.FindOffsetCurve(_uIDocument, refer, (double)linear, Cursor.Position);
 
         // Listeners always get the computed curve, whatever its value, but the reference is
         // accepted only when that curve is not null.

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Relays point events from a SketchSession to subscribers; MakePointInfoProducer must run before
@@ -20,9 +21,9 @@ internal sealed class SketchSessionController : MouseHookService
         _session = new SketchSession(sourceSignal);
         // Selection and finish handlers both go through arw, told apart only by their delegate
         // type.
-        _session.arw(OnPointSelected);
-        _session.ary(OnPointChanged);
-        _session.arw(OnFinished);
+        _session.AddPointSelectedHandler(OnPointSelected);
+        _session.AddPointChangedHandler(OnPointChanged);
+        _session.AddFinishedHandler(OnFinished);
     }
 
     private void OnFinished()
@@ -44,31 +45,31 @@ internal sealed class SketchSessionController : MouseHookService
     {
         // Releasing the session leaves the subscribed handlers in place; Reset or Activate can
         // reuse it.
-        _session.ary();
+        _session.Stop();
     }
 
     public void Reset()
     {
-        _session.asa();
+        _session.Reset();
     }
 
     public void Activate()
     {
-        _session.arw();
+        _session.Start();
     }
 
     public void Deactivate()
     {
-        _session.asb();
+        _session.Pause();
     }
 
     public void Update(bool enabled)
     {
-        _session.arw(enabled);
+        _session.SetEnabled(enabled);
     }
 
     public void Update(int times)
     {
-        _session.arw(times);
+        _session.SetStep(times);
     }
 }

@@ -1,5 +1,6 @@
 using CurveDrawerNS.Entities.MultilangManagerNS;
 using System;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Fixed GUID; changing it breaks the match with anything already stored under it.

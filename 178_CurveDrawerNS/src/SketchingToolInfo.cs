@@ -1,5 +1,6 @@
 using System;
 using CurveDrawerNS.Entities.MultilangManagerNS;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class SketchingToolInfo : DeleteFailureReporter
 {

@@ -1,3 +1,4 @@
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 /// <summary>
 /// This is a shared mutable static, so a change here affects every user of the tolerance.
 /// </summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.Data;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Builds an arc from a face point, an edge point and the face normal
@@ -88,7 +89,7 @@ internal sealed class ThreePointArcBuilder
             var midMidPlane = Line.CreateUnbound(midPt, normalArcCrossDir);
 
             // get the center point of the normal arc
-            var intCenter = CurveIntersector.yt(topBotPlane, midMidPlane).FirstOrDefault();
+            var intCenter = CurveIntersector.GetIntersections(topBotPlane, midMidPlane).FirstOrDefault();
             // Parallel lines, as when the chord runs along the face normal, have no intersection
             // and yield null.
             if (intCenter == null)
@@ -126,7 +127,7 @@ internal sealed class ThreePointArcBuilder
             var revTanLine = Line.CreateUnbound(this.pointOnEdge, tan);
             var ginFaceDirLine = Line.CreateUnbound(this.pointOnFace, this.normalDir);
 
-            var intRevTan = CurveIntersector.yt(revTanLine, ginFaceDirLine).FirstOrDefault();
+            var intRevTan = CurveIntersector.GetIntersections(revTanLine, ginFaceDirLine).FirstOrDefault();
             if (intRevTan == null)
             {
                 return null;

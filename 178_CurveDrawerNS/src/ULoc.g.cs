@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Practices.Unity;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 internal sealed class ServiceLocator {
     private readonly IUnityContainer container;
@@ -12,6 +13,14 @@ internal sealed class ServiceLocator {
     private T Resolve<T>()
     {
         return container.Resolve<T>();
+    }
+    /// <summary>
+    /// The registered implementation of T: what the drawer's tools, shapes and public manager take
+    /// from the container.
+    /// </summary>
+    internal static T Get<T>()
+    {
+        return instance.Value.Resolve<T>();
     }
     /// <summary>
     /// Диспозит UnityContainer
@@ -31,7 +40,7 @@ internal sealed class ServiceLocator {
     .RegisterType<SelectionFilterFactory, SelectionFilterFactory2>()
     .RegisterType<ElementFilterFactory, SchemaEntityFilter>()
     .RegisterType<IWorkflow, KeyboardInputSender>()
-    .RegisterType<CurveDrawerNS.Entities.Common.ViewNavigatorNS.IViewNavigator, ViewNavigator>()
+    .RegisterType<CurveDrawerNS.Entities.Common.ViewNavigatorNS.IViewNavigator, ViewStateNavigator>()
     .RegisterType<ICurveTypeSetter, CurveDrawingController>()
     .RegisterType<IFilterFactory, FilterFactory>(new ContainerControlledLifetimeManager())
     .RegisterType<IPluginHost, OptionBarAdapter>(new ContainerControlledLifetimeManager())

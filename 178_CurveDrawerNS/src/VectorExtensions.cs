@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using SharpDX;
 using System.Windows.Media.Media3D;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 
 static class VectorExtensions
 {

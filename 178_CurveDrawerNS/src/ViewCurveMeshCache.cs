@@ -4,6 +4,7 @@ using MeshProcessing.Entities.DirectContextVisualisatorNS;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.DirectContext3D;
+namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 # pragma warning disable 1591
 
 /// <summary>
@@ -128,7 +129,7 @@ internal sealed class ViewCurveMeshCache : IDirectContextVisualiser
         if (!ignoreViewCache) return originalCurves;
         if (!originalCurves.Any()) return new List<Curve>();
 
-        var hiddenElements = _viewActivator.Activate(view);
+        var hiddenElements = _viewActivator.GetCropRegions(view);
         // With no hidden elements returned for the view, the original curves are drawn
         // unprojected.
         if ( !hiddenElements.Any())
@@ -141,7 +142,7 @@ internal sealed class ViewCurveMeshCache : IDirectContextVisualiser
         // they are drawn in front of the surface they were projected onto.
         var translation = Transform.CreateTranslation(view.ViewDirection.Negate().Normalize() * 0.1);
         var translatedCurves = projectedCurves
-            .Select(c => c.CreateTransformed(translation))
+            .Select(c => c.Transformed(translation))
             .ToList();
         
         return translatedCurves;
@@ -150,7 +151,7 @@ internal sealed class ViewCurveMeshCache : IDirectContextVisualiser
     private IList<VisualisationData> ConstructVertexBuffer(Curve curve)
     {
         // A null mapper result falls back to scale 1, giving a tube width of 3; scale 2 gives 6.
-        var scale = _pointMapper.MapPoint() ?? 1;
+        var scale = _pointMapper.GetModelUnitsPerPixel() ?? 1;
         var cylinderWidth = 3 * scale;
         IList<Solid> sweepParts = _solidGenerator.GenerateSolids(_uiapp, curve, cylinderWidth);
 

@@ -1,7 +1,7 @@
 // Stand-in for Microsoft.Practices.Unity: the container interface the callers use, served by Unity 5.
 namespace Microsoft.Practices.Unity
 {
-    public interface IUnityContainer
+    public interface IUnityContainer : System.IDisposable
     {
         IUnityContainer RegisterType<TFrom, TTo>(LifetimeManager lifetimeManager = null) where TTo : TFrom;
 

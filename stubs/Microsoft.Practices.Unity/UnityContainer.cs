@@ -5,6 +5,8 @@ namespace Microsoft.Practices.Unity
     {
         private readonly global::Unity.IUnityContainer _container = new global::Unity.UnityContainer();
 
+        public void Dispose() => _container.Dispose();
+
         public IUnityContainer RegisterType<TFrom, TTo>(LifetimeManager lifetimeManager = null) where TTo : TFrom
         {
             global::Unity.UnityContainerExtensions.RegisterType<TFrom, TTo>(_container, lifetimeManager?.Create());

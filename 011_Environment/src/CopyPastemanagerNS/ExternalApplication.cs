@@ -1,16 +1,17 @@
 using Autodesk.Revit.UI;
+using CopyPastemanagerNS.ProviderNS;
 
 namespace CopyPastemanagerNS
 {
     /// <summary>
-    /// The copy-paste manager's application, which the loader starts. It starts and shuts down and
-    /// registers nothing: the copy listener that the curve tools get from it (CopyListenerProvider)
-    /// comes with the parts that call it.
+    /// The copy-paste manager's application, which the loader starts: it starts the copy listener
+    /// (hooked to the host's Copy to Clipboard command) that the curve tools paste from.
     /// </summary>
     public class ExternalApplication : IExternalApplication
     {
         public Result OnStartup(UIControlledApplication application)
         {
+            CopyListenerProvider.GetListener().Register(application);
             return Result.Succeeded;
         }
 

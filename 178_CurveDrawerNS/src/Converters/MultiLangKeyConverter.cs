@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Data;
+using CurveDrawerNS;
 using CurveDrawerNS.Entities.MultilangManagerNS;
 
 namespace Converters

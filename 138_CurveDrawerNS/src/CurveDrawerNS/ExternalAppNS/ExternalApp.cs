@@ -10,6 +10,15 @@ namespace CurveDrawerNS.ExternalAppNS
         public ExternalApp()
         {
         }
+
+        /// <summary>
+        /// Decides once, at start, which curve intersection method the running version allows.
+        /// </summary>
+        public Result OnStartup(UIControlledApplication application)
+        {
+            ServiceLocator.Get<IVersionChecker>().Init(application);
+            return Result.Succeeded;
+        }
         
 
         public Result OnShutdown(UIControlledApplication application)

@@ -1,32 +1,14 @@
 using CurveDrawerNS.Entities.SelectionProviderNS;
 using CurveDrawerNS.Misc;
 using System.Windows.Controls;
-using CurveDrawerNS.Entities.WindowObjectsDrawerNS;
-using CurveDrawerNS.XAML.MVVM.Models;
-using CurveDrawerNS.CommandsNS;
 using static Autodesk.Revit.UI.TaskDialogResult;
 using Autodesk.Revit.DB;
-using CurveDrawerNS.Entities.CurveElementManager;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using CurveDrawerNS.Extensions.SystemNumerics;
-using CurveDrawerNS.XAML.MVVM.Controllers;
 using CurveDrawerNS.Entities.CurveElementManagerNS;
-using CurveDrawerNS.Entities.ApplicationControllerNS;
 using CurveDrawerNS.Entities.PreviewNS;
-using WindowScaler.ValueConverters;
-using CurveDrawerNS.Extensions.RevitStyled;
-using System.Collections.Immutable;
-using Autodesk.GenericToolkit;
-using Autodesk.MeshProcessing;
 using CurveDrawerNS.Entities.PreviewNS.SequencesManagerNS.Entities.Data;
-using CurveDrawerNS.Entities.SnapManagerNS;
-using CurveDrawerNS.DataManagers;
-using CurveDrawerNS.Implementations.TransactionManager;
-using CurveDrawerNS.Implementations.UIApplicationManager;
 using Autodesk.Windows;
-using CurveDrawerNS.Entities.SelectionProviderNS.CurveElementGraphicsStyles;
-using ComboBoxEx = Autodesk.Windows.ComboBoxEx;
 using CurveDrawerNS.Entities.VersionCheckerNS;
 
 namespace CurveDrawerNS.PublicClassesNS;
@@ -66,6 +48,32 @@ public class CurveDrawerManager
         SetOptions(options ?? new CurveDrawerManagerOptions());
     }
     
+    /// <summary>
+    /// Prepares the drawer for the application: its selection provider from the drawer's container,
+    /// set up with the options, and the panels of the options' plugin (the main panel, and for the
+    /// full drawer the additional one), both showing the plugin's view model.
+    /// </summary>
+    public void Init(UIApplication uiApp)
+    {
+        SetCurveDrawerSelectionProvider(ServiceLocator.Get<ICurveDrawerSelectionProvider>());
+        _curveDrawerSelectionProvider.InitDrawer(uiApp, Options);
+        var viewModel = ServiceLocator.Get<IPluginHost>().Configure(uiApp.ActiveUIDocument?.Document, Options.Plugin);
+        switch (Options.Plugin)
+        {
+            case Plugin.AlignmentTools:
+                SetMainUserControl(new CurveDrawerNS.Entities.MainWindowNS.MVVM.View.Others.AlignmentToolsViews.Windows.MainViewForAlignmentTools());
+                break;
+            case Plugin.LineScatter:
+                SetMainUserControl(new CurveDrawerNS.Entities.MainWindowNS.MVVM.View.Others.LineScatterViews.Windows.MainViewForLineScatter());
+                break;
+            default:
+                SetMainUserControl(new CurveDrawerNS.Entities.MainWindowNS.MVVM.View.MainViewForUltimate());
+                SetAdditionalUserControl(new CurveDrawerNS.Entities.MainWindowNS.MVVM.View.AdditionalViewForUltima { DataContext = viewModel });
+                break;
+        }
+        _mainUserControl.DataContext = viewModel;
+    }
+
     /// <summary>
     /// Assigning through Options also raises ToggleButtonElementChanged, so subscribers learn about
     /// the new button.

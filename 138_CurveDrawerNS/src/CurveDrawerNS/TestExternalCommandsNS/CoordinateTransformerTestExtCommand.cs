@@ -1,8 +1,6 @@
-using CurveDrawerNS.Extensions.RevitStyled;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using CurveDrawerNS.Extensions.SystemNumerics;
 
 namespace CurveDrawerNS.TestExternalCommandsNS
 {
@@ -15,6 +13,31 @@ namespace CurveDrawerNS.TestExternalCommandsNS
     {
         public CoordinateTransformerTestExtCommand() 
         {
+        }
+
+        /// <summary>
+        /// Tries the coordinate transformer of the drawer: a picked point goes to the screen and back
+        /// to the model, and the three points are shown. A cancelled pick ends the command as
+        /// cancelled.
+        /// </summary>
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            var uiDocument = commandData.Application.ActiveUIDocument;
+            var converter = ServiceLocator.Get<IPointConverter>();
+            converter.ConvertPoint(uiDocument);
+            XYZ picked;
+            try
+            {
+                picked = uiDocument.Selection.PickPoint();
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                return Result.Cancelled;
+            }
+            var screen = converter.ConvertPoint(picked);
+            var back = screen.HasValue ? converter.ConvertPoint(screen.Value) : null;
+            TaskDialog.Show(nameof(CoordinateTransformerTestExtCommand), $"{picked} -> {screen} -> {back}");
+            return Result.Succeeded;
         }
     }
 }

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using System;
-using CurveDrawerNS.Extensions.SystemNumerics;
 
 
 namespace CurveDrawerNS.TestExternalCommandsNS
@@ -81,6 +80,30 @@ namespace CurveDrawerNS.TestExternalCommandsNS
             curveProcessor.UnfreezeOperations();
         }
 
+
+        private void StartWorkflow(ExternalCommandData commandData)
+        {
+            _uiApplication = commandData.Application;
+            _uiDocument = _uiApplication.ActiveUIDocument;
+            _document = _uiDocument.Document;
+            _selection = _uiDocument.Selection;
+        }
+
+        /// <summary>
+        /// Forgets the session's document; safe after a failed start.
+        /// </summary>
+        private void EndWorkflow()
+        {
+            _uiApplication = null;
+            _uiDocument = null;
+            _document = null;
+            _selection = null;
+        }
+
+        private CurveProcessor CreateCurveProcessor(Curve curve)
+        {
+            return new CurveProcessor(_uiApplication, curve);
+        }
 
         private Curve GetCurve()
         {

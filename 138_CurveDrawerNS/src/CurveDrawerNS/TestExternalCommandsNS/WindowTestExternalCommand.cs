@@ -1,9 +1,7 @@
-using CurveDrawerNS.Extensions.RevitStyled;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using CurveDrawerNS.Extensions.SystemNumerics;
 
 
 namespace CurveDrawerNS.TestExternalCommandsNS
@@ -19,6 +17,18 @@ namespace CurveDrawerNS.TestExternalCommandsNS
 
         public WindowTestExternalCommand()
         {
+        }
+
+        /// <summary>
+        /// Opens the drawer's panels in their own window over the host.
+        /// </summary>
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            var uiApplication = commandData.Application;
+            var manager = new CurveDrawerNS.PublicClassesNS.CurveDrawerManager();
+            manager.Init(uiApplication);
+            ServiceLocator.Get<IPanelSwitcher>().SwitchPanel(uiApplication, manager.MainUserControl, manager.AdditionalUserControl);
+            return Result.Succeeded;
         }
     }
 }

@@ -16,6 +16,11 @@ namespace Autodesk.Windows
         /// <summary>Height of the ribbon as laid out on the screen, in pixels.</summary>
         public double ActualHeight { get; set; } = 120;
 
+        /// <summary>Stand-in only: how often the ribbon was given the keyboard focus.</summary>
+        public int FocusCount { get; private set; }
+
+        public void Focus() => FocusCount++;
+
         public RibbonTab FindTab(string id) => Tabs.FirstOrDefault(t => t.Id == id);
 
         public ObservableCollection<RibbonTab> Tabs { get; } = new ObservableCollection<RibbonTab>();

@@ -5,7 +5,6 @@ namespace CurveDrawerNS.Entities.CurveElementManagerNS
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.Linq;
-    using CurveDrawerNS.Utils;
     using CurveDrawerNS.Entities.Data;
 
     public partial class EnvCurveElement
@@ -13,7 +12,7 @@ namespace CurveDrawerNS.Entities.CurveElementManagerNS
         /// <summary>
         /// Session used to create and update the DirectShape.
         /// </summary>
-        private readonly SessionBase _directShapeManager;
+        private readonly IGeometryShapeBuilder _directShapeManager;
         /// <summary>
         /// DirectShape instance.
         /// </summary>
@@ -38,6 +37,16 @@ namespace CurveDrawerNS.Entities.CurveElementManagerNS
         private CurveSettings _curveSettings;
 
         /// <summary>
+        /// The shape builder comes from the drawer's container, and a closed curve's seam point is
+        /// drawn in the preview line style.
+        /// </summary>
+        private EnvCurveElement()
+        {
+            _directShapeManager = ServiceLocator.Get<IGeometryShapeBuilder>();
+            _category = ServiceLocator.Get<ILineDrawer>().ResolveStyle(CurveDrawerNS.Misc.LineStyle.Preview);
+        }
+
+        /// <summary>
         /// Initializes a new instance of the/<see cref="EnvCurveElement"/>class.
         /// </summary>
         /// <param name="document">Document.</param>
@@ -48,7 +57,7 @@ namespace CurveDrawerNS.Entities.CurveElementManagerNS
             // Null unless the curve is a closed, bound arc or ellipse; the null is filtered out
             // before the shape is created.
             Point point = GetFirstPoint(curve);
-            _directShape = _directShapeManager.Create(document, new List<GeometryObject> { curve, point }.Where(x => x != null).ToList()) as DirectShape;
+            _directShape = _directShapeManager.BuildShape(document, new List<GeometryObject> { curve, point }.Where(x => x != null).ToList()) as DirectShape;
             _id = _directShape.Id;
             // A clone is kept so that later changes to the caller's curve do not alter the stored
             // original.
@@ -100,7 +109,7 @@ namespace CurveDrawerNS.Entities.CurveElementManagerNS
         {
             // A point is added only for full closed arcs and ellipses, whose start and end
             // coincide, giving the shape a marker for the seam.
-            bool isValidCurve = (curve is Arc || curve is Ellipse) && curve.IsBound && curve.IsClosed();
+            bool isValidCurve = (curve is Arc || curve is Ellipse) && curve.IsBound && CurveExtensions.IsClosedCurve(curve);
             Point point = isValidCurve ? Point.Create(curve.GetEndPoint(0), _category)
                                        : null;
             return point;
@@ -113,7 +122,7 @@ namespace CurveDrawerNS.Entities.CurveElementManagerNS
         public void SetNewCurve(Curve curve)
         {
             Point point = GetFirstPoint(curve);
-            _directShapeManager.Update(_directShape, new List<GeometryObject> { curve, point }.Where(x => x != null).ToList());
+            _directShapeManager.BuildShape(_directShape, new List<GeometryObject> { curve, point }.Where(x => x != null).ToList());
             SetOriginalCurve(curve.Clone());
         }
 
@@ -121,7 +130,7 @@ namespace CurveDrawerNS.Entities.CurveElementManagerNS
         {
             // Several chains would mean the stored geometry is not a single curve, so nothing is
             // rebuilt.
-            IList<IList<Curve>> orderedCurves = curves.OrderCurves();
+            IList<IList<Curve>> orderedCurves = CurveDrawerNS.Utils.GeomUtils.OrderCurves(curves);
             if (orderedCurves.Count != 1)
             {
                 return null;

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using CurveDrawerNS.Misc;
 using BralaVik.Curves;
 using BralaVik.Curves.Spirals.InscribedCurves;
-using static CurveDrawerNS.Misc.Json;
 using BralaVik.Common;
 using System;
 using System.ComponentModel;
@@ -300,6 +299,11 @@ public class CurveSettings : INotifyPropertyChanged {
         const int digits = 7;
         return CurveType == settings.CurveType && InscribedCreationOptions.CreateSpiralIn == settings.InscribedCreationOptions.CreateSpiralIn && InscribedCreationOptions.CreateArc == settings.InscribedCreationOptions.CreateArc && InscribedCreationOptions.CreateSpiralOut == settings.InscribedCreationOptions.CreateSpiralOut && Math.Round(InscribedCreationOptions.SpiralLengthIn, digits) == Math.Round(settings.InscribedCreationOptions.SpiralLengthIn, digits) && Math.Round(InscribedCreationOptions.Radius, digits) == Math.Round(settings.InscribedCreationOptions.Radius, digits) && Math.Round(InscribedCreationOptions.SpiralLengthOut, digits) == Math.Round(settings.InscribedCreationOptions.SpiralLengthOut, digits) && Math.Round(_spiralInValue, digits) == Math.Round(settings._spiralInValue, digits) && Math.Round(_spiralOutValue, digits) == Math.Round(settings._spiralOutValue, digits);
     }
+
+    /// <summary>
+    /// Separates the parts of the text form (the other version writes them as "0/111/10/250.5/10").
+    /// </summary>
+    private const string Delimiter = "/";
 
     /// <summary>
     /// Text form is the curve type as an integer, then three 0/1 flags for spiral in, arc and

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using CurveDrawerNS.Extensions.RevitStyled;
-using System.Collections.Immutable;
 using CurveDrawerNS.Misc;
 
 namespace CurveDrawerNS.Entities.SelectionProviderNS

@@ -11,6 +11,16 @@ namespace RevitWPFConnector.Common.UITools
     /// </summary>
     public static class WindowTools
     {
+        /// <summary>
+        /// The nearest element of type T above the element in the visual tree; null when there is none.
+        /// </summary>
+        public static T FindParent<T>(System.Windows.DependencyObject child) where T : System.Windows.DependencyObject
+        {
+            var parent = System.Windows.Media.VisualTreeHelper.GetParent(child);
+            while (parent != null && !(parent is T)) parent = System.Windows.Media.VisualTreeHelper.GetParent(parent);
+            return parent as T;
+        }
+
         private const uint WM_KEYDOWN = 0x100;
 
         private const uint VK_ESCAPE = 27;

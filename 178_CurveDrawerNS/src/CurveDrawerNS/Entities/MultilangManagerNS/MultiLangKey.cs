@@ -7,6 +7,9 @@ namespace CurveDrawerNS.Entities.MultilangManagerNS {
         /// <summary>
         /// Msg entries are prompts and messages shown to the user.
         /// </summary>
+        MsgModifyCurve,
+        MsgCancelSketchThenRestore,
+        Modify,
         MsgClickEndPoint,
         MsgClickStartPoint,
         MsgSelectSecondLineToTrimExtend,

@@ -17,6 +17,8 @@ namespace HelixToolkit.Wpf.SharpDX
         public static readonly DependencyProperty VisibilityProperty =
             DependencyProperty.Register("Visibility", typeof(Visibility), typeof(Element3D), new PropertyMetadata(Visibility.Visible));
 
+        public bool AllowDrop { get; set; }
+
         public virtual BoundingBox Bounds => new BoundingBox();
 
         public BoundingBox BoundsWithTransform

@@ -1,4 +1,4 @@
-// HelixToolkit.Wpf.SharpDX stand-in: a line element: its colour and thickness.
+// HelixToolkit.Wpf.SharpDX stand-in: a line element: its colour, thickness and depth bias.
 using System.Windows.Media;
 
 namespace HelixToolkit.Wpf.SharpDX
@@ -6,6 +6,8 @@ namespace HelixToolkit.Wpf.SharpDX
     public class LineGeometryModel3D : GeometryModel3D
     {
         public Color Color { get; set; } = Colors.Black;
+
+        public int DepthBias { get; set; }
 
         public double Thickness { get; set; } = 1;
     }

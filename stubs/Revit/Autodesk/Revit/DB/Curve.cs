@@ -96,9 +96,15 @@ namespace Autodesk.Revit.DB
 
         public bool IsBound { get; protected set; } = true;
 
+        /// <summary>The stand-in's curves are never read-only.</summary>
+        public bool IsReadOnly => false;
+
         public bool IsCyclic => this is Arc || this is Ellipse;
 
         public abstract double Length { get; }
+
+        /// <summary>The parameter length of one turn of a cyclic curve (2π for arcs and ellipses); 0 for others.</summary>
+        public double Period => IsCyclic ? 2 * Math.PI : 0;
 
         public void MakeBound(double startParameter, double endParameter)
         {

@@ -33,6 +33,12 @@ namespace Autodesk.Revit.DB
 
         public void SetShape(ShapeBuilder shapeBuilder) => SetShape(shapeBuilder.GetGeometry());
 
+        /// <summary>Whether every object may be the shape of a direct shape (curves, points, solids, meshes and polylines).</summary>
+        public bool IsValidShape(IList<GeometryObject> shape) => shape.All(x => x is Curve || x is Point || x is Solid || x is Mesh || x is PolyLine);
+
+        /// <summary>The shape for one kind of view; the stand-in keeps one shape for every view.</summary>
+        public void SetShape(IList<GeometryObject> shape, DirectShapeTargetViewType targetViewType) => SetShape(shape);
+
         public void SetShape(IList<GeometryObject> shape)
         {
             _shape = shape.ToList();

@@ -40,6 +40,39 @@ namespace Autodesk.Revit.DB
             faces.Insert(0, new PlanarFace(bottom));
             return new Solid(faces);
         }
+        /// <summary>The solid swept by the profile turning about the frame's Z axis from one angle to another: planar faces between the
+        /// profile's points at 24 steps a turn.</summary>
+        public static Solid CreateRevolvedGeometry(Frame coordinateFrame, IList<CurveLoop> profileLoops, double startAngle, double endAngle)
+        {
+            if (profileLoops == null || profileLoops.Count == 0 || endAngle <= startAngle)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The loops or the angles are not valid.");
+            int steps = System.Math.Max(1, (int)System.Math.Ceiling(24 * (endAngle - startAngle) / (2 * System.Math.PI)));
+            var faces = new List<Face>();
+            foreach (var loop in profileLoops)
+            {
+                var p = loop.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
+                for (int j = 0; j < steps; j++)
+                {
+                    var r0 = Transform.CreateRotationAtPoint(coordinateFrame.BasisZ, startAngle + (endAngle - startAngle) * j / steps, coordinateFrame.Origin);
+                    var r1 = Transform.CreateRotationAtPoint(coordinateFrame.BasisZ, startAngle + (endAngle - startAngle) * (j + 1) / steps, coordinateFrame.Origin);
+                    for (int i = 0; i < p.Count; i++)
+                    {
+                        XYZ a = r0.OfPoint(p[i]), b = r0.OfPoint(p[(i + 1) % p.Count]), c = r1.OfPoint(p[(i + 1) % p.Count]), d = r1.OfPoint(p[i]);
+                        var corners = new List<XYZ> { a, b, c, d }.Distinct(new XyzComparer()).ToList();
+                        if (corners.Count >= 3) faces.Add(new PlanarFace(new List<CurveLoop> { Polygon(corners) }));
+                    }
+                }
+            }
+            return new Solid(faces);
+        }
+
+        private sealed class XyzComparer : IEqualityComparer<XYZ>
+        {
+            public bool Equals(XYZ x, XYZ y) => x.IsAlmostEqualTo(y, 1e-9);
+
+            public int GetHashCode(XYZ obj) => 0;
+        }
+
         public static Solid CreateLoftGeometry(IList<CurveLoop> profileLoops, SolidOptions options)
         {
             var first = profileLoops.First();

@@ -14,6 +14,11 @@ namespace Autodesk.Revit.DB
             _objects = objects.ToList();
         }
 
+        /// <summary>Nothing to free in the stand-in.</summary>
+        public void Dispose()
+        {
+        }
+
         public IEnumerator<GeometryObject> GetEnumerator() => _objects.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -17,6 +17,12 @@ namespace Autodesk.Revit.DB
 
         public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) => new HermiteSpline(controlPoints);
 
+        /// <summary>The stand-in's splines pass through their control points; the end tangents are kept.</summary>
+        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic, HermiteSplineTangents tangents) => new HermiteSpline(controlPoints) { Tangents = tangents };
+
+        /// <summary>Stand-in only: the end tangents it was created with.</summary>
+        public HermiteSplineTangents Tangents { get; private set; }
+
         public IList<XYZ> ControlPoints => _points.ToList();
 
         public override Curve CreateReversed() => new HermiteSpline(_points.Reverse().ToList());

@@ -3,6 +3,9 @@ namespace Autodesk.Revit.DB
 {
     public class Instance : Element
     {
+        /// <summary>The transform that places the instance in the document (the stand-in nests no instances: its own placement).</summary>
+        public Transform GetTotalTransform() => GetTransform();
+
         /// <summary>The transform that places the instance's symbol geometry.</summary>
         public Transform GetTransform() => new Transform(Placement);
 

@@ -1,4 +1,5 @@
 // Stand-in for the host (Revit API): a spline by control points and weights; this stand-in runs straight from point to point, as HermiteSpline does.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -24,6 +25,23 @@ namespace Autodesk.Revit.DB
         public override Curve CreateTransformed(Transform transform) => new NurbSpline(_points.Select(transform.OfPoint).ToList(), _weights);
 
         public IList<XYZ> CtrlPoints => _points.ToList();
+
+        /// <summary>The stand-in's splines are cubic.</summary>
+        public int Degree => 3;
+
+        /// <summary>A clamped uniform knot vector for the control points and degree.</summary>
+        public IList<double> Knots
+        {
+            get
+            {
+                int n = _points.Count, p = Math.Min(Degree, Math.Max(1, n - 1));
+                var knots = new List<double>();
+                for (int i = 0; i <= p; i++) knots.Add(0);
+                for (int i = 1; i < n - p; i++) knots.Add((double)i / (n - p));
+                for (int i = 0; i <= p; i++) knots.Add(1);
+                return knots;
+            }
+        }
 
         public override double Length => Enumerable.Range(1, _points.Count - 1).Sum(i => _points[i].DistanceTo(_points[i - 1]));
 

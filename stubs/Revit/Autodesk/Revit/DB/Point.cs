@@ -9,5 +9,8 @@ namespace Autodesk.Revit.DB
         }
         public XYZ Coord { get; }
         public static Point Create(XYZ coord) => new Point(coord);
+
+        /// <summary>A point drawn in a graphics style.</summary>
+        public static Point Create(XYZ coord, ElementId graphicsStyleId) => new Point(coord) { GraphicsStyleId = graphicsStyleId };
     }
 }

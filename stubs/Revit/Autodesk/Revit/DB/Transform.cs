@@ -21,6 +21,18 @@ namespace Autodesk.Revit.DB
 
         public XYZ BasisZ { get; set; } = XYZ.BasisZ;
 
+        /// <summary>The mirror transform in a plane.</summary>
+        public static Transform CreateReflection(Plane plane)
+        {
+            var n = plane.Normal.Normalize();
+            XYZ Reflect(XYZ v) => v - n * (2 * v.DotProduct(n));
+            var basisX = Reflect(XYZ.BasisX);
+            var basisY = Reflect(XYZ.BasisY);
+            var basisZ = Reflect(XYZ.BasisZ);
+            var origin = n * (2 * plane.Origin.DotProduct(n));
+            return new Transform { BasisX = basisX, BasisY = basisY, BasisZ = basisZ, Origin = origin };
+        }
+
         public static Transform CreateRotation(XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, XYZ.Zero);
 
         public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
@@ -59,6 +71,10 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Whether the bases are at right angles and of one length.</summary>
+        public bool IsConformal => Math.Abs(BasisX.DotProduct(BasisY)) < 1e-9 && Math.Abs(BasisY.DotProduct(BasisZ)) < 1e-9 && Math.Abs(BasisX.DotProduct(BasisZ)) < 1e-9
+            && Math.Abs(BasisX.GetLength() - BasisY.GetLength()) < 1e-9 && Math.Abs(BasisY.GetLength() - BasisZ.GetLength()) < 1e-9;
+
         public bool IsIdentity => Origin.IsZeroLength() && BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
 
         public Transform Multiply(Transform right) => this * right;
@@ -71,6 +87,9 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The scale of a uniformly scaled transform: the length of its first basis vector.</summary>
         public double Scale => BasisX.GetLength();
+
+        /// <summary>The transform with its bases (not its origin) scaled.</summary>
+        public Transform ScaleBasis(double scale) => new Transform { BasisX = BasisX * scale, BasisY = BasisY * scale, BasisZ = BasisZ * scale, Origin = Origin };
 
         public static Transform operator *(Transform left, Transform right) => new Transform
         {

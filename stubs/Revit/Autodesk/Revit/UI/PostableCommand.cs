@@ -4,6 +4,7 @@ namespace Autodesk.Revit.UI
     public enum PostableCommand
     {
         AcquireCoordinates,
+        CopyToClipboard,
         Location,
         ModelLine,
         PlacePoint,

@@ -25,6 +25,17 @@ namespace Autodesk.Revit.UI
 
         public ControlledApplication ControlledApplication { get; }
 
+        /// <summary>Binds the add-in to a host command; the stand-in keeps the bindings, and a command's BeforeExecuted is raised by RaiseBeforeExecuted.</summary>
+        public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId)
+        {
+            var binding = new AddInCommandBinding(revitCommandId);
+            Bindings.Add(binding);
+            return binding;
+        }
+
+        /// <summary>Stand-in only: the command bindings made.</summary>
+        public List<AddInCommandBinding> Bindings { get; } = new List<AddInCommandBinding>();
+
         public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel(AddInsTab, panelName);
 
         public RibbonPanel CreateRibbonPanel(string tabName, string panelName)

@@ -1,3 +1,4 @@
+using CurveDrawerNS.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +7,6 @@ using RTree;
 
 namespace CurveDrawerNS.Entities.Common.XYZComparerNS
 {
-    using CurveDrawerNS.Utils;
 
     public class RTreeXYZComparer : IRTreeXYZComparer
     {

@@ -2,7 +2,6 @@ using CurveDrawerNS.Entities.CurveElementManagerNS;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using CurveDrawerNS.Extensions.RevitStyled;
 
 namespace CurveDrawerNS.Entities.PreviewNS.SequencesManagerNS.Entities.Data
 {

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using CurveDrawerNS.Extensions.SystemNumerics;
 
 namespace CurveDrawerNS.Entities.PreviewNS.SequencesManagerNS.Entities.Data
 {

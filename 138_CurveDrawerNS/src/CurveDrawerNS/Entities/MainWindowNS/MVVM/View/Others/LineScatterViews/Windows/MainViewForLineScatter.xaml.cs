@@ -41,7 +41,7 @@ namespace CurveDrawerNS.Entities.MainWindowNS.MVVM.View.Others.LineScatterViews.
             if (userControl == null)
                 return;
 
-            var viewModel = this.DataContext as CurveToolsViewModel;
+            var viewModel = this.DataContext as AlignmentPanelViewModel;
             if (viewModel == null)
                 return;
 
@@ -50,7 +50,7 @@ namespace CurveDrawerNS.Entities.MainWindowNS.MVVM.View.Others.LineScatterViews.
             BindProperty(viewModel, userControl, "Left", Window.LeftProperty);
             BindProperty(viewModel, userControl, "Width", FrameworkElement.WidthProperty);
         }
-        private void BindProperty(CurveToolsViewModel viewModel, Window userControl, string propertyPath, DependencyProperty targetProperty)
+        private void BindProperty(AlignmentPanelViewModel viewModel, Window userControl, string propertyPath, DependencyProperty targetProperty)
         {
             var binding = new Binding(propertyPath)
             {
