@@ -1,3 +1,4 @@
+using System;
 using InsertCivilData.Entities.ClickerNS;
 using InsertCivilData.Entities.CoordinateTransformerNS;
 using InsertCivilData.Entities.CurrentStateNS;

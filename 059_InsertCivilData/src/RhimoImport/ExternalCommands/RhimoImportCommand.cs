@@ -81,7 +81,7 @@ public class RhimoImportCommand : IExternalCommand, IExternalApplication
 
         string UserHDDValue = System.Net.WebUtility.UrlEncode(UserId.GetHdd().ToString());
         string UserProcValue = System.Net.WebUtility.UrlEncode(UserId.GetProc());
-        string UserNameValue = System.Net.WebUtility.UrlEncode(Environment.UserName);
+        string UserNameValue = System.Net.WebUtility.UrlEncode(System.Environment.UserName);
 
 
         System.Net.WebClient wc = new System.Net.WebClient();

@@ -14,7 +14,7 @@ namespace RhinoImport.Translation
         /// Created once, when Dictionary is first touched. This field is public and not readonly,
         /// so assigning a new MultiLan changes every text read after that.
         /// </summary>
-        public static MultiLan multiLan = new MultiLan(Path.Combine(LANG_PATH, "InsertCivilDataGB.xml"));
+        public static MultiLan.MultiLan multiLan = new MultiLan.MultiLan(Path.Combine(LANG_PATH, "InsertCivilDataGB.xml"));
                 
         /// <summary>
         /// These are expression-bodied properties, so each read calls Translate again rather than

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Drawing;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

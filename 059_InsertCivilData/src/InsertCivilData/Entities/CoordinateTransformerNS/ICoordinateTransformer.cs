@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Drawing;
+using Point = System.Drawing.Point;
 
 namespace InsertCivilData.Entities.CoordinateTransformerNS
 {

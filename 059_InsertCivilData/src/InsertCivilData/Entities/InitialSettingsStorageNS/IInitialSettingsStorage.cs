@@ -1,6 +1,4 @@
 using InsertCivilData.Common;
-using InsertCivilData.ExternalEvents;
-using System.Text.Json;
 using System.Web;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

@@ -1,3 +1,5 @@
+using System.Linq;
+using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 

@@ -1,6 +1,4 @@
-using InsertCivilData.Entities.LinesClassifierNS;
 using InsertCivilData.Entities.MultiCurveNS;
-using InsertCivilData.Entities.RadiusGetterNS;
 using System.Collections.Generic;
 using System.Xml;
 using Autodesk.Revit.DB;

@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
 using System.Xml;
 using Autodesk.Revit.DB;
 using InsertCivilData.Common;

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
 

@@ -5,6 +5,7 @@ namespace Autodesk.Revit.UI
     {
         AcquireCoordinates,
         Location,
+        Materials,
         ModelLine,
         PlacePoint,
         ProjectUnits,

@@ -2,7 +2,7 @@ using System.Windows;
 using Autodesk.Revit.UI;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 
 namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS
 {

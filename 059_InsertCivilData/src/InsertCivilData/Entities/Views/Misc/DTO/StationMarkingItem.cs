@@ -5,9 +5,9 @@ using InsertCivilData.Common;
 using InsertCivilData.Entities.UnitsConverter;
 using InsertCivilData.IoC;
 using InsertCivilData.Services;
-using Translation = RhinoImport.Translation;
 
 namespace InsertCivilData.Entities.Views.Misc.DTO;
+using Translation = RhinoImport.Translation;
 
 /// <summary>
 /// Wraps a Revit DisplayStyle with a localized name; styles outside the five mapped ones get an

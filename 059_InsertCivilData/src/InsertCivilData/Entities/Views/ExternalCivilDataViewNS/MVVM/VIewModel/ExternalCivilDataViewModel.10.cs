@@ -1,11 +1,6 @@
 using Autodesk.Revit.DB;
 using InsertCivilData.Common;
-using InsertCivilData.Common.Devices;
-using InsertCivilData.Common.Devices.Helpers;
-using InsertCivilData.Common.Devices.Models;
-using InsertCivilData.Common.MVVM.Base;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View;
-using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
 using Microsoft.Win32;
 using Rhino.FileIO;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;

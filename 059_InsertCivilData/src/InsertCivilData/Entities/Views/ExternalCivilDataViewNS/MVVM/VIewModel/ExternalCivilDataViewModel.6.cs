@@ -14,9 +14,9 @@ using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.Geometryanakyzer;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using Properties = RhinoImport.Properties;
-using Translation = RhinoImport.Translation;
 
 namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
+using Translation = RhinoImport.Translation;
 
 internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
 {
@@ -538,7 +538,7 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
                                     Parameter icon = ds.get_Parameter((BuiltInParameter)levelParameterId);
                                     if (icon != null)
                                         icon.Set(rhinoObj.Level.Id);
-                                    bool correction = rhinoObj.LevelCorrection;
+                                    double correction = rhinoObj.LevelCorrection;
                                     oldElementInRecreateGroup.Add(ds.Id);
                                     _doc.Regenerate();
                                     _doc.Delete(id1);

@@ -45,7 +45,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                 // Only the first shape is used. Any further entries in Shapes are ignored.
                 Element element = _doc.GetElement(rhinoObject.Shapes.FirstOrDefault());
                 string templateByCategory = Utilities.GetTemplateByCategory(builtInCategory, RevitVersion);
-                string documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
+                string documentsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonDocuments);
 
                 string templatePath = System.IO.Path.Combine(documentsPath, templateByCategory);
                 // When no template exists for the current version, one is made by opening the

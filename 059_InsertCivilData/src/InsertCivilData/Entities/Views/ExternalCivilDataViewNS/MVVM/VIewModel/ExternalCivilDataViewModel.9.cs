@@ -1,14 +1,8 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using InsertCivilData.Commands;
-using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.Interfaces;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View;
 using InsertCivilData.Entities.Views.Misc.Components;
-using InsertCivilData.Entities.Views.Misc.MVVM.Views;
 using InsertCivilData.Services;
-using Pluto;
-using Pluto.Common;
-using Pluto.RevitServices;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using RhinoImport.Translation;

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
-using geometry3Sharp;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +9,6 @@ using System.Windows;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
-using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.Model;
 using InsertCivilData.IoC;
 using InsertCivilData.Entities.CurrentStateNS;
 using InsertCivilData.Common;

@@ -9,5 +9,6 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
         By_Category,
         By_Rhino_Display_Color,
         By_Manually,
+        Not_Import,
     }
 }

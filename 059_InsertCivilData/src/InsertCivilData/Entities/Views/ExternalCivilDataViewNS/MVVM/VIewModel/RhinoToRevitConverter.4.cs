@@ -14,13 +14,6 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 {
     public partial class RhinoToRevitConverter
     {
-        private Autodesk.Revit.DB.Document _doc;
-        private global::Rhino.FileIO.File3dm _model;
-        private const double METER_TO_FEET = 3.28084;
-
-        public double Factor { get; set; }
-        public double PointFactor { get; set; }
-        
         public RhinoObject RestoreOnlyRhinoGeometry(string rhinoFilePath, Level level, RhinoObject rhinoObject,
         bool IsShared)
         {
@@ -448,12 +441,12 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                             }
                             catch (Autodesk.Revit.Exceptions.ArgumentException ex)
                             {
-                                string text = ex.Message.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)[0];
+                                string text = ex.Message.Split(new string[] { System.Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)[0];
                                 continue;
                             }
                             catch (Autodesk.Revit.Exceptions.InvalidOperationException ex2)
                             {
-                                string text2 = ex2.Message.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)[0];
+                                string text2 = ex2.Message.Split(new string[] { System.Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)[0];
                                 continue;
                             }
                             bool flag = false;
@@ -541,7 +534,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                 if (!flag)
                                 {
                                     flag = true;
-                                    string text5 = ex5.Message.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)[0];
+                                    string text5 = ex5.Message.Split(new string[] { System.Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)[0];
                                 }
                             }
                         }

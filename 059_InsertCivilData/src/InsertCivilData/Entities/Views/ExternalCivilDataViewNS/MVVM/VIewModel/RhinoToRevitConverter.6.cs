@@ -1,19 +1,9 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using geometry3Sharp;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.FileIO;
 using Rhino.Geometry;
-using RhinoImport.Entities.Analytic;
-using RhinoImport.Entities.Analytic.Revit;
-using RhinoImport.Entities.Param.TpParam.FirstLvlParam;
-using RhinoImport.Entities.Param.TpParam.Results;
-using RhinoImport.Entities.Param.TpParamManage;
-using RhinoImport.Entities.SettingsNS;
-using RhinoImport.Entities.SettingsNS.Enums;
-using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.Model;
-using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.Model.DTO;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,14 +14,10 @@ using Line = Autodesk.Revit.DB.Line;
 using RhinoList = Rhino.Collections.RhinoList;
 using Surface = Rhino.Geometry.Surface;
 using Rhino.Geometry.Intersect;
-using TpParamManage.TpEntities.PredHandler;
-using TpParamManage.TpEntities;
 
 namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 
 public partial class RhinoToRevitConverter {
-    Document _doc;
-    File3dm _model;
     /// <summary>
     /// Meshes, SubD objects and instance references that have no brep form give null. Callers must
     /// handle those cases by some other route, for example through ConvertMeshToRevitMesh.

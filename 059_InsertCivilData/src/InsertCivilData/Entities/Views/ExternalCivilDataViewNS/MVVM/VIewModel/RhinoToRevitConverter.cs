@@ -9,7 +9,6 @@ using Autodesk.Revit.DB.Structure;
 using View = Autodesk.Revit.DB.View;
 using Rhino.Geometry;
 using Autodesk.Revit.Attributes;
-using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.ViewModel;
 using System.Windows.Markup;
 using Autodesk.Revit.UI.Selection;
 

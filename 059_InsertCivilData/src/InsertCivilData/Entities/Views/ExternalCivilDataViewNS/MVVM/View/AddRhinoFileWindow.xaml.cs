@@ -1,9 +1,7 @@
 using Autodesk.Revit.UI;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
-using InsertCivilData.ViewsLib;
 using MultiLan;
 using Rhino.FileIO;
-using RhinoImport.Entities.Classes.Civil_Objects.Application.DAL.Entities.Civil_Objects.DAL.Entities;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
 using System;
 using System.Collections.Generic;

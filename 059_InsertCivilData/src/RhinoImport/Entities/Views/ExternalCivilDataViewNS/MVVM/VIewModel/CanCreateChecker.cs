@@ -1,4 +1,3 @@
-using Autodesk.Revit.DB.Mechanical;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel {
+    using InsertCivilData.Annotations;
     using System.Collections.ObjectModel;
     using System.ComponentModel;
     using Autodesk.Revit.DB;

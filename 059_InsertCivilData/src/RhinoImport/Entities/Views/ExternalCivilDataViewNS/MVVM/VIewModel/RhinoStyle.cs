@@ -1,5 +1,6 @@
 namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 {
+    using InsertCivilData.Annotations;
     using System;
     using System.ComponentModel;
     using System.Drawing;

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
-using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls.TypeToPlacement;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,11 @@
+using System;
+
+namespace InsertCivilData.Annotations;
+
+/// <summary>
+/// Marks the method that raises PropertyChanged.
+/// </summary>
+[AttributeUsage(AttributeTargets.Method)]
+public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+{
+}

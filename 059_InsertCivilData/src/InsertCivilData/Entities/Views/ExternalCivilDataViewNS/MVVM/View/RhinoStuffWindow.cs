@@ -1,0 +1,61 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
+using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
+using RhinoImport.Translation;
+
+namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
+{
+    /// <summary>
+    /// The import's main window, built in code: the list of the Rhino files added (one RhinoFileControl each) and
+    /// the button that adds one. Its view model finds the list by name (RhinoFilesListView, FilesListView) or as a
+    /// field (rhinoFilesListView, RhinoFilesStackPanel).
+    /// </summary>
+    public class RhinoStuffWindow : Window
+    {
+        /// <summary>
+        /// The category of the objects that come in as groups (the file's block instances).
+        /// </summary>
+        public static string groupsName = "Instance Reference";
+
+        internal ListView rhinoFilesListView;
+        internal ListView RhinoFilesStackPanel;
+
+        public RhinoStuffWindow()
+        {
+            Title = Dictionary.titleRhinoStuffWindow;
+            Width = 900;
+            Height = 600;
+            NameScope.SetNameScope(this, new NameScope());
+
+            rhinoFilesListView = new ListView();
+            RhinoFilesStackPanel = rhinoFilesListView;
+            RegisterName("RhinoFilesListView", rhinoFilesListView);
+            RegisterName("FilesListView", rhinoFilesListView);
+
+            var addFileButton = new Button { Content = Dictionary.btnAddRhinoFile };
+            addFileButton.SetBinding(Button.CommandProperty, new Binding("ShowAddCivilDataWindowCommand"));
+            addFileButton.CommandParameter = this;
+
+            var panel = new DockPanel();
+            DockPanel.SetDock(addFileButton, Dock.Top);
+            panel.Children.Add(addFileButton);
+            panel.Children.Add(rhinoFilesListView);
+            Content = panel;
+        }
+
+        /// <summary>
+        /// Puts back the file controls that the view model took out of the window before the material browser
+        /// opened (WindowsData.RhinoControls).
+        /// </summary>
+        public void SetSavedData()
+        {
+            if (WindowsData.RhinoControls == null)
+                return;
+
+            foreach (RhinoFileControl control in WindowsData.RhinoControls)
+                rhinoFilesListView.Items.Add(control);
+        }
+    }
+}
