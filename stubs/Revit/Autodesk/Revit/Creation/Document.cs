@@ -42,6 +42,14 @@ namespace Autodesk.Revit.Creation
             });
         }
 
+        /// <summary>An instance placed on its host element (its level is the host's).</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, StructuralType structuralType)
+        {
+            var instance = NewFamilyInstance(location, symbol, _document.GetElement(host.LevelId) as Level, structuralType);
+            instance.Host = host;
+            return instance;
+        }
+
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType) => NewFamilyInstance(location, symbol, null, structuralType);
 
         /// <summary>A floor of the profile drawn on the level: its top at the level's elevation.</summary>
@@ -61,6 +69,16 @@ namespace Autodesk.Revit.Creation
         /// <summary>A foundation slab is drawn as a floor of its type.</summary>
         public Floor NewFoundationSlab(CurveArray profile, FloorType floorType, Level level, bool structural, XYZ normal) =>
             NewFloor(profile, floorType, level, structural);
+
+        /// <summary>A group of the elements, of a new group type ("Group N").</summary>
+        public Group NewGroup(ICollection<ElementId> elementIds)
+        {
+            var groupType = _document.AddElement(new GroupType { Category = new Category(BuiltInCategory.OST_IOSModelGroups) });
+            groupType.Name = "Group " + groupType.Id.Value;
+            var group = _document.AddElement(new Group { TypeId = groupType.Id, Category = groupType.Category, Name = groupType.Name });
+            group.MemberIds.AddRange(elementIds);
+            return group;
+        }
 
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {

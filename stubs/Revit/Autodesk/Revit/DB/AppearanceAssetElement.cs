@@ -8,6 +8,9 @@ namespace Autodesk.Revit.DB
         public static AppearanceAssetElement Create(Document document, string name, Asset asset) =>
             document.AddElement(new AppearanceAssetElement { Name = name, RenderingAsset = asset.Copy() });
 
+        /// <summary>A copy of the element, with its asset, under a new name.</summary>
+        public AppearanceAssetElement Duplicate(string name) => Create(Document, name, RenderingAsset);
+
         public Asset GetRenderingAsset() => RenderingAsset;
 
         internal Asset RenderingAsset { get; set; }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 namespace Autodesk.Revit.DB
 {
-    public class BRepBuilder
+    public class BRepBuilder : System.IDisposable
     {
         private readonly List<Curve> _edges = new List<Curve>();
         private readonly List<List<Curve>> _loops = new List<List<Curve>>();
@@ -32,6 +32,8 @@ namespace Autodesk.Revit.DB
             _faceLoops[_faceLoops.Count] = new List<int>();
             return new BRepBuilderGeometryId(_faceLoops.Count - 1);
         }
+
+        public void Dispose() { }
 
         public BRepBuilderGeometryId AddLoop(BRepBuilderGeometryId faceId)
         {
@@ -73,8 +75,13 @@ namespace Autodesk.Revit.DB
 
         public bool IsResultAvailable() => _result != null;
 
+        /// <summary>Stand-in only: the material of each face, by face id.</summary>
+        internal Dictionary<int, ElementId> FaceMaterialIds { get; } = new Dictionary<int, ElementId>();
+
         public void SetAllowShortEdges()
         {
         }
+
+        public void SetFaceMaterialId(BRepBuilderGeometryId faceId, ElementId materialId) => FaceMaterialIds[faceId.Id] = materialId;
     }
 }

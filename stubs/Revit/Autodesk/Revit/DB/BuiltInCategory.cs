@@ -31,6 +31,7 @@ namespace Autodesk.Revit.DB
         OST_FurnitureSystems = -2001100,
         OST_GenericAnnotation = -2000150,
         OST_GenericModel = -2000151,
+        OST_IOSModelGroups = -2000095,
         OST_IOSSketchGrid = -2000510,
         OST_IOSAreaSchemeLines = -2000290,
         OST_LightingFixtures = -2001120,

@@ -26,6 +26,12 @@ namespace Autodesk.Revit.DB
         [System.Runtime.CompilerServices.IndexerName("ItemByCategory")]
         public Category this[BuiltInCategory category] => get_Item(category);
 
+        /// <summary>The category of that name (null when none has it).</summary>
+        public Category get_Item(string name) => this.FirstOrDefault(c => c.Name == name);
+
+        [System.Runtime.CompilerServices.IndexerName("ItemByCategory")]
+        public Category this[string name] => get_Item(name);
+
         public Category NewSubcategory(Category parentCategory, string name)
         {
             var projection = _document.AddElement(new GraphicsStyle { GraphicsStyleType = GraphicsStyleType.Projection, Name = name });

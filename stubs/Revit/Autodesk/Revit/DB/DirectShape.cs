@@ -25,6 +25,10 @@ namespace Autodesk.Revit.DB
             ResetGeometry();
         }
 
+        /// <summary>Whether a direct shape may take the category: a built-in model category.</summary>
+        public static bool IsValidCategoryId(ElementId categoryId, Document document) =>
+            categoryId != null && categoryId.Value < 0 && Category.GetCategory(document, categoryId)?.CategoryType == CategoryType.Model;
+
         public DirectShapeOptions GetOptions() => _options;
 
         public void SetName(string name) => Name = name;

@@ -53,6 +53,8 @@ namespace Autodesk.Revit.DB
 
         public Application Application { get; }
 
+        public bool Close() => Close(true);
+
         public bool Close(bool saveModified)
         {
             IsClosed = true;
@@ -114,6 +116,10 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<ElementTypeGroup, ElementId> _defaultTypeIds = new Dictionary<ElementTypeGroup, ElementId>();
 
         /// <summary>The default type of the group: the one set with SetDefaultElementTypeId, else none.</summary>
+        /// <summary>The default family type of a category: its first family type in the document (invalid when it has none).</summary>
+        public ElementId GetDefaultFamilyTypeId(ElementId familyCategoryId) =>
+            _elements.Values.OfType<FamilySymbol>().FirstOrDefault(s => s.Category != null && s.Category.Id.Equals(familyCategoryId))?.Id ?? ElementId.InvalidElementId;
+
         public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => _defaultTypeIds.TryGetValue(defaultTypeId, out var id) ? id : ElementId.InvalidElementId;
 
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
@@ -124,7 +130,18 @@ namespace Autodesk.Revit.DB
 
         private Units _units = new Units();
 
+        /// <summary>The worksets of a workshared document; null for one that is not.</summary>
+        public WorksetTable GetWorksetTable() => IsWorkshared ? new WorksetTable(this) : null;
+
         public Units GetUnits() => _units;
+
+        /// <summary>Imports a 3DM file into the view as an import instance named after the file; the stand-in reads no 3DM geometry, so the instance holds none.</summary>
+        public ElementId Import(string file, ImportOptions3DM options, View pDBView)
+        {
+            if (!System.IO.File.Exists(file))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The file " + file + " does not exist.");
+            return AddElement(new ImportInstance { Name = System.IO.Path.GetFileName(file) }).Id;
+        }
 
         public bool IsClosed { get; private set; }
 
@@ -200,6 +217,9 @@ namespace Autodesk.Revit.DB
         public Family OwnerFamily { get; set; }
 
         public BindingMap ParameterBindings => _bindings ?? (_bindings = new BindingMap(this));
+        /// <summary>Stand-in only: the worksets of a workshared document.</summary>
+        internal List<Workset> Worksets { get; } = new List<Workset>();
+
         public string PathName { get; set; } = string.Empty;
 
         /// <summary>The failures posted in the open transaction, handled when it commits.</summary>
@@ -261,6 +281,14 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Stand-in only: the ids the user has selected in the document.</summary>
         internal List<ElementId> SelectedIds { get; set; } = new List<ElementId>();
+
+        /// <summary>Saves the document to its file; one never saved has no file to save to.</summary>
+        public void Save()
+        {
+            if (string.IsNullOrEmpty(PathName))
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has never been saved.");
+            SaveAs(PathName, new SaveAsOptions { OverwriteExistingFile = true });
+        }
 
         public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
 

@@ -59,6 +59,8 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector WhereElementIsNotElementType() => Where(e => !(e is ElementType));
 
+        public FilteredElementCollector WhereElementIsViewIndependent() => Where(e => !e.ViewSpecific);
+
         public FilteredElementCollector WherePasses(ElementFilter filter) => Where(filter.PassesFilter);
     }
 }

@@ -14,6 +14,33 @@ namespace Autodesk.Revit.DB
             _objects = objects.ToList();
         }
 
+        /// <summary>The box around the points of its solids, meshes and curves (null when it holds none).</summary>
+        public BoundingBoxXYZ GetBoundingBox()
+        {
+            var points = _objects.SelectMany(Points).ToList();
+            if (points.Count == 0)
+                return null;
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
+            };
+        }
+
+        private static IEnumerable<XYZ> Points(GeometryObject geometryObject)
+        {
+            switch (geometryObject)
+            {
+                case Solid solid: return solid.Edges.Cast<Edge>().SelectMany(e => e.Tessellate());
+                case Mesh mesh: return mesh.Vertices;
+                case Curve curve: return curve.Tessellate();
+                case Point point: return new[] { point.Coord };
+                case GeometryInstance instance: return instance.GetInstanceGeometry().SelectMany(Points);
+                case GeometryElement element: return element.SelectMany(Points);
+                default: return Enumerable.Empty<XYZ>();
+            }
+        }
+
         public IEnumerator<GeometryObject> GetEnumerator() => _objects.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

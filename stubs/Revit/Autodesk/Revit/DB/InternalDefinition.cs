@@ -17,6 +17,10 @@ namespace Autodesk.Revit.DB
         /// <summary>The spec it was made with, if any.</summary>
         public override ForgeTypeId GetDataType() => _dataType ?? base.GetDataType();
 
+        /// <summary>The group the parameter shows under (its group's type id).</summary>
+        public ForgeTypeId GetGroupTypeId() =>
+            new ForgeTypeId(ParameterGroup == BuiltInParameterGroup.INVALID ? string.Empty : "autodesk.parameter.group:" + ParameterGroup.ToString().Replace("PG_", string.Empty).ToLowerInvariant() + "-1.0.0");
+
         /// <summary>The type of the parameter's values (its data type).</summary>
         public ForgeTypeId GetTypeId() => GetDataType();
 

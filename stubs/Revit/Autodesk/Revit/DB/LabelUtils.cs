@@ -8,6 +8,9 @@ namespace Autodesk.Revit.DB
         /// <summary>A group's label is its name without the PG_ prefix.</summary>
         public static string GetLabelFor(BuiltInParameterGroup group) => group.ToString().Replace("PG_", string.Empty);
 
+        /// <summary>A group's label is the name its type id carries.</summary>
+        public static string GetLabelForGroup(ForgeTypeId groupTypeId) => groupTypeId?.TypeId ?? string.Empty;
+
         public static string GetLabelForSymbol(ForgeTypeId symbolTypeId) => SymbolTypeId.Text(symbolTypeId);
     }
 }

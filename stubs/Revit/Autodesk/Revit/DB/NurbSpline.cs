@@ -19,6 +19,11 @@ namespace Autodesk.Revit.DB
 
         public static Curve CreateCurve(IList<XYZ> controlPoints, IList<double> weights) => new NurbSpline(controlPoints, weights);
 
+        /// <summary>The spline of the degree and knots through its control points (the stand-in keeps the control polygon).</summary>
+        public static Curve CreateCurve(int degree, IList<double> knots, IList<XYZ> controlPoints) => new NurbSpline(controlPoints, controlPoints.Select(p => 1.0).ToList());
+
+        public static Curve CreateCurve(int degree, IList<double> knots, IList<XYZ> controlPoints, IList<double> weights) => new NurbSpline(controlPoints, weights);
+
         public override Curve CreateReversed() => new NurbSpline(_points.Reverse().ToList(), _weights.Reverse().ToList());
 
         public override Curve CreateTransformed(Transform transform) => new NurbSpline(_points.Select(transform.OfPoint).ToList(), _weights);

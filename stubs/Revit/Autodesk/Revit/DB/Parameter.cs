@@ -74,6 +74,8 @@ namespace Autodesk.Revit.DB
             return Set(value);
         }
 
+        public bool UserModifiable => !IsReadOnly;
+
         public StorageType StorageType { get; }
 
         private bool Store(object value, StorageType storageType)

@@ -20,6 +20,14 @@ namespace Autodesk.Revit.DB
                 _position.Angle);
         }
 
+        /// <summary>The transform from the model to the shared coordinates of this location: turned by the angle to true north about the set point, then moved by its offsets.</summary>
+        public Transform GetTotalTransform()
+        {
+            ProjectPosition position = GetProjectPosition(XYZ.Zero);
+            Transform rotation = Transform.CreateRotation(XYZ.BasisZ, position.Angle);
+            return Transform.CreateTranslation(new XYZ(position.EastWest, position.NorthSouth, position.Elevation)) * rotation;
+        }
+
         public SiteLocation GetSiteLocation() => Document?.SiteLocation;
 
         public void SetProjectPosition(XYZ point, ProjectPosition position)

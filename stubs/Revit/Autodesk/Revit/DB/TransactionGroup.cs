@@ -44,6 +44,8 @@ namespace Autodesk.Revit.DB
 
         public bool IsFailureHandlingForcedModal { get; set; } = true;
 
+        public bool IsValidObject => true;
+
         public string Name { get; private set; }
 
         public TransactionStatus RollBack()

@@ -21,6 +21,14 @@ namespace Autodesk.Revit.DB
 
         public XYZ BasisZ { get; set; } = XYZ.BasisZ;
 
+        /// <summary>The mirror in the plane.</summary>
+        public static Transform CreateReflection(Plane plane)
+        {
+            XYZ n = plane.Normal.Normalize();
+            XYZ Mirror(XYZ v) => v - n * (2 * v.DotProduct(n));
+            return new Transform { BasisX = Mirror(XYZ.BasisX), BasisY = Mirror(XYZ.BasisY), BasisZ = Mirror(XYZ.BasisZ), Origin = n * (2 * plane.Origin.DotProduct(n)) };
+        }
+
         public static Transform CreateRotation(XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, XYZ.Zero);
 
         public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
@@ -71,6 +79,9 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The scale of a uniformly scaled transform: the length of its first basis vector.</summary>
         public double Scale => BasisX.GetLength();
+
+        /// <summary>The transform with its basis scaled (its origin unchanged).</summary>
+        public Transform ScaleBasis(double scale) => new Transform { BasisX = BasisX * scale, BasisY = BasisY * scale, BasisZ = BasisZ * scale, Origin = Origin };
 
         public static Transform operator *(Transform left, Transform right) => new Transform
         {

@@ -6,5 +6,13 @@ namespace Autodesk.Revit.Exceptions
         public ArgumentException() { }
 
         public ArgumentException(string message) : base(message) { }
+
+        public ArgumentException(string message, string paramName) : base(message)
+        {
+            ParamName = paramName;
+        }
+
+        /// <summary>The name of the argument that is not valid.</summary>
+        public string ParamName { get; }
     }
 }

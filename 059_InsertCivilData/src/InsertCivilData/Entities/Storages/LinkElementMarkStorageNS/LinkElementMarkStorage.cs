@@ -62,7 +62,7 @@ namespace InsertCivilData.Entities.Storages.LinkElementMarkStorageNS
             entity.Set(Constants.ElementIdName, elem.Id);
 
             // SetEntity changes the element, so this must run inside an open transaction.
-            _ = elem.SetEntity(entity);
+            elem.SetEntity(entity);
         }
     }
 }

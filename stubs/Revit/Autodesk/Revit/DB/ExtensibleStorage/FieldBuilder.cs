@@ -27,6 +27,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         /// <summary>Floating-point and vector values carry units; the other value types don't.</summary>
         public bool NeedsUnits() => _valueType == typeof(double) || _valueType == typeof(float) || _valueType == typeof(XYZ) || _valueType == typeof(UV);
 
+        public FieldBuilder SetDocumentation(string documentation) => this;
+
         public FieldBuilder SetSpec(ForgeTypeId specTypeId)
         {
             _spec = specTypeId;

@@ -52,6 +52,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return this;
         }
 
+        public SchemaBuilder SetVendorId(string vendorId) => this;
+
         public SchemaBuilder SetWriteAccessLevel(AccessLevel writeAccessLevel) => this;
     }
 }

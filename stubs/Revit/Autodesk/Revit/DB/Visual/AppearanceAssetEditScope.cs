@@ -14,6 +14,12 @@ namespace Autodesk.Revit.DB.Visual
             _document = document;
         }
 
+        /// <summary>Ends the edit without writing the edited copy back.</summary>
+        public void Cancel()
+        {
+            _editable = null;
+        }
+
         public void Commit(bool updateAssetVisuals)
         {
             _element.RenderingAsset = _editable;

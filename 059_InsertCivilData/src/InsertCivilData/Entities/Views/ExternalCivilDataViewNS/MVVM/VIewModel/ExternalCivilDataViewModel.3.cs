@@ -44,7 +44,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                 List<string> allrhinoids = new List<string>();
                 // The layer tree and its object ids are read before the path text box changes, so
                 // they still describe the file being replaced.
-                var rhinolayerlist = ((IEnumerable<object>)usercontrol.RhinoObjectsDatagrid.Items).Cast<LayerElement>().ToList();
+                var rhinolayerlist = usercontrol.RhinoObjectsDatagrid.Items.Cast<LayerElement>().ToList();
                 List<Guid> checked_ids = LayerTreeHelper.GetAllLayersId(rhinolayerlist);
                 var robjects = LayerTreeHelper.GetRhinoObjectsFromTree(rhinolayerlist);
                 foreach (var robj in robjects)
@@ -163,7 +163,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 
 
                     var usercont = LoadRhinoFile(RhinoFilePath, obj, null, currrentsharedstate, checked_ids);
-                    var layerlist = ((IEnumerable<object>)usercont.RhinoObjectsDatagrid.Items).Cast<LayerElement>().ToList();
+                    var layerlist = usercont.RhinoObjectsDatagrid.Items.Cast<LayerElement>().ToList();
                     var rhinoobjects = LayerTreeHelper.GetRhinoObjectsFromTree(layerlist);
 
                     var grform = LocationHelper.GetElementGroup(rhinoobjects.FirstOrDefault().Shapes.FirstOrDefault());

@@ -99,7 +99,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                         // layer row shows the custom category.
                         if (categories.Count > 1)
                         {
-                            layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                            layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                         }
                         else
                         {
@@ -113,7 +113,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                             // used as a fallback.
                             if (layerElement.SelectedCategoryInstance == null)
                             {
-                                layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                                layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                             }
                         }
                     }
@@ -302,7 +302,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                 var categories = flatRhinoObjectss.Select(x => x.RevitCategoryForGrid).Distinct().ToList();
                                 if (categories.Count > 1)
                                 {
-                                    layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                                    layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                                 }
                                 else
                                 {
@@ -313,7 +313,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                     }
                                     if (layerElement.SelectedCategoryInstance == null)
                                     {
-                                        layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                                        layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                                     }
                                 }
                             }
@@ -531,7 +531,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                 var categories = flatRhinoObjectss.Select(x => x.RevitCategoryForGrid).Distinct().ToList();
                                 if (categories.Count > 1)
                                 {
-                                    layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                                    layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                                 }
                                 else
                                 {
@@ -542,7 +542,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                     }
                                     if (layerElement.SelectedCategoryInstance == null)
                                     {
-                                        layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                                        layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                                     }
                                 }
                             }

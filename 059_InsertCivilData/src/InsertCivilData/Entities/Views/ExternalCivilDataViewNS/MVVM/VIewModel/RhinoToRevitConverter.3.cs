@@ -16,6 +16,7 @@ using IOPath = System.IO.Path;
 using LineCurve = Rhino.Geometry.LineCurve;
 using Parameter = Autodesk.Revit.DB.Parameter;
 using PolylineCurve = Rhino.Geometry.PolylineCurve;
+using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using RhinoObject = InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel.RhinoObject;
 using ShapeGeom = RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel.ShapeGeom;
 using Edge = Autodesk.Revit.DB.Edge;
@@ -115,7 +116,7 @@ public partial class RhinoToRevitConverter
 
             // A file that is empty or contains only hatches cannot be processed. The user is
             // warned and nothing is changed.
-            if (model.Objects.Where(sp => sp.GeometryType != File3dmObjectGeometryType.Hatch).Count() == 0)
+            if (model.Objects.Where(sp => sp.Geometry.ObjectType != ObjectType.Hatch).Count() == 0)
             {
                 TaskDialog td = new("Внимание!");
                 td.MainInstruction = "Не может быть обработан файл " + rhinoFilePath;
@@ -157,7 +158,7 @@ public partial class RhinoToRevitConverter
             double yRotation = 0;
             double zRotation = 0;
 
-            foreach (var obj in model.Objects.Where(sp => sp.GeometryType is File3dmObjectGeometryType.Curve or File3dmObjectGeometryType.Surface))
+            foreach (var obj in model.Objects.Where(sp => sp.Geometry.ObjectType is ObjectType.Curve or ObjectType.Surface))
                 try
                 {
                     // Hidden objects are skipped, as are objects on a hidden layer or on a layer

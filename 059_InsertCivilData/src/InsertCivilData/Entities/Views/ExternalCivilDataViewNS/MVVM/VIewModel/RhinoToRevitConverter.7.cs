@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using h.S;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
 

@@ -120,7 +120,7 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                     || x.Geometry.ObjectType == Rhino.DocObjects.ObjectType.Brep || x.Geometry.ObjectType == Rhino.DocObjects.ObjectType.Extrusion
                     || x.Geometry.ObjectType == Rhino.DocObjects.ObjectType.Hatch || x.Geometry.ObjectType == Rhino.DocObjects.ObjectType.Point
                      || x.Geometry.ObjectType == Rhino.DocObjects.ObjectType.TextDot || x.Geometry.ObjectType == Rhino.DocObjects.ObjectType.TextDot
-                     || x.Geometry.ObjectType == Rhino.DocObjects.ObjectType.TextEntity))
+                     || x.Geometry.ObjectType == Rhino.DocObjects.ObjectType.Annotation))
                     .Select(y => y.Attributes.LayerIndex)
                     .Distinct().ToList();
                

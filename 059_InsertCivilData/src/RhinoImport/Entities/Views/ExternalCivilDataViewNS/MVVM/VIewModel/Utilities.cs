@@ -1139,7 +1139,7 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
             // 2023 template is opened and saved under the version path, so later calls find it.
             // That copy needs the 2023 file to exist.
             var template = GetTemplateByCategory(BuiltInCategory.OST_Mass, doc.Application.VersionNumber);
-            var commonRevitPath = Environment.GetFolderPath(System.Environment.SpecialFolder.CommonDocuments);
+            var commonRevitPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonDocuments);
             var templatePath = Path.Combine(commonRevitPath, template);
             if (!File.Exists(templatePath))
             {
@@ -1909,7 +1909,7 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
             var revitVersion = doc.Application.VersionNumber;
 
             var template = GetTemplateByCategory(BuiltInCategory.OST_GenericModel, revitVersion);
-            var commonRevitPath = Environment.GetFolderPath(System.Environment.SpecialFolder.CommonDocuments);
+            var commonRevitPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonDocuments);
             var templatePath = Path.Combine(commonRevitPath, template);
 
             // Ensures that a per-version families folder exists under the common documents folder.

@@ -1,0 +1,32 @@
+using System.Windows.Media;
+using Autodesk.Revit.DB;
+
+namespace InsertCivilData.Common
+{
+    /// <summary>
+    /// The tool's shared values (101 holds a copy that also translates the transaction prefix through its language
+    /// manager, which waits with 101): the brushes of a valid and a wrong path, the name transactions carry, the host's
+    /// short-curve tolerance and version, set at each start.
+    /// </summary>
+    public static class Data
+    {
+        public static SolidColorBrush ValidBrush = Brushes.AliceBlue;
+        public static SolidColorBrush InvalidBrush = Brushes.PaleVioletRed;
+
+        public static string TransactionNamePrefix => "InsertCivilData";
+
+        public static double ShortCurveTolerance { get; set; }
+
+        public static string VersionNumber { get; set; }
+
+        /// <summary>
+        /// Whether a family type may stand in for a block: a type of a loaded family (not an in-place one) of a
+        /// model category.
+        /// </summary>
+        public static bool IsElementProper(Element element)
+        {
+            return element is FamilySymbol symbol && symbol.Family != null && !symbol.Family.IsInPlace
+                   && symbol.Category != null && symbol.Category.CategoryType == CategoryType.Model;
+        }
+    }
+}
