@@ -9,6 +9,15 @@ namespace g3
         private readonly List<Vector3d?> _vertices = new List<Vector3d?>();
         private readonly List<Index3i?> _triangles = new List<Index3i?>();
 
+        public DMesh3()
+        {
+        }
+
+        /// <summary>Normals, colours, uvs and triangle groups are not kept.</summary>
+        public DMesh3(bool bWantNormals, bool bWantColors = false, bool bWantUVs = false, bool bWantTriGroups = false)
+        {
+        }
+
         public int AppendTriangle(Index3i t)
         {
             _triangles.Add(t);
@@ -59,6 +68,8 @@ namespace g3
         public IEnumerable<int> EdgeIndices() => Enumerable.Range(0, Edges().Count);
 
         public Index4i GetEdge(int eid) => Edges()[eid];
+
+        public Index3i GetTriangle(int tID) => _triangles[tID].Value;
 
         public Vector3d GetTriNormal(int tid)
         {

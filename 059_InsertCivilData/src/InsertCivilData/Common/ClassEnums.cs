@@ -37,7 +37,9 @@ namespace InsertCivilData.Common
         /// Shared is 0, so it is the default.
         /// </summary>
         Shared = 0,
-        ProjectInternal = 1
+        ProjectInternal = 1,
+        Inversed,
+        CenterToCenter
     }
 
     internal enum ElementWithNameAndIdType

@@ -1,3 +1,4 @@
+using System;
 namespace InsertCivilData.Common;
 
 internal static class StationIntervalTypeExtensions

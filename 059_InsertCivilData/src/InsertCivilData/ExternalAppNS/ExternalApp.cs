@@ -7,7 +7,7 @@ namespace InsertCivilData.ExternalAppNS;
 /// Revit entry point; startup and shutdown go to the container's facade, and both always report
 /// success.
 /// </summary>
-internal class ExternalApp : IExternalApplication
+public class ExternalApp : IExternalApplication
 {
     public ExternalApp()
     {

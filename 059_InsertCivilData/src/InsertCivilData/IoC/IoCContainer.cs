@@ -30,6 +30,7 @@ using Unity;
 using Unity.Lifetime;
 
 namespace InsertCivilData.IoC;
+using RevitFacade = InsertCivilData.Services.RevitFacade; // a global class of that name stands in another part (103)
 
 /// <summary>
 /// Process-wide container created lazily on first use. Lazy's default mode is thread-safe, so setup

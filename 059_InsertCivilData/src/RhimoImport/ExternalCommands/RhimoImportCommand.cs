@@ -26,6 +26,9 @@ public class RhimoImportCommand : IExternalCommand, IExternalApplication
 {
     public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
     {
+        if (!CheckLicense(commandData.Application))
+            return Result.Failed;
+
         try
         {
             Assembly.Load("System.Net");
@@ -54,7 +57,7 @@ public class RhimoImportCommand : IExternalCommand, IExternalApplication
         RibbonPanel ribbonPanel = application.CreateRibbonPanel("Сivil data");
 
         PushButtonData pushButtonData =
-            new PushButtonData("RevitLinesImport", "Сivil data", Assembly.GetExecutingAssembly().Location, "RhinoImport.ExternalCommands.RhimoImportCommand");
+            new PushButtonData("RevitLinesImport", "Сivil data", Assembly.GetExecutingAssembly().Location, "RhimoImport.ExternalCommands.RhimoImportCommand");
         pushButtonData.ToolTip = "d";
 
 

@@ -100,6 +100,15 @@ namespace RhinoImport.Translation
         /// entry under exactly this name.
         /// </summary>
         public static string additionalInfo => multiLan.Translate("additionalInfo");
+        public static string filterLayers => multiLan.Translate("Filter layers");
+        public static string useDefaultMaterial => multiLan.Translate("Use default material");
+        public static string strImported => multiLan.Translate(" - imported");
+        public static string strDeleteDuplicate => multiLan.Translate("Deleting duplicates");
+        public static string strTopoSolidCreate => multiLan.Translate(" - creating toposolid");
+        public static string strFloorCreate => multiLan.Translate(" - creating floor");
+        public static string strGeneration => multiLan.Translate(" - generation");
+        public static string strPostProccess => multiLan.Translate("Post-processing");
+        public static string strCriticalError => multiLan.Translate("Critical error");
         public static string btnShowList => multiLan.Translate("Show list");
         public static string btnHideList => multiLan.Translate("Hide list");
 

@@ -95,6 +95,8 @@ namespace Autodesk.Revit.DB
 
         public FamilyTypeSet Types => new FamilyTypeSet(_types);
 
+        public FamilyParameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
+
         public FamilyParameter get_Parameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
 
         private void RequireTransaction()

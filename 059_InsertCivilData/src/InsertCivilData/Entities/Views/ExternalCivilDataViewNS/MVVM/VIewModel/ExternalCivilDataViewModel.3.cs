@@ -78,11 +78,11 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                     var ogpoint = robjects.FirstOrDefault().OriginPoint;
                     // The group menu header text decides whether the result stays grouped. If it
                     // matches neither localized key, IsGroup keeps its earlier value.
-                    if (usercontrol.GroupMenu.Header.ToString() == Languages.Language.GetTextFromKey("rb_place_as_object_only"))
+                    if (usercontrol.GroupMenu.Header.ToString() == RhinoImport.Translation.Dictionary.menuGroup)
                     {
                         IsGroup = false;
                     }
-                    else if (usercontrol.GroupMenu.Header.ToString() == Languages.Language.GetTextFromKey("rb_place_as_group"))
+                    else if (usercontrol.GroupMenu.Header.ToString() == RhinoImport.Translation.Dictionary.menuUngroup)
                     {
                         IsGroup = true;
                     }

@@ -13,9 +13,9 @@ using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.Geometryanakyzer;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
-using Properties = RhinoImport.Properties;
 
 namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
+using Properties = RhinoImport.Properties;
 using Translation = RhinoImport.Translation;
 
 internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged

@@ -320,7 +320,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 
                                 // The grid shows only the layers of this file, taken from the
                                 // whole layer tree.
-                                dataGrid.SetBinding(DataGrid.ItemsSourceProperty, new Binding()
+                                dataGrid.SetBinding(DataGrid.ItemsSourceProperty, new System.Windows.Data.Binding()
                                 {
                                     Source = uif,
                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged

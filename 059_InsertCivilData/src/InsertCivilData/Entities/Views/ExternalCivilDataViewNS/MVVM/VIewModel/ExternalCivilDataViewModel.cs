@@ -35,6 +35,10 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
     #region Static Values
 
     public static string CUSTOM_CATEGORY = "Custom";
+    /// <summary>
+    /// The placeholder value of a parameter that takes the element's own dimension; the settings window shows it empty.
+    /// </summary>
+    public const string dimensionsShouldMatch = "Dimensions should match";
     public static string REFERENCE_POINT_FAMILY = "Reference Point";
 
     #endregion

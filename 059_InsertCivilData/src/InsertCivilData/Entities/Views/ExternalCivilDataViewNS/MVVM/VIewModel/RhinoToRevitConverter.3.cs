@@ -596,8 +596,8 @@ public partial class RhinoToRevitConverter
                      (conObj is InstanceReferenceGeometry && geos.Count <= 0))
                     {
                         FilteredElementCollector collector = new(_doc);
-                        List<View> views =
-                            collector.OfClass(typeof(View)).Cast<View>().ToList();
+                        List<Autodesk.Revit.DB.View> views =
+                            collector.OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().ToList();
                         // The active view must be a 3D view. If it is not, viewNature is null, the
                         // next line throws, and the outer catch skips this object.
                         var viewNature = views.Where(sp =>

@@ -108,7 +108,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                             continue;
 
                         var viewCollector = new Autodesk.Revit.DB.FilteredElementCollector(_doc);
-                        var views = viewCollector.OfClass(typeof(Autodesk.Revit.DB.View)).Cast<View>().ToList();
+                        var views = viewCollector.OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().ToList();
 
                         // The first floor plan found serves both as the import view and as the
                         // source of the reference level.

@@ -6,7 +6,7 @@ using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using RhinoImport;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
-using h;
+using S = h.S;
 
 namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
 {

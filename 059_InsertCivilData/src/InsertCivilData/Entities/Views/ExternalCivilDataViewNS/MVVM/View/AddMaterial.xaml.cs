@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using h;
+using S = h.S;
 using InsertCivilData.Entities.Views.Misc.Components;
 using MultiLan;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;

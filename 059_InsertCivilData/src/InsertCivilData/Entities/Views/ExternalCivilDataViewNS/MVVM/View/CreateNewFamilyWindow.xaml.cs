@@ -90,14 +90,14 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
         /// </summary>
         public void SetSavedData()
         {
-            Binding pBinding_1 = new Binding("CategoriesForRhino");
+            System.Windows.Data.Binding pBinding_1 = new System.Windows.Data.Binding("CategoriesForRhino");
 
             pBinding_1.Mode = BindingMode.TwoWay;
             pBinding_1.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
 
             CategoryCombobox.SetBinding(ComboBox.ItemsSourceProperty, pBinding_1);
 
-            Binding pBinding_2 = new Binding("AppliedMaterialsForRevit");
+            System.Windows.Data.Binding pBinding_2 = new System.Windows.Data.Binding("AppliedMaterialsForRevit");
 
             pBinding_2.Mode = BindingMode.TwoWay;
             pBinding_2.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
@@ -153,14 +153,14 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
         /// </summary>
         public void SetInitial()
         {
-            Binding pBinding_1 = new Binding("CategoriesForRhino");
+            System.Windows.Data.Binding pBinding_1 = new System.Windows.Data.Binding("CategoriesForRhino");
 
             pBinding_1.Mode = BindingMode.TwoWay;
             pBinding_1.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
 
             CategoryCombobox.SetBinding(ComboBox.ItemsSourceProperty, pBinding_1);
 
-            Binding pBinding_2 = new Binding("AppliedMaterialsForRevit");
+            System.Windows.Data.Binding pBinding_2 = new System.Windows.Data.Binding("AppliedMaterialsForRevit");
 
             pBinding_2.Mode = BindingMode.TwoWay;
             pBinding_2.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;

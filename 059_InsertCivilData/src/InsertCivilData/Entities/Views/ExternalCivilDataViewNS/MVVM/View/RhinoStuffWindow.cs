@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using InsertCivilData.Entities.Views.Misc.Components;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using RhinoImport.Translation;
@@ -12,7 +13,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
     /// the button that adds one. Its view model finds the list by name (RhinoFilesListView, FilesListView) or as a
     /// field (rhinoFilesListView, RhinoFilesStackPanel).
     /// </summary>
-    public class RhinoStuffWindow : Window
+    public class RhinoStuffWindow : Window, ICloseable
     {
         /// <summary>
         /// The category of the objects that come in as groups (the file's block instances).

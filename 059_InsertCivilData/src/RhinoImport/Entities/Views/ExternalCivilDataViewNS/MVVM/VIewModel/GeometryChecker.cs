@@ -14,7 +14,7 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
         /// Returns false for a null element or when any single mesh exceeds the limit; triangles
         /// are not summed across meshes.
         /// </summary>
-        public static bool CheckTriangle(Element element, bool isShowMesage)
+        public static bool CheckTriangle(Element element, bool isShowMesage = true)
         {
             if (element == null)
                 return false;
