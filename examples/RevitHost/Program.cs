@@ -30,7 +30,16 @@ internal static class Program
                 continue;
             }
             var application = (IExternalApplication)Activator.CreateInstance(type);
-            Console.WriteLine($"Application {type.FullName}: OnStartup -> {application.OnStartup(uiControlled)}");
+            // As the host does, an application whose start throws is reported as failed and not started.
+            try
+            {
+                Console.WriteLine($"Application {type.FullName}: OnStartup -> {application.OnStartup(uiControlled)}");
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine($"Application {type.FullName}: OnStartup -> Failed {e.GetType().Name}: {e.Message}");
+                continue;
+            }
             started.Add(application);
         }
         PrintRibbon(uiControlled);
