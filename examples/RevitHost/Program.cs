@@ -30,14 +30,14 @@ internal static class Program
                 continue;
             }
             var application = (IExternalApplication)Activator.CreateInstance(type);
-            // As the host does, an application whose start throws is reported as failed and not started.
             try
             {
                 Console.WriteLine($"Application {type.FullName}: OnStartup -> {application.OnStartup(uiControlled)}");
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                Console.WriteLine($"Application {type.FullName}: OnStartup -> Failed {e.GetType().Name}: {e.Message}");
+                // The host reports an application whose start throws as failed, with the exception's message, and does not shut it down.
+                Console.WriteLine($"Application {type.FullName}: OnStartup -> Failed {ex.GetType().Name}: {ex.Message}");
                 continue;
             }
             started.Add(application);

@@ -21,9 +21,13 @@ namespace Autodesk.Revit.ApplicationServices
 
         public event EventHandler<DocumentSavingEventArgs> DocumentSaving;
 
+        public event EventHandler<DocumentSavingAsEventArgs> DocumentSavingAs;
+
         public event EventHandler<DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral;
 
         public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
+
+        public event EventHandler<FamilyLoadedIntoDocumentEventArgs> FamilyLoadedIntoDocument;
 
         public event EventHandler<FailuresProcessingEventArgs> FailuresProcessing;
 
@@ -55,7 +59,9 @@ namespace Autodesk.Revit.ApplicationServices
                 case nameof(DocumentCreated): return DocumentCreated?.GetInvocationList().Length ?? 0;
                 case nameof(DocumentOpened): return DocumentOpened?.GetInvocationList().Length ?? 0;
                 case nameof(DocumentSaving): return DocumentSaving?.GetInvocationList().Length ?? 0;
+                case nameof(DocumentSavingAs): return DocumentSavingAs?.GetInvocationList().Length ?? 0;
                 case nameof(FailuresProcessing): return FailuresProcessing?.GetInvocationList().Length ?? 0;
+                case nameof(FamilyLoadedIntoDocument): return FamilyLoadedIntoDocument?.GetInvocationList().Length ?? 0;
                 default: return 0;
             }
         }

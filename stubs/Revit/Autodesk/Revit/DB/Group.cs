@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a group of elements, held as an element, with its group type.
+// Stand-in for the host (Revit API): a group of elements, held as an element, of a group type (whose name it bears).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,19 +6,25 @@ namespace Autodesk.Revit.DB
 {
     public class Group : Element
     {
+        public ICollection<ElementId> GetMemberIds() => MemberIds.ToList();
+
+        public GroupType GroupType => Document?.GetElement(GetTypeId()) as GroupType;
+
+        /// <summary>Stand-in only: the elements of the group.</summary>
         internal List<ElementId> MemberIds { get; } = new List<ElementId>();
 
-        /// <summary>The ids of the group's members.</summary>
-        public IList<ElementId> GetMemberIds() => MemberIds.ToList();
+        public override string Name
+        {
+            get => GroupType?.Name ?? base.Name;
+            set => base.Name = value;
+        }
 
-        public GroupType GroupType => Document.GetElement(GetTypeId()) as GroupType;
-
-        /// <summary>Ungroups: the members stay in the document, the group is deleted; returns the members.</summary>
+        /// <summary>The members stay in the document, no longer grouped; returns their ids.</summary>
         public ICollection<ElementId> UngroupMembers()
         {
-            var members = MemberIds.ToList();
-            Document.Delete(Id);
-            return members;
+            var ids = MemberIds.ToList();
+            MemberIds.Clear();
+            return ids;
         }
     }
 }

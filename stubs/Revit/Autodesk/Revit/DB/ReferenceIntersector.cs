@@ -26,6 +26,9 @@ namespace Autodesk.Revit.DB
             _view = view3d;
         }
 
+        /// <summary>Every element of the view's document is a target, its faces looked for.</summary>
+        public ReferenceIntersector(View3D view3d) : this((ElementFilter)null, FindReferenceTarget.All, view3d) { }
+
         public ReferenceIntersector(ElementFilter filter, FindReferenceTarget targetType, View3D view3d)
         {
             _filter = filter;

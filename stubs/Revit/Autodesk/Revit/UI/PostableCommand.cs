@@ -4,11 +4,13 @@ namespace Autodesk.Revit.UI
     public enum PostableCommand
     {
         AcquireCoordinates,
+        ElementTypeProperties,
         Location,
         Materials,
         ModelLine,
         PlacePoint,
         ProjectUnits,
-        ReferencePlane
+        ReferencePlane,
+        TypeProperties
     }
 }
