@@ -16,8 +16,9 @@ using IOPath = System.IO.Path;
 using LineCurve = Rhino.Geometry.LineCurve;
 using Parameter = Autodesk.Revit.DB.Parameter;
 using PolylineCurve = Rhino.Geometry.PolylineCurve;
+using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using RhinoObject = InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel.RhinoObject;
-using ShapeGeom = InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel.ShapeGeom;
+using ShapeGeom = RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel.ShapeGeom;
 using Edge = Autodesk.Revit.DB.Edge;
 using Point = Rhino.Geometry.Point;
 using Curve = Rhino.Geometry.Curve;
@@ -115,7 +116,7 @@ public partial class RhinoToRevitConverter
 
             // A file that is empty or contains only hatches cannot be processed. The user is
             // warned and nothing is changed.
-            if (model.Objects.Where(sp => sp.GeometryType != File3dmObjectGeometryType.Hatch).Count() == 0)
+            if (model.Objects.Where(sp => sp.Geometry.ObjectType != ObjectType.Hatch).Count() == 0)
             {
                 TaskDialog td = new("Внимание!");
                 td.MainInstruction = "Не может быть обработан файл " + rhinoFilePath;
@@ -157,7 +158,7 @@ public partial class RhinoToRevitConverter
             double yRotation = 0;
             double zRotation = 0;
 
-            foreach (var obj in model.Objects.Where(sp => sp.GeometryType is File3dmObjectGeometryType.Curve or File3dmObjectGeometryType.Surface))
+            foreach (var obj in model.Objects.Where(sp => sp.Geometry.ObjectType is ObjectType.Curve or ObjectType.Surface))
                 try
                 {
                     // Hidden objects are skipped, as are objects on a hidden layer or on a layer
@@ -595,8 +596,8 @@ public partial class RhinoToRevitConverter
                      (conObj is InstanceReferenceGeometry && geos.Count <= 0))
                     {
                         FilteredElementCollector collector = new(_doc);
-                        List<View> views =
-                            collector.OfClass(typeof(View)).Cast<View>().ToList();
+                        List<Autodesk.Revit.DB.View> views =
+                            collector.OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().ToList();
                         // The active view must be a 3D view. If it is not, viewNature is null, the
                         // next line throws, and the outer catch skips this object.
                         var viewNature = views.Where(sp =>
