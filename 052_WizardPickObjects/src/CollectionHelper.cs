@@ -6,5 +6,5 @@ using System.Linq;
 /// </summary>
 internal static partial class CollectionHelper
 {
-    public static bool HasItems<T>(IEnumerable<T> items) => items != null && items.Any();
+    public static bool HasItems<T>(this IEnumerable<T> items) => items != null && items.Any();
 }

@@ -5,6 +5,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
+
 internal sealed class DocumentUpdater2 : IUpdater
 {
     public static UpdaterId Id;

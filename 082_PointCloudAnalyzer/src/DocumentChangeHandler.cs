@@ -2,6 +2,8 @@ using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
+
 internal static class DocumentChangeHandler
 {
     public static void UnsubscribeFromApp()

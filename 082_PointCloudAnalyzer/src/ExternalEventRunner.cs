@@ -1,5 +1,7 @@
 using Autodesk.Revit.UI;
 
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
+
 internal sealed class ExternalEventRunner : IExternalEventHandler
 {
     public static ExternalEvent PendingEvent;

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using Autodesk.Revit.DB;
 
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
+
 internal static class FamilyLoader
 {
     public static void EnsureFamilySymbol(Document doc)

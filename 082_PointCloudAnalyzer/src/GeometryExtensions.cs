@@ -5,8 +5,8 @@ using Autodesk.Revit.UI;
 using g3;
 
 using PointCloudAnalyzer.Geometry;
-using PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces;
-using PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Models;
+using AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces;
+using AlignmentCreator.Geometry.Triangulation.Delaunay.Models;
 using PointCloudAnalyzer.Model;
 
 using Plane = Autodesk.Revit.DB.Plane;
@@ -15,13 +15,17 @@ using Rectangle = Autodesk.Revit.DB.Rectangle;
 
 using SharpDX;
 
+using Terracing.CurveFunctions;
+
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
 
-static internal class GeometryExtensions
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
+
+static internal partial class GeometryExtensions
 {
     // 筛选出平面视图类型
     private static readonly HashSet<ViewType> usableViewTypes = 
@@ -381,7 +385,7 @@ static internal class GeometryExtensions
         }
 
         // Loops are sorted with the largest area first, so index 0 is normally the outer boundary.
-        result = result.OrderByDescending(c => c.Area()).ToList();
+        result = result.OrderByDescending(c => c.GetArea()).ToList();
         return result;
     }
 
@@ -452,7 +456,7 @@ static internal class GeometryExtensions
             result.Add(cl);
         }
 
-        result = result.OrderByDescending(c => c.Area()).ToList();
+        result = result.OrderByDescending(c => c.GetArea()).ToList();
         return result;
     }
 

@@ -5,6 +5,8 @@ using System.Threading.Tasks;
 using g3;
 using PointCloudAnalyzer.PointCloudToTopography.Handlers;
 
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class PointCloudSectionBuilder
 {
   private Autodesk.Revit.DB.Document document;
@@ -165,7 +167,7 @@ internal sealed partial class PointCloudSectionBuilder
       // result.
       if (sectionPoints.Count >= 3)
       {
-        PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Delaunator delaunator = new PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Delaunator(sectionPoints.Select<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.PointToDelaunay ?? (DelegateCache.PointToDelaunay = new Func<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.SharedInstance.wc))).ToArray<PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint>());
+        DelaunayTriangulator delaunator = new DelaunayTriangulator(sectionPoints.Select<Autodesk.Revit.DB.XYZ, AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.PointToDelaunay ?? (DelegateCache.PointToDelaunay = new Func<Autodesk.Revit.DB.XYZ, AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.SharedInstance.wc))).ToArray<AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint>());
         if (this.progressWindow.IsCanceled)
           return;
         DMesh3 mesh = (DMesh3) null;
@@ -173,7 +175,7 @@ internal sealed partial class PointCloudSectionBuilder
         // 50,000 points at 0.15 gives a target of 7,500. In mode 1 the full triangulation is kept,
         // and any other mode leaves mesh null.
         if (this.meshMode.Equals(0))
-          mesh = MeshPlaneSlicer.ReduceMesh(delaunator, (int) ((double) delaunator.Points.Length * this.reductionRatio), false);
+          mesh = MeshPlaneSlicer.ReduceMesh(delaunator, (int) ((double) delaunator.GetPoints().Length * this.reductionRatio), false);
         else if (this.meshMode.Equals(1))
           mesh = MeshPlaneSlicer.ToMesh(delaunator);
         if (this.progressWindow.IsCanceled)
@@ -199,7 +201,7 @@ internal sealed partial class PointCloudSectionBuilder
         // of 20,000 leaves 60,000 points.
         if (allPoints.Count >= this.targetPointCount * 3)
         {
-          PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Delaunator delaunator = new PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Delaunator(allPoints.Select<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.PointToDelaunayBatch ?? (DelegateCache.PointToDelaunayBatch = new Func<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.SharedInstance.wd))).ToArray<PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint>());
+          DelaunayTriangulator delaunator = new DelaunayTriangulator(allPoints.Select<Autodesk.Revit.DB.XYZ, AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.PointToDelaunayBatch ?? (DelegateCache.PointToDelaunayBatch = new Func<Autodesk.Revit.DB.XYZ, AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.SharedInstance.wd))).ToArray<AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint>());
           if (this.progressWindow.IsCanceled)
             return;
           DMesh3 dmesh3 = MeshPlaneSlicer.ReduceMesh(delaunator, this.targetPointCount * 3, false);
@@ -210,7 +212,7 @@ internal sealed partial class PointCloudSectionBuilder
       }
       else if (this.meshMode.Equals(1) && allPoints.Count >= this.targetPointCount)
       {
-        PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Delaunator delaunator = new PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Delaunator(allPoints.Select<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.PointToDelaunayRaw ?? (DelegateCache.PointToDelaunayRaw = new Func<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.SharedInstance.we))).ToArray<PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint>());
+        DelaunayTriangulator delaunator = new DelaunayTriangulator(allPoints.Select<Autodesk.Revit.DB.XYZ, AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.PointToDelaunayRaw ?? (DelegateCache.PointToDelaunayRaw = new Func<Autodesk.Revit.DB.XYZ, AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint>(DelegateCache.SharedInstance.we))).ToArray<AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint>());
         if (this.progressWindow.IsCanceled)
           return;
         DMesh3 dmesh3 = MeshPlaneSlicer.ReduceMesh(delaunator, this.targetPointCount, false);
@@ -263,7 +265,7 @@ internal sealed partial class PointCloudSectionBuilder
     {
       // The solid's bottom outline is turned into a minimal 2D bounding rectangle, which is then
       // extruded from bottom to top so the point query uses a simple box.
-      List<Autodesk.Revit.DB.XYZ> points = PointCloudAnalyzer.PointCloudToTopography.Processing.MinimumBoundingBox.MinimalBoundingBox.Calculate(context.BoundaryPoints.Select<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.PointCloudToTopography.Processing.MinimumBoundingBox.Vector2d>(DelegateCache.XyzToVector2d ?? (DelegateCache.XyzToVector2d = new Func<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.PointCloudToTopography.Processing.MinimumBoundingBox.Vector2d>(DelegateCache.SharedInstance.bby))).ToArray<PointCloudAnalyzer.PointCloudToTopography.Processing.MinimumBoundingBox.Vector2d>()).Points.Select<PointCloudAnalyzer.PointCloudToTopography.Processing.MinimumBoundingBox.Vector2d, Autodesk.Revit.DB.XYZ>(DelegateCache.Vector2dToXyz ?? (DelegateCache.Vector2dToXyz = new Func<PointCloudAnalyzer.PointCloudToTopography.Processing.MinimumBoundingBox.Vector2d, Autodesk.Revit.DB.XYZ>(DelegateCache.SharedInstance.wc))).ToList<Autodesk.Revit.DB.XYZ>();
+      List<Autodesk.Revit.DB.XYZ> points = AlignmentCreator.Others.MinimumBoundingBox.MinimalBoundingBox.Calculate(context.BoundaryPoints.Select<Autodesk.Revit.DB.XYZ, AlignmentCreator.Others.MinimumBoundingBox.Vector2d>(DelegateCache.XyzToVector2d ?? (DelegateCache.XyzToVector2d = new Func<Autodesk.Revit.DB.XYZ, AlignmentCreator.Others.MinimumBoundingBox.Vector2d>(DelegateCache.SharedInstance.bby))).ToArray<AlignmentCreator.Others.MinimumBoundingBox.Vector2d>()).Points.Select<AlignmentCreator.Others.MinimumBoundingBox.Vector2d, Autodesk.Revit.DB.XYZ>(DelegateCache.Vector2dToXyz ?? (DelegateCache.Vector2dToXyz = new Func<AlignmentCreator.Others.MinimumBoundingBox.Vector2d, Autodesk.Revit.DB.XYZ>(DelegateCache.SharedInstance.wc))).ToList<Autodesk.Revit.DB.XYZ>();
       Autodesk.Revit.DB.CurveLoop curveLoop = GeometryExtensions.MoveLoopToZ(SolidFamilyBuilder.BuildCurveLoop(points), bottom);
       extrusionGeometry = Autodesk.Revit.DB.GeometryCreationUtilities.CreateExtrusionGeometry((IList<Autodesk.Revit.DB.CurveLoop>) new List<Autodesk.Revit.DB.CurveLoop>()
       {
@@ -279,13 +281,13 @@ internal sealed partial class PointCloudSectionBuilder
     // The analysis point limit is raised only for this one query and set back straight afterwards,
     // so other users of the analysis keep their own limit.
     this.analysis.NumberOfPoints = this.pointLimit;
-    context.BoundaryPoints = this.analysis?.FindPoints(extrusionGeometry).CloudPointsInRevitModel;
+    List<Autodesk.Revit.DB.XYZ> foundPoints = this.analysis?.FindPoints(extrusionGeometry).CloudPointsInRevitModel;
     this.analysis.NumberOfPoints = numberOfPoints;
     if (this.progressWindow.IsCanceled)
       return;
     // The raw box query can return points outside the actual solid; this filter keeps only those
-    // accepted by the context predicate.
-    context.BoundaryPoints = context.BoundaryPoints.Where<Autodesk.Revit.DB.XYZ>(new Func<Autodesk.Revit.DB.XYZ, bool>(context.wn)).ToList<Autodesk.Revit.DB.XYZ>();
+    // inside the solid's bottom outline, which BoundaryPoints holds until the filtered points replace it.
+    context.BoundaryPoints = foundPoints.Where<Autodesk.Revit.DB.XYZ>(new Func<Autodesk.Revit.DB.XYZ, bool>(context.wn)).ToList<Autodesk.Revit.DB.XYZ>();
     if (this.progressWindow.IsCanceled)
       return;
     if (context.SplitLargeSections)
@@ -637,17 +639,17 @@ internal sealed partial class PointCloudSectionBuilder
   private sealed partial class DelegateCache
   {
     public static Func<PointCloudAnalyzer.Analysis.Entities.Section, int> SectionSortKey;
-    public static Func<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint> PointToDelaunay;
+    public static Func<Autodesk.Revit.DB.XYZ, AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint> PointToDelaunay;
     public static Func<Vector3d, Autodesk.Revit.DB.XYZ> VertexToXyz;
-    public static Func<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint> PointToDelaunayBatch;
+    public static Func<Autodesk.Revit.DB.XYZ, AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint> PointToDelaunayBatch;
     public static Func<Vector3d, Autodesk.Revit.DB.XYZ> VertexToXyzBatch;
-    public static Func<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces.IPoint> PointToDelaunayRaw;
+    public static Func<Autodesk.Revit.DB.XYZ, AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.IPoint> PointToDelaunayRaw;
     public static Func<Vector3d, Autodesk.Revit.DB.XYZ> VertexToXyzRaw;
     public static Func<Autodesk.Revit.DB.XYZ, Autodesk.Revit.DB.PointClouds.CloudPoint> XyzToCloudPoint;
     public static Func<CSF.XYZ, bool> CsfPointFilter;
     public static Func<CSF.XYZ, Autodesk.Revit.DB.XYZ> CsfToXyz;
-    public static Func<Autodesk.Revit.DB.XYZ, PointCloudAnalyzer.PointCloudToTopography.Processing.MinimumBoundingBox.Vector2d> XyzToVector2d;
-    public static Func<PointCloudAnalyzer.PointCloudToTopography.Processing.MinimumBoundingBox.Vector2d, Autodesk.Revit.DB.XYZ> Vector2dToXyz;
+    public static Func<Autodesk.Revit.DB.XYZ, AlignmentCreator.Others.MinimumBoundingBox.Vector2d> XyzToVector2d;
+    public static Func<AlignmentCreator.Others.MinimumBoundingBox.Vector2d, Autodesk.Revit.DB.XYZ> Vector2dToXyz;
     public static Func<Autodesk.Revit.DB.Solid, bool> IsValidSolidA;
     public static Func<Autodesk.Revit.DB.Solid, bool> IsValidSolidB;
     public static Func<Autodesk.Revit.DB.Solid, bool> IsValidSolidC;

@@ -2,6 +2,8 @@ using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
+
 internal sealed class ProjectGuidStore
 {
     public ProjectGuidStore(Document doc)

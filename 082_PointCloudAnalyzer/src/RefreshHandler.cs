@@ -3,6 +3,8 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 
 
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Rebuilds the contour family instance from the stored solid, run through an external event so it
 /// executes in a valid API context.

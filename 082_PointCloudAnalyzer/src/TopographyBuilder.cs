@@ -5,12 +5,13 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using PointCloudAnalyzer.Analysis;
-using PointCloudAnalyzer.Geometry.Triangulation.Delaunay;
-using PointCloudAnalyzer.Geometry.Triangulation.Delaunay.Interfaces;
-using PointCloudAnalyzer.PointCloudToTopography.Processing.MinimumBoundingBox;
+using AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces;
+using AlignmentCreator.Others.MinimumBoundingBox;
 using g3;
 using DMesh3 = g3.DMesh3;
-using Vector2d = PointCloudAnalyzer.PointCloudToTopography.Processing.MinimumBoundingBox.Vector2d;
+using Vector2d = AlignmentCreator.Others.MinimumBoundingBox.Vector2d;
+
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Samples point clouds, partitions the points into strips and builds terrain from each strip.
@@ -91,7 +92,7 @@ internal static class TopographyBuilder
                     // the others are kept.
                     using (var i = new Transaction(a))
                     {
-                        i.GetFailureHandlingOptions().SetFailuresPreprocessor(new FailureHandling.FailurePreprocessor());
+                        i.GetFailureHandlingOptions().SetFailuresPreprocessor(new FailurePreprocessor());
                         i.Start(ResourceStrings.GetString(1498863511));
 
                         try
@@ -139,7 +140,7 @@ internal static class TopographyBuilder
         {
             var f = MeshPlaneSlicer
                 .ToMesh(
-                    new Delaunator(a.Select<XYZ, IPoint>(s => GeometryExtensions.ToPoint(s)).ToArray()));
+                    new DelaunayTriangulator(a.Select<XYZ, IPoint>(s => GeometryExtensions.ToDelaunayPoint(s)).ToArray()));
             var g = MinimalBoundingBox.Calculate(a.Select(s => new Vector2d(s.X, s.Y))
                 .ToArray());
             var h = g.Points.Select(s => new XYZ(s.X, s.Y, 0)).ToList();

@@ -4,11 +4,13 @@ using System.Linq;
 
 using Autodesk.Revit.DB;
 
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Finds toposolid types and splits toposolids; the split is a single straight cut through the
 /// middle of the element.
 /// </summary>
-internal static class ToposolidHelper
+internal static partial class ToposolidHelper
 {
 
     public static ElementType FindToposolidType(Document a)

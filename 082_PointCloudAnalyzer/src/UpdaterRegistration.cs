@@ -3,6 +3,8 @@ using System;
 using Autodesk.Revit.DB;
 using System.Linq;
 
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Dynamic model updater that refreshes the cached solid when the contour family instance changes.
 /// </summary>

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 
+namespace PointCloudAnalyzer; // the point cloud tool's own classes: other parts hold global classes of the same names
+
 internal static class SolidFamilyBuilder
 {
     public static FamilyInstance CreateSolidFamilyInstance(Document doc, Solid geometry)
@@ -481,7 +483,7 @@ internal static class SolidPlacementTool
                 }
             }
         }
-        else if (!CollectionHelper.yy<XYZ>(ptsToCurveLoop))
+        else if (!CollectionHelper.HasItems<XYZ>(ptsToCurveLoop))
         {
             solidBoundingBox = null;
         }

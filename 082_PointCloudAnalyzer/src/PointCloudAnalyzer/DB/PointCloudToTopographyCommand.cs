@@ -64,7 +64,7 @@ namespace PointCloudAnalyzer.DB
                 {
                     // PickObject throws when the user presses Escape; the empty catch turns that
                     // into a null pcFile.
-                    pcFile = doc.GetElement(uiDoc.Selection.PickObject(ObjectType.Element, new SelectionFilters.PointCloudSelectionFilter()
+                    pcFile = doc.GetElement(uiDoc.Selection.PickObject(ObjectType.Element, new SetProjectBasePoint.SelectionFilters.PointCloudSelectionFilter()
                     , Localizer.Translate(ResourceStrings.ok(1498864016)))) as PointCloudInstance;
                 }
                 catch { }
@@ -99,7 +99,7 @@ namespace PointCloudAnalyzer.DB
         {
             var panels = uiApp.GetRibbonPanels(ResourceStrings.ok(1498864369));
             // No ribbon panel found means the button is treated as disabled.
-            if (!CollectionHelper.yy(panels)) return false;
+            if (!CollectionHelper.HasItems(panels)) return false;
             var panel = panels[0];
             return panel.Visible && panel.Enabled; 
         }

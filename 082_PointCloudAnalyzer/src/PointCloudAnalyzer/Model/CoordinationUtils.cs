@@ -26,7 +26,7 @@ namespace PointCloudAnalyzer.Model
                 // toward the viewer. If reading the camera or projecting fails, the input list is
                 // returned unprojected.
                 var project = eyePosition + view.ViewDirection.Negate() * .1;
-                List<XYZ> listPt = points.Select(pt => pt.TransformToViewPlane(project, view.ViewDirection)).ToList();
+                List<XYZ> listPt = points.Select(pt => pt.ProjectOntoNormal(project, view.ViewDirection)).ToList();
                 return listPt;
             }
             catch (Exception)

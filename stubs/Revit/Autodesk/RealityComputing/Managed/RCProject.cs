@@ -8,7 +8,12 @@ namespace Autodesk.RealityComputing.Managed
     {
         private readonly List<RCScan> _scans = new List<RCScan>();
 
+        public ulong GetNumberOfPoints() => 0;
+
         public int GetNumberOfScans() => _scans.Count;
+
+        /// <summary>The project's points: none, as the file format is not read.</summary>
+        public List<RCPoint> GetPoints(RCPointIteratorSettings settings) => new List<RCPoint>();
 
         public RCScan GetScanAt(int index) => _scans[index];
 

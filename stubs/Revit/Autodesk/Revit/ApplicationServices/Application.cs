@@ -10,6 +10,8 @@ namespace Autodesk.Revit.ApplicationServices
     {
         private int _newFamilyCount;
 
+        public AddInId ActiveAddInId { get; set; } = new AddInId(new System.Guid("6d1f1c2a-0000-4000-8000-000000000082"));
+
         /// <summary>Stand-in only: the rendering assets the host ships.</summary>
         public IList<Asset> Assets { get; } = new List<Asset>();
 

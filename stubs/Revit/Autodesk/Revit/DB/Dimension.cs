@@ -21,6 +21,8 @@ namespace Autodesk.Revit.DB
 
         public FamilyParameter FamilyLabel { get; set; }
 
+        public bool IsLocked { get; set; }
+
         /// <summary>The number of segments: none for a dimension between two references (it is one measure), else one fewer than its references.</summary>
         public int NumberOfSegments => References.Size > 2 ? References.Size - 1 : 0;
 

@@ -59,6 +59,18 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        /// <summary>The detail curves become model curves of the same geometry, on the view's sketch plane (the curves keep their place).</summary>
+        public ModelCurveArray ConvertDetailToModelCurves(View view, DetailCurveArray detailCurves)
+        {
+            var result = new ModelCurveArray();
+            foreach (DetailCurve detailCurve in detailCurves)
+            {
+                Delete(detailCurve.Id);
+                result.Append(AddElement(new ModelCurve { GeometryCurve = detailCurve.GeometryCurve, Location = new LocationCurve(detailCurve.GeometryCurve) }));
+            }
+            return result;
+        }
+
         /// <summary>The creation methods of the document.</summary>
         public DetailCurveArray ConvertModelToDetailCurves(View view, ModelCurveArray modelCurves)
         {
@@ -210,6 +222,17 @@ namespace Autodesk.Revit.DB
             if (family == null || !System.IO.File.Exists(filename))
                 return LoadFamily(filename, out family);
             return familyLoadOptions != null && familyLoadOptions.OnFamilyFound(true, out _);
+        }
+
+        /// <summary>Loads one type of a family file: the family (as LoadFamily) with a symbol of that name; false, and no symbol, when the file is not there.</summary>
+        public bool LoadFamilySymbol(string filename, string symbolName, IFamilyLoadOptions familyLoadOptions, out FamilySymbol symbol)
+        {
+            symbol = null;
+            if (!LoadFamily(filename, familyLoadOptions, out Family family) || family == null)
+                return false;
+            symbol = Elements.OfType<FamilySymbol>().FirstOrDefault(s => s.Family == family && s.Name == symbolName)
+                ?? AddElement(new FamilySymbol { Name = symbolName, Family = family, Category = family.FamilyCategory });
+            return true;
         }
         internal Transaction OpenTransaction { get; set; }
 

@@ -178,6 +178,7 @@ namespace Autodesk.Revit.DB
             : geometry is Mesh mesh ? mesh.Vertices
             : geometry is Solid solid ? solid.Faces.SelectMany(f => f.Outline)
             : geometry is PolyLine polyLine ? polyLine.GetCoordinates()
+            : geometry is Point point ? new[] { point.Coord }
             : geometry is GeometryInstance instance ? instance.GetInstanceGeometry().SelectMany(GeometryPoints)
             : Enumerable.Empty<XYZ>();
 

@@ -37,6 +37,9 @@ namespace Autodesk.Revit.DB
             set => SurfaceForegroundPatternId = value;
         }
 
+        /// <summary>How see-through the material is, from 0 (opaque) to 100.</summary>
+        public int Transparency { get; set; }
+
         public bool UseRenderAppearanceForShading { get; set; }
     }
 }

@@ -3,5 +3,10 @@ namespace Autodesk.Revit.DB
 {
     public class ModelCurve : CurveElement
     {
+        /// <summary>The line becomes a reference line (it keeps its geometry).</summary>
+        public void ChangeToReferenceLine() => IsReferenceLine = true;
+
+        /// <summary>Stand-in only: whether the line was made a reference line.</summary>
+        public bool IsReferenceLine { get; private set; }
     }
 }

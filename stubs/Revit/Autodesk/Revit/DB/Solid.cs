@@ -82,7 +82,7 @@ namespace Autodesk.Revit.DB
             var segments = new List<Curve>();
             for (int i = 0; i + 1 < hits.Count; i += 2)
                 segments.Add(Line.CreateBound(a + (b - a) * hits[i], a + (b - a) * hits[i + 1]));
-            return new SolidCurveIntersection(segments);
+            return new SolidCurveIntersection(curve, segments);
         }
         private IEnumerable<XYZ> Points() => Faces.SelectMany(f => f.GetEdgesAsCurveLoops()).SelectMany(l => l).Select(c => c.GetEndPoint(0));
         /// <summary>Stand-in only: the vertical prisms the solid is made of, when it is made of them (booleans need them).</summary>

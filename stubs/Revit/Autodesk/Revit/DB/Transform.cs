@@ -72,6 +72,15 @@ namespace Autodesk.Revit.DB
         /// <summary>The scale of a uniformly scaled transform: the length of its first basis vector.</summary>
         public double Scale => BasisX.GetLength();
 
+        /// <summary>Sets the basis vector of the axis: 0 for X, 1 for Y, 2 for Z.</summary>
+        public void set_Basis(int index, XYZ basis)
+        {
+            if (index == 0) BasisX = basis;
+            else if (index == 1) BasisY = basis;
+            else if (index == 2) BasisZ = basis;
+            else throw new Autodesk.Revit.Exceptions.ArgumentException("The index of a basis vector is 0, 1 or 2.");
+        }
+
         public static Transform operator *(Transform left, Transform right) => new Transform
         {
             Origin = left.OfPoint(right.Origin),

@@ -20,6 +20,17 @@ namespace Autodesk.Revit.UI
 
         public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;
 
+        /// <summary>The dialog offers "do not show again" under the id; with no user here it is never ticked.</summary>
+        public void EnableDoNotShowAgain(string id, bool enable, string text)
+        {
+            DoNotShowAgainId = enable ? id : null;
+        }
+
+        /// <summary>Stand-in only: the id that "do not show again" was offered under.</summary>
+        public string DoNotShowAgainId { get; private set; }
+
+        public string Id { get; set; }
+
         public string MainContent { get; set; }
 
         public TaskDialogIcon MainIcon { get; set; }

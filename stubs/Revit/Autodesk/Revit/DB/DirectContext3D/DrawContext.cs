@@ -15,6 +15,12 @@ namespace Autodesk.Revit.DB.DirectContext3D
             RecordedDraws.Add(new DrawCall(vertexBuffer, vertexCount, indexBuffer, indexCount, primitiveType, primitiveCount));
         }
 
+        /// <summary>The camera of the view being drawn.</summary>
+        public static Camera GetCamera() => Camera;
+
+        /// <summary>Stand-in only: the camera of the view being drawn (at the origin until set).</summary>
+        public static Camera Camera { get; set; } = new Camera();
+
         /// <summary>Stand-in only: whether the host is drawing its transparent pass.</summary>
         public static bool IsTransparentPass() => TransparentPass;
 
