@@ -21,6 +21,14 @@ namespace Autodesk.Revit.Creation
             return _familyDocument.AddElement(new Dimension(view, null, references) { OwnerViewId = view?.Id ?? ElementId.InvalidElementId });
         }
 
+        /// <summary>A detail curve in the view for each curve of the array.</summary>
+        public DetailCurveArray NewDetailCurveArray(View view, CurveArray curves)
+        {
+            var result = new DetailCurveArray();
+            foreach (Curve curve in curves)
+                result.Append(NewDetailCurve(view, curve));
+            return result;
+        }
         public SymbolicCurve NewSymbolicCurve(Curve curve, SketchPlane sketchPlane) =>
             _familyDocument.AddElement(new SymbolicCurve { Location = new LocationCurve(curve), SketchPlane = sketchPlane });
 

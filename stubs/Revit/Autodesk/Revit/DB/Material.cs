@@ -37,7 +37,7 @@ namespace Autodesk.Revit.DB
             set => SurfaceForegroundPatternId = value;
         }
 
-        /// <summary>How see-through the material is, from 0 (opaque) to 100.</summary>
+        /// <summary>The transparency of the material's shading, 0 to 100.</summary>
         public int Transparency { get; set; }
 
         public bool UseRenderAppearanceForShading { get; set; }

@@ -95,6 +95,14 @@ namespace Autodesk.Revit.DB
 
         public bool Flipped { get; set; }
 
+        /// <summary>The walls stacked in this one: those whose stacked wall owner it is.</summary>
+        public IList<ElementId> GetStackedWallMemberIds() =>
+            Document?.Elements.OfType<Wall>().Where(w => w.StackedWallOwnerId == Id).Select(w => w.Id).ToList() ?? new List<ElementId>();
+
+        public bool IsStackedWall => GetStackedWallMemberIds().Count > 0;
+
+        public bool IsStackedWallMember => StackedWallOwnerId != ElementId.InvalidElementId;
+
         public XYZ Orientation
         {
             get
@@ -110,6 +118,11 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the closed profile of a wall made by Create from curves.</summary>
         internal List<Curve> Profile { get; set; }
 
+        public ElementId SketchId { get; private set; } = ElementId.InvalidElementId;
+
+        /// <summary>The stacked wall this wall is a member of (invalid when it is none's).</summary>
+        public ElementId StackedWallOwnerId { get; set; } = ElementId.InvalidElementId;
+
         /// <summary>The wall's type; its width parameter follows the type's width.</summary>
         public WallType WallType
         {
@@ -122,8 +135,6 @@ namespace Autodesk.Revit.DB
         }
 
         private WallType _wallType;
-
-        public ElementId SketchId { get; private set; } = ElementId.InvalidElementId;
 
         public double Width => WallType?.Width ?? 0;
     }
