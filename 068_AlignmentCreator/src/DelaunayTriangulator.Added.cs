@@ -168,9 +168,9 @@ internal sealed partial class DelaunayTriangulator
 
             // The hull edge seen from the point is found through the angular hash.
             var start = 0;
+            var key = HashKey(x, y);
             for (var j = 0; j < _hashSize; j++)
             {
-                var key = HashKey(x, y);
                 start = _hullHash[(key + j) % _hashSize];
                 if (start != -1 && start != _hullNext[start]) break;
             }
