@@ -83,6 +83,15 @@ namespace Autodesk.Revit.DB
         /// <summary>The transform with its basis scaled (its origin unchanged).</summary>
         public Transform ScaleBasis(double scale) => new Transform { BasisX = BasisX * scale, BasisY = BasisY * scale, BasisZ = BasisZ * scale, Origin = Origin };
 
+        /// <summary>Sets the basis vector of the axis: 0 for X, 1 for Y, 2 for Z.</summary>
+        public void set_Basis(int index, XYZ basis)
+        {
+            if (index == 0) BasisX = basis;
+            else if (index == 1) BasisY = basis;
+            else if (index == 2) BasisZ = basis;
+            else throw new Autodesk.Revit.Exceptions.ArgumentException("The index of a basis vector is 0, 1 or 2.");
+        }
+
         public static Transform operator *(Transform left, Transform right) => new Transform
         {
             Origin = left.OfPoint(right.Origin),
