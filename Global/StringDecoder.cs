@@ -25,4 +25,9 @@ internal static class StringDecoder
 	{
 		return "#" + key;
 	}
+
+	internal static string xy(int key)
+	{
+		return "#" + key;
+	}
 }

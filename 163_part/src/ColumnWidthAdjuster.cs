@@ -2,10 +2,12 @@ using System.Drawing;
 using System.Linq;
 using Autodesk.Revit.DB;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Sizes each body column to fit its widest text.
 /// </summary>
-internal sealed class ColumnWidthAdjuster : IScheduleRefresher
+internal sealed class ColumnWidthAdjuster : IScheduleProcessor
 {
     public void RefreshSchedule(ViewSchedule schedule)
     {

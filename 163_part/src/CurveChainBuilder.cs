@@ -4,8 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 #endregion
+
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Joins curves end to start into ordered chains, reversing curves when needed so every chain runs

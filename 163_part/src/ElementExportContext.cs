@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB;
 using PlantingAreaSchedule.Entities.FindMyHostDefinerNS.VisibilityDefinerNS.RevitExporterNS;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Two-dimensional export context; whether an element is processed is left to the base class filter
 /// through its element id.

@@ -5,25 +5,27 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using PlantingAreaSchedule.PublicClasses;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Copies element types between a project and either a new project file or a file on disk. Each
 /// public entry point reports failures through the logger and returns an empty result rather than
 /// throwing.
 /// </summary>
 internal sealed class ElementTypeCopier
-    : CopierBase
+    : IElementTypeCopier
 {
-    private readonly ILogger _logger;
-    private readonly ITypeCopyService _elementCopierLogic;
-    private readonly IElementCleaner _elementCleaner;
-    private readonly ICopyContext _documentShareCoordinatesProvider;
+    private readonly ITitleSetter _logger;
+    private readonly ITypeSetProcessor _elementCopierLogic;
+    private readonly IElementBatchUpdater _elementCleaner;
+    private readonly ITypeCopier _documentShareCoordinatesProvider;
     private Autodesk.Revit.ApplicationServices.Application _revitApplication;
 
     public ElementTypeCopier(
-        ILogger logger,
-        ITypeCopyService elementCopierLogic,
-        IElementCleaner elementCleaner,
-        ICopyContext documentShareCoordinatesProvider)
+        ITitleSetter logger,
+        ITypeSetProcessor elementCopierLogic,
+        IElementBatchUpdater elementCleaner,
+        ITypeCopier documentShareCoordinatesProvider)
     {
         _logger = logger;
         _elementCopierLogic = elementCopierLogic;
@@ -52,9 +54,9 @@ internal sealed class ElementTypeCopier
         {
             // Message and stack trace go out as separate entries. The result still carries
             // whatever error text the logger has collected.
-            _logger.TaskDialogError(ex.Message);
-            _logger.TaskDialogError(ex.StackTrace);
-            return new ElementTypeCopierResult(new List<string>(), _logger.TaskDialogError());
+            _logger.AppendLine(ex.Message);
+            _logger.AppendLine(ex.StackTrace);
+            return new ElementTypeCopierResult(new List<string>(), _logger.GetText());
         }
     }
 
@@ -64,7 +66,7 @@ internal sealed class ElementTypeCopier
     private void SetVars(Document sourceRevitDocument)
     {
         _revitApplication = sourceRevitDocument.Application;
-        _logger.TaskDialogMessageNeeded();
+        _logger.Clear();
     }
 
     /// <summary>
@@ -95,7 +97,7 @@ internal sealed class ElementTypeCopier
                 sourceRevitDocument);
             // A null slot in newElementTypeStubs, from a skipped or failed copy, makes the Name
             // selector throw. The outer catch then turns this into an empty result.
-            return new ElementTypeCopierResult(newElementTypeStubs.Select(z => z.Name).ToList(), _logger.TaskDialogError());
+            return new ElementTypeCopierResult(newElementTypeStubs.Select(z => z.Name).ToList(), _logger.GetText());
         }
         finally
         {
@@ -125,11 +127,11 @@ internal sealed class ElementTypeCopier
         ElementType[] sourceElementTypes,
         Document sourceDocument)
     {
-        _elementCopierLogic.CopyTypeData(revitDocument, ids, sourceElementTypes, sourceDocument);
+        _elementCopierLogic.CloneEachType(revitDocument, ids, sourceElementTypes, sourceDocument);
     }
 
     /// <summary>
-    /// Initialize must come before ProvideForRevitIntegration19, since that call decides the path
+    /// Initialize must come before IsUpdateRequired, since that call decides the path
     /// from the state set here.
     /// </summary>
     private ElementType[] CopyElementTypes(
@@ -138,7 +140,7 @@ internal sealed class ElementTypeCopier
         Document targetDocument)
     {
         _documentShareCoordinatesProvider.Initialize(sourceRevitDocument, elementTypeArray, targetDocument);
-        if (_documentShareCoordinatesProvider.ProvideForRevitIntegration19())
+        if (_documentShareCoordinatesProvider.IsUpdateRequired())
         {
             // A modifiable source already has an open transaction, so only a sub-transaction can
             // be started there. Otherwise a full transaction is needed.
@@ -281,8 +283,8 @@ internal sealed class ElementTypeCopier
 
     private void EliminateRoomCoordinatesOnDocument()
     {
-        _documentShareCoordinatesProvider.ProvideForRevitIntegration19();
-        _documentShareCoordinatesProvider.EliminateRoomCoordinates();
+        _documentShareCoordinatesProvider.RenameConflictingElements();
+        _documentShareCoordinatesProvider.AssignDefaultMaterials();
     }
     private ElementType[] GetElementTypeSource(Document sourceRevitDocument, IList<string> ids)
     {
@@ -319,9 +321,9 @@ internal sealed class ElementTypeCopier
         }
         catch (Exception ex)
         {
-            _logger.TaskDialogError(ex.Message);
-            _logger.TaskDialogError(ex.StackTrace);
-            return new ElementTypeCopierResult(new List<string>(), _logger.TaskDialogError());
+            _logger.AppendLine(ex.Message);
+            _logger.AppendLine(ex.StackTrace);
+            return new ElementTypeCopierResult(new List<string>(), _logger.GetText());
         }
     }
 
@@ -337,7 +339,7 @@ internal sealed class ElementTypeCopier
         if (newRevitDocument == null)
         {
             // A missing file returns an empty list with the logged "not found" error.
-            return new ElementTypeCopierResult(new List<string>(), _logger.TaskDialogError());
+            return new ElementTypeCopierResult(new List<string>(), _logger.GetText());
         }
         try
         {
@@ -346,7 +348,7 @@ internal sealed class ElementTypeCopier
                 newRevitDocument,
                 typeElements,
                 targetDocument);
-            return new ElementTypeCopierResult(typeStubs.Select(z => z.Name).ToList(), _logger.TaskDialogError());
+            return new ElementTypeCopierResult(typeStubs.Select(z => z.Name).ToList(), _logger.GetText());
         }
         finally
         {
@@ -358,7 +360,7 @@ internal sealed class ElementTypeCopier
         Document revitDocument,
         IList<string> typeIds)
     {
-        return _elementCopierLogic.GetTypeElements(revitDocument, typeIds);
+        return _elementCopierLogic.GetMainEnvironmentType(revitDocument, typeIds);
     }
 
     /// <summary>
@@ -368,7 +370,7 @@ internal sealed class ElementTypeCopier
     {
         if (!File.Exists(documentFullPath))
         {
-            _logger.TaskDialogError("File wasn't found: ");
+            _logger.AppendLine("File wasn't found: ");
             return null;
         }
 

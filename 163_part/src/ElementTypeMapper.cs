@@ -2,18 +2,20 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 ///     タイプ対応管理
 /// </summary>
-internal sealed class ElementTypeMapper : ITypeCopyService
+internal sealed class ElementTypeMapper : ITypeSetProcessor
 {
-    private readonly ITypeMappingStore mappingStore;
+    private readonly IKeyValueStore mappingStore;
 
     /// <summary>
     ///     構築関数
     /// </summary>
     /// <param name="store"></param>
-    public ElementTypeMapper(ITypeMappingStore store)
+    public ElementTypeMapper(IKeyValueStore store)
     {
         mappingStore = store;
     }
@@ -38,7 +40,7 @@ internal sealed class ElementTypeMapper : ITypeCopyService
         using ( Transaction Transaction = new(document))
         {
             Transaction.Start("環境部材プラグイン：タイプ取得（WALLSTD300含む）");
-            mappingStore.SaveTypeMapping(document, IdSetter);
+            mappingStore.SaveSettings(document, IdSetter);
             Transaction.Commit();
         }
     }
@@ -84,7 +86,7 @@ internal sealed class ElementTypeMapper : ITypeCopyService
     /// <returns></returns>
     public ElementType[] GetMainEnvironmentType(Document document, IList<string> typeNames)
     {
-        IDictionary<string, string> StringEquity = mappingStore.LoadTypeMapping(document);
+        IDictionary<string, string> StringEquity = mappingStore.LoadSettings(document);
         // The result has one slot per name, in the same order. A name with no stored mapping, or
         // whose stored UniqueId no longer resolves to an ElementType, gives null.
         return typeNames

@@ -4,11 +4,13 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Keeps one MixRecord per element as JSON in a single string field of an extensible-storage
 /// entity.
 /// </summary>
-internal sealed class ElementUidStore : IMixRecordStore
+internal sealed class ElementUidStore : IElementFinder
 {
     private Guid schemaGuid = new Guid(StringDecoder.Decode(-934433361));
 

@@ -3,6 +3,8 @@ using System.Runtime.Versioning;
 using Autodesk.Revit.DB;
 using Rectangle = System.Drawing.Rectangle;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Holds the view-space bounding box of one referenced element and a padded integer rectangle of
 /// it, used for overlap tests. Both are null when the element has no box in the view.

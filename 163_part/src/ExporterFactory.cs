@@ -3,6 +3,8 @@ using PlantingAreaSchedule.Entities.FindMyHostDefinerNS.VisibilityDefinerNS;
 using PlantingAreaSchedule.Entities.FindMyHostDefinerNS.VisibilityDefinerNS.RevitExporterNS;
 using PlantingAreaSchedule.Entities.FindMyHostDefinerNS.VisibilityDefinerNS.RevitExporterNS.ExporterFactoryNS;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal sealed class ExporterFactory : IExporterFactory
 {
     public ExporterInstance Get(View view, ElementFilter filter)

@@ -5,17 +5,19 @@ using Autodesk.Revit.UI;
 using FamilyThumbnail;
 using FamilyThumbnail.UI.ImageCreation.ViewModel.Enums;
 
-internal sealed class FamilyThumbnailJob : IThumbnailJob
-    {
-        private readonly IParameterMap _projectParameterManager;
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
 
-        private readonly IRecreatePrompt _familyThumbnailRecreateImagesProcessPresenter;
+internal sealed class FamilyThumbnailJob : IStartupHandler
+    {
+        private readonly IElementProcessor _projectParameterManager;
+
+        private readonly IRunPrecondition _familyThumbnailRecreateImagesProcessPresenter;
 
         private Document _document;
 
         private UIApplication _uiApplication;
 
-        public FamilyThumbnailJob(IParameterMap projectParameterManager, IRecreatePrompt familyThumbnailRecreateImagesProcessPresenter)
+        public FamilyThumbnailJob(IElementProcessor projectParameterManager, IRunPrecondition familyThumbnailRecreateImagesProcessPresenter)
         {
             _projectParameterManager = projectParameterManager;
             _familyThumbnailRecreateImagesProcessPresenter = familyThumbnailRecreateImagesProcessPresenter;

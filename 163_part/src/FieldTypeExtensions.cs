@@ -1,5 +1,7 @@
 using PlantingAreaSchedule.Common;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal static class FieldTypeExtensions
 {
     /// <summary>

@@ -7,15 +7,17 @@ using PlantingAreaSchedule.Entities.FinalMessageNS.MVVM.View;
 
 #endregion
 
-internal sealed class FinalMessageLauncher : DialogLauncherBase
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
+internal sealed class FinalMessageLauncher : IScheduleActionRunner
 {
     /// <summary>
     /// Blocks until the dialog closes. It is owned by the Revit main window so it stays in front of
     /// it.
     /// </summary>
-    public void ShowFinalMessage(UIApplication uiApp, ScheduleAction messageType)
+    public void ShowFinalMessage(UIApplication uiApp, ScheduleMode messageType)
     {
-        var viewModel = new ScheduleViewModel(messageType);
+        var viewModel = new CategoryFilterViewModel(messageType);
         var view = new FinalMessageView { DataContext = viewModel };
         SetOwner(view, uiApp);
         CenterOnScreen(view);

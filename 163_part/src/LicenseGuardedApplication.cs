@@ -5,21 +5,23 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PlantingAreaSchedule.Entities.MultilangManagerNS;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 ///     ライセンス確認付きアプリケーション
 /// </summary>
-internal sealed class LicenseGuardedApplication : IStartupApplication
+internal sealed class LicenseGuardedApplication : IStartable
 {
     /// <summary>
     ///     構築関数
     /// </summary>
     public LicenseGuardedApplication(
-        IScheduleOptionsProvider OptionsProvider,
-        ScheduleCommandBase ScheduleCommand,
-        IParameterMap ParameterMap,
+        IContextProvider OptionsProvider,
+        IScheduleModeApplier ScheduleCommand,
+        IElementProcessor ParameterMap,
         ApplicationBase ApplicationBase,
-        ILocalizer Localizer,
-        StoreBase Store,
+        ITextTranslator Localizer,
+        IScheduleStore Store,
         IElementTagger ElementTagger,
         ActionPromptBase ActionPrompt
     )
@@ -69,8 +71,8 @@ internal sealed class LicenseGuardedApplication : IStartupApplication
     public void RegisterStartupServices(ControlledApplication ControlledApplication)
     {
         applicationBase.Initialize(ControlledApplication);
-        localizer.Load();
-        store.Register(ControlledApplication);
+        localizer.Initialize();
+        store.Initialize(ControlledApplication);
     }
 
     /// <summary>
@@ -93,7 +95,7 @@ internal sealed class LicenseGuardedApplication : IStartupApplication
         }
 
         // アプリケーション情報が取得できない場合は終了
-        ScheduleOptions? Options = optionsProvider.GetScheduleOptions(UiApplication);
+        ScheduleOptions? Options = optionsProvider.ShowSettings(UiApplication);
         if ( Options == null )
         {
             // A null options result means there is nothing to build from, so the run ends as a
@@ -104,21 +106,21 @@ internal sealed class LicenseGuardedApplication : IStartupApplication
 
         // This must come after InitializeData, because GetCreateOption reads current_UIDocument,
         // which InitializeData sets.
-        ScheduleAction CreateOption = GetCreateOption();
+        ScheduleMode CreateOption = GetCreateOption();
 
         // 認証済みの場合は処理を実行
         OnLicenseRun();
 
         // Run is sent before the command fires. Finish is reached only if Fire returns without
         // throwing; otherwise the outer catch cancels.
-        scheduleCommand.Fire(UiApplication, Options, CreateOption);
+        scheduleCommand.Execute(UiApplication, Options, CreateOption);
 
         // 完了通知
         OnLicenseFinish();
     }
 
 
-    private ScheduleAction GetCreateOption()
+    private ScheduleMode GetCreateOption()
     {
         View ActiveView = current_UIDocument.ActiveGraphicalView;
 
@@ -126,13 +128,13 @@ internal sealed class LicenseGuardedApplication : IStartupApplication
         // Only an active schedule view can be reused. Any other active view gets a new schedule
         // without asking.
         if ( ActiveView is not ViewSchedule ActiveSchedule )
-            return ScheduleAction.CreateNew; // スケジュールビューがない場合は新規作成
+            return ScheduleMode.CreateNew; // スケジュールビューがない場合は新規作成
 
-        if ( !elementTagger.IsTargetSchedule(ActiveSchedule) ) return ScheduleAction.CreateNew; // 対象のスケジュールでない場合は新規作成
+        if ( !elementTagger.MatchesFilter(ActiveSchedule) ) return ScheduleMode.CreateNew; // 対象のスケジュールでない場合は新規作成
 
         // The user is asked only when the active view is a schedule that the tagger recognises as
         // a target.
-        return actionPrompt.Show(); // それ以外はユーザー選択
+        return actionPrompt.PromptRebuildOrCreate2(); // それ以外はユーザー選択
     }
 
     /// <summary>
@@ -197,7 +199,7 @@ internal sealed class LicenseGuardedApplication : IStartupApplication
     /// </summary>
     private void ShowInvalidPropertiesError()
     {
-        TaskDialog.Show("環境部材", localizer.GetMessage(MultiLangKey.MsgProjectIsNotSuitable));
+        TaskDialog.Show("環境部材", localizer.Translate2(MultiLangKey.MsgProjectIsNotSuitable));
     }
 
 
@@ -211,23 +213,23 @@ internal sealed class LicenseGuardedApplication : IStartupApplication
         command_Document        = rUiApplication.ActiveUIDocument.Document;
         // parameterMap must receive the document before IsSuitableProperties is checked, since
         // that check is delegated to it.
-        parameterMap.SetDocument(rUiApplication.ActiveUIDocument.Document);
+        parameterMap.Initialize(rUiApplication.ActiveUIDocument.Document);
         current_UIDocument = rUiApplication.ActiveUIDocument;
     }
 
     private bool IsSuitableProperties()
     {
-        return parameterMap.IsSuitableProperties();
+        return parameterMap.AreFieldsResolvable();
     }
 
     #region field
 
-    private readonly IScheduleOptionsProvider optionsProvider;
-    private readonly ScheduleCommandBase scheduleCommand;
-    private readonly IParameterMap parameterMap;
+    private readonly IContextProvider optionsProvider;
+    private readonly IScheduleModeApplier scheduleCommand;
+    private readonly IElementProcessor parameterMap;
     private readonly ApplicationBase applicationBase;
-    private readonly ILocalizer localizer;
-    private readonly StoreBase store;
+    private readonly ITextTranslator localizer;
+    private readonly IScheduleStore store;
     private readonly IElementTagger elementTagger;
     private readonly ActionPromptBase actionPrompt;
 

@@ -7,11 +7,13 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Media;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Looks up texts from a tsv table next to the add-in, falling back to built-in English strings.
 /// </summary>
 internal sealed class LocalizationManager
-    : ILocalizer
+    : ITextTranslator
 {
     private MultiLan.MultiLan _multiLan;
 
@@ -72,7 +74,7 @@ internal sealed class LocalizationManager
         {MultiLangKey.RebuildCurrentSchedule, "Rebuild current schedule:"},
         {MultiLangKey.CreateNewSchedule, "Create new schedule:"},
 
-        {MultiLangKey.RebuildOrCreateScheduleMainMessage, "Do you want to rebuild existing schedule"+Environment.NewLine+" or create new one?"}
+        {MultiLangKey.RebuildOrCreateScheduleMainMessage, "Do you want to rebuild existing schedule"+System.Environment.NewLine+" or create new one?"}
     };
 
     public LocalizationManager()

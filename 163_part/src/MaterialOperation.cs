@@ -2,16 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using EnvPlantingArea.Extensions;
 using Microsoft.Practices.Unity;
-using PlantingAreaSchedule.Common.Entities;
 using Color = Autodesk.Revit.DB.Color;
+
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Prepares copied layered types: renames materials that clash with names in the definition
 /// document and fills an empty first layer material.
 /// </summary>
-internal sealed class MaterialOperation : ICopyContext
+internal sealed class MaterialOperation : ITypeCopier
 {
     public MaterialOperation()
     {

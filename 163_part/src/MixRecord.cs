@@ -6,6 +6,8 @@ using Newtonsoft.Json;
 
 #endregion
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Links an element UniqueId to a mix name and its schedule headers, and is round-tripped as JSON.
 /// </summary>

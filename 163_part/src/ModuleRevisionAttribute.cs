@@ -1,5 +1,7 @@
 using System;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 [AttributeUsage(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
 internal sealed class ModuleRevisionAttribute : Attribute
 {

@@ -5,26 +5,28 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PlantingAreaSchedule.Common;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Brings every schedule linked to the changed mixes into line with the mix: type columns, title,
 /// headers, the mix-name filter, then a refresh.
 /// </summary>
-internal sealed class PlantMixScheduleUpdater : IMixScheduleUpdater
+internal sealed class PlantMixScheduleUpdater : IMessagePresenter
 {
 
     #region paramater in constructor
-    private readonly IParameterMap _mixComponent;
-    private readonly StoreBase _mixManager;
-    private readonly SchedulesManager _schedulesManager;
-    private readonly IScheduleRefresher _scheduleUpdator;
+    private readonly IElementProcessor _mixComponent;
+    private readonly IScheduleStore _mixManager;
+    private readonly IElementFinder _schedulesManager;
+    private readonly IScheduleProcessor _scheduleUpdator;
     #endregion
     private Document _document;
     private UIApplication _application;
 
-    public PlantMixScheduleUpdater(IParameterMap mixComponent,
-                                   StoreBase mixManager,
-                                   SchedulesManager schedulesManager,
-                                   IScheduleRefresher scheduleUpdator)
+    public PlantMixScheduleUpdater(IElementProcessor mixComponent,
+                                   IScheduleStore mixManager,
+                                   IElementFinder schedulesManager,
+                                   IScheduleProcessor scheduleUpdator)
     {
         _mixComponent = mixComponent;
         _mixManager = mixManager;
@@ -69,7 +71,7 @@ internal sealed class PlantMixScheduleUpdater : IMixScheduleUpdater
     {
         // The record holds the previous mix name and headers. Columns change first, so header
         // renaming covers only indexes both versions have.
-        var mixRecord = _schedulesManager.GetMixRecord(schedule);
+        var mixRecord = _schedulesManager.Load(schedule);
         _changeScheduleTypeColumns(schedule, mix, mixRecord);
         _renameSchedule(schedule, mixRecord, mix, scheduleNames);
         _updateScheduleTypeHeaders(schedule, mix, mixRecord);
@@ -78,11 +80,11 @@ internal sealed class PlantMixScheduleUpdater : IMixScheduleUpdater
     }
     private void _refreshSchedule(ViewSchedule schedule)
     {
-        _scheduleUpdator.Refresh(schedule);
+        _scheduleUpdator.RefreshSchedule(schedule);
     }
     private void _updateMixNameFilter(ViewSchedule schedule, PlantingSettings mix)
     {
-        var scheduleMixNameFieldType = _mixComponent.GetEnvScheduleFieldType(EnvScheduleFieldType.PlantMixName);
+        var scheduleMixNameFieldType = _mixComponent.GetParameterId(EnvScheduleFieldType.PlantMixName);
         if (scheduleMixNameFieldType.Equals(Autodesk.Revit.DB.ElementId.InvalidElementId)) { return; }
         var scheduleMixNameField = schedule.Definition.GetFieldOrder()
             .Select(schedule.Definition.GetField)
@@ -109,7 +111,7 @@ internal sealed class PlantMixScheduleUpdater : IMixScheduleUpdater
         for (var i = 0; i < headersCount; i++)
         {
             // Schedule field types are numbered from 1, while mix types are indexed from 0.
-            var typeNameFieldType = _mixComponent.GetEnvScheduleFieldType(i + 1);
+            var typeNameFieldType = _mixComponent.GetScheduleRowId(i + 1);
             if (typeNameFieldType.Equals(Autodesk.Revit.DB.ElementId.InvalidElementId)) { continue; }
             var scheduleField = fields.FirstOrDefault(field => field.ParameterId.Equals(typeNameFieldType));
             if (scheduleField == null) { continue; }
@@ -132,7 +134,7 @@ internal sealed class PlantMixScheduleUpdater : IMixScheduleUpdater
         // non-empty, and fieldCount at least 1, or Max throws.
         var previousFieldsIndex = Enumerable.Range(1, fieldCount).Max(num =>
         {
-            var mixTypeField = _mixComponent.GetEnvScheduleFieldType(num);
+            var mixTypeField = _mixComponent.GetScheduleRowId(num);
             if (mixTypeField.Equals(Autodesk.Revit.DB.ElementId.InvalidElementId)) { return -1; }
             var existField = fields.FirstOrDefault(field => field.ParameterId.Equals(mixTypeField));
             if (existField == null) { return -1; }
@@ -143,7 +145,7 @@ internal sealed class PlantMixScheduleUpdater : IMixScheduleUpdater
     }
     private System.Collections.Generic.IList<ViewSchedule> _getSchedules(PlantingSettings mix)
     {
-        return _schedulesManager.GetSchedules(_document, mix.GuidValue)
+        return _schedulesManager.FindElements(_document, mix.GuidValue)
             .OfType<ViewSchedule>()
             .ToList();
     }
@@ -196,7 +198,7 @@ internal sealed class PlantMixScheduleUpdater : IMixScheduleUpdater
         var nextAvailableIndex = previousFieldsIndex + 1;
         for (var i = maxIndex; i < mix.Types.Count; i++)
         {
-            var typeID = _mixComponent.GetEnvScheduleFieldType(i + 1);
+            var typeID = _mixComponent.GetScheduleRowId(i + 1);
             if (typeID.Equals(Autodesk.Revit.DB.ElementId.InvalidElementId)) { continue; }
             var addField = addSchedulableFields.FirstOrDefault(field => field.ParameterId.Equals(typeID));
             if (addField != null)
@@ -221,7 +223,7 @@ internal sealed class PlantMixScheduleUpdater : IMixScheduleUpdater
         // the old count are removed. Example: 5 recorded and 3 types removes fields 4 and 5.
         for (var i = typesCount + 2; i < typesCount + 2 + diff; i++)
         {
-            var typeNameFieldType = _mixComponent.GetEnvScheduleFieldType(i - 1);
+            var typeNameFieldType = _mixComponent.GetScheduleRowId(i - 1);
             if (typeNameFieldType.Equals(Autodesk.Revit.DB.ElementId.InvalidElementId)) { continue; }
             var scheduleField = fields.FirstOrDefault(field => field.ParameterId.Equals(typeNameFieldType));
             if (scheduleField != null)
@@ -241,21 +243,21 @@ internal sealed class PlantMixScheduleUpdater : IMixScheduleUpdater
     {
         // The document must be passed to the map before the license check and before any field
         // type lookups.
-        _mixComponent.GetEnvScheduleFieldType(_document);
-        return _mixComponent.EnvLicenseFulfilsRequirement();
+        _mixComponent.Initialize(_document);
+        return _mixComponent.AreFieldsResolvable();
     }
     private int _getLastUnusedElementID(System.Collections.Generic.IList<PlantingSettings> mixes)
     {
         return mixes
-            .Max(mix => mix.LastUnusedElementId);
+            .Max(mix => mix.Index);
     }
     private System.Collections.Generic.IList<PlantingSettings> _getMixes(System.Collections.Generic.IList<string> elementsGuid)
     {
-        return _mixManager.GetCalledMixes(_document).Where(mix => elementsGuid.Contains(mix.GuidValue)).ToList();
+        return _mixManager.GetPlantingInformationsFromDataStorage(_document).Where(mix => elementsGuid.Contains(mix.GuidValue)).ToList();
     }
     private bool _thereIsExistUnusedID(int lastUnUseID)
     {
-        return _mixComponent.HasUnusedNumber(lastUnUseID);
+        return _mixComponent.HasScheduleRow(lastUnUseID);
     }
     #endregion
 }

@@ -4,7 +4,9 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using PlantingAreaSchedule.Common;
 
-internal sealed class PlantingFieldResolver : IParameterMap
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
+internal sealed class PlantingFieldResolver : IElementProcessor
     {
         /// <summary>
         /// Each value is parsed as a Guid by GetId and GetGuid, so every entry must be a valid Guid

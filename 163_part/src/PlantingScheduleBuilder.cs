@@ -6,18 +6,20 @@ using Autodesk.Revit.UI;
 using PlantingAreaSchedule.Common;
 using PlantingAreaSchedule.Entities.MultilangManagerNS;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Creates or rebuilds planting-area schedules inside one transaction group, then shows the last
 /// one and launches the dialog after the model work is done.
 /// </summary>
-internal sealed class PlantingScheduleBuilder : ScheduleCommandBase
+internal sealed class PlantingScheduleBuilder : IScheduleModeApplier
 {
-    private readonly ILocalizer localizer;
-    private readonly IParameterMap parameterMap;
-    private readonly IThumbnailJob thumbnailJob;
-    private readonly DialogLauncherBase dialogLauncher;
+    private readonly ITextTranslator localizer;
+    private readonly IElementProcessor parameterMap;
+    private readonly IStartupHandler thumbnailJob;
+    private readonly IScheduleActionRunner dialogLauncher;
     private readonly SettingsStorage settingsStorage;
-    private readonly IScheduleRefresher scheduleRefresher;
+    private readonly IScheduleProcessor scheduleRefresher;
     private readonly IElementTagger elementTagger;
     private readonly ApplicationBase application;
     private UIApplication uiApplication;
@@ -25,12 +27,12 @@ internal sealed class PlantingScheduleBuilder : ScheduleCommandBase
     private Document document;
 
     public PlantingScheduleBuilder(
-        ILocalizer localizer,
-        IParameterMap parameterMap,
-        IThumbnailJob thumbnailJob,
-        DialogLauncherBase dialogLauncher,
+        ITextTranslator localizer,
+        IElementProcessor parameterMap,
+        IStartupHandler thumbnailJob,
+        IScheduleActionRunner dialogLauncher,
         SettingsStorage settingsStorage,
-        IScheduleRefresher scheduleRefresher,
+        IScheduleProcessor scheduleRefresher,
         IElementTagger elementTagger,
         ApplicationBase application)
     {
@@ -51,22 +53,22 @@ internal sealed class PlantingScheduleBuilder : ScheduleCommandBase
         document = uiDocument.Document;
     }
 
-    public void Execute(UIApplication uiApp, ScheduleOptions options, ScheduleAction action)
+    public void Execute(UIApplication uiApp, ScheduleOptions options, ScheduleMode action)
     {
         Initialize(uiApp);
         var scheduleList = BuildSchedules(options, action);
         FinishSchedules(scheduleList, action);
     }
 
-    private void FinishSchedules(IList<ViewSchedule> schedules, ScheduleAction action)
+    private void FinishSchedules(IList<ViewSchedule> schedules, ScheduleMode action)
     {
         ActivateSchedules(schedules);
         LaunchDialog(action);
     }
 
-    private void LaunchDialog(ScheduleAction action)
+    private void LaunchDialog(ScheduleMode action)
     {
-        dialogLauncher.Launch(uiApplication, action);
+        dialogLauncher.ShowFinalMessage(uiApplication, action);
     }
 
     private void ActivateSchedules(IList<ViewSchedule> schedules)
@@ -86,13 +88,13 @@ internal sealed class PlantingScheduleBuilder : ScheduleCommandBase
     /// The group is assimilated only on success; if anything throws, disposing it without
     /// assimilating rolls back the thumbnails and schedule edits together.
     /// </summary>
-    private IList<ViewSchedule> BuildSchedules(ScheduleOptions options, ScheduleAction action)
+    private IList<ViewSchedule> BuildSchedules(ScheduleOptions options, ScheduleMode action)
     {
         var transGroup = new TransactionGroup(document);
 
         try
         {
-            string transName = localizer.GetText(MultiLangKey.TransactionName);
+            string transName = localizer.Translate2(MultiLangKey.TransactionName);
 
             transGroup.Start(transName);
 
@@ -113,7 +115,7 @@ internal sealed class PlantingScheduleBuilder : ScheduleCommandBase
         }
     }
 
-    private IList<ViewSchedule> CreateSchedules(ScheduleOptions options, ScheduleAction action)
+    private IList<ViewSchedule> CreateSchedules(ScheduleOptions options, ScheduleMode action)
     {
         var t = new Transaction(document);
 
@@ -144,7 +146,7 @@ internal sealed class PlantingScheduleBuilder : ScheduleCommandBase
     /// <summary>
     /// Settings are saved once per created schedule, each time with the same options.
     /// </summary>
-    private ViewSchedule CreateSchedule(ElementId categoryId, ScheduleOptions options, ScheduleAction action)
+    private ViewSchedule CreateSchedule(ElementId categoryId, ScheduleOptions options, ScheduleMode action)
     {
         var schedule = ConfigureSchedule(options, action, categoryId);
 
@@ -161,19 +163,19 @@ internal sealed class PlantingScheduleBuilder : ScheduleCommandBase
     /// RebuildCurrent yields a single null id, which GetOrCreateSchedule ignores because it uses
     /// the active view instead.
     /// </summary>
-    private IList<ElementId> GetCategoryIds(ScheduleAction action)
+    private IList<ElementId> GetCategoryIds(ScheduleMode action)
     {
         // With one category, exactly one schedule is created per run.
-        if (action.Equals(ScheduleAction.RebuildCurrent)) return new List<ElementId> { null };
+        if (action.Equals(ScheduleMode.RebuildCurrent)) return new List<ElementId> { null };
 
-        if (application.UseMultiCategorySchedule()) return new List<ElementId> { ElementId.InvalidElementId };
+        if (application.IsRevit2022OrLater()) return new List<ElementId> { ElementId.InvalidElementId };
 
         return new List<ElementId> { new ElementId(BuiltInCategory.OST_Floors) };
     }
 
     private void TagSchedule(ViewSchedule schedule)
     {
-        elementTagger.TagElement(schedule);
+        elementTagger.StoreUniqueId(schedule);
     }
 
     private void RefreshSchedule(ViewSchedule schedule)
@@ -188,10 +190,10 @@ internal sealed class PlantingScheduleBuilder : ScheduleCommandBase
 
     private void GenerateThumbnails()
     {
-        thumbnailJob.GenerateThumbnails(uiApplication);
+        thumbnailJob.Run(uiApplication);
     }
 
-    private ViewSchedule ConfigureSchedule(ScheduleOptions options, ScheduleAction action, ElementId categoryId)
+    private ViewSchedule ConfigureSchedule(ScheduleOptions options, ScheduleMode action, ElementId categoryId)
     {
         ViewSchedule viewSchedule;
 
@@ -232,9 +234,9 @@ internal sealed class PlantingScheduleBuilder : ScheduleCommandBase
         return viewSchedule;
     }
 
-    private bool IsNeed2Set(ScheduleAction action)
+    private bool IsNeed2Set(ScheduleMode action)
     {
-        return action.Equals(ScheduleAction.CreateNew);
+        return action.Equals(ScheduleMode.CreateNew);
     }
 
     /// <summary>
@@ -337,14 +339,14 @@ internal sealed class PlantingScheduleBuilder : ScheduleCommandBase
         return indices.Where(x => x.HasValue).Max(x => x.Value);
     }
 
-    private ViewSchedule GetOrCreateSchedule(ScheduleAction action, ElementId categoryId)
+    private ViewSchedule GetOrCreateSchedule(ScheduleMode action, ElementId categoryId)
     {
         switch (action)
         {
-            case ScheduleAction.CreateNew: return ViewSchedule.CreateSchedule(document, categoryId);
+            case ScheduleMode.CreateNew: return ViewSchedule.CreateSchedule(document, categoryId);
             // This returns null when the active view is not a schedule, and the calls that follow
             // then fail.
-            case ScheduleAction.RebuildCurrent: return uiDocument.ActiveGraphicalView as ViewSchedule;
+            case ScheduleMode.RebuildCurrent: return uiDocument.ActiveGraphicalView as ViewSchedule;
             default: throw new ArgumentOutOfRangeException(StringDecoder.Decode(-934434762), action, null);
         }
     }
@@ -432,7 +434,7 @@ internal sealed class PlantingScheduleBuilder : ScheduleCommandBase
     /// </summary>
     private void RenameSchedule(ViewSchedule schedule, HashSet<string> existingNames)
     {
-        var baseScheduleName = localizer.GetText(MultiLangKey.BaseScheduleName);
+        var baseScheduleName = localizer.Translate2(MultiLangKey.BaseScheduleName);
         if (schedule.Name.Equals(baseScheduleName))
             return;
 

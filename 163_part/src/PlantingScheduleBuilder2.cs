@@ -5,21 +5,23 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Builds one schedule per selected planting mix. The document is held in fields, so
 /// CreateSchedules sets it before any other step runs.
 /// </summary>
-internal sealed class PlantingScheduleBuilder2 : IPlantingScheduleBuilder
+internal sealed class PlantingScheduleBuilder2 : IScheduleFinder
 {
-    private readonly IParameterMap parameterMap;
-    private readonly StoreBase plantingStore;
-    private readonly IScheduleRefresher scheduleRefresher;
-    private readonly IMixRecordStore mixRecordStore;
+    private readonly IElementProcessor parameterMap;
+    private readonly IScheduleStore plantingStore;
+    private readonly IScheduleProcessor scheduleRefresher;
+    private readonly IElementFinder mixRecordStore;
     private readonly ApplicationBase application;
     private UIApplication uiApplication;
     private Document document;
 
-    public PlantingScheduleBuilder2(IParameterMap parameterMap, StoreBase plantingStore, IScheduleRefresher scheduleRefresher, IMixRecordStore mixRecordStore, ApplicationBase application)
+    public PlantingScheduleBuilder2(IElementProcessor parameterMap, IScheduleStore plantingStore, IScheduleProcessor scheduleRefresher, IElementFinder mixRecordStore, ApplicationBase application)
     {
         this.parameterMap = parameterMap;
         this.plantingStore = plantingStore;
@@ -98,7 +100,7 @@ internal sealed class PlantingScheduleBuilder2 : IPlantingScheduleBuilder
     {
         // With multi-category schedules the invalid id is passed on purpose; otherwise the
         // category comes from the mix's floor element, which must exist.
-        return this.application.UseMultiCategorySchedule() ? ElementId.InvalidElementId : this.document.GetElement(settings.FloorId).Category.Id;
+        return this.application.IsRevit2022OrLater() ? ElementId.InvalidElementId : this.document.GetElement(settings.FloorId).Category.Id;
     }
 
     private void SaveMixRecord(ViewSchedule schedule, PlantingSettings settings)
@@ -108,7 +110,7 @@ internal sealed class PlantingScheduleBuilder2 : IPlantingScheduleBuilder
         this.mixRecordStore.Save((Element) schedule, note);
     }
 
-    private void RefreshSchedule(ViewSchedule schedule) => this.scheduleRefresher.Refresh(schedule);
+    private void RefreshSchedule(ViewSchedule schedule) => this.scheduleRefresher.RefreshSchedule(schedule);
 
     private void AddMixNameFilter(ViewSchedule schedule, PlantingSettings settings)
     {
@@ -140,7 +142,7 @@ internal sealed class PlantingScheduleBuilder2 : IPlantingScheduleBuilder
         // Type parameters are numbered from one, so the first plant type maps to type parameter 1.
         for (int index = 0; index < settings.Types.Count; ++index)
         {
-            ElementId fieldId = this.parameterMap.GetTypeParameterId(index + 1);
+            ElementId fieldId = this.parameterMap.GetScheduleRowId(index + 1);
             if (!fieldId.Equals((object) ElementId.InvalidElementId))
             {
                 SchedulableField schedulableField = Enumerable.FirstOrDefault<SchedulableField>((IEnumerable<SchedulableField>) schedulableFields, (Func<SchedulableField, bool>) (field => fieldId.Equals((object) field.ParameterId)));
@@ -195,7 +197,7 @@ internal sealed class PlantingScheduleBuilder2 : IPlantingScheduleBuilder
         }
     }
 
-    private bool HasTypeParameters(int maxIndex) => this.parameterMap.HasTypeParameters(maxIndex);
+    private bool HasTypeParameters(int maxIndex) => this.parameterMap.HasScheduleRow(maxIndex);
 
     private int GetMaxIndex(IList<PlantingSettings> settingsList)
     {
@@ -204,13 +206,13 @@ internal sealed class PlantingScheduleBuilder2 : IPlantingScheduleBuilder
 
     private IList<PlantingSettings> GetPlantingSettings(IList<string> names)
     {
-        return Enumerable.ToList<PlantingSettings>(Enumerable.Where<PlantingSettings>((IEnumerable<PlantingSettings>) this.plantingStore.LoadAll(this.document), (Func<PlantingSettings, bool>) (settings => names.Contains(settings.Name))));
+        return Enumerable.ToList<PlantingSettings>(Enumerable.Where<PlantingSettings>((IEnumerable<PlantingSettings>) this.plantingStore.GetPlantingInformationsFromDataStorage(this.document), (Func<PlantingSettings, bool>) (settings => names.Contains(settings.GuidValue))));
     }
 
     private bool LoadParameters()
     {
-        this.parameterMap.Load(this.document);
-        return this.parameterMap.IsLoaded();
+        this.parameterMap.Initialize(this.document);
+        return this.parameterMap.AreThumbnailFieldsResolvable();
     }
 
     private void Initialize(UIApplication uiApplication)

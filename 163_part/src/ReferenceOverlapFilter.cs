@@ -4,8 +4,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Rectangle = System.Drawing.Rectangle;
 
 #endregion
+
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Returns the target references whose view-space rectangles touch none of the rectangles built
@@ -17,7 +20,7 @@ internal sealed class ReferenceOverlapFilter : ExtractorBase
     {
     }
 
-    public IList<Reference> GetOverlappingReferences(Document doc, ElementId viewId,
+    public IList<Reference> ResolveReferences(Document doc, ElementId viewId,
         IList<Reference> allReferences, IList<Reference> targetDetailViewReferences)
     {
         var view = doc.GetElement(viewId) as View;

@@ -3,10 +3,12 @@
 using System.Globalization;
 using Microsoft.Win32;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 ///     选择记录管理
 /// </summary>
-internal sealed class RegistrySettingsStore : IChoiceStore
+internal sealed class RegistrySettingsStore : IStateHolder
 {
     private int ConvertToInt32(string? Value)
     {
@@ -32,8 +34,8 @@ internal sealed class RegistrySettingsStore : IChoiceStore
         }
         catch
         {
-            // If reading the registry throws, the stored choice falls back to PromptChoice.First.
-            return PromptChoice.First;
+            // If reading the registry throws, the stored choice falls back to PromptChoice.Undefined.
+            return PromptChoice.Undefined;
         }
     }
 

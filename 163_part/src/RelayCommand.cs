@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Input;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// An ICommand that casts the command parameter to T. A null or wrongly typed parameter throws when
 /// T is a value type or an incompatible type.

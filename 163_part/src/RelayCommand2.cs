@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Input;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal sealed class RelayCommand2 : ICommand
 {
     private Action<object> _action;

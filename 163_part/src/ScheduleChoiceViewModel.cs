@@ -2,6 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal sealed class ScheduleChoiceViewModel : INotifyPropertyChanged
 {
     #region INotifyPropertyChanged
@@ -27,10 +29,10 @@ internal sealed class ScheduleChoiceViewModel : INotifyPropertyChanged
     /// Each read builds a new command instance. Execute only closes the passed window; a null
     /// parameter leaves the dialog open.
     /// </summary>
-    public RelayCommand<DialogContext> RebuildAllCommand { get { return new RelayCommand<DialogContext>(RebuildAll_Execute); } }
-    public RelayCommand<DialogContext> PreserveCurrentCommand { get { return new RelayCommand<DialogContext>(PreserveCurrent_Execute); } }
+    public GenericRelayCommand<ICommandRunner> RebuildAllCommand { get { return new GenericRelayCommand<ICommandRunner>(RebuildAll_Execute); } }
+    public GenericRelayCommand<ICommandRunner> PreserveCurrentCommand { get { return new GenericRelayCommand<ICommandRunner>(PreserveCurrent_Execute); } }
 
-    private void PreserveCurrent_Execute(DialogContext window)
+    private void PreserveCurrent_Execute(ICommandRunner window)
     {
         if (window != null)
         {
@@ -42,7 +44,7 @@ internal sealed class ScheduleChoiceViewModel : INotifyPropertyChanged
     /// Only this path sets the flag. Closing the dialog any other way leaves IsRebuildRequested
     /// false.
     /// </summary>
-    private void RebuildAll_Execute(DialogContext wd)
+    private void RebuildAll_Execute(ICommandRunner wd)
     {
         _rebuildAll = true;
         if (wd != null)

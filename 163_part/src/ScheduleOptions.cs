@@ -6,6 +6,8 @@ using PlantingAreaSchedule.Common;
 
 #endregion
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Holds immutable schedule choices. The visible field list is kept by reference, not copied.
 /// </summary>

@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal sealed class ScheduleSettings
 {
     private IList<EnvScheduleFieldType> checkedTypes;

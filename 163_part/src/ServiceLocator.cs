@@ -5,6 +5,8 @@ using PlantingAreaSchedule.Entities.FindMyHostDefinerNS.VisibilityDefinerNS.Revi
 using PlantingAreaSchedule.Entities.FindMyHostDefinerNS.VisibilityDefinerNS.RevitExporterNS.ExporterFactoryNS;
 using PlantingAreaSchedule.Entities.MeshToSolidCreatorNS;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// A process-wide singleton. The container is built and registered once, on first access, in a
 /// thread-safe way through Lazy.
@@ -27,45 +29,54 @@ internal sealed class ServiceLocator
         }
 
         /// <summary>
+        /// The container's instance of T: how the application's start, its command and its windows
+        /// reach the registered classes.
+        /// </summary>
+        public static T GetService<T>()
+        {
+            return Lazy.Value.Resolve<T>();
+        }
+
+        /// <summary>
         /// Registrations without a lifetime manager resolve a new instance on every Resolve call.
         /// The ones with ContainerControlledLifetimeManager are shared for the container's life.
-        /// IParameterMap in particular must stay shared, because the element ids it resolves in
+        /// IElementProcessor in particular must stay shared, because the element ids it resolves in
         /// Initialize are cached in that instance.
         /// </summary>
         private void RegisterTypes()
         {
-            _unityContainer.RegisterType<ISettingsLauncher, SettingsWindowLauncher>();
-            _unityContainer.RegisterType<ScheduleCommandBase, PlantingScheduleBuilder>();
+            _unityContainer.RegisterType<IContextProvider, SettingsWindowLauncher>();
+            _unityContainer.RegisterType<IScheduleModeApplier, PlantingScheduleBuilder>();
             // Shared so the ids resolved in Initialize and ResolveThumbnailParameter are seen by
             // every consumer.
-            _unityContainer.RegisterType<IParameterMap, PlantingFieldResolver>(new ContainerControlledLifetimeManager());
-            _unityContainer.RegisterType<DialogLauncherBase, FinalMessageLauncher>();
+            _unityContainer.RegisterType<IElementProcessor, PlantingFieldResolver>(new ContainerControlledLifetimeManager());
+            _unityContainer.RegisterType<IScheduleActionRunner, FinalMessageLauncher>();
             _unityContainer.RegisterType<ApplicationBase, VersionChecker>(new ContainerControlledLifetimeManager());
             // Shared so the version Guid set in Initialize persists for later reads and writes.
-            _unityContainer.RegisterType<StoreBase, ExtensibleStorageRepository>(new ContainerControlledLifetimeManager());
-            _unityContainer.RegisterType<ILocalizer, LocalizationManager>(new ContainerControlledLifetimeManager());
-            _unityContainer.RegisterType<IPlantingScheduleBuilder, PlantingScheduleBuilder2>();
-            _unityContainer.RegisterType<IChoiceStore, RegistrySettingsStore>();
-            _unityContainer.RegisterType<IRecreatePrompt, RecreateImagesPrompt>();
-            _unityContainer.RegisterType<SettingsStorageBase, SettingsStorage>();
-            _unityContainer.RegisterType<ILogger, TextAccumulator>();
-            _unityContainer.RegisterType<ISettingsMap, SettingsMapStorage>();
-            _unityContainer.RegisterType<CopierBase, ElementTypeCopier>();
-            _unityContainer.RegisterType<ICopyContext, MaterialOperation>();
-            _unityContainer.RegisterType<ITypeCopyService, ElementTypeMapper>();
-            _unityContainer.RegisterType<IElementCleaner, TypeScheduleCleaner>();
-            _unityContainer.RegisterType<IPlantMixScheduleUpdater, PlantMixScheduleUpdater>();
-            _unityContainer.RegisterType<IElementUidStore, ElementUidStore>();
+            _unityContainer.RegisterType<IScheduleStore, ExtensibleStorageRepository>(new ContainerControlledLifetimeManager());
+            _unityContainer.RegisterType<ITextTranslator, LocalizationManager>(new ContainerControlledLifetimeManager());
+            _unityContainer.RegisterType<IScheduleFinder, PlantingScheduleBuilder2>();
+            _unityContainer.RegisterType<IStateHolder, RegistrySettingsStore>();
+            _unityContainer.RegisterType<IRunPrecondition, RecreateImagesPrompt>();
+            _unityContainer.RegisterType<IElementStateStore, SettingsStorage>();
+            _unityContainer.RegisterType<ITitleSetter, TextAccumulator>();
+            _unityContainer.RegisterType<IKeyValueStore, SettingsMapStorage>();
+            _unityContainer.RegisterType<IElementTypeCopier, ElementTypeCopier>();
+            _unityContainer.RegisterType<ITypeCopier, MaterialOperation>();
+            _unityContainer.RegisterType<ITypeSetProcessor, ElementTypeMapper>();
+            _unityContainer.RegisterType<IElementBatchUpdater, TypeScheduleCleaner>();
+            _unityContainer.RegisterType<IMessagePresenter, PlantMixScheduleUpdater>();
+            _unityContainer.RegisterType<IElementFinder, ElementUidStore>();
             _unityContainer.RegisterType<ExtractorBase, SolidGeometryExtractor>();
             _unityContainer.RegisterType<IVisibilityDefiner, VisibilityDefiner>();
-            _unityContainer.RegisterType<IVisibleReferenceProvider, VisibleReferenceProvider>();
+            _unityContainer.RegisterType<IReferenceCollector, VisibleReferenceProvider>();
             _unityContainer.RegisterType<IHostElementsCollector, RevitExporterHostElementCollector>();
             _unityContainer.RegisterType<IMeshToSolidCreator, MeshToSolidCreator>();
             _unityContainer.RegisterType<IExporterFactory, ExporterFactory>();
-            _unityContainer.RegisterType<IThumbnailJob, FamilyThumbnailJob>();
-            _unityContainer.RegisterType<IScheduleRefresher, ColumnWidthAdjuster>();
+            _unityContainer.RegisterType<IStartupHandler, FamilyThumbnailJob>();
+            _unityContainer.RegisterType<IScheduleProcessor, ColumnWidthAdjuster>();
             _unityContainer.RegisterType<IElementTagger, UniqueIdStorage>();
             _unityContainer.RegisterType<ActionPromptBase, PromptRebuildOrCreate>();
-            _unityContainer.RegisterType<ILicensedApplication, LicenseGuardedApplication>();
+            _unityContainer.RegisterType<IStartable, LicenseGuardedApplication>();
         }
     }

@@ -4,7 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-internal sealed class SettingsMapStorage : ISettingsMapStorage
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
+internal sealed class SettingsMapStorage : IKeyValueStore
 {
     /// <summary>
     /// A single DataStorage element in the document holds all settings as one string-to-string map

@@ -6,10 +6,12 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 
 #endregion
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Keeps ScheduleSettings as one JSON string field in a DataStorage element found by schema GUID.
 /// </summary>
-internal sealed class SettingsStorage : SettingsStorageBase
+internal sealed class SettingsStorage : IElementStateStore
 {
     private System.Guid _schemaGuid = new System.Guid(StringDecoder.xy(-934435407));
 

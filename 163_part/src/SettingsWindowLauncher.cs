@@ -3,17 +3,19 @@ using PlantingAreaSchedule.Entities.SettingsWindowNS.MVVM.View;
 using System.Windows;
 using System.Windows.Interop;
 
-internal sealed class SettingsWindowLauncher : ISettingsWindowLauncher
-{
-    private readonly SettingsStorageBase settingsStorage;
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
 
-    public SettingsWindowLauncher(SettingsStorageBase settingsStorage) => this.settingsStorage = settingsStorage;
+internal sealed class SettingsWindowLauncher : IContextProvider
+{
+    private readonly IElementStateStore settingsStorage;
+
+    public SettingsWindowLauncher(IElementStateStore settingsStorage) => this.settingsStorage = settingsStorage;
 
     public ScheduleOptions ShowSettings(UIApplication uiApplication)
     {
         // The window is bound to settings loaded from the active document, so an active document
         // is required.
-        ScheduleOptionsViewModel settingsWindowViewModel = new ScheduleOptionsViewModel(this.settingsStorage.Load(uiApplication.ActiveUIDocument.Document));
+        ScheduleOptionsViewModel settingsWindowViewModel = new ScheduleOptionsViewModel(this.settingsStorage.LoadSettings(uiApplication.ActiveUIDocument.Document));
         SettingsWindowView settingsWindowView = new SettingsWindowView()
         {
             DataContext = (object) settingsWindowViewModel

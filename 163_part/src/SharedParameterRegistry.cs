@@ -6,6 +6,8 @@ using PlantingAreaSchedule.Common;
 using PlantingAreaSchedule.Enums;
 using Line = Autodesk.Revit.DB.Line;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Maps the fixed set of shared plant parameters, keyed 1 to 100, to their element ids in one
 /// document.

@@ -5,6 +5,8 @@ using Autodesk.Revit.DB;
 using PlantingAreaSchedule.Entities.FindMyHostDefinerNS.VisibilityDefinerNS.RevitExporterNS;
 using PlantingAreaSchedule.Entities.MeshToSolidCreatorNS;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 sealed class SolidGeometryExtractor : ExtractorBase
 {
   readonly IMeshToSolidCreator meshToSolidCreator;
@@ -141,7 +143,7 @@ sealed class SolidGeometryExtractor : ExtractorBase
       IList<ElementViewBounds> sourceElements,
       IList<ElementViewBounds> targetElements)
   {
-    var boundingBoxes = sourceElements.Concat(targetElements).Select(element => element.BoundingBox)
+    var boundingBoxes = sourceElements.Concat(targetElements).Select(element => element.GetBoundingBox())
         .Where(boundingBox => boundingBox is not null)
         .ToList();
 
@@ -436,7 +438,7 @@ sealed class SolidGeometryExtractor : ExtractorBase
   bool IsTopographySurface(Element element)
   {
     return element is Autodesk.Revit.DB.Architecture.TopographySurface ||
-        (application.IsToposoildExportAvailable() &&
+        (application.SupportsToposolid() &&
         IsToposolid(element));
   }
 
@@ -472,7 +474,7 @@ sealed class SolidGeometryExtractor : ExtractorBase
       Element element,
       Transform transform)
   {
-    if (application.IsToposoildExportAvailable() &&
+    if (application.SupportsToposolid() &&
         IsElementToposolid(element))
     {
       return GetMeshesFromToposolid(element, transform);

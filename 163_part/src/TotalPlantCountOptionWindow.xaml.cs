@@ -1,9 +1,9 @@
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using FamilyThumbnail.Enums;
 using PlantingAreaSchedule.Common;
-using PlantingAreaSchedule.Common.Entities;
+
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
 
 internal sealed partial class ScheduleOptionsViewModel : INotifyPropertyChanged
 {
@@ -47,19 +47,19 @@ internal sealed partial class ScheduleOptionsViewModel : INotifyPropertyChanged
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 
-    public RelayCommand<DialogContext> CancelCommand
+    public GenericRelayCommand<ICommandRunner> CancelCommand
     {
         // Each get builds a new command object.
-        get { return new RelayCommand<DialogContext>(OnCancelClick); }
+        get { return new GenericRelayCommand<ICommandRunner>(OnCancelClick); }
     }
 
-    public RelayCommand<DialogContext> OkCommand
+    public GenericRelayCommand<ICommandRunner> OkCommand
     {
-        get { return new RelayCommand<DialogContext>(OnOkClick); }
+        get { return new GenericRelayCommand<ICommandRunner>(OnOkClick); }
     }
 
 
-    private void OnOkClick(DialogContext obj)
+    private void OnOkClick(ICommandRunner obj)
     {
         // Set before closing so BuildSettings can tell OK apart from Cancel or closing the window.
         WasSelected = true;
@@ -69,7 +69,7 @@ internal sealed partial class ScheduleOptionsViewModel : INotifyPropertyChanged
         }
     }
 
-    private void OnCancelClick(DialogContext obj)
+    private void OnCancelClick(ICommandRunner obj)
     {
         if (obj != null)
         {

@@ -3,12 +3,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Prepares a target document before copying. It deletes all materials and, for each handled
 /// category, keeps only one type.
 /// </summary>
 internal sealed class TypeScheduleCleaner
-    : IElementCleaner
+    : IElementBatchUpdater
 {
     private readonly ApplicationBase _application;
     public TypeScheduleCleaner(ApplicationBase application)

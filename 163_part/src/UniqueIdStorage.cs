@@ -5,6 +5,8 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 
 #endregion
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Tags an element by writing its own UniqueId into an entity, and the filter then identifies
 /// tagged elements by schema GUID alone.

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal sealed class UniqueNameGenerator
 {
     public string GenerateUniqueName( string name, HashSet<string> existingNames )

@@ -5,6 +5,8 @@ using Autodesk.Revit.ApplicationServices;
 
 #endregion
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal sealed class VersionChecker : ApplicationBase
 {
     private bool _canUse2023APIs;
@@ -14,7 +16,7 @@ internal sealed class VersionChecker : ApplicationBase
     /// Sets the API flags from the host's VersionNumber. A value that does not parse leaves both
     /// flags false on the first call.
     /// </summary>
-    public void __n9d49d9e8face3df6931137c2(ControlledApplication controlledApp)
+    public void Initialize(ControlledApplication controlledApp)
     {
         // Only the 2023 flag is reset here, so a failed parse after an earlier success keeps the
         // older 2022 flag.
@@ -39,7 +41,7 @@ internal sealed class VersionChecker : ApplicationBase
         return result;
     }
 
-    public bool __n9d49d9e8face3df6931137c2()
+    public bool SupportsToposolid()
     {
         return _canUse2023APIs;
     }

@@ -2,11 +2,13 @@ using Autodesk.Revit.DB;
 using PlantingAreaSchedule.Entities.FindMyHostDefinerNS.VisibilityDefinerNS;
 using System.Collections.Generic;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// A thin pass-through: visibility comes from the definer and reference filtering from the
 /// extractor, with nothing added on top.
 /// </summary>
-internal sealed class VisibleReferenceProvider : IVisibleReferenceProvider
+internal sealed class VisibleReferenceProvider : IReferenceCollector
 {
     private readonly IVisibilityDefiner visibilityDefiner;
     private readonly ExtractorBase referenceExtractor;
@@ -31,6 +33,6 @@ internal sealed class VisibleReferenceProvider : IVisibleReferenceProvider
       IList<Reference> references,
       IList<Reference> hostReferences)
     {
-        return this.referenceExtractor.FilterReferences(document, viewId, references, hostReferences);
+        return this.referenceExtractor.ResolveReferences(document, viewId, references, hostReferences);
     }
 }

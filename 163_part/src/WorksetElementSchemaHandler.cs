@@ -11,11 +11,13 @@ using Autodesk.Revit.UI;
 using Newtonsoft.Json;
 using PlantingAreaSchedule.Entities.RecreateImagesMessageNS.MVVM.View;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Stores string settings on one DataStorage element, under a schema whose Guid depends on the
 /// Revit version. Data written under one Guid is not found under the other.
 /// </summary>
-internal sealed class ExtensibleStorageRepository : StoreBase
+internal sealed class ExtensibleStorageRepository : IScheduleStore
     {
         private Schema _schema;
 
@@ -191,11 +193,11 @@ internal sealed class ExtensibleStorageRepository : StoreBase
             dataStorage.SetEntity(entity);
         }
     }
-internal sealed class RecreateImagesPrompt : IRecreatePrompt
+internal sealed class RecreateImagesPrompt : IRunPrecondition
     {
-        private readonly IChoiceStore _choiceStore;
+        private readonly IStateHolder _choiceStore;
 
-        public RecreateImagesPrompt(IChoiceStore choiceStore)
+        public RecreateImagesPrompt(IStateHolder choiceStore)
         {
             _choiceStore = choiceStore;
         }

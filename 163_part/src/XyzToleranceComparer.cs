@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 ///     座標許容差比較
 /// </summary>

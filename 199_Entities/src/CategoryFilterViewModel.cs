@@ -1,5 +1,7 @@
 using System.ComponentModel;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal sealed partial class CategoryFilterViewModel : INotifyPropertyChanged
 {
     #region Fields

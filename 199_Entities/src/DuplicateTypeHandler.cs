@@ -1,5 +1,7 @@
 using Autodesk.Revit.DB;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Imported types whose names clash reuse the project's existing type, so no duplicate type is
 /// created.

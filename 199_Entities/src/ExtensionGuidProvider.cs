@@ -1,5 +1,7 @@
 using System;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Holds the extension GUID for the key-value store.
 /// </summary>

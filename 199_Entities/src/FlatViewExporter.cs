@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB;
 using PlantingAreaSchedule.Entities.FindMyHostDefinerNS.VisibilityDefinerNS.RevitExporterNS;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// 2D export context. Each element's start defers to the shared filter decision by element id,
 /// while edges and silhouettes always continue.

@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Input;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Typed command. The parameter is cast to T, so a parameter of another type throws an
 /// InvalidCastException when the command is checked or run.

@@ -1,7 +1,9 @@
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface ICommandRunner
 {
     /// <summary>
-    /// Single entry point for running a command.
+    /// The dialog that a command of its view model closes.
     /// </summary>
-    void Execute();
+    void Close();
 }

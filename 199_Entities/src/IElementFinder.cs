@@ -1,14 +1,18 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface IElementFinder
 {
     /// <summary>
-    /// Attaches mix schedule info to an element.
+    /// Stores the mix record on an element.
     /// </summary>
-    void Annotate(Element element, MixScheduleInfo info);
+    void Save(Element element, MixRecord info);
 
-    IList<Element> FindByName(Document doc, string name);
+    IList<Element> FindElements(Document doc, string name);
 
-    ElementFilter BuildFilter();
+    ElementFilter GetFilter();
+
+    MixRecord Load(Element element);
 }

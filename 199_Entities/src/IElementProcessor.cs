@@ -1,32 +1,39 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using PlantingAreaSchedule.Common;
+
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
 
 internal interface IElementProcessor
 {
     /// <summary>
-    /// Prepare is called with the document before IsReady and Process are used.
+    /// Initialize is called with the document before the other members are used.
     /// </summary>
-    void Prepare(Document doc);
+    void Initialize(Document doc);
 
-    bool IsReady();
+    bool AreFieldsResolvable();
 
-    bool IsApplicable(Element element);
+    bool HasPlantMix(Element element);
 
-    ElementId GetTargetId(TargetOption option);
+    ElementId GetParameterId(EnvScheduleFieldType option);
 
-    bool IsExcluded(Element element);
+    bool HasFamilyThumbnail(Element element);
 
     /// <summary>
-    /// Applies data from the source element to the target element, with a list of related element
-    /// ids.
+    /// Copies parameter values from the source element to the target element, except the listed
+    /// parameter ids.
     /// </summary>
-    void Process(Element source, Element target, IList<ElementId> elementIds);
+    void CopyParameters(Element source, Element target, IList<ElementId> elementIds);
 
     /// <summary>
-    /// Clears prepared state so the processor can be used again, and HasChanges reports whether
-    /// anything was changed.
+    /// Looks the thumbnail parameter up again once thumbnails exist; AreThumbnailFieldsResolvable
+    /// reports whether the fields every schedule needs are in the document.
     /// </summary>
-    void Reset(Document doc);
+    void ResolveThumbnailParameter(Document doc);
 
-    bool HasChanges();
+    bool AreThumbnailFieldsResolvable();
+
+    bool HasScheduleRow(int seqNumber);
+
+    ElementId GetScheduleRowId(int seqNumber);
 }

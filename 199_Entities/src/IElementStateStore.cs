@@ -1,14 +1,16 @@
 using Autodesk.Revit.DB;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface IElementStateStore
 {
     /// <summary>
     /// Saves a snapshot of element state into the document.
     /// </summary>
-    void SaveState(Document doc, StateSnapshot snapshot);
+    void SaveSettings(Document doc, ScheduleSettings snapshot);
 
     /// <summary>
-    /// Reads back the snapshot that SaveState stored in the document.
+    /// Reads back the snapshot that SaveSettings stored in the document.
     /// </summary>
-    StateSnapshot LoadState(Document doc);
+    ScheduleSettings LoadSettings(Document doc);
 }

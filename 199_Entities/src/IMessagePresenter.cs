@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using Autodesk.Revit.UI;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface IMessagePresenter
 {
     /// <summary>
-    /// Shows the collected messages to the user.
+    /// Brings the schedules of the listed mixes into line with the mixes.
     /// </summary>
-    void ShowMessages(UIApplication uiApp, IList<string> messages);
+    void UpdateSchedules(UIApplication uiApp, IList<string> messages);
 }

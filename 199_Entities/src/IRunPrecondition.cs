@@ -1,9 +1,11 @@
 using Autodesk.Revit.UI;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface IRunPrecondition
 {
     /// <summary>
-    /// Returns false when the command must not run for the current application state.
+    /// Asks (or answers from the stored choice) whether existing images are created again.
     /// </summary>
-    bool CanRun(UIApplication uiApp);
+    bool ShowRecreateImagesPrompt(UIApplication uiApp);
 }

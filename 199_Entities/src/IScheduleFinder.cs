@@ -2,10 +2,12 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface IScheduleFinder
 {
     /// <summary>
-    /// Looks up schedule views whose names are in the given list.
+    /// Creates one schedule per listed mix.
     /// </summary>
-    IList<ViewSchedule> FindSchedules(UIApplication uiApp, IList<string> names);
+    IList<ViewSchedule> CreateSchedules(UIApplication uiApp, IList<string> names);
 }

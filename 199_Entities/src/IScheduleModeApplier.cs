@@ -1,9 +1,11 @@
 using Autodesk.Revit.UI;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface IScheduleModeApplier
 {
     /// <summary>
     /// Applies the selected mode using a context made earlier.
     /// </summary>
-    void ApplyScheduleMode(UIApplication uiApp, ScheduleContext context, ScheduleMode mode);
+    void Execute(UIApplication uiApp, ScheduleOptions context, ScheduleMode mode);
 }

@@ -1,9 +1,11 @@
 using Autodesk.Revit.DB;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface IScheduleProcessor
 {
     /// <summary>
     /// Processes one schedule view.
     /// </summary>
-    void ProcessSchedule(ViewSchedule schedule);
+    void RefreshSchedule(ViewSchedule schedule);
 }

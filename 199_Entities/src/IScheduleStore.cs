@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface IScheduleStore
 {
     /// <summary>
@@ -13,10 +15,10 @@ internal interface IScheduleStore
     /// <summary>
     /// Loads planting area settings records stored in the document.
     /// </summary>
-    IList<PlantingAreaSettings> LoadRecords(Document doc);
+    IList<PlantingSettings> GetPlantingInformationsFromDataStorage(Document doc);
 
     /// <summary>
     /// Writes the records to the document.
     /// </summary>
-    void SaveRecords(Document doc, IList<PlantingAreaSettings> records);
+    void SetPlantingInformationToDataStorage(Document doc, IList<PlantingSettings> records);
 }

@@ -1,9 +1,11 @@
 using Autodesk.Revit.UI;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface IStartupHandler
 {
     /// <summary>
-    /// Called with the Revit UI application at startup.
+    /// Creates the family thumbnails of the planting types.
     /// </summary>
-    void OnStartup(UIApplication uiApp);
+    void Run(UIApplication uiApp);
 }

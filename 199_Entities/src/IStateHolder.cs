@@ -1,9 +1,11 @@
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface IStateHolder
 {
     /// <summary>
     /// Gets and sets the shared schedule state.
     /// </summary>
-    ScheduleState GetState();
+    PromptChoice ReadStoredMode();
 
-    void SetState(ScheduleState state);
+    void WriteStoredMode(PromptChoice state);
 }

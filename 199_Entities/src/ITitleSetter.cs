@@ -1,7 +1,13 @@
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface ITitleSetter
 {
     /// <summary>
-    /// Sets the displayed window title.
+    /// Collects the lines of a run's messages; GetText returns them since the last Clear.
     /// </summary>
-    void SetTitle(string title);
+    void Clear();
+
+    void AppendLine(string line);
+
+    string GetText();
 }

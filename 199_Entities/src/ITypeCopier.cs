@@ -1,12 +1,18 @@
 using Autodesk.Revit.DB;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface ITypeCopier
 {
     /// <summary>
-    /// Copies element types from one document into another, and Finish is called after the copying
-    /// is done.
+    /// Prepares copied layered types: Initialize takes the types and documents before the other
+    /// members are called.
     /// </summary>
-    void CopyTypes(Document sourceDoc, ElementType[] types, Document targetDoc);
+    void Initialize(Document sourceDoc, ElementType[] types, Document targetDoc);
 
-    void Finish();
+    bool IsUpdateRequired();
+
+    void RenameConflictingElements();
+
+    void AssignDefaultMaterials();
 }

@@ -1,12 +1,15 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal interface ITypeSetProcessor
 {
     /// <summary>
-    /// SelectTypes picks types by name, and CopyTypesTo transfers them to the target document.
+    /// GetMainEnvironmentType picks the stored types by name, and CloneEachType records the copied
+    /// types under their names.
     /// </summary>
-    void CopyTypesTo(Document sourceDoc, IList<string> typeNames, ElementType[] types, Document targetDoc);
+    void CloneEachType(Document sourceDoc, IList<string> typeNames, ElementType[] types, Document targetDoc);
 
-    ElementType[] SelectTypes(Document doc, IList<string> typeNames);
+    ElementType[] GetMainEnvironmentType(Document doc, IList<string> typeNames);
 }

@@ -2,6 +2,8 @@ using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using PlantingAreaSchedule.Entities.MeshToSolidCreatorNS;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal sealed partial class MeshToSolidCreator : IMeshToSolidCreator
 {
     #region Constructors

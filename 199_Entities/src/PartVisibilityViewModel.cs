@@ -1,6 +1,8 @@
 using System.ComponentModel;
 using System.Windows;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal sealed partial class PartVisibilityViewModel : INotifyPropertyChanged
 {
     private bool _HasChanges;

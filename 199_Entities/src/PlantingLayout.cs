@@ -1,3 +1,5 @@
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal enum PlantingLayout
 {
     /// <summary>

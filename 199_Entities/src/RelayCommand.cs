@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Input;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Untyped command; a null canExecute means it can always run.
 /// </summary>

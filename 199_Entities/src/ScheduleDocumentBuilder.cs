@@ -1,5 +1,7 @@
 using Autodesk.Revit.ApplicationServices;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Builds schedule documents by setting titles, processing type sets, batch-updating elements and
 /// copying types. The application is set per run.

@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Finds and exports schedules, using the stored schedule data, the element finder and the shared
 /// plant schedule settings. The document and UI application are set per run.

@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Applies schedule mode and fields. It depends on the translator, startup handler, action runner,
 /// formatter and processor, together with the layout options and plant schedule settings. The UI

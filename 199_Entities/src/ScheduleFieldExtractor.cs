@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Extracts schedule fields for messages shown to the user, reading stored schedule data through
 /// the store and element finder. The document and UI application are set per run.

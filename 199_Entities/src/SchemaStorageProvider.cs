@@ -2,6 +2,8 @@ using NordeZa.Resources.Localizations;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Extensible storage provider. The schema GUIDs identify stored data, so changing them loses
 /// access to data already saved in models.

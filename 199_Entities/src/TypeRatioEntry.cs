@@ -1,3 +1,5 @@
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// One plant type's share in a mix, given both as an amount and as a percent.
 /// </summary>

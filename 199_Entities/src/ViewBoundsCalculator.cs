@@ -1,6 +1,8 @@
 using System.Drawing;
 using Autodesk.Revit.DB;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 internal sealed partial class ViewBoundsCalculator
 {
     private readonly Reference _reference;

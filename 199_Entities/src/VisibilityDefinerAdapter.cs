@@ -1,5 +1,7 @@
 using PlantingAreaSchedule.Entities.FindMyHostDefinerNS.VisibilityDefinerNS;
 
+namespace PlantingAreaSchedule; // the planting area schedule's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Collects references through the visibility definer, using the options given at construction.
 /// </summary>

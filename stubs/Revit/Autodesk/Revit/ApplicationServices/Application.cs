@@ -9,6 +9,7 @@ namespace Autodesk.Revit.ApplicationServices
     public class Application
     {
         private int _newFamilyCount;
+        private int _newProjectCount;
 
         /// <summary>Stand-in only: the rendering assets the host ships.</summary>
         public IList<Asset> Assets { get; } = new List<Asset>();
@@ -50,6 +51,14 @@ namespace Autodesk.Revit.ApplicationServices
             string title = "Family" + (++_newFamilyCount);
             var document = new Document(this) { IsFamilyDocument = true, Title = title, OwnerFamily = new Family { Name = title } };
             document.ActiveView = document.AddElement(new ViewPlan { Name = "Ref. Level" });
+            Documents.Add(document);
+            return document;
+        }
+
+        /// <summary>A new, empty project document.</summary>
+        public Document NewProjectDocument(UnitSystem unitSystem)
+        {
+            var document = new Document(this) { Title = "Project" + (++_newProjectCount) };
             Documents.Add(document);
             return document;
         }

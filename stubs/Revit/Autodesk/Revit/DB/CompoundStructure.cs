@@ -27,6 +27,8 @@ namespace Autodesk.Revit.DB
 
         public double GetLayerWidth(int layerIdx) => _layers[layerIdx].Width;
 
+        public ElementId GetMaterialId(int layerIdx) => _layers[layerIdx].MaterialId;
+
         /// <summary>1/32 inch, in feet.</summary>
         public static double GetMinimumLayerThickness() => 1.0 / 384;
 
@@ -39,6 +41,8 @@ namespace Autodesk.Revit.DB
         public int LayerCount => _layers.Count;
 
         public void SetLayerWidth(int layerIdx, double width) => _layers[layerIdx].Width = width;
+
+        public void SetMaterialId(int layerIdx, ElementId materialId) => _layers[layerIdx].MaterialId = materialId;
 
         public int StructuralMaterialIndex { get; set; } = -1;
 

@@ -11,5 +11,8 @@ namespace Autodesk.Revit.DB
             Name = definition.Name;
         }
         public Guid GuidValue => _definition.GUID;
+
+        public static SharedParameterElement Lookup(Document document, Guid guid) =>
+            System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<SharedParameterElement>(document.Elements), p => p.GuidValue == guid);
     }
 }

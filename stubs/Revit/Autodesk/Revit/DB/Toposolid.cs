@@ -63,6 +63,9 @@ namespace Autodesk.Revit.DB
 
         public SlabShapeEditor GetSlabShapeEditor() => GetSlabShapeEditorOfHost();
 
+        /// <summary>The toposolid this one was divided from, or none.</summary>
+        public ElementId HostTopoId { get; set; } = ElementId.InvalidElementId;
+
         /// <summary>Whether the toposolid may be edited (its shape is not driven by something else).</summary>
         public bool IsModifiable { get; set; } = true;
 
