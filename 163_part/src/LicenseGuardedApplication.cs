@@ -87,7 +87,7 @@ internal sealed class LicenseGuardedApplication : IStartable
         // 使用条件を満たしていない場合警告を表示して終了
         if ( !IsSuitablePropertiesInternal())
         {
-            // Every early exit cancels the license session, so only a run that reaches Fire sends
+            // Every early exit cancels the license session, so only a run that reaches Execute sends
             // the Run and Finish notices.
             ShowInvalidPropertiesError();
             CancelLicenseManager();
@@ -111,7 +111,7 @@ internal sealed class LicenseGuardedApplication : IStartable
         // 認証済みの場合は処理を実行
         OnLicenseRun();
 
-        // Run is sent before the command fires. Finish is reached only if Fire returns without
+        // Run is sent before the command fires. Finish is reached only if Execute returns without
         // throwing; otherwise the outer catch cancels.
         scheduleCommand.Execute(UiApplication, Options, CreateOption);
 
