@@ -10,4 +10,13 @@ run_dir=$(mktemp -d)
 trap 'rm -rf "$run_dir"' EXIT
 export TMPDIR="$run_dir" MONO_REGISTRY_PATH="$run_dir/registry"
 # Tests run one at a time: windows, host events and registered schemas are shared by the whole process.
-xvfb-run -a mono "$runner" tests/bin/Release/net48/EnvLoader.Tests.dll -noshadow -parallel none -xml tests/TestResults/results.xml "$@"
+tests=tests/bin/Release/net48/EnvLoader.Tests.dll
+if [ $# -gt 0 ]; then
+  xvfb-run -a mono "$runner" $tests -noshadow -parallel none -xml tests/TestResults/results.xml "$@"
+  exit
+fi
+# The updater's tests time its polling form: they run in a process of their own, before the rest.
+rm -f tests/TestResults/*.xml
+xvfb-run -a mono "$runner" $tests -noshadow -class Updtr.Tests.UpdaterTests -xml tests/TestResults/updater.xml; rc=$?
+xvfb-run -a mono "$runner" $tests -noshadow -parallel none -noclass Updtr.Tests.UpdaterTests -xml tests/TestResults/results.xml || rc=1
+exit $rc
