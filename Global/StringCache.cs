@@ -9,6 +9,8 @@ internal static class StringCache
 
     internal static string GetFunctionLabel(int key) => "#" + key;
 
+    internal static string dr(int key) => "#" + key;
+
     internal static string GetString(int key) => "#" + key;
 
     internal static string ib(int key) => "#" + key;

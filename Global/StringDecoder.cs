@@ -6,6 +6,11 @@ internal static class StringDecoder
 		return "#" + key;
 	}
 
+	internal static string Decode(string key)
+	{
+		return "#" + key;
+	}
+
 	internal static string ce(int key)
 	{
 		return "#" + key;
@@ -17,6 +22,11 @@ internal static class StringDecoder
 	}
 
 	internal static string jb(int key)
+	{
+		return "#" + key;
+	}
+
+	internal static string xy(int key)
 	{
 		return "#" + key;
 	}

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using ComboBox = System.Windows.Forms.ComboBox; // the host's Autodesk.Revit.UI has a ComboBox too
 using Form = System.Windows.Forms.Form;
 using Point = System.Drawing.Point;
 

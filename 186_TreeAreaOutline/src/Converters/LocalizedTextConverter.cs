@@ -5,6 +5,8 @@ using TreeAreaOutline;
 
 namespace Converters
 {
+  using LocalizationHelper = TreeAreaOutline.LocalizationHelper; // inside the namespace: a global LocalizationHelper is in the build too
+
   internal sealed class LocalizedTextConverter : IValueConverter
   {
 

@@ -26,6 +26,9 @@ public class RhimoImportCommand : IExternalCommand, IExternalApplication
 {
     public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
     {
+        if (!CheckLicense(commandData.Application))
+            return Result.Failed;
+
         try
         {
             Assembly.Load("System.Net");
@@ -54,7 +57,7 @@ public class RhimoImportCommand : IExternalCommand, IExternalApplication
         RibbonPanel ribbonPanel = application.CreateRibbonPanel("Сivil data");
 
         PushButtonData pushButtonData =
-            new PushButtonData("RevitLinesImport", "Сivil data", Assembly.GetExecutingAssembly().Location, "RhinoImport.ExternalCommands.RhimoImportCommand");
+            new PushButtonData("RevitLinesImport", "Сivil data", Assembly.GetExecutingAssembly().Location, "RhimoImport.ExternalCommands.RhimoImportCommand");
         pushButtonData.ToolTip = "d";
 
 
@@ -81,7 +84,7 @@ public class RhimoImportCommand : IExternalCommand, IExternalApplication
 
         string UserHDDValue = System.Net.WebUtility.UrlEncode(UserId.GetHdd().ToString());
         string UserProcValue = System.Net.WebUtility.UrlEncode(UserId.GetProc());
-        string UserNameValue = System.Net.WebUtility.UrlEncode(Environment.UserName);
+        string UserNameValue = System.Net.WebUtility.UrlEncode(System.Environment.UserName);
 
 
         System.Net.WebClient wc = new System.Net.WebClient();

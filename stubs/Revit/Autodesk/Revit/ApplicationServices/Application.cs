@@ -9,6 +9,9 @@ namespace Autodesk.Revit.ApplicationServices
     public class Application
     {
         private int _newFamilyCount;
+        private int _newProjectCount;
+
+        public AddInId ActiveAddInId { get; set; } = new AddInId(new System.Guid("6d1f1c2a-0000-4000-8000-000000000082"));
 
         /// <summary>Stand-in only: the rendering assets the host ships.</summary>
         public IList<Asset> Assets { get; } = new List<Asset>();
@@ -19,9 +22,9 @@ namespace Autodesk.Revit.ApplicationServices
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs> DocumentChanged;
 
-        public IList<Document> Documents { get; } = new List<Document>();
-
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosingEventArgs> DocumentClosing;
+
+        public IList<Document> Documents { get; } = new List<Document>();
 
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral;
 
@@ -29,6 +32,9 @@ namespace Autodesk.Revit.ApplicationServices
         public event System.EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs> FailuresProcessing;
 
         public event System.EventHandler<Autodesk.Revit.DB.Events.FamilyLoadedIntoDocumentEventArgs> FamilyLoadedIntoDocument;
+
+        /// <summary>The folder of the family templates (none here).</summary>
+        public string FamilyTemplatePath { get; set; } = string.Empty;
 
         public IList<Asset> GetAssets(AssetType assetType) => Assets;
 
@@ -51,6 +57,14 @@ namespace Autodesk.Revit.ApplicationServices
             return document;
         }
 
+        /// <summary>A new, empty project document.</summary>
+        public Document NewProjectDocument(UnitSystem unitSystem)
+        {
+            var document = new Document(this) { Title = "Project" + (++_newProjectCount) };
+            Documents.Add(document);
+            return document;
+        }
+
         /// <summary>Opens a document saved to a file (the stand-in's file holds the document's title); a family file (.rfa) opens as a family document. A document already open from that file is handed back.</summary>
         public Document OpenDocumentFile(string modelPath)
         {
@@ -65,6 +79,13 @@ namespace Autodesk.Revit.ApplicationServices
             Documents.Add(document);
             return document;
         }
+
+        /// <summary>Stand-in only: raises DocumentClosing, as the host does before it closes a document.</summary>
+        public void RaiseDocumentClosing(Document document) => DocumentClosing?.Invoke(this, new Autodesk.Revit.DB.Events.DocumentClosingEventArgs(document));
+
+        /// <summary>Stand-in only: raises FamilyLoadedIntoDocument, as the host does after a family file is loaded into a document.</summary>
+        public void RaiseFamilyLoadedIntoDocument(Document document, string familyName, string familyPath) =>
+            FamilyLoadedIntoDocument?.Invoke(this, new Autodesk.Revit.DB.Events.FamilyLoadedIntoDocumentEventArgs(document, familyName, familyPath));
 
         public DefinitionFile OpenSharedParameterFile() => string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : DefinitionFile.Open(SharedParametersFilename);
         /// <summary>Stand-in only: raises FailuresProcessing with the given failures, as the host does when a transaction commits.</summary>

@@ -19,6 +19,9 @@ namespace Autodesk.Revit.DB
             _bindings.TryGetValue(definition, out var binding) && binding is ElementBinding e && (binding is TypeBinding) == (element is ElementType)
             && element.Category != null && e.Categories.Any(c => c.BuiltInCategory == element.Category.BuiltInCategory);
 
+        /// <summary>Stand-in only: the bound shared definition of the GUID, or null.</summary>
+        internal Definition DefinitionOf(System.Guid guid) => _bindings.Keys.OfType<ExternalDefinition>().FirstOrDefault(d => d.GUID == guid);
+
         /// <summary>Walks the bound definitions and their bindings.</summary>
         public DefinitionBindingMapIterator ForwardIterator() => new DefinitionBindingMapIterator(_bindings.ToList());
 
@@ -37,6 +40,19 @@ namespace Autodesk.Revit.DB
             _bindings[definition] = binding;
             if (definition is ExternalDefinition external && !_document.Elements.OfType<SharedParameterElement>().Any(s => s.GuidValue == external.GUID))
                 _document.AddElement(new SharedParameterElement(external));
+            return true;
+        }
+
+        /// <summary>Binds the definition anew (its categories replaced), binding it if it was not bound.</summary>
+        public bool ReInsert(Definition definition, Binding binding)
+        {
+            if (!_document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            if (definition == null)
+                return false;
+            if (!_bindings.ContainsKey(definition))
+                return Insert(definition, binding);
+            _bindings[definition] = binding;
             return true;
         }
 

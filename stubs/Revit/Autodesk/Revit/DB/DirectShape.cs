@@ -25,6 +25,10 @@ namespace Autodesk.Revit.DB
             ResetGeometry();
         }
 
+        /// <summary>Whether a direct shape may take the category: a built-in model category.</summary>
+        public static bool IsValidCategoryId(ElementId categoryId, Document document) =>
+            categoryId != null && categoryId.Value < 0 && Category.GetCategory(document, categoryId)?.CategoryType == CategoryType.Model;
+
         public DirectShapeOptions GetOptions() => _options;
 
         public void SetName(string name) => Name = name;
@@ -36,7 +40,7 @@ namespace Autodesk.Revit.DB
         /// <summary>Whether every object may be the shape of a direct shape (curves, points, solids, meshes and polylines).</summary>
         public bool IsValidShape(IList<GeometryObject> shape) => shape.All(x => x is Curve || x is Point || x is Solid || x is Mesh || x is PolyLine);
 
-        /// <summary>The shape for one kind of view; the stand-in keeps one shape for every view.</summary>
+        /// <summary>The shape in every kind of view: the stand-in draws no views, so the kind is not kept.</summary>
         public void SetShape(IList<GeometryObject> shape, DirectShapeTargetViewType targetViewType) => SetShape(shape);
 
         public void SetShape(IList<GeometryObject> shape)

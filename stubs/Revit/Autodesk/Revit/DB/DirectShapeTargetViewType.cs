@@ -1,9 +1,10 @@
-// Stand-in for the host (Revit API): the kinds of view a direct shape's geometry is for.
+// Stand-in for the host (Revit API): the views a direct shape is shown in.
 namespace Autodesk.Revit.DB
 {
     public enum DirectShapeTargetViewType
     {
         Default,
-        Plan
+        Plan,
+        DraftingView
     }
 }

@@ -12,6 +12,7 @@ namespace Autodesk.Revit.DB
         private BindingMap _bindings;
         private FamilyManager _familyManager;
         private long _nextId = 1;
+        private readonly Dictionary<Face, ElementId> _unpaintedMaterials = new Dictionary<Face, ElementId>();
         private Settings _settings;
 
         public Document() : this(new Application()) { }
@@ -53,10 +54,24 @@ namespace Autodesk.Revit.DB
 
         public Application Application { get; }
 
+        public bool Close() => Close(true);
+
         public bool Close(bool saveModified)
         {
             IsClosed = true;
             return true;
+        }
+
+        /// <summary>The detail curves become model curves of the same geometry, on the view's sketch plane (the curves keep their place).</summary>
+        public ModelCurveArray ConvertDetailToModelCurves(View view, DetailCurveArray detailCurves)
+        {
+            var result = new ModelCurveArray();
+            foreach (DetailCurve detailCurve in detailCurves)
+            {
+                Delete(detailCurve.Id);
+                result.Append(AddElement(new ModelCurve { GeometryCurve = detailCurve.GeometryCurve, Location = new LocationCurve(detailCurve.GeometryCurve) }));
+            }
+            return result;
         }
 
         /// <summary>The creation methods of the document.</summary>
@@ -73,6 +88,18 @@ namespace Autodesk.Revit.DB
 
         public Autodesk.Revit.Creation.Document Create => new Autodesk.Revit.Creation.Document(this);
 
+        /// <summary>Writes one picture to the options' file path (a PNG of the pixel size; the stand-in draws no model in it).</summary>
+        public void ExportImage(ImageExportOptions options)
+        {
+            var path = options.FilePath.EndsWith(".png", System.StringComparison.OrdinalIgnoreCase) ? options.FilePath : options.FilePath + ".png";
+            using (var bitmap = new System.Drawing.Bitmap(options.PixelSize, options.PixelSize))
+            using (var stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                System.IO.File.WriteAllBytes(path, stream.ToArray());
+            }
+        }
+
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             var deleted = new List<ElementId>();
@@ -81,6 +108,8 @@ namespace Autodesk.Revit.DB
                 _elements.Remove(elementId.Value);
                 element.Document = null;
                 deleted.Add(elementId);
+                foreach (var entity in _elements.Values.SelectMany(e => e.Entities))
+                    entity.ForgetElement(elementId);
             }
             return deleted;
         }
@@ -114,6 +143,10 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<ElementTypeGroup, ElementId> _defaultTypeIds = new Dictionary<ElementTypeGroup, ElementId>();
 
         /// <summary>The default type of the group: the one set with SetDefaultElementTypeId, else none.</summary>
+        /// <summary>The default family type of a category: its first family type in the document (invalid when it has none).</summary>
+        public ElementId GetDefaultFamilyTypeId(ElementId familyCategoryId) =>
+            _elements.Values.OfType<FamilySymbol>().FirstOrDefault(s => s.Category != null && s.Category.Id.Equals(familyCategoryId))?.Id ?? ElementId.InvalidElementId;
+
         public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => _defaultTypeIds.TryGetValue(defaultTypeId, out var id) ? id : ElementId.InvalidElementId;
 
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
@@ -124,7 +157,21 @@ namespace Autodesk.Revit.DB
 
         private Units _units = new Units();
 
+        /// <summary>The material painted on the face of the element (invalid when it is not painted).</summary>
+        public ElementId GetPaintedMaterial(ElementId elementId, Face face) => PaintedFaces.TryGetValue(face, out var materialId) ? materialId : ElementId.InvalidElementId;
+
+        /// <summary>The worksets of a workshared document; null for one that is not.</summary>
+        public WorksetTable GetWorksetTable() => IsWorkshared ? new WorksetTable(this) : null;
+
         public Units GetUnits() => _units;
+
+        /// <summary>Imports a 3DM file into the view as an import instance named after the file; the stand-in reads no 3DM geometry, so the instance holds none.</summary>
+        public ElementId Import(string file, ImportOptions3DM options, View pDBView)
+        {
+            if (!System.IO.File.Exists(file))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The file " + file + " does not exist.");
+            return AddElement(new ImportInstance { Name = System.IO.Path.GetFileName(file) }).Id;
+        }
 
         public bool IsClosed { get; private set; }
 
@@ -133,6 +180,9 @@ namespace Autodesk.Revit.DB
         public bool IsModifiable => OpenTransaction != null;
 
         public bool IsModified { get; internal set; }
+
+        /// <summary>Whether the face of the element was painted (and the paint not removed).</summary>
+        public bool IsPainted(ElementId elementId, Face face) => PaintedFaces.ContainsKey(face);
 
         public bool IsReadOnly { get; set; }
 
@@ -195,11 +245,25 @@ namespace Autodesk.Revit.DB
                 return LoadFamily(filename, out family);
             return familyLoadOptions != null && familyLoadOptions.OnFamilyFound(true, out _);
         }
+
+        /// <summary>Loads one type of a family file: the family (as LoadFamily) with a symbol of that name; false, and no symbol, when the file is not there.</summary>
+        public bool LoadFamilySymbol(string filename, string symbolName, IFamilyLoadOptions familyLoadOptions, out FamilySymbol symbol)
+        {
+            symbol = null;
+            if (!LoadFamily(filename, familyLoadOptions, out Family family) || family == null)
+                return false;
+            symbol = Elements.OfType<FamilySymbol>().FirstOrDefault(s => s.Family == family && s.Name == symbolName)
+                ?? AddElement(new FamilySymbol { Name = symbolName, Family = family, Category = family.FamilyCategory });
+            return true;
+        }
         internal Transaction OpenTransaction { get; set; }
 
         public Family OwnerFamily { get; set; }
 
         public BindingMap ParameterBindings => _bindings ?? (_bindings = new BindingMap(this));
+        /// <summary>Stand-in only: the worksets of a workshared document.</summary>
+        internal List<Workset> Worksets { get; } = new List<Workset>();
+
         public string PathName { get; set; } = string.Empty;
 
         /// <summary>The failures posted in the open transaction, handled when it commits.</summary>
@@ -215,8 +279,14 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>Paints the face of the element with the material (kept in PaintedFaces).</summary>
-        public void Paint(ElementId elementId, Face face, ElementId materialId) => PaintedFaces[face] = materialId;
+        /// <summary>Paints the face of the element with the material (kept in PaintedFaces): the face then reports it as its material.</summary>
+        public void Paint(ElementId elementId, Face face, ElementId materialId)
+        {
+            if (!PaintedFaces.ContainsKey(face))
+                _unpaintedMaterials[face] = face.MaterialElementId;
+            PaintedFaces[face] = materialId;
+            face.MaterialElementId = materialId;
+        }
 
         /// <summary>Stand-in only: the material painted on each face.</summary>
         internal Dictionary<Face, ElementId> PaintedFaces { get; } = new Dictionary<Face, ElementId>();
@@ -247,6 +317,13 @@ namespace Autodesk.Revit.DB
 
         public void Regenerate() { }
 
+        /// <summary>Takes the paint off the face of the element: it reports its own material again.</summary>
+        public void RemovePaint(ElementId elementId, Face face)
+        {
+            if (PaintedFaces.Remove(face))
+                face.MaterialElementId = _unpaintedMaterials[face];
+        }
+
         internal void Restore(IDictionary<long, Element> snapshot)
         {
             foreach (var element in _elements.Values.Where(e => !snapshot.ContainsKey(e.Id.Value)))
@@ -261,6 +338,14 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Stand-in only: the ids the user has selected in the document.</summary>
         internal List<ElementId> SelectedIds { get; set; } = new List<ElementId>();
+
+        /// <summary>Saves the document to its file; one never saved has no file to save to.</summary>
+        public void Save()
+        {
+            if (string.IsNullOrEmpty(PathName))
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has never been saved.");
+            SaveAs(PathName, new SaveAsOptions { OverwriteExistingFile = true });
+        }
 
         public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
 

@@ -18,6 +18,9 @@ namespace Autodesk.Revit.DB
             document.AddElement(this);
         }
 
+        /// <summary>The assembly the element is a member of, or invalid.</summary>
+        public ElementId AssemblyInstanceId { get; internal set; } = ElementId.InvalidElementId;
+
         /// <summary>Stand-in only: the geometry the element is made of (none for a plain element).</summary>
         internal virtual IEnumerable<GeometryObject> BuildGeometry() => null;
 
@@ -45,6 +48,9 @@ namespace Autodesk.Revit.DB
         public virtual void Dispose() { }
 
         public Document Document { get; internal set; }
+
+        /// <summary>Stand-in only: the data of each schema the element holds.</summary>
+        internal IEnumerable<ExtensibleStorage.Entity> Entities => _entities.Values;
 
         /// <summary>Stand-in only: the geometry objects handed to the element (used when its kind builds none of its own).</summary>
         public IList<GeometryObject> Geometry { get; } = new List<GeometryObject>();
@@ -172,13 +178,17 @@ namespace Autodesk.Revit.DB
             : geometry is Mesh mesh ? mesh.Vertices
             : geometry is Solid solid ? solid.Faces.SelectMany(f => f.Outline)
             : geometry is PolyLine polyLine ? polyLine.GetCoordinates()
+            : geometry is Point point ? new[] { point.Coord }
+            : geometry is GeometryInstance instance ? instance.GetInstanceGeometry().SelectMany(GeometryPoints)
             : Enumerable.Empty<XYZ>();
 
         public WorksetId WorksetId { get; set; } = WorksetId.InvalidWorksetId;
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
 
-        public Parameter get_Parameter(Guid guid) => _parameters.FirstOrDefault(p => p.GUID == guid);
+        /// <summary>The element's parameter of the shared GUID; one the document binds to the element's category comes with it.</summary>
+        public Parameter get_Parameter(Guid guid) => _parameters.FirstOrDefault(p => p.GUID == guid)
+            ?? (Document?.ParameterBindings.DefinitionOf(guid) is Definition definition ? get_Parameter(definition) : null);
 
         /// <summary>The element's parameter of the definition; a definition the document binds to the element's category comes with it, as the host adds a bound parameter to every element of the category.</summary>
         public Parameter get_Parameter(Definition definition)

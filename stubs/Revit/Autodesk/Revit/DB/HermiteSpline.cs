@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a smooth curve through points; this stand-in runs straight from point to point.
+// Stand-in for the host (Revit API): a smooth curve through points; this stand-in runs straight from point to point, and a periodic one closes back to its first point.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,7 +15,8 @@ namespace Autodesk.Revit.DB
             EndParameter = _points.Count - 1;
         }
 
-        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) => new HermiteSpline(controlPoints);
+        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) =>
+            new HermiteSpline(periodic ? controlPoints.Concat(new[] { controlPoints[0] }).ToList() : controlPoints) { IsPeriodic = periodic };
 
         /// <summary>The stand-in's splines pass through their control points; the end tangents are kept.</summary>
         public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic, HermiteSplineTangents tangents) => new HermiteSpline(controlPoints) { Tangents = tangents };
@@ -28,6 +29,8 @@ namespace Autodesk.Revit.DB
         public override Curve CreateReversed() => new HermiteSpline(_points.Reverse().ToList());
 
         public override Curve CreateTransformed(Transform transform) => new HermiteSpline(_points.Select(transform.OfPoint).ToList());
+
+        public bool IsPeriodic { get; private set; }
 
         public override double Length => Enumerable.Range(1, _points.Count - 1).Sum(i => _points[i].DistanceTo(_points[i - 1]));
 

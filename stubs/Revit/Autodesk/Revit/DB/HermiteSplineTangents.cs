@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): the end tangents of a Hermite spline.
+// Stand-in for the host (Revit API): the tangents a Hermite spline is to have at its ends.
 namespace Autodesk.Revit.DB
 {
     public class HermiteSplineTangents

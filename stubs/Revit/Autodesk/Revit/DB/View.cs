@@ -9,7 +9,13 @@ namespace Autodesk.Revit.DB
         private readonly List<ElementId> _filters = new List<ElementId>();
         private readonly HashSet<int> _hiddenWorksets = new HashSet<int>();
         private List<ElementId> _nonControlledTemplateParameterIds = new List<ElementId>();
+        private ElementId _primaryViewId = ElementId.InvalidElementId;
+        private readonly Dictionary<ElementId, OverrideGraphicSettings> _categoryOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
+
+        public bool AreAnnotationCategoriesHidden { get; set; }
+
+        public bool AreCoordinationModelHandlesHidden { get; set; }
 
         public bool AreGraphicsOverridesAllowed() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
@@ -22,9 +28,11 @@ namespace Autodesk.Revit.DB
         /// <summary>Temporary hiding and isolating work in views that show the model (not in schedules or sheets).</summary>
         public bool CanUseTemporaryVisibilityModes() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
 
-        /// <summary>Makes the temporary isolation lasting: every other element of the document is hidden in the view.</summary>
+        /// <summary>Makes the temporary hiding and isolation lasting: the temporarily hidden categories are hidden, and with an isolation every other element of the document is hidden in the view.</summary>
         public void ConvertTemporaryHideIsolateToPermanent()
         {
+            HiddenCategoryIds.UnionWith(TemporarilyHiddenCategoryIds);
+            TemporarilyHiddenCategoryIds.Clear();
             if (!TemporarilyIsolatedElementIds.Any())
                 return;
             HiddenElementIds.UnionWith(Document.Elements.Where(e => e != this && !TemporarilyIsolatedElementIds.Contains(e.Id)).Select(e => e.Id));
@@ -56,6 +64,15 @@ namespace Autodesk.Revit.DB
 
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
 
+        /// <summary>Whether the crop box crops the view.</summary>
+        public bool CropBoxActive { get; set; }
+
+        public bool CropBoxVisible { get; set; } = true;
+
+        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Coarse;
+
+        public ViewDiscipline Discipline { get; set; } = ViewDiscipline.Architectural;
+
         public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;
 
         public ElementId Duplicate(ViewDuplicateOption duplicateOption)
@@ -71,6 +88,8 @@ namespace Autodesk.Revit.DB
             copy.ViewType = ViewType;
             foreach (var parameter in GetOrderedParameters())
                 copy.AddParameter(new Parameter(parameter.Definition, parameter.StorageType));
+            if (duplicateOption == ViewDuplicateOption.AsDependent)
+                copy._primaryViewId = Id;
             return Document.AddElement(copy).Id;
         }
 
@@ -84,10 +103,17 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        public OverrideGraphicSettings GetCategoryOverrides(ElementId categoryId) =>
+            _categoryOverrides.TryGetValue(categoryId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
+
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var overrides) ? new OverrideGraphicSettings(overrides) : new OverrideGraphicSettings();
 
         public bool GetCategoryHidden(ElementId categoryId) => HiddenCategoryIds.Contains(categoryId);
+
+        /// <summary>The view this one depends on (a view duplicated as dependent), else the invalid id.</summary>
+        public ElementId GetPrimaryViewId() => _primaryViewId;
+        public void HideCategoriesTemporary(ICollection<ElementId> elementIds) => TemporarilyHiddenCategoryIds.UnionWith(elementIds);
 
         /// <summary>The filters applied to the view.</summary>
         public ICollection<ElementId> GetFilters() => _filters.ToList();
@@ -98,6 +124,9 @@ namespace Autodesk.Revit.DB
         /// <summary>The parameters the view, as a template, may control: its own.</summary>
         public ICollection<ElementId> GetTemplateParameterIds() =>
             GetOrderedParameters().Select(p => p.Definition is InternalDefinition d ? new ElementId(d.BuiltInParameter) : p.Id).ToList();
+
+        /// <summary>A valid category's graphics can be overridden where the view allows overrides.</summary>
+        public bool IsCategoryOverridable(ElementId elementId) => elementId != null && elementId != ElementId.InvalidElementId && AreGraphicsOverridesAllowed();
 
         /// <summary>Stand-in only: the categories hidden in the view.</summary>
         public ISet<ElementId> HiddenCategoryIds { get; } = new HashSet<ElementId>();
@@ -154,6 +183,9 @@ namespace Autodesk.Revit.DB
                 HiddenCategoryIds.Remove(categoryId);
         }
 
+        public void SetCategoryOverrides(ElementId categoryId, OverrideGraphicSettings overrideGraphicSettings) =>
+            _categoryOverrides[categoryId] = new OverrideGraphicSettings(overrideGraphicSettings);
+
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) =>
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);
 
@@ -185,6 +217,9 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Stand-in only: the elements the view shows alone for now; none while no isolation is on.</summary>
         public ISet<ElementId> TemporarilyIsolatedElementIds { get; private set; } = new HashSet<ElementId>();
+
+        /// <summary>Stand-in only: the categories hidden temporarily.</summary>
+        public ISet<ElementId> TemporarilyHiddenCategoryIds { get; } = new HashSet<ElementId>();
 
         public TemporaryViewModes TemporaryViewModes { get; } = new TemporaryViewModes();
 

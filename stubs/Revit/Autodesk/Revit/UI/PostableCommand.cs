@@ -5,10 +5,13 @@ namespace Autodesk.Revit.UI
     {
         AcquireCoordinates,
         CopyToClipboard,
+        ElementTypeProperties,
         Location,
+        Materials,
         ModelLine,
         PlacePoint,
         ProjectUnits,
-        ReferencePlane
+        ReferencePlane,
+        TypeProperties
     }
 }

@@ -7,20 +7,13 @@ namespace Autodesk.Revit.UI
     {
         private static readonly Dictionary<PostableCommand, RevitCommandId> _ids = new Dictionary<PostableCommand, RevitCommandId>();
 
-        private static readonly Dictionary<string, RevitCommandId> _named = new Dictionary<string, RevitCommandId>();
-
         private RevitCommandId(string name)
         {
             Name = name;
         }
 
-        /// <summary>The id of a command by its name (an add-in's command: "CustomCtrl_%...").</summary>
-        public static RevitCommandId LookupCommandId(string name)
-        {
-            if (!_named.TryGetValue(name, out var id))
-                _named[name] = id = new RevitCommandId(name);
-            return id;
-        }
+        /// <summary>The host command of the name (every command name the callers give is one of the host's).</summary>
+        public static RevitCommandId LookupCommandId(string name) => name == null ? null : new RevitCommandId(name);
 
         public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand)
         {

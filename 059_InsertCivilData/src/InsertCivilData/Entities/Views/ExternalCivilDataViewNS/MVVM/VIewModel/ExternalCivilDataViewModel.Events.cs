@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
-using geometry3Sharp;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +9,6 @@ using System.Windows;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
-using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.Model;
 using InsertCivilData.IoC;
 using InsertCivilData.Entities.CurrentStateNS;
 using InsertCivilData.Common;
@@ -101,7 +99,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                         // layer row shows the custom category.
                         if (categories.Count > 1)
                         {
-                            layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                            layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                         }
                         else
                         {
@@ -115,7 +113,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                             // used as a fallback.
                             if (layerElement.SelectedCategoryInstance == null)
                             {
-                                layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                                layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                             }
                         }
                     }
@@ -304,7 +302,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                 var categories = flatRhinoObjectss.Select(x => x.RevitCategoryForGrid).Distinct().ToList();
                                 if (categories.Count > 1)
                                 {
-                                    layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                                    layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                                 }
                                 else
                                 {
@@ -315,7 +313,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                     }
                                     if (layerElement.SelectedCategoryInstance == null)
                                     {
-                                        layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                                        layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                                     }
                                 }
                             }
@@ -533,7 +531,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                 var categories = flatRhinoObjectss.Select(x => x.RevitCategoryForGrid).Distinct().ToList();
                                 if (categories.Count > 1)
                                 {
-                                    layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                                    layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                                 }
                                 else
                                 {
@@ -544,7 +542,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                     }
                                     if (layerElement.SelectedCategoryInstance == null)
                                     {
-                                        layerElement.SetCategoryByName(ViewModelBase.CUSTOM_CATEGORY);
+                                        layerElement.SetCategoryByName(ExternalCivilDataViewModel.CUSTOM_CATEGORY);
                                     }
                                 }
                             }
