@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Practices.ObjectBuilder2;
-using RTreeNS;
 
 namespace EnvTopo.Entities
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using EnvTopo.Entities.EarClipperNS;
-using EnvTopo.Entities.MeshToGeometryConverterCleanNS;
 using EnvTopo.Entities.RectangleCreatorNS;
 using EnvTopo.Entities.RTreeXYZComparerNS;
 using EnvTopo.Entities.TrianglesVisualiserNS;
@@ -11,6 +10,7 @@ using EnvTopo.GeometryEntities.ResultingSurfaceIoC.Utils;
 using EnvTopo.IoC;
 using EnvTopo.Tools;
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 namespace EnvTopo.GeometryEntities
 {
@@ -486,7 +486,7 @@ namespace EnvTopo.GeometryEntities
             var lines = GetTopoBorders().Select(s => s.Line).Where(x => x != null).Cast<Curve>().ToList();
             var orders = new GeomUtils().OrderCurves2(lines);
 
-            return orders.Select(s => s.Where(x => x is Line).Cast<Line>().ToList()).ToList();
+            return orders.Select(s => (IList<Line>)s.Where(x => x is Line).Cast<Line>().ToList()).ToList();
         }
 
         public IList<GeometryObject> CollectGeomObjects()
@@ -759,7 +759,7 @@ namespace EnvTopo.GeometryEntities
 
         private IList<MeshTriangle> PastePointIntoBorder(MeshBorder closeBorder, MeshPoint meshPoint)
         {
-            EnvPoint projectPoint = closeBorder.FlatLine.Project(meshPoint.FlatPoint).point;
+            EnvPoint projectPoint = closeBorder.FlatLine.Project(meshPoint.FlatPoint).result;
             // When the point projected onto the edge would lie closer than the minimum distance to
             // either end, no triangles are made, so the edge ends never get a near duplicate.
             if (projectPoint.DistanceTo(closeBorder.FlatLine.EndPoint) < MinDistanceBetweenPoints)

@@ -9,6 +9,7 @@ using Autodesk.Revit.DB;
 using Entities;
 using IoC;
 using ResultingSurfaceIoC.Utils;
+using Rectangle = RTree.Rectangle;
 
 /// <summary>
 /// An edge between two mesh points that registers itself with both ends on construction and
@@ -97,7 +98,7 @@ public class MeshBorder
         // Rejects heights outside the edge's span, allowing only an epsilon margin for rounding.
         if (p is > 1 + double.Epsilon or < 0 - double.Epsilon) return null;
         // Interpolates in plan only; the height is set directly from the requested elevation.
-        var pointAtLine = FlatLine.Evaluate(p);
+        var pointAtLine = FlatLine.Evaluate(p, true);
         return new EnvPoint(pointAtLine.X, pointAtLine.Y, elevation);
     }
 

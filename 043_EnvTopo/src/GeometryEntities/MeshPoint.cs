@@ -9,6 +9,7 @@ using Autodesk.Revit.DB;
 using Entities;
 using IoC;
 using ResultingSurfaceIoC.Utils;
+using Rectangle = RTree.Rectangle;
 
 /// <summary>
 /// A surface vertex holding its 3D point, its plan projection and the edges that touch it.
@@ -46,7 +47,7 @@ public class MeshPoint
         return result;
     }
 
-    private EnvPoint GetFlatPoint(EnvPoint envPoint) => new EnvPoint(envPoint.X, envPoint.Y);
+    private EnvPoint GetFlatPoint(EnvPoint envPoint) => new EnvPoint(envPoint.X, envPoint.Y, 0);
 
     public double GetDistanceToFlatPoint(EnvPoint envPoint) => _flatPoint.DistanceTo(envPoint);
 

@@ -5,6 +5,7 @@ using EnvTopo.Entities.RTreeXYZComparerNS;
 using EnvTopo.GeometryEntities.ResultingSurfaceIoC.Utils;
 using EnvTopo.IoC;
 using RTree;
+using Rectangle = RTree.Rectangle;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,13 +1,10 @@
 using System.Windows.Forms;
 using RTree;
-using Autodesk.Revit.Utility;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.IFC;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Analysis;
-using MeltaRel.Locale;
 
 namespace MeltaRel
 {

@@ -10,6 +10,7 @@ using EnvTopo.GeometryEntities;
 using EnvTopo.GeometryEntities.ResultingSurfaceIoC.Utils;
 using EnvTopo.IoC;
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 namespace EnvTopo.Tools
 {

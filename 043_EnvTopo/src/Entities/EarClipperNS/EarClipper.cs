@@ -6,6 +6,8 @@ using EnvTopo;
 using EnvTopo.GeometryEntities;
 using EnvTopo.GeometryEntities.ResultingSurfaceIoC.Utils;
 
+using MeshTriangle = EnvTopo.GeometryEntities.MeshTriangle;
+
 namespace EnvTopo.Entities.EarClipperNS;
 
 internal class EarClipper

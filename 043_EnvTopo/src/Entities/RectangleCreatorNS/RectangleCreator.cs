@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 using EnvTopo.GeometryEntities;
 using EnvTopo.GeometryEntities.ResultingSurfaceIoC.Utils;
 using RTree;
+using Rectangle = RTree.Rectangle;
+using Settings = EnvTopo.GeometryEntities.Settings;
 
 namespace EnvTopo.Entities.RectangleCreatorNS;
 
@@ -61,9 +63,9 @@ public partial class RectangleCreator : IRectangleCreator
 
     public Rectangle GetRectangle(IList<EnvLine> lines, double tolerance = 0.001, bool isFlat = false)
     {
-        // Collects end points at indices 0, 1 and 2 of each line.
+        // Collects both end points (indices 0 and 1) of each line.
         var points = lines
-            .SelectMany(s => Enumerable.Range(0, 3)
+            .SelectMany(s => Enumerable.Range(0, 2)
                 .Select(s.GetEndPoint))
             .ToList();
 

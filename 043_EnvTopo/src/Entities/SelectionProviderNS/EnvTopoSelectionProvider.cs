@@ -164,7 +164,7 @@ namespace EnvTopo.Entities.SelectionProviderNS
             _points = new List<XYZ>();
             _doc = uiApplication.ActiveUIDocument.Document;
             var mesh = element?.get_Geometry(new Options()).FirstOrDefault(x => x is Mesh);
-            var envMesh = new EnvMesh(mesh as Mesh);
+            var envMesh = new EnvMesh(mesh as Mesh, new MinDistanceBetweenPoints().Value);
             _previewCreator = new PreviewCreator();
             // The picks are routed to the first of these parts that reports containing the point.
             _envMeshes = envMesh.Divide(16);

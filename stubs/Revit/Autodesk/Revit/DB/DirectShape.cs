@@ -8,8 +8,18 @@ namespace Autodesk.Revit.DB
     {
         private DirectShapeOptions _options = new DirectShapeOptions();
         private List<GeometryObject> _shape = new List<GeometryObject>();
+        private readonly Dictionary<ExternalGeometryId, ExternallyTaggedGeometryObject> _tagged = new Dictionary<ExternalGeometryId, ExternallyTaggedGeometryObject>();
 
-        internal override IEnumerable<GeometryObject> BuildGeometry() => _shape.ToList();
+        internal override IEnumerable<GeometryObject> BuildGeometry() => _shape.Concat(_tagged.Values.Select(t => t.Geometry).Where(g => g != null)).ToList();
+
+        /// <summary>Adds tagged geometry beside the shape; its id must be new to the element.</summary>
+        public void AddExternallyTaggedGeometry(ExternallyTaggedGeometryObject geometry)
+        {
+            if (_tagged.ContainsKey(geometry.ExternalId))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The external id is already in the direct shape.");
+            _tagged.Add(geometry.ExternalId, geometry);
+            ResetGeometry();
+        }
 
         public static DirectShape CreateElement(Document document, ElementId categoryId)
         {
@@ -26,6 +36,13 @@ namespace Autodesk.Revit.DB
         }
 
         public DirectShapeOptions GetOptions() => _options;
+
+        public void RemoveExternallyTaggedGeometry(ExternalGeometryId externalId)
+        {
+            if (!_tagged.Remove(externalId))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The external id is not in the direct shape.");
+            ResetGeometry();
+        }
 
         public void SetName(string name) => Name = name;
 

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): builds geometry from tessellated faces; each connected face set becomes a solid of its valid faces (a mesh when the target is a mesh), and a set whose edges do not all border two faces makes the outcome a sheet.
+// Stand-in for the host (Revit API): builds geometry from tessellated faces; each connected face set becomes a solid of its valid faces (a mesh when the target is a mesh, or when a solid is asked for with a mesh to fall back to and the set is open), and a set whose edges do not all border two faces makes the outcome a sheet.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,7 +15,7 @@ namespace Autodesk.Revit.DB
         {
             var sets = _faceSets.Select(s => s.Where(f => f.IsValidObject).ToList()).Where(s => s.Any()).ToList();
             var objects = sets
-                .Select(s => Target == TessellatedShapeBuilderTarget.Mesh ? (GeometryObject)ToMesh(s)
+                .Select(s => Target == TessellatedShapeBuilderTarget.Mesh || Target == TessellatedShapeBuilderTarget.Solid && Fallback == TessellatedShapeBuilderFallback.Mesh && IsOpen(s) ? (GeometryObject)ToMesh(s)
                     : new Solid(s.Select(f => new PlanarFace(f.GetBoundaryLoops()) { MaterialElementId = f.MaterialId })) { GraphicsStyleId = GraphicsStyleId })
                 .ToList();
             _result = new TessellatedShapeBuilderResult(objects, _faceSets.Any(s => s.Any(f => !f.IsValidObject)), sets.Any(IsOpen));

@@ -19,6 +19,11 @@ namespace EnvTopo.Entities.RevitViewNS.MVVM.View
             _isShown = true;
         }
 
+        private void RevitWindow_OnClosed(object sender, EventArgs e)
+        {
+            _isShown = false;
+        }
+
         public bool IsShown()
         {
             return _isShown;

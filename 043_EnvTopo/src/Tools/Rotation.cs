@@ -1,0 +1,11 @@
+namespace EnvTopo.Tools
+{
+    /// <summary>
+    /// The turning sense of a closed loop in plan.
+    /// </summary>
+    public enum Rotation
+    {
+        Clockwise,
+        CounterClockwise
+    }
+}
