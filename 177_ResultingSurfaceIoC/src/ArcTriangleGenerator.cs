@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class ArcTriangleGenerator : ITriangleCreator
 {
 	private readonly IElementWriter aac05YanCreator;

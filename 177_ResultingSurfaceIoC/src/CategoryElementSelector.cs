@@ -5,6 +5,8 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI.Selection;
 using ResultingSurfaceIoC.Entities.Filters;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Decides which elements may be picked for surface work, by category and level, and hands out the
 /// Revit selection filters used while picking.

@@ -1,6 +1,8 @@
 using System;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class Circumcircle
 {
     private readonly EnvPoint circumcenter;

@@ -6,6 +6,8 @@ using Autodesk.Revit.UI;
 using NUnit.Framework.Legacy;
 using ResultingSurfaceIoC.Entities.LineNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 // ReSharper disable InconsistentNaming
 
 internal sealed partial class ClosedLoopTest : INamed

@@ -1,5 +1,7 @@
 using System.Windows;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class ConfirmExitCommand : IEnableState
 {
     public bool IsEnabled()

@@ -3,6 +3,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.LineNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// The line is built once from the two vertex points and is not rebuilt if those points change
 /// later.

@@ -5,6 +5,8 @@ using RTree;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class ConnectivityResolver : GeometryHelper
 {
     private readonly IReleasable releasable_;

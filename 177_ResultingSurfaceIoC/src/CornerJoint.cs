@@ -1,6 +1,8 @@
 using System;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 #pragma warning disable 1591
 
 /// <summary>

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Extension helpers over Revit curves; callers get a list, never null.
 /// </summary>

@@ -1,5 +1,7 @@
 using ResultingSurfaceIoC.Entities.SaveDialogNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Has no members; it exists to fulfil the ISaveDialog contract.
 /// </summary>

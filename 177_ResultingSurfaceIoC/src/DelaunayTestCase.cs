@@ -7,6 +7,8 @@ using System.Linq;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Services.Common;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class DelaunayTestCase : INamed
 {
     private Document projectDoc_ = null;

@@ -9,6 +9,8 @@ using ResultingSurfaceIoC.Entities.ResourceFactoryNS;
 using ResultingSurfaceIoC.Entities.TopElementCleanerNS;
 using ResultingSurfaceIoC.Entities.ConnectedFaceCollectorNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 
 /// <summary>
 /// Класс контейнера для управления зависимостями и внедрениями классов в проекте.

@@ -3,6 +3,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.LineNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Shows planar faces as DirectShape elements in the current document; the caller must have a
 /// transaction open.
@@ -21,10 +23,10 @@ internal sealed class DirectShapeWriter : IVisibilityController
     /// Each shape is named after the face's material id and also gets a point at both ends of every
     /// edge line, so corners stay visible even if the mesh fails.
     /// </summary>
-    public void DisplayFaces(Document document, IList<PlanarFace> faces, bool refresh = false)
+    public void DisplayFaces(Document document, IList<SurfaceLoop> faces, bool refresh = false)
     {
         SetDocument(document);
-        foreach (PlanarFace face in faces)
+        foreach (SurfaceLoop face in faces)
         {
             var shape = CreateShape(face) as DirectShape;
             if (shape != null)
@@ -42,21 +44,21 @@ internal sealed class DirectShapeWriter : IVisibilityController
         }
     }
 
-    private Element CreateShape(PlanarFace face)
+    private Element CreateShape(SurfaceLoop face)
     {
         // Tessellation is tried first; line elements are the fallback when tessellation yields
         // nothing or throws.
         return CreateTessellatedShape(face) ?? CreateLineShape(face);
     }
 
-    private Element CreateLineShape(PlanarFace face)
+    private Element CreateLineShape(SurfaceLoop face)
     {
         return new GeometryHelpers()
             .CreateLineElements(document, face.GetLines().Cast<IRevitLine>().ToList(), false)
             .FirstOrDefault() as DirectShape;
     }
 
-    private Element CreateTessellatedShape(PlanarFace face)
+    private Element CreateTessellatedShape(SurfaceLoop face)
     {
         // Any exception from tessellation or shape creation becomes null so the line fallback runs
         // instead of aborting the whole list.

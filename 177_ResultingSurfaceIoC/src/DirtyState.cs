@@ -1,3 +1,4 @@
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 /// <summary>
 /// Release clears the flag; MarkDirty may be called any number of times.
 /// </summary>

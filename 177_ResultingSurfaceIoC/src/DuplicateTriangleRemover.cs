@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class DuplicateTriangleRemover(ISpatialIndexBuilder spatialIndexBuilder, IReleasable releasable) : ITriangleCleaner
 {
     #region Public Methods

@@ -8,6 +8,8 @@ using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Triangulates a closed outline given as an ordered ring of points by clipping one corner per
 /// step, and also picks a corner at which to split an outline.

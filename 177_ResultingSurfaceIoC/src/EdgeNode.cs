@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// A trapezoid-like region of the sweep, bounded on the left by endLine, on the right by startLine,
 /// and top and bottom by the two sweep points. A null line or node means that side is open.

@@ -4,6 +4,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.NewLoggerNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class ElementCutRemover : IElementRemover
 {
     private readonly ICleanup cleanup;

@@ -8,6 +8,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class EntityFileReader : IEntityFactory
 {
     private Document document;
@@ -74,12 +76,12 @@ internal sealed partial class EntityFileReader : IEntityFactory
         this.document = document;
     }
 
-    public IList<PlanarFace> CreateEntities(Document document, string path)
+    public IList<SurfaceLoop> CreateEntities(Document document, string path)
     {
         return ReadEntities(document, path);
     }
 
-    public PlanarFace CreateEntity(Document document, string path, ElementId id)
+    public SurfaceLoop CreateEntity(Document document, string path, ElementId id)
     {
         SetDocument(document);
         if (!IsValidFile(path))
@@ -90,7 +92,7 @@ internal sealed partial class EntityFileReader : IEntityFactory
         return ReadEntity(path, id);
     }
 
-    private PlanarFace ReadEntity(string path, ElementId id)
+    private SurfaceLoop ReadEntity(string path, ElementId id)
     {
         // Reads the whole file into memory once. The Blocks section is searched before Entities,
         // so an id found in Blocks wins and Entities is only scanned when Blocks gives null.
@@ -98,7 +100,7 @@ internal sealed partial class EntityFileReader : IEntityFactory
         return ReadEntity(lines, CadElementKind.Blocks, id) ?? ReadEntity(lines, CadElementKind.Entities, id);
     }
 
-    private PlanarFace ReadEntity(string[] lines, CadElementKind kind, ElementId id)
+    private SurfaceLoop ReadEntity(string[] lines, CadElementKind kind, ElementId id)
     {
         // Only the first section start of the given kind is used; any later section with the same
         // markers is never reached.
@@ -118,7 +120,7 @@ internal sealed partial class EntityFileReader : IEntityFactory
     /// Returns the first face whose entity id matches and whose pattern yields edges. Hitting the
     /// section end or running out of lines gives null.
     /// </summary>
-    private PlanarFace ReadEntityInSection(string[] lines, int start, ElementId id)
+    private SurfaceLoop ReadEntityInSection(string[] lines, int start, ElementId id)
     {
         for (int index = start; index < lines.Length; index++)
         {
@@ -135,7 +137,7 @@ internal sealed partial class EntityFileReader : IEntityFactory
                     // The face search starts two lines past the entity marker, after the marker
                     // pair itself. It stops at the next entity marker, so it never reads the
                     // geometry of a neighbouring entity.
-                    PlanarFace face = ReadFaceAnyPattern(lines, index + 2);
+                    SurfaceLoop face = ReadFaceAnyPattern(lines, index + 2);
                     if (face != null)
                     {
                         return face;
@@ -147,27 +149,27 @@ internal sealed partial class EntityFileReader : IEntityFactory
         return null;
     }
 
-    private IList<PlanarFace> ReadEntities(Document document, string path)
+    private IList<SurfaceLoop> ReadEntities(Document document, string path)
     {
         SetDocument(document);
         if (!IsValidFile(path))
         {
-            return new List<PlanarFace>();
+            return new List<SurfaceLoop>();
         }
 
         return ReadEntities(path);
     }
 
-    private IList<PlanarFace> ReadEntities(string path)
+    private IList<SurfaceLoop> ReadEntities(string path)
     {
         string[] lines = File.ReadAllLines(path);
         // Faces from Blocks come first in the result and Entities faces follow. Callers that rely
         // on order see that sequence.
-        IList<PlanarFace> entities = ReadEntities(lines, CadElementKind.Entities);
+        IList<SurfaceLoop> entities = ReadEntities(lines, CadElementKind.Entities);
         return ReadEntities(lines, CadElementKind.Blocks).Concat(entities).ToList();
     }
 
-    private IList<PlanarFace> ReadEntities(string[] lines, CadElementKind kind)
+    private IList<SurfaceLoop> ReadEntities(string[] lines, CadElementKind kind)
     {
         for (int index = 0; index < lines.Length; index++)
         {
@@ -178,12 +180,12 @@ internal sealed partial class EntityFileReader : IEntityFactory
             }
         }
 
-        return new List<PlanarFace>();
+        return new List<SurfaceLoop>();
     }
 
-    private IList<PlanarFace> ReadEntitiesInSection(string[] lines, int start)
+    private IList<SurfaceLoop> ReadEntitiesInSection(string[] lines, int start)
     {
-        List<PlanarFace> faces = new List<PlanarFace>();
+        List<SurfaceLoop> faces = new List<SurfaceLoop>();
         for (int index = start; index < lines.Length; index++)
         {
             if (IsSectionEnd(new LineCursor(lines, index)))
@@ -193,7 +195,7 @@ internal sealed partial class EntityFileReader : IEntityFactory
 
             if (IsFirstEntity(new LineCursor(lines, index)) || IsSecondEntity(new LineCursor(lines, index)))
             {
-                PlanarFace face = ReadFace(lines, index + 2);
+                SurfaceLoop face = ReadFace(lines, index + 2);
                 // Faces that are not closed are dropped here. Only the id lookup path keeps a face
                 // without this check.
                 if (face != null && face.IsClosed())
@@ -210,7 +212,7 @@ internal sealed partial class EntityFileReader : IEntityFactory
     /// Only the first pattern marker is accepted here, while ReadFaceAnyPattern also accepts the
     /// second and third. Hitting an entity marker or the section end stops the search with null.
     /// </summary>
-    private PlanarFace ReadFace(string[] lines, int start)
+    private SurfaceLoop ReadFace(string[] lines, int start)
     {
         IList<EnvLine> edges;
         for (int index = start; index < lines.Length; index++)
@@ -239,7 +241,7 @@ internal sealed partial class EntityFileReader : IEntityFactory
                 edges = ReadLoops(lines, countIndex, loopCount.Value);
                 if (edges != null)
                 {
-                    return new PlanarFace(document, edges);
+                    return new SurfaceLoop(document, edges);
                 }
             }
         }
@@ -247,7 +249,7 @@ internal sealed partial class EntityFileReader : IEntityFactory
         return null;
     }
 
-    private PlanarFace ReadFaceAnyPattern(string[] lines, int start)
+    private SurfaceLoop ReadFaceAnyPattern(string[] lines, int start)
     {
         IList<EnvLine> edges;
         for (int index = start; index < lines.Length; index++)
@@ -274,7 +276,7 @@ internal sealed partial class EntityFileReader : IEntityFactory
                 edges = ReadLoops(lines, countIndex, loopCount.Value);
                 if (edges != null)
                 {
-                    return new PlanarFace(document, edges);
+                    return new SurfaceLoop(document, edges);
                 }
             }
         }

@@ -1,5 +1,7 @@
 using System;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal static class EnumExtensions
 {
     /// <summary>

@@ -11,6 +11,8 @@ using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 #region input
 using Document = Autodesk.Revit.DB.Document;
 

@@ -4,6 +4,8 @@ using Newtonsoft.Json;
 using System;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Stores one value of T as a JSON string in a single string field of a DataStorage element marked
 /// by the schema GUID.

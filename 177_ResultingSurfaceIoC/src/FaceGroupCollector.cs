@@ -3,6 +3,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.ConnectedFaceCollectorNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Splits faces into groups that touch through shared edges; each face lands in exactly one group,
 /// and an empty input gives no groups.

@@ -4,6 +4,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.LineNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Builds filled regions in a view. It uses the first masking region type in the document, or
 /// duplicates one into a masking type.

@@ -8,6 +8,8 @@ using Autodesk.Revit.DB;
 
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Writes one filled region per face into the first floor plan view, tagging it with the face's
 /// material id and falling back to plain line or shape elements when a loop or region cannot be
@@ -17,7 +19,7 @@ internal sealed class FilledRegionWriter : IVisibilityController
 {
     private Document _doc;
 
-    public void Create(Document doc, IList<PlanarFace> simpleListOfLines, bool isInterrupted)
+    public void Create(Document doc, IList<SurfaceLoop> simpleListOfLines, bool isInterrupted)
     {            
         Create(doc);
         Create(simpleListOfLines);
@@ -28,7 +30,7 @@ internal sealed class FilledRegionWriter : IVisibilityController
         this._doc = doc;
     }
 
-    private void Create(IList<PlanarFace> simpleListOfLines)
+    private void Create(IList<SurfaceLoop> simpleListOfLines)
     {
         // All regions go into one sub-transaction, so the caller must already have a transaction
         // open on the document.
@@ -45,7 +47,7 @@ internal sealed class FilledRegionWriter : IVisibilityController
         }
     }
 
-    private void TryCreate(IList<PlanarFace> simpleListOfLines)
+    private void TryCreate(IList<SurfaceLoop> simpleListOfLines)
     {
         ElementId filledRegionTypeId = this.GetFilledRegionTypeId();
         // Without a region type or a floor plan nothing is drawn, and no fallback lines are made
@@ -61,14 +63,14 @@ internal sealed class FilledRegionWriter : IVisibilityController
             return;
         }
 
-        foreach (PlanarFace singleLineWithParameters in simpleListOfLines)
+        foreach (SurfaceLoop singleLineWithParameters in simpleListOfLines)
         {
             TryCreate(singleLineWithParameters, filledRegionTypeId, activeViewId);
         }
     }
        
 
-    private void TryCreate(PlanarFace lineWithParameters, ElementId regionType, ElementId activeViewId)
+    private void TryCreate(SurfaceLoop lineWithParameters, ElementId regionType, ElementId activeViewId)
     {
         // Loops that fail to close become null here and are dropped, so a region may be built from
         // fewer loops than the face has.

@@ -7,6 +7,8 @@ using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.View;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.MultilangManagerNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class FilterCriteriaViewModel : INotifyPropertyChanged
 {
     private Document _doc;

@@ -2,6 +2,8 @@ using System;
 using System.ComponentModel;
 using Autodesk.Revit.DB;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 sealed class FilterItem : INotifyPropertyChanged
 {
     private Action _action;

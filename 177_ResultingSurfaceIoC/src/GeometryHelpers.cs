@@ -12,6 +12,8 @@ using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using RTree;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class GeometryHelpers
 {
     #region Revit utils collection

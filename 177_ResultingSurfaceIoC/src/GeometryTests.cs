@@ -7,6 +7,8 @@ using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using EnvPoint = ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint;
 using RevitTransform = Autodesk.Revit.DB.Transform;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Checks that EnvLine reproduces the host's Line results for the same random input, first on bound
 /// lines and then on unbound ones.

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Undirected adjacency set keyed by vertex index; each edge is stored in both directions, so
 /// lookups from either end agree.

@@ -6,6 +6,8 @@ using Autodesk.Revit.UI;
 using NUnit.Framework;
 using NUnit.Framework.Legacy;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class GroupLoopTest : INamed
 {
     private readonly int _scenarioNumber;

@@ -4,6 +4,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Tracks per-element highlight state for the take-off dialog; wrappers are cached by id so
 /// repeated requests reuse the same instance, which the set operations below rely on for equality.

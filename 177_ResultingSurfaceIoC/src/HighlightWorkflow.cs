@@ -2,9 +2,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using ResultingSurfaceIoC.Entities.MultilangManagerNS;
-using ResultingSurfaceIoC.Entities.SSVSAcquisitionPanelNS;
 using System.Collections.Generic;
 using System.Linq;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
 internal sealed class HighlightWorkflow : WorkflowBase
 {

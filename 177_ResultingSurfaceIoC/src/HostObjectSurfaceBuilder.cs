@@ -9,6 +9,8 @@ using FilteredElementInPack = System.Collections.Generic.IList<ResultingSurfaceI
 using FaceInPack = System.Collections.Generic.IList<Autodesk.Revit.DB.Face>;
 using Face = Autodesk.Revit.DB.Face;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 ///     Создатель поверхностей для одного объекта.
 /// </summary>

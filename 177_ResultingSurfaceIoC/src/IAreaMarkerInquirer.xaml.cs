@@ -5,6 +5,8 @@ using System.Windows.Data;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.DialogWindowNS.MVVM.ViewModel;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 #region ViewModel
 internal sealed partial class LevelTypeViewModel : INotifyPropertyChanged
 {

@@ -1,5 +1,7 @@
 using ResultingSurfaceIoC.Services.Common;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal interface ICounterService
 {
     void ResetCounters();

@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 
 using ResultingSurfaceIoC.Entities.LineNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal interface ICurveLoopBuilder
 {
     /// <summary>

@@ -2,6 +2,8 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Contract for deciding which elements a user may pick, and for building the Revit selection
 /// filter that enforces it.

@@ -1,9 +1,11 @@
 using Autodesk.Revit.DB;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal interface IEntityFactory
 {
     /// <summary>
     /// Creates a planar face from a name and an element id.
     /// </summary>
-    PlanarFace CreateEntity(Document document, string name, ElementId elementId);
+    SurfaceLoop CreateEntity(Document document, string name, ElementId elementId);
 }

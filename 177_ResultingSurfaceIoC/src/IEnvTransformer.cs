@@ -4,6 +4,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Transforms or scales triangles and lines. Each overload returns a list rather than taking one to
 /// fill.

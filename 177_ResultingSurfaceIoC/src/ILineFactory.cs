@@ -2,6 +2,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal interface ILineFactory
 {
     /// <summary>

@@ -4,6 +4,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 
 using System.Collections.Generic;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal interface ILineSimplifier
 {
     /// <summary>

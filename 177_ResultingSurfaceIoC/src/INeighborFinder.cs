@@ -2,6 +2,8 @@ using Autodesk.Revit.DB;
 
 using System.Collections.Generic;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal interface INeighborFinder
 {
     /// <summary>

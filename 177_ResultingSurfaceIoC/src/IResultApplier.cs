@@ -1,3 +1,4 @@
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 internal interface IResultApplier
 {
     /// <summary>

@@ -8,6 +8,8 @@ using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Builds RTree bounds and indexes for several geometry types. Each tolerance is passed with its
 /// input to ComputeBounds or BuildIndex.

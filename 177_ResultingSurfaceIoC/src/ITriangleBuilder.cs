@@ -8,6 +8,8 @@ using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
 using System.Collections.Generic;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal interface ITriangleBuilder
 {
     /// <summary>

@@ -6,6 +6,8 @@ using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
 using System.Collections.Generic;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal interface ITriangleConverter
 {
     /// <summary>

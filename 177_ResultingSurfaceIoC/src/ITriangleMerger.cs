@@ -3,6 +3,8 @@ using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Three overloads that differ only in their inputs and return type: a list, a bool result, or a
 /// double result.

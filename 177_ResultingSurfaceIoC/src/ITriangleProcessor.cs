@@ -6,6 +6,8 @@ using Autodesk.Revit.UI;
 
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal interface ITriangleProcessor
 {
     void Run(UIApplication uiApplication);

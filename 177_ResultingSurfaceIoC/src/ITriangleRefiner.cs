@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Refines triangles or lines. It is disposable, so its owner must dispose it.
 /// </summary>

@@ -6,6 +6,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Triangulation entry points. The overloads differ only by parameter types and order, so a call
 /// binds by argument order.
@@ -15,7 +17,7 @@ internal interface ITriangulationService
     /// <summary>
     /// Triangulates faces and lines together. Each inner list of the result is one triangle group.
     /// </summary>
-    IList<IList<ITriangle>> Process(Document document, IList<PlanarFace> faces, IList<IRevitLine> lines);
+    IList<IList<ITriangle>> Process(Document document, IList<SurfaceLoop> faces, IList<IRevitLine> lines);
 
     IList<IList<ITriangle>> Process(Document document, IList<ITriangle> triangles);
 

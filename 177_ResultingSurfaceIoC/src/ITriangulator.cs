@@ -10,6 +10,8 @@ using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
 using System.Collections.Generic;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal interface ITriangulator
 {
     /// <summary>
@@ -34,5 +36,5 @@ internal interface ITriangulator
     /// <summary>
     /// The only overload that takes no mode; it triangulates a single planar face.
     /// </summary>
-    IList<ITriangle> Triangulate(Document document, PlanarFace face);
+    IList<ITriangle> Triangulate(Document document, SurfaceLoop face);
 }

@@ -5,6 +5,8 @@ using System.Linq;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class ItemListPresenter : EditCommandBase
 {
     readonly IResultApplier _gridToolInen;

@@ -4,6 +4,8 @@ using System.Threading;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// The window must be the top most window in order for the simulated keystroke to go to that window.
 /// </summary>

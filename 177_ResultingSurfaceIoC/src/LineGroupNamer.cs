@@ -5,13 +5,15 @@ using ResultingSurfaceIoC.Utils;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class LineGroupNamer : IVisibilityController
 {
     public LineGroupNamer()
     {
 
     }
-    public void SetFamilliesToWalls(Document doc, IList<PlanarFace> faces, bool infiniteProtectionFamily = false)
+    public void SetFamilliesToWalls(Document doc, IList<SurfaceLoop> faces, bool infiniteProtectionFamily = false)
     {
         foreach (var face in faces)
         {

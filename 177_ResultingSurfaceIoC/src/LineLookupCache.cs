@@ -2,6 +2,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using System;
 using System.Collections.Generic;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class LineLookupCache : IElementSession, IDisposable
 {
     private Dictionary<IRevitLine, LineEntry> allLines;

@@ -3,6 +3,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class LineSideClassifier : SplitNode
 {
     private readonly EnvLine _line;

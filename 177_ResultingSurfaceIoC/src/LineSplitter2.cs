@@ -7,6 +7,8 @@ using ResultingSurfaceIoC.Entities.NewLoggerNS.EnvStepNS;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using RTree;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class LineSplitter2 : ILineSimplifier {
     private readonly LineSplitter lineSplitter;
     private readonly ISpatialPointQuery pointQuery;

@@ -5,6 +5,8 @@ using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using RTree;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Нарезка линий относительно точек и пересечений с другими линиями
 /// </summary>

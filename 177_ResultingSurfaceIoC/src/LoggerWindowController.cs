@@ -10,6 +10,8 @@ using ResultingSurfaceIoC.Entities.NewLoggerNS.EnvStepNS;
 using ResultingSurfaceIoC.Entities.NewLoggerNS.MVVM.View;
 using Timer = System.Timers.Timer;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Shows a progress window on its own STA thread with a dispatcher loop, so it stays responsive
 /// while Revit's thread is busy.

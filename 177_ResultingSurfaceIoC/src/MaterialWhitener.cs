@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class MaterialWhitener : ICommitter
 {
     public void Commit(Document document)

@@ -7,6 +7,8 @@ using ResultingSurfaceIoC.PublicClassesNS.MeshCutterNS;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class MeshCutter : IMeshCutter
 {
     private readonly IMeshConverter _meshConverter;

@@ -8,6 +8,8 @@ using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using Rectangle = RTree.Rectangle;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 //将Mesh分割开
 internal sealed partial class MeshLineExtractor : IMeshLineExtractor
 {

@@ -6,6 +6,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class MeshLineExtractor
 {
     /// <summary>

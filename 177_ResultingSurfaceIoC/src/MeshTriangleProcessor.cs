@@ -3,6 +3,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class MeshTriangleProcessor : ITriangleNormalizer
 {
     private readonly ITriangleRefiner _refiner;

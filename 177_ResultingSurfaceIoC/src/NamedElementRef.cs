@@ -1,7 +1,8 @@
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils;
-using RevitTopographyHandling.Utils;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
 internal sealed class NamedElementRef
 {

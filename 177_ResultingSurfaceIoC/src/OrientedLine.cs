@@ -2,6 +2,8 @@ using System;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Services.Common;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Pairs a line with a direction and a place; only the direction changes the geometry returned by
 /// GetOrientedLine.

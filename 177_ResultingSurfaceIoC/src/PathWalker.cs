@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class PathWalker : ILineLoopGrouper
 {
     private readonly ISpatialIndexBuilder controller_;

@@ -4,12 +4,13 @@ using Autodesk.Revit.DB;
 using System.Linq;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Services.Common;
-using ResultingSurfaceIoC.Services.Math;
 using ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using RTree;
 
-internal sealed partial class PlanarFace
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
+internal sealed partial class SurfaceLoop
 {
     private readonly IList<IRevitLine> lines;
     private readonly Document document;
@@ -219,10 +220,10 @@ internal sealed partial class PlanarFace
         return GetLoops().Count == 1 && GetLoops().First().Count == 3;
     }
 
-    public PlanarFace Offset(double v)
+    public SurfaceLoop Offset(double v)
     {
         var offsetLines = ExtendLines(GetLoops(), v);
-        return new PlanarFace(document, offsetLines);
+        return new SurfaceLoop(document, offsetLines);
     }
 
     private IList<IList<IRevitLine>> ExtendLines(IList<IList<IRevitLine>> roomPolylines, double offset)

@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class PointDeduplicator : IListMerger
 {
     private readonly ISpatialPointQuery _pointQuery;

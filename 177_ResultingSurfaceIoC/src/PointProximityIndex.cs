@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class PointProximityIndex : ISpatialPointQuery
 {
     RTree.RTree<EnvPoint> _tree;

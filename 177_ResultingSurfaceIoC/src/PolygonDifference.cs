@@ -6,6 +6,8 @@ using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Holds an area as Clipper paths in XY; Z is dropped on input and set back to 0 when paths are
 /// turned into loops or lines.

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Management;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Counts hardware threads via WMI, summed over all processor sockets, and caches the count after
 /// the first call.

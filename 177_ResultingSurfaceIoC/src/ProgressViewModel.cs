@@ -2,6 +2,8 @@ using System.ComponentModel;
 using System.Threading;
 using ResultingSurfaceIoC.Entities.DialogWindowNS.MVVM.ViewModel;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class ProgressViewModel : INotifyPropertyChanged
 {
     PropertyChangedEventHandler _propertyChanged;

@@ -5,6 +5,8 @@ using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using System.Linq;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Source of random test geometry; the seeded constructor makes sequences repeatable, the default
 /// one does not.

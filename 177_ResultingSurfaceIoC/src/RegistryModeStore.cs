@@ -1,6 +1,8 @@
 using System;
 using Microsoft.Win32;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class RegistryModeStore : ICurrentProvider
 {
 

@@ -3,6 +3,8 @@ using System.IO;
 using System.Reflection;
 using ResultingSurfaceIoC.Entities.ResourceFactoryNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class ResourcePathFactory : IResourceFactory
 {
     private readonly IVersionLabel _getDirectory;

@@ -3,6 +3,8 @@ using ResultingSurfaceIoC.Model;
 using System;
 using System.Windows.Media;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Maps each result state to a colour and a display text; any value outside the three handled ones
 /// throws.

@@ -11,6 +11,8 @@ using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class ResultingSurfaceBuilder : TriangleFilter2, IDisposable
 {
     private readonly IPartitioner partitioner;

@@ -14,6 +14,8 @@ using ResultingSurfaceIoC.Entities.SaveDialogNS;
 using ResultingSurfaceIoC.Entities.TopElementCleanerNS;
 using ResultingSurfaceIoC.Services;
 using ResultingSurfaceIoC.Services.Common;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 #pragma warning disable 169
  
 #pragma warning disable 1591

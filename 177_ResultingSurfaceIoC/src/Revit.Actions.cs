@@ -4,6 +4,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Checks whether elements can be deleted by posting a trial failure inside a transaction group
 /// that is always rolled back, so the model is left unchanged.

@@ -5,11 +5,11 @@ using System.Linq;
 using static ResultingSurfaceIoC.Utils.Constants;
 using Autodesk.Revit.UI;
 using Environment = System.Environment;
-using RevitTopographyHandling.Utils;
 using Autodesk.Revit.DB;
 using static ResultingSurfaceIoC.Utils.Constants.Folder;
-using static RevitTopographyHandling.Utils.Constants;
 using ResultingSurfaceIoC.Entities.TriangleCreators;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
 internal sealed class RevitDocumentSession : INamed
 {

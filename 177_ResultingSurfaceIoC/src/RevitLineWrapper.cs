@@ -5,6 +5,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class RevitLineWrapper:IRevitLine
 {
     private readonly Line _line;

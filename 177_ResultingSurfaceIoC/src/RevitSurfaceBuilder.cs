@@ -5,6 +5,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.NewLoggerNS;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class RevitSurfaceBuilder : ICurveLoopBuilder
 {
     private readonly IViewFactory _generatePointsCreator;
@@ -126,7 +128,7 @@ internal sealed class RevitSurfaceBuilder : ICurveLoopBuilder
         return lines;
     }
 
-    private IList<IRevitLine> GetFloorLines(PlanarFace faceReference, CurveLoop revitOuterContour)
+    private IList<IRevitLine> GetFloorLines(SurfaceLoop faceReference, CurveLoop revitOuterContour)
     {
         var envLines = revitOuterContour.Select(x => x.ToEnvLine());
         return faceReference.GetLines().Where(x => x.LineType == LineType.EnvLine).ToList();

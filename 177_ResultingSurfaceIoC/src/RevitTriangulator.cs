@@ -9,6 +9,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class RevitTriangulator : ITriangulator
 {
     readonly ISpatialPointQuery pointQuery;
@@ -87,7 +89,7 @@ internal sealed class RevitTriangulator : ITriangulator
         return GetTriangles(inBoundaryTriangles, transform);
     }
 
-    public IList<ITriangle> Triangulate(Document doc, PlanarFace face)
+    public IList<ITriangle> Triangulate(Document doc, SurfaceLoop face)
     {
         // A single-triangle face is used directly, with no transform or triangulation.
         if (face.IsSingleTriangle())
@@ -100,7 +102,7 @@ internal sealed class RevitTriangulator : ITriangulator
         }
     }
 
-    private IList<ITriangle> GetTriangles(PlanarFace face)
+    private IList<ITriangle> GetTriangles(SurfaceLoop face)
     {
         List<EnvPoint> points = face.GetLines().Select(x => x.Origin).ToList();
         return new List<ITriangle>() { new SurfaceTriangle(points) };

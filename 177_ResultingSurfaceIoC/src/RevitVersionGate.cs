@@ -1,6 +1,8 @@
 using System.Globalization;
 using Autodesk.Revit.UI;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class RevitVersionGate : IRevitCommandState
 {
     private bool _isNewInstance;

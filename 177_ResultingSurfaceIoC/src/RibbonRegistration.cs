@@ -3,6 +3,8 @@ using Autodesk.Revit.UI;
 using System.IO;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class RibbonRegistration : IStartupHandler
 {
     public RibbonRegistration()

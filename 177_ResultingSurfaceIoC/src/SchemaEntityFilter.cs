@@ -5,6 +5,8 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Marks elements with an empty entity of a fixed schema and tests for it. The filter and the
 /// schema share one GUID, so changing it orphans data already stored.

@@ -1,3 +1,4 @@
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 /// <summary>
 /// Plain holder for the current line source, highlight mode, scan options and level; each value is
 /// read back exactly as last applied.

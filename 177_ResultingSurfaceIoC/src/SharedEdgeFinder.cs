@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class SharedEdgeFinder : ILineSource
 {
     public IList<(IRevitLine VerticalLine, ITriangle Triangle)> GetEdgeTrianglePairs(IList<ITriangle> triangles)

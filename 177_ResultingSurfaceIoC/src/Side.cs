@@ -1,3 +1,4 @@
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 /// <summary>
 /// Undefined is 0, so a default value means no side has been chosen.
 /// </summary>

@@ -1,6 +1,8 @@
 using Newtonsoft.Json;
 using System;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Настройки смещений и соединения откосом для создаваемой поверхности
 /// </summary>

@@ -4,6 +4,8 @@ using Autodesk.Revit.UI;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 [Transaction(TransactionMode.Manual)]
 internal sealed class SortNumbersCommand
 {

@@ -1,5 +1,7 @@
 using RTree;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Immutable record of a grid item with its distance, row, column and bounding rectangle for the
 /// R-tree.

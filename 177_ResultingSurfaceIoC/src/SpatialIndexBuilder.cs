@@ -1,14 +1,12 @@
 using Autodesk.Revit.DB;
-using CommonUI.Extension;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
-using ResultingSurfaceIoC.Extensions;
-using ResultingSurfaceIoC.Treatment;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
-using ResultingSurfaceIoC.Views;
 using RTree;
 using System.Collections.Generic;
 using System.Linq;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
 internal sealed class SpatialIndexBuilder : ISpatialIndexBuilder
 {

@@ -3,6 +3,8 @@ using System.Linq;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Base node whose overridable members do nothing; subclasses decide left and right neighbourhood.
 /// </summary>

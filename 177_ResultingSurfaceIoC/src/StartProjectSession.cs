@@ -8,6 +8,8 @@ using ResultingSurfaceIoC.Entities.ResourceFactoryNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Services.Common;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class StartProjectSession : ITriangleProcessor
 {
     private readonly IResourceFactory _resourceFactory;

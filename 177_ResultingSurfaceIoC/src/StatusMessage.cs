@@ -1,3 +1,4 @@
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 /// <summary>
 /// Check-result message whose colour and status text are computed once from the result at
 /// construction.

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
 {
     private readonly PointSampler pointSampler;
@@ -53,7 +55,7 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
             Initialize(selection.GetUiApplication());
             IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> surfaceList = CollectTriangles(selection, hostedSets);
             IList<CurveLoop> curveLoopList = BuildBoundaryLoops(hostedSets, selection, surfaceList);
-            IList<PlanarFace> faceList = CreateFaces(surfaceList, curveLoopList);
+            IList<SurfaceLoop> faceList = CreateFaces(surfaceList, curveLoopList);
             // Each triangulated set is filtered against every triangle sampled from all hosted
             // sets, so FilterAgainstSampled must run only after CollectTriangles has filled
             // sampledTriangles.
@@ -127,13 +129,13 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
                     )
             );
     }
-    private IList<PlanarFace> CreateFaces(IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> x, IList<CurveLoop> y)
+    private IList<SurfaceLoop> CreateFaces(IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> x, IList<CurveLoop> y)
     {
         // With a factor of 1, every Scale helper returns its input unchanged, so loops, triangles
         // and faces pass through without being copied.
         IList<CurveLoop> scaledLoops = ScaleLoops(y, 1);
         IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> scaledTriangles = ScaleTriangles(x, 1);
-        IList<PlanarFace> faces = CreateFacesInSubTransaction(scaledTriangles, scaledLoops);
+        IList<SurfaceLoop> faces = CreateFacesInSubTransaction(scaledTriangles, scaledLoops);
         return ScaleFaces(faces, 1);
     }
     private IList<CurveLoop> ScaleLoops(IList<CurveLoop> x, double y)
@@ -151,7 +153,7 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
         List<Line> lines = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Line>(System.Linq.Enumerable.Where(x, static c => c is Line)));
         return CurveLoop.Create(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Curve>(transformer.Scale(lines, y))));
     }
-    private IList<IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle>> Triangulate(IList<PlanarFace> x, IList<CurveLoop> y)
+    private IList<IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle>> Triangulate(IList<SurfaceLoop> x, IList<CurveLoop> y)
     {
         IList<ResultingSurfaceIoC.Entities.LineNS.IRevitLine> z = GetLoopLines(y);
         return triangulationService.__nead7179b9f25c4cc84ff9592(document, x, z);
@@ -167,7 +169,7 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
                     System.Linq.Enumerable.SelectMany(
                         System.Linq.Enumerable.Take(x, x.Count - 1), static d => d), static d => (ResultingSurfaceIoC.Entities.LineNS.EnvLine)d)));
     }
-    private IList<PlanarFace> ScaleFaces(IList<PlanarFace> x, double y)
+    private IList<SurfaceLoop> ScaleFaces(IList<SurfaceLoop> x, double y)
     {
         return Math.Abs(y - 1) < 1e-05 ? x : System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(x, d => ScaleFace(d, y)));
     }
@@ -227,21 +229,21 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
     {
         return triangleRefiner.Refine(x, y, true);
     }
-    private IList<PlanarFace> CreateFacesInSubTransaction(IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> x, IList<CurveLoop> y)
+    private IList<SurfaceLoop> CreateFacesInSubTransaction(IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> x, IList<CurveLoop> y)
     {
         using (SubTransaction subTransaction = new(document))
         {
             _ = subTransaction.Start();
-            IList<PlanarFace> faces = ExportFaces(x, y);
+            IList<SurfaceLoop> faces = ExportFaces(x, y);
             // The sub-transaction is always rolled back, so the tessellated element made in
-            // ExportFaces never stays in the document; only the PlanarFace list gathered before
+            // ExportFaces never stays in the document; only the SurfaceLoop list gathered before
             // the rollback is returned.
             _ = subTransaction.RollBack();
 
             return faces;
         }
     }
-    private IList<PlanarFace> ExportFaces(IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> x, IList<CurveLoop> y)
+    private IList<SurfaceLoop> ExportFaces(IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> x, IList<CurveLoop> y)
     {
         ElementId elementId = CreateTessellatedElement(x);
         string exportData = topElementCleaner.ExportIds(document, new List<ElementId> { elementId }, y, string.Empty);

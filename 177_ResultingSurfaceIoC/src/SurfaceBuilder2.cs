@@ -4,12 +4,13 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.NewLoggerNS;
 using ResultingSurfaceIoC.Entities.NewLoggerNS.EnvStepNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
-using ResultingSurfaceIoC.Extensions;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class SurfaceBuilder2(
     ISolidProvider solidProvider,

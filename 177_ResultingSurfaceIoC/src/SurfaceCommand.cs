@@ -3,6 +3,8 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using ResultingSurfaceIoC.Entities.NewLoggerNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 [Transaction(TransactionMode.Manual)]
 internal sealed class SurfaceCommand
 {

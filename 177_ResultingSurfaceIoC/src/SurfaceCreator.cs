@@ -6,6 +6,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.NewLoggerNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class SurfaceCreator : SurfaceCreatorBase, ISurfaceBuilder
 {
     private readonly ISettingsAccessor settingsAccessor;

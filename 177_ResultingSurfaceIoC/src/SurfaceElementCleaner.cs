@@ -9,6 +9,8 @@ using ResultingSurfaceIoC.Entities.NewLoggerNS.EnvStepNS;
 using ResultingSurfaceIoC.Entities.TopElementCleanerNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Narrows a selection to the elements visible from a plan view set below them, by colouring,
 /// exporting and re-reading that view.

@@ -13,6 +13,8 @@ using ResultingSurfaceIoC.Entities.TriangleCreators;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Persists surface geometry as plain text, one point or value per line, so intermediate results
 /// can be reloaded later.

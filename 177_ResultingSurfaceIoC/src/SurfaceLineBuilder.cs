@@ -7,6 +7,8 @@ using System.Collections.Generic;
 using System.Linq;
 using RTree;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Turns raw plan lines into a cleaned set. The pipeline splits lines at shared points, snaps ends
 /// to nearby points, offsets the lines and drops covered duplicates. Each stage after a costly step

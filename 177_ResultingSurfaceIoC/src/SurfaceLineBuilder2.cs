@@ -3,6 +3,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Класс для создания поверхностей на основе массива множеств контуров
 /// </summary>

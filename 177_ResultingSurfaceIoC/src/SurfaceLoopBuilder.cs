@@ -5,6 +5,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 class SurfaceLoopBuilder
 {
     private readonly IList<IList<VertexNode>> lainesDireitasAgrupadas;
@@ -162,7 +164,7 @@ class SurfaceLoopBuilder
         }
     }
 
-    public IList<IList<PlanarFace>> GetLoops()
+    public IList<IList<SurfaceLoop>> GetLoops()
     {
         return lainesDireitasAgrupadas.Select(createEfDMByCurvedLines).Where(it => it is not null).ToList();
     }
@@ -172,7 +174,7 @@ class SurfaceLoopBuilder
         return lainesDireitasAgrupadas.Select(createSbDMByCurvedLines).Where(it => it is not null).ToList();
     }
 
-    IList<PlanarFace> createEfDMByCurvedLines(IList<VertexNode> foundedFVAndHisGrupedLines)
+    IList<SurfaceLoop> createEfDMByCurvedLines(IList<VertexNode> foundedFVAndHisGrupedLines)
     {
         return getEntities.getEfDM(doc, foundedFVAndHisGrupedLines);
     }

@@ -1,10 +1,11 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
-using prjOldConnector;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using System.Collections.Generic;
 using System.Linq;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class SurfacePointFilter : ITriangleRelation
 {

@@ -5,6 +5,8 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class SurfaceSelection
 {
     private Document _doc;

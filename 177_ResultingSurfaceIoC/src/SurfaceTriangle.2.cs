@@ -4,16 +4,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using prjOldConnector.Geometry.WorkWithPoints;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils;
-using ResultingSurfaceIoC.Utils.ForRevitElements;
-using ResultingSurfaceIoC.Utils.RevitDataManipulation;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using Line = ResultingSurfaceIoC.Entities.LineNS.Line;
-using Point = prjOldConnector.Geometry.WorkWithPoints.Point;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class SurfaceTriangle : ITriangle
 {

@@ -8,6 +8,8 @@ using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.ExceptionsNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class SurfaceTriangle : ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle {
 
     private void ResolveShortEdge(SurfaceTriangle2 triangle, double minLength, Stack<SurfaceTriangle2> pending)

@@ -7,6 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class SurfaceTriangle : ITriangle
 {
     private IList<IRevitLine> BuildSortedBorderLines(IList<IRevitLine> borders)

@@ -4,7 +4,6 @@ using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.ExceptionsNS;
 using ResultingSurfaceIoC.Services;
 using ResultingSurfaceIoC.Services.Common;
-using ResultingSurfaceIoC.Services.GeometryOperations.Interfaces;
 using ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using RTree;
@@ -12,6 +11,8 @@ using Rectangle = RTree.Rectangle;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class SurfaceTriangle : ITriangle
 {

@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Rectangle = RTree.Rectangle;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class SurfaceTriangle : ITriangle
 {
     private object syncLock = new object();

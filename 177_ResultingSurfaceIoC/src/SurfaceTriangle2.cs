@@ -9,6 +9,8 @@ using System.Linq;
 using ResultingSurfaceIoC.Services.Common;
 using RTree;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class SurfaceTriangle2
 {
     private readonly SequenceCounter _sequenceCounter;

@@ -5,6 +5,8 @@ using Autodesk.Revit.UI;
 using ResultingSurfaceIoC.Entities.NewLoggerNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class SurfaceTriangulationService : IElementCollector
 {
     private readonly ISurfaceBuilderBatch surfaceBuilderBatch;

@@ -3,6 +3,8 @@ using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using System.Collections.Generic;
 using ResultingSurfaceIoC.Entities.LineNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class SweepPointState : SplitNode
 {
     public EnvPoint ReferencePoint;

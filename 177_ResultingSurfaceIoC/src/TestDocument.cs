@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 #pragma warning disable 1591
 
 internal sealed class TestDocument : INamed

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 #pragma warning disable 1591
 
 /// <summary>

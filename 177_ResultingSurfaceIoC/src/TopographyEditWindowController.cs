@@ -10,6 +10,8 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS;
 using forms = System.Windows.Forms;
 using Point = System.Drawing.Point;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class TopographyEditWindowController : HighlightSettings
 {
     private readonly ISettingsStore _settingsStore;

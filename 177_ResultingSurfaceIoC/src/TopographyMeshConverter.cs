@@ -7,6 +7,8 @@ using ResultingSurfaceIoC.Entities.NewLoggerNS;
 using ResultingSurfaceIoC.Entities.NewLoggerNS.EnvStepNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class TopographyMeshConverter : ISurfaceSource, INeighborFinder
 {
     private readonly IMeshConverter meshConverter;

@@ -2,6 +2,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI.Selection;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class TopographySelectionFilter(
     ElementExclusionChecker docFactorySelectionFilter,
     CategoryElementSelector revitClassUtils)

@@ -8,6 +8,8 @@ using Autodesk.Revit.UI;
 
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Builds a terrain surface from triangles after merging points that lie within the set width of
 /// each other.

@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class TopographyTriangleExtractor : ITopographyConverter
 {
     public IList<ITriangle> ConvertTopography(TopographySurface topography)

@@ -4,6 +4,8 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.DialogWindowNS.MVVM.View;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Shows the view <see cref="ToposolidOptionsView"/> next to the main window
 /// and returns the choice made by the user in it.

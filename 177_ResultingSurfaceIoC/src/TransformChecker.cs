@@ -2,6 +2,8 @@ using System;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 #pragma warning disable 1591
 
 /// <summary>

@@ -7,6 +7,8 @@ using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
 using Triangle = ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 sealed partial class TriangleBuilder
 {
     /// <summary>

@@ -2,6 +2,8 @@ using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Services.Common;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class TriangleComparer : ITriangleAdjacency
 {
     public bool AreAdjacent(ITriangle x, ITriangle y)

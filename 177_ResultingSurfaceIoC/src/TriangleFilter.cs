@@ -8,6 +8,8 @@ using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using RTree;
 using Document = Autodesk.Revit.DB.Document;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class TriangleFilter : ITriangleLineClipper
 {
     private readonly ISpatialIndexBuilder _spatialIndexBuilder;

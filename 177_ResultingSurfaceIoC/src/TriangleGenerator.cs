@@ -6,6 +6,8 @@ using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Builds the bottom, slope and back-slope triangles for one boundary line. SetSink must be called
 /// before GenerateTriangles, which uses the session.

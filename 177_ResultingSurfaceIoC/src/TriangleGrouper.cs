@@ -3,6 +3,8 @@ using System.Linq;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using RTree;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 // ReSharper disable InvertIf
 // ReSharper disable SimplifyLinqExpressionUseAll
 

@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class TriangleIntersector2 : ITriangleRefiner2
 {
     private readonly ISpatialIndexBuilder _spatialIndexBuilder;

@@ -5,6 +5,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class TriangleLoader : TriangleReaderBase
 {
     private const BuiltInCategory InnerLineCategory = (BuiltInCategory)(-2000833);

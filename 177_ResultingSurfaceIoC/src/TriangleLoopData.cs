@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Groups a triangle with its edge lines and the triangles recorded against it. The lists are kept
 /// as passed, not copied.

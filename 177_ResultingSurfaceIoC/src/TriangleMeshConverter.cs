@@ -5,6 +5,8 @@ using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Converts between surface triangles and Revit meshes in both directions; each triangle always has
 /// exactly three points.

@@ -1,5 +1,7 @@
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Moves triangle points near a corner joint in three passes; the session is kept so each pass
 /// reads points from the same lines.

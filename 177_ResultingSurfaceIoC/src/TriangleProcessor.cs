@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using View = Autodesk.Revit.DB.View;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class TriangleProcessor : ITriangleFilter
 {
     private readonly ITopElementCleaner topElementCleaner;
@@ -68,7 +70,7 @@ internal sealed class TriangleProcessor : ITriangleFilter
 
         string exported = ExportElement(createdId, elementId);
 
-        IList<PlanarFace> faces = LoadFaces(exported);
+        IList<SurfaceLoop> faces = LoadFaces(exported);
 
         // An export that yields no faces ends the pipeline with an empty list, and refinement and
         // filtering are skipped.
@@ -77,7 +79,7 @@ internal sealed class TriangleProcessor : ITriangleFilter
             return new List<ITriangle>();
         }
 
-        IList<PlanarFace> scaledFaces = ScaleFaces(faces, 1);
+        IList<SurfaceLoop> scaledFaces = ScaleFaces(faces, 1);
 
         IList<ITriangle> faceTriangles = TriangulateFaces(scaledFaces);
 
@@ -88,11 +90,11 @@ internal sealed class TriangleProcessor : ITriangleFilter
         return FilterTriangles(refinedTriangles, triangles);
     }
 
-    private IList<PlanarFace> ScaleFaces(IList<PlanarFace> faces, double factor)
+    private IList<SurfaceLoop> ScaleFaces(IList<SurfaceLoop> faces, double factor)
     {
         // A factor within 0.00001 of 1 counts as no scaling and returns the same list instance.
         if (Math.Abs(factor - 1) < 0.00001) return faces;
-        return faces.Select(face => (PlanarFace)face).ToList();
+        return faces.Select(face => (SurfaceLoop)face).ToList();
     }
 
     private IList<ITriangle> ScaleTriangles(IList<ITriangle> triangles, double factor)
@@ -113,11 +115,11 @@ internal sealed class TriangleProcessor : ITriangleFilter
     /// </summary>
     private IList<ITriangle> RefineTriangles(IList<ITriangle> triangles) => triangleRefiner.Refine(triangles, 0.00001, true);
 
-    private IList<ITriangle> TriangulateFaces(IList<PlanarFace> faces) => faces.SelectMany(TriangulateFace).ToList();
+    private IList<ITriangle> TriangulateFaces(IList<SurfaceLoop> faces) => faces.SelectMany(TriangulateFace).ToList();
 
-    private IEnumerable<ITriangle> TriangulateFace(PlanarFace face) => triangulator.Triangulate(document, face);
+    private IEnumerable<ITriangle> TriangulateFace(SurfaceLoop face) => triangulator.Triangulate(document, face);
 
-    private IList<PlanarFace> LoadFaces(string exported) => entityFactory.CreateEntity(document, exported);
+    private IList<SurfaceLoop> LoadFaces(string exported) => entityFactory.CreateEntity(document, exported);
 
     /// <summary>
     /// The source element id is passed to the export in string form.

@@ -9,6 +9,8 @@ using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
 {
     private readonly ILineSimplifier _lineSimplifier;
@@ -65,7 +67,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     /// Builds triangles from face edges and boundary lines, keeping only loops whose centre lies
     /// inside the boundary.
     /// </summary>
-    public IList<IList<ITriangle>> HealSourceTree(Document doc, IList<PlanarFace> faces, IList<IRevitLine> boundaryLines)
+    public IList<IList<ITriangle>> HealSourceTree(Document doc, IList<SurfaceLoop> faces, IList<IRevitLine> boundaryLines)
     {
         SetDocument(doc);
         // This overload always sets the full-triangle flag to true, while the others set it from a
@@ -232,7 +234,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
         return new SurfaceLoop(doc, lines);
     }
 
-    private IList<IRevitLine> GetAllLines(IList<PlanarFace> faces, IList<IRevitLine> lines)
+    private IList<IRevitLine> GetAllLines(IList<SurfaceLoop> faces, IList<IRevitLine> lines)
     {
         List<IRevitLine> allLines = GetFaceLines(faces).Concat(lines).ToList();
         // 0.0032808398950131233 is 0.001 / 0.3048, which is one millimetre in Revit's internal
@@ -240,7 +242,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
         return GetSplittedLines(allLines, 0.0032808398950131233);
     }
 
-    private IList<IRevitLine> GetFaceLines(IList<PlanarFace> faces)
+    private IList<IRevitLine> GetFaceLines(IList<SurfaceLoop> faces)
     {
         return faces.SelectMany(x => x.Lines).ToList();
     }

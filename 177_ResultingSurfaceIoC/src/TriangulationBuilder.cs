@@ -3,6 +3,8 @@ using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.NewLoggerNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Collects triangles per polygon and returns an empty list on cancellation instead of a partial
 /// result.

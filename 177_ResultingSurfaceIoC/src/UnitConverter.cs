@@ -1,6 +1,8 @@
 using System;
 using Autodesk.Revit.DB;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// SetUnits must be called before Format or Parse, since both read the stored Units.
 /// </summary>

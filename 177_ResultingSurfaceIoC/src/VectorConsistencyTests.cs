@@ -2,6 +2,8 @@ using System;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Checks that EnvPoint arithmetic matches the host XYZ type on random inputs; any mismatch throws
 /// instead of returning a failed status.

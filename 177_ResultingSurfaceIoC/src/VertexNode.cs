@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 ///     Вершина графа линий с примыкающими рёбрами.
 /// </summary>

@@ -5,8 +5,10 @@ using Autodesk.Revit.DB;
 using RTree;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
-using ResultingSurfaceIoC.Entities.TriangleCreators.Comparers;
 using ResultingSurfaceIoC.Utils;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
 /// <inheritdoc />
 /// <summary>Класс треугольника</summary>

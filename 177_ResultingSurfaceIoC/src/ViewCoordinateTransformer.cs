@@ -1,5 +1,7 @@
 using Autodesk.Revit.DB;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class ViewCoordinateTransformer : IViewCoordinateTransformer
 {
     private Document _document;

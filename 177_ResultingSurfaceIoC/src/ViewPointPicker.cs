@@ -3,6 +3,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Point = System.Drawing.Point;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class ViewPointPicker : PointPickerBase
 {
     private readonly HighlightSettings _settings;

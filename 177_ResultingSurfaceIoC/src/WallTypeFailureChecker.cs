@@ -5,6 +5,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Transaction = Autodesk.Revit.DB.Transaction;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class WallTypeFailureChecker : IInitializable
 {
     /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using Autodesk.Revit.DB;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Stores a SelectionResult in extensible storage under its own schema.
 /// </summary>

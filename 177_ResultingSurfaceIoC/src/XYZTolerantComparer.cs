@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class XYZTolerantComparer : IEqualityComparer<XYZ>
 {
     private readonly double _tolerance;

@@ -1,7 +1,5 @@
-using NordeZa_2021.GeometryTools;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using ClipperCalc;
 using ResultingSurfaceIoC.Entities.TriangleCreators;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Services.Common;

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
 // ReSharper disable All
 

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using MeshProcessing.Meshes;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;

@@ -5,7 +5,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using ResultingSurfaceIoC.Entities.NewLoggerNS.MVVM.Model;
 using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.View;
-using ResultingSurfaceIoC.Services.UI;
 // ReSharper disable All
 
 namespace ResultingSurfaceIoC.Entities.NewLoggerNS.MVVM.View {

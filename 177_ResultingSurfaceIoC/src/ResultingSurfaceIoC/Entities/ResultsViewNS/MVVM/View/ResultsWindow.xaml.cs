@@ -1,6 +1,4 @@
 using System.Windows;
-using ResultingSurfaceIoC.Services.CommonMath;
-using ResultingSurfaceIoC.Services.UI;
 
 namespace ResultingSurfaceIoC.Entities.ResultsViewNS.MVVM.View
 {

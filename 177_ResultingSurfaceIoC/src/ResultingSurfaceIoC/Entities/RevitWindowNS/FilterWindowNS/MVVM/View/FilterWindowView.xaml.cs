@@ -1,5 +1,4 @@
 using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.View;
-using ResultingSurfaceIoC.Services.UI;
 
 namespace ResultingSurfaceIoC.Entities.RevitWindowNS.FilterWindowNS.MVVM.View
 {

@@ -1,0 +1,14 @@
+using ResultingSurfaceIoC.Entities.LineNS;
+using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+using System.Collections.Generic;
+using System.Linq;
+using System;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
+/// <summary>
+/// The lines that triangles share.
+/// </summary>
+internal interface ILineSource
+{
+}
