@@ -30,11 +30,11 @@ internal sealed class ArcTriangleGenerator : ITriangleCreator
 	{
 		switch (_kind_of_line)
 		{
-			case CornerType.straight:
+			case CornerType.Straight:
 				return GetTrianglesForStraightLine(_ter_and_bor, _cf);
-			case CornerType.curve:
+			case CornerType.Right:
 				return GetTrianglesForCurvedLine(_ter_and_bor, _cf);
-			case CornerType.piece_curved:
+			case CornerType.Left:
 				return GetTrianglesForRoundedCurvedLine(_ter_and_bor, _cf);
 			default:
 				// Any corner type outside the three handled ones throws.

@@ -11,6 +11,7 @@ using ResultingSurfaceIoC.Services;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 

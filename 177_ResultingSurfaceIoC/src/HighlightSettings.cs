@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using NordeZa.InterfaceTools.WindowTools;
 using Point = System.Drawing.Point;
 using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.View;
 using System.ComponentModel;

@@ -168,8 +168,8 @@ internal sealed class HostObjectSurfaceBuilder : SurfaceBuilderBase, INeighborFi
         // reference to a face.
         var stepResult = _logger.StartNewStep(2);
         var step = _logger.StartNewStep(1);
-        // Any context other than Top takes the bottom faces.
-        IList<Reference> facesRef = y.Equals(DocumentContext.Top) ? HostObjectUtils.GetTopFaces(x) : HostObjectUtils.GetBottomFaces(x);
+        // The chosen surface (not excluding) takes its top faces, the others their bottom faces.
+        IList<Reference> facesRef = y.Equals(DocumentContext.NotExcluding) ? HostObjectUtils.GetTopFaces(x) : HostObjectUtils.GetBottomFaces(x);
         _logger.FinishStep(step);
 
         var step1 = _logger.StartNewStep(facesRef.Count);

@@ -7,6 +7,7 @@ using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using Rectangle = RTree.Rectangle;
 
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 

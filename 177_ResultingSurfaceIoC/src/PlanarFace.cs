@@ -7,6 +7,7 @@ using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 

@@ -67,7 +67,7 @@ internal sealed class PolygonDifference : IChainLink
         // The doc argument is unused; loops are built and prepared with the document given to the
         // constructor.
         var loops = this.area.Select(i => this.ToSurfaceLoop(i)).ToList();
-        return this.geometryHelper.PrepareLoops(this.doc, loops)
+        return this.geometryHelper.ResolveConnections(this.doc, loops)
                    .SelectMany(i => this.GetTriangles(i))
                    .ToList();
     }

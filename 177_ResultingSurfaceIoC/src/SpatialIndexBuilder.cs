@@ -5,6 +5,7 @@ using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using RTree;
 using System.Collections.Generic;
 using System.Linq;
+using Rectangle = RTree.Rectangle;
 
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 

@@ -85,7 +85,7 @@ internal sealed partial class SurfaceCreator : SurfaceCreatorBase, ISurfaceBuild
     private IList<SurfaceLoop> CreateSurfaceLoops(IList<IList<IRevitLine>> lineLoops)
     {
         List<SurfaceLoop> loops = lineLoops.Select(CreateSurfaceLoop).ToList();
-        return geometryHelper.ProcessLoops(document, loops);
+        return geometryHelper.ResolveConnections(document, loops);
     }
 
     public SelectionResult GetSurfaceContext(UIApplication uiApp)

@@ -79,7 +79,7 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
             .ToList();
         // Chained lines become loops, and the loops are then processed against the current
         // document. The document must be set before this runs.
-        var loopBorders = _geometryHelper.ProcessLoops(_document, groupIntersectingLines);
+        var loopBorders = _geometryHelper.ResolveConnections(_document, groupIntersectingLines);
 
         return nearTriangles
             .Where(t => IsPointInside(t, loopBorders))

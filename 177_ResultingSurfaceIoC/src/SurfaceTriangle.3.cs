@@ -10,6 +10,7 @@ using ResultingSurfaceIoC.ExceptionsNS;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+using Rectangle = RTree.Rectangle;
 
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 

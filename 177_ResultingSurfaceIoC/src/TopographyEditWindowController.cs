@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Interop;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.View;

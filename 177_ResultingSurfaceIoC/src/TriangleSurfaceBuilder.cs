@@ -149,7 +149,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     private void ResolveLoops(IList<SurfaceLoop> loops)
     {
         EnvStep step = _envLogger.StartNewStep(1);
-        _geometryHelper.ResolveLoopNesting(doc, loops);
+        _geometryHelper.BuildConnections(doc, loops);
         _envLogger.FinishStep(step);
     }
 

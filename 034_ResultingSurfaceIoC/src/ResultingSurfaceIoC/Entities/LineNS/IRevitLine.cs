@@ -24,7 +24,7 @@ public interface IRevitLine
 
   double GetEndParameter(int end);
 
-  (EnvPoint XYZ, double Double) Project(EnvPoint point);
+  (EnvPoint Point, double Param) Project(EnvPoint point);
 
   double Distance(EnvPoint point);
   

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+using Rectangle = RTree.Rectangle;
 
 namespace ResultingSurfaceIoC.Entities.GapsRemoverNS
 {

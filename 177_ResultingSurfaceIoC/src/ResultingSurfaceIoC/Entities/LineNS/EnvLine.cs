@@ -340,7 +340,7 @@ namespace ResultingSurfaceIoC.Entities.LineNS {
 		/// <summary>Проецирует точку на прямую</summary>
 		/// <param name="point">Точка для проекции</param>
 		/// <returns>Спроецированная точка</returns>
-		public (EnvPoint Point, double Parameter) Project( EnvPoint point ) {
+		public (EnvPoint Point, double Param) Project( EnvPoint point ) {
 			var proj = ( point - StartPoint ).DotProduct( Direction );
 			// For a bound line the projection is clamped onto the end points, so Distance gives
 			// the distance to the segment and not to the infinite line.
