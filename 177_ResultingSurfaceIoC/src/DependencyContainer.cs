@@ -15,7 +15,7 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 /// <summary>
 /// Класс контейнера для управления зависимостями и внедрениями классов в проекте.
 /// </summary>
-internal sealed class DependencyContainer {
+internal sealed partial class DependencyContainer {
     /// <summary>
     /// Интерфейс контейнера unity.
     /// </summary>

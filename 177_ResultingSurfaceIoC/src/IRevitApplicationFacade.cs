@@ -15,12 +15,15 @@ using System.Windows.Threading;
 using System.Windows;
 using System;
 
-namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+namespace ResultingSurfaceIoC.Services;
 
 /// <summary>
-/// The tool's work as the host runs it: start, selection, creation of the surface, and release.
+/// The tool's work as the host runs it: its start, the creation of the resulting surface (with its window, or from the settings stored in the document) and its end.
 /// </summary>
 internal interface IRevitApplicationFacade
 {
+    void CreateResultingSurfaceModeless(UIApplication uiApplication);
     void OnStartUp(UIControlledApplication uiControlledApplication, bool isCodeCalled);
+    void OnShutDown();
+    void CreateResultingSurfaceWithoutInterface(UIApplication uiApplication);
 }

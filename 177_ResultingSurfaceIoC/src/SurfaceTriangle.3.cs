@@ -18,7 +18,7 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 internal sealed partial class SurfaceTriangle : ITriangle
 {
     // Перестраивает треугольник, заменяя ближайшую точку
-    private void ReplaceVerticalPoint(EnvPoint unionPoint, EnvPoint toDeletePoint)
+    private void ReplaceVerticalPoint2(EnvPoint unionPoint, EnvPoint toDeletePoint)
     {
         var pointToUnion =
             Points

@@ -286,7 +286,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         return line.Distance(point) < 1e-5;
     }
 
-    void InsertPoint(EnvPoint point, double tolerance)
+    void InsertPoint2(EnvPoint point, double tolerance)
     {
         // A point already within tolerance of a mesh vertex is ignored, so repeated or
         // near-duplicate points add nothing.

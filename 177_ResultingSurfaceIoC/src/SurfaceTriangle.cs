@@ -63,6 +63,10 @@ internal sealed partial class SurfaceTriangle : ITriangle
     private bool doLogging;
     private ExcavationType excavationType = ExcavationType.Undefined;
 
+    public SurfaceTriangle(IList<EnvPoint> x) : this(x.ToList(), 0)
+    {
+    }
+
     public SurfaceTriangle(List<EnvPoint> x, uint y)
     {
         SetId(y);

@@ -50,7 +50,7 @@ namespace ResultingSurfaceIoC.Entities.LineNS {
 			InitHashAndDirectionAndLengthIfBound();
 			// Every new instance takes a fresh Id from the line counter, so Clone, CreateOffset
 			// and CreateTransformed never keep the Id of the source line.
-			Id = DependencyContainer.GetCounter().GetNextCounter( CounterType.Line );
+			Id = DependencyContainer.GetCounter().GetCounter( CounterType.Line );
 		}
 
 		/// <summary>Возвращает линию</summary>

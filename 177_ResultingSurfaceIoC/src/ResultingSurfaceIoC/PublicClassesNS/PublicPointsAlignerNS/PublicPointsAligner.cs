@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
-using ResultingSurfaceIoC.PublicClassesNS.ConstrainedDelaunayNS;
 
 
 

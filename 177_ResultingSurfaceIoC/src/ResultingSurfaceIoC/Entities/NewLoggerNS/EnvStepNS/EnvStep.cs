@@ -1,5 +1,4 @@
 using System;
-using ResultingSurfaceIoC.Entities.NewLoggerNS.MVVM.Model;
 
 namespace ResultingSurfaceIoC.Entities.NewLoggerNS.EnvStepNS {
 	/// <summary>Класс шага. Способен сам считать свое заполнение от заполнения дочерних шагов</summary>

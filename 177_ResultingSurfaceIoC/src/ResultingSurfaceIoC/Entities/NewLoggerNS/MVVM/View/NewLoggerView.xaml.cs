@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
-using ResultingSurfaceIoC.Entities.NewLoggerNS.MVVM.Model;
 using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.View;
 // ReSharper disable All
 

@@ -1,0 +1,22 @@
+using Autodesk.Revit.UI;
+using ResultingSurfaceIoC.Services;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
+/// <summary>
+/// The container's ways in: the one instance, the start of the tool's facade, and the shared services that the
+/// geometry classes ask for by themselves (the id counter, the line factory).
+/// </summary>
+internal sealed partial class DependencyContainer
+{
+    public static DependencyContainer GetInstance() => lazy.Value;
+
+    public static ILineFactory RevitLineCreator => GetLineFactory();
+
+    public static ICounterService GetCounter() => _counterService ?? (_counterService = lazy.Value.Resolve<ICounterService>());
+
+    public static ILineFactory GetLineFactory() => lazy.Value.Resolve<ILineFactory>();
+
+    public void OnStartUp(UIControlledApplication application, bool isCodeCalled) =>
+        Resolve<IRevitApplicationFacade>().OnStartUp(application, isCodeCalled);
+}
