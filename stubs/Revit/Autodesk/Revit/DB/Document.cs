@@ -54,10 +54,24 @@ namespace Autodesk.Revit.DB
 
         public Application Application { get; }
 
+        public bool Close() => Close(true);
+
         public bool Close(bool saveModified)
         {
             IsClosed = true;
             return true;
+        }
+
+        /// <summary>The detail curves become model curves of the same geometry, on the view's sketch plane (the curves keep their place).</summary>
+        public ModelCurveArray ConvertDetailToModelCurves(View view, DetailCurveArray detailCurves)
+        {
+            var result = new ModelCurveArray();
+            foreach (DetailCurve detailCurve in detailCurves)
+            {
+                Delete(detailCurve.Id);
+                result.Append(AddElement(new ModelCurve { GeometryCurve = detailCurve.GeometryCurve, Location = new LocationCurve(detailCurve.GeometryCurve) }));
+            }
+            return result;
         }
 
         /// <summary>The creation methods of the document.</summary>
@@ -129,6 +143,10 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<ElementTypeGroup, ElementId> _defaultTypeIds = new Dictionary<ElementTypeGroup, ElementId>();
 
         /// <summary>The default type of the group: the one set with SetDefaultElementTypeId, else none.</summary>
+        /// <summary>The default family type of a category: its first family type in the document (invalid when it has none).</summary>
+        public ElementId GetDefaultFamilyTypeId(ElementId familyCategoryId) =>
+            _elements.Values.OfType<FamilySymbol>().FirstOrDefault(s => s.Category != null && s.Category.Id.Equals(familyCategoryId))?.Id ?? ElementId.InvalidElementId;
+
         public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => _defaultTypeIds.TryGetValue(defaultTypeId, out var id) ? id : ElementId.InvalidElementId;
 
         public Element GetElement(ElementId id) => id != null && _elements.TryGetValue(id.Value, out var element) ? element : null;
@@ -142,7 +160,18 @@ namespace Autodesk.Revit.DB
         /// <summary>The material painted on the face of the element (invalid when it is not painted).</summary>
         public ElementId GetPaintedMaterial(ElementId elementId, Face face) => PaintedFaces.TryGetValue(face, out var materialId) ? materialId : ElementId.InvalidElementId;
 
+        /// <summary>The worksets of a workshared document; null for one that is not.</summary>
+        public WorksetTable GetWorksetTable() => IsWorkshared ? new WorksetTable(this) : null;
+
         public Units GetUnits() => _units;
+
+        /// <summary>Imports a 3DM file into the view as an import instance named after the file; the stand-in reads no 3DM geometry, so the instance holds none.</summary>
+        public ElementId Import(string file, ImportOptions3DM options, View pDBView)
+        {
+            if (!System.IO.File.Exists(file))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The file " + file + " does not exist.");
+            return AddElement(new ImportInstance { Name = System.IO.Path.GetFileName(file) }).Id;
+        }
 
         public bool IsClosed { get; private set; }
 
@@ -216,11 +245,25 @@ namespace Autodesk.Revit.DB
                 return LoadFamily(filename, out family);
             return familyLoadOptions != null && familyLoadOptions.OnFamilyFound(true, out _);
         }
+
+        /// <summary>Loads one type of a family file: the family (as LoadFamily) with a symbol of that name; false, and no symbol, when the file is not there.</summary>
+        public bool LoadFamilySymbol(string filename, string symbolName, IFamilyLoadOptions familyLoadOptions, out FamilySymbol symbol)
+        {
+            symbol = null;
+            if (!LoadFamily(filename, familyLoadOptions, out Family family) || family == null)
+                return false;
+            symbol = Elements.OfType<FamilySymbol>().FirstOrDefault(s => s.Family == family && s.Name == symbolName)
+                ?? AddElement(new FamilySymbol { Name = symbolName, Family = family, Category = family.FamilyCategory });
+            return true;
+        }
         internal Transaction OpenTransaction { get; set; }
 
         public Family OwnerFamily { get; set; }
 
         public BindingMap ParameterBindings => _bindings ?? (_bindings = new BindingMap(this));
+        /// <summary>Stand-in only: the worksets of a workshared document.</summary>
+        internal List<Workset> Worksets { get; } = new List<Workset>();
+
         public string PathName { get; set; } = string.Empty;
 
         /// <summary>The failures posted in the open transaction, handled when it commits.</summary>
@@ -295,6 +338,14 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Stand-in only: the ids the user has selected in the document.</summary>
         internal List<ElementId> SelectedIds { get; set; } = new List<ElementId>();
+
+        /// <summary>Saves the document to its file; one never saved has no file to save to.</summary>
+        public void Save()
+        {
+            if (string.IsNullOrEmpty(PathName))
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has never been saved.");
+            SaveAs(PathName, new SaveAsOptions { OverwriteExistingFile = true });
+        }
 
         public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
 

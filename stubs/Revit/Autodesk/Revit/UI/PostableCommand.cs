@@ -6,6 +6,7 @@ namespace Autodesk.Revit.UI
         AcquireCoordinates,
         ElementTypeProperties,
         Location,
+        Materials,
         ModelLine,
         PlacePoint,
         ProjectUnits,

@@ -1,14 +1,8 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using InsertCivilData.Commands;
-using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.Interfaces;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View;
 using InsertCivilData.Entities.Views.Misc.Components;
-using InsertCivilData.Entities.Views.Misc.MVVM.Views;
 using InsertCivilData.Services;
-using Pluto;
-using Pluto.Common;
-using Pluto.RevitServices;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using RhinoImport.Translation;
@@ -326,7 +320,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 
                                 // The grid shows only the layers of this file, taken from the
                                 // whole layer tree.
-                                dataGrid.SetBinding(DataGrid.ItemsSourceProperty, new Binding()
+                                dataGrid.SetBinding(DataGrid.ItemsSourceProperty, new System.Windows.Data.Binding()
                                 {
                                     Source = uif,
                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
