@@ -9,11 +9,13 @@ using ResultingSurfaceIoC.Entities.ResourceFactoryNS;
 using ResultingSurfaceIoC.Entities.TopElementCleanerNS;
 using ResultingSurfaceIoC.Entities.ConnectedFaceCollectorNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 
 /// <summary>
 /// Класс контейнера для управления зависимостями и внедрениями классов в проекте.
 /// </summary>
-internal sealed class DependencyContainer {
+internal sealed partial class DependencyContainer {
     /// <summary>
     /// Интерфейс контейнера unity.
     /// </summary>

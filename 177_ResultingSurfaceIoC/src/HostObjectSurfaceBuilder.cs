@@ -9,6 +9,8 @@ using FilteredElementInPack = System.Collections.Generic.IList<ResultingSurfaceI
 using FaceInPack = System.Collections.Generic.IList<Autodesk.Revit.DB.Face>;
 using Face = Autodesk.Revit.DB.Face;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 ///     Создатель поверхностей для одного объекта.
 /// </summary>
@@ -166,8 +168,8 @@ internal sealed class HostObjectSurfaceBuilder : SurfaceBuilderBase, INeighborFi
         // reference to a face.
         var stepResult = _logger.StartNewStep(2);
         var step = _logger.StartNewStep(1);
-        // Any context other than Top takes the bottom faces.
-        IList<Reference> facesRef = y.Equals(DocumentContext.Top) ? HostObjectUtils.GetTopFaces(x) : HostObjectUtils.GetBottomFaces(x);
+        // The chosen surface (not excluding) takes its top faces, the others their bottom faces.
+        IList<Reference> facesRef = y.Equals(DocumentContext.NotExcluding) ? HostObjectUtils.GetTopFaces(x) : HostObjectUtils.GetBottomFaces(x);
         _logger.FinishStep(step);
 
         var step1 = _logger.StartNewStep(facesRef.Count);

@@ -6,6 +6,8 @@ using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.PublicClassesNS.MeshCutterNS;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class SurfaceMeshCutter : IMeshCutter
 {
     private readonly IMeshConverter _meshConverter;
@@ -77,7 +79,7 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
             .ToList();
         // Chained lines become loops, and the loops are then processed against the current
         // document. The document must be set before this runs.
-        var loopBorders = _geometryHelper.ProcessLoops(_document, groupIntersectingLines);
+        var loopBorders = _geometryHelper.ResolveConnections(_document, groupIntersectingLines);
 
         return nearTriangles
             .Where(t => IsPointInside(t, loopBorders))

@@ -2,13 +2,15 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Interop;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.View;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS;
 using forms = System.Windows.Forms;
 using Point = System.Drawing.Point;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
 internal sealed class TopographyEditWindowController : HighlightSettings
 {
