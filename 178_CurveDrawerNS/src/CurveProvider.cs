@@ -136,9 +136,8 @@ internal sealed class CurveProvider : ICurveSource
 		case PolyLine polyLine:
 			return GetCurvesFromGeometryObject(polyLine);
 		default:
-			// Geometry other than curves and polylines yields null, removed by the caller's null
-			// filter.
-			return null;
+			// Geometry other than curves and polylines yields no curves.
+			return new List<Curve>();
 		}
 	}
 

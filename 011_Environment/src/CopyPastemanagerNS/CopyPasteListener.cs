@@ -17,21 +17,12 @@ namespace CopyPastemanagerNS.Entities.CopyPasteListenerNS
         private IList<GeometryObject> _geometryObjects = new List<GeometryObject>();
 
         /// <summary>
-        /// Hooks the host's copy command; a host that refuses the binding leaves the listener with
-        /// nothing copied.
+        /// Hooks the host's copy command.
         /// </summary>
         public void Register(UIControlledApplication application)
         {
-            var commandId = RevitCommandId.LookupPostableCommandId(PostableCommand.CopyToClipboard);
-            if (commandId == null) return;
-            try
-            {
-                var binding = application.CreateAddInCommandBinding(commandId);
-                binding.BeforeExecuted += OnBeforeCopy;
-            }
-            catch (Exception)
-            {
-            }
+            var binding = application.CreateAddInCommandBinding(RevitCommandId.LookupPostableCommandId(PostableCommand.CopyToClipboard));
+            binding.BeforeExecuted += OnBeforeCopy;
         }
 
         private void OnBeforeCopy(object sender, BeforeExecutedEventArgs e)

@@ -65,7 +65,7 @@ public class CurveSettings : INotifyPropertyChanged {
             _curveType = value;
             // The inscribed options always carry a spiral type, so the plain Arc choice is stored
             // there as Clothoid.
-            InscribedCreationOptions.SpiralType = value.Equals(AssociatedSpiralType.Arc) ? AssociatedSpiralType.Clothoid : value;
+            InscribedCreationOptions.SpiralType = (SpiralType)(value.Equals(AssociatedSpiralType.Arc) ? AssociatedSpiralType.Clothoid : value);
             this.NotifyPropertyChanged(nameof (CurveType));
         }
     }
@@ -273,7 +273,7 @@ public class CurveSettings : INotifyPropertyChanged {
     /// straight into the fields, so no recalculation overwrites the copied values.
     /// </summary>
     public CurveSettings Clone() {
-        SpiralType spiralType = CurveType.Equals(AssociatedSpiralType.Arc) ? AssociatedSpiralType.Clothoid : CurveType;
+        SpiralType spiralType = (SpiralType)(CurveType.Equals(AssociatedSpiralType.Arc) ? AssociatedSpiralType.Clothoid : CurveType);
         CurveSettings obj = new CurveSettings() {
             _isSyncRadiusAndSpirals = true,
             CurveType = CurveType,
@@ -283,9 +283,9 @@ public class CurveSettings : INotifyPropertyChanged {
                 CreateSpiralOut = InscribedCreationOptions.CreateSpiralOut
             },
             _spiralInValue = _spiralInValue,
-            _spiralOutValue = _spiralOutValue,
-            _isSyncRadiusAndSpirals = false
+            _spiralOutValue = _spiralOutValue
         };
+        obj._isSyncRadiusAndSpirals = false;
         return obj;
     }
 
