@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 
+namespace ArrangeWalls; // the wall tool's own localizer: 089_DisperseElementsNew holds another global LocalizationHelper
+
 /// <summary>
 /// Loads the translation file and falls back to embedded resources when none is found.
 /// </summary>

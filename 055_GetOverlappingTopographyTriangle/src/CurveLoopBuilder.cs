@@ -7,7 +7,7 @@ using GetOverlappingTopographyTriangles;
 /// Groups curves into loops and rebuilds or offsets them; inputs are Revit curves or topography
 /// edges in model coordinates.
 /// </summary>
-internal static class CurveLoopBuilder
+internal static partial class CurveLoopBuilder
 {
 	internal static List<CurveLoop> BuildLoopsFromCurves(List<Curve> curves)
 	{

@@ -54,8 +54,12 @@ internal sealed class AreaEditModeController : IViewAttachable
 
     public UIAreaScatterModes GetScatterMode() => UIAreaScatterModes.EditGroupMode;
 
+    public bool CanExecute() => ScatterEventHandler.CurrentMode == GetScatterMode();
+
+    public void Start() => Execute();
+
     public void AttachView(UserControl control) =>
-        ScatterEventHandler.ViewModel?.OnPanelForParameterChanged(control);
+        ScatterEventHandler.ViewModel?.SetAreaSelectionPanel(control);
 
     public void Execute()
     {
@@ -89,7 +93,7 @@ internal sealed class AreaEditModeController : IViewAttachable
                 }
 
                 var hosts =
-                    ScatterViewModel.GetFamilyReferences(_docToModify, params_for_grouping.GetFamilyNames());
+                    ScatterViewModel.ParseReferences(_docToModify, params_for_grouping.GetFamilyNames());
 
                 var canBeExecuted = true;
 
@@ -98,7 +102,7 @@ internal sealed class AreaEditModeController : IViewAttachable
                     try
                     {
                         var temporaryElementForLookingForHost =
-                            _viewModel?.CreateDirectShapeFromElement(groupForWork);
+                            _viewModel?.CreatePreviewDirectShape(groupForWork);
 
                         if (temporaryElementForLookingForHost?.IsValidObject == true)
                         {
@@ -155,16 +159,16 @@ internal sealed class AreaEditModeController : IViewAttachable
             if (ScatterEventHandler.IsPending)
             {
                 _viewModel?.UpdateParamsAndPreview();
-                _viewModel?.RenewChanges();
+                _viewModel?.ApplyEditGroupChanges();
                 temporaryTimerStorageTransactionGroup.Assimilate();
             }
             else
             {
-                var undoMachine = new ViewCaptureState();
-                undoMachine.UseCommand(_uiDoc);
+                var undoMachine = new WizardPickObjects.ViewState();
+                undoMachine.SetActiveView(_uiDoc, _uiDoc.ActiveView);
 
                 temporaryTimerStorageTransactionGroup.RollBack();
-                undoMachine.NoUseCommand();
+                undoMachine.SetActiveView();
             }
         }
         finally
@@ -217,9 +221,9 @@ internal sealed class AreaEditModeController : IViewAttachable
         var pickProcessorOptions = new PickProcessorOptions()
         {
             //После выделения одного объекта
-            CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.Close,
+            CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.CloseAfterSelection,
             //После выделения нескольку объектов рамкой
-            CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.Close,
+            CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.CloseAfterSelection,
 
             ObjectType = ObjectType.Nothing,
 

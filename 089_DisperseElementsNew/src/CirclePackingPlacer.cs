@@ -93,6 +93,69 @@ internal sealed partial class CirclePackingPlacer
         return centroid;
     }
 
+    /// <summary>
+    /// Packs circles of the given radii into the polygon: the first at its centroid, each next one
+    /// touching a placed circle (tried at evenly spaced points around it), overlapping no other and
+    /// lying wholly inside the polygon (out of its holes). The radius of each new circle is drawn by the
+    /// circles' weights. Stops at maxCount circles, or when no placed circle has room beside it. The
+    /// centres come back at z = 0.
+    /// </summary>
+    public List<Vector3d> PackCircles(GeneralPolygon2d polygon, List<PackingCircle> circles, double maxRadius, int maxCount)
+    {
+        var placed = new List<(Vector2d center, double radius)>();
+        var candidates = circles.Where(c => c.radius > 0 && c.weight > 0).ToList();
+        if (polygon == null || !candidates.Any())
+            return new List<Vector3d>();
+        Vector2d start = GetCentroid(polygon);
+        PackingCircle first = PickCircle(candidates);
+        if (Fits(polygon, placed, start, first.radius))
+            placed.Add((start, first.radius));
+        var front = new Queue<int>(Enumerable.Range(0, placed.Count));
+        while (front.Count > 0 && placed.Count < maxCount)
+        {
+            var (center, radius) = placed[front.Peek()];
+            PackingCircle next = PickCircle(candidates);
+            double distance = radius + next.radius;
+            int count = Math.Max(6, (int)Math.Ceiling(Math.PI * distance / next.radius));
+            bool added = false;
+            foreach (Vector2d point in GetPointsOnCircle(center, distance, count))
+            {
+                if (!Fits(polygon, placed, point, next.radius))
+                    continue;
+                placed.Add((point, next.radius));
+                front.Enqueue(placed.Count - 1);
+                added = true;
+                break;
+            }
+            if (!added)
+                front.Dequeue();
+        }
+        return placed.Select(c => new Vector3d(c.center.x, c.center.y, 0)).ToList();
+    }
+
+    private PackingCircle PickCircle(List<PackingCircle> circles)
+    {
+        double draw = random.NextDouble() * circles.Sum(c => c.weight);
+        return circles.FirstOrDefault(c => (draw -= c.weight) <= 0) ?? circles.Last();
+    }
+
+    private static bool Fits(GeneralPolygon2d polygon, List<(Vector2d center, double radius)> placed, Vector2d point, double radius)
+    {
+        if (!polygon.Contains(point))
+            return false;
+        if (placed.Any(c => c.center.Distance(point) < c.radius + radius - 1e-9))
+            return false;
+        return new[] { polygon.Outer }.Concat(polygon.Holes).All(loop => Enumerable.Range(0, loop.VertexCount)
+            .All(i => DistanceToSegment(point, loop[i], loop[(i + 1) % loop.VertexCount]) >= radius));
+    }
+
+    private static double DistanceToSegment(Vector2d p, Vector2d a, Vector2d b)
+    {
+        Vector2d ab = b - a;
+        double t = ab.Dot(ab) > 0 ? Math.Max(0, Math.Min(1, (p - a).Dot(ab) / ab.Dot(ab))) : 0;
+        return p.Distance(a + ab * t);
+    }
+
     internal sealed class PackingCircle
     {
         public double radius;
@@ -100,6 +163,12 @@ internal sealed partial class CirclePackingPlacer
         public double weight;
 
         public double offset;
+
+        public PackingCircle(double radius, double weight)
+        {
+            this.radius = radius;
+            this.weight = weight;
+        }
     }
 
     [Serializable]
@@ -170,6 +239,8 @@ internal sealed partial class CirclePackingPlacer
             {
                 instance = new AreaSelector();
             }
+
+            internal double aat(PackingCircle circle) => Math.PI * circle.radius * circle.radius;
         }
     }
 }

@@ -8,7 +8,7 @@ using DisperseElementsNew.FindMyHostManagerNS.HostElementsCollectorNS.ExportHost
 /// Chains loose curves into CurveLoops by matching endpoints. Each loop starts from the first
 /// remaining curve and grows at both ends.
 /// </summary>
-internal static class CurveLoopBuilder {
+internal static partial class CurveLoopBuilder {
     /// <summary>
     /// Собирает контуры из заданных кривых.
     /// </summary>

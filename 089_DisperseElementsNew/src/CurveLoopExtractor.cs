@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using FilledRegionMy.Entities;
 using System.Threading.Tasks;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
@@ -194,7 +195,7 @@ internal static class CurveLoopExtractor
    return new List<CurveLoop>();
   try
   {
-   var he = RevitExtensions.ToDMesh(a);
+   var he = GeometryExtensions.ToDMesh(a);
    if (he != null)
    {
     var ke = new List<CurveLoop>();
@@ -204,7 +205,7 @@ internal static class CurveLoopExtractor
     foreach (var ne in me)
     {
      var og = RevitExtensions.DistinctByRoundingXYZ(
-       ne.Vertices.Select(ax => RevitExtensions.WithZ(RevitExtensions.ToXYZ(he.GetVertex(ax)), 0d)), 2)
+       ne.Vertices.Select(ax => CurveSampling.WithZ(MeshGeometryExtensions.ToXYZ(he.GetVertex(ax)), 0d)), 2)
       .ToList();
      // Fewer than 3 distinct points cannot enclose an area.
      if (og.Count < 3)
@@ -314,7 +315,7 @@ internal static class CurveLoopExtractor
   // Tessellated points are moved to height b, so the loop is planar. Rounding to 9 decimals only
   // merges points that are effectively identical.
   var c = RevitExtensions.DistinctByRoundingXYZ(
-    a.SelectMany(r => r.Tessellate()).Select(d => RevitExtensions.WithZ(d, b)), 9)
+    a.SelectMany(r => r.Tessellate()).Select(d => CurveSampling.WithZ(d, b)), 9)
    .ToList();
 
   // i advances only when the next point is far enough away. Otherwise that point is removed and i

@@ -9,7 +9,7 @@ using System.Linq;
 /// and returns it, or null if creation fails. The shape is created inside the caller's transaction
 /// when one is open, otherwise inside its own.
 /// </summary>
-internal static class DirectShapeFactory
+internal static partial class DirectShapeFactory
 {
     public static DirectShape CreateShape(Document document, IList<GeometryObject> geoObjects, string name, BuiltInCategory cat)
     {

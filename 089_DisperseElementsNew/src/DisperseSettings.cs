@@ -217,7 +217,7 @@ internal sealed class DisperseSettings
         _options.SetFamilyNames(GetFamilyNames().ToList());
         _options.IsMultipleFamilies = IsMultipleFamilies;
         // Each entry is deep copied, so per-family edits on the clone do not reach this instance.
-        _options.SetMultipleFamiliesElements(GetMultipleFamiliesElements().Select(m => m.DeepCopy()).ToList());
+        _options.SetMultipleFamiliesElements(GetMultipleFamiliesElements().Select(m => m.Clone()).ToList());
         _options.SetPlantingGroupName(GetPlantingGroupName());
         _options.AutomaticallyUpdateByPlantingGroup = AutomaticallyUpdateByPlantingGroup;
         _options.CreateAssembly = CreateAssembly;

@@ -1,7 +1,10 @@
+using View = Autodesk.Revit.DB.View;
 using DisperseElementsNew.FindMyHostManagerNS.HostElementsCollectorNS.ExportHostElementCollectorNS;
 using DisperseElementsNew.FindMyHostManagerNS.HostElementsCollectorNS.ExportHostElementCollectorNS.ExporterFactoryNS;
 using Autodesk.Revit.DB;
 using static DisperseElementsNew.Common.Data;
+
+namespace DisperseElementsNew.FindMyHostManagerNS.HostElementsCollectorNS.ExportHostElementCollectorNS; // 103_ColorAnalyseCommonSchemas holds another global ExporterFactory
 
 /// <summary>
 /// Picks the exporter from the view type. 3D views get the point-ignoring exporter and every other

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Media;
 using Autodesk.Revit.DB;
-using DisperseElementsNew.MVVM.Converters;
+using PlantMixParameterSettings.PlantMixParameterWPF.Converter;
 using DisperseElementsNew.MVVM.VM.Supports;
 
 /// <summary>
@@ -36,7 +36,7 @@ internal sealed class FamilySymbolItem : INotifyPropertyChanged
                 bool hasPreview = preview != null;
                 if (hasPreview)
                 {
-                    Picture = Converters.ImageConverterFromResource(preview);
+                    Picture = CommonConverter.ImageConverterFromResource(preview);
                 }
             }
             Enabled = true; IsMultipleFamilies = false; IsSelectable = true; Element = symbol;

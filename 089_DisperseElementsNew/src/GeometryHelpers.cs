@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Clipper2Lib;
 
-internal static class GeometryHelpers
+static partial class GeometryHelpers
 {
     /// <summary>
     /// Returns the quadrant of a around b, numbered 0 to 3 and counter-clockwise from the upper
@@ -220,9 +220,10 @@ internal static class GeometryHelpers
             var p1 = Clipper.ScalePath64(path, scale);
 
             var clipOffset = new ClipperOffset(2, 0, false, false);
-            clipOffset.AddPath(p1, JoinType.Miter, EndType.Polygon);
+            clipOffset.AddPath(p1, Clipper2Lib.JoinType.Miter, EndType.Polygon);
 
-            var offset = clipOffset.Execute(offsetSize * scale);
+            var offset = new Paths64();
+            clipOffset.Execute(offsetSize * scale, offset);
             offset = Clipper.SimplifyPaths(offset, UnitConstants.Precision,
                 false);
 

@@ -45,11 +45,11 @@ internal sealed class HighlightViewModel : INotifyPropertyChanged
             bool highlighted = isHighlight;
             if (highlighted)
             {
-                viewModel?.graphicOverrides?.agg();
+                viewModel?.graphicOverrides?.RefreshScatteredElements();
             }
             else
             {
-                viewModel?.graphicOverrides?.agh();
+                viewModel?.graphicOverrides?.DeleteScatteredElements();
             }
             RaisePropertyChanged(ConstantPool.adp(469150269));
         }

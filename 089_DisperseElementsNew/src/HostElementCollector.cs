@@ -1,3 +1,4 @@
+using View = Autodesk.Revit.DB.View;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using CheckMulti.UI.Vector;
 using DisperseElementsNew.FindMyHostManagerNS.HostElementsCollectorNS.ExportHostElementCollectorNS;
 
 /// <summary>

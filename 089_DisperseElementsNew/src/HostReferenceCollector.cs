@@ -1,6 +1,8 @@
+using View = Autodesk.Revit.DB.View;
 using Autodesk.Revit.DB;
 using DisperseElementsNew.Common;
-using DisperseElementsNew.Common.Data;
+using static DisperseElementsNew.Common.Data;
+using Control = DisperseElementsNew.Strings.Control;
 using System.Collections.Generic;
 using System.Linq;
 

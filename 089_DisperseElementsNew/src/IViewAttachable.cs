@@ -8,4 +8,11 @@ internal interface IViewAttachable
     void Initialize();
 
     void AttachView(UserControl view);
+
+    /// <summary>
+    /// Whether the step handles the current mode of the window.
+    /// </summary>
+    bool CanExecute();
+
+    void Start();
 }

@@ -4,6 +4,8 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using static DisperseElementsNew.Common.Data;
 
+namespace DisperseElementsNew; // 052_WizardPickObjects holds another global LinkAwareSelectionFilter
+
 /// <summary>
 /// Lets the user pick a Revit link instance or a host element, then checks references inside the
 /// picked link against the same host and scatter filters.

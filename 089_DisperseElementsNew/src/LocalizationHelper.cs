@@ -7,7 +7,7 @@ using System;
 
 internal static partial class LocalizationHelper
 {
-    public static MultiLan multiLan;
+    public static MultiLan.MultiLan multiLan;
 
     private static string localizationFolderName = ConstantPool.adp(469154765);
 
@@ -31,13 +31,13 @@ internal static partial class LocalizationHelper
                     string filePath = Path.Combine(languageDirectory.FullName, localizationFileName);
                     if (File.Exists(filePath))
                     {
-                        multiLan = new MultiLan(filePath);
+                        multiLan = new MultiLan.MultiLan(filePath);
                     }
                 }
             }
             if (multiLan == null)
             {
-                string variableValue = Environment.GetEnvironmentVariable(ConstantPool.adp(469154697));
+                string variableValue = System.Environment.GetEnvironmentVariable(ConstantPool.adp(469154697));
                 if (!string.IsNullOrWhiteSpace(variableValue))
                 {
                     DirectoryInfo parentDirectory = Directory.GetParent(variableValue);
@@ -46,7 +46,7 @@ internal static partial class LocalizationHelper
                         string filePath = Path.Combine(parentDirectory.FullName, localizationFolderName, localizationFileName);
                         if (File.Exists(filePath))
                         {
-                            multiLan = new MultiLan(filePath);
+                            multiLan = new MultiLan.MultiLan(filePath);
                         }
                     }
                 }
@@ -129,5 +129,10 @@ internal static partial class LocalizationHelper
         {
             instance = new DirectoryFilter();
         }
+
+        /// <summary>
+        /// The language folder in the shared folder, as the other tools of the suite find it.
+        /// </summary>
+        internal bool aba(DirectoryInfo directory) => directory.Name.EndsWith("RENDAVIA");
     }
 }

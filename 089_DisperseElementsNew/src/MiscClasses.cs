@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
+using PointNode = DisperseElementsNew.Common.PointNode;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Clipper2Lib;
@@ -14,6 +15,7 @@ using DisperseElementsNew.MVVM;
 using Newtonsoft.Json;
 using WizardPickObjects.MultiPickObject;
 
+namespace DisperseElementsNew { // 182_FloorToToposolidConverter holds another global ElementSelectionFilter
 internal sealed class ElementSelectionFilter : ISelectionFilter
 {
 	public bool AllowElement(Element element)
@@ -35,6 +37,7 @@ internal sealed class ElementSelectionFilter : ISelectionFilter
 	{
 		return false;
 	}
+}
 }
 
 internal sealed class FailuresPreprocessor : IFailuresPreprocessor
@@ -188,7 +191,7 @@ internal sealed class DisperseViewModel : INotifyPropertyChanged
 			scatterViewModel.IsCalculatePreviewEnabled = false;
 			scatterViewModel.IsOkEnabled = false;
 			IsSelectionActive = true;
-			LinkAwareSelectionFilter selectionFilter = new LinkAwareSelectionFilter();
+			DisperseElementsNew.LinkAwareSelectionFilter selectionFilter = new DisperseElementsNew.LinkAwareSelectionFilter();
 			PickProcessorOptions options = new PickProcessorOptions
 			{
 				PromptPickObject = LocalizationHelper.Translate(ConstantPool.GetString(469153939)),
@@ -235,7 +238,7 @@ internal sealed class DisperseViewModel : INotifyPropertyChanged
 				// After a confirmed edit, settings are applied only when the new references
 				// resolve to a single stored settings object; a null result leaves the current
 				// settings unchanged.
-				DisperseSettings settings = scatterViewModel?.GetSingleActualElementMixData(scatterViewModel.HostReferences);
+				DisperseSettings settings = scatterViewModel?.LoadSettingsFromReferences(scatterViewModel.HostReferences);
 				bool flag2 = settings != null;
 				if (flag2)
 				{

@@ -1,3 +1,4 @@
+using System.Windows.Media;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -393,6 +394,22 @@ internal sealed partial class MultipleFamiliesViewModel : INotifyPropertyChanged
 
         // The window closes even when there is nothing to apply.
         window?.Close();
+    }
+
+    /// <summary>
+    /// The text boxes drawn inside the element (the grid's cells), found down its visual tree.
+    /// </summary>
+    private static List<EnvTextBox> GetEnvTextBoxes(DependencyObject parent)
+    {
+        var textBoxes = new List<EnvTextBox>();
+        for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+        {
+            var child = VisualTreeHelper.GetChild(parent, i);
+            if (child is EnvTextBox textBox)
+                textBoxes.Add(textBox);
+            textBoxes.AddRange(GetEnvTextBoxes(child));
+        }
+        return textBoxes;
     }
 
     /// <summary>

@@ -15,14 +15,14 @@ internal static class PlacementGenerator
     {
         try
         {
-            var hosts = ScatterViewModel.ali(document, settings.GetFamilyNames());
+            var hosts = ScatterViewModel.ParseReferences(document, settings.GetFamilyNames());
             bool failed = !CollectionUtils.jm(hosts);
             if (failed)
             {
                 return 1;
             }
             ElementDispersionPlanner provider = new ElementDispersionPlanner(document, hosts, settings);
-            bool failed2 = provider == null || !CollectionUtils.jm(provider.act);
+            bool failed2 = provider == null || !CollectionUtils.jm(provider.polygonSets);
             if (failed2)
             {
                 return 1;
@@ -33,7 +33,7 @@ internal static class PlacementGenerator
             {
                 return 1;
             }
-            List<GeneralPolygon2d> polygons = provider.act.SelectMany(m => m.GetPolygons()).ToList();
+            List<GeneralPolygon2d> polygons = provider.polygonSets.SelectMany(m => m.GetPolygons()).ToList();
             // Drops generated points whose XY lies outside every region polygon.
             polys = polys.Where(p => polygons.Any(g => g.Contains(new Vector2d(p.Position.X, p.Position.Y)))).ToList();
             return polys.Count;
@@ -52,7 +52,7 @@ internal static class PlacementGenerator
       View3D view,
       DisperseSettings settings)
     {
-        List<Reference> hosts = ScatterViewModel.ali(document, settings.GetFamilyNames());
+        List<Reference> hosts = ScatterViewModel.ParseReferences(document, settings.GetFamilyNames());
         bool flag = !CollectionUtils.jm(hosts);
         List<PlacementPoint> result;
         if (flag)
@@ -75,7 +75,7 @@ internal static class PlacementGenerator
                     generator = new ElementDispersionPlanner(document, hosts, settings);
                     break;
             }
-            bool flag2 = generator == null || !CollectionUtils.jm(generator.act);
+            bool flag2 = generator == null || !CollectionUtils.jm(generator.polygonSets);
             if (flag2)
             {
                 result = new List<PlacementPoint>();
@@ -90,7 +90,7 @@ internal static class PlacementGenerator
                 }
                 else
                 {
-                    List<GeneralPolygon2d> polygons = generator.act.SelectMany(m => m.GetPolygons()).ToList();
+                    List<GeneralPolygon2d> polygons = generator.polygonSets.SelectMany(m => m.GetPolygons()).ToList();
                     list = list.Where((PlacementPoint p) => polygons.Any(g => g.Contains(new Vector2d(p.Position.X, p.Position.Y)))).ToList();
                     bool flag4 = !CollectionUtils.jm(list);
                     if (flag4)
@@ -107,7 +107,7 @@ internal static class PlacementGenerator
                             Vector2d vector2d = new Vector2d(item.Position.X, item.Position.Y);
                             // A point inside overlapping regions is credited only to the first
                             // matching region.
-                            NamedPolygonSet region = generator.act.FirstOrDefault((NamedPolygonSet p) => p.GetPolygons().Any(g => g.Contains(vector2d)));
+                            NamedPolygonSet region = generator.polygonSets.FirstOrDefault((NamedPolygonSet p) => p.GetPolygons().Any(g => g.Contains(vector2d)));
                             bool flag5 = region != null;
                             if (flag5)
                             {
@@ -151,7 +151,7 @@ internal static class PlacementGenerator
             double valueOrDefault = settings.GetReferenceLevel().ProjectElevation + settings.OffsetFromLevel;
             foreach (PlacementPoint item in list)
             {
-                item.Position = RevitExtensions.WithZ(item.Position, valueOrDefault);
+                item.Position = CurveSampling.WithZ(item.Position, valueOrDefault);
             }
 
             result = list;
@@ -179,7 +179,7 @@ internal static class PlacementGenerator
                 {
                     // Elements found for the labels replace the base element as projection
                     // targets.
-                    List<Element> placedElements = PlacementTools.are(document, p_Lists);
+                    List<Element> placedElements = PlacementTools.CollectElementsByFamilyNames(document, p_Lists);
                     bool flag6 = CollectionUtils.jm(placedElements);
                     if (flag6)
                     {
@@ -192,7 +192,7 @@ internal static class PlacementGenerator
                                   select v).Max(b => b.Max.Z) + UnitConstants.FeetPerMillimeter;
                     foreach (PlacementPoint point in list)
                     {
-                        point.Position = RevitExtensions.WithZ(point.Position, num);
+                        point.Position = CurveSampling.WithZ(point.Position, num);
                     }
 
                     ReferenceIntersector referenceIntersector = new ReferenceIntersector((from element in e_Lists
@@ -218,7 +218,7 @@ internal static class PlacementGenerator
                                 // gives 7.5. Otherwise Z = level elevation + offset. Both read the
                                 // reference level, so it must not be null here.
                                 double valueOrDefault3 = (!settings.GetKeepHostAssociation()) ? (settings.GetReferenceLevel().ProjectElevation + settings.OffsetFromLevel) : (globalPoint.Z + settings.OffsetFromLevel - settings.GetReferenceLevel().ProjectElevation);
-                                item3.Position = RevitExtensions.WithZ(item3.Position, valueOrDefault3);
+                                item3.Position = CurveSampling.WithZ(item3.Position, valueOrDefault3);
                             }
                         }
 

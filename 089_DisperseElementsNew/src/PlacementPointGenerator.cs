@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using DisperseElementsNew.Common;
 using Line = Autodesk.Revit.DB.Line;
 using Point = g3.Vector2d;
+using DisperseElementsNew.Common.Entities.Data.MultipleFamilies;
 
 internal sealed class PlacementPointGenerator : ScatterCommandBase
 {
@@ -28,7 +29,7 @@ internal sealed class PlacementPointGenerator : ScatterCommandBase
         var bBoxMax = BBox.Max;
         // The margin is the plan diagonal of the base element's box plus one unit, so the grid
         // always extends past the area before outside points are dropped.
-        var bBoxMinMaxDistance = RevitExtensions.WithZ(bBoxMin, 0).DistanceTo(RevitExtensions.WithZ(bBoxMax, 0)) + 1;
+        var bBoxMinMaxDistance = CurveSampling.WithZ(bBoxMin, 0).DistanceTo(CurveSampling.WithZ(bBoxMax, 0)) + 1;
 
         bBoxMin = new XYZ(bBoxMin.X - bBoxMinMaxDistance, bBoxMin.Y - bBoxMinMaxDistance, bBoxMin.Z);
         bBoxMax = new XYZ(bBoxMax.X + bBoxMinMaxDistance, bBoxMax.Y + bBoxMinMaxDistance, bBoxMax.Z);
@@ -190,6 +191,27 @@ internal sealed class PlacementPointGenerator : ScatterCommandBase
         // 1e-7.
         return (random.Next(-multiplier, multiplier) / (double)multiplier) * (transformRotAngle);
     }
+    /// <summary>
+    /// Keeps the grid points that lie in the areas and gives each the family it places: the placement
+    /// family, or with a family mix one drawn by the mix's amounts.
+    /// </summary>
+    private List<PlacementPoint> RemoveInvalidPointsFromList(List<XYZ> points)
+    {
+        var polygons = polygonSets.SelectMany(s => s.GetPolygons()).ToList();
+        var inside = points.Where(p => polygons.Any(g => g.Contains(new Point(p.X, p.Y)))).ToList();
+        var mix = options.IsMultipleFamilies
+            ? options.GetMultipleFamiliesElements().Where(e => e.FamilySymbolId.IsValidWithoutEmpty() && e.Amount > 0).ToList()
+            : new List<MultipleFamiliesElement>();
+        if (!mix.Any())
+            return inside.Select(p => new PlacementPoint(p, options.GetPlacementFamily().Id)).ToList();
+        return inside.Select(p =>
+        {
+            double draw = random.NextDouble() * mix.Sum(e => e.Amount);
+            var element = mix.FirstOrDefault(e => (draw -= e.Amount) <= 0) ?? mix.Last();
+            return new PlacementPoint(p, element.FamilySymbolId);
+        }).ToList();
+    }
+
     private bool IsFirstFamilySymbol(ElementId id)
     {
         return id.Equals(options.GetMultipleFamiliesElements().First().FamilySymbolId);

@@ -13,6 +13,18 @@ internal static partial class PlacementTools
 {
     private static Random random = new Random();
     public static List<PlacementPoint> PlacedItems = new List<PlacementPoint>();
+
+    /// <summary>
+    /// The host elements that the settings name by the stable representations of their references;
+    /// names that no longer resolve are left out.
+    /// </summary>
+    public static List<Element> CollectElementsByFamilyNames(Document doc, IList<string> familyNames)
+    {
+        return ScatterViewModel.ParseReferences(doc, familyNames)
+            .Select(doc.GetElement)
+            .Where(element => element?.IsValidObject == true)
+            .ToList();
+    }
     public static List<ElementId> PlaceFamilies(Document doc, DisperseSettings settings)
     {
         FamilySymbol symbol = default;

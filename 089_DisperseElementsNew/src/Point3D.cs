@@ -1,3 +1,5 @@
+namespace DisperseElementsNew.Common; // 077/153 name System.Windows.Media.Media3D.Point3D by a global alias
+
 internal sealed class Point3D
 {
     public Point3D()

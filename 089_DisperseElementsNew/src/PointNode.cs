@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+namespace DisperseElementsNew.Common; // the host's Autodesk.Revit.DB.PointNode is named by other global files
+
 /// <summary>
 /// A tree node holding its own points and child nodes; both lists start empty rather than null.
 /// </summary>

@@ -23,7 +23,7 @@ internal sealed partial class PoissonScatterBuilder : ScatterCommandBase
     /// </summary>
     public override List<PlacementPoint> BuildOperations()
     {
-        if (!CollectionUtils.jm(act))
+        if (!CollectionUtils.jm(polygonSets))
         {
             return new List<PlacementPoint>();
         }
@@ -34,7 +34,7 @@ internal sealed partial class PoissonScatterBuilder : ScatterCommandBase
             : new List<MultipleFamiliesElement> { singleElement }.Where(x => x.Amount > 0);
         // Record copies via "with" let the Amount and NoOverlap changes below stay off the
         // elements held by the options.
-        var dataForCreatingGroup = sourceElements.Select(y => y with { }).ToList();
+        var dataForCreatingGroup = sourceElements.Select(y => y.Clone()).ToList();
 
         if (!CollectionUtils.jm(dataForCreatingGroup))
         {
@@ -261,7 +261,7 @@ internal sealed partial class PoissonScatterBuilder : ScatterCommandBase
         triangles = new List<Triangle2d>();
         areaList = new List<double>();
 
-        foreach (var area in this.act)
+        foreach (var area in this.polygonSets)
         {
             // generalPolygon2d.Vertices - вершины прямых в контуре области
             // generalPolygon2d.Outer - их индексы
@@ -470,6 +470,20 @@ internal sealed partial class PoissonScatterBuilder : ScatterCommandBase
         private readonly Dictionary<MultipleFamiliesElement, PlacementSlot> awf;
 
         public ScatterQueue(Dictionary<MultipleFamiliesElement, PlacementSlot> slots) => this.awf = slots;
+
+        /// <summary>
+        /// The family whose count is the least filled, or null when every family has its count.
+        /// </summary>
+        public MultipleFamiliesElement awg() => awf.Values.Where(s => s.Placed < s.Target).OrderBy(s => (double)s.Placed / s.Target).FirstOrDefault()?.Element;
+
+        /// <summary>
+        /// Counts one more point placed for the family.
+        /// </summary>
+        public void awg(MultipleFamiliesElement element)
+        {
+            if (awf.TryGetValue(element, out var slot))
+                slot.Placed++;
+        }
     }
 
     private sealed class PlacementSlot

@@ -1,3 +1,5 @@
+using DisperseElementsNew.Common;
+using View = Autodesk.Revit.DB.View;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
@@ -8,7 +10,7 @@ using Autodesk.Revit.UI.Selection;
 using g3;
 using System.Numerics;
 
-internal static class RevitExtensions
+internal static partial class RevitExtensions
 {
 
     public static CurveLoop MoveCurveLoopToHeight(this CurveLoop loop, double offset)
@@ -20,10 +22,6 @@ internal static class RevitExtensions
         return moved;
     }
 
-    public static XYZ WithZ(this XYZ point, double z)
-    {
-        return new XYZ(point.X, point.Y, z);
-    }
 
     /// <summary>
     /// Keeps the first vertex of each group that rounds to the same X and Y; input order is kept.
@@ -110,10 +108,6 @@ internal static class RevitExtensions
         }
         return exVertices;
     }
-    public static Point ToPoint (this XYZ position)
-    {
-        return Point.Create(position);
-    }
     public static List<Point> ToPoints (this List<XYZ> positions)
     {
         return positions.Select(p => p.ToPoint()).ToList();
@@ -179,12 +173,6 @@ internal static class RevitExtensions
                                                                                         ViewType.Walkthrough};
     static Dictionary<ViewType, int> viewTypePriorities = acceptedViewTypes.Select((item, index) => (item, index))
                                                                     .ToDictionary(x => x.item, x => x.index);
-    public static bool IsSupportedView(this View view)
-    {
-        if ((!view?.IsValidObject ?? true) || view.IsTemplate)
-            return false;
-        return acceptedViewTypes.Contains(view.ViewType);
-    }
     public static void SetDirectShapeGeometry(this DirectShape element, IList<GeometryObject> theShape, bool setForFreeform)
     {
         if (!(element?.IsValidObject ?? false)) { return; }
@@ -211,50 +199,9 @@ internal static class RevitExtensions
         return linkedRef.ElementId.Equals(ref2.ElementId) && linkedRef.LinkedElementId.Equals(ref2.LinkedElementId);
     }
     #region MeshToDMesh3Things
-
-    public static DMesh3 ToDMesh(this Mesh sourceMesh)
-    {
-        try
-        {
-            // Any failure while building the mesh returns null rather than throwing.
-            IList<Vector3d> VertexList = GetVertexList(sourceMesh);
-            IList<Index3i> TriangleIndices = GetIndexList(sourceMesh);
-            DMesh3 mesh = DMesh3Builder.Build(VertexList, TriangleIndices);
-            return mesh;
-        }
-        catch
-        {
-        }
-        return null;
-
-    }
-    private static IList<Vector3d> GetVertexList(Mesh sourceMesh)
-    {
-        return sourceMesh.Vertices.Select(x => x.ToVector3d()).ToList();
-    }
-    private static IList<Index3i> GetIndexList(Mesh sourceMesh)
-    {
-        var TriangleIndices = Enumerable.Range(0, sourceMesh.NumTriangles)
-                                        .Select(x => sourceMesh.get_Triangle(x))
-                                        .Select(x => x.ToIndex3i())
-                                        .ToList();
-        return TriangleIndices;
-    }
-    public static Index3i ToIndex3i(this MeshTriangle triangle)
-    {
-        var IndicesList = Enumerable.Range(0, 3).Select(x => triangle.get_Index(x)).ToList();
-        // Revit gives indices as unsigned values; they are cast to int for Index3i.
-        Index3i TriangleIndex = new Index3i((int)IndicesList[0], (int)IndicesList[1], (int)IndicesList[2]);
-        return TriangleIndex;
-    }
-    public static Vector3d ToVector3d(this XYZ point)
-    {
-        return new Vector3d(point.X, point.Y, point.Z);
-    }
-    public static XYZ ToXYZ(this Vector3d vector)
-    {
-        return new XYZ(vector.x, vector.y, vector.z);
-    }
+    // ToDMesh, ToIndex3i, ToVector3d and ToXYZ are built as 046's GeometryExtensions.ToDMesh and 055's
+    // MeshGeometryExtensions (the same conversions); WithZ and ToPoint as 195's CurveSampling, IsSupportedView
+    // as 039's ViewSupport (the same view types).
     #endregion
     public static double Clamp(this double value, double min, double max)
     {
@@ -287,6 +234,40 @@ internal static class RevitExtensions
     public static Vector3d ToVector3dAtHeight(this Vector2d vector2D, double z=0)
     {
         return new Vector3d(vector2D.x, vector2D.y,z);
+    }
+    public static Vector2d ToVector2d(this XYZ point)
+    {
+        return new Vector2d(point.X, point.Y);
+    }
+    public static Vector2d ToVector2d(this Point3D point)
+    {
+        return new Vector2d(point.X, point.Y);
+    }
+    public static XYZ ConvertToXYZ(this Point3D point)
+    {
+        return new XYZ(point.X, point.Y, point.Z);
+    }
+    public static XYZ AsXYZ(this Vector2d vector)
+    {
+        return new XYZ(vector.x, vector.y, 0);
+    }
+    /// <summary>
+    /// The points along the curve, its ends included.
+    /// </summary>
+    public static IList<XYZ> Points(this Curve curve)
+    {
+        return curve.Tessellate();
+    }
+    /// <summary>
+    /// No id, the invalid id or id 0: no element.
+    /// </summary>
+    public static bool IsInvalidOrEmpty(this ElementId id)
+    {
+        return id == null || id == ElementId.InvalidElementId || id.Value == 0;
+    }
+    public static bool IsValidWithoutEmpty(this ElementId id)
+    {
+        return !id.IsInvalidOrEmpty();
     }
     public static Vector2d ToVector2d(this Vector3d vector3d)
     {

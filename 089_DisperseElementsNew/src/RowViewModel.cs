@@ -201,12 +201,12 @@ internal sealed class RowViewModel : INotifyPropertyChanged
 		this.FamilySymbolsList = new ObservableCollection<FamilySymbolItem>(familySymbolsList);
 		if (multipleFamiliesData?.FamilySymbolId != null)
 		{
-			this.SelectedElement = familySymbolsList.FirstOrDefault(x => x.ElementId == multipleFamiliesData.FamilySymbolId);
+			this.SelectedElement = familySymbolsList.FirstOrDefault(x => x.Element?.Id == multipleFamiliesData.FamilySymbolId);
 		}
 		// When no saved type matches, the first item with an ElementId is used.
 		if (SelectedElement is null)
 		{
-			this.SelectedElement = familySymbolsList.FirstOrDefault(x => x.ElementId != null);
+			this.SelectedElement = familySymbolsList.FirstOrDefault(x => x.Element?.Id != null);
 		}
 
 		// Saved values are applied after the selection, so they win over the width set by

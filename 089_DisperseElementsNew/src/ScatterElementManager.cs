@@ -181,7 +181,7 @@ internal sealed class ScatterElementManager
             return color;
         try
         {
-            var user = Environment.UserName;
+            var user = System.Environment.UserName;
             var path = "C:\\LanleTro\\Revit\\Settings\\" + user + "\\ColorSelect_" + revitVersion +
                        ".ini";
             if (!File.Exists(path))

@@ -1,3 +1,4 @@
+using DisperseElementsNew.Common;
 using System.Collections.Generic;
 
 /// <summary>

@@ -45,10 +45,14 @@ internal sealed class ScatterModeHandler : IViewAttachable
     /// </summary>
     public UIAreaScatterModes GetUIMode() => UIAreaScatterModes.DefaultMode;
 
+    public bool CanExecute() => ScatterEventHandler.CurrentMode == GetUIMode();
+
+    public void Start() => Execute();
+
     /// <summary>
     /// Метод, который отображает переданную панель в окне.
     /// </summary>
-    public void AttachView(UserControl control) => ScatterEventHandler.ViewModel?.ali(control);
+    public void AttachView(UserControl control) => ScatterEventHandler.ViewModel?.SetAreaSelectionPanel(control);
 
     /// <summary>
     /// Метод обработчик типа действия выбора группы элементов для редактирования. Вызывается функционал, выбора нужной группы
@@ -106,12 +110,12 @@ internal sealed class ScatterModeHandler : IViewAttachable
                     this.selectAssemblyModePanel.SelectButton.IsEnabled = true;
 
                     // сбрасываем подсветку и подсвечиваем выбранный элемент
-                    this.viewModel?.graphicOverrides?.agh();
+                    this.viewModel?.graphicOverrides?.DeleteScatteredElements();
                     var instanceElement = this.document.GetElement(pickedObjectReference);
 
                     if (instanceElement?.IsValidObject == true)
                     {
-                        this.viewModel?.graphicOverrides?.agg(instanceElement);
+                        this.viewModel?.graphicOverrides?.AddIfValid(instanceElement);
                     }
                 }
                 catch (Exception)
@@ -126,11 +130,11 @@ internal sealed class ScatterModeHandler : IViewAttachable
                         pickedObjectReference = null;
                     }
 
-                    this.viewModel?.graphicOverrides?.agh();
+                    this.viewModel?.graphicOverrides?.DeleteScatteredElements();
 
                     if (this.highlightViewModel.IsHighlight)
                     {
-                        this.viewModel?.graphicOverrides?.agg();
+                        this.viewModel?.graphicOverrides?.RefreshScatteredElements();
                     }
                 }
             }
@@ -139,12 +143,12 @@ internal sealed class ScatterModeHandler : IViewAttachable
 
             // The same object is called before and after the rollback, so the view state taken
             // from the document is applied again once the group is undone.
-            var deleteClass = new ViewCaptureState();
-            deleteClass.vz(this.uiDocument);
+            var deleteClass = new WizardPickObjects.ViewState();
+            deleteClass.SetActiveView(this.uiDocument, this.uiDocument.ActiveView);
 
             tg.RollBack();
 
-            deleteClass.vz();
+            deleteClass.SetActiveView();
         }
 
         if (ScatterEventHandler.IsDirty)

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using DisperseElementsNew.Common;
 using DisperseElementsNew.Common.Entities.Data.MultipleFamilies;
+using PointNode = DisperseElementsNew.Common.PointNode;
 using System;
 using System.Collections.Generic;
 using System.Linq;

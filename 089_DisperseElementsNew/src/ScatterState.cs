@@ -123,6 +123,11 @@ internal static partial class ScatterState
         public PredicateCache()
         {
         }
+
+        /// <summary>
+        /// The solid fill, which the highlight overrides paint with.
+        /// </summary>
+        internal bool wq(FillPatternElement element) => element.GetFillPattern()?.IsSolidFill == true;
     }
 
     private static class ActionHolder

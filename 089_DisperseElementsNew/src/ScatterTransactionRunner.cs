@@ -33,7 +33,7 @@ internal sealed class ScatterTransactionRunner
             {
                 // The failure handler is attached for the whole run and detached in finally only
                 // if the document is still valid.
-                _doc.Application.FailuresProcessing += FailureSuppressor.OnFailureProcessing;
+                _doc.Application.FailuresProcessing += FailureSuppressor.OnFailuresProcessing;
                 trans.Start(ProjectGuid.StartStandardRectangleTransaction);
 
                 // Elements from the previous run are deleted before new ones are placed, so
@@ -103,7 +103,7 @@ internal sealed class ScatterTransactionRunner
             {
                 if (_doc?.IsValidObject == true)
                 {
-                    _doc.Application.FailuresProcessing -= FailureSuppressor.OnFailureProcessing;
+                    _doc.Application.FailuresProcessing -= FailureSuppressor.OnFailuresProcessing;
                 }
             }
         }

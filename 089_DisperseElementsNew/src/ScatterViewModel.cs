@@ -524,7 +524,23 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
         set { relatedElementsIds = value; }
     }
 
-    public List<Reference> HostReferences { get => hostReferences; }
+    public List<Reference> HostReferences
+    {
+        get => hostReferences;
+        set
+        {
+            hostReferences = value;
+            // New hosts enable the preview; in Dense mode the count is taken again for them.
+            IsProfileSettingsChanged = true;
+            if (PlacementMethod.Equals(DisperseElementsNew.Common.PlacementType.Dense))
+            {
+                if (TryCreateSettings(document, out DisperseSettings settings, false))
+                {
+                    DenseNumberOfElements = PlacementGenerator.CountPlacements(document, settings);
+                }
+            }
+        }
+    }
 
     public System.Windows.Controls.UserControl AreaSelectionPanel
     {
@@ -1066,7 +1082,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
             if (uiDocument != null)
                 RevitExtensions.EnsureActiveView(uiDocument);
             // PickObject throws when the user cancels. The catch clears the picked element.
-            var r = document.GetElement(uiDocument.Selection.PickObject(ObjectType.Element, new ElementSelectionFilter(), LocalizationHelper.Translate(ConstantPool.adp(469148746))));
+            var r = document.GetElement(uiDocument.Selection.PickObject(ObjectType.Element, new DisperseElementsNew.ElementSelectionFilter(), LocalizationHelper.Translate(ConstantPool.adp(469148746))));
             // Non-instances are ignored and leave the previous pick in place.
             if (!(r is FamilyInstance familyInstance))
                 return;
@@ -1190,7 +1206,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
             settings.CreateAssembly = CreateAssembly;
             settings.SetBaseElement(referenceElement);
             settings.SetFamilyNames(hostReferenceItems.Select(d => d.stableRef).ToList());
-            settings.SetAlignToGrid(bnw());
+            settings.SetAlignToGrid(PlacementMethod.Equals(DisperseElementsNew.Common.PlacementType.Random));
             scatterSettings = settings;
             return true;
         }
@@ -1287,7 +1303,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
             settings.CreateAssembly = CreateAssembly;
             settings.SetBaseElement(referenceElement);
             settings.SetFamilyNames(hostReferenceItems.Select(d => d.stableRef).ToList());
-            settings.SetAlignToGrid(bnw());
+            settings.SetAlignToGrid(PlacementMethod.Equals(DisperseElementsNew.Common.PlacementType.Random));
             scatterSettings = settings;
             return true;
         }
@@ -1411,13 +1427,13 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
                 // Otherwise the ids come from the selected history entry.
                 if (settings.GetHostElement()?.IsValidObject == true)
                 {
-                    settings.SetFamilyNames(PlacementTools.DisassembleOrUngroup(document, settings));
+                    settings.SetSelectedElementIds(PlacementTools.DisassembleOrUngroup(document, settings));
                 }
                 else
                 {
                     if (SelectedHistoryElement?.Data != null)
                     {
-                        settings.SetFamilyNames(SelectedHistoryElement.Data.GetSelectedElementIds().Where(d => IsValidElementId(d)).ToList());
+                        settings.SetSelectedElementIds(SelectedHistoryElement.Data.GetSelectedElementIds().Where(d => IsValidElementId(d)).ToList());
                     }
                 }
                 if (IsLevelElementChanged && SelectedLevelElement?.GetLevel()?.IsValidObject == true)
@@ -1619,5 +1635,62 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
     private bool IsValidElementId(Autodesk.Revit.DB.ElementId id)
     {
         return id != null && document.GetElement(id)?.IsValidObject == true;   
+    }
+
+    /// <summary>
+    /// Shows the given settings and previews them; without settings, previews the panel's settings
+    /// again only when they changed since the last preview.
+    /// </summary>
+    public void UpdateParamsAndPreview(DisperseSettings settings = null)
+    {
+        if (settings != null)
+            ApplySettings(settings);
+        else if (!IsProfileSettingsChanged)
+            return;
+        CalculatePreview(null);
+    }
+
+    /// <summary>
+    /// Reads the settings kept on the placed group back into the panel (with the family mix, method
+    /// and grid of its planting group when the group follows it) and builds from the panel the settings
+    /// of a new run over the group's hosts, or over the outline kept on the group when its hosts are
+    /// gone; the group is their host element, which the run replaces. False when the group keeps no
+    /// settings or no area to place in.
+    /// </summary>
+    public bool ReLoadDataByAssemblyInstance(Document doc, Element element, out DisperseSettings settings)
+    {
+        settings = null;
+        var stored = PlacementSettingsStore.LoadSettingsFromElement(element);
+        if (stored == null)
+            return false;
+        var group = stored.AutomaticallyUpdateByPlantingGroup ? ElementDataHelper.FindEntry(doc, stored.GetPlantingGroupName()) : null;
+        if (group != null)
+        {
+            var groupSettings = new ScatterSettings { GuidValue = group.GuidValue, Name = group.Name, Types = group.Types, GridSize = group.GridSize, FloorId = group.FloorId, PlacingMethod = group.PlacingMethod, BoundaryGap = stored.OffsetFromBoundary };
+            stored = groupSettings.CreatePlantingGroupSettings(doc, stored);
+        }
+        ApplySettings(stored);
+        if (!TryCreateSettingsFromSource(doc, element, out settings))
+            return false;
+        settings.SetHostElement(element);
+        return true;
+    }
+
+    /// <summary>
+    /// The picked host references as the JSON list of their stable representations; null when there
+    /// are none.
+    /// </summary>
+    public string ToEditGroupReferencesModeWithSave(IList<Reference> references)
+    {
+        var representations = references?.Where(r => r != null).Select(r => r.ConvertToStableRepresentation(document)).ToList();
+        return representations?.Any() == true ? JsonConvert.SerializeObject(representations) : null;
+    }
+
+    /// <summary>
+    /// Keeps the text on the project information of the document.
+    /// </summary>
+    public void WriteJObjectToProjectInfo(string text)
+    {
+        ExtensibleStorageHelper.WriteEntityString(document.ProjectInformation, PlacementSettingsStore.LegacyStatusKey, text);
     }
 }

@@ -1,3 +1,4 @@
+using System.Windows.Controls;
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
@@ -39,14 +40,18 @@ internal sealed class CreateNewModeController : IViewAttachable
     public UIAreaScatterModes StepName() =>
         UIAreaScatterModes.CreateNewMode;
 
+    public bool CanExecute() => ScatterEventHandler.CurrentMode == StepName();
+
+    public void Start() => StartPicking();
+
     public void AttachView(UserControl pageControl) =>
-        ScatterEventHandler.ViewModel?.SetPageView(pageControl);
+        ScatterEventHandler.ViewModel?.SetAreaSelectionPanel(pageControl);
 
     public void StartPicking()
 
     {
         SetupMainControl();
-        var selectionFilter = new LinkAwareSelectionFilter();
+        var selectionFilter = new DisperseElementsNew.LinkAwareSelectionFilter();
         var multiPickObject = new PickProcessor(_document,
             new PickProcessorOptions
             {
@@ -60,8 +65,8 @@ internal sealed class CreateNewModeController : IViewAttachable
                 UseLinks = true,
                 UsePickObjectToRectangleSwitch = true,
                 UseSubTransactions = false,
-                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.Commit,
-                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.Commit,
+                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.CloseAfterSelectionIfThereAreSelectedElements,
+                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.CloseAfterSelectionIfThereAreSelectedElements,
                 IteratingOverElementsByTab = false,
                 ObjectType = Autodesk.Revit.UI.Selection.ObjectType.PointOnElement,
                 RollbackChangesAfterSelection = true,

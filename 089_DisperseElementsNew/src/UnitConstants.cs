@@ -1,4 +1,4 @@
-internal static class UnitConstants
+internal static partial class UnitConstants
 {
     /// <summary>
     /// Example: 1000 mm times this factor gives about 3.2808 feet.

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-internal sealed class UnitConstants
+internal static partial class UnitConstants
 {
     public static double ScaleTolerance = 0.0026;
     /// <summary>

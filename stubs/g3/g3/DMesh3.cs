@@ -60,6 +60,8 @@ namespace g3
 
         public Index4i GetEdge(int eid) => Edges()[eid];
 
+        public Index3i GetTriangle(int tID) => _triangles[tID].Value;
+
         public Vector3d GetTriNormal(int tid)
         {
             Index3i t = _triangles[tid].Value;

@@ -13,5 +13,7 @@ namespace g3
             this.b = b;
             this.c = c;
         }
+
+        public int[] array => new[] { a, b, c };
     }
 }

@@ -30,6 +30,8 @@ namespace g3
 
         public Vector3d Normalized => Length > 0 ? new Vector3d(x / Length, y / Length, z / Length) : this;
 
+        public Vector2d xy => new Vector2d(x, y);
+
         public static readonly Vector3d Zero = new Vector3d(0, 0, 0);
 
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.x + b.x, a.y + b.y, a.z + b.z);

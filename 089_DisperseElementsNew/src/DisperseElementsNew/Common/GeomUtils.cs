@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using DisperseElementsNew.Common.Comparers;
+using ColorAnalyseCommonSchemas.Misc;
 using MultiLan;
 
 namespace DisperseElementsNew.Common
@@ -166,7 +166,7 @@ namespace DisperseElementsNew.Common
         else if (e is Curve)
           flag = ((e as Curve).Length > 0.0);
         else if (e is PolyLine)
-          flag = ((e as PolyLine).Coordinates.Count > 0);
+          flag = ((e as PolyLine).GetCoordinates().Count > 0);
         return flag;
       }).ToList();
       return list;

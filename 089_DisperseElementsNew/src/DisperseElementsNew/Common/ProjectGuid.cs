@@ -19,6 +19,13 @@ namespace DisperseElementsNew.Common
         public static string ScatterGroupStorageGuid { get; } = "A1B0D287-4F0C-4430-85E9-3077122CA527";
         public static string AdvancedScatterStorageGuid { get; } = "cda0f428-1e00-401a-b82c-4f29c691295f";
 
+        /// <summary>
+        /// The schema of the keep-inside-boundary flag (ScatterStorage) and its second GUID: the two old schema
+        /// GUIDs of the tool's 2024 storage update that no other storage names.
+        /// </summary>
+        public static string RhinoPointKDGuid { get; } = "64A67DAB-FCBA-47A5-BB1D-31020D69CB75";
+        public static string RhinoPointKDEmptyFamiliGuId { get; } = "E98BA09D-E6AB-44C2-8119-A0BD95D8EE92";
+
         #endregion
 
         #region Warnings
@@ -38,6 +45,20 @@ namespace DisperseElementsNew.Common
         #region Information
         public static string TooMuchPointsWarningMessage { get; } = "76eaccc1-0048-4af2-be61-1c53d3a5b36f";
         public static string CantSelectedAreaMessage { get; } = "c449bf34-87b1-445d-acec-f497dc09a282";
+        #endregion
+
+        #region Names
+        /// <summary>
+        /// The names of the tool's external event and transactions, and the caption and separator of its
+        /// error report; the texts are not in any part, so each is its key.
+        /// </summary>
+        public static string ExEventImpl { get; } = nameof(ExEventImpl);
+        public static string StartStandardRectangleTransaction { get; } = nameof(StartStandardRectangleTransaction);
+        public static string DeleteBaseElementTransaction { get; } = nameof(DeleteBaseElementTransaction);
+        public static string ValidateFieldsTransaction { get; } = nameof(ValidateFieldsTransaction);
+        public static string RelatedElementsIdsDeletingStartMethod { get; } = nameof(RelatedElementsIdsDeletingStartMethod);
+        public static string ExceptionTaskName { get; } = nameof(ExceptionTaskName);
+        public static string StackTrace { get; } = nameof(StackTrace);
         #endregion
     }
 }

@@ -31,7 +31,7 @@ public static class Data
 
     /// <summary>
     /// Matches only DirectShapes whose instance Comments parameter exactly equals
-    /// SharedState.FallbackName.
+    /// ScatterState.captionText.
     /// </summary>
     public static ElementFilter PlantingAreaElementFilter
     {
@@ -40,7 +40,7 @@ public static class Data
             var provider = new ParameterValueProvider(
                 new ElementId(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS));
             var rule = new FilterStringRule(provider, new FilterStringEquals(),
-                SharedState.FallbackName);
+                ScatterState.captionText);
             ElementFilter elementFilter = new LogicalAndFilter(
                 new ElementClassFilter(typeof(DirectShape)),
                 new ElementParameterFilter(rule));
@@ -79,8 +79,8 @@ public static class Data
                 new ElementClassFilter(typeof(AssemblyInstance)));
             var filters = new LogicalOrFilter(new List<ElementFilter>
             {
-                new ExtensibleStorageFilter(StorageGuids.ScatterGroupStorageGuid),
-                new ExtensibleStorageFilter(StorageGuids.ScatterGroupStorageGuid2024)
+                new ExtensibleStorageFilter(StorageGuids.scatterGroupGuid),
+                new ExtensibleStorageFilter(StorageGuids.scatterGroupGuid2024)
             });
             ElementFilter elementFilter = new LogicalAndFilter(filter, filters);
             return elementFilter;
@@ -88,7 +88,7 @@ public static class Data
     }
 
     /// <summary>
-    /// Accepts only a valid FamilySymbol in a model category listed in SharedState.Categories, from
+    /// Accepts only a valid FamilySymbol in a model category listed in ScatterState.categories, from
     /// a one-level-based family that is editable or in-place.
     /// </summary>
     public static bool IsElementProperForScatter(Element element)
@@ -99,7 +99,7 @@ public static class Data
         }
 
         // A null category never matches, so elements without one are rejected here.
-        if (!SharedState.Categories.Any(category => category.Id.Equals(element.Category?.Id)))
+        if (!ScatterState.categories.Any(category => category.Id.Equals(element.Category?.Id)))
         {
             return false;
         }

@@ -62,6 +62,17 @@ namespace Autodesk.Revit.Creation
         public Floor NewFoundationSlab(CurveArray profile, FloorType floorType, Level level, bool structural, XYZ normal) =>
             NewFloor(profile, floorType, level, structural);
 
+        /// <summary>A group of the elements (of the document, at least one), with a new group type named as the host names them.</summary>
+        public Group NewGroup(ICollection<ElementId> elementIds)
+        {
+            if (elementIds == null || elementIds.Count == 0 || elementIds.Any(id => _document.GetElement(id) == null))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The elements are not elements of the document.");
+            var type = _document.AddElement(new GroupType { Name = "Group " + (_document.Elements.OfType<GroupType>().Count() + 1) });
+            var group = new Group { TypeId = type.Id };
+            group.MemberIds.AddRange(elementIds);
+            return _document.AddElement(group);
+        }
+
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {
             ModelCurve modelCurve = curve is Line ? new ModelLine() : curve is Arc ? new ModelArc() : curve is Ellipse ? new ModelEllipse() : curve is HermiteSpline ? new ModelHermiteSpline() : curve is NurbSpline ? new ModelNurbSpline() : new ModelCurve();

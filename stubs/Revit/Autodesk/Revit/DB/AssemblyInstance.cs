@@ -8,6 +8,21 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<ElementId> _memberIds = new List<ElementId>();
 
+        /// <summary>Makes the elements members too.</summary>
+        public void AddMemberIds(ICollection<ElementId> memberIds)
+        {
+            foreach (var id in memberIds.Where(id => !_memberIds.Contains(id)))
+            {
+                _memberIds.Add(id);
+                Document.GetElement(id).AssemblyInstanceId = Id;
+            }
+        }
+
+        /// <summary>Whether the elements can form (or join) the assembly: elements of the document, no types, in no other assembly.</summary>
+        public static bool AreElementsValidForAssembly(Document document, ICollection<ElementId> elementIds, ElementId assemblyInstanceId) =>
+            elementIds.Count > 0 && elementIds.Select(document.GetElement).All(e => e != null && !(e is ElementType)
+                && (e.AssemblyInstanceId == ElementId.InvalidElementId || e.AssemblyInstanceId == assemblyInstanceId));
+
         public string AssemblyTypeName { get; set; }
 
         /// <summary>Stand-in only: an assembly is drawn as its members.</summary>
@@ -36,6 +51,15 @@ namespace Autodesk.Revit.DB
             return assembly;
         }
 
+        /// <summary>Removes the assembly from the document and hands back its members, which stay.</summary>
+        public ICollection<ElementId> Disassemble()
+        {
+            var members = GetMemberIds();
+            RemoveMemberIds(members);
+            Document.Delete(Id);
+            return members;
+        }
+
         public ICollection<ElementId> GetMemberIds() => _memberIds.Where(id => Document?.GetElement(id) != null).ToList();
 
         public override string Name
@@ -45,5 +69,15 @@ namespace Autodesk.Revit.DB
         }
 
         public ElementId NamingCategoryId { get; set; } = ElementId.InvalidElementId;
+
+        public void RemoveMemberIds(ICollection<ElementId> memberIds)
+        {
+            foreach (var id in memberIds.ToList())
+            {
+                _memberIds.Remove(id);
+                if (Document.GetElement(id) is Element member)
+                    member.AssemblyInstanceId = ElementId.InvalidElementId;
+            }
+        }
     }
 }

@@ -4,6 +4,7 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         INVALID = -1,
+        OST_Areas = -2003200,
         OST_Assemblies = -2000267,
         OST_AssemblyTags = -2000268,
         OST_Cameras = -2000500,
@@ -60,6 +61,8 @@ namespace Autodesk.Revit.DB
         OST_WallsSubstrate = -2000024,
         OST_FloorTags = -2000643,
         OST_Hardscape = -2001375,
+        OST_HVAC_Zones = -2008107,
+        OST_MEPSpaces = -2003600,
         OST_Planting = -2001360,
         OST_PlantingTags = -2005014,
         OST_SitePropertyLineSegmentTags = -2005026,

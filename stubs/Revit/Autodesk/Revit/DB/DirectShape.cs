@@ -27,11 +27,23 @@ namespace Autodesk.Revit.DB
 
         public DirectShapeOptions GetOptions() => _options;
 
+        /// <summary>A direct shape can be of any model category the document has.</summary>
+        public static bool IsValidCategoryId(ElementId categoryId, Document document) =>
+            Category.GetCategory(document, categoryId)?.CategoryType == CategoryType.Model;
+
+        /// <summary>Points, curves, meshes and solids make a shape.</summary>
+        public bool IsValidShape(IList<GeometryObject> shape) => shape.All(g => g is Point || g is Curve || g is Mesh || g is Solid || g is PolyLine);
+
+        public bool IsValidShape(IList<GeometryObject> shape, DirectShapeTargetViewType targetViewType) => IsValidShape(shape);
+
         public void SetName(string name) => Name = name;
 
         public void SetOptions(DirectShapeOptions options) => _options = options;
 
         public void SetShape(ShapeBuilder shapeBuilder) => SetShape(shapeBuilder.GetGeometry());
+
+        /// <summary>The stand-in keeps one shape, whatever kind of view it is meant for.</summary>
+        public void SetShape(IList<GeometryObject> shape, DirectShapeTargetViewType targetViewType) => SetShape(shape);
 
         public void SetShape(IList<GeometryObject> shape)
         {

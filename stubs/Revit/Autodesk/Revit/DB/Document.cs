@@ -221,6 +221,8 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the material painted on each face.</summary>
         internal Dictionary<Face, ElementId> PaintedFaces { get; } = new Dictionary<Face, ElementId>();
 
+        public void RemovePaint(ElementId elementId, Face face) => PaintedFaces.Remove(face);
+
         public void PostFailure(FailureMessage failure)
         {
             if (OpenTransaction == null)

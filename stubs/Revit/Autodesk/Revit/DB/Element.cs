@@ -170,7 +170,7 @@ namespace Autodesk.Revit.DB
             return new GeometryElement(_geometry ?? Geometry);
         }
 
-        private static IEnumerable<XYZ> GeometryPoints(GeometryObject geometry) =>
+        internal static IEnumerable<XYZ> GeometryPoints(GeometryObject geometry) =>
             geometry is Curve curve ? curve.Tessellate()
             : geometry is Mesh mesh ? mesh.Vertices
             : geometry is Solid solid ? solid.Faces.SelectMany(f => f.Outline)

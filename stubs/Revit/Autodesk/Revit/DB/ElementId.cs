@@ -46,6 +46,12 @@ namespace Autodesk.Revit.DB
 
         public override string ToString() => Value.ToString();
 
+        public static bool TryParse(string value, out ElementId id)
+        {
+            id = long.TryParse(value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out long number) ? new ElementId(number) : null;
+            return id != null;
+        }
+
         public long Value { get; }
 
         public static bool operator ==(ElementId left, ElementId right) => left is null ? right is null : left.Equals(right);

@@ -8,6 +8,11 @@ namespace Autodesk.Revit.DB
         private readonly ElementId _parameterId;
         private readonly Func<string, bool> _matches;
 
+        public FilterStringRule(ParameterValueProvider valueProvider, FilterStringRuleEvaluator evaluator, string ruleString)
+            : this(valueProvider.Parameter, actual => evaluator.Evaluate(actual, ruleString))
+        {
+        }
+
         internal FilterStringRule(ElementId parameterId, Func<string, bool> matches)
         {
             _parameterId = parameterId;

@@ -14,6 +14,19 @@ namespace Autodesk.Revit.DB
             _objects = objects.ToList();
         }
 
+        /// <summary>The box around the points of the geometry (curves, meshes, solids' face outlines).</summary>
+        public BoundingBoxXYZ GetBoundingBox()
+        {
+            var points = _objects.SelectMany(Element.GeometryPoints).ToList();
+            if (points.Count == 0)
+                return null;
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
+            };
+        }
+
         public IEnumerator<GeometryObject> GetEnumerator() => _objects.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -9,6 +9,11 @@ namespace Autodesk.Revit.DB
 
         public Color Color { get; set; }
 
+        public Color CutBackgroundPatternColor { get; set; }
+        public ElementId CutBackgroundPatternId { get; set; } = ElementId.InvalidElementId;
+        public Color CutForegroundPatternColor { get; set; }
+        public ElementId CutForegroundPatternId { get; set; } = ElementId.InvalidElementId;
+
         /// <summary>Adds a material of the given name to the document.</summary>
         public static ElementId Create(Document document, string name)
         {

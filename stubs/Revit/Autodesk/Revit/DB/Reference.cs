@@ -45,6 +45,16 @@ namespace Autodesk.Revit.DB
 
         public ElementId LinkedElementId { get; set; } = ElementId.InvalidElementId;
 
+        /// <summary>The reference that ConvertToStableRepresentation wrote ("id:index"); throws when the text is not one of the document's elements.</summary>
+        public static Reference ParseFromStableRepresentation(Document document, string representation)
+        {
+            string[] parts = representation?.Split(':');
+            Element element = parts?.Length == 2 && long.TryParse(parts[0], out long id) && int.TryParse(parts[1], out int index) ? document.GetElement(new ElementId(id)) : null;
+            if (element == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The representation does not refer to an element of the document.");
+            return new Reference(element) { GeometryIndex = int.Parse(parts[1]) };
+        }
+
         public UV UVPoint { get; set; }
     }
 }

@@ -22,6 +22,11 @@ namespace Autodesk.Revit.UI
 
         public string MainContent { get; set; }
 
+        /// <summary>Offers the "do not show again" box (kept by its id); the stand-in host never remembers a choice.</summary>
+        public void EnableDoNotShowAgain(string dialogId, bool enable, string text)
+        {
+        }
+
         public TaskDialogIcon MainIcon { get; set; }
 
         public string MainInstruction { get; set; }

@@ -27,6 +27,8 @@ namespace Autodesk.Revit.UI
 
         public event EventHandler<DialogBoxShowingEventArgs> DialogBoxShowing;
 
+        public bool IsValidObject => true;
+
         public event EventHandler<DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
 
         public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;

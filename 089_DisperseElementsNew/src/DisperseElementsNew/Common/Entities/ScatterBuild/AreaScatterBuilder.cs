@@ -31,7 +31,7 @@ namespace DisperseElementsNew.Common.Entities.ScatterBuild
         List<Element> list1 = new List<Element>();
         foreach (Element element in list)
         {
-          MultipleFamiliesCollection multipleFamiliesCollection = ExtensibleStorageSchemaHolder.GetMultipleFamiliesCollection(element);
+          MultipleFamiliesCollection multipleFamiliesCollection = ExtensibleStorageSchemaHolder.GetFromElement(element);
           if (string.IsNullOrWhiteSpace(multipleFamiliesCollection?.PlantingGroupGuid))
             continue;
           
@@ -87,13 +87,13 @@ namespace DisperseElementsNew.Common.Entities.ScatterBuild
                   ScatterViewModel scatterBuilder1 = scatterBuilder;
                   DisperseSettings dataEntity1 = dataEntity;
                   
-                  nullable = scatterBuilder1.previewService?.ScatterBuildActionsUpdateExisting(dataEntity1, false);
+                  nullable = scatterBuilder1.previewService?.Execute(dataEntity1, false);
                 }
                 
                 nullable.GetValueOrDefault();
                 if (scatterBuilder == null)
                   continue;
-                scatterBuilder.CreateAllGroups();
+                scatterBuilder.ApplyEditGroupChanges();
               }
               catch (Exception ex)
               {

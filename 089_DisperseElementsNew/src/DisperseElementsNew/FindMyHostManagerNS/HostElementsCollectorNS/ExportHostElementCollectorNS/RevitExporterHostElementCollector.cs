@@ -1,3 +1,4 @@
+using View = Autodesk.Revit.DB.View;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;

@@ -39,6 +39,12 @@ namespace Autodesk.Revit.DB.IFC
             using (var md5 = System.Security.Cryptography.MD5.Create())
                 return new System.Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(document.Title + "/" + guidType))).ToString().ToUpper();
         }
+        /// <summary>The narrower plan extent of the type's geometry; 0 when the type has none.</summary>
+        public static double GetMinSymbolWidth(FamilySymbol symbol)
+        {
+            var box = symbol.get_BoundingBox(null);
+            return box == null ? 0 : System.Math.Min(box.Max.X - box.Min.X, box.Max.Y - box.Min.Y);
+        }
         public static Curve GetWallTrimmedCurve(Wall wall) => (wall.Location as LocationCurve)?.Curve;
         public static IList<IList<CurveLoop>> SortCurveLoops(IList<CurveLoop> loops)
         {

@@ -14,7 +14,7 @@ public class MultipleFamiliesElement : INotifyPropertyChanged
     /// <summary>
     /// The default no-overlap distance is one metre in feet.
     /// </summary>
-    private double _noOverlap = UnitConstants.MetreToFoot;
+    private double _noOverlap = UnitConstants.MetersToFeet;
     private double _amount = 1;
     private double? _percent = null;
 
@@ -42,12 +42,12 @@ public class MultipleFamiliesElement : INotifyPropertyChanged
         FamilySymbolId = familySymbolId ?? ElementId.InvalidElementId;
         if (doc.GetElement(familySymbolId) is FamilySymbol fs && fs?.IsValidObject == true)
         {
-            var no = ElementValidator.GetNoOverlapInFeet(fs);
+            var no = RevitExtensions.GetSymbolWidth(fs);
             NoOverlap = no;
         }
         else
         {
-            NoOverlap = UnitConstants.MetreToFoot;
+            NoOverlap = UnitConstants.MetersToFeet;
         }
 
         Amount = 1;

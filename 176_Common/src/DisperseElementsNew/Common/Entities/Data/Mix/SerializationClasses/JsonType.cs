@@ -1,3 +1,4 @@
+using System;
 using Autodesk.Revit.DB;
 using Newtonsoft.Json;
 
@@ -76,7 +77,7 @@ public class JsonType
                 return;
             }
 
-            if (!ElementValidator.GetElementIdFromString(typeId, doc, out var elementId))
+            if (!RevitExtensions.TryParseElementId(typeId, doc, out var elementId))
             {
                 return;
             }
