@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
+using DisperseElementsNew.Common;
 using Autodesk.Revit.DB.Events;
 using PointNode = DisperseElementsNew.Common.PointNode;
 using Autodesk.Revit.UI;

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using DisperseElementsNew.Common;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using DisperseElementsNew.Common.Entities.Data.MultipleFamilies;

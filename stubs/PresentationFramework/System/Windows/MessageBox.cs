@@ -13,6 +13,13 @@ namespace System.Windows
             return MessageBoxResult.OK;
         }
 
+        /// <summary>The default answer is the first button's: OK, or Yes.</summary>
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
+        {
+            Console.WriteLine($"MessageBox [{caption}] {messageBoxText}");
+            return button == MessageBoxButton.YesNo || button == MessageBoxButton.YesNoCancel ? MessageBoxResult.Yes : MessageBoxResult.OK;
+        }
+
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
             Console.WriteLine($"MessageBox [{caption}] {messageBoxText}");

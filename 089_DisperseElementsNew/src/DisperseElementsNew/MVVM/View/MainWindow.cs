@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Autodesk.Revit.UI;
 
 namespace DisperseElementsNew.MVVM.View
 {
@@ -14,7 +13,7 @@ namespace DisperseElementsNew.MVVM.View
         internal ComboBox bic;
         internal ListBox bih;
 
-        public MainWindow(UIApplication uiApplication)
+        public MainWindow(Autodesk.Revit.UI.UIApplication uiApplication)
         {
             bic = new ComboBox();
             bih = new ListBox();

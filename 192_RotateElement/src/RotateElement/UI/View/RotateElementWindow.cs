@@ -4,6 +4,8 @@ using System.Windows.Controls;
 using Autodesk.Revit.UI;
 using RotateElement.Properties;
 using RotateElement.UI.Controls;
+using ComboBox = System.Windows.Controls.ComboBox; // the host's Autodesk.Revit.UI has a ComboBox and a TextBox too
+using TextBox = System.Windows.Controls.TextBox;
 
 namespace RotateElement.UI.View
 {

@@ -43,7 +43,7 @@ namespace Autodesk.Revit.DB
                 }
             resultList = new List<ClosestPointsPairBetweenTwoCurves>();
             if (best != null)
-                resultList.Add(new ClosestPointsPairBetweenTwoCurves { XYZPointOnFirstCurve = best });
+                resultList.Add(new ClosestPointsPairBetweenTwoCurves { Distance = bestDistance, XYZPointOnFirstCurve = best });
         }
 
         public double ComputeNormalizedParameter(double rawParameter) => (rawParameter - StartParameter) / (EndParameter - StartParameter);
@@ -118,6 +118,9 @@ namespace Autodesk.Revit.DB
         private double ParameterOf(XYZ point) => this is Line line ? (point - line.Origin).DotProduct(line.Direction) : Project(point).Parameter;
 
         protected abstract XYZ PointAt(double parameter);
+
+        /// <summary>The parameter period of a closed curve (a circle or ellipse goes round in 2 pi).</summary>
+        public double Period => IsCyclic ? 2 * Math.PI : 0.0;
 
         public IntersectionResult Project(XYZ point)
         {

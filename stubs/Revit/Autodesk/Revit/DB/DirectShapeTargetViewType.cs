@@ -1,10 +1,12 @@
-// Stand-in for the host (Revit API): the kind of view a direct shape's geometry is meant for.
+// Stand-in for the host (Revit API): the views a direct shape is shown in.
 namespace Autodesk.Revit.DB
 {
     public enum DirectShapeTargetViewType
     {
-        Default = 0,
-        PlanOrSection = 1,
-        AnalyticalOnly = 2
+        Default,
+        Plan,
+        DraftingView,
+        PlanOrSection,
+        AnalyticalOnly
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a group of elements, held as an element; its type holds its name.
+// Stand-in for the host (Revit API): a group of elements, held as an element, of a group type (whose name it bears).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,19 +6,25 @@ namespace Autodesk.Revit.DB
 {
     public class Group : Element
     {
-        internal readonly List<ElementId> MemberIds = new List<ElementId>();
-
-        public ICollection<ElementId> GetMemberIds() => MemberIds.Where(id => Document?.GetElement(id) != null).ToList();
+        public ICollection<ElementId> GetMemberIds() => MemberIds.ToList();
 
         public GroupType GroupType => Document?.GetElement(GetTypeId()) as GroupType;
 
-        /// <summary>Removes the group from the document and hands back its members, which stay.</summary>
+        /// <summary>Stand-in only: the elements of the group.</summary>
+        internal List<ElementId> MemberIds { get; } = new List<ElementId>();
+
+        public override string Name
+        {
+            get => GroupType?.Name ?? base.Name;
+            set => base.Name = value;
+        }
+
+        /// <summary>The members stay in the document, no longer grouped; returns their ids.</summary>
         public ICollection<ElementId> UngroupMembers()
         {
-            var members = GetMemberIds();
+            var ids = MemberIds.ToList();
             MemberIds.Clear();
-            Document.Delete(Id);
-            return members;
+            return ids;
         }
     }
 }

@@ -45,14 +45,11 @@ namespace Autodesk.Revit.DB
 
         public ElementId LinkedElementId { get; set; } = ElementId.InvalidElementId;
 
-        /// <summary>The reference that ConvertToStableRepresentation wrote ("id:index"); throws when the text is not one of the document's elements.</summary>
+        /// <summary>The reference that ConvertToStableRepresentation wrote: the element's id, then the geometry's index.</summary>
         public static Reference ParseFromStableRepresentation(Document document, string representation)
         {
-            string[] parts = representation?.Split(':');
-            Element element = parts?.Length == 2 && long.TryParse(parts[0], out long id) && int.TryParse(parts[1], out int index) ? document.GetElement(new ElementId(id)) : null;
-            if (element == null)
-                throw new Autodesk.Revit.Exceptions.ArgumentException("The representation does not refer to an element of the document.");
-            return new Reference(element) { GeometryIndex = int.Parse(parts[1]) };
+            var parts = representation.Split(':');
+            return new Reference(new ElementId(long.Parse(parts[0])), ElementId.InvalidElementId) { GeometryIndex = parts.Length > 1 && int.TryParse(parts[1], out var index) ? index : -1 };
         }
 
         public UV UVPoint { get; set; }

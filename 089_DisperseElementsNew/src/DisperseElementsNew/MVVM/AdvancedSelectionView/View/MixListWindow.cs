@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Autodesk.Revit.UI;
 using DisperseElementsNew.MVVM.VM;
 
 namespace DisperseElementsNew.MVVM.AdvancedSelectionView.View
@@ -11,7 +10,7 @@ namespace DisperseElementsNew.MVVM.AdvancedSelectionView.View
     /// </summary>
     public class MixListWindow : Window, ICloseable
     {
-        public MixListWindow(UIApplication uiApplication)
+        public MixListWindow(Autodesk.Revit.UI.UIApplication uiApplication)
         {
             var list = new ListBox { DisplayMemberPath = "Name" };
             list.SetBinding(ItemsControl.ItemsSourceProperty, "PlangingGroups");

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Autodesk.Revit.UI;
 using DisperseElementsNew.MVVM.VM;
 
 namespace DisperseElementsNew.MVVM.AdvancedSelectionView.View
@@ -16,7 +15,7 @@ namespace DisperseElementsNew.MVVM.AdvancedSelectionView.View
 
         public int MinAmountValue = 1;
 
-        public MultipleFamiliesWindow(UIApplication uiApplication)
+        public MultipleFamiliesWindow(Autodesk.Revit.UI.UIApplication uiApplication)
         {
             FamiliesGrid = new DataGrid { AutoGenerateColumns = false };
             FamiliesGrid.Columns.Add(new DataGridTextColumn { Binding = new System.Windows.Data.Binding("SelectedElement.SymbName") });

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using ComboBox = System.Windows.Controls.ComboBox; // the host's Autodesk.Revit.UI has a ComboBox too
 
 /// <summary>
 /// Interaction logic for GridColumnHeader.xaml
