@@ -669,9 +669,9 @@ internal static class ElementDataHelper
 			}
 			else
 			{
-				// If several profiles share a name, the first valid one wins; names are compared
-				// case-sensitively.
-				result = validEntries.FirstOrDefault(x => x.Name == lookupKey);
+				// Callers look a planting group up by its GUID (the mixes and settings keep it); the
+				// first valid profile with it wins.
+				result = validEntries.FirstOrDefault(x => x.GuidValue == lookupKey);
 			}
 		}
 		return result;

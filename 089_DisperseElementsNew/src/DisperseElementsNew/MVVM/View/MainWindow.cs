@@ -11,14 +11,14 @@ namespace DisperseElementsNew.MVVM.View
     public class MainWindow : Window
     {
         internal ComboBox bic;
-        internal ListBox bih;
+        internal ListView bih;
 
         public MainWindow(Autodesk.Revit.UI.UIApplication uiApplication)
         {
             bic = new ComboBox();
-            bih = new ListBox();
+            bih = new ListView();
             bih.SetBinding(ItemsControl.ItemsSourceProperty, "PreviewHistory");
-            bih.SetBinding(ListBox.SelectedItemProperty, "SelectedHistoryElement");
+            bih.SetBinding(ListView.SelectedItemProperty, "SelectedHistoryElement");
             var panel = new ContentControl();
             panel.SetBinding(ContentControl.ContentProperty, "AreaSelectionPanel");
             Content = new StackPanel { Children = { bic, panel, bih } };

@@ -1,7 +1,7 @@
 // Stand-in for WPF's PresentationFramework under Mono: a drop-down list.
 namespace System.Windows.Controls
 {
-    public class ComboBox : Control
+    public class ComboBox : Primitives.Selector
     {
     }
 }

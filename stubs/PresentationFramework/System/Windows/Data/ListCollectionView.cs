@@ -1,7 +1,12 @@
-// Stand-in for WPF's PresentationFramework under Mono: a grouped and sorted view of a list, which the import list's view model holds; empty, so that the window's types load.
+// Stand-in for WPF's PresentationFramework under Mono: the grouped and sorted view of a list (CollectionView).
+using System.Collections;
+
 namespace System.Windows.Data
 {
-    public class ListCollectionView
+    public class ListCollectionView : CollectionView
     {
+        public ListCollectionView(IList list) : base(list)
+        {
+        }
     }
 }

@@ -33,6 +33,9 @@ namespace Autodesk.Revit.ApplicationServices
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 
+        /// <summary>Stand-in only: raises DocumentClosing, as the host does before it closes a document.</summary>
+        public void RaiseDocumentClosing(Document document) => DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(document));
+
         /// <summary>Stand-in only: raises DocumentCreated, as the host does after a new project.</summary>
         public void RaiseDocumentCreated(Document document) => DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(document));
 
