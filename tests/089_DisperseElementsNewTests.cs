@@ -157,6 +157,7 @@ namespace EnvLoader.Tests
             Assert.Contains(mix, p => p.GetFamilySymbolId() == oak.Id);
             Assert.Contains(mix, p => p.GetFamilySymbolId() == birch.Id);
             Assert.Equal(mix.Select(p => p.IntegerId).OrderBy(id => id), mix.Select(p => p.IntegerId)); // by family
+            Assert.Equal(new[] { 2.0, 1.0 }, settings.GetMultipleFamiliesElements().Select(e => e.NoOverlap)); // the run halves copies of the mix
         }
 
         [Fact]

@@ -33,7 +33,7 @@ internal sealed class ElementDispersionPlanner : ScatterCommandBase {
 
         var multipleFamiliesElements = ( options.IsMultipleFamilies
             ? options.GetMultipleFamiliesElements()
-            : new List<MultipleFamiliesElement> { new( options.GetPlacementFamily().Id, -1, 1, null ) }.Where( a => a.Amount is -1 or 1 ) ).Select( a => a ).ToList();
+            : new List<MultipleFamiliesElement> { new( options.GetPlacementFamily().Id, -1, 1, null ) }.Where( a => a.Amount is -1 or 1 ) ).Select( a => a.Clone() ).ToList();
         if ( !CollectionUtils.HasItems( multipleFamiliesElements ) )
             return new List<PlacementPoint>();
 
