@@ -7,7 +7,7 @@ using System.Linq;
 /// </summary>
 internal static class CollectionUtils
 {
-    public static bool HasItems<T>(this IEnumerable<T> items) => items != null && items.Any();
+    public static bool HasItems<T>(IEnumerable<T> items) => items != null && items.Any();
 
     public static bool IsInfoCollectionRevitCategory<T>(this IEnumerable<T> items) => HasItems(items);
 

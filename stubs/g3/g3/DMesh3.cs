@@ -9,6 +9,15 @@ namespace g3
         private readonly List<Vector3d?> _vertices = new List<Vector3d?>();
         private readonly List<Index3i?> _triangles = new List<Index3i?>();
 
+        public DMesh3()
+        {
+        }
+
+        /// <summary>Normals, colours, uvs and triangle groups are not kept.</summary>
+        public DMesh3(bool bWantNormals, bool bWantColors = false, bool bWantUVs = false, bool bWantTriGroups = false)
+        {
+        }
+
         public int AppendTriangle(Index3i t)
         {
             _triangles.Add(t);

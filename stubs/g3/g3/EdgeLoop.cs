@@ -1,8 +1,8 @@
-// Stand-in for geometry3Sharp (g3): a closed chain of mesh vertices (a boundary loop).
+// Stand-in for geometry3Sharp (g3): a loop of mesh vertices.
 namespace g3
 {
     public class EdgeLoop
     {
-        public int[] Vertices;
+        public int[] Vertices { get; set; }
     }
 }

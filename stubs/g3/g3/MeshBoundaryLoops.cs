@@ -1,4 +1,4 @@
-// Stand-in for geometry3Sharp (g3): the boundary loops of a mesh, chained from the triangle edges that no other triangle shares.
+// Stand-in for geometry3Sharp (g3): the boundary loops of a mesh (its edges with one triangle, chained end to end).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,51 +7,50 @@ namespace g3
 {
     public class MeshBoundaryLoops : IEnumerable<EdgeLoop>
     {
-        public List<EdgeLoop> Loops = new List<EdgeLoop>();
+        private readonly DMesh3 _mesh;
+        private readonly List<EdgeLoop> _loops = new List<EdgeLoop>();
 
         public MeshBoundaryLoops(DMesh3 mesh, bool bAutoCompute = true)
         {
-            Mesh = mesh;
+            _mesh = mesh;
             if (bAutoCompute)
                 Compute();
         }
 
-        public DMesh3 Mesh { get; }
-
         public bool Compute()
         {
-            var directed = new HashSet<(int, int)>();
-            foreach (Index3i t in Mesh.Triangles())
+            _loops.Clear();
+            var next = _mesh.Edges().Where(e => e.d == -1).ToDictionary(e => StartOf(e), e => EndOf(e));
+            while (next.Count > 0)
             {
-                directed.Add((t.a, t.b));
-                directed.Add((t.b, t.c));
-                directed.Add((t.c, t.a));
-            }
-            // A boundary edge runs one way only; following it from each start vertex walks the loop.
-            var next = new Dictionary<int, int>();
-            foreach (var (p, q) in directed.Where(e => !directed.Contains((e.Item2, e.Item1))))
-                next[p] = q;
-            Loops = new List<EdgeLoop>();
-            var used = new HashSet<int>();
-            foreach (int start in next.Keys.ToList())
-            {
-                if (used.Contains(start))
-                    continue;
-                var loop = new List<int>();
+                int start = next.Keys.First();
+                var vertices = new List<int>();
                 int v = start;
-                while (used.Add(v))
+                while (next.TryGetValue(v, out int w))
                 {
-                    loop.Add(v);
-                    if (!next.TryGetValue(v, out v))
-                        break;
+                    vertices.Add(v);
+                    next.Remove(v);
+                    v = w;
                 }
-                Loops.Add(new EdgeLoop { Vertices = loop.ToArray() });
+                _loops.Add(new EdgeLoop { Vertices = vertices.ToArray() });
             }
             return true;
         }
 
-        public IEnumerator<EdgeLoop> GetEnumerator() => Loops.GetEnumerator();
+        public IEnumerator<EdgeLoop> GetEnumerator() => _loops.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        // A boundary edge runs the way its one triangle goes round.
+        private int StartOf(Index4i e) => Runs(e) ? e.a : e.b;
+
+        private int EndOf(Index4i e) => Runs(e) ? e.b : e.a;
+
+        private bool Runs(Index4i e)
+        {
+            Index3i t = _mesh.GetTriangle(e.c);
+            return (t.a == e.a && t.b == e.b) || (t.b == e.a && t.c == e.b) || (t.c == e.a && t.a == e.b);
+        }
     }
+
 }

@@ -51,11 +51,15 @@ namespace Autodesk.Revit.DB
             return assembly;
         }
 
-        /// <summary>Removes the assembly from the document and hands back its members, which stay.</summary>
+        /// <summary>Takes the assembly apart (its document must be in a transaction): the members leave it and the assembly is deleted.</summary>
         public ICollection<ElementId> Disassemble()
         {
+            if (!Document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
             var members = GetMemberIds();
-            RemoveMemberIds(members);
+            foreach (var id in members)
+                Document.GetElement(id).AssemblyInstanceId = ElementId.InvalidElementId;
+            _memberIds.Clear();
             Document.Delete(Id);
             return members;
         }
@@ -78,6 +82,21 @@ namespace Autodesk.Revit.DB
                 if (Document.GetElement(id) is Element member)
                     member.AssemblyInstanceId = ElementId.InvalidElementId;
             }
+        }
+
+        /// <summary>Makes the elements the members (its document must be in a transaction): those left out leave the assembly.</summary>
+        public void SetMemberIds(ICollection<ElementId> memberIds)
+        {
+            if (!Document.IsModifiable)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            if (memberIds == null || memberIds.Count == 0 || memberIds.Any(id => Document.GetElement(id) == null))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The members are not elements of the document.");
+            foreach (var id in GetMemberIds().Except(memberIds))
+                Document.GetElement(id).AssemblyInstanceId = ElementId.InvalidElementId;
+            _memberIds.Clear();
+            _memberIds.AddRange(memberIds);
+            foreach (var id in memberIds)
+                Document.GetElement(id).AssemblyInstanceId = Id;
         }
     }
 }

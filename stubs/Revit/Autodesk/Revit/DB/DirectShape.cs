@@ -25,11 +25,11 @@ namespace Autodesk.Revit.DB
             ResetGeometry();
         }
 
-        public DirectShapeOptions GetOptions() => _options;
-
-        /// <summary>A direct shape can be of any model category the document has.</summary>
+        /// <summary>Whether a direct shape may take the category: a built-in model category.</summary>
         public static bool IsValidCategoryId(ElementId categoryId, Document document) =>
-            Category.GetCategory(document, categoryId)?.CategoryType == CategoryType.Model;
+            categoryId != null && categoryId.Value < 0 && Category.GetCategory(document, categoryId)?.CategoryType == CategoryType.Model;
+
+        public DirectShapeOptions GetOptions() => _options;
 
         /// <summary>Points, curves, meshes and solids make a shape.</summary>
         public bool IsValidShape(IList<GeometryObject> shape) => shape.All(g => g is Point || g is Curve || g is Mesh || g is Solid || g is PolyLine);

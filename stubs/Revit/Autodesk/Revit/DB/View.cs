@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
         private readonly List<ElementId> _filters = new List<ElementId>();
         private readonly HashSet<int> _hiddenWorksets = new HashSet<int>();
         private List<ElementId> _nonControlledTemplateParameterIds = new List<ElementId>();
+        private ElementId _primaryViewId = ElementId.InvalidElementId;
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _categoryOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();
         private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
 
@@ -87,6 +88,8 @@ namespace Autodesk.Revit.DB
             copy.ViewType = ViewType;
             foreach (var parameter in GetOrderedParameters())
                 copy.AddParameter(new Parameter(parameter.Definition, parameter.StorageType));
+            if (duplicateOption == ViewDuplicateOption.AsDependent)
+                copy._primaryViewId = Id;
             return Document.AddElement(copy).Id;
         }
 
@@ -108,6 +111,8 @@ namespace Autodesk.Revit.DB
 
         public bool GetCategoryHidden(ElementId categoryId) => HiddenCategoryIds.Contains(categoryId);
 
+        /// <summary>The view this one depends on (a view duplicated as dependent), else the invalid id.</summary>
+        public ElementId GetPrimaryViewId() => _primaryViewId;
         public void HideCategoriesTemporary(ICollection<ElementId> elementIds) => TemporarilyHiddenCategoryIds.UnionWith(elementIds);
 
         /// <summary>The filters applied to the view.</summary>

@@ -20,12 +20,18 @@ namespace Autodesk.Revit.UI
 
         public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;
 
-        public string MainContent { get; set; }
-
-        /// <summary>Offers the "do not show again" box (kept by its id); the stand-in host never remembers a choice.</summary>
-        public void EnableDoNotShowAgain(string dialogId, bool enable, string text)
+        /// <summary>The dialog offers "do not show again" under the id; with no user here it is never ticked.</summary>
+        public void EnableDoNotShowAgain(string id, bool enable, string text)
         {
+            DoNotShowAgainId = enable ? id : null;
         }
+
+        /// <summary>Stand-in only: the id that "do not show again" was offered under.</summary>
+        public string DoNotShowAgainId { get; private set; }
+
+        public string Id { get; set; }
+
+        public string MainContent { get; set; }
 
         public TaskDialogIcon MainIcon { get; set; }
 
