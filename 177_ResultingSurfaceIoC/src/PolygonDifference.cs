@@ -6,6 +6,8 @@ using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 /// <summary>
 /// Holds an area as Clipper paths in XY; Z is dropped on input and set back to 0 when paths are
 /// turned into loops or lines.
@@ -65,7 +67,7 @@ internal sealed class PolygonDifference : IChainLink
         // The doc argument is unused; loops are built and prepared with the document given to the
         // constructor.
         var loops = this.area.Select(i => this.ToSurfaceLoop(i)).ToList();
-        return this.geometryHelper.PrepareLoops(this.doc, loops)
+        return this.geometryHelper.ResolveConnections(this.doc, loops)
                    .SelectMany(i => this.GetTriangles(i))
                    .ToList();
     }

@@ -6,6 +6,8 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.NewLoggerNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class SurfaceCreator : SurfaceCreatorBase, ISurfaceBuilder
 {
     private readonly ISettingsAccessor settingsAccessor;
@@ -83,7 +85,7 @@ internal sealed partial class SurfaceCreator : SurfaceCreatorBase, ISurfaceBuild
     private IList<SurfaceLoop> CreateSurfaceLoops(IList<IList<IRevitLine>> lineLoops)
     {
         List<SurfaceLoop> loops = lineLoops.Select(CreateSurfaceLoop).ToList();
-        return geometryHelper.ProcessLoops(document, loops);
+        return geometryHelper.ResolveConnections(document, loops);
     }
 
     public SelectionResult GetSurfaceContext(UIApplication uiApp)

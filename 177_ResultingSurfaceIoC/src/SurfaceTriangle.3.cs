@@ -10,12 +10,15 @@ using ResultingSurfaceIoC.ExceptionsNS;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+using Rectangle = RTree.Rectangle;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
 // Треугольник
 internal sealed partial class SurfaceTriangle : ITriangle
 {
     // Перестраивает треугольник, заменяя ближайшую точку
-    private void ReplaceVerticalPoint(EnvPoint unionPoint, EnvPoint toDeletePoint)
+    private void ReplaceVerticalPoint2(EnvPoint unionPoint, EnvPoint toDeletePoint)
     {
         var pointToUnion =
             Points

@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Rectangle = RTree.Rectangle;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed partial class SurfaceTriangle : ITriangle
 {
     private object syncLock = new object();
@@ -60,6 +62,10 @@ internal sealed partial class SurfaceTriangle : ITriangle
     private List<SurfaceTriangle2>? removedSegments;
     private bool doLogging;
     private ExcavationType excavationType = ExcavationType.Undefined;
+
+    public SurfaceTriangle(IList<EnvPoint> x) : this(x.ToList(), 0)
+    {
+    }
 
     public SurfaceTriangle(List<EnvPoint> x, uint y)
     {

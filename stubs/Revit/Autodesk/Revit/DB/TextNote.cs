@@ -16,6 +16,17 @@ namespace Autodesk.Revit.DB
 
         public XYZ Coord => ((LocationPoint)Location).Point;
 
+        /// <summary>A note of the given type; its width on the sheet follows from its text (the given width is not kept).</summary>
+        public static TextNote Create(Document document, ElementId viewId, XYZ position, double width, string text, ElementId typeId) =>
+            document.AddElement(new TextNote
+            {
+                Category = new Category(BuiltInCategory.OST_TextNotes),
+                Location = new LocationPoint(position),
+                Text = text,
+                TypeId = typeId,
+                OwnerViewId = viewId
+            });
+
         public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, TextNoteOptions options) =>
             document.AddElement(new TextNote
             {
