@@ -41,6 +41,11 @@ namespace Autodesk.Revit.DB
 
         public DirectShapeOptions GetOptions() => _options;
 
+        /// <summary>Points, curves, meshes and solids make a shape.</summary>
+        public bool IsValidShape(IList<GeometryObject> shape) => shape.All(g => g is Point || g is Curve || g is Mesh || g is Solid || g is PolyLine);
+
+        public bool IsValidShape(IList<GeometryObject> shape, DirectShapeTargetViewType targetViewType) => IsValidShape(shape);
+
         public void RemoveExternallyTaggedGeometry(ExternalGeometryId externalId)
         {
             if (!_tagged.Remove(externalId))
