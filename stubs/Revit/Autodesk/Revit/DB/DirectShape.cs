@@ -41,6 +41,11 @@ namespace Autodesk.Revit.DB
 
         public DirectShapeOptions GetOptions() => _options;
 
+        /// <summary>Points, curves, meshes and solids make a shape.</summary>
+        public bool IsValidShape(IList<GeometryObject> shape) => shape.All(g => g is Point || g is Curve || g is Mesh || g is Solid || g is PolyLine);
+
+        public bool IsValidShape(IList<GeometryObject> shape, DirectShapeTargetViewType targetViewType) => IsValidShape(shape);
+
         public void RemoveExternallyTaggedGeometry(ExternalGeometryId externalId)
         {
             if (!_tagged.Remove(externalId))
@@ -53,9 +58,6 @@ namespace Autodesk.Revit.DB
         public void SetOptions(DirectShapeOptions options) => _options = options;
 
         public void SetShape(ShapeBuilder shapeBuilder) => SetShape(shapeBuilder.GetGeometry());
-
-        /// <summary>Whether every object may be the shape of a direct shape (curves, points, solids, meshes and polylines).</summary>
-        public bool IsValidShape(IList<GeometryObject> shape) => shape.All(x => x is Curve || x is Point || x is Solid || x is Mesh || x is PolyLine);
 
         /// <summary>The shape in every kind of view: the stand-in draws no views, so the kind is not kept.</summary>
         public void SetShape(IList<GeometryObject> shape, DirectShapeTargetViewType targetViewType) => SetShape(shape);

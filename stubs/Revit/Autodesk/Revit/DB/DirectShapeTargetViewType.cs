@@ -5,6 +5,8 @@ namespace Autodesk.Revit.DB
     {
         Default,
         Plan,
-        DraftingView
+        DraftingView,
+        PlanOrSection,
+        AnalyticalOnly
     }
 }
