@@ -14,6 +14,11 @@ namespace Autodesk.Revit.DB
             _objects = objects.ToList();
         }
 
+        /// <summary>Nothing to free in the stand-in.</summary>
+        public void Dispose()
+        {
+        }
+
         /// <summary>The box around the points of its solids, meshes and curves (null when it holds none).</summary>
         public BoundingBoxXYZ GetBoundingBox()
         {

@@ -18,8 +18,11 @@ namespace Autodesk.Revit.DB
         public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) =>
             new HermiteSpline(periodic ? controlPoints.Concat(new[] { controlPoints[0] }).ToList() : controlPoints) { IsPeriodic = periodic };
 
-        /// <summary>The end tangents shape the host's spline; this stand-in's runs straight through the points all the same.</summary>
-        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic, HermiteSplineTangents tangents) => new HermiteSpline(controlPoints);
+        /// <summary>The stand-in's splines pass through their control points; the end tangents are kept.</summary>
+        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic, HermiteSplineTangents tangents) => new HermiteSpline(controlPoints) { Tangents = tangents };
+
+        /// <summary>Stand-in only: the end tangents it was created with.</summary>
+        public HermiteSplineTangents Tangents { get; private set; }
 
         public IList<XYZ> ControlPoints => _points.ToList();
 
