@@ -3,6 +3,8 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using System;
 using System.Linq;
 
+namespace DisperseElementsNew.Common; // 047_PluginLib holds another ExtensibleStorageHelper, which 040 names through its namespace
+
 internal static class ExtensibleStorageHelper
 {
     private static Schema _schema;

@@ -4,7 +4,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
+using DisperseElementsNew.Common;
 using Autodesk.Revit.DB.Events;
+using PointNode = DisperseElementsNew.Common.PointNode;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Clipper2Lib;
@@ -14,6 +16,7 @@ using DisperseElementsNew.MVVM;
 using Newtonsoft.Json;
 using WizardPickObjects.MultiPickObject;
 
+namespace DisperseElementsNew { // 182_FloorToToposolidConverter holds another global ElementSelectionFilter
 internal sealed class ElementSelectionFilter : ISelectionFilter
 {
 	public bool AllowElement(Element element)
@@ -35,6 +38,7 @@ internal sealed class ElementSelectionFilter : ISelectionFilter
 	{
 		return false;
 	}
+}
 }
 
 internal sealed class FailuresPreprocessor : IFailuresPreprocessor
@@ -188,7 +192,7 @@ internal sealed class DisperseViewModel : INotifyPropertyChanged
 			scatterViewModel.IsCalculatePreviewEnabled = false;
 			scatterViewModel.IsOkEnabled = false;
 			IsSelectionActive = true;
-			LinkAwareSelectionFilter selectionFilter = new LinkAwareSelectionFilter();
+			DisperseElementsNew.LinkAwareSelectionFilter selectionFilter = new DisperseElementsNew.LinkAwareSelectionFilter();
 			PickProcessorOptions options = new PickProcessorOptions
 			{
 				PromptPickObject = LocalizationHelper.Translate(ConstantPool.GetString(469153939)),
@@ -235,7 +239,7 @@ internal sealed class DisperseViewModel : INotifyPropertyChanged
 				// After a confirmed edit, settings are applied only when the new references
 				// resolve to a single stored settings object; a null result leaves the current
 				// settings unchanged.
-				DisperseSettings settings = scatterViewModel?.GetSingleActualElementMixData(scatterViewModel.HostReferences);
+				DisperseSettings settings = scatterViewModel?.LoadSettingsFromReferences(scatterViewModel.HostReferences);
 				bool flag2 = settings != null;
 				if (flag2)
 				{
@@ -665,9 +669,9 @@ internal static class ElementDataHelper
 			}
 			else
 			{
-				// If several profiles share a name, the first valid one wins; names are compared
-				// case-sensitively.
-				result = validEntries.FirstOrDefault(x => x.Name == lookupKey);
+				// Callers look a planting group up by its GUID (the mixes and settings keep it); the
+				// first valid profile with it wins.
+				result = validEntries.FirstOrDefault(x => x.GuidValue == lookupKey);
 			}
 		}
 		return result;

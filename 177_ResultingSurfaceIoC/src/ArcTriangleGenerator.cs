@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils;
 
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
 internal sealed class ArcTriangleGenerator : ITriangleCreator
 {
 	private readonly IElementWriter aac05YanCreator;
@@ -28,11 +30,11 @@ internal sealed class ArcTriangleGenerator : ITriangleCreator
 	{
 		switch (_kind_of_line)
 		{
-			case CornerType.straight:
+			case CornerType.Straight:
 				return GetTrianglesForStraightLine(_ter_and_bor, _cf);
-			case CornerType.curve:
+			case CornerType.Right:
 				return GetTrianglesForCurvedLine(_ter_and_bor, _cf);
-			case CornerType.piece_curved:
+			case CornerType.Left:
 				return GetTrianglesForRoundedCurvedLine(_ter_and_bor, _cf);
 			default:
 				// Any corner type outside the three handled ones throws.

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using CurveDrawerNS.Misc;
 using BralaVik.Curves;
 using BralaVik.Curves.Spirals.InscribedCurves;
-using static CurveDrawerNS.Misc.Json;
 using BralaVik.Common;
 using System;
 using System.ComponentModel;
@@ -66,7 +65,7 @@ public class CurveSettings : INotifyPropertyChanged {
             _curveType = value;
             // The inscribed options always carry a spiral type, so the plain Arc choice is stored
             // there as Clothoid.
-            InscribedCreationOptions.SpiralType = value.Equals(AssociatedSpiralType.Arc) ? AssociatedSpiralType.Clothoid : value;
+            InscribedCreationOptions.SpiralType = (SpiralType)(value.Equals(AssociatedSpiralType.Arc) ? AssociatedSpiralType.Clothoid : value);
             this.NotifyPropertyChanged(nameof (CurveType));
         }
     }
@@ -274,7 +273,7 @@ public class CurveSettings : INotifyPropertyChanged {
     /// straight into the fields, so no recalculation overwrites the copied values.
     /// </summary>
     public CurveSettings Clone() {
-        SpiralType spiralType = CurveType.Equals(AssociatedSpiralType.Arc) ? AssociatedSpiralType.Clothoid : CurveType;
+        SpiralType spiralType = (SpiralType)(CurveType.Equals(AssociatedSpiralType.Arc) ? AssociatedSpiralType.Clothoid : CurveType);
         CurveSettings obj = new CurveSettings() {
             _isSyncRadiusAndSpirals = true,
             CurveType = CurveType,
@@ -284,9 +283,9 @@ public class CurveSettings : INotifyPropertyChanged {
                 CreateSpiralOut = InscribedCreationOptions.CreateSpiralOut
             },
             _spiralInValue = _spiralInValue,
-            _spiralOutValue = _spiralOutValue,
-            _isSyncRadiusAndSpirals = false
+            _spiralOutValue = _spiralOutValue
         };
+        obj._isSyncRadiusAndSpirals = false;
         return obj;
     }
 
@@ -300,6 +299,11 @@ public class CurveSettings : INotifyPropertyChanged {
         const int digits = 7;
         return CurveType == settings.CurveType && InscribedCreationOptions.CreateSpiralIn == settings.InscribedCreationOptions.CreateSpiralIn && InscribedCreationOptions.CreateArc == settings.InscribedCreationOptions.CreateArc && InscribedCreationOptions.CreateSpiralOut == settings.InscribedCreationOptions.CreateSpiralOut && Math.Round(InscribedCreationOptions.SpiralLengthIn, digits) == Math.Round(settings.InscribedCreationOptions.SpiralLengthIn, digits) && Math.Round(InscribedCreationOptions.Radius, digits) == Math.Round(settings.InscribedCreationOptions.Radius, digits) && Math.Round(InscribedCreationOptions.SpiralLengthOut, digits) == Math.Round(settings.InscribedCreationOptions.SpiralLengthOut, digits) && Math.Round(_spiralInValue, digits) == Math.Round(settings._spiralInValue, digits) && Math.Round(_spiralOutValue, digits) == Math.Round(settings._spiralOutValue, digits);
     }
+
+    /// <summary>
+    /// Separates the parts of the text form (the other version writes them as "0/111/10/250.5/10").
+    /// </summary>
+    private const string Delimiter = "/";
 
     /// <summary>
     /// Text form is the curve type as an integer, then three 0/1 flags for spiral in, arc and

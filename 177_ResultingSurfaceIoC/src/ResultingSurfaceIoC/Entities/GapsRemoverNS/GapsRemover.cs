@@ -1,7 +1,5 @@
-using NordeZa_2021.GeometryTools;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using ClipperCalc;
 using ResultingSurfaceIoC.Entities.TriangleCreators;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Services.Common;
@@ -11,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+using Rectangle = RTree.Rectangle;
 
 namespace ResultingSurfaceIoC.Entities.GapsRemoverNS
 {

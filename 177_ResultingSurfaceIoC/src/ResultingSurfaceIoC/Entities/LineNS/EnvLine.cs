@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
 // ReSharper disable All
 
@@ -49,7 +50,7 @@ namespace ResultingSurfaceIoC.Entities.LineNS {
 			InitHashAndDirectionAndLengthIfBound();
 			// Every new instance takes a fresh Id from the line counter, so Clone, CreateOffset
 			// and CreateTransformed never keep the Id of the source line.
-			Id = DependencyContainer.GetCounter().GetNextCounter( CounterType.Line );
+			Id = DependencyContainer.GetCounter().GetCounter( CounterType.Line );
 		}
 
 		/// <summary>Возвращает линию</summary>
@@ -339,7 +340,7 @@ namespace ResultingSurfaceIoC.Entities.LineNS {
 		/// <summary>Проецирует точку на прямую</summary>
 		/// <param name="point">Точка для проекции</param>
 		/// <returns>Спроецированная точка</returns>
-		public (EnvPoint Point, double Parameter) Project( EnvPoint point ) {
+		public (EnvPoint Point, double Param) Project( EnvPoint point ) {
 			var proj = ( point - StartPoint ).DotProduct( Direction );
 			// For a bound line the projection is clamped onto the end points, so Distance gives
 			// the distance to the segment and not to the infinite line.

@@ -9,6 +9,9 @@ namespace Autodesk.Revit.ApplicationServices
     public class Application
     {
         private int _newFamilyCount;
+        private int _newProjectCount;
+
+        public AddInId ActiveAddInId { get; set; } = new AddInId(new System.Guid("6d1f1c2a-0000-4000-8000-000000000082"));
 
         /// <summary>Stand-in only: the rendering assets the host ships.</summary>
         public IList<Asset> Assets { get; } = new List<Asset>();
@@ -50,6 +53,14 @@ namespace Autodesk.Revit.ApplicationServices
             string title = "Family" + (++_newFamilyCount);
             var document = new Document(this) { IsFamilyDocument = true, Title = title, OwnerFamily = new Family { Name = title } };
             document.ActiveView = document.AddElement(new ViewPlan { Name = "Ref. Level" });
+            Documents.Add(document);
+            return document;
+        }
+
+        /// <summary>A new, empty project document.</summary>
+        public Document NewProjectDocument(UnitSystem unitSystem)
+        {
+            var document = new Document(this) { Title = "Project" + (++_newProjectCount) };
             Documents.Add(document);
             return document;
         }

@@ -96,9 +96,15 @@ namespace Autodesk.Revit.DB
 
         public bool IsBound { get; protected set; } = true;
 
+        /// <summary>The stand-in's curves are never read-only.</summary>
+        public bool IsReadOnly => false;
+
         public bool IsCyclic => this is Arc || this is Ellipse;
 
         public abstract double Length { get; }
+
+        /// <summary>The parameter length of one turn of a cyclic curve (2π for arcs and ellipses); 0 for others.</summary>
+        public double Period => IsCyclic ? 2 * Math.PI : 0;
 
         public void MakeBound(double startParameter, double endParameter)
         {
@@ -118,9 +124,6 @@ namespace Autodesk.Revit.DB
         private double ParameterOf(XYZ point) => this is Line line ? (point - line.Origin).DotProduct(line.Direction) : Project(point).Parameter;
 
         protected abstract XYZ PointAt(double parameter);
-
-        /// <summary>The parameter period of a closed curve (a circle or ellipse goes round in 2 pi).</summary>
-        public double Period => IsCyclic ? 2 * Math.PI : 0.0;
 
         public IntersectionResult Project(XYZ point)
         {

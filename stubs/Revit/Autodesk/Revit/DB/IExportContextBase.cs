@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): the base of every export context.
+// Stand-in for the host (Revit API): the base that the export contexts name beside IExportContext.
 namespace Autodesk.Revit.DB
 {
     public interface IExportContextBase

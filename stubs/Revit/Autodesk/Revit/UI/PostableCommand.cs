@@ -4,8 +4,10 @@ namespace Autodesk.Revit.UI
     public enum PostableCommand
     {
         AcquireCoordinates,
+        CopyToClipboard,
         ElementTypeProperties,
         Location,
+        Materials,
         ModelLine,
         PlacePoint,
         ProjectUnits,

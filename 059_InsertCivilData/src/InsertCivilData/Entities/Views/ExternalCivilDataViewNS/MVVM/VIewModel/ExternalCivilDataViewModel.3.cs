@@ -44,7 +44,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                 List<string> allrhinoids = new List<string>();
                 // The layer tree and its object ids are read before the path text box changes, so
                 // they still describe the file being replaced.
-                var rhinolayerlist = ((IEnumerable<object>)usercontrol.RhinoObjectsDatagrid.Items).Cast<LayerElement>().ToList();
+                var rhinolayerlist = usercontrol.RhinoObjectsDatagrid.Items.Cast<LayerElement>().ToList();
                 List<Guid> checked_ids = LayerTreeHelper.GetAllLayersId(rhinolayerlist);
                 var robjects = LayerTreeHelper.GetRhinoObjectsFromTree(rhinolayerlist);
                 foreach (var robj in robjects)
@@ -78,11 +78,11 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                     var ogpoint = robjects.FirstOrDefault().OriginPoint;
                     // The group menu header text decides whether the result stays grouped. If it
                     // matches neither localized key, IsGroup keeps its earlier value.
-                    if (usercontrol.GroupMenu.Header.ToString() == Languages.Language.GetTextFromKey("rb_place_as_object_only"))
+                    if (usercontrol.GroupMenu.Header.ToString() == RhinoImport.Translation.Dictionary.menuGroup)
                     {
                         IsGroup = false;
                     }
-                    else if (usercontrol.GroupMenu.Header.ToString() == Languages.Language.GetTextFromKey("rb_place_as_group"))
+                    else if (usercontrol.GroupMenu.Header.ToString() == RhinoImport.Translation.Dictionary.menuUngroup)
                     {
                         IsGroup = true;
                     }
@@ -163,7 +163,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 
 
                     var usercont = LoadRhinoFile(RhinoFilePath, obj, null, currrentsharedstate, checked_ids);
-                    var layerlist = ((IEnumerable<object>)usercont.RhinoObjectsDatagrid.Items).Cast<LayerElement>().ToList();
+                    var layerlist = usercont.RhinoObjectsDatagrid.Items.Cast<LayerElement>().ToList();
                     var rhinoobjects = LayerTreeHelper.GetRhinoObjectsFromTree(layerlist);
 
                     var grform = LocationHelper.GetElementGroup(rhinoobjects.FirstOrDefault().Shapes.FirstOrDefault());
