@@ -11,6 +11,8 @@ namespace Autodesk.Revit.DB
         OST_Cameras = -2000500,
         OST_Ceilings = -2000038,
         OST_Columns = -2000100,
+        OST_Constraints = -2000143,
+        OST_Cornices = -2000125,
         OST_CurtainWallMullions = -2000171,
         OST_CurtainWallPanels = -2000170,
         OST_CurveArray = -2000200,

@@ -41,6 +41,9 @@ namespace Autodesk.Revit.DB
 
         public DirectShapeOptions GetOptions() => _options;
 
+        /// <summary>Solids, meshes, curves and points can be a shape.</summary>
+        public bool IsValidGeometry(GeometryObject geometryObject) => geometryObject is Solid || geometryObject is Mesh || geometryObject is Curve || geometryObject is Point;
+
         /// <summary>Points, curves, meshes and solids make a shape.</summary>
         public bool IsValidShape(IList<GeometryObject> shape) => shape.All(g => g is Point || g is Curve || g is Mesh || g is Solid || g is PolyLine);
 
