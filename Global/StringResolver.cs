@@ -7,5 +7,7 @@ internal static partial class StringResolver
 
     internal static string GetString(int key) => "#" + key;
 
+    internal static string mj(int key) => "#" + key;
+
     internal static string Resolve(int key) => "#" + key;
 }

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using System;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 static class AppIdentity
 {

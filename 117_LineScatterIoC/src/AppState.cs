@@ -7,6 +7,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using Color = Autodesk.Revit.DB.Color;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Process-wide state shared between commands; ResetState returns it to the values a fresh command

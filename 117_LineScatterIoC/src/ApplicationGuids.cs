@@ -1,4 +1,5 @@
 using System;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal static class ApplicationGuids
 {

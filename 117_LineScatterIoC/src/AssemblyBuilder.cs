@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Properties = FindMyHost.Properties;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Places scattered instances along a path, then bundles them into an assembly or a group.
@@ -51,11 +52,11 @@ internal static class AssemblyBuilder
                 // stored element ids as they were.
                 switch (_settings.RotateCondition)
                 {
-                    case ValueConverters.RotateCondition.NoRotation:
-                    case ValueConverters.RotateCondition.RotateFreely:
+                    case ScatterOptions.RotationMode.SaveStartAngle:
+                    case ScatterOptions.RotationMode.RandomRotation:
                         _settings.SetElementIds(findMyHostMatchHostRotateLinear.PlaceInstances());
                         break;
-                    case ValueConverters.RotateCondition.RotateWithLine:
+                    case ScatterOptions.RotationMode.RotateWithLine:
                         _settings.SetElementIds(findMyHostMatchHostRotateLinear.PlaceOriented());
                         break;
                 }

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Selection filter that only lets through placeable family instances not already members of the

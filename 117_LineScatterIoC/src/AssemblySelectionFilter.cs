@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Lets only assemblies or groups that carry this add-in's extensible-storage data be picked.

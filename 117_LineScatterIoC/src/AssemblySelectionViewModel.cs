@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using System.ComponentModel;
 using Autodesk.Revit.UI;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Backs the assembly-picking button in the window.

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using System;
 using LineScatterIoC.Entities.ItemCurveManagerCommandNS.CreatorNS.PostCreatorNS.PostRotatorCtorNS.CurveAlignerNS;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal static partial class CurveGeometryHelpers
 {

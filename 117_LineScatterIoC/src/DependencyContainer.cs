@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Microsoft.Practices.Unity;
 using System;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class DependencyContainer
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal static class DirectShapeFactory
 {

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed class EditModeController : CommandBase
 {

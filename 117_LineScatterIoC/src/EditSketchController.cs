@@ -4,6 +4,7 @@ using LineScatterIoC.Entities.RevitWindowNS.MVVM.UserControls.Panels.EditSketchM
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Shows the sketch-editing panel in the main window and switches off the main controls while

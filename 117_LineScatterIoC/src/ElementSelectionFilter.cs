@@ -5,6 +5,7 @@ using System.Linq;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Decides which elements may be picked: sloped hosts like floors, roofs, ceilings, stairs,

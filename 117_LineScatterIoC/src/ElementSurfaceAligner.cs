@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.Architecture;
 using LineScatterIoC.Entities.FindMyHostManagerNS.SurfaceAlignerNS;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Lifts each element onto the highest surface found straight above a base plane just under the

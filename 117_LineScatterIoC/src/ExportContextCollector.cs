@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using LineScatterIoC.Entities.FindMyHostManagerNS.HostElementsCollectorNS.ExportHostElementCollectorNS;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Receives 2D export callbacks and passes each element's id to the shared filter, which decides

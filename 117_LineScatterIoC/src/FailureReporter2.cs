@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed class FailureReporter2 : FailureHandler {
     private Guid GuidMainSuccess = new Guid("15f655db-2c28-4196-9469-c987feb7e2a8");

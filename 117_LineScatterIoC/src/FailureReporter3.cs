@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal static class FailureReporter3
 {

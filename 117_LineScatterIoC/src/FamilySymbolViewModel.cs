@@ -4,6 +4,7 @@ using LineScatterIoC.Entities.RevitWindowNS.MVVM.View.Converters;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Media;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Item for the symbol picker; an invalid or null symbol gives a disabled placeholder that cannot

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using Autodesk.Revit.UI;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed class HighlightViewModel : INotifyPropertyChanged
 {

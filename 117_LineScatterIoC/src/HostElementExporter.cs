@@ -6,6 +6,7 @@ using LineScatterIoC.Entities;
 using LineScatterIoC.Entities.FindMyHostManagerNS.HostElementsCollectorNS;
 using LineScatterIoC.Entities.FindMyHostManagerNS.HostElementsCollectorNS.ExportHostElementCollectorNS;
 using LineScatterIoC.Entities.FindMyHostManagerNS.HostElementsCollectorNS.ExportHostElementCollectorNS.ExporterFactoryNS;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed class HostElementExporter : CollectorBase {
     private readonly ExportFilterSource CheckHostTool;

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using System.Windows.Controls;
 using Properties = FindMyHost.Properties;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 
 /// <summary>

@@ -7,7 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LineScatterIoC.Entities.RevitWindowNS.MVVM.UserControls.Panels.SelectAssemblyMode;
-using ValueConverters;
+using ScatterOptions;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal class ScatterPlacer
 {
@@ -283,7 +284,7 @@ internal class ScatterPlacer
 
         switch (arrayOptions.RotateCondition)
         {
-            case RotateCondition.RandomRotation:
+            case RotationMode.RandomRotation:
                 // The random angle is in [0, π) radians, which is less than a half turn.
                 angleRotate = random.NextDouble() * Math.PI;
                 break;

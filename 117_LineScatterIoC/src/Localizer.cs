@@ -3,13 +3,14 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using LineScatterIoC.Properties;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Provides UI strings from a spreadsheet when one is found, otherwise from embedded resources.
 /// </summary>
 internal static class Localizer
 {
-    public static MultiLan Translator;
+    public static MultiLan.MultiLan Translator;
 
     /// <summary>
     /// Searched for in the assembly folder and up to ten of its parents.
@@ -37,7 +38,7 @@ internal static class Localizer
                     var path = Path.Combine(contentDir.FullName, LangResourcesFileName);
                     if (File.Exists(path))
                     {
-                        Translator = new MultiLan(path);
+                        Translator = new MultiLan.MultiLan(path);
                     }
                 }
             }
@@ -46,7 +47,7 @@ internal static class Localizer
             // variable.
             if (Translator == null)
             {
-                var plugins = Environment.GetEnvironmentVariable("ADPLUGINS2023");
+                var plugins = System.Environment.GetEnvironmentVariable("ADPLUGINS2023");
                 if (!string.IsNullOrWhiteSpace(plugins))
                 {
                     var packageDir = Directory.GetParent(plugins);
@@ -55,7 +56,7 @@ internal static class Localizer
                         var path = Path.Combine(packageDir.FullName, RootFolderName, LangResourcesFileName);
                         if (File.Exists(path))
                         {
-                            Translator = new MultiLan(path);
+                            Translator = new MultiLan.MultiLan(path);
                         }
                     }
                 }
@@ -134,7 +135,7 @@ internal static class Localizer
 
             try
             {
-                translate = lang.ResourceManager?.GetString(name);
+                translate = Properties.StringResources.ResourceManager?.GetString(name);
             }
             catch
             {

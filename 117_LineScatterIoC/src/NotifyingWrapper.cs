@@ -1,4 +1,5 @@
 using System.ComponentModel;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Raises change notifications for bindings on behalf of the wrapped view model.

@@ -1,5 +1,6 @@
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 internal static class PlaceableElementChecker {    
     /// <summary>
     /// Only valid family types in a model category listed in the document settings qualify. They

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using ValueConverters;
+using ScatterOptions;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Bindable placement choice; each setter raises PropertyChanged even when the value is unchanged.
@@ -8,10 +9,10 @@ using ValueConverters;
 internal sealed class PlacementOption : INotifyPropertyChanged
 {
     private string _name = string.Empty;
-    private PlacementKind _placementType = PlacementKind.Regular;
+    private ScatterMode _placementType = ScatterMode.Regular;
     private bool _isVisible = true;
 
-    public PlacementOption(string name, PlacementKind placementType, bool IsVisible)
+    public PlacementOption(string name, ScatterMode placementType, bool IsVisible)
     {
         Name = name;
         PlacementType = placementType;
@@ -31,7 +32,7 @@ internal sealed class PlacementOption : INotifyPropertyChanged
 
     }
 
-    public PlacementKind PlacementType
+    public ScatterMode PlacementType
     {
         get { return _placementType; }
         set { _placementType = value; OnPropertyChanged(nameof(PlacementType)); }

@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using ValueConverters;
+using ScatterOptions;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal static class PointScatterer
 {
@@ -16,7 +17,7 @@ internal static class PointScatterer
     {
         var RESULT = new List<XYZ>();
         if (x.PlacementMethod.Equals(
-                PlacementKind.Regular
+                ScatterMode.Regular
             )
            )
         {
@@ -25,7 +26,7 @@ internal static class PointScatterer
             );
         }
         else if (x.PlacementMethod.Equals(
-                     PlacementKind.Random
+                     ScatterMode.Random
                  )
                 )
         {

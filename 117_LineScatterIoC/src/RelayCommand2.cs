@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Команда с параметром.

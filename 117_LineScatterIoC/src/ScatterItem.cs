@@ -1,5 +1,6 @@
 using System.ComponentModel;
-using ValueConverters;
+using ScatterOptions;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Элемент списка схем размещения.
@@ -33,12 +34,12 @@ internal sealed class ScatterItem : INotifyPropertyChanged
         var str = string.Empty;
         switch (data.PlacementMethod)
         {
-            case PlacementKind.Random:
+            case ScatterMode.Random:
             {
                 str = Localizer.Translate("Random");
                 break;
             }
-            case PlacementKind.Regular:
+            case ScatterMode.Regular:
             {
                 str = Localizer.Translate("Regular");
                 break;

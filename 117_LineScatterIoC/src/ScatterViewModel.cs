@@ -11,6 +11,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using EnvironmentTextBox;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class ScatterViewModel : INotifyPropertyChanged
 {
@@ -491,8 +492,8 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private readonly ObservableCollection<PlacementOption> placementMethods = new ObservableCollection<PlacementOption>()
     {
-        new PlacementOption(Localizer.Translate(StringResolver.mj(-865794767)), ValueConverters.PlacementKind.Regular, true),
-        new PlacementOption(Localizer.Translate(StringResolver.mj(-865794783)), ValueConverters.PlacementKind.Random, true)
+        new PlacementOption(Localizer.Translate(StringResolver.mj(-865794767)), ScatterOptions.ScatterMode.Regular, true),
+        new PlacementOption(Localizer.Translate(StringResolver.mj(-865794783)), ScatterOptions.ScatterMode.Random, true)
     };
     public ObservableCollection<PlacementOption> PlacementMethods
     {
@@ -502,8 +503,8 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
         }
     }
 
-    private ValueConverters.PlacementKind placementMethod = ValueConverters.PlacementKind.Regular;
-    public ValueConverters.PlacementKind PlacementMethod
+    private ScatterOptions.ScatterMode placementMethod = ScatterOptions.ScatterMode.Regular;
+    public ScatterOptions.ScatterMode PlacementMethod
     {
         get
         {
@@ -522,9 +523,9 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private readonly ObservableCollection<RotateOption> rotateConditions = new ObservableCollection<RotateOption>()
     {
-        new RotateOption(Localizer.Translate(StringResolver.mj(-865794734)), ValueConverters.RotateCondition.RandomRotation, true),
-        new RotateOption(Localizer.Translate(StringResolver.mj(-865794743)), ValueConverters.RotateCondition.SaveStartAngle, true),
-        new RotateOption(Localizer.Translate(StringResolver.mj(-865794720)), ValueConverters.RotateCondition.RotateWithLine, true)
+        new RotateOption(Localizer.Translate(StringResolver.mj(-865794734)), ScatterOptions.RotationMode.RandomRotation, true),
+        new RotateOption(Localizer.Translate(StringResolver.mj(-865794743)), ScatterOptions.RotationMode.SaveStartAngle, true),
+        new RotateOption(Localizer.Translate(StringResolver.mj(-865794720)), ScatterOptions.RotationMode.RotateWithLine, true)
     };
     public ObservableCollection<RotateOption> RotateConditions
     {
@@ -534,8 +535,8 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
         }
     }
 
-    private ValueConverters.RotateCondition rotateCondition = ValueConverters.RotateCondition.RandomRotation;
-    public ValueConverters.RotateCondition RotateCondition
+    private ScatterOptions.RotationMode rotateCondition = ScatterOptions.RotationMode.RandomRotation;
+    public ScatterOptions.RotationMode RotateCondition
     {
         get
         {
@@ -1377,7 +1378,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
     /// </summary>
     private void UpdateCalculatePreviewEnabled(bool? value)
     {
-        if (PlacementMethod.Equals(ValueConverters.PlacementKind.Regular))
+        if (PlacementMethod.Equals(ScatterOptions.ScatterMode.Regular))
         {
             if (value != null)
             {

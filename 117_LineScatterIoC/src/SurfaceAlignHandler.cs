@@ -3,6 +3,7 @@ using Autodesk.Revit.UI;
 using LineScatterIoC.Entities.FindMyHostManagerNS.SurfaceAlignerNS;
 using System.Collections.Generic;
 using System.Linq;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed class SurfaceAlignHandler : PlacementBase
 {

@@ -1,3 +1,4 @@
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 internal static class UnitConstants
 {
     // Один миллиметр, в футы

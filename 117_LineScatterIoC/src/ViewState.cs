@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class ViewState
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using LineScatterIoC.Entities.RevitWindowNS.MVVM.View;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Runs on Revit's API thread when RevitEvent is raised; the static flags and window are shared

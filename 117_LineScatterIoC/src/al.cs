@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using System.Windows.Input;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Converts a System.Drawing Bitmap to a WPF BitmapSource for binding. Any other input throws.
@@ -24,7 +25,7 @@ internal sealed class BitmapToImageSourceConverter : IValueConverter
 
         // Locking as 32bpp ARGB gives a byte order that matches WPF's Bgra32 on little-endian
         // machines.
-        BitmapData sourceData = source.LockBits(new Rectangle(0, 0,
+        BitmapData sourceData = source.LockBits(new System.Drawing.Rectangle(0, 0,
             source.Width, source.Height), ImageLockMode.ReadWrite,
             PixelFormat.Format32bppArgb);
 

@@ -3,7 +3,8 @@ using System.Linq;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using ValueConverters;
+using ScatterOptions;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Layout settings for one scatter run. Getter/setter pairs and auto-properties are both copied by
@@ -80,7 +81,7 @@ internal sealed class ArrayOptions
         // other. An invalid or null loop clears pathLoop to null.
         SetPathLoop((value?.IsValidObject).GetValueOrDefault() ? CurveLoop.CreateViaCopy(value) : null);
     }
-    public PlacementKind PlacementMethod { get; set; } = PlacementKind.Regular;   //摆放方式
+    public ScatterMode PlacementMethod { get; set; } = ScatterMode.Regular;   //摆放方式
     public int GetItemCount()
     {
         return itemCount;
@@ -95,7 +96,7 @@ internal sealed class ArrayOptions
     public double DistanceBetweenItems { get; set; } = UnitConstants.MetersToFeet; //物体之间的距离
     public bool FlipDirection { get; set; } = false;  //翻转方向
     public bool AdaptToPathLength { get; set; } = false;
-    public RotateCondition RotateCondition { get; set; } = RotateCondition.RandomRotation;    //旋转控制
+    public RotationMode RotateCondition { get; set; } = RotationMode.RandomRotation;    //旋转控制
     public double AdditionalAngle { get; set; } = 0;
     public int Randomizing { get; set; } = 0;
     public Level GetLevel()
@@ -177,9 +178,9 @@ internal sealed class ArrayOptions
 internal sealed class RotateOption : System.ComponentModel.INotifyPropertyChanged
 {
     private string nameProperty = string.Empty;
-    private RotateCondition rotateConditionProperty = RotateCondition.RandomRotation;
+    private RotationMode rotateConditionProperty = RotationMode.RandomRotation;
     private bool isvisibleProperty = true;
-    public RotateOption(string name, RotateCondition rc, bool isVisible)
+    public RotateOption(string name, RotationMode rc, bool isVisible)
     {
         this.Name = name;
         this.RotateCondition = rc;
@@ -199,7 +200,7 @@ internal sealed class RotateOption : System.ComponentModel.INotifyPropertyChange
             this.OnPropertyChanged("Name");
         }
     }
-    public RotateCondition RotateCondition
+    public RotationMode RotateCondition
     {
         get { return this.rotateConditionProperty; }
         set

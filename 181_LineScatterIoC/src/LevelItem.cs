@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Windows.Controls;
 using Autodesk.Revit.DB;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class LevelItem
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// PostMessage returns false when the message cannot be queued. SendMessage blocks the caller until

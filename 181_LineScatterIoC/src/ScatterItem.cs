@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using LineScatterIoC.Entities.RevitWindowNS.MVVM.VM.Supports;
 using LineScatterIoC.Entities.RevitWindowNS.MVVM.View.Converters;
 using LineScatterIoC_2025;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class ScatterItem : INotifyPropertyChanged
 {

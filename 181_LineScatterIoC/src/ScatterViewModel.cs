@@ -10,6 +10,7 @@ using Autodesk.Revit.UI;
 using EnvironmentTextBox;
 using LineScatterIoC_2025;
 using ScatterOptions;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class ScatterViewModel : INotifyPropertyChanged
 {

@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Practices.Unity;
+namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 internal sealed partial class UnityServiceLocator
 {

@@ -1,4 +1,5 @@
 using System;
+using LineScatterIoC;
 using System.Globalization;
 
 namespace ScatterOptions
@@ -26,7 +27,7 @@ namespace ScatterOptions
                 }
                 else
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ScatterItem> @or = on.Families;
+                    System.Collections.ObjectModel.ObservableCollection<FamilySymbolViewModel> @or = on.Families;
                     @do = (@or == null) ? default(System.Nullable<bool>): new System.Nullable<bool>(System.Linq.Enumerable.Any(@or));
                 }
                 bool @in = @do.GetValueOrDefault();
@@ -46,7 +47,7 @@ namespace ScatterOptions
         private sealed partial class ImageSelectorCache
         {
             public static readonly ImageSelectorCache Instance = new();
-            public static Func<ScatterItem, System.Windows.Media.ImageSource> ImageSelector;
+            public static Func<FamilySymbolViewModel, System.Windows.Media.ImageSource> ImageSelector;
         }
         private sealed partial class FamilyNameHolder
         {

@@ -1,4 +1,5 @@
 using System;
+using LineScatterIoC;
 using System.Globalization;
 using System.Linq;
 
@@ -28,7 +29,7 @@ namespace ScatterOptions
                 }
                 else
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ScatterItem> @or = on.Families;
+                    System.Collections.ObjectModel.ObservableCollection<FamilySymbolViewModel> @or = on.Families;
                     // A missing family list gives a null result, which GetValueOrDefault treats as
                     // false.
                     @do = (@or == null) ? default(System.Nullable<bool>) : new System.Nullable<bool>(@or.Any());
@@ -51,7 +52,7 @@ namespace ScatterOptions
         private sealed partial class NameSelectorCache
         {
             public static readonly NameSelectorCache Instance = new();
-            public static Func<ScatterItem, System.String> NameSelector;
+            public static Func<FamilySymbolViewModel, System.String> NameSelector;
         }
 
         private sealed partial class FamilyNameBox

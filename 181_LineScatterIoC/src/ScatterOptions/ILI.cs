@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+namespace LineScatterIoC { // the line scatter tool's own classes: other parts hold global classes of the same names
 
 #region Interfaces
 internal interface IElementOffsetter
@@ -92,6 +93,7 @@ internal static class NativeWindowMethods
 
 #endregion
 #region State
+#if LINESCATTER_SESSION_STATE // another copy of 117's SessionState, which stays out (nothing reads it; ScatterManager and ScatterState, named cy and ca here, are in no part)
 /// <summary>
 /// Static state shared across the whole add-in session, so every command sees the same document,
 /// view and flags until they are changed.
@@ -119,7 +121,10 @@ internal static class ActiveViewState
   private static bool isUpdating;
   #endregion
 }
+#endif
 #endregion
+
+}
 
 namespace ScatterOptions
 {

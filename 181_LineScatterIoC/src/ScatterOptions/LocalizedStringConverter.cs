@@ -17,11 +17,11 @@ namespace ScatterOptions
             // A non-string parameter, including null, yields an empty string rather than a lookup
             // key.
             if (!(parameter is string key)) return string.Empty;
-            var translated = ResourceStrings.th(key);
-            // Falls back to the lang resource table only when ResourceStrings.th returns null for
+            var translated = LineScatterIoC.Localizer.Translate(key);
+            // Falls back to the lang resource table only when the translation is null for
             // the key.
             if (translated == null)
-                return lang.ResourceManager.GetString(key);
+                return LanguageResources.ResourceManager.GetString(key);
             return translated;
         }
 

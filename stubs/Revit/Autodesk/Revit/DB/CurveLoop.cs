@@ -85,6 +85,8 @@ namespace Autodesk.Revit.DB
             return Plane.CreateByNormalAndOrigin(normal, points[0]);
         }
 
+        public bool IsValidObject => true; // a loop held in memory stays valid
+
         public bool HasPlane()
         {
             try

@@ -1,0 +1,137 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using LineScatterIoC;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    public class LineScatterIoC181Tests
+    {
+        // The application starts without a translator file; its failure definitions' ids are hidden strings (keys, no
+        // GUIDs), so both tries fail quietly and the start succeeds.
+        [Fact]
+        public void ExtApp_Starts()
+        {
+            Assert.Equal(Result.Succeeded, new LineScatterIoC.ExternalApp.ExtApp().OnStartup(new UIControlledApplication()));
+        }
+
+        // The delete failure is posted on a copy of the first wall type, named apart from the types there; its ids are
+        // hidden strings, so nothing is posted and the copy stays.
+        [Fact]
+        public void FailureReporter_PostDeleteFailure_CopiesTheWallTypeUnderAFreeName()
+        {
+            var doc = new Document();
+            doc.AddElement(new WallType { Name = "Generic" });
+            doc.AddElement(new WallType { Name = "#-865794427" });
+            using (var t = new Transaction(doc, "post"))
+            {
+                t.Start();
+                new FailureReporter().PostDeleteFailure(doc);
+                t.Commit();
+            }
+
+            var names = new FilteredElementCollector(doc).OfClass(typeof(WallType)).Select(e => e.Name).ToList();
+            Assert.Equal(new[] { "Generic", "#-865794427", "#-8657944270" }, names);
+            Assert.Empty(doc.PostedFailures);
+        }
+
+        // A copy of the options has its own id list and path loop; an empty loop is copied as none.
+        [Fact]
+        public void ArrayOptions_Clone_CopiesTheIdsAndTheLoop()
+        {
+            var options = ArrayOptions.CreateDefault();
+            options.SetElementIds(new List<ElementId> { new ElementId(5) });
+            var loop = CurveLoop.Create(new List<Curve> { Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)) });
+            options.SetPathCurveLoop(loop);
+            options.RotateCondition = ScatterOptions.RotationMode.RotateWithLine;
+
+            var copy = options.Clone();
+            options.GetElementIds().Add(new ElementId(6));
+
+            Assert.Single(copy.GetElementIds());
+            Assert.NotSame(loop, copy.GetPathCurveLoop());
+            Assert.NotSame(copy.GetPathCurveLoop(), copy.GetPathLoop());
+            Assert.Equal(10, copy.GetPathCurveLoop().Single().Length, 6);
+            Assert.Equal(ScatterOptions.RotationMode.RotateWithLine, copy.RotateCondition);
+            Assert.False(new ArrayOptions().GetIsEnabled());
+
+            options.SetPathCurveLoop(new CurveLoop());
+            Assert.Null(options.Clone().GetPathCurveLoop());
+        }
+
+        // A path in the list keeps the options as they were when it was made; it is numbered from 1 and counts its
+        // elements (the words are the translator's, none here).
+        [Fact]
+        public void ScatterItem_KeepsACopyOfItsOptions()
+        {
+            var options = ArrayOptions.CreateDefault();
+            options.SetElementIds(new List<ElementId> { new ElementId(1), new ElementId(2) });
+
+            var item = new ScatterItem(0, options);
+            options.GetElementIds().Clear();
+
+            Assert.Equal(2, item.Data.GetElementIds().Count);
+            Assert.Equal(" 1  2 ", item.Name);
+        }
+
+        private static ArrayOptions PathOptions(double length, double spacing, params Curve[] more)
+        {
+            var options = ArrayOptions.CreateDefault();
+            var curves = new List<Curve> { Line.CreateBound(XYZ.Zero, new XYZ(length, 0, 0)) };
+            curves.AddRange(more);
+            options.SetPathCurveLoop(CurveLoop.Create(curves));
+            options.DistanceBetweenItems = spacing;
+            return options;
+        }
+
+        // Regular placement steps by the spacing from the start, the end included where the spacing divides the path;
+        // flipped, it starts at the end.
+        [Fact]
+        public void PointScatterer_Regular_StepsBySpacingFromTheStart()
+        {
+            var options = PathOptions(10, 2.5);
+            Assert.Equal(new[] { 0, 2.5, 5, 7.5, 10 }, PointScatterer.ScatterPoints(null, options).Select(p => p.X));
+
+            options.FlipDirection = true;
+            Assert.Equal(new[] { 10, 7.5, 5, 2.5, 0 }, PointScatterer.ScatterPoints(null, options).Select(p => p.X));
+        }
+
+        // Fitted to the path, a whole number of equal gaps spans it; a path shorter than the spacing gets one point at
+        // its middle; a closed loop does not repeat its start.
+        [Fact]
+        public void PointScatterer_Adapted_FitsEqualGaps()
+        {
+            var options = PathOptions(10, 3);
+            options.AdaptToPathLength = true;
+            Assert.Equal(new[] { 0, 3.333, 6.667, 10 }, PointScatterer.ScatterPoints(null, options).Select(p => System.Math.Round(p.X, 3)));
+
+            options.DistanceBetweenItems = 12;
+            Assert.Equal(new[] { 5.0 }, PointScatterer.ScatterPoints(null, options).Select(p => p.X));
+
+            var square = PathOptions(10, 10, Line.CreateBound(new XYZ(10, 0, 0), new XYZ(10, 10, 0)),
+                Line.CreateBound(new XYZ(10, 10, 0), new XYZ(0, 10, 0)), Line.CreateBound(new XYZ(0, 10, 0), XYZ.Zero));
+            square.AdaptToPathLength = true;
+            Assert.Equal(4, PointScatterer.ScatterPoints(null, square).Count);
+        }
+
+        // Random placement puts one point in each of as many equal slices of the path as there are items; an unknown
+        // placement places none.
+        [Fact]
+        public void PointScatterer_Random_OnePointInEachSlice()
+        {
+            var options = PathOptions(10, 1);
+            options.PlacementMethod = ScatterOptions.ScatterMode.Random;
+            options.SetItemCount(4);
+
+            var points = PointScatterer.ScatterPoints(null, options);
+            Assert.Equal(4, points.Count);
+            for (var i = 0; i < 4; i++)
+                Assert.InRange(points[i].X, i * 2.5, (i + 1) * 2.5);
+
+            options.PlacementMethod = ScatterOptions.ScatterMode.Unknown;
+            Assert.Empty(PointScatterer.ScatterPoints(null, options));
+        }
+    }
+}
