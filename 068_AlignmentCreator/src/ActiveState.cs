@@ -10,7 +10,6 @@ using XyzHelper = Autodesk.Revit.DB.XYZ;
 using AlignmentCreator.Common.AlignmentCreation;
 using AlignmentCreator.DirectContext;
 using AlignmentCreator.DirectContext.Data;
-using AlignmentCreator.Visual;
 using AlignmentCreator.Common.States.AlignmentStates;
 using AlignmentCreator.Extensions;
 

@@ -11,7 +11,6 @@ using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
 using AlignmentCreator.Common.Modes.EditMode.Management;
-using AlignmentCreator.Geometry.Triangulation.Delaunay.Geometry;
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
 using gs = AlignmentCreator.Common.Data.Info.GeomSurround;
 using trr = TriangulationResult.TriangleResult;
@@ -19,11 +18,7 @@ using pts = TriangulationResult.Point;
 using vs = TriangulationResult.Vector;
 using edt = TriangulationResult.EdgeDictionary;
 using li = AlignmentCreator.Lines.LineIntersector;
-using AlignmentCreator.Workflow.RevitTransaction;
-using AlignmentCreator.Common.Modes.EditMode.UI.Extra.MultiControlPointsPanel.DirectionsManagment;
 using AlignmentCreator.Extensions;
-using AlignmentCreator.Common.Modes.EditMode.UI.Extra.VPsPanel;
-using AlignmentCreator.Common.Modes.EditMode.UI.Extra.PVIsPanel;
 
 internal sealed partial class CurveSettingsViewModel3 : INotifyPropertyChanged
 {

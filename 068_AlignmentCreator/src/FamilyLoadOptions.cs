@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+namespace AlignmentCreator; // the tool's own family load options: other parts hold global names of the same name
 
 /// <summary>
 /// Family load options that never overwrite existing parameter values.

@@ -616,5 +616,5 @@ internal static partial class LocalizationHelper
     private static string _activeSubmenuKey = "PT_ACTIVE_SUBMENU";
     private static string _activeLanguageKey = "PT_ACTIVE_LANGUAGE";
 
-    public static MultiLan MultiLanguage;
+    public static MultiLan.MultiLan MultiLanguage;
 }

@@ -1,4 +1,3 @@
-using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using System;
 using System.Collections.Generic;
 

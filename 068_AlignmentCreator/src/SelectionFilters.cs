@@ -4,26 +4,14 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.UI;
-using AlignmentCreator.Common.Config.RevitConfig;
 using AlignmentCreator.Common.Data.Entities.AlignmentData;
 using AlignmentCreator.Common.Data.Enums;
-using AlignmentCreator.Common.Data.Helpers;
 using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
 using AlignmentCreator.Common.Modes.EditMode.Management;
-using AlignmentCreator.Common.Modes.EditMode.QuickProfile;
-using AlignmentCreator.Common.Modes.EditMode.UI;
-using AlignmentCreator.Common.Modes.EditMode.UI.Extra.MultiControlPointsPanel.DirectionsManagment;
-using AlignmentCreator.Common.Modes.EditMode.UI.Extra.MultiControlPointsPanel;
-using AlignmentCreator.Common.Modes.EditMode.UI.Extra.PVIsPanel;
-using AlignmentCreator.Common.Modes.EditMode.UI.Extra.VPsPanel;
-using AlignmentCreator.Common.Modes.EditMode.UI.Extra;
-using AlignmentCreator.Visual;
-using AlignmentCreator.Common.Data.Entities.AlignmentCollection;
 using AlignmentCreator.Common.AlignmentCreation;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Geometry;
-using AlignmentCreator.View.UserPanelsUI.EditModeUI;
 
 internal sealed partial class SelectionFilters
 {

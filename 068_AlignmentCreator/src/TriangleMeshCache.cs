@@ -1,9 +1,6 @@
-using AlignmentCreator.Geometry.Triangulation.Delaunay.Geometry;
 using g3;
 using Autodesk.Revit.DB.Architecture;
-using DotNetOffsetLibraryTest;
 using Autodesk.Revit.DB.Mechanical;
-using MultilanguageClassLibrary.Data.Enums;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB;
 using gs = AlignmentCreator.Common.Data.Info.GeomSurround;
@@ -13,7 +10,6 @@ using pts = TriangulationResult.Point;
 using vs = TriangulationResult.Vector;
 using edt = TriangulationResult.EdgeDictionary;
 using li = AlignmentCreator.Lines.LineIntersector;
-using TriangulationResult;
 using Curve = Autodesk.Revit.DB.Curve;
 using Autodesk.Revit.DB.DirectContext3D;
 

@@ -2,14 +2,10 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Timers;
-using AlignmentCreator.Common.Data.Info;
 using AlignmentCreator.Common.Data.Entities.AlignmentData;
-using AlignmentCreator.Common.Data.Entities.AlignmentCollection;
 using AlignmentCreator.Common.Modes.EditMode.Management;
-using AlignmentCreator.Common.Modes.ExternalEvents;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
-using AlignmentCreator.Visual;
 
 internal static partial class ViewInfoRegistry
 {

@@ -13,7 +13,6 @@ using AlignmentCreator.Common.States.AlignmentStates;
 using AlignmentCreator.Extensions;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using GetOverlappingTopographyTriangles.Utils.Align.SurfacePointPlacement;
 using Document = Autodesk.Revit.DB.Document;
 using Transaction = Autodesk.Revit.DB.Transaction;
 

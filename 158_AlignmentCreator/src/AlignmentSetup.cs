@@ -1,19 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AlignmentCreator.Common.Handers;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
 using AlignmentCreator.Common.States;
-using AlignmentCreator.Common.States.AlignmentStates;
-using AlignmentCreator.Common.States.DrawerStates;
-using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Others;
-using AlignmentCreator.Visual;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using prjOldConnector;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
-using UltimateTopographyEditTool.Services.InterfaceManagerWrapNS;
 
 internal static class AlignmentSetup
 {

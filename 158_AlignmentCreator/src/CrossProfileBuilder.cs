@@ -1,8 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using AlignmentCreator.Common.Resources;
-using AlignmentCreator.Common.Toolkit.PlaneConstructor;
-using AlignmentCreator.Common.Toolkit.PlaneConstructor.Structures;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Geometry;
 using System;
@@ -14,16 +11,11 @@ using System.Runtime.Remoting.Lifetime;
 using AlignmentCreator.Common.Data.Entities.AlignmentData;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
 using AlignmentCreator.Common.Data.Enums;
-using AlignmentCreator.Common.Data.Static;
-using AlignmentCreator.Common.Properties;
-using AlignmentCreator.Common.Toolkit.Levels;
 using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
 using AlignmentCreator.Geometry.Curves;
 using Point = System.Windows.Point;
-using AlignmentCreator.Geometry.Curves.Serializable;
 using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
-using MultiLan.Windows;
 
 /// <summary>
 /// Вычисление высоты для позиций в сечениях дорог

@@ -6,10 +6,8 @@ using Autodesk.Revit.UI;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Geometry;
 using AlignmentCreator.Common.Data.Enums;
-using AlignmentCreator.Geometry.Curves;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.AlignToEdge.Data;
-using AlignmentCreator.MVVM.Views.UserControls.Windows;
 
 internal static class CrossProfileFactory
 {

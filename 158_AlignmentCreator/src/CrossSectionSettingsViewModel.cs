@@ -5,20 +5,15 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
-using AlignmentCreator.Common.AlignmentProcessor;
 using AlignmentCreator.Common.Data.Entities;
 using AlignmentCreator.Common.Data.Enums;
-using AlignmentCreator.Common.Extensions;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Management;
 using AlignmentCreator.Common.UIController;
-using AlignmentCreator.Common.Utility;
 using AlignmentCreator.MVVM.ViewModels.CrossSectionsViewModels;
 using Autodesk.Revit.UI;
 using System.Windows.Controls;
-using CheckMulti.Utilities.Utils;
 using AlignmentCreator.Common.AlignmentCreation;
-using EnvironmentTextBox.HelperClass;
 
 /// <summary>
 /// Holds the cross-section settings panel state and writes edits straight through to the currently

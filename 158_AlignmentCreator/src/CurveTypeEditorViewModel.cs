@@ -4,7 +4,6 @@ using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
 using AlignmentCreator.Common.Modes.EditMode.Management;
 using AlignmentCreator.Common.UIController;
-using AlignmentCreator.Common.UIController.Management;
 using AlignmentCreator.MVVM.ViewModels.CurveSettings;
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
 using AlignmentCreator.MVVM.Views.UserControls.Windows;

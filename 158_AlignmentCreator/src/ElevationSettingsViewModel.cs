@@ -1,4 +1,3 @@
-using AlignmentCreator.Common.Application_Settings;
 using AlignmentCreator.Common.Data.Entities;
 using AlignmentCreator.Common.Data.Entities.CurveSettingsData;
 using AlignmentCreator.Common.Data.Enums;

@@ -5,10 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using BralaVik;
-using CurveDrawer.Entities;
-using CurveDrawer.Forms;
 using System.Diagnostics;
-using CurveDrawer.Apps;
 
 /// <summary>
 /// Settings holder only: it stores values and applies no filtering itself. A new instance starts

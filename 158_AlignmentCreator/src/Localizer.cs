@@ -13,7 +13,7 @@ internal static class Localizer
     /// <summary>
     /// ресурс перевода
     /// </summary>
-    public static MultiLan Translator;
+    public static MultiLan.MultiLan Translator;
     #region многоязычность 
     /// <summary>
     /// Имя папки мультиязычности.
@@ -39,7 +39,7 @@ internal static class Localizer
                 string pathIni = Path.Combine(diLang.FullName, langFileName);
                 if (File.Exists(pathIni))
                 {
-                    Translator = new MultiLan(pathIni);
+                    Translator = new MultiLan.MultiLan(pathIni);
                 }
             }
         }
@@ -59,7 +59,7 @@ internal static class Localizer
                     string pathLang = Path.Combine(diUppder.FullName, langFolderName, langFileName);
                     if (File.Exists(pathLang))
                     {
-                        Translator = new MultiLan(pathLang);
+                        Translator = new MultiLan.MultiLan(pathLang);
                     }
                 }
             }

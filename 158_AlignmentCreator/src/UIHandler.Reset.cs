@@ -1,5 +1,4 @@
 using AlignmentCreator.Common.AlignmentCreation;
-using InsertCivilData.Entities.RevitAlignmentCreator;
 using JetBrains.Annotations;
 using Autodesk.Revit.DB;
 using System;

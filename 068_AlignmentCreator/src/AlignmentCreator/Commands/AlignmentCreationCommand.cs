@@ -7,9 +7,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Common.AlignmentCreation;
-using AlignmentCreator.Common.UIController;
-using AlignmentCreator.Storages;
-using AlignmentCreator.Common.Topography;
 using Autodesk.Revit.UI.Selection;
 
 namespace AlignmentCreator.Commands

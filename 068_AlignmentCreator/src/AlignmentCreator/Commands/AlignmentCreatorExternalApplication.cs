@@ -3,7 +3,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
-using AlignmentCreator.Common.Topography;
 
 namespace AlignmentCreator.Commands
 {

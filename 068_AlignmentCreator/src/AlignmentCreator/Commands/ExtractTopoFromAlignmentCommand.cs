@@ -5,10 +5,8 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using AlignmentCreator.Common.Topography;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Common.AlignmentCreation;
-using AlignmentCreator.Storages;
 
 namespace AlignmentCreator.Commands
 {

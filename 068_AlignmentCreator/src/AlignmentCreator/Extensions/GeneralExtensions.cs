@@ -8,7 +8,6 @@ using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
 using AlignmentCreator.Common.Modes.EditMode.Management;
 using AlignmentCreator.Geometry;
 using AlignmentCreator.Geometry.Curves;
-using AlignmentCreator.Infrastructure;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.IFC;
 using Autodesk.Revit.UI;

@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Interop;
-using AlignmentCreator.Forms.ViewModels;
-using AlignmentCreator.Others.Forms.ViewModels;
 using AlignmentCreator.Others;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

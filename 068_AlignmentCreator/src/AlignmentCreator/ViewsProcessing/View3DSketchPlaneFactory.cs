@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using CommonSource.Extensions;
-using CommonSource.Helpers.HelperFilter;
-using ViewNavigation3DProvider;
 
 namespace AlignmentCreator.ViewsProcessing
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB;
-using AlignmentCreator.Common.States.AlignmentStates;
 
 namespace AlignmentCreator.Common.AlignmentCreation
 {

@@ -1,13 +1,7 @@
-using System.Runtime.InteropServices.JavaScript;
-using AlignmentCreator.Common.Bitmaps;
 using AlignmentCreator.Common.Data.Entities.CurveSettingsData;
-using InsertCivilData;
-using InsertCivilData.TransitionCreationFactoryNS;
 
-namespace AlignmentCreator.Common.Data;
+namespace AlignmentCreator.Common.Data.Enums;
 
-public class Enums
-{
     #region Перечисления
     public enum AlignmentGeometryOperations
     {
@@ -325,4 +319,3 @@ public class Enums
         InterpolateVertices
     }
     #endregion
-}

@@ -1,10 +1,7 @@
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes.Core;
-using AlignmentCreator.Common.Modes.CrossSectionsMode.Management;
 using AlignmentCreator.Common.Modes.DrapeMode.Management;
 using AlignmentCreator.Common.Modes.DrawingMode.Management;
-using AlignmentCreator.Common.Modes.EditMode.Management;
-using AlignmentCreator.Common.Modes.SelectionMode;
 using AlignmentCreator.MVVM.ViewModels;
 using AlignmentCreator.MVVM.Views.UserControls.Windows;
 using Autodesk.Revit.DB;

@@ -1,4 +1,3 @@
-using AlignmentCreator.Common.Model;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using AlignmentCreator.Extensions;
-using AlignmentCreator.Settings;
-using AlignmentCreator.MicroServices;
 using System;
 using System.Collections.Generic;
 using System.Linq;

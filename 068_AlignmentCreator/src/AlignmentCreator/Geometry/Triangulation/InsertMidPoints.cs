@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Autodesk.Revit.DB;
 using AlignmentCreator.Extensions;
-using AlignmentCreator.Selection;
 using g3;
 
 using RTree;

@@ -10,8 +10,6 @@ using UserControl = System.Windows.Controls.UserControl;
 using Border = System.Windows.Controls.Border;
 using ProfileType = AlignmentCreator.Common.Data.Enums.ProfileType;
 using ToolCurveType = AlignmentCreator.Common.Data.Enums.ToolCurveType;
-using AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS;
-using AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelection;
 using AlignmentCreator.MVVM.Views.UserControls.Panels.DrawingModeNS;
 
 namespace AlignmentCreator.MVVM.ViewModels

@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Runtime.InteropServices.JavaScript;
-using AlignmentCreator.Common.Attributes;
 using AlignmentCreator.Common.Data.Entities.CurveSettingsData;
 using InsertCivilData;
 using InsertCivilData.TransitionCreationFactoryNS;

@@ -7,25 +7,13 @@ using Autodesk.Revit.UI;
 using AlignmentCreator.Common.Modes.EditMode;
 using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
-using AlignmentCreator.Common.Modes.EditMode.Rendering;
 using AlignmentCreator.Common.Modes.EditMode.Management;
-using AlignmentCreator.Computations.ComputingService;
 using AlignmentCreator.Geometry;
-using AlignmentCreator.Geometry.Profile.Elements;
-using AlignmentCreator.Exports;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Common.Data.Entities.AlignmentData;
 using AlignmentCreator.Common.Modes.Core.Handles;
 using AlignmentCreator.Common.Data.Enums;
-using AlignmentCreator.Common.Data.Entities.CantData;
-using AlignmentCreator.Common.Data.Entities.ElectroData;
-using AlignmentCreator.Common.Data.Entities.AlignmentData.Linear;
-using AlignmentCreator.Common.Data.Enums.Linear;
-using AlignmentCreator.Common.Modes.EditMode.UI;
-using AlignmentCreator.Geometry.Profile;
-using AlignmentCreator.Common.Modes.ReconstructionMode;
-using AlignmentCreator.Geometry.General;
 
 
 namespace AlignmentCreator.Common.Modes.Core

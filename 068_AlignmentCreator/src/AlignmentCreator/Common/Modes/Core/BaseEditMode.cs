@@ -3,14 +3,10 @@ using Autodesk.Revit.UI;
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes;
 using AlignmentCreator.Common.UIController;
-using AlignmentCreator.Common.Modes.EditMode.UI;
 using AlignmentCreator.Common.Modes.Core.Handles;
 using AlignmentCreator.Common;
 using AlignmentCreator.Common.Data.Entities.AlignmentData;
 using System.Windows.Controls;
-using AlignmentCreator.Exports;
-using InsertCivilData.TransitionCreationFactoryNS;
-using AlignmentCreator.Common.Data.Enums.Linear;
 
 namespace AlignmentCreator.Common.Modes.Core
 {

@@ -1,5 +1,4 @@
 using AlignmentCreator.Common.AlignmentCreation;
-using AlignmentCreator.Common.Data.Entities.AlignmentData;
 using AlignmentCreator.Common.Modes.Core;
 using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Extensions;

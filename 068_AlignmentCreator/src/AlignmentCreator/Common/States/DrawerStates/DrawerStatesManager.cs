@@ -1,5 +1,4 @@
 using AlignmentCreator.Common.AlignmentCreation;
-using AlignmentCreator.Common.Data.Entities.AlignmentData;
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes.DrawingMode.Management;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using AlignmentCreator.Common.Data.Entities;
 using AlignmentCreator.Common.Data.Enums;
-using AlignmentCreator.Common.Global;
 using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.UIController;
 using AlignmentCreator.MVVM.ViewModels.CurveSettings;

@@ -8,7 +8,6 @@ using AlignmentCreator.Common.AlignmentCreation;
 using AlignmentCreator.Common.Modes.Core;
 using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
-using AlignmentCreator.Enums;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Geometry;
 using AlignmentCreator.Geometry.Curves;

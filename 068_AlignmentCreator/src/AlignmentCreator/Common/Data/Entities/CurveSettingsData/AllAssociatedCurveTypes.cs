@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.InteropServices.JavaScript;
 using InsertCivilData;
-using InsertCivilData.TransitionCreationFactoryNS;
 
 namespace AlignmentCreator.Common.Data.Entities.CurveSettingsData;
 

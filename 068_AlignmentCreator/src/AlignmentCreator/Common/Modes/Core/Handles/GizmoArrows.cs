@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using AlignmentCreator.Geometry;
 using AlignmentCreator.Geometry.GeometryCreation;
-using AlignmentCreator.Geometry.Utils;
 using AlignmentCreator.Others.MinimumBoundingBox;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Common.Modes.EditMode.Management;

@@ -13,7 +13,6 @@ using AlignmentCreator.Common.Modes.Core.Handles;
 using AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer;
 using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Extensions;
-using AlignmentCreator.StyleEngine;
 using AlignmentCreator.Geometry;
 using AlignmentCreator.Common.States.DrawerStates;
 using AlignmentCreator.ViewsProcessing;

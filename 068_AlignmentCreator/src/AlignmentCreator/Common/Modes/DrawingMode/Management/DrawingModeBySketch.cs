@@ -10,7 +10,6 @@ using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
 using AlignmentCreator.Common.States.AlignmentStates;
 using AlignmentCreator.Common.UIController;
-using AlignmentCreator.Extensions.Revit;
 using AlignmentCreator.Geometry.Curves;
 using AlignmentCreator.MVVM.ViewModels.DrawingModeViewModels;
 using AlignmentCreator.MVVM.Views.UserControls.Panels.DrawingModeNS;

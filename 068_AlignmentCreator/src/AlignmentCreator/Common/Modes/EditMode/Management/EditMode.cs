@@ -21,10 +21,8 @@ using AlignmentCreator.Extensions;
 using AlignmentCreator.Geometry;
 using AlignmentCreator.Geometry.GeometryCreation;
 using AlignmentCreator.Others;
-using AlignmentCreator.Visual;
 using AlignmentCreator.ViewsProcessing;
 using WizardPickObjects.MultiPickObject.Entities;
-using EnvUiLanguageResources;
 
 namespace AlignmentCreator.Common.Modes.EditMode.Management
 {

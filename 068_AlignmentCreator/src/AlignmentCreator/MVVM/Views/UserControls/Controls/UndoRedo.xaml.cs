@@ -2,10 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using AlignmentCreator.Common.States.AlignmentStates;
-using AlignmentCreator.Common.States.DrawerStates;
 using AlignmentCreator.Common.States;
-using AlignmentCreator.VisualsNS;
 
 namespace AlignmentCreator.MVVM.Views.UserControls.Controls
 {

@@ -1,5 +1,4 @@
 using AlignmentCreator.Common.Data.Enums;
-using AlignmentCreator.Common.UIController;
 using AlignmentCreator.MVVM.Views.UserControls.Windows;
 using AlignmentCreator.Others;
 using Autodesk.Revit.DB;

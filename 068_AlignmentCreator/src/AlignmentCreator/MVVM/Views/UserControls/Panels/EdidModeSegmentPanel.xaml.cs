@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.Modes.EditMode.Management;
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
-using AlignmentCreator.MVVM.Views.MainWindow;
 using System;
 using System.Linq;
 using System.Windows;

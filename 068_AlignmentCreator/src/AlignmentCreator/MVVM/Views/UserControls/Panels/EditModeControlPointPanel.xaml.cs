@@ -1,5 +1,4 @@
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
-using AlignmentCreator.MVVM.Views.UserControls.TypeSelector;
 using ai = AlignmentCreator.MVVM.Views.Windows.Managers.EditModeWindowManagment;
 using AlignmentCreator.Others;
 using Autodesk.Revit.DB;
@@ -8,9 +7,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using static AlignmentCreator.Common.Settings.AppSettings;
 using static AlignmentCreator.Common.UIController.UIControlHandler;
-using static AlignmentCreator.Common.Data.Enums;
+using AlignmentCreator.Common.Data.Enums;
 
 namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 {

@@ -1,6 +1,4 @@
 using AlignmentCreator.Common.Modes.EditMode.Management;
-using AlignmentCreator.MVVM.ViewModels.UIModeViewModels;
-using AlignmentCreator.MVVM.Views.UserControls.TypeSelector;
 using AlignmentCreator.Others;
 using Autodesk.Revit.Exceptions;
 using System;
@@ -10,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using static AlignmentCreator.Common.UIController.UIControlHandler;
-using static AlignmentCreator.Common.Data.Enums;
+using AlignmentCreator.Common.Data.Enums;
 
 namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 {

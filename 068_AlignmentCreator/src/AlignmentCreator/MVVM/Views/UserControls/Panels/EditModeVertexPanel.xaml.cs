@@ -1,7 +1,5 @@
 using Autodesk.Revit.DB;
-using AlignmentCreator.InformationWindow.Warnings;
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
-using AlignmentCreator.MVVM.Views.MainWindow;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,11 +6,7 @@ using System.Windows.Media.Imaging;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using AlignmentCreator.Common.Data.Enums;
-using AlignmentCreator.Common.Handers;
-using AlignmentCreator.Common.States.AlignmentStates;
-using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Others;
-using AlignmentCreator.Common.Modes.DrawingMode.Management;
 
 namespace AlignmentCreator.MVVM.Views.UserControls.Windows
 {

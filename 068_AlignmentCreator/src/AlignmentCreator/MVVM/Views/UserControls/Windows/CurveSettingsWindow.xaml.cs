@@ -6,7 +6,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using AlignmentCreator.Common.Data;
 using AlignmentCreator.Common.Data.Enums;
-using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Others;
 using Key = System.Windows.Input.Key;
 using System.Reflection;

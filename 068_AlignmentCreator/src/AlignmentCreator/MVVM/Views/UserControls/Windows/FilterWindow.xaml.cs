@@ -5,7 +5,6 @@ using System.Windows.Media.Imaging;
 using Autodesk.Revit.UI;
 using AlignmentCreator.Common.Data;
 using AlignmentCreator.Common.Data.Enums;
-using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Others;
 using Key = System.Windows.Input.Key;
 using System.Reflection;

@@ -1,4 +1,3 @@
-using AlignmentCreator.Common.Data.Entities.AlignmentData;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Common;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
 using AlignmentCreator.Extensions;

@@ -6,7 +6,6 @@ using AlignmentCreator.Common.Data.Entities;
 using AlignmentCreator.Common.Data.Entities.AlignmentData;
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes.DrawingMode.Management;
-using AlignmentCreator.Common.Modes.Settings;
 using AlignmentCreator.Common.States.DrawerStates;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Geometry;

@@ -1,7 +1,6 @@
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes.Core;
 using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
-using AlignmentCreator.Common.Utils.Revit.GeometryOperations.Exceptions;
 using Autodesk.Revit.DB;
 using InsertCivilData;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
