@@ -10,5 +10,11 @@ internal static class CollectionChecks
 {
     public static bool AnyItem<T>(IEnumerable<T> items) => items != null && items.Any();
 
+    public static bool HasItems<T>(IEnumerable<T> items) => AnyItem(items);
+
+    public static bool HasAny<T>(IEnumerable<T> items) => AnyItem(items);
+
+    public static bool IsNotEmpty<T>(IEnumerable<T> items) => AnyItem(items);
+
     public static bool IsAllGood<T>(this IEnumerable<T> items) => items != null && items.All(x => x != null);
 }

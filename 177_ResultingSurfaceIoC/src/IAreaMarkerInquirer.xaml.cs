@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Data;
 using Autodesk.Revit.DB;
-using ResultingSurfaceIoC.Entities.DialogWindowNS.MVVM.ViewModel;
+using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.ViewModel;
 
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Threading;
-using ResultingSurfaceIoC.Entities.DialogWindowNS.MVVM.ViewModel;
+using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.ViewModel;
 
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
