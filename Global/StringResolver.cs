@@ -8,4 +8,6 @@ internal static partial class StringResolver
     internal static string GetString(int key) => "#" + key;
 
     internal static string Resolve(int key) => "#" + key;
+
+    internal static string Lookup2(int key) => "#" + key;
 }

@@ -10,6 +10,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Properties;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class ElevationArcViewModel : INotifyPropertyChanged
 {

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Reflection;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Copies one embedded resource, chosen by version, into a fixed temp folder and returns the

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using UltimateTopographyEditTool.Entities;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Replaces a terrain surface with a rebuilt copy, carrying over sub-regions and pads, and records

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Supplies interface texts from the loaded language file, falling back to the built-in English

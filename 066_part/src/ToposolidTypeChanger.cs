@@ -7,6 +7,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.DynamicView.GlobalConsta
 using UltimateTopographyEditTool.Entities.CommonToolsNS.GlobalConstants;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS;
 using UltimateTopographyEditTool.Entities.GlobalElements.EditTool.GlobalConstants;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 #nullable disable
 

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 #nullable disable
 

@@ -9,6 +9,7 @@ using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Properties;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class AddLinesViewModel : INotifyPropertyChanged
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Previews a sketched contour as a DirectShape in the Topography category and keeps the last

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using RTree;
 using UltimateTopographyEditTool.Entities.CommonToolsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Groups curves into chains, either by any geometric contact or by end-to-end order, using an

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using System;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// An edge between two vertex indices, where direction is ignored: (a,b) equals (b,a).

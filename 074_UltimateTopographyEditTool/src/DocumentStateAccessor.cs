@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Both overloads create a fresh ToolIdentity for each call; the first reads the payload and the

@@ -19,6 +19,7 @@ using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerVie
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.StartView.Up;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.SurfaceFromEdge.Down;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.SurfaceFromEdge.Up;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class StepViewFactory : IModeSwitcher
 {

@@ -1,4 +1,5 @@
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// This is a mutable holder for the elevation reference type and a custom elevation value.

@@ -11,6 +11,7 @@ using UltimateTopographyEditTool;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Properties;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 #endregion
 

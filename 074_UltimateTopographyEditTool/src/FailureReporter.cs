@@ -1,6 +1,7 @@
 using System;
 using Autodesk.Revit.DB;
 using Common = UltimateTopographyEditTool.Common;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Posts a failure message with the add-in's fixed definition id. That definition must already be

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Windows;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.FilterWindowNS.MVVM.View;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class FilterWindowCommand : IAppInitializer
 {

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.GeometryCalculationNS.CurveCollectorNS;
 using UltimateTopographyEditTool.Entities.HelpersNS.ConvertersNS.CurveToPolygoneConverterNS;
 using RTree;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Groups the curves of an imported drawing that connect to the curve nearest the picked point.

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class LayerSelectionViewModel : INotifyPropertyChanged
 {

@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using System.Globalization;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class LicenseChecker : IFeatureAvailability
 {

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 using Common = UltimateTopographyEditTool.Common;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Draws a temporary sketch line from the fixed start point to the cursor. The line is replaced

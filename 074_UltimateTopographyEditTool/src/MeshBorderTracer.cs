@@ -9,6 +9,7 @@ using RTree;
 
 using UltimateTopographyEditTool.Common.Compareres;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Boundary edges are the triangle edges not shared with another triangle; they are chained into

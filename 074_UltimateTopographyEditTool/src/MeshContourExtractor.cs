@@ -5,6 +5,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB;
 using RTree;
 using UltimateTopographyEditTool.Common.Compareres;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// SampleTopoPolylines(TopographySurface) must be called first to build the triangle tree that the

@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MeshToSolidCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class MeshSimplifier : IMeshGeometryReader
 {

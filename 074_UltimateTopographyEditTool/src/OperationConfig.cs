@@ -1,5 +1,6 @@
 using ToolModes;
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Immutable pairing of the slope-fix mode with the elevation reference.

@@ -1,4 +1,5 @@
 using ToolModes;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// This is an immutable pair of an elevation offset and a face selection mode.

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ImportList.Commands;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Takes points from the import list, drops near-duplicates and rejected points, then turns the

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Maps a picked point onto the working plane of the view it was picked in; 3D and unrecognised

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Caches the linked plane reference groups per picked element, so picking the same element again

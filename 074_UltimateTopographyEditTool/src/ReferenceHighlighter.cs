@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Tracks the highlighted consumers plus a separate cycle set shown around an anchor; the

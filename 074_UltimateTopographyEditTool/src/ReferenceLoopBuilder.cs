@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Groups chains of joined curve-driven elements that start at the picked element. Each group is

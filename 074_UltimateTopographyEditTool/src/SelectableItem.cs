@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Threading;
 using UltimateTopographyEditTool;
 using UltimateTopographyEditTool.Properties;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 #endregion
 

@@ -15,6 +15,7 @@ using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.RegistryM
 using UltimateTopographyEditTool.Entities.SlopePathNS.SlopePathLineIntersectorNS;
 using UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS;
 using UltimateTopographyEditTool.Entities.WindowLocationProviderNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Process-wide entry point to the Unity container that wires the add-in's services. The only

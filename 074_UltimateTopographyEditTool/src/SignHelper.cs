@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// The sign test uses a 0.001 dead band, so for example -0.0005 is Flat and 0.002 is Up.

@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Draws contour sketch lines at a picked elevation, keeps the ids of the line sets it created, and

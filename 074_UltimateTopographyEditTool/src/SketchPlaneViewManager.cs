@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS.SketchPlaneFactoriesNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Keeps one sketch plane factory per view id, so each 3D, plan or section view holds its own plane

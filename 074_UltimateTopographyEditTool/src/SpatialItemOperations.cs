@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using RTree;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Helpers for grouping triangles into connected sets using an R-tree of their bounds.

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Properties;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class SpecifySurfaceViewModel : INotifyPropertyChanged
 {

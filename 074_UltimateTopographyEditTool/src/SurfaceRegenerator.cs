@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Rebuilds a topography surface from its distinct points and moves its children onto the new surface.

@@ -4,6 +4,7 @@ using Autodesk.Revit.UI;
 using ToolModes;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.InsertMidPoints.Up;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Holds one pair of models per tool step: Item1 drives the step and Item2 is its panel, sometimes

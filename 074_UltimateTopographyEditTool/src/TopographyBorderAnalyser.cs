@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ConfiguratorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 // Класс отвечает за получение границ топоповерхности.
 internal sealed partial class 

@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Finds where a curve, projected to z = 0, crosses the projected edges of the topography's mesh

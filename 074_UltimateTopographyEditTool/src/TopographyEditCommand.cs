@@ -9,6 +9,7 @@ using ToolModes;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.PointsOutsideTheBoundaryMessageNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.RegistryManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewChangeManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class TopographyEditCommand : IAddinRegistrar
 {

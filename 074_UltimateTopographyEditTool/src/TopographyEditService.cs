@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoFailurePrePocessorNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Chooses how a surface gets its points: built from scratch, edited in place, or rebuilt after

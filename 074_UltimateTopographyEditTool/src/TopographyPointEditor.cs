@@ -11,6 +11,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoFailurePrePocessorNS
 
 using Properties = UltimateTopographyEditTool.Properties;
 using UIDocument = Autodesk.Revit.UI.UIDocument;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class TopographyPointEditor : ITopoPointEditor
 {

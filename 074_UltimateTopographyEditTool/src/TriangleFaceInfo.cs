@@ -1,6 +1,8 @@
+using UltimateTopographyEditTool.GlobalNS;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Per-triangle data from a face tessellation: vertices, indices, bounds, up or down orientation,

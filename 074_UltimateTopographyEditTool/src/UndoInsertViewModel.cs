@@ -3,6 +3,7 @@ using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Properties;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Undo and insert buttons; each one queues its command id and raises the external event, so the

@@ -6,6 +6,7 @@ using Autodesk.Windows;
 using UltimateTopographyEditTool.Entities.WindowLocationProviderNS;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class WindowLocationProvider : IWindowLocationProvider
 {

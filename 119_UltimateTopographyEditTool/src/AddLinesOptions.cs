@@ -1,4 +1,5 @@
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Holds line-adding settings. No constructor sets _isVisibilityConditionApplied, so IsEnabled
@@ -6,14 +7,14 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 /// </summary>
 internal sealed class AddLinesOptions
 {
-    private readonly TopographyEnums.PointMode _mode;
+    private readonly UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode _mode;
     private readonly AddLinesTesCurveOption _addLinesOption;
     private readonly int _pointsAmount;
     private readonly double _distanceBetweenPoints;
     private readonly bool _isVisibilityConditionApplied;
 
     public AddLinesOptions(
-        TopographyEnums.PointMode mode,
+        UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode mode,
         AddLinesTesCurveOption addLinesOption,
         int pointsAmount,
         double distanceBetweenPoints)
@@ -27,7 +28,7 @@ internal sealed class AddLinesOptions
         _distanceBetweenPoints = distanceBetweenPoints;
     }
 
-    public TopographyEnums.PointMode Mode => _mode;
+    public UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode Mode => _mode;
 
     public AddLinesTesCurveOption GetCurveOption()
     {
@@ -59,7 +60,7 @@ internal sealed class AddLinesOptions
     public static AddLinesOptions CreateDefault()
     {
         return new AddLinesOptions(
-            TopographyEnums.PointMode.SmartPoint,
+            UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode.SmartPoint,
             AddLinesTesCurveOption.DistanceBetweenPoints,
             5,
             10.0);

@@ -8,6 +8,7 @@ using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Properties;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class AddLinesViewModel : INotifyPropertyChanged
 {
@@ -18,10 +19,10 @@ internal sealed class AddLinesViewModel : INotifyPropertyChanged
     private SolidColorBrush _textBoxBrush;
     private int _numberOfLines;
     private int _numberOfPoints;
-    private TopographyEnums.PointMode _mainMode;
+    private UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode _mainMode;
     private bool _isCustomSettingsActive;
     private bool _isAddLinesActive;
-    private TopographyEnums.SelectionSource _cadSelectionMode;
+    private UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode _cadSelectionMode;
     private string _cadFileName;
     private bool _insertAsSplitLines;
 
@@ -44,7 +45,7 @@ internal sealed class AddLinesViewModel : INotifyPropertyChanged
         NumberOfLines = 0;
         NumberOfPoints = 0;
         MainMode = dialogProperties.Mode;
-        CadSelectionMode = TopographyEnums.SelectionSource.Ini;
+        CadSelectionMode = UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode.Ini;
     }
 
     public event PropertyChangedEventHandler PropertyChanged;
@@ -221,13 +222,13 @@ internal sealed class AddLinesViewModel : INotifyPropertyChanged
         }
     }
 
-    public TopographyEnums.PointMode MainMode
+    public UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode MainMode
     {
         get => _mainMode;
         set
         {
             _mainMode = value;
-            IsCustomSettingsActive = MainMode.Equals(TopographyEnums.PointMode.CustomSettings);
+            IsCustomSettingsActive = MainMode.Equals(UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode.CustomSettings);
             IsAddLinesActive = IsInsertAvailable();
 
             ServiceContainer.GetActiveUIDocument().PostCommand(CommandId.UpdatePreview);
@@ -261,7 +262,7 @@ internal sealed class AddLinesViewModel : INotifyPropertyChanged
     {
         // In smart-point mode the typed value is ignored, but at least one line and one point are
         // still required.
-        bool isValid = MainMode.Equals(TopographyEnums.PointMode.SmartPoint) || IsDataValid();
+        bool isValid = MainMode.Equals(UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode.SmartPoint) || IsDataValid();
         return isValid && NumberOfLines > 0 && NumberOfPoints > 0;
     }
 
@@ -289,7 +290,7 @@ internal sealed class AddLinesViewModel : INotifyPropertyChanged
             return AddLinesTesCurveOption.SmartPoints;
         }
 
-        if (!MainMode.Equals(TopographyEnums.PointMode.SmartPoint))
+        if (!MainMode.Equals(UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode.SmartPoint))
         {
             return SelectedComboBoxItem.Option;
         }
@@ -408,7 +409,7 @@ internal sealed class AddLinesViewModel : INotifyPropertyChanged
         );
     }
 
-    public TopographyEnums.SelectionSource CadSelectionMode
+    public UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode CadSelectionMode
     {
         get => _cadSelectionMode;
         set
@@ -438,7 +439,7 @@ internal sealed class AddLinesViewModel : INotifyPropertyChanged
 
             // In smart-point mode the split-line flag does not change the preview, so no update is
             // posted.
-            if (MainMode.Equals(TopographyEnums.PointMode.SmartPoint))
+            if (MainMode.Equals(UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode.SmartPoint))
             {
                 return;
             }

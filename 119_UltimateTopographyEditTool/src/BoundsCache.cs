@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.BoundingBoxExtensionsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Keeps bounding boxes per view id until Reset is called. Reset must run before the first lookup,

@@ -1,4 +1,5 @@
 using System.Windows.Media;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Immutable pairing of a built-in category with its colour and visibility.

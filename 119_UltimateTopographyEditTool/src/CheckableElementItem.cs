@@ -2,6 +2,7 @@ using System;
 using Autodesk.Revit.DB;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class CheckableElementItem : INotifyPropertyChanged
 {

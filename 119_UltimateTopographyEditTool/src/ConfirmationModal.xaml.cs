@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Interop;
 using Converters;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Shows one owned dialog and raises the completed handlers when it is confirmed, or the cancelled

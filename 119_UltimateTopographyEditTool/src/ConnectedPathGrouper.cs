@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.StaticClasses.ContourPointProviderNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class ConnectedPathGrouper : ISegmentPairer
 {

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Media;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// View model for the contour tool: holds the options, checks the height offset text, and sends
@@ -23,7 +24,7 @@ internal sealed class ContourEditViewModel : INotifyPropertyChanged
 
 	private bool areContoursInTopoSelectable;
 
-	private TopographyEnums.TargetKind option;
+	private UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode option;
 
 	private Autodesk.Revit.DB.Visibility relativeElevationVisibility;
 
@@ -95,7 +96,7 @@ internal sealed class ContourEditViewModel : INotifyPropertyChanged
 		}
 	}
 
-	public TopographyEnums.TargetKind Option
+	public UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode Option
 	{
 		get
 		{

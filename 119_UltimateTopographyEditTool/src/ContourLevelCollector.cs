@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class ContourLevelCollector : IPointRangeProvider
 {
@@ -48,7 +49,7 @@ internal sealed class ContourLevelCollector : IPointRangeProvider
                 _ = (document.GetElement(polyLine.GraphicsStyleId) as GraphicsStyle).GraphicsStyleCategory.LineColor;
 
                 ToleranceSet level = new ToleranceSet(elevation, elevation, 0,
-                    TopographyEnums.ExtentKind.Single,
+                    UltimateTopographyEditTool.Common.EnumsNS.IsogypsType.Single,
                     (BuiltInCategory)(-2001342));
 
                 levels.Add(level);

@@ -1,3 +1,4 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /// <summary>
 /// Immutable settings for contour creation; every value is fixed in the constructor.
 /// </summary>
@@ -9,9 +10,9 @@ internal sealed class ContourOptions
 
 	private readonly bool areContoursInTopoSelectable;
 
-	private readonly TopographyEnums.TargetKind contourKind;
+	private readonly UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode contourKind;
 
-	public ContourOptions(TopographyEnums.TargetKind contourKind, bool areContoursInTopoSelectable, bool isChain, double heightOffset)
+	public ContourOptions(UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode contourKind, bool areContoursInTopoSelectable, bool isChain, double heightOffset)
 	{
 		this.contourKind = contourKind;
 		this.areContoursInTopoSelectable = areContoursInTopoSelectable;
@@ -43,7 +44,7 @@ internal sealed class ContourOptions
 		}
 	}
 
-	public TopographyEnums.TargetKind GetContourKind()
+	public UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode GetContourKind()
 	{
 		return contourKind;
 	}
@@ -53,6 +54,6 @@ internal sealed class ContourOptions
 	/// </summary>
 	public static ContourOptions CreateEdgeDefault()
 	{
-		return new ContourOptions(TopographyEnums.TargetKind.Edge, false, false, 0d);
+		return new ContourOptions(UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode.Edge, false, false, 0d);
 	}
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using UltimateTopographyEditTool.Entities.CommonToolsNS;
 using UltimateTopographyEditTool.Entities.TopoStyleNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Lists the contour ranges a toposolid type shows. A missing or wrong-type id gives an empty list.
@@ -33,25 +34,25 @@ internal sealed class ContourRangeProvider : IPointRangeProvider
         return res;
 
     }
-    TopographyEnums.ExtentKind GetBoundedType(ContourSettingItem a)
+    UltimateTopographyEditTool.Common.EnumsNS.IsogypsType GetBoundedType(ContourSettingItem a)
     {
 
         // The line-style kind is read through reflection. If the property is absent the range
         // counts as Bounded, and unknown values count as Single.
         var pi = typeof(ContourSettingItem).GetProperty("ContourLineStyleType", System.Reflection.BindingFlags.Public| System.Reflection.BindingFlags.Instance);
         if (pi == null)
-            return TopographyEnums.ExtentKind.Bounded;
+            return UltimateTopographyEditTool.Common.EnumsNS.IsogypsType.Bounded;
         var typNum = (int)pi.GetValue(a);
         switch (typNum)
         {
             case 0 :
-                return TopographyEnums.ExtentKind.Single;
+                return UltimateTopographyEditTool.Common.EnumsNS.IsogypsType.Single;
             case 1:
-                return TopographyEnums.ExtentKind.Unbounded;
+                return UltimateTopographyEditTool.Common.EnumsNS.IsogypsType.Unbounded;
             case 2:
-                return TopographyEnums.ExtentKind.Bounded;
+                return UltimateTopographyEditTool.Common.EnumsNS.IsogypsType.Bounded;
             default:
-                return TopographyEnums.ExtentKind.Single;
+                return UltimateTopographyEditTool.Common.EnumsNS.IsogypsType.Single;
         }
     }
     bool GetIfItsVisible(ContourSetting a, ContourSettingItem item)

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.DataCopierNS;
 using UltimateTopographyEditTool.StaticClasses.DataCopierProviderNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class CopyDataCommand
 {

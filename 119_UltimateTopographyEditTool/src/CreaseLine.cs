@@ -9,6 +9,7 @@ using RTree;
 
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class CreaseLine : IEditCommand
 {
@@ -193,7 +194,7 @@ internal sealed partial class CreaseLine : IEditCommand
 
     public bool IsSelected => this.isSelected;
 
-    public TopographyEnums.HighlightTarget Type => TopographyEnums.HighlightTarget.Line;
+    public global::Controls.SelectedElementKind Type => global::Controls.SelectedElementKind.Line;
 
     public void Execute()
     {

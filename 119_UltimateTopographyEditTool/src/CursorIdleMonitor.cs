@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Timers;
 using Cursor = System.Windows.Forms.Cursor;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <inheritdoc />
 internal sealed class CursorIdleMonitor : IStatusHandler {

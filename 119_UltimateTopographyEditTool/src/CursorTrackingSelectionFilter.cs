@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class CursorTrackingSelectionFilter : ISelectionFilter
 {

@@ -7,6 +7,7 @@ using Autodesk.Revit.UI;
 using CurveDrawerNS.Entities.SelectionProviderNS;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using XYZ = Autodesk.Revit.DB.XYZ;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 #nullable disable
 internal sealed partial class CurveDrawingCommand : IAppHost

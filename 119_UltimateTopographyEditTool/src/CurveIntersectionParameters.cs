@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Finds where a curve crosses a set of curves and returns the crossings as normalized parameters

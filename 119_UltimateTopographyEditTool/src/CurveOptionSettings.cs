@@ -1,4 +1,5 @@
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Immutable settings for curve sampling; the distance is reached only through GetDistance.

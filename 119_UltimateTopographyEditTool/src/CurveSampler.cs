@@ -6,6 +6,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using Plane = Autodesk.Revit.DB.Plane;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class CurveSampler : ICurveSplitter3
 {

@@ -12,6 +12,7 @@ using Autodesk.Revit.UI.Events;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS;
 using Point = System.Drawing.Point;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class ZoomToFitListener : ISelectionHandler
 {
@@ -457,7 +458,7 @@ internal sealed partial class ElementHighlighter : IEditCommand
 		}
 	}
 
-	public TopographyEnums.HighlightTarget Type => TopographyEnums.HighlightTarget.OverridableElement;
+	public global::Controls.SelectedElementKind Type => global::Controls.SelectedElementKind.OverridableElement;
 
 	/// <summary>
 	/// Restores each view's saved overrides for the selected element, writes back the profile

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Appends lines to a text file on the desktop. InitialiseLogPath must run before WriteLine.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <inheritdoc />
 internal sealed class DialogSuppressor : ILifecycleHandler {

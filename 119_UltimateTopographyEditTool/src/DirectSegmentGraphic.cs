@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.DirectContext3D;
 using CGALDotNetGeometry.Shapes;
 using System.Collections.Generic;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// A two-vertex line for DirectContext3D; the index line (0, 1) refers to the two slots of the

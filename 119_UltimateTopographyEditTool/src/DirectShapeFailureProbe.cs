@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Registers a warning failure that resolves by deleting elements, then checks whether posting it

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Editable temporary DirectShape: Highlight lifts it and loads profile points, Execute deletes it
@@ -73,11 +74,11 @@ internal sealed class DirectShapeHighlighter : IEditCommand
         return false;
     }
 
-    public TopographyEnums.HighlightTarget Type
+    public global::Controls.SelectedElementKind Type
     {
         get
         {
-            return TopographyEnums.HighlightTarget.DirshapeElement;
+            return global::Controls.SelectedElementKind.DirshapeElement;
         }
     }
 

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Reads and writes one SessionState bundle per document by handing each of its seven parts to a

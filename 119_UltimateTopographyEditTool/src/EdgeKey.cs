@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Identifies an edge by its two endpoint indices regardless of direction; the curve plays no part

@@ -2,6 +2,7 @@ using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Limits picks to edge or point candidates depending on the current target kind.
@@ -59,12 +60,12 @@ internal sealed class EdgePointSelectionFilter : ISelectionFilter
 
         switch (ServiceContainer.mkz().__na2d63b274cd556c6283217e8())
         {
-            case TopographyEnums.TargetKind.Edge:
+            case UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode.Edge:
                 // In edge mode, elements that pass the point filter are refused.
                 return _classFilter.PassesFilter(element)
                        && !_excludedFilter.PassesFilter(element)
                        && !_pointFilter.PassesFilter(element);
-            case TopographyEnums.TargetKind.Point:
+            case UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode.Point:
                 // In point mode, anything passing the point filter is accepted even if the class
                 // filter rejects it.
                 return (_classFilter.PassesFilter(element) && !_excludedFilter.PassesFilter(element))

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Moves the tool back to its start mode for the surface kind the tool view reports, then shows the
@@ -34,7 +35,7 @@ internal sealed class EditModeStarter : IRefresher
         documentHandler.HandleDocument(document);
     }
 
-    private TopographyEnums.SurfaceKind GetSurfaceKind()
+    private UltimateTopographyEditTool.Common.EnumsNS.TopoElemType GetSurfaceKind()
     {
         return toolViewController.GetSurfaceKind();
     }

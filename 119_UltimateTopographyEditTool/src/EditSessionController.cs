@@ -12,6 +12,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
 using UltimateTopographyEditTool.Entities.MainPropertiesNS.EditTypePostMasterNS;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Drives one editing session on a terrain solid: it prepares state inside a transaction group,
@@ -645,7 +646,7 @@ internal sealed class EditSessionController : IElementChecker2
 
     private void checkToposolidCreationStatus(ITopographyElement toposolids)
     {
-        _toolViewController.SetBusy(toposolids.Type.Equals(TopographyEnums.SurfaceKind.Toposolid));
+        _toolViewController.SetBusy(toposolids.Type.Equals(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid));
     }
 
     private void ReInitializeEverythingFromEarlier()

@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewChangeManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class EditToolController(
     ISelectionFilterFactory selectionFilterFactory,
@@ -75,7 +76,7 @@ internal sealed partial class EditToolController(
         if (!referenceHandler.IsSceneAvailable())
             return;
 
-        if (!editFilter.TryPick(TopographyEnums.HighlightTarget.Point))
+        if (!editFilter.TryPick(global::Controls.SelectedElementKind.Point))
             return;
 
         var previousState = ServiceContainer.GetActiveUIDocument().GetCurrentExecutionState();

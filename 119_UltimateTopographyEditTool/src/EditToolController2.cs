@@ -5,6 +5,7 @@ using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewChangeManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class EditToolController2 : IFlagProvider
 {

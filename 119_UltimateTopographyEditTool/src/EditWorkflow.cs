@@ -22,6 +22,7 @@ using UltimateTopographyEditTool.StaticClasses.ReferenceManagerNS;
 using UltimateTopographyEditTool.StaticClasses.TopographyBuilderProviderNS;
 using UltimateTopographyEditTool.StaticClasses.TopographyDrawerProviderNS;
 using UltimateTopographyEditTool.StaticClasses.UnitManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Drives one edit session: take the selected elements, preview them inside a rolled-back
@@ -148,7 +149,7 @@ internal sealed class EditWorkflow : IStartupHook
 	{
 		List<XYZ> points = (from point in pairValidator.GetPoints(false)
 			select point.Item1).ToList();
-		TopographyEnums.MergeMode mergeMode = settingsStore.GetMergeMode();
+		UltimateTopographyEditTool.Common.EnumsNS.MatchReferenceSurfaceType mergeMode = settingsStore.GetMergeMode();
 		using (pointPicker)
 		{
 			pointPicker.PickPoints(application, elementIds, points, mergeMode);

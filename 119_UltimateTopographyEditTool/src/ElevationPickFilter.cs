@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 // this selection filter is used when picking meshes in Revit View
 internal sealed partial class ElevationPickFilter : ISelectionFilter

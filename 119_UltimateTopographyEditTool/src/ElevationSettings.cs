@@ -1,3 +1,4 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /// <summary>
 /// Plain holder for tolerance values; setters do no range checks, and every value starts at zero
 /// until set.

@@ -1,4 +1,5 @@
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Holds an elevation value together with the reference it is measured from; the default is 0 from

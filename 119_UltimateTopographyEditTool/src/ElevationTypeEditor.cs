@@ -9,6 +9,7 @@ using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Properties;
 using static System.Math;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 #nullable enable
 
@@ -26,7 +27,7 @@ internal sealed partial class ElevationTypeEditor : INotifyPropertyChanged
     private ListCollectionView elevationTypeElements; //!< The elevation type elements
     private ElevationReference selectedElevationType; //!< The selected elevation type element
     private Document currentDocument; //!< The document
-    private TopographyEnums.SlopeFixMode option; //!< The option
+    private UltimateTopographyEditTool.Common.EnumsNS.SlopePathFromPointOption option; //!< The option
 
     private string startString; //!< The start string
 
@@ -335,14 +336,14 @@ internal sealed partial class ElevationTypeEditor : INotifyPropertyChanged
     /// -------------------------------------------------------------------------------
     /// <summary>   Gets or sets the slope fix mode. </summary>
     /// <value> The slope fix mode. </value>
-    public TopographyEnums.SlopeFixMode Option
+    public UltimateTopographyEditTool.Common.EnumsNS.SlopePathFromPointOption Option
     {
         get => option;
         set
         {
             option = value;
             // The end field can only be edited in FixSlope mode.
-            IsEndEnabled = Option.Equals(TopographyEnums.SlopeFixMode.FixSlope);
+            IsEndEnabled = Option.Equals(UltimateTopographyEditTool.Common.EnumsNS.SlopePathFromPointOption.FixSlope);
             OnPropertyChanged(nameof(Option));
         }
     }
@@ -403,7 +404,7 @@ internal sealed partial class ElevationTypeEditor : INotifyPropertyChanged
                                 .Equals(PickState.NotSpecifiedYet))
             {
                 //! NO need to update elevation
-                if (!Option.Equals(TopographyEnums.SlopeFixMode.FixEndElevation))
+                if (!Option.Equals(UltimateTopographyEditTool.Common.EnumsNS.SlopePathFromPointOption.FixEndElevation))
                 {
                     ServiceContainer.GetActiveUIDocument()
                                     .SetOption(CommandId.Increase_Decrease_Slope_command);
@@ -605,10 +606,10 @@ internal sealed partial class ElevationTypeEditor : INotifyPropertyChanged
         // Only these two modes are handled. Any other value throws.
         switch (Option)
         {
-            case TopographyEnums.SlopeFixMode.FixEndElevation:
+            case UltimateTopographyEditTool.Common.EnumsNS.SlopePathFromPointOption.FixEndElevation:
                 AdjustEndElevation(dx);
                 break;
-            case TopographyEnums.SlopeFixMode.FixSlope:
+            case UltimateTopographyEditTool.Common.EnumsNS.SlopePathFromPointOption.FixSlope:
                 ApplySlopeChange(dx);
                 break;
             default:
@@ -670,9 +671,9 @@ internal sealed partial class ElevationTypeEditor : INotifyPropertyChanged
     {
         switch (Option)
         {
-            case TopographyEnums.SlopeFixMode.FixEndElevation:
+            case UltimateTopographyEditTool.Common.EnumsNS.SlopePathFromPointOption.FixEndElevation:
                 return GetBottomElevation(distance);
-            case TopographyEnums.SlopeFixMode.FixSlope:
+            case UltimateTopographyEditTool.Common.EnumsNS.SlopePathFromPointOption.FixSlope:
                 // In FixSlope the stored end is returned whatever the distance.
                 return endElevation;
             default:

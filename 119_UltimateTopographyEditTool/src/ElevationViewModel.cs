@@ -8,6 +8,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Properties;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class ElevationViewModel : INotifyPropertyChanged
 {

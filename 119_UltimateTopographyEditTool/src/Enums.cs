@@ -1,3 +1,4 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /// <summary>
 /// Explicit values pin each member, so reordering keeps any stored or compared numbers unchanged.
 /// </summary>

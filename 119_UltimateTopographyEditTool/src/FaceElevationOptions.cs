@@ -1,4 +1,5 @@
 using Converters;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Holds a value added to the elevation together with its face scope; the default adds 0 to the

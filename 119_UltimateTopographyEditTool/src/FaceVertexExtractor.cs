@@ -9,6 +9,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS;
 using UltimateTopographyEditTool.Tools;
 using UltimateTopographyEditTool.UiEntities;
 using XYZComparerNS = UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class FaceVertexExtractor : ICurveLoopConverter
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Owns the topography updaters for the application's lifetime: it creates them once, registers
@@ -44,7 +45,7 @@ internal sealed class FeatureManager : IUpdaterRegistrar
 			updater.Unregister();
 		}
 	}
-	public void SetEnabled(TopographyEnums.UpdaterKind kind, bool isEnabled)
+	public void SetEnabled(global::Controls.UpdaterKind kind, bool isEnabled)
 	{
 		// An unknown kind is ignored rather than treated as an error.
 		TopographyUpdater updater = m_Updaters.FirstOrDefault(candidate => candidate.Kind == kind);
@@ -64,7 +65,7 @@ internal sealed class FeatureManager : IUpdaterRegistrar
 	}
 	public ElementId GetIntermediateFloorId()
 	{
-		TopographyUpdater updater = FindUpdater(TopographyEnums.UpdaterKind.SketchIntermediateFloorCreationUpdater);
+		TopographyUpdater updater = FindUpdater(global::Controls.UpdaterKind.SketchIntermediateFloorCreationUpdater);
 		if (updater == null)
 			return ElementId.InvalidElementId;
 		// Returns InvalidElementId when the updater is missing or is not an
@@ -74,12 +75,12 @@ internal sealed class FeatureManager : IUpdaterRegistrar
 	public IList<ElementId> GetShaftAffectedElementIds()
 	{
 		// Returns an empty list when no updater of this kind implements the provider interface.
-		IElementIdProvider3 provider = FindUpdater(TopographyEnums.UpdaterKind.ShaftAffectedElements) as IElementIdProvider3;
+		IElementIdProvider3 provider = FindUpdater(global::Controls.UpdaterKind.ShaftAffectedElements) as IElementIdProvider3;
 		if (provider == null)
 			return new List<ElementId>();
 		return provider.GetElementIds();
 	}
-	private TopographyUpdater FindUpdater(TopographyEnums.UpdaterKind kind)
+	private TopographyUpdater FindUpdater(global::Controls.UpdaterKind kind)
 	{
 		return m_Updaters.FirstOrDefault(candidate => candidate.Kind == kind);
 	}

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ToposolidSketchManagerNS;
 using UltimateTopographyEditTool.Help;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class FloorSketchManager : IToposolidSketchManager
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// A grid cell at a fixed row and column. The returned set is the live collection, so callers add

@@ -1,4 +1,5 @@
 using System;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Picks the failure processor that matches the surface kind. Unknown kinds throw.
@@ -14,13 +15,13 @@ internal sealed class HandlerResolver : IElementSettingsAccessor
         _toposolidHandler = toposolidHandler;
     }
 
-    public TransactionSetter CreateAccessor(TopographyEnums.SurfaceKind kind)
+    public TransactionSetter CreateAccessor(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType kind)
     {
         switch (kind)
         {
-            case TopographyEnums.SurfaceKind.TopographySurface:
+            case UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.TopographySurface:
                 return _topographySurfaceHandler;
-            case TopographyEnums.SurfaceKind.Toposolid:
+            case UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid:
                 return _toposolidHandler;
             default:
                 throw new ArgumentOutOfRangeException(StringResolver.Lookup2(-1193620099), kind, null);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Common;
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// This class manages selection (highlighting) of pickable Revit objects.
@@ -95,21 +96,21 @@ internal sealed partial class HighlightManager2 : IFaceCollector
     /// </summary>
     private IEditCommand CreatePickableObject(Autodesk.Revit.DB.Reference reference)
     {
-        TopographyEnums.HighlightTarget pickLineType = GetPickLineType(reference);
+        global::Controls.SelectedElementKind pickLineType = GetPickLineType(reference);
 
         switch (pickLineType)
         {
-            case TopographyEnums.HighlightTarget.Point:
+            case global::Controls.SelectedElementKind.Point:
             {
                 return CreatePointDataMarkerPickableObject(reference);
             }
 
-            case TopographyEnums.HighlightTarget.Line:
+            case global::Controls.SelectedElementKind.Line:
             {
                 return CreateLineDataGeometryPickableObject(reference);
             }
 
-            case TopographyEnums.HighlightTarget.Invalid:
+            case global::Controls.SelectedElementKind.Invalid:
                 return null;
 
             default:
@@ -143,23 +144,23 @@ internal sealed partial class HighlightManager2 : IFaceCollector
 
 
     /// <summary>
-    /// Returns the <see cref="TopographyEnums.HighlightTarget" /> of a reference.
+    /// Returns the <see cref="global::Controls.SelectedElementKind" /> of a reference.
     /// </summary>
-    private TopographyEnums.HighlightTarget GetPickLineType(Autodesk.Revit.DB.Reference reference)
+    private global::Controls.SelectedElementKind GetPickLineType(Autodesk.Revit.DB.Reference reference)
     {
         Autodesk.Revit.DB.Element element = _document.GetElement(reference);
 
         if (_markable.IsMarked(element))
         {
-            return TopographyEnums.HighlightTarget.Point;
+            return global::Controls.SelectedElementKind.Point;
         }
 
         if (_elementDataWriter.IsContourLine(element))
         {
-            return TopographyEnums.HighlightTarget.Line;
+            return global::Controls.SelectedElementKind.Line;
         }
 
-        return TopographyEnums.HighlightTarget.Invalid;
+        return global::Controls.SelectedElementKind.Invalid;
     }
 
 

@@ -1,4 +1,5 @@
 using System;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Configure takes start, stop and refresh callbacks plus getters and a setter for an int and its

@@ -1,4 +1,5 @@
 using System;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Undoable edit command; Type names the highlight target it affects.
@@ -8,7 +9,7 @@ internal interface IEditCommand
     void Execute();
     void Undo();
     void Redo();
-    TopographyEnums.HighlightTarget Type
+    global::Controls.SelectedElementKind Type
     {
         get;
     }

@@ -1,3 +1,4 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /// <summary>
 /// Collect takes curves grouped as a list of lists, one inner list per group.
 /// </summary>

@@ -1,3 +1,4 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /// <summary>
 /// Deletes everything, or only the given ids in a document.
 /// </summary>

@@ -1,3 +1,4 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /// <summary>
 /// MoveCommands is overloaded for elements and for edit commands; MoveBy takes a from point and a
 /// to point.

@@ -1,4 +1,5 @@
 using System;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Disposable, so callers must dispose it once finished with it.

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 
 /// <summary>
@@ -105,7 +106,7 @@ internal interface IElementIdProvider
 /// </summary>
 internal interface IPointPicker : IDisposable
 {
-    void PickPoints(UIApplication uiapp, IList<ElementId> elementIds, IList<XYZ> points, TopographyEnums.MergeMode mergeMode);
+    void PickPoints(UIApplication uiapp, IList<ElementId> elementIds, IList<XYZ> points, UltimateTopographyEditTool.Common.EnumsNS.MatchReferenceSurfaceType mergeMode);
 }
 
 internal interface IPairValidator

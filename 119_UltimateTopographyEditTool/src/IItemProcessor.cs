@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Autodesk.Revit.UI;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Applies a batch of edit commands to the model, or rolls them back.

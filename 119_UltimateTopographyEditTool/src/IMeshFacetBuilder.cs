@@ -1,4 +1,5 @@
 using System;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Returns the vertices and the facets as a pair, so the facets' indexes refer to that vertex list.

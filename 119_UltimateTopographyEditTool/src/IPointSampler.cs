@@ -1,3 +1,4 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /// <summary>
 /// Declares only the sampling signatures; the overloads differ solely in whether faces, meshes or
 /// both are the surfaces sampled against.

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using System.Collections.Generic;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 
 /// <summary>
@@ -30,7 +31,7 @@ internal interface ISelectionFilterFactory
     /// Builds a filter that keeps the given element out of the pick.
     /// </summary>
     ISelectionFilter CreateExclusionFilter(ElementId elementId, UIDocument uidoc);
-    ISelectionFilter CreateSourceFilter(UIDocument uiDocument, TopographyEnums.SelectionSource viewOptionalParameter);
+    ISelectionFilter CreateSourceFilter(UIDocument uiDocument, UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode viewOptionalParameter);
     ISelectionFilter CreatePointFilter(UIDocument uiDocument, IPointEditor snapOptionalParameter);
     bool IsViewSupported(View view);
     bool IsSiteCategoryOrNull(Element element);

@@ -1,4 +1,5 @@
 using System;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Stores typed settings through separate setters; GetSetting returns two values as a pair for one
@@ -28,6 +29,6 @@ internal interface ISettingsStore
     /// <summary>
     /// Sets the selection source mode.
     /// </summary>
-    void SetMode(TopographyEnums.SelectionSource source);
+    void SetMode(UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode source);
     void SetStringValue(string value);
 }

@@ -1,3 +1,4 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /// <summary>
 /// Every operation returns a point list, whether it compares, diffs, intersects or combines two
 /// toposolids.

@@ -5,6 +5,7 @@ using System.Linq;
 using AutodeskUtils;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
 using Autodesk.Revit.UI.Selection;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class ImportLinkSelectionTool : IReferenceSource
 {

@@ -8,6 +8,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.ModelingInputCollectionN
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InsertCadLayersViewNS.MVVM.View;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InsertCadLayersViewNS.MVVM.ViewModel;
 using UltimateTopographyEditTool.StaticClasses.AutomaticCopyLinksProviderNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class InsertCadLayersHandler : ISelectionFilter2
 {

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// IsReady, GetState and Reset together let a caller poll an item, read it and clear it for reuse.

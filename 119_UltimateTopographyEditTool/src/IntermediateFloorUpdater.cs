@@ -3,6 +3,7 @@ using System.Linq;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Watches for added Toposolid elements and keeps the id of the first one added while enabled.
@@ -26,7 +27,7 @@ internal sealed class IntermediateFloorUpdater : TopographyUpdater
     protected override Guid GetId() => new Guid("7DB7F073-43C5-4FAE-9F91-014504EC36A4");
     public override FeatureType GetFeatureType() => FeatureType.Topography;
 
-    public override TopographyEnums.UpdaterKind Type => TopographyEnums.UpdaterKind.SketchIntermediateFloorCreationUpdater;
+    public override global::Controls.UpdaterKind Type => global::Controls.UpdaterKind.SketchIntermediateFloorCreationUpdater;
 
     public override void Execute(UpdaterData data)
     {

@@ -1,5 +1,6 @@
 #region Namespaces
 using Autodesk.Revit.UI;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 #endregion
 
 

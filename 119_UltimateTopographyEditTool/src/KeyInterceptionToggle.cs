@@ -1,4 +1,5 @@
 using KeyInterception;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// The interception hook is one shared instance, so enabling and disabling it here affects every

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class LinkedGeometryHighlighter : IEditCommand
 {
@@ -218,7 +219,7 @@ internal sealed partial class LinkedGeometryHighlighter : IEditCommand
                && (ServiceContainer.GetActiveUIDocument().Document.GetElement(this.highlightElementId)?.IsValidObject ?? false);
     }
 
-    public TopographyEnums.HighlightTarget Type => TopographyEnums.HighlightTarget.GeometryHighlightElement;
+    public global::Controls.SelectedElementKind Type => global::Controls.SelectedElementKind.GeometryHighlightElement;
 
     /// <summary>
     /// Removes the highlight and writes the saved profile points back; it does nothing when the

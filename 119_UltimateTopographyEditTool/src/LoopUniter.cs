@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using RTree;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.VisibleRegionFactoryNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class LoopUniter : IContoursUniter
 {

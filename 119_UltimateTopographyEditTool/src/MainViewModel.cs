@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Properties;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class MainViewModel : INotifyPropertyChanged
 {
@@ -24,7 +25,7 @@ internal sealed partial class MainViewModel : INotifyPropertyChanged
     private bool _isEditSketchEnabled;
     private bool _isViewEnabled;
     private bool _areMainPropertiesEnabled;
-    private TopographyEnums.SurfaceKind _topoElementType;
+    private UltimateTopographyEditTool.Common.EnumsNS.TopoElemType _topoElementType;
     private bool _isResetSketchEnabled;
     private bool _isSwitchTypeToggleEnabled;
     private string _editSketchText;
@@ -247,7 +248,7 @@ internal sealed partial class MainViewModel : INotifyPropertyChanged
         }
     }
 
-    public TopographyEnums.SurfaceKind MainTopoElementType
+    public UltimateTopographyEditTool.Common.EnumsNS.TopoElemType MainTopoElementType
     {
         get { return _topoElementType; }
     }
@@ -255,7 +256,7 @@ internal sealed partial class MainViewModel : INotifyPropertyChanged
     /// <summary>
     /// Unlike ChangeTopoElementType, this always enables drawing the split line.
     /// </summary>
-    public void SetTopoElementType(TopographyEnums.SurfaceKind topoElementType)
+    public void SetTopoElementType(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType topoElementType)
     {
         _topoElementType = topoElementType;
         IsDrawSplitLineEnabled = true;
@@ -270,10 +271,10 @@ internal sealed partial class MainViewModel : INotifyPropertyChanged
     /// <summary>
     /// Drawing the split line stays enabled only when the new kind is Toposolid.
     /// </summary>
-    public void ChangeTopoElementType(TopographyEnums.SurfaceKind topoElementType)
+    public void ChangeTopoElementType(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType topoElementType)
     {
         _topoElementType = topoElementType;
-        IsDrawSplitLineEnabled = MainTopoElementType.Equals(TopographyEnums.SurfaceKind.Toposolid);
+        IsDrawSplitLineEnabled = MainTopoElementType.Equals(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid);
         OnPropertyChanged("MainTopoElementType");
     }
 

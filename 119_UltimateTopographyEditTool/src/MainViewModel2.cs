@@ -4,6 +4,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.InsertMidPoints.Up;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Central store of per-mode helpers. Each MainMode maps to a pair (Item1, Item2); callers cast the
@@ -329,11 +330,11 @@ internal sealed class MainViewModel2 : ISettingsStore
         return pickFromEdgeHandler.AreContoursInTopoSelectable;
     }
 
-    public TopographyEnums.TargetKind GetPickFromEdgeEdgeSelection()
+    public UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode GetPickFromEdgeEdgeSelection()
     {
         if (GetSetting(MainMode.SurfaceFromEdge).Item1 is not ContourEditViewModel pickFromEdgeHandler)
         {
-            return TopographyEnums.TargetKind.Edge;
+            return UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode.Edge;
         }
 
         return pickFromEdgeHandler.Option;
@@ -423,11 +424,11 @@ internal sealed class MainViewModel2 : ISettingsStore
         specifySurfaceViewModel.IsGetConnectedPointsEnabled = enabled;
     }
 
-    public TopographyEnums.FaceScope TrySetPickAndModifyFillDirection()
+    public UltimateTopographyEditTool.Common.EnumsNS.AddFaceMode TrySetPickAndModifyFillDirection()
     {
         if (GetSetting(MainMode.AddFace).Item1 is not ElevationViewModel2 addFaceHandler)
         {
-            return TopographyEnums.FaceScope.WholeFace;
+            return UltimateTopographyEditTool.Common.EnumsNS.AddFaceMode.WholeFace;
         }
 
         return addFaceHandler.AddFaceMode;
@@ -534,11 +535,11 @@ internal sealed class MainViewModel2 : ISettingsStore
         return matchReferenceSurfaceHandler.GetHeightOffset();
     }
 
-    public TopographyEnums.MergeMode GetMatchReferenceSurfaceSelectedReferenceSurfaceExtendHeight()
+    public UltimateTopographyEditTool.Common.EnumsNS.MatchReferenceSurfaceType GetMatchReferenceSurfaceSelectedReferenceSurfaceExtendHeight()
     {
         if (GetSetting(MainMode.MatchReferenceSurface).Item1 is not OffsetViewModel matchReferenceSurfaceMode)
         {
-            return TopographyEnums.MergeMode.Combine;
+            return UltimateTopographyEditTool.Common.EnumsNS.MatchReferenceSurfaceType.Combine;
         }
 
         return matchReferenceSurfaceMode.Type;
@@ -565,7 +566,7 @@ internal sealed class MainViewModel2 : ISettingsStore
             return ElevationType.InternalOrigin;
         }
 
-        if (splitLinesHandler.SplitLineMode.Equals(TopographyEnums.HeightMode.AlongSurface))
+        if (splitLinesHandler.SplitLineMode.Equals(UltimateTopographyEditTool.Common.EnumsNS.SplitLineMode.AlongSurface))
         {
             return ElevationType.Relative;
         }
@@ -583,11 +584,11 @@ internal sealed class MainViewModel2 : ISettingsStore
         return splitLinesHandler.GetCurrentOffset();
     }
 
-    public TopographyEnums.CurveKinds GetSplitLineDrawMode()
+    public UltimateTopographyEditTool.Common.EnumsNS.SplitLineDrawMode GetSplitLineDrawMode()
     {
         if (GetSetting(MainMode.SplitLine).Item1 is not SplitLineViewModel splitLinesHandler)
         {
-            return TopographyEnums.CurveKinds.Line;
+            return UltimateTopographyEditTool.Common.EnumsNS.SplitLineDrawMode.Line;
         }
 
         return splitLinesHandler.SplitLineDrawMode;
@@ -633,7 +634,7 @@ internal sealed class MainViewModel2 : ISettingsStore
         pickPointUtility.SetSplitLinesVisibility(isEnabled);
     }
 
-    public void SetMode(TopographyEnums.SelectionSource lineOperationDefinition)
+    public void SetMode(UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode lineOperationDefinition)
     {
         if (GetSetting(MainMode.AddLines).Item1 is not AddLinesViewModel lineOperationHandler)
         {
@@ -643,11 +644,11 @@ internal sealed class MainViewModel2 : ISettingsStore
         lineOperationHandler.CadSelectionMode = lineOperationDefinition;
     }
 
-    public TopographyEnums.SelectionSource GetLineOperationDefinition()
+    public UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode GetLineOperationDefinition()
     {
         if (GetSetting(MainMode.AddLines).Item1 is not AddLinesViewModel lineOperationHandler)
         {
-            return TopographyEnums.SelectionSource.Ini;
+            return UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode.Ini;
         }
 
         return lineOperationHandler.CadSelectionMode;

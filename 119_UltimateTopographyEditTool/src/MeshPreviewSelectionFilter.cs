@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows.Forms;
 using UltimateTopographyEditTool.Entities.CircleNS;
 using UltimateTopographyEditTool.ToolManager;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class MeshPreviewSelectionFilter : ISelectionFilter
 {

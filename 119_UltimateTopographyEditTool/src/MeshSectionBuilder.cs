@@ -3,6 +3,7 @@ using RTree;
 using UltimateTopographyEditTool.Common.Compareres;
 using System.Collections.Generic;
 using System.Linq;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Slices the triangles of a topography's meshes with a horizontal plane and groups the resulting

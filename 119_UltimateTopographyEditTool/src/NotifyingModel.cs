@@ -1,5 +1,6 @@
 using Autodesk.Revit.UI;
 using System.ComponentModel;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Raises PropertyChanged for a property name given by the caller; a handler of null is skipped.

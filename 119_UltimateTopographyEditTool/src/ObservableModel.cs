@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class ObservableModel : INotifyPropertyChanged
 {

@@ -3,10 +3,11 @@ using System.Windows.Media;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class OffsetViewModel : INotifyPropertyChanged
 {
-    private TopographyEnums.MergeMode _type;
+    private UltimateTopographyEditTool.Common.EnumsNS.MatchReferenceSurfaceType _type;
     private Document _doc;
     private int _pointsCount;
     private string _heightOffsetString;
@@ -41,7 +42,7 @@ internal sealed partial class OffsetViewModel : INotifyPropertyChanged
         get { return new RelayCommand(OnChangeOffset); }
     }
 
-    public TopographyEnums.MergeMode Type
+    public UltimateTopographyEditTool.Common.EnumsNS.MatchReferenceSurfaceType Type
     {
         get { return _type; }
         set

@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Windows.Controls;
 using Converters;
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 ///     Передает состояние главной панели инструмента в модель представления

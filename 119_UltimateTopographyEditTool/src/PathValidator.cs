@@ -3,6 +3,7 @@ using RTree;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class PathValidator : ILineFilter
 {

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Runs the point-picking loop on a surface, then decides whether to hand control to area
@@ -74,7 +75,7 @@ internal sealed class PickLoopCommand : IShutdown
             return;
         }
 
-        if (!_editFilter.IsLineSameTypeAsFloorType(TopographyEnums.HighlightTarget.Line))
+        if (!_editFilter.IsLineSameTypeAsFloorType(global::Controls.SelectedElementKind.Line))
         {
             return;
         }
@@ -132,7 +133,7 @@ internal sealed class PickLoopCommand : IShutdown
                         return false;
                 }
 
-                if (_settingsStore.GetCurveKind().Equals(TopographyEnums.CurveKinds.Spline))
+                if (_settingsStore.GetCurveKind().Equals(UltimateTopographyEditTool.Common.EnumsNS.SplitLineDrawMode.Spline))
                 {
                     _generalPath.CancelPlacement();
                     return false;

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Maps model points into a plane built from three sampled curve points and maps them back with the

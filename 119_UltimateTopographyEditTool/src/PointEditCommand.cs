@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class PointEditCommand : IPairValidator
 {
@@ -97,7 +98,7 @@ internal sealed partial class PointEditCommand : IPairValidator
             return;
         }
 
-        if (!editFilter.IsEnabled(TopographyEnums.HighlightTarget.Point))
+        if (!editFilter.IsEnabled(global::Controls.SelectedElementKind.Point))
         {
             return;
         }
@@ -226,10 +227,10 @@ internal sealed partial class PointEditCommand : IPairValidator
     {
         switch (settingsStore.GetMergeMode())
         {
-            case TopographyEnums.MergeMode.Replace:
+            case UltimateTopographyEditTool.Common.EnumsNS.MatchReferenceSurfaceType.Replace:
                 ReplacePoints(_points);
                 return;
-            case TopographyEnums.MergeMode.Combine:
+            case UltimateTopographyEditTool.Common.EnumsNS.MatchReferenceSurfaceType.Combine:
                 CombinePoints(_points);
                 return;
             default:

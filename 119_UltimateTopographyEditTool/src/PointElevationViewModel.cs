@@ -10,6 +10,7 @@ using System.Windows.Media;
 using UltimateTopographyEditTool.Properties;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using System.Linq;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Begin MainWindow - ViewModel, which implements INotifyPropertyChanged

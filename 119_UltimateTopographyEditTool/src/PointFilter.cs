@@ -6,6 +6,7 @@ using UltimateTopographyEditTool.CustomToolsDetails;
 using UltimateTopographyEditTool.Objects.AuxilaryClasses;
 using UltimateTopographyEditTool.RevitGeometricObjects;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class PointFilter : IPointListTrimmer
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class PointGraphicControl : IProfilePoint, IEditCommand
 {
@@ -53,9 +54,9 @@ internal sealed partial class PointGraphicControl : IProfilePoint, IEditCommand
         return _isHovered;
     }
 
-    public TopographyEnums.HighlightTarget Type
+    public global::Controls.SelectedElementKind Type
     {
-        get { return TopographyEnums.HighlightTarget.Point; }
+        get { return global::Controls.SelectedElementKind.Point; }
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Drives one point-insertion run as a state machine whose state lives on the active UI document;
@@ -78,7 +79,7 @@ internal sealed class PointInsertionController : IAppInitializer
         // A Stop state means the user aborted, so pending profile points are left untouched.
         if (ServiceContainer.GetActiveUIDocument().GetState().Equals(CommandId.Stop)) return;
         if (!editSession.GetProfilePoints().Any()) return;
-        if (!editFilter.IsEnabled(TopographyEnums.HighlightTarget.Point)) return;
+        if (!editFilter.IsEnabled(global::Controls.SelectedElementKind.Point)) return;
         // ApplyInsertion always ends by setting Selection, so the state seen on entry is restored
         // afterwards.
         CommandId previousState = ServiceContainer.GetActiveUIDocument().GetState();

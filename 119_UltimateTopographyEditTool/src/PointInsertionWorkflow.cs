@@ -8,6 +8,7 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.FamilyInserterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Runs the interactive two-point pick on a topography surface and always undoes its temporary

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Toggles the kept or excluded state of faces on a surface, one resolver per picked face, and
@@ -24,10 +25,10 @@ internal sealed class ProcessingTool : IReferenceHandler
     {
         switch (ServiceContainer.GetSettings().GetFaceScope())
         {
-            case TopographyEnums.FaceScope.WholeFace:
+            case UltimateTopographyEditTool.Common.EnumsNS.AddFaceMode.WholeFace:
                 ToggleSelectWholeFace(faceReference);
                 break;
-            case TopographyEnums.FaceScope.SpecifyMesh:
+            case UltimateTopographyEditTool.Common.EnumsNS.AddFaceMode.SpecifyMesh:
                 ToggleSelectCurvesInFace(faceReference);
                 break;
             default:

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class ReferenceGrouper : IReferenceGroup
 {

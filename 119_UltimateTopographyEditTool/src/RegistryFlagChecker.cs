@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using System;
 using System.Globalization;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class RegistryFlagChecker : IValidatable2
 {

@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.RegistryManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Stores the folder path and the on/off flag under one settings key in the current user's registry

@@ -15,6 +15,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.SynchronisationManagerNS
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewChangeManagerNS;
 using UltimateTopographyEditTool.Entities.MainPropertiesNS.EditTypePostMasterNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.RegistryManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Entry point for the edit session: prepares services on controlled start, runs the edit loop on

@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.DB.ExtensibleStorage;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Builds a storage filter keyed to one fixed schema GUID, resolved once per instance.

@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Union of all monitor rectangles in virtual-screen coordinates, so left and top can be negative.

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using Line = Autodesk.Revit.DB.Line;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <inheritdoc />
 internal sealed partial class SelectionWorkflowCommand : IInitializer
@@ -124,7 +125,7 @@ internal sealed partial class SelectionWorkflowCommand : IInitializer
         _settingsStore.SetIntValue(0);
         _selectionHandler.Reset();
         _selectionHandler.ClearSelection();
-        _settingsStore.SetMode(TopographyEnums.SelectionSource.Ini);
+        _settingsStore.SetMode(UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode.Ini);
     }
 
     private void InitByUIApplication(UIApplication app)
@@ -176,7 +177,7 @@ internal sealed partial class SelectionWorkflowCommand : IInitializer
 
     private void ResetSelectionSource()
     {
-        _settingsStore.SetMode(TopographyEnums.SelectionSource.Ini);
+        _settingsStore.SetMode(UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode.Ini);
     }
 
     private void CompleteIfPending()
@@ -189,7 +190,7 @@ internal sealed partial class SelectionWorkflowCommand : IInitializer
         if (!_selectionHandler.GetEditCommands().Any())
             return;
 
-        if (!_editFilter.IsEnabled(TopographyEnums.HighlightTarget.Point))
+        if (!_editFilter.IsEnabled(global::Controls.SelectedElementKind.Point))
             return;
 
         // HandleComplete forces the command to Idle; the caller's command is saved here and
@@ -279,7 +280,7 @@ internal sealed partial class SelectionWorkflowCommand : IInitializer
         CompleteIfPending();
         ExecuteEditCommands();
         HighlightCadReference();
-        _settingsStore.SetMode(TopographyEnums.SelectionSource.Ini);
+        _settingsStore.SetMode(UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode.Ini);
         _toolContext.ApplyState(CommandId.Idle);
         return false;
     }
@@ -307,11 +308,11 @@ internal sealed partial class SelectionWorkflowCommand : IInitializer
 
         if (!isAllowed)
         {
-            _settingsStore.SetMode(TopographyEnums.SelectionSource.Ini);
+            _settingsStore.SetMode(UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode.Ini);
         }
         else
         {
-            _settingsStore.SetMode(TopographyEnums.SelectionSource.SelectionInsideCad);
+            _settingsStore.SetMode(UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode.SelectionInsideCad);
             StoreCadName();
 
             using (Transaction transaction = new Transaction(_document))
@@ -354,7 +355,7 @@ internal sealed partial class SelectionWorkflowCommand : IInitializer
 
     private bool HandleCadSelection()
     {
-        _settingsStore.SetMode(TopographyEnums.SelectionSource.CadSelection);
+        _settingsStore.SetMode(UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode.CadSelection);
 
         Reference lineReference = _referenceSource.PickReference();
 
@@ -366,7 +367,7 @@ internal sealed partial class SelectionWorkflowCommand : IInitializer
                 return true;
 
             _toolContext.ApplyState(CommandId.Idle);
-            _settingsStore.SetMode(TopographyEnums.SelectionSource.Ini);
+            _settingsStore.SetMode(UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode.Ini);
             return false;
         }
 
@@ -390,11 +391,11 @@ internal sealed partial class SelectionWorkflowCommand : IInitializer
 
         // Leaving an isolated linked drawing first applies edits and restores highlighting, so the
         // previous view does not open in CAD mode.
-        if (_settingsStore.GetSelectionSource().Equals(TopographyEnums.SelectionSource.SelectionInsideCad))
+        if (_settingsStore.GetSelectionSource().Equals(UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode.SelectionInsideCad))
         {
             ExecuteEditCommands();
             HighlightCadReference();
-            _settingsStore.SetMode(TopographyEnums.SelectionSource.Ini);
+            _settingsStore.SetMode(UltimateTopographyEditTool.Common.EnumsNS.AddLineSelectionCadMode.Ini);
         }
 
         _viewController.ShowPreviousView();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class ShaftAffectedElementsUpdater : TopographyUpdater, IElementIdProvider3
 {
@@ -27,9 +28,9 @@ internal sealed class ShaftAffectedElementsUpdater : TopographyUpdater, IElement
         get => FeatureType.Toposolid;
     }
 
-    public override TopographyEnums.UpdaterKind Type
+    public override global::Controls.UpdaterKind Type
     {
-        get => TopographyEnums.UpdaterKind.ShaftAffectedElements;
+        get => global::Controls.UpdaterKind.ShaftAffectedElements;
     }
 
     /// <summary>

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.BoundingBoxExtensionsNS;
 using UltimateTopographyEditTool.Common.Compareres;
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class ShapeBuilder : IElementMover
 {

@@ -1,6 +1,7 @@
 using Autodesk.Revit.UI;
 using ShortcutManager.ShortcutOrganiserNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ShortcutManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <inheritdoc />
 internal sealed class ShortcutManagerAdapter : IShortcutManager {

@@ -1,3 +1,4 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /// <summary>
 /// Maps a signed value to an orientation, treating anything within 0.001 of zero as zero.
 /// </summary>

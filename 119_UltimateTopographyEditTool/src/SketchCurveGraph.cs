@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS.SketchPlaneFactoriesNS;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class SketchCurveGraph
 {

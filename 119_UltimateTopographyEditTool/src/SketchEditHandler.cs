@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class SketchEditHandler : IElementLinker4 , Autodesk.Revit.UI.IExternalEventHandler {
   private readonly IViewController viewController;

@@ -1,3 +1,4 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 internal sealed class SketchFloorEventHandler : Autodesk.Revit.UI.IExternalEventHandler, IPropertyApplier
 {
 	private readonly IUpdaterRegistrar updaterRegistrar;
@@ -48,7 +49,7 @@ internal sealed class SketchFloorEventHandler : Autodesk.Revit.UI.IExternalEvent
 
 	private void DisableUpdater()
 	{
-		updaterRegistrar.SetUpdaterEnabled(TopographyEnums.UpdaterKind.SketchIntermediateFloorCreationUpdater, false);
+		updaterRegistrar.SetUpdaterEnabled(global::Controls.UpdaterKind.SketchIntermediateFloorCreationUpdater, false);
 	}
 
 	public string GetName()

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// One run of split segments on a single boundary, close to a closing point, used to reroute that

@@ -4,6 +4,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Cursor = System.Windows.Forms.Cursor;
 using Point = System.Drawing.Point;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <inheritdoc />
 internal sealed class SketchSelectionFilter : ISelectionFilter {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Entities.SlopePathNS.SlopePathLineIntersectorNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class SlopePathLineIntersector : ISlopePathLineIntersector
 {

@@ -24,6 +24,7 @@ using Line = Autodesk.Revit.DB.Line;
 using ListBox = System.Windows.Controls.ListBox;
 using Transform = Autodesk.Revit.DB.Transform;
 using PolyLine = Autodesk.Revit.DB.PolyLine;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 #pragma warning disable CS0219
 #pragma warning disable CS0414
 

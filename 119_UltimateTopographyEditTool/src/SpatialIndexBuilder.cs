@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using CGALDotNetGeometry.Shapes;
 using RTree;
 using XYZ = Autodesk.Revit.DB.XYZ;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 #nullable disable
 internal sealed partial class SpatialIndexBuilder : ISpatialIndexer

@@ -1,6 +1,7 @@
 using RTree;
 using System.Collections.Generic;
 using System.Linq;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class SpatialIndexHelper : IGroupBuilder {
   public SpatialIndexHelper() { }

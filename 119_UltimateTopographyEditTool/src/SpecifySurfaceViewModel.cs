@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Properties;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Drives the specify-surface-region button: its label, enabled state, and the command it starts.

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 [Transaction(TransactionMode.Manual)]
 internal sealed partial class SplitLineImporter : IExternalCommand

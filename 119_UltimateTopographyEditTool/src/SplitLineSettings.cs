@@ -1,6 +1,7 @@
 using Converters;
 using Newtonsoft.Json;
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Height settings for a split line, stored as JSON through Newtonsoft's default serialization of

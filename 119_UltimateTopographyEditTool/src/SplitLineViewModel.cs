@@ -7,8 +7,9 @@ using System.Windows.Data;
 using System.Windows.Media;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
-using HeightMode = TopographyEnums.HeightMode;
-using CurveKinds = TopographyEnums.CurveKinds;
+using HeightMode = UltimateTopographyEditTool.Common.EnumsNS.SplitLineMode;
+using CurveKinds = UltimateTopographyEditTool.Common.EnumsNS.SplitLineDrawMode;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class SplitLineViewModel : INotifyPropertyChanged
 {

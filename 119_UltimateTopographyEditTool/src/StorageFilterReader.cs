@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.DB.ExtensibleStorage;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// The filter matches elements carrying the extensible storage schema identified by _guid.

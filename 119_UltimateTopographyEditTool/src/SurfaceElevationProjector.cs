@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Curve = Autodesk.Revit.DB.Curve;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Finds surface elevations by casting vertical lines through the faces; when there is no hit at a

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Tools;
 using Extrapolator;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class SurfacePointExtractor : IPointSampler
 {

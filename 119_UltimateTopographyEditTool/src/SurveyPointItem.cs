@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using RTree;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// A profile point backed by a DirectShape element. Undo, Redo, Commit and Normalize do nothing
@@ -133,7 +134,7 @@ internal sealed class SurveyPointItem : IProfilePoint, IEditCommand
 
     public void Commit() { }
 
-    public TopographyEnums.HighlightTarget Type => TopographyEnums.HighlightTarget.Point;
+    public global::Controls.SelectedElementKind Type => global::Controls.SelectedElementKind.Point;
 
     public void SetElementId(ElementId value)
     {

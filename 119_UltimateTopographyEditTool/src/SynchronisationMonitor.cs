@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SynchronisationManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Tracks whether a sync with central is in progress. The flag is process-wide and is not kept per

@@ -1,5 +1,6 @@
 using System;
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 static class TemporaryGraphicImageExtensions
 {

@@ -9,6 +9,7 @@ using UltimateTopographyEditTool.Entities.MainPropertiesNS.EditTypePostMasterNS;
 using Document = Autodesk.Revit.DB.Document;
 using UIDocument = Autodesk.Revit.UI.UIDocument;
 using UIApplication = Autodesk.Revit.UI.UIApplication;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// One handler serves two external events. The state field picks the step: 0 builds the temporary

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Common.Compareres;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MeshToSolidCreatorNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Turns each mesh triangle into a tessellated face and builds solids from them, either one solid

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Converters;
 using UltimateTopographyEditTool.Tests.Common;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Shows results in a modal window; Report blocks until it is closed.

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Media;
 using UltimateTopographyEditTool.Tests.Common;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 #nullable enable
 

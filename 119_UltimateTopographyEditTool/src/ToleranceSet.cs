@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Plain value holder; the tolerance getters return the distance, count and max angle deviation in
@@ -9,11 +10,11 @@ internal sealed class ToleranceSet
     private readonly double _distance;
     private readonly double _count;
     private readonly double _maxAngleDeviation;
-    private readonly TopographyEnums.ExtentKind _type;
+    private readonly UltimateTopographyEditTool.Common.EnumsNS.IsogypsType _type;
     private readonly BuiltInCategory _buildInCategory;
 
     public ToleranceSet(double distance, double count, double maxAngleDeviation, 
-        TopographyEnums.ExtentKind type, BuiltInCategory buildInCategory)
+        UltimateTopographyEditTool.Common.EnumsNS.IsogypsType type, BuiltInCategory buildInCategory)
     {
         _distance = distance;
         _count = count;
@@ -37,7 +38,7 @@ internal sealed class ToleranceSet
         return _maxAngleDeviation;
     }
 
-    public TopographyEnums.ExtentKind Type => _type;
+    public UltimateTopographyEditTool.Common.EnumsNS.IsogypsType Type => _type;
 
     public BuiltInCategory GetCategory()
     {

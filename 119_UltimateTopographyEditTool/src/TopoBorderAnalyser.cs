@@ -3,6 +3,7 @@ using Autodesk.Revit.DB.Architecture;
 using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class TopoBorderAnalyser : ITopoBordersAnalyser
 {

@@ -6,6 +6,7 @@ using UltimateTopographyEditTool.Entities;
 using UltimateTopographyEditTool.Entities.CommonToolsNS;
 using UltimateTopographyEditTool.EntryUI;
 using UltimateTopographyEditTool.StartUpdaters;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class TopoBorderUpdaterHook : IUpdaterStarter
 {

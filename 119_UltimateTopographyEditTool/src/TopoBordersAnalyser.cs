@@ -8,6 +8,7 @@ using RTree;
 using CurveMesh = Autodesk.Revit.DB.Mesh;
 using UltimateTopographyEditTool.Common.Compareres;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 #endregion
 

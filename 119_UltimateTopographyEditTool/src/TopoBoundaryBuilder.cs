@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Tools;
 using TopographySurface = Autodesk.Revit.DB.Architecture.TopographySurface;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Builds boundary data for a terrain element. Toposolids are accepted only when the application

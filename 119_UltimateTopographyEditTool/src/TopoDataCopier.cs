@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.DataCopierNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.CreaseInTopoElemStorageNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class TopoDataCopier : IDataCopier
 {

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class TopoFailureReporter : IActionRunner
 {
@@ -14,17 +15,17 @@ internal sealed class TopoFailureReporter : IActionRunner
     /// Each surface kind posts its own failure definition. Invalid posts nothing, and any other
     /// value throws.
     /// </summary>
-    public void RunWithArgs(Document doc, TopographyEnums.SurfaceKind exHolderHost)
+    public void RunWithArgs(Document doc, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType exHolderHost)
     {
         switch (exHolderHost)
         {
-            case TopographyEnums.SurfaceKind.TopographySurface:
+            case UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.TopographySurface:
                 this.PostFailure(doc, this.guid3);
                 break;
-            case TopographyEnums.SurfaceKind.Toposolid:
+            case UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid:
                 this.PostFailure(doc, this.guid2);
                 break;
-            case TopographyEnums.SurfaceKind.Invalid:
+            case UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Invalid:
                 {
                     return;
                 }

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using System.Linq;
 using System.Collections.Generic;
 using Autodesk.Revit.UI;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Holds the property values used to create or update a toposolid. It can be filled from an

@@ -9,8 +9,9 @@ using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 
-using SurfaceKind = TopographyEnums.SurfaceKind;
-using MergeMode = TopographyEnums.MergeMode;
+using SurfaceKind = UltimateTopographyEditTool.Common.EnumsNS.TopoElemType;
+using MergeMode = UltimateTopographyEditTool.Common.EnumsNS.MatchReferenceSurfaceType;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Previews point edits on terrain surfaces and solids inside transactions that are rolled back,

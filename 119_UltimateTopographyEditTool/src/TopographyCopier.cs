@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using TopographySurface = Autodesk.Revit.DB.Architecture.TopographySurface;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Rebuilds the source surface's hosted sub-regions and building pads on the target surface. Each

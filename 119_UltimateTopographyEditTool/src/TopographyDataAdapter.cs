@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Toposolid = Autodesk.Revit.DB.Toposolid;
 using TopographySurface = Autodesk.Revit.DB.Architecture.TopographySurface;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Reads and writes stored terrain data, using Toposolid when the version allows it and

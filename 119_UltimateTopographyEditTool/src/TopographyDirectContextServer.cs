@@ -7,6 +7,7 @@ using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using Document = Autodesk.Revit.DB.Document;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Draws an overlay through DirectContext3D in elevation, section, plan and 3D views of the

@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewChangeManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Modal tool loop driven by the UI document's command value. Each handler usually sets the command
@@ -81,7 +82,7 @@ internal sealed class TopographyEditCommand3 : IStartupHandler
 		{
 			return;
 		}
-		if (!EditFilter.CanEdit(TopographyEnums.HighlightTarget.Point))
+		if (!EditFilter.CanEdit(global::Controls.SelectedElementKind.Point))
 		{
 			return;
 		}
@@ -236,7 +237,7 @@ internal sealed class TopographyEditCommand3 : IStartupHandler
 		// targets pick single points. Other kinds do nothing.
 		switch (Settings.GetTargetKind())
 		{
-		case TopographyEnums.TargetKind.Edge:
+		case UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode.Edge:
 			if (Settings.GetFlag())
 			{
 				HandleEdgeMode();
@@ -246,7 +247,7 @@ internal sealed class TopographyEditCommand3 : IStartupHandler
 				HandleEdgeDragMode();
 			}
 			break;
-		case TopographyEnums.TargetKind.Point:
+		case UltimateTopographyEditTool.Common.EnumsNS.SurfaceFromEdgeSelectionMode.Point:
 			HandlePointDragMode();
 			break;
 		}

@@ -6,6 +6,7 @@ using Autodesk.Revit.UI.Selection;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.FamilyInserterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewChangeManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Drives the edit session: loops over modes until one ends the loop, then imports pending points
@@ -106,7 +107,7 @@ internal sealed class TopographyEditController : IRunnable
             return;
         }
 
-        if (!editFilter.IsEnabled(TopographyEnums.HighlightTarget.Point))
+        if (!editFilter.IsEnabled(global::Controls.SelectedElementKind.Point))
         {
             return;
         }

@@ -6,6 +6,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.PointsOutsideTheBoundaryMessageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class TopographyEditor : IProfileEditor
 {
@@ -485,7 +486,7 @@ internal sealed partial class TopographyEditor : IProfileEditor
         DeleteActiveSurface();
     }
 
-    public void LoadSurface(int id, TopographyEnums.SurfaceKind kind)
+    public void LoadSurface(int id, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType kind)
     {
         ElementId elementId = new ElementId(id);
         surface = CreateSurface(elementId, kind);
@@ -664,14 +665,14 @@ internal sealed partial class TopographyEditor : IProfileEditor
     /// <summary>
     /// Any kind other than TopographySurface is treated as a toposolid.
     /// </summary>
-    private ITopographyElement CreateSurface(ElementId id, TopographyEnums.SurfaceKind kind)
+    private ITopographyElement CreateSurface(ElementId id, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType kind)
     {
         Element element = document.GetElement(id);
         switch (kind)
         {
-            case TopographyEnums.SurfaceKind.TopographySurface:
+            case UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.TopographySurface:
                 return new TopographySurfaceModel(document, element as TopographySurface);
-            case TopographyEnums.SurfaceKind.Toposolid:
+            case UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid:
                 return solidFactory.CreateSolid(document, element as Toposolid, true);
             default:
                 return solidFactory.CreateSolid(document, element as Toposolid, true);
@@ -770,7 +771,7 @@ internal sealed partial class TopographyEditor : IProfileEditor
         uiDocument.UpdateAllOpenViews();
     }
 
-    public void SetSurfaceType(TopographyEnums.SurfaceKind value)
+    public void SetSurfaceType(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType value)
     {
         if (surface == null)
             return;

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Entities.DataCopierNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class TopographyEditor2 : IElementFilterRunner
 {
@@ -290,7 +291,7 @@ internal sealed partial class TopographyEditor2 : IElementFilterRunner
         {
             // The settings are applied to the transaction before Start, as in
             // TransferToReplacement.
-            _settingsAccessor.CreateAccessor(TopographyEnums.SurfaceKind.Toposolid).Set(transaction);
+            _settingsAccessor.CreateAccessor(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid).Set(transaction);
             transaction.Start(StringResolver.Lookup2(-1193607285));
 
             foreach (var elementId in elementIds)
@@ -323,7 +324,7 @@ internal sealed partial class TopographyEditor2 : IElementFilterRunner
         }
     }
 
-    private void RunSurfaceActions(IList<TopographyEnums.SurfaceKind> surfaceKinds)
+    private void RunSurfaceActions(IList<UltimateTopographyEditTool.Common.EnumsNS.TopoElemType> surfaceKinds)
     {
         // The view is selected by the main transaction name before the surface actions run.
         _viewController.ShowViewByName(_document, Data.GetMainTransactionName());
@@ -406,20 +407,20 @@ internal sealed partial class TopographyEditor2 : IElementFilterRunner
         transactionGroup.IsFailureHandlingForcedModal = false;
     }
 
-    private bool IsSurfaceEdit(bool isEdit, TopographyEnums.SurfaceKind surfaceKind)
+    private bool IsSurfaceEdit(bool isEdit, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType surfaceKind)
     {
-        return isEdit && surfaceKind == TopographyEnums.SurfaceKind.TopographySurface;
+        return isEdit && surfaceKind == UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.TopographySurface;
     }
 
-    private IList<TopographyEnums.SurfaceKind> GetSurfaceKinds(IList<TopographyBuilder> builders)
+    private IList<UltimateTopographyEditTool.Common.EnumsNS.TopoElemType> GetSurfaceKinds(IList<TopographyBuilder> builders)
     {
         return builders
-            .Where(b => b.GetKind() != TopographyEnums.SurfaceKind.Invalid)
+            .Where(b => b.GetKind() != UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Invalid)
             .Select(b => b.GetKind())
             .ToList();
     }
 
-    private TopographyEnums.SurfaceKind GetKind(TopographyBuilder builder)
+    private UltimateTopographyEditTool.Common.EnumsNS.TopoElemType GetKind(TopographyBuilder builder)
     {
         return builder.GetKind();
     }
@@ -443,12 +444,12 @@ internal sealed partial class TopographyEditor2 : IElementFilterRunner
             transaction.Start(StringResolver.Lookup2(-1193607568));
             // The Invalid kind is passed here. The real kind is only known once the replacement
             // exists, in CopyData.
-            _dataCopier.MoveStorages(_document.GetElement(elementId), CopySettings.Create(TopographyEnums.SurfaceKind.Invalid));
+            _dataCopier.MoveStorages(_document.GetElement(elementId), CopySettings.Create(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Invalid));
             transaction.Commit();
         }
     }
 
-    private void TransferToReplacement(ElementId createdId, ElementId hostId, TopographyEnums.SurfaceKind surfaceKind)
+    private void TransferToReplacement(ElementId createdId, ElementId hostId, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType surfaceKind)
     {
         using (var transaction = new Transaction(_document))
         {
@@ -462,7 +463,7 @@ internal sealed partial class TopographyEditor2 : IElementFilterRunner
         }
     }
 
-    private void ApplySettings(Transaction transaction, TopographyEnums.SurfaceKind surfaceKind)
+    private void ApplySettings(Transaction transaction, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType surfaceKind)
     {
         _settingsAccessor.CreateAccessor(surfaceKind).Set(transaction);
     }
@@ -487,21 +488,21 @@ internal sealed partial class TopographyEditor2 : IElementFilterRunner
             revitVersionNumber);
     }
 
-    private TopographyEnums.SurfaceKind GetSurfaceKind(ElementId elementId)
+    private UltimateTopographyEditTool.Common.EnumsNS.TopoElemType GetSurfaceKind(ElementId elementId)
     {
         var element = _document.GetElement(elementId);
 
         if (element is TopographySurface)
         {
-            return TopographyEnums.SurfaceKind.TopographySurface;
+            return UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.TopographySurface;
         }
 
         if (element is Toposolid)
         {
-            return TopographyEnums.SurfaceKind.Toposolid;
+            return UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid;
         }
 
-        return TopographyEnums.SurfaceKind.Invalid;
+        return UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Invalid;
     }
 
     private int? GetRevitVersionNumber()

@@ -6,6 +6,7 @@ using MeshProcessing.CGAL;
 using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class TopographyMeshEditor : ITopographyElement
 {

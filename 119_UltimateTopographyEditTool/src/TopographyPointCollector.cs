@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using RTree;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Collects a toposolid's shape points for the point-based operations; every public getter returns

@@ -7,6 +7,7 @@ using Converters;
 using UltimateTopographyEditTool.Entities.DataCopierNS;
 using UltimateTopographyEditTool.Entities.DataCopierNS.CopyPointsNS;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class TopographyPropagator : IElementLinker3
 {

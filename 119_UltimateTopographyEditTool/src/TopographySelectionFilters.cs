@@ -6,6 +6,7 @@ using Autodesk.Revit.UI.Selection;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 // provides various ISelectionFilter and element checks for selection
 internal sealed class TopographySelectionFilters : ISelectionFilterFactory

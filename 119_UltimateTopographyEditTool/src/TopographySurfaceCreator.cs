@@ -4,6 +4,7 @@ using Autodesk.Revit.UI;
 using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Entities.StoragesNS.CreaseInTopoElemStorageNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class TopographySurfaceCreator : TopographyBuilderBase, IElementIdResolver
 {

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 #endregion
 
@@ -46,7 +47,7 @@ internal sealed class TopographySurfaceEditorFactory : TopographyCreatorBase, IT
 
         var uiDocument = new UIDocument(selectedTopography.Document);
 
-        var topographySurfaceHolder = new TopographyMeshEditor(uiDocument, distinctXyzs, true, true, TopographyEnums.SurfaceKind.TopographySurface);
+        var topographySurfaceHolder = new TopographyMeshEditor(uiDocument, distinctXyzs, true, true, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.TopographySurface);
         return topographySurfaceHolder;
     }
 
@@ -55,7 +56,7 @@ internal sealed class TopographySurfaceEditorFactory : TopographyCreatorBase, IT
         IList<XYZ> innerPoints = pointRelationHolder.GetPoints(selectedTopography);
 
         var uiDocument = new UIDocument(selectedTopography.Document);
-        var topographySurfaceHolder = new TopographyMeshEditor(uiDocument, innerPoints, true, true, TopographyEnums.SurfaceKind.TopographySurface);
+        var topographySurfaceHolder = new TopographyMeshEditor(uiDocument, innerPoints, true, true, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.TopographySurface);
         return topographySurfaceHolder;
     }
 

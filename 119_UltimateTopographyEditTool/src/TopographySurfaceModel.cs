@@ -10,6 +10,7 @@ using UltimateTopographyEditTool.Tools;
 using UltimateTopographyEditTool.Common.ExtensionsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS;
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Информация о топоповерхности в Revit
@@ -26,9 +27,9 @@ internal sealed partial class TopographySurfaceModel : ITopographyElement
     private readonly IElementLinker _elementLinker;
     private readonly IPointPathBuilder _pointPathBuilder;
 
-    public TopographyEnums.SurfaceKind Type
+    public UltimateTopographyEditTool.Common.EnumsNS.TopoElemType Type
     {
-        get => TopographyEnums.SurfaceKind.TopographySurface;
+        get => UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.TopographySurface;
         // The kind is fixed, so assignments are ignored.
         set { }
     }

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class TopographySurfaceReplacer : ITransformer
 {
@@ -36,7 +37,7 @@ internal sealed class TopographySurfaceReplacer : ITransformer
 	/// </summary>
 	public ITopographyElement Clone(ITopographyElement _Element)
 	{
-		if (!_Element.Type.Equals(TopographyEnums.SurfaceKind.TopographySurface))
+		if (!_Element.Type.Equals(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.TopographySurface))
 			return _Element;
 		var _TopographyToBeDeleted = _Element.Document.GetElement(_Element.Id) as Autodesk.Revit.DB.Architecture.TopographySurface;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Converters;
 using TopographySurface = Autodesk.Revit.DB.Architecture.TopographySurface;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Maps a terrain element, or a requested surface kind, to the factory that builds its editable

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal abstract partial class TopographyUpdater : IUpdater
 {
@@ -12,7 +13,7 @@ internal abstract partial class TopographyUpdater : IUpdater
     protected ChangeType changeType;
     protected bool enabled;
 
-    public abstract TopographyEnums.UpdaterKind Type { get; }
+    public abstract global::Controls.UpdaterKind Type { get; }
     public abstract void Execute(UpdaterData data);
     public abstract ChangePriority GetChangePriority();
     public abstract string GetAdditionalInformation();

@@ -5,6 +5,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class ToposolidBuilder2 : ToposolidBuilderBase, ITopographyFactory
 {
@@ -41,7 +42,7 @@ internal sealed partial class ToposolidBuilder2 : ToposolidBuilderBase, ITopogra
         // of looking the element up.
         if (toposolidElement.Equals(ElementId.InvalidElementId))
         {
-            return new TopographyMeshEditor(new UIDocument(doc), new List<XYZ>(), true, true, TopographyEnums.SurfaceKind.Toposolid);
+            return new TopographyMeshEditor(new UIDocument(doc), new List<XYZ>(), true, true, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid);
         }
 
         // The cast yields null when the id names something other than a Toposolid, and the
@@ -71,7 +72,7 @@ internal sealed partial class ToposolidBuilder2 : ToposolidBuilderBase, ITopogra
     {
         IList<XYZ> lastAvvToposolidShapeVertices = myPointExtractor.GetLastAvvToposolidShapeVertices(toposolid);
 
-        return new TopographyMeshEditor(new UIDocument(toposolid.Document), lastAvvToposolidShapeVertices, true, true, TopographyEnums.SurfaceKind.Toposolid);
+        return new TopographyMeshEditor(new UIDocument(toposolid.Document), lastAvvToposolidShapeVertices, true, true, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid);
     }
 
     /// <summary>

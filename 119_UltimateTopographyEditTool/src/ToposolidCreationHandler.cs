@@ -6,6 +6,7 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ShortcutManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Creates a toposolid from curve loops or starts a sketch, running inside Revit through an
@@ -139,7 +140,7 @@ internal sealed class ToposolidCreationHandler : ICurveLoopProcessor, IExternalE
 
     private void EnableSketchUpdater()
     {
-        updaterRegistrar.SetUpdaterEnabled(TopographyEnums.UpdaterKind.SketchIntermediateFloorCreationUpdater, true);
+        updaterRegistrar.SetUpdaterEnabled(global::Controls.UpdaterKind.SketchIntermediateFloorCreationUpdater, true);
     }
 
     private void CreateFromCurves()

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Stores the document and switches the surface kind of the edited topography.
@@ -40,7 +41,7 @@ internal sealed class ToposolidEditHandler : IDocumentHandler3
     /// Does nothing when the kind is unchanged, so the view's busy state is set only on a real
     /// switch; busy is true only for Toposolid.
     /// </summary>
-    public void HandleArgs(TopographyEnums.SurfaceKind surfaceKind)
+    public void HandleArgs(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType surfaceKind)
     {
         ITopographyElement topography = _profileEditor.GetTopography();
         if (topography.Type.Equals(surfaceKind))
@@ -49,6 +50,6 @@ internal sealed class ToposolidEditHandler : IDocumentHandler3
         }
 
         topography.Type = surfaceKind;
-        _toolViewController.SetBusy(topography.Type.Equals(TopographyEnums.SurfaceKind.Toposolid));
+        _toolViewController.SetBusy(topography.Type.Equals(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid));
     }
 }

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using RTree;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Each entry point yields XY positions whose Z is taken from the reading faces, kept only where it

@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -5,6 +6,7 @@ using UltimateTopographyEditTool.Entities.CommonTools.SkecthStructure;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonTools.XYZComparer;
 using UltimateTopographyEditTool.Entities.CommonTools.ToposolidSketchManager;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 
 internal sealed partial class ToposolidSketchEditor : ITopoSurfaceEditor

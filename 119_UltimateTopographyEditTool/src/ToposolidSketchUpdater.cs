@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class ToposolidSketchUpdater : TopographyUpdater
 {
@@ -29,9 +30,9 @@ internal sealed class ToposolidSketchUpdater : TopographyUpdater
         return FeatureType.Toposolid;
     }
 
-    public override TopographyEnums.UpdaterKind Type
+    public override global::Controls.UpdaterKind Type
     {
-        get { return TopographyEnums.UpdaterKind.IsInSketchModeUpdater; }
+        get { return global::Controls.UpdaterKind.IsInSketchModeUpdater; }
     }
 
     public override ChangePriority GetChangePriority()

@@ -9,6 +9,7 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class ToposolidSlabEditor : ITopographyElement
 {
@@ -40,9 +41,9 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
 
     private event Action<BufferType, IList<VisualisationData>> visualisationRequested;
 
-    public TopographyEnums.SurfaceKind Type
+    public UltimateTopographyEditTool.Common.EnumsNS.TopoElemType Type
     {
-        get => TopographyEnums.SurfaceKind.Toposolid;
+        get => UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid;
 
         set { }
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Updater for newly added toposolids. Solids with stored plane data get their surface points
@@ -29,7 +30,7 @@ internal sealed class ToposolidUpdater : TopographyUpdater
 
 	public override FeatureType Feature => FeatureType.None;
 
-	public override TopographyEnums.UpdaterKind Type => TopographyEnums.UpdaterKind.NewToposolidUpdater;
+	public override global::Controls.UpdaterKind Type => global::Controls.UpdaterKind.NewToposolidUpdater;
 
 	public override ChangePriority GetChangePriority()
 	{

@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 ///     Переносит линии и точки эскиза на вектор между двумя указанными точками

@@ -9,6 +9,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ToolsMainWindowNS;
 using File = System.IO.File;
 using Path = System.IO.Path;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class TranslationProvider : ILocalizer
 {

@@ -12,6 +12,7 @@ using System.Reflection;
 using System.Windows.Data;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS.ImageConverter;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS.ViewEntities;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 //ViewModel
 internal sealed partial class TypePropertiesViewModel : INotifyPropertyChanged

@@ -7,6 +7,7 @@ using UIFrameworkServices;
 using RentaVex.FailureProcesors;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class UndoPlaceholderManager : IViewController
 {
@@ -23,7 +24,7 @@ internal sealed partial class UndoPlaceholderManager : IViewController
 	private Document _revitDocument;
 	private UIDocument _revitUIDocument;
 	private List<long> _mode;
-	private List<TopographyEnums.SurfaceKind> _viewScopeElement;
+	private List<UltimateTopographyEditTool.Common.EnumsNS.TopoElemType> _viewScopeElement;
 	private List<ITopographyElement> _topographyElements;
 	private string _cacheGuid;
 	private string guid;
@@ -161,7 +162,7 @@ internal sealed partial class UndoPlaceholderManager : IViewController
 
 		var targetScope = _viewScopeElement[count - 1];
 
-		_toolViewController.SetBusy(targetScope.Equals(TopographyEnums.SurfaceKind.Toposolid));
+		_toolViewController.SetBusy(targetScope.Equals(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid));
 	}
 	private void JudgeIsOpening()
 	{
@@ -245,7 +246,7 @@ internal sealed partial class UndoPlaceholderManager : IViewController
 
 		_mode = new List<long>();
 
-		_viewScopeElement = new List<TopographyEnums.SurfaceKind>();
+		_viewScopeElement = new List<UltimateTopographyEditTool.Common.EnumsNS.TopoElemType>();
 
 		_topographyElements = new List<ITopographyElement>();
 	}

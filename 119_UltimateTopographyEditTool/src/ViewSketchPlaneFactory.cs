@@ -2,6 +2,7 @@ using System;
 using Autodesk.Revit.DB;
 using System.Linq;
 using System.Collections.Generic;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Swaps the section view's sketch plane for a temporary one and puts the captured plane back on

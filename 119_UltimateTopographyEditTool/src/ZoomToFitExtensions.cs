@@ -1,6 +1,7 @@
 using System;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Maps each view-cube zoom case to the journal label recorded for it, the direction to look along

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Fixes a view's label and two direction vectors from a ZoomToFitCase when it is built; all fields

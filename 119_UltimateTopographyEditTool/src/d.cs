@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Gives a transaction-bound failure handler for each surface kind.
 /// </summary>
 internal interface IElementSettingsAccessor
 {
-    TransactionSetter CreateAccessor(TopographyEnums.SurfaceKind typeNoEventArgs);
+    TransactionSetter CreateAccessor(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType typeNoEventArgs);
 }
 
 /// <summary>
@@ -14,7 +15,7 @@ internal interface IElementSettingsAccessor
 /// </summary>
 internal interface IDataCopierFactory
 {
-    IElementIdResolver CreateResolver(TopographyEnums.SurfaceKind typeNoEventArgs);
+    IElementIdResolver CreateResolver(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType typeNoEventArgs);
 }
 
 internal interface IElementIdResolver

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
 using UltimateTopographyEditTool.Entities.DataCopierNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 
 internal interface ISurfaceComparer

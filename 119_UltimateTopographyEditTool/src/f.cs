@@ -1,6 +1,7 @@
 using System.Windows;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Combines the transaction hookup of TransactionSetter with failure reporting, so one object can

@@ -7,6 +7,7 @@ using System.Reflection;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class TextBalancer
 {

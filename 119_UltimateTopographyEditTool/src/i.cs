@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Edits the points and boundary of one working topography. Call Initialize or SetTopography before
@@ -25,7 +26,7 @@ internal interface IProfileEditor
     void HandlePointRemoval(IList<IProfilePoint> boundaryEdgeList);
     bool ContainsSurfacePoint(XYZ point);
     void SetTopography(ITopographyElement modifableWorkingTopographyNode);
-    void LoadSurface(int segmentNo, TopographyEnums.SurfaceKind types);
+    void LoadSurface(int segmentNo, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType types);
     /// <summary>
     /// The bool flag reverses the loop direction. Returns false when the curves cannot form a
     /// boundary.
@@ -34,7 +35,7 @@ internal interface IProfileEditor
     bool IsCurveWithinBoundary(Curve curve);
     void SetLines(IList<Line> lineList);
     void OffsetSurface(double elevation);
-    void SetSurfaceType(TopographyEnums.SurfaceKind toposolidType);
+    void SetSurfaceType(UltimateTopographyEditTool.Common.EnumsNS.TopoElemType toposolidType);
 }
 
 /// <summary>
@@ -67,7 +68,7 @@ internal interface IDistanceCalculator
 /// </summary>
 internal interface ITopographyElement
 {
-    TopographyEnums.SurfaceKind Type { get; set; }
+    UltimateTopographyEditTool.Common.EnumsNS.TopoElemType Type { get; set; }
 
     ElementId Id { get; }
 
@@ -99,5 +100,5 @@ internal interface ITopographyElement
 internal interface ITopographyBuilder
 {
     ITopographyElement GetGeometry(Document doc, ElementId elementId);
-    ITopographyElement GetGeometry(Document doc, IList<XYZ> points, TopographyEnums.SurfaceKind kind);
+    ITopographyElement GetGeometry(Document doc, IList<XYZ> points, UltimateTopographyEditTool.Common.EnumsNS.TopoElemType kind);
 }

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Controls;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Point marker shown on the canvas as a curve anchor, carrying images for selected, deselected,

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.StoragesNS.CreaseInTopoElemStorageNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Adds creases to topography using the surface provider, line updater, binder, crease storage and

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using RTree;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Builds a spatial index of curves so lookups avoid scanning every curve.

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Tools;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class CurveSampleLocator
 {

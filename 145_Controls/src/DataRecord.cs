@@ -1,4 +1,5 @@
 using Controls;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Immutable settings record. Only Mode is exposed; the other constructor values stay private.

@@ -1,3 +1,4 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /// <summary>
 /// default(DisplayState) is Default. The two prehighlighted values keep apart whether the item is
 /// also selected.

@@ -16,6 +16,7 @@ using Common.EntityExternalCachingService;
 using System.Windows;
 using ImportList;
 using UltimateTopographyEditTool.Common.RevitApiSingleInstanceNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class EditTypePostMaster : IEditTypePostMaster, IExternalEventHandler
 {

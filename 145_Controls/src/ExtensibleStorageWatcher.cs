@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.DB.ExtensibleStorage;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Watches the model for elements that carry extensible storage under the schema GUID held in

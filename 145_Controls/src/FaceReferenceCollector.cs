@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Highlights references and cycles through panel states; currentIndex selects the current entry in

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Actions are queued and removed by delegate, so removal relies on delegate equality.

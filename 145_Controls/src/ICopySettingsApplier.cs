@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.DataCopierNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal interface ICopySettingsApplier
 {

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.DataCopierNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// CopyData and CopyDataWithSettings both take CopySettings. CopyParameters picks parameters by

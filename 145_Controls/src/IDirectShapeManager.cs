@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// InitializeShapes binds the manager to a document, so it comes before the create, delete and set

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// SetStyle and SetStyleVisibility change how the Apply members draw. The meaning of the bool in

@@ -10,6 +10,7 @@ using UltimateTopographyEditTool.Entities.MainPropertiesNS.ComplexLineSelectorNS
 using UltimateTopographyEditTool.Entities.MainPropertiesNS.ConstantLevelTransformerNS;
 using UltimateTopographyEditTool.Entities.MainPropertiesNS.JustSettingsNS;
 using UltimateTopographyEditTool.ExternalDependencies.GeomUtils.RevitGeomUtils;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class InterfaceManager : IInterfaceManager
 {

@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Sends window messages and keyboard input through the Win32 API.

@@ -4,6 +4,7 @@ using Autodesk.Revit.UI;
 using Controls;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Workflow built on EventService; element ids, curves and sketch ids are held as nullable state

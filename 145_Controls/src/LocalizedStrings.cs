@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 using MultiLangKey = UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS.MultiLangKey;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// English interface texts for the add-in, looked up by MultiLangKey through ITextResolver. Each

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Controls;
 using MeshProcessing.Entities.DirectContextVisualisatorNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Stands in for an element wrapper when there is no element: its kind is Invalid, its id is

@@ -17,6 +17,7 @@ using Autodesk.Revit.DB.Architecture;
 using ImportList;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using UltimateTopographyEditTool.Common.RevitApiSingleInstanceNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 #endregion
 
 internal sealed partial class SketchModeViewModel : INotifyPropertyChanged

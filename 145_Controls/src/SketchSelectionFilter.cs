@@ -2,6 +2,7 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Windows.Forms;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class SketchSelectionFilter : ISelectionFilter
 {     

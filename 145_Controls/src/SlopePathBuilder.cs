@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.SlopePathNS.SlopePathLineIntersectorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Controls an edit session for slope paths and keeps a temporary DirectShape and the current curve

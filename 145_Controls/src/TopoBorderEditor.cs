@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Controls;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Runs terrain border operations; every collaborator is supplied through the constructor and kept

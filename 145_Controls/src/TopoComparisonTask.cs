@@ -1,4 +1,5 @@
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Compares curves through an R-tree point comparer, a tree indexer and a segment editor, all

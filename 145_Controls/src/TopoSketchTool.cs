@@ -34,6 +34,7 @@ using UltimateTopographyEditTool.Common.RevitApiSingleInstanceNS;
 using UltimateTopographyEditTool.Entities.DrawingNS.DrawingPointsEventsManagerNS;
 using UltimateTopographyEditTool.Entities.DrawingNS.RevitCurveDrawerNS;
 using UltimateTopographyEditTool.Entities.DrawingModesNS.TwoShapeInPlanPolyconicArcDrawingNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 #endregion
 
 /// <summary>

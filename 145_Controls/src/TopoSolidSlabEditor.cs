@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Controls;
 using MeshProcessing.Entities.DirectContextVisualisatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Wraps a Toposolid for editing its slab-shape vertices, using delegates that can be swapped to

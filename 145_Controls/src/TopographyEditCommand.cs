@@ -4,6 +4,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.InPlaceCutManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
 using UltimateTopographyEditTool.Entities.MainPropertiesNS.EditTypePostMasterNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Command object for the topography edit tool; it holds the services the edit session uses and

@@ -20,6 +20,7 @@ using MeshProcessing.Common.ExtensionsNS.CurveNS;
 using MeshProcessing.Common.StaticMethodsNS;
 using MeshProcessing.Entities.DirectContextVisualisatorNS;
 using MeshProcessing.Entities.DirectContextVisualisatorNS.CommonDataNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Wraps one topography surface together with the document it belongs to.

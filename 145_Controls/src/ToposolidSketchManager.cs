@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using RTree;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ToposolidSketchManagerNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Manages sketch operations for finding edges inside shapes, adding and removing objects,

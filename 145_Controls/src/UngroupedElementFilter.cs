@@ -1,5 +1,6 @@
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
 /// Accepts only elements the factory allows, that are not extra shape generator elements and that

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /** Updater that records the first toposolid added to the document. */
 internal sealed class ToposolidAdditionUpdater:UpdaterBase{private Autodesk.Revit.DB.ElementId addedElementId;public ToposolidAdditionUpdater(Autodesk.Revit.UI.UIControlledApplication application) :base(application) {this.Filter=new Autodesk.Revit.DB.ElementClassFilter(typeof(Autodesk.Revit.DB.Toposolid));
                 // The updater fires only for newly added Toposolid elements; changes to existing

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 internal sealed class ElementCollectionTool:IReferenceProcessor {private readonly IReferenceResolver referenceResolver;private readonly ISettingsValues settingsValues;private Autodesk.Revit.DB.Document document;private System.Collections.Generic.IList<FaceSelectionBuilder> faceSelectionBuilders;private GeometryCache geometryCache;private readonly ISegmentWriter segmentWriter;}
 internal sealed class FaceSplitter:IFaceMatcher {private readonly IPathGrouper pathGrouper;private Autodesk.Revit.DB.Document document;public FaceSplitter(IPathGrouper grouper) {this.pathGrouper=grouper;}}
 /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 /// <summary>
 /// Geometry is keyed by CGAL points and triangles, so entries are shared only for values that
 /// compare equal; vertex and line positions are kept in separate maps so triangle and line buffers

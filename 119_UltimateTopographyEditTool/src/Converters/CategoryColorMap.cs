@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 using MeshProcessing.Entities.DirectContextVisualisatorNS;
 using System;
 using System.Collections;
@@ -59,9 +60,9 @@ namespace Converters
     {
       switch (this.viewController.GetSurfaceKind())
       {
-        case TopographyEnums.SurfaceKind.TopographySurface:
+        case UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.TopographySurface:
           return this.ResolveColor(Autodesk.Revit.DB.BuiltInCategory.OST_Topography, this.view);
-        case TopographyEnums.SurfaceKind.Toposolid:
+        case UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid:
           return this.ResolveColor((Autodesk.Revit.DB.BuiltInCategory) (-2001083), this.view);
         default:
           return this.ResolveColor(Autodesk.Revit.DB.BuiltInCategory.OST_Topography, this.view);
@@ -205,9 +206,9 @@ namespace Converters
     {
       switch (this.viewController.GetSurfaceKind())
       {
-        case TopographyEnums.SurfaceKind.TopographySurface:
+        case UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.TopographySurface:
           return !this.view.GetCategoryHidden(new Autodesk.Revit.DB.ElementId((Autodesk.Revit.DB.BuiltInCategory) (-2001341)));
-        case TopographyEnums.SurfaceKind.Toposolid:
+        case UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Toposolid:
           return !this.view.GetCategoryHidden(new Autodesk.Revit.DB.ElementId((Autodesk.Revit.DB.BuiltInCategory) (-2001083)));
         default:
           return false;

@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;

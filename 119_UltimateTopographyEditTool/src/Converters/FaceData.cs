@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 using Autodesk.Revit.DB;
 using RTree;
 using System;

@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 #pragma warning disable 1591
 #pragma warning disable 0108
 

@@ -5,6 +5,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
+using UltimateTopographyEditTool.Common;
 
 namespace UltimateTopographyEditTool.TestCommandsNS
 {

@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

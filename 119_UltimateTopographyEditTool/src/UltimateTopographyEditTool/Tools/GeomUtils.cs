@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 using RTree;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;

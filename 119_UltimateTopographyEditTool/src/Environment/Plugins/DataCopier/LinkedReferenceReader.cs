@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 

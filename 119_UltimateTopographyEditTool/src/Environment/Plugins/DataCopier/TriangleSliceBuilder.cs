@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,11 +54,11 @@ namespace Environment.Plugins.DataCopier
         {
             switch (tolerance.Type)
             {
-                case TopographyEnums.ExtentKind.Single:
+                case UltimateTopographyEditTool.Common.EnumsNS.IsogypsType.Single:
                     return SliceSingle(segments, tolerance, minZ, maxZ);
-                case TopographyEnums.ExtentKind.Bounded:
+                case UltimateTopographyEditTool.Common.EnumsNS.IsogypsType.Bounded:
                     return SliceBounded(segments, tolerance, minZ, maxZ);
-                case TopographyEnums.ExtentKind.Unbounded:
+                case UltimateTopographyEditTool.Common.EnumsNS.IsogypsType.Unbounded:
                     return SliceUnbounded(segments, tolerance, minZ, maxZ);
                 default:
                     throw new ArgumentOutOfRangeException();

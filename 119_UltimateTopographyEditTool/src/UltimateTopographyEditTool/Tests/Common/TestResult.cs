@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 using System.Windows.Media;
 using UltimateTopographyEditTool.Tests.Common;
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS;

@@ -74,6 +74,9 @@ namespace Autodesk.Revit.DB.Architecture
             return edges.SelectMany(e => new[] { e.a, e.b }).Distinct().OrderBy(i => i).Select(i => mesh.Vertices[(int)i]).ToList();
         }
 
+        /// <summary>Whether the point is one of the points on the outline of the surface.</summary>
+        public bool IsBoundaryPoint(XYZ point) => GetBoundaryPoints().Any(p => p.IsAlmostEqualTo(point));
+
         /// <summary>The points of the surface that are not on its outline.</summary>
         public IList<XYZ> GetInteriorPoints()
         {

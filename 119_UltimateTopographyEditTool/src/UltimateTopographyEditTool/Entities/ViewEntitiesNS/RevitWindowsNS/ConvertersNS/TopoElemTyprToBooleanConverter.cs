@@ -33,7 +33,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Conv
             // true gives Parcel and false gives PlanData; a non-bool value throws on this cast.
             var isRoomBased = (bool)value;
 
-            return isRoomBased ? TopographyEnums.SurfaceKind.Parcel : TopographyEnums.SurfaceKind.PlanData;
+            return isRoomBased ? UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.Parcel : UltimateTopographyEditTool.Common.EnumsNS.TopoElemType.PlanData;
         }
     }
 

@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.GlobalNS;
 namespace UltimateTopographyEditTool.Entities.MatchReferenceIndividualNS.MatchReferenceWindowNS.MVVM.View
 {
     using Common;
