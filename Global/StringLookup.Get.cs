@@ -6,4 +6,8 @@ internal static partial class StringLookup
     internal static string GetString(int key) => "#" + key;
 
     internal static string ak(int key) => "#" + key;
+
+    internal static string ke(int key) => "#" + key;
+
+    internal static string GetValueForUI(int key) => "#" + key;
 }

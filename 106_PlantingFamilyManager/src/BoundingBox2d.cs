@@ -1,3 +1,4 @@
+namespace PlantingFamilyManager; // the tool's own global classes: other parts hold global classes of the same names
     /// <summary>
     /// Axis-aligned 2D box. The empty state is minX = +infinity, and IsEmpty checks only that
     /// field, so a box built by hand with a finite minX counts as non-empty even if maxX &lt; minX.

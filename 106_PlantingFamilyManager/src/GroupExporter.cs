@@ -1,3 +1,4 @@
+namespace PlantingFamilyManager; // the tool's own global classes: other parts hold global classes of the same names
 using Autodesk.Revit.DB;
 using Newtonsoft.Json;
 using PlantingFamilyManager.Main;
@@ -8,6 +9,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
 
 /// <summary>
 /// Packs a group into a zip at fileName: a JSON settings file, an optional floor-type template and

@@ -1,3 +1,4 @@
+namespace PlantingFamilyManager; // the tool's own global classes: other parts hold global classes of the same names
 using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Diagnostics;

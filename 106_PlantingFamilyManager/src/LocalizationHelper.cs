@@ -1,9 +1,10 @@
+namespace PlantingFamilyManager; // the tool's own text lookup: other parts hold global classes of the same name
 using System.IO;
 using PlantingFamilyManager.Handlers;
 
 internal static class LocalizationHelper
 {
-private static MultiLan translator;
+private static MultiLan.MultiLan translator;
 
 internal static string Localize(string key)
 {
@@ -14,7 +15,7 @@ internal static string Localize(string key)
 	{
 		if (translator == null)
 		{
-			translator = new MultiLan(ApplicationSettings.LangJsonFile);
+			translator = new MultiLan.MultiLan(ApplicationSettings.LangJsonFile);
 		}
 		result = translator.Translate(key);
 	}

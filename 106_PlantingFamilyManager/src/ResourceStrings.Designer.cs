@@ -1,3 +1,4 @@
+namespace PlantingFamilyManager; // the tool's own resource accessor: other parts hold global classes of the same name
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     internal sealed class ResourceStrings {

@@ -1,3 +1,4 @@
+namespace PlantingFamilyManager; // the tool's own window placement: other parts hold global classes of the same name
 using System;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -104,7 +105,7 @@ internal static partial class WindowPlacement
         // 15 pixels of slack around the screen still counts the window as on that screen, even
         // when it is slightly offscreen because it is maximized.
         rectangle.Inflate(15, 15);
-        double result = WindowPlacement.ContainsPoint(rectangle, a) ? PlantingFamilyManager.PressKeyNS.ScreenExtensions.GetScale(screen) : PlantingFamilyManager.PressKeyNS.ScreenExtensions.GetAngScale(screen);
+        double result = WindowPlacement.ContainsPoint(rectangle, a) ? EnvironmentTextBox.ScreenExtensions.GetScale(screen) : EnvironmentTextBox.ScreenExtensions.GetAngScale(screen);
         return result;
     }
 

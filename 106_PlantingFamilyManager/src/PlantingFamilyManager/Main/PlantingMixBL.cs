@@ -4,6 +4,8 @@ using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
 
 namespace PlantingFamilyManager.Main
 {

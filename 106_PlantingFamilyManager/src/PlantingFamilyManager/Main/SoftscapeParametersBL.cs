@@ -5,9 +5,6 @@ using System.IO;
 using Autodesk.Revit.DB;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
-using PlantingFamilyManager.Utilities;
-using PlantingFamilyManager.Utilities.Collections;
-using PlantingFamilyManager.Models.RevitModelLink.DTO;
 
 
 namespace PlantingFamilyManager.Main

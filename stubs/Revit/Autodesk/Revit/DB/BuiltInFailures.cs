@@ -60,10 +60,14 @@ namespace Autodesk.Revit.DB
         public static class JoinElementsFailures
         {
             public static FailureDefinitionId JoiningDisjointWarn { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e002"));
+
+            public static FailureDefinitionId CannotJoinElementsWarn { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e00a"));
         }
         public static class OverlapFailures
         {
             public static FailureDefinitionId CurvesOverlap { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e003"));
+
+            public static FailureDefinitionId FloorsOverlap { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e00b"));
 
             public static FailureDefinitionId WallsOverlap { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f003"));
         }

@@ -23,6 +23,8 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Doc = Autodesk.Revit.DB.Document;
 using Transaction = Autodesk.Revit.DB.Transaction;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
 
 
 namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
@@ -35,8 +37,8 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
 
 
         private ListCollectionView _listOfFloors;
-        private ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType>> _listForAlignWith;
-        private ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.PlacingMethod>> _listForPlacingMethod;
+        private ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<GroupNameLogicType>> _listForAlignWith;
+        private ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlacingMethod>> _listForPlacingMethod;
 
         private ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.EnvPlantingGroup> _listOfGroups;
         private readonly PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.PreviewTransactionService _previewService;
@@ -132,7 +134,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
             }
         }
 
-        public ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType>> ListForAlignWith
+        public ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<GroupNameLogicType>> ListForAlignWith
         {
             get => _listForAlignWith;
             private set
@@ -142,7 +144,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
             }
         }
 
-        public ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.PlacingMethod>> ListForPlacingMethod
+        public ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlacingMethod>> ListForPlacingMethod
         {
             get => _listForPlacingMethod;
             private set
@@ -644,8 +646,8 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                     GridSize = 32.80839895013123,
                     CreateTypeSchedule = false,
                     FloorRepresentation = floorToMix,
-                    AlignWithOption = ListForAlignWith.FirstOrDefault(x => x.RealName == PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType.FinishBot),
-                    PlacingMethod = ListForPlacingMethod.FirstOrDefault(x => x.RealName == PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.PlacingMethod.Dense),
+                    AlignWithOption = ListForAlignWith.FirstOrDefault(x => x.RealName == GroupNameLogicType.FinishBot),
+                    PlacingMethod = ListForPlacingMethod.FirstOrDefault(x => x.RealName == PlacingMethod.Dense),
                     IsNewlyCreated = true
                 };
 
@@ -917,9 +919,9 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                 GridSize = jsonGroup.GridSize,
                 FloorRepresentation = FloorRelationalConstants.GetFloorFromHelper(jsonGroup.FloorId, _mDoc),
                 AlignWithOption = ListForAlignWith.FirstOrDefault(x => x.RealName == jsonGroup.AlignWith)
-                    ?? ListForAlignWith.FirstOrDefault(x => x.RealName == PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType.FinishBot),
+                    ?? ListForAlignWith.FirstOrDefault(x => x.RealName == GroupNameLogicType.FinishBot),
                 PlacingMethod = ListForPlacingMethod.FirstOrDefault(x => x.RealName == jsonGroup.PlacingMethod)
-                    ?? ListForPlacingMethod.FirstOrDefault(x => x.RealName == PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.PlacingMethod.Dense),
+                    ?? ListForPlacingMethod.FirstOrDefault(x => x.RealName == PlacingMethod.Dense),
                 CreateTypeSchedule = jsonGroup.CreateTypeSchedule,
                 ScheduleId = jsonGroup.ScheduleId,
                 Types = new ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.EnvTypeRatio>(
@@ -957,8 +959,8 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                 Name = a.Name,
                 GridSize = a.GridSize,
                 FloorId = a.FloorRepresentation.GetUniqueIdIn(_mDoc),
-                AlignWith = a.AlignWithOption?.RealName ?? PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType.FinishBot,
-                PlacingMethod = a.PlacingMethod?.RealName ?? PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.PlacingMethod.Dense,
+                AlignWith = a.AlignWithOption?.RealName ?? GroupNameLogicType.FinishBot,
+                PlacingMethod = a.PlacingMethod?.RealName ?? PlacingMethod.Dense,
                 CreateTypeSchedule = a.CreateTypeSchedule,
                 ScheduleId = a.ScheduleId,
                 Types = a.Types.Where(n => n.Type?.IsNone == false)
@@ -1232,18 +1234,18 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
 
         private void InitializeGroupAlignWithList()
         {
-            ListForAlignWith = new ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType>>()
+            ListForAlignWith = new ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<GroupNameLogicType>>()
             {
-                new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType>() { DisplayName = LocalizationHelper.Localize("gr001"), RealName = PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType.FinishTop },
-                new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType>() { DisplayName = LocalizationHelper.Localize("gr002"), RealName = PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType.FinishBot },
-                new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType>() { DisplayName = LocalizationHelper.Localize("gr003"), RealName = PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType.CoreTop },
-                new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType>() { DisplayName = LocalizationHelper.Localize("gr004"), RealName = PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.GroupNameLogicType.CoreBot }
+                new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<GroupNameLogicType>() { DisplayName = LocalizationHelper.Localize("gr001"), RealName = GroupNameLogicType.FinishTop },
+                new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<GroupNameLogicType>() { DisplayName = LocalizationHelper.Localize("gr002"), RealName = GroupNameLogicType.FinishBot },
+                new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<GroupNameLogicType>() { DisplayName = LocalizationHelper.Localize("gr003"), RealName = GroupNameLogicType.CoreTop },
+                new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<GroupNameLogicType>() { DisplayName = LocalizationHelper.Localize("gr004"), RealName = GroupNameLogicType.CoreBot }
             };
         }
 
         private void InitializeGroupPlacingMethodList()
         {
-            ListForPlacingMethod = new ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.PlacingMethod>>(PlantingFamilyManager.Main.PlantingMixBL.GetPlacingMethods());
+            ListForPlacingMethod = new ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.DisplayItem<PlacingMethod>>(PlantingFamilyManager.Main.PlantingMixBL.GetPlacingMethods());
         }
 
         private void OnSaveGroupAs(object o)

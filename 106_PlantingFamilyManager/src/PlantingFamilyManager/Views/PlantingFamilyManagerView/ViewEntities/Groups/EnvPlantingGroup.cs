@@ -10,6 +10,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
 
 namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups
 {
@@ -195,7 +197,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
 					UpdateAllSpacingsBasedOnMethod();
 					// The backing field is set directly because only Dense lets each type keep its
 					// own spacing. The notification is raised by hand.
-					_isSpacingEditable = _placingMethod.RealName == PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.PlacingMethod.Dense;
+					_isSpacingEditable = _placingMethod.RealName == PlacingMethod.Dense;
 					OnPropertyChanged(nameof(IsSpacingEditable));
 				}
 			}
@@ -214,7 +216,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
 			}
 
 			using var scope = SuspendPreviewEvents();
-			if (PlacingMethod.RealName != PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.PlacingMethod.Dense)
+			if (PlacingMethod.RealName != PlacingMethod.Dense)
 			{
 				var displayableTypes = Types.Where(t => !t.Type.IsPlaceholder);
 				if (displayableTypes.Any())
@@ -504,7 +506,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
 			if (PlacingMethod == null) return;
 			using (SuspendPreviewEvents())
 			{
-				if (PlacingMethod.RealName != PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.PlacingMethod.Dense)
+				if (PlacingMethod.RealName != PlacingMethod.Dense)
 				{
 					foreach (var ratio in Types)
 					{
@@ -550,7 +552,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
 			if(PlacingMethod == null) return;
 			using (SuspendPreviewEvents())
 			{
-				if (PlacingMethod.RealName != PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.PlacingMethod.Dense)
+				if (PlacingMethod.RealName != PlacingMethod.Dense)
 				{
 					foreach (var ratio in Types)
 					{

@@ -4,6 +4,8 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.Runtime.CompilerServices;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
 
 namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups
 {

@@ -2,6 +2,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
 using System.Collections.Generic;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
 
 namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.JsonEntities
 {
