@@ -10,4 +10,6 @@ internal static partial class StringResolver
     internal static string mj(int key) => "#" + key;
 
     internal static string Resolve(int key) => "#" + key;
+
+    internal static string Lookup2(int key) => "#" + key;
 }
