@@ -1,4 +1,4 @@
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using Autodesk.Revit.UI;
 using Autodesk.Windows;
 using System;
@@ -66,7 +66,7 @@ namespace ModifyTopography.UI.Tools
         /// </summary>
         public static Window GetWindowRoot(UIApplication uiapp)
         {
-            Visual? rootVisual;
+            System.Windows.Media.Visual? rootVisual;
 
             try
             {

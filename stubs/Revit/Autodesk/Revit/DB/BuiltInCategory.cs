@@ -75,6 +75,7 @@ namespace Autodesk.Revit.DB
         OST_TelephoneDevices = -2008075,
         OST_TextNotes = -2000300,
         OST_Topography = -2001340,
+        OST_TopographySurface = -2001339,
         OST_TopographyHiddenLines = -2001341,
         OST_TopographyContours = -2001341,
         OST_TopographyMajorIndexContour = -2001345,

@@ -25,6 +25,9 @@ namespace Autodesk.Revit.DB
 
         public static Curve CreateCurve(int degree, IList<double> knots, IList<XYZ> controlPoints, IList<double> weights) => new NurbSpline(controlPoints, weights);
 
+        /// <summary>The spline of a Hermite spline, through the same points.</summary>
+        public static NurbSpline Create(HermiteSpline hermiteSpline) => new NurbSpline(hermiteSpline.ControlPoints, hermiteSpline.ControlPoints.Select(p => 1.0).ToList());
+
         public override Curve CreateReversed() => new NurbSpline(_points.Reverse().ToList(), _weights.Reverse().ToList());
 
         public override Curve CreateTransformed(Transform transform) => new NurbSpline(_points.Select(transform.OfPoint).ToList(), _weights);

@@ -75,6 +75,9 @@ namespace Autodesk.Revit.DB
 
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Coarse;
 
+        /// <summary>A template's detail level is kept by the template itself.</summary>
+        public bool CanModifyDetailLevel() => !IsTemplate;
+
         public ViewDiscipline Discipline { get; set; } = ViewDiscipline.Architectural;
 
         public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;

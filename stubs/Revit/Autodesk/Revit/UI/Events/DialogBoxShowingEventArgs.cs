@@ -11,5 +11,15 @@ namespace Autodesk.Revit.UI.Events
         }
 
         public string DialogId { get; }
+
+        /// <summary>The result the add-in answered the dialog with (null: the dialog is shown as usual).</summary>
+        public int? OverriddenResult { get; private set; }
+
+        /// <summary>Answers the dialog with the result code instead of showing it.</summary>
+        public bool OverrideResult(int resultCode)
+        {
+            OverriddenResult = resultCode;
+            return true;
+        }
     }
 }
