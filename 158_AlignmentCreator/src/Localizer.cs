@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+namespace AlignmentCreator; // the tool's own localizer: other parts hold global classes of the same name
 
 /// <summary>
 /// Finds the translation file and returns interface text, falling back to built-in resources when
@@ -48,7 +49,7 @@ internal static class Localizer
         // environment variable, not inside that path.
         if (Translator is null)
         {
-            string pathVariable = Environment.GetEnvironmentVariable("LANGUAGE_DATA_PATH");
+            string pathVariable = System.Environment.GetEnvironmentVariable("LANGUAGE_DATA_PATH");
             if (!string.IsNullOrWhiteSpace(pathVariable))
             {
                 // GetParent takes a file or folder path, so for a value such as C:\A\B it returns

@@ -1,9 +1,10 @@
+using System;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Media.Animation;
 
 namespace AlignmentCreator.Others;
-using WindowProvider = NordeZa.InterfaceTools.WindowTools.WindowProvider;
+using static NordeZa.InterfaceTools.WindowTools;
 public static partial class WindowTools
 {
     [DllImport("User32.DLL")]

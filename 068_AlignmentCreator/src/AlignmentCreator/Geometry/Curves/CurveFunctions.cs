@@ -11,7 +11,7 @@ namespace AlignmentCreator.Geometry.Curves
     /// <summary>
     /// Предоставляет методы для работы с вычислениями на геометрической плоскости XY.
     /// </summary>
-    public static class CurveFunctions
+    public static partial class CurveFunctions
     {
 
         /// <summary>
