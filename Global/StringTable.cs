@@ -7,9 +7,13 @@ internal static partial class StringTable
 
     internal static string ba(int key) => "#" + key;
 
+    internal static string bff(int key) => "#" + key;
+
     internal static string fc(int key) => "#" + key;
 
     internal static string fg(int key) => "#" + key;
+
+    internal static string Get(int key) => "#" + key;
 
     internal static string GetString(int key) => "#" + key;
 
