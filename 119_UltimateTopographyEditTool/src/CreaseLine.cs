@@ -6,6 +6,7 @@ using System.Reflection;
 using Autodesk.Revit.DB;
 
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.DataCopierNS;
