@@ -59,8 +59,8 @@ internal sealed partial class PointCloudSectionBuilder
     this.uiDocument = new Autodesk.Revit.UI.UIDocument(this.document);
     this.progressWindow = new PointCloudAnalyzer.UI.ProgressWindow(this.uiDocument.Application);
     this.progressWindow?.Show();
-    Task productionTask = Task.Run(new Action(this.RunProcessing));
     UIControlHandler.EscSentProgrammatically = false;
+    Task productionTask = Task.Run(new Action(this.RunProcessing));
     // The constructor runs on Revit's UI thread and keeps Revit responsive by repeatedly starting
     // a pick that selects nothing, while the real work runs in a background task. The loop ends
     // only when RunProcessing sends an Escape and sets EscSentProgrammatically, so any path out of
