@@ -6,7 +6,6 @@ using System;
 using System.Linq;
 using System.Reflection;
 using LineScatterIoC.Commands.Common;
-using MS = LineScatterIoC.Commands.Common.ProjectGuid;
 
 namespace LineScatterIoC.Commands
 {
@@ -33,7 +32,7 @@ namespace LineScatterIoC.Commands
                 if (doc.IsFamilyDocument) return Result.Cancelled;
 
                 // Called with no key before any dialog text is looked up below.
-                ResourceStrings.th();
+                Localizer.LoadTranslator();
                 // The family is found by its type name being exactly "Scatter Element"; a renamed
                 // type makes the command cancel.
                 var scatterElements = new FilteredElementCollector(uiDoc.Document)
@@ -43,8 +42,8 @@ namespace LineScatterIoC.Commands
                 // translated error.
                 if (!scatterElements.Any())
                 {
-                    TaskDialog.Show(ResourceStrings.th("Error"),
-                        ResourceStrings.th(MS.ScatterElementDoesntExistErrorMessage));
+                    TaskDialog.Show(Localizer.Translate("Error"),
+                        Localizer.Translate(ProjectGuid.ScatterElementDoesntExistErrorMessage));
                     return Result.Cancelled;
                 }
 
@@ -55,10 +54,10 @@ namespace LineScatterIoC.Commands
                 // warning.
                 if (!levels.Any())
                 {
-                    var dialog = new TaskDialog(ResourceStrings.th("Error"))
+                    var dialog = new TaskDialog(Localizer.Translate("Error"))
                     {
                         MainIcon = TaskDialogIcon.TaskDialogIconWarning,
-                        MainContent = ResourceStrings.th(MS.LevelDoesntExistErrorMessage),
+                        MainContent = Localizer.Translate(ProjectGuid.LevelDoesntExistErrorMessage),
                         TitleAutoPrefix = false
                     };
 
@@ -70,7 +69,7 @@ namespace LineScatterIoC.Commands
                     .GetElementIds();
                 if (ids.Any())
                 {
-                    var selectionFilter = new ExtensibleStorageSelectionFilter();
+                    var selectionFilter = new AssemblySelectionFilter();
                     try
                     {
                         // Takes the first selected element the filter accepts; if none is
@@ -80,7 +79,7 @@ namespace LineScatterIoC.Commands
                             .FirstOrDefault();
                         // Any exception building the reference is swallowed, so a bad selection
                         // never stops the command.
-                        ExternalEventHandler.pickedReference = new Reference(element);
+                        WindowEventHandler.SelectedReference = new Reference(element);
                     }
                     catch (Exception)
                     {
@@ -89,8 +88,8 @@ namespace LineScatterIoC.Commands
                 }
 
                 // The document is passed before the external event is raised.
-                DrawingDefaults.xt(doc);
-                DrawingDefaults.xt(ExternalEventHandler.externalEvent.Raise());
+                AppState.InitializeFromDocument(doc);
+                AppState.SetPendingRequest(WindowEventHandler.RevitEvent.Raise());
 
                 return Result.Succeeded;
             }
@@ -98,7 +97,7 @@ namespace LineScatterIoC.Commands
             {
                 // Any failure above is reported with its stack trace and returns Failed instead of
                 // escaping to Revit.
-                TaskDialog.Show(ResourceStrings.th("Error"), e.Message + "\n\n" + e.StackTrace);
+                TaskDialog.Show(Localizer.Translate("Error"), e.Message + "\n\n" + e.StackTrace);
                 return Result.Failed;
             }
         }
