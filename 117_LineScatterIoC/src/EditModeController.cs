@@ -100,7 +100,7 @@ internal sealed class EditModeController : CommandBase
 			// deleted and the group is assimilated.
 			if (WindowEventHandler.IsCancelled)
 			{
-				_model?.relatedElements?.Reset();
+				_model?.relatedElements?.DeleteHighlights();
 				if (_model?.previewShape?.IsValidObject == true)
 				{
 					Transaction val2 = new Transaction(_doc);

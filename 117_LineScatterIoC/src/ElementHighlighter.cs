@@ -181,7 +181,7 @@ internal sealed class ElementHighlighter
         if (color != null) { return color; }
         try
         {
-            var user = Environment.UserName;
+            var user = System.Environment.UserName;
             var path = "C:\\Users\\" + user + "\\AppData\\Roaming\\Autodesk\\Revit\\Autodesk Revit " + version + "\\Options.ini";
             if (!System.IO.File.Exists(path)) { return null; }
             using (var sr = new System.IO.StreamReader(path))

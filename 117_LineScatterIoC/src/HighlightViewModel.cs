@@ -84,12 +84,12 @@ internal sealed class HighlightViewModel : INotifyPropertyChanged
             if (Highlight)
             {
                 this.ViewModel?.relatedElements?
-                    .SetOverlapHighlight();
+                    .RebuildHighlights();
             }
             else
             {
                 this.ViewModel?.relatedElements?
-                    .CancelOverlapHighlight();
+                    .DeleteHighlights();
             }
 
             this.OnPropertyChanged(

@@ -385,12 +385,12 @@ internal class AssemblyPickerController : CommandBase
                     SetActivePanel(selectAssemblyModePanel);
                     selectAssemblyModePanel.SelectButton.IsEnabled = true;
 
-                    viewModel?.relatedElements?.Clear();
+                    viewModel?.relatedElements?.DeleteHighlights();
 
                     Element element = document.GetElement(reference);
                     if (element?.IsValidObject == true)
                     {
-                        viewModel?.relatedElements?.Highlight(element);
+                        viewModel?.relatedElements?.HighlightElement(element);
                     }
                 }
                 catch (System.Exception)
@@ -403,9 +403,9 @@ internal class AssemblyPickerController : CommandBase
                     // is already chosen.
                     if (!assemblySelectionViewModel.isAssemblySelected) reference = null; // Not chose model from assembly
 
-                    viewModel?.relatedElements?.Clear();
+                    viewModel?.relatedElements?.DeleteHighlights();
 
-                    if (highlightViewModel.IsHighlight) viewModel?.relatedElements?.Highlight();
+                    if (highlightViewModel.IsHighlight) viewModel?.relatedElements?.RebuildHighlights();
                 }
             }
             WindowEventHandler.IsBusy = false;

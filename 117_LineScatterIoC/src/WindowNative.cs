@@ -70,6 +70,6 @@ internal static class WindowNative
             WindowEventHandler.IsBusy = true;
         }
         // PostMessage queues the message and returns without waiting for it to be handled.
-        NativeMessages.PostMessage(Autodesk.Windows.ComponentManager.ApplicationWindow, WM_KEYDOWN, VK_ESCAPE, 0u);
+        NativeMethods.PostMessage(Autodesk.Windows.ComponentManager.ApplicationWindow, WM_KEYDOWN, VK_ESCAPE, 0u);
     }
 }

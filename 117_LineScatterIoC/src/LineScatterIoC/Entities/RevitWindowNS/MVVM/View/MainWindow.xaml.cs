@@ -14,6 +14,7 @@ using MultiLan;
 using System.Text.RegularExpressions;
 using LineScatterIoC.Properties;
 using LineScatterIoC.Others;
+using TextBox = System.Windows.Controls.TextBox; // a WPF text box, not the ribbon's Autodesk.Revit.UI.TextBox
 
 namespace LineScatterIoC.Entities.RevitWindowNS.MVVM.View
 {
