@@ -73,7 +73,7 @@ internal static class AssemblyBuilder
                 if (_transaction.HasStarted()) _transaction.Commit();
                 if (_settings.IsFindMyHost)
                 {
-                    if (CollectionHelper.ListAny(_settings.GetElementIds()))
+                    if (CollectionHelper.IsNotNullOrEmpty(_settings.GetElementIds()))
                     {
                         FindMyHostPlacingInstanceBehind(_document,
                                                         _settings.GetElementIds(),
@@ -109,7 +109,7 @@ internal static class AssemblyBuilder
         var _element = default(Element);
         try
         {
-            switch (_settings.CreateAssembly && CollectionHelper.ListAny(_settings.GetElementIds()))
+            switch (_settings.CreateAssembly && CollectionHelper.IsNotNullOrEmpty(_settings.GetElementIds()))
             {
                 case false:
                     DeleteAssemblyType(_document, _settings);

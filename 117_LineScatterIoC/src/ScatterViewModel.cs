@@ -1153,7 +1153,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
 
         var allElementsInView = new FilteredElementCollector(document).WherePasses(new AssemblySelectionFilter().assemblyFilter).ToList();
 
-        hasElements = CollectionHelper.ly(allElementsInView);
+        hasElements = CollectionHelper.IsNotNullOrEmpty(allElementsInView);
 
         relatedElements = new ElementHighlighter(document, allElementsInView);
 
@@ -1164,7 +1164,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
 
         // The active view's level is preferred; if it is not in the list, the selection stays
         // null.
-        SelectedLevelElement = activeLevel?.IsValidObject == true ? LevelElements.FirstOrDefault(levelItem => levelItem.Id == activeLevel.Id)
+        SelectedLevelElement = activeLevel?.IsValidObject == true ? LevelElements.FirstOrDefault(levelItem => levelItem.GetLevel()?.Id == activeLevel.Id)
             : LevelElements.FirstOrDefault();
 
         if (settings == null)
@@ -1226,7 +1226,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
 
         var levels = new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(level => level.Elevation);
 
-        list.AddRange(levels.Select(level => level.xh()));
+        list.AddRange(levels.Select(level => new LevelItem(level)));
 
         return list;
     }
@@ -1262,7 +1262,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
             TrajectoryCurveLoop = settings?.GetPathCurveLoop() != null ? CurveLoop.CreateViaCopy(settings.GetPathCurveLoop()) : null;
         }
 
-        var level = LevelElements.FirstOrDefault(levelItem => levelItem.Id == settings.Level);
+        var level = LevelElements.FirstOrDefault(levelItem => levelItem.GetLevel()?.Id == settings.GetLevel()?.Id);
         SelectedLevelElement = level ?? LevelElements.FirstOrDefault();
         OffsetFromLevel = settings.OffsetFromLevel;
 
@@ -1336,7 +1336,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
 
             // A history entry is added only when the run produced element ids; the flags below are
             // reset either way.
-            var hasElementIds = CollectionHelper.ly(settings.GetElementIds());
+            var hasElementIds = CollectionHelper.IsNotNullOrEmpty(settings.GetElementIds());
 
             if (hasElementIds)
             {
@@ -1491,7 +1491,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
             result.OffsetFromLevel = OffsetFromLevel;
             result.IsFindMyHost = IsFindMyHost;
             result.CreateAssembly = CreateAssembly;
-            result.SetElementIds(agy());
+            result.SetElementIds(RelatedElementsIds);
             // The path is copied so settings kept in the history do not share a loop with the
             // window.
             result.SetPathCurveLoop(TrajectoryCurveLoop != null ? CurveLoop.CreateViaCopy(TrajectoryCurveLoop) : null);
