@@ -19,5 +19,15 @@ namespace Autodesk.Revit.DB
         public StructuralType StructuralType { get; set; }
 
         public FamilySymbol Symbol { get; set; }
+
+        /// <summary>The direction the instance faces: the family's Y axis turned by its point's rotation about Z.</summary>
+        public XYZ FacingOrientation
+        {
+            get
+            {
+                var angle = (Location as LocationPoint)?.Rotation ?? 0;
+                return new XYZ(-System.Math.Sin(angle), System.Math.Cos(angle), 0);
+            }
+        }
     }
 }
