@@ -149,7 +149,7 @@ namespace ResultingSurfaceIoC.CommandsTest
                         // Box overlap from the tree is only a coarse filter; a copy is rejected
                         // only when a real curve intersection is not Disjoint. Touching counts as
                         // a hit.
-                        intersect = rTree.Intersects(box).Any(cu => cu.Intersects(c) != Autodesk.Revit.DB.SetComparisonResult.Disjoint);
+                        intersect = rTree.Intersects(box).Any(cu => cu.Intersect(c) != Autodesk.Revit.DB.SetComparisonResult.Disjoint);
                         if (intersect)
                         {
                             break;

@@ -69,6 +69,8 @@ namespace Autodesk.Revit.DB
         OST_Materials = -2000700,
         OST_Rooms = -2000160,
         OST_StructuralColumns = -2001330,
+        OST_StructuralFraming = -2001320,
+        OST_StructConnections = -2001220,
         OST_StructuralFoundation = -2001300,
         OST_StructuralStiffener = -2001354,
         OST_StructuralTruss = -2001336,

@@ -5,6 +5,7 @@ namespace Autodesk.Revit.DB
     {
         GridType,
         FilledRegionType,
+        FloorType,
         StairsRailingType,
         TextNoteType,
         ViewType3D

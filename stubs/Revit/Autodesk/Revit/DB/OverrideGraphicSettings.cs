@@ -17,6 +17,12 @@ namespace Autodesk.Revit.DB
             SurfaceBackgroundPatternId = other.SurfaceBackgroundPatternId;
             SurfaceForegroundPatternColor = other.SurfaceForegroundPatternColor;
             SurfaceForegroundPatternId = other.SurfaceForegroundPatternId;
+            CutBackgroundPatternColor = other.CutBackgroundPatternColor;
+            CutBackgroundPatternId = other.CutBackgroundPatternId;
+            IsCutBackgroundPatternVisible = other.IsCutBackgroundPatternVisible;
+            IsCutForegroundPatternVisible = other.IsCutForegroundPatternVisible;
+            IsSurfaceBackgroundPatternVisible = other.IsSurfaceBackgroundPatternVisible;
+            IsSurfaceForegroundPatternVisible = other.IsSurfaceForegroundPatternVisible;
             Transparency = other.Transparency;
         }
 
@@ -65,5 +71,29 @@ namespace Autodesk.Revit.DB
         public ElementId SurfaceForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
 
         public int Transparency { get; private set; }
+
+        public Color CutBackgroundPatternColor { get; private set; } = Color.InvalidColorValue;
+
+        public ElementId CutBackgroundPatternId { get; private set; } = ElementId.InvalidElementId;
+
+        public bool IsCutBackgroundPatternVisible { get; private set; } = true;
+
+        public bool IsCutForegroundPatternVisible { get; private set; } = true;
+
+        public bool IsSurfaceBackgroundPatternVisible { get; private set; } = true;
+
+        public bool IsSurfaceForegroundPatternVisible { get; private set; } = true;
+
+        public OverrideGraphicSettings SetCutBackgroundPatternColor(Color color) { CutBackgroundPatternColor = color; return this; }
+
+        public OverrideGraphicSettings SetCutBackgroundPatternId(ElementId patternId) { CutBackgroundPatternId = patternId; return this; }
+
+        public OverrideGraphicSettings SetCutBackgroundPatternVisible(bool visible) { IsCutBackgroundPatternVisible = visible; return this; }
+
+        public OverrideGraphicSettings SetCutForegroundPatternVisible(bool visible) { IsCutForegroundPatternVisible = visible; return this; }
+
+        public OverrideGraphicSettings SetSurfaceBackgroundPatternVisible(bool visible) { IsSurfaceBackgroundPatternVisible = visible; return this; }
+
+        public OverrideGraphicSettings SetSurfaceForegroundPatternVisible(bool visible) { IsSurfaceForegroundPatternVisible = visible; return this; }
     }
 }

@@ -4,6 +4,7 @@ namespace Autodesk.Revit.DB
     public enum ViewFamily
     {
         Invalid = 0,
+        Detail = 117,
         CeilingPlan = 111,
         Elevation = 112,
         FloorPlan = 110,
