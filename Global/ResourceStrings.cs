@@ -1,6 +1,8 @@
 // The maker's hidden-string accessor (global class): the encrypted strings are not shipped, so each key comes back as text.
 internal sealed partial class ResourceStrings
 {
+    internal static string ahr(int key) => "#" + key;
+
     internal static string cv(int key) => "#" + key;
 
     internal static string Decrypt(int key) => "#" + key;
@@ -18,4 +20,6 @@ internal sealed partial class ResourceStrings
     internal static string ok(int key) => "#" + key;
 
     internal static string ResolveString(int key) => "#" + key;
+
+    internal static string RetrieveString(int key) => "#" + key;
 }

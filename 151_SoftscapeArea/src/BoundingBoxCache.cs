@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
@@ -33,7 +34,7 @@ internal sealed class BoundingBoxCache {
     
     private BoundingBoxXYZ GetUnionBox(ElementId id)
     {
-        var view = _doc.GetElement(id) as View;
+        var view = _doc.GetElement(id) as Autodesk.Revit.DB.View;
         // The inverted filter leaves out import object styles when the box is measured.
         var filter = new ElementCategoryFilter(BuiltInCategory.OST_ImportObjectStyles, true);
         var elems = new FilteredElementCollector(_doc, id)

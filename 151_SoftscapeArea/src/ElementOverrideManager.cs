@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -93,7 +94,7 @@ internal class ElementOverrideManager
     {
         foreach (var uiView in new UIDocument(document).GetOpenUIViews().ToList())
         {
-            var view = document.GetElement(uiView.ViewId) as View;
+            var view = document.GetElement(uiView.ViewId) as Autodesk.Revit.DB.View;
             if (view.AreGraphicsOverridesAllowed())
             {
                 // An empty settings object removes all overrides for the element in that view,

@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 /// <summary>
 /// Maps each key to the name of a resource embedded in this assembly; ExtractEmbeddedFiles copies
 /// those resources out to the temp folder.

@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB;
@@ -58,7 +59,7 @@ sealed class JournalWatcher
     /// <summary>
     /// Compared view in zoom to fit cases.
     /// </summary>
-    private View _currentView;
+    private Autodesk.Revit.DB.View _currentView;
 
     /// <summary>
     /// Need for subscription UIApplication.ViewActivated after move to another model.

@@ -1,10 +1,11 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 /// <summary>
 /// The file-based translator is built once and reused; without that file, resource strings are
 /// used.
 /// </summary>
 internal static class Localizer
 {
-    private static MultiLan translator;
+    private static MultiLan.MultiLan translator;
     internal static string Translate(string text)
     {
         var result = string.Empty;
@@ -12,7 +13,7 @@ internal static class Localizer
         {
             if (translator == null)
             {
-                translator = new MultiLan(AppConfig.GetLogPath());
+                translator = new MultiLan.MultiLan(AppConfig.GetLogPath());
             }
             result = translator.Translate(text);
         }

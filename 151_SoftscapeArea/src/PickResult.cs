@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using Autodesk.Revit.DB;
 using System;
 

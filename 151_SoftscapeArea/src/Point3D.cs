@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 /// <summary>
 /// Plain mutable holder of three coordinates; the parameterless constructor leaves all at zero.
 /// </summary>

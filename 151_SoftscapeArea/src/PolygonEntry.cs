@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 /// <summary>
 /// Holds one outline with its depth and area. Nothing here keeps the area in step with the outline;
 /// the caller sets both.

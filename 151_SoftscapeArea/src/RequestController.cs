@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -1780,7 +1781,7 @@ internal sealed partial class RequestController
 
         if (CollectionChecks.HasItems(sourceIds))
         {
-            View activeView = uiApplication.ActiveUIDocument.ActiveView;
+            Autodesk.Revit.DB.View activeView = uiApplication.ActiveUIDocument.ActiveView;
             if (activeView != null)
             {
                 using (Transaction transaction = new Transaction(document))

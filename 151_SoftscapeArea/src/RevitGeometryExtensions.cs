@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -175,7 +176,7 @@ internal static class RevitGeometryExtensions
         return GetCombinedBoundingBoxInView(elements, activeView);
     }
 
-    public static BoundingBoxXYZ GetCombinedBoundingBoxInView(IList<Element> elements, View activeView)
+    public static BoundingBoxXYZ GetCombinedBoundingBoxInView(IList<Element> elements, Autodesk.Revit.DB.View activeView)
     {
         // Aggregate without a seed throws when no element yields a box in the view. The first box
         // found is grown in place and returned, so it gets modified.

@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 /// <summary>
 /// Selection data: an origin point, a list of edges, a referenced element and a selected flag.
 /// </summary>

@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using System;
 using System.Linq;
 
@@ -377,7 +378,7 @@ internal sealed partial class SketchPlaneController : ISketchPlaneFactory
         _isActived = value;
     }
 
-    private Element GetSectionBoxElement(View view)
+    private Element GetSectionBoxElement(Autodesk.Revit.DB.View view)
     {
         // The first dependent element of this category, or null when the view has none; several
         // null checks rely on that.

@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -110,12 +111,12 @@ internal sealed class SketchPlaneCoordinator : ViewChangeHandler
         transaction.Commit();
     }
 
-    private ISketchPlaneFactory FindOrCreateSketchPlaneFactory(View view)
+    private ISketchPlaneFactory FindOrCreateSketchPlaneFactory(Autodesk.Revit.DB.View view)
     {
         return FindSketchPlaneFactory(view) ?? CreateSketchPlaneFactory(view);
     }
 
-    private ISketchPlaneFactory CreateSketchPlaneFactory(View view)
+    private ISketchPlaneFactory CreateSketchPlaneFactory(Autodesk.Revit.DB.View view)
     {
         ISketchPlaneFactory result = CreateSketchPlaneFactoryForView(view);
         // A null result is stored as well, so ResetFactories must skip null entries.
@@ -123,7 +124,7 @@ internal sealed class SketchPlaneCoordinator : ViewChangeHandler
         return result;
     }
 
-    private ISketchPlaneFactory FindSketchPlaneFactory(View view)
+    private ISketchPlaneFactory FindSketchPlaneFactory(Autodesk.Revit.DB.View view)
     {
         return _viewIdToFactory.ContainsKey(view.Id)
             ? _viewIdToFactory[view.Id]
@@ -182,7 +183,7 @@ internal sealed class SketchPlaneCoordinator : ViewChangeHandler
     /// 3D views get a SketchPlaneController and plan views a PlanSketchFactory; any other view type
     /// gives null.
     /// </summary>
-    private ISketchPlaneFactory CreateSketchPlaneFactoryForView(View view)
+    private ISketchPlaneFactory CreateSketchPlaneFactoryForView(Autodesk.Revit.DB.View view)
     {
         View3D view3D = view as View3D;
 

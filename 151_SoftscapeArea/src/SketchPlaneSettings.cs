@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 /// <summary>
 /// Holds the work-plane options and the base and top offsets for a sketch plane; plain storage with
 /// no validation of the offsets.

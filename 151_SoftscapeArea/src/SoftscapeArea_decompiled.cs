@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -226,7 +227,7 @@ internal sealed class LineStyleApplier : ci
         this.CaptureContext(application);
         this.colors = this.GetColors();
         this.styleIds = this.BuildStyleMap();
-        this.viewService.__n6d7297b31eb16209afff17e6(this.document, new List<View>() { application.ActiveUIDocument.ActiveGraphicalView }, this.GetStyleIds());
+        this.viewService.__n6d7297b31eb16209afff17e6(this.document, new List<Autodesk.Revit.DB.View>() { application.ActiveUIDocument.ActiveGraphicalView }, this.GetStyleIds());
     }
 
     private IList<ElementId> GetStyleIds()
@@ -315,7 +316,7 @@ internal sealed class LineStyleApplier : ci
     /// background color, which makes it look faded. Views that do not allow overrides are left
     /// unchanged.
     /// </summary>
-    public void ApplyGhostOverride(ElementId elementId, View view)
+    public void ApplyGhostOverride(ElementId elementId, Autodesk.Revit.DB.View view)
     {
         if (!view.AreGraphicsOverridesAllowed())
         {

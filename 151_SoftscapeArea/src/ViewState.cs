@@ -1,3 +1,4 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using SoftscapeArea.Entities;
@@ -30,7 +31,7 @@ sealed partial class ViewState
 
     private ViewSettings vData;
 
-    private View currView;
+    private Autodesk.Revit.DB.View currView;
 
     public ViewState()
     {

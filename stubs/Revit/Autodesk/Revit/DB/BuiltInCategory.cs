@@ -92,6 +92,7 @@ namespace Autodesk.Revit.DB
         OST_HVAC_Zones = -2008107,
         OST_MEPSpaces = -2003600,
         OST_Planting = -2001360,
+        OST_ImportObjectStyles = -2000540,
         OST_PlantingTags = -2005014,
         OST_SitePropertyLineSegmentTags = -2005026,
         OST_Underlays = -2000950,
