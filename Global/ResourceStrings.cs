@@ -2,6 +2,7 @@
 internal sealed partial class ResourceStrings
 {
     internal static string bct(int key) => "#" + key;
+    internal static string ahr(int key) => "#" + key;
 
     internal static string cv(int key) => "#" + key;
 
@@ -20,4 +21,6 @@ internal sealed partial class ResourceStrings
     internal static string ok(int key) => "#" + key;
 
     internal static string ResolveString(int key) => "#" + key;
+
+    internal static string RetrieveString(int key) => "#" + key;
 }
