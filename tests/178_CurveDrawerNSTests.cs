@@ -89,5 +89,111 @@ namespace EnvLoader.Tests
             copy.CurveRadius = 100;
             Assert.NotEqual(settings, copy);
         }
+            private static ExternalCommandData CommandData(Document doc) =>
+            new ExternalCommandData(new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) });
+
+        private static Document DocumentOnAPlan()
+        {
+            var doc = new Document();
+            doc.ActiveView = doc.AddElement(new ViewPlan());
+            return doc;
+        }
+
+        // The drawer's application starts its version check through the drawer's container.
+        [Fact]
+        public void ExternalApp_StartsTheVersionCheckThroughTheContainer()
+        {
+            var app = new CurveDrawerNS.ExternalAppNS.ExternalApp();
+            Assert.Equal(Result.Succeeded, app.OnStartup(new UIControlledApplication()));
+            Assert.NotNull(ServiceLocator.Get<IVersionChecker>());
+        }
+
+        // The coordinate transformer test asks for a point; the host's cancelled pick ends it as cancelled.
+        [Fact]
+        public void CoordinateTransformerTest_EndsCancelledWhenThePickIsCancelled()
+        {
+            string message = "";
+            var result = new CurveDrawerNS.TestExternalCommandsNS.CoordinateTransformerTestExtCommand().Execute(CommandData(DocumentOnAPlan()), ref message, new ElementSet());
+            Assert.Equal(Result.Cancelled, result);
+        }
+
+        // The direct context test shows any failure itself and reports success; a cancelled pick draws nothing.
+        [Fact]
+        public void DirectContextTest_ReportsSuccess_AndDrawsNothingWithoutAPick()
+        {
+            var doc = DocumentOnAPlan();
+            int before = new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).GetElementCount();
+            string message = "";
+            var result = new CurveDrawerNS.TestExternalCommandsNS.DirectContextForCurveFormReference().Execute(CommandData(doc), ref message, new ElementSet());
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Equal(before, new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).GetElementCount());
+        }
+
+        // The drawing session and the window test build the drawer's selection provider, whose mark storage and
+        // element remover name their schema and failure ids through hidden strings: the key text is no GUID.
+        [Fact]
+        public void SimpleTest_EndsAtTheHiddenStringGuidOfTheSelectionProvider()
+        {
+            string message = "";
+            var ex = Record.Exception(() => new CurveDrawerNS.TestExternalCommandsNS.SimpleTestExternalCommand().Execute(CommandData(DocumentOnAPlan()), ref message, new ElementSet()));
+            Assert.IsType<System.FormatException>(Innermost(ex));
+        }
+
+        [Fact]
+        public void WindowTest_EndsAtTheHiddenStringGuidOfTheSelectionProvider()
+        {
+            string message = "";
+            var ex = Record.Exception(() => new CurveDrawerNS.TestExternalCommandsNS.WindowTestExternalCommand().Execute(CommandData(DocumentOnAPlan()), ref message, new ElementSet()));
+            Assert.IsType<System.FormatException>(Innermost(ex));
+        }
+
+        private static System.Exception Innermost(System.Exception ex)
+        {
+            Assert.NotNull(ex);
+            while (ex.InnerException != null) ex = ex.InnerException;
+            return ex;
+        }
+
+        // The curve factory makes a Hermite spline or a NURBS curve through the points; other types give none.
+        [Fact]
+        public void CurveFactory_MakesHermiteAndNurbs_OtherTypesGiveNone()
+        {
+            var points = new List<XYZ> { XYZ.Zero, new XYZ(1, 1, 0), new XYZ(2, 0, 0) };
+            Assert.IsType<HermiteSpline>(new CurveFactory2(points, EnvCurveType.Hermite).CreateCurve());
+            Assert.IsType<NurbSpline>(new CurveFactory2(points, EnvCurveType.Nurb).CreateCurve());
+            Assert.Null(new CurveFactory2(points, EnvCurveType.Line).CreateCurve());
+        }
+
+        // A view without a fitting work plane gets one of its own: through its origin, facing the viewer.
+        [Fact]
+        public void DocumentSetup_GivesTheActiveViewAWorkPlaneFacingTheViewer()
+        {
+            var doc = DocumentOnAPlan();
+            doc.ActiveView.Origin = new XYZ(1, 2, 3);
+            new AppGuidProvider().Setup(doc);
+            var plane = doc.ActiveView.SketchPlane.GetPlane();
+            Assert.True(plane.Normal.IsAlmostEqualTo(doc.ActiveView.ViewDirection));
+            Assert.True(plane.Origin.IsAlmostEqualTo(new XYZ(1, 2, 3)));
+        }
+
+        // The line filter takes shapes that hold a line and leaves those that hold only an arc.
+        [Fact]
+        public void LineFilter_TakesLinesOnly()
+        {
+            var doc = new Document();
+            DirectShape line, arc;
+            using (var t = new Transaction(doc, "shapes"))
+            {
+                t.Start();
+                line = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+                line.SetShape(new List<GeometryObject> { Line.CreateBound(XYZ.Zero, XYZ.BasisX) });
+                arc = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+                arc.SetShape(new List<GeometryObject> { Arc.Create(XYZ.Zero, 1, 0, 1, XYZ.BasisX, XYZ.BasisY) });
+                t.Commit();
+            }
+            var filter = new CurveSelectionFilter3();
+            Assert.True(filter.AllowElement(line));
+            Assert.False(filter.AllowElement(arc));
+        }
     }
 }

@@ -278,6 +278,10 @@ internal sealed class CurveDrawTool : IElementSelectionFilter
     public IList<Autodesk.Revit.DB.Curve> Curves => new List<Autodesk.Revit.DB.Curve>() { curve };
     public CurveEndpoint Endpoint => endpoint;
     public CurveTypeCapabilities Capabilities => new CurveTypeCapabilities(curveType);
+    public IList<Autodesk.Revit.DB.Curve> GetCurves() => Curves;
+    public CurveEndpoint GetEndpoint() => Endpoint;
+    public CurveTypeCapabilities GetCapabilities() => Capabilities;
+    public CurveSettings GetCurveSettings() => PipeSettings;
 
     public CurveSettings PipeSettings => null;
 }

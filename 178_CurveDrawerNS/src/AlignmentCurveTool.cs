@@ -50,6 +50,51 @@ internal sealed class AlignmentCurveTool : IElementSelectionFilter
     private List<Curve> _resultCurve;
     private CurveSettings _curveSettings;
 
+    /// <summary>
+    /// Starts from the endpoint when it holds one, else from the end of a picked curve, and builds
+    /// the tangent curve to the point then picked; false when a pick is cancelled or gives no curve.
+    /// </summary>
+    public bool AllowSelection(CurveEndpoint endpoint)
+    {
+        _curveEndpoint = endpoint;
+        var (startPoint, direction) = endpoint?.GetEndPoint() != null
+            ? (endpoint.GetEndPoint(), endpoint.GetEndTangent())
+            : GetFirstCurvePointAndDirection();
+        if (startPoint is null || direction is null)
+            return false;
+        XYZ pickedPoint = GetPoint(startPoint, direction);
+        if (pickedPoint is null)
+            return false;
+        var settings = (_pluginHost?.Configure((Document)null, Plugin.Ultimate) as AlignmentPanelViewModel)?.AlignmentToolsViewModel?.CurrentCurveSettings;
+        var curves = new List<Curve>();
+        if (IsArcType())
+        {
+            var arc = new TangentArcBuilder(startPoint, pickedPoint, direction).BuildArc();
+            if (arc != null)
+                curves.AddRange(GetAppropriateSelectionCurve(arc));
+        }
+        else
+        {
+            Curve curve = new ThreePointArcBuilder(startPoint, pickedPoint, direction, settings).CreateArc();
+            if (curve != null)
+            {
+                if (startPoint.DistanceTo(curve.GetEndPoint(0)) >= _document.Application.ShortCurveTolerance)
+                    curves.Add(Line.CreateBound(startPoint, curve.GetEndPoint(0)));
+                curves.Add(curve);
+                if (curve.GetEndPoint(1).DistanceTo(pickedPoint) >= _document.Application.ShortCurveTolerance)
+                    curves.Add(Line.CreateBound(curve.GetEndPoint(1), pickedPoint));
+            }
+        }
+        _resultCurve = curves;
+        _curveSettings = settings;
+        var last = curves.LastOrDefault(x => x.IsBound);
+        if (last is null)
+            return false;
+        // The next segment starts where this one ends.
+        _curveEndpoint = new CurveEndpoint(last);
+        return true;
+    }
+
     private XYZ GetDerivativesOnLineEnd(Curve curve)
     {
         // Tangent directions at both ends, normalized so the unbound lines built from them have
@@ -407,7 +452,7 @@ internal sealed class AlignmentCurveTool : IElementSelectionFilter
         return _resultCurve.Where(x => x.IsBound is true).ToList();
     }
 
-    public CurveEndpoint GetCurveEndpoint()
+    public CurveEndpoint GetEndpoint()
     {
         return _curveEndpoint;
     }

@@ -193,6 +193,14 @@ internal sealed partial class AlignmentPanelViewModel : INotifyPropertyChanged
 
 	public RelayCommand<bool> FinishCommand => new RelayCommand<bool>(this.Finish);
 
+	/// <summary>
+	/// Finalizing succeeds while a curve is being drawn or modified, i.e. not in plain selection.
+	/// </summary>
+	private bool IsFinalizedSuccesfully()
+	{
+		return !this._eventManager.GetModifyMode().Equals(ModifyMode.CurveSelection);
+	}
+
 	public void FinishEditing(bool close, bool select)
 	{
 		// A non-closing finish only goes ahead when finalizing succeeded; on failure it skips

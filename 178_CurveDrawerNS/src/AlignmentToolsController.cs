@@ -192,6 +192,13 @@ internal sealed class AlignmentToolsController {
         selectedElements = selection;
         RebuildCurves(null, null);
     }
+    /// <summary>
+    /// The panel of the plugin may close when no control points wait to be applied.
+    /// </summary>
+    public bool CanClose(Plugin plugin) {
+        return !plugin.Equals(CurrentPlugin) || !(controlPoints?.Any() ?? false);
+    }
+
     public void OnCurveTypeChanged(EnvCurveType curveType) {
         if (!alignmentToolsView.Plugin.Equals(Plugin.AlignmentTools))
             return;
@@ -232,7 +239,7 @@ internal sealed class AlignmentToolsController {
                     return;
                 }
 
-                var envCurveElements = directShapeManager?.GetAllCurves() ??
+                var envCurveElements = directShapeManager?.GetAllElements() ??
                                        new List<EnvCurveElement>();
 
                 if (curveList?.Any() ?? false)
@@ -542,7 +549,7 @@ internal sealed class AlignmentToolsController {
             transaction.Start(StringCache.Get(1629211955));
         List<Line> lines = CreateChainLines(selectedChain);
         var elements =
-            directShapeManager?.UpdateShape()
+            directShapeManager?.GetAllElements()
                 .Where(IsInSelectedChain)
                 .Where(c => c?.DirectShape?.IsValidObject ?? false)
                 .ToList();
@@ -557,12 +564,12 @@ internal sealed class AlignmentToolsController {
                 elements.Select(c => c.Id).ToList());
             selectedChain?.Elements?.Clear();
             foreach (var line in lines) {
-                var created = directShapeManager?.UpdateShape((Curve) line);
+                var created = directShapeManager?.CreateElement((Curve) line);
                 if (!(created?.DirectShape?.IsValidObject ?? false))
                     continue;
 
                 EnvCurveElement item =
-                    directShapeManager?.UpdateShape(created.Id);
+                    directShapeManager?.GetElement(created.Id);
                 if (item == null)
                     continue;
                 selectedChain.Elements.Add(item);
@@ -636,7 +643,7 @@ internal sealed class AlignmentToolsController {
             return;
         controlPoints?.AddRange(draftStates);
         // Null curves are dropped before the guide preview is drawn.
-        List<Curve> curves = controlPoints.SelectMany(c => c.Curves).ToList();
+        List<Curve> curves = controlPoints.SelectMany(c => c.curves).ToList();
         curves = curves.Where(c => c != null).ToList();
         guidePreview?.Regenerate(curves, null);
     }
@@ -720,7 +727,7 @@ internal sealed class AlignmentToolsController {
         ClearAllPreviews();
 
         chains = summary.items.Select(c => c.Clone()).ToList();
-        var lineList = directShapeManager?.UpdateShape()
+        var lineList = directShapeManager?.GetAllElements()
             .Where(c => c?.DirectShape != null)
             .ToList();
 
@@ -735,7 +742,7 @@ internal sealed class AlignmentToolsController {
         foreach (var chain in chains) {
             lines = CreateChainLines(chain);
             foreach (var line in lines) {
-                var element = directShapeManager?.UpdateShape((Curve) line);
+                var element = directShapeManager?.CreateElement((Curve) line);
                 if (!(element?.DirectShape?.IsValidObject ?? false))
                     continue;
 

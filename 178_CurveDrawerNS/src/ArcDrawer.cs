@@ -39,7 +39,7 @@ internal sealed class ArcDrawer : CurveDimensionGraphic
     {
         try
         {
-            var matrixedPoint = MatrixedPoint(transform, origin);
+            var matrixedPoint = GetPoints(transform, origin);
             // Arc radius grows with the view scale, so at scale 0.5 the arc has radius 50 in
             // transformed coordinates.
             var e = 100 * scale;
@@ -117,7 +117,7 @@ internal sealed class ArcDrawer : CurveDimensionGraphic
         var arc = geometries.OfType<Arc>().FirstOrDefault();
         if (arc == null)
             return;
-        var matrixedPoint = MatrixedPoint(transform, origin);
+        var matrixedPoint = GetPoints(transform, origin);
 
         // The label sits at the arc midpoint, pushed RowOffset beyond the arc radius along the
         // bisector.
@@ -137,7 +137,7 @@ internal sealed class ArcDrawer : CurveDimensionGraphic
             rotation -= Math.PI;
             toPoint -= 20 * dir * scale;
         }
-        MatrixedPoint(toPoint);
+        Invoke(toPoint);
         TextLabel.TextInfo = new HelixToolkit.Wpf.SharpDX.TextInfo(value, toPoint.ToVector3())
         {
             Angle = (float)rotation,

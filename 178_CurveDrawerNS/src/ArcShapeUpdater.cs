@@ -13,6 +13,14 @@ internal sealed class ArcShapeUpdater : DirectShapeUpdateBase
     private Document? _doc;
     private readonly ChangeNotifier _changeNotifier;
 
+    public ArcShapeUpdater()
+    {
+        _elementSplitter = ServiceLocator.Get<IElementSplitter>();
+        _directShapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        _toolConfigurator = ServiceLocator.Get<IToolConfigurator>();
+        _changeNotifier = ServiceLocator.Get<ChangeNotifier>();
+    }
+
     /// <summary>
     /// Reshapes the arc to the given radius inside one transaction, then notifies listeners and
     /// reconfigures the tool only after commit.

@@ -86,7 +86,7 @@ class CursorStillDetector : IAsyncRunner
     {
         cursorStopped -= callback;
     }
-    public void Pause()
+    public void Stop()
     {
         isEnabled = false;
     }

@@ -190,7 +190,7 @@ internal static class CurveBuilder
 				new InscribedCreationOptions(inscribedData.SpiralType, inscribedData.Radius, 
 					                            inscribedData.SpiralLengthIn, inscribedData.SpiralLengthOut));
 
-			var revitCurveCollection = curves.Where(x => x != null).Select(x => x.ToCurve()).ToList();
+			var revitCurveCollection = curves.Where(x => x != null).Select(x => x.ToRevitCurve()).ToList();
 			// A single piece gives no composite curve, so null is returned.
 			if (revitCurveCollection.Count > 1) return CreateVariousCurveByCurveCollection(revitCurveCollection);
 		}

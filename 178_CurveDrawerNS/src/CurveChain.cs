@@ -59,6 +59,55 @@ internal sealed partial class CurveChain
 
     #endregion
 
+    #region Initialization
+
+    /// <summary>
+    /// One segment per point of the chain: the start of the first curve and the end of each curve,
+    /// in order; a segment's own curve is built later from its neighbours.
+    /// </summary>
+    private void InitializeSegments()
+    {
+        var curves = TrajectoryCurves.Select(x => x.Curve).Where(x => x != null).ToList();
+        Segments = new List<CurveDrawingState>();
+        if (!curves.Any())
+            return;
+        Segments.Add(new CurveDrawingState(curves.First().GetEndPoint(0)));
+        foreach (var curve in curves)
+            Segments.Add(new CurveDrawingState(curve.GetEndPoint(1)));
+    }
+
+    /// <summary>
+    /// Each segment gets two vertex points at its origin, the ends of its curve-to-be; the chain's
+    /// vertex points are all of them, numbered by station along the chain.
+    /// </summary>
+    private void InitializeVertices()
+    {
+        VertexPoints = new List<VertexPoint>();
+        double station = 0;
+        XYZ previous = null;
+        foreach (var segment in Segments)
+        {
+            var origin = segment.GetOrigin();
+            if (previous != null)
+                station += previous.DistanceTo(origin);
+            previous = origin;
+            var points = new List<VertexPoint> { new VertexPoint(origin) { Station = station }, new VertexPoint(origin) { Station = station } };
+            segment.SetVertexPoints(points);
+            VertexPoints.AddRange(points);
+        }
+    }
+
+    /// <summary>
+    /// Moves each segment's marker to its origin and curve.
+    /// </summary>
+    private void Refresh()
+    {
+        foreach (var segment in Segments)
+            segment.GetPlane()?.ShowMarkerAt(segment.GetOrigin(), segment.GetCurve());
+    }
+
+    #endregion
+
     #region Public Methods
 
     public double GetLength()
@@ -126,7 +175,7 @@ internal sealed partial class CurveChain
                     item.GetVertexPoints().ForEach(x =>
                     {
                         var pos = x.Position;
-                        x.SetPositionXYZ(pos.X, pos.Y, GetLength());
+                        x.SetPosition(new XYZ(pos.X, pos.Y, GetLength()));
                     });
 
                     var midHeight = (item.GetVertexPoints().First().Position.Z + item.GetVertexPoints().Last().Position.Z) / 2;
@@ -173,7 +222,7 @@ internal sealed partial class CurveChain
         CurveChain trajectoryData = new CurveChain();
 
         trajectoryData.SetLength(GetLength());
-        trajectoryData.Segments = Segments.Select(x => x.Clone()).ToList();
+        trajectoryData.Segments = Segments.Select(x => x.Duplicate()).ToList();
         trajectoryData.VertexPoints = VertexPoints.Select(x => x.Clone()).ToList();
         trajectoryData.TrajectoryCurves = TrajectoryCurves.Select(x => x.Clone()).ToList();
 

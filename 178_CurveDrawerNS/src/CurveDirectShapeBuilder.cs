@@ -20,7 +20,7 @@ internal sealed class CurveDirectShapeBuilder : IGeometryShapeBuilder
 		// Preview is drawn before the geometry is assigned, so it shows even if the element turns
 		// out invalid.
 		this.DrawPreview(geometry.OfType<global::Autodesk.Revit.DB.Curve>().ToList());
-		global::Autodesk.Revit.DB.ElementId elementId = this.geometryAssigner.AssignGeometry(geometry);
+		global::Autodesk.Revit.DB.ElementId elementId = this.geometryAssigner.BuildShape(geometry);
 		global::Autodesk.Revit.DB.Element element = document.GetElement(elementId);
 		global::Autodesk.Revit.DB.Element result;
 		// A missing or deleted element gives null and is not registered with the filter factory.

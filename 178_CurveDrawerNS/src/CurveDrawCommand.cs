@@ -175,7 +175,7 @@ internal sealed partial class CurveDrawCommand : IReferenceConsumer
             tx.Start("Temporarily move room to reference point");
             foreach (var element in elements)
             {
-                _lineDrawer.GetMesh(element as DirectShape);
+                _lineDrawer.Draw(element as DirectShape);
             }
 
             tx.Commit();

@@ -266,7 +266,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
     _drawingContextServer.Render(_uiApplication);
     _elementProcessor.Process(uiApplication);
     MainInit();
-    _directContextVisualiser.Initialize(_uiApplication);
+    _directContextVisualiser.Visualise(_uiApplication);
   }
 
   private void MainInit()
@@ -779,7 +779,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
         _localizedStrings.Reset();
         _referenceExecutor.Execute(new Action(_localizedStrings.Clear));
         _referenceExecutor.Execute(new Action<bool>(_localizedStrings.Load));
-        _referenceExecutor.AddReleaseHandler(StopInfo);
+        _referenceExecutor.OnComplete(StopInfo);
 
         _references = _elementReferenceManager.Configure(previousReferences, true);
 
@@ -926,7 +926,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
     // Distance is then measured as seen on screen rather than along the depth of the view.
     var ddd = Plane.CreateByNormalAndOrigin(viewPlane.ViewDirection, viewPlane.Origin);
     var geo = new CurvePlanarizer.PlaneFrame(ddd).ProjectToPlane(intersectionPoint);
-    var curves = refences.Select(_directShapeManager.GetCurve).ToList();
+    var curves = refences.Select(_directShapeManager.FindCurve).ToList();
     var cws = _curveProjector.ProjectCurves(curves, ddd).Where(c => c != null).ToList();
     // The hit tolerance is 30 screen pixels converted to model units by the current pixel scale.
     // If GetPixelScale yields no value, the pattern test fails and every projected curve counts as

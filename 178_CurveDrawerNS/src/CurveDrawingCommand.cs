@@ -73,6 +73,14 @@ internal sealed partial class CurveDrawingCommand : IReferenceConsumer
         }
     }
 
+    /// <summary>
+    /// The key lets the pick take elements by a rectangle (block selection).
+    /// </summary>
+    private void AllowBlockSelectionInRevit()
+    {
+        _referenceObjectSelector.Configure(true);
+    }
+
     private IList<Element> GetConvertedElementsFromSelectedObjects()
     {
         List<Element> convertedElements = _referenceObjectSelector
@@ -111,7 +119,7 @@ internal sealed partial class CurveDrawingCommand : IReferenceConsumer
 
     private EnvCurveElement CreateCurvesForReference(Reference reference)
     {
-        var createdElement = _directShapeManager.FindCurve(reference);
+        var createdElement = _directShapeManager.FindElement(reference);
         return createdElement;
     }
 }

@@ -55,7 +55,7 @@ internal sealed class CurveDrawingController : ICurveTypeSetter
         {
             // The endpoint is kept only when the host reports it configured; otherwise it starts
             // empty.
-            _curveEndpoint = _pluginHost.GetOffsetValue() ? creator.GetEndpoint() : CurveEndpoint.CreateEmpty();
+            _curveEndpoint = _pluginHost.IsChainActive() ? creator.GetEndpoint() : CurveEndpoint.CreateEmpty();
         }
 
         if (!mutipleCurveInTool)
@@ -72,7 +72,7 @@ internal sealed class CurveDrawingController : ICurveTypeSetter
                 // Highlighting needs an existing controller whose current plugin is AlignmentTools
                 // and a configured host.
                 var needsCurveHighlight = AlignmentToolsController.Instance?.CurrentPlugin.Equals(Plugin.AlignmentTools) == true
-                                          && _pluginHost.GetOffsetValue();
+                                          && _pluginHost.IsChainActive();
                 if (needsCurveHighlight)
                     HighlightCurve(creator, createdElements);
             }

@@ -79,7 +79,7 @@ internal sealed partial class CurveDrawingController2 : IReferenceExecutor
         return _references;
     }
 
-    public void AddReleaseHandler(Action handler)
+    public void OnComplete(Action handler)
     {
         _shapeReleased += handler;
     }
@@ -348,6 +348,17 @@ internal sealed partial class CurveDrawingController2 : IReferenceExecutor
         // True when splitting the element yields no exits or no entries.
         var isInvalid = exits.Count == 0 || entries.Count == 0;
         return isInvalid;
+    }
+
+    /// <summary>
+    /// The type shared by all the curves; curves of several supported types are Common, and one
+    /// unsupported curve makes the selection Undefined.
+    /// </summary>
+    private EnvCurveType GetLineType(IList<Curve> curves)
+    {
+        var types = curves.Select(GetLineType).Distinct().ToList();
+        if (!types.Any() || types.Contains(EnvCurveType.Undefined)) return EnvCurveType.Undefined;
+        return types.Count == 1 ? types[0] : EnvCurveType.Common;
     }
 
     private EnvCurveType GetLineType(Curve curve)

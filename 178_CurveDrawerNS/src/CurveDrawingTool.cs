@@ -175,7 +175,7 @@ internal sealed partial class CurveDrawingTool : IElementSelectionFilter
             return curve_Original;
         Line line_Unbound = Line.CreateUnbound(curve_Original.Origin, curve_Original.Direction);
         Line previous_Unbound = Line.CreateUnbound(previousLine.Origin, previousLine.Direction);
-        XYZ inter = CurveIntersector.Intersect(line_Unbound, previous_Unbound).FirstOrDefault();
+        XYZ inter = CurveIntersector.GetIntersections(line_Unbound, previous_Unbound).FirstOrDefault();
         if (inter == null)
             return curve_Original;
         // A segment under 1 mm would be degenerate, so null marks the line as unusable.
@@ -331,24 +331,24 @@ internal sealed partial class CurveDrawingTool : IElementSelectionFilter
 
     #region IPointCreator
 
-    public IList<Curve> ReadCurves()
+    public IList<Curve> GetCurves()
     {
         // The fillet arc comes before the line; either may be null and is then left out.
         IList<Curve> availableCurves = new List<Curve> { offsetCurve, lineWS }.Where(c => c != null).ToList();
         return availableCurves;
     }
 
-    public CurveEndpoint ReadPointExtended()
+    public CurveEndpoint GetEndpoint()
     {
         return curveEndpoint;
     }
 
-    public CurveTypeCapabilities ReadDetailsOfCurveCreation()
+    public CurveTypeCapabilities GetCapabilities()
     {
         return new CurveTypeCapabilities(EnvCurveType.Line);
     }
 
-    public CurveSettings ReadCurveSettings()
+    public CurveSettings GetCurveSettings()
     {
         return null;
     }

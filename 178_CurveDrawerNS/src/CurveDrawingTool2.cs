@@ -113,6 +113,28 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
         return true ;
     }
 
+    /// <summary>
+    /// Picks the second point while a preview follows the cursor from the base point; null when the
+    /// pick is cancelled. A set offset moves the picked point along the previewed line.
+    /// </summary>
+    private XYZ GetpickedPointCurveHoz( XYZ basePoint , Element referenceElement ) {
+        CurveShape curveShape = ServiceLocator.Get<CurveDrawerFactory>().Create( _uiApplication , EnvCurveType.InscribedCurve ) ;
+        Transform transform = _viewProjector.Project8() ;
+        Action<System.Drawing.Point> onMouseMove = point => UpdatePreview( point , curveShape , basePoint , transform , referenceElement ) ;
+        try {
+            _mouseHookService.Activate() ;
+            _mouseHookService.PointChanged += onMouseMove ;
+            curveShape.Activate() ;
+            XYZ picked = PickPointMouse() ;
+            if ( picked == null ) { return null ; }
+            return GetOffsetPoint( curveShape , picked ) ?? picked ;
+        } finally {
+            _mouseHookService.PointChanged -= onMouseMove ;
+            _mouseHookService.Deactivate() ;
+            curveShape.Deactivate() ;
+        }
+    }
+
     private Element GetCurveReferenceElement( CurveEndpoint curveOffset ) {
         Element curveReferenceElement = null ;
         // A reference element is passed on only when referencing is enabled; otherwise null is
@@ -302,7 +324,7 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
     /// Get the Remote <see cref="Autodesk.Revit.DB.Curve"/>.
     /// </summary>
     /// <returns></returns>
-    public IList<Curve> CreateCurveRequest() {
+    public IList<Curve> GetCurves() {
         return new Curve[] { _remoteLine }.Where( x => x != null ).ToList() ;
     }
 
@@ -310,7 +332,7 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
         return _curveEndpoint ;
     }
 
-    public CurveTypeCapabilities GetCurveTypeCapabilities() {
+    public CurveTypeCapabilities GetCapabilities() {
         return new CurveTypeCapabilities( EnvCurveType.InscribedCurve ) ;
     }
 

@@ -150,7 +150,7 @@ internal class CurveDrawingTool3
 		// Non-direct-shape elements are dropped here but not from curves, so shapes and curves can
 		// differ in length; newCurves is indexed by shape position.
 		List<DirectShape> shapes = references.Select( document.GetElement ).OfType<DirectShape>().ToList();
-		List<Curve> curves = references.Select( directShapeManager.GetCurve ).ToList();
+		List<Curve> curves = references.Select( directShapeManager.FindCurve ).ToList();
 
 		Transform transform = viewProjector.Project8();
 
@@ -216,12 +216,12 @@ internal class CurveDrawingTool3
 			{
 				drawer.ApplyToUi();
 				drawer.AddModelChanged( localizedStrings.Clear );
-				drawer.AddModelAdded( localizedStrings.Load );
+				drawer.AddModelAdded( new Action<bool>( localizedStrings.Load ) );
 				drawer.AddModelChanged( mouseHookService.Release );
 				drawer.AddModelAdded( mouseHookService.Update );
 				drawer.AddModelAdded( OnDrawerToggled );
 				drawer.AddModelChanged( toggleState.Refresh );
-				drawer.AddModelAdded( toggleState.SetEnabled );
+				drawer.AddModelAdded( new Action<bool>( toggleState.SetEnabled ) );
 			}
 
 			localizedStrings.Reset();
@@ -259,7 +259,7 @@ internal class CurveDrawingTool3
 		{
 			toggleState.SetEnabled();
 			drawer.RemoveModelChanged( toggleState.Refresh );
-			drawer.RemoveModelAdded( toggleState.SetEnabled );
+			drawer.RemoveModelAdded( new Action<bool>( toggleState.SetEnabled ) );
 			mouseHookService.PointChanged -=  moveHandler ;
 			mouseHookService.Release();
 			localizedStrings.Clear();

@@ -291,7 +291,7 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
             Plane plane = Plane.CreateByNormalAndOrigin(planeNormal, XYZ.Zero);
             Arc arc = Arc.Create(stp, attachRadiusNotOffsetting, 0.0, Math.PI * 2.0, plane.XVec, plane.YVec);
             Arc arc_2 = Arc.Create(sup, attachRadiusNotOffsetting, 0.0, Math.PI * 2.0, plane.XVec, plane.YVec);
-            var arcIntersections = CurveIntersector.Intersect(arc, arc_2);
+            var arcIntersections = CurveIntersector.GetIntersections(arc, arc_2);
             if (!arcIntersections.Any())
                 return null;
             var arcs = new List<Arc>();
@@ -507,7 +507,7 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
         return new List<Curve> { curve };
     }
 
-    public CurveEndpoint GetCurveEndpoint()
+    public CurveEndpoint GetEndpoint()
     {
         return curveEndpoint;
     }

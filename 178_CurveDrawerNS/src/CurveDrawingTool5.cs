@@ -254,7 +254,7 @@ internal sealed class CurveDrawingTool5 : IElementSelectionFilter
         return new CurveTypeCapabilities(EnvCurveType.ArcByTangent);
     }
 
-    public CurveSettings GetSettings()
+    public CurveSettings GetCurveSettings()
     {
         return null;
     }

@@ -24,7 +24,7 @@ internal sealed class CurveElementLocator : IElementSplitter
     {
         var elements = curveElements
             .Where(e => hascurve(e.OriginalCurve, ephasisPoint))
-            .Select(e => _document.GetElement(e.ElementId))
+            .Select(e => _document.GetElement(e.Id))
             .ToList();
         return elements;
     }

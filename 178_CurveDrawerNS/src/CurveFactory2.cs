@@ -30,4 +30,23 @@ sealed partial class CurveFactory2
 
         return null;
     }
+
+    /// <summary>
+    /// An open Hermite spline through the points.
+    /// </summary>
+    private Curve CreateHermite()
+    {
+        return HermiteSpline.Create(points, false);
+    }
+
+    /// <summary>
+    /// A NURBS curve with the points as its control points, all of weight 1.
+    /// </summary>
+    private Curve CreateNurbs()
+    {
+        var weights = new List<double>();
+        foreach (var point in points)
+            weights.Add(1.0);
+        return NurbSpline.CreateCurve(points, weights);
+    }
 }

@@ -385,7 +385,7 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
         }
     }
 
-    public IList<Curve> GetResultCurves()
+    public IList<Curve> GetCurves()
     {
         return new List<Curve>() { _curve };
     }
@@ -400,7 +400,7 @@ internal sealed class CurveFilletCommand : IElementSelectionFilter
         return new CurveTypeCapabilities(EnvCurveType.LineFillet);
     }
 
-    public CurveSettings GetSettings()
+    public CurveSettings GetCurveSettings()
     {
         return null;
     }

@@ -119,7 +119,7 @@ internal sealed class CurveGeometryBuilder : IGeometryBuilder
         IList<XYZ> tessellation = curve.Tessellate();
         try
         {
-            var spline = HermiteSpline.Create(tessellation, persist: false);
+            var spline = HermiteSpline.Create(tessellation, false);
             return spline;
         }
         catch

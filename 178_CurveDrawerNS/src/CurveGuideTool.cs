@@ -47,11 +47,11 @@ internal sealed class CurveGuideTool : CurveShape
         // A missing view scale counts as 1, so sampling density and extension length fall back to
         // unscaled values.
         double viewScale = Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1d);
-        IList<Curve> curves = offsetter.Resample
+        IList<Curve> curves = offsetter.Sample
         (
             newIntermediatesExposed,
             viewScale * DetailLevel,
-            GetTool().GetItems().Select(billboard => billboard.GetState()).Where(xyz => xyz != null).ToList()
+            GetTool().GetItems().Select(billboard => billboard.GetCenterPoint()).Where(xyz => xyz != null).ToList()
         );
 
         HelixToolkit.Wpf.SharpDX.Geometry3D geometry = UseScaledGeometry

@@ -18,6 +18,24 @@ internal static class CurveJoiner
     /// Moves at most one element from source to result per call and returns whether one moved. A
     /// null or empty result returns false.
     /// </summary>
+    /// <summary>
+    /// Splits the elements into chains: each chain starts from the first element left and takes
+    /// elements one at a time while one joins its ends (within minDistance, 0.001 when null).
+    /// </summary>
+    public static IEnumerable<IList<EnvCurveElement>> EnumerateChains(IList<EnvCurveElement> source, double? minDistance)
+    {
+        var rest = source.ToList();
+        while (rest.Any())
+        {
+            IList<EnvCurveElement> chain = new List<EnvCurveElement> { rest[0] };
+            rest.RemoveAt(0);
+            while (TryJoinEnvCurves(rest, chain, minDistance ?? defaultMinDistance))
+            {
+            }
+            yield return chain;
+        }
+    }
+
     public static bool TryJoinEnvCurves(IList<EnvCurveElement> source, IList<EnvCurveElement> result, double minDistance)
     {
         if (!result?.Any() ?? true)
@@ -147,7 +165,7 @@ internal static class CurveJoiner
         Line unboundLine = Line.CreateUnbound(curve.GetEndPoint(0), startOrient);
         Line unboundLineOther = Line.CreateUnbound(curve.GetEndPoint(1), endOrient.Negate());
 
-        XYZ firstLocation = CurveIntersector.Intersect(unboundLine, unboundLineOther).FirstOrDefault();
+        XYZ firstLocation = CurveIntersector.GetIntersections(unboundLine, unboundLineOther).FirstOrDefault();
         return firstLocation;
     }
 

@@ -163,7 +163,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         }
 
         using var transaction = new Transaction(_document);
-        transaction.Start(MultiLangKey.Modify.Translate());
+        transaction.Start(CurveDrawerNS.Langs.MultiLang.GetMsg(MultiLangKey.Modify));
 
         // All three steps run inside one transaction. Listeners are notified only after the
         // commit, so they never see half-applied geometry.
@@ -266,7 +266,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         }
 
         using var transaction = new Transaction(_document);
-        transaction.Start(MultiLangKey.Modify.Translate());
+        transaction.Start(CurveDrawerNS.Langs.MultiLang.GetMsg(MultiLangKey.Modify));
 
         var created = offsetCurves.Select(a => _directShapeManager.CreateElement(a)).ToList();
 
@@ -294,7 +294,7 @@ internal sealed class CurveOffsetController : IReferenceConsumer
         var messages = new List<CurvesChangedArgs>();
 
         using var transaction = new Transaction(_document);
-        transaction.Start(MultiLangKey.Modify.Translate());
+        transaction.Start(CurveDrawerNS.Langs.MultiLang.GetMsg(MultiLangKey.Modify));
 
         if (_pluginHost.IsActive())
         {

@@ -41,7 +41,7 @@ sealed class CurveOverlay : CurveShape
             this.CurveModel?.Geometry?.ClearAllGeometryData();
         }
         var scale = this.Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1);
-        var resampled = this.offsetter.Resample(curveOnFace, scale * this.DetailLevel, this.GetTool().GetItems().Select(x => x.GetPT()).Where(x => x != null).ToList());
+        var resampled = this.offsetter.Sample(curveOnFace, scale * this.DetailLevel, this.GetTool().GetItems().Select(x => x.GetCenterPoint()).Where(x => x != null).ToList());
         var geo = this.Builder.BuildGeometry(resampled, GeometryKind.Point, this.Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1));
         this.CurveModel.Geometry = geo;
         this.CurveModel.Color = this.color;

@@ -188,7 +188,7 @@ internal sealed class CurvePickCommand : IElementSelectionFilter
     /// </summary>
     private int FindIndexOfClosestPointExceptCurr()
     {
-        IList<Curve> currSnap = envLinesPicker.Register();
+        IList<Curve> currSnap = envLinesPicker.GetFinalCurves();
         bool nothingDrawn = currSnap == null || !currSnap.Any();
         if (nothingDrawn) return 0;
 
@@ -228,7 +228,7 @@ internal sealed class CurvePickCommand : IElementSelectionFilter
         return returnVal;
     }
 
-    public IList<Curve> GetDrawn()
+    public IList<Curve> GetCurves()
     {
         return drawn;
     }
@@ -238,7 +238,7 @@ internal sealed class CurvePickCommand : IElementSelectionFilter
         return CurveEndpoint.CreateEmpty();
     }
 
-    public CurveTypeCapabilities GetEnvCurveType()
+    public CurveTypeCapabilities GetCapabilities()
     {
         return new CurveTypeCapabilities(EnvCurveType.FromReference);
     }

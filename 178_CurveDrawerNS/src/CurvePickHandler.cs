@@ -94,7 +94,7 @@ internal sealed class CurvePickHandler : IElementReferenceManager
         }
         finally
         {
-            (_boundingBoxHeight, _curveModifyOptions) = _referenceExecutor.GetReferences();
+            (_boundingBoxHeight, _curveModifyOptions) = _referenceExecutor.GetDiameterAndPlacement();
             _sample = _referenceExecutor.GetSelectedPoint();
             _drawOptions = _referenceExecutor.GetSelectedOption();
             // This has to come after the three reads above, because clearing first would discard
@@ -147,6 +147,16 @@ internal sealed class CurvePickHandler : IElementReferenceManager
     public void Configure(bool value)
     {
         WizardPickObjectOptions.SwitchToRectangleSelection = value;
+    }
+
+    public void Configure(Action<IList<EnvCurveElement>> handler)
+    {
+        EditingCurvesChanged += handler;
+    }
+
+    public void SubscribeElements(Action<IList<EnvCurveElement>> handler)
+    {
+        EditingCurvesChanged -= handler;
     }
 
     public void Configure(CurveDrawerManagerOptions options)

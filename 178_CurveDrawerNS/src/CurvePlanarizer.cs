@@ -13,7 +13,7 @@ internal sealed class CurvePlanarizer : ICurveProjector
     /// <param name="curves">A list of Curve objects that need to be projected onto a plane.</param>
     /// <param name="plane">The Plane onto which the Curve objects should be projected.</param>
     /// <returns>A projected list of Curve objects.</returns>
-    public IList<Curve> Project(IList<Curve> curves, Plane plane)
+    public IList<Curve> ProjectCurves(IList<Curve> curves, Plane plane)
     {
         var frame = new PlaneFrame(plane);
 

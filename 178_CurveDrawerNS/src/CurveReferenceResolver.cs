@@ -38,7 +38,7 @@ internal sealed class CurveReferenceResolver : IReferenceAligner
             return references.ToList();
         // Keeps only open bound curves that have an endpoint at the point. Indices map the
         // remaining curves back to their references.
-        List<Curve> curves = references.Select(directShapeManager.GetCurve).ToList();
+        List<Curve> curves = references.Select(directShapeManager.FindCurve).ToList();
         List<Curve> touchingCurves = curves.Where(IsOpenBoundCurve).Where(c => HasEndPointAt(c, point)).ToList();
         // IndexOf returns the first equal curve, so duplicate curves map to the same reference.
         List<int> indices = touchingCurves.Select(c => curves.IndexOf(c)).ToList();

@@ -18,6 +18,18 @@ internal sealed partial class CurveResolver : ICurveResolver
     {
     }
     /// <summary>
+    /// Takes the application's active document and starts an empty cache.
+    /// </summary>
+    public void Resolve(UIApplication uiApplication)
+    {
+        this.uiApplication = uiApplication;
+        uiDocument = uiApplication.ActiveUIDocument;
+        document = uiDocument.Document;
+        curveCache = new Dictionary<String, IList<Curve>>();
+        curveProjector = ServiceLocator.Get<ICurveProjector>();
+        curveTransformer = ServiceLocator.Get<ICurveTransformer>();
+    }
+    /// <summary>
     /// Results are cached per reference, so a reference picked again returns the curves computed
     /// the first time, even if the active work plane has changed since.
     /// </summary>
@@ -129,7 +141,7 @@ internal sealed partial class CurveResolver : ICurveResolver
     }
     private IList<Curve> ProjectCurves(IList<Curve> curves, Plane plane)
     {
-        IList<Curve> result = curveProjector.Project(curves, plane);
+        IList<Curve> result = curveProjector.ProjectCurves(curves, plane);
         return result;
     }
     /// <summary>
@@ -232,6 +244,14 @@ internal sealed partial class CurveResolver : ICurveResolver
         public FacingFilter()
         {
         }
+        /// <summary>
+        /// A triangle faces the plane when its normal points the same way as the plane's (or is
+        /// degenerate, a zero vector).
+        /// </summary>
+        public Boolean Matches(XYZ normal)
+        {
+            return normal.IsZeroLength() || normal.DotProduct(Normal) >= 0;
+        }
     }
     [Serializable]
     private sealed partial class SelectorCache
@@ -241,12 +261,20 @@ internal sealed partial class CurveResolver : ICurveResolver
         public SelectorCache()
         {
         }
+        public IEnumerable<Curve> GetCurves(CurveLoop loop)
+        {
+            return loop;
+        }
     }
     private sealed partial class LinkTransformHolder
     {
         public Transform Transform;
         public LinkTransformHolder()
         {
+        }
+        public Curve TransformCurve(Curve curve)
+        {
+            return curve.CreateTransformed(Transform);
         }
     }
 }

@@ -14,7 +14,7 @@ internal sealed class CurveSetExtractor : ICurveChainBuilder
         _resolver = resolver;
     }
 
-    public IList<IList<Curve>> GetCurvesLoops(Document doc, Reference refer, bool clearUp)
+    public IList<IList<Curve>> BuildChains(Document doc, Reference refer, bool clearUp)
     {
         // Transform, inner reference and document are all resolved from the host document first;
         // for a link they point into the linked model.

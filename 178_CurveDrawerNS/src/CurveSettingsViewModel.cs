@@ -102,5 +102,13 @@ internal sealed partial class CurveSettingsViewModel : global::System.ComponentM
 		public static readonly AssociatedCurveTypeFilterCache Instance = new AssociatedCurveTypeFilterCache();
 
 		public static global::System.Func<global::CurveDrawerNS.Entities.Data.AssociatedCurveTypeItem, bool> CachedFilter;
+
+		/// <summary>
+		/// The types shown in the list are those marked visible.
+		/// </summary>
+		public bool IsIncluded(global::CurveDrawerNS.Entities.Data.AssociatedCurveTypeItem item)
+		{
+			return item.IsVisible;
+		}
 	}
 }

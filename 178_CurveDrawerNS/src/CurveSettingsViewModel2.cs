@@ -127,7 +127,7 @@ internal sealed class CurveSettingsViewModel2 : INotifyPropertyChanged
     ObservableCollection<AssociatedCurveTypeItem> AssociatedCurveTypes_ =
         new ObservableCollection<AssociatedCurveTypeItem>
             (AllAssociatedCurveTypes.CurveTypes
-                                    .Where(x => x.ViewMustBeVisible == Visibility.Visible));
+                                    .Where(x => x.IsVisible));
 
 
     public AssociatedSpiralType SelectedCurveType

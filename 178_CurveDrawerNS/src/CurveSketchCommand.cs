@@ -240,6 +240,43 @@ internal sealed partial class CurveSketchCommand : IReferenceConsumer
         }
     }
 
+    /// <summary>
+    /// Asks for the curves to rotate; a cancelled pick gives an empty list.
+    /// </summary>
+    private IList<Reference> PickReferences()
+    {
+        try
+        {
+            this.localizedStrings.Reset();
+            return this.selection.PickObjects(ObjectType.Element, ServiceLocator.Get<SelectionFilterFactory>().CreateReferenceFilter());
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        {
+            return new List<Reference>();
+        }
+        finally
+        {
+            this.localizedStrings.Clear();
+        }
+    }
+
+    /// <summary>
+    /// The box around all points of the curves.
+    /// </summary>
+    private BoundingBoxXYZ GetBoundingBox(IList<Curve> curves)
+    {
+        var points = curves.SelectMany(c => c.Tessellate()).ToList();
+        if (!points.Any())
+        {
+            return null;
+        }
+        return new BoundingBoxXYZ
+        {
+            Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+            Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z)),
+        };
+    }
+
     private IList<Curve> GetCurves(IList<Reference> references)
     {
         var curves = references.Select(this.ToCurve).ToList();

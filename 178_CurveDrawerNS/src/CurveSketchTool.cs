@@ -267,17 +267,17 @@ internal sealed class CurveSketchTool : IElementSelectionFilter
         return m_curves;
     }
 
-    public CurveEndpoint GetResult()
+    public CurveEndpoint GetEndpoint()
     {
         return m_result;
     }
 
-    public CurveTypeCapabilities GetCurveOptions()
+    public CurveTypeCapabilities GetCapabilities()
     {
         return new CurveTypeCapabilities(curveType);
     }
 
-    public CurveSettings CurveStoreSettings()
+    public CurveSettings GetCurveSettings()
     {
         // There are no settings to store, so callers always get null.
         return null;

@@ -335,5 +335,10 @@ internal sealed partial class CurveSplitTool : IReferenceConsumer
 	private sealed partial class IntersectionPointHolder
 	{
 		public global::Autodesk.Revit.DB.XYZ Point;
+
+		public bool IsAtPoint(global::Autodesk.Revit.DB.XYZ other)
+		{
+			return other.IsAlmostEqualTo(this.Point);
+		}
 	}
 }

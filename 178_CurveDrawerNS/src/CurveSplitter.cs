@@ -9,7 +9,7 @@ namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold glo
 /// </summary>
 internal sealed class CurveSplitter : ICurveSampler
 {
-    public IList<Autodesk.Revit.DB.Curve> SplitCurveByIntersects
+    public IList<Autodesk.Revit.DB.Curve> Sample
         (IList<Autodesk.Revit.DB.Curve> curves, double length, IList<XYZ> intersects)
     {
         // A trim length under 1e-05 returns the input unchanged, without splitting.

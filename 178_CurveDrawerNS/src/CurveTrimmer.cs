@@ -335,6 +335,20 @@ internal sealed partial class CurveTrimmer
         return result;
     }
 
+    /// <summary>
+    /// True when the point lies across the span of the two points (its projection on the line
+    /// through them falls between them); with fewer than two points every point counts.
+    /// </summary>
+    bool IsBetween(XYZ point, IList<XYZ> points)
+    {
+        if (points.Count < 2)
+        {
+            return true;
+        }
+        XYZ span = points[1] - points[0];
+        return (point - points[0]).DotProduct(span) >= 0 && (point - points[1]).DotProduct(span.Negate()) >= 0;
+    }
+
     bool isTempCurve(Curve curve)
     {
         bool result = !curve.IsBound;
@@ -361,7 +375,7 @@ internal sealed partial class CurveTrimmer
             XYZ xDir = (refCurve.GetEndPoint(1) - (XYZ)refCurve.Center).Normalize();
             var upperCurve = Arc.Create(refCurve.Center, refCurve.Radius, 0,
                 2 * Math.PI, xDir, (refCurve.Normal).CrossProduct(xDir).Normalize());
-            List<XYZ> upperIntersections = getRelatedPoints(upperCurve).Where(it => it.IsBetween(points)).ToList();
+            List<XYZ> upperIntersections = getRelatedPoints(upperCurve).Where(it => IsBetween(it, points)).ToList();
             if (!ListHelper.IsNotEmpty(upperIntersections))
             {
                 curve = null;

@@ -17,7 +17,7 @@ internal sealed class CurveTrimmer2 : ICurvePairTrimmer
     {
         var firstUnbound = ToUnbound(first);
         var secondUnbound = ToUnbound(second);
-        var intersections = CurveIntersector.Intersect(firstUnbound, secondUnbound);
+        var intersections = CurveIntersector.GetIntersections(firstUnbound, secondUnbound);
         if (!intersections.Any()) return (null, null);
         // When there are several intersections, the one closest to the second picked point wins,
         // and both curves are trimmed to it.

@@ -17,12 +17,20 @@ internal sealed partial class DirectShapeResizer : DirectShapeUpdateBase
     private readonly IElementSplitter _splitter;
     private readonly ChangeNotifier _notifier;
 
+    public DirectShapeResizer()
+    {
+        this._configurator = ServiceLocator.Get<IToolConfigurator>();
+        this._shapeManager = ServiceLocator.Get<IDirectShapeManager>();
+        this._splitter = ServiceLocator.Get<IElementSplitter>();
+        this._notifier = ServiceLocator.Get<ChangeNotifier>();
+    }
+
     /// <summary>
     /// Resizes one elliptical shape so the chosen radius equals size, then either resizes the
     /// matching other half or trims/extends the single neighbour at each end, all in one
     /// transaction.
     /// </summary>
-    public void ResizeDirectShape(DirectShape shape, double size, CurveModifyOptions options)
+    public void UpdateShape(DirectShape shape, double size, CurveModifyOptions options)
     {
         this._doc = shape.Document;
 
@@ -332,5 +340,21 @@ internal sealed partial class DirectShapeResizer : DirectShapeUpdateBase
     private sealed partial class AnchorContext
     {
         public XYZ AnchorPoint;
+
+        /// <summary>
+        /// Of two end points, the one away from the anchor (the end that stays).
+        /// </summary>
+        public XYZ SelectEndPoint(XYZ first, XYZ second)
+        {
+            return first.DistanceTo(AnchorPoint) >= second.DistanceTo(AnchorPoint) ? first : second;
+        }
+
+        /// <summary>
+        /// Of two end points, the one opposite the anchor.
+        /// </summary>
+        public XYZ SelectOppositeEndPoint(XYZ first, XYZ second)
+        {
+            return SelectEndPoint(first, second);
+        }
     }
 }

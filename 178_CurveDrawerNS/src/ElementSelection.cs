@@ -1,3 +1,4 @@
+using System.Linq;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -35,5 +36,13 @@ internal sealed class ElementSelection
     public IList<ElementId> GetElementIds()
     {
         return this.elementIds;
+    }
+
+    /// <summary>
+    /// True when the selection holds elements and the document still holds every one of them.
+    /// </summary>
+    public bool HasElementsIn(Document document)
+    {
+        return this.elementIds.Any() && this.elementIds.All(id => document.GetElement(id) != null);
     }
 }

@@ -19,9 +19,9 @@ class ElementSelectionResolver : IElementEvaluator
         // The document is stored before analysis because AnalyzeElements reads it from the field.
         SetDocument(doc);
         var selection = AnalyzeElements(elements);
-        // No owner classification means Empty regardless of the check; otherwise axi decides
+        // No owner classification means Empty regardless of the check; otherwise HasElementsIn decides
         // between Accepted and Rejected.
-        return selection.GetOwner().Equals(ClassificationKind.None) ? ElementResult.Empty : selection.axi(doc) ? ElementResult.Accepted : ElementResult.Rejected;
+        return selection.GetOwner().Equals(ClassificationKind.None) ? ElementResult.Empty : selection.HasElementsIn(doc) ? ElementResult.Accepted : ElementResult.Rejected;
     }
     private ElementSelection AnalyzeElements(IList<Element> elements)
     {

@@ -99,11 +99,11 @@ internal sealed class EllipseGuideView : CurveShape
                 effStrokeWidth);
         double effMovPntThickness = Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1.0);
         IList<Curve> movablePntsCrossPatterns = 
-            offsetter.ProduceMovablePntsCrossPatterns(
+            offsetter.Sample(
                 currentCurves,
                 effMovPntThickness * DetailLevel,
                 GetTool().GetItems()
-                    .Select(p => p.Position)
+                    .Select(p => p.GetCenterPoint())
                     .Where(p => p != null)
                     .ToList());
         CurveModel.Geometry = Builder.

@@ -159,12 +159,12 @@ internal sealed partial class GeometryCurveGrouper
     }
 
     /// <summary>
-    /// Whether a candidate belongs to the element: its geometry is one of the element's.
+    /// Whether a candidate compares with the given one: another geometry of the same measure.
     /// </summary>
-    private bool IsComparable(Element element, ReflectionCandidate candidate)
+    private bool IsComparable(ReflectionCandidate element, ReflectionCandidate candidate)
     {
-        var geometry = candidate.GetGeometry();
-        return geometry != null && element.get_Geometry(new Options()).Any(x => ReferenceEquals(x, geometry) || x.Id == geometry.Id);
+        return !ReferenceEquals(candidate.GetGeometry(), element.GetGeometry())
+            && Math.Abs(candidate.GetMeasure() - element.GetMeasure()) < 1e-06;
     }
 
     /// <summary>

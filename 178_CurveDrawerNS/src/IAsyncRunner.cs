@@ -18,6 +18,4 @@ internal interface IAsyncRunner
     /// </summary>
     void Stop();
     void Run(bool value);
-
-    void Pause();
 }

@@ -14,5 +14,4 @@ internal interface ICurveChainBuilder
     /// </summary>
     IList<IList<Curve>> BuildChains(Document document, Reference reference, bool value);
 
-    IList<IList<Curve>> GetCurvesLoops(Document doc, Reference refer, bool clearUp);
 }

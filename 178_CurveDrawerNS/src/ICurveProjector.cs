@@ -14,5 +14,4 @@ internal interface ICurveProjector
     /// </summary>
     IList<Curve> ProjectCurves(IList<Curve> curves, Plane plane);
 
-    IList<Curve> Project(IList<Curve> curves, Plane plane);
 }

@@ -14,5 +14,4 @@ internal interface ICurveSampler
     /// </summary>
     IList<Curve> Sample(IList<Curve> curves, double tolerance, IList<XYZ> points);
 
-    IList<Autodesk.Revit.DB.Curve> SplitCurveByIntersects(IList<Autodesk.Revit.DB.Curve> curves, double length, IList<XYZ> intersects);
 }

@@ -21,12 +21,4 @@ internal interface IDirectContextVisualiser
     /// Returns the render buffer cached for this view.
     /// </summary>
     MultiCachedBuffer Visualise(View view);
-
-    void Initialize(UIApplication uiapp);
-
-    void UpdateCurveInfo(IList<Curve> curves);
-
-    void ignoreViewCache(bool ignore);
-
-    MultiCachedBuffer getBuffer(View currentView);
 }

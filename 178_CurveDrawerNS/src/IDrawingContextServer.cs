@@ -22,7 +22,6 @@ internal interface IDrawingContextServer : IDirectContext3DServer, IExternalServ
     /// </summary>
     bool Render(UIApplication uiApplication);
     void Render();
-    void Reset();
     /// <summary>
     /// Stops drawing; Reset only clears what is shown.
     /// </summary>

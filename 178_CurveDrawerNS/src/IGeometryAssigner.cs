@@ -17,12 +17,12 @@ internal interface IGeometryAssigner
     /// A single geometry object gets its own element.
     /// </summary>
     ElementId AssignGeometry(GeometryObject geometryObject);
+    ElementId BuildShape(IList<GeometryObject> geometryObjects);
     /// <summary>
     /// Replaces the geometry already held by the shape.
     /// </summary>
     void AssignGeometry(DirectShape directShape, IList<GeometryObject> geometry);
 
-    ElementId BuildShape(IList<GeometryObject> geometryObjects);
 
     ElementId CreateShapeFromObject(GeometryObject geometryObject, ElementId categoryId);
 

@@ -33,8 +33,6 @@ internal interface IReferenceExecutor
 
     IList<Reference> GetReferences();
 
-    void AddReleaseHandler(Action handler);
-
     (double? Diameter, CurveModifyOptions Placement) GetDiameterAndPlacement();
 
     void CancelHllGuideCurve();

@@ -15,5 +15,4 @@ internal interface IViewPlaneAligner
     /// </summary>
     void AlignToPlane(View view, Plane plane);
 
-    void Align(View view,Plane plane);
 }

@@ -1,7 +1,11 @@
 namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
 /// <summary>
-/// A class with no members that only implements IEnableState.
+/// The drawing tool's finish check: the earlier drawing tool puts no condition on finishing.
 /// </summary>
 internal sealed class LegacyCurveDrawTool : IEnableState
 {
+    public bool IsEnabled()
+    {
+        return true;
+    }
 }

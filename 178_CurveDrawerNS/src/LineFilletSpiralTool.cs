@@ -143,7 +143,7 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
         var transaction = new Transaction(_document);
         try
         {
-            transaction.Start(ChangesNames.ModifyCurve);
+            transaction.Start(CurveDrawerNS.Langs.MultiLang.GetMsg(CurveDrawerNS.Entities.MultilangManagerNS.MultiLangKey.MsgModifyCurve));
             try
             {
                 var changedCureves = new List<CurvesChangedArgs>();
@@ -270,7 +270,7 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
             return;
         }
         gLine.SetGroupVisible(true);
-        var t = _pluginHost.GetElevation();
+        var t = _pluginHost.GetRadiusValue();
         gLine.Regenerate(inBuild, t);
         _changeNotifier.RaiseCurvesChanged(inBuild);
     }
@@ -375,7 +375,7 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
         return new CurveTypeCapabilities(EnvCurveType.LineFilletSpiral);
     }
 
-    public CurveSettings? GetCurveSettings()
+    public CurveSettings GetCurveSettings()
     {
         return _curveSettings;
     }

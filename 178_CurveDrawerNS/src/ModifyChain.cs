@@ -216,7 +216,7 @@ internal sealed class TrimExtendCommand : IReferenceConsumer
 	/// </summary>
 	private void TrimExtendBoth(Reference selectedLine, Reference boundaryLine)
 	{
-		Curve boundaryCurve = new CurveTrimmer(_doc, selectedLine).TrimToReference(boundaryLine);
+		Curve boundaryCurve = new CurveTrimmer(_doc, _processor.FindCurve(selectedLine)).TrimToReference(boundaryLine);
 		if (boundaryCurve == null) return;
 		Curve selectedCurve = new CurveTrimmer(_doc, boundaryCurve).TrimToReference(selectedLine);
 		if (selectedCurve == null) return;
@@ -246,7 +246,7 @@ internal sealed class TrimExtendCommand : IReferenceConsumer
 	/// </summary>
 	private void TrimExtendOne(Reference selectedLine, Reference boundaryLine)
 	{
-		Curve boundaryCurve = new CurveTrimmer(_doc, selectedLine).TrimToReference(boundaryLine);
+		Curve boundaryCurve = new CurveTrimmer(_doc, _processor.FindCurve(selectedLine)).TrimToReference(boundaryLine);
 		if (boundaryCurve == null) return;
 		using (var tx = new Transaction(_doc))
 		{

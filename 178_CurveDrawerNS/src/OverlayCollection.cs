@@ -38,7 +38,7 @@ internal sealed class OverlayCollection
 
     public IList<HelixToolkit.Wpf.SharpDX.Element3D> GetModels()
     {
-        return _items.Select(value => value.Geometry3d).Cast<HelixToolkit.Wpf.SharpDX.Element3D>().ToList();
+        return _items.Select(value => value.GetModel()).Cast<HelixToolkit.Wpf.SharpDX.Element3D>().ToList();
     }
 
     public void SetModel(HelixToolkit.Wpf.SharpDX.GeometryModel3D geometryModel3D)

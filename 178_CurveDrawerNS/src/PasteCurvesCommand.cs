@@ -132,7 +132,7 @@ sealed partial class PasteCurvesCommand : IReferenceConsumer
         {
             tr.Start("aufsuahfus");
 
-            var envCurves = curvesMatr.Select(x => x.CreateEnvcurve());
+            var envCurves = curvesMatr.Select(x => new EnvCurveElement(_doc, x));
 
             _curveTreeCreator.RaiseCurvesChanged(envCurves.ToList());
 

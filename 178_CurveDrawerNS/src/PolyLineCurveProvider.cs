@@ -31,7 +31,7 @@ internal sealed class PolyLineCurveProvider : ReflectionCandidate
         // Each segment may give null; nulls rank as double.MaxValue so a real intercept always
         // wins when one exists.
         List<XYZ> interception = _source
-            .Select(c => c.InterceptZ(point))
+            .Select(c => InterceptZ(c, point))
             .ToList();
 
         //if intercept wasn't found return null
@@ -40,6 +40,14 @@ internal sealed class PolyLineCurveProvider : ReflectionCandidate
             : interception
                 .Select(pt => (pt, pt?.DistanceTo(point) ?? double.MaxValue))
                 .Aggregate((minCt, ct) => minCt.Item2 < ct.Item2 ? minCt : ct).pt;
+    }
+
+    /// <summary>
+    /// The point of the segment nearest the point; null when the segment gives none.
+    /// </summary>
+    private static XYZ InterceptZ(Curve curve, XYZ point)
+    {
+        return curve.Project(point)?.XYZPoint;
     }
 
     public override IList<Curve> GetCurves()

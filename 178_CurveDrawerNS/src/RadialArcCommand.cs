@@ -67,7 +67,7 @@ sealed class RadialArcCommand : CurveShape
         this.cross3d.SetPoints(firstOrDefault.Center, pcenterOuter);
         double internalScaleFactor = this.Scaler.GetModelUnitsPerPixel().GetValueOrDefault(1);
         // Handle points and the radius-line end are passed to the resampler along with the curves.
-        IList<Curve> resampled = this.offsetter.Sample(curves, internalScaleFactor * this.DetailLevel, this.GetTool().GetItems().Select(x => x.GetPT()).Where(x => x != null).Append(pcenterOuter).ToList());
+        IList<Curve> resampled = this.offsetter.Sample(curves, internalScaleFactor * this.DetailLevel, this.GetTool().GetItems().Select(x => x.GetCenterPoint()).Where(x => x != null).Append(pcenterOuter).ToList());
         this.CurveModel.Geometry = this.Builder.BuildGeometry(resampled, GeometryKind.Point, 1);
         this.ShowSketchedArc(firstOrDefault, internalScaleFactor);
     }

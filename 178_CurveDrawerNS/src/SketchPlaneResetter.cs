@@ -19,7 +19,7 @@ internal sealed partial class SketchPlaneResetter : IViewPlaneAligner
     /// Steps run in this order, each in its own transaction: hide the current plane, swap in the
     /// new plane, then refresh the work plane grid.
     /// </summary>
-    public void Align(View view,Plane plane)
+    public void AlignToPlane(View view,Plane plane)
     {
         PrepareView(view);
         HideWorkPlane(view);

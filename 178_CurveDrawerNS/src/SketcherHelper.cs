@@ -1,3 +1,4 @@
+using Autodesk.Revit.DB;
 using CurveDrawerNS.Entities.MultilangManagerNS;
 using System;
 namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold global classes of the same names
@@ -8,6 +9,35 @@ namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold glo
 internal sealed class AppGuidProvider : IDocumentSetup
 {
 	private readonly Guid _guid = new Guid("B28EFAF0-80C1-4249-B08D-B7DEC5704172");
+	private Document _document;
+
+	/// <summary>
+	/// Gives the current document's active view a work plane of its own: the plane through the
+	/// view's origin, facing the viewer.
+	/// </summary>
+	public void Setup()
+	{
+		if (_document?.ActiveView == null) return;
+		View view = _document.ActiveView;
+		Plane plane = Plane.CreateByNormalAndOrigin(view.ViewDirection, view.Origin);
+		if (_document.IsModifiable)
+		{
+			view.SketchPlane = SketchPlane.Create(_document, plane);
+			return;
+		}
+		using (Transaction transaction = new Transaction(_document, _guid.ToString()))
+		{
+			transaction.Start();
+			view.SketchPlane = SketchPlane.Create(_document, plane);
+			transaction.Commit();
+		}
+	}
+
+	public void Setup(Document document)
+	{
+		_document = document;
+		Setup();
+	}
 }
 
 /// <summary>

@@ -40,7 +40,7 @@ internal sealed class ViewCurveMeshCache : IDirectContextVisualiser
         _viewActivator = viewActivator;
     }
 
-    public void Initialize(UIApplication uiapp)
+    public void Visualise(UIApplication uiapp)
     {
         _uiapp = uiapp;
         // Initialize replaces every dictionary, so any buffers built before a re-initialise are
@@ -52,7 +52,7 @@ internal sealed class ViewCurveMeshCache : IDirectContextVisualiser
         _color = _lineDrawer.ResolveStyle();
     }
 
-    public void UpdateCurveInfo(IList<Curve> curves)
+    public void Visualise(IList<Curve> curves)
     {
         lock (_locker)
         {
@@ -67,12 +67,12 @@ internal sealed class ViewCurveMeshCache : IDirectContextVisualiser
         }
     }
 
-    public void ignoreViewCache(bool ignore)
+    public void Visualise(bool ignore)
     {
         _ignoreViewCache = ignore;
     }
 
-    public MultiCachedBuffer getBuffer(View currentView)
+    public MultiCachedBuffer Visualise(View currentView)
     {
         lock (_locker)
         {
@@ -117,7 +117,7 @@ internal sealed class ViewCurveMeshCache : IDirectContextVisualiser
             .SelectMany(ConstructVertexBuffer)
             .ToList();
 
-        var cache = new MultiCachedBuffer(cachedData, false, _color);
+        var cache = new MultiCachedBuffer(cachedData, false, _color, null);
         return cache;
     }
 
@@ -136,13 +136,13 @@ internal sealed class ViewCurveMeshCache : IDirectContextVisualiser
             return originalCurves;
 
         var projectedCurves = originalCurves
-            .SelectMany(curve => hiddenElements.SelectMany(element => element.GetElementsAsCurves(curve, view)))
+            .SelectMany(curve => hiddenElements.SelectMany(element => element.ClipCurve(curve, view.ViewDirection)))
             .ToList();
         // Moves projected curves 0.1 internal units toward the viewer, against ViewDirection, so
         // they are drawn in front of the surface they were projected onto.
         var translation = Transform.CreateTranslation(view.ViewDirection.Negate().Normalize() * 0.1);
         var translatedCurves = projectedCurves
-            .Select(c => c.Transformed(translation))
+            .Select(c => c.CreateTransformed(translation))
             .ToList();
         
         return translatedCurves;

@@ -10,8 +10,29 @@ namespace CurveDrawerNS; // the curve drawer's own classes: other parts hold glo
 internal sealed class WallTypeDuplicator : IElementRemover
 {
     private Guid guid = new Guid(rc.cwc(1629208603));
+    private Document document;
+    private IList<ElementId> pendingIds = new List<ElementId>();
     public WallTypeDuplicator()
     {
+    }
+    /// <summary>
+    /// Deletes those of the elements that the document still holds; RemoveElements() deletes the
+    /// same list again (what came back since, e.g. by an undo).
+    /// </summary>
+    public void RemoveElements(Document a, IList<ElementId> b)
+    {
+        document = a;
+        pendingIds = b.ToList();
+        List<ElementId> present = b.Where(x => a.GetElement(x) != null).ToList();
+        if (present.Any())
+        {
+            a.Delete(present);
+        }
+    }
+    public void RemoveElements()
+    {
+        if (document == null || !pendingIds.Any()) return;
+        RemoveElements(document, pendingIds);
     }
     private Element DuplicateWallType(Document a)
     {

@@ -30,6 +30,11 @@ namespace g3
 
         private static double AngleDeg(Vector2d v) => Math.Atan2(v.y, v.x) * MathUtil.Rad2Deg;
 
+        /// <summary>The start and end points, in the direction of travel.</summary>
+        public Vector2d P0 => SampleT(0.0);
+
+        public Vector2d P1 => SampleT(1.0);
+
         public double ArcLength => Radius * (AngleEndDeg - AngleStartDeg) * MathUtil.Deg2Rad;
 
         public IParametricCurve2d Clone() => new Arc2d(Center, Radius, AngleStartDeg, AngleEndDeg) { IsReversed = IsReversed };

@@ -11,5 +11,12 @@ namespace HelixToolkit.Wpf.SharpDX
         public IntCollection Indices { get; set; } = new IntCollection();
 
         public Vector3Collection Positions { get; set; } = new Vector3Collection();
+
+        /// <summary>Empties the positions and indices.</summary>
+        public virtual void ClearAllGeometryData()
+        {
+            Positions?.Clear();
+            Indices?.Clear();
+        }
     }
 }

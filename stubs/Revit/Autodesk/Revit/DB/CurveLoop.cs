@@ -30,12 +30,16 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Loops of lines only: each line moves by the distance along its tangent crossed with the normal,
         /// and neighbouring lines meet where their moved lines cross (an open loop keeps its two free ends moved).</summary>
-        public static CurveLoop CreateViaOffset(CurveLoop original, double offsetDist, XYZ normal)
+        public static CurveLoop CreateViaOffset(CurveLoop original, double offsetDist, XYZ normal) =>
+            CreateViaOffset(original, original._curves.Select(c => offsetDist).ToList(), normal);
+
+        /// <summary>The same, each line by its own distance (one per curve, in order).</summary>
+        public static CurveLoop CreateViaOffset(CurveLoop original, IList<double> offsetDists, XYZ normal)
         {
             var lines = original._curves.Select(c => c as Line).ToList();
             if (lines.Count == 0 || lines.Any(l => l == null))
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in offsets loops of lines only.");
-            var moved = lines.Select(l => (Line)l.CreateOffset(offsetDist, normal)).ToList();
+            var moved = lines.Select((l, i) => (Line)l.CreateOffset(offsetDists[i], normal)).ToList();
             bool closed = !original.IsOpen();
             var corners = new XYZ[moved.Count + 1];
             for (int i = 0; i <= moved.Count; i++)
