@@ -17,7 +17,7 @@ internal sealed class ArcTriangleGenerator : ITriangleCreator
 		aac05YanCreator = x;
 	}
 
-	public IEnumerable<ITriangle> CreateArcTriangles(Document m_document, CornerJoint _ter_and_bor,
+	public IEnumerable<ITriangle> CreateTriangles(Document m_document, CornerJoint _ter_and_bor,
 		SurfaceSelection _parameters)
 	{
 		this.document = m_document;
@@ -42,7 +42,7 @@ internal sealed class ArcTriangleGenerator : ITriangleCreator
 		}
 	}
 
-	public void SetMeshOutput(IElementSession x)
+	public void SetDispatcher(IElementSession x)
 	{
 		this.new_logger = x;
 	}
@@ -58,11 +58,11 @@ internal sealed class ArcTriangleGenerator : ITriangleCreator
 	private IList<ITriangle> GetTrianglesForCurvedLine(CornerJoint x, SurfaceSelection y)
 	{
 		var planar = new PlanarTriangulator();
-		// SetMeshOutput must run first, or the dispatcher passed here is null.
+		// SetDispatcher must run first, or the dispatcher passed here is null.
 		planar.SetDispatcher(new_logger);
 		var by = planar.CreateTriangles(document, x, y).ToList();
 		var slope = new SlopeTriangleFactory();
-		var is_ = slope.CreateSlopeTriangles(document, x, y).ToList();
+		var is_ = slope.CreateTriangles(document, x, y).ToList();
 		return by.Concat(is_).ToList();
 	}
 
@@ -82,7 +82,7 @@ internal sealed class ArcTriangleGenerator : ITriangleCreator
 		var by = arc_creator.CreateTriangles(document, arc_joint, y).ToList();
 		var slope = new SlopeTriangleFactory();
 		// Slope triangles are built from the original joint, not the offset one.
-		var is_ = slope.CreateSlopeTriangles(document, x, y).ToList();
+		var is_ = slope.CreateTriangles(document, x, y).ToList();
 		return by.Concat(is_).ToList();
 	}
 }

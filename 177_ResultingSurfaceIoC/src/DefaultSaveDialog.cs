@@ -14,4 +14,11 @@ internal sealed class DefaultSaveDialog : ISaveDialog
     }
 
     #endregion CONSTRUCTOR
+
+    /// <summary>
+    /// The shipped tool saves no debug copy of the document (MakeResultSurfaceModelessWhenDebug's dialog).
+    /// </summary>
+    public void Show(Autodesk.Revit.DB.Document doc)
+    {
+    }
 }

@@ -23,7 +23,7 @@ internal sealed class DirectShapeWriter : IVisibilityController
     /// Each shape is named after the face's material id and also gets a point at both ends of every
     /// edge line, so corners stay visible even if the mesh fails.
     /// </summary>
-    public void DisplayFaces(Document document, IList<SurfaceLoop> faces, bool refresh = false)
+    public void SetVisibility(Document document, IList<SurfaceLoop> faces, bool refresh = false)
     {
         SetDocument(document);
         foreach (SurfaceLoop face in faces)

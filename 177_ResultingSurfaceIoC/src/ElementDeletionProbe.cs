@@ -17,6 +17,15 @@ internal sealed class ElementDeletionProbe : IApplyGate
     {
     }
 
+    /// <summary>
+    /// Registers the failure that the probe posts, with its delete resolution; the start calls it once.
+    /// </summary>
+    public void Reset()
+    {
+        FailureDefinition.CreateFailureDefinition(new FailureDefinitionId(_failureGuid), FailureSeverity.Error, ResourceStrings.GetString(81270182))
+            .AddResolutionType(FailureResolutionType.DeleteElements, ResourceStrings.GetString(81270182), typeof(DeleteElements));
+    }
+
     public bool CanApply(Document doc, IList<ElementId> failingIds)
     {
         return this.ProbeInGroup(doc, failingIds);

@@ -178,7 +178,7 @@ internal sealed partial class ExcavationSurfaceBuilder : ISurfaceBuilderBatch
     private IList<ITriangle> CreateTriangles(IList<ITriangle> triangles, IList<ITriangle> trianglesToExpand,
         bool createPoints, ElementId hostId)
     {
-        return triangulationService.Triangulate(doc, triangles, trianglesToExpand, createPoints, hostId);
+        return triangulationService.HealSourceTree(doc, triangles, trianglesToExpand, createPoints, hostId);
     }
 
     private IList<ITriangle> FilterTriangles(IList<ITriangle> triangles, int index)
@@ -194,7 +194,7 @@ internal sealed partial class ExcavationSurfaceBuilder : ISurfaceBuilderBatch
     private IList<IList<ITriangle>> CreateTrianglesByLines(IList<ITriangle> triangles,
         IList<IList<ITriangle>> layers, IList<EnvLine> envLines, bool expandEnvironment)
     {
-        return triangulationService.Triangulate(doc, triangles, layers.SelectMany(c => c).ToList(), envLines,
+        return triangulationService.HealSourceTree(doc, triangles, layers.SelectMany(c => c).ToList(), envLines,
             true, false, expandEnvironment);
     }
 
@@ -272,7 +272,7 @@ internal sealed partial class ExcavationSurfaceBuilder : ISurfaceBuilderBatch
 
     private IList<IList<ITriangle>> GetResults(IList<ITriangle> trianglesToChange, IList<ITriangle> tin, bool expandEnvironment)
     {
-        return triangulationService.Triangulate(doc, trianglesToChange, tin, expandEnvironment);
+        return triangulationService.HealSourceTree(doc, trianglesToChange, tin, expandEnvironment);
     }
 
     private IList<HostedTriangleSet> MergeElementsWith(IList<IList<ITriangle>> tinTri,
@@ -331,7 +331,7 @@ internal sealed partial class ExcavationSurfaceBuilder : ISurfaceBuilderBatch
         creationInformation.ApplyUpperBound(maxZ);
         creationInformation.ApplyLowerBound(z);
         var triangles = elements
-            .SelectMany((element, index) => pointSampler.Sample(doc, elements, index, creationInformation))
+            .SelectMany((element, index) => pointSampler.GetTriangles(doc, element, creationInformation, index, elements.Count))
             .Where(c => c != null)
             .ToList();
         foreach (var triangle in triangles)
@@ -347,7 +347,7 @@ internal sealed partial class ExcavationSurfaceBuilder : ISurfaceBuilderBatch
         creationInformation.ApplyUpperBound(z);
         creationInformation.ApplyLowerBound(maxZ);
         var triangles = elements
-            .SelectMany((element, index) => pointSampler.Sample(doc, elements, index, creationInformation))
+            .SelectMany((element, index) => pointSampler.GetTriangles(doc, element, creationInformation, index, elements.Count))
             .Where(c => c != null)
             .ToList();
         foreach (var triangle in triangles)

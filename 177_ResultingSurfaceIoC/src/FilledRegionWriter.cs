@@ -19,7 +19,7 @@ internal sealed class FilledRegionWriter : IVisibilityController
 {
     private Document _doc;
 
-    public void Create(Document doc, IList<SurfaceLoop> simpleListOfLines, bool isInterrupted)
+    public void SetVisibility(Document doc, IList<SurfaceLoop> simpleListOfLines, bool isInterrupted)
     {            
         Create(doc);
         Create(simpleListOfLines);

@@ -41,6 +41,11 @@ internal sealed class HostObjectSurfaceBuilder : SurfaceBuilderBase, INeighborFi
         _logger = logger;
     }
 
+    public IList<HostedTriangleSet> FindNeighbors(Element element, DocumentContext context, int index, int count)
+    {
+        return CollectTriangles(element, context);
+    }
+
     /// <summary>
     ///     Дробление элемента на фасетные поверхности.
     /// </summary>
@@ -122,7 +127,7 @@ internal sealed class HostObjectSurfaceBuilder : SurfaceBuilderBase, INeighborFi
     private IList<FilteredElementInPack> CreateConnectedFacesList(IList<ITriangle> filteredElementInPack)
     {
         var step = _logger.StartNewStep(1);
-        IList<FilteredElementInPack> list = _triangulationService.Divide(_document, filteredElementInPack);
+        IList<FilteredElementInPack> list = _triangulationService.HealSourceTree(_document, filteredElementInPack);
         _logger.FinishStep(step);
         return list;
     }

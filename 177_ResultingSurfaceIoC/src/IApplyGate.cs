@@ -9,7 +9,7 @@ internal interface IApplyGate
     /// <summary>
     /// Returns bool for the given ids; the parameterless overload returns nothing.
     /// </summary>
-    bool Apply(Document document, IList<ElementId> elementIds);
+    bool CanApply(Document document, IList<ElementId> elementIds);
 
-    void Apply();
+    void Reset();
 }

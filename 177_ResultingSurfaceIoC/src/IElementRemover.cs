@@ -9,5 +9,5 @@ internal interface IElementRemover
     /// <summary>
     /// The deletions apply to the given document.
     /// </summary>
-    void RemoveElements(Document document, IList<ElementId> elementIds);
+    void Remove(Document document, IList<ElementId> elementIds);
 }

@@ -11,5 +11,5 @@ internal interface ILineFlattener
     /// <summary>
     /// Collapses three levels of nesting into one flat line list.
     /// </summary>
-    IList<EnvLine> FlattenLines(Document document, IList<IList<IList<EnvLine>>> lineGroups);
+    IList<EnvLine> CreateBufferContour(Document document, IList<IList<IList<EnvLine>>> lineGroups);
 }

@@ -12,6 +12,9 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 /// <summary>
 /// The mesh of a topography element as triangles.
 /// </summary>
-internal interface ISurfaceSource
+/// <summary>
+/// The surface finder for topography surfaces: the finder that LineResolver hands topography to.
+/// </summary>
+internal interface ISurfaceSource : INeighborFinder
 {
 }

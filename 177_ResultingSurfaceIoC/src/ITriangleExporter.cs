@@ -10,30 +10,19 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 
 internal interface ITriangleExporter
 {
-    /// <summary>
-    /// Export is overloaded by argument type; most overloads take path first.
-    /// </summary>
-    void Export(string path, IList<ITriangle> triangles);
-
-    void Export(string path, IList<List<IRevitLine>> lineGroups);
-
-    IList<List<IRevitLine>> LoadLineGroups();
-
-    void Export(string path, ITriangle triangle);
-
-    void Export(string path, IList<IRevitLine> lines);
-
+    void WriteTriangles(string path, IList<ITriangle> triangles);
+    void WriteLines(string path, IList<List<IRevitLine>> lineGroups);
+    IList<List<IRevitLine>> ReadLines();
+    void WriteTriangleInFile(string path, ITriangle triangle);
+    void WriteLinesInFile(string path, IList<IRevitLine> lines);
     /// <summary>
     /// index selects which saved line list to load.
     /// </summary>
-    IList<IRevitLine> LoadLines(int index);
-
-    void Export(string path, IList<XYZ> points);
-
+    IList<IRevitLine> ReadLineFromFile(int index);
+    void WritePoints(string path, IList<XYZ> points);
     /// <summary>
-    /// The two numeric overloads take path last, unlike the rest.
+    /// The two numeric writers take path last, unlike the rest.
     /// </summary>
-    void Export(IList<double> values, string path);
-
-    void Export(IList<int> values, string path);
+    void WriteDoubles(IList<double> values, string path);
+    void WriteIntegers(IList<int> values, string path);
 }

@@ -10,5 +10,5 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 /// </summary>
 internal interface ITriangleLineClipper
 {
-    IList<ITriangle> Clip(Document document, IList<ITriangle> triangles, IList<EnvLine> lines);
+    IList<ITriangle> ExcludeTrianglesInterceptedBy(Document document, IList<ITriangle> triangles, IList<EnvLine> lines);
 }

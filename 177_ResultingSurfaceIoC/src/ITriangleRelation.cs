@@ -8,10 +8,5 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 
 internal interface ITriangleRelation
 {
-    /// <summary>
-    /// Checks connectivity between two triangle sets; the overload below checks a single set.
-    /// </summary>
-    bool IsConnected(Document document, IList<ITriangle> triangles, IList<ITriangle> otherTriangles);
-
     bool IsConnected(Document document, IList<ITriangle> triangles);
 }

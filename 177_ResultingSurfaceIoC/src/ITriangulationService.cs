@@ -17,37 +17,37 @@ internal interface ITriangulationService
     /// <summary>
     /// Triangulates faces and lines together. Each inner list of the result is one triangle group.
     /// </summary>
-    IList<IList<ITriangle>> Process(Document document, IList<SurfaceLoop> faces, IList<IRevitLine> lines);
+    IList<IList<ITriangle>> HealSourceTree(Document document, IList<SurfaceLoop> faces, IList<IRevitLine> lines);
 
-    IList<IList<ITriangle>> Process(Document document, IList<ITriangle> triangles);
+    IList<IList<ITriangle>> HealSourceTree(Document document, IList<ITriangle> triangles);
 
     /// <summary>
     /// Takes the same kinds of arguments as the overload below, but with lines before
     /// otherTriangles. Swapping the argument order selects a different overload.
     /// </summary>
-    IList<IList<ITriangle>> Process(Document document, IList<ITriangle> triangles, IList<EnvLine> lines, IList<ITriangle> otherTriangles, bool firstFlag, bool secondFlag, bool thirdFlag);
+    IList<IList<ITriangle>> HealSourceTree(Document document, IList<ITriangle> triangles, IList<EnvLine> lines, IList<ITriangle> otherTriangles, bool firstFlag, bool secondFlag, bool thirdFlag);
 
     /// <summary>
     /// Works on a single triangle and returns the triangles produced from it.
     /// </summary>
-    IList<ITriangle> Process(Document document, ITriangle triangle);
+    IList<ITriangle> HealSourceTree(Document document, ITriangle triangle);
 
     /// <summary>
     /// The loop overloads return loops, not triangles.
     /// </summary>
-    IList<SurfaceLoop> Process(Document document, IList<SurfaceLoop> loops, IList<SurfaceLoop> otherLoops);
+    IList<SurfaceLoop> HealSourceTree(Document document, IList<SurfaceLoop> loops, IList<SurfaceLoop> otherLoops);
 
-    IList<SurfaceLoop> Process(Document document, IList<SurfaceLoop> loops);
+    IList<SurfaceLoop> HealSourceTree(Document document, IList<SurfaceLoop> loops);
 
     /// <summary>
     /// Returns a flat list, unlike the grouped overload with the same leading arguments.
     /// </summary>
-    IList<ITriangle> Process(Document document, IList<ITriangle> triangles, IList<ITriangle> otherTriangles, bool flag, ElementId elementId);
+    IList<ITriangle> HealSourceTree(Document document, IList<ITriangle> triangles, IList<ITriangle> otherTriangles, bool flag, ElementId elementId);
 
     /// <summary>
     /// Here otherTriangles comes before lines. See the overload with lines first.
     /// </summary>
-    IList<IList<ITriangle>> Process(Document document, IList<ITriangle> triangles, IList<ITriangle> otherTriangles, IList<EnvLine> lines, bool firstFlag, bool secondFlag, bool thirdFlag);
+    IList<IList<ITriangle>> HealSourceTree(Document document, IList<ITriangle> triangles, IList<ITriangle> otherTriangles, IList<EnvLine> lines, bool firstFlag, bool secondFlag, bool thirdFlag);
 
-    IList<IList<ITriangle>> Process(Document document, IList<ITriangle> triangles, IList<ITriangle> otherTriangles, bool flag);
+    IList<IList<ITriangle>> HealSourceTree(Document document, IList<ITriangle> triangles, IList<ITriangle> otherTriangles, bool flag);
 }

@@ -13,7 +13,7 @@ internal sealed class LineGroupNamer : IVisibilityController
     {
 
     }
-    public void SetFamilliesToWalls(Document doc, IList<SurfaceLoop> faces, bool infiniteProtectionFamily = false)
+    public void SetVisibility(Document doc, IList<SurfaceLoop> faces, bool infiniteProtectionFamily = false)
     {
         foreach (var face in faces)
         {

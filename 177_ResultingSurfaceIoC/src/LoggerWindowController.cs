@@ -148,6 +148,14 @@ internal sealed class LoggerWindowController : INewLogger
         }
     }
 
+    /// <summary>
+    /// A step without a name of its own: it shows the name of the step it nests under.
+    /// </summary>
+    public EnvStep StartNewStep(int childStepsCount = 1, EnvStep parent = null)
+    {
+        return StartNewStep((parent ?? _currentStep)?.Name ?? string.Empty, childStepsCount, parent);
+    }
+
     private void SubscribeOnEvents(EnvStep newStep)
     {
         UpdateMainText(newStep);

@@ -43,7 +43,7 @@ internal sealed partial class MeshCutter : IMeshCutter
         // is lost.
         var lines = ToEnvLines(borders);
         // The mesh triangles are passed both as the input and as the reference set.
-        var cutTriangles = _triangulationService.CutTriangles(_document, triangles, lines, triangles, true, false, false);
+        var cutTriangles = _triangulationService.HealSourceTree(_document, triangles, lines, triangles, true, false, false);
 
         // The cut result is grouped in lists; it is flattened before it is converted back into one
         // mesh.

@@ -36,7 +36,7 @@ internal sealed class PolygonDifference : IChainLink
                                               .ToList());
     }
 
-    public void Difference(IChainLink sectionForDifference)
+    public void SetNext(IChainLink sectionForDifference)
     {
         // Only another PolygonDifference can be subtracted; any other chain link leaves the area
         // unchanged.
@@ -50,7 +50,7 @@ internal sealed class PolygonDifference : IChainLink
         this.area = Clipper.Difference(this.area, section.area, FillRule.EvenOdd, 8);
     }
 
-    public bool HasArea()
+    public bool HasNext()
     {
         var area = this.area;
         if (area is null)

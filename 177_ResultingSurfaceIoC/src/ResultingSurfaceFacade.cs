@@ -439,7 +439,7 @@ internal sealed partial class ResultingSurfaceFacade : IRevitApplicationFacade
 
   private bool IsNeedToBeInternalServersConnexionCheck(SurfaceSelection fResultingSurfaceCreation, SelectionResult fActionResult)
   {
-    return myElementCollector.Collect(fResultingSurfaceCreation, fActionResult).Any();
+    return myElementCollector.CollectElements(fResultingSurfaceCreation, fActionResult).Any();
   }
 
   /// <summary>

@@ -15,6 +15,15 @@ internal sealed class DeletionFeasibilityChecker : IElementRemoval
     private Guid FailureDefinitionId = new Guid(ResourceStrings.bct(81272250));
 
 
+    /// <summary>
+    /// Registers the failure that the trial deletion posts, with its delete resolution; the start calls it once.
+    /// </summary>
+    public void Clear()
+    {
+        FailureDefinition.CreateFailureDefinition(new FailureDefinitionId(FailureDefinitionId), FailureSeverity.Error, ResourceStrings.bct(81270182))
+            .AddResolutionType(FailureResolutionType.DeleteElements, ResourceStrings.bct(81270182), typeof(DeleteElements));
+    }
+
     public bool TryRemove(Document doc, IList<ElementId> failingElementIds)
     {
         return Suppress_Dummy(doc, failingElementIds);

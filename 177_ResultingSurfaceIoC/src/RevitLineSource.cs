@@ -21,7 +21,7 @@ internal sealed partial class RevitLineSource : ILineResolver
     {
         SetDocument(document);
         IList<IList<IList<EnvLine>>> lineGroups = GetLineGroups(triangleSets, selection);
-        return lineFlattener.Flatten(this.document, lineGroups).Cast<IRevitLine>().ToList();
+        return lineFlattener.CreateBufferContour(this.document, lineGroups).Cast<IRevitLine>().ToList();
     }
 
     private void SetDocument(Document document)

@@ -30,6 +30,24 @@ internal sealed class SelectionCommand : IRevitExternalCommand
     }
 
     /// <summary>
+    /// The pick of the existing surface: the element picked (one that the filter allows) is shown; control goes back to
+    /// the workflow whether it was picked or the pick was cancelled, and the session carries on.
+    /// </summary>
+    public bool Execute()
+    {
+        _resultApplier.Apply(LineSource.Workflow);
+        try
+        {
+            Reference reference = _selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, _selectionFilter.CreateDefaultFilter());
+            ShowElement(reference.ElementId);
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        {
+        }
+        return false;
+    }
+
+    /// <summary>
     /// Showing an element and updating the highlight settings change the model, so they run inside
     /// one transaction.
     /// </summary>

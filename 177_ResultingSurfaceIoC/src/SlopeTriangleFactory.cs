@@ -16,7 +16,7 @@ internal sealed partial class SlopeTriangleFactory : ITriangleCreator
     /// Builds extra slope triangles on both sides of a corner joint; every returned triangle is
     /// marked AdditionalSlope and filtered through IsSlopeTriangleKept.
     /// </summary>
-    public IEnumerable<ITriangle> CreateSlopeTriangles(Document document, CornerJoint joint, SurfaceSelection selection)
+    public IEnumerable<ITriangle> CreateTriangles(Document document, CornerJoint joint, SurfaceSelection selection)
     {
         // The outgoing direction is negated and the incoming one is not, so both sides step back
         // from the vertex along their own edge; the flag mirrors the side vector on the second
@@ -79,7 +79,7 @@ internal sealed partial class SlopeTriangleFactory : ITriangleCreator
         return triangles;
     }
 
-    public void SetSession(IElementSession session)
+    public void SetDispatcher(IElementSession session)
     {
         _session = session;
     }

@@ -9,17 +9,17 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 /// </summary>
 internal sealed class SolidCollector : ISolidProvider
 {
-    public IList<Solid> __n9b806bc749b0d7c319cefe8a(Element element)
+    public IList<Solid> GetSolids(Element element)
     {
         var geometry = element.get_Geometry(new Options());
-        return __n9b806bc749b0d7c319cefe8a(geometry);
+        return GetSolids(geometry);
     }
 
     /// <summary>
     /// Flattens the geometry recursively. Nested geometry elements and instances are expanded, and
     /// anything that is not a solid is dropped.
     /// </summary>
-    public IList<Solid> __n9b806bc749b0d7c319cefe8a(GeometryElement geometry)
+    public IList<Solid> GetSolids(GeometryElement geometry)
     {
         return geometry.SelectMany<GeometryObject, Solid>(CollectFromObject).ToList();
     }
@@ -29,11 +29,11 @@ internal sealed class SolidCollector : ISolidProvider
         switch (geometryObject)
         {
             case GeometryElement geometryElement:
-                return __n9b806bc749b0d7c319cefe8a(geometryElement);
+                return GetSolids(geometryElement);
             case GeometryInstance geometryInstance:
                 // The instance geometry is already transformed into model coordinates, so the
                 // solids need no further transform.
-                return __n9b806bc749b0d7c319cefe8a(geometryInstance.GetInstanceGeometry());
+                return GetSolids(geometryInstance.GetInstanceGeometry());
             case Solid solid:
                 return new List<Solid> { solid };
             default:

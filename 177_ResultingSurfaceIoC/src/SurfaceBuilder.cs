@@ -124,7 +124,7 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
                 System.Linq.Enumerable.
                     Where(
                         System.Linq.Enumerable.Where(
-                            pointSampler.__nf4191455caf17ed68834fb5f(document, x, y, 1, 1), IsTriangleUsable
+                            pointSampler.GetTriangles(document, x, y, 1, 1), IsTriangleUsable
                         ), IsTriangleValid
                     )
             );
@@ -156,7 +156,7 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
     private IList<IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle>> Triangulate(IList<SurfaceLoop> x, IList<CurveLoop> y)
     {
         IList<ResultingSurfaceIoC.Entities.LineNS.IRevitLine> z = GetLoopLines(y);
-        return triangulationService.__nead7179b9f25c4cc84ff9592(document, x, z);
+        return triangulationService.HealSourceTree(document, x, z);
     }
     private IList<ResultingSurfaceIoC.Entities.LineNS.IRevitLine> GetLoopLines(IList<CurveLoop> x)
     {

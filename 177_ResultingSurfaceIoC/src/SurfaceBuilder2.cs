@@ -24,7 +24,7 @@ internal sealed partial class SurfaceBuilder2(
     private readonly INewLogger _logger = logger;
     private Document _document;
 
-    public IList<HostedTriangleSet> CreateSurfaces(Element element, DocumentContext documentContext)
+    public IList<HostedTriangleSet> FindNeighbors(Element element, DocumentContext documentContext, int index, int count)
     {
         // The document must be stored first because every normalizer and triangle set uses it.
         SetDocument(element);

@@ -46,7 +46,7 @@ internal sealed partial class SurfaceCollection : IChainLink
         return lines;
     }
 
-    public void Merge(IChainLink link)
+    public void SetNext(IChainLink link)
     {
         // Only another SurfaceCollection can be merged; any other link is ignored and leaves this
         // one unchanged.
@@ -57,10 +57,10 @@ internal sealed partial class SurfaceCollection : IChainLink
         }
         // The combined result replaces this collection's loops, and the other collection is left
         // as it was.
-        surfaces = triangulationService.Combine(document, surfaces, other.surfaces);
+        surfaces = triangulationService.HealSourceTree(document, surfaces, other.surfaces);
     }
 
-    public bool HasSurfaces()
+    public bool HasNext()
     {
         IList<SurfaceLoop> loops = surfaces;
         if (loops == null)

@@ -37,7 +37,7 @@ internal sealed partial class SurfaceTriangulationService : IElementCollector
     /// Builds triangle sets for the selection plus the chosen surface. Returns an empty list, never
     /// null, when nothing is hosted or the run was released.
     /// </summary>
-    public IList<Element> CreateTriangles(SurfaceSelection holesAndSettings, SelectionResult accData)
+    public IList<Element> CollectElements(SurfaceSelection holesAndSettings, SelectionResult accData)
     {
         // Must run first, since the element lookup for the chosen surface reads the document set
         // here.

@@ -23,6 +23,11 @@ internal sealed partial class TopographyMeshConverter : ISurfaceSource, INeighbo
         this.refiner = refiner;
     }
 
+    public IList<HostedTriangleSet> FindNeighbors(Element element, DocumentContext context, int index, int count)
+    {
+        return ConvertElement(element);
+    }
+
     /// <summary>
     /// Always returns one set. Non-topography elements, or topography without a mesh, give an empty
     /// set tagged with the element id.

@@ -53,6 +53,17 @@ internal sealed class TopographySurfaceBuilder : ISurfaceRunner, ISurfaceBuilder
         return requestExternalWallAndSurface.GetSettings().CreationMode.Equals(Model.CreationMode.ModifyExisting);
     }
 
+    /// <summary>
+    /// One topography surface per triangle group; when an existing surface is modified, all groups make one surface.
+    /// A build that fails gives null in its place.
+    /// </summary>
+    public IList<Element> BuildSurfaceElements(UIApplication uiApplication, IList<IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle>> triangleGroups, double offset, SelectionResult selectionResult, SurfaceSelection selection)
+    {
+        Init(uiApplication, offset);
+        var groups = IsModifyCreation(selection) ? ClearArch(triangleGroups) : triangleGroups;
+        return groups.Select(PutBuildingConstructors).ToList();
+    }
+
     public SelectionResult GetSurfaceContext(UIApplication uiapp)
     {            
         return SelectionResult.Success();

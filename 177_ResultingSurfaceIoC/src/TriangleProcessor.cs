@@ -28,7 +28,7 @@ internal sealed class TriangleProcessor : ITriangleFilter
         this.transformer = transformer;
     }
 
-    public IList<ITriangle> __nd4c38aebc8c6fe4acabf8263(Document document, IList<ITriangle> triangles, ElementId elementId)
+    public IList<ITriangle> Filter(Document document, IList<ITriangle> triangles, ElementId elementId)
     {
         SetDocument(document);
 

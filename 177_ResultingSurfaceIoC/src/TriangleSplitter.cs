@@ -67,7 +67,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
                 // Only triangles that survive the on-plane test mark the neighbour as seen; a
                 // neighbour whose pieces all fall off the plane stays eligible for the border pass
                 // below.
-                var containingTriangles = _triangulationService.__nead7179b9f25c4cc84ff9592(document, neighbourTriangle);
+                var containingTriangles = _triangulationService.HealSourceTree(document, neighbourTriangle);
                 var triangles = GetTrianglesOnPlane(planeCopy, containingTriangles);
                 if (!triangles.Any())
                 {
@@ -79,7 +79,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
 
                 // Any failed link aborts the whole split with an empty result instead of returning
                 // a partial chain.
-                if (!chain.__ne1ab3538a3eff1978a19deee())
+                if (!chain.HasNext())
                 {
                     return new List<ITriangle>();
                 }
@@ -106,7 +106,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
                     savedIntersectingTriangles.Add(neighbourTriangle);
                     var convertable = GetConvertable(new List<ITriangle>{ neighbourTriangle });
                     AppendLink(chain, convertable);
-                    if (!chain.__ne1ab3538a3eff1978a19deee())
+                    if (!chain.HasNext())
                     {
                         return new List<ITriangle>();
                     }
@@ -132,7 +132,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
                     if (!AllPointsInside(intersectedTriangle)) continue;
                     var convertable = GetConvertable(new List<ITriangle>{intersectedTriangle});
                     AppendLink(chain, convertable);
-                    if (!chain.__ne1ab3538a3eff1978a19deee())
+                    if (!chain.HasNext())
                     {
                         return new List<ITriangle>();
                     }
@@ -142,7 +142,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
 
         // The chain is triangulated once, after all links are in, and the result is then cut back
         // to the offset plane.
-        var triangulated = chain.__ne1ab3538a3eff1978a19deee(_document);
+        var triangulated = chain.GetTriangles(_document);
         return FilterByPlane(planeCopy, triangulated);
     }
 
@@ -165,7 +165,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
 
     private void AppendLink(IChainLink chain, IChainLink link)
     {
-        chain.__ne1ab3538a3eff1978a19deee(link);
+        chain.SetNext(link);
     }
 
     private IList<ITriangle> GetTriangleBorders(ITriangle plane)

@@ -332,7 +332,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     private IList<ITriangle> ClipTriangles(IList<ITriangle> triangles, IList<EnvLine> lines)
     {
         EnvStep step = _envLogger.StartNewStep(1);
-        IList<ITriangle> result = _triangleLineClipper.Clip(doc, triangles, lines);
+        IList<ITriangle> result = _triangleLineClipper.ExcludeTrianglesInterceptedBy(doc, triangles, lines);
         _envLogger.FinishStep(step);
         return result;
     }

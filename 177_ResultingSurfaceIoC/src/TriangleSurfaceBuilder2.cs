@@ -19,7 +19,7 @@ internal sealed class TriangleSurfaceBuilder2 : TriangleBuilderBase
     /// Builds four triangles: a flat strip between the line and its horizontally offset copy, then
     /// a slope strip from that copy up to the upper bound.
     /// </summary>
-    public IEnumerable<ITriangle> BuildTriangles(IRevitLine line, SurfaceSelection selection)
+    public IEnumerable<ITriangle> GenerateTriangles(IRevitLine line, SurfaceSelection selection)
     {
         List<ITriangle> trianglesAroundLine = new List<ITriangle>();
 
@@ -44,13 +44,13 @@ internal sealed class TriangleSurfaceBuilder2 : TriangleBuilderBase
                     TriType.Slope));
 
 
-        // Needs SetSurfaceOutput called first; otherwise _session is null and this throws.
+        // Needs SetSink called first; otherwise _session is null and this throws.
         _session.Remove(new LineEntry(line, trianglesAroundLine));
         return trianglesAroundLine;
 
     }
 
-    public void SetSurfaceOutput(IElementSession session)
+    public void SetSink(IElementSession session)
     {
         _session = session;
     }

@@ -23,6 +23,12 @@ internal sealed class TriangulationBuilder : ISurfaceSlicer
         this.cancellationToken = cancellationToken;
     }
 
+    public IList<IList<ITriangle>> Slice(Document document, IList<HostedTriangleSet> triangleSets, SurfaceSelection selection)
+    {
+        SetDoc(document);
+        return GetTrianglesSequence(triangleSets, selection);
+    }
+
     private IList<IList<ITriangle>> GetTrianglesSequence(IList<HostedTriangleSet> polygons, SurfaceSelection project)
     {
         List<IList<ITriangle>> result = new List<IList<ITriangle>>();

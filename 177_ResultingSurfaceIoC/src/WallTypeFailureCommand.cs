@@ -13,6 +13,14 @@ internal sealed class WallTypeFailureCommand : ICleanup
 
     public void Cleanup(Document document) => RunInRolledBackGroup(document);
 
+    /// <summary>
+    /// Registers the failure that Cleanup(document) posts; the start calls it once, as WallTypeFailureChecker.Initialize.
+    /// </summary>
+    public void Cleanup()
+    {
+        FailureDefinition.CreateFailureDefinition(new FailureDefinitionId(failureDefinitionGuid), FailureSeverity.Error, ResourceStrings.bct(81270182));
+    }
+
     private void RunInRolledBackGroup(Document document)
     {
         var group = new TransactionGroup(document);

@@ -5,6 +5,10 @@ namespace Microsoft.Practices.Unity
     {
         IUnityContainer RegisterType<TFrom, TTo>(LifetimeManager lifetimeManager = null) where TTo : TFrom;
 
+        IUnityContainer RegisterType<TFrom, TTo>(string name, LifetimeManager lifetimeManager = null) where TTo : TFrom;
+
         T Resolve<T>();
+
+        T Resolve<T>(string name);
     }
 }

@@ -13,6 +13,14 @@ namespace Microsoft.Practices.Unity
             return this;
         }
 
+        public IUnityContainer RegisterType<TFrom, TTo>(string name, LifetimeManager lifetimeManager = null) where TTo : TFrom
+        {
+            global::Unity.UnityContainerExtensions.RegisterType<TFrom, TTo>(_container, name, lifetimeManager?.Create());
+            return this;
+        }
+
         public T Resolve<T>() => global::Unity.UnityContainerExtensions.Resolve<T>(_container);
+
+        public T Resolve<T>(string name) => global::Unity.UnityContainerExtensions.Resolve<T>(_container, name);
     }
 }

@@ -110,7 +110,7 @@ namespace ResultingSurfaceIoC.Entities.GapsRemoverNS
             // keeps the test segment above the minimum line length.
             var endPoint = GetEndPoint(firstPoint, lastPoint);
 
-            var newLine = DependencyContainer.hbi().__n51d466cfa5811f44ab6b89e3(firstPoint, endPoint);
+            var newLine = DependencyContainer.GetLineFactory().CreateLine(firstPoint, endPoint);
 
             // Only crossings up to the projected point count. The 0.0001 slack keeps a crossing
             // that lies exactly at the projection. It also discards crossings on a part that was

@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    // The tool's container waits (README), so no job of 177 runs yet; these are the rules its jobs rest on.
+    public class ResultingSurfaceIoCTests
+    {
+        private static Solid Box(double x)
+        {
+            var corners = new[] { new XYZ(x, 0, 0), new XYZ(x + 1, 0, 0), new XYZ(x + 1, 1, 0), new XYZ(x, 1, 0) };
+            var loop = CurveLoop.Create(corners.Select((p, i) => (Curve)Line.CreateBound(p, corners[(i + 1) % 4])).ToList());
+            return GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, 1);
+        }
+
+        // The solid surface builder takes an element's faces from these solids.
+        [Fact]
+        public void SolidCollector_TakesTheSolidsOfTheElement_AndOfItsInstances_NothingElse()
+        {
+            var doc = new Document();
+            DirectShape shape;
+            using (var t = new Transaction(doc))
+            {
+                t.Start("shape");
+                shape = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+                var inner = new GeometryElement(new GeometryObject[] { Box(5), Line.CreateBound(XYZ.Zero, XYZ.BasisX) });
+                shape.SetShape(new List<GeometryObject> { Box(0), new GeometryInstance(inner) });
+                t.Commit();
+            }
+
+            var solids = new ResultingSurfaceIoC.SolidCollector().GetSolids(shape);
+
+            Assert.Equal(2, solids.Count);
+            Assert.Equal(new[] { 0.5, 5.5 }, solids.Select(s => s.ComputeCentroid().X).OrderBy(x => x).Select(x => System.Math.Round(x, 6)));
+        }
+
+        // The selection session keeps the view before its group is rolled back and brings it back after.
+        [Fact]
+        public void ViewSnapshot_BringsBackTheKeptView_WithItsZoom()
+        {
+            var doc = new Document();
+            var plan = doc.AddElement(new ViewPlan());
+            var other = doc.AddElement(new ViewPlan());
+            doc.ActiveView = plan;
+            var uiDocument = new UIDocument(doc);
+            uiDocument.GetOpenUIViews().Single().ZoomAndCenterRectangle(new XYZ(1, 2, 0), new XYZ(3, 4, 0));
+            var snapshot = new ResultingSurfaceIoC.ViewSnapshot();
+
+            snapshot.Handle(uiDocument);
+            doc.ActiveView = other;
+            uiDocument.GetOpenUIViews().Single(v => v.ViewId.Equals(plan.Id)).ZoomAndCenterRectangle(XYZ.Zero, XYZ.Zero);
+            snapshot.Handle();
+
+            Assert.Same(plan, doc.ActiveView);
+            Assert.True(new XYZ(3, 4, 0).IsAlmostEqualTo(uiDocument.GetOpenUIViews().Single(v => v.ViewId.Equals(plan.Id)).GetZoomCorners()[1]));
+        }
+    }
+}
