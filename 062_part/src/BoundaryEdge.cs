@@ -3,6 +3,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.LineNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
+
 /// <summary>
 /// An edge between two EdgePoints, with its line built once at construction from the endpoint
 /// positions.

@@ -4,6 +4,8 @@ using RTree;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using ResultingSurfaceIoC.Entities.LineNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
+
 internal sealed partial class RevitLineRegion
 {
     /// <summary>

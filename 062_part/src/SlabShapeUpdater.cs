@@ -6,6 +6,8 @@ using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
+
 internal sealed partial class SlabShapeUpdater : UpdaterBase, ISurfaceUpdater
 {
     private readonly TransactionHandler transactionHandler;

@@ -5,6 +5,8 @@ using Autodesk.Revit.DB;
 using static HVAC.AppCommandExperiment.GeometryExtraction.bob;
 using RTree;
 
+namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
+
 internal sealed class ToposolidSlabEditor : SlabShapeWriter
 {
     private readonly ISpatialIndexFactory spatialIndexFactory;

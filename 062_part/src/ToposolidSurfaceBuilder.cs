@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
+namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
+
 #nullable disable
 
 internal sealed partial class ToposolidSurfaceBuilder : ToposolidBuilderBase

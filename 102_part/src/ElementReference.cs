@@ -1,5 +1,7 @@
 using Autodesk.Revit.DB;
 
+namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
+
 /// <summary>
 /// Immutable pair of an element and its owner. Either may be null, because the constructor does not
 /// check.

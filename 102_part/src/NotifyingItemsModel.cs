@@ -1,6 +1,8 @@
 using System.ComponentModel;
 using ResultingSurfaceIoC.Annotations;
 
+namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
+
 /// <summary>
 /// Raises a change only when the whole list is replaced. Adding or removing items in the list
 /// raises no notification.

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using Microsoft.Win32;
 
+namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
+
 internal sealed class RegistryToolLauncher : ToolLauncherBase
 {
    public void LaunchInstalledTool()

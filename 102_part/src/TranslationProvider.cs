@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.IO;
 using ResultingSurfaceIoC.Entities.MultilangManagerNS;
 
+namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
+
 /// <summary>
 /// Interface texts come from the language file when it gives a non-blank value; otherwise the
 /// built-in English text below is used.

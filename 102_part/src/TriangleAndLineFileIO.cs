@@ -11,6 +11,8 @@ using System.Globalization;
 using System.Reflection;
 using Newtonsoft.Json;
 
+namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
+
 /// <summary>
 /// This class serializes and deserializes calculation data to and from text files
 /// </summary>
