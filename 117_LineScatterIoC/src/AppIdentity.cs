@@ -8,4 +8,12 @@ static class AppIdentity
     /// Fixed identifier; changing it would lose the link to data already stored under it.
     /// </summary>
     public static Guid ApplicationGuid = new Guid("c1314fbd-a40c-4fde-a6e5-f8f82c38d08d");
+
+    /// <summary>
+    /// The settings that the host finder keeps under the application's own schema (its copy of a
+    /// scatter's settings); null when the element holds none.
+    /// </summary>
+    public static ArrayOptions FindClonedHost(Element x) => SharedGuids.ReadOptions(x, ApplicationGuid);
+
+    public static ArrayOptions FindClonedHost(Document x) => SharedGuids.ReadOptions(x.ProjectInformation, ApplicationGuid);
 }

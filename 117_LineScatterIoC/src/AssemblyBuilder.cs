@@ -92,7 +92,7 @@ internal static class AssemblyBuilder
             {
                 // Any failure undoes all placement and reports the full exception text.
                 t.RollBack();
-                Autodesk.Revit.UI.TaskDialog.Show(Properties.OtherResources.FindMyHostFindHostErrorTitle, Properties.OtherResources.FindMyHostFindHostErrorBody + ex.ToString());
+                Autodesk.Revit.UI.TaskDialog.Show(FindMyHost.Properties.OtherResources.FindMyHostFindHostErrorTitle, FindMyHost.Properties.OtherResources.FindMyHostFindHostErrorBody + ex.ToString());
                 return new List<ElementId>();
             }
         }
@@ -169,7 +169,7 @@ internal static class AssemblyBuilder
                         switch (_document.IsModifiable)
                         {
                             case false:
-                                _transaction.Start(Properties.OtherResources.FindMyHostCommandTransactionDeleteExistAssembly);
+                                _transaction.Start(FindMyHost.Properties.OtherResources.FindMyHostCommandTransactionDeleteExistAssembly);
                                 break;
 
                         }
@@ -190,7 +190,7 @@ internal static class AssemblyBuilder
                                 bool _transactionStarted = _document.IsModifiable;
                                 if (!_transactionStarted)
                                 {
-                                    _parameterChosenIsRelocalizedTransaction.Start(Properties.OtherResources.FindMyHostCommandTransactionMoveToanotherAssembly);
+                                    _parameterChosenIsRelocalizedTransaction.Start(FindMyHost.Properties.OtherResources.FindMyHostCommandTransactionMoveToanotherAssembly);
                                 }
                                 try
                                 {
@@ -265,7 +265,7 @@ internal static class AssemblyBuilder
             case true:
                 Transaction _transaction = new Transaction(_document);
                 bool _started = _document.IsModifiable;
-                if (!_started) _transaction.Start(Properties.OtherResources.FindMyHostCommandTransactionCreateAssembly);
+                if (!_started) _transaction.Start(FindMyHost.Properties.OtherResources.FindMyHostCommandTransactionCreateAssembly);
                 try
                 {
                     // The assembly takes the category of the first element.
@@ -303,17 +303,17 @@ internal static class AssemblyBuilder
                 // A random number from 1 to 999999999 is put into the group type name so repeated
                 // runs are unlikely to collide with an existing type name.
                 var _findMyHostTypeNamedToNotCreatedDefinitionGroup = (new Random()).Next(1, 1000000000);
-                _alertToNotCreatedDefinitionGroup = Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionFirstSubtask + _settings.GetFamilyInstance().Name.ToString() + Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionSecondSubtask +
-                    _findMyHostTypeNamedToNotCreatedDefinitionGroup.ToString() + Properties.OtherResources.FindMyHostCommandTransactionFourthSubtask;
+                _alertToNotCreatedDefinitionGroup = FindMyHost.Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionFirstSubtask + _settings.GetFamilyInstance().Name.ToString() + FindMyHost.Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionSecondSubtask +
+                    _findMyHostTypeNamedToNotCreatedDefinitionGroup.ToString() + FindMyHost.Properties.OtherResources.FindMyHostCommandTransactionFourthSubtask;
                 break;
             default:
-                _alertToNotCreatedDefinitionGroup = Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionFirstSubtask +
-                    (new Random()).Next(1, 1000000000).ToString() + Properties.OtherResources.FindMyHostCommandTransactionFourthSubtask;
+                _alertToNotCreatedDefinitionGroup = FindMyHost.Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionFirstSubtask +
+                    (new Random()).Next(1, 1000000000).ToString() + FindMyHost.Properties.OtherResources.FindMyHostCommandTransactionFourthSubtask;
                 break;
         }
         Transaction _tryRollbackCreateGroup = new Transaction(_document);
         bool _started = _document.IsModifiable;
-        if (!_started) _tryRollbackCreateGroup.Start(Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionTitle);
+        if (!_started) _tryRollbackCreateGroup.Start(FindMyHost.Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionTitle);
         Group _exportGroup = null;
         try
         {
@@ -363,7 +363,7 @@ internal static class AssemblyBuilder
                 switch (_activeDocument.IsModifiable)
                 {
                     case false:
-                        t.Start(Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionTitle);
+                        t.Start(FindMyHost.Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionTitle);
                         break;
                 }
                 try { _activeDocument.Delete(_typeName); }
@@ -394,7 +394,7 @@ internal static class AssemblyBuilder
             switch (_activeDocument.IsModifiable)
             {
                 case false:
-                    t.Start(Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionTitle);
+                    t.Start(FindMyHost.Properties.OtherResources.FindMyHostCommandTransactionAllTimeExecuteTransactionTitle);
                     break;
             }
             try
@@ -452,7 +452,7 @@ internal static class AssemblyBuilder
     /// </summary>
     private static void FindMyHostPlacingInstanceBehind(Document _activeDocument, List<ElementId> _elements, double _levelOffset)
     {
-        DependencyContainer.GetSurfaceAlignHandler()?.AlignSurfaces(_activeDocument, _elements, _levelOffset);
+        DependencyContainer.GetSurfaceAlignHandler()?.OffsetElements(_activeDocument, _elements, _levelOffset);
     }
     #endregion
 }

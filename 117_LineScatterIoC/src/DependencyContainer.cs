@@ -28,14 +28,14 @@ internal sealed partial class DependencyContainer
         _container.RegisterType<ExportFilterSource, ElementSelectionFilter>();
         // Types registered with a container-controlled lifetime resolve to one shared instance;
         // the others get a new instance on every resolve.
-        _container.RegisterType<LineStyleProvider, LineStyleSetup>(new ContainerControlledLifetimeManager());
-        _container.RegisterType<ElementCopier, DirectShapeManager>(new ContainerControlledLifetimeManager());
+        _container.RegisterType<IElementVisitor, LineStyleSetup>(new ContainerControlledLifetimeManager());
+        _container.RegisterType<IElementBuilder, DirectShapeManager>(new ContainerControlledLifetimeManager());
         _container.RegisterType<FailureReporterBase, FailureReporter2>(new ContainerControlledLifetimeManager());
-        _container.RegisterType<PlacementBase, SurfaceAlignHandler>();
+        _container.RegisterType<IElementOffsetter, SurfaceAlignHandler>();
         // Both collector registrations are unnamed, so the second replaces the first as the
         // default mapping.
-        _container.RegisterType<CollectorBase, HostElementExporter>();
-        _container.RegisterType<CollectorBase, ViewReferenceCollector>();
+        _container.RegisterType<IViewReferenceSource, HostElementExporter>();
+        _container.RegisterType<IViewReferenceSource, ViewReferenceCollector>();
         _container.RegisterType<LineScatterIoC.Entities.FindMyHostManagerNS.SurfaceAlignerNS.ISurfaceAligner, ElementSurfaceAligner>(new ContainerControlledLifetimeManager());
     }
     #endregion

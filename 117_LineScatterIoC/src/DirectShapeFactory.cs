@@ -51,4 +51,12 @@ internal static class DirectShapeFactory
                     )
                     .ToList();
     }
+
+    /// <summary>
+    /// The element's box as the given view shows it; null for a missing or deleted element.
+    /// </summary>
+    public static BoundingBoxXYZ GetBoundingBox(Element x, View view)
+    {
+        return x?.IsValidObject == true ? x.get_BoundingBox(view) : null;
+    }
 }

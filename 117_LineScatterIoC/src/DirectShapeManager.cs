@@ -7,7 +7,7 @@ namespace LineScatterIoC; // the line scatter tool's own classes: other parts ho
 /// <summary>
 /// Временные формы DirectShape для подсветки пути и элементов.
 /// </summary>
-internal sealed class DirectShapeManager : ElementCopier
+internal sealed class DirectShapeManager : IElementBuilder
 {
     private readonly ShapeRegistry registry;
 
@@ -31,14 +31,14 @@ internal sealed class DirectShapeManager : ElementCopier
     /// <summary>
     /// Each setter deletes its previous shape first, so at most one shape of each kind exists.
     /// </summary>
-    public void SetCurveShape(Document x, IList<Curve> curves)
+    public void BuildFromCurves(Document x, IList<Curve> curves)
     {
         document = x;
         DeleteShape(curveShapeId);
         curveShapeId = CreateCurveShape(curves);
     }
 
-    public void SetElementShape(Element x)
+    public void BuildFromElement(Element x)
     {
         document = x.Document;
         shapedElement = x;
@@ -46,22 +46,22 @@ internal sealed class DirectShapeManager : ElementCopier
         elementShapeId = CreateBoxShape(x);
     }
 
-    public void RefreshElementShape()
+    public void Build()
     {
         if (!IsValid(shapedElement))
         {
             return;
         }
 
-        SetElementShape(shapedElement);
+        BuildFromElement(shapedElement);
     }
 
-    public void ClearElementShape()
+    public void Reset()
     {
         DeleteShape(elementShapeId);
     }
 
-    public void SetHighlightShape(Element x)
+    public void ResetTo(Element x)
     {
         document = x.Document;
         highlightedElement = x;
@@ -69,21 +69,21 @@ internal sealed class DirectShapeManager : ElementCopier
         highlightShapeId = CreateBoxShape(x);
     }
 
-    public void RefreshHighlightShape()
+    public void Commit()
     {
         if (!IsValid(highlightedElement))
         {
             return;
         }
 
-        SetHighlightShape(highlightedElement);
+        ResetTo(highlightedElement);
     }
 
     /// <summary>
     /// Forgets the ids without deleting, used when the shapes are already gone, for example after
     /// an undo.
     /// </summary>
-    public void ResetShapeIds()
+    public void Cancel()
     {
         curveShapeId = ElementId.InvalidElementId;
         elementShapeId = ElementId.InvalidElementId;
@@ -190,7 +190,7 @@ internal sealed class DirectShapeManager : ElementCopier
         return shape.Id;
     }
 
-    public Element CreateShapeForCategory(List<GeometryObject> x, Document doc, Category category)
+    public Element CreateFromGeometryInCategory(List<GeometryObject> x, Document doc, Category category)
     {
         if (!CollectionHelper.HasItems(x))
         {
@@ -214,7 +214,7 @@ internal sealed class DirectShapeManager : ElementCopier
         return shape;
     }
 
-    public Element CreateShape(List<GeometryObject> x, Document doc)
+    public Element CreateFromGeometry(List<GeometryObject> x, Document doc)
     {
         if (!CollectionHelper.HasItems(x))
         {

@@ -39,17 +39,17 @@ internal sealed class EditModeController : CommandBase
 
 	private static List<Element> _elementsCreatedDuringTransaction = new List<Element>();
 
-	public CommandResult GetDefaultResult()
+	public override CommandResult Mode()
 	{
 		return CommandResult.Succeeded;
 	}
 
-	public void ShowPanel(UserControl panel)
+	public override void ShowControl(UserControl panel)
 	{
 		WindowEventHandler.ViewModel?.SetSelectionPanel(panel);
 	}
 
-	public void Execute()
+	public override void Execute()
 	{
 		SetPanel();
 		// The group collects every edit transaction, and is either merged into one undo step or
@@ -151,14 +151,14 @@ internal sealed class EditModeController : CommandBase
 		}
 	}
 
-	public void DisableCancelButton()
+	public override void CloseHost()
 	{
 		WindowEventHandler.IsBusy = false;
 	}
 
 	private void SetPanel()
 	{
-		ShowPanel(_editModePanel);
+		ShowControl(_editModePanel);
 		_model.IsOkEnabled = false;
 		_model.IsCancelEnabled = true;
 		_model.AreMainControlsEnabled = true;

@@ -28,15 +28,22 @@ internal sealed class EditSketchController : CommandBase
         _viewModel = new NotifyingWrapper(defaultMainWindowVM);
         _topLevelControl.DataContext = _viewModel;
     }
-    public CommandResult Mode()
+    public override CommandResult Mode()
     {
         return CommandResult.SketchMode;
     }
-    public void ShowPanel(System.Windows.Controls.UserControl topLevelControl)
+    public override void ShowControl(System.Windows.Controls.UserControl topLevelControl)
     {
         WindowEventHandler.ViewModel?.SetSelectionPanel(topLevelControl);
     }
-    public void ExitStep()
+    /// <summary>
+    /// Opens the sketch mode: its panel in the window, the main controls off.
+    /// </summary>
+    public override void Execute()
+    {
+        ClearALL();
+    }
+    public override void CloseHost()
     {
         // Clears the shared busy flag so the window takes commands again.
         WindowEventHandler.IsBusy = false;
@@ -48,7 +55,7 @@ internal sealed class EditSketchController : CommandBase
     /// </summary>
     private void ClearALL()
     {
-        ShowPanel(_topLevelControl);
+        ShowControl(_topLevelControl);
         _defaultMainWindowVM.AreMainControlsEnabled = false;
         _defaultMainWindowVM.IsCancelEnabled = false;
         _defaultMainWindowVM.MainTextVisibility = System.Windows.Visibility.Collapsed;

@@ -59,7 +59,7 @@ internal sealed class ElementSurfaceAligner : ISurfaceAligner
     private bool Align(IEnumerable<Autodesk.Revit.DB.Element> views, IEnumerable<Autodesk.Revit.DB.Reference> surfaces, double maximumDistance)
     {
         var targetObjects = GetTargetElements(surfaces).ToList();
-        bool targetObjects_isEmpty = !CollectionHelper.ly(targetObjects);
+        bool targetObjects_isEmpty = !CollectionHelper.IsNotNullOrEmpty(targetObjects);
         bool result;
         if (targetObjects_isEmpty)
         {
@@ -109,11 +109,11 @@ internal sealed class ElementSurfaceAligner : ISurfaceAligner
     /// </summary>
     private double? GetLowestElevation(List<Autodesk.Revit.DB.Element> targetObjects, Autodesk.Revit.DB.View3D view3D)
     {
-        var list = targetObjects.Select(element => DirectShapeFactory.sy(element, view3D))
+        var list = targetObjects.Select(element => DirectShapeFactory.GetBoundingBox(element, view3D))
             .Where(y => y != null)
             .ToList();
 
-        bool list_isEmpty = !CollectionHelper.ly(list);
+        bool list_isEmpty = !CollectionHelper.IsNotNullOrEmpty(list);
         List<BoundingBoxXYZ> list2 = list;
         double? result;
         if (list_isEmpty)
@@ -151,7 +151,7 @@ internal sealed class ElementSurfaceAligner : ISurfaceAligner
     /// </summary>
     private void ResetIntersectedElements()
     {
-        bool createdShapeIds_isEmpty = !CollectionHelper.ly(createdShapeIds);
+        bool createdShapeIds_isEmpty = !CollectionHelper.IsNotNullOrEmpty(createdShapeIds);
         if (createdShapeIds_isEmpty)
         {
         }
@@ -240,7 +240,7 @@ internal sealed class ElementSurfaceAligner : ISurfaceAligner
             .Cast<ViewFamilyType>()
             .FirstOrDefault(type => type.ViewFamily == ViewFamily.ThreeDimensional);
         var view = View3D.CreateIsometric(document, viewFamilyType?.Id);
-        new LineStyleSetup().__n644ccba7b43de61899404ba6(view);
+        new LineStyleSetup().VisitView(view);
         return view;
     }
 

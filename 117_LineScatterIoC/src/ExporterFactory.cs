@@ -20,7 +20,7 @@ internal sealed class ExporterFactory : IExporterFactory
     /// </summary>
     public ExporterInstance Get(View VwOrSh)
     {
-        var filter = _ExportableElementFilterSetsManager.ExportableElementFilter_ForView();
+        var filter = _ExportableElementFilterSetsManager.GetElementFilter();
 
         if (!(VwOrSh is View3D))
             return new ExportContextCollector(VwOrSh.Document, filter);

@@ -2,7 +2,7 @@ using System;
 using Autodesk.Revit.DB;
 namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
-internal sealed class FailureReporter2 : FailureHandler {
+internal sealed class FailureReporter2 : FailureReporterBase {
     private Guid GuidMainSuccess = new Guid("15f655db-2c28-4196-9469-c987feb7e2a8");
     private Guid GuidMainWarningOrError = new Guid("1cedaf56-4314-4c84-87cf-b693d5888e3b");
 

@@ -36,7 +36,7 @@ internal sealed class FamilySymbolViewModel : INotifyPropertyChanged
             Bitmap re = x.GetPreviewImage(AppState.IconSize);
             if (re != null)
             {
-                Picture = Converters.ImageConverterFromResource(re);
+                Picture = LineScatterIoC.Entities.RevitWindowNS.MVVM.View.Converters.Converters.ImageConverterFromResource(re);
             }
 
             Enabled = true;
@@ -184,4 +184,9 @@ internal sealed class FamilySymbolViewModel : INotifyPropertyChanged
             RaisePropertyChanged("IsMultipleFamilies");
         }
     }
+
+    /// <summary>
+    /// A real family type (not the "choose a symbol" placeholder) that can be placed.
+    /// </summary>
+    public bool IsFamilyAndType => IsSelectable && !IsMultipleFamilies && Element?.IsValidObject == true;
 }

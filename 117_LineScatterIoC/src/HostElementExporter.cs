@@ -8,7 +8,7 @@ using LineScatterIoC.Entities.FindMyHostManagerNS.HostElementsCollectorNS.Export
 using LineScatterIoC.Entities.FindMyHostManagerNS.HostElementsCollectorNS.ExportHostElementCollectorNS.ExporterFactoryNS;
 namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
-internal sealed class HostElementExporter : CollectorBase {
+internal sealed class HostElementExporter : IViewReferenceSource {
     private readonly ExportFilterSource CheckHostTool;
     private readonly IExporterFactory Factory;
 
@@ -21,14 +21,14 @@ internal sealed class HostElementExporter : CollectorBase {
     /// Exporting the view walks its geometry through the exporter, which collects face references
     /// as it goes.
     /// </summary>
-    public IList<Reference> CollectReferences(View CurrentView) {
-        CheckHostTool.Check3DViewHostTool();
+    public IList<Reference> GetViewReferences(View CurrentView) {
+        CheckHostTool.IsPlanOrThreeDView(CurrentView.Document);
         ExporterInstance Exporter = CreateExporter(CurrentView);
         CustomExporter Exporterview = new CustomExporter(CurrentView.Document, Exporter);
         Exporterview.Export(CurrentView);
         // The same face can be reported more than once, so duplicates are removed with
         // ReferenceComparer before returning.
-        IList<Reference> GetReferences = Exporter.GetReferences().Distinct(new ReferenceComparer()).ToList();
+        IList<Reference> GetReferences = Exporter.GetReferences().Distinct(new Entities.FindMyHostManagerNS.HostElementsCollectorNS.ExportHostElementCollectorNS.ReferenceComparer()).ToList();
         return GetReferences;
     }
 

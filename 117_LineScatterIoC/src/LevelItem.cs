@@ -39,7 +39,7 @@ internal sealed class LevelItem
                 break;
             // A null or invalid level becomes a placeholder item that is still selectable.
             default:
-                Name = Properties.OtherResources.FindMyHostEntityNameEmpty;
+                Name = FindMyHost.Properties.OtherResources.FindMyHostEntityNameEmpty;
                 SetLevel(null);
                 IsEnabled = true;
                 IsSelectable = true;

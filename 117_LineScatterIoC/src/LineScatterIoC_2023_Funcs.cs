@@ -336,12 +336,12 @@ internal class AssemblyPickerController : CommandBase
         selectAssemblyModePanel.DataContext = assemblySelectionViewModel;
     }
 
-    public CommandResult ActivePanel()
+    public override CommandResult Mode()
     {
         return CommandResult.Default;
     }
 
-    public void SetActivePanel(System.Windows.Controls.UserControl userControl)
+    public override void ShowControl(System.Windows.Controls.UserControl userControl)
     {
         WindowEventHandler.ViewModel?.SetSelectionPanel(userControl);
     }
@@ -350,7 +350,7 @@ internal class AssemblyPickerController : CommandBase
     /// A reference that is already stored skips picking and raises the Revit event straight away.
     /// Otherwise it keeps picking until IsBusy is set to true or a pending request arrives.
     /// </summary>
-    public void Execute()
+    public override void Execute()
     {
         if (WindowEventHandler.SelectedReference != null)
         {
@@ -382,7 +382,7 @@ internal class AssemblyPickerController : CommandBase
                     // PickObject throws when the user presses Escape, and the catch turns that
                     // into a return to the default panel instead of leaving the loop.
                     reference = uiDocument.Selection.PickObject(ObjectType.Element, new AssemblySelectionFilter(), Localizer.Translate("Pick a model"));
-                    SetActivePanel(selectAssemblyModePanel);
+                    ShowControl(selectAssemblyModePanel);
                     selectAssemblyModePanel.SelectButton.IsEnabled = true;
 
                     viewModel?.relatedElements?.DeleteHighlights();
@@ -396,7 +396,7 @@ internal class AssemblyPickerController : CommandBase
                 catch (System.Exception)
                 {
                     // Auto change to default mode
-                    SetActivePanel(defaultModePanel);
+                    ShowControl(defaultModePanel);
                     selectAssemblyModePanel.SelectButton.IsEnabled = false;
 
                     // After a cancelled pick the earlier reference is kept only when an assembly
@@ -440,14 +440,14 @@ internal class AssemblyPickerController : CommandBase
         }
     }
 
-    public void Reset()
+    public override void CloseHost()
     {
         WindowEventHandler.IsBusy = false;
     }
 
     private void PrepareSelectionUi()
     {
-        SetActivePanel(defaultModePanel);
+        ShowControl(defaultModePanel);
         // Main controls are turned off and Cancel is left enabled while the pick loop is running.
         viewModel.AreMainControlsEnabled = false;
         viewModel.IsCancelEnabled = true;

@@ -8,7 +8,7 @@ using Autodesk.Revit.UI;
 namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
 
-internal sealed partial class LineStyleSetup
+internal sealed partial class LineStyleSetup : IElementVisitor
 {
     private ElementId m_schemaID;
     private Color m_curvColor;
@@ -29,7 +29,7 @@ internal sealed partial class LineStyleSetup
     /// Runs all setup steps inside one transaction; the order matters because CreateNewCategory
     /// reads m_curvColor and ImportPattern looks up m_subcategoryName.
     /// </summary>
-    public void Execute(UIApplication application)
+    public void VisitApplication(UIApplication application)
     {
         m_doc = application.ActiveUIDocument.Document;
         m_uidoc = application.ActiveUIDocument;
@@ -65,11 +65,11 @@ internal sealed partial class LineStyleSetup
         
     }
 
-    public void SetCurveMaterial(IList<Curve> curveList)
+    public void VisitCurves(IList<Curve> curveList)
     {
         foreach (var item in curveList) item.SetGraphicsStyleId(patternID);
     }
-    public void ResetElementColor(Element firstElement)
+    public void VisitElement(Element firstElement)
     {
         // Views are reset when the element is no longer valid, or otherwise only 3D and floor plan
         // views; a null element counts as still valid.
@@ -79,7 +79,7 @@ internal sealed partial class LineStyleSetup
             {
                 SetValidView(item);
 
-                ResetVisibilityCategory(item);
+                VisitView(item);
             }
         });
     }
@@ -95,7 +95,7 @@ internal sealed partial class LineStyleSetup
     }
     Color ImportLinePattern(string version)
     {
-        var username = Environment.UserName;
+        var username = System.Environment.UserName;
         Color result = null;
         // Path is built from the current user and the Revit version number.
         var filePath = $@"C:\\Users\\{username}\\AppData\\Roaming\\Autodesk\\Revit\\Addins\\{version}\\ColorData.txt";
@@ -210,7 +210,7 @@ internal sealed partial class LineStyleSetup
     void SetValidView(Autodesk.Revit.DB.View viewItem)
         => viewItem.GetFilters().ToList().ForEach(item => viewItem.RemoveFilter(item));
 
-    public void ResetVisibilityCategory(View item)
+    public void VisitView(View item)
     {
         var categories = item.Document.Settings.Categories.Cast<Category>().ToList();
         var idList = categories
@@ -249,7 +249,7 @@ internal sealed partial class LineStyleSetup
         return element;
     }
 
-    public void ChangeLineStyle(ModelCurve modelCurv)
+    public void VisitModelCurve(ModelCurve modelCurv)
     {
         // Looks the style up again when the cached one is missing or was deleted.
         if (m_tmpGraphicStyle == null || !m_tmpGraphicStyle.IsValidObject) m_tmpGraphicStyle = ExternalTempGraphicStyle();
@@ -261,7 +261,7 @@ internal sealed partial class LineStyleSetup
                 .FirstOrDefault(item => item.Id == m_tmpCategory.Id);
     }
 
-    public void ResetDocument(Document document)
+    public void VisitDocument(Document document)
     {
         try
         {

@@ -7,15 +7,15 @@ namespace LineScatterIoC; // the line scatter tool's own classes: other parts ho
 /// Gathers references to elements the active view shows, in the host document and in visible linked
 /// models, for the filter from the filter source.
 /// </summary>
-internal sealed class ViewReferenceCollector : CollectorBase
+internal sealed class ViewReferenceCollector : IViewReferenceSource
 {
     private readonly ExportFilterSource _filterSource;
-    private readonly ElementCopier _elementCopier;
+    private readonly IElementBuilder _elementCopier;
     private View _activeView;
     private Document _document;
     private Dictionary<ElementId, Element> _linkElements;
 
-    public ViewReferenceCollector(ExportFilterSource filterSource, ElementCopier elementCopier)
+    public ViewReferenceCollector(ExportFilterSource filterSource, IElementBuilder elementCopier)
     {
         _filterSource = filterSource;
         _elementCopier = elementCopier;
@@ -25,7 +25,7 @@ internal sealed class ViewReferenceCollector : CollectorBase
     /// Returns host references first, then link references, and resets per-call state, so the
     /// instance can be reused between calls.
     /// </summary>
-    public IList<Reference> CollectReferences(View activeView)
+    public IList<Reference> GetViewReferences(View activeView)
     {
         Initialize(activeView);
 
@@ -49,7 +49,7 @@ internal sealed class ViewReferenceCollector : CollectorBase
     {
         var result = new FilteredElementCollector(_document, _activeView.Id)
             .WhereElementIsNotElementType()
-            .Where(_filterSource.GetFilter().PassesFilter)
+            .Where(_filterSource.GetElementFilter().PassesFilter)
             .Select(x => new Reference(x))
             .ToList();
 
@@ -152,7 +152,7 @@ internal sealed class ViewReferenceCollector : CollectorBase
         var transformedGeometry = geometry
             .GetTransformed(transform);
 
-        var hostModelElement = _elementCopier.CreateElement(
+        var hostModelElement = _elementCopier.CreateFromGeometryInCategory(
             transformedGeometry.ToList(), _document, element.Category);
         return hostModelElement;
     }
@@ -162,7 +162,7 @@ internal sealed class ViewReferenceCollector : CollectorBase
     {
         var result = new FilteredElementCollector(document)
             .WhereElementIsNotElementType()
-            .Where(_filterSource.GetFilter().PassesFilter)
+            .Where(_filterSource.GetElementFilter().PassesFilter)
             .ToList();
 
         return result;

@@ -232,14 +232,14 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
 
     public void OnFamilySelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        if (WindowEventHandler.MainWindow?.aeb == null)
+        if (WindowEventHandler.MainWindow?.FamilyComboBox == null)
         {
             return;
         }
 
         // When the list has no selection, the first family-and-type item is used instead, so
         // SelectedScatterItem is null only when no such item exists.
-        FamilySymbolViewModel selectedItem = (FamilySymbolViewModel)WindowEventHandler.MainWindow?.aeb?.SelectedItem;
+        FamilySymbolViewModel selectedItem = (FamilySymbolViewModel)WindowEventHandler.MainWindow?.FamilyComboBox?.SelectedItem;
 
         if (selectedItem == null)
         {
@@ -255,7 +255,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
     }
     private void SelectFamilyById(ElementId id)
     {
-        if (WindowEventHandler.MainWindow?.aeb == null)
+        if (WindowEventHandler.MainWindow?.FamilyComboBox == null)
         {
             return;
         }
@@ -281,7 +281,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
 
             var index = Families.IndexOf(selectedItem);
 
-            WindowEventHandler.MainWindow.aeb.SelectedIndex = index;
+            WindowEventHandler.MainWindow.FamilyComboBox.SelectedIndex = index;
 
             SelectedScatterItem = selectedItem;
         }
@@ -1080,7 +1080,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
             SelectedHistoryElement = item;
             try
             {
-                WindowEventHandler.MainWindow?.aeo?.ScrollIntoView(SelectedHistoryElement);
+                WindowEventHandler.MainWindow?.ItemsListView?.ScrollIntoView(SelectedHistoryElement);
             }
             catch
             {
@@ -1192,9 +1192,9 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
         // view order, so list indexes match the combo box.
         nominalView.SortDescriptions.Add(new SortDescription("Element.Id.IntegerValue", ListSortDirection.Ascending));
 
-        if (WindowEventHandler.MainWindow?.aeb != null)
+        if (WindowEventHandler.MainWindow?.FamilyComboBox != null)
         {
-            WindowEventHandler.MainWindow.aeb.ItemsSource = nominalView;
+            WindowEventHandler.MainWindow.FamilyComboBox.ItemsSource = nominalView;
         }
 
         var familiesCollection = new List<FamilySymbolViewModel>();
@@ -1210,11 +1210,11 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
 
         Families = new ObservableCollection<FamilySymbolViewModel>(familiesCollection);
 
-        if (WindowEventHandler.MainWindow?.aeb != null)
+        if (WindowEventHandler.MainWindow?.FamilyComboBox != null)
         {
             // The handler is attached after the items are set, so filling the list does not
             // trigger a selection change.
-            WindowEventHandler.MainWindow.aeb.SelectionChanged += new SelectionChangedEventHandler(OnFamilySelectionChanged);
+            WindowEventHandler.MainWindow.FamilyComboBox.SelectionChanged += new SelectionChangedEventHandler(OnFamilySelectionChanged);
         }
 
         return;
@@ -1280,7 +1280,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
         {
             var found = Families.FirstOrDefault(item => item.Element.Id == settings.GetFamilySymbol().Id);
 
-            found = found ?? Families.FirstOrDefault(item => item.IsFamilyWithSelectedTypeAndCount);
+            found = found ?? Families.FirstOrDefault(item => item.IsFamilyAndType);
 
             scatterItem = found;
         }
@@ -1288,7 +1288,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
         {
             var found = Families.FirstOrDefault(item => item.Element.Id == ((FamilyInstance)PickOnScreenElement).Symbol.Id);
 
-            found = found ?? Families.FirstOrDefault(item => item.IsInstance);
+            found = found ?? Families.FirstOrDefault(item => item.IsFamilyAndType);
 
             scatterItem = found;
         }

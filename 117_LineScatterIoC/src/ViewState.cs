@@ -15,6 +15,6 @@ internal sealed partial class ViewState
     UIView uiview;
     IList<XYZ> viewCorners;
     ViewOrientation3D orientation;
-    FormDropper formWindowForSketchMode;
+    System.Windows.Forms.Form formWindowForSketchMode; // FormDropper in no part: the sketch mode's form, which nothing here sets or reads
     View activeView;
 }

@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
         Plan,
         DraftingView,
         PlanOrSection,
-        AnalyticalOnly
+        AnalyticalOnly,
+        Elevation
     }
 }
