@@ -17,6 +17,81 @@ namespace EnvLoader.Tests
             Assert.Equal(Result.Succeeded, new LineScatterIoC.ExternalApp.ExtApp().OnStartup(new UIControlledApplication()));
         }
 
+        // The command's window is built by its event handler (WPF, which Mono lacks); each raise of its event runs the
+        // first step that the window's last request asks for: a fresh window and the default panel pick a model; a
+        // picked model, a new one and its edit open the edit mode; the sketch request opens the sketch mode.
+        [Fact]
+        public void LineScatterCommand_TheWindowsRequests_OpenTheirSteps()
+        {
+            Assert.Equal(CommandResult.Default, CommandBase.ModeFor(CommandResult.None));
+            Assert.Equal(CommandResult.Default, CommandBase.ModeFor(CommandResult.Default));
+            foreach (var request in new[] { CommandResult.AssemblySelected, CommandResult.CreateNew, CommandResult.Edit, CommandResult.Succeeded })
+                Assert.Equal(CommandResult.Succeeded, CommandBase.ModeFor(request));
+            Assert.Equal(CommandResult.SketchMode, CommandBase.ModeFor(CommandResult.SketchMode));
+        }
+
+        // The tool's schema ids are hidden strings (keys, no GUIDs): a scatter's stored settings read as the defaults,
+        // and the filter of a selected scatter cannot be made, which fails the command in its dialog.
+        [Fact]
+        public void HiddenSchemaIds_StoredSettingsReadAsDefaults_TheSelectionFilterFails()
+        {
+            var doc = new Document();
+            var group = doc.AddElement(new Group());
+
+            var options = RevitElementHelper.GetElementData(group);
+            Assert.True(options.GetIsEnabled());
+            Assert.Equal(20, options.GetItemCount());
+            Assert.Throws<System.TypeInitializationException>(() => new AssemblySelectionFilter());
+        }
+
+        // Hosts are the sloped elements: floors, roofs, ceilings, stairs, topography, and ramps by their category.
+        [Fact]
+        public void ElementSelectionFilter_TakesSlopedHosts()
+        {
+            var filter = new LineScatterIoC.ElementSelectionFilter().GetElementFilter();
+
+            Assert.True(filter.PassesFilter(new Floor()));
+            Assert.True(filter.PassesFilter(new Autodesk.Revit.DB.Architecture.TopographySurface()));
+            Assert.True(filter.PassesFilter(new Element { Category = new Category(BuiltInCategory.OST_Ramps) }));
+            Assert.False(filter.PassesFilter(new Wall()));
+        }
+
+        // The path's shape is made again on each change, so one stays; each path is kept in the registry.
+        [Fact]
+        public void DirectShapeManager_KeepsOneShapeOfThePath()
+        {
+            var doc = new Document();
+            var registry = new ShapeRegistry();
+            var manager = new DirectShapeManager(registry);
+            using (var t = new Transaction(doc, "path"))
+            {
+                t.Start();
+                manager.BuildFromCurves(doc, new List<Curve> { Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)) });
+                manager.BuildFromCurves(doc, new List<Curve> { Line.CreateBound(XYZ.Zero, new XYZ(0, 5, 0)) });
+                t.Commit();
+            }
+
+            var shape = new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).Cast<DirectShape>().Single();
+            Assert.Equal(2, registry.Curves.Count);
+            Assert.Equal(5, ((Line)shape.get_Geometry(new Options()).Single()).Length, 6);
+        }
+
+        // A line style for the preview is a new Generic Models subcategory, named apart, with the colour and weight
+        // asked for, made in a transaction of its own when none is open.
+        [Fact]
+        public void AppState_CreateLineStyle_MakesASubcategoryWithTheColourAndWeight()
+        {
+            var doc = new Document();
+            var style = AppState.CreateLineStyle(doc, new Color(0, 59, 189), 5, null);
+
+            var category = style.GraphicsStyleCategory;
+            Assert.Equal(BuiltInCategory.OST_GenericModel, (BuiltInCategory)category.Parent.Id.IntegerValue);
+            Assert.StartsWith("TmpCategory_", category.Name);
+            Assert.Equal(189, category.LineColor.Blue);
+            Assert.Equal(5, category.GetLineWeight(GraphicsStyleType.Projection));
+            Assert.False(doc.IsModifiable);
+        }
+
         // The delete failure is posted on a copy of the first wall type, named apart from the types there; its ids are
         // hidden strings, so nothing is posted and the copy stays.
         [Fact]
