@@ -19,15 +19,15 @@ namespace EnvLoader.Tests
 
         // The command's window is built by its event handler (WPF, which Mono lacks); each raise of its event runs the
         // first step that the window's last request asks for: a fresh window and the default panel pick a model; a
-        // picked model, a new one and its edit open the edit mode; the sketch request opens the sketch mode.
+        // picked model and a new one open the edit mode; the edit panel's sketch request opens the sketch mode.
         [Fact]
         public void LineScatterCommand_TheWindowsRequests_OpenTheirSteps()
         {
             Assert.Equal(CommandResult.Default, CommandBase.ModeFor(CommandResult.None));
             Assert.Equal(CommandResult.Default, CommandBase.ModeFor(CommandResult.Default));
-            foreach (var request in new[] { CommandResult.AssemblySelected, CommandResult.CreateNew, CommandResult.Edit, CommandResult.Succeeded })
+            foreach (var request in new[] { CommandResult.AssemblySelected, CommandResult.CreateNew, CommandResult.Succeeded })
                 Assert.Equal(CommandResult.Succeeded, CommandBase.ModeFor(request));
-            Assert.Equal(CommandResult.SketchMode, CommandBase.ModeFor(CommandResult.SketchMode));
+            Assert.Equal(CommandResult.SketchMode, CommandBase.ModeFor(CommandResult.Edit));
         }
 
         // The tool's schema ids are hidden strings (keys, no GUIDs): a scatter's stored settings read as the defaults,
@@ -42,6 +42,39 @@ namespace EnvLoader.Tests
             Assert.True(options.GetIsEnabled());
             Assert.Equal(20, options.GetItemCount());
             Assert.Throws<System.TypeInitializationException>(() => new AssemblySelectionFilter());
+        }
+
+        // Settings kept on a scatter come back whole: the values, the elements by their ids, and the path (a line by its
+        // ends, an arc through its middle); the host finder's copy is read from the application's own schema.
+        [Fact]
+        public void StoredSettings_ComeBackWhole()
+        {
+            var doc = new Document();
+            var group = doc.AddElement(new Group());
+            var level = doc.AddElement(new Level());
+            var options = ArrayOptions.CreateDefault();
+            options.SetLevel(level);
+            options.SetItemCount(7);
+            options.DistanceBetweenItems = 2.5;
+            options.RotateCondition = ScatterOptions.RotationMode.SaveStartAngle;
+            options.SetElementIds(new List<ElementId> { group.Id });
+            options.SetPathCurveLoop(CurveLoop.Create(new List<Curve>
+            {
+                Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)),
+                Arc.Create(new XYZ(10, 0, 0), new XYZ(0, 0, 0), new XYZ(5, 5, 0)),
+            }));
+
+            Assert.Null(AppIdentity.FindClonedHost(group));
+            AppIdentity.WriteOptions(group, AppIdentity.ApplicationGuid, options);
+            var read = AppIdentity.FindClonedHost(group);
+
+            Assert.Same(level, read.GetLevel());
+            Assert.Equal(7, read.GetItemCount());
+            Assert.Equal(2.5, read.DistanceBetweenItems);
+            Assert.Equal(ScatterOptions.RotationMode.SaveStartAngle, read.RotateCondition);
+            Assert.Equal(new[] { group.Id }, read.GetElementIds());
+            Assert.True(read.GetIsEnabled());
+            Assert.Equal(new[] { 10, System.Math.Round(System.Math.PI * 5, 6) }, read.GetPathCurveLoop().Select(c => System.Math.Round(c.Length, 6)));
         }
 
         // Hosts are the sloped elements: floors, roofs, ceilings, stairs, topography, and ramps by their category.

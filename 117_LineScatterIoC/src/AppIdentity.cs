@@ -2,18 +2,10 @@ using Autodesk.Revit.DB;
 using System;
 namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
-static class AppIdentity
+static partial class AppIdentity
 {
     /// <summary>
     /// Fixed identifier; changing it would lose the link to data already stored under it.
     /// </summary>
     public static Guid ApplicationGuid = new Guid("c1314fbd-a40c-4fde-a6e5-f8f82c38d08d");
-
-    /// <summary>
-    /// The settings that the host finder keeps under the application's own schema (its copy of a
-    /// scatter's settings); null when the element holds none.
-    /// </summary>
-    public static ArrayOptions FindClonedHost(Element x) => SharedGuids.ReadOptions(x, ApplicationGuid);
-
-    public static ArrayOptions FindClonedHost(Document x) => SharedGuids.ReadOptions(x.ProjectInformation, ApplicationGuid);
 }

@@ -18,8 +18,8 @@ internal abstract class CommandBase : IUserControlHost
     public abstract void CloseHost();
 
     /// <summary>
-    /// A fresh window (None) and the default panel pick a model; a picked model, a new one and its
-    /// edit open the edit mode (Succeeded); the sketch request opens the sketch mode.
+    /// A fresh window (None) and the default panel pick a model; a picked model and a new one open
+    /// the edit mode (Succeeded); the edit panel's sketch request (Edit) opens the sketch mode.
     /// </summary>
     public static CommandResult ModeFor(CommandResult state)
     {
@@ -27,9 +27,9 @@ internal abstract class CommandBase : IUserControlHost
         {
             case CommandResult.AssemblySelected:
             case CommandResult.CreateNew:
-            case CommandResult.Edit:
             case CommandResult.Succeeded:
                 return CommandResult.Succeeded;
+            case CommandResult.Edit:
             case CommandResult.SketchMode:
                 return CommandResult.SketchMode;
             default:
