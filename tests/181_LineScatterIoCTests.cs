@@ -77,6 +77,31 @@ namespace EnvLoader.Tests
             Assert.Equal(new[] { 10, System.Math.Round(System.Math.PI * 5, 6) }, read.GetPathCurveLoop().Select(c => System.Math.Round(c.Length, 6)));
         }
 
+        // With "find my host" on, the placed elements are lifted onto the highest host that the active view shows above
+        // them, plus the offset; one with no host above it stays.
+        [Fact]
+        public void FindMyHost_LiftsThePlacedElementsOntoTheHostsOfTheView()
+        {
+            var doc = new Document();
+            var p = new[] { new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(10, 10, 0), new XYZ(0, 10, 0) };
+            FamilyInstance onFloor, beside;
+            using (var t = new Transaction(doc, "floor"))
+            {
+                t.Start();
+                Floor.Create(doc, new List<CurveLoop> { CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])).ToList()) },
+                    ElementId.InvalidElementId, ElementId.InvalidElementId);
+                onFloor = doc.AddElement(new FamilyInstance { Location = new LocationPoint(new XYZ(5, 5, -3)) });
+                beside = doc.AddElement(new FamilyInstance { Location = new LocationPoint(new XYZ(20, 5, -3)) });
+                t.Commit();
+            }
+            doc.ActiveView = doc.AddElement(new View3D());
+
+            DependencyContainer.GetSurfaceAlignHandler().OffsetElements(doc, new List<ElementId> { onFloor.Id, beside.Id }, 0.5);
+
+            Assert.Equal(0.5, ((LocationPoint)onFloor.Location).Point.Z, 6);
+            Assert.Equal(-3, ((LocationPoint)beside.Location).Point.Z, 6);
+        }
+
         // Hosts are the sloped elements: floors, roofs, ceilings, stairs, topography, and ramps by their category.
         [Fact]
         public void ElementSelectionFilter_TakesSlopedHosts()

@@ -227,10 +227,10 @@ internal sealed class ElementSurfaceAligner : ISurfaceAligner
         else
         {
             // Proximity is the distance from the ray origin, so the largest hit is the topmost
-            // surface. The move is relative: hit 12, base 9 and point Z 4 give a hit height of 21,
-            // and an offset of 0.5 moves the element up 17.5 to land at 21.5.
+            // surface, at the base height plus that distance: a hit 3 above a base at 9 with point
+            // Z 4 and an offset of 0.5 moves the element up 8.5 to land at 12.5.
             double num3 = source.Max(bi => bi.Proximity);
-            ElementTransformUtils.MoveElement(document, targetElement.Id, XYZ.BasisZ * (num3 - point.Z + offset));
+            ElementTransformUtils.MoveElement(document, targetElement.Id, XYZ.BasisZ * (baseElevation.Value + num3 - point.Z + offset));
         }
     }
 
