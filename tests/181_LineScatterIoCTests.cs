@@ -102,6 +102,30 @@ namespace EnvLoader.Tests
             Assert.Equal(-3, ((LocationPoint)beside.Location).Point.Z, 6);
         }
 
+        // One instance of the chosen type goes on each point of the path. The whole placement then keeps its settings on
+        // the document under the tool's schema, whose id is a hidden string (a key, no GUID): that step fails with its
+        // transaction open, so the placement's group cannot even be rolled back, and the host reports it.
+        [Fact]
+        public void PlaceElements_OneInstancePerPoint_ThenEndsAtTheHiddenSchemaId()
+        {
+            var doc = new Document();
+            var symbol = doc.AddElement(new FamilySymbol { Name = "Scatter Element", Family = doc.AddElement(new Family { Name = "Tree" }) });
+            var options = PathOptions(10, 2.5);
+            options.SetFamilySymbol(symbol);
+            options.RotateCondition = ScatterOptions.RotationMode.SaveStartAngle;
+            options.CreateAssembly = false;
+            using (var t = new Transaction(doc, "place"))
+            {
+                t.Start();
+                var ids = new ScatterPlacer(doc, options, PointScatterer.ScatterPoints(doc, options)).PlaceInstances();
+                Assert.Equal(new[] { 0, 2.5, 5, 7.5, 10 }, ids.Select(id => ((LocationPoint)doc.GetElement(id).Location).Point.X));
+                Assert.All(ids, id => Assert.Same(symbol, ((FamilyInstance)doc.GetElement(id)).Symbol));
+                t.RollBack();
+            }
+
+            Assert.Throws<Autodesk.Revit.Exceptions.InvalidOperationException>(() => AssemblyBuilder.PlaceElements(doc, options, true));
+        }
+
         // Hosts are the sloped elements: floors, roofs, ceilings, stairs, topography, and ramps by their category.
         [Fact]
         public void ElementSelectionFilter_TakesSlopedHosts()
