@@ -4,7 +4,7 @@ using Microsoft.Win32;
 
 namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
 
-internal sealed class RegistryToolLauncher : ToolLauncherBase
+internal sealed class RegistryToolLauncher : ICacheReset
 {
    public void LaunchInstalledTool()
    {

@@ -185,7 +185,7 @@ internal sealed partial class DependencyContainer {
             .RegisterType<IMeshCutter, SurfaceMeshCutter>()
             .RegisterType<IBuilderFactory, CommandAvailabilityChecker>()
             .RegisterType<IStartupHandler, RibbonRegistration>()
-            .RegisterType<ICacheReset, RegistryAppLauncher>()
+            .RegisterType<ICacheReset, RegistryToolLauncher>()
             .RegisterType<ICurrentProvider, RegistryModeStore>()
             .RegisterType<IEnableState, ConfirmExitCommand>()
             .RegisterType<ITriangleRelation, LineTriangleGrouper>()

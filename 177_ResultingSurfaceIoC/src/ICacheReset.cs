@@ -2,7 +2,7 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 internal interface ICacheReset
 {
     /// <summary>
-    /// Clears the cached state.
+    /// Starts the installed tool that the registry names (RegistryToolLauncher, the container's registry app launcher).
     /// </summary>
-    void ClearCache();
+    void LaunchInstalledTool();
 }

@@ -411,7 +411,7 @@ internal sealed partial class ResultingSurfaceFacade : IRevitApplicationFacade
       return;
     }
     myCurrentProvider.SetActive(StartupPhase.Ready);
-    myCacheReset.ClearCache();
+    myCacheReset.LaunchInstalledTool();
   }
 
   private void SetInitialPhase()
