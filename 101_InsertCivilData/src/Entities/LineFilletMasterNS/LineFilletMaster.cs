@@ -69,7 +69,7 @@ internal class LineFilletMaster : ILineFilletMaster
 
     private XYZ GetIntersectionPoint(Line inLineIni, Line outLineIni)
     {
-        return Common.CurveIntersectorNS.CurveIntersector.IntersectEnv(inLineIni, outLineIni).FirstOrDefault();
+        return global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(inLineIni, outLineIni).FirstOrDefault();
     }
 
     private Entities.MultiCurveNS.CivilCurve GetFillet(InsertCivilData.Common.VerticalCurveFillet filletType, 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using InsertCivilData.Common;
-using InsertCivilData.Common.CurveIntersectorNS;
+using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 
 namespace InsertCivilData.Entities.MultiCurveNS
 {
@@ -55,7 +55,7 @@ namespace InsertCivilData.Entities.MultiCurveNS
 
             foreach (var curve in _curves)
             {
-                var intersection = CurveIntersector.IntersectEnv(verticalLine, curve).FirstOrDefault();
+                var intersection = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(verticalLine, curve).FirstOrDefault();
 
                 if (intersection != null)
                 {

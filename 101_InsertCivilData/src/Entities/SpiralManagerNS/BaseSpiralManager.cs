@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using InsertCivilData.Common.CurveIntersectorNS;
+using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 using InsertCivilData.Entities.SpiralManagerNS.SpiralFactoryNS;
 using InsertCivilData.TransitionCreationFactoryNS;
 
@@ -15,7 +15,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS
       Line lineOutUnbound = Line.CreateUnbound(lineOut.Origin, lineOut.Direction);
       // Intersection is taken on unbound copies so legs that stop short of the corner still meet;
       // parallel legs give no point and the method returns (null, null).
-      var interPoint = CurveIntersector.IntersectEnv(lineInUnbound, lineOutUnbound).FirstOrDefault();
+      var interPoint = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(lineInUnbound, lineOutUnbound).FirstOrDefault();
       if (interPoint == null)
         return (null, null);
 

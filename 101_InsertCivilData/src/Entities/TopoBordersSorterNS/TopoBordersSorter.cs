@@ -4,7 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using InsertCivilData.Common;
-using InsertCivilData.Common.CurveIntersectorNS;
+using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 using InsertCivilData.Entities.RectangleCreatorNS;
 using InsertCivilData.Entities.RTreeXYZComparerNS;
 using RTree;
@@ -145,7 +145,7 @@ namespace InsertCivilData.Entities.TopoBordersSorterNS
 
         private XYZ GetInterPoint(Line line, Line checkLine)
         {
-            return CurveIntersector.IntersectEnv(line, checkLine).FirstOrDefault();
+            return global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(line, checkLine).FirstOrDefault();
         }
 
         private XYZ GetNextPoint(Rectangle rectangle, XYZ point)

@@ -42,7 +42,7 @@ internal class CurveEndMerger : ICurveEndsMerger
             var newCurve = CreateNewCurve(civilCurve.Curve, startPointNext);
 
             // The stored length is recomputed from the new geometry.
-            list[i] = new CivilCurve(newCurve, newCurve.Length);
+            list[i] = new CivilCurve(newCurve);
         }
 
         return list;

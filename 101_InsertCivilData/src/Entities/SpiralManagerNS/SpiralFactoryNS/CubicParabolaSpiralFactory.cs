@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Autodesk.Revit.DB;
-using InsertCivilData.Common.CurveIntersectorNS;
+using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 using InsertCivilData.Entities.MultiCurveNS;
 using InsertCivilData.TransitionCreationFactoryNS;
 
@@ -72,7 +72,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralFactoryNS
                 new XYZ(0, _length.Value, 0),
                 XYZ.BasisX);
 
-            var roots = CurveIntersector.IntersectEnv(hermite, xLine);
+            var roots = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(hermite, xLine);
             var result = roots.FirstOrDefault();
             if (result == null) return null;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using InsertCivilData.Common.CurveIntersectorNS;
+using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using InsertCivilData.TransitionCreationFactoryNS;
 
@@ -54,7 +54,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
             var firstUnboundLine = Line.CreateUnbound(firstLine.GetEndPoint(0), firstLine.Direction);
             var secondUnboundLine = Line.CreateUnbound(secondLine.GetEndPoint(0), secondLine.Direction);
             // First find our intersection and the vectors we'll use to find the arc's center.
-            var interPoint = CurveIntersector.IntersectEnv(firstUnboundLine, secondUnboundLine).FirstOrDefault();
+            var interPoint = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(firstUnboundLine, secondUnboundLine).FirstOrDefault();
             if (interPoint == null) return null;
 
             // The endpoint further from the intersection is taken as the far end, so the unit
@@ -89,7 +89,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
             var secondNormalVector = normalNormalizedVector.CrossProduct(secondLine.Direction).Normalize();
             var secondNormalLine = Line.CreateUnbound(p2, secondNormalVector);
 
-            var radialPoint = CurveIntersector.IntersectEnv(firstNormalLine, secondNormalLine).FirstOrDefault();
+            var radialPoint = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(firstNormalLine, secondNormalLine).FirstOrDefault();
             if (radialPoint == null) return null;
 
             // The third point lies on the center-to-corner ray at one radius, fixing which side

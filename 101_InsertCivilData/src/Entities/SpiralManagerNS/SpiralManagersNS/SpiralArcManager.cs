@@ -1,5 +1,5 @@
 using Autodesk.Revit.DB;
-using InsertCivilData.Common.CurveIntersectorNS;
+using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 using InsertCivilData.Entities.MultiCurveNS;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using InsertCivilData.TransitionCreationFactoryNS;
@@ -120,7 +120,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
         {
             // A horizontal line through the arc end is intersected with the outgoing line; the X
             // offset between them is the shift needed.
-            var intersections = CurveIntersector.IntersectEnv(Line.CreateUnbound(arc.GetEndPoint(1), XYZ.BasisX), planeOutLine);
+            var intersections = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(Line.CreateUnbound(arc.GetEndPoint(1), XYZ.BasisX), planeOutLine);
 
             var intersection = intersections.FirstOrDefault();
 

@@ -1,5 +1,5 @@
 using Autodesk.Revit.DB;
-using InsertCivilData.Common.CurveIntersectorNS;
+using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 using InsertCivilData.Entities.MultiCurveNS;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using InsertCivilData.TransitionCreationFactoryNS;
@@ -87,7 +87,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
 
             // The exit spiral's start is moved along X onto the outgoing line, and the entry
             // spiral and center are shifted by the same amount to keep the joint.
-            var intersections = CurveIntersector.IntersectEnv(Line.CreateUnbound(outSpiralNew.GetEndPoint(0), XYZ.BasisX), planeOutLine);
+            var intersections = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(Line.CreateUnbound(outSpiralNew.GetEndPoint(0), XYZ.BasisX), planeOutLine);
 
             var intersection = intersections.FirstOrDefault();
 

@@ -1,5 +1,5 @@
 using Autodesk.Revit.DB;
-using InsertCivilData.Common.CurveIntersectorNS;
+using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 using InsertCivilData.Entities.MultiCurveNS;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using InsertCivilData.TransitionCreationFactoryNS;
@@ -196,7 +196,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
         {
             var sp2 = spiralIn.GetEndPoint(1);
             // The spiral end is moved along X onto the outgoing line so the spiral ends on it.
-            var intersections = CurveIntersector.IntersectEnv(Line.CreateUnbound(sp2, XYZ.BasisX), planeOutLine);
+            var intersections = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(Line.CreateUnbound(sp2, XYZ.BasisX), planeOutLine);
 
             var intersection = intersections.FirstOrDefault();
 

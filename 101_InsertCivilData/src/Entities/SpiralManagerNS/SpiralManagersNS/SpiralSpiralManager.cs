@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using InsertCivilData.Common.CurveIntersectorNS;
+using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 using InsertCivilData.Entities.MultiCurveNS;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using InsertCivilData.TransitionCreationFactoryNS;
@@ -191,7 +191,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
             // A horizontal line through the joined curve's start finds where it meets the given
             // line; both curves then move by that offset so the start lands on it.
             var outLine = Line.CreateUnbound(evaluatingPoint, XYZ.BasisX);
-            var intersectedPoint = CurveIntersector.IntersectEnv(outLine, planeOutLine).FirstOrDefault();
+            var intersectedPoint = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(outLine, planeOutLine).FirstOrDefault();
 
             // No intersection means the pair cannot be placed, reported as a null first curve.
             if (intersectedPoint == null)

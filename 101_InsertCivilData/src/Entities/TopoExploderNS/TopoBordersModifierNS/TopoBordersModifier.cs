@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using InsertCivilData.Common;
-using InsertCivilData.Common.CurveIntersectorNS;
+using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 using InsertCivilData.Entities.InterfaceManagerNS;
 using InsertCivilData.Entities.MainRevitEntitiesNS;
 using InsertCivilData.Entities.RectangleCreatorNS;
@@ -167,7 +167,7 @@ namespace InsertCivilData.Entities.TopoExploderNS.TopoBordersModifierNS
         /// </summary>
         private XYZ IntersectLines(Line line1, Line line2)
         {
-            var interPoint = CurveIntersector.IntersectEnv(line1, line2).FirstOrDefault();
+            var interPoint = global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(line1, line2).FirstOrDefault();
             if (interPoint == null)
             {
                 return null;
