@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using RTree;
+using Rectangle = RTree.Rectangle; // the spatial index's box, not the host's Rectangle
 
 namespace InsertCivilData.Common
 {

@@ -8,6 +8,7 @@ using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveI
 using InsertCivilData.Entities.RectangleCreatorNS;
 using InsertCivilData.Entities.RTreeXYZComparerNS;
 using RTree;
+using Rectangle = RTree.Rectangle; // the spatial index's box, not the host's Rectangle
 
 namespace InsertCivilData.Entities.TopoBordersSorterNS
 {
