@@ -14,7 +14,7 @@ namespace InsertCivilData.Entities.SplitViewManagerNS
         /// <summary>
         /// Create takes each surface together with its sorted borders.
         /// </summary>
-        void Create(Document doc, IList<(TopographySurface, IList<TopoBorder>)> topoSets);
+        void Create(Document doc, IList<(TopographySurface Topo, IList<TopoBorder> Borders)> topoSets);
         void SetActiveNewView();
         /// <summary>
         /// Isolates the given ids, expected to be a topo surface and its borders.

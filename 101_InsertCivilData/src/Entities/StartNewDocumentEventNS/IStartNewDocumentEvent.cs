@@ -17,7 +17,7 @@ namespace InsertCivilData.Entities.StartNewDocumentEventNS
         /// Init before Raise, Finish last.
         /// </summary>
         void Init();
-        void Raise(IList<(TopographySurface, IList<TopoBorder>)> topoSets);
+        void Raise(IList<(TopographySurface Topo, IList<TopoBorder> Borders)> topoSets);
         void Finish();
     }
 }

@@ -12,6 +12,6 @@ namespace InsertCivilData.Entities.TopoExploderPostProcessorNS
         /// <summary>
         /// Returns a single ViewResult covering every pair.
         /// </summary>
-        ViewResult Proceed(IList<(TopographySurface pointsChanged, TopographySurface pointsNotChanged)> pairsOfTopo);
+        ViewResult Proceed(IList<(TopographySurface Origin, TopographySurface Area)> pairsOfTopo);
     }
 }

@@ -19,7 +19,7 @@ namespace InsertCivilData.Entities.TopoSplitByShortcutManagerNS
         /// <summary>
         /// Raise takes every surface with its borders.
         /// </summary>
-        void Raise(IList<(TopographySurface, IList<TopoBorder>)> topoSets);
+        void Raise(IList<(TopographySurface topo, IList<TopoBorder> borders)> topoSets);
         /// <summary>
         /// ProceedNext moves on to the next surface in the set.
         /// </summary>

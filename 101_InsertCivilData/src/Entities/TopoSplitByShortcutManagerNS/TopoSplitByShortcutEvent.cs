@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB.Architecture;
 using InsertCivilData.Common;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
 using System.Drawing;
+using Point = System.Drawing.Point; // the screen point the clicker clicks at
 
 namespace InsertCivilData.Entities.TopoExploderNS.TopoSplitterNS
 {
