@@ -18,6 +18,7 @@ using Newtonsoft.Json;
 using UltimateTopographyEditTool.StaticClasses.PublicExternalPointsStorageNS;
 
 namespace AlignmentCreator.Storages;
+using CrossSection = AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection; // the tool's cross section, not the global CrossSection namespace of another part
 
 /// <summary>
 /// Reads and writes alignment data in extensible storage on an element, and turns the reference

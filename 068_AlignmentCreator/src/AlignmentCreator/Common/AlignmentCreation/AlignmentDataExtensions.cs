@@ -14,6 +14,7 @@ using InsertCivilData.TransitionCreationFactoryNS;
 
 namespace AlignmentCreator.Common.AlignmentCreation
 {
+    using CrossSection = AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection; // the tool's cross section, not the global CrossSection namespace of another part
     public static class AlignmentDataExtensions
     {
         /// <summary>

@@ -6,6 +6,7 @@ using Autodesk.Revit.UI.Selection;
 
 namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Common
 {
+    using CrossSection = AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection; // the tool's cross section, not the global CrossSection namespace of another part
     /// <summary>
     /// Lets the user pick any cross section of the alignment except the one already selected.
     /// </summary>

@@ -27,6 +27,7 @@ using UserControl = System.Windows.Controls.UserControl;
 
 namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
 {
+    using CrossSection = AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection; // the tool's cross section, not the global CrossSection namespace of another part
     /// <summary>
     /// Класс, реализующий работу режима создания СПП
     /// </summary>
