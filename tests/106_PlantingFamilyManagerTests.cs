@@ -5,6 +5,8 @@ using DisperseElementsNew.Common;
 using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
 using Newtonsoft.Json;
 using PlantingFamilyManager;
+using PlantingFamilyManager.Entities.EnvFamilyElements;
+using PlantingFamilyManager.Entities.EnvParameters;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.JsonEntities;
 using Xunit;
 
@@ -41,6 +43,32 @@ namespace EnvLoader.Tests
 
             Assert.IsType<TypeInitializationException>(failure);
             Assert.IsType<FormatException>(failure.InnerException);
+        }
+
+        [Fact]
+        public void ADirectShape_KeepsAMoveAndATurnAboutAVerticalAxis_OnlyForATransformThatIsNoIdentity()
+        {
+            var unmoved = new EnvDirectShape();
+            unmoved.CalculateAngle(Transform.Identity);
+
+            var turned = new EnvDirectShape();
+            turned.CalculateAngle(Transform.CreateRotationAtPoint(XYZ.BasisZ, Math.PI / 2, new XYZ(1, 2, 0)));
+
+            Assert.Null(unmoved.Axis);
+            Assert.Equal(Math.PI / 2, turned.Angle, 6);
+            Assert.True(turned.Axis.Direction.IsAlmostEqualTo(XYZ.BasisZ) && turned.Axis.GetEndPoint(0).IsAlmostEqualTo(turned.MoveVector));
+        }
+
+        [Fact]
+        public void TheMaterialParameters_HoldEachFamilyParameterOnce_FormsSharingOneGetTheSameEntry()
+        {
+            var parameters = new EnvFamilyAssociatedMaterialParameterCollection();
+            var first = parameters.AddDistinctElement(new EnvFamilyAssociatedMaterialParameter { Id = new ElementId(7L), ParameterName = "Crown" });
+
+            var again = parameters.AddDistinctElement(new EnvFamilyAssociatedMaterialParameter { Id = new ElementId(7L), ParameterName = "Crown" });
+
+            Assert.Same(first, again);
+            Assert.Single(parameters.Parameters);
         }
     }
 }

@@ -1,7 +1,7 @@
 namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using SoftscapeArea.Entities;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS; // the view cube cases, which 161 holds
 using System.Windows.Interop;
 using System.Windows;
 

@@ -1,6 +1,6 @@
 namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using System;
-using SoftscapeArea.Entities;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS; // the view cube cases, which 161 holds
 
 /// <summary>
 /// Maps each navigation-cube case to its label, its look direction and its up direction. The three

@@ -7,7 +7,7 @@ namespace PlantingFamilyManager.Views.Converters
 {
     public static class CommonConverters
     {
-        public static ImageSource ImageConverterFromResource(System.Drawing.Bitmap value)
+        public static ImageSource ImageConverterFromResource(this System.Drawing.Bitmap value)
         {
             // A null input gives a null image rather than an exception.
             if (value is null)

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using PlantingFamilyManager.StringConfig;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ChildViews;
 using System;
 using System.Windows;

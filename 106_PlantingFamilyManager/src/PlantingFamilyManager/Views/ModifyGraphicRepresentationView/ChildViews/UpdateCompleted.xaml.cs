@@ -1,5 +1,3 @@
-using PlantingFamilyManager.Configurations;
-using PlantingFamilyManager.StringConfig;
 using System.Windows;
 
 namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ChildViews

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using PlantingFamilyManager.Entities.EnvFamilyElements;
-using PlantingFamilyManager.Enums;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 using System.ComponentModel;
 using System.Windows.Media;

@@ -1,4 +1,3 @@
-using ChoiceTreeView.ViewEntities;
 using PlantingFamilyManager.Entities.EnvFamilyElements;
 using System.ComponentModel;
 using System.Security.Cryptography;

@@ -1,10 +1,7 @@
-using ChoiceTreeView.ViewEntities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PlantingFamilyManager.Entities.EnvFamilyElements;
 using PlantingFamilyManager.Entities.EnvParameters;
-using PlantingFamilyManager.Entities.EnvSerializedObject;
-using PlantingFamilyManager.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

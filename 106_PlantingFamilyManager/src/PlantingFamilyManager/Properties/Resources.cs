@@ -1,0 +1,13 @@
+namespace PlantingFamilyManager.Properties
+{
+    /// <summary>
+    /// The manager's resources, which the first commit does not hold: each text is its key.
+    /// </summary>
+    public static class Resources
+    {
+        public static string StringLevel => "StringLevel";
+        public static string Stringthreed => "Stringthreed";
+        public static string TrGetDimensions => "TrGetDimensions";
+        public static string TrGrpGetDimensions => "TrGrpGetDimensions";
+    }
+}
