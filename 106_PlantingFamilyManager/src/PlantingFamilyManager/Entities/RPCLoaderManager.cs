@@ -123,7 +123,7 @@ namespace PlantingFamilyManager.Entities
                             // LoadFamily needs an open transaction on the dummy document. When it
                             // returns false, loadedFamily is unusable and the preview step is
                             // skipped.
-                            isLoaded = dummyDoc.LoadFamily(tempFilename, new FamilyLoadOption(), out loadedFamily);
+                            isLoaded = dummyDoc.LoadFamily(tempFilename, new FamilyLoadOptions(), out loadedFamily);
                             t.Commit();
                         }
                         

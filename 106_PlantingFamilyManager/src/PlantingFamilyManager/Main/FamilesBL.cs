@@ -195,7 +195,7 @@ namespace PlantingFamilyManager.Main
                 {
                     // LoadFamily pushes the edited family into the project. If it throws, the
                     // catch also skips the SaveAs and Close, and the family document is left open.
-                    family = doc_Family.LoadFamily(doc, new FamilyLoadOption());
+                    family = doc_Family.LoadFamily(doc, new FamilyLoadOptions());
 
                     SaveAsOptions saveAsOptions = new SaveAsOptions();
                     saveAsOptions.OverwriteExistingFile = true;
@@ -516,7 +516,7 @@ namespace PlantingFamilyManager.Main
             using (Transaction t = new Transaction(doc))
             {
                 t.Start(RevitRepository.TransactionNameSpellingCorrecter);
-                result = doc.LoadFamily(loadPath, new FamilyLoadOption(), out family);
+                result = doc.LoadFamily(loadPath, new FamilyLoadOptions(), out family);
                 if (result)
                 {
                     addedGraphicsFamilies.Add(new EnvAddedGraphics()
@@ -602,7 +602,7 @@ namespace PlantingFamilyManager.Main
             using (Transaction t = new Transaction(doc))
             {
                 t.Start(RevitRepository.TransactionNameSpellingCorrecter);
-                result = doc.LoadFamily(item.RfaPath, new FamilyLoadOption(), out family);
+                result = doc.LoadFamily(item.RfaPath, new FamilyLoadOptions(), out family);
                 t.Commit();
             }
 
@@ -816,7 +816,7 @@ namespace PlantingFamilyManager.Main
                 {
                     t.Start(RevitRepository.TransactionNameSpellingCorrecter);
 
-                    result = doc.LoadFamily(path, new FamilyLoadOption(), out family);
+                    result = doc.LoadFamily(path, new FamilyLoadOptions(), out family);
                     if (result == true)
                     {
                         addedGraphicsFamilies.Add(new EnvAddedGraphics()
@@ -885,7 +885,7 @@ namespace PlantingFamilyManager.Main
                     {
                         t.Start(RevitRepository.TransactionNameSpellingCorrecter);
                         Autodesk.Revit.DB.Family family_linermark = null;
-                        bool result = doc.LoadFamily(pathCenterMark, new FamilyLoadOption(), out family_linermark);
+                        bool result = doc.LoadFamily(pathCenterMark, new FamilyLoadOptions(), out family_linermark);
                         if (result == true)
                         {
                             FamilySymbol fam_symbol = doc.GetElement(family_linermark.GetFamilySymbolIds().First()) as FamilySymbol;
@@ -1067,7 +1067,7 @@ namespace PlantingFamilyManager.Main
                     {
                         t.Start(RevitRepository.TransactionNameSpellingCorrecter);
                         Family family = null;
-                        var result = doc.LoadFamily(newFamilyPath, new FamilyLoadOption(), out family);
+                        var result = doc.LoadFamily(newFamilyPath, new FamilyLoadOptions(), out family);
                         if (result)
                         {
                             // The loaded copy is matched by type name. The first type is the
@@ -1165,7 +1165,7 @@ namespace PlantingFamilyManager.Main
                 {
                     t.Start(RevitRepository.TransactionNameSpellingCorrecter);
                     Family family = null;
-                    var result = doc.LoadFamily(path, new FamilyLoadOption(), out family);
+                    var result = doc.LoadFamily(path, new FamilyLoadOptions(), out family);
                     if (result)
                     {
                         FamilySymbol symbolNativ = family.GetFamilySymbolIds().Select(id => doc.GetElement(id)).Cast<FamilySymbol>().FirstOrDefault(s => s.Name == selectedFamilySymbol.Name);
@@ -1361,7 +1361,7 @@ namespace PlantingFamilyManager.Main
                                 {
                                     try
                                     {
-                                        doc_fam.LoadFamily(docHelpToEditFamily, new FamilyLoadOption());
+                                        doc_fam.LoadFamily(docHelpToEditFamily, new FamilyLoadOptions());
                                         doc_fam.Close(false);
                                     }
                                     catch { }
@@ -1377,7 +1377,7 @@ namespace PlantingFamilyManager.Main
                             Family rpc_family = null;
                             try
                             {
-                                rpc_family = docHelpToEditFamily.LoadFamily(doc, new FamilyLoadOption());
+                                rpc_family = docHelpToEditFamily.LoadFamily(doc, new FamilyLoadOptions());
 
                                 docHelpToEditFamily.Close(false);
                             }
@@ -1447,7 +1447,7 @@ namespace PlantingFamilyManager.Main
                                 {
                                     // The nested document is closed only after a successful load.
                                     // If LoadFamily throws, the catch leaves it open.
-                                    doc_Nested.LoadFamily(doc_Family, new FamilyLoadOption());
+                                    doc_Nested.LoadFamily(doc_Family, new FamilyLoadOptions());
                                     doc_Nested.Close(false);
                                 }
                                 catch (Exception) { }

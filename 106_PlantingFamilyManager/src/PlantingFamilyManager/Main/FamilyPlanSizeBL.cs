@@ -378,7 +378,7 @@ namespace PlantingFamilyManager.Main
                     {
                         // Reloading pushes the edited family back into the project. A failure is
                         // swallowed and leaves familySymbol null, so the view refresh is skipped.
-                        familySymbol = familyDocument.LoadFamily(doc, new FamilyLoadOption());
+                        familySymbol = familyDocument.LoadFamily(doc, new FamilyLoadOptions());
                         // The family document is closed without saving. Its changes reach the
                         // project only through the load that runs just before.
                         familyDocument.Close(false);
@@ -434,7 +434,7 @@ namespace PlantingFamilyManager.Main
             }
             // The edited nested family is loaded into the given host family document, not into the
             // project, and is then closed without saving.
-            planSymbolEdit.LoadFamily(familyDocument, new FamilyLoadOption());
+            planSymbolEdit.LoadFamily(familyDocument, new FamilyLoadOptions());
             planSymbolEdit.Close(false);
         }
 
@@ -470,7 +470,7 @@ namespace PlantingFamilyManager.Main
                                 }
                                 t1.Commit();
                             }
-                            filledRegFamilyEdit.LoadFamily(familyDocument, new FamilyLoadOption());
+                            filledRegFamilyEdit.LoadFamily(familyDocument, new FamilyLoadOptions());
                             filledRegFamilyEdit.Close(false);
                         }
                     }

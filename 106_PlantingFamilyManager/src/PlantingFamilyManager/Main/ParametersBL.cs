@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using TempParameterMode = ImportList.UI.Views.DataBaseView.ViewEntities.TempParameterMode; // which 024 holds
 namespace PlantingFamilyManager.Main
 {
     public static class ParametersBL
@@ -524,7 +525,7 @@ namespace PlantingFamilyManager.Main
         {
             try
             {
-                familyDocument.LoadFamily(doc, new FamilyLoadOption());
+                familyDocument.LoadFamily(doc, new FamilyLoadOptions());
                 familyDocument.Close();
             }
             catch (Exception)

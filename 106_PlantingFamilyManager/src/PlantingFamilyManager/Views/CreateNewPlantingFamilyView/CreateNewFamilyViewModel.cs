@@ -13,6 +13,7 @@ using PlantingFamilyManager.Views.PlantingDatabaseView;
 using PlantingFamilyManager.Views.PlantingDatabaseView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 
+using DataGridFieldType = ImportList.Common.DataGridFieldType; // the grid field types, which 024 holds
 namespace PlantingFamilyManager.Views.CreateNewPlantingFamilyView
 {
     /// <summary>

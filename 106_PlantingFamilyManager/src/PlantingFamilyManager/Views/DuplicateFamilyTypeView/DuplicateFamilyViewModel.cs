@@ -16,6 +16,7 @@ using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 
 // ReSharper disable InconsistentNaming
 
+using DataGridFieldType = ImportList.Common.DataGridFieldType; // the grid field types, which 024 holds
 namespace PlantingFamilyManager.Views.DuplicateFamilyTypeView
 {
     /// <summary>

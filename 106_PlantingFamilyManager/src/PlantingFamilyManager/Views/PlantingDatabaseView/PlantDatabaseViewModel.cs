@@ -14,6 +14,7 @@ using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.Commands;
 using PlantingFamilyManager.Views.PlantingDatabaseView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 
+using DataGridFieldType = ImportList.Common.DataGridFieldType; // the grid field types, which 024 holds
 namespace PlantingFamilyManager.Views.PlantingDatabaseView
 {
     public class PlantDatabaseViewModel : INotifyPropertyChanged

@@ -109,6 +109,8 @@ namespace ImportList.Common
         Image,
         TypeMark,
         Measurable,
+        IgnoreColumn,
+        PlantFamily,
     }
     public enum CoordinateSystemBasis
     {

@@ -8,6 +8,8 @@ using PlantingFamilyManager.Common;
 using PlantingFamilyManager.Main;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewEntities;
 
+using DataGridFieldType = ImportList.Common.DataGridFieldType; // the grid field types, which 024 holds
+using TempParameterMode = ImportList.UI.Views.DataBaseView.ViewEntities.TempParameterMode; // which 024 holds
 namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities
 {
     [SuppressMessage("ReSharper", "CheckNamespace")]

@@ -27,6 +27,8 @@ using PlantingFamilyManager.Views.PlantingDatabaseView;
 using PlantingFamilyManager.Views.PlantingDatabaseView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 
+using DataGridFieldType = ImportList.Common.DataGridFieldType; // the grid field types, which 024 holds
+using TempParameterMode = ImportList.UI.Views.DataBaseView.ViewEntities.TempParameterMode; // which 024 holds
 namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
 {
   public class PlantingFamilyViewModel : TabViewModelBase
