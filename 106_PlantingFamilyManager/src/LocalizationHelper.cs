@@ -25,4 +25,9 @@ internal static string Localize(string key)
 	}
 	return result;
 }
+
+/// <summary>
+/// The name the groups' window and floor entries call Localize by.
+/// </summary>
+internal static string Translate(string key) => Localize(key);
 }

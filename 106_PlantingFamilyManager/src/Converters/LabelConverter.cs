@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Data;
 
 namespace Converters {
+    using LocalizationHelper = PlantingFamilyManager.LocalizationHelper; // the tool's own text lookup (other parts hold global classes of the same name)
     internal sealed class LabelConverter : IValueConverter {
         /// <summary>
         /// A null or non-string parameter gives an empty label. Keys split on '|' are localized

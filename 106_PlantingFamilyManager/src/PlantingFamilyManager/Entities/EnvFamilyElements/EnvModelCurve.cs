@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using PlantingFamilyManager.Entities.EnvParameters;
+
+namespace PlantingFamilyManager.Entities.EnvFamilyElements
+{
+    /// <summary>
+    /// Stored model curve: its sketch plane, its curve and its line style, each moved into the new family's coordinates.
+    /// </summary>
+    public class EnvModelCurve : EnvGeometryObject
+    {
+        public Plane EnvPlane { get; set; }
+        public Curve EnvCurve { get; set; }
+        public EnvLineStyle LineStyle { get; set; }
+    }
+}
