@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using System;
 namespace LineScatterIoC; // the line scatter tool's own classes: other parts hold global classes of the same names
 
-static class AppIdentity
+static partial class AppIdentity
 {
     /// <summary>
     /// Fixed identifier; changing it would lose the link to data already stored under it.
