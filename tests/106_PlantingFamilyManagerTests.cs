@@ -70,5 +70,23 @@ namespace EnvLoader.Tests
             Assert.Same(first, again);
             Assert.Single(parameters.Parameters);
         }
+
+        [Fact]
+        public void AFilledRegionsType_IsKeptByItsLooks_AndOneThatDrawsNoPatternIsDrawnAgainAsAMask()
+        {
+            var doc = new Document();
+            var hatch = doc.AddElement(new FillPatternElement(new FillPattern("Hatch", FillPatternTarget.Drafting)));
+            var hatched = doc.AddElement(new FilledRegionType { Name = "Hatched", ForegroundPatternId = hatch.Id, LineWeight = 3 });
+            var blank = doc.AddElement(new FilledRegionType { Name = "Blank" });
+            var region = doc.AddElement(new FilledRegion());
+            region.ChangeTypeId(hatched.Id);
+            var mask = doc.AddElement(new FilledRegion());
+            mask.ChangeTypeId(blank.Id);
+
+            var kept = new EnvFilledRegionType(region);
+
+            Assert.Equal(("Hatched", "Hatch", 3, false), (kept.Name, kept.ForegroundFillPatternName, kept.LineWeight, kept.WithoutTypeMasking));
+            Assert.True(new EnvFilledRegionType(mask).WithoutTypeMasking);
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): the type of a filled region: its foreground and background patterns and colours.
+// Stand-in for the host (Revit API): the type of a filled region: its foreground and background patterns and colours, and its boundary's line weight.
 namespace Autodesk.Revit.DB
 {
     public class FilledRegionType : ElementType
@@ -27,6 +27,7 @@ namespace Autodesk.Revit.DB
             type.ForegroundPatternColor = ForegroundPatternColor;
             type.ForegroundPatternId = ForegroundPatternId;
             type.IsMasking = IsMasking;
+            type.LineWeight = LineWeight;
         }
 
         public Color ForegroundPatternColor { get; set; } = new Color(0, 0, 0);
@@ -44,5 +45,7 @@ namespace Autodesk.Revit.DB
         public bool IsEmpty => ForegroundPatternId == ElementId.InvalidElementId && BackgroundPatternId == ElementId.InvalidElementId;
 
         public bool IsMasking { get; set; }
+
+        public int LineWeight { get; set; } = 1;
     }
 }
