@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using SoftscapeArea;
 using Xunit;
@@ -28,6 +29,32 @@ namespace EnvLoader.Tests
             Assert.True(filter.AllowElement(floor));
             Assert.False(filter.AllowElement(marked));
             Assert.False(filter.AllowElement(wall));
+        }
+
+        [Fact]
+        public void AnAreaAlignedToTheCoreTop_SitsTheFinishLayersAboveTheCoreBelowTheFloorsLevelOffset()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new FloorType { Name = "Lawn on slab" });
+            var structure = CompoundStructure.CreateSimpleCompoundStructure(new List<CompoundStructureLayer>
+            {
+                new CompoundStructureLayer(0.05, MaterialFunctionAssignment.Finish1, ElementId.InvalidElementId),
+                new CompoundStructureLayer(0.1, MaterialFunctionAssignment.Substrate, ElementId.InvalidElementId),
+                new CompoundStructureLayer(0.5, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId),
+            });
+            structure.StructuralMaterialIndex = 2;
+            type.SetCompoundStructure(structure);
+            Floor floor;
+            using (var t = new Transaction(doc, "floor"))
+            {
+                t.Start();
+                floor = Floor.Create(doc, new List<CurveLoop> { FilledRegionMyTests.Square(8) }, type.Id, ElementId.InvalidElementId);
+                t.Commit();
+            }
+
+            CompoundStructureHelper.ApplyLayerWidth(floor, DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType.CoreTop);
+
+            Assert.Equal(0.15, floor.get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM).AsDouble(), 6);
         }
     }
 }

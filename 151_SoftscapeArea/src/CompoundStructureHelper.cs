@@ -1,7 +1,7 @@
 namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using System;
 using Autodesk.Revit.DB;
-using SoftscapeArea.Entities.Groups;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType; // the groups' alignment, which 089 holds
 
 /// <summary>
 /// Works out a host's level offset from the layer widths of its type's compound structure.
