@@ -4,10 +4,11 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using InsertCivilData.Common;
-using InsertCivilData.Common.CurveIntersectorNS;
+using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 using InsertCivilData.Entities.RectangleCreatorNS;
 using InsertCivilData.Entities.RTreeXYZComparerNS;
 using RTree;
+using Rectangle = RTree.Rectangle; // the spatial index's box, not the host's Rectangle
 
 namespace InsertCivilData.Entities.TopoBordersSorterNS
 {
@@ -145,7 +146,7 @@ namespace InsertCivilData.Entities.TopoBordersSorterNS
 
         private XYZ GetInterPoint(Line line, Line checkLine)
         {
-            return CurveIntersector.IntersectEnv(line, checkLine).FirstOrDefault();
+            return global::ShapeByTopography.Entitites.CurveIntersectorNS.CurveIntersector.IntersectEnv(line, checkLine).FirstOrDefault();
         }
 
         private XYZ GetNextPoint(Rectangle rectangle, XYZ point)
