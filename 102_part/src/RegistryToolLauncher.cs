@@ -2,7 +2,9 @@ using System;
 using System.Diagnostics;
 using Microsoft.Win32;
 
-internal sealed class RegistryToolLauncher : ToolLauncherBase
+namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 177's: other parts hold global classes of the same names
+
+internal sealed class RegistryToolLauncher : ICacheReset
 {
    public void LaunchInstalledTool()
    {

@@ -411,7 +411,7 @@ internal sealed partial class ResultingSurfaceFacade : IRevitApplicationFacade
       return;
     }
     myCurrentProvider.SetActive(StartupPhase.Ready);
-    myCacheReset.ClearCache();
+    myCacheReset.LaunchInstalledTool();
   }
 
   private void SetInitialPhase()
@@ -439,7 +439,7 @@ internal sealed partial class ResultingSurfaceFacade : IRevitApplicationFacade
 
   private bool IsNeedToBeInternalServersConnexionCheck(SurfaceSelection fResultingSurfaceCreation, SelectionResult fActionResult)
   {
-    return myElementCollector.Collect(fResultingSurfaceCreation, fActionResult).Any();
+    return myElementCollector.CollectElements(fResultingSurfaceCreation, fActionResult).Any();
   }
 
   /// <summary>
