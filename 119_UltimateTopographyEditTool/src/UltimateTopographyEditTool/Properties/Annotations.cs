@@ -25,14 +25,7 @@ namespace UltimateTopographyEditTool.Properties
         private readonly string _justification;
     }
 
-    /// <summary>
-    /// Marks an enumerable parameter that the method does not enumerate, so passing a lazy sequence
-    /// here is not reported as multiple enumeration.
-    /// </summary>
-    [AttributeUsage(AttributeTargets.Parameter)]
-    public sealed class NoEnumerationAttribute : Attribute
-    {
-    }
+    // NoEnumerationAttribute: built once, from 161's JetBrainsAnnotations.cs (the same class)
 
     /// <summary>
     /// The optional parameter name says which parameter of the marked method carries the changed
@@ -93,13 +86,7 @@ namespace UltimateTopographyEditTool.Properties
         private readonly string _comment;
     }
 
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class PureAttribute : Attribute
-    {
-        public PureAttribute()
-        {
-        }
-    }
+    // PureAttribute: built once, from 161's JetBrainsAnnotations.cs (the same class)
 
     /// <summary>
     /// AllowMultiple lets one assembly declare several directives.
@@ -283,21 +270,7 @@ namespace UltimateTopographyEditTool.Properties
         }
     }
 
-    /// <summary>
-    /// FormatParameterName names the parameter that holds the format string; the remaining
-    /// arguments are checked against its placeholders.
-    /// </summary>
-    [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Delegate)]
-    public sealed class StringFormatMethodAttribute : Attribute
-    {
-        public StringFormatMethodAttribute([NotNull] string formatParameterName)
-        {
-            _formatParameterName = formatParameterName;
-        }
-
-        [NotNull] public string FormatParameterName => _formatParameterName;
-        private readonly string _formatParameterName;
-    }
+    // StringFormatMethodAttribute: built once, from 161's JetBrainsAnnotations.cs (the same class)
 
     /// <summary>
     /// Specifies which function parameters should be recognized as structured message templates, introducing automatic
@@ -348,20 +321,7 @@ namespace UltimateTopographyEditTool.Properties
         private readonly string _httpVerb;
     }
 
-    /// <summary>
-    /// AllowMultiple lets one member name several value providers.
-    /// </summary>
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Parameter, AllowMultiple = true)]
-    public sealed class ValueProviderAttribute : Attribute
-    {
-        public ValueProviderAttribute([NotNull] string name)
-        {
-            _name = name;
-        }
-
-        [NotNull] public string Name => _name;
-        private readonly string _name;
-    }
+    // ValueProviderAttribute: built once, from 161's JetBrainsAnnotations.cs (the same class)
 
     /// <summary>
     /// AllowMultiple lets one target declare several ranges.

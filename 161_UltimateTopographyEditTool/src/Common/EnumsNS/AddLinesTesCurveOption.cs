@@ -7,6 +7,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         DistanceBetweenPoints = 0,
         DivideIntoSegments = 1,
-        SmartPoints = 2
+        SmartPoints = 2,
+        // The lines' own points (split lines, standard options) and the placeholder of invalid settings.
+        Standard = 3,
+        Default = 4
     }
 }

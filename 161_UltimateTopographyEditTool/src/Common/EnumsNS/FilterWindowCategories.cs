@@ -7,6 +7,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         InternalPoints = 0,
         BorderPoints = 1,
-        SplitLines = 2
+        SplitLines = 2,
+        // The locked points, a row of the filter window.
+        BlockedPoints = 3
     }
 }

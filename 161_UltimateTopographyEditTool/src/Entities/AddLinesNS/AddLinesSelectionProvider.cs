@@ -98,6 +98,17 @@ internal class AddLinesSelectionProvider : IAddLinesSelectionProvider
     private Reference _cadReference;
 
     /// <summary>
+    /// Sets the initial state, runs the selection loop until a handler finishes it, then releases
+    /// the hooks.
+    /// </summary>
+    public void Start(UIApplication uiApp)
+    {
+        SetIniState(uiApp);
+        StartSingleSelectionInLoop();
+        UnregisterHooks();
+    }
+
+    /// <summary>
     /// Hooks are registered first, then the state is reset so the loop starts with CheckCurrent.
     /// The line and point counts start at zero with no CAD mode.
     /// </summary>

@@ -1,9 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using CurveDrawerNS.Entities.ControlsNS;
 using CurveDrawerNS.Misc;
 using CurveDrawerNS.PublicClassesNS;
-using CurveDrawerNS.PublicClassesNS.Options;
 using System;
 using System.Collections.Generic;
 using System.Linq;

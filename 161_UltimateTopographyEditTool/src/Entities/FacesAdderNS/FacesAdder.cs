@@ -67,7 +67,7 @@ namespace UltimateTopographyEditTool.Entities.FacesAdderNS
 		/// <summary>
 		/// Both flags are always false when the loop ends.
 		/// </summary>
-		public (bool node_AddfacesExp_jsonConvert, bool SKAddFacesClick) Start(UIApplication uiApp)
+		public (bool success, bool create) Start(UIApplication uiApp)
 		{
 			InitIniState(uiApp);
 			return StartSelectionLoop();

@@ -88,7 +88,7 @@ namespace UltimateTopographyEditTool.Entities.PointsAdderNS
         /// Returns whether the model was modified and whether the exit came from this tool's Esc.
         /// The first value is always true here.
         /// </summary>
-        public (bool IsModelModified, bool isExitByEsc) Start(UIApplication uiApp)
+        public (bool success, bool create) Start(UIApplication uiApp)
         {
             InitIniState(uiApp);
             var result = StartLoop();

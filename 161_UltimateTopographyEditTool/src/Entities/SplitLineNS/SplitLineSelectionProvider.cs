@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Common.LogHelpersClasses;
-using UltimateTopographyEditTool.Common.UserInputResultsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CurrentStateNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS;
@@ -13,8 +11,6 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.UndoRedoManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
 using UltimateTopographyEditTool.Entities.SplitLineNS.SplitLinePreviewManagerNS;
 using UltimateTopographyEditTool.IoC;
-using UltimateTopographyEditTool.SelectPoints;
-using UltimateTopographyEditTool.WinFormUI.Views;
 
 namespace UltimateTopographyEditTool.Entities.SplitLineNS
 {

@@ -6,7 +6,6 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.UpdatersNS.UpdatersEntities;
-using UltimateTopographyEditTool.Entities.UpdatersNS.UpdatersOperationsSuppressorNS;
 using UltimateTopographyEditTool.Services.UltimateFacadeNS;
 
 namespace UltimateTopographyEditTool.Entities.UpdatersNS

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.MatchReferenceSurface.Up;
-using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.RevitWindow;
+using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS;
 using UltimateTopographyEditTool.Properties;
 
 namespace UltimateTopographyEditTool.Entities.WindowLocationProviderNS

@@ -12,6 +12,6 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.BoundingBoxIntersectorN
         /// The rectangle is passed as two System.Drawing points, so its coordinates are integers.
         /// </summary>
         IList<Autodesk.Revit.DB.Element> GetUnderRectangle(Autodesk.Revit.DB.View view,
-            (Point, Point) rectanglePoints);
+            (Point startPoint, Point endPoint) rectanglePoints);
     }
 }

@@ -1,3 +1,4 @@
+using Rectangle = RTree.Rectangle;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;

@@ -2,13 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.CurveTessellatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.HighlightedPointsManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS.TopoPointsDeleterNS;
-using UltimateTopographyEditTool.Entities.ElementAdaptersNS;
 using UltimateTopographyEditTool.IoC;
-using UltimateTopographyEditTool.Plugins.Serialization.MeshSerializerNS;
 
 namespace UltimateTopographyEditTool.Entities.AddLinesNS.HighlightElement;
 

@@ -7,7 +7,6 @@ using UltimateTopographyEditTool.Entities.AddLinesNS.CadFakeElementStorageNS;
 using UltimateTopographyEditTool.Entities.AddLinesNS.CurveTesselatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.HighlightedPointsManagerNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.ProjectState;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS.TopoPointsDeleterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;

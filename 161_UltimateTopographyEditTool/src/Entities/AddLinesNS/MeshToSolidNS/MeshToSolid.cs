@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MeshToSolidCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS;
 using UltimateTopographyEditTool.IoC;
-using UltimateTopographyEditTool.Storages;
 
 namespace UltimateTopographyEditTool.Entities.AddLinesNS.MeshToSolidNS;
 

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Common.State;
-using UltimateTopographyEditTool.Entities.AddLinesNS.ConnectedElements;
 using UltimateTopographyEditTool.Entities.AddLinesNS.ConnectedElementFactoriesFactoryNS;
 using UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;

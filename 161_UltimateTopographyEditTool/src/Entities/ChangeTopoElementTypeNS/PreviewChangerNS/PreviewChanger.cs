@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Common.DTO.TopoElementNS;
-using UltimateTopographyEditTool.Common.InterpolationDataNS.Extrapolator;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.FailureProssorFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.PreviewChangingFailedMessageNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.MainViewModelManagerNS;

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.UndoRedoManagerNS;
 using UltimateTopographyEditTool.Entities.UpdatersNS;
-using UltimateTopographyEditTool.Consts.Numbers;
 using UltimateTopographyEditTool.Common.EnumsNS;
 
 namespace UltimateTopographyEditTool.Entities.EditSketchNS.AfterNewCreationReturnEventNS

@@ -4,7 +4,6 @@ using System.Linq;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CurvesComparer;
 using UltimateTopographyEditTool.Entities.FacesAdderNS.FaceCollectorNS;
 using Autodesk.Revit.DB;
-using UltimateTopographyEditTool.Entities.FacesAdderNS.GeomElementRemoverNS;
 using Autodesk.Revit.DB.IFC;
 using Autodesk.Revit.Creation;
 

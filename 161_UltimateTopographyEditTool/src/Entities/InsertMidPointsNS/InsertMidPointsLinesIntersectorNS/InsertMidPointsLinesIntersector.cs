@@ -5,10 +5,8 @@ using Autodesk.Revit.DB.Structure ;
 using RTree ;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory ;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS ;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.RelativeZManagerNS ;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoManagerNS ;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS ;
-using UltimateTopographyEditTool.Entities.DataCorrectorNS ;
 using UltimateTopographyEditTool.Tools ;
 
 namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsLinesIntersectorNS

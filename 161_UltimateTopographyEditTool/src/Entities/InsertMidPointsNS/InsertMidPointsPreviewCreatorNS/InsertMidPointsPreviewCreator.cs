@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Common.InterfacesNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.DirectShapeCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointIdsStorageNS;
@@ -41,6 +40,19 @@ namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsP
       _topoPointsFactory = topoPointsFactory;
       _directShapeCreator = directShapeCreator;
       _topoPointsDeleter = topoPointsDeleter;
+    }
+
+    /// <summary>
+    /// Builds the main curve through the two initial points and the mid points on it; false when
+    /// there are not two points to build it from.
+    /// </summary>
+    public bool Create(int density, double arcCurve)
+    {
+      if (_points == null || _points.Count < 2) return false;
+      CreateMainCurve(_points, arcCurve);
+      if (_mainCurve == null) return false;
+      CreateTopoPoints(density);
+      return true;
     }
 
     private void CreateTopoPoints(int density)

@@ -164,6 +164,20 @@ namespace UltimateTopographyEditTool.Entities.SplitLineNS.SplitLinePreviewCreato
                 .Where(x => x != null).Select(s => s.Clone()).ToList();
         }
 
+        /// <summary>
+        /// The preview curves, the preview points and the free point and free curve shapes are
+        /// the preview's own elements.
+        /// </summary>
+        public bool IsPreviewElement(Element elem)
+        {
+            var previewIds = _previewCurveIds
+                .Concat(_previewPoints.Select(p => p.GetMainElemId()))
+                .Append(_freePointDirectShape?.Id ?? ElementId.InvalidElementId)
+                .Append(_freeCurveDirectShape?.Id ?? ElementId.InvalidElementId)
+                .Where(IsIdValid);
+            return previewIds.Contains(elem.Id);
+        }
+
         public IList<ElementId> GetPreviewCurvesIds()
         {
             return _previewCurveIds;

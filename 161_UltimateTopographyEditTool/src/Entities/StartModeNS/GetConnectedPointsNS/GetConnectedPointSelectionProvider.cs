@@ -6,7 +6,6 @@ using UltimateTopographyEditTool.Common.DTO.TopoElementNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.GetConnectedPointsNS.GetConnectedPointsPointsManagerNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.GetConnectedPointsNS.TopographySplitterNS;
-using UltimateTopographyEditTool.Entities.StartModeNS.GetConnectedPointsNS.Utils;
 
 namespace UltimateTopographyEditTool.Entities.StartModeNS.GetConnectedPointsNS;
 

@@ -4,8 +4,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using UltimateTopographyEditTool.Common.ConstantsNS;
-using UltimateTopographyEditTool.Common.ConstantsNS.WarningMessagesNS;
 using UltimateTopographyEditTool.Common.EnumsNS;
 
 using UltimateTopographyEditTool.Entities.AddLinesNS.PreselectionSetManagerNS;
@@ -170,6 +168,18 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS
 
 
         #region IPointsSelector Members
+
+        /// <summary>
+        ///     Sets the initial state, runs the selection loop until a finish condition, then
+        ///     releases the hooks; like the other modes, it reports (true, true) to the main loop.
+        /// </summary>
+        public (bool success, bool create) Start(UIApplication uiapp)
+        {
+            SetIniState(uiapp);
+            StartSingleSelectionInLoop();
+            UnregisterHooks();
+            return (true, true);
+        }
 
         /// <summary>
         ///     Starts main loop after which UI will be updated

@@ -2,11 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS;
-using UltimateTopographyEditTool.Entities.EdgesNS;
-using UltimateTopographyEditTool.Entities.InterpoleteNS.CrossSectionInterpoleteNS;
-using UltimateTopographyEditTool.Entities.InterpoleteNS.InterpoleteLinesNS.HighlightedLinesInterpoleteNS;
-using UltimateTopographyEditTool.Entities.StartModeNS.InterpoleteNS.InterpolatorConnectedPointsProviderNS;
-using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.PointsEntitiesNS.HighlightedPointsManagersNS;
 using UltimateTopographyEditTool.Entities.UpdatersNS;
 using UltimateTopographyEditTool.Services.UltimateFacadeNS;
 

@@ -6,7 +6,6 @@ using System;
 using System.Linq;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Constants;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FinishWithoutInsertMessageNS;

@@ -1,3 +1,4 @@
+using Rectangle = RTree.Rectangle;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -15,7 +15,7 @@ internal class MinimalDistanceAnalyser : IMinimalDistanceAnalyser
     /// Picks the route between two points on a chain; an open chain has one route, a closed chain
     /// has two, chosen by preliminaryPath.
     /// </summary>
-    public (IList<Curve> firstCurves, IList<XYZ> firstPoints) GetPoints(ITopoPoint firstPoint, ITopoPoint secondPont,
+    public (IList<Curve> curves, IList<XYZ> points) GetPoints(ITopoPoint firstPoint, ITopoPoint secondPont,
         IList<ITopoPoint> list,
         IList<Curve> curves,
         PreliminaryPath preliminaryPath)

@@ -10,6 +10,6 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Bound
     /// </summary>
     interface IBoundingBoxIntersector
     {
-        IList<Element> GetUnderRectangle(View view, (Point firstPoint, Point secondPont) rectanglePoints);
+        IList<Element> GetUnderRectangle(View view, (Point startPoint, Point endPoint) rectanglePoints);
     }
 }

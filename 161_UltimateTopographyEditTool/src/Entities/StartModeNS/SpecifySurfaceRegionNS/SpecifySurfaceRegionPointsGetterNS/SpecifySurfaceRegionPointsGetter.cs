@@ -6,7 +6,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.HighlightedPointsManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.StorageManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Storages.MarkStorageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointsCollectorNS;

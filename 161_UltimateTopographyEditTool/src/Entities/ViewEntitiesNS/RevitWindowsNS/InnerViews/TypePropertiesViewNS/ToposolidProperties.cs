@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 using UltimateTopographyEditTool.Entities.MainPropertiesNS;
-using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS.ImageConverter;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS.ViewEntities;
 using UltimateTopographyEditTool.IoC;
 using ElementType = Autodesk.Revit.DB.ElementType;

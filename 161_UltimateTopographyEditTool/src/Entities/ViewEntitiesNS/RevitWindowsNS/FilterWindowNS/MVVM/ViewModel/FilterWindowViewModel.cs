@@ -172,11 +172,11 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Filt
             var blockedPoints = topoHighlightedElements.Where(x => x.Type.Equals(TopoHighlightedElementType.BlockedPoint)).ToList();
             // A category with no elements gets no row, so Items can hold zero to three entries.
             if (borderPoints.Any())
-                items.Add(new ListViewItem(FilterWindowCategories.BorderPoint, borderPoints.Cast<IHighlightElement>().ToList()));
+                items.Add(new ListViewItem(FilterWindowCategories.BorderPoints, borderPoints.Cast<IHighlightElement>().ToList()));
             if (internalPoints.Any())
-                items.Add(new ListViewItem(FilterWindowCategories.Point, internalPoints.Cast<IHighlightElement>().ToList()));
+                items.Add(new ListViewItem(FilterWindowCategories.InternalPoints, internalPoints.Cast<IHighlightElement>().ToList()));
             if (blockedPoints.Any())
-                items.Add(new ListViewItem(FilterWindowCategories.BlockedPoint, blockedPoints));
+                items.Add(new ListViewItem(FilterWindowCategories.BlockedPoints, blockedPoints));
             // Each row reports its own check changes, which keeps the total and both buttons
             // current without polling.
             foreach (var item in items)

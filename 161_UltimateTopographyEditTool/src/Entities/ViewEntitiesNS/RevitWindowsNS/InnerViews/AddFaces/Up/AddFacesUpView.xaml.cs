@@ -12,7 +12,7 @@ using UltimateTopographyEditTool.Common.DTO;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.FromFace;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
-using UltimateTopographyEditTool.IoC.IoCContainer;
+using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Properties;
 using UserControl=System.Windows.Controls.UserControl;
 

@@ -1,12 +1,9 @@
 using System.ComponentModel;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Common.GlobalClasses;
 using UltimateTopographyEditTool.Entities.CommonToolsNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.View;
 using UltimateTopographyEditTool.IoC;
-using UltimateTopographyEditTool.IoC.InterfacesNS.Abstraction.MVVM.VM.Models.Windows;
-using UltimateTopographyEditTool.IoC.InterfacesNS.Abstraction.ViewEntitiesFacadeNS.Elements;
 using UltimateTopographyEditTool.Tests.ResultsViewNS.MVVM.ViewModel;
 
 
