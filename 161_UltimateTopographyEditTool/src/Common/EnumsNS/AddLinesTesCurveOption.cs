@@ -8,8 +8,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         DistanceBetweenPoints = 0,
         DivideIntoSegments = 1,
         SmartPoints = 2,
-        // The lines' own points (split lines, standard options) and the placeholder of invalid settings.
-        Standard = 3,
-        Default = 4
+        // Standard options (and split lines) take the smart points, the one option the combo box
+        // does not offer; invalid settings hold the first option as a placeholder.
+        Standard = SmartPoints,
+        Default = DistanceBetweenPoints
     }
 }

@@ -23,6 +23,17 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         ChangeTopoElementType = 12,
         SplitLine = 13,
         Simplify = 14,
-        ResetSketch = 15
+        ResetSketch = 15,
+        // The states the tool's loops and windows set between the modes above.
+        RestartWithRooms = 16,
+        Deactivated = 17,
+        PickRectangle = 18,
+        Repeating = 19,
+        SpecifyRegion = 20,
+        ChooseElement = 21,
+        EditElement = 22,
+        ExitTool = 23,
+        Preview = 24,
+        None = 25
     }
 }

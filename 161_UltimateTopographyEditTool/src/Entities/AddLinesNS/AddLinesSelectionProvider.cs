@@ -691,7 +691,7 @@ internal class AddLinesSelectionProvider : IAddLinesSelectionProvider
             if(postAction.Equals(PostAction.CheckCurrent))
             {
                 IoCContainer.CurrentState.PostAction = PostAction.None;
-                IoCContainer.CurrentState.MainMode = MainMode.PlacedOnTop;
+                IoCContainer.CurrentState.MainMode = MainMode.Start;
             }
         }
     }

@@ -331,7 +331,7 @@ namespace UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS
                 // Any other cancellation returns to the main mode, and returning true ends the
                 // selection loop.
                 _currentState.PostAction = PostAction.ReturnToMain;
-                _currentState.MainMode = MainMode.Main;
+                _currentState.MainMode = MainMode.Start;
                 isInsert = true;
             }
 

@@ -299,7 +299,7 @@ namespace UltimateTopographyEditTool.Entities.SlopePathNS
                 if (!IoCContainer.CurrentState.PostAction.Equals(PostAction.New))
                     return new List<XYZ>();
                 IoCContainer.CurrentState.PostAction = PostAction.FamilyCanceled;
-                IoCContainer.CurrentState.MainMode = MainMode.TopoEditor;
+                IoCContainer.CurrentState.MainMode = MainMode.Start;
                 return new List<XYZ>();
             }
             if (!CheckPoints(endPoints))

@@ -153,7 +153,7 @@ namespace UltimateTopographyEditTool.Entities.SplitLineNS
     {
       // Undo and redo drop back to the default mode and point picking, leaving the split line
       // preview on the next pass.
-      this._currentState.MainMode = MainMode.Default;
+      this._currentState.MainMode = MainMode.Start;
       IoCContainer.CurrentState.PostAction = PostAction.PickPointStart;
       this._undoRedoManager.UndoLast();
       return false;
@@ -161,7 +161,7 @@ namespace UltimateTopographyEditTool.Entities.SplitLineNS
 
     private bool Redo()
     {
-      this._currentState.MainMode = MainMode.Default;
+      this._currentState.MainMode = MainMode.Start;
       IoCContainer.CurrentState.PostAction = PostAction.PickPointStart;
       this._undoRedoManager.RedoLast();
       return false;

@@ -209,7 +209,7 @@ internal class InsertMidPointsSelectionProvider
                 return new List<XYZ>();
 
             IoCContainer.CurrentState.PostAction = PostAction.Return;
-            IoCContainer.CurrentState.MainMode = MainMode.TopoPoints;
+            IoCContainer.CurrentState.MainMode = MainMode.Start;
             return new List<XYZ>();
         }
 

@@ -369,7 +369,7 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeS
             if (IoCContainer.CurrentState.PostAction.Equals(PostAction.None))
             {
                 IoCContainer.CurrentState.PostAction = PostAction.Escape;
-                IoCContainer.CurrentState.MainMode = MainMode.SelectionChanged;
+                IoCContainer.CurrentState.MainMode = MainMode.Start;
             }
         }
 

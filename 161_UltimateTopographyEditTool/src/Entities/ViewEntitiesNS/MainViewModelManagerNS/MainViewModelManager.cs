@@ -24,7 +24,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.MainViewModelManage
 		/// </summary>
 		public bool IsAboveView() => GetViewRectangle().Contains(System.Windows.Forms.Cursor.Position);
 
-		public void UnsetAllButtons() => _mainViewModel.MainMode = MainMode.NaN;
+		public void UnsetAllButtons() => _mainViewModel.MainMode = MainMode.None;
 
 		public void CloseView() => _mainViewModel?.RaiseCloseEvent();
 

@@ -6,9 +6,6 @@ using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.DTO;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.ToolIconsPanelNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.ToolIconsPanelNS.ToolsIconsCreatorNS;
-using UltimateTopographyEditTool.Entities.MainPropertiesNS.SlopePathViewsNS.DrainageAndHatchViewNS;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 {
@@ -17,7 +14,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
     /// </summary>
     internal interface IViewModelManager
     {
-        (object,object) GetViewModel(MainMode mainMode);
+        (object uppperViewModel, object downViewModel) GetViewModel(MainMode mainMode);
 
         /// <summary>
         /// Init must run before the getters so they have an application to read.
@@ -55,7 +52,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
         /// Returns the end elevation for the given flat length.
         /// </summary>
         double GetSlopePathGetEndElevation(double flatLength);
-        (int, double) GetInsertMidPointsProperties();
+        (int density, double arcCurve) GetInsertMidPointsProperties();
         void SetInsertMidPointsArcCurve(double value);
         Boolean SurfaceFromEdgeAreContoursInTopoSelectable();
         SurfaceFromEdgeSelectionMode SurfaceFromEdgeGetOption();

@@ -92,16 +92,16 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
             var splitLineViewModel = new SplitLineViewModel(_doc, initialSettings.SplitLineInitialSettings);
             var simplifyViewModel = new SimplifyViewModel();
 
-            // PointsSelection, SpecifyAllExistingPoints and SpecifyRegion share one
+            // Start, PickPoints and SpecifyRegion share one
             // PointSelectionDownViewModel. That is why SetSpecifyRegionEnabled and
-            // SetSpecifySurfaceRegionStartLabel reach it through PointsSelection, while
+            // SetSpecifySurfaceRegionStartLabel reach it through Start, while
             // SetIsGetConnectedPointsEnabled reaches the same object through
-            // SpecifyAllExistingPoints.
+            // PickPoints.
             _dict = new Dictionary<MainMode, (object upperViewModel, object downViewModel)>
             {
-                { MainMode.PointsSelection, (null, pointSelectionDownViewModel) },
+                { MainMode.Start, (null, pointSelectionDownViewModel) },
                 {
-                    MainMode.SpecifyAllExistingPoints, (new PointSelectionUpperViewModel(_doc, initialSettings.PointsSelectionInitialSettings),
+                    MainMode.PickPoints, (new PointSelectionUpperViewModel(_doc, initialSettings.PointsSelectionInitialSettings),
                         pointSelectionDownViewModel)
                 },
                 {
@@ -109,12 +109,12 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
                         new AddPointsDownViewModel())
                 },
                 {
-                    MainMode.FromFaces, (new AddFacesUpViewModel(_doc, initialSettings.FromFaceInitialSettings), new AddFacesDownViewModel())
+                    MainMode.AddFace, (new AddFacesUpViewModel(_doc, initialSettings.FromFaceInitialSettings), new AddFacesDownViewModel())
                 },
-                { MainMode.SlopePathGen, (slopePathUpViewModel, slopePathUpViewModel) },
+                { MainMode.SlopePath, (slopePathUpViewModel, slopePathUpViewModel) },
                 { MainMode.InsertMidPoints, (insertMidPointsUpViewModel, insertMidPointsUpViewModel) },
-                { MainMode.FromEdge, (fromEdgeViewModel, fromEdgeViewModel) },
-                { MainMode.AddLine, (addLinesUpViewModel, addLinesUpViewModel) },
+                { MainMode.SurfaceFromEdge, (fromEdgeViewModel, fromEdgeViewModel) },
+                { MainMode.AddLines, (addLinesUpViewModel, addLinesUpViewModel) },
                 {
                     MainMode.MatchReferenceSurface,
                     (new MatchReferenceSurfaceUpViewModel(_doc),
@@ -167,7 +167,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
         private void SetSpecifyRegionEnabled(ViewActivatingEventArgs args)
         {
             // The result is null before Init, and then the method returns without changes.
-            var pointsSelectionDownViewModel = GetViewModel(MainMode.PointsSelection).downViewModel as PointSelectionDownViewModel;
+            var pointsSelectionDownViewModel = GetViewModel(MainMode.Start).downViewModel as PointSelectionDownViewModel;
             if (pointsSelectionDownViewModel is null) return;
 
             var newView = args.NewActiveView;
@@ -179,7 +179,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
         {
             // PointsSelection has no upper panel, so the upper point-selection panel is always
             // reached through SpecifyAllExistingPoints.
-            var pointsSelectionUpperVM = GetViewModel(MainMode.SpecifyAllExistingPoints).uppperViewModel as PointSelectionUpperViewModel;
+            var pointsSelectionUpperVM = GetViewModel(MainMode.PickPoints).uppperViewModel as PointSelectionUpperViewModel;
             if (pointsSelectionUpperVM is null) return;
 
             pointsSelectionUpperVM.SetPointElevation(value);
@@ -187,7 +187,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public void SetNumberOfPoints(string text)
         {
-            var pointsSelectionUpperVM = GetViewModel(MainMode.SpecifyAllExistingPoints).uppperViewModel as PointSelectionUpperViewModel;
+            var pointsSelectionUpperVM = GetViewModel(MainMode.PickPoints).uppperViewModel as PointSelectionUpperViewModel;
             if (pointsSelectionUpperVM is null) return;
 
             pointsSelectionUpperVM.NumberOfPoints = text;
@@ -195,21 +195,21 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public double? GetAddedElevationValue()
         {
-            var pointsSelectionUpperVM = GetViewModel(MainMode.SpecifyAllExistingPoints).uppperViewModel as PointSelectionUpperViewModel;
+            var pointsSelectionUpperVM = GetViewModel(MainMode.PickPoints).uppperViewModel as PointSelectionUpperViewModel;
             if (pointsSelectionUpperVM is null) return null;
             return pointsSelectionUpperVM.GetAddedElevation();
         }
 
         public double? GetElevationValue()
         {
-            var pointsSelectionUpperVM = GetViewModel(MainMode.SpecifyAllExistingPoints).uppperViewModel as PointSelectionUpperViewModel;
+            var pointsSelectionUpperVM = GetViewModel(MainMode.PickPoints).uppperViewModel as PointSelectionUpperViewModel;
             if (pointsSelectionUpperVM is null) return null;
             return pointsSelectionUpperVM.GetElevation();
         }
 
         public void UnsetAllIconTools()
         {
-            var pointsSelectionUpperVM = GetViewModel(MainMode.SpecifyAllExistingPoints).uppperViewModel as PointSelectionUpperViewModel;
+            var pointsSelectionUpperVM = GetViewModel(MainMode.PickPoints).uppperViewModel as PointSelectionUpperViewModel;
             if (pointsSelectionUpperVM is null) return;
 
             pointsSelectionUpperVM.UncheckAllToolIcons();
@@ -217,14 +217,14 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public bool IsMultipleCopy()
         {
-            var pointsSelectionUpperVM = GetViewModel(MainMode.SpecifyAllExistingPoints).uppperViewModel as PointSelectionUpperViewModel;
+            var pointsSelectionUpperVM = GetViewModel(MainMode.PickPoints).uppperViewModel as PointSelectionUpperViewModel;
             if (pointsSelectionUpperVM is null) return false;
             return pointsSelectionUpperVM.IsMultiple;
         }
 
         public void SetIsMultipleCopyVisible(bool isVisible)
         {
-            var pointsSelectionUpperVM = GetViewModel(MainMode.SpecifyAllExistingPoints).uppperViewModel as PointSelectionUpperViewModel;
+            var pointsSelectionUpperVM = GetViewModel(MainMode.PickPoints).uppperViewModel as PointSelectionUpperViewModel;
             if (pointsSelectionUpperVM is null) return;
             pointsSelectionUpperVM.SetMultipleVisibility(isVisible);
         }
@@ -250,21 +250,21 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public AddFaceProperties GetAddFaceProperties()
         {
-            var addFacesUpVM = GetViewModel(MainMode.FromFaces).uppperViewModel as AddFacesUpViewModel;
+            var addFacesUpVM = GetViewModel(MainMode.AddFace).uppperViewModel as AddFacesUpViewModel;
             if (addFacesUpVM is null) return null;
             return addFacesUpVM.GetAddFacesProperties();
         }
 
         public double? GetSlopePathArcCurve()
         {
-            var slopePathViewModel = GetViewModel(MainMode.SlopePathGen).uppperViewModel as SlopePathUpViewModel;
+            var slopePathViewModel = GetViewModel(MainMode.SlopePath).uppperViewModel as SlopePathUpViewModel;
             if (slopePathViewModel is null) return null;
             return slopePathViewModel.ArcCurve;
         }
 
         public void SetSlopePathArcCurve(double value)
         {
-            var slopePathViewModel = GetViewModel(MainMode.SlopePathGen).uppperViewModel as SlopePathUpViewModel;
+            var slopePathViewModel = GetViewModel(MainMode.SlopePath).uppperViewModel as SlopePathUpViewModel;
             if (slopePathViewModel is null) return;
 
             slopePathViewModel.ArcCurve = value;
@@ -272,7 +272,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public void SlopePathSetFields(IList<XYZ> points)
         {
-            var slopePathViewModel = GetViewModel(MainMode.SlopePathGen).uppperViewModel as SlopePathUpViewModel;
+            var slopePathViewModel = GetViewModel(MainMode.SlopePath).uppperViewModel as SlopePathUpViewModel;
             if (slopePathViewModel is null) return;
 
             slopePathViewModel.SetDataFromPoints(points);
@@ -280,7 +280,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public void SlopePathRecalculateValues(double length)
         {
-            var slopePathViewModel = GetViewModel(MainMode.SlopePathGen).uppperViewModel as SlopePathUpViewModel;
+            var slopePathViewModel = GetViewModel(MainMode.SlopePath).uppperViewModel as SlopePathUpViewModel;
             if (slopePathViewModel is null) return;
 
             slopePathViewModel.RecalculateValues(length);
@@ -292,7 +292,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
         /// </summary>
         public double GetSlopePathGetEndElevation(double flatLength)
         {
-            var slopePathViewModel = GetViewModel(MainMode.SlopePathGen).uppperViewModel as SlopePathUpViewModel;
+            var slopePathViewModel = GetViewModel(MainMode.SlopePath).uppperViewModel as SlopePathUpViewModel;
             if (slopePathViewModel is null) return 1;
             return slopePathViewModel.CalculateEndElevation(flatLength);
         }
@@ -318,14 +318,14 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public bool SurfaceFromEdgeAreContoursInTopoSelectable()
         {
-            var fromEdgeViewModel = GetViewModel(MainMode.FromEdge).uppperViewModel as SurfaceFromEdgeViewModel;
+            var fromEdgeViewModel = GetViewModel(MainMode.SurfaceFromEdge).uppperViewModel as SurfaceFromEdgeViewModel;
             if (fromEdgeViewModel is null) return false;
             return fromEdgeViewModel.AreContoursInTopoSelectable;
         }
 
         public SurfaceFromEdgeSelectionMode SurfaceFromEdgeGetOption()
         {
-            var fromEdgeViewModel = GetViewModel(MainMode.FromEdge).uppperViewModel as SurfaceFromEdgeViewModel;
+            var fromEdgeViewModel = GetViewModel(MainMode.SurfaceFromEdge).uppperViewModel as SurfaceFromEdgeViewModel;
             // The fallback is SurfaceBody.
             if (fromEdgeViewModel is null) return SurfaceFromEdgeSelectionMode.SurfaceBody;
             return fromEdgeViewModel.Option;
@@ -333,7 +333,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public bool SurfaceFromEdgeIsChain()
         {
-            var fromEdgeViewModel = GetViewModel(MainMode.FromEdge).uppperViewModel as SurfaceFromEdgeViewModel;
+            var fromEdgeViewModel = GetViewModel(MainMode.SurfaceFromEdge).uppperViewModel as SurfaceFromEdgeViewModel;
             if (fromEdgeViewModel is null) return false;
             return fromEdgeViewModel.IsChain;
         }
@@ -343,7 +343,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
         /// </summary>
         public double GetSurfaceFromEdgeHeight()
         {
-            var fromEdgeViewModel = GetViewModel(MainMode.FromEdge).uppperViewModel as SurfaceFromEdgeViewModel;
+            var fromEdgeViewModel = GetViewModel(MainMode.SurfaceFromEdge).uppperViewModel as SurfaceFromEdgeViewModel;
             if (fromEdgeViewModel is null) return 1;
             return fromEdgeViewModel.GetHeight();
         }
@@ -354,28 +354,28 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
         /// </summary>
         public AddLinesTesselationSettings GetAddLinesTesselationSettings()
         {
-            var addLineViewModel = GetViewModel(MainMode.AddLine).uppperViewModel as AddLineViewModel;
+            var addLineViewModel = GetViewModel(MainMode.AddLines).uppperViewModel as AddLineViewModel;
             if (addLineViewModel is null) return AddLinesTesselationSettings.GetInvalid();
             return addLineViewModel.GetTesselationSettings();
         }
 
         public void AddLinesSetNumberOfLines(int count)
         {
-            var addLineViewModel = GetViewModel(MainMode.AddLine).uppperViewModel as AddLineViewModel;
+            var addLineViewModel = GetViewModel(MainMode.AddLines).uppperViewModel as AddLineViewModel;
             if (addLineViewModel is null) return;
             addLineViewModel.NumberOfLines = count;
         }
 
         public void AddLinesSetNumberOfPoints(int count)
         {
-            var addLineViewModel = GetViewModel(MainMode.AddLine).uppperViewModel as AddLineViewModel;
+            var addLineViewModel = GetViewModel(MainMode.AddLines).uppperViewModel as AddLineViewModel;
             if (addLineViewModel is null) return;
             addLineViewModel.NumberOfPoints = count;
         }
 
         public void AddFacesSetDensity(double value)
         {
-            var addFacesViewModel = GetViewModel(MainMode.FromFaces).uppperViewModel as AddFacesUpViewModel;
+            var addFacesViewModel = GetViewModel(MainMode.AddFace).uppperViewModel as AddFacesUpViewModel;
             if (addFacesViewModel is null) return;
 
             addFacesViewModel.SetDensity(value);
@@ -393,7 +393,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
         {
             // Reached through SpecifyAllExistingPoints, but this is the same object held under
             // PointsSelection.
-            var pointsSelectionVM = GetViewModel(MainMode.SpecifyAllExistingPoints).downViewModel as PointSelectionDownViewModel;
+            var pointsSelectionVM = GetViewModel(MainMode.PickPoints).downViewModel as PointSelectionDownViewModel;
             if (pointsSelectionVM is null) return;
 
             pointsSelectionVM.IsGetConnectedPointsEnabled = value;
@@ -401,7 +401,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public AddFaceMode GetAddFaceMode()
         {
-            var addFacesUpViewModel = GetViewModel(MainMode.FromFaces).uppperViewModel as AddFacesUpViewModel;
+            var addFacesUpViewModel = GetViewModel(MainMode.AddFace).uppperViewModel as AddFacesUpViewModel;
             if (addFacesUpViewModel is null) return AddFaceMode.Ignore;
 
             return addFacesUpViewModel.AddFaceMode;
@@ -409,7 +409,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public void SetSpecifySurfaceRegionStartLabel()
         {
-            var pointsSelectionDownViewModel = GetViewModel(MainMode.PointsSelection).downViewModel as PointSelectionDownViewModel;
+            var pointsSelectionDownViewModel = GetViewModel(MainMode.Start).downViewModel as PointSelectionDownViewModel;
             if (pointsSelectionDownViewModel is null) return;
 
             pointsSelectionDownViewModel.SetSepcifySurfaceBorderStartLabel();
@@ -443,28 +443,28 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         private FromFaceInitialSettings GetFromFaceInitialSettings()
         {
-            var fromFacesVM = GetViewModel(MainMode.FromFaces).uppperViewModel as AddFacesUpViewModel;
+            var fromFacesVM = GetViewModel(MainMode.AddFace).uppperViewModel as AddFacesUpViewModel;
             if (fromFacesVM is null) return FromFaceInitialSettings.GetDefault();
             return fromFacesVM.GetSettings();
         }
 
         private FromEdgeInitialSettings GetFromEdgeInitialSettings()
         {
-            var fromEdgeVM = GetViewModel(MainMode.FromEdge).uppperViewModel as SurfaceFromEdgeViewModel;
+            var fromEdgeVM = GetViewModel(MainMode.SurfaceFromEdge).uppperViewModel as SurfaceFromEdgeViewModel;
             if (fromEdgeVM is null) return FromEdgeInitialSettings.GetDefault();
             return fromEdgeVM.GetSettings();
         }
 
         private AddLineInitialSettings GetAddLinesInitialSettings()
         {
-            var addLinesVM = GetViewModel(MainMode.AddLine).uppperViewModel as AddLineViewModel;
+            var addLinesVM = GetViewModel(MainMode.AddLines).uppperViewModel as AddLineViewModel;
             if (addLinesVM is null) return AddLineInitialSettings.GetDefault();
             return addLinesVM.GetSettings();
         }
 
         private PointsSelectionInitialSettings GetPointsSelectionInitialSettings()
         {
-            var pointSelectionVM = GetViewModel(MainMode.SpecifyAllExistingPoints).uppperViewModel as PointSelectionUpperViewModel;
+            var pointSelectionVM = GetViewModel(MainMode.PickPoints).uppperViewModel as PointSelectionUpperViewModel;
             if (pointSelectionVM is null) return PointsSelectionInitialSettings.GetDefault();
             return pointSelectionVM.GetSettings();
         }
@@ -482,7 +482,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public void SlopePathResetFields()
         {
-            var slopePathViewModel = GetViewModel(MainMode.SlopePathGen).uppperViewModel as SlopePathUpViewModel;
+            var slopePathViewModel = GetViewModel(MainMode.SlopePath).uppperViewModel as SlopePathUpViewModel;
             if (slopePathViewModel is null) return;
 
             slopePathViewModel.ResetValues();
@@ -564,7 +564,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public void PointsSelectorSetSelectionTypeString()
         {
-            var pointsSelectionVM = GetViewModel(MainMode.SpecifyAllExistingPoints).uppperViewModel as PointSelectionUpperViewModel;
+            var pointsSelectionVM = GetViewModel(MainMode.PickPoints).uppperViewModel as PointSelectionUpperViewModel;
             if (pointsSelectionVM is null) return;
 
             pointsSelectionVM.SetSelectionTypeString();
@@ -575,14 +575,14 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
         /// </summary>
         public void SetIsSplitLineInterpolateVisible(bool isAvailable)
         {
-            var pointsSelectionVM = GetViewModel(MainMode.SpecifyAllExistingPoints).uppperViewModel as PointSelectionUpperViewModel;
+            var pointsSelectionVM = GetViewModel(MainMode.PickPoints).uppperViewModel as PointSelectionUpperViewModel;
             if (pointsSelectionVM is null) return;
             pointsSelectionVM.SetIsSplitLineInterpolateVisible(isAvailable);
         }
 
         public void SetAddLinesCadSelectionMode(AddLineSelectionCadMode cadSelection)
         {
-            var addLinesVM = GetViewModel(MainMode.AddLine).uppperViewModel as AddLineViewModel;
+            var addLinesVM = GetViewModel(MainMode.AddLines).uppperViewModel as AddLineViewModel;
             if (addLinesVM is null) return;
 
             addLinesVM.CadSelectionMode = cadSelection;
@@ -590,21 +590,21 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 
         public AddLineSelectionCadMode GetAddLinesCadSelectionMode()
         {
-            var addLinesVM = GetViewModel(MainMode.AddLine).uppperViewModel as AddLineViewModel;
+            var addLinesVM = GetViewModel(MainMode.AddLines).uppperViewModel as AddLineViewModel;
             if (addLinesVM is null) return AddLineSelectionCadMode.Ignore;
             return addLinesVM.CadSelectionMode;
         }
 
         public void AddLinesSetCadName(string finName)
         {
-            var addLinesVM = GetViewModel(MainMode.AddLine).uppperViewModel as AddLineViewModel;
+            var addLinesVM = GetViewModel(MainMode.AddLines).uppperViewModel as AddLineViewModel;
             if (addLinesVM is null) return;
             addLinesVM.CadFileName = finName;
         }
 
         public bool AddLinesIsInsertAsSplitLines()
         {
-            var addLinesVM = GetViewModel(MainMode.AddLine).uppperViewModel as AddLineViewModel;
+            var addLinesVM = GetViewModel(MainMode.AddLines).uppperViewModel as AddLineViewModel;
             if (addLinesVM is null) return false;
             return addLinesVM.InsertAsSplitLines;
         }
@@ -626,7 +626,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
         /// </summary>
         private SlopePathInitialSettings GetSlopePathInitialSettings()
         {
-            var slopePathViewModel = _dict[MainMode.SlopePathGen].uppperViewModel as SlopePathUpViewModel;
+            var slopePathViewModel = _dict[MainMode.SlopePath].uppperViewModel as SlopePathUpViewModel;
             // When the entry exists but holds another type, the cast gives null and the default
             // settings are returned.
             return slopePathViewModel?.GetSlopePathInitialSettings() ?? SlopePathInitialSettings.GetDefault();

@@ -62,18 +62,18 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewSetterNS
             // Calling Init again replaces all the panels.
             _dict = new()
             {
-                {MainMode.StartMode, new (new StartView(), new PointSelectionDownView()) },
-                { MainMode.SelectPointsMode, new (new PointsSelectionUpperView(), new PointSelectionDownView())},
-                { MainMode.AddPointsMode, new (new AddPointsUpView(), new AddPointsDownView())},
-                { MainMode.AddFacesMode, new (new AddFacesUpView(), new AddFacesDownView())},
-                { MainMode.SlopePathMode, new (new SlopePathUpView(), new SlopePathDownView())},
-                { MainMode.InsertMidPointsMode, new (new InsertMidPointsUpView(), new InsertMidPointsDownView())},
-                { MainMode.SurfaceFromEdgeMode, new (new SurfaceFromEdgeUpView(), new SurfaceFromEdgeDownView())},
-                { MainMode.AddLineMode, new (new AddLineUpView(), new AddLineDownView())},
-                { MainMode.MatchReferenceSurfaceMode, new (new MatchReferenceSurfaceUpView(), new MatchReferenceSurfaceDownView())},
-                { MainMode.SplitLineMode, new (new SplitLineUpView(), new SplitLineDownView())},
-                { MainMode.SimplifyMode, new (new SimplifyUpView(), new SimplifyDownView())},
-                { MainMode.EditSketchMode, new (controls[0], new EditSketchDownView(controls[1]))}
+                {MainMode.Start, new (new StartView(), new PointSelectionDownView()) },
+                { MainMode.PickPoints, new (new PointsSelectionUpperView(), new PointSelectionDownView())},
+                { MainMode.AddPoints, new (new AddPointsUpView(), new AddPointsDownView())},
+                { MainMode.AddFace, new (new AddFacesUpView(), new AddFacesDownView())},
+                { MainMode.SlopePath, new (new SlopePathUpView(), new SlopePathDownView())},
+                { MainMode.InsertMidPoints, new (new InsertMidPointsUpView(), new InsertMidPointsDownView())},
+                { MainMode.SurfaceFromEdge, new (new SurfaceFromEdgeUpView(), new SurfaceFromEdgeDownView())},
+                { MainMode.AddLines, new (new AddLineUpView(), new AddLineDownView())},
+                { MainMode.MatchReferenceSurface, new (new MatchReferenceSurfaceUpView(), new MatchReferenceSurfaceDownView())},
+                { MainMode.SplitLine, new (new SplitLineUpView(), new SplitLineDownView())},
+                { MainMode.Simplify, new (new SimplifyUpView(), new SimplifyDownView())},
+                { MainMode.EditSketch, new (controls[0], new EditSketchDownView(controls[1]))}
             };
 
         }

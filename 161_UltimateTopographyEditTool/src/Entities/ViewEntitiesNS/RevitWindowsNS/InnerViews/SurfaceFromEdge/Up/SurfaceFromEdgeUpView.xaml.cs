@@ -98,8 +98,8 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
                 this.OnPropertyChanged("Option");
             }
         }
-        private Autodesk.Revit.DB.Visibility _relativeElevationVisibility;
-        public Autodesk.Revit.DB.Visibility RelativeElevationVisibility
+        private System.Windows.Visibility _relativeElevationVisibility;
+        public System.Windows.Visibility RelativeElevationVisibility
         {
             get
             {
