@@ -227,7 +227,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
                     bitmapResource = eltypeSimillar.GetPreviewImage(size);
 
                     if (bitmapResource != null)
-                        envType.Picture = ImageConverter.ImageConverter.ImageConverterFromResource(bitmapResource);
+                        envType.Picture = SetProjectBasePoint.Common.Converters.ImageConverterFromResource(bitmapResource);
 
                     envType.FamilyName = eltypeSimillar.FamilyName;
 
