@@ -39,7 +39,7 @@ internal class MatchReferenceWindow : IMatchReferenceWindow
     public void Show(UIApplication uiApplication)
     {
         var viewModel =
-            _viewModelManager.GetViewModel(MainMode.MatchReferenceSurface).ViewModel;
+            _viewModelManager.GetViewModel(MainMode.MatchReferenceSurface).uppperViewModel;
             
         // A new window is built on every call and replaces the stored one, so Close only reaches
         // the most recent window.
