@@ -1,10 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Entities.AccesingRevitNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.TestingToolsNS;
-using UltimateTopographyEditTool.Entities.HighlightingViewRect;
 using UltimateTopographyEditTool.Properties;
 using UltimateTopographyEditTool.Entities.StartModeNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS;
@@ -20,7 +17,6 @@ using UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS.Spe
 using UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS.SpecifySurfaceRegionPointsGetterNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS.SpecifySurfaceRegionPreviewCreatorNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.SplitLinesInterpolatorNS;
-using UltimateTopographyEditTool.Entities.StartStopEventsNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.CoordinateSystemStorageNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.CoordinateSystemStorageNS.SketchCoordinationSystemDefinerNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.CreaseInTopoElemStorageNS;
@@ -36,19 +32,15 @@ using UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeSelec
 using UltimateTopographyEditTool.Entities.ThinLinesManager;
 using UltimateTopographyEditTool.Entities.UpdatersNS;
 using UltimateTopographyEditTool.Entities.UpdatersNS.UpdatersEntities;
-using UltimateTopographyEditTool.Entities.UpdatersNS.UpdatersOperationsSuppressorNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.MainViewModelManagerNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.FilterWindowNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InsertCadLayersViewNS;
-using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InsertCadLayersViewNS.CadLayersManagerNS;
-using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InsertCadLayersViewNS.ViewModelNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.ViewModel;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewSetterNS;
-using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.ColorSwitchModeViewNS;
 using UltimateTopographyEditTool.Entities.WindowLocationProviderNS;
 
 namespace UltimateTopographyEditTool.Services.UltimateFacadeNS

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ParametersCopierNS;
 
-namespace UltimateTopographyEditTool.Entities.CommonTools.ParametersCopier
+namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ParametersCopierNS
 {
     /// <summary>
     /// Copies per-view graphic overrides and then parameter values onto another element in the same

@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsComparerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 
-namespace UltimateTopographyEditTool.Entities.CommonTools.PointsComparer
+namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsComparerNS
 {
     /// <summary>
     /// Finds source points that have no reference point within a tolerance, using the spatial index

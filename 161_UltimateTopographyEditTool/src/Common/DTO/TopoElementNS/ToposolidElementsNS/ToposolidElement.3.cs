@@ -7,9 +7,6 @@ using global::System;
 using global::System.Collections;
 using global::System.Collections.Generic;
 using global::System.Linq;
-using global::UltimateTopographyEditTool.Cleaners.Grading.TransactionCleanerNS;
-using global::UltimateTopographyEditTool.Common.Shared.TransactionHelperNS;
-using global::UltimateTopographyEditTool.Common.TransactionHelperNS;
 using global::UltimateTopographyEditTool.Entities.CommonToolsNS;
 using global::UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using global::UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
@@ -20,7 +17,6 @@ using global::UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureN
 using global::UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 using global::UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointsCollectorNS;
 using global::UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
-using global::UltimateTopographyEditTool.Exceptions.TopographyException;
 using global::UltimateTopographyEditTool.Properties;
 using global::UltimateTopographyEditTool.Tools;
 internal partial class ToposolidElement : ITopoElement

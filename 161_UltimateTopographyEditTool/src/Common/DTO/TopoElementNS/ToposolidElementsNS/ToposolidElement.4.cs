@@ -1,16 +1,13 @@
+using System;
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using MeshProcessing.Entities.DirectContextVisualisatorNS;
-using MeshProcessing.Entities.ExtrapolatorTest.MeshEntitiesNS;
-using MeshProcessing.Interfaces;
-using RTree.Extensions;
 using System.Collections;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.IoC;
-using UltimateTopographyEditTool.Tests.ResultsViewNS.Enums;
 using UltimateTopographyEditTool.Tests.ResultsViewNS.MVVM.ViewModel;
-using UltimateTopographyEditTool.Utility.ExtensionMethods;
 using View = Autodesk.Revit.DB.View;
 
 namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsNS

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -7,7 +7,6 @@ using UltimateTopographyEditTool.Common.Extensions;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS.TopoPointsFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointsCollectorNS;
-using PointsCategory = UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS.TopoPointTypeNS.PointsCategory;
 
 namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsNS;
 
@@ -87,7 +86,7 @@ internal partial class ToposolidElement : ITopoElement
             vertices.Add(vertexToDelete);
         }
 
-        result = vertices.Select(x => (ITopoPoint)new TopoPoint(x, _topoPointsFactory, Document, PointsCategory.CreaseControl)).ToList();
+        result = vertices.Select(x => _topoPointsFactory.GetTopoPoint(Document, x.Position)).ToList();
 
         return result;
     }

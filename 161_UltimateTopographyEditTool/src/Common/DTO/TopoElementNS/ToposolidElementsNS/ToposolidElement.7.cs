@@ -1,15 +1,13 @@
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.IFC;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.NativeWrappersNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsComparerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS.SketchManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
-using UltimateTopographyEditTool.Entities.Factories.UIFactoryNS;
-using UltimateTopographyEditTool.Entities.NativeHostsNS.NativeHostsFactoryNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsAlignManagerNS.PointsAlignerNS;
 using UltimateTopographyEditTool.Tools;
 

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
-using UltimateTopographyEditTool.Common.DTO.DocumentWrapper;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Common.Extensions;
-using UltimateTopographyEditTool.Common.SupportingClasses;
-using UltimateTopographyEditTool.Common.Transactions;
 using UltimateTopographyEditTool.Entities.CommonToolsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Entities.CalculationsFactory.ConvexHullCalculationNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ConvexHullNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS;
@@ -24,7 +23,6 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS.TopoPointsFa
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointsCollectorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsAlignManagerNS.PointsAlignerNS;
-using UltimateTopographyEditTool.Entities.StartModeNS.ShowSettingsNS;
 using UltimateTopographyEditTool.ExternalApp;
 using UltimateTopographyEditTool.IoC;
 

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using UltimateTopographyEditTool.Entities.Storages.ExternalPointsStorage;
+using UltimateTopographyEditTool.Entities.StoragesNS.ExternalPointsStorageNS;
 
-namespace UltimateTopographyEditTool.Entities.CommonTools.PointsExtractor.AlignmentPointsExtractor
+namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsExtractorNS.AlignmentPointsExtractorNS
 {
     /// <summary>
     /// Alignment elements have no surface points of their own; only the create-from-saved path

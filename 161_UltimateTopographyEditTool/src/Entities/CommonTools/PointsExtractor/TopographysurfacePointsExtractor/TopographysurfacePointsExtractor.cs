@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using UltimateTopographyEditTool.Entities.CommonTools.PointsComparer;
-using UltimateTopographyEditTool.Entities.Storages.ExternalPointsStorage;
-using UltimateTopographyEditTool.Entities.Storages.TopographyCoordinateSystemStorage;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsComparerNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.ExternalPointsStorageNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.TopographyCoordinateSystemStorageNS;
 
-namespace UltimateTopographyEditTool.Entities.CommonTools.PointsExtractor.TopographysurfacePointsExtractor
+namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsExtractorNS.TopographysurfacePointsExtractorNS
 {
     /// <summary>
     /// Gathers a topography surface's points for rebuilding; any element that is not a

@@ -3,17 +3,18 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using RTree;
 using UltimateTopographyEditTool.Tools;
-using UltimateTopographyEditTool.Entities.CommonTools.ConvexHull;
-using UltimateTopographyEditTool.Entities.CommonTools.Messages.ToposolidNewPointsWillBeAddedMessage;
-using UltimateTopographyEditTool.Entities.CommonTools.PointsComparer;
-using UltimateTopographyEditTool.Entities.CommonTools.RectangleCreator;
-using UltimateTopographyEditTool.Entities.CommonTools.XYZComparer;
-using UltimateTopographyEditTool.Entities.Storages.CoordinateSystemStorage;
-using UltimateTopographyEditTool.Entities.Storages.ExternalPointsStorage;
-using UltimateTopographyEditTool.Entities.CommonTools.BorderEdgeAnalyser;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.ConvexHullNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.ToposolidNewPointsWillBeAddedMessageNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsComparerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.CoordinateSystemStorageNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.ExternalPointsStorageNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.BorderEdgeAnalyserNS;
 using XYZ = Autodesk.Revit.DB.XYZ;
+using Rectangle = RTree.Rectangle;
 
-namespace UltimateTopographyEditTool.Entities.CommonTools.PointsExtractor.ToposolidPointsExtractor
+namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsExtractorNS.ToposolidPointsExtractorNS
 {
     internal class ToposolidPointsExtractor : IToposolidPointsExtractor, IPointsExtractor
     {
