@@ -403,4 +403,49 @@ public static class GeomUtils
             .Where(x => x.get_Parameter(BuiltInParameter.ALL_MODEL_MODEL_NAME) is not null)
             .ToList();
     }
+
+    /// <summary>
+    /// The triangle of the meshes that the ray from origin along direction meets first, as a
+    /// one-triangle mesh; null when the ray misses them all.
+    /// </summary>
+    public static Mesh GetTriangleMeshUnder(IList<Mesh> meshes, XYZ origin, XYZ direction)
+    {
+        var hit = meshes
+            .Where(x => x is not null)
+            .SelectMany(m => Enumerable.Range(0, m.NumTriangles).Select(m.get_Triangle))
+            .Select(t => (Triangle: t, Distance: RayDistance(origin, direction, t)))
+            .Where(x => x.Distance >= 0)
+            .OrderBy(x => x.Distance)
+            .Select(x => x.Triangle)
+            .FirstOrDefault();
+        if (hit is null) return null;
+
+        using var builder = new TessellatedShapeBuilder();
+        builder.OpenConnectedFaceSet(false);
+        builder.AddFace(new TessellatedFace(Enumerable.Range(0, 3).Select(hit.get_Vertex).ToList(), ElementId.InvalidElementId));
+        builder.CloseConnectedFaceSet();
+        builder.Target = TessellatedShapeBuilderTarget.Mesh;
+        builder.Fallback = TessellatedShapeBuilderFallback.Mesh;
+        builder.Build();
+        return builder.GetBuildResult().GetGeometricalObjects().FirstOrDefault() as Mesh;
+    }
+
+    /// <summary>
+    /// Distance along the ray to the triangle (Moller-Trumbore), or -1 when it misses.
+    /// </summary>
+    private static double RayDistance(XYZ origin, XYZ direction, MeshTriangle triangle)
+    {
+        XYZ a = triangle.get_Vertex(0), b = triangle.get_Vertex(1), c = triangle.get_Vertex(2);
+        XYZ ab = b - a, ac = c - a;
+        var p = direction.CrossProduct(ac);
+        var det = ab.DotProduct(p);
+        if (Math.Abs(det) < 1e-12) return -1;
+        var t0 = origin - a;
+        var u = t0.DotProduct(p) / det;
+        if (u < 0 || u > 1) return -1;
+        var q = t0.CrossProduct(ab);
+        var v = direction.DotProduct(q) / det;
+        if (v < 0 || u + v > 1) return -1;
+        return ac.DotProduct(q) / det;
+    }
 }

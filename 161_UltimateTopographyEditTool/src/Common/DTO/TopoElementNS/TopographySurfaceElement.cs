@@ -484,6 +484,59 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS
 			return lines.Where(x => x != null).ToList();
 		}
 
+		public bool IsBoundaryPoint(XYZ point)
+		{
+			if (!IsElemValid()) return false;
+			return _topo.IsBoundaryPoint(point);
+		}
+
+		/// <summary>
+		/// A topography surface has no sketch, so the points are deleted as they are.
+		/// </summary>
+		public void DeletePointsWithoutSketchModifying(IList<XYZ> pointsToDelete)
+		{
+			if (!IsElemValid()) return;
+			DeletePoints(pointsToDelete);
+		}
+
+		/// <summary>
+		/// A topography surface takes every point, so no point is left over.
+		/// </summary>
+		public IList<XYZ> TryToAddPointsInsideMain(IList<XYZ> points)
+		{
+			if (!IsElemValid()) return points;
+			AddPointsMain(points);
+			return new List<XYZ>();
+		}
+
+		/// <summary>
+		/// The corners of a topography surface are its boundary points.
+		/// </summary>
+		public IList<XYZ> GetCornerPoints(IList<XYZ> missedPoints)
+		{
+			return missedPoints.Where(IsBoundaryPoint).ToList();
+		}
+
+		/// <summary>
+		/// A topography surface has no sketch to modify.
+		/// </summary>
+		public void ModifySketch(IList<Curve> referenceGeometrySketchCurves)
+		{
+		}
+
+		/// <summary>
+		/// The host draws the surface itself; there is no preview data to push.
+		/// </summary>
+		public void UpdateVisualisationData()
+		{
+		}
+
+		public Mesh GetTriangleMeshUnder(XYZ origin, XYZ direction)
+		{
+			if (!IsElemValid()) return null;
+			return GeomUtils.GetTriangleMeshUnder(new List<Mesh> { GetTopoMesh() }, origin, direction);
+		}
+
 		public void DeleteElem(Document document)
 		{
 			if (!IsElemValid()) return;

@@ -166,6 +166,25 @@ internal partial class ToposolidElement : ITopoElement
             .Select(s => s.s).ToList();
     }
 
+    public bool IsBoundaryPoint(XYZ point)
+    {
+        if (!IsElemValid()) return false;
+        using SlabShapeEditor slabShapeEditor = InitPointsTree();
+        return IsType(point, new List<SlabShapeVertexType> { SlabShapeVertexType.Corner, SlabShapeVertexType.Edge });
+    }
+
+    public Mesh GetTriangleMeshUnder(XYZ origin, XYZ direction)
+    {
+        return GeomUtils.GetTriangleMeshUnder(GetTopMeshes(), origin, direction);
+    }
+
+    /// <summary>
+    /// The host draws the toposolid itself; there is no preview data to push.
+    /// </summary>
+    public void UpdateVisualisationData()
+    {
+    }
+
     public double GetMinDistanceBetweenPoints() 
     {
         // The minimum spacing between points is the short curve tolerance.
