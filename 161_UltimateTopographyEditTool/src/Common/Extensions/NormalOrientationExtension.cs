@@ -24,7 +24,7 @@ internal static class NormalOrientationExtension
         return Math.Sign(faceNormalZ) switch
         {
             1 => NormalOrientation.Up,
-            0 => NormalOrientation.Horizontal,
+            0 => NormalOrientation.Zero,
             -1 => NormalOrientation.Down,
             _ => NormalOrientation.Up,
         };
@@ -34,6 +34,6 @@ internal static class NormalOrientationExtension
     /// A horizontal orientation to check fits every orientation.
     /// </summary>
     public static bool IsFit(this NormalOrientation normalOrientation, NormalOrientation normalOrientationToCheck) =>
-        normalOrientation.Equals(normalOrientationToCheck) || NormalOrientation.Horizontal.Equals(normalOrientationToCheck);
+        normalOrientation.Equals(normalOrientationToCheck) || NormalOrientation.Zero.Equals(normalOrientationToCheck);
     #endregion
 }

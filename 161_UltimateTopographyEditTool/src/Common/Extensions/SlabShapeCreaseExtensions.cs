@@ -21,7 +21,7 @@ internal static class SlabShapeCreaseExtensions
         var lineEnds = slabShapeCrease.EndPoints.Cast<SlabShapeVertex>().Select(s => s.Position).ToList();
         // Ends closer than the distinguishing tolerance would give a too-short line, so null is
         // returned instead.
-        if (lineEnds[0].DistanceTo(lineEnds[1]) < GeometryTools.DistinguishingLinesTolerance)
+        if (lineEnds[0].DistanceTo(lineEnds[1]) < GeometryCreationTools.DistinguishingLinesTolerance)
             return null;
 
         return Line.CreateBound(lineEnds[0], lineEnds[1]);

@@ -10,6 +10,11 @@ namespace UltimateTopographyEditTool.Common.GeometryCreationToolsNS;
 /// </summary>
 internal static class GeometryCreationTools
 {
+    /// <summary>
+    /// Lines shorter than this (the host's short-curve tolerance, in feet) cannot be built.
+    /// </summary>
+    internal const double DistinguishingLinesTolerance = 0.00256026455729167;
+
     #region Other
 
     /// <summary>

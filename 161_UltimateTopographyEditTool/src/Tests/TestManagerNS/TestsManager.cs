@@ -85,9 +85,9 @@ namespace UltimateTopographyEditTool.Tests.TestManagerNS
             }
             catch (Exception ex)
             {
-                // A failure in Prepare or Run becomes an Unknown result carrying the exception
+                // A failure in Prepare or Run becomes a failed result carrying the exception
                 // message, so one test cannot stop the rest.
-                return new TestResult(ex.Message, TestStatus.Unknown)
+                return new TestResult(ex.Message, TestStatus.NotSucceed)
                 {
                     Name = test.Name
                 };
