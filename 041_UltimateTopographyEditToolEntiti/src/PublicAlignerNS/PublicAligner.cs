@@ -69,6 +69,34 @@ namespace UltimateTopographyEditTool.Entities.PublicAlignerNS
 
 
         /// <summary>
+        /// Dimensions are saved and, when the settings ask for it, the shapes reset before the
+        /// alignment data is read; the data the user excludes or cancels is not modified, and the
+        /// saved dimensions are put back at the end.
+        /// </summary>
+        public void Align(UIApplication uiApp, IList<ElementId> ids, IList<Mesh> meshes, AlignSettings alignSettings)
+        {
+            if (!IsDataValid(uiApp, ids, meshes, alignSettings))
+                return;
+            Init(uiApp);
+            StartLogger(alignSettings.ProgressBarTitle);
+            try
+            {
+                SaveDimensions(ids);
+                if (alignSettings.ResetShape)
+                    ResetShapes(ids);
+                var finalData = CheckDataForElevation(GetAlignmentDatasWithTrans(ids, alignSettings, meshes));
+                if (finalData.Any())
+                    ModifyElements(finalData);
+                ReturnDimensions(ids);
+            }
+            finally
+            {
+                _newLogger.Close();
+            }
+        }
+
+
+        /// <summary>
         /// The dictionary is cleared first so dimensions from an earlier run are not restored onto
         /// these ids.
         /// </summary>

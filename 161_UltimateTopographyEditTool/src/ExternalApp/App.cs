@@ -19,7 +19,7 @@ namespace UltimateTopographyEditTool.ExternalApp
         {
             // Startup and shutdown both go through the same container-held facade, so the hooks
             // that the tool needs are registered once when the application loads.
-            ApplicationFacade applicationFacade = IoCContainer.ApplicationFacade;
+            var applicationFacade = IoCContainer.ApplicationFacade;
             applicationFacade.ExternalAppActions(application);
 
             return Result.Succeeded;
@@ -27,7 +27,7 @@ namespace UltimateTopographyEditTool.ExternalApp
 
         public Result OnShutdown(UIControlledApplication application)
         {
-            ApplicationFacade applicationFacade = IoCContainer.ApplicationFacade;
+            var applicationFacade = IoCContainer.ApplicationFacade;
             // Lets the facade undo what it registered at startup, since this is the last call the
             // add-in receives.
             applicationFacade.OnShutDownAppActions(application);

@@ -216,6 +216,8 @@ using UltimateTopographyEditTool.Entities.MatchReferenceIndividualNS.MatchRefere
 using UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS;
 using UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS.ReferenceSurfaceManagerNS;
 using UltimateTopographyEditTool.Entities.PointsAdderNS;
+using UltimateTopographyEditTool.Entities.PublicAlignerLoggerNS;
+using UltimateTopographyEditTool.Entities.PublicAlignerNS;
 using UltimateTopographyEditTool.Entities.PointsAdderNS.AddPointsPreviewManagerNS;
 using UltimateTopographyEditTool.Entities.PointsAdderNS.ImportListPointsAdderNS;
 using UltimateTopographyEditTool.Entities.SimplifyNS;
@@ -496,6 +498,8 @@ namespace UltimateTopographyEditTool.IoC
             _container.RegisterType<ICadVisibilityDefiner, CadVisibilityDefiner>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IToposolidMissedPointsAdder, ToposolidMissedPointsAdder>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IPublicAlignerFailureProcessor, PublicAlignerFailureProcessor>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IPublicAligner, PublicAligner>();
+            _container.RegisterType<IPublicAlignerLogger, PublicAlignerLogger>();
             _container.RegisterType<IPublicPointsAlignerMessage, PublicPointsAlignerMessage>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IExcavationCopier, ExcavationCopier>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IAlignmentPointsExtractor, AlignmentPointsExtractor>(new ContainerControlledLifetimeManager());
