@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.VisibleRegionFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
-using UltimateTopographyEditTool.Exceptions;
 using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Tools;
 

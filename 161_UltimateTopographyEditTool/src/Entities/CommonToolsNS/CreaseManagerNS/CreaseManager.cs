@@ -1,14 +1,12 @@
 using Autodesk.Revit.DB;
 using RTree;
+using Rectangle = RTree.Rectangle;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.DirectShapeExecutorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.HighlightedPointsManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoManagerNS;
-using UltimateTopographyEditTool.Entities.FailuresNS;
-using UltimateTopographyEditTool.Entities.PointNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.EnvCreaseMarkStorageNS;
 using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Tests.ResultsViewNS.MVVM.ViewModel;

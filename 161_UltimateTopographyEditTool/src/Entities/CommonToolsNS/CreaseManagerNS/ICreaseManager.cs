@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using RTree;
+using Rectangle = RTree.Rectangle;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.HighlightedPointsManagerNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS

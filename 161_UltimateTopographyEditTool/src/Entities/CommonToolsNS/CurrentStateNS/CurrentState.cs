@@ -20,7 +20,7 @@ internal class CurrentState : ICurrentState
     public Arrows MoveArrow { get; set; }
     public MainSelectionMode MainSelectionMode { get; set; }
     public PreliminaryPath PreliminaryPath { get; set; }
-    public Point LastPoint { get; set; }
+    public System.Drawing.Point LastPoint { get; set; }
     public bool IsReset { get; set; }
     public bool IsMainWindowActive { get; set; }
     public Document Document { get; set; }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.ElevationTypeElementsManagerNS.ElevationTypeElementsManagerInterfaceNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ElevationTypeElementsManagerNS;

@@ -17,7 +17,6 @@ using UltimateTopographyEditTool.Entities.StartModeNS.PointsMoverNS.PointMovePla
 using UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS.SpecifySurfaceRegionPreviewCreatorNS;
 using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Entities.StoragesNS.EnvCreaseMarkStorageNS;
-using UltimateTopographyEditTool.Common.PointViaCoordNS;
 using HostObjAttributes = Autodesk.Revit.DB.HostObjAttributes;
 using Point = Autodesk.Revit.DB.Point;
 

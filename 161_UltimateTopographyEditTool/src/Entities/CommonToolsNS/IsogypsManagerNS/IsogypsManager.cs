@@ -2,7 +2,6 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.IsogypsManagerNS;
 
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using Common.Constants;
 using Tools;
 using UltimateTopographyEditTool.Tools;
 using VisualisationManagerNS;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using RTree;
-using UltimateTopographyEditTool.Common.Helpers;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.OverlayLinesDeleterNS

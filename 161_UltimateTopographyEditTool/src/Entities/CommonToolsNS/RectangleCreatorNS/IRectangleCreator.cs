@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.FacesAdderNS.FaceSubAreaAnalyserNS;

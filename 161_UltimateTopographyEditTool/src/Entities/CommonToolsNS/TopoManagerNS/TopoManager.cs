@@ -1,5 +1,8 @@
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoManagerNS;
 
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using XYZComparerNS;
 using ToposolidElementFactoryNS;
 using FinishTopoCreatorFactoryNS;
@@ -11,7 +14,6 @@ using ViewEntitiesNS.MainViewModelManagerNS;
 using MainPropertiesNS.PropertiesManagerNS;
 using Common.DTO.TopoElementNS;
 using Common.DTO.TopoElementNS.TriangulationTopoElementNS;
-using Common.DTO.TopoElementNS.TriangulationTopoElementNS.TopoElemExtensionsNS;
 using IoC;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;

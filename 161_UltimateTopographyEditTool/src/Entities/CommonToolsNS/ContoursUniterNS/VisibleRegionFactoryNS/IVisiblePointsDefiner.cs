@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using RTree;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.OverrideGraphicSettingsNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.VisibleRegionFactoryNS
 {

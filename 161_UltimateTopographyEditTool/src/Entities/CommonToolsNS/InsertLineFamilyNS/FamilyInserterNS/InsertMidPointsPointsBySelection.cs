@@ -11,9 +11,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
 using UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsSelectionPreviewCreatorNS;
 using UltimateTopographyEditTool.IoC;
-using UltimateTopographyEditTool.Language;
 using UltimateTopographyEditTool.Properties;
-using UltimateTopographyEditTool.Resources;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.FamilyInserterNS;
 

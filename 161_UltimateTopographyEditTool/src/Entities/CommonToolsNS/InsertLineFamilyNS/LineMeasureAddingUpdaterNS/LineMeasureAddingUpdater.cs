@@ -9,7 +9,6 @@ using UltimateTopographyEditTool.Properties;
 using View = Autodesk.Revit.DB.View;
 using UIApplication = Autodesk.Revit.UI.UIApplication;
 using Element = Autodesk.Revit.DB.Element;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.TemporaryLinesManagerNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.LineMeasureAddingUpdaterNS;
 

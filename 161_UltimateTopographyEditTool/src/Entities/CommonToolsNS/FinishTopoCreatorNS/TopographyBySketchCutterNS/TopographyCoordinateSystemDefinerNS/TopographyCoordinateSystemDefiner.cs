@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.Revit.DB.Architecture;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.MainSelectionProviderNS;
-using UltimateTopographyEditTool.Entities.StoragesNS.SketchPointsStorageNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.TopographyCoordinateSystemStorageNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FinishTopoCreatorNS.TopographyBySketchCutterNS.TopographyCoordinateSystemDefinerNS
