@@ -28,6 +28,8 @@ namespace CGALDotNetGeometry.Numerics
 
         public static Point3d operator +(Point3d a, Vector3d v) => new Point3d(a.x + v.x, a.y + v.y, a.z + v.z);
 
+        public static Point3d operator +(Point3d a, Point3d b) => new Point3d(a.x + b.x, a.y + b.y, a.z + b.z);
+
         public static Point3d operator -(Point3d a, Point3d b) => new Point3d(a.x - b.x, a.y - b.y, a.z - b.z);
 
         public static bool operator ==(Point3d a, Point3d b) => a.Equals(b);

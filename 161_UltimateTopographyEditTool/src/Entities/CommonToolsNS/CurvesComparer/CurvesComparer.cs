@@ -21,7 +21,7 @@ internal class CurvesComparer : ICurvesComparer
     /// Returns the ids of initial elements with no matching new curve and the new curves with no
     /// matching initial element; curves present in both are left alone.
     /// </summary>
-    public (IList<ElementId> ids, IList<Curve> toCreate) Compare(IList<CurveElement> initialCurveElements, IList<Curve> newCurves)
+    public (IList<ElementId> resultElementIds, IList<Curve> newFinalCurves) Compare(IList<CurveElement> initialCurveElements, IList<Curve> newCurves)
     {
         var idsToDelete = GetIdsToDelete(initialCurveElements, newCurves);
         var curvesToCreate = GetCurvesToCreate(initialCurveElements, newCurves);

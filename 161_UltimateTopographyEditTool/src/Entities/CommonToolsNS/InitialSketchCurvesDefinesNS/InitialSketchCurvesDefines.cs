@@ -25,7 +25,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesD
         /// Never returns null; an invalid id, a missing or stale element, or an unsupported type
         /// all yield two empty lists.
         /// </summary>
-        public (IList<Curve> curves, IList<IList<Curve>>) Get(Document doc, ElementId elemId)
+        public (IList<Curve>, IList<IList<Curve>>) Get(Document doc, ElementId elemId)
         {
             if (!IsElemValid(doc, elemId)) return (new List<Curve>(), new List<IList<Curve>>());
             var def = GetDefiner(doc, elemId);

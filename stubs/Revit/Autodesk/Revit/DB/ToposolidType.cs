@@ -4,6 +4,8 @@ namespace Autodesk.Revit.DB
 {
     public class ToposolidType : HostObjAttributes
     {
+        private readonly ContourSetting _contourSetting = new ContourSetting();
+        public ContourSetting GetContourSetting() => _contourSetting;
         public ToposolidType() { }
         /// <summary>Stand-in only: a type whose structure is one layer of the given width.</summary>
         public ToposolidType(double width, bool variable)

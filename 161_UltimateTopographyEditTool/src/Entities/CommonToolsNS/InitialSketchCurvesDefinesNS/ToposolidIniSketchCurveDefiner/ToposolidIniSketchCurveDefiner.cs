@@ -7,7 +7,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesD
 {
     internal class ToposolidIniSketchCurveDefiner : IToposolidIniSketchCurveDefiner
     {
-        public (IList<Curve> curves, IList<IList<Curve>>) Get(Document doc, ElementId elemId)
+        public (IList<Curve>, IList<IList<Curve>>) Get(Document doc, ElementId elemId)
         {
             // Get toposolid related sketch curve
             if (doc.GetElement(elemId) is not Toposolid toposolid)

@@ -140,7 +140,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicTool
         /// Read after the Esc sent for a crease change, to learn which crease to unhighlight and
         /// which to highlight. Either one may be null.
         /// </summary>
-        public (IHighlightElement elementToRemovePreHighlightAfter, IHighlightElement elementToPrehighlightAfter) GetElementsToChangePrehighlight()
+        public (IHighlightElement, IHighlightElement) GetElementsToChangePrehighlight()
         {
             return (_elementToRemovePreHighlightAfter, _elementToPrehighlightAfter);
         }

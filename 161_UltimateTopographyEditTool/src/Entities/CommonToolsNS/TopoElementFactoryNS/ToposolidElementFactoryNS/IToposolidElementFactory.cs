@@ -1,0 +1,9 @@
+namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoElementFactoryNS.ToposolidElementFactoryNS
+{
+    /// <summary>
+    /// Builds topo elements of toposolids; TopoElementMainFactory picks it for them and by default.
+    /// </summary>
+    internal interface IToposolidElementFactory : ITopoElementFactory
+    {
+    }
+}
