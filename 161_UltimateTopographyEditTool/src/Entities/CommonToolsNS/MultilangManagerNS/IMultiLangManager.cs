@@ -75,6 +75,6 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS
         SlSelectElements, TransNameMatchReferenceSurface, LbMatchRefSurface,
         LbSelectReference, RbCombinePoints, SlSelectReferenceToposolid, 
         TxtConformToCurve, TxtProjectToSide, MsgInvalidOrderOfPhases,
-        TxtSeriousErrorOccurred, TxtProgress, BtnAddPointsImportList
+        TxtSeriousErrorOccurred, TxtProgress, BtnAddPointsImportList, CreatePointsFail
     }
 }

@@ -1,4 +1,3 @@
-using UltimateTopographyEditTool.Common.CoordinatesManager;
 using UltimateTopographyEditTool.Common.EnumsNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.AddLine

@@ -5,9 +5,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using UltimateTopographyEditTool.Common.Exceptions;
-using UltimateTopographyEditTool.Common.SelectionFiltersNS;
-using UltimateTopographyEditTool.Common.CoordinatesManager;
 using UltimateTopographyEditTool.Common.EnumsNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.AddLine

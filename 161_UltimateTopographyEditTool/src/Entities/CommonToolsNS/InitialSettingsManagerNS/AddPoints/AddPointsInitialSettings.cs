@@ -1,7 +1,4 @@
-using UltimateTopographyEditTool.Common.CoordinatesManager;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Entities.TopoPoints;
-using UltimateTopographyEditTool.Common.CoordinatesManager;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.AddPoints
 {
