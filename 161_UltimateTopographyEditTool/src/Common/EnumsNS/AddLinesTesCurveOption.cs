@@ -7,6 +7,10 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         DistanceBetweenPoints = 0,
         DivideIntoSegments = 1,
-        SmartPoints = 2
+        SmartPoints = 2,
+        // Standard options (and split lines) take the smart points, the one option the combo box
+        // does not offer; invalid settings hold the first option as a placeholder.
+        Standard = SmartPoints,
+        Default = DistanceBetweenPoints
     }
 }

@@ -6,7 +6,6 @@ using System;
 using System.Linq;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Constants;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FinishWithoutInsertMessageNS;
@@ -370,7 +369,7 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeS
             if (IoCContainer.CurrentState.PostAction.Equals(PostAction.None))
             {
                 IoCContainer.CurrentState.PostAction = PostAction.Escape;
-                IoCContainer.CurrentState.MainMode = MainMode.SelectionChanged;
+                IoCContainer.CurrentState.MainMode = MainMode.Start;
             }
         }
 
