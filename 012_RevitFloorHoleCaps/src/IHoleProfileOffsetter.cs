@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using RevitFloorHoleCaps.Entities.Holes.Profiles;
 
-internal interface IHoleProfileOffsetter
+internal interface IProfileOffsetter
 {
     /// <summary>
     /// Offsets every profile by the same distance.

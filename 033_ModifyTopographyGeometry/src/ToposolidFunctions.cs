@@ -5,7 +5,7 @@ using Autodesk.Revit.UI;
 using ModifyTopography.Common.Entities;
 using ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using ModifyTopography.Common.Settings;
-using ModifyTopography.Events.Failures;
+using static ModifyTopography.Events.Failures;
 using ModifyTopography.Extensions;
 using ModifyTopography.Storages;
 using ModifyTopography.UI.Tools;

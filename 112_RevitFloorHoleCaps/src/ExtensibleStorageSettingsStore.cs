@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using RevitFloorHoleCaps.Entities.ExtensibleStorage.SettingsStorage;
-using RevitFloorHoleCaps.Entities.ExtensibleStorage.StorageBasics;
 using RevitFloorHoleCaps.Entities.Holes;
 using RevitFloorHoleCaps.IoC;
 using System;
@@ -22,7 +21,7 @@ sealed partial class ExtensibleStorageSettingsStore : ISettingsStorage {
 
 		this.BasicAddInUniqIDGuid = new Guid("5E2D019B-B95B-4E1E-A67B-E75D3037D4C0");
 		this.LevelStorageUniqIDGuid = new Guid("5E2D019B-B95B-4E1E-A67B-E75D3037D4C1");
-		int? version = featureFlags.GetVersion();
+		int? version = featureFlags.Version();
 		// The schema id and field name depend on the feature flag version, so settings saved under
 		// one version are looked up under that version's schema only.
 		this.AppRegGuId = GetAppRegGuid(version);

@@ -166,12 +166,12 @@ internal sealed class FloorHoleCapsFacade : IApplicationFacade
     private void DefaultStyleFamilyTypeCreation(UIApplication uiApplication)
     {
         RevitApiVersionVerification(uiApplication);
-        documentActivator.CreateSchema(uiApplication.ActiveUIDocument.Document);
+        documentActivator.SetDocument(uiApplication.ActiveUIDocument.Document);
     }
 
     private void RevitApiVersionVerification(UIApplication uiApplication)
     {
-        featureFlags.HomePageCreationIfNotExist(uiApplication);
+        featureFlags.ReadVersion(uiApplication);
         textTranslator.Initialize();
     }
 
@@ -332,7 +332,7 @@ internal sealed class FloorHoleCapsFacade : IApplicationFacade
 
     public void OnStartUp()
     {
-        startupHandler.OnStartUp();
+        startupHandler.Initialise();
     }
     private IReadOnlyCollection<IHoleProfile> GetUpdated3DProfiles(Document document, IReadOnlyCollection<IHoleProfile> profiles, double offset)
     {
@@ -343,7 +343,7 @@ internal sealed class FloorHoleCapsFacade : IApplicationFacade
 
         // The offset is negated so that a positive SideOffset moves the profile edges inward,
         // making each cap smaller than its opening.
-        return profileOffsetter.Get3Dprofiles(document, profiles, -offset);
+        return profileOffsetter.OffsetProfiles(document, profiles, -offset);
     }
 
     private bool CheckOffset(double offset)

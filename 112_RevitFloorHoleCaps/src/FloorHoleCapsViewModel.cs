@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using RevitFloorHoleCaps.Annotations;
+using JetBrains.Annotations;
 using RevitFloorHoleCaps.Entities.ExtensibleStorage.SettingsStorage;
 using RevitFloorHoleCaps.Entities.Holes;
 using RevitFloorHoleCaps.Entities.Interface.VM;
@@ -278,12 +279,12 @@ sealed class FloorHoleCapsViewModel : INotifyPropertyChanged
     private void Confirm(DialogView dialog)
     {
         this.Result = true;
-        dialog?.__ne7f742a54c432b0069972a46();
+        dialog?.Close();
     }
     
     private void Cancel(DialogView dialog)
     {
-        dialog?.__ne7f742a54c432b0069972a46();
+        dialog?.Close();
     }
     
     public RelayCommand<DialogView> CancelCommand => new RelayCommand<DialogView>(this.Cancel);

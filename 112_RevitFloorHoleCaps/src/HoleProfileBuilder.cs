@@ -22,7 +22,7 @@ internal sealed class HoleProfileBuilder : HoleOffsetter
     /// Returns an empty list, rather than throwing, whenever any offset fails or validation rejects
     /// the result.
     /// </summary>
-    public IList<IHoleProfile> BuildHoleProfiles(Document document, CurveArray baseFace, 
+    public IList<IHoleProfile> Offset(Document document, CurveArray baseFace, 
         IList<CurveArray> cuts, double bufferRadiusFeet)
     {
         this.SetDocument(document);
@@ -94,7 +94,7 @@ internal sealed class HoleProfileBuilder : HoleOffsetter
     private bool ValidateOffsets(List<CurveLoop> original, List<CurveLoop> buffered, double bufferRadiusFeet)
     {
         ProfileValidator profileValidator = IoCContainer.ResolveMain<ProfileValidator>();
-        return profileValidator.__nab5ba7de02d9f1aefbca50de(documentField, original, buffered, bufferRadiusFeet);
+        return profileValidator.IsVoidCutValid(documentField, original, buffered, bufferRadiusFeet);
     }
 
     private void SetDocument(Document document)
@@ -105,13 +105,13 @@ internal sealed class HoleProfileBuilder : HoleOffsetter
     private IList<IHoleProfile> BuildProfiles(List<CurveLoop> curveLoops)
     {
         ProfileBuilderBase profileBuilder = IoCContainer.ResolveMain<ProfileBuilderBase>();
-        return profileBuilder.__nb82c927f72e9060516c8c83f(documentField, curveLoops);
+        return profileBuilder.CreateProfiles(documentField, curveLoops);
     }
 
     private bool CheckOverlaps(List<CurveLoop> curveLoops)
     {
         IOverlapChecker overlapChecker = IoCContainer.ResolveMain<IOverlapChecker>();
-        return overlapChecker.__n9a676be5b1914e1e93397308(documentField, curveLoops);
+        return overlapChecker.HasNoOverlaps(documentField, curveLoops);
     }
 
     private IList<CurveLoop> OffsetLoops(IList<CurveLoop> cutsCurves, double bufferRadiusFeet)

@@ -14,7 +14,7 @@ internal class HoleProfileGenerator : HoleOffsetter
 {
     private Document _document;
 
-    public IList<IHoleProfile> GenerateHoleProfiles(Document doc, CurveArray surroundingProfile, IList<CurveArray> innerProfiles, double unionSize)
+    public IList<IHoleProfile> Offset(Document doc, CurveArray surroundingProfile, IList<CurveArray> innerProfiles, double unionSize)
     {
         Initialise(doc);
 
@@ -43,7 +43,7 @@ internal class HoleProfileGenerator : HoleOffsetter
     private bool IsValidUnion(List<CurveArray> profiles, IList<CurveLoop> unverifiedUnion, double unionSize)
     {
         List<CurveLoop> allProfiles = profiles.Select(GeometryHelpers.ToCurveLoop).ToList();
-        return IoCContainer.ResolveMain<ProfileValidator>().VerifyMany(_document, allProfiles, unverifiedUnion, unionSize);
+        return IoCContainer.ResolveMain<ProfileValidator>().IsVoidCutValid(_document, allProfiles, unverifiedUnion, unionSize);
     }
 
     private void Initialise(Document doc)
@@ -53,7 +53,7 @@ internal class HoleProfileGenerator : HoleOffsetter
 
     private IList<IHoleProfile> Initialise(IList<CurveLoop> curveLoops)
     {
-        return IoCContainer.ResolveMain<ProfileBuilderBase>().Initialise(_document, curveLoops);
+        return IoCContainer.ResolveMain<ProfileBuilderBase>().CreateProfiles(_document, curveLoops);
     }
 
     private IList<PathD> Initialise(IList<CurveArray> profiles)

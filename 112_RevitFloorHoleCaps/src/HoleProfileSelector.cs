@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using NordeZa.InterfaceTools.HighlightTools;
+using static NordeZa.InterfaceTools.HighlightTools;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;

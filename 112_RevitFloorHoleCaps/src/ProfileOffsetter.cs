@@ -65,7 +65,7 @@ internal sealed class ProfileOffsetter : IProfileOffsetter
 
     private IReadOnlyCollection<IHoleProfile> MakeFinalProfilesOffset(Document doc, List<IHoleProfile> appliedHoleProfiles, List<IHoleProfile> rejectedHoleProfiles)
     {
-        var profileOffsetResult = profileOffsetProcessor.TryOffset(doc, rejectedHoleProfiles);
+        var profileOffsetResult = profileOffsetProcessor.CanCreateFloors(doc, rejectedHoleProfiles);
         var (resultCode, finalHoleProfiles) = profileOffsetResult;
 
         // If the second step reports ProfileNotChanged, the whole result is empty, including

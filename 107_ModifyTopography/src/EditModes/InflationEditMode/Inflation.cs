@@ -12,7 +12,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static ModifyTopography.Common.Entities.ModifyTopographyEntities;
+using ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using System.Numerics;
 using Autodesk.Revit.UI;
 using ModifyTopography.Common.Settings;

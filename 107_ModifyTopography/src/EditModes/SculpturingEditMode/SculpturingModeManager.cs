@@ -7,7 +7,7 @@ using ModifyTopography.Common;
 using ModifyTopography.Common.Entities;
 using ModifyTopography.Common.Settings;
 using ModifyTopography.Extensions;
-using ModifyTopography.Selection.SelectionFilters;
+using static ModifyTopography.Selection.SelectionFilters;
 using ModifyTopography.Geometry;
 
 namespace ModifyTopography.EditModes.SculpturingEditMode

@@ -47,6 +47,13 @@ namespace RevitFloorHoleCaps.IoC
         }
 
         /// <summary>
+        /// Resolves from the one container, creating it (and registering every service) on first use.
+        /// </summary>
+        public static T ResolveMain<T>() => lazy.Value.Resolve<T>();
+
+        internal static IApplicationFacade ApplicationFacade => ResolveMain<IApplicationFacade>();
+
+        /// <summary>
         /// Maps each interface or base type to its Revit implementation. The facade, feature flags,
         /// document activator and text translator use ContainerControlledLifetimeManager, so each
         /// is created once and shared for the life of the container. All other registrations are

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using RevitFloorHoleCaps.Entities.ExtensibleStorage.SettingsStorage;

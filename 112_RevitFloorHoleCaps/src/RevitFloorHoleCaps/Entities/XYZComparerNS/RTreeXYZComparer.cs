@@ -58,9 +58,9 @@ namespace RevitFloorHoleCaps.Entities.XYZComparerNS
         /// The tree stores floats, so coordinates lose precision; in flat mode every box spans Z 0
         /// to 1, so all boxes overlap in Z.
         /// </summary>
-        private Rectangle ConstructRect(XYZ p, double tolerance)
+        private RTree.Rectangle ConstructRect(XYZ p, double tolerance)
         {
-            return new Rectangle((float)(p.X - tolerance), (float)(p.Y - tolerance),
+            return new RTree.Rectangle((float)(p.X - tolerance), (float)(p.Y - tolerance),
                 (float)(p.X + tolerance), (float)(p.Y + tolerance),
                 isFlat ? 0 : (float)(p.Z - tolerance),
                 isFlat ? 1 : (float)(p.Z + tolerance));

@@ -10,7 +10,6 @@ using RevitFloorHoleCaps.Entities.MultilangManagerNS;
 using RevitFloorHoleCaps.Entities.Sketches;
 using RevitFloorHoleCaps.Entities.TessellatorToLinesNS;
 using RevitFloorHoleCaps.IoC;
-using RevitFloorHoleCaps.Properties;
 using RevitFloorHoleCaps.Utils.Extensions;
 
 namespace RevitFloorHoleCaps.Entities.Holes.Profiles

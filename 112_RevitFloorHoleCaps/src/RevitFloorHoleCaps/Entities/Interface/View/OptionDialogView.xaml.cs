@@ -9,7 +9,7 @@ namespace RevitFloorHoleCaps.Entities.Interface.View
         {
             // The icon is resolved before InitializeComponent, so the container must already be
             // set up.
-            Icon = IoCContainer.ResolveMain<ITextTranslator>().GetIcon();
+            Icon = IoCContainer.ResolveMain<ITextTranslator>().GetIconSource();
             InitializeComponent();
             // Reading this static field forces the text box type's static members to initialize.
             var _ = EnvironmentTextBox.EnvTextBox.UnitTypeProperty;
