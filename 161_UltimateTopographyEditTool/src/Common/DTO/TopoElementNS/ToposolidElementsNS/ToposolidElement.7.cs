@@ -1,15 +1,13 @@
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.IFC;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.NativeWrappersNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsComparerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS.SketchManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
-using UltimateTopographyEditTool.Entities.Factories.UIFactoryNS;
-using UltimateTopographyEditTool.Entities.NativeHostsNS.NativeHostsFactoryNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsAlignManagerNS.PointsAlignerNS;
 using UltimateTopographyEditTool.Tools;
 
@@ -166,6 +164,25 @@ internal partial class ToposolidElement : ITopoElement
         return topoPoints.Select(s => (s, s.XYZPoint))
             .Where(x => IsType(x.XYZPoint, types))
             .Select(s => s.s).ToList();
+    }
+
+    public bool IsBoundaryPoint(XYZ point)
+    {
+        if (!IsElemValid()) return false;
+        using SlabShapeEditor slabShapeEditor = InitPointsTree();
+        return IsType(point, new List<SlabShapeVertexType> { SlabShapeVertexType.Corner, SlabShapeVertexType.Edge });
+    }
+
+    public Mesh GetTriangleMeshUnder(XYZ origin, XYZ direction)
+    {
+        return GeomUtils.GetTriangleMeshUnder(GetTopMeshes(), origin, direction);
+    }
+
+    /// <summary>
+    /// The host draws the toposolid itself; there is no preview data to push.
+    /// </summary>
+    public void UpdateVisualisationData()
+    {
     }
 
     public double GetMinDistanceBetweenPoints() 
