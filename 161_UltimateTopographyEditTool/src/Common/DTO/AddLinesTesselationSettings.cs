@@ -21,10 +21,10 @@ internal class AddLinesTesselationSettings
     }
 
     /// <summary>
-    /// Invalid settings use the enum's default option with zero distance and count.
+    /// Invalid settings use the default option with zero distance and count.
     /// </summary>
     public static AddLinesTesselationSettings GetInvalid()
     {
-        return new AddLinesTesselationSettings(default(AddLinesTesCurveOption), 0, 0, false);
+        return new AddLinesTesselationSettings(AddLinesTesCurveOption.Default, 0, 0, false);
     }
 }
