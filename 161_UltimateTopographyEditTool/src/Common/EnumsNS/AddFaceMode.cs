@@ -6,6 +6,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum AddFaceMode
     {
         WholeFace = 0,
-        SpecifyMesh = 1
+        SpecifyMesh = 1,
+        // Named by the callers; the enum lacked them.
+        FlatToEdge = 2,
+        Ignore = 3
     }
 }

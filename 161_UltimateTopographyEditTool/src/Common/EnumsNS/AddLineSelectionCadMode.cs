@@ -7,6 +7,13 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         Ini = 0,
         CadSelection = 1,
-        SelectionInsideCad = 2
+        SelectionInsideCad = 2,
+        // Named by the callers; the enum lacked them.
+        ByLine = 3,
+        CadLayerPicking = 4,
+        CadLayersPicked = 5,
+        Ignore = 6,
+        None = 7,
+        Standard = 8
     }
 }

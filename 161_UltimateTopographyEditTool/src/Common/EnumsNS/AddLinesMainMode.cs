@@ -6,6 +6,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum AddLinesMainMode
     {
         SmartPoint = 0,
-        CustomSettings = 1
+        CustomSettings = 1,
+        // Named by the callers; the enum lacked them.
+        SeveralLines = 2,
+        StandardOptions = 3
     }
 }

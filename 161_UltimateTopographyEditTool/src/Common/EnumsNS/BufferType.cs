@@ -7,6 +7,11 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         Triangle = 0,
         Edge = 1,
-        Isogyps = 2
+        Isogyps = 2,
+        // Named by the callers; the enum lacked them.
+        Edges = 3,
+        Isogypses = 4,
+        Planes = 5,
+        Triagles = 6
     }
 }

@@ -6,6 +6,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum CurveSetType
     {
         ByTangent = 0,
-        AllConnected = 1
+        AllConnected = 1,
+        // Named by the callers; the enum lacked them.
+        Default = 2,
+        Import = 3
     }
 }

@@ -6,6 +6,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum Direction
     {
         Forward = 0,
-        Backward = 1
+        Backward = 1,
+        // Named by the callers; the enum lacked them.
+        Direct = 2,
+        Reverted = 3
     }
 }

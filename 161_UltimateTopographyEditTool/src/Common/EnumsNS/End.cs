@@ -6,6 +6,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum End
     {
         Start = 0,
-        End = 1
+        End = 1,
+        // Named by the callers; the enum lacked them.
+        Begin = 2
     }
 }

@@ -23,6 +23,30 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         EditSketch = 11,
         Button = 12,
         Window = 13,
-        NotUser = 14
+        NotUser = 14,
+        // Named by the callers; the enum lacked them.
+        ChangedMainWindow = 15,
+        CommonTempPointSelector = 16,
+        ESC = 17,
+        ElementsSelectedInWindow = 18,
+        End = 19,
+        LineMeasureAddingUpdater = 20,
+        MainWindow = 21,
+        MatchReferenceSurfaceDown = 22,
+        NonValidMarkedToposolidClicked = 23,
+        None = 24,
+        NotSet = 25,
+        Nothing = 26,
+        PointsAdder = 27,
+        Revit = 28,
+        SelectMarkedTopography = 29,
+        SkAddFacesEscFace = 30,
+        Space = 31,
+        SpecifyCommandDataView = 32,
+        SpecifyCommandKeyBoard = 33,
+        SurfaceFromEdgeCommand = 34,
+        SurfaceFromEdgeIsChainChanged = 35,
+        TPP = 36,
+        TempPropertySetter = 37
     }
 }

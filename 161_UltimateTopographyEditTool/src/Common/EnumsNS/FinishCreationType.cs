@@ -7,6 +7,11 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         CreateNew = 0,
         Modify = 1,
-        None = 2
+        None = 2,
+        // Named by the callers; the enum lacked them.
+        Add = 3,
+        Default = 4,
+        FinishFloor = 5,
+        RecreateOneFromPolyline = 6
     }
 }

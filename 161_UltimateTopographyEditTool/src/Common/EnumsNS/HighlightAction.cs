@@ -8,6 +8,15 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Unhighlight = 0,
         HighlightNew = 1,
         Invert = 2,
-        AddToHighlighted = 3
+        AddToHighlighted = 3,
+        // Named by the callers; the enum lacked them.
+        Add = 4,
+        AddPoints = 5,
+        Highlight = 6,
+        NoHighlight = 7,
+        NotHighlight = 8,
+        Remove = 9,
+        Selection = 10,
+        SetActual = 11
     }
 }

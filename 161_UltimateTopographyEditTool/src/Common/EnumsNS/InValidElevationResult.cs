@@ -7,6 +7,10 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         Cancel = 0,
         AdjustOffset = 1,
-        Exclude = 2
+        Exclude = 2,
+        // Named by the callers; the enum lacked them.
+        BrokenElements = 3,
+        ElementsDeleted = 4,
+        ElementsKept = 5
     }
 }

@@ -5,6 +5,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     /// </summary>
     internal enum InternalMessage
     {
-        NotEnoughPointsToTopo = 0
+        NotEnoughPointsToTopo = 0,
+        // Named by the callers; the enum lacked them.
+        TopoLessThanThreePoints = 1
     }
 }

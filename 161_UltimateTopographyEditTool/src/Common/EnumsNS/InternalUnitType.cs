@@ -6,6 +6,11 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum InternalUnitType
     {
         Length = 0,
-        Slope = 1
+        Slope = 1,
+        // Named by the callers; the enum lacked them.
+        AbsoluteElevation = 2,
+        DECIMAL_FEET = 3,
+        DecimalFeet = 4,
+        Distance = 5
     }
 }

@@ -7,6 +7,10 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         Single = 0,
         Bounded = 1,
-        Unbounded = 2
+        Unbounded = 2,
+        // Named by the callers; the enum lacked them.
+        BaseContour = 3,
+        MainContour = 4,
+        SecondaryContour = 5
     }
 }

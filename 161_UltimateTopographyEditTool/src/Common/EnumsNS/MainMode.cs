@@ -34,6 +34,17 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         EditElement = 22,
         ExitTool = 23,
         Preview = 24,
-        None = 25
+        None = 25,
+        // Named by the callers; the enum lacked them.
+        Edit = 26,
+        EditFormations = 27,
+        EditMainMode = 28,
+        EditTopo = 29,
+        GenerateContour = 30,
+        InternalSketch = 31,
+        PlanarRegion = 32,
+        PostMasterMode = 33,
+        SlopeArrow = 34,
+        SurfaceMDS = 35
     }
 }

@@ -6,6 +6,10 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum MainSelectionMode
     {
         AlwaysInvert = 0,
-        Various = 1
+        Various = 1,
+        // Named by the callers; the enum lacked them.
+        ModifyPoints = 2,
+        None = 3,
+        PointsOnly = 4
     }
 }

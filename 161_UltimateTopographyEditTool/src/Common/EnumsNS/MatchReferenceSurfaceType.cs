@@ -6,6 +6,12 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum MatchReferenceSurfaceType
     {
         Replace = 0,
-        Combine = 1
+        Combine = 1,
+        // Named by the callers; the enum lacked them.
+        Append = 2,
+        ByAdd = 3,
+        ByReplace = 4,
+        ContantUp = 5,
+        NewPointsReplacement = 6
     }
 }

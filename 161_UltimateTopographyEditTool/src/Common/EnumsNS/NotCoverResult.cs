@@ -10,6 +10,15 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         ExtrapolatePoints = 2,
         Cancel = 3,
         GoBack = 4,
-        ContinueWithoutExtrapolating = 5
+        ContinueWithoutExtrapolating = 5,
+        // Named by the callers; the enum lacked them.
+        Average = 6,
+        FailedExtrapolate = 7,
+        Horizontal = 8,
+        LineArc = 9,
+        Lowest = 10,
+        No = 11,
+        Unknown = 12,
+        Yes = 13
     }
 }

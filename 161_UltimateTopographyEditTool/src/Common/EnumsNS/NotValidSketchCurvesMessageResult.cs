@@ -7,6 +7,11 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         ResetSketch = 0,
         Ok = 1,
-        Cancel = 2
+        Cancel = 2,
+        // Named by the callers; the enum lacked them.
+        Apply = 3,
+        Continue = 4,
+        DeleteDirectShapesFromInvalidCurves = 5,
+        NotToResetSketches = 6
     }
 }

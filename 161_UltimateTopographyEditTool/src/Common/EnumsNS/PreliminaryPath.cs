@@ -6,6 +6,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum PreliminaryPath
     {
         Min = 0,
-        Max = 1
+        Max = 1,
+        // Named by the callers; the enum lacked them.
+        Longest = 2,
+        Shortest = 3
     }
 }

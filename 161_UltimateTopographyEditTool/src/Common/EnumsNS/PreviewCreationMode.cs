@@ -6,6 +6,10 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum PreviewCreationMode
     {
         Modify = 0,
-        Rebuild = 1
+        Rebuild = 1,
+        // Named by the callers; the enum lacked them.
+        AddApi = 2,
+        New = 3,
+        Sketch = 4
     }
 }

@@ -20,6 +20,28 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         AddLinesSelectionMode = 9,
         GetBorderPoints = 10,
         SplitLine = 11,
-        MoveByMouse = 12
+        MoveByMouse = 12,
+        // Named by the callers; the enum lacked them.
+        AdditionalSelectionPoint = 13,
+        All = 14,
+        Box = 15,
+        ByVerticalLine = 16,
+        CommonSelector = 17,
+        Element = 18,
+        ElementIdSelection = 19,
+        Fake = 20,
+        FamilyInserter = 21,
+        MultiplePoints = 22,
+        Normal = 23,
+        PickPoints = 24,
+        PickRectangle = 25,
+        PointsAdder = 26,
+        Rectangle = 27,
+        Reference = 28,
+        Select = 29,
+        SelectAvailable = 30,
+        SelectEntities = 31,
+        SelectPoints = 32,
+        Selecting = 33
     }
 }

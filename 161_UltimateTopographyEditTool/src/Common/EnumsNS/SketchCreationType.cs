@@ -6,6 +6,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum SketchCreationType
     {
         Modify = 0,
-        CreateNew = 1
+        CreateNew = 1,
+        // Named by the callers; the enum lacked them.
+        Mod = 2,
+        New = 3
     }
 }

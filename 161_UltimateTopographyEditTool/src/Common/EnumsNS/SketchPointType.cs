@@ -9,6 +9,15 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Origin = 1,
         XAxis = 2,
         YAxis = 3,
-        VerticalDirection = 4
+        VerticalDirection = 4,
+        // Named by the callers; the enum lacked them.
+        FrameOrigin = 5,
+        FrameXAxis = 6,
+        FrameYAxis = 7,
+        NewOne = 8,
+        StartVertice = 9,
+        VerticalSign = 10,
+        XDirection = 11,
+        YDirection = 12
     }
 }

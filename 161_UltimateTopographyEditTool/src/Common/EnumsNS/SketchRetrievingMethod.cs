@@ -6,6 +6,10 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum SketchRetrievingMethod
     {
         ModifySketch = 0,
-        UseInitialSketch = 1
+        UseInitialSketch = 1,
+        // Named by the callers; the enum lacked them.
+        Block = 2,
+        Elements = 3,
+        Repeat = 4
     }
 }

@@ -6,6 +6,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum SlopePathFromPointOption
     {
         FixEndElevation = 0,
-        FixSlope = 1
+        FixSlope = 1,
+        // Named by the callers; the enum lacked them.
+        EndElevation = 2,
+        Slope = 3
     }
 }

@@ -12,6 +12,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Line = 0,
         Tangent = 2,
         Spline = 4,
-        ArcByThreePoints = 6
+        ArcByThreePoints = 6,
+        // Named by the callers; the enum lacked them.
+        Base = 8,
+        Polyline = 16
     }
 }

@@ -6,6 +6,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum SplitLineMode
     {
         AlongSurface = 0,
-        Absolute = 1
+        Absolute = 1,
+        // Named by the callers; the enum lacked them.
+        Original = 2
     }
 }

@@ -6,6 +6,12 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum SurfaceFromEdgeSelectionMode
     {
         Edge = 0,
-        Point = 1
+        Point = 1,
+        // Named by the callers; the enum lacked them.
+        CreateSurfaceFromEdge = 2,
+        CreateSurfaceFromEdgeForTopo = 3,
+        DetailLines = 4,
+        Grid = 5,
+        SurfaceBody = 6
     }
 }

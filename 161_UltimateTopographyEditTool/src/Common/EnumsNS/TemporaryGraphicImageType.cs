@@ -9,6 +9,11 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Selected = 1,
         PrehighlightedSelected = 2,
         PrehighlightedUnselected = 3,
-        HalfTone = 4
+        HalfTone = 4,
+        // Named by the callers; the enum lacked them.
+        Point = 5,
+        PointHalfTone = 6,
+        PrehighlightNotSelected = 7,
+        PrehighlightSelected = 8
     }
 }

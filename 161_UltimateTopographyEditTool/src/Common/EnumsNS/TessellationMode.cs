@@ -6,6 +6,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum TessellationMode
     {
         Accurate = 0,
-        Rough = 1
+        Rough = 1,
+        // Named by the callers; the enum lacked them.
+        OnlyPoints = 2,
+        Precise = 3
     }
 }

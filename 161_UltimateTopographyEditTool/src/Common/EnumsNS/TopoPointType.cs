@@ -6,6 +6,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum TopoPointType
     {
         DirectShape = 0,
-        TemporaryGraphic = 1
+        TemporaryGraphic = 1,
+        // Named by the callers; the enum lacked them.
+        Direct = 2,
+        Temporary = 3
     }
 }

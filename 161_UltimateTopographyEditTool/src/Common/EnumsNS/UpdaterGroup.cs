@@ -6,6 +6,14 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum UpdaterGroup
     {
         UserActionHandling = 0,
-        PluginActionHandling = 1
+        PluginActionHandling = 1,
+        // Named by the callers; the enum lacked them.
+        CADModification = 2,
+        CommonGroup = 3,
+        Main = 4,
+        PluginHandlePlugin = 5,
+        PostMaster = 6,
+        Regeneration = 7,
+        UserHandlePlugin = 8
     }
 }

@@ -8,6 +8,15 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         IsInSketchModeUpdater = 0,
         NewToposolidUpdater = 1,
         SketchIntermediateFloorCreationUpdater = 2,
-        ShaftAffectedElements = 3
+        ShaftAffectedElements = 3,
+        // Named by the callers; the enum lacked them.
+        Change = 4,
+        CheckShaftAffectedElementsUpdater = 5,
+        CurvesIdentifyAfterCreation = 6,
+        ElementAddition = 7,
+        MarkedToposolid = 8,
+        SketchIntermediateToposolidCreationUpdater = 9,
+        ToposolidSketchEraser = 10,
+        UpdaterHostWallCutMirrorShaft = 11
     }
 }

@@ -7,6 +7,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         Undefined = 0,
         Up = 1,
-        Down = 2
+        Down = 2,
+        // Named by the callers; the enum lacked them.
+        Negative = 3,
+        None = 4
     }
 }

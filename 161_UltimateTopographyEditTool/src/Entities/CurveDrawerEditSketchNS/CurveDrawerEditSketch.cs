@@ -92,15 +92,15 @@ namespace UltimateTopographyEditTool.Entities.CurveDrawerEditSketchNS
             var curveDrawingResult = _curveDrawerManager.CurveDrawerSelectionProvider.Start(uiApp, iniCurves, plane);
             ExitType exitType = curveDrawingResult.ExitType;
 
-            // Any exit other than Canceled counts as a change; only Finished supplies new curves,
+            // Any exit other than Cancel counts as a change; only Accept supplies new curves,
             // every other non-cancel exit rewrites the initial curves so the hidden sketch style
             // and the work planes are restored.
-            if (!exitType.Equals(ExitType.Canceled))
+            if (!exitType.Equals(ExitType.Cancel))
             {
                 _sketchPreviewCreator.SetWasChanged(true);
 
                 exitType = curveDrawingResult.ExitType;
-                var sketchCurves = exitType.Equals(ExitType.Finished)
+                var sketchCurves = exitType.Equals(ExitType.Accept)
                     ? curveDrawingResult.Curves
                     : iniCurves;
 

@@ -406,7 +406,7 @@ namespace UltimateTopographyEditTool.Entities.PointsAdderNS
 
             // In relative mode the elevation is an offset from the picked Z: elevation 2 on a pick
             // at Z 10 gives 12. In any other mode Z is the elevation itself, here 2.
-            var newZ = _viewModelManager.GetAddPointsMode().Equals(ElevationType.relative) ? elevation.Value + point.Z : elevation.Value;
+            var newZ = _viewModelManager.GetAddPointsMode().Equals(ElevationType.Relative) ? elevation.Value + point.Z : elevation.Value;
 
             return new XYZ(point.X, point.Y, newZ);
 

@@ -111,7 +111,7 @@ namespace UltimateTopographyEditTool.Entities.ChangeTopoElementTypeNS.PreviewCha
         /// </summary>
         private void SetPreviousType(TopoElemType newType, bool postMessage)
         {
-            var previousType = newType.Equals(TopoElemType.TinManual) ? TopoElemType.TopoSolid : TopoElemType.TinManual;
+            var previousType = newType.Equals(TopoElemType.TinManual) ? TopoElemType.Toposolid : TopoElemType.TinManual;
             _mainViewModelManager.SetCurrentTopoElementType(previousType);
 
             if (postMessage)

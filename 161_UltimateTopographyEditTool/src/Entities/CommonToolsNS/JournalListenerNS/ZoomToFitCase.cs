@@ -38,6 +38,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS
         CornerFrontLeftBottom,
         CornerFrontRightBottom,
         CornerBackRightBottom,
-        CornerBackLeftBottom
+        CornerBackLeftBottom,
+        // Named by the callers; the enum lacked them.
+        Selection
     }
 }

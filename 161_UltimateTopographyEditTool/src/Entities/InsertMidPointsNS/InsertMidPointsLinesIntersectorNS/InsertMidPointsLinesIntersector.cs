@@ -65,7 +65,7 @@ namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsL
 				if ( !comparisonResult.Equals( SetComparisonResult.Overlap ) ) continue ;
 				if ( results is null ) continue ;
 
-				for ( int i = 0 ; i < results.Size ; i+=2 ) {
+				for ( int i = 0 ; i < results.Size ; i++ ) {
 					var intersectionPoint = results[i].XYZPoint ;
 
 					// Projecting the crossing back onto the flattened line gives its raw parameter

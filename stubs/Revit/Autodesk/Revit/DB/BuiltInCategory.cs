@@ -102,5 +102,13 @@ namespace Autodesk.Revit.DB
         OST_CurvesMediumLines = -2000079,
         OST_ElevationMarks = -2000536,
         OST_Windows = -2000014,
+        // Named by the callers; the enum lacked them.
+        OST_RasterImages = 0,
+        OST_RoomSeparationLines = 1,
+        OST_ShaftOpening = 2,
+        OST_SketchPlane = 3,
+        OST_SketchPlanes = 4,
+        OST_StructuralFramingCentrelines = 5,
+        OST_TitleBlocks = 6
     }
 }

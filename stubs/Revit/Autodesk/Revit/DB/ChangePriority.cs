@@ -26,6 +26,10 @@ namespace Autodesk.Revit.DB
         Views,
         Elevations,
         MEPCoordination,
-        ViewPrivate
+        ViewPrivate,
+        // Named by the callers; the enum lacked them.
+        GraphicsElements,
+        MEPAccessories,
+        Toposolids
     }
 }

@@ -5,6 +5,8 @@ namespace Autodesk.Revit.DB
     {
         Invalid = -1,
         ModelCurve = 1,
-        DetailCurve = 2
+        DetailCurve = 2,
+        // Named by the callers; the enum lacked them.
+        Curve = 3
     }
 }

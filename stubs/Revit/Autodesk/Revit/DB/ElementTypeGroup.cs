@@ -8,6 +8,8 @@ namespace Autodesk.Revit.DB
         FloorType,
         StairsRailingType,
         TextNoteType,
-        ViewType3D
+        ViewType3D,
+        // Named by the callers; the enum lacked them.
+        TopographyType
     }
 }

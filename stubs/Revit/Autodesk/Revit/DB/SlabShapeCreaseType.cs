@@ -5,6 +5,8 @@ namespace Autodesk.Revit.DB
     {
         Boundary,
         Invalid,
-        UserDrawn
+        UserDrawn,
+        // Named by the callers; the enum lacked them.
+        Edit
     }
 }

@@ -12,6 +12,8 @@ namespace Autodesk.Revit.UI
         PlacePoint,
         ProjectUnits,
         ReferencePlane,
-        TypeProperties
+        TypeProperties,
+        // Named by the callers; the enum lacked them.
+        AreaFilledRegion
     }
 }

@@ -66,7 +66,7 @@ internal class SubDivisionCopier : ISubDivisionCopier
         private void CreateFromTopo(TopographySurface topo)
         {
             CurveLoops = topo.AsSiteSubRegion().GetBoundary();
-            Type = EnvSubRegionType.SubRegion;
+            Type = EnvSubRegionType.Subregion;
         }
 
         private void CreateForToposolid(Element element)
@@ -85,7 +85,7 @@ internal class SubDivisionCopier : ISubDivisionCopier
             var orderedCurves = curves.OrderCurves2();
 
             CurveLoops = orderedCurves.Select(CurveLoop.Create).ToList();
-            Type = EnvSubRegionType.SubRegion;
+            Type = EnvSubRegionType.Subregion;
         }
 
         private bool IsToposolid(Element element)
@@ -106,7 +106,7 @@ internal class SubDivisionCopier : ISubDivisionCopier
         {
             switch (Type)
             {
-                case EnvSubRegionType.SubRegion:
+                case EnvSubRegionType.Subregion:
                     return IsSuitableForSubRegion(element, version);
                 case EnvSubRegionType.BuildingPad:
                     return IsSuitableFroBuildingPad(element);
@@ -169,7 +169,7 @@ internal class SubDivisionCopier : ISubDivisionCopier
     {
         switch (envSubRegion.Type)
         {
-            case EnvSubRegionType.SubRegion:
+            case EnvSubRegionType.Subregion:
                 InsertSubRegionIntoTopography(topographySurface, envSubRegion);
                 return;
             case EnvSubRegionType.BuildingPad:
@@ -234,7 +234,7 @@ internal class SubDivisionCopier : ISubDivisionCopier
 
         // Building pads cannot be placed in a toposolid, so only sub-regions go on to become
         // subdivisions.
-        if (!envRegion.Type.Equals(EnvSubRegionType.SubRegion)) return;
+        if (!envRegion.Type.Equals(EnvSubRegionType.Subregion)) return;
 
         try
         {
