@@ -12,7 +12,7 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         // does not offer; invalid settings hold the first option as a placeholder.
         Standard = SmartPoints,
         Default = DistanceBetweenPoints,
-        // Named by the callers; the enum lacked them.
-        Line = 3
+        // The initial settings' line option: the line's own points, as the standard options.
+        Line = Standard
     }
 }

@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.Consts.Numbers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.UndoRedoManagerNS;
