@@ -289,6 +289,17 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.SelectionManagerNS
             _prehighlightedSet = HighlightNewSet(referencesToPrehighlight);
         }
 
+        /// <summary>
+        /// The preview set holds only elements that were not highlighted when it was shown; those
+        /// still not highlighted lose their prehighlight.
+        /// </summary>
+        private void UnhighlightPreviousSet()
+        {
+            if (_prehighlightedSet == null) return;
+            foreach (var element in _prehighlightedSet.Where(x => !x.IsHighlighted))
+                element.RemovePreHighlight();
+        }
+
         private IList<IHighlightElement> HighlightNewSet(List<Reference> referencesToPrehighlight)
         {
             var result = new List<IHighlightElement>();

@@ -13,6 +13,7 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.FromFace;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.IoC;
+using static UltimateTopographyEditTool.IoC.IoCContainer;
 using UltimateTopographyEditTool.Properties;
 using UserControl=System.Windows.Controls.UserControl;
 

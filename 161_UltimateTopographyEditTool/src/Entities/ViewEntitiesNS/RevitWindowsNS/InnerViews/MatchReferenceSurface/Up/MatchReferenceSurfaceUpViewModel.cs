@@ -192,6 +192,14 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
             }
         }
 
+        /// <summary>
+        /// Apply needs points to match and an offset that parses as a length.
+        /// </summary>
+        private void CheckIsApplyEnabled()
+        {
+            IsApplyEnabled = PointsCount > 0 && IsTextValid();
+        }
+
         private bool IsTextValid()
         {
             // Returns false on text the converter cannot parse; the value itself is read again in

@@ -130,6 +130,14 @@ internal partial class SimplifyViewModel : INotifyPropertyChanged
         }
     }
 
+    /// <summary>
+    /// Simplifying needs a valid percentage and interior points to remove.
+    /// </summary>
+    private void CheckIsSimplifyActive()
+    {
+        IsSimplifyActive = IsPercentageStringValid() && InteriorPointsCount > 0;
+    }
+
     private bool IsPercentageStringValid()
     {
         var doubleValue = GetDouble(PercentageString);
