@@ -2,6 +2,8 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.Common;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
 public static class Data
 {
     /// <summary>

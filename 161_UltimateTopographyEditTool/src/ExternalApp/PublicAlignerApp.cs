@@ -6,6 +6,8 @@ using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.ExternalApp
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// A second startup entry that only prepares the language manager and the aligner message, and
     /// does nothing on shutdown.

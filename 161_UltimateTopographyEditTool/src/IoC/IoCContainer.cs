@@ -288,6 +288,13 @@ using UltimateTopographyEditTool.Tests.ResultsViewNS;
 using UltimateTopographyEditTool.Tests.TestManagerNS;
 namespace UltimateTopographyEditTool.IoC
 {
+    using UltimateTopographyEditTool.Services.UltimateFacadeNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS.ExporterFactoryNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.CurveIntersectorNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Central registry for the editor's services. Every consumer reaches it through the static
     /// members, so there is exactly one Unity container per loaded add-in. Registrations made with

@@ -35,6 +35,8 @@ using EnvironmentTextBox;
 
 namespace UltimateTopographyEditTool.Services.MatchReferenceSurfaceFacadeNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     internal class MatchReferenceSurfaceFacade : IMatchReferenceSurfaceFacade
     {
         private readonly IMatchReferenceIniSelector _matchReferenceIniSelector;

@@ -4,6 +4,8 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 
 namespace UltimateTopographyEditTool.StaticClasses.PublicAlignerNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Настройки для выравнивания базовых топографических поверхностей по другому элементу.
     /// </summary>

@@ -6,6 +6,8 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ElevationTypeElementsManagerNS;
+using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
 
 /// <summary>
 /// Builds the elevation choices once per Init and serves that same list until Init is called again.

@@ -7,6 +7,8 @@ using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InPlaceCutManagerNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Checks whether an element's sketch can be edited and, when embedded voids block it, reports
     /// them through a registered failure definition.

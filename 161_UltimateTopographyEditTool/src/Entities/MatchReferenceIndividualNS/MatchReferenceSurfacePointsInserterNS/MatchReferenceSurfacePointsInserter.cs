@@ -27,6 +27,10 @@ using UltimateTopographyEditTool.IoC;
 #endregion
 
 namespace UltimateTopographyEditTool.Entities.MatchReferenceIndividualNS.MatchReferenceSurfacePointsInserterNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
+using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
 
 internal class MatchReferenceSurfacePointsInserter(
     ITopoElementMainFactory topoElementMainFactory,

@@ -17,6 +17,10 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.
 
 namespace UltimateTopographyEditTool.Entities.SplitLineNS.SplitLinePreviewManagerNS
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     internal class SplitLinePreviewManager(IFiltersFactory filtersFactory, ITopoManager topoManager, IViewModelManager viewModelManager, ISplitLinePreviewCreatorEndByButton splitLinePreviewCreatorEndByButton, ICurrentState currentState, IFinishWithoutInsertMessage finishWithoutInsertMessage, ITemporaryPointsSelectionManager temporaryPointsSelectionManager) : ISplitLinePreviewManager
     {
         private readonly IFiltersFactory _filtersFactory = filtersFactory;

@@ -18,6 +18,10 @@ using UltimateTopographyEditTool.Entities.StartModeNS.PathAnalyserNS.TabHookNS;
 
 namespace UltimateTopographyEditTool.Entities.StartModeNS.PathAnalyserNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
 	internal partial class PathAnalyser : IPathAnalyser
 	{
 		private readonly ITopoPointsCollector _topoPointsCollector;

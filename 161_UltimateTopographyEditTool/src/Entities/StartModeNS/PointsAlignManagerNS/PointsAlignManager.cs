@@ -22,6 +22,10 @@ using XYZ = Autodesk.Revit.DB.XYZ;
 
 namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsAlignManagerNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     //основной класс создания выравнивания точек относительно указанных граней
     internal class PointsAlignManager : IPointsAlignManager
     {

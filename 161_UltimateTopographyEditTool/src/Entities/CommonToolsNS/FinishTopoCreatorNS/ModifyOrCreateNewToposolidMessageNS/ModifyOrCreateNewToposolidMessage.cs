@@ -4,6 +4,8 @@ using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FinishTopoCreatorNS.ModifyOrCreateNewToposolidMessageNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     internal class ModifyOrCreateNewToposolidMessage : IModifyOrCreateNewToposolidMessage
     {
         /// <summary>

@@ -2,6 +2,8 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.AddPoints
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Immutable snapshot of the add-points tool options; values are fixed at construction.
     /// </summary>

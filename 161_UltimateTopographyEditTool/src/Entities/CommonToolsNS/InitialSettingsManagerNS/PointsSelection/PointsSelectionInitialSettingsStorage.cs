@@ -4,6 +4,8 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using UltimateTopographyEditTool.Common.EnumsNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.PointsSelection;
+using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
 
 /// <summary>
 /// Persists the points-selection start settings on a DataStorage element found by its schema GUID,

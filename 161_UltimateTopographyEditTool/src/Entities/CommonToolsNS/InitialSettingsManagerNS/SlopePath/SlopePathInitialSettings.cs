@@ -2,6 +2,8 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.SlopePath
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Содержит начальные настройки для кривой уклона
     /// </summary>

@@ -6,6 +6,8 @@ using Document = Autodesk.Revit.DB.Document;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.SlopePath
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     internal class SlopePathInitialSettingsStorage
     {
         /// <summary>

@@ -3,6 +3,8 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.SplitLine
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Хранит настройки для инструмента "Разрезать тополинии"
     /// </summary>

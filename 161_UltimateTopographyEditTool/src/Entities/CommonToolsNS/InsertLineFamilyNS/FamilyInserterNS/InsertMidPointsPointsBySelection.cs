@@ -14,6 +14,8 @@ using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Properties;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.FamilyInserterNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
 
 internal partial class InsertMidPointsPointsBySelection : IFamilyInserter
 {

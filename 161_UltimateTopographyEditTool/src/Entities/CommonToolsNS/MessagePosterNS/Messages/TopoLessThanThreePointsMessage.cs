@@ -5,6 +5,8 @@ using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.MessagePosterNS.Messages
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Posts a document-corruption failure with no resolution, so committing the transaction that
     /// posts it is refused.

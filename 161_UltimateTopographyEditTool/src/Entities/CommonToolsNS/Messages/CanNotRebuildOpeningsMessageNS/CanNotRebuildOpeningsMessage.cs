@@ -6,6 +6,8 @@ using System.Linq;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.CanNotRebuildOpeningsMessageNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     internal class CanNotRebuildOpeningsMessage : ICanNotRebuildOpeningsMessage
     {
         /// <summary>

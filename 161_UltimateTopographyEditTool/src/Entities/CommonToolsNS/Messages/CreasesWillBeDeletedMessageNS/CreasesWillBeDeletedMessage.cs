@@ -7,6 +7,8 @@ using System.Linq;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.CreasesWillBeDeletedMessageNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     internal class CreasesWillBeDeletedMessage : ICreasesWillBeDeletedMessage
     {
         private Document _doc;

@@ -4,6 +4,8 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.CreationFailedMessageNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Tells the user that the surface could not be created; it has only the default button and
     /// returns nothing.

@@ -5,6 +5,8 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.ExtrapolatePointsMessageNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Asks the user how to treat points that fall outside the terrain and maps the chosen command
     /// link to a NotCoverResult.

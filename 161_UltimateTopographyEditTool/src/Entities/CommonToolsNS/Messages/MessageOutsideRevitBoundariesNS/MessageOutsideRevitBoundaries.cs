@@ -5,6 +5,8 @@ using MultiLan = UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangMana
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.MessageOutsideRevitBoundariesNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Shows a modal dialog when geometry lies beyond the coordinate limits. Unlike the other
     /// messages, it posts no failure, so it does not need a transaction.

@@ -24,6 +24,10 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 
 namespace UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS.SpecifySurfaceRegionBordersManagerNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     internal class SpecifySurfaceRegionBordersManager : ISpecifySurfaceRegionBordersManager
     {
         private readonly IFiltersFactory _filtersFactory;

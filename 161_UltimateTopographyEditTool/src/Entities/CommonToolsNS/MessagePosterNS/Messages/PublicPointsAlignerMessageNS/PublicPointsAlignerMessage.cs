@@ -9,6 +9,8 @@ using System.Linq;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.MessagePosterNS.Messages.PublicPointsAlignerMessageNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     internal class PublicPointsAlignerMessage:IPublicPointsAlignerMessage
     {
         private Document _doc;

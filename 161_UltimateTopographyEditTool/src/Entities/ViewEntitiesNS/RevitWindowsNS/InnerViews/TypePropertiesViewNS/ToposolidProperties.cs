@@ -15,6 +15,10 @@ using UnitUtils = Autodesk.Revit.DB.UnitUtils;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     internal class ToposolidProperties : INotifyPropertyChanged
     {
         private readonly ToposolidPropertiesBase _toposolidPropertiesBase;

@@ -5,6 +5,10 @@ using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.FilterWindowNS.MVVM.View
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     public partial class FilterWindowView : Window, ICloseable
     {
         /// <summary>

@@ -19,6 +19,10 @@ using UserControl=System.Windows.Controls.UserControl;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.AddFaces.Up
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     public partial class AddFacesUpView : UserControl
     {
         public AddFacesUpView()

@@ -15,6 +15,10 @@ using UltimateTopographyEditTool.Properties;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.AddLine.Up
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     internal class AddLineViewModel : INotifyPropertyChanged
     {
         #region Data

@@ -19,6 +19,10 @@ using UltimateTopographyEditTool.Properties;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.PointSelectionView.Up
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     internal class PointSelectionUpperViewModel : INotifyPropertyChanged
     {
         private const string ElementsString = "Element";

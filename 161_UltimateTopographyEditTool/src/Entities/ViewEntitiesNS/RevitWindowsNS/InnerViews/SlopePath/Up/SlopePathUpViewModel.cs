@@ -17,6 +17,10 @@ using UltimateTopographyEditTool.Properties;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.SlopePath.Up
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     internal class SlopePathUpViewModel : INotifyPropertyChanged
     {
         private const double Step = 0.01;
