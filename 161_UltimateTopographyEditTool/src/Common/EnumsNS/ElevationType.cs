@@ -18,6 +18,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         None = 9,
         RelativeInternalOrigin = 10,
         RelativeToSurface = 11,
-        Toposolid = 12
+        Toposolid = 12,
+        // Named by the callers; the enum lacked them.
+        Absolute = 13,
+        AbsoluteHight = 14
     }
 }

@@ -6,6 +6,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum ElevationTypeGroup
     {
         Absolute = 0,
-        Levels = 1
+        Levels = 1,
+        // Named by the callers; the enum lacked them.
+        Default = 2,
+        Level = 3
     }
 }

@@ -7,10 +7,12 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         Length = 0,
         Slope = 1,
-        // Named by the callers; the enum lacked them.
-        AbsoluteElevation = 2,
-        DECIMAL_FEET = 3,
-        DecimalFeet = 4,
-        Distance = 5
+        // The lengths the windows name otherwise (elevations, distances, decimal feet): the units
+        // converter formats and parses them as lengths.
+        AbsoluteElevation = Length,
+        DECIMAL_FEET = Length,
+        DecimalFeet = Length,
+        Distance = Length,
+        Angle = 2
     }
 }

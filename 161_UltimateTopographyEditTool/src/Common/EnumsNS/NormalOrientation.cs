@@ -7,6 +7,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         Up = 0,
         Down = 1,
-        Zero = 2
+        Zero = 2,
+        // Named by the callers; the enum lacked them.
+        NonFlat = 3
     }
 }

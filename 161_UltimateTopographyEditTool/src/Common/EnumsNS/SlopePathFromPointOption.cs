@@ -9,6 +9,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         FixSlope = 1,
         // Named by the callers; the enum lacked them.
         EndElevation = 2,
-        Slope = 3
+        Slope = 3,
+        // Named by the callers; the enum lacked them.
+        PointsArray = 4
     }
 }

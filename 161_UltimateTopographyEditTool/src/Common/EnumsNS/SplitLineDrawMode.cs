@@ -15,6 +15,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         ArcByThreePoints = 6,
         // Named by the callers; the enum lacked them.
         Base = 8,
-        Polyline = 16
+        Polyline = 16,
+        // Named by the callers; the enum lacked them.
+        CurrentView = 32
     }
 }

@@ -8,6 +8,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         AlongSurface = 0,
         Absolute = 1,
         // Named by the callers; the enum lacked them.
-        Original = 2
+        Original = 2,
+        // Named by the callers; the enum lacked them.
+        InterpolationBetweenCrossPoints = 3,
+        Relative = 4
     }
 }

@@ -6,6 +6,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum StartCondition
     {
         New = 0,
-        Modify = 1
+        Modify = 1,
+        // Named by the callers; the enum lacked them.
+        UseSpecifiedElevation = 2
     }
 }

@@ -9,6 +9,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         TemporaryGraphic = 1,
         // Named by the callers; the enum lacked them.
         Direct = 2,
-        Temporary = 3
+        Temporary = 3,
+        // Named by the callers; the enum lacked them.
+        TemporaryGraphicPoint = 4
     }
 }

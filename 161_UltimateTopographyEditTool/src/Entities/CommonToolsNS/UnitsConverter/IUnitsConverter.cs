@@ -2,6 +2,8 @@ using Autodesk.Revit.DB;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.UnitsConverter
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // the tool's unit types: other parts hold a global InternalUnitType
+
     internal interface IUnitsConverter
     {
         /// <summary>

@@ -3,6 +3,8 @@ using System;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.UnitsConverter
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // the tool's unit types: other parts hold a global InternalUnitType
+
    internal class UnitsConverter : IUnitsConverter
    {
       private Units _units;

@@ -630,7 +630,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
         /// </summary>
         private SlopePathInitialSettings GetSlopePathInitialSettings()
         {
-            var slopePathViewModel = _dict[MainMode.SlopePath].uppperViewModel as SlopePathUpViewModel;
+            var slopePathViewModel = _dict[MainMode.SlopePath].upperViewModel as SlopePathUpViewModel;
             // When the entry exists but holds another type, the cast gives null and the default
             // settings are returned.
             return slopePathViewModel?.GetSlopePathInitialSettings() ?? SlopePathInitialSettings.GetDefault();

@@ -53,7 +53,7 @@ namespace UltimateTopographyEditTool.Entities.FacesAdderNS.AddFaceElementFactory
             return facesWithTransform
                 .Select(
                     (y, index) 
-                        => (y, _faceSubAreaAnalyser.GetSubAreas(mainDocument, y.Face, transform * y.Transform, transformedFaces[index]))
+                        => (y, _faceSubAreaAnalyser.GetSubAreas(mainDocument, y.face, transform * y.transform, transformedFaces[index]))
                 )
                 .Select(s => new AddFaceArea(mainDocument, s.Item2))
                 .ToList();
