@@ -51,6 +51,11 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
+        // A density this near a slider stop snaps onto it; changes under the compare tolerance are
+        // the same value posted again.
+        private const double RoundingTolerance = 0.01;
+        private const double CompareTolerance = 1e-9;
+
         /// <summary>
         /// Slider stops for Density; a value within RoundingTolerance of one of these snaps exactly
         /// onto it, any other value is kept as typed.
