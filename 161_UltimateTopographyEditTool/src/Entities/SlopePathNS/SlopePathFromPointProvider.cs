@@ -6,13 +6,10 @@ using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.DelayedActions;
-using UltimateTopographyEditTool.DelayedActions.Queue;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FinishWithoutInsertMessageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.FamilyInserterNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.TempCreatorCommonNS.Filter;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointIdsStorageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
@@ -302,7 +299,7 @@ namespace UltimateTopographyEditTool.Entities.SlopePathNS
                 if (!IoCContainer.CurrentState.PostAction.Equals(PostAction.New))
                     return new List<XYZ>();
                 IoCContainer.CurrentState.PostAction = PostAction.FamilyCanceled;
-                IoCContainer.CurrentState.MainMode = MainMode.TopoEditor;
+                IoCContainer.CurrentState.MainMode = MainMode.Start;
                 return new List<XYZ>();
             }
             if (!CheckPoints(endPoints))
