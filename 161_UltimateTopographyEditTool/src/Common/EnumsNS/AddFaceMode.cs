@@ -6,6 +6,7 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum AddFaceMode
     {
         WholeFace = 0,
-        SpecifyMesh = 1
+        SpecifyMesh = 1,
+        FlatToEdge = 2
     }
 }

@@ -6,6 +6,7 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum AddLinesMainMode
     {
         SmartPoint = 0,
-        CustomSettings = 1
+        CustomSettings = 1,
+        SeveralLines = 2
     }
 }

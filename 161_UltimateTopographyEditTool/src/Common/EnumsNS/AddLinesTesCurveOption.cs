@@ -11,6 +11,7 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         // Standard options (and split lines) take the smart points, the one option the combo box
         // does not offer; invalid settings hold the first option as a placeholder.
         Standard = SmartPoints,
-        Default = DistanceBetweenPoints
+        Default = DistanceBetweenPoints,
+        Line = 3
     }
 }

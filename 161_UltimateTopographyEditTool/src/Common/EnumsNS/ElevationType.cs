@@ -9,6 +9,10 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         SurveyPoint = 1,
         InternalOrigin = 2,
         Relative = 3,
-        Level = 4
+        Level = 4,
+        // The settings' absolute height is measured from the internal origin.
+        Absolute = InternalOrigin,
+        AbsoluteHight = InternalOrigin,
+        CovrBottom = 5
     }
 }

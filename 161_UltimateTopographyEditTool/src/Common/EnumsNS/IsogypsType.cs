@@ -7,6 +7,10 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         Single = 0,
         Bounded = 1,
-        Unbounded = 2
+        Unbounded = 2,
+        // The contour kinds that the data factories read (ContourType 0, 1, 2) under the names they use.
+        BaseContour = Single,
+        MainContour = Bounded,
+        SecondaryContour = Unbounded
     }
 }

@@ -6,6 +6,7 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum SlopePathFromPointOption
     {
         FixEndElevation = 0,
-        FixSlope = 1
+        FixSlope = 1,
+        PointsArray = 2
     }
 }

@@ -12,6 +12,7 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Line = 0,
         Tangent = 2,
         Spline = 4,
-        ArcByThreePoints = 6
+        ArcByThreePoints = 6,
+        CurrentView = 8
     }
 }

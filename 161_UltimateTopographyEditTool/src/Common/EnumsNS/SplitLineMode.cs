@@ -6,6 +6,7 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum SplitLineMode
     {
         AlongSurface = 0,
-        Absolute = 1
+        Absolute = 1,
+        InterpolationBetweenCrossPoints = 2
     }
 }

@@ -6,6 +6,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum SurfaceFromEdgeSelectionMode
     {
         Edge = 0,
-        Point = 1
+        Point = 1,
+        Contour = 2,
+        DetailLines = 3,
+        Grid = 4
     }
 }

@@ -22,5 +22,7 @@ namespace Autodesk.Revit.DB
         public int NumberOfCoordinates => _coordinates.Count;
 
         public PolyLine GetTransformed(Transform transform) => new PolyLine(_coordinates.Select(transform.OfPoint));
+
+        public PolyLine Clone() => new PolyLine(_coordinates) { GraphicsStyleId = GraphicsStyleId };
     }
 }
