@@ -55,7 +55,7 @@ internal sealed partial class ElevationArcViewModel : INotifyPropertyChanged
 
     public event PropertyChangedEventHandler PropertyChanged;
 
-    [NotifyPropertyChangedInvocator]
+    [JetBrains.Annotations.NotifyPropertyChangedInvocator]
     protected void OnPropertyChanged(string memberName)
     {
         var handler = PropertyChanged;

@@ -55,7 +55,7 @@ internal sealed partial class ElevationPointsViewModel : INotifyPropertyChanged
 
     public event PropertyChangedEventHandler? PropertyChanged;
 
-    [NotifyPropertyChangedInvocator]
+    [JetBrains.Annotations.NotifyPropertyChangedInvocator]
     protected void OnPropertyChanged(string propertyName)
     {
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

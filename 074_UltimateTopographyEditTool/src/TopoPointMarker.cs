@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using RTree;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class TopoPointMarker : ITopoPoint
@@ -15,7 +16,7 @@ internal sealed partial class TopoPointMarker : ITopoPoint
     bool _isHighlighted = false;
     ElementId _dsElementId = null;
 
-    Rectangle _boundingBox = null;
+    RTree.Rectangle _boundingBox = null;
     Autodesk.Revit.DB.XYZ location;
 
     private ElementId _topographyCategoryId = new ElementId(BuiltInCategory.OST_Topography);
@@ -41,7 +42,7 @@ internal sealed partial class TopoPointMarker : ITopoPoint
         // document.
         get { return _isHighlighted && ValidateElementId(); }
     }
-    public Rectangle BoundingBox
+    public RTree.Rectangle BoundingBox
     {
         get { return _boundingBox; }
         private set { _boundingBox = value; }
@@ -139,7 +140,7 @@ internal sealed partial class TopoPointMarker : ITopoPoint
         }
         (_doc.GetElement(_dsElementId) as DirectShape)?.SetShape(new List<GeometryObject> { Autodesk.Revit.DB.Point.Create(Location) });
     }
-    Rectangle GetBoundingBox()
+    RTree.Rectangle GetBoundingBox()
     {
         return ServiceLocator.GetBoundingBoxFactory().GetRectangle(new List<XYZ> { Location });
     }

@@ -200,7 +200,7 @@ internal sealed class HoleProfileSelector : IFloorHoleProfileSelector
     {
         try
         {
-            return uidoc.Selection.PickPoint(ObjectSnapTypes.None, multilang.TranslateRevitUI(MultiLangKey.FilterSelectHoleText));
+            return uidoc.Selection.PickPoint(ObjectSnapTypes.None, multilang.Translate2(MultiLangKey.FilterSelectHoleText));
         }
         catch (Autodesk.Revit.Exceptions.OperationCanceledException)
         {

@@ -80,7 +80,7 @@ namespace RevitFloorHoleCaps.IoC
             unityContainer.RegisterType<IHoleProfileVisualizationElementFactory, RevitHoleProfileVisualizationElementFactory>();
             unityContainer.RegisterType<ISettingsStorage, ExtensibleStorageSettingsStore>();
             unityContainer.RegisterType<IFloorHoleProfileSelector, HoleProfileSelector>();
-            unityContainer.RegisterType<ICurveSimplifier, RentaVexSimplifier>();
+            unityContainer.RegisterType<ICurveSimplifier, CurveSimplifier>();
             unityContainer.RegisterType<IFloorsFactory, FloorsFactory>();
             unityContainer.RegisterType<IElementCreator, FloorHoleCapsElementCreator>();
             unityContainer.RegisterType<IPointInPolygon, PointInPolygon>();
