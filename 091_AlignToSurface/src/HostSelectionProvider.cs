@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NordeZa.InterfaceTools;
 using NordeZa.InterfaceTools.ViewNavigatorNS;
+using AlignToSurface;
 using AlignToSurface.Entities.Common;
 using AlignToSurface.Entities.Filters;
 using AlignToSurface.Entities.HostElementsCollectorNS;

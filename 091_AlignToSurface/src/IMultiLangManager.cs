@@ -1,6 +1,8 @@
 using System.Windows.Media;
 using AlignToSurface.Entities.MultilangManagerNS;
 
+namespace AlignToSurface; // the alignment tool's own texts: the topography tool holds an interface of the same name
+
 /// <summary>
 /// The texts of the alignment tool's user interface in the user's language, and its window icon.
 /// </summary>

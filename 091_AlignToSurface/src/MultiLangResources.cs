@@ -1,3 +1,4 @@
+using AlignToSurface;
 using AlignToSurface.Entities.MultilangManagerNS;
 using System;
 using System.Collections.Generic;

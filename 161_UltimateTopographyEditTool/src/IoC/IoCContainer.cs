@@ -288,6 +288,17 @@ using UltimateTopographyEditTool.Tests.ResultsViewNS;
 using UltimateTopographyEditTool.Tests.TestManagerNS;
 namespace UltimateTopographyEditTool.IoC
 {
+    // The tool's own classes whose simple names other parts' global classes and namespaces hold too.
+    using CurveIntersector = UltimateTopographyEditTool.Entities.CommonToolsNS.CurveIntersectorNS.CurveIntersector;
+    using ExporterFactory = UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS.ExporterFactoryNS.ExporterFactory;
+    using IAddLineInitialSettingsManager = UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.AddLine.IAddLineInitialSettingsManager;
+    using KeyInterception = UltimateTopographyEditTool.Entities.CommonToolsNS.KeyInterceptionNS.KeyInterception;
+    using ReferenceComparer = UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS.ReferenceComparer;
+    using RevitApplicationFacade = UltimateTopographyEditTool.Services.UltimateFacadeNS.RevitApplicationFacade;
+    using ShortcutManager = UltimateTopographyEditTool.Entities.CommonToolsNS.ShortcutManagerNS.ShortcutManager;
+    using TopoSimplifier = UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS.TopoSimplifier;
+    using ViewNavigator = UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS.ViewNavigator;
+
     /// <summary>
     /// Central registry for the editor's services. Every consumer reaches it through the static
     /// members, so there is exactly one Unity container per loaded add-in. Registrations made with

@@ -249,7 +249,7 @@ public static class GeomUtils
     private static double GetLength<T>(RTree<T> tree, XYZ envPoint)
     {
         var bounds = tree.getBounds();
-        dimension? dim = bounds.get(0);
+        var dim = bounds.get(0);
         var xLength = (float)(dim.Value.max - dim.Value.min + 0.0001f);
         dim = bounds.get(1);
         var yLength = (float)(dim.Value.max - dim.Value.min + 0.0001f);
@@ -340,7 +340,7 @@ public static class GeomUtils
         var points = curve.Tessellate().ToList();
         // Distinctness is tested on the raw tessellation, but the flat curve uses every original
         // point.
-        var newPoints = points.InitialiseAndDistinct(0.0001, true);
+        var newPoints = IoCContainer.RTreeXYZComparer.InitialiseAndDistinct(points, 0.0001, true);
         if (newPoints.Count < 2)
         {
             return null;

@@ -256,7 +256,7 @@ namespace UltimateTopographyEditTool.Entities.PublicAlignerNS
 
         private double GetOffsetFromToposolid()
         {
-            var param = Element.get_Parameter(BuiltInParameter.TOPOSOLID_LEVEL_OFFSET_PARAM);
+            var param = Element.get_Parameter(BuiltInParameter.TOPOSOLID_HEIGHTABOVELEVEL_PARAM);
             if (param == null)
             {
                 return 0;
@@ -320,7 +320,7 @@ namespace UltimateTopographyEditTool.Entities.PublicAlignerNS
 
         private void SetOffsetForToposolid(double finalOffset)
         {
-            var param = Element.get_Parameter(BuiltInParameter.TOPOSOLID_LEVEL_OFFSET_PARAM);
+            var param = Element.get_Parameter(BuiltInParameter.TOPOSOLID_HEIGHTABOVELEVEL_PARAM);
             if (param == null)
             {
                 return;

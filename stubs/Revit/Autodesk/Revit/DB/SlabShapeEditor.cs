@@ -39,6 +39,21 @@ namespace Autodesk.Revit.DB
             return new SlabShapeCreaseArray { crease };
         }
 
+        /// <summary>A split line between the vertices, as the creases it makes.</summary>
+        public SlabShapeCreaseArray AddSplitLine(SlabShapeVertex startVertex, SlabShapeVertex endVertex) => DrawSplitLine(startVertex, endVertex);
+
+        /// <summary>Takes off a drawn point with the creases that end at it; the corners of the sketch stay.</summary>
+        public bool DeletePoint(SlabShapeVertex vertex)
+        {
+            if (vertex.VertexType != SlabShapeVertexType.Interior || !_vertices.Remove(vertex))
+                return false;
+            var kept = new SlabShapeCreaseArray();
+            foreach (var crease in _creases.Cast<SlabShapeCrease>().Where(c => !c.EndPoints.Cast<SlabShapeVertex>().Contains(vertex)))
+                kept.Add(crease);
+            _creases = kept;
+            return true;
+        }
+
         public void Enable()
         {
             if (IsEnabled)

@@ -63,6 +63,22 @@ namespace Autodesk.Revit.DB
 
         public SlabShapeEditor GetSlabShapeEditor() => GetSlabShapeEditorOfHost();
 
+        /// <summary>The toposolids divided from this one.</summary>
+        public IList<ElementId> GetSubDivisionIds() =>
+            Document.Elements.OfType<Toposolid>().Where(t => t.HostTopoId == Id).Select(t => t.Id).ToList();
+
+        /// <summary>Takes off the given percentage of the drawn shape points, those nearest the average elevation (the least marked) first.</summary>
+        public void Simplify(double percentage)
+        {
+            var editor = GetSlabShapeEditor();
+            var drawn = editor.SlabShapeVertices.Cast<SlabShapeVertex>().Where(v => v.VertexType == SlabShapeVertexType.Interior).ToList();
+            if (drawn.Count == 0)
+                return;
+            var average = drawn.Average(v => v.Position.Z);
+            foreach (var vertex in drawn.OrderBy(v => System.Math.Abs(v.Position.Z - average)).Take((int)(drawn.Count * percentage / 100)).ToList())
+                editor.DeletePoint(vertex);
+        }
+
         /// <summary>The toposolid this one was divided from, or none.</summary>
         public ElementId HostTopoId { get; set; } = ElementId.InvalidElementId;
 

@@ -12,6 +12,9 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
 
 internal partial class ToposolidElement : ITopoElement
 {
+    // The handlers of VerticesChanged, swapped in and out by its accessors.
+    private Action<IList<XYZ>> ell;
+
     public event Action<IList<XYZ>> VerticesChanged
     {
         add
@@ -124,9 +127,9 @@ internal partial class ToposolidElement : ITopoElement
     private Autodesk.Revit.DB.Line MakeLine(Curve curve)
     {
         List<XYZ> points = Enumerable.Range(0, 2).Select(curve.GetEndPoint).ToList();
-        // Creases shorter than the configured length yield null and are filtered out by the caller
+        // Creases shorter than the short-curve tolerance yield null and are filtered out by the caller
         // rather than becoming degenerate lines.
-        if (points[0].DistanceTo(points[1]) < Configuration.ShortCurveLength)
+        if (points[0].DistanceTo(points[1]) < _shortCurveTolerance)
             return null;
         return Autodesk.Revit.DB.Line.CreateBound(points[0], points[1]);
     }
@@ -150,8 +153,7 @@ internal partial class ToposolidElement : ITopoElement
             if (_topoPointsCollector.GetTopoPointByPoint(point) is not null)
                 continue;
 
-            ITopoPoint topoPoint = _topoPointsFactory.GetTopoPoint(Document, point,
-                needToAddToCollector: true);
+            ITopoPoint topoPoint = _topoPointsFactory.GetTopoPoint(Document, point);
 
             _topoPointsCollector.Add([topoPoint]);
         }
@@ -171,8 +173,7 @@ internal partial class ToposolidElement : ITopoElement
             if (_topoPointsCollector.GetTopoPointByPoint(xyz) is not null)
                 continue;
 
-            ITopoPoint missedTopoPoint = _topoPointsFactory.GetTopoPoint(Document, xyz,
-                needToAddToCollector: true);
+            ITopoPoint missedTopoPoint = _topoPointsFactory.GetTopoPoint(Document, xyz);
 
             _topoPointsCollector.Add([missedTopoPoint]);
         }
@@ -200,8 +201,7 @@ internal partial class ToposolidElement : ITopoElement
 
     private ITopoPoint CreateTopoPointFromPoint(XYZ xyz)
     {
-        return _topoPointsFactory.GetTopoPoint(Document, xyz,
-            needToAddToCollector: true);
+        return _topoPointsFactory.GetTopoPoint(Document, xyz);
     }
 
     private ITopoPoint GetTopoPointByPoint(XYZ xyz)

@@ -38,6 +38,14 @@ namespace Autodesk.Revit.DB.Architecture
             _surface = null;
         }
 
+        /// <summary>Ends the scope; the points it changed stay as the transactions inside it left them.</summary>
+        public void Cancel()
+        {
+            if (!IsActive)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The edit scope is not active.");
+            End();
+        }
+
         public bool IsActive => _surface != null;
 
         public ElementId Start(ElementId topoSurfaceId)

@@ -62,6 +62,28 @@ namespace Autodesk.Revit.DB.Architecture
             Geometry.Add(new Mesh(kept, triangles));
         }
 
+        /// <summary>Sets the elevation of the surface's point at the given place; only inside an edit scope of the surface.</summary>
+        public void ChangePointElevation(XYZ point, double elevation) =>
+            MoveVertices(v => v.IsAlmostEqualTo(point), v => new XYZ(v.X, v.Y, elevation));
+
+        /// <summary>Moves the surface's points at the given places by the vector; only inside an edit scope of the surface.</summary>
+        public void MovePoints(IList<XYZ> points, XYZ moveVector) =>
+            MoveVertices(v => points.Any(p => p.IsAlmostEqualTo(v)), v => v + moveVector);
+
+        private void MoveVertices(System.Func<XYZ, bool> which, System.Func<XYZ, XYZ> move)
+        {
+            if (!IsInEditScope)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The surface is not in an edit scope.");
+            var mesh = Geometry.OfType<Mesh>().First();
+            var vertices = mesh.Vertices.Select(v => which(v) ? move(v) : v).ToList();
+            var triangles = Enumerable.Range(0, mesh.NumTriangles).Select(mesh.get_Triangle).Select(t => new[] { (int)t.get_Index(0), (int)t.get_Index(1), (int)t.get_Index(2) }).ToList();
+            Geometry.Remove(mesh);
+            Geometry.Add(new Mesh(vertices, triangles));
+        }
+
+        /// <summary>The points of the surface inside the box.</summary>
+        public IList<XYZ> FindPoints(Outline boundingBox) => GetPoints().Where(p => boundingBox.Contains(p, 0)).ToList();
+
         /// <summary>The points on the outline of the surface: the ends of the triangle edges that only one triangle has.</summary>
         public IList<XYZ> GetBoundaryPoints()
         {
