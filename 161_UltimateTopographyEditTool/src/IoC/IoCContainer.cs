@@ -295,9 +295,7 @@ namespace UltimateTopographyEditTool.IoC
     using KeyInterception = UltimateTopographyEditTool.Entities.CommonToolsNS.KeyInterceptionNS.KeyInterception;
     using ReferenceComparer = UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS.ReferenceComparer;
     using RevitApplicationFacade = UltimateTopographyEditTool.Services.UltimateFacadeNS.RevitApplicationFacade;
-    using ShortcutManager = UltimateTopographyEditTool.Entities.CommonToolsNS.ShortcutManagerNS.ShortcutManager;
     using TopoSimplifier = UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS.TopoSimplifier;
-    using ViewNavigator = UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS.ViewNavigator;
 
     /// <summary>
     /// Central registry for the editor's services. Every consumer reaches it through the static
@@ -634,7 +632,7 @@ namespace UltimateTopographyEditTool.IoC
             // Shared, so curves stored by one step stay available to later steps.
             _container.RegisterType<ICurvesStorage,CurvesStorage>(new ContainerControlledLifetimeManager());
             _container.RegisterType<ITopographyTopFacesDefiner, TopographyTopFacesDefiner>();
-            _container.RegisterType<IShortcutManager, ShortcutManager>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IShortcutManager, UltimateTopographyEditTool.Entities.CommonToolsNS.ShortcutManagerNS.ShortcutManager>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IEditTypePostMaster, EditTypePostMaster>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IToposolidFinishPreparer, ToposolidFinishPreparer>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMainPropertiesProvider, MainPropertiesProvider>(new ContainerControlledLifetimeManager());
@@ -734,7 +732,7 @@ namespace UltimateTopographyEditTool.IoC
             _container.RegisterType<IMeshToSolidCreator, MeshToSolidCreator>(new ContainerControlledLifetimeManager());
             _container.RegisterType<ITopoSimplifier, TopoSimplifier>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IWindowLocationProvider, WindowLocationProvider>();
-            _container.RegisterType<IViewNavigator, ViewNavigator>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IViewNavigator, UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS.ViewNavigator>(new ContainerControlledLifetimeManager());
             // The undo and redo manager is shared and implemented by QuickUndoRedoManager. The
             // static UndoRedoManager property depends on this mapping.
             _container.RegisterType<IUndoRedoManager, QuickUndoRedoManager>(new ContainerControlledLifetimeManager());
