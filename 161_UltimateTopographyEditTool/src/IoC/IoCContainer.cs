@@ -288,6 +288,12 @@ using UltimateTopographyEditTool.Tests.ResultsViewNS;
 using UltimateTopographyEditTool.Tests.TestManagerNS;
 namespace UltimateTopographyEditTool.IoC
 {
+    using UltimateTopographyEditTool.Services.UltimateFacadeNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS.ExporterFactoryNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.CurveIntersectorNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
     // The tool's own classes whose simple names other parts' global classes and namespaces hold too.
     using CurveIntersector = UltimateTopographyEditTool.Entities.CommonToolsNS.CurveIntersectorNS.CurveIntersector;
     using ExporterFactory = UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS.ExporterFactoryNS.ExporterFactory;

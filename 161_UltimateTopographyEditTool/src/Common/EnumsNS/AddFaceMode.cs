@@ -7,6 +7,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         WholeFace = 0,
         SpecifyMesh = 1,
-        FlatToEdge = 2
+        // Named by the callers; the enum lacked them.
+        FlatToEdge = 2,
+        Ignore = 3
     }
 }

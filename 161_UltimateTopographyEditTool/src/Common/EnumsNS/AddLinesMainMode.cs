@@ -7,6 +7,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         SmartPoint = 0,
         CustomSettings = 1,
-        SeveralLines = 2
+        // Named by the callers; the enum lacked them.
+        SeveralLines = 2,
+        StandardOptions = 3
     }
 }

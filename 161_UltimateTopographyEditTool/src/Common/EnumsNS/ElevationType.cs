@@ -13,6 +13,14 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         // The settings' absolute height is measured from the internal origin.
         Absolute = InternalOrigin,
         AbsoluteHight = InternalOrigin,
-        CovrBottom = 5
+        // Named by the callers; the enum lacked them.
+        CovrBottom = 5,
+        FFL = 6,
+        Ignore = 7,
+        NoChange = 8,
+        None = 9,
+        RelativeInternalOrigin = 10,
+        RelativeToSurface = 11,
+        Toposolid = 12
     }
 }

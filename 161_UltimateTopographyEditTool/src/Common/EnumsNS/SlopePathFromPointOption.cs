@@ -7,6 +7,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         FixEndElevation = 0,
         FixSlope = 1,
-        PointsArray = 2
+        // Named by the callers; the enum lacked them.
+        PointsArray = 2,
+        EndElevation = 3,
+        Slope = 4
     }
 }

@@ -13,6 +13,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Tangent = 2,
         Spline = 4,
         ArcByThreePoints = 6,
-        CurrentView = 8
+        // Named by the callers; the enum lacked them.
+        CurrentView = 8,
+        Base = 16,
+        Polyline = 32
     }
 }

@@ -7,6 +7,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         AlongSurface = 0,
         Absolute = 1,
-        InterpolationBetweenCrossPoints = 2
+        // Named by the callers; the enum lacked them.
+        InterpolationBetweenCrossPoints = 2,
+        Original = 3
     }
 }

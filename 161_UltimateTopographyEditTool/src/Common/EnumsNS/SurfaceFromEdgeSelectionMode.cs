@@ -7,8 +7,12 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     {
         Edge = 0,
         Point = 1,
+        // Named by the callers; the enum lacked them.
         Contour = 2,
         DetailLines = 3,
-        Grid = 4
+        Grid = 4,
+        CreateSurfaceFromEdge = 5,
+        CreateSurfaceFromEdgeForTopo = 6,
+        SurfaceBody = 7
     }
 }

@@ -12,6 +12,10 @@ using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.MatchReferenceSurface.Up
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// View-model form the match ReferenceSurface Up choose window
     /// </summary>
@@ -190,6 +194,14 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
                 // Apply availability is updated.
                 CheckIsApplyEnabled();
             }
+        }
+
+        /// <summary>
+        /// Apply needs points to match and an offset that parses as a length.
+        /// </summary>
+        private void CheckIsApplyEnabled()
+        {
+            IsApplyEnabled = PointsCount > 0 && IsTextValid();
         }
 
         private bool IsTextValid()
