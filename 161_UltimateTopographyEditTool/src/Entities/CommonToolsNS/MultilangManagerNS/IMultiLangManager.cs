@@ -76,6 +76,30 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS
         LbSelectReference, RbCombinePoints, SlSelectReferenceToposolid, 
         TxtConformToCurve, TxtProjectToSide, MsgInvalidOrderOfPhases,
         TxtSeriousErrorOccurred, TxtProgress, BtnAddPointsImportList, CreatePointsFail,
-        AlignToposolid
+        AlignToposolid,
+        /// <summary>
+        /// Keys of the tool's messages, prompts and panels.
+        /// </summary>
+        AddLinesCADSelectorMessage, BORDER_POINTS, C519, CadElementsNotExist,
+        CanNotRebuildOpeningsEraseBrokenHoles, CanNotRebuildOpeningsErrorMessage,
+        CreaseConnectingErrorMessage, CreasesMessage, CreationFailedMessage,
+        DoYouWantModifyPreviousToposolid, ElevationTypeBasePoint, ElevationTypeInternalOrigin,
+        ElevationTypeRelative, ElevationTypeSurveyPoint, Err003, Err004, Err005, Err007, Error,
+        ExtrapolatePointsAverageBtn, ExtrapolatePointsHorizontalBtn, ExtrapolatePointsLineArcBtn,
+        ExtrapolatePointsLowestBtn, ExtrapolatePointsMessage, GROUP_OF_POINTS,
+        InsertCadLayersViewNoLayersMessage, InvalidElevationsEraseBrokenObjects,
+        InvalidElevationsErrorMessage, MessageCreeseBtn, No,
+        PhaseCreatedLaterThanPhaseDemolishedError, PhaseDemolishedEarlierThanPhaseCreatedError,
+        PointConnectingErrorMessage, ProgressBarElementAligningTitleStringKey, SPLIT_LINES,
+        ScopeBoxesErName, ScopeBoxesErText, SelectAPoint, SelectAnchorPoint, SelectElement,
+        SelectElementOnTerrain, SelectFaceForAlign, SelectNewPosition,
+        SelectReferenceSurfaceMessage, SelectTopoErrorWM, SelectionNotPerformed,
+        Sketch_warning_error, SomeToposolidNotCoverTitle, SpotCurveEdgeConditionFixedEnd,
+        SpotCurveEdgeConditionFreeEnd, TextBlockError, TooltipClickOnBorderOfSlab,
+        ToposolidNotAllowedInThisVersion, TransactionGroup_MatchReferenceSurfaceCommand, Txt03, Yes,
+        erick_lickliter_9046, harold_d_egan_jr_PC_0053, harold_d_egan_jr_PC_0054,
+        harold_d_egan_jr_PC_0055, harold_d_egan_jr_PC_0056, harold_d_egan_jr_PC_0057,
+        harold_d_egan_jr_PC_0058, harold_d_egan_jr_PC_0059, harold_d_egan_jr_PC_0060,
+        harold_d_egan_jr_PC_0061
     }
 }
