@@ -12,7 +12,6 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         // does not offer; invalid settings hold the first option as a placeholder.
         Standard = SmartPoints,
         Default = DistanceBetweenPoints,
-        // The initial settings' line option: the line's own points, as the standard options.
-        Line = Standard
+        Line = 3
     }
 }

@@ -10,6 +10,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         InternalOrigin = 2,
         Relative = 3,
         Level = 4,
+        // The settings' absolute height is measured from the internal origin.
+        Absolute = InternalOrigin,
+        AbsoluteHight = InternalOrigin,
         // Named by the callers; the enum lacked them.
         CovrBottom = 5,
         FFL = 6,

@@ -8,9 +8,9 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Single = 0,
         Bounded = 1,
         Unbounded = 2,
-        // Named by the callers; the enum lacked them.
-        BaseContour = 3,
-        MainContour = 4,
-        SecondaryContour = 5
+        // The contour kinds that the data factories read (ContourType 0, 1, 2) under the names they use.
+        BaseContour = Single,
+        MainContour = Bounded,
+        SecondaryContour = Unbounded
     }
 }

@@ -8,9 +8,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         FixEndElevation = 0,
         FixSlope = 1,
         // Named by the callers; the enum lacked them.
-        EndElevation = 2,
-        Slope = 3,
-        // Named by the callers; the enum lacked them.
-        PointsArray = 4
+        PointsArray = 2,
+        EndElevation = 3,
+        Slope = 4
     }
 }

@@ -14,9 +14,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Spline = 4,
         ArcByThreePoints = 6,
         // Named by the callers; the enum lacked them.
-        Base = 8,
-        Polyline = 16,
-        // Named by the callers; the enum lacked them.
-        CurrentView = 32
+        CurrentView = 8,
+        Base = 16,
+        Polyline = 32
     }
 }

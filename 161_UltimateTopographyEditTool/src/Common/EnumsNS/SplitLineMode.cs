@@ -8,9 +8,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         AlongSurface = 0,
         Absolute = 1,
         // Named by the callers; the enum lacked them.
-        Original = 2,
-        // Named by the callers; the enum lacked them.
-        InterpolationBetweenCrossPoints = 3,
+        InterpolationBetweenCrossPoints = 2,
+        Original = 3,
         Relative = 4
     }
 }

@@ -8,10 +8,11 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Edge = 0,
         Point = 1,
         // Named by the callers; the enum lacked them.
-        CreateSurfaceFromEdge = 2,
-        CreateSurfaceFromEdgeForTopo = 3,
-        DetailLines = 4,
-        Grid = 5,
-        SurfaceBody = 6
+        Contour = 2,
+        DetailLines = 3,
+        Grid = 4,
+        CreateSurfaceFromEdge = 5,
+        CreateSurfaceFromEdgeForTopo = 6,
+        SurfaceBody = 7
     }
 }
