@@ -145,7 +145,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS
 
             // Only the first matching line in the new chunk counts; later zoom entries in the same
             // chunk are dropped.
-            var lines = sr.ReadToEnd().Split(new[] {Environment.NewLine}, StringSplitOptions.RemoveEmptyEntries);
+            var lines = sr.ReadToEnd().Split(new[] {System.Environment.NewLine}, StringSplitOptions.RemoveEmptyEntries);
             var zoomToFitInstance = lines
                 .Select(GetZoomToFitInstance)
                 .FirstOrDefault(x => x != null);

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Globalization;
 using Autodesk.Revit.DB;
 
@@ -15,7 +19,7 @@ internal class StateSaver : IStateSaver
         File.Create(path).Dispose();
 
         var strList = points.Select(XYZToString).ToList();
-        var str = string.Join(Environment.NewLine, strList);
+        var str = string.Join(System.Environment.NewLine, strList);
         File.AppendAllText(path, str);
     }
 
@@ -46,7 +50,7 @@ internal class StateSaver : IStateSaver
             var strList = Enumerable.Range(0, 2).Select(line.GetEndPoint)
                 .Select(s => $"{DoubleToString(s.X)};{DoubleToString(s.Y)};{DoubleToString(s.Z)}").ToList();
             var str = string.Join(":&:", strList);
-            File.AppendAllText(finPath, str + Environment.NewLine);
+            File.AppendAllText(finPath, str + System.Environment.NewLine);
         }
     }
 

@@ -102,5 +102,6 @@ namespace Autodesk.Revit.DB
         OST_CurvesMediumLines = -2000079,
         OST_ElevationMarks = -2000536,
         OST_Windows = -2000014,
+        OST_PointLoads = -2005274,
     }
 }

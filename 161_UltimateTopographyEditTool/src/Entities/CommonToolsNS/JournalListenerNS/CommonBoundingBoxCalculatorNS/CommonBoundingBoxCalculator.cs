@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.BoundingBoxExtensionsNS;
 
