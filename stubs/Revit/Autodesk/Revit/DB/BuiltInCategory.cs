@@ -102,6 +102,7 @@ namespace Autodesk.Revit.DB
         OST_CurvesMediumLines = -2000079,
         OST_ElevationMarks = -2000536,
         OST_Windows = -2000014,
+        OST_PointLoads = -2005274,
         // Named by the callers; the enum lacked them.
         OST_RasterImages = 0,
         OST_RoomSeparationLines = 1,
