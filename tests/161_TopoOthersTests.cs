@@ -73,7 +73,7 @@ namespace EnvLoader.Tests
         public void CapsSettings_ComeBackAsSaved_OrAsTheDefaults()
         {
             var doc = new Document();
-            var store = new ExtensibleStorageSettingsStore(new RevitVersionReader(), new DefaultSideOffsetSettingsFactory());
+            var store = new ExtensibleStorageSettingsStore(new RevitFloorHoleCaps.RevitVersionReader(), new DefaultSideOffsetSettingsFactory());
 
             var defaults = store.GetSettings(doc);
             Assert.Equal(ElementId.InvalidElementId, defaults.FloorTypeId);

@@ -21,7 +21,7 @@ namespace RevitFloorHoleCaps; // the floor hole caps' own classes: other parts h
 /// View model for the floor hole caps dialog. Each numeric input has a paired validity flag, and
 /// every change to either one recomputes IsOkEnabled.
 /// </summary>
-sealed class FloorHoleCapsViewModel : INotifyPropertyChanged
+sealed partial class FloorHoleCapsViewModel : INotifyPropertyChanged
 {
     private ListCollectionView floorTypesField;
     private TypeElement selectedTypeField;
@@ -264,7 +264,7 @@ sealed class FloorHoleCapsViewModel : INotifyPropertyChanged
     {
         // Every element is cast to TypeElement. An element of any other type makes this throw
         // InvalidCastException.
-        ListCollectionView typesView = new ListCollectionView((IList) elements.Select(element => (TypeElement) element).ToList());
+        ListCollectionView typesView = new ListCollectionView((IList) elements.Select(element => new TypeElement(element)).ToList());
         ObservableCollection<GroupDescription> groupDescriptions = typesView.GroupDescriptions;
         // The null check is defensive, since ListCollectionView supplies a GroupDescriptions
         // collection.

@@ -26,7 +26,7 @@ internal class HoleProfileGenerator : HoleOffsetter
         // The outer and inner outlines are inflated together as closed polygons, so outlines
         // closer than twice unionSize merge into one loop; precision 2 keeps two decimal places
         // and the miter limit of 8 caps spike length at sharp corners.
-        List<CurveLoop> unverifiedUnion = Clipper.InflatePaths(new PathsD(paths), unionSize, JoinType.Miter, EndType.Polygon, 2d, 8)
+        List<CurveLoop> unverifiedUnion = Clipper.InflatePaths(new PathsD(paths), unionSize, Clipper2Lib.JoinType.Miter, EndType.Polygon, 2d, 8)
             .Cast<PathD>()
             .Select(InitialiseCurveLoop)
             .Where(c => c != null)
@@ -89,7 +89,7 @@ internal class HoleProfileGenerator : HoleOffsetter
     private IList<CurveLoop> Initialise(List<CurveLoop> curveLoops)
     {
         ICurveSimplifier curveSimplifier = IoCContainer.ResolveMain<ICurveSimplifier>();
-        return curveLoops.Select(curveSimplifier.GetSimplifiedCurveLoop).ToList();
+        return curveLoops.Select(loop => CurveLoop.Create(curveSimplifier.Simplify(_document, loop.SelectMany(curve => Initialise(curve)).ToList()))).ToList();
     }
 
     private IList<XYZ> Initialise(Curve curve)

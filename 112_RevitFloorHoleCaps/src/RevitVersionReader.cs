@@ -34,6 +34,12 @@ internal sealed class RevitVersionReader : FeatureFlags
         return m_Version != null && m_Version > 2023;
     }
 
+    public bool GetDefaultUnit()
+    {
+        // The host keeps every length in feet internally, whatever the project's display units.
+        return true;
+    }
+
     public bool IsAfter2025()
     {
         return m_Version != null && m_Version > 2025;

@@ -42,9 +42,9 @@ namespace RevitFloorHoleCaps.Utils.Extensions
                 BuiltInFailures.OverlapFailures.FloorsOverlap
             };
 
-            var toposolidSettings = ResolveMain<IToposolidSettings>();
+            var toposolidSettings = ResolveMain<FeatureFlags>();
 
-            var isNewToposolidFloor = toposolidSettings.IsNewTopoSolidApi();
+            var isNewToposolidFloor = toposolidSettings.SupportTransparency();
 
             // The toposolid failure ids are only added when the newer toposolid API is reported,
             // so older documents only see the two floor-level ids.

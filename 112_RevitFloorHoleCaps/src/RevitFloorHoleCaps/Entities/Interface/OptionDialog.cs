@@ -7,6 +7,7 @@ using Autodesk.Revit.UI;
 using RevitFloorHoleCaps.Entities.ExtensibleStorage.SettingsStorage;
 using RevitFloorHoleCaps.Entities.Holes;
 using RevitFloorHoleCaps.Entities.Interface.View;
+using RevitFloorHoleCaps.Utils.Extensions;
 
 namespace RevitFloorHoleCaps.Entities.Interface
 {

@@ -23,7 +23,7 @@ namespace RevitFloorHoleCaps.Entities.Sketches
             var sk = GetSketch(floor);
             var result = new RevitFloorSketch(sk.SketchPlane.GetPlane().Origin.Z);
 
-            var curveLoopsWork = sk.Profile.Cast<CurveArray>().Select(x => x.ToCurveLoop()).ToList();
+            var curveLoopsWork = sk.Profile.Cast<CurveArray>().Select(GeometryHelpers.ToCurveLoop).ToList();
             while (curveLoopsWork.Count > 0)
             {
                 // Takes loops from the end; a loop is tested only against loops still in the list,
@@ -31,7 +31,7 @@ namespace RevitFloorHoleCaps.Entities.Sketches
                 var loop = curveLoopsWork[curveLoopsWork.Count-1];
                 curveLoopsWork.Remove(loop);
                 var startPoint = loop.First().GetEndPoint(0);
-                if(curveLoopsWork.Any(cl=> pointInPolygon.PointIsInPolygon(startPoint, cl)))
+                if(curveLoopsWork.Any(cl=> pointInPolygon.IsInside(startPoint, cl)))
                 {
                     result.AddInner(loop);
                 }

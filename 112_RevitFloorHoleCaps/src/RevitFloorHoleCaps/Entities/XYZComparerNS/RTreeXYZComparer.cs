@@ -38,8 +38,8 @@ namespace RevitFloorHoleCaps.Entities.XYZComparerNS
         bool Distance(XYZ p1, XYZ p2, bool isFlat, double tolerance)
         {
             // With isFlat, Z is ignored, so points stacked vertically count as duplicates.
-            var p11 = isFlat ? p1.SetElevation(0) : p1;
-            var p21 = isFlat ? p2.SetElevation(0) : p2;
+            var p11 = isFlat ? GeomUtils.SetElevation(p1, 0) : p1;
+            var p21 = isFlat ? GeomUtils.SetElevation(p2, 0) : p2;
             return p11.DistanceTo(p21) < tolerance;
         }
         public XYZ Nearest(XYZ point, double tolerance)

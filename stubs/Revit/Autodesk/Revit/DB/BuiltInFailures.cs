@@ -71,6 +71,8 @@ namespace Autodesk.Revit.DB
 
             public static FailureDefinitionId ToposolidFloorOverlap { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e00c"));
 
+            public static FailureDefinitionId ToposolidOverlap { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000e00d"));
+
             public static FailureDefinitionId WallsOverlap { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f003"));
         }
         public static class SiteFailures

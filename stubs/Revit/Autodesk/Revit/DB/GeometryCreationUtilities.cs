@@ -5,6 +5,9 @@ namespace Autodesk.Revit.DB
 {
     public static class GeometryCreationUtilities
     {
+        public static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDir, double extrusionDist, SolidOptions options) =>
+            CreateExtrusionGeometry(profileLoops, extrusionDir, extrusionDist);
+
         public static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDir, double extrusionDist)
         {
             if (profileLoops == null || profileLoops.Count == 0 || extrusionDist <= 0)

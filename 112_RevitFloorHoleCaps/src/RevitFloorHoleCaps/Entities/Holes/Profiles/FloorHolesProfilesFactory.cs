@@ -10,6 +10,7 @@ using RevitFloorHoleCaps.Entities.MultilangManagerNS;
 using RevitFloorHoleCaps.Entities.Sketches;
 using RevitFloorHoleCaps.Entities.TessellatorToLinesNS;
 using RevitFloorHoleCaps.IoC;
+using RevitFloorHoleCaps.Properties;
 using RevitFloorHoleCaps.Utils.Extensions;
 
 namespace RevitFloorHoleCaps.Entities.Holes.Profiles
@@ -49,7 +50,7 @@ namespace RevitFloorHoleCaps.Entities.Holes.Profiles
         private void ShowError()
         {
             var localizationProvider = IoCContainer.ResolveMain<ITextTranslator>();
-            var failingMessage = localizationProvider.GetValue(MultiLangKey.FailingMessage);
+            var failingMessage = localizationProvider.Translate2(MultiLangKey.FailingMessage);
 
             new TaskDialog(Tag.Doing_a_little___)
             {

@@ -38,11 +38,11 @@ namespace RevitFloorHoleCaps.Entities.Interface.VM
             switch (element)
             {
                 case FloorType _:
-                    return localizationManager.GetLocalizedString(MultiLangKey.ComboboxFloorTypeGroup);
+                    return localizationManager.Translate2(MultiLangKey.ComboboxFloorTypeGroup);
                 case RoofType _:
-                    return localizationManager.GetLocalizedString(MultiLangKey.ComboboxRoofTypeGroup);
+                    return localizationManager.Translate2(MultiLangKey.ComboboxRoofTypeGroup);
                 default:
-                    return localizationManager.GetLocalizedString(MultiLangKey.ComboboxOthersTypeGroup);
+                    return localizationManager.Translate2(MultiLangKey.ComboboxOthersTypeGroup);
             }
         }
     }

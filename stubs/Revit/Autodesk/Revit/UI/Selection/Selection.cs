@@ -46,6 +46,8 @@ namespace Autodesk.Revit.UI.Selection
 
         public XYZ PickPoint(string statusPrompt) => PickPoint();
 
+        public XYZ PickPoint(ObjectSnapTypes snapSettings, string statusPrompt) => PickPoint();
+
         public void SetElementIds(ICollection<ElementId> elementIds) => _document.SelectedIds = elementIds.ToList();
     }
 }
