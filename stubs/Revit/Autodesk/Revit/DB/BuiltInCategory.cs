@@ -103,13 +103,13 @@ namespace Autodesk.Revit.DB
         OST_ElevationMarks = -2000536,
         OST_Windows = -2000014,
         OST_PointLoads = -2005274,
-        // Named by the callers; the enum lacked them.
-        OST_RasterImages = 0,
-        OST_RoomSeparationLines = 1,
-        OST_ShaftOpening = 2,
-        OST_SketchPlane = 3,
-        OST_SketchPlanes = 4,
-        OST_StructuralFramingCentrelines = 5,
-        OST_TitleBlocks = 6
+        // Named by the callers; the enum lacked them (negative like the others, apart from element ids).
+        OST_RasterImages = -2100001,
+        OST_RoomSeparationLines = -2100002,
+        OST_ShaftOpening = -2100003,
+        OST_SketchPlane = -2100004,
+        OST_SketchPlanes = -2100005,
+        OST_StructuralFramingCentrelines = -2100006,
+        OST_TitleBlocks = -2100007
     }
 }
