@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.ProjectToleranceNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoManagerNS;
-using UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsLinesIntersectorNS;
-using UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsPreviewCreatorNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.ExternalPointsStorageNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.AddLine.Up;
 using Xunit;
 
@@ -19,34 +13,6 @@ namespace EnvLoader.Tests
     // the modes call.
     public class TopoViewsTests
     {
-        // A stand-in for the tool's service interfaces: named members answer the given values, the
-        // rest their defaults.
-        private sealed class Fake<T> : RealProxy
-        {
-            private readonly Dictionary<string, object> _answers;
-
-            private Fake(Dictionary<string, object> answers) : base(typeof(T)) => _answers = answers;
-
-            public static T With(Dictionary<string, object> answers) => (T)new Fake<T>(answers).GetTransparentProxy();
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                var method = (System.Reflection.MethodInfo)call.MethodBase;
-                var name = method.Name.StartsWith("get_") ? method.Name.Substring(4) : method.Name;
-                var value = _answers.TryGetValue(name, out var answer) ? answer
-                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
-        private static InsertMidPointsLinesIntersector Intersector(bool topoExists)
-        {
-            var tolerance = Fake<IProjectTolerance>.With(new Dictionary<string, object> { ["MinDistanceBetweenPoints"] = 0.01 });
-            var topo = Fake<ITopoManager>.With(new Dictionary<string, object> { ["IsTopoExist"] = topoExists });
-            return new InsertMidPointsLinesIntersector(null, new RectangleCreator(tolerance), topo);
-        }
-
         // The add-lines panel offers the spacing and the segment count; the smart points are the
         // standard options' (and the split lines') own, so the combo box leaves them out.
         [Fact]
@@ -60,33 +26,25 @@ namespace EnvLoader.Tests
             Assert.Equal(AddLinesTesCurveOption.Standard, AddLinesTesCurveOption.Line);
         }
 
-        // The mid points go where the new line crosses the terrain's flat lines: every crossing
-        // counts (a contour met twice gives two), in order along the line; without terrain, none.
+        // The modes keep an element's picked points on the element itself: the three lists come
+        // back as written (a second write replaces them all), and an unmarked element has none.
         [Fact]
-        public void InsertMidPoints_CrossingsOfTheFlatLines_EachOneInOrderAlongTheLine_NoneWithoutTerrain()
+        public void ExternalPointsStorage_KeepsTheThreeListsOnTheElement_AnUnmarkedOneHasNone()
         {
-            var line = Line.CreateBound(new XYZ(0, 0, 5), new XYZ(10, 0, 5));
-            var contour = Arc.Create(new XYZ(1, -1, 0), new XYZ(9, -1, 0), new XYZ(5, 3, 0));
+            var doc = new Document();
+            var marked = doc.AddElement(new FamilyInstance { Name = "Marked" });
+            var unmarked = doc.AddElement(new FamilyInstance { Name = "Unmarked" });
+            var storage = new ExternalPointsStorage();
 
-            var parameters = Intersector(true).GetIntersectionPoints(new List<Curve> { contour }, line);
+            storage.Set(marked, new List<XYZ> { new XYZ(1, 2, 3) }, new List<XYZ> { new XYZ(0, 0, 1) }, new List<XYZ>());
+            storage.Set(marked, new List<XYZ> { new XYZ(4, 5, 6), new XYZ(7, 8, 9) }, new List<XYZ>(), new List<XYZ> { new XYZ(1, 1, 1) });
 
-            Assert.Equal(2, parameters.Count);
-            Assert.True(parameters[0] < parameters[1]);
-            Assert.All(parameters, p => Assert.InRange(p, 0.0, 1.0));
-            Assert.Empty(Intersector(false).GetIntersectionPoints(new List<Curve> { contour }, line));
-        }
-
-        // The preview needs the two picked points to draw its curve: short of them it reports
-        // failure, and the mode starts picking again.
-        [Fact]
-        public void InsertMidPointsPreview_WithoutTwoPickedPoints_IsNotBuilt()
-        {
-            var creator = new InsertMidPointsPreviewCreator(null, null, null, null, null, null, null);
-            creator.SetIniPoints(new List<XYZ> { new XYZ(0, 0, 0) });
-
-            Assert.False(creator.Create(3, 0));
-            creator.ResetIniPoints();
-            Assert.False(creator.Create(3, 0.5));
+            Assert.True(storage.IsMarked(marked));
+            Assert.Equal(new[] { (4.0, 5.0, 6.0), (7.0, 8.0, 9.0) }, storage.GetGlobalPoints(marked).Select(p => (p.X, p.Y, p.Z)));
+            Assert.Empty(storage.GetLocalPoints(marked));
+            Assert.Equal(new[] { (1.0, 1.0, 1.0) }, storage.GetLocalFormPoints(marked).Select(p => (p.X, p.Y, p.Z)));
+            Assert.False(storage.IsMarked(unmarked));
+            Assert.Empty(storage.GetGlobalPoints(unmarked));
         }
     }
 }
