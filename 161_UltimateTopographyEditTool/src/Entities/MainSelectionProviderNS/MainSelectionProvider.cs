@@ -398,6 +398,52 @@ internal partial class MainSelectionProvider : IMainSelectionProvider
         return failed;
     }
 
+    /// <summary>
+    /// The first start of a session: the element's preview copy is built and shown, the sketch and
+    /// creases read from it, then its points; an element that cannot be edited fails the start.
+    /// Sketch curves that are not valid are offered to the user before the points are created.
+    /// </summary>
+    private (bool isSucceed, FailureReason failureReason) InitStart(ElementId topoElementId)
+    {
+        InitEntities();
+
+        ITopoElement topoElement = CreateReferenceTopoElement(topoElementId);
+
+        using (Transaction transaction = new Transaction(_doc, "Initialise appearance"))
+        {
+            transaction.Start();
+            SetIniAppearance(topoElement);
+            transaction.Commit();
+        }
+
+        if (!topoElement.IsElemValid())
+            return (false, FailureReason.SlabShapeEditorFailed);
+
+        SetTolerance(topoElement);
+        SetCreationTypeOnElement(topoElement);
+        SetViewControlsVisibilities(topoElement);
+        IninialiseToposolidProperties();
+        SetDataToPreviewChanger();
+
+        IList<IList<Curve>> preAddedCurves;
+        using (Transaction transaction = new Transaction(_doc, "Initialise sketch"))
+        {
+            transaction.Start();
+            SetIniAppearanceForToposolidSubDivisions(topoElementId);
+            preAddedCurves = CreateSketchIni(new InClassName(topoElementId));
+            CreateInitialTopoCreases(topoElementId);
+            transaction.Commit();
+        }
+
+        if (preAddedCurves.Any())
+            PostNotValidSketchCurves(preAddedCurves);
+
+        CreateInitialTopoPoints(topoElement);
+        EnableWindow();
+
+        return (true, FailureReason.None);
+    }
+
     private void PostInitialisationFailedMessage(FailureReason failureReason)
     {
         _shapeEditorFailedMessage.Post(failureReason);

@@ -161,6 +161,47 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PathAnalyserNS
 			}
 		}
 
+		/// <summary>
+		/// The second pick takes a border point of the first point's own loop; the tab hook lets the
+		/// user switch the path while picking. Anything else (another loop, the first point again,
+		/// a cancelled pick) gives null.
+		/// </summary>
+		private ITopoPoint GetSecondTopoPoint(IList<ITopoPoint> setOfPoints, ITopoPoint firstPoint, IList<Curve> borderCurves)
+		{
+			_preliminaryPathBuilder.Init(_doc);
+			_tabHook.Register(_uiApp);
+			try
+			{
+				_temporaryPointsSelectionManager.PrepareSelection(_uiApp, new TemporaryPointsSelectionSettings()
+				{
+					ActivateHooks = true,
+					TopoFilter = IsBorderPoint
+				});
+
+				var reference = _uiDoc.Selection.PickObject(ObjectType.PointOnElement, _filtersFactory.BorderTopoPointsSelectionFilter,
+					_multiLangManager.GetValue(MultiLangKey.TooltipClickOnBorderOfSlab));
+
+				var secondPoint = GetTopoPointFromReference(reference);
+
+				if (secondPoint is null || secondPoint.Equals(firstPoint) || !setOfPoints.Contains(secondPoint))
+				{
+					return null;
+				}
+
+				return secondPoint;
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+			finally
+			{
+				_temporaryPointsSelectionManager.Finish();
+				_tabHook.Unregister();
+				_preliminaryPathBuilder.Reset();
+			}
+		}
+
 		private bool IsBorderPoint(TemporaryGraphicTopoPoint temporarypoint)
 		{
 			return _topoManager.IsBoundaryPoint(temporarypoint.XYZPoint);
