@@ -12,6 +12,8 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         // does not offer; invalid settings hold the first option as a placeholder.
         Standard = SmartPoints,
         Default = DistanceBetweenPoints,
-        Line = 3
+        // The initial settings' line option: the line's own points, as the standard options (a
+        // value of its own would have no text in the add-lines combo box, whose items it builds).
+        Line = Standard
     }
 }
