@@ -21,7 +21,7 @@ namespace EnvLoader.Tests
             var offered = Enum.GetValues(typeof(AddLinesTesCurveOption)).Cast<AddLinesTesCurveOption>()
                 .Select(o => new AddLinesComboBoxItem(o)).Where(i => i.IsForComboBox).Select(i => i.Option).Distinct().ToList();
 
-            Assert.Equal(new[] { AddLinesTesCurveOption.DistanceBetweenPoints, AddLinesTesCurveOption.DivideIntoSegments }, offered);
+            Assert.Equal(new List<AddLinesTesCurveOption> { AddLinesTesCurveOption.DistanceBetweenPoints, AddLinesTesCurveOption.DivideIntoSegments }, offered);
             Assert.Equal(AddLinesTesCurveOption.SmartPoints, AddLinesTesCurveOption.Standard);
             Assert.Equal(AddLinesTesCurveOption.Standard, AddLinesTesCurveOption.Line);
         }
