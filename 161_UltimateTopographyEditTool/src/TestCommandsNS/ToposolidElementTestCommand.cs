@@ -79,7 +79,7 @@ namespace UltimateTopographyEditTool.TestCommandsNS
             // This requests up to 100 interior, 10 edge and 1 corner vertex; fewer come back if
             // the shape has fewer of a type.
             var points = GetPointsToDelete(topoElement, 100, 10, 1)
-                .Select(s => new Entities.CommonToolsNS.TopoPointNS.TopoPoint(_doc, s, isUserPoint: true))
+                .Select(s => new Entities.CommonToolsNS.TopoPointNS.TopoPoint(_doc, s))
                 .Cast<Entities.CommonToolsNS.TopoPointNS.ITopoPoint>().ToList();
 
             topoElement.DeleteTopoPointsMain(points);
@@ -214,7 +214,7 @@ namespace UltimateTopographyEditTool.TestCommandsNS
 
             // Points closer than the accuracy of 10 are merged, so fewer points than pointsCount
             // may be returned.
-            return IoCContainer.ResolveMain<Entities.CommonToolsNS.XYZComparerNS.IRTreeXYZComparer>().InitialiseAndDistinct(points, accuracy: 10, true);
+            return IoCContainer.ResolveMain<Entities.CommonToolsNS.XYZComparerNS.IRTreeXYZComparer>().InitialiseAndDistinct(points, tolerance: 10, true);
         }
 
         private XYZ GetRandomPoint(Random random, int startWidth, int width, int startHeight, int height, int elevation)

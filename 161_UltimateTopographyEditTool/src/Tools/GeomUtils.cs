@@ -11,7 +11,7 @@ namespace UltimateTopographyEditTool.Tools;
 
 public static class GeomUtils
 {
-    public static IList<IList<Curve>> OrderCurves2(IList<Curve> iniCurves)
+    public static IList<IList<Curve>> OrderCurves2(this IList<Curve> iniCurves)
     {
         // A single curve returns no chains at all, not one chain of one curve.
         if (iniCurves.Count < 2)
@@ -280,7 +280,7 @@ public static class GeomUtils
     /// <summary>
     /// Set elevation
     /// </summary>
-    public static XYZ SetElevation(XYZ point, double elevation = 0)
+    public static XYZ SetElevation(this XYZ point, double elevation = 0)
     {
         return new XYZ(point.X, point.Y, elevation);
     }
@@ -335,7 +335,7 @@ public static class GeomUtils
         return sum < 0;
     }
 
-    public static Curve? FlatCurve(Curve curve)
+    public static Curve? FlatCurve(this Curve curve)
     {
         var points = curve.Tessellate().ToList();
         // Distinctness is tested on the raw tessellation, but the flat curve uses every original

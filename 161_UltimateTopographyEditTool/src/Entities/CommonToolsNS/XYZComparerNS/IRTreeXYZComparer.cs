@@ -12,7 +12,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS
         /// Builds the lookup from the given points and returns them without duplicates; isFlat
         /// changes how closeness is judged.
         /// </summary>
-        IList<XYZ> InitialiseAndDistinct(IList<XYZ> points , double tolerance, bool isFlat);
+        IList<XYZ> InitialiseAndDistinct(IList<XYZ> points , double tolerance, bool isFlat = false);
         /// <summary>
         /// Looks only among points already set up by InitialiseAndDistinct.
         /// </summary>

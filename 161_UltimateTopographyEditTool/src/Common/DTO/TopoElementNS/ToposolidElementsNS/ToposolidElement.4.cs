@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.Common.Extensions;
 using System.Linq;
 using System;
 using System.Collections.Generic;
@@ -119,7 +120,7 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
             return slabShapeEditor.
                    SlabShapeCreases.
                    Cast<SlabShapeCrease>().
-                   Where(x => x.CreaseType.Equals(SlabShapeCreaseType.UserDefined)).
+                   Where(x => x.CreaseType.Equals(SlabShapeCreaseType.UserDrawn)).
                    Select(s => new EnvCrease(Document, s)).
                    ToList();
         }

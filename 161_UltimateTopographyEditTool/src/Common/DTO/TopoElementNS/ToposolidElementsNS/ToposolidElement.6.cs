@@ -29,7 +29,7 @@ internal partial class ToposolidElement : ITopoElement
 
         // Deduplication loses input order, so each surviving point is looked up by reference to
         // its original index and sorted back into sequence.
-        return _rTreeXyzComparer.InitialiseAndDistinct(pointsWithNumber.Select(s => s.s).ToList()).OrderBy(x => pointsWithNumber.FirstOrDefault(y => ReferenceEquals(y.s, x)).index).ToList();
+        return _rTreeXyzComparer.InitialiseAndDistinct(pointsWithNumber.Select(s => s.s).ToList(), _shortCurveTolerance).OrderBy(x => pointsWithNumber.FirstOrDefault(y => ReferenceEquals(y.s, x)).index).ToList();
     }
 
     private IList<BoundingBoxXYZ> GetSubDivisionBBoxes(View view)
@@ -152,7 +152,7 @@ internal partial class ToposolidElement : ITopoElement
         // Points left after the inner deletion; the hull is built from these alone.
         var missedPoints = _pointsComparer.GetMissed(points, allPoints);
 
-        var innerPoints = _rTreeXyzComparer.InitialiseAndDistinct(missedPoints);
+        var innerPoints = _rTreeXyzComparer.InitialiseAndDistinct(missedPoints, _shortCurveTolerance);
 
         var newPointsForBorderSketch = _convexHullCreator.Get(Document, innerPoints)
             .Select(_sketchManager.ElevatePointToSketchLevel).ToList();

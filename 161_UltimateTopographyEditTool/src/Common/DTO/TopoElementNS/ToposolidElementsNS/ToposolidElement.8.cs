@@ -230,7 +230,7 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
             // The index is read from the word right after "ray" in the message text, so this
             // depends on the host's wording and returns null when the word or a number after it is
             // absent.
-            var messageWords = message.Split(' ', StringSplitOptions.TrimEntries).ToList();
+            var messageWords = message.Split(' ').Select(x => x.Trim()).ToList();
             var firstWordForCheck = messageWords.FirstOrDefault(x => x.Equals("ray"));
 
             //если слово не содержится вернем нулл, простая проверка

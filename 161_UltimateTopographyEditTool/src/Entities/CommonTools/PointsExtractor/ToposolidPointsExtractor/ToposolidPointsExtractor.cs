@@ -64,7 +64,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsExtractorNS.To
 
             // Stored form points are dropped from the vertex and outside points, compared in plan
             // only, so a form point at another elevation still counts as a match.
-            var missedPoints = _pointsComparer.GetMissed(formPoints, allPoints, ignoreElevation: true, _shortCurveTolerance);
+            var missedPoints = _pointsComparer.GetMissed(formPoints, allPoints, isFLat: true, _shortCurveTolerance);
 
             // Border samples are taken only where they fall outside the hull of the points
             // gathered so far, so the sketch adds points without doubling the existing interior.
@@ -72,7 +72,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsExtractorNS.To
 
             // Sketch points get the same form-point filter as the other points, since they come
             // from a separate source.
-            var missedPoints2 = _pointsComparer.GetMissed(formPoints, pointsFromSketch, ignoreElevation: true, _shortCurveTolerance);
+            var missedPoints2 = _pointsComparer.GetMissed(formPoints, pointsFromSketch, isFLat: true, _shortCurveTolerance);
 
             // Both sets already exclude form points, so only near-duplicates across them, within
             // the short curve tolerance, remain to be merged here.
@@ -201,7 +201,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsExtractorNS.To
         {
             var formPoints = GetFormPoints(toposolid, sketchCoordinationSystem);
 
-            return _pointsComparer.GetMissed(formPoints, allPoints, ignoreElevation: true, _shortCurveTolerance);
+            return _pointsComparer.GetMissed(formPoints, allPoints, isFLat: true, _shortCurveTolerance);
         }
 
         public IList<XYZ> GetReferenceSurfacePointsForCreateNew(Element element)
@@ -333,7 +333,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsExtractorNS.To
             var points = curves.SelectMany(GetPointsFromCurve).ToList();
             // Curves that meet share end points, so the merged samples are de-duplicated within
             // the short curve tolerance.
-            return _rTreeXyzComparer.InitialiseAndDistinct(points, shortCurveTolerance: _shortCurveTolerance).ToList();
+            return _rTreeXyzComparer.InitialiseAndDistinct(points, tolerance: _shortCurveTolerance).ToList();
         }
 
         private IList<XYZ> GetPointsFromCurve(Curve curve)

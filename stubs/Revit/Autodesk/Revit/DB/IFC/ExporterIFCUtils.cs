@@ -46,6 +46,22 @@ namespace Autodesk.Revit.DB.IFC
             return box == null ? 0 : System.Math.Min(box.Max.X - box.Min.X, box.Max.Y - box.Min.Y);
         }
         public static Curve GetWallTrimmedCurve(Wall wall) => (wall.Location as LocationCurve)?.Curve;
+        /// <summary>The loops made fit for an extrusion along the direction: the outer one of each nesting counterclockwise, the ones inside it clockwise, outer first. An open loop is refused.</summary>
+        public static IList<CurveLoop> ValidateCurveLoops(IList<CurveLoop> loops, XYZ extrDirVec)
+        {
+            if (loops.Any(l => l.IsOpen()))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A loop is open.");
+            var result = new List<CurveLoop>();
+            foreach (var group in SortCurveLoops(loops))
+                foreach (var loop in group)
+                {
+                    var copy = CurveLoop.CreateViaCopy(loop);
+                    if (copy.IsCounterclockwise(extrDirVec) != (loop == group[0]))
+                        copy.Flip();
+                    result.Add(copy);
+                }
+            return result;
+        }
         public static IList<IList<CurveLoop>> SortCurveLoops(IList<CurveLoop> loops)
         {
             var ordered = loops.OrderByDescending(l => System.Math.Abs(SignedArea(l))).ToList();
