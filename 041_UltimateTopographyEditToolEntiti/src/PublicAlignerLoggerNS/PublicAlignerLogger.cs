@@ -17,7 +17,7 @@ namespace UltimateTopographyEditTool.Entities.PublicAlignerLoggerNS
             // A new logger is fetched on each Init, so calling Init again replaces the reference
             // held here.
             _logger = LoggerProvider.GetLogger();
-            _logger.InitAndShow(uiApplication, title, "");
+            _logger.InitAndShow(uiApplication, title);
         }
 
         public void Close()
@@ -43,7 +43,7 @@ namespace UltimateTopographyEditTool.Entities.PublicAlignerLoggerNS
         public EnvStep StartNewStep()
         {
             // Starts a step with an empty name.
-            return _logger?.StartNewStep("", null);
+            return _logger?.StartNewStep("");
         }
 
         public void FinishStep(EnvStep step)

@@ -162,7 +162,7 @@ public static class GeomUtils
     /// Расчитывает находится ли точка внутри границ криваых
     /// </remarks>
     public static bool IsPointInsideBoundaries(
-        XYZ point,
+        this XYZ point,
         RTree<Curve> curvesTree,
         int count = 11)
     {

@@ -22,4 +22,10 @@ internal class MarkedToposolidSelectionFilter
 
     public bool AllowReference(Reference reference, XYZ position)
         => true;
+
+    /// <summary>
+    /// Whether the point is one of the line's two ends.
+    /// </summary>
+    public static bool IsLineEndPoint(XYZ point, Line line)
+        => line.GetEndPoint(0).IsAlmostEqualTo(point) || line.GetEndPoint(1).IsAlmostEqualTo(point);
 }

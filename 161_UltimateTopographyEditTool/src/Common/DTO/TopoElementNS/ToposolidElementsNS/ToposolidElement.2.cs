@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.Common.Values;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -86,7 +86,7 @@ internal partial class ToposolidElement : ITopoElement
         SetFailurePreprocessorForTransaction(t);
         if (Document.IsModifiable == false)
         {
-            t.Start(Names.AddPoints);
+            t.Start(nameof(TryToAddPointsInsideByPoint));
             needCommit = true;
         }
 
@@ -195,6 +195,11 @@ internal partial class ToposolidElement : ITopoElement
     private bool IsLineOnCurve(ITopoPoint topoPoint, IList<Curve> curves)
     {
         return curves.Any(curve => IsTopoPointOnCurve(curve, topoPoint));
+    }
+
+    private bool IsTopoPointOnCurve(Curve curve, ITopoPoint topoPoint)
+    {
+        return curve.Distance(topoPoint.XYZPoint) < _shortCurveTolerance;
     }
 
     public IList<IList<Curve>> GetCurveBorders()

@@ -60,6 +60,21 @@ internal partial class ToposolidElement : ITopoElement
         t.Commit();
     }
 
+    /// <summary>
+    /// Deletes the element; inside a caller's open transaction the deletion joins it.
+    /// </summary>
+    private void DeleteById(ElementId id)
+    {
+        using Transaction t = new Transaction(Document);
+        SetFailurePreprocessorForTransaction(t);
+        var needCommit = !Document.IsModifiable;
+        if (needCommit)
+            t.Start("Delete topo element");
+        Document.Delete(id);
+        if (needCommit)
+            t.Commit();
+    }
+
     private bool IsCurveLoopValid(CurveLoop curveLoop) 
     {
         if (curveLoop == null) {

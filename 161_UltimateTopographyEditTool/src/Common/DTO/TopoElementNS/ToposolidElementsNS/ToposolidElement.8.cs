@@ -50,11 +50,11 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
         {
         if (!AreThereAnyPointsCloseToBorder(innerPoints))
         {
-        if (innerPoints.Count >= AllCommandNums.TOPOG_MAX_VALUE_OF_SELECTED_POINTS)
+        if (innerPoints.Count >= NewPointsThreshHold)
         {
         return PreviewCreationMode.Rebuild;
         }
-        if (topoPoints.Count > CommandNumsTopography.DEFAULT_VALUE_FOR_REBUILD_COMMAND)
+        if (topoPoints.Count > CurrentPointsThreshHold)
         {
         return PreviewCreationMode.Modify;
         }

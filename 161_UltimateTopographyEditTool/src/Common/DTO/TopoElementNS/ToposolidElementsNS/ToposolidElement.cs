@@ -1,3 +1,4 @@
+using UltimateTopographyEditTool.Common.Values;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using MeshProcessing.Entities.DirectContextVisualisatorNS;
@@ -203,10 +204,10 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
                 return;
 
             // Keeps only points whose current Z differs from the requested elevation by more than
-            // TOLERANCE. Elevations are read by the same index as points, so the elevations list
+            // Tolerance.MicroscopicLength. Elevations are read by the same index as points, so the elevations list
             // must be at least as long as points.
             var differentPoints = points.Select((s, index) => (s, index))
-                .Where(x => Math.Abs(x.s.XYZPoint.Z - elevations[x.index]) > TOLERANCE)
+                .Where(x => Math.Abs(x.s.XYZPoint.Z - elevations[x.index]) > Tolerance.MicroscopicLength)
                 .ToList();
 
             // When nothing changes, no transaction is opened and the sketch editor is never
@@ -233,7 +234,7 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
             // commits nor rolls back.
             if (!Document.IsModifiable)
             {
-                transaction.Start(TransactionNames.Sketch);
+                transaction.Start(nameof(ChangePointsElevation));
                 isModifiable = true;
             }
 
@@ -252,7 +253,7 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
                     XYZ point = changingPoints[i];
                     SlabShapeVertex vertex = GetSlabVertex(point);
 
-                    // Points that match no vertex within TOLERANCE are skipped without notice, so
+                    // Points that match no vertex within the tolerance are skipped without notice, so
                     // some of the requested elevations may not be applied.
                     if (vertex != null)
                     {
@@ -279,7 +280,7 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
 
             foreach (var slab in slabShapeEditor.SlabShapeVertices.Cast<SlabShapeVertex>())
             {
-                var rect = _rectangleCreator.GetRectangle(slab.Position, RTREEPOINTS_OFFSET);
+                var rect = _rectangleCreator.GetRectangle(slab.Position, Tolerance.RevitModelMillimetreTolerance);
                 rTree.Add(rect, slab);
             }
 
@@ -302,18 +303,18 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
 
 
         /// <summary>
-        /// The R-tree gives coarse candidates inside a box of RTREEPOINTS_OFFSET around the point.
-        /// They are then filtered by TOLERANCE and the nearest is taken, so of two close vertices
-        /// the closer one wins. The result is null when none lies within TOLERANCE.
+        /// The R-tree gives coarse candidates inside a box of Tolerance.RevitModelMillimetreTolerance around the point.
+        /// They are then filtered by the tolerance and the nearest is taken, so of two close vertices
+        /// the closer one wins. The result is null when none lies within the tolerance.
         /// </summary>
         private SlabShapeVertex GetSlabVertex(XYZ point)
         {
             var point1 = point;
 
-            var rectangle = _rectangleCreator.GetRectangle(point1, RTREEPOINTS_OFFSET);
+            var rectangle = _rectangleCreator.GetRectangle(point1, Tolerance.RevitModelMillimetreTolerance);
 
             SlabShapeVertex vertex = _slabShapeVerticesTree.Intersects(rectangle)
-                .Where(w => w.Position.IsAlmostEqualTo(point1, TOLERANCE))
+                .Where(w => w.Position.IsAlmostEqualTo(point1, Tolerance.MicroscopicLength))
                 .OrderBy(w => w.Position.DistanceTo(point1))
                 .FirstOrDefault();
 
