@@ -9,6 +9,7 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Absolute = 1,
         // Named by the callers; the enum lacked them.
         InterpolationBetweenCrossPoints = 2,
-        Original = 3
+        Original = 3,
+        Relative = 4
     }
 }

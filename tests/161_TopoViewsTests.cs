@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using UltimateTopographyEditTool.Common.EnumsNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.ExternalPointsStorageNS;
+using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.AddLine.Up;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    // The tool's modes and panels open WPF windows, which Mono lacks: these tests hold the rules
+    // the modes call.
+    public class TopoViewsTests
+    {
+        // The add-lines panel offers the spacing and the segment count; the smart points are the
+        // standard options' (and the split lines') own, so the combo box leaves them out.
+        [Fact]
+        public void AddLinesComboBox_OffersSpacingAndSegmentCount_TheStandardOptionIsTheSmartPoints()
+        {
+            var offered = Enum.GetValues(typeof(AddLinesTesCurveOption)).Cast<AddLinesTesCurveOption>()
+                .Select(o => new AddLinesComboBoxItem(o)).Where(i => i.IsForComboBox).Select(i => i.Option).Distinct().ToList();
+
+            Assert.Equal(new[] { AddLinesTesCurveOption.DistanceBetweenPoints, AddLinesTesCurveOption.DivideIntoSegments }, offered);
+            Assert.Equal(AddLinesTesCurveOption.SmartPoints, AddLinesTesCurveOption.Standard);
+            Assert.Equal(AddLinesTesCurveOption.Standard, AddLinesTesCurveOption.Line);
+        }
+
+        // The modes keep an element's picked points on the element itself: the three lists come
+        // back as written (a second write replaces them all), and an unmarked element has none.
+        [Fact]
+        public void ExternalPointsStorage_KeepsTheThreeListsOnTheElement_AnUnmarkedOneHasNone()
+        {
+            var doc = new Document();
+            var marked = doc.AddElement(new FamilyInstance { Name = "Marked" });
+            var unmarked = doc.AddElement(new FamilyInstance { Name = "Unmarked" });
+            var storage = new ExternalPointsStorage();
+
+            storage.Set(marked, new List<XYZ> { new XYZ(1, 2, 3) }, new List<XYZ> { new XYZ(0, 0, 1) }, new List<XYZ>());
+            storage.Set(marked, new List<XYZ> { new XYZ(4, 5, 6), new XYZ(7, 8, 9) }, new List<XYZ>(), new List<XYZ> { new XYZ(1, 1, 1) });
+
+            Assert.True(storage.IsMarked(marked));
+            Assert.Equal(new[] { (4.0, 5.0, 6.0), (7.0, 8.0, 9.0) }, storage.GetGlobalPoints(marked).Select(p => (p.X, p.Y, p.Z)));
+            Assert.Empty(storage.GetLocalPoints(marked));
+            Assert.Equal(new[] { (1.0, 1.0, 1.0) }, storage.GetLocalFormPoints(marked).Select(p => (p.X, p.Y, p.Z)));
+            Assert.False(storage.IsMarked(unmarked));
+            Assert.Empty(storage.GetGlobalPoints(unmarked));
+        }
+    }
+}
