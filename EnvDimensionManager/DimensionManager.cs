@@ -36,7 +36,7 @@ namespace EnvDimensionManager
         /// Draws each read dimension again with the receiver in place of the elements it measured.
         /// Returns the ids of the new dimensions.
         /// </summary>
-        public static List<ElementId> CreateAllDimensionsIfPossibleOrReturnIds(Document document, Element receiver, List<object> dimensionsData, bool deleteOld, double tolerance)
+        public static List<ElementId> CreateAllDimensionsIfPossibleOrReturnIds(Document document, Element receiver, List<object> dimensionsData, bool deleteOld, double tolerance = 0)
         {
             var ids = new List<ElementId>();
             foreach (var (dimension, measured) in dimensionsData.OfType<(Dimension, List<ElementId>)>().Where(d => d.Item1.IsValidObject))

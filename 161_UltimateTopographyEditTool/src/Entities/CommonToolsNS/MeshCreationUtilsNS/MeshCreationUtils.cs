@@ -13,7 +13,7 @@ internal class MeshCreationUtils : IMeshCreationUtils
 			TessellatedShapeBuilder tessellatedShapeBuilder = new TessellatedShapeBuilder();
 			// Faces are built as one solid set, but with the Salvage fallback and a mesh target,
 			// open or broken sets still yield a result.
-			tessellatedShapeBuilder.OpenConnectedFaceSet(createSolid: true);
+			tessellatedShapeBuilder.OpenConnectedFaceSet(true);
 			foreach (TessellatedFace tessFace in tessFaces)
 			{
 				tessellatedShapeBuilder.AddFace(tessFace);

@@ -99,7 +99,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ToposolidMissedPoint
         /// </summary>
         private int? GetIndexFromException(String message)
         {
-            var splitted = message.Split(' ', StringSplitOptions.None).ToList();
+            var splitted = message.Split(new[] { ' ' }, StringSplitOptions.None).ToList();
 
             var afterItemkeyword = splitted.FirstOrDefault(x => x.Equals("Item"));
 

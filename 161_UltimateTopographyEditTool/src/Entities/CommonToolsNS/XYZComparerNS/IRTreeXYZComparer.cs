@@ -12,11 +12,11 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS
         /// Builds the lookup from the given points and returns them without duplicates; isFlat
         /// changes how closeness is judged.
         /// </summary>
-        IList<XYZ> InitialiseAndDistinct(IList<XYZ> points , double tolerance, bool isFlat);
+        IList<XYZ> InitialiseAndDistinct(IList<XYZ> points, double tolerance = 0.001, bool isFlat = false);
         /// <summary>
         /// Looks only among points already set up by InitialiseAndDistinct.
         /// </summary>
-        XYZ Nearest(XYZ point, double tolerance);
+        XYZ Nearest(XYZ point, double tolerance = 0.001);
         /// <summary>
         /// Merges newPoints into points, using the same tolerance rule for duplicates.
         /// </summary>

@@ -22,7 +22,7 @@ public class RTreeXYZComparer : IRTreeXYZComparer
   /// Resets the tree; keeps the first of each cluster within tolerance, in input order. Empty input
   /// gives an empty list.
   /// </summary>
-  public IList<XYZ> InitialiseAndDistinct(IList<XYZ> points, double tolerance, bool isFlat)
+  public IList<XYZ> InitialiseAndDistinct(IList<XYZ> points, double tolerance = 0.001, bool isFlat = false)
   {
     this._tree = new RTree<XYZ>();
     this._isFlat = isFlat;
@@ -53,7 +53,7 @@ public class RTreeXYZComparer : IRTreeXYZComparer
   /// Uses the tree and flat mode from the last InitialiseAndDistinct; returns null when nothing
   /// lies within tolerance.
   /// </summary>
-  public XYZ? Nearest(XYZ point, double tolerance)
+  public XYZ? Nearest(XYZ point, double tolerance = 0.001)
   {
     Rectangle r = this.FromPoint(point, tolerance);
     List<XYZ> list = this._tree.Intersects(r).ToList<XYZ>();

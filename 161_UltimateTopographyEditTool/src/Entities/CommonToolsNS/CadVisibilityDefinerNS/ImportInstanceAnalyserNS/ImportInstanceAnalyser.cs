@@ -92,7 +92,7 @@ internal class ImportInstanceAnalyser : IImportInstanceAnalyser
 
     private ImportInstanceData GetData(Reference reference)
     {
-        var referenceComparer = new ReferenceComparer();
+        var referenceComparer = new UltimateTopographyEditTool.Common.Compareres.ReferenceComparer();
 
         // Matching uses ReferenceComparer instead of reference identity, because each pick creates
         // a new Reference object for the same element.
