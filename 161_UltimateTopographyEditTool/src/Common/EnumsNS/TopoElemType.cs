@@ -8,6 +8,7 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         TopographySurface = 0,
         Toposolid = 1,
         Invalid = 2,
-        Triangulation = 3
+        Triangulation = 3,
+        Topography = TopographySurface
     }
 }

@@ -48,6 +48,18 @@ namespace Autodesk.Revit.DB
 
         public OverrideGraphicSettings SetProjectionLineColor(Color color) { ProjectionLineColor = color; return this; }
 
+        public Color CutLineColor { get; private set; } = Color.InvalidColorValue;
+
+        public int CutLineWeight { get; private set; } = -1;
+
+        public ElementId CutLinePatternId { get; private set; } = ElementId.InvalidElementId;
+
+        public OverrideGraphicSettings SetCutLineColor(Color color) { CutLineColor = color; return this; }
+
+        public OverrideGraphicSettings SetCutLineWeight(int weight) { CutLineWeight = weight; return this; }
+
+        public OverrideGraphicSettings SetCutLinePatternId(ElementId patternId) { CutLinePatternId = patternId; return this; }
+
         public OverrideGraphicSettings SetProjectionLinePatternId(ElementId patternId) { ProjectionLinePatternId = patternId; return this; }
 
         public OverrideGraphicSettings SetProjectionLineWeight(int weight) { ProjectionLineWeight = weight; return this; }

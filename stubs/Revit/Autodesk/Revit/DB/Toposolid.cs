@@ -6,6 +6,20 @@ namespace Autodesk.Revit.DB
 {
     public class Toposolid : HostObject
     {
+        private readonly List<ElementId> _excavatedBy = new List<ElementId>();
+
+        /// <summary>An element cuts a toposolid once: a solid-bearing element other than itself that does not cut it yet.</summary>
+        public bool CanBeExcavatedBy(ElementId elementId) => elementId != Id && !_excavatedBy.Contains(elementId) && Document?.GetElement(elementId) != null;
+
+        public void ExcavateBy(ElementId elementId)
+        {
+            if (!CanBeExcavatedBy(elementId)) throw new Autodesk.Revit.Exceptions.ArgumentException("The element can not excavate this toposolid.");
+            _excavatedBy.Add(elementId);
+        }
+
+        public IList<ToposolidIntersectingElementData> GetIntersectingElementData() =>
+            _excavatedBy.Select(id => new ToposolidIntersectingElementData(id, IntersectionType.ExcavatedBy)).ToList();
+
         private Toposolid(IList<CurveLoop> loops)
         {
             Profile = loops.ToList();

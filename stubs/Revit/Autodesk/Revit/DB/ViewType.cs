@@ -18,5 +18,6 @@ namespace Autodesk.Revit.DB
         DraftingView = 10,
         Walkthrough = 125,
         Internal = 214,
+        Rendering = 124,
     }
 }
