@@ -10,9 +10,6 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         InternalOrigin = 2,
         Relative = 3,
         Level = 4,
-        // The settings' absolute height is measured from the internal origin.
-        Absolute = InternalOrigin,
-        AbsoluteHight = InternalOrigin,
         // Named by the callers; the enum lacked them.
         CovrBottom = 5,
         FFL = 6,
@@ -22,7 +19,6 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         RelativeInternalOrigin = 10,
         RelativeToSurface = 11,
         Toposolid = 12,
-        // Named by the callers; the enum lacked them.
         Absolute = 13,
         AbsoluteHight = 14
     }
