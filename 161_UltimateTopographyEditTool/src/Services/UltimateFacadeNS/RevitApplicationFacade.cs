@@ -69,6 +69,7 @@ using UltimateTopographyEditTool.Entities.ViewEntitiesNS.MainViewModelManagerNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewSetterNS;
+using UltimateTopographyEditTool.Startup;
 using RestartType = UltimateTopographyEditTool.Common.EnumsNS.RestartType;
 
 namespace UltimateTopographyEditTool.Services.UltimateFacadeNS;
