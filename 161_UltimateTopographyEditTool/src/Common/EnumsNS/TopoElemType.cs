@@ -15,7 +15,7 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Standard = 6,
         TinManual = 7,
         Topo = 8,
-        Topography = 9,
+        Topography = TopographySurface,
         ToposolidLink = 10,
         Toposurface = 11,
         TriangulationTopo = 12,
