@@ -10,10 +10,11 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.CurrentStateNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS;
 using UltimateTopographyEditTool.Properties;
-using ReferenceComparer = UltimateTopographyEditTool.Common.Compareres.ReferenceComparer;
 
 namespace UltimateTopographyEditTool.Entities.AddLinesNS.ConnectedElementFactoryNS
 {
+    using ReferenceComparer = UltimateTopographyEditTool.Common.Compareres.ReferenceComparer; // here, not above: another part holds a global ReferenceComparer
+
     internal class ConnectedElementFactory : IConnectedElementFactory
     {
         private readonly ICurrentState _currentState;

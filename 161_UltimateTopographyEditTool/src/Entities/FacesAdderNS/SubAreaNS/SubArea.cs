@@ -1,3 +1,4 @@
+using Rectangle = RTree.Rectangle;
 using Autodesk.Revit.DB;
 using RTree;
 using System;

@@ -221,7 +221,7 @@ internal class SplitLinePreviewCreator : ISplitLinePreviewCreator
         var tangentDerivative = curve.ComputeDerivatives(endParameter, false).BasisX;
         var tangentDirection = tangentDerivative.Normalize();
         var points = curve.Tessellate();
-        var secondToEndPoint = points[^2];
+        var secondToEndPoint = points[points.Count - 2];
         var previousToEndPoint = (points.LastOrDefault() - secondToEndPoint).Normalize();
         if (tangentDirection.DotProduct(previousToEndPoint) > 0)
         {

@@ -101,6 +101,9 @@ namespace Autodesk.Revit.DB
 
         public bool IsCyclic => this is Arc || this is Ellipse;
 
+        /// <summary>An unbound cyclic curve, or a bound one whose ends meet.</summary>
+        public bool IsClosed => IsBound ? GetEndPoint(0).IsAlmostEqualTo(GetEndPoint(1)) : IsCyclic;
+
         public abstract double Length { get; }
 
         /// <summary>The parameter length of one turn of a cyclic curve (2π for arcs and ellipses); 0 for others.</summary>

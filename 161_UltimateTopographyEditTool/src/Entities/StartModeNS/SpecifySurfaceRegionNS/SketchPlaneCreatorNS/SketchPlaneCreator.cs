@@ -34,8 +34,9 @@ internal class SketchPlaneCreator : ISketchPlaneCreator
     public void RestoreViewsSketchPlanes()
     {
         // Views are looked up by id in the current state's document when restoring.
-        foreach (var (key, value) in _viewToSketchPlane)
+        foreach (var pair in _viewToSketchPlane)
         {
+            var (key, value) = (pair.Key, pair.Value);
             ((View) IoCContainer.CurrentState.Document.GetElement(key)).SketchPlane = value;
         }
     }
