@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using System.Windows.Forms;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FinishTopoCreatorFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesDefinesNS;
@@ -7,6 +9,9 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.IsogypsManagerNS.Isogyps
 using UltimateTopographyEditTool.Entities.CommonToolsNS.LineEqualityComparerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ProjectToleranceNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.SynchronisationManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.HighlightActionManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsMouseHookNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsSelectionManagerNS;
 using Xunit;
 
@@ -75,6 +80,49 @@ namespace EnvLoader.Tests
             Assert.True(horizontal.Direction.IsAlmostEqualTo(XYZ.BasisX));
             Assert.True(vertical.Direction.IsAlmostEqualTo(XYZ.BasisY));
             Assert.Equal(15, vertical.Origin.X, 9);
+        }
+        [Fact]
+        public void SynchronisationManager_IsInTheModeFromSynchronizingUntilSynchronized()
+        {
+            var app = new UIControlledApplication();
+            var manager = new SynchronisationManager();
+            manager.Init(app);
+            var doc = new Document();
+
+            Assert.False(manager.IsInSynchronisationMode());
+            app.ControlledApplication.RaiseSynchronizing(doc, false);
+            Assert.True(manager.IsInSynchronisationMode());
+            app.ControlledApplication.RaiseSynchronizing(doc, true);
+            Assert.False(manager.IsInSynchronisationMode());
+        }
+
+        [Fact]
+        public void HighlightActionManager_CtrlAdds_ShiftRemoves_BothInvert_NoneHighlightsAnew()
+        {
+            Assert.Equal(HighlightAction.AddToHighlighted, HighlightActionManager.GetHighlightAction(Keys.Control));
+            Assert.Equal(HighlightAction.Unhighlight, HighlightActionManager.GetHighlightAction(Keys.Shift));
+            Assert.Equal(HighlightAction.Invert, HighlightActionManager.GetHighlightAction(Keys.Control | Keys.Shift));
+            Assert.Equal(HighlightAction.HighlightNew, HighlightActionManager.GetHighlightAction(Keys.None));
+        }
+
+        [Fact]
+        public void TemporaryPointsMouseHook_ReportsMovesWhenActive_AndADragFromWhereTheButtonWentDown()
+        {
+            var hook = new TemporaryPointsMouseHook();
+            var moves = new List<System.Drawing.Point?>();
+            var drags = new List<(System.Drawing.Point?, System.Drawing.Point?)>();
+            hook.Move += p => moves.Add(p);
+            hook.MoveRectangle += (a, b) => drags.Add((a, b));
+
+            hook.HandleMouse(0x0200, new System.Drawing.Point(1, 1));
+            hook.Activate();
+            hook.HandleMouse(0x0200, new System.Drawing.Point(2, 2));
+            hook.HandleMouse(0x0201, new System.Drawing.Point(3, 3));
+            hook.HandleMouse(0x0200, new System.Drawing.Point(9, 9));
+            hook.Deactivate();
+
+            Assert.Equal(new System.Drawing.Point?[] { new System.Drawing.Point(2, 2) }, moves);
+            Assert.Equal((new System.Drawing.Point(3, 3), new System.Drawing.Point(9, 9)), Assert.Single(drags));
         }
     }
 }
