@@ -23,6 +23,9 @@ namespace Autodesk.Revit.DB
 
         public UV Multiply(double value) => this * value;
 
+        /// <summary>The 2D cross product (U1·V2 − V1·U2): positive when the other turns left of this.</summary>
+        public double CrossProduct(UV source) => U * source.V - V * source.U;
+
         public double U { get; }
 
         public double V { get; }
