@@ -17,6 +17,13 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.UnitsConverter
         bool Parse(string text, InternalUnitType internalUnitType, out double value);
 
         /// <summary>
+        /// A length (the elevations the point panels show), as Format and Parse with Length.
+        /// </summary>
+        string Format(double value);
+
+        bool Parse(string text, out double value);
+
+        /// <summary>
         /// Sets the units used by Format and Parse.
         /// </summary>
         void SetUnits(Units units);

@@ -34,6 +34,10 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.UnitsConverter
          return Format(value, specTypeId);
       }
 
+      public string Format(double value) => Format(value, InternalUnitType.Length);
+
+      public bool Parse(string text, out double value) => Parse(text, InternalUnitType.Length, out value);
+
       public bool Parse(string text, InternalUnitType internalUnitType, out double value)
       {
          var specTypeId = ConvertInternalUnitTypeToSpecTypeId(internalUnitType);
