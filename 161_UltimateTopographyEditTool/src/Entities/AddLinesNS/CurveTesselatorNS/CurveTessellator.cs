@@ -130,7 +130,7 @@ internal class CurveTessellator(IInsertMidPointsLinesIntersector intersector, IR
             xyzs = iniPoints.Select(transform.Inverse.OfPoint).ToList();
 
             var rentaVex = new RentaVex.RentaVex();
-            var curveLoop = rentaVex.ToCurveLoop(xyzs);
+            var curveLoop = rentaVex.ToCurveLoop(xyzs, false);
 
             result = curveLoop.SelectMany(s => s.Tessellate()).Select(transform.OfPoint).ToList();
 

@@ -9,6 +9,6 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.MeshToSolidCreatorNS
     /// </summary>
     public interface IMeshToSolidCreator
     {
-        IList <Solid> Create(Mesh mesh, bool isSingle);
+        IList <Solid> Create(Mesh mesh, bool isSingle = true);
     }
 }
