@@ -6,7 +6,6 @@ using System;
 namespace UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-
 /// <summary>
 /// Gives display names for filter window categories.
 /// </summary>

@@ -23,8 +23,6 @@ namespace UltimateTopographyEditTool.Entities.FacesAdderNS
 {
     using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
-
 	internal class FacesAdder : IFacesAdder
 	{
 		private readonly IFiltersFactory _filtersFactory;

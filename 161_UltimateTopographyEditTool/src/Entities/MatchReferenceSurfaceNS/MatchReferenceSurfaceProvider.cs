@@ -24,8 +24,6 @@ namespace UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS
 {
     using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
-
     internal class MatchReferenceSurfaceProvider : IMatchReferenceSurfaceProvider
     {
         

@@ -27,8 +27,6 @@ namespace UltimateTopographyEditTool.Entities.PointsAdderNS
 {
     using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
-
     class PointsAdder : IPointsAdder
     {
 

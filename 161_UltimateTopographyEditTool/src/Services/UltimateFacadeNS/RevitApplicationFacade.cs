@@ -75,7 +75,6 @@ using RestartType = UltimateTopographyEditTool.Common.EnumsNS.RestartType;
 namespace UltimateTopographyEditTool.Services.UltimateFacadeNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-
 /// <summary>
 /// Central coordinator that starts, restarts and tears down an editing session and registers
 /// application-wide services at launch and shutdown.

@@ -14,8 +14,6 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS
 {
     using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
-
     /// <summary>
     /// Lets the user pick a drawing by clicking temporary boxes, then maps the pick back to the
     /// drawing's reference.

@@ -23,9 +23,6 @@ using View = Autodesk.Revit.DB.View;
 namespace UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
-
-
 internal class CadSelector : ICadSelector
 {
     private readonly IFiltersFactory _filtersFactory;

@@ -8,7 +8,6 @@ using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Mis
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ElevationTypeElementsManagerNS;
 using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-
 /// <summary>
 /// Builds the elevation choices once per Init and serves that same list until Init is called again.
 /// </summary>

@@ -7,8 +7,6 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FinishWithoutInsertM
 {
     using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-
-
     /// <summary>
     /// Asks the user to confirm finishing without inserting; the wording depends on whether a point
     /// or a crease line was involved.

@@ -11,8 +11,6 @@ namespace UltimateTopographyEditTool.Entities.MatchReferenceIndividualNS.MatchRe
 {
     using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
-
     /// <summary>
     /// Returns the ids of terrain elements to work on, preferring the current selection over a new
     /// pick.

@@ -29,9 +29,6 @@ using UltimateTopographyEditTool.IoC;
 namespace UltimateTopographyEditTool.Entities.MatchReferenceIndividualNS.MatchReferenceSurfacePointsInserterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
-
-
 internal class MatchReferenceSurfacePointsInserter(
     ITopoElementMainFactory topoElementMainFactory,
     ITopoElementCreationFinaliser topoElementCreationFinaliser,

@@ -19,8 +19,6 @@ namespace UltimateTopographyEditTool.Entities.SplitLineNS.SplitLinePreviewManage
 {
     using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
-
     internal class SplitLinePreviewManager(IFiltersFactory filtersFactory, ITopoManager topoManager, IViewModelManager viewModelManager, ISplitLinePreviewCreatorEndByButton splitLinePreviewCreatorEndByButton, ICurrentState currentState, IFinishWithoutInsertMessage finishWithoutInsertMessage, ITemporaryPointsSelectionManager temporaryPointsSelectionManager) : ISplitLinePreviewManager
     {
         private readonly IFiltersFactory _filtersFactory = filtersFactory;

@@ -20,8 +20,6 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PathAnalyserNS
 {
     using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
-
 	internal partial class PathAnalyser : IPathAnalyser
 	{
 		private readonly ITopoPointsCollector _topoPointsCollector;

@@ -24,8 +24,6 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsAlignManagerNS
 {
     using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
-
     //основной класс создания выравнивания точек относительно указанных граней
     internal class PointsAlignManager : IPointsAlignManager
     {

@@ -26,8 +26,6 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsMoverNS
 {
     using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
-
     class PointsMover : IPointsMover
     {
         private readonly ITopoManager _topoManager;

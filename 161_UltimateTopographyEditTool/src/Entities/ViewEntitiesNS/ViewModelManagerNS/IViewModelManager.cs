@@ -11,8 +11,6 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 {
     using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
-
     /// <summary>
     /// Passes values between modes and their view models.
     /// </summary>

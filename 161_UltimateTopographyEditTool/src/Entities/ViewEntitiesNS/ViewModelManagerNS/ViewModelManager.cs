@@ -37,8 +37,6 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS
 {
     using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
-
     /// <summary>
     /// Holds the panels for every editing mode and works as the only gateway between commands and
     /// those panels. Commands never keep panel references; each call looks the panel up again by

@@ -6,7 +6,6 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.AddPoints;
 using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-
 /// <summary>
 /// Persists the add-points start settings, keeping both absolute and relative elevations so
 /// switching mode does not lose the other value.

@@ -6,7 +6,6 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.PointsSelection;
 using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-
 /// <summary>
 /// Persists the points-selection start settings on a DataStorage element found by its schema GUID,
 /// so each document keeps its own values.

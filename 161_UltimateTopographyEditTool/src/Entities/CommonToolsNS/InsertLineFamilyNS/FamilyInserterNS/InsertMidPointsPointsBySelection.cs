@@ -16,7 +16,6 @@ using UltimateTopographyEditTool.Properties;
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.FamilyInserterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-
 internal partial class InsertMidPointsPointsBySelection : IFamilyInserter
 {
     private readonly IFiltersFactory _filtersFactory;

@@ -9,7 +9,6 @@ using UltimateTopographyEditTool.IoC;
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.ExtrapolatePointsMessageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-
 internal class MatchReferenceSurfaceExtrapolationMessage
 {
     

@@ -8,7 +8,6 @@ using UltimateTopographyEditTool.IoC;
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.MessageAttemptToModifyToposolidSketchNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-
 /// <summary>
 /// Registers an error failure whose only offered resolution deletes a throwaway wall type created
 /// when the failure is posted.

@@ -7,7 +7,7 @@ using System;
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.NoPointsInReferenceSurfaceMessageNS
 {
     using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
- 
+
     /// <summary>
     /// Registers and posts the failure that says a reference surface has no points, with one
     /// definition per surface type.

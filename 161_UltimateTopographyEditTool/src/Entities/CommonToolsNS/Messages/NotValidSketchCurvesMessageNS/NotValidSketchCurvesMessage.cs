@@ -10,7 +10,6 @@ using Document = Autodesk.Revit.DB.Document;
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.NotValidSketchCurvesMessageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-
 /// <summary>
 /// Shows invalid sketch curves as temporary shapes in a failure message whose resolution deletes
 /// those shapes.

@@ -26,8 +26,6 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS
 {
     using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
-
     internal class SpecifySurfaceRegionBordersManager : ISpecifySurfaceRegionBordersManager
     {
         private readonly IFiltersFactory _filtersFactory;

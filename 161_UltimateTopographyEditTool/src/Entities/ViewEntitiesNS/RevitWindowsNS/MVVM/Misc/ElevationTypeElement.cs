@@ -8,9 +8,6 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM
     using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
     using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
-    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
-
     /// <summary>
     /// One entry in the elevation reference list, built either from a fixed reference type tied to
     /// the document or from a Level. Invalid entries are those whose base elevation could not be

@@ -21,8 +21,6 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
 {
     using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
-
     public partial class AddFacesUpView : UserControl
     {
         public AddFacesUpView()

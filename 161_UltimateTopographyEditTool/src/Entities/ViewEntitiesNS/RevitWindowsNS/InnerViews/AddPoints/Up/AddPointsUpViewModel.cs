@@ -17,9 +17,6 @@ using UltimateTopographyEditTool.Properties;
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.AddPoints.Up;
 using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
-
-
 internal class AddPointsUpViewModel : INotifyPropertyChanged
 {
     public event PropertyChangedEventHandler? PropertyChanged;

@@ -14,8 +14,6 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
 {
     using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
-
     /// <summary>
     /// View-model form the match ReferenceSurface Up choose window
     /// </summary>

@@ -19,8 +19,6 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
 {
     using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
-
     internal class SlopePathUpViewModel : INotifyPropertyChanged
     {
         private const double Step = 0.01;

@@ -15,8 +15,6 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
 {
     using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
-    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
-
     internal class SplitLineViewModel : System.ComponentModel.INotifyPropertyChanged
     {
         private double _relativeOffset;
