@@ -14,7 +14,7 @@ internal class HoleProfileGenerator : HoleOffsetter
 {
     private Document _document;
 
-    public IList<IHoleProfile> GenerateHoleProfiles(Document doc, CurveArray surroundingProfile, IList<CurveArray> innerProfiles, double unionSize)
+    public IList<IHoleProfile> Offset(Document doc, CurveArray surroundingProfile, IList<CurveArray> innerProfiles, double unionSize)
     {
         Initialise(doc);
 
@@ -26,7 +26,7 @@ internal class HoleProfileGenerator : HoleOffsetter
         // The outer and inner outlines are inflated together as closed polygons, so outlines
         // closer than twice unionSize merge into one loop; precision 2 keeps two decimal places
         // and the miter limit of 8 caps spike length at sharp corners.
-        List<CurveLoop> unverifiedUnion = Clipper.InflatePaths(new PathsD(paths), unionSize, JoinType.Miter, EndType.Polygon, 2d, 8)
+        List<CurveLoop> unverifiedUnion = Clipper.InflatePaths(new PathsD(paths), unionSize, Clipper2Lib.JoinType.Miter, EndType.Polygon, 2d, 8)
             .Cast<PathD>()
             .Select(InitialiseCurveLoop)
             .Where(c => c != null)
@@ -43,7 +43,7 @@ internal class HoleProfileGenerator : HoleOffsetter
     private bool IsValidUnion(List<CurveArray> profiles, IList<CurveLoop> unverifiedUnion, double unionSize)
     {
         List<CurveLoop> allProfiles = profiles.Select(GeometryHelpers.ToCurveLoop).ToList();
-        return IoCContainer.ResolveMain<ProfileValidator>().VerifyMany(_document, allProfiles, unverifiedUnion, unionSize);
+        return IoCContainer.ResolveMain<ProfileValidator>().IsVoidCutValid(_document, allProfiles, unverifiedUnion, unionSize);
     }
 
     private void Initialise(Document doc)
@@ -53,7 +53,7 @@ internal class HoleProfileGenerator : HoleOffsetter
 
     private IList<IHoleProfile> Initialise(IList<CurveLoop> curveLoops)
     {
-        return IoCContainer.ResolveMain<ProfileBuilderBase>().Initialise(_document, curveLoops);
+        return IoCContainer.ResolveMain<ProfileBuilderBase>().CreateProfiles(_document, curveLoops);
     }
 
     private IList<PathD> Initialise(IList<CurveArray> profiles)
@@ -89,7 +89,7 @@ internal class HoleProfileGenerator : HoleOffsetter
     private IList<CurveLoop> Initialise(List<CurveLoop> curveLoops)
     {
         ICurveSimplifier curveSimplifier = IoCContainer.ResolveMain<ICurveSimplifier>();
-        return curveLoops.Select(curveSimplifier.GetSimplifiedCurveLoop).ToList();
+        return curveLoops.Select(loop => CurveLoop.Create(curveSimplifier.Simplify(_document, loop.SelectMany(curve => Initialise(curve)).ToList()))).ToList();
     }
 
     private IList<XYZ> Initialise(Curve curve)

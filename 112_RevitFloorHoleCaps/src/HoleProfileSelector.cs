@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using NordeZa.InterfaceTools.HighlightTools;
+using static NordeZa.InterfaceTools.HighlightTools;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
@@ -200,7 +200,7 @@ internal sealed class HoleProfileSelector : IFloorHoleProfileSelector
     {
         try
         {
-            return uidoc.Selection.PickPoint(ObjectSnapTypes.None, multilang.TranslateRevitUI(MultiLangKey.FilterSelectHoleText));
+            return uidoc.Selection.PickPoint(ObjectSnapTypes.None, multilang.Translate2(MultiLangKey.FilterSelectHoleText));
         }
         catch (Autodesk.Revit.Exceptions.OperationCanceledException)
         {

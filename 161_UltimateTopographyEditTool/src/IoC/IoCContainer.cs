@@ -216,6 +216,8 @@ using UltimateTopographyEditTool.Entities.MatchReferenceIndividualNS.MatchRefere
 using UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS;
 using UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS.ReferenceSurfaceManagerNS;
 using UltimateTopographyEditTool.Entities.PointsAdderNS;
+using UltimateTopographyEditTool.Entities.PublicAlignerLoggerNS;
+using UltimateTopographyEditTool.Entities.PublicAlignerNS;
 using UltimateTopographyEditTool.Entities.PointsAdderNS.AddPointsPreviewManagerNS;
 using UltimateTopographyEditTool.Entities.PointsAdderNS.ImportListPointsAdderNS;
 using UltimateTopographyEditTool.Entities.SimplifyNS;
@@ -286,6 +288,21 @@ using UltimateTopographyEditTool.Tests.ResultsViewNS;
 using UltimateTopographyEditTool.Tests.TestManagerNS;
 namespace UltimateTopographyEditTool.IoC
 {
+    using UltimateTopographyEditTool.Services.UltimateFacadeNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS.ExporterFactoryNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.CurveIntersectorNS; // here, not above: other parts hold global types of the same names
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+    // The tool's own classes whose simple names other parts' global classes and namespaces hold too.
+    using CurveIntersector = UltimateTopographyEditTool.Entities.CommonToolsNS.CurveIntersectorNS.CurveIntersector;
+    using ExporterFactory = UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS.ExporterFactoryNS.ExporterFactory;
+    using IAddLineInitialSettingsManager = UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.AddLine.IAddLineInitialSettingsManager;
+    using KeyInterception = UltimateTopographyEditTool.Entities.CommonToolsNS.KeyInterceptionNS.KeyInterception;
+    using ReferenceComparer = UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS.ReferenceComparer;
+    using RevitApplicationFacade = UltimateTopographyEditTool.Services.UltimateFacadeNS.RevitApplicationFacade;
+    using TopoSimplifier = UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS.TopoSimplifier;
+
     /// <summary>
     /// Central registry for the editor's services. Every consumer reaches it through the static
     /// members, so there is exactly one Unity container per loaded add-in. Registrations made with
@@ -496,6 +513,8 @@ namespace UltimateTopographyEditTool.IoC
             _container.RegisterType<ICadVisibilityDefiner, CadVisibilityDefiner>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IToposolidMissedPointsAdder, ToposolidMissedPointsAdder>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IPublicAlignerFailureProcessor, PublicAlignerFailureProcessor>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IPublicAligner, PublicAligner>();
+            _container.RegisterType<IPublicAlignerLogger, PublicAlignerLogger>();
             _container.RegisterType<IPublicPointsAlignerMessage, PublicPointsAlignerMessage>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IExcavationCopier, ExcavationCopier>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IAlignmentPointsExtractor, AlignmentPointsExtractor>(new ContainerControlledLifetimeManager());
@@ -619,7 +638,7 @@ namespace UltimateTopographyEditTool.IoC
             // Shared, so curves stored by one step stay available to later steps.
             _container.RegisterType<ICurvesStorage,CurvesStorage>(new ContainerControlledLifetimeManager());
             _container.RegisterType<ITopographyTopFacesDefiner, TopographyTopFacesDefiner>();
-            _container.RegisterType<IShortcutManager, ShortcutManager>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IShortcutManager, UltimateTopographyEditTool.Entities.CommonToolsNS.ShortcutManagerNS.ShortcutManager>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IEditTypePostMaster, EditTypePostMaster>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IToposolidFinishPreparer, ToposolidFinishPreparer>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMainPropertiesProvider, MainPropertiesProvider>(new ContainerControlledLifetimeManager());
@@ -719,7 +738,7 @@ namespace UltimateTopographyEditTool.IoC
             _container.RegisterType<IMeshToSolidCreator, MeshToSolidCreator>(new ContainerControlledLifetimeManager());
             _container.RegisterType<ITopoSimplifier, TopoSimplifier>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IWindowLocationProvider, WindowLocationProvider>();
-            _container.RegisterType<IViewNavigator, ViewNavigator>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IViewNavigator, UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS.ViewNavigator>(new ContainerControlledLifetimeManager());
             // The undo and redo manager is shared and implemented by QuickUndoRedoManager. The
             // static UndoRedoManager property depends on this mapping.
             _container.RegisterType<IUndoRedoManager, QuickUndoRedoManager>(new ContainerControlledLifetimeManager());

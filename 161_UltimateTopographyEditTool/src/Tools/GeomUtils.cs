@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using RTree;
+using Rectangle = RTree.Rectangle;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +11,7 @@ namespace UltimateTopographyEditTool.Tools;
 
 public static class GeomUtils
 {
-    public static IList<IList<Curve>> OrderCurves2(IList<Curve> iniCurves)
+    public static IList<IList<Curve>> OrderCurves2(this IList<Curve> iniCurves)
     {
         // A single curve returns no chains at all, not one chain of one curve.
         if (iniCurves.Count < 2)
@@ -161,7 +162,7 @@ public static class GeomUtils
     /// Расчитывает находится ли точка внутри границ криваых
     /// </remarks>
     public static bool IsPointInsideBoundaries(
-        XYZ point,
+        this XYZ point,
         RTree<Curve> curvesTree,
         int count = 11)
     {
@@ -248,7 +249,7 @@ public static class GeomUtils
     private static double GetLength<T>(RTree<T> tree, XYZ envPoint)
     {
         var bounds = tree.getBounds();
-        dimension? dim = bounds.get(0);
+        var dim = bounds.get(0);
         var xLength = (float)(dim.Value.max - dim.Value.min + 0.0001f);
         dim = bounds.get(1);
         var yLength = (float)(dim.Value.max - dim.Value.min + 0.0001f);
@@ -279,7 +280,7 @@ public static class GeomUtils
     /// <summary>
     /// Set elevation
     /// </summary>
-    public static XYZ SetElevation(XYZ point, double elevation = 0)
+    public static XYZ SetElevation(this XYZ point, double elevation = 0)
     {
         return new XYZ(point.X, point.Y, elevation);
     }
@@ -334,12 +335,12 @@ public static class GeomUtils
         return sum < 0;
     }
 
-    public static Curve? FlatCurve(Curve curve)
+    public static Curve? FlatCurve(this Curve curve)
     {
         var points = curve.Tessellate().ToList();
         // Distinctness is tested on the raw tessellation, but the flat curve uses every original
         // point.
-        var newPoints = points.InitialiseAndDistinct(0.0001, true);
+        var newPoints = IoCContainer.RTreeXYZComparer.InitialiseAndDistinct(points, 0.0001, true);
         if (newPoints.Count < 2)
         {
             return null;
@@ -401,5 +402,50 @@ public static class GeomUtils
             .Cast<CurveElement>()
             .Where(x => x.get_Parameter(BuiltInParameter.ALL_MODEL_MODEL_NAME) is not null)
             .ToList();
+    }
+
+    /// <summary>
+    /// The triangle of the meshes that the ray from origin along direction meets first, as a
+    /// one-triangle mesh; null when the ray misses them all.
+    /// </summary>
+    public static Mesh GetTriangleMeshUnder(IList<Mesh> meshes, XYZ origin, XYZ direction)
+    {
+        var hit = meshes
+            .Where(x => x is not null)
+            .SelectMany(m => Enumerable.Range(0, m.NumTriangles).Select(m.get_Triangle))
+            .Select(t => (Triangle: t, Distance: RayDistance(origin, direction, t)))
+            .Where(x => x.Distance >= 0)
+            .OrderBy(x => x.Distance)
+            .Select(x => x.Triangle)
+            .FirstOrDefault();
+        if (hit is null) return null;
+
+        using var builder = new TessellatedShapeBuilder();
+        builder.OpenConnectedFaceSet(false);
+        builder.AddFace(new TessellatedFace(Enumerable.Range(0, 3).Select(hit.get_Vertex).ToList(), ElementId.InvalidElementId));
+        builder.CloseConnectedFaceSet();
+        builder.Target = TessellatedShapeBuilderTarget.Mesh;
+        builder.Fallback = TessellatedShapeBuilderFallback.Mesh;
+        builder.Build();
+        return builder.GetBuildResult().GetGeometricalObjects().FirstOrDefault() as Mesh;
+    }
+
+    /// <summary>
+    /// Distance along the ray to the triangle (Moller-Trumbore), or -1 when it misses.
+    /// </summary>
+    private static double RayDistance(XYZ origin, XYZ direction, MeshTriangle triangle)
+    {
+        XYZ a = triangle.get_Vertex(0), b = triangle.get_Vertex(1), c = triangle.get_Vertex(2);
+        XYZ ab = b - a, ac = c - a;
+        var p = direction.CrossProduct(ac);
+        var det = ab.DotProduct(p);
+        if (Math.Abs(det) < 1e-12) return -1;
+        var t0 = origin - a;
+        var u = t0.DotProduct(p) / det;
+        if (u < 0 || u > 1) return -1;
+        var q = t0.CrossProduct(ab);
+        var v = direction.DotProduct(q) / det;
+        if (v < 0 || u + v > 1) return -1;
+        return ac.DotProduct(q) / det;
     }
 }

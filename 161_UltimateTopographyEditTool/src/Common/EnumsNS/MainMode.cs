@@ -23,6 +23,28 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         ChangeTopoElementType = 12,
         SplitLine = 13,
         Simplify = 14,
-        ResetSketch = 15
+        ResetSketch = 15,
+        // The states the tool's loops and windows set between the modes above.
+        RestartWithRooms = 16,
+        Deactivated = 17,
+        PickRectangle = 18,
+        Repeating = 19,
+        SpecifyRegion = 20,
+        ChooseElement = 21,
+        EditElement = 22,
+        ExitTool = 23,
+        Preview = 24,
+        None = 25,
+        // Named by the callers; the enum lacked them.
+        Edit = 26,
+        EditFormations = 27,
+        EditMainMode = 28,
+        EditTopo = 29,
+        GenerateContour = 30,
+        InternalSketch = 31,
+        PlanarRegion = 32,
+        PostMasterMode = 33,
+        SlopeArrow = 34,
+        SurfaceMDS = 35
     }
 }

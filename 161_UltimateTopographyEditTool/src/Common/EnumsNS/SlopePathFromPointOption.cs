@@ -6,6 +6,10 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum SlopePathFromPointOption
     {
         FixEndElevation = 0,
-        FixSlope = 1
+        FixSlope = 1,
+        // Named by the callers; the enum lacked them.
+        PointsArray = 2,
+        EndElevation = 3,
+        Slope = 4
     }
 }

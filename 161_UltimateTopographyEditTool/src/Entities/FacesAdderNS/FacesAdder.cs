@@ -21,6 +21,8 @@ using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.Entities.FacesAdderNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
 	internal class FacesAdder : IFacesAdder
 	{
 		private readonly IFiltersFactory _filtersFactory;
@@ -67,7 +69,7 @@ namespace UltimateTopographyEditTool.Entities.FacesAdderNS
 		/// <summary>
 		/// Both flags are always false when the loop ends.
 		/// </summary>
-		public (bool node_AddfacesExp_jsonConvert, bool SKAddFacesClick) Start(UIApplication uiApp)
+		public (bool success, bool create) Start(UIApplication uiApp)
 		{
 			InitIniState(uiApp);
 			return StartSelectionLoop();

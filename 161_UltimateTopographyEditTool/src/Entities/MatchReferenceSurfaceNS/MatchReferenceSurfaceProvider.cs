@@ -22,6 +22,8 @@ using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     internal class MatchReferenceSurfaceProvider : IMatchReferenceSurfaceProvider
     {
         
@@ -331,7 +333,7 @@ namespace UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS
                 // Any other cancellation returns to the main mode, and returning true ends the
                 // selection loop.
                 _currentState.PostAction = PostAction.ReturnToMain;
-                _currentState.MainMode = MainMode.Main;
+                _currentState.MainMode = MainMode.Start;
                 isInsert = true;
             }
 

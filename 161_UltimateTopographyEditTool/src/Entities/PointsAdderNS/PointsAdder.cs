@@ -25,6 +25,8 @@ using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.Entities.PointsAdderNS
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     class PointsAdder : IPointsAdder
     {
 
@@ -88,7 +90,7 @@ namespace UltimateTopographyEditTool.Entities.PointsAdderNS
         /// Returns whether the model was modified and whether the exit came from this tool's Esc.
         /// The first value is always true here.
         /// </summary>
-        public (bool IsModelModified, bool isExitByEsc) Start(UIApplication uiApp)
+        public (bool success, bool create) Start(UIApplication uiApp)
         {
             InitIniState(uiApp);
             var result = StartLoop();
@@ -406,7 +408,7 @@ namespace UltimateTopographyEditTool.Entities.PointsAdderNS
 
             // In relative mode the elevation is an offset from the picked Z: elevation 2 on a pick
             // at Z 10 gives 12. In any other mode Z is the elevation itself, here 2.
-            var newZ = _viewModelManager.GetAddPointsMode().Equals(ElevationType.relative) ? elevation.Value + point.Z : elevation.Value;
+            var newZ = _viewModelManager.GetAddPointsMode().Equals(ElevationType.Relative) ? elevation.Value + point.Z : elevation.Value;
 
             return new XYZ(point.X, point.Y, newZ);
 

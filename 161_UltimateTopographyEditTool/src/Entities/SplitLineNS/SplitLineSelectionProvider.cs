@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Common.LogHelpersClasses;
-using UltimateTopographyEditTool.Common.UserInputResultsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CurrentStateNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS;
@@ -13,8 +11,6 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.UndoRedoManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
 using UltimateTopographyEditTool.Entities.SplitLineNS.SplitLinePreviewManagerNS;
 using UltimateTopographyEditTool.IoC;
-using UltimateTopographyEditTool.SelectPoints;
-using UltimateTopographyEditTool.WinFormUI.Views;
 
 namespace UltimateTopographyEditTool.Entities.SplitLineNS
 {
@@ -157,7 +153,7 @@ namespace UltimateTopographyEditTool.Entities.SplitLineNS
     {
       // Undo and redo drop back to the default mode and point picking, leaving the split line
       // preview on the next pass.
-      this._currentState.MainMode = MainMode.Default;
+      this._currentState.MainMode = MainMode.Start;
       IoCContainer.CurrentState.PostAction = PostAction.PickPointStart;
       this._undoRedoManager.UndoLast();
       return false;
@@ -165,7 +161,7 @@ namespace UltimateTopographyEditTool.Entities.SplitLineNS
 
     private bool Redo()
     {
-      this._currentState.MainMode = MainMode.Default;
+      this._currentState.MainMode = MainMode.Start;
       IoCContainer.CurrentState.PostAction = PostAction.PickPointStart;
       this._undoRedoManager.RedoLast();
       return false;

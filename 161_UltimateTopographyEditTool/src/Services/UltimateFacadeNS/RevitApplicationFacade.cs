@@ -10,7 +10,6 @@ using UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS;
 using UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS.CadElementsManagerNS;
 using UltimateTopographyEditTool.Entities.AddLinesNS.HighlightElementFactoryNS;
 using UltimateTopographyEditTool.Common;
-using UltimateTopographyEditTool.Entities.AddLinesNS.LineSelectorNS.LineSelectionDTONS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CadVisibilityDefinerNS.ImportInstanceAnalyserNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CurrentStateNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.DialogBoxesSupressorNS;
@@ -39,14 +38,11 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ProjectToleranceNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ScreenManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ShortcutManagerNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.ShortcutManagerNS.ShortcutNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SynchronisationManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryGraphicImagesManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointIdsStorageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsSelectionManagerNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.ThinLinesNS;
-using UltimateTopographyEditTool.Entities.StartModeNS.CreateMovePointsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointsCollectorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSelectorNS;
@@ -62,9 +58,7 @@ using UltimateTopographyEditTool.Entities.LoggerNS;
 using UltimateTopographyEditTool.Entities.MainPropertiesNS.EditTypePostMasterNS;
 using UltimateTopographyEditTool.Entities.MainPropertiesNS.PropertiesManagerNS;
 using UltimateTopographyEditTool.Entities.MainSelectionProviderNS;
-using UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS.PointsSelectionFilterEventSubscriberNS;
 using UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS.ReferenceSurfaceManagerNS;
-using UltimateTopographyEditTool.Entities.SketchManagerNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Hooks.HooksOrganiserNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.RegistryManagerNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.SoundsManagerNS;
@@ -75,11 +69,11 @@ using UltimateTopographyEditTool.Entities.ViewEntitiesNS.MainViewModelManagerNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewModelManagerNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.ViewSetterNS;
-using UltimateTopographyEditTool.Services.LicenseManager;
 using UltimateTopographyEditTool.Startup;
 using RestartType = UltimateTopographyEditTool.Common.EnumsNS.RestartType;
 
 namespace UltimateTopographyEditTool.Services.UltimateFacadeNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
 /// <summary>
 /// Central coordinator that starts, restarts and tears down an editing session and registers

@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using RevitFloorHoleCaps.Entities.ExtensibleStorage.SettingsStorage;
 using RevitFloorHoleCaps.Entities.Holes;
 using RevitFloorHoleCaps.Entities.Interface.View;
+using RevitFloorHoleCaps.Utils.Extensions;
 
 namespace RevitFloorHoleCaps.Entities.Interface
 {

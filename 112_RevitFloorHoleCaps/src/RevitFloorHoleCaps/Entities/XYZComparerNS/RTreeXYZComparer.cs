@@ -38,8 +38,8 @@ namespace RevitFloorHoleCaps.Entities.XYZComparerNS
         bool Distance(XYZ p1, XYZ p2, bool isFlat, double tolerance)
         {
             // With isFlat, Z is ignored, so points stacked vertically count as duplicates.
-            var p11 = isFlat ? p1.SetElevation(0) : p1;
-            var p21 = isFlat ? p2.SetElevation(0) : p2;
+            var p11 = isFlat ? GeomUtils.SetElevation(p1, 0) : p1;
+            var p21 = isFlat ? GeomUtils.SetElevation(p2, 0) : p2;
             return p11.DistanceTo(p21) < tolerance;
         }
         public XYZ Nearest(XYZ point, double tolerance)
@@ -58,9 +58,9 @@ namespace RevitFloorHoleCaps.Entities.XYZComparerNS
         /// The tree stores floats, so coordinates lose precision; in flat mode every box spans Z 0
         /// to 1, so all boxes overlap in Z.
         /// </summary>
-        private Rectangle ConstructRect(XYZ p, double tolerance)
+        private RTree.Rectangle ConstructRect(XYZ p, double tolerance)
         {
-            return new Rectangle((float)(p.X - tolerance), (float)(p.Y - tolerance),
+            return new RTree.Rectangle((float)(p.X - tolerance), (float)(p.Y - tolerance),
                 (float)(p.X + tolerance), (float)(p.Y + tolerance),
                 isFlat ? 0 : (float)(p.Z - tolerance),
                 isFlat ? 1 : (float)(p.Z + tolerance));

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
@@ -9,6 +12,8 @@ using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Lets the user pick a drawing by clicking temporary boxes, then maps the pick back to the
     /// drawing's reference.

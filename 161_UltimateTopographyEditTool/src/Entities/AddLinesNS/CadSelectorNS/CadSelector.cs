@@ -9,11 +9,8 @@ using System.Windows.Interop;
 using Autodesk.Revit.UI;
 using Document = Autodesk.Revit.DB.Document;
 using Element = Autodesk.Revit.DB.Element;
-using UltimateTopographyEditTool.Entities.AddLinesNS.CalculatorNS;
-using UltimateTopographyEditTool.Entities.AddLinesNS.RoofManageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.SchemaStorageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
 using UltimateTopographyEditTool.IoC;
 using Line = Autodesk.Revit.DB.Line;
@@ -24,6 +21,7 @@ using View = Autodesk.Revit.DB.View;
 
 
 namespace UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
 internal class CadSelector : ICadSelector
 {

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using RentaVex;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common;
@@ -127,7 +130,7 @@ internal class CurveTessellator(IInsertMidPointsLinesIntersector intersector, IR
             xyzs = iniPoints.Select(transform.Inverse.OfPoint).ToList();
 
             var rentaVex = new RentaVex.RentaVex();
-            var curveLoop = rentaVex.ToCurveLoop(xyzs);
+            var curveLoop = rentaVex.ToCurveLoop(xyzs, false);
 
             result = curveLoop.SelectMany(s => s.Tessellate()).Select(transform.OfPoint).ToList();
 

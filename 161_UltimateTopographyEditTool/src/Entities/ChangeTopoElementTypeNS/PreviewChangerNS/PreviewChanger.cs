@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Common.DTO.TopoElementNS;
-using UltimateTopographyEditTool.Common.InterpolationDataNS.Extrapolator;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.FailureProssorFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.PreviewChangingFailedMessageNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.MainViewModelManagerNS;
@@ -112,7 +111,7 @@ namespace UltimateTopographyEditTool.Entities.ChangeTopoElementTypeNS.PreviewCha
         /// </summary>
         private void SetPreviousType(TopoElemType newType, bool postMessage)
         {
-            var previousType = newType.Equals(TopoElemType.TinManual) ? TopoElemType.TopoSolid : TopoElemType.TinManual;
+            var previousType = newType.Equals(TopoElemType.TinManual) ? TopoElemType.Toposolid : TopoElemType.TinManual;
             _mainViewModelManager.SetCurrentTopoElementType(previousType);
 
             if (postMessage)

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.ElevationTypeElementsManagerNS.ElevationTypeElementsManagerInterfaceNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ElevationTypeElementsManagerNS;
+using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
 
 /// <summary>
 /// Builds the elevation choices once per Init and serves that same list until Init is called again.

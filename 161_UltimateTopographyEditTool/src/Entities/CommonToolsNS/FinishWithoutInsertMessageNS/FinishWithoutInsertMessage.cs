@@ -5,7 +5,7 @@ using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FinishWithoutInsertMessageNS
 {
-
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
     /// <summary>
     /// Asks the user to confirm finishing without inserting; the wording depends on whether a point

@@ -3,6 +3,8 @@ using System;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.UnitsConverter
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // the tool's unit types: other parts hold a global InternalUnitType
+
    internal class UnitsConverter : IUnitsConverter
    {
       private Units _units;
@@ -31,6 +33,10 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.UnitsConverter
          var specTypeId = ConvertInternalUnitTypeToSpecTypeId(internalUnitType);
          return Format(value, specTypeId);
       }
+
+      public string Format(double value) => Format(value, InternalUnitType.Length);
+
+      public bool Parse(string text, out double value) => Parse(text, InternalUnitType.Length, out value);
 
       public bool Parse(string text, InternalUnitType internalUnitType, out double value)
       {

@@ -1,8 +1,8 @@
+using UltimateTopographyEditTool.Consts.Numbers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.UndoRedoManagerNS;
 using UltimateTopographyEditTool.Entities.UpdatersNS;
-using UltimateTopographyEditTool.Consts.Numbers;
 using UltimateTopographyEditTool.Common.EnumsNS;
 
 namespace UltimateTopographyEditTool.Entities.EditSketchNS.AfterNewCreationReturnEventNS

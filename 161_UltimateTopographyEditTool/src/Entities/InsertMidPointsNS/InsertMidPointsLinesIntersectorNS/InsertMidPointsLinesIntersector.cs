@@ -5,10 +5,8 @@ using Autodesk.Revit.DB.Structure ;
 using RTree ;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory ;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS ;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.RelativeZManagerNS ;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoManagerNS ;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS ;
-using UltimateTopographyEditTool.Entities.DataCorrectorNS ;
 using UltimateTopographyEditTool.Tools ;
 
 namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsLinesIntersectorNS
@@ -67,7 +65,7 @@ namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsL
 				if ( !comparisonResult.Equals( SetComparisonResult.Overlap ) ) continue ;
 				if ( results is null ) continue ;
 
-				for ( int i = 0 ; i < results.Size ; i+=2 ) {
+				for ( int i = 0 ; i < results.Size ; i++ ) {
 					var intersectionPoint = results[i].XYZPoint ;
 
 					// Projecting the crossing back onto the flattened line gives its raw parameter

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 #region Namespaces
 
 using Autodesk.Revit.DB;
@@ -24,6 +27,7 @@ using UltimateTopographyEditTool.IoC;
 #endregion
 
 namespace UltimateTopographyEditTool.Entities.MatchReferenceIndividualNS.MatchReferenceSurfacePointsInserterNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
 internal class MatchReferenceSurfacePointsInserter(
     ITopoElementMainFactory topoElementMainFactory,

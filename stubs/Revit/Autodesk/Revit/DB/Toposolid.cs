@@ -6,6 +6,20 @@ namespace Autodesk.Revit.DB
 {
     public class Toposolid : HostObject
     {
+        private readonly List<ElementId> _excavatedBy = new List<ElementId>();
+
+        /// <summary>An element cuts a toposolid once: a solid-bearing element other than itself that does not cut it yet.</summary>
+        public bool CanBeExcavatedBy(ElementId elementId) => elementId != Id && !_excavatedBy.Contains(elementId) && Document?.GetElement(elementId) != null;
+
+        public void ExcavateBy(ElementId elementId)
+        {
+            if (!CanBeExcavatedBy(elementId)) throw new Autodesk.Revit.Exceptions.ArgumentException("The element can not excavate this toposolid.");
+            _excavatedBy.Add(elementId);
+        }
+
+        public IList<ToposolidIntersectingElementData> GetIntersectingElementData() =>
+            _excavatedBy.Select(id => new ToposolidIntersectingElementData(id, IntersectionType.ExcavatedBy)).ToList();
+
         private Toposolid(IList<CurveLoop> loops)
         {
             Profile = loops.ToList();
@@ -62,6 +76,22 @@ namespace Autodesk.Revit.DB
             Create(document, (document.GetElement(topoSurfaceId) as Architecture.TopographySurface)?.GetPoints() ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not a topography surface."), topoTypeId, levelId);
 
         public SlabShapeEditor GetSlabShapeEditor() => GetSlabShapeEditorOfHost();
+
+        /// <summary>The toposolids divided from this one.</summary>
+        public IList<ElementId> GetSubDivisionIds() =>
+            Document.Elements.OfType<Toposolid>().Where(t => t.HostTopoId == Id).Select(t => t.Id).ToList();
+
+        /// <summary>Takes off the given percentage of the drawn shape points, those nearest the average elevation (the least marked) first.</summary>
+        public void Simplify(double percentage)
+        {
+            var editor = GetSlabShapeEditor();
+            var drawn = editor.SlabShapeVertices.Cast<SlabShapeVertex>().Where(v => v.VertexType == SlabShapeVertexType.Interior).ToList();
+            if (drawn.Count == 0)
+                return;
+            var average = drawn.Average(v => v.Position.Z);
+            foreach (var vertex in drawn.OrderBy(v => System.Math.Abs(v.Position.Z - average)).Take((int)(drawn.Count * percentage / 100)).ToList())
+                editor.DeletePoint(vertex);
+        }
 
         /// <summary>The toposolid this one was divided from, or none.</summary>
         public ElementId HostTopoId { get; set; } = ElementId.InvalidElementId;

@@ -50,7 +50,7 @@ namespace RevitFloorHoleCaps.Entities.Holes.Profiles
         private void ShowError()
         {
             var localizationProvider = IoCContainer.ResolveMain<ITextTranslator>();
-            var failingMessage = localizationProvider.GetValue(MultiLangKey.FailingMessage);
+            var failingMessage = localizationProvider.Translate2(MultiLangKey.FailingMessage);
 
             new TaskDialog(Tag.Doing_a_little___)
             {

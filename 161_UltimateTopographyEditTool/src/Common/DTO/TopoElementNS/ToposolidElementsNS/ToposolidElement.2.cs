@@ -1,12 +1,11 @@
+using UltimateTopographyEditTool.Common.Values;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ConvexHullNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.FailurePostProcessorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.ToposolidFailurePreProcessorNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.MiscNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.OverrideSettingsManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsComparerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ReferenceToposolidCreatorNS;

@@ -1,15 +1,15 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.IFC;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.NativeWrappersNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsComparerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS.SketchManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
-using UltimateTopographyEditTool.Entities.Factories.UIFactoryNS;
-using UltimateTopographyEditTool.Entities.NativeHostsNS.NativeHostsFactoryNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsAlignManagerNS.PointsAlignerNS;
 using UltimateTopographyEditTool.Tools;
 
@@ -58,6 +58,21 @@ internal partial class ToposolidElement : ITopoElement
         t.Start("Delete topo element");
         Document.Delete(_topoSolid.Id);
         t.Commit();
+    }
+
+    /// <summary>
+    /// Deletes the element; inside a caller's open transaction the deletion joins it.
+    /// </summary>
+    private void DeleteById(ElementId id)
+    {
+        using Transaction t = new Transaction(Document);
+        SetFailurePreprocessorForTransaction(t);
+        var needCommit = !Document.IsModifiable;
+        if (needCommit)
+            t.Start("Delete topo element");
+        Document.Delete(id);
+        if (needCommit)
+            t.Commit();
     }
 
     private bool IsCurveLoopValid(CurveLoop curveLoop) 
@@ -166,6 +181,25 @@ internal partial class ToposolidElement : ITopoElement
         return topoPoints.Select(s => (s, s.XYZPoint))
             .Where(x => IsType(x.XYZPoint, types))
             .Select(s => s.s).ToList();
+    }
+
+    public bool IsBoundaryPoint(XYZ point)
+    {
+        if (!IsElemValid()) return false;
+        using SlabShapeEditor slabShapeEditor = InitPointsTree();
+        return IsType(point, new List<SlabShapeVertexType> { SlabShapeVertexType.Corner, SlabShapeVertexType.Edge });
+    }
+
+    public Mesh GetTriangleMeshUnder(XYZ origin, XYZ direction)
+    {
+        return GeomUtils.GetTriangleMeshUnder(GetTopMeshes(), origin, direction);
+    }
+
+    /// <summary>
+    /// The host draws the toposolid itself; there is no preview data to push.
+    /// </summary>
+    public void UpdateVisualisationData()
+    {
     }
 
     public double GetMinDistanceBetweenPoints() 

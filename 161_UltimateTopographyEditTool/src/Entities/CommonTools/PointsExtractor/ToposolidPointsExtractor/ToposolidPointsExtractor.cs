@@ -3,17 +3,18 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using RTree;
 using UltimateTopographyEditTool.Tools;
-using UltimateTopographyEditTool.Entities.CommonTools.ConvexHull;
-using UltimateTopographyEditTool.Entities.CommonTools.Messages.ToposolidNewPointsWillBeAddedMessage;
-using UltimateTopographyEditTool.Entities.CommonTools.PointsComparer;
-using UltimateTopographyEditTool.Entities.CommonTools.RectangleCreator;
-using UltimateTopographyEditTool.Entities.CommonTools.XYZComparer;
-using UltimateTopographyEditTool.Entities.Storages.CoordinateSystemStorage;
-using UltimateTopographyEditTool.Entities.Storages.ExternalPointsStorage;
-using UltimateTopographyEditTool.Entities.CommonTools.BorderEdgeAnalyser;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.ConvexHullNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.ToposolidNewPointsWillBeAddedMessageNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsComparerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.CoordinateSystemStorageNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.ExternalPointsStorageNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.BorderEdgeAnalyserNS;
 using XYZ = Autodesk.Revit.DB.XYZ;
+using Rectangle = RTree.Rectangle;
 
-namespace UltimateTopographyEditTool.Entities.CommonTools.PointsExtractor.ToposolidPointsExtractor
+namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsExtractorNS.ToposolidPointsExtractorNS
 {
     internal class ToposolidPointsExtractor : IToposolidPointsExtractor, IPointsExtractor
     {
@@ -63,7 +64,7 @@ namespace UltimateTopographyEditTool.Entities.CommonTools.PointsExtractor.Toposo
 
             // Stored form points are dropped from the vertex and outside points, compared in plan
             // only, so a form point at another elevation still counts as a match.
-            var missedPoints = _pointsComparer.GetMissed(formPoints, allPoints, ignoreElevation: true, _shortCurveTolerance);
+            var missedPoints = _pointsComparer.GetMissed(formPoints, allPoints, isFLat: true, _shortCurveTolerance);
 
             // Border samples are taken only where they fall outside the hull of the points
             // gathered so far, so the sketch adds points without doubling the existing interior.
@@ -71,7 +72,7 @@ namespace UltimateTopographyEditTool.Entities.CommonTools.PointsExtractor.Toposo
 
             // Sketch points get the same form-point filter as the other points, since they come
             // from a separate source.
-            var missedPoints2 = _pointsComparer.GetMissed(formPoints, pointsFromSketch, ignoreElevation: true, _shortCurveTolerance);
+            var missedPoints2 = _pointsComparer.GetMissed(formPoints, pointsFromSketch, isFLat: true, _shortCurveTolerance);
 
             // Both sets already exclude form points, so only near-duplicates across them, within
             // the short curve tolerance, remain to be merged here.
@@ -200,7 +201,7 @@ namespace UltimateTopographyEditTool.Entities.CommonTools.PointsExtractor.Toposo
         {
             var formPoints = GetFormPoints(toposolid, sketchCoordinationSystem);
 
-            return _pointsComparer.GetMissed(formPoints, allPoints, ignoreElevation: true, _shortCurveTolerance);
+            return _pointsComparer.GetMissed(formPoints, allPoints, isFLat: true, _shortCurveTolerance);
         }
 
         public IList<XYZ> GetReferenceSurfacePointsForCreateNew(Element element)
@@ -332,7 +333,7 @@ namespace UltimateTopographyEditTool.Entities.CommonTools.PointsExtractor.Toposo
             var points = curves.SelectMany(GetPointsFromCurve).ToList();
             // Curves that meet share end points, so the merged samples are de-duplicated within
             // the short curve tolerance.
-            return _rTreeXyzComparer.InitialiseAndDistinct(points, shortCurveTolerance: _shortCurveTolerance).ToList();
+            return _rTreeXyzComparer.InitialiseAndDistinct(points, tolerance: _shortCurveTolerance).ToList();
         }
 
         private IList<XYZ> GetPointsFromCurve(Curve curve)

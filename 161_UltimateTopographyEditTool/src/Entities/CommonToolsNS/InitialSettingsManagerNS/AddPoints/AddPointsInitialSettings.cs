@@ -1,10 +1,9 @@
-using UltimateTopographyEditTool.Common.CoordinatesManager;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Entities.TopoPoints;
-using UltimateTopographyEditTool.Common.CoordinatesManager;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.AddPoints
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Immutable snapshot of the add-points tool options; values are fixed at construction.
     /// </summary>

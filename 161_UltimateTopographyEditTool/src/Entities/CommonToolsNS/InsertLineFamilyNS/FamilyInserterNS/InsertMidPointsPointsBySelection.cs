@@ -11,11 +11,10 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
 using UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsSelectionPreviewCreatorNS;
 using UltimateTopographyEditTool.IoC;
-using UltimateTopographyEditTool.Language;
 using UltimateTopographyEditTool.Properties;
-using UltimateTopographyEditTool.Resources;
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.FamilyInserterNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
 
 internal partial class InsertMidPointsPointsBySelection : IFamilyInserter
 {

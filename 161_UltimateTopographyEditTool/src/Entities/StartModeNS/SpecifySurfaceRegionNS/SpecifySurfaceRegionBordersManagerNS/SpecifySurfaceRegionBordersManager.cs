@@ -18,13 +18,14 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointsCollectorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointIdsStorageNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.CommonProcesses.FilterPointProcessNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryGraphicImagesManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 
 namespace UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS.SpecifySurfaceRegionBordersManagerNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     internal class SpecifySurfaceRegionBordersManager : ISpecifySurfaceRegionBordersManager
     {
         private readonly IFiltersFactory _filtersFactory;

@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 using UltimateTopographyEditTool.Entities.MainPropertiesNS;
-using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS.ImageConverter;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS.ViewEntities;
 using UltimateTopographyEditTool.IoC;
 using ElementType = Autodesk.Revit.DB.ElementType;
@@ -16,6 +15,8 @@ using UnitUtils = Autodesk.Revit.DB.UnitUtils;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS
 {
+    using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS; // here, not above: other parts hold global types of the same names
+
     internal class ToposolidProperties : INotifyPropertyChanged
     {
         private readonly ToposolidPropertiesBase _toposolidPropertiesBase;
@@ -228,7 +229,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
                     bitmapResource = eltypeSimillar.GetPreviewImage(size);
 
                     if (bitmapResource != null)
-                        envType.Picture = ImageConverter.ImageConverter.ImageConverterFromResource(bitmapResource);
+                        envType.Picture = SetProjectBasePoint.Common.Converters.ImageConverterFromResource(bitmapResource);
 
                     envType.FamilyName = eltypeSimillar.FamilyName;
 

@@ -12,12 +12,15 @@ using UltimateTopographyEditTool.Common.DTO;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManagerNS.FromFace;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
-using UltimateTopographyEditTool.IoC.IoCContainer;
+using UltimateTopographyEditTool.IoC;
+using static UltimateTopographyEditTool.IoC.IoCContainer;
 using UltimateTopographyEditTool.Properties;
 using UserControl=System.Windows.Controls.UserControl;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.AddFaces.Up
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     public partial class AddFacesUpView : UserControl
     {
         public AddFacesUpView()
@@ -45,6 +48,11 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
+
+        // A density this near a slider stop snaps onto it; changes under the compare tolerance are
+        // the same value posted again.
+        private const double RoundingTolerance = 0.01;
+        private const double CompareTolerance = 1e-9;
 
         /// <summary>
         /// Slider stops for Density; a value within RoundingTolerance of one of these snaps exactly

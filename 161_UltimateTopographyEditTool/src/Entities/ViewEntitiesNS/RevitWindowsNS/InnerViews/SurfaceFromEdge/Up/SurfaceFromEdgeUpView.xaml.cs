@@ -13,6 +13,8 @@ using UltimateTopographyEditTool.IoC;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.SurfaceFromEdge.Up
 {
+    using UltimateTopographyEditTool.Common.EnumsNS; // here, not above: other parts hold global types of the same names
+
     /// <summary>
     /// Interaction logic for SurfaceFromEdgeUpView.xaml
     /// </summary>
@@ -98,8 +100,8 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
                 this.OnPropertyChanged("Option");
             }
         }
-        private Autodesk.Revit.DB.Visibility _relativeElevationVisibility;
-        public Autodesk.Revit.DB.Visibility RelativeElevationVisibility
+        private System.Windows.Visibility _relativeElevationVisibility;
+        public System.Windows.Visibility RelativeElevationVisibility
         {
             get
             {

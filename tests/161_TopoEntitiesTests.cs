@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using System.Windows.Forms;
+using UltimateTopographyEditTool.Common.EnumsNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.FinishTopoCreatorFactoryNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesDefinesNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.IsogypsManagerNS.IsogypsDataFactoryNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.LineEqualityComparerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.ProjectToleranceNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.SynchronisationManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.HighlightActionManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsMouseHookNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsSelectionManagerNS;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    /// <summary>
+    /// The rules of the topography tool's shared working classes (CommonToolsNS) that its modes rest on.
+    /// </summary>
+    public class TopoEntitiesTests
+    {
+        [Fact]
+        public void InitialSketchCurvesDefines_GivesTwoEmptyLists_ForAnInvalidIdAndForAnElementThatIsNoTerrain()
+        {
+            var doc = new Document();
+            var wall = doc.AddElement(new Wall());
+            // Neither definer is reached for these ids, so none is needed.
+            var defines = new InitialSketchCurvesDefines(null, null);
+
+            foreach (var id in new[] { ElementId.InvalidElementId, wall.Id })
+            {
+                var (curves, loops) = defines.Get(doc, id);
+                Assert.Empty(curves);
+                Assert.Empty(loops);
+            }
+        }
+
+        [Fact]
+        public void FinishTopoCreatorFactory_GivesNoFinisherForAnInvalidKind()
+        {
+            Assert.Null(new FinishTopoCreatorFactory().Get(TopoElemType.Invalid));
+        }
+
+        [Fact]
+        public void ToposolidIsogypsDataFactory_ReadsEachContourRangeOfTheType_AndNothingForAnIdThatIsNoToposolidType()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new ToposolidType());
+            type.GetContourSetting().AddContourRange(0, 10, 0.5, new ElementId(BuiltInCategory.OST_TopographyContours));
+            var factory = new ToposolidIsogypsDataFactory();
+
+            var data = Assert.Single(factory.IsogypsData(doc, type.Id, 0, 10));
+            Assert.Equal((0d, 10d, 0.5), (data.Start, data.Finish, data.Step));
+            Assert.Equal(BuiltInCategory.OST_TopographyContours, data.Category);
+            // The stand-in's items carry no ContourType, so each counts as a secondary contour.
+            Assert.Equal(IsogypsType.SecondaryContour, data.Type);
+            Assert.Empty(factory.IsogypsData(doc, ElementId.InvalidElementId, 0, 10));
+        }
+
+        [Fact]
+        public void LineEqualityComparer_KeepsOneOfSegmentsThatMatchWithinAMillimetreInEitherDirection()
+        {
+            var comparer = new RtreeLineEqualityComparerRemoveOnlyOneFromDuplicates(new RectangleCreator(new ProjectTolerance()));
+            var a = new XYZ(0, 0, 0);
+            var b = new XYZ(1, 0, 0);
+            var lines = new List<(XYZ, XYZ)> { (a, b), (b, new XYZ(0.0001, 0, 0)), (b, new XYZ(2, 0, 0)) };
+
+            Assert.Equal(2, comparer.Distinct(lines).Count);
+        }
+
+        [Fact]
+        public void CellLine_HorizontalRunsAlongX_VerticalAlongY_AtIndexTimesCellSize()
+        {
+            var horizontal = new CellLine(3, 5, CellLineType.Horizontal).Line;
+            var vertical = new CellLine(3, 5, CellLineType.Vertical).Line;
+
+            Assert.True(horizontal.Direction.IsAlmostEqualTo(XYZ.BasisX));
+            Assert.True(vertical.Direction.IsAlmostEqualTo(XYZ.BasisY));
+            Assert.Equal(15, vertical.Origin.X, 9);
+        }
+        [Fact]
+        public void SynchronisationManager_IsInTheModeFromSynchronizingUntilSynchronized()
+        {
+            var app = new UIControlledApplication();
+            var manager = new SynchronisationManager();
+            manager.Init(app);
+            var doc = new Document();
+
+            Assert.False(manager.IsInSynchronisationMode());
+            app.ControlledApplication.RaiseSynchronizing(doc, false);
+            Assert.True(manager.IsInSynchronisationMode());
+            app.ControlledApplication.RaiseSynchronizing(doc, true);
+            Assert.False(manager.IsInSynchronisationMode());
+        }
+
+        [Fact]
+        public void HighlightActionManager_CtrlAdds_ShiftRemoves_BothInvert_NoneHighlightsAnew()
+        {
+            Assert.Equal(HighlightAction.AddToHighlighted, HighlightActionManager.GetHighlightAction(Keys.Control));
+            Assert.Equal(HighlightAction.Unhighlight, HighlightActionManager.GetHighlightAction(Keys.Shift));
+            Assert.Equal(HighlightAction.Invert, HighlightActionManager.GetHighlightAction(Keys.Control | Keys.Shift));
+            Assert.Equal(HighlightAction.HighlightNew, HighlightActionManager.GetHighlightAction(Keys.None));
+        }
+
+        [Fact]
+        public void TemporaryPointsMouseHook_ReportsMovesWhenActive_AndADragFromWhereTheButtonWentDown()
+        {
+            var hook = new TemporaryPointsMouseHook();
+            var moves = new List<System.Drawing.Point?>();
+            var drags = new List<(System.Drawing.Point?, System.Drawing.Point?)>();
+            hook.Move += p => moves.Add(p);
+            hook.MoveRectangle += (a, b) => drags.Add((a, b));
+
+            hook.HandleMouse(0x0200, new System.Drawing.Point(1, 1));
+            hook.Activate();
+            hook.HandleMouse(0x0200, new System.Drawing.Point(2, 2));
+            hook.HandleMouse(0x0201, new System.Drawing.Point(3, 3));
+            hook.HandleMouse(0x0200, new System.Drawing.Point(9, 9));
+            hook.Deactivate();
+
+            Assert.Equal(new System.Drawing.Point?[] { new System.Drawing.Point(2, 2) }, moves);
+            Assert.Equal((new System.Drawing.Point(3, 3), new System.Drawing.Point(9, 9)), Assert.Single(drags));
+        }
+    }
+}
