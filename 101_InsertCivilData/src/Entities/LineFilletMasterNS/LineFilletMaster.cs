@@ -360,10 +360,10 @@ internal class LineFilletMaster : ILineFilletMaster
         // tangent points meet at the arc centre.
         var xyz = XYZ.BasisY.CrossProduct(prevCurve.Direction).Normalize();
         var xyz1 = XYZ.BasisY.CrossProduct(nextCurve.Direction).Normalize();
-        var envLine = new ResultingSurfaceIoC.Entities.LineNS.EnvLine(new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(start), 
-            new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint((start + xyz)), false);
-        var envLine1 = new ResultingSurfaceIoC.Entities.LineNS.EnvLine(new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(end), 
-            new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint((end + xyz1)), false);
+        var envLine = EnvTopo.GeometryEntities.EnvLine.CreateUnbound(new EnvTopo.GeometryEntities.ResultingSurfaceIoC.Utils.EnvPoint(start), 
+            new EnvTopo.GeometryEntities.ResultingSurfaceIoC.Utils.EnvPoint(xyz));
+        var envLine1 = EnvTopo.GeometryEntities.EnvLine.CreateUnbound(new EnvTopo.GeometryEntities.ResultingSurfaceIoC.Utils.EnvPoint(end), 
+            new EnvTopo.GeometryEntities.ResultingSurfaceIoC.Utils.EnvPoint(xyz1));
         var xyz2 = envLine.Intersect(envLine1).ToXYZ();
         // The point on the arc at radius from the centre, toward the vertex, is the mid-arc point
         // that Arc.Create needs as its third point.
