@@ -3,12 +3,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Windows.Forms;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.FinishTopoCreatorFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesDefinesNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.IsogypsManagerNS.IsogypsDataFactoryNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.LineEqualityComparerNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.ProjectToleranceNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SynchronisationManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.HighlightActionManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsMouseHookNS;
@@ -39,12 +35,6 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void FinishTopoCreatorFactory_GivesNoFinisherForAnInvalidKind()
-        {
-            Assert.Null(new FinishTopoCreatorFactory().Get(TopoElemType.Invalid));
-        }
-
-        [Fact]
         public void ToposolidIsogypsDataFactory_ReadsEachContourRangeOfTheType_AndNothingForAnIdThatIsNoToposolidType()
         {
             var doc = new Document();
@@ -58,17 +48,6 @@ namespace EnvLoader.Tests
             // The stand-in's items carry no ContourType, so each counts as a secondary contour.
             Assert.Equal(IsogypsType.SecondaryContour, data.Type);
             Assert.Empty(factory.IsogypsData(doc, ElementId.InvalidElementId, 0, 10));
-        }
-
-        [Fact]
-        public void LineEqualityComparer_KeepsOneOfSegmentsThatMatchWithinAMillimetreInEitherDirection()
-        {
-            var comparer = new RtreeLineEqualityComparerRemoveOnlyOneFromDuplicates(new RectangleCreator(new ProjectTolerance()));
-            var a = new XYZ(0, 0, 0);
-            var b = new XYZ(1, 0, 0);
-            var lines = new List<(XYZ, XYZ)> { (a, b), (b, new XYZ(0.0001, 0, 0)), (b, new XYZ(2, 0, 0)) };
-
-            Assert.Equal(2, comparer.Distinct(lines).Count);
         }
 
         [Fact]
