@@ -6,6 +6,7 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesDefinesNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.IsogypsManagerNS.IsogypsDataFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SynchronisationManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TriangulationColorDefinerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.HighlightActionManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsMouseHookNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsSelectionManagerNS;
@@ -102,6 +103,21 @@ namespace EnvLoader.Tests
 
             Assert.Equal(new System.Drawing.Point?[] { new System.Drawing.Point(2, 2) }, moves);
             Assert.Equal((new System.Drawing.Point(3, 3), new System.Drawing.Point(9, 9)), Assert.Single(drags));
+        }
+        [Fact]
+        public void TriangulationColor_IsTheElementsOverrideInTheView_ElseTheCategorysOverride_ElseTheCategorysColour()
+        {
+            var doc = new Document();
+            var view = doc.AddElement(new View3D());
+            var category = new Category(BuiltInCategory.OST_Toposolid) { LineColor = new Color(0, 128, 0) };
+            var topo = doc.AddElement(new Wall { Category = category });
+            var definer = new TriangulationColorDefiner();
+
+            Assert.Equal(128, definer.GetTriangulationColor(doc, view.Id, ElementId.InvalidElementId, topo.Id).Green);
+            view.SetCategoryOverrides(category.Id, new OverrideGraphicSettings().SetProjectionLineColor(new Color(0, 0, 255)));
+            Assert.Equal(255, definer.GetTriangulationColor(doc, view.Id, ElementId.InvalidElementId, topo.Id).Blue);
+            view.SetElementOverrides(topo.Id, new OverrideGraphicSettings().SetProjectionLineColor(new Color(255, 0, 0)));
+            Assert.Equal(255, definer.GetTriangulationColor(doc, view.Id, ElementId.InvalidElementId, topo.Id).Red);
         }
     }
 }
