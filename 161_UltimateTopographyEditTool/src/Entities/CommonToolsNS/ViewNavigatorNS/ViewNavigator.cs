@@ -117,6 +117,17 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS
          uiview.ZoomAndCenterRectangle(_corners[0], _corners[1]);
       }
 
+      /// <summary>
+      /// The saved orientation goes back on the saved 3D view, then its zoom corners as for the
+      /// other views.
+      /// </summary>
+      private void Restore3DView()
+      {
+         if (_view is View3D view3D && _savedOrientation != null)
+            view3D.SetOrientation(_savedOrientation);
+         RestoreOrtho();
+      }
+
       private enum SaveType
       {
          View3D,
