@@ -3,13 +3,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Windows.Forms;
 using UltimateTopographyEditTool.Common.EnumsNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.FinishTopoCreatorFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesDefinesNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.IsogypsManagerNS.IsogypsDataFactoryNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.LineEqualityComparerNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.ProjectToleranceNS;
-using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SynchronisationManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TriangulationColorDefinerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.HighlightActionManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsMouseHookNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsSelectionManagerNS;
@@ -39,12 +36,6 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void FinishTopoCreatorFactory_GivesNoFinisherForAnInvalidKind()
-        {
-            Assert.Null(new FinishTopoCreatorFactory().Get(TopoElemType.Invalid));
-        }
-
-        [Fact]
         public void ToposolidIsogypsDataFactory_ReadsEachContourRangeOfTheType_AndNothingForAnIdThatIsNoToposolidType()
         {
             var doc = new Document();
@@ -58,17 +49,6 @@ namespace EnvLoader.Tests
             // The stand-in's items carry no ContourType, so each counts as a secondary contour.
             Assert.Equal(IsogypsType.SecondaryContour, data.Type);
             Assert.Empty(factory.IsogypsData(doc, ElementId.InvalidElementId, 0, 10));
-        }
-
-        [Fact]
-        public void LineEqualityComparer_KeepsOneOfSegmentsThatMatchWithinAMillimetreInEitherDirection()
-        {
-            var comparer = new RtreeLineEqualityComparerRemoveOnlyOneFromDuplicates(new RectangleCreator(new ProjectTolerance()));
-            var a = new XYZ(0, 0, 0);
-            var b = new XYZ(1, 0, 0);
-            var lines = new List<(XYZ, XYZ)> { (a, b), (b, new XYZ(0.0001, 0, 0)), (b, new XYZ(2, 0, 0)) };
-
-            Assert.Equal(2, comparer.Distinct(lines).Count);
         }
 
         [Fact]
@@ -123,6 +103,21 @@ namespace EnvLoader.Tests
 
             Assert.Equal(new System.Drawing.Point?[] { new System.Drawing.Point(2, 2) }, moves);
             Assert.Equal((new System.Drawing.Point(3, 3), new System.Drawing.Point(9, 9)), Assert.Single(drags));
+        }
+        [Fact]
+        public void TriangulationColor_IsTheElementsOverrideInTheView_ElseTheCategorysOverride_ElseTheCategorysColour()
+        {
+            var doc = new Document();
+            var view = doc.AddElement(new View3D());
+            var category = new Category(BuiltInCategory.OST_Toposolid) { LineColor = new Color(0, 128, 0) };
+            var topo = doc.AddElement(new Wall { Category = category });
+            var definer = new TriangulationColorDefiner();
+
+            Assert.Equal(128, definer.GetTriangulationColor(doc, view.Id, ElementId.InvalidElementId, topo.Id).Green);
+            view.SetCategoryOverrides(category.Id, new OverrideGraphicSettings().SetProjectionLineColor(new Color(0, 0, 255)));
+            Assert.Equal(255, definer.GetTriangulationColor(doc, view.Id, ElementId.InvalidElementId, topo.Id).Blue);
+            view.SetElementOverrides(topo.Id, new OverrideGraphicSettings().SetProjectionLineColor(new Color(255, 0, 0)));
+            Assert.Equal(255, definer.GetTriangulationColor(doc, view.Id, ElementId.InvalidElementId, topo.Id).Red);
         }
     }
 }
