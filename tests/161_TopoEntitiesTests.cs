@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Windows.Forms;
 using UltimateTopographyEditTool.Common.EnumsNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.ConvexHullNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesDefinesNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.IsogypsManagerNS.IsogypsDataFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SynchronisationManagerNS;
@@ -118,6 +119,18 @@ namespace EnvLoader.Tests
             Assert.Equal(255, definer.GetTriangulationColor(doc, view.Id, ElementId.InvalidElementId, topo.Id).Blue);
             view.SetElementOverrides(topo.Id, new OverrideGraphicSettings().SetProjectionLineColor(new Color(255, 0, 0)));
             Assert.Equal(255, definer.GetTriangulationColor(doc, view.Id, ElementId.InvalidElementId, topo.Id).Red);
+        }
+        [Fact]
+        public void ConvexHull_KeepsTheOuterPointsWithTheirElevations_AndGivesNoneForPointsOnOneLine()
+        {
+            var hull = new ConvexHullCreatorCreator();
+            var corners = new[] { new XYZ(0, 0, 1), new XYZ(10, 0, 2), new XYZ(10, 10, 3), new XYZ(0, 10, 4) };
+
+            var result = hull.Get(new Document(), new List<XYZ>(corners) { new XYZ(5, 5, 9), new XYZ(2, 3, 9) });
+
+            Assert.Equal(4, result.Count);
+            Assert.All(corners, c => Assert.Contains(result, r => r.IsAlmostEqualTo(c)));
+            Assert.Empty(hull.Get(new Document(), new List<XYZ> { XYZ.Zero, new XYZ(1, 1, 0), new XYZ(2, 2, 5) }));
         }
     }
 }
