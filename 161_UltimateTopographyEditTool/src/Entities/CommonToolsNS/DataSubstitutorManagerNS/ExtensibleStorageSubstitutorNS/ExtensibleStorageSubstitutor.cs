@@ -138,6 +138,17 @@ internal partial class ExtensibleStorageSubstitutor :IExtensibleStorageSubstitut
     /// Example: an Array field of ElementId closes Get as Get&lt;IList&lt;ElementId&gt;&gt;, and a
     /// Map field of string to int closes it as Get&lt;IDictionary&lt;string, int&gt;&gt;.
     /// </summary>
+    /// <summary>
+    /// The fields that can hold an element's id or unique id: strings, element ids and nested
+    /// entities (whose own fields are checked in turn).
+    /// </summary>
+    private IList<Field> GetFieldsToCheck(Schema schema)
+    {
+        return schema.ListFields()
+            .Where(x => x.ValueType == typeof(string) || x.ValueType == typeof(ElementId) || x.ValueType == typeof(Entity))
+            .ToList();
+    }
+
     private MethodInfo MadeGeneric(MethodInfo method, Field field)
     {
         switch (field.ContainerType)

@@ -32,6 +32,11 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public IList<Field> ListFields() => _fields.ToList();
 
+        /// <summary>Stand-in: every schema is open to the add-ins loaded here (no vendor or application is checked).</summary>
+        public bool ReadAccessGranted() => true;
+
+        public bool WriteAccessGranted() => true;
+
         public static IList<Schema> ListSchemas()
         {
             lock (Registered)
