@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.DirectShapeCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
@@ -122,7 +127,7 @@ internal class InsertMidPointsSelectionPreviewCreator :
 
     private uint GetDpi()
     {
-        return _uiApp.GetEffectiveDpi();
+        return ScreenExtensions.GetEffectiveDpi(_uiApp);
     }
 
     private void RebuildPreview(XYZ secondPoint)

@@ -70,6 +70,7 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS
         public IList<XYZ> GetBorders(UIApplication uiapp)
         {
             Init(uiapp);
+            _specifySurfaceMouseHook.Register(uiapp);
             SetSkecthPlane();
             _temporaryPointsStorage.UpdateAll();
             SetTopViewOrientation();
