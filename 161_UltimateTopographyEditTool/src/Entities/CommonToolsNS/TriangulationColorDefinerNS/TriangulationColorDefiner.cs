@@ -3,28 +3,31 @@ using Autodesk.Revit.DB;
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TriangulationColorDefinerNS
 {
     /// <summary>
-    /// The colour the triangulation preview is drawn in: the view's line override of the initial
-    /// element when it has one, else the line colour of the new type's category, else black.
+    /// The triangulation is drawn in the line colour the view gives the element: the initial
+    /// element's own override, else the view's override of the category (of the new type, else of
+    /// the initial element), else the category's line colour; black when none is set.
     /// </summary>
     internal class TriangulationColorDefiner : ITriangulationColorDefiner
     {
         public Color GetTriangulationColor(Document doc, ElementId viewId, ElementId newTypeId, ElementId initialElementId)
         {
-            if (doc.GetElement(viewId) is View view && initialElementId != null && initialElementId != ElementId.InvalidElementId)
+            var view = doc.GetElement(viewId) as View;
+            var initialElement = doc.GetElement(initialElementId);
+            var category = doc.GetElement(newTypeId)?.Category ?? initialElement?.Category;
+
+            if (view != null && initialElement != null)
             {
-                var overrideColor = view.GetElementOverrides(initialElementId).ProjectionLineColor;
-                if (overrideColor.IsValid)
-                {
-                    return overrideColor;
-                }
+                var elementColor = view.GetElementOverrides(initialElementId).ProjectionLineColor;
+                if (elementColor.IsValid) return elementColor;
             }
 
-            var categoryColor = doc.GetElement(newTypeId)?.Category?.LineColor;
-            if (categoryColor != null && categoryColor.IsValid)
+            if (view != null && category != null)
             {
-                return categoryColor;
+                var categoryColor = view.GetCategoryOverrides(category.Id).ProjectionLineColor;
+                if (categoryColor.IsValid) return categoryColor;
             }
 
+            if (category?.LineColor != null && category.LineColor.IsValid) return category.LineColor;
             return new Color(0, 0, 0);
         }
     }
