@@ -14,7 +14,7 @@ internal static class NormalOrientationExtension
     /// <summary>
     /// Classifies a face by the Z of its normal, for example 0.7 gives Up, -0.2 gives Down.
     /// </summary>
-    public static NormalOrientation GetNormalOrientation(double faceNormalZ)
+    public static NormalOrientation GetNormalOrientation(this double faceNormalZ)
     {
         // Values within 1E-10 of zero count as horizontal so rounding noise does not flip a
         // vertical face to Up or Down.

@@ -18,7 +18,7 @@ internal class Logger: ILogger
     public void Init()
     {
         string fileName = "Logger.txt";
-        string userPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+        string userPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
         _path = Path.Combine(userPath, fileName);
     }
         

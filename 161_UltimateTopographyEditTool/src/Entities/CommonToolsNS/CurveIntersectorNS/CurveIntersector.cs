@@ -13,6 +13,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.CurveIntersectorNS;
 /// </summary>
 internal class CurveIntersector : ICurveIntersector
 {
+    // The tolerance the rectangle creator pads points by.
+    private const double EPS = 0.001;
     private readonly IRectangleCreator _rectangleCreator;
 
     public CurveIntersector(IRectangleCreator rectangleCreator)
