@@ -23,6 +23,7 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
         Road = 14,
         SOLID = 15,
         SectionHighlighted = 16,
-        SplitLine = 17
+        SplitLine = 17,
+        GeneratrixFirst = 18
     }
 }
