@@ -6,6 +6,10 @@ namespace UltimateTopographyEditTool.Common.EnumsNS
     internal enum ModifyAction
     {
         Add = 0,
-        Remove = 1
+        Remove = 1,
+        // Named by the callers; the enum lacked them.
+        Added = 2,
+        Insert = 3,
+        Ignore = 4
     }
 }

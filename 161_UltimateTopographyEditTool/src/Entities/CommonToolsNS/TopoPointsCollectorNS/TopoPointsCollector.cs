@@ -165,7 +165,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointsCollectorN
         {
             // A curve is accepted if at least one of its sample points can be added.
             return new SelectionResult(new List<GeometryObject>() {highlightedCurve.Curve},
-                ModifyAction.Added, 0, isPreview: false).GetPoints().Any(CanBeAdded);
+                ModifyAction.Added, 0, savePointsToHistory: false).GetPoints().Any(CanBeAdded);
         }
 
         public ITopoPoint GetTopoPointByPointFlat(XYZ point)
