@@ -258,7 +258,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointsCollectorN
             var topoPoints = _rTree.Intersects(rect).ToList();
             // Points are keyed by their plan position with elevation set to 0, so the inside test
             // runs in plan. ToDictionary throws if two candidates share one plan position.
-            var dict = topoPoints.Select(s => GeomUtils.SetElevation(s.XYZPoint, 0)).ToDictionary(s => s, s => s);
+            var dict = topoPoints.ToDictionary(s => GeomUtils.SetElevation(s.XYZPoint, 0), s => s);
 
             // The bounding rectangle of the raw curves pre-filters candidates; only the flattened
             // curve tree decides whether a point lies inside the outline.

@@ -26,5 +26,13 @@ namespace Autodesk.Revit.DB
         }
 
         public void RemoveControl(int index) => _controls.Remove(index);
+
+        public void UpdateControl(int index, InCanvasControlData data)
+        {
+            if (_controls.ContainsKey(index))
+                _controls[index] = data;
+        }
+
+        public void Clear() => _controls.Clear();
     }
 }
