@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
     {
         private static readonly Dictionary<Document, TemporaryGraphicsManager> Managers = new Dictionary<Document, TemporaryGraphicsManager>();
         private readonly Dictionary<int, InCanvasControlData> _controls = new Dictionary<int, InCanvasControlData>();
+        private readonly HashSet<int> _hidden = new HashSet<int>();
         private int _nextId;
 
         public int AddControl(InCanvasControlData data, ElementId viewId)
@@ -33,6 +34,19 @@ namespace Autodesk.Revit.DB
                 _controls[index] = data;
         }
 
-        public void Clear() => _controls.Clear();
+        public void Clear()
+        {
+            _controls.Clear();
+            _hidden.Clear();
+        }
+
+        public void SetVisibility(int index, bool isVisible)
+        {
+            if (isVisible)
+                _hidden.Remove(index);
+            else if (_controls.ContainsKey(index))
+                _hidden.Add(index);
+        }
+
     }
 }
