@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using Xunit;
 
@@ -56,6 +57,36 @@ namespace EnvLoader.Tests
 
             Assert.Same(plan, doc.ActiveView);
             Assert.True(new XYZ(3, 4, 0).IsAlmostEqualTo(uiDocument.GetOpenUIViews().Single(v => v.ViewId.Equals(plan.Id)).GetZoomCorners()[1]));
+        }
+
+        // The tool's pick filters: listed ids, elements carrying the tool's exclusion mark and topography sub-regions are refused.
+        [Fact]
+        public void PickFilters_RefuseListedMarkedAndSubRegionElements_TheTopographyFilterTakesPlainSurfacesOnly()
+        {
+            var doc = new Document();
+            var selector = new ResultingSurfaceIoC.CategoryElementSelector();
+            DirectShape listed, marked, free;
+            TopographySurface topo, sub;
+            using (var t = new Transaction(doc))
+            {
+                t.Start("elements");
+                listed = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+                marked = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+                free = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+                new ResultingSurfaceIoC.SchemaEntityFilter().AttachEntity(marked);
+                topo = TopographySurface.Create(doc, new List<XYZ> { XYZ.Zero, new XYZ(10, 0, 0), new XYZ(0, 10, 0) });
+                var corners = new[] { new XYZ(1, 1, 0), new XYZ(2, 1, 0), new XYZ(1, 2, 0) };
+                var loop = CurveLoop.Create(corners.Select((p, i) => (Curve)Line.CreateBound(p, corners[(i + 1) % 3])).ToList());
+                sub = SiteSubRegion.Create(doc, new List<CurveLoop> { loop }, topo.Id).TopographySurface;
+                t.Commit();
+            }
+            topo.Category = sub.Category = new Category(BuiltInCategory.OST_Topography);
+
+            var pick = selector.CreateFilter(new List<ElementId> { listed.Id });
+            var topographyPick = selector.CreateDefaultFilter();
+
+            Assert.Equal(new[] { false, false, true, true, false }, new Element[] { listed, marked, free, topo, sub }.Select(pick.AllowElement));
+            Assert.Equal(new[] { false, false, true, false }, new Element[] { marked, free, topo, sub }.Select(topographyPick.AllowElement));
         }
     }
 }

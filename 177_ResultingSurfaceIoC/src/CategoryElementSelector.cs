@@ -49,7 +49,7 @@ internal sealed class CategoryElementSelector : IElementSelectionFilter
 
     public ISelectionFilter CreateFilter(IList<ElementId> parentStorageIds)
     {
-        return new ElementSelectionFilter(parentStorageIds);
+        return new Entities.Filters.ElementSelectionFilter(parentStorageIds);
     }
 
     public bool AllowsElementOnLevels(Element element, IList<Level> levels)
@@ -94,6 +94,6 @@ internal sealed class CategoryElementSelector : IElementSelectionFilter
 
     public ISelectionFilter CreateDefaultFilter()
     {
-        return new TopographySelectionFilter(this);
+        return new TopographySelectionFilter(new SchemaEntityFilter(), this);
     }
 }

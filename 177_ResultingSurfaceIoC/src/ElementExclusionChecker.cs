@@ -12,4 +12,9 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 /// </summary>
 internal interface ElementExclusionChecker
 {
+    /// <summary>True when the element carries the tool's exclusion mark.</summary>
+    bool IsExcluded(Element element);
+
+    /// <summary>The same test, under the name the topography pick filter calls.</summary>
+    bool AllowElement(Element element);
 }

@@ -32,7 +32,7 @@ internal sealed class ProcessorPartitioner : IPartitioner
         }
         catch
         {
-            return Environment.ProcessorCount;
+            return System.Environment.ProcessorCount;
         }
     }
     

@@ -57,4 +57,8 @@ internal sealed class SchemaEntityFilter : ElementExclusionChecker
         // True only when the element carries an entity of this schema.
         return _filter.PassesFilter(element);
     }
+
+    public bool IsExcluded(Element element) => HasEntity(element);
+
+    public bool AllowElement(Element element) => HasEntity(element);
 }

@@ -9,6 +9,12 @@ namespace ResultingSurfaceIoC.Entities.Filters
         private readonly IList<ElementId> _elementIds;
         private readonly ElementExclusionChecker _exclusionChecker;
 
+        public ElementSelectionFilter(IList<ElementId> elementIds)
+        {
+            _elementIds = elementIds;
+            _exclusionChecker = new SchemaEntityFilter();
+        }
+
         public bool AllowElement(Element elem)
         {
             // A null element is mapped to the invalid id before the lookup; elements whose ids are
