@@ -90,4 +90,6 @@ internal sealed partial class MeshTriangleProcessor : ITriangleNormalizer
             .Where(triangle => IsValidTriangle(triangle))
             .ToList();
     }
+
+    private static bool IsValidTriangle(ITriangle triangle) => triangle.IsValid();
 }
