@@ -18,7 +18,10 @@ namespace InsertCivilData.Common
         TopographyCategoryNode,
         RoadwayCategoryNode,
         TopographyInRoadway,
-        TopographyInTopo
+        TopographyInTopo,
+        AlignmentCategoryNode,
+        Alignment,
+        AlignmentWithProfile
     }
     
     internal enum CommentStatus

@@ -6,7 +6,7 @@ namespace InsertCivilData.Common
     /// <summary>
     /// The tool's shared values (101 holds a copy that also translates the transaction prefix through its language
     /// manager, which waits with 101): the brushes of a valid and a wrong path, the name transactions carry, the host's
-    /// short-curve tolerance and version, set at each start.
+    /// short-curve tolerance and version, set at each start, and the default category of civil shapes.
     /// </summary>
     public static class Data
     {
@@ -18,6 +18,11 @@ namespace InsertCivilData.Common
         public static double ShortCurveTolerance { get; set; }
 
         public static string VersionNumber { get; set; }
+
+        /// <summary>
+        /// The category a civil element's shapes get when none is chosen (101's copy of this class).
+        /// </summary>
+        public static ElementId DefaultCategoryId => new ElementId(BuiltInCategory.OST_Roads);
 
         /// <summary>
         /// Whether a family type may stand in for a block: a type of a loaded family (not an in-place one) of a

@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using DWG = Autodesk.Revit.DB.Architecture.TopographySurface;
-using f.S;
+using A = f.S.A;
 
 namespace InsertCivilData.Entities.MainViewItemNS;
 

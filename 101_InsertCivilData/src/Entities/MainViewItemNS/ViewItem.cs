@@ -8,18 +8,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using Autodesk.CivilAlignments.DBApplication;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using InsertCivilData.Annotations;
 using InsertCivilData.Common;
-using InsertCivilData.Entities.AlignmentCollectorNS;
 using InsertCivilData.Entities.ComboBoxItemsCollectorNS;
 using InsertCivilData.Entities.MainRevitEntitiesNS;
-using InsertCivilData.Entities.MainViewItemNS.CivilObjectsExploderNS;
 using InsertCivilData.Entities.MultilangManagerNS;
 using InsertCivilData.Entities.RoadwayStaCollectorNS;
-using InsertCivilData.Entities.SkewCollectorNS;
 using InsertCivilData.Entities.Views.AddNewLinkFileViewNS.MVVM.ViewModel.Misc;
 using InsertCivilData.Entities.Views.Misc.Components;
 using InsertCivilData.Entities.Views.Misc.DTO;
@@ -888,7 +884,7 @@ namespace InsertCivilData.Entities.MainViewItemNS
                     return string.Empty;
                 case 1:
                     string result=namesSet.FirstOrDefault();
-                    CommentStatus = string.IsNullOrWhiteSpace(result) ? CommentStatus.NotSet : CommentStatus.Set;
+                    CommentStatus = string.IsNullOrWhiteSpace(result) ? CommentStatus.NotSet : CommentStatus.Single;
                     return result;
                 default:
                     CommentStatus = CommentStatus.Varies;
