@@ -12,8 +12,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using Table = InsertCivilData.Common.SystemNames.TableNames;
-using ParameterName = InsertCivilData.Common.SystemNames.ParameterName;
 using Name = InsertCivilData.Common.SystemNames.Node;
 using Attribute = InsertCivilData.Common.SystemNames.NodeAttribute;
 
