@@ -110,12 +110,12 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralFactoryNS
 
         private RotationType GetRotationType()
         {
-            var value = _extractor.GetStringAttributeByName(_node, XmlConstants.Rot);
+            var value = _extractor.GetStringAttributeByName(_node, Constants.RotationAttribute);
             if (string.IsNullOrEmpty(value))
                 return RotationType.Undefined;
-            if (value == XmlConstants.CW)
+            if (value == Constants.ClockRotationAttributeName)
                 return RotationType.Clockwise;
-            if (value == XmlConstants.CCW)
+            if (value == Constants.CounterClockRotationAttributeName)
                 return RotationType.CounterClockwise;
             return RotationType.Undefined;
         }
@@ -138,9 +138,9 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralFactoryNS
         /// </summary>
         private StartPointStatus GetStartPointStatus()
         {
-            if (_extractor.GetStringAttributeByName(_node, XmlConstants.StPassage.Rs).Equals(XmlConstants.True))
+            if (_extractor.GetStringAttributeByName(_node, Constants.RadiusBeginAttributeName).Equals(Constants.AttributeCorrectValue))
                 return StartPointStatus.Start;
-            if (_extractor.GetStringAttributeByName(_node, XmlConstants.StPassage.Re).Equals(XmlConstants.True))
+            if (_extractor.GetStringAttributeByName(_node, Constants.RadiusEndAttributeName).Equals(Constants.AttributeCorrectValue))
                 return StartPointStatus.End;
             return StartPointStatus.Undefined;
         }
@@ -216,9 +216,9 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralFactoryNS
         /// </summary>
         protected double? GetRadius()
         {
-            var endRadiusValue = _extractor.GetDoubleAttributeByName(_node, XmlConstants.StPassage.Re);
+            var endRadiusValue = _extractor.GetDoubleAttributeByName(_node, Constants.RadiusEndAttributeName);
             if (endRadiusValue != null) return _coordinateTransformer.ConvertValue(endRadiusValue.Value);
-            var startRadiusValue = _extractor.GetDoubleAttributeByName(_node, XmlConstants.StPassage.Rs);
+            var startRadiusValue = _extractor.GetDoubleAttributeByName(_node, Constants.RadiusBeginAttributeName);
             if (startRadiusValue == null) return null;
             return _coordinateTransformer.ConvertValue(startRadiusValue.Value);
         }
@@ -226,7 +226,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralFactoryNS
 
         protected double? GetLength()
         {
-            var lengthValue = _extractor.GetDoubleAttributeByName(_node, XmlConstants.StPassage.Length);
+            var lengthValue = _extractor.GetDoubleAttributeByName(_node, Constants.LengthAttributeName);
             if (lengthValue == null) return null;
             return _coordinateTransformer.ConvertValue(lengthValue.Value);
         }
@@ -234,7 +234,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralFactoryNS
 
         protected double? GetTotalX()
         {
-            var totalX = _extractor.GetDoubleAttributeByName(_node, SpiralOptions.Tau);
+            var totalX = _extractor.GetDoubleAttributeByName(_node, Constants.TotalXAttributeName);
             if (totalX == null) return null;
             return _coordinateTransformer.ConvertValue(totalX.Value);
         }
