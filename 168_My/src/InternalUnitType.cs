@@ -13,6 +13,12 @@ public enum InternalUnitType : int
 	/// The name under which the wall layout window (050_VALRARO) reads Length.
 	/// </summary>
 	UT_Length = Length,
+	/// <summary>
+	/// The names under which the planting family manager (106_PlantingFamilyManager) reads Undefined and Length.
+	/// </summary>
+	UT_Undefined = Undefined,
+	LENGTH_FEET = Length,
+	DecimalFeet = Length,
 	Angle = 1,
 	Slope = 2,
 	Area = 3,

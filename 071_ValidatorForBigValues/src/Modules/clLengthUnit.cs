@@ -34,7 +34,10 @@ namespace ValidatorForBigValues.Modules
             Meters = Meter,
             Santimeter = Centimeter,
             Feet = Foot,
-            Inchs = Inch
+            Inchs = Inch,
+            // The names under which the planting family manager (106_PlantingFamilyManager) reads Meter and Milimeter.
+            SI_meter = Meter,
+            DUT_millimeter = Milimeter
         }
     }
 }

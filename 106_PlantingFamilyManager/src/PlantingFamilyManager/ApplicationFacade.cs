@@ -1,8 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PlantingFamilyManager.Handlers;
-using PlantingFamilyManager.Views.PlantingFamilyManagerView.Views.AdminMode;
-using PlantingFamilyManager.Views.PlantingFamilyManagerView.Views.PlantingGroups;
 using System;
 using System.Linq;
 

@@ -89,7 +89,7 @@ namespace PlantingFamilyManager.Common
             return default(T);
         }
 
-        public static List<T> GetVisualChildCollection<T>(object parent) where T : Visual
+        public static List<T> GetVisualChildCollection<T>(this object parent) where T : Visual
         {
             List<T> visualCollection = new List<T>();
             GetVisualChildCollection(parent as DependencyObject, visualCollection);
@@ -122,7 +122,7 @@ namespace PlantingFamilyManager.Common
         /// Depth-first search of the visual tree for the header whose Column is this column
         /// instance.
         /// </summary>
-        public static DataGridColumnHeader GetHeader(DataGridColumn column, DependencyObject reference)
+        public static DataGridColumnHeader GetHeader(this DataGridColumn column, DependencyObject reference)
         {
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(reference); i++)
             {

@@ -113,7 +113,7 @@ namespace PlantingFamilyManager.Entities
                         }
 
                         // Save a temporary RFA file
-                        string tempFilename = FileSystemBL.CreateTempFamilyForPreview(familyDoc);  
+                        string tempFilename = FileSystemBL.CreateTempFamilyForPreview(familyDoc, familyDoc.Title);  
                         
                         Family loadedFamily = null;
                         bool isLoaded = false;

@@ -50,6 +50,28 @@ namespace PlantingFamilyManager.Handlers
         
         #endregion
 
+        #region Constants
+
+        public const string RFA_EXTENSION = ".rfa";
+        public const string ZIP_EXTENSION = ".zip";
+        /// <summary>The geometry images are written as JPEG.</summary>
+        public const string IMAGE_EXTENSION = ".jpg";
+        /// <summary>The search pattern of the library's 3D family files.</summary>
+        public const string ENVIRONMENT_FAMILY_EXTENSION = "*.rfa";
+        /// <summary>The search pattern of the library's 2D (plan) family files.</summary>
+        public const string FILTERING_FAMILY_EXTENSION = "*.rfae";
+
+        /// <summary>The names of the parameters the manager reads and writes on a planting family.</summary>
+        public static class FamilyParameters
+        {
+            public const string TypeName = "Type Name";
+            public const string SizePlanParameterName = "mh_PlanSize";
+            public const string SizePlanParameterScaleName = "mh_PlanSizeScale";
+            public const string AssociatedImageParameterName = "mh_Image";
+        }
+
+        #endregion
+
         #region Properties
 
         public static RequestId CurrentState

@@ -129,8 +129,8 @@ namespace PlantingFamilyManager.Handlers
                         // ignored
                     }
                 }
-                MessageBox.Show(LocalizationHelper.Localize("S-TrueFail") + Environment.NewLine + Environment.NewLine + 
-                                LocalizationHelper.Localize("S-RDebug") + ":" + Environment.NewLine + e.ToString()
+                MessageBox.Show(LocalizationHelper.Localize("S-TrueFail") + System.Environment.NewLine + System.Environment.NewLine + 
+                                LocalizationHelper.Localize("S-RDebug") + ":" + System.Environment.NewLine + e.ToString()
                     , LocalizationHelper.Localize("S-Fail"), MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 // After an error all state is reset, and GlobalType returns to Run. The finally
                 // block therefore does not take the exit path unless a mode set Exit and the reset

@@ -168,6 +168,12 @@ namespace PlantingFamilyManager.Main
         #endregion
 
         /// <summary>
+        /// The plan view a new filled-region family is drawn in: a floor plan that is no template.
+        /// </summary>
+        public static bool IsSpecificView(View view) =>
+            view.ViewType == ViewType.FloorPlan && !view.IsTemplate;
+
+        /// <summary>
         /// Looks up a material by exact name in the family document and returns its id; when none
         /// exists, creates one and copies colours, classification, surface values, fill patterns
         /// and assets from the source description. An existing material is returned unchanged, even

@@ -15,7 +15,6 @@ using PlantingFamilyManager.Handlers;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ChildViews;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewEntities;
-using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewModels;
 using ViewType = Autodesk.Revit.DB.ViewType;
 
 namespace PlantingFamilyManager.Main

@@ -299,7 +299,7 @@ public static class ImportDataTableBL
                 // line break is kept inside the value.
                 if (inQuotes)
                 {
-                    curString.Append(Environment.NewLine); // Учитываем переносы внутри кавычек
+                    curString.Append(System.Environment.NewLine); // Учитываем переносы внутри кавычек
                 }
 
                 for (int i = 0; i < line.Length; i++)

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using PlantingFamilyManager.Constants;
 using PlantingFamilyManager.Entities;
 using PlantingFamilyManager.Entities.EnvFamilyElements;
 using PlantingFamilyManager.Handlers;
@@ -11,7 +12,6 @@ using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels;
 using System.Windows.Data;
-using PlantingFamilyManager.Constants;
 
 namespace PlantingFamilyManager.Main
 {

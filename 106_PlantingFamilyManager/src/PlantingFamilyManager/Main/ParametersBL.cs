@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using MaterialBrowser;
-using MaterialBrowser.DataMahager.Entities;
 using PlantingFamilyManager.Common;
 using PlantingFamilyManager.Entities;
 using PlantingFamilyManager.Entities.EnvFamilyElements;

@@ -265,7 +265,7 @@ namespace PlantingFamilyManager.Main
 
             // One value per line, which is why the parameter is multiline text. The line order
             // follows the order of currentMix.Types.
-            var spacingText = string.Join(Environment.NewLine, spacings);
+            var spacingText = string.Join(System.Environment.NewLine, spacings);
             parameter.Set(spacingText);
         }
         /// <summary>
@@ -283,7 +283,7 @@ namespace PlantingFamilyManager.Main
             if (type == null) { return; }
             var parameter = type.get_Parameter(GetSpacingParameterGUID());
             if (parameter == null) { return; }
-            var spacingText = string.Join(Environment.NewLine, spacingsText);
+            var spacingText = string.Join(System.Environment.NewLine, spacingsText);
             parameter.Set(spacingText);
         }
         public static void SetDensityParameterValue(Document doc, ElementId floorTypeId, EnvPlantingGroup currentMix)
@@ -310,7 +310,7 @@ namespace PlantingFamilyManager.Main
                         .Select(ty => double.Parse(ty.SpacingOrDensityText)).ToList());
             }
 
-            var spacingText = string.Join(Environment.NewLine, densities);
+            var spacingText = string.Join(System.Environment.NewLine, densities);
             parameter.Set(spacingText);
         }
 
@@ -559,7 +559,7 @@ namespace PlantingFamilyManager.Main
             string value = string.Empty;
             if (plantCounts != null && plantCounts.NoNull().Any())
             {
-                value = string.Join(Environment.NewLine, plantCounts);
+                value = string.Join(System.Environment.NewLine, plantCounts);
             }
 
             parameter.Set(value);

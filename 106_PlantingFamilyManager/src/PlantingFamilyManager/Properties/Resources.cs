@@ -5,6 +5,7 @@ namespace PlantingFamilyManager.Properties
     /// </summary>
     public static class Resources
     {
+        public static string PathBrowserItem => "PathBrowserItem";
         public static string StringLevel => "StringLevel";
         public static string Stringthreed => "Stringthreed";
         public static string TrGetDimensions => "TrGetDimensions";

@@ -1,3 +1,5 @@
+using PlantingFamilyManager.Entities.EnvParameters;
+
 namespace PlantingFamilyManager.Entities.EnvFamilyElements
 {
     /// <summary>
@@ -6,5 +8,10 @@ namespace PlantingFamilyManager.Entities.EnvFamilyElements
     /// </summary>
     public abstract class EnvGeometryObject
     {
+        /// <summary>The material the form was painted with in the source family (null: none).</summary>
+        public EnvMaterial EnvMaterial { get; set; }
+
+        /// <summary>The family's material parameter the form's material was associated with (null: none).</summary>
+        public EnvFamilyAssociatedMaterialParameter EnvGlobalAssotiatedParameter { get; set; }
     }
 }

@@ -11,5 +11,6 @@ namespace PlantingFamilyManager.Entities.EnvParameters
         public string ParameterName { get; set; }
         public ElementId Id { get; set; }
         public ElementId NewFamilyId { get; set; }
+        public EnvMaterial Material { get; set; }
     }
 }

@@ -9,7 +9,6 @@ using PlantingFamilyManager.Common;
 using PlantingFamilyManager.Main;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.Commands;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewEntities;
-using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewModel;
 using PlantingFamilyManager.Views.PlantingDatabaseView;
 using PlantingFamilyManager.Views.PlantingDatabaseView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;

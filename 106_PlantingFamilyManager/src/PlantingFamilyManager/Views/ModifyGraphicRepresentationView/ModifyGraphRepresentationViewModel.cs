@@ -27,6 +27,7 @@ using System.Windows;
 using EnvironmentTextBox;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 using Microsoft.Win32;
+using clLengthUnit = ValidatorForBigValues.Modules.clLengthUnit; // which 071 holds
 
 namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
 {

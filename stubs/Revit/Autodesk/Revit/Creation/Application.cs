@@ -4,6 +4,7 @@ namespace Autodesk.Revit.Creation
 {
     public class Application
     {
+        public CurveLoopsProfile NewCurveLoopsProfile(CurveArrArray profile) => new CurveLoopsProfile { Profile = profile };
         public CategorySet NewCategorySet() => new CategorySet();
         public InstanceBinding NewInstanceBinding(CategorySet categories) => new InstanceBinding(categories);
         public TypeBinding NewTypeBinding(CategorySet categories) => new TypeBinding(categories);

@@ -34,5 +34,67 @@ namespace Autodesk.Revit.Creation
 
         public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) =>
             _familyDocument.AddElement(new ReferencePlane { BubbleEnd = bubbleEnd, FreeEnd = freeEnd, CutVector = cutVec });
+
+        private Sketch NewSketch(SketchPlane sketchPlane, CurveArrArray profile)
+        {
+            var sketch = _familyDocument.AddElement(new Sketch { SketchPlane = sketchPlane });
+            if (profile != null)
+                sketch.Profile.AddRange(profile);
+            return sketch;
+        }
+
+        private static CurveArrArray Loops(params CurveArray[] loops)
+        {
+            var result = new CurveArrArray();
+            foreach (var loop in loops)
+                if (loop != null) result.Append(loop);
+            return result;
+        }
+
+        public Blend NewBlend(bool isSolid, CurveArray topProfile, CurveArray baseProfile, SketchPlane sketchPlane) =>
+            _familyDocument.AddElement(new Blend
+            {
+                IsSolid = isSolid,
+                BottomSketch = NewSketch(sketchPlane, Loops(baseProfile)),
+                TopSketch = NewSketch(sketchPlane, Loops(topProfile)),
+                BottomProfile = Loops(baseProfile),
+                TopProfile = Loops(topProfile)
+            });
+
+        public Extrusion NewExtrusion(bool isSolid, CurveArrArray profile, SketchPlane sketchPlane, double end) =>
+            _familyDocument.AddElement(new Extrusion { IsSolid = isSolid, Sketch = NewSketch(sketchPlane, profile), StartOffset = 0, EndOffset = end });
+
+        public Revolution NewRevolution(bool isSolid, CurveArrArray profile, SketchPlane sketchPlane, Line axis, double startAngle, double endAngle) =>
+            _familyDocument.AddElement(new Revolution
+            {
+                IsSolid = isSolid,
+                Sketch = NewSketch(sketchPlane, profile),
+                Axis = _familyDocument.AddElement(new ModelCurve { GeometryCurve = axis, SketchPlane = sketchPlane }),
+                StartAngle = startAngle,
+                EndAngle = endAngle
+            });
+
+        public Sweep NewSweep(bool isSolid, CurveArray path, SketchPlane pathPlane, SweepProfile profile, int profileLocationCurveIndex, ProfilePlaneLocation profilePlaneLocation) =>
+            _familyDocument.AddElement(new Sweep
+            {
+                IsSolid = isSolid,
+                PathSketch = NewSketch(pathPlane, Loops(path)),
+                ProfileSketch = NewSketch(pathPlane, (profile as CurveLoopsProfile)?.Profile)
+            });
+
+        public SweptBlend NewSweptBlend(bool isSolid, Curve path, SketchPlane pathPlane, SweepProfile bottomProfile, SweepProfile topProfile)
+        {
+            var pathCurves = new CurveArray();
+            pathCurves.Append(path);
+            return _familyDocument.AddElement(new SweptBlend
+            {
+                IsSolid = isSolid,
+                PathSketch = NewSketch(pathPlane, Loops(pathCurves)),
+                BottomSketch = NewSketch(pathPlane, (bottomProfile as CurveLoopsProfile)?.Profile),
+                TopSketch = NewSketch(pathPlane, (topProfile as CurveLoopsProfile)?.Profile),
+                BottomProfile = (bottomProfile as CurveLoopsProfile)?.Profile ?? new CurveArrArray(),
+                TopProfile = (topProfile as CurveLoopsProfile)?.Profile ?? new CurveArrArray()
+            });
+        }
     }
 }

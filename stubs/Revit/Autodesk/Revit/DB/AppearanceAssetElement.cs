@@ -13,6 +13,8 @@ namespace Autodesk.Revit.DB
 
         public Asset GetRenderingAsset() => RenderingAsset;
 
+        public void SetRenderingAsset(Asset asset) => RenderingAsset = asset.Copy();
+
         internal Asset RenderingAsset { get; set; }
     }
 }

@@ -9,5 +9,8 @@ namespace Autodesk.Revit.DB
         PG_IDENTITY_DATA = -5000100,
         PG_IMAGE = -5000199,
         PG_MECHANICAL_FLOW = -5000108,
+        PG_REFERENCE_GEOMETRY = -5000128,
+        PG_GEOMETRY = -5000107,
+        PG_DATA = -5000131,
     }
 }

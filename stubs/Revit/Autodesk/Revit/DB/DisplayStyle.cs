@@ -12,6 +12,7 @@ namespace Autodesk.Revit.DB
         Realistic = 5,
         FlatColors = 6,
         RealisticWithEdges = 7,
-        Textures = 8
+        Textures = 8,
+        Raytrace = 9,
     }
 }

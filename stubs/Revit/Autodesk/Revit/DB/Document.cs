@@ -74,6 +74,31 @@ namespace Autodesk.Revit.DB
             return result;
         }
 
+        /// <summary>The forms become one combination that holds them as its members.</summary>
+        public GeomCombination CombineElements(CombinableElementArray members)
+        {
+            var combination = new GeomCombination();
+            foreach (CombinableElement member in members)
+                combination.AllMembers.Append(member);
+            return AddElement(combination);
+        }
+
+        /// <summary>The model curves become symbolic curves of the same geometry (the curves keep their place).</summary>
+        public SymbolicCurveArray ConvertModelToSymbolicCurves(View view, ModelCurveArray modelCurves)
+        {
+            var result = new SymbolicCurveArray();
+            foreach (var modelCurve in modelCurves)
+            {
+                Delete(modelCurve.Id);
+                result.Append(AddElement(new SymbolicCurve { GeometryCurve = modelCurve.GeometryCurve, Location = new LocationCurve(modelCurve.GeometryCurve) }));
+            }
+            return result;
+        }
+
+        private DocumentPreviewSettings _previewSettings;
+
+        public DocumentPreviewSettings GetDocumentPreviewSettings() => _previewSettings ?? (_previewSettings = new DocumentPreviewSettings());
+
         /// <summary>The creation methods of the document.</summary>
         public DetailCurveArray ConvertModelToDetailCurves(View view, ModelCurveArray modelCurves)
         {

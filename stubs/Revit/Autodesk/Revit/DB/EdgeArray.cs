@@ -6,6 +6,8 @@ namespace Autodesk.Revit.DB
     {
         public int Size => Count;
 
+        public bool IsEmpty => Count == 0;
+
         public void Append(Edge edge) => Add(edge);
     }
 }

@@ -75,7 +75,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The family's parameters in the order they were added.</summary>
         public IList<FamilyParameter> GetParameters() => _parameters.ToList();
 
-        public IList<FamilyParameter> Parameters => _parameters.ToList();
+        public FamilyParameterSet Parameters { get { var set = new FamilyParameterSet(); set.AddRange(_parameters); return set; } }
 
         public void RemoveParameter(FamilyParameter familyParameter)
         {

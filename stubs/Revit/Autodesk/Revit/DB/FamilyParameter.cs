@@ -17,6 +17,11 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; }
 
+        /// <summary>Whether a formula may drive the parameter: not for a built-in one.</summary>
+        public bool CanAssignFormula => !(Definition is InternalDefinition definition) || definition.BuiltInParameter == BuiltInParameter.INVALID;
+
+        public bool IsDeterminedByFormula => !string.IsNullOrEmpty(Formula);
+
         public bool IsInstance { get; }
 
         public bool IsReadOnly { get; internal set; }

@@ -9,7 +9,13 @@ namespace Autodesk.Revit.DB
             Name = fillPattern.Name;
         }
 
-        private FillPattern FillPattern { get; }
+        private FillPattern FillPattern { get; set; }
+
+        /// <summary>A fill pattern element of the pattern's name, holding the pattern.</summary>
+        public static FillPatternElement Create(Document document, FillPattern fillPattern) =>
+            document.AddElement(new FillPatternElement(fillPattern));
+
+        public void SetFillPattern(FillPattern fillPattern) => FillPattern = fillPattern;
 
         public FillPattern GetFillPattern() => FillPattern;
     }

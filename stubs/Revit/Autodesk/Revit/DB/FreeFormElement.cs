@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-    public class FreeFormElement : Element
+    public class FreeFormElement : GenericForm
     {
         public static FreeFormElement Create(Document document, Solid solid)
         {

@@ -18,8 +18,10 @@ namespace Autodesk.Revit.DB
         public override ForgeTypeId GetDataType() => _dataType ?? base.GetDataType();
 
         /// <summary>The group the parameter shows under (its group's type id).</summary>
-        public ForgeTypeId GetGroupTypeId() =>
+        public ForgeTypeId GetGroupTypeId() => GroupTypeId ??
             new ForgeTypeId(ParameterGroup == BuiltInParameterGroup.INVALID ? string.Empty : "autodesk.parameter.group:" + ParameterGroup.ToString().Replace("PG_", string.Empty).ToLowerInvariant() + "-1.0.0");
+
+        public void SetGroupTypeId(ForgeTypeId groupTypeId) => GroupTypeId = groupTypeId;
 
         /// <summary>The type of the parameter's values (its data type).</summary>
         public ForgeTypeId GetTypeId() => GetDataType();

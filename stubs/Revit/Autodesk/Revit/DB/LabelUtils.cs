@@ -5,6 +5,9 @@ namespace Autodesk.Revit.DB
     {
         public static string GetLabelFor(BuiltInCategory category) => category.ToString().Replace("OST_", string.Empty);
 
+        /// <summary>A parameter's label is its name.</summary>
+        public static string GetLabelFor(BuiltInParameter parameter) => parameter.ToString();
+
         /// <summary>A group's label is its name without the PG_ prefix.</summary>
         public static string GetLabelFor(BuiltInParameterGroup group) => group.ToString().Replace("PG_", string.Empty);
 

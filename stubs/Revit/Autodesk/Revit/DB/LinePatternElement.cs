@@ -9,6 +9,8 @@ namespace Autodesk.Revit.DB
 
         public LinePattern GetLinePattern() => LinePattern;
 
+        public void SetLinePattern(LinePattern linePattern) => LinePattern = linePattern;
+
         /// <summary>The host's solid line pattern is built in: it has a fixed id and no element.</summary>
         public static ElementId GetSolidPatternId() => new ElementId(-3000010);
 

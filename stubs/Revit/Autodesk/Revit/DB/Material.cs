@@ -42,6 +42,20 @@ namespace Autodesk.Revit.DB
             set => SurfaceForegroundPatternId = value;
         }
 
+        public string MaterialCategory { get; set; } = string.Empty;
+
+        public string MaterialClass { get; set; } = string.Empty;
+
+        /// <summary>The shininess of the shading, 0 to 128.</summary>
+        public int Shininess { get; set; } = 64;
+
+        /// <summary>The smoothness of the shading, 0 to 100.</summary>
+        public int Smoothness { get; set; } = 50;
+
+        public ElementId StructuralAssetId { get; set; } = ElementId.InvalidElementId;
+
+        public ElementId ThermalAssetId { get; set; } = ElementId.InvalidElementId;
+
         /// <summary>The transparency of the material's shading, 0 to 100.</summary>
         public int Transparency { get; set; }
 

@@ -152,6 +152,13 @@ namespace Autodesk.Revit.DB
 
         public void HideElements(ICollection<ElementId> elementIds) => HiddenElementIds.UnionWith(elementIds);
 
+        public void HideElementsTemporary(ICollection<ElementId> elementIds) => TemporarilyHiddenElementIds.UnionWith(elementIds);
+
+        public PartsVisibility PartsVisibility { get; set; } = PartsVisibility.ShowPartsOnly;
+
+        /// <summary>The view's caption: its kind and name.</summary>
+        public string Title => ViewType + ": " + Name;
+
         public void IsolateElementTemporary(ElementId elementId) => IsolateElementsTemporary(new List<ElementId> { elementId });
 
         public void IsolateElementsTemporary(ICollection<ElementId> elementIds) => TemporarilyIsolatedElementIds = new HashSet<ElementId>(elementIds);

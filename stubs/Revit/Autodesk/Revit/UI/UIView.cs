@@ -15,7 +15,13 @@ namespace Autodesk.Revit.UI
 
         public IList<XYZ> GetZoomCorners() => new List<XYZ> { ZoomCorners.Item1, ZoomCorners.Item2 };
 
-        public bool IsValidObject => true;
+        /// <summary>Closes the view's window.</summary>
+        public void Close() => IsClosed = true;
+
+        /// <summary>Stand-in only: whether the window was closed.</summary>
+        public bool IsClosed { get; private set; }
+
+        public bool IsValidObject => !IsClosed;
 
         public ElementId ViewId { get; }
 

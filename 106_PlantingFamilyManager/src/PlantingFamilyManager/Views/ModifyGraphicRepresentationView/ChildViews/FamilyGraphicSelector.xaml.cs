@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Autodesk.Revit.DB;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.Commands;
-using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewModel;
 
 
 namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ChildViews;

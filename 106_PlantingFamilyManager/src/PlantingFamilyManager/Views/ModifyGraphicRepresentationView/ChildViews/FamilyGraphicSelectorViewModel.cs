@@ -1,12 +1,7 @@
 using Autodesk.Revit.DB;
 using PlantingFamilyManager.Entities.EnvFamilyElements;
-using PlantingFamilyManager.Entities.RibbonFunctions;
-using PlantingFamilyManager.Extensions;
-using PlantingFamilyManager.Files;
 using PlantingFamilyManager.Main;
 using PlantingFamilyManager.Properties;
-using PlantingFamilyManager.StringConfig;
-using PlantingFamilyManager.StringLibrary;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ChildViews.ViewEntities;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.Images.IconTemplates;

@@ -184,6 +184,15 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewEntiti
             get { return _defaultGeometry; }
             set { _defaultGeometry = value; }
         }
+
+        /// <summary>A 3D piece of the family.</summary>
+        public bool Is3D => !IsNoneItem && ViewType == ViewType.ThreeD;
+
+        /// <summary>A plan piece that is a model family (not an RPC plane).</summary>
+        public bool Is2DModel => !IsNoneItem && ViewType == ViewType.FloorPlan && !IsRPC;
+
+        /// <summary>A plan piece that is an RPC image plane.</summary>
+        public bool? IsPlane => !IsNoneItem && ViewType == ViewType.FloorPlan && IsRPC;
     }
 
     /// <summary>

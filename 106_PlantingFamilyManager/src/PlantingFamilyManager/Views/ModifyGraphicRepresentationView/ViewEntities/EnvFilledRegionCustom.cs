@@ -87,5 +87,11 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewEntiti
             get { return _forCombineData; }
             set { _forCombineData = value; }
         }
+
+        /// <summary>The line style of the region's boundary (unnamed: the template's own).</summary>
+        public EnvLineStyle RevitLinestyle { get; set; } = new EnvLineStyle();
+
+        /// <summary>The line style of the center mark's lines (unnamed: the template's own).</summary>
+        public EnvLineStyle CenterMarkLinestyle { get; set; } = new EnvLineStyle();
     }
 }

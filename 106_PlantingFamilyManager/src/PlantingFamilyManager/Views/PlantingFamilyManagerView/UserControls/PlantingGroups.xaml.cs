@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using PlantingFamilyManager.Views.PlantingFamilyManagerView.Validation;
 using EnvironmentTextBox;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels;

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using PlantingFamilyManager.Common.Resources.Language;
 
 namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.UserControls
 {

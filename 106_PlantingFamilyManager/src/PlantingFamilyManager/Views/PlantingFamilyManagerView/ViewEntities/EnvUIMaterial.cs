@@ -8,6 +8,15 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities
     /// </summary>
     public class EnvUIMaterial : INotifyPropertyChanged
     {
+        public EnvUIMaterial() { }
+
+        /// <summary>The entry of a material element of the document: its name and id.</summary>
+        public EnvUIMaterial(Autodesk.Revit.DB.Element material)
+        {
+            name = material.Name;
+            id = material.Id;
+        }
+
         private string name;
 
         public string Name

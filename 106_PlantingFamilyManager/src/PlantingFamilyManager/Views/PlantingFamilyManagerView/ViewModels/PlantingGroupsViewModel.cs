@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using PlantingAreaSchedule.PublicClasses;
 using PlantingFamilyManager.Handlers;
 using PlantingFamilyManager.Main;
-using PlantingFamilyManager.Main.PlantingMainLogic;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.Commands;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
@@ -286,7 +285,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
             }
             catch (System.Exception ex)
             {
-                System.Windows.MessageBox.Show(LocalizationHelper.Localize("Ошибка при сохранении изменений.") + Environment.NewLine + Environment.NewLine + LocalizationHelper.Localize("Обратитесь в службу технической поддержки для решения проблемы.") +
+                System.Windows.MessageBox.Show(LocalizationHelper.Localize("Ошибка при сохранении изменений.") + System.Environment.NewLine + System.Environment.NewLine + LocalizationHelper.Localize("Обратитесь в службу технической поддержки для решения проблемы.") +
                     "\n\n" + ex.ToString(), LocalizationHelper.Localize("Ошибка"), MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }

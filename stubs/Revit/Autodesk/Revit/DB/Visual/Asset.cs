@@ -20,6 +20,9 @@ namespace Autodesk.Revit.DB.Visual
 
         public AssetProperty FindByName(string name) => _properties.FirstOrDefault(p => p.Name == name);
 
+        /// <summary>The library the asset comes from (empty: the document's own).</summary>
+        public string LibraryName { get; set; } = string.Empty;
+
         public int Size => _properties.Count;
     }
 }

@@ -197,7 +197,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
 					UpdateAllSpacingsBasedOnMethod();
 					// The backing field is set directly because only Dense lets each type keep its
 					// own spacing. The notification is raised by hand.
-					_isSpacingEditable = _placingMethod.RealName == PlacingMethod.Dense;
+					_isSpacingEditable = _placingMethod.RealName == global::DisperseElementsNew.Common.PlacingMethod.Dense;
 					OnPropertyChanged(nameof(IsSpacingEditable));
 				}
 			}
@@ -216,7 +216,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
 			}
 
 			using var scope = SuspendPreviewEvents();
-			if (PlacingMethod.RealName != PlacingMethod.Dense)
+			if (PlacingMethod.RealName != global::DisperseElementsNew.Common.PlacingMethod.Dense)
 			{
 				var displayableTypes = Types.Where(t => !t.Type.IsPlaceholder);
 				if (displayableTypes.Any())
@@ -506,7 +506,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
 			if (PlacingMethod == null) return;
 			using (SuspendPreviewEvents())
 			{
-				if (PlacingMethod.RealName != PlacingMethod.Dense)
+				if (PlacingMethod.RealName != global::DisperseElementsNew.Common.PlacingMethod.Dense)
 				{
 					foreach (var ratio in Types)
 					{
@@ -552,7 +552,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
 			if(PlacingMethod == null) return;
 			using (SuspendPreviewEvents())
 			{
-				if (PlacingMethod.RealName != PlacingMethod.Dense)
+				if (PlacingMethod.RealName != global::DisperseElementsNew.Common.PlacingMethod.Dense)
 				{
 					foreach (var ratio in Types)
 					{
