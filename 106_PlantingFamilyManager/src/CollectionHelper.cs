@@ -11,4 +11,7 @@ internal static partial class CollectionHelper
     internal static bool AnyEx<T>(this IEnumerable<T> items) => IsNotNullOrEmpty(items);
     internal static bool IsExisting<T>(this IEnumerable<T> items) => IsNotNullOrEmpty(items);
     internal static IEnumerable<T> NoNull<T>(this IEnumerable<T> items) => items.Where(item => item != null);
+    internal static bool IsCorrectSequence<T>(IEnumerable<T> items) => IsNotNullOrEmpty(items);
+    internal static bool AnyItem<T>(this IEnumerable<T> items) => IsNotNullOrEmpty(items);
+    internal static bool CheckIfCollectionIsNullOrEmpty<T>(this IEnumerable<T> items) => !IsNotNullOrEmpty(items);
 }

@@ -188,7 +188,7 @@ namespace PlantingFamilyManager.Main
         /// gets unit-free numbers. Other parameters prefer AsString, then AsValueString, and keep a
         /// null value when both are empty.
         /// </summary>
-        public static List<EnvPlantingParameter> GetAllFamilyTypeParametersForCurrentSymbol(FamilySymbol symbolItem, Dictionary<ElementId, ElementType> allTypesCache)
+        public static List<EnvPlantingParameter> GetAllFamilyTypeParametersForCurrentSymbol(FamilySymbol symbolItem, Dictionary<ElementId, ElementType> allTypesCache = null)
         {
             List<EnvPlantingParameter> parametersList = new List<EnvPlantingParameter>();
             ParameterSet parameters = symbolItem.Parameters;

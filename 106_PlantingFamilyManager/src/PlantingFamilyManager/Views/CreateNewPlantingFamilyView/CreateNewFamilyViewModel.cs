@@ -308,7 +308,7 @@ namespace PlantingFamilyManager.Views.CreateNewPlantingFamilyView
                     {
                         // Exact, case-sensitive string match; an empty mark is rejected only if
                         // one already exists.
-                        var isAny = allTypeMarkTypes.Where(a => a.Value.Equals(newTypeMarkValue)).Any();
+                        var isAny = allTypeMarkTypes.Where(a => a.TypeMark.Equals(newTypeMarkValue)).Any();
                         if (isAny)
                         {
                             isCorrectValue = false;

@@ -2025,7 +2025,7 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
         /// </summary>
         private void SetupSymbolSize(EnvPlantingFamilySymbol selectedSymbol, clOldConnector cLengthUnitConvertor)
         {
-            EnvPlantingParameter storedPlanSynbolSize = selectedSymbol.Parameters.SourceCollection.Cast<EnvPlantingParameter>().Where(i => i.ParameterName == Messages.PlanSymbolSizeParameterName).FirstOrDefault();
+            EnvPlantingParameter storedPlanSynbolSize = selectedSymbol.Parameters.SourceCollection.Cast<EnvPlantingParameter>().Where(i => i.Name == Messages.PlanSymbolSizeParameterName).FirstOrDefault();
             double internalUnit;
             if (storedPlanSynbolSize != null)
             {

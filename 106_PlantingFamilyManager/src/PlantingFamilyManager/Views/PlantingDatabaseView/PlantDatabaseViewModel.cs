@@ -472,7 +472,7 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView
                 if (CollectionHelper.IsCorrectSequence(currentTypeMarks))
                 {
                     if (currentTypeMarks.Where(
-                        t => t.TypeMarkValue == newTypeMarkValue
+                        t => t.TypeMark == newTypeMarkValue
                         && t.TypeId != this.SelectedFamilyType).Any())
                         ok = false;
                 }

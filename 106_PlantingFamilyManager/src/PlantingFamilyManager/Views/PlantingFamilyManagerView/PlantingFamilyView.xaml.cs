@@ -12,6 +12,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using TabControl = System.Windows.Controls.TabControl; // not the Revit stand-in's ribbon tab control
 
 namespace PlantingFamilyManager.Views.PlantingFamilyManagerView
 {
@@ -121,7 +122,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView
         {
             // The view model may veto closing. The preview is torn down only when the close goes
             // ahead, so a cancelled close leaves the window fully working.
-            _viewModel.SubScriptClosing(sender, e);
+            _viewModel.MainWindow_Closing(sender, e);
             if (e.Cancel == true)
             {
                 return;

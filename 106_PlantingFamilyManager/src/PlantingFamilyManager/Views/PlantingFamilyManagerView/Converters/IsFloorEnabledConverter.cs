@@ -37,7 +37,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.Converters
             {
                 // A floor is disabled once any group already uses its id as FloorPrintIndex, so
                 // each floor can be taken by one group only.
-                bool hasPlantingGroups = plantingGroups.Any(pr => pr.FloorPrintIndex == floor.Name.Id);
+                bool hasPlantingGroups = plantingGroups.Any(pr => pr.FloorRepresentation != null && pr.FloorRepresentation.Id == floor.Id);
                 return !hasPlantingGroups;
             }
         }

@@ -109,8 +109,8 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
 
 
                     List<EnvTypeRatio>? viewableElements = groupTab.EditingGroup?.Types
-                        .Where(p => p.SelectedSymbol != null)
-                        .Where(p => p.SelectedSymbol.NativeFamily != null)
+                        .Where(p => p.Type != null)
+                        .Where(p => p.Type.PlantingFamily != null)
                         .ToList();
 
                     PreviewService.UpdateElements(viewableElements);
@@ -456,8 +456,8 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
 
                 // punem elementele care pot fi vizualizate in swatch
                 List<EnvTypeRatio>? viewableElements = groupTab.EditingGroup?.Types
-                    .Where(p => p.SelectedSymbol != null)
-                    .Where(p => p.SelectedSymbol.NativeFamily != null)
+                    .Where(p => p.Type != null)
+                    .Where(p => p.Type.PlantingFamily != null)
                     .ToList();
 
                 PreviewService.UpdateElements(viewableElements);

@@ -593,7 +593,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
         if (allTypeMarksInProject.IsExisting())
         {
           var result = allTypeMarksInProject
-            .Where(w => w.TypeMarkValue == newTypeMarkValue)
+            .Where(w => w.TypeMark == newTypeMarkValue)
               .Where(w => w.IsPlantingFamily).Any();
 
           if (result)
@@ -1318,7 +1318,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
           double currentValueLength = 0;
           // The text is parsed in the document's units, so "1200" means 1200 of whatever the
           // project length unit is, converted to internal units.
-          bool isParsed = clt.TryParse(currentRow.Value, doc.GetUnits(), default(InternalUnitType), out currentValueLength);
+          bool isParsed = clt.TryParse(currentRow.Value, doc.GetUnits(), default(InternalUnitType), ref currentValueLength);
           if (isParsed)
           {
             currentRow.Parameter.DoubleValue = currentValueLength;

@@ -304,7 +304,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                 return;
             }
 
-            if (EditingGroup.Types == null || !EditingGroup.Types.Any(t => t.Type?.IsNone == false))
+            if (EditingGroup.Types == null || !EditingGroup.Types.Any(t => t.Type?.IsPlaceholder == false))
             {
                 System.Windows.MessageBox.Show(LocalizationHelper.Localize("Mess005"), LocalizationHelper.Localize("Ошибка"), MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
@@ -312,7 +312,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
 
             // Rows whose type is null or the "none" placeholder are excluded from the sum and from
             // saving; only rows with a real type count.
-            var nonNoneTypes = EditingGroup.Types.Where(t => t.Type?.IsNone == false).ToList();
+            var nonNoneTypes = EditingGroup.Types.Where(t => t.Type?.IsPlaceholder == false).ToList();
 
             // 1. Сумма процентов не должна превышать 100%.
             double currentTotalPercent = nonNoneTypes.Sum(t => t.RatioPercent);
@@ -854,13 +854,13 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
         private void OnRatiosChanged()
         {
             // Clears the preview when there is no group, no rows, or only rows with no real type.
-            if (EditingGroup == null || !EditingGroup.Types.Any() || EditingGroup.Types.All(t => t.Type?.IsNone != false))
+            if (EditingGroup == null || !EditingGroup.Types.Any() || EditingGroup.Types.All(t => t.Type?.IsPlaceholder != false))
             {
                 _previewService.UpdateElements(null); // Полностью очистить превью
             }
             else
             {
-                var validTypes = EditingGroup.Types.Where(t => t.Type?.IsNone == false).ToList();
+                var validTypes = EditingGroup.Types.Where(t => t.Type?.IsPlaceholder == false).ToList();
 
                 var typesToUpdate = validTypes
                     .ToList();
@@ -962,7 +962,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                 PlacingMethod = a.PlacingMethod?.RealName ?? PlacingMethod.Dense,
                 CreateTypeSchedule = a.CreateTypeSchedule,
                 ScheduleId = a.ScheduleId,
-                Types = a.Types.Where(n => n.Type?.IsNone == false)
+                Types = a.Types.Where(n => n.Type?.IsPlaceholder == false)
                                  .Select(b => new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.JsonEntities.JsonType
                                  {
                                      TypeId = _mDoc.GetElement(b.Type.Id)?.UniqueId,

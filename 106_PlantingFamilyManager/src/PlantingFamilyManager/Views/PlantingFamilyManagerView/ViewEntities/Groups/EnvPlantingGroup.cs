@@ -242,7 +242,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
 				if (value != null && _parentViewModel != null && _parentViewModel.ListOfGroups != null && !value.IsNone)
 				{
 					bool s = _parentViewModel.ListOfGroups
-									   .Any(g => g.FloorRepresentation != null && g.FloorRepresentation.Floor != null && g.FloorRepresentation.Floor.Id == value.Floor.Id);
+									   .Any(g => g.FloorRepresentation != null && g.FloorRepresentation.Id == value.Id);
 					if (s)
 					{
 						MessageBox.Show(LocalizationHelper.Localize("Selected floor is already assigned to another planting group. Please select a different floor or unassign it from the other group first."), LocalizationHelper.Localize("Not Applicable"), MessageBoxButton.OK, MessageBoxImage.Hand);

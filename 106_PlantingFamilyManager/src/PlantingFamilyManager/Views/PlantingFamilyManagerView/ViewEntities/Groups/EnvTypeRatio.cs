@@ -283,6 +283,55 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
                 }
             }
         }
+        /// <summary>The row's share as the whole percent the screen shows.</summary>
+        public int Percent => (int)EditablePercent;
+
+        /// <summary>The row's whole-number ratio (RatioAmount).</summary>
+        public int Amount => RatioAmount;
+
+        private bool _isVisible = true;
+
+        /// <summary>Whether the row's plants are shown in the group's preview.</summary>
+        public bool IsVisible
+        {
+            get => _isVisible;
+            set
+            {
+                if (_isVisible == value) return;
+                _isVisible = value;
+                OnPropertyChanged();
+            }
+        }
+
+        private bool _isPreviewEnabled = true;
+
+        /// <summary>Whether the row takes part in the preview at all.</summary>
+        public bool IsPreviewEnabled
+        {
+            get => _isPreviewEnabled;
+            set
+            {
+                if (_isPreviewEnabled == value) return;
+                _isPreviewEnabled = value;
+                OnPropertyChanged();
+            }
+        }
+
+        /// <summary>A copy of the row for the same group: its type, ratio, spacing and density.</summary>
+        public EnvTypeRatio Clone() => new EnvTypeRatio(_group, _doc)
+        {
+            _type = _type,
+            _ratioAmount = _ratioAmount,
+            _ratioPercent = _ratioPercent,
+            _spacing = _spacing,
+            _spacingText = _spacingText,
+            _density = _density,
+            _densityText = _densityText,
+            _densityAccuracy = _densityAccuracy,
+            _isVisible = _isVisible,
+            _isPreviewEnabled = _isPreviewEnabled
+        };
+
         public event PropertyChangedEventHandler PropertyChanged;
         private void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
