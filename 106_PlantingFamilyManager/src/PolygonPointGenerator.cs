@@ -1,5 +1,7 @@
 namespace PlantingFamilyManager; // the tool's own global classes: other parts hold global classes of the same names
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.UI;
@@ -97,5 +99,42 @@ internal sealed class PolygonPointGenerator
             result = new Vector2d(num6 / num5, num7 / num5);
         }
         return result;
+    }
+
+    /// <summary>
+    /// Places points on a spiral that winds out from the start: the radius classes in turn
+    /// (X: a plant's radius, Y: how many of it), largest first, each point at least the two radii
+    /// away from every point placed before, at most count points in all. Each point's z is its
+    /// radius, by which the caller tells the classes apart.
+    /// </summary>
+    public List<Vector3d> Generate(List<PointData> radiusParams, int count, Vector2d start)
+    {
+        var placed = new List<Vector3d>();
+        if (radiusParams == null || radiusParams.Count == 0 || count <= 0)
+            return placed;
+        double step = Math.Max(radiusParams.Min(p => p.X), 0.001);
+        // The spiral r = a * angle moves out by one smallest radius per turn.
+        double a = step / (2 * Math.PI);
+        double angle = 0;
+        foreach (PointData radiusClass in radiusParams.OrderByDescending(p => p.X))
+        {
+            for (int i = 0; i < (int)radiusClass.Y && placed.Count < count; i++)
+            {
+                while (true)
+                {
+                    double distance = a * angle;
+                    var candidate = new Vector2d(start.x + distance * Math.Cos(angle), start.y + distance * Math.Sin(angle));
+                    bool isFree = placed.All(q => Math.Sqrt((q.x - candidate.x) * (q.x - candidate.x) + (q.y - candidate.y) * (q.y - candidate.y)) >= q.z + radiusClass.X);
+                    // Half a smallest radius of arc per move, so no free place is stepped over.
+                    angle += step / 2 / Math.Max(distance, step);
+                    if (isFree)
+                    {
+                        placed.Add(new Vector3d(candidate.x, candidate.y, radiusClass.X));
+                        break;
+                    }
+                }
+            }
+        }
+        return placed;
     }
 }

@@ -740,6 +740,12 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView
             }            
         }
 
+        /// <summary>Places the popup at the top right corner of the grid it is opened over.</summary>
+        private CustomPopupPlacement[] PlacePopup(Size popupSize, Size targetSize, Point offset)
+        {
+            return new[] { new CustomPopupPlacement(new Point(targetSize.Width - popupSize.Width, 0), PopupPrimaryAxis.Horizontal) };
+        }
+
         public void InitiatePopup()
         {
             // Each call adds PlacePopup to the callback again. Calling this more than once stacks

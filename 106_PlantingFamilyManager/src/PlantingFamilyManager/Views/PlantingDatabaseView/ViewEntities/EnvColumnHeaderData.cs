@@ -158,7 +158,7 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView.ViewEntities
                 }
                 else 
                 {
-                    var newParameter2 = parameters.Where(o => o.IsVisible)?.FirstOrDefault();
+                    var newParameter2 = parameters.Where(o => o.IsEnabledInUI)?.FirstOrDefault();
                     if (newParameter2 != null)
                     {
                         SelectedParameter = newParameter2;
