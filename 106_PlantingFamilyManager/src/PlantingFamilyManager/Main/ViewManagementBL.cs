@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using PlantingFamilyManager.Common;
 using PlantingFamilyManager.Entities;
+using PluginLib.Extensions; // GetAllElements, which 047 holds
 
 namespace PlantingFamilyManager.Main
 {

@@ -154,6 +154,9 @@ namespace Autodesk.Revit.DB
 
         public void HideElementsTemporary(ICollection<ElementId> elementIds) => TemporarilyHiddenElementIds.UnionWith(elementIds);
 
+        /// <summary>Whether the element can be hidden in the view: an element of the document that is no view.</summary>
+        public bool CanElementBeHidden(ElementId elementId) => Document?.GetElement(elementId) is Element element && !(element is View);
+
         public PartsVisibility PartsVisibility { get; set; } = PartsVisibility.ShowPartsOnly;
 
         /// <summary>The view's caption: its kind and name.</summary>

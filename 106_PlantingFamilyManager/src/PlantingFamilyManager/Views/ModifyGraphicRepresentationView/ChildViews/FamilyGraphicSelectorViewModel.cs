@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using PlantingFamilyManager.Entities.EnvFamilyElements;
 using PlantingFamilyManager.Main;
 using PlantingFamilyManager.Properties;
+using PlantingFamilyManager.StringLibrary;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ChildViews.ViewEntities;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.Images.IconTemplates;
