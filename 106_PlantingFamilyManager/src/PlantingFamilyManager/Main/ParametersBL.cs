@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using MaterialBrowser;
-using MaterialBrowser.DataMahager.Entities;
 using PlantingFamilyManager.Common;
 using PlantingFamilyManager.Entities;
 using PlantingFamilyManager.Entities.EnvFamilyElements;
@@ -189,7 +188,7 @@ namespace PlantingFamilyManager.Main
         /// gets unit-free numbers. Other parameters prefer AsString, then AsValueString, and keep a
         /// null value when both are empty.
         /// </summary>
-        public static List<EnvPlantingParameter> GetAllFamilyTypeParametersForCurrentSymbol(FamilySymbol symbolItem, Dictionary<ElementId, ElementType> allTypesCache)
+        public static List<EnvPlantingParameter> GetAllFamilyTypeParametersForCurrentSymbol(FamilySymbol symbolItem, Dictionary<ElementId, ElementType> allTypesCache = null)
         {
             List<EnvPlantingParameter> parametersList = new List<EnvPlantingParameter>();
             ParameterSet parameters = symbolItem.Parameters;

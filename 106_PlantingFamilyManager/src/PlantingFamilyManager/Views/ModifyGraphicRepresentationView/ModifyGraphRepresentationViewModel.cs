@@ -27,6 +27,7 @@ using System.Windows;
 using EnvironmentTextBox;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 using Microsoft.Win32;
+using clLengthUnit = ValidatorForBigValues.Modules.clLengthUnit; // which 071 holds
 
 namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
 {
@@ -2024,7 +2025,7 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
         /// </summary>
         private void SetupSymbolSize(EnvPlantingFamilySymbol selectedSymbol, clOldConnector cLengthUnitConvertor)
         {
-            EnvPlantingParameter storedPlanSynbolSize = selectedSymbol.Parameters.SourceCollection.Cast<EnvPlantingParameter>().Where(i => i.ParameterName == Messages.PlanSymbolSizeParameterName).FirstOrDefault();
+            EnvPlantingParameter storedPlanSynbolSize = selectedSymbol.Parameters.SourceCollection.Cast<EnvPlantingParameter>().Where(i => i.Name == Messages.PlanSymbolSizeParameterName).FirstOrDefault();
             double internalUnit;
             if (storedPlanSynbolSize != null)
             {

@@ -152,6 +152,16 @@ namespace Autodesk.Revit.DB
 
         public void HideElements(ICollection<ElementId> elementIds) => HiddenElementIds.UnionWith(elementIds);
 
+        public void HideElementsTemporary(ICollection<ElementId> elementIds) => TemporarilyHiddenElementIds.UnionWith(elementIds);
+
+        /// <summary>Whether the element can be hidden in the view: an element of the document that is no view.</summary>
+        public bool CanElementBeHidden(ElementId elementId) => Document?.GetElement(elementId) is Element element && !(element is View);
+
+        public PartsVisibility PartsVisibility { get; set; } = PartsVisibility.ShowPartsOnly;
+
+        /// <summary>The view's caption: its kind and name.</summary>
+        public string Title => ViewType + ": " + Name;
+
         public void IsolateElementTemporary(ElementId elementId) => IsolateElementsTemporary(new List<ElementId> { elementId });
 
         public void IsolateElementsTemporary(ICollection<ElementId> elementIds) => TemporarilyIsolatedElementIds = new HashSet<ElementId>(elementIds);

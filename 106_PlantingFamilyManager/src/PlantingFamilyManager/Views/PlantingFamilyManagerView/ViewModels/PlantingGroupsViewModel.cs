@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using PlantingAreaSchedule.PublicClasses;
 using PlantingFamilyManager.Handlers;
 using PlantingFamilyManager.Main;
-using PlantingFamilyManager.Main.PlantingMainLogic;
 using PlantingFamilyManager.Views.ModifyGraphicRepresentationView.Commands;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
@@ -286,7 +285,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
             }
             catch (System.Exception ex)
             {
-                System.Windows.MessageBox.Show(LocalizationHelper.Localize("Ошибка при сохранении изменений.") + Environment.NewLine + Environment.NewLine + LocalizationHelper.Localize("Обратитесь в службу технической поддержки для решения проблемы.") +
+                System.Windows.MessageBox.Show(LocalizationHelper.Localize("Ошибка при сохранении изменений.") + System.Environment.NewLine + System.Environment.NewLine + LocalizationHelper.Localize("Обратитесь в службу технической поддержки для решения проблемы.") +
                     "\n\n" + ex.ToString(), LocalizationHelper.Localize("Ошибка"), MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
@@ -305,7 +304,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                 return;
             }
 
-            if (EditingGroup.Types == null || !EditingGroup.Types.Any(t => t.Type?.IsNone == false))
+            if (EditingGroup.Types == null || !EditingGroup.Types.Any(t => t.Type?.IsPlaceholder == false))
             {
                 System.Windows.MessageBox.Show(LocalizationHelper.Localize("Mess005"), LocalizationHelper.Localize("Ошибка"), MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
@@ -313,7 +312,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
 
             // Rows whose type is null or the "none" placeholder are excluded from the sum and from
             // saving; only rows with a real type count.
-            var nonNoneTypes = EditingGroup.Types.Where(t => t.Type?.IsNone == false).ToList();
+            var nonNoneTypes = EditingGroup.Types.Where(t => t.Type?.IsPlaceholder == false).ToList();
 
             // 1. Сумма процентов не должна превышать 100%.
             double currentTotalPercent = nonNoneTypes.Sum(t => t.RatioPercent);
@@ -855,13 +854,13 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
         private void OnRatiosChanged()
         {
             // Clears the preview when there is no group, no rows, or only rows with no real type.
-            if (EditingGroup == null || !EditingGroup.Types.Any() || EditingGroup.Types.All(t => t.Type?.IsNone != false))
+            if (EditingGroup == null || !EditingGroup.Types.Any() || EditingGroup.Types.All(t => t.Type?.IsPlaceholder != false))
             {
                 _previewService.UpdateElements(null); // Полностью очистить превью
             }
             else
             {
-                var validTypes = EditingGroup.Types.Where(t => t.Type?.IsNone == false).ToList();
+                var validTypes = EditingGroup.Types.Where(t => t.Type?.IsPlaceholder == false).ToList();
 
                 var typesToUpdate = validTypes
                     .ToList();
@@ -963,7 +962,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                 PlacingMethod = a.PlacingMethod?.RealName ?? PlacingMethod.Dense,
                 CreateTypeSchedule = a.CreateTypeSchedule,
                 ScheduleId = a.ScheduleId,
-                Types = a.Types.Where(n => n.Type?.IsNone == false)
+                Types = a.Types.Where(n => n.Type?.IsPlaceholder == false)
                                  .Select(b => new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.JsonEntities.JsonType
                                  {
                                      TypeId = _mDoc.GetElement(b.Type.Id)?.UniqueId,
