@@ -13,6 +13,8 @@ using AlignmentCreator.DirectContext.Data;
 using AlignmentCreator.Common.States.AlignmentStates;
 using AlignmentCreator.Extensions;
 
+namespace AlignmentCreator; // the tool's own classes: other parts hold global classes of the same name
+
 /// <summary>
 /// This class implements IDirectContext3DServer interface to rendering visual feedback
 /// <inheritdoc cref="IDirectContext3DServer"/>
@@ -87,6 +89,8 @@ internal sealed partial class DirectContextServer2 : IDirectContext3DServer
         return new Outline(box.Min, box.Max);
     }
 
+    string IExternalServer.GetDescription()     { return "AcadVisualizeHatch"; }
+    string IExternalServer.GetName()            { return "AcadVisualizeHatch"; }
     public Guid GetServerId()
     {
         return _guid;

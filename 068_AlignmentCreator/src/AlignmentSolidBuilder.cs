@@ -10,7 +10,7 @@ internal sealed class AlignmentSolidBuilder
 {
     private Document _document;
     private EnvAlignment _horizontalEnvAlignment;
-    private CrossSection _crossSection;
+    private AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection _crossSection;
     internal Edge Edge;
     internal Element Element;
     private Transform _intersectTransform = Transform.Identity;
@@ -27,7 +27,7 @@ internal sealed class AlignmentSolidBuilder
     /// <param name="document">Активный документ</param>
     /// <param name="inputAlignment">Ось проекта</param>
     /// <param name="selectedCrossSection">Текущий поперечник</param>
-    public AlignmentSolidBuilder(Document document, EnvAlignment inputAlignment, CrossSection selectedCrossSection)
+    public AlignmentSolidBuilder(Document document, EnvAlignment inputAlignment, AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection selectedCrossSection)
     {
         _document = document;
         _horizontalEnvAlignment = inputAlignment;

@@ -12,12 +12,10 @@ using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
 using AlignmentCreator.Common.Modes.EditMode.Management;
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
-using gs = AlignmentCreator.Common.Data.Info.GeomSurround;
 using trr = TriangulationResult.TriangleResult;
 using pts = TriangulationResult.Point;
 using vs = TriangulationResult.Vector;
 using edt = TriangulationResult.EdgeDictionary;
-using li = AlignmentCreator.Lines.LineIntersector;
 using AlignmentCreator.Extensions;
 
 internal sealed partial class CurveSettingsViewModel3 : INotifyPropertyChanged

@@ -50,6 +50,8 @@ internal sealed partial class DirectContextServer : IDirectContext3DServer, IExt
         return new Outline(boundingBox.Min, boundingBox.Max);
     }
 
+    string IExternalServer.GetDescription() => "Description šy";
+    string IExternalServer.GetName() => "Name šy";
     public Guid GetServerId()
     {
         return _serverId;

@@ -7,7 +7,7 @@ using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes.EditMode.Management;
 using Autodesk.Revit.DB;
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
-using static AlignmentCreator.Common.Data.Entities.CurveSettingsData;
+using AlignmentCreator.Common.Data.Entities.CurveSettingsData;
 
 internal sealed partial class ElevationEditViewModel : INotifyPropertyChanged
 {

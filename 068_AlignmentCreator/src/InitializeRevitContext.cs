@@ -6,6 +6,8 @@ using Autodesk.Revit.UI;
 using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Extensions;
 
+namespace AlignmentCreator; // the tool's own classes: other parts hold global classes of the same name
+
 public static partial class FailureEventHandlers
 {
     /// <summary>

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB;
@@ -12,6 +15,8 @@ using AlignmentCreator.Common.Modes.EditMode.Management;
 using AlignmentCreator.Common.AlignmentCreation;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Geometry;
+
+namespace AlignmentCreator; // the tool's own classes: other parts hold global classes of the same name
 
 internal sealed partial class SelectionFilters
 {

@@ -3,13 +3,11 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB;
-using gs = AlignmentCreator.Common.Data.Info.GeomSurround;
 using ClipperLib = Clipper2Lib;
 using trr = TriangulationResult.TriangleResult;
 using pts = TriangulationResult.Point;
 using vs = TriangulationResult.Vector;
 using edt = TriangulationResult.EdgeDictionary;
-using li = AlignmentCreator.Lines.LineIntersector;
 using Curve = Autodesk.Revit.DB.Curve;
 using Autodesk.Revit.DB.DirectContext3D;
 

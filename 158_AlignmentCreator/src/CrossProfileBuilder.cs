@@ -24,7 +24,7 @@ internal sealed partial class CrossProfileBuilder
 {
     private Document aDoc;
     private EnvAlignment aAlignment;
-    private CrossSection aCrossSection;
+    private AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection aCrossSection;
 
     internal Edge ReferenceEdge;
     internal Element SourceElement;
@@ -36,7 +36,7 @@ internal sealed partial class CrossProfileBuilder
     private double aMaxZ = 100;
     private AcceptChange aLast = AcceptChange.NoQuestion;
 
-    public CrossProfileBuilder(Document doc, EnvAlignment al, CrossSection cs)
+    public CrossProfileBuilder(Document doc, EnvAlignment al, AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection cs)
     {
         aDoc = doc;
         aAlignment = al;

@@ -1,3 +1,5 @@
+using Rectangle = RTree.Rectangle;
+using CrossSection = AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection; // the tool's cross section, not the global AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection namespace of another part
 using Autodesk.Revit.DB;
 using AlignmentCreator.Common.Data.Entities.AlignmentData;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
@@ -34,7 +36,7 @@ internal sealed class CrossSectionBuilder
     }
 
     public IEnumerable<GeometryObject> GetCrossSectionGeometry(
-        CrossSection crossSection,
+        AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection crossSection,
         bool isDirect)
     {
         var result = new List<GeometryObject>();

@@ -165,7 +165,7 @@ internal sealed class CrossSectionSettingsViewModel : INotifyPropertyChanged
                 // curve loop.
                 if (!this.crossSectionsMode.bzt().Profile.MaintainTransitionShape)
                 {
-                    CrossSection crossSection = this.crossSectionsMode.bzm.CrossSections.OrderBy((CrossSection x) => x.NormalizedParameter).LastOrDefault(this.IsPrecedingNonBreakPointSection);
+                    AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection crossSection = this.crossSectionsMode.bzm.CrossSections.OrderBy((AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection x) => x.NormalizedParameter).LastOrDefault(this.IsPrecedingNonBreakPointSection);
                     if (crossSection != null)
                     {
                         this.crossSectionsMode.bzt().Profile.Slope = crossSection.Profile.Slope;
@@ -415,7 +415,7 @@ internal sealed class CrossSectionSettingsViewModel : INotifyPropertyChanged
         double normalizedParameter = this.crossSectionsMode.bzm.Structure.GetNormalizedParameterByTrajectory(stationCandidate);
         // Occupied means another section lies within 1e-5 in normalized parameter, i.e. along the
         // whole path rather than in length units.
-        bool result = this.crossSectionsMode.bzm.CrossSections.Any((CrossSection cross) => Math.Abs(normalizedParameter - cross.NormalizedParameter) < 1.0E-05);
+        bool result = this.crossSectionsMode.bzm.CrossSections.Any((AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection cross) => Math.Abs(normalizedParameter - cross.NormalizedParameter) < 1.0E-05);
         return result;
     }
 
@@ -427,7 +427,7 @@ internal sealed class CrossSectionSettingsViewModel : INotifyPropertyChanged
     /// <summary>
     /// Filter used to find the last section before the selected one that is not a break point.
     /// </summary>
-    private bool IsPrecedingNonBreakPointSection(CrossSection a)
+    private bool IsPrecedingNonBreakPointSection(AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection a)
     {
         double normalizedParameter = a.NormalizedParameter;
         CrossSectionsMode crossSectionsMode = this.crossSectionsMode;

@@ -2,6 +2,8 @@ using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace AlignmentCreator; // the tool's own classes: other parts hold global classes of the same name
+
 /// <summary>
 /// Every method creates one DirectShape in the given built-in category, sets its geometry and uses
 /// the text as its Name.

@@ -7,6 +7,8 @@ using System.Linq;
 using System.Windows;
 using Point = System.Windows.Point;
 
+namespace AlignmentCreator; // the tool's own classes: other parts hold global classes of the same name
+
 /// <summary>
 /// Static helpers for converting between screen pixels and model coordinates and for plane tests
 /// used while drawing alignments.

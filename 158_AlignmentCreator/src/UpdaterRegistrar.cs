@@ -4,6 +4,8 @@ using System.Linq;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 
+namespace AlignmentCreator; // the tool's own classes: other parts hold global classes of the same name
+
 internal static class UpdaterRegistrar
 {
     /// <summary>

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 namespace AlignmentCreator.Extensions;
-public static class GeneralExtensions
+public static partial class GeneralExtensions
 {
     public static IEnumerable<XYZ> GetEnumerator(this Curve curve, double segmentLength)
     {

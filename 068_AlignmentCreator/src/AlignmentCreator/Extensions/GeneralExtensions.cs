@@ -16,10 +16,11 @@ using Family = Autodesk.Revit.DB.Family;
 using Line = Autodesk.Revit.DB.Line;
 using SetComparisonResult = Autodesk.Revit.DB.SetComparisonResult;
 using View = Autodesk.Revit.DB.View;
+using LineSegment = AlignmentCreator.Geometry.Curves.LineSegment;
 
 namespace AlignmentCreator.Extensions;
 
-public static class GeneralExtensions
+public static partial class GeneralExtensions
 {
     /// <summary>
     /// The order of this list sets the fallback preference in GetGraphicalView, with 3D views

@@ -34,7 +34,7 @@ namespace AlignmentCreator.ViewsProcessing
                         Save(savedView as View3D, uidoc);
                         break;
                     case ViewKind.ViewPlan:
-                        Save(uidoc);
+                        SavePlan(uidoc);
                         break;
                     default:
                         break;
@@ -46,7 +46,7 @@ namespace AlignmentCreator.ViewsProcessing
             }
         }
 
-        private void Save(UIDocument uidoc)
+        private void SavePlan(UIDocument uidoc)
         {
             uiView = GetViewByUidocument(uidoc);
             if (uiView == null)

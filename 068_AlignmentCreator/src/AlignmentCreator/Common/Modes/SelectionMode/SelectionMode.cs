@@ -11,7 +11,6 @@ using AlignmentCreator.Common.Modes.Core;
 using AlignmentCreator.Common.Modes.Core.Handles;
 using AlignmentCreator.Common.Modes.EditMode.Management;
 using Application = Autodesk.Revit.ApplicationServices.Application;
-using AlignmentSettings = AlignmentCreator.Settings.AlignmentSettings;
 using AlignmentCreator.MVVM.Views.UserControls.Panels;
 using AlignmentCreator.Others;
 using AlignmentCreator.Common.UIController;

@@ -5,8 +5,9 @@ namespace Autodesk.Revit.DB.Events
 {
     public class FamilyLoadedIntoDocumentEventArgs : EventArgs
     {
-        public FamilyLoadedIntoDocumentEventArgs(Document document, string familyName, string familyPath)
+        public FamilyLoadedIntoDocumentEventArgs(Document document, string familyName, string familyPath, RevitAPIEventStatus status = RevitAPIEventStatus.Succeeded)
         {
+            Status = status;
             Document = document;
             FamilyName = familyName;
             FamilyPath = familyPath;
@@ -17,5 +18,7 @@ namespace Autodesk.Revit.DB.Events
         public string FamilyName { get; }
 
         public string FamilyPath { get; }
+
+        public RevitAPIEventStatus Status { get; }
     }
 }

@@ -13,6 +13,8 @@ using AlignmentCreator.Geometry;
 using AlignmentCreator.Geometry.Curves;
 using CurveDrawerNS.Entities.PreviewNS.SequencesManagerNS.Entities.Data;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
+using VertexPoint = AlignmentCreator.Common.Modes.EditMode.Data.Profile.VertexPoint;
+using TrajectoryCurve = AlignmentCreator.Common.Modes.EditMode.Data.Trajectory.TrajectoryCurve;
 
 namespace AlignmentCreator.Common.Data.Entities.AlignmentData
 {

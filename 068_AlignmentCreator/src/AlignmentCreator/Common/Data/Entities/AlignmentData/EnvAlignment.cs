@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 namespace AlignmentCreator.Common.Data.Entities.AlignmentData
 {
+    using CrossSection = AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection; // the tool's cross section, not the global CrossSection namespace of another part
     /// <summary>
     ///     Represent entity of alignment.
     /// </summary>

@@ -444,7 +444,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 // This appends into the caller's list and changes it.
                 newSelectedElements.AddRange(currentSelectedElements);
             }
-            List<IAlignmentElement> selectedElements = newSelectedElements.GroupBy(x => x.Guid).Select(x => x.First()).ToList();
+            List<IAlignmentElement> selectedElements = newSelectedElements.GroupBy(x => x.GetGuid()).Select(x => x.First()).ToList();
             return selectedElements;
         }
 

@@ -1,5 +1,4 @@
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
-using ai = AlignmentCreator.MVVM.Views.Windows.Managers.EditModeWindowManagment;
 using AlignmentCreator.Others;
 using Autodesk.Revit.DB;
 using System;
