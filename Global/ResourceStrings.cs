@@ -20,6 +20,8 @@ internal sealed partial class ResourceStrings
 
     internal static string ok(int key) => "#" + key;
 
+    internal static string rg(int key) => "#" + key;
+
     internal static string ResolveString(int key) => "#" + key;
 
     internal static string RetrieveString(int key) => "#" + key;

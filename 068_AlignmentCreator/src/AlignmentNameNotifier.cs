@@ -16,4 +16,9 @@ internal sealed partial class AlignmentNameNotifier : INotifyPropertyChanged
             OnPropertyChanged(nameof(CurrentAlignmentName));
         }
     }
+
+    private void OnPropertyChanged(string propertyName)
+    {
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
 }

@@ -1,3 +1,4 @@
+using CurveSettingsData = AlignmentCreator.Common.Data.Entities.CurveSettingsData;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

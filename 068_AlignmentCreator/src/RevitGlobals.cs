@@ -70,6 +70,14 @@ internal static class RevitGlobals
     /// This holds 2023 until something sets it, so year checks made earlier see that value.
     /// </summary>
     public static int RevitYear = 2023;
+
+    /// <summary>
+    /// Writes the value to the trace listeners.
+    /// </summary>
+    public static void Trace(object value)
+    {
+        System.Diagnostics.Trace.WriteLine(value);
+    }
     public static string StatusText = string.Empty;
     /// <summary>
     /// This is read once, when the type is first used; later changes to the table are not picked

@@ -95,7 +95,7 @@ internal static class CrossProfileFactory
             .ThenBy(symbol => symbol.Name));
         if (CollectionUtilities.AnyItems(symbols))
         {
-            ThemeBrushes.UseThemeColors = false;
+            ThemeBrushes.IsThemeEnabled = false;
             var progressWindow = new ProgressWindow(new UIDocument(document).Application);
             progressWindow.progressBar.Maximum = symbols.Count;
             progressWindow.Show();
@@ -118,7 +118,7 @@ internal static class CrossProfileFactory
             // Every scanned symbol's family is removed from the pending list, even when the scan
             // was cut short.
             symbols.ForEach(symbol => PendingFamilyNames.Remove(symbol.FamilyName));
-            ThemeBrushes.UseThemeColors = true;
+            ThemeBrushes.IsThemeEnabled = true;
             try
             {
                 progressWindow?.Close();

@@ -1,6 +1,8 @@
 using System;
 using Autodesk.Revit.DB;
 
+namespace AlignmentCreator; // the tool's own failure reporter: other parts hold global classes of the same name
+
 internal static class FailureReporter
 {
 	public static FailureDefinitionId TransactionFailureId;

@@ -130,7 +130,7 @@ namespace AlignmentCreator.ViewsProcessing
 		/// </summary>
 		public (Color, Color, bool) GetHighlightSettings(UIApplication uiApplication)
 		{
-			string str = Environment.UserName;
+			string str = System.Environment.UserName;
 			Color color = null;
 			Color color1 = null;
 			string str1 = String

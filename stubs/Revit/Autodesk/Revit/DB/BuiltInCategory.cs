@@ -83,6 +83,7 @@ namespace Autodesk.Revit.DB
         OST_TopographyMajorIndexContour = -2001345,
         OST_Toposolid = -2001352,
         OST_Viewers = -2000279,
+        OST_VolumeOfInterest = -2006000,
         OST_Views = -2000278,
         OST_Walls = -2000011,
         OST_WallsFinish1 = -2000026,

@@ -29,7 +29,7 @@ namespace Autodesk.Revit.DB
             (UnitTypeId.Centimeters, DisplayUnitType.DUT_CENTIMETERS), (UnitTypeId.Millimeters, DisplayUnitType.DUT_MILLIMETERS),
             (UnitTypeId.Decimeters, DisplayUnitType.DUT_DECIMETERS), (UnitTypeId.Inches, DisplayUnitType.DUT_DECIMAL_INCHES),
             (UnitTypeId.FractionalInches, DisplayUnitType.DUT_FRACTIONAL_INCHES), (UnitTypeId.UsSurveyFeet, DisplayUnitType.DUT_DECIMAL_US_SURVEY_FEET),
-            (UnitTypeId.Radians, DisplayUnitType.DUT_RADIANS)
+            (UnitTypeId.Radians, DisplayUnitType.DUT_RADIANS), (UnitTypeId.SlopeDegrees, DisplayUnitType.DUT_SLOPE_DEGREES)
         };
 
         public static double Convert(double value, DisplayUnitType currentDisplayUnit, DisplayUnitType desiredDisplayUnit) =>

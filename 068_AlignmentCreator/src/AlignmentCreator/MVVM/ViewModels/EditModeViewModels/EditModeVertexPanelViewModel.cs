@@ -1,4 +1,4 @@
-using AlignmentCreator.Common.Data.Entities;
+using CurveSettingsData = AlignmentCreator.Common.Data.Entities.CurveSettingsData;
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.UIController;
