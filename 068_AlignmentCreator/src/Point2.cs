@@ -5,7 +5,7 @@ using System.Linq;
 /// <summary>
 /// 2D point with a weight and a break flag; equality and hashing use X and Y only.
 /// </summary>
-internal readonly struct Point2 : IEquatable<Point2>
+internal readonly partial struct Point2 : IEquatable<Point2>
 {
     public readonly double X;
     public readonly double Y;

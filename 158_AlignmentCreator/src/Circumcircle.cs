@@ -1,3 +1,5 @@
+using AffineTransform = Matrix3; // 068's 3x3 matrix (row by row, TryInvert, times a point), the same matrix
+using HomogeneousPoint = Point2; // 068's Point2 (X, Y, weight, break flag), the same point
 /// <summary>
 /// 外接圆结构（几何计算专用）
 /// </summary>

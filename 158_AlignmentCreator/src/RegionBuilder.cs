@@ -1,3 +1,4 @@
+using HomogeneousPoint = Point2; // 068's Point2 (X, Y, weight, break flag), the same point
 using System;
 using System.Collections.Generic;
 
