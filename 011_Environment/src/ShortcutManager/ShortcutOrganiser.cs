@@ -8,7 +8,7 @@ namespace ShortcutManager.ShortcutOrganiserNS
     /// application; GetShortcutListener gives a tool a listener of the shortcuts the user types; the
     /// senders that other tools call (SendEditSketchShortCut ...) come with the parts that call them.
     /// </summary>
-    public static class ShortcutOrganiser
+    public static partial class ShortcutOrganiser
     {
         private static UIControlledApplication _application;
 

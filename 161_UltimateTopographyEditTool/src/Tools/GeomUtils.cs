@@ -394,7 +394,7 @@ public static class GeomUtils
                 (points[i + 1].X - p.X) * (points[i + 1].Y + p.Y)).Sum()) / 2;
     }
 
-    public static IList<CurveElement> GetSketchCurveElements(Sketch sketch)
+    public static IList<CurveElement> GetSketchCurveElements(this Sketch sketch)
     {
         return sketch.GetAllElements()
             .Select(sketch.Document.GetElement)

@@ -140,7 +140,7 @@ internal class EditSketchEvent : IEditSketchEvent, IExternalEventHandler
 
     private void EnableUpdater()
     {
-        _updatersManager.SetUpdaterEnable(UpdaterType.ToposolidSketchEraser, enable: true);
+        _updatersManager.SetUpdaterEnable(UpdaterType.ToposolidSketchEraser, true);
     }
 
     private void ModifyCurrentLoops()

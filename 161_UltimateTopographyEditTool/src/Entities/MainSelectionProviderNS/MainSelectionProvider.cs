@@ -532,7 +532,7 @@ internal partial class MainSelectionProvider : IMainSelectionProvider
 
         var initialCreasesAsCurves = GetInitialCreasesAsCurves(initialElementId);
 
-        _topoManager.InsertCurvesAsCreases(initialCreasesAsCurves);
+        _topoManager.InsertCurvesAsCreases(initialCreasesAsCurves, true);
         _creaseManager.UpdatePreviewCreases();
     }
 

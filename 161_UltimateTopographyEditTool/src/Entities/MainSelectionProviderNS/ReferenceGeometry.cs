@@ -454,7 +454,7 @@ namespace UltimateTopographyEditTool.Entities.MainSelectionProviderNS
             // refreshed here as well, which overwrites this instance's loops.
             Toposolid toposolid =
                 _referenceToposolidCreator.SmartCreate(_doc, AllPoints, new List<CurveLoop>());
-            ToposolidElement element = _toposolidElementCreator.Create(_doc, toposolid, false);
+            ITopoElement element = _toposolidElementCreator.Create(_doc, toposolid, false);
             return element;
         }
 

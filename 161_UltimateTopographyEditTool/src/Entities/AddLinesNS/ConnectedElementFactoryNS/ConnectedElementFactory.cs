@@ -164,7 +164,7 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.ConnectedElementFactory
             Stopwatch watch)
         {
             var elements = GetEnumerable(collectType)
-                .SelectMany(s => locationCurve.ElementsAtJoin(s).Cast<Element>())
+                .SelectMany(s => locationCurve.get_ElementsAtJoin(s).Cast<Element>())
                 .Where(_filtersFactory.CurveElementFilter().PassesFilter)
                 .Where(x =>
                     !set.Any(y => _referenceComparer.Compare(y, new Reference(x))))
@@ -177,7 +177,7 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.ConnectedElementFactory
 
             // The timeout is checked only between steps, so one step past the limit still
             // finishes. Every pending branch then stops at its current path.
-            if (notAny || watch.ElapsedMilliseconds > Settings.Default.GeometryRecognisingTimeout)
+            if (notAny || watch.ElapsedMilliseconds > Properties.Settings.Default.GeometryRecognisingTimeout)
             {
                 result.Add(set);
                 return;

@@ -183,7 +183,7 @@ internal class InsertMidPointsSelectionProvider
 
     bool StartInsertMidPointsPathCreation()
     {
-        _viewModelManager.SetInsertMidPointsArcCurve(true);
+        _viewModelManager.SetInsertMidPointsArcCurve(1);
         IList<XYZ> points = default;
         // Each new pair of end points starts with density 1 and the arc option switched on.
         _viewModelManager.SetInsertMidPointsDensity(1);

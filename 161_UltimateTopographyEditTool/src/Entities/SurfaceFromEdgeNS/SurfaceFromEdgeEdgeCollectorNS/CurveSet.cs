@@ -32,10 +32,9 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeE
             _topoPointsDeleter = IoCContainer.ResolveMain<ITopoPointsDeleter>();
         }
 
-        public CurveSet(IList<Curve> curves, bool isContours)
+        public CurveSet(IList<Curve> curves, bool isContours = false)
+            : this(curves.Select(s => new HighlightedCurve(s)).ToList(), isContours)
         {
-            _highlightedCurves = curves.Select(s => new HighlightedCurve(s)).ToList();
-            IsCountours = isContours;
         }
 
         public bool IsHighlighted()

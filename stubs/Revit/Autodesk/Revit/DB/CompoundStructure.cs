@@ -23,7 +23,12 @@ namespace Autodesk.Revit.DB
         /// <summary>The last core layer: the structural layer when one is set, else the last layer.</summary>
         public int GetLastCoreLayerIndex() => StructuralMaterialIndex >= 0 ? StructuralMaterialIndex : _layers.Count - 1;
 
-        public IList<CompoundStructureLayer> GetLayers() => _layers.ToList();
+        /// <summary>The layers in order; each layer's id is its place in the structure.</summary>
+        public IList<CompoundStructureLayer> GetLayers()
+        {
+            for (var i = 0; i < _layers.Count; i++) _layers[i].LayerId = i;
+            return _layers.ToList();
+        }
 
         public double GetLayerWidth(int layerIdx) => _layers[layerIdx].Width;
 

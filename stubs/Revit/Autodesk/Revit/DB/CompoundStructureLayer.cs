@@ -17,6 +17,8 @@ namespace Autodesk.Revit.DB
 
         public MaterialFunctionAssignment LayerFunction => Function;
 
+        public int LayerId { get; internal set; }
+
         public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
 
         public double Width { get; set; }

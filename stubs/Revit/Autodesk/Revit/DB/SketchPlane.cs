@@ -13,6 +13,10 @@ namespace Autodesk.Revit.DB
 
         public static SketchPlane Create(Document document, Plane plane) => document.AddElement(new SketchPlane(plane));
 
+        /// <summary>The plane of a level: horizontal at its elevation.</summary>
+        public static SketchPlane Create(Document document, ElementId datumId) =>
+            Create(document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, ((Level)document.GetElement(datumId)).Elevation)));
+
         public Plane GetPlane() => _plane;
     }
 }

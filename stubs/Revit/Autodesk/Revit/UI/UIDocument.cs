@@ -50,6 +50,8 @@ namespace Autodesk.Revit.UI
         /// <summary>Zooms the views to the elements: here it records them.</summary>
         public void ShowElements(ICollection<ElementId> elementIds) => ShownElementIds = elementIds.ToList();
 
+        public void ShowElements(ElementId elementId) => ShowElements(new List<ElementId> { elementId });
+
         /// <summary>Stand-in only: the elements last shown.</summary>
         public IList<ElementId> ShownElementIds { get; private set; } = new List<ElementId>();
 

@@ -194,6 +194,36 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.MoveB
             }
         }
 
+        /// <summary>
+        /// Drags the copy with the mouse: a point pick whose filter reports each position moves
+        /// the copy; the timer ends the pick when the button is released. Returns the last
+        /// position reached, or null when the pick is cancelled.
+        /// </summary>
+        private XYZ StartPreviewMoving(XYZ firstPoint, IList<ITopoPoint> topoPoints)
+        {
+            _firstPoint = firstPoint;
+            _currentPoints = topoPoints.Select(s => s.XYZPoint).ToList();
+            var filter = _filtersFactory.GetMoveByMouseSelectionFiler(_uiApp.ActiveUIDocument);
+            filter.PositionChanged += PositionChanged;
+            StartTimer();
+            try
+            {
+                _selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.PointOnElement, filter);
+                lock (_lockObject)
+                {
+                    return _firstPoint;
+                }
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                return null;
+            }
+            finally
+            {
+                filter.PositionChanged -= PositionChanged;
+            }
+        }
+
         private void StartTimer()
         {
             System.Timers.Timer aTimer = new System.Timers.Timer();

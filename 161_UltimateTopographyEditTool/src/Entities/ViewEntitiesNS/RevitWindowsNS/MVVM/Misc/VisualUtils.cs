@@ -36,5 +36,21 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM
             GetVisualChildCollection(parent as DependencyObject, visualCollection);
             return visualCollection;
         }
+
+        /// <summary>
+        /// Once a child matches T, its descendants are not searched.
+        /// </summary>
+        private static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : Visual
+        {
+            var count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                var child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T match)
+                    visualCollection.Add(match);
+                else if (child != null)
+                    GetVisualChildCollection(child, visualCollection);
+            }
+        }
     }
 }

@@ -19,6 +19,13 @@ namespace ResultingSurfaceIoC.Entities.NewLoggerNS.MVVM.View {
 		private string _thirdText;
 		private readonly object syncObj = new();
 
+		/// <summary>The window with its caption, showing as many progress levels as asked (1 to 3).</summary>
+		public NewLoggerView( int levelsCount, string caption ) {
+			InitializeComponent();
+			Title = caption;
+			SetLevelsVisibility( levelsCount );
+		}
+
 		private void SetLevelsVisibility( int count ) {
 			// Lower levels are collapsed when fewer levels are in use.
 			var secondLevelVisibility = count >= 2 ? Visibility.Visible : Visibility.Collapsed;

@@ -100,7 +100,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
                 return listCollectionView;
             }
 
-            groupDescription.Add(new PropertyGroupDescription(nameof(ElevationTypeElement.ContourElevation)));
+            groupDescription.Add(new PropertyGroupDescription(nameof(ElevationTypeElement.ElevationTypeGroup)));
             return listCollectionView;
         }
 

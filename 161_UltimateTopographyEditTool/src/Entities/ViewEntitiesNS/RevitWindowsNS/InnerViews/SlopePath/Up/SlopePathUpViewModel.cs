@@ -263,7 +263,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
             if (groupDescriptions is null) return elements;
 
             // The list is grouped by level name in the selector.
-            groupDescriptions.Add(new PropertyGroupDescription(nameof(UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc.ElevationTypeElement.LevelName)));
+            groupDescriptions.Add(new PropertyGroupDescription(nameof(UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc.ElevationTypeElement.ElevationTypeGroup)));
 
             return elements;
         }
