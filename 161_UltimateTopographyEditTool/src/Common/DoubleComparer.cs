@@ -12,6 +12,13 @@ public class DoubleComparer : IEqualityComparer<double>
     }
 
     /// <summary>
+    /// Elevations closer than the tool's microscopic length are the same.
+    /// </summary>
+    public DoubleComparer() : this(Values.Tolerance.MicroscopicLength)
+    {
+    }
+
+    /// <summary>
     /// Not transitive: with tolerance 1, 0≈0.6 and 0.6≈1.2 but 0 and 1.2 differ.
     /// </summary>
     public bool Equals(double x, double y) =>

@@ -10,13 +10,13 @@ namespace UltimateTopographyEditTool.Common.BoundingBoxExtensionsNS
         /// <summary>
         /// Boxes are measured in the document's active view.
         /// </summary>
-        public static BoundingBoxXYZ GetElementsCommonBox(Document doc, IList<Element> groupsInModel)
+        public static BoundingBoxXYZ GetElementsCommonBox(this Document doc, IList<Element> groupsInModel)
         {
             var view = doc.ActiveView;
             return GetElementsCommonBox(groupsInModel, view);
         }
 
-        public static BoundingBoxXYZ GetElementsCommonBox(IList<Element> groupsInModel, View insView)
+        public static BoundingBoxXYZ GetElementsCommonBox(this IList<Element> groupsInModel, View insView)
         {
             // Elements with no category, and elements with no box in the view, are skipped.
             var points = groupsInModel.Where(e => e.Category != null)

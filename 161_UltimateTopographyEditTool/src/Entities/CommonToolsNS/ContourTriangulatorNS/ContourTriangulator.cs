@@ -124,7 +124,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContourTriangulatorN
         {
             // A floor needs its boundary in one horizontal plane, so the contours are flattened
             // here and their heights are restored later from the original curves.
-            var curvesWithoutZ = curves.FlatCurves();
+            var curvesWithoutZ = GeomUtils.FlatCurves(curves);
             return curvesWithoutZ.Where(x => x != null).ToList().OrderCurves2().Select(CurveLoop.Create).ToList();
         }
     }

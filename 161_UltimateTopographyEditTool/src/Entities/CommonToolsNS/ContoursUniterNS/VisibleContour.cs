@@ -53,7 +53,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS
 
             for(int i = 0; i < points.Count; i += 1)
             {
-                TextNote.Create(doc, doc.ActiveView.Id, points[i], "Arial", i.ToString(), doc.GetDefaultElementTypeId(ElementTypeGroup.TextNoteType));
+                TextNote.Create(doc, doc.ActiveView.Id, points[i], (1 / 110.0), i.ToString(), doc.GetDefaultElementTypeId(ElementTypeGroup.TextNoteType));
             }
         }
 

@@ -62,7 +62,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.DirectShapeCreatorNS
             {
                 // From 2024 the shape is set separately for plan and 3D views so it shows in both.
                 directShape.SetShape(finObjects, DirectShapeTargetViewType.Plan);
-                directShape.SetShape(finObjects, DirectShapeTargetViewType.ThreeD);
+                directShape.SetShape(finObjects, DirectShapeTargetViewType.Default);
             }
         }
 

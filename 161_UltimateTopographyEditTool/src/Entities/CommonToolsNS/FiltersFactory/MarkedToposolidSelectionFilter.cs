@@ -9,6 +9,13 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 /// </summary>
 internal class MarkedToposolidSelectionFilter
     : ISelectionFilter {
+    /// <summary>
+    /// The ribbon tab and group of the tool, which name the toposolid transactions of the finish.
+    /// </summary>
+    public const string ZennerenTab = "Environment";
+
+    public const string ZennerenGroupName = "Topography";
+
     private readonly ElementFilter _filter;
 
     public MarkedToposolidSelectionFilter() {

@@ -361,12 +361,12 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS
             // items by name.
             return new Dictionary<InnerLineStyle, ElementId>
             {
-                {InnerLineStyle.Regular, GetLineStyleId(new ElementId(BuiltInCategory.OST_Lines))},
-                {InnerLineStyle.MoveLine, GetMoveLineStyleId()},
-                {InnerLineStyle.HighlightLine, GetHighlightLineStyleId()},
-                {InnerLineStyle.CreaseLine, GetCreaseLineStyleId()},
-                {InnerLineStyle.PrehighlightCreaseLine,GetPrehighlightCreaseLineStyleId()},
-                {InnerLineStyle.TransparentLine, GetLineStyleId(new ElementId(BuiltInCategory.OST_DetailComponents))}
+                {InnerLineStyle.Sketch, GetLineStyleId(new ElementId(BuiltInCategory.OST_Lines))},
+                {InnerLineStyle.Move, GetMoveLineStyleId()},
+                {InnerLineStyle.Highlight, GetHighlightLineStyleId()},
+                {InnerLineStyle.Crease, GetCreaseLineStyleId()},
+                {InnerLineStyle.PrehighlightCrease,GetPrehighlightCreaseLineStyleId()},
+                {InnerLineStyle.HiddenLine, GetLineStyleId(new ElementId(BuiltInCategory.OST_DetailComponents))}
             };
         }
 

@@ -98,6 +98,23 @@ namespace Autodesk.Revit.ApplicationServices
         public string PointCloudsRootPath { get; set; } = string.Empty;
 
         public string SharedParametersFilename { get; set; } = string.Empty;
+
+        private string _recordingJournalFilename;
+
+        /// <summary>The journal the session records into; the stand-in keeps an empty one in the temp folder.</summary>
+        public string RecordingJournalFilename
+        {
+            get
+            {
+                if (_recordingJournalFilename == null)
+                {
+                    _recordingJournalFilename = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "journal." + System.Diagnostics.Process.GetCurrentProcess().Id + ".txt");
+                    System.IO.File.AppendAllText(_recordingJournalFilename, string.Empty);
+                }
+                return _recordingJournalFilename;
+            }
+            set => _recordingJournalFilename = value;
+        }
         public double ShortCurveTolerance => 0.00256026455729167;
         public string Username { get; set; } = System.Environment.UserName;
 

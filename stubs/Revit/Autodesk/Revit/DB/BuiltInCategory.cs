@@ -52,6 +52,7 @@ namespace Autodesk.Revit.DB
         OST_Mass = -2003400,
         OST_MaterialTags = -2000700,
         OST_ProjectBasePoint = -2001271,
+        OST_ProjectInformation = -2003101,
         OST_Ramps = -2000180,
         OST_SectionBox = -2000301,
         OST_Sections = -2000202,

@@ -75,6 +75,11 @@ namespace Autodesk.Revit.DB
 
             public static FailureDefinitionId WallsOverlap { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f003"));
         }
+        public static class RoofFailures
+        {
+            public static FailureDefinitionId RoofSlopeExceedsThreshold { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f101"));
+        }
+
         public static class SiteFailures
         {
             public static FailureDefinitionId PointNotInSurface { get; } = new FailureDefinitionId(new System.Guid("a1b2c3d4-0000-4000-8000-00000000f006"));

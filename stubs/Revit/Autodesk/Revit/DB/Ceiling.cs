@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class Ceiling : HostObject
+    public class Ceiling : CeilingAndFloor
     {
         public static Ceiling Create(Document document, IList<CurveLoop> profile, ElementId typeId, ElementId levelId)
         {

@@ -34,6 +34,9 @@ namespace Autodesk.Revit.DB
 
         public Element LineStyle { get; set; }
 
+        /// <summary>Whether the curve is a detail curve (drawn in a view) or a model curve.</summary>
+        public CurveElementType CurveElementType => this is DetailCurve ? CurveElementType.DetailCurve : this is ModelCurve ? CurveElementType.ModelCurve : CurveElementType.Invalid;
+
         private SketchPlane _sketchPlane;
 
         /// <summary>The plane the curve is drawn on; a new plane takes the curve along its normal onto it.</summary>

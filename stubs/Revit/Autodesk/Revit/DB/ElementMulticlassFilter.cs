@@ -14,6 +14,12 @@ namespace Autodesk.Revit.DB
             _types = types.ToList();
         }
 
+        /// <summary>An inverted filter passes the elements of none of the classes.</summary>
+        public ElementMulticlassFilter(IList<Type> types, bool inverted) : this(types)
+        {
+            Inverted = inverted;
+        }
+
         protected override bool Passes(Element element) => _types.Any(t => t.IsInstanceOfType(element));
     }
 }

@@ -12,5 +12,10 @@ namespace Autodesk.Revit.DB
         private readonly ModelPath _path;
 
         public ModelPath GetAbsolutePath() => _path;
+
+        /// <summary>Stand-in only: the load state that GetLinkedFileStatus hands out.</summary>
+        public LinkedFileStatus Status { get; set; } = LinkedFileStatus.Loaded;
+
+        public LinkedFileStatus GetLinkedFileStatus() => Status;
     }
 }

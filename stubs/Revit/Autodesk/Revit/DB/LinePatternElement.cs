@@ -9,6 +9,10 @@ namespace Autodesk.Revit.DB
 
         public LinePattern GetLinePattern() => LinePattern;
 
+        /// <summary>The line pattern element of the given name in the document, or null.</summary>
+        public static LinePatternElement GetLinePatternElementByName(Document document, string name) =>
+            System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<LinePatternElement>(document.Elements), e => e.Name == name);
+
         /// <summary>The host's solid line pattern is built in: it has a fixed id and no element.</summary>
         public static ElementId GetSolidPatternId() => new ElementId(-3000010);
 

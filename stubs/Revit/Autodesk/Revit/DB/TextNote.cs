@@ -4,7 +4,7 @@ using System;
 
 namespace Autodesk.Revit.DB
 {
-    public class TextNote : Element
+    public class TextNote : TextElement
     {
         public TextNote()
         {

@@ -81,6 +81,14 @@ namespace Autodesk.Revit.DB
         public IList<ElementId> GetSubDivisionIds() =>
             Document.Elements.OfType<Toposolid>().Where(t => t.HostTopoId == Id).Select(t => t.Id).ToList();
 
+        /// <summary>A toposolid of this one's type and level on the loops, divided from this one.</summary>
+        public Toposolid CreateSubDivision(Document document, IList<CurveLoop> curveLoops)
+        {
+            var subDivision = Create(document, curveLoops, TypeId, LevelId);
+            subDivision.HostTopoId = Id;
+            return subDivision;
+        }
+
         /// <summary>Takes off the given percentage of the drawn shape points, those nearest the average elevation (the least marked) first.</summary>
         public void Simplify(double percentage)
         {

@@ -14,7 +14,7 @@ internal class CadElementFactory : ICadElementFactory
     /// </summary>
     public IList<CadElement> Create(Document doc, IList<VisibilityResult> sets)
     {
-        return sets.GroupBy(x => x.ImportInstanceReference, new ReferenceComparer())
+        return sets.GroupBy(x => x.ImportInstanceReference, new Common.Compareres.ReferenceComparer())
             .ToList()
             .Select(s => new CadElement(doc, s))
             .ToList();

@@ -6,10 +6,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.
     /// The failure preprocessor that toposolid transactions are committed with: Set hands it the
     /// transaction, and IsSlabShapeEditorFailed tells afterwards whether the shape edit failed.
     /// </summary>
-    internal interface IToposolidFailurePreProcessor : IFailuresPreprocessor
+    internal interface IToposolidFailurePreProcessor : ITopoElemFailurePreprocessor
     {
-        void Set(Transaction transaction);
-
-        bool IsSlabShapeEditorFailed { get; }
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
@@ -62,7 +65,7 @@ internal class AddPointsSelectionFilter
         // The point preview element would otherwise catch the pick under the cursor.
         if (IoCContainer.AddPointsPreviewManager.GetCurrentId().Equals(elem.Id))
             return false;
-        if (IoCContainer.ViewModelManager.GetAddPointsMode() == StartModeNS.PointsSelectorNS.ViewModelNS.AddPointsMode.Relative)
+        if (IoCContainer.ViewModelManager.GetAddPointsMode() == Common.EnumsNS.ElevationType.Relative)
             return IsUnderTheTopoElement(elem);
         return CheckElementsInAbsoluteMode(elem);
     }

@@ -102,7 +102,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FinishTopoCreatorNS.
         {
             // If the creator returns no ToposolidElement, the points stay where they are, but the
             // level and offset are still applied.
-            if (_toposolidElementCreator.Create(_doc, toposolid) is not ToposolidElement toposolidElement)
+            if (_toposolidElementCreator.Create(_doc, toposolid, true) is not ToposolidElement toposolidElement)
                 return;
             toposolidElement.ElevateAllPoints(finalOffset);
         }
@@ -167,7 +167,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FinishTopoCreatorNS.
             // Shifts below 0.1 mm are skipped so no point edit is made for rounding noise.
             if(Math.Abs(pointsOffset) < UnitUtils.ConvertToInternalUnits(0.1, UnitTypeId.Millimeters))
                 return;
-            var topoElement = _toposolidElementCreator.Create(_doc, toposolid);
+            var topoElement = _toposolidElementCreator.Create(_doc, toposolid, true);
             var points = topoElement.GetPoints()
                 .Select(s => _topoPointsFactory.GetTopoPoint(_doc, s)).ToList();
             // Each new elevation is the point's current Z plus the same shift, so the surface

@@ -126,6 +126,10 @@ namespace Autodesk.Revit.DB.Architecture
         /// <summary>A building pad of the stand-in cuts into a surface without a surface of its own, so none is the pad's.</summary>
         public bool IsAssociatedWithBuildingPad => false;
 
+        /// <summary>The pad whose own surface this is, or none.</summary>
+        public ElementId AssociatedBuildingPadId =>
+            Document?.Elements.OfType<BuildingPad>().FirstOrDefault(p => p.AssociatedTopographySurfaceId == Id)?.Id ?? ElementId.InvalidElementId;
+
         public bool IsSiteSubRegion => _subRegion != null;
 
         public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
