@@ -32,6 +32,8 @@ namespace CGALDotNetGeometry.Numerics
 
         public static Point3d operator -(Point3d a, Point3d b) => new Point3d(a.x - b.x, a.y - b.y, a.z - b.z);
 
+        public static Point3d operator *(Point3d a, double s) => new Point3d(a.x * s, a.y * s, a.z * s);
+
         public static bool operator ==(Point3d a, Point3d b) => a.Equals(b);
 
         public static bool operator !=(Point3d a, Point3d b) => !a.Equals(b);

@@ -15,6 +15,14 @@ namespace MeshProcessing.Entities.DirectContextVisualisatorNS
                 color, transparency)).Where(_ => _.IsValid).ToList();
         }
 
+        /// <summary>
+        /// Buffers drawn in the colours their vertices carry, with no fill colour of their own.
+        /// </summary>
+        public MultiCachedBuffer(IList<VisualisationData> visualisationDatas, bool isTransparent)
+            : this(visualisationDatas, isTransparent, null, null)
+        {
+        }
+
         private Outline MergeOutlines(IList<VisualisationData> datas)
         {
             var outlines = datas.Select(_ => _.GetOutline()).Where(_=>_!=null).ToList();

@@ -42,7 +42,7 @@ internal class SketchLoop
     private RTree.RTree<Curve> CreateCurvesTree()
     {
         var rectangleCreator = IoCContainer.ResolveMain<IRectangleCreator>();
-        return rectangleCreator.GetTree(SketchCurves.Select(s => s.Curve).ToList(), XYZExtensions.Eps / 2.0);
+        return rectangleCreator.GetTree(SketchCurves.Select(s => s.Curve).ToList(), GeneralConsts.Epsilon / 2.0);
     }
 
     private void OrderSketchCurves()
@@ -58,7 +58,7 @@ internal class SketchLoop
         {
             var prevCurve = SketchCurves[i - 1].Curve;
             var curve = SketchCurves[i].Curve;
-            if (prevCurve.GetEndPoint(1).DistanceTo(curve.GetEndPoint(0)) >= XYZExtensions.Eps)
+            if (prevCurve.GetEndPoint(1).DistanceTo(curve.GetEndPoint(0)) >= GeneralConsts.Epsilon)
                 SketchCurves[i].ReverseCurve();
         }
 
@@ -92,7 +92,7 @@ internal class SketchLoop
     {
         if (SketchCurves.Count < 3)
             return false;
-        return SketchCurves.First().Curve.GetEndPoint(0).DistanceTo(SketchCurves.Last().Curve.GetEndPoint(1)) < XYZExtensions.Eps;
+        return SketchCurves.First().Curve.GetEndPoint(0).DistanceTo(SketchCurves.Last().Curve.GetEndPoint(1)) < GeneralConsts.Epsilon;
     }
 
     public bool Contains(SketchLoop sketchLoop)
@@ -156,7 +156,7 @@ internal class SketchLoop
             var next = i == points.Count - 1 ? 0 : i + 1;
             var prev = i == 0 ? points.Count - 1 : i - 1;
             var p = new VisiblePoint(points[i], points[prev],
-                points[next], loop: this);
+                points[next], visibleLoop: this);
             result.Add(p);
         }
         return result;
@@ -185,11 +185,11 @@ internal class SketchLoop
     {
         // Lines shorter than one plan step keep the default tessellation, which gives only their
         // two ends.
-        if (line.Length < Ext.MinPlanStep)
+        if (line.Length < Step)
             return line.Tessellate();
         // Example: with a length of 2.5 steps, count is 3, each piece is 2.5/3 of a step, and four
         // points are produced, including both ends.
-        var count = (int)(line.Length / Ext.MinPlanStep) + 1;
+        var count = (int)(line.Length / Step) + 1;
         int i;
         double step;
         XYZ start;
@@ -250,7 +250,7 @@ internal class SketchLoop
     {
         // Only curves within Eps of the point are considered, and the closest one wins. Null means
         // the point is not on the loop.
-        return SketchCurves.Where(x => x.DistanceTo(point) < XYZExtensions.Eps)
+        return SketchCurves.Where(x => x.DistanceTo(point) < GeneralConsts.Epsilon)
             .OrderBy(x => x.DistanceTo(point))
             .FirstOrDefault();
     }
@@ -302,11 +302,11 @@ internal class SketchLoop
 
     private IList<SketchCurve> CollectCurvesInside(XYZ firstPoint, XYZ secondPoint)
     {
-        var startCurve = SketchCurves.Where(x => x.Curve.GetEndPoint(0).DistanceTo(firstPoint) < XYZExtensions.Eps)
+        var startCurve = SketchCurves.Where(x => x.Curve.GetEndPoint(0).DistanceTo(firstPoint) < GeneralConsts.Epsilon)
             .OrderBy(x => x.Curve.GetEndPoint(0).DistanceTo(firstPoint))
             .FirstOrDefault();
 
-        var endCurve = SketchCurves.Where(x => x.Curve.GetEndPoint(1).DistanceTo(secondPoint) < XYZExtensions.Eps)
+        var endCurve = SketchCurves.Where(x => x.Curve.GetEndPoint(1).DistanceTo(secondPoint) < GeneralConsts.Epsilon)
             .OrderBy(x => x.Curve.GetEndPoint(0).DistanceTo(firstPoint))
             .FirstOrDefault();
 
@@ -350,7 +350,7 @@ internal class SketchLoop
     private bool IsSketchPointOnBorder(XYZ sketchPoint)
     {
         var tree = CreateCurvesTree();
-        var queryRect = _rectangleCreator.GetRectangle(sketchPoint, size: XYZExtensions.Eps / 2.0);
+        var queryRect = _rectangleCreator.GetRectangle(sketchPoint, tolerance: GeneralConsts.Epsilon / 2.0);
         var curves = tree.Intersects(queryRect);
         // Points count as on the border when within the document's short-curve tolerance of a
         // curve near the query rectangle.

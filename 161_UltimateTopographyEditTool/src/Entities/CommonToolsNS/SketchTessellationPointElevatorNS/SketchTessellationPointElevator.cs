@@ -65,7 +65,7 @@ internal class SketchTessellationPointElevator : ISketchTessellationPointElevato
 	{
 		// Arcs yield no points at all unless the current edge condition matches; other curve types
 		// always tessellate.
-		if (_curveEdgeCondition != aax.ezt(4))
+		if (_curveEdgeCondition != ConstantTable.GetValue(4))
 		{
 			IList<XYZ> list = new List<XYZ>();
 			return list;

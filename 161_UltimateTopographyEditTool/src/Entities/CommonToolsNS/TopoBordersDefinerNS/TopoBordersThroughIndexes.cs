@@ -233,7 +233,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS
             RTree<(XYZ, XYZ)> rtree = new ();
             foreach ((XYZ, XYZ) curve in curveList)
             {
-                Rectangle rect = IoCContainer.RectangleCreator.CreateRectangleFromPoints(new()
+                RTree.Rectangle rect = IoCContainer.RectangleCreator.CreateRectangleFromPoints(new List<XYZ>
                 {
                     curve.Item1,
                     curve.Item2

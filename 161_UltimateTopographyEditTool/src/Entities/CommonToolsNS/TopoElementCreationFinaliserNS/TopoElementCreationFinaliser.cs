@@ -327,7 +327,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoElementCreationF
         {
             if (!referenceGeometry.IsValid()) return ElementId.InvalidElementId;
 
-            ITopoCreator topoCreator = _finishTopoCreatorFactory.Get(referenceGeometry.TopoElemType);
+            FinishTopoCreatorNS.IFinishTopoCreator topoCreator = _finishTopoCreatorFactory.Get(referenceGeometry.TopoElemType);
             return topoCreator.Create(_uiApp, referenceGeometry);
         }
 
@@ -559,7 +559,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoElementCreationF
         }
 
         /// <summary>
-        /// Sets the top elevation down by Data.Epsilon and back. The net value is unchanged, but
+        /// Sets the top elevation down by GeneralConsts.Epsilon and back. The net value is unchanged, but
         /// the parameter is written twice, which counts as a change for updaters. With no top
         /// elevation parameter it does nothing.
         /// </summary>
@@ -579,7 +579,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoElementCreationF
 
             element
                 .get_Parameter(BuiltInParameter.STRUCTURAL_ELEVATION_AT_TOP)
-                .Set(newHeight.Value - Data.Epsilon);
+                .Set(newHeight.Value - GeneralConsts.Epsilon);
 
             element
                 .get_Parameter(BuiltInParameter.STRUCTURAL_ELEVATION_AT_TOP)

@@ -198,7 +198,7 @@ internal class TopoSolidsAligner : ITopoSolidsAligner
 
     private IEnumerable<XYZ> IntersectCurveWithTree(Curve curve, RTree<Curve> tree)
     {
-        Rectangle rectangle = _rectangleCreator.GetRectangle(curve);
+        RTree.Rectangle rectangle = _rectangleCreator.GetRectangle(curve);
         return tree.Intersects(rectangle).SelectMany(s => IntersectCurves(curve, s)).ToList();
     }
 

@@ -8,7 +8,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ToposolidElementFact
     /// </summary>
     internal interface IToposolidElementCreator
     {
-        ITopoElement Create(Document doc, Toposolid toposolid, bool IsPreview);
+        ITopoElement Create(Document doc, Toposolid toposolid, bool isPreview);
 
         /// <summary>
         /// isDelete chooses whether the source toposolid is deleted.

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.DirectContext3D;
 using CGALDotNetGeometry.Shapes;
 using MeshProcessing.CGAL;
+using CGALDotNet.Triangulations;
 using MeshProcessing.Entities.DirectContextVisualisatorNS;
 using System.Collections.Generic;
 using System.Linq;

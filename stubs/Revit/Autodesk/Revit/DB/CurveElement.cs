@@ -20,6 +20,9 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Gives the element a new curve; the stand-in keeps no joins, so overrideJoins changes nothing.</summary>
+        public void SetGeometryCurve(Curve curve, bool overrideJoins) => GeometryCurve = curve;
+
         /// <summary>The curve elements of the document whose start or end touches the given end (0 or 1) of this one.</summary>
         public ISet<ElementId> GetAdjoinedCurveElements(int end)
         {

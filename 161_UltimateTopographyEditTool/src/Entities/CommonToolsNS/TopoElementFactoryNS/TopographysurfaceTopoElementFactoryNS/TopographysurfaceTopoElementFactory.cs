@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.DTO.TopoElementNS.TriangulationTopoElementNS;
+using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsExtractorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.TopographyCoordinateSystemStorageNS;
@@ -30,12 +31,12 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoElementFactoryNS
             IList<XYZ> distinctXyzs = _rTreeXyzComparer.InitialiseAndDistinct(xyzs);
             // Duplicate points are removed before triangulation because coincident points can
             // break the triangulated surface; saved points below skip this step.
-            return new TriangulationTopoElement(new UIDocument( topographySurface.Document), distinctXyzs, false, false);
+            return new TriangulationTopoElement(new UIDocument( topographySurface.Document), distinctXyzs, false, false, TopoElemType.TopographySurface);
         }
         private ITopoElement CreateFromSavedPoints(TopographySurface topographySurface)
         {
             IList<XYZ> xyzs = _pointsExtractor.GetReferenceSurfacePointsForCreateFromSavedPoints(topographySurface);
-            return new TriangulationTopoElement(new UIDocument(topographySurface.Document), xyzs, false, false);
+            return new TriangulationTopoElement(new UIDocument(topographySurface.Document), xyzs, false, false, TopoElemType.TopographySurface);
 
         }
         public ITopoElement CreatePreviewTopoElement(Document doc, ElementId elemId)

@@ -60,11 +60,11 @@ internal class ToposolidElementFactory : IToposolidElementFactory
      private ITopoElement CreatePreviewFromPointsWithoutCreases(Document doc, ElementId elemId) 
           => elemId.Equals(ElementId.InvalidElementId)
           ? new TriangulationTopoElement(
-               uiDocument: new UIDocument(doc),
+               uiDoc: new UIDocument(doc),
                points: new List<XYZ>(),
-               isLocalTemp: false,
-               updatePointsInGeneral: false,
-               topoElemType: TopoElemType.Undefined)
+               forVisualisation: false,
+               updatePoints: false,
+               topoType: TopoElemType.Undefined)
           : doc.GetElement(elemId) is Toposolid toposolid
           ? GetReferenceSurfaceToposolid(toposolid)
           : null;
@@ -87,9 +87,9 @@ internal class ToposolidElementFactory : IToposolidElementFactory
           var points = _toposolidPointsExtractor.GetReferenceSurfacePointsForCreateFromSavedPoints(toposolid);
           return new TriangulationTopoElement(new UIDocument(toposolid.Document),
                points,
-               isLocalTemp: false,
-               updatePointsInGeneral: false,
-               topoElemType: TopoElemType.Undefined);
+               forVisualisation: false,
+               updatePoints: false,
+               topoType: TopoElemType.Undefined);
      }
 
      private ITopoElement CreateReferenceSurfaceToposolidFromCurrentToposolid(Toposolid toposolid)
@@ -107,10 +107,10 @@ internal class ToposolidElementFactory : IToposolidElementFactory
           var pointsWithTopEdges = AddPointsWithTolerance(points, topEdgesPoints);
           var uiDoc = new UIDocument(toposolid.Document);
           var currentElemTriangulationTopoElement = new TriangulationTopoElement(points: pointsWithTopEdges,
-               uiDocument: uiDoc,
-               isLocalTemp: false,
-               updatePointsInGeneral: false,
-               topoElemType: TopoElemType.Undefined);
+               uiDoc: uiDoc,
+               forVisualisation: false,
+               updatePoints: false,
+               topoType: TopoElemType.Undefined);
 
           var pointsFromBorders = _topoSolidsAligner.AlignByEdgeIntersectionPoints(toposolid, currentElemTriangulationTopoElement);
 
@@ -120,11 +120,11 @@ internal class ToposolidElementFactory : IToposolidElementFactory
           if (pointsFromBorders.Any())
           {
                var points1 = AddPointsWithTolerance(pointsWithTopEdges, pointsFromBorders);
-               var triangulationTopoElement = new TriangulationTopoElement(uiDocument: uiDoc,
+               var triangulationTopoElement = new TriangulationTopoElement(uiDoc: uiDoc,
                     points: points1,
-                    isLocalTemp: false,
-                    updatePointsInGeneral: false,
-                    topoElemType: TopoElemType.Undefined);
+                    forVisualisation: false,
+                    updatePoints: false,
+                    topoType: TopoElemType.Undefined);
                return triangulationTopoElement;
           }
 
@@ -235,7 +235,7 @@ internal class ToposolidElementFactory : IToposolidElementFactory
                // Invariant culture keeps '.' as the decimal separator whatever the user's locale,
                // so ';' stays unambiguous as the field separator.
                var text =
-                    $"{elem.X.ToString("F3", System.Globalization.CultureInfo.InvariantCulture)}; {elem.Y.ToString("F3", System.Globalization.CultureInfo.InvariantCulture)}; {elem.Z.ToString("F3", System.Globalization.CultureInfo.InvariantCulture)} {Environment.NewLine}";
+                    $"{elem.X.ToString("F3", System.Globalization.CultureInfo.InvariantCulture)}; {elem.Y.ToString("F3", System.Globalization.CultureInfo.InvariantCulture)}; {elem.Z.ToString("F3", System.Globalization.CultureInfo.InvariantCulture)} {System.Environment.NewLine}";
                File.AppendAllText(path, text);
           }
      }

@@ -123,8 +123,11 @@ namespace Autodesk.Revit.DB.Architecture
         /// <summary>Stand-in only: whether an edit scope has the surface open.</summary>
         internal bool IsInEditScope { get; set; }
 
-        /// <summary>A building pad of the stand-in cuts into a surface without a surface of its own, so none is the pad's.</summary>
-        public bool IsAssociatedWithBuildingPad => false;
+        /// <summary>The pad whose own surface this is; none unless set.</summary>
+        public ElementId AssociatedBuildingPadId { get; set; } = ElementId.InvalidElementId;
+
+        /// <summary>Whether the surface is a building pad's own.</summary>
+        public bool IsAssociatedWithBuildingPad => AssociatedBuildingPadId != ElementId.InvalidElementId;
 
         public bool IsSiteSubRegion => _subRegion != null;
 
