@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): a building pad cut into a toposurface, held as its boundary loops.
+// Stand-in for the host (Revit API): a building pad cut into a toposurface.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -12,15 +12,19 @@ namespace Autodesk.Revit.DB.Architecture
         /// <summary>The surface the pad makes of its own; the stand-in's pads make none.</summary>
         public ElementId AssociatedTopographySurfaceId { get; set; } = ElementId.InvalidElementId;
 
-        private List<CurveLoop> _boundary = new List<CurveLoop>();
+        private IList<CurveLoop> _boundary = new List<CurveLoop>();
 
-        public IList<CurveLoop> GetBoundary() => _boundary.ToList();
-
-        public static BuildingPad Create(Document document, ElementId typeId, ElementId levelId, IList<CurveLoop> curveLoops)
+        /// <summary>A new pad of the given type on the level, bounded by the loops (kept as copies).</summary>
+        public static BuildingPad Create(Document document, ElementId buildingPadTypeId, ElementId levelId, IList<CurveLoop> curveLoops)
         {
-            if (!document.IsModifiable)
-                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
-            return document.AddElement(new BuildingPad { TypeId = typeId, LevelId = levelId, _boundary = curveLoops.ToList() });
+            var pad = document.AddElement(new BuildingPad());
+            pad.TypeId = buildingPadTypeId;
+            pad.LevelId = levelId;
+            pad._boundary = curveLoops.Select(CurveLoop.CreateViaCopy).ToList();
+            return pad;
         }
+
+        /// <summary>The pad's boundary loops, as copies.</summary>
+        public IList<CurveLoop> GetBoundary() => _boundary.Select(CurveLoop.CreateViaCopy).ToList();
     }
 }
