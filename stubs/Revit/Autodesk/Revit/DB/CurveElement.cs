@@ -20,6 +20,9 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Gives the element a new curve; the stand-in keeps no joins, so overrideJoins changes nothing.</summary>
+        public void SetGeometryCurve(Curve curve, bool overrideJoins) => GeometryCurve = curve;
+
         /// <summary>The curve elements of the document whose start or end touches the given end (0 or 1) of this one.</summary>
         public ISet<ElementId> GetAdjoinedCurveElements(int end)
         {
@@ -33,6 +36,9 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> GetLineStyleIds() => Document == null ? new List<ElementId>() : Document.Elements.OfType<GraphicsStyle>().Select(s => s.Id).ToList();
 
         public Element LineStyle { get; set; }
+
+        /// <summary>Whether the curve is a detail curve (drawn in a view) or a model curve.</summary>
+        public CurveElementType CurveElementType => this is DetailCurve ? CurveElementType.DetailCurve : this is ModelCurve ? CurveElementType.ModelCurve : CurveElementType.Invalid;
 
         private SketchPlane _sketchPlane;
 
