@@ -79,7 +79,7 @@ namespace UltimateTopographyEditTool.TestCommandsNS
             // This requests up to 100 interior, 10 edge and 1 corner vertex; fewer come back if
             // the shape has fewer of a type.
             var points = GetPointsToDelete(topoElement, 100, 10, 1)
-                .Select(s => new Entities.CommonToolsNS.TopoPointNS.TopoPoint(_doc, s))
+                .Select(s => new Entities.CommonToolsNS.TopoPointNS.TopoPoint(_doc, s, false))
                 .Cast<Entities.CommonToolsNS.TopoPointNS.ITopoPoint>().ToList();
 
             topoElement.DeleteTopoPointsMain(points);

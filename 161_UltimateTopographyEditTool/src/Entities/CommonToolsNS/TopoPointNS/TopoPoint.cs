@@ -28,10 +28,8 @@ internal class TopoPoint : ITopoPoint, IHighlightElement
     {
         _doc = doc;
         _isHighlighted = false;
-        // This runs before XYZPoint is assigned, so the rectangle is built from a null point.
-        // ResetPointInTopo rebuilds it after the point changes.
-        Rectangle = CreateRectangle();
         XYZPoint = point;
+        Rectangle = CreateRectangle();
 
         if (createDirShape)
         {
