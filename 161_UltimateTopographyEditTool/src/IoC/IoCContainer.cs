@@ -828,9 +828,8 @@ namespace UltimateTopographyEditTool.IoC
             _container.RegisterType<IMarkStorage, MarkStorage>(new ContainerControlledLifetimeManager());
             // Shared. This backs the static DirectShapeCreator property.
             _container.RegisterType<IDirectShapeCreator, DirectShapeCreator>(new ContainerControlledLifetimeManager());
-            // Transient, so each use of the static InterfaceManager property builds a new
-            // instance.
-            _container.RegisterType<IInterfaceManager, InterfaceManager>();
+            // Shared. This backs the static InterfaceManager property, which its Init prepares.
+            _container.RegisterType<IInterfaceManager, InterfaceManager>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMainSelectionProvider, MainSelectionProvider>();
             // IRevitWindow is served by RevitWindow, with a new window object on each resolve.
             _container.RegisterType<IRevitWindow, RevitWindow>();

@@ -18,6 +18,7 @@ internal static class ZoomToFitCaseExtensions
         return zoomToFitCase switch
         {
             ZoomToFitCase.MButtonDblClk => "MButtonDblClk",
+            ZoomToFitCase.Selection => "Selection",
             ZoomToFitCase.FaceTop => "FaceTop",
             ZoomToFitCase.FaceBack => "FaceBack",
             ZoomToFitCase.FaceBottom => "FaceBottom",
@@ -67,6 +68,7 @@ internal static class ZoomToFitCaseExtensions
         return zoomToFitCase switch
         {
             ZoomToFitCase.MButtonDblClk => null,
+            ZoomToFitCase.Selection => null,
             ZoomToFitCase.FaceTop => XYZ.BasisZ.Negate(),
             ZoomToFitCase.FaceBack => XYZ.BasisY.Negate(),
             ZoomToFitCase.FaceBottom => XYZ.BasisZ,
@@ -114,6 +116,7 @@ internal static class ZoomToFitCaseExtensions
         return zoomToFitCase switch
         {
             ZoomToFitCase.MButtonDblClk => null,
+            ZoomToFitCase.Selection => null,
             ZoomToFitCase.FaceTop => null,
             ZoomToFitCase.FaceBack => null,
             ZoomToFitCase.FaceBottom => null,

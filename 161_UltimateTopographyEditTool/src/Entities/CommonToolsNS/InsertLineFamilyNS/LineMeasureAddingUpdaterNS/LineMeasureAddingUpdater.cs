@@ -38,10 +38,10 @@ internal class LineMeasureAddingUpdater : ILineMeasureAddingUpdater
             case null:
                 return;
             default:
-                // The trigger must be added with the updater's id; any change type on the category
-                // fires Execute, not only additions.
-                UpdaterRegistry.AddTrigger(_updater.GetUpdaterId(), new ElementCategoryFilter((BuiltInCategory) TopoFamilyNames.MarkedToposolidCategoryId), Element.GetChangeTypeAny());
+                // The trigger must be added with the updater's id, once it is registered; any change
+                // type on the category fires Execute, not only additions.
                 UpdaterRegistry.RegisterUpdater(_updater);
+                UpdaterRegistry.AddTrigger(_updater.GetUpdaterId(), new ElementCategoryFilter((BuiltInCategory) TopoFamilyNames.MarkedToposolidCategoryId), Element.GetChangeTypeAny());
                 break;
         }
     }

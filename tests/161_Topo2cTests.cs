@@ -1,0 +1,52 @@
+using System;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    // 161's applications that the manifest starts, and its main commands.
+    public class Topo2cTests
+    {
+        private static Result Run(IExternalCommand command, Document doc)
+        {
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            var message = string.Empty;
+            return command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+        }
+
+        // The tool's start registers its line-measure updater, then ends at the next updater's id, a hidden string that is not shipped.
+        [Fact]
+        public void App_Start_RegistersTheLineMeasureUpdater_ThenEndsAtAHiddenStringGuid()
+        {
+            Assert.Throws<FormatException>(() => new UltimateTopographyEditTool.ExternalApp.App().OnStartup(new UIControlledApplication()));
+
+            Assert.Contains(UpdaterRegistry.GetRegisteredUpdaters(), u => u.GetType().DeclaringType?.Name == "LineMeasureAddingUpdater");
+        }
+
+        // The public aligner's start defines its invalid-elevations failure, with the delete resolution.
+        [Fact]
+        public void PublicAlignerApp_Start_DefinesTheInvalidElevationsFailure()
+        {
+            Assert.Equal(Result.Succeeded, new UltimateTopographyEditTool.ExternalApp.PublicAlignerApp().OnStartup(new UIControlledApplication()));
+
+            var failure = new FailureDefinitionRegistry().FindFailureDefinition(new FailureDefinitionId(new Guid("66250EA2-C1DF-4323-A9E6-EFC8BADA00E7")));
+            Assert.NotNull(failure);
+            Assert.Equal(FailureSeverity.DocumentCorruption, failure.Severity);
+        }
+
+        // The tool's command asks the licence before the tool starts: without one it ends at the refusal.
+        [Fact]
+        public void UltimateTopographyEditToolCommand_EndsAtTheLicenceRefusal()
+        {
+            Assert.Throws<Autodesk.Revit.Exceptions.OperationCanceledException>(() => Run(new UltimateTopographyEditTool.ExternalCommands.UltimateTopographyEditToolCommand(), new Document()));
+        }
+
+        // The match-reference-surface command asks the licence first too.
+        [Fact]
+        public void MatchReferenceSurfaceCommand_EndsAtTheLicenceRefusal()
+        {
+            Assert.Throws<Autodesk.Revit.Exceptions.OperationCanceledException>(() => Run(new UltimateTopographyEditTool.ExternalCommands.MatchReferenceSurfaceCommand(), new Document()));
+        }
+    }
+}
