@@ -14,5 +14,10 @@ namespace UltimateTopographyEditTool
         /// One millimetre: a point this close to the reference surface already lies on it.
         /// </summary>
         public const double Tolerance = Common.Values.Tolerance.RevitModelMillimetreTolerance;
+
+        /// <summary>
+        /// The folder the tool's debug dumps go to, as its logger's: the desktop.
+        /// </summary>
+        public static readonly string ENVIRONMENT_PATH = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
     }
 }
