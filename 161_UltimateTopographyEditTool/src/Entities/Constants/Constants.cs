@@ -16,8 +16,8 @@ namespace UltimateTopographyEditTool
         public const double Tolerance = Common.Values.Tolerance.RevitModelMillimetreTolerance;
 
         /// <summary>
-        /// The folder the toposolid factory writes its point lists to.
+        /// The folder the tool's debug dumps go to, as its logger's: the desktop.
         /// </summary>
-        public static readonly string ENVIRONMENT_PATH = System.IO.Path.GetTempPath();
+        public static readonly string ENVIRONMENT_PATH = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
     }
 }
