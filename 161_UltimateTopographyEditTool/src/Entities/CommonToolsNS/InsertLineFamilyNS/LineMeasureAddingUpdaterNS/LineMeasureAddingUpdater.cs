@@ -40,8 +40,8 @@ internal class LineMeasureAddingUpdater : ILineMeasureAddingUpdater
             default:
                 // The trigger must be added with the updater's id; any change type on the category
                 // fires Execute, not only additions.
-                UpdaterRegistry.AddTrigger(_updater.GetUpdaterId(), new ElementCategoryFilter((BuiltInCategory) TopoFamilyNames.MarkedToposolidCategoryId), Element.GetChangeTypeAny());
                 UpdaterRegistry.RegisterUpdater(_updater);
+                UpdaterRegistry.AddTrigger(_updater.GetUpdaterId(), new ElementCategoryFilter((BuiltInCategory) TopoFamilyNames.MarkedToposolidCategoryId), Element.GetChangeTypeAny());
                 break;
         }
     }

@@ -1,0 +1,79 @@
+using System;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using UltimateTopographyEditTool.Common.EnumsNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.FailureProssorFactoryNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.TopoFailurePrePocessorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.ToposolidFailurePreProcessorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.LineMeasureAddingUpdaterNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    /// <summary>
+    /// The topography tool's shared working classes of CommonToolsNS (A–M): the line-measure updater and the rules it and the modes rest on.
+    /// </summary>
+    public class Topo2ATests
+    {
+        // The line-measure updater registers under its fixed id with a trigger on annotations, and keeps nothing while no id pick runs.
+        [Fact]
+        public void LineMeasureAddingUpdater_WatchesAnnotations_AndKeepsNothingOutsideTheIdPick()
+        {
+            var updater = new LineMeasureAddingUpdater(null);
+            updater.Register(new UIControlledApplication());
+            try
+            {
+                var registered = UpdaterRegistry.GetRegisteredUpdaters().Single(u => u.GetUpdaterName() == nameof(LineMeasureAddingUpdater));
+                Assert.Equal(new Guid(Consts.LineMeasureTextUpdaterUniqueId), registered.GetUpdaterId().GetGUID());
+                var (filter, _) = Assert.Single(UpdaterRegistry.GetTriggers(registered.GetUpdaterId()));
+                var doc = new Document();
+                var note = doc.AddElement(new FamilyInstance { Category = new Category(BuiltInCategory.OST_GenericAnnotation) });
+                Assert.True(filter.PassesFilter(note));
+                Assert.False(filter.PassesFilter(doc.AddElement(new Wall())));
+
+                registered.Execute(new UpdaterData(doc, null, new[] { note.Id }, null));
+                Assert.Equal(ElementId.InvalidElementId, updater.GetElementId());
+            }
+            finally
+            {
+                updater.UnRegister();
+            }
+        }
+
+        // Each line style the tool draws with is built once per document and handed to curves under the enum's names.
+        [Fact]
+        public void InterfaceManager_GivesACurveTheStyleBuiltForItsKind()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            var manager = new InterfaceManager(null);
+            using (var t = new Transaction(doc))
+            {
+                t.Start("styles");
+                manager.Init(uiapp, null);
+                t.Commit();
+            }
+
+            var line = Line.CreateBound(XYZ.Zero, new XYZ(1, 0, 0));
+            manager.SetLineStyle(line, InnerLineStyle.Crease);
+            Assert.Equal("ED volume line", ((GraphicsStyle)doc.GetElement(line.GraphicsStyleId)).GraphicsStyleCategory.Name);
+            manager.SetLineStyle(line, InnerLineStyle.PrehighlightCrease);
+            Assert.Equal("ED modification line", ((GraphicsStyle)doc.GetElement(line.GraphicsStyleId)).GraphicsStyleCategory.Name);
+        }
+
+        // A topography surface and a toposolid each commit through their own failure preprocessor; other kinds have none.
+        [Fact]
+        public void FailureProcessorFactory_GivesEachTerrainKindItsPreprocessor_AndRefusesOthers()
+        {
+            var topo = new TopoFailurePreProccesors();
+            var toposolid = new ToposolidFailurePreProcessor();
+            var factory = new FailureProcessorFactory(topo, toposolid);
+
+            Assert.Same(topo, factory.Get(TopoElemType.Topography));
+            Assert.Same(toposolid, factory.Get(TopoElemType.Toposolid));
+            Assert.Throws<ArgumentOutOfRangeException>(() => factory.Get(TopoElemType.Triangulation));
+        }
+    }
+}
