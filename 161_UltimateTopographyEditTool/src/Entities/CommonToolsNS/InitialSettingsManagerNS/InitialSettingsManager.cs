@@ -15,7 +15,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManag
     /// </summary>
     internal class InitialSettingsManager : IInitialSettingsManager
     {
-        private readonly IAddLineInitialSettingsManager _addLineInitialSettingsManager;
+        private readonly AddLine.IAddLineInitialSettingsManager _addLineInitialSettingsManager;
         private readonly IFromEdgeInitialSettingsManager _fromEdgeInitialSettingsManager;
         private readonly IFromFaceInitialSettingsManager _fromFaceInitialSettingsManager;
         private readonly ISplitLineInitialSettingsManager _splitLineInitialSettingsManager;
@@ -27,7 +27,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManag
         /// All seven managers are injected; each reads and writes its own part of the project, so
         /// swapping one manager changes storage for that tool only.
         /// </summary>
-        public InitialSettingsManager(ISlopePathInitialSettingsManager slopePathInitialSettingsManager, IAddPointsInitialSettingsManager addPointsInitialSettingsManager, IPointsSelectionInitialSettingsManager pointsSelectionInitialSettingsManager, IAddLineInitialSettingsManager addLineInitialSettingsManager, IFromEdgeInitialSettingsManager fromEdgeInitialSettingsManager, IFromFaceInitialSettingsManager fromFaceInitialSettingsManager, ISplitLineInitialSettingsManager splitLineInitialSettingsManager)
+        public InitialSettingsManager(ISlopePathInitialSettingsManager slopePathInitialSettingsManager, IAddPointsInitialSettingsManager addPointsInitialSettingsManager, IPointsSelectionInitialSettingsManager pointsSelectionInitialSettingsManager, AddLine.IAddLineInitialSettingsManager addLineInitialSettingsManager, IFromEdgeInitialSettingsManager fromEdgeInitialSettingsManager, IFromFaceInitialSettingsManager fromFaceInitialSettingsManager, ISplitLineInitialSettingsManager splitLineInitialSettingsManager)
         {
             _slopePathInitialSettingsManager = slopePathInitialSettingsManager;
             _addPointsInitialSettingsManager = addPointsInitialSettingsManager;

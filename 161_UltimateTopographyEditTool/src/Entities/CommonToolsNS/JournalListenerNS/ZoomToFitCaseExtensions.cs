@@ -50,12 +50,13 @@ internal static class ZoomToFitCaseExtensions
             ZoomToFitCase.CornerFrontRightBottom => "CornerFrontRightBottom",
             ZoomToFitCase.CornerBackRightBottom => "CornerBackRightBottom",
             ZoomToFitCase.CornerBackLeftBottom => "CornerBackLeftBottom",
+            ZoomToFitCase.Selection => "Selection",
             _ => throw new ArgumentOutOfRangeException(nameof(zoomToFitCase), zoomToFitCase, null)
         };
     }
 
     /// <summary>
-    /// Gives the camera direction for a case. A null result, returned only for MButtonDblClk, means
+    /// Gives the camera direction for a case. A null result, returned for MButtonDblClk and Selection, means
     /// the case carries no direction of its own. A Face case and the Arrow case for the same side
     /// share one vector, for example FaceTop and ArrowTop both give -Z. Unknown values throw.
     /// </summary>
@@ -99,12 +100,13 @@ internal static class ZoomToFitCaseExtensions
             ZoomToFitCase.CornerFrontRightBottom => new XYZ(-Math.Sqrt(7) / 63, Math.Sqrt(7) / 63, Math.Sqrt(7) / 63),
             ZoomToFitCase.CornerBackRightBottom => new XYZ(-Math.Sqrt(7) / 63, -Math.Sqrt(7) / 63, Math.Sqrt(7) / 63),
             ZoomToFitCase.CornerBackLeftBottom => new XYZ(1 / Math.Sqrt(3), -1 / Math.Sqrt(3), 1 / Math.Sqrt(3)),
+            ZoomToFitCase.Selection => null,
             _ => throw new ArgumentOutOfRangeException(nameof(zoomToFitCase), zoomToFitCase, null)
         };
     }
 
     /// <summary>
-    /// Gives the right-hand direction for a case. It is null for MButtonDblClk and for every Face
+    /// Gives the right-hand direction for a case. It is null for MButtonDblClk, Selection and every Face
     /// and Arrow case, so only Edge and Corner cases set it. Unknown values throw.
     /// </summary>
     public static XYZ? GetRightDirection(this ZoomToFitCase zoomToFitCase)
@@ -146,6 +148,7 @@ internal static class ZoomToFitCaseExtensions
             ZoomToFitCase.CornerFrontRightBottom => new XYZ(Math.Sqrt(3) * 2, Math.Sqrt(3) * 2, 1),
             ZoomToFitCase.CornerBackRightBottom => new XYZ(-Math.Sqrt(3) * 2, Math.Sqrt(3) * 2, 1),
             ZoomToFitCase.CornerBackLeftBottom => new XYZ(-Math.Sqrt(3) * 2, -Math.Sqrt(3) * 2, 1),
+            ZoomToFitCase.Selection => null,
             _ => throw new ArgumentOutOfRangeException(nameof(zoomToFitCase), zoomToFitCase, null)
         };
     }
