@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.UI;
+using UltimateTopographyEditTool.Common.EnumsNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.Storages.MarkStorageNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSelectorNS;
+using UltimateTopographyEditTool.Tools;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    /// <summary>
+    /// The rules of the topography tool's working classes (CommonToolsNS N-Z) that its edit modes rest on.
+    /// </summary>
+    public class Topo2bTests
+    {
+        private static readonly List<XYZ> SurfacePoints = new List<XYZ> { new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(0, 10, 0) };
+
+        private static BuildingPad CreatePad(Document doc, ElementId hostId)
+        {
+            var corners = new[] { new XYZ(1, 1, 0), new XYZ(3, 1, 0), new XYZ(1, 3, 0) };
+            var loop = CurveLoop.Create(Enumerable.Range(0, 3).Select(i => (Curve)Line.CreateBound(corners[i], corners[(i + 1) % 3])).ToList());
+            var pad = BuildingPad.Create(doc, new ElementId(7), new ElementId(8), new List<CurveLoop> { loop });
+            pad.HostId = hostId;
+            return pad;
+        }
+
+        [Fact]
+        public void TopoSelector_ForASelectedPadsOwnSurface_GivesTheSurfaceThePadCutsInto_ButAPlainSurfaceSelectedWithItWins()
+        {
+            var doc = new Document();
+            var host = TopographySurface.Create(doc, SurfacePoints);
+            var pad = CreatePad(doc, host.Id);
+            var padSurface = TopographySurface.Create(doc, SurfacePoints);
+            padSurface.AssociatedBuildingPadId = pad.Id;
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            var selector = new TopoSelector(new FiltersFactory(new MarkStorage(), null));
+
+            uiapp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { padSurface.Id });
+            Assert.Equal(host.Id, selector.GetElementId(uiapp));
+            // A plain surface selected with the pad's surface: the plain one is the terrain picked.
+            var other = TopographySurface.Create(doc, SurfacePoints);
+            uiapp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { padSurface.Id, other.Id });
+            Assert.Equal(other.Id, selector.GetElementId(uiapp));
+        }
+
+        [Fact]
+        public void SketchLoop_ChainsItsCurvesClockwise_AndTessellatesLinesInPiecesShorterThanItsStep()
+        {
+            // A square of side 4 drawn counterclockwise, its second side the wrong way round.
+            var curves = new List<Curve>
+            {
+                Line.CreateBound(new XYZ(0, 0, 0), new XYZ(4, 0, 0)),
+                Line.CreateBound(new XYZ(4, 4, 0), new XYZ(4, 0, 0)),
+                Line.CreateBound(new XYZ(4, 4, 0), new XYZ(0, 4, 0)),
+                Line.CreateBound(new XYZ(0, 4, 0), new XYZ(0, 0, 0))
+            };
+
+            var loop = new SketchLoop(new Document(), curves.Select(c => new SketchCurve(c)).ToList());
+
+            var ordered = loop.GetCurves();
+            Assert.True(loop.IsValid());
+            Assert.False(GeomUtils.IsCounterclockwise(ordered));
+            Assert.All(Enumerable.Range(0, 4), i => Assert.True(ordered[i].GetEndPoint(1).IsAlmostEqualTo(ordered[(i + 1) % 4].GetEndPoint(0))));
+            // Each side of 4 goes in 5 pieces; the end of a side is the start of the next.
+            Assert.Equal(20, loop.TessellateCurves(TessellationMode.Precise).Count);
+        }
+    }
+}
