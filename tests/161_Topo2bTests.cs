@@ -5,9 +5,11 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.NotEditableTopographyCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Storages.MarkStorageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSelectorNS;
+using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Tools;
 using Xunit;
 
@@ -68,6 +70,19 @@ namespace EnvLoader.Tests
             Assert.All(Enumerable.Range(0, 4), i => Assert.True(ordered[i].GetEndPoint(1).IsAlmostEqualTo(ordered[(i + 1) % 4].GetEndPoint(0))));
             // Each side of 4 goes in 5 pieces; the end of a side is the start of the next.
             Assert.Equal(20, loop.TessellateCurves(TessellationMode.Precise).Count);
+        }
+
+        [Fact]
+        public void NotEditableTopographyCreator_WithNoSketch_RebuildsTheSurfaceFromItsMesh()
+        {
+            var doc = new Document();
+            var surface = TopographySurface.Create(doc, SurfacePoints, new List<PolymeshFacet> { new PolymeshFacet(0, 1, 2) });
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+
+            var rebuilt = IoCContainer.ResolveMain<INotEditableTopographyCreator>().MakeNotEditable(uiapp, surface, new List<Curve>());
+
+            Assert.NotEqual(surface.Id, rebuilt.Id);
+            Assert.Equal(SurfacePoints.Count, rebuilt.GetPoints().Count(p => SurfacePoints.Any(q => q.IsAlmostEqualTo(p))));
         }
     }
 }

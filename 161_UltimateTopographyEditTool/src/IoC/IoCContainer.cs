@@ -683,6 +683,7 @@ namespace UltimateTopographyEditTool.IoC
             // The topography creator is RecreateTopographySurfaceFinishCreator.
             _container.RegisterType<IToposolidFinishTopoCreator, TopoSolidFinishCreator>();
             _container.RegisterType<ITopographyFinishTopoCreator, RecreateTopographySurfaceFinishCreator>();
+            _container.RegisterType<Entities.CommonToolsNS.NotEditableTopographyCreatorNS.INotEditableTopographyCreator, Entities.CommonToolsNS.NotEditableTopographyCreatorNS.NotEditableTopographyCreator>();
             _container.RegisterType<IFinishTopoCreatorFactory, FinishTopoCreatorFactory>();
             _container.RegisterType<IPointsComparer, PointsComparer>();
             _container.RegisterType<ICurveSplitter, CurveSplitter>();

@@ -197,7 +197,7 @@ internal class NotEditableTopographyCreator : INotEditableTopographyCreator
             .ToList();
     }
 
-    private PolymeshFacet GetPolymeshFacet(MeshTriangle meshTriangle)
+    private PolymeshFacet GetPolymeshFacet(Autodesk.Revit.DB.MeshTriangle meshTriangle)
     {
         var vertices = Enumerable.Range(0, 3).Select(meshTriangle.get_Vertex).ToList();
         
@@ -255,7 +255,7 @@ internal class NotEditableTopographyCreator : INotEditableTopographyCreator
 
             var allPoints = insideOrOnBorder.Concat(additionalPoints).ToList();
 
-            var geomConverter = new EnvMesh(mesh){AllowModifyShape = true};
+            var geomConverter = new EnvMesh(mesh, uiApp.Application.ShortCurveTolerance){AllowModifyShape = true};
 
             geomConverter.AddPoints(allPoints);
 
@@ -270,8 +270,8 @@ internal class NotEditableTopographyCreator : INotEditableTopographyCreator
     private IList<XYZ> GetAdditionalPoints(Mesh esh, Mesh mesh)
     {
         var flatPoints = _curveIntersector.GetInterPoints(
-            _topoBordersAnalyser.GetAllCurves(esh).Cast<Curve>().ToList().FlatCurves().Where(x => x != null).ToList(),
-            _topoBordersAnalyser.GetAllCurves(mesh).Cast<Curve>().ToList().FlatCurves().Where(x => x != null).ToList());
+            GeomUtils.FlatCurves(_topoBordersAnalyser.GetAllCurves(esh).Cast<Curve>().ToList()).Where(x => x != null).ToList(),
+            GeomUtils.FlatCurves(_topoBordersAnalyser.GetAllCurves(mesh).Cast<Curve>().ToList()).Where(x => x != null).ToList());
 
         var faces = _topographyTopFacesDefiner.Get(esh);
 
