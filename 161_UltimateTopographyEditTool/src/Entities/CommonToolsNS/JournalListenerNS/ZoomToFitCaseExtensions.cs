@@ -18,6 +18,7 @@ internal static class ZoomToFitCaseExtensions
         return zoomToFitCase switch
         {
             ZoomToFitCase.MButtonDblClk => "MButtonDblClk",
+            ZoomToFitCase.Selection => "Selection",
             ZoomToFitCase.FaceTop => "FaceTop",
             ZoomToFitCase.FaceBack => "FaceBack",
             ZoomToFitCase.FaceBottom => "FaceBottom",
@@ -55,7 +56,7 @@ internal static class ZoomToFitCaseExtensions
     }
 
     /// <summary>
-    /// Gives the camera direction for a case. A null result, returned only for MButtonDblClk, means
+    /// Gives the camera direction for a case. A null result, returned only for MButtonDblClk and Selection, means
     /// the case carries no direction of its own. A Face case and the Arrow case for the same side
     /// share one vector, for example FaceTop and ArrowTop both give -Z. Unknown values throw.
     /// </summary>
@@ -67,6 +68,7 @@ internal static class ZoomToFitCaseExtensions
         return zoomToFitCase switch
         {
             ZoomToFitCase.MButtonDblClk => null,
+            ZoomToFitCase.Selection => null,
             ZoomToFitCase.FaceTop => XYZ.BasisZ.Negate(),
             ZoomToFitCase.FaceBack => XYZ.BasisY.Negate(),
             ZoomToFitCase.FaceBottom => XYZ.BasisZ,
@@ -104,7 +106,7 @@ internal static class ZoomToFitCaseExtensions
     }
 
     /// <summary>
-    /// Gives the right-hand direction for a case. It is null for MButtonDblClk and for every Face
+    /// Gives the right-hand direction for a case. It is null for MButtonDblClk, Selection and for every Face
     /// and Arrow case, so only Edge and Corner cases set it. Unknown values throw.
     /// </summary>
     public static XYZ? GetRightDirection(this ZoomToFitCase zoomToFitCase)
@@ -114,6 +116,7 @@ internal static class ZoomToFitCaseExtensions
         return zoomToFitCase switch
         {
             ZoomToFitCase.MButtonDblClk => null,
+            ZoomToFitCase.Selection => null,
             ZoomToFitCase.FaceTop => null,
             ZoomToFitCase.FaceBack => null,
             ZoomToFitCase.FaceBottom => null,
