@@ -61,7 +61,7 @@ namespace EnvLoader.Tests
         public void ToposolidElementTestCommand_RollsEverythingBack()
         {
             var doc = new Document();
-            doc.AddElement(new ToposolidType());
+            doc.AddElement(new ToposolidType(1, false));
             Level.Create(doc, 0);
 
             Assert.Equal(Result.Cancelled, Run(new UltimateTopographyEditTool.TestCommandsNS.ToposolidElementTestCommand(), doc));
