@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Xunit;
@@ -15,13 +16,23 @@ namespace EnvLoader.Tests
             return command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
         }
 
+        private static bool IsLineMeasure(IUpdater updater) => updater.GetType().DeclaringType?.Name == "LineMeasureAddingUpdater";
+
         // The tool's start registers its line-measure updater, then ends at the next updater's id, a hidden string that is not shipped.
         [Fact]
         public void App_Start_RegistersTheLineMeasureUpdater_ThenEndsAtAHiddenStringGuid()
         {
-            Assert.Throws<FormatException>(() => new UltimateTopographyEditTool.ExternalApp.App().OnStartup(new UIControlledApplication()));
+            try
+            {
+                Assert.Throws<FormatException>(() => new UltimateTopographyEditTool.ExternalApp.App().OnStartup(new UIControlledApplication()));
 
-            Assert.Contains(UpdaterRegistry.GetRegisteredUpdaters(), u => u.GetType().DeclaringType?.Name == "LineMeasureAddingUpdater");
+                Assert.Contains(UpdaterRegistry.GetRegisteredUpdaters(), IsLineMeasure);
+            }
+            finally
+            {
+                foreach (var updater in UpdaterRegistry.GetRegisteredUpdaters().Where(IsLineMeasure).ToList())
+                    UpdaterRegistry.UnregisterUpdater(updater.GetUpdaterId());
+            }
         }
 
         // The public aligner's start defines its invalid-elevations failure, with the delete resolution.
