@@ -20,6 +20,7 @@ namespace ResultingSurfaceIoC.Entities.NewLoggerNS.MVVM.View {
 		private readonly object syncObj = new();
 
 		/// <summary>Окно с числом уровней прогресса и заголовком</summary>
+		/// <summary>The window with its caption, showing as many progress levels as asked (1 to 3).</summary>
 		public NewLoggerView( int levelsCount, string caption ) {
 			InitializeComponent();
 			Title = caption;
