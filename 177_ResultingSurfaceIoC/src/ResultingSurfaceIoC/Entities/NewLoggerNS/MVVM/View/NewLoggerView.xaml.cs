@@ -19,7 +19,6 @@ namespace ResultingSurfaceIoC.Entities.NewLoggerNS.MVVM.View {
 		private string _thirdText;
 		private readonly object syncObj = new();
 
-		/// <summary>Окно с числом уровней прогресса и заголовком</summary>
 		/// <summary>The window with its caption, showing as many progress levels as asked (1 to 3).</summary>
 		public NewLoggerView( int levelsCount, string caption ) {
 			InitializeComponent();
