@@ -767,7 +767,7 @@ namespace PlantingFamilyManager.Main
                 typeMark = currentElement.get_Parameter(BuiltInParameter.ALL_MODEL_TYPE_MARK)?.AsString() ?? string.Empty;
                 if (typeMark != string.Empty)
                 {
-                    result.Add(new EnvTypeMark() { TypeId = symbolItemId, TypeMark = typeMark });
+                    result.Add(new EnvTypeMark() { TypeId = symbolItemId, TypeMark = typeMark, IsPlantingFamily = currentElement.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Planting });
                 }
 
                 foreach (ElementType elementType in similarTypeElements)
@@ -777,7 +777,7 @@ namespace PlantingFamilyManager.Main
                     typeMark = elementType.get_Parameter(BuiltInParameter.ALL_MODEL_TYPE_MARK)?.AsString() ?? string.Empty;
                     if (typeMark != string.Empty)
                     {
-                        result.Add(new EnvTypeMark() { TypeId = elementType.Id, TypeMark = typeMark });
+                        result.Add(new EnvTypeMark() { TypeId = elementType.Id, TypeMark = typeMark, IsPlantingFamily = elementType.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Planting });
                     }
                 }
 

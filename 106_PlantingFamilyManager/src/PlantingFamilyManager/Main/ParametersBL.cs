@@ -258,8 +258,8 @@ namespace PlantingFamilyManager.Main
                     parametersList.Add(parameter);
                 }
             }
-            parametersList.Add(new EnvPlantingParameter(doc, ParameterModeSettings.TYPE_PARAMETER_NAME, isTempType: false, isInstanceParameter: true));
-            parametersList.Add(new EnvPlantingParameter(doc, ParameterModeSettings.TYPE_NAME_PARAMETER_NAME, isTempType: true, isInstanceParameter: false));
+            parametersList.Add(new EnvPlantingParameter(doc, ParameterModeSettings.TYPE_PARAMETER_NAME, isTypeName: false, isTypeMark: true));
+            parametersList.Add(new EnvPlantingParameter(doc, ParameterModeSettings.TYPE_NAME_PARAMETER_NAME, isTypeName: true, isTypeMark: false));
             return parametersList;
         }
 

@@ -191,11 +191,11 @@ namespace PlantingFamilyManager.Views.CreateNewPlantingFamilyView
         {
             if (_databaseViewModel == null)
             {
-                _databaseViewModel = new PlantDatabaseViewModel(_doc, Parameters.SourceCollection.Cast<EnvPlantingParameter>().ToList(), create: true);
+                _databaseViewModel = new PlantDatabaseViewModel(_doc, Parameters.SourceCollection.Cast<EnvPlantingParameter>().ToList(), multiSelect: true);
             }
             else
             {
-                _databaseViewModel.InitiateVariables(Parameters.SourceCollection.Cast<EnvPlantingParameter>().ToList(), create: true);
+                _databaseViewModel.InitiateVariables(Parameters.SourceCollection.Cast<EnvPlantingParameter>().ToList(), multiSelect: true);
             }
 
             // Gives the database dialog the selected type, which it may use to check values
@@ -322,13 +322,13 @@ namespace PlantingFamilyManager.Views.CreateNewPlantingFamilyView
         #endregion
         
         /// <summary>
-        /// Groups rows by GroupName and sorts by Order inside each group; the field is set
+        /// Groups rows by ParameterGroupName and sorts by Order inside each group; the field is set
         /// directly, so no change notification is raised here.
         /// </summary>
         public void InitiateParametersList()
         {
             _planetingParameters = new ListCollectionView(ParametersBL.GetAllFamilyTypeParametersForTheNewSymbol(Doc));
-            _planetingParameters.GroupDescriptions.Add(new PropertyGroupDescription(nameof(EnvPlantingParameter.GroupName)));
+            _planetingParameters.GroupDescriptions.Add(new PropertyGroupDescription(nameof(EnvPlantingParameter.ParameterGroupName)));
             _planetingParameters.SortDescriptions.Add(new SortDescription(nameof(EnvPlantingParameter.Order),ListSortDirection.Ascending));
         }
 

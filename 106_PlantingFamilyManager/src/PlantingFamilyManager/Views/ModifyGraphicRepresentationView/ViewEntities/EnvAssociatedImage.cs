@@ -22,6 +22,9 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewEntiti
         /// Reads id, preview, path and name from the image type; only a relative path type sets
         /// RelativePath to true.
         /// </summary>
+        /// <summary>The image of a parameter that holds none (no image type).</summary>
+        public static EnvAssociatedImage GetEmpty() => new EnvAssociatedImage();
+
         public EnvAssociatedImage(ImageType imageTypeValue)
         {
             _imageTypeId = imageTypeValue.Id;

@@ -27,5 +27,8 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities
             get { return typeMark; }
             set { typeMark = value; }
         }
+
+        /// <summary>Whether the type is of the planting category (the manager's own families).</summary>
+        public bool IsPlantingFamily { get; set; }
     }
 }

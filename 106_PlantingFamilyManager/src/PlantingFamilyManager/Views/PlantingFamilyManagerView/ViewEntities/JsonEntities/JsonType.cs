@@ -31,6 +31,9 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Jso
             get => _ratioPercent;
             set => _ratioPercent = value;
         }
+        /// <summary>The ratio as a whole percent (RatioPercent is a fraction: 0.5 is 50).</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public int RatioPercentInt => (int)System.Math.Round(_ratioPercent * 100);
         public double NoOverlap
         {
             get => _noOverlep;
