@@ -322,14 +322,14 @@ namespace PlantingFamilyManager.Views.CreateNewPlantingFamilyView
         #endregion
         
         /// <summary>
-        /// Groups rows by ParameterGroupName and sorts by Order inside each group; the field is set
+        /// Groups rows by ParameterGroupName and sorts by Name inside each group (as the symbol's own rows); the field is set
         /// directly, so no change notification is raised here.
         /// </summary>
         public void InitiateParametersList()
         {
             _planetingParameters = new ListCollectionView(ParametersBL.GetAllFamilyTypeParametersForTheNewSymbol(Doc));
             _planetingParameters.GroupDescriptions.Add(new PropertyGroupDescription(nameof(EnvPlantingParameter.ParameterGroupName)));
-            _planetingParameters.SortDescriptions.Add(new SortDescription(nameof(EnvPlantingParameter.Order),ListSortDirection.Ascending));
+            _planetingParameters.SortDescriptions.Add(new SortDescription(nameof(EnvPlantingParameter.Name),ListSortDirection.Ascending));
         }
 
         /// <summary>
