@@ -19,6 +19,11 @@ public enum InternalUnitType : int
 	UT_Undefined = Undefined,
 	LENGTH_FEET = Length,
 	DecimalFeet = Length,
+	/// <summary>
+	/// The names under which the topography modifier (107_ModifyTopography) reads Length.
+	/// </summary>
+	Default = Length,
+	distance = Length,
 	Angle = 1,
 	Slope = 2,
 	Area = 3,

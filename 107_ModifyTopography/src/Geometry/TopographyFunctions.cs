@@ -1,7 +1,7 @@
 using ModifyTopography.Common;
 using ModifyTopography.Common.Entities;
 using ModifyTopography.Common.Settings;
-using ModifyTopography.Events.Failures;
+using static ModifyTopography.Events.Failures;
 using ModifyTopography.Extensions;
 using ModifyTopography.Geometry.Triangulation;
 using Autodesk.Revit.DB;

@@ -11,7 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ModifyTopography.Common.Entities.TopographyEditing;
-using ModifyTopography.Common.Settings.EditingSettings;
+using static ModifyTopography.Common.Settings.EditingSettings;
 
 namespace ModifyTopography.EditModes.MeshControlEditMode
 {

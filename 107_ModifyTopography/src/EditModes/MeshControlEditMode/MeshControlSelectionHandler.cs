@@ -8,7 +8,7 @@ using ModifyTopography.Common.Settings;
 using ModifyTopography.Extensions;
 using ModifyTopography.Others;
 using ModifyTopography.Selection;
-using ModifyTopography.Selection.SelectionFilters;
+using static ModifyTopography.Selection.SelectionFilters;
 using ModifyTopography.Updaters;
 
 namespace ModifyTopography.EditModes.MeshControlEditMode

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ModifyTopography.Common.Settings;
-using ModifyTopography.Common.Settings.EditingSettings;
+using static ModifyTopography.Common.Settings.EditingSettings;
 using ModifyTopography.Extensions;
 using ModifyTopography.Others;
 using prjOldConnector;

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ModifyTopography.Builders;
 using ModifyTopography.Common.Settings;
-using ModifyTopography.Common.Settings.EditingSettings;
+using static ModifyTopography.Common.Settings.EditingSettings;
 using ModifyTopography.SelectionRegion.EditSketch;
 using ModifyTopography.UI.Tools;
 using Button = System.Windows.Controls.Button;

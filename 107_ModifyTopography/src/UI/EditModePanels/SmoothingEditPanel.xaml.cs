@@ -1,5 +1,5 @@
 using ModifyTopography.Common.Settings;
-using ModifyTopography.Common.Settings.EditingSettings;
+using static ModifyTopography.Common.Settings.EditingSettings;
 using ModifyTopography.Handlers.ExternalEvents.EditModeHandlers;
 using ModifyTopography.UI.Tools;
 using Button = System.Windows.Controls.Button;

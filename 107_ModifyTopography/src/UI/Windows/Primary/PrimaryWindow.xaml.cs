@@ -17,7 +17,7 @@ using Autodesk.Revit.UI;
 using ModifyTopography.Builders;
 using ModifyTopography.Common;
 using ModifyTopography.Common.Entities;
-using static ModifyTopography.Common.Entities.ModifyTopographyEntities;
+using ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using ModifyTopography.Common.Entities.StateController;
 using ModifyTopography.Common.Settings;
 using ModifyTopography.EditModes;
@@ -35,7 +35,6 @@ using ModifyTopography.UI.Tools;
 using ModifyTopography.Updaters;
 using ModifyTopography.Visual;
 using MultiLan;
-using OldConnector;
 using VelveRa.SelectionRegionProviderNS;
 using ShortcutManager.ShortcutOrganiserNS;
 using UIFrameworkServices;
@@ -243,7 +242,7 @@ namespace ModifyTopography.UI.Windows.Primary
             // The text is parsed in the user's units with a comma treated as a dot. It is then
             // shown as a bare number in display units, without the unit formatting used elsewhere.
             // A failed parse leaves value at 0.
-            bool converted = PluginSettings.clOldConnector.TryParse(gridStepTextBox.Text.Replace(",", "."), PluginSettings.Units, InternalUnitType.Default, out value);
+            bool converted = PluginSettings.clOldConnector.TryParse(gridStepTextBox.Text.Replace(",", "."), PluginSettings.Units, InternalUnitType.Default, ref value);
 
             double convertedMM = PluginSettings.clOldConnector.ConvertFromInternalUnits(GlobalSettings.Document, value, InternalUnitType.Default);
             gridStepTextBox.Text = convertedMM.ToString().Replace(",", ".");
@@ -261,7 +260,7 @@ namespace ModifyTopography.UI.Windows.Primary
 
             // Проверить валидность вводимых данных и скорректировать. Получить значения.
             double value = 0;
-            var isValid = PluginSettings.clOldConnector.TryParse(gridStepTextBox.Text.Replace(",", "."), PluginSettings.Units, InternalUnitType.Default, out value);
+            var isValid = PluginSettings.clOldConnector.TryParse(gridStepTextBox.Text.Replace(",", "."), PluginSettings.Units, InternalUnitType.Default, ref value);
 
             // Unparsable input falls back to the maximum grid size, not to the previous value.
             // Parsed input is clamped into the minimum–maximum range.
