@@ -1,3 +1,4 @@
+using StateController = ModifyTopography.Common.Entities.StateController;
 #region Namespaces
 
 using Autodesk.Revit.DB;

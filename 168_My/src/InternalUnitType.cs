@@ -24,6 +24,10 @@ public enum InternalUnitType : int
 	/// </summary>
 	Default = Length,
 	distance = Length,
+	/// <summary>
+	/// The name under which the topography modifier's sculpturing panel reads its gain, a height.
+	/// </summary>
+	UT_Distance_Angle = Length,
 	Angle = 1,
 	Slope = 2,
 	Area = 3,

@@ -4,7 +4,6 @@ using System.Reflection;
 using Autodesk.Revit.DB;
 using ModifyTopography.Common.Settings;
 using System.IO;
-using ModifyTopography.Extensions.Math;
 
 namespace ModifyTopography.Families
 {

@@ -199,9 +199,9 @@ namespace ModifyTopography.Geometry
             else if (((p1.X - p2.X) == 0))  //AB вертикальный
             {
                 double Xg1 = p1.X;
-                double k2 = (p3.Y - p4.Y) / (p3.X - p4.X);
-                double b2 = p3.Y - k2 * p3.X;
-                double Yg1 = (k2 * Xg1 + b2);
+                double kCD = (p3.Y - p4.Y) / (p3.X - p4.X);
+                double bCD = p3.Y - kCD * p3.X;
+                double Yg1 = (kCD * Xg1 + bCD);
                 if (p3.X <= Xg1 && p4.X >= Xg1 && Math.Min(p1.Y, p2.Y) <= Yg1 && Math.Max(p1.Y, p2.Y) >= Yg1)
                 {
                     return true;

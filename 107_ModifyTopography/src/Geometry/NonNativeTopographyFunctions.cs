@@ -1,3 +1,4 @@
+using ModifyTopographyEntities = ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

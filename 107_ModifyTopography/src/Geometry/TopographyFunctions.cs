@@ -1,3 +1,5 @@
+using StateController = ModifyTopography.Common.Entities.StateController;
+using ModifyTopographyEntities = ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using ModifyTopography.Common;
 using ModifyTopography.Common.Entities;
 using ModifyTopography.Common.Settings;
@@ -26,7 +28,7 @@ namespace ModifyTopography.Geometry
         /// DescriptorB. The list passed in is emptied as a side effect, and an empty list returns
         /// no loops.
         /// </summary>
-        public static List<CurveLoop> SplitBoundaryEdgesToCurveLoops(List<TriangleEdge> boundaryEdges)
+        public static List<CurveLoop> SplitBoundaryEdgesToCurveLoops(this List<TriangleEdge> boundaryEdges)
         {
             if (!boundaryEdges.Any())
                 return new List<CurveLoop>();
@@ -374,7 +376,7 @@ namespace ModifyTopography.Geometry
         /// Cuts the g3 mesh by each plane and returns cut rows resampled at the grid size, with all
         /// rows facing one direction.
         /// </summary>
-        public static List<DCurve3> SplitMeshByVerticalPlanes(DMesh3 dMesh, List<Plane3d> cuttingPlanes)
+        public static List<DCurve3> SplitMeshByVerticalPlanes(this DMesh3 dMesh, List<Plane3d> cuttingPlanes)
         {
             var cuttingRowsBag = new ConcurrentBag<DCurve3>();
             try

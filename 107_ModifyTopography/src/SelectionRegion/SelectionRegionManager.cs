@@ -1,3 +1,4 @@
+using ModifyTopographyEntities = ModifyTopography.Common.Entities.ModifyTopographyEntities;
 #region Namespaces
 
 using Autodesk.Revit.DB;
@@ -189,7 +190,7 @@ internal static class SelectionRegionManager
     /// True shows the apply and skip buttons with the region panel and disables other controls;
     /// false reverses this. The window is disabled during the change.
     /// </summary>
-    public static void SelectionModeWindowUpdate(bool isEnabled)
+    public static void SelectionModeWindowUpdate(bool isEnabled = false)
     {
         PluginSettings.PrimaryWindow.IsEnabled = false;
 

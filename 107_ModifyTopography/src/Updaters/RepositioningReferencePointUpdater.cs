@@ -151,7 +151,7 @@ namespace ModifyTopography.Updaters
                     .Select(x => x.Spline)
                     .Where(x => x != null).ToList();
 
-                EditingSettings.MeshControlSettings.CurrentSketchMesh.DirectShapeSegments = DirectShapeCreator
+                EditingSettings.MeshControlSettings.CurrentSketchMesh.DirectShapeSegments = DirectShapeFactory
                     .CreateDirectShape(GlobalSettings.Document, curves, "SketchMesh",
                         BuiltInCategory.OST_GenericModel);
 

@@ -9,7 +9,46 @@ namespace g3
         private readonly List<Vector3d?> _vertices = new List<Vector3d?>();
         private readonly List<Index3i?> _triangles = new List<Index3i?>();
 
+        public const int InvalidID = -1;
+
         public DMesh3()
+        {
+        }
+
+        /// <summary>A copy; with bCompact the removed vertices and triangles are left out and the ids renumbered.</summary>
+        public DMesh3(DMesh3 copy, bool bCompact = false)
+        {
+            if (!bCompact)
+            {
+                _vertices.AddRange(copy._vertices);
+                _triangles.AddRange(copy._triangles);
+                return;
+            }
+            var map = new Dictionary<int, int>();
+            foreach (int vid in copy.VertexIndices())
+                map[vid] = AppendVertex(copy.GetVertex(vid));
+            foreach (var t in copy.Triangles())
+                AppendTriangle(map[t.a], map[t.b], map[t.c]);
+        }
+
+        public Vector3d GetTriVertex(int tid, int j) => GetVertex(_triangles[tid].Value[j]);
+
+        /// <summary>Removes the triangle; with bRemoveIsolatedVertices, its vertices that no other triangle uses go too.</summary>
+        public MeshResult RemoveTriangle(int tID, bool bRemoveIsolatedVertices = true, bool bPreserveManifold = false)
+        {
+            if (tID < 0 || tID >= _triangles.Count || !_triangles[tID].HasValue)
+                return MeshResult.Failed_NotATriangle;
+            Index3i t = _triangles[tID].Value;
+            _triangles[tID] = null;
+            if (bRemoveIsolatedVertices)
+                foreach (int vid in t.array)
+                    if (!TriangleIndices().Any(other => Uses(_triangles[other].Value, vid)))
+                        _vertices[vid] = null;
+            return MeshResult.Ok;
+        }
+
+        /// <summary>Edges are derived from the triangles here, so there is nothing to rebuild.</summary>
+        public void RebuildFromEdgeRefcounts()
         {
         }
 

@@ -15,5 +15,7 @@ namespace g3
         }
 
         public int[] array => new[] { a, b, c };
+
+        public int this[int i] => i == 0 ? a : i == 1 ? b : c;
     }
 }

@@ -16,6 +16,16 @@ namespace g3
 
         public double Project(Vector2d p) => (p - Origin).Dot(Direction);
 
+        /// <summary>Where the two lines cross; Vector2d.MaxValue when they are parallel.</summary>
+        public Vector2d IntersectionPoint(ref Line2d other, double dotThresh = MathUtil.ZeroTolerance)
+        {
+            double denominator = Direction.Cross(other.Direction);
+            if (System.Math.Abs(denominator) < dotThresh)
+                return Vector2d.MaxValue;
+            double t = (other.Origin - Origin).Cross(other.Direction) / denominator;
+            return PointAt(t);
+        }
+
         public double DistanceSquared(Vector2d p)
         {
             var diff = p - PointAt(Project(p));

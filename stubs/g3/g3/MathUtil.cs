@@ -8,5 +8,9 @@ namespace g3
         public const double Deg2Rad = System.Math.PI / 180.0;
 
         public const double Rad2Deg = 180.0 / System.Math.PI;
+
+        public const double Epsilon = 2.2204460492503131e-016;
+
+        public const double ZeroTolerance = 1e-08;
     }
 }

@@ -12,6 +12,13 @@ namespace g3
             Constant = normal.Dot(point);
         }
 
+        /// <summary>The plane through three points, its normal by the right-hand rule (v0, v1, v2).</summary>
+        public Plane3d(Vector3d v0, Vector3d v1, Vector3d v2)
+        {
+            Normal = (v1 - v0).Cross(v2 - v0).Normalized;
+            Constant = Normal.Dot(v0);
+        }
+
         /// <summary>The signed distance: positive on the side the normal points to.</summary>
         public double DistanceTo(Vector3d p) => Normal.Dot(p) - Constant;
     }

@@ -34,6 +34,8 @@ namespace g3
 
         public static readonly Vector2d Zero = new Vector2d(0, 0);
 
+        public static readonly Vector2d MaxValue = new Vector2d(double.MaxValue, double.MaxValue);
+
         public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.x + b.x, a.y + b.y);
 
         public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.x - b.x, a.y - b.y);

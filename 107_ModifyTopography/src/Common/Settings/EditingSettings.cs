@@ -65,7 +65,11 @@ namespace ModifyTopography.Common.Settings
         public static class SculpturingSettings
         {
             public static double ShapeSize = -1;
+            public static double DefaultShapeSize = 10;
+            public static double MinimumShapeSize = 1;
             public static double GainValue = -1;
+            public static double DefaultGainValue = 1;
+            public static double MinimumGainValue = 0.01;
             public static int PointDensity = 5;
             public static SculpturingOperationType OperationType = SculpturingOperationType.Gain;
             public static List<XYZ> PointsForAdding = new List<XYZ>();

@@ -435,7 +435,7 @@ namespace ModifyTopography.EditModes.InflationEditMode
                 return TopoContainer.TopographySurface.GetBoundaryPoints().ToList();
             else if (TopoContainer.Toposolid is { IsValidObject: true })
             {
-                var slabShapeEditor = TopoContainer.Toposolid.GetSlabShapeEditor();
+                var slabShapeEditor = ((Toposolid)TopoContainer.Toposolid).GetSlabShapeEditor();
                 if (slabShapeEditor == null) return new List<XYZ>();
                 // Corner and Edge vertices together form the toposolid boundary, matching
                 // GetBoundaryPoints on a topography surface.
@@ -452,7 +452,7 @@ namespace ModifyTopography.EditModes.InflationEditMode
                 return TopoContainer.TopographySurface.GetInteriorPoints().ToList();
             else if (TopoContainer.Toposolid is { IsValidObject: true })
             {
-                var slabShapeEditor = TopoContainer.Toposolid.GetSlabShapeEditor();
+                var slabShapeEditor = ((Toposolid)TopoContainer.Toposolid).GetSlabShapeEditor();
                 if (slabShapeEditor == null) return new List<XYZ>();
                 return slabShapeEditor.SlabShapeVertices.Cast<SlabShapeVertex>()
                     .Where(x => x.VertexType.Equals(SlabShapeVertexType.Interior))
@@ -483,7 +483,7 @@ namespace ModifyTopography.EditModes.InflationEditMode
             // InflationDegree is scaled by 1.8 before conversion to radians, so a degree of 50
             // gives 90° (pi/2) before InflationFactor is applied; the sign of the result decides
             // whether the arc bulges up or down.
-            double inflationAngleComponent = (inflationDegree * 1.8).ToRadians();
+            double inflationAngleComponent = Extensions.Extensions.ToRadians(inflationDegree * 1.8);
             double inflationAngle = inflationAngleComponent * GeometrySettings.InflationFactor;
 
             var newPoints = new ConcurrentBag<Vector3d>();

@@ -1,3 +1,4 @@
+using ModifyTopographyEntities = ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
@@ -10,7 +11,6 @@ using ModifyTopography.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ModifyTopography.Common.Entities.TopographyEditing;
 using static ModifyTopography.Common.Settings.EditingSettings;
 
 namespace ModifyTopography.EditModes.MeshControlEditMode
@@ -402,7 +402,7 @@ namespace ModifyTopography.EditModes.MeshControlEditMode
                     .Where(x => x != null).ToList();
                 if (directShapeCurves.Any())
                 {
-                    sketchMesh.DirectShapeSegments = DirectShapeCreator.CreateDirectShape(GlobalSettings.Document,
+                    sketchMesh.DirectShapeSegments = DirectShapeFactory.CreateDirectShape(GlobalSettings.Document,
                         directShapeCurves, "SketchMesh", BuiltInCategory.OST_GenericModel);
                     // Pinning keeps the outline from being moved by accident.
                     sketchMesh.DirectShapeSegments.Pinned = true;

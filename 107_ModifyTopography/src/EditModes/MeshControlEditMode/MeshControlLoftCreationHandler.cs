@@ -1,3 +1,4 @@
+using ModifyTopographyEntities = ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -217,7 +218,7 @@ namespace ModifyTopography.EditModes.MeshControlEditMode
                     NonNativeTopographyFunctions.ReplaceInteriorPoints(ModifyTopographyEntities.TopoContainer.TopographySurface, newPoints);
             }
             else if (ModifyTopographyEntities.TopoContainer.Toposolid?.IsValidObject == true)
-                ToposolidRebuilder.RebuildingToposolid(newPoints, new List<XYZ>(), null, isChanging: false);
+                ToposolidRebuilder.RebuildingToposolid(newPoints, new List<XYZ>(), null, isFinish: false);
 
             PluginSettings.PrimaryWindow.stackPanelApplyChanges.IsEnabled = true;
             PluginSettings.PrimaryWindow.IsEnabled = true;

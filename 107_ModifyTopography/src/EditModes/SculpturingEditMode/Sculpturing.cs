@@ -25,8 +25,7 @@ namespace ModifyTopography.EditModes.SculpturingEditMode
             ReferenceIntersector = referenceIntersector;
 
             if (SculpturingModeManager.EtalonSpline == null)
-                SculpturingModeManager.EtalonSpline = VelveRa.Entities.SpecifySurfaceRegionPreviewCreatorNS.
-                    EtalonCurvesSculpturing.CreateEtalonSpline() as NurbSpline;
+                SculpturingModeManager.EtalonSpline = SculpturingModeManager.CreateEtalonSpline() as NurbSpline;
 
             // Only Gain and SmoothOut are handled. Any other operation type leaves the last
             // preview and points untouched.
@@ -71,7 +70,7 @@ namespace ModifyTopography.EditModes.SculpturingEditMode
             List<Curve> curves = new List<Curve>();
             for (int i = 0; i < count; i++)
             {
-                Transform tRotate = Transform.CreateRotationAtPoint(XYZ.BasisZ, i * angle.ToRadians(), curve.GetEndPoint(1));
+                Transform tRotate = Transform.CreateRotationAtPoint(XYZ.BasisZ, i * Extensions.Extensions.ToRadians(angle), curve.GetEndPoint(1));
                 Curve _curve = curve.CreateTransformed(tRotate);
                 curves.Add(_curve);
             }
@@ -134,7 +133,7 @@ namespace ModifyTopography.EditModes.SculpturingEditMode
             // PointsForAdding is what StartSculpturingMode later writes to the surface. The
             // preview shows the unshifted ground points.
             EditingSettings.SculpturingSettings.PointsForAdding = resultPoints;
-            EditingSettings.SculpturingSettings.PointsPreview = DirectShapeCreator.CreateDirectShape(GlobalSettings.Document, previewPoints, "Default",
+            EditingSettings.SculpturingSettings.PointsPreview = DirectShapeFactory.CreateDirectShape(GlobalSettings.Document, previewPoints, "Default",
                 BuiltInCategory.OST_TopographyContour);
         }
 
@@ -174,7 +173,7 @@ namespace ModifyTopography.EditModes.SculpturingEditMode
                 // Rotated about the picked point itself. Each diameter line covers both sides, so
                 // spokes overlap over 180° and GeneralPointFiltering later merges the duplicate
                 // points.
-                Transform tRotate = Transform.CreateRotationAtPoint(XYZ.BasisZ, i * angle.ToRadians(), point);
+                Transform tRotate = Transform.CreateRotationAtPoint(XYZ.BasisZ, i * Extensions.Extensions.ToRadians(angle), point);
                 Curve _curve = mainLine.CreateTransformed(tRotate);
                 curves.Add(_curve);
             }
@@ -272,7 +271,7 @@ namespace ModifyTopography.EditModes.SculpturingEditMode
             }
 
             EditingSettings.SculpturingSettings.PointsForAdding = resultPoints;
-            EditingSettings.SculpturingSettings.PointsPreview = DirectShapeCreator.CreateDirectShape(GlobalSettings.Document, previewPoints, "Default",
+            EditingSettings.SculpturingSettings.PointsPreview = DirectShapeFactory.CreateDirectShape(GlobalSettings.Document, previewPoints, "Default",
                 BuiltInCategory.OST_TopographyContour);
         }
 

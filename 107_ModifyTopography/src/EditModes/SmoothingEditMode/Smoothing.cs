@@ -1,3 +1,5 @@
+using StateController = ModifyTopography.Common.Entities.StateController;
+using ModifyTopographyEntities = ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using StateController = ModifyTopography.Common.Entities.StateController;
 using ModifyTopography.EditModes.SmoothingEditMode;
 using ModifyTopography.Builders;
 using ModifyTopography.Common.Entities;

@@ -3,32 +3,16 @@ using Autodesk.Revit.DB;
 using ModifyTopography.Common.Entities;
 using ModifyTopography.Common.Settings;
 using ModifyTopography.Extensions;
-using ModifyTopography.Geometry.Entities;
-using ModifyTopography.UI.Windows.Alerts;
 using System.Collections.Generic;
 using System.Linq;
 using System;
 using ModifyTopography.Common.Entities.ModifyTopographyEntities;
-using ModifyTopography.Common.Structures;
-using ModifyTopography.Geometry.Triangulation.Enums;
-using ModifyTopography.Geometry.Extensions;
 using System.Security.Principal;
 using Autodesk.Revit.Exceptions;
 using System.Windows;
 using ModifyTopography.Geometry.Triangulation.Delaunay;
-using ModifyTopography.UI.Windows.Main;
-using ModifyTopography.Common.Enums;
-using ModifyTopography.Extensions.Math;
 using System.Windows.Media.Media3D;
-using ModifyTopography.Common.Structures.Results;
-using ModifyTopography.Geometry.Triangulation.Coordinates;
-using ModifyTopography.Geometry.Seamstresses;
-using ModifyTopography.Geometry.Triangulation.DatasetPreparation;
 using static ModifyTopography.Common.Settings.EditingSettings;
-using ModifyTopography.Geometry.Triangulation.Delaunay.Interfaces;
-using ModifyTopography.Geometry.Triangulation.Delaunay.Models;
-using ModifyTopography.Common.Structures.Ascii_Grid;
-using ModifyTopography.Geometry.Triangulation.Enums.Region;
 
 namespace ModifyTopography.Geometry.ToposolidCreation
 {

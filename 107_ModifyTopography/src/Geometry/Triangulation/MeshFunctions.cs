@@ -508,7 +508,7 @@ namespace ModifyTopography.Geometry.Triangulation
 		{
 			List<Index3i> triangles = new List<Index3i>();
 
-			foreach (Delaunay.Interfaces.ITriangle triangle in delaunator.GetTriangles())
+			foreach (AlignmentCreator.Geometry.Triangulation.Delaunay.Interfaces.ITriangle triangle in delaunator.GetTriangles())
 			{
 				List<int> points = delaunator.PointsOfTriangle(triangle.Index).ToList();
 				triangles.Add(new Index3i(points[0], points[1], points[2]));

@@ -1,3 +1,4 @@
+using ModifyTopographyEntities = ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ModifyTopography.Builders;

@@ -1,3 +1,5 @@
+using StateController = ModifyTopography.Common.Entities.StateController;
+using ModifyTopographyEntities = ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using System;
 using Autodesk.Revit.UI;
 using ModifyTopography.Common.Entities;
@@ -100,7 +102,7 @@ namespace ModifyTopography.Handlers.FinishHandlers
                                         failOptions.SetForcedModalHandling(false);
                                         transaction.SetFailureHandlingOptions(failOptions);
                                         transaction.Start("Warning");
-                                        var message = new FailureMessage(Messages.FailureDefinitionId);
+                                        var message = new FailureMessage(Events.Messages.FailureDefinitionId);
                                         GlobalSettings.Document.PostFailure(message);
                                         transaction.Commit();
                                     }

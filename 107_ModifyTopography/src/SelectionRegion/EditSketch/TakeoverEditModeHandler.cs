@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NordeZa.AIView;
 using ModifyTopography.Builders;
 using ModifyTopography.Common;
 using ModifyTopography.Common.Settings;
 using ModifyTopography.Extensions;
 using ModifyTopography.Others;
 using ModifyTopography.UI.Tools;
-using VelveRa.SelectionRegionManager;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;

@@ -49,7 +49,7 @@ namespace ModifyTopography.UI.EditModePanels
             EditingSettings.InflationSettings.InflationDegree = sliderInflationDegree.Value;
             // The degree maps linearly to an angle; 50 gives 90 degrees and -50 also gives 90
             // because the sign is dropped.
-            EditingSettings.InflationSettings.AngleInflation = Math.Abs(EditingSettings.InflationSettings.InflationDegree * 1.8).ToRadians();
+            EditingSettings.InflationSettings.AngleInflation = Extensions.Extensions.ToRadians(Math.Abs(EditingSettings.InflationSettings.InflationDegree * 1.8));
         }
 
         void txbInflationDegree_PreviewTextInput(object sender, TextCompositionEventArgs args)

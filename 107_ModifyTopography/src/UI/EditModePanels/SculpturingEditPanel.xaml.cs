@@ -7,7 +7,6 @@ using ModifyTopography.Common.Settings;
 using static ModifyTopography.Common.Settings.EditingSettings;
 using ModifyTopography.Extensions;
 using ModifyTopography.Others;
-using prjOldConnector;
 using TextBox = System.Windows.Controls.TextBox;
 using UserControl = System.Windows.Controls.UserControl;
 using ModifyTopography.Common.Entities;
@@ -79,7 +78,7 @@ namespace ModifyTopography.UI.EditModePanels
             double value = 0;
             PluginSettings.clOldConnector.TryParse(gainValueTextBox.Text.Replace(",", "."),
                 PluginSettings.Units,
-                InternalUnitType.UT_Distance_Angle, out value);
+                InternalUnitType.UT_Distance_Angle, ref value);
 
             var result = PluginSettings.clOldConnector.ConvertFromInternalUnits(GlobalSettings.Document,
                 value, InternalUnitType.UT_Distance_Angle);
@@ -108,7 +107,7 @@ namespace ModifyTopography.UI.EditModePanels
             
             var parseResult = PluginSettings.clOldConnector.TryParse(gainValueTextBox.Text.Replace(",", "."),
                 PluginSettings.Units,
-                InternalUnitType.UT_Distance_Angle, out value);
+                InternalUnitType.UT_Distance_Angle, ref value);
                 
             // Text that does not parse falls back to the default instead of keeping the previous
             // gain.
@@ -160,7 +159,7 @@ namespace ModifyTopography.UI.EditModePanels
             double value = 0;
             PluginSettings.clOldConnector.TryParse(shapeSizeTextBox.Text.Replace(",", "."),
                 PluginSettings.Units,
-                InternalUnitType.UT_Distance_Angle, out value);
+                InternalUnitType.UT_Distance_Angle, ref value);
 
             var result = PluginSettings.clOldConnector.ConvertFromInternalUnits(GlobalSettings.Document,
                 value, InternalUnitType.UT_Distance_Angle);
@@ -188,7 +187,7 @@ namespace ModifyTopography.UI.EditModePanels
             double value = 0;
             var parseResult = PluginSettings.clOldConnector.TryParse(shapeSizeTextBox.Text.Replace(",", "."),
                                   PluginSettings.Units,
-                                  InternalUnitType.UT_Distance_Angle, out value);
+                                  InternalUnitType.UT_Distance_Angle, ref value);
             if(!parseResult || value < SculpturingSettings.MinimumShapeSize)
                 value = SculpturingSettings.DefaultShapeSize;
                     

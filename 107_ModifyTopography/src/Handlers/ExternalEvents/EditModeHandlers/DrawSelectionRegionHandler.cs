@@ -11,15 +11,12 @@ using ModifyTopography.EditModes;
 using ModifyTopography.EditModes.MeshControlEditMode;
 using ModifyTopography.Geometry;
 using ModifyTopography.Others;
-using ModifyTopography.Reports;
 using ModifyTopography.Selection;
 using ModifyTopography.SelectionRegion;
 using ModifyTopography.UI.Tools;
-using ModifyTopography.UI.Windows.AddMarkerWindow;
 using ModifyTopography.UI.Windows.Primary;
 using ModifyTopography.Updaters;
 using ModifyTopography.Visual;
-using UserControl = ModifyTopography.Filters.UserControl;
 
 namespace ModifyTopography.Handlers.ExternalEvents.EditModeHandlers
 {

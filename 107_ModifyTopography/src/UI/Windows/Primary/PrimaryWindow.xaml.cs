@@ -1,3 +1,4 @@
+using ModifyTopographyEntities = ModifyTopography.Common.Entities.ModifyTopographyEntities;
 #region Namespaces
 
 using System;
@@ -133,7 +134,7 @@ namespace ModifyTopography.UI.Windows.Primary
             // Rotation -1 marks an unset angle and becomes 0. Any other stored value is in radians
             // and is rounded to whole degrees here, so 0.785 rad becomes 45. After this line the
             // setting holds degrees until the slider handler stores radians again.
-            EditingSettings.GridSettings.Rotation = EditingSettings.GridSettings.Rotation.Equals(-1) ? 0 : Math.Round(EditingSettings.GridSettings.Rotation.ToDegrees());
+            EditingSettings.GridSettings.Rotation = EditingSettings.GridSettings.Rotation.Equals(-1) ? 0 : Math.Round(Extensions.Extensions.ToDegrees(EditingSettings.GridSettings.Rotation));
             // The slider snaps to whole ticks between 0 and 360, so the cast only drops a
             // fractional part that rounding has already removed.
             gridRotationSlider.Value = (int)EditingSettings.GridSettings.Rotation;
@@ -341,7 +342,7 @@ namespace ModifyTopography.UI.Windows.Primary
             gridRotationTextBox.SelectionStart = gridRotationTextBox.Text.Length;
 
             // Сохранить в глобальные настройки.
-            EditingSettings.GridSettings.Rotation = Math.Abs(gridRotationSlider.Value).ToRadians();
+            EditingSettings.GridSettings.Rotation = Extensions.Extensions.ToRadians(Math.Abs(gridRotationSlider.Value));
 
             // Проверить текущий режим. 
             if (!PluginSettings.IsSelectionRegionModeActive)

@@ -96,5 +96,23 @@ namespace Autodesk.Revit.Creation
                 TopProfile = (topProfile as CurveLoopsProfile)?.Profile ?? new CurveArrArray()
             });
         }
+
+        /// <summary>A reference point at the position.</summary>
+        public ReferencePoint NewReferencePoint(XYZ position) =>
+            _familyDocument.AddElement(new ReferencePoint { Position = position });
+
+        /// <summary>A curve through the points: a line through two, a spline through more.</summary>
+        public CurveByPoints NewCurveByPoints(ReferencePointArray points)
+        {
+            if (points == null || points.Count < 2)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A curve by points needs at least two points.");
+            var positions = points.ConvertAll(p => p.Position);
+            Curve curve = positions.Count == 2 ? (Curve)Line.CreateBound(positions[0], positions[1]) : HermiteSpline.Create(positions, false);
+            return _familyDocument.AddElement(new CurveByPoints { GeometryCurve = curve });
+        }
+
+        /// <summary>A loft form through the profiles (its geometry is not computed).</summary>
+        public LoftForm NewLoftForm(bool isSolid, ReferenceArrayArray profiles) =>
+            _familyDocument.AddElement(new LoftForm { IsSolid = isSolid, Profiles = profiles });
     }
 }

@@ -112,6 +112,9 @@ namespace Autodesk.Revit.DB
         OST_SketchPlane = -2100004,
         OST_SketchPlanes = -2100005,
         OST_StructuralFramingCentrelines = -2100006,
-        OST_TitleBlocks = -2100007
+        OST_TitleBlocks = -2100007,
+        // Named by the topography modifier (107_ModifyTopography)
+        OST_AdaptivePoints = -2000983,
+        OST_TopographyContour = -2001346,
     }
 }

@@ -176,5 +176,9 @@ namespace Autodesk.Revit.DB
         FORM_BASE_ELEVATION = -1012301,
         FORM_SECOND_END_BASE_ELEVATION = -1012302,
         FAMILY_NORTH_SOUTH_EXPOSURE = -1114372,
+        // Named by the topography modifier (107_ModifyTopography, 033)
+        ELEM_REFERENCE_LEVEL_ELEVATION_PARAM = -1150450,
+        TOPO_FLAT_BODY_THICKNESS_MODIFY_BY = -1150451,
+        RBS_PARAM_FAMILY_NAME = -1150452,
     }
 }

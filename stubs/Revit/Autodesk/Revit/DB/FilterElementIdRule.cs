@@ -5,6 +5,13 @@ namespace Autodesk.Revit.DB
     {
         private readonly ElementId _parameterId;
         private readonly ElementId _value;
+        private readonly FilterNumericRuleEvaluator _evaluator;
+
+        public FilterElementIdRule(ParameterValueProvider valueProvider, FilterNumericRuleEvaluator evaluator, ElementId ruleValue)
+            : this(valueProvider.Parameter, ruleValue)
+        {
+            _evaluator = evaluator;
+        }
 
         internal FilterElementIdRule(ElementId parameterId, ElementId value)
         {
@@ -17,7 +24,7 @@ namespace Autodesk.Revit.DB
             ElementId actual = _parameterId.Value == (long)BuiltInParameter.ID_PARAM
                 ? element.Id
                 : element.get_Parameter((BuiltInParameter)_parameterId.Value)?.AsElementId();
-            return actual != null && actual.Value == _value.Value;
+            return actual != null && (_evaluator?.Evaluate(actual.Value, _value.Value) ?? actual.Value == _value.Value);
         }
     }
 }

@@ -70,6 +70,14 @@ namespace Autodesk.Revit.DB
             }
         }
         public static void RegisterUpdater(IUpdater updater, Document document, bool isOptional) => RegisterUpdater(updater, isOptional);
+        public static void RegisterUpdater(IUpdater updater, Document document) => RegisterUpdater(updater, false);
+        public static IList<UpdaterInfo> GetRegisteredUpdaterInfos()
+        {
+            lock (_updaters)
+                return _updaters.Values.Select(u => new UpdaterInfo(u)).ToList();
+        }
+        /// <summary>Stand-in only: triggers are not kept per document, so this clears the updater's triggers.</summary>
+        public static void RemoveDocumentTriggers(UpdaterId id, Document document) => RemoveAllTriggers(id);
         public static void RemoveAllTriggers(UpdaterId id)
         {
             lock (_updaters)

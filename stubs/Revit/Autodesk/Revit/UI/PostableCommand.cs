@@ -14,6 +14,7 @@ namespace Autodesk.Revit.UI
         ReferencePlane,
         TypeProperties,
         // Named by the callers; the enum lacked them.
-        AreaFilledRegion
+        AreaFilledRegion,
+        EditSketch,
     }
 }

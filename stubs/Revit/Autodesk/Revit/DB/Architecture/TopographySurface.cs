@@ -131,6 +131,19 @@ namespace Autodesk.Revit.DB.Architecture
 
         public bool IsSiteSubRegion => _subRegion != null;
 
+        /// <summary>Points of a subregion or of a surface under a building pad are not edited directly.</summary>
+        public bool ArePointsEditable => !IsSiteSubRegion && !IsAssociatedWithBuildingPad;
+
+        /// <summary>No two of the points share a plan position (within the short-curve tolerance).</summary>
+        public static bool ArePointsDistinct(IList<XYZ> points)
+        {
+            for (int i = 0; i < points.Count; i++)
+                for (int j = i + 1; j < points.Count; j++)
+                    if (new XYZ(points[i].X - points[j].X, points[i].Y - points[j].Y, 0).GetLength() < 0.0026)
+                        return false;
+            return true;
+        }
+
         public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
 
         /// <summary>Stand-in only: makes the surface the element of a subregion.</summary>
