@@ -4,7 +4,14 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
+using ModifyTopography.Builders;
+using ModifyTopography.Common.Entities;
+using ModifyTopography.Common.Entities.ModifyTopographyEntities;
+using ModifyTopography.Common.Entities.StateController;
 using ModifyTopography.Common.Settings;
+using ModifyTopography.Geometry.ToposolidCreation;
+using ModifyTopography.Geometry.Triangulation;
+using ModifyTopography.Geometry.Triangulation.Delaunay;
 using ModifyTopography.Events;
 using ModifyTopography.Geometry;
 using ModifyTopography.Others;
@@ -12,8 +19,8 @@ using ModifyTopography.Selection;
 using ModifyTopography.Storages;
 using Xunit;
 
-// The tool's command and window are in no part (they wait for 178_CurveDrawerNS and classes no part holds):
-// these tests run the pieces of 107_ModifyTopography that are in the build, as the tool joins them.
+// The tool has no command or application in any part (nothing creates its window or raises its handlers):
+// these tests run the pieces of 107_ModifyTopography that its handlers call, as the tool joins them.
 public class ModifyTopographyTests
 {
     [Fact]
@@ -119,5 +126,133 @@ public class ModifyTopographyTests
 
         Assert.True(PolygonFunctions.PointInPolygon(new XYZ(5, 5, 3), loop));
         Assert.False(PolygonFunctions.PointInPolygon(new XYZ(15, 5, 0), loop));
+    }
+
+    private static CurveLoop Square(double min, double max, double z = 0) => CurveLoop.Create(new List<Curve>
+    {
+        Line.CreateBound(new XYZ(min, min, z), new XYZ(max, min, z)),
+        Line.CreateBound(new XYZ(max, min, z), new XYZ(max, max, z)),
+        Line.CreateBound(new XYZ(max, max, z), new XYZ(min, max, z)),
+        Line.CreateBound(new XYZ(min, max, z), new XYZ(min, min, z))
+    });
+
+    private static TopographySurface MarkedSurface(Document doc)
+    {
+        var surface = TopographySurface.Create(doc, new List<XYZ> { new XYZ(0, 0, -3), new XYZ(20, 0, 0), new XYZ(20, 20, 2), new XYZ(0, 20, 0) });
+        MarkStorage.SetMark(surface);
+        GlobalSettings.Document = doc;
+        return surface;
+    }
+
+    [Fact]
+    public void GridBuilder_KeepsTheGridOverTheTerrain_InsideTheRegion_OrOutsideWhenInverted()
+    {
+        var doc = new Document();
+        MarkedSurface(doc);
+        EditingSettings.GridSettings.GridSize = 5;
+        EditingSettings.GridSettings.Rotation = -1;
+        EditingSettings.GridSettings.Region = null;
+        EditingSettings.GridSettings.InvertRegion = false;
+        GridBuilder.IsGridUpdated = true;
+        try
+        {
+            GridBuilder.CreateGrid();
+            var all = EditingSettings.GridSettings.GridVertices;
+            int lines = EditingSettings.GridSettings.HorizontalLines.Count + EditingSettings.GridSettings.VerticalLines.Count;
+            int drawn = new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).GetElementCount();
+            GridBuilder.RemoveGrid();
+
+            EditingSettings.GridSettings.Region = new List<CurveLoop> { Square(0, 10) };
+            GridBuilder.CreateGrid(false);
+            var inside = EditingSettings.GridSettings.GridVertices;
+            EditingSettings.GridSettings.InvertRegion = true;
+            GridBuilder.CreateGrid(false);
+            var outside = EditingSettings.GridSettings.GridVertices;
+
+            Assert.Equal(4, EditingSettings.GridSettings.ExtremeElevation);
+            Assert.Equal(16, all.Count);
+            Assert.All(all, v => Assert.True(v.X >= 0 && v.X <= 20 && v.Y >= 0 && v.Y <= 20 && System.Math.Abs(v.Z - 4) < 1e-9));
+            Assert.Equal((24, 24), (lines, drawn));
+            Assert.Equal(0, new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).GetElementCount());
+            Assert.Equal(4, inside.Count);
+            Assert.Equal(12, outside.Count);
+            Assert.Empty(inside.Intersect(outside));
+        }
+        finally
+        {
+            EditingSettings.GridSettings.Region = null;
+            EditingSettings.GridSettings.InvertRegion = false;
+            GlobalSettings.Document = null;
+        }
+    }
+
+    [Fact]
+    public void StatesController_TheActiveStateMatchesTheTerrainOnlyWhileItHoldsItsPoints()
+    {
+        var doc = new Document();
+        var surface = MarkedSurface(doc);
+        var other = TopographySurface.Create(doc, new List<XYZ> { XYZ.Zero, new XYZ(5, 0, 1), new XYZ(0, 5, 1) });
+        try
+        {
+            bool none = ModifyTopographyStatesController.IsActiveState();
+            ModifyTopographyStatesController.ActiveState = new ModifyTopographyState(EditMode.Smoothing, new TopographySurfaceMT(surface));
+            bool same = ModifyTopographyStatesController.IsActiveState();
+            ModifyTopographyStatesController.ActiveState = new ModifyTopographyState(EditMode.Inflation, new TopographySurfaceMT(other));
+
+            Assert.Equal((false, true), (none, same));
+            Assert.False(ModifyTopographyStatesController.IsActiveState());
+        }
+        finally
+        {
+            ModifyTopographyStatesController.ActiveState = null;
+            GlobalSettings.Document = null;
+        }
+    }
+
+    [Fact]
+    public void ToposolidRebuilder_KeepsOldPointsOutsideTheRegion_TakesNewPointsInside_AndReplacesTheTerrain()
+    {
+        var doc = new Document();
+        var level = Level.Create(doc, 0);
+        var type = doc.AddElement(new ToposolidType(1.0, false));
+        Toposolid old;
+        using (var transaction = new Transaction(doc, "toposolid"))
+        {
+            transaction.Start();
+            old = Toposolid.Create(doc, new List<CurveLoop> { Square(0, 20) }, new List<XYZ> { new XYZ(5, 5, 1), new XYZ(15, 15, 1) }, type.Id, level.Id);
+            transaction.Commit();
+        }
+        MarkStorage.SetMark(old);
+        GlobalSettings.Document = doc;
+        EditingSettings.GridSettings.Region = new List<CurveLoop> { Square(10, 20) };
+        try
+        {
+            var rebuilt = ToposolidRebuilder.RebuildingToposolid(new List<XYZ> { new XYZ(12, 12, 3), new XYZ(5, 15, 3) }, new List<XYZ>(), old);
+            var interior = new ToposolidMT(rebuilt).InteriorPoints;
+
+            Assert.False(old.IsValidObject);
+            Assert.Equal(rebuilt.Id, TopoContainer.Toposolid.Id);
+            Assert.Contains(interior, p => p.IsAlmostEqualTo(new XYZ(5, 5, 1)));
+            Assert.Contains(interior, p => p.IsAlmostEqualTo(new XYZ(12, 12, 3)));
+            Assert.DoesNotContain(interior, p => p.IsAlmostEqualTo(new XYZ(15, 15, 1)) || p.IsAlmostEqualTo(new XYZ(5, 15, 3)));
+        }
+        finally
+        {
+            EditingSettings.GridSettings.Region = null;
+            GlobalSettings.Document = null;
+        }
+    }
+
+    [Fact]
+    public void Delaunator_TriangulatesThePointsInPlan_CoveringTheirHullOnce()
+    {
+        var points = new List<XYZ> { XYZ.Zero, new XYZ(10, 0, 1), new XYZ(10, 10, 2), new XYZ(0, 10, 1), new XYZ(5, 5, 4), new XYZ(2, 7, 0) };
+
+        var mesh = MeshFunctions.CreateDMesh(new Delaunator(points));
+        double area = mesh.TriangleIndices().Sum(t => System.Math.Abs((mesh.GetTriVertex(t, 1) - mesh.GetTriVertex(t, 0)).xy.Cross((mesh.GetTriVertex(t, 2) - mesh.GetTriVertex(t, 0)).xy)) / 2);
+
+        Assert.Equal(6, mesh.VertexIndices().Count());
+        Assert.Equal(6, mesh.TriangleCount);
+        Assert.Equal(100, area, 9);
     }
 }

@@ -414,15 +414,30 @@ namespace ModifyTopography.Extensions
             return referencePoints;
         }
 
+        /// <summary>
+        /// The loops of the toposolid's sketch (none for another element or without a sketch).
+        /// </summary>
         public static List<CurveLoop> GetSketchProfile(this Element toposolid)
         {
             var curveloops = new List<CurveLoop>();
+            if (toposolid is Toposolid solid && solid.Document.GetElement(solid.SketchId) is Sketch sketch)
+                foreach (CurveArray curves in sketch.Profile)
+                {
+                    var loop = new CurveLoop();
+                    foreach (Curve curve in curves)
+                        loop.Append(curve);
+                    curveloops.Add(loop);
+                }
             return curveloops;
         }
 
+        /// <summary>
+        /// Whether the toposolid's type has a layer of variable thickness.
+        /// </summary>
         public static bool IsVariableMaterialExist(this Element toposolid)
         {
-            return false;
+            var type = toposolid.Document.GetElement(toposolid.GetTypeId()) as HostObjAttributes;
+            return type?.GetCompoundStructure()?.VariableLayerIndex >= 0;
         }
 
         /// <summary>

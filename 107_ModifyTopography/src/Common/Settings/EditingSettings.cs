@@ -11,8 +11,6 @@ namespace ModifyTopography.Common.Settings
     /// </summary>
     internal static class EditingSettings
     {
-        public static bool IsVariableMaterialExist;
-
         /// <summary>
         /// The edit grid: its step and rotation, the selection region that limits it, and what
         /// GridBuilder last built (lines, vertices, directions, the height it was drawn at).

@@ -13,6 +13,8 @@ using System.Windows;
 using ModifyTopography.Geometry.Triangulation.Delaunay;
 using System.Windows.Media.Media3D;
 using static ModifyTopography.Common.Settings.EditingSettings;
+using UltimateTopographyEditTool.Entities.DataCopierNS;
+using UltimateTopographyEditTool.StaticClasses.DataCopierProviderNS;
 
 namespace ModifyTopography.Geometry.ToposolidCreation
 {
@@ -27,7 +29,53 @@ namespace ModifyTopography.Geometry.ToposolidCreation
         public static Element
             RebuildingToposolid(List<XYZ> newInteriorPoints, List<XYZ> newBoundaryPoints, Element toposolid = default, bool isFinish = false)
         {
-            return null;
+            // A new toposolid through the collected vertices on the old one's sketch, type and
+            // level takes the old one's data and place; while editing it carries the tool's mark
+            // and becomes the edited terrain, at finish it is left unmarked.
+            toposolid ??= TopoContainer.Toposolid;
+            if (toposolid?.IsValidObject != true)
+                return null;
+
+            var document = toposolid.Document;
+            var toposolidMT = new ToposolidMT(toposolid);
+            var points = CollectVertices(newInteriorPoints, newBoundaryPoints, toposolidMT);
+
+            Toposolid newToposolid;
+            using (var transaction = new Transaction(document))
+            {
+                transaction.Start("Rebuild toposolid");
+                newToposolid = Toposolid.Create(document, toposolidMT.SketchProfile, points,
+                    toposolidMT.ToposolidType.Id, toposolidMT.Level.Id);
+                try
+                {
+                    CopySettings copySettings = CopySettings.GetEmptyCopySettings();
+                    copySettings.CopyParameters = true;
+                    copySettings.ParametersNotToCopy = new List<BuiltInParameter>
+                    {
+                        BuiltInParameter.ELEM_REFERENCE_LEVEL_ELEVATION_PARAM,
+                        BuiltInParameter.TOPO_FLAT_BODY_THICKNESS_MODIFY_BY
+                    };
+                    copySettings.CopyOverrideGraphicSettings = true;
+                    copySettings.CopyTopoToolsStorages = true;
+                    copySettings.SubstituteDataInStorages = true;
+                    copySettings.MoveStorages = true;
+                    copySettings.StoragesNotToCopy = new List<Guid> { Storages.Guids.MarkStorageGuid };
+                    DataCopierProvider.GetInstance().SubstituteData(new Autodesk.Revit.UI.UIDocument(document).Application,
+                        toposolid, newToposolid, copySettings);
+                }
+                catch (Exception)
+                {
+                }
+                document.Delete(toposolid.Id);
+                transaction.Commit();
+            }
+
+            if (!isFinish)
+            {
+                Storages.MarkStorage.SetMark(newToposolid);
+                TopoContainer.Toposolid = newToposolid;
+            }
+            return newToposolid;
         }
 
         public static List<XYZ> CollectVertices(List<XYZ> newInteriorPoints, List<XYZ> newBoundaryPoints, ToposolidMT toposolidMT)
@@ -73,7 +121,17 @@ namespace ModifyTopography.Geometry.ToposolidCreation
 
         public static void InsertPoints(this Element toposolid, List<XYZ> points)
         {
-
+            // Each point is drawn onto the toposolid's shape as a new interior vertex.
+            if (toposolid is not Toposolid solid || points == null || !points.Any())
+                return;
+            using (var transaction = new Transaction(solid.Document))
+            {
+                transaction.Start("Insert points");
+                var editor = solid.GetSlabShapeEditor();
+                foreach (var point in points)
+                    editor.DrawPoint(point);
+                transaction.Commit();
+            }
         }
     }
 }

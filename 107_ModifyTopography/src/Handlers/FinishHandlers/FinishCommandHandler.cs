@@ -9,6 +9,7 @@ using ModifyTopography.Common.Settings;
 using ModifyTopography.Common.Transactions;
 using ModifyTopography.Events;
 using ModifyTopography.Geometry;
+using ModifyTopography.Extensions;
 using ModifyTopography.Others;
 using ModifyTopography.Selection;
 using ModifyTopography.Updaters;
@@ -88,7 +89,7 @@ namespace ModifyTopography.Handlers.FinishHandlers
                                 StateController.ModifyTopographyStatesController.ActiveState.TopoElementMT
                                     .BoundaryPoints, baseElement, true);
 
-                            if (EditingSettings.IsVariableMaterialExist)
+                            if (baseElement.IsVariableMaterialExist())
                             {
                                 try
                                 {

@@ -36,10 +36,9 @@ namespace ModifyTopography.Common.Entities.ModifyTopographyEntities
             this.Length = new List<double>() { System.Math.Abs(BoundingBoxXYZ.Max.X - BoundingBoxXYZ.Min.X), System.Math.Abs(BoundingBoxXYZ.Max.Y - BoundingBoxXYZ.Min.Y) }.Max(x => x);
 
             // ---- Get Points:
-            List<SlabShapeVertex> slabShapeVertices = new List<SlabShapeVertex>();
+            List<SlabShapeVertex> slabShapeVertices = (topoSolid as Toposolid)?.GetSlabShapeEditor().SlabShapeVertices
+                .Cast<SlabShapeVertex>().ToList() ?? new List<SlabShapeVertex>();
 
-            // The vertex list is empty here, so InteriorPoints, BoundaryPoints and Points all end
-            // up empty.
             this.InteriorPoints = slabShapeVertices.Where(x => x.VertexType.Equals(SlabShapeVertexType.Interior)).Select(x => x.Position).ToList();
             this.BoundaryPoints = slabShapeVertices.Where(x => x.VertexType.Equals(SlabShapeVertexType.Corner) || x.VertexType.Equals(SlabShapeVertexType.Edge)).Select(x => x.Position).ToList();
 
