@@ -255,4 +255,17 @@ public class ModifyTopographyTests
         Assert.Equal(6, mesh.TriangleCount);
         Assert.Equal(100, area, 9);
     }
+
+    [Fact]
+    public void SplitMeshByVerticalPlanes_GivesOneRowPerPlane_ResampledAtTheGridStep_WithoutItsEnds()
+    {
+        var mesh = MeshFunctions.CreateDMesh(new Delaunator(new List<XYZ> { XYZ.Zero, new XYZ(20, 0, 0), new XYZ(20, 20, 0), new XYZ(0, 20, 0) }));
+        EditingSettings.GridSettings.GridSize = 5;
+
+        var rows = mesh.SplitMeshByVerticalPlanes(new List<g3.Plane3d> { new g3.Plane3d(new g3.Vector3d(1, 0, 0), new g3.Vector3d(10, 0, 0)) });
+
+        var row = Assert.Single(rows);
+        Assert.All(row.Vertices, v => Assert.Equal(10, v.x, 9));
+        Assert.Equal(new double[] { 5, 10, 15 }, row.Vertices.Select(v => System.Math.Round(v.y, 9)).OrderBy(y => y));
+    }
 }
