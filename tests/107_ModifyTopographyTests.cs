@@ -173,7 +173,7 @@ public class ModifyTopographyTests
             Assert.Equal(16, all.Count);
             Assert.All(all, v => Assert.True(v.X >= 0 && v.X <= 20 && v.Y >= 0 && v.Y <= 20 && System.Math.Abs(v.Z - 4) < 1e-9));
             Assert.Equal((24, 24), (lines, drawn));
-            Assert.Equal(0, new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).GetElementCount());
+            Assert.Equal((0, 0), (new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).GetElementCount(), new FilteredElementCollector(doc).OfClass(typeof(SketchPlane)).GetElementCount()));
             Assert.Equal(4, inside.Count);
             Assert.Equal(12, outside.Count);
             Assert.Empty(inside.Intersect(outside));

@@ -25,6 +25,7 @@ namespace ModifyTopography.Builders
         public static bool IsGridUpdated = true;
 
         private static BoundingBoxXYZ _terrainBox;
+        // The drawn grid: its sketch plane and model lines.
         private static readonly List<ElementId> _gridCurveIds = new List<ElementId>();
 
         public static void CreateGrid(bool drawGrid = true)
@@ -108,6 +109,7 @@ namespace ModifyTopography.Builders
                 var sketchPlane = SketchPlane.Create(doc, plane);
                 foreach (var line in lines)
                     _gridCurveIds.Add(doc.Create.NewModelCurve(line, sketchPlane).Id);
+                _gridCurveIds.Add(sketchPlane.Id);
                 transaction.Commit();
             }
         }
