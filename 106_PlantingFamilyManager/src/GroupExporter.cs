@@ -38,9 +38,9 @@ internal static class GroupExporter {
                 // least one copied id.
                 var uniqueId = doc.GetElement(group.FloorRepresentation.Id)?.UniqueId;
                 if (!string.IsNullOrEmpty(uniqueId)) {
-                    var copier = new PlantingAreaSchedule.PublicClasses.ElementTypeCopierPublic();
+                    var copier = PlantingAreaSchedule.ServiceLocator.GetService<PlantingAreaSchedule.IElementTypeCopier>();
                     var uniqueIds = new List<string> { uniqueId };
-                    var copyResult = copier.CopyToTemplateProject(
+                    var copyResult = copier.CopyTypesToNewDocument(
                         doc,
                         uniqueIds,
                         zipRoute);

@@ -299,8 +299,8 @@ internal sealed class SoftscapeUpdater2 : IUpdater
         {
             try
             {
-                var rebuilder = new ViewScheduleRebuilderPublic();
-                rebuilder.Rebuild(uiApp, elements);
+                var rebuilder = PlantingAreaSchedule.ServiceLocator.GetService<PlantingAreaSchedule.IMessagePresenter>();
+                rebuilder.UpdateSchedules(uiApp, elements);
             }
             catch (Exception)
             {

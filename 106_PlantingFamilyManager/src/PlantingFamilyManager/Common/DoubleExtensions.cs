@@ -9,5 +9,8 @@ namespace PlantingFamilyManager.Common
         {
             return (value < min) ? min : (value > max) ? max : value;
         }
+
+        /// <summary>Whether the text reads as a number (as double.Parse reads it).</summary>
+        public static bool IsDouble(this string text) => double.TryParse(text, out _);
     }
 }

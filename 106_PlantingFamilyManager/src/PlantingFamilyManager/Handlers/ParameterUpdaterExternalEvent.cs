@@ -25,11 +25,11 @@ namespace PlantingFamilyManager.Handlers
 
             // Filter Elements with this parameter
             var plantingAreas = new FilteredElementCollector(doc)
-                .OfClass(typeof(HostObjAttributes))
-                .Where(e => e is HostObjAttributes)
+                .OfClass(typeof(HostObject))
+                .Where(e => e is HostObject)
                 .Where(e => !e.IsTemporary())
                 .Where(e => !e.Pinned)
-                .Where(e => SoftscapeParametersBL.HasSpacingCalcParameter(e.ObjectType as HostObjAttributes))
+                .Where(e => SoftscapeParametersBL.HasSpacingCalcParameter(doc.GetElement(e.GetTypeId()) as HostObjAttributes))
                 .ToList();
             
             using (TransactionGroup transGroup = new TransactionGroup(doc))
@@ -44,7 +44,7 @@ namespace PlantingFamilyManager.Handlers
                     if (hasPlantingArea)
                     {
                         // Get JSON stored in the document
-                        string plantingMixJson = DocumentStorageHelper.ReadString(doc, "PlantingMix");
+                        string plantingMixJson = DocumentStorageHelper.ReadString(doc, PlantingAreaSchedule.PublicClasses.ClassificatorStrings.ADPRJContainerParameter);
                         if (String.IsNullOrEmpty(plantingMixJson))
                         {
                             // With no stored mix there is nothing to rebuild, and areas are left
@@ -77,17 +77,17 @@ namespace PlantingFamilyManager.Handlers
                             foreach (var plantingArea in plantingAreas)
                             {
                                 // Get group via area type name
-                                JsonGroup jGroup = jsonGroups.FirstOrDefault(e => e.TypeByName.Equals(plantingArea.ObjectType.Name));
+                                JsonGroup jGroup = jsonGroups.FirstOrDefault(e => e.FloorId == doc.GetElement(plantingArea.GetTypeId())?.UniqueId);
                                 if (jGroup != null)
                                 {
-                                    List<string> spacings = PlantingMixBL.FormatValues(doc, jGroup.Types.Select(e => e.TypeSize).ToList());
+                                    List<string> spacings = PlantingMixBL.FormatValues(doc, jGroup.Types.Select(e => e.NoOverlap).ToList());
                                     bool hasItems = spacings.AnyItem();
                                     // An empty list of formatted sizes does not overwrite the
                                     // existing spacing.
                                     if (hasItems)
                                     {
                                         // Set new values to spacing parameter
-                                        SoftscapeParametersBL.SetSpacingParameterValue(doc, plantingArea.Id, spacings);
+                                        SoftscapeParametersBL.SetSpacingParameterValue(doc, plantingArea.GetTypeId(), spacings);
                                     }
                                 }
                             }

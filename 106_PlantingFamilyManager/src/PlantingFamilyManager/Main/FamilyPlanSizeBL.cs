@@ -373,7 +373,7 @@ namespace PlantingFamilyManager.Main
                             }
                         }
                     }
-                    FamilySymbol familySymbol = null;
+                    Family familySymbol = null;
                     try
                     {
                         // Reloading pushes the edited family back into the project. A failure is

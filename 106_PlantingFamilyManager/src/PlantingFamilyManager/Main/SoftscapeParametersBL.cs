@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Autodesk.Revit.DB;
+using PlantingFamilyManager.Common;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
 
@@ -179,6 +180,14 @@ namespace PlantingFamilyManager.Main
                 doc.ParameterBindings.Insert(newDef, binding);
                 transaction.Commit();
             }
+        }
+
+        /// <summary>
+        /// Whether the type carries the spacing parameter that the mix's spacings are written to.
+        /// </summary>
+        public static bool HasSpacingCalcParameter(HostObjAttributes type)
+        {
+            return type?.get_Parameter(GetSpacingParameterGUID()) != null;
         }
 
         public static bool CheckIfSoftscapeParameterExist(Document doc)

@@ -5,6 +5,10 @@ namespace PlantingFamilyManager.Properties
     /// </summary>
     public static class Resources
     {
+        public static string BorderMainRegionForPlantingItemsText => "BorderMainRegionForPlantingItemsText";
+        public static string CanopyMainRegionText => "CanopyMainRegionText";
+        public static string CanopyRegionText => "CanopyRegionText";
+        public static string FigureRegionText => "FigureRegionText";
         public static string PathBrowserItem => "PathBrowserItem";
         public static string StringLevel => "StringLevel";
         public static string Stringthreed => "Stringthreed";

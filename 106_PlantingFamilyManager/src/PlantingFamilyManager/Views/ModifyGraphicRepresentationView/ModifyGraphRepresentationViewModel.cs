@@ -254,6 +254,16 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
             }
         }
 
+        /// <summary>
+        /// The names of the region families that the plan size links to its own parameter (the
+        /// figure, the canopy, the canopy's main region and the border region of planting items):
+        /// resource texts of the manager, so their keys.
+        /// </summary>
+        public string FigureRegionText => PlantingFamilyManager.Properties.Resources.FigureRegionText;
+        public string CanopyRegionText => PlantingFamilyManager.Properties.Resources.CanopyRegionText;
+        public string CanopyMainRegionText => PlantingFamilyManager.Properties.Resources.CanopyMainRegionText;
+        public string BorderMainRegionForPlantingItemsText => PlantingFamilyManager.Properties.Resources.BorderMainRegionForPlantingItemsText;
+
         public double PlanSymbolSize
         {
             get { return _PlanSymbolSize; }

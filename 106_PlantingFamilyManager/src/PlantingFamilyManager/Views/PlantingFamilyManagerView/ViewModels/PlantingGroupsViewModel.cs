@@ -509,8 +509,8 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                     {
                         try
                         {
-                            var rebuilder = new ViewScheduleRebuilderPublic();
-                            rebuilder.Rebuild(new UIDocument(Doc).Application, new List<string> { groupId });
+                            var rebuilder = PlantingAreaSchedule.ServiceLocator.GetService<PlantingAreaSchedule.IMessagePresenter>();
+                            rebuilder.UpdateSchedules(new UIDocument(Doc).Application, new List<string> { groupId });
                         }
                         catch (Exception) { }
                     }
@@ -577,10 +577,10 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
             {
                 using (var trans = new Transaction(_mDoc))
                 {
-                    MixScheduleCreatorPublic scheduleCreator = new MixScheduleCreatorPublic();
+                    var scheduleCreator = PlantingAreaSchedule.ServiceLocator.GetService<PlantingAreaSchedule.IScheduleFinder>();
                     List<string> groupIds = new List<string> { EditingGroup.GuidValue };
                     trans.Start("Tr100");
-                    var listOfSchedules = scheduleCreator.Create(new UIDocument(_mDoc).Application, groupIds);
+                    var listOfSchedules = scheduleCreator.CreateSchedules(new UIDocument(_mDoc).Application, groupIds);
                     trans.Commit();
 
                     if (listOfSchedules != null && listOfSchedules.Any())
@@ -911,8 +911,10 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
             var lstJsonGroup = JsonConvert.DeserializeObject<List<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.JsonEntities.JsonGroup>>(jsonString);
             if (lstJsonGroup == null || !lstJsonGroup.Any()) return;
 
-            var jsonGroups = lstJsonGroup.Select(jsonGroup => new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.EnvPlantingGroup(_mDoc, this)
+            var jsonGroups = lstJsonGroup.Select(jsonGroup =>
             {
+                var group = new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.EnvPlantingGroup(_mDoc, this)
+                {
                 GuidValue = jsonGroup.GuidValue,
                 Name = jsonGroup.Name,
                 GridSize = jsonGroup.GridSize,
@@ -922,27 +924,25 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                 PlacingMethod = ListForPlacingMethod.FirstOrDefault(x => x.RealName == jsonGroup.PlacingMethod)
                     ?? ListForPlacingMethod.FirstOrDefault(x => x.RealName == PlacingMethod.Dense),
                 CreateTypeSchedule = jsonGroup.CreateTypeSchedule,
-                ScheduleId = jsonGroup.ScheduleId,
-                Types = new ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.EnvTypeRatio>(
+                ScheduleId = jsonGroup.ScheduleId
+                };
+                group.Types = new ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.EnvTypeRatio>(
                     jsonGroup.Types.Where(n => n.TypeId != null)
-                                   .Select(jsonType => new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.EnvTypeRatio
+                                   .Select(jsonType => new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.EnvTypeRatio(group, _mDoc)
                                    {
                                        Type = string.IsNullOrEmpty(jsonType.TypeId)
-                                           ? PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.EnvGroupType.CreateNone()
-                                           : new PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.EnvGroupType
-                                           {
-                                               Id = _mDoc.GetElement(jsonType.TypeId)?.Id,
-                                               Name = _mDoc.GetElement(jsonType.TypeId) is FamilySymbol fs
-                                                    ? $"{fs.Family.Name}: {fs.Name}"
-                                                    : (_mDoc.GetElement(jsonType.TypeId)?.Name ?? $"MISSING TYPE: {jsonType.TypeId}")
-                                           },
+                                           ? new EnvPlantingFamilySymbol(group.Name)
+                                           : _mDoc.GetElement(jsonType.TypeId) is FamilySymbol fs
+                                               ? new EnvPlantingFamilySymbol(fs)
+                                               : new EnvPlantingFamilySymbol(_mDoc.GetElement(jsonType.TypeId)?.Name ?? $"MISSING TYPE: {jsonType.TypeId}"),
                                        RatioPercent = jsonType.RatioPercent * 100.0,
                                        RatioAmount = jsonType.RatioAmount,
                                        Spacing = jsonType.NoOverlap,
                                        Density = jsonType.Density
                                    })
                                    .ToList()
-                )
+                );
+                return group;
             });
 
             ListOfGroups = new ObservableCollection<PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups.EnvPlantingGroup>(jsonGroups);

@@ -1,3 +1,4 @@
+using PlantingFamilyManager.Main;
 using Autodesk.Revit.DB;
 using PlantingFamilyManager.Common;
 using System;
@@ -317,6 +318,12 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
             }
         }
 
+        /// <summary>Which value the row gives its plant by: a SpaceOrDensity, as its number.</summary>
+        public int SpacingOrDensity { get; set; } = (int)SpaceOrDensity.SpacingMm;
+
+        /// <summary>The row's value of that kind (spacing or density), as the number the parameter texts are formatted from.</summary>
+        public string SpacingOrDensityText => (SpacingOrDensity == (int)SpaceOrDensity.DensityPerHa ? Density : Spacing).ToString();
+
         /// <summary>A copy of the row for the same group: its type, ratio, spacing and density.</summary>
         public EnvTypeRatio Clone() => new EnvTypeRatio(_group, _doc)
         {
@@ -329,7 +336,8 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
             _densityText = _densityText,
             _densityAccuracy = _densityAccuracy,
             _isVisible = _isVisible,
-            _isPreviewEnabled = _isPreviewEnabled
+            _isPreviewEnabled = _isPreviewEnabled,
+            SpacingOrDensity = SpacingOrDensity
         };
 
         public event PropertyChangedEventHandler PropertyChanged;
