@@ -5,18 +5,129 @@ using DisperseElementsNew.Common;
 using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
 using Newtonsoft.Json;
 using PlantingFamilyManager;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.UI;
+using PlantingFamilyManager.Entities;
 using PlantingFamilyManager.Entities.EnvFamilyElements;
+using PlantingFamilyManager.Handlers;
+using PlantingFamilyManager.Main;
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
 using PlantingFamilyManager.Entities.EnvParameters;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.JsonEntities;
 using Xunit;
 
 namespace EnvLoader.Tests
 {
-    // 106_PlantingFamilyManager (with 008 and 063, other versions of it): the manager's application, command, windows and
-    // updaters wait for classes that no part holds (see README); these tests cover the stored groups that its updaters and
-    // the scatter tool share, and the document store they are kept in.
+    // 106_PlantingFamilyManager (with 008 and 063, other versions of it): the manager's application and command, its start,
+    // its spacing handler, the stored groups that its updaters and the scatter tool share, the group export, and the
+    // document store they are kept in.
     public class PlantingFamilyManagerTests
     {
+        [Fact]
+        public void Command_StopsAtTheLicenceRefusal_BeforeTheManagerStarts()
+        {
+            var doc = new Document();
+            var data = new ExternalCommandData(new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) });
+            string message = string.Empty;
+
+            Assert.Throws<UnauthorizedAccessException>(() => new Command().Execute(data, ref message, new ElementSet()));
+            Assert.Empty(doc.Elements);
+        }
+
+        [Fact]
+        public void App_HooksTheDialogAndSyncEvents_ItsUpdatersStopAtTheirFailureIds_HiddenStringsThatAreNoGuid()
+        {
+            var host = new UIControlledApplication();
+            var app = new App();
+
+            Assert.Equal(Result.Succeeded, app.OnStartup(host));
+            Assert.Equal(1, host.SubscriberCount(nameof(host.DialogBoxShowing)));
+            Assert.DoesNotContain(UpdaterRegistry.GetRegisteredUpdaters(), u => u is SoftscapeUpdater2 || u is FamilySymbolUpdater);
+
+            app.OnShutdown(host);
+            Assert.Equal(0, host.SubscriberCount(nameof(host.DialogBoxShowing)));
+        }
+
+        [Fact]
+        public void TheManagersStart_FromANonModelView_SwitchesToThePrintable3DView_AndQueuesItsRequest()
+        {
+            var doc = new Document();
+            var sheet = doc.AddElement(new ViewSheet());
+            var view3D = doc.AddElement(new View3D());
+            var uiDoc = new UIDocument(doc) { ActiveView = sheet };
+
+            ApplicationFacade.Start(new UIApplication(new Application()) { ActiveUIDocument = uiDoc });
+
+            Assert.Same(view3D, uiDoc.ActiveView);
+            ApplicationFacade.CloseHandlers();
+        }
+
+        [Fact]
+        public void TheSpacingHandler_PassesOverPinnedFloors_AndForAPlantingAreaEndsAtTheStoresSchemaId_AHiddenStringThatIsNoGuid()
+        {
+            var doc = new Document();
+            var mixType = doc.AddElement(new FloorType { Name = "Mix" });
+            mixType.AddParameter(new Parameter(new InternalDefinition("Spacing"), StorageType.String) { GUID = SoftscapeParametersBL.GetSpacingParameterGUID() });
+            doc.AddElement(new Floor { Pinned = true }).ChangeTypeId(mixType.Id);
+            var uiapp = new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) };
+
+            new ParameterUpdaterExternalEvent().Execute(uiapp);
+            doc.AddElement(new Floor()).ChangeTypeId(mixType.Id);
+            var failure = Record.Exception(() => new ParameterUpdaterExternalEvent().Execute(uiapp));
+
+            Assert.IsType<TypeInitializationException>(failure);
+            Assert.Null(mixType.get_Parameter(SoftscapeParametersBL.GetSpacingParameterGUID()).AsString());
+        }
+
+        [Fact]
+        public void APlantingArea_IsAFloorOfATypeWithTheSpacingParameter_AndNoneOfTheManagersPreviewElements()
+        {
+            var doc = new Document();
+            var mixType = doc.AddElement(new FloorType { Name = "Mix" });
+            mixType.AddParameter(new Parameter(new InternalDefinition("Spacing"), StorageType.String) { GUID = SoftscapeParametersBL.GetSpacingParameterGUID() });
+            var plainType = doc.AddElement(new FloorType { Name = "Plain" });
+            var area = doc.AddElement(new Floor());
+            var preview = doc.AddElement(new Floor());
+            ApplicationSettings.LastPreviewElements = new Dictionary<ElementId, List<ElementId>> { [new ElementId(1L)] = new List<ElementId> { preview.Id } };
+
+            var (areaIsPreview, previewIsPreview) = (area.IsTemporary(), preview.IsTemporary());
+            ApplicationSettings.LastPreviewElements = new Dictionary<ElementId, List<ElementId>>();
+
+            Assert.Equal((false, true), (areaIsPreview, previewIsPreview));
+            Assert.True(SoftscapeParametersBL.HasSpacingCalcParameter(mixType));
+            Assert.False(SoftscapeParametersBL.HasSpacingCalcParameter(plainType));
+        }
+
+        [Fact]
+        public void AnExportedRow_NamesItsTypeAndFamily_AndAStoredFloorIsFoundByItsUniqueId_OrIsNone()
+        {
+            var doc = new Document();
+            var family = doc.AddElement(new Family { Name = "Oak" });
+            var symbol = doc.AddElement(new FamilySymbol { Name = "Small", Family = family });
+            var floor = doc.AddElement(new FloorType { Name = "Meadow" });
+            var row = new EnvTypeRatio(null, doc) { Type = new EnvPlantingFamilySymbol("Small") { Id = symbol.Id }, Spacing = 2 };
+
+            var exported = PlantingGroupsVM_Extentions.ToJsonType(row);
+
+            Assert.Equal(("Small", "Oak", symbol.UniqueId, 2.0), (exported.TypeName, exported.FamilyName, exported.TypeId, exported.NoOverlap));
+            Assert.Equal(floor.Id, FloorRelationalConstants.GetFloorFromHelper(floor.UniqueId, doc).Id);
+            Assert.True(FloorRelationalConstants.GetFloorFromHelper("gone", doc).IsNone);
+        }
+
+        [Fact]
+        public void ARow_GivesTheValueOfItsKind_AndAnAddedGraphicIsNamedByItsFirstFamily()
+        {
+            var row = new EnvTypeRatio(null, new Document()) { Spacing = 1.5, Density = 0.25 };
+            var byDensity = new EnvTypeRatio(null, new Document()) { Spacing = 1.5, Density = 0.25, SpacingOrDensity = (int)SpaceOrDensity.DensityPerHa };
+            var graphic = new EnvAddedGraphics { FamilyName3D = "Crown", FamilyNameFilledRegion = "Shade" };
+
+            Assert.Equal((1.5).ToString(), row.SpacingOrDensityText);
+            Assert.Equal((0.25).ToString(), byDensity.SpacingOrDensityText);
+            Assert.Equal("Crown", graphic.Name);
+            Assert.Equal(new[] { "Crown", "Shade" }, graphic.NestedFamilyNames);
+        }
+
         [Fact]
         public void AStoredGroup_WritesItsAlignmentAndPlacingByName_AndReadsBackTheScatterToolsValues()
         {
