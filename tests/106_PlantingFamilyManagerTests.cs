@@ -81,6 +81,24 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void TheDialogHook_AfterItsOwnDialog_RunsTheSpacingHandlerAtTheNextIdleMoment()
+        {
+            var doc = new Document();
+            var mixType = doc.AddElement(new FloorType { Name = "Mix" });
+            mixType.AddParameter(new Parameter(new InternalDefinition("Spacing"), StorageType.String) { GUID = SoftscapeParametersBL.GetSpacingParameterGUID() });
+            doc.AddElement(new Floor()).ChangeTypeId(mixType.Id);
+            var uiapp = new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) };
+            Record.Exception(() => ExternalEvent.ExecutePending(uiapp)); // events other tests left raised
+
+            DialogIdlingHook.OnDialogBoxShowing(uiapp, new Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs(StringLookup.ke(726360828)));
+            uiapp.RaiseIdling();
+            var failure = Record.Exception(() => ExternalEvent.ExecutePending(uiapp));
+
+            // The handler reached the planting area's group store, whose schema id is a hidden string.
+            Assert.IsType<TypeInitializationException>(failure);
+        }
+
+        [Fact]
         public void APlantingArea_IsAFloorOfATypeWithTheSpacingParameter_AndNoneOfTheManagersPreviewElements()
         {
             var doc = new Document();
