@@ -36,7 +36,7 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void App_HooksTheDialogAndSyncEvents_ItsUpdatersStopAtTheirFailureIds_HiddenStringsThatAreNoGuid()
+        public void App_HooksTheDialogAndSyncEvents_ItsUpdatersStopAtAFailureId_AHiddenStringThatIsNoGuid()
         {
             var host = new UIControlledApplication();
             var app = new App();
