@@ -1,5 +1,9 @@
 namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using SoftscapeArea.Entities.Groups;
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities; // 106's planting families and groups
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
 
 internal sealed class BoundarySettings
 {

@@ -107,7 +107,7 @@ internal static partial class CurveLoopGeometry
 		List<XYZ> list = new List<XYZ>();
 		// Cleanup only runs when this check passes; otherwise list stays empty and the count test
 		// below returns the empty loop.
-		if (CollectionChecks.aac(points))
+		if (CollectionChecks.HasItems(points))
 		{
 			XYZ item = new XYZ(points[0].X, points[0].Y, elevation);
 			list.Add(item);

@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Clipper2Lib;
 using SoftscapeArea.Entities.Groups;
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities; // 106's planting families and groups
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
 
 internal static class CurveLoopOffsetter
 {

@@ -322,7 +322,7 @@ internal sealed class EdgeNetworkBuilder
                         curves.Add(line);
                     }
                 }
-                if (CollectionChecks.aac(curves))
+                if (CollectionChecks.HasItems(curves))
                 {
                     SetShape(shapeId, curves.ToArray());
                 }
@@ -447,7 +447,7 @@ internal sealed class EdgeNetworkBuilder
                     continue;
                 }
                 var chain = indexGroup.OrderBy(e => e.GetLength()).ToList();
-                if (!CollectionChecks.aac(chain))
+                if (!CollectionChecks.HasItems(chain))
                 {
                     continue;
                 }

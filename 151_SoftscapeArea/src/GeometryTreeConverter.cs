@@ -47,7 +47,7 @@ internal static class GeometryTreeConverter
 
         // Children are converted recursively; with no children, Children keeps whatever default
         // PointNode gives it.
-        if ((model.GetChildren() != null) && CollectionChecks.HasContent(model.GetChildren()))
+        if ((model.GetChildren() != null) && CollectionChecks.HasItems(model.GetChildren()))
         {
             result.Children = model.GetChildren().Select(GetFromModel).ToList();
         }

@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using SoftscapeArea.Entities.Groups;
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities; // 106's planting families and groups
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
 
 /// <summary>
 /// Описатель группы в массовке.
@@ -42,12 +46,12 @@ internal class GroupDefinition
     /// <summary>
     /// Группировать по типу.
     /// </summary>
-    private SoftscapeArea.Entities.Groups.GroupNameLogicType _alignWith;
+    private GroupNameLogicType _alignWith;
 
     /// <summary>
     /// Вариант заполнения сегментов.
     /// </summary>
-    private SoftscapeArea.Entities.Groups.PlacingMethod _placingMethod;
+    private PlacingMethod _placingMethod;
 
     /// <summary>
     /// Чекбокс для создания спецификации по типам для отдельной группы.
@@ -107,7 +111,7 @@ internal class GroupDefinition
     /// stored JSON, while reordering members does not.
     /// </summary>
     [JsonConverter(typeof(StringEnumConverter))]
-    public SoftscapeArea.Entities.Groups.GroupNameLogicType AlignWith
+    public GroupNameLogicType AlignWith
     {
         get => _alignWith;
         set => _alignWith = value;
@@ -118,7 +122,7 @@ internal class GroupDefinition
     /// load.
     /// </summary>
     [JsonConverter(typeof(StringEnumConverter))]
-    public SoftscapeArea.Entities.Groups.PlacingMethod PlacingMethod
+    public PlacingMethod PlacingMethod
     {
         get => _placingMethod;
         set => _placingMethod = value;

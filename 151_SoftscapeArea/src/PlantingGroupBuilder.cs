@@ -9,6 +9,10 @@ using Clipper2Lib;
 using ShapeByTopography;
 using PlantingAreaSchedule.PublicClasses;
 using SoftscapeArea.Entities.Groups;
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities; // 106's planting families and groups
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
 using Document = Autodesk.Revit.DB.Document;
 
 internal static class PlantingGroupBuilder
@@ -702,7 +706,7 @@ internal static class PlantingGroupBuilder
                 {
                     TypeId = type.Type.Id,
                     RatioPercent = type.EditablePercent / 100,
-                    PlantCount = type.PlantCount,
+                    PlantCount = type.RatioAmount,
                     NoOverlap = type.Spacing
                 })?.ToList() ?? new List<GroupTypeEntry>(),
                 SourceGeometryRoots = sourceRoots,
@@ -895,7 +899,7 @@ internal static class PlantingGroupBuilder
                 {
                     TypeId = type.Type.Id,
                     RatioPercent = type.EditablePercent / 100,
-                    PlantCount = type.PlantCount,
+                    PlantCount = type.RatioAmount,
                     NoOverlap = type.Spacing
                 })?.ToList() ?? new List<GroupTypeEntry>(),
                 SourceGeometryRoots = nOriginalCurves,

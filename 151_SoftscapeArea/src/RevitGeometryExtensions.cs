@@ -314,7 +314,7 @@ internal static class RevitGeometryExtensions
 
         // A line that fails to build is skipped, which can leave a gap so that CurveLoop.Create
         // fails and null is returned.
-        if (CollectionChecks.aac(lines))
+        if (CollectionChecks.HasItems(lines))
         {
             try
             {

@@ -3,6 +3,10 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ShapeByTopography;
 using SoftscapeArea.Entities.Groups;
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities; // 106's planting families and groups
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
 
 internal static class SketchHelpers
 {
@@ -20,20 +24,20 @@ internal static class SketchHelpers
         switch( nameLogic )
         {
             case GroupNameLogicType.FinishTop:
-                return AlignFaceItem.AlignFaceType.Top;
+                return AlignFaceItem.AlignFaceType.FinishFaceTop;
 
             case GroupNameLogicType.FinishBot:
-                return AlignFaceItem.AlignFaceType.Bot;
+                return AlignFaceItem.AlignFaceType.FinishFaceBottom;
 
             case GroupNameLogicType.CoreTop:
-                return AlignFaceItem.AlignFaceType.TopCore;
+                return AlignFaceItem.AlignFaceType.CoreTop;
 
             case GroupNameLogicType.CoreBot:
-                return AlignFaceItem.AlignFaceType.BotCore;
+                return AlignFaceItem.AlignFaceType.CoreBottom;
 
             // Any other name logic falls back to Top, the same result as FinishTop.
             default:
-                return AlignFaceItem.AlignFaceType.Top;
+                return AlignFaceItem.AlignFaceType.FinishFaceTop;
         }
     }
 

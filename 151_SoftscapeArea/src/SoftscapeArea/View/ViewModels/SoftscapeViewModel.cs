@@ -9,6 +9,10 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using SoftscapeArea.Entities;
 using SoftscapeArea.Entities.Groups;
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities; // 106's planting families and groups
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
 using SoftscapeArea.View.Commands;
 using SoftscapeArea.View.Controls;
 using SoftscapeArea.View.IViews;
@@ -313,7 +317,7 @@ public class SoftscapeViewModel : ViewModelBase
             return;
         }
         var plantingGroups = JsonConvert.DeserializeObject<List<GroupDefinition>>(value);
-        if (!CollectionChecks.HasAny(plantingGroups))
+        if (!CollectionChecks.HasItems(plantingGroups))
         {
             return;
         }

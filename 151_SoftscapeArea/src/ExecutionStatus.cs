@@ -1,0 +1,12 @@
+namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
+
+/// <summary>
+/// Action waiting for the request handler (AppConfig.GetPendingAction); None when nothing waits.
+/// </summary>
+internal enum ExecutionStatus
+{
+    None,
+    Undo,
+    bfr,
+    bfs
+}
