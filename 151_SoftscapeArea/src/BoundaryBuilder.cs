@@ -352,6 +352,38 @@ internal sealed partial class BoundaryBuilder
     /// polygon projected to XY, inflated by the gap when positive. Holes are not attached to their
     /// outer loops here.
     /// </summary>
+    /// <summary>
+    /// The boundary loops of the host's top-face mesh, widened by the boundary gap as a
+    /// topography's are.
+    /// </summary>
+    private List<GeneralPolygon2d> GetHostObjectPolygons(HostObject host)
+    {
+        Autodesk.Revit.DB.Mesh mesh = CurveLoopGeometry.GetMeshFromElement(host);
+        DMesh3 boundaryMesh = mesh == null ? null : RevitGeometryExtensions.ToDMesh(mesh);
+        List<GeneralPolygon2d> result = new List<GeneralPolygon2d>();
+        if (boundaryMesh == null)
+            return result;
+        foreach (EdgeLoop boundaryLoop in new MeshBoundaryLoops(boundaryMesh, true))
+        {
+            List<Vector2d> points = boundaryLoop.Vertices.Select(vertexId => boundaryMesh.GetVertex(vertexId)).Select(v => new Vector2d(v.x, v.y)).ToList();
+            if (points.Count < 3)
+                continue;
+            Polygon2d polygon = new Polygon2d(points);
+            if (this.boundaryGap > 0.0)
+            {
+                try
+                {
+                    polygon = InflatePolygon(polygon, this.boundaryGap);
+                }
+                catch (Exception)
+                {
+                }
+            }
+            result.Add(new GeneralPolygon2d(polygon));
+        }
+        return result;
+    }
+
     private List<GeneralPolygon2d> GetTopographyPolygons(Autodesk.Revit.DB.Architecture.TopographySurface topography)
     {
         Autodesk.Revit.DB.Mesh mesh = topography.get_Geometry(new Options()

@@ -762,11 +762,17 @@ internal static partial class CurveLoopGeometry
 	private sealed partial class OuterPointsState
 	{
 		public List<XYZ> OuterPoints;
+
+		// A point inside the outer loop.
+		public bool awq(XYZ p) => IsPointInPolygon(OuterPoints, p);
 	}
 
 	private sealed partial class ReferencePointsState
 	{
 		public List<XYZ> ReferencePoints;
+
+		// A point that is none of the reference loop's points.
+		public bool aws(XYZ p) => !ReferencePoints.Any((XYZ r) => r.IsAlmostEqualTo(p));
 	}
 
 	private sealed partial class SampledLoopState
@@ -774,15 +780,27 @@ internal static partial class CurveLoopGeometry
 		public List<XYZ> SampledLoopPoints;
 
 		public List<XYZ> SecondaryLoopPoints;
+
+		// A point inside the shrunk loop.
+		public bool ayi(XYZ p) => IsPointInPolygon(SampledLoopPoints, p);
+
+		// A point inside the loop itself.
+		public bool ayj(XYZ p) => IsPointInPolygon(SecondaryLoopPoints, p);
 	}
 
 	private sealed partial class OtherPointsState
 	{
 		public List<XYZ> OtherLoopPoints;
+
+		// A point outside the other loop and off its boundary.
+		public bool ayl(XYZ p) => !IsPointInPolygon(OtherLoopPoints, p) && !IsPointNearPolygon(OtherLoopPoints, p, AppConfig.DefaultTolerance);
 	}
 
 	private sealed partial class ProbePointsState
 	{
 		public List<XYZ> ProbeLoopPoints;
+
+		// A point inside the probe loop, clear of its boundary.
+		public bool ayn(XYZ p) => IsPointClearOfPolygon(ProbeLoopPoints, p, AppConfig.DefaultTolerance);
 	}
 }

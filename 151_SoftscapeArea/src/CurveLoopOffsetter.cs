@@ -21,7 +21,7 @@ internal static class CurveLoopOffsetter
 
         double extendedOffset = 0.0;
         if (parent?.GetPlane() != null)
-            extendedOffset = MapType(parent.GetPlane().bni(), parent.GetPlane().aoa());
+            extendedOffset = MapType(parent.GetPlane().GetBoundaryStyle(), parent.GetPlane().GetBoundaryGap());
 
         // The offset is clamped to 0.001 so that loops without a Cloud style are still checked for
         // touching.
@@ -195,7 +195,7 @@ internal static class CurveLoopOffsetter
                     var offsetValue = 0.0;
                     if (loopWithoutOffset.GetPlane() != null)
                     {
-                        offsetValue = MapType(loopWithoutOffset.GetPlane().bni(), loopWithoutOffset.GetPlane().aoa());
+                        offsetValue = MapType(loopWithoutOffset.GetPlane().GetBoundaryStyle(), loopWithoutOffset.GetPlane().GetBoundaryGap());
                     }
 
                     // The tolerance band is twice the boundary width plus the default tolerance,
@@ -241,7 +241,7 @@ internal static class CurveLoopOffsetter
 
                 var offsetValue = 0.0;
                 if (extended_i.GetPlane() != null)
-                    offsetValue = MapType(extended_i.GetPlane().bni(), extended_i.GetPlane().aoa());
+                    offsetValue = MapType(extended_i.GetPlane().GetBoundaryStyle(), extended_i.GetPlane().GetBoundaryGap());
                 var extendedOffset = 2 * offsetValue + AppConfig.DefaultTolerance;
                 if (extendedOffset < 0.001)
                     extendedOffset = 0.001;

@@ -162,7 +162,7 @@ internal class EnvPlantingSettings
         // and 0.6 average to 0.4.
         if (GetPlantingGroup() != null && GetPlantingGroup().Types != null && GetPlantingGroup().Types.Any())
         {
-            SetAverageRatio(GetPlantingGroup().Types.Average(e => e.Ratio));
+            SetAverageRatio(GetPlantingGroup().Types.Average(e => e.RatioPercent / 100));
         }
         else
         {

@@ -2,6 +2,7 @@ namespace SoftscapeArea; // the tool's own global classes: other parts hold glob
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS; // the view cube cases, which 161 holds
 using Point = System.Drawing.Point;
 using SystemEnv = System.Environment;
 using System;

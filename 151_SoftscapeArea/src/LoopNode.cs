@@ -295,6 +295,44 @@ internal sealed partial class LoopNode
 		return list4;
 	}
 
+	/// <summary>
+	/// A loop of the same group (identity) that meets this one is merged with it: the union becomes
+	/// the new node(s), which replace this one and go back in the queue; the clips standing for the two
+	/// merged loops are dropped, the others carried over. A loop of another group is left alone (None):
+	/// its overlap is cut later through the clip children.
+	/// </summary>
+	private SketchInput AddChildArea(LoopNode area)
+	{
+		SketchInput input = new SketchInput();
+		input.SetContext(SketchContext.None);
+		if (area.GetIdentity() != GetIdentity())
+		{
+			return input;
+		}
+		ClipperD clipperD = new ClipperD(5);
+		clipperD.AddSubject(ToPath(GetOutline()));
+		clipperD.AddSubject(ToPath(area.GetOutline()));
+		PathsD solution = new PathsD();
+		clipperD.Execute(ClipType.Union, FillRule.NonZero, solution);
+		List<LoopNode> nodes = CreateNodes(solution, GetPlane(), GetIdentity(), GetDepth(), GetElements(), GetToken());
+		List<LoopNode> roots = new List<LoopNode>();
+		AddToParents(nodes, roots);
+		if (roots.Count != 1)
+		{
+			return input;
+		}
+		foreach (LoopNode clip in GetChildren().Concat(area.GetChildren()).Where((LoopNode c) => c.IsClip()))
+		{
+			if (!CurveLoopGeometry.AreLoopsSameGeometry(clip.GetOutline(), GetOutline()) && !CurveLoopGeometry.AreLoopsSameGeometry(clip.GetOutline(), area.GetOutline()) && !roots[0].GetChildren().Any((LoopNode c) => CurveLoopGeometry.AreLoopsSameGeometry(c.GetOutline(), clip.GetOutline())))
+			{
+				roots[0].GetChildren().Add(clip);
+			}
+		}
+		input.SetContext(SketchContext.Replace);
+		input.SetNodes(roots);
+		return input;
+	}
+
 	private PathD ToPath(CurveLoop curveLoop)
 	{
 		IEnumerable<Curve> source = curveLoop;

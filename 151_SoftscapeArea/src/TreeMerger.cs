@@ -32,7 +32,7 @@ internal static class TreeMerger
             {
                 // Only loops that contain no other loop in the set (innermost ones) are added to
                 // item1 as clip children.
-                if (!items2.Any(p => Polygon2D.IsPartContains(item2.GetOutline(), p.GetOutline())))
+                if (!items2.Any(p => CurveLoopGeometry.AnyPointInsideLoop(item2.GetOutline(), p.GetOutline())))
                 {
                     var isNeedInclude = false;
 
@@ -42,7 +42,7 @@ internal static class TreeMerger
                     {
                         isNeedInclude = item1.GetChildren()
                             .Where(p => p.IsClip())
-                            .Any(p => Polygon2D.IsPartContains(p.GetOutline(), item2.GetOutline()));
+                            .Any(p => CurveLoopGeometry.AnyPointInsideLoop(p.GetOutline(), item2.GetOutline()));
                     }
 
                     if (!isNeedInclude)

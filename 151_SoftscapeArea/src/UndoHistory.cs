@@ -69,12 +69,12 @@ internal static class UndoHistory
     /// Список комманд на Undo
     /// </summary>
     public static IEnumerable<string> GetUndoNames() =>
-        _dataItems.Take(_position - GetStartPosition()).Select((data) => data.CommandName).Reverse();
+        _dataItems.Take(_position - GetStartPosition()).Select((data) => data.GetName()).Reverse();
     /// <summary>
     /// Список комманд на Redo
     /// </summary>
     public static IEnumerable<string> GetRedoNames() =>
-        _dataItems.Skip(_position + 1).Select((data) => data.CommandName);
+        _dataItems.Skip(_position + 1).Select((data) => data.GetName());
 
     #endregion
 

@@ -52,6 +52,8 @@ namespace g3
             }
         }
 
+        public double Area => Math.Abs(SignedArea);
+
         public void Transform(Func<Vector2d, Vector2d> transformF)
         {
             for (int i = 0; i < vertices.Count; i++)
