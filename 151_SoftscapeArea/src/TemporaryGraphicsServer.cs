@@ -1,4 +1,5 @@
 namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
+using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.UI;
 using System;
