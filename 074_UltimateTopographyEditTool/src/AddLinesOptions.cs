@@ -1,5 +1,6 @@
-using ToolModes;
+using ToolStep = UltimateTopographyEditTool.Common.EnumsNS.MainMode; // ToolStep is 161's MainMode under another name
 using UltimateTopographyEditTool.Common.EnumsNS;
+using PointInputMode = UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode; // PointInputMode is 161's AddLinesMainMode under another name
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>

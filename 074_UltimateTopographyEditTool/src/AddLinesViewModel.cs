@@ -4,11 +4,13 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Media;
-using ToolModes;
+using ToolStep = UltimateTopographyEditTool.Common.EnumsNS.MainMode; // ToolStep is 161's MainMode under another name
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Properties;
+using PointInputMode = UltimateTopographyEditTool.Common.EnumsNS.AddLinesMainMode; // PointInputMode is 161's AddLinesMainMode under another name
+using prjAAWProperties.MVVM.VM;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class AddLinesViewModel : INotifyPropertyChanged

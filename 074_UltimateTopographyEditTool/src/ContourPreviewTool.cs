@@ -3,6 +3,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoManagerNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>

@@ -7,7 +7,7 @@ using UltimateTopographyEditTool.Common.Compareres;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 // ReSharper disable once CheckNamespace
-internal sealed class CurveExtractor : IElementCollector
+internal sealed class CurveExtractor : IElementCollector4
 {
     private ICurveOrderer curveOrderer;
     private readonly ISelectionFilterFactory filterFactory;

@@ -6,6 +6,8 @@ using Autodesk.Revit.DB.Architecture;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.CurveIntersectorNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 // ReSharper disable RedundantArgumentDefaultValue

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Entities;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.DataExchangeServer;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class 

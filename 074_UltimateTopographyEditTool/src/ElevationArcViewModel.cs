@@ -5,11 +5,12 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Media;
 using Autodesk.Revit.DB;
-using ToolModes;
+using ToolStep = UltimateTopographyEditTool.Common.EnumsNS.MainMode; // ToolStep is 161's MainMode under another name
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Properties;
+using SlopeFixMode = UltimateTopographyEditTool.Common.EnumsNS.SlopePathFromPointOption; // SlopeFixMode is 161's SlopePathFromPointOption under another name
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class ElevationArcViewModel : INotifyPropertyChanged

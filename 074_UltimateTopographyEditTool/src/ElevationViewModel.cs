@@ -6,11 +6,12 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
 using Autodesk.Revit.DB;
-using ToolModes;
+using ToolStep = UltimateTopographyEditTool.Common.EnumsNS.MainMode; // ToolStep is 161's MainMode under another name
 using UltimateTopographyEditTool;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.Misc;
 using UltimateTopographyEditTool.Properties;
+using FaceSelectionMode = UltimateTopographyEditTool.Common.EnumsNS.AddFaceMode; // FaceSelectionMode is 161's AddFaceMode under another name
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 #endregion

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class ElementGeometryReader : IElementFacesRetriever, IPartCollector

@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
-using ToolModes;
+using ToolStep = UltimateTopographyEditTool.Common.EnumsNS.MainMode; // ToolStep is 161's MainMode under another name
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal interface IToolState
@@ -68,7 +68,8 @@ internal interface IPointResolver
     void Complete();
 }
 
-internal interface IElementCollector
+// IElementCollector4: the tool's IElementCollector here, named apart, for 145 holds another IElementCollector (other members) in the same global namespace
+internal interface IElementCollector4
 {
     IList<CurveChain> CollectElements(Element element);
 }
@@ -162,14 +163,7 @@ internal interface IRunnable
     void Run(UIApplication uiApplication);
     void RunDefault();
 }
-
-/// <summary>
-/// Decides whether a picked reference may be selected.
-/// </summary>
-internal interface ISelectionFilter2
-{
-    bool AllowSelection(UIApplication uiApplication, Reference reference);
-}
+// ISelectionFilter2: built once, from 119's ISelectionFilter2.cs (the same interface; its one member, AllowReference, is this copy's AllowSelection)
 
 internal interface IDialogHost
 {

@@ -8,6 +8,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class LinkedGeometryPreview : IConsumerActions

@@ -1,5 +1,6 @@
-using ToolModes;
+using ToolStep = UltimateTopographyEditTool.Common.EnumsNS.MainMode; // ToolStep is 161's MainMode under another name
 using UltimateTopographyEditTool.Common.EnumsNS;
+using SlopeFixMode = UltimateTopographyEditTool.Common.EnumsNS.SlopePathFromPointOption; // SlopeFixMode is 161's SlopePathFromPointOption under another name
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>

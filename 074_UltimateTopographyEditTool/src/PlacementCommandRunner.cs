@@ -4,6 +4,7 @@ using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewChangeManagerNS;
 using Common = UltimateTopographyEditTool.Common;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class PlacementCommandRunner : IPairStateProvider

@@ -145,7 +145,7 @@ internal sealed class ServiceLocator
       .RegisterType<IStartupHandler, StartupHandler>()
       .RegisterType<ISegmentSmoother, LineDeduplicator>()
       .RegisterType<ICurveOrderer, CurveChainBuilder>()
-      .RegisterType<IElementCollector, CurveExtractor>(new ContainerControlledLifetimeManager())
+      .RegisterType<IElementCollector4, CurveExtractor>(new ContainerControlledLifetimeManager())
       .RegisterType<IPointResolver, SurfaceResolver>()
       .RegisterType<IAppClosingHandler, AppClosingHandler>()
       .RegisterType<IMeshGeometryReader, MeshSimplifier>()

@@ -6,6 +6,7 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Entities.SlopePathNS.SlopePathLineIntersectorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class SlopeProfileBuilder : ITopoSurfaceBuilder

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
@@ -10,12 +11,12 @@ namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes,
 internal sealed class SurfaceResolver : IPointResolver
 {
     private Dictionary<Reference, IList<CurveChain>> _pointToFacesMap;
-    private IElementCollector _activeViewSettingsChanger;
+    private IElementCollector4 _activeViewSettingsChanger;
     private readonly ISelectionFilterFactory _elementFilterForCreationOfPointsOnFaces;
     private IList<ITopoPoint> _holder;
     private Document _document;
     private Dictionary<ITopoPoint, XYZ> _SlaveToMaster;
-    public SurfaceResolver(IElementCollector i, ISelectionFilterFactory x)
+    public SurfaceResolver(IElementCollector4 i, ISelectionFilterFactory x)
     {
         _activeViewSettingsChanger = i;
         _elementFilterForCreationOfPointsOnFaces = x;

@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using UltimateTopographyEditTool.Common;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoFailurePrePocessorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.TopoFailurePrePocessorNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>

@@ -11,6 +11,8 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoFailurePrePocessorNS
 
 using Properties = UltimateTopographyEditTool.Properties;
 using UIDocument = Autodesk.Revit.UI.UIDocument;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.TopoFailurePrePocessorNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class TopographyPointEditor : ITopoPointEditor

@@ -1,3 +1,4 @@
+using SoftscapeArea;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 internal sealed partial class ViewElementSelector : IElementSelector
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
-internal sealed class CachedLoopProvider : IReferenceGrouper
+internal sealed class CachedLoopProvider : IReferenceGrouper3
 {
     private readonly IReferenceGroupFactory referenceGroupFactory;
     private readonly IReferenceComparer referenceComparer;

@@ -9,7 +9,7 @@ namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes,
 /// Shows one owned dialog and raises the completed handlers when it is confirmed, or the cancelled
 /// handlers when it is closed any other way.
 /// </summary>
-internal sealed class DialogPresenter : IActionQueue
+internal sealed class DialogPresenter : IActionQueue2
 {
   private readonly IToolCommandHandler2 WrapWindow;
 

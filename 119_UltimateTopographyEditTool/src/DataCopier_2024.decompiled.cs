@@ -12,6 +12,7 @@ using Autodesk.Revit.UI.Events;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS;
 using Point = System.Drawing.Point;
+using RevitFloorHoleCaps.Entities.FloorCreatorNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class ZoomToFitListener : ISelectionHandler

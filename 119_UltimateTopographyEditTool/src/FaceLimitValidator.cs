@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using System.Linq;
+using SurfaceKind = UltimateTopographyEditTool.Common.EnumsNS.TopoElemType; // SurfaceKind is 161's TopoElemType under another name
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class FaceLimitValidator : IEdgeAcceptor
@@ -22,7 +23,7 @@ internal sealed class FaceLimitValidator : IEdgeAcceptor
             return true;
         }
 
-        if (mesh.Type.Equals(Converters.SurfaceKind.Invalid))
+        if (mesh.Type.Equals(SurfaceKind.Invalid))
         {
             return false;
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Common;
 using Autodesk.Revit.DB;
+using UltimateTopographyEditTool.Entities.FacesAdderNS.FaceCollectorNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>

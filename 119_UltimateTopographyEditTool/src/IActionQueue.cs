@@ -4,7 +4,8 @@ namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes,
 /// <summary>
 /// Queues view models and actions; enqueue, post, run and cancel are separate operations.
 /// </summary>
-internal interface IActionQueue
+// IActionQueue2: the tool's IActionQueue here, named apart, for 145 holds another IActionQueue (other members) in the same global namespace
+internal interface IActionQueue2
 {
     void Enqueue(TypePropertiesViewModel viewModel);
     TypePropertiesViewModel Dequeue();

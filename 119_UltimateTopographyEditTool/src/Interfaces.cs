@@ -30,7 +30,8 @@ internal interface ITopographySource
 /// Splits one picked reference into several groups of references; Reset drops any state kept
 /// between calls.
 /// </summary>
-internal interface IReferenceGrouper
+// IReferenceGrouper3: the tool's IReferenceGrouper here, named apart, for 145 holds another IReferenceGrouper (other members) in the same global namespace
+internal interface IReferenceGrouper3
 {
     IList<List<Reference>> GroupReferences(Reference reference);
     void Reset();
@@ -41,7 +42,8 @@ internal interface IMeshGeometryProvider
     IList<GeometryObject> GetMeshGeometry(Mesh mesh);
 }
 
-internal interface ILineMerger2
+// ILineMerger3: the tool's ILineMerger2 here, named apart, for 145 holds another ILineMerger2 (other members) in the same global namespace
+internal interface ILineMerger3
 {
     IList<Line> MergeLines(Document document, IList<Line> lines, IList<Line> otherLines);
 }

@@ -3,7 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
-internal sealed class LineNetworkBuilder : ILineMerger2
+internal sealed class LineNetworkBuilder : ILineMerger3
 {
     private readonly ISpatialIndexer spatialIndexer;
     private Document document;

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS;
+using CurveDrawerNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed class LinkedElementGeometry

@@ -5,7 +5,7 @@ using UltimateTopographyEditTool.Tools;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <inheritdoc />
-internal sealed class OpeningSolidBuilder : ICurveFetcher {
+internal sealed class OpeningSolidBuilder : ICurveFetcher2 {
     private readonly IElementCopier _gettingOpenings;
     private readonly IGeometryHost _geometryHost;
     private Document _doc;

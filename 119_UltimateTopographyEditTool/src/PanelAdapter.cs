@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Windows.Controls;
 using Converters;
 using UltimateTopographyEditTool.Common.EnumsNS;
+using SurfaceKind = UltimateTopographyEditTool.Common.EnumsNS.TopoElemType; // SurfaceKind is 161's TopoElemType under another name
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>

@@ -9,7 +9,7 @@ namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes,
 /// </summary>
 internal sealed class PointInsertionController : IAppInitializer
 {
-    private readonly IEditSession editSession;
+    private readonly IEditSession2 editSession;
     private readonly IProfileEditor profileEditor;
     private readonly UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.FamilyInserterNS.IFamilyInserter familyInserter;
     private readonly ISegmentManager segmentManager;
@@ -26,7 +26,7 @@ internal sealed class PointInsertionController : IAppInitializer
     private Autodesk.Revit.UI.UIApplication uiApplication;
 
     public PointInsertionController(
-        IEditSession editSession,
+        IEditSession2 editSession,
         IProfileEditor profileEditor,
         UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.FamilyInserterNS.IFamilyInserter familyInserter,
         ISegmentManager segmentManager,

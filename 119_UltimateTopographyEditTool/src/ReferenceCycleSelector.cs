@@ -14,7 +14,7 @@ namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes,
 internal sealed class ReferenceCycleSelector : ISelectionHandler2
 {
     private readonly ITopographySource _topographySource;
-    private readonly IReferenceGrouper _referenceGrouper;
+    private readonly IReferenceGrouper3 _referenceGrouper;
     private readonly IReferenceComparer _referenceComparer;
 
     private HashSet<IEditCommand> _backupHighlightsForCurve;
@@ -23,7 +23,7 @@ internal sealed class ReferenceCycleSelector : ISelectionHandler2
     private IList<IEditCommand> _highlightedElementsForCurve;
 
     public ReferenceCycleSelector(ITopographySource topographySource, 
-        IReferenceGrouper referenceGrouper, IReferenceComparer referenceComparer)
+        IReferenceGrouper3 referenceGrouper, IReferenceComparer referenceComparer)
     {
         _topographySource = topographySource;
         _referenceGrouper = referenceGrouper;

@@ -15,6 +15,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.SynchronisationManagerNS
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewChangeManagerNS;
 using UltimateTopographyEditTool.Entities.MainPropertiesNS.EditTypePostMasterNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.RegistryManagerNS;
+using UltimateTopographyEditTool.Entities.ThinLinesManager;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>

@@ -17,7 +17,7 @@ internal sealed partial class SelectionWorkflowCommand : IInitializer
     private readonly ISelectionFilterFactory _filterFactory;
     private readonly IElementSelector _elementSelector;
     private readonly ISelectionHandler2 _selectionHandler;
-    private readonly IReferenceGrouper _referenceGrouper;
+    private readonly IReferenceGrouper3 _referenceGrouper;
     private readonly ISettingsStore _settingsStore;
     private readonly IProfileEditor _profileEditor;
     private readonly IViewController _viewController;
@@ -41,7 +41,7 @@ internal sealed partial class SelectionWorkflowCommand : IInitializer
 
     public SelectionWorkflowCommand(IToolOptionsHandler optionsHandler, IToolContext toolContext,
         IStatusBar statusBar, IDocumentHandler2 documentHandler, ISelectionFilterFactory filterFactory,
-        IElementSelector elementSelector, ISelectionHandler2 selectionHandler, IReferenceGrouper referenceGrouper,
+        IElementSelector elementSelector, ISelectionHandler2 selectionHandler, IReferenceGrouper3 referenceGrouper,
         ISettingsStore settingsStore, IProfileEditor profileEditor, IViewController viewController, IEditFilter editFilter,
         UltimateTopographyEditTool.Entities.CommonToolsNS.ViewChangeManagerNS.IViewChangeManager viewChangeManager,
         IToolViewController toolViewController, INameHolder log, ICurveIndex curveIndex,

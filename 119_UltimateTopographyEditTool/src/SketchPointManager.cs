@@ -6,7 +6,7 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
-internal sealed class SketchPointManager : IEditSession
+internal sealed class SketchPointManager : IEditSession2
 {
     private readonly IDistanceCalculator chamferFilletSubdivisionWorker;
     private readonly IInterfaceManager interfaceManager;
@@ -227,7 +227,7 @@ internal sealed class SketchPointManager : IEditSession
         return false;
     }
 
-    IList<IProfilePoint> IEditSession.GetProfilePoints()
+    IList<IProfilePoint> IEditSession2.GetProfilePoints()
     {
         return modficicationPoints;
     }

@@ -1,6 +1,7 @@
 using Converters;
 using Newtonsoft.Json;
 using UltimateTopographyEditTool.Common.EnumsNS;
+using HeightMode = UltimateTopographyEditTool.Common.EnumsNS.SplitLineMode; // HeightMode is 161's SplitLineMode under another name
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>

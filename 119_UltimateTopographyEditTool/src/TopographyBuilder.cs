@@ -6,6 +6,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Converters;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+using SurfaceKind = UltimateTopographyEditTool.Common.EnumsNS.TopoElemType; // SurfaceKind is 161's TopoElemType under another name
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class TopographyBuilder
@@ -28,7 +29,7 @@ internal sealed partial class TopographyBuilder
     private readonly ITopographyPointSource _pointSource;
     private readonly IElementCopier _elementCopier;
     private readonly IProvider _provider;
-    private readonly ICurveFetcher _curveFetcher;
+    private readonly ICurveFetcher2 _curveFetcher;
     private readonly IElementDeleter _elementDeleter;
     private readonly ISolidFactory _solidFactory;
     private readonly IList<XYZ> _initialPoints;

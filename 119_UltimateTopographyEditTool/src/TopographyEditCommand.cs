@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Tools;
 using RTree;
 using Document = Autodesk.Revit.DB.Document;
+using UltimateTopographyEditTool.Entities.FacesAdderNS.FaceCollectorNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 sealed class TopographyEditCommand : IToolActivator

@@ -6,6 +6,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.PointsOutsideTheBoundaryMessageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+using UltimateTopographyEditTool.Entities.FacesAdderNS.FaceCollectorNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class TopographyEditor : IProfileEditor

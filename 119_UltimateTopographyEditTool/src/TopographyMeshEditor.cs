@@ -6,6 +6,7 @@ using MeshProcessing.CGAL;
 using System.Collections.Generic;
 using System.Linq;
 using UltimateTopographyEditTool.Tools;
+using SurfaceKind = UltimateTopographyEditTool.Common.EnumsNS.TopoElemType; // SurfaceKind is 161's TopoElemType under another name
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class TopographyMeshEditor : ITopographyElement

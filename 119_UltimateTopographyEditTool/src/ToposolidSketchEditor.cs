@@ -6,6 +6,9 @@ using UltimateTopographyEditTool.Entities.CommonTools.SkecthStructure;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Entities.CommonTools.XYZComparer;
 using UltimateTopographyEditTool.Entities.CommonTools.ToposolidSketchManager;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.ToposolidSketchManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 

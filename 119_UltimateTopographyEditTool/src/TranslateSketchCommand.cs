@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
+using UltimateTopographyEditTool.Entities.FacesAdderNS.FaceCollectorNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>

@@ -7,6 +7,8 @@ using UIFrameworkServices;
 using RentaVex.FailureProcesors;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ViewNavigatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.UndoRedoPanelNS;
+using UltimateTopographyEditTool.Entities.FacesAdderNS.FaceCollectorNS;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 internal sealed partial class UndoPlaceholderManager : IViewController

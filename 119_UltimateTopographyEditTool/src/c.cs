@@ -27,7 +27,8 @@ internal interface ISegmentBuilder
     void SetTopography(ITopographyElement topography);
 }
 
-internal interface IElementCollector
+// IElementCollector3: the tool's IElementCollector here, named apart, for 145 holds another IElementCollector (other members) in the same global namespace
+internal interface IElementCollector3
 {
     IList<IProfilePoint> CollectElements(ITopographyElement topography, IList<IProfilePoint> points);
 }

@@ -17,7 +17,8 @@ internal interface ISketchAttacher
     void Attach(ITopographyElement modifableWorkingTopographyNode, TopographyBuilder clickedPointElevationCommand);
 }
 
-internal interface ICurveFetcher
+// ICurveFetcher2: the tool's ICurveFetcher here, named apart, for 145 holds another ICurveFetcher (other members) in the same global namespace
+internal interface ICurveFetcher2
 {
     /// <summary>
     /// The bool flag is passed through to the implementation as it stands.

@@ -397,4 +397,8 @@ internal sealed partial class CurveLoopBuilder : IOutlineBuilder
 
 internal sealed class NoOpStage : IFinalizer
 {
+    // The stage that finishes nothing, as its name says.
+    public void Finish()
+    {
+    }
 }

@@ -35,7 +35,8 @@ internal interface IStateClearer
 /// <summary>
 /// One shape edit session: Bind, then Begin, then edits, then End, or Cancel to abandon.
 /// </summary>
-internal interface IEditSession
+// IEditSession2: the tool's IEditSession here, named apart, for 145 holds another IEditSession (other members) in the same global namespace
+internal interface IEditSession2
 {
     /// <summary>
     /// Returns false when the shape at that index cannot take the elevation.

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS.CurvedEdgeConditionWPF;
 
 namespace Converters {
-    internal sealed partial class EdgeConditionWindow : System.Windows.Window, IActionQueue {
+    internal sealed partial class EdgeConditionWindow : System.Windows.Window, IActionQueue2 {
 
         /// <summary>
         /// Window style index and bits read and written through GetWindowLong/SetWindowLong to

@@ -2,6 +2,7 @@ using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using UltimateTopographyEditTool.Common;
+using UltimateTopographyEditTool.GlobalNS;
 
 
 namespace UltimateTopographyEditTool.Entities.CommonToolsNS

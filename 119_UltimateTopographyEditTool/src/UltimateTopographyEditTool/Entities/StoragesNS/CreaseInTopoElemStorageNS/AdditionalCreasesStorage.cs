@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using UltimateTopographyEditTool.Common.ConstNS;
+using UltimateTopographyEditTool.GlobalNS;
 
 namespace UltimateTopographyEditTool.Entities.StoragesNS.CreaseInTopoElemStorageNS
 {

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Markup;
 using System.Windows.Media.Animation;
+using UltimateTopographyEditTool.GlobalNS;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.FilterWindowNS.MVVM.View
 {

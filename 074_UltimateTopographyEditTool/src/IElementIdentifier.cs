@@ -1,0 +1,12 @@
+using System;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
+
+/// <summary>
+/// What the tool calls on EntityStorageSchema, its implementation.
+/// </summary>
+internal interface IElementIdentifier
+{
+    void SetEntity(Element elemToSnoop);
+}

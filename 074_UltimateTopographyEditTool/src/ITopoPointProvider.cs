@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using UltimateTopographyEditTool.Common.EnumsNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
+
+/// <summary>
+/// What the tool calls on SketchLineService, its implementation.
+/// </summary>
+internal interface ITopoPointProvider
+{
+}

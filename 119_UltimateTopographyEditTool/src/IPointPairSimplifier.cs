@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using RTree;
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
+
+/// <summary>
+/// What the tool calls on OverlappingLineFilter, its implementation.
+/// </summary>
+internal interface IPointPairSimplifier
+{
+}

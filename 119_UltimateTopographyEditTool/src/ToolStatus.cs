@@ -1,0 +1,24 @@
+namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
+
+/// <summary>
+/// The values its callers name.
+/// </summary>
+internal enum ToolStatus
+{
+    SettingsChanged,
+    Finished,
+    Active,
+    Closed,
+    Saved,
+    Highlighting,
+    PickingPoints,
+    Running,
+    Cancelled,
+    ToposolidConnector,
+    Ready,
+    RoomTagTopoRetreivalContext,
+    ChangeModel,
+    PointPicker,
+    Close,
+    Picking
+}
