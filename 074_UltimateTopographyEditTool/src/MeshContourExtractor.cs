@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB;
 using RTree;
+using Rectangle = RTree.Rectangle;
 using UltimateTopographyEditTool.Common.Compareres;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using RTree;
+using Rectangle = RTree.Rectangle;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using RTree;
+using Rectangle = RTree.Rectangle;
 using System.Collections.Generic;
 using System.Linq;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
