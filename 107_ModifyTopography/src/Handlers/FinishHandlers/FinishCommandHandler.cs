@@ -1,3 +1,5 @@
+using StateController = ModifyTopography.Common.Entities.StateController;
+using ModifyTopographyEntities = ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using System;
 using Autodesk.Revit.UI;
 using ModifyTopography.Common.Entities;
@@ -7,6 +9,7 @@ using ModifyTopography.Common.Settings;
 using ModifyTopography.Common.Transactions;
 using ModifyTopography.Events;
 using ModifyTopography.Geometry;
+using ModifyTopography.Extensions;
 using ModifyTopography.Others;
 using ModifyTopography.Selection;
 using ModifyTopography.Updaters;
@@ -86,7 +89,7 @@ namespace ModifyTopography.Handlers.FinishHandlers
                                 StateController.ModifyTopographyStatesController.ActiveState.TopoElementMT
                                     .BoundaryPoints, baseElement, true);
 
-                            if (EditingSettings.IsVariableMaterialExist)
+                            if (baseElement.IsVariableMaterialExist())
                             {
                                 try
                                 {
@@ -100,7 +103,7 @@ namespace ModifyTopography.Handlers.FinishHandlers
                                         failOptions.SetForcedModalHandling(false);
                                         transaction.SetFailureHandlingOptions(failOptions);
                                         transaction.Start("Warning");
-                                        var message = new FailureMessage(Messages.FailureDefinitionId);
+                                        var message = new FailureMessage(Events.Messages.FailureDefinitionId);
                                         GlobalSettings.Document.PostFailure(message);
                                         transaction.Commit();
                                     }

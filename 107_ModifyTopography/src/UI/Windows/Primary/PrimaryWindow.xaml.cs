@@ -1,3 +1,4 @@
+using ModifyTopographyEntities = ModifyTopography.Common.Entities.ModifyTopographyEntities;
 #region Namespaces
 
 using System;
@@ -17,7 +18,7 @@ using Autodesk.Revit.UI;
 using ModifyTopography.Builders;
 using ModifyTopography.Common;
 using ModifyTopography.Common.Entities;
-using static ModifyTopography.Common.Entities.ModifyTopographyEntities;
+using ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using ModifyTopography.Common.Entities.StateController;
 using ModifyTopography.Common.Settings;
 using ModifyTopography.EditModes;
@@ -35,7 +36,6 @@ using ModifyTopography.UI.Tools;
 using ModifyTopography.Updaters;
 using ModifyTopography.Visual;
 using MultiLan;
-using OldConnector;
 using VelveRa.SelectionRegionProviderNS;
 using ShortcutManager.ShortcutOrganiserNS;
 using UIFrameworkServices;
@@ -134,7 +134,7 @@ namespace ModifyTopography.UI.Windows.Primary
             // Rotation -1 marks an unset angle and becomes 0. Any other stored value is in radians
             // and is rounded to whole degrees here, so 0.785 rad becomes 45. After this line the
             // setting holds degrees until the slider handler stores radians again.
-            EditingSettings.GridSettings.Rotation = EditingSettings.GridSettings.Rotation.Equals(-1) ? 0 : Math.Round(EditingSettings.GridSettings.Rotation.ToDegrees());
+            EditingSettings.GridSettings.Rotation = EditingSettings.GridSettings.Rotation.Equals(-1) ? 0 : Math.Round(Extensions.Extensions.ToDegrees(EditingSettings.GridSettings.Rotation));
             // The slider snaps to whole ticks between 0 and 360, so the cast only drops a
             // fractional part that rounding has already removed.
             gridRotationSlider.Value = (int)EditingSettings.GridSettings.Rotation;
@@ -243,7 +243,7 @@ namespace ModifyTopography.UI.Windows.Primary
             // The text is parsed in the user's units with a comma treated as a dot. It is then
             // shown as a bare number in display units, without the unit formatting used elsewhere.
             // A failed parse leaves value at 0.
-            bool converted = PluginSettings.clOldConnector.TryParse(gridStepTextBox.Text.Replace(",", "."), PluginSettings.Units, InternalUnitType.Default, out value);
+            bool converted = PluginSettings.clOldConnector.TryParse(gridStepTextBox.Text.Replace(",", "."), PluginSettings.Units, InternalUnitType.Default, ref value);
 
             double convertedMM = PluginSettings.clOldConnector.ConvertFromInternalUnits(GlobalSettings.Document, value, InternalUnitType.Default);
             gridStepTextBox.Text = convertedMM.ToString().Replace(",", ".");
@@ -261,7 +261,7 @@ namespace ModifyTopography.UI.Windows.Primary
 
             // Проверить валидность вводимых данных и скорректировать. Получить значения.
             double value = 0;
-            var isValid = PluginSettings.clOldConnector.TryParse(gridStepTextBox.Text.Replace(",", "."), PluginSettings.Units, InternalUnitType.Default, out value);
+            var isValid = PluginSettings.clOldConnector.TryParse(gridStepTextBox.Text.Replace(",", "."), PluginSettings.Units, InternalUnitType.Default, ref value);
 
             // Unparsable input falls back to the maximum grid size, not to the previous value.
             // Parsed input is clamped into the minimum–maximum range.
@@ -342,7 +342,7 @@ namespace ModifyTopography.UI.Windows.Primary
             gridRotationTextBox.SelectionStart = gridRotationTextBox.Text.Length;
 
             // Сохранить в глобальные настройки.
-            EditingSettings.GridSettings.Rotation = Math.Abs(gridRotationSlider.Value).ToRadians();
+            EditingSettings.GridSettings.Rotation = Extensions.Extensions.ToRadians(Math.Abs(gridRotationSlider.Value));
 
             // Проверить текущий режим. 
             if (!PluginSettings.IsSelectionRegionModeActive)
