@@ -1,9 +1,0 @@
-
-namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
-
-/// <summary>
-/// What the tool calls on ToolContext, its implementation.
-/// </summary>
-internal interface IRectSelector
-{
-}
