@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Clipper2Lib;
 using SoftscapeArea.Entities.Groups;
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities; // 106's planting families and groups
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
 
 internal static class CurveLoopOffsetter
 {
@@ -17,7 +21,7 @@ internal static class CurveLoopOffsetter
 
         double extendedOffset = 0.0;
         if (parent?.GetPlane() != null)
-            extendedOffset = MapType(parent.GetPlane().bni(), parent.GetPlane().aoa());
+            extendedOffset = MapType(parent.GetPlane().GetBoundaryStyle(), parent.GetPlane().GetBoundaryGap());
 
         // The offset is clamped to 0.001 so that loops without a Cloud style are still checked for
         // touching.
@@ -191,7 +195,7 @@ internal static class CurveLoopOffsetter
                     var offsetValue = 0.0;
                     if (loopWithoutOffset.GetPlane() != null)
                     {
-                        offsetValue = MapType(loopWithoutOffset.GetPlane().bni(), loopWithoutOffset.GetPlane().aoa());
+                        offsetValue = MapType(loopWithoutOffset.GetPlane().GetBoundaryStyle(), loopWithoutOffset.GetPlane().GetBoundaryGap());
                     }
 
                     // The tolerance band is twice the boundary width plus the default tolerance,
@@ -237,7 +241,7 @@ internal static class CurveLoopOffsetter
 
                 var offsetValue = 0.0;
                 if (extended_i.GetPlane() != null)
-                    offsetValue = MapType(extended_i.GetPlane().bni(), extended_i.GetPlane().aoa());
+                    offsetValue = MapType(extended_i.GetPlane().GetBoundaryStyle(), extended_i.GetPlane().GetBoundaryGap());
                 var extendedOffset = 2 * offsetValue + AppConfig.DefaultTolerance;
                 if (extendedOffset < 0.001)
                     extendedOffset = 0.001;

@@ -1,6 +1,10 @@
 namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 using System.Linq;
 using SoftscapeArea.Entities.Groups;
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities; // 106's planting families and groups
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
+using GroupNameLogicType = DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses.GroupNameLogicType;
+using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
 
 /// <summary>
 /// Envelope settings data
@@ -158,7 +162,7 @@ internal class EnvPlantingSettings
         // and 0.6 average to 0.4.
         if (GetPlantingGroup() != null && GetPlantingGroup().Types != null && GetPlantingGroup().Types.Any())
         {
-            SetAverageRatio(GetPlantingGroup().Types.Average(e => e.Ratio));
+            SetAverageRatio(GetPlantingGroup().Types.Average(e => e.RatioPercent / 100));
         }
         else
         {
