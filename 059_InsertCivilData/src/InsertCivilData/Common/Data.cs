@@ -25,6 +25,20 @@ namespace InsertCivilData.Common
         public static ElementId DefaultCategoryId => new ElementId(BuiltInCategory.OST_Roads);
 
         /// <summary>
+        /// The road-alignment file's group of roads, a road in it and its name attribute: the hidden names 101's Roadway
+        /// reads the same nodes by.
+        /// </summary>
+        public static string AllRoadsTag => f.S.A.ie(1106702797);
+        public static string RoadTag => f.S.A.ie(1106702771);
+        public static string NameTag => f.S.A.ie(1106704360);
+
+        /// <summary>
+        /// The node of an alignment's plan geometry (a CoordinateGeometry's Line, beside its Curve nodes) whose profile
+        /// is a profile view.
+        /// </summary>
+        public const string HorizAlignTag = "Line";
+
+        /// <summary>
         /// Whether a family type may stand in for a block: a type of a loaded family (not an in-place one) of a
         /// model category.
         /// </summary>

@@ -239,7 +239,7 @@ namespace InsertCivilData.Entities.RoadwayCreatorNS
         private IList<(GeometryObject geometryObject, CrossSectionElement crossSectionElement)> CreateSolidsFromCurveLoops(IList<RoadwayPart> setOfLoopSets)
         {
             return setOfLoopSets.SelectMany(_solidCreator.Create)
-                                .Where(x => x.geometryObject != null)
+                                .Where(x => x.Item1 != null)
                                 .ToList();
         }
 

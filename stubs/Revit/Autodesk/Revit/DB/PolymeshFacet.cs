@@ -15,5 +15,7 @@ namespace Autodesk.Revit.DB
         public int V2 { get; }
 
         public int V3 { get; }
+
+        public System.Collections.Generic.IList<int> GetVertices() => new[] { V1, V2, V3 };
     }
 }
