@@ -75,7 +75,7 @@ internal class IoCContainer
         _container.RegisterType<IRevitFacade, RevitFacade>(new ContainerControlledLifetimeManager())
             .RegisterType<ISynchronisationManager, SynchronisationManager>(new ContainerControlledLifetimeManager())
             .RegisterType<IUnitsConverter, UnitsConverter>(new ContainerControlledLifetimeManager())
-            .RegisterType<ISpiralManager, SpiralManager>()
+            .RegisterType<ISpiralManager, MainSpiralManager>()
             .RegisterType<ISplitTopoFinishEvent, SplitTopoFinishEvent>(new ContainerControlledLifetimeManager())
             .RegisterType<IPressKey, PressKey>(new ContainerControlledLifetimeManager())
             .RegisterType<IClicker, Clicker>()

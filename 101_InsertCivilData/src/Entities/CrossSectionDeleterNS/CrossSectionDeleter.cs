@@ -4,7 +4,6 @@ using Autodesk.Revit.UI;
 using InsertCivilData.Common;
 using InsertCivilData.Entities.CrossSectionDeleterNS;
 using InsertCivilData.Entities.MainViewItemNS;
-using InsertCivilData.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

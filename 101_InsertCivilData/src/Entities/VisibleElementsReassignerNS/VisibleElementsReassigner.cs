@@ -6,11 +6,10 @@ using InsertCivilData.Entities.MultilangManagerNS;
 using InsertCivilData.Entities.Views.CivilElementViewNS.MVVM.View;
 using InsertCivilData.Entities.Views.CivilElementViewNS.ViewModelFactoryNS;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
-using InsertCivilData.Extensions;
 using InsertCivilData.IoC;
 using System.Windows;
 using System.Windows.Interop;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 
 namespace InsertCivilData.Entities.VisibleElementsReassignerNS
 {

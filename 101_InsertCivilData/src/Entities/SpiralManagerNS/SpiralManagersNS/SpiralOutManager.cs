@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using ShapeByTopography.Entitites.CurveIntersectorNS; // the civil tool's CurveIntersector is 124's (the same IntersectEnv)
 using InsertCivilData.Entities.MultiCurveNS;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
-using InsertCivilData.LineFactoryNS.LineCreators;
 using InsertCivilData.TransitionCreationFactoryNS;
 using System.Linq;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;

@@ -2,7 +2,6 @@ using Autodesk.Revit.UI;
 using InsertCivilData.Common;
 using InsertCivilData.Entities.InitialSettingsStorageNS;
 using InsertCivilData.Entities.LinkFileManagerNS;
-using InsertCivilData.Entities.LinkFileSettingsStorageNS;
 using InsertCivilData.Entities.MainRevitEntitiesNS;
 using InsertCivilData.Entities.MainViewItemNS;
 using InsertCivilData.Entities.MessagesManagerNS.FileDoesntContainValidDataNS;
@@ -12,7 +11,7 @@ using InsertCivilData.Entities.Views.AddNewLinkFileViewNS.MVVM.ViewModel;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Interop;
-using NordeZa.InterfaceTools.WindowTools;
+using static NordeZa.InterfaceTools.WindowTools;
 using Autodesk.Revit.DB;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using InsertCivilData.IoC;
@@ -39,7 +38,7 @@ internal class AddNewLinkFileView : IAddNewLinkFileView
         _linkFileManager = linkFileManager;
     }
 
-    public (LinkFile? LinkFile, ViewResult ViewResult) Show(UIApplication uiapp, 
+    public (LinkFile? linkFile, ViewResult viewResult) Show(UIApplication uiapp, 
         ObservableCollection<ViewItem> listBoxItems, nint ownerHandler)
     {
         // _doc must be set before PostProcess, which runs after the dialog closes and uses it for
@@ -176,7 +175,7 @@ internal class AddNewLinkFileView : IAddNewLinkFileView
     /// model keeps the path, link file and selection, but every call adds one more close handler to
     /// it.
     /// </summary>
-    public (LinkFile? LinkFile, ViewResult ViewResult) Restart(nint ownerHandler)
+    public (LinkFile? linkFile, ViewResult viewResult) Restart(nint ownerHandler)
     {
         _mainViewModel.ResetViewResult();
         var startView = new AddNewLinkFileWindow

@@ -3,7 +3,6 @@ using InsertCivilData.Common;
 using InsertCivilData.Entities.MainViewItemNS;
 using InsertCivilData.Entities.Views.CivilElementViewNS.MVVM.VIewModel;
 using InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
-using InsertCivilData.Entities.Views.SelectMaterialViewNS.MVVM.VIewModel;
 
 namespace InsertCivilData.Entities.Views.CivilElementViewNS.ViewModelFactoryNS
 {

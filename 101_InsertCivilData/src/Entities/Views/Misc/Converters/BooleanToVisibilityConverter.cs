@@ -1,4 +1,5 @@
 using System.Windows;
+using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.ConvertersNS; // the tool's BooleanConverter is 119's (the same two-value converter)
 
 namespace InsertCivilData.Entities.Views.Misc.Converters;
 
