@@ -1,3 +1,5 @@
+namespace ExportLandXmlIoC; // the export's own command: other parts hold global classes of the same name
+
 using System;
 using System.Windows.Input;
 

@@ -1,6 +1,9 @@
+using System.Collections.Generic;
+using System;
+using System.Linq;
+using MultiLan;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
-using ExportLandXmlIoC.Entities.SurfaceExporterNS;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 
 namespace ExportLandXmlIoC.Entities.LandXmlExporterNS

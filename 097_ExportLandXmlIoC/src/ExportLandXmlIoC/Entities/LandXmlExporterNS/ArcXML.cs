@@ -1,7 +1,8 @@
+using System;
+using MultiLan;
 using ExportLandXmlIoC.Common;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
-using ExportLandXmlIoC.Entities.SurfaceExporterNS;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 
 namespace ExportLandXmlIoC.Entities.LandXmlExporterNS

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using MultiLan;
 using System.Xml.Serialization;
 
 namespace ExportLandXmlIoC.Entities.LandXmlExporterNS

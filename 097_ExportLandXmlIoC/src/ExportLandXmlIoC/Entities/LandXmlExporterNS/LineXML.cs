@@ -2,7 +2,6 @@ using ExportLandXmlIoC.Common;
 using System;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
-using ExportLandXmlIoC.Entities.SurfaceExporterNS;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 
 namespace ExportLandXmlIoC.Entities.LandXmlExporterNS

@@ -1,3 +1,4 @@
+using MultiLan;
 using System.Xml.Serialization;
 
 namespace ExportLandXmlIoC.Entities.LandXmlExporterNS

@@ -1,3 +1,4 @@
+using MultiLan;
 namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
 {
     /// <summary>

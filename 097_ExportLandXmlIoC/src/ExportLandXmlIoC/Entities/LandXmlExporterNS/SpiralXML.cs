@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System;
+using System.Linq;
 namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
 {
     using System;

@@ -1,3 +1,4 @@
+using System;
 namespace ExportLandXmlIoC.Entities.LandXmlExporterNS {
 	using System;
 	using System.Globalization;
