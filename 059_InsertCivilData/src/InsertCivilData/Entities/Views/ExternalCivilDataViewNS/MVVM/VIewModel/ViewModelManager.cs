@@ -1,6 +1,9 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using InsertCivilData.Entities.MainViewItemNS;
 using InsertCivilData.IoC;
 using RhinoImport.Entities;
 using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM;
@@ -17,6 +20,33 @@ internal static class ViewModelManager
     internal static void Init(ExternalCivilDataViewModel viewModel)
     {
         _viewModel = viewModel;
+    }
+
+    /// <summary>
+    /// A copy of the window's rows (101's copy of this class), so callers may remove rows while going through it;
+    /// empty before Init.
+    /// </summary>
+    public static IList<ViewItem> GetListBoxItems()
+    {
+        return _viewModel?.ListBoxItems.ToList() ?? new List<ViewItem>();
+    }
+
+    public static void RemoveItemsFromBox(IList<LinkElement> currentLinkElements)
+    {
+        foreach (var currentLinkElement in currentLinkElements)
+            _viewModel?.ListBoxItems?.Remove(currentLinkElement);
+    }
+
+    /// <summary>
+    /// Puts a listed file's elements right after its row, in their order; a file not listed adds nothing.
+    /// </summary>
+    public static void AddItemsFromExistingLinkFile(LinkFile linkFile)
+    {
+        if (_viewModel == null || !_viewModel.ListBoxItems.Contains(linkFile))
+            return;
+        var position = _viewModel.ListBoxItems.IndexOf(linkFile);
+        for (var index = 0; index < linkFile.LinkElements.Count; ++index)
+            _viewModel.ListBoxItems.Insert(position + 1 + index, linkFile.LinkElements[index]);
     }
 
     public static void ResetStorageAndItemsInListBox(Document document)
