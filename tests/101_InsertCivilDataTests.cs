@@ -1,12 +1,20 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml;
+using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using InsertCivilData.Common;
+using InsertCivilData.Entities.CivilElements.RoadwayNS;
+using InsertCivilData.Entities.CrossSectionDuplicateRemoverNS;
+using InsertCivilData.Entities.CrossSectionMergerNS;
 using InsertCivilData.Entities.LineFilletMasterNS;
 using InsertCivilData.Entities.MultiCurveNS;
 using InsertCivilData.Entities.XmlCoordinateTransformerNS;
 using InsertCivilData.IoC;
+using InsertCivilData.TestExternalCommandsNS;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -41,6 +49,56 @@ namespace EnvLoader.Tests
             Assert.Equal(radius, arc.Center.DistanceTo(arc.EndPoint), 6);
             Assert.True(lines[0].GetEndPoint(1).IsAlmostEqualTo(arc.StartPoint));
             Assert.True(lines[1].GetEndPoint(0).IsAlmostEqualTo(arc.EndPoint));
+        }
+
+        [Fact]
+        public void SpiralTestCommand_DrawsTwoJoinedSpiralsBetweenTheAxisLines()
+        {
+            var doc = new Document();
+            doc.AddElement(new ModelLine { LineStyle = new GraphicsStyle { Name = "AX-1" }, GeometryCurve = Line.CreateBound(new XYZ(-3000, 0, 0), new XYZ(0, 0, 0)) });
+            doc.AddElement(new ModelLine { LineStyle = new GraphicsStyle { Name = "AX-2" }, GeometryCurve = Line.CreateBound(new XYZ(0, 0, 0), new XYZ(2000, 2000, 0)) });
+            var data = new ExternalCommandData(new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) });
+            string message = string.Empty;
+            // The command reads its units from a file named "Straight" in the working folder.
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(folder, "Straight"), "<LandXML/>");
+            var previous = System.Environment.CurrentDirectory;
+            System.Environment.CurrentDirectory = folder;
+            try
+            {
+                Assert.Equal(Result.Succeeded, new TransactionWithoutArcTestExternalCommand().Execute(data, ref message, new ElementSet()));
+            }
+            finally
+            {
+                System.Environment.CurrentDirectory = previous;
+            }
+
+            var curves = doc.Elements.OfType<DirectShape>().SelectMany(s => s.get_Geometry(new Options())).OfType<Curve>().ToList();
+            // Spiral in and spiral out, no arc: two generic-model shapes, the second starting where the first ends.
+            Assert.Equal(2, curves.Count);
+            Assert.True(curves[0].GetEndPoint(1).IsAlmostEqualTo(curves[1].GetEndPoint(0), 1e-6));
+        }
+
+        [Fact]
+        public void CrossSections_OpenOutlinesOfOneSideAreJoined_AndAnOutlineLyingOnAnotherIsDropped()
+        {
+            RoadwayCrossSection Section(Side side, params XYZ[] points) =>
+                new RoadwayCrossSection(points.Zip(points.Skip(1), (a, b) => (Curve)Line.CreateBound(a, b)).ToList(), side, null);
+            var left = Section(Side.Left, new XYZ(0, 0, 0), new XYZ(0, 5, 0));
+            var leftOn = Section(Side.Left, new XYZ(0, 5, 0), new XYZ(0, 9, 1));
+            var right = Section(Side.Right, new XYZ(0, 9, 1), new XYZ(0, 12, 0));
+
+            var merged = IoCContainer.ResolveMain<ICrossSectionMerger>().Merge(new List<RoadwayCrossSection> { left, leftOn, right });
+
+            Assert.Equal(2, merged.Count);
+            var joined = merged.Single(x => x.Side == Side.Left);
+            Assert.Equal(2, joined.CurveLoop.Count());
+            Assert.Same(right, merged.Single(x => x.Side == Side.Right));
+
+            var part = Section(Side.Left, new XYZ(0, 1, 0), new XYZ(0, 4, 0));
+            var kept = IoCContainer.ResolveMain<ICrossSectionDuplicateRemover>().RemoveDuplicated(new List<RoadwayCrossSection> { joined, part, right });
+            Assert.Equal(2, kept.Count);
+            Assert.DoesNotContain(part, kept);
         }
     }
 }

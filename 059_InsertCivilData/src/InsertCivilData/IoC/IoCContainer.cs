@@ -1,6 +1,8 @@
 using System;
 using InsertCivilData.Entities.ClickerNS;
 using InsertCivilData.Entities.CoordinateTransformerNS;
+using InsertCivilData.Entities.CrossSectionDuplicateRemoverNS;
+using InsertCivilData.Entities.CrossSectionMergerNS;
 using InsertCivilData.Entities.CurrentStateNS;
 using InsertCivilData.Entities.CurveEndsMergerNS;
 using InsertCivilData.Entities.DirectShapeCreatorNS;
@@ -99,6 +101,8 @@ internal class IoCContainer
             .RegisterType<ICurveEndsMerger, CurveEndMerger>()
             .RegisterType<IXmlCoordinateTransformer, XmlCoordinateTransformer>(new ContainerControlledLifetimeManager())
             .RegisterType<IExternalCivilDataView, ExternalCivilDataView>(new ContainerControlledLifetimeManager())
+            .RegisterType<ICrossSectionDuplicateRemover, CrossSectionDuplicateRemover>(new TransientLifetimeManager())
+            .RegisterType<ICrossSectionMerger, CrossSectionMerger>(new TransientLifetimeManager())
             .RegisterType<IXmlNodeValuesExtractor, XmlNodeValuesExtractor>();
     }
 }

@@ -36,7 +36,7 @@ namespace Autodesk.Revit.DB
 
         protected override XYZ PointAt(double parameter)
         {
-            var i = System.Math.Min((int)System.Math.Floor(parameter), _points.Count - 2);
+            var i = System.Math.Max(0, System.Math.Min((int)System.Math.Floor(parameter), _points.Count - 2));
             return _points[i] + (_points[i + 1] - _points[i]) * (parameter - i);
         }
 
