@@ -52,7 +52,7 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void SpiralTestCommand_DrawsTwoJoinedSpiralsBetweenTheAxisLines()
+        public void SpiralTestCommand_DrawsTheTwoSpiralsBetweenTheAxisLines()
         {
             var doc = new Document();
             doc.AddElement(new ModelLine { LineStyle = new GraphicsStyle { Name = "AX-1" }, GeometryCurve = Line.CreateBound(new XYZ(-3000, 0, 0), new XYZ(0, 0, 0)) });
@@ -74,9 +74,12 @@ namespace EnvLoader.Tests
             }
 
             var curves = doc.Elements.OfType<DirectShape>().SelectMany(s => s.get_Geometry(new Options())).OfType<Curve>().ToList();
-            // Spiral in and spiral out, no arc: two generic-model shapes, the second starting where the first ends.
+            // Spiral in leaves the first axis, spiral out reaches the second, and the two meet.
             Assert.Equal(2, curves.Count);
+            Assert.Equal(0, curves[0].GetEndPoint(0).Y, 6);
             Assert.True(curves[0].GetEndPoint(1).IsAlmostEqualTo(curves[1].GetEndPoint(0), 1e-6));
+            var end = curves[1].GetEndPoint(1);
+            Assert.Equal(end.X, end.Y, 6);
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
             if (spiralIn == null || spiralOut == null)
                 return TransitionCreationResult.CreateInvalid();
 
-            (spiralIn, spiralOut) = AlignSpiralSpiral(spiralOut, tFlatLineIn, tFlatLineOut);
+            (spiralIn, spiralOut) = AlignSpiralSpiral(spiralIn, spiralOut, tFlatLineOut);
 
             if (spiralIn == null)
                 return TransitionCreationResult.CreateInvalid();
