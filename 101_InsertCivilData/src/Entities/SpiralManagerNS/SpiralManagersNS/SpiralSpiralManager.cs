@@ -112,9 +112,9 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
             {
                 double? commonRadius = start + (stepNum * deltaStep);
 
-                var rawSpiralIn = GetSpiral(planeInLine, planeOutLine, spiralType, lengthIn, commonRadius.Value, mirror: true);
+                var rawSpiralIn = GetSpiral(planeInLine, planeOutLine, spiralType, lengthIn, commonRadius.Value);
 
-                var spiralIn = rawSpiralIn.Result;
+                var spiralIn = rawSpiralIn.Item1;
 
                 // A radius with no valid spiral breaks the sequence, so no sign change is measured
                 // across the gap.
@@ -124,9 +124,9 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
                 // The exit spiral is built like the entry one but from the reversed lines, so its
                 // end tangent points backward and is negated before comparing.
                 var rawSpiralOut = GetSpiral(planeOutLine.CreateReversed() as Line,
-                    planeInLine.CreateReversed() as Line, spiralType, lengthOut, commonRadius.Value, mirror: true);
+                    planeInLine.CreateReversed() as Line, spiralType, lengthOut, commonRadius.Value);
 
-                var spiralOut = rawSpiralOut.Result;
+                var spiralOut = rawSpiralOut.Item1;
 
                 if (spiralOut == null)
                     prevOutRadiusAngle = null;

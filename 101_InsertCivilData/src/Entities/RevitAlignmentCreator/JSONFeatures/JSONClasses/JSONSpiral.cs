@@ -79,7 +79,7 @@ namespace InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasse
             var rTreeXYZComparer = IoCContainer.ResolveMain<IRTreeXYZComparer>();
             // Points closer than 0.0032808398950131233 feet, which is 1 mm, are merged so that no
             // piece is too short for Line.CreateBound.
-            var xyzList = rTreeXYZComparer.InitialiseAndDistinct(list, 0.0032808398950131233, stopInitialisation: false);
+            var xyzList = rTreeXYZComparer.InitialiseAndDistinct(list, 0.0032808398950131233, isFlat: false);
             var linesList = new List<Line>();
 
             for (int i = 0; i < xyzList.Count - 1; i++)
