@@ -12,10 +12,6 @@ using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
 using AlignmentCreator.Common.Modes.EditMode.Management;
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
-using trr = TriangulationResult.TriangleResult;
-using pts = TriangulationResult.Point;
-using vs = TriangulationResult.Vector;
-using edt = TriangulationResult.EdgeDictionary;
 using AlignmentCreator.Extensions;
 
 internal sealed partial class CurveSettingsViewModel3 : INotifyPropertyChanged

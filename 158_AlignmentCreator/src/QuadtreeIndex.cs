@@ -67,14 +67,14 @@ internal sealed partial class QuadtreeIndex
     /// Walks the whole tree to gather node and element totals, the deepest level reached, and a
     /// histogram of elements per node.
     /// </summary>
-    public ConstrainedDelaunayTriangulation.QuadtreeDebugInfo GetDebugInfo()
+    public DelaunayMesher.QuadtreeDebugInfo GetDebugInfo()
     {
         int totalNodes = 0;
         int totalElements = 0;
         int maxDepthReached = 0;
         var histogram = new Dictionary<int, int>();
         _root.CollectDebugInfo(ref totalNodes, ref totalElements, ref maxDepthReached, histogram);
-        return new ConstrainedDelaunayTriangulation.QuadtreeDebugInfo
+        return new DelaunayMesher.QuadtreeDebugInfo
         {
             TotalNodes = totalNodes,
             TotalElements = totalElements,

@@ -119,7 +119,7 @@ namespace AlignmentCreator.Commands
                     var hasXS = crosssections.Any(x => x.IsEnabled);
                     if (hasXS)
                     {
-                        GeometryConverter.TopographyCreator(document, alignment);
+                        ToposolidBuilder.CreateToposolid(document, alignment);
                     }
                 }
             }

@@ -6,6 +6,7 @@ using AlignmentCreator.Common.Modes.Core;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.AlignToEdge.Data;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
 using AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer;
+using InternalAlignmentDrawer = AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer;
 using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
 using AlignmentCreator.Extensions;

@@ -1,0 +1,7 @@
+/// <summary>
+/// How AlignmentSolidBuilder cuts the solid along the alignment: by its side faces.
+/// </summary>
+internal enum CutType
+{
+    SideFaceCut
+}

@@ -1,0 +1,10 @@
+// Stand-in for the host (Revit API): a server of the temporary graphics service, told when an in-canvas control is clicked.
+using Autodesk.Revit.DB.ExternalService;
+
+namespace Autodesk.Revit.DB
+{
+    public interface ITemporaryGraphicsHandler : IExternalServer
+    {
+        void OnClick(TemporaryGraphicsCommandData data);
+    }
+}
