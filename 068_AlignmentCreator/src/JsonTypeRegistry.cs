@@ -1,3 +1,4 @@
+using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using System;
 using System.Collections.Generic;
 

@@ -11,6 +11,10 @@ internal static class RevitGlobals
     public static Document ActiveDocument;
     public static Units ProjectUnits;
     public static clOldConnector Connector;
+    /// <summary>
+    /// The windows read the unit connector under this name.
+    /// </summary>
+    public static clOldConnector UnitConverter => Connector;
     public static FillPatternElement FillPattern;
 
     /// <summary>

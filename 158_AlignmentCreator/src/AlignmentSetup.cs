@@ -7,6 +7,10 @@ using AlignmentCreator.Others;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+using AlignmentCreator.Common.UIController;
+using AlignmentCreator.Common.States.DrawerStates;
+using AlignmentCreator.Common.States.AlignmentStates;
+using AlignmentCreator.Common.Handers;
 
 internal static class AlignmentSetup
 {

@@ -8,6 +8,8 @@ using AlignmentCreator.Geometry;
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.AlignToEdge.Data;
+using AlignmentCreator.MVVM.Views.UserControls.Windows;
+using AlignmentCreator.Geometry.Curves;
 
 internal static class CrossProfileFactory
 {

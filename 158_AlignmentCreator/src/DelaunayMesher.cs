@@ -1,4 +1,5 @@
 using HomogeneousPoint = Point2; // 068's Point2 (X, Y, weight, break flag), the same point
+using Edge2 = OrderedIndexPair; // 068's OrderedIndexPair (an undirected pair of point indices), the same edge
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -227,10 +228,10 @@ internal sealed partial class DelaunayMesher
 	{
 		// Sight is tested from the edge midpoint. A segment ending on another constraint edge
 		// counts as blocked, unless that edge is the same one.
-		HomogeneousPoint midpoint = HomogeneousPoint.Midpoint(this.points[edge.bbk], this.points[edge.bbl]);
+		HomogeneousPoint midpoint = HomogeneousPoint.Midpoint(this.points[edge.First], this.points[edge.Second]);
 		foreach (Edge2 other in constrainList)
 		{
-			if (!other.Equals(edge) && SegmentGeometry.TryIntersect(midpoint, p, this.points[other.bbk], this.points[other.bbl], out var _))
+			if (!other.Equals(edge) && SegmentGeometry.TryIntersect(midpoint, p, this.points[other.First], this.points[other.Second], out var _))
 			{
 				return false;
 			}
@@ -246,7 +247,7 @@ internal sealed partial class DelaunayMesher
 	{
 		// The circle is built on the edge as its diameter. A point inside it encroaches the edge,
 		// and the edge is split before any circumcenter near it is inserted.
-		edge.bbm(out int start, out int end);
+		var (start, end) = (edge.First, edge.Second);
 		Circumcircle circle = new Circumcircle(this.points[start], this.points[end]);
 		// Every mesh point is tested, including the super-triangle vertices. This is O(points) for
 		// each edge.
@@ -301,7 +302,7 @@ internal sealed partial class DelaunayMesher
 			if (edgeQueue.Count > 0)
 			{
 				Edge2 edge = edgeQueue.Dequeue();
-				edge.bbm(out var start, out var end);
+				var (start, end) = (edge.First, edge.Second);
 				HomogeneousPoint startPoint = this.points[start];
 				HomogeneousPoint endPoint = this.points[end];
 				Circumcircle circle = new Circumcircle(startPoint, endPoint);
@@ -365,7 +366,7 @@ internal sealed partial class DelaunayMesher
 				// touchedTriangles if it still needs work.
 				foreach (Edge2 edge in constrainedEdges)
 				{
-					Circumcircle circle = new Circumcircle(this.points[edge.bbk], this.points[edge.bbl]);
+					Circumcircle circle = new Circumcircle(this.points[edge.First], this.points[edge.Second]);
 					if (circle.ry(center.X, center.Y) && this.IsVisibleFrom(constrainedEdges, edge, center))
 					{
 						edgeQueue.Enqueue(edge);
@@ -987,22 +988,22 @@ internal sealed partial class DelaunayMesher
 	public void InsertConstraintEdge(Edge2 edge)
 	{
 		// A zero-length edge, where both ends map to the same point, is ignored.
-		if (edge.bbk == edge.bbl)
+		if (edge.First == edge.Second)
 		{
 			return;
 		}
-		GridIndex location = FindEdgeBetween(edge.bbk, edge.bbl);
+		GridIndex location = FindEdgeBetween(edge.First, edge.Second);
 		// The edge already exists as a side, so only its flags are set.
 		if (location.Column != -1)
 		{
 			MarkConstrained(location.Row, location.Column);
 			return;
 		}
-		HomogeneousPoint start = this.points[edge.bbk];
-		HomogeneousPoint end = this.points[edge.bbl];
+		HomogeneousPoint start = this.points[edge.First];
+		HomogeneousPoint end = this.points[edge.Second];
 		HashSet<int> visited = new HashSet<int>();
 		Queue<int> queue = new Queue<int>();
-		int firstTriangle = FindOppositeTriangle(location.Row, edge.bbk, edge.bbl);
+		int firstTriangle = FindOppositeTriangle(location.Row, edge.First, edge.Second);
 		queue.Enqueue(firstTriangle);
 		visited.Add(firstTriangle);
 		while (queue.Count > 0)
@@ -1034,8 +1035,8 @@ internal sealed partial class DelaunayMesher
 						}
 						this.pointIndex.AddPoint(intersectionP.X, intersectionP.Y);
 						int inserted = this.InsertPointAt(intersectionP, located, edgeIndex);
-						this.InsertConstraintEdge(new Edge2(edge.bbk, inserted));
-						this.InsertConstraintEdge(new Edge2(inserted, edge.bbl));
+						this.InsertConstraintEdge(new Edge2(edge.First, inserted));
+						this.InsertConstraintEdge(new Edge2(inserted, edge.Second));
 						return;
 					}
 					this.FlipEdge(triIndex, i);
@@ -1051,7 +1052,7 @@ internal sealed partial class DelaunayMesher
 				}
 			}
 			// The search stops once it reaches a triangle that holds the end vertex.
-			if (triangle.IndexOfVertex(edge.bbl) != -1)
+			if (triangle.IndexOfVertex(edge.Second) != -1)
 			{
 				return;
 			}

@@ -1,3 +1,4 @@
+using Shape = PolylineBuilder; // 068's PolylineBuilder (outline, holes, breaklines, markers), the same shape
 using System;
 using System.Collections.Generic;
 

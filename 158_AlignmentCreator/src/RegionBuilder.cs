@@ -1,4 +1,6 @@
 using HomogeneousPoint = Point2; // 068's Point2 (X, Y, weight, break flag), the same point
+using EdgeSegment = EdgeRecord; // 068's EdgeRecord (start, end, kind), the same segment
+using Shape = PolylineBuilder; // 068's PolylineBuilder (outline, holes, breaklines, markers), the same shape
 using System;
 using System.Collections.Generic;
 
@@ -28,14 +30,14 @@ internal sealed class RegionBuilder
         for (int position = segmentsList.Count - 1; position >= 0; position--)
         {
             EdgeSegment segment = segmentsList[position];
-            segment.bbq(out HomogeneousPoint start, out HomogeneousPoint end);
+            segment.Deconstruct(out HomogeneousPoint start, out HomogeneousPoint end);
             // The midpoint classifies the whole piece, which holds because crossings were already
             // split out.
             HomogeneousPoint middle = HomogeneousPoint.Midpoint(start, end);
             middle.Deconstruct(out double x, out double y);
             bool remove = false;
             // Hole edges survive only if they lie inside some outer contour.
-            if (segment.bbp == EdgeKind.Hole)
+            if (segment.kind == EdgeKind.Hole)
             {
                 remove = true;
                 foreach (ValueTuple<Contour, Contour[]> region in this.regions)
@@ -48,7 +50,7 @@ internal sealed class RegionBuilder
                     }
                 }
             }
-            else if (segment.bbp == EdgeKind.Breakline)
+            else if (segment.kind == EdgeKind.Breakline)
             {
                 bool insideOuter = false;
                 bool insideHole = false;
@@ -110,27 +112,27 @@ internal sealed class RegionBuilder
     /// </summary>
     private Bounds2D AddShape(List<EdgeSegment> segments, int index, Shape shape, double tolerance)
     {
-        Contour outer = new Contour(index, shape.egj());
+        Contour outer = new Contour(index, shape.GetSourcePoints());
         List<Contour> holes = new List<Contour>();
-        if (shape.ebs != null)
+        if (shape.GetPolylines() != null)
         {
-            this.AddHoles(holes, outer, shape.ebs, tolerance);
+            this.AddHoles(holes, outer, shape.GetPolylines(), tolerance);
         }
         this.AddPolygon(segments, outer.Vertices, EdgeKind.Boundary, tolerance);
         foreach (Contour hole in holes)
         {
             this.AddPolygon(segments, hole.Vertices, EdgeKind.Hole, tolerance);
         }
-        if (shape.ebu != null)
+        if (shape.GetEdges() != null)
         {
-            foreach (ValueTuple<HomogeneousPoint, HomogeneousPoint> line in shape.ebu)
+            foreach (ValueTuple<HomogeneousPoint, HomogeneousPoint> line in shape.GetEdges())
             {
                 this.AddSegment(segments, line.Item1, line.Item2, EdgeKind.Breakline, tolerance);
             }
         }
-        if (shape.ebt != null)
+        if (shape.GetBreakPoints() != null)
         {
-            foreach (HomogeneousPoint point in shape.ebt)
+            foreach (HomogeneousPoint point in shape.GetBreakPoints())
             {
                 // Markers outside the outline or inside a hole are ignored and never recorded.
                 if (!Contour.IsClearOf(outer, holes, point.X, point.Y, tolerance))
@@ -143,16 +145,16 @@ internal sealed class RegionBuilder
                     EdgeSegment segment = segments[position];
                     // A marker already at a segment end needs no split; searching stops at the
                     // first match.
-                    if (segment.bbq(point, tolerance))
+                    if (segment.HasEndpoint(point, tolerance))
                     {
                         break;
                     }
                     // Only the first segment the marker lies on is split; splitting in place would
                     // keep the scan consistent but it stops after one.
-                    if (segment.bbr(point, tolerance))
+                    if (segment.ContainsInterior(point, tolerance))
                     {
                         segments.RemoveAt(position);
-                        (EdgeSegment firstPart, EdgeSegment secondPart) = segment.bbq(point);
+                        (EdgeSegment firstPart, EdgeSegment secondPart) = segment.SplitAt(point);
                         segments.Add(firstPart);
                         segments.Add(secondPart);
                         break;
@@ -176,34 +178,34 @@ internal sealed class RegionBuilder
         while (stack.Count > 0)
         {
             EdgeSegment popped = stack.Pop();
-            popped.bbq(out HomogeneousPoint poppedStart, out HomogeneousPoint poppedEnd);
+            popped.Deconstruct(out HomogeneousPoint poppedStart, out HomogeneousPoint poppedEnd);
             bool split = false;
             for (int position = segments.Count - 1; position >= 0; position--)
             {
                 EdgeSegment item = segments[position];
-                item.bbq(out HomogeneousPoint itemStart, out HomogeneousPoint itemEnd);
+                item.Deconstruct(out HomogeneousPoint itemStart, out HomogeneousPoint itemEnd);
                 // Shared endpoints are not crossings; skipping them keeps adjacent edges from
                 // looping.
-                if (item.bbq(poppedStart, tolerance) || item.bbq(poppedEnd, tolerance))
+                if (item.HasEndpoint(poppedStart, tolerance) || item.HasEndpoint(poppedEnd, tolerance))
                 {
                     continue;
                 }
-                if (item.bbr(poppedStart, tolerance))
+                if (item.ContainsInterior(poppedStart, tolerance))
                 {
                     // The popped edge is pushed back unchanged to be tested again against the new
                     // pieces.
                     segments.RemoveAt(position);
-                    (EdgeSegment firstPart, EdgeSegment secondPart) = item.bbq(poppedStart);
+                    (EdgeSegment firstPart, EdgeSegment secondPart) = item.SplitAt(poppedStart);
                     stack.Push(firstPart);
                     stack.Push(secondPart);
                     stack.Push(popped);
                     split = true;
                     break;
                 }
-                if (item.bbr(poppedEnd, tolerance))
+                if (item.ContainsInterior(poppedEnd, tolerance))
                 {
                     segments.RemoveAt(position);
-                    (EdgeSegment firstPart, EdgeSegment secondPart) = item.bbq(poppedEnd);
+                    (EdgeSegment firstPart, EdgeSegment secondPart) = item.SplitAt(poppedEnd);
                     stack.Push(firstPart);
                     stack.Push(secondPart);
                     stack.Push(popped);
@@ -212,20 +214,20 @@ internal sealed class RegionBuilder
                 }
                 // An existing segment's end lying on the new edge splits the new edge, and the
                 // existing one is re-queued.
-                if (popped.bbr(itemStart, tolerance))
+                if (popped.ContainsInterior(itemStart, tolerance))
                 {
                     segments.RemoveAt(position);
-                    (EdgeSegment firstPart, EdgeSegment secondPart) = popped.bbq(itemStart);
+                    (EdgeSegment firstPart, EdgeSegment secondPart) = popped.SplitAt(itemStart);
                     stack.Push(firstPart);
                     stack.Push(secondPart);
                     stack.Push(item);
                     split = true;
                     break;
                 }
-                if (popped.bbr(itemEnd, tolerance))
+                if (popped.ContainsInterior(itemEnd, tolerance))
                 {
                     segments.RemoveAt(position);
-                    (EdgeSegment firstPart, EdgeSegment secondPart) = popped.bbq(itemEnd);
+                    (EdgeSegment firstPart, EdgeSegment secondPart) = popped.SplitAt(itemEnd);
                     stack.Push(firstPart);
                     stack.Push(secondPart);
                     stack.Push(item);
@@ -236,8 +238,8 @@ internal sealed class RegionBuilder
                 if (SegmentGeometry.TryIntersect(poppedStart, poppedEnd, itemStart, itemEnd, out HomogeneousPoint crossing))
                 {
                     segments.RemoveAt(position);
-                    (EdgeSegment poppedFirst, EdgeSegment poppedSecond) = popped.bbq(crossing);
-                    (EdgeSegment itemFirst, EdgeSegment itemSecond) = item.bbq(crossing);
+                    (EdgeSegment poppedFirst, EdgeSegment poppedSecond) = popped.SplitAt(crossing);
+                    (EdgeSegment itemFirst, EdgeSegment itemSecond) = item.SplitAt(crossing);
                     stack.Push(poppedFirst);
                     stack.Push(poppedSecond);
                     stack.Push(itemFirst);

@@ -1,3 +1,4 @@
+using Shape = PolylineBuilder; // 068's PolylineBuilder (outline, holes, breaklines, markers), the same shape
 using HomogeneousPoint = Point2; // 068's Point2 (X, Y, weight, break flag), the same point
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;

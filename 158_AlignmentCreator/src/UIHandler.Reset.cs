@@ -1,3 +1,4 @@
+using JSONFeatures = InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures; // 101's JSON alignment classes
 using AlignmentCreator.Common.AlignmentCreation;
 using JetBrains.Annotations;
 using Autodesk.Revit.DB;

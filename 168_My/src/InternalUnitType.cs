@@ -19,6 +19,11 @@ public enum InternalUnitType : int
 	UT_Undefined = Undefined,
 	LENGTH_FEET = Length,
 	DecimalFeet = Length,
+	/// <summary>
+	/// The names under which the alignment creator (068_AlignmentCreator) reads Length.
+	/// </summary>
+	Feet = Length,
+	Meters = Length,
 	Angle = 1,
 	Slope = 2,
 	Area = 3,

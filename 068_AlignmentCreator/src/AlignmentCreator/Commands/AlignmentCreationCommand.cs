@@ -8,6 +8,7 @@ using Autodesk.Revit.UI;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Common.AlignmentCreation;
 using Autodesk.Revit.UI.Selection;
+using AlignmentCreator.Common.UIController;
 
 namespace AlignmentCreator.Commands
 {

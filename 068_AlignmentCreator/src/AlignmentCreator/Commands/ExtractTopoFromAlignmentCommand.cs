@@ -7,6 +7,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Common.AlignmentCreation;
+using AlignmentCreator.Storages;
 
 namespace AlignmentCreator.Commands
 {

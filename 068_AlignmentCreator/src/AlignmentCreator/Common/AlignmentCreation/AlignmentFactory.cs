@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB;
+using AlignmentCreator.Common.States.AlignmentStates;
 
 namespace AlignmentCreator.Common.AlignmentCreation
 {

@@ -10,6 +10,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using AlignmentCreator.Common.Modes.SelectionMode;
+using AlignmentCreator.Common.Modes.EditMode.Management;
+using AlignmentCreator.Common.Modes.CrossSectionsMode.Management;
 
 namespace AlignmentCreator.Common.UIController
 {

@@ -11,6 +11,8 @@ using Border = System.Windows.Controls.Border;
 using ProfileType = AlignmentCreator.Common.Data.Enums.ProfileType;
 using ToolCurveType = AlignmentCreator.Common.Data.Enums.ToolCurveType;
 using AlignmentCreator.MVVM.Views.UserControls.Panels.DrawingModeNS;
+using AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelection;
+using AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS;
 
 namespace AlignmentCreator.MVVM.ViewModels
 {

@@ -6,6 +6,7 @@ using Autodesk.Revit.DB;
 using AlignmentCreator.Common.Data.Entities;
 using AlignmentCreator.Common.Data.Entities.CurveSettingsData;
 using AlignmentCreator.MVVM.Views.UserControls.Windows;
+using AlignmentCreator.Common.Data.Enums;
 
 namespace AlignmentCreator.MVVM.ViewModels.CurveSettings
 {

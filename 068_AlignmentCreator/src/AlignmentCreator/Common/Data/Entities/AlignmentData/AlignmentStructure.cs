@@ -15,6 +15,7 @@ using CurveDrawerNS.Entities.PreviewNS.SequencesManagerNS.Entities.Data;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using VertexPoint = AlignmentCreator.Common.Modes.EditMode.Data.Profile.VertexPoint;
 using TrajectoryCurve = AlignmentCreator.Common.Modes.EditMode.Data.Trajectory.TrajectoryCurve;
+using AlignmentCreator.Common.Data.Enums;
 
 namespace AlignmentCreator.Common.Data.Entities.AlignmentData
 {

@@ -3,6 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using AlignmentCreator.Common.States;
+using AlignmentCreator.Common.States.DrawerStates;
+using AlignmentCreator.Common.States.AlignmentStates;
 
 namespace AlignmentCreator.MVVM.Views.UserControls.Controls
 {

@@ -4,6 +4,7 @@ using AlignmentCreator.Others;
 using Autodesk.Revit.DB;
 using System.Windows;
 using System.Windows.Controls;
+using AlignmentCreator.Common.UIController;
 
 namespace AlignmentCreator.MVVM.Views.UserControls.Panels;
 /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes.DrapeMode.Management;
 using AlignmentCreator.Others;

@@ -7,6 +7,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Others;
+using AlignmentCreator.Common.UIController;
+using AlignmentCreator.Common.States.AlignmentStates;
+using AlignmentCreator.Common.Modes.DrawingMode.Management;
+using AlignmentCreator.Common.Handers;
 
 namespace AlignmentCreator.MVVM.Views.UserControls.Windows
 {

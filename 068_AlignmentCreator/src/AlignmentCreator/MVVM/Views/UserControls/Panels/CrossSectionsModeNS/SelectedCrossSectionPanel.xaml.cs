@@ -1,3 +1,4 @@
+using System;
 using AlignmentCreator.Common.AlignmentCreation;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Management;
