@@ -1,3 +1,5 @@
+namespace ExportLandXmlIoC; // the export's own helper: other parts hold global classes of the same name
+
 using System.Linq;
 using Autodesk.Revit.DB;
 

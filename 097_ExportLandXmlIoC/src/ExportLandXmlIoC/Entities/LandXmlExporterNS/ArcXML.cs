@@ -25,14 +25,14 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
         public ArcXML(JSONCircle jsonCircle)
         {
             // Rotation is taken from the JSON flag, not derived from the arc geometry.
-            Rotation = jsonCircle.clockwise ? Rotation.Clockwise : Rotation.Anticlockwise;
+            Rotation = jsonCircle.clockwise ? Rotation.cw : Rotation.ccw;
             var mountedArc = jsonCircle.GetCurve() as Arc;
             Center = mountedArc.Center.ToXmlPoint();
             Start = mountedArc.GetEndPoint(0).ToXmlPoint();
             End = mountedArc.GetEndPoint(1).ToXmlPoint();
             // Initial PI estimate; AlignmentXML overwrites it from neighbouring tangents when they
             // intersect.
-            PI = new PlaceholderHelper().GetPointIntersection(mountedArc)?.ToXmlPoint();
+            PI = new CurveIntersectionFinder().FindCurveIntersection(mountedArc)?.ToXmlPoint();
             
         }
 

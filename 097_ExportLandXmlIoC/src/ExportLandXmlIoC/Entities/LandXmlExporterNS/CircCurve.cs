@@ -54,7 +54,7 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
         {
             // Attributes must be written before the text content, because XmlWriter cannot add
             // attributes after content has been written.
-            new PropertyCache().IXmlExportableserializereflectpropriedades(this, writer);
+            new XmlAttributeWriter().WriteAttributes(this, writer);
             var textValue = GetTextValueForXML();
             writer.WriteString(textValue);
         }

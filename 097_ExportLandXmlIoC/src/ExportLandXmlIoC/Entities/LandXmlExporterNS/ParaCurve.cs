@@ -45,7 +45,7 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
         /// </summary>
         public void WriteXml(XmlWriter writer)
         {
-            new PropertyCache().IXmlExportableserializereflectpropriedades(this, writer);
+            new XmlAttributeWriter().WriteAttributes(this, writer);
             var textValue = GetTextValueForXML();
             writer.WriteString(textValue);
         }

@@ -45,7 +45,7 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
             this.End = crv.GetEndPoint(1).ToXmlPoint();
             this.Rotation = CalculateRotation(crv);
             // PI is left null when no intersection point is returned.
-            XYZ tempPI = new PlaceholderHelper().GetIntersection(crv);
+            XYZ tempPI = new CurveIntersectionFinder().FindCurveIntersection(crv);
             this.PI = tempPI?.ToXmlPoint();
         }
         

@@ -51,11 +51,11 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS {
 		
 
 		/// <summary>
-		/// The start element and its attributes are written by PropertyCache, and only the text is
+		/// The attributes are written by XmlAttributeWriter, and only the text is
 		/// written here.
 		/// </summary>
 		public void WriteXml( XmlWriter writer ) {
-			new PropertyCache().WriteStartElement( this, writer );
+			new XmlAttributeWriter().WriteAttributes( this, writer );
 			var text = GetTextValueForXML();
 			writer.WriteString( text );
 		}
