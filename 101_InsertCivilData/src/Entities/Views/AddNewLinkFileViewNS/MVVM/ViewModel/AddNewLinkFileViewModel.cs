@@ -283,7 +283,7 @@ internal class AddNewLinkFileViewModel : INotifyPropertyChanged
             CloseWindowEvent?.Invoke();
             return;
         }
-        if (restartResult.ViewItem is not LinkFile linkFile)
+        if (restartResult.viewItem is not LinkFile linkFile)
         {
             return;
         }
