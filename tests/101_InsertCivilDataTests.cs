@@ -5,6 +5,8 @@ using Autodesk.Revit.DB;
 using InsertCivilData.Common;
 using InsertCivilData.Entities.LineFilletMasterNS;
 using InsertCivilData.Entities.MultiCurveNS;
+using InsertCivilData.Entities.SpiralManagerNS;
+using InsertCivilData.TransitionCreationFactoryNS;
 using InsertCivilData.Entities.XmlCoordinateTransformerNS;
 using InsertCivilData.IoC;
 using Xunit;
@@ -41,6 +43,25 @@ namespace EnvLoader.Tests
             Assert.Equal(radius, arc.Center.DistanceTo(arc.EndPoint), 6);
             Assert.True(lines[0].GetEndPoint(1).IsAlmostEqualTo(arc.StartPoint));
             Assert.True(lines[1].GetEndPoint(0).IsAlmostEqualTo(arc.EndPoint));
+        }
+
+        [Fact]
+        public void SpiralManager_BuildsTheKindItsSpiTypeNames_FromTheNodesStart_AndNoneForAnUnknownKind()
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml("<LandXML><generalunits><length unit=\"foot\"/></generalunits>"
+                + "<Spiral spiType=\"clothoid\" length=\"60\" radiusStart=\"INF\" radiusEnd=\"300\" rot=\"ccw\"><Start>0 0</Start><End>0 60</End></Spiral>"
+                + "<Spiral spiType=\"unknown\" length=\"60\" radiusStart=\"INF\" radiusEnd=\"300\"><Start>0 0</Start><End>0 60</End></Spiral></LandXML>");
+            IoCContainer.ResolveMain<IXmlCoordinateTransformer>().Init(new Document(), CoordinateSystem.ProjectInternal, xml);
+            var spirals = xml.DocumentElement.GetElementsByTagName("Spiral");
+            var manager = IoCContainer.ResolveMain<ISpiralManager>();
+
+            // LandXML gives northing then easting, so the spiral runs from the origin along X.
+            var spiral = Assert.IsType<SpiralCurve>(manager.GetCivilCurve(spirals[0]));
+            Assert.Equal(SpiralType.Clothoid, spiral.SpiralType);
+            Assert.True(spiral.Start.IsAlmostEqualTo(XYZ.Zero));
+            Assert.True((spiral.End - spiral.Start).Normalize().IsAlmostEqualTo(XYZ.BasisX));
+            Assert.Null(manager.GetCivilCurve(spirals[1]));
         }
     }
 }
