@@ -112,7 +112,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
             {
                 double? commonRadius = start + (stepNum * deltaStep);
 
-                var rawSpiralIn = GetSpiral(planeInLine, planeOutLine, spiralType, lengthIn, commonRadius.Value);
+                var rawSpiralIn = GetSpiral(planeInLine, planeOutLine, spiralType, lengthIn, commonRadius.Value, check: true);
 
                 var spiralIn = rawSpiralIn.Item1;
 
@@ -124,7 +124,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
                 // The exit spiral is built like the entry one but from the reversed lines, so its
                 // end tangent points backward and is negated before comparing.
                 var rawSpiralOut = GetSpiral(planeOutLine.CreateReversed() as Line,
-                    planeInLine.CreateReversed() as Line, spiralType, lengthOut, commonRadius.Value);
+                    planeInLine.CreateReversed() as Line, spiralType, lengthOut, commonRadius.Value, check: true);
 
                 var spiralOut = rawSpiralOut.Item1;
 
