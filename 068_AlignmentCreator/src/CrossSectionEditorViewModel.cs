@@ -15,6 +15,8 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
     /// Event to be called when property changed
     /// </summary>
     public event PropertyChangedEventHandler PropertyChanged;
+    /// <summary>Raises PropertyChanged for the named property.</summary>
+    private void NotifyPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
     private Document _doc;
     private CrossSectionsMode _mode;

@@ -17,6 +17,8 @@ internal sealed partial class CurveSettingsViewModel2 : INotifyPropertyChanged
     #region Parameters
 
     public event PropertyChangedEventHandler? PropertyChanged;
+    /// <summary>Raises PropertyChanged for the named property.</summary>
+    private void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
     private Document _document;
     private EditMode _editMode;

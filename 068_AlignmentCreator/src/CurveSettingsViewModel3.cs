@@ -21,6 +21,8 @@ internal sealed partial class CurveSettingsViewModel3 : INotifyPropertyChanged
 
     private CurveSettings _curveSettings;
     public event PropertyChangedEventHandler? PropertyChanged;
+    /// <summary>Raises PropertyChanged for the named property.</summary>
+    private void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
     public bool ShowElevations = true;
     private bool _assocTypeChanged = true;

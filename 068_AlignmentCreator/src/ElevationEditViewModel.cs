@@ -106,6 +106,8 @@ internal sealed partial class ElevationEditViewModel : INotifyPropertyChanged
     #endregion
     #region PropertyChanged
     public event PropertyChangedEventHandler PropertyChanged;
+    /// <summary>Raises PropertyChanged for the named property.</summary>
+    private void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     #endregion
 
     private Document _doc;

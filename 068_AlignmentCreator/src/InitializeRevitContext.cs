@@ -498,6 +498,8 @@ internal sealed partial class MultiVertexViewModel : System.ComponentModel.INoti
     }
 
     public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+    /// <summary>Raises PropertyChanged for the named property.</summary>
+    private void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
 
     public System.Collections.ObjectModel.ObservableCollection<AlignmentCreator.MVVM.ViewModels.EditModeViewModels
         .ElevationBase> ElevationBases

@@ -7,6 +7,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+namespace AlignmentCreator; // the tool's own geometry helpers: their mesh conversions (ToXYZ, ToVector3d, ToIndex3i, ToDMesh3) would make the global MeshGeometryExtensions' calls ambiguous
 
 internal static class GeometryHelpers2
 {

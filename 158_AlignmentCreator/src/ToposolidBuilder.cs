@@ -172,7 +172,7 @@ static class ToposolidBuilder
                     // A throwaway surface built from the raw points is regenerated and read back
                     // as a mesh so its exact vertices can be used; it is deleted right after.
                     Mesh trPmFace = tempTopoForGeometryCopy?.get_Geometry(new Options() { IncludeNonVisibleObjects = true, ComputeReferences = true })?.FirstOrDefault(y => y is Mesh) as Mesh;
-                    if (trPmFace != null) tempMeshOfRsGeometry = GeometryHelpers2.ToDMesh3(trPmFace);
+                    if (trPmFace != null) tempMeshOfRsGeometry = AlignmentCreator.GeometryHelpers2.ToDMesh3(trPmFace);
 
                     doc.Delete(tempTopoForGeometryCopy.Id);
                 }

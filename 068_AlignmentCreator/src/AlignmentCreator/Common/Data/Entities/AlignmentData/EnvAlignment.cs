@@ -1,3 +1,4 @@
+using PointCloudAnalyzer.Extensions;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer;

@@ -1,3 +1,4 @@
+using PointCloudAnalyzer.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
