@@ -253,7 +253,7 @@ internal sealed partial class DelaunayMesher
 		// each edge.
 		foreach (HomogeneousPoint point in pList)
 		{
-			if (circle.ry(point.X, point.Y))
+			if (circle.ContainsPoint(point.X, point.Y))
 			{
 				return true;
 			}
@@ -309,11 +309,11 @@ internal sealed partial class DelaunayMesher
 				// Four times rx is compared with the squared minimum length. Edges already below
 				// the length of an equilateral triangle of area maxArea are not split again. This
 				// bounds the refinement near small angles.
-				if (circle.rx * 4.0 < minLengthSquared)
+				if (circle.radiusSquared * 4.0 < minLengthSquared)
 				{
 					continue;
 				}
-				HomogeneousPoint midpoint = new HomogeneousPoint(circle.rv, circle.rw, 1.0, false);
+				HomogeneousPoint midpoint = new HomogeneousPoint(circle.centerX, circle.centerY, 1.0, false);
 				// The edge must still exist in the mesh as a side. If it is missing, the topology
 				// is inconsistent, so the state is dumped and an exception is thrown.
 				GridIndex location = this.FindEdgeBetween(start, end);
@@ -359,7 +359,7 @@ internal sealed partial class DelaunayMesher
 				{
 					continue;
 				}
-				HomogeneousPoint center = new HomogeneousPoint(triangle.Mesh.rv, triangle.Mesh.rw, 1.0, false);
+				HomogeneousPoint center = new HomogeneousPoint(triangle.Mesh.centerX, triangle.Mesh.centerY, 1.0, false);
 				bool encroaches = false;
 				// If the circumcenter encroaches a visible constraint edge, the edge is split
 				// instead and the circumcenter is dropped. The triangle comes back through
@@ -367,7 +367,7 @@ internal sealed partial class DelaunayMesher
 				foreach (Edge2 edge in constrainedEdges)
 				{
 					Circumcircle circle = new Circumcircle(this.points[edge.First], this.points[edge.Second]);
-					if (circle.ry(center.X, center.Y) && this.IsVisibleFrom(constrainedEdges, edge, center))
+					if (circle.ContainsPoint(center.X, center.Y) && this.IsVisibleFrom(constrainedEdges, edge, center))
 					{
 						edgeQueue.Enqueue(edge);
 						encroaches = true;
@@ -423,7 +423,7 @@ internal sealed partial class DelaunayMesher
 		// Besides the area limit, a triangle is refined when rx divided by its shortest squared
 		// side exceeds 2. For example, rx 8 against a shortest squared side 3 gives 2.67, so the
 		// triangle is refined.
-		return tri.Mesh.rx / shortest > 2.0;
+		return tri.Mesh.radiusSquared / shortest > 2.0;
 	}
 	/// <summary>
 	/// 寻找包含点p的三角形，插入点p并局部重划分
@@ -742,7 +742,7 @@ internal sealed partial class DelaunayMesher
 		int oppInd = opposite.IndexOfEdge(v0, v2);
 		int v3 = opposite.VertexIndices[TriangleTopology.PrevIndex[oppInd]];
 		HomogeneousPoint p = this.points[v3];
-		if (triangle.Mesh.ry(p.X, p.Y))
+		if (triangle.Mesh.ContainsPoint(p.X, p.Y))
 		{
 			// A point inside the circle still needs a convex quad before flipping. Otherwise the
 			// flip would give overlapping triangles.
@@ -771,7 +771,7 @@ internal sealed partial class DelaunayMesher
 				// The triangle is accepted when both of its sides at d1 have the target on their
 				// non-positive side, that is, the direction to d2 lies within its corner at d1.
 				bool touchesStart = start == d1 || end == d1;
-				if (touchesStart && this.predicates.rt(this.points[start], this.points[end], target, false) <= 0.0)
+				if (touchesStart && this.predicates.Orient2DFiltered(this.points[start], this.points[end], target, false) <= 0.0)
 				{
 					count++;
 				}
@@ -823,7 +823,7 @@ internal sealed partial class DelaunayMesher
 				HomogeneousPoint edgeEnd = this.points[triangle.VertexIndices[TriangleTopology.NextIndex[i]]];
 				// A positive orientation means p lies beyond this side, so the walk moves to the
 				// neighbor across it.
-				if (this.predicates.rt(edgeStart, edgeEnd, p, false) > 0.0)
+				if (this.predicates.Orient2DFiltered(edgeStart, edgeEnd, p, false) > 0.0)
 				{
 					current = triangle.EdgeIndices[i];
 					inside = false;

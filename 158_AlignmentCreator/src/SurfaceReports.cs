@@ -110,10 +110,10 @@ internal static class SurfaceReports
         {
             foreach (TriangleTopology triangle in mesh.GetTriangles())
             {
-                (double vX, double vY) = CalculatePoint(triangle.Mesh.X, triangle.Mesh.Y);
+                (double vX, double vY) = CalculatePoint(triangle.Mesh.centerX, triangle.Mesh.centerY);
                 // The circle radius is the square root of Mesh.Z scaled by the same factor as the
                 // coordinates.
-                svg.Append(string.Format(@"<circle cx=""{0}"" cy=""{1}"" r=""{2}""/>", vX, vY, Math.Sqrt(triangle.Mesh.Z) * range));
+                svg.Append(string.Format(@"<circle cx=""{0}"" cy=""{1}"" r=""{2}""/>", vX, vY, Math.Sqrt(triangle.Mesh.radiusSquared) * range));
             }
         }
 
