@@ -1,3 +1,4 @@
+using Localizer = AlignmentCreator.Localizer; // the tool's own localizer: other parts hold global classes of the same name
 using System;
 using System.Collections.Generic;
 using System.Linq;

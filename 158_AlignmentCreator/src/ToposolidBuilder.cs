@@ -1,3 +1,4 @@
+using Localizer = AlignmentCreator.Localizer; // the tool's own localizer: other parts hold global classes of the same name
 using Shape = PolylineBuilder; // 068's PolylineBuilder (outline, holes, breaklines, markers), the same shape
 using HomogeneousPoint = Point2; // 068's Point2 (X, Y, weight, break flag), the same point
 using Autodesk.Revit.DB;

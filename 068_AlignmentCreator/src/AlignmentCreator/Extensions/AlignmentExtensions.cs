@@ -1,4 +1,6 @@
 using Autodesk.Revit.DB;
+using AlignmentCreator.Common.Data.Enums;
+using AlignmentCreator.Common.Modes.Core;
 
 namespace AlignmentCreator.Extensions
 {
@@ -16,5 +18,14 @@ namespace AlignmentCreator.Extensions
             return directShape?.IsValidObject == true
                 && directShape.Category?.BuiltInCategory.Equals((BuiltInCategory)(-2001012)) == true;
         }
+
+        /// <summary>
+        /// What kind of alignment element the edit mode holds: a vertex point, a control point or a segment.
+        /// </summary>
+        public static bool IsVertex(this IAlignmentElement element) => element.GetType() == AlignmentElementType.Vertex;
+
+        public static bool IsControlPoint(this IAlignmentElement element) => element.GetType() == AlignmentElementType.ControlPoint;
+
+        public static bool IsSegment(this IAlignmentElement element) => element.GetType() == AlignmentElementType.Segment;
     }
 }

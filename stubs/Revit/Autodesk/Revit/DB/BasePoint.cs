@@ -13,6 +13,9 @@ namespace Autodesk.Revit.DB
         public static BasePoint GetSurveyPoint(Document document) =>
             document.Elements.OfType<BasePoint>().FirstOrDefault(p => p.Category?.BuiltInCategory == BuiltInCategory.OST_SharedBasePoint);
 
+        /// <summary>Whether this is the survey point (the shared base point).</summary>
+        public bool IsShared => Category?.BuiltInCategory == BuiltInCategory.OST_SharedBasePoint;
+
         public XYZ Position { get; set; } = XYZ.Zero;
 
         /// <summary>The point's position in the shared coordinates.</summary>

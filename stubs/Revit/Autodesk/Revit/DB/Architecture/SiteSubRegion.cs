@@ -27,6 +27,9 @@ namespace Autodesk.Revit.DB.Architecture
 
         public IList<CurveLoop> GetBoundary() => _boundary.ToList();
 
+        /// <summary>Whether the loops can bound a subregion: at least one loop, each closed.</summary>
+        public static bool IsValidBoundary(IList<CurveLoop> curveLoops) => curveLoops.Any() && curveLoops.All(l => !l.IsOpen());
+
         /// <summary>The topography surface the subregion lies on.</summary>
         public ElementId HostId { get; }
 

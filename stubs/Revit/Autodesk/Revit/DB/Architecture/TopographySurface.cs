@@ -131,6 +131,12 @@ namespace Autodesk.Revit.DB.Architecture
 
         public bool IsSiteSubRegion => _subRegion != null;
 
+        /// <summary>Whether the facets can make a surface of the points: each facet names three different points of the list
+        /// and does not collapse to a line in plan.</summary>
+        public static bool IsValidFaceSet(IList<PolymeshFacet> facets, IList<XYZ> points) =>
+            facets.All(f => f.GetVertices().All(i => i >= 0 && i < points.Count) && f.GetVertices().Distinct().Count() == 3
+                && System.Math.Abs((points[f.V2].X - points[f.V1].X) * (points[f.V3].Y - points[f.V1].Y) - (points[f.V2].Y - points[f.V1].Y) * (points[f.V3].X - points[f.V1].X)) > 1e-9);
+
         public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
 
         /// <summary>Stand-in only: makes the surface the element of a subregion.</summary>

@@ -17,6 +17,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public ContainerType ContainerType { get; }
 
+        public bool IsValidObject => true; // a field of a schema held in memory stays valid
+
         public string FieldName { get; }
 
         public ForgeTypeId GetSpecTypeId() => Spec;
