@@ -24,7 +24,7 @@ static class ToposolidBuilder
         {
             // The failure handler stays attached only for the duration of this command and is
             // always detached in the finally block.
-            doc.Application.FailuresProcessing += FailureHandling.ProcessFailures;
+            doc.Application.FailuresProcessing += AlignmentCreator.FailureEventHandlers.OnFailuresProcessing;
 
             var ta = new EnvAlignment(o);
             ta.RebuildCrossSectionGeometry(false);
@@ -90,7 +90,7 @@ static class ToposolidBuilder
         }
         finally
         {
-            doc.Application.FailuresProcessing -= FailureHandling.ProcessFailures;
+            doc.Application.FailuresProcessing -= AlignmentCreator.FailureEventHandlers.OnFailuresProcessing;
         }
     }
 

@@ -55,7 +55,7 @@ namespace AlignmentCreator.Commands
             catch (Exception e) { }
             // Only a selection of exactly one alignment is remembered; zero or several clear the
             // stored value to null.
-            LineCreationMode.SelectedAlignment = selectedAlignments.Count.Equals(1) ? selectedAlignments.FirstOrDefault() : null;
+            LineCreationMode.PreselectedShape = selectedAlignments.Count.Equals(1) ? selectedAlignments.FirstOrDefault() : null;
 
             RevitGlobals.Trace(document);
             // The editor is raised after the selection is stored, so it can read the remembered

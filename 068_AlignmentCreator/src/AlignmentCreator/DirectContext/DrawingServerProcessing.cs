@@ -173,7 +173,7 @@ namespace AlignmentCreator.DirectContext
             }
             if (projectOnViewPlane)
             {
-                points = ScaleConstants.ProjectTo(view, points);
+                points = PointCloudAnalyzer.Model.CoordinationUtils.ProjectOnViewPlane(view, points);
             }
             VertexBuffer vertices = GetVertexBuffer(points, colorWithTransparency);
             // Points form one open polyline; 4 points give 3 lines with indices (0,1), (1,2),

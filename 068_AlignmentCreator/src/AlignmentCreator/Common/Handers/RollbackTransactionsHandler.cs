@@ -73,6 +73,6 @@ public class RollbackTransactionsHandler : IExternalEventHandler
 
         // The finish event is raised whether or not the undo worked, so saving still runs after a
         // failed rollback.
-        RevitGlobals.avs(FinishExternalEventHander.Instance.Raise());
+        RevitGlobals.Trace(FinishExternalEventHander.Instance.Raise());
     }
 }

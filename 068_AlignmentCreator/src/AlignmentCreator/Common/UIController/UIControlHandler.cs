@@ -110,7 +110,7 @@ namespace AlignmentCreator.Common.UIController
             PreviousUIMode = ActiveUIMode;
             // If no registered mode matches ActiveMode, ActiveUIMode becomes null and no mode is
             // started.
-            ActiveUIMode = AlignmentModes.FirstOrDefault(x => x.Mode.Equals(ActiveMode));
+            ActiveUIMode = AlignmentModes.FirstOrDefault(x => x.GetUIModeDefinition().Equals(ActiveMode));
 
             // После возврата фокуса окно может остаться недоступным;
             // явное включение восстанавливает кликабельность окна.

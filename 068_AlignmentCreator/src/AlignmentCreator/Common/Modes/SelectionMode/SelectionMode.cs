@@ -79,7 +79,7 @@ namespace AlignmentCreator.Common.Modes.SelectionMode
 
             Application app = doc.Application;
 
-            app.FailuresProcessing += FailureEventHandlers.OverwriteSolidPlaneWarning;
+            app.FailuresProcessing += FailureEventHandlers.OnFailuresProcessing;
 
             // Everything done while the mode runs sits inside this group and is rolled back on
             // exit, so the hiding, presentation curves and selection leave no change in the model.
@@ -179,7 +179,7 @@ namespace AlignmentCreator.Common.Modes.SelectionMode
 
             // Not reached when closing returns early or an exception escapes, so the failure
             // handler stays subscribed in those cases.
-            app.FailuresProcessing -= FailureEventHandlers.OverwriteSolidPlaneWarning;
+            app.FailuresProcessing -= FailureEventHandlers.OnFailuresProcessing;
         }
 
         /// <summary>

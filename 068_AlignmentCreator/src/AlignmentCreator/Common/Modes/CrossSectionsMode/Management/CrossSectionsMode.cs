@@ -322,7 +322,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
                 _customKeyboardHandler?.Register(new List<Keys> { Keys.Delete });
                 // This unsubscribes the shared failure handler from the application for the rest
                 // of the session. Nothing shown in this method subscribes it again.
-                _doc.Application.FailuresProcessing -= FailureEventHandlers.HandleFailuresProcessing;
+                _doc.Application.FailuresProcessing -= FailureEventHandlers.OnFailuresProcessing;
 
                 MainLoop();
 

@@ -104,7 +104,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                             CreateOrUpdateEnvAlignment(cpsData, isDefaultModeCondition);
 
                         UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                        RevitGlobals.CheckRequest(UIControlHandler.Instance.Raise());
+                        RevitGlobals.Trace(UIControlHandler.Instance.Raise());
                     }
                     else
                     {
@@ -113,13 +113,13 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                         if (cpsData.Count < 2)
                         {
                             UIControlHandler.ActiveMode = UIAlignmentModes.DefaultMode;
-                            RevitGlobals.CheckRequest(UIControlHandler.Instance.Raise());
+                            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
                         }
                         else
                         {
                             CreateOrUpdateEnvAlignment(cpsData, isDefaultModeCondition);
                             UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                            RevitGlobals.CheckRequest(UIControlHandler.Instance.Raise());
+                            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
                         }
                     }
                 }

@@ -36,9 +36,9 @@ public partial class DefaultModePanel : UserControl
             RevitGlobals.StatusText = winName.AlignmentName;
 
             UIControlHandler.ActiveMode = UIAlignmentModes.DrawingMode;
-            RevitGlobals.SetPlayerState(UIControlHandler.Instance.Raise());
+            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
 
-            WindowTools.CancelSelection(drawMode: true);
+            WindowTools.CancelSelection(notifyUIManager: true);
 
         }
         catch { }

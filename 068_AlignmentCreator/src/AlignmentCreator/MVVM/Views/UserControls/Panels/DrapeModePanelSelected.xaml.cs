@@ -107,12 +107,12 @@ public partial class DrapeModeSelectedPanel : UserControl
         previewButton.IsEnabled = false;
 
         _drapeMode.Operation = DrapeModeOperation.ShowPreview;
-        WindowTools.CancelSelection(drawMode: true);
+        WindowTools.CancelSelection(notifyUIManager: true);
     }
 
     private void ApplyButton_Click(object sender, RoutedEventArgs e)
     {
         _drapeMode.Operation = DrapeModeOperation.ApplyDrape;
-        WindowTools.CancelSelection(drawMode: true);
+        WindowTools.CancelSelection(notifyUIManager: true);
     }
 }

@@ -72,7 +72,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
             double value = 0;
             // Both fields share one handler; the sender's Name selects which controller property
             // is set. Values stay in internal feet.
-            bool succeed = RevitGlobals.UnitConverter.TryParse(tbs.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet, out value);
+            bool succeed = RevitGlobals.UnitConverter.TryParse(tbs.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet, ref value);
 
             if (tbs.Name.Equals(ArcRadiusTextBox.Name))
             {

@@ -52,7 +52,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
         private void CreateNewCrossSectionButton_Click(object sender, RoutedEventArgs e)
         {
             _crossSectionsMode.Operation = Common.Data.Enums.CrossSectionModeOperation.AddNewCrossSection;
-            WindowTools.CancelSelection(skipCrossSections: true);
+            WindowTools.CancelSelection(notifyUIManager: true);
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
         private void BackButton_Click(object sender, RoutedEventArgs e)
         {
             _crossSectionsMode?.SetUIPanel(_crossSectionsMode.selectedSectionPanel);
-            WindowTools.CancelSelection(skipCrossSections: false);
+            WindowTools.CancelSelection(notifyUIManager: false);
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
         {
             _crossSectionsMode?.SetUIPanel(_crossSectionsMode.selectedSectionPanel);
             _crossSectionsMode.applyToPreviousState = true;
-            WindowTools.CancelSelection(skipCrossSections: false);
+            WindowTools.CancelSelection(notifyUIManager: false);
         }
     }
 }

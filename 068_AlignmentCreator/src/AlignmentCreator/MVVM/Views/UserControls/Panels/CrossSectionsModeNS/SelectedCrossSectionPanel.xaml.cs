@@ -135,7 +135,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
         private void BackButton_Click(object sender, RoutedEventArgs e)
         {
             _crossSectionsMode?.SetUIPanel(_crossSectionsMode.crossSectionsPanel);
-            WindowTools.CancelSelection(skipCrossSections: false);
+            WindowTools.CancelSelection(notifyUIManager: false);
         }
     }
 }

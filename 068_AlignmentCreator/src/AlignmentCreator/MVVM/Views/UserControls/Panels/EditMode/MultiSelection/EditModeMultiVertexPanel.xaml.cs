@@ -80,7 +80,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
             double value = 0;
             // Commas become dots before parsing so decimal input is accepted with either
             // separator; value stays in internal feet.
-            bool succeed = RevitGlobals.UnitConverter.TryParse(sdr.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet, out value);
+            bool succeed = RevitGlobals.UnitConverter.TryParse(sdr.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet, ref value);
 
 
             if (sdr.Name.Equals(ArcRadiusTextBox.Name))
