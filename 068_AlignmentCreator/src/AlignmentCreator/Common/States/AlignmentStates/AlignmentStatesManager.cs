@@ -34,7 +34,7 @@ namespace AlignmentCreator.Common.States.AlignmentStates
             UndoStates.Push(state);
             ActiveState = state;
 
-            UIControlHandler.Window?.mainWindow?.UpdateUndoRedoControl(UndoStates, RedoStates);
+            UIControlHandler.Window?.UndoRedoControl?.UpdateUndoRedoControl(UndoStates, RedoStates);
 
             PreviewShapes.GetAlignmentCurves(doc, ActiveState.EnvAlignment, true);
         }
@@ -63,7 +63,7 @@ namespace AlignmentCreator.Common.States.AlignmentStates
                 }
             }
 
-            UIControlHandler.Window?.mainWindow?.UpdateUndoRedoControl(UndoStates, RedoStates);
+            UIControlHandler.Window?.UndoRedoControl?.UpdateUndoRedoControl(UndoStates, RedoStates);
 
             if (PreviewShapes.IsPreviewing)
                 ActiveState?.EnvAlignment?.RebuildCrossSectionGeometry(true);
@@ -91,7 +91,7 @@ namespace AlignmentCreator.Common.States.AlignmentStates
                 }
             }
 
-            UIControlHandler.Window?.mainWindow?.UpdateUndoRedoControl(UndoStates, RedoStates);
+            UIControlHandler.Window?.UndoRedoControl?.UpdateUndoRedoControl(UndoStates, RedoStates);
 
             if (PreviewShapes.IsPreviewing)
                 ActiveState?.EnvAlignment?.RebuildCrossSectionGeometry(true);

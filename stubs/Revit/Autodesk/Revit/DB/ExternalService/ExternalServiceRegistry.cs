@@ -7,7 +7,8 @@ namespace Autodesk.Revit.DB.ExternalService
     {
         private static readonly Dictionary<ExternalServiceId, ExternalService> Services = new Dictionary<ExternalServiceId, ExternalService>
         {
-            { ExternalServices.BuiltInExternalServices.DirectContext3DService, new MultiServerService(ExternalServices.BuiltInExternalServices.DirectContext3DService) }
+            { ExternalServices.BuiltInExternalServices.DirectContext3DService, new MultiServerService(ExternalServices.BuiltInExternalServices.DirectContext3DService) },
+            { ExternalServices.BuiltInExternalServices.TemporaryGraphicsHandlerService, new MultiServerService(ExternalServices.BuiltInExternalServices.TemporaryGraphicsHandlerService) }
         };
 
         public static ExternalService GetService(ExternalServiceId serviceId) => Services.TryGetValue(serviceId, out var service) ? service : null;

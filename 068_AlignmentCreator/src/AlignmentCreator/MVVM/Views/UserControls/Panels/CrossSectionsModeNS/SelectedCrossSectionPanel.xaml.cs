@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using AlignmentCreator.Common.AlignmentCreation;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
@@ -11,6 +12,7 @@ using System.Windows.Input;
 
 namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
 {
+    using CrossSection = AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection; // the tool's cross section, not the global CrossSection namespace of another part
     /// <summary>
     /// Interaction logic for SelectedCrossSectionPanel.xaml
     /// </summary>
