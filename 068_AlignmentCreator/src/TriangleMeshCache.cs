@@ -53,4 +53,30 @@ internal static class TriangleMeshCache
             CreateSpiralOut = options.CreateSpiralOut
         };
     }
+
+    /// <summary>
+    /// A copy of the options with the given entry (spiral-in) length; the rest stays.
+    /// </summary>
+    public static InsertCivilData.TransitionCreationFactoryNS.TransitionCreationOptions SetEntryTransitionLength(InsertCivilData.TransitionCreationFactoryNS.TransitionCreationOptions options, double length)
+    {
+        return new InsertCivilData.TransitionCreationFactoryNS.TransitionCreationOptions(options.SpiralType, options.Radius, length, options.SpiralLengthOut)
+        {
+            CreateSpiralIn = options.CreateSpiralIn,
+            CreateArc = options.CreateArc,
+            CreateSpiralOut = options.CreateSpiralOut
+        };
+    }
+
+    /// <summary>
+    /// A copy of the options with the given exit (spiral-out) length; the rest stays.
+    /// </summary>
+    public static InsertCivilData.TransitionCreationFactoryNS.TransitionCreationOptions SetExitTransitionLength(InsertCivilData.TransitionCreationFactoryNS.TransitionCreationOptions options, double length)
+    {
+        return new InsertCivilData.TransitionCreationFactoryNS.TransitionCreationOptions(options.SpiralType, options.Radius, options.SpiralLengthIn, length)
+        {
+            CreateSpiralIn = options.CreateSpiralIn,
+            CreateArc = options.CreateArc,
+            CreateSpiralOut = options.CreateSpiralOut
+        };
+    }
 }

@@ -67,7 +67,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Data.Profile
             {
                 CurveLoop loop = CurveFunctions.CreateCurveLoops(Curves.ToList(), false, null)?.FirstOrDefault(x => x != null);
                 if (loop != null)
-                    centerPosition = TriangleMeshCache.GetPointOnLoop(loop, 0.5, true, out Curve curve);
+                    centerPosition = LineScatterIoC.CurveGeometryHelpers.GetPointAtLoopLength(loop, 0.5, true, out Curve curve);
             }
             catch (Exception ex)
             {

@@ -215,7 +215,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Data.Profile
                 // the Radius read can fail here; a non-Arc curve makes the cast throw
                 // InvalidCastException.
                 this.CurveParameters.TransitionCreationOptions = TriangleMeshCache
-                    .SetRadiusOfCurvature(CurveParameters.TransitionCreationOptions, ((Arc)this.AssociatedCurve).Radius);
+                    .WithRadius(CurveParameters.TransitionCreationOptions, ((Arc)this.AssociatedCurve).Radius);
                 this.CurveParameters.CurveType = AssociatedSpiralType.Arc;
             }
 
