@@ -142,7 +142,7 @@ namespace AlignmentCreator.Common.Modes.Core
                 {
                     // Cursor.Position is read after the picker has closed, so the point is where
                     // the cursor is now, not necessarily where the last click happened.
-                    cursorPosition = ScaleConstants.GetPointFrom2dScreenTo3dRevit(doc, activeView, Cursor.Position.ToPoint());
+                    cursorPosition = PointCloudAnalyzer.Model.CoordinationUtils.TransformToRevitPoint(doc, activeView, Cursor.Position.ToPoint());
                 }
             }
 

@@ -186,7 +186,7 @@ namespace AlignmentCreator.Common.Modes.DrapeMode.Management
                             if (!UIControlHandler.EscSentProgrammatically)
                             {
                                 UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                                RevitGlobals.FireAndForget(UIControlHandler.Instance.Raise());
+                                RevitGlobals.Trace(UIControlHandler.Instance.Raise());
                                 break;
                             }
                             // Обновляем значение для упрощения полигонов
@@ -198,7 +198,7 @@ namespace AlignmentCreator.Common.Modes.DrapeMode.Management
                             if (!selectedElements.Any())
                             {
                                 UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                                RevitGlobals.FireAndForget(UIControlHandler.Instance.Raise());
+                                RevitGlobals.Trace(UIControlHandler.Instance.Raise());
                                 break;
                             }
 
@@ -256,7 +256,7 @@ namespace AlignmentCreator.Common.Modes.DrapeMode.Management
                                 // Edit mode is requested even when no mesh was collected and
                                 // nothing was draped.
                                 UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                                RevitGlobals.FireAndForget(UIControlHandler.Instance.Raise());
+                                RevitGlobals.Trace(UIControlHandler.Instance.Raise());
                             }
                             // Any operation value not handled above ends the loop too.
                             break;

@@ -276,7 +276,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 return;
             }
 
-            RevitGlobals.FireAndForget(UIControlHandler.Instance.Raise());
+            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
         }
 
         private void UpdateGuideLineStyles()
@@ -962,7 +962,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 return;
             }
 
-            XYZ mouseRevitPoint = ScaleConstants.GetRevitPoint(ModeDocument, uiView, cursorPosition, null);
+            XYZ mouseRevitPoint = PointCloudAnalyzer.Model.CoordinationUtils.TransformToRevitPoint(ModeDocument, uiView, cursorPosition, null);
             if (mouseRevitPoint == null)
             {
                 return;
@@ -1346,7 +1346,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                 if (alignmentElement is ControlPoint)
                 {
-                    cursorRevitPoint = ScaleConstants.GetRevitPoint(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, XYZ.BasisZ, _controlPointSelectionOffset);
+                    cursorRevitPoint = PointCloudAnalyzer.Model.CoordinationUtils.IntersectRayWithPlane(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, XYZ.BasisZ, _controlPointSelectionOffset);
                 }
                 else if (alignmentElement is VertexPoint)
                 {
@@ -1369,7 +1369,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
             if (axis.IsAlmostEqualTo(XYZ.BasisZ))
             {
-                XYZ intersection = ScaleConstants.GetRevitPoint(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, ModeUiDocument.ActiveGraphicalView.ViewDirection.Flat(0), axisPoint);
+                XYZ intersection = PointCloudAnalyzer.Model.CoordinationUtils.IntersectRayWithPlane(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, ModeUiDocument.ActiveGraphicalView.ViewDirection.Flat(0), axisPoint);
                 if (intersection == null)
                 {
                     return null;
@@ -1380,7 +1380,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             else if (axis.IsAlmostEqualTo(XYZ.BasisX))
             {
                 XYZ nrm = new(0, ModeUiDocument.ActiveGraphicalView.ViewDirection.Y, ModeUiDocument.ActiveGraphicalView.ViewDirection.Z);
-                XYZ intersection = ScaleConstants.GetRevitPoint(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, nrm, axisPoint);
+                XYZ intersection = PointCloudAnalyzer.Model.CoordinationUtils.IntersectRayWithPlane(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, nrm, axisPoint);
                 if (intersection == null)
                 {
                     return null;
@@ -1391,7 +1391,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             else if (axis.IsAlmostEqualTo(XYZ.BasisY))
             {
                 XYZ nrm = new(ModeUiDocument.ActiveGraphicalView.ViewDirection.X, 0, ModeUiDocument.ActiveGraphicalView.ViewDirection.Z);
-                XYZ intersection = ScaleConstants.GetRevitPoint(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, nrm, axisPoint);
+                XYZ intersection = PointCloudAnalyzer.Model.CoordinationUtils.IntersectRayWithPlane(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, nrm, axisPoint);
                 if (intersection == null)
                 {
                     return null;

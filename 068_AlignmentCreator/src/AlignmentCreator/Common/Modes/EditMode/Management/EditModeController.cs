@@ -759,10 +759,10 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                             var designAssociatedCurveType = _vertexPointInstance.CurveParameters.CurveType;
                             if (designAssociatedCurveType.Equals(AssociatedSpiralType.Arc))
                                 _editMode._selectedVertexPanel.viewModel.SelectedAssociatedCurveType = _editMode?._selectedVertexPanel?.viewModel?.AssociatedCurveTypes?
-                                    .FirstOrDefault(g => g.Type.Equals(AssociatedSpiralType.Arc));
+                                    .FirstOrDefault(g => g.CurveType.Equals(AssociatedSpiralType.Arc));
                             else
                                 _editMode._selectedVertexPanel.viewModel.SelectedAssociatedCurveType = _editMode?._selectedVertexPanel?.viewModel?.AssociatedCurveTypes?
-                                    .FirstOrDefault(g => g.Type.Equals(designAssociatedCurveType));
+                                    .FirstOrDefault(g => g.CurveType.Equals(designAssociatedCurveType));
                             _editMode._selectedVertexPanel.viewModel.UpdateAssociatedCurveType = true;
 
                             // Geometry updates are turned off while the vertex values are loaded.
@@ -797,10 +797,10 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                                     var designAssociatedCurveType = _controlPointInstance.CurveParameters.CurveType;
                                     if (designAssociatedCurveType.Equals(AssociatedSpiralType.Arc))
                                         _editMode._selectedControlPointPanel.ViewModel.SelectedAssociatedCurveType = _editMode?._selectedControlPointPanel?.ViewModel?.AssociatedCurveTypes?
-                                            .FirstOrDefault(g => g.Type.Equals(AssociatedSpiralType.Arc));
+                                            .FirstOrDefault(g => g.CurveType.Equals(AssociatedSpiralType.Arc));
                                     else
                                         _editMode._selectedControlPointPanel.ViewModel.SelectedAssociatedCurveType = _editMode?._selectedControlPointPanel?.ViewModel?.AssociatedCurveTypes?
-                                            .FirstOrDefault(g => g.Type.Equals(designAssociatedCurveType));
+                                            .FirstOrDefault(g => g.CurveType.Equals(designAssociatedCurveType));
                                     _editMode._selectedControlPointPanel.ViewModel.IsBoundaryControlPoint = _controlPointInstance.IsBoundary;
                                     _editMode._selectedControlPointPanel.ViewModel.isInitializing = true;
                                 }
@@ -938,14 +938,14 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             {
                 _editMode._editModeMultiControlPointPanel.ViewModel.SelectedAssociatedCurveType =
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
-                        g.Type.Equals(AssociatedSpiralType.Arc));
+                        g.CurveType.Equals(AssociatedSpiralType.Arc));
                 _editMode._editModeMultiControlPointPanel.ViewModel.IsEnabledCurveSettings = false;
             }
             else if (controlPoints.All(a => a.CurveParameters.CurveType.Equals(controlPoints.First().CurveParameters.CurveType)))
             {
                 _editMode._editModeMultiControlPointPanel.ViewModel.SelectedAssociatedCurveType =
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
-                        g.Type.Equals(controlPoints.First().CurveParameters.CurveType));
+                        g.CurveType.Equals(controlPoints.First().CurveParameters.CurveType));
                 
                 _editMode._editModeMultiControlPointPanel.ViewModel.IsEnabledCurveSettings = true;
             }
@@ -953,7 +953,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             {
                 _editMode._editModeMultiControlPointPanel.ViewModel.SelectedAssociatedCurveType = 
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
-                        g.Type.Equals(AssociatedSpiralType.EulerBogenJosephy));
+                        g.CurveType.Equals(AssociatedSpiralType.EulerBogenJosephy));
                 _editMode._editModeMultiControlPointPanel.ViewModel.IsEnabledCurveSettings = false;
             }
                 
@@ -993,21 +993,21 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             {
                 _editMode._editModeMultiVertexPanel.ViewModel.SelectedAssociatedCurveType =
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
-                        g.Type.Equals(AssociatedSpiralType.Arc));
+                        g.CurveType.Equals(AssociatedSpiralType.Arc));
                 _editMode._editModeMultiVertexPanel.ViewModel.IsEnabledCurveSettings = false;
             }
             else if (vertexPoints.All(a => a.CurveParameters.CurveType.Equals(vertexPoints.First().CurveParameters.CurveType)))
             {
                 _editMode._editModeMultiVertexPanel.ViewModel.SelectedAssociatedCurveType =
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
-                        g.Type.Equals(vertexPoints.First().CurveParameters.CurveType));
+                        g.CurveType.Equals(vertexPoints.First().CurveParameters.CurveType));
                 _editMode._editModeMultiVertexPanel.ViewModel.IsEnabledCurveSettings = true;
             }
             else
             {
                 _editMode._editModeMultiVertexPanel.ViewModel.SelectedAssociatedCurveType =
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
-                        g.Type.Equals(AssociatedSpiralType.EulerBogenJosephy));
+                        g.CurveType.Equals(AssociatedSpiralType.EulerBogenJosephy));
                 _editMode._editModeMultiVertexPanel.ViewModel.IsEnabledCurveSettings = false;
             }
 

@@ -390,7 +390,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer
             }
             // The cursor is projected onto the active view at the work plane height. A null result
             // means the cursor is outside the view.
-            XYZ currentPosition = ScaleConstants.akb(document, uiView, cursorPoint.ToPoint(), workPlane.Origin.Z);
+            XYZ currentPosition = PointCloudAnalyzer.Model.CoordinationUtils.TransformToRevitPoint(document, uiView, cursorPoint.ToPoint(), workPlane.Origin.Z);
             if (currentPosition == null)
             {
                 return;
