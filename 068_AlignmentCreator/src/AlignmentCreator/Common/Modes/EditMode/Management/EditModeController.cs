@@ -683,9 +683,9 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                                 var designAssociatedCurveType = AssociatedSpiralType.Arc;
 
-                                _editMode._selectedSegmentPanel.segmentPanelModel.CurveShapeIsLine =
+                                _editMode._selectedSegmentPanel.viewModel.CurveShapeIsLine =
                                     trajectoryCurve?.Curve is Line;
-                                _editMode._selectedSegmentPanel.segmentPanelModel.IsAllowChangeCurveShape =
+                                _editMode._selectedSegmentPanel.viewModel.IsAllowChangeCurveShape =
                                     !(trajectoryCurve?.Curve is Line);
 
                                 var controlPoint = _editMode.GetEnvAlignment().Structure.ControlPoints
@@ -696,11 +696,11 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                                 // This overwrites the line-based value set just above: changing
                                 // the curve shape is allowed only when one control point owns both
                                 // end bases of the segment.
-                                _editMode._selectedSegmentPanel.segmentPanelModel.IsAllowChangeCurveShape = controlPoint != null;
+                                _editMode._selectedSegmentPanel.viewModel.IsAllowChangeCurveShape = controlPoint != null;
                                 // updateAssociatedCurveType is turned off while the panel is
                                 // filled, so setting the selected type does not count as a user
                                 // change. It is turned back on after the value is set.
-                                _editMode._selectedSegmentPanel.segmentPanelModel.updateAssociatedCurveType = false;
+                                _editMode._selectedSegmentPanel.viewModel.updateAssociatedCurveType = false;
 
                                 double currentRadius = 0;
                                 if (controlPoint?.CurveParameters != null)
@@ -727,11 +727,11 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                                     }
                                 }
                                 
-                                _editMode._selectedSegmentPanel.segmentPanelModel.SelectedAssociatedCurveType =
-                                    _editMode._selectedSegmentPanel.segmentPanelModel.AssociatedCurveTypes
+                                _editMode._selectedSegmentPanel.viewModel.SelectedAssociatedCurveType =
+                                    _editMode._selectedSegmentPanel.viewModel.AssociatedCurveTypes
                                         .FirstOrDefault(g => g.Type.Equals(designAssociatedCurveType));
 
-                                _editMode._selectedSegmentPanel.segmentPanelModel.updateAssociatedCurveType = true;
+                                _editMode._selectedSegmentPanel.viewModel.updateAssociatedCurveType = true;
                                 _editMode?._selectedSegmentPanel?.UpdateArcRadiusField(currentRadius);
                             }
 
@@ -926,39 +926,39 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
         {
             var controlPoints = ElementsAfterSelection.OfType<ControlPoint>().ToList();
 
-            _editMode._editModeMultiControlPointPanel.ViewModel.IsBoundaryControlPoint =
+            _editMode._editModeMultiControlPointPanel.viewModel.IsBoundaryControlPoint =
                 controlPoints.Any(a => a.IsBoundary);
 
-            _editMode._editModeMultiControlPointPanel.ViewModel.updateArcRadius = false;
+            _editMode._editModeMultiControlPointPanel.viewModel.updateArcRadius = false;
 
             // An all-arc selection and a mixed selection both disable curve settings. Only a
             // selection that shares one non-arc type allows editing them. A mixed selection shows
             // EulerBogenJosephy as a placeholder.
             if (controlPoints.All(g => g.CurveParameters.CurveType.Equals(AssociatedSpiralType.Arc)))
             {
-                _editMode._editModeMultiControlPointPanel.ViewModel.SelectedAssociatedCurveType =
+                _editMode._editModeMultiControlPointPanel.viewModel.SelectedAssociatedCurveType =
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
                         g.CurveType.Equals(AssociatedSpiralType.Arc));
-                _editMode._editModeMultiControlPointPanel.ViewModel.IsEnabledCurveSettings = false;
+                _editMode._editModeMultiControlPointPanel.viewModel.IsEnabledCurveSettings = false;
             }
             else if (controlPoints.All(a => a.CurveParameters.CurveType.Equals(controlPoints.First().CurveParameters.CurveType)))
             {
-                _editMode._editModeMultiControlPointPanel.ViewModel.SelectedAssociatedCurveType =
+                _editMode._editModeMultiControlPointPanel.viewModel.SelectedAssociatedCurveType =
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
                         g.CurveType.Equals(controlPoints.First().CurveParameters.CurveType));
                 
-                _editMode._editModeMultiControlPointPanel.ViewModel.IsEnabledCurveSettings = true;
+                _editMode._editModeMultiControlPointPanel.viewModel.IsEnabledCurveSettings = true;
             }
             else
             {
-                _editMode._editModeMultiControlPointPanel.ViewModel.SelectedAssociatedCurveType = 
+                _editMode._editModeMultiControlPointPanel.viewModel.SelectedAssociatedCurveType = 
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
                         g.CurveType.Equals(AssociatedSpiralType.EulerBogenJosephy));
-                _editMode._editModeMultiControlPointPanel.ViewModel.IsEnabledCurveSettings = false;
+                _editMode._editModeMultiControlPointPanel.viewModel.IsEnabledCurveSettings = false;
             }
                 
 
-            _editMode._editModeMultiControlPointPanel.ViewModel.updateArcRadius = true;
+            _editMode._editModeMultiControlPointPanel.viewModel.updateArcRadius = true;
 
             UpdateArcRadiusFieldValue(controlPoints);
 

@@ -203,7 +203,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Data.Trajectory
                     // A straight line is stored as an Arc type with radius 0, so radius 0 is what
                     // marks a straight segment.
                     CurveParameters.CurveType = AssociatedSpiralType.Arc;
-                    CurveParameters.TransitionCreationOptions = TriangleMeshCache.SetRadius(
+                    CurveParameters.TransitionCreationOptions = TriangleMeshCache.WithRadius(
                         CurveParameters.TransitionCreationOptions, 0); // Прямая
                 }
                 else if (value is Arc arc)
@@ -211,7 +211,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Data.Trajectory
                     CurveParameters.CurveType = AssociatedSpiralType.Arc;
                     // Keeps the Revit arc radius in the transition options; the curve type stays
                     // Arc.
-                    CurveParameters.TransitionCreationOptions = TriangleMeshCache.SetRadius(
+                    CurveParameters.TransitionCreationOptions = TriangleMeshCache.WithRadius(
                         CurveParameters.TransitionCreationOptions, arc.Radius); // радиус арки
                 }
 
@@ -252,7 +252,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Data.Trajectory
             //По умолчанию дуга
             if (MultiJSONCurve.JSONCurves.Count.Equals(1) && MultiJSONCurve.JSONCurves.FirstOrDefault() is JSONLine jsonLine)
             {
-                CurveParameters.TransitionCreationOptions = TriangleMeshCache.SetRadius(
+                CurveParameters.TransitionCreationOptions = TriangleMeshCache.WithRadius(
                     CurveParameters.TransitionCreationOptions, 0); // Прямая
                 CurveParameters.CurveType = AssociatedSpiralType.Arc;
             }
@@ -261,7 +261,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Data.Trajectory
                 Arc arc = (Arc)jsonCircle.GetCurve();
                 // A circle whose GetCurve returns null gets radius 0, the same value a straight
                 // line gets. The cast throws if GetCurve returns a curve that is not an Arc.
-                CurveParameters.TransitionCreationOptions = TriangleMeshCache.SetRadius(
+                CurveParameters.TransitionCreationOptions = TriangleMeshCache.WithRadius(
                     CurveParameters.TransitionCreationOptions, arc == null ? 0 : arc.Radius); // радиус арки, либо ноль
                 CurveParameters.CurveType = AssociatedSpiralType.Arc;
 
