@@ -162,10 +162,10 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
             var width = RevitGlobals.Connector?.ConvertFromInternalUnits(_doc, value, InternalUnitType.Length) ?? 0;
             // A comma decimal separator is swapped for a point before the text is reformatted in
             // project units.
-            _mode.crossSectionsPanel.TbCrossSectionWidth.Text = RevitGlobals.Connector.ChangeTextToExternalUnitFormat(width.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+            _mode.crossSectionsPanel.widthTextBox.Text = RevitGlobals.Connector.ChangeTextToExternalUnitFormat(width.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
             // The width box is editable only while the selected section still has a valid Revit
             // element.
-            _mode.crossSectionsPanel.TbCrossSectionWidth.IsEnabled = _mode.GetSelectedCrossSection()?.Element?.IsValidObject == true;
+            _mode.crossSectionsPanel.widthTextBox.IsEnabled = _mode.GetSelectedCrossSection()?.Element?.IsValidObject == true;
         }
     }
 
@@ -175,9 +175,9 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
         set
         {
             _slope = value;
-            _mode.crossSectionsPanel.TbProfileSlope.Text =
+            _mode.crossSectionsPanel.slopeTextBox.Text =
                 UnitFormatUtils.Format(RevitGlobals.ProjectUnits, SpecTypeId.Slope, _slope, true);
-            _mode.crossSectionsPanel.TbProfileSlope.IsEnabled = _mode.GetSelectedCrossSection()?.Element?.IsValidObject == true;
+            _mode.crossSectionsPanel.slopeTextBox.IsEnabled = _mode.GetSelectedCrossSection()?.Element?.IsValidObject == true;
         }
     }
 

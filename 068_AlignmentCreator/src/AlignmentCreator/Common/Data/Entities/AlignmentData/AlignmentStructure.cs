@@ -794,6 +794,14 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             
             return allVertexPoints;
         }
+
+        /// <summary>
+        /// The vertex point (base or user) with the given Guid, or null.
+        /// </summary>
+        public VertexPoint GetVertexPointByGuid(Guid guid)
+        {
+            return this.BaseVertexPoints.Concat(this.UserVertexPoints).FirstOrDefault(vertexPoint => vertexPoint.Guid == guid);
+        }
         /// <summary>
         /// Вычисляет пикетажные данные вершинных точек трассы.
         /// </summary>
