@@ -1,4 +1,3 @@
-using Localizer = AlignmentCreator.Localizer; // the tool's own localizer: other parts hold global classes of the same name
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -143,8 +142,8 @@ internal static class AlignmentSetup
 		// later.
 		ThinLinesWereEnabled = ThinLinesOptions.AreThinLinesEnabled;
 		ThinLinesOptions.AreThinLinesEnabled = true;
-		StatusTextPrimary = Localizer.GetLocalizedText(ResourceStrings.rg(102798378));
-		StatusTextSecondary = Localizer.GetLocalizedText(ResourceStrings.rg(102798389));
+		StatusTextPrimary = AlignmentCreator.Localizer.GetLocalizedText(ResourceStrings.rg(102798378));
+		StatusTextSecondary = AlignmentCreator.Localizer.GetLocalizedText(ResourceStrings.rg(102798389));
 		Document = doc;
 		try
 		{

@@ -1,4 +1,3 @@
-using Localizer = AlignmentCreator.Localizer; // the tool's own localizer: other parts hold global classes of the same name
 using Shape = PolylineBuilder; // 068's PolylineBuilder (outline, holes, breaklines, markers), the same shape
 using HomogeneousPoint = Point2; // 068's Point2 (X, Y, weight, break flag), the same point
 using Autodesk.Revit.DB;
@@ -34,7 +33,7 @@ static class ToposolidBuilder
             if (points.Count < 3) return;
             var contours = AlignmentStorage.GetReferenceSurfaceContours(doc, ta);
             using TransactionGroup trGr = new TransactionGroup(doc);
-            trGr.Start(Localizer.GetLocalizedText("Create toposolid"));
+            trGr.Start(AlignmentCreator.Localizer.GetLocalizedText("Create toposolid"));
             var topo = CreateTopo(doc, ta, points, contours);
 
 

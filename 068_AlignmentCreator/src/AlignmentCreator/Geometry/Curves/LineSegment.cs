@@ -1,6 +1,7 @@
 namespace AlignmentCreator.Geometry.Curves
 {
     using System.Diagnostics;
+    using ArrangeWalls.Common.CurvesUtils;
 
     /// <summary>
     /// Представляет математический отрезок и не является прямой линией;

@@ -1,3 +1,4 @@
+using RevitWPFConnector.Common.UITools;
 using PointCloudAnalyzer.Extensions;
 using System;
 using System.Collections.Generic;
@@ -750,11 +751,11 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         // left button is held. The Sleep(1) below stops the loop from spinning a
                         // core.
                         int timeThreshold = 5;
-                        int lastCheckTime = Environment.TickCount;
+                        int lastCheckTime = System.Environment.TickCount;
 
                         while (WinAPIUtils.IsLeftMouseButtonPressed())
                         {
-                            int now = Environment.TickCount;
+                            int now = System.Environment.TickCount;
                             // The subtraction stays correct when TickCount wraps around, because
                             // both values are ints.
                             if (now - lastCheckTime >= timeThreshold)
