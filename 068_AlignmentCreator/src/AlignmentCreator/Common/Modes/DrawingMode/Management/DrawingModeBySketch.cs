@@ -19,6 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
+using VertexPoint = AlignmentCreator.Common.Modes.EditMode.Data.Profile.VertexPoint; // the tool's vertex point, not the curve drawer's
 
 namespace AlignmentCreator.Common.Modes.DrawingMode.Management
 {
