@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Data;
@@ -21,6 +22,8 @@ internal sealed partial class CurveSettingsViewModel3 : INotifyPropertyChanged
 
     private CurveSettings _curveSettings;
     public event PropertyChangedEventHandler? PropertyChanged;
+    /// <summary>Raises PropertyChanged for the named property.</summary>
+    private void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
     public bool ShowElevations = true;
     private bool _assocTypeChanged = true;

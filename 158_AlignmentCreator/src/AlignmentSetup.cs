@@ -142,8 +142,8 @@ internal static class AlignmentSetup
 		// later.
 		ThinLinesWereEnabled = ThinLinesOptions.AreThinLinesEnabled;
 		ThinLinesOptions.AreThinLinesEnabled = true;
-		StatusTextPrimary = Localizer.GetLocalizedText(ResourceStrings.rg(102798378));
-		StatusTextSecondary = Localizer.GetLocalizedText(ResourceStrings.rg(102798389));
+		StatusTextPrimary = AlignmentCreator.Localizer.GetLocalizedText(ResourceStrings.rg(102798378));
+		StatusTextSecondary = AlignmentCreator.Localizer.GetLocalizedText(ResourceStrings.rg(102798389));
 		Document = doc;
 		try
 		{

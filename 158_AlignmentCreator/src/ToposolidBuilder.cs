@@ -23,7 +23,7 @@ static class ToposolidBuilder
         {
             // The failure handler stays attached only for the duration of this command and is
             // always detached in the finally block.
-            doc.Application.FailuresProcessing += FailureHandling.ProcessFailures;
+            doc.Application.FailuresProcessing += AlignmentCreator.FailureEventHandlers.OnFailuresProcessing;
 
             var ta = new EnvAlignment(o);
             ta.RebuildCrossSectionGeometry(false);
@@ -33,7 +33,7 @@ static class ToposolidBuilder
             if (points.Count < 3) return;
             var contours = AlignmentStorage.GetReferenceSurfaceContours(doc, ta);
             using TransactionGroup trGr = new TransactionGroup(doc);
-            trGr.Start(Localizer.GetLocalizedText("Create toposolid"));
+            trGr.Start(AlignmentCreator.Localizer.GetLocalizedText("Create toposolid"));
             var topo = CreateTopo(doc, ta, points, contours);
 
 
@@ -89,7 +89,7 @@ static class ToposolidBuilder
         }
         finally
         {
-            doc.Application.FailuresProcessing -= FailureHandling.ProcessFailures;
+            doc.Application.FailuresProcessing -= AlignmentCreator.FailureEventHandlers.OnFailuresProcessing;
         }
     }
 
@@ -172,7 +172,7 @@ static class ToposolidBuilder
                     // A throwaway surface built from the raw points is regenerated and read back
                     // as a mesh so its exact vertices can be used; it is deleted right after.
                     Mesh trPmFace = tempTopoForGeometryCopy?.get_Geometry(new Options() { IncludeNonVisibleObjects = true, ComputeReferences = true })?.FirstOrDefault(y => y is Mesh) as Mesh;
-                    if (trPmFace != null) tempMeshOfRsGeometry = GeometryHelpers2.ToDMesh3(trPmFace);
+                    if (trPmFace != null) tempMeshOfRsGeometry = AlignmentCreator.GeometryHelpers2.ToDMesh3(trPmFace);
 
                     doc.Delete(tempTopoForGeometryCopy.Id);
                 }

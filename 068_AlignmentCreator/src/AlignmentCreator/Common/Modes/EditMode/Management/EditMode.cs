@@ -1,3 +1,5 @@
+using RevitWPFConnector.Common.UITools;
+using PointCloudAnalyzer.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -275,7 +277,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 return;
             }
 
-            RevitGlobals.FireAndForget(UIControlHandler.Instance.Raise());
+            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
         }
 
         private void UpdateGuideLineStyles()
@@ -749,11 +751,11 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         // left button is held. The Sleep(1) below stops the loop from spinning a
                         // core.
                         int timeThreshold = 5;
-                        int lastCheckTime = Environment.TickCount;
+                        int lastCheckTime = System.Environment.TickCount;
 
                         while (WinAPIUtils.IsLeftMouseButtonPressed())
                         {
-                            int now = Environment.TickCount;
+                            int now = System.Environment.TickCount;
                             // The subtraction stays correct when TickCount wraps around, because
                             // both values are ints.
                             if (now - lastCheckTime >= timeThreshold)
@@ -961,7 +963,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 return;
             }
 
-            XYZ mouseRevitPoint = ScaleConstants.GetRevitPoint(ModeDocument, uiView, cursorPosition, null);
+            XYZ mouseRevitPoint = PointCloudAnalyzer.Model.CoordinationUtils.TransformToRevitPoint(ModeDocument, uiView, cursorPosition, null);
             if (mouseRevitPoint == null)
             {
                 return;
@@ -1345,7 +1347,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                 if (alignmentElement is ControlPoint)
                 {
-                    cursorRevitPoint = ScaleConstants.GetRevitPoint(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, XYZ.BasisZ, _controlPointSelectionOffset);
+                    cursorRevitPoint = PointCloudAnalyzer.Model.CoordinationUtils.IntersectRayWithPlane(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, XYZ.BasisZ, _controlPointSelectionOffset);
                 }
                 else if (alignmentElement is VertexPoint)
                 {
@@ -1368,7 +1370,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
             if (axis.IsAlmostEqualTo(XYZ.BasisZ))
             {
-                XYZ intersection = ScaleConstants.GetRevitPoint(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, ModeUiDocument.ActiveGraphicalView.ViewDirection.Flat(0), axisPoint);
+                XYZ intersection = PointCloudAnalyzer.Model.CoordinationUtils.IntersectRayWithPlane(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, ModeUiDocument.ActiveGraphicalView.ViewDirection.Flat(0), axisPoint);
                 if (intersection == null)
                 {
                     return null;
@@ -1379,7 +1381,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             else if (axis.IsAlmostEqualTo(XYZ.BasisX))
             {
                 XYZ nrm = new(0, ModeUiDocument.ActiveGraphicalView.ViewDirection.Y, ModeUiDocument.ActiveGraphicalView.ViewDirection.Z);
-                XYZ intersection = ScaleConstants.GetRevitPoint(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, nrm, axisPoint);
+                XYZ intersection = PointCloudAnalyzer.Model.CoordinationUtils.IntersectRayWithPlane(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, nrm, axisPoint);
                 if (intersection == null)
                 {
                     return null;
@@ -1390,7 +1392,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             else if (axis.IsAlmostEqualTo(XYZ.BasisY))
             {
                 XYZ nrm = new(ModeUiDocument.ActiveGraphicalView.ViewDirection.X, 0, ModeUiDocument.ActiveGraphicalView.ViewDirection.Z);
-                XYZ intersection = ScaleConstants.GetRevitPoint(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, nrm, axisPoint);
+                XYZ intersection = PointCloudAnalyzer.Model.CoordinationUtils.IntersectRayWithPlane(cursorRevitPoint, ModeUiDocument.ActiveGraphicalView.ViewDirection, nrm, axisPoint);
                 if (intersection == null)
                 {
                     return null;
