@@ -12,6 +12,8 @@ using InsertCivilData.Entities.CrossSectionDuplicateRemoverNS;
 using InsertCivilData.Entities.CrossSectionMergerNS;
 using InsertCivilData.Entities.LineFilletMasterNS;
 using InsertCivilData.Entities.MultiCurveNS;
+using InsertCivilData.Entities.SpiralManagerNS;
+using InsertCivilData.TransitionCreationFactoryNS;
 using InsertCivilData.Entities.XmlCoordinateTransformerNS;
 using InsertCivilData.IoC;
 using InsertCivilData.TestExternalCommandsNS;
@@ -102,6 +104,25 @@ namespace EnvLoader.Tests
             var kept = IoCContainer.ResolveMain<ICrossSectionDuplicateRemover>().RemoveDuplicated(new List<RoadwayCrossSection> { joined, part, right });
             Assert.Equal(2, kept.Count);
             Assert.DoesNotContain(part, kept);
+        }
+
+        [Fact]
+        public void SpiralManager_BuildsTheKindItsSpiTypeNames_FromTheNodesStart_AndNoneForAnUnknownKind()
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml("<LandXML><generalunits><length unit=\"foot\"/></generalunits>"
+                + "<Spiral spiType=\"clothoid\" length=\"60\" radiusStart=\"INF\" radiusEnd=\"300\" rot=\"ccw\"><Start>0 0</Start><End>0 60</End></Spiral>"
+                + "<Spiral spiType=\"unknown\" length=\"60\" radiusStart=\"INF\" radiusEnd=\"300\"><Start>0 0</Start><End>0 60</End></Spiral></LandXML>");
+            IoCContainer.ResolveMain<IXmlCoordinateTransformer>().Init(new Document(), CoordinateSystem.ProjectInternal, xml);
+            var spirals = xml.DocumentElement.GetElementsByTagName("Spiral");
+            var manager = IoCContainer.ResolveMain<ISpiralManager>();
+
+            // LandXML gives northing then easting, so the spiral runs from the origin along X.
+            var spiral = Assert.IsType<SpiralCurve>(manager.GetCivilCurve(spirals[0]));
+            Assert.Equal(SpiralType.Clothoid, spiral.SpiralType);
+            Assert.True(spiral.Start.IsAlmostEqualTo(XYZ.Zero));
+            Assert.True((spiral.End - spiral.Start).Normalize().IsAlmostEqualTo(XYZ.BasisX));
+            Assert.Null(manager.GetCivilCurve(spirals[1]));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Data;
@@ -12,10 +13,6 @@ using AlignmentCreator.Common.Modes.EditMode.Data.Profile;
 using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
 using AlignmentCreator.Common.Modes.EditMode.Management;
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
-using trr = TriangulationResult.TriangleResult;
-using pts = TriangulationResult.Point;
-using vs = TriangulationResult.Vector;
-using edt = TriangulationResult.EdgeDictionary;
 using AlignmentCreator.Extensions;
 
 internal sealed partial class CurveSettingsViewModel3 : INotifyPropertyChanged
@@ -25,6 +22,8 @@ internal sealed partial class CurveSettingsViewModel3 : INotifyPropertyChanged
 
     private CurveSettings _curveSettings;
     public event PropertyChangedEventHandler? PropertyChanged;
+    /// <summary>Raises PropertyChanged for the named property.</summary>
+    private void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
     public bool ShowElevations = true;
     private bool _assocTypeChanged = true;

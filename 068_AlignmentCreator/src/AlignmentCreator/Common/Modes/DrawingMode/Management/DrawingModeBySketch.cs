@@ -19,6 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
+using VertexPoint = AlignmentCreator.Common.Modes.EditMode.Data.Profile.VertexPoint; // the tool's vertex point, not the curve drawer's
 
 namespace AlignmentCreator.Common.Modes.DrawingMode.Management
 {
@@ -104,7 +105,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                             CreateOrUpdateEnvAlignment(cpsData, isDefaultModeCondition);
 
                         UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                        RevitGlobals.CheckRequest(UIControlHandler.Instance.Raise());
+                        RevitGlobals.Trace(UIControlHandler.Instance.Raise());
                     }
                     else
                     {
@@ -113,13 +114,13 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                         if (cpsData.Count < 2)
                         {
                             UIControlHandler.ActiveMode = UIAlignmentModes.DefaultMode;
-                            RevitGlobals.CheckRequest(UIControlHandler.Instance.Raise());
+                            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
                         }
                         else
                         {
                             CreateOrUpdateEnvAlignment(cpsData, isDefaultModeCondition);
                             UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                            RevitGlobals.CheckRequest(UIControlHandler.Instance.Raise());
+                            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
                         }
                     }
                 }

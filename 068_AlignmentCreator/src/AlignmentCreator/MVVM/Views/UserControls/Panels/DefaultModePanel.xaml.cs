@@ -4,6 +4,7 @@ using AlignmentCreator.Others;
 using Autodesk.Revit.DB;
 using System.Windows;
 using System.Windows.Controls;
+using AlignmentCreator.Common.UIController;
 
 namespace AlignmentCreator.MVVM.Views.UserControls.Panels;
 /// <summary>
@@ -35,9 +36,9 @@ public partial class DefaultModePanel : UserControl
             RevitGlobals.StatusText = winName.AlignmentName;
 
             UIControlHandler.ActiveMode = UIAlignmentModes.DrawingMode;
-            RevitGlobals.SetPlayerState(UIControlHandler.Instance.Raise());
+            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
 
-            WindowTools.CancelSelection(drawMode: true);
+            WindowTools.CancelSelection(notifyUIManager: true);
 
         }
         catch { }

@@ -1,3 +1,5 @@
+using System.Linq;
+using System;
 using AlignmentCreator.Common.AlignmentCreation;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Management;
@@ -10,6 +12,7 @@ using System.Windows.Input;
 
 namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
 {
+    using CrossSection = AlignmentCreator.Common.Modes.CrossSectionsMode.Data.CrossSection; // the tool's cross section, not the global CrossSection namespace of another part
     /// <summary>
     /// Interaction logic for SelectedCrossSectionPanel.xaml
     /// </summary>
@@ -134,7 +137,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
         private void BackButton_Click(object sender, RoutedEventArgs e)
         {
             _crossSectionsMode?.SetUIPanel(_crossSectionsMode.crossSectionsPanel);
-            WindowTools.CancelSelection(skipCrossSections: false);
+            WindowTools.CancelSelection(notifyUIManager: false);
         }
     }
 }
