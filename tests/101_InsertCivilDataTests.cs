@@ -11,6 +11,7 @@ using InsertCivilData.Entities.CivilElements.RoadwayNS;
 using InsertCivilData.Entities.CrossSectionDuplicateRemoverNS;
 using InsertCivilData.Entities.CrossSectionMergerNS;
 using InsertCivilData.Entities.LineFilletMasterNS;
+using InsertCivilData.Entities.MainViewItemNS;
 using InsertCivilData.Entities.MultiCurveNS;
 using InsertCivilData.Entities.SpiralManagerNS;
 using InsertCivilData.TransitionCreationFactoryNS;
@@ -123,6 +124,33 @@ namespace EnvLoader.Tests
             Assert.True(spiral.Start.IsAlmostEqualTo(XYZ.Zero));
             Assert.True((spiral.End - spiral.Start).Normalize().IsAlmostEqualTo(XYZ.BasisX));
             Assert.Null(manager.GetCivilCurve(spirals[1]));
+        }
+
+        [Fact]
+        public void Station_ReadsItsOutlinesAcrossTheAxis_DropsALinkLyingOnAShape_AndKeepsUnselectedShapesFromSolids()
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml("<CrossSlope Name=\"A\" Station=\"50\">"
+                + "<CrossSectionData Name=\"Pave\" Side=\"Right\" Closed=\"true\"><P>0 10</P><P>4 10</P><P>4 9</P><P>0 9</P></CrossSectionData>"
+                + "<CrossSectionData Name=\"Link\" Side=\"Right\"><P>0 10</P><P>4 10</P></CrossSectionData></CrossSlope>");
+            IoCContainer.ResolveMain<IXmlCoordinateTransformer>().Init(new Document(), CoordinateSystem.ProjectInternal, xml);
+            var baseLine = new AlignmentBaseLine(
+                new MultiCurve(new List<Curve> { Line.CreateBound(XYZ.Zero, new XYZ(100, 0, 0)) }, MultiCurveType.Alignment),
+                new MultiCurve(new List<Curve> { Line.CreateBound(new XYZ(0, 0, 10), new XYZ(100, 0, 10)) }, MultiCurveType.Profile));
+
+            var station = new AlignmentStation(xml.DocumentElement, baseLine, new List<CrossSectionElement>(), 0, 100);
+
+            Assert.Equal(2, station.FullCrossSections.Count);
+            var shape = station.FullCrossSections[0];
+            Assert.True(shape.IsClosed);
+            // Offsets run along the axis' right-hand normal, elevations stay as read.
+            var vertices = shape.CurveLoop.Select(c => c.GetEndPoint(0)).ToList();
+            Assert.True(vertices[1].IsAlmostEqualTo(new XYZ(50, -4, 10)));
+            Assert.True(vertices[3].IsAlmostEqualTo(new XYZ(50, 0, 9)));
+            Assert.False(station.FullCrossSections[1].IsClosed);
+            // The link lies on the shape's edge and goes as a duplicate; the shape, closed and not
+            // chosen, builds no solid.
+            Assert.Empty(station.CrossSectionsForSolidCreation);
         }
     }
 }
