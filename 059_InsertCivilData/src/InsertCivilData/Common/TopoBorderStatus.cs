@@ -6,6 +6,8 @@ namespace InsertCivilData.Common
     internal enum TopoBorderStatus
     {
         Solid,
-        Hole
+        Hole,
+        Negative,
+        Positive
     }
 }

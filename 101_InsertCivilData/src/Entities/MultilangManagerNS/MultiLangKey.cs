@@ -127,6 +127,7 @@ namespace InsertCivilData.Entities.MultilangManagerNS
         /// </summary>
         CoordSysCenterToCenter,
         CoordSysProjectInternal,
-        CoordSysShared
+        CoordSysShared,
+        TitleTopoAssistant
     }
 }

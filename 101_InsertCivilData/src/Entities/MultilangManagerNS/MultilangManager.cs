@@ -122,6 +122,7 @@ internal class MultiLangManager : IMultiLangManager
         { MultiLangKey.MainInstructionTopoAssistant, @"Verify extraction of boundaries in Dynamo.\nAfter the boundaries placed correctly the toporgraphies subregions can be split."},
         { MultiLangKey.LaunchTopoAssistant, @"Launch Topo Assistant"},
         { MultiLangKey.SplitManualy, @"Split Manually"},
+        { MultiLangKey.TitleTopoAssistant, @"Topo Assistant"},
         { MultiLangKey.TransactionUnload, @"Unload"},
         { MultiLangKey.TitleSetVisibleElements, @"Change visible elements"},
         { MultiLangKey.TitleSetCategories, @"Change visible categories"},

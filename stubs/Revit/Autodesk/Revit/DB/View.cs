@@ -175,6 +175,8 @@ namespace Autodesk.Revit.DB
             mode == TemporaryViewMode.TemporaryHideIsolate ? TemporarilyHiddenElementIds.Count > 0 || TemporarilyIsolatedElementIds.Count > 0
             : TemporaryViewModes.RevealHiddenElements;
 
+        public bool IsTemporaryHideIsolateActive() => IsInTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate);
+
         public bool IsWorksetVisible(WorksetId worksetId) => !_hiddenWorksets.Contains(worksetId.IntegerValue);
 
         public bool IsTemplate { get; set; }

@@ -14,6 +14,8 @@ namespace Autodesk.Revit.UI
         ReferencePlane,
         TypeProperties,
         // Named by the callers; the enum lacked them.
-        AreaFilledRegion
+        AreaFilledRegion,
+        CutToClipboard,
+        Paste
     }
 }

@@ -16,6 +16,8 @@ namespace Autodesk.Revit.UI
 
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => _commandLinks.Add(id);
 
+        public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent, string supportingContent) => _commandLinks.Add(id);
+
         public TaskDialogCommonButtons CommonButtons { get; set; } = TaskDialogCommonButtons.Close;
 
         public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;

@@ -71,7 +71,7 @@ namespace InsertCivilData.Entities.TopoExploderNS.TopoSplitterNS.ShortcutManager
 
         private string GetShortcutFilePath(string versionNumber)
         {
-            return Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + InterPath + versionNumber + "\\" + ShortcutFileName;
+            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + InterPath + versionNumber + "\\" + ShortcutFileName;
         }
         
         private bool CheckIsShortcutFileExist()
