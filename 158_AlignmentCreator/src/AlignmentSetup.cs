@@ -7,6 +7,10 @@ using AlignmentCreator.Others;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+using AlignmentCreator.Common.UIController;
+using AlignmentCreator.Common.States.DrawerStates;
+using AlignmentCreator.Common.States.AlignmentStates;
+using AlignmentCreator.Common.Handers;
 
 internal static class AlignmentSetup
 {
@@ -138,8 +142,8 @@ internal static class AlignmentSetup
 		// later.
 		ThinLinesWereEnabled = ThinLinesOptions.AreThinLinesEnabled;
 		ThinLinesOptions.AreThinLinesEnabled = true;
-		StatusTextPrimary = Localizer.GetLocalizedText(ResourceStrings.rg(102798378));
-		StatusTextSecondary = Localizer.GetLocalizedText(ResourceStrings.rg(102798389));
+		StatusTextPrimary = AlignmentCreator.Localizer.GetLocalizedText(ResourceStrings.rg(102798378));
+		StatusTextSecondary = AlignmentCreator.Localizer.GetLocalizedText(ResourceStrings.rg(102798389));
 		Document = doc;
 		try
 		{

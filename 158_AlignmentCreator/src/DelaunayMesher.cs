@@ -1,4 +1,5 @@
 using HomogeneousPoint = Point2; // 068's Point2 (X, Y, weight, break flag), the same point
+using Edge2 = OrderedIndexPair; // 068's OrderedIndexPair (an undirected pair of point indices), the same edge
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -227,10 +228,10 @@ internal sealed partial class DelaunayMesher
 	{
 		// Sight is tested from the edge midpoint. A segment ending on another constraint edge
 		// counts as blocked, unless that edge is the same one.
-		HomogeneousPoint midpoint = HomogeneousPoint.Midpoint(this.points[edge.bbk], this.points[edge.bbl]);
+		HomogeneousPoint midpoint = HomogeneousPoint.Midpoint(this.points[edge.First], this.points[edge.Second]);
 		foreach (Edge2 other in constrainList)
 		{
-			if (!other.Equals(edge) && SegmentGeometry.TryIntersect(midpoint, p, this.points[other.bbk], this.points[other.bbl], out var _))
+			if (!other.Equals(edge) && SegmentGeometry.TryIntersect(midpoint, p, this.points[other.First], this.points[other.Second], out var _))
 			{
 				return false;
 			}
@@ -246,13 +247,13 @@ internal sealed partial class DelaunayMesher
 	{
 		// The circle is built on the edge as its diameter. A point inside it encroaches the edge,
 		// and the edge is split before any circumcenter near it is inserted.
-		edge.bbm(out int start, out int end);
+		var (start, end) = (edge.First, edge.Second);
 		Circumcircle circle = new Circumcircle(this.points[start], this.points[end]);
 		// Every mesh point is tested, including the super-triangle vertices. This is O(points) for
 		// each edge.
 		foreach (HomogeneousPoint point in pList)
 		{
-			if (circle.ry(point.X, point.Y))
+			if (circle.ContainsPoint(point.X, point.Y))
 			{
 				return true;
 			}
@@ -301,18 +302,18 @@ internal sealed partial class DelaunayMesher
 			if (edgeQueue.Count > 0)
 			{
 				Edge2 edge = edgeQueue.Dequeue();
-				edge.bbm(out var start, out var end);
+				var (start, end) = (edge.First, edge.Second);
 				HomogeneousPoint startPoint = this.points[start];
 				HomogeneousPoint endPoint = this.points[end];
 				Circumcircle circle = new Circumcircle(startPoint, endPoint);
 				// Four times rx is compared with the squared minimum length. Edges already below
 				// the length of an equilateral triangle of area maxArea are not split again. This
 				// bounds the refinement near small angles.
-				if (circle.rx * 4.0 < minLengthSquared)
+				if (circle.radiusSquared * 4.0 < minLengthSquared)
 				{
 					continue;
 				}
-				HomogeneousPoint midpoint = new HomogeneousPoint(circle.rv, circle.rw, 1.0, false);
+				HomogeneousPoint midpoint = new HomogeneousPoint(circle.centerX, circle.centerY, 1.0, false);
 				// The edge must still exist in the mesh as a side. If it is missing, the topology
 				// is inconsistent, so the state is dumped and an exception is thrown.
 				GridIndex location = this.FindEdgeBetween(start, end);
@@ -358,15 +359,15 @@ internal sealed partial class DelaunayMesher
 				{
 					continue;
 				}
-				HomogeneousPoint center = new HomogeneousPoint(triangle.Mesh.rv, triangle.Mesh.rw, 1.0, false);
+				HomogeneousPoint center = new HomogeneousPoint(triangle.Mesh.centerX, triangle.Mesh.centerY, 1.0, false);
 				bool encroaches = false;
 				// If the circumcenter encroaches a visible constraint edge, the edge is split
 				// instead and the circumcenter is dropped. The triangle comes back through
 				// touchedTriangles if it still needs work.
 				foreach (Edge2 edge in constrainedEdges)
 				{
-					Circumcircle circle = new Circumcircle(this.points[edge.bbk], this.points[edge.bbl]);
-					if (circle.ry(center.X, center.Y) && this.IsVisibleFrom(constrainedEdges, edge, center))
+					Circumcircle circle = new Circumcircle(this.points[edge.First], this.points[edge.Second]);
+					if (circle.ContainsPoint(center.X, center.Y) && this.IsVisibleFrom(constrainedEdges, edge, center))
 					{
 						edgeQueue.Enqueue(edge);
 						encroaches = true;
@@ -422,7 +423,7 @@ internal sealed partial class DelaunayMesher
 		// Besides the area limit, a triangle is refined when rx divided by its shortest squared
 		// side exceeds 2. For example, rx 8 against a shortest squared side 3 gives 2.67, so the
 		// triangle is refined.
-		return tri.Mesh.rx / shortest > 2.0;
+		return tri.Mesh.radiusSquared / shortest > 2.0;
 	}
 	/// <summary>
 	/// 寻找包含点p的三角形，插入点p并局部重划分
@@ -741,7 +742,7 @@ internal sealed partial class DelaunayMesher
 		int oppInd = opposite.IndexOfEdge(v0, v2);
 		int v3 = opposite.VertexIndices[TriangleTopology.PrevIndex[oppInd]];
 		HomogeneousPoint p = this.points[v3];
-		if (triangle.Mesh.ry(p.X, p.Y))
+		if (triangle.Mesh.ContainsPoint(p.X, p.Y))
 		{
 			// A point inside the circle still needs a convex quad before flipping. Otherwise the
 			// flip would give overlapping triangles.
@@ -770,7 +771,7 @@ internal sealed partial class DelaunayMesher
 				// The triangle is accepted when both of its sides at d1 have the target on their
 				// non-positive side, that is, the direction to d2 lies within its corner at d1.
 				bool touchesStart = start == d1 || end == d1;
-				if (touchesStart && this.predicates.rt(this.points[start], this.points[end], target, false) <= 0.0)
+				if (touchesStart && this.predicates.Orient2DFiltered(this.points[start], this.points[end], target, false) <= 0.0)
 				{
 					count++;
 				}
@@ -822,7 +823,7 @@ internal sealed partial class DelaunayMesher
 				HomogeneousPoint edgeEnd = this.points[triangle.VertexIndices[TriangleTopology.NextIndex[i]]];
 				// A positive orientation means p lies beyond this side, so the walk moves to the
 				// neighbor across it.
-				if (this.predicates.rt(edgeStart, edgeEnd, p, false) > 0.0)
+				if (this.predicates.Orient2DFiltered(edgeStart, edgeEnd, p, false) > 0.0)
 				{
 					current = triangle.EdgeIndices[i];
 					inside = false;
@@ -987,22 +988,22 @@ internal sealed partial class DelaunayMesher
 	public void InsertConstraintEdge(Edge2 edge)
 	{
 		// A zero-length edge, where both ends map to the same point, is ignored.
-		if (edge.bbk == edge.bbl)
+		if (edge.First == edge.Second)
 		{
 			return;
 		}
-		GridIndex location = FindEdgeBetween(edge.bbk, edge.bbl);
+		GridIndex location = FindEdgeBetween(edge.First, edge.Second);
 		// The edge already exists as a side, so only its flags are set.
 		if (location.Column != -1)
 		{
 			MarkConstrained(location.Row, location.Column);
 			return;
 		}
-		HomogeneousPoint start = this.points[edge.bbk];
-		HomogeneousPoint end = this.points[edge.bbl];
+		HomogeneousPoint start = this.points[edge.First];
+		HomogeneousPoint end = this.points[edge.Second];
 		HashSet<int> visited = new HashSet<int>();
 		Queue<int> queue = new Queue<int>();
-		int firstTriangle = FindOppositeTriangle(location.Row, edge.bbk, edge.bbl);
+		int firstTriangle = FindOppositeTriangle(location.Row, edge.First, edge.Second);
 		queue.Enqueue(firstTriangle);
 		visited.Add(firstTriangle);
 		while (queue.Count > 0)
@@ -1034,8 +1035,8 @@ internal sealed partial class DelaunayMesher
 						}
 						this.pointIndex.AddPoint(intersectionP.X, intersectionP.Y);
 						int inserted = this.InsertPointAt(intersectionP, located, edgeIndex);
-						this.InsertConstraintEdge(new Edge2(edge.bbk, inserted));
-						this.InsertConstraintEdge(new Edge2(inserted, edge.bbl));
+						this.InsertConstraintEdge(new Edge2(edge.First, inserted));
+						this.InsertConstraintEdge(new Edge2(inserted, edge.Second));
 						return;
 					}
 					this.FlipEdge(triIndex, i);
@@ -1051,7 +1052,7 @@ internal sealed partial class DelaunayMesher
 				}
 			}
 			// The search stops once it reaches a triangle that holds the end vertex.
-			if (triangle.IndexOfVertex(edge.bbl) != -1)
+			if (triangle.IndexOfVertex(edge.Second) != -1)
 			{
 				return;
 			}

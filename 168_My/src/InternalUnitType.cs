@@ -28,6 +28,9 @@ public enum InternalUnitType : int
 	/// The name under which the topography modifier's sculpturing panel reads its gain, a height.
 	/// </summary>
 	UT_Distance_Angle = Length,
+	/// The names under which the alignment creator (068_AlignmentCreator) reads Length.
+	Feet = Length,
+	Meters = Length,
 	Angle = 1,
 	Slope = 2,
 	Area = 3,

@@ -7,6 +7,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Common.AlignmentCreation;
+using AlignmentCreator.Storages;
 
 namespace AlignmentCreator.Commands
 {
@@ -119,7 +120,7 @@ namespace AlignmentCreator.Commands
                     var hasXS = crosssections.Any(x => x.IsEnabled);
                     if (hasXS)
                     {
-                        GeometryConverter.TopographyCreator(document, alignment);
+                        ToposolidBuilder.CreateToposolid(document, alignment);
                     }
                 }
             }

@@ -10,6 +10,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using AlignmentCreator.Common.Modes.SelectionMode;
+using AlignmentCreator.Common.Modes.EditMode.Management;
+using AlignmentCreator.Common.Modes.CrossSectionsMode.Management;
 
 namespace AlignmentCreator.Common.UIController
 {
@@ -107,7 +110,7 @@ namespace AlignmentCreator.Common.UIController
             PreviousUIMode = ActiveUIMode;
             // If no registered mode matches ActiveMode, ActiveUIMode becomes null and no mode is
             // started.
-            ActiveUIMode = AlignmentModes.FirstOrDefault(x => x.Mode.Equals(ActiveMode));
+            ActiveUIMode = AlignmentModes.FirstOrDefault(x => x.GetUIModeDefinition().Equals(ActiveMode));
 
             // После возврата фокуса окно может остаться недоступным;
             // явное включение восстанавливает кликабельность окна.

@@ -1,7 +1,8 @@
+using System;
+using MultiLan;
 using ExportLandXmlIoC.Common;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
-using ExportLandXmlIoC.Entities.SurfaceExporterNS;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 
 namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
@@ -24,14 +25,14 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
         public ArcXML(JSONCircle jsonCircle)
         {
             // Rotation is taken from the JSON flag, not derived from the arc geometry.
-            Rotation = jsonCircle.clockwise ? Rotation.Clockwise : Rotation.Anticlockwise;
+            Rotation = jsonCircle.clockwise ? Rotation.cw : Rotation.ccw;
             var mountedArc = jsonCircle.GetCurve() as Arc;
             Center = mountedArc.Center.ToXmlPoint();
             Start = mountedArc.GetEndPoint(0).ToXmlPoint();
             End = mountedArc.GetEndPoint(1).ToXmlPoint();
             // Initial PI estimate; AlignmentXML overwrites it from neighbouring tangents when they
             // intersect.
-            PI = new PlaceholderHelper().GetPointIntersection(mountedArc)?.ToXmlPoint();
+            PI = new CurveIntersectionFinder().FindCurveIntersection(mountedArc)?.ToXmlPoint();
             
         }
 

@@ -16,5 +16,7 @@ namespace Autodesk.Revit.UI
         // Named by the callers; the enum lacked them.
         AreaFilledRegion,
         EditSketch,
+        CutToClipboard,
+        Paste
     }
 }

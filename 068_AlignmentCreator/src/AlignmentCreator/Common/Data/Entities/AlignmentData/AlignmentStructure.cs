@@ -15,6 +15,7 @@ using CurveDrawerNS.Entities.PreviewNS.SequencesManagerNS.Entities.Data;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using VertexPoint = AlignmentCreator.Common.Modes.EditMode.Data.Profile.VertexPoint;
 using TrajectoryCurve = AlignmentCreator.Common.Modes.EditMode.Data.Trajectory.TrajectoryCurve;
+using AlignmentCreator.Common.Data.Enums;
 
 namespace AlignmentCreator.Common.Data.Entities.AlignmentData
 {
@@ -792,6 +793,14 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             List<VertexPoint> allVertexPoints = vertexPoints;
             
             return allVertexPoints;
+        }
+
+        /// <summary>
+        /// The vertex point (base or user) with the given Guid, or null.
+        /// </summary>
+        public VertexPoint GetVertexPointByGuid(Guid guid)
+        {
+            return this.BaseVertexPoints.Concat(this.UserVertexPoints).FirstOrDefault(vertexPoint => vertexPoint.Guid == guid);
         }
         /// <summary>
         /// Вычисляет пикетажные данные вершинных точек трассы.

@@ -1,3 +1,4 @@
+using System;
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Modes.DrapeMode.Management;
 using AlignmentCreator.Others;
@@ -106,12 +107,12 @@ public partial class DrapeModeSelectedPanel : UserControl
         previewButton.IsEnabled = false;
 
         _drapeMode.Operation = DrapeModeOperation.ShowPreview;
-        WindowTools.CancelSelection(drawMode: true);
+        WindowTools.CancelSelection(notifyUIManager: true);
     }
 
     private void ApplyButton_Click(object sender, RoutedEventArgs e)
     {
         _drapeMode.Operation = DrapeModeOperation.ApplyDrape;
-        WindowTools.CancelSelection(drawMode: true);
+        WindowTools.CancelSelection(notifyUIManager: true);
     }
 }
