@@ -1,3 +1,4 @@
+using AlignmentCreator.Extensions;
 using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -103,6 +104,135 @@ internal sealed partial class TemporaryGraphicsController
         {
             return serverId;
         }
+    }
+    #endregion
+
+    #region Overlay
+    /// <summary>
+    /// One control point's marker in the overlay: the point's guid, the id the graphics manager
+    /// gave its control, where it stands and whether it is drawn highlighted.
+    /// </summary>
+    private sealed class HiddenKeyState
+    {
+        public Guid Key;
+        public int ControlId;
+        public XYZ Position;
+        public bool IsHighlighted;
+    }
+
+    private string baseImagePath;
+    private string highlightImagePath;
+
+    /// <summary>
+    /// Draws the marker image (highlighted or plain) into the temporary folder; with rebuild
+    /// false an image already written is kept.
+    /// </summary>
+    public void RefreshGraphics(bool highlighted, bool rebuild)
+    {
+        string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), serverId.ToString("N") + (highlighted ? "_highlight.png" : "_base.png"));
+        if (rebuild || !System.IO.File.Exists(path))
+        {
+            try
+            {
+                using var bitmap = new System.Drawing.Bitmap(fontSize, fontSize);
+                using var graphics = System.Drawing.Graphics.FromImage(bitmap);
+                using var fill = new System.Drawing.SolidBrush(highlighted ? highlightColor : baseColor);
+                using var outline = new System.Drawing.Pen(accentColor, 2);
+                graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+                graphics.FillEllipse(fill, 2, 2, fontSize - 4, fontSize - 4);
+                graphics.DrawEllipse(outline, 2, 2, fontSize - 4, fontSize - 4);
+                bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            catch (Exception exception)
+            {
+                System.Diagnostics.Trace.WriteLine(exception);
+            }
+        }
+        if (highlighted)
+            highlightImagePath = path;
+        else
+            baseImagePath = path;
+    }
+
+    private TemporaryGraphicsManager Manager => graphicsManager ??= TemporaryGraphicsManager.GetTemporaryGraphicsManager(document);
+
+    /// <summary>Shows the point's marker at the position, adding its control on first use.</summary>
+    private void ShowMarker(Guid key, XYZ position, bool highlighted)
+    {
+        if (!IsEnabled || position == null) return;
+        HiddenKeyState state = hiddenKeys.FirstOrDefault(k => k.Key == key);
+        var data = new InCanvasControlData(highlighted ? highlightImagePath : baseImagePath, position);
+        if (state == null)
+        {
+            hiddenKeys.Add(new HiddenKeyState { Key = key, ControlId = Manager.AddControl(data, uiDocument.ActiveGraphicalView?.Id ?? ElementId.InvalidElementId), Position = position, IsHighlighted = highlighted });
+            return;
+        }
+        state.Position = position;
+        state.IsHighlighted = highlighted;
+        Manager.UpdateControl(state.ControlId, data);
+        Manager.SetVisibility(state.ControlId, true);
+    }
+
+    /// <summary>Marks the control point as highlighted at the position.</summary>
+    public void HighlightControlPoint(Guid key, XYZ position) => ShowMarker(key, position, true);
+
+    /// <summary>Moves the highlighted control point's marker to its new position.</summary>
+    public void Refresh(Guid key, XYZ position) => ShowMarker(key, position, true);
+
+    /// <summary>Moves a point's marker, if it has one, keeping how it is drawn.</summary>
+    public void UpdatePointPosition(Guid key, XYZ position)
+    {
+        HiddenKeyState state = hiddenKeys.FirstOrDefault(k => k.Key == key);
+        if (state != null)
+            ShowMarker(key, position, state.IsHighlighted);
+    }
+
+    /// <summary>
+    /// Draws the markers again from the edit mode's alignment: its highlighted control points
+    /// keep a marker, the others lose theirs.
+    /// </summary>
+    public void Refresh()
+    {
+        var highlighted = editMode?.Alignment?.Structure?.ControlPoints?.Where(static c => c.IsHighlighted).ToList() ?? new List<AlignmentCreator.Common.Modes.EditMode.Data.Trajectory.ControlPoint>();
+        foreach (HiddenKeyState state in hiddenKeys.Where(k => highlighted.All(c => c.Guid != k.Key)).ToList())
+        {
+            Manager.RemoveControl(state.ControlId);
+            hiddenKeys.Remove(state);
+        }
+        foreach (var controlPoint in highlighted)
+            ShowMarker(controlPoint.Guid, controlPoint.Position.Flat(controlPoint.GetElevation()), true);
+    }
+
+    /// <summary>Follows the edit mode's selection: its selected control points are marked.</summary>
+    public void UpdateSelectedElementsData()
+    {
+        var selected = editMode?._currentSelectedElements?.OfType<AlignmentCreator.Common.Modes.EditMode.Data.Trajectory.ControlPoint>().ToList();
+        if (selected == null) return;
+        foreach (var controlPoint in selected)
+            ShowMarker(controlPoint.Guid, controlPoint.Position.Flat(controlPoint.GetElevation()), true);
+    }
+
+    /// <summary>Removes every marker this controller shows.</summary>
+    public void ClearTemporaryGraphics()
+    {
+        foreach (HiddenKeyState state in hiddenKeys)
+            Manager.RemoveControl(state.ControlId);
+        hiddenKeys.Clear();
+    }
+
+    /// <summary>Hands the alignment's edit history to the editor window's undo/redo control.</summary>
+    public void RefreshUndoRedoControl()
+    {
+        AlignmentCreator.Common.UIController.UIControlHandler.Window?.UndoRedoControl?.UpdateUndoRedoControl(
+            AlignmentCreator.Common.States.AlignmentStates.AlignmentStatesManager.UndoStates,
+            AlignmentCreator.Common.States.AlignmentStates.AlignmentStatesManager.RedoStates);
+    }
+
+    /// <summary>Refreshes the editor's view while it stays in the current mode.</summary>
+    public void CallUpdateViewMode()
+    {
+        AlignmentCreator.Common.UIController.UIControlHandler.StayInCurrentMode = true;
+        AlignmentCreator.Common.UIController.UIControlHandler.Instance?.Raise();
     }
     #endregion
 }
