@@ -43,6 +43,20 @@ public static partial class FailureEventHandlers
 
         public List<Autodesk.Revit.DB.XYZ> FailurePoints { get; set; }
 
+        /// <summary>The elements the failures name.</summary>
+        private List<Autodesk.Revit.DB.ElementId> ProcessFailures(List<Autodesk.Revit.DB.FailureMessageAccessor> failures)
+            => failures.SelectMany(f => f.GetFailingElementIds()).Distinct().ToList();
+
+        /// <summary>Keeps where the failing elements stand (their location points) in FailurePoints.</summary>
+        private List<Autodesk.Revit.DB.XYZ> ProcessFailures(List<Autodesk.Revit.DB.ElementId> elementIds)
+        {
+            FailurePoints = elementIds
+                .Select(id => (_document?.GetElement(id)?.Location as Autodesk.Revit.DB.LocationPoint)?.Point)
+                .Where(p => p != null)
+                .ToList();
+            return FailurePoints;
+        }
+
         /// <summary>
         /// Warnings are deleted before the messages are read, so the filtered list holds only what
         /// survives that step.

@@ -64,6 +64,25 @@ internal sealed partial class SelectionFilters
             var indexOf = geometries.IndexOf(referenceElement.GetGeometryObjectFromReference(reference));
             return !indexOf.Equals(0) && !indexOf.Equals(geometries.Count - 1);
         }
+
+        /// <summary>
+        /// Passes the edit mode's segments, and its control points and vertex points or elements of
+        /// other (linked) documents when the constructor asked for them; a disabled filter passes
+        /// everything. The references flag is false for element picks.
+        /// </summary>
+        private bool AllowElementInternal(Element elem, bool references)
+        {
+            if (!IsEnabled) return true;
+            if (elem == null || editMode == null) return false;
+            if (editMode._selector?.IsSegment(elem) == true) return true;
+            var structure = editMode.Alignment?.Structure;
+            if (includeControlPoints && structure?.ControlPoints.Any(c => c.Element?.Id == elem.Id) == true) return true;
+            if (includeVertexPoints && structure?.GetAllVertexPoints().Any(v => v.Element?.Id == elem.Id) == true) return true;
+            return includeElementsFromOtherLink && !references && elem.Document != editMode.ModeDocument;
+        }
+
+        /// <summary>Turns the filter back on after an edit that switched it off.</summary>
+        public void Reset() => IsEnabled = true;
     }
     public sealed class NonBoundaryPointFilter : ISelectionFilter
     {
@@ -78,7 +97,7 @@ internal sealed partial class SelectionFilters
             // pickable.
             if (_alignment.Structure.ControlPoints.Count < 3) return false;
 
-            var cp = _alignment?.Structure?.ControlPoints?.FirstOrDefault(n => n.AlignmentElement?.Id == elem?.Id);
+            var cp = _alignment?.Structure?.ControlPoints?.FirstOrDefault(n => n.Element?.Id == elem?.Id);
 
             if (cp == null) return false;
             // Boundary control points are the ends of the alignment and are kept out of the
@@ -101,7 +120,7 @@ internal sealed partial class SelectionFilters
         public bool AllowElement(Element elem)
         {
             // Only vertex points held in UserVertexPoints of this alignment can be picked.
-            return _alignment.Structure.UserVertexPoints.Any(n => n.AlignmentElement.Id == elem.Id);
+            return _alignment.Structure.UserVertexPoints.Any(n => n.Element.Id == elem.Id);
         }
 
         public bool AllowReference(Autodesk.Revit.DB.Reference reference, XYZ position)

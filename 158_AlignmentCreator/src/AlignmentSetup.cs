@@ -171,7 +171,7 @@ internal static class AlignmentSetup
 		UIControlHandler.IsInitializated = false;
 		UIControlHandler.IsClosing = false;
 		UIControlHandler.EscSentProgrammatically = false;
-		ViewInfoCollector.viewInfos = new List<ViewInfo>();
+		ViewInfoRegistry.ViewInfos = new List<ViewInfo>();
 		DrawingFillPattern = (from fillPatternElement in new FilteredElementCollector(doc).OfClass(typeof(FillPatternElement)).Cast<FillPatternElement>()
 							  where fillPatternElement.GetFillPattern().IsSolidFill
 							  select fillPatternElement).FirstOrDefault();

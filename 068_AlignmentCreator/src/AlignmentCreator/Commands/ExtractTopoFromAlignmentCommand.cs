@@ -98,10 +98,10 @@ namespace AlignmentCreator.Commands
                 return Result.Cancelled;
             }
 
-            // Only shapes carrying one of the two linked-parameter schemas are accepted; any other
+            // Only shapes carrying one of the tool's two storage schemas are accepted; any other
             // shape gets the error dialog.
-            var hasSlf4 = ds.GetEntitySchemaGuids().Any(x => x.Equals(Slf.LINKED_PARAM_SCHEMA_GUID_REFERENCE) ||
-            x.Equals(Slf.LINKED_PARAM_SCHEMA_GUID_TOPO));
+            var hasSlf4 = ds.GetEntitySchemaGuids().Any(x => x.Equals(AlignmentStorage.MatchReferenceSurfacePointsSchemaGuid) ||
+            x.Equals(AlignmentStorage.CrossSectionsStorageGuid));
             if (hasSlf4)
             {
                 var crosssections = AlignmentStorage.GetCrossSections(ds);

@@ -106,8 +106,8 @@ public static partial class WindowTools
         Storyboard.SetTargetProperty(story,
             new PropertyPath("Background.Color"));
         story.Begin();
-        // Queued on the dispatcher, so BlinkReturnDefault runs soon after this method returns, not
+        // Queued on the dispatcher, so the focus goes back to the host soon after this method returns, not
         // after the animation ends.
-        control.Dispatcher.BeginInvoke(new Action(BlinkReturnDefault));
+        control.Dispatcher.BeginInvoke(new Action(SetFocusToRevit));
     }
 }

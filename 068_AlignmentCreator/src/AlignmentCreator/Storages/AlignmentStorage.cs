@@ -350,9 +350,9 @@ public static class AlignmentStorage
                         }
                     }
 
-                    if (!surface[^1].Equals(surface.First()))
+                    if (!surface[surface.Count - 1].Equals(surface.First()))
                     {
-                        var curve = surface[^1].DrawCurve(surface.First(), doc, round);
+                        var curve = surface[surface.Count - 1].DrawCurve(surface.First(), doc, round);
                         if (curve is { IsBound: true, Length: > 0 })
                         {
                             curves.Add(curve);

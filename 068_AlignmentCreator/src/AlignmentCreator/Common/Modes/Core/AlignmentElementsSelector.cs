@@ -124,10 +124,10 @@ namespace AlignmentCreator.Common.Modes.Core
             LastSelectionType = pickProcessor.LastSelectionType;
 
             // Запоминаем нажатые кнопки
-            IsCtrlPressed = WinAPIUtils.IsCtrlPressed();
+            IsCtrlPressed = InputState.IsControlPressed();
             // Modifier keys are sampled after picking ends, so they reflect the keys held at that
             // moment, not during each click.
-            IsShiftPressed = WinAPIUtils.IsShiftPressed();
+            IsShiftPressed = InputState.IsShiftPressed();
 
             // Выбранные элементы
             selectedElements = pickProcessor.GetSelectedElements().Select(a => doc.GetElement(a)).ToList();

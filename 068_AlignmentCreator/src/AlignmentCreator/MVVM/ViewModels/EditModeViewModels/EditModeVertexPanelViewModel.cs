@@ -48,9 +48,9 @@ namespace AlignmentCreator.MVVM.ViewModels.EditModeViewModels
             // name differs, the selection stays null.
             SelectedElevationBase = ElevationBases.FirstOrDefault(a => a.Name?.ToLower()?.Equals("project zero") == true);
 
-            // ArcClothoidEnd is left out of the choices. Each item is cloned, so edits here never
+            // The hidden Various entry is left out of the choices. Each item is cloned, so edits here never
             // touch the shared list in AllAssociatedCurveTypes.
-            AssociatedCurveTypes = new ObservableCollection<CurveSettingsData.AssociatedCurveTypeItem>(CurveSettingsData.AllAssociatedCurveTypes.CurveTypes.Where(a => !a.CurveType.Equals(AssociatedSpiralType.ArcClothoidEnd)).Select(a => a.Clone()));
+            AssociatedCurveTypes = new ObservableCollection<CurveSettingsData.AssociatedCurveTypeItem>(CurveSettingsData.AllAssociatedCurveTypes.CurveTypes.Where(a => !a.CurveType.Equals(AssociatedSpiralType.Various)).Select(a => a.Clone()));
 
             // Suppresses the geometry update during construction. No vertex is selected yet, and
             // _selectedCurveSettings is still unassigned at this point.
@@ -193,7 +193,7 @@ namespace AlignmentCreator.MVVM.ViewModels.EditModeViewModels
                 UIControlHandler.Window?.Disable();
 
                 // Loads the vertex's current values so the dialog opens with them.
-                _selectedCurveSettings.CurveType = vp.CurveParameters.TransitionCreationOptions.SpiralType;
+                _selectedCurveSettings.CurveType = (AssociatedSpiralType)vp.CurveParameters.TransitionCreationOptions.SpiralType;
                 _selectedCurveSettings.SpiralInLength = vp.CurveParameters.TransitionCreationOptions.SpiralLengthIn;
                 _selectedCurveSettings.CurveRadius = vp.CurveParameters.TransitionCreationOptions.Radius;
                 _selectedCurveSettings.SpiralOutLength = vp.CurveParameters.TransitionCreationOptions.SpiralLengthOut;

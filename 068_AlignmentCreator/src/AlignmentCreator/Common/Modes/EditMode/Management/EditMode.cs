@@ -109,7 +109,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             ModeDocument = doc;
             ModeUiDocument = new UIDocument(doc);
             OverlayController = new TemporaryGraphicsController(doc, this) { IsEnabled = true };
-            ViewInfoRegistry.DisableTransientDisplayMode(ModeUiDocument, null);
+            ViewInfoRegistry.SetupUIViewZoomCorners(ModeUiDocument, null);
             Arrows = new GizmoArrows(doc);
             Vertices = new VertexHandles(doc);
 
@@ -192,7 +192,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             _graphicsClearer = new DirectContextServer(ModeDocument);
             DirectContext3dRegistration.RegisterServer(_graphicsClearer);
 
-            ViewInfoRegistry.DisableTransientDisplayMode(ModeUiDocument, null);
+            ViewInfoRegistry.SetupUIViewZoomCorners(ModeUiDocument, null);
 
             SetUIPanel(_editModePanel);
             Alignment = AlignmentStatesManager.ActiveState?.EnvAlignment;

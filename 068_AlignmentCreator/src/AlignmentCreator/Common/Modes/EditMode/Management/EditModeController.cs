@@ -933,7 +933,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
             // An all-arc selection and a mixed selection both disable curve settings. Only a
             // selection that shares one non-arc type allows editing them. A mixed selection shows
-            // EulerBogenJosephy as a placeholder.
+            // Various as a placeholder.
             if (controlPoints.All(g => g.CurveParameters.CurveType.Equals(AssociatedSpiralType.Arc)))
             {
                 _editMode._editModeMultiControlPointPanel.viewModel.SelectedAssociatedCurveType =
@@ -953,7 +953,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             {
                 _editMode._editModeMultiControlPointPanel.viewModel.SelectedAssociatedCurveType = 
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
-                        g.CurveType.Equals(AssociatedSpiralType.EulerBogenJosephy));
+                        g.CurveType.Equals(AssociatedSpiralType.Various));
                 _editMode._editModeMultiControlPointPanel.viewModel.IsEnabledCurveSettings = false;
             }
                 
@@ -1007,7 +1007,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             {
                 _editMode._editModeMultiVertexPanel.ViewModel.SelectedAssociatedCurveType =
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
-                        g.CurveType.Equals(AssociatedSpiralType.EulerBogenJosephy));
+                        g.CurveType.Equals(AssociatedSpiralType.Various));
                 _editMode._editModeMultiVertexPanel.ViewModel.IsEnabledCurveSettings = false;
             }
 

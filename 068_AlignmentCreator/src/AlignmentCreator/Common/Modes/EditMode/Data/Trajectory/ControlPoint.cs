@@ -307,7 +307,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Data.Trajectory
                 // being set.
                 CurveParameters.TransitionCreationOptions = new TransitionCreationOptions(spiralType,
                     radius, entrySpiralLength, exitSpiralLength);
-                CurveParameters.CurveType = spiralType;
+                CurveParameters.CurveType = (AssociatedSpiralType)spiralType;
             }
         }
         #endregion
