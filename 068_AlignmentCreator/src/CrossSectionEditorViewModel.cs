@@ -229,7 +229,7 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
                     }
                     else
                     {
-                        _mode.GetSelectedCrossSection().Profile = ProfileLookup.CalculateBreakPointFlatShape(Width, 0,
+                        _mode.GetSelectedCrossSection().Profile = CrossProfileFactory.CreateBreakPointProfile(Width, 0,
                             MaintainTransitionShape);
                     }
                 }

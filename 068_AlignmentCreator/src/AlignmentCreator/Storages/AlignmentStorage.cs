@@ -157,7 +157,7 @@ public static class AlignmentStorage
                     if (profileLine?.IsValidObject != true)
                         continue;
                     
-                    var profile = ProfileLookup.CrossProfile(profileLine);
+                    var profile = CrossProfileFactory.CreateFamilySymbolProfile(profileLine);
                     if (profile != null)
                     {
                         // Marks the rebuilt profile as coming from a family symbol, in place of

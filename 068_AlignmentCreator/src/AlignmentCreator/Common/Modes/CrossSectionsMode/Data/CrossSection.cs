@@ -42,5 +42,11 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Data
             get { return element; }
             set { element = value; }
         }
+
+        /// <summary>
+        /// A section takes part in the terrain when it has a profile of its own (the default
+        /// profile builds no solid).
+        /// </summary>
+        public bool IsEnabled => Profile?.IsDefaultProfile == false;
     }
 }

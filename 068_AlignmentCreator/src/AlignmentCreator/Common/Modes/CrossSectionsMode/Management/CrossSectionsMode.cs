@@ -76,7 +76,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
             _doc = doc;
             _uiDoc = new UIDocument(doc);
             _editMode = editMode;
-            CrossProfiles = ProfileLookup.GetCrossProfiles(_doc);
+            CrossProfiles = CrossProfileFactory.LoadProfilesFromDocument(_doc);
 
             defaultPanel = new(this);
             crossSectionsPanel = new(_doc, this);
@@ -258,7 +258,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
             switch (selectedCrossSection.Profile.ProfileType)
             {
                 case ProfileType.CrossSlope:
-                    crossProfile = ProfileLookup.CrossProfile(selectedCrossSection.Profile.Width, selectedCrossSection.Profile.Slope);
+                    crossProfile = CrossProfileFactory.CreateCrossSlopeProfile(selectedCrossSection.Profile.Width, selectedCrossSection.Profile.Slope);
                     break;
 
                 case ProfileType.BreakPoint:
@@ -269,7 +269,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
                     // gave nothing, falls back to a default profile built from its width and
                     // slope.
                     if (crossProfile == null)
-                        crossProfile = ProfileLookup.CrossProfile(selectedCrossSection.Profile.Width, selectedCrossSection.Profile.Slope, selectedCrossSection.Profile.MaintainTransitionShape);
+                        crossProfile = CrossProfileFactory.CreateBreakPointProfile(selectedCrossSection.Profile.Width, selectedCrossSection.Profile.Slope, selectedCrossSection.Profile.MaintainTransitionShape);
                     break;
 
                 case ProfileType.FamilySymbolProfile:
@@ -729,7 +729,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
                 // point. It is then stored as a plain default profile built from those values, not
                 // as a transition break point.
                 CrossProfile brakePoint = CalculateMainTransitionShape(normalizedParameter, viewModel.Width, viewModel.Slope);
-                CrossProfile crossProfile = ProfileLookup.CrossProfile(brakePoint.Width, brakePoint.Slope);
+                CrossProfile crossProfile = CrossProfileFactory.CreateCrossSlopeProfile(brakePoint.Width, brakePoint.Slope);
 
                 CrossSection crossSection = new(normalizedParameter, crossProfile);
 
@@ -814,7 +814,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
             // its neighbours on every rebuild.
             CrossProfile resuiltProfile = null!;
             if (breakPointCurveLoop == null)
-                resuiltProfile = ProfileLookup.CrossProfile(width, slope, true);
+                resuiltProfile = CrossProfileFactory.CreateBreakPointProfile(width, slope, true);
             else
                 resuiltProfile = new CrossProfile()
                 {

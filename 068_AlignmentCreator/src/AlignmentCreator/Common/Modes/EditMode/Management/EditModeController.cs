@@ -128,24 +128,24 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         transaction.Start(FilterTables.Filters["EditModeController"]);
 
                     // The current instance is added to the multi-selection and duplicates are
-                    // removed by Guid. Ordering by Index makes the last element, which drives the
-                    // geometry rebuild, the highest-index vertex.
+                    // removed by Guid. Ordering by station makes the last element, which drives the
+                    // geometry rebuild, the vertex furthest along.
                     var orderedAlignmentElements = ElementsAfterSelection.OfType<VertexPoint>().ToList();
                     orderedAlignmentElements.Add(_vertexPointInstance);
 
-                    orderedAlignmentElements = orderedAlignmentElements.GroupBy(g => g.Guid).Select(s => s.First()).OrderBy(o => o.Index).ToList();
+                    orderedAlignmentElements = orderedAlignmentElements.GroupBy(g => g.Guid).Select(s => s.First()).OrderBy(o => o.Station).ToList();
 
                     for (int i = 0; i < orderedAlignmentElements.Count; i++)
                     {
                         var vp = allPoints.FirstOrDefault(g => g.Guid.Equals(orderedAlignmentElements[i].Guid));
                         if (vp == null) continue;
 
-                        // Only the last element gets GeometryCreation; every earlier one only has
+                        // Only the last element gets SetVertexElevation; every earlier one only has
                         // its elevation set. This way the geometry is rebuilt once, after all
                         // vertices carry the new value.
                         AddElevationVertex(alignment, vp,
                             i.Equals(orderedAlignmentElements.Count - 1)
-                                ? AlignmentGeometryOperations.GeometryCreation
+                                ? AlignmentGeometryOperations.SetVertexElevation
                                 : AlignmentGeometryOperations.None);
                     }
 
@@ -227,7 +227,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     orderedAlignmentElements.Add(_vertexPointInstance);
 
                     orderedAlignmentElements = orderedAlignmentElements.GroupBy(g => g.Guid)
-                        .Select(s => s.First()).OrderBy(o => o.Index).ToList();
+                        .Select(s => s.First()).OrderBy(o => o.Station).ToList();
 
                     for (int i = 0; i < orderedAlignmentElements.Count; i++)
                     {
@@ -235,10 +235,10 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         if (vp == null) continue;
 
                         // Same ordering rule as for elevation: only the highest-index vertex
-                        // triggers VerticalCurveRadius, after all radii have been set.
+                        // triggers SetVertexArcRadius, after all radii have been set.
                         RunTransitionGeometry(alignment, vp,
                             i.Equals(orderedAlignmentElements.Count - 1)
-                                ? AlignmentGeometryOperations.VerticalCurveRadius
+                                ? AlignmentGeometryOperations.SetVertexArcRadius
                                 : AlignmentGeometryOperations.None);
                     }
 
@@ -371,11 +371,11 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         if (curve == null)
                             return;
 
-                        // Only the highest-index control point passes HorizontalCurveRadius.
+                        // Only the highest-index control point passes SetControlPointRadius.
                         // Earlier ones pass None, which SetRadiusCurve still forwards to Update.
                         SetRadiusCurve(alignment, curve,
                             i.Equals(orderedAlignmentElements.Count - 1)
-                                ? AlignmentGeometryOperations.HorizontalCurveRadius
+                                ? AlignmentGeometryOperations.SetControlPointRadius
                                 : AlignmentGeometryOperations.None);
                     }
 
@@ -455,7 +455,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                         AddElevationControlPoint(alignment, curve,
                             i.Equals(orderedAlignmentElements.Count - 1)
-                                ? AlignmentGeometryOperations.HorizontalCurveRadius
+                                ? AlignmentGeometryOperations.SetControlPointRadius
                                 : AlignmentGeometryOperations.None);
                     }
 
@@ -552,7 +552,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                         AddSlope(alignment, segment,
                             i.Equals(orderedAlignmentElements.Count - 1)
-                                ? AlignmentGeometryOperations.SetBaseSegmentSlope
+                                ? AlignmentGeometryOperations.SetAlignmentSegmentSlope
                                 : AlignmentGeometryOperations.None);
                     }
 
@@ -1041,7 +1041,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             _editMode?._editModeMultiVertexPanel?.SetSelectedVerticesCount(vertexPoints.Count);
             // Sequence actions need at least three vertices whose indices pass IsSubsequence
             // against all vertex indices.
-            _editMode._editModeMultiVertexPanel.sequenceActionButton.IsEnabled = vertexPoints.Count >= 3 && IsSequential(vertexPoints);
+            _editMode._editModeMultiVertexPanel.InterpolateButton.IsEnabled = vertexPoints.Count >= 3 && IsSequential(vertexPoints);
             _editMode?.SetUIPanel(_editMode._editModeMultiVertexPanel);
         }
 
@@ -1062,7 +1062,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
             // For segments, only the ordered indices are checked with IsSequential; there is no
             // minimum count.
-            _editMode._editModeMultiSegmentPanel.sequenceActionButton.IsEnabled = alignmentSegments.Select(g => g.Index)
+            _editMode._editModeMultiSegmentPanel.InterpolateSegmentsButton.IsEnabled = alignmentSegments.Select(g => g.Index)
                 .IsSequential();
 
             _editMode?.SetUIPanel(_editMode._editModeMultiSegmentPanel);
@@ -1104,8 +1104,8 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
         {
             // Returns false whenever the collection contains any element that is not a vertex.
             return elements.All(element => element.IsVertex()) && (_editMode?.GetEnvAlignment().Structure
-                .GetAllVertexPoints().Select(px => px.Index).OrderBy(or => or).ToList()).IsSubsequence(
-                    elements.Select(s => s.Index).OrderBy(or => or).ToList());
+                .GetAllVertexPoints().Select(px => px.Station).OrderBy(or => or).ToList()).IsSubsequence(
+                    elements.Cast<VertexPoint>().Select(s => s.Station).OrderBy(or => or).ToList());
         }
 
         #endregion
