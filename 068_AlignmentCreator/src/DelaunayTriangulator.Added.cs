@@ -17,6 +17,33 @@ internal sealed partial class DelaunayTriangulator
 
     public int[] GetTriangles() => _triangles;
 
+    /// <summary>The twin of each halfedge (-1 on the hull).</summary>
+    public int[] GetHalfedges() => _halfedges;
+
+    /// <summary>The halfedge after e in its triangle (the three of a triangle are 3t, 3t + 1, 3t + 2).</summary>
+    public static int NextHalfedge(int e) => e % 3 == 2 ? e - 2 : e + 1;
+
+    public static int TriangleOfEdge(int e) => e / 3;
+
+    public static int[] EdgesOfTriangle(int t) => new[] { 3 * t, 3 * t + 1, 3 * t + 2 };
+
+    public IPoint[] GetTrianglePoints(int t)
+    {
+        var points = new IPoint[3];
+        for (var i = 0; i < 3; i++) points[i] = _points[_triangles[3 * t + i]];
+        return points;
+    }
+
+    /// <summary>A triangle's Voronoi vertex: its circumcentre (Z from the triangle's mean).</summary>
+    public IPoint GetVoronoiEdgeVertex(int t)
+    {
+        var p = GetTrianglePoints(t);
+        Circumcenter(p[0].X, p[0].Y, p[1].X, p[1].Y, p[2].X, p[2].Y, out var x, out var y);
+        return new PointD(x, y, (p[0].Z + p[1].Z + p[2].Z) / 3);
+    }
+
+    public IPoint GetVoronoiCellVertex(int t) => GetVoronoiEdgeVertex(t);
+
     private static IPoint ToPoint(XYZ point) => new PointD(point.X, point.Y, point.Z);
 
     private void Initialize(IPoint[] points)

@@ -202,6 +202,16 @@ namespace AlignmentCreator.Common.Data.Enums;
         Segment
     }
 
+    /// <summary>
+    /// The edit mode's handle shapes, by the names their direct shapes carry.
+    /// </summary>
+    public enum RoadAlignmentElementType
+    {
+        GizmoRightArrow,
+        GizmoFrontArrow,
+        GizmoTopArrow
+    }
+
     public enum GizmoArrowDirections
     {
         /// <summary>

@@ -8,6 +8,7 @@ using AlignmentCreator.Geometry.GeometryCreation;
 using AlignmentCreator.Others.MinimumBoundingBox;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Common.Modes.EditMode.Management;
+using AlignmentCreator.Common.Data.Enums;
 
 namespace AlignmentCreator.Common.Modes.Core.Handles
 {

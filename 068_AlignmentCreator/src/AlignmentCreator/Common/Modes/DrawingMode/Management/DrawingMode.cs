@@ -365,25 +365,25 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
         private static void ReverseDrawerDirection(EnvAlignment envAlignment)
         {
             envAlignment.IsReversed = !envAlignment.IsReversed;
-            envAlignment.DrawingControlPoints = envAlignment.DrawingControlPoints.Reverse().ToList();
+            envAlignment.DrawingControlPoints = envAlignment.DrawingControlPoints.AsEnumerable().Reverse().ToList();
             foreach (var controlledCurve in envAlignment.ControlledCurves)
             {
                 controlledCurve.Curve = controlledCurve.Curve?.CreateReversed();
                 controlledCurve.PointsGuideLinesAsPartOfPath =
-                    controlledCurve.PointsGuideLinesAsPartOfPath.Reverse().ToList();
-                controlledCurve.ControlPoints = controlledCurve.ControlPoints.Reverse().ToList();
+                    controlledCurve.PointsGuideLinesAsPartOfPath.AsEnumerable().Reverse().ToList();
+                controlledCurve.ControlPoints = controlledCurve.ControlPoints.AsEnumerable().Reverse().ToList();
                 controlledCurve.GuideLinesAsPreview = controlledCurve.GuideLinesAsPreview.Select(e => (Line)e.CreateReversed())
                     .ToList();
-                controlledCurve.GuideLinesAsPreview = controlledCurve.GuideLinesAsPreview.Reverse().ToList();
+                controlledCurve.GuideLinesAsPreview = controlledCurve.GuideLinesAsPreview.AsEnumerable().Reverse().ToList();
                 controlledCurve.FullGuideLines = controlledCurve.FullGuideLines.Select(e => (Line)e.CreateReversed()).ToList();
-                controlledCurve.FullGuideLines = controlledCurve.FullGuideLines.Reverse().ToList();
+                controlledCurve.FullGuideLines = controlledCurve.FullGuideLines.AsEnumerable().Reverse().ToList();
             }
-            envAlignment.ControlledCurves = envAlignment.ControlledCurves.Reverse().ToList();
+            envAlignment.ControlledCurves = envAlignment.ControlledCurves.AsEnumerable().Reverse().ToList();
             if (envAlignment?.HorizontalCurves?.Any() == true)
             {
                 envAlignment.HorizontalCurves = envAlignment.HorizontalCurves
                     .Where(e => e != null).Select(e => e.CreateReversed()).ToList();
-                envAlignment.HorizontalCurves = envAlignment.HorizontalCurves.Reverse().ToList();
+                envAlignment.HorizontalCurves = envAlignment.HorizontalCurves.AsEnumerable().Reverse().ToList();
             }
         }
 
