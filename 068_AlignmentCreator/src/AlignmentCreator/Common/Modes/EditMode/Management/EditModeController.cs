@@ -560,7 +560,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         transaction.Commit();
                     // The arrows are redrawn after the commit, so they take their position from
                     // the updated geometry.
-                    _editMode?.Arrows?.Update(_segmentInstance?.GetCenter(), this, _editMode._currentSelectedElements, showAllArrows: false);
+                    _editMode?.Arrows?.Update(_segmentInstance?.GetCenter(), this, _editMode._currentSelectedElements, isSegment: true);
                     _editMode?.OverlayController?.RefreshUndoRedoControl();
 
                 }
@@ -659,7 +659,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                         _editMode.Vertices?.Delete();
                         if (_editMode.Arrows != null)
-                            _editMode?.Arrows?.Update(_selectedDirectShape?.GetCenter(), _editMode?._controller, _editMode._currentSelectedElements, showAllArrows: true);
+                            _editMode?.Arrows?.Update(_selectedDirectShape?.GetCenter(), _editMode?._controller, _editMode._currentSelectedElements, isSegment: false);
 
                         // _updateFieldAndGeometry is turned off so that assigning the stored slope
                         // only fills the panel and does not rebuild geometry. It must be turned
