@@ -57,7 +57,7 @@ internal sealed partial class ElevationEditViewModel : INotifyPropertyChanged
             var transectionSavedPoint = _editMode
                 ?.GetEnvAlignment()
                 .Structure.ControlPoints
-                .FirstOrDefault(b => b.Guid == _editMode._controller.SelectedDirectShape.Guid);
+                .FirstOrDefault(b => b.Element?.Id == _editMode._controller.SelectedDirectShape.Id);
             // Boundary control points carry no curve parameters to copy, so they are left
             // untouched.
             if (transectionSavedPoint == null || transectionSavedPoint.IsBoundary) return;

@@ -138,7 +138,7 @@ namespace AlignmentCreator.Common.Modes.Core
             var graphicStyle = new OverrideGraphicSettings();
             graphicStyle.SetProjectionLineColor(RevitGlobals.DeepBlueColor);
 
-            _uiDoc?.SetOverrideGraphicsOnOpenedViews(alignmentElements.Select(x => x.DirectShape), graphicStyle);
+            _uiDoc?.SetOverrideGraphicsOnOpenedViews(alignmentElements.Select(x => x.GetElement()), graphicStyle);
 
             foreach (var alignmentElement in alignmentElements)
             {
@@ -483,7 +483,7 @@ namespace AlignmentCreator.Common.Modes.Core
                 // All guide lines of the control points are replaced on each call and are not
                 // appended.
                 var cpDS = envAlignment.Structure.ControlPoints
-                    .SelectMany(cp => cp.GetAllLines())
+                    .SelectMany(cp => cp.Guides)
                     .Cast<GeometryObject>()
                     .ToList();
 

@@ -317,7 +317,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             }
             if (item == null)
             {
-                item = this.Segments.Where(segment => segment.Guids != null).
+                item = this.Segments.Where(segment => segment.BaseGuids != null).
                     FirstOrDefault(segment => segment.Guid == element.UniqueId.ToGuid());
             }
             IAlignmentElement alignmentElement = item;
@@ -1737,7 +1737,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
         /// </summary>
         public void CreateAlignmentSegments()
         {
-            var selectedSegmentsTrajectoryCurveIds = this.Segments.Where(s => s.IsHighlighted).Select(s => s.Guids);
+            var selectedSegmentsTrajectoryCurveIds = this.Segments.Where(s => s.IsHighlighted).Select(s => s.BaseGuids);
             this.Segments = new List<AlignmentSegment>();
 
             int index = 0;

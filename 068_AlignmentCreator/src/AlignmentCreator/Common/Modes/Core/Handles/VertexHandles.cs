@@ -86,8 +86,8 @@ namespace AlignmentCreator.Common.Modes.Core.Handles
                 // works when called from within an existing transaction.
                 if (!doc.IsModifiable)
                     transaction.Start("Removeing point handles...");
-                highHandleDir?.SetGeometry(new List<GeometryObject>());
-                lowHandleDir?.SetGeometry(new List<GeometryObject>());
+                highHandleDir?.SetShape(new List<GeometryObject>());
+                lowHandleDir?.SetShape(new List<GeometryObject>());
 
                 if (transaction.HasStarted())
                     transaction.Commit();
@@ -129,7 +129,7 @@ namespace AlignmentCreator.Common.Modes.Core.Handles
                         highHandleDir.Name = VertexPointHandleName;
                         highHandleDir?.SetPresentationType(true);
                     }
-                    highHandleDir?.SetGeometry(highHandlePointCurves.Cast<GeometryObject>().ToList());
+                    highHandleDir?.SetShape(highHandlePointCurves.Cast<GeometryObject>().ToList());
                 }
                 catch
                 {
@@ -143,7 +143,7 @@ namespace AlignmentCreator.Common.Modes.Core.Handles
                         lowHandleDir.Name = VertexPointHandleName;
                         lowHandleDir?.SetPresentationType(true);
                     }
-                    lowHandleDir?.SetGeometry(lowHandlePointCurves.Cast<GeometryObject>().ToList());
+                    lowHandleDir?.SetShape(lowHandlePointCurves.Cast<GeometryObject>().ToList());
                 }
                 catch
                 {
@@ -185,7 +185,7 @@ namespace AlignmentCreator.Common.Modes.Core.Handles
 
                     foreach (var dir in dirs)
                     {
-                        dir?.SetGeometry(new List<GeometryObject>());
+                        dir?.SetShape(new List<GeometryObject>());
                     }
 
                     if (transaction.HasStarted())

@@ -92,7 +92,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                     // When updating an existing alignment, its control lines are shown as the
                     // starting sketch. Null casts are dropped.
                     if (!isDefaultModeCondition && _envAlignment?.Structure?.ControlLines != null)
-                        iniCurves = _envAlignment.Structure.ControlLines.Select(x => (Curve)x).Where(x => x != null).ToList();
+                        iniCurves = _envAlignment.Structure.ControlLines.Select(x => (Curve)x.FlatLine).Where(x => x != null).ToList();
                     SketchDrawerOptions sketchDrawerOptions = new SketchDrawerOptions { Elevation = elevation, IniCurves = iniCurves, AutoStart = isDefaultModeCondition };
                     SketchDrawer = new SketchDrawer(_doc, this, sketchDrawerOptions);
                     var cpsData = SketchDrawer?.Start();

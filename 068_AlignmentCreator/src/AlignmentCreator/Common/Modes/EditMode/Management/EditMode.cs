@@ -736,7 +736,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         _graphicsClearer?.UpdateControlCurves();
                         List<Curve> presentationCurves = beforeEditClone?.Structure?.GetPresentationCurves() ?? [];
                         _graphicsClearer?.UpdatePresentationCurves(presentationCurves);
-                        IEnumerable<Curve> curves = beforeEditClone?.Structure?.ControlPoints?.SelectMany(x => x.GetControlCurves()) ?? [];
+                        IEnumerable<Curve> curves = beforeEditClone?.Structure?.ControlPoints?.SelectMany(x => x.Guides) ?? [];
                         _graphicsClearer?.UpdateControlCurves(curves);
                         _graphicsClearer?.UpdatePresentationCurves();
 
@@ -765,7 +765,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                                 presentationCurves = beforeEditClone?.Structure?.GetPresentationCurves() ?? [];
                                 _graphicsClearer?.UpdatePresentationCurves(presentationCurves);
 
-                                curves = beforeEditClone?.Structure?.ControlPoints?.SelectMany(x => x.GetControlCurves()) ?? [];
+                                curves = beforeEditClone?.Structure?.ControlPoints?.SelectMany(x => x.Guides) ?? [];
                                 _graphicsClearer?.UpdateControlCurves(curves);
 
                                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.SizeAll;
@@ -1943,7 +1943,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                 cloneAlignment?.Structure?.CreateControlLines();
 
-                List<Curve> controlLinesToPick = cloneAlignment?.Structure?.ControlLines?.SelectMany(x => new[] { x.Curve as Line }).Where(x => x != null).Cast<Curve>().ToList();
+                List<Curve> controlLinesToPick = cloneAlignment?.Structure?.ControlLines?.SelectMany(x => new[] { x.FlatLine }).Where(x => x != null).Cast<Curve>().ToList();
 
                 Transaction tr2 = new(ModeDocument);
 
@@ -2008,7 +2008,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     // The control line is matched by geometric equality with the picked line,
                     // because the pick returns the line of the temporary shape, not the
                     // ControlLine object.
-                    ControlLine earliestControlLine = cloneAlignment.Structure.ControlLines.FirstOrDefault(x => x.Curve is Line line && sel != null && line.Intersect(sel) == SetComparisonResult.Equal);
+                    ControlLine earliestControlLine = cloneAlignment.Structure.ControlLines.FirstOrDefault(x => x.FlatLine is Line line && sel != null && line.Intersect(sel) == SetComparisonResult.Equal);
 
                     if (earliestControlLine == null)
                     {

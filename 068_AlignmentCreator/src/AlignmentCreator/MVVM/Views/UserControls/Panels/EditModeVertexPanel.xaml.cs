@@ -190,7 +190,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 		{
 			List<Common.Modes.EditMode.Data.Profile.VertexPoint> pVPList = _editMode.GetEnvAlignment().Structure.GetAllVertexPoints();
 
-			Common.Modes.EditMode.Data.Profile.VertexPoint? pVP = pVPList.FirstOrDefault(vp => Math.Round(vp.StationValue, 6).Equals(Math.Round(iValue, 6)));
+			Common.Modes.EditMode.Data.Profile.VertexPoint? pVP = pVPList.FirstOrDefault(vp => Math.Round(vp.Station, 6).Equals(Math.Round(iValue, 6)));
 
 			if (pVP is null) return false;
 

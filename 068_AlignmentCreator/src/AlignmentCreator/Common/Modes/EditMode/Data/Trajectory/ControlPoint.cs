@@ -133,7 +133,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Data.Trajectory
             // Averages the elevations of the base vertices. With an empty BaseVertexPoints the sum
             // is 0 and the count is 0, so the result is NaN, not an exception. Example: elevations
             // 10 and 12 give 11.
-            return BaseVertexPoints.Sum(item => item.Elevation) / BaseVertexPoints.Count;
+            return BaseVertexPoints.Sum(item => item.Position.Z) / BaseVertexPoints.Count;
         }
 
         #region Реализация Интерфейса
