@@ -33,7 +33,7 @@ internal static class AlignmentCurveFactory
             else
                 mainParameters = envAlignment.DrawingControlPoints.GetLastItems(3);
 
-            var controlPoints = mainParameters.Select(dp => dp.RegularPoint).ToList();
+            var controlPoints = mainParameters.Select(dp => dp.Position).ToList();
             // Prefer the last guide point on the previous curve's path; if there is none, fall
             // back to that curve's start point.
             var firstPointFromCurveArea = envAlignment.ControlledCurves.LastOrDefault()?.PointsGuideLinesAsPartOfPath.LastOrDefault() 
@@ -75,7 +75,7 @@ internal static class AlignmentCurveFactory
         // Any count other than exactly two points gives null, as does a line that cannot be built.
         if (drawingPoints.Count.Equals(2))
         {
-            var line = CurveCreation.CreateStraightLine(drawingPoints.Select(d => d.RegularPoint).ToList());
+            var line = CurveCreation.CreateStraightLine(drawingPoints.Select(d => d.Position).ToList());
             if (line != null)
             {
                 return new ControlledCurve(drawingPoints, line)
@@ -113,7 +113,7 @@ internal static class AlignmentCurveFactory
                 pointsToGetTheSlopeFrom.Last().Subtract(pointsToGetTheSlopeFrom.First()).Normalize();
 
             var mainParameters = envAlignment.DrawingControlPoints.GetLastItems(3);
-            var controlPoints = mainParameters.Select(d => d.RegularPoint).ToList();
+            var controlPoints = mainParameters.Select(d => d.Position).ToList();
 
             // Only the second and third of the last three points are used; the first just goes
             // into the curve's main parameters.

@@ -75,7 +75,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer
             isFinished = false;
             using TransactionGroup group = new TransactionGroup(document);
             group.Start(StringTable.bff(-1649591879));
-            workPlane = ViewPlaneProvider.bcj(uiDocument.ActiveGraphicalView);
+            workPlane = GeometryHelpers3.EnsureSketchPlane(uiDocument.ActiveGraphicalView);
             mouseHook?.Register();
             // This loop blocks until a pick is cancelled without a tool switch. Each pass adds at
             // most one point.
@@ -106,7 +106,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer
             try
             {
                 uiDocument?.SetGraphicalView();
-                XYZ point = uiDocument.Selection.PickPoint(ScaleConstants.akb(), LocalizationHelper.bfz(StringTable.bff(-1649591913)));
+                XYZ point = uiDocument.Selection.PickPoint(GeometryHelpers.DefaultSnapTypes(), LocalizationHelper.bfz(StringTable.bff(-1649591913)));
                 // The point is recorded before the curve is built, because the curve factories
                 // read the latest control points from the alignment.
                 mode.EnvAlignment.DrawingControlPoints.Add(new DrawingPoint(point));
@@ -139,10 +139,10 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer
             switch (options.DrawingTool)
             {
                 case ToolCurveType.Lines:
-                    controlledCurve = CurveFactory.bfo(ArcRadius, a);
+                    controlledCurve = AlignmentCurveFactory.CreateFixedRadiusCurve(ArcRadius, a);
                     break;
                 case ToolCurveType.TangentArcs:
-                    controlledCurve = CurveFactory.bfo(a);
+                    controlledCurve = AlignmentCurveFactory.CreateTangentCurve(a);
                     break;
             }
             if (controlledCurve != null)
