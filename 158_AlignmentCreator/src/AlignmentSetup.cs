@@ -204,7 +204,7 @@ internal static class AlignmentSetup
 		transaction.Start(ResourceStrings.rg(102798340));
 		try
 		{
-			IInterfaceManager interfaceManager = InterfaceManagerWrap.GetInterfaceManager();
+			IInterfaceManager interfaceManager = UltimateTopographyEditTool.IoC.IoCContainer.InterfaceManager;
 			if (interfaceManager != null)
 			{
 				interfaceManager.Init(uidocument.Application, ElementId.InvalidElementId);
