@@ -213,7 +213,7 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
                     // section with the highest parameter along the alignment; if there is none, it
                     // falls back to a flat break-point shape.
                     var transitionSection = _mode.alignment.CrossSections
-                        .OrderBy(x => x.Parameter)
+                        .OrderBy(x => x.NormalizedParameter)
                         .LastOrDefault(x =>
                             x.Profile.ProfileType.Equals(AlignmentCreator.Common.Data.Enums.ProfileType.AlignToEdge));
                     if (transitionSection != null)

@@ -169,7 +169,7 @@ internal static class GeometryHelpers
     {
         try
         {
-            var cameraLocation = DirectContext3D.DrawContext.GetCamera().EyePosition;
+            var cameraLocation = Autodesk.Revit.DB.DirectContext3D.DrawContext.GetCamera().EyePosition;
             var planePoint = cameraLocation + (view.ViewDirection.Negate() * 0.1);
 
             // Each point is replaced by its projection onto a plane just in front of the camera.
@@ -186,7 +186,7 @@ internal static class GeometryHelpers
     {
         try
         {
-            var cameraLocation = DirectContext3D.DrawContext.GetCamera().EyePosition;
+            var cameraLocation = Autodesk.Revit.DB.DirectContext3D.DrawContext.GetCamera().EyePosition;
             // The plane sits 0.1 units in front of the eye, facing the view direction.
             var planePoint = cameraLocation + (view.ViewDirection.Negate() * 0.1);
 
