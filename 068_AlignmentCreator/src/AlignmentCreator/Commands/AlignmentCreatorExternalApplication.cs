@@ -39,9 +39,9 @@ namespace AlignmentCreator.Commands
                 if (true != e.Document?.IsValidObject || false == e.Status.Equals(RevitAPIEventStatus.Succeeded)) return;
                 // Blank names are skipped and each name is stored once, so the list holds no
                 // duplicates.
-                if (false == string.IsNullOrWhiteSpace(e.FamilyName) && false == CrossProfileFactory.PendingFamilyNames.Contains(e.FamilyName))
+                if (false == string.IsNullOrWhiteSpace(e.FamilyName) && false == ProfileLookup.LoadedNames.Contains(e.FamilyName))
                 {
-                    CrossProfileFactory.PendingFamilyNames.Add(e.FamilyName);
+                    ProfileLookup.LoadedNames.Add(e.FamilyName);
                 }
             }
             catch { }

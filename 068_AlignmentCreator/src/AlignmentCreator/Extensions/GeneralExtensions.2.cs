@@ -1,3 +1,4 @@
+using System.Linq;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
@@ -35,5 +36,22 @@ public static partial class GeneralExtensions
             yield return curve.GetEndPoint(0);
             yield return curve.GetEndPoint(1);
         }
+    }
+
+    /// <summary>
+    /// True when both lists hold the same curves (each curve of one has an equal in the other, by
+    /// its midpoint within the comparer's tolerance), in any order.
+    /// </summary>
+    public static bool Equivalent(this List<Curve> curves, List<Curve> others)
+    {
+        var comparer = new CurveEqualityComparer();
+        return curves.Count == others.Count && curves.All(c => others.Contains(c, comparer));
+    }
+
+    /// <summary>The unit vector of the direction, each coordinate rounded to the digits given.</summary>
+    public static XYZ Normalized(this XYZ vector, int digits)
+    {
+        var unit = vector.Normalize();
+        return new XYZ(unit.X.Round(digits), unit.Y.Round(digits), unit.Z.Round(digits));
     }
 }

@@ -269,7 +269,7 @@ if (isLengthEqual && curveParameters.TransitionCreationOptions.SpiralLengthIn > 
 var result = TransitionCreationFactory.CreateVerticalSymmetricParabola(
 new JSONLine(lines.First()),
 new JSONLine(lines.Last()),
-TransitionCreationFactory.SymmetricParabolaParam._TelsatracParabolaByLength,
+TransitionCreationFactory.SymmetricParabolaParam.Length,
 curveParameters.TransitionCreationOptions.SpiralLengthIn);
 return result.IsSucceeded ? result.Curves.FirstOrDefault() : null;
 }
@@ -330,7 +330,7 @@ var count = curves.Count();
 if (count.Equals(1))
 controlPoint.AssociatedCurve = curves.FirstOrDefault();
 else
-controlPoint.AssociatedCurve = HermiteSpline.Create((IList<XYZ>)curves.SelectMany(t => t.DiscretizedPointsOnCurve()).DistinctByDistance(GeometrySettings.ShortCurveTolerance), false);
+controlPoint.AssociatedCurve = HermiteSpline.Create((IList<XYZ>)curves.SelectMany(t => t.Tessellate()).DistinctByDistance(GeometrySettings.ShortCurveTolerance), false);
 }
 else
 controlPoint.AssociatedCurve = null;

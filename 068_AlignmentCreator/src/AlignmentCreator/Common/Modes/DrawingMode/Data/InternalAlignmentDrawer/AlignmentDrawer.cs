@@ -440,7 +440,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer
                             // valid element.
                             if (RevitGlobals.StyleSlot03.Item2?.IsValidObject == true)
                             {
-                                previewCurves.ForEach(elt => elt.c5i());
+                                previewCurves.ForEach(elt => elt.SetGraphicsStyleId(RevitGlobals.StyleSlot03.Item2.Id));
                             }
                             previewShape?.SetShape(previewCurves.Select(elt => (GeometryObject)elt).ToList());
                         }
