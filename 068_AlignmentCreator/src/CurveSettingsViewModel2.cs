@@ -1,4 +1,6 @@
 using CurveSettingsData = AlignmentCreator.Common.Data.Entities.CurveSettingsData;
+using System;
+using AlignmentCreator.Common.UIController;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -151,6 +153,51 @@ internal sealed partial class CurveSettingsViewModel2 : INotifyPropertyChanged
         SuppressNotifications = true;
 
         _curveSettings = new CurveSettings();
+    }
+
+    #endregion
+
+    #region Helpers
+
+    private bool IsSelectedSegment(AlignmentSegment segment) =>
+        segment.Element?.Id.Equals(_editMode._controller.SelectedDirectShape.Id) == true;
+
+    /// <summary>A segment's curve belongs to the control point it starts at (its first base guid).</summary>
+    private static bool IsSegmentControlPoint(AlignmentSegment segment, ControlPoint point) =>
+        segment.BaseGuids?.FirstOrDefault() is Guid start && point.Guid.Equals(start);
+
+    /// <summary>Every curve type but the hidden Various entry can be chosen.</summary>
+    private static bool IsSelectableCurveType(CurveSettingsData.AssociatedCurveTypeItem item) =>
+        !item.CurveType.Equals(AssociatedSpiralType.Various);
+
+    /// <summary>Items are cloned, so edits here never touch the shared list.</summary>
+    private static CurveSettingsData.AssociatedCurveTypeItem ToCurveTypeItem(CurveSettingsData.AssociatedCurveTypeItem item) => item.Clone();
+
+    /// <summary>
+    /// Gives the control point the chosen curve settings and rebuilds the alignment, then selects
+    /// the segment again with notifications off; boundary control points are never changed.
+    /// </summary>
+    private void ApplyCurveSettings(AlignmentSegment segment, ControlPoint controlPoint)
+    {
+        if (controlPoint?.IsBoundary ?? false)
+            return;
+        try
+        {
+            UIControlHandler.Window?.Disable();
+            controlPoint.CurveParameters.CurveType = _curveSettings.CurveType;
+            controlPoint.CurveParameters.TransitionCreationOptions = _curveSettings?.ToTransitionCreationOptions();
+            _editMode?.Update(_editMode?.GetEnvAlignment(), controlPoint.Position, controlPoint, AlignmentGeometryOperations.ChangeAssociatedCurve, false, false, true, true);
+            SuppressNotifications = false;
+            _editMode._controller.SelectedDirectShape = segment.Element;
+            SuppressNotifications = true;
+        }
+        catch
+        {
+        }
+        finally
+        {
+            UIControlHandler.Window?.Enable();
+        }
     }
 
     #endregion
