@@ -697,10 +697,10 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                                 // the curve shape is allowed only when one control point owns both
                                 // end bases of the segment.
                                 _editMode._selectedSegmentPanel.viewModel.IsAllowChangeCurveShape = controlPoint != null;
-                                // updateAssociatedCurveType is turned off while the panel is
+                                // SuppressNotifications is turned off while the panel is
                                 // filled, so setting the selected type does not count as a user
                                 // change. It is turned back on after the value is set.
-                                _editMode._selectedSegmentPanel.viewModel.updateAssociatedCurveType = false;
+                                _editMode._selectedSegmentPanel.viewModel.SuppressNotifications = false;
 
                                 double currentRadius = 0;
                                 if (controlPoint?.CurveParameters != null)
@@ -731,7 +731,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                                     _editMode._selectedSegmentPanel.viewModel.AssociatedCurveTypes
                                         .FirstOrDefault(g => g.Type.Equals(designAssociatedCurveType));
 
-                                _editMode._selectedSegmentPanel.viewModel.updateAssociatedCurveType = true;
+                                _editMode._selectedSegmentPanel.viewModel.SuppressNotifications = true;
                                 _editMode?._selectedSegmentPanel?.UpdateArcRadiusField(currentRadius);
                             }
 
@@ -929,7 +929,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             _editMode._editModeMultiControlPointPanel.viewModel.IsBoundaryControlPoint =
                 controlPoints.Any(a => a.IsBoundary);
 
-            _editMode._editModeMultiControlPointPanel.viewModel.updateArcRadius = false;
+            _editMode._editModeMultiControlPointPanel.viewModel.IsReady = false;
 
             // An all-arc selection and a mixed selection both disable curve settings. Only a
             // selection that shares one non-arc type allows editing them. A mixed selection shows
@@ -958,7 +958,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             }
                 
 
-            _editMode._editModeMultiControlPointPanel.viewModel.updateArcRadius = true;
+            _editMode._editModeMultiControlPointPanel.viewModel.IsReady = true;
 
             UpdateArcRadiusFieldValue(controlPoints);
 
@@ -987,7 +987,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
         {
             var vertexPoints = ElementsAfterSelection.OfType<VertexPoint>().ToList();
 
-            _editMode._editModeMultiVertexPanel.ViewModel.updateAssociatedCurveType = false;
+            _editMode._editModeMultiVertexPanel.ViewModel.ApplyCurveTypeOnSelection = false;
 
             if (vertexPoints.All(a => a.CurveParameters.CurveType.Equals(AssociatedSpiralType.Arc)))
             {
@@ -1011,7 +1011,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 _editMode._editModeMultiVertexPanel.ViewModel.IsEnabledCurveSettings = false;
             }
 
-            _editMode._editModeMultiVertexPanel.ViewModel.updateAssociatedCurveType = true;
+            _editMode._editModeMultiVertexPanel.ViewModel.ApplyCurveTypeOnSelection = true;
 
             // The shared radius is shown only when all radii are positive and all vertices share
             // exactly the same Z. The radius values are not compared with each other here.
