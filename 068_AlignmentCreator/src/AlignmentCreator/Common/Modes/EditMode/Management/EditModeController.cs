@@ -679,7 +679,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                             if (segment != null)
                             {
                                 var trajectoryCurve = _editMode.GetEnvAlignment().Structure.TrajectoryCurves
-                                    .FirstOrDefault(g => g.BaseSegmentGuids.Contains(segment.Guid));
+                                    .FirstOrDefault(g => g.Guid.Equals(segment.TrajectoryCurveGuid));
 
                                 var designAssociatedCurveType = AssociatedSpiralType.Arc;
 
@@ -729,7 +729,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                                 
                                 _editMode._selectedSegmentPanel.viewModel.SelectedAssociatedCurveType =
                                     _editMode._selectedSegmentPanel.viewModel.AssociatedCurveTypes
-                                        .FirstOrDefault(g => g.Type.Equals(designAssociatedCurveType));
+                                        .FirstOrDefault(g => g.CurveType.Equals(designAssociatedCurveType));
 
                                 _editMode._selectedSegmentPanel.viewModel.SuppressNotifications = true;
                                 _editMode?._selectedSegmentPanel?.UpdateArcRadiusField(currentRadius);
@@ -888,9 +888,9 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             if (filterWindow.IsOk)
             {
                 ElementsWherePassesFilter = _filterElements
-                    .Where(a => a.IsVertex() && filterWindow.IsFilteringVertex ||
-                                a.IsControlPoint() && filterWindow.IsFilteringControlPoint ||
-                                a.IsSegment() && filterWindow.IsFilteringSegment).ToList();
+                    .Where(a => a.IsVertex() && filterWindow.SelectedType == AlignmentElementType.Vertex ||
+                                a.IsControlPoint() && filterWindow.SelectedType == AlignmentElementType.ControlPoint ||
+                                a.IsSegment() && filterWindow.SelectedType == AlignmentElementType.Segment).ToList();
             }
 
             UIControlHandler.Window?.Enable();
