@@ -87,13 +87,13 @@ public static class AlignmentStorage
             var sectionsField = schema.GetField("Sections");
             if (sectionsField?.IsValidObject == true)
             {
-                entity.Set(sectionsField, JsonConvert.SerializeObject(new SerializationCrossSections(envAlignment.CrossSections.Select(_ => _.dto())), Formatting.None));
+                entity.Set(sectionsField, JsonConvert.SerializeObject(new SerializationCrossSections(envAlignment.CrossSections.Select(_ => new SerializationCrossSection(_))), Formatting.None));
             }
             var boundaryLoopsField = schema.GetField("BoundaryLoops");
             if (boundaryLoopsField?.IsValidObject == true)
             {
                 // Each point is stored as its string form, and GetBoundaryLoops parses it back
-                // with XYZExtension.FromString. Both ends must keep the same format.
+                // with the string-to-point conversion (ToXYZ). Both ends must keep the same format.
                 var boundaryLoopStrings = geometryLoops.Select(loop => loop.Select(_ => _.ToString()!).ToList()).ToList();
                 var content = JsonConvert.SerializeObject(boundaryLoopStrings);
                 entity.Set(boundaryLoopsField, content);
@@ -206,7 +206,7 @@ public static class AlignmentStorage
             
             string content = entity.Get<string>(pointsField);            
             var stringLoops = JsonConvert.DeserializeObject<List<List<string>>>(content);
-            var value = stringLoops.Select(stringLoop => stringLoop.Select(XYZExtension.FromString).ToList()).Where(loop => loop.Any()).ToList();
+            var value = stringLoops.Select(stringLoop => stringLoop.Select(global::GeometryHelpers.ToXYZ).ToList()).Where(loop => loop.Any()).ToList();
             return value;
         }
         catch (Exception e)
@@ -423,7 +423,7 @@ public static class AlignmentStorage
                     // Only the largest-area path of the union is kept, so small pieces and holes
                     // are dropped.
                     var pd = solution.Where(_ => _ is not null)
-                        .OrderByDescending(_ => _.GetArea())
+                        .OrderByDescending(_ => Clipper.Area(_))
                         .FirstOrDefault();
 
                     if (pd != null)
