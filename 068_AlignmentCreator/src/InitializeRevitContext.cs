@@ -291,7 +291,7 @@ internal sealed partial class LineCreationMode : AlignmentCreator.Common.Modes.C
             AlignmentCreator.Common.UIController.UIControlHandler.ActiveMode =
                 AlignmentCreator.Common.Data.Enums.UIAlignmentModes.EditMode;
 
-            RevitGlobals.RaiseEnvironmentToolsEvent(
+            RevitGlobals.Trace(
                 AlignmentCreator.Common.UIController
                     .UIControlHandler.Instance.Raise());
             break;
@@ -436,6 +436,11 @@ internal sealed partial class GraphNode
 
     public override bool Equals(object obj) =>
         obj != null && ((object)this == obj || obj.GetType().Equals(GetType()) && IsEqual((GraphNode)obj));
+
+    /// <summary>Two nodes are the same edge when they join the same indices, in either direction (as the hash).</summary>
+    private bool IsEqual(GraphNode other) =>
+        StartIndex == other.StartIndex && EndIndex == other.EndIndex ||
+        StartIndex == other.EndIndex && EndIndex == other.StartIndex;
 }
 
 internal static class RevitContext
