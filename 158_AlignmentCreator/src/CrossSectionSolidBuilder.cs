@@ -437,7 +437,7 @@ internal sealed partial class CrossSectionSolidBuilder
                     XYZ normal = sideFace[1].Subtract(sideFace[0]).CrossProduct(sideFace[2].Subtract(sideFace[0])).Normalize();
                     // The apex is where the vertical through the plan crossing of the two corner
                     // directions meets the plane of the side face.
-                    XYZ apex = GeometryHelpers.LinePlaneIntersection(intersections[0].XYZPoint, XYZ.BasisZ, normal, sideFace[0]);
+                    XYZ apex = AlignmentCreator.GeometryHelpers.LinePlaneIntersection(intersections[0].XYZPoint, XYZ.BasisZ, normal, sideFace[0]);
                     if (apex != null)
                     {
                         faces.Add(new List<XYZ>
@@ -476,7 +476,7 @@ internal sealed partial class CrossSectionSolidBuilder
                 if (!setComparisonResult.Equals(SetComparisonResult.Disjoint))
                 {
                     XYZ normal = sideFace[1].Subtract(sideFace[0]).CrossProduct(sideFace[2].Subtract(sideFace[0])).Normalize();
-                    XYZ apex = GeometryHelpers.LinePlaneIntersection(intersections[0].XYZPoint, XYZ.BasisZ, normal, sideFace[0]);
+                    XYZ apex = AlignmentCreator.GeometryHelpers.LinePlaneIntersection(intersections[0].XYZPoint, XYZ.BasisZ, normal, sideFace[0]);
                     if (apex != null)
                     {
                         faces.Add(new List<XYZ>
