@@ -44,6 +44,11 @@ namespace WizardPickObjects.MultiPickObject
         public SelectionMode SelectionMode { get; }
 
         /// <summary>
+        /// The selection mode the last session used (a click pick until a session has run).
+        /// </summary>
+        public PostAction LastSelectionType => _wizard?.GetPreviousSelectionMode() ?? PostAction.PickObjectSelection;
+
+        /// <summary>
         /// Runs the session until it is closed, starting from the given references.
         /// </summary>
         public void Start(IEnumerable<Reference> references = null)

@@ -59,7 +59,7 @@ namespace AlignmentCreator.Common.Modes.Core
         /// <summary>
         /// Тип последнего выбора
         /// </summary>
-        public PostAction LastSelectionType = PostAction.ClickAction;
+        public PostAction LastSelectionType = PostAction.PickObjectSelection;
 
         #endregion
 
@@ -102,8 +102,8 @@ namespace AlignmentCreator.Common.Modes.Core
                 RectangleSelectionFilter = rectangleSelectionFilter, // Фильтр выбора области
                 ObjectType = Autodesk.Revit.UI.Selection.ObjectType.PointOnElement, // Тип искомых элементов
                 UseLinks = false, // Подключив эту опцию вы будете и иметь доступ к элементам из связей документа Revit. По умолчанию это не возможно и работает механизм прозрачности
-                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.ForceKeepOpen,
-                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.ForceKeepOpen,
+                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
+                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
                 IteratingOverElementsByTab = false, // Итерировать вложенные объекты по клавише Tab
                 UsePickObjectToRectangleSwitch = true, // Переключение на рамочное выделение кликом Shift
                 RollbackChangesAfterSelection = false // Откатить внесенные изменения
@@ -111,9 +111,9 @@ namespace AlignmentCreator.Common.Modes.Core
 
             // Период 1. Пытаемся выбирать как обычно
             WizardPickObjectOptions.SwitchToRectangleSelection = true;
-            // The pick processor keeps running across selections (ForceKeepOpen), so Start returns
+            // The pick processor keeps running across selections (StayActive), so Start returns
             // only when the user ends the picking session.
-            var pickProcessor = new PickProcessor(doc, pickProcessorOptions);
+            var pickProcessor = new PickProcessor(doc, pickProcessorOptions, WizardPickObjects.MultiPickObject.Entities.SelectionMode.Replace);
             pickProcessor.SelectionChanged += PickProcessor_SelectionChanged;
             pickProcessor.Start();
             // The rectangle switch is a static option, reset right after Start returns so that

@@ -24,6 +24,7 @@ using AlignmentCreator.Geometry;
 using AlignmentCreator.Geometry.GeometryCreation;
 using AlignmentCreator.Others;
 using AlignmentCreator.ViewsProcessing;
+using WizardPickObjects.MultiPickObject;
 using WizardPickObjects.MultiPickObject.Entities;
 
 namespace AlignmentCreator.Common.Modes.EditMode.Management
