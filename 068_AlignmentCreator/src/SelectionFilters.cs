@@ -233,7 +233,7 @@ internal sealed partial class SelectionFilters
         public bool AllowElement(Element elem)
         {
             var ad = elem as DirectShape;
-            return ad != null && AlignmentFactory.Get(ad)?.AlignmentElement?.IsValidObject == true;
+            return ad != null && AlignmentFactory.Get(ad)?.Element()?.IsValidObject == true;
         }
 
         public bool AllowReference(Autodesk.Revit.DB.Reference reference, XYZ position)
@@ -266,7 +266,7 @@ internal sealed partial class SelectionFilters
         public bool AllowElement(Element elem)
         {
             var ds = elem as DirectShape;
-            return ds != null && AlignmentFactory.Get(ds)?.AlignmentElement?.IsValidObject == true;
+            return ds != null && AlignmentFactory.Get(ds)?.Element()?.IsValidObject == true;
         }
 
         public bool AllowReference(Autodesk.Revit.DB.Reference reference, XYZ position)

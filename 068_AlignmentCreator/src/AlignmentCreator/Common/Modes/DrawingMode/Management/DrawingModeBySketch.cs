@@ -82,7 +82,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                 try
                 {
                     if (UIControlHandler.Window != null)
-                        UIControlHandler.Window.Window.IsEnabled = false;
+                        UIControlHandler.Window.IsEnabled = false;
 
                     PreviewShapes.IsPreviewing = false;
                     PreviewShapes.Update(_doc, _envAlignment, true);
@@ -133,7 +133,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                 finally
                 {
                     if (UIControlHandler.Window != null)
-                        UIControlHandler.Window.Window.IsEnabled = true;
+                        UIControlHandler.Window.IsEnabled = true;
                     PreviewShapes.IsPreviewing = isPreviewing;
                 }
 
