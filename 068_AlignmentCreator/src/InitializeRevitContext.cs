@@ -43,6 +43,20 @@ public static partial class FailureEventHandlers
 
         public List<Autodesk.Revit.DB.XYZ> FailurePoints { get; set; }
 
+        /// <summary>The elements the failures name.</summary>
+        private List<Autodesk.Revit.DB.ElementId> ProcessFailures(List<Autodesk.Revit.DB.FailureMessageAccessor> failures)
+            => failures.SelectMany(f => f.GetFailingElementIds()).Distinct().ToList();
+
+        /// <summary>Keeps where the failing elements stand (their location points) in FailurePoints.</summary>
+        private List<Autodesk.Revit.DB.XYZ> ProcessFailures(List<Autodesk.Revit.DB.ElementId> elementIds)
+        {
+            FailurePoints = elementIds
+                .Select(id => (_document?.GetElement(id)?.Location as Autodesk.Revit.DB.LocationPoint)?.Point)
+                .Where(p => p != null)
+                .ToList();
+            return FailurePoints;
+        }
+
         /// <summary>
         /// Warnings are deleted before the messages are read, so the filtered list holds only what
         /// survives that step.
@@ -277,7 +291,7 @@ internal sealed partial class LineCreationMode : AlignmentCreator.Common.Modes.C
             AlignmentCreator.Common.UIController.UIControlHandler.ActiveMode =
                 AlignmentCreator.Common.Data.Enums.UIAlignmentModes.EditMode;
 
-            RevitGlobals.RaiseEnvironmentToolsEvent(
+            RevitGlobals.Trace(
                 AlignmentCreator.Common.UIController
                     .UIControlHandler.Instance.Raise());
             break;
@@ -422,6 +436,11 @@ internal sealed partial class GraphNode
 
     public override bool Equals(object obj) =>
         obj != null && ((object)this == obj || obj.GetType().Equals(GetType()) && IsEqual((GraphNode)obj));
+
+    /// <summary>Two nodes are the same edge when they join the same indices, in either direction (as the hash).</summary>
+    private bool IsEqual(GraphNode other) =>
+        StartIndex == other.StartIndex && EndIndex == other.EndIndex ||
+        StartIndex == other.EndIndex && EndIndex == other.StartIndex;
 }
 
 internal static class RevitContext

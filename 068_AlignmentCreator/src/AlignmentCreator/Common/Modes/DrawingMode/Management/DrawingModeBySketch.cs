@@ -82,7 +82,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                 try
                 {
                     if (UIControlHandler.Window != null)
-                        UIControlHandler.Window.Window.IsEnabled = false;
+                        UIControlHandler.Window.IsEnabled = false;
 
                     PreviewShapes.IsPreviewing = false;
                     PreviewShapes.Update(_doc, _envAlignment, true);
@@ -92,7 +92,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                     // When updating an existing alignment, its control lines are shown as the
                     // starting sketch. Null casts are dropped.
                     if (!isDefaultModeCondition && _envAlignment?.Structure?.ControlLines != null)
-                        iniCurves = _envAlignment.Structure.ControlLines.Select(x => (Curve)x).Where(x => x != null).ToList();
+                        iniCurves = _envAlignment.Structure.ControlLines.Select(x => (Curve)x.FlatLine).Where(x => x != null).ToList();
                     SketchDrawerOptions sketchDrawerOptions = new SketchDrawerOptions { Elevation = elevation, IniCurves = iniCurves, AutoStart = isDefaultModeCondition };
                     SketchDrawer = new SketchDrawer(_doc, this, sketchDrawerOptions);
                     var cpsData = SketchDrawer?.Start();
@@ -133,7 +133,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                 finally
                 {
                     if (UIControlHandler.Window != null)
-                        UIControlHandler.Window.Window.IsEnabled = true;
+                        UIControlHandler.Window.IsEnabled = true;
                     PreviewShapes.IsPreviewing = isPreviewing;
                 }
 

@@ -24,6 +24,7 @@ using AlignmentCreator.Geometry;
 using AlignmentCreator.Geometry.GeometryCreation;
 using AlignmentCreator.Others;
 using AlignmentCreator.ViewsProcessing;
+using WizardPickObjects.MultiPickObject;
 using WizardPickObjects.MultiPickObject.Entities;
 
 namespace AlignmentCreator.Common.Modes.EditMode.Management
@@ -109,7 +110,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             ModeDocument = doc;
             ModeUiDocument = new UIDocument(doc);
             OverlayController = new TemporaryGraphicsController(doc, this) { IsEnabled = true };
-            ViewInfoRegistry.DisableTransientDisplayMode(ModeUiDocument, null);
+            ViewInfoRegistry.SetupUIViewZoomCorners(ModeUiDocument, null);
             Arrows = new GizmoArrows(doc);
             Vertices = new VertexHandles(doc);
 
@@ -192,7 +193,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             _graphicsClearer = new DirectContextServer(ModeDocument);
             DirectContext3dRegistration.RegisterServer(_graphicsClearer);
 
-            ViewInfoRegistry.DisableTransientDisplayMode(ModeUiDocument, null);
+            ViewInfoRegistry.SetupUIViewZoomCorners(ModeUiDocument, null);
 
             SetUIPanel(_editModePanel);
             Alignment = AlignmentStatesManager.ActiveState?.EnvAlignment;
@@ -736,7 +737,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         _graphicsClearer?.UpdateControlCurves();
                         List<Curve> presentationCurves = beforeEditClone?.Structure?.GetPresentationCurves() ?? [];
                         _graphicsClearer?.UpdatePresentationCurves(presentationCurves);
-                        IEnumerable<Curve> curves = beforeEditClone?.Structure?.ControlPoints?.SelectMany(x => x.GetControlCurves()) ?? [];
+                        IEnumerable<Curve> curves = beforeEditClone?.Structure?.ControlPoints?.SelectMany(x => x.Guides) ?? [];
                         _graphicsClearer?.UpdateControlCurves(curves);
                         _graphicsClearer?.UpdatePresentationCurves();
 
@@ -765,7 +766,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                                 presentationCurves = beforeEditClone?.Structure?.GetPresentationCurves() ?? [];
                                 _graphicsClearer?.UpdatePresentationCurves(presentationCurves);
 
-                                curves = beforeEditClone?.Structure?.ControlPoints?.SelectMany(x => x.GetControlCurves()) ?? [];
+                                curves = beforeEditClone?.Structure?.ControlPoints?.SelectMany(x => x.Guides) ?? [];
                                 _graphicsClearer?.UpdateControlCurves(curves);
 
                                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.SizeAll;
@@ -1943,7 +1944,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                 cloneAlignment?.Structure?.CreateControlLines();
 
-                List<Curve> controlLinesToPick = cloneAlignment?.Structure?.ControlLines?.SelectMany(x => new[] { x.Curve as Line }).Where(x => x != null).Cast<Curve>().ToList();
+                List<Curve> controlLinesToPick = cloneAlignment?.Structure?.ControlLines?.SelectMany(x => new[] { x.FlatLine }).Where(x => x != null).Cast<Curve>().ToList();
 
                 Transaction tr2 = new(ModeDocument);
 
@@ -2008,7 +2009,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     // The control line is matched by geometric equality with the picked line,
                     // because the pick returns the line of the temporary shape, not the
                     // ControlLine object.
-                    ControlLine earliestControlLine = cloneAlignment.Structure.ControlLines.FirstOrDefault(x => x.Curve is Line line && sel != null && line.Intersect(sel) == SetComparisonResult.Equal);
+                    ControlLine earliestControlLine = cloneAlignment.Structure.ControlLines.FirstOrDefault(x => x.FlatLine is Line line && sel != null && line.Intersect(sel) == SetComparisonResult.Equal);
 
                     if (earliestControlLine == null)
                     {

@@ -128,24 +128,24 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         transaction.Start(FilterTables.Filters["EditModeController"]);
 
                     // The current instance is added to the multi-selection and duplicates are
-                    // removed by Guid. Ordering by Index makes the last element, which drives the
-                    // geometry rebuild, the highest-index vertex.
+                    // removed by Guid. Ordering by station makes the last element, which drives the
+                    // geometry rebuild, the vertex furthest along.
                     var orderedAlignmentElements = ElementsAfterSelection.OfType<VertexPoint>().ToList();
                     orderedAlignmentElements.Add(_vertexPointInstance);
 
-                    orderedAlignmentElements = orderedAlignmentElements.GroupBy(g => g.Guid).Select(s => s.First()).OrderBy(o => o.Index).ToList();
+                    orderedAlignmentElements = orderedAlignmentElements.GroupBy(g => g.Guid).Select(s => s.First()).OrderBy(o => o.Station).ToList();
 
                     for (int i = 0; i < orderedAlignmentElements.Count; i++)
                     {
                         var vp = allPoints.FirstOrDefault(g => g.Guid.Equals(orderedAlignmentElements[i].Guid));
                         if (vp == null) continue;
 
-                        // Only the last element gets GeometryCreation; every earlier one only has
+                        // Only the last element gets SetVertexElevation; every earlier one only has
                         // its elevation set. This way the geometry is rebuilt once, after all
                         // vertices carry the new value.
                         AddElevationVertex(alignment, vp,
                             i.Equals(orderedAlignmentElements.Count - 1)
-                                ? AlignmentGeometryOperations.GeometryCreation
+                                ? AlignmentGeometryOperations.SetVertexElevation
                                 : AlignmentGeometryOperations.None);
                     }
 
@@ -227,7 +227,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     orderedAlignmentElements.Add(_vertexPointInstance);
 
                     orderedAlignmentElements = orderedAlignmentElements.GroupBy(g => g.Guid)
-                        .Select(s => s.First()).OrderBy(o => o.Index).ToList();
+                        .Select(s => s.First()).OrderBy(o => o.Station).ToList();
 
                     for (int i = 0; i < orderedAlignmentElements.Count; i++)
                     {
@@ -235,10 +235,10 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         if (vp == null) continue;
 
                         // Same ordering rule as for elevation: only the highest-index vertex
-                        // triggers VerticalCurveRadius, after all radii have been set.
+                        // triggers SetVertexArcRadius, after all radii have been set.
                         RunTransitionGeometry(alignment, vp,
                             i.Equals(orderedAlignmentElements.Count - 1)
-                                ? AlignmentGeometryOperations.VerticalCurveRadius
+                                ? AlignmentGeometryOperations.SetVertexArcRadius
                                 : AlignmentGeometryOperations.None);
                     }
 
@@ -371,11 +371,11 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         if (curve == null)
                             return;
 
-                        // Only the highest-index control point passes HorizontalCurveRadius.
+                        // Only the highest-index control point passes SetControlPointRadius.
                         // Earlier ones pass None, which SetRadiusCurve still forwards to Update.
                         SetRadiusCurve(alignment, curve,
                             i.Equals(orderedAlignmentElements.Count - 1)
-                                ? AlignmentGeometryOperations.HorizontalCurveRadius
+                                ? AlignmentGeometryOperations.SetControlPointRadius
                                 : AlignmentGeometryOperations.None);
                     }
 
@@ -455,7 +455,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                         AddElevationControlPoint(alignment, curve,
                             i.Equals(orderedAlignmentElements.Count - 1)
-                                ? AlignmentGeometryOperations.HorizontalCurveRadius
+                                ? AlignmentGeometryOperations.SetControlPointRadius
                                 : AlignmentGeometryOperations.None);
                     }
 
@@ -552,7 +552,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                         AddSlope(alignment, segment,
                             i.Equals(orderedAlignmentElements.Count - 1)
-                                ? AlignmentGeometryOperations.SetBaseSegmentSlope
+                                ? AlignmentGeometryOperations.SetAlignmentSegmentSlope
                                 : AlignmentGeometryOperations.None);
                     }
 
@@ -560,7 +560,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         transaction.Commit();
                     // The arrows are redrawn after the commit, so they take their position from
                     // the updated geometry.
-                    _editMode?.Arrows?.Update(_segmentInstance?.GetCenter(), this, _editMode._currentSelectedElements, showAllArrows: false);
+                    _editMode?.Arrows?.Update(_segmentInstance?.GetCenter(), this, _editMode._currentSelectedElements, isSegment: true);
                     _editMode?.OverlayController?.RefreshUndoRedoControl();
 
                 }
@@ -659,7 +659,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                         _editMode.Vertices?.Delete();
                         if (_editMode.Arrows != null)
-                            _editMode?.Arrows?.Update(_selectedDirectShape?.GetCenter(), _editMode?._controller, _editMode._currentSelectedElements, showAllArrows: true);
+                            _editMode?.Arrows?.Update(_selectedDirectShape?.GetCenter(), _editMode?._controller, _editMode._currentSelectedElements, isSegment: false);
 
                         // _updateFieldAndGeometry is turned off so that assigning the stored slope
                         // only fills the panel and does not rebuild geometry. It must be turned
@@ -679,7 +679,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                             if (segment != null)
                             {
                                 var trajectoryCurve = _editMode.GetEnvAlignment().Structure.TrajectoryCurves
-                                    .FirstOrDefault(g => g.BaseSegmentGuids.Contains(segment.Guid));
+                                    .FirstOrDefault(g => g.Guid.Equals(segment.TrajectoryCurveGuid));
 
                                 var designAssociatedCurveType = AssociatedSpiralType.Arc;
 
@@ -697,10 +697,10 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                                 // the curve shape is allowed only when one control point owns both
                                 // end bases of the segment.
                                 _editMode._selectedSegmentPanel.viewModel.IsAllowChangeCurveShape = controlPoint != null;
-                                // updateAssociatedCurveType is turned off while the panel is
+                                // SuppressNotifications is turned off while the panel is
                                 // filled, so setting the selected type does not count as a user
                                 // change. It is turned back on after the value is set.
-                                _editMode._selectedSegmentPanel.viewModel.updateAssociatedCurveType = false;
+                                _editMode._selectedSegmentPanel.viewModel.SuppressNotifications = false;
 
                                 double currentRadius = 0;
                                 if (controlPoint?.CurveParameters != null)
@@ -729,9 +729,9 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                                 
                                 _editMode._selectedSegmentPanel.viewModel.SelectedAssociatedCurveType =
                                     _editMode._selectedSegmentPanel.viewModel.AssociatedCurveTypes
-                                        .FirstOrDefault(g => g.Type.Equals(designAssociatedCurveType));
+                                        .FirstOrDefault(g => g.CurveType.Equals(designAssociatedCurveType));
 
-                                _editMode._selectedSegmentPanel.viewModel.updateAssociatedCurveType = true;
+                                _editMode._selectedSegmentPanel.viewModel.SuppressNotifications = true;
                                 _editMode?._selectedSegmentPanel?.UpdateArcRadiusField(currentRadius);
                             }
 
@@ -888,9 +888,9 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             if (filterWindow.IsOk)
             {
                 ElementsWherePassesFilter = _filterElements
-                    .Where(a => a.IsVertex() && filterWindow.IsFilteringVertex ||
-                                a.IsControlPoint() && filterWindow.IsFilteringControlPoint ||
-                                a.IsSegment() && filterWindow.IsFilteringSegment).ToList();
+                    .Where(a => a.IsVertex() && filterWindow.SelectedType == AlignmentElementType.Vertex ||
+                                a.IsControlPoint() && filterWindow.SelectedType == AlignmentElementType.ControlPoint ||
+                                a.IsSegment() && filterWindow.SelectedType == AlignmentElementType.Segment).ToList();
             }
 
             UIControlHandler.Window?.Enable();
@@ -929,11 +929,11 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             _editMode._editModeMultiControlPointPanel.viewModel.IsBoundaryControlPoint =
                 controlPoints.Any(a => a.IsBoundary);
 
-            _editMode._editModeMultiControlPointPanel.viewModel.updateArcRadius = false;
+            _editMode._editModeMultiControlPointPanel.viewModel.IsReady = false;
 
             // An all-arc selection and a mixed selection both disable curve settings. Only a
             // selection that shares one non-arc type allows editing them. A mixed selection shows
-            // EulerBogenJosephy as a placeholder.
+            // Various as a placeholder.
             if (controlPoints.All(g => g.CurveParameters.CurveType.Equals(AssociatedSpiralType.Arc)))
             {
                 _editMode._editModeMultiControlPointPanel.viewModel.SelectedAssociatedCurveType =
@@ -953,12 +953,12 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             {
                 _editMode._editModeMultiControlPointPanel.viewModel.SelectedAssociatedCurveType = 
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
-                        g.CurveType.Equals(AssociatedSpiralType.EulerBogenJosephy));
+                        g.CurveType.Equals(AssociatedSpiralType.Various));
                 _editMode._editModeMultiControlPointPanel.viewModel.IsEnabledCurveSettings = false;
             }
                 
 
-            _editMode._editModeMultiControlPointPanel.viewModel.updateArcRadius = true;
+            _editMode._editModeMultiControlPointPanel.viewModel.IsReady = true;
 
             UpdateArcRadiusFieldValue(controlPoints);
 
@@ -987,7 +987,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
         {
             var vertexPoints = ElementsAfterSelection.OfType<VertexPoint>().ToList();
 
-            _editMode._editModeMultiVertexPanel.ViewModel.updateAssociatedCurveType = false;
+            _editMode._editModeMultiVertexPanel.ViewModel.ApplyCurveTypeOnSelection = false;
 
             if (vertexPoints.All(a => a.CurveParameters.CurveType.Equals(AssociatedSpiralType.Arc)))
             {
@@ -1007,11 +1007,11 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             {
                 _editMode._editModeMultiVertexPanel.ViewModel.SelectedAssociatedCurveType =
                     AllAssociatedCurveTypes.CurveTypes.FirstOrDefault(g =>
-                        g.CurveType.Equals(AssociatedSpiralType.EulerBogenJosephy));
+                        g.CurveType.Equals(AssociatedSpiralType.Various));
                 _editMode._editModeMultiVertexPanel.ViewModel.IsEnabledCurveSettings = false;
             }
 
-            _editMode._editModeMultiVertexPanel.ViewModel.updateAssociatedCurveType = true;
+            _editMode._editModeMultiVertexPanel.ViewModel.ApplyCurveTypeOnSelection = true;
 
             // The shared radius is shown only when all radii are positive and all vertices share
             // exactly the same Z. The radius values are not compared with each other here.
@@ -1041,7 +1041,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             _editMode?._editModeMultiVertexPanel?.SetSelectedVerticesCount(vertexPoints.Count);
             // Sequence actions need at least three vertices whose indices pass IsSubsequence
             // against all vertex indices.
-            _editMode._editModeMultiVertexPanel.sequenceActionButton.IsEnabled = vertexPoints.Count >= 3 && IsSequential(vertexPoints);
+            _editMode._editModeMultiVertexPanel.InterpolateButton.IsEnabled = vertexPoints.Count >= 3 && IsSequential(vertexPoints);
             _editMode?.SetUIPanel(_editMode._editModeMultiVertexPanel);
         }
 
@@ -1062,7 +1062,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
             // For segments, only the ordered indices are checked with IsSequential; there is no
             // minimum count.
-            _editMode._editModeMultiSegmentPanel.sequenceActionButton.IsEnabled = alignmentSegments.Select(g => g.Index)
+            _editMode._editModeMultiSegmentPanel.InterpolateSegmentsButton.IsEnabled = alignmentSegments.Select(g => g.Index)
                 .IsSequential();
 
             _editMode?.SetUIPanel(_editMode._editModeMultiSegmentPanel);
@@ -1104,8 +1104,8 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
         {
             // Returns false whenever the collection contains any element that is not a vertex.
             return elements.All(element => element.IsVertex()) && (_editMode?.GetEnvAlignment().Structure
-                .GetAllVertexPoints().Select(px => px.Index).OrderBy(or => or).ToList()).IsSubsequence(
-                    elements.Select(s => s.Index).OrderBy(or => or).ToList());
+                .GetAllVertexPoints().Select(px => px.Station).OrderBy(or => or).ToList()).IsSubsequence(
+                    elements.Cast<VertexPoint>().Select(s => s.Station).OrderBy(or => or).ToList());
         }
 
         #endregion
