@@ -1,5 +1,4 @@
 // Stand-in for the host (Revit API): a server of the temporary graphics service, told when the user clicks a temporary graphic.
-// Stand-in for the host (Revit API): a server of the temporary graphics service, told when an in-canvas control is clicked.
 using Autodesk.Revit.DB.ExternalService;
 
 namespace Autodesk.Revit.DB

@@ -1,5 +1,4 @@
 // Stand-in for the host (Revit API): what a click on a temporary graphic hands its handler: the document and the graphic's index.
-// Stand-in for the host (Revit API): what a click on an in-canvas control hands its handler: the document and the control's index.
 namespace Autodesk.Revit.DB
 {
     public class TemporaryGraphicsCommandData
@@ -13,8 +12,5 @@ namespace Autodesk.Revit.DB
         public Document Document { get; }
 
         public int Index { get; }
-        public Document Document { get; set; }
-
-        public int Index { get; set; }
     }
 }
