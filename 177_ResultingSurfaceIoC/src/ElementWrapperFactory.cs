@@ -11,6 +11,13 @@ using Autodesk.Revit.DB.Architecture;
 /// </summary>
 internal sealed class ElementWrapperFactory : ElementFactoryBase
 {
+    private readonly IViewColorizer _colorizer;
+
+    public ElementWrapperFactory(IViewColorizer colorizer)
+    {
+        _colorizer = colorizer;
+    }
+
     /// <summary>
     /// Topography surfaces get a dedicated wrapper; every other element, including a null lookup
     /// result, gets the generic one.
@@ -19,7 +26,7 @@ internal sealed class ElementWrapperFactory : ElementFactoryBase
     {
         Element element = doc.GetElement(id);
         if (element is TopographySurface surface)
-            return new SurfaceWrapper(surface);
-        return new GenericWrapper(element);
+            return new SurfaceWrapper(surface, _colorizer);
+        return new GenericWrapper(element, _colorizer);
     }
 }

@@ -134,7 +134,7 @@ internal sealed class HighlightManager : IElementDisplay
 
     private ElementWrapper CreateWrapper(ElementId id)
     {
-        ElementWrapper wrapper = elementFactory.CreateElement(document, id);
+        ElementWrapper wrapper = elementFactory.Create(document, id);
         // Add throws on a duplicate id, so this is only reached after FindWrapper returned null.
         wrappers.Add(id, wrapper);
         return wrapper;

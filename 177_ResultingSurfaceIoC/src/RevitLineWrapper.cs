@@ -47,9 +47,23 @@ internal sealed partial class RevitLineWrapper:IRevitLine
     {
         return _line.ComputeNormalizedParameter(parameter);
     }
-    public IRevitLine CreateOffsetFromXyz(double amount, XYZ normal)
+    public IRevitLine CreateOffset(double amount, EnvPoint normal)
     {
-        return new RevitLineWrapper(_line.CreateOffset(amount, normal) as Line);
+        return new RevitLineWrapper(_line.CreateOffset(amount, normal.ToXYZ()) as Line);
+    }
+
+    /// <summary>
+    /// Bound lines are the same when their ends match in either order; unbound ones when they start at the same point
+    /// in the same direction.
+    /// </summary>
+    public bool AreSame(IRevitLine otherLine, double tolerance = 1e-05)
+    {
+        if (otherLine.IsBound != IsBound)
+            return false;
+        if (!IsBound)
+            return StartPoint.DistanceTo(otherLine.StartPoint) < tolerance && Direction.IsAlmostEqualTo(otherLine.Direction);
+        return StartPoint.DistanceTo(otherLine.StartPoint) < tolerance && EndPoint.DistanceTo(otherLine.EndPoint) < tolerance ||
+               StartPoint.DistanceTo(otherLine.EndPoint) < tolerance && EndPoint.DistanceTo(otherLine.StartPoint) < tolerance;
     }
     public int Hash => hash;
 

@@ -109,7 +109,7 @@ internal sealed partial class SurfaceTriangulationService : IElementCollector
 
     private IList<HostedTriangleSet> GetHostedTriangleSets(IList<ElementWithContext> lines)
     {
-        return elementProcessor.ProcessElements(_doc, lines);
+        return elementProcessor.Process(_doc, lines);
     }
 
     private void InitializeFields(UIApplication holesAndSettingsUIApp)

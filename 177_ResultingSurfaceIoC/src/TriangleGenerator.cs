@@ -81,7 +81,7 @@ internal sealed class TriangleGenerator : TriangleBuilderBase
     private EnvPoint Transfrom(EnvPoint pointWidthOffset, SurfaceSelection selection, EnvPoint dir)
     {
         var offset = selection.GetUpperBound() - pointWidthOffset.Z;
-        var horOffset = selection.GetSettings().GetHorizontalDistanceFromOffset(offset);
+        var horOffset = selection.GetSettings().ComputeSlope(offset);
         var pointOnSurface = pointWidthOffset + dir * horOffset;
         return new GeometryHelpers().EnvPointWithElevation(pointOnSurface, selection.GetUpperBound());
     }

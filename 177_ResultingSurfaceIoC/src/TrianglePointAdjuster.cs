@@ -58,7 +58,7 @@ internal sealed class TrianglePointAdjuster : IElementWriter
         // Height from the corner vertex up to the selection's upper bound; for a bound of 12 and a
         // vertex at Z 10, this passes 2.
         var lineDistanceOffset = selection.GetUpperBound() - joint.GetVertex().Z;
-        var userOffset = selection.GetSettings().dmj(lineDistanceOffset);
+        var userOffset = selection.GetSettings().ComputeSlope(lineDistanceOffset);
         var sourcePoint = _linePointProviderFromRevitLineCreator.AddLine(joint.GetIncomingLine()).emh();
         if (sourcePoint == null)
         {

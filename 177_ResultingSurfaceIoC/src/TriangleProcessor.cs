@@ -51,6 +51,12 @@ internal sealed class TriangleProcessor : ITriangleFilter
         }
     }
 
+    /// <summary>
+    /// The same run for triangles of no element: the export is named by the invalid id.
+    /// </summary>
+    public IList<ITriangle> Filter(Document document, IList<ITriangle> triangles, bool flag) =>
+        Filter(document, triangles, ElementId.InvalidElementId);
+
     private void OnNoTriangles(ElementId elementId)
     {
 

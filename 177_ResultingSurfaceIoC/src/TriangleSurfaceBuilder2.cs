@@ -61,7 +61,7 @@ internal sealed class TriangleSurfaceBuilder2 : TriangleBuilderBase
         // The height still to climb to the upper bound is turned by dmj into a horizontal run
         // along the perpendicular.
         double Z = selection.GetUpperBound() - globalPoint.Z;
-        double h = selection.GetSettings().dmj(Z);
+        double h = selection.GetSettings().ComputeSlope(Z);
         var newPoint = globalPoint + hoar * h;
         return new GeometryHelpers().EnvPointWithElevation(newPoint, selection.GetUpperBound());
     }

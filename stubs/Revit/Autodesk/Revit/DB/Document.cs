@@ -125,6 +125,33 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>
+        /// Writes one DXF file (folder, name) of the curve elements that the views own, or of all model curves for a
+        /// view that owns none: each curve as LINE entities of its tessellation, in feet. False when a view id names no view.
+        /// </summary>
+        public bool Export(string folder, string name, ICollection<ElementId> views, DXFExportOptions options)
+        {
+            var text = new System.Text.StringBuilder("0\nSECTION\n2\nENTITIES\n");
+            foreach (var viewId in views)
+            {
+                if (!(GetElement(viewId) is View))
+                    return false;
+                var curves = _elements.Values.OfType<CurveElement>().Where(c => c.GeometryCurve != null).ToList();
+                var owned = curves.Where(c => c.OwnerViewId == viewId).ToList();
+                foreach (var curve in owned.Any() ? owned : curves.Where(c => !c.ViewSpecific).ToList())
+                {
+                    var points = curve.GeometryCurve.Tessellate();
+                    for (var i = 0; i + 1 < points.Count; i++)
+                        text.Append(System.FormattableString.Invariant(
+                            $"0\nLINE\n8\n0\n10\n{points[i].X}\n20\n{points[i].Y}\n30\n{points[i].Z}\n11\n{points[i + 1].X}\n21\n{points[i + 1].Y}\n31\n{points[i + 1].Z}\n"));
+                }
+            }
+            text.Append("0\nENDSEC\n0\nEOF\n");
+            var path = System.IO.Path.Combine(folder, name.EndsWith(".dxf", System.StringComparison.OrdinalIgnoreCase) ? name : name + ".dxf");
+            System.IO.File.WriteAllText(path, text.ToString());
+            return true;
+        }
+
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             var deleted = new List<ElementId>();
