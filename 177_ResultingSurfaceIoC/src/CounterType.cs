@@ -5,5 +5,6 @@ namespace ResultingSurfaceIoC;
 /// </summary>
 internal enum CounterType
 {
-    Line
+    Line,
+    Face
 }

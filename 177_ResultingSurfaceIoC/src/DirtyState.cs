@@ -1,6 +1,6 @@
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 /// <summary>
-/// Release clears the flag; MarkDirty may be called any number of times.
+/// The stop request: MarkDirty sets it (any number of times), Release takes and clears it.
 /// </summary>
 internal sealed class DirtyState : IReleasable
 {
@@ -13,8 +13,12 @@ internal sealed class DirtyState : IReleasable
         _isDirty = true;
     }
 
-    public void Release()
+    public bool Release()
     {
+        var wasDirty = _isDirty;
         _isDirty = false;
+        return wasDirty;
     }
+
+    public bool IsReleased() => _isDirty;
 }

@@ -95,7 +95,7 @@ internal sealed partial class ExcavationSurfaceBuilder : ISurfaceBuilderBatch
 
     private bool IsOperationCanceled()
     {
-        return releasable.IsCanceled();
+        return releasable.IsReleased();
     }
 
     /// <summary>
@@ -409,7 +409,7 @@ internal sealed partial class ExcavationSurfaceBuilder : ISurfaceBuilderBatch
 
     private void SetCreationModeIfExistCase(SelectionResult outPutInformation, SurfaceSelection creationInformation)
     {
-        var existSurfaces = builderFactory.CreateBuilder(creationInformation).Build(uiApp);
+        var existSurfaces = builderFactory.CreateBuilder(creationInformation).GetSurfaceContext(uiApp);
         outPutInformation.CopyFrom(existSurfaces);
     }
 

@@ -14,4 +14,5 @@ internal interface LineSplitter
 {
     IList<IRevitLine> SplitLine( IRevitLine line, IList<EnvPoint> points, double tolerance = 1E-05, double nearZeroTolerance = 1E-10);
     IList<IRevitLine> SplitLine(IRevitLine line, RTree<EnvPoint> pointTree, double tolerance);
+    IList<EnvPoint> FindIntersectionPoints(IList<EnvLine> lines);
 }

@@ -224,7 +224,7 @@ internal sealed partial class LineSplitter2 : ILineSimplifier {
     }
     private IList<EnvPoint> GetGeneratedPoints(IList<IRevitLine> x) {
         // Lines that are not EnvLine are filtered out here and contribute no generated points.
-        return lineSplitter.GetSplitPoints(x.OfType<EnvLine>().ToList());
+        return lineSplitter.FindIntersectionPoints(x.OfType<EnvLine>().ToList());
     }
 
     private IList<EnvPoint> GetAllEndPoints(IList<IRevitLine> todas) {

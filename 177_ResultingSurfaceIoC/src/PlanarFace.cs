@@ -24,6 +24,29 @@ internal sealed partial class SurfaceLoop
     private readonly IList<EnvPoint> points;
     private readonly Rectangle box;
 
+    /// <summary>
+    /// A face of the lines: they are chained into closed loops (near points joined, straight runs made one line,
+    /// loops of no area dropped) and indexed; each face takes the next face id.
+    /// </summary>
+    public SurfaceLoop(Document document, IList<IRevitLine> lines)
+    {
+        this.document = document;
+        this.lines = lines;
+        entitiesHelper = new SpatialIndexBuilder();
+        polylineUtils = new LineSplitter3(entitiesHelper, new PointProximityIndex());
+        roomPolylines = DataSimplifierBlackBox(lines.Select(l => l as EnvLine ?? new EnvLine(l.StartPoint, l.EndPoint)).ToList());
+        error = roomPolylines.Any();
+        points = GetPointPointers();
+        box = GetEntityPointer();
+        tree = GetTreePortions();
+        neighborsThreshold = DependencyContainer.GetCounter().GetCounter(CounterType.Face);
+    }
+
+    /// <summary>A face of the lines, of no document.</summary>
+    public SurfaceLoop(IList<IRevitLine> lines) : this(null, lines)
+    {
+    }
+
     #region Get methods
 
     public IList<IRevitLine> GetLines()
@@ -68,7 +91,7 @@ internal sealed partial class SurfaceLoop
     private IList<EnvPoint> GetPointPointers()
     {
         return GetLines()
-            .Select(p => p.GetP1()).ToList();
+            .Select(p => p.StartPoint).ToList();
     }
 
     private RTree<IRevitLine> GetTreePortions()
@@ -189,7 +212,7 @@ internal sealed partial class SurfaceLoop
 
     private IList<EnvPoint> GetEnvPoints(IList<IRevitLine> x)
     {
-        return x.Select(p => p.GetP1()).ToList();
+        return x.Select(p => p.StartPoint).ToList();
     }
 
     #endregion
@@ -203,7 +226,7 @@ internal sealed partial class SurfaceLoop
             // Any failure while building the face, including from degenerate loops, yields null,
             // so callers must check the result.
             return new TessellatedFace(GetLoops()
-                .Select(p => p.Select(pp => pp.ConvertToEpsilon1_XYZ()).ToList()).Cast<IList<XYZ>>().ToList(),
+                .Select(p => p.Select(pp => pp.StartPoint.ToXYZ()).ToList()).Cast<IList<XYZ>>().ToList(),
                 ElementId.InvalidElementId);
         }
         catch
@@ -238,7 +261,7 @@ internal sealed partial class SurfaceLoop
     {
         // Vertices are taken from line end points and shifted along Z only, so the offset moves
         // the face vertically rather than inward or outward.
-        var points = lines.Select(p => p.GetP2()).ToList().Select(p => p + new EnvPoint(0, 0, offset)).ToList();
+        var points = lines.Select(p => p.EndPoint).ToList().Select(p => p + new EnvPoint(0, 0, offset)).ToList();
         var newLines = new List<IRevitLine>();
         for (var i = 0; i < points.Count; ++i)
         {
@@ -271,7 +294,7 @@ internal sealed partial class SurfaceLoop
 
     private double GetArea(IList<IRevitLine> x)
     {
-        var polylinePoints = x.Select(p => p.GetP1()).ToList();
+        var polylinePoints = x.Select(p => p.StartPoint).ToList();
         polylinePoints.Add(polylinePoints[0]);
         // Shoelace formula over the closed point list; for the unit square (0,0),(1,0),(1,1),(0,1)
         // the terms sum to 2, giving area 1. Only X and Y are used, so the loop is treated as
@@ -297,7 +320,7 @@ internal sealed partial class SurfaceLoop
             var line = group.Key;
             // The tree is not rebuilt after replacement, so later searches still return the
             // original lines.
-            var splitLines = polylineUtils.Split(line, group.ToList(), tolerance, 1e-10);
+            var splitLines = polylineUtils.SplitLine(line, group.ToList(), tolerance, 1e-10);
             ReplaceLine(line, splitLines);
         }
     }
@@ -317,7 +340,7 @@ internal sealed partial class SurfaceLoop
         // Among lines whose bounds meet the search box, the closest to the point wins; null when
         // none meet it.
         return tree.Intersects(searchBox).ToList()
-            .OrderBy(p => p.DistanceTo(point))
+            .OrderBy(p => p.Distance(point))
             .FirstOrDefault();
     }
 

@@ -127,7 +127,7 @@ internal sealed partial class ResultingSurfaceBuilder : TriangleFilter2, IDispos
         return result;
     }
 
-    private bool IsAborted() => abortChecker.IsAbortRequested();
+    private bool IsAborted() => abortChecker.IsReleased();
 
     /// <summary>
     /// A rejected triangle is removed from the tree and disposed, so later checks no longer see it;

@@ -72,7 +72,7 @@ internal sealed class SurfaceLineBuilder : ILineSimplifier
     }
     bool IsUserCanceled()
     {
-        return _userCancelService.IsUserCanceled();
+        return _userCancelService.IsReleased();
     }
     /// <summary>
     /// Walks lines in input order. A line is kept unless an earlier kept line crossed it and has
@@ -209,7 +209,7 @@ internal sealed class SurfaceLineBuilder : ILineSimplifier
     }
     IEnumerable<IRevitLine> findBoundaryLinesFrom(IRevitLine candidate, RTree<EnvPoint> extremityTree, double z)
     {
-        return _lineSplitter.BoundaryLinesFromLine(candidate, extremityTree, z);
+        return _lineSplitter.SplitLine(candidate, extremityTree, z);
     }
     IList<EnvPoint> getExtremities(IList<IRevitLine> boundaryLines)
     {

@@ -290,14 +290,14 @@ internal sealed partial class SurfaceTriangle : ITriangle
     private IList<IRevitLine> SplitLineByPoints(IRevitLine intersectedNotLine,
         List<EnvPoint> points)
     {
-        return lineIntersector.Split(intersectedNotLine, points, 1e-5,
+        return lineIntersector.SplitLine(intersectedNotLine, points, 1e-5,
             1e-10);
     }
 
     private IList<IRevitLine> SplitLineByPointTree(IRevitLine intersectedNotLine,
         RTree<EnvPoint> totalTreeIntersected)
     {
-        return lineIntersector.Split(intersectedNotLine, totalTreeIntersected, 0.001);
+        return lineIntersector.SplitLine(intersectedNotLine, totalTreeIntersected, 0.001);
     }
 
     public IList<ITriangle> RunConstrainedTriangulation(TriangulationMode triangulationMode)

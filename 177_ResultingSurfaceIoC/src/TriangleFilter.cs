@@ -113,6 +113,6 @@ internal sealed partial class TriangleFilter : ITriangleLineClipper
 
     private bool IsCancellationRequested()
     {
-        return _cancellationSource.__n566f9f8fc236c7748b510de2();
+        return _cancellationSource.IsReleased();
     }
 }

@@ -57,7 +57,7 @@ internal sealed class TriangulationBuilder : ISurfaceSlicer
 
     private bool NeedToCancel()
     {
-        return this.cancellationToken.IsCancellationRequested();
+        return this.cancellationToken.IsReleased();
     }
 
     private IList<ITriangle> GetTriangles(HostedTriangleSet polygon, SurfaceSelection project, int i, int count)
