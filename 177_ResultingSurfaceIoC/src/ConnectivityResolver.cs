@@ -150,7 +150,7 @@ internal sealed partial class ConnectivityResolver : GeometryHelper
 
     private bool IsCancelled()
     {
-        return releasable_.IsCancellationRequested();
+        return releasable_.IsReleased();
     }
 
     private bool Encloses(SurfaceLoop outer, SurfaceLoop inner)
@@ -199,6 +199,14 @@ internal sealed partial class ConnectivityResolver : GeometryHelper
     {
         return loop.GetLines().Any(line => IsLineOf(line, other));
     }
+
+    /// <summary>A loop that no loop left in the set encloses.</summary>
+    private static bool IsRootLoop(SurfaceLoop loop) => !loop.HasEnclosingLoops();
+
+    /// <summary>A loop whose enclosing loops have all been taken out of the set.</summary>
+    private static bool IsFreedLoop(SurfaceLoop loop) => !loop.HasEnclosingLoops();
+
+    private static bool IsLineOf(IRevitLine line, SurfaceLoop loop) => loop.ContainsLine(line);
 
     private RTree<SurfaceLoop> BuildIndex(IList<SurfaceLoop> loops)
     {

@@ -35,7 +35,7 @@ internal sealed class DirectShapeWriter : IVisibilityController
                 shape.Name = face.GetMaterialId().ToString();
                 List<GeometryObject> points = face.GetLines()
                     .SelectMany(line => new[] { line.GetEndPoint(0), line.GetEndPoint(1) })
-                    .Select(point => point.ConvertToXYZ())
+                    .Select(point => point.ToXYZ())
                     .Select(xyz => Point.Create(xyz))
                     .Cast<GeometryObject>()
                     .ToList();

@@ -69,7 +69,7 @@ internal sealed class DxfExporter : IViewNameResolver
         options.PropOverrides = PropOverrideMode.ByEntity;
         options.TextTreatment = TextTreatment.Exact;
         options.UseHatchBackgroundColor = false;
-        options.ExportOfSolids = SolidGeometry.Polymesh;
+        options.ExportOfSolids = Autodesk.Revit.DB.SolidGeometry.Polymesh;
         options.ACAPreference = ACAObjectPreference.Object;
         options.MarkNonplotLayers = false;
         return options;

@@ -29,7 +29,7 @@ internal sealed class EarClippingTriangulator
     /// </summary>
     public IList<ITriangle> TriangulateLines(IList<IRevitLine> lines)
     {
-        List<EnvPoint> points = lines.Select(q => q.Item1).ToList();
+        List<EnvPoint> points = lines.Select(q => q.StartPoint).ToList();
         return TriangulateLines(points);
     }
     /// <summary>
@@ -294,7 +294,7 @@ internal sealed class EarClippingTriangulator
     public EnvPoint GetSplitPoint(IList<IRevitLine> lines)
     {
         List<EnvPoint> points = lines
-            .Select(r => r.Item1)
+            .Select(r => r.StartPoint)
             .ToList();
         if (points.Count < 3)
         {
@@ -328,7 +328,7 @@ internal sealed class EarClippingTriangulator
     public EnvLine GetSplitLine(IList<IRevitLine> lines)
     {
         List<EnvPoint> points = lines
-            .Select(r => r.Item2)
+            .Select(r => r.EndPoint)
             .ToList();
         if (points.Count < 3)
         {

@@ -151,7 +151,7 @@ internal sealed class FilledRegionWriter : IVisibilityController
         nurbsPoints.Add(twoDimensionPoints.Last().Last());
 
         // The spline is open, so the loop only closes if the closing line meets both of its ends.
-        var hermiteSpline = HermiteSpline.Create(nurbsPoints.Select(p => p.RevitPoint).ToList(), false);
+        var hermiteSpline = HermiteSpline.Create(nurbsPoints.Select(p => p.ToXYZ()).ToList(), false);
 
         return new List<Curve> {
         hermiteSpline

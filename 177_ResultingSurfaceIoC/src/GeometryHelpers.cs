@@ -552,7 +552,7 @@ internal sealed partial class GeometryHelpers
             bool flag = !doc.IsModifiable;
             // A transaction is opened only when the document is not already in one, so this call
             // can run inside the caller's transaction without nesting.
-            if (flag) tx.Start(81270182.ToLString());
+            if (flag) tx.Start(ResourceStrings.bct(81270182));
             if (!isRebar)
                 ret = AddDirectShapeLine(doc, lines);
             else ret = lines.SelectMany(x => AddDirectShapeLine(doc, new List<IRevitLine> { x })).ToList();
@@ -605,7 +605,7 @@ internal sealed partial class GeometryHelpers
         }
         else
         {
-            return connected.Select(x => x.ReverseLine()).Reverse().Select(x => new EnvLine(x.GetEndPoint(0), x.GetEndPoint(1))).Cast<IRevitLine>().ToList();
+            return connected.Select(x => x.CreateReversed()).Reverse().Select(x => new EnvLine(x.GetEndPoint(0), x.GetEndPoint(1))).Cast<IRevitLine>().ToList();
         }
 
     }
@@ -734,7 +734,7 @@ internal sealed partial class GeometryHelpers
         }
         else
         {
-            var env = connected.Select(x => x.ReverseLine()).Select(x => new EnvLine(x.GetEndPoint(0), x.GetEndPoint(1))).Reverse();
+            var env = connected.Select(x => x.CreateReversed()).Select(x => new EnvLine(x.GetEndPoint(0), x.GetEndPoint(1))).Reverse();
 
             return env;
         }
@@ -799,7 +799,7 @@ internal sealed partial class GeometryHelpers
         {
             if (!doc.IsModifiable)
             {
-                tx.Start(81280183.ToLString());
+                tx.Start(ResourceStrings.bct(81280183));
                 flag = true;
             }
             var ret = new List<ElementId>();
@@ -849,7 +849,7 @@ internal sealed partial class GeometryHelpers
             bool flag = false;
             if (!doc.IsModifiable)
             {
-                tx.Start(81280183.ToLString());
+                tx.Start(ResourceStrings.bct(81280183));
                 flag = true;
             }
             vBorders.ToList().ForEach(x =>

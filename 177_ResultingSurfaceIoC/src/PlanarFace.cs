@@ -247,7 +247,7 @@ internal sealed partial class SurfaceLoop
     public SurfaceLoop Offset(double v)
     {
         var offsetLines = ExtendLines(GetLoops(), v);
-        return new SurfaceLoop(document, offsetLines);
+        return new SurfaceLoop(document, offsetLines.SelectMany(loop => loop).ToList());
     }
 
     private IList<IList<IRevitLine>> ExtendLines(IList<IList<IRevitLine>> roomPolylines, double offset)

@@ -13,6 +13,18 @@ internal sealed partial class RevitLineWrapper:IRevitLine
     private readonly int hash;
     private readonly uint id;
 
+    /// <summary>
+    /// Wraps a host line: its ends, direction and length are read at once; the hash is the same as EnvLine's (the
+    /// whole parts of the two ends' X), and the id is the next line id.
+    /// </summary>
+    public RevitLineWrapper(Line line)
+    {
+        _line = line;
+        setHelperProperties();
+        hash = (int)StartPoint.X + (int)EndPoint.X;
+        id = DependencyContainer.GetCounter().GetCounter(CounterType.Line);
+    }
+
     public Line Line => _line;
 
     public EnvPoint EndPoint { get; private set; }

@@ -12,7 +12,7 @@ internal sealed class SharedEdgeFinder : ILineSource
     {
         // An edge is kept only when no other triangle has an equal edge under RevitLineComparer,
         // so shared inner edges drop out and only the outline remains.
-        return triangles.SelectMany(x => x.GetEdges().Select(edge => (edge, x)))
+        return triangles.SelectMany(x => x.Borders.Select(edge => (edge, x)))
             .GroupBy(x => x.edge, new RevitLineComparer())
             .Where(x => x.Count() == 1)
             .SelectMany(x=>x)
@@ -23,7 +23,7 @@ internal sealed class SharedEdgeFinder : ILineSource
     /// Same rule as the pairs method, but returns the outline edges without their owning triangle.
     /// </summary>
     public IList<IRevitLine> GetEdgeLines(IList<ITriangle> triangles) =>
-        triangles.SelectMany(x => x.GetEdges())
+        triangles.SelectMany(x => x.Borders)
             .GroupBy(x => x, new RevitLineComparer())
             .Where(x => x.Count() == 1)
             .SelectMany(x => x)

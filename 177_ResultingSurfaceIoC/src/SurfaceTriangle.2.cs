@@ -312,7 +312,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         if (Points.Any(x => x.Z > point.Z + GlobalTolerance.Value))
             return new List<IRevitLine>();
 
-        var intersectedBorder = Borders.Select(x => (line: x, distance: x.DistanceTo(point)))
+        var intersectedBorder = Borders.Select(x => (line: x, distance: x.Distance(point)))
             .Where(x => x.distance < GlobalTolerance.MinLineLength)
             .OrderBy(x => x.distance)
             .Select(_ => _.line).FirstOrDefault();

@@ -36,7 +36,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         // and the point set is left unchanged.
         if (!ReferenceEquals(
                 Points
-                    .OrderBy(x => x.Distance(unionPoint))
+                    .OrderBy(x => x.DistanceTo(unionPoint))
                     .FirstOrDefault(),
                 pointToUnion))
         {
@@ -116,7 +116,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         // When an edge lies within MinLineLength of the point, the point is snapped onto its
         // nearest edge. That keeps near-edge points from making sliver triangles.
         var toSubtitute = Borders
-            .Select(x => (x, x.Project(point).Item1.Distance(point)))
+            .Select(x => (x, x.Project(point).Item1.DistanceTo(point)))
             .Where(x => x.Item2 < GlobalTolerance.MinLineLength)
             .OrderBy(x => x.Item2)
             .FirstOrDefault()
@@ -214,7 +214,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
     {
         // The vertex nearest refPoint is replaced by refPoint, and the other two vertices stay.
         var toRemove = Points
-            .OrderBy(x => x.Distance(refPoint))
+            .OrderBy(x => x.DistanceTo(refPoint))
             .FirstOrDefault();
 
         var toAdd = Points

@@ -271,9 +271,9 @@ internal sealed partial class SurfaceTriangle : ITriangle
         var projectedPoint=sectionLines.Project(listPoints).Item1;
         // If the projected point is already a vertex, splitting would give degenerate triangles,
         // so no triangles are returned.
-        if (Points.Any(p => p.AreSame(projectedPoint, 1e-7))) return new List<ITriangle>();
+        if (Points.Any(p => p.AreCoincident(projectedPoint, 1e-7))) return new List<ITriangle>();
         // The vertex opposite the chosen border is used as the apex of both new triangles.
-        var firstPoint = Points.FirstOrDefault(p => !p.AreSame(sectionLines.StartPoint, 1e-7) && !p.AreSame(sectionLines.EndPoint, 1e-7));
+        var firstPoint = Points.FirstOrDefault(p => !p.AreCoincident(sectionLines.StartPoint, 1e-7) && !p.AreCoincident(sectionLines.EndPoint, 1e-7));
 
         if (firstPoint == null) return new List<ITriangle>() ;
         return new List<ITriangle>() {
@@ -282,7 +282,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
                 new SurfaceTriangle(new List<EnvPoint>(){
                         firstPoint, sectionLines.EndPoint,projectedPoint })
         }
-        .Where(x => !x.IsColinear())
+        .Where(x => !x.IsCollinear())
         .ToList();
     }
 }

@@ -167,6 +167,8 @@ internal sealed partial class SurfaceTriangle : ITriangle
 
     public double Area => area;
 
+    public bool IsCollinear() => Area < 1e-9;
+
     private void SetArea(double x)
     {
         area = x;

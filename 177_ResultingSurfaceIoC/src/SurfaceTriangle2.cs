@@ -57,7 +57,7 @@ internal sealed class SurfaceTriangle2
     public Rectangle GetBounds() { return _boundingRectangle; }
     public IList<EnvPoint> GetVertices() { return _points; }
     public Circumcircle GetCircumcircle() { return _circumcircle; }
-    public ITriangle Transform(EnvTransform transform) { return new SurfaceTriangle(new List<EnvPoint>(GetVertices().Select(p => transform.Execute(p))));  }
+    public ITriangle Transform(EnvTransform transform) { return new SurfaceTriangle(new List<EnvPoint>(GetVertices().Select(p => transform.OfPoint(p))));  }
     public bool HasTinyEdge() { return _hasTinyEdge; }
     public uint GetId() { return _id; }
     public bool IsConstructed() { return _isValid; }

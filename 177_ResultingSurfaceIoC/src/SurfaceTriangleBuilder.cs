@@ -221,13 +221,13 @@ internal sealed partial class SurfaceTriangleBuilder : ITriangleOffsetter
 
         return lineTrianglesTree.Intersects(pointRect)
             .Where(x => this.IsLineIntersectedWithPoint(x, intersectedPoint))
-            .OrderBy(x => x.StartPoint.Distance(intersectedPoint))
+            .OrderBy(x => x.StartPoint.DistanceTo(intersectedPoint))
             .FirstOrDefault();
     }
 
     private bool IsLineIntersectedWithPoint(IRevitLine line, EnvPoint envPoint)
     {
-        return Enumerable.Range(0, 2).Select(line.GetEndPoint).Any(x => x.Distance(envPoint) < GlobalTolerance.MinLineLength);
+        return Enumerable.Range(0, 2).Select(line.GetEndPoint).Any(x => x.DistanceTo(envPoint) < GlobalTolerance.MinLineLength);
     }
 
     private bool HasIntersectedPointBetweenLines(

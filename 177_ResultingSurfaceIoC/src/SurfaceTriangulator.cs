@@ -113,7 +113,7 @@ internal sealed class SurfaceTriangulator : ITriangleBuilder
     {
         return triangles
             .Select(x => ConvertPoints(x, newIntersectionPointsWithPrev))
-            .Where(x => !x.IsInvalid)
+            .Where(x => x.IsValid())
             .ToList();
     }
 

@@ -107,7 +107,7 @@ internal sealed class TopographySurfaceBuilder : ISurfaceRunner, ISurfaceBuilder
         
 
         return TopographySurface.Create(_doc
-            , getDecriminator.Select(p => p.Key).Select(p => p.RevitPoint).ToList()
+            , getDecriminator.Select(p => p.Key).Select(p => p.ToXYZ()).ToList()
             , arrPolymeshFacet.ToList());
     }
 }

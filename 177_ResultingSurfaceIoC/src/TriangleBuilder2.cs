@@ -109,6 +109,6 @@ internal sealed class TriangleBuilder2 : ITriangleBuilder2 {
 
     private bool IsOperationCanceled()
     {
-        return operationCascadeCanceling.IsCanceled();
+        return operationCascadeCanceling.IsReleased();
     }
 }

@@ -467,7 +467,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
         // Each surface contributes its line start points plus its centre, which are later tested
         // against the other loops.
         List<EnvPoint> surfacePoints = surfaces
-            .SelectMany(x => x.GetAllLines().Select(l => l.Start).Append(x.GetCenterPoint(doc)))
+            .SelectMany(x => x.GetAllLines().Select(l => l.StartPoint).Append(x.GetCenterPoint(doc)))
             .ToList();
         return loops.Where(x => IsOverlapping(x, surfaces, surfacePoints)).ToList();
     }
@@ -483,7 +483,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
             return true;
         }
         if (loop.GetAllLines()
-            .Select(x => x.Start)
+            .Select(x => x.StartPoint)
             .Append(loop.GetCenterPoint(doc))
             .ToList()
             .Any(p => surfaces.Any(s => s.ContainsPoint(p))))

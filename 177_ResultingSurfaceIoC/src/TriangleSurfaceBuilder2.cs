@@ -32,7 +32,7 @@ internal sealed class TriangleSurfaceBuilder2 : TriangleBuilderBase
         var translateToLine = EnvTransform.CreateTranslation(horPerp * selection.GetSettings().HorizontalOffset);
 
         var points = Enumerable.Range(0, 2).Select(line.GetEndPoint).ToList();
-        var points_trans = points.Select(x => x.Transform(translateToLine)).ToList();
+        var points_trans = points.Select(x => translateToLine.OfPoint(x)).ToList();
         trianglesAroundLine.AddRange(CreateTriangles(
                     points.Concat(points_trans).ToList(),
                     TriType.Bottom));
@@ -78,7 +78,7 @@ internal sealed class TriangleSurfaceBuilder2 : TriangleBuilderBase
             new SurfaceTriangle(new List<EnvPoint> {points[0], points[1], points[2]}),
             new SurfaceTriangle(new List<EnvPoint> {points[1], points[2], points[3]})
         };
-        triangles.ForEach(x => x.TriangleType = type);
+        triangles.ForEach(x => x.Type = type);
         return triangles;
     }
 }

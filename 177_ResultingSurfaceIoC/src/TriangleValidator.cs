@@ -45,7 +45,7 @@ internal sealed class TriangleValidator : IClauseMatcher
             // A 0.001 margin on the bounds lets lines with small coordinate drift still be found
             // by the index.
             var bounds = _indexBuilder.ComputeBounds(intersectionLine, 0.001, false);
-            if (!lineTree.Intersects(bounds).ToList().Any(x => x.IsSameLine(intersectionLine)))
+            if (!lineTree.Intersects(bounds).ToList().Any(x => x.AreSame(intersectionLine, 1e-05)))
             {
                 return false;
             }
@@ -71,7 +71,7 @@ internal sealed class TriangleValidator : IClauseMatcher
     private bool HasMatchingArea(ITriangle triangle, IList<SurfaceTriangle2> regions)
     {
         var triangleArea = triangle.Area;
-        var regionsArea = regions.Sum(x => x.Area);
+        var regionsArea = regions.Sum(x => x.GetArea());
         var difference = Math.Abs(triangleArea - regionsArea);
         return 100d * difference / triangleArea < 0.5;
     }

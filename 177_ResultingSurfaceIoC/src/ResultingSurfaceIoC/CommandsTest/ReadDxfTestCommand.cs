@@ -333,7 +333,7 @@ namespace ResultingSurfaceIoC.CommandsTest
                 var lineEnvs = startTriangle.IntersectionLines
                     .Select(l => new EnvLine(new EnvPoint(l.StartPoint.X, l.StartPoint.Y, l.StartPoint.Z), new EnvPoint(l.EndPoint.X, l.EndPoint.Y, l.EndPoint.Z)))
                     .ToList();
-                new GeometryHelpers().CreateDirectShape(document, lineEnvs.Select(l=>l.Data as Line).Cast<GeometryObject>().ToList());
+                new GeometryHelpers().CreateDirectShape(document, lineEnvs.Select(l=>l.Line).Cast<GeometryObject>().ToList());
                 t.Commit();
             }
 

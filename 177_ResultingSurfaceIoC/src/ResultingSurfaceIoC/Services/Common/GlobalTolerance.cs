@@ -17,6 +17,7 @@ namespace ResultingSurfaceIoC.Services.Common
         /// Fixed merge tolerance that no setter can change.
         /// </summary>
         public static double LineMergeTolerance => 0.02;
+        public static double EpsilonE6 => 1e-6;
         public static double RevitMinLineLength { get => _revitMinLineLength; set => _revitMinLineLength = value; }
         public static bool Flag { get => flag; set => flag = value; }
     }

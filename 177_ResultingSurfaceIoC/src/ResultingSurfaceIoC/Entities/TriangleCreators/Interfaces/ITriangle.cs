@@ -37,6 +37,8 @@ namespace ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces
         void SetTransform(EnvTransform? x);
         EnvTransform TransformInversed { get; }
         bool IsValid();
+        /// <summary>Whether the three points lie on one line (no area).</summary>
+        bool IsCollinear();
         bool IsFlagged();
         ITriangle Clone();
         ITriangle? CreateTransformed(EnvTransform x);
