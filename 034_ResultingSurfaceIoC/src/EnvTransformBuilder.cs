@@ -1,9 +1,11 @@
+namespace ResultingSurfaceIoC; // 034, the surface tool's other version: its own classes, beside 177's in that namespace (other parts hold global classes of the same names)
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
 /// <summary>
 /// Generates triangles through the build runner; the line session and document are set after

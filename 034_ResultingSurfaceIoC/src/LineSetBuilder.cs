@@ -1,3 +1,4 @@
+namespace ResultingSurfaceIoC; // 034, the surface tool's other version: its own classes, beside 177's in that namespace (other parts hold global classes of the same names)
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;

@@ -1,4 +1,6 @@
+namespace ResultingSurfaceIoC; // 034, the surface tool's other version: its own classes, beside 177's in that namespace (other parts hold global classes of the same names)
 using ResultingSurfaceIoC.Utils;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
 /// <summary>
 /// Lets a single EnvPoint be used where an EnvLineBase is expected.

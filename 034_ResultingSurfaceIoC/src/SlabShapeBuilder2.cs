@@ -1,3 +1,4 @@
+namespace ResultingSurfaceIoC; // 034, the surface tool's other version: its own classes, beside 177's in that namespace (other parts hold global classes of the same names)
 using Autodesk.Revit.DB;
 using RTree;
 using System;
@@ -8,6 +9,7 @@ using ResultingSurfaceIoC.Entities.NewLoggerNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Entities.VertexClasses;
 using ResultingSurfaceIoC.Utils;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
 /// <summary>
 /// Builds floor slab shapes from triangles, tying slab vertices to triangle points through an

@@ -1,3 +1,4 @@
+namespace ResultingSurfaceIoC; // 034, the surface tool's other version: its own classes, beside 177's in that namespace (other parts hold global classes of the same names)
 using Autodesk.Revit.DB;
 using RTree;
 using System;
@@ -7,6 +8,7 @@ using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Entities.VertexClasses;
 using ResultingSurfaceIoC.Utils;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
 /// <summary>
 /// Splits vertical borders where triangles meet and offsets triangles; the document field is set

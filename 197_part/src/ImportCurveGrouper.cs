@@ -176,14 +176,14 @@ internal sealed class ImportCurveGrouper : ReferenceCollectorBase
         return rTree;
     }
 
-    private Rectangle GetRectangleFromCurve(Curve curve)
+    private RTree.Rectangle GetRectangleFromCurve(Curve curve)
     {
         var tessellatedPoints = curve.Tessellate();
 
         return CreateRectangleFromPoints(tessellatedPoints);
     }
 
-    private IList<Curve> GetIntersectingCurves(Rectangle rectangle)
+    private IList<Curve> GetIntersectingCurves(RTree.Rectangle rectangle)
     {
         return _rTree.Intersects(rectangle).ToList();
     }
@@ -191,7 +191,7 @@ internal sealed class ImportCurveGrouper : ReferenceCollectorBase
     /// <summary>
     /// Points must not be empty, since Min and Max throw on an empty sequence.
     /// </summary>
-    private Rectangle CreateRectangleFromPoints(IList<XYZ> points)
+    private RTree.Rectangle CreateRectangleFromPoints(IList<XYZ> points)
     {
         var xMin = points.Min(p => p.X) - _epsilon;
         var xMax = points.Max(p => p.X) + _epsilon;
@@ -203,6 +203,6 @@ internal sealed class ImportCurveGrouper : ReferenceCollectorBase
         var zMax = points.Max(p => p.Z) + _epsilon;
 
         // Values are narrowed to float for the R-tree, losing precision on large coordinates.
-        return new Rectangle((float) xMin, (float) yMin, (float) xMax, (float) yMax, (float) zMin, (float) zMax);
+        return new RTree.Rectangle((float) xMin, (float) yMin, (float) xMax, (float) yMax, (float) zMin, (float) zMax);
     }
 }

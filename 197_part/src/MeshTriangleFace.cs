@@ -15,7 +15,7 @@ internal sealed class MeshTriangleFace
 {
     private readonly List<XYZ> FaceTriangleXYZs;
     private readonly IList<uint> FaceTriangleIndexes;
-    private readonly Rectangle Rectangle;
+    private readonly RTree.Rectangle Rectangle;
     private readonly IList<TriangleEdge> ParentFaceAdjasentTriangles;
     private readonly Solid TriangleFace;
     private readonly FaceOrientation ParentFaceNormal;
@@ -31,7 +31,7 @@ internal sealed class MeshTriangleFace
         TriangleFace = GetSolidFromXYZList();
     }
 
-    public Rectangle GetBounds()
+    public RTree.Rectangle GetBounds()
     {
         return Rectangle;
     }
@@ -120,7 +120,7 @@ internal sealed class MeshTriangleFace
             .ToList();
     }
 
-    private Rectangle GetRectangleFromTriangle()
+    private RTree.Rectangle GetRectangleFromTriangle()
     {
         return BoundsFactory.GetInstance().GetRectangleFromPoints(FaceTriangleXYZs);
     }

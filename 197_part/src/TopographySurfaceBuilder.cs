@@ -155,7 +155,7 @@ internal sealed class TopographySurfaceBuilder : SurfaceBuilderBase {
 		return Enumerable.Range(0, mesh.NumTriangles).Select(mesh.get_Triangle).Select(CreateFacet).Where(facet => facet != null).ToList();
 	}
 
-	private PolymeshFacet CreateFacet(MeshTriangle triangle) {
+	private PolymeshFacet CreateFacet(Autodesk.Revit.DB.MeshTriangle triangle) {
 		List<XYZ> vertices = Enumerable.Range(0, 3).Select(triangle.get_Vertex).ToList();
 		// A triangle with fewer than three distinct vertices within 1e-05 is degenerate, so it is
 		// dropped instead of being passed to TopographySurface.Create.
