@@ -108,7 +108,7 @@ internal sealed class HighlightWorkflow : WorkflowBase
             _synchronousStepsControlPanelEntity.Apply(LineSource.FindNew);
 
             var mainElemIdList = GetMainElementIdList();
-            var msg = _translator.GetMultilanguageTranslation(MultiLangKey.SlElementsRectangle);
+            var msg = _translator.Translate(MultiLangKey.SlElementsRectangle);
             var elements = _selection.PickElementsByRectangle(
                 _elementsSelectorService.CreateFilter(mainElemIdList),
                 msg);
@@ -159,7 +159,7 @@ internal sealed class HighlightWorkflow : WorkflowBase
             _screenSelectionBoxService.SetActive(false);
 
             var mainElemIdList = GetMainElementIdList();
-            var msg = _translator.GetMultilanguageTranslation(MultiLangKey.SlElements);
+            var msg = _translator.Translate(MultiLangKey.SlElements);
             var elementReference = _selection.PickObject(ObjectType.Element, _elementsSelectorService.CreateFilter(mainElemIdList), msg);
 
             PreviewListOfElementsSelectedInFindNewProcess(new List<ElementId> { elementReference.ElementId }, _synchronousStepsControlPanelEntity.Selection());
