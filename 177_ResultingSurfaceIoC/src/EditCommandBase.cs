@@ -14,4 +14,5 @@ internal interface EditCommandBase
 {
     void Initialize(UIApplication UiApplication);
     void SetActive(bool bl);
+    ValueTuple<Point, Point> GetClickCategoryGUIPoints();
 }

@@ -67,7 +67,7 @@ internal sealed class ElementSelectionCommand : ISessionProvider
     /// </summary>
     private void EndSession()
     {
-        _editCommand.Deactivate();
+        _editCommand.SetActive(false);
         _scope.End();
     }
 
@@ -112,8 +112,8 @@ internal sealed class ElementSelectionCommand : ISessionProvider
     /// <param name="elementIds"></param>
     private void SetSelectedElements(IList<ElementId> elementIds)
     {
-        _workflow.SetElementIds(elementIds);
-        _highlightSettings.SetSelectedCount(elementIds.Count);
+        _workflow.HighlightElements(elementIds);
+        _highlightSettings.SetElementsCount(elementIds.Count);
     }
 
     /// <summary>
@@ -140,7 +140,7 @@ internal sealed class ElementSelectionCommand : ISessionProvider
         {
             return true;
         }
-        switch (_resultApplier.GetCurrentSource())
+        switch (_resultApplier.GetLineSource())
         {
             case LineSource.Workflow:
                 return RunWorkflow();
@@ -168,14 +168,14 @@ internal sealed class ElementSelectionCommand : ISessionProvider
             using (Transaction transaction = new Transaction(_document))
             {
                 transaction.Start("Reset display");
-                _elementDisplay.ClearDisplay();
-                _highlightSettings.SetExistingElementId(ElementId.InvalidElementId);
+                _elementDisplay.ClearCurrent();
+                _highlightSettings.SetElementToVisible(ElementId.InvalidElementId);
                 transaction.Commit();
             }
             _resultApplier.Apply(LineSource.Workflow);
             return false;
         }
-        if (!_elementDisplay.GetShownElementId().Equals(ElementId.InvalidElementId))
+        if (!_elementDisplay.GetCurrentElementId().Equals(ElementId.InvalidElementId))
         {
             _resultApplier.Apply(LineSource.Workflow);
             return false;
@@ -195,8 +195,8 @@ internal sealed class ElementSelectionCommand : ISessionProvider
     /// <returns></returns>
     private bool PickElements()
     {
-        IList<ElementId> elementIds = _workflow.GetElementIds();
-        System.Drawing.Point position = _highlightSettings.GetWindowPosition();
+        IList<ElementId> elementIds = _workflow.RegisterHighlightedIdList();
+        System.Drawing.Point position = _highlightSettings.GetWindowCorner();
         // The picker opens 10 units right of the stored window position; note that Y is passed
         // first and X second.
         _elementPicker.SetLocation(position.Y, position.X + 10);
@@ -216,12 +216,12 @@ internal sealed class ElementSelectionCommand : ISessionProvider
 
     private bool IsActive()
     {
-        return _highlightSettings.IsActive();
+        return _highlightSettings.IsWindowOpen();
     }
 
     private bool RunWorkflow()
     {
-        return _workflow.Run();
+        return _workflow.GetElements();
     }
 
     /// <summary>
@@ -236,7 +236,7 @@ internal sealed class ElementSelectionCommand : ISessionProvider
             // No settings means no confirmed result, so an empty selection is returned.
             return SurfaceSelection.CreateEmpty();
         }
-        return new SurfaceSelection(_uiApplication, settings, _workflow.GetElementIds(), _workflow.GetElementIds(), true);
+        return new SurfaceSelection(_uiApplication, settings, _workflow.RegisterHighlightedIdList(), _workflow.GetElementId(), true);
     }
 
     /// <summary>
@@ -255,7 +255,7 @@ internal sealed class ElementSelectionCommand : ISessionProvider
         _workflow.Initialize(uiApplication);
         _resultApplier.Apply(0);
         _editCommand.Initialize(uiApplication);
-        _editCommand.Activate();
+        _editCommand.SetActive(true);
         _scope.Begin();
         _externalCommand.Execute(uiApplication);
     }

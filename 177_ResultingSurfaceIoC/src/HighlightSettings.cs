@@ -18,4 +18,11 @@ internal interface HighlightSettings
 {
     SlopeConnectionSettings GetSettings();
     Model.CreationMode GetCreationMode();
+    void ShowWindow(UIApplication uiApplication);
+    bool IsWindowOpen();
+    void SetElementsCount(int count);
+    void SetEnabled(bool isEnabled);
+    Point GetWindowCorner();
+    bool IsCursorInsideWindow();
+    void SetElementToVisible(ElementId elementId);
 }

@@ -74,7 +74,7 @@ internal sealed class HighlightWorkflow : WorkflowBase
 
     private bool RunSelection()
     {
-        return _synchronousStepsControlPanelEntity.Status().Equals(LineSource.Play);
+        return _synchronousStepsControlPanelEntity.GetLineSource().Equals(LineSource.Play);
     }
 
     private bool TryGetElementsWithSelection()
@@ -82,7 +82,7 @@ internal sealed class HighlightWorkflow : WorkflowBase
         if (!ResultingSurfaceSelectionIsActive())
             return true;
 
-        switch (_synchronousStepsControlPanelEntity.Status())
+        switch (_synchronousStepsControlPanelEntity.GetLineSource())
         {
             case LineSource.Play:
                 return true;
@@ -116,7 +116,7 @@ internal sealed class HighlightWorkflow : WorkflowBase
             _synchronousStepsControlPanelEntity.Apply(ScanOptions.Idle);
 
             IList<ElementId> elemIdList = PreProcessElements(elements);
-            PreviewListOfElementsSelectedInFindNewProcess(elemIdList, _synchronousStepsControlPanelEntity.Selection());
+            PreviewListOfElementsSelectedInFindNewProcess(elemIdList, _synchronousStepsControlPanelEntity.GetHighlightMode());
         }
         catch { }
         return false;
@@ -128,8 +128,8 @@ internal sealed class HighlightWorkflow : WorkflowBase
     /// </summary>
     private IList<ElementId> GetMainElementIdList()
     {
-        if (!_acquisitionPanelEntity.ProcessType().Equals(Model.CreationMode.IgnoreExisting))
-            return new List<ElementId>() { _highlightRegisterEntity.Id() };
+        if (!_acquisitionPanelEntity.GetCreationMode().Equals(Model.CreationMode.IgnoreExisting))
+            return new List<ElementId>() { _highlightRegisterEntity.GetCurrentElementId() };
         return new List<ElementId>();
     }
 
@@ -139,10 +139,10 @@ internal sealed class HighlightWorkflow : WorkflowBase
     /// </summary>
     private IList<ElementId> PreProcessElements(IList<Element> elements)
     {
-        if (!_synchronousStepsControlPanelEntity.Selection().Equals(HighlightMode.Unhighlight))
+        if (!_synchronousStepsControlPanelEntity.GetHighlightMode().Equals(HighlightMode.Unhighlight))
             return elements.Select((x) => x.Id).ToList();
 
-        var xyPoint = _screenSelectionBoxService.GetPoints();
+        var xyPoint = _screenSelectionBoxService.GetClickCategoryGUIPoints();
         return _elementsGetterService.FromUidocumentView(_uidocument.ActiveGraphicalView, xyPoint).Select((x) => x.Id).ToList();
     }
 
@@ -162,14 +162,14 @@ internal sealed class HighlightWorkflow : WorkflowBase
             var msg = _translator.Translate(MultiLangKey.SlElements);
             var elementReference = _selection.PickObject(ObjectType.Element, _elementsSelectorService.CreateFilter(mainElemIdList), msg);
 
-            PreviewListOfElementsSelectedInFindNewProcess(new List<ElementId> { elementReference.ElementId }, _synchronousStepsControlPanelEntity.Selection());
+            PreviewListOfElementsSelectedInFindNewProcess(new List<ElementId> { elementReference.ElementId }, _synchronousStepsControlPanelEntity.GetHighlightMode());
         }
         catch { }
 
         // Runs even after a cancelled pick, so every pass counts as one step and leaves scanning
         // Idle.
         _synchronousStepsControlPanelEntity.Apply(ScanOptions.Idle);
-        _synchronousStepsControlPanelEntity.Apply(_synchronousStepsControlPanelEntity.Steps() + 1);
+        _synchronousStepsControlPanelEntity.Apply(_synchronousStepsControlPanelEntity.Level() + 1);
         return false;
     }
 
@@ -186,7 +186,7 @@ internal sealed class HighlightWorkflow : WorkflowBase
             trans.Commit();
         }
 
-        _acquisitionPanelEntity.HighlightedElementsVisible(_highlightRegisterEntity.IdList().Count);
+        _acquisitionPanelEntity.SetElementsCount(_highlightRegisterEntity.GetHighlightedIds().Count);
     }
 
     /// <summary>
@@ -194,17 +194,17 @@ internal sealed class HighlightWorkflow : WorkflowBase
     /// </summary>
     private bool ResultingSurfaceSelectionIsActive()
     {
-        return _acquisitionPanelEntity.HighlightedElementsVisible();
+        return _acquisitionPanelEntity.IsWindowOpen();
     }
 
     public IList<ElementId> RegisterHighlightedIdList()
     {
-        return _highlightRegisterEntity.HighlightedIdList().ToList();
+        return _highlightRegisterEntity.GetHighlightedIds().ToList();
     }
 
     public ElementId GetElementId()
     {
-        return _highlightRegisterEntity.Id();
+        return _highlightRegisterEntity.GetCurrentElementId();
     }
     #endregion METHODS
 }

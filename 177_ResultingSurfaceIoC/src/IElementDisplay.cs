@@ -16,4 +16,9 @@ internal interface IElementDisplay
     void ShowElements(IList<ElementId> elementIds, HighlightMode mode);
 
     void ShowElement(ElementId elementId);
+    HashSet<ElementId> GetHighlightedIds();
+    HashSet<ElementId> GetHighlightedIdsWithoutCurrent();
+    void ClearCurrent();
+    ElementId GetCurrentElementId();
+    void Refresh();
 }

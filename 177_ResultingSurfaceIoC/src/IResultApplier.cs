@@ -12,4 +12,8 @@ internal interface IResultApplier
     void Apply(ScanOptions options);
 
     void Apply(int value);
+    LineSource GetLineSource();
+    HighlightMode GetHighlightMode();
+    ScanOptions GetScanOptions();
+    int Level();
 }

@@ -463,7 +463,7 @@ internal sealed partial class ResultingSurfaceFacade : IRevitApplicationFacade
 
   private void ApplyHighlightSettings()
   {
-    myHighlightSettings.Apply(myUiApplication);
+    myHighlightSettings.ShowWindow(myUiApplication);
   }
 
   private IList<Element> FilterElementsWithVeryBigSizes(IList<Autodesk.Revit.DB.Element> fElementsMarkedAsWrongDuplicates)

@@ -58,8 +58,8 @@ internal sealed class SelectionCommand : IRevitExternalCommand
             transaction.Start(ResourceStrings.Get(81269337));
             _elementDisplay.ShowElement(elementId);
             // The count is taken after ShowElement, so it includes the element just shown.
-            _highlightSettings.Update(_elementDisplay.GetShownElements().Count);
-            _highlightSettings.Update(elementId);
+            _highlightSettings.SetElementsCount(_elementDisplay.GetHighlightedIds().Count);
+            _highlightSettings.SetElementToVisible(elementId);
             transaction.Commit();
         }
     }

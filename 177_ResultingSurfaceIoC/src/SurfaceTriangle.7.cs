@@ -19,7 +19,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
     public IList<ITriangle> CreateTrianglesAtPoint(EnvPoint x)
     {
         var border = this.FindNearestBorder(x);
-        var apex = Points.FirstOrDefault(point => !(MathUtils.Equals(point, border.StartPoint) || MathUtils.Equals(point, border.EndPoint)));
+        var apex = Points.FirstOrDefault(point => !(point.AreCoincident(border.StartPoint, GlobalTolerance.Value) || point.AreCoincident(border.EndPoint, GlobalTolerance.Value)));
         // Returns no triangles when every vertex coincides with an end of the nearest border.
         // Results with two coincident corners are dropped, so a point lying on a corner yields
         // fewer than two triangles.
@@ -38,7 +38,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
                     x
                 })
             }
-            where !MathUtils.Equals(triangle.Points[0], triangle.Points[1]) && !MathUtils.Equals(triangle.Points[0], triangle.Points[2]) && !MathUtils.Equals(triangle.Points[1], triangle.Points[2])
+            where !triangle.Points[0].AreCoincident(triangle.Points[1], GlobalTolerance.Value) && !triangle.Points[0].AreCoincident(triangle.Points[2], GlobalTolerance.Value) && !triangle.Points[1].AreCoincident(triangle.Points[2], GlobalTolerance.Value)
             select triangle).ToList<ITriangle>();
     }
 
@@ -100,7 +100,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
                     middle
                 })
             }
-            where !MathUtils.Equals(triangle.Points[0], triangle.Points[1]) && !MathUtils.Equals(triangle.Points[0], triangle.Points[2]) && !MathUtils.Equals(triangle.Points[1], triangle.Points[2])
+            where !triangle.Points[0].AreCoincident(triangle.Points[1], GlobalTolerance.Value) && !triangle.Points[0].AreCoincident(triangle.Points[2], GlobalTolerance.Value) && !triangle.Points[1].AreCoincident(triangle.Points[2], GlobalTolerance.Value)
             select triangle).ToList<ITriangle>();
     }
 

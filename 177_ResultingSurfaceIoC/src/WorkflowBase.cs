@@ -14,4 +14,7 @@ internal interface WorkflowBase
 {
     bool GetElements();
     ElementId GetElementId();
+    void Initialize(UIApplication revitUI);
+    void HighlightElements(IList<ElementId> lastSelectedElemIdList);
+    IList<ElementId> RegisterHighlightedIdList();
 }
