@@ -253,7 +253,7 @@ internal sealed partial class ExcavationSurfaceBuilder : ISurfaceBuilderBatch
         // reused on later calls, so it has to stay usable after Dispose.
         using (containmentFilter)
         {
-            containmentFilter.Point3dForFiltering(enl);
+            containmentFilter.ResetTriangles(enl);
             return tin.Where(IsInsideFilter).ToList();
         }
     }
@@ -262,7 +262,7 @@ internal sealed partial class ExcavationSurfaceBuilder : ISurfaceBuilderBatch
     {
         // A triangle is kept when its center lies inside some triangle of the layer's Resulting
         // set.
-        return containmentFilter.GetTriangleContainingPoint(triangle.Center, true, true) != null;
+        return containmentFilter.FindNearestSurfacePoint(triangle.Center, true, true) != null;
     }
 
     private bool IsConnected(IList<IList<ITriangle>> tins)
@@ -301,7 +301,7 @@ internal sealed partial class ExcavationSurfaceBuilder : ISurfaceBuilderBatch
     {
         var envPoints = creationInformation.GetEnvPoints();
         var points = triangleLists
-            .SelectMany(c => c.SelectMany(f => new[] { f.StartingPoint, f.MiddlePoint, f.EndingPoint }))
+            .SelectMany(c => c.SelectMany(f => f.Points))
             .Concat(envPoints)
             .ToList();
         var Z = points.Min(c => c.Z) - 1;

@@ -203,6 +203,6 @@ internal sealed class HostObjectSurfaceBuilder : SurfaceBuilderBase, INeighborFi
     private IList<ITriangle> CollectFaceTriangle(Mesh x)
     {
         return
-            _meshConverter.EnvPointsTriangle(x);
+            _meshConverter.Convert(x);
     }
 }

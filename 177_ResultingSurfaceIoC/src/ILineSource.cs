@@ -11,4 +11,9 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 /// </summary>
 internal interface ILineSource
 {
+    /// <summary>The outline edges of the triangles (no other triangle has the same edge), each with its triangle.</summary>
+    IList<(IRevitLine VerticalLine, ITriangle Triangle)> GetEdgeTrianglePairs(IList<ITriangle> triangles);
+
+    /// <summary>The outline edges of the triangles.</summary>
+    IList<IRevitLine> GetEdgeLines(IList<ITriangle> triangles);
 }

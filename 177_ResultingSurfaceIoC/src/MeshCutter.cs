@@ -47,7 +47,7 @@ internal sealed partial class MeshCutter : IMeshCutter
 
         // The cut result is grouped in lists; it is flattened before it is converted back into one
         // mesh.
-        return _meshConverter.ToMesh(document, cutTriangles.SelectMany(list => list).ToList(), numberOfIterations);
+        return _meshConverter.Convert(document, cutTriangles.SelectMany(list => list).ToList(), numberOfIterations);
     }
 
     private void SetDocument(Document document)
@@ -70,6 +70,6 @@ internal sealed partial class MeshCutter : IMeshCutter
 
     private IList<ITriangle> ToTriangles(Mesh mesh)
     {
-        return _meshConverter.ToTriangles(mesh);
+        return _meshConverter.Convert(mesh);
     }
 }

@@ -74,7 +74,7 @@ internal sealed class SpatialIndexBuilder : ISpatialIndexBuilder
     }
     public Rectangle ComputeBounds(IList<IRevitLine> p, double extend = 0.001, bool zIsZero = false)
     {
-        var xs = p.SelectMany(x => x.GetPoints()).ToList();
+        var xs = p.SelectMany(x => x.Tessellate()).ToList();
         return ComputeBounds(xs, extend, zIsZero);
     }
     public Rectangle ComputeBounds(IRevitLine p, double extend = 0.001, bool zIsZero = false)

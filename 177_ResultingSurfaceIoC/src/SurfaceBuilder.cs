@@ -273,7 +273,7 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
         List<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> z = System.Linq.Enumerable.ToList(
             System.Linq.Enumerable.Where(
                 System.Linq.Enumerable.Select(y, PrepareTriangle), PassesTriangleTest));
-        return triangleFilter.__n6b00a0779bf9d85a3ccdf464(document, x, z);
+        return triangleFilter.BuildValidatedSurface(document, x, z);
     }
     private IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> FilterAgainstSampled(IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> value)
     {

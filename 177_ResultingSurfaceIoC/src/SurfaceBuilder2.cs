@@ -95,8 +95,8 @@ internal sealed partial class SurfaceBuilder2(
     private IList<IList<IRevitLine>> GetRevitLinesList(IList<ITriangle> trianglesArray)
     {
         List<IRevitLine> connectionLines = _lineSource
-        .GetMeshTrianglesAndSegmentationPairs(trianglesArray)
-        .Select(x => x.connectionLine).ToList();
+        .GetEdgeTrianglePairs(trianglesArray)
+        .Select(x => x.VerticalLine).ToList();
 
         GeometryHelpers geometryHelpers = new();
 
@@ -171,7 +171,7 @@ internal sealed partial class SurfaceBuilder2(
     {
         // Null and near-zero-area triangles are discarded before the direction test, which would
         // otherwise project degenerate points.
-        return _meshConverter.Triangles(mesh)
+        return _meshConverter.Convert(mesh)
             .Where(x => x?.Area > 1E-20)
             .ToList();
     }

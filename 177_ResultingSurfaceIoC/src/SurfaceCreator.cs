@@ -100,7 +100,7 @@ internal sealed partial class SurfaceCreator : SurfaceCreatorBase, ISurfaceBuild
 
     private IList<IList<IRevitLine>> GetTriangleLoops(IList<ITriangle> triangles)
     {
-        List<IRevitLine> lines = lineSource.GetBoundaryLines(triangles).Select(t => t.Item1).ToList();
+        List<IRevitLine> lines = lineSource.GetEdgeTrianglePairs(triangles).Select(t => t.Item1).ToList();
         return new GeometryHelpers().ChainLines(lines).Where(IsClosedLoop).ToList();
     }
 

@@ -109,7 +109,7 @@ class SurfaceLoopBuilder
     {
         // Collapses endpoints shared by several lines into one point, so lines meeting there link
         // to the same vertex.
-        return revitLines.SelectMany(i => i.EndPoints()).ToHashSet().ToList();
+        return revitLines.SelectMany(i => i.Tessellate()).ToHashSet().ToList();
     }
 
     /// <summary>

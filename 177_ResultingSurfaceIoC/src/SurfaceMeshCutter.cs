@@ -129,8 +129,8 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
     {
         // Same one-unit margin as the other wall builders, here taken from the triangle points. An
         // empty triangle list throws here.
-        var minZ = triangles.SelectMany(t => t.PointForm).Min(p => p.Z) - 1;
-        var maxZ = triangles.SelectMany(t => t.PointForm).Max(p => p.Z) + 1;
+        var minZ = triangles.SelectMany(t => t.Points).Min(p => p.Z) - 1;
+        var maxZ = triangles.SelectMany(t => t.Points).Max(p => p.Z) + 1;
         var env = new GeometryHelpers();
             
         return curves.Select(line => GetVerticalBorders(line, maxZ, minZ, env)).ToList();
@@ -246,6 +246,6 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
 
     private IList<ITriangle> GetTrianglesFromFaces(Mesh mesh)
     {
-        return _meshConverter.GetTriangles(mesh);
+        return _meshConverter.Convert(mesh);
     }
 }

@@ -21,7 +21,7 @@ internal sealed partial class SurfacePointFilter : ITriangleRelation
         // usable again after disposal.
         using (triangleFilter)
         {
-            triangleFilter.__n6b00a0779bf9d85a3ccdf464(otherTriangles);
+            triangleFilter.ResetTriangles(otherTriangles);
             // Returns true when triangles is empty. Each distinct point is checked only against
             // the other triangle set.
             return GetDistinctPoints(triangles).All(HasMatch);
@@ -34,5 +34,5 @@ internal sealed partial class SurfacePointFilter : ITriangleRelation
     private IList<EnvPoint> GetDistinctPoints(IList<ITriangle> triangles) =>
         triangles.SelectMany(j => j.GetEnvPoints()).Distinct().ToList();
 
-    private bool HasMatch(EnvPoint point) => triangleFilter.__n6b00a0779bf9d85a3ccdf464(point, true, true) != null;
+    private bool HasMatch(EnvPoint point) => triangleFilter.FindNearestSurfacePoint(point, true, true) != null;
 }

@@ -185,7 +185,7 @@ internal sealed partial class SurfaceSelection
     private IList<EnvPoint> ToEnvPoints(TopographySurface surface)
     {
         return surface.GetPoints()
-            .Select(point => ToEnvPoint(point))
+            .Select(point => point.ToEnvPoint())
             .ToList();
     }
 }

@@ -86,7 +86,7 @@ internal sealed class SurfaceTransformer : IEnvTransformer
 
     private IList<EnvPoint> GetAllpoints(IList<IRevitLine> lines)
     {
-        return lines.SelectMany(l => l.AllPoints()).ToHashSet().ToList();
+        return lines.SelectMany(l => l.Tessellate()).ToHashSet().ToList();
     }
 
     private IList<EnvPoint> GetAllpoints(IList<ITriangle> triangles)

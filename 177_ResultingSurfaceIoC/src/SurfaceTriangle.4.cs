@@ -190,7 +190,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
     }
     IList<EnvPoint> GetBorderPoints(double tolerance)
     {
-        var borderPoints = borderLines.SelectMany(line => line.EndPoints).ToList().Select(point => SnapToBorder(point)).ToList();
+        var borderPoints = borderLines.SelectMany(line => line.Tessellate()).ToList().Select(point => SnapToBorder(point)).ToList();
         return pointMerger.FindPointsWithin(borderPoints, tolerance, false);
     }
     EnvPoint SnapToBorder(EnvPoint point)

@@ -114,7 +114,7 @@ internal sealed partial class SurfaceTriangleBuilder : ITriangleOffsetter
 
     private IList<(IRevitLine, ITriangle)> GetTriangleLines(IList<ITriangle> triangles)
     {
-        return this._fieldLineSource.GetTriangleLines(triangles);
+        return this._fieldLineSource.GetEdgeTrianglePairs(triangles);
     }
 
     private HashSet<EnvPoint> GetUniqueEndPoints(

@@ -183,9 +183,9 @@ internal sealed partial class TriangleIntersector2 : ITriangleRefiner2
     private bool IsValid(ITriangle triangle, TriangleFilter2 filter, bool final)
     {
         if (!final)
-            return filter.Check(triangle);
+            return filter.IsTriangleValid(triangle);
 
-        return filter.CheckFinal(triangle);
+        return filter.ShouldKeepTriangle(triangle);
     }
 
     private void InitDictionaries(IList<ITriangle> triangles)
@@ -346,7 +346,7 @@ internal sealed partial class TriangleIntersector2 : ITriangleRefiner2
 
     private bool IsCanceledTask()
     {
-        return this._releasable.IsCanceledTask();
+        return this._releasable.IsReleased();
     }
 
     public IList<ITriangle> Refine(Document doc, IList<ITriangle> cutFillTriangles, IList<IVerticalBorder> verticalBorders)

@@ -66,7 +66,7 @@ internal sealed class TriangleMerger(
 
     private IList<ITriangle> GetAllSoftTriangles(IList<ITriangle> allTriangles, IList<ITriangle> hardSurfacesParedTriangles)
     {
-        return trianglesDifferencer.GetAllDiffTriangles(allTriangles, hardSurfacesParedTriangles);
+        return trianglesDifferencer.SelectTrianglesAgainst(allTriangles, hardSurfacesParedTriangles);
     }
 
     private IList<ITriangle> GetAllSoftTriangles(IList<ITriangle> allTriangles, IList<IVerticalBorder> verticalHardBorders)
@@ -86,7 +86,7 @@ internal sealed class TriangleMerger(
     /// </summary>
     private (double MinZ, double MaxZ) GetHeightBorders(IList<ITriangle> allTriangles)
     {
-        var allPoints = allTriangles.SelectMany(x => x.GetPoints()).ToList();
+        var allPoints = allTriangles.SelectMany(x => x.Points).ToList();
         var minZ = allPoints.Min(x => x.Z);
         var maxZ = allPoints.Max(x => x.Z);
 

@@ -15,7 +15,7 @@ internal sealed class TriangleMeshConverter : IMeshConverter
 {
     public IList<ITriangle> Convert(IList<MeshTriangle> meshes)
     {
-        return meshes.Select(x => new SurfaceTriangle(Enumerable.Range(0, 3).Select(x.get_Vertex).Select(v => v.ttoEnvPnt()).ToList()))
+        return meshes.Select(x => new SurfaceTriangle(Enumerable.Range(0, 3).Select(x.get_Vertex).Select(v => v.ToEnvPoint()).ToList()))
             .ToList<ITriangle>();
     }
 
@@ -52,7 +52,7 @@ internal sealed class TriangleMeshConverter : IMeshConverter
 
     private TessellatedFace CreateTessellatedFace(ITriangle triangle)
     {
-        return new TessellatedFace(triangle.Points.Select(x => x.pnttoXYZ()).ToList(), ElementId.InvalidElementId);
+        return new TessellatedFace(triangle.Points.Select(x => x.ToXYZ()).ToList(), ElementId.InvalidElementId);
     }
 
     private Dictionary<EnvPoint, int> IndexAllPoints(IList<ITriangle> triangles)
@@ -69,7 +69,7 @@ internal sealed class TriangleMeshConverter : IMeshConverter
     {
         var pointsIndex = IndexAllPoints(triangles);
         var polymeshFacets = GetValidFacets(triangles, pointsIndex);
-        var xyzPoints = pointsIndex.Select(x => x.Key).Select(x => x.pnttoXYZ()).ToList();
+        var xyzPoints = pointsIndex.Select(x => x.Key).Select(x => x.ToXYZ()).ToList();
 
 
         // A document that is not modifiable needs its own transaction; an open one only accepts a
@@ -161,7 +161,7 @@ internal sealed class TriangleMeshConverter : IMeshConverter
     {
         var result = new GeometryHelpers().BuildTessellatedGeometry(new List<TessellatedFace> 
         {
-            new TessellatedFace(x.Points.Select(p => p.pnttoXYZ()).ToList(),ElementId.InvalidElementId)
+            new TessellatedFace(x.Points.Select(p => p.ToXYZ()).ToList(),ElementId.InvalidElementId)
         },
         ElementId.InvalidElementId);
         return result;
@@ -170,7 +170,7 @@ internal sealed class TriangleMeshConverter : IMeshConverter
     public IList<ITriangle> Convert(Mesh mesh)
     {
         // The key is the vertex position, so mesh triangle indexes map straight to points.
-        var pointDictionary = mesh.Vertices.Select(x => x.ttoEnvPnt()).Select((x, i) => (x, i)).ToDictionary(x => x.i, x => x.x);
+        var pointDictionary = mesh.Vertices.Select(x => x.ToEnvPoint()).Select((x, i) => (x, i)).ToDictionary(x => x.i, x => x.x);
 
         return Enumerable.Range(0, mesh.NumTriangles)
             .Select(mesh.get_Triangle)

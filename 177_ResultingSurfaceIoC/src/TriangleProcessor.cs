@@ -113,7 +113,7 @@ internal sealed class TriangleProcessor : ITriangleFilter
     {
         List<ITriangle> originals = originalTriangles.Select(triangle => (ITriangle)triangle).ToList();
 
-        return triangleFilter.__n6b00a0779bf9d85a3ccdf464(document, triangles, originals);
+        return triangleFilter.BuildValidatedSurface(document, triangles, originals);
     }
 
     /// <summary>

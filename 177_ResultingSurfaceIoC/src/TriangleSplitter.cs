@@ -123,7 +123,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
         {
             // The filter is loaded with the plane raised by 0.001 so that points lying exactly on
             // it are not lost to rounding.
-            _triangleFilter.__n6b00a0779bf9d85a3ccdf464(new List<ITriangle>{planeCopy.Offset(0.001)});
+            _triangleFilter.ResetTriangles(new List<ITriangle>{planeCopy.Offset(0.001)});
             foreach (var intersectedTriangle in toProcess)
             {
                 lock (intersectedTriangle)
@@ -148,14 +148,14 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
 
     private IList<ITriangle> FilterByPlane(ITriangle plane, IList<ITriangle> triangles)
     {
-        return _triangleFilter.__n6b00a0779bf9d85a3ccdf464(_document, triangles, new List<ITriangle> { plane.Offset(0.001) });
+        return _triangleFilter.BuildValidatedSurface(_document, triangles, new List<ITriangle> { plane.Offset(0.001) });
     }
 
     private bool AllPointsInside(ITriangle triangle)
     {
         foreach (var point in triangle.Points)
         {
-            if (_triangleFilter.__n6b00a0779bf9d85a3ccdf464(point, false, true) == null)
+            if (_triangleFilter.FindNearestSurfacePoint(point, false, true) == null)
             {
                 return false;
             }
@@ -195,7 +195,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
         // each use.
         using (_triangleFilter)
         {
-            _triangleFilter.__n6b00a0779bf9d85a3ccdf464(new List<ITriangle> { triangle });
+            _triangleFilter.ResetTriangles(new List<ITriangle> { triangle });
             return triangles.Where(Inside).ToList();
         }
     }
@@ -204,7 +204,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
     {
         // The test uses the triangle's centre only, so a triangle that straddles the plane
         // boundary is judged by where its centre falls.
-        return _triangleFilter.__n6b00a0779bf9d85a3ccdf464(triangle.Center, false, true) != null;
+        return _triangleFilter.FindNearestSurfacePoint(triangle.Center, false, true) != null;
     }
 
     /// <summary>

@@ -349,14 +349,14 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
         EnvStep step = _envLogger.StartNewStep(1);
         IList<ITriangle> result = mergeWithBorders
             ? MergeTriangles(triangles, cutTriangles)
-            : _triangleFilter.Merge(doc, triangles, cutTriangles);
+            : _triangleFilter.BuildResultingSurface(doc, triangles, cutTriangles);
         _envLogger.FinishStep(step);
         return result;
     }
 
     private IList<ITriangle> MergeTriangles(IList<ITriangle> triangles, IList<ITriangle> cutTriangles)
     {
-        return _triangleFilter.MergeWithBorders(doc, triangles, cutTriangles);
+        return _triangleFilter.BuildBorderedSurface(doc, triangles, cutTriangles);
     }
 
     private IList<ITriangle> IntersectTriangles(IList<ITriangle> triangles, IList<ITriangle> sourceTriangles)
@@ -710,7 +710,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     private void TransferAttributes(IList<ITriangle> triangles, IList<ITriangle> sourceTriangles)
     {
         EnvStep step = _envLogger.StartNewStep(1);
-        _triangleFilter.TransferAttributes(doc, triangles, sourceTriangles);
+        _triangleFilter.ClassifyTriangles(doc, triangles, sourceTriangles);
         _envLogger.FinishStep(step);
     }
 }

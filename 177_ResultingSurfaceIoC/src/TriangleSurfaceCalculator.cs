@@ -169,12 +169,12 @@ internal sealed partial class TriangleSurfaceCalculator : ITriangleMerger
 
     private double GetAreaOfSurface(IList<ITriangle> x)
     {
-        return x.Sum(y => y.GetArea());
+        return x.Sum(y => y.Area);
     }
 
     private double GetAreaOfSurface(IList<SurfaceLoop> x)
     {
-        return x.SelectMany(GetTriangles).ToList().Sum(y => y.GetArea());
+        return x.SelectMany(GetTriangles).ToList().Sum(y => y.Area);
     }
 
     private IList<ITriangle> GetCorrectTriangle(IList<ITriangle> x, EnvTransform y)
