@@ -10,4 +10,5 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 /// </summary>
 internal interface LoopBuilder
 {
+    IList<IList<ITriangle>> GroupConnected(IList<ITriangle> triangles);
 }

@@ -295,6 +295,24 @@ internal sealed partial class ResultingSurfaceBuilder : TriangleFilter2, IDispos
     }
 
 
+    /// <summary>
+    /// Each point with the point of the surface (the triangles in the tree) above or below it; null where it finds none.
+    /// </summary>
+    private Dictionary<EnvPoint, EnvPoint> PointExaminer(IList<EnvPoint> points)
+    {
+        return points.ToDictionary(point => point, point => FindNearestSurfacePoint(point));
+    }
+
+    /// <summary>
+    /// The points examined in the partitioner's parts at once, one map per part.
+    /// </summary>
+    private List<Dictionary<EnvPoint, EnvPoint>> GetPatterns(IList<EnvPoint> points)
+    {
+        var tasks = partitioner.Partition(points).Select(part => Task.Run(() => PointExaminer(part))).ToArray();
+        Task.WaitAll(tasks);
+        return tasks.Select(task => task.Result).ToList();
+    }
+
     private bool IsAnyUpgradingNecessary(Dictionary<EnvPoint, EnvPoint> points)
     {
         return points.Any(x => x.Value is null);

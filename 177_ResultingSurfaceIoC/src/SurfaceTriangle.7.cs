@@ -239,7 +239,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         List<SurfaceTriangle2> triangles = triangleIndex2
             .Contains(triangleIndex2.getBounds()).ToList()
             .Where(triangle => !triangle.gtn()).ToList();
-        CollectionChecks.cdh(triangles);
+        CollectionChecks.AnyItem(triangles);
     }
 
 

@@ -49,7 +49,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
             {
                 neighbourTriangle.ClearIntersectionLines();
                 var intersectionLines = planeCopy.GetIntersectionPoints(neighbourTriangle);
-                if (!CollectionChecks.cdh(intersectionLines))
+                if (!CollectionChecks.AnyItem(intersectionLines))
                 {
                     continue;
                 }
@@ -58,7 +58,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
                 foreach (var trianglesAddedVariable in trianglesAdded)
                 {
                     var trianglesIntersection = trianglesAddedVariable.GetIntersectionPoints(neighbourTriangle);
-                    if (CollectionChecks.cdh(trianglesIntersection))
+                    if (CollectionChecks.AnyItem(trianglesIntersection))
                     {
                         neighbourTriangle.AddIntersectionLines(trianglesIntersection);
                     }
@@ -99,7 +99,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
                 {
                     neighbourTriangle.ClearIntersectionLines();
                     var intersectionLines = triangle.GetIntersectionPoints(neighbourTriangle);
-                    if (!CollectionChecks.cdh(intersectionLines))
+                    if (!CollectionChecks.AnyItem(intersectionLines))
                     {
                         continue;
                     }

@@ -156,7 +156,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     private IList<IList<ITriangle>> GetTrianglesGroupedByGroups(IList<ITriangle> result)
     {
         EnvStep step = _envLogger.StartNewStep(1);
-        IList<IList<ITriangle>> trianglesGroupedByGroups = _loopBuilder.GroupByGroups(result);
+        IList<IList<ITriangle>> trianglesGroupedByGroups = _loopBuilder.GroupConnected(result);
         _envLogger.FinishStep(step);
         return trianglesGroupedByGroups;
     }
@@ -318,7 +318,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
 
     private bool IsOperationAborted()
     {
-        return _releasable.IsAborted();
+        return _releasable.IsReleased();
     }
 
     private IList<ITriangle> ClipTrianglesIfNeeded(IList<ITriangle> triangles, bool clip, IList<EnvLine> lines)
