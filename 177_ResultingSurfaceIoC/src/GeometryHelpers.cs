@@ -721,7 +721,7 @@ internal sealed partial class GeometryHelpers
     {
         // Zero-length lines are dropped before the ends are joined, because their direction is
         // undefined.
-        var lns = lines.Where(x => !x.IsZeroLength()).ToList();
+        var lns = lines.Where(x => x.Length >= 1e-9).ToList();
         var connected = ConnectLineEnds(lns);
         var res1 = IsClockwiseLines(connected);
         // Clockwise loops are kept and counter-clockwise loops are reversed, so the result is

@@ -110,7 +110,7 @@ internal sealed class LineSplitter3 : LineSplitter
     }
 
     private IList<EnvPoint> IntersectionPoints(EnvLine line, IList<EnvLine> others) => others
-        .Select(other => line.CalculateIntersectionPoint(other))
+        .Select(other => line.Intersect(other))
         .Where(point => point != null).ToList();
 
     private IList<EnvLine> FindNeighbours(EnvLine line, RTree<IRevitLine> index) => index
@@ -131,7 +131,7 @@ internal sealed class LineSplitter3 : LineSplitter
         // along the line.
         var ordered = points
             .Where(point => LineHelper.IsPointInTheRectangle(point, line.GetRectangle(tolerance, nearZeroTolerance)))
-            .Select(point => line.CalculateIntersectionPoint(point))
+            .Select(point => line.Intersect(point))
             .Where(point => point != null)
             .Where(point => point.DistanceTo(line.StartPoint) >= GlobalTolerance.MinLineLength
                             && point.DistanceTo(line.EndPoint) >= GlobalTolerance.MinLineLength)

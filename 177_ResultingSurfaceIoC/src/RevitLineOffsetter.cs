@@ -86,7 +86,7 @@ internal sealed class RevitLineOffsetter : IGroupSubdivider
     {
         RTree.Rectangle searchArea = spatialIndexBuilder.ComputeBounds(point, eps, false);
         // A point with no candidate lines counts as far, since All is true for an empty sequence.
-        return linesIndex.Intersects(searchArea).All(line => line.GetDistance(point) >= eps);
+        return linesIndex.Intersects(searchArea).All(line => line.Distance(point) >= eps);
     }
 
     private void SetDocument(Autodesk.Revit.DB.Document doc)

@@ -104,7 +104,7 @@ internal sealed class RevitTriangulator : ITriangulator
 
     private IList<ITriangle> GetTriangles(SurfaceLoop face)
     {
-        List<EnvPoint> points = face.GetLines().Select(x => x.Origin).ToList();
+        List<EnvPoint> points = face.GetLines().Select(x => x.StartPoint).ToList();
         return new List<ITriangle>() { new SurfaceTriangle(points) };
     }
 
@@ -208,7 +208,7 @@ internal sealed class RevitTriangulator : ITriangulator
 
     IList<EnvPoint> GetPoints(IList<IRevitLine> inputs)
     {
-        return inputs.Select(x => x.Origin).ToList();
+        return inputs.Select(x => x.StartPoint).ToList();
     }
 
     /// <summary>

@@ -409,7 +409,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
 
     private IRevitLine FindNearestBorder(EnvPoint point)
     {
-        return Borders.OrderBy(border => border.CreateTransformed(Transform).DistanceToPoint(point))
+        return Borders.OrderBy(border => border.CreateTransformed(Transform).Distance(point))
             .FirstOrDefault();
     }
 

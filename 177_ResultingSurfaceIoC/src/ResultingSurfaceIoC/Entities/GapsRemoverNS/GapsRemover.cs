@@ -53,7 +53,7 @@ namespace ResultingSurfaceIoC.Entities.GapsRemoverNS
         {
             var map = new Dictionary<ITriangle, IList<EnvPoint>>();
 
-            var tsBorderPoints = topSurf.GetBoundaryPoints().Select(x=> x.fromRevit()).ToList();
+            var tsBorderPoints = topSurf.GetBoundaryPoints().Select(x=> x.ToEnvPoint()).ToList();
             RTree<EnvPoint> pointTree = CreateTree(tsBorderPoints);
            
             foreach (var point in tsBorderPoints)
@@ -308,7 +308,7 @@ namespace ResultingSurfaceIoC.Entities.GapsRemoverNS
 
             }
 
-            return TopographySurface.Create(doc, points.Select(x=> x.toRevit()).ToList(), facets);
+            return TopographySurface.Create(doc, points.Select(x=> x.ToXYZ()).ToList(), facets);
         }
 
         private RTree<EnvPoint> CreateTree(IList<EnvPoint> points)
