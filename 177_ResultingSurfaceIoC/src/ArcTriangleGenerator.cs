@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Utils;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 

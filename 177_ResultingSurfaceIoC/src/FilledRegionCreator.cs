@@ -153,7 +153,7 @@ internal sealed class FilledRegionCreator : IElementExtractor
         try
         {
             List<XYZ> result = points
-                .Select(_ => _ as Autodesk.Revit.DB.Line)
+                .Select(_ => _.Line)
                 .Where(_ => _ != null)
                 .Select(_ => _.GetEndPoint(0))
                 .ToList();

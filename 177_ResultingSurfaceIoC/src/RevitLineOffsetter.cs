@@ -108,7 +108,7 @@ internal sealed class RevitLineOffsetter : IGroupSubdivider
 
         // All loops go to Clipper together, so overlapping widened loops may merge and the loop
         // count can change.
-        PathsD solution = new PathsD(bounds.Select(x => x.Select(y => y.GetClipper2Point()).ToList()).Select(x => x.GetClipper2Path()).ToList());
+        PathsD solution = new PathsD(bounds.Select(x => new PathD(x.Select(y => new PointD(y.X, y.Y)).ToList())).ToList());
 
         IEnumerable<List<PointD>> offseted;
         if (!IsZero(eps))
@@ -117,10 +117,10 @@ internal sealed class RevitLineOffsetter : IGroupSubdivider
         }
         else
         {
-            offseted = bounds.Select(x => x.Select(y => y.GetClipper2Point()).ToList());
+            offseted = bounds.Select(x => x.Select(y => new PointD(y.X, y.Y)).ToList());
         }
 
-        var envPointsFromPaths = offseted.Select(x => (IList<EnvPoint>)x.Select(y => y.GetEnvPoint()).ToList()).ToList();
+        var envPointsFromPaths = offseted.Select(x => (IList<EnvPoint>)x.Select(y => new EnvPoint(y.x, y.y, 0)).ToList()).ToList();
         return envPointsFromPaths;
     }
 

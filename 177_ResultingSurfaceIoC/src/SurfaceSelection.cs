@@ -67,6 +67,9 @@ internal sealed partial class SurfaceSelection
         _upperBound = value;
     }
 
+    /// <summary>The point on the surface's plane (the level of the upper bound) above or below it.</summary>
+    public EnvPoint OnPlane(EnvPoint point) => new EnvPoint(point.X, point.Y, GetUpperBound());
+
     public double GetLowerBound()
     {
         return _lowerBound;

@@ -51,7 +51,7 @@ internal sealed class VertexNode
         // Both endpoints of every edge are listed and this vertex is then removed. A neighbour
         // joined by two edges appears twice.
         return _edges
-            .SelectMany(edge => new[] { edge.GetEndpoint(Direction.Start), edge.GetEndpoint(Direction.End) })
+            .SelectMany(edge => new[] { edge.GetEndpoint(PathWalker.Direction.Forward), edge.GetEndpoint(PathWalker.Direction.Backward) })
             .Where(IsNotSelf)
             .ToList();
     }
@@ -66,7 +66,7 @@ internal sealed class VertexNode
         // Only the first edge touching the target is removed. If that target has no edge to this
         // vertex, nothing changes.
         ConnectedLine edge = _edges.FirstOrDefault(e =>
-            e.GetEndpoint(Direction.Start) == target || e.GetEndpoint(Direction.End) == target);
+            e.GetEndpoint(PathWalker.Direction.Forward) == target || e.GetEndpoint(PathWalker.Direction.Backward) == target);
         if (edge == null)
         {
             return;

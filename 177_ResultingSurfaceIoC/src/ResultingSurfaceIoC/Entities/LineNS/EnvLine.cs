@@ -37,6 +37,9 @@ namespace ResultingSurfaceIoC.Entities.LineNS {
 		/// <param name="endPoint">Конечная точка линии</param>
 		public EnvLine( EnvPoint startPoint, EnvPoint endPoint ) : this( startPoint, endPoint, isBound: true ) { }
 
+		/// <summary>The bound line between the curve's ends.</summary>
+		public EnvLine( Curve curve ) : this( curve.GetEndPoint( 0 ).ToEnvPoint(), curve.GetEndPoint( 1 ).ToEnvPoint() ) { }
+
 		/// <summary>Создает линию</summary>
 		/// <param name="startPoint">Начальня точка линии</param>
 		/// <param name="endPoint">Конечная точка линии</param>
