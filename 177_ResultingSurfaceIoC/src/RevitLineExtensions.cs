@@ -1,0 +1,30 @@
+using ResultingSurfaceIoC.Entities.LineNS;
+using ResultingSurfaceIoC.Services.Common;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
+
+namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
+
+/// <summary>
+/// The tests of a point against a line, and of two lines' directions, that the triangle classes ask a line.
+/// </summary>
+internal static class RevitLineExtensions
+{
+    /// <summary>Whether the point lies on the line (its ends too), within the tolerance.</summary>
+    public static bool IsPointInLine(this IRevitLine line, EnvPoint point, double tolerance) => line.Distance(point) < tolerance;
+
+    /// <summary>Whether the point lies on the line between its ends (not at them), within the tolerance.</summary>
+    public static bool IsPointInside(this IRevitLine line, EnvPoint point, double tolerance) =>
+        line.Distance(point) < tolerance &&
+        line.StartPoint.DistanceTo(point) >= tolerance && line.EndPoint.DistanceTo(point) >= tolerance;
+
+    /// <summary>Whether the point lies on the line in plan (both taken at height 0).</summary>
+    public static bool ContainsInProjectionOnXY(this IRevitLine line, EnvPoint point)
+    {
+        var flat = new EnvLine(new EnvPoint(line.StartPoint.X, line.StartPoint.Y, 0), new EnvPoint(line.EndPoint.X, line.EndPoint.Y, 0));
+        return flat.Distance(new EnvPoint(point.X, point.Y, 0)) < GlobalTolerance.Value;
+    }
+
+    /// <summary>Whether the two lines run the same way, within the tolerance.</summary>
+    public static bool EqualDirection(this IRevitLine line, IRevitLine other, double tolerance) =>
+        line.Direction.IsAlmostEqualTo(other.Direction, tolerance);
+}
