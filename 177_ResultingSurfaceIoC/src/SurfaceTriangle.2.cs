@@ -221,11 +221,11 @@ internal sealed partial class SurfaceTriangle : ITriangle
         // Both ends of this segment must lie on the other's unbounded line within 1e-5, otherwise
         // the lines are not collinear and nothing is returned.
         var onePrjA = anotherLine.Project(one);
-        if (onePrjA.originalPoint.DistanceTo(one) > 0.00001)
+        if (onePrjA.Point.DistanceTo(one) > 0.00001)
             return new List<EnvPoint>();
 
         var twoPrjA = anotherLine.Project(two);
-        if (twoPrjA.originalPoint.DistanceTo(two) > 0.00001)
+        if (twoPrjA.Point.DistanceTo(two) > 0.00001)
             return new List<EnvPoint>();
 
         var min2 = Math.Min(anotherLine.Project(lineTriangle.GetEndPoint(0)).Param,

@@ -22,8 +22,8 @@ internal sealed partial class SurfaceTriangle : ITriangle
     {
         var pointToUnion =
             Points
-                .Where(x => !x.IsCoincide(toDeletePoint))
-                .OrderBy(x => x.Distance(unionPoint))
+                .Where(x => !x.AreCoincident(toDeletePoint, GlobalTolerance.Value))
+                .OrderBy(x => x.DistanceTo(unionPoint))
                 .FirstOrDefault();
 
         if (pointToUnion is null)
@@ -182,7 +182,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         // set to zero, so a point on an edge adds a zero sign, and IsOnPlaneBorder covers that
         // case.
         return PlaneBorders
-            .Select(x => EnvPoint.CrossProduct(x.EndPoint - x.StartPoint, transformedPoint - x.StartPoint).Z)
+            .Select(x => (x.EndPoint - x.StartPoint).CrossProduct(transformedPoint - x.StartPoint).Z)
             .Select(x => Math.Abs(x) < 1e-10 ? 0d : x)
             .Select(Math.Sign)
             .Distinct()
