@@ -241,7 +241,7 @@ internal sealed partial class EntityFileReader : IEntityFactory
                 edges = ReadLoops(lines, countIndex, loopCount.Value);
                 if (edges != null)
                 {
-                    return new SurfaceLoop(document, edges);
+                    return new SurfaceLoop(document, edges.Cast<IRevitLine>().ToList());
                 }
             }
         }
@@ -276,7 +276,7 @@ internal sealed partial class EntityFileReader : IEntityFactory
                 edges = ReadLoops(lines, countIndex, loopCount.Value);
                 if (edges != null)
                 {
-                    return new SurfaceLoop(document, edges);
+                    return new SurfaceLoop(document, edges.Cast<IRevitLine>().ToList());
                 }
             }
         }
@@ -617,5 +617,15 @@ internal sealed partial class EntityFileReader : IEntityFactory
             this.lines = lines;
             this.position = position;
         }
+
+        /// <summary>A cursor at the same line, that reads on by itself.</summary>
+        public LineCursor Clone() => new LineCursor(lines, position);
+
+        /// <summary>The line at the cursor (null past the end), and the cursor moves to the next.</summary>
+        public string ReadLine() => position < lines.Length ? lines[position++] : null;
+
+        /// <summary>Whether the next lines are the markers, in order (letter case aside); the cursor moves past those read.</summary>
+        public bool Matches(IList<string> markers) =>
+            markers.All(marker => string.Equals(ReadLine(), marker, StringComparison.InvariantCultureIgnoreCase));
     }
 }

@@ -141,7 +141,7 @@ internal sealed partial class FilterCriteriaViewModel : INotifyPropertyChanged
     private void _LevelCheckedChanged()
     {
         bool? checkState = _GetCheckState(LevelElements
-            .Select(_ => _.CheckBoxIsChecked)
+            .Select(_ => _.IsChecked)
             .ToList());
         _AreAllLevelsCheck = checkState;
         OnPropertyChanged("AreAllLevelsCheck");
@@ -150,7 +150,7 @@ internal sealed partial class FilterCriteriaViewModel : INotifyPropertyChanged
     private void _CategoryCheckedChanged()
     {
         bool? checkState = _GetCheckState(CategoryElements
-            .Select(_ => _.CheckBoxIsChecked)
+            .Select(_ => _.IsChecked)
             .ToList());
         _AreAllCategoriesCheck = checkState;
         OnPropertyChanged("AreAllCategoriesCheck");
@@ -217,15 +217,15 @@ internal sealed partial class FilterCriteriaViewModel : INotifyPropertyChanged
     {
         // Only explicitly ticked items are returned; a null check state counts as unticked.
         return CategoryElements
-            .Where(_ => _.CheckBoxIsChecked == true)
-            .Select(_ => _.ModelElementId)
+            .Where(_ => _.IsChecked == true)
+            .Select(_ => _.Id)
             .ToList();
     }
     public IList<ElementId> GetLevelElementIds()
     {
         return LevelElements
-            .Where(_ => _.CheckBoxIsChecked == true)
-            .Select(_ => _.ModelElementId)
+            .Where(_ => _.IsChecked == true)
+            .Select(_ => _.Id)
             .ToList();
     }
     public Boolean IsLevelGroupBoxEnabled
@@ -245,12 +245,12 @@ internal sealed partial class FilterCriteriaViewModel : INotifyPropertyChanged
     public IList<Element> _FilteredItems(IList<Element> elements)
     {
         HashSet<ElementId> levelIds = LevelElements
-            .Where(_ => _.CheckBoxIsChecked == true)
-            .Select(_ => _.ModelElementId)
+            .Where(_ => _.IsChecked == true)
+            .Select(_ => _.Id)
             .ToHashSet();
         HashSet<ElementId> categoryIds = CategoryElements
-            .Where(_ => _.CheckBoxIsChecked == true)
-            .Select(_ => _.ModelElementId)
+            .Where(_ => _.IsChecked == true)
+            .Select(_ => _.Id)
             .ToHashSet();
 
         return elements

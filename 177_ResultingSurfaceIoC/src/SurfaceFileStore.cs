@@ -141,7 +141,7 @@ internal sealed class SurfaceFileStore : ITriangleExporter
                 // Every two points form one segment, and a trailing single point is dropped.
                 if (counter != 2) continue;
 
-                lines.Add(new RevitBuildingCoder().CreateLine(points[0], points[1]));
+                lines.Add(DependencyContainer.GetLineFactory().CreateLine(points[0], points[1]));
 
                 counter = 0;
                 points = new List<EnvPoint>();
@@ -166,10 +166,10 @@ internal sealed class SurfaceFileStore : ITriangleExporter
         File.Create(path).Dispose();
 
 
-        File.AppendAllText(path, string.Join(";", triangle.Points.Select(ToString).ToList() ) + Environment.NewLine);
+        File.AppendAllText(path, string.Join(";", triangle.Points.Select(p => ToString(p.ToXYZ())).ToList() ) + System.Environment.NewLine);
         foreach (var line in triangle.IntersectionLines)
         {
-            File.AppendAllText(path, string.Join(";", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(ToString).ToList()) + Environment.NewLine );
+            File.AppendAllText(path, string.Join(";", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(p => ToString(p.ToXYZ())).ToList()) + System.Environment.NewLine );
         }
     }
 
@@ -215,7 +215,7 @@ internal sealed class SurfaceFileStore : ITriangleExporter
         
         foreach (var line in lines)
         {
-            File.AppendAllText(path, string.Join(";", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(ToString).ToList()) + Environment.NewLine );
+            File.AppendAllText(path, string.Join(";", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(p => ToString(p.ToXYZ())).ToList()) + System.Environment.NewLine );
         }
     }
 
@@ -260,8 +260,8 @@ internal sealed class SurfaceFileStore : ITriangleExporter
 
 
         // Points are joined without a trailing newline, so the last point ends the file.
-        var lines       = points.Select(ToString).ToList();
-        var content     = string.Join(Environment.NewLine, lines);
+        var lines       = points.Select(p => ToString(p)).ToList();
+        var content     = string.Join(System.Environment.NewLine, lines);
         File.AppendAllText(path, content);
     }
 
@@ -320,8 +320,8 @@ internal sealed class SurfaceFileStore : ITriangleExporter
 
         // Values are rounded by ToString(double), so what is read back can differ from what was
         // written.
-        var lines       = results.Select(ToString).ToList();
-        var content     = string.Join(Environment.NewLine, lines);
+        var lines       = results.Select(p => ToString(p)).ToList();
+        var content     = string.Join(System.Environment.NewLine, lines);
         File.AppendAllText(path, content);
     }
 
@@ -334,7 +334,7 @@ internal sealed class SurfaceFileStore : ITriangleExporter
 
 
         var lines       = results.Select(value => value.ToString(CultureInfo.InvariantCulture)).ToList();
-        var content     = string.Join(Environment.NewLine, lines);
+        var content     = string.Join(System.Environment.NewLine, lines);
         File.AppendAllText(path, content);
     }
 
