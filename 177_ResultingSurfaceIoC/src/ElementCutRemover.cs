@@ -130,5 +130,8 @@ internal sealed partial class ElementCutRemover : IElementRemover
         public ElementPredicateCache()
         {
         }
+
+        /// <summary>An id that still names an element of the document.</summary>
+        public bool IsValidElement(Element element) => element != null;
     }
 }

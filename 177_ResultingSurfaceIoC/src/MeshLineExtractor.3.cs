@@ -100,8 +100,11 @@ internal sealed partial class MeshLineExtractor : IMeshLineExtractor
     private Dictionary<IList<IRevitLine>, RTree<IRevitLine>> GenerateRTree(IList<IList<IRevitLine>> lines)
     {
         return
-             lines.ToDictionary(t => t, GenerateRTree);
+             lines.ToDictionary(t => t, t => GenerateRTree(t));
     }
+
+    /// <summary>The box index of one loop's lines.</summary>
+    private RTree<IRevitLine> GenerateRTree(IList<IRevitLine> lines) => _spatialIndexBuilder.BuildIndex(lines, 0.001);
 
     private IList<List<ValueTuple<EnvPoint, EnvPoint>>> GenerateRectangles(IList<ValueTuple<EnvPoint, EnvPoint>> lines)
     {

@@ -125,7 +125,7 @@ internal sealed class SurfaceLineBuilder2 : ILineFlattener
     {
         // Only the EnvPoint of each line is used as a polygon vertex, so every line must carry one
         // vertex and the lines must come in contour order.
-        return new Clipper2Lib.PathD (listExtrusion.Select(x=>x.EnvPoint).Select(CreatePoint).ToList());
+        return new Clipper2Lib.PathD (listExtrusion.Select(x=>x.StartPoint).Select(CreatePoint).ToList());
     }
     /// <summary>
     /// Метод для преобразования точки пространства в точку плоскости для Clipper2Lib

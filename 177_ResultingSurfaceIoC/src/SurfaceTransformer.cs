@@ -44,7 +44,7 @@ internal sealed class SurfaceTransformer : IEnvTransformer
     private Dictionary<EnvPoint, EnvPoint> GetEnvTransformDict(IList<EnvPoint> points, double scale)
     {
         
-        return points.ToDictionary(p => p, p => p.Multiply(scale));
+        return points.ToDictionary(p => p, p => p * scale);
     }
 
     public IList<IRevitLine> Transform(IList<IRevitLine> lines, EnvTransform transform)

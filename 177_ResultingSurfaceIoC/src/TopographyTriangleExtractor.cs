@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
@@ -11,7 +12,7 @@ internal sealed class TopographyTriangleExtractor : ITopographyConverter
     public IList<ITriangle> ConvertTopography(TopographySurface topography)
     {
         var mesh = GetTopographyMesh(topography);
-        return Enumerable.Range(0, mesh.NumTriangles).Select(mesh.get_Triangle).Select(triangle => new SurfaceTriangle(triangle)).Cast<ITriangle>()
+        return Enumerable.Range(0, mesh.NumTriangles).Select(mesh.get_Triangle).Select(triangle => new SurfaceTriangle(Enumerable.Range(0, 3).Select(i => triangle.get_Vertex(i).ToEnvPoint()).ToList())).Cast<ITriangle>()
             .ToList();
     }
 

@@ -21,7 +21,7 @@ internal sealed class TriangleBuilder3 : ITriangleConverter
         SetDocument(document);
 
         IList<EnvLine> copiedLines = CopyLines(lines);
-        List<EnvPoint> points = copiedLines.SelectMany(line => line).ToList();
+        List<EnvPoint> points = copiedLines.SelectMany(line => line.Tessellate()).ToList();
         // The bounds span both axes at once: points (2,5) and (7,3) give minimum 1 and maximum 8,
         // one unit past the extreme coordinate.
         double minimum = points.Min(point => Math.Min(point.X, point.Y)) - 1, maximum = points.Max(point => Math.Max(point.X, point.Y)) + 1;

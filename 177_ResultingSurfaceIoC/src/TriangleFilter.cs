@@ -91,7 +91,7 @@ internal sealed partial class TriangleFilter : ITriangleLineClipper
     private IList<ITriangle> ExcludeTrianglesInterceptedBy_Primary(IList<ITriangle> triangles, IList<EnvLine> lines, EnvStep envStep)
     {
         // Splits the input into batches; each batch is filtered on its own task.
-        var buildTrianlge = fft(triangles);
+        var buildTrianlge = _partitioner.Partition(triangles);
         var tasksLoop = new Task<IList<ITriangle>>[buildTrianlge.Count];
         for (int i = 0; i < buildTrianlge.Count; i++)
         {

@@ -123,7 +123,7 @@ internal sealed class TriangleGrouper : LoopBuilder
     private bool IsInsideTriangle(ITriangle triangle, ITriangle targetTriangles)
     {
         return triangle.Points
-            .Any(point => targetTriangles.IsInsideTriangle(point));
+            .Any(point => targetTriangles.IsPointInsideTriangle(point));
     }
 
     private RTree<ITriangle> CreateRTreeOfTriangles(IList<ITriangle> triangles)
