@@ -25,6 +25,10 @@ internal sealed partial class LineDeduplicator : ILineMerger
             .ToList();
     }
 
+    private bool IsUnmatched(Line candidate, RTree.RTree<Curve> index) => !HasMatch(candidate, index);
+
+    private bool IsSameCurve(Line candidate, Curve curve) => curve is Line line && IsSameLine(candidate, line);
+
     private bool HasMatch(Line candidate, RTree.RTree<Curve> index)
     {
         RTree.Rectangle bounds = _indexBuilder.ComputeBounds(candidate, 0.001, false);

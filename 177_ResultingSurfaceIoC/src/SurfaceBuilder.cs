@@ -247,7 +247,7 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
     {
         ElementId elementId = CreateTessellatedElement(x);
         string exportData = topElementCleaner.ExportIds(document, new List<ElementId> { elementId }, y, string.Empty);
-        return entityFactory.__n2ec5616b7671c83e8dfe192f(document, exportData);
+        return entityFactory.CreateEntities(document, exportData);
     }
     private ElementId CreateTessellatedElement(IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> x)
     {

@@ -222,7 +222,7 @@ internal sealed class SurfaceElementCleaner : ITopElementCleaner
     private IList<ElementId> CreateEntities(string path)
     {
         EnvStep step = _logger.StartNewStep(1, null);
-        IList<ElementId> ids = _entityFactory.CreateEntity(_document, path);
+        IList<ElementId> ids = _entityFactory.GetElementIds(_document, path);
         _logger.FinishStep(step);
         return ids;
     }

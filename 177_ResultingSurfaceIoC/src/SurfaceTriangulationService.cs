@@ -56,6 +56,17 @@ internal sealed partial class SurfaceTriangulationService : IElementCollector
         return GetTriangles(triangleSets, holesAndSettings, accData);
     }
 
+    /// <summary>
+    /// The surfaces' triangles, built by the batch, made into elements by the selection's surface builder (points
+    /// closer than the global tolerance taken as one).
+    /// </summary>
+    private IList<Element> GetTriangles(IList<HostedTriangleSet> triangleSets, SurfaceSelection holesAndSettings, SelectionResult accData)
+    {
+        var triangleLists = GetTriangle2dListList(triangleSets, holesAndSettings, accData);
+        return CreateSurfaceBuilder(holesAndSettings)
+            .BuildSurfaceElements(_uiapp, triangleLists, ResultingSurfaceIoC.Services.Common.GlobalTolerance.Value, accData, holesAndSettings);
+    }
+
     private bool ScriptIsTerminated()
     {
         return releasable.IsReleased();

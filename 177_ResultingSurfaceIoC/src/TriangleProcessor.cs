@@ -125,7 +125,7 @@ internal sealed class TriangleProcessor : ITriangleFilter
 
     private IEnumerable<ITriangle> TriangulateFace(SurfaceLoop face) => triangulator.Triangulate(document, face);
 
-    private IList<SurfaceLoop> LoadFaces(string exported) => entityFactory.CreateEntity(document, exported);
+    private IList<SurfaceLoop> LoadFaces(string exported) => entityFactory.CreateEntities(document, exported);
 
     /// <summary>
     /// The source element id is passed to the export in string form.
