@@ -11,6 +11,6 @@ internal sealed class ResultsPresenter : IItemSubmitter
     /// </summary>
     public void Submit(IEnumerable<StatusMessage> x) =>
         new ResultsWindow{
-            DataContext = new ObservableItemList(x.ToList())
+            DataContext = new ObservableList(x.ToList())
         }.ShowDialog();
 }

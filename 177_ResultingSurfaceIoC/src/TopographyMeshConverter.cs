@@ -101,5 +101,11 @@ internal sealed partial class TopographyMeshConverter : ISurfaceSource, INeighbo
         public TopographyDelegateCache()
         {
         }
+
+        /// <summary>A surface of the document that has a mesh.</summary>
+        public bool IsValid(TopographySurface surface) => surface != null && surface.IsValidObject && ToMesh(surface) != null;
+
+        /// <summary>The surface's mesh (null when its geometry holds none).</summary>
+        public Mesh ToMesh(TopographySurface surface) => new GeometryHelpers().GetTopographyMesh(surface);
     }
 }
