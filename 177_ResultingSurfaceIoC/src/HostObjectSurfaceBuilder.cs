@@ -124,6 +124,10 @@ internal sealed class HostObjectSurfaceBuilder : SurfaceBuilderBase, INeighborFi
         return list;
     }
 
+    /// <summary>One connected set of the host object's triangles as the host's surface.</summary>
+    private HostedTriangleSet BuildSurface(HostObject node, FilteredElementInPack triangles) =>
+        new HostedTriangleSet(triangles, _document, node.Id);
+
     private IList<FilteredElementInPack> CreateConnectedFacesList(IList<ITriangle> filteredElementInPack)
     {
         var step = _logger.StartNewStep(1);
