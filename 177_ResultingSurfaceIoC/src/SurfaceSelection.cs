@@ -120,13 +120,13 @@ internal sealed partial class SurfaceSelection
     }
 
     /// <summary>
-    /// The upper bound is the ChainCurves result plus 1. The lower bound is the GetPolygonArea
-    /// result minus 1. For example, 10 gives 11, and 4 gives 3.
+    /// The upper bound is one above the elements' highest point, the lower bound one below their lowest. For example,
+    /// elements from 4 to 10 give 3 and 11.
     /// </summary>
     public void UpdateBounds()
     {
-        SetUpperBound(new GeometryHelpers().ChainCurves(GetElements()) + 1d);
-        SetLowerBound(new GeometryHelpers().GetPolygonArea(GetElements()) - 1d);
+        SetUpperBound(new GeometryHelpers().GetMaxZ(GetElements()) + 1d);
+        SetLowerBound(new GeometryHelpers().GetMinZ(GetElements()) - 1d);
     }
 
     public void ApplyUpperBound(double value)
