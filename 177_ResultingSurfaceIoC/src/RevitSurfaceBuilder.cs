@@ -49,7 +49,7 @@ internal sealed class RevitSurfaceBuilder : ICurveLoopBuilder
             // Rollback comes before filtering, so the returned lines must not depend on elements
             // that the rollback removes.
             transaction.RollBack();
-            return lines.Where(x => x.LineType == LineType.EnvLine).Cast<EnvLine>().ToList();
+            return lines.OfType<EnvLine>().ToList();
         }
         finally
         {
@@ -68,7 +68,7 @@ internal sealed class RevitSurfaceBuilder : ICurveLoopBuilder
     {
         try
         {
-            var outerPoints = outerContour.Select(x => x.ToLine3d()).Where(x => x != null).Select(x => x.GetEndPoint(0)).ToList();
+            var outerPoints = outerContour.Select(x => x.Line).Where(x => x != null).Select(x => x.GetEndPoint(0)).ToList();
             var outerCurve = new CurveLoop();
             for (int i = 0; i < outerPoints.Count; i++)
             {
@@ -130,8 +130,8 @@ internal sealed class RevitSurfaceBuilder : ICurveLoopBuilder
 
     private IList<IRevitLine> GetFloorLines(SurfaceLoop faceReference, CurveLoop revitOuterContour)
     {
-        var envLines = revitOuterContour.Select(x => x.ToEnvLine());
-        return faceReference.GetLines().Where(x => x.LineType == LineType.EnvLine).ToList();
+        var envLines = revitOuterContour.Select(x => new EnvLine(x));
+        return faceReference.GetLines().Where(x => x is EnvLine).ToList();
     }
 
     private string GetFloorContourName(View view)

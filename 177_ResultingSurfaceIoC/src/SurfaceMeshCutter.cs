@@ -43,7 +43,7 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
 
     private IList<IList<XYZ>> GetTrianglesXyz(IList<ITriangle> triangles)
     {
-        return triangles.Select(t => t.GetTriangleXyzList()).ToList();
+        return triangles.Select(t => (IList<XYZ>)t.Points.Select(p => p.ToXYZ()).ToList()).ToList();
     }
 
     private IList<IVerticalBorder> GetVerticalBorders(List<Curve> armatureChainRevitCurves, IList<IList<XYZ>> trianglesXyz)

@@ -96,8 +96,16 @@ internal sealed partial class TriangleLoader : TriangleReaderBase
 
     private IList<EnvPoint> GetOrigins(IList<CurveElement> curves)
     {
-        return curves.Select(curve => GetCurveOrigin(curve)).Select(point => ToEnvPoint(point)).ToList();
+        return curves.Select(curve => GetCurveOrigin(curve)).Select(point => point.ToEnvPoint()).ToList();
     }
+
+    /// <summary>The triangle of one model group's inner curves (their origins, in collector order).</summary>
+    private ITriangle CreateTriangle(List<CurveElement> curves) => new SurfaceTriangle(GetOrigins(curves));
+
+    private bool IsOfCategory(CurveElement curve, BuiltInCategory category) => curve.Category?.BuiltInCategory == category;
+
+    /// <summary>Where a curve starts.</summary>
+    private XYZ GetCurveOrigin(CurveElement curve) => curve.GeometryCurve.GetEndPoint(0);
 
     private List<IRevitLine> GetBoundaryLines(int groupId)
     {
@@ -112,7 +120,7 @@ internal sealed partial class TriangleLoader : TriangleReaderBase
         // direction follows the curve's own direction.
         List<EnvPoint> points = Enumerable.Range(0, 2)
             .Select(curve.GetEndPoint)
-            .Select(point => EndPointToEnvPoint(point))
+            .Select(point => point.ToEnvPoint())
             .ToList();
         return new EnvLine(points[0], points[1]);
     }
