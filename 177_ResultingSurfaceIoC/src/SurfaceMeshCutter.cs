@@ -111,7 +111,7 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
     {
         var envLines = new List<EnvLine>();
         var tessellate = c.Tessellate();
-        var vertices = tessellate.Select(p => (EnvPoint)p).ToList();
+        var vertices = tessellate.Select(p => p.ToEnvPoint()).ToList();
            
         for (var i = 0; i < vertices.Count - 1; i++)
         {
