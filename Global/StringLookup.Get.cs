@@ -10,4 +10,6 @@ internal static partial class StringLookup
     internal static string ke(int key) => "#" + key;
 
     internal static string GetValueForUI(int key) => "#" + key;
+
+    internal static string fsm(int key) => "#" + key;
 }

@@ -1,12 +1,13 @@
 namespace ResultingSurfaceIoC; // 034, the surface tool's other version: its own classes, beside 177's in that namespace (other parts hold global classes of the same names)
+using System;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
 using System.Windows.Media;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Excavation;
 using ResultingSurfaceIoC.Entities.MultilangManagerNS;
 using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.View;
 using ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.ViewModel;
@@ -17,10 +18,10 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS;
 /// </summary>
 internal sealed partial class ExistingSurfaceViewModel : INotifyPropertyChanged
 {
-    private IUnitConverter _unitConverter;
+    private IUnitFormatter _unitConverter;
     private string _existingSurfaceText;
     private bool _isExistingSelectionEnabled;
-    private ExistingTopographyMode _creationMode;
+    private Model.CreationMode _creationMode;
     private bool _isImageVisible;
     private string _hideShowString;
     private int _elementsCount;
@@ -36,7 +37,7 @@ internal sealed partial class ExistingSurfaceViewModel : INotifyPropertyChanged
     private double _slope;
     private bool _isSlopeValid;
     private bool _isSelectionInProgress;
-    private ISettingApplier _filterSelection;
+    private IResultApplier _filterSelection;
     private IPressKey _pressKeyViewModel;
     private bool _isEnabled;
     private Document _document;
@@ -51,8 +52,9 @@ internal sealed partial class ExistingSurfaceViewModel : INotifyPropertyChanged
     private Visibility _connectToExistingLabelVisibility;
     private Visibility _modifyExistingLabelVisibility;
     private Visibility _specifyExistingLabelVisibility;
-    private IMultilingualTextProvider _multiLan;
+    private ITranslator _multiLan;
     private string _windowTitle;
+    private bool _isAccepted;
 
     /// <summary>
     /// Takes the handle as an int, matching the int _windowHandle field.
@@ -72,14 +74,14 @@ internal sealed partial class ExistingSurfaceViewModel : INotifyPropertyChanged
     /// <summary>
     /// details of how and where to create the new toposurface: create from scratch, connect to existing, or modify existing
     /// </summary>
-    public ExistingTopographyMode CreationMode
+    public Model.CreationMode CreationMode
     {
         get => _creationMode;
         set
         {
             _creationMode = value;
             // Existing-surface selection is allowed in every mode except IgnoreExisting.
-            IsExistingSelectionEnabled = !CreationMode.Equals(ExistingTopographyMode.IgnoreExisting);
+            IsExistingSelectionEnabled = !CreationMode.Equals(Model.CreationMode.IgnoreExisting);
 
             SetConnectToExistingLabelVisibility();
             UpdateIsOkEnabled();
@@ -89,7 +91,7 @@ internal sealed partial class ExistingSurfaceViewModel : INotifyPropertyChanged
             // Changing the mode cancels any selection still running: the filter selection gets Esc
             // first, then an Esc key press is sent to Revit. Both objects must already exist when
             // this setter first runs.
-            _filterSelection.Apply(ResultSetting.Esc);
+            _filterSelection.Apply(LineSource.Reset);
         
             _pressKeyViewModel.Esc();
 
@@ -424,7 +426,7 @@ internal sealed partial class ExistingSurfaceViewModel : INotifyPropertyChanged
     /// <param name="savedSettings"></param>
     public ExistingSurfaceViewModel(
         UIApplication revitUiApplication,
-        ElementSettings savedSettings
+        SlopeConnectionSettings savedSettings
     )
     {
         _uiApplication = revitUiApplication;
@@ -434,7 +436,7 @@ internal sealed partial class ExistingSurfaceViewModel : INotifyPropertyChanged
         InitiaiteStrings(savedSettings);
 
         // The window title is the localized excavation title with a fixed version suffix.
-        WindowTitle = _multiLan.GetText(MultiLangKey.TltCreateExcavation) + " > Version 15.2.0";
+        WindowTitle = _multiLan.Translate(MultiLangKey.TltCreateExcavation) + " > Version 15.2.0";
         HorizontalOffset = savedSettings.HorizontalOffset;
         // Saved settings are marked valid here without being checked again.
         IsHorizontalOffsetValid = true;
@@ -450,10 +452,172 @@ internal sealed partial class ExistingSurfaceViewModel : INotifyPropertyChanged
         
         // Goes through the CreationMode setter, so this also sends Esc to the selection objects
         // and refreshes labels and OK state.
-        CreationMode = ExistingTopographyMode.IgnoreExisting;
+        CreationMode = Model.CreationMode.IgnoreExisting;
         // No existing surface is chosen at start, and the label text is built for that empty
         // choice.
         _existingSurfaceId = ElementId.InvalidElementId;
         SetExistingSurfaceText(_existingSurfaceId);
+    }
+
+    /// <summary>
+    /// The settings the window was confirmed with; null until OK is pressed, since no settings
+    /// means no confirmed result for the selection command.
+    /// </summary>
+    public SlopeConnectionSettings GetSurfParams()
+    {
+        if (!_isAccepted)
+        {
+            return null;
+        }
+
+        return new SlopeConnectionSettings(HorizontalOffset, VerticalOffset, EnableSlopeConnection, Slope, CreationMode);
+    }
+
+    /// <summary>
+    /// Takes the existing topography element the selection chose and shows it in the label.
+    /// </summary>
+    public void SetElementToVisible(ElementId elementId)
+    {
+        _existingSurfaceId = elementId ?? ElementId.InvalidElementId;
+        SetExistingSurfaceText(_existingSurfaceId);
+        SetSpecifyExistingLabelVisibility();
+        UpdateIsOkEnabled();
+    }
+
+    /// <summary>
+    /// Keeps the window's own handle, as the int the foreground calls take.
+    /// </summary>
+    public void Give_I(IntPtr windowHandle)
+    {
+        _windowHandle = windowHandle.ToInt32();
+    }
+
+    private void OnPropertyChanged([CallerMemberName] string propertyName = null)
+    {
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+
+    /// <summary>
+    /// Takes the services from the tool's container and the texts, brushes and limits the window
+    /// shows before any property setter runs.
+    /// </summary>
+    private void InitiaiteStrings(SlopeConnectionSettings savedSettings)
+    {
+        _multiLan = DependencyContainer.GetTranslator();
+        _unitConverter = DependencyContainer.GetUnitFormatter();
+        _filterSelection = DependencyContainer.GetResultApplier();
+        _pressKeyViewModel = DependencyContainer.GetPressKey();
+        _pressKeyViewModel.Init(_uiApplication);
+        _unitConverter.SetUnits(Document.GetUnits());
+
+        _greenBrush = Brushes.LightGreen;
+        TextBoxBrush = Brushes.White;
+        _maxSlope = savedSettings.SteepSlopeTangent();
+        MaxSlopeString = _unitConverter.Format(_maxSlope, InternalUnitType.Slope);
+        HideShowButtonText = _multiLan.Translate(MultiLangKey.TxtShow);
+        IsEnabled = true;
+        IsSomethingSelected = false;
+    }
+
+    /// <summary>
+    /// OK needs elements chosen in the filter window, valid offsets, a valid slope when the sloped
+    /// connection is on, and an existing surface in every mode but IgnoreExisting.
+    /// </summary>
+    private void UpdateIsOkEnabled()
+    {
+        bool existingChosen = CreationMode.Equals(Model.CreationMode.IgnoreExisting)
+                              || (_existingSurfaceId != null && !_existingSurfaceId.Equals(ElementId.InvalidElementId));
+        IsOkEnabled = IsSomethingSelected && IsHorizontalOffsetValid && IsVerticalOffsetValid
+                      && (!EnableSlopeConnection || IsSlopeValid) && existingChosen;
+    }
+
+    private void SetConnectToExistingLabelVisibility()
+    {
+        ConnectToExistingLabelVisibility = CreationMode.Equals(Model.CreationMode.ConnectToExisting) ? Visibility.Visible : Visibility.Collapsed;
+        ModifyExistingLabelVisibility = CreationMode.Equals(Model.CreationMode.ModifyExisting) ? Visibility.Visible : Visibility.Collapsed;
+    }
+
+    /// <summary>
+    /// The prompt to specify an existing topography shows while a mode needs one and none is chosen.
+    /// </summary>
+    private void SetSpecifyExistingLabelVisibility()
+    {
+        bool missing = _existingSurfaceId == null || _existingSurfaceId.Equals(ElementId.InvalidElementId);
+        SpecifyExistingLabelVisibility = !CreationMode.Equals(Model.CreationMode.IgnoreExisting) && missing ? Visibility.Visible : Visibility.Collapsed;
+    }
+
+    private void SetExistingSurfaceText()
+    {
+        SetExistingSurfaceText(_existingSurfaceId);
+    }
+
+    /// <summary>
+    /// The chosen element's name, or the text for none when no element is chosen or the document
+    /// no longer holds it.
+    /// </summary>
+    private void SetExistingSurfaceText(ElementId elementId)
+    {
+        Element element = elementId == null || elementId.Equals(ElementId.InvalidElementId) ? null : Document?.GetElement(elementId);
+        ExistingSurfaceText = element == null ? _multiLan?.Translate(MultiLangKey.TxtNone) : element.Name;
+    }
+
+    private void HideShow(object parameter)
+    {
+        _isImageVisible = !_isImageVisible;
+        HideShowButtonText = _multiLan.Translate(_isImageVisible ? MultiLangKey.TxtHide : MultiLangKey.TxtShow);
+        OnPropertyChanged(nameof(IsImageVisible));
+    }
+
+    private void Ok(ICloseable window)
+    {
+        _isAccepted = true;
+        window?.Close();
+    }
+
+    private void Cancel(ICloseable window)
+    {
+        _isAccepted = false;
+        window?.Close();
+    }
+
+    /// <summary>
+    /// Hands the next step of the selection round to the element picker, and ends the pick that
+    /// is running in Revit so the round takes it.
+    /// </summary>
+    private void ShowFilterWindow(object parameter)
+    {
+        _filterSelection.Apply(LineSource.ElementPicking);
+        _pressKeyViewModel.Esc();
+    }
+
+    /// <summary>
+    /// Hands the next step of the selection round to the pick of an existing surface.
+    /// </summary>
+    private void SelectExistingSurface(object parameter)
+    {
+        _filterSelection.Apply(LineSource.ExternalCommand);
+        _pressKeyViewModel.Esc();
+    }
+
+    /// <summary>
+    /// While this window has the focus, gives it back to the Revit window.
+    /// </summary>
+    private void SetFocusToRevit(object parameter)
+    {
+        nint foreground = GetForegroundWindow();
+        if (foreground != (nint)_windowHandle)
+        {
+            return;
+        }
+
+        SetForegroundWindow(_uiApplication.MainWindowHandle.ToInt32());
+    }
+
+    /// <summary>
+    /// Starts the uninstaller of the installed product (the registry entry's command).
+    /// </summary>
+    private void Uninstall(object parameter)
+    {
+        DependencyContainer.GetCacheReset().LaunchInstalledTool();
     }
 }

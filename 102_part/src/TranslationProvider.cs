@@ -8,12 +8,12 @@ namespace ResultingSurfaceIoC; // the surface tool's own global classes, with 17
 /// Interface texts come from the language file when it gives a non-blank value; otherwise the
 /// built-in English text below is used.
 /// </summary>
-internal sealed class TranslationProvider : LocalizerBase
+internal sealed class TranslationProvider : ITranslator
 {
    /// <summary>
    /// Stays null until Initialize runs, so Translate falls back to the built-in texts until then.
    /// </summary>
-   private MultiLan multiLan;
+   private MultiLan.MultiLan multiLan;
 
    // ReSharper disable StringLiteralTypo
    private readonly Dictionary<MultiLangKey, string> defaultTranslations = new Dictionary<MultiLangKey, string>()
@@ -87,7 +87,7 @@ internal sealed class TranslationProvider : LocalizerBase
       // If no product folder is found above the install folder, the directory is empty and the
       // file name is used on its own as a relative path.
       string multiLanDirectory = GetMultiLanDirectory();
-      multiLan = new MultiLan(Path.Combine(multiLanDirectory, "MultiLan.xml"));
+      multiLan = new MultiLan.MultiLan(Path.Combine(multiLanDirectory, "MultiLan.xml"));
    }
 
    /// <summary>

@@ -1,5 +1,6 @@
 using Autodesk.Revit.UI;
 using ResultingSurfaceIoC.Services;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS;
 
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
@@ -16,6 +17,16 @@ internal sealed partial class DependencyContainer
     public static ICounterService GetCounter() => _counterService ?? (_counterService = lazy.Value.Resolve<ICounterService>());
 
     public static ILineFactory GetLineFactory() => lazy.Value.Resolve<ILineFactory>();
+
+    public static ITranslator GetTranslator() => lazy.Value.Resolve<ITranslator>();
+
+    public static IUnitFormatter GetUnitFormatter() => lazy.Value.Resolve<IUnitFormatter>();
+
+    public static IResultApplier GetResultApplier() => lazy.Value.Resolve<IResultApplier>();
+
+    public static IPressKey GetPressKey() => lazy.Value.Resolve<IPressKey>();
+
+    public static ICacheReset GetCacheReset() => lazy.Value.Resolve<ICacheReset>();
 
     public void OnStartUp(UIControlledApplication application, bool isCodeCalled) =>
         Resolve<IRevitApplicationFacade>().OnStartUp(application, isCodeCalled);

@@ -213,7 +213,7 @@ internal sealed partial class DependencyContainer {
             .RegisterType<ElementExclusionChecker, SchemaEntityFilter>()
             .RegisterType<ICommitter, MaterialWhitener>()
             .RegisterType<ITriangleConverter, TriangleBuilder3>()
-            .RegisterType<ITranslator, LocalizedStrings>(new ContainerControlledLifetimeManager())
+            .RegisterType<ITranslator, TranslationProvider>(new ContainerControlledLifetimeManager())
             .RegisterType<IRevitApplicationFacade, ResultingSurfaceFacade>(new ContainerControlledLifetimeManager())
             ;
     }

@@ -20,7 +20,7 @@ internal sealed class TopographyEditWindowController : HighlightSettings
     private Document _document;
 
     private bool _isActive;
-    private ModelessDesignModView _modelessDesignModView;
+    private ExistingSurfaceViewModel _modelessDesignModView;
     private Window _main;
 
     public TopographyEditWindowController(ISettingsStore settingsStore, IPressKey pressKey)
@@ -115,7 +115,7 @@ internal sealed class TopographyEditWindowController : HighlightSettings
     /// </summary>
     private Window CreateWindow(SlopeConnectionSettings settings)
     {
-        _modelessDesignModView = new ModelessDesignModView(_uiApplication, settings);
+        _modelessDesignModView = new ExistingSurfaceViewModel(_uiApplication, settings);
 
         ModelessView modelessView = new ModelessView
         {
