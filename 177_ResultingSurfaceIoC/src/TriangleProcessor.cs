@@ -51,6 +51,12 @@ internal sealed class TriangleProcessor : ITriangleFilter
         }
     }
 
+    /// <summary>
+    /// The same run for triangles of no element: the export is named by the invalid id.
+    /// </summary>
+    public IList<ITriangle> Filter(Document document, IList<ITriangle> triangles, bool flag) =>
+        Filter(document, triangles, ElementId.InvalidElementId);
+
     private void OnNoTriangles(ElementId elementId)
     {
 
@@ -107,7 +113,7 @@ internal sealed class TriangleProcessor : ITriangleFilter
     {
         List<ITriangle> originals = originalTriangles.Select(triangle => (ITriangle)triangle).ToList();
 
-        return triangleFilter.__n6b00a0779bf9d85a3ccdf464(document, triangles, originals);
+        return triangleFilter.BuildValidatedSurface(document, triangles, originals);
     }
 
     /// <summary>

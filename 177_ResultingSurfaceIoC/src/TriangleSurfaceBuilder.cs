@@ -156,7 +156,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     private IList<IList<ITriangle>> GetTrianglesGroupedByGroups(IList<ITriangle> result)
     {
         EnvStep step = _envLogger.StartNewStep(1);
-        IList<IList<ITriangle>> trianglesGroupedByGroups = _loopBuilder.GroupByGroups(result);
+        IList<IList<ITriangle>> trianglesGroupedByGroups = _loopBuilder.GroupConnected(result);
         _envLogger.FinishStep(step);
         return trianglesGroupedByGroups;
     }
@@ -318,7 +318,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
 
     private bool IsOperationAborted()
     {
-        return _releasable.IsAborted();
+        return _releasable.IsReleased();
     }
 
     private IList<ITriangle> ClipTrianglesIfNeeded(IList<ITriangle> triangles, bool clip, IList<EnvLine> lines)
@@ -349,14 +349,14 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
         EnvStep step = _envLogger.StartNewStep(1);
         IList<ITriangle> result = mergeWithBorders
             ? MergeTriangles(triangles, cutTriangles)
-            : _triangleFilter.Merge(doc, triangles, cutTriangles);
+            : _triangleFilter.BuildResultingSurface(doc, triangles, cutTriangles);
         _envLogger.FinishStep(step);
         return result;
     }
 
     private IList<ITriangle> MergeTriangles(IList<ITriangle> triangles, IList<ITriangle> cutTriangles)
     {
-        return _triangleFilter.MergeWithBorders(doc, triangles, cutTriangles);
+        return _triangleFilter.BuildBorderedSurface(doc, triangles, cutTriangles);
     }
 
     private IList<ITriangle> IntersectTriangles(IList<ITriangle> triangles, IList<ITriangle> sourceTriangles)
@@ -467,7 +467,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
         // Each surface contributes its line start points plus its centre, which are later tested
         // against the other loops.
         List<EnvPoint> surfacePoints = surfaces
-            .SelectMany(x => x.GetAllLines().Select(l => l.Start).Append(x.GetCenterPoint(doc)))
+            .SelectMany(x => x.GetAllLines().Select(l => l.StartPoint).Append(x.GetCenterPoint(doc)))
             .ToList();
         return loops.Where(x => IsOverlapping(x, surfaces, surfacePoints)).ToList();
     }
@@ -483,7 +483,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
             return true;
         }
         if (loop.GetAllLines()
-            .Select(x => x.Start)
+            .Select(x => x.StartPoint)
             .Append(loop.GetCenterPoint(doc))
             .ToList()
             .Any(p => surfaces.Any(s => s.ContainsPoint(p))))
@@ -710,7 +710,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     private void TransferAttributes(IList<ITriangle> triangles, IList<ITriangle> sourceTriangles)
     {
         EnvStep step = _envLogger.StartNewStep(1);
-        _triangleFilter.TransferAttributes(doc, triangles, sourceTriangles);
+        _triangleFilter.ClassifyTriangles(doc, triangles, sourceTriangles);
         _envLogger.FinishStep(step);
     }
 }
