@@ -23,6 +23,14 @@ internal sealed partial class FilterCriteriaViewModel : INotifyPropertyChanged
     private ITranslator _translator;
     private string _WindowTitle;
 
+    /// <summary>The document, the referenced elements and the tool's translator, which every later step reads.</summary>
+    private void _Initialize(Document doc, IList<Element> referencedElements)
+    {
+        _doc = doc;
+        _ReferencedElements = referencedElements;
+        _translator = DependencyContainer.GetTranslator();
+    }
+
     public FilterCriteriaViewModel(Document doc,
         IList<ElementId> levelIds,
         IList<Category> categories,
