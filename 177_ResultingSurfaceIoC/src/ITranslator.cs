@@ -8,4 +8,7 @@ internal interface ITranslator
     /// Returns the text for a given key.
     /// </summary>
     string Translate(MultiLangKey key);
+
+    /// <summary>Reads the language file (the facade does it at the start).</summary>
+    void Initialize();
 }

@@ -316,7 +316,7 @@ internal sealed partial class ResultingSurfaceFacade : IRevitApplicationFacade
 
   private void InitializeTranslator()
   {
-    myTranslator.Load();
+    myTranslator.Initialize();
   }
 
   private void RunCommand(UIApplication fUiApplication)
