@@ -49,7 +49,7 @@ internal sealed class BorderLineExtractor : IEdgeExtractor
     /// </summary>
     IList<IGrouping<IRevitLine, IRevitLine>> GroupSharedBorders(IList<ITriangle> x) {
         return x
-            .SelectMany(tr => tr.GetRevitLineBorders())
+            .SelectMany(tr => tr.Borders)
             .GroupBy(line => line, new RevitLineComparer())
             .Where(group => group.Count() == 2)
             .ToList();
