@@ -30,4 +30,24 @@ internal sealed partial class DependencyContainer
 
     public void OnStartUp(UIControlledApplication application, bool isCodeCalled) =>
         Resolve<IRevitApplicationFacade>().OnStartUp(application, isCodeCalled);
+
+    /// <summary>
+    /// The triangle filter of the priority (named registrations); null for a priority with none.
+    /// </summary>
+    public static ITriangleFilter GetTriangleFilter(Priority priority) => priority switch
+    {
+        Priority.Main => lazy.Value.Resolve<ITriangleFilter>(ResourceStrings.GetString(81267461)),
+        Priority.Fallback => lazy.Value.Resolve<ITriangleFilter>(ResourceStrings.GetString(81267505)),
+        _ => null
+    };
+
+    /// <summary>
+    /// The triangle normalizer of the priority: the default registration first, then the named one.
+    /// </summary>
+    public static ITriangleNormalizer GetTriangleNormalizer(Priority priority) => priority switch
+    {
+        Priority.Main => lazy.Value.Resolve<ITriangleNormalizer>(),
+        Priority.Fallback => lazy.Value.Resolve<ITriangleNormalizer>(ResourceStrings.GetString(81267505)),
+        _ => null
+    };
 }

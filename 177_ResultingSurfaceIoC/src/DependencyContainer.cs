@@ -168,7 +168,7 @@ internal sealed partial class DependencyContainer {
             .RegisterType<IPressKey, KeyPressSender>()
             .RegisterType<ElementFactoryBase, ElementWrapperFactory>()
             .RegisterType<IDocumentHandler, ViewSnapshot>()
-            .RegisterType<IViewStateProvider, ViewStateProvider>()
+            .RegisterType<UltimateTopographyEditTool.Entities.CommonToolsNS.IniViewStateProviderNS.IIniViewStateProvider, UltimateTopographyEditTool.Entities.CommonToolsNS.IniViewStateProviderNS.IniViewStateProvider>()
             .RegisterType<WorkflowBase, HighlightWorkflow>()
             .RegisterType<IElementDisplay, HighlightManager>(new ContainerControlledLifetimeManager())
             .RegisterType<EditCommandBase, ItemListPresenter>(new ContainerControlledLifetimeManager())

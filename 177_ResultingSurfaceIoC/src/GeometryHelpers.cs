@@ -17,6 +17,9 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 
 internal sealed partial class GeometryHelpers
 {
+    /// <summary>The point moved to the height z.</summary>
+    public EnvPoint CreateInZ(EnvPoint point, double z) => new EnvPoint(point.X, point.Y, z);
+
     #region Revit utils collection
 
     public IEnumerable<Face> GetElementFaces(Element element)

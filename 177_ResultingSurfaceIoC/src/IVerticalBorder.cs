@@ -25,6 +25,7 @@ internal interface IVerticalBorder
     uint Id { get; }
     EnvTransform TransformInversed { get; }
     IList<IRevitLine> Borders { get; }
+    IRevitLine BottomLine { get; }
     IList<EnvPoint> Points { get; }
     ElementId HostElementId { get; set; }
     Rectangle Rectangle { get; }

@@ -85,6 +85,26 @@ internal sealed partial class ResultingSurfaceBuilder : TriangleFilter2, IDispos
         rTree = new RTree<ITriangle>();
     }
 
+    /// <summary>
+    /// Keeps the triangles that no other triangle covers from above, the partitions checked in parallel.
+    /// </summary>
+    public IList<ITriangle> Filter(IList<ITriangle> triangles)
+    {
+        try
+        {
+            BuildTree(triangles);
+            IList<IList<ITriangle>> partitions = partitioner.Partition(triangles);
+            EnvStep step = m_logger.StartNewStep(triangles.Count);
+            IList<ITriangle> result = CheckExteriorPoints(partitions, step);
+            m_logger.FinishStep(step);
+            return result;
+        }
+        finally
+        {
+            Dispose();
+        }
+    }
+
     private IList<ITriangle> CheckExteriorPoints(IList<IList<ITriangle>> partitions, EnvStep parentStep)
     {
         Task<IList<ITriangle>>[] partitionTasks = new Task<IList<ITriangle>>[partitions.Count];

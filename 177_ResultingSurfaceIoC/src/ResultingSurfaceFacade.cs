@@ -227,6 +227,40 @@ internal sealed partial class ResultingSurfaceFacade : IRevitApplicationFacade
     UpdateResultingSurface(fResultingSurfaceCreation, fActionResult);
   }
 
+  /// <summary>
+  /// Builds the surface's elements inside the key-interception scope; the settings are saved into the document
+  /// when the build gave any element.
+  /// </summary>
+  private void UpdateResultingSurface(SurfaceSelection fResultingSurfaceCreation, SelectionResult fActionResult)
+  {
+    myScope.Begin();
+    try
+    {
+      if (IsNeedToBeInternalServersConnexionCheck(fResultingSurfaceCreation, fActionResult))
+        SaveSettings(fResultingSurfaceCreation.GetSettings());
+    }
+    finally
+    {
+      myScope.End();
+    }
+  }
+
+  /// <summary>
+  /// A changed start phase is set ready and the installed tool is started again.
+  /// </summary>
+  private void UpdateWithoutFilterProjectIfNecessary()
+  {
+    ResetChangedPhase();
+  }
+
+  /// <summary>
+  /// The version flags of the running host, read before the services start.
+  /// </summary>
+  private void PrepareActiveDocument()
+  {
+    RunCommand(myUiApplication);
+  }
+
   private SelectionResult CreateResultSurface(SurfaceSelection fResultingSurfaceCreation)
   {
     return CreateBuilder(fResultingSurfaceCreation).GetSurfaceContext(myUiApplication);

@@ -60,7 +60,7 @@ internal sealed partial class StartProjectSession : ITriangleProcessor
             {
                 return new List<ITriangle>();
             }
-            var tryTriangles = triangleFilter.GetTriangles(_startDocument, triangles, elementId);
+            var tryTriangles = triangleFilter.Filter(_startDocument, triangles, elementId);
             if (tryTriangles.Any())
             {
                 return tryTriangles;
@@ -69,6 +69,8 @@ internal sealed partial class StartProjectSession : ITriangleProcessor
 
         return new List<ITriangle>();
     }
+
+    private static ITriangleFilter GetTriangleFilter(Priority priority) => DependencyContainer.GetTriangleFilter(priority);
 
     public void Reset()
     {

@@ -176,6 +176,8 @@ internal sealed partial class SurfaceBuilder2(
             .ToList();
     }
 
+    private static ITriangleNormalizer GetTriangleNormalizer(Priority priority) => DependencyContainer.GetTriangleNormalizer(priority);
+
     private IList<IList<Face>> GetFacesArray(Element element)
     {
         EnvStep envStep = _logger.StartNewStep(1);
@@ -183,7 +185,7 @@ internal sealed partial class SurfaceBuilder2(
         GeometryElement geometryElement = element.get_Geometry(new Options());
 
         List<IList<Face>> faces = _solidProvider.GetSolids(geometryElement)
-            .Select(x => x.GetFaces())
+            .Select(x => (IList<Face>)x.GetFaces())
             .Where(x => x != null).ToList();
 
         _logger.FinishStep(envStep);

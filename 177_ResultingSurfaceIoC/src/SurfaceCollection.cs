@@ -108,5 +108,11 @@ internal sealed partial class SurfaceCollection : IChainLink
         public SurfaceDelegateCache()
         {
         }
+
+        /// <summary>A loop that closes a surface: three lines at least.</summary>
+        internal bool IsSurfaceValid(SurfaceLoop loop) => loop.GetAllLines().Count >= 3;
+
+        /// <summary>The loops found inside the loop (its children).</summary>
+        internal IEnumerable<SurfaceLoop> ExpandSurface(SurfaceLoop loop) => loop.ChildLoops;
     }
 }

@@ -40,6 +40,8 @@ internal sealed partial class SurfaceLoop
     /// <summary>A face of odd level lies in a face of the level above: it is that face's hole.</summary>
     public bool IsFinalState() => level.HasValue && level.Value % 2 == 1;
 
+    public IList<SurfaceLoop> ChildLoops => childLoops;
+
     public void SetChildLoops(IList<SurfaceLoop> children) => childLoops = children;
 
     public void AddEnclosedLoop(SurfaceLoop loop) => enclosedLoops.Add(loop);

@@ -111,7 +111,7 @@ internal sealed class SurfaceTriangle2
         // Each edge normal is turned a quarter turn and dotted with the point. The result is true
         // only when all three signs are identical, so any zero sign makes the result false.
         var result = _lines
-            .Select(l => new EnvPoint(-1 * l.Normal.Y, l.Normal.X, 0))
+            .Select(l => new EnvPoint(-1 * l.Direction.Y, l.Direction.X, 0))
             .Select(l => l.DotProduct(p))
             .Select(Math.Sign)
             .Distinct()

@@ -1,3 +1,4 @@
+using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
 using Autodesk.Revit.DB;
 using ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces;
 using ResultingSurfaceIoC.Services.Common;
@@ -6,6 +7,18 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 
 internal sealed class TriangleComparer : ITriangleAdjacency
 {
+    /// <summary>The point's height (in the frame it is given in).</summary>
+    public static double GetZAxis(EnvPoint point) => point.Z;
+
+    /// <summary>The height that orders a line's ends in a border's frame (Z is the distance from its plane).</summary>
+    public static double GetLengthByZAxisInsideTriangles(EnvPoint point) => point.Z;
+
+    /// <summary>Above the plane of the frame.</summary>
+    public static bool IsPointUpside(EnvPoint point) => point.Z > 0;
+
+    /// <summary>Below the plane of the frame.</summary>
+    public static bool IsPointUnderGround(EnvPoint point) => point.Z < 0;
+
     public bool AreAdjacent(ITriangle x, ITriangle y)
     {
         // Two bottoms of the same excavation surface are never treated as adjacent.

@@ -36,4 +36,6 @@ internal interface TriangleFilter2 : IDisposable
     void ClassifyTriangles(Document doc, IList<ITriangle> triangles, IList<ITriangle> T);
 
     bool ShouldKeepTriangle(ITriangle t);
+
+    IList<ITriangle> Filter(IList<ITriangle> triangles);
 }

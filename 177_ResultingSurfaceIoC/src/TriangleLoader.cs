@@ -94,6 +94,22 @@ internal sealed partial class TriangleLoader : TriangleReaderBase
             .ToList();
     }
 
+    /// <summary>A curve that stands in a group.</summary>
+    private bool IsInGroup(CurveElement curve, int groupId) => curve.GroupId != ElementId.InvalidElementId;
+
+    /// <summary>
+    /// The curve's group is the group of the id or stands, through its own groups, inside it (the inner triangles'
+    /// groups are nested in the triangle's).
+    /// </summary>
+    private bool IsOwnedByGroup(CurveElement curve, int groupId)
+    {
+        for (ElementId id = curve.GroupId; id != null && id != ElementId.InvalidElementId; id = document.GetElement(id)?.GroupId)
+        {
+            if (id.IntegerValue == groupId) return true;
+        }
+        return false;
+    }
+
     private IList<EnvPoint> GetOrigins(IList<CurveElement> curves)
     {
         return curves.Select(curve => GetCurveOrigin(curve)).Select(point => point.ToEnvPoint()).ToList();

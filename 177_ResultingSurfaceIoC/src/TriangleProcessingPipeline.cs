@@ -109,6 +109,6 @@ internal sealed class TriangleProcessingPipeline : ITriangleFilter
 
     private IList<ITriangle> ApplyFilter(IList<ITriangle> triangles)
     {
-        return _filter.Apply(triangles);
+        return _filter.Filter(triangles);
     }
 }

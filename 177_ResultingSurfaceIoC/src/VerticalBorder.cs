@@ -58,6 +58,29 @@ internal sealed partial class VerticalBorder : IVerticalBorder
         HostElementId = triangleLeft.HostElementId;
     }
 
+    /// <summary>
+    /// The border's frame (in its plane, X along the first edge), its extent in that frame, outline, lines
+    /// (the top one running as the bottom one), box and id; no intersections yet.
+    /// </summary>
+    private void FillParameters()
+    {
+        _intersections = new List<EnvPoint>();
+        Transform = GetTransform();
+        TransformInversed = Transform?.Inverse;
+        Borders = GetBorders();
+        TopLine = GetTopLine();
+        BottomLine = TopLine;
+        BottomLine = GetBottomLine();
+        List<EnvPoint> local = Points.Select(x => TransformInversed.OfPoint(x)).ToList();
+        Left = local.Min(x => x.X);
+        Right = local.Max(x => x.X);
+        Bottom = local.Min(x => x.Y);
+        Top = local.Max(x => x.Y);
+        Center = GetCenter();
+        Rectangle = GetRectangle();
+        Id = DependencyContainer.GetCounter().GetCounter(CounterType.Face);
+    }
+
     public VerticalBorder(IList<EnvPoint> points)
     {
         Points = points;
@@ -285,9 +308,9 @@ internal sealed partial class VerticalBorder : IVerticalBorder
     private IRevitLine GetBottomLine()
     {
         var maxZ = Points.Max(TriangleComparer.GetZAxis);
-        // Picks the two points at the highest Z; at least two must match within Consts.Epsilon or
+        // Picks the two points at the highest Z; at least two must match within Constants.Epsilon or
         // indexing fails.
-        List<EnvPoint> highPnts = Points.Where(x => x.Z.IsEqualTo(maxZ, Consts.Epsilon)).ToList();
+        List<EnvPoint> highPnts = Points.Where(x => x.Z.IsEqualTo(maxZ, Constants.Epsilon)).ToList();
 
         IRevitLine line = DependencyContainer.RevitLineCreator.CreateLine(highPnts[0], highPnts[1]);
 
@@ -300,7 +323,7 @@ internal sealed partial class VerticalBorder : IVerticalBorder
     private IRevitLine GetTopLine()
     {
         var minZ = Points.Min(TriangleComparer.GetZAxis);
-        List<EnvPoint> lowestPnts = Points.Where(x => x.Z.IsEqualTo(minZ, Consts.Epsilon)).ToList();
+        List<EnvPoint> lowestPnts = Points.Where(x => x.Z.IsEqualTo(minZ, Constants.Epsilon)).ToList();
 
         return DependencyContainer.RevitLineCreator.CreateLine(lowestPnts[0], lowestPnts[1]);
     }
@@ -316,17 +339,17 @@ internal sealed partial class VerticalBorder : IVerticalBorder
     {
         List<EnvPoint> lowPntsLeftWall = triangleLeft.Points
             .Where(x =>
-                x.Z.IsEqualTo(triangleLeft.BottomLine.GetEndPoint(0).Z, Consts.Epsilon))
+                x.Z.IsEqualTo(triangleLeft.BottomLine.GetEndPoint(0).Z, Constants.Epsilon))
             .ToList();
 
         List<EnvPoint> highPntsLeftWall = triangleLeft.Points
             .Where(x =>
-                x.Z.IsEqualTo(triangleLeft.BottomLine.GetEndPoint(1).Z, Consts.Epsilon))
+                x.Z.IsEqualTo(triangleLeft.BottomLine.GetEndPoint(1).Z, Constants.Epsilon))
             .ToList();
 
         List<EnvPoint> highPntsRightWall = triangleRight.Points
             .Where(x =>
-                x.Z.IsEqualTo(triangleRight.BottomLine.GetEndPoint(1).Z, Consts.Epsilon))
+                x.Z.IsEqualTo(triangleRight.BottomLine.GetEndPoint(1).Z, Constants.Epsilon))
             .ToList();
 
         List<EnvPoint> allPnts = highPntsLeftWall.Concat(highPntsRightWall).ToList();

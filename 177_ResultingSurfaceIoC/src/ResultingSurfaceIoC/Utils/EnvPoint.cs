@@ -91,6 +91,8 @@ namespace ResultingSurfaceIoC.Utils
                 return first.Negate();
             }
 
+            public EnvPoint Copy() => new EnvPoint(X, Y, Z);
+
             public EnvPoint Normalize()
             {
                 // Returns a zero vector (length < 1e-9) unchanged, which avoids a division by
