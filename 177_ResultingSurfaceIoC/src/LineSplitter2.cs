@@ -79,6 +79,13 @@ internal sealed partial class LineSplitter2 : ILineSimplifier {
         return linesOrigen.SelectMany(state.SplitLine).ToList();
     }
 
+    /// <summary>
+    /// The pieces of the crossing pass, each kept once (a piece made from both crossing lines is one).
+    /// </summary>
+    private IList<IRevitLine> ReduceLines(IList<IRevitLine> lines) {
+        return RemoveDuplicates(lines, new Dictionary<EnvPoint, HashSet<EnvPoint>>());
+    }
+
     private IList<IRevitLine> SplitLineAtIntersections(IRevitLine line, RTree.RTree<IRevitLine> y) {
         var context = new LineSplitContext();
         context.Owner = this;
@@ -237,10 +244,21 @@ internal sealed partial class LineSplitter2 : ILineSimplifier {
     private sealed partial class LineSplitState {
         public IRevitLine Line;
         public double Tolerance;
+
+        /// <summary>The point with its projection on the line (the point there and its parameter).</summary>
+        internal (EnvPoint c, (EnvPoint, double d) e) ToCandidate(EnvPoint point) => (point, Line.Project(point));
+
+        /// <summary>A point within the tolerance of the line, between its ends.</summary>
+        internal bool IsCandidate((EnvPoint c, (EnvPoint, double d) e) candidate) =>
+            candidate.c.DistanceTo(candidate.e.Item1) <= Tolerance
+            && candidate.e.d >= Line.GetEndParameter(0) - Tolerance
+            && candidate.e.d <= Line.GetEndParameter(1) + Tolerance;
     }
     private sealed partial class MergeState {
         public LineSplitter2 Owner;
         public RTree.RTree<IRevitLine> Index;
+
+        internal IEnumerable<IRevitLine> SplitLine(IRevitLine line) => Owner.SplitLineAtIntersections(line, Index);
     }
 
     [Serializable]
@@ -256,6 +274,15 @@ internal sealed partial class LineSplitter2 : ILineSimplifier {
         public static Func<(EnvPoint c, (EnvPoint, double d) e), double> GetTupleDistance;
 
         public static Func<(EnvPoint c, (EnvPoint, double d) e), EnvPoint> GetTuplePoint;
+
+        /// <summary>An intersection that was found.</summary>
+        internal bool IsValid(EnvPoint point) => point is not null;
+
+        /// <summary>Where the candidate lies along the line (its parameter).</summary>
+        internal double TupleDistance((EnvPoint c, (EnvPoint, double d) e) candidate) => candidate.e.d;
+
+        /// <summary>The candidate point itself, so that lines meeting there share it.</summary>
+        internal EnvPoint TuplePoint((EnvPoint c, (EnvPoint, double d) e) candidate) => candidate.c;
     }
 
     private sealed class IntersectionContext {
@@ -276,11 +303,18 @@ internal sealed partial class LineSplitter2 : ILineSimplifier {
         public double Tolerance;
         public RTree.RTree<EnvPoint> Index;
         public Dictionary<EnvPoint, HashSet<EnvPoint>> Adjacency;
+
+        internal IEnumerable<IRevitLine> SplitLine(IRevitLine line) => Owner.SplitLineAtPoints(line, Tolerance, Index, Adjacency);
     }
 
     private sealed partial class LineSplitContext {
         public LineSplitter2 Owner;
         public IRevitLine Line;
+
+        /// <summary>Where the other line crosses this one (null when they only share an end or do not cross).</summary>
+        internal EnvPoint IntersectWith(IRevitLine other) => Owner.GetIntersection(Line, other);
+
+        internal double GetParameter(EnvPoint point) => Line.Project(point).Param;
     }
 
     private sealed partial class EndpointContext {
@@ -289,6 +323,15 @@ internal sealed partial class LineSplitter2 : ILineSimplifier {
         public EnvPoint StartPoint;
         public double EndParameter;
         public EnvPoint EndPoint;
+
+        /// <summary>A point at the line's start (its parameter there, within the tool's tolerance).</summary>
+        internal bool MatchesStart(EnvPoint point) => Math.Abs(Line.Project(point).Param - StartParameter) <= ResultingSurfaceIoC.Utils.Constants.Epsilon;
+
+        internal bool MatchesEnd(EnvPoint point) => Math.Abs(Line.Project(point).Param - EndParameter) <= ResultingSurfaceIoC.Utils.Constants.Epsilon;
+
+        internal double StartKey(EnvPoint point) => point.DistanceTo(StartPoint);
+
+        internal double EndKey(EnvPoint point) => point.DistanceTo(EndPoint);
     }
 
     private sealed class PointMapContext {

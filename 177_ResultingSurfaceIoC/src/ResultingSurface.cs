@@ -63,4 +63,33 @@ internal sealed partial class ResultingSurface
         var tree = GetTree();
         return new GeometryHelpers().IsPointInsideLines(point, tree, 10);
     }
+
+    /// <summary>The lines, copied, so that the surface keeps its own list.</summary>
+    private static IList<IRevitLine> PrepareLines(IList<IRevitLine> lines)
+    {
+        return lines.ToList();
+    }
+
+    /// <summary>The box of the lines' ends.</summary>
+    private RTree.Rectangle ComputeBoundingBox()
+    {
+        return GetRectangle(_lines.SelectMany(l => new[] { l.GetEndPoint(0), l.GetEndPoint(1) }).ToList());
+    }
+
+    /// <summary>The R-tree of the lines, built on first use.</summary>
+    private RTree.RTree<IRevitLine> GetTree()
+    {
+        if (_tree != null)
+            return _tree;
+        var tree = new RTree.RTree<IRevitLine>();
+        foreach (var line in _lines)
+            tree.Add(GetRectangle(new[] { line.GetEndPoint(0), line.GetEndPoint(1) }), line);
+        return _tree = tree;
+    }
+
+    private static RTree.Rectangle GetRectangle(IList<EnvPoint> points)
+    {
+        return new RTree.Rectangle((float)points.Min(p => p.X), (float)points.Min(p => p.Y), (float)points.Max(p => p.X),
+            (float)points.Max(p => p.Y), (float)points.Min(p => p.Z), (float)points.Max(p => p.Z));
+    }
 }

@@ -344,6 +344,50 @@ internal sealed partial class TriangleIntersector2 : ITriangleRefiner2
         }
     }
 
+    /// <summary>The triangles in groups for the parallel tasks (the partitioner's groups).</summary>
+    private IList<IList<ITriangle>> GroupByI(IList<ITriangle> triangles)
+    {
+        return _partitioner.Partition(triangles);
+    }
+
+    /// <summary>
+    /// Each triangle triangulated again along its intersection lines (one without lines stays as it is); a null step
+    /// reports no progress.
+    /// </summary>
+    private IList<ITriangle> GetNewTriangles(IList<ITriangle> triangles, EnvStep step)
+    {
+        return Triangulate(triangles, step, TriangulationMode.Accurate);
+    }
+
+    /// <summary>
+    /// The connect pass: the group's triangles triangulated along their lines, the final pass merging.
+    /// </summary>
+    private IList<ITriangle> ConnectTriangles(IList<ITriangle> triangles, IList<ITriangle> allTriangles, EnvStep step, bool final)
+    {
+        return Triangulate(triangles, step, final ? TriangulationMode.Merging : TriangulationMode.Accurate);
+    }
+
+    private IList<ITriangle> Triangulate(IList<ITriangle> triangles, EnvStep step, TriangulationMode mode)
+    {
+        var result = new List<ITriangle>();
+        foreach (var triangle in triangles)
+        {
+            var tempStep = step != null ? this._newLogger.StartNewStep(1, step) : null;
+            result.AddRange(triangle.RunConstrainedTriangulation(mode));
+            if (step != null)
+                this._newLogger.FinishStep(tempStep);
+            if (IsCanceledTask())
+                break;
+        }
+        return result;
+    }
+
+    /// <summary>The triangle is of one of the excavation types.</summary>
+    private bool CondA(ITriangle triangle, IList<ExcavationType> excavationTypes)
+    {
+        return excavationTypes.Contains(triangle.ExcavationType);
+    }
+
     private bool IsCanceledTask()
     {
         return this._releasable.IsReleased();

@@ -269,6 +269,55 @@ internal sealed partial class TriangleSurfaceCalculator : ITriangleMerger
         return result;
     }
 
+    private IList<IList<ITriangle>> GetSplitListsOfTriangle(IList<ITriangle> triangles)
+    {
+        return partitioner.Partition(triangles);
+    }
+
+    /// <summary>
+    /// The triangles that another triangle of the tree covers from above (along the frame's Z): one of their check
+    /// points has another triangle crossing the vertical above it.
+    /// </summary>
+    private IList<ITriangle> FindInvalidTriangles(IList<ITriangle> triangles, RTree.RTree<ITriangle> tree)
+    {
+        return triangles.Where(t => t.GetCheckPoints().Any(q => IsCoveredFromAbove(t, q, tree))).ToList();
+    }
+
+    private bool IsCoveredFromAbove(ITriangle triangle, EnvPoint point, RTree.RTree<ITriangle> tree)
+    {
+        const double top = 1e9;
+        var rectangle = new RTree.Rectangle((float)(point.X - 1e-5), (float)(point.Y - 1e-5), (float)(point.X + 1e-5),
+            (float)(point.Y + 1e-5), (float)point.Z, (float)top);
+        var upLine = new EnvLine(point, new EnvPoint(point.X, point.Y, top));
+        return tree.Intersects(rectangle).Where(other => other != triangle)
+            .Select(other => other.Intersect(upLine))
+            .Any(hit => hit is not null && hit.Z - point.Z > 1e-5);
+    }
+
+    /// <summary>Some triangle of the first set lies under one of the second.</summary>
+    private bool Update(IList<ITriangle> triangles, IList<ITriangle> others)
+    {
+        return FindInvalidTriangles(triangles, GetCheckTree(others)).Any();
+    }
+
+    /// <summary>The loops that face up (counter-clockwise seen from above: positive signed area in XY).</summary>
+    private IList<SurfaceLoop> GetUpwardSurface(IList<SurfaceLoop> surfaces)
+    {
+        return surfaces.Where(loop => GetSignedArea(loop.GetLoopPoints()) > 0).ToList();
+    }
+
+    private static double GetSignedArea(IList<EnvPoint> points)
+    {
+        double sum = 0;
+        for (int i = 0; i < points.Count; i++)
+        {
+            EnvPoint a = points[i];
+            EnvPoint b = points[(i + 1) % points.Count];
+            sum += a.X * b.Y - b.X * a.Y;
+        }
+        return sum / 2;
+    }
+
     private void SetDocument(Document x)
     {
         document = x;
