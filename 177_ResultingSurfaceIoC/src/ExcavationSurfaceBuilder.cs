@@ -112,6 +112,25 @@ internal sealed partial class ExcavationSurfaceBuilder : ISurfaceBuilderBatch
         return MergeResults(trianglesRecFromLines, creationInformation, triangleLists);
     }
 
+    /// <summary>
+    /// The layers' triangles, merged, triangulated again along the lines that the resolver finds around them (with the
+    /// slope connection, the environment is expanded).
+    /// </summary>
+    private IList<IList<ITriangle>> MergeResults(IList<IList<ITriangle>> trianglesRecFromLines,
+        SurfaceSelection creationInformation, IList<IList<ITriangle>> triangleLists)
+    {
+        var triangles = MergeTriangles(trianglesRecFromLines);
+        var envLines = GetEnvLinesFromTriangles(creationInformation, trianglesRecFromLines, triangleLists);
+        return CreateTrianglesByLines(triangles, triangleLists, envLines,
+            creationInformation.GetSettings().EnableSlopeConnection);
+    }
+
+    /// <summary>The log's name of the layer steps.</summary>
+    private string GetStepName()
+    {
+        return translator.Translate(ResultingSurfaceIoC.Entities.MultilangManagerNS.MultiLangKey.TxtCreatingExcavationProfiles);
+    }
+
     private IList<IList<ITriangle>> GetTrianglesFromLines(SurfaceSelection creationInformation,
         IList<HostedTriangleSet> elements)
     {

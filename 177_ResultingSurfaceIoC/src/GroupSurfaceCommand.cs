@@ -84,4 +84,16 @@ internal sealed partial class GroupSurfaceCommand : INamed
     {
         return application.ActiveUIDocument?.Document;
     }
+
+    /// <summary>The lines, each kept once (the same line in either direction, within 1e-5).</summary>
+    private static IList<IRevitLine> GetNotDuplicatedLines(IList<IRevitLine> lines)
+    {
+        var result = new List<IRevitLine>();
+        foreach (var line in lines)
+        {
+            if (!result.Any(kept => kept.AreSame(line, 1e-05)))
+                result.Add(line);
+        }
+        return result;
+    }
 }

@@ -104,6 +104,16 @@ internal sealed partial class HostedTriangleSet
         }
     }
 
+    /// <summary>
+    /// The outline of the triangles (the edges that only one triangle has), chained into groups that have area.
+    /// </summary>
+    private IList<IList<IRevitLine>> BuildLineGroups()
+    {
+        List<IRevitLine> edges = GetTriangles().SelectMany(triangle => triangle.Borders).ToList();
+        List<IRevitLine> outline = edges.Where(edge => edges.Count(other => other.AreSame(edge, 1e-05)) == 1).ToList();
+        return FilterLineGroups(new GeometryHelpers().ChainLines(outline));
+    }
+
     private IList<IList<IRevitLine>> FilterLineGroups(IList<IList<IRevitLine>> lineGroups)
     {
         return lineGroups.Where(IsValidGroup).ToList();
@@ -143,6 +153,15 @@ internal sealed partial class HostedTriangleSet
             return groups.Any();
         }
         return false;
+    }
+
+    /// <summary>The line groups moved out by the offset (the container's line offsetter); unchanged for none.</summary>
+    public IList<IList<IRevitLine>> GetOffsetLines(double offset)
+    {
+        if (IsZero(offset))
+            return GetLineGroups();
+        ILineOffsetter offsetter = DependencyContainer.GetLineOffsetter();
+        return GetLineGroups().Select(group => offsetter.OffsetLines(group, offset)).ToList();
     }
 
     public static HostedTriangleSet CreateEmpty(ElementId hostElementId)

@@ -53,5 +53,23 @@ internal sealed partial class LineTriangleGrouper : ITriangleRelation
             .ToList();
     }
 
+    /// <summary>The triangle's edges, each with the triangle.</summary>
+    private static IEnumerable<(IRevitLine line, ITriangle tri)> GetLines(ITriangle triangle)
+    {
+        return triangle.Borders.Select(line => (line, triangle));
+    }
+
+    /// <summary>An edge that more than one triangle has.</summary>
+    private static bool GetTrueCondition(IGrouping<IRevitLine, (IRevitLine line, ITriangle tri)> group)
+    {
+        return group.Count() > 1;
+    }
+
+    /// <summary>A shared edge joins two triangles, no more.</summary>
+    private static bool GetConditionWtihTriangleBoolean(IGrouping<IRevitLine, (IRevitLine line, ITriangle tri)> group)
+    {
+        return group.Select(x => x.tri).Distinct().Count() == 2;
+    }
+
     #endregion
 }

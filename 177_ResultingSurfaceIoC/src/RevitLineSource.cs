@@ -44,4 +44,10 @@ internal sealed partial class RevitLineSource : ILineResolver
             : selection.GetSettings().HorizontalOffset - 0.006561679790026247;
         return triangleSet.GetOffsetLines(offset).Select(lines => ToEnvLines(lines)).ToList();
     }
+
+    /// <summary>The lines as the tool's own lines (others are drawn again between their ends).</summary>
+    private static IList<EnvLine> ToEnvLines(IList<IRevitLine> lines)
+    {
+        return lines.Select(line => line as EnvLine ?? new EnvLine(line.GetEndPoint(0), line.GetEndPoint(1))).ToList();
+    }
 }

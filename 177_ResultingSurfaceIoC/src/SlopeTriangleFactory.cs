@@ -33,6 +33,9 @@ internal sealed partial class SlopeTriangleFactory : ITriangleCreator
         return triangles;
     }
 
+    /// <summary>A slope triangle that is a triangle (not degenerate).</summary>
+    private static bool IsSlopeTriangleKept(ITriangle triangle) => triangle.IsValid();
+
     private IList<ITriangle> CreateSideTriangles(EnvPoint vertex, EnvPoint direction, SurfaceSelection selection, bool flipSide)
     {
         // Step of 1/6 along the edge, e.g. a unit direction (1,0,0) from vertex (0,0,z) gives the

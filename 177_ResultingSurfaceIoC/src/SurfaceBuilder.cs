@@ -251,7 +251,7 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
     }
     private ElementId CreateTessellatedElement(IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> x)
     {
-        ElementId elementId = new GeometryHelpers().chm(document, x);
+        ElementId elementId = new GeometryHelpers().CreateMeshShape(document, x);
         // Regenerate makes the new element's geometry available before ExportIds reads it inside
         // the same sub-transaction.
         document.Regenerate();

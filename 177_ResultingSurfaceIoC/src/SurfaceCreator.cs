@@ -215,6 +215,12 @@ internal sealed partial class SurfaceCreator : SurfaceCreatorBase, ISurfaceBuild
         }
     }
 
+    /// <summary>One element per triangle group, in the groups' order.</summary>
+    private IList<Element> CreateSurfaceElements(SelectionResult selectionResult, IList<IList<ITriangle>> triangleGroups)
+    {
+        return triangleGroups.Select(triangles => CreateElement(triangles, selectionResult)).ToList();
+    }
+
     private bool TryRelease()
     {
         return releasable.Release();

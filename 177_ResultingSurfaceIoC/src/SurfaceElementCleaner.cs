@@ -256,7 +256,7 @@ internal sealed class SurfaceElementCleaner : ITopElementCleaner
             return id;
         }
         IList<ITriangle> triangles = _topographyConverter.ConvertTopography(topography);
-        return new GeometryHelpers().CreateTriangleShapes(_document, triangles);
+        return new GeometryHelpers().CreateMeshShape(_document, triangles);
     }
 
     private void SetDocument(Document doc)
