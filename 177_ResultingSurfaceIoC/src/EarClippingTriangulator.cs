@@ -259,7 +259,7 @@ internal sealed class EarClippingTriangulator
         // corner are excluded through Contains.
         return points
             .Where(r => !trigP.Contains(r))
-            .All(r => validator.IsPointOutside(r, trigP));
+            .All(r => !validator.IsPointInEnvPolygon(trigP, r));
     }
     private IList<double> ComputeAngles(IList<EnvPoint> points)
     {

@@ -41,6 +41,20 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
         return GetMeshInsideBorders(doc, mesh, revitBorders.Select(l => (IList<Curve>)l.Cast<Curve>().ToList()).ToList(), closeDuctSpace);
     }
 
+    /// <summary>
+    /// The mesh's triangles cut by walls raised on the borders (over the mesh's whole height), those inside the
+    /// borders (seen in plan) made into a mesh again.
+    /// </summary>
+    public Mesh GetMeshInsideBorders(Document doc, Mesh mesh, IList<IList<Curve>> revitBorders, int closeDuctSpace)
+    {
+        SetDocument(doc);
+        IList<ITriangle> triangles = GetTrianglesFromFaces(mesh);
+        IList<IVerticalBorder> walls = GetSolidBuildVerticalBorders(revitBorders.SelectMany(l => l).ToList(), mesh);
+        IList<ITriangle> cut = GetCutMeshTruncatedByClosedDuctsSpaceOnRoad(triangles, walls);
+        IList<ITriangle> inside = ClipMeshTo(cut, revitBorders);
+        return _meshConverter.Convert(_document, inside, closeDuctSpace);
+    }
+
     private IList<IList<XYZ>> GetTrianglesXyz(IList<ITriangle> triangles)
     {
         return triangles.Select(t => (IList<XYZ>)t.Points.Select(p => p.ToXYZ()).ToList()).ToList();

@@ -134,7 +134,7 @@ internal sealed class TriangleProcessor : ITriangleFilter
 
     private ElementId CreateElement(IList<ITriangle> triangles)
     {
-        ElementId createdId = new GeometryHelpers().CreateVerticalBorders(document, triangles);
+        ElementId createdId = new GeometryHelpers().CreateMeshShape(document, triangles);
         document.Regenerate();
         return createdId;
     }

@@ -214,7 +214,7 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
     private void SetFields(Autodesk.Revit.DB.Document document)
     {
         _document = document;
-        _triangulatorFactory = new TriangulatorFactory();
+        _triangulatorFactory = new TriangulatorFactory(_triangulationService, DependencyContainer.GetGeometryHelper());
         _contourTool = ContourTool.EnvContour;
     }
 

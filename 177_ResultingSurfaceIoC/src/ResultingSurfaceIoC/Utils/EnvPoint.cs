@@ -93,6 +93,14 @@ namespace ResultingSurfaceIoC.Utils
 
             public EnvPoint Copy() => new EnvPoint(X, Y, Z);
 
+            /// <summary>The point raised by the distance (the second edge of a thin strip along a line).</summary>
+            public EnvPoint GetSecondaryOffset(double distance) => new EnvPoint(X, Y, Z + distance);
+
+            /// <summary>The point with its coordinates rounded to the precision (its height too, when asked).</summary>
+            public EnvPoint OfPointWithRoundedCoordinates(double precision, bool roundZ) =>
+                new EnvPoint(Math.Round(X / precision) * precision, Math.Round(Y / precision) * precision,
+                    roundZ ? Math.Round(Z / precision) * precision : Z);
+
             public EnvPoint Normalize()
             {
                 // Returns a zero vector (length < 1e-9) unchanged, which avoids a division by
