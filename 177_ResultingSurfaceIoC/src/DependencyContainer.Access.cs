@@ -18,6 +18,8 @@ internal sealed partial class DependencyContainer
 
     public static ILineFactory GetLineFactory() => lazy.Value.Resolve<ILineFactory>();
 
+    public static ILineLoopGrouper GetLineLoopGrouper() => lazy.Value.Resolve<ILineLoopGrouper>();
+
     public static GeometryHelper GetGeometryHelper() => lazy.Value.Resolve<GeometryHelper>();
 
     public static ILineOffsetter GetLineOffsetter() => lazy.Value.Resolve<ILineOffsetter>();

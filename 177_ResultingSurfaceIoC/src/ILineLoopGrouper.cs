@@ -12,4 +12,10 @@ internal interface ILineLoopGrouper
     /// Groups connected lines into loops. Each inner list of the result is one loop.
     /// </summary>
     IList<IList<IRevitLine>> GroupLoops(Document document, IList<VertexNode> vertices, IList<ConnectedLine> lines);
+
+    /// <summary>The loops of the vertices' lines, as surface loops.</summary>
+    IList<SurfaceLoop> getEfDM(Document document, IList<VertexNode> vertices);
+
+    /// <summary>The loops of the vertices' lines.</summary>
+    IList<IList<IRevitLine>> getEiDMFR(Document document, IList<VertexNode> vertices);
 }

@@ -26,6 +26,17 @@ internal sealed partial class PathWalker
         return loops;
     }
 
+    public IList<SurfaceLoop> getEfDM(Document document, IList<VertexNode> vertices)
+    {
+        return getEiDMFR(document, vertices).Select(loop => new SurfaceLoop(document, loop)).ToList();
+    }
+
+    /// <summary>The walk over the lines that meet at the vertices (each line once).</summary>
+    public IList<IList<IRevitLine>> getEiDMFR(Document document, IList<VertexNode> vertices)
+    {
+        return GroupLoops(document, vertices, vertices.SelectMany(v => v.GetEdges()).Distinct().ToList());
+    }
+
     private IList<IRevitLine> Walk(ConnectedLine first, IList<ConnectedLine> lines)
     {
         var chain = new List<IRevitLine>();

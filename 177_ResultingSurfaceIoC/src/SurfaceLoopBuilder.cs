@@ -15,6 +15,21 @@ class SurfaceLoopBuilder
     private readonly Dictionary<IRevitLine, ConnectedLine> dictLinesAndEnvLines;
 
     /// <summary>
+    /// The lines' vertex graph: dangling chains peeled off, with simplify the straight pairs merged, the rest split
+    /// into connected groups that the container's loop grouper walks.
+    /// </summary>
+    public SurfaceLoopBuilder(Document doc, IList<IRevitLine> lines, bool simplify)
+    {
+        this.doc = doc;
+        getEntities = DependencyContainer.GetLineLoopGrouper();
+        dictLinesAndEnvLines = new Dictionary<IRevitLine, ConnectedLine>();
+        IList<VertexNode> vertices = function(getFreeFerroVertices(getEndPoints(lines), lines));
+        if (simplify)
+            vertices = selecionaVerticesOutrasLinhasCurvas(vertices);
+        lainesDireitasAgrupadas = separaLinhasCurvasPorGrupos(vertices);
+    }
+
+    /// <summary>
     /// Keeps only vertices that are not a straight pair; straight pairs get their collinear edges
     /// merged instead and are left out of the result.
     /// </summary>

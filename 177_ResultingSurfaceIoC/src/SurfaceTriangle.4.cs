@@ -129,7 +129,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         var splittedLines = SplitLines(lines);
         splittedLines = splittedLines.Where(line => line.StartPoint.DistanceTo(line.EndPoint) > tolerance).ToList();
         var longLines = SplitLinesAtAllPoints(splittedLines).Where(line => line.StartPoint.DistanceTo(line.EndPoint) > tolerance).ToList();
-        return NormalizeLines(longLines);
+        return Initialize(longLines);
     }
     List<IRevitLine> SplitLines(List<IRevitLine> lines)
     {
@@ -295,7 +295,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         var lineForSplit = GetLineForPointSplit(point, tolerance);
         if (lineForSplit == null)
         {
-            AddPoint(point, tolerance);
+            InsertPoint(point, tolerance);
             return;
         }
         SplitEdge(point, lineForSplit, tolerance);
@@ -330,12 +330,29 @@ internal sealed partial class SurfaceTriangle : ITriangle
             AddTriangleInTree(triangle);
             AddTriangleInTrianglePerLine(triangle);
         }
-        if (IsAccurateMode() || IsPointInExist())
+        if (IsAccurateMode() || IsBuilt())
         {
             ProcessBorderLines(newTriangles, tolerance);
             return;
         }
         AppendNewInnerPoints(newTriangles, tolerance);
+    }
+
+    /// <summary>
+    /// Every triangle with an edge shorter than the tolerance is resolved (split across the short edge), new short
+    /// ones in turn; capped at five steps per starting triangle like the list form.
+    /// </summary>
+    void AppendNewInnerPoints(double tolerance)
+    {
+        var pending = new Stack<SurfaceTriangle2>(triangleIndex2.Contains(triangleIndex2.getBounds())
+            .Where(instance => instance.HasEdgeShorterThan(tolerance)));
+        var iterations = pending.Count * 5;
+        while (pending.Any() && iterations-- > 0)
+        {
+            var triangle = pending.Pop();
+            if (IsInTree(triangle) && triangle.HasEdgeShorterThan(tolerance))
+                ResolveShortEdge(triangle, tolerance, pending);
+        }
     }
 
     void AppendNewInnerPoints(List<SurfaceTriangle2> triangles, double tolerance)
@@ -379,7 +396,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
             return;
         }
         // Only new triangles that still have a short edge are queued for more work.
-        foreach (var newTriangle in FlipSharedEdge(triangle, neighbor, tolerance).Where(instance => instance.HasEdgeShorterThan(tolerance)))
+        foreach (var newTriangle in FlipWithNeighbor(triangle, neighbor, tolerance).Where(instance => instance.HasEdgeShorterThan(tolerance)))
         {
             triangles.Enqueue(newTriangle);
         }

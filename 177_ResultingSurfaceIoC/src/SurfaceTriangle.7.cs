@@ -247,7 +247,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
     {
         this.RemoveBoundaryTriangles();
         this.FloodFillTriangles(lines);
-        return triangleIndex2.Contains(triangleIndex2.getBounds()).Select((Func<SurfaceTriangle2, ITriangle>)(triangle => triangle)).ToList();
+        return CreateTriangles(triangleIndex2.Contains(triangleIndex2.getBounds()).ToList());
     }
 
     public IList<EnvPoint> IntersectWithVerticalBorder(IVerticalBorder border)
@@ -318,13 +318,13 @@ internal sealed partial class SurfaceTriangle : ITriangle
             {
                 continue;
             }
-            this.bsa(currentItem);
+            this.RemoveFromTree(currentItem);
             foreach (var itm in this.GetAdjacentTriangles(currentItem))
             {
                 bfsQueue.Enqueue(itm);
             }
 
-            this.got(currentItem);
+            this.UnregisterEdges(currentItem);
             visited.Add(currentItem);
         }
     }
@@ -366,8 +366,8 @@ internal sealed partial class SurfaceTriangle : ITriangle
             .Contains(triangleIndex2.getBounds()).Where(ContainsTrianglePoint).ToList();
         foreach (var triangle in triangles)
         {
-            this.bsa(triangle);
-            this.got(triangle);
+            this.RemoveFromTree(triangle);
+            this.UnregisterEdges(triangle);
         }
     }
 

@@ -93,6 +93,9 @@ namespace ResultingSurfaceIoC.Utils
 
             public EnvPoint Copy() => new EnvPoint(X, Y, Z);
 
+            /// <summary>The same point seen from above (X and Y within the point tolerance, 1e-9, Z ignored).</summary>
+            public bool IsEqualInProjectionToXOY(EnvPoint other) => Math.Abs(X - other.X) < 1e-9 && Math.Abs(Y - other.Y) < 1e-9;
+
             /// <summary>The point raised by the distance (the second edge of a thin strip along a line).</summary>
             public EnvPoint GetSecondaryOffset(double distance) => new EnvPoint(X, Y, Z + distance);
 
