@@ -373,6 +373,15 @@ internal sealed partial class SurfaceTriangle : ITriangle
         }
     }
 
+    /// <summary>The corner at the previous point is moved to the new point (no corner there: unchanged).</summary>
+    private void SplitByChord(EnvPoint pointPrev, EnvPoint pointNew)
+    {
+        if (!Points.Contains(pointPrev))
+            return;
+
+        Initialize(Points.Select(point => point.Equals(pointPrev) ? pointNew : point).ToList());
+    }
+
     private void ReplaceVerticalPoint(EnvPoint pointPrev, EnvPoint pointNew)
     {
         var pointsToSubstitute = FindPointsAbove(pointPrev);

@@ -471,7 +471,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         {
             new EnvLine(p3, p2), new EnvLine(p2, p1), new EnvLine(p1, p3)
         }, borderChecker);
-        AddTriangle(triangle);
+        RegisterEdges(triangle);
         AddToTree(triangle);
         corners = new List<EnvPoint> { p2, p3, p1 };
     }

@@ -176,7 +176,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         // returned and goes back into the queue.
         if (!keyPairs[0].IsConvexWith(keyPairs[1]))
             return line;
-        var newPoints = GetNewPointsFromKeyPairs(keyPairs[0], keyPairs[1], offset);
+        var newPoints = FlipWithNeighbor(keyPairs[0], keyPairs[1], offset);
         if (newPoints.Count != 2)
             return line;
         removedSegments.AddRange(newPoints);
@@ -263,6 +263,12 @@ internal sealed partial class SurfaceTriangle : ITriangle
         t.Type = Type;
         t.HostElementId=HostElementId;
         return t;
+    }
+
+    /// <summary>The border the point lies on: the nearest of the borders.</summary>
+    private static IRevitLine GetBorders(IList<IRevitLine> borders, EnvPoint point, double offset)
+    {
+        return borders.OrderBy(border => border.Distance(point)).First();
     }
 
     public IList<ITriangle> GetTrianglesAtPoint(EnvPoint listPoints, double offset)

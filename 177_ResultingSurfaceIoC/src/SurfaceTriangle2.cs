@@ -11,7 +11,7 @@ using RTree;
 
 namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts hold global classes of the same names
 
-internal sealed class SurfaceTriangle2
+internal sealed class SurfaceTriangle2 : IEnumerable<EnvPoint>
 {
     private readonly SequenceCounter _sequenceCounter;
     private IList<IRevitLine> _lines;
@@ -56,6 +56,11 @@ internal sealed class SurfaceTriangle2
     public IList<IRevitLine> GetBoundaryLines() { return _inertLines; }
     public Rectangle GetBounds() { return _boundingRectangle; }
     public IList<EnvPoint> GetVertices() { return _points; }
+
+    /// <summary>The corners, as the mesh's point searches walk them.</summary>
+    public IEnumerator<EnvPoint> GetEnumerator() => _points.GetEnumerator();
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     public Circumcircle GetCircumcircle() { return _circumcircle; }
     public ITriangle Transform(EnvTransform transform) { return new SurfaceTriangle(new List<EnvPoint>(GetVertices().Select(p => transform.OfPoint(p))));  }
     public bool HasTinyEdge() { return _hasTinyEdge; }

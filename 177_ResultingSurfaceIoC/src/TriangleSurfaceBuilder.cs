@@ -362,7 +362,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     private IList<ITriangle> IntersectTriangles(IList<ITriangle> triangles, IList<ITriangle> sourceTriangles)
     {
         EnvStep step = _envLogger.StartNewStep(1);
-        IList<ITriangle> result = _triangleIntersector.Intersect(doc, triangles, sourceTriangles);
+        IList<ITriangle> result = _triangleIntersector.GetTriangles(doc, triangles, sourceTriangles);
         _envLogger.FinishStep(step);
         return result;
     }
@@ -378,7 +378,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
         EnvStep step = _envLogger.StartNewStep(1);
         // The hash set drops sides that adjacent triangles share, so a common edge enters loop
         // building only once, provided the line type compares equal by value.
-        List<IRevitLine> triangleLines = triangles.SelectMany(x => x.PolycurveSides)
+        List<IRevitLine> triangleLines = triangles.SelectMany(x => x.Borders)
             .ToHashSet()
             .Select(x => x)
             .Where(IsValidLine)
@@ -536,6 +536,27 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     {
         EnvPoint center = loop.GetCenterPoint(doc);
         return insideLoops.Any(x => x.ContainsPoint(center)) && outsideLoops.All(x => !x.ContainsPoint(center));
+    }
+
+    /// <summary>The loops inside one of the surfaces (the surfaces' boxes searched first).</summary>
+    private IList<SurfaceLoop> FilterBySurfaces(IList<SurfaceLoop> loops, IList<SurfaceLoop> surfaces)
+    {
+        var surfacesTree = new RTree.RTree<SurfaceLoop>();
+        foreach (SurfaceLoop surface in surfaces)
+            surfacesTree.Add(surface.GetBounds(), surface);
+        return loops.Where(x => IsInsideAnySurface(x, surfacesTree)).ToList();
+    }
+
+    /// <summary>The loops in groups for the parallel tasks (the partitioner's groups).</summary>
+    private IList<IList<SurfaceLoop>> SplitIntoChunks(IList<SurfaceLoop> loops)
+    {
+        return _partitioner.Partition(loops);
+    }
+
+    /// <summary>A bounded side longer than the tool's shortest line.</summary>
+    private static bool IsValidLine(IRevitLine line)
+    {
+        return line.IsBound && line.Length > GlobalTolerance.MinLineLength;
     }
 
     private IList<IRevitLine> GetSurfaceLines(IList<SurfaceLoop> surfaces)
