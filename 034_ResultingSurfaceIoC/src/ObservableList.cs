@@ -7,12 +7,12 @@ internal sealed partial class ObservableList : INotifyPropertyChanged
     /// <summary>
     /// Keeps the batch entries shown in the bound view.
     /// </summary>
-    private IList<BatchEntry> _items;
+    private IList<StatusMessage> _items;
 
     /// <summary>
     /// Setting the items through the property also raises PropertyChanged once during construction.
     /// </summary>
-    public ObservableList(IList<BatchEntry> items)
+    public ObservableList(IList<StatusMessage> items)
     {
         Items = items;
     }
@@ -23,7 +23,7 @@ internal sealed partial class ObservableList : INotifyPropertyChanged
     /// The change notice fires only when the list is replaced; adding or removing entries in the
     /// same list raises nothing.
     /// </summary>
-    public IList<BatchEntry> Items
+    public IList<StatusMessage> Items
     {
         get
         {

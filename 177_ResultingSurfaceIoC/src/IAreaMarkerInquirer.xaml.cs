@@ -87,7 +87,12 @@ internal sealed partial class LevelTypeViewModel : INotifyPropertyChanged
         // Falls back to the first item when the stored id is not found, and to null when the list
         // is empty.
         return Types.Cast<NamedElementRef>()
-            .FirstOrDefault(item => item.GetElementId().Equals(selectionResult.TextNoteType)) ?? Types.Cast<NamedElementRef>().FirstOrDefault();
+            .FirstOrDefault(item => item.GetElementId().Equals(selectionResult.TypeId)) ?? Types.Cast<NamedElementRef>().FirstOrDefault();
+    }
+
+    private ListCollectionView GetLevels()
+    {
+        return new ListCollectionView(GetLevelItems().ToList());
     }
 
     private ListCollectionView GetTypes()
@@ -104,7 +109,7 @@ internal sealed partial class LevelTypeViewModel : INotifyPropertyChanged
     private NamedElementRef GetSelectedLevel(SelectionResult selectionResult)
     {
         return Levels.Cast<NamedElementRef>()
-            .FirstOrDefault(item => item.GetElementId().Equals(selectionResult.Level)) ?? Levels.Cast<NamedElementRef>().FirstOrDefault();
+            .FirstOrDefault(item => item.GetElementId().Equals(selectionResult.SelectedLevelId)) ?? Levels.Cast<NamedElementRef>().FirstOrDefault();
     }
 
     private IList<NamedElementRef> GetLevelItems()
