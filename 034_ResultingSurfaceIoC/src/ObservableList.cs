@@ -19,6 +19,11 @@ internal sealed partial class ObservableList : INotifyPropertyChanged
 
     public event PropertyChangedEventHandler PropertyChanged;
 
+    private void OnPropertyChanged(string propertyName)
+    {
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+
     /// <summary>
     /// The change notice fires only when the list is replaced; adding or removing entries in the
     /// same list raises nothing.

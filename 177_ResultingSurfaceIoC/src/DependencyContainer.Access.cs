@@ -18,6 +18,8 @@ internal sealed partial class DependencyContainer
 
     public static ILineFactory GetLineFactory() => lazy.Value.Resolve<ILineFactory>();
 
+    public static ITriangleBuilder GetTriangleBuilder() => lazy.Value.Resolve<ITriangleBuilder>();
+
     public static ILineLoopGrouper GetLineLoopGrouper() => lazy.Value.Resolve<ILineLoopGrouper>();
 
     public static GeometryHelper GetGeometryHelper() => lazy.Value.Resolve<GeometryHelper>();

@@ -60,6 +60,38 @@ internal sealed partial class ParallelTriangleBuilder : TriangleIntersector
 		return outerManyTasksArray.SelectMany(t => t.Result).ToList();
 	}
 
+	/// <summary>The top triangles in groups for the parallel tasks (the partitioner's groups).</summary>
+	private IList<IList<ITriangle>> GetVertexesInverted(IList<ITriangle> top_triangles)
+	{
+		return complex_creator.Partition(top_triangles);
+	}
+
+	/// <summary>
+	/// Each top triangle takes the lines where the bottom triangles near it cross it and is triangulated again
+	/// along them (one crossed by none stays as it is).
+	/// </summary>
+	private IList<ITriangle> GetChunkTriangles(IList<ITriangle> chunk, IList<ITriangle> bottom_triangles, EnvStep step)
+	{
+		var bottomTree = new RTree.RTree<ITriangle>();
+		foreach (var bottom in bottom_triangles)
+			bottomTree.Add(bottom.Rectangle, bottom);
+
+		var result = new List<ITriangle>();
+		foreach (var top in chunk)
+		{
+			var tempStep = logger.StartNewStep(1, step);
+			foreach (var bottom in bottomTree.Intersects(top.Rectangle).Where(b => b != top))
+			{
+				var points = top.GetIntersectionPoints(bottom);
+				if (CollectionChecks.HasItems(points))
+					top.AddIntersectionLines(points);
+			}
+			result.AddRange(top.RunConstrainedTriangulation(TriangulationMode.Accurate));
+			logger.FinishStep(tempStep);
+		}
+		return result;
+	}
+
 	private void set_document_for_export(Document _doc)
 	{
 		document = _doc;

@@ -243,6 +243,9 @@ internal sealed partial class SurfaceTriangle : ITriangle
     }
 
 
+    /// <summary>The lowest of the triangle's sides (the least mean height of its ends).</summary>
+    public IRevitLine BottomLine => Borders.OrderBy(border => border.GetEndPoint(0).Z + border.GetEndPoint(1).Z).First();
+
     public IList<ITriangle> GetTriangles(RTree<IRevitLine> lines)
     {
         this.RemoveBoundaryTriangles();

@@ -47,7 +47,7 @@ internal sealed partial class SurfaceTriangleBuilder : ITriangleOffsetter
 
         var arrowCap = this.GetTrianglesWithBorderLines(triangles, delta);
 
-        var result = this.ConnectLinesToTriangles(arrowCap, triangles);
+        var result = this.ConnectLinesToTriangles(triangles, this.StartConnectTasks(arrowCap));
 
         return result;
     }
@@ -143,6 +143,22 @@ internal sealed partial class SurfaceTriangleBuilder : ITriangleOffsetter
         }
 
         return result;
+    }
+
+    /// <summary>
+    /// The triangles with lines on their borders rebuilt along those lines, one task per partition, each with its
+    /// own triangle builder from the container.
+    /// </summary>
+    private Task<IList<(ITriangle, IList<ITriangle>)>>[] StartConnectTasks(
+        Dictionary<ITriangle, Dictionary<IRevitLine, List<EnvPoint>>> trianglesWithLines)
+    {
+        return this._fieldPartitioner.Partition(trianglesWithLines.ToList())
+            .Select(part => Task.Run<IList<(ITriangle, IList<ITriangle>)>>(() =>
+            {
+                ITriangleBuilder builder = DependencyContainer.GetTriangleBuilder();
+                return part.Select(pair => this.ConnectLinesToTrianglesFunc(pair, builder)).ToList();
+            }))
+            .ToArray();
     }
 
     private IList<ITriangle> ConnectLinesToTriangles(

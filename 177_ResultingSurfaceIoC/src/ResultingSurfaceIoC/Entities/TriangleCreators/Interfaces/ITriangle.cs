@@ -32,6 +32,7 @@ namespace ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces
         double Area { get; }
         Rectangle Rectangle { get; }
         IList<IRevitLine> Borders { get; }
+        IRevitLine BottomLine { get; }
         IList<IRevitLine> PlaneBorders { get; }
         EnvTransform Transform { get; }
         void SetTransform(EnvTransform? x);
