@@ -131,7 +131,7 @@ internal sealed class LineSplitter3 : LineSplitter
         // along the line.
         var ordered = points
             .Where(point => LineHelper.IsPointInTheRectangle(point, line.GetRectangle(tolerance, nearZeroTolerance)))
-            .Select(point => line.Intersect(point))
+            .Select(point => line.Project(point).Point)
             .Where(point => point != null)
             .Where(point => point.DistanceTo(line.StartPoint) >= GlobalTolerance.MinLineLength
                             && point.DistanceTo(line.EndPoint) >= GlobalTolerance.MinLineLength)

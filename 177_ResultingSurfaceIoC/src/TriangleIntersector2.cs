@@ -417,9 +417,8 @@ internal sealed partial class TriangleIntersector2 : ITriangleRefiner2
         // themselves not added to the tree being queried against.
         IntersectWithOverlappingTriangles(oldTriangles, overlappingTriangleRTree);
 
-        // Only the line items of the first tuple element are returned; any triangles in that
-        // collection are dropped by OfType.
-        var newTriangles = oldTriangles.SelectMany(t => t.GetIntersectionNewTrianglesAndLines().Item1).OfType<EnvLine>().ToList();
+        // The crossing lines that the old triangles gained (the tool's own lines only).
+        var newTriangles = oldTriangles.SelectMany(t => t.IntersectionLines).OfType<EnvLine>().ToList();
 
         return newTriangles;
     }
