@@ -1,3 +1,4 @@
+namespace ResultingSurfaceIoC; // 034, the surface tool's other version: its own classes, beside 177's in that namespace (other parts hold global classes of the same names)
 using System.Collections.Generic;
 using System.ComponentModel;
 
@@ -6,23 +7,28 @@ internal sealed partial class ObservableList : INotifyPropertyChanged
     /// <summary>
     /// Keeps the batch entries shown in the bound view.
     /// </summary>
-    private IList<BatchEntry> _items;
+    private IList<StatusMessage> _items;
 
     /// <summary>
     /// Setting the items through the property also raises PropertyChanged once during construction.
     /// </summary>
-    public ObservableList(IList<BatchEntry> items)
+    public ObservableList(IList<StatusMessage> items)
     {
         Items = items;
     }
 
     public event PropertyChangedEventHandler PropertyChanged;
 
+    private void OnPropertyChanged(string propertyName)
+    {
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+
     /// <summary>
     /// The change notice fires only when the list is replaced; adding or removing entries in the
     /// same list raises nothing.
     /// </summary>
-    public IList<BatchEntry> Items
+    public IList<StatusMessage> Items
     {
         get
         {

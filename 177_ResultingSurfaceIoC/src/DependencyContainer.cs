@@ -168,7 +168,7 @@ internal sealed partial class DependencyContainer {
             .RegisterType<IPressKey, KeyPressSender>()
             .RegisterType<ElementFactoryBase, ElementWrapperFactory>()
             .RegisterType<IDocumentHandler, ViewSnapshot>()
-            .RegisterType<IViewStateProvider, ViewStateProvider>()
+            .RegisterType<UltimateTopographyEditTool.Entities.CommonToolsNS.IniViewStateProviderNS.IIniViewStateProvider, UltimateTopographyEditTool.Entities.CommonToolsNS.IniViewStateProviderNS.IniViewStateProvider>()
             .RegisterType<WorkflowBase, HighlightWorkflow>()
             .RegisterType<IElementDisplay, HighlightManager>(new ContainerControlledLifetimeManager())
             .RegisterType<EditCommandBase, ItemListPresenter>(new ContainerControlledLifetimeManager())
@@ -213,7 +213,7 @@ internal sealed partial class DependencyContainer {
             .RegisterType<ElementExclusionChecker, SchemaEntityFilter>()
             .RegisterType<ICommitter, MaterialWhitener>()
             .RegisterType<ITriangleConverter, TriangleBuilder3>()
-            .RegisterType<ITranslator, LocalizedStrings>(new ContainerControlledLifetimeManager())
+            .RegisterType<ITranslator, TranslationProvider>(new ContainerControlledLifetimeManager())
             .RegisterType<IRevitApplicationFacade, ResultingSurfaceFacade>(new ContainerControlledLifetimeManager())
             ;
     }

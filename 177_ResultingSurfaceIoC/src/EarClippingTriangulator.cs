@@ -29,7 +29,7 @@ internal sealed class EarClippingTriangulator
     /// </summary>
     public IList<ITriangle> TriangulateLines(IList<IRevitLine> lines)
     {
-        List<EnvPoint> points = lines.Select(q => q.Item1).ToList();
+        List<EnvPoint> points = lines.Select(q => q.StartPoint).ToList();
         return TriangulateLines(points);
     }
     /// <summary>
@@ -259,7 +259,7 @@ internal sealed class EarClippingTriangulator
         // corner are excluded through Contains.
         return points
             .Where(r => !trigP.Contains(r))
-            .All(r => validator.IsPointOutside(r, trigP));
+            .All(r => !validator.IsPointInEnvPolygon(trigP, r));
     }
     private IList<double> ComputeAngles(IList<EnvPoint> points)
     {
@@ -294,7 +294,7 @@ internal sealed class EarClippingTriangulator
     public EnvPoint GetSplitPoint(IList<IRevitLine> lines)
     {
         List<EnvPoint> points = lines
-            .Select(r => r.Item1)
+            .Select(r => r.StartPoint)
             .ToList();
         if (points.Count < 3)
         {
@@ -328,7 +328,7 @@ internal sealed class EarClippingTriangulator
     public EnvLine GetSplitLine(IList<IRevitLine> lines)
     {
         List<EnvPoint> points = lines
-            .Select(r => r.Item2)
+            .Select(r => r.EndPoint)
             .ToList();
         if (points.Count < 3)
         {

@@ -23,6 +23,14 @@ internal sealed partial class FilterCriteriaViewModel : INotifyPropertyChanged
     private ITranslator _translator;
     private string _WindowTitle;
 
+    /// <summary>The document, the referenced elements and the tool's translator, which every later step reads.</summary>
+    private void _Initialize(Document doc, IList<Element> referencedElements)
+    {
+        _doc = doc;
+        _ReferencedElements = referencedElements;
+        _translator = DependencyContainer.GetTranslator();
+    }
+
     public FilterCriteriaViewModel(Document doc,
         IList<ElementId> levelIds,
         IList<Category> categories,
@@ -141,7 +149,7 @@ internal sealed partial class FilterCriteriaViewModel : INotifyPropertyChanged
     private void _LevelCheckedChanged()
     {
         bool? checkState = _GetCheckState(LevelElements
-            .Select(_ => _.CheckBoxIsChecked)
+            .Select(_ => _.IsChecked)
             .ToList());
         _AreAllLevelsCheck = checkState;
         OnPropertyChanged("AreAllLevelsCheck");
@@ -150,7 +158,7 @@ internal sealed partial class FilterCriteriaViewModel : INotifyPropertyChanged
     private void _CategoryCheckedChanged()
     {
         bool? checkState = _GetCheckState(CategoryElements
-            .Select(_ => _.CheckBoxIsChecked)
+            .Select(_ => _.IsChecked)
             .ToList());
         _AreAllCategoriesCheck = checkState;
         OnPropertyChanged("AreAllCategoriesCheck");
@@ -217,15 +225,15 @@ internal sealed partial class FilterCriteriaViewModel : INotifyPropertyChanged
     {
         // Only explicitly ticked items are returned; a null check state counts as unticked.
         return CategoryElements
-            .Where(_ => _.CheckBoxIsChecked == true)
-            .Select(_ => _.ModelElementId)
+            .Where(_ => _.IsChecked == true)
+            .Select(_ => _.Id)
             .ToList();
     }
     public IList<ElementId> GetLevelElementIds()
     {
         return LevelElements
-            .Where(_ => _.CheckBoxIsChecked == true)
-            .Select(_ => _.ModelElementId)
+            .Where(_ => _.IsChecked == true)
+            .Select(_ => _.Id)
             .ToList();
     }
     public Boolean IsLevelGroupBoxEnabled
@@ -245,12 +253,12 @@ internal sealed partial class FilterCriteriaViewModel : INotifyPropertyChanged
     public IList<Element> _FilteredItems(IList<Element> elements)
     {
         HashSet<ElementId> levelIds = LevelElements
-            .Where(_ => _.CheckBoxIsChecked == true)
-            .Select(_ => _.ModelElementId)
+            .Where(_ => _.IsChecked == true)
+            .Select(_ => _.Id)
             .ToHashSet();
         HashSet<ElementId> categoryIds = CategoryElements
-            .Where(_ => _.CheckBoxIsChecked == true)
-            .Select(_ => _.ModelElementId)
+            .Where(_ => _.IsChecked == true)
+            .Select(_ => _.Id)
             .ToHashSet();
 
         return elements

@@ -17,6 +17,9 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 
 internal sealed partial class GeometryHelpers
 {
+    /// <summary>The point moved to the height z.</summary>
+    public EnvPoint CreateInZ(EnvPoint point, double z) => new EnvPoint(point.X, point.Y, z);
+
     #region Revit utils collection
 
     public IEnumerable<Face> GetElementFaces(Element element)
@@ -552,7 +555,7 @@ internal sealed partial class GeometryHelpers
             bool flag = !doc.IsModifiable;
             // A transaction is opened only when the document is not already in one, so this call
             // can run inside the caller's transaction without nesting.
-            if (flag) tx.Start(81270182.ToLString());
+            if (flag) tx.Start(ResourceStrings.bct(81270182));
             if (!isRebar)
                 ret = AddDirectShapeLine(doc, lines);
             else ret = lines.SelectMany(x => AddDirectShapeLine(doc, new List<IRevitLine> { x })).ToList();
@@ -605,7 +608,7 @@ internal sealed partial class GeometryHelpers
         }
         else
         {
-            return connected.Select(x => x.ReverseLine()).Reverse().Select(x => new EnvLine(x.GetEndPoint(0), x.GetEndPoint(1))).Cast<IRevitLine>().ToList();
+            return connected.Select(x => x.CreateReversed()).Reverse().Select(x => new EnvLine(x.GetEndPoint(0), x.GetEndPoint(1))).Cast<IRevitLine>().ToList();
         }
 
     }
@@ -721,7 +724,7 @@ internal sealed partial class GeometryHelpers
     {
         // Zero-length lines are dropped before the ends are joined, because their direction is
         // undefined.
-        var lns = lines.Where(x => !x.IsZeroLength()).ToList();
+        var lns = lines.Where(x => x.Length >= 1e-9).ToList();
         var connected = ConnectLineEnds(lns);
         var res1 = IsClockwiseLines(connected);
         // Clockwise loops are kept and counter-clockwise loops are reversed, so the result is
@@ -734,7 +737,7 @@ internal sealed partial class GeometryHelpers
         }
         else
         {
-            var env = connected.Select(x => x.ReverseLine()).Select(x => new EnvLine(x.GetEndPoint(0), x.GetEndPoint(1))).Reverse();
+            var env = connected.Select(x => x.CreateReversed()).Select(x => new EnvLine(x.GetEndPoint(0), x.GetEndPoint(1))).Reverse();
 
             return env;
         }
@@ -799,7 +802,7 @@ internal sealed partial class GeometryHelpers
         {
             if (!doc.IsModifiable)
             {
-                tx.Start(81280183.ToLString());
+                tx.Start(ResourceStrings.bct(81280183));
                 flag = true;
             }
             var ret = new List<ElementId>();
@@ -849,7 +852,7 @@ internal sealed partial class GeometryHelpers
             bool flag = false;
             if (!doc.IsModifiable)
             {
-                tx.Start(81280183.ToLString());
+                tx.Start(ResourceStrings.bct(81280183));
                 flag = true;
             }
             vBorders.ToList().ForEach(x =>

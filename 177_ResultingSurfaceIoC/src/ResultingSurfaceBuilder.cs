@@ -85,6 +85,26 @@ internal sealed partial class ResultingSurfaceBuilder : TriangleFilter2, IDispos
         rTree = new RTree<ITriangle>();
     }
 
+    /// <summary>
+    /// Keeps the triangles that no other triangle covers from above, the partitions checked in parallel.
+    /// </summary>
+    public IList<ITriangle> Filter(IList<ITriangle> triangles)
+    {
+        try
+        {
+            BuildTree(triangles);
+            IList<IList<ITriangle>> partitions = partitioner.Partition(triangles);
+            EnvStep step = m_logger.StartNewStep(triangles.Count);
+            IList<ITriangle> result = CheckExteriorPoints(partitions, step);
+            m_logger.FinishStep(step);
+            return result;
+        }
+        finally
+        {
+            Dispose();
+        }
+    }
+
     private IList<ITriangle> CheckExteriorPoints(IList<IList<ITriangle>> partitions, EnvStep parentStep)
     {
         Task<IList<ITriangle>>[] partitionTasks = new Task<IList<ITriangle>>[partitions.Count];
@@ -127,7 +147,7 @@ internal sealed partial class ResultingSurfaceBuilder : TriangleFilter2, IDispos
         return result;
     }
 
-    private bool IsAborted() => abortChecker.IsAbortRequested();
+    private bool IsAborted() => abortChecker.IsReleased();
 
     /// <summary>
     /// A rejected triangle is removed from the tree and disposed, so later checks no longer see it;
@@ -294,6 +314,24 @@ internal sealed partial class ResultingSurfaceBuilder : TriangleFilter2, IDispos
         return PointExaminer(pointsToUpgrade);
     }
 
+
+    /// <summary>
+    /// Each point with the point of the surface (the triangles in the tree) above or below it; null where it finds none.
+    /// </summary>
+    private Dictionary<EnvPoint, EnvPoint> PointExaminer(IList<EnvPoint> points)
+    {
+        return points.ToDictionary(point => point, point => FindNearestSurfacePoint(point));
+    }
+
+    /// <summary>
+    /// The points examined in the partitioner's parts at once, one map per part.
+    /// </summary>
+    private List<Dictionary<EnvPoint, EnvPoint>> GetPatterns(IList<EnvPoint> points)
+    {
+        var tasks = partitioner.Partition(points).Select(part => Task.Run(() => PointExaminer(part))).ToArray();
+        Task.WaitAll(tasks);
+        return tasks.Select(task => task.Result).ToList();
+    }
 
     private bool IsAnyUpgradingNecessary(Dictionary<EnvPoint, EnvPoint> points)
     {

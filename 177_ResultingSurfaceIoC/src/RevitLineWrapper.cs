@@ -13,6 +13,18 @@ internal sealed partial class RevitLineWrapper:IRevitLine
     private readonly int hash;
     private readonly uint id;
 
+    /// <summary>
+    /// Wraps a host line: its ends, direction and length are read at once; the hash is the same as EnvLine's (the
+    /// whole parts of the two ends' X), and the id is the next line id.
+    /// </summary>
+    public RevitLineWrapper(Line line)
+    {
+        _line = line;
+        setHelperProperties();
+        hash = (int)StartPoint.X + (int)EndPoint.X;
+        id = DependencyContainer.GetCounter().GetCounter(CounterType.Line);
+    }
+
     public Line Line => _line;
 
     public EnvPoint EndPoint { get; private set; }
@@ -47,9 +59,23 @@ internal sealed partial class RevitLineWrapper:IRevitLine
     {
         return _line.ComputeNormalizedParameter(parameter);
     }
-    public IRevitLine CreateOffsetFromXyz(double amount, XYZ normal)
+    public IRevitLine CreateOffset(double amount, EnvPoint normal)
     {
-        return new RevitLineWrapper(_line.CreateOffset(amount, normal) as Line);
+        return new RevitLineWrapper(_line.CreateOffset(amount, normal.ToXYZ()) as Line);
+    }
+
+    /// <summary>
+    /// Bound lines are the same when their ends match in either order; unbound ones when they start at the same point
+    /// in the same direction.
+    /// </summary>
+    public bool AreSame(IRevitLine otherLine, double tolerance = 1e-05)
+    {
+        if (otherLine.IsBound != IsBound)
+            return false;
+        if (!IsBound)
+            return StartPoint.DistanceTo(otherLine.StartPoint) < tolerance && Direction.IsAlmostEqualTo(otherLine.Direction);
+        return StartPoint.DistanceTo(otherLine.StartPoint) < tolerance && EndPoint.DistanceTo(otherLine.EndPoint) < tolerance ||
+               StartPoint.DistanceTo(otherLine.EndPoint) < tolerance && EndPoint.DistanceTo(otherLine.StartPoint) < tolerance;
     }
     public int Hash => hash;
 

@@ -247,11 +247,11 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
     {
         ElementId elementId = CreateTessellatedElement(x);
         string exportData = topElementCleaner.ExportIds(document, new List<ElementId> { elementId }, y, string.Empty);
-        return entityFactory.__n2ec5616b7671c83e8dfe192f(document, exportData);
+        return entityFactory.CreateEntities(document, exportData);
     }
     private ElementId CreateTessellatedElement(IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> x)
     {
-        ElementId elementId = new GeometryHelpers().chm(document, x);
+        ElementId elementId = new GeometryHelpers().CreateMeshShape(document, x);
         // Regenerate makes the new element's geometry available before ExportIds reads it inside
         // the same sub-transaction.
         document.Regenerate();
@@ -273,7 +273,7 @@ internal sealed partial class SurfaceBuilder : ISurfaceBuilderBatch
         List<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> z = System.Linq.Enumerable.ToList(
             System.Linq.Enumerable.Where(
                 System.Linq.Enumerable.Select(y, PrepareTriangle), PassesTriangleTest));
-        return triangleFilter.__n6b00a0779bf9d85a3ccdf464(document, x, z);
+        return triangleFilter.BuildValidatedSurface(document, x, z);
     }
     private IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> FilterAgainstSampled(IList<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> value)
     {

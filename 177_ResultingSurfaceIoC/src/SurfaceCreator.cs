@@ -100,7 +100,7 @@ internal sealed partial class SurfaceCreator : SurfaceCreatorBase, ISurfaceBuild
 
     private IList<IList<IRevitLine>> GetTriangleLoops(IList<ITriangle> triangles)
     {
-        List<IRevitLine> lines = lineSource.GetBoundaryLines(triangles).Select(t => t.Item1).ToList();
+        List<IRevitLine> lines = lineSource.GetEdgeTrianglePairs(triangles).Select(t => t.Item1).ToList();
         return new GeometryHelpers().ChainLines(lines).Where(IsClosedLoop).ToList();
     }
 
@@ -213,6 +213,12 @@ internal sealed partial class SurfaceCreator : SurfaceCreatorBase, ISurfaceBuild
             transaction.Commit();
             return elements;
         }
+    }
+
+    /// <summary>One element per triangle group, in the groups' order.</summary>
+    private IList<Element> CreateSurfaceElements(SelectionResult selectionResult, IList<IList<ITriangle>> triangleGroups)
+    {
+        return triangleGroups.Select(triangles => CreateElement(triangles, selectionResult)).ToList();
     }
 
     private bool TryRelease()

@@ -222,7 +222,7 @@ internal sealed class SurfaceElementCleaner : ITopElementCleaner
     private IList<ElementId> CreateEntities(string path)
     {
         EnvStep step = _logger.StartNewStep(1, null);
-        IList<ElementId> ids = _entityFactory.CreateEntity(_document, path);
+        IList<ElementId> ids = _entityFactory.GetElementIds(_document, path);
         _logger.FinishStep(step);
         return ids;
     }
@@ -256,7 +256,7 @@ internal sealed class SurfaceElementCleaner : ITopElementCleaner
             return id;
         }
         IList<ITriangle> triangles = _topographyConverter.ConvertTopography(topography);
-        return new GeometryHelpers().CreateTriangleShapes(_document, triangles);
+        return new GeometryHelpers().CreateMeshShape(_document, triangles);
     }
 
     private void SetDocument(Document doc)

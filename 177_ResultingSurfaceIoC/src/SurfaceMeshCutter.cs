@@ -41,9 +41,23 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
         return GetMeshInsideBorders(doc, mesh, revitBorders.Select(l => (IList<Curve>)l.Cast<Curve>().ToList()).ToList(), closeDuctSpace);
     }
 
+    /// <summary>
+    /// The mesh's triangles cut by walls raised on the borders (over the mesh's whole height), those inside the
+    /// borders (seen in plan) made into a mesh again.
+    /// </summary>
+    public Mesh GetMeshInsideBorders(Document doc, Mesh mesh, IList<IList<Curve>> revitBorders, int closeDuctSpace)
+    {
+        SetDocument(doc);
+        IList<ITriangle> triangles = GetTrianglesFromFaces(mesh);
+        IList<IVerticalBorder> walls = GetSolidBuildVerticalBorders(revitBorders.SelectMany(l => l).ToList(), mesh);
+        IList<ITriangle> cut = GetCutMeshTruncatedByClosedDuctsSpaceOnRoad(triangles, walls);
+        IList<ITriangle> inside = ClipMeshTo(cut, revitBorders);
+        return _meshConverter.Convert(_document, inside, closeDuctSpace);
+    }
+
     private IList<IList<XYZ>> GetTrianglesXyz(IList<ITriangle> triangles)
     {
-        return triangles.Select(t => t.GetTriangleXyzList()).ToList();
+        return triangles.Select(t => (IList<XYZ>)t.Points.Select(p => p.ToXYZ()).ToList()).ToList();
     }
 
     private IList<IVerticalBorder> GetVerticalBorders(List<Curve> armatureChainRevitCurves, IList<IList<XYZ>> trianglesXyz)
@@ -111,7 +125,7 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
     {
         var envLines = new List<EnvLine>();
         var tessellate = c.Tessellate();
-        var vertices = tessellate.Select(p => (EnvPoint)p).ToList();
+        var vertices = tessellate.Select(p => p.ToEnvPoint()).ToList();
            
         for (var i = 0; i < vertices.Count - 1; i++)
         {
@@ -129,8 +143,8 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
     {
         // Same one-unit margin as the other wall builders, here taken from the triangle points. An
         // empty triangle list throws here.
-        var minZ = triangles.SelectMany(t => t.PointForm).Min(p => p.Z) - 1;
-        var maxZ = triangles.SelectMany(t => t.PointForm).Max(p => p.Z) + 1;
+        var minZ = triangles.SelectMany(t => t.Points).Min(p => p.Z) - 1;
+        var maxZ = triangles.SelectMany(t => t.Points).Max(p => p.Z) + 1;
         var env = new GeometryHelpers();
             
         return curves.Select(line => GetVerticalBorders(line, maxZ, minZ, env)).ToList();
@@ -246,6 +260,6 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
 
     private IList<ITriangle> GetTrianglesFromFaces(Mesh mesh)
     {
-        return _meshConverter.GetTriangles(mesh);
+        return _meshConverter.Convert(mesh);
     }
 }

@@ -44,7 +44,7 @@ internal sealed class SurfaceTransformer : IEnvTransformer
     private Dictionary<EnvPoint, EnvPoint> GetEnvTransformDict(IList<EnvPoint> points, double scale)
     {
         
-        return points.ToDictionary(p => p, p => p.Multiply(scale));
+        return points.ToDictionary(p => p, p => p * scale);
     }
 
     public IList<IRevitLine> Transform(IList<IRevitLine> lines, EnvTransform transform)
@@ -86,7 +86,7 @@ internal sealed class SurfaceTransformer : IEnvTransformer
 
     private IList<EnvPoint> GetAllpoints(IList<IRevitLine> lines)
     {
-        return lines.SelectMany(l => l.AllPoints()).ToHashSet().ToList();
+        return lines.SelectMany(l => l.Tessellate()).ToHashSet().ToList();
     }
 
     private IList<EnvPoint> GetAllpoints(IList<ITriangle> triangles)

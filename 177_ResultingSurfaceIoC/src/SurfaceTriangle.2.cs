@@ -221,11 +221,11 @@ internal sealed partial class SurfaceTriangle : ITriangle
         // Both ends of this segment must lie on the other's unbounded line within 1e-5, otherwise
         // the lines are not collinear and nothing is returned.
         var onePrjA = anotherLine.Project(one);
-        if (onePrjA.originalPoint.DistanceTo(one) > 0.00001)
+        if (onePrjA.Point.DistanceTo(one) > 0.00001)
             return new List<EnvPoint>();
 
         var twoPrjA = anotherLine.Project(two);
-        if (twoPrjA.originalPoint.DistanceTo(two) > 0.00001)
+        if (twoPrjA.Point.DistanceTo(two) > 0.00001)
             return new List<EnvPoint>();
 
         var min2 = Math.Min(anotherLine.Project(lineTriangle.GetEndPoint(0)).Param,
@@ -312,7 +312,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         if (Points.Any(x => x.Z > point.Z + GlobalTolerance.Value))
             return new List<IRevitLine>();
 
-        var intersectedBorder = Borders.Select(x => (line: x, distance: x.DistanceTo(point)))
+        var intersectedBorder = Borders.Select(x => (line: x, distance: x.Distance(point)))
             .Where(x => x.distance < GlobalTolerance.MinLineLength)
             .OrderBy(x => x.distance)
             .Select(_ => _.line).FirstOrDefault();
@@ -371,6 +371,15 @@ internal sealed partial class SurfaceTriangle : ITriangle
         {
             SplitByChord(pointPrev, pointNew);
         }
+    }
+
+    /// <summary>The corner at the previous point is moved to the new point (no corner there: unchanged).</summary>
+    private void SplitByChord(EnvPoint pointPrev, EnvPoint pointNew)
+    {
+        if (!Points.Contains(pointPrev))
+            return;
+
+        Initialize(Points.Select(point => point.Equals(pointPrev) ? pointNew : point).ToList());
     }
 
     private void ReplaceVerticalPoint(EnvPoint pointPrev, EnvPoint pointNew)

@@ -22,8 +22,8 @@ internal sealed partial class SurfaceTriangle : ITriangle
     {
         var pointToUnion =
             Points
-                .Where(x => !x.IsCoincide(toDeletePoint))
-                .OrderBy(x => x.Distance(unionPoint))
+                .Where(x => !x.AreCoincident(toDeletePoint, GlobalTolerance.Value))
+                .OrderBy(x => x.DistanceTo(unionPoint))
                 .FirstOrDefault();
 
         if (pointToUnion is null)
@@ -36,7 +36,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         // and the point set is left unchanged.
         if (!ReferenceEquals(
                 Points
-                    .OrderBy(x => x.Distance(unionPoint))
+                    .OrderBy(x => x.DistanceTo(unionPoint))
                     .FirstOrDefault(),
                 pointToUnion))
         {
@@ -116,7 +116,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         // When an edge lies within MinLineLength of the point, the point is snapped onto its
         // nearest edge. That keeps near-edge points from making sliver triangles.
         var toSubtitute = Borders
-            .Select(x => (x, x.Project(point).Item1.Distance(point)))
+            .Select(x => (x, x.Project(point).Item1.DistanceTo(point)))
             .Where(x => x.Item2 < GlobalTolerance.MinLineLength)
             .OrderBy(x => x.Item2)
             .FirstOrDefault()
@@ -182,7 +182,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         // set to zero, so a point on an edge adds a zero sign, and IsOnPlaneBorder covers that
         // case.
         return PlaneBorders
-            .Select(x => EnvPoint.CrossProduct(x.EndPoint - x.StartPoint, transformedPoint - x.StartPoint).Z)
+            .Select(x => (x.EndPoint - x.StartPoint).CrossProduct(transformedPoint - x.StartPoint).Z)
             .Select(x => Math.Abs(x) < 1e-10 ? 0d : x)
             .Select(Math.Sign)
             .Distinct()
@@ -214,7 +214,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
     {
         // The vertex nearest refPoint is replaced by refPoint, and the other two vertices stay.
         var toRemove = Points
-            .OrderBy(x => x.Distance(refPoint))
+            .OrderBy(x => x.DistanceTo(refPoint))
             .FirstOrDefault();
 
         var toAdd = Points
@@ -290,14 +290,14 @@ internal sealed partial class SurfaceTriangle : ITriangle
     private IList<IRevitLine> SplitLineByPoints(IRevitLine intersectedNotLine,
         List<EnvPoint> points)
     {
-        return lineIntersector.Split(intersectedNotLine, points, 1e-5,
+        return lineIntersector.SplitLine(intersectedNotLine, points, 1e-5,
             1e-10);
     }
 
     private IList<IRevitLine> SplitLineByPointTree(IRevitLine intersectedNotLine,
         RTree<EnvPoint> totalTreeIntersected)
     {
-        return lineIntersector.Split(intersectedNotLine, totalTreeIntersected, 0.001);
+        return lineIntersector.SplitLine(intersectedNotLine, totalTreeIntersected, 0.001);
     }
 
     public IList<ITriangle> RunConstrainedTriangulation(TriangulationMode triangulationMode)
@@ -471,7 +471,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         {
             new EnvLine(p3, p2), new EnvLine(p2, p1), new EnvLine(p1, p3)
         }, borderChecker);
-        AddTriangle(triangle);
+        RegisterEdges(triangle);
         AddToTree(triangle);
         corners = new List<EnvPoint> { p2, p3, p1 };
     }

@@ -176,7 +176,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         // returned and goes back into the queue.
         if (!keyPairs[0].IsConvexWith(keyPairs[1]))
             return line;
-        var newPoints = GetNewPointsFromKeyPairs(keyPairs[0], keyPairs[1], offset);
+        var newPoints = FlipWithNeighbor(keyPairs[0], keyPairs[1], offset);
         if (newPoints.Count != 2)
             return line;
         removedSegments.AddRange(newPoints);
@@ -265,15 +265,21 @@ internal sealed partial class SurfaceTriangle : ITriangle
         return t;
     }
 
+    /// <summary>The border the point lies on: the nearest of the borders.</summary>
+    private static IRevitLine GetBorders(IList<IRevitLine> borders, EnvPoint point, double offset)
+    {
+        return borders.OrderBy(border => border.Distance(point)).First();
+    }
+
     public IList<ITriangle> GetTrianglesAtPoint(EnvPoint listPoints, double offset)
     {
         IRevitLine sectionLines = GetBorders(Borders, listPoints, offset);
         var projectedPoint=sectionLines.Project(listPoints).Item1;
         // If the projected point is already a vertex, splitting would give degenerate triangles,
         // so no triangles are returned.
-        if (Points.Any(p => p.AreSame(projectedPoint, 1e-7))) return new List<ITriangle>();
+        if (Points.Any(p => p.AreCoincident(projectedPoint, 1e-7))) return new List<ITriangle>();
         // The vertex opposite the chosen border is used as the apex of both new triangles.
-        var firstPoint = Points.FirstOrDefault(p => !p.AreSame(sectionLines.StartPoint, 1e-7) && !p.AreSame(sectionLines.EndPoint, 1e-7));
+        var firstPoint = Points.FirstOrDefault(p => !p.AreCoincident(sectionLines.StartPoint, 1e-7) && !p.AreCoincident(sectionLines.EndPoint, 1e-7));
 
         if (firstPoint == null) return new List<ITriangle>() ;
         return new List<ITriangle>() {
@@ -282,7 +288,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
                 new SurfaceTriangle(new List<EnvPoint>(){
                         firstPoint, sectionLines.EndPoint,projectedPoint })
         }
-        .Where(x => !x.IsColinear())
+        .Where(x => !x.IsCollinear())
         .ToList();
     }
 }

@@ -19,7 +19,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
     public IList<ITriangle> CreateTrianglesAtPoint(EnvPoint x)
     {
         var border = this.FindNearestBorder(x);
-        var apex = Points.FirstOrDefault(point => !(MathUtils.Equals(point, border.StartPoint) || MathUtils.Equals(point, border.EndPoint)));
+        var apex = Points.FirstOrDefault(point => !(point.AreCoincident(border.StartPoint, GlobalTolerance.Value) || point.AreCoincident(border.EndPoint, GlobalTolerance.Value)));
         // Returns no triangles when every vertex coincides with an end of the nearest border.
         // Results with two coincident corners are dropped, so a point lying on a corner yields
         // fewer than two triangles.
@@ -38,7 +38,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
                     x
                 })
             }
-            where !MathUtils.Equals(triangle.Points[0], triangle.Points[1]) && !MathUtils.Equals(triangle.Points[0], triangle.Points[2]) && !MathUtils.Equals(triangle.Points[1], triangle.Points[2])
+            where !triangle.Points[0].AreCoincident(triangle.Points[1], GlobalTolerance.Value) && !triangle.Points[0].AreCoincident(triangle.Points[2], GlobalTolerance.Value) && !triangle.Points[1].AreCoincident(triangle.Points[2], GlobalTolerance.Value)
             select triangle).ToList<ITriangle>();
     }
 
@@ -100,7 +100,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
                     middle
                 })
             }
-            where !MathUtils.Equals(triangle.Points[0], triangle.Points[1]) && !MathUtils.Equals(triangle.Points[0], triangle.Points[2]) && !MathUtils.Equals(triangle.Points[1], triangle.Points[2])
+            where !triangle.Points[0].AreCoincident(triangle.Points[1], GlobalTolerance.Value) && !triangle.Points[0].AreCoincident(triangle.Points[2], GlobalTolerance.Value) && !triangle.Points[1].AreCoincident(triangle.Points[2], GlobalTolerance.Value)
             select triangle).ToList<ITriangle>();
     }
 
@@ -239,15 +239,18 @@ internal sealed partial class SurfaceTriangle : ITriangle
         List<SurfaceTriangle2> triangles = triangleIndex2
             .Contains(triangleIndex2.getBounds()).ToList()
             .Where(triangle => !triangle.gtn()).ToList();
-        CollectionChecks.cdh(triangles);
+        CollectionChecks.AnyItem(triangles);
     }
 
+
+    /// <summary>The lowest of the triangle's sides (the least mean height of its ends).</summary>
+    public IRevitLine BottomLine => Borders.OrderBy(border => border.GetEndPoint(0).Z + border.GetEndPoint(1).Z).First();
 
     public IList<ITriangle> GetTriangles(RTree<IRevitLine> lines)
     {
         this.RemoveBoundaryTriangles();
         this.FloodFillTriangles(lines);
-        return triangleIndex2.Contains(triangleIndex2.getBounds()).Select((Func<SurfaceTriangle2, ITriangle>)(triangle => triangle)).ToList();
+        return CreateTriangles(triangleIndex2.Contains(triangleIndex2.getBounds()).ToList());
     }
 
     public IList<EnvPoint> IntersectWithVerticalBorder(IVerticalBorder border)
@@ -318,13 +321,13 @@ internal sealed partial class SurfaceTriangle : ITriangle
             {
                 continue;
             }
-            this.bsa(currentItem);
+            this.RemoveFromTree(currentItem);
             foreach (var itm in this.GetAdjacentTriangles(currentItem))
             {
                 bfsQueue.Enqueue(itm);
             }
 
-            this.got(currentItem);
+            this.UnregisterEdges(currentItem);
             visited.Add(currentItem);
         }
     }
@@ -366,8 +369,8 @@ internal sealed partial class SurfaceTriangle : ITriangle
             .Contains(triangleIndex2.getBounds()).Where(ContainsTrianglePoint).ToList();
         foreach (var triangle in triangles)
         {
-            this.bsa(triangle);
-            this.got(triangle);
+            this.RemoveFromTree(triangle);
+            this.UnregisterEdges(triangle);
         }
     }
 
@@ -409,7 +412,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
 
     private IRevitLine FindNearestBorder(EnvPoint point)
     {
-        return Borders.OrderBy(border => border.CreateTransformed(Transform).DistanceToPoint(point))
+        return Borders.OrderBy(border => border.CreateTransformed(Transform).Distance(point))
             .FirstOrDefault();
     }
 

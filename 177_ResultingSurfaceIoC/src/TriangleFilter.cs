@@ -91,7 +91,7 @@ internal sealed partial class TriangleFilter : ITriangleLineClipper
     private IList<ITriangle> ExcludeTrianglesInterceptedBy_Primary(IList<ITriangle> triangles, IList<EnvLine> lines, EnvStep envStep)
     {
         // Splits the input into batches; each batch is filtered on its own task.
-        var buildTrianlge = fft(triangles);
+        var buildTrianlge = _partitioner.Partition(triangles);
         var tasksLoop = new Task<IList<ITriangle>>[buildTrianlge.Count];
         for (int i = 0; i < buildTrianlge.Count; i++)
         {
@@ -113,6 +113,6 @@ internal sealed partial class TriangleFilter : ITriangleLineClipper
 
     private bool IsCancellationRequested()
     {
-        return _cancellationSource.__n566f9f8fc236c7748b510de2();
+        return _cancellationSource.IsReleased();
     }
 }

@@ -183,9 +183,9 @@ internal sealed partial class TriangleIntersector2 : ITriangleRefiner2
     private bool IsValid(ITriangle triangle, TriangleFilter2 filter, bool final)
     {
         if (!final)
-            return filter.Check(triangle);
+            return filter.IsTriangleValid(triangle);
 
-        return filter.CheckFinal(triangle);
+        return filter.ShouldKeepTriangle(triangle);
     }
 
     private void InitDictionaries(IList<ITriangle> triangles)
@@ -344,9 +344,53 @@ internal sealed partial class TriangleIntersector2 : ITriangleRefiner2
         }
     }
 
+    /// <summary>The triangles in groups for the parallel tasks (the partitioner's groups).</summary>
+    private IList<IList<ITriangle>> GroupByI(IList<ITriangle> triangles)
+    {
+        return _partitioner.Partition(triangles);
+    }
+
+    /// <summary>
+    /// Each triangle triangulated again along its intersection lines (one without lines stays as it is); a null step
+    /// reports no progress.
+    /// </summary>
+    private IList<ITriangle> GetNewTriangles(IList<ITriangle> triangles, EnvStep step)
+    {
+        return Triangulate(triangles, step, TriangulationMode.Accurate);
+    }
+
+    /// <summary>
+    /// The connect pass: the group's triangles triangulated along their lines, the final pass merging.
+    /// </summary>
+    private IList<ITriangle> ConnectTriangles(IList<ITriangle> triangles, IList<ITriangle> allTriangles, EnvStep step, bool final)
+    {
+        return Triangulate(triangles, step, final ? TriangulationMode.Merging : TriangulationMode.Accurate);
+    }
+
+    private IList<ITriangle> Triangulate(IList<ITriangle> triangles, EnvStep step, TriangulationMode mode)
+    {
+        var result = new List<ITriangle>();
+        foreach (var triangle in triangles)
+        {
+            var tempStep = step != null ? this._newLogger.StartNewStep(1, step) : null;
+            result.AddRange(triangle.RunConstrainedTriangulation(mode));
+            if (step != null)
+                this._newLogger.FinishStep(tempStep);
+            if (IsCanceledTask())
+                break;
+        }
+        return result;
+    }
+
+    /// <summary>The triangle is of one of the excavation types.</summary>
+    private bool CondA(ITriangle triangle, IList<ExcavationType> excavationTypes)
+    {
+        return excavationTypes.Contains(triangle.ExcavationType);
+    }
+
     private bool IsCanceledTask()
     {
-        return this._releasable.IsCanceledTask();
+        return this._releasable.IsReleased();
     }
 
     public IList<ITriangle> Refine(Document doc, IList<ITriangle> cutFillTriangles, IList<IVerticalBorder> verticalBorders)
@@ -373,9 +417,8 @@ internal sealed partial class TriangleIntersector2 : ITriangleRefiner2
         // themselves not added to the tree being queried against.
         IntersectWithOverlappingTriangles(oldTriangles, overlappingTriangleRTree);
 
-        // Only the line items of the first tuple element are returned; any triangles in that
-        // collection are dropped by OfType.
-        var newTriangles = oldTriangles.SelectMany(t => t.GetIntersectionNewTrianglesAndLines().Item1).OfType<EnvLine>().ToList();
+        // The crossing lines that the old triangles gained (the tool's own lines only).
+        var newTriangles = oldTriangles.SelectMany(t => t.IntersectionLines).OfType<EnvLine>().ToList();
 
         return newTriangles;
     }

@@ -94,10 +94,34 @@ internal sealed partial class TriangleLoader : TriangleReaderBase
             .ToList();
     }
 
+    /// <summary>A curve that stands in a group.</summary>
+    private bool IsInGroup(CurveElement curve, int groupId) => curve.GroupId != ElementId.InvalidElementId;
+
+    /// <summary>
+    /// The curve's group is the group of the id or stands, through its own groups, inside it (the inner triangles'
+    /// groups are nested in the triangle's).
+    /// </summary>
+    private bool IsOwnedByGroup(CurveElement curve, int groupId)
+    {
+        for (ElementId id = curve.GroupId; id != null && id != ElementId.InvalidElementId; id = document.GetElement(id)?.GroupId)
+        {
+            if (id.IntegerValue == groupId) return true;
+        }
+        return false;
+    }
+
     private IList<EnvPoint> GetOrigins(IList<CurveElement> curves)
     {
-        return curves.Select(curve => GetCurveOrigin(curve)).Select(point => ToEnvPoint(point)).ToList();
+        return curves.Select(curve => GetCurveOrigin(curve)).Select(point => point.ToEnvPoint()).ToList();
     }
+
+    /// <summary>The triangle of one model group's inner curves (their origins, in collector order).</summary>
+    private ITriangle CreateTriangle(List<CurveElement> curves) => new SurfaceTriangle(GetOrigins(curves));
+
+    private bool IsOfCategory(CurveElement curve, BuiltInCategory category) => curve.Category?.BuiltInCategory == category;
+
+    /// <summary>Where a curve starts.</summary>
+    private XYZ GetCurveOrigin(CurveElement curve) => curve.GeometryCurve.GetEndPoint(0);
 
     private List<IRevitLine> GetBoundaryLines(int groupId)
     {
@@ -112,7 +136,7 @@ internal sealed partial class TriangleLoader : TriangleReaderBase
         // direction follows the curve's own direction.
         List<EnvPoint> points = Enumerable.Range(0, 2)
             .Select(curve.GetEndPoint)
-            .Select(point => EndPointToEnvPoint(point))
+            .Select(point => point.ToEnvPoint())
             .ToList();
         return new EnvLine(points[0], points[1]);
     }

@@ -156,7 +156,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     private IList<IList<ITriangle>> GetTrianglesGroupedByGroups(IList<ITriangle> result)
     {
         EnvStep step = _envLogger.StartNewStep(1);
-        IList<IList<ITriangle>> trianglesGroupedByGroups = _loopBuilder.GroupByGroups(result);
+        IList<IList<ITriangle>> trianglesGroupedByGroups = _loopBuilder.GroupConnected(result);
         _envLogger.FinishStep(step);
         return trianglesGroupedByGroups;
     }
@@ -318,7 +318,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
 
     private bool IsOperationAborted()
     {
-        return _releasable.IsAborted();
+        return _releasable.IsReleased();
     }
 
     private IList<ITriangle> ClipTrianglesIfNeeded(IList<ITriangle> triangles, bool clip, IList<EnvLine> lines)
@@ -349,20 +349,20 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
         EnvStep step = _envLogger.StartNewStep(1);
         IList<ITriangle> result = mergeWithBorders
             ? MergeTriangles(triangles, cutTriangles)
-            : _triangleFilter.Merge(doc, triangles, cutTriangles);
+            : _triangleFilter.BuildResultingSurface(doc, triangles, cutTriangles);
         _envLogger.FinishStep(step);
         return result;
     }
 
     private IList<ITriangle> MergeTriangles(IList<ITriangle> triangles, IList<ITriangle> cutTriangles)
     {
-        return _triangleFilter.MergeWithBorders(doc, triangles, cutTriangles);
+        return _triangleFilter.BuildBorderedSurface(doc, triangles, cutTriangles);
     }
 
     private IList<ITriangle> IntersectTriangles(IList<ITriangle> triangles, IList<ITriangle> sourceTriangles)
     {
         EnvStep step = _envLogger.StartNewStep(1);
-        IList<ITriangle> result = _triangleIntersector.Intersect(doc, triangles, sourceTriangles);
+        IList<ITriangle> result = _triangleIntersector.GetTriangles(doc, triangles, sourceTriangles);
         _envLogger.FinishStep(step);
         return result;
     }
@@ -378,7 +378,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
         EnvStep step = _envLogger.StartNewStep(1);
         // The hash set drops sides that adjacent triangles share, so a common edge enters loop
         // building only once, provided the line type compares equal by value.
-        List<IRevitLine> triangleLines = triangles.SelectMany(x => x.PolycurveSides)
+        List<IRevitLine> triangleLines = triangles.SelectMany(x => x.Borders)
             .ToHashSet()
             .Select(x => x)
             .Where(IsValidLine)
@@ -467,7 +467,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
         // Each surface contributes its line start points plus its centre, which are later tested
         // against the other loops.
         List<EnvPoint> surfacePoints = surfaces
-            .SelectMany(x => x.GetAllLines().Select(l => l.Start).Append(x.GetCenterPoint(doc)))
+            .SelectMany(x => x.GetAllLines().Select(l => l.StartPoint).Append(x.GetCenterPoint(doc)))
             .ToList();
         return loops.Where(x => IsOverlapping(x, surfaces, surfacePoints)).ToList();
     }
@@ -483,7 +483,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
             return true;
         }
         if (loop.GetAllLines()
-            .Select(x => x.Start)
+            .Select(x => x.StartPoint)
             .Append(loop.GetCenterPoint(doc))
             .ToList()
             .Any(p => surfaces.Any(s => s.ContainsPoint(p))))
@@ -536,6 +536,27 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     {
         EnvPoint center = loop.GetCenterPoint(doc);
         return insideLoops.Any(x => x.ContainsPoint(center)) && outsideLoops.All(x => !x.ContainsPoint(center));
+    }
+
+    /// <summary>The loops inside one of the surfaces (the surfaces' boxes searched first).</summary>
+    private IList<SurfaceLoop> FilterBySurfaces(IList<SurfaceLoop> loops, IList<SurfaceLoop> surfaces)
+    {
+        var surfacesTree = new RTree.RTree<SurfaceLoop>();
+        foreach (SurfaceLoop surface in surfaces)
+            surfacesTree.Add(surface.GetBounds(), surface);
+        return loops.Where(x => IsInsideAnySurface(x, surfacesTree)).ToList();
+    }
+
+    /// <summary>The loops in groups for the parallel tasks (the partitioner's groups).</summary>
+    private IList<IList<SurfaceLoop>> SplitIntoChunks(IList<SurfaceLoop> loops)
+    {
+        return _partitioner.Partition(loops);
+    }
+
+    /// <summary>A bounded side longer than the tool's shortest line.</summary>
+    private static bool IsValidLine(IRevitLine line)
+    {
+        return line.IsBound && line.Length > GlobalTolerance.MinLineLength;
     }
 
     private IList<IRevitLine> GetSurfaceLines(IList<SurfaceLoop> surfaces)
@@ -710,7 +731,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     private void TransferAttributes(IList<ITriangle> triangles, IList<ITriangle> sourceTriangles)
     {
         EnvStep step = _envLogger.StartNewStep(1);
-        _triangleFilter.TransferAttributes(doc, triangles, sourceTriangles);
+        _triangleFilter.ClassifyTriangles(doc, triangles, sourceTriangles);
         _envLogger.FinishStep(step);
     }
 }

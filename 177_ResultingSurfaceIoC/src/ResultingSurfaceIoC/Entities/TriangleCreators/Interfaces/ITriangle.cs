@@ -32,11 +32,14 @@ namespace ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces
         double Area { get; }
         Rectangle Rectangle { get; }
         IList<IRevitLine> Borders { get; }
+        IRevitLine BottomLine { get; }
         IList<IRevitLine> PlaneBorders { get; }
         EnvTransform Transform { get; }
         void SetTransform(EnvTransform? x);
         EnvTransform TransformInversed { get; }
         bool IsValid();
+        /// <summary>Whether the three points lie on one line (no area).</summary>
+        bool IsCollinear();
         bool IsFlagged();
         ITriangle Clone();
         ITriangle? CreateTransformed(EnvTransform x);
