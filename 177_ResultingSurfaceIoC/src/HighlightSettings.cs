@@ -25,4 +25,5 @@ internal interface HighlightSettings
     Point GetWindowCorner();
     bool IsCursorInsideWindow();
     void SetElementToVisible(ElementId elementId);
+    bool IsNotSupportedMode();
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Services.Common;
 using ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils;
@@ -23,6 +24,19 @@ internal static class RevitLineExtensions
         var flat = new EnvLine(new EnvPoint(line.StartPoint.X, line.StartPoint.Y, 0), new EnvPoint(line.EndPoint.X, line.EndPoint.Y, 0));
         return flat.Distance(new EnvPoint(point.X, point.Y, 0)) < GlobalTolerance.Value;
     }
+
+    /// <summary>Whether the line's length equals the given length, within the tolerance.</summary>
+    public static bool IsEqual(this IRevitLine line, double length) => System.Math.Abs(line.Length - length) < GlobalTolerance.Value;
+
+    /// <summary>Whether the line fits inside the given length (is shorter than it).</summary>
+    public static bool IsPointInside(this IRevitLine line, double length) => line.Length < length;
+
+    /// <summary>
+    /// The points where the line was cut by the others (its two ends, once the lines are split at their
+    /// mutual intersections), with their parameters.
+    /// </summary>
+    public static IList<(EnvPoint Point, double Param)> AllIntersectPoints(this IRevitLine line) =>
+        new List<(EnvPoint Point, double Param)> { (line.StartPoint, line.GetEndParameter(0)), (line.EndPoint, line.GetEndParameter(1)) };
 
     /// <summary>Whether the two lines run the same way, within the tolerance.</summary>
     public static bool EqualDirection(this IRevitLine line, IRevitLine other, double tolerance) =>

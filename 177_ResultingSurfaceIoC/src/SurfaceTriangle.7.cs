@@ -238,7 +238,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
     {
         List<SurfaceTriangle2> triangles = triangleIndex2
             .Contains(triangleIndex2.getBounds()).ToList()
-            .Where(triangle => !triangle.gtn()).ToList();
+            .Where(triangle => !triangle.HasTinyEdge()).ToList();
         CollectionChecks.AnyItem(triangles);
     }
 
@@ -470,5 +470,25 @@ internal sealed partial class SurfaceTriangle : ITriangle
     private bool IsInTrianglePoints(EnvPoint point)
     {
         return corners.Contains(point);
+    }
+
+    /// <summary>Whether the triangle lies flat: its normal runs along the host's Z axis, either way.</summary>
+    public bool IsRevitNormalOrtho() => Math.Abs(Math.Abs(TransformInversed.BasisZ.Z) - 1) < GlobalTolerance.EpsilonE6;
+
+    /// <summary>Whether the triangle was marked (SetFlagged) as matched with a triangle of another surface.</summary>
+    public bool IsPared => IsFlagged();
+
+    /// <summary>
+    /// The point where the border crosses the plane that the inverse transform maps to height 0, or null
+    /// when the border stays on one side or runs within the plane.
+    /// </summary>
+    private IEnumerable<EnvPoint> GetIntersectionPoint(IRevitLine border, EnvTransform transformInversed)
+    {
+        var start = transformInversed.OfPoint(border.StartPoint);
+        var end = transformInversed.OfPoint(border.EndPoint);
+        if (Math.Abs(end.Z - start.Z) < GlobalTolerance.EpsilonE6 || start.Z * end.Z > 0)
+            return new EnvPoint[] { null };
+        var shift = -start.Z / (end.Z - start.Z);
+        return new[] { border.StartPoint + (border.EndPoint - border.StartPoint) * shift };
     }
 }

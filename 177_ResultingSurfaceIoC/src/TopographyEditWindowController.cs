@@ -110,6 +110,9 @@ internal sealed class TopographyEditWindowController : HighlightSettings
         return _modelessDesignModView?.CreationMode ?? Model.CreationMode.IgnoreExisting;
     }
 
+    /// <summary>Points are not picked on the view while existing surfaces are ignored, as in the selection and highlight steps.</summary>
+    public bool IsNotSupportedMode() => GetCreationMode().Equals(Model.CreationMode.IgnoreExisting);
+
     /// <summary>
     /// Создает форму
     /// </summary>

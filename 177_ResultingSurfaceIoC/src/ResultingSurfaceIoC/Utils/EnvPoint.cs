@@ -104,6 +104,9 @@ namespace ResultingSurfaceIoC.Utils
                 new EnvPoint(Math.Round(X / precision) * precision, Math.Round(Y / precision) * precision,
                     roundZ ? Math.Round(Z / precision) * precision : Z);
 
+            /// <summary>The point with each coordinate rounded to the tool's fixed precision of 1e-6.</summary>
+            public EnvPoint ModPointByPrecision() => OfPointWithRoundedCoordinates(global::ResultingSurfaceIoC.Services.Common.GlobalTolerance.EpsilonE6, true);
+
             public EnvPoint Normalize()
             {
                 // Returns a zero vector (length < 1e-9) unchanged, which avoids a division by

@@ -41,6 +41,8 @@ namespace ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces
         /// <summary>Whether the three points lie on one line (no area).</summary>
         bool IsCollinear();
         bool IsFlagged();
+        bool IsPared { get; }
+        bool IsRevitNormalOrtho();
         ITriangle Clone();
         ITriangle? CreateTransformed(EnvTransform x);
         ITriangle Offset(double offsetLength);
