@@ -38,6 +38,9 @@ internal static class RevitLineExtensions
     public static IList<(EnvPoint Point, double Param)> AllIntersectPoints(this IRevitLine line) =>
         new List<(EnvPoint Point, double Param)> { (line.StartPoint, line.GetEndParameter(0)), (line.EndPoint, line.GetEndParameter(1)) };
 
+    /// <summary>The line's two ends, start first.</summary>
+    public static IList<EnvPoint> GetEndPoints(this IRevitLine line) => new List<EnvPoint> { line.GetEndPoint(0), line.GetEndPoint(1) };
+
     /// <summary>Whether the two lines run the same way, within the tolerance.</summary>
     public static bool EqualDirection(this IRevitLine line, IRevitLine other, double tolerance) =>
         line.Direction.IsAlmostEqualTo(other.Direction, tolerance);

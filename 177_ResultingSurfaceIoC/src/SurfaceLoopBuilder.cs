@@ -226,7 +226,7 @@ class SurfaceLoopBuilder
     {
         GeometryHelpers detect = new GeometryHelpers();
 
-        return getEntities.getEfM(doc, ferroVertices, envLines).SelectMany(i => i).Select(i => i.GetEndPoints()).Where(it => it is not null).ToList();
+        return getEntities.GroupLoops(doc, ferroVertices, envLines).SelectMany(i => i).Select(i => i.GetEndPoints()).Where(it => it is not null).ToList();
     }
 
     public IList<ConnectedLine> GetSegments(IList<IRevitLine> lines)

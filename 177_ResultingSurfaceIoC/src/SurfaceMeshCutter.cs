@@ -100,6 +100,9 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
             .ToList();
     }
 
+    /// <summary>The lines with their near ends joined into shared points, as the chaining needs them (as the triangle joins its bounds).</summary>
+    private IList<IRevitLine> GetLines(IList<IRevitLine> lines) => new LineMerger(_spatialIndexBuilder).Merge(lines, 1e-5);
+
     private bool IsPointInside(ITriangle nearTriangle, IList<SurfaceLoop> loopBorders)
     {
         // The triangle center is flattened to elevation 0 so the inside test works in plan view,
