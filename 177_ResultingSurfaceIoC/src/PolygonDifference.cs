@@ -31,7 +31,7 @@ internal sealed class PolygonDifference : IChainLink
     private PathD ToPath(IList<EnvPoint> points)
     {
         // Only X and Y are kept, so polygons are projected onto the XY plane before clipping.
-        return new PathD(new GeometryHelpers().GetPolygonArea(points)
+        return new PathD(new GeometryHelpers().RemoveCollinearItems(points)
                                               .Select(j => new PointD(j.X, j.Y))
                                               .ToList());
     }
