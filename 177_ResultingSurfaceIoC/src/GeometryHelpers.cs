@@ -1001,6 +1001,35 @@ internal sealed partial class GeometryHelpers
         return result;
     }
 
+    /// <summary>
+    /// The chained contour's lines, each with whether it runs against the walk (its end, not its start, meets the
+    /// previous line), so that turned they start where the previous one ends.
+    /// </summary>
+    public IList<(IRevitLine Line, bool IsClockwise)> OrientContour(IList<IRevitLine> contour)
+    {
+        var result = new List<(IRevitLine Line, bool IsClockwise)>();
+        for (int i = 0; i < contour.Count; i++)
+        {
+            IRevitLine line = contour[i];
+            bool reversed;
+            if (i == 0)
+            {
+                // The first line runs against the walk when its start, not its end, meets the second line.
+                IRevitLine next = contour.Count > 1 ? contour[1] : line;
+                reversed = contour.Count > 1 && Math.Min(next.StartPoint.DistanceTo(line.StartPoint), next.EndPoint.DistanceTo(line.StartPoint)) <
+                    Math.Min(next.StartPoint.DistanceTo(line.EndPoint), next.EndPoint.DistanceTo(line.EndPoint));
+            }
+            else
+            {
+                var previous = result[i - 1];
+                EnvPoint previousEnd = previous.IsClockwise ? previous.Line.StartPoint : previous.Line.EndPoint;
+                reversed = line.EndPoint.DistanceTo(previousEnd) < line.StartPoint.DistanceTo(previousEnd);
+            }
+            result.Add((line, reversed));
+        }
+        return result;
+    }
+
     public IList<IRevitLine> ConnectLineEnds(IList<IRevitLine> lines)
     {
         var result = new List<IRevitLine>(lines);

@@ -9,6 +9,9 @@ internal sealed class ItemDeque
 
     public ItemDeque(EdgeNode node) => items.AddFirst(node);
 
+    /// <summary>The nodes in walk order.</summary>
+    public ItemDeque(IEnumerable<EdgeNode> nodes) => items = new LinkedList<EdgeNode>(nodes);
+
     /// <summary>
     /// The constructor always adds one node and nothing removes any, so First and Last are never
     /// null here.

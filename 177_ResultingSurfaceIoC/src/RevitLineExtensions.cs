@@ -38,6 +38,9 @@ internal static class RevitLineExtensions
     public static IList<(EnvPoint Point, double Param)> AllIntersectPoints(this IRevitLine line) =>
         new List<(EnvPoint Point, double Param)> { (line.StartPoint, line.GetEndParameter(0)), (line.EndPoint, line.GetEndParameter(1)) };
 
+    /// <summary>The line as it runs in its contour: turned when it runs against the walk.</summary>
+    public static IRevitLine Dto(this IRevitLine line, bool reversed) => reversed ? line.CreateReversed() : line;
+
     /// <summary>The line's two ends, start first.</summary>
     public static IList<EnvPoint> GetEndPoints(this IRevitLine line) => new List<EnvPoint> { line.GetEndPoint(0), line.GetEndPoint(1) };
 

@@ -56,7 +56,7 @@ sealed partial class TriangleBuilder
         // existing cell uses that cell's coordinates.
         var newLine = new EnvLine(keyCell1.ReferencePoint, keyCell2.ReferencePoint);
         var cellsFromOldNodes = CreateCellsFromOldNodes(keyCell1, keyCell2, newLine);
-        AddCells(cellsFromOldNodes);
+        AddCells(new ItemDeque(cellsFromOldNodes));
     }
 
     public void ApplyToFaces()
@@ -261,7 +261,7 @@ sealed partial class TriangleBuilder
                     return item;
                 }).ToList()).ToList();
 
-            return groupConturs.SelectMany(x => triangulator.Create(x)).ToList();
+            return groupConturs.SelectMany(x => triangulator.TriangulateLines(x)).ToList();
         }
 
         // Сливаем в один массив линии, которые основали область и линии добавленные в середине
@@ -272,7 +272,7 @@ sealed partial class TriangleBuilder
 
         // Loops are built from all lines together, but only the segments of the lines not yet
         // filled start a loop.
-        var trirs = sts.GetLoops(rootConturs).ToList().SelectMany(x => triangulator.Create(x)).ToList();
+        var trirs = sts.GetLinesWithEnvPointList(rootConturs).ToList().SelectMany(x => triangulator.TriangulateLines(x)).ToList();
         return trirs;
     }
 
