@@ -56,6 +56,8 @@ internal sealed class DelaunayTestCase : INamed
         }
     }
 
+    StatusMessage INamed.Execute() => GenerateFinSurface();
+
     private StatusMessage GenerateFinSurface()
     {
         SurfaceFileStore triProd = new SurfaceFileStore();

@@ -74,7 +74,7 @@ internal sealed class ExportBatchRunner : IApplicationInitializer
         // with the remaining jobs.
         try
         {
-            return item.__n94fe1b48671cb28607dbf95a();
+            return item.Execute();
         }
         catch (Exception ex)
         {
@@ -82,7 +82,7 @@ internal sealed class ExportBatchRunner : IApplicationInitializer
         }
         finally
         {
-            item.__n94fe1b48671cb28607dbf95a();
+            item.Execute();
         }
     }
 

@@ -23,6 +23,13 @@ internal sealed class FallbackTestCase : INamed
         document_ = application_.ActiveUIDocument.Document;
     }
 
+    /// <summary>The fallback job only takes the active document.</summary>
+    public StatusMessage Execute()
+    {
+        InitDocument();
+        return StatusMessage.CreateSucceeded();
+    }
+
     public void ReleaseResources()
     {
     }

@@ -27,6 +27,9 @@ internal sealed class GeometryTests : INamed
     
     public string Name => "ConsecutiveLinesTest";
 
+    StatusMessage INamed.Execute() => Run();
+
+
     public StatusMessage Run()
     {
         // The first pass runs with bound lines; after it the flag is cleared, so the second pass

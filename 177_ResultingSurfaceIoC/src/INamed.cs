@@ -5,4 +5,7 @@ namespace ResultingSurfaceIoC; // the surface tool's own classes: other parts ho
 internal interface INamed
 {
     string Name { get; }
+
+    /// <summary>Runs the job and tells how it went.</summary>
+    StatusMessage Execute();
 }

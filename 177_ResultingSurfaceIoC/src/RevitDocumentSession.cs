@@ -105,6 +105,14 @@ internal sealed class RevitDocumentSession : INamed
 
 
 
+    /// <summary>Takes the active document (or opens this year's resource file) and checks that its toposurfaces are flat.</summary>
+    public StatusMessage Execute()
+    {
+        doc = GetOpenedDocument(uiApplication);
+        CheckSurfaces(GetTopographiesInModel().OfType<Autodesk.Revit.DB.Architecture.TopographySurface>().ToList());
+        return StatusMessage.CreateSucceeded();
+    }
+
     public void CloseOwnedDocument()
     {
         if (openedBefore)

@@ -24,6 +24,9 @@ internal sealed class TransformChecker : INamed
     get { return "TransformationUtilitiesTests"; }
   }
 
+  StatusMessage INamed.Execute() => Run();
+
+
   public StatusMessage Run()
   {
     Multiply_transfom_from_basis_and_origin_and_transfom_from_basises();

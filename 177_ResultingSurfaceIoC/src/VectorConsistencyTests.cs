@@ -20,6 +20,9 @@ internal sealed class VectorConsistencyTests : INamed
 
     public string Name => UsedNames.EnvPointTest;
 
+    StatusMessage INamed.Execute() => Run();
+
+
     public StatusMessage Run()
     {
         // Ten rounds with fresh random inputs each, so a failure may not repeat on the next run
