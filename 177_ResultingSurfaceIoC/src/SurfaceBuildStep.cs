@@ -34,6 +34,8 @@ internal sealed partial class SurfaceBuildStep : INamed
     /// Rebuilds the surface inside one transaction and checks it against the group triangles; any
     /// mismatch throws rather than returning a failed status.
     /// </summary>
+    StatusMessage INamed.Execute() => Run();
+
     public StatusMessage Run()
     {
         _doc = GetDocument(_uiApplication);
