@@ -7,7 +7,6 @@ using Xunit;
 
 namespace EnvLoader.Tests
 {
-    // The tool's container waits (README), so no job of 177 runs yet; these are the rules its jobs rest on.
     public class ResultingSurfaceIoCTests
     {
         private static Solid Box(double x)
@@ -15,6 +14,43 @@ namespace EnvLoader.Tests
             var corners = new[] { new XYZ(x, 0, 0), new XYZ(x + 1, 0, 0), new XYZ(x + 1, 1, 0), new XYZ(x, 1, 0) };
             var loop = CurveLoop.Create(corners.Select((p, i) => (Curve)Line.CreateBound(p, corners[(i + 1) % 4])).ToList());
             return GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, 1);
+        }
+
+        private static (Result Result, string Output) Run(IExternalCommand command, Document doc)
+        {
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            var message = string.Empty;
+            var output = new System.IO.StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(output);
+            try { return (command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()), output.ToString()); }
+            finally { System.Console.SetOut(console); }
+        }
+
+        // The polygon test reads the curves of the selected group; with none it shows the error in its dialog, still succeeds and draws nothing.
+        [Fact]
+        public void PolygonCreationTest_WithoutAGroup_ShowsTheErrorAndDrawsNothing()
+        {
+            var doc = new Document();
+
+            var (result, output) = Run(new ResultingSurfaceIoC.CommandsTest.PolygonCreationTestExternalCommand(), doc);
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Contains("TaskDialog [Отладка]", output);
+            Assert.Empty(new FilteredElementCollector(doc).WhereElementIsNotElementType().ToElements());
+        }
+
+        // The single test triangulates the faces of its named element; with no such element it ends in its dialog and builds nothing.
+        [Fact]
+        public void SingleTest_WithoutItsElement_ShowsTheErrorAndBuildsNothing()
+        {
+            var doc = new Document();
+
+            var (result, output) = Run(new ResultingSurfaceIoC.CommandsTest.SingleTestCommand(), doc);
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Contains("TaskDialog [Отладка]", output);
+            Assert.Empty(new FilteredElementCollector(doc).WhereElementIsNotElementType().ToElements());
         }
 
         // The solid surface builder takes an element's faces from these solids.
