@@ -1,5 +1,5 @@
 /// <summary>
-/// The edit mode's hidden strings (158's edit mode reads the same texts through ResourceStrings).
+/// The edit mode's hidden strings.
 /// Their encrypted data is not in the program, so each returns its key as text.
 /// </summary>
 internal static class LanguageResource
