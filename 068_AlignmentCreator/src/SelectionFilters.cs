@@ -248,9 +248,9 @@ internal sealed partial class SelectionFilters
         }
         public bool AllowElement(Element elem)
         {
-            // Besides TopographySurface, elements are also matched by the runtime type name from
-            // TopographyUt.
-            return elem is TopographySurface || elem.GetType().Name.Equals(new TopographyUt().TopographyTypeName);
+            // Besides TopographySurface, elements are also matched by the runtime type name held
+            // as a hidden string.
+            return elem is TopographySurface || elem.GetType().Name.Equals(ResourceStrings.rg(102811023));
         }
 
         public bool AllowReference(Autodesk.Revit.DB.Reference reference, XYZ position)

@@ -54,4 +54,16 @@ public static partial class GeneralExtensions
         var unit = vector.Normalize();
         return new XYZ(unit.X.Round(digits), unit.Y.Round(digits), unit.Z.Round(digits));
     }
+
+    /// <summary>The Guid an element's UniqueId stands for (the tool's shapes take their Guid's text as UniqueId); Guid.Empty when it is none.</summary>
+    public static Guid ToGuid(this string uniqueId)
+    {
+        return Guid.TryParse(uniqueId, out var guid) ? guid : Guid.Empty;
+    }
+
+    /// <summary>The colour as one number, 0xRRGGBB.</summary>
+    public static int GetColorCode(this Color color)
+    {
+        return (color.Red << 16) | (color.Green << 8) | color.Blue;
+    }
 }

@@ -686,7 +686,7 @@ public static partial class GeneralExtensions
             XYZ val2 = list[i + 1];
             // Consecutive points that compare equal are nudged apart by fixed small offsets, so
             // that Line.CreateBound is not given a zero-length segment.
-            bool num = Math.IsEqual(val.X, val2.X) && Math.IsEqual(val.Y, val2.Y) && Math.IsEqual(val.Z, val2.Z);
+            bool num = Others.MinimumBoundingBox.GeoAlgos.IsDoubleEqual(val.X, val2.X) && Others.MinimumBoundingBox.GeoAlgos.IsDoubleEqual(val.Y, val2.Y) && Others.MinimumBoundingBox.GeoAlgos.IsDoubleEqual(val.Z, val2.Z);
             XYZ val3;
             XYZ val4;
             if (num)
@@ -1100,7 +1100,7 @@ public static partial class GeneralExtensions
             {
                 try
                 {
-                    val = (Autodesk.Revit.DB.Point)method.Invoke(null, new object[4] { sourcePoint, graphicStyleId, Autodesk.Revit.DB.Visibility.Visible, size });
+                    val = (Autodesk.Revit.DB.Point)method.Invoke(null, new object[4] { sourcePoint, graphicStyleId, System.Enum.Parse(method.GetParameters()[2].ParameterType, "Visible"), size });
                 }
                 catch (System.Exception)
                 {

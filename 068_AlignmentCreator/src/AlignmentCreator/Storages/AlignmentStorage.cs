@@ -289,9 +289,9 @@ public static class AlignmentStorage
                 return new List<XYZ>();
             // Reads the field named by this GUID string as a list of points in feet.
             var points = entity.Get<IList<XYZ>>("7854B667-DA89-4B46-9E09-10D8142850C1", UnitTypeId.Feet);
-            // Points at or below -Settings.MaxValue in X or Y are dropped. The rest are
+            // Points at or below -double.MaxValue in X or Y are dropped. The rest are
             // deduplicated in plan using 3 digits.
-            return points.Where(_ => _ is { X: > -Settings.MaxValue, Y: > -Settings.MaxValue }).DistinctXY(len: 3);
+            return points.Where(_ => _ is { X: > -double.MaxValue, Y: > -double.MaxValue }).DistinctXY(len: 3);
         }
         catch (Exception e)
         {
@@ -315,7 +315,7 @@ public static class AlignmentStorage
             }
         });
         
-        List<XYZ> points = list.ToHashSet().Select(_ => _.ToXYZ()).Where(_ => _ is { X: > -Settings.MaxValue, Y: > -Settings.MaxValue }).DistinctXY(len: 3);  
+        List<XYZ> points = list.ToHashSet().Select(_ => _.ToXYZ()).Where(_ => _ is { X: > -double.MaxValue, Y: > -double.MaxValue }).DistinctXY(len: 3);  
         return points;
     }
     #endregion
@@ -333,12 +333,12 @@ public static class AlignmentStorage
 
         // This is the side-edge path. Each side edge is a closed point chain, and it is drawn as
         // curves, skipping zero-length pieces.
-        if (!envAlignment.CrossSections.Any(_ => _.Profile.IsDefaultProfile == false && _.Profile.Segments.Any(__ => __.SegmentType == SegmentType.Point)))
+        if (!envAlignment.CrossSections.Any(_ => _.Profile.IsDefaultProfile == false && _.Profile.ProfileType == ProfileType.BreakPoint))
         {
             var curves = new ConcurrentBag<Curve>();
             Parallel.For(0, envAlignment.SideEdges.Count, i =>
             {
-                var surface = envAlignment.SideEdges[i];
+                var surface = envAlignment.SideEdges[i].Tessellate();
                 for (int j = 0; j < surface.Count - 1; j++)
                 {
                     if (!surface[j].Equals(surface[j + 1]))

@@ -82,9 +82,9 @@ public class FinishExternalEventHander : IExternalEventHandler
                     {
                         t2.Start("Пустая транзакция");
                     }
-                    RevitGlobals.avw(doc);
+                    AlignmentSetup.DeleteUnusedDirectShapes(doc);
                     
-                    object el = VerticalCurveHelper.vx(doc, AlignmentStatesManager.ActiveState?.EnvAlignment);
+                    object el = AlignmentElementBuilder.CreateAlignmentElement(doc, AlignmentStatesManager.ActiveState?.EnvAlignment);
                     if (t2.HasStarted())
                     {
                         t2.Commit();
@@ -97,11 +97,11 @@ public class FinishExternalEventHander : IExternalEventHandler
                             // Only active cross-sections are cloned into the saved alignment, so
                             // inactive ones are dropped from the model.
                             alignment.CrossSections = AlignmentStatesManager.ActiveState?.EnvAlignment
-                                ?.CrossSections.Where(c => c.IsCrossSectionActive)
+                                ?.CrossSections.Where(c => c.IsEnabled)
                                 .Select(c => c.Clone())
                                 .ToList();
                             alignment.RebuildCrossSectionGeometry(false);
-                            var referenceSurfaceGeometry = AlignmentSectionBuilder.aft(alignment.ReferenceSurfaceGeometry);
+                            var referenceSurfaceGeometry = CrossSectionSolidBuilder.CollectFaceVertices(alignment.ReferenceSurfaceGeometry);
                             AlignmentStorage.SetData(AlignmentFactory.Element(el), alignment, referenceSurfaceGeometry);
                     }
                     
@@ -117,6 +117,6 @@ public class FinishExternalEventHander : IExternalEventHandler
         }
         // Runs on every path, including the early return skip… except the return above when there
         // is no active alignment.
-        RevitGlobals.eeu();
+        AlignmentSetup.RestoreThinLines();
     }
 }

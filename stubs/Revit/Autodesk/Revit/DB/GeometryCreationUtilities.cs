@@ -69,6 +69,9 @@ namespace Autodesk.Revit.DB
             return new Solid(faces);
         }
 
+        public static Solid CreateRevolvedGeometry(Frame coordinateFrame, IList<CurveLoop> profileLoops, double startAngle, double endAngle, SolidOptions options) =>
+            CreateRevolvedGeometry(coordinateFrame, profileLoops, startAngle, endAngle);
+
         private sealed class XyzComparer : IEqualityComparer<XYZ>
         {
             public bool Equals(XYZ x, XYZ y) => x.IsAlmostEqualTo(y, 1e-9);

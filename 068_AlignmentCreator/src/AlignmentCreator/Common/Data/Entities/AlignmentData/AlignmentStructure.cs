@@ -139,7 +139,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
         {
             this.TrajectoryCurves = new List<TrajectoryCurve>();
 
-            var multiCurves = trajectory.ToMultiJSONCurves();
+            var multiCurves = CurveTypeRegistry.ToMultiJsonCurves(trajectory);
             foreach (var multiCurve in multiCurves)
             {
                 var curves =  multiCurve.JSONCurves.Select(jsonCurve => jsonCurve.ToRevitGeometry())
@@ -465,7 +465,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             if (!verticalProfile.Any())
                 return;
             
-            var verticalCurves = verticalProfile.Select(jsonCurve => jsonCurve.ToMultiJSONCurve())
+            var verticalCurves = verticalProfile.Select(jsonCurve => new MultiJSONCurve(new[] { jsonCurve }))
                 .Select(multiCurve => multiCurve.ToVerticalCurve());
 
             // This line is the station axis of the profile, running from the first to the last
@@ -1448,7 +1448,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             else if (firstNeigborControlLine == null && secondNeigborControlLine != null)
             {
                 secondNeigborControlLine.CurveParameters.TransitionCreationOptions = 
-                    secondNeigborControlLine.CurveParameters.TransitionCreationOptions.ConvertToCurveParameters(0);
+                    TriangleMeshCache.WithRadius(secondNeigborControlLine.CurveParameters.TransitionCreationOptions, 0);
                 ChangeControlPointPosition(secondNeigborControlLine, secondNeigborControlLine.Position);
                 vertexPoints.AddRange(GetUserVertexPointsBetweenBase(
                     new List<VertexPoint>()
@@ -1475,7 +1475,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             else if (firstNeigborControlLine != null && secondNeigborControlLine == null)
             {
                 firstNeigborControlLine.CurveParameters.TransitionCreationOptions = 
-                    firstNeigborControlLine.CurveParameters.TransitionCreationOptions.ConvertToCurveParameters(0);
+                    TriangleMeshCache.WithRadius(firstNeigborControlLine.CurveParameters.TransitionCreationOptions, 0);
                 ChangeControlPointPosition(firstNeigborControlLine, firstNeigborControlLine.Position);
 
                 vertexPoints.AddRange(GetUserVertexPointsBetweenBase(
@@ -1726,11 +1726,66 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
                 // The parallel adds come in any order, so the samples are sorted by normalized
                 // parameter before each trajectory curve uses them.
                 sampledPoints = new ConcurrentBag<SampledPoint>(
-                    sampledPoints.OrderBy(sampledPoint => sampledPoint.NormalizedParameter));
+                    sampledPoints.OrderBy(sampledPoint => sampledPoint.Parameter));
                 Parallel.ForEach(this.TrajectoryCurves,
                     trajectoryCurve => SetPresentationCurves(trajectoryCurve, sampledPoints));
         }
         
+
+        /// <summary>
+        /// Adds the normalized parameter of a point of the unrolled profile, whose X is its station.
+        /// </summary>
+        private void AddVerticalCurveStation(ConcurrentBag<double> stations, XYZ point)
+        {
+            stations.Add(this.GetNormalizedParameterByTrajectory(point.X));
+        }
+
+        /// <summary>
+        /// Adds the normalized parameter of a point of the plan path.
+        /// </summary>
+        private void AddTrajectoryCurveStation(ConcurrentBag<double> stations, XYZ point)
+        {
+            stations.Add(this.GetNormalizedParameterByTrajectory(point));
+        }
+
+        /// <summary>
+        /// Adds the point of the alignment (plan position at its profile elevation) at the normalized
+        /// parameter; Distance holds its station.
+        /// </summary>
+        private void AddSampledPoint(ConcurrentBag<SampledPoint> sampledPoints, double normalizedParameter)
+        {
+            var point = this.GetPointByNormalizatedParameter(normalizedParameter, out _);
+            if (point == null)
+                return;
+            sampledPoints.Add(new SampledPoint
+            {
+                Point = point,
+                Distance = this.GetStationByNormalizatedParameter(normalizedParameter),
+                Parameter = normalizedParameter
+            });
+        }
+
+        /// <summary>
+        /// The presentation curves of a trajectory curve: lines through the sampled points whose
+        /// stations lie on it, in order; pieces shorter than ShortCurveTolerance are skipped.
+        /// </summary>
+        private void SetPresentationCurves(TrajectoryCurve trajectoryCurve, IEnumerable<SampledPoint> sampledPoints)
+        {
+            var points = sampledPoints
+                .Where(sampledPoint => sampledPoint.Distance >= trajectoryCurve.StartStation - GeometrySettings.ShortCurveTolerance &&
+                                       sampledPoint.Distance <= trajectoryCurve.EndStation + GeometrySettings.ShortCurveTolerance)
+                .OrderBy(sampledPoint => sampledPoint.Parameter)
+                .Select(sampledPoint => sampledPoint.Point)
+                .ToList();
+            var presentationCurves = new List<Curve>();
+            for (var i = 1; i < points.Count; i++)
+            {
+                var start = presentationCurves.LastOrDefault()?.GetEndPoint(1) ?? points[0];
+                if (start.DistanceTo(points[i]) >= GeometrySettings.ShortCurveTolerance)
+                    presentationCurves.Add(Line.CreateBound(start, points[i]));
+            }
+            trajectoryCurve.PresentationCurves = presentationCurves;
+        }
 
         /// <summary>
         /// Вычисляет сегменты трассы.

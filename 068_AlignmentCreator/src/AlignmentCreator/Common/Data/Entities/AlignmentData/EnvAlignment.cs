@@ -217,15 +217,15 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
                 }
 
                 CurveLoop line_profile =
-                    new AlignmentSectionBuilder(this, false)
-                        .GetCenterLineOfSectionSurface(this, outerCrossSections[i], outerCrossSections[i + 1]);
+                    new CrossSectionSolidBuilder(this, false)
+                        .BuildSectionBoundary(this, outerCrossSections[i], outerCrossSections[i + 1]);
                 // A span with no centre line is skipped and adds no volume.
                 if (line_profile is null || !line_profile.Any())
                     continue;
                 List<GeometryObject> line_profileGeo = new List<GeometryObject>();
                 try
                 {
-                    line_profileGeo = new AlignmentSectionBuilder(this, false).BuildSolidFromCurves(this, line_profile,
+                    line_profileGeo = new CrossSectionSolidBuilder(this, false).CreateSolids(this, line_profile,
                         outerCrossSections[i].Profile, outerCrossSections[i + 1].Profile, GetParameters(line_profile), out bool is_cr,
                         out bool is_iss);
                     // These flags only collect; one span reporting a problem is enough to show the
@@ -258,8 +258,8 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
                 if (outerCrossSections.First().NormalizedParameter == 0 &&
                     outerCrossSections.First().Profile.ProfileType == Enums.ProfileType.AlignToEdge)
                 {
-                    var leftVolumes = new EnvAlignmentGeometry(this)
-                        .GetAlignToEdgeShapeVolumeByProfile(outerCrossSections.First(), isSingleEndAlignToEdge);
+                    var leftVolumes = new CrossSectionBuilder(this)
+                        .GetCrossSectionGeometry(outerCrossSections.First(), isSingleEndAlignToEdge);
                     ReferenceSurfaceGeometry.AddRange(leftVolumes);
                     var leftEdges = leftVolumes.OfType<Solid>()
                         .SelectMany(x => x.Edges.Cast<Edge>().Select(edge => edge.AsCurve())).ToList();
@@ -270,8 +270,8 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
                 if (outerCrossSections.Last().NormalizedParameter == 1 &&
                     outerCrossSections.Last().Profile.ProfileType == Enums.ProfileType.AlignToEdge)
                 {
-                    var rightVolumes = new EnvAlignmentGeometry(this)
-                        .GetAlignToEdgeShapeVolumeByProfile(outerCrossSections.Last(), isSingleStartAlignToEdge);
+                    var rightVolumes = new CrossSectionBuilder(this)
+                        .GetCrossSectionGeometry(outerCrossSections.Last(), isSingleStartAlignToEdge);
                     ReferenceSurfaceGeometry.AddRange(rightVolumes);
                     var rightEdges = rightVolumes.OfType<Solid>()
                         .SelectMany(x => x.Edges.Cast<Edge>().Select(edge => edge.AsCurve())).ToList();
@@ -294,12 +294,12 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             // with needShowMessages.
             if (is_cant_rotate && ReferenceSurfaceGeometry.Any() && needShowMessages)
             {
-                FailureDefinitions.ShowInfoMessage(RevitGlobals.ActiveDocument, FailureDefinitions.SOLID_NOT_ROTATE_Str_3009);
+                FailureReporter.PostFailure(AlignmentSetup.Document, FailureReporter.TransactionFailureId);
             }
 
             if (is_oops && ReferenceSurfaceGeometry.Any() && needShowMessages)
             {
-                FailureDefinitions.ShowInfoMessage(RevitGlobals.ActiveDocument, FailureDefinitions.INSTERSECTION_309);
+                FailureReporter.PostFailure(AlignmentSetup.Document, FailureReporter.SecondaryFailureId);
             }
         }
 

@@ -244,7 +244,7 @@ namespace AlignmentCreator.Common.Modes.Core.Handles
                     try
                     {
                         // Получаем все вершины
-                        var allPoints = controller.MultiSelectedElements.Select(e => e.GetControlPoints()).Where(e => e != null).ToList();
+                        var allPoints = controller.MultiSelectedElements.Select(e => e.GetPosition()).Where(e => e != null).ToList();
 
                         // Высчитываем высоту
                         var height = (allPoints.Min(e => e.Z) + allPoints.Max(e => e.Z)) / 2;

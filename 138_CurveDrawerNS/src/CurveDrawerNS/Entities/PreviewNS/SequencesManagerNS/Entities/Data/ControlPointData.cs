@@ -22,6 +22,8 @@ namespace CurveDrawerNS.Entities.PreviewNS.SequencesManagerNS.Entities.Data
 
         public XYZ Position { get => _position; set => _position = value; }
         public CurveSettings CurveSettings { get => _curveSettings; set => _curveSettings = value; }
+        /// <summary>The Guid of the alignment's control point this data stands for (empty for a new point).</summary>
+        public System.Guid Guid { get; set; }
 
     }
 }
