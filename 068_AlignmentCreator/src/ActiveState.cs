@@ -60,7 +60,7 @@ internal sealed partial class DirectContextServer2 : IDirectContext3DServer
 
         _color = new ColorWithTransparency(67, 109, 152, 0);
 
-        ExternalRevitExtensions.EnableDirectContext3DServer(UiDocument);
+        DirectContext3dRegistration.RegisterServer(this);
     }
 
     public bool CanExecute(View dBView)
@@ -123,6 +123,57 @@ internal sealed partial class DirectContextServer2 : IDirectContext3DServer
     public bool UsesHandles()
     {
         return false;
+    }
+
+    /// <summary>
+    /// The reference surface of the active alignment whose extent in plan overlaps the area the
+    /// zoom corners span.
+    /// </summary>
+    private IEnumerable<GeometryObject> GetVisibleGeometry(IList<XYZ> zoomCorners, Rectangle windowRectangle)
+    {
+        var geometry = AlignmentStatesManager.ActiveState?.EnvAlignment?.ReferenceSurfaceGeometry ?? new List<GeometryObject>();
+        if (zoomCorners == null || zoomCorners.Count < 2)
+            return geometry;
+        double minX = zoomCorners.Min(p => p.X), maxX = zoomCorners.Max(p => p.X);
+        double minY = zoomCorners.Min(p => p.Y), maxY = zoomCorners.Max(p => p.Y);
+        return geometry.Where(g =>
+        {
+            var box = (g as Solid)?.GetBoundingBox();
+            if (box == null)
+                return true;
+            var min = box.Transform.OfPoint(box.Min);
+            var max = box.Transform.OfPoint(box.Max);
+            return Math.Min(min.X, max.X) <= maxX && Math.Max(min.X, max.X) >= minX &&
+                   Math.Min(min.Y, max.Y) <= maxY && Math.Max(min.Y, max.Y) >= minY;
+        }).ToList();
+    }
+
+    /// <summary>
+    /// The part of the solid inside the view's box (its section box when one is active), widened
+    /// on every side by the view's diagonal; the whole solid when the cut cannot be made.
+    /// </summary>
+    private Solid ClipSolidToView(Solid solid, double diagonal, View dBView)
+    {
+        try
+        {
+            var outline = GetBoundingBox(dBView);
+            var margin = new XyzHelper(diagonal, diagonal, diagonal);
+            var min = outline.MinimumPoint - margin;
+            var max = outline.MaximumPoint + margin;
+            var loop = CurveLoop.Create(new List<Curve>
+            {
+                Line.CreateBound(new XyzHelper(min.X, min.Y, min.Z), new XyzHelper(max.X, min.Y, min.Z)),
+                Line.CreateBound(new XyzHelper(max.X, min.Y, min.Z), new XyzHelper(max.X, max.Y, min.Z)),
+                Line.CreateBound(new XyzHelper(max.X, max.Y, min.Z), new XyzHelper(min.X, max.Y, min.Z)),
+                Line.CreateBound(new XyzHelper(min.X, max.Y, min.Z), new XyzHelper(min.X, min.Y, min.Z)),
+            });
+            var box = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XyzHelper.BasisZ, max.Z - min.Z);
+            return BooleanOperationsUtils.ExecuteBooleanOperation(solid, box, BooleanOperationsType.Intersect) ?? solid;
+        }
+        catch (Exception)
+        {
+            return solid;
+        }
     }
 
     public void RenderScene(View dBView, DisplayStyle displayStyle)

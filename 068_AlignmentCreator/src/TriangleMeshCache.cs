@@ -42,6 +42,28 @@ internal static class TriangleMeshCache
     }
 
     /// <summary>
+    /// The alignment's curve parameters for the curve drawer's settings (the inverse of
+    /// ToCurveSettings): the type and the transition's radius, spiral lengths and part flags.
+    /// </summary>
+    public static AlignmentCreator.Common.Modes.Core.CurveParameters ToCurveParameters(this CurveDrawerNS.Entities.Data.CurveSettings curveSettings)
+    {
+        var options = curveSettings.InscribedCreationOptions;
+        var curveType = (AlignmentCreator.Common.Data.Enums.AssociatedSpiralType)(int)curveSettings.CurveType;
+        return new AlignmentCreator.Common.Modes.Core.CurveParameters
+        {
+            CurveType = curveType,
+            TransitionCreationOptions = new InsertCivilData.TransitionCreationFactoryNS.TransitionCreationOptions(
+                (InsertCivilData.TransitionCreationFactoryNS.SpiralType)(curveType == AlignmentCreator.Common.Data.Enums.AssociatedSpiralType.Arc ? AlignmentCreator.Common.Data.Enums.AssociatedSpiralType.Clothoid : curveType),
+                options.Radius, options.SpiralLengthIn, options.SpiralLengthOut)
+            {
+                CreateSpiralIn = options.CreateSpiralIn,
+                CreateArc = options.CreateArc,
+                CreateSpiralOut = options.CreateSpiralOut
+            }
+        };
+    }
+
+    /// <summary>
     /// A copy of the options with the given radius; the spiral type, lengths and part flags stay.
     /// </summary>
     public static InsertCivilData.TransitionCreationFactoryNS.TransitionCreationOptions WithRadius(InsertCivilData.TransitionCreationFactoryNS.TransitionCreationOptions options, double radius)

@@ -66,4 +66,17 @@ public static partial class GeneralExtensions
     {
         return (color.Red << 16) | (color.Green << 8) | color.Blue;
     }
+
+    /// <summary>
+    /// The line from this point to the other, both snapped to steps of the given size (so that
+    /// edges drawn from nearly equal points coincide); null when the snapped points are closer
+    /// than the document's short-curve tolerance.
+    /// </summary>
+    public static Curve DrawCurve(this XYZ start, XYZ end, Document doc, double round)
+    {
+        XYZ Snap(XYZ p) => new XYZ(Math.Round(p.X / round) * round, Math.Round(p.Y / round) * round, Math.Round(p.Z / round) * round);
+        var first = Snap(start);
+        var second = Snap(end);
+        return first.DistanceTo(second) < doc.Application.ShortCurveTolerance ? null : Line.CreateBound(first, second);
+    }
 }

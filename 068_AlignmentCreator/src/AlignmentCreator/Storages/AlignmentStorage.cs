@@ -291,7 +291,7 @@ public static class AlignmentStorage
             var points = entity.Get<IList<XYZ>>("7854B667-DA89-4B46-9E09-10D8142850C1", UnitTypeId.Feet);
             // Points at or below -double.MaxValue in X or Y are dropped. The rest are
             // deduplicated in plan using 3 digits.
-            return points.Where(_ => _ is { X: > -double.MaxValue, Y: > -double.MaxValue }).DistinctXY(len: 3);
+            return points.Where(_ => _ is { X: > -double.MaxValue, Y: > -double.MaxValue }).DistinctXY(roundValue: 3);
         }
         catch (Exception e)
         {
@@ -307,15 +307,16 @@ public static class AlignmentStorage
         ConcurrentBag<string> list = new ConcurrentBag<string>();
         int round = 4;
         double step = envAlignment.Structure.TrajectoryLength * 0.01;
-        Parallel.For(0, envAlignment.ReferenceSurfaceGeometry.Count, i =>
+        var surfacePoints = CrossSectionSolidBuilder.CollectFaceVertices(envAlignment.ReferenceSurfaceGeometry).SelectMany(face => face).ToList();
+        Parallel.For(0, surfacePoints.Count, i =>
         {
             {
-                var xyz = envAlignment.ReferenceSurfaceGeometry[i];
+                var xyz = surfacePoints[i];
                 list.Add(xyz.ToString());
             }
         });
         
-        List<XYZ> points = list.ToHashSet().Select(_ => _.ToXYZ()).Where(_ => _ is { X: > -double.MaxValue, Y: > -double.MaxValue }).DistinctXY(len: 3);  
+        List<XYZ> points = list.ToHashSet().Select(_ => _.ToXYZ()).Where(_ => _ is { X: > -double.MaxValue, Y: > -double.MaxValue }).DistinctXY(roundValue: 3);  
         return points;
     }
     #endregion
@@ -331,8 +332,8 @@ public static class AlignmentStorage
         var contours = new List<CurveLoop>();
         double round = 0.01;
 
-        // This is the side-edge path. Each side edge is a closed point chain, and it is drawn as
-        // curves, skipping zero-length pieces.
+        // This is the side-edge path. Each side edge (an edge curve of the surface's border) is
+        // drawn as the pieces between its tessellated points, skipping zero-length pieces.
         if (!envAlignment.CrossSections.Any(_ => _.Profile.IsDefaultProfile == false && _.Profile.ProfileType == ProfileType.BreakPoint))
         {
             var curves = new ConcurrentBag<Curve>();
@@ -344,15 +345,6 @@ public static class AlignmentStorage
                     if (!surface[j].Equals(surface[j + 1]))
                     {
                         var curve = surface[j].DrawCurve(surface[j + 1], doc, round);
-                        if (curve is { IsBound: true, Length: > 0 })
-                        {
-                            curves.Add(curve);
-                        }
-                    }
-
-                    if (!surface[surface.Count - 1].Equals(surface.First()))
-                    {
-                        var curve = surface[surface.Count - 1].DrawCurve(surface.First(), doc, round);
                         if (curve is { IsBound: true, Length: > 0 })
                         {
                             curves.Add(curve);

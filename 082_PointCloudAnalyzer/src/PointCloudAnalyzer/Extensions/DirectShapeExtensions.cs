@@ -42,5 +42,28 @@ namespace PointCloudAnalyzer.Extensions
             if ( threadTransaction.HasStarted() )
                 threadTransaction.Commit();
         }
-    }
+            /// <summary>
+        /// Sets the shape's geometry again from what it holds, so that the shape is built anew with
+        /// its current options; a null or deleted shape is left as it is (callers drop it).
+        /// </summary>
+        public static void ReCreateIfNullOrInvalid( this DirectShape directShape )
+        {
+            if ( directShape?.IsValidObject != true ) return;
+            var geometry = directShape.get_Geometry( new Options() );
+            if ( geometry == null ) return;
+            var shape = new System.Collections.Generic.List<GeometryObject>( geometry );
+            var transaction = new Transaction( directShape.Document );
+            if ( !directShape.Document.IsModifiable )
+                transaction.Start( "DirectShape.ReCreate" );
+            try
+            {
+                directShape.SetShape( shape );
+            }
+            catch ( Exception )
+            {
+            }
+            if ( transaction.HasStarted() )
+                transaction.Commit();
+        }
+}
 }

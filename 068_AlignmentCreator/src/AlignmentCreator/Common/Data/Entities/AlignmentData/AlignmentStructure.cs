@@ -142,7 +142,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             var multiCurves = CurveTypeRegistry.ToMultiJsonCurves(trajectory);
             foreach (var multiCurve in multiCurves)
             {
-                var curves =  multiCurve.JSONCurves.Select(jsonCurve => jsonCurve.ToRevitGeometry())
+                var curves =  multiCurve.JSONCurves.Select(jsonCurve => jsonCurve.GetCurve())
                     .Where(curve => curve != null).Select(curve => curve);
 
                 Curve trajectoryCurve = curves.FirstOrDefault();
@@ -466,7 +466,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
                 return;
             
             var verticalCurves = verticalProfile.Select(jsonCurve => new MultiJSONCurve(new[] { jsonCurve }))
-                .Select(multiCurve => multiCurve.ToVerticalCurve());
+                .Select(multiCurve => new VerticalCurve(multiCurve.JSONCurves.First().GetCurve(), multiCurve));
 
             // This line is the station axis of the profile, running from the first to the last
             // profile end point with elevation set to 0. Evaluating it with a raw length gives the
@@ -759,6 +759,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             for (int i = 0; i < TrajectoryCurves.Count; i++)
             {
                 TrajectoryCurves[i].StartStation = currentStation;
+                TrajectoryCurves[i].NormalizedParameter = TrajectoryLength > 0 ? currentStation / TrajectoryLength : 0;
                 TrajectoryCurves[i].EndStation = currentStation + TrajectoryCurves[i].Curve.Length;
                 currentStation = TrajectoryCurves[i].EndStation;
             }

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 
 namespace AlignmentCreator.Common.Modes.EditMode.Data.Trajectory
 {
@@ -141,6 +142,25 @@ namespace AlignmentCreator.Common.Modes.EditMode.Data.Trajectory
             get => _index;
             set => _index = value;
         }
+
+        /// <summary>
+        /// Where the curve starts along the alignment, as a part of its length (0 for the first).
+        /// </summary>
+        public double NormalizedParameter { get; set; }
+
+        /// <summary>
+        /// The curves drawn for it: its presentation curves.
+        /// </summary>
+        public IEnumerable<Curve> Curves => PresentationCurves;
+
+        /// <summary>
+        /// True when no piece of its presentation is steeper than the slope the tool allows
+        /// (GeometrySettings.MaximumSlopeInDegrees).
+        /// </summary>
+        public bool isApplicable => PresentationCurves.All(curve =>
+            Math.Atan2(Math.Abs(curve.GetEndPoint(1).Z - curve.GetEndPoint(0).Z),
+                new XYZ(curve.GetEndPoint(1).X - curve.GetEndPoint(0).X, curve.GetEndPoint(1).Y - curve.GetEndPoint(0).Y, 0).GetLength())
+            * 180 / Math.PI <= AlignmentCreator.Geometry.GeometrySettings.MaximumSlopeInDegrees);
 
         #endregion Реализация интерфейса        
     }
