@@ -294,12 +294,12 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             // with needShowMessages.
             if (is_cant_rotate && ReferenceSurfaceGeometry.Any() && needShowMessages)
             {
-                FailureReporter.PostFailure(AlignmentSetup.Document, FailureReporter.TransactionFailureId);
+                FailureDefinitions.ShowInfoMessage(RevitGlobals.ActiveDocument, FailureDefinitions.SOLID_NOT_ROTATE_Str_3009);
             }
 
             if (is_oops && ReferenceSurfaceGeometry.Any() && needShowMessages)
             {
-                FailureReporter.PostFailure(AlignmentSetup.Document, FailureReporter.SecondaryFailureId);
+                FailureDefinitions.ShowInfoMessage(RevitGlobals.ActiveDocument, FailureDefinitions.INSTERSECTION_309);
             }
         }
 
