@@ -1,11 +1,14 @@
+using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using AlignmentCreator.Common.AlignmentCreation;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Data;
 using AlignmentCreator.Common.Modes.CrossSectionsMode.Management;
 using AlignmentCreator.MVVM.ViewModels.CrossSectionsViewModels;
+using AlignmentCreator.Common.UIController;
 
 internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChanged
 {
@@ -191,6 +194,94 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
         }
     }
 
+    /// <summary>
+    /// Refreshes the station text without changing the stored station.
+    /// </summary>
+    public double StationAlongTrajectory
+    {
+        get => _station;
+        set => ChangeHandleValue(value);
+    }
+
+    /// <summary>
+    /// Shows the station in project units in the selected-section panel; the box is editable only
+    /// while the selected section has a valid element.
+    /// </summary>
+    private void ChangeHandleValue(double value)
+    {
+        var station = RevitGlobals.Connector?.ConvertFromInternalUnits(_doc, value, InternalUnitType.Length) ?? 0;
+        _mode.selectedSectionPanel.stationTextBox.Text = RevitGlobals.Connector.ChangeTextToExternalUnitFormat(station.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+        _mode.selectedSectionPanel.stationTextBox.IsEnabled = _mode.GetSelectedCrossSection()?.Element?.IsValidObject == true;
+    }
+
+    /// <summary>
+    /// Returns the station to use: align-to-edge sections keep their current station, an occupied
+    /// spot reverts to the current station, and a value off the path is clamped to the path length.
+    /// </summary>
+    public double GetCompatibleValueTowardsEvenIndex(double stationCandidate)
+    {
+        if (_mode?.GetSelectedCrossSection()?.Profile?.ProfileType.Equals(AlignmentCreator.Common.Data.Enums.ProfileType.AlignToEdge) == true)
+            return Station;
+        if (IsStationOccupied(stationCandidate))
+        {
+            // Compared at three decimals so re-entering the section's own station is not reported
+            // as a clash.
+            if (!Math.Round(Station, 3).Equals(Math.Round(stationCandidate, 3)))
+            {
+                ShowStationMessage(TaskDialogIcon.TaskDialogIconWarning, ResourceStrings.rg(102802799));
+                stationCandidate = Station;
+            }
+        }
+        else if (stationCandidate < 0 || stationCandidate > _mode.alignment.Structure.TrajectoryLength)
+        {
+            ShowStationMessage(TaskDialogIcon.TaskDialogIconInformation, ResourceStrings.rg(102802778));
+            stationCandidate = _mode.alignment.Structure.TrajectoryLength;
+        }
+        return stationCandidate;
+    }
+
+    /// <summary>Occupied means another section lies within 1e-5 in normalized parameter.</summary>
+    private bool IsStationOccupied(double stationCandidate)
+    {
+        double normalizedParameter = _mode.alignment.Structure.GetNormalizedParameterByTrajectory(stationCandidate);
+        return _mode.alignment.CrossSections.Any(x => Math.Abs(normalizedParameter - x.NormalizedParameter) < 1e-5);
+    }
+
+    private static void ShowStationMessage(TaskDialogIcon icon, string content)
+    {
+        UIControlHandler.Window?.Disable();
+        new TaskDialog(LocalizationHelper.Translate(ResourceStrings.rg(102794288)))
+        {
+            TitleAutoPrefix = false,
+            MainIcon = icon,
+            MainContent = LocalizationHelper.Translate(content)
+        }.Show();
+        UIControlHandler.Window?.Enable();
+    }
+
+    /// <summary>
+    /// The first family profile can only be chosen for a section at the very start or end of the
+    /// path; the list is refreshed with the selection guard off so the selection is not rewritten.
+    /// </summary>
+    internal void OnCrossSectionSelected()
+    {
+        try
+        {
+            if (_mode?.GetSelectedCrossSection() == null || _mode.alignment?.CrossSections == null || !_mode.alignment.CrossSections.Any())
+                return;
+            CrossSectionProfileType familyProfileType = ProfileTypes?.FirstOrDefault(x => x.FamilySymbolId != ElementId.InvalidElementId);
+            if (familyProfileType == null)
+                return;
+            familyProfileType.IsEnabled = _mode.GetSelectedCrossSection().NormalizedParameter.Equals(0.0) || _mode.GetSelectedCrossSection().NormalizedParameter.Equals(1.0);
+            _isFirstRunning = false;
+            _mode.crossSectionsPanel?.typeComboBox?.Items?.Refresh();
+            _isFirstRunning = true;
+        }
+        catch
+        {
+        }
+    }
+
     public bool MaintainTransitionShape
     {
         get => _maintainTransitionShape;
@@ -253,8 +344,8 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
         get => _selectedProfileType;
         set
         {
-            // Only the first assignment takes effect: _isFirstRunning starts true and nothing here
-            // clears it, so later selections from the list are ignored.
+            // Blocked while OnCrossSectionSelected refreshes the list, because that refresh can
+            // write the selection back.
             if (!_isFirstRunning)
                 return;
             _selectedProfileType = value;

@@ -157,6 +157,55 @@ internal sealed partial class CurveSettingsViewModel2 : INotifyPropertyChanged
 
     #endregion
 
+    /// <summary>
+    /// Opens the curve settings window for the selected segment's control point and applies the
+    /// result once, unless the dialog is cancelled or nothing changed.
+    /// </summary>
+    public void CallCurveSettingsWindow()
+    {
+        if (_editMode?._controller?.SelectedDirectShape?.IsValidObject != true)
+            return;
+        var segment = _editMode.GetEnvAlignment().Structure.Segments.FirstOrDefault(IsSelectedSegment);
+        if (segment == null)
+            return;
+        var controlPoint = _editMode.GetEnvAlignment().Structure.ControlPoints
+            .FirstOrDefault(point => IsSegmentControlPoint(segment, point));
+        if (controlPoint == null)
+            return;
+        try
+        {
+            UIControlHandler.Window?.Disable();
+            _curveSettings.CurveType = controlPoint.CurveParameters.CurveType;
+            _curveSettings.SpiralInLength = controlPoint.CurveParameters.TransitionCreationOptions.SpiralLengthIn;
+            _curveSettings.CurveRadius = controlPoint.CurveParameters.TransitionCreationOptions.Radius;
+            _curveSettings.SpiralOutLength = controlPoint.CurveParameters.TransitionCreationOptions.SpiralLengthOut;
+            // Snapshot taken before the dialog, compared afterwards so an unchanged result skips
+            // the update.
+            CurveSettings lastSettings = _curveSettings.Clone();
+            var window = new AlignmentCreator.MVVM.Views.UserControls.Windows.CurveSettingsWindow(new Autodesk.Revit.UI.UIDocument(_document).Application);
+            var viewModel = new AlignmentCreator.MVVM.ViewModels.CurveSettings.CurveSettingsViewModel(_document, window) { CurrentCurveSettings = _curveSettings };
+            window.DataContext = viewModel;
+            window.ShowDialog();
+            if (!window.IsOk)
+                return;
+            _curveSettings = viewModel.GetCurveSettings();
+            if (lastSettings.Equals(_curveSettings))
+                return;
+            // Sets the combo box to the chosen type without applying, then applies once below.
+            SuppressNotifications = false;
+            SelectedAssociatedCurveType = AssociatedCurveTypes.FirstOrDefault(item => item.CurveType == _curveSettings.CurveType);
+            SuppressNotifications = true;
+            ApplyCurveSettings(segment, controlPoint);
+        }
+        catch
+        {
+        }
+        finally
+        {
+            UIControlHandler.Window?.Enable();
+        }
+    }
+
     #region Helpers
 
     private bool IsSelectedSegment(AlignmentSegment segment) =>

@@ -14,6 +14,9 @@ using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
 using AlignmentCreator.Common.Modes.EditMode.Management;
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
 using AlignmentCreator.Extensions;
+using AlignmentCreator.Common.UIController;
+using AlignmentCreator.MVVM.ViewModels.CurveSettings;
+using AlignmentCreator.MVVM.Views.UserControls.Windows;
 
 internal sealed partial class CurveSettingsViewModel3 : INotifyPropertyChanged
 {
@@ -140,11 +143,11 @@ internal sealed partial class CurveSettingsViewModel3 : INotifyPropertyChanged
                 .Equals(AssociatedSpiralType.Arc);
             OnPropertyChanged("SelectedAssociatedCurveType");
 
-            // The controller is updated only when IsReady is true, so the default choice made
-            // while building does not overwrite its spiral type.
+            // The selected points are updated only when IsReady is true, so the default choice made
+            // while building does not overwrite their spiral type.
             if (IsReady)
             {
-                _editMode._controller.AssociatedSpiralType = value.CurveType;
+                ApplyCurveType(value.CurveType);
             }
         }
     }
@@ -174,4 +177,94 @@ internal sealed partial class CurveSettingsViewModel3 : INotifyPropertyChanged
 
         _curveSettings = new CurveSettings();
     }
+
+    /// <summary>
+    /// Gives every selected control point the chosen type. Arc keeps each point's own radius and
+    /// spiral lengths; other types copy the last selected point's values to every point. Various
+    /// (mixed types) and a selection holding a boundary point change nothing.
+    /// </summary>
+    private void ApplyCurveType(AssociatedSpiralType curveType)
+    {
+        if (curveType.Equals(AssociatedSpiralType.Various)) return;
+        if (_editMode?._controller?.SelectedDirectShape?.IsValidObject != true) return;
+        var selectedPoints = _editMode.GetEnvAlignment().Structure.ControlPoints.Where(IsSelectedControlPoint).ToList();
+        if (!selectedPoints.Any() || selectedPoints.Any(x => x.IsBoundary)) return;
+
+        UIControlHandler.Window?.Disable();
+        foreach (ControlPoint point in selectedPoints)
+        {
+            ControlPoint source = curveType.Equals(AssociatedSpiralType.Arc) ? point : selectedPoints.Last();
+            _curveSettings.CurveType = curveType;
+            _curveSettings.CurveRadius = source.CurveParameters.TransitionCreationOptions.Radius;
+            _curveSettings.SpiralInLength = source.CurveParameters.TransitionCreationOptions.SpiralLengthIn;
+            _curveSettings.SpiralOutLength = source.CurveParameters.TransitionCreationOptions.SpiralLengthOut;
+            _curveSettings.SpiralInValue = 0;
+            _curveSettings.SpiralOutValue = 0;
+            ApplyCurveSettings(point, selectedPoints.Last().Guid.Equals(point.Guid));
+        }
+        if (curveType.Equals(AssociatedSpiralType.Arc))
+            _editMode._controller.UpdateArcRadiusFieldValue(selectedPoints);
+        _editMode.OverlayController?.RefreshUndoRedoControl();
+        UIControlHandler.Window?.Enable();
+    }
+
+    /// <summary>
+    /// Writes the working settings into one point; only the last point records an undo state.
+    /// </summary>
+    private void ApplyCurveSettings(ControlPoint point, bool isLast)
+    {
+        try
+        {
+            if (point?.IsBoundary ?? false) return;
+            point.CurveParameters.CurveType = _curveSettings.CurveType;
+            point.CurveParameters.TransitionCreationOptions = _curveSettings?.ToTransitionCreationOptions();
+            var operation = isLast ? AlignmentGeometryOperations.ChangeAssociatedCurve : AlignmentGeometryOperations.None;
+            _editMode?.Update(_editMode?.GetEnvAlignment(), point.Position, point, operation, false, false, true, true);
+            IsEnabledCurveSettings = !_curveSettings.CurveType.Equals(AssociatedSpiralType.Arc);
+        }
+        catch { }
+    }
+
+    /// <summary>
+    /// Opens the curve settings window with the last selected point's values and, when it is
+    /// confirmed with changed settings, writes them into every selected control point.
+    /// </summary>
+    public void AutoFitHeights()
+    {
+        if (_editMode?._controller?.SelectedDirectShape?.IsValidObject != true) return;
+        var selectedPoints = _editMode.GetEnvAlignment().Structure.ControlPoints.Where(IsSelectedControlPoint).ToList();
+        if (!selectedPoints.Any() || selectedPoints.Any(x => x.IsBoundary)) return;
+        try
+        {
+            UIControlHandler.Window?.Disable();
+            var lastPoint = selectedPoints.Last();
+            _curveSettings.CurveType = lastPoint.CurveParameters.CurveType;
+            _curveSettings.SpiralInLength = lastPoint.CurveParameters.TransitionCreationOptions.SpiralLengthIn;
+            _curveSettings.CurveRadius = lastPoint.CurveParameters.TransitionCreationOptions.Radius;
+            _curveSettings.SpiralOutLength = lastPoint.CurveParameters.TransitionCreationOptions.SpiralLengthOut;
+            var previousSettings = _curveSettings.Clone();
+            var window = new CurveSettingsWindow(new Autodesk.Revit.UI.UIDocument(_document).Application);
+            var viewModel = new CurveSettingsViewModel(_document, window) { CurrentCurveSettings = _curveSettings };
+            window.DataContext = viewModel;
+            window.ShowDialog();
+            if (!window.IsOk) return;
+            _curveSettings = viewModel.GetCurveSettings();
+            if (previousSettings.Equals(_curveSettings)) return;
+            foreach (ControlPoint point in selectedPoints)
+                ApplyCurveSettings(point, lastPoint.Guid.Equals(point.Guid));
+            // Syncs the combo box to the new type without applying it a second time.
+            IsReady = false;
+            SelectedAssociatedCurveType = AssociatedCurveTypes.FirstOrDefault(x => x.CurveType.Equals(_curveSettings.CurveType));
+            IsReady = true;
+            _editMode.OverlayController?.RefreshUndoRedoControl();
+        }
+        catch { }
+        finally
+        {
+            UIControlHandler.Window?.Enable();
+        }
+    }
+
+    private bool IsSelectedControlPoint(ControlPoint point) =>
+        _editMode._controller.ElementsAfterSelection.OfType<ControlPoint>().Any(x => x.Guid.Equals(point.Guid));
 }

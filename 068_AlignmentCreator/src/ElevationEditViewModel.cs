@@ -8,6 +8,10 @@ using AlignmentCreator.Common.Modes.EditMode.Management;
 using Autodesk.Revit.DB;
 using AlignmentCreator.MVVM.ViewModels.EditModeViewModels;
 using AlignmentCreator.Common.Data.Entities.CurveSettingsData;
+using AlignmentCreator.Common.Modes.EditMode.Data.Trajectory;
+using AlignmentCreator.Common.UIController;
+using AlignmentCreator.MVVM.ViewModels.CurveSettings;
+using AlignmentCreator.MVVM.Views.UserControls.Windows;
 
 internal sealed partial class ElevationEditViewModel : INotifyPropertyChanged
 {
@@ -84,13 +88,12 @@ internal sealed partial class ElevationEditViewModel : INotifyPropertyChanged
         List<ElevationBase> elevationBases = ElevationBase.Get(document);
 
         elevationBases.ForEach(FillElevationBase);
-        // Picks the first base flagged SelectedPriority; if none is flagged the selection stays
-        // null.
-        SelectedElevationBase = ElevationBases.FirstOrDefault(b => b.SelectedPriority);
+        // Starts on the first level based elevation base; if none exists the selection stays null.
+        SelectedElevationBase = ElevationBases.FirstOrDefault(b => b is LevelElevationBase);
 
         AssociatedCurveTypes =
             new ObservableCollection<AssociatedCurveTypeItem>(AllAssociatedCurveTypes
-                .CurveTypes.Where(b=>b.SelectedPriority)
+                .CurveTypes.Where(b => !b.CurveType.Equals(AssociatedSpiralType.Various))
                 .Select(a => a.Clone()).ToList());
 
         // Clears the flag around the first selection so that the setter skips reading saved
@@ -103,6 +106,70 @@ internal sealed partial class ElevationEditViewModel : INotifyPropertyChanged
         // flag is false, or it would find it null.
         _curveSettings = new CurveSettings();
     }
+    #endregion
+    #region Curve settings
+    /// <summary>
+    /// Writes the working curve settings into the control point and rebuilds the alignment;
+    /// boundary points are never changed.
+    /// </summary>
+    private void FillControlPoints(ControlPoint controlPoint)
+    {
+        if (controlPoint?.IsBoundary == true) return;
+        try
+        {
+            UIControlHandler.Window?.Disable();
+            controlPoint.CurveParameters.CurveType = _curveSettings.CurveType;
+            controlPoint.CurveParameters.TransitionCreationOptions = _curveSettings?.ToTransitionCreationOptions();
+            _editMode?.Update(_editMode?.GetEnvAlignment(), controlPoint.Position, controlPoint, AlignmentGeometryOperations.ChangeAssociatedCurve, false, false, true, true);
+            _editMode?.OverlayController?.RefreshUndoRedoControl();
+        }
+        catch { }
+        finally
+        {
+            UIControlHandler.Window?.Enable();
+        }
+    }
+
+    /// <summary>
+    /// Opens the curve settings window for the selected control point; the alignment is rebuilt
+    /// only when the dialog is confirmed with changed settings.
+    /// </summary>
+    public void RearrangeLocalData()
+    {
+        if (_editMode?._controller?.SelectedDirectShape?.IsValidObject != true) return;
+        var controlPoint = _editMode.GetEnvAlignment().Structure.ControlPoints.FirstOrDefault(b => b.Element?.Id == _editMode._controller.SelectedDirectShape.Id);
+        if (controlPoint == null || controlPoint.IsBoundary) return;
+        try
+        {
+            UIControlHandler.Window?.Disable();
+            _curveSettings.CurveType = controlPoint.CurveParameters.CurveType;
+            _curveSettings.SpiralInLength = controlPoint.CurveParameters.TransitionCreationOptions.SpiralLengthIn;
+            _curveSettings.CurveRadius = controlPoint.CurveParameters.TransitionCreationOptions.Radius;
+            _curveSettings.SpiralOutLength = controlPoint.CurveParameters.TransitionCreationOptions.SpiralLengthOut;
+            // Compared with the dialog result so that an unchanged dialog does not rebuild.
+            var lastSettings = _curveSettings.Clone();
+            var window = new CurveSettingsWindow(new Autodesk.Revit.UI.UIDocument(_doc).Application);
+            var viewModel = new CurveSettingsViewModel(_doc, window) { CurrentCurveSettings = _curveSettings };
+            window.DataContext = viewModel;
+            window.ShowDialog();
+            if (!window.IsOk) return;
+            _curveSettings = viewModel.GetCurveSettings();
+            if (lastSettings.Equals(_curveSettings)) return;
+            // The combo box follows the new type without the setter rebuilding; the single
+            // rebuild happens below.
+            isInitializing = false;
+            SelectedAssociatedCurveType = AssociatedCurveTypes.FirstOrDefault(item => item.CurveType.Equals(_curveSettings.CurveType));
+            isInitializing = true;
+            FillControlPoints(controlPoint);
+        }
+        catch { }
+        finally
+        {
+            UIControlHandler.Window?.Enable();
+        }
+    }
+
+    private void FillElevationBase(ElevationBase elevationBase) => ElevationBases.Add(elevationBase);
     #endregion
     #region PropertyChanged
     public event PropertyChangedEventHandler PropertyChanged;

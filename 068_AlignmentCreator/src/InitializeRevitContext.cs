@@ -298,7 +298,7 @@ internal sealed partial class LineCreationMode : AlignmentCreator.Common.Modes.C
         }
 
         // If no alignment was built, an empty EnvAlignment is used so InitialState is never null,
-        // although StartEditing still receives null.
+        // although StartEditing still receives null and then leaves the history as it is.
         AlignmentCreator.Common.States.AlignmentStates.AlignmentStatesManager.InitialState =
             new AlignmentCreator.Common.States.AlignmentStates.AlignmentState(
                 alignment ?? new AlignmentCreator.Common.Data.Entities.AlignmentData.EnvAlignment(),
@@ -313,6 +313,21 @@ internal sealed partial class LineCreationMode : AlignmentCreator.Common.Modes.C
     public void Stop()
     {
         AlignmentCreator.Common.UIController.UIControlHandler.EscSentProgrammatically = false;
+    }
+
+    /// <summary>
+    /// A picked alignment starts with a fresh edit history: the undo and redo stacks of the
+    /// previous alignment are emptied and the window's undo/redo control shows that.
+    /// </summary>
+    private static void StartEditing(AlignmentCreator.Common.Data.Entities.AlignmentData.EnvAlignment alignment)
+    {
+        if (alignment == null)
+            return;
+        AlignmentCreator.Common.States.AlignmentStates.AlignmentStatesManager.UndoStates.Clear();
+        AlignmentCreator.Common.States.AlignmentStates.AlignmentStatesManager.RedoStates.Clear();
+        AlignmentCreator.Common.UIController.UIControlHandler.Window?.UndoRedoControl?.UpdateUndoRedoControl(
+            AlignmentCreator.Common.States.AlignmentStates.AlignmentStatesManager.UndoStates,
+            AlignmentCreator.Common.States.AlignmentStates.AlignmentStatesManager.RedoStates);
     }
 }
 
@@ -587,11 +602,11 @@ internal sealed partial class MultiVertexViewModel : System.ComponentModel.INoti
             // guard ignores those writes, so they cannot re-enter and overwrite the value.
             if (_canChangeCurveType)
             {
-                var handleItem = AssociatedCurveTypes.FirstOrDefault(b => b.IsHandle);
+                var handleItem = AssociatedCurveTypes.FirstOrDefault(b => b.CurveType.Equals(AlignmentCreator.Common.Data.Enums.AssociatedSpiralType.Various));
 
                 if (handleItem != null)
                 {
-                    // The handle item is shown only while the selected type is Various. A null
+                    // The Various item is shown only while the selected type is Various. A null
                     // value throws here and below.
                     handleItem.IsVisible = value.CurveType
                         .Equals(AlignmentCreator.Common.Data.Enums.AssociatedSpiralType.Various);
@@ -616,6 +631,98 @@ internal sealed partial class MultiVertexViewModel : System.ComponentModel.INoti
             }
         }
     }
+
+    private void AddElevationBase(AlignmentCreator.MVVM.ViewModels.EditModeViewModels.ElevationBase elevationBase) => ElevationBases.Add(elevationBase);
+
+    /// <summary>
+    /// Gives every multi-selected vertex the chosen type. Arc keeps each vertex's own radius and
+    /// spiral lengths; other types copy the last selected vertex's values. Various (mixed types)
+    /// changes nothing.
+    /// </summary>
+    private void UpdateCurveType(AlignmentCreator.Common.Data.Enums.AssociatedSpiralType curveType)
+    {
+        if (curveType.Equals(AlignmentCreator.Common.Data.Enums.AssociatedSpiralType.Various)) return;
+        if (_editMode?._controller?.SelectedDirectShape?.IsValidObject != true) return;
+        var selectedVertices = _editMode.GetEnvAlignment().Structure.GetAllVertexPoints().Where(IsVertexMultiSelected).ToList();
+        if (!selectedVertices.Any()) return;
+
+        AlignmentCreator.Common.UIController.UIControlHandler.Window?.Disable();
+        foreach (var vertex in selectedVertices)
+        {
+            var source = curveType.Equals(AlignmentCreator.Common.Data.Enums.AssociatedSpiralType.Arc) ? vertex : selectedVertices.Last();
+            _curveSettings.CurveType = curveType;
+            _curveSettings.CurveRadius = source.CurveParameters.TransitionCreationOptions.Radius;
+            _curveSettings.SpiralInLength = source.CurveParameters.TransitionCreationOptions.SpiralLengthIn;
+            _curveSettings.SpiralOutLength = source.CurveParameters.TransitionCreationOptions.SpiralLengthOut;
+            _curveSettings.SpiralInValue = 0;
+            _curveSettings.SpiralOutValue = 0;
+            // Only the last vertex records an undo state, and not for the first selection made
+            // while the view model is built.
+            ChangeCurveType(vertex, NotifySelectionChanges && vertex.Guid.Equals(selectedVertices.Last().Guid));
+        }
+        _editMode.OverlayController?.RefreshUndoRedoControl();
+        AlignmentCreator.Common.UIController.UIControlHandler.Window?.Enable();
+    }
+
+    /// <summary>Writes the working settings into one vertex; a failure leaves the others going.</summary>
+    private void ChangeCurveType(AlignmentCreator.Common.Modes.EditMode.Data.Profile.VertexPoint vertexPoint, bool isLast)
+    {
+        try
+        {
+            vertexPoint.CurveParameters.CurveType = _curveSettings.CurveType;
+            vertexPoint.CurveParameters.TransitionCreationOptions = _curveSettings?.ToTransitionCreationOptions();
+            var operation = isLast
+                ? AlignmentCreator.Common.Data.Enums.AlignmentGeometryOperations.ChangeAssociatedCurve
+                : AlignmentCreator.Common.Data.Enums.AlignmentGeometryOperations.None;
+            _editMode?.Update(_editMode?.GetEnvAlignment(), vertexPoint.Position, vertexPoint, operation, false, false, true, true);
+            IsEnabledCurveSettings = !_curveSettings.CurveType.Equals(AlignmentCreator.Common.Data.Enums.AssociatedSpiralType.Arc);
+        }
+        catch { }
+    }
+
+    /// <summary>
+    /// Opens the curve settings window with the last selected vertex's values and, when it is
+    /// confirmed with changed settings, writes them into every selected vertex.
+    /// </summary>
+    public void RearrangeLocalData()
+    {
+        if (_editMode?._controller?.SelectedDirectShape?.IsValidObject != true) return;
+        var selectedVertices = _editMode.GetEnvAlignment().Structure.GetAllVertexPoints().Where(IsVertexMultiSelected).ToList();
+        if (!selectedVertices.Any()) return;
+        try
+        {
+            AlignmentCreator.Common.UIController.UIControlHandler.Window?.Disable();
+            var vertex = selectedVertices.Last();
+            _curveSettings.CurveType = vertex.CurveParameters.CurveType;
+            _curveSettings.SpiralInLength = vertex.CurveParameters.TransitionCreationOptions.SpiralLengthIn;
+            _curveSettings.CurveRadius = vertex.CurveParameters.TransitionCreationOptions.Radius;
+            _curveSettings.SpiralOutLength = vertex.CurveParameters.TransitionCreationOptions.SpiralLengthOut;
+            var previousSettings = _curveSettings.Clone();
+            var window = new AlignmentCreator.MVVM.Views.UserControls.Windows.CurveSettingsWindow(new Autodesk.Revit.UI.UIDocument(_document).Application);
+            var viewModel = new AlignmentCreator.MVVM.ViewModels.CurveSettings.CurveSettingsViewModel(_document, window) { IsEnabledTypeCombobox = false };
+            viewModel.CurrentCurveSettings = _curveSettings;
+            window.DataContext = viewModel;
+            window.ShowDialog();
+            if (!window.IsOk) return;
+            _curveSettings = viewModel.GetCurveSettings();
+            if (previousSettings.Equals(_curveSettings)) return;
+            foreach (var item in selectedVertices)
+                ChangeCurveType(item, vertex.Guid.Equals(item.Guid));
+            // Syncs the combo box to the new type without applying it a second time.
+            ApplyCurveTypeOnSelection = false;
+            SelectedAssociatedCurveType = AssociatedCurveTypes.FirstOrDefault(x => x.CurveType.Equals(_curveSettings.CurveType));
+            ApplyCurveTypeOnSelection = true;
+            _editMode.OverlayController?.RefreshUndoRedoControl();
+        }
+        catch { }
+        finally
+        {
+            AlignmentCreator.Common.UIController.UIControlHandler.Window?.Enable();
+        }
+    }
+
+    private bool IsVertexMultiSelected(AlignmentCreator.Common.Modes.EditMode.Data.Profile.VertexPoint vertex) =>
+        _editMode._controller.ElementsAfterSelection.OfType<AlignmentCreator.Common.Modes.EditMode.Data.Profile.VertexPoint>().Any(x => x.Guid.Equals(vertex.Guid));
 }
 
 internal static class FailureDefinitions

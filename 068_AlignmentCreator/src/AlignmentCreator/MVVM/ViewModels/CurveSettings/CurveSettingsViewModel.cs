@@ -13,8 +13,8 @@ namespace AlignmentCreator.MVVM.ViewModels.CurveSettings
     using CurveSettings = global::AlignmentCreator.Common.Data.Entities.CurveSettings;
 
     /// <summary>
-    /// Backs the curve settings window. The available curve types exclude None, and the initial
-    /// selection is FixedCurve.
+    /// Backs the curve settings window. The available curve types exclude Various, and the initial
+    /// selection is Arc.
     /// </summary>
     public class CurveSettingsViewModel : INotifyPropertyChanged
     {
@@ -27,12 +27,12 @@ namespace AlignmentCreator.MVVM.ViewModels.CurveSettings
             _curveSettingsWindow = curveSettingsWindow;
             Document = doc;
             AssociatedCurveTypes = new ObservableCollection<AssociatedCurveTypeItem>
-                (AllAssociatedCurveTypes.CurveTypes.Where(x => x.CurveType.Value != CurveType.None).Select(x => x));
+                (AllAssociatedCurveTypes.CurveTypes.Where(x => x.CurveType != AssociatedSpiralType.Various).Select(x => x));
 
-            // If FixedCurve is missing from the list, FirstOrDefault returns null, the setter
+            // If Arc is missing from the list, FirstOrDefault returns null, the setter
             // ignores it, and the settings keep their default curve type.
             SelectedCurveType = AssociatedCurveTypes?
-                .FirstOrDefault(t => t.CurveType.Value == CurveType.FixedCurve);
+                .FirstOrDefault(t => t.CurveType == AssociatedSpiralType.Arc);
         }
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
@@ -84,7 +84,7 @@ namespace AlignmentCreator.MVVM.ViewModels.CurveSettings
                 // settings. If nothing matches, the previous selection stays but is not applied to
                 // the new object.
                 SelectedCurveType = AssociatedCurveTypes?
-                    .FirstOrDefault(t => t.CurveType.Value == value.CurveType);
+                    .FirstOrDefault(t => t.CurveType == value.CurveType);
 
                 OnPropertyChanged();
             }

@@ -75,7 +75,7 @@ namespace AlignmentCreator.MVVM.ViewModels.EditModeViewModels
 
             // Levels sharing an elevation are ordered by name, which keeps the list stable between
             // openings.
-            levelsInDoc.ForEach(a => result.Add(new ElevationBase(a)));
+            levelsInDoc.ForEach(a => result.Add(new LevelElevationBase(a)));
 
             return result;
         }

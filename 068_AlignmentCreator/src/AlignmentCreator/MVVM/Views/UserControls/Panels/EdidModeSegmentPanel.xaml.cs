@@ -162,7 +162,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 					if (pSegment is null) return;
 
 					//Find ControlPoint assigned on the segment
-					Common.Modes.EditMode.Data.Trajectory.ControlPoint? pInBetweenVertex = _editMode.GetEnvAlignment().Structure.ControlPoints.FirstOrDefault( cp => pSegment.VertexPoints.Select(vp => vp.Guid).Contains(cp.Element.AssignedTo) );
+					Common.Modes.EditMode.Data.Trajectory.ControlPoint? pInBetweenVertex = _editMode.GetEnvAlignment().Structure.ControlPoints.FirstOrDefault( cp => cp.BaseVertexPoints.Any(vp => pSegment.BaseGuids.Contains(vp.Guid)) );
 
 					if(pInBetweenVertex?.Element?.IsValidObject != true) return;
 

@@ -38,10 +38,10 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 
         private void Cbtn_InsertVertex_Click(object sender, RoutedEventArgs e)
         {
-            // Remove items are enabled only when user-placed vertex points or user-stored control
-            // points exist, checked each time the menu opens.
+            // Remove items are enabled only when user-placed vertex points or non-boundary control
+            // points (the ones the removal pick accepts) exist, checked each time the menu opens.
             RemoveVertexPointMenuItem.IsEnabled = _editMode.GetEnvAlignment().Structure.UserVertexPoints.Any();
-            RemoveControlPointMenuItem.IsEnabled = _editMode.GetEnvAlignment().Structure.ControlPoints.Where(p=>p.StorageType == StorageType.User).Any();
+            RemoveControlPointMenuItem.IsEnabled = _editMode.GetEnvAlignment().Structure.ControlPoints.Where(p => !p.IsBoundary).Any();
             (sender as Button).ContextMenu.PlacementTarget = (sender as Button); // Параметр привязки (любая кнопка на форме)  
             (sender as Button).ContextMenu.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom; // Расположение контекст. меню относительно источника привязки (внизу)  
             (sender as Button).ContextMenu.IsOpen = true; // открываем контекст. меню 
