@@ -731,10 +731,46 @@ internal static class FailureDefinitions
     public static readonly Guid SecondFailureGuid = new Guid("cec184ae-e3c6-4541-bc8c-20414c324df4");
 
     /// <summary>
-    /// Set elsewhere from the GUIDs above; these stay null until then.
+    /// Registered by the application at startup from the GUIDs above; null until then.
     /// </summary>
     public static Autodesk.Revit.DB.FailureDefinitionId FirstFailureId;
     public static Autodesk.Revit.DB.FailureDefinitionId SecondFailureId;
+
+    /// <summary>The warning that a section solid cannot be rotated along the alignment.</summary>
+    public static Autodesk.Revit.DB.FailureDefinitionId SOLID_NOT_ROTATE_Str_3009 => FirstFailureId;
+    /// <summary>The warning that section solids intersect.</summary>
+    public static Autodesk.Revit.DB.FailureDefinitionId INSTERSECTION_309 => SecondFailureId;
+
+    /// <summary>
+    /// Posts the warning in the document. Outside a transaction a group and a transaction are
+    /// opened for it, non-modal, and assimilated into one undo step; any failure is swallowed.
+    /// </summary>
+    public static void ShowInfoMessage(Autodesk.Revit.DB.Document document, Autodesk.Revit.DB.FailureDefinitionId failureId)
+    {
+        if (!(document?.IsValidObject ?? false))
+            return;
+        try
+        {
+            var group = new Autodesk.Revit.DB.TransactionGroup(document) { IsFailureHandlingForcedModal = false };
+            var transaction = new Autodesk.Revit.DB.Transaction(document);
+            if (!document.IsModifiable)
+            {
+                var options = transaction.GetFailureHandlingOptions();
+                options.SetForcedModalHandling(false);
+                transaction.SetFailureHandlingOptions(options);
+                group.Start(ResourceStrings.Get(102798056));
+                transaction.Start(ResourceStrings.Get(102798069));
+            }
+            document.PostFailure(new Autodesk.Revit.DB.FailureMessage(failureId));
+            if (transaction.HasStarted())
+                transaction.Commit();
+            if (group.HasStarted())
+                group.Assimilate();
+        }
+        catch (Exception)
+        {
+        }
+    }
 }
 
 internal static class CurveFactory

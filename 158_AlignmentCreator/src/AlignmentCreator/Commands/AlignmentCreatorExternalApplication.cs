@@ -19,10 +19,10 @@ namespace AlignmentCreator.Commands
                 // Failure definitions may only be registered once per session; any exception here
                 // is swallowed so startup still succeeds and the event handler below is still
                 // attached.
-                FailureReporter.TransactionFailureId = new FailureDefinitionId(FailureReporter.PrimaryGuid);
-                FailureDefinition.CreateFailureDefinition(FailureReporter.TransactionFailureId, FailureSeverity.Warning, Localizer.GetLocalizedText(ResourceStrings.Get(102794361)));
-                FailureReporter.SecondaryFailureId = new FailureDefinitionId(FailureReporter.SecondaryGuid);
-                FailureDefinition.CreateFailureDefinition(FailureReporter.SecondaryFailureId, FailureSeverity.Warning, Localizer.GetLocalizedText(ResourceStrings.Get(102794325)));
+                FailureDefinitions.FirstFailureId = new FailureDefinitionId(FailureDefinitions.FirstFailureGuid);
+                FailureDefinition.CreateFailureDefinition(FailureDefinitions.FirstFailureId, FailureSeverity.Warning, Localizer.GetLocalizedText(ResourceStrings.Get(102794361)));
+                FailureDefinitions.SecondFailureId = new FailureDefinitionId(FailureDefinitions.SecondFailureGuid);
+                FailureDefinition.CreateFailureDefinition(FailureDefinitions.SecondFailureId, FailureSeverity.Warning, Localizer.GetLocalizedText(ResourceStrings.Get(102794325)));
             }
             catch
             {
