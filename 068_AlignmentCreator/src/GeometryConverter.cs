@@ -1,7 +1,11 @@
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
 using g3;
+using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 namespace AlignmentCreator; // the tool's own geometry conversions: other parts hold global names of the same name
 
 /// <summary>
@@ -9,4 +13,97 @@ namespace AlignmentCreator; // the tool's own geometry conversions: other parts 
 /// </summary>
 internal static class GeometryConverter
 {
+    public static Vector2d ToVector2d(Vector3d point) => new Vector2d(point.x, point.y);
+
+    public static List<Vector2d> RoundPoints(IEnumerable<Vector2d> points, int digits) =>
+        points.Select(p => new Vector2d(Math.Round(p.x, digits), Math.Round(p.y, digits))).ToList();
+
+    public static Point2 RoundVertices(Point2 point, int digits) =>
+        new Point2(Math.Round(point.X, digits), Math.Round(point.Y, digits), point.Weight, point.IsBreak);
+
+    public static Vector3d RoundVertices(Vector3d point, int digits) =>
+        new Vector3d(Math.Round(point.x, digits), Math.Round(point.y, digits), Math.Round(point.z, digits));
+
+    public static XYZ RoundVertices(XYZ point, int digits) =>
+        new XYZ(Math.Round(point.X, digits), Math.Round(point.Y, digits), Math.Round(point.Z, digits));
+
+    /// <summary>
+    /// The point in plan with the given height.
+    /// </summary>
+    public static Vector3d RoundVertices(Vector3d point, double z) => new Vector3d(point.x, point.y, z);
+
+    /// <summary>
+    /// The point's text in the form XYZ.ToString writes, which string.ToXYZ reads back.
+    /// </summary>
+    public static string ToPointKey(Vector3d point) => new XYZ(point.x, point.y, point.z).ToString();
+
+    public static Mesh CreateReferenceToTopography(TopographySurface topography) =>
+        topography?.get_Geometry(new Options { ComputeReferences = true, IncludeNonVisibleObjects = true })?.OfType<Mesh>().FirstOrDefault();
+
+    /// <summary>
+    /// A Delaunay triangulation of the points in plan (Bowyer-Watson); each vertex keeps its height.
+    /// Points that repeat one in plan are left out. Null for fewer than three points.
+    /// </summary>
+    public static DMesh3 ToDmesh3OnlyVertices(PointSet pointSet)
+    {
+        var points = new List<XYZ>();
+        foreach (XYZ p in pointSet.Points)
+            if (!points.Any(q => Math.Abs(q.X - p.X) < 1E-09 && Math.Abs(q.Y - p.Y) < 1E-09)) points.Add(p);
+        if (points.Count < 3) return null;
+        double minX = points.Min(p => p.X), minY = points.Min(p => p.Y), maxX = points.Max(p => p.X), maxY = points.Max(p => p.Y);
+        double size = Math.Max(maxX - minX, maxY - minY) * 20 + 1;
+        double midX = (minX + maxX) / 2, midY = (minY + maxY) / 2;
+        // The super triangle's vertices follow the points, at indices n, n + 1, n + 2.
+        var xy = points.Select(p => new Vector2d(p.X, p.Y)).ToList();
+        int n = xy.Count;
+        xy.Add(new Vector2d(midX - size, midY - size));
+        xy.Add(new Vector2d(midX + size, midY - size));
+        xy.Add(new Vector2d(midX, midY + size));
+        var triangles = new List<Index3i> { new Index3i(n, n + 1, n + 2) };
+        for (int i = 0; i < n; i++)
+        {
+            var bad = triangles.Where(t => InCircumcircle(xy[t.a], xy[t.b], xy[t.c], xy[i])).ToList();
+            var edges = bad.SelectMany(t => new[] { (t.a, t.b), (t.b, t.c), (t.c, t.a) }).ToList();
+            // Boundary edges of the cavity are those that only one bad triangle holds.
+            var boundary = edges.Where(e => !edges.Any(o => o.Item1 == e.Item2 && o.Item2 == e.Item1)).ToList();
+            triangles.RemoveAll(bad.Contains);
+            triangles.AddRange(boundary.Select(e => new Index3i(e.Item1, e.Item2, i)));
+        }
+        var mesh = new DMesh3(true, false, false, false);
+        foreach (XYZ p in points) mesh.AppendVertex(new Vector3d(p.X, p.Y, p.Z));
+        foreach (Index3i t in triangles.Where(t => t.a < n && t.b < n && t.c < n)) mesh.AppendTriangle(t);
+        return mesh;
+    }
+
+    /// <summary>
+    /// Whether p lies inside the circumcircle of the counter-clockwise triangle a, b, c.
+    /// </summary>
+    private static bool InCircumcircle(Vector2d a, Vector2d b, Vector2d c, Vector2d p)
+    {
+        double ax = a.x - p.x, ay = a.y - p.y, bx = b.x - p.x, by = b.y - p.y, cx = c.x - p.x, cy = c.y - p.y;
+        double det = (ax * ax + ay * ay) * (bx * cy - cx * by) - (bx * bx + by * by) * (ax * cy - cx * ay) + (cx * cx + cy * cy) * (ax * by - bx * ay);
+        return det > 0;
+    }
+
+    /// <summary>
+    /// A topography surface of the mesh's vertices and triangles, made in a transaction of its own
+    /// when none is open. Null when the facets are no valid face set.
+    /// </summary>
+    public static TopographySurface ToTopographySurface(DMesh3 mesh, Document doc)
+    {
+        var index = new Dictionary<int, int>();
+        var points = new List<XYZ>();
+        foreach (int vid in mesh.VertexIndices())
+        {
+            index[vid] = points.Count;
+            points.Add(mesh.GetVertex(vid).ToXYZ());
+        }
+        var facets = mesh.Triangles().Select(t => new PolymeshFacet(index[t.a], index[t.b], index[t.c])).ToList();
+        if (points.Count < 3 || !TopographySurface.IsValidFaceSet(facets, points)) return null;
+        var transaction = new Transaction(doc);
+        if (!doc.IsModifiable) transaction.Start("Create toposolid");
+        TopographySurface topography = TopographySurface.Create(doc, points, facets);
+        if (transaction.HasStarted()) transaction.Commit();
+        return topography;
+    }
 }

@@ -167,7 +167,7 @@ internal static class AlignmentSetup
 		DrawerStatesManager.RedoStates = new Stack<State>();
 		DrawerStatesManager.ActiveState = null;
 		DrawerStatesManager.InitialState = null;
-		AlignmentFlags.bba = false;
+		PreviewShapes.IsPreviewing = false;
 		UIControlHandler.IsInitializated = false;
 		UIControlHandler.IsClosing = false;
 		UIControlHandler.EscSentProgrammatically = false;

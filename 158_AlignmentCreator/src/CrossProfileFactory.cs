@@ -1,3 +1,4 @@
+using DirectShapeGeometry = AlignmentCreator.GeometryConverter; // 068's GeometryConverter (the tool's static geometry conversions), the same class
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -228,7 +229,7 @@ internal static class CrossProfileFactory
                             // The chord from first start to last end, flattened to z = 0, becomes
                             // the rotation axis. A quarter turn about it stands the plan sketch up
                             // into a vertical cross-section plane.
-                            var direction = DirectShapeGeometry.ahj(loop.Last().GetEndPoint(1).Flat(0)
+                            var direction = DirectShapeGeometry.RoundVertices(loop.Last().GetEndPoint(1).Flat(0)
                                 .Subtract(
                                     loop.First().GetEndPoint(0).Flat(0)), 9).Normalize();
                             loop = CurveLoop.CreateViaTransform(loop,

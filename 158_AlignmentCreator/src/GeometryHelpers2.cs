@@ -1,3 +1,4 @@
+using DirectShapeGeometry = AlignmentCreator.GeometryConverter; // 068's GeometryConverter (the tool's static geometry conversions), the same class
 using AlignmentCreator.Extensions;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;

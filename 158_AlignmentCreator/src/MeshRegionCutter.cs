@@ -1,3 +1,4 @@
+using DirectShapeGeometry = AlignmentCreator.GeometryConverter; // 068's GeometryConverter (the tool's static geometry conversions), the same class
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using DirectShapeGeometry = AlignmentCreator.GeometryConverter; // 068's GeometryConverter (the tool's static geometry conversions), the same class
 using Shape = PolylineBuilder; // 068's PolylineBuilder (outline, holes, breaklines, markers), the same shape
 using HomogeneousPoint = Point2; // 068's Point2 (X, Y, weight, break flag), the same point
 using Autodesk.Revit.DB;
@@ -331,7 +332,7 @@ static class ToposolidBuilder
             foreach (var singleContour in contours)
             {
                 var pointList = singleContour
-                    .SelectMany(curve => curve.DiscretizePlanarCurve())
+                    .SelectMany(curve => curve.Tessellate())
                     .DistinctByDistance(GeometrySettings.ShortCurveTolerance)
                     .Select(x => DirectShapeGeometry.RoundVertices(new HomogeneousPoint(x.X, x.Y, 1, false), GeometrySettings.RoundValue))
                     .ToList();
@@ -350,7 +351,7 @@ static class ToposolidBuilder
             var mesher = new DelaunayMesher();
             mesher = mesher.Triangulate(param);
             var triangles = mesher.GetTriangles().SelectMany(x => x.VertexIndices).ToArray();
-            var vertices = mesher.GetPoints().Select(x => x.ToVector3d()).ToArray();
+            var vertices = mesher.GetPoints().Select(x => new Vector3d(x.X, x.Y, 0)).ToArray();
             List<Index3i> listTriangles = new List<Index3i>();
             // The flat index array is read three at a time, one triangle per step.
             for (int i = 0; i < triangles.Length; i += 3)
@@ -372,7 +373,7 @@ static class ToposolidBuilder
                 }
                 else
                 {
-                    var closestPoint = points.OrderBy(x => x.DistanceTo(p.ToXYZ(false, false))).FirstOrDefault();
+                    var closestPoint = points.OrderBy(x => x.DistanceTo(p.ToXYZ())).FirstOrDefault();
                     if (closestPoint != null)
                     {
                         mesh.SetVertex(v, DirectShapeGeometry.RoundVertices(p, closestPoint.Z));

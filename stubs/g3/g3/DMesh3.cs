@@ -142,6 +142,77 @@ namespace g3
             _vertices[vid] = null;
         }
 
+        public bool IsTriangle(int tID) => tID >= 0 && tID < _triangles.Count && _triangles[tID].HasValue;
+
+        public bool IsVertex(int vID) => vID >= 0 && vID < _vertices.Count && _vertices[vID].HasValue;
+
+        public void SetVertex(int vID, Vector3d vNewPos) => _vertices[vID] = vNewPos;
+
+        public Vector3d GetTriCentroid(int tID)
+        {
+            Index3i t = _triangles[tID].Value;
+            return (GetVertex(t.a) + GetVertex(t.b) + GetVertex(t.c)) / 3.0;
+        }
+
+        public AxisAlignedBox3d GetBounds()
+        {
+            AxisAlignedBox3d box = AxisAlignedBox3d.Empty;
+            foreach (Vector3d v in Vertices())
+                box.Contain(v);
+            return box;
+        }
+
+        public AxisAlignedBox3d GetTriBounds(int tID)
+        {
+            AxisAlignedBox3d box = AxisAlignedBox3d.Empty;
+            foreach (int vid in _triangles[tID].Value.array)
+                box.Contain(GetVertex(vid));
+            return box;
+        }
+
+        public struct PokeTriangleInfo
+        {
+            public int orig_t;
+            public int new_vid;
+            public int new_t1;
+            public int new_t2;
+        }
+
+        /// <summary>Adds a vertex at the barycentric coordinates inside the triangle and fans the triangle into three around it.</summary>
+        public MeshResult PokeTriangle(int tid, Vector3d baryCoordinates, out PokeTriangleInfo result)
+        {
+            result = default(PokeTriangleInfo);
+            if (!IsTriangle(tid))
+                return MeshResult.Failed_NotATriangle;
+            Index3i t = _triangles[tid].Value;
+            Vector3d pos = baryCoordinates.x * GetVertex(t.a) + baryCoordinates.y * GetVertex(t.b) + baryCoordinates.z * GetVertex(t.c);
+            int v = AppendVertex(pos);
+            _triangles[tid] = new Index3i(t.a, t.b, v);
+            result = new PokeTriangleInfo { orig_t = tid, new_vid = v, new_t1 = AppendTriangle(t.b, t.c, v), new_t2 = AppendTriangle(t.c, t.a, v) };
+            return MeshResult.Ok;
+        }
+
+        /// <summary>Stand-in only: puts a new vertex at the position on edge a-b and splits each triangle of that edge in two (orientation kept).</summary>
+        internal int SplitEdge(int a, int b, Vector3d position)
+        {
+            int v = AppendVertex(position);
+            foreach (int tid in TriangleIndices().ToList())
+            {
+                Index3i t = _triangles[tid].Value;
+                for (int j = 0; j < 3; j++)
+                {
+                    int p0 = t[j], p1 = t[(j + 1) % 3], p2 = t[(j + 2) % 3];
+                    if ((p0 == a && p1 == b) || (p0 == b && p1 == a))
+                    {
+                        _triangles[tid] = new Index3i(p0, v, p2);
+                        AppendTriangle(v, p1, p2);
+                        break;
+                    }
+                }
+            }
+            return v;
+        }
+
         public int TriangleCount => TriangleIndices().Count();
 
         public IEnumerable<int> TriangleIndices() => Enumerable.Range(0, _triangles.Count).Where(i => _triangles[i].HasValue);

@@ -60,6 +60,46 @@ namespace g3
                 vertices[i] = transformF(vertices[i]);
         }
 
+        public bool IsClockwise => SignedArea < 0;
+
+        public void Reverse() => vertices.Reverse();
+
+        public void RemoveVertex(int idx) => vertices.RemoveAt(idx);
+
+        public IEnumerable<Segment2d> SegmentItr()
+        {
+            for (int i = 0; i < vertices.Count; i++)
+                yield return new Segment2d(vertices[i], vertices[(i + 1) % vertices.Count]);
+        }
+
+        /// <summary>Merges vertices closer than clusterTol to the previous one; with bSimplifyStraightLines also drops
+        /// vertices lying within lineDeviationTol of the line through their neighbours.</summary>
+        public void Simplify(double clusterTol = 0.0001, double lineDeviationTol = 0.01, bool bSimplifyStraightLines = true)
+        {
+            for (int i = vertices.Count - 1; i > 0 && vertices.Count > 3; i--)
+                if (vertices[i].Distance(vertices[i - 1]) < clusterTol)
+                    vertices.RemoveAt(i);
+            if (vertices.Count > 3 && vertices[0].Distance(vertices[vertices.Count - 1]) < clusterTol)
+                vertices.RemoveAt(vertices.Count - 1);
+            bool removed = bSimplifyStraightLines;
+            while (removed && vertices.Count > 3)
+            {
+                removed = false;
+                for (int i = 0; i < vertices.Count && vertices.Count > 3; i++)
+                {
+                    Vector2d prev = vertices[(i + vertices.Count - 1) % vertices.Count], next = vertices[(i + 1) % vertices.Count];
+                    Vector2d dir = next - prev;
+                    double len = dir.Length;
+                    double deviation = len > 0 ? System.Math.Abs(dir.Cross(vertices[i] - prev)) / len : vertices[i].Distance(prev);
+                    if (deviation < lineDeviationTol)
+                    {
+                        vertices.RemoveAt(i);
+                        removed = true;
+                    }
+                }
+            }
+        }
+
         public int VertexCount => vertices.Count;
 
         public IReadOnlyList<Vector2d> Vertices => vertices;
