@@ -176,7 +176,7 @@ internal sealed partial class CrossSectionSolidBuilder
             startSection = crossSection;
         }
 
-        var curves = alignment.Structure.TrajectoryCurves.SelectMany(trajectoryCurve => trajectoryCurve.Curves).ToList<Curve>();
+        var curves = alignment.Structure.TrajectoryCurves.SelectMany(trajectoryCurve => trajectoryCurve.PresentationCurves).ToList<Curve>();
         IEnumerable<CurveLoop> loops = CurveFunctions.CreateCurveLoops(curves, false, GeometrySettings.ShortCurveTolerance);
         // Only the loop with the most curves is used. Its tessellated points are made unique in 3D
         // to 9 digits and then in plan to 3 digits.
