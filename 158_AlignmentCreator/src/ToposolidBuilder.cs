@@ -521,16 +521,117 @@ static class ToposolidBuilder
 
     private static bool CreateToposolid(Document doc, ElementType type, Level level, TopographySurface topoTop, IList<XYZ> points, IList<CurveLoop> contours)
     {
-        return false;
+        var result = false;
+        // Without a valid source surface no transaction is opened.
+        if (!(topoTop?.IsValidObject ?? false)) return result;
+        var transaction = new Transaction(doc);
+        if (!doc.IsModifiable) transaction.Start("Create toposolid");
+        try
+        {
+            Element toposolid = Toposolid.CreateFromTopographySurface(doc, topoTop.Id, type.Id, level.Id);
+            // A sketch with another number of profiles than contours means the conversion merged or
+            // dropped regions, so the solid is made again from the contours themselves.
+            if (!HideSubRegion(toposolid, contours.Count) && contours.Any())
+            {
+                if (toposolid?.IsValidObject ?? false) doc.Delete(toposolid.Id);
+                toposolid = CreateToposolidElement(doc, points, contours, type, level);
+            }
+
+            if (toposolid?.IsValidObject ?? false)
+            {
+                AlignmentStorage.SetMatchReferenceSurfacePoints(toposolid, points);
+                result = true;
+                // The source surface goes only once a valid solid exists.
+                try
+                {
+                    if (topoTop?.IsValidObject ?? false) doc.Delete(topoTop.Id);
+                }
+                catch (Exception)
+                {
+                    // ignored
+                }
+            }
+            else
+            {
+                new TaskDialog(AlignmentCreator.Localizer.GetLocalizedText(StringTable.Get(-923250229)))
+                {
+                    TitleAutoPrefix = false,
+                    MainIcon = TaskDialogIcon.TaskDialogIconWarning,
+                    MainInstruction = AlignmentCreator.Localizer.GetLocalizedText(StringTable.Get(-923251008))
+                }.Show();
+            }
+        }
+        catch (Exception)
+        {
+            // ignored
+        }
+
+        if (transaction.HasStarted()) transaction.Commit();
+        return result;
     }
 
+    /// <summary>
+    /// Whether the toposolid's sketch holds exactly one profile per contour.
+    /// </summary>
     private static bool HideSubRegion(Element element, int id)
     {
+        try
+        {
+            if (!(element?.IsValidObject ?? false)) return false;
+            var sketch = element.Document.GetElement(((Toposolid)element).SketchId) as Sketch;
+            if (sketch?.IsValidObject ?? false) return id.Equals(sketch.Profile.Cast<CurveArray>().Count());
+        }
+        catch (Exception)
+        {
+            // ignored
+        }
+
         return false;
     }
 
     private static Element CreateToposolidElement(Document doc, IList<XYZ> points, IList<CurveLoop> contours, ElementType type, Level level)
     {
-        return null;
+        Element toposolid = null;
+        try
+        {
+            // With a variable layer the points are shifted so the lowest sits just under the level,
+            // and the solid is moved back by the same offset afterwards.
+            var variableLayerIndex = ((ToposolidType)type).GetCompoundStructure().VariableLayerIndex;
+            var elevationOffset = 0d;
+            if (!variableLayerIndex.Equals(-1) && points.Any())
+                elevationOffset = level.ProjectElevation - (points.Min(p => p.Z) - GeometrySettings.DistanceTolerance);
+            if (!elevationOffset.Equals(0d)) points = points.Select(p => new XYZ(p.X, p.Y, p.Z + elevationOffset)).ToList();
+
+            try
+            {
+                toposolid = Toposolid.Create(doc, contours, points, type.Id, level.Id);
+            }
+            catch (Exception)
+            {
+                // ignored
+            }
+
+            if (!(toposolid?.IsValidObject ?? false) && points.Any())
+            {
+                try
+                {
+                    // Second attempt from the contours alone.
+                    toposolid = Toposolid.Create(doc, contours, type.Id, level.Id);
+                }
+                catch (Exception)
+                {
+                    // ignored
+                }
+            }
+
+            if ((toposolid?.IsValidObject ?? false) && !elevationOffset.Equals(0d))
+                ElementTransformUtils.MoveElement(doc, toposolid.Id, XYZ.BasisZ.Negate() * elevationOffset);
+        }
+        catch (Exception)
+        {
+            // ignored
+        }
+
+        return toposolid;
     }
 }
