@@ -1,6 +1,7 @@
 // Stand-in for geometry3Sharp (g3): cuts the Target mesh along its intersection with CutMesh. Target edges that pass
 // through a cut triangle are split at the crossing point, and target triangles that a cut edge passes through are poked
-// there, so the intersection line runs along target vertices and edges.
+// there (or, where it passes through a target edge, that edge is split), so the intersection line runs along target
+// vertices and edges.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +14,20 @@ namespace g3
         public DMesh3 CutMesh;
         public double VertexSnapTol = 0.00001;
 
+        /// <summary>Repeats the splits and pokes (at most four passes) while they add vertices: a poke may leave the cut
+        /// crossing an edge that the pass before did not have.</summary>
         public void Compute()
+        {
+            for (int pass = 0; pass < 4; pass++)
+            {
+                int before = Target.VertexIndices().Count();
+                ComputePass();
+                if (Target.VertexIndices().Count() == before)
+                    break;
+            }
+        }
+
+        private void ComputePass()
         {
             var cutTris = CutMesh.TriangleIndices().Select(tid => (Tri(CutMesh, tid), CutMesh.GetTriBounds(tid))).ToList();
 
@@ -59,6 +73,14 @@ namespace g3
                     Vector3d bary = Barycentric(p, tri[0], tri[1], tri[2]);
                     if (bary.x > 1e-9 && bary.y > 1e-9 && bary.z > 1e-9)
                         Target.PokeTriangle(tid, bary, out _);
+                    else
+                    {
+                        // On an edge: the edge opposite the corner of zero weight is split there.
+                        Index3i t3 = Target.GetTriangle(tid);
+                        if (bary.x <= 1e-9 && bary.y > 1e-9 && bary.z > 1e-9) Target.SplitEdge(t3.b, t3.c, p);
+                        else if (bary.y <= 1e-9 && bary.x > 1e-9 && bary.z > 1e-9) Target.SplitEdge(t3.c, t3.a, p);
+                        else if (bary.z <= 1e-9 && bary.x > 1e-9 && bary.y > 1e-9) Target.SplitEdge(t3.a, t3.b, p);
+                    }
                 }
             }
         }
