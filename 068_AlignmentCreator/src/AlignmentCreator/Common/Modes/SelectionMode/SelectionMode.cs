@@ -93,7 +93,7 @@ namespace AlignmentCreator.Common.Modes.SelectionMode
                 trans.Start("CC");
 
                 // Refresh current alignment (useful when switching from Edit Mode to Selection Mode)
-                PreviewShapes.GetAlignmentCurves(doc, AlignmentStatesManager.ActiveState?.EnvAlignment, false);
+                PreviewShapes.Update(doc, AlignmentStatesManager.ActiveState?.EnvAlignment, false);
 
                 // The instance must map to an element that is still valid; otherwise the panel
                 // shows the status text instead of an alignment name.

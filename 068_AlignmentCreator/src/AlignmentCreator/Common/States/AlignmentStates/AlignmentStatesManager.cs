@@ -36,7 +36,7 @@ namespace AlignmentCreator.Common.States.AlignmentStates
 
             UIControlHandler.Window?.UndoRedoControl?.UpdateUndoRedoControl(UndoStates, RedoStates);
 
-            PreviewShapes.GetAlignmentCurves(doc, ActiveState.EnvAlignment, true);
+            PreviewShapes.Update(doc, ActiveState.EnvAlignment, true);
         }
 
         /// <summary>

@@ -88,7 +88,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
             viewModel.Width = viewModel.DefaultWidth;
             viewModel.Slope = 0;
             viewModel.MaintainTransitionShape = false;
-            viewModel.SelectedProfileType = viewModel.ProfileTypes.FirstOrDefault(item => item.IsDefaultBrakePoint);
+            viewModel.SelectedProfileType = viewModel.ProfileTypes.FirstOrDefault(item => item.ProfileType == ProfileType.BreakPoint);
 
             List<DirectShape> selectedDirectShapes = new();
             try
@@ -99,7 +99,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
 
             // The direct shape is stored only when exactly one is selected. Errors while reading
             // the selection leave the list empty, and the stored value is then null.
-            LineCreationMode.SelectedDirectShape 
+            LineCreationMode.PreselectedShape 
                 = selectedDirectShapes.Count.Equals(1) ? selectedDirectShapes.FirstOrDefault() : null;
         }
 
@@ -232,8 +232,8 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
 
                     // The panel that is currently shown is kept if it is the sections panel.
                     // Otherwise the selected-section panel is shown.
-                    if (UIControlHandler.ViewModel.ModePanel is CrossSectionsPanel)
-                        SetUIPanel(UIControlHandler.ViewModel.ModePanel);
+                    if (UIControlHandler.ViewModel.CurrentModePanel is CrossSectionsPanel)
+                        SetUIPanel(UIControlHandler.ViewModel.CurrentModePanel);
                     else
                         SetUIPanel(selectedSectionPanel);
                 }

@@ -325,7 +325,7 @@ namespace AlignmentCreator.Common.Modes.DrapeMode.Management
             editMode?.CreateVertexPoints();
             editMode?.SynchronizationModel(editMode?.GetEnvAlignment(), false, false);
 
-            PreviewShapes.SubProcessEnvAlignmentAndDrape(doc);
+            PreviewShapes.Update(doc, editMode?.GetEnvAlignment(), false);
         }
 
         /// <summary>

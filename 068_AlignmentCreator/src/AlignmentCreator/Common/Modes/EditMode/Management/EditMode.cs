@@ -215,7 +215,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 UpdateAlignmentNameInPanel();
                 RemoveEditModeElements();
 
-                PreviewShapes.UpdateAlignmentDataInRuntime(ModeDocument, Alignment, true);
+                PreviewShapes.Update(ModeDocument, Alignment, true);
 
                 RefreshView();
                 UpdateGuideLineStyles();
@@ -362,7 +362,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             }
 
             RefreshView();
-            PreviewShapes.UpdateAlignmentDataInRuntime(ModeDocument, Alignment, false);
+            PreviewShapes.Update(ModeDocument, Alignment, false);
 
             _segmentFilter?.Reset();
 
@@ -1489,7 +1489,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         }
                     }
 
-                    List<VertexPoint> vertexPointsBetween = envAlignment.Structure.GetUserVertexPointsBetweenBase(controlPoint.BaseVertexPoints);
+                    List<VertexPoint> vertexPointsBetween = envAlignment.Structure.GetUserVertexPointsBetweenBase(controlPoint.BaseVertexPoints).ToList();
 
                     // A control point with no associated curve can have no user vertices between
                     // its base vertices, so those vertices are removed from the structure and
@@ -1925,8 +1925,8 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
         /// </summary>
         private bool SelectionFilter(Reference reference, XYZ point)
         {
-            return !Alignment.Structure.ControlPoints.Any(x => x.GetLocalPoint(x.Element, Alignment.Structure.ElevationType).IsAlmostEqualTo(point)) &&
-                !Alignment.Structure.GetAllVertexPoints().Any(x => x.GetLocalPoint(x.Element, Alignment.Structure.ElevationType).IsAlmostEqualTo(point));
+            return !Alignment.Structure.ControlPoints.Any(x => x.Position.IsAlmostEqualTo(point)) &&
+                !Alignment.Structure.GetAllVertexPoints().Any(x => x.Position.IsAlmostEqualTo(point));
         }
 
         /// <summary>
@@ -1953,7 +1953,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     tr2.Start(LanguageResource.TransactionName);
                 }
 
-                DirectShape elementDirectShape = GeometryFactories.CreateDirectShapeByCurves(ModeDocument, controlLinesToPick, LanguageResource.ControlLinesElementMarkerSuffix, SegmentShapeCategory);
+                DirectShape elementDirectShape = DirectShapeFactory.CreateFromCurves(ModeDocument, controlLinesToPick, LanguageResource.ControlLinesElementMarkerSuffix, SegmentShapeCategory);
                 if (elementDirectShape != null)
                 {
                     elementDirectShape.SetPresentationType(true);
@@ -2325,7 +2325,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             AlignmentStatesManager.Add(ModeDocument, new AlignmentState(cloneAlignment, AlignmentGeometryOperations.Flip));
             Alignment = cloneAlignment;
 
-            PreviewShapes.UpdateAlignmentDataInRuntime(ModeDocument, Alignment, false);
+            PreviewShapes.Update(ModeDocument, Alignment, false);
 
             _segmentFilter?.Reset();
 

@@ -577,7 +577,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             var transitionPoints = segment.BaseGuids.Select(alignment.Structure.GetVertexPointByGuid).ToList();
             // The length is the sum of chords between tessellated points. This follows the drawn
             // curve, not the straight distance between the ends.
-            var curves = segment.Element?.GetCurves().SelectMany(a => a.Tessellate()).Select(t => t.AsXYZ()).ToList();
+            var curves = segment.Element?.GetCurves().SelectMany(a => a.Tessellate()).ToList();
 
             var distance = 0.0;
             for (int i = 0; i < curves.Count - 1; i++)

@@ -115,7 +115,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Windows
             PreviewShapes.IsPreviewing = PreviewCheckBox.IsChecked.Value;
             // ActiveState may be null, in which case a null alignment is passed and the view is
             // still refreshed.
-            PreviewShapes.UpdateCurveView(document, AlignmentStatesManager.ActiveState?.EnvAlignment, true);
+            PreviewShapes.Update(document, AlignmentStatesManager.ActiveState?.EnvAlignment, true);
         }
 
         private void OnCancelClick(object sender, RoutedEventArgs e)

@@ -50,9 +50,9 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer
             options = drawOptions;
             mode = drawingMode;
             mouseHook = new MouseHook();
-            mouseHook.eai(10);
-            // MouseMoveTick is handed to the hook, so mouse movement drives the live preview.
-            mouseHook.eai(new Action<System.Drawing.Point>(MouseMoveTick));
+            // MouseMoveTick is handed to the hook with the cursor position, so mouse movement
+            // drives the live preview.
+            mouseHook.AddMouseMoveHandler((sender, e) => { MouseMoveTick(System.Windows.Forms.Cursor.Position); return System.Threading.Tasks.Task.CompletedTask; });
         }
 
         public static double ArcRadius
@@ -76,14 +76,14 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer
             using TransactionGroup group = new TransactionGroup(document);
             group.Start(StringTable.bff(-1649591879));
             workPlane = GeometryHelpers3.EnsureSketchPlane(uiDocument.ActiveGraphicalView);
-            mouseHook?.Register();
+            mouseHook?.InstallHook();
             // This loop blocks until a pick is cancelled without a tool switch. Each pass adds at
             // most one point.
             while (!isFinished)
             {
                 PickNextPoint();
             }
-            mouseHook?.Unregister();
+            mouseHook?.UninstallHook();
             // The view position is saved before Assimilate and restored afterwards, so the user's
             // pan and zoom stay in place after the drawing is committed.
             ViewNavigator viewNavigator = new ViewNavigator();
@@ -95,7 +95,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer
         public void Stop()
         {
             isFinished = false;
-            mouseHook?.Unregister();
+            mouseHook?.UninstallHook();
         }
 
         private void PickNextPoint()

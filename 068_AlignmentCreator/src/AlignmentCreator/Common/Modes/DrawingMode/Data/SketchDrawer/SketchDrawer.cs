@@ -38,7 +38,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.SketchDrawer
             // transaction group in Start instead.
             CurveDrawerManager = new CurveDrawerManager(new CurveDrawerManagerOptions
             {
-                Plugin = Plugin.AlignmentCreator,
+                Plugin = Plugin.AlignmentTools,
                 RollbackChangesAfterSelection = false,
                 ToggleButtonElementChanged = OnEnvCurveTypeOrModifyTypeChanged,
                 IsUndoRedoChanged = OnIsUndoRedoChanged,
@@ -50,7 +50,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.SketchDrawer
             _drawingModeBySketch = drawingModeBySketch;
             // The drawer's main control is hosted in the drawing panel; the additional control is
             // attached only when the window's extra grid exists.
-            _drawingModeBySketch.DrawingModePanel.ContentPanel.Content = CurveDrawerManager.MainUserControl;
+            _drawingModeBySketch.DrawingModePanel.sketchHost.Content = CurveDrawerManager.MainUserControl;
 
             if (UIControlHandler.Window?.AdditionalPanelGrid != null)
                 UIControlHandler.Window.AdditionalPanelGrid.Child = CurveDrawerManager.AdditionalUserControl;
@@ -59,7 +59,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.SketchDrawer
         /// <summary>
         /// Receives a tool type, a modify type or a bool. Panel visibility and the undo/redo flag
         /// change only while a view model exists. The flag resets to false for every input except
-        /// EditPointPosition or a true bool.
+        /// a true bool.
         /// </summary>
         private void OnEnvCurveTypeOrModifyTypeChanged(object e)
         {
@@ -84,11 +84,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.SketchDrawer
                     switch (modifyType)
                     {
                         // Transform tools hide the additional panel and leave undo/redo off.
-                        case ModifyType.MoveCurve or ModifyType.ScaleCurve or ModifyType.RotateCurve or ModifyType.MirrorCurve:
-                            UIControlHandler.ViewModel.IsDrawingModeAdditionalPanelVisible = false;
-                            break;
-                        case ModifyType.EditPointPosition:
-                            isUndoRedoEnabled = true;
+                        case ModifyType.Move or ModifyType.Rotate or ModifyType.MirrorByPicking or ModifyType.MirrorByDrawing:
                             UIControlHandler.ViewModel.IsDrawingModeAdditionalPanelVisible = false;
                             break;
                         default:
