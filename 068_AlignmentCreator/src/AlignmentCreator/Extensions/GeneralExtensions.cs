@@ -627,6 +627,11 @@ public static partial class GeneralExtensions
         return null;
     }
 
+    /// <summary>
+    /// True when the alignment element's shape is a valid element of the document.
+    /// </summary>
+    public static bool IsValid(this IAlignmentElement alignmentElement) => alignmentElement?.GetElement()?.IsValidObject == true;
+
     public static XYZ GetCenter(this IAlignmentElement alignmentElement)
     {
         XYZ val = null;

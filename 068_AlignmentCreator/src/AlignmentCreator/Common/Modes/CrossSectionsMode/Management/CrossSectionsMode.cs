@@ -1021,7 +1021,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
                     {
                         try
                         {
-                            GeometryObject solid1 = EdgeMeshHelper.TransformTo(curveLoop.Select(item => item.GetEndPoint(0)).ToList(), null);
+                            GeometryObject solid1 = GeometryHelpers2.CreateTessellatedFace(curveLoop.Select(item => item.GetEndPoint(0)).ToList(), null);
                             if (solid1 is Solid)
                                 geometryObjects.Add(solid1);
                         }

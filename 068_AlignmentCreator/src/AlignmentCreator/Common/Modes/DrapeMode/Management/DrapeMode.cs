@@ -219,7 +219,7 @@ namespace AlignmentCreator.Common.Modes.DrapeMode.Management
                             {
                                 // Elements with no usable mesh yield an empty list, and then no
                                 // preview is drawn.
-                                var meshes = EdgeMeshHelper.CollectMeshes(selectedElements);
+                                var meshes = GeometryHelpers2.GetTopographyMeshes(selectedElements);
                                 if (meshes.Any())
                                 {
                                     // The window is disabled while the mesh work runs and always
@@ -242,7 +242,7 @@ namespace AlignmentCreator.Common.Modes.DrapeMode.Management
                             // Подтверждение накладывания и готов к созданию полигона выравнвания
                             if (Operation.Equals(DrapeModeOperation.ApplyDrape))
                             {
-                                var meshes = EdgeMeshHelper.CollectMeshes(selectedElements);
+                                var meshes = GeometryHelpers2.GetTopographyMeshes(selectedElements);
                                 if (meshes.Any())
                                 {
                                     UIControlHandler.Window.IsEnabled = false;
@@ -299,12 +299,12 @@ namespace AlignmentCreator.Common.Modes.DrapeMode.Management
         {
             // Delete runs only while the preview element is still valid; once it has been deleted
             // or rolled back there is nothing to remove.
-            if (helpLine?.PreviewHelpLine?.IsValidObject == true)
+            if (helpLine?.PreviewShape?.IsValidObject == true)
             {
                 using (var transaction = new Transaction(doc))
                 {
                     transaction.Start(StringTable.Get(-1649592058));
-                    doc?.Delete(new List<ElementId> { helpLine.PreviewHelpLine.Id });
+                    doc?.Delete(new List<ElementId> { helpLine.PreviewShape.Id });
                     transaction.Commit();
                 }
             }

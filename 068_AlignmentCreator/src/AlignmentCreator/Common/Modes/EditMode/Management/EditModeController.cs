@@ -612,9 +612,6 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             get => _selectedDirectShape;
             set
             {
-                // The filter matches elements whose Guid equals the assigned DirectShape. It is
-                // used below to classify the selection and to rebuild ElementsAfterSelection.
-                IGroupSelectionFilter filter = new IGroupSelectionFilter(g => g.Guid.Equals(value));
                 // The main window stays disabled while the selection is processed and is
                 // re-enabled at the end, after the commit.
                 UIControlHandler.Window?.Disable();
@@ -641,7 +638,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 else
                 {
                     var isAlignmentSegment = _editMode.GetEnvAlignment().Structure.Segments
-                        .Where(s => s.IsValid()).Any(filter.CheckElement);
+                        .Where(s => s.IsValid()).Any(s => s.Element.Id.Equals(value.Id));
 
                     if (isAlignmentSegment) // ISegment
                     {
@@ -742,7 +739,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     {
                         _segmentInstance = null;
                         _vertexPointInstance = _editMode?.GetEnvAlignment().Structure.GetAllVertexPoints()
-                            .Where(g => g.IsValid()).FirstOrDefault(filter.CheckElement);
+                            .Where(g => g.IsValid()).FirstOrDefault(g => g.Element.Id.Equals(value.Id));
 
                         if (_vertexPointInstance != null)
                         {
@@ -782,7 +779,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         else // IControlPoint
                         {
                             _controlPointInstance = _editMode?.GetEnvAlignment().Structure.ControlPoints
-                                .Where(g => g.IsValid()).FirstOrDefault(filter.CheckElement);
+                                .Where(g => g.IsValid()).FirstOrDefault(g => g.Element.Id.Equals(value.Id));
 
                             if (_controlPointInstance != null)
                             {
@@ -823,11 +820,11 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     }
                 }
 
-                // ElementsAfterSelection is rebuilt from the filter after the instance branches
-                // run. Those branches therefore see the previous selection list when they check
+                // ElementsAfterSelection is rebuilt (the structure's elements of the same Guids)
+                // after the instance branches run. Those branches therefore see the previous selection list when they check
                 // ElementsAfterSelection.Any().
                 ElementsAfterSelection = _editMode?.GetEnvAlignment().Structure.GetAllElements()
-                    .Where(filter.CheckElement).ToList();
+                    .Where(a => ElementsAfterSelection.Any(b => b.GetGuid().Equals(a.GetGuid()))).ToList();
 
                 if (ElementsAfterSelection.Any())
                     SetMultiSection();
@@ -1080,7 +1077,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             {
                 // The shared radius is shown only when all control points coincide in position.
                 // Otherwise the placeholder is shown, with the field enabled.
-                if (controlPoints.All(a => controlPoints.First().Element.GetPoint().DistanceTo(a.Element.GetPoint()).IsAlmostEqualTo(0)))
+                if (controlPoints.All(a => controlPoints.First().Element.GetPoint().Coord.IsAlmostEqualTo(a.Element.GetPoint().Coord)))
                     _editMode._editModeMultiControlPointPanel?.UpdateArcRadiusField(controlPoints.First().CurveParameters.TransitionCreationOptions.Radius.ToString(), false);
                 else
                     _editMode._editModeMultiControlPointPanel?.UpdateArcRadiusField(RevitGlobals.FirstLabel, false);
