@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.Linq;
+using AlignmentCreator.Common.Data.Entities.AlignmentData;
+using AlignmentCreator.Common.Data.Enums;
+using AlignmentCreator.Common.Handers;
+using AlignmentCreator.Common.States.AlignmentStates;
+using AlignmentCreator.Extensions;
+using AlignmentCreator.Storages;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace EnvLoader.Tests
+{
+    // The alignment's data (structure, reference surface, storage) and the handler that ends an editing session; the
+    // commands that open the editor end at the licence check.
+    public class AlignmentCreatorDataTests
+    {
+        private static CurveLoop Path(params XYZ[] points) =>
+            CurveLoop.Create(Enumerable.Range(0, points.Length - 1).Select(i => (Curve)Line.CreateBound(points[i], points[i + 1])).ToList());
+
+        [Fact]
+        public void FinishHandler_Cancelled_PutsBackTheUsersThinLinesAndSavesNothing()
+        {
+            var doc = new Document();
+            AlignmentSetup.ThinLinesWereEnabled = false;
+            ThinLinesOptions.AreThinLinesEnabled = true;
+            AlignmentStatesManager.ActiveState = new AlignmentState(new EnvAlignment(), AlignmentGeometryOperations.Initial);
+            FinishExternalEventHander.IsFinish = false;
+
+            new FinishExternalEventHander(doc).Execute(new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) });
+
+            Assert.False(ThinLinesOptions.AreThinLinesEnabled);
+            Assert.Empty(doc.Elements.OfType<DirectShape>());
+            AlignmentStatesManager.ActiveState = null;
+        }
+
+        [Fact]
+        public void Structure_PresentationCurvesRunTheWholePathInOrder()
+        {
+            var structure = new AlignmentStructure(Path(new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(10, 10, 0)));
+
+            var curves = structure.GetPresentationCurves();
+
+            Assert.Equal(20, structure.TrajectoryLength, 6);
+            Assert.True(new XYZ(0, 0, 0).IsAlmostEqualTo(curves.First().GetEndPoint(0).Flat(0)));
+            Assert.True(new XYZ(10, 10, 0).IsAlmostEqualTo(curves.Last().GetEndPoint(1).Flat(0)));
+            Assert.Equal(20, curves.Sum(c => c.GetEndPoint(0).Flat(0).DistanceTo(c.GetEndPoint(1).Flat(0))), 6);
+            Assert.All(structure.TrajectoryCurves, tc => Assert.True(tc.isApplicable));
+        }
+
+        [Fact]
+        public void ReferenceSurfaceContours_SideEdgesOfARectangleMakeOneCounterclockwiseOutline()
+        {
+            var doc = new Document();
+            var corners = new[] { new XYZ(0, 0, 1), new XYZ(8, 0, 1), new XYZ(8, 4, 1), new XYZ(0, 4, 1) };
+            var alignment = new EnvAlignment
+            {
+                SideEdges = Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(corners[i], corners[(i + 1) % 4])).ToList()
+            };
+
+            var contour = Assert.Single(AlignmentStorage.GetReferenceSurfaceContours(doc, alignment));
+
+            Assert.True(contour.IsCounterclockwise(XYZ.BasisZ));
+            Assert.Equal(24, contour.GetExactLength(), 6);
+        }
+
+        [Fact]
+        public void ReferenceSurfacePoints_AreTheSurfaceCornersOncePerPlanPosition()
+        {
+            var box = GeometryCreationUtilities.CreateExtrusionGeometry(
+                new List<CurveLoop> { Path(new XYZ(0, 0, 0), new XYZ(4, 0, 0), new XYZ(4, 2, 0), new XYZ(0, 2, 0), new XYZ(0, 0, 0)) }, XYZ.BasisZ, 1);
+            var alignment = new EnvAlignment { Structure = new AlignmentStructure(), ReferenceSurfaceGeometry = new List<GeometryObject> { box } };
+
+            var points = AlignmentStorage.CalculateReferenceSurfacePoints(alignment);
+
+            Assert.Equal(4, points.Count);
+            Assert.Contains(points, p => p.X == 4 && p.Y == 2);
+        }
+    }
+}
