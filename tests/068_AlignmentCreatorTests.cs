@@ -9,6 +9,7 @@ using AlignmentCreator.Storages;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -48,6 +49,19 @@ namespace EnvLoader.Tests
             Assert.True(new XYZ(10, 10, 0).IsAlmostEqualTo(curves.Last().GetEndPoint(1).Flat(0)));
             Assert.Equal(20, curves.Sum(c => c.GetEndPoint(0).Flat(0).DistanceTo(c.GetEndPoint(1).Flat(0))), 6);
             Assert.All(structure.TrajectoryCurves, tc => Assert.True(tc.isApplicable));
+        }
+
+        [Fact]
+        public void Structure_FromStoredCurves_TakesItsElevationsFromTheProfile()
+        {
+            var plan = new List<JSONCurve> { new JSONLine(Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 0))), new JSONLine(Line.CreateBound(new XYZ(10, 0, 0), new XYZ(10, 10, 0))) };
+            var profile = new List<JSONCurve> { new JSONLine(Line.CreateBound(new XYZ(0, 0, 0), new XYZ(20, 5, 0))) };
+
+            var structure = new AlignmentStructure(plan, profile);
+
+            Assert.Equal(20, structure.TrajectoryLength, 6);
+            Assert.Equal(2.5, structure.GetPointByNormalizatedParameter(0.5, out _).Z, 3);
+            Assert.Equal(5, structure.GetPresentationCurves().Last().GetEndPoint(1).Z, 3);
         }
 
         [Fact]

@@ -11,8 +11,8 @@ using System.Reflection;
 internal static class CurveIntersector
 {
     /// <summary>
-    /// These cached members are filled outside this listing; the two flags choose which of them the
-    /// calls below use.
+    /// These cached members are filled by the static constructor; the two flags choose which of
+    /// them the calls below use.
     /// </summary>
     private static readonly MethodInfo _intersect;
     private static readonly object _intersectNone;
@@ -23,6 +23,29 @@ internal static class CurveIntersector
     private static readonly MethodInfo _intersectLegacy;
     private static readonly bool _useDelegate;
     private static readonly bool _useReflection;
+
+    /// <summary>
+    /// Looks the host's intersection call up once: the newer Intersect(Curve,
+    /// CurveIntersectResultOption), asked for the detailed result with its points, when the host
+    /// has it; the older Intersect(Curve, out IntersectionResultArray) otherwise.
+    /// </summary>
+    static CurveIntersector()
+    {
+        var curveType = typeof(Curve);
+        var optionType = curveType.Assembly.GetType("Autodesk.Revit.DB.CurveIntersectResultOption");
+        _intersect = optionType == null ? null : curveType.GetMethod("Intersect", new[] { typeof(Curve), optionType });
+        if (_intersect != null)
+        {
+            _intersectNone = Enum.Parse(optionType, "Detailed");
+            _resultType = _intersect.ReturnType.GetProperty("Result");
+            _resultPoints = _intersect.ReturnType.GetMethod("GetOverlaps");
+            _resultPoint = curveType.Assembly.GetType("Autodesk.Revit.DB.CurveOverlapPoint")?.GetProperty("Point");
+            _setParam = typeof(IntersectionResult).GetProperty("XYZPoint")?.GetSetMethod();
+            _useDelegate = _resultType != null && _resultPoints != null && _resultPoint != null;
+        }
+        _intersectLegacy = curveType.GetMethod("Intersect", new[] { typeof(Curve), typeof(IntersectionResultArray).MakeByRefType() });
+        _useReflection = _intersectLegacy != null;
+    }
 
     /// <summary>
     /// Determines whether or not the source curve intersects the target curve.

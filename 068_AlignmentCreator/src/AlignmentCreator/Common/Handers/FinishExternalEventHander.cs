@@ -97,7 +97,7 @@ public class FinishExternalEventHander : IExternalEventHandler
                             // Only active cross-sections are cloned into the saved alignment, so
                             // inactive ones are dropped from the model.
                             alignment.CrossSections = AlignmentStatesManager.ActiveState?.EnvAlignment
-                                ?.CrossSections.Where(c => c.IsEnabled)
+                                ?.CrossSections.Where(c => c.IsCrossSectionActive)
                                 .Select(c => c.Clone())
                                 .ToList();
                             alignment.RebuildCrossSectionGeometry(false);

@@ -72,12 +72,13 @@ namespace Autodesk.Revit.DB
 
         public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
 
-        /// <summary>Meets the two curves' straight pieces; touching pieces count as meeting.</summary>
+        /// <summary>Meets the two curves' straight pieces; touching pieces count as meeting. An unbound line is met along its
+        /// whole length (here: the stretch that spans the other curve).</summary>
         public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
         {
             resultArray = new IntersectionResultArray();
-            var mine = Tessellate();
-            var other = curve.Tessellate();
+            var mine = Pieces(curve);
+            var other = curve.Pieces(this);
             for (var i = 0; i + 1 < mine.Count; i++)
                 for (var j = 0; j + 1 < other.Count; j++)
                 {
@@ -86,6 +87,16 @@ namespace Autodesk.Revit.DB
                         resultArray.Append(new IntersectionResult { XYZPoint = hit, Parameter = Project(hit).Parameter, UVPoint = new UV(ParameterOf(hit), curve.ParameterOf(hit)), Distance = 0 });
                 }
             return resultArray.Size > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
+        }
+
+        /// <summary>The points of the curve's straight pieces; for an unbound line, the stretch of it over which the other
+        /// curve's points lie, a little longer at both ends.</summary>
+        private IList<XYZ> Pieces(Curve other)
+        {
+            if (IsBound || !(this is Line line))
+                return Tessellate();
+            var along = other.Tessellate().Select(p => (p - line.Origin).DotProduct(line.Direction)).ToList();
+            return new List<XYZ> { PointAt(along.Min() - 1), PointAt(along.Max() + 1) };
         }
 
         public CurveIntersectResult Intersect(Curve curve, CurveIntersectResultOption option)

@@ -48,5 +48,11 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Data
         /// profile builds no solid).
         /// </summary>
         public bool IsEnabled => Profile?.IsDefaultProfile == false;
+
+        /// <summary>
+        /// Whether the section is kept when the alignment is saved; a section is active until it is
+        /// turned off.
+        /// </summary>
+        public bool IsCrossSectionActive { get; set; } = true;
     }
 }
