@@ -403,20 +403,4 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
     }
 
     #endregion
-
-    /// <summary>
-    /// On a new section choice, the first family-symbol profile can be chosen only for a section at
-    /// the very start or end of the path (normalized parameter exactly 0 or 1).
-    /// </summary>
-    internal void OnCrossSectionSelected()
-    {
-        var crossSection = _mode?.GetSelectedCrossSection();
-        if (crossSection == null || _mode.alignment?.CrossSections?.Any() != true)
-            return;
-        var familyProfileType = ProfileTypes?.FirstOrDefault(x => x.FamilySymbolId != ElementId.InvalidElementId);
-        if (familyProfileType == null)
-            return;
-        familyProfileType.IsEnabled = crossSection.NormalizedParameter.Equals(0.0) || crossSection.NormalizedParameter.Equals(1.0);
-        _mode.crossSectionsPanel?.typeComboBox?.Items?.Refresh();
-    }
 }
