@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using g3;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -39,6 +44,54 @@ namespace EnvLoader.Tests
             Localizer.Translator = null;
 
             Assert.Equal(string.Empty, Localizer.GetLocalizedText("#102794361"));
+        }
+        // The terrain builder's (ToposolidBuilder) region cut: the reference points are triangulated in plan and the
+        // triangles inside a reference surface outline are cut out along it.
+        private static DMesh3 SlopedGrid() => AlignmentCreator.GeometryConverter.ToDmesh3OnlyVertices(new PointSet(
+            Enumerable.Range(0, 121).Select(i => new XYZ(i / 11, i % 11, 0.1 * (i / 11) + 0.05 * (i % 11)))));
+
+        private static double PlanArea(DMesh3 mesh) => mesh.Triangles().Sum(t =>
+        {
+            Vector3d a = mesh.GetVertex(t.a), b = mesh.GetVertex(t.b), c = mesh.GetVertex(t.c);
+            return Math.Abs((b.x - a.x) * (c.y - a.y) - (c.x - a.x) * (b.y - a.y)) / 2;
+        });
+
+        [Fact]
+        public void BuildRegion_CutsTheSurfaceAlongTheOutline()
+        {
+            var outline = new Polygon2d(new[] { new Vector2d(1.3, 1.7), new Vector2d(8.9, 3.2), new Vector2d(4.4, 9.1), new Vector2d(3.1, 5.55) });
+            double outlineArea = outline.Area;
+
+            foreach (bool poke in new[] { false, true })
+            {
+                DMesh3 region = new MeshRegionCutter(SlopedGrid()).BuildRegion(new Polygon2d(outline.Vertices), poke).Region.SubMesh;
+
+                Assert.Equal(outlineArea, PlanArea(region), 6);
+                Assert.All(region.Vertices(), v => Assert.Equal(0.1 * v.x + 0.05 * v.y, v.z, 9));
+            }
+        }
+
+        [Fact]
+        public void BuildRegion_OutsideTheSurfaceOrWithTooFewCorners_IsNull()
+        {
+            var cutter = new MeshRegionCutter(SlopedGrid());
+
+            Assert.Null(cutter.BuildRegion(new Polygon2d(new[] { new Vector2d(20, 20), new Vector2d(25, 20), new Vector2d(25, 25) }), true));
+            Assert.Null(cutter.BuildRegion(new Polygon2d(new[] { new Vector2d(2, 2), new Vector2d(5, 2), new Vector2d(2, 2) }), true));
+        }
+
+        [Fact]
+        public void ToDmesh3OnlyVertices_TriangulatesThePlanHull_RepeatsInPlanLeftOut()
+        {
+            var points = new[] { new XYZ(0, 0, 1), new XYZ(2, 0, 2), new XYZ(2, 2, 3), new XYZ(0, 2, 4), new XYZ(1, 1, 5), new XYZ(1, 1, 9) };
+
+            DMesh3 mesh = AlignmentCreator.GeometryConverter.ToDmesh3OnlyVertices(new PointSet(points));
+
+            Assert.Equal(5, mesh.VertexIndices().Count());
+            Assert.Equal(4, mesh.TriangleCount);
+            Assert.Equal(4.0, PlanArea(mesh), 9);
+            Assert.Contains(mesh.Vertices(), v => v.x == 1 && v.y == 1 && v.z == 5);
+            Assert.Null(AlignmentCreator.GeometryConverter.ToDmesh3OnlyVertices(new PointSet(points.Take(2))));
         }
     }
 }
