@@ -46,9 +46,8 @@ internal static class GeometryConverter
     /// </summary>
     public static DMesh3 ToDmesh3OnlyVertices(PointSet pointSet)
     {
-        var points = new List<XYZ>();
-        foreach (XYZ p in pointSet.Points)
-            if (!points.Any(q => Math.Abs(q.X - p.X) < 1E-09 && Math.Abs(q.Y - p.Y) < 1E-09)) points.Add(p);
+        var seen = new HashSet<(double, double)>();
+        var points = pointSet.Points.Where(p => seen.Add((Math.Round(p.X, 9), Math.Round(p.Y, 9)))).ToList();
         if (points.Count < 3) return null;
         double minX = points.Min(p => p.X), minY = points.Min(p => p.Y), maxX = points.Max(p => p.X), maxY = points.Max(p => p.Y);
         double size = Math.Max(maxX - minX, maxY - minY) * 20 + 1;
