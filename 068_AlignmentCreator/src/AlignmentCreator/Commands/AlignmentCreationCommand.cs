@@ -57,7 +57,9 @@ namespace AlignmentCreator.Commands
             // stored value to null.
             LineCreationMode.PreselectedShape = selectedAlignments.Count.Equals(1) ? selectedAlignments.FirstOrDefault() : null;
 
-            RevitGlobals.Trace(document);
+            // The session's setup (styles, states, and the external events of the editor, its finish and rollback) comes
+            // first: the editor raised below is one of them.
+            AlignmentSetup.Initialize(document);
             // The editor is raised after the selection is stored, so it can read the remembered
             // alignment.
             RevitGlobals.Trace(UIControlHandler.Instance.Raise());
