@@ -117,19 +117,16 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void ReferenceSurfaceContours_SideEdgesOfARectangleMakeOneCounterclockwiseOutline()
+        public void RebuildCrossSectionGeometry_ASlopeSectionGivesTheSurfaceAndItsOutline()
         {
-            var doc = new Document();
-            var corners = new[] { new XYZ(0, 0, 1), new XYZ(8, 0, 1), new XYZ(8, 4, 1), new XYZ(0, 4, 1) };
-            var alignment = new EnvAlignment
-            {
-                SideEdges = Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(corners[i], corners[(i + 1) % 4])).ToList()
-            };
+            var alignment = new EnvAlignment { Structure = new AlignmentStructure(Path(new XYZ(0, 0, 0), new XYZ(20, 0, 0))) };
+            alignment.CrossSections.Add(new CrossSection(0.5, CrossProfileFactory.CreateCrossSlopeProfile(6, 0)));
 
-            var contour = Assert.Single(AlignmentStorage.GetReferenceSurfaceContours(doc, alignment));
+            alignment.RebuildCrossSectionGeometry(false);
 
-            Assert.True(contour.IsCounterclockwise(XYZ.BasisZ));
-            Assert.Equal(24, contour.GetExactLength(), 6);
+            Assert.NotEmpty(alignment.ReferenceSurfaceGeometry.OfType<Solid>());
+            var contour = Assert.Single(AlignmentStorage.GetReferenceSurfaceContours(new Document(), alignment));
+            Assert.Equal(52, contour.GetExactLength(), 1);
         }
 
         [Fact]

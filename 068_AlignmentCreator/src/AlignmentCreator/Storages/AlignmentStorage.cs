@@ -354,9 +354,10 @@ public static class AlignmentStorage
             });
 
             // An edge shared by two neighbouring pieces appears twice and is dropped. Only curves
-            // that occur once remain, and these form the border.
+            // that occur once remain, and these form the border; side edges run either way, so
+            // they are joined whatever their direction.
             var borderCurves = GetUniqueCurvesFast(curves.ToList());
-            contours = CurveFunctions.CreateCurveLoops(borderCurves)
+            contours = CurveFunctions.CreateCurveLoops(borderCurves, ignoreCurveDirection: true)
                 .Where(cl => cl.Any())
                 .ToList();
 

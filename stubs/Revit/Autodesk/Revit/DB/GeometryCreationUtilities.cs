@@ -79,8 +79,25 @@ namespace Autodesk.Revit.DB
             public int GetHashCode(XYZ obj) => 0;
         }
 
+        /// <summary>Closed profiles: the extrusion of the first to the last. Open profiles (polylines with as many points
+        /// each): the open shell between them, one face (the four corners) between each pair of neighbouring segments.</summary>
         public static Solid CreateLoftGeometry(IList<CurveLoop> profileLoops, SolidOptions options)
         {
+            if (profileLoops.Count > 1 && profileLoops[0].IsOpen())
+            {
+                var rows = profileLoops.Select(l => l.Select(c => c.GetEndPoint(0)).Concat(new[] { l.Last().GetEndPoint(1) }).ToList()).ToList();
+                if (rows.Any(r => r.Count != rows[0].Count))
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("The open profiles do not have as many points each.");
+                var shell = new List<Face>();
+                for (int k = 0; k + 1 < rows.Count; k++)
+                    for (int i = 0; i + 1 < rows[k].Count; i++)
+                    {
+                        var corners = new List<XYZ> { rows[k][i], rows[k][i + 1], rows[k + 1][i + 1], rows[k + 1][i] }.Distinct(new XyzComparer()).ToList();
+                        if (corners.Count >= 3)
+                            shell.Add(new PlanarFace(new List<CurveLoop> { Polygon(corners) }));
+                    }
+                return new Solid(shell);
+            }
             var first = profileLoops.First();
             var last = profileLoops.Last();
             XYZ shift = last.First().GetEndPoint(0) - first.First().GetEndPoint(0);
