@@ -162,10 +162,10 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
             _width = value;
             // Width is kept in internal units. If no connector is set, the converted value falls
             // back to 0, but the text line below still calls the connector.
-            var width = RevitGlobals.Connector?.ConvertFromInternalUnits(_doc, value, InternalUnitType.Length) ?? 0;
+            var width = AlignmentSetup.Connector?.ConvertFromInternalUnits(_doc, value, InternalUnitType.Length) ?? 0;
             // A comma decimal separator is swapped for a point before the text is reformatted in
             // project units.
-            _mode.crossSectionsPanel.widthTextBox.Text = RevitGlobals.Connector.ChangeTextToExternalUnitFormat(width.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+            _mode.crossSectionsPanel.widthTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(width.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
             // The width box is editable only while the selected section still has a valid Revit
             // element.
             _mode.crossSectionsPanel.widthTextBox.IsEnabled = _mode.GetSelectedCrossSection()?.Element?.IsValidObject == true;
@@ -179,7 +179,7 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
         {
             _slope = value;
             _mode.crossSectionsPanel.slopeTextBox.Text =
-                UnitFormatUtils.Format(RevitGlobals.ProjectUnits, SpecTypeId.Slope, _slope, true);
+                UnitFormatUtils.Format(AlignmentSetup.Units, SpecTypeId.Slope, _slope, true);
             _mode.crossSectionsPanel.slopeTextBox.IsEnabled = _mode.GetSelectedCrossSection()?.Element?.IsValidObject == true;
         }
     }
@@ -209,8 +209,8 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
     /// </summary>
     private void ChangeHandleValue(double value)
     {
-        var station = RevitGlobals.Connector?.ConvertFromInternalUnits(_doc, value, InternalUnitType.Length) ?? 0;
-        _mode.selectedSectionPanel.stationTextBox.Text = RevitGlobals.Connector.ChangeTextToExternalUnitFormat(station.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+        var station = AlignmentSetup.Connector?.ConvertFromInternalUnits(_doc, value, InternalUnitType.Length) ?? 0;
+        _mode.selectedSectionPanel.stationTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(station.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
         _mode.selectedSectionPanel.stationTextBox.IsEnabled = _mode.GetSelectedCrossSection()?.Element?.IsValidObject == true;
     }
 

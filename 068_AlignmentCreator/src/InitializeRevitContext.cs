@@ -284,14 +284,14 @@ internal sealed partial class LineCreationMode : AlignmentCreator.Common.Modes.C
                 continue;
             }
 
-            RevitGlobals.StatusText =
+            AlignmentSetup.PendingMessage =
                 _document.GetElement(_directShape.GetTypeId()).Name;
 
             AlignmentCreator.Common.UIController.UIControlHandler.Window?.Enable();
             AlignmentCreator.Common.UIController.UIControlHandler.ActiveMode =
                 AlignmentCreator.Common.Data.Enums.UIAlignmentModes.EditMode;
 
-            RevitGlobals.Trace(
+            AlignmentSetup.SetExternalEventRequest(
                 AlignmentCreator.Common.UIController
                     .UIControlHandler.Instance.Raise());
             break;

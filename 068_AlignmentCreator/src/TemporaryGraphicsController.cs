@@ -31,7 +31,7 @@ internal sealed partial class TemporaryGraphicsController
     /// <summary>
     /// Highlight colour is copied from the shared deep blue colour at full opacity.
     /// </summary>
-    private System.Drawing.Color highlightColor = System.Drawing.Color.FromArgb(255, RevitGlobals.DeepBlueColor.Red, RevitGlobals.DeepBlueColor.Green, RevitGlobals.DeepBlueColor.Blue);
+    private System.Drawing.Color highlightColor = System.Drawing.Color.FromArgb(255, AlignmentSetup.BlueColor.Red, AlignmentSetup.BlueColor.Green, AlignmentSetup.BlueColor.Blue);
     private int fontSize = 18;
 
     /// <summary>
@@ -43,7 +43,7 @@ internal sealed partial class TemporaryGraphicsController
         this.document = document;
         uiDocument = new UIDocument(document);
         this.editMode = editMode;
-        baseColor = System.Drawing.Color.FromArgb(255, RevitGlobals.NeutralBlackColor.Red, RevitGlobals.NeutralBlackColor.Green, RevitGlobals.NeutralBlackColor.Blue);
+        baseColor = System.Drawing.Color.FromArgb(255, AlignmentSetup.SpareBlackColor.Red, AlignmentSetup.SpareBlackColor.Green, AlignmentSetup.SpareBlackColor.Blue);
         // Current is set before the refresh calls, so code they reach can already see this
         // instance.
         Current = this;

@@ -40,7 +40,7 @@ static class ToposolidBuilder
 
             // The level and type prompt appears only on host version 2024 or later; earlier
             // versions keep only the topography surface.
-            if (RevitGlobals.RevitYear >= 2024)
+            if (AlignmentSetup.RevitVersionNumber >= 2024)
             {
                 var optionsDialog = new ToposolidOptionsWindow(doc);
                 optionsDialog.ShowDialog();
@@ -136,7 +136,7 @@ static class ToposolidBuilder
             if (topo?.IsValidObject == true) AlignmentStorage.SetMatchReferenceSurfacePoints(topo, points); //adding require point cloud for recalculating geometry
 
             //elements hiding
-            if (RevitGlobals.RevitYear >= 2024)
+            if (AlignmentSetup.RevitVersionNumber >= 2024)
             {
                 // On newer versions the intermediate surface is hidden in the open views.
                 new UIDocument(doc).HideElementsOnOpenedViews(new List<Element>() { topo });

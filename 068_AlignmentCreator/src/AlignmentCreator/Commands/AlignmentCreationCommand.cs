@@ -62,7 +62,7 @@ namespace AlignmentCreator.Commands
             AlignmentSetup.Initialize(document);
             // The editor is raised after the selection is stored, so it can read the remembered
             // alignment.
-            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+            AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
 
             return Result.Succeeded;
         }

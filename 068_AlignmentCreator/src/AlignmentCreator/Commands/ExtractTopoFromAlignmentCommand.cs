@@ -31,13 +31,13 @@ namespace AlignmentCreator.Commands
 
             // If the version string does not parse, the previously stored year is kept unchanged.
             try
-            { RevitGlobals.RevitYear = int.Parse(application.VersionNumber); }
+            { AlignmentSetup.RevitVersionNumber = int.Parse(application.VersionNumber); }
             catch { }
 
             LocalizationHelper.Translate();
             // From version 2024 on, the command needs at least one level in the project and stops
             // with a warning when there is none.
-            if (RevitGlobals.RevitYear >= 2024)
+            if (AlignmentSetup.RevitVersionNumber >= 2024)
             {
                 var levels = new FilteredElementCollector(document).OfClass(typeof(Level)).ToList();
                 if (!levels.Any())

@@ -53,7 +53,7 @@ public class RollbackTransactionsHandler : IExternalEventHandler
         // of steps to undo, counting that entry, e.g. index 3 means 4 steps.
         List<string> itemsFullList = UIFrameworkServices.QuickAccessToolBarService.collectUndoRedoItems(true).ToList();
         // Ищем порядковый номер инструмента создания
-        int rollbackIndex = itemsFullList.LastIndexOf(RevitGlobals.DefaultLabel) + 1;
+        int rollbackIndex = itemsFullList.LastIndexOf(AlignmentSetup.MainTransactionName) + 1;
         // Если инструмент не найден, то ничего не делаем
         // Если найден, то отменяем всё, что находится выщее в списке отмены
         if (rollbackIndex > 0)
@@ -73,6 +73,6 @@ public class RollbackTransactionsHandler : IExternalEventHandler
 
         // The finish event is raised whether or not the undo worked, so saving still runs after a
         // failed rollback.
-        RevitGlobals.Trace(FinishExternalEventHander.Instance.Raise());
+        AlignmentSetup.SetExternalEventRequest(FinishExternalEventHander.Instance.Raise());
     }
 }

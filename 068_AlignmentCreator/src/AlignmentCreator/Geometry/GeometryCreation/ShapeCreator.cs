@@ -104,7 +104,7 @@ namespace AlignmentCreator.Geometry.GeometryCreation
                 curveLoop.Append(Line.CreateBound(conusTopPoint, basePoint));
                 // The material is matched by colour code text. When nothing matches or the match
                 // is invalid, the solid gets the default material.
-                var material = RevitGlobals.MaterialsByName?.FirstOrDefault(predicate => predicate.Item1 == color.GetColorCode().ToString()).Item2;
+                var material = AlignmentSetup.NamedMaterials?.FirstOrDefault(predicate => predicate.Item1 == color.GetColorCode().ToString()).Item2;
                 var isValid = material?.IsValidObject;
                 var options = new SolidOptions(isValid.GetValueOrDefault() ? material.Id : ElementId.InvalidElementId, ElementId.InvalidElementId);
                 var result = GeometryCreationUtilities.CreateRevolvedGeometry(frame, new List<CurveLoop> { curveLoop }, 0,
@@ -132,7 +132,7 @@ namespace AlignmentCreator.Geometry.GeometryCreation
                 var loop = new CurveLoop();
                 loop.Append(top);
                 loop.Append(bottom);
-                var material = RevitGlobals.MaterialsByName?.FirstOrDefault(predicate => predicate.Item1 == color.GetColorCode().ToString()).Item2;
+                var material = AlignmentSetup.NamedMaterials?.FirstOrDefault(predicate => predicate.Item1 == color.GetColorCode().ToString()).Item2;
                 var isValid = material?.IsValidObject;
                 var options = new SolidOptions(isValid.GetValueOrDefault() ? material.Id : ElementId.InvalidElementId, ElementId.InvalidElementId);
                 var result = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop },
@@ -212,7 +212,7 @@ namespace AlignmentCreator.Geometry.GeometryCreation
                     var loop1 = loops.First().TranslateToZ(basePoint.Z);
                     var loop2 = loops.Last().TranslateToZ(basePoint.Z + height);
                     loops = new List<CurveLoop> { loop1, loop2 };
-                    var material = RevitGlobals.MaterialsByName?.FirstOrDefault(predicate => predicate.Item1 == color.GetColorCode().ToString()).Item2;
+                    var material = AlignmentSetup.NamedMaterials?.FirstOrDefault(predicate => predicate.Item1 == color.GetColorCode().ToString()).Item2;
                     var options = new SolidOptions(material?.IsValidObject ?? false ? material.Id : ElementId.InvalidElementId,
                         ElementId.InvalidElementId);
                     var result = GeometryCreationUtilities.CreateLoftGeometry(loops, options);

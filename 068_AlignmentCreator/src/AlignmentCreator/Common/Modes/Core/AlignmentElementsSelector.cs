@@ -248,7 +248,7 @@ namespace AlignmentCreator.Common.Modes.Core
         {
             // Name comparison is exact and case-sensitive, unlike the gizmo and handle checks
             // below.
-            return element?.Name.Equals(RevitGlobals.SecondLabel) ?? false;
+            return element?.Name.Equals(AlignmentSetup.StatusTextSecondary) ?? false;
         }
 
         /// <summary>

@@ -136,7 +136,7 @@ namespace AlignmentCreator.Common.Modes.Core
             // One override set is shared by all elements, so every highlighted shape gets the same
             // projection line colour.
             var graphicStyle = new OverrideGraphicSettings();
-            graphicStyle.SetProjectionLineColor(RevitGlobals.DeepBlueColor);
+            graphicStyle.SetProjectionLineColor(AlignmentSetup.BlueColor);
 
             _uiDoc?.SetOverrideGraphicsOnOpenedViews(alignmentElements.Select(x => x.GetElement()), graphicStyle);
 
@@ -213,7 +213,7 @@ namespace AlignmentCreator.Common.Modes.Core
 
             try
             {
-                controlPoint.DefaultColor = RevitGlobals.NeutralBlackColor;
+                controlPoint.DefaultColor = AlignmentSetup.SpareBlackColor;
                 // A new DirectShape is created on every call. The element formerly held by the
                 // point is neither reused nor deleted here.
                 controlPoint.Element = DirectShape.CreateElement(_document, new ElementId(ShapeCategory));
@@ -232,7 +232,7 @@ namespace AlignmentCreator.Common.Modes.Core
 
                 // If style slot 14 holds no valid element, the point falls back to
                 // InvalidElementId, which means no graphics style.
-                var point = position.CreatePoint(RevitGlobals.StyleSlot14.Item2?.IsValidObject == true ? RevitGlobals.StyleSlot14.Item2.Id : ElementId.InvalidElementId, ControlPointSize);
+                var point = position.CreatePoint(AlignmentSetup.LimeLineStyle.Item2?.IsValidObject == true ? AlignmentSetup.LimeLineStyle.Item2.Id : ElementId.InvalidElementId, ControlPointSize);
                 TriangleMeshCache.SetShape(controlPoint.Element, new List<GeometryObject> { point });
             }
             catch
@@ -259,7 +259,7 @@ namespace AlignmentCreator.Common.Modes.Core
             {
                 // Base vertices are set to lime before creation, unlike user vertices, which
                 // receive their colour only after the commit.
-                baseVertexPoint.DefaultColor = RevitGlobals.LimeColor;
+                baseVertexPoint.DefaultColor = AlignmentSetup.LimeColor;
                 baseVertexPoint.Element = DirectShape.CreateElement(_document, new ElementId(ShapeCategory));
                 baseVertexPoint.Element?.SetPresentationType(true);
                 try
@@ -271,7 +271,7 @@ namespace AlignmentCreator.Common.Modes.Core
                     // ignored
                 }
 
-                var point = baseVertexPoint.Position.CreatePoint(RevitGlobals.StyleSlot14.Item2?.IsValidObject == true ? RevitGlobals.StyleSlot14.Item2.Id : ElementId.InvalidElementId, BaseVertexSize);
+                var point = baseVertexPoint.Position.CreatePoint(AlignmentSetup.LimeLineStyle.Item2?.IsValidObject == true ? AlignmentSetup.LimeLineStyle.Item2.Id : ElementId.InvalidElementId, BaseVertexSize);
                 TriangleMeshCache.SetShape(baseVertexPoint.Element, new List<GeometryObject> { point });
             }
             catch
@@ -309,7 +309,7 @@ namespace AlignmentCreator.Common.Modes.Core
 
                 // User vertices use style slot 15 and UseVertexSize; base vertices use slot 14 and
                 // BaseVertexSize.
-                var point = userVertexPoint.Position.CreatePoint(RevitGlobals.StyleSlot15.Item2?.IsValidObject == true ? RevitGlobals.StyleSlot15.Item2.Id : ElementId.InvalidElementId, UseVertexSize);
+                var point = userVertexPoint.Position.CreatePoint(AlignmentSetup.DarkRedLineStyle.Item2?.IsValidObject == true ? AlignmentSetup.DarkRedLineStyle.Item2.Id : ElementId.InvalidElementId, UseVertexSize);
                 TriangleMeshCache.SetShape(userVertexPoint.Element, new List<GeometryObject> { point });
             }
             catch
@@ -320,7 +320,7 @@ namespace AlignmentCreator.Common.Modes.Core
             if (t.HasStarted()) t.Commit();
             // The colour is assigned even if creation failed, because every error above is
             // swallowed.
-            userVertexPoint.DefaultColor = RevitGlobals.BrickColor;
+            userVertexPoint.DefaultColor = AlignmentSetup.DarkRedColor;
         }
 
         /// <summary>

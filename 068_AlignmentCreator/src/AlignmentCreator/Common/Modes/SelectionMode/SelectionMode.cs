@@ -114,7 +114,7 @@ namespace AlignmentCreator.Common.Modes.SelectionMode
                 }
                 else
                 {
-                    selectionModePanel.alignmentNameTextBlock.Text = RevitGlobals.StatusText;
+                    selectionModePanel.alignmentNameTextBlock.Text = AlignmentSetup.PendingMessage;
                 }
 
                 // Remove edit mode entities

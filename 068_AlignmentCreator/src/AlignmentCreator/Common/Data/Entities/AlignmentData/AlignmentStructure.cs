@@ -413,9 +413,9 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
                         continue;
                     }
                     Line line = Line.CreateBound(vertexPoint.Position, p);
-                    if (RevitGlobals.StyleSlot09.Item2?.IsValidObject == true)
+                    if (AlignmentSetup.BlackFineLineStyle.Item2?.IsValidObject == true)
                     {
-                        line.SetGraphicsStyleId(RevitGlobals.StyleSlot09.Item2.Id);
+                        line.SetGraphicsStyleId(AlignmentSetup.BlackFineLineStyle.Item2.Id);
                     }
                     controlPoint.Guides.Add(line);
                 }

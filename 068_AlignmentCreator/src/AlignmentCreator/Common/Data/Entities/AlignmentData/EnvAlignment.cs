@@ -282,11 +282,11 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             // Only the end cap edges are curves in volumes, so SideEdges holds edges of the
             // AlignToEdge caps alone and is empty when there are none.
             SideEdges = volumes.OfType<Curve>().ToList();
-            if (RevitGlobals.StyleSlot01.Item2?.IsValidObject is true)
+            if (AlignmentSetup.GrayLineStyle.Item2?.IsValidObject is true)
             {
                 foreach (Curve volumesCurve in SideEdges)
                 {
-                    volumesCurve.SetGraphicsStyleId(RevitGlobals.StyleSlot01.Item2.Id);
+                    volumesCurve.SetGraphicsStyleId(AlignmentSetup.GrayLineStyle.Item2.Id);
                 }
             }
 
@@ -294,12 +294,12 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
             // with needShowMessages.
             if (is_cant_rotate && ReferenceSurfaceGeometry.Any() && needShowMessages)
             {
-                FailureDefinitions.ShowInfoMessage(RevitGlobals.ActiveDocument, FailureDefinitions.SOLID_NOT_ROTATE_Str_3009);
+                FailureDefinitions.ShowInfoMessage(AlignmentSetup.Document, FailureDefinitions.SOLID_NOT_ROTATE_Str_3009);
             }
 
             if (is_oops && ReferenceSurfaceGeometry.Any() && needShowMessages)
             {
-                FailureDefinitions.ShowInfoMessage(RevitGlobals.ActiveDocument, FailureDefinitions.INSTERSECTION_309);
+                FailureDefinitions.ShowInfoMessage(AlignmentSetup.Document, FailureDefinitions.INSTERSECTION_309);
             }
         }
 
@@ -378,7 +378,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
                     if (uidoc?.ActiveGraphicalView?.IsValidObject is true)
                         AxisEdges_OverrideGraphicSettings =
                             uidoc.ActiveGraphicalView.GetElementOverrides(AxisEdges.Id);
-                    AxisEdges_OverrideGraphicSettings.SetProjectionLineColor(RevitGlobals.GreenColor);
+                    AxisEdges_OverrideGraphicSettings.SetProjectionLineColor(AlignmentSetup.GreenColor);
                     uidoc.SetOverrideGraphicsOnOpenedViews( AxisEdges, AxisEdges_OverrideGraphicSettings);
                     directShapes.Add(AxisEdges);
                 }
@@ -402,7 +402,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
                     if (uidoc?.ActiveGraphicalView?.IsValidObject is true)
                         NonApplicableEdges_OverrideGraphicSettings =
                             uidoc.ActiveGraphicalView.GetElementOverrides(NonApplicableEdges.Id);
-                    NonApplicableEdges_OverrideGraphicSettings.SetProjectionLineColor(RevitGlobals.PureRedColor);
+                    NonApplicableEdges_OverrideGraphicSettings.SetProjectionLineColor(AlignmentSetup.BrightRedColor);
                     uidoc.SetOverrideGraphicsOnOpenedViews(  NonApplicableEdges, NonApplicableEdges_OverrideGraphicSettings);
                     directShapes.Add(NonApplicableEdges);
                 }
@@ -426,7 +426,7 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
                     if ( uidoc?.ActiveGraphicalView?.IsValidObject is true)
                         ZeroProfileEdges_OverrideGraphicSettings =
                             uidoc.ActiveGraphicalView.GetElementOverrides(ZeroProfileEdges.Id);
-                    ZeroProfileEdges_OverrideGraphicSettings.SetProjectionLineColor(RevitGlobals.OrangeColor);
+                    ZeroProfileEdges_OverrideGraphicSettings.SetProjectionLineColor(AlignmentSetup.OrangeColor);
                     uidoc.SetOverrideGraphicsOnOpenedViews(  ZeroProfileEdges, ZeroProfileEdges_OverrideGraphicSettings);
                     directShapes.Add(ZeroProfileEdges);
                 }

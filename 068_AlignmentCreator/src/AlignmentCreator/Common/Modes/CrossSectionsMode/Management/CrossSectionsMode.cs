@@ -381,15 +381,15 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
 
                 // The dedicated line style is used when it exists. Otherwise the whole preview is
                 // overridden to black.
-                if (RevitGlobals.StyleSlot08.Item2?.IsValidObject ?? false)
+                if (AlignmentSetup.BlackLineStyle.Item2?.IsValidObject ?? false)
                 {
                     foreach (Curve curve in convertedArcs1)
-                        curve.SetGraphicsStyleId(RevitGlobals.StyleSlot08.Item2.Id);
+                        curve.SetGraphicsStyleId(AlignmentSetup.BlackLineStyle.Item2.Id);
                 }
                 else
                 {
                     OverrideGraphicSettings overrideGraphicSettings = new OverrideGraphicSettings();
-                    overrideGraphicSettings.SetProjectionLineColor(RevitGlobals.BlackColor);
+                    overrideGraphicSettings.SetProjectionLineColor(AlignmentSetup.BlackColor);
                     _uiDoc?.SetOverrideGraphicsOnOpenedViews(_alignmentPreview, overrideGraphicSettings, false);
                 }
                 _alignmentPreview?.AppendShape(convertedArcs1.Cast<GeometryObject>().ToList());
@@ -424,8 +424,8 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
                 value = _editMode.GetEnvAlignment().Structure.TrajectoryLength * rawValue;
             else if (AlignmentStatesManager.ActiveState?.EnvAlignment != null)
                 value = AlignmentStatesManager.ActiveState.EnvAlignment.Structure.TrajectoryLength * rawValue;
-            double displayValue = RevitGlobals.Connector?.ConvertFromInternalUnits(_doc, value, InternalUnitType.Meters) ?? value;
-            value = RevitGlobals.Connector?.ConvertToInternalUnits(_doc, displayValue, InternalUnitType.Meters) ?? value;
+            double displayValue = AlignmentSetup.Connector?.ConvertFromInternalUnits(_doc, value, InternalUnitType.Meters) ?? value;
+            value = AlignmentSetup.Connector?.ConvertToInternalUnits(_doc, displayValue, InternalUnitType.Meters) ?? value;
             return value;
         }
 
@@ -649,7 +649,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
             try
             {
                 OverrideGraphicSettings overrideGraphicSettings = new OverrideGraphicSettings();
-                Color color = isCrossSectionsPanelShown ? RevitGlobals.MagentaColor : RevitGlobals.DeepBlueColor;
+                Color color = isCrossSectionsPanelShown ? AlignmentSetup.MagentaColor : AlignmentSetup.BlueColor;
                 overrideGraphicSettings.SetProjectionLineColor(color);
                 overrideGraphicSettings.SetHalftone(false);
                 _uiDoc?.SetOverrideGraphicsOnOpenedViews(crossSection.Element, overrideGraphicSettings, false);
@@ -672,7 +672,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
             try
             {
                 OverrideGraphicSettings overrideGraphicSettings = new OverrideGraphicSettings();
-                overrideGraphicSettings.SetProjectionLineColor(RevitGlobals.VermilionColor);
+                overrideGraphicSettings.SetProjectionLineColor(AlignmentSetup.OrangeRedColor);
                 overrideGraphicSettings.SetHalftone(isGrey);
                 _uiDoc?.SetOverrideGraphicsOnOpenedViews(crossSection.Element, overrideGraphicSettings, false);
             }
@@ -895,7 +895,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
 
                 List<GeometryObject> geometryObjects = new();
 
-                var color = RevitGlobals.VermilionColor;
+                var color = AlignmentSetup.OrangeRedColor;
 
                 try
                 {
@@ -903,7 +903,7 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
                     geometryObjects.AddRange(curveLoop.Select(item => item as GeometryObject));
 
                     XYZ pointInWorld = pointOnCenterline;
-                    var point = pointInWorld.CreatePoint((RevitGlobals.StyleSlot02.Item2?.IsValidObject ?? false) ? RevitGlobals.StyleSlot02.Item2.Id : ElementId.InvalidElementId, _nk);
+                    var point = pointInWorld.CreatePoint((AlignmentSetup.OrangeRedLineStyle.Item2?.IsValidObject ?? false) ? AlignmentSetup.OrangeRedLineStyle.Item2.Id : ElementId.InvalidElementId, _nk);
 
                     // Point.Create is the fallback when the styled point cannot be built. This
                     // keeps the centerline point always present in the shape.
@@ -1010,10 +1010,10 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
                 if (curveLoop != null)
                 {
                     var convertedArcs1 = curveLoop.Select(item => item.Clone()).ToList();
-                    if (RevitGlobals.StyleSlot07.Item2?.IsValidObject ?? false)
+                    if (AlignmentSetup.BlueLineStyle.Item2?.IsValidObject ?? false)
                     {
                         foreach (Curve curve in convertedArcs1)
-                            curve.SetGraphicsStyleId(RevitGlobals.StyleSlot07.Item2.Id);
+                            curve.SetGraphicsStyleId(AlignmentSetup.BlueLineStyle.Item2.Id);
                     }
 
                     geometryObjects.AddRange(convertedArcs1);
@@ -1055,12 +1055,12 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
 
                 {
                     OverrideGraphicSettings overrideGraphicSettings = new OverrideGraphicSettings();
-                    if (RevitGlobals.FillPattern?.IsValidObject ?? false)
+                    if (AlignmentSetup.DrawingFillPattern?.IsValidObject ?? false)
                     {
-                        overrideGraphicSettings.SetSurfaceForegroundPatternColor(RevitGlobals.DeepBlueColor);
-                        overrideGraphicSettings.SetSurfaceBackgroundPatternColor(RevitGlobals.DeepBlueColor);
-                        overrideGraphicSettings.SetCutForegroundPatternId(RevitGlobals.FillPattern.Id);
-                        overrideGraphicSettings.SetSurfaceBackgroundPatternId(RevitGlobals.FillPattern.Id);
+                        overrideGraphicSettings.SetSurfaceForegroundPatternColor(AlignmentSetup.BlueColor);
+                        overrideGraphicSettings.SetSurfaceBackgroundPatternColor(AlignmentSetup.BlueColor);
+                        overrideGraphicSettings.SetCutForegroundPatternId(AlignmentSetup.DrawingFillPattern.Id);
+                        overrideGraphicSettings.SetSurfaceBackgroundPatternId(AlignmentSetup.DrawingFillPattern.Id);
                         overrideGraphicSettings.SetSurfaceTransparency(95);
                     }
                     _uiDoc?.SetOverrideGraphicsOnOpenedViews(_baseGeometryPreview, overrideGraphicSettings, false);
@@ -1078,12 +1078,12 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
 
                     {
                         OverrideGraphicSettings overrideGraphicSettings = new OverrideGraphicSettings();
-                        if (RevitGlobals.FillPattern?.IsValidObject ?? false)
+                        if (AlignmentSetup.DrawingFillPattern?.IsValidObject ?? false)
                         {
-                            overrideGraphicSettings.SetSurfaceForegroundPatternColor(RevitGlobals.PureRedColor);
-                            overrideGraphicSettings.SetSurfaceBackgroundPatternColor(RevitGlobals.PureRedColor);
-                            overrideGraphicSettings.SetCutForegroundPatternId(RevitGlobals.FillPattern.Id);
-                            overrideGraphicSettings.SetSurfaceBackgroundPatternId(RevitGlobals.FillPattern.Id);
+                            overrideGraphicSettings.SetSurfaceForegroundPatternColor(AlignmentSetup.BrightRedColor);
+                            overrideGraphicSettings.SetSurfaceBackgroundPatternColor(AlignmentSetup.BrightRedColor);
+                            overrideGraphicSettings.SetCutForegroundPatternId(AlignmentSetup.DrawingFillPattern.Id);
+                            overrideGraphicSettings.SetSurfaceBackgroundPatternId(AlignmentSetup.DrawingFillPattern.Id);
                             overrideGraphicSettings.SetSurfaceTransparency(65);
                         }
                         _uiDoc?.SetOverrideGraphicsOnOpenedViews(_cutGeometryPreview, overrideGraphicSettings, false);

@@ -186,7 +186,7 @@ namespace AlignmentCreator.Common.Modes.DrapeMode.Management
                             if (!UIControlHandler.EscSentProgrammatically)
                             {
                                 UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                                RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+                                AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
                                 break;
                             }
                             // Обновляем значение для упрощения полигонов
@@ -198,7 +198,7 @@ namespace AlignmentCreator.Common.Modes.DrapeMode.Management
                             if (!selectedElements.Any())
                             {
                                 UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                                RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+                                AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
                                 break;
                             }
 
@@ -256,7 +256,7 @@ namespace AlignmentCreator.Common.Modes.DrapeMode.Management
                                 // Edit mode is requested even when no mesh was collected and
                                 // nothing was draped.
                                 UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                                RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+                                AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
                             }
                             // Any operation value not handled above ends the loop too.
                             break;
@@ -351,9 +351,9 @@ namespace AlignmentCreator.Common.Modes.DrapeMode.Management
                 {
                     transaction.Start(StringTable.Get(-1649591961));
 
-                    if (RevitGlobals.FillPattern?.IsValidObject == true)
-                        elementGraphicSettings.SetSurfaceForegroundPatternId(RevitGlobals.FillPattern.Id);
-                    elementGraphicSettings.SetSurfaceForegroundPatternColor(RevitGlobals.DeepBlueColor);
+                    if (AlignmentSetup.DrawingFillPattern?.IsValidObject == true)
+                        elementGraphicSettings.SetSurfaceForegroundPatternId(AlignmentSetup.DrawingFillPattern.Id);
+                    elementGraphicSettings.SetSurfaceForegroundPatternColor(AlignmentSetup.BlueColor);
                     // Applies the fixed transparency of 75 together with the blue foreground fill.
                     elementGraphicSettings.SetSurfaceTransparency(TransparencyValue);
                     

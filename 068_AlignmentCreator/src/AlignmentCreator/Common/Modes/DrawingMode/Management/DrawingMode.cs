@@ -213,9 +213,9 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                                         pointShape.SetPresentationType(true);
                                         pointShape?.SetName(LocalizationHelper.Translate("Helper Point"));
                                         GeometryObject pointGeom = null;
-                                        if (RevitGlobals.StyleSlot03.Item2?.IsValidObject == true)
+                                        if (AlignmentSetup.MagentaWideLineStyle.Item2?.IsValidObject == true)
                                         {
-                                            pointGeom = pt.CreatePoint(RevitGlobals.StyleSlot03.Item2.Id, 10);
+                                            pointGeom = pt.CreatePoint(AlignmentSetup.MagentaWideLineStyle.Item2.Id, 10);
                                         }
 
                                         if (pointGeom == null)

@@ -105,7 +105,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                             CreateOrUpdateEnvAlignment(cpsData, isDefaultModeCondition);
 
                         UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                        RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+                        AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
                     }
                     else
                     {
@@ -114,13 +114,13 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                         if (cpsData.Count < 2)
                         {
                             UIControlHandler.ActiveMode = UIAlignmentModes.DefaultMode;
-                            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+                            AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
                         }
                         else
                         {
                             CreateOrUpdateEnvAlignment(cpsData, isDefaultModeCondition);
                             UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
-                            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+                            AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
                         }
                     }
                 }

@@ -232,7 +232,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     DirectShape element = DirectShape.CreateElement(ModeDocument, new ElementId(SegmentShapeCategory));
                     if (element != null)
                     {
-                        element.SetName(RevitGlobals.SecondLabel);
+                        element.SetName(AlignmentSetup.StatusTextSecondary);
                     }
                     if (element != null)
                     {
@@ -278,7 +278,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 return;
             }
 
-            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+            AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
         }
 
         private void UpdateGuideLineStyles()
@@ -318,7 +318,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             // Shows the status text instead of a name when the alignment has no instance or its
             // element is no longer valid.
             _editModePanel.ViewModel.CurrentAlignmentName = (instance == null ? null : AlignmentFactory.Element(instance))?.IsValidObject != true
-                ? RevitGlobals.StatusText
+                ? AlignmentSetup.PendingMessage
                 : (instance == null ? null : AlignmentFactory.Name(instance));
         }
 
@@ -1448,7 +1448,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     {
                         ElementId materialId = ElementId.InvalidElementId;
 
-                        GraphicsStyle style = vertexPoint.IsBaseVertex ? RevitGlobals.StyleSlot14.Item2 : RevitGlobals.StyleSlot15.Item2;
+                        GraphicsStyle style = vertexPoint.IsBaseVertex ? AlignmentSetup.LimeLineStyle.Item2 : AlignmentSetup.DarkRedLineStyle.Item2;
 
                         if (style?.IsValidObject == true)
                         {
@@ -1526,7 +1526,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                         if (element != null)
                         {
-                            element.SetName(RevitGlobals.SecondLabel);
+                            element.SetName(AlignmentSetup.StatusTextSecondary);
                         }
                         if (element != null)
                         {
@@ -1546,19 +1546,19 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                             continue;
                         }
 
-                        (Color Color, GraphicsStyle Style) colorAndStyle = RevitGlobals.StyleSlot04;
+                        (Color Color, GraphicsStyle Style) colorAndStyle = AlignmentSetup.GreenLineStyle;
 
-                        if (trajectoryCurve.Curve is Arc && RevitGlobals.StyleSlot05.Item2?.IsValidObject == true)
+                        if (trajectoryCurve.Curve is Arc && AlignmentSetup.RedLineStyle.Item2?.IsValidObject == true)
                         {
-                            colorAndStyle = RevitGlobals.StyleSlot05;
+                            colorAndStyle = AlignmentSetup.RedLineStyle;
                         }
-                        else if (trajectoryCurve.Curve is HermiteSpline && RevitGlobals.StyleSlot06.Item2?.IsValidObject == true)
+                        else if (trajectoryCurve.Curve is HermiteSpline && AlignmentSetup.OrangeLineStyle.Item2?.IsValidObject == true)
                         {
-                            colorAndStyle = RevitGlobals.StyleSlot06;
+                            colorAndStyle = AlignmentSetup.OrangeLineStyle;
                         }
 
                         OverrideGraphicSettings overrideGraphicSettings = new();
-                        overrideGraphicSettings.SetProjectionLineColor(envAlignment.Structure.Segments[i].IsHighlighted ? RevitGlobals.DeepBlueColor : colorAndStyle.Color);
+                        overrideGraphicSettings.SetProjectionLineColor(envAlignment.Structure.Segments[i].IsHighlighted ? AlignmentSetup.BlueColor : colorAndStyle.Color);
 
                         UIDocument uidoc = ModeUiDocument;
                         uidoc?.SetOverrideGraphicsOnOpenedViews(SegmentShapes[i], overrideGraphicSettings, false);

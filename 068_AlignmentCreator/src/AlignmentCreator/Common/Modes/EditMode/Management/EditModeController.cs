@@ -969,7 +969,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             }
             else
             {
-                _editMode._editModeMultiControlPointPanel?.UpdateElevationField(RevitGlobals.FirstLabel, false);
+                _editMode._editModeMultiControlPointPanel?.UpdateElevationField(AlignmentSetup.StatusTextPrimary, false);
             }
 
 
@@ -1017,11 +1017,11 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 if (vertexPoints.All(a => vertexPoints.First().Position.Z.Equals(a.Position.Z)))
                     _editMode._editModeMultiVertexPanel?.UpdateArcRadiusField(vertexPoints.First().CurveParameters.TransitionCreationOptions.Radius.ToString(), false);
                 else
-                    _editMode._editModeMultiVertexPanel?.UpdateArcRadiusField(RevitGlobals.FirstLabel, false);
+                    _editMode._editModeMultiVertexPanel?.UpdateArcRadiusField(AlignmentSetup.StatusTextPrimary, false);
             }
             else
             {
-                _editMode._editModeMultiVertexPanel?.UpdateArcRadiusField(RevitGlobals.FirstLabel, true);
+                _editMode._editModeMultiVertexPanel?.UpdateArcRadiusField(AlignmentSetup.StatusTextPrimary, true);
             }
 
             if (vertexPoints.All(a => a.Element?.IsValidObject == true &&
@@ -1032,7 +1032,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             }
             else
             {
-                _editMode._editModeMultiVertexPanel?.UpdateElevationField(RevitGlobals.FirstLabel, false);
+                _editMode._editModeMultiVertexPanel?.UpdateElevationField(AlignmentSetup.StatusTextPrimary, false);
             }
 
             _editMode?._editModeMultiVertexPanel?.SetSelectedVerticesCount(vertexPoints.Count);
@@ -1053,7 +1053,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             if (alignmentSegments.All(g => g.Slope.Equals(alignmentSegments.First().Slope)))
                 _editMode._editModeMultiSegmentPanel?.UpdateSegmentSlopeField(alignmentSegments.First().Slope.ToString());
             else
-                _editMode._editModeMultiSegmentPanel?.UpdateSegmentSlopeField(RevitGlobals.FirstLabel);
+                _editMode._editModeMultiSegmentPanel?.UpdateSegmentSlopeField(AlignmentSetup.StatusTextPrimary);
 
             _editMode?._editModeMultiSegmentPanel?.SetSelectedSegmentsCount(alignmentSegments.Count);
 
@@ -1080,13 +1080,13 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 if (controlPoints.All(a => controlPoints.First().Element.GetPoint().Coord.IsAlmostEqualTo(a.Element.GetPoint().Coord)))
                     _editMode._editModeMultiControlPointPanel?.UpdateArcRadiusField(controlPoints.First().CurveParameters.TransitionCreationOptions.Radius.ToString(), false);
                 else
-                    _editMode._editModeMultiControlPointPanel?.UpdateArcRadiusField(RevitGlobals.FirstLabel, false);
+                    _editMode._editModeMultiControlPointPanel?.UpdateArcRadiusField(AlignmentSetup.StatusTextPrimary, false);
             }
             else
             {
                 // If any control point is not an arc or has a radius of zero or less, the
                 // placeholder is shown and the second argument is true.
-                _editMode._editModeMultiControlPointPanel?.UpdateArcRadiusField(RevitGlobals.FirstLabel, true);
+                _editMode._editModeMultiControlPointPanel?.UpdateArcRadiusField(AlignmentSetup.StatusTextPrimary, true);
             }
         }
 

@@ -33,10 +33,10 @@ public partial class DefaultModePanel : UserControl
             if (!winName.IsOk)
                 return;
 
-            RevitGlobals.StatusText = winName.AlignmentName;
+            AlignmentSetup.PendingMessage = winName.AlignmentName;
 
             UIControlHandler.ActiveMode = UIAlignmentModes.DrawingMode;
-            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+            AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
 
             WindowTools.CancelSelection(notifyUIManager: true);
 

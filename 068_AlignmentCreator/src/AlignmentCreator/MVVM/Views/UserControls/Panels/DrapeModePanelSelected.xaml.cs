@@ -29,8 +29,8 @@ public partial class DrapeModeSelectedPanel : UserControl
     /// </summary>
     public void SetDefaultData()
     {
-        var tolerance = RevitGlobals.Connector.ConvertFromInternalUnits(_document, 0, InternalUnitType.UT_Length);
-        heightOffsetTextBox.Text = RevitGlobals.Connector.ChangeTextToExternalUnitFormat(tolerance.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.UT_Length);
+        var tolerance = AlignmentSetup.Connector.ConvertFromInternalUnits(_document, 0, InternalUnitType.UT_Length);
+        heightOffsetTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(tolerance.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.UT_Length);
 
         heightSlider.Maximum = 20;
         heightSlider.Value = heightSlider.Minimum;
@@ -43,14 +43,14 @@ public partial class DrapeModeSelectedPanel : UserControl
     private void TextBox_LostFocus(object sender, RoutedEventArgs? e)
     {
         double value = 0d;
-        var _ = RevitGlobals.Connector?.TryParse(heightOffsetTextBox.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.UT_Length, ref value) ?? false;
+        var _ = AlignmentSetup.Connector?.TryParse(heightOffsetTextBox.Text.Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.UT_Length, ref value) ?? false;
         if (!_)
         {
             value = 0d;
         }
 
-        var resultInCurrentUnitsFormat = RevitGlobals.Connector.ConvertFromInternalUnits(_document, value, InternalUnitType.UT_Length);
-        heightOffsetTextBox.Text = RevitGlobals.Connector.ChangeTextToExternalUnitFormat(resultInCurrentUnitsFormat.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.UT_Length);
+        var resultInCurrentUnitsFormat = AlignmentSetup.Connector.ConvertFromInternalUnits(_document, value, InternalUnitType.UT_Length);
+        heightOffsetTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(resultInCurrentUnitsFormat.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.UT_Length);
 
         heightOffsetTextBox.SelectionStart = heightOffsetTextBox.Text.Length;
         heightOffsetTextBox.SelectionLength = 0;

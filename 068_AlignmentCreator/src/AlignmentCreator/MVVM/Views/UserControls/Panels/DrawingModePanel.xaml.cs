@@ -87,7 +87,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 
             try
             {
-                FormatOptions radiusFormatOptions = RevitGlobals.ProjectUnits?.GetFormatOptions(SpecTypeId.Length);
+                FormatOptions radiusFormatOptions = AlignmentSetup.Units?.GetFormatOptions(SpecTypeId.Length);
                 string name = radiusFormatOptions?.GetUnitTypeId().TypeId.ToLower();
 
                 // Meters is tested before millimeters, and the text "millimeters" also contains
@@ -99,12 +99,12 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
                 else if (name.Contains("feet")) radiusValue = 6;
             }
             catch { }
-            arcRadiusTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(radiusValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+            arcRadiusTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(radiusValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
 
             double internalRadilValue = 0.0;
             // The displayed text is parsed back so the drawer gets the same value the user sees,
             // in internal units.
-            RevitGlobals.UnitConverter.TryParse(arcRadiusTextBox.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length, ref internalRadilValue);
+            AlignmentSetup.Connector.TryParse(arcRadiusTextBox.Text.Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length, ref internalRadilValue);
 
             AlignmentDrawer.ArcRadius = internalRadilValue;
         }
@@ -112,7 +112,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
         private void ArcRadiusFieldLeft(object sender, RoutedEventArgs e)
         {
             double value = 0;
-            bool successParse = RevitGlobals.UnitConverter.TryParse(arcRadiusTextBox.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length, ref value);
+            bool successParse = AlignmentSetup.Connector.TryParse(arcRadiusTextBox.Text.Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length, ref value);
 
             // A failed parse or a negative radius falls back to 0, not to the previous value.
             if (!successParse || value < 0)
@@ -120,9 +120,9 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
                 value = 0;
             }
 
-            double unitValue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(doc, value, InternalUnitType.Length);
+            double unitValue = AlignmentSetup.Connector.ConvertFromInternalUnits(doc, value, InternalUnitType.Length);
 
-            arcRadiusTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(unitValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+            arcRadiusTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(unitValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
             // Puts the caret at the end with nothing selected, so the reformatted text is not left
             // highlighted.
             arcRadiusTextBox.SelectionStart = arcRadiusTextBox.Text.Length;

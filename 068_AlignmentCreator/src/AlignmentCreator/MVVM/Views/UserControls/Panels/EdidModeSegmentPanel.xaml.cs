@@ -42,12 +42,12 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 		{
 			// Zero in internal length units, converted so both fields start at zero in the
 			// project's display format.
-			double iValue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_pDoc, 0, InternalUnitType.Length);
+			double iValue = AlignmentSetup.Connector.ConvertFromInternalUnits(_pDoc, 0, InternalUnitType.Length);
 
-			arcRadiusTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+			arcRadiusTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
 
 			segmentSlopeTextBox.Text = UnitFormatUtils.Format(
-			RevitGlobals.ProjectUnits, SpecTypeId.Slope, 0, true);
+			AlignmentSetup.Units, SpecTypeId.Slope, 0, true);
 		}
 
 		private void LostFocus_FreeFocus(object sender, MouseEventArgs e)
@@ -61,7 +61,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 		private void segmentSlopeTextBox_LostFocus(object sender, RoutedEventArgs e)
 		{
 			// Commas become dots before parsing, so "2,5" and "2.5" read the same.
-			bool bIsPrased = UnitFormatUtils.TryParse(RevitGlobals.ProjectUnits, SpecTypeId.Slope, segmentSlopeTextBox.Text.Replace(',', '.'), out double iValue);
+			bool bIsPrased = UnitFormatUtils.TryParse(AlignmentSetup.Units, SpecTypeId.Slope, segmentSlopeTextBox.Text.Replace(',', '.'), out double iValue);
 
 			if (!bIsPrased)
 			{
@@ -82,7 +82,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 			// Rewrites the box in canonical project format only after the value passed both
 			// checks; rejected text stays as typed.
 			segmentSlopeTextBox.Text = UnitFormatUtils.Format(
-						RevitGlobals.ProjectUnits, SpecTypeId.Slope, iValue, true);
+						AlignmentSetup.Units, SpecTypeId.Slope, iValue, true);
 
 			_editMode._controller.SegmentSlope = iValue;
 		}
@@ -96,14 +96,14 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 		{
 			if (this is null) return;
 
-			segmentSlopeTextBox.Text = UnitFormatUtils.Format(RevitGlobals.ProjectUnits, SpecTypeId.Slope, value, true);
+			segmentSlopeTextBox.Text = UnitFormatUtils.Format(AlignmentSetup.Units, SpecTypeId.Slope, value, true);
 		}
 
 		public void UpdateArcRadiusField(double value)
 		{
-			double iValue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_editMode.ModeDocument, value, InternalUnitType.Length);
+			double iValue = AlignmentSetup.Connector.ConvertFromInternalUnits(_editMode.ModeDocument, value, InternalUnitType.Length);
 
-			string sText = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+			string sText = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
 
 			if (!arcRadiusTextBox.Text.Equals(sText))
 			{
@@ -123,7 +123,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 
 			//Parse value from string into internal units
 			double iValue = 0;
-			bool bIsValidNumber = RevitGlobals.UnitConverter.TryParse(sender_tb.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length, ref iValue);
+			bool bIsValidNumber = AlignmentSetup.Connector.TryParse(sender_tb.Text.Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length, ref iValue);
 
 			if (sender_tb.Name.Equals(arcRadiusTextBox.Name))
 			{
@@ -140,7 +140,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 			}
 
 
-			sender_tb.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(RevitGlobals.UnitConverter.ConvertFromInternalUnits(_pDoc, iValue, InternalUnitType.Length).ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+			sender_tb.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(AlignmentSetup.Connector.ConvertFromInternalUnits(_pDoc, iValue, InternalUnitType.Length).ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
 			sender_tb.SelectionStart = sender_tb.Text.Length;
 			sender_tb.SelectionLength = 0;
 

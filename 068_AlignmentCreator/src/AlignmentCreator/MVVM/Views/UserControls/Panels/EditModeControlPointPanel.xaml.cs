@@ -38,17 +38,17 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 
         public void SetDefaultData()
         {
-            double d = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_doc, 0, InternalUnitType.Feet);
-            ArcRadiusTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(d.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet);
-            ElevationTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(d.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet);
+            double d = AlignmentSetup.Connector.ConvertFromInternalUnits(_doc, 0, InternalUnitType.Feet);
+            ArcRadiusTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(d.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet);
+            ElevationTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(d.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet);
         }
 
         public void UpdateArcRadiusField(double value)
         {
 
-            double a = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_editMode.ModeDocument, value, InternalUnitType.Feet);
+            double a = AlignmentSetup.Connector.ConvertFromInternalUnits(_editMode.ModeDocument, value, InternalUnitType.Feet);
 
-            string toShow = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(a.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet);
+            string toShow = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(a.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet);
 
             // Text is only assigned when it changes, so a refresh with the same value leaves the
             // caret and any edit alone.
@@ -72,7 +72,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
             double value = 0;
             // Both fields share one handler; the sender's Name selects which controller property
             // is set. Values stay in internal feet.
-            bool succeed = RevitGlobals.UnitConverter.TryParse(tbs.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet, ref value);
+            bool succeed = AlignmentSetup.Connector.TryParse(tbs.Text.Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet, ref value);
 
             if (tbs.Name.Equals(ArcRadiusTextBox.Name))
             {
@@ -100,8 +100,8 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
             }
 
 
-            double dvalue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_doc, value, InternalUnitType.Feet);
-            tbs.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(dvalue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet);
+            double dvalue = AlignmentSetup.Connector.ConvertFromInternalUnits(_doc, value, InternalUnitType.Feet);
+            tbs.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(dvalue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet);
             tbs.SelectionStart = tbs.Text.Length;
             tbs.SelectionLength = 0;
 
@@ -144,8 +144,8 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
             catch { }
 
 
-            var a = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_doc, value, InternalUnitType.Feet);
-            string toShow = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(a.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet);
+            var a = AlignmentSetup.Connector.ConvertFromInternalUnits(_doc, value, InternalUnitType.Feet);
+            string toShow = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(a.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet);
 
             bool notEqual = !ElevationTextBox.Text.Equals(toShow);
             if (notEqual)

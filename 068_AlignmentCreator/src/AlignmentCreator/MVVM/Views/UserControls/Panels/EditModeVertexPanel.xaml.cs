@@ -35,18 +35,18 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 
 		public void SetDefaultData()
 		{
-			double iValue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_pDoc, 0, InternalUnitType.Length);
+			double iValue = AlignmentSetup.Connector.ConvertFromInternalUnits(_pDoc, 0, InternalUnitType.Length);
 
-			verticalArcRadiusTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
-			elevationTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
-			stationTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+			verticalArcRadiusTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
+			elevationTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
+			stationTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
 		}
 
 		public void UpdateVerticalArcRadiusField(double value)
 		{
-			double iValue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_editMode.ModeDocument, value, InternalUnitType.Length);
+			double iValue = AlignmentSetup.Connector.ConvertFromInternalUnits(_editMode.ModeDocument, value, InternalUnitType.Length);
 
-			string sText = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+			string sText = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
 
 			if (!verticalArcRadiusTextBox.Text.Equals(sText))
 			{
@@ -56,9 +56,9 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 
 		public void UpdateStationField(double value)
 		{
-			double iValue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_editMode.ModeDocument, value, InternalUnitType.Length);
+			double iValue = AlignmentSetup.Connector.ConvertFromInternalUnits(_editMode.ModeDocument, value, InternalUnitType.Length);
 
-			string sText = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+			string sText = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
 
 			if (!stationTextBox.Text.Equals(sText))
 			{
@@ -83,7 +83,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 
 			//Parse value from string into internal units
 			double iValue = 0;
-			bool bIsValidNumber = RevitGlobals.UnitConverter.TryParse(sender_tb.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length, ref iValue);
+			bool bIsValidNumber = AlignmentSetup.Connector.TryParse(sender_tb.Text.Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length, ref iValue);
 
 			if (sender_tb.Name.Equals(verticalArcRadiusTextBox.Name))
 			{
@@ -109,7 +109,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 				return;
 			}
 
-			sender_tb.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(RevitGlobals.UnitConverter.ConvertFromInternalUnits(_pDoc, iValue, InternalUnitType.Length).ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+			sender_tb.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(AlignmentSetup.Connector.ConvertFromInternalUnits(_pDoc, iValue, InternalUnitType.Length).ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
 			sender_tb.SelectionStart = sender_tb.Text.Length;
 			sender_tb.SelectionLength = 0;
 
@@ -230,8 +230,8 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 			}
 
 
-			double iValue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_pDoc, value, InternalUnitType.Length);
-			string sText = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+			double iValue = AlignmentSetup.Connector.ConvertFromInternalUnits(_pDoc, value, InternalUnitType.Length);
+			string sText = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(iValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
 
 			// Text is written only when it differs, so a value pushed back from the controller
 			// does not change the box needlessly.

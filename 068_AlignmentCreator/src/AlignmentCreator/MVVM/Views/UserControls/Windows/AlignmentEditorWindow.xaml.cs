@@ -91,21 +91,21 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Windows
             UIControlHandler.ActiveMode = UIAlignmentModes.EditMode;
             // Mode changes are not applied here directly; the new mode is stored first and the
             // external event raised afterwards, so the handler reads the updated ActiveMode.
-            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+            AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
             WindowTools.CancelSelection(false);
         }
         
         private void OnDrawingModeSelected(object sender, RoutedEventArgs e)
         {
             UIControlHandler.ActiveMode = UIAlignmentModes.DrawingMode;
-            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+            AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
             WindowTools.CancelSelection(false);
         }
 
         private void OnCrossSectionsModeSelected(object sender, RoutedEventArgs e)
         {
             UIControlHandler.ActiveMode = UIAlignmentModes.CrossSectionsMode;
-            RevitGlobals.Trace(UIControlHandler.Instance.Raise());
+            AlignmentSetup.SetExternalEventRequest(UIControlHandler.Instance.Raise());
         }
         
         private void PreviewCheckBox_CheckedChanged(object sender, RoutedEventArgs e)
@@ -130,7 +130,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Windows
             // Both Cancel and Finish raise the same rollback handler; IsFinish is what tells them
             // apart, so it must be set before the event is raised.
             FinishExternalEventHander.IsFinish = false;
-            RevitGlobals.Trace(RollbackTransactionsHandler.Instance.Raise());
+            AlignmentSetup.SetExternalEventRequest(RollbackTransactionsHandler.Instance.Raise());
         }
 
         private void OnFinishClick(object sender, RoutedEventArgs e)
@@ -139,7 +139,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Windows
             AllowClosingWindow = true;
             this.Close();
             FinishExternalEventHander.IsFinish = true;
-            RevitGlobals.Trace(RollbackTransactionsHandler.Instance.Raise());
+            AlignmentSetup.SetExternalEventRequest(RollbackTransactionsHandler.Instance.Raise());
         }
 
         private void Window_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)

@@ -438,9 +438,9 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer
                         {
                             // Styling is applied only while the style in that slot is still a
                             // valid element.
-                            if (RevitGlobals.StyleSlot03.Item2?.IsValidObject == true)
+                            if (AlignmentSetup.MagentaWideLineStyle.Item2?.IsValidObject == true)
                             {
-                                previewCurves.ForEach(elt => elt.SetGraphicsStyleId(RevitGlobals.StyleSlot03.Item2.Id));
+                                previewCurves.ForEach(elt => elt.SetGraphicsStyleId(AlignmentSetup.MagentaWideLineStyle.Item2.Id));
                             }
                             previewShape?.SetShape(previewCurves.Select(elt => (GeometryObject)elt).ToList());
                         }

@@ -127,11 +127,11 @@ namespace AlignmentCreator.Common.Modes.EditMode.Data.Trajectory
             }
             // The style is applied only while its element is still valid; otherwise the lines keep
             // their default style.
-            if (RevitGlobals.StyleSlot13.Item2?.IsValidObject == true)
+            if (AlignmentSetup.MagentaLineStyle.Item2?.IsValidObject == true)
             {
                 foreach (var line in Lines3d)
                 {
-                    line.SetGraphicsStyleId(RevitGlobals.StyleSlot13.Item2.Id);
+                    line.SetGraphicsStyleId(AlignmentSetup.MagentaLineStyle.Item2.Id);
                 }
             }
         }

@@ -40,9 +40,9 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
         /// </summary>
         public void SetDefaultData()
         {
-            var defaultWidthValue = RevitGlobals.Connector?.ConvertFromInternalUnits(_document, 0, InternalUnitType.UT_Length);
-            widthTextBox.Text = RevitGlobals.Connector.ChangeTextToExternalUnitFormat((defaultWidthValue ?? 0).ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.UT_Length);
-            slopeTextBox.Text = UnitFormatUtils.Format(RevitGlobals.ProjectUnits, SpecTypeId.Slope, 0, true);
+            var defaultWidthValue = AlignmentSetup.Connector?.ConvertFromInternalUnits(_document, 0, InternalUnitType.UT_Length);
+            widthTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat((defaultWidthValue ?? 0).ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.UT_Length);
+            slopeTextBox.Text = UnitFormatUtils.Format(AlignmentSetup.Units, SpecTypeId.Slope, 0, true);
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
             double value = 0d;
             // Text is parsed as a length in project units after commas become dots. A failed parse
             // leaves value at 0 and makes the flag false.
-            var _ = RevitGlobals.Connector?.TryParse(textBox.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.UT_Length, ref value) ?? false;
+            var _ = AlignmentSetup.Connector?.TryParse(textBox.Text.Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.UT_Length, ref value) ?? false;
             if (textBox.Name.Equals(widthTextBox.Name))
             {
                 // A parse failure or a negative width flashes the box and leaves the profile
@@ -126,7 +126,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
         {
             if (!_initialized) return;
 
-            var parseResult = UnitFormatUtils.TryParse(RevitGlobals.ProjectUnits, SpecTypeId.Slope, slopeTextBox.Text.Replace(',', '.'), out double result);
+            var parseResult = UnitFormatUtils.TryParse(AlignmentSetup.Units, SpecTypeId.Slope, slopeTextBox.Text.Replace(',', '.'), out double result);
             if (!parseResult)
             {
                 WindowTools.BlinkError(slopeTextBox);
@@ -138,7 +138,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
                 if (DataContext is CrossSectionEditorViewModel vm)
                 {
                     // Rewrites the box in the canonical project format before the slope is stored.
-                    slopeTextBox.Text = UnitFormatUtils.Format(RevitGlobals.ProjectUnits, SpecTypeId.Slope, result, true);
+                    slopeTextBox.Text = UnitFormatUtils.Format(AlignmentSetup.Units, SpecTypeId.Slope, result, true);
                     _crossSectionsMode.GetSelectedCrossSection().Profile.Slope = result;
                     _crossSectionsMode.SetSelectedCrossSection(_crossSectionsMode.selectedCrossSection);
                 }

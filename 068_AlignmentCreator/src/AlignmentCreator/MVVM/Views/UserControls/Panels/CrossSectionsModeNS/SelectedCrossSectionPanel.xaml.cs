@@ -37,15 +37,15 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
         public void UpdateTrajectoryLength()
         {
             var lengthInFeet = _crossSectionsMode?.alignment?.Structure?.TrajectoryLength ?? 0;
-            var lengthInCurrentUnitsFormat = RevitGlobals.Connector.ConvertFromInternalUnits(_document, lengthInFeet, InternalUnitType.UT_Length);
+            var lengthInCurrentUnitsFormat = AlignmentSetup.Connector.ConvertFromInternalUnits(_document, lengthInFeet, InternalUnitType.UT_Length);
 
-            lengthTextBlock.Text = "Length of the corridor: " + RevitGlobals.Connector.ChangeTextToExternalUnitFormat(lengthInCurrentUnitsFormat.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.UT_Length);
+            lengthTextBlock.Text = "Length of the corridor: " + AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(lengthInCurrentUnitsFormat.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.UT_Length);
         }
 
         public void SetDefaultData()
         {
-            var defaultWidthValue = RevitGlobals.Connector.ConvertFromInternalUnits(_document, 0, InternalUnitType.UT_Length);
-            stationTextBox.Text = RevitGlobals.Connector.ChangeTextToExternalUnitFormat(defaultWidthValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.UT_Length);
+            var defaultWidthValue = AlignmentSetup.Connector.ConvertFromInternalUnits(_document, 0, InternalUnitType.UT_Length);
+            stationTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(defaultWidthValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.UT_Length);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
             if (sender is not TextBox textBox) return;
 
             double value = 0d;
-            var _ = RevitGlobals.Connector?.TryParse(textBox.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.UT_Length, ref value) ?? false;
+            var _ = AlignmentSetup.Connector?.TryParse(textBox.Text.Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.UT_Length, ref value) ?? false;
             if (textBox.Name.Equals(stationTextBox.Name))
             {
                 if (!_ || value < 0)

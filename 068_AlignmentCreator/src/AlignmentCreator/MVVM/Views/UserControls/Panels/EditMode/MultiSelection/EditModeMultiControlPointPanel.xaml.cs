@@ -39,14 +39,14 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
         public void SetDefaultData()
         {
             //Arc Radius
-            double true0 = RevitGlobals.UnitConverter.ConvertFromInternalUnits(doc, 0, InternalUnitType.Length);
+            double true0 = AlignmentSetup.Connector.ConvertFromInternalUnits(doc, 0, InternalUnitType.Length);
 
-            arcStableRadius.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(true0.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+            arcStableRadius.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(true0.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
 
             //Elevation
-            double true1 = RevitGlobals.UnitConverter.ConvertFromInternalUnits(doc, 0, InternalUnitType.Length);
+            double true1 = AlignmentSetup.Connector.ConvertFromInternalUnits(doc, 0, InternalUnitType.Length);
 
-            signedViewElevationTxtBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(true1.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+            signedViewElevationTxtBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(true1.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
         }
 
         private void CloseKeyboard(object sender, MouseEventArgs e)
@@ -65,11 +65,11 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
             TextBox txtBox = sender as TextBox;
 
             // If the user don't modify the control box text, the event is not applied
-            if (txtBox.Text.ToLower().Equals(RevitGlobals.FirstLabel.ToLower())) return;
+            if (txtBox.Text.ToLower().Equals(AlignmentSetup.StatusTextPrimary.ToLower())) return;
 
 
             double inputValue = 0;
-            bool success = RevitGlobals.UnitConverter.TryParse(txtBox.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length, ref inputValue);
+            bool success = AlignmentSetup.Connector.TryParse(txtBox.Text.Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length, ref inputValue);
 
             if (arcStableRadius.Name.Equals(txtBox.Name))
             {
@@ -105,9 +105,9 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
 
             // The text is rebuilt from the parsed value so it always shows in the unit format of
             // the project.
-            double unitValue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(doc, inputValue, InternalUnitType.Length);
+            double unitValue = AlignmentSetup.Connector.ConvertFromInternalUnits(doc, inputValue, InternalUnitType.Length);
 
-            txtBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(unitValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+            txtBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(unitValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
             txtBox.SelectionStart = txtBox.Text.Length;
             txtBox.SelectionLength = 0;
 
@@ -143,7 +143,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
         /// </summary>
         public void UpdateArcRadiusField(string stringValue, bool disableField = false)
         {
-            if (!stringValue.Equals(RevitGlobals.FirstLabel))
+            if (!stringValue.Equals(AlignmentSetup.StatusTextPrimary))
             {
                 double internalValue = 0;
 
@@ -155,9 +155,9 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
                 }
                 catch { }
 
-                double unitValue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(editMode.ModeDocument, internalValue, InternalUnitType.Length);
+                double unitValue = AlignmentSetup.Connector.ConvertFromInternalUnits(editMode.ModeDocument, internalValue, InternalUnitType.Length);
 
-                arcStableRadius.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(unitValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+                arcStableRadius.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(unitValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
             }
             else
             {
@@ -173,7 +173,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
         /// </summary>
         public void UpdateElevationField(string stringValue, bool disableField = false)
         {
-            if (!stringValue.Equals(RevitGlobals.FirstLabel))
+            if (!stringValue.Equals(AlignmentSetup.StatusTextPrimary))
             {
                 double internalValue = 0;
 
@@ -197,9 +197,9 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
                 }
                 catch { }
 
-                double unitValue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(doc, internalValue, InternalUnitType.Length);
+                double unitValue = AlignmentSetup.Connector.ConvertFromInternalUnits(doc, internalValue, InternalUnitType.Length);
 
-                signedViewElevationTxtBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(unitValue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Length);
+                signedViewElevationTxtBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(unitValue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Length);
                 signedViewTypeComboBox.IsEnabled = true;
             }
             else

@@ -35,7 +35,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
         {
             //Segment Slope
             slopeStableTxtBox.Text = UnitFormatUtils.Format(
-                RevitGlobals.ProjectUnits, 
+                AlignmentSetup.Units, 
                 SpecTypeId.Slope, 
                 0d, true);
         }
@@ -53,7 +53,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
         private void ValidateInputField(object sender, RoutedEventArgs e)
         {
             bool success = UnitFormatUtils.TryParse(
-                RevitGlobals.ProjectUnits,
+                AlignmentSetup.Units,
                 SpecTypeId.Slope,
                 slopeStableTxtBox.Text.Replace(',', '.'),
                 out double parsedInput);
@@ -71,7 +71,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
                 if (slopeDegrees <= GeometrySettings.MaximumSlopeInDegrees)
                 {
                     slopeStableTxtBox.Text = UnitFormatUtils.Format(
-                        RevitGlobals.ProjectUnits,
+                        AlignmentSetup.Units,
                         SpecTypeId.Slope,
                         parsedInput, true);
 
@@ -96,7 +96,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
         {
             if (this == null) return;
 
-            if (!stringValue.Equals(RevitGlobals.FirstLabel))
+            if (!stringValue.Equals(AlignmentSetup.StatusTextPrimary))
             {
                 double internalValue = 0;
                 try
@@ -106,7 +106,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
                 catch { }
 
                 slopeStableTxtBox.Text = UnitFormatUtils.Format(
-                        RevitGlobals.ProjectUnits,
+                        AlignmentSetup.Units,
                         SpecTypeId.Slope,
                         internalValue, true);
             }

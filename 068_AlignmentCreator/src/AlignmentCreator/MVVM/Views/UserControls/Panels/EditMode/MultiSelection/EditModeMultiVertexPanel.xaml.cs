@@ -57,9 +57,9 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
         {
             // Both fields start at zero converted from internal feet, so the user sees zero in
             // project units, not a raw number.
-            double d = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_doc, 0, InternalUnitType.Feet);
-            ArcRadiusTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(d.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet);
-            ElevationTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(d.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet);
+            double d = AlignmentSetup.Connector.ConvertFromInternalUnits(_doc, 0, InternalUnitType.Feet);
+            ArcRadiusTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(d.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet);
+            ElevationTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(d.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet);
         }
 
         private void textBox_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -70,9 +70,9 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
         private void textBox_LostFocus(object sender, RoutedEventArgs e)
         {
             TextBox sdr = sender as TextBox;
-            // When the field shows RevitGlobals.FirstLabel (compared ignoring case), there is no
+            // When the field shows AlignmentSetup.StatusTextPrimary (compared ignoring case), there is no
             // number to apply, so nothing is parsed or sent to the controller.
-            bool isDefalutValue = sdr.Text.ToLower().Equals(RevitGlobals.FirstLabel.ToLower());
+            bool isDefalutValue = sdr.Text.ToLower().Equals(AlignmentSetup.StatusTextPrimary.ToLower());
 
             if (isDefalutValue)
                 return;
@@ -80,7 +80,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
             double value = 0;
             // Commas become dots before parsing so decimal input is accepted with either
             // separator; value stays in internal feet.
-            bool succeed = RevitGlobals.UnitConverter.TryParse(sdr.Text.Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet, ref value);
+            bool succeed = AlignmentSetup.Connector.TryParse(sdr.Text.Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet, ref value);
 
 
             if (sdr.Name.Equals(ArcRadiusTextBox.Name))
@@ -109,8 +109,8 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
 
             // Text is rewritten in project-unit format so it matches what the other update methods
             // produce for the same value.
-            double dvalue = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_doc, value, InternalUnitType.Feet);
-            sdr.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(dvalue.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet);
+            double dvalue = AlignmentSetup.Connector.ConvertFromInternalUnits(_doc, value, InternalUnitType.Feet);
+            sdr.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(dvalue.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet);
             // Caret goes to the end with no selection, so the next edit does not overwrite the
             // reformatted text.
             sdr.SelectionStart = sdr.Text.Length;
@@ -148,7 +148,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
         {
             // True when the text is not the placeholder label, despite the variable name; only
             // then is it parsed and converted.
-            bool isDefaultStringValue = !stringValue.Equals(RevitGlobals.FirstLabel);
+            bool isDefaultStringValue = !stringValue.Equals(AlignmentSetup.StatusTextPrimary);
             if (isDefaultStringValue)
             {
                 double val = 0;
@@ -160,9 +160,9 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
                 {
                 }
 
-                var a = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_editMode.ModeDocument, val, InternalUnitType.Feet);
+                var a = AlignmentSetup.Connector.ConvertFromInternalUnits(_editMode.ModeDocument, val, InternalUnitType.Feet);
 
-                ArcRadiusTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(a.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet);
+                ArcRadiusTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(a.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet);
             }
             else
             {
@@ -177,7 +177,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
 
         public void UpdateElevationField(string stringValue, bool disableField = false)
         {
-            bool isDefaultStringValue = !stringValue.Equals(RevitGlobals.FirstLabel);
+            bool isDefaultStringValue = !stringValue.Equals(AlignmentSetup.StatusTextPrimary);
             if (isDefaultStringValue)
             {
                 double val = 0;
@@ -206,8 +206,8 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
                 { }
 
 
-                var a = RevitGlobals.UnitConverter.ConvertFromInternalUnits(_doc, val, InternalUnitType.Feet);
-                ElevationTextBox.Text = RevitGlobals.UnitConverter.ChangeTextToExternalUnitFormat(a.ToString().Replace(',', '.'), RevitGlobals.ProjectUnits, InternalUnitType.Feet);
+                var a = AlignmentSetup.Connector.ConvertFromInternalUnits(_doc, val, InternalUnitType.Feet);
+                ElevationTextBox.Text = AlignmentSetup.Connector.ChangeTextToExternalUnitFormat(a.ToString().Replace(',', '.'), AlignmentSetup.Units, InternalUnitType.Feet);
                 ElevationBaseComboBox.IsEnabled = true;
             }
             else
