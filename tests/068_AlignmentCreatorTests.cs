@@ -1,9 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using AlignmentCreator.Commands;
+using AlignmentCreator.Common.AlignmentCreation;
 using AlignmentCreator.Common.Data.Entities.AlignmentData;
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Handers;
 using AlignmentCreator.Common.States.AlignmentStates;
+using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Extensions;
 using AlignmentCreator.Storages;
 using Autodesk.Revit.ApplicationServices;
@@ -140,6 +143,54 @@ namespace EnvLoader.Tests
 
             Assert.Equal(4, points.Count);
             Assert.Contains(points, p => p.X == 4 && p.Y == 2);
+        }
+    }
+
+    // The tool's jobs, behind the commands' licence check: the application's start, the session the editor opens on and
+    // the stored sections the terrain command reads.
+    public class AlignmentCreatorJobsTests
+    {
+        [Fact]
+        public void Application_RegistersItsWarningsAndRecordsEachFamilyLoadedLaterOnce()
+        {
+            var host = new UIControlledApplication();
+            var doc = new Document();
+
+            Assert.Equal(Result.Succeeded, new AlignmentCreatorExternalApplication().OnStartup(host));
+            host.ControlledApplication.RaiseFamilyLoadedIntoDocument(doc, "Road profile", "road.rfa");
+            host.ControlledApplication.RaiseFamilyLoadedIntoDocument(doc, "Road profile", "road.rfa");
+
+            Assert.NotNull(FailureDefinition.Find(AlignmentCreator.FailureDefinitions.FirstFailureId));
+            Assert.Single(CrossProfileFactory.PendingFamilyNames, "Road profile");
+        }
+
+        // The editor's session (AlignmentSetup.Initialize) opens its WPF window, which does not load here.
+        [Fact]
+        public void Creation_WithoutTheAlignmentModelBesideTheHost_ShowsTheActivationWarningInsteadOfTheEditor()
+        {
+            Assert.False(AlignmentFactory.Init(new Document()));
+        }
+
+        [Fact]
+        public void Extract_ReadsBackTheSectionsStoredOnTheAlignmentShape()
+        {
+            var doc = new Document();
+            DirectShape shape;
+            using (var t = new Transaction(doc))
+            {
+                t.Start("shape");
+                shape = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+                t.Commit();
+            }
+            var alignment = new EnvAlignment { Structure = new AlignmentStructure(CurveLoop.Create(new List<Curve> { Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)) })) };
+            alignment.CrossSections.Add(new CrossSection(0.5, CrossProfileFactory.CreateCrossSlopeProfile(6, 0)));
+
+            AlignmentStorage.SetData(shape, alignment, new List<List<XYZ>>());
+
+            Assert.Contains(AlignmentStorage.CrossSectionsStorageGuid, shape.GetEntitySchemaGuids());
+            var section = Assert.Single(AlignmentStorage.GetCrossSections(shape));
+            Assert.True(section.IsEnabled);
+            Assert.Equal(0.5, section.NormalizedParameter, 6);
         }
     }
 }

@@ -33,6 +33,9 @@ namespace Autodesk.Revit.ApplicationServices
 
         public LanguageType Language { get; set; } = LanguageType.English_USA;
 
+        /// <summary>Stand-in only: raises FamilyLoadedIntoDocument, as the host does after a family file is loaded into a document.</summary>
+        public void RaiseFamilyLoadedIntoDocument(Document document, string familyName, string familyPath) => FamilyLoadedIntoDocument?.Invoke(this, new FamilyLoadedIntoDocumentEventArgs(document, familyName, familyPath));
+
         /// <summary>Stand-in only: raises DocumentClosing, as the host does before it closes a document.</summary>
         public void RaiseDocumentClosing(Document document) => DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(document));
 

@@ -44,10 +44,10 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Data
         }
 
         /// <summary>
-        /// A section takes part in the terrain when it has a profile of its own (the default
-        /// profile builds no solid).
+        /// A section takes part in the terrain when it has a profile: a family profile and the
+        /// default slope and break-point profiles all build a solid.
         /// </summary>
-        public bool IsEnabled => Profile?.IsDefaultProfile == false;
+        public bool IsEnabled => Profile != null;
 
         /// <summary>
         /// Whether the section is kept when the alignment is saved; a section is active until it is
