@@ -175,22 +175,10 @@ internal sealed partial class CurveSettingsViewModel2 : INotifyPropertyChanged
         try
         {
             UIControlHandler.Window?.Disable();
-            _curveSettings.CurveType = controlPoint.CurveParameters.CurveType;
-            _curveSettings.SpiralInLength = controlPoint.CurveParameters.TransitionCreationOptions.SpiralLengthIn;
-            _curveSettings.CurveRadius = controlPoint.CurveParameters.TransitionCreationOptions.Radius;
-            _curveSettings.SpiralOutLength = controlPoint.CurveParameters.TransitionCreationOptions.SpiralLengthOut;
-            // Snapshot taken before the dialog, compared afterwards so an unchanged result skips
-            // the update.
-            CurveSettings lastSettings = _curveSettings.Clone();
-            var window = new AlignmentCreator.MVVM.Views.UserControls.Windows.CurveSettingsWindow(new Autodesk.Revit.UI.UIDocument(_document).Application);
-            var viewModel = new AlignmentCreator.MVVM.ViewModels.CurveSettings.CurveSettingsViewModel(_document, window) { CurrentCurveSettings = _curveSettings };
-            window.DataContext = viewModel;
-            window.ShowDialog();
-            if (!window.IsOk)
+            var chosen = AlignmentCreator.MVVM.ViewModels.CurveSettings.CurveSettingsViewModel.EditInDialog(_document, _curveSettings, controlPoint.CurveParameters);
+            if (chosen == null)
                 return;
-            _curveSettings = viewModel.GetCurveSettings();
-            if (lastSettings.Equals(_curveSettings))
-                return;
+            _curveSettings = chosen;
             // Sets the combo box to the chosen type without applying, then applies once below.
             SuppressNotifications = false;
             SelectedAssociatedCurveType = AssociatedCurveTypes.FirstOrDefault(item => item.CurveType == _curveSettings.CurveType);

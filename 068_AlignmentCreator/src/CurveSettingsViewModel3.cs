@@ -238,18 +238,9 @@ internal sealed partial class CurveSettingsViewModel3 : INotifyPropertyChanged
         {
             UIControlHandler.Window?.Disable();
             var lastPoint = selectedPoints.Last();
-            _curveSettings.CurveType = lastPoint.CurveParameters.CurveType;
-            _curveSettings.SpiralInLength = lastPoint.CurveParameters.TransitionCreationOptions.SpiralLengthIn;
-            _curveSettings.CurveRadius = lastPoint.CurveParameters.TransitionCreationOptions.Radius;
-            _curveSettings.SpiralOutLength = lastPoint.CurveParameters.TransitionCreationOptions.SpiralLengthOut;
-            var previousSettings = _curveSettings.Clone();
-            var window = new CurveSettingsWindow(new Autodesk.Revit.UI.UIDocument(_document).Application);
-            var viewModel = new CurveSettingsViewModel(_document, window) { CurrentCurveSettings = _curveSettings };
-            window.DataContext = viewModel;
-            window.ShowDialog();
-            if (!window.IsOk) return;
-            _curveSettings = viewModel.GetCurveSettings();
-            if (previousSettings.Equals(_curveSettings)) return;
+            var chosen = CurveSettingsViewModel.EditInDialog(_document, _curveSettings, lastPoint.CurveParameters);
+            if (chosen == null) return;
+            _curveSettings = chosen;
             foreach (ControlPoint point in selectedPoints)
                 ApplyCurveSettings(point, lastPoint.Guid.Equals(point.Guid));
             // Syncs the combo box to the new type without applying it a second time.

@@ -142,19 +142,9 @@ internal sealed partial class ElevationEditViewModel : INotifyPropertyChanged
         try
         {
             UIControlHandler.Window?.Disable();
-            _curveSettings.CurveType = controlPoint.CurveParameters.CurveType;
-            _curveSettings.SpiralInLength = controlPoint.CurveParameters.TransitionCreationOptions.SpiralLengthIn;
-            _curveSettings.CurveRadius = controlPoint.CurveParameters.TransitionCreationOptions.Radius;
-            _curveSettings.SpiralOutLength = controlPoint.CurveParameters.TransitionCreationOptions.SpiralLengthOut;
-            // Compared with the dialog result so that an unchanged dialog does not rebuild.
-            var lastSettings = _curveSettings.Clone();
-            var window = new CurveSettingsWindow(new Autodesk.Revit.UI.UIDocument(_doc).Application);
-            var viewModel = new CurveSettingsViewModel(_doc, window) { CurrentCurveSettings = _curveSettings };
-            window.DataContext = viewModel;
-            window.ShowDialog();
-            if (!window.IsOk) return;
-            _curveSettings = viewModel.GetCurveSettings();
-            if (lastSettings.Equals(_curveSettings)) return;
+            var chosen = CurveSettingsViewModel.EditInDialog(_doc, _curveSettings, controlPoint.CurveParameters);
+            if (chosen == null) return;
+            _curveSettings = chosen;
             // The combo box follows the new type without the setter rebuilding; the single
             // rebuild happens below.
             isInitializing = false;

@@ -693,19 +693,9 @@ internal sealed partial class MultiVertexViewModel : System.ComponentModel.INoti
         {
             AlignmentCreator.Common.UIController.UIControlHandler.Window?.Disable();
             var vertex = selectedVertices.Last();
-            _curveSettings.CurveType = vertex.CurveParameters.CurveType;
-            _curveSettings.SpiralInLength = vertex.CurveParameters.TransitionCreationOptions.SpiralLengthIn;
-            _curveSettings.CurveRadius = vertex.CurveParameters.TransitionCreationOptions.Radius;
-            _curveSettings.SpiralOutLength = vertex.CurveParameters.TransitionCreationOptions.SpiralLengthOut;
-            var previousSettings = _curveSettings.Clone();
-            var window = new AlignmentCreator.MVVM.Views.UserControls.Windows.CurveSettingsWindow(new Autodesk.Revit.UI.UIDocument(_document).Application);
-            var viewModel = new AlignmentCreator.MVVM.ViewModels.CurveSettings.CurveSettingsViewModel(_document, window) { IsEnabledTypeCombobox = false };
-            viewModel.CurrentCurveSettings = _curveSettings;
-            window.DataContext = viewModel;
-            window.ShowDialog();
-            if (!window.IsOk) return;
-            _curveSettings = viewModel.GetCurveSettings();
-            if (previousSettings.Equals(_curveSettings)) return;
+            var chosen = AlignmentCreator.MVVM.ViewModels.CurveSettings.CurveSettingsViewModel.EditInDialog(_document, _curveSettings, vertex.CurveParameters, false);
+            if (chosen == null) return;
+            _curveSettings = chosen;
             foreach (var item in selectedVertices)
                 ChangeCurveType(item, vertex.Guid.Equals(item.Guid));
             // Syncs the combo box to the new type without applying it a second time.

@@ -119,6 +119,26 @@ namespace AlignmentCreator.MVVM.ViewModels.CurveSettings
             return CurrentCurveSettings?.Clone() ?? new CurveSettings();
         }
 
+        /// <summary>
+        /// Opens the dialog on the curve of the given parameters (loaded into settings first);
+        /// returns the settings chosen, or null when the dialog is cancelled or nothing changed.
+        /// </summary>
+        public static CurveSettings EditInDialog(Document document, CurveSettings settings, AlignmentCreator.Common.Modes.Core.CurveParameters parameters, bool isTypeEditable = true)
+        {
+            settings.CurveType = parameters.CurveType;
+            settings.SpiralInLength = parameters.TransitionCreationOptions.SpiralLengthIn;
+            settings.CurveRadius = parameters.TransitionCreationOptions.Radius;
+            settings.SpiralOutLength = parameters.TransitionCreationOptions.SpiralLengthOut;
+            var previous = settings.Clone();
+            var window = new CurveSettingsWindow(new Autodesk.Revit.UI.UIDocument(document).Application);
+            var viewModel = new CurveSettingsViewModel(document, window) { IsEnabledTypeCombobox = isTypeEditable, CurrentCurveSettings = settings };
+            window.DataContext = viewModel;
+            window.ShowDialog();
+            if (!window.IsOk) return null;
+            var chosen = viewModel.GetCurveSettings();
+            return previous.Equals(chosen) ? null : chosen;
+        }
+
         private bool _isEnabledTypeCombobox = true;
         public bool IsEnabledTypeCombobox
         {
