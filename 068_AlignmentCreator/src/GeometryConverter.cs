@@ -41,47 +41,19 @@ internal static class GeometryConverter
         topography?.get_Geometry(new Options { ComputeReferences = true, IncludeNonVisibleObjects = true })?.OfType<Mesh>().FirstOrDefault();
 
     /// <summary>
-    /// A Delaunay triangulation of the points in plan (Bowyer-Watson); each vertex keeps its height.
-    /// Points that repeat one in plan are left out. Null for fewer than three points.
+    /// A Delaunay triangulation of the points in plan (the tool's DelaunayTriangulator); each vertex
+    /// keeps its height. Points that repeat one in plan are left out. Null for fewer than three points.
     /// </summary>
     public static DMesh3 ToDmesh3OnlyVertices(PointSet pointSet)
     {
         var seen = new HashSet<(double, double)>();
         var points = pointSet.Points.Where(p => seen.Add((Math.Round(p.X, 9), Math.Round(p.Y, 9)))).ToList();
         if (points.Count < 3) return null;
-        double minX = points.Min(p => p.X), minY = points.Min(p => p.Y), maxX = points.Max(p => p.X), maxY = points.Max(p => p.Y);
-        double size = Math.Max(maxX - minX, maxY - minY) * 20 + 1;
-        double midX = (minX + maxX) / 2, midY = (minY + maxY) / 2;
-        // The super triangle's vertices follow the points, at indices n, n + 1, n + 2.
-        var xy = points.Select(p => new Vector2d(p.X, p.Y)).ToList();
-        int n = xy.Count;
-        xy.Add(new Vector2d(midX - size, midY - size));
-        xy.Add(new Vector2d(midX + size, midY - size));
-        xy.Add(new Vector2d(midX, midY + size));
-        var triangles = new List<Index3i> { new Index3i(n, n + 1, n + 2) };
-        for (int i = 0; i < n; i++)
-        {
-            var bad = triangles.Where(t => InCircumcircle(xy[t.a], xy[t.b], xy[t.c], xy[i])).ToList();
-            var edges = bad.SelectMany(t => new[] { (t.a, t.b), (t.b, t.c), (t.c, t.a) }).ToList();
-            // Boundary edges of the cavity are those that only one bad triangle holds.
-            var boundary = edges.Where(e => !edges.Any(o => o.Item1 == e.Item2 && o.Item2 == e.Item1)).ToList();
-            triangles.RemoveAll(bad.Contains);
-            triangles.AddRange(boundary.Select(e => new Index3i(e.Item1, e.Item2, i)));
-        }
+        int[] triangles = new DelaunayTriangulator(points).GetTriangles();
         var mesh = new DMesh3(true, false, false, false);
         foreach (XYZ p in points) mesh.AppendVertex(new Vector3d(p.X, p.Y, p.Z));
-        foreach (Index3i t in triangles.Where(t => t.a < n && t.b < n && t.c < n)) mesh.AppendTriangle(t);
+        for (int i = 0; i + 2 < triangles.Length; i += 3) mesh.AppendTriangle(new Index3i(triangles[i], triangles[i + 1], triangles[i + 2]));
         return mesh;
-    }
-
-    /// <summary>
-    /// Whether p lies inside the circumcircle of the counter-clockwise triangle a, b, c.
-    /// </summary>
-    private static bool InCircumcircle(Vector2d a, Vector2d b, Vector2d c, Vector2d p)
-    {
-        double ax = a.x - p.x, ay = a.y - p.y, bx = b.x - p.x, by = b.y - p.y, cx = c.x - p.x, cy = c.y - p.y;
-        double det = (ax * ax + ay * ay) * (bx * cy - cx * by) - (bx * bx + by * by) * (ax * cy - cx * ay) + (cx * cx + cy * cy) * (ax * by - bx * ay);
-        return det > 0;
     }
 
     /// <summary>
