@@ -391,6 +391,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the ids the user has selected in the document.</summary>
         internal List<ElementId> SelectedIds { get; set; } = new List<ElementId>();
 
+        /// <summary>Stand-in only: the points a test has the user pick, in order; with none left a pick is cancelled as by Esc.</summary>
+        public Queue<XYZ> PickedPoints { get; } = new Queue<XYZ>();
+
         /// <summary>Saves the document to its file; one never saved has no file to save to.</summary>
         public void Save()
         {

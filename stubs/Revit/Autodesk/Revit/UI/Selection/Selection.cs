@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): the user's selection, one per document whichever UIDocument shows it; with no user here, every pick is cancelled as by Esc.
+// Stand-in for the host (Revit API): the user's selection, one per document whichever UIDocument shows it; with no user here, every pick is cancelled as by Esc, but the points a test has queued.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -40,7 +40,7 @@ namespace Autodesk.Revit.UI.Selection
 
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) => PickObjects(objectType);
 
-        public XYZ PickPoint() => throw new Autodesk.Revit.Exceptions.OperationCanceledException();
+        public XYZ PickPoint() => _document.PickedPoints.Count > 0 ? _document.PickedPoints.Dequeue() : throw new Autodesk.Revit.Exceptions.OperationCanceledException();
 
         public XYZ PickPoint(ObjectSnapTypes snapSettings) => PickPoint();
 
