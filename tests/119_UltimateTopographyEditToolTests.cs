@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
@@ -59,6 +60,42 @@ namespace EnvLoader.Tests
 
             Assert.Equal(Result.Succeeded, Run(new ChangeSketchTestCommand(), doc));
             Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(CurveElement)));
+        }
+
+        // The importer reads its points file from a hidden path, which here is its key text: a file of that name in the working folder.
+        private static readonly string PointsFile = Path.GetFullPath(StringResolver.Lookup2(-1193628844));
+
+        [Fact]
+        public void SplitLineImporter_PutsTheFilesPointsIntoOneShape()
+        {
+            var doc = new Document();
+            File.WriteAllText(PointsFile, "1 2 3\n4,5 5,25 6\r\n\n7 8 9.5\n");
+            try
+            {
+                Assert.Equal(Result.Succeeded, Run(new SplitLineImporter(), doc));
+            }
+            finally
+            {
+                File.Delete(PointsFile);
+            }
+
+            var shape = new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).Cast<DirectShape>().Single();
+            var points = shape.get_Geometry(new Options()).Cast<Point>().Select(p => p.Coord.ToString()).ToList();
+            Assert.Equal(new[] { new XYZ(1, 2, 3), new XYZ(4.5, 5.25, 6), new XYZ(7, 8, 9.5) }.Select(p => p.ToString()), points);
+        }
+
+        [Fact]
+        public void SplitLineImporter_WithoutItsFile_FailsWithTheMessageAndChangesNothing()
+        {
+            var doc = new Document();
+            File.Delete(PointsFile);
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            var message = string.Empty;
+            var elements = doc.Elements.Count();
+
+            Assert.Equal(Result.Failed, new SplitLineImporter().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            Assert.Contains(PointsFile, message);
+            Assert.Equal(elements, doc.Elements.Count());
         }
 
         [Fact]

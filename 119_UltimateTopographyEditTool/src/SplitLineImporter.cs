@@ -10,6 +10,32 @@ namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes,
 [Transaction(TransactionMode.Manual)]
 internal sealed partial class SplitLineImporter : IExternalCommand
 {
+    public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+    {
+        var document = commandData.Application.ActiveUIDocument.Document;
+        IList<XYZ> points;
+        try
+        {
+            points = ReadPoints();
+        }
+        catch (Exception ex)
+        {
+            message = ex.Message;
+            return Result.Failed;
+        }
+
+        // The points become one shape, as the point tool shows its points (a generic-model direct shape).
+        using (var tr = new Transaction(document, nameof(SplitLineImporter)))
+        {
+            tr.Start();
+            DirectShape.CreateElement(document, new ElementId(BuiltInCategory.OST_GenericModel))
+                .SetShape(points.Select(PointConverter.ToPoint ?? (PointConverter.ToPoint = Point.Create)).Cast<GeometryObject>().ToList());
+            tr.Commit();
+        }
+
+        return Result.Succeeded;
+    }
+
     private IList<XYZ> ReadPoints()
     {
         // Splits on '\n' only, so any '\r' stays at the end of a line and is passed to the number
@@ -44,6 +70,11 @@ internal sealed partial class SplitLineImporter : IExternalCommand
         public static Func<XYZ, bool> NonEmptyPredicate;
         public static Func<string, double> ParseNumber;
         public static readonly ParserDelegates Instance = new ParserDelegates();
+
+        public bool IsNotNull(XYZ point) => point != null;
+
+        // Invariant culture: the commas are dots by now.
+        public double ParseValue(string value) => double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     private static class PointConverter
