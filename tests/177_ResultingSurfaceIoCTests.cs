@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
@@ -123,6 +124,53 @@ namespace EnvLoader.Tests
 
             Assert.Equal(new[] { false, false, true, true, false }, new Element[] { listed, marked, free, topo, sub }.Select(pick.AllowElement));
             Assert.Equal(new[] { false, false, true, false }, new Element[] { marked, free, topo, sub }.Select(topographyPick.AllowElement));
+        }
+
+        // The application's start builds the selection session from the container, with the picker of the found elements in it.
+        [Fact]
+        public void Container_ResolvesTheSelectionSession_WithTheElementPicker()
+        {
+            var resolve = typeof(ResultingSurfaceIoC.DependencyContainer).GetMethod("Resolve", BindingFlags.NonPublic | BindingFlags.Instance, null, System.Type.EmptyTypes, null)
+                .MakeGenericMethod(typeof(ResultingSurfaceIoC.ISessionProvider));
+
+            var session = resolve.Invoke(ResultingSurfaceIoC.DependencyContainer.GetInstance(), null);
+
+            Assert.IsType<ResultingSurfaceIoC.ElementSelectionCommand>(session);
+            Assert.IsType<ResultingSurfaceIoC.ElementPicker>(typeof(ResultingSurfaceIoC.ElementSelectionCommand)
+                .GetField("_elementPicker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session));
+        }
+
+        // The picker lists the found elements' levels and categories; with a level unticked it keeps the elements of the ticked level and of none, of the ticked categories.
+        [Fact]
+        public void ElementPicker_WithALevelUnticked_KeepsTheElementsOfTheTickedLevelAndCategories()
+        {
+            var doc = new Document();
+            Level first, second;
+            DirectShape[] shapes;
+            using (var t = new Transaction(doc))
+            {
+                t.Start("elements");
+                first = Level.Create(doc, 0);
+                second = Level.Create(doc, 10);
+                shapes = new[] { BuiltInCategory.OST_GenericModel, BuiltInCategory.OST_GenericModel, BuiltInCategory.OST_Walls, BuiltInCategory.OST_Walls }
+                    .Select(c => DirectShape.CreateElement(doc, new ElementId(c))).ToArray();
+                t.Commit();
+            }
+            shapes[0].LevelId = shapes[2].LevelId = first.Id;
+            shapes[1].LevelId = second.Id;
+            var ids = shapes.Select(s => s.Id).ToList();
+            var picker = new ResultingSurfaceIoC.ElementPicker();
+            picker.SetLocation(100, 200);
+
+            var accepted = picker.Show(new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) }, ids);
+            var viewModel = (ResultingSurfaceIoC.FilterCriteriaViewModel)typeof(ResultingSurfaceIoC.ElementPicker)
+                .GetField("_viewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(picker);
+            viewModel.LevelElements.Single(l => l.Id.Equals(second.Id)).IsChecked = false;
+
+            Assert.False(accepted);
+            Assert.Equal(new[] { first.Id, second.Id }, viewModel.LevelElements.Select(l => l.Id));
+            Assert.Equal(2, viewModel.CategoryElements.Count);
+            Assert.Equal(new[] { shapes[0].Id, shapes[2].Id, shapes[3].Id }, picker.GetSelectedIds(doc, ids));
         }
     }
 }

@@ -164,6 +164,7 @@ internal sealed partial class DependencyContainer {
             .RegisterType<ISettingsStore, SettingsFactory>()
             .RegisterType<IUnitFormatter, UnitConverter>(new ContainerControlledLifetimeManager())
             .RegisterType<ISessionProvider, ElementSelectionCommand>()
+            .RegisterType<IElementPicker, ElementPicker>()
             .RegisterType<IResultApplier, SettingsHolder>(new ContainerControlledLifetimeManager())
             .RegisterType<IPressKey, KeyPressSender>()
             .RegisterType<ElementFactoryBase, ElementWrapperFactory>()
