@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.UI;
+using Autodesk.Windows;
+using ModifyTopography;
+using ModifyTopography.Common.Entities;
+using ModifyTopography.Common.Entities.ModifyTopographyEntities;
+using ModifyTopography.Common.Entities.StateController;
+using ModifyTopography.Common.Settings;
+using ModifyTopography.EditModes.MeshControlEditMode;
+using ModifyTopography.Handlers.ExternalEvents;
+using ModifyTopography.Handlers.ExternalEvents.ApplicationHandlers;
+using ModifyTopography.Handlers.ExternalEvents.EditModeHandlers;
+using ModifyTopography.Handlers.FinishHandlers;
+using ModifyTopography.Selection;
+using ModifyTopography.SelectionRegion.EditSketch;
+using Xunit;
+
+// The topography modifier's start (ModifyTopographyCommand, written from what the tool reads): on a stand-in document
+// with a topography surface selected; its window is WPF, which Mono lacks, so the start ends where the window is made.
+[Collection("Host idle events and cut/fill")] // ExternalEvent.ExecutePending runs every raised event; the tool's settings are static
+public class ModifyTopographyStartTests
+{
+    private static (UIApplication, TopographySurface) Start()
+    {
+        var doc = new Document { Title = "Site" };
+        doc.AddElement(new ViewFamilyType { ViewFamily = ViewFamily.ThreeDimensional });
+        var points = new List<XYZ>();
+        for (int x = 0; x <= 20; x += 5)
+            for (int y = 0; y <= 20; y += 5)
+                points.Add(new XYZ(x, y, x == 10 && y == 10 ? 6 : 0));
+        var surface = TopographySurface.Create(doc, points);
+        surface.Pinned = true;
+        var uiapp = new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) };
+        uiapp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { surface.Id });
+        var message = string.Empty;
+        Assert.Throws<TypeLoadException>(() => new ModifyTopographyCommand().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+        return (uiapp, surface);
+    }
+
+    [Fact]
+    public void Start_SetsTheSessionTheTerrainAndEveryHandlersEvent_BeforeTheWindow()
+    {
+        PluginSettings.ModifyTopographyCommandIsValid = false;
+        var (uiapp, surface) = Start();
+        try
+        {
+            Assert.Same(uiapp, GlobalSettings.UIapplication);
+            Assert.Same(uiapp.ActiveUIDocument, GlobalSettings.UIdocument);
+            Assert.Same(uiapp.Application, GlobalSettings.Application);
+            Assert.Same(surface.Document, GlobalSettings.Document);
+            Assert.Equal(2025, PluginSettings.RevitVersion);
+            Assert.Same(surface.Document.GetUnits(), PluginSettings.Units);
+            Assert.NotNull(PluginSettings.clOldConnector);
+            Assert.True(PluginSettings.IsPinned);
+            Assert.Same(surface, TopoContainer.TopographySurface);
+            Assert.Same(surface, TopoContainer.OriginalTopographySurface);
+            Assert.Same(ModifyTopographyStatesController.InitialState, ModifyTopographyStatesController.ActiveState);
+            Assert.True(ModifyTopographyStatesController.IsActiveState());
+            Assert.True(PluginSettings.TempView3D.IsValidObject);
+            Assert.All(new[]
+            {
+                ClosingCommandHandler.Instance, StateChangeHandler.Instance, DrawSelectionRegionHandler.Instance, InflationModeHandler.Instance,
+                MeshControlModeHandler.Instance, MeshControlSelectionHandler.Instance, MeshControlLoftCreationHandler.Instance, SculpturingModeHandler.Instance,
+                SmoothingModeHandler.Instance, EditSketchHandler.Instance, TakeoverEditModeHandler.Instance, RebuildSketchMeshHandler.Instance,
+                FinishCommandHandler.Instance, UIHandler.Instance
+            }, Assert.NotNull);
+            Assert.Null(PluginSettings.PrimaryWindow);
+            Assert.False(PluginSettings.ModifyTopographyCommandIsValid);
+        }
+        finally
+        {
+            GlobalSettings.Reset();
+        }
+    }
+
+    [Fact]
+    public void Finish_ThroughTheStartsHandler_PutsTheActiveStatesTerrainInPlaceOfTheSelectedOne_PinnedAsItWas()
+    {
+        var (uiapp, surface) = Start();
+        var doc = surface.Document;
+        var view = PluginSettings.TempView3D;
+        // An edit mode's result (the spike flattened) is the active state (its undo menu is WPF); the window's OK asks
+        // for the finish.
+        var flat = TopographySurface.Create(new Document(), surface.GetPoints().Select(p => new XYZ(p.X, p.Y, 0)).ToList());
+        ModifyTopographyStatesController.ActiveState = new ModifyTopographyState(EditMode.Smoothing, new TopographySurfaceMT(flat));
+        PluginSettings.SuccessfulCompletionCommand = true;
+        // The host's Modify tab under the id this tool names (the finish stops watching it).
+        if (ComponentManager.Ribbon.FindTab(SelectionHunterTab.ModifyTabName) == null)
+            ComponentManager.Ribbon.Tabs.Add(new RibbonTab { Id = SelectionHunterTab.ModifyTabName });
+        try
+        {
+            FinishCommandHandler.Instance.Raise();
+            ExternalEvent.ExecutePending(uiapp);
+
+            var terrain = Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(TopographySurface)).Cast<TopographySurface>());
+            Assert.False(surface.IsValidObject);
+            Assert.True(terrain.Pinned);
+            Assert.Equal(25, terrain.GetPoints().Count);
+            Assert.All(terrain.GetPoints(), p => Assert.Equal(0, p.Z));
+            Assert.False(view.IsValidObject);
+            Assert.Null(GlobalSettings.Document);
+        }
+        finally
+        {
+            PluginSettings.SuccessfulCompletionCommand = false;
+            GlobalSettings.Reset();
+        }
+    }
+}
