@@ -18,6 +18,7 @@ using ModifyTopography.Handlers.ExternalEvents.EditModeHandlers;
 using ModifyTopography.Handlers.FinishHandlers;
 using ModifyTopography.Selection;
 using ModifyTopography.SelectionRegion.EditSketch;
+using ModifyTopography.Storages;
 using Xunit;
 
 // The topography modifier's start (ModifyTopographyCommand, written from what the tool reads): on a stand-in document
@@ -42,6 +43,14 @@ public class ModifyTopographyStartTests
         return (uiapp, surface);
     }
 
+    // The tool keeps its terrain and states in static fields: the other tests find the terrain by its mark.
+    private static void End()
+    {
+        TopoContainer.TopographySurface = null;
+        ModifyTopographyStatesController.InitialState = ModifyTopographyStatesController.ActiveState = null;
+        GlobalSettings.Reset();
+    }
+
     [Fact]
     public void Start_SetsTheSessionTheTerrainAndEveryHandlersEvent_BeforeTheWindow()
     {
@@ -59,6 +68,7 @@ public class ModifyTopographyStartTests
             Assert.True(PluginSettings.IsPinned);
             Assert.Same(surface, TopoContainer.TopographySurface);
             Assert.Same(surface, TopoContainer.OriginalTopographySurface);
+            Assert.Equal(new[] { surface.Id }, new FilteredElementCollector(surface.Document).WherePasses(MarkStorage.StorageFilter).Select(e => e.Id));
             Assert.Same(ModifyTopographyStatesController.InitialState, ModifyTopographyStatesController.ActiveState);
             Assert.True(ModifyTopographyStatesController.IsActiveState());
             Assert.True(PluginSettings.TempView3D.IsValidObject);
@@ -74,7 +84,7 @@ public class ModifyTopographyStartTests
         }
         finally
         {
-            GlobalSettings.Reset();
+            End();
         }
     }
 
@@ -90,8 +100,8 @@ public class ModifyTopographyStartTests
         ModifyTopographyStatesController.ActiveState = new ModifyTopographyState(EditMode.Smoothing, new TopographySurfaceMT(flat));
         PluginSettings.SuccessfulCompletionCommand = true;
         // The host's Modify tab under the id this tool names (the finish stops watching it).
-        if (ComponentManager.Ribbon.FindTab(SelectionHunterTab.ModifyTabName) == null)
-            ComponentManager.Ribbon.Tabs.Add(new RibbonTab { Id = SelectionHunterTab.ModifyTabName });
+        var modifyTab = new RibbonTab { Id = SelectionHunterTab.ModifyTabName, Name = "Modify", Title = "Modify" };
+        ComponentManager.Ribbon.Tabs.Add(modifyTab);
         try
         {
             FinishCommandHandler.Instance.Raise();
@@ -108,7 +118,8 @@ public class ModifyTopographyStartTests
         finally
         {
             PluginSettings.SuccessfulCompletionCommand = false;
-            GlobalSettings.Reset();
+            ComponentManager.Ribbon.Tabs.Remove(modifyTab);
+            End();
         }
     }
 }
