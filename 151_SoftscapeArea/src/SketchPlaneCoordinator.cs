@@ -176,7 +176,7 @@ internal sealed class SketchPlaneCoordinator : ViewChangeHandler
         // Records the view switch before raising the command, so the command can read the new
         // status.
         _pickState.SetStatus(PickStatus.ViewActivated);
-        _command.Raise();
+        _command.SendEscape();
     }
 
     /// <summary>
