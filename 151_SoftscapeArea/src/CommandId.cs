@@ -1,42 +1,45 @@
 namespace SoftscapeArea; // the tool's own global classes: other parts hold global classes of the same names
 
 /// <summary>
-/// The requests the softscape tool queues for its handler (RevitEventBridge.Submit, RequestHandler).
-/// None is the default phase AppConfig starts with; blu and blv only set a pending action.
+/// The requests the softscape tool queues for its handler (RevitEventBridge.Submit, RequestHandler):
+/// the window's view model, the handler and the controller name one request under different names,
+/// which stand for one value here. None (the phase AppConfig starts with) is the pick of an area to
+/// edit, which shows the window; Idle (the planting manager is open) submits nothing more; blu and
+/// blv (undo and redo) only set a pending action.
 /// </summary>
 internal enum CommandId
 {
     None,
+    PickElement = None,
     Idle,
-    Environment,
-    StartPlanting,
-    PlantingStarted,
-    PlantingFinished,
-    ManagePlantingGroups,
+    PlantingStarted = Idle,
     DrawRegion,
-    DrawRegions,
-    PickArea,
+    DrawRegions = DrawRegion,
+    Environment = DrawRegion,
     PickBoundary,
-    PickElement,
-    EditLoop,
-    AddVertex,
-    DeleteVertex,
-    Delete,
-    DeleteArea,
-    DeleteSelected,
-    DeleteMarkers,
-    IntersectionEditor,
-    ReconcileAreas,
-    Rebuild,
-    Apply,
+    PickArea = PickBoundary,
     ApplyEdit,
-    Undo,
-    Redo,
-    Finish,
-    Cancel,
-    Close,
-    CreateGroupsAndClose,
+    EditLoop = ApplyEdit,
+    IntersectionEditor,
+    AddVertex = IntersectionEditor,
+    DeleteMarkers,
+    DeleteVertex = DeleteMarkers,
+    DeleteSelected,
+    Delete = DeleteSelected,
+    DeleteArea = DeleteSelected,
+    StartPlanting,
+    ManagePlantingGroups = StartPlanting,
+    PlantingFinished,
+    Finish = PlantingFinished,
     NotImplemented,
-    blu,
-    blv
+    ReconcileAreas = NotImplemented,
+    CreateGroupsAndClose,
+    Apply = CreateGroupsAndClose,
+    Close,
+    Cancel = Close,
+    Rebuild,
+    Undo,
+    blu = Undo,
+    Redo,
+    blv = Redo
 }

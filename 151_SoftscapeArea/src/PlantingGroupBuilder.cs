@@ -6,6 +6,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Clipper2Lib;
+using JoinType = Clipper2Lib.JoinType; // the host's JoinType (wall joins) has the same name
 using ShapeByTopography;
 using PlantingAreaSchedule.PublicClasses;
 using SoftscapeArea.Entities.Groups;
@@ -20,7 +21,7 @@ internal static class PlantingGroupBuilder
     //Convert stored boundary data to planting settings
     internal static EnvPlantingSettings BuildPlantingGroup(Document doc, BoundaryDescriptor group)
     {
-        var pData = new EnvPlantingGroup(doc)
+        var pData = new EnvPlantingGroup(doc, null)
         {
             GuidValue = group.GuidValue,
             Name = group.Name,
@@ -90,7 +91,7 @@ internal static class PlantingGroupBuilder
         pData.Types = new ObservableCollection<EnvTypeRatio>(typesList);
 
         // Initialize runs only after Types is assigned, so it sees the complete type list.
-        pData.Initialize();
+        pData.Initialize(new EnvPlantingFamilySymbol(pData.Name));
 
         // The stored boundary style and gap are carried over; the input-based overload below uses
         // the settings defaults instead.
@@ -99,7 +100,7 @@ internal static class PlantingGroupBuilder
 
     internal static EnvPlantingSettings BuildPlantingGroupFromInput(Document doc, GroupDefinition group)
     {
-        var pData = new EnvPlantingGroup(doc)
+        var pData = new EnvPlantingGroup(doc, null)
         {
             GuidValue = group.GuidValue,
             Name = group.Name,
@@ -163,7 +164,7 @@ internal static class PlantingGroupBuilder
 
         pData.Types = new ObservableCollection<EnvTypeRatio>(typesList);
 
-        pData.Initialize();
+        pData.Initialize(new EnvPlantingFamilySymbol(pData.Name));
 
         return new EnvPlantingSettings(pData);
     }

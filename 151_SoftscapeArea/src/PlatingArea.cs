@@ -11,7 +11,6 @@ using Autodesk.Revit.Creation;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI.Events;
 using PlantingAreaSchedule;    // ✅ 애드인 메인 프로젝트 네임스페이스
-using PlantingFamilyManager.Addin;  // ✅ 애드인 패밀리 매니저 네임스페이스
 using Newtonsoft.Json.Linq;
 using Clipper = Clipper2Lib.Clipper;
 

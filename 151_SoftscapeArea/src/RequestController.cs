@@ -647,7 +647,7 @@ internal sealed partial class RequestController
                 }
 
                 var builder = new BoundaryBuilder(doc, selectionTask, false);
-                CurveLoop loop = builder.CreateLoopFromPoints(drawnPoints.ToList());
+                CurveLoop loop = builder.CreateLoop(drawnPoints.ToList());
 
                 // RemovedBadObject means an invalid shape was shown and reported. The same points
                 // are offered again so the sketch can be corrected.

@@ -60,14 +60,14 @@ internal sealed class SketchPointExtraction : PointCollectorBase
     public void CompleteExtraction()
     {
         _pickState.SetStatus(PickStatus.Completed);
-        _command.Raise();
+        _command.SendEscape();
     }
 
     private void PrepareDocument(UIApplication uiApplication)
     {
         Document document = uiApplication.ActiveUIDocument.Document;
-        _documentPreparer.Prepare(document);
-        _command.Register(uiApplication);
+        _documentPreparer.SetDocument(document);
+        _command.CaptureMainWindowHandle(uiApplication);
         _viewChangeHandler.Initialize(uiApplication);
         _viewChangeHandler.AttachViewEvents(uiApplication);
 

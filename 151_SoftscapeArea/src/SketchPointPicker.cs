@@ -44,7 +44,7 @@ internal sealed class SketchPointPicker : PickerBase
             // Preloaded points go to the sink before the first pick.
             if (initialPoints != null && CollectionChecks.HasItems(initialPoints))
             {
-                _ps.AutoChangeRegionAfter(initialPoints);
+                _ps.AddPoints(initialPoints);
             }
 
             // Repeats the pick until it reports completion; a cancelled or failed pick returns
@@ -146,14 +146,14 @@ internal sealed class SketchPointPicker : PickerBase
         using (Transaction t = new Transaction(_doc))
         {
             t.Start(ResourceStrings.Get(-1037880215));
-            _rs.StartAutoChangeDimension();
+            _rs.ResetFactories();
             t.Commit();
         }
     }
 
     private void SetHorizontal(bool isHorizontal)
     {
-        _rs.SetIsHorizontal(isHorizontal);
+        _rs.SetActive(isHorizontal);
     }
 
     private void CreateSelectionRegion()
@@ -161,7 +161,7 @@ internal sealed class SketchPointPicker : PickerBase
         using (Transaction t = new Transaction(_doc))
         {
             t.Start(ResourceStrings.Get(-1037880215));
-            _ps.CreateSelectionRegion();
+            _ps.Finish();
             t.Commit();
         }
     }
@@ -217,10 +217,10 @@ internal sealed class SketchPointPicker : PickerBase
 
     private void Init(UIApplication uiApplication)
     {
-        _ps.Init(uiApplication);
+        _ps.Initialize(uiApplication);
         _doc = uiApplication.ActiveUIDocument.Document;
-        _sp = _es.CreateSelectionProvider(uiApplication.ActiveUIDocument, _ps);
+        _sp = _es.CreatePointFilter(uiApplication.ActiveUIDocument, _ps);
         _uiDoc = uiApplication.ActiveUIDocument;
-        _rs.Init(uiApplication);
+        _rs.Initialize(uiApplication);
     }
 }

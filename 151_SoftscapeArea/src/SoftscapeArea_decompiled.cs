@@ -5,6 +5,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using SoftscapeArea.Handlers;
+using bk = ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan.IniViewStateProvider; // 120's view preparation of its region picker, the same step (the views show the sketch's line styles)
 
 internal sealed class Edge2
 {
@@ -227,7 +228,7 @@ internal sealed class LineStyleApplier : ci
         this.CaptureContext(application);
         this.colors = this.GetColors();
         this.styleIds = this.BuildStyleMap();
-        this.viewService.__n6d7297b31eb16209afff17e6(this.document, new List<Autodesk.Revit.DB.View>() { application.ActiveUIDocument.ActiveGraphicalView }, this.GetStyleIds());
+        this.viewService.SetViews(this.document, new List<Autodesk.Revit.DB.View>() { application.ActiveUIDocument.ActiveGraphicalView }, this.GetStyleIds());
     }
 
     private IList<ElementId> GetStyleIds()
@@ -406,8 +407,8 @@ internal static class RevitEventBridge
             AppConfig.SetCurrentPhase(command);
         }
 
-        NativeMethods.amg();
-        NativeMethods.amd();
+        NativeMethods.FocusMainWindow();
+        NativeMethods.PostCancel();
         return;
     }
 }

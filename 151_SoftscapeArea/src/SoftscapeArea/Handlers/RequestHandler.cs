@@ -193,7 +193,7 @@ namespace SoftscapeArea.Handlers
                 uiapp.Application.FailuresProcessing -= FailureWarningFilter.ProcessFailures;
 
                 // Inform about detected error.
-                System.Windows.Forms.MessageBox.Show(Localizer.Translate("Error. ") + Environment.NewLine + Environment.NewLine + Localizer.Translate("Hint: Restart plugin or Restart Revit.") + Environment.NewLine + exc.ToString(), Localizer.Translate("Error"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show(Localizer.Translate("Error. ") + System.Environment.NewLine + System.Environment.NewLine + Localizer.Translate("Hint: Restart plugin or Restart Revit.") + System.Environment.NewLine + exc.ToString(), Localizer.Translate("Error"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 
                 // Forces the finally block below into its shutdown branch.
                 AppConfig.SetActiveProfile(ExecutionMode.Closing);

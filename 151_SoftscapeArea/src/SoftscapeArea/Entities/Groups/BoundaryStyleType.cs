@@ -3,7 +3,7 @@ namespace SoftscapeArea.Entities.Groups
     /// <summary>
     /// Shape of a softscape area's boundary (BoundaryBuilder, CurveLoopOffsetter); stored by name in JSON.
     /// </summary>
-    internal enum BoundaryStyleType
+    public enum BoundaryStyleType
     {
         None,
         Cloud,

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Practices.Unity;
-using prjOldConnector;
 using PlantingFamilyManager;
 using PlantingFamilyManager.Additional;
 using SoftscapeArea.View.ViewModels;

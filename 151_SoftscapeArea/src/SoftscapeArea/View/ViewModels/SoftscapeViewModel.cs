@@ -16,6 +16,7 @@ using PlacingMethod = DisperseElementsNew.Common.PlacingMethod;
 using SoftscapeArea.View.Commands;
 using SoftscapeArea.View.Controls;
 using SoftscapeArea.View.IViews;
+using ViewModelBase = FamilyThumbnail.UI.Base.ViewModelBase; // 040's view model base: PropertyChanged and OnPropertyChanged(name)
 
 namespace SoftscapeArea.View.ViewModels;
 
@@ -321,7 +322,7 @@ public class SoftscapeViewModel : ViewModelBase
         {
             return;
         }
-        var convertedPlantingGroups = plantingGroups.Select(GroupsConverter.ConvertPlantingGroup);
+        var convertedPlantingGroups = plantingGroups.Select(group => PlantingGroupBuilder.BuildPlantingGroupFromInput(this.doc, group).GetPlantingGroup());
         // Groups that fail IsValid after conversion are dropped. The first remaining group, or
         // null if none is left, becomes the selection.
         this.PlantingGroups = new ObservableCollection<EnvPlantingGroup>(convertedPlantingGroups.Where(g => g.IsValid));
@@ -512,7 +513,7 @@ public class SoftscapeViewModel : ViewModelBase
 
     private void Finish()
     {
-        RevitEventBridge.DispatchRequest(CommandId.Finish);
+        RevitEventBridge.DispatchRequest(CommandId.CreateGroupsAndClose);
     }
 
     private void Cancel()

@@ -5,5 +5,7 @@ namespace Autodesk.Revit.DB
     public class FloorType : HostObjAttributes
     {
         public bool IsFoundationSlab { get; set; }
+
+        public bool IsValidType { get; set; } = true;
     }
 }

@@ -19,6 +19,8 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the controls shown, by id.</summary>
         public IReadOnlyDictionary<int, InCanvasControlData> Controls => _controls;
 
+        public IList<int> GetAll() => new List<int>(_controls.Keys);
+
         public static TemporaryGraphicsManager GetTemporaryGraphicsManager(Document document)
         {
             if (!Managers.TryGetValue(document, out var manager))

@@ -19,7 +19,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
     /// Represents a group of plantings, including its types, spacing, and scheduling options,
     /// suitable for data binding in the planting family manager view.
     /// </summary>
-    public class EnvPlantingGroup : INotifyPropertyChanged
+    public partial class EnvPlantingGroup : INotifyPropertyChanged
 	{
 		private bool _IsModified;
 		private bool _isResetting;
