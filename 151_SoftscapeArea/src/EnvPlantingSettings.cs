@@ -160,9 +160,9 @@ internal class EnvPlantingSettings
     {
         // A null group, null type list or empty type list gives a ratio of 0. Example: ratios 0.2
         // and 0.6 average to 0.4.
-        if (GetPlantingGroup() != null && GetPlantingGroup().Types != null && GetPlantingGroup().Types.Any())
+        if (GetPlantingGroup() != null && GetPlantingGroup().Types != null && GetPlantingGroup().DisplayableTypes.Any())
         {
-            SetAverageRatio(GetPlantingGroup().Types.Average(e => e.RatioPercent / 100));
+            SetAverageRatio(GetPlantingGroup().DisplayableTypes.Average(e => e.RatioPercent / 100));
         }
         else
         {

@@ -703,7 +703,7 @@ internal static class PlantingGroupBuilder
                 CreateTypeSchedule = plantingData.CreateTypeSchedule,
                 BoundaryGap = group.GetBoundaryGap(),
                 BoundaryStyle = group.GetBoundaryStyle(),
-                Types = plantingData.Types?.Select(type => new GroupTypeEntry
+                Types = plantingData.DisplayableTypes?.Select(type => new GroupTypeEntry
                 {
                     TypeId = type.Type.Id,
                     RatioPercent = type.EditablePercent / 100,
@@ -896,7 +896,7 @@ internal static class PlantingGroupBuilder
                 CreateTypeSchedule = plantingData.CreateTypeSchedule,
                 BoundaryGap = data.GetBoundaryGap(),
                 BoundaryStyle = data.GetBoundaryStyle(),
-                Types = plantingData.Types?.Select(type => new GroupTypeEntry
+                Types = plantingData.DisplayableTypes?.Select(type => new GroupTypeEntry
                 {
                     TypeId = type.Type.Id,
                     RatioPercent = type.EditablePercent / 100,
@@ -1020,7 +1020,7 @@ internal static class PlantingGroupBuilder
         double totalArea = 0;
         if (boundary.GetPlane()?.GetPlantingGroup()?.Types != null)
         {
-            foreach (var type in boundary.GetPlane().GetPlantingGroup().Types)
+            foreach (var type in boundary.GetPlane().GetPlantingGroup().DisplayableTypes)
             {
                 // Each type adds 1/Density, the area one plant needs; this is used as the minimum
                 // area a boundary must hold.
@@ -1052,7 +1052,7 @@ internal static class PlantingGroupBuilder
         double totalArea = 0;
         if (data != null && data.GetPlantingGroup() != null && data.GetPlantingGroup().Types != null)
         {
-            foreach (var type in data.GetPlantingGroup().Types)
+            foreach (var type in data.GetPlantingGroup().DisplayableTypes)
             {
                 totalArea += 1 / type.Density;
             }
