@@ -5,6 +5,8 @@ internal static partial class StringResolver
 
     internal static string dj(int key) => "#" + key;
 
+    internal static string Get(int key) => "#" + key;
+
     internal static string GetString(int key) => "#" + key;
 
     internal static string mj(int key) => "#" + key;

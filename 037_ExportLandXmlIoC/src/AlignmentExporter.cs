@@ -1,9 +1,11 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using Autodesk.Revit.DB;
 using Converters;
 using ExportLandXmlIoC.Entities.LandXmlExporterNS;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using System;
 using System.Collections.Generic;
+using CoordinateSystemType = Converters.ProjectScope;
 
 /// <summary>
 /// Adds alignments from the selected references to the LandXML document, skipping any that cannot

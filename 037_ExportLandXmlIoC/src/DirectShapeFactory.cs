@@ -1,3 +1,4 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using ExportLandXmlIoC.Entities;
@@ -12,7 +13,7 @@ class DirectShapeFactory : IElementCreator
     {
         try
         {
-            var directShape = DirectShape.CreateElement(doc, new ElementId(ServiceContainer.GetSettings().DirectShapeCategory));
+            var directShape = DirectShape.CreateElement(doc, new ElementId(DependencyContainer.GetCurrentState().DirectShapeCategory));
             directShape.SetShape(geometries);
             return directShape.Id;
         }

@@ -1,3 +1,4 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 

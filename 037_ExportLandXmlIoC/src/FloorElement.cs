@@ -1,9 +1,10 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using NordeZa.GeometryTools.MeshTools;
-using NordeZa.TopographyTools.TopoAnalyseTools;
+using static NordeZa.GeometryTools.MeshTools;
+using static NordeZa.TopographyTools.TopoAnalyseTools;
 
 /// <summary>
 /// Previewable floor or topography surface: builds its geometry once and shows it as a temporary
@@ -106,7 +107,7 @@ internal sealed class FloorElement : PickItem
     private IList<Solid> GetTopographySolids(TopographySurface topographySurface)
     {
         var meshes = topographySurface.get_Geometry(new Options()).OfType<Mesh>().ToList();
-        if (!CollectionChecks.HasItems(meshes))
+        if (!CollectionChecks.HasElements(meshes))
             return new List<Solid>();
 
         // Each mesh triggers a full simplification of the whole surface, so the same solids repeat
@@ -150,13 +151,13 @@ internal sealed class FloorElement : PickItem
 
     public void Show()
     {
-        _shapeId = ServiceContainer.GetShapeCreator().CreateShape(_doc, _geometry);
+        _shapeId = DependencyContainer.GetShapeCreator().CreateDirectShape(_doc, _geometry);
         // A failed shape creation leaves the item not shown, and StartPreview then does not count
         // it.
         SetShown(!_shapeId.Equals(ElementId.InvalidElementId));
         MoveShape();
         if (IsShown)
-            ServiceContainer.GetHighlighter().Highlight(_shapeId);
+            DependencyContainer.GetHighlighter().Highlight(_shapeId);
     }
 
     private void MoveShape()

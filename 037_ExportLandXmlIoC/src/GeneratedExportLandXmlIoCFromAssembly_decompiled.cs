@@ -1,3 +1,4 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -8,8 +9,8 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using NordeZa.GeometryTools.FaceTools;
-using NordeZa.TopographyTools.TopoCreationTools;
+using static NordeZa.GeometryTools.FaceTools;
+using static NordeZa.TopographyTools.TopoCreationTools;
 using Converters;
 using ExportLandXmlIoC.Entities.LandXmlExporterNS;
 using ExportLandXmlIoC.Entities.MultilangManagerNS;
@@ -17,6 +18,8 @@ using ResultingSurfaceIoC.Entities.GapsRemoverNS;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
+using CoordinateSystemType = Converters.ProjectScope;
+using PickMode = Converters.SurfacePosition;
 
 internal sealed partial class LandXmlExporter : ExportWorkerBase
 {
@@ -90,17 +93,17 @@ internal sealed partial class LandXmlExporter : ExportWorkerBase
 
 	private void ShowMessageSomeStepsCompleted()
 	{
-		string text = (_failedElements.Any() ? _dialogWrapper.Translate(MultiLangKey.MsgPartiallyCompleted) : _dialogWrapper.Translate(MultiLangKey.MsgSuccessfullyCompleted));
+		string text = (_failedElements.Any() ? _dialogWrapper.Translate2(MultiLangKey.MsgPartiallyCompleted) : _dialogWrapper.Translate2(MultiLangKey.MsgSuccessfullyCompleted));
 		if (_failedElements.Any())
 		{
-			text = text + "\n" + _dialogWrapper.Translate(MultiLangKey.MsgFollowingElementsFailed) + "\n" + string.Join("\n", _failedElements);
+			text = text + "\n" + _dialogWrapper.Translate2(MultiLangKey.MsgFollowingElementsFailed) + "\n" + string.Join("\n", _failedElements);
 		}
 		TaskDialog.Show("Export", text);
 	}
 
 	private void ShowMessageExportCompleted()
 	{
-		TaskDialog.Show("Export", _dialogWrapper.Translate(MultiLangKey.TdExportCompleted));
+		TaskDialog.Show("Export", _dialogWrapper.Translate2(MultiLangKey.TdExportCompleted));
 	}
 
 	private void PreparaFileExport(MeasurementSettings exportSettings, IList<SurfaceReference> elementsToExport)
@@ -124,7 +127,7 @@ internal sealed partial class LandXmlExporter : ExportWorkerBase
 
 	private void AddSurface(ExportLandXmlIoC.Entities.LandXmlExporterNS.LandXML xml, List<SurfaceReference> elements, MeasurementSettings exportSettings)
 	{
-		_newTopographyBuilder.CreateNewTopography(_document, xml, elements, exportSettings);
+		_newTopographyBuilder.ExportAlignments(_document, xml, elements, exportSettings);
 	}
 
 	private void AddSurface(ExportLandXmlIoC.Entities.LandXmlExporterNS.LandXML xml, IList<SurfaceReference> elements)
@@ -139,7 +142,7 @@ internal sealed partial class LandXmlExporter : ExportWorkerBase
 			Transaction transaction = new Transaction(_document);
 			try
 			{
-				transaction.Start(_dialogWrapper.Translate(MultiLangKey.TransactExportLandXMLText));
+				transaction.Start(_dialogWrapper.Translate2(MultiLangKey.TransactExportLandXMLText));
 				try
 				{
 					TopographySurface topographySurface = GetTopographySurfaceToExport(selectedElement);
@@ -254,7 +257,7 @@ internal sealed partial class LandXmlExporter : ExportWorkerBase
 	{
 		// Linked failures show the linked id followed by the translated label and a closing
 		// parenthesis.
-		_failedElements.Add(element.LinkedElementId.ToString() + " " + _dialogWrapper.Translate(MultiLangKey.FailedIdsText) + ")");
+		_failedElements.Add(element.LinkedElementId.ToString() + " " + _dialogWrapper.Translate2(MultiLangKey.FailedIdsText) + ")");
 	}
 
 	private void AddStandardElement(Reference element)
@@ -402,7 +405,7 @@ internal sealed class ExportViewModel : INotifyPropertyChanged
 
 	public RelayCommand<IClosableWindow> ExportCommand => new RelayCommand<IClosableWindow>(Export);
 
-	public RelayCommand2 ChooseFileCommand => new RelayCommand2(ChooseFile, null);
+	public DelegateCommand ChooseFileCommand => new DelegateCommand(ChooseFile, null);
 
 	public event PropertyChangedEventHandler PropertyChanged;
 
@@ -513,7 +516,7 @@ internal sealed class ExportViewModel : INotifyPropertyChanged
 				return;
 			}
 			_PreviousSelectionType = selectionType;
-			ServiceContainer.Get().CurrentAction = ExportLandXmlIoC.Common.Action.ChangeSelectionType;
+			DependencyContainer.GetCurrentState().CurrentAction = ExportLandXmlIoC.Common.Action.ChangeSelectionType;
 			ExportLandXmlIoC.Common.MiscClasses.PressKey.Esc();
 		}
 	}
@@ -566,7 +569,7 @@ internal sealed class ExportViewModel : INotifyPropertyChanged
 		BringWindowToForeground();
 		// Short pauses give the main window time to take focus before the key presses are sent.
 		Thread.Sleep(50);
-		ServiceContainer.Get().CurrentAction = action;
+		DependencyContainer.GetCurrentState().CurrentAction = action;
 		ExportLandXmlIoC.Common.MiscClasses.PressKey.EscFromKeyBoard();
 		Thread.Sleep(50);
 		ExportLandXmlIoC.Common.MiscClasses.PressKey.Esc();
@@ -601,7 +604,7 @@ internal sealed class ExportViewModel : INotifyPropertyChanged
 	{
 		if (window != null)
 		{
-			window.Close();
+			window.CloseWindow();
 		}
 	}
 
@@ -617,10 +620,10 @@ internal sealed class ExportViewModel : INotifyPropertyChanged
 			FilePath = saveFileDialog.FileName;
 			// The window is closed and the action set to Export so the export runs after the
 			// dialog returns.
-			ServiceContainer.Get().CurrentAction = ExportLandXmlIoC.Common.Action.Export;
+			DependencyContainer.GetCurrentState().CurrentAction = ExportLandXmlIoC.Common.Action.Export;
 			if (window != null)
 			{
-				window.Close();
+				window.CloseWindow();
 			}
 			// Only the folder of the chosen file is stored for next time, and a failure to store
 			// it is ignored.

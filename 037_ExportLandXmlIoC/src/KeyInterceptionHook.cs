@@ -1,3 +1,4 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 internal sealed class KeyInterceptionHook : ViewInitializer
 {
     private KeyInterception.KeyInterception _keyInterception;

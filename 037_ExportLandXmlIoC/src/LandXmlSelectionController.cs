@@ -1,3 +1,4 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +14,7 @@ using ExportLandXmlIoC.Entities.MultilangManagerNS;
 using WizardPickObjects.MultiPickObject;
 using PickSelectionMode = WizardPickObjects.MultiPickObject.Entities.SelectionMode;
 using WindowAction = ExportLandXmlIoC.Common.Action;
+using PickMode = Converters.SurfacePosition;
 
 /// <summary>
 /// Drives one export run: pick surfaces, preview them as temporary shapes, then hand the selection
@@ -84,10 +86,10 @@ internal sealed class LandXmlSelectionController : CommandBase
         _pickObject = new PickProcessor(_doc,
             new PickProcessorOptions()
             {
-                PickObjectSelectionFilter = _selector.CreateMultipleSelectionFilter(),
-                RectangleSelectionFilter = _selector.CreateMultipleSelectionFilter(),
-                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.NotClose,
-                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.NotClose,
+                PickObjectSelectionFilter = _selector.CreateSelectionFilter(),
+                RectangleSelectionFilter = _selector.CreateSelectionFilter(),
+                CloseAfterPickObjectSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
+                CloseAfterRectangleSelection = PickProcessorOptions.ActionAfterSelection.StayActive,
                 UseLinks = true
             },
             PickSelectionMode.Multiple);
@@ -106,7 +108,7 @@ internal sealed class LandXmlSelectionController : CommandBase
         // face choice.
         var selectedReferences = _selectedSolidFaces.Select(x => x.GetReference()).ToList();
         _selectedSolidFaces = selectedReferences
-            .Select(x => _elementSource.GetItem(x, SelectionState.GetSelectedFloorFace()))
+            .Select(x => _elementSource.GetOrCreateWithFace(x, SelectionState.GetSelectedFloorFace()))
             .Select(x => x.SurfaceReference).ToList();
     }
 
@@ -130,7 +132,7 @@ internal sealed class LandXmlSelectionController : CommandBase
     {
         using (var transGroup = new TransactionGroup(_doc))
         {
-            transGroup.Start(_localizer.Get(MultiLangKey.TransactGrLandXmlSelection));
+            transGroup.Start(_localizer.Translate2(MultiLangKey.TransactGrLandXmlSelection));
 
             SwitchTo3DView();
 
@@ -183,8 +185,8 @@ internal sealed class LandXmlSelectionController : CommandBase
             case PickMode.Single:
                 return SingleSelection();
 
-            case PickMode.Multiple:
-            case PickMode.Rectangle:
+            case PickMode.Top:
+            case PickMode.Bottom:
                 return MultipleSelection();
 
             default:
@@ -203,7 +205,7 @@ internal sealed class LandXmlSelectionController : CommandBase
     {
         try
         {
-            var reference = _uidoc.Selection.PickObject(ObjectType.PointOnElement, _selector.CreateSingleSelectionFilter(), _localizer.Get(MultiLangKey.FilterSelectTopographySurfaces));
+            var reference = _uidoc.Selection.PickObject(ObjectType.PointOnElement, _selector.CreateAlternateSelectionFilter(), _localizer.Translate2(MultiLangKey.FilterSelectTopographySurfaces));
 
             var suppressTransaction = GetSuppressTransaction();
 
@@ -217,7 +219,7 @@ internal sealed class LandXmlSelectionController : CommandBase
             var result = WaitUserAction();
             // The action is reset to User so the next pass through WaitUserAction does not see the
             // same button press again.
-            ServiceContainer.GetMainWindow().CurrentAction = WindowAction.User;
+            DependencyContainer.GetCurrentState().CurrentAction = WindowAction.User;
             return result;
         }
     }
@@ -227,7 +229,7 @@ internal sealed class LandXmlSelectionController : CommandBase
     /// </summary>
     private void ProcessReference(Reference reference, PickModifier suppressTransaction)
     {
-        var solidFace = _elementSource.GetItem(reference);
+        var solidFace = _elementSource.GetOrCreate(reference);
 
         using (var tr = new Transaction(_doc))
         {
@@ -280,7 +282,7 @@ internal sealed class LandXmlSelectionController : CommandBase
 
     private (bool finishState, bool exportState) MultipleSelection()
     {
-        var previewingSolidFaces = _elementSource.GetItems();
+        var previewingSolidFaces = _elementSource.GetAll();
 
         // убираем все пометки
         if (previewingSolidFaces.Any())
@@ -300,9 +302,9 @@ internal sealed class LandXmlSelectionController : CommandBase
             return (true, exportState);
 
         var selectedElements = _pickObject.GetSelectedElements().Select(
-            x => _elementSource.GetItem(x, SelectionState.GetPreviousFloorFace())).ToList();
+            x => _elementSource.GetOrCreateWithFace(x, SelectionState.GetPreviousFloorFace())).ToList();
 
-        if (CollectionChecks.HasItems(selectedElements))
+        if (CollectionChecks.HasElements(selectedElements))
             StopAllPreview(selectedElements);
 
         return (false, exportState);
@@ -346,10 +348,10 @@ internal sealed class LandXmlSelectionController : CommandBase
     {
         // An inactive main window ends the wait without export, unless the export button was
         // already pressed.
-        if (!ServiceContainer.GetMainWindow().IsMainWindowActive && !ServiceContainer.GetMainWindow().CurrentAction.Equals(WindowAction.Export))
+        if (!DependencyContainer.GetCurrentState().IsMainWindowActive && !DependencyContainer.GetCurrentState().CurrentAction.Equals(WindowAction.Export))
             return (true, false);
 
-        switch (ServiceContainer.GetMainWindow().CurrentAction)
+        switch (DependencyContainer.GetCurrentState().CurrentAction)
         {
             case WindowAction.User:
                 return (false, false);

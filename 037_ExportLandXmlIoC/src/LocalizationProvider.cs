@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Media;
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 
 /// <summary>
 /// Supplies interface texts, preferring the deployed translation file and falling back to the

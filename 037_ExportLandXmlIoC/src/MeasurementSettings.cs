@@ -1,5 +1,7 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using Autodesk.Revit.DB;
 using Converters;
+using CoordinateSystemType = Converters.ProjectScope;
 
 /// <summary>
 /// Holds the chosen unit system and coordinate type together with a ready-made angle label.

@@ -1,3 +1,4 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;

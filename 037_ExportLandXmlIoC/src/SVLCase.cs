@@ -1,3 +1,4 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using System;
 using System.Collections.Generic;
 using ExportLandXmlIoC.Common.MiscClasses;
@@ -11,14 +12,14 @@ class AppStartupHandler : IStartupHandler
     private readonly Pickers picker;
     private readonly CommandBase command;
     private readonly ElementSource elementSource;
-    private readonly UnitHandler unitHandler;
+    private readonly IRevitVersionDetector unitHandler;
     private readonly ViewInitializer viewInitializer;
     private readonly Localizer localizer;
     
     public AppStartupHandler(Pickers picker, 
         CommandBase command,
         ElementSource elementSource, 
-        UnitHandler unitHandler,
+        IRevitVersionDetector unitHandler,
         ViewInitializer viewInitializer,
         Localizer localizer)
     {
@@ -43,17 +44,17 @@ class AppStartupHandler : IStartupHandler
 
     public void OnShutdown()
     {
-        viewInitializer.Reset();
+        viewInitializer.Disable2();
     }
 
     private void Initialize(UIApplication uiapp)
     {
-        localizer.Initialize();
+        localizer.InitializeMultilingual();
         elementSource.Initialize(uiapp.ActiveUIDocument.Document);
         // Stores the main window handle once, so that Esc can later be posted to the Revit window.
         PressKey.Init(uiapp);
-        ServiceContainer.GetSettings().CurrentAction = ExportLandXmlIoC.Common.Action.User;
-        unitHandler.SelectDisplayUnit(uiapp);
+        DependencyContainer.GetCurrentState().CurrentAction = ExportLandXmlIoC.Common.Action.User;
+        unitHandler.ReadRevitVersion(uiapp);
         // Id numbering restarts on every startup.
         IdCounter.Reset();
     }

@@ -1,6 +1,8 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using Autodesk.Revit.DB;
 using Converters;
 using System;
+using PickMode = Converters.SurfacePosition;
 
 internal static class SelectionState
 {

@@ -1,6 +1,8 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using System;
 using Converters;
 using Newtonsoft.Json;
+using PickMode = Converters.SurfacePosition;
 
 /// <summary>
 /// The selection mode is stored as JSON. A public setter is kept so Json.NET can fill it in on

@@ -1,15 +1,16 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using System;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using NordeZa.GeometryTools.FaceTools;
+using static NordeZa.GeometryTools.FaceTools;
 using ExportLandXmlIoC.Common.MiscClasses;
 using ExportLandXmlIoC.Entities.MultilangManagerNS;
 
 partial class SurfaceReference
 {
     private readonly Localizer m_localizer;
-    private readonly UnitHandler m_unitHandler;
+    private readonly IRevitVersionDetector m_unitHandler;
     private readonly Reference m_Reference;
     private readonly FloorFace m_floorFace;
     private readonly string m_name;
@@ -128,7 +129,7 @@ partial class SurfaceReference
         var title = mf__GetInfo(linkedElement);
         // The closing parenthesis has no opening one in this text. The host-side id shown is the
         // link instance's ElementId.
-        return title + " located in Link => " + m_localizer.GetMsg(MultiLangKey.InHostText) + " = " + GetReference().ElementId + ")";
+        return title + " located in Link => " + m_localizer.Translate2(MultiLangKey.InHostText) + " = " + GetReference().ElementId + ")";
     }
 
     /// <summary>
@@ -179,7 +180,7 @@ partial class SurfaceReference
 
         var globalPoint = GetReference().GlobalPoint;
 
-        return FaceAnalyser.GetTopFaces(element, new Options(), transform).FirstOrDefault(x => x.Intersect(globalPoint) > 0) != null ? FloorFace.Top : FloorFace.Bottom;
+        return FaceAnalyser.GetTopFaces(element, new Options(), transform).FirstOrDefault(x => x.Project(globalPoint)?.Distance < 0.001) != null ? FloorFace.Top : FloorFace.Bottom;
     }
 
     /// <summary>

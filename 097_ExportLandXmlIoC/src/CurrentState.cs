@@ -1,6 +1,7 @@
+namespace ExportLandXmlIoC; // the export's own classes: other parts hold global classes of the same names
 using Autodesk.Revit.DB;
 using ExportLandXmlIoC.Entities.CurrentStateNS;
-using EnvLicenseManager;
+using LicenseManager;
 
 
 internal sealed class CurrentState : ICurrentState

@@ -13,8 +13,8 @@ public class ExternalApplication : IExternalApplication
     /// <returns>Result</returns>
     public Result OnStartup(UIControlledApplication application)
     {
-        // The export runs at Revit startup, not from a ribbon command.
-        ServiceContainer.GetMasterHost().ExportToLandXml();
+        // The export's services are built at Revit startup and its key hook reset; the export runs from its command.
+        DependencyContainer.GetMasterHost().OnShutdown();
         return Result.Succeeded;
     }
 

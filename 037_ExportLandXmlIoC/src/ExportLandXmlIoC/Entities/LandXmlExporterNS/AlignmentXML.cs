@@ -13,12 +13,17 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
     {
         [System.Xml.Serialization.XmlAttribute()]
         public string name;
-        private readonly SupportMethods m_supportMethods;
+        private readonly CurveConverter m_supportMethods = new CurveConverter();
 
         public AlignmentXML()
         {
             CoordGeom = new List<AlignmentCurveXML>();
             Profile = new List<AlignmentProfile>();
+        }
+
+        public AlignmentXML(RootJson rootJson) : this()
+        {
+            CoordGeom = GetCurves(rootJson);
         }
 
         /// <summary>

@@ -24,13 +24,33 @@ namespace ResultingSurfaceIoC.Entities.GapsRemoverNS
             _spatialPointQuery = x;
         }
 
+        /// <summary>
+        /// A remover that closes the gaps of up to the tolerance between the surface's boundary points and the triangle
+        /// edges beside them.
+        /// </summary>
+        public GapsRemover(double tolerance) : this(new PointProximityIndex())
+        {
+            _tolerance = tolerance;
+        }
+
+        /// <summary>
+        /// A new surface, in the surface's document, of its triangles split at the boundary points that lie near their
+        /// edges and joined to them.
+        /// </summary>
+        public TopographySurface Fix(TopographySurface topSurf)
+        {
+            doc = topSurf.Document;
+            IList<ITriangle> triangles = GetTriangles(topSurf);
+            return Create(PathTriangles(triangles, CreateMapping(CreateIndex(triangles), topSurf)));
+        }
+
         private IList<ITriangle> GetTriangles(TopographySurface topSurf)
         {
             Mesh mesh = new GeometryHelpers().GetTopographyMesh(topSurf);
 
             return Enumerable.Range(0, mesh.NumTriangles)
                 .Select(x => mesh.get_Triangle(x))
-                .Select(x => new SurfaceTriangle(x))
+                .Select(x => new SurfaceTriangle(Enumerable.Range(0, 3).Select(i => x.get_Vertex(i).ToEnvPoint()).ToList()))
                 .Where(x => x.Points.Any())
                 .Cast<ITriangle>()
                 .ToList();

@@ -365,6 +365,9 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>The system of measurement the document displays; metric unless set.</summary>
+        public DisplayUnit DisplayUnitSystem { get; set; } = DisplayUnit.METRIC;
+
         public ProjectInfo ProjectInformation => _elements.Values.OfType<ProjectInfo>().FirstOrDefault() ?? AddElement(new ProjectInfo());
 
         public void Regenerate() { }

@@ -3,5 +3,8 @@ namespace Autodesk.Revit.DB
 {
     public class ProjectInfo : Element
     {
+        public string Author { get; set; } = string.Empty;
+
+        public string OrganizationName { get; set; } = string.Empty;
     }
 }

@@ -87,6 +87,12 @@ namespace Autodesk.Revit.DB
         /// <summary>The transform with its basis scaled (its origin unchanged).</summary>
         public Transform ScaleBasis(double scale) => new Transform { BasisX = BasisX * scale, BasisY = BasisY * scale, BasisZ = BasisZ * scale, Origin = Origin };
 
+        /// <summary>The transform scaled, its origin with it.</summary>
+        public Transform ScaleBasisAndOrigin(double scale) => new Transform { BasisX = BasisX * scale, BasisY = BasisY * scale, BasisZ = BasisZ * scale, Origin = Origin * scale };
+
+        /// <summary>Whether the two transforms are the same within the tolerance of their points.</summary>
+        public bool AlmostEqual(Transform right) => Origin.IsAlmostEqualTo(right.Origin) && BasisX.IsAlmostEqualTo(right.BasisX) && BasisY.IsAlmostEqualTo(right.BasisY) && BasisZ.IsAlmostEqualTo(right.BasisZ);
+
         /// <summary>Sets the basis vector of the axis: 0 for X, 1 for Y, 2 for Z.</summary>
         public void set_Basis(int index, XYZ basis)
         {

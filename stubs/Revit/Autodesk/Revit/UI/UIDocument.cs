@@ -45,6 +45,9 @@ namespace Autodesk.Revit.UI
 
         public void RefreshActiveView() { }
 
+        /// <summary>Asks for another active view; with no message loop here, it becomes active at once.</summary>
+        public void RequestViewChange(View view) => ActiveView = view;
+
         public Selection.Selection Selection { get; }
 
         /// <summary>Zooms the views to the elements: here it records them.</summary>

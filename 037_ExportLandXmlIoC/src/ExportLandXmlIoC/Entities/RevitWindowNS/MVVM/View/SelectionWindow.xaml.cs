@@ -9,16 +9,21 @@ namespace ExportLandXmlIoC.Entities.RevitWindowNS.MVVM.View;
 [SuppressMessage("ReSharper", "RedundantNameQualifier")]
 public partial class SelectionWindow : Window, IClosableWindow
 {
+    public SelectionWindow()
+    {
+        InitializeComponent();
+    }
+
     private void OnWindowClosed(object sender, EventArgs e)
     {
         // The flag is cleared first so a new window can open even if later steps throw.
-        ServiceContainer.GetCurrentStorage().IsMainWindowActive = false;
+        DependencyContainer.GetCurrentState().IsMainWindowActive = false;
         // Closing without choosing export counts as cancel, so the view model always receives a
         // final action.
-        if (ServiceContainer.GetCurrentStorage().CurrentAction != Common.Action.Export)
-            ServiceContainer.GetCurrentStorage().CurrentAction = Common.Action.Cancel;
+        if (DependencyContainer.GetCurrentState().CurrentAction != Common.Action.Export)
+            DependencyContainer.GetCurrentState().CurrentAction = Common.Action.Cancel;
 
-        (DataContext as ExportViewModel)?.OnWindowClosed(ServiceContainer.GetCurrentStorage().CurrentAction);
+        (DataContext as ExportViewModel)?.ActivateOnSingleReferenceSelection(DependencyContainer.GetCurrentState().CurrentAction);
     }
 
     void IClosableWindow.CloseWindow() => Close();
