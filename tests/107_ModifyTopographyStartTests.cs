@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Windows.Controls;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using Autodesk.Windows;
 using ModifyTopography;
+using ModifyTopography.Builders;
 using ModifyTopography.Common.Entities;
 using ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using ModifyTopography.Common.Entities.StateController;
@@ -19,10 +22,14 @@ using ModifyTopography.Handlers.FinishHandlers;
 using ModifyTopography.Selection;
 using ModifyTopography.SelectionRegion.EditSketch;
 using ModifyTopography.Storages;
+using ModifyTopography.UI.Controls.EditModeButtons;
+using ModifyTopography.UI.Controls.UndoRedoControls;
+using ModifyTopography.UI.Windows.Primary;
 using Xunit;
 
 // The topography modifier's start (ModifyTopographyCommand, written from what the tool reads): on a stand-in document
-// with a topography surface selected; its window is WPF, which Mono lacks, so the start ends where the window is made.
+// with a topography surface selected; its window is WPF, whose markup the stand-in does not load, so the start ends in the
+// window's making, where its first edit panel sets a control that was never made.
 [Collection("Host idle events and cut/fill")] // ExternalEvent.ExecutePending runs every raised event; the tool's settings are static
 public class ModifyTopographyStartTests
 {
@@ -34,12 +41,20 @@ public class ModifyTopographyStartTests
         for (int x = 0; x <= 20; x += 5)
             for (int y = 0; y <= 20; y += 5)
                 points.Add(new XYZ(x, y, x == 10 && y == 10 ? 6 : 0));
-        var surface = TopographySurface.Create(doc, points);
+        // The host triangulates the points; the stand-in takes the triangles: two to a cell of the 5 ft grid.
+        var facets = new List<PolymeshFacet>();
+        for (int i = 0; i < 20; i++)
+            if (i % 5 != 4)
+            {
+                facets.Add(new PolymeshFacet(i, i + 5, i + 6));
+                facets.Add(new PolymeshFacet(i, i + 6, i + 1));
+            }
+        var surface = TopographySurface.Create(doc, points, facets);
         surface.Pinned = true;
         var uiapp = new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) };
         uiapp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { surface.Id });
         var message = string.Empty;
-        Assert.Throws<TypeLoadException>(() => new ModifyTopographyCommand().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+        Assert.Throws<NullReferenceException>(() => new ModifyTopographyCommand().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
         return (uiapp, surface);
     }
 
@@ -48,6 +63,9 @@ public class ModifyTopographyStartTests
     {
         TopoContainer.TopographySurface = null;
         ModifyTopographyStatesController.InitialState = ModifyTopographyStatesController.ActiveState = null;
+        ModifyTopographyStatesController.UndoStates.Clear();
+        PluginSettings.PrimaryWindow = null;
+        PluginSettings.ModifyTopographyCommandIsValid = false;
         GlobalSettings.Reset();
     }
 
@@ -118,6 +136,52 @@ public class ModifyTopographyStartTests
         finally
         {
             PluginSettings.SuccessfulCompletionCommand = false;
+            ComponentManager.Ribbon.Tabs.Remove(modifyTab);
+            End();
+        }
+    }
+
+    [Fact]
+    public void Smoothing_ThroughTheStartsHandler_PutsTheGridsVerticesOnTheTerrainsProfilesInPlaceOfItsInteriorPoints()
+    {
+        var (uiapp, surface) = Start();
+        var boundary = surface.GetPoints().Where(p => p.X % 20 == 0 || p.Y % 20 == 0).ToList();
+        // The window, open on the terrain, with the controls the edit modes set (its markup is not loaded here), shows
+        // the grid: 10 ft cells of a square laid about the terrain's middle, kept over its plan.
+        var window = (PrimaryWindow)FormatterServices.GetUninitializedObject(typeof(PrimaryWindow));
+        window.stackPanelApplyChanges = new StackPanel();
+        window.stackPanelEditModePanel = new StackPanel();
+        window.btnEditRegion = new Button();
+        window.smoothingModeButton = new SmoothingModeButton { btnCommand = new Button() };
+        window.inflationModeButton = new InflationModeButton { btnCommand = new Button() };
+        window.meshControlModeButton = new MeshControlModeButton { btnCommand = new Button() };
+        window.sculpturingModeButton = new SculpturingModeButton { btnCommand = new Button() };
+        window.undoRedoControl = new UndoRedo { undoControl = new UndoRedoControl.SplitButton(), redoControl = new UndoRedoControl.SplitButton() };
+        PluginSettings.PrimaryWindow = window;
+        PluginSettings.ModifyTopographyCommandIsValid = true;
+        EditingSettings.GridSettings.GridSize = 10;
+        GridBuilder.CreateGrid(false);
+        var grid = EditingSettings.GridSettings.GridVertices.ToList();
+        var modifyTab = new RibbonTab { Id = SelectionHunterTab.ModifyTabName, Name = "Modify", Title = "Modify" };
+        ComponentManager.Ribbon.Tabs.Add(modifyTab);
+        try
+        {
+            SmoothingModeHandler.Instance.Raise();
+            ExternalEvent.ExecutePending(uiapp);
+
+            // The outline stays; the spike and the other interior points give way to the grid's vertices over the
+            // terrain, each at the height of the terrain's profile along its grid line (on the spike's slope there).
+            var points = surface.GetPoints();
+            Assert.Equal(boundary.Count + grid.Count, points.Count);
+            Assert.All(boundary, b => Assert.Contains(b, points));
+            Assert.Equal(4, grid.Count);
+            Assert.All(grid, v => Assert.Contains(points, p => p.X == v.X && p.Y == v.Y
+                && Math.Abs(p.Z - (v.X < 10 && v.Y < 10 ? 6 * (v.X - 5) / 5 : 0)) < 0.01));
+            Assert.Equal(EditMode.Smoothing, Assert.Single(ModifyTopographyStatesController.UndoStates).EditMode);
+        }
+        finally
+        {
+            UIHandler.Instance.Dispose(); // the window's refresh that the smoothing asks for
             ComponentManager.Ribbon.Tabs.Remove(modifyTab);
             End();
         }

@@ -1,0 +1,7 @@
+// Stand-in for WPF's PresentationFramework under Mono: a drawn shape of an icon, the type only (a control's fields name it; nothing is drawn here).
+namespace System.Windows.Shapes
+{
+    public class Path : FrameworkElement
+    {
+    }
+}
