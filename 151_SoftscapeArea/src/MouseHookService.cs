@@ -13,8 +13,6 @@ internal sealed class MouseHookService
     private const int WH_MOUSE_LL = 14;
     private const int WM_LBUTTONDOWN = 0x0201;
     private const int WM_LBUTTONUP = 0x0202;
-    private const uint WM_KEYDOWN = 0x0100;
-    private const int VK_ESCAPE = 0x1B;
 
     private delegate IntPtr HookProc(int code, IntPtr wParam, IntPtr lParam);
 
@@ -27,21 +25,18 @@ internal sealed class MouseHookService
     [DllImport("user32.dll")]
     private static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
 
-    [DllImport("user32.dll")]
-    private static extern bool PostMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
-
     [DllImport("kernel32.dll")]
     private static extern IntPtr GetModuleHandle(string lpModuleName);
 
     // Kept in a field: the hook calls it back until it is removed.
     private HookProc hookProc;
     private IntPtr hook = IntPtr.Zero;
-    private IntPtr mainWindow;
+    private readonly EscapeKeySender escapeKeySender = new EscapeKeySender();
     private int endMessage;
 
     public void Register(UIApplication uiApplication, bool onButtonUp)
     {
-        mainWindow = uiApplication.MainWindowHandle;
+        escapeKeySender.CaptureMainWindowHandle(uiApplication);
         endMessage = onButtonUp ? WM_LBUTTONUP : WM_LBUTTONDOWN;
         hookProc = OnMouse;
         hook = SetWindowsHookEx(WH_MOUSE_LL, hookProc, GetModuleHandle(null), 0);
@@ -60,7 +55,7 @@ internal sealed class MouseHookService
     {
         if (code >= 0 && wParam.ToInt32() == endMessage)
         {
-            PostMessage(mainWindow, WM_KEYDOWN, (IntPtr)VK_ESCAPE, IntPtr.Zero);
+            escapeKeySender.SendEscape();
         }
         return CallNextHookEx(hook, code, wParam, lParam);
     }
