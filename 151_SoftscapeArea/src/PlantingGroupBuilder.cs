@@ -726,7 +726,7 @@ internal static class PlantingGroupBuilder
 
             // Serialize and store data
             var serializedData = Newtonsoft.Json.JsonConvert.SerializeObject(tempData, Newtonsoft.Json.Formatting.Indented);
-            SchemaStorage.WriteValue(shapeHost.Item1, "DesignOption", serializedData);
+            SchemaStorage.WriteValue(shapeHost.Item1, ResourceStrings.Get(-1037883985), serializedData);
 
             // Ensure the host's sketch carries a storage entity
             Element transformReference = null;

@@ -21,6 +21,7 @@ namespace PlantingFamilyManager
 
             SoftscapeUpdater2.Unregister();
             FamilySymbolUpdater.Unregister();
+            SoftscapeArea.SketchUpdater.Unregister();
             return Result.Succeeded;
         }
 
@@ -34,6 +35,7 @@ namespace PlantingFamilyManager
 
             SoftscapeUpdater2.Register(a.ActiveAddInId);
             FamilySymbolUpdater.Register(a.ActiveAddInId);
+            SoftscapeArea.SketchUpdater.Register(a.ActiveAddInId);
             return Result.Succeeded;
         }
     }
