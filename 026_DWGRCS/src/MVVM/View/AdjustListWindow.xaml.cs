@@ -20,6 +20,7 @@ namespace DWGRCS.MVVM.View
         public AdjustListWindow()
         {
             InitializeComponent();
+            RegisterName("dpBlockFamilies", gridMain);
             SetLan();
             WindowProvider.SetRevitAsFather(this, Common.Data.UIApp);
         }

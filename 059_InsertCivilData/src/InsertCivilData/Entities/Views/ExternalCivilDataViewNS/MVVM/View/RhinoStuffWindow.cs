@@ -10,7 +10,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
 {
     /// <summary>
     /// The import's main window, built in code: the list of the Rhino files added (one RhinoFileControl each) and
-    /// the button that adds one. Its view model finds the list by name (RhinoFilesListView, FilesListView) or as a
+    /// the button that adds one. Its view model finds the list by name (RhinoFilesListView, FilesListView, rhinoFilesListView) or as a
     /// field (rhinoFilesListView, RhinoFilesStackPanel).
     /// </summary>
     public class RhinoStuffWindow : Window, ICloseable
@@ -34,6 +34,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
             RhinoFilesStackPanel = rhinoFilesListView;
             RegisterName("RhinoFilesListView", rhinoFilesListView);
             RegisterName("FilesListView", rhinoFilesListView);
+            RegisterName("rhinoFilesListView", rhinoFilesListView);
 
             var addFileButton = new Button { Content = Dictionary.btnAddRhinoFile };
             addFileButton.SetBinding(Button.CommandProperty, new Binding("ShowAddCivilDataWindowCommand"));
