@@ -9,8 +9,8 @@ using RhinoImport.Translation;
 namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
 {
     /// <summary>
-    /// The import's main window, built in code: the list of the Rhino files added (one RhinoFileControl each) and
-    /// the button that adds one. Its view model finds the list by name (RhinoFilesListView, FilesListView, rhinoFilesListView) or as a
+    /// The import's main window, built in code: the list of the Rhino files added (one RhinoFileControl each),
+    /// the button that adds one, and a button per other command of its view model. Its view model finds the list by name (RhinoFilesListView, FilesListView, rhinoFilesListView) or as a
     /// field (rhinoFilesListView, RhinoFilesStackPanel).
     /// </summary>
     public class RhinoStuffWindow : Window, ICloseable
@@ -40,11 +40,29 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
             addFileButton.SetBinding(Button.CommandProperty, new Binding("ShowAddCivilDataWindowCommand"));
             addFileButton.CommandParameter = this;
 
+            var buttons = new StackPanel { Orientation = Orientation.Horizontal };
+            buttons.Children.Add(CommandButton(Dictionary.btnShowList, "ShowList", null));
+            buttons.Children.Add(CommandButton(Dictionary.btnHideList, "HideList", null));
+            buttons.Children.Add(CommandButton("Name", "NameVisibilityCommand", null));
+            buttons.Children.Add(CommandButton("Layer", "LayerVisibilityCommand", null));
+            buttons.Children.Add(CommandButton("Category", "CategoryVisibilityCommand", null));
+            buttons.Children.Add(CommandButton(Dictionary.btnOkText, "OkCommand", this));
+            buttons.Children.Add(CommandButton(Dictionary.btnCancelText, "CancelCommand", this));
+
             var panel = new DockPanel();
             DockPanel.SetDock(addFileButton, Dock.Top);
             panel.Children.Add(addFileButton);
+            DockPanel.SetDock(buttons, Dock.Bottom);
+            panel.Children.Add(buttons);
             panel.Children.Add(rhinoFilesListView);
             Content = panel;
+        }
+
+        private static Button CommandButton(string text, string command, object parameter)
+        {
+            var button = new Button { Content = text, CommandParameter = parameter };
+            button.SetBinding(Button.CommandProperty, new Binding(command));
+            return button;
         }
 
         /// <summary>
