@@ -5,7 +5,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
 public partial class InsertMidPointsDownView : UserControl
 {
     /// <summary>
-    /// The markup declares no content, so this control shows nothing.
+    /// The markup holds the insert and undo buttons.
     /// </summary>
     public InsertMidPointsDownView()
     {

@@ -15,8 +15,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
     public partial class MatchReferenceSurfaceDownView : UserControl
     {
         /// <summary>
-        /// The XAML declares only an empty Grid, so this control shows nothing beyond what a host
-        /// places around it.
+        /// The XAML holds the button that starts picking the reference surface.
         /// </summary>
         public MatchReferenceSurfaceDownView()
         {
