@@ -1,13 +1,15 @@
 using System.Windows;
 using System.Windows.Controls;
 using DisperseElementsNew.MVVM.VM;
+using DisperseElementsNew.Properties;
 
 namespace DisperseElementsNew.MVVM.AdvancedSelectionView.View
 {
     /// <summary>
     /// The window of a family mix (its view model, MultipleFamiliesViewModel, is its DataContext):
     /// one grid row per family type with its spacing, amount and share; an amount is at least
-    /// MinAmountValue.
+    /// MinAmountValue. Below the grid: pick on screen, reset the list, select or reset the planting
+    /// group, whether the mix follows the group, and Apply and Cancel.
     /// </summary>
     public class MultipleFamiliesWindow : Window, ICloseable
     {
@@ -22,7 +24,21 @@ namespace DisperseElementsNew.MVVM.AdvancedSelectionView.View
             FamiliesGrid.Columns.Add(new DataGridTextColumn { Binding = new System.Windows.Data.Binding("Amount") });
             FamiliesGrid.Columns.Add(new DataGridTextColumn { Binding = new System.Windows.Data.Binding("Ratio") });
             FamiliesGrid.SetBinding(ItemsControl.ItemsSourceProperty, "RowList");
-            Content = FamiliesGrid;
+            var pick = new Button { Content = LocalizedStrings.btnPickOnScreen };
+            pick.SetBinding(Button.CommandProperty, "PickOnScreenCommand");
+            var resetList = new Button { Content = LocalizedStrings.btnResetList };
+            resetList.SetBinding(Button.CommandProperty, "ResetListCommand");
+            var selectGroup = new Button { Content = LocalizedStrings.btnSelectPlantingGroup };
+            selectGroup.SetBinding(Button.CommandProperty, "SelectPlantingGroupCommand");
+            var resetGroup = new Button { Content = LocalizedStrings.btnResetPlantingGroup };
+            resetGroup.SetBinding(Button.CommandProperty, "ResetPlantingGroupCommand");
+            var followGroup = new CheckBox { Content = LocalizedStrings.tbAutomaticallyRebuildScatter };
+            followGroup.SetBinding(CheckBox.IsCheckedProperty, "AutomaticallyUpdateByPlantingGroup");
+            var apply = new Button { Content = LocalizedStrings.btnApply, CommandParameter = this };
+            apply.SetBinding(Button.CommandProperty, "ApplyCommand");
+            var cancel = new Button { Content = LocalizedStrings.btnCancel, CommandParameter = this };
+            cancel.SetBinding(Button.CommandProperty, "CancelCommand");
+            Content = new StackPanel { Children = { FamiliesGrid, pick, resetList, selectGroup, resetGroup, followGroup, apply, cancel } };
             WindowInterop.PlaceWindowAtRevitLocation(uiApplication, this);
         }
 
