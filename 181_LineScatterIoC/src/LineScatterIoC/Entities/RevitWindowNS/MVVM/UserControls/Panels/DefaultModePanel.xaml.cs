@@ -4,7 +4,7 @@ namespace LineScatterIoC.Entities.RevitWindowNS.MVVM.UserControls.Panels
     public partial class DefaultModePanel
     {
         /// <summary>
-        /// Holds an empty grid.
+        /// Holds the Create new button (the view model's CreateNewCommand) in its grid.
         /// </summary>
         public DefaultModePanel()
         {

@@ -7,7 +7,7 @@ namespace LineScatterIoC.Entities.RevitWindowNS.MVVM.UserControls.Panels.EditMod
     public partial class EditModePanel
     {
         /// <summary>
-        /// Holds an empty grid in its markup.
+        /// Holds the Edit sketch button (the view model's EditSketchCommand) in its grid.
         /// </summary>
         public EditModePanel()
         {
