@@ -5,6 +5,8 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.ExternalPointsStorageNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.AddLine.Up;
+using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.ViewModel;
+using UltimateTopographyEditTool.IoC;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -24,6 +26,19 @@ namespace EnvLoader.Tests
             Assert.Equal(new List<AddLinesTesCurveOption> { AddLinesTesCurveOption.DistanceBetweenPoints, AddLinesTesCurveOption.DivideIntoSegments }, offered);
             Assert.Equal(AddLinesTesCurveOption.SmartPoints, AddLinesTesCurveOption.Standard);
             Assert.Equal(AddLinesTesCurveOption.Standard, AddLinesTesCurveOption.Line);
+        }
+
+        // A mode button hands the tool's loop the mode clicked, not the one before it.
+        [Fact]
+        public void MainViewModel_ModeButton_TheSharedStateHoldsTheClickedMode()
+        {
+            IoCContainer.CurrentState.MainMode = MainMode.None;
+            var viewModel = new MainViewModel(new Document());
+
+            viewModel.ChangeCommand.Execute(MainMode.AddPoints);
+
+            Assert.Equal(MainMode.AddPoints, viewModel.MainMode);
+            Assert.Equal(MainMode.AddPoints, IoCContainer.CurrentState.MainMode);
         }
 
         // The modes keep an element's picked points on the element itself: the three lists come

@@ -361,8 +361,7 @@ namespace UltimateTopographyEditTool.IoC
         public static IMarkStorage MarkStorage => InstanceObj.Value.Resolve<IMarkStorage>();
         public static IRectangleCreator RectangleCreator => InstanceObj.Value.Resolve<IRectangleCreator>();
         /// <summary>
-        /// Registered without a lifetime manager, so each read returns a new CurrentState. State
-        /// stored on one instance is not seen through a later read of this property.
+        /// Shared instance, so state stored through one read is seen through any later read.
         /// </summary>
         public static ICurrentState CurrentState => InstanceObj.Value.Resolve<ICurrentState>();
         public static IPressKey PressKey => InstanceObj.Value.Resolve<IPressKey>();
@@ -819,9 +818,9 @@ namespace UltimateTopographyEditTool.IoC
             // same view state.
             _container.RegisterType<IViewSetter, ViewSetter>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMainViewModelManager, MainViewModelManager>(new ContainerControlledLifetimeManager());
-            // Transient. Each resolve, including the static CurrentState property, gets a new
-            // instance.
-            _container.RegisterType<ICurrentState, CurrentState>();
+            // Shared. Every resolve, including the static CurrentState property, gets the same
+            // state.
+            _container.RegisterType<ICurrentState, CurrentState>(new ContainerControlledLifetimeManager());
             _container.RegisterType<ITopoManager, TopoManager>();
             _container.RegisterType<IProjectTolerance, ProjectTolerance>();
             _container.RegisterType<IRectangleCreator, RectangleCreator>();

@@ -366,9 +366,10 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView
 
                 _container.Loaded += PreviewControl_Loaded_ZoomToFit;
 
-                // 直接查找 tabControl 内的 PART_SelectedContentHost，不用依赖名称
+                // The template's PART_SelectedContentHost, the selected tab's content host (the
+                // tab headers hold ContentPresenters too).
                 ContentPresenter selectedContentHost =
-                    FindChild<ContentPresenter>(mainTabControl);
+                    FindChild<ContentPresenter>(mainTabControl, "PART_SelectedContentHost");
 
                 ContentControl bottomContentContainer =
                     FindChild<ContentControl>(selectedContentHost, "BottomContentContainerID");

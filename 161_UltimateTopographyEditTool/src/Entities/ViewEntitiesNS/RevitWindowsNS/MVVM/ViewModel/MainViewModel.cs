@@ -177,23 +177,21 @@ internal class MainViewModel
         get => _mainMode;
         set
         {
-            // The setter raises PropertyChanged and calls Change before storing the new mode, so
-            // bindings and Change read the old _mainMode; newMode only takes effect at the end,
-            // and the next set sees it as prevMode.
+            // The new mode is stored first, so bindings and Change read it; prevMode is the one
+            // before the click.
             var prevMode = _mainMode;
             // Choosing the mode that the shared state already holds toggles back to ChooseElement,
             // so pressing the active mode button again leaves that mode.
             var newMode = IoC.IoCContainer.CurrentState.MainMode.Equals(value) ? MainMode.ChooseElement : value;
+            _mainMode = newMode;
             OnPropertyChanged();
             Change(prevMode);
-            _mainMode = newMode;
         }
     }
 
     private void Change(MainMode prevMode)
     {
-        // The shared state receives the current getter value, which is still the mode before this
-        // assignment, not the requested one.
+        // The shared state receives the mode just set.
         IoC.IoCContainer.CurrentState.MainMode = MainMode;
         switch (MainMode)
         {
