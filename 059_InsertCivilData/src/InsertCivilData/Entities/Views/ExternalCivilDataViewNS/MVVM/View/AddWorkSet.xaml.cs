@@ -53,14 +53,15 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
 
         /// <summary>
         /// Call this after DataContext is set, because the model is cast from it without a null
-        /// check. If no workset has been stored for this file yet, the combo box is left unbound.
+        /// check. If no workset has been stored for this file yet, the combo box keeps the list its markup
+        /// binds (WorksetsItems) with nothing selected.
         /// </summary>
         public void SetDefault()
         {
             ExternalCivilDataViewModel model = (ExternalCivilDataViewModel)DataContext;
             if (model.WorksetFilesDictionary.ContainsKey(_filePath))
             {
-                Binding binding = new Binding("WorksetPreviews")
+                Binding binding = new Binding(nameof(ExternalCivilDataViewModel.WorksetsItems))
                 {
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
@@ -68,7 +69,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
                 WorksetComboBox.SetBinding(ItemsControl.ItemsSourceProperty, binding);
                 WorksetComboBox.Items.Refresh();
                 // Worksets are matched by Id rather than by reference, because the stored workset
-                // and the items in WorksetPreviews need not be the same instances.
+                // and the items in WorksetsItems need not be the same instances.
                 foreach (Autodesk.Revit.DB.Workset preview in WorksetComboBox.Items)
                 {
                     if (preview.Id == model.WorksetFilesDictionary[_filePath].Id)

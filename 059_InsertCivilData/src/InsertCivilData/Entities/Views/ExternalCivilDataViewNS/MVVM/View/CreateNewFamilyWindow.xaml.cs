@@ -90,7 +90,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
         /// </summary>
         public void SetSavedData()
         {
-            System.Windows.Data.Binding pBinding_1 = new System.Windows.Data.Binding("CategoriesForRhino");
+            System.Windows.Data.Binding pBinding_1 = new System.Windows.Data.Binding(nameof(ExternalCivilDataViewModel.FamilyCategoriesList));
 
             pBinding_1.Mode = BindingMode.TwoWay;
             pBinding_1.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
@@ -153,7 +153,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
         /// </summary>
         public void SetInitial()
         {
-            System.Windows.Data.Binding pBinding_1 = new System.Windows.Data.Binding("CategoriesForRhino");
+            System.Windows.Data.Binding pBinding_1 = new System.Windows.Data.Binding(nameof(ExternalCivilDataViewModel.FamilyCategoriesList));
 
             pBinding_1.Mode = BindingMode.TwoWay;
             pBinding_1.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;

@@ -127,7 +127,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
             importAsCategoryRB.IsChecked = RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel.WindowsData.IsImportAsCategoryChecked;
             importAsFamily.IsChecked = RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel.WindowsData.IsimportAsFamilyChecked;
             
-            System.Windows.Data.Binding itemsSourceBindingC = new System.Windows.Data.Binding("CategoryItemSource");
+            System.Windows.Data.Binding itemsSourceBindingC = new System.Windows.Data.Binding(nameof(ExternalCivilDataViewModel.CategoriesList));
             itemsSourceBindingC.Mode = System.Windows.Data.BindingMode.TwoWay;
             itemsSourceBindingC.UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged;
             CategoryCombobox.SetBinding(ItemsControl.ItemsSourceProperty, itemsSourceBindingC);
@@ -220,7 +220,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
                         break;
                 }
 
-                System.Windows.Data.Binding itemsSourceBindingC = new System.Windows.Data.Binding("CategoryItemSource");
+                System.Windows.Data.Binding itemsSourceBindingC = new System.Windows.Data.Binding(nameof(ExternalCivilDataViewModel.CategoriesList));
                 itemsSourceBindingC.Mode = System.Windows.Data.BindingMode.TwoWay;
                 itemsSourceBindingC.UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged;
                 CategoryCombobox.SetBinding(ItemsControl.ItemsSourceProperty, itemsSourceBindingC);
@@ -377,7 +377,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
             }
             else
             {
-                System.Windows.Data.Binding itemsSourceBindingC = new System.Windows.Data.Binding("CategoryItemSource");
+                System.Windows.Data.Binding itemsSourceBindingC = new System.Windows.Data.Binding(nameof(ExternalCivilDataViewModel.CategoriesList));
                 itemsSourceBindingC.Mode = System.Windows.Data.BindingMode.TwoWay;
                 itemsSourceBindingC.UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged;
                 CategoryCombobox.SetBinding(ItemsControl.ItemsSourceProperty, itemsSourceBindingC);
@@ -1444,6 +1444,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
                         // and are shared by every row of that group.
                         typesCombobox.ItemsSource = parameter.PhaseItems;
                         typesCombobox.DisplayMemberPath = "Name";
+                        BindRowPick(typesCombobox, param, nameof(RevitParameterInstance.SelectedPhase));
 
                         if (param.ElementId != null && param.ElementId != Autodesk.Revit.DB.ElementId.InvalidElementId)
                             SetParameterComboboxValue(typesCombobox, param.ElementId);
@@ -1453,6 +1454,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
                     {
                         typesCombobox.ItemsSource = parameter.WorksetItems;
                         typesCombobox.DisplayMemberPath = "Name";
+                        BindRowPick(typesCombobox, param, nameof(RevitParameterInstance.SelectedWorkset));
 
                         if (param.ElementId != null && param.ElementId != Autodesk.Revit.DB.ElementId.InvalidElementId)
                             SetParameterComboboxValue(typesCombobox, param.ElementId.Value);
@@ -1476,6 +1478,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
                     {
                         typesCombobox.ItemsSource = parameter.CommentItems;
                         typesCombobox.IsEditable = true;
+                        BindRowPick(typesCombobox, param, nameof(RevitParameterInstance.SelectedComment));
                         if (!string.IsNullOrEmpty(param.Value) && param.Value != ExternalCivilDataViewModel.dimensionsShouldMatch)
                             SetParameterComboboxValue(typesCombobox, param.Value);
                         grid.Children.Add(typesCombobox);
@@ -1534,6 +1537,18 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
                 groupExp.UpdateLayout();
                 RevitParametersStackPanel.Children.Add(groupExp);
             }
+        }
+
+        /// <summary>
+        /// Binds a row's phase, workset or comment box to the row's own pick (two-way), before the
+        /// stored value is selected in it.
+        /// </summary>
+        private void BindRowPick(ComboBox combobox, RevitParameterInstance param, string pickName)
+        {
+            System.Windows.Data.Binding pickBinding = new System.Windows.Data.Binding(pickName);
+            pickBinding.Source = param;
+            pickBinding.Mode = System.Windows.Data.BindingMode.TwoWay;
+            combobox.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, pickBinding);
         }
 
         private void GetDataFromRevitparametersUI()

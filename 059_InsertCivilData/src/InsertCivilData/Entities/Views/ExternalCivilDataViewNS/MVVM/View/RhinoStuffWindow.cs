@@ -10,7 +10,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
 {
     /// <summary>
     /// The import's main window, built in code: the list of the Rhino files added (one RhinoFileControl each),
-    /// the button that adds one, and a button per other command of its view model. Its view model finds the list by name (RhinoFilesListView, FilesListView, rhinoFilesListView) or as a
+    /// the button that adds one, a button per other command of its view model and the preview's display style. Its view model finds the list by name (RhinoFilesListView, FilesListView, rhinoFilesListView) or as a
     /// field (rhinoFilesListView, RhinoFilesStackPanel).
     /// </summary>
     public class RhinoStuffWindow : Window, ICloseable
@@ -46,6 +46,10 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
             buttons.Children.Add(CommandButton("Name", "NameVisibilityCommand", null));
             buttons.Children.Add(CommandButton("Layer", "LayerVisibilityCommand", null));
             buttons.Children.Add(CommandButton("Category", "CategoryVisibilityCommand", null));
+            var displayStyles = new ComboBox { DisplayMemberPath = "Name" };
+            displayStyles.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("DisplayStyleItems"));
+            displayStyles.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, new Binding("SelectedDisplayStyleItem") { Mode = BindingMode.TwoWay });
+            buttons.Children.Add(displayStyles);
             buttons.Children.Add(CommandButton(Dictionary.btnOkText, "OkCommand", this));
             buttons.Children.Add(CommandButton(Dictionary.btnCancelText, "CancelCommand", this));
 
