@@ -19,9 +19,16 @@ namespace DisperseElementsNew.MVVM.View
             bih = new ListView();
             bih.SetBinding(ItemsControl.ItemsSourceProperty, "PreviewHistory");
             bih.SetBinding(ListView.SelectedItemProperty, "SelectedHistoryElement");
+            var placementMethods = new ComboBox { DisplayMemberPath = "Name", SelectedValuePath = "PlacementType" };
+            placementMethods.SetBinding(ItemsControl.ItemsSourceProperty, "PlacementMethods");
+            placementMethods.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedValueProperty, new System.Windows.Data.Binding("PlacementMethod") { Mode = System.Windows.Data.BindingMode.TwoWay });
+            placementMethods.SetBinding(IsEnabledProperty, "IsPlacementMethodComboboxEnabled");
+            var levels = new ComboBox { DisplayMemberPath = "Name" };
+            levels.SetBinding(ItemsControl.ItemsSourceProperty, "LevelElements");
+            levels.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, new System.Windows.Data.Binding("SelectedLevelElement") { Mode = System.Windows.Data.BindingMode.TwoWay });
             var panel = new ContentControl();
             panel.SetBinding(ContentControl.ContentProperty, "AreaSelectionPanel");
-            Content = new StackPanel { Children = { bic, panel, bih } };
+            Content = new StackPanel { Children = { bic, placementMethods, levels, panel, bih } };
             WindowInterop.PlaceWindowAtRevitLocation(uiApplication, this);
         }
 

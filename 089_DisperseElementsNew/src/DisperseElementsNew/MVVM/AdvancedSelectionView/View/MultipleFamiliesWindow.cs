@@ -20,7 +20,13 @@ namespace DisperseElementsNew.MVVM.AdvancedSelectionView.View
         public MultipleFamiliesWindow(Autodesk.Revit.UI.UIApplication uiApplication)
         {
             FamiliesGrid = new DataGrid { AutoGenerateColumns = false };
-            FamiliesGrid.Columns.Add(new DataGridTextColumn { Binding = new System.Windows.Data.Binding("SelectedElement.SymbName") });
+            var familyColumn = new DataGridComboBoxColumn { Header = LocalizedStrings.dgtcSelectElementToScatter, DisplayMemberPath = "SymbName", SelectedItemBinding = new System.Windows.Data.Binding("SelectedElement") { Mode = System.Windows.Data.BindingMode.TwoWay } };
+            var rowFamilies = new Style(typeof(ComboBox));
+            rowFamilies.Setters.Add(new Setter(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding("FamilySymbolsList")));
+            familyColumn.ElementStyle = rowFamilies;
+            familyColumn.EditingElementStyle = rowFamilies;
+            FamiliesGrid.Columns.Add(familyColumn);
+            FamiliesGrid.Columns.Add(new DataGridTextColumn { Header = LocalizedStrings.dgtcNoOverlap, Binding = new System.Windows.Data.Binding("NoOverlap") });
             FamiliesGrid.Columns.Add(new DataGridTextColumn { Binding = new System.Windows.Data.Binding("Amount") });
             FamiliesGrid.Columns.Add(new DataGridTextColumn { Binding = new System.Windows.Data.Binding("Ratio") });
             FamiliesGrid.SetBinding(ItemsControl.ItemsSourceProperty, "RowList");
