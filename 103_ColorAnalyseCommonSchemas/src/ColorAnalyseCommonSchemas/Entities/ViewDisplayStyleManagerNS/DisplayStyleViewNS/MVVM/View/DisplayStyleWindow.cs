@@ -6,8 +6,8 @@ namespace ColorAnalyseCommonSchemas.Entities.ViewDisplayStyleManagerNS.DisplaySt
 {
     /// <summary>
     /// The window that asks before the view's display style is changed. Its layout is not in the
-    /// first commit: the window is built in code, bound to its view model (DialogViewModel: the
-    /// choice to save, OK and Cancel), and refreshing it closes it.
+    /// first commit: the window is built in code, bound to its view model (DialogViewModel: its message,
+    /// the choice to save, OK and Cancel), and refreshing it closes it.
     /// </summary>
     public class DisplayStyleWindow : Window, IRefreshCommand
     {
@@ -17,6 +17,16 @@ namespace ColorAnalyseCommonSchemas.Entities.ViewDisplayStyleManagerNS.DisplaySt
             SetBinding(TitleProperty, new Binding(nameof(DialogViewModel.WindowTitle)));
 
             var panel = new StackPanel { Margin = new Thickness(10) };
+            var message = new TextBlock();
+            // The message with its link comes as inlines, which a TextBlock takes only in code: they are
+            // put in when the view model is set (the caller sets DataContext after construction).
+            DataContextChanged += (sender, e) =>
+            {
+                message.Inlines.Clear();
+                if (e.NewValue is DialogViewModel viewModel && viewModel.InlineCollection != null)
+                    message.Inlines.AddRange(viewModel.InlineCollection);
+            };
+            panel.Children.Add(message);
             var saveChoice = new CheckBox();
             saveChoice.SetBinding(ContentProperty, new Binding(nameof(DialogViewModel.CheckBoxText)));
             saveChoice.SetBinding(CheckBox.IsCheckedProperty, new Binding(nameof(DialogViewModel.IsChecked)));
