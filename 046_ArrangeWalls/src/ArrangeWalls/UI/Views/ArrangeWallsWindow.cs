@@ -42,6 +42,11 @@ namespace ArrangeWalls.UI.Views
             RbManualSelectionMode.Checked += (sender, e) => SelectMode(true, ArrangeWallsAction.ManualSelection);
             RbPatternMode.Checked += (sender, e) => SelectMode(false, ArrangeWallsAction.AutoSelection);
 
+            var analyzeLinks = new CheckBox { Content = LocalizationHelper.Translate("cbAnalyzeAdjacentSurfacesFromLinks") };
+            analyzeLinks.SetBinding(CheckBox.IsCheckedProperty, new Binding(nameof(ArrangeWallsViewModel.AnalyzeLinks)) { Mode = BindingMode.TwoWay });
+            var lengthPattern = new CheckBox { Content = LocalizationHelper.Translate("cbEnableLengthPattern") };
+            lengthPattern.SetBinding(CheckBox.IsCheckedProperty, new Binding(nameof(ArrangeWallsViewModel.IsEnableLengthPattern)) { Mode = BindingMode.TwoWay });
+
             var ok = new Button { Content = LocalizationHelper.Translate("btnOk"), IsDefault = true };
             ok.SetBinding(IsEnabledProperty, new Binding(nameof(ArrangeWallsViewModel.IsOkButtonEnabled)));
             ok.Click += (sender, e) => Raise(ArrangeWallsAction.Arrange);
@@ -51,11 +56,13 @@ namespace ArrangeWalls.UI.Views
             var panel = new StackPanel { Margin = new Thickness(10) };
             panel.Children.Add(RbManualSelectionMode);
             panel.Children.Add(RbPatternMode);
+            panel.Children.Add(analyzeLinks);
             AddField(panel, "lbMinimumHeight", TbMinWallHeightPattern);
             AddField(panel, "lbDepth", TbWallDimensionsPattern);
             AddField(panel, "lbStepOffset", TbFormationStepPattern);
             AddField(panel, "lbStepRoundOff", TbFormationStepRoundingPattern);
             AddField(panel, "lbDistanceToReference", TbReferencedBottomPattern);
+            panel.Children.Add(lengthPattern);
             AddField(panel, "lbMainPart", TbMasterPartPattern);
             AddField(panel, "lbLeftOver", TbResidualPattern);
             panel.Children.Add(ok);
