@@ -1,11 +1,12 @@
 using System.Windows;
 using System.Windows.Controls;
+using DisperseElementsNew.Properties;
 
 namespace DisperseElementsNew.MVVM.View
 {
     /// <summary>
     /// The scatter tool's window (its view model is its DataContext): the family list (bic), the
-    /// panel of the current mode and the preview history (bih). It opens at the host's window and
+    /// placement settings, the panel of the current mode and the preview history (bih). It opens at the host's window and
     /// is disabled while the host works on a request.
     /// </summary>
     public class MainWindow : Window
@@ -26,9 +27,32 @@ namespace DisperseElementsNew.MVVM.View
             var levels = new ComboBox { DisplayMemberPath = "Name" };
             levels.SetBinding(ItemsControl.ItemsSourceProperty, "LevelElements");
             levels.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, new System.Windows.Data.Binding("SelectedLevelElement") { Mode = System.Windows.Data.BindingMode.TwoWay });
+            var offsetFromBoundary = new EnvironmentTextBox.EnvTextBox { ToolTip = LocalizedStrings.lbOffsetInsideBoundary };
+            offsetFromBoundary.SetBinding(EnvironmentTextBox.EnvTextBox.RevitDocumentProperty, "RevitDocument");
+            offsetFromBoundary.SetBinding(EnvironmentTextBox.EnvTextBox.InternalValueProperty, "OffsetFromBoundary");
+            var gridLength = new EnvironmentTextBox.EnvTextBox { ToolTip = LocalizedStrings.lbLengthDistance };
+            gridLength.SetBinding(EnvironmentTextBox.EnvTextBox.RevitDocumentProperty, "RevitDocument");
+            gridLength.SetBinding(EnvironmentTextBox.EnvTextBox.InternalValueProperty, "GridLength");
+            gridLength.SetBinding(EnvironmentTextBox.EnvTextBox.AdditionalActionsProperty, "IsValidGridValueCommand");
+            var gridWidth = new EnvironmentTextBox.EnvTextBox { ToolTip = LocalizedStrings.lbWidthDistance };
+            gridWidth.SetBinding(EnvironmentTextBox.EnvTextBox.RevitDocumentProperty, "RevitDocument");
+            gridWidth.SetBinding(EnvironmentTextBox.EnvTextBox.InternalValueProperty, "GridWidth");
+            gridWidth.SetBinding(EnvironmentTextBox.EnvTextBox.AdditionalActionsProperty, "IsValidGridValueCommand");
+            var sameSides = new CheckBox { Content = LocalizedStrings.cbAltogether };
+            sameSides.SetBinding(CheckBox.IsCheckedProperty, "IsWidthAndLengthSame");
+            var gridRotation = new Slider { ToolTip = LocalizedStrings.lbPatternAngle };
+            gridRotation.SetBinding(Slider.MinimumProperty, "MinAngle");
+            gridRotation.SetBinding(Slider.MaximumProperty, "MaxAngle");
+            gridRotation.SetBinding(Slider.ValueProperty, "GridRotation");
+            var count = new TextBox { ToolTip = LocalizedStrings.lbNumberOfElements };
+            count.SetBinding(TextBox.TextProperty, "RandomNumberOfElements");
+            var randomizing = new TextBox { ToolTip = LocalizedStrings.lbRandomizing };
+            randomizing.SetBinding(TextBox.TextProperty, "Randomizing");
+            var createAssembly = new CheckBox { Content = LocalizedStrings.lbCombineElements };
+            createAssembly.SetBinding(CheckBox.IsCheckedProperty, "CreateAssembly");
             var panel = new ContentControl();
             panel.SetBinding(ContentControl.ContentProperty, "AreaSelectionPanel");
-            Content = new StackPanel { Children = { bic, placementMethods, levels, panel, bih } };
+            Content = new StackPanel { Children = { bic, placementMethods, levels, offsetFromBoundary, gridLength, gridWidth, sameSides, gridRotation, count, randomizing, createAssembly, panel, bih } };
             WindowInterop.PlaceWindowAtRevitLocation(uiApplication, this);
         }
 

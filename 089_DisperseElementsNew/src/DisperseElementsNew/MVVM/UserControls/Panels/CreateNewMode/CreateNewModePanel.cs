@@ -4,8 +4,9 @@ using DisperseElementsNew.Properties;
 namespace DisperseElementsNew.MVVM.UserControls.Panels.CreateNewMode
 {
     /// <summary>
-    /// The panel of the create-new mode: pick the host areas of a new group, then Next (the view
-    /// model's NextCommand) takes them into group editing; its view model is its DataContext.
+    /// The panel of the create-new mode: the allow-vertical-faces check, and, once the host areas
+    /// of a new group are picked, Next (the view model's NextCommand) takes them into group
+    /// editing; its view model is its DataContext.
     /// </summary>
     public class CreateNewModePanel : UserControl
     {
@@ -13,7 +14,9 @@ namespace DisperseElementsNew.MVVM.UserControls.Panels.CreateNewMode
         {
             var next = new Button { Content = LocalizedStrings.btnNext };
             next.SetBinding(Button.CommandProperty, "NextCommand");
-            Content = next;
+            var verticalFaces = new CheckBox { Content = LocalizedStrings.cbAllowVerticalFaces };
+            verticalFaces.SetBinding(CheckBox.IsCheckedProperty, "IsAllowVerticalFaces");
+            Content = new StackPanel { Children = { verticalFaces, next } };
         }
     }
 }
