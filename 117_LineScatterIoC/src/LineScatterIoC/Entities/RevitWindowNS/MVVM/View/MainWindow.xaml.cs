@@ -170,7 +170,7 @@ namespace LineScatterIoC.Entities.RevitWindowNS.MVVM.View
 
         private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = !Regex.IsMatch(e.Text, "[^0-9]+");
+            e.Handled = Regex.IsMatch(e.Text, "[^0-9]+");
         }
 
         /// <summary>
