@@ -64,6 +64,35 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void AWgs84PointOnAUtmZonesCentralMeridianIsPlacedAtTheEasting500000m()
+        {
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var server = CoordinateServer.Program.Start(port);
+            WebBL.ServerAddress = "http://localhost:" + port + "/";
+            try
+            {
+                CoordinateSystem zone31 = MainBL.GetCoordinateSystems().Single(cs => cs.code == "32631");
+                double Easting(double lon)
+                {
+                    var doc = new Document();
+                    SetProjectBasePointBL.SetProjectBasePoint(new BasePointLocation(), (ResPoint)WebBL.WorkWithCoords(zone31, (lon, 45.0)), zone31, doc, XYZ.Zero, 0);
+                    return doc.ActiveProjectLocation.GetProjectPosition(XYZ.Zero).EastWest * 0.3048;
+                }
+
+                Assert.Equal(500000, Easting(3.0), 3);
+                Assert.Equal(578815.303, Easting(4.0), 3);
+            }
+            finally
+            {
+                server.Stop();
+                WebBL.ServerAddress = null;
+            }
+        }
+
+        [Fact]
         public void MovingTheBasePointLiftsModelAndViewsButNotTheBasePoint()
         {
             var doc = new Document();

@@ -96,7 +96,8 @@ namespace SetProjectBasePoint
             WindowHandler.CancelSelection();
         }
         /// <summary>
-        /// Fills the captions from the language resources, each under its control's name.
+        /// Fills the captions from the language resources, each under its control's name, and the coordinate system
+        /// and sea level lists, their first entries picked.
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
@@ -108,6 +109,10 @@ namespace SetProjectBasePoint
             txtBlockSelectSeaLevel.Text = MultiLangController.GetStringValueByVariableName("txtBlockSelectSeaLevel");
             btnOK.Content = MultiLangController.GetStringValueByVariableName("btnOk");
             btnCancel.Content = MultiLangController.GetStringValueByVariableName("btnCancel");
+            cmbCoordSys.ItemsSource = MainBL.GetCoordinateSystems();
+            cmbCoordSys.SelectedIndex = 0;
+            cmbSeaLevel.ItemsSource = MainBL.GetSeaLevels(activeUIApp.ActiveUIDocument.Document);
+            cmbSeaLevel.SelectedIndex = 0;
         }
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {

@@ -43,5 +43,8 @@ namespace SetProjectBasePoint.ProjectBasePoint
             }
             areaType = type;
         }
+
+        /// <summary>The shown name, which the window's FilterableComboBox filters by.</summary>
+        public override string ToString() => name;
     }
 }

@@ -712,6 +712,32 @@ namespace SetProjectBasePoint.ProjectBasePoint
             }
             return coords;
         }
+        /// <summary>
+        /// The coordinate systems of the data file shipped beside the program (CoordinateSystems.json, a Root): each
+        /// group of select under its title, as the window lists them.
+        /// </summary>
+        public static List<CoordinateSystem> GetCoordinateSystems()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(Root).Assembly.Location), "CoordinateSystems.json");
+            Root root = Newtonsoft.Json.JsonConvert.DeserializeObject<Root>(System.IO.File.ReadAllText(file));
+            return root.select.SelectMany((group, i) => group.Select(cs => new CoordinateSystem(cs, root.title[i]))).ToList();
+        }
+
+        /// <summary>
+        /// The sea level choices that AlignSeaLevelWithSurveyPoint reads: none ("-1"), a new level ("-2") and each level
+        /// of the document by its element id.
+        /// </summary>
+        public static List<EnvLevel> GetSeaLevels(Document doc)
+        {
+            string group = MultiLang.MultiLangController.GetStringValueByVariableName("grpSeaLevel");
+            var levels = new List<EnvLevel>
+            {
+                new EnvLevel(MultiLang.MultiLangController.GetStringValueByVariableName("textBehindNoneSeaLevel"), "-1", group),
+                new EnvLevel(MultiLang.MultiLangController.GetStringValueByVariableName("textBehindCreateNewSeaLevel"), "-2", group)
+            };
+            levels.AddRange(new FilteredElementCollector(doc).OfClass(typeof(Level)).Select(l => new EnvLevel(l.Name, l.Id.ToString(), l.Category?.Name)));
+            return levels;
+        }
         #endregion
 
         #region Method 5 Helpers
