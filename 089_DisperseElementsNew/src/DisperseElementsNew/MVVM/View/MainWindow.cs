@@ -27,6 +27,12 @@ namespace DisperseElementsNew.MVVM.View
             var levels = new ComboBox { DisplayMemberPath = "Name" };
             levels.SetBinding(ItemsControl.ItemsSourceProperty, "LevelElements");
             levels.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, new System.Windows.Data.Binding("SelectedLevelElement") { Mode = System.Windows.Data.BindingMode.TwoWay });
+            var offsetFromLevel = new EnvironmentTextBox.EnvTextBox { ToolTip = LocalizedStrings.lbOffsetFromLevel };
+            offsetFromLevel.SetBinding(EnvironmentTextBox.EnvTextBox.RevitDocumentProperty, "RevitDocument");
+            offsetFromLevel.SetBinding(EnvironmentTextBox.EnvTextBox.InternalValueProperty, "OffsetFromLevel");
+            var findMyHost = new CheckBox { Content = LocalizedStrings.lbFindMyHost };
+            findMyHost.SetBinding(CheckBox.IsCheckedProperty, "IsFindMyHost");
+            findMyHost.SetBinding(IsEnabledProperty, "IsFindMyHostEnabled");
             var offsetFromBoundary = new EnvironmentTextBox.EnvTextBox { ToolTip = LocalizedStrings.lbOffsetInsideBoundary };
             offsetFromBoundary.SetBinding(EnvironmentTextBox.EnvTextBox.RevitDocumentProperty, "RevitDocument");
             offsetFromBoundary.SetBinding(EnvironmentTextBox.EnvTextBox.InternalValueProperty, "OffsetFromBoundary");
@@ -44,6 +50,15 @@ namespace DisperseElementsNew.MVVM.View
             gridRotation.SetBinding(Slider.MinimumProperty, "MinAngle");
             gridRotation.SetBinding(Slider.MaximumProperty, "MaxAngle");
             gridRotation.SetBinding(Slider.ValueProperty, "GridRotation");
+            var randomRotation = new CheckBox { Content = LocalizedStrings.lbRandomRotation };
+            randomRotation.SetBinding(CheckBox.IsCheckedProperty, "IsRandomRotation");
+            var rotationAngle = new EnvironmentTextBox.EnvTextBox { ToolTip = LocalizedStrings.lbSetAngle, UnitType = InternalUnitType.Angle };
+            rotationAngle.SetBinding(EnvironmentTextBox.EnvTextBox.RevitDocumentProperty, "RevitDocument");
+            rotationAngle.SetBinding(EnvironmentTextBox.EnvTextBox.InternalValueProperty, "RotationAngle");
+            var noOverlap = new EnvironmentTextBox.EnvTextBox { ToolTip = LocalizedStrings.tbNoOverlap };
+            noOverlap.SetBinding(EnvironmentTextBox.EnvTextBox.RevitDocumentProperty, "RevitDocument");
+            noOverlap.SetBinding(EnvironmentTextBox.EnvTextBox.InternalValueProperty, "NoOverlap");
+            noOverlap.SetBinding(EnvironmentTextBox.EnvTextBox.AdditionalActionsProperty, "IsValidNoOverlapValueCommand");
             var count = new TextBox { ToolTip = LocalizedStrings.lbNumberOfElements };
             count.SetBinding(TextBox.TextProperty, "RandomNumberOfElements");
             var randomizing = new TextBox { ToolTip = LocalizedStrings.lbRandomizing };
@@ -52,7 +67,7 @@ namespace DisperseElementsNew.MVVM.View
             createAssembly.SetBinding(CheckBox.IsCheckedProperty, "CreateAssembly");
             var panel = new ContentControl();
             panel.SetBinding(ContentControl.ContentProperty, "AreaSelectionPanel");
-            Content = new StackPanel { Children = { bic, placementMethods, levels, offsetFromBoundary, gridLength, gridWidth, sameSides, gridRotation, count, randomizing, createAssembly, panel, bih } };
+            Content = new StackPanel { Children = { bic, placementMethods, levels, offsetFromLevel, findMyHost, offsetFromBoundary, gridLength, gridWidth, sameSides, gridRotation, randomRotation, rotationAngle, noOverlap, count, randomizing, createAssembly, panel, bih } };
             WindowInterop.PlaceWindowAtRevitLocation(uiApplication, this);
         }
 
