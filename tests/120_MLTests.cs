@@ -16,6 +16,11 @@ using ML.IoC;
 using ML.Entities;
 using ML.Entities.CrossLine;
 using ML.Services.Implementation;
+using ML.NewPickObjectAndOptionsBar.ExternalEvents;
+using ML.NewPickObjectAndOptionsBar.View;
+using ML.NewPickObjectAndOptionsBar.View.DBStorage;
+using ML.NewPickObjectAndOptionsBar.View.ViewEvents;
+using ML.NewPickObjectAndOptionsBar.View.ViewModels;
 using WELBEBEX;
 using Xunit;
 
@@ -252,6 +257,26 @@ namespace EnvLoader.Tests
             var marks = stored.GetEntity(CrossLineSchema()).Get<IList<ElementId>>("_bigElevations");
             Assert.Equal(new[] { new ElementId(int.MinValue), kept.Id }, marks);
             Assert.NotNull(doc.GetElement(kept.Id));
+        }
+
+        [Fact]
+        public void ModifyCheckElevation_ThePickedNotesTakeTheChosenTypeAndReadability()
+        {
+            var (doc, view) = Plan();
+            var contour = Contour(doc, new XYZ(0, 0, 3), new XYZ(10, 0, 3));
+            var notes = new List<TextNote> { Note(doc, view, contour, new XYZ(2, 0, 3)), Note(doc, view, contour, new XYZ(8, 0, 3)) };
+            var chosen = doc.AddElement(new TextNoteType { Name = "3.5mm" });
+            var viewModel = new ModifyCheckElevationViewModel(doc);
+            ModelLineSettingsProjectStorageReadAndWrite.ReadModifyCheckElevation(doc, viewModel, notes);
+            viewModel.SelectedLineType = viewModel.LineTypeList.Single(t => t.Name == "3.5mm");
+            viewModel.KeepReadable = !notes[0].KeepRotatedTextReadable;
+            SelectionModifyTab.ViewModelManager = new ViewModelManager { ViewModel = viewModel };
+
+            new ModifyTextNoteExternalEvent().Execute(new UIDocument(doc).Application);
+            SelectionModifyTab.ViewModelManager = null;
+
+            Assert.All(notes, n => Assert.Equal(chosen.Id, n.GetTypeId()));
+            Assert.All(notes, n => Assert.Equal(viewModel.KeepReadable, n.KeepRotatedTextReadable));
         }
 
         [Fact]

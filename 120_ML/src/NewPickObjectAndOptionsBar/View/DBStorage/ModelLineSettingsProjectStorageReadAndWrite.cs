@@ -257,7 +257,7 @@ namespace ML.NewPickObjectAndOptionsBar.View.DBStorage
         {
             // The flag stays raised while the fields are filled and is cleared only at the end.
             viewModel.Initialize = true;
-            viewModel.SelectedTextNotes = selectedTextNoteList.Select(t => t.Text).ToList();
+            viewModel.SelectedTextNotes = selectedTextNoteList.Select(t => t.UniqueId).ToList();
             List<clLineType> lineTypes = GetLineTypes(doc);
             viewModel.LineTypeList = lineTypes;
             string savedLineType = string.Empty;

@@ -3,6 +3,8 @@ namespace System.Windows.Media
 {
     public static class Brushes
     {
+        public static SolidColorBrush Black { get; } = new SolidColorBrush(Colors.Black);
+
         public static SolidColorBrush PaleVioletRed { get; } = new SolidColorBrush(new Color { A = 255, R = 219, G = 112, B = 147 });
 
         public static SolidColorBrush White { get; } = new SolidColorBrush(new Color { A = 255, R = 255, G = 255, B = 255 });

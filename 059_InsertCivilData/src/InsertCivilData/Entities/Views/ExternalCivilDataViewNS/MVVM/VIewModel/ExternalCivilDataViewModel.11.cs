@@ -206,6 +206,16 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
             get { return _appliedMaterials; }
             set { _appliedMaterials = value; OnPropertyChanged(); }
         }
+        public List<string> MaterialsComboboxItemSource
+        {
+            get { return _materialsComboboxItemSource; }
+            set { _materialsComboboxItemSource = value; OnPropertyChanged(); }
+        }
+        public List<string> AppliedMaterialsForRevit
+        {
+            get { return _appliedMaterialsForRevit; }
+            set { _appliedMaterialsForRevit = value; OnPropertyChanged(); }
+        }
         public List<LevelElement> LevelElementsList
         {
             get { return _levelElementsList; }

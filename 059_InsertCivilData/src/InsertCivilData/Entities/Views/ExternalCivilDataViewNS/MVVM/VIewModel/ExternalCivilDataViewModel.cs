@@ -162,6 +162,8 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
     private List<RevitTypeInstance> _topoTypesList;
     private List<RhinoUnitInstance> _rhinoUnits;
     private List<string> _appliedMaterials;
+    private List<string> _materialsComboboxItemSource;
+    private List<string> _appliedMaterialsForRevit;
 
     private List<LevelElement> _levelElementsList;
 
@@ -334,6 +336,20 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
         AppliedMaterials.Add("By series");
 
         OnPropertyChanged(nameof(AppliedMaterials));
+
+        MaterialsComboboxItemSource = new List<string>();
+        MaterialsComboboxItemSource.Add("By Category");
+        MaterialsComboboxItemSource.Add("By Rhino Display Color");
+        MaterialsComboboxItemSource.Add("By Manually");
+
+        OnPropertyChanged(nameof(MaterialsComboboxItemSource));
+
+        AppliedMaterialsForRevit = new List<string>();
+        AppliedMaterialsForRevit.Add("Category");
+        AppliedMaterialsForRevit.Add("Rhino Display Color");
+        AppliedMaterialsForRevit.Add("Display Color");
+
+        OnPropertyChanged(nameof(AppliedMaterialsForRevit));
 
         IsGroup = true;
 
