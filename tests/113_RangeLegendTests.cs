@@ -44,8 +44,9 @@ namespace EnvLoader.Tests
                 var first = View(doc, ViewType.Legend);
                 var second = View(doc, ViewType.Legend);
 
+                var before = updater.GetViewElementId();
                 updater.Execute(new UpdaterData(doc, new List<ElementId> { first.Id }, null, null));
-                Assert.Null(updater.GetViewElementId());
+                Assert.Equal(before, updater.GetViewElementId());
 
                 updater.Arm();
                 updater.Execute(new UpdaterData(doc, new List<ElementId> { drafting.Id, first.Id }, null, null));
@@ -145,6 +146,34 @@ namespace EnvLoader.Tests
 
             Assert.Equal((tag.Id, TagPosition.Top, false), (centred.TagSymbolId, centred.TagPosition, centred.HasLeader));
             Assert.Equal((ElementId.InvalidElementId, TagPosition.Right, true), (right.TagSymbolId, right.TagPosition, right.HasLeader));
+        }
+    }
+
+    [Collection("Host idle events and cut/fill")] // ExternalEvent.ExecutePending runs every raised event
+    public class LegendCommandHandlerTests
+    {
+        // The chooser's Create new legend: the handler posts the host's new-legend command and arms the updater at its first
+        // run; at its second it re-enters the command only when the legend view added meanwhile is the active one.
+        [Fact]
+        public void LegendCommandHandler_CatchesTheNewLegend_AndReentersTheCommandOnlyWhenItIsActive()
+        {
+            var doc = new Document();
+            doc.ActiveView = doc.AddElement(new ViewPlan());
+            var app = new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) };
+            foreach (var active in new[] { false, true })
+            {
+                new LegendCommandHandler().BeginLaunch(app);
+                ExternalEvent.ExecutePending(app);
+                var legend = doc.AddElement(new View { ViewType = ViewType.Legend, Category = new Category(BuiltInCategory.OST_Views) });
+                LegendElementUpdater.GetInstance().Execute(new UpdaterData(doc, new List<ElementId> { legend.Id }, null, null));
+                if (active)
+                    doc.ActiveView = legend;
+                // The re-entered command asks the licence first, which refuses.
+                var reentered = Record.Exception(() => ExternalEvent.ExecutePending(app));
+                Assert.Equal(active, reentered is Autodesk.Revit.Exceptions.OperationCanceledException);
+            }
+            var newLegend = RevitCommandId.LookupPostableCommandId((PostableCommand)33531);
+            Assert.Equal(new[] { newLegend, newLegend }, app.PostedCommands);
         }
     }
 }

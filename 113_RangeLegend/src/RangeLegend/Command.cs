@@ -15,6 +15,7 @@ using ColorAnalyseCommonSchemas.IoCContainerNS;
 using LicenseManager;
 using RangeLegend.Common.MultilangManagerNS;
 using RangeLegend.Extensions;
+using RangeLegend.Views.LegengChooseViewNS.MVVM.View;
 using RangeLegend.Views.RangeLegendWin.View;
 using RangeLegend.Views.RangeLegendWin.VM;
 using RevitLegendGenerator.Entities.Options;
@@ -84,7 +85,35 @@ namespace RangeLegend {
             if (!act) {
                 return;
             }
+            // The legend is drawn into the active view, so a legend view is made active first.
+            if (doc.ActiveView.ViewType != ViewType.Legend && !ChooseLegendView()) {
+                return;
+            }
             SetDataPhase_1(data);
+        }
+
+        /// <summary>
+        /// Opens the legend chooser. OK makes the picked legend the active view; Create new legend
+        /// posts the host's new-legend command, and LegendCommandHandler re-enters this command once
+        /// the new legend is active; Cancel cancels the licence session.
+        /// </summary>
+        private bool ChooseLegendView() {
+            List<Element> legends = new FilteredElementCollector(doc).OfClass(typeof(View)).Cast<View>()
+                .Where(x => x.ViewType == ViewType.Legend).Cast<Element>().ToList();
+            var vm = new RangeLegendViewModel(doc, legends);
+            var win = new LegendChooseViewWindow() {DataContext = vm};
+            new WindowInteropHelper(win).Owner = uiApp.MainWindowHandle;
+            win.ShowDialog();
+            if (vm.IsOkConfirmed()) {
+                uiDoc.ActiveView = (View)vm.SelectedElement;
+                return true;
+            }
+            if (vm.IsCreateNewRequested()) {
+                new LegendCommandHandler().BeginLaunch(uiApp);
+            } else {
+                EnvLicenseManagerProvider.GetInstance().Cancel(uiApp, Assembly.GetExecutingAssembly().Location);
+            }
+            return false;
         }
 
         private void TdNoData() {
