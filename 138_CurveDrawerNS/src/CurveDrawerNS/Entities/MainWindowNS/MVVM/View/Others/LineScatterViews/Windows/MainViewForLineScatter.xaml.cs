@@ -62,7 +62,7 @@ namespace CurveDrawerNS.Entities.MainWindowNS.MVVM.View.Others.LineScatterViews.
         }
 
         /// <summary>
-        /// Not wired to MouseLeave in this view's markup, so it does not run from that event.
+        /// Wired to MouseLeave: when the pointer leaves the panel, Revit gets the focus back.
         /// </summary>
         private void UserControl_MouseLeave(object sender, MouseEventArgs e)
         {
