@@ -909,7 +909,7 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView
 
                     if (header != null)
                     {
-                        var rToggle = header.FindChild<ToggleButton>("SortAndFilterButton");
+                        var rToggle = header.FindChild<ToggleButton>("FilterToggle");
 
                         if (rToggle != null)
                         {
@@ -934,7 +934,7 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView
 
                         if (header != null)
                         {
-                            var rToggle = header.FindChild<ToggleButton>("SortAndFilterButton");
+                            var rToggle = header.FindChild<ToggleButton>("FilterToggle");
 
                             if (rToggle != null)
                             {

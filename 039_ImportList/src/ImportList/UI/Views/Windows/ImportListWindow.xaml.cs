@@ -605,7 +605,7 @@ namespace ImportList.UI.Views.Windows
         }
 
         /// <summary>
-        /// Only enables the group toggles; it does not turn grouping on in any column.
+        /// Only enables the headers' filter toggles; it does not turn filtering on in any column.
         /// </summary>
         private void GroupBy_Checked(object sender, RoutedEventArgs e)
         {
@@ -618,7 +618,7 @@ namespace ImportList.UI.Views.Windows
 
                     if (dataColumnHeader != null)
                     {
-                        var groupBy = dataColumnHeader.FindChild<ToggleButton>("GroupByToggle");
+                        var groupBy = dataColumnHeader.FindChild<ToggleButton>("FilterToggle");
 
                         if (groupBy != null)
                         {
@@ -630,7 +630,7 @@ namespace ImportList.UI.Views.Windows
         }
 
         /// <summary>
-        /// Unticking also turns off every group toggle, drops all row filters, and refreshes each
+        /// Unticking also turns off every filter toggle, drops all row filters, and refreshes each
         /// header's filter values from the now unfiltered view.
         /// </summary>
         private void GroupBy_Unchecked(object sender, RoutedEventArgs e)
@@ -646,7 +646,7 @@ namespace ImportList.UI.Views.Windows
 
                         if (dataColumnHeader != null)
                         {
-                            var groupBy = dataColumnHeader.FindChild<ToggleButton>("GroupByToggle");
+                            var groupBy = dataColumnHeader.FindChild<ToggleButton>("FilterToggle");
 
                             if (groupBy != null)
                             {

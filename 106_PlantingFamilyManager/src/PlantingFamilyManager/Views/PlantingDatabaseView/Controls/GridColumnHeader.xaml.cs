@@ -72,7 +72,7 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView.Controls
                     var otherColumnHeader = item.GetHeader(dataGrid);
                     if (otherColumnHeader != null)
                     {
-                        var sortAToZ = otherColumnHeader.FindChild<ToggleButton>("sortExtendedA");
+                        var sortAToZ = otherColumnHeader.FindChild<ToggleButton>("SortToggle");
                         if (sortAToZ != null)
                         {
                             // Setting IsChecked to false raises that header's Unchecked handler,

@@ -70,7 +70,7 @@ public partial class GridColumnHeader : UserControl
 
     /// <summary>
     /// Sorts the whole DataView ascending by this column's SortMemberPath. It first clears any
-    /// checked descending toggle in other headers, so only one sort state shows at a time.
+    /// checked sort toggle in other headers, so only one sort state shows at a time.
     /// </summary>
     private void SortAscending_Checked(object sender, RoutedEventArgs e)
     {
@@ -101,7 +101,7 @@ public partial class GridColumnHeader : UserControl
                             DataGridColumnHeader columnHeader1 = gridColumn.GetHeader(dataGrid);
                             if (columnHeader1 != null)
                             {
-                                ToggleButton? sortDescendingToggleButton = columnHeader1.FindChild<ToggleButton>("SortDescending_Button");
+                                ToggleButton? sortDescendingToggleButton = columnHeader1.FindChild<ToggleButton>("SortToggle");
                                 if (sortDescendingToggleButton != null)
                                 {
                                     // IsChecked.Value throws if the toggle is in the indeterminate
