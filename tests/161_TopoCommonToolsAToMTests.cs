@@ -15,7 +15,7 @@ namespace EnvLoader.Tests
     /// <summary>
     /// The topography tool's shared working classes of CommonToolsNS (A–M): the line-measure updater and the rules it and the modes rest on.
     /// </summary>
-    public class Topo2ATests
+    public class TopoCommonToolsAToMTests
     {
         // The line-measure updater registers under its fixed id with a trigger on annotations, and keeps nothing while no id pick runs.
         [Fact]

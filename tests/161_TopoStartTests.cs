@@ -7,7 +7,7 @@ using Xunit;
 namespace EnvLoader.Tests
 {
     // 161's applications that the manifest starts, and its main commands.
-    public class Topo2cTests
+    public class TopoStartTests
     {
         private static Result Run(IExternalCommand command, Document doc)
         {

@@ -18,7 +18,7 @@ namespace EnvLoader.Tests
     /// <summary>
     /// The rules of the topography tool's working classes (CommonToolsNS N-Z) that its edit modes rest on.
     /// </summary>
-    public class Topo2bTests
+    public class TopoCommonToolsNToZTests
     {
         private static readonly List<XYZ> SurfacePoints = new List<XYZ> { new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(0, 10, 0) };
 
