@@ -3,42 +3,36 @@ using System.Windows.Input;
 
 namespace DWGRCS.MVVM;
 
-public class RelayCommand<T> : ICommand
+/// <summary>
+/// Untyped command; unlike the generic version, it accepts a null execute delegate, which throws
+/// only when Execute runs.
+/// </summary>
+public class RelayCommand : ICommand
 {
-    private readonly Action<T> _execute;
-    private readonly Predicate<T> _canExecute;
+    private Action<object> execute;
+    private Func<object, bool> canExecute;
 
-    /// <summary>
-    /// The chained constructor already checks for null and assigns _execute, so the assignment here
-    /// repeats it.
-    /// </summary>
-    public RelayCommand(Action<T> execute) : this(execute, null)
+    public RelayCommand(Action<object> execute, Func<object, bool> canExecute = null)
     {
-        _execute = execute;
+        this.execute = execute;
+        this.canExecute = canExecute;
     }
-
-    public RelayCommand(Action<T> execute, Predicate<T> canExecute)
-    {
-        if (execute == null)
-        {
-            throw new ArgumentNullException(nameof(execute));
-        }
-
-        _execute = execute;
-        _canExecute = canExecute;
-    }
-
-    /// <summary>
-    /// A null parameter throws when T is a non-nullable value type, because of the cast.
-    /// </summary>
-    public bool CanExecute(object parameter) => _canExecute == null || _canExecute((T)parameter);
-    public void Execute(object parameter) => _execute((T)parameter);
-
+    
     public event EventHandler CanExecuteChanged
     {
-        // Re-query relies on WPF's CommandManager, so CanExecute is evaluated again on UI input,
-        // not on data changes.
         add => CommandManager.RequerySuggested += value;
         remove => CommandManager.RequerySuggested -= value;
     }
+
+    public bool CanExecute(object parameter)
+    {
+        return canExecute == null || canExecute(parameter);
+    }
+
+    public void Execute(object parameter)
+    {
+        execute(parameter);
+    }
+
+
 }
