@@ -78,7 +78,7 @@ internal sealed class MainCommandButton : RibbonButtonBase {
         }
         // Resolution uses the possibly replaced folder together with the caller's assembly name,
         // so both arguments affect the resulting path.
-        string path = ((PathResolverBase)resolver).ResolvePath(this, folder, assemblyName);
+        string path = resolver.ResolvePath(this, folder, assemblyName);
         // The resolved path is handed to the builder with this instance, which supplies labels,
         // icons and help.
         return new PushButtonBuilder().BuildPushButton(this, path);

@@ -76,7 +76,7 @@ internal sealed class AltCommandButton : RibbonButtonBase {
     /// folder reaches the resolver as given.
     /// </summary>
     public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
-        string path = ((PathResolverBase)new ResourcePathFinder()).ResolvePath(this, folder, assemblyName);
+        string path = new ResourcePathFinder().ResolvePath(this, folder, assemblyName);
         return new PushButtonBuilder().BuildPushButton(this, path);
     }
 }

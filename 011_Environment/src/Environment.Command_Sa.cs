@@ -132,7 +132,7 @@ internal sealed class ThemedCreateButton : RibbonButtonBase, IThemeButton {
 	/// alters the resolved path.
 	/// </summary>
 	public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
-		string path = ((PathResolverBase)new ResourcePathFinder()).ResolvePath(this, folder, assemblyName);
+		string path = new ResourcePathFinder().ResolvePath(this, folder, assemblyName);
 		return new PushButtonBuilder().BuildPushButton(this, path);
 	}
 }

@@ -134,7 +134,7 @@ internal sealed class ThemedRegisteredButton : RibbonButtonBase, IThemeButton {
 	/// Arguments are ignored; the path is always resolved for "Environment.dll" with no folder.
 	/// </summary>
 	public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
-		string path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, "", "Environment.dll");
+		string path = new AssemblyLocationResolver().ResolvePath(this, "", "Environment.dll");
 		return new PushButtonBuilder().BuildPushButton(this, path);
 	}
 }

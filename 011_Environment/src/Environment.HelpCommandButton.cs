@@ -94,7 +94,7 @@ internal sealed class HelpCommandButton : RibbonButtonBase {
 	/// Parameters are ignored; resolution always uses an empty folder and "Environment.dll".
 	/// </summary>
 	public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
-		string path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, "", "Environment.dll");
+		string path = new AssemblyLocationResolver().ResolvePath(this, "", "Environment.dll");
 		return new PushButtonBuilder().BuildPushButton(this, path);
 	}
 }

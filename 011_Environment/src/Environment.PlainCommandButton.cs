@@ -86,7 +86,7 @@ internal sealed class PlainCommandButton : RibbonButtonBase {
 	/// "Environment.dll".
 	/// </summary>
 	public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
-		string path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, "", "Environment.dll");
+		string path = new AssemblyLocationResolver().ResolvePath(this, "", "Environment.dll");
 		return new PushButtonBuilder().BuildPushButton(this, path);
 	}
 }

@@ -98,7 +98,7 @@ internal sealed class NoIconButton : RibbonButtonBase
     /// </summary>
     public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
-        var path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
+        var path = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
         return new PushButtonBuilder().BuildPushButton(this, path);
     }
 }

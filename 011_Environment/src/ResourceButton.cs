@@ -95,7 +95,7 @@ internal sealed class ResourceButton : RibbonButtonBase
     /// </summary>
     public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
-        var path = ((PathResolverBase)new ResourcePathFinder()).ResolvePath(this, version, assemblyFileName);
+        var path = new ResourcePathFinder().ResolvePath(this, version, assemblyFileName);
         return new PushButtonBuilder().BuildPushButton(this, path);
     }
 }

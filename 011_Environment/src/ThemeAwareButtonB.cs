@@ -136,7 +136,7 @@ internal sealed class ThemeAwareButtonB : RibbonButtonBase, IThemeButton
 
         // A version subfolder segment is inserted before each occurrence of the separator string.
         // This affects every match in the path, not just the last.
-        var path = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, version, assemblyFileName)
+        var path = new AssemblyLocationResolver().ResolvePath(this, version, assemblyFileName)
             .Replace(StringDecoder.jb(1483198093), StringDecoder.jb(1483178070) + version + StringDecoder.jb(1483198093));
         return new PushButtonBuilder().BuildPushButton(this, path);
     }

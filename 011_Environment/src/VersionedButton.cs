@@ -94,7 +94,7 @@ internal sealed class VersionedButton : RibbonButtonBase
     /// </summary>
     public override PushButtonData CreateButton(string version = "", string assemblyFileName = "Environment.dll")
     {
-        var path = ((PathResolverBase)new VersionedPathFinder()).ResolvePath(this, version, assemblyFileName);
+        var path = new VersionedPathFinder().ResolvePath(this, version, assemblyFileName);
         return new PushButtonBuilder().BuildPushButton(this, path);
     }
 }

@@ -138,7 +138,7 @@ namespace Environment
         /// </summary>
         public override PushButtonData CreateButton(string strVersNumber = "", string imageOptPath = "Environment.dll")
         {
-            string sMethod = ((PathResolverBase)new ResourcePathFinder()).ResolvePath(this, strVersNumber, imageOptPath);
+            string sMethod = new ResourcePathFinder().ResolvePath(this, strVersNumber, imageOptPath);
             PushButtonBuilder builder = new PushButtonBuilder();
             return builder.BuildPushButton(this, sMethod);
         }
@@ -266,7 +266,7 @@ namespace Environment
         /// </summary>
         public override PushButtonData CreateButton(string strVersNumber = "", string imageOptPath = "Environment.dll")
         {
-            string sMethod = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
+            string sMethod = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
             PushButtonBuilder builder = new PushButtonBuilder();
             return builder.BuildPushButton(this, sMethod);
         }
@@ -387,7 +387,7 @@ namespace Environment
 
         public override PushButtonData CreateButton(string strVersNumber = "", string imageOptPath = "Environment.dll")
         {
-            string sMethod = ((PathResolverBase)new ResourcePathFinder()).ResolvePath(this, strVersNumber, imageOptPath);
+            string sMethod = new ResourcePathFinder().ResolvePath(this, strVersNumber, imageOptPath);
             PushButtonBuilder builder = new PushButtonBuilder();
             return builder.BuildPushButton(this, sMethod);
         }
@@ -508,7 +508,7 @@ namespace Environment
 
         public override PushButtonData CreateButton(string strVersNumber = "", string imageOptPath = "Environment.dll")
         {
-            string sMethod = ((PathResolverBase)new AssemblyLocationResolver()).ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
+            string sMethod = new AssemblyLocationResolver().ResolvePath(this, string.Empty, StringDecoder.jb(1483168793));
             PushButtonBuilder builder = new PushButtonBuilder();
             return builder.BuildPushButton(this, sMethod);
         }

@@ -38,7 +38,7 @@ namespace Environment
         {
             // Versions above the threshold are clamped to it, so all newer versions share one file
             // location.
-            string strVers = (Operators.CompareString((string)uiApp.ControlledApplication.VersionNumber, StringDecoder.Decode(1483168855), false) > 0) ? StringDecoder.Decode(1483168855) : Conversions.ToString(uiApp.ControlledApplication.VersionNumber);
+            string strVers = (Operators.CompareString(uiApp.ControlledApplication.VersionNumber, StringDecoder.Decode(1483168855), false) > 0) ? StringDecoder.Decode(1483168855) : Conversions.ToString(uiApp.ControlledApplication.VersionNumber);
 
             string assemblyFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string jsonFilePath;

@@ -48,7 +48,7 @@ namespace Environment
 					{
 						if (bitmap != null)
 						{
-							((IDisposable)bitmap).Dispose();
+							bitmap.Dispose();
 						}
 					}
 				}

@@ -897,8 +897,8 @@ namespace Environment
             // AddStackedItems returns items in the order the data was passed, so index 0 is the
             // themed icon and index 2 the command-theme button. The middle plain button has no
             // theme entry.
-            _themeButtons.Add((IThemeButton)themedIconButton, stdItems[0]);
-            _themeButtons.Add((IThemeButton)commandThemeButton, stdItems[2]);
+            _themeButtons.Add(themedIconButton, stdItems[0]);
+            _themeButtons.Add(commandThemeButton, stdItems[2]);
 
             SplitButtonData splitDataFirst = new SplitButtonData(StringDecoder.jb(1483206812), StringDecoder.jb(1483206844));
             SplitButton splitFirst = (SplitButton)panelConstruct.AddItem(splitDataFirst);
@@ -913,7 +913,7 @@ namespace Environment
             PushButtonData btnThemedWithDllPath = themedButtonWithDllPath.CreateButton(RevVers, envDllName);
             PushButtonData btnStandardRibbon = new StandardRibbonButton().CreateButton(RevVers, envDllName);
             IList<RibbonItem> stdItems2 = panelConstruct.AddStackedItems(btnPlainRibbon2, btnThemedWithDllPath, btnStandardRibbon);
-            _themeButtons.Add((IThemeButton)themedButtonWithDllPath, stdItems2[0]);
+            _themeButtons.Add(themedButtonWithDllPath, stdItems2[0]);
             panelConstruct.AddSeparator();
             PushButtonData btnPlain = new PlainButton().CreateButton(RevVers, envDllName);
             panelConstruct.AddItem(btnPlain);
@@ -924,9 +924,9 @@ namespace Environment
             var themedCommandButton2 = new ThemedCommandButton2();
             PushButtonData btnThemedCommand2 = themedCommandButton2.CreateButton(RevVers, envDllName);
             IList<RibbonItem> stdItems3 = panelConstruct.AddStackedItems(btnPrimary, btnTertiaryRibbon, btnThemedCommand2);
-            _themeButtons.Add((IThemeButton)themedButtonPrimary, stdItems3[0]);
-            _themeButtons.Add((IThemeButton)tertiaryRibbonButton, stdItems3[1]);
-            _themeButtons.Add((IThemeButton)themedCommandButton2, stdItems3[2]);
+            _themeButtons.Add(themedButtonPrimary, stdItems3[0]);
+            _themeButtons.Add(tertiaryRibbonButton, stdItems3[1]);
+            _themeButtons.Add(themedCommandButton2, stdItems3[2]);
 
             RibbonPanel panel2 = uiConApp.CreateRibbonPanel(AppName, StringDecoder.jb(1483206862));
             panel2.Title = TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483206824));
@@ -946,12 +946,12 @@ namespace Environment
             PushButtonData btnThemedExport = themedExportButton.CreateButton(string.Empty, envDllName);
             PushButton pushThemedExport = splitSecond.AddPushButton(btnThemedExport);
             PushButton pushThemedC = splitSecond.AddPushButton(btnThemedC);
-            _themeButtons.Add((IThemeButton)themedExportButton, pushThemedExport);
-            _themeButtons.Add((IThemeButton)themedButtonC, pushThemedC);
+            _themeButtons.Add(themedExportButton, pushThemedExport);
+            _themeButtons.Add(themedButtonC, pushThemedC);
             var themedButtonG = new ThemedButtonG();
             PushButtonData btnThemedG = themedButtonG.CreateButton(RevVers, envDllName);
             RibbonItem itemThemedG = panel2.AddItem(btnThemedG);
-            _themeButtons.Add((IThemeButton)themedButtonG, itemThemedG);
+            _themeButtons.Add(themedButtonG, itemThemedG);
             SplitButtonData splitDataThird = new SplitButtonData(StringDecoder.jb(1483206752), StringDecoder.jb(1483206667));
             SplitButton splitThird = (SplitButton)panel2.AddItem(splitDataThird);
             _splitButtonCollection[splitDataThird.Name] = splitThird;
@@ -965,21 +965,21 @@ namespace Environment
             PushButton pushThemedB = splitThird.AddPushButton(btnThemedB);
             PushButton pushThemedRibbon3 = splitThird.AddPushButton(btnThemedRibbon3);
             PushButton pushThemeIconTwo = splitThird.AddPushButton(btnThemeIconTwo);
-            _themeButtons.Add((IThemeButton)themedButtonB, pushThemedB);
-            _themeButtons.Add((IThemeButton)themedRibbonButton3, pushThemedRibbon3);
-            _themeButtons.Add((IThemeButton)themeIconButtonTwo, pushThemeIconTwo);
+            _themeButtons.Add(themedButtonB, pushThemedB);
+            _themeButtons.Add(themedRibbonButton3, pushThemedRibbon3);
+            _themeButtons.Add(themeIconButtonTwo, pushThemeIconTwo);
             panel2.AddSeparator();
             var themedLabelButton = new ThemedLabelButton();
             PushButtonData btnThemedLabel = themedLabelButton.CreateButton(RevVers, envDllName);
             RibbonItem itemThemedLabel = panel2.AddItem(btnThemedLabel);
-            _themeButtons.Add((IThemeButton)themedLabelButton, itemThemedLabel);
+            _themeButtons.Add(themedLabelButton, itemThemedLabel);
 
             RibbonPanel panel3 = uiConApp.CreateRibbonPanel(AppName, StringDecoder.jb(1483206716));
             panel3.Title = TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483206703));
             var themedRibbonButtonC = new ThemedRibbonButtonC();
             PushButtonData btnThemedRibbonC = themedRibbonButtonC.CreateButton(string.Empty, envDllName);
             RibbonItem itemThemedRibbonC = panel3.AddItem(btnThemedRibbonC);
-            _themeButtons.Add((IThemeButton)themedRibbonButtonC, itemThemedRibbonC);
+            _themeButtons.Add(themedRibbonButtonC, itemThemedRibbonC);
 
             RibbonPanel panel4 = uiConApp.CreateRibbonPanel(AppName, StringDecoder.jb(1483207114));
             panel4.Title = TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483207153));
@@ -1017,9 +1017,9 @@ namespace Environment
                 var themedCreateButton = new ThemedCreateButton();
                 PushButtonData btnThemedCreate = themedCreateButton.CreateButton(uiConApp.ControlledApplication.VersionNumber, envDllName);
                 PushButton pushThemedRibbonSecondary = splitVersioned.AddPushButton(btnThemedRibbonSecondary);
-                _themeButtons.Add((IThemeButton)themedRibbonButtonSecondary, pushThemedRibbonSecondary);
+                _themeButtons.Add(themedRibbonButtonSecondary, pushThemedRibbonSecondary);
                 PushButton pushThemedCreate = splitVersioned.AddPushButton(btnThemedCreate);
-                _themeButtons.Add((IThemeButton)themedCreateButton, pushThemedCreate);
+                _themeButtons.Add(themedCreateButton, pushThemedCreate);
             }
 
             SplitButtonData splitDataSixth = new SplitButtonData(StringDecoder.jb(1483206969), StringDecoder.jb(1483206950));
@@ -1031,8 +1031,8 @@ namespace Environment
             PushButtonData btnThemedRevit = themedRevitButton.CreateButton(RevVers, envDllName);
             PushButton pushThemeAware = splitSixth.AddPushButton(btnThemeAware);
             PushButton pushThemedRevit = splitSixth.AddPushButton(btnThemedRevit);
-            _themeButtons.Add((IThemeButton)themeAwareButton, pushThemeAware);
-            _themeButtons.Add((IThemeButton)themedRevitButton, pushThemedRevit);
+            _themeButtons.Add(themeAwareButton, pushThemeAware);
+            _themeButtons.Add(themedRevitButton, pushThemedRevit);
             if (Convert.ToInt32(RevitVers) >= 2020)
             {
                 var themedRibbonButtonA = new ThemedRibbonButtonA();
@@ -1065,8 +1065,8 @@ namespace Environment
             PushButtonData btnThemedF = themedButtonF.CreateButton(string.Empty, envDllName);
             PushButtonData btnPlainCommand = new PlainCommandButton().CreateButton(string.Empty, envDllName);
             IList<RibbonItem> stdItems4 = panel5.AddStackedItems(btnThemedF, btnThemedContext, btnPlainCommand);
-            _themeButtons.Add((IThemeButton)themedButtonF, stdItems4[0]);
-            _themeButtons.Add((IThemeButton)themedContextButton, stdItems4[1]);
+            _themeButtons.Add(themedButtonF, stdItems4[0]);
+            _themeButtons.Add(themedContextButton, stdItems4[1]);
 
             RibbonPanel panel6 = uiConApp.CreateRibbonPanel(AppName, StringDecoder.jb(1483206290));
             panel6.Title = TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483206273));
@@ -1080,7 +1080,7 @@ namespace Environment
             var themeIconButtonThree = new ThemeIconButtonThree();
             PushButtonData btnThemeIconThree = themeIconButtonThree.CreateButton(RevVers, envDllName);
             PushButton pushThemeIconThree = splitEighth.AddPushButton(btnThemeIconThree);
-            _themeButtons.Add((IThemeButton)themeIconButtonThree, pushThemeIconThree);
+            _themeButtons.Add(themeIconButtonThree, pushThemeIconThree);
             // Items added after AddSlideOut appear only in the panel's slide-out area.
             panel6.AddSlideOut();
             PushButtonData btnSecondaryRibbon2 = new SecondaryRibbonButton2().CreateButton(RevVers, envDllName);
@@ -1099,7 +1099,7 @@ namespace Environment
             _splitButtonCollection[splitDataNinth.Name] = splitNinth;
             splitNinth.IsSynchronizedWithCurrentItem = false;
             PushButton pushListCommand = splitNinth.AddPushButton(btnListCommand);
-            _themeButtons.Add((IThemeButton)themedIconButton2, pushListCommand);
+            _themeButtons.Add(themedIconButton2, pushListCommand);
             splitNinth.AddPushButton(btnAbout);
             splitNinth.AddPushButton(btnThemedIcon2);
             PushButtonData btnHelpIcon = new HelpIconButton().CreateButton(string.Empty, envDllName);
@@ -1107,7 +1107,7 @@ namespace Environment
             var themeAwareButtonB = new ThemeAwareButtonB();
             PushButtonData btnThemeAwareB = themeAwareButtonB.CreateButton(RevVers, envDllName);
             RibbonItem itemThemeAwareB = panel7.AddItem(btnThemeAwareB);
-            _themeButtons.Add((IThemeButton)themeAwareButtonB, itemThemeAwareB);
+            _themeButtons.Add(themeAwareButtonB, itemThemeAwareB);
             panel7.AddSeparator();
             SplitButtonData splitDataTenth = new SplitButtonData(StringDecoder.jb(1483206181), StringDecoder.jb(1483206596));
             SplitButton splitTenth = (SplitButton)panel7.AddItem(splitDataTenth);
@@ -1118,19 +1118,19 @@ namespace Environment
             var alternateThemedRevitButton = new AlternateThemedRevitButton();
             PushButtonData btnAlternateThemedRevit = alternateThemedRevitButton.CreateButton(RevVers, envDllName);
             PushButton pushAlternateThemedRibbon = splitTenth.AddPushButton(btnAlternateThemedRibbon);
-            _themeButtons.Add((IThemeButton)alternateThemedRibbonButton, pushAlternateThemedRibbon);
+            _themeButtons.Add(alternateThemedRibbonButton, pushAlternateThemedRibbon);
             PushButton pushAlternateThemedRevit = splitTenth.AddPushButton(btnAlternateThemedRevit);
-            _themeButtons.Add((IThemeButton)alternateThemedRevitButton, pushAlternateThemedRevit);
+            _themeButtons.Add(alternateThemedRevitButton, pushAlternateThemedRevit);
             PushButtonData btnDefaultRibbon2 = new DefaultRibbonButton2().CreateButton(RevVers, envDllName);
             var themedRibbonButton2 = new ThemedRibbonButton2();
             PushButtonData btnThemedRibbon2 = themedRibbonButton2.CreateButton(RevVers, envDllName);
             panel7.AddItem(btnDefaultRibbon2);
             RibbonItem itemThemedRibbon2 = panel7.AddItem(btnThemedRibbon2);
-            _themeButtons.Add((IThemeButton)themedRibbonButton2, itemThemedRibbon2);
+            _themeButtons.Add(themedRibbonButton2, itemThemedRibbon2);
             var themedButtonSecondary = new ThemedButtonSecondary();
             PushButtonData btnThemedSecondary = themedButtonSecondary.CreateButton(string.Empty, envDllName);
             RibbonItem itemThemedSecondary = panel7.AddItem(btnThemedSecondary);
-            _themeButtons.Add((IThemeButton)themedButtonSecondary, itemThemedSecondary);
+            _themeButtons.Add(themedButtonSecondary, itemThemedSecondary);
             SplitButtonData splitDataEleventh = new SplitButtonData(StringDecoder.jb(1483206642), StringDecoder.jb(1483206642));
             SplitButton splitEleventh = (SplitButton)panel7.AddItem(splitDataEleventh);
             _splitButtonCollection[splitDataEleventh.Name] = splitEleventh;
@@ -1142,8 +1142,8 @@ namespace Environment
             PushButtonData btnThemeIconFour = themeIconButtonFour.CreateButton(RevVers, envDllName);
             PushButton pushThemedE = splitEleventh.AddPushButton(btnThemedE);
             PushButton pushThemeIconFour = splitEleventh.AddPushButton(btnThemeIconFour);
-            _themeButtons.Add((IThemeButton)themeIconButtonFour, pushThemeIconFour);
-            _themeButtons.Add((IThemeButton)themedButtonE, pushThemedE);
+            _themeButtons.Add(themeIconButtonFour, pushThemeIconFour);
+            _themeButtons.Add(themedButtonE, pushThemedE);
             panel7.AddSlideOut();
             var mainCommandButton = new MainCommandButton();
             PushButtonData btnMainCommand = mainCommandButton.CreateButton(RevVers, envDllName);
@@ -1153,7 +1153,7 @@ namespace Environment
             PushButtonData btnTertiary = new TertiaryButton().CreateButton(RevVers, envDllName);
             panel7.AddItem(btnTertiary);
             RibbonItem itemThemedD = panel7.AddItem(btnThemedD);
-            _themeButtons.Add((IThemeButton)themedButtonD, itemThemedD);
+            _themeButtons.Add(themedButtonD, itemThemedD);
 
             RibbonPanel panel8 = uiConApp.CreateRibbonPanel(AppName, StringDecoder.jb(1483206631));
             panel8.Title = TranslationHelper.GetTranslator().Translate(StringDecoder.jb(1483206551));
@@ -1162,9 +1162,9 @@ namespace Environment
             var themedRibbonButtonB = new ThemedRibbonButtonB();
             PushButtonData btnThemedRibbonB = themedRibbonButtonB.CreateButton(string.Empty, envDllName);
             RibbonItem itemThemedTertiary = panel8.AddItem(btnThemedTertiary);
-            _themeButtons.Add((IThemeButton)themedButtonTertiary, itemThemedTertiary);
+            _themeButtons.Add(themedButtonTertiary, itemThemedTertiary);
             RibbonItem itemThemedRibbonB = panel8.AddItem(btnThemedRibbonB);
-            _themeButtons.Add((IThemeButton)themedRibbonButtonB, itemThemedRibbonB);
+            _themeButtons.Add(themedRibbonButtonB, itemThemedRibbonB);
             PushButtonData btnReference = new ReferenceRibbonButton().CreateButton(RevVers, envDllName);
             panel8.AddItem(btnReference);
             SplitButtonData splitDataTwelfth = new SplitButtonData(StringDecoder.jb(1483206576), StringDecoder.jb(1483206844));
@@ -1177,12 +1177,12 @@ namespace Environment
             PushButtonData btnThemedRibbon = themedRibbonButton.CreateButton(string.Empty, envDllName);
             PushButton pushThemedCommand = splitTwelfth.AddPushButton(btnThemedCommand);
             PushButton pushThemedRibbon = splitTwelfth.AddPushButton(btnThemedRibbon);
-            _themeButtons.Add((IThemeButton)themedRibbonButton, pushThemedRibbon);
-            _themeButtons.Add((IThemeButton)themedCommandButton, pushThemedCommand);
+            _themeButtons.Add(themedRibbonButton, pushThemedRibbon);
+            _themeButtons.Add(themedCommandButton, pushThemedCommand);
             var preferencesRibbonButton = new PreferencesRibbonButton();
             PushButtonData btnPreferences = preferencesRibbonButton.CreateButton(string.Empty, envDllName);
             RibbonItem itemPreferences = panel8.AddItem(btnPreferences);
-            _themeButtons.Add((IThemeButton)preferencesRibbonButton, itemPreferences);
+            _themeButtons.Add(preferencesRibbonButton, itemPreferences);
             // The configurator may add more entries to _themeButtons through the ref parameter.
             // The same key rule applies there.
             _configurator.NewVersionAndButton(uiConApp, AppName);
@@ -1192,11 +1192,11 @@ namespace Environment
             var themedRibbonButtonAlt = new ThemedRibbonButtonAlt();
             PushButtonData btnThemedRibbonAlt = themedRibbonButtonAlt.CreateButton(RevVers, envDllName);
             RibbonItem btnRoutine = panelNew.AddItem(btnThemedRibbonAlt);
-            _themeButtons.Add((IThemeButton)themedRibbonButtonAlt, btnRoutine);
+            _themeButtons.Add(themedRibbonButtonAlt, btnRoutine);
             var truncatedNameRibbonButton = new TruncatedNameRibbonButton();
             PushButtonData btnTruncatedName = truncatedNameRibbonButton.CreateButton(RevVers, envDllName);
             RibbonItem btnRouteI2 = panelNew.AddItem(btnTruncatedName);
-            _themeButtons.Add((IThemeButton)truncatedNameRibbonButton, btnRouteI2);
+            _themeButtons.Add(truncatedNameRibbonButton, btnRouteI2);
             // The whole panel and its items start hidden. They are created so their commands exist
             // without showing on the tab.
             btnRoutine.Visible = false;

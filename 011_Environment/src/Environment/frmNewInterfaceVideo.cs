@@ -65,7 +65,7 @@ namespace Environment
             // 
             // wbrNewInterfaceVideo
             // 
-            GetBrowser().Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+            GetBrowser().Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             GetBrowser().Location = new Point(10, 12);
             GetBrowser().MinimumSize = new Size(20, 20);
             GetBrowser().Name = "wbrNewInterfaceVideo";
@@ -75,7 +75,7 @@ namespace Environment
             // 
             // btnOK
             // 
-            GetConfirmButton().Anchor = (AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Right);
+            GetConfirmButton().Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             GetConfirmButton().DialogResult = DialogResult.OK;
             GetConfirmButton().Font = new Font("MS UI Gothic", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
             GetConfirmButton().Location = new Point(420, 406);
@@ -87,7 +87,7 @@ namespace Environment
             // 
             // gbNewInterfaceVideo
             // 
-            GetOptionsGroup().Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+            GetOptionsGroup().Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             GetOptionsGroup().Controls.Add(GetBrowser());
             GetOptionsGroup().Controls.Add(GetInfoLabel());
             GetOptionsGroup().Location = new Point(12, 0);
@@ -107,7 +107,7 @@ namespace Environment
             // 
             // chkSettingEditor
             // 
-            GetNoticeCheckBox().Anchor = (AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Left);
+            GetNoticeCheckBox().Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             GetNoticeCheckBox().AutoSize = true;
             GetNoticeCheckBox().Location = new Point(12, 409);
             GetNoticeCheckBox().Name = "chkSettingEditor";

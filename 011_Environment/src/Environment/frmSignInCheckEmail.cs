@@ -70,7 +70,7 @@ public class frmSignInCheckEmail : Form
     this.HelpLinkLabel(new LinkLabel());
     this.SuspendLayout();
     this.NextButton().DialogResult = DialogResult.OK;
-    this.NextButton().Font = new Font(StringDecoder.jb(1483187374), 8.25f, FontStyle.Regular, GraphicsUnit.Point, (byte) 204);
+    this.NextButton().Font = new Font(StringDecoder.jb(1483187374), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
     this.NextButton().Location = new Point(274, 115);
     this.NextButton().Name = StringDecoder.jb(1483097270);
     this.NextButton().Size = new Size(115, 25);
@@ -87,7 +87,7 @@ public class frmSignInCheckEmail : Form
     this.EmailLabel().Size = new Size(32, 13);
     this.EmailLabel().TabIndex = 26;
     this.EmailLabel().Text = StringDecoder.jb(1483097165);
-    this.OpenMailButton().Font = new Font(StringDecoder.jb(1483187374), 8.25f, FontStyle.Regular, GraphicsUnit.Point, (byte) 204);
+    this.OpenMailButton().Font = new Font(StringDecoder.jb(1483187374), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
     this.OpenMailButton().Location = new Point(21, 146);
     this.OpenMailButton().Name = StringDecoder.jb(1483097209);
     this.OpenMailButton().Size = new Size(368, 25);

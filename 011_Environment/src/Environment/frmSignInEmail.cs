@@ -107,7 +107,7 @@ public class frmSignInEmail : Form
     this.EmailTextBox().Name = StringDecoder.jb(1483096601);
     this.EmailTextBox().Size = new Size(368, 20);
     this.EmailTextBox().TabIndex = 1;
-    this.NextButton().Font = new Font(StringDecoder.jb(1483187374), 8.25f, FontStyle.Regular, GraphicsUnit.Point, (byte) 204);
+    this.NextButton().Font = new Font(StringDecoder.jb(1483187374), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
     this.NextButton().Location = new Point(269, 107);
     this.NextButton().Name = StringDecoder.jb(1483097270);
     this.NextButton().Size = new Size(115, 25);
