@@ -48,7 +48,7 @@ namespace AI.RevitFloorIsogypsumGenerator.IoC
         {
             // Unregistered concrete types are still built by Unity; an unregistered interface
             // fails to resolve and throws.
-            return (T)this._unityContainer.Resolve<T>();
+            return this._unityContainer.Resolve<T>();
         }
 
         # region Types registration
