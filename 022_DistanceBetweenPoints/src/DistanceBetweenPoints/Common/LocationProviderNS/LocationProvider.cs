@@ -24,11 +24,11 @@ public static class LocationProvider
 		double num = FindKoef(newLocationPoint, uiapp);
 		Point oldLocationPoint = GetPointWithKoef(newLocationPoint, num);
 		double num2 = GetTitleBarHeight(uiapp);
-		num2 += (double)deltaOffsetY;
+		num2 += deltaOffsetY;
 		// Example: ribbon height 100 plus 56 at scale 1.5 gives a vertical offset of 234 pixels
 		// before dividing by the scale again.
 		num2 *= num;
-		Point point = new Point(newLocationPoint.X + (int)((double)deltaOffsetX * num), newLocationPoint.Y + (int)num2);
+		Point point = new Point(newLocationPoint.X + (int)(deltaOffsetX * num), newLocationPoint.Y + (int)num2);
 		point = GetPointWithKoef(point, num);
 		if (!IsPointInsideCurrentViews(uiapp, point, num))
 		{
@@ -59,7 +59,7 @@ public static class LocationProvider
 	/// </summary>
 	private static Point GetPointWithKoef(Point newLocationPoint, double koef)
 	{
-		return new Point((int)((double)newLocationPoint.X / koef), (int)((double)newLocationPoint.Y / koef));
+		return new Point((int)(newLocationPoint.X / koef), (int)(newLocationPoint.Y / koef));
 	}
 
 	private static bool IsPointInsideCurrentViews(UIApplication uiapp, Point currentLocationPoint, double koef)
@@ -69,7 +69,7 @@ public static class LocationProvider
 		foreach (Autodesk.Revit.DB.Rectangle item in source)
 		{
 			// View rectangles are scaled the same way so they compare against the scaled point.
-			Rectangle rectangle = new Rectangle((int)((double)item.Left / koef), (int)((double)item.Top / koef), (int)((double)(item.Right - item.Left) / koef), (int)((double)(item.Bottom - item.Top) / koef));
+			Rectangle rectangle = new Rectangle((int)(item.Left / koef), (int)(item.Top / koef), (int)((item.Right - item.Left) / koef), (int)((item.Bottom - item.Top) / koef));
 			rectangle.Inflate((int)(30.0 * koef), (int)(30.0 * koef));
 			if (rectangle.Contains(currentLocationPoint))
 			{
@@ -88,7 +88,7 @@ public static class LocationProvider
 	{
 		Autodesk.Revit.DB.Rectangle mainWindowExtents = uiapp.MainWindowExtents;
 		double top = mainWindowExtents.Top;
-		return new Point((int)mainWindowExtents.Left, (int)top);
+		return new Point(mainWindowExtents.Left, (int)top);
 	}
 
 	private static bool IsPointInsideRectangle(Rectangle screen, Point newLocationPoint)

@@ -24,12 +24,12 @@ public static class ScreenExtensions
 	{
 		screen.GetDpi(DpiType.Effective, out var dpiX, out var _);
 		// 96 DPI is 100 percent, so 144 DPI gives a scale of 1.5.
-		return (double)dpiX / 96.0;
+		return dpiX / 96.0;
 	}
 
 	public static double GetAngScale(this Screen screen)
 	{
 		screen.GetDpi(DpiType.Angular, out var dpiX, out var _);
-		return (double)dpiX / 96.0;
+		return dpiX / 96.0;
 	}
 }
