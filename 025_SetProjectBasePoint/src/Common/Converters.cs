@@ -19,7 +19,7 @@ namespace SetProjectBasePoint.Common
         {
             SD.Bitmap bitmap = null;
 
-            bitmap = (SD.Bitmap)value;
+            bitmap = value;
             if (bitmap == null)
                 throw new ArgumentNullException(nameof(bitmap));
 

@@ -147,7 +147,7 @@ namespace SetProjectBasePoint.PressKeyNS
             
             var rectPos = uiapp.MainWindowExtents; 
 
-            System.Drawing.Point point = new System.Drawing.Point((int) rectPos.Left, (int) rectPos.Top);
+            System.Drawing.Point point = new System.Drawing.Point(rectPos.Left, rectPos.Top);
             return point;
 
         }
