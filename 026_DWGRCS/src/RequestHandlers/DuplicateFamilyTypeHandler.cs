@@ -208,7 +208,7 @@ namespace DWGRCS.RequestHandlers
                 var transaction = new SubTransaction(_doc);
                 transaction.Start();
 
-                matching[k].ShapeColor = new Color(0, 0, (byte)255);
+                matching[k].ShapeColor = new Color(0, 0, 255);
                 matching[k].DrawBoundingBox(_doc, MainViewModel.RevitVersion, view);
                 transaction.Commit();
             }
