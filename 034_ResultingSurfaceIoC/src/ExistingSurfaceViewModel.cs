@@ -605,7 +605,7 @@ internal sealed partial class ExistingSurfaceViewModel : INotifyPropertyChanged
     private void SetFocusToRevit(object parameter)
     {
         nint foreground = GetForegroundWindow();
-        if (foreground != (nint)_windowHandle)
+        if (foreground != _windowHandle)
         {
             return;
         }
