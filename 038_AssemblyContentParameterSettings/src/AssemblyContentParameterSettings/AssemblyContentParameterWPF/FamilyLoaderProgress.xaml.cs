@@ -28,9 +28,9 @@ namespace AssemblyContentParameterSettings.AssemblyContentParameterWPF
 
             // Value is set before Minimum and Maximum, so WPF clamps it to the range in force at
             // that moment, the default 0 to 100.
-            this.LoadingProgressBar.Value = (double)start;
-            this.LoadingProgressBar.Minimum = (double)min;
-            this.LoadingProgressBar.Maximum = (double)max;
+            this.LoadingProgressBar.Value = start;
+            this.LoadingProgressBar.Minimum = min;
+            this.LoadingProgressBar.Maximum = max;
         }
         /// <summary>
         /// This is a public boulean property that indicates
@@ -76,7 +76,7 @@ namespace AssemblyContentParameterSettings.AssemblyContentParameterWPF
         {
             // Reads the percentage stored by UpdateStatus; calling this alone shows whatever value
             // was set last.
-            this.LoadingProgressBar.Value = (double)_ProcessPercentage;
+            this.LoadingProgressBar.Value = _ProcessPercentage;
         }
         /// <summary>
         /// Delegate for work method

@@ -15,7 +15,7 @@ namespace AssemblyContentParameterSettings.AssemblyContentParameterWPF.Converter
         /// delimeter that is used to inject parameters into FOP
         /// Data type: Char
         /// </summary>
-        private char separator = (char)';';
+        private char separator = ';';
         /// <summary>
         /// This is a simple constructor that is left empty
         /// </summary>
