@@ -178,17 +178,17 @@ internal static class TableReader
                     numberFormatId = cellFormat.NumberFormatId?.Value ?? 0;
 
                     // ...stop and return an integer if formatted as such...
-                    if (numberFormatId == (uint)1)
+                    if (numberFormatId == 1)
                     {
                         // Format 1 is an integer format, so 2.6 becomes "3".
                         value = Math.Round(n).ToString(CultureInfo.InvariantCulture);
                     }
-                    else if (numberFormatId == (uint)2)
+                    else if (numberFormatId == 2)
                     {
                         value = n.ToString("0.00", CultureInfo.InvariantCulture);
                     }
                     //... return three-decimal if styleId is 49 or 0
-                    else if (numberFormatId == (uint)49 || numberFormatId == (uint)0)
+                    else if (numberFormatId == 49 || numberFormatId == 0)
                     {
                         value = n.ToString("0.000", CultureInfo.InvariantCulture);
                     }

@@ -38,7 +38,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
         {
           Value = "<" + Localizer.Translate(StringTable.fg(-790618160)) + ">",
           SelectAll = true,
-          ParentHeader = (EnvColumnHeaderData) this
+          ParentHeader =  this
         }
             };
             // Values are read as text, de-duplicated, stripped of empties, trimmed and sorted.
@@ -56,7 +56,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
             {
                 Value = "<" + Localizer.Translate(StringTable.fg(-790618121)) + ">",
                 EmptyValue = true,
-                ParentHeader = (EnvColumnHeaderData)this
+                ParentHeader = this
             });
             ListOfColumnValues = new ObservableCollection<EnvColumnValue>(list2);
         }
@@ -82,7 +82,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
         {
           Value = "<" + Localizer.Translate(StringTable.fg(-790618160)) + ">",
           SelectAll = true,
-          ParentHeader = (EnvColumnHeaderData) this
+          ParentHeader =  this
         }
             };
             // DBNull cells are skipped before the text conversion; empty strings are then dropped
@@ -97,7 +97,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
             {
                 Value = "<" + Localizer.Translate(StringTable.fg(-790618121)) + ">",
                 EmptyValue = true,
-                ParentHeader = (EnvColumnHeaderData)this
+                ParentHeader = this
             });
             ListOfColumnValues = new ObservableCollection<EnvColumnValue>(list2);
         }
@@ -218,7 +218,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
         {
           Value = "<" + Localizer.Translate(StringTable.fg(-790618160)) + ">",
           SelectAll = true,
-          ParentHeader = (EnvColumnHeaderData) this
+          ParentHeader =  this
         }
             };
             list.AddRange(currentDataView.Cast<System.Data.DataRowView>().Where(obj => !string.IsNullOrEmpty(obj[columnName].ToString())).Select(row => row[columnName].ToString()).Distinct().Where(obj => !string.IsNullOrEmpty(obj)).Select(obj => obj.Trim()).OrderBy(str => str).Select(value => new EnvColumnValue()
@@ -230,7 +230,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
             {
                 Value = "<" + Localizer.Translate(StringTable.fg(-790618121)) + ">",
                 EmptyValue = true,
-                ParentHeader = (EnvColumnHeaderData)this
+                ParentHeader = this
             });
             this.ListOfColumnValues = new ObservableCollection<EnvColumnValue>(list);
         }
