@@ -158,7 +158,7 @@ namespace EnvTopo.GeometryEntities
         private EnvPoint CalculateCenter()
         {
             // Centroid of the flattened vertices, for example (0,0), (3,0) and (0,3) give (1,1).
-            return _points.Select(s => s.FlatPoint).Aggregate((x, y) => x + y) / (double)_points.Count;
+            return _points.Select(s => s.FlatPoint).Aggregate((x, y) => x + y) / _points.Count;
         }
 
         private IList<EnvLine> CollectGeomBorders()
@@ -193,7 +193,7 @@ namespace EnvTopo.GeometryEntities
             MeshPoint secondPoint, EnvMesh envMesh)
         {
             return new MeshBorder(firstPoint, secondPoint,
-                (uint)(envMesh?.Counter.GetNextBorderId() ?? 0));
+                envMesh?.Counter.GetNextBorderId() ?? 0);
         }
 
         private MeshBorder GetExistingMeshBorder(MeshPoint firstPoint, MeshPoint secondPoint)

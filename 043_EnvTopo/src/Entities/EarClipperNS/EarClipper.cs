@@ -95,7 +95,7 @@ internal class EarClipper
         // Only points with a positive value that have no other point inside their ear are
         // candidates. The ear that best fits the remaining outline wins. With no candidate, the
         // default tuple's null index is returned.
-        return values.Select<double, (double, int?)>((Func<double, int, (double, int?)>) ((s, index) => (s, new int?(index)))).Where<(double, int?)>((Func<(double, int?), bool>) (x => x.Item1 > 0.0)).Where<(double, int?)>((Func<(double, int?), bool>) (x => this.DoesNotContainOtherPoints(x.Item2.Value, points, envMesh))).OrderBy<(double, int?), double>((Func<(double, int?), double>) (x => this.GetAreaRate(x.Item2.Value, points, envMesh))).FirstOrDefault<(double, int?)>().Item2;
+        return values.Select<double, (double, int?)>((s, index) => (s, new int?(index))).Where<(double, int?)>(x => x.Item1 > 0.0).Where<(double, int?)>(x => this.DoesNotContainOtherPoints(x.Item2.Value, points, envMesh)).OrderBy<(double, int?), double>(x => this.GetAreaRate(x.Item2.Value, points, envMesh)).FirstOrDefault<(double, int?)>().Item2;
     }
 
     private double GetAreaRate(int index, IList<MeshPoint> points, EnvMesh envMesh)
@@ -109,12 +109,12 @@ internal class EarClipper
         MeshTriangle meshTriangle = new MeshTriangle(source, envMesh);
         // All three ear corners are dropped, so the shoelace sum runs over the outline without
         // them.
-        List<MeshPoint> list = points.Except<MeshPoint>((IEnumerable<MeshPoint>) source).ToList<MeshPoint>();
+        List<MeshPoint> list = points.Except<MeshPoint>(source).ToList<MeshPoint>();
         meshTriangle.ReleaseBorders();
         // Closing the ring by repeating the first point lets the shoelace sum include the last
         // edge.
         list.Add(list[0]);
-        double num = Math.Abs(list.Take<MeshPoint>(list.Count - 1).Select<MeshPoint, double>((Func<MeshPoint, int, double>) ((p, i) => (list[i + 1].FlatPoint.X - p.FlatPoint.X) * (list[i + 1].FlatPoint.Y + p.FlatPoint.Y))).Sum() / 2.0);
+        double num = Math.Abs(list.Take<MeshPoint>(list.Count - 1).Select<MeshPoint, double>((p, i) => (list[i + 1].FlatPoint.X - p.FlatPoint.X) * (list[i + 1].FlatPoint.Y + p.FlatPoint.Y)).Sum() / 2.0);
         // The score is 0 when the ear's area is half of that outline. For example, an ear of area
         // 2 against an outline of 4 scores |2/4 - 0.5| = 0.
         return Math.Abs((meshTriangle.Area / num - 0.5));
@@ -138,7 +138,7 @@ internal class EarClipper
             return false;
         MeshTriangle triangle = new MeshTriangle(source, envMesh);
         // The ear's own corners are excluded so that they do not count as lying inside.
-        bool flag = points.Except<MeshPoint>((IEnumerable<MeshPoint>) source).ToList<MeshPoint>().All<MeshPoint>((Func<MeshPoint, bool>) (x => !triangle.IsPointInside(x)));
+        bool flag = points.Except<MeshPoint>(source).ToList<MeshPoint>().All<MeshPoint>(x => !triangle.IsPointInside(x));
         // Borders are released only after the containment test has used them.
         triangle.ReleaseBorders();
         return flag;
@@ -149,7 +149,7 @@ internal class EarClipper
         List<double> values = new List<double>();
         for (int index = 0; index < points.Count<MeshPoint>(); ++index)
             values.Add(this.RecalculateValueAtIndex(index, points));
-        return (IList<double>) values;
+        return values;
     }
 
     private double RecalculateValueAtIndex(int index, IList<MeshPoint> points)

@@ -74,8 +74,8 @@ namespace EnvTopo.Entities.RTreeXYZComparerNS
                 (float)(point.Y - tolerance),
                 (float)(point.X + tolerance),
                 (float)(point.Y + tolerance),
-                _isFlat ? (float)1 : (float)(point.Z - tolerance),
-                _isFlat ? (float)0 : (float)(point.Z + tolerance));
+                _isFlat ? 1 : (float)(point.Z - tolerance),
+                _isFlat ? 0 : (float)(point.Z + tolerance));
         }
 
         /// <summary>
