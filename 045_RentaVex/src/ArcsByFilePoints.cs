@@ -149,17 +149,17 @@ namespace RentaVex
             {
                 toggle = false;
                 if (curve is Line)
-                    ogset.SetProjectionLineColor(new Autodesk.Revit.DB.Color((byte)0, (byte)255, (byte)0));
+                    ogset.SetProjectionLineColor(new Autodesk.Revit.DB.Color(0, 255, 0));
                 else
-                    ogset.SetProjectionLineColor(new Autodesk.Revit.DB.Color((byte)128, (byte)128, (byte)0));
+                    ogset.SetProjectionLineColor(new Autodesk.Revit.DB.Color(128, 128, 0));
             }
             else
             {
                 toggle = true;
                 if (curve is Line)
-                    ogset.SetProjectionLineColor(new Autodesk.Revit.DB.Color((byte)255, (byte)0, (byte)0));
+                    ogset.SetProjectionLineColor(new Autodesk.Revit.DB.Color(255, 0, 0));
                 else
-                    ogset.SetProjectionLineColor(new Autodesk.Revit.DB.Color((byte)0, (byte)128, (byte)128));
+                    ogset.SetProjectionLineColor(new Autodesk.Revit.DB.Color(0, 128, 128));
             }
             ogset.SetProjectionLineWeight(2);
 
@@ -208,29 +208,29 @@ namespace RentaVex
             ogset = new OverrideGraphicSettings();
             pointR = 0.4;
             if (color == "black")
-                ogset.SetProjectionLineColor(new Color((byte)0, (byte)0, (byte)0));
+                ogset.SetProjectionLineColor(new Color(0, 0, 0));
             if (color == "red")
             {
                 pointR = 0.7;
 
-                ogset.SetProjectionLineColor(new Color((byte)255, (byte)0, (byte)0));
+                ogset.SetProjectionLineColor(new Color(255, 0, 0));
             }
             if (color == "blue")
             {
                 pointR = 0.7;
 
-                ogset.SetProjectionLineColor(new Color((byte)0, (byte)0, (byte)255));
+                ogset.SetProjectionLineColor(new Color(0, 0, 255));
             }
             if (color == "green")
             {
                 pointR = 0.7;
 
-                ogset.SetProjectionLineColor(new Color((byte)0, (byte)255, (byte)0));
+                ogset.SetProjectionLineColor(new Color(0, 255, 0));
             }
             if (color == "yellow")
-                ogset.SetProjectionLineColor(new Color((byte)255, (byte)255, (byte)0));
+                ogset.SetProjectionLineColor(new Color(255, 255, 0));
             if (color == "grey")
-                ogset.SetProjectionLineColor(new Color((byte)230, (byte)230, (byte)230));
+                ogset.SetProjectionLineColor(new Color(230, 230, 230));
 
             ogset.SetProjectionLineWeight(6);
 

@@ -66,29 +66,29 @@ namespace RentaVex
             // points stand out.
             pointR = 0.4;
             if (color == "black")
-                ogset.SetProjectionLineColor(new Color((byte)0, (byte)0, (byte)0));
+                ogset.SetProjectionLineColor(new Color(0, 0, 0));
             if (color == "red")
             {
                 pointR = 0.7;
 
-                ogset.SetProjectionLineColor(new Color((byte)255, (byte)0, (byte)0));
+                ogset.SetProjectionLineColor(new Color(255, 0, 0));
             }
             if (color == "blue")
             {
                 pointR = 0.7;
 
-                ogset.SetProjectionLineColor(new Color((byte)0, (byte)0, (byte)255));
+                ogset.SetProjectionLineColor(new Color(0, 0, 255));
             }
             if (color == "green")
             {
                 pointR = 0.7;
 
-                ogset.SetProjectionLineColor(new Color((byte)0, (byte)255, (byte)0));
+                ogset.SetProjectionLineColor(new Color(0, 255, 0));
             }
             if (color == "yellow")
-                ogset.SetProjectionLineColor(new Color((byte)255, (byte)255, (byte)0));
+                ogset.SetProjectionLineColor(new Color(255, 255, 0));
             if (color == "grey")
-                ogset.SetProjectionLineColor(new Color((byte)230, (byte)230, (byte)230));
+                ogset.SetProjectionLineColor(new Color(230, 230, 230));
 
             ogset.SetProjectionLineWeight(6);
 
