@@ -102,7 +102,7 @@ internal sealed class PickHighlighter
 
         // The DirectShape option picks which processor builds the Tab groups.
         pickIterator = options.UseDirectShapeCurvesIterating
-            ? (PickProcessorBase)new GroupedReferencePicker(m_doc, ProcessorOptions)
+            ? new GroupedReferencePicker(m_doc, ProcessorOptions)
             : new PickGroupProcessor(m_doc, ProcessorOptions);
 
         m_elementsOverrideGraphic = new List<(ElementId docId, OverrideGraphicSettings ogs)>();

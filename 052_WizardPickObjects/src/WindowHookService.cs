@@ -73,7 +73,7 @@ internal sealed class WindowHookService
 
     private nint KeyboardCallback(int nCode, nint wParam, nint lParam)
     {
-        if (nCode >= 0 && wParam == (nint)InputState.KeyDownMessage && host.GetPickState() == ActivationMode.SelectObject)
+        if (nCode >= 0 && wParam == InputState.KeyDownMessage && host.GetPickState() == ActivationMode.SelectObject)
         {
             int key = Marshal.ReadInt32(lParam);
             // 0xA0/0xA1 and 0xA2/0xA3 are the left and right Shift and Ctrl keys.
@@ -87,10 +87,10 @@ internal sealed class WindowHookService
 
     private nint MouseCallback(int nCode, nint wParam, nint lParam)
     {
-        if (nCode >= 0 && (wParam == (nint)LeftButtonDown || wParam == (nint)LeftButtonUp))
+        if (nCode >= 0 && (wParam == LeftButtonDown || wParam == LeftButtonUp))
         {
             var point = new Point(Marshal.ReadInt32(lParam), Marshal.ReadInt32(lParam, 4));
-            if (wParam == (nint)LeftButtonDown)
+            if (wParam == LeftButtonDown)
             {
                 dragStart = dragEnd = point;
             }

@@ -81,8 +81,8 @@ namespace WizardPickObjects
 
                 try
                 {
-                    var outCol = this.visualiser?.secondaryColor ?? new Color((byte)189, (byte)29, (byte)0);
-                    ColorWithTransparency colorTr = new ColorWithTransparency((uint)outCol.Red, (uint)outCol.Green, (uint)outCol.Blue, 0);
+                    var outCol = this.visualiser?.secondaryColor ?? new Color(189, 29, 0);
+                    ColorWithTransparency colorTr = new ColorWithTransparency(outCol.Red, outCol.Green, outCol.Blue, 0);
                     // A fresh batch is made every frame. The preview meshes are rebuilt each
                     // render rather than cached.
                     this.batch = new RenderBatch(displayStyle);

@@ -51,8 +51,8 @@ namespace WizardPickObjects
             this.directionByView = new Dictionary<ElementId, XYZ>();
             this.dirtyByView = new Dictionary<ElementId, bool>();
             this.applyTranslation = false;
-            this.primaryColor = this.colorOptions?.GetSelectionColor() ?? new Color((byte)0, (byte)0, (byte)255);
-            this.secondaryColor = this.colorOptions?.GetPreselectionColor() ?? new Color((byte)189, (byte)59, (byte)0);
+            this.primaryColor = this.colorOptions?.GetSelectionColor() ?? new Color(0, 0, 255);
+            this.secondaryColor = this.colorOptions?.GetPreselectionColor() ?? new Color(189, 59, 0);
             // The tube radius multiplier depends on the flag lookup: 3 when the flag is set, 7
             // otherwise.
             this.radiusFactor = this.IsExternalFlagSet() ? 3 : 7;
