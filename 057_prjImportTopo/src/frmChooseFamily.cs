@@ -64,9 +64,9 @@ namespace prjImportTopo
             this.SuspendLayout();
             // COMBOBOX_FAMILY_SYMBOLS
             // 
-            this.COMBOBOX_FAMILY_SYMBOLS.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
+            this.COMBOBOX_FAMILY_SYMBOLS.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right);
             this.COMBOBOX_FAMILY_SYMBOLS.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.COMBOBOX_FAMILY_SYMBOLS.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.COMBOBOX_FAMILY_SYMBOLS.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 204);
             this.COMBOBOX_FAMILY_SYMBOLS.FormattingEnabled = true;
             this.COMBOBOX_FAMILY_SYMBOLS.Location = new System.Drawing.Point(11, 28);
             this.COMBOBOX_FAMILY_SYMBOLS.Name = "COMBOBOX_FAMILY_SYMBOLS";
@@ -76,7 +76,7 @@ namespace prjImportTopo
             // BTN_APPLY
             // 
             this.BTN_APPLY.Anchor = System.Windows.Forms.AnchorStyles.Right;
-            this.BTN_APPLY.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.BTN_APPLY.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 204);
             this.BTN_APPLY.Location = new System.Drawing.Point(169, 131);
             this.BTN_APPLY.Name = "BTN_APPLY";
             this.BTN_APPLY.Size = new System.Drawing.Size(98, 24);
@@ -87,7 +87,7 @@ namespace prjImportTopo
             // BTN_CANCEL
             // 
             this.BTN_CANCEL.Anchor = System.Windows.Forms.AnchorStyles.Left;
-            this.BTN_CANCEL.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.BTN_CANCEL.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 204);
             this.BTN_CANCEL.Location = new System.Drawing.Point(8, 131);
             this.BTN_CANCEL.Name = "BTN_CANCEL";
             this.BTN_CANCEL.Size = new System.Drawing.Size(98, 24);
@@ -98,7 +98,7 @@ namespace prjImportTopo
             // LABEL_FAMILY_CHOOSE
             // 
             this.LABEL_FAMILY_CHOOSE.AutoSize = true;
-            this.LABEL_FAMILY_CHOOSE.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.LABEL_FAMILY_CHOOSE.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 204);
             this.LABEL_FAMILY_CHOOSE.Location = new System.Drawing.Point(19, 8);
             this.LABEL_FAMILY_CHOOSE.Name = "LABEL_FAMILY_CHOOSE";
             this.LABEL_FAMILY_CHOOSE.Size = new System.Drawing.Size(36, 13);
@@ -108,7 +108,7 @@ namespace prjImportTopo
             // LABEL_ADD_ALSO_COORD
             // 
             this.LABEL_ADD_ALSO_COORD.AutoSize = true;
-            this.LABEL_ADD_ALSO_COORD.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.LABEL_ADD_ALSO_COORD.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 204);
             this.LABEL_ADD_ALSO_COORD.Location = new System.Drawing.Point(19, 79);
             this.LABEL_ADD_ALSO_COORD.Name = "LABEL_ADD_ALSO_COORD";
             this.LABEL_ADD_ALSO_COORD.Size = new System.Drawing.Size(33, 13);
@@ -117,9 +117,9 @@ namespace prjImportTopo
             // 
             // COMBOBOX_LEVELS
             // 
-            this.COMBOBOX_LEVELS.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
+            this.COMBOBOX_LEVELS.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right);
             this.COMBOBOX_LEVELS.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.COMBOBOX_LEVELS.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.COMBOBOX_LEVELS.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 204);
             this.COMBOBOX_LEVELS.FormattingEnabled = true;
             this.COMBOBOX_LEVELS.Location = new System.Drawing.Point(11, 99);
             this.COMBOBOX_LEVELS.Name = "COMBOBOX_LEVELS";
@@ -138,7 +138,7 @@ namespace prjImportTopo
             // 
             // GroupBox1
             // 
-            this.GroupBox1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
+            this.GroupBox1.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right);
             this.GroupBox1.Controls.Add(this.LABEL_ADD_ALSO_COORD);
             this.GroupBox1.Controls.Add(this.CHECKBOX_ADD_FOR_LEVELS);
             this.GroupBox1.Location = new System.Drawing.Point(8, -3);
