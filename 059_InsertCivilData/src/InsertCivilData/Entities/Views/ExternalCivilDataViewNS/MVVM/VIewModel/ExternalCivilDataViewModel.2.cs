@@ -716,7 +716,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 
         public void Delete(object obj, RhinoFileControl usercontrol)
         {
-            RemoveRhinoObjects((string)usercontrol.rhinoFilePath.Text, obj, true);
+            RemoveRhinoObjects(usercontrol.rhinoFilePath.Text, obj, true);
         }
 
         private void StartAction()

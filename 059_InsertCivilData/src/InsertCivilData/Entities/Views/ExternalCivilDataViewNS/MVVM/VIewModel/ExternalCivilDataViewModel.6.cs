@@ -453,7 +453,7 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
                         progressBarForm.Text = Path.GetFileName(filepath) + Translation.Dictionary.strImported;
                         // Same 0–95 scale as the shape loop. totalObjects is at least 1 whenever
                         // this loop runs.
-                        progressBarForm.progressBar.Value = (int)Math.Ceiling((double)processedObjects * 95.0 / (double)totalObjects);
+                        progressBarForm.progressBar.Value = (int)Math.Ceiling(processedObjects * 95.0 / totalObjects);
                     }
                     foreach (RhinoObject rhinoObj in rhinoObjects)
                     {
@@ -711,7 +711,7 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
                             ApplyTransformToElement(rhinoObj, InstanceOfGroupRef);
                         }
                         processedObjects += 1;
-                        progressBarForm.progressBar.Value = (int)Math.Ceiling((double)processedObjects * 95.0 / (double)totalObjects);
+                        progressBarForm.progressBar.Value = (int)Math.Ceiling(processedObjects * 95.0 / totalObjects);
                     }
                     // Collects all file paths of the processed objects. With restored objects this
                     // can name files beyond the one being imported.

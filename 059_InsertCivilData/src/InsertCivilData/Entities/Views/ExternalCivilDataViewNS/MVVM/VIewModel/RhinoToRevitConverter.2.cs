@@ -247,8 +247,8 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                         // Looks up the layer by its position in AllLayers, so LayerIndex is
                         // assumed to be a valid list index. An out-of-range index throws and is
                         // caught by the per-object catch block.
-                        Layer = model.AllLayers.ToList()[(int)currentObject.Attributes.LayerIndex].Name;
-                        LayerId = model.AllLayers.ToList()[(int)currentObject.Attributes.LayerIndex].Id;
+                        Layer = model.AllLayers.ToList()[currentObject.Attributes.LayerIndex].Name;
+                        LayerId = model.AllLayers.ToList()[currentObject.Attributes.LayerIndex].Id;
 
 
                         // Sets the category label from the concrete geometry type. The Curve case
