@@ -65,7 +65,7 @@ namespace AlignmentCreator.DirectContext
             int meshIndex = 0;
             // PrimitiveCount must equal the total triangle count; each triangle takes
             // IndexTriangle.GetSizeInShortInts() shorts.
-            bufferStorage.IndexBufferCount = (int)bufferStorage.PrimitiveCount * IndexTriangle.GetSizeInShortInts();
+            bufferStorage.IndexBufferCount = bufferStorage.PrimitiveCount * IndexTriangle.GetSizeInShortInts();
             int indexBufferCount = bufferStorage.IndexBufferCount;
             bufferStorage.IndexBuffer = new IndexBuffer(indexBufferCount);
             bufferStorage.IndexBuffer.Map(indexBufferCount);
@@ -119,7 +119,7 @@ namespace AlignmentCreator.DirectContext
             int edgeIndex = 0;
             // PrimitiveCount must equal the total segment count, that is, points minus one for
             // each edge.
-            bufferStorage.IndexBufferCount = (int)bufferStorage.PrimitiveCount * IndexLine.GetSizeInShortInts();
+            bufferStorage.IndexBufferCount = bufferStorage.PrimitiveCount * IndexLine.GetSizeInShortInts();
             bufferStorage.IndexBuffer = new IndexBuffer(bufferStorage.IndexBufferCount);
             bufferStorage.IndexBuffer.Map(bufferStorage.IndexBufferCount);
             IndexStreamLine indexStreamLine = bufferStorage.IndexBuffer.GetIndexStreamLine();

@@ -336,7 +336,7 @@ public static partial class GeneralExtensions
             // This is the parameter span per step: the whole span divided by the number of steps
             // that fit in the length.
             double num = (endParameter2 - endParameter) / (val.Length / step);
-            num *= (double)i;
+            num *= i;
             Autodesk.Revit.DB.XYZ item = val.Evaluate(num, true);
             list.Add(item);
         }
@@ -716,7 +716,7 @@ public static partial class GeneralExtensions
         {
             options = new Options();
         }
-        return Enumerable.FirstOrDefault(Enumerable.OfType<Autodesk.Revit.DB.Point>((System.Collections.IEnumerable)directShape.get_Geometry(options)));
+        return Enumerable.FirstOrDefault(Enumerable.OfType<Autodesk.Revit.DB.Point>(directShape.get_Geometry(options)));
     }
 
     public static Solid GetSphere(this DirectShape directShape, Options options = null)
@@ -731,7 +731,7 @@ public static partial class GeneralExtensions
         }
         // A sphere solid is recognised here as one with positive volume whose face and edge
         // collections are both empty.
-        return Enumerable.FirstOrDefault(Enumerable.Where(Enumerable.OfType<Solid>((System.Collections.IEnumerable)directShape.get_Geometry(options)), (Solid s) => s.Faces.IsEmpty && s.Edges.IsEmpty && s.Volume > 0.0));
+        return Enumerable.FirstOrDefault(Enumerable.Where(Enumerable.OfType<Solid>(directShape.get_Geometry(options)), (Solid s) => s.Faces.IsEmpty && s.Edges.IsEmpty && s.Volume > 0.0));
     }
 
     public static List<Curve> GetCurves(this DirectShape directShape, Options options = null, bool toLines = true)
@@ -743,7 +743,7 @@ public static partial class GeneralExtensions
         GeometryElement val = directShape.get_Geometry(options);
         // Only curve objects at the top level of the geometry are taken. A shape with no geometry
         // gives null before the conversion to lines.
-        List<Curve> list = val != null ? Enumerable.ToList(Enumerable.OfType<Curve>((System.Collections.IEnumerable)val)) : null;
+        List<Curve> list = val != null ? Enumerable.ToList(Enumerable.OfType<Curve>(val)) : null;
         if (toLines)
         {
             list = ToLines(list);
@@ -1302,7 +1302,7 @@ public static partial class GeneralExtensions
         {
             // When no open view resolves, the first non-template view is chosen, ordered by its
             // position in GraphicalViewTypes. Types not in that set sort last.
-            val = Enumerable.FirstOrDefault(Enumerable.OrderBy(Enumerable.Where(Enumerable.Cast<View>((System.Collections.IEnumerable)new FilteredElementCollector(uidoc.Document).OfClass(typeof(View))), (View v) => !v.IsTemplate), (View v) => GraphicalViewTypeOrder.TryGetValue(v.ViewType, out int order) ? order : int.MaxValue));
+            val = Enumerable.FirstOrDefault(Enumerable.OrderBy(Enumerable.Where(Enumerable.Cast<View>(new FilteredElementCollector(uidoc.Document).OfClass(typeof(View))), (View v) => !v.IsTemplate), (View v) => GraphicalViewTypeOrder.TryGetValue(v.ViewType, out int order) ? order : int.MaxValue));
         }
         return val;
     }

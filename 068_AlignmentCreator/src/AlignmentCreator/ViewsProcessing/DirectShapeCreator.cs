@@ -91,7 +91,7 @@ namespace AlignmentCreator.ViewsProcessing
             {
                 // Example: 7 points give index 3, so the halves are points 0..3 and 3..6, each
                 // with 4 points.
-                int index = (int)Math.Truncate((double)arrayOfXyz.Count / (double)2);
+                int index = (int)Math.Truncate(arrayOfXyz.Count / (double)2);
                 List<XYZ> xyzs1 = arrayOfXyz.GetRange(0, index + 1);
                 List<XYZ> xyzs2 = arrayOfXyz.GetRange(index, arrayOfXyz.Count - 1 - index + 1);
                 List<Curve> curveList = new List<Curve>();
