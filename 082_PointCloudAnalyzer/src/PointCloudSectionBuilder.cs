@@ -30,8 +30,8 @@ internal sealed partial class PointCloudSectionBuilder
   private double reductionRatio = 0.15;
   private int targetPointCount = 20000;
   private int groundPointCount = 20000;
-  private CSF.CSF clothFilter = (CSF.CSF) null;
-  private PointCloudAnalyzer.UI.ProgressWindow progressWindow = (PointCloudAnalyzer.UI.ProgressWindow) null;
+  private CSF.CSF clothFilter = null;
+  private PointCloudAnalyzer.UI.ProgressWindow progressWindow = null;
   public List<Autodesk.Revit.DB.XYZ> ResultPoints = new List<Autodesk.Revit.DB.XYZ>();
   public bool WasCancelled = false;
   private int totalSectionCount = 0;
@@ -49,8 +49,8 @@ internal sealed partial class PointCloudSectionBuilder
     this.useAdaptiveSpacing = useAdaptiveSpacing;
     this.meshMode = meshMode;
     this.targetPointCount = targetPointCount;
-    this.clothFilter = (CSF.CSF) null;
-    this.progressWindow = (PointCloudAnalyzer.UI.ProgressWindow) null;
+    this.clothFilter = null;
+    this.progressWindow = null;
     this.useGroundFilter = false;
     this.groundFilterApplied = false;
     this.isComplexMode = SessionState.CurrentEditMode.Equals((object) PointCloudAnalyzer.PointCloudToTopography.Entities.Settings.Enums.EditMode.Complex);
@@ -155,7 +155,7 @@ internal sealed partial class PointCloudSectionBuilder
         // Spacing grows as density falls. For example, a density of 100 with densityFactor 3 gives
         // 1/10 * 3 = 0.3; a density of 0.25 would give 6.0, which is then capped at maximumSpacing
         // (3.28084, one metre in feet).
-        float spacing = (float) (1.0 / Math.Sqrt(section.Density) * (double) this.densityFactor);
+        float spacing = (float) (1.0 / Math.Sqrt(section.Density) * densityFactor);
         spacing = (double) spacing > this.maximumSpacing ? (float) this.maximumSpacing : spacing;
         sectionPoints = this.uw(spacing, section.Points);
       }
@@ -175,7 +175,7 @@ internal sealed partial class PointCloudSectionBuilder
         // 50,000 points at 0.15 gives a target of 7,500. In mode 1 the full triangulation is kept,
         // and any other mode leaves mesh null.
         if (this.meshMode.Equals(0))
-          mesh = MeshPlaneSlicer.ReduceMesh(delaunator, (int) ((double) delaunator.GetPoints().Length * this.reductionRatio), false);
+          mesh = MeshPlaneSlicer.ReduceMesh(delaunator, (int) (delaunator.GetPoints().Length * this.reductionRatio), false);
         else if (this.meshMode.Equals(1))
           mesh = MeshPlaneSlicer.ToMesh(delaunator);
         if (this.progressWindow.IsCanceled)
@@ -362,13 +362,13 @@ internal sealed partial class PointCloudSectionBuilder
     double cellWidth = width / 2.0;
     // The box is cut into two columns along X and count/2 rows along Y; count 4 gives a 2 by 2
     // grid.
-    double cellDepth = depth / (double) (count / 2);
+    double cellDepth = depth / (count / 2);
     for (int row = 0; row < count / 2; ++row)
     {
       for (int column = 0; column < 2; ++column)
       {
-        double minX = box.Min.X + (double) column * cellWidth;
-        double minY = box.Min.Y + (double) row * cellDepth;
+        double minX = box.Min.X + column * cellWidth;
+        double minY = box.Min.Y + row * cellDepth;
         double maxX = minX + cellWidth;
         double maxY = minY + cellDepth;
         Autodesk.Revit.DB.BoundingBoxXYZ cell = new Autodesk.Revit.DB.BoundingBoxXYZ();
@@ -462,15 +462,15 @@ internal sealed partial class PointCloudSectionBuilder
     };
     double bottom = expandedBox.Min.Z;
     double top = expandedBox.Max.Z;
-    double cellWidth = Math.Abs(expandedBox.Max.X - expandedBox.Min.X) / (double) count;
-    double cellDepth = Math.Abs(expandedBox.Max.Y - expandedBox.Min.Y) / (double) count;
+    double cellWidth = Math.Abs(expandedBox.Max.X - expandedBox.Min.X) / count;
+    double cellDepth = Math.Abs(expandedBox.Max.Y - expandedBox.Min.Y) / count;
     List<Autodesk.Revit.DB.CurveLoop> curveLoopList = new List<Autodesk.Revit.DB.CurveLoop>();
     Autodesk.Revit.DB.XYZ min = expandedBox.Min;
     for (int row = 0; row < count; ++row)
     {
       for (int column = 0; column < count; ++column)
       {
-        Autodesk.Revit.DB.XYZ cellMin = new Autodesk.Revit.DB.XYZ(min.X + (double) column * cellWidth, min.Y + (double) row * cellDepth, min.Z);
+        Autodesk.Revit.DB.XYZ cellMin = new Autodesk.Revit.DB.XYZ(min.X + column * cellWidth, min.Y + row * cellDepth, min.Z);
         Autodesk.Revit.DB.XYZ cellMax = new Autodesk.Revit.DB.XYZ(cellMin.X + cellWidth, cellMin.Y + cellDepth, expandedBox.Max.Z);
         List<Autodesk.Revit.DB.XYZ> corners = new List<Autodesk.Revit.DB.XYZ>()
         {

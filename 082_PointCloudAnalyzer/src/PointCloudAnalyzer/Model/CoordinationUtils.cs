@@ -78,11 +78,11 @@ namespace PointCloudAnalyzer.Model
             Rectangle rectangle = uiView.GetWindowRectangle();
             // x and y are fractions of the window, 0 at the left and bottom edges. Clicks outside
             // the window return null.
-            double x = (point.X - rectangle.Left) / (double)(rectangle.Right - rectangle.Left);//left mouse to left border
+            double x = (point.X - rectangle.Left) / (rectangle.Right - rectangle.Left);//left mouse to left border
             if (x > 1 || x < 0) return null;
             // Example: Top 100, Bottom 500 and Y 400 give (400-500)/(100-500) = 0.25, a quarter of
             // the way up.
-            double y = (point.Y - rectangle.Bottom) / (double)(rectangle.Top - rectangle.Bottom);//bottom mouse to bottom border
+            double y = (point.Y - rectangle.Bottom) / (rectangle.Top - rectangle.Bottom);//bottom mouse to bottom border
             if (y > 1 || y < 0) return null;
 
             IList<XYZ> zoomCorners = uiView.GetZoomCorners();// zoomed area Bounding
