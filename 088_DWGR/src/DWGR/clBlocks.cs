@@ -287,7 +287,7 @@ namespace DWGR
             // With no colour assigned, blue (0, 0, 255) is used.
             if (this.ShapeColor == null)
             {
-                this.ShapeColor = new Autodesk.Revit.DB.Color((Byte)0, (Byte)0, (Byte)255);
+                this.ShapeColor = new Autodesk.Revit.DB.Color(0, 0, 255);
             }
             if (View.GetType() != typeof(View3D))
             {

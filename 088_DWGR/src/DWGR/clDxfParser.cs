@@ -523,7 +523,7 @@ namespace DWGR
 		{
 			Bitmap bitmap = new Bitmap(bmp0.Width, bmp0.Height);
 			System.Drawing.Imaging.PixelFormat pixelFormat = bmp0.PixelFormat;
-			bitmap = bmp0.Clone(new RectangleF(0f, 0f, (float)bmp0.Width, (float)bmp0.Height), pixelFormat);
+			bitmap = bmp0.Clone(new RectangleF(0f, 0f, bmp0.Width, bmp0.Height), pixelFormat);
 			Graphics graphics = Graphics.FromImage(bitmap);
 			graphics.DrawImage(bitmap, 0, 0);
 			int num = checked(bmp0.Width - 1);
@@ -766,7 +766,7 @@ namespace DWGR
 		public static double CalculateWhitePixelPercentage(Bitmap image)
 		{
 			double num = 0.0;
-			double num2 = (double)checked(image.Width * image.Height);
+			double num2 = checked(image.Width * image.Height);
 			checked
 			{
 				int num3 = image.Height - 1;

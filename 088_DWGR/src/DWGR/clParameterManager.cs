@@ -100,7 +100,7 @@ namespace DWGR
                         var returnResult = Double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out returnDouble);
                         // The version string is parsed as a whole number, so "2021" picks the
                         // post-2021 converter; the converter is built even when parsing fails.
-                        IUnitConvertor converter = Convert.ToInt32(app.VersionNumber) >= 2021 ? (IUnitConvertor)new clConvertAfter2021(parameter) : new clConvertBefore2021(parameter);
+                        IUnitConvertor converter = Convert.ToInt32(app.VersionNumber) >= 2021 ? new clConvertAfter2021(parameter) : new clConvertBefore2021(parameter);
                         if (returnResult)
                         {
                             // The parsed number is taken in the parameter's display units and
