@@ -78,7 +78,7 @@ internal static class PlacementSettingsStore
             try
             {
                 var findMyHost = StorageGuids2.GetFromElement(doc);
-                result.IsFindMyHost = (bool)findMyHost;
+                result.IsFindMyHost = findMyHost;
             }
             catch
             {
