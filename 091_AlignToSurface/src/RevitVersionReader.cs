@@ -27,7 +27,7 @@ internal sealed class RevitVersionReader : IRevitVersionInfo
             out var version);
 
         // An unparsable version is stored as null rather than 0.
-        _version = result ? (int?)version : null;
+        _version = result ? version : null;
     }
 
     public int? GetVersionNumber()

@@ -12,7 +12,7 @@ public class RelayCommand<T> : ICommand
   /// The chained constructor already rejects a null execute and assigns the delegate.
   /// </summary>
   public RelayCommand(Action<T> execute)
-    : this(execute, (Predicate<T>) null)
+    : this(execute, null)
   {
     this.executeDelegate = execute;
   }
