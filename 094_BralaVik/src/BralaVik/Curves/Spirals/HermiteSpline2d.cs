@@ -329,7 +329,7 @@ namespace BralaVik.Curves.Spirals
             var intervals = new List<double>();
             var MaxSeg = is_closed ? PointsCount : PointsCount - 1;
             for (int i = 0; i <= MaxSeg; i++)
-                intervals.Add((double)i / (double)MaxSeg);
+                intervals.Add(i / (double)MaxSeg);
             return intervals;
         }
 
