@@ -45,7 +45,7 @@ namespace InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasse
             // elevation 0.
             var length = pathMultiCurve.GetCurves().Sum(s => s.Length);
             var line = Line.CreateBound(new XYZ(0, 0, 0), new XYZ(length, 0, 0));
-            return new MultiCurve(new List<CivilCurve> { (CivilCurve)new CivilLine(line) }, MultiCurveType.Profile);
+            return new MultiCurve(new List<CivilCurve> { new CivilLine(line) }, MultiCurveType.Profile);
         }
 
         public CurveGeometry(IList<JSONCurve> horizontalCurves, IList<JSONCurve> profileCurves)
