@@ -452,7 +452,7 @@ internal sealed class TemplateViewImporter : IDefaultTemplateResolver
         return int.TryParse(uiapp.Application.VersionNumber, NumberStyles.Any,
             CultureInfo.InvariantCulture, out var result)
             ? result
-            : (int?)null;
+            : null;
     }
 
     private string GetResourceFullName(string resourceLibraryPath)

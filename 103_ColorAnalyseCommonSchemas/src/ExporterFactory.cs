@@ -10,6 +10,6 @@ internal sealed class ExporterFactory : IExporterFactory
     {
         // 3D views get the filtered model exporter and every other view kind gets the colour
         // export context. Both receive the view's document and a null second argument.
-        return view is View3D ? (ExporterInstance)new FilteredModelExporter(view.Document, null) : new ColorExportContext(view.Document, null);
+        return view is View3D ? new FilteredModelExporter(view.Document, null) : new ColorExportContext(view.Document, null);
     }
 }
