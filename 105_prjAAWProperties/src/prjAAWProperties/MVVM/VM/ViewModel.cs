@@ -520,7 +520,7 @@ public class ViewModel : INotifyPropertyChanged, IDataErrorInfo
         double result = 0;
         bool isSuccess = man.TryParse(sValue,
             _doc.GetUnits(), (InternalUnitType)myUnit, ref result);
-        return isSuccess ? (double?)result : null;
+        return isSuccess ? result : null;
     }
 
     #endregion
