@@ -65,8 +65,8 @@ internal static partial class WindowPlacement
         System.Drawing.Point point = WindowPlacement.GetWindowPosition(e);
         a.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
         // Moved up 10 units from the computed spot.
-        a.Top = (double)(point.Y - 10);
-        a.Left = (double)point.X;
+        a.Top = point.Y - 10;
+        a.Left = point.X;
     }
 
     /// <summary>
@@ -79,11 +79,11 @@ internal static partial class WindowPlacement
         double num = WindowPlacement.GetScaleAt(point, a);
         System.Drawing.Point point2 = WindowPlacement.ScalePoint(point, num);
         double num2 = WindowPlacement.GetRibbonHeight();
-        num2 = num2 + (double)WindowPlacement.verticalOffset;
+        num2 = num2 + verticalOffset;
         // Example: with a ribbon of 100, an offset of 56 and a scale of 1.5, the drop is 234
         // pixels.
         num2 *= num;
-        System.Drawing.Point point3 = new System.Drawing.Point(point.X + (int)((double)WindowPlacement.horizontalOffset * num), point.Y + (int)num2);
+        System.Drawing.Point point3 = new System.Drawing.Point(point.X + (int)(horizontalOffset * num), point.Y + (int)num2);
         System.Drawing.Point point4 = WindowPlacement.ScalePoint(point3, num);
         System.Drawing.Point result = WindowPlacement.IsOverOpenView(a, point4, num) ? point2 : point4;
         return result;
@@ -132,7 +132,7 @@ internal static partial class WindowPlacement
 
     public static System.Drawing.Point ScalePoint(System.Drawing.Point a, double e)
     {
-        System.Drawing.Point result = new System.Drawing.Point((int)((double)a.X / e), (int)((double)a.Y / e));
+        System.Drawing.Point result = new System.Drawing.Point((int)(a.X / e), (int)(a.Y / e));
         return result;
     }
 
@@ -154,9 +154,9 @@ internal static partial class WindowPlacement
                  a.ActiveUIDocument.GetOpenUIViews().Select(WindowPlacement.ViewRectangleCache.Selector ?? (WindowPlacement.ViewRectangleCache.Selector = new Func<Autodesk.Revit.UI.UIView, Autodesk.Revit.DB.Rectangle>(WindowPlacement.ViewRectangleCache.Instance.SelectRectangle))))
         {
             System.Drawing.Rectangle rectangle2 = new System.Drawing.Rectangle(
-                (int)((double)rectangle.Left / h), (int)((double)rectangle.Top / h),
-                (int)((double)(rectangle.Right - rectangle.Left) / h),
-                (int)((double)(rectangle.Bottom - rectangle.Top) / h));
+                (int)(rectangle.Left / h), (int)(rectangle.Top / h),
+                (int)((rectangle.Right - rectangle.Left) / h),
+                (int)((rectangle.Bottom - rectangle.Top) / h));
             rectangle2.Inflate((int)(30.0 * h), (int)(30.0 * h));
             bool flag = rectangle2.Contains(e);
             if (flag)

@@ -2142,7 +2142,7 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
             {
                 // The colour is packed with full alpha and written as decimal text. It is read
                 // back in SetupViewModelData.
-                string backToRead = System.Drawing.Color.FromArgb((int)RevitColor.Red, (int)RevitColor.Green, (int)RevitColor.Blue).ToArgb().ToString();
+                string backToRead = System.Drawing.Color.FromArgb(RevitColor.Red, RevitColor.Green, RevitColor.Blue).ToArgb().ToString();
                 StorageDataFilledRegion infoToStore = new StorageDataFilledRegion() { 
                 Color = backToRead,
                 CenterMarkType = SelectedCenterMark.CenterMarkName,
