@@ -311,7 +311,7 @@ namespace ModifyTopography.Geometry.Triangulation
             var zMin = 0;
             var zMax = 1;
 
-            return new Rectangle((float)xMin, (float)yMin, (float)xMax, (float)yMax, (float)zMin, (float)zMax);
+            return new Rectangle((float)xMin, (float)yMin, (float)xMax, (float)yMax, zMin, zMax);
         }
 
         /// <summary>
