@@ -84,9 +84,9 @@ namespace CreateFilledRegionFromSurface_2019.Command
                                 var materialId = Material.Create(document, Data.DefaultMaterialName);
                                 material = document.GetElement(materialId) as Material;
                                 material.SurfaceBackgroundPatternId = pattenElement.Id;
-                                material.SurfaceBackgroundPatternColor = new Color((byte)255, (byte)255, (byte)255);
+                                material.SurfaceBackgroundPatternColor = new Color(255, 255, 255);
                                 material.SurfaceForegroundPatternId = pattenElement.Id;
-                                material.SurfaceForegroundPatternColor = new Color((byte)255, (byte)255, (byte)255);
+                                material.SurfaceForegroundPatternColor = new Color(255, 255, 255);
                                 tr.Commit();
                             } 
                         }
