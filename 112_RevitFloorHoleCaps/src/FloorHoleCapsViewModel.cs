@@ -233,7 +233,7 @@ sealed partial class FloorHoleCapsViewModel : INotifyPropertyChanged
             do
             {
                 propertyChangedEventHandler2 = propertyChangedEventHandler1;
-                PropertyChangedEventHandler value1 = (PropertyChangedEventHandler) Delegate.Combine((Delegate)propertyChangedEventHandler2, (Delegate) value);
+                PropertyChangedEventHandler value1 = (PropertyChangedEventHandler) Delegate.Combine(propertyChangedEventHandler2, value);
                 propertyChangedEventHandler1 = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedField, value1, propertyChangedEventHandler2);
             }
             while (propertyChangedEventHandler1 != propertyChangedEventHandler2);
@@ -245,7 +245,7 @@ sealed partial class FloorHoleCapsViewModel : INotifyPropertyChanged
             do
             {
                 propertyChangedEventHandler2 = propertyChangedEventHandler1;
-                PropertyChangedEventHandler value1 = (PropertyChangedEventHandler)Delegate.Remove((Delegate)propertyChangedEventHandler2, (Delegate)value);
+                PropertyChangedEventHandler value1 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
                 propertyChangedEventHandler1 = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedField, value1, propertyChangedEventHandler2);
             }
             while (propertyChangedEventHandler1 != propertyChangedEventHandler2);
@@ -264,11 +264,11 @@ sealed partial class FloorHoleCapsViewModel : INotifyPropertyChanged
     {
         // Every element is cast to TypeElement. An element of any other type makes this throw
         // InvalidCastException.
-        ListCollectionView typesView = new ListCollectionView((IList) elements.Select(element => new TypeElement(element)).ToList());
+        ListCollectionView typesView = new ListCollectionView(elements.Select(element => new TypeElement(element)).ToList());
         ObservableCollection<GroupDescription> groupDescriptions = typesView.GroupDescriptions;
         // The null check is defensive, since ListCollectionView supplies a GroupDescriptions
         // collection.
-        groupDescriptions?.Add((GroupDescription) new PropertyGroupDescription(TextLookup.fb(1561870464)));
+        groupDescriptions?.Add(new PropertyGroupDescription(TextLookup.fb(1561870464)));
         return typesView;
     }
     
