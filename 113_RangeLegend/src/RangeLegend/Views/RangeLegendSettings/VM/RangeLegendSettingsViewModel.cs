@@ -27,7 +27,7 @@ namespace RangeLegend.Views.RangeLegendSettings.VM
         public event PropertyChangedEventHandler PropertyChanged;
         protected virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
-            (this.PropertyChanged as PropertyChangedEventHandler)?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         private Document document;
