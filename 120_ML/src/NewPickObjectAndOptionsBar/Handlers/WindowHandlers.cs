@@ -12,7 +12,7 @@ namespace ML.NewPickObjectAndOptionsBar.Handlers
 		public static void CancelSelection()
 		{
 			// Virtual key 27 is Escape; only key-down is posted.
-			PressKey.PostMessage(ComponentManager.ApplicationWindow, (uint) PressKey.KEYBOARD_MSG.WM_KEYDOWN, (uint) 27, 0);
+			PressKey.PostMessage(ComponentManager.ApplicationWindow, (uint) PressKey.KEYBOARD_MSG.WM_KEYDOWN, 27, 0);
 		}
 
 		public static void SetFocusToRevit()
