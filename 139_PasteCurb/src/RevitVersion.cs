@@ -11,7 +11,7 @@ internal sealed class RevitVersion : IMessageSink
     public void ReadVersionNumber(UIApplication uiApp)
     {
         var isParsed = int.TryParse(uiApp.Application.VersionNumber, NumberStyles.Any, CultureInfo.InvariantCulture, out var version);
-        _version = isParsed ? (int?)version : null;
+        _version = isParsed ? version : null;
     }
 
     public int? GetVersion()

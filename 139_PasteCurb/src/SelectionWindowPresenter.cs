@@ -28,8 +28,8 @@ internal sealed class SelectionWindowPresenter : ISelectionWindow
 	{
 		System.Drawing.Point locationPoint = WindowProvider.GetLocationPoint(uiApplication);
 		selectWindow.WindowStartupLocation = WindowStartupLocation.Manual;
-		selectWindow.Left = (double)locationPoint.X;
-		selectWindow.Top = (double)locationPoint.Y;
+		selectWindow.Left = locationPoint.X;
+		selectWindow.Top = locationPoint.Y;
 	}
 
 	/// <summary>
