@@ -192,7 +192,7 @@ namespace ViewRangeControl.Interface
                 }
             }
             // Borders only the first template row, matching the top of each view group.
-            if (!listViewTemplates.Items.Count.Equals(0)) ((ViewRow)listViewTemplates.Items.Cast<ViewRow>().ToList().FirstOrDefault()).BorderThickness = new Thickness(1);
+            if (!listViewTemplates.Items.Count.Equals(0)) listViewTemplates.Items.Cast<ViewRow>().ToList().FirstOrDefault().BorderThickness = new Thickness(1);
 
 
             // Set Image template
