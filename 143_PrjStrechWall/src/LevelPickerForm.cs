@@ -67,7 +67,7 @@ internal sealed partial class LevelPickerForm : System.Windows.Forms.Form
         OptionsGroup.SuspendLayout();
         SuspendLayout();
         OkButton.Anchor = ((AnchorStyles.Bottom | AnchorStyles.Right));
-        OkButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
+        OkButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
         OkButton.Location = new System.Drawing.Point(182, 136);
         OkButton.Name = "offsetlbl";
         OkButton.Size = new System.Drawing.Size(98, 24);
@@ -76,7 +76,7 @@ internal sealed partial class LevelPickerForm : System.Windows.Forms.Form
         OkButton.UseVisualStyleBackColor = true;
         CancelButton.Anchor = ((AnchorStyles.Bottom | AnchorStyles.Left));
         CancelButton.DialogResult = DialogResult.Cancel;
-        CancelButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
+        CancelButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
         CancelButton.Location = new System.Drawing.Point(5, 136);
         CancelButton.Name = "btnCancel";
         CancelButton.Size = new System.Drawing.Size(98, 24);
@@ -84,7 +84,7 @@ internal sealed partial class LevelPickerForm : System.Windows.Forms.Form
         CancelButton.Text = "Ok";
         CancelButton.UseVisualStyleBackColor = true;
         InfoLabel.AutoSize = true;
-        InfoLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
+        InfoLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
         InfoLabel.Location = new System.Drawing.Point(6, 62);
         InfoLabel.Name = "Headerlbl";
         InfoLabel.Size = new System.Drawing.Size(33, 13);
@@ -92,7 +92,7 @@ internal sealed partial class LevelPickerForm : System.Windows.Forms.Form
         InfoLabel.Text = "lbl";
         LevelComboBox.Anchor = ((AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right));
         LevelComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-        LevelComboBox.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
+        LevelComboBox.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
         LevelComboBox.FormattingEnabled = true;
         LevelComboBox.Location = new System.Drawing.Point(6, 83);
         LevelComboBox.Name = "cmbLevel";
@@ -102,13 +102,13 @@ internal sealed partial class LevelPickerForm : System.Windows.Forms.Form
         OptionsGroup.Controls.Add(HintLabel);
         OptionsGroup.Controls.Add(InfoLabel);
         OptionsGroup.Controls.Add(LevelComboBox);
-        OptionsGroup.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
+        OptionsGroup.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
         OptionsGroup.Location = new System.Drawing.Point(5, 10);
         OptionsGroup.Name = "CreLvl";
         OptionsGroup.Size = new System.Drawing.Size(275, 118);
         OptionsGroup.TabIndex = 7;
         OptionsGroup.TabStop = false;
-        HintLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
+        HintLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
         HintLabel.Location = new System.Drawing.Point(10, 16);
         HintLabel.Name = "Header";
         HintLabel.Size = new System.Drawing.Size(259, 42);
