@@ -110,12 +110,12 @@ namespace EnvironmentTextBox
         private static InternalUnitType GetUnitType(object value) {
             switch (value) {
                 case null:
-                    return (InternalUnitType)0;
+                    return 0;
                 case InternalUnitType unitType:
                     return unitType;
                 default: {
                     string text = value.ToString();
-                    return Enum.TryParse<InternalUnitType>(text, true, out InternalUnitType parsedType) ? parsedType : (InternalUnitType)0;
+                    return Enum.TryParse<InternalUnitType>(text, true, out InternalUnitType parsedType) ? parsedType : 0;
                 }
             }
         }
