@@ -587,12 +587,12 @@ internal sealed partial class BoundaryBuilder
         int gapCount = arcCount - 1;
         if (gapCount < 0)
             gapCount = 0;
-        double gapsLength = (double)gapCount * gapLength;
+        double gapsLength = gapCount * gapLength;
         // With a very small radius the gaps alone can cover the run. Arcs are removed until the
         // gaps fit. If even one arc leaves no room, the straight lines are kept.
         if (gapsLength >= totalLength)
         {
-            for (; gapsLength >= totalLength && arcCount > 1; gapsLength = (double)gapCount * gapLength)
+            for (; gapsLength >= totalLength && arcCount > 1; gapsLength = gapCount * gapLength)
             {
                 --arcCount;
                 gapCount = arcCount - 1;
@@ -600,7 +600,7 @@ internal sealed partial class BoundaryBuilder
             if (gapsLength >= totalLength)
                 return lines.Cast<Curve>().ToList<Curve>();
         }
-        double chordLength = (totalLength - gapsLength) / (double)arcCount;
+        double chordLength = (totalLength - gapsLength) / arcCount;
         double halfChord = chordLength / 2.0;
         // A half chord wider than the radius would give arcs bulging more than intended. More arcs
         // are added until each half chord is at most radius + 0.001, stopping if the gaps would
@@ -609,10 +609,10 @@ internal sealed partial class BoundaryBuilder
         {
             ++arcCount;
             gapCount = arcCount - 1;
-            gapsLength = (double)gapCount * gapLength;
+            gapsLength = gapCount * gapLength;
             if (gapsLength >= totalLength)
                 break;
-            chordLength = (totalLength - gapsLength) / (double)arcCount;
+            chordLength = (totalLength - gapsLength) / arcCount;
             halfChord = chordLength / 2.0;
         }
         List<Curve> curveList = new List<Curve>();
@@ -634,7 +634,7 @@ internal sealed partial class BoundaryBuilder
                 // The bulge height is 0.6 of the half chord along the side normal. ReverseCloud
                 // flips it to the other side. Arc.Create needs three non-collinear points; a
                 // failure falls back to a straight chord.
-                XYZ arcPoint = middle + (double)side * 0.6 * halfChord * sideNormal;
+                XYZ arcPoint = middle + side * 0.6 * halfChord * sideNormal;
                 try
                 {
                     curveList.Add((Curve)Arc.Create(arcStart, arcEnd, arcPoint));

@@ -354,7 +354,7 @@ internal static partial class CurveLoopGeometry
 			list.Add(curve.GetEndPoint(0));
 			for (int i = 1; i <= divisions; i++)
 			{
-				double parameter = (double)i / (double)(divisions + 1);
+				double parameter = i / (double)(divisions + 1);
 				list.Add(curve.Evaluate(parameter, true));
 			}
 		}

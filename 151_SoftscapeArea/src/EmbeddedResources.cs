@@ -7,7 +7,7 @@ internal static class EmbeddedResources
 {
     private static readonly System.Collections.Generic.Dictionary<ItemKey, string> ResourceNames = new System.Collections.Generic.Dictionary<ItemKey, string>
     {
-        [(ItemKey)0] = ResourceStrings.ahr(-1037884977),
+        [0] = ResourceStrings.ahr(-1037884977),
         [(ItemKey)1] = ResourceStrings.ahr(-1037885040),
         [(ItemKey)2] = ResourceStrings.ahr(-1037885082),
         [(ItemKey)3] = ResourceStrings.ahr(-1037885150)

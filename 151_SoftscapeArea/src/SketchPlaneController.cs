@@ -288,7 +288,7 @@ internal sealed partial class SketchPlaneController : ISketchPlaneFactory
 
         // Null means there was no parameter, so Reset leaves the offset untouched.
         _prevSectionBoxOffset = parameter == null
-            ? (double?)null
+            ? null
             : parameter.AsDouble();
 
         // A zero bottom offset while drawing; the earlier value is restored by
