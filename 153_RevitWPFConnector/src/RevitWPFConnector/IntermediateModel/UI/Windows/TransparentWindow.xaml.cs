@@ -50,7 +50,7 @@ public partial class TransparentWindow : System.Windows.Window
             R = (byte)red,
             G = (byte)green,
             B = (byte)blue,
-            A = (byte)165
+            A = 165
         });
     }
 }
