@@ -13,7 +13,7 @@ namespace CurbRampCreator.CurbRampCreatorView.Converters
     {
         public static ImageSource ImageConverterFromResource(Bitmap value)
         {
-            return ImageConverter((Bitmap) value);
+            return ImageConverter(value);
         }
 
         private static ImageSource ImageConverter(Bitmap value)
