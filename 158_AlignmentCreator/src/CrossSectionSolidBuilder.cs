@@ -61,7 +61,7 @@ internal sealed partial class CrossSectionSolidBuilder
             {
                 // j runs from 0 to steps-1, so the span's end value is not added here. It is added
                 // as the next span's start, or as the closing 1.0 after the loop.
-                double item = from + (to - from) * (double)j / (double)steps;
+                double item = from + (to - from) * j / steps;
                 samples.Add(item);
             }
         }

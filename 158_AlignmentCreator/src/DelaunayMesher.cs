@@ -69,8 +69,8 @@ internal sealed partial class DelaunayMesher
 				maxArea = area;
 			}
 		}
-		averageArea /= (double)GetTriangles().Count;
-		averageAngle /= (double)(3 * GetTriangles().Count);
+		averageArea /= GetTriangles().Count;
+		averageAngle /= 3 * GetTriangles().Count;
 		Console.WriteLine();
 		Console.WriteLine(ResourceStrings.rg(102800451) + GetTriangles().Count);
 		Console.WriteLine(ResourceStrings.rg(102800429) + GetPoints().Count);
