@@ -176,7 +176,7 @@ namespace UltimateTopographyEditTool.Entities.WindowLocationProviderNS
         {
             Autodesk.Revit.DB.Rectangle windowsRectangle = uiapp.MainWindowExtents;
             double top = windowsRectangle.Top;
-            return new Point((int) windowsRectangle.Left, (int) top);
+            return new Point(windowsRectangle.Left, (int) top);
         }
 
 

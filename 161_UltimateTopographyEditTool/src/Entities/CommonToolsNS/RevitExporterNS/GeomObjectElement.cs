@@ -86,7 +86,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS
 
       // Example: 9 tessellated points give index 4; the halves are points 0 to 4 and 4 to 8 and
       // share point 4, so the two splines meet.
-      var centralIndex = (int)((points.Count / 2));
+      var centralIndex = (points.Count / 2);
 
       var firstPoints = points.GetRange(0, centralIndex + 1);
       var secondPoints = points.GetRange(centralIndex, (points.Count - 1) - centralIndex + 1);

@@ -233,7 +233,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.VisualisationManager
         private ColorWithTransparency GetCategoryColor(BuiltInCategory builtInCategory, View view)
         {
             var c = view.Document.Settings.Categories[builtInCategory].LineColor;
-            return new ColorWithTransparency((uint)c.Red, (uint)c.Green, (uint)c.Blue, 0);
+            return new ColorWithTransparency(c.Red, c.Green, c.Blue, 0);
         }
 
         private ColorWithTransparency GetOvverideColor(BuiltInCategory builtInCategory, View view)
@@ -256,7 +256,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.VisualisationManager
             if ((!c.IsValid))
                 return null;
 
-            return new ColorWithTransparency((uint)c.Red, (uint)c.Green, (uint)c.Blue, 0);
+            return new ColorWithTransparency(c.Red, c.Green, c.Blue, 0);
         }
 
         private void UpdateTrianglesVisualisationData(IList<Triangle2d> triangles)

@@ -68,7 +68,7 @@ internal class EditTypePostMaster: IEditTypePostMaster, IExternalEventHandler
     private ElementId CreateTopoSolid()
     {
         using Transaction preCreateTransaction = new(_doc);
-        ((ITopoElemFailurePreprocessor)_toposolidFailurePreProcessor).Set(preCreateTransaction);
+        _toposolidFailurePreProcessor.Set(preCreateTransaction);
 
         preCreateTransaction.Start("Create Toposolid");
         Toposolid toposolid = _referenceToposolidCreator.CreateSimpleToposolid(_mainPropertiesProvider.GetLastSelectedTypeId());
@@ -151,7 +151,7 @@ internal class EditTypePostMaster: IEditTypePostMaster, IExternalEventHandler
     private void DeleteToposolid()
     {
         using Transaction preCreateTransaction = new(_doc);
-        ((ITopoElemFailurePreprocessor)_toposolidFailurePreProcessor).Set(preCreateTransaction);
+        _toposolidFailurePreProcessor.Set(preCreateTransaction);
 
         preCreateTransaction.Start(EditTools.GetName(EditType.transact_0));
         // Relies on _toposolidId from the last ShowDialog; the solid must still exist when case 4

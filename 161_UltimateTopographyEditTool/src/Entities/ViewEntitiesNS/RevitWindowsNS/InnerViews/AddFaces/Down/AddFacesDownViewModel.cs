@@ -31,7 +31,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
             {
                 // Each read builds a new command with no can-execute predicate, so the command is
                 // always enabled.
-                return new RelayCommand(new Action<object>(UndoPoints), (Func<object, bool>) null);
+                return new RelayCommand(new Action<object>(UndoPoints), null);
             }
         }
 
@@ -39,7 +39,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
         {
             get
             {
-                return new RelayCommand(new Action<object>(InsertPoints), (Func<object, bool>) null);
+                return new RelayCommand(new Action<object>(InsertPoints), null);
             }
         }
 
