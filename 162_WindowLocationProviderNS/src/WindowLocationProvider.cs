@@ -133,7 +133,7 @@ namespace WindowLocationProviderNS
 		{
 			var coords = uiapp.MainWindowExtents;
 			double y = coords.Top;
-			return new Point((int)coords.Left, (int)y);
+			return new Point(coords.Left, (int)y);
 		}
 
 		//содержит ли прямоульник экрана точку
