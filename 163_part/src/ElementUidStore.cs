@@ -73,7 +73,7 @@ internal sealed class ElementUidStore : IElementFinder
     public string GetUid(Element element)
     {
         MixRecord record = this.Load(element);
-        return record == null ? (string) null : record.UniqueId;
+        return record == null ? null : record.UniqueId;
     }
 
     private bool HasUid(Element element, string uniqueId)
@@ -91,9 +91,9 @@ internal sealed class ElementUidStore : IElementFinder
     {
         Schema schema = this.LookupSchema();
         if (!this.IsValid(schema))
-            return (MixRecord) null;
+            return null;
         Entity entity = element.GetEntity(schema);
-        return !this.IsValid(entity) ? (MixRecord) null : MixRecord.Deserialize(entity.Get<string>(StringDecoder.Decode(-934435382)));
+        return !this.IsValid(entity) ? null : MixRecord.Deserialize(entity.Get<string>(StringDecoder.Decode(-934435382)));
     }
 
     private bool IsValid(Entity entity)

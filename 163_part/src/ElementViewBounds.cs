@@ -74,8 +74,8 @@ internal sealed class ElementViewBounds
             // 2, and width is (int)(8.2 - 2 + 2), which is 8.
             int x = (int)(bb.Min.X - 1.0);
             int y = (int)(bb.Min.Y - 1.0);
-            int width = (int)(bb.Max.X - (double)x + 2.0);
-            int height = (int)(bb.Max.Y - (double)y + 2.0);
+            int width = (int)(bb.Max.X - x + 2.0);
+            int height = (int)(bb.Max.Y - y + 2.0);
             return new Rectangle(x, y, width, height);
         }
 

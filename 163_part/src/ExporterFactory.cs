@@ -11,6 +11,6 @@ internal sealed class ExporterFactory : IExporterFactory
     {
         // A 3D view gets a context that skips point export; every other view type gets the element
         // context. Both share the document and filter.
-        return view is View3D ? (ExporterInstance) new SkipPointExportContext(view.Document, filter) : (ExporterInstance) new ElementExportContext(view.Document, filter);
+        return view is View3D ? new SkipPointExportContext(view.Document, filter) : new ElementExportContext(view.Document, filter);
     }
 }

@@ -41,7 +41,7 @@ internal sealed class PlantingScheduleBuilder2 : IScheduleFinder
             return (IList<ViewSchedule>) new List<ViewSchedule>();
         IList<PlantingSettings> entitiesToCreate = this.GetPlantingSettings(names);
         // The empty check must come before GetMaxIndex, because Max throws on an empty sequence.
-        if (!Enumerable.Any<PlantingSettings>((IEnumerable<PlantingSettings>) entitiesToCreate))
+        if (!Enumerable.Any<PlantingSettings>(entitiesToCreate))
             return (IList<ViewSchedule>) new List<ViewSchedule>();
         // The largest mix index decides how many numbered type parameters must exist; for example,
         // if the highest Index is 5, type parameters up to 5 must be present.
@@ -105,7 +105,7 @@ internal sealed class PlantingScheduleBuilder2 : IScheduleFinder
 
     private void SaveMixRecord(ViewSchedule schedule, PlantingSettings settings)
     {
-        List<string> typeIds = Enumerable.ToList<string>(Enumerable.Select<TypeRatio, string>((IEnumerable<TypeRatio>) settings.Types, new Func<TypeRatio, string>(this.GetTypeName)));
+        List<string> typeIds = Enumerable.ToList<string>(Enumerable.Select<TypeRatio, string>(settings.Types, new Func<TypeRatio, string>(this.GetTypeName)));
         MixRecord note = new MixRecord(settings.GuidValue, typeIds, settings.Name);
         this.mixRecordStore.Save((Element) schedule, note);
     }
@@ -201,12 +201,12 @@ internal sealed class PlantingScheduleBuilder2 : IScheduleFinder
 
     private int GetMaxIndex(IList<PlantingSettings> settingsList)
     {
-        return Enumerable.Max<PlantingSettings>((IEnumerable<PlantingSettings>) settingsList, (Func<PlantingSettings, int>) (settings => settings.Index));
+        return Enumerable.Max<PlantingSettings>(settingsList, settings => settings.Index);
     }
 
     private IList<PlantingSettings> GetPlantingSettings(IList<string> names)
     {
-        return Enumerable.ToList<PlantingSettings>(Enumerable.Where<PlantingSettings>((IEnumerable<PlantingSettings>) this.plantingStore.GetPlantingInformationsFromDataStorage(this.document), (Func<PlantingSettings, bool>) (settings => names.Contains(settings.GuidValue))));
+        return Enumerable.ToList<PlantingSettings>(Enumerable.Where<PlantingSettings>(this.plantingStore.GetPlantingInformationsFromDataStorage(this.document), settings => names.Contains(settings.GuidValue)));
     }
 
     private bool LoadParameters()

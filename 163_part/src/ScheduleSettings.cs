@@ -17,7 +17,7 @@ internal sealed class ScheduleSettings
     /// </summary>
     public ScheduleSettings()
     {
-        this.CheckedTypes = (IList<EnvScheduleFieldType>) new List<EnvScheduleFieldType>();
+        this.CheckedTypes = new List<EnvScheduleFieldType>();
     }
 
     public ScheduleSettings(IList<EnvScheduleFieldType> checkedTypes, bool itemiseEveryInstance, bool isGroupByMixName)
@@ -59,6 +59,6 @@ internal sealed class ScheduleSettings
     {
         // The default set is the union of the three predicates, so it holds exactly PlantMixName,
         // PlantingArea and TotalPlantingCount, with no per-type count fields.
-        return (IList<EnvScheduleFieldType>) Enumerable.ToList<EnvScheduleFieldType>(Enumerable.Where<EnvScheduleFieldType>(Enumerable.Cast<EnvScheduleFieldType>((System.Collections.IEnumerable) System.Enum.GetValues(typeof (EnvScheduleFieldType))), (Func<EnvScheduleFieldType, bool>) (fieldType => fieldType.IsPlantingAreaOrCount() || fieldType.IsPlantMixOrArea() || fieldType.IsPlantMixName())));
+        return Enumerable.Where<EnvScheduleFieldType>(Enumerable.Cast<EnvScheduleFieldType>(System.Enum.GetValues(typeof(EnvScheduleFieldType))), fieldType => fieldType.IsPlantingAreaOrCount() || fieldType.IsPlantMixOrArea() || fieldType.IsPlantMixName()).ToList<EnvScheduleFieldType>();
     }
 }

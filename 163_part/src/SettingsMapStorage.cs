@@ -28,10 +28,10 @@ internal sealed class SettingsMapStorage : IKeyValueStore
     {
         Schema schema = this.LookupSchema();
         if (!this.IsValid(schema))
-            return (IDictionary<string, string>) new Dictionary<string, string>();
+            return new Dictionary<string, string>();
         DataStorage storage = this.FindStorage(document);
         // With no storage element the result is an empty map, never null.
-        return storage == null ? (IDictionary<string, string>) new Dictionary<string, string>() : storage.GetEntity(schema).Get<IDictionary<string, string>>(StringDecoder.Decode(-934435382));
+        return storage == null ? new Dictionary<string, string>() : storage.GetEntity(schema).Get<IDictionary<string, string>>(StringDecoder.Decode(-934435382));
     }
 
     private Schema GetOrCreateSchema() => this.LookupSchema() ?? this.CreateSchema();

@@ -34,8 +34,8 @@ internal sealed class SettingsWindowLauncher : IContextProvider
         System.Drawing.Point locationPoint = NordeZa.InterfaceTools.WindowTools.WindowProvider.GetLocationPoint(uiApplication);
         // Manual startup location is required, or WPF ignores the Left and Top values set below.
         window.WindowStartupLocation = WindowStartupLocation.Manual;
-        window.Left = (double) locationPoint.X;
-        window.Top = (double) locationPoint.Y;
+        window.Left = locationPoint.X;
+        window.Top = locationPoint.Y;
     }
 
     private void SetOwner(Window window, UIApplication uiApplication)
