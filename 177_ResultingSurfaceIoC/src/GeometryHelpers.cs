@@ -644,7 +644,7 @@ internal sealed partial class GeometryHelpers
 
     public bool IsClockwiseLines(IList<IRevitLine> polygon)
     {
-        var p = polygon.Select(x => (EnvPoint)x.GetEndPoint(0)).ToList();
+        var p = polygon.Select(x => x.GetEndPoint(0)).ToList();
         double count = 0;
         for (int prev = 0; prev < p.Count; prev++)
         {

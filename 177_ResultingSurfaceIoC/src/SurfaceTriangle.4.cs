@@ -30,8 +30,8 @@ internal sealed partial class SurfaceTriangle : ITriangle
         int numPointsY = entry.GetItem().Equals(GridSpacingMode.FixedCount) ? entry.GetColumn() : CellCount(gridSizeY, entry.GetDistance());
         // Grid spacing is span over gaps: with numPointsX = 5 and gridSizeX = 11, cellSizeX = 11 /
         // 4 = 2.75. A count of 1 divides by zero and gives an infinite cell size.
-        double cellSizeX = gridSizeX / (double)(numPointsX - 1);
-        double cellSizeY = gridSizeY / (double)(numPointsY - 1);
+        double cellSizeX = gridSizeX / (numPointsX - 1);
+        double cellSizeY = gridSizeY / (numPointsY - 1);
         var gridPoints = new EnvPoint[numPointsX, numPointsY];
         var horizontalLines = new IRevitLine[numPointsX - 1, numPointsY];
         var verticalLines = new IRevitLine[numPointsX, numPointsY - 1];

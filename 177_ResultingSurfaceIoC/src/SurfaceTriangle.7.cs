@@ -315,7 +315,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
             }
             EnvPoint weightCenter = currentItem
                 .GetVertices()
-                .Aggregate((x, y) => x + y) / (double)currentItem.GetVertices().Count;
+                .Aggregate((x, y) => x + y) / currentItem.GetVertices().Count;
             bool contains = geometryHelpers.IsPointInsideLines(weightCenter, lines, 3);
             if (contains)
             {
@@ -434,7 +434,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
 
     private EnvPoint ProjectOntoNearestBorder(EnvPoint point)
     {
-        IRevitLine revitLine = this.Borders.FirstOrDefault((Func<IRevitLine, bool>)(border => border.ContainsInProjectionOnXY(point)));
+        IRevitLine revitLine = this.Borders.FirstOrDefault(border => border.ContainsInProjectionOnXY(point));
         // Falls back to the unchanged point when no border contains it in XY projection.
         return revitLine?.Project(point).Item1 ?? point;
     }
@@ -442,7 +442,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
     private EnvPoint FindSnapPoint(EnvPoint point)
     {
         // Snaps to a corner equal in XY projection, ignoring Z.
-        return this.Points.FirstOrDefault((Func<EnvPoint, bool>)(corner => corner.IsEqualInProjectionToXOY(point))) ?? point;
+        return this.Points.FirstOrDefault(corner => corner.IsEqualInProjectionToXOY(point)) ?? point;
     }
 
 

@@ -83,7 +83,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
     {
         // Copies only the corners and the Type, ExcavationType, HostElementId and CapHostId; the
         // id, master id, flags and cached geometry are not carried over to the copy.
-        return new SurfaceTriangle((IList<EnvPoint>)Points)
+        return new SurfaceTriangle(Points)
         {
             Type = Type,
             ExcavationType = ExcavationType,

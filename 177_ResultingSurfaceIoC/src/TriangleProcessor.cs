@@ -100,7 +100,7 @@ internal sealed class TriangleProcessor : ITriangleFilter
     {
         // A factor within 0.00001 of 1 counts as no scaling and returns the same list instance.
         if (Math.Abs(factor - 1) < 0.00001) return faces;
-        return faces.Select(face => (SurfaceLoop)face).ToList();
+        return faces.Select(face => face).ToList();
     }
 
     private IList<ITriangle> ScaleTriangles(IList<ITriangle> triangles, double factor)
@@ -111,7 +111,7 @@ internal sealed class TriangleProcessor : ITriangleFilter
 
     private IList<ITriangle> FilterTriangles(IList<ITriangle> triangles, IList<ITriangle> originalTriangles)
     {
-        List<ITriangle> originals = originalTriangles.Select(triangle => (ITriangle)triangle).ToList();
+        List<ITriangle> originals = originalTriangles.Select(triangle => triangle).ToList();
 
         return triangleFilter.BuildValidatedSurface(document, triangles, originals);
     }
