@@ -443,7 +443,7 @@ internal class CurveDimensionGraphic
         // The label sits at the segment midpoint along local X and is shifted on local Y by arg3
         // times the sum of the three offsets.
         var c = Point3D.BasisX * 0.5 * length + Point3D.BasisY * arg3 *
-            (double)(ColumnOffset + DepthOffset + RowOffset);
+            (ColumnOffset + DepthOffset + RowOffset);
         var b = Create(arg1, arg2, by);
         // The sign of the cross product's Z gives the turn direction, since AngleTo alone returns
         // an unsigned 0..π angle.

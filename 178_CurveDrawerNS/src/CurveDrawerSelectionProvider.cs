@@ -813,7 +813,7 @@ internal sealed class CurveDrawerSelectionProvider : ICurveDrawerSelectionProvid
       deleteKeys.Detach(ModifyByArrow);
       // This cast assumes the session's pressed key values map directly onto ArrowKey. No key
       // pressed gives the default value.
-      _arrowKey = (ArrowKey)arrowKeys.GetPressedKeys().FirstOrDefault();
+      _arrowKey = arrowKeys.GetPressedKeys().FirstOrDefault();
       arrowKeys.End();
       arrowKeys.Detach();
       _referenceExecutor.ExecuteAsync(new Action(arrowKeys.End));

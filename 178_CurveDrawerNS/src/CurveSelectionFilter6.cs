@@ -80,7 +80,7 @@ internal sealed class CurveSelectionFilter6 : ISelectionFilter
 		bool result = this.hasLineOrArc.Filter(element) && !element.Id.Equals(this.lastReference.ElementId);
 		if (!result)
 		{
-			this.onCurvesChanged?.Invoke(new List<Curve>(), (double?)null);
+			this.onCurvesChanged?.Invoke(new List<Curve>(), null);
 		}
 		return result;
 	}
@@ -89,7 +89,7 @@ internal sealed class CurveSelectionFilter6 : ISelectionFilter
 	{
 		if (!IsReferenceValid(reference))
 		{
-			onCurvesChanged?.Invoke(new List<Curve>(), (double?)null);
+			onCurvesChanged?.Invoke(new List<Curve>(), null);
 			return false;
 		}
 		Curve candidateCurve = curveTrimmer.TrimToReference(reference);
@@ -101,7 +101,7 @@ internal sealed class CurveSelectionFilter6 : ISelectionFilter
 			if (action != null)
 			{
 				List<Curve> pickedCurves = new List<Curve> { candidateCurve }.Where((Curve x) => x != null).ToList();
-				action(pickedCurves, (double?)null);
+				action(pickedCurves, null);
 			}
 			return candidateCurve != null;
 		}
@@ -110,11 +110,11 @@ internal sealed class CurveSelectionFilter6 : ISelectionFilter
 		Curve trimmedCurve = new CurveTrimmer(document, candidateCurve).TrimToReference(lastReference);
 		if (trimmedCurve == null)
 		{
-			onCurvesChanged?.Invoke(new List<Curve>(), (double?)null);
+			onCurvesChanged?.Invoke(new List<Curve>(), null);
 			return false;
 		}
 		List<Curve> curves = new List<Curve> { candidateCurve, trimmedCurve }.ToList();
-		onCurvesChanged?.Invoke(curves, (double?)null);
+		onCurvesChanged?.Invoke(curves, null);
 		return true;
 	}
 

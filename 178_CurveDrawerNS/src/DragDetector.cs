@@ -193,7 +193,7 @@ internal sealed class DragDetector : IToggleState
     {
         this.useAlternateAction = b;
         this.lastPosition = null;
-        this.processId = new ProcessIdProvider().ask(((IntPtr)a.MainWindowHandle).ToInt64());
+        this.processId = new ProcessIdProvider().ask(a.MainWindowHandle.ToInt64());
         this.asyncRunner.Run();
         this.sessionManager.Start(a);
         Autodesk.Revit.DB.View activeView = a.ActiveUIDocument.ActiveGraphicalView;

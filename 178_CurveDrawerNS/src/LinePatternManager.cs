@@ -48,7 +48,7 @@ internal sealed class LinePatternManager : IElementProcessor
     {
         // A higher density gives a shorter gap: density 50 leaves 150 / 50 = 3.0 between dots;
         // density 0 yields an infinite gap.
-        Autodesk.Revit.DB.LinePatternElement lpe = this.CreateLinePattern((double)density);
+        Autodesk.Revit.DB.LinePatternElement lpe = this.CreateLinePattern(density);
         Autodesk.Revit.DB.Category gs = this.CreateSubcategory(lpe);
         // The projection graphics style of the new subcategory is what callers assign to curves.
         var syc = gs.GetGraphicsStyle(Autodesk.Revit.DB.GraphicsStyleType.Projection);
@@ -66,7 +66,7 @@ internal sealed class LinePatternManager : IElementProcessor
         string name = this.GetSubcategoryName(gs);
         var gscc = categories.NewSubcategory(gs, name);
         gscc.LineColor 
-            = new Autodesk.Revit.DB.Color((byte)192, (byte)192, (byte)192);
+            = new Autodesk.Revit.DB.Color(192, 192, 192);
         gscc.SetLinePatternId(lpe.Id, Autodesk.Revit.DB.GraphicsStyleType.Projection);
         gscc.SetLineWeight(1, Autodesk.Revit.DB.GraphicsStyleType.Projection);
         var ng = gscc;
