@@ -379,9 +379,9 @@ namespace prjUE
 					// wrap.
 					checked
 					{
-						if ((double)(TopWall.Count - 1) - num4 > 0.0)
+						if (TopWall.Count - 1 - num4 > 0.0)
 						{
-							TopWall.RemoveRange((int)Math.Round(num4 + 1.0), (int)Math.Round((double)(TopWall.Count - 1) - num4));
+							TopWall.RemoveRange((int)Math.Round(num4 + 1.0), (int)Math.Round(TopWall.Count - 1 - num4));
 						}
 					}
 				}
@@ -823,7 +823,7 @@ namespace prjUE
 					return result;
 				}
 				double num4 = mFunction.ZUp(list[i]).DistanceTo(p);
-				if (num4 < (double)num2)
+				if (num4 < num2)
 				{
 					num2 = checked((int)Math.Round(num4));
 					num = i;

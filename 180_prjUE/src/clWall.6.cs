@@ -32,7 +32,7 @@ namespace prjUE
       // First throws if the document holds no solid fill pattern.
       FillPatternElement fillPatternElement = new FilteredElementCollector(this.doc).OfClass(typeof (FillPatternElement)).Cast<FillPatternElement>().First<FillPatternElement>((Func<FillPatternElement, bool>) (a => a.GetFillPattern().IsSolidFill));
       filledRegionType.ForegroundPatternId = fillPatternElement.Id;
-      filledRegionType.ForegroundPatternColor = new Autodesk.Revit.DB.Color((byte) 255, (byte) 255, (byte) 255);
+      filledRegionType.ForegroundPatternColor = new Autodesk.Revit.DB.Color(255, 255, 255);
       return filledRegionType;
     }
 
@@ -61,7 +61,7 @@ namespace prjUE
             if (Conversions.ToBoolean(Operators.OrObject((object) mGeometricG.NiC(curve).IsEqual(mGeometricG.NiC(c)), NewLateBinding.LateGet((object) mGeometricG.NiC(curve), (System.Type) null, "IsEqual", new object[1]
             {
               (object) mGeometricG.NiC(c).CreateReversed()
-            }, (string[]) null, (System.Type[]) null, (bool[]) null))))
+            }, null, null, null))))
               intList.Add(index2);
           }
         }
@@ -157,11 +157,11 @@ namespace prjUE
 
     public void DrawEarth2(ViewSection ew, bool isXYChange, bool bExceptionSet)
     {
-      Autodesk.Revit.DB.Color color1 = new Autodesk.Revit.DB.Color((byte) 255, (byte) 0, (byte) 0);
+      Autodesk.Revit.DB.Color color1 = new Autodesk.Revit.DB.Color(255, 0, 0);
       Autodesk.Revit.DB.GraphicsStyle lineStyle1 = LineStyleService.FindOrCreateLineStyle(this.doc, color1, MultiLangController.GetStringValueByVariableName("textBehindFrontLineName"), "Solid");
-      Autodesk.Revit.DB.Color color2 = new Autodesk.Revit.DB.Color((byte) 0, (byte) 0, (byte) 0);
+      Autodesk.Revit.DB.Color color2 = new Autodesk.Revit.DB.Color(0, 0, 0);
       Autodesk.Revit.DB.GraphicsStyle lineStyle2 = LineStyleService.FindOrCreateLineStyle(this.doc, color2, MultiLangController.GetStringValueByVariableName("textBehindBackLineName"), MultiLangController.GetStringValueByVariableName("textBehindDashPatternName"));
-      Autodesk.Revit.DB.Color color3 = new Autodesk.Revit.DB.Color((byte) 0, (byte) 255, (byte) 0);
+      Autodesk.Revit.DB.Color color3 = new Autodesk.Revit.DB.Color(0, 255, 0);
       Autodesk.Revit.DB.GraphicsStyle lineStyle3 = LineStyleService.FindOrCreateLineStyle(this.doc, color3, MultiLangController.GetStringValueByVariableName("textBehindExistingLineName"), MultiLangController.GetStringValueByVariableName("textBehindDashDotPatternName"));
       this.DrawEarthCurves(this.ForwardEarth, (View) ew, lineStyle1, isXYChange, "ForwardEarth");
       this.DrawEarthCurves(this.BackwardEarth, (View) ew, lineStyle2, isXYChange, "BackwardEarth");
@@ -367,7 +367,7 @@ namespace prjUE
       // right after.
       visibleTopoEdge.TOPOEdgeSwitchON();
       List<EarthPoint> pointsOnElementsNearWalls = FenriTro.Refactoring.Earth.GetPointsOnElementsNearWalls.Run(VisibleElementId, V3D, HigherZ, Pnts, linksExistingElements, new VisibilityForLinks(visibilitySettings.useTopo, visibilitySettings.useToposolid, visibilitySettings.useFloor, visibilitySettings.useRoof, visibilitySettings.useStairsRamp, visibilitySettings.useRoad, visibilitySettings.useHardscape));
-      List<clXYZEarth> list2 = pointsOnElementsNearWalls.Select<EarthPoint, clXYZEarth>((Func<EarthPoint, clXYZEarth>) (f => new clXYZEarth(f.Point, f.OnEarth))).ToList<clXYZEarth>();
+      List<clXYZEarth> list2 = pointsOnElementsNearWalls.Select<EarthPoint, clXYZEarth>(f => new clXYZEarth(f.Point, f.OnEarth)).ToList<clXYZEarth>();
       visibleTopoEdge.TOPOEdgeSwitchOFF();
       // The clEllipseEarth constructor writes its result into ForwardEarth or BackwardEarth
       // through the ref argument.

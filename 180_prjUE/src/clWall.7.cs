@@ -313,31 +313,31 @@ public partial class clWall
                     // The gap between the wall and pushed arcs is added to or taken from the
                     // magnitude, depending on which side of the wall the pushed and reference arcs
                     // lie; the sign is kept.
-                    ValidationArea = (double)num * (Math.Abs(ValidationArea) - Math.Abs(arc2.Radius - arPush.Radius));
+                    ValidationArea = num * (Math.Abs(ValidationArea) - Math.Abs(arc2.Radius - arPush.Radius));
                 }
                 else
                 {
-                    ValidationArea = (double)num * (Math.Abs(ValidationArea) + Math.Abs(arc2.Radius - arPush.Radius));
+                    ValidationArea = num * (Math.Abs(ValidationArea) + Math.Abs(arc2.Radius - arPush.Radius));
                 }
             }
             else if (arc.Radius < arc2.Radius)
             {
-                ValidationArea = (double)num * (Math.Abs(ValidationArea) + Math.Abs(arc2.Radius - arPush.Radius));
+                ValidationArea = num * (Math.Abs(ValidationArea) + Math.Abs(arc2.Radius - arPush.Radius));
             }
             else
             {
-                ValidationArea = (double)num * (Math.Abs(ValidationArea) - Math.Abs(arc2.Radius - arPush.Radius));
+                ValidationArea = num * (Math.Abs(ValidationArea) - Math.Abs(arc2.Radius - arPush.Radius));
             }
         }
         else
         {
             Line line = (Line)cz0;
             Line line2 = (Line)CrvZ0;
-            int num2 = ((!(ValidationArea >= 0.0)) ? ((int)(-1)) : 1);
+            int num2 = ((!(ValidationArea >= 0.0)) ? -1 : 1);
             double num3 = WallWidth / 2.0;
             // For straight walls half the wall width is added when isOneSide returns 1 and taken
             // away when it returns -1. With a width of 1 and an input of 3, that gives 3.5 or 2.5.
-            ValidationArea = (double)num2 * (Math.Abs(ValidationArea) + (double)isOneSide(line2, line) * num3);
+            ValidationArea = num2 * (Math.Abs(ValidationArea) + isOneSide(line2, line) * num3);
         }
         int num4 = InsidePoints.Count - 1;
         for (int i = 0; i <= num4; i = checked(i + 1))

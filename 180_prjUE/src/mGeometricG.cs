@@ -1228,10 +1228,10 @@ namespace prjUE
 
     public static void SetDefaultWallMaterialParameters(ref Autodesk.Revit.DB.Color MatColor, ref Autodesk.Revit.DB.Color MatBackgroundColor, ref ElementId MatBackgroundPatternId, ref Autodesk.Revit.DB.Color MatForegroundColor, ref ElementId MatForegroundPatternId)
     {
-        MatColor = new Autodesk.Revit.DB.Color((byte)127, (byte)127, (byte)127);
-        MatBackgroundColor = new Autodesk.Revit.DB.Color((byte)0, (byte)0, (byte)0);
+        MatColor = new Autodesk.Revit.DB.Color(127, 127, 127);
+        MatBackgroundColor = new Autodesk.Revit.DB.Color(0, 0, 0);
         MatBackgroundPatternId = ElementId.InvalidElementId;
-        MatForegroundColor = new Autodesk.Revit.DB.Color((byte)0, (byte)0, (byte)0);
+        MatForegroundColor = new Autodesk.Revit.DB.Color(0, 0, 0);
         MatForegroundPatternId = ElementId.InvalidElementId;
     }
 

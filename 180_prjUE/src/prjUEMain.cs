@@ -1246,7 +1246,7 @@ namespace prjUE
 
         internal static formProgressWPF SetProgressBar(formProgressWPF frm, int val)
         {
-            frm.prbTopography.Value = (double)val;
+            frm.prbTopography.Value = val;
             System.Windows.Forms.Application.DoEvents();
 
             return frm;
