@@ -186,7 +186,7 @@ namespace TreeAreaOutline.Common
 
                 // Fraction of the window width from the left edge, e.g. x=300 in a window spanning
                 // 100..500 gives 0.5; outside 0..1 means the point is off the view.
-                double percOrizzontale = (double)(p.X - rectangle.Left) / (double)(rectangle.Right - rectangle.Left);
+                double percOrizzontale = (p.X - rectangle.Left) / (double)(rectangle.Right - rectangle.Left);
 
                 if (percOrizzontale > 1.0 || percOrizzontale < 0.0)
                 {
@@ -196,7 +196,7 @@ namespace TreeAreaOutline.Common
                 {
                     // Measured from Bottom over Top minus Bottom; outside 0..1 the point is
                     // rejected.
-                    double percVerticale = (double)(p.Y - rectangle.Bottom) / (double)(rectangle.Top - rectangle.Bottom);
+                    double percVerticale = (p.Y - rectangle.Bottom) / (double)(rectangle.Top - rectangle.Bottom);
 
                     if (percVerticale > 1.0 || percVerticale < 0.0)
                     {

@@ -103,7 +103,7 @@ namespace TreeAreaOutline.Handlers.WindowsHandlers
             var mainWindowHandle = uiapp.MainWindowExtents;
             var rTop = mainWindowHandle.Top;
             var rLeft = mainWindowHandle.Left;
-            Point point = new Point((int)rLeft, (int)rTop);
+            Point point = new Point(rLeft, rTop);
             return point;
         }
 
