@@ -11,7 +11,7 @@ using Microsoft.VisualBasic.CompilerServices;
 namespace prjImportTopo
 {
 	/// <summary>
-	/// Equality is decided by d7.xIsEqual with argument 2; the hash is constant so that points
+	/// Equality is decided by ImportTopoModule.xIsEqual with argument 2; the hash is constant so that points
 	/// judged equal always share a bucket.
 	/// </summary>
 	public class XYZComparer : IEqualityComparer<XYZ>
@@ -24,7 +24,7 @@ namespace prjImportTopo
 		{
 			bool equalsRet;
 
-			if (d7.xIsEqual(p1, p2, 2))
+			if (ImportTopoModule.xIsEqual(p1, p2, 2))
 			{
 				equalsRet = true;
 			}
@@ -51,15 +51,15 @@ namespace prjImportTopo
 		public Result Execute(ExternalCommandData revit, ref string message, ElementSet elements)
 		{
 
-			// VersionNumber is parsed as a number, so 2024 and later hosts get w.h and earlier
-			// ones w.i.
+			// VersionNumber is parsed as a number, so 2024 and later hosts get
+			// ImportPointTypes.TopographyDirect and earlier ones ImportPointTypes.Topography.
 			if (Conversions.ToDouble(revit.Application.Application.VersionNumber) >= 2024d)
 			{
-				d7.SetVariable(u.j, w.h);
+				ImportTopoModule.SetVariable(ImportSettingNames.ImportPointType, ImportPointTypes.TopographyDirect);
 			}
 			else
 			{
-				d7.SetVariable(u.j, w.i);
+				ImportTopoModule.SetVariable(ImportSettingNames.ImportPointType, ImportPointTypes.Topography);
 			}
 
 			var importTopo = new clImportTopo();
@@ -75,8 +75,8 @@ namespace prjImportTopo
 	{
 		public Result Execute(ExternalCommandData revit, ref string message, ElementSet elements)
 		{
-			// Always sets w.j regardless of host version.
-			d7.SetVariable(u.j, w.j);
+			// Always sets ImportPointTypes.Points regardless of host version.
+			ImportTopoModule.SetVariable(ImportSettingNames.ImportPointType, ImportPointTypes.Points);
 			var importTopo = new clImportTopo();
 			importTopo.Execute(revit, ref message, elements);
 

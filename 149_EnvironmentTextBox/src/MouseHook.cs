@@ -62,7 +62,7 @@ internal sealed class MouseHook
         hookProc = new HookProc(HookCallback);
         // Id 14 is the low-level mouse hook; thread id 0 makes it global. The delegate is kept in
         // a static field so the garbage collector cannot free it while Windows still calls it.
-        hookHandle = SetWindowsHookEx(14, hookProc, p.ch(StringTable.ay(1643402174)), 0);
+        hookHandle = SetWindowsHookEx(14, hookProc, MouseHookNativeMethods.ModuleHandle(StringTable.ay(1643402174)), 0);
 
         IsHookInstalled = true;
     }
@@ -72,7 +72,7 @@ internal sealed class MouseHook
         // A negative code must be passed straight on without any processing.
         if (nCode < 0)
         {
-            return p.ch(hookHandle, nCode, wParam, lParam);
+            return MouseHookNativeMethods.CallNextHook(hookHandle, nCode, wParam, lParam);
         }
 
         if ((nCode >= 0) && (wParam == (IntPtr)WM_MOUSEMOVE))
@@ -90,7 +90,7 @@ internal sealed class MouseHook
             }
         }
 
-        return p.ch(hookHandle, nCode, wParam, lParam);
+        return MouseHookNativeMethods.CallNextHook(hookHandle, nCode, wParam, lParam);
     }
 
     private async Task RaiseMouseMoveAsync(MouseEventArgs args) 
@@ -149,7 +149,7 @@ internal sealed class MouseHook
     public void UninstallHook()
     {
         // The flag is cleared whatever the call returns, so the next install always runs.
-        p.ch(hookHandle);
+        MouseHookNativeMethods.Unhook(hookHandle);
         IsHookInstalled = false;
     }
     private delegate IntPtr HookProc(int nCode, IntPtr wParam, IntPtr lParam);

@@ -206,14 +206,14 @@ internal sealed class Edge2
     }
 }
 
-internal sealed class LineStyleApplier : ci
+internal sealed class LineStyleApplier : ILineStyleApplier
 {
     private readonly bk viewService = default(bk);
     private UIDocument uiDocument = default(UIDocument);
     private Document document = default(Document);
     private UIApplication uiApplication = default(UIApplication);
     private ValueTuple<Color, Color, bool> colors = default(ValueTuple<Color, Color, bool>);
-    private Dictionary<ay, ElementId> styleIds = default(Dictionary<ay, ElementId>);
+    private Dictionary<LineStyleLayer, ElementId> styleIds = default(Dictionary<LineStyleLayer, ElementId>);
     public LineStyleApplier(bk service)
     {
         this.viewService = service;
@@ -243,14 +243,14 @@ internal sealed class LineStyleApplier : ci
                 select style.Id).ToList<ElementId>();
     }
 
-    private Dictionary<ay, ElementId> BuildStyleMap()
+    private Dictionary<LineStyleLayer, ElementId> BuildStyleMap()
     {
-        var dictionary = new Dictionary<ay, ElementId>();
-        dictionary.Add(ay.LayerSketch, this.FindGraphicsStyleId(ElementId.Parse(ResourceStrings.ahr(-1037884779))));
+        var dictionary = new Dictionary<LineStyleLayer, ElementId>();
+        dictionary.Add(LineStyleLayer.LayerSketch, this.FindGraphicsStyleId(ElementId.Parse(ResourceStrings.ahr(-1037884779))));
         return dictionary;
     }
 
-    public void SetCurveStyles(IList<Curve> curves, ay layer)
+    public void SetCurveStyles(IList<Curve> curves, LineStyleLayer layer)
     {
         if (this.styleIds == null)
         {
@@ -273,7 +273,7 @@ internal sealed class LineStyleApplier : ci
         }
     }
 
-    public void SetCurveStyle(Autodesk.Revit.DB.Curve curve, ay layer)
+    public void SetCurveStyle(Autodesk.Revit.DB.Curve curve, LineStyleLayer layer)
     {
         this.SetCurveStyles(new List<Autodesk.Revit.DB.Curve>() { curve }, layer);
     }

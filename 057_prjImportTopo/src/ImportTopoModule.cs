@@ -8,7 +8,7 @@ namespace prjImportTopo
 	/// The import's module: the shared settings that the forks hand to clImportTopo, and the point
 	/// comparison of XYZComparer.
 	/// </summary>
-	public static class d7
+	public static class ImportTopoModule
 	{
 		// clImportTopo reads its settings under this key of the current user.
 		private const string sRegPath = "Software\\MB_Revit2024\\ImportTopo";

@@ -3,7 +3,7 @@ namespace SoftscapeArea; // the tool's own global classes: other parts hold glob
 /// <summary>
 /// The line styles LineStyleApplier gives a sketch's curves: LayerSketch, the drawn lines.
 /// </summary>
-internal enum ay
+internal enum LineStyleLayer
 {
     LayerSketch
 }

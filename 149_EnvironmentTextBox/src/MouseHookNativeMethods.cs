@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// The Windows hook calls that MouseHook makes besides SetWindowsHookEx: the module handle it is
 /// installed for, passing a message on to the next hook, and removing the hook.
 /// </summary>
-internal static class p
+internal static class MouseHookNativeMethods
 {
     [DllImport("kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]
     private static extern IntPtr GetModuleHandle(string lpModuleName);
@@ -17,9 +17,9 @@ internal static class p
     [return: MarshalAs(UnmanagedType.Bool)]
     private static extern bool UnhookWindowsHookEx(IntPtr hhk);
 
-    internal static IntPtr ch(string moduleName) => GetModuleHandle(moduleName);
+    internal static IntPtr ModuleHandle(string moduleName) => GetModuleHandle(moduleName);
 
-    internal static IntPtr ch(IntPtr hookHandle, int nCode, IntPtr wParam, IntPtr lParam) => CallNextHookEx(hookHandle, nCode, wParam, lParam);
+    internal static IntPtr CallNextHook(IntPtr hookHandle, int nCode, IntPtr wParam, IntPtr lParam) => CallNextHookEx(hookHandle, nCode, wParam, lParam);
 
-    internal static bool ch(IntPtr hookHandle) => UnhookWindowsHookEx(hookHandle);
+    internal static bool Unhook(IntPtr hookHandle) => UnhookWindowsHookEx(hookHandle);
 }
