@@ -198,7 +198,7 @@ namespace EnvLoader.Tests
                 region.get_Parameter(twin);
                 ParametersSetter.AreDoubleParametersWereFound = false;
 
-                ParametersSetter.RemoveInvalidBindings((FilledRegion)region);
+                ParametersSetter.RemoveInvalidBindings(region);
                 t.Commit();
             }
 
