@@ -41,5 +41,18 @@ namespace EnvLoader.Tests
             Assert.Equal(floor.Id, opening.Host.Id);
             Assert.Equal(new XYZ(6, 6, 0).ToString(), opening.BoundaryCurves.Cast<Curve>().Select(c => c.GetEndPoint(0)).OrderBy(p => p.X + p.Y).Last().ToString());
         }
+
+        [Fact]
+        public void HeightRoundOff_KeepsAHeightAlreadyOnAStep()
+        {
+            // 2.1 / 0.3 comes out a hair above 7 in floating point.
+            var doc = new Document();
+            GlobalVars.Set(new ExternalCommandData(new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) }));
+            TerracingSettings.Reset();
+            TerracingSettings.HeightRoundOff = GlobalVars.clOldConnector.ConvertToInternalUnits(doc, 0.3, InternalUnitType.Length);
+            double height = GlobalVars.clOldConnector.ConvertToInternalUnits(doc, 2.1, InternalUnitType.Length);
+
+            Assert.Equal(height, BuildDynamicMesh.HeightRoundOff(doc, height), 9);
+        }
     }
 }

@@ -217,7 +217,7 @@ namespace Terracing.Build
 			int digits = 9;
 			height = Math.Round(GlobalVars.clOldConnector.ConvertFromInternalUnits(doc, height, InternalUnitType.Length), digits);
 			double step = Math.Round(GlobalVars.clOldConnector.ConvertFromInternalUnits(doc, TerracingSettings.HeightRoundOff, InternalUnitType.Length), digits);
-			double rounded = Math.Ceiling(height / step);
+			double rounded = Math.Ceiling(Math.Round(height / step, digits));
 			rounded *= step;
 			return GlobalVars.clOldConnector.ConvertToInternalUnits(doc, rounded, InternalUnitType.Length);
 		}
