@@ -48,7 +48,7 @@ namespace updtr.CommonNS
                 if (res.IndexOf(ParamerterName) != -1)
                 {
                     res = res.Substring(res.IndexOf(ParamerterName));
-                    res = res.Substring(res.IndexOf("value=") + 1);
+                    res = res.Substring(res.IndexOf("value=") + "value=".Length);
                     res = res.Substring(0, res.IndexOf("/>"));
                 }
                 else
