@@ -30,6 +30,8 @@ namespace updtr
 
         private static void DownloadFileAsync(string fileName, string webPath, string fileNameDWNLD)
         {
+            isErrorDownloadFinish = false;
+            isSuccesfulDownloadFinish = false;
             WebClient klient = new WebClient();
             Uri adres = new Uri(webPath);
             klient.DownloadProgressChanged += DownloadProgressChanged1;
@@ -81,7 +83,6 @@ namespace updtr
                 {
                     RegistryWork.saveValueToRegistry(Transmitter.RegisterParameterBytesRecievedName, e.BytesReceived.ToString(), Transmitter.RegisterFolderPath);
                     percentage = e.ProgressPercentage;
-                    isSuccesfulDownloadFinish = true;
 
                 }
 
@@ -117,6 +118,11 @@ namespace updtr
                 {
                     isErrorDownloadFinish = true;
 
+                }
+
+                if (e.Error == null && !e.Cancelled)
+                {
+                    isSuccesfulDownloadFinish = true;
                 }
             }
             catch (Exception err)
