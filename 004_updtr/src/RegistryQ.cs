@@ -90,8 +90,8 @@ namespace updtr
             string parName = "SharedData";
             string template = Transmitter.WebSharedManagement;
             if (RegistryWork.getParameterValueFromRegistry(parName, Transmitter.RegisterFolderPath,
-                Transmitter.WebSharedManagement)
-                == template)
+                Transmitter.NOFIELD)
+                == template && template != Transmitter.NOFIELD)
             {
                 return true;
             }else
