@@ -115,10 +115,10 @@ namespace PlantingFamilyManager.Main
                     FamilyPlantingFilledElements.Communities3DRound)))
           {
             // Перебираем вложенные семейства
-            var allRelatedFilesCollector = new FilteredElementCollector(familyDocument).OfClass(typeof(Family)).Where(element => true);
-            // Every nested Family in the document is treated as a source. The size, formula and
-            // association are redone for each one, so the formula left at the end comes from the
-            // last family in collector order.
+            var allRelatedFilesCollector = new FilteredElementCollector(familyDocument).OfClass(typeof(Family)).Where(element =>
+                Enum.GetName(typeof(FamilyPlantingFilledElements), FamilyPlantingFilledElements.Communities3DRound) == element.Name);
+            // Only the nested Communities3DRound family is treated as a source. The size, formula and
+            // association are taken from it.
             foreach (var element in allRelatedFilesCollector)
             {
               var relatedFamily = element as Family;
