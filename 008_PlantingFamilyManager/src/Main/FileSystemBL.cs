@@ -1027,12 +1027,15 @@ namespace PlantingFamilyManager.Main
             {
                 //  Kiểm tra toàn bộ directory cần thay đổi
                 string redirectedPath = GetFilePath(Path.GetDirectoryName(item.GeometryImagePath), DRAVONIX.Core.Constants.RevitFileExtensions.JPG_SEARCH_PATTERN);
-                //  Chuyển jpg đến đường dẫn mới
-                File.Move(redirectedPath, item.GeometryImagePath);
-                //  Lấy ra hình ảnh mới sau khi chuyển đổi đường dẫn
-                item.GeometryImage = GetImageFromFile(item.GeometryImagePath);
-                //  Lưu trữ giá trị thay đổi
-                flag = true;
+                if (redirectedPath != null)
+                {
+                    //  Chuyển jpg đến đường dẫn mới
+                    File.Move(redirectedPath, item.GeometryImagePath);
+                    //  Lấy ra hình ảnh mới sau khi chuyển đổi đường dẫn
+                    item.GeometryImage = GetImageFromFile(item.GeometryImagePath);
+                    //  Lưu trữ giá trị thay đổi
+                    flag = true;
+                }
             }
             //  Kiểm tra nếu như tồn tại giá trị lưu thay đổi
             if (flag)
