@@ -1180,7 +1180,7 @@ public class ModifyGraphRepresentationViewModel : INotifyPropertyChanged
                 // Show the open file dialog to select the file
                 var openFileDialog = new OpenFileDialog
                 {
-                    Filter = "3D Revit family template |*.rte",
+                    Filter = "Revit family |*.rfa",
                     Multiselect = false,
                     ReadOnlyChecked = true,
                     Title = "Select a file"
@@ -1250,7 +1250,7 @@ public class ModifyGraphRepresentationViewModel : INotifyPropertyChanged
 
                     if (allowRewriting)
                     {
-                        planGraphic.NewExtensionFullName = planGraphic.Name + "." + extensionString;
+                        planGraphic.NewExtensionFullName = planGraphic.Name + extensionString;
 
                         var userGraphic = new FamilyGraphicSelectorViewModel(_doc, SelectedViewType, planGraphic, _ownerPlantingFamilyViewModel);
 
