@@ -25,8 +25,8 @@ internal sealed class CurveSampling
             }
             while (parameter < endParameter);
 
-            // Adds the end point unless the last step landed within 0.001 of the end parameter.
-            if (Math.Abs(parameter - endParameter) > 0.001)
+            // Adds the end point unless the last returned point lies within 0.001 of the end parameter.
+            if (Math.Abs(parameter - step - endParameter) > 0.001)
             {
                 yield return curve.GetEndPoint(1);
             }
