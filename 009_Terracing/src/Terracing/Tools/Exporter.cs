@@ -107,8 +107,8 @@ namespace Terracing.Tools
         }
 
         /// <summary>
-        /// Adds every vertex once per facet; AddVertex ignores repeats, and facet indexes are
-        /// stored as given.
+        /// Adds every vertex once per facet; AddVertex ignores repeats, and each facet index is
+        /// stored as the lookup index of the vertex it names.
         /// </summary>
         public void ConversionVertexesWithFacets(IList<XYZ> vertexes, IList<IList<int>> facets)
         {
@@ -121,7 +121,7 @@ namespace Terracing.Tools
                 }
                 foreach (var index in facet)
                 {
-                    this.meshTriColors.Add(index);
+                    this.meshTriColors.Add(this.v.AddVertex(new FactorPoint(vertexes[index])));
                 }
             }
         }
