@@ -108,10 +108,10 @@ namespace Environment
                 }
             }
 
-            // Fall-through means nothing applies. The topo buttons and, on 2024+, the
-            // match-reference button are hidden.
-            if (buttonMatchRef22 != null) buttonMatchRef22.IsVisible = false;
-            if (buttonMatchRef23 != null) buttonMatchRef23.IsVisible = false;
+            // Fall-through means the match-reference button does not apply. The topo buttons are
+            // hidden unless they apply, and on 2024+ the match-reference button is hidden.
+            if (buttonMatchRef22 != null && !needTopoButtonsDoVisible) buttonMatchRef22.IsVisible = false;
+            if (buttonMatchRef23 != null && !needTopoButtonsDoVisible) buttonMatchRef23.IsVisible = false;
 
             if (buttonMatchRef24 != null && Convert.ToInt32(doc.Application.VersionNumber) >= 2024)
             {
@@ -119,7 +119,7 @@ namespace Environment
                     new object[] { false }, null, null);
             }
 
-            return false;
+            return needTopoButtonsDoVisible;
         }
 
         /// <summary>
