@@ -53,7 +53,7 @@ namespace Environment
 			}
 			catch(Exception)
             {
-
+				throw;
             }
 		}
 	}
