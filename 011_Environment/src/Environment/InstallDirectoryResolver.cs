@@ -40,8 +40,8 @@ namespace Environment
 				else
 				{
 					// No matching subfolder: fall back to the last subfolder listed. With no
-					// subfolders at all this dereferences null and throws.
-					DirectoryInfo directoryInfo2 = null;
+					// subfolders at all the button folder itself is searched.
+					DirectoryInfo directoryInfo2 = directoryInfo;
 					if (directoryInfo.GetDirectories().Count() > 0)
 					{
 						directoryInfo2 = directoryInfo.GetDirectories().Last();
