@@ -1940,9 +1940,9 @@ namespace Environment
             // exception from the Bitmap constructor.
             using (Stream manifestResourceStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream (StringDecoder.jb(1483202485)))
             {
-                // The bitmap is created inside the using block, so the stream it was read from is
-                // disposed as soon as this member returns.
-                bmp = new System.Drawing.Bitmap(manifestResourceStream);
+                // The bitmap is copied inside the using block, so it does not need the stream,
+                // which is disposed as soon as this member returns.
+                using (System.Drawing.Bitmap src = new System.Drawing.Bitmap(manifestResourceStream)) bmp = new System.Drawing.Bitmap(src);
             }
             return bmp;
         }
@@ -1957,7 +1957,7 @@ namespace Environment
             System.Drawing.Bitmap bmp;
             using (Stream manifestResourceStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream (StringDecoder.jb(1483202384)))
             {
-                bmp = new System.Drawing.Bitmap(manifestResourceStream);
+                using (System.Drawing.Bitmap src = new System.Drawing.Bitmap(manifestResourceStream)) bmp = new System.Drawing.Bitmap(src);
             }
             return bmp;
         }
@@ -1972,7 +1972,7 @@ namespace Environment
             System.Drawing.Bitmap bmp;
             using (Stream manifestResourceStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream (StringDecoder.jb(1483202427)))
             {
-                bmp = new System.Drawing.Bitmap(manifestResourceStream);
+                using (System.Drawing.Bitmap src = new System.Drawing.Bitmap(manifestResourceStream)) bmp = new System.Drawing.Bitmap(src);
             }
             return bmp;
         }
@@ -1987,7 +1987,7 @@ namespace Environment
             System.Drawing.Bitmap bmp;
             using (Stream manifestResourceStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream (StringDecoder.jb(1483202333)))
             {
-                bmp = new System.Drawing.Bitmap(manifestResourceStream);
+                using (System.Drawing.Bitmap src = new System.Drawing.Bitmap(manifestResourceStream)) bmp = new System.Drawing.Bitmap(src);
             }
             return bmp;
         }
