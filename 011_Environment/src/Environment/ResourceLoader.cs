@@ -15,7 +15,8 @@ public static class ResourceLoader
         {
             if (stream == null)
                 throw new FileNotFoundException($"Ресурс '{resourceName}' не найден.");
-            return new System.Drawing.Bitmap(stream);
+            using (var source = new System.Drawing.Bitmap(stream))
+                return new System.Drawing.Bitmap(source);
         }
     }
 }
