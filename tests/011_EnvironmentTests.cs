@@ -58,6 +58,33 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void SplitButton_TakesTheHelpLinkOfTheItemChosen()
+        {
+            var app = new UIControlledApplication();
+            app.CreateRibbonTab("Watched");
+            RibbonPanel panel = app.CreateRibbonPanel("Watched", "Tools");
+            var split = (SplitButton)panel.AddItem(new SplitButtonData("split", "Split"));
+            // The host's ribbon items for them: their ids end in the names after the last '%'.
+            var hostChild = new Autodesk.Windows.RibbonButton { Id = "CustomCtrl_%Watched%Tools%split%btnChild" };
+            var hostSplit = new Autodesk.Windows.RibbonSplitButton { Id = "CustomCtrl_%Watched%Tools%split" };
+            hostSplit.Items.Add(hostChild);
+            Autodesk.Windows.ComponentManager.Ribbon.FindTab("Watched").Panels.Single().Source.Items.Add(hostSplit);
+            object links = HelpLinksManager.helpLinks;
+            HelpLinksManager.helpLinks = new Dictionary<string, string> { { "btnChild", "https://help.example/child" } };
+            try
+            {
+                Assert.True(RibbonWatcher.Start("Watched", (Dictionary<string, string>)HelpLinksManager.helpLinks, new Dictionary<string, SplitButton> { { "split", split } }));
+                hostSplit.Current = hostChild;
+            }
+            finally
+            {
+                HelpLinksManager.helpLinks = links;
+            }
+
+            Assert.Equal("https://help.example/child", split.GetContextualHelp().HelpPath);
+        }
+
+        [Fact]
         public void FloorToTopoPanel_MovesToTheOtherTab()
         {
             var app = new UIControlledApplication();

@@ -98,7 +98,7 @@ namespace Environment
                         // the late-bound call is copied into args[1].
                         bool[] copyBack = { false, true };
                         object found = Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateGet(
-                            HelpLinksManager.helpLinks, null, "ContainsKey", args, null, null, copyBack);
+                            HelpLinksManager.helpLinks, null, "TryGetValue", args, null, null, copyBack);
                         if (copyBack[1])
                             helpLink = (string)Microsoft.VisualBasic.CompilerServices.Conversions.ChangeType(args[1], typeof(string));
                         if (Microsoft.VisualBasic.CompilerServices.Conversions.ToBoolean(found))
