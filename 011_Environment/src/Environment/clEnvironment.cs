@@ -126,7 +126,7 @@ namespace Environment
                 Directory.CreateDirectory(outputFolder);
             }
 
-            foreach (var file in Directory.GetFiles(inputFolder, "*.xaml"))
+            foreach (var file in Directory.GetFiles(inputFolder, "*.png"))
             {
                 var fileName = System.IO.Path.GetFileName(file);
                 var outputPath = System.IO.Path.Combine(outputFolder, fileName);
