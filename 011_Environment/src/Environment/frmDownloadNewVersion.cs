@@ -120,18 +120,18 @@ namespace Environment
                         SentenceWithText = Strings[Counter].Remove(0, WordLocation + 5);
                         WordLocation = SentenceWithText.IndexOf("class=\"news_text\">");
                         EndOfQuotationMark = SentenceWithText.IndexOf("</br></h3>");
-                        // Skips 15 of the 18 characters of the class attribute marker; the offsets
+                        // Skips all 18 characters of the class attribute marker; the offsets
                         // are tied to the site's exact markup.
-                        string wNewsContent = SentenceWithText.Substring(WordLocation + 15, EndOfQuotationMark - WordLocation - 15);
+                        string wNewsContent = SentenceWithText.Substring(WordLocation + 18, EndOfQuotationMark - WordLocation - 18);
                         SentenceWithText = SentenceWithText.Remove(0, EndOfQuotationMark + 5);
                         WordLocation = SentenceWithText.IndexOf("<img class=\"image_option\" src=\"");
                         if (WordLocation >= 0)
                         {
                             WordLocation = SentenceWithText.IndexOf("<img class=\"image_option\" src=\"");
                             EndOfQuotationMark = SentenceWithText.IndexOf("></img>", WordLocation);
-                            // The image reference is cut from 5 characters into the img tag to one
-                            // character before "></img>".
-                            wImgReference = SentenceWithText.Substring(WordLocation + 5, EndOfQuotationMark - WordLocation - 6);
+                            // The image reference is cut from just after the src quote of the img tag
+                            // to one character before "></img>".
+                            wImgReference = SentenceWithText.Substring(WordLocation + 31, EndOfQuotationMark - WordLocation - 32);
                             EndOfQuotationMark = SentenceWithText.IndexOf("</br></h3>");
                             SentenceWithText = SentenceWithText.Remove(0, EndOfQuotationMark + 5);
                         }
@@ -140,7 +140,7 @@ namespace Environment
                         if (WordLocation >= 0)
                         {
                             WordLocation = SentenceWithText.IndexOf("<!--Link-->");
-                            SentenceWithText = SentenceWithText.Remove(0, WordLocation + 6);
+                            SentenceWithText = SentenceWithText.Remove(0, WordLocation + 11);
                             // Searches from index 1, so the first character is never taken as the
                             // closing quote.
                             EndOfQuotationMark = SentenceWithText.IndexOf('"', 1);
@@ -286,10 +286,12 @@ namespace Environment
                 Uri uri = new Uri(imgFileName);
                 string selectedPath = System.IO.Path.GetTempPath() + imgFileShortName;
                 webClient.DownloadFile(uri, selectedPath);
-                // Image.FromFile keeps the file locked while the image exists, so writing to the
-                // same temp name again can fail.
-                Image local_FromFile = Image.FromFile(selectedPath);
-                wRowGlobal.Cells[1].Value = local_FromFile;
+                // Image.FromFile keeps the file locked while the image exists, so the cell gets a
+                // copy and the file is released at once.
+                using (Image local_FromFile = Image.FromFile(selectedPath))
+                {
+                    wRowGlobal.Cells[1].Value = new Bitmap(local_FromFile);
+                }
             }
             wDgvGlobal.SelectionChanged += DGV_SelectionChanged;
             GetPanelNews().Controls.Add(wDgvGlobal);
