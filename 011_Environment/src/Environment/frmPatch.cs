@@ -182,7 +182,7 @@ namespace Environment
         {
             Text = TranslationHelper.GetTranslator().Translate("RALSANEX IXRANOR - Patch");
             GetMessageLabel().Text = TranslationHelper.GetTranslator().Translate("RALSANEX IXRANOR patch is present. Apply the patch?");
-            GetSelectionCheckBox().Text = TranslationHelper.GetTranslator().Translate("New path location");
+            GetSelectionCheckBox().Text = TranslationHelper.GetTranslator().Translate("Do not show again");
             GetCancelButton().Text = TranslationHelper.GetTranslator().Translate("Cancel");
             GetApplyButton().Text = TranslationHelper.GetTranslator().Translate("Start using");
         }
