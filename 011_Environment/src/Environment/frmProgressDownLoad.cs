@@ -109,7 +109,7 @@ namespace Environment
 			_Label1 = value;
 		}
 
-		private async void DownloadAndRun()
+		private void DownloadAndRun()
 		{
 			Uri uri;
 			string localPath;
@@ -136,10 +136,11 @@ namespace Environment
 					Thread.Sleep(50);
 				}
 				Process process = Process.Start(localPath);
-				await Task.Run(() => process.WaitForExit());
+				Task.Run(() => process.WaitForExit());
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 			GetProgressIndicator().Visible = false;
 		}
