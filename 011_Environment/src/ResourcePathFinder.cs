@@ -32,10 +32,12 @@ internal sealed class ResourcePathFinder : PathResolverBase
             }
             else
             {
-                // Fallback takes the last subfolder as listed. If there are none, versionDirectory
-                // stays null and the next line throws.
+                // Fallback takes the last subfolder as listed. If there are none, the button folder
+                // itself is searched.
                 if (folder.GetDirectories().Count() > 0)
                     versionDirectory = folder.GetDirectories().Last();
+                else
+                    versionDirectory = folder;
 
                 result = versionDirectory.GetFiles(string.Concat(StringDecoder.jb(1483168885), resourceName, StringDecoder.jb(1483168877))).First().FullName;
             }
