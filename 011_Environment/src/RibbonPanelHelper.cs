@@ -76,7 +76,7 @@ sealed class RibbonPanelHelper
                 var targetPanel = RibbonPanelHelper.FindPanelById(StringDecoder.Decode(1483169527) + tabId + StringDecoder.Decode(1483201724));
                 // Acts only when the first item is a row panel holding at most three items, not a
                 // split button.
-                if (targetPanel != null && targetPanel.Source.Items.Count > 0 && targetPanel.Source.Items[0].GetType() != typeof(RibbonSplitButton) && ((RibbonRowPanel)targetPanel.Source.Items[0]).Items.Count <= 3)
+                if (targetPanel != null && targetPanel.Source.Items.Count > 0 && targetPanel.Source.Items[0].GetType() != typeof(RibbonSplitButton) && targetPanel.Source.Items[0] is RibbonRowPanel && ((RibbonRowPanel)targetPanel.Source.Items[0]).Items.Count <= 3)
                 {
                     try
                     {
