@@ -13,9 +13,9 @@ namespace RevitFloorHoleCaps.Utils.Extensions
         {
             foreach (FailureMessageAccessor f in a.GetFailureMessages())
             {
-                // The severity is read from the accessor as a whole, not from each message, so
-                // every message in one pass gets the same branch.
-                FailureSeverity fseverity = a.GetSeverity();
+                // The severity is read from each message, so warnings and errors in one pass
+                // take their own branch.
+                FailureSeverity fseverity = f.GetSeverity();
                 FailureDefinitionId id = f.GetFailureDefinitionId();
 
                 if (fseverity == FailureSeverity.Warning)
