@@ -18,9 +18,12 @@ internal sealed class CurveHelper
     {
         IEnumerator<Element> enumerator = null;
         ElementId result = null;
-        // If the view lacks this parameter, parameter is null and the first level compared throws
-        // NullReferenceException.
+        // If the view lacks this parameter, parameter is null and no level can match.
         Parameter parameter = e.ActiveView.LookupParameter(StringResolver.dj(1772142300));
+        if (parameter == null)
+        {
+            return null;
+        }
         FilteredElementCollector filteredElementCollector = new FilteredElementCollector(e);
         ICollection<Element> elements = filteredElementCollector.OfClass(typeof(Level)).ToElements();
         try
