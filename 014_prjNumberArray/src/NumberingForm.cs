@@ -150,7 +150,7 @@ internal sealed class NumberingForm : Form
         bool hasMarked = CollectionChecks.HasElements(markedElements);
 
         // The mark name comes from the first element in the view that has the mark parameter. If
-        // there is none, markParameterName stays null and later lookups by name find nothing.
+        // there is none, the built-in label of the mark parameter is used instead.
         if (hasMarked)
         {
             Element firstElement = markedElements.First();
@@ -165,6 +165,11 @@ internal sealed class NumberingForm : Form
                 markParameterName = TranslatorProvider.GetTranslator().Translate(StringResolver.dj(1772141008));
             }
 
+            clNumberArray.parMarkName = markParameterName;
+        }
+        else
+        {
+            markParameterName = LabelUtils.GetLabelFor(markParameter);
             clNumberArray.parMarkName = markParameterName;
         }
     }
