@@ -108,10 +108,10 @@ namespace prjNumberArray
             intersection = null;
 
             Type curveType = typeof(Curve);
-            // The second parameter is matched as a by-ref object, so an out-style overload is
-            // required.
+            // The second parameter is matched as a by-ref IntersectionResultArray, so an out-style
+            // overload is required.
             var intersectMethod = curveType.GetMethod("Intersect",
-                new Type[] { typeof(Curve), typeof(object).MakeByRefType() });
+                new Type[] { typeof(Curve), typeof(IntersectionResultArray).MakeByRefType() });
 
             if (intersectMethod == null)
                 return false;
