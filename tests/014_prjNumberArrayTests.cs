@@ -85,5 +85,19 @@ namespace EnvLoader.Tests
             Assert.Equal(new[] { "A5-x", "A7-x", "A9-x" }, notes.Select(n => n.Text));
             Assert.Equal(11, numbering.additionalLine);
         }
+
+        [Fact]
+        public void Numbering_CountingDownToZero_KeepsCountingPastIt()
+        {
+            var (doc, uiapp) = Project();
+            var notes = Enumerable.Range(0, 3).Select(i => TextNote.Create(doc, doc.ActiveView.Id, new XYZ(i, 0, 0), "?", new TextNoteOptions())).ToList();
+            var numbering = new clNumberArray { Doc = doc, uiApp = uiapp };
+            numbering.Info = new clNumberArrayInfo { SelectElementType = "Текст", StartValue = "2", Increment = "-1" };
+            numbering.newels.AddRange(notes);
+
+            numbering.changeLine();
+
+            Assert.Equal(new[] { "2", "1", "0" }, notes.Select(n => n.Text));
+        }
     }
 }

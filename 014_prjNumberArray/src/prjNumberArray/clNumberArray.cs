@@ -458,12 +458,12 @@ public class clNumberArray : IExternalCommand, IExternalCommandAvailability
     public void changeLine()
     {
         bool flag = false;
+        mdlTextDisplay.setAdditionalAndStringAdditional(Info, ref additionalLine, ref stringadditionalLine);
         foreach (Element newel in newels)
         {
             Element element = newel;
             try
             {
-                mdlTextDisplay.setAdditionalAndStringAdditional(Info, ref additionalLine, ref stringadditionalLine);
                 mdlTextDisplay.EnTextDisplay enTextDisplay = mdlTextDisplay.GetEnTextDisplay(Info);
                 string elName = mdlTextDisplay.GetElName(Info, additionalLine, stringadditionalLine);
                 string value = Conversions.ToString(additionalLine);
@@ -740,6 +740,10 @@ public class clNumberArray : IExternalCommand, IExternalCommandAvailability
                         }
                         break;
                 }
+            }
+            if (list2.Count == 0)
+            {
+                return;
             }
             double additionalLine = 0.0;
             string stringadditionalLine = null;
@@ -1449,7 +1453,7 @@ public class clNumberArray : IExternalCommand, IExternalCommandAvailability
         List<Element> taken = collector.Where(candidate => candidate.LookupParameter(parameterName).AsString() == freeValue).ToList();
         while (CollectionChecks.HasElements(taken))
         {
-            freeValue = TranslatorProvider.GetTranslator().Translate("_") + taken[0].Name;
+            freeValue = TranslatorProvider.GetTranslator().Translate("_") + freeValue;
             taken = collector.Where(candidate => candidate.LookupParameter(parameterName).AsString() == freeValue).ToList();
         }
         return freeValue;
