@@ -33,10 +33,11 @@ public static class TopoCmd
         new(tri.get_Index(2), tri.get_Vertex(2), tri.get_Index(0), tri.get_Vertex(0))
       })).GroupBy<TopoCmd.TopoEdge, TopoCmd.TopoEdge, TopoCmd.TopoEdge>((Func<TopoCmd.TopoEdge, TopoCmd.TopoEdge>) (edge => edge), (Func<TopoCmd.TopoEdge, TopoCmd.TopoEdge>) (edge => edge)).Where<IGrouping<TopoCmd.TopoEdge, TopoCmd.TopoEdge>>((Func<IGrouping<TopoCmd.TopoEdge, TopoCmd.TopoEdge>, bool>)(g => g.Count<TopoCmd.TopoEdge>() == 1)).Select<IGrouping<TopoCmd.TopoEdge, TopoCmd.TopoEdge>, TopoCmd.TopoEdge>((Func<IGrouping<TopoCmd.TopoEdge, TopoCmd.TopoEdge>, TopoCmd.TopoEdge>) (g => g.Key)).ToList<TopoCmd.TopoEdge>();
         HashSet<TopoCmd.TopoEdge> processed = new HashSet<TopoCmd.TopoEdge>();
+        int total = list.Count;
         List<IEnumerable<XYZ>> perimeters = new List<IEnumerable<XYZ>>();
         // Each pass chains one loop and marks its edges processed; passes continue until every
         // boundary edge belongs to some loop.
-        while (processed.Count < list.Count)
+        while (processed.Count < total)
         {
             // Processed edges are removed first so that BuildNestedBoundary starts the next loop
             // from an unused edge.
@@ -59,10 +60,11 @@ public static class TopoCmd
         List<XYZ> boundary = new List<XYZ>(edges.Count);
         uint current = edges.First<TopoCmd.TopoEdge>().Index1;
         boundary.Add(edges.First<TopoCmd.TopoEdge>().Vertex1);
+        int start = processed.Count;
         processed.Add(edges.First<TopoCmd.TopoEdge>());
-        // The count check spans the shared processed set, so the walk also stops once every edge
+        // The count check covers the edges added during this walk, so the walk also stops once every edge
         // has been used.
-        while (processed.Count < edges.Count)
+        while (processed.Count - start < edges.Count)
         {
             TopoCmd.TopoEdge next = edges.Where<TopoCmd.TopoEdge>((Func<TopoCmd.TopoEdge, bool>) (edge => !processed.Contains(edge))).FirstOrDefault<TopoCmd.TopoEdge>((Func<TopoCmd.TopoEdge, bool>) (edge => edge.Index1 == current || edge.Index2 == current));
             if (next == null)
@@ -109,7 +111,7 @@ public static class TopoCmd
         }
         // Trailing points that fall within delta of the start are dropped, so the closing line is
         // never shorter than delta.
-        while ((xyzList.Last<XYZ>() - xyzList.First<XYZ>()).GetLength() < delta)
+        while (xyzList.Count > 1 && (xyzList.Last<XYZ>() - xyzList.First<XYZ>()).GetLength() < delta)
             xyzList.Remove(xyzList.Last<XYZ>());
         return (IList<XYZ>) xyzList;
     }
