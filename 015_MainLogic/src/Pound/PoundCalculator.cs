@@ -78,7 +78,6 @@ namespace MainLogic.Pound
                 this.RemoveFilledTriangles(poundData, list1);
                 list2.Add(poundData);
                 ++num1;
-                break;
             }
             // The returned groups hold candidate triangles whose Min points match once rounded to
             // 10 places.
