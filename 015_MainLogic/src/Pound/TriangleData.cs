@@ -234,10 +234,11 @@ public class TriangleData
         };
         var curveLoops = new List<CurveLoop>();
         curveLoops.Add(CurveLoop.Create(curves));
-        // The triangle is extruded downward by its own height. A flat face gives a distance of
-        // zero.
+        // The triangle is extruded downward by its own height. A flat face is extruded by the
+        // length of its longest edge.
         var dirZ = XYZ.BasisZ.Negate();
+        var distance = tr.Heigth > 0 ? tr.Heigth : curves.Max(c => c.Length);
         return GeometryCreationUtilities
-            .CreateExtrusionGeometry(curveLoops, dirZ, tr.Heigth);
+            .CreateExtrusionGeometry(curveLoops, dirZ, distance);
     }
 }
