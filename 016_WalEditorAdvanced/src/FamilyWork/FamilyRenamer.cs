@@ -53,7 +53,7 @@ namespace WalEditorAdvanced.FamilyWork
             secondFamily.Name = mainFamily.Name.ToString() + T(1581564029);
             tran.Commit();
 
-            RenameFamilySymbol(doc, secondFamily, T(1581564895), false);
+            RenameFamilySymbol(doc, secondFamily, T(1581564895), subProcess);
         }
         
         public static void RenameFamilySymbol(Document doc, Family secondFamily, string postfixName, bool subProcess = false)
