@@ -52,20 +52,20 @@ namespace WalEditorAdvanced.FamilyWork.InterfaceCreateAndLoad
             LstPairSolid lstPairSolid = new LstPairSolid();
             foreach (var item in data)
             {
-                // Item3 is used as the top side and Item2 as the bottom side here, which is the
-                // reverse of CreateAndLoadOnlyMain.
-                List<Solid> lsttop = item.Item3.ToList();
-                List<Solid> lstdwn = item.Item2.ToList();
+                // Item2 is used as the top side and Item3 as the bottom side here, as in
+                // CreateAndLoadOnlyMain.
+                List<Solid> lsttop = item.Item2.ToList();
+                List<Solid> lstdwn = item.Item3.ToList();
 
                 int maxElements = Math.Max(lsttop.Count, lstdwn.Count);
                 for (int i = 0; i < maxElements; i++)
                 {
                     PairSolid pair = new PairSolid();
                     if (i < lsttop.Count) // Проверяем границы по top
-                        pair.solidTop = item.Item3[i];
+                        pair.solidTop = item.Item2[i];
 
                     if (i < lstdwn.Count) // Проверяем границы по dwn
-                        pair.solidBot = item.Item2[i];
+                        pair.solidBot = item.Item3[i];
 
                     lstPairSolid.Add(pair);
                 }
