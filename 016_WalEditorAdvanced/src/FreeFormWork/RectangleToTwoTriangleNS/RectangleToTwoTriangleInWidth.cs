@@ -20,8 +20,8 @@ namespace WalEditorAdvanced.FreeFormWork.RectangleToTwoTriangleNS
             var t1 = new List<XYZ>()
             {
                 p1,
-                p4,
-                p2
+                p2,
+                p4
             };
 
             var t2 = new List<XYZ>()
