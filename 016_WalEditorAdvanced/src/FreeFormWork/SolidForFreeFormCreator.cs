@@ -49,7 +49,12 @@ namespace WalEditorAdvanced.FreeFormWork
                 data = data.Where(i => i.Count != 0).ToList();
 
                 createDirectShape = DirectShapeFreeForm.CreateTessellatedShape(doc, data);
-                // createDirectShape is not checked for null here, unlike the first attempt.
+                // createDirectShape is checked for null here, as in the first attempt.
+                if (createDirectShape == null)
+                {
+                    solid1 = null;
+                    return false;
+                }
                 isGood = Fn.TryGetSolid(createDirectShape, out solid1);
                 var trans1 = new VTransaction(doc, "Delete TECH");
                 trans1.Start();
