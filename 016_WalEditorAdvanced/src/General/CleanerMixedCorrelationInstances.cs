@@ -38,11 +38,12 @@ namespace WalEditorAdvanced.General
 				else
 				{
 					DeleteUncorrentFamilyInstance(doc, instances, goodFamilyPosition, true);
+					instances[0] = instances[goodFamilyPosition];
 				}
 
 			}
 
-			// Index 0 is moved even when another position was kept and index 0 was deleted.
+			// The kept instance is at index 0 and is moved.
 			instances[0].MoveTo(where);
 			return instances[0];
 		}
