@@ -62,11 +62,10 @@ namespace WalEditorAdvanced.General.PointsAnalyserNS
             if (walls.Count == 0) return new List<FamilyInstance>();
             Document doc = walls.ZeroElem().Document;
 
-            // Fixtures are deduplicated by name, so two instances with equal names are treated as
-            // one.
+            // Fixtures are deduplicated by element id, so each instance is treated once.
             List<FamilyInstance> fis = walls.Where(w => w != null).Select(w => GetFiIds(w))
                 .SelectMany(ids => ids.Select(GetFamilyInstanceById)).ToList()
-                .Where(i => i != null).Distinct(new FamilyInstanceNameComparer()).ToList();
+                .Where(i => i != null).GroupBy(i => i.Id).Select(g => g.First()).ToList();
             return fis;
             FamilyInstance GetFamilyInstanceById(ElementId id) => doc.GetFamilyInstanceById(id);
         }
