@@ -122,7 +122,19 @@ namespace WalEditorAdvanced.General
             while (sequence.Count > 0)
             {
                 int i = GetNeibour(sequence, Fn.ToWall(Fn.ToElement(newSeq.LastElem(), doc)));
-                newSeq.Add(sequence[i]);
+                if (i >= 0)
+                    newSeq.Add(sequence[i]);
+                else
+                {
+                    i = GetNeibour(sequence, Fn.ToWall(Fn.ToElement(newSeq[0], doc)));
+                    if (i >= 0)
+                        newSeq.Insert(0, sequence[i]);
+                    else
+                    {
+                        i = 0;
+                        newSeq.Add(sequence[i]);
+                    }
+                }
                 sequence.RemoveAt(i);
             }
             sequence.AddRange(newSeq);
@@ -137,8 +149,8 @@ namespace WalEditorAdvanced.General
                 if (Fn.TouchPlace(pivotCurve, iter, 3, false) != Fn.TouchPlaceValue.NotTouch)
                     return i;
             }
-            // Throws when no remaining wall touches the last chained wall.
-            throw new Exception();
+            // Returns -1 when no remaining wall touches the given wall.
+            return -1;
         }
         static bool IsContainListUnion(out int sequenceIndex, List<ElementId> sequence)
         {
