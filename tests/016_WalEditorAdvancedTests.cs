@@ -413,7 +413,7 @@ namespace EnvLoader.Tests
             Assert.Null(doc.GetElement(wall.Id));
             Assert.Same(created, doc.GetElement(created.Id));
             Assert.Equal(1, created.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble(), 9);
-            Assert.Equal(5, created.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDouble(), 9);
+            Assert.Equal(5, created.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble(), 9);
         }
 
         [Fact]

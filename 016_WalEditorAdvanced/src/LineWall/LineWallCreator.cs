@@ -165,7 +165,7 @@ internal static class LineWallCreator
     public static bool IsPointInPlane(Document doc, XYZ point, XYZ p1, XYZ p2, XYZ p3)
     {
         var plane = Plane.CreateByThreePoints(p1, p2, p3);
-        return plane.SignedDistanceTo(point) < 0.001;
+        return Math.Abs(plane.SignedDistanceTo(point)) < 0.001;
     }
 
     public static double SignedDistanceTo(this Plane self, XYZ p)
@@ -296,7 +296,7 @@ internal static class LineWallCreator
             if (level1 == ElementId.InvalidElementId)
             {
                 cTopLevel.Set(ElementId.InvalidElementId);
-                massWall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).Set(iHeight);
+                massWall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).Set(iHeight);
             }
             else
             {
@@ -315,9 +315,9 @@ internal static class LineWallCreator
         if (level1 == ElementId.InvalidElementId)
         {
             massWall.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE).Set(ElementId.InvalidElementId);
-            // With no top level, the top offset is the profile height. For example, a top at 20
+            // With no top level, the unconnected height is the profile height. For example, a top at 20
             // and a bottom at 12 gives 8.
-            massWall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).Set(iHeight - iBottomLevel);
+            massWall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).Set(iHeight - iBottomLevel);
         }
         else
         {
