@@ -283,7 +283,7 @@ namespace WalEditorAdvanced.OldInstancesWork
                   famDoc.FamilyManager.Set( fp_symbName, symb2.Id );
                   // Binds the placed instance's parameter to "Type Name" so each target type can
                   // select its nested type.
-                  fin.get_Parameter( (BuiltInParameter)( -1002008 ) ).Set( fp_symbName.Id );
+                  famDoc.FamilyManager.AssociateElementParameterToFamilyParameter( fin.get_Parameter( (BuiltInParameter)( -1002008 ) ), fp_symbName );
 
                }
 
