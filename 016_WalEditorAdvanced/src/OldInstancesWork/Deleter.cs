@@ -20,13 +20,15 @@ namespace WalEditorAdvanced.OldInstancesWork
             .Cast<FamilySymbol>()
             .Where( f => f.FamilyName == familyMain.Name )
             .ToList();
+         int remaining = familySymbols.Count;
          foreach(FamilySymbol symbol in familySymbols)
          {
-            // The count is taken once before deleting, so with two placeholder types both are
-            // removed.
-            if(familySymbols.Count > 1 && symbol.Name.Contains( "Empty" ))
+            // The remaining count is updated after each delete, so at least one type is always
+            // kept.
+            if(remaining > 1 && symbol.Name.Contains( "Empty" ))
             {
                doc.Delete( symbol.Id );
+               remaining--;
             }
          }
          transaction.Commit();
