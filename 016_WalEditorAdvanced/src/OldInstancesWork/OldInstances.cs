@@ -81,7 +81,7 @@ public static class OldInstances
             var wall = doc.GetElement(id) as Wall;
             // Only walls passed in the selection are processed, even if the name points at some
             // other wall.
-            if (!sec.Select((a) => a.Item1).ToList().ToIds()
+            if (wall == null || !sec.Select((a) => a.Item1).ToList().ToIds()
                     .Contains(wall.Id))
             {
                 continue;
@@ -153,7 +153,7 @@ public static class OldInstances
     public static void ChangeOldInstancesToNew(Document doc, List<Wall> walls, Family newfam, List<FamilyInstance> OldfamilyInstances)
     {
         var list = new List<(Wall, List<FamilyInstance>, List<FamilyInstance>)>();
-        new List<FamilyInstance>();
+        var replaced = new List<FamilyInstance>();
         var list2 = new List<Family>();
         for (var i = 0; i < OldfamilyInstances.Count; i++)
         {
@@ -171,7 +171,7 @@ public static class OldInstances
             }
 
             var wall = doc.GetElement(id) as Wall;
-            if (!walls.ToList().ToIds().Contains(wall.Id))
+            if (wall == null || !walls.ToList().ToIds().Contains(wall.Id))
             {
                 continue;
             }
@@ -223,6 +223,7 @@ public static class OldInstances
 
             doc.Regenerate();
             InstanceVoidCutUtils.AddInstanceVoidCut(doc, wall, faminst);
+            replaced.Add(OldfamilyInstances[i]);
             transaction.Commit();
         }
 
@@ -246,11 +247,11 @@ public static class OldInstances
         transaction2.Start();
         // Families are collected before the instances are deleted, because Symbol cannot be read
         // after deletion.
-        var list3 = OldfamilyInstances.Select((f) => f.Symbol.Family)
+        var list3 = replaced.Select((f) => f.Symbol.Family)
             .Where((item) => item != null).ToList();
-        if (OldfamilyInstances.Count > 0)
+        if (replaced.Count > 0)
         {
-            var objectIds = (from item in OldfamilyInstances
+            var objectIds = (from item in replaced
                 select item.Id).ToList();
             doc.Delete(objectIds);
         }
