@@ -23,7 +23,7 @@ internal class DontAskParameter : IDontAskParameter
 
     private readonly bool isTransfer;
 
-    private readonly string prop = "Don't ask again";
+    private readonly string prop = "DontAskAgain";
 
     public DontAskParameter(Document doc, bool isTransfer)
     {
