@@ -57,7 +57,7 @@ namespace WalEditorAdvanced.PointsWork
         
         /// <summary>
         /// Emits the points of baseCrv in their stored order. A point that matches a cut point in
-        /// plan takes the levelled Z of the unfolded point with the same XY, and any other point
+        /// plan takes the levelled Z of the unfolded point at that cut point's unfolded position, and any other point
         /// keeps its own Z. First() throws if baseCrv has no group.
         /// </summary>
         private static void Gather(iCurve baseCrv, List<XYZ> points, List<Points3D2D> mergered, List<PointsiCurve> personalPoints, List<XYZ> strictPoints)
@@ -69,9 +69,9 @@ namespace WalEditorAdvanced.PointsWork
                 var mp = mergered.Where(i => Fn.XYCompare(pnt, i.p3D, 1));
                 if (mp.Any())
                 {
-                    // The unfolded points hold X along the wall, not plan XY, so this match
-                    // depends on Fn.XYCompare with tolerance 1.
-                    var pntB = strictPoints.Where(i => Fn.XYCompare(pnt, i, 1)).First().Z;
+                    // The unfolded points hold X along the wall, not plan XY, so the cut point's
+                    // unfolded position is matched instead.
+                    var pntB = strictPoints.Where(i => Fn.XYCompare(mp.First().p2D, i, 1)).First().Z;
                     points.Add(Fn.ZUpp(pc.points[j], pntB));
                 }
                 else
@@ -114,9 +114,8 @@ namespace WalEditorAdvanced.PointsWork
                     var pH = strictPoints[i - 1];
                     var pntM = strictPoints[i];
                     int j = i+1;
-                    // Skips a run of consecutive cut points. If the run reaches the last point,
-                    // this indexes past the end of the list.
-                    for ( ; IsContained(mergered, strictPoints[j]) ; j++) { }
+                    // Skips a run of consecutive cut points. The run stops at the last point.
+                    for ( ; j < strictPoints.Count - 1 && IsContained(mergered, strictPoints[j]) ; j++) { }
                     var pK = strictPoints[j];
 
                     // Equal heights give a flat line, so no intersection is needed. Exact equality
@@ -141,7 +140,7 @@ namespace WalEditorAdvanced.PointsWork
 
         private static bool IsContained(List<Points3D2D> mergered, XYZ pnt)
         {
-            return mergered.Any(i => Fn.XYCompare(i.p3D, pnt));
+            return mergered.Any(i => i.p2D != null && Fn.XYCompare(i.p2D, pnt));
         }
 
         /// <summary>
