@@ -442,6 +442,20 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void SegmentShifter_OnAStraightWall_OffsetsBothEndsOfTheSegment()
+        {
+            var doc = new Document();
+            var wall = doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), null, Level.Create(doc, 0).Id, 3));
+            var data = new WallData(wall, new List<XYZ> { new XYZ(10, 0, 0) });
+            data.pntsSegment.Add(new WallData.ExpandedSegment { p0 = new XYZ(2, 0, 1), p1 = new XYZ(6, 0, 1) });
+
+            SegmentShifter.Shift(doc, 0.5, data);
+
+            Assert.True(data.LeftSegm[0].p0.IsAlmostEqualTo(new XYZ(2, 0.5, 1)));
+            Assert.True(data.LeftSegm[0].p1.IsAlmostEqualTo(new XYZ(6, 0.5, 1)));
+        }
+
+        [Fact]
         public void SaveToStorageAfterCreate_LinksTheWallToItsTopAndBottomInstances_BothWays()
         {
             var doc = new Document();

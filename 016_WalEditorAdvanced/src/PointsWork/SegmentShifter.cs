@@ -43,8 +43,8 @@ namespace WalEditorAdvanced.PointsWork
 
         /// <summary>
         /// Moves a segment end across by depth. On an arc, the end is moved along the radius from
-        /// the centre onto the offset arc. On a line, the whole segment is offset and its start is
-        /// taken, so both ends get the start point.
+        /// the centre onto the offset arc. On a line, the whole segment is offset and the matching
+        /// end of the offset segment is taken.
         /// </summary>
         private static XYZ Sifter(XYZ curve0start, XYZ curve0End, double depth, bool firstOrSecondPoint, iCurve IC,Wall w)
         {
@@ -84,7 +84,8 @@ namespace WalEditorAdvanced.PointsWork
 
 
             var iccShifted = new iCurve(curve0start, curve0End).iCurveUp(0, string.Empty);
-            var np2 = Offsetter.CreateOffset(depth, iccShifted).StartPoint();
+            var shiftedLine = Offsetter.CreateOffset(depth, iccShifted);
+            var np2 = firstOrSecondPoint ? shiftedLine.StartPoint() : shiftedLine.EndPoint();
             return Fn.ZUpp(np2, p.Z);
         }
     }
