@@ -241,6 +241,24 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void Sequences_AWallListedBetweenTheArcsOfAChain_StillFormsItsOwnChain()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            Wall ArcWall(XYZ center, double start, double end) =>
+                doc.AddElement(new Wall(Arc.Create(center, 10, start, end, XYZ.BasisX, XYZ.BasisY), type, null, 3));
+            var q1 = ArcWall(XYZ.Zero, 0, Math.PI / 2);
+            var other = ArcWall(new XYZ(100, 0, 0), 0, Math.PI / 2);
+            var q2 = ArcWall(XYZ.Zero, Math.PI / 2, Math.PI);
+
+            var chains = Sequences.GetWallSecuences(new List<Wall> { q1, other, q2 });
+
+            Assert.Equal(2, chains.Count);
+            Assert.Equal(new[] { q1, q2 }, chains[0]);
+            Assert.Equal(new[] { other }, chains[1]);
+        }
+
+        [Fact]
         public void Copier_LoadsANewFamilyFromTheTemplate_AndFailsWithoutIt()
         {
             var doc = new Document();

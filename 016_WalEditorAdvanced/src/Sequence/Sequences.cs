@@ -59,10 +59,10 @@ namespace WalEditorAdvanced.Sequence
                                     // over s therefore cannot pick the same wall twice.
                                     topBottomWalls.Add(s[i]);
                                     s.Remove(s[i]);
-                                    // When the match was the last element of s, the chain is
+                                    // When the match was the last wall left in s, the chain is
                                     // stored here and s is cleared, which ends the outer loop.
                                     // Without this the last chain would never reach the result.
-                                    if (s.Count == i)
+                                    if (s.Count == 0)
                                     {
                                         topBottomWallList.Add(topBottomWalls);
                                         s.Clear();
@@ -136,7 +136,7 @@ namespace WalEditorAdvanced.Sequence
                                 {
                                     topBottomWalls.Add(s[i]);
                                     s.Remove(s[i]);
-                                    if (s.Count == i)
+                                    if (s.Count == 0)
                                     {
                                         topBottomWallList.Add(topBottomWalls);
                                         s.Clear();
@@ -590,14 +590,13 @@ namespace WalEditorAdvanced.Sequence
                 currentSdoc.Close(false);
                 currentddoc.Close(false);
 
-                // Перезагрузка
-                FamilyLoader.ReLoad(fDoc, sDoc);
-                sDoc.Close(false);
-                FamilyLoader.ReLoad(doc, fDoc);
-                fDoc.Close(false);
-
-
             }
+
+            // Перезагрузка
+            FamilyLoader.ReLoad(fDoc, sDoc);
+            sDoc.Close(false);
+            FamilyLoader.ReLoad(doc, fDoc);
+            fDoc.Close(false);
             return wallsConnectedByPairs;
 
         }
