@@ -29,8 +29,8 @@ namespace WalEditorAdvanced.Updaters.FamilyInstanceDeleteUpdater
             // whichever document is active when it executes.
             doc = app.ActiveUIDocument.Document;
             Fn.GetFamily(doc).Where(f => f.FamilyCategory.Name == "Общая модель").ToList().
-                Where(f => GetInstancesMaybyDeleted(f.Name)).ToList().
-                ForEach(f => Delaite(f.Name));
+                Where(f => GetInstancesMaybyDeleted(f.Name)).Select(f => f.Name).ToList().
+                ForEach(n => Delaite(n));
         }
 
         private void Delaite(string s)
@@ -40,7 +40,7 @@ namespace WalEditorAdvanced.Updaters.FamilyInstanceDeleteUpdater
 
             // Compares lower-cased names with the "►" marker removed, so names that differ only by
             // case or that marker are treated as equal.
-            var typeToDelete = Fn.GetFamily(doc).Where(f => f.FamilyCategory.Name == "Общая модель" && (!f.Name.ToLower().Contains(nameYestWall) || f.Name.ToLower() != findedName)).ToList();
+            var typeToDelete = Fn.GetFamily(doc).Where(f => f.FamilyCategory.Name == "Общая модель" && (f.Name.Replace("►", string.Empty).ToLower() == nameYestWall || f.Name.Replace("►", string.Empty).ToLower() == findedName)).ToList();
             
             // All deletions for one family name share a single transaction, so they commit or roll
             // back together.
