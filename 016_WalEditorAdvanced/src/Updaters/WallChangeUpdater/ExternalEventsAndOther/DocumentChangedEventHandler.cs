@@ -35,12 +35,15 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater.ExternalEventsAndOther
             Document doc = app.ActiveUIDocument.Document;
             rebildVoidsHandler.SetDoc(doc);
             rebildVoidsHandler.SetIds(_elementIds);
-            doc.Application.DocumentChanged += MetamorphoseInKurwaRevit;
+            doc.Application.DocumentChanged -= MetamorphoseInKurwaRevit;
             var keys = QuickAccessToolBarService.collectUndoRedoItems(true);
             // Split Face and Divide by Face at the top of the undo stack are left alone, with no
             // undo and no rebuild.
             if (keys.ToList().First() != "Split Face and Split Face" && keys.ToList().First() != "Divide by Face and Divide by Face")
+            {
+                doc.Application.DocumentChanged += MetamorphoseInKurwaRevit;
                 QuickAccessToolBarService.performMultipleUndoRedoOperations(true, 1);
+            }
         }
         private void MetamorphoseInKurwaRevit(object sender, DocumentChangedEventArgs e)
         {
