@@ -39,8 +39,8 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater.ExternalEventsAndOther
             {
                 Utility.RebuildAndCreateFi(app, pnts, cuttingManager, false, false, false);
             }
-            catch (Exception e) { e.ToString(); }
-            finally { form?.Close(); transMetamorphis.Assimilate(); Transmitter.listUpdaterController.Run(doc, true); }
+            catch (Exception e) { transMetamorphis.RollBack(); TaskDialog.Show(GetName(), e.Message); }
+            finally { form?.Close(); if (transMetamorphis.GetStatus() == TransactionStatus.Started) transMetamorphis.Assimilate(); Transmitter.listUpdaterController.Run(doc, true); }
         }
         public string GetName()
         {
