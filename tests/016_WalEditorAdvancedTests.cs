@@ -407,7 +407,7 @@ namespace EnvLoader.Tests
 
             Assert.Equal(2, split.listCutting.Count);
             Assert.Empty(profiles);
-            Assert.Equal(string.Join("@", walls.Select(w => w.Id)), new ElementStorage(first).VRead(SFN.FI.wallIds));
+            Assert.Equal(walls[0].Id.ToString(), new ElementStorage(first).VRead(SFN.FI.wallIds));
             Assert.Equal(string.Empty, new ElementStorage(walls[2]).VRead(SFN.Wll.TopInstanceId));
             ExternalEvent.ExecutePending(new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) });
             Assert.Null(doc.GetElement(fi.Id));

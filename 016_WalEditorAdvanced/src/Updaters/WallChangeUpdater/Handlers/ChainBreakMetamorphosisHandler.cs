@@ -54,7 +54,7 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers
 
             // pnts is returned empty, so RebuilderEE rebuilds from an empty profile list after a
             // chain break.
-            ChanBreakUncutter.Run(cuttingManagerWithoutRemoved, wallRemoved);
+            ChanBreakUncutter.Run(cuttingManager, wallRemoved);
             return cuttingManagerWithoutRemoved;
         }
 
@@ -101,8 +101,8 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers
         }
 
         /// <summary>
-        /// A removed wall closes the current piece. Each piece stores a reference to the whole
-        /// original wall list, not a sub-range.
+        /// A removed wall closes the current piece. Each piece stores the sub-range of walls
+        /// between removed walls.
         /// </summary>
         private static CuttingManager UpdateCuttingManager(CuttingManager cuttingManager, List<ElementId> wallRemoved)
         {
@@ -112,18 +112,23 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers
                 var cut = cuttingManager.listCutting[i];
 
                 var cutTemp = new Cutting();
+                var start = 0;
                 for (int j = 0; j < cut.wallAndFis.Count; j++)
                 {
                     if (IsRemoved(cut.wallAndFis[j].Item1, wallRemoved))
                     {
-                        cutTemp.wallAndFis = cut.wallAndFis;
-                        reductedCuttingManager.Add(cutTemp);
-                        cutTemp = new Cutting();
+                        if (j > start)
+                        {
+                            cutTemp.wallAndFis = cut.wallAndFis.GetRange(start, j - start);
+                            reductedCuttingManager.Add(cutTemp);
+                            cutTemp = new Cutting();
+                        }
+                        start = j + 1;
                     }
 
                     else if (j == cut.wallAndFis.Count - 1)
                     {
-                        cutTemp.wallAndFis = cut.wallAndFis;
+                        cutTemp.wallAndFis = cut.wallAndFis.GetRange(start, j - start + 1);
                         reductedCuttingManager.Add(cutTemp);
                     }
                 }
@@ -143,9 +148,9 @@ namespace WalEditorAdvanced.Updaters.WallChangeUpdater.Handlers
 
         private static void Update_WR(List<ElementId> wallRemoved, Cutting cut)
         {
-            // The last wall of each cutting is never checked, so only j from 0 to Count-2 can be
-            // marked removed.
-            for (int j = 0; j < cut.wallAndFis.Count - 1; j++)
+            // Every wall of each cutting is checked, so any j from 0 to Count-1 can be marked
+            // removed.
+            for (int j = 0; j < cut.wallAndFis.Count; j++)
             {
                 var wall1 = cut.wallAndFis[j].Item1;
                 var tracker1 = Utility.ReadWallTracker(wall1);
