@@ -46,7 +46,7 @@ namespace WalEditorAdvanced.Updaters.WallDeleteUpdater
             var familiesLists = GetWallListsFromFamilyList(doc, nonEmptyFamilies);
 
             // Deletes unused types, or whole families left with no types, each in its own
-            // transaction, and rewrites the list entries in place; it must run before the wall
+            // transaction, and rewrites or removes the list entries in place; it must run before the wall
             // lookup below reads those lists.
             FilterUnwantedTypesFromList(doc, familiesLists, typesCuttingFamilies);
             // Each surviving type name carrying "Hueco-" plus digits is read as a wall id; only
@@ -66,8 +66,8 @@ namespace WalEditorAdvanced.Updaters.WallDeleteUpdater
             }
 
             TransmitterInit.Run(app);
-            // The loop starts at index 1, so the first chain is never passed to the rebuild step.
-            for (int i = 1; i < wallChains.Count; i++)
+            // Every chain is passed to the rebuild step in order.
+            for (int i = 0; i < wallChains.Count; i++)
             {
                 var familyBasic = Copier.GetFam(wallChains[i]);
 
@@ -197,6 +197,7 @@ namespace WalEditorAdvanced.Updaters.WallDeleteUpdater
                     {
                         // Eliminar manualmente el elemento en el índice actual
                         doc.Delete(familyTravelerList[i].family.Id);
+                        familyTravelerList.RemoveAt(i);
                     }
                     else
                     {
