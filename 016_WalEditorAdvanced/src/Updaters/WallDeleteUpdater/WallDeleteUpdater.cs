@@ -34,12 +34,16 @@ namespace WalEditorAdvanced.Updaters.WallDeleteUpdater
         }
 
         /// <summary>
-        /// async void: Revit's call returns at the first await, and exceptions after that point are
-        /// not seen by Revit.
+        /// Revit's call returns at the first await; exceptions before it reach Revit, and exceptions
+        /// after that point are not seen by Revit.
         /// </summary>
-        public async void Execute(UpdaterData data)
+        public void Execute(UpdaterData data)
         {
-            await ExecuteAsync(data);
+            Task task = ExecuteAsync(data);
+            if (task.IsFaulted)
+            {
+                task.GetAwaiter().GetResult();
+            }
         }
 
 
