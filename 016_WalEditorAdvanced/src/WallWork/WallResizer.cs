@@ -64,9 +64,6 @@ namespace WalEditorAdvanced.WallWork
 
             {
 
-                // bot is not used after this in the top branch.
-                bot -= attitude;
-
                 Change(wall, top, TopBottom.Top, isBoth: false, 0);
 
             }
@@ -77,7 +74,7 @@ namespace WalEditorAdvanced.WallWork
 
             {
 
-                top += attitude;
+                bot -= attitude;
 
                 Change(wall, bot, TopBottom.Bottom, isBoth: false, attitude);
 
