@@ -183,14 +183,15 @@ namespace Cls_Axis
             {
                 //예외 정보 추가//
                 ErrLog.AddError(ex, Frmt_Msg + ResourceStrings.GetString(23643));
+
+                Bl_FncTp = false;
             }
             finally
             {
                 ErrLog.Close();
             }
 
-            // An exception is logged and swallowed; the method then returns whatever result the
-            // last completed step left.
+            // An exception is logged and swallowed; the method then returns false.
             return Bl_FncTp;
         }
     }
