@@ -170,8 +170,7 @@ internal sealed class DelegateTypeFactory
 
     private static string BuildCacheKey(Type returnType,Type[] parameterTypes)
     {
-        // With no parameters a null return type is allowed and gives "@"; with parameters the
-        // return type is read without a null check.
+        // A null return type is allowed and contributes nothing before the "@".
         if(parameterTypes.Length==0)
         {
             if(returnType==null)
@@ -180,7 +179,8 @@ internal sealed class DelegateTypeFactory
         }
 
         System.Text.StringBuilder sb=new System.Text.StringBuilder();
-        sb.Append(returnType.FullName);
+        if(returnType!=null)
+            sb.Append(returnType.FullName);
         sb.Append("@");
         foreach(Type parameterType in parameterTypes)
         {
