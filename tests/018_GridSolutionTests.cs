@@ -56,6 +56,31 @@ namespace EnvLoader.Tests
             Assert.Equal(-0.2, b.Y, 6);
         }
 
+        // A wall along Y meets the first at a T, a third stands 3 ft off: the closer search finds the two at the T,
+        // and the grid runs out from their crossing through the point.
+        [Fact]
+        public void PickBesideATJunctionWithAWallAlongY_PlacesAGridAwayFromTheCrossing()
+        {
+            var (doc, wall, _) = Project(StringTableLoader.GetString(19677));
+            using (var transaction = new Transaction(doc))
+            {
+                transaction.Start();
+                Wall.Create(doc, Line.CreateBound(new XYZ(10, 0, 0), new XYZ(10, 20, 0)), wall.GetTypeId(), wall.LevelId, 10, 0, false, false);
+                Wall.Create(doc, Line.CreateBound(new XYZ(0, 3, 0), new XYZ(20, 3, 0)), wall.GetTypeId(), wall.LevelId, 10, 0, false, false);
+                transaction.Commit();
+            }
+            doc.PickedPoints.Enqueue(new XYZ(10.6, 0.6, 0));
+
+            Assert.Equal(Result.Succeeded, Run(doc));
+
+            var grid = new FilteredElementCollector(doc).OfClass(typeof(Grid)).Cast<Grid>().Single();
+            XYZ a = grid.Curve.GetEndPoint(0), b = grid.Curve.GetEndPoint(1);
+            Assert.Equal(10.6 + 10 / System.Math.Sqrt(2), a.X, 6);
+            Assert.Equal(0.6 + 10 / System.Math.Sqrt(2), a.Y, 6);
+            Assert.Equal(10.6, b.X, 6);
+            Assert.Equal(0.6, b.Y, 6);
+        }
+
         [Fact]
         public void PickInsideTheWall_IsRefusedAndPlacesNothing()
         {

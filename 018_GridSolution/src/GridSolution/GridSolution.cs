@@ -409,22 +409,18 @@ namespace GridSolution
             XYZ nFirstExtendPoint = wallTwo.Curve.GetEndPoint(0) + nSDirection * wallTwoWidth;
             XYZ nSecondExtendPoint = wallTwo.Curve.GetEndPoint(1) - nSDirection * wallTwoWidth;
 
-            // Slope-intercept form divides by the X difference. A vertical wall gives an infinite
-            // or NaN slope, and parallel walls give a zero denominator in the coordinates below.
-            // The Z of the result is always 0.
-            double slopeOne = (secondPointOne.Y - firstPointOne.Y) / (secondPointOne.X - firstPointOne.X);
+            // The two extended location lines are crossed in determinant form, which needs no
+            // slope, so a wall parallel to the Y axis is handled. Parallel walls give a zero
+            // denominator. The Z of the result is always 0.
+            double denom = (firstPointOne.X - secondPointOne.X) * (nFirstExtendPoint.Y - nSecondExtendPoint.Y) -
+                           (firstPointOne.Y - secondPointOne.Y) * (nFirstExtendPoint.X - nSecondExtendPoint.X);
+            double crossOne = firstPointOne.X * secondPointOne.Y - firstPointOne.Y * secondPointOne.X;
+            double crossTwo = nFirstExtendPoint.X * nSecondExtendPoint.Y - nFirstExtendPoint.Y * nSecondExtendPoint.X;
 
-            double fSlopeOne = (secondPointOne.X * firstPointOne.Y - firstPointOne.X * secondPointOne.Y) /
-                               (secondPointOne.X - firstPointOne.X);
-
-            double slopeTwo = (nSecondExtendPoint.Y - nFirstExtendPoint.Y) /
-                              (nSecondExtendPoint.X - nFirstExtendPoint.X);
-
-            double fSlopeTwo = (nSecondExtendPoint.X * nFirstExtendPoint.Y - nFirstExtendPoint.X * nSecondExtendPoint.Y) /
-                               (nSecondExtendPoint.X - nFirstExtendPoint.X);
-
-            double xCoord = (fSlopeTwo - fSlopeOne) / (slopeOne - slopeTwo);
-            double yCoord = slopeOne * (fSlopeTwo - fSlopeOne) / (slopeOne - slopeTwo) + fSlopeOne;
+            double xCoord = (crossOne * (nFirstExtendPoint.X - nSecondExtendPoint.X) -
+                             (firstPointOne.X - secondPointOne.X) * crossTwo) / denom;
+            double yCoord = (crossOne * (nFirstExtendPoint.Y - nSecondExtendPoint.Y) -
+                             (firstPointOne.Y - secondPointOne.Y) * crossTwo) / denom;
 
             return new XYZ(xCoord, yCoord, 0);
         }
