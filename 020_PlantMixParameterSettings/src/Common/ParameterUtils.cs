@@ -67,12 +67,13 @@ namespace PlantMixParameterSettings.Common
                                 // marks which entries come from the built-in GENERAL set.
                                 // Separator picks the joining text.
                                 string jsonResult = StorageUtils.GetFromDocument(activeDoc, "PMP_MixParametersKeys");
-                                JsonPlantingMixParameter jsonPlantingMixParameter =
-                                    JsonConvert.DeserializeObject<JsonPlantingMixParameter>(jsonResult);
+                                JsonPlantingMixParameter jsonPlantingMixParameter = String.IsNullOrEmpty(jsonResult)
+                                    ? null
+                                    : JsonConvert.DeserializeObject<JsonPlantingMixParameter>(jsonResult);
 
-                                attributeResult = jsonPlantingMixParameter.Attributes;
-                                types = jsonPlantingMixParameter.Types;
-                                separator = jsonPlantingMixParameter.Separator;
+                                attributeResult = jsonPlantingMixParameter?.Attributes;
+                                types = jsonPlantingMixParameter?.Types;
+                                separator = jsonPlantingMixParameter?.Separator;
 
                                 var listLabel = GetAllParameters();
 
@@ -291,8 +292,8 @@ namespace PlantMixParameterSettings.Common
         }
 
         /// <summary>
-        /// The words "comma" and "space" come from stored settings. "comma" yields ",comma,".
-        /// "space", or a single space, yields that text followed by a comma. Any other string is
+        /// The words "comma" and "space" come from stored settings. "comma" yields ",".
+        /// "space", or a single space, yields a single space. Any other string is
         /// used unchanged as the separator.
         /// </summary>
         private static string DetectCharacter(string chara)
@@ -301,11 +302,11 @@ namespace PlantMixParameterSettings.Common
 
             if (chara == "comma")
             {
-                result = "," + chara + ",";
+                result = ",";
             }
             else if (chara == "space" || chara == " ")
             {
-                result = chara + ",";
+                result = " ";
             }
 
             return result;
@@ -517,6 +518,8 @@ namespace PlantMixParameterSettings.Common
                                 break;
                             }
                         }
+
+                        namingManagerfamilyDoc.Close(false);
 
                         if (exist)
                         {
