@@ -40,12 +40,13 @@ namespace PlantMixParameterSettings.ParametersBL
         /// <param name="old"></param>
         public FamlParameter(FamlParameter old)
         {
-            // Copies through the properties but leaves m_elementId at its default, so a copy has
-            // no ElementId until ParseToElementId runs on it.
+            // Copies through the properties, including ElementId and BuiltInNameStr.
             m_guid = old.Guid;
             m_id = old.Id;
+            m_elementId = old.ElementId;
             m_name = old.Name;
             m_builtInName = old.BuiltInName;
+            m_builtInNameStr = old.BuiltInNameStr;
             // Goes through the setter, not the field, so the copy gets ColorInCmb and SortRatio
             // recomputed from the type instead of copied.
             ParameterType = old.ParameterType;
@@ -121,7 +122,7 @@ namespace PlantMixParameterSettings.ParametersBL
             {
                 m_builtInName = value;
                 // "D" gives the enum's integer value as a decimal string rather than its name, so
-                // text comparisons match on the numeric value. The constructors write
+                // text comparisons match on the numeric value. The default constructor writes
                 // m_builtInName directly, so this string stays null until the setter is called.
                 m_builtInNameStr = m_builtInName.ToString("D");
             }
