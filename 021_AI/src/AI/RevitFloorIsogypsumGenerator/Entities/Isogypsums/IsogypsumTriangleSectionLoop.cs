@@ -85,10 +85,15 @@ public class IsogypsumTriangleSectionLoop: IEnumerable<IsogypsumTriangleSection>
         }
 
         // Tangents are taken from the first start point and the last end point whose Z is above
-        // zero; First throws if no such point exists.
-        XYZ firstPoint = sections.Select(x => x.StartPoint).First(z => z.Z.IsMoreThan(0));
+        // zero; if no such point exists, the spline is built without explicit tangents.
+        XYZ? firstPoint = sections.Select(x => x.StartPoint).FirstOrDefault(z => z.Z.IsMoreThan(0));
 
-        XYZ endingPoint = sections.AsEnumerable().Reverse().Select(x => x.EndPoint).First(z => z.Z.IsMoreThan(0));
+        XYZ? endingPoint = sections.AsEnumerable().Reverse().Select(x => x.EndPoint).FirstOrDefault(z => z.Z.IsMoreThan(0));
+
+        if (firstPoint is null || endingPoint is null)
+        {
+            return SplitCurve(HermiteSpline.Create(points, false));
+        }
         
         HermiteSplineTangents tangents = new HermiteSplineTangents
         {
