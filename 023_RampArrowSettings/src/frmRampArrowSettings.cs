@@ -308,7 +308,7 @@ namespace RampArrowSettings
                         requiredFolder = mainFolder.GetDirectories().Last();
                     }
 
-                    result = requiredFolder.GetFiles("*" + sName + "*.dll").First().FullName;
+                    result = requiredFolder != null ? requiredFolder.GetFiles("*" + sName + "*.dll").First().FullName : sName;
                 }
             }
             else
