@@ -217,7 +217,7 @@ namespace ImportList.UI.Views.DataBaseView.Headers
                                 .Where(envColumnValue => !envColumnValue.IsSelected);
 
                             if (listBoxItems.Any(envColumnValue => !envColumnValue.IsSelected))
-                                listBoxItems = listBoxItems.Take(listBoxItems.Count() - 1).Append(new EnvColumnValue
+                                listBoxItems = listBoxItems.Append(new EnvColumnValue
                                 {
                                     IsSelected = true,
                                     Value = string.Empty
