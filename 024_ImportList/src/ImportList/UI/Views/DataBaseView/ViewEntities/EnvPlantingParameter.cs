@@ -220,8 +220,8 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
         }
 
         /// <summary>
-        /// Builds a row from a parameter element; builtInParameter is never assigned in this
-        /// constructor, so the Type Mark and Type Name tests compare its default value.
+        /// Builds a row from a parameter element; builtInParameter is taken from the element's
+        /// definition before the Type Mark and Type Name tests.
         /// </summary>
         public EnvPlantingParameter(Document doc, ParameterElement parameter)
         {
@@ -234,6 +234,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
             ParameterOldConnectorUnitType = clOldConnector1.GetInternalUnitType(parameter.GetDefinition());
 
             parameterDataType = parameter.GetDefinition().GetDataType();
+            builtInParameter = parameter.GetDefinition().BuiltInParameter;
             
             fieldType = DataGridFieldType.TextBox;
 
@@ -812,6 +813,8 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
                 comboBoxText = СomboBoxText,
                 isValuesModified = WasModified,
                 paramValue = Value,
+                parameterOldConnectorUnitType = ParameterOldConnectorUnitType,
+                envParameterType = EnvParameterType,
             };
         }
 
