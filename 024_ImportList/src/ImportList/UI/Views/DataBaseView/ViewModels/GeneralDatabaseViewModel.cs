@@ -117,7 +117,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewModels
                         FileName = System.IO.Path.GetFileNameWithoutExtension(openFileDialog.FileName) 
                     };
                     newDatabaseSource.TableData = new DataView(CharacterFilter.ReadDataTable(newDatabaseSource.SrcFilePath));
-                    newDatabaseSource.TableData.Sort = $"[{System.Globalization.CultureInfo.InvariantCulture}] ASC";
+                    newDatabaseSource.TableData.Sort = string.Empty;
                     // Each successful load replaces the whole source list, so only one source is
                     // held at a time.
                     this.DatabaseSources = new ObservableCollection<EnvDatabaseSource>() { newDatabaseSource };
@@ -235,8 +235,8 @@ namespace ImportList.UI.Views.DataBaseView.ViewModels
         public void UpdateParametersForCurrentView(List<EnvPlantingParameter> envPlantingParameters, bool multiSelect, bool newDataBaseSource) 
         {
             this.MultiSelectNeeded = multiSelect;
-            // Only shared parameters are kept here, whatever list the caller passed.
-            List<EnvPlantingParameter> filteredParameters = envPlantingParameters.Where(x => x.IsShared).ToList();
+            // Non-shared parameters are placed ahead of shared ones.
+            List<EnvPlantingParameter> filteredParameters = envPlantingParameters.ToList();
             List<EnvPlantingParameter> envPlanting = filteredParameters.Where(x => !x.IsShared).ToList();
             filteredParameters = filteredParameters.Where(x => !envPlanting.Contains(x)).ToList();
             filteredParameters.InsertRange(0, envPlanting);
@@ -256,7 +256,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewModels
         /// SelectedDatabaseSource and its TableData to be non-null.
         /// </summary>
         public void InitializeColumnHeaders(bool newDataBaseSource) {
-            SelectedDatabaseSource.TableData.Sort = $"[{System.Globalization.CultureInfo.InvariantCulture}] ASC";
+            SelectedDatabaseSource.TableData.Sort = string.Empty;
             SelectedDatabaseSource.TableData.RowFilter = string.Empty;
             SelectedDatabaseSource.TableFilter = new EnvTableFilter();
             // The backing fields are written directly and notified by hand, so any logic added to
@@ -464,8 +464,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewModels
             // envPlantingFamilySymbol is null and the next line throws.
             var envPlantingFamilySymbol = this.listCollectionView.Cast<EnvPlantingFamilySymbol>().FirstOrDefault(f => f.Id == familyToPlaceType.SymbId.Id);
             // When duplicating a family type, all parameters are offered. Otherwise only shared
-            // ones are offered, and UpdateParametersForCurrentView narrows the list to shared
-            // parameters again in either case.
+            // ones are offered, and UpdateParametersForCurrentView keeps the list it is given.
             var parameters = this._importListViewModel.DuplicateFamilyType ? envPlantingFamilySymbol.Parameters.Cast<EnvPlantingParameter>().ToList() : 
                                                                                 envPlantingFamilySymbol.Parameters.Cast<EnvPlantingParameter>().
                                                                                     Where(x => x.IsShared).ToList();
