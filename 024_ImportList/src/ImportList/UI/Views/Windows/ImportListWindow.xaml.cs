@@ -359,7 +359,7 @@ namespace ImportList.UI.Views.Windows
                 ViewDataModel.OpenPopup = false;
             }
             // Cancel form if application is not started from topography tools
-            if (ImportListController.Current?.Starter?.IsStartedFromTopographyTools is not true)
+            if (ImportListController.Current != null && ImportListController.Current.Starter?.IsStartedFromTopographyTools is not true)
             {
                 ImportListController.Current.CurrentAction = UIAction.Cancel;
                 ImportListController.Current?.writeJsonFile();
@@ -520,7 +520,7 @@ namespace ImportList.UI.Views.Windows
                 }
                 else
                 {
-                    break;
+                    continue;
                 }
             }
 
