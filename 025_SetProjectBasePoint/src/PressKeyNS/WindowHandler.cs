@@ -32,10 +32,9 @@ namespace SetProjectBasePoint.PressKeyNS
         /// </summary>
         public static void CancelSelection()
         {
-            // Posts the message without waiting. The key codes are passed in the message and
-            // parameter slots as written.
+            // Posts an Escape key-down message without waiting.
             PressKey.PostMessage(ComponentManager.ApplicationWindow,
-                (uint) VirtualKeyCode.VK_RETURN, (uint) VirtualKeyCode.VK_ESCAPE, 0);
+                (uint) PressKey.KEYBOARD_MSG.WM_KEYDOWN, (uint) VirtualKeyCode.VK_ESCAPE, 0);
         }
 
         /// <summary>
@@ -46,7 +45,7 @@ namespace SetProjectBasePoint.PressKeyNS
             // Sends the message and waits for it to be handled. This needs GetActiveWin32Window to
             // have run first, and it fails after ResetWin32Window.
             PressKey.SendMessage(_revit_window.Handle,
-                (uint) VirtualKeyCode.VK_RETURN, (uint) VirtualKeyCode.VK_ESCAPE, 0);
+                (uint) PressKey.KEYBOARD_MSG.WM_KEYDOWN, (uint) VirtualKeyCode.VK_ESCAPE, 0);
         }
 
         /// <summary>
