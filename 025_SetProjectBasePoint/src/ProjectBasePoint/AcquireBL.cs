@@ -119,10 +119,13 @@ namespace SetProjectBasePoint.ProjectBasePoint
                     Modes.UserForm.SetCurrentLink();
                     Modes.UserForm.btnOK.IsEnabled = true;
                 }
+                catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                {
+                    return;
+                }
                 catch (Exception e)
                 {
-                    // Cancellation is detected by exact message text, so a differently worded
-                    // cancel message keeps the loop running.
+                    // A cancel reported with this exact message text also ends the loop.
                     if (e.Message == "Отменено пользователем")
                     {
                         return;
@@ -153,15 +156,14 @@ namespace SetProjectBasePoint.ProjectBasePoint
                     }
                     catch (Exception ex)
                     {
-                        // This branch matches the exact exception text. It commits the transaction
-                        // first, then sets a fixed geo coordinate system and calls
-                        // AcquireCoordinates again.
+                        // This branch matches the exact exception text. It sets a fixed geo
+                        // coordinate system, calls AcquireCoordinates again and then commits the
+                        // transaction.
                         if (ex.Message == "Could not add tangible range repository data store to element collection.")
                         {
-                            t.Commit();
-
                             document.SiteLocation.SetGeoCoordinateSystem("ESRI:102484");
                             document.AcquireCoordinates(linkIstanceId);
+                            t.Commit();
                         }
                         else if (ex.Message == "Задействованная служба геоданных не была получена.")
                         {
