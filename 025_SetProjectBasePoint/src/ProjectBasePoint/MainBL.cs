@@ -114,8 +114,8 @@ namespace SetProjectBasePoint.ProjectBasePoint
 
         /// <summary>
         /// Position of the survey point taken from the Min corner of its bounding box in the active
-        /// view. Returns null when there is no such element (First throws) or when the box is
-        /// unavailable.
+        /// view, or of its model box when it is hidden there. Returns null when there is no such
+        /// element (First throws).
         /// </summary>
         public static BasePointLocation GetSurveyPhysicalFromProject(Document doc)
         {
@@ -131,7 +131,7 @@ namespace SetProjectBasePoint.ProjectBasePoint
                 Element element = isCollected.First<Element>();
 
                 // Получаем положение Base Point
-                XYZ basePos = element.get_BoundingBox(doc.ActiveView).Min;
+                XYZ basePos = (element.get_BoundingBox(doc.ActiveView) ?? element.get_BoundingBox(null)).Min;
 
                 // Записываем физические координаты в переменную
                 surveyPhysical = new BasePointLocation { EastWest = basePos.X, NorthSouth = basePos.Y, Elevation = basePos.Z };
@@ -306,7 +306,8 @@ namespace SetProjectBasePoint.ProjectBasePoint
                 return;
             }
 
-            XYZ no = curPBP.get_BoundingBox(doc.ActiveView).Min;
+            // A survey point hidden in the active view has no box there, so its model box is used.
+            XYZ no = (curPBP.get_BoundingBox(doc.ActiveView) ?? curPBP.get_BoundingBox(null)).Min;
             XYZ move = new XYZ(no.X, no.Y, 0.0);
             XYZ newPos = new XYZ(surveyFromProj.EastWest, surveyFromProj.NorthSouth, 0.0);
             XYZ surveyMove = newPos - move;
@@ -381,7 +382,7 @@ namespace SetProjectBasePoint.ProjectBasePoint
                 return;
             }
 
-            XYZ no = curPBP.get_BoundingBox(doc.ActiveView).Min;
+            XYZ no = (curPBP.get_BoundingBox(doc.ActiveView) ?? curPBP.get_BoundingBox(null)).Min;
             // Z is kept here, so the vertical offset is part of the move.
             XYZ move = new XYZ(no.X, no.Y, no.Z);
             XYZ newPos = new XYZ(surveyFromProj.EastWest, surveyFromProj.NorthSouth, surveyFromProj.Elevation);
