@@ -1165,6 +1165,8 @@ namespace SetProjectBasePoint.ProjectBasePoint
                     }
                 }
 
+                ApplicationSettings.PbpShared = MainBL.GetPBPSharedCoords(doc);
+
                 if (isKeepSrvLocation == false)
                 {
                     var beforeConvert = MainBL.GetPointInCSUnits(doc, ApplicationSettings.SelectedCoords.unit, ApplicationSettings.PbpShared);
@@ -1377,6 +1379,8 @@ namespace SetProjectBasePoint.ProjectBasePoint
 
                         }
                     }
+
+                    ApplicationSettings.PbpShared = MainBL.GetPBPSharedCoords(doc);
 
                     if (isKeepSrvLocation == false)
                     {
