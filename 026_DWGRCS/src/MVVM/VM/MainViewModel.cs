@@ -1542,8 +1542,8 @@ namespace DWGRCS.MVVM.VM
                         // label, with the label as the second child. The second child holds the
                         // family combo.
                         Grid grd = (Grid) sp.Children[0];
-                        string blkName = ((Label) ((Grid) ((Border) grd.Children[0]).Child).Children[1])
-                            .Content.ToString().Trim();
+                        string blkName = ((Image) ((Grid) ((Border) grd.Children[0]).Child).Children[0])
+                            .Tag.ToString();
                         GroupedRevitCmb cmb = (GroupedRevitCmb) ((StackPanel) grd.Children[1]).Children[0];
                         long famId = cmb.GetSelectedItemId().Value;
                         string famSymb = ((FamilyToPlace) cmb.GetCmbFromControl().SelectedItem).SymbName;
@@ -1902,7 +1902,7 @@ namespace DWGRCS.MVVM.VM
                                 else
                                 {
                                     string columnName = ((clAcadAttribute) cb.SelectedItem).Name;
-                                    clBlocks pickedBlock2 = lstRes.Where(x => x.Name == bType.BlockName).FirstOrDefault();
+                                    clBlocks pickedBlock2 = bType.Blocks.FirstOrDefault();
                                     clAcadAttribute attributeRevitType =
                                         pickedBlock2.AcadAttributes.Where(x => x.Name == columnName)
                                             .FirstOrDefault();
@@ -1913,7 +1913,7 @@ namespace DWGRCS.MVVM.VM
                                     Parameter revitParam = (Parameter) combo2.SelectedItem;
                                     int index =
                                     blkParams.RevitParameters.FindIndex(x =>
-                                        x.StorageType == revitParam.StorageType);
+                                        x.Definition.Name.ToLower().Trim() == revitParam.Definition.Name.ToLower().Trim());
                                     Parameter param = blkParams.RevitParameters[index];
 
                                     // Numeric targets receive the converted foot value as text,
