@@ -143,7 +143,10 @@ namespace DWGRCS.MVVM.VM.Parmeters
             }
 
             //Remove the last character of the separator from the end of string
-            name = name.Substring(0, name.Length - 1);
+            if (name.Length > 0)
+            {
+                name = name.Substring(0, name.Length - 1);
+            }
             return name;
         }
 
