@@ -277,10 +277,13 @@ namespace DWGRCS.RequestHandlers
                         shfManager.RestoreOld();
                     }
 
-                // Runs whether the group was rolled back or not, before the group is merged into
-                // one undo step.
+                // Runs whether the group was rolled back or not, before the group, if still open,
+                // is merged into one undo step.
                 EraseDataHandler.EraseData(doc);
-                _ = transGroup.Assimilate();
+                if (transGroup.GetStatus() == TransactionStatus.Started)
+                {
+                    _ = transGroup.Assimilate();
+                }
             }
 
             #endregion
