@@ -73,11 +73,12 @@ namespace DWGRCS.RequestHandlers
                 {
                     string s = ex.ToString();
                     t1.RollBack();
+                    return;
                 }
             }
 
-            // The lists are cleared even when the transaction rolled back, so blocks whose
-            // elements survived are no longer tracked.
+            // The lists are cleared only after the transaction committed, so blocks whose
+            // elements survived a rollback stay tracked.
             MainViewModel.lstRes.Clear();
             MainViewModel.lstBlocks.Clear();
         }
