@@ -53,6 +53,7 @@ namespace DWGRCS.RequestHandlers
             }
             catch (Exception ex)
             {
+                TaskDialog.Show(GetName(), ex.Message);
             }
 
         }
