@@ -27,6 +27,8 @@ namespace DWGRCS.RequestHandlers
 
             try
             {
+                using TransactionGroup tg = new TransactionGroup(_doc, "Show Blocks");
+                tg.Start();
                 using (Transaction t = new Transaction(_doc))
                 {
                     // Runs its own committed transaction before this one starts, because Revit
@@ -68,9 +70,11 @@ namespace DWGRCS.RequestHandlers
                     }
                     t.Commit();
                 }
+                tg.Assimilate();
             }
             catch (Exception ex)
             {
+                TaskDialog.Show("Show Blocks", ex.Message);
             }
         }
         /// <summary>
@@ -87,9 +91,9 @@ namespace DWGRCS.RequestHandlers
                 {
                     if (view.IsInTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate))
                         return;
-                    view.ViewTemplateId = ElementId.InvalidElementId;
                     if (!view.GetCategoryHidden(new ElementId(BuiltInCategory.OST_GenericModel)))
                         return;
+                    view.ViewTemplateId = ElementId.InvalidElementId;
                     view.SetCategoryHidden(new ElementId(BuiltInCategory.OST_GenericModel), false);
                     view.HideElements(new FilteredElementCollector(_doc, view.Id)
                         .OfCategory(BuiltInCategory.OST_GenericModel)

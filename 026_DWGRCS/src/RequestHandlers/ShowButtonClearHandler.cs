@@ -64,7 +64,8 @@ namespace DWGRCS.RequestHandlers
 
         /// <summary>
         /// Shows Generic Model in each open printable view but hides the elements already there;
-        /// views in temporary hide/isolate are skipped and their template is removed.
+        /// views in temporary hide/isolate are skipped, and a view loses its template only where
+        /// Generic Model was hidden.
         /// </summary>
         private void SetVisibleCategory()
         {
@@ -75,9 +76,9 @@ namespace DWGRCS.RequestHandlers
                 {
                     if (view.IsInTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate))
                         return;
-                    view.ViewTemplateId = ElementId.InvalidElementId;
                     if (!view.GetCategoryHidden(new ElementId(BuiltInCategory.OST_GenericModel)))
                         return;
+                    view.ViewTemplateId = ElementId.InvalidElementId;
                     view.SetCategoryHidden(new ElementId(BuiltInCategory.OST_GenericModel), false);
                     view.HideElements(new FilteredElementCollector(_doc, view.Id)
                         .OfCategory(BuiltInCategory.OST_GenericModel)

@@ -70,9 +70,9 @@ namespace DWGRCS.RequestHandlers
                 {
                     if (view.IsInTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate))
                         return;
-                    view.ViewTemplateId = ElementId.InvalidElementId;
                     if (!view.GetCategoryHidden(new ElementId(BuiltInCategory.OST_GenericModel)))
                         return;
+                    view.ViewTemplateId = ElementId.InvalidElementId;
                     view.SetCategoryHidden(new ElementId(BuiltInCategory.OST_GenericModel), false);
                     view.HideElements(new FilteredElementCollector(_doc, view.Id)
                         .OfCategory(BuiltInCategory.OST_GenericModel)

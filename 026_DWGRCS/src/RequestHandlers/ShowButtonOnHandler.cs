@@ -97,8 +97,9 @@ namespace DWGRCS.RequestHandlers
 
 
     /// <summary>
-    /// Clears the view template and unhides Generic Model in each collected view, then hides the
-    /// Generic Model elements already present, so that only boxes drawn afterwards show.
+    /// Clears the view template and unhides Generic Model in each collected view that hides it,
+    /// then hides the Generic Model elements already present, so that only boxes drawn afterwards
+    /// show.
     /// </summary>
     private void SetVisibleCategory()
     {
@@ -113,15 +114,15 @@ namespace DWGRCS.RequestHandlers
           // Views in temporary hide or isolate mode are left as they are.
           if (sv) { return; }
 
-          // The template is removed first, since a template-controlled view would not accept the
-          // category change.
-          view.ViewTemplateId = ElementId.InvalidElementId;
-
           bool visGen = view.GetCategoryHidden(new ElementId((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), "OST_GenericModel")));
 
           // Views where Generic Model is already visible are skipped, so their existing elements
-          // are not hidden.
+          // are not hidden and their template stays.
           if (visGen == false) { return; }
+
+          // The template is removed before the change, since a template-controlled view would not
+          // accept the category change.
+          view.ViewTemplateId = ElementId.InvalidElementId;
 
           view.SetCategoryHidden(new ElementId((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), "OST_GenericModel")), false);
 
