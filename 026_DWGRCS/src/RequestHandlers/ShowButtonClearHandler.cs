@@ -54,6 +54,7 @@ namespace DWGRCS.RequestHandlers
             }
             catch (Exception ex)
             {
+                TaskDialog.Show("Show Blocks", ex.Message);
             }
         }
 
