@@ -38,21 +38,25 @@ namespace DWGRCS.RequestHandlers
 
                     t.Start("Showing Off");
                     // Erases every block named like the selected block; the shown list is changed
-                    // here, not the list being iterated, so the loop stays valid.
+                    // after commit, not the list being iterated, so the loop stays valid.
+                    List<clBlocks> erased = new List<clBlocks>();
                     foreach (clBlocks cl in MainViewModel.lstBlocks)
                     {
                         bool found = MainViewModel.BlockForSelection.Name == cl.Name;
                         if(found)
                         {
                             cl.EraseBlock(_doc);
-                            MainViewModel.lstShown.Remove(cl);
+                            erased.Add(cl);
                         }
                     }
                     t.Commit();
+                    foreach (clBlocks b in erased)
+                        MainViewModel.lstShown.Remove(b);
                 }
             }
             catch (Exception ex)
             {
+                TaskDialog.Show("Showing Off", ex.Message);
             }
         }
 
