@@ -58,6 +58,7 @@ namespace DWGRCS.RequestHandlers
           var used = MainViewModel.lstShown.Select(s => s.ShapeColor).Distinct();
 
           var othercolors = MainViewModel.lstColors.Except(used).ToList();
+          var shown = new List<clBlocks>();
 
           foreach (clBlocks bl in MainViewModel.lstBlocks)
           {
@@ -75,18 +76,20 @@ namespace DWGRCS.RequestHandlers
               // The box is drawn only in the active view, though categories were changed in every
               // collected view.
               bl.DrawBoundingBox(_doc, MainViewModel.RevitVersion, _doc.ActiveView);
-              // Recording the block here marks its colour as used for the next run.
-              MainViewModel.lstShown.Add(bl);
+              // Recording the block marks its colour as used for the next run; it is recorded
+              // only once the boxes are committed.
+              shown.Add(bl);
             }
           }
 
           transaction.Commit();
+          MainViewModel.lstShown.AddRange(shown);
 
         }
       }
       catch (Exception error)
       {
-
+        TaskDialog.Show("Show boundary box", error.Message);
       }
     }
 
