@@ -56,9 +56,9 @@ namespace EnvLoader.Tests
         }
 
         [Theory]
-        [InlineData(BuiltInParameter.SKETCH_LINE_LINE_STYLE, 1, true)]
-        [InlineData(BuiltInParameter.SKETCH_LINE_LINE_STYLE, 0, false)]
-        [InlineData(BuiltInParameter.LINE_PATTERN, 1, true)]
+        [InlineData(BuiltInParameter.CURVE_IS_SLOPE_DEFINING, 1, true)]
+        [InlineData(BuiltInParameter.CURVE_IS_SLOPE_DEFINING, 0, false)]
+        [InlineData(BuiltInParameter.ROOF_CURVE_IS_SLOPE_DEFINING, 1, true)]
         [InlineData(BuiltInParameter.SKETCH_LINE_ARROW_TYPE, 0, true)]
         public void HasDefineSlopeElement_SlopedLinesAndArrowsInTheSketchCount(BuiltInParameter parameterId, int value, bool expected)
         {

@@ -85,12 +85,12 @@ namespace prjEnvironmentConnectorAfter24
 
 		private static bool IsSlopedSketchLine(CurveElement curveElement)
 		{
-			Parameter parameter = curveElement.get_Parameter(BuiltInParameter.SKETCH_LINE_LINE_STYLE);
-			// A line counts as sloped when either its line style or its line pattern parameter
+			Parameter parameter = curveElement.get_Parameter(BuiltInParameter.CURVE_IS_SLOPE_DEFINING);
+			// A line counts as sloped when either of its slope-defining flag parameters
 			// holds 1; a missing parameter falls through to the next check.
 			if (parameter == null || parameter.AsInteger() != 1)
 			{
-				Parameter parameter2 = curveElement.get_Parameter(BuiltInParameter.LINE_PATTERN);
+				Parameter parameter2 = curveElement.get_Parameter(BuiltInParameter.ROOF_CURVE_IS_SLOPE_DEFINING);
 				if (parameter2 != null)
 				{
 					return parameter2.AsInteger() == 1;
