@@ -16,9 +16,9 @@ namespace PasteRailing.Geometry
             List<Curve> result;
             // Sample points at regular parameter steps along the ellipse
             var points = new List<XYZ>();
-            // Steps of PI/4 give 8 samples, plus a ninth at 2*PI only if the accumulated sum
-            // doesn't overshoot it.
-            for (double t = 0; t <= 2 * PI; t += PI / 4)
+            // Steps of 1/8 of the normalized range give 8 samples, plus a ninth at 1 only if the
+            // accumulated sum doesn't overshoot it.
+            for (double t = 0; t <= 1; t += 1.0 / 8)
                 points.Add(ellipse.Evaluate(t, normalized: true));
 
             // Fit arcs through the sampled points
