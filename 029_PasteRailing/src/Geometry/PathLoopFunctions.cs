@@ -188,8 +188,8 @@ namespace PasteRailing.Geometry
 			// The first pass appends fragments as stored; the second pass appends their reversed
 			// curve.
 			var cs = fragments
-					.Where(c => c.EqualsStartEnd(loop.end1.First())
-						|| c.EqualsEndStart(loop.end1.First()))
+					.Where(c => c.EqualsStartEnd(loop.end1.Last())
+						|| c.EqualsEndStart(loop.end1.Last()))
 					.ToList(); 
 
 			if (cs.Count > 0)
@@ -237,8 +237,8 @@ namespace PasteRailing.Geometry
 			}
 
 			var cd = fragments
-					.Where(c => c.EqualsStartEnd(loop.end1.First())
-								|| c.EqualsEndStart(loop.end1.First()))
+					.Where(c => c.EqualsStartEnd(loop.end1.Last())
+								|| c.EqualsEndStart(loop.end1.Last()))
 									.ToList();
 
 			if (cd.Count > 0)
