@@ -64,45 +64,25 @@ namespace PasteRailing.MainLogic
                 wm.FacePoints = GeometryFunctions.ExtraFilterFacePoints(wm.FacePoints);
                 wm.Join0_parametersEdges = wm.GetJoinEdgesParameters(0);
                 wm.Join1_parametersEdges = wm.GetJoinEdgesParameters(1);
-                // With per-wall railings, elliptical edges are split in height_pathCurves. With
-                // joined railings, they are split in PathCurves instead, since each mode reads
-                // only its own list.
-                bool any_path_list = !_joinRailing;
-
-                if (any_path_list == false)
+                // Both modes build their loops from height_pathCurves (per-wall loops below, joined
+                // loops through their fragments), so elliptical edges are split there.
+                var height_pathCurves = new List<(XYZ, XYZ, Curve, bool)>();
+                foreach (var line in wm.height_pathCurves)
                 {
-                    var height_pathCurves = new List<(XYZ, XYZ, Curve, bool)>();
-                    foreach (var line in wm.height_pathCurves)
+                    if (line.Item3 is Ellipse)
                     {
-                        if (line.Item3 is Ellipse)
-                        {
-                            var temp = (line.Item3 as Ellipse).EllipseToArcs();
-                            // Each arc end is flattened to the Z of the original edge's start or
-                            // end point, and the edge's flag is carried over to every arc.
-                            foreach (var x in temp) height_pathCurves.Add((
-                                            x.GetEndPoint(0).Flat(line.Item1.Z),
-                                            x.GetEndPoint(1).Flat(line.Item2.Z),
-                                            x,
-                                            line.Item4));
-                        }
-                        else { height_pathCurves.Add(line); }
+                        var temp = (line.Item3 as Ellipse).EllipseToArcs();
+                        // Each arc end is flattened to the Z of the original edge's start or
+                        // end point, and the edge's flag is carried over to every arc.
+                        foreach (var x in temp) height_pathCurves.Add((
+                                        x.GetEndPoint(0).Flat(line.Item1.Z),
+                                        x.GetEndPoint(1).Flat(line.Item2.Z),
+                                        x,
+                                        line.Item4));
                     }
-                    wm.height_pathCurves = height_pathCurves;
+                    else { height_pathCurves.Add(line); }
                 }
-                else
-                {
-                    var PathCurves = new List<Curve>();
-                    foreach (var line in wm.PathCurves)
-                    {
-                        if (line is Ellipse)
-                        {
-                            var temp = (line as Ellipse).EllipseToArcs();
-                            PathCurves.AddRange(temp);
-                        }
-                        else { PathCurves.Add(line); }
-                    }
-                    wm.PathCurves = PathCurves;
-                }
+                wm.height_pathCurves = height_pathCurves;
             }
 
             if (_joinRailing)
@@ -222,9 +202,9 @@ namespace PasteRailing.MainLogic
                     }
                     else
                     {
-                        // The whole curve falls inside the trim. Subtract its parameter span and
+                        // The whole curve falls inside the trim. Subtract its length and
                         // move on with the remainder.
-                        offset = offset - (end - start);
+                        offset = offset - ((first is Arc) ? (end - start) * (first as Arc).Radius : (end - start));
                         log("_offsetEnd", offset);
                     }
                 }
@@ -263,7 +243,7 @@ namespace PasteRailing.MainLogic
                     }
                     else
                     {
-                        offset = offset - (end - start);
+                        offset = offset - ((last is Arc) ? (end - start) * (last as Arc).Radius : (end - start));
                         log("_offsetEnd", offset);
                     }
                 }
@@ -293,11 +273,11 @@ namespace PasteRailing.MainLogic
                     log("RemoveTrimCurveLoop1_last" + offsetTop.ToString(),
                         first_curve.GetEndParameter(0).ToString() + " : " +
                         first_curve.GetEndParameter(1).ToString());
-                    path1.Append(first_curve);
-                    hosts1.Add(hosts[offsetTop]);
                     // Apply the end trim to the start-trimmed curve. Both cut positions come from
                     // clones of the same source curve.
                     first_curve.MakeBound(first_curve.GetEndParameter(0), last_curve.GetEndParameter(1));
+                    path1.Append(first_curve);
+                    hosts1.Add(hosts[offsetTop]);
                 }
             }
             else
