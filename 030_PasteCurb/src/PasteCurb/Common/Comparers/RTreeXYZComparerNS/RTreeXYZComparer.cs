@@ -22,9 +22,8 @@ public static class RTreeXYZComparer
         foreach (var p in points)
         {
             var rectangle = GetRectangleFromPoint(p);
-            // Only exactly equal points are skipped; points inside the tolerance box that differ
-            // are still kept.
-            if (tree.Contains(rectangle).Concat(tree.Intersects(rectangle)).ToList().Any(point => Equals(point, p)))
+            // Points that are almost equal to a point already kept, within Tolerance, are skipped.
+            if (tree.Contains(rectangle).Concat(tree.Intersects(rectangle)).ToList().Any(point => point.IsAlmostEqualTo(p, Tolerance)))
                 continue;
 
             tree.Add(rectangle, p);
@@ -48,7 +47,7 @@ public static class RTreeXYZComparer
             // The tolerance passed here is not read by the overload below, which always pads by
             // the 0.01 constant.
             var rectangle = GetRectangleFromPoint(currentPoint, tolerance + 0.001);
-            if (tree.Contains(rectangle).Concat(tree.Intersects(rectangle)).ToList().Any(point => Equals(point, currentPoint)))
+            if (tree.Contains(rectangle).Concat(tree.Intersects(rectangle)).ToList().Any(point => point.IsAlmostEqualTo(currentPoint, tolerance)))
                 continue;
 
             tree.Add(rectangle, currentPoint);
