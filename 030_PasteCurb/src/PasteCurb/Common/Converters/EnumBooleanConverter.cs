@@ -31,7 +31,9 @@ public class EnumBooleanConverter : IValueConverter
         if (parameterString == null)
             return DependencyProperty.UnsetValue;
 
-        // Returns the member named by the parameter whatever the incoming value is.
+        // Returns the member named by the parameter when the incoming value is true.
+        if (value is false)
+            return Binding.DoNothing;
         return Enum.Parse(targetType, parameterString);
     }
 }
