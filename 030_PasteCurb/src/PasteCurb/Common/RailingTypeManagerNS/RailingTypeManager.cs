@@ -192,6 +192,7 @@ namespace PasteCurb.Common.RailingTypeManagerNS
                 null == oFamilyType
             )
             {
+                oFamilyDocument.Close(false);
                 return false;
             }
 
@@ -445,7 +446,7 @@ namespace PasteCurb.Common.RailingTypeManagerNS
                 // IsSuitableRailStructure checks.
                 var info = railingType.RailStructure.AddNonContinuousRail("", 0, 0);
 
-                if (info.IsValidNonContinuousRailProfile(familySymbol.Id))
+                if (railingType.RailStructure.IsValidNonContinuousRailProfile(familySymbol.Id))
                 {
                     // Assign found profile.
                     info.ProfileId = familySymbol.Id;
@@ -545,6 +546,7 @@ namespace PasteCurb.Common.RailingTypeManagerNS
                 null == oFamilyType
             )
             {
+                oFamilyDocument.Close(false);
                 return false;
             }
 
@@ -624,10 +626,13 @@ namespace PasteCurb.Common.RailingTypeManagerNS
                 null == oFamilyType
             )
             {
+                oFamilyDocument.Close(false);
                 return 0.0D;
             }
 
             double dWidth;
+            try
+            {
             using
             (
                 var oTransaction
@@ -657,8 +662,11 @@ namespace PasteCurb.Common.RailingTypeManagerNS
 
                 oTransaction.RollBack();
             }
-
+            }
+            finally
+            {
             oFamilyDocument.Close(false);
+            }
 
             return dWidth;
         }
@@ -710,6 +718,7 @@ namespace PasteCurb.Common.RailingTypeManagerNS
                 null == oFamilyType
             )
             {
+                oFamilyDocument.Close(false);
                 return null;
             }
 
