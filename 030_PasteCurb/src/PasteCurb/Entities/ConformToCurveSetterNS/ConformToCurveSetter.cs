@@ -30,6 +30,11 @@ namespace PasteCurb.Entities.ConformToCurveSetterNS
             foreach (ElementId elemId in _ids)
             {
                 Element elem = _doc.GetElement(elemId);
+                if (elem == null)
+                {
+                    continue;
+                }
+
                 Set(elem);
             }
         }
