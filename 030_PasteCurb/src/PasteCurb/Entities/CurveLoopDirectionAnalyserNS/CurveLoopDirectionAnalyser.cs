@@ -57,7 +57,7 @@ namespace PasteCurb.Entities.CurveLoopDirectionAnalyserNS
             IList<List<Curve>> newLoops,
             View3D view)
         {
-            var referenceIntersector = new ReferenceIntersector(elem.Id, FindReferenceTarget.Mesh, view);
+            var referenceIntersector = new ReferenceIntersector(elem.Id, FindReferenceTarget.Face, view);
             return newLoops.Select(loop => ReorderCurvesInConformityWith(loop, referenceIntersector)).ToList();
         }
 
