@@ -41,11 +41,8 @@ public class InterfaceManager : IInterfaceManager
 
     private Element GetGraphicsStyle()
     {
-        // Picks the graphics style whose id equals the built-in temporary lines category value;
-        // the result is null if none matches.
-        return new FilteredElementCollector(_doc)
-            .OfClass(typeof(GraphicsStyle))
-            .FirstOrDefault(e => e.Id.Value == (long)BuiltInCategory.OST_LinesTemp);
+        // The projection style of the add-in's line subcategory, the one the views are left showing.
+        return _category.GetGraphicsStyle(GraphicsStyleType.Projection);
     }
 
     /// <summary>
