@@ -213,8 +213,8 @@ namespace PasteCurb.Entities.SelectionWindowNS.MainWindow.ViewModel
         }
 
         /// <summary>
-        /// The notified name is the backing field, not the property, so bindings to
-        /// TextBoxColorBrush may not refresh from this event.
+        /// The notified name is the property, so bindings to TextBoxColorBrush refresh from this
+        /// event.
         /// </summary>
         public SolidColorBrush TextBoxColorBrush
         {
@@ -222,7 +222,7 @@ namespace PasteCurb.Entities.SelectionWindowNS.MainWindow.ViewModel
             set
             {
                 _textBoxColorBrush = value;
-                OnPropertyChanged(nameof(_textBoxColorBrush));
+                OnPropertyChanged(nameof(TextBoxColorBrush));
             }
         }
 
@@ -397,13 +397,13 @@ namespace PasteCurb.Entities.SelectionWindowNS.MainWindow.ViewModel
             RailingTypeList = new List<ElementType>();
             RailingTypeList = GetRailingTypes();
 
-            // Any previously listed type that still exists wins, taking the first in new list
-            // order, not necessarily the one that was selected.
+            // Any previously listed type that still exists wins, preferring the one that was
+            // selected, else the first in new list order.
             var matchedrailingTypes = RailingTypeList.Where(e => elementIds.Contains(e.Id)).ToList();
 
             if (matchedrailingTypes.Any())
             {
-                SelectedType = matchedrailingTypes.First();
+                SelectedType = matchedrailingTypes.FirstOrDefault(e => e.Id.Equals(elementId)) ?? matchedrailingTypes.First();
                 return;
             }
 
