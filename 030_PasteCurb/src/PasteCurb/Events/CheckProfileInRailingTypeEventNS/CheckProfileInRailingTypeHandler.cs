@@ -153,10 +153,10 @@ namespace PasteCurb.Events.CheckProfileInRailingTypeEventNS
 				string profileBaseTypeId = RailingTypeStorageV2.Get(element);
 				ProfileInfo baseInfo = RailingTypeManager.GetInfo(_document.GetElement(profileBaseTypeId) as FamilySymbol);
 				ProfileInfoPair pair = new ProfileInfoPair(currentInfo, baseInfo);
-				// Add throws on a duplicate key. A FamilySymbol shared by two changed types would
-				// throw at _profileInfoCache.Add.
+				// Add throws on a duplicate key. A FamilySymbol shared by two changed types keeps
+				// one entry in _profileInfoCache.
 				profileInfoPairsDictionary.Add(element.Id, pair);
-				_profileInfoCache.Add(profile, currentInfo);
+				_profileInfoCache[profile] = currentInfo;
 				_elementProfilesCache.Add(element, profileId);
 			}
 
@@ -221,17 +221,18 @@ namespace PasteCurb.Events.CheckProfileInRailingTypeEventNS
 			return _elementIds.Select(_document.GetElement)
 				.Where(_ => _ is RailingType)
 				.Cast<RailingType>()
-				.Where(GetFullFeaturesToolInvalidRailingType)
+				.Where(_ => RailingTypeManager.GetProfileId(_) == ElementId.InvalidElementId)
 				.Cast<Element>()
 				.ToList();
 		}
 
+		// True when a placed curb railing of this type is linked to openings.
 		private bool GetFullFeaturesToolInvalidRailingType(Element element)
 		{
 			return new FilteredElementCollector(_document)
 				.OfClass(typeof(Railing))
 				.WherePasses(new ExtensibleStorageFilter(RailingToOpeningIdentityStorageV2.Guid))
-				.Any(element.Equals);
+				.Any(_ => _.GetTypeId().Equals(element.Id));
 		}
 
 		private bool IsProfileChanged(Element _)
