@@ -21,6 +21,7 @@ internal sealed partial class RailingTypeViewModel : INotifyPropertyChanged
     private List<MyProfileType> _itemList;
     private MyProfileType _selectedItem;
     private PreviewControl _previewControl;
+    private Document _previewDocument;
     private System.Windows.Visibility _previewVisibility;
     private string _previewButtonText;
     private System.Windows.Media.SolidColorBrush _textBoxColorBrush;
@@ -101,6 +102,8 @@ internal sealed partial class RailingTypeViewModel : INotifyPropertyChanged
             // The previous preview is disposed before a new one is built, so only one preview
             // holds a family document at a time.
             _previewControl?.Dispose();
+            _previewDocument?.Close(false);
+            _previewDocument = null;
             if (value == null)
             {
                 return;
@@ -108,6 +111,7 @@ internal sealed partial class RailingTypeViewModel : INotifyPropertyChanged
             // EditFamily opens the profile family as its own document, which the preview then
             // displays.
             var doc = _document.EditFamily(value.FamilySymbol.Family);
+            _previewDocument = doc;
             // A missing "Front revit" plan gives a null view id, and the preview is built without
             // a view.
             var view = new FilteredElementCollector(doc).OfClass(typeof(ViewPlan)).Cast<ViewPlan>().FirstOrDefault(v => v.Name.Equals("Front revit"));

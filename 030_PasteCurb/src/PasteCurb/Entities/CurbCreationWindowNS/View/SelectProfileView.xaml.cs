@@ -18,8 +18,8 @@ namespace PasteCurb.Entities.CurbCreationWindowNS.View
         }
 
         /// <summary>
-        /// The preview control is disposed when the window closes; without this it would outlive
-        /// the window.
+        /// The preview control is disposed and its family document closed when the window closes;
+        /// without this they would outlive the window.
         /// </summary>
         private void OnWindowClosed(object sender, System.EventArgs e)
         {
@@ -28,7 +28,7 @@ namespace PasteCurb.Entities.CurbCreationWindowNS.View
                 return;
             }
 
-            viewModel.PreviewControlInst?.Dispose();
+            viewModel.SelectedItem = null;
         }
     }
 }
