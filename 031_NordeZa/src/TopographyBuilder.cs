@@ -53,7 +53,7 @@ internal sealed class TopographyBuilder : ITopoFromFaces
             .Select(a =>
             (
                 from bestMatch in rtreeForVertexIndex.Intersects(Create(a))
-                where bestMatch.Item1.IsAlmostEqualTo(a)
+                orderby bestMatch.Item1.DistanceTo(a)
                 select bestMatch
             ).FirstOrDefault())
             .Where(a => a.Item1 != null)
