@@ -136,6 +136,22 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void ShapeUpdater_LeavesAShapeThatIsNoArrowAlone()
+        {
+            var doc = new Document();
+            new Transaction(doc).Start();
+            StandInRamp.WithArrow(doc, new ArrowInfo("Arrow", 1, 0.5, false, false, false), 0, 20);
+            var marker = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+            marker.SetName("Site marker");
+            marker.SetShape(new List<GeometryObject> { Line.CreateBound(XYZ.Zero, new XYZ(1, 0, 0)) });
+
+            new DirectShapeUpdater(new UIControlledApplication(new ControlledApplication()))
+                .Execute(new UpdaterData(doc, null, new List<ElementId> { marker.Id }, null));
+
+            AssertPoint(new XYZ(1, 0, 0), StandInRamp.Lines(marker)[0].GetEndPoint(1));
+        }
+
+        [Fact]
         public void ShapeUpdater_ARampWhoseArrowIsGoneLosesItsSettings()
         {
             var doc = new Document();

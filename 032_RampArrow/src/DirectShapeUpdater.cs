@@ -79,7 +79,7 @@ namespace RampArrow
 
                 // Names shorter than the prefix would make the Substring in GetBoundaryElement
                 // throw.
-                if (ds.Name.Length < Data.DirectShapeNamePrefix.Length)
+                if (ds.Name.Length < Data.DirectShapeNamePrefix.Length || !ds.Name.StartsWith(Data.DirectShapeNamePrefix, StringComparison.Ordinal))
                 {
                     continue;
                 }
