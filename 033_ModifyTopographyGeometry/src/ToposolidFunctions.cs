@@ -235,6 +235,8 @@ toposolidMT.ToposolidType.Id, toposolidMT.Level.Id);
                     }
                     catch (Exception)
                     {
+                        transaction.RollBack();
+                        return;
                     }
                 }
                 else
@@ -246,6 +248,8 @@ toposolidMT.ToposolidType.Id, toposolidMT.Level.Id);
                     }
                     catch (Exception)
                     {
+                        transaction.RollBack();
+                        return;
                     }
 
                     // The level offset is only set back by hand on the path without points; on the
@@ -451,6 +455,8 @@ XYZ.BasisZ.Negate() * offsetDistance);
                     }
                     catch (Exception)
                     {
+                        transaction.RollBack();
+                        return;
                     }
                 }
                 else
@@ -462,6 +468,8 @@ XYZ.BasisZ.Negate() * offsetDistance);
                     }
                     catch (Exception)
                     {
+                        transaction.RollBack();
+                        return;
                     }
 
                     newToposolid.get_Parameter(BuiltInParameter.ELEM_REFERENCE_LEVEL_ELEVATION_PARAM).Set(levelOffset);
