@@ -113,6 +113,7 @@ namespace ResultingSurfaceIoC.Entities.LineNS
 
       _startPoint = p1;
       _endPoint = p2;
+      _line = null;
 
       Init();
     }
@@ -159,7 +160,7 @@ namespace ResultingSurfaceIoC.Entities.LineNS
     {
       // The hash is a cheap pre-check; BoundEquality accepts either orientation, so the hash is
       // built to match reversed lines too.
-      if (Hash != other.Hash)
+      if (Math.Abs((long)Hash - other.Hash) > 2 * ((long)Math.Floor(tolerance) + 1))
       {
         return false;
       }
