@@ -24,10 +24,10 @@ internal sealed class ToleranceComparer : IEqualityComparer<double>
     }
 
     /// <summary>
-    /// Rounds to the nearest integer for the hash; for example, 2.4 gives 2 and 2.6 gives 3.
+    /// Returns the same hash for every value, since values within tolerance may lie on either side of any boundary.
     /// </summary>
     public int GetHashCode(double value)
     {
-        return Convert.ToInt32(value);
+        return 0;
     }
 }
