@@ -400,10 +400,12 @@ namespace CurbRampCreator.Entities
                         if (parameter.AsValueString() != null)
                         {
                             double offset = parameter.AsDouble();
-                            // For a floor, the bottom Z values are compared with the raw level
-                            // offset alone, without adding the level elevation.
-                            if (rampPoints.LeftSide.StartingPointBot.Z < offset
-                             || rampPoints.RightSide.StartingPointBot.Z < offset)
+                            // For a floor, the bottom Z values are compared with the level's
+                            // project elevation plus the floor offset.
+                            Level level = doc.GetElement(elementHost.LevelId) as Level;
+                            double sumToCompare = level.ProjectElevation + offset;
+                            if (rampPoints.LeftSide.StartingPointBot.Z < sumToCompare
+                             || rampPoints.RightSide.StartingPointBot.Z < sumToCompare)
                                 b = false;
                         }
                     }
