@@ -35,7 +35,7 @@ namespace CurbRampCreator.Main
         /// </summary>
         public static List<(Face, string)> GetEdgesByRepresentation(Document doc, List<Face> topFacesFromGeometry)
         {
-            List<(Face, string)> listWithEdgesByRepr = null;
+            List<(Face, string)> listWithEdgesByRepr = new List<(Face, string)>();
             foreach (var face in topFacesFromGeometry)
             {
                 var topEdges = face.EdgeLoops;
@@ -160,8 +160,8 @@ namespace CurbRampCreator.Main
 
 
             Solid solidLeftTr = null;
-            // Each piece uses its own open face set. With Solid as the target and Mesh as the
-            // fallback, a result may be a Mesh, which the "as Solid" cast turns into null.
+            // Each piece uses its own open face set. With any geometry as the target and Mesh as the
+            // fallback, a result may still be a Mesh, which the "as Solid" cast turns into null.
             TessellatedShapeBuilder builder = new TessellatedShapeBuilder();
             builder.OpenConnectedFaceSet(true);
             TessellatedFace faceLeftTr = new TessellatedFace(new List<XYZ>()
@@ -199,7 +199,7 @@ namespace CurbRampCreator.Main
 
             builder.CloseConnectedFaceSet();
 
-            builder.Target = TessellatedShapeBuilderTarget.Solid;
+            builder.Target = TessellatedShapeBuilderTarget.AnyGeometry;
             builder.Fallback = TessellatedShapeBuilderFallback.Mesh;
             builder.Build();
             var result = builder.GetBuildResult();
@@ -243,7 +243,7 @@ namespace CurbRampCreator.Main
             builder2.AddFace(face2);
             builder2.CloseConnectedFaceSet();
 
-            builder2.Target = TessellatedShapeBuilderTarget.Solid;
+            builder2.Target = TessellatedShapeBuilderTarget.AnyGeometry;
             builder2.Fallback = TessellatedShapeBuilderFallback.Mesh;
             builder2.Build();
             var result2 = builder2.GetBuildResult();
@@ -273,7 +273,7 @@ namespace CurbRampCreator.Main
             builder3.AddFace(faceLeftBase1);
             builder3.CloseConnectedFaceSet();
 
-            builder3.Target = TessellatedShapeBuilderTarget.Solid;
+            builder3.Target = TessellatedShapeBuilderTarget.AnyGeometry;
             builder3.Fallback = TessellatedShapeBuilderFallback.Mesh;
             builder3.Build();
             var result3 = builder3.GetBuildResult();
@@ -315,7 +315,7 @@ namespace CurbRampCreator.Main
             builder4.AddFace(faceLeftTopCorner2);
             builder4.CloseConnectedFaceSet();
 
-            builder4.Target = TessellatedShapeBuilderTarget.Solid;
+            builder4.Target = TessellatedShapeBuilderTarget.AnyGeometry;
             builder4.Fallback = TessellatedShapeBuilderFallback.Mesh;
             builder4.Build();
             var result4 = builder4.GetBuildResult();
@@ -345,7 +345,7 @@ namespace CurbRampCreator.Main
             builder5.AddFace(faceRightBase1);
             builder5.CloseConnectedFaceSet();
 
-            builder5.Target = TessellatedShapeBuilderTarget.Solid;
+            builder5.Target = TessellatedShapeBuilderTarget.AnyGeometry;
             builder5.Fallback = TessellatedShapeBuilderFallback.Mesh;
             builder5.Build();
             var result5 = builder5.GetBuildResult();
@@ -384,7 +384,7 @@ namespace CurbRampCreator.Main
             builder6.AddFace(faceRightTopCorner2);
             builder6.CloseConnectedFaceSet();
 
-            builder6.Target = TessellatedShapeBuilderTarget.Solid;
+            builder6.Target = TessellatedShapeBuilderTarget.AnyGeometry;
             builder6.Fallback = TessellatedShapeBuilderFallback.Mesh;
             builder6.Build();
             var result6 = builder6.GetBuildResult();
