@@ -80,6 +80,20 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void Command_DrawsTheOutlineOfAFlatTerrain()
+        {
+            var (doc, view) = Project();
+            // A flat terrain 10 x 10 ft of four squares, two triangles each: all its edges lie at one height.
+            var points = Enumerable.Range(0, 9).Select(i => new XYZ(5 * (i % 3), 5 * (i / 3), 0)).ToList();
+            var facets = new[] { 0, 1, 3, 4 }.SelectMany(c => new[] { new PolymeshFacet(c, c + 1, c + 4), new PolymeshFacet(c, c + 4, c + 3) }).ToList();
+            var terrain = TopographySurface.Create(doc, points, facets);
+
+            Draw(doc, view, terrain);
+
+            Assert.Equal(40, doc.Elements.OfType<FilledRegion>().Single().GetBoundaries().Single().Sum(c => c.Length), 6);
+        }
+
+        [Fact]
         public void Application_RegistersItsThirteenUpdaters_AndShutdownRemovesThem()
         {
             var app = new UIControlledApplication();

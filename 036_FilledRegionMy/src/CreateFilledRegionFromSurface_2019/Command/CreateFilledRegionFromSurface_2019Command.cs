@@ -644,7 +644,7 @@ namespace CreateFilledRegionFromSurface_2019.Command
 
         /// <summary>
         /// Boundary edges are chained into batches. The next edge chosen is the first whose PointA
-        /// Z exactly equals the current PointB Z; X and Y are not compared. Each batch then becomes
+        /// coincides with the current PointB. Each batch then becomes
         /// a closed loop.
         /// </summary>
         private static List<CurveLoop> GetCurvesForFlattenSurface(Document document,
@@ -666,7 +666,7 @@ namespace CreateFilledRegionFromSurface_2019.Command
                 // consumed.
                 edges.Remove(currentEdge);
                 var lastOrDefaultEdge = edges.FirstOrDefault(line =>
-                    line.PointA.Z.Equals(currentEdge.PointB.Z));
+                    line.PointA.IsAlmostEqualTo(currentEdge.PointB));
 
                 if (lastOrDefaultEdge != null)
                 {
