@@ -26,6 +26,13 @@ namespace FilledRegionMy.Common
                     return false;
                 }
             }
+            foreach (XYZ point in secondList)
+            {
+                if (!firstList.Any(p => p.IsAlmostEqualTo(point)))
+                {
+                    return false;
+                }
+            }
             return true;
         }
     }
