@@ -32,6 +32,10 @@ namespace Converters
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var parameterString = parameter as string;
+            if (!true.Equals(value))
+            {
+                return System.Windows.Data.Binding.DoNothing;
+            }
             // Turns the parameter string back into an enum value of the target type.
             return parameterString == null ? DependencyProperty.UnsetValue : Enum.Parse(targetType, parameterString);
         }
