@@ -26,9 +26,9 @@ public class ParaCurve : ProfilePoint, IXmlSerializable
     {
         X = interPoint.X;
         Y = interPoint.Y;
-        // Length is the horizontal run from the curve start to the PVI. Example: PVI at 150 and
-        // start at 100 give 50.
-        Length = Math.Abs(jsonVerticalCurve.pvi.x.Value - jsonVerticalCurve.startPoint.x.Value);
+        // Length is the full horizontal run of the symmetric curve, twice the start-to-PVI run.
+        // Example: PVI at 150 and start at 100 give 100.
+        Length = 2 * Math.Abs(jsonVerticalCurve.pvi.x.Value - jsonVerticalCurve.startPoint.x.Value);
     }
 
     public XmlSchema GetSchema() => null;
