@@ -52,7 +52,7 @@ partial class SurfaceReference
         }
         else if (element is DirectShape)
         {
-            return SurfaceCreateMode.Invalid;
+            return SurfaceCreateMode.DirectShape;
         }
         else if (element is RevitLinkInstance linkInstance)
         {
