@@ -19,9 +19,11 @@ class XmlAttributeWriter
         {
             var xmlAttributeAttribute = (XmlAttributeAttribute)property.GetCustomAttributes(typeof(XmlAttributeAttribute), false)[0];
             var attName = xmlAttributeAttribute.AttributeName;
+            var rawValue = property.GetValue(xmlObject);
+            if (rawValue == null) continue;
             writer.WriteStartAttribute(attName);
-            // A null property value throws here.
-            var value = property.GetValue(xmlObject).ToString();
+            // A null property value is skipped above.
+            var value = rawValue.ToString();
             writer.WriteString(value);
             writer.WriteEndAttribute();
         }
