@@ -342,6 +342,10 @@ namespace AssemblyContentParameterSettings.AssemblyContentParameterWPF
                             UpdateParamsOfExistingAssemblies();
                         }
                     }
+                    else
+                    {
+                        UpdateParamsOfExistingAssemblies();
+                    }
 
                     this.Close();
                 }
