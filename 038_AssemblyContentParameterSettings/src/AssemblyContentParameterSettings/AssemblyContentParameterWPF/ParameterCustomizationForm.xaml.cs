@@ -280,6 +280,12 @@ namespace AssemblyContentParameterSettings.AssemblyContentParameterWPF
             _collection = new ListCollectionView(_parametersUploader.AllParameters);
             ParametersComboBox.ItemsSource = _collection;
 
+            if (CustomParametersCheckBox.IsChecked != true)
+            {
+                FilterGeneral();
+                return;
+            }
+
             if (!(_collection == null))
             {
                 if (_collection.Count > 0)
