@@ -61,6 +61,8 @@ namespace AssemblyContentParameterSettings.MainBL
           }
         }//foreach end
 
+        fDoc.Close(false);
+
         if (HasSharedParam == true)
         {
           FamilySymb addFamSymb = new FamilySymb();
