@@ -42,8 +42,9 @@ namespace AssemblyContentParameterSettings.Messages
             List<FailureMessageAccessor> failList = failAccessor.GetFailureMessages().ToList();
             foreach (FailureMessageAccessor fail in failList)
             {
-                // Every message is passed to DeleteWarning with no filter by kind or severity.
-                failAccessor.DeleteWarning(fail);
+                // Every warning is passed to DeleteWarning with no filter by kind; errors are left for normal processing.
+                if (fail.GetSeverity() == FailureSeverity.Warning)
+                    failAccessor.DeleteWarning(fail);
             }
         }
     }
