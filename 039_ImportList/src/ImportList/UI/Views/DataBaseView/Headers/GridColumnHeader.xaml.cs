@@ -272,11 +272,10 @@ public partial class GridColumnHeader : UserControl
                         var values = environmentHeaderData.ListOfColumnValues.Skip(1).Where(x => x.IsSelected);
                         if (values.Where(x => x.IsSelected) is var selectedValues && selectedValues.Any())
                         {
-                            // When any value is selected, the last selected entry is dropped and
-                            // an empty-string value is added in its place, so the filter also
-                            // matches empty cells. With A, B and C selected, the filter values are
-                            // A, B and "".
-                            values = values.Take(values.Count() - 1).Append(new EnvColumnValue { IsSelected = true, Value = string.Empty });
+                            // When any value is selected, an empty-string value is added after the
+                            // selected entries, so the filter also matches empty cells. With A, B
+                            // and C selected, the filter values are A, B, C and "".
+                            values = values.Append(new EnvColumnValue { IsSelected = true, Value = string.Empty });
                         }
                         // SetColumnFilter stores this column's values in the shared filter and
                         // returns the combined expression for all filtered columns.
