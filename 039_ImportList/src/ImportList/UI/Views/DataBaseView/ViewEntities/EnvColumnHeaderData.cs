@@ -246,9 +246,9 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
             if (this.SelectedParameter == null)
                 return;
             string parName = this.SelectedParameter.Name;
-            // The field is set directly, so no change notice is raised for Parameters; only
-            // SelectedParameter notifies.
-            this._Parameters = srcParameters;
+            // The property is set, so a change notice is raised for Parameters as well as
+            // SelectedParameter.
+            this.Parameters = srcParameters;
             var newSelectedPar = this._Parameters.Where(par => par.Name == parName).FirstOrDefault();
             if (newSelectedPar != null)
             {
