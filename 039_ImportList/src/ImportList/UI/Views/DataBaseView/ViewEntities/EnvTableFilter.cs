@@ -41,8 +41,8 @@ public class EnvTableFilter
             }
 
             // Single quotes inside values are doubled so a value like O'Brien becomes 'O''Brien';
-            // the column name itself is inserted unquoted and unbracketed.
-            filterExpression += "(" + filter.Key + " IN (" + string.Join(", ", filter.Value.Select(v => $"'{v?.Replace("'", "''")}'")) + "))";
+            // the column name itself is inserted in square brackets.
+            filterExpression += "([" + filter.Key + "] IN (" + string.Join(", ", filter.Value.Select(v => $"'{v?.Replace("'", "''")}'")) + "))";
         }
 
         IEnumerable<string> cols = columns;
@@ -127,7 +127,7 @@ public class EnvTableFilter
                 filterExpression += " AND ";
             }
 
-            filterExpression += "(" + filter.Key + " IN (" + string.Join(", ", filter.Value.Select(v => $"'{v?.Replace("'", "''")}'")) + "))";
+            filterExpression += "([" + filter.Key + "] IN (" + string.Join(", ", filter.Value.Select(v => $"'{v?.Replace("'", "''")}'")) + "))";
         }
 
         IEnumerable<string> cols = columns;
@@ -230,7 +230,7 @@ public class EnvTableFilter
                 filterExpression += " AND ";
             }
 
-            filterExpression += "(" + filter.Key + " IN (" + string.Join(", ", filter.Value.Select(v => $"'{v?.Replace("'", "''")}'")) + "))";
+            filterExpression += "([" + filter.Key + "] IN (" + string.Join(", ", filter.Value.Select(v => $"'{v?.Replace("'", "''")}'")) + "))";
         }
 
         // This reads the parameter, which is the same list that was just stored.
