@@ -285,8 +285,8 @@ namespace ImportList.UI.Views.Windows
         /// <summary>
         /// Only display indexes above 1 are data columns. The edited value is passed to the header
         /// filter as an update from the old value to the new one, and only for rows that are not
-        /// ticked. The old value is read at DisplayIndex - 1 because the int column is not
-        /// displayed, so display index and table column index differ by one.
+        /// ticked. The old value is read by the column's sort member path because the int column
+        /// is not displayed, so display index and table column index differ.
         /// </summary>
         private void DataGridCellViewData_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
@@ -313,7 +313,7 @@ namespace ImportList.UI.Views.Windows
 
                                 if (!isRowSelected)
                                 {
-                                    string specificDataFilterValue = rowData.Row.ItemArray[e.Column.DisplayIndex - 1].ToString();
+                                    string specificDataFilterValue = rowData.Row[sortMemberPath].ToString();
                                     envColumnHeaderData.UpdateSpecificFilterColumnValue(specificDataFilterValue, ((TextBox)e.EditingElement).Text);
                                 }
                             }
@@ -393,7 +393,7 @@ namespace ImportList.UI.Views.Windows
             if(ViewDataModel != null)
                 ViewDataModel.OpenPopup = false;
 
-            if (!(ImportListController.Instance?.Starter?.IsStartedFromTopographyTools ?? false))
+            if (ImportListController.Instance != null && !(ImportListController.Instance.Starter?.IsStartedFromTopographyTools ?? false))
             {
                 ImportListController.Instance.uiAction = UIAction.Cancel;
                 ImportListController.Instance?.Finish();
@@ -572,7 +572,7 @@ namespace ImportList.UI.Views.Windows
                     dataGridRow.Foreground = System.Windows.Media.Brushes.Black;
                 }
                 else
-                    break;
+                    continue;
             }
 
             var dataView = dataGrid.ItemsSource as DataView;
