@@ -76,7 +76,8 @@ internal sealed class TopographyCreator
 
         _projectBasePoint = BasePoint.GetProjectBasePoint(document);
         // Without a project base point no rotation is applied.
-        _angleDelta = (_projectBasePoint is null) ? 0d : ViewSupport.GetElevation(_projectBasePoint);
+        _angleDelta = (_projectBasePoint is null) ? 0d :
+            (_projectBasePoint.get_Parameter(BuiltInParameter.BASEPOINT_ANGLETON_PARAM)?.AsDouble() ?? 0d);
     }
     #endregion
 
@@ -109,6 +110,7 @@ internal sealed class TopographyCreator
 
         // Apply the selected units temporarily for parsing values.
         Transaction transaction = new Transaction(_document);
+        Units originalUnits = _document?.GetUnits();
         if (!_document.IsModifiable)
         {
             // A transaction is started only when none is open. If the caller already holds one,
@@ -128,6 +130,10 @@ internal sealed class TopographyCreator
             // Rolling back restores the original document units. Only the parsed values outlive
             // this block.
             transaction.RollBack();
+        }
+        else if (originalUnits != null)
+        {
+            _document.SetUnits(originalUnits);
         }
         if (isImportFromDataBase == false)
         {
@@ -435,8 +441,20 @@ internal sealed class TopographyCreator
                     toposolidTypePromt.Id,
                     levelBase.Id);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _importTopographyViewModel?.IsEnabledWindow(false);
+                var td = new TaskDialog(Localizer.Translate("Error"))
+                {
+                    MainIcon = TaskDialogIcon.TaskDialogIconWarning,
+                    MainInstruction = ex.Message,
+                    CommonButtons = TaskDialogCommonButtons.Ok,
+                    DefaultButton = TaskDialogResult.Ok,
+                    TitleAutoPrefix = false,
+                };
+
+                _ = td.Show();
+                _importTopographyViewModel?.IsEnabledWindow(true);
             }
             finally
             {
