@@ -79,6 +79,21 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void DuctSample_IsDrawnWithADuctSystemType_NotThePipingOneBeforeIt()
+        {
+            var (doc, _) = Project();
+            RevitContext.InitializeFromUIApplication(new UIDocument(doc).Application);
+            new Transaction(doc).Start();
+            doc.AddElement(new MEPSystemType { SystemClassification = MEPSystemClassification.DomesticColdWater });
+            var supplyAir = doc.AddElement(new Autodesk.Revit.DB.Mechanical.MechanicalSystemType { SystemClassification = MEPSystemClassification.SupplyAir });
+            var ductType = doc.AddElement(new Autodesk.Revit.DB.Mechanical.DuctType { Name = "Round", FamilyName = "Round Duct" });
+
+            var duct = (Autodesk.Revit.DB.Mechanical.Duct)new ElementTypePlacer(doc).CreateElements(ductType, null).Single();
+
+            Assert.Equal(supplyAir.Id, duct.SystemTypeId);
+        }
+
+        [Fact]
         public void Catalog_GroupsTypesByFamily_OneListPerFamilyName()
         {
             var (doc, _) = Project();

@@ -416,9 +416,9 @@ internal sealed class ElementTypePlacer
     Element CreateStab(DuctType type)
     {
         Level level = new FilteredElementCollector(type.Document).OfClass(typeof(Level)).Cast<Level>().OrderBy(c => c.Elevation).FirstOrDefault();
-        // Takes the first MEP system type of any classification; a document with none makes mep
+        // Takes the first mechanical (duct) system type; a document with none makes mep
         // null.
-        MEPSystemType mep = new FilteredElementCollector(type.Document).OfClass(typeof(MEPSystemType)).Cast<MEPSystemType>().FirstOrDefault();
+        MEPSystemType mep = new FilteredElementCollector(type.Document).OfClass(typeof(MechanicalSystemType)).Cast<MEPSystemType>().FirstOrDefault();
         Duct duct = Duct.Create(type.Document, mep.Id, type.Id, level.Id, _farPoint, _farPoint + XYZ.BasisX * _width);
 
         return duct;
@@ -432,7 +432,7 @@ internal sealed class ElementTypePlacer
     Element CreateStab(FlexDuctType type)
     {
         Level level = new FilteredElementCollector(type.Document).OfClass(typeof(Level)).Cast<Level>().OrderBy(c => c.Elevation).FirstOrDefault();
-        MEPSystemType mep = new FilteredElementCollector(type.Document).OfClass(typeof(MEPSystemType)).Cast<MEPSystemType>().FirstOrDefault();
+        MEPSystemType mep = new FilteredElementCollector(type.Document).OfClass(typeof(MechanicalSystemType)).Cast<MEPSystemType>().FirstOrDefault();
         FlexDuct duct = FlexDuct.Create(type.Document, mep.Id, type.Id, level.Id, new List<XYZ>() { _farPoint, _farPoint + XYZ.BasisX * _width });
 
         return duct;
