@@ -94,6 +94,37 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void FailureHandler_KeepsTheElementsThatAMereWarningNames()
+        {
+            var (doc, wallType) = Project();
+            Wall wall;
+            using (var transaction = new Transaction(doc, "wall"))
+            {
+                transaction.Start();
+                wall = Wall.Create(doc, Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 0)), wallType.Id, doc.Elements.OfType<Level>().First().Id, 10, 0, false, false);
+                transaction.Commit();
+            }
+            var overlap = new FailureDefinitionId(System.Guid.NewGuid());
+            FailureDefinition.CreateFailureDefinition(overlap, FailureSeverity.Warning, "warning");
+            doc.Application.FailuresProcessing += FamilyThumbnail.FailureHandler.OnFailuresProcessing;
+            try
+            {
+                using (var transaction = new Transaction(doc, "sample"))
+                {
+                    transaction.Start();
+                    doc.PostFailure(new FailureMessage(overlap).SetFailingElement(wall.Id));
+                    transaction.Commit();
+                }
+            }
+            finally
+            {
+                doc.Application.FailuresProcessing -= FamilyThumbnail.FailureHandler.OnFailuresProcessing;
+            }
+
+            Assert.Same(wall, doc.GetElement(wall.Id));
+        }
+
+        [Fact]
         public void Catalog_GroupsTypesByFamily_OneListPerFamilyName()
         {
             var (doc, _) = Project();

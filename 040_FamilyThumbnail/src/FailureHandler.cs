@@ -20,6 +20,7 @@ internal static class FailureHandler
         // Deleting warnings here means only the remaining failure messages lead to deletions
         // below.
         fa.DeleteAllWarnings();
+        fma = fa.GetFailureMessages().ToList();
 
         bool HasErrorMessage = false;
 
@@ -39,7 +40,9 @@ internal static class FailureHandler
         {
             args.SetProcessingResult(FailureProcessingResult.ProceedWithCommit);
         }
-
-        args.SetProcessingResult(FailureProcessingResult.Continue);
+        else
+        {
+            args.SetProcessingResult(FailureProcessingResult.Continue);
+        }
     }
 }
