@@ -42,6 +42,12 @@ namespace FamilyThumbnail.UI.AttachedProps
             }
 
             // The cast assumes the property is only attached to ListView instances.
+            if (e.NewValue is null)
+            {
+                d.ClearValue(SelectedValueBinderProperty);
+                return;
+            }
+
             SetSelectedValueBinder(d, new SelectedItemsBinder((ListView)d, (IList)e.NewValue));
 
             GetSelectedValueBinder(d).Bind();
@@ -85,6 +91,27 @@ namespace FamilyThumbnail.UI.AttachedProps
         /// </summary>
         private void UpdateTargetList(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                for (int i = _listView.SelectedItems.Count - 1; i >= 0; i--)
+                {
+                    if (!_selectedValues.Contains(_listView.SelectedItems[i]))
+                    {
+                        _listView.SelectedItems.RemoveAt(i);
+                    }
+                }
+
+                foreach (object value in _selectedValues)
+                {
+                    if (!_listView.SelectedItems.Contains(value))
+                    {
+                        _listView.SelectedItems.Add(value);
+                    }
+                }
+
+                return;
+            }
+
             foreach (object addedItem in e.NewItems ?? new object[] { })
             {
                 if (!_listView.SelectedItems.Contains(addedItem))
