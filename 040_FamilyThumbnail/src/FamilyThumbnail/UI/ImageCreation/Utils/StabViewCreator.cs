@@ -40,9 +40,9 @@ namespace FamilyThumbnail.UI.ImageCreation.Utils
 
         public static StabViewCreator StartCreation(Document doc)
         {
-            // The cached instance is replaced when its document is closed or invalid, or when its
-            // views were never built or one is null.
-            if (instance is null || instance.doc?.IsValidObject != true || instance.tempViews.Any() is false || instance.tempViews.Any(tv => tv.Value is null))
+            // The cached instance is replaced when its document is closed, invalid or not the given
+            // one, or when its views were never built or one is null.
+            if (instance is null || instance.doc?.IsValidObject != true || !instance.doc.Equals(doc) || instance.tempViews.Any() is false || instance.tempViews.Any(tv => tv.Value is null))
             {
                 instance = new StabViewCreator(doc);
             }
