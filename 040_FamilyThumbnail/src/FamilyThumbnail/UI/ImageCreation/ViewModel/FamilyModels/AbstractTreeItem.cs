@@ -154,12 +154,16 @@ public abstract partial class AbstractTreeItem : ViewModelBase, ITreeModel
             {
                 var count = Parent.Children.Where(x => !x.IsEndElement)
                     .Select(x => x.SelectedViewProjection).Distinct().Count();
-                // With several children, the parent is changed only when the non-end children
-                // disagree. It then gets the value that ViewOptionMapper derives for this item.
+                // With several children, when the non-end children disagree the parent gets the
+                // value that ViewOptionMapper derives for this item; otherwise it gets their shared value.
                 if (count > 1)
                 {
                     var result = ViewOptionMapper.GetViewProjection(this);
                     Parent.ChangeSelectedViewPropertiesForItem(result);
+                }
+                else
+                {
+                    Parent.ChangeSelectedViewPropertiesForItem(SelectedViewProjection);
                 }
             }
         }
