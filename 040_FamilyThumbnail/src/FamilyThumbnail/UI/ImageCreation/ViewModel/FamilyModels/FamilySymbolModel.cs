@@ -179,7 +179,10 @@ namespace FamilyThumbnail.UI.ImageCreation.ViewModel.FamilyModels
         {
             string path;
             // A fixed scale of 100 keeps the exported sizes the same for every type.
-            view.Scale = 100;
+            using (_document.StartTransaction("SetScale", TrAction.Commit))
+            {
+                view.Scale = 100;
+            }
             // A placeholder family is made only if none exists yet, and only a family made here is
             // disposed at the end.
             IDisposable stabFamily = StabFamilyCreator.Initilized ? null : StabFamilyCreator.Create(_document);
