@@ -7,13 +7,13 @@ namespace PluginLib.ExtEvents
 {
     public class GeneralEventWithParams : IExternalEventHandler
     {
-        private List<Tuple<Action<UIDocument, object[]>, object[]>> mActionToExecute;
+        private List<Tuple<Action<UIDocument, object[]>, object[]>> mActionToExecute = new List<Tuple<Action<UIDocument, object[]>, object[]>>();
         private Action<UIApplication, object[]> function2;
         private Action<UIDocument, object[]> _function;
         private object[] param = null;
 
         /// <summary>
-        /// Both stored functions run on each raise; an exception is logged so the event loop
+        /// Each queued function and Function2 run once; an exception is logged so the event loop
         /// continues.
         /// </summary>
         public void Execute(UIApplication app)
@@ -21,12 +21,20 @@ namespace PluginLib.ExtEvents
             try
             {
                 UIDocument uiDoc = app.ActiveUIDocument;
-                // Function is never cleared after it runs, so a later raise through the
-                // UIApplication overload runs it again.
-                Function?.Invoke(uiDoc, Params);
-                if (Function2 != null)
+                // Queued functions are taken off the queue before they run, so a later raise
+                // does not run them again.
+                var pending = mActionToExecute;
+                mActionToExecute = new List<Tuple<Action<UIDocument, object[]>, object[]>>();
+                Function = null;
+                var function2 = Function2;
+                Function2 = null;
+                foreach (var item in pending)
                 {
-                    Function2?.Invoke(app, Params);
+                    item.Item1?.Invoke(uiDoc, item.Item2);
+                }
+                if (function2 != null)
+                {
+                    function2?.Invoke(app, Params);
                 }
             }
             catch (Exception e)
@@ -66,6 +74,7 @@ namespace PluginLib.ExtEvents
         {
             Function = function;
             Params = parameters;
+            mActionToExecute.Add(Tuple.Create(function, parameters));
             runningEvent.Raise();
         }
 
