@@ -17,9 +17,8 @@ namespace PluginLib.ExtEvents
 
         public void Execute(UIApplication app)
         {
-            // A missing active document makes uiDoc null, and reading its Document then throws.
+            // A missing active document makes uiDoc null; the function receives it as is.
             UIDocument uiDoc = app.ActiveUIDocument;
-            Autodesk.Revit.DB.Document doc = uiDoc.Document;
             Function?.Invoke(uiDoc);
         }
 
