@@ -313,7 +313,7 @@ namespace PluginLib.Utils
                 if (wType == null) wType = addType.OrderBy(c => c.Width).FirstOrDefault();
                 // 40-unit wall on the lowest level, height 20, offset 0.
                 _wall = Wall.Create(_doc, line, wType.Id, GetLevel().Id, 20, 0, false, false);
-                _wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.Set(0);
+                _wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.Set(20);
                 _doc.Regenerate();
             }
 
