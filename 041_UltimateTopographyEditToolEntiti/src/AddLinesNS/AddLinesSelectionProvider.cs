@@ -237,6 +237,7 @@ internal class AddLinesSelectionProvider : IAddLinesSelectionProvider
         {
             case PostAction.StartRectangleSelection:
                 return StartPickRectangularSelectionWithTrans();
+            case PostAction.None:
             case PostAction.StartPickObjectSelection:
                 return StartPickObjectSelectionWithTrans();
             case PostAction.PreHighlightNextSet:
