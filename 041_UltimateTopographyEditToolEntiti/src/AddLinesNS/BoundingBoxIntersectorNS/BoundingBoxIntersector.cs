@@ -77,9 +77,13 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.BoundingBoxIntersectorN
 
             if (bbElement == null) return false;
 
-            // Only the Min and Max corners are mapped into view space, then rebuilt as an
+            // All eight corners are mapped into view space, then rebuilt as an
             // axis-aligned box there.
-            var boundPoints = Enumerable.Range(0, 2).Select(bbElement.get_Bounds).Select(transform.OfPoint).ToList();
+            var boundPoints = (from i in Enumerable.Range(0, 2)
+                               from j in Enumerable.Range(0, 2)
+                               from k in Enumerable.Range(0, 2)
+                               select new XYZ(bbElement.get_Bounds(i).X, bbElement.get_Bounds(j).Y, bbElement.get_Bounds(k).Z))
+                .Select(transform.OfPoint).ToList();
 
             var rect3DElement = CreateRect3DForElement(boundPoints);
 

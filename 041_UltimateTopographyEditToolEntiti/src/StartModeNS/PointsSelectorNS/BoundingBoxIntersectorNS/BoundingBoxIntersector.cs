@@ -125,10 +125,12 @@ internal class BoundingBoxIntersector:IBoundingBoxIntersector
             return false;
         }
 
-        // get_Bounds(0) is the box Min and get_Bounds(1) is its Max. Only these two corners are
-        // mapped into the view frame before the element's extent is rebuilt from them.
+        // get_Bounds(0) is the box Min and get_Bounds(1) is its Max. All eight corners built from
+        // them are mapped into the view frame before the element's extent is rebuilt from them.
         IEnumerable<int> range = Enumerable.Range(0, 2);
-        List<XYZ> boundPoints = range.Select(bbox.get_Bounds).Select(transform.OfPoint).ToList();
+        List<XYZ> boundPoints = range.SelectMany(i => range.SelectMany(j => range.Select(k =>
+                new XYZ(bbox.get_Bounds(i).X, bbox.get_Bounds(j).Y, bbox.get_Bounds(k).Z))))
+            .Select(transform.OfPoint).ToList();
 
         Rect3D elemRect3D = CreateRect3DForElement(boundPoints);
 
