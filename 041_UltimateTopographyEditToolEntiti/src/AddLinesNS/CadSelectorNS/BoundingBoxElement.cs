@@ -69,13 +69,13 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS
 
         private bool IsCategoryVisible(View view)
         {
-            GeometryElement geoElement = view.get_Geometry(new Options{View = view});
+            GeometryElement geoElement = _doc.GetElement(Reference).get_Geometry(new Options{View = view});
             if (geoElement == null) return false;
             if (geoElement.GraphicsStyleId.Equals(ElementId.InvalidElementId)) return false;
             var subCategory = _doc.GetElement(geoElement.GraphicsStyleId);
-            // Returns false whenever the category can be hidden in the view, so only the final
-            // check is reached for categories that cannot be hidden.
-            if (view.CanCategoryBeHidden(subCategory.Id)) return false;
+            // Categories that cannot be hidden in the view are always treated as visible; otherwise
+            // the view's hidden state decides.
+            if (!view.CanCategoryBeHidden(subCategory.Id)) return true;
             return view.GetCategoryHidden(subCategory.Id) == false;
         }
 
