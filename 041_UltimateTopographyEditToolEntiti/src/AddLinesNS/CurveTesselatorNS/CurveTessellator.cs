@@ -202,15 +202,15 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.CurveTesselatorNS
                 var iniCurve = CreateIniCurve(mainCurve, start, end);
                 if (iniCurve is null)
                 {
-                    xYZs.Add(mainCurve.Evaluate(start, false));
-                    xYZs.Add(mainCurve.Evaluate(end, false));
+                    xYZs.Add(mainCurve.Evaluate(start, true));
+                    xYZs.Add(mainCurve.Evaluate(end, true));
                 }
                 else
                 {
                     var rentaVexPoints = TessellateCurve(iniCurve);
                     if (!rentaVexPoints.Any())
                     {
-                        rentaVexPoints = new List<XYZ> { mainCurve.Evaluate(start, false), mainCurve.Evaluate(end, false) };
+                        rentaVexPoints = new List<XYZ> { mainCurve.Evaluate(start, true), mainCurve.Evaluate(end, true) };
                     }
                     xYZs.AddRange(rentaVexPoints);
                 }
