@@ -161,12 +161,17 @@ internal class OverridableElement : IHighlightElement
         IoCContainer.InterfaceManager
             .SetHighlightingSettings(Reference.ElementId);
 
-        // This acts on the existing point list. The list is then replaced with freshly tessellated
-        // points.
+        // Points from an earlier highlight are deleted, then freshly tessellated points are
+        // created and highlighted.
+        if (IsHighlighted)
+        {
+            DeleteTopoPoints();
+        }
+
+        _topoPoints = CreateTopoPoints();
         HighlightTopoPoints();
 
         IsHighlighted = true;
-        _topoPoints = CreateTopoPoints();
     }
 
     private void HighlightTopoPoints()
