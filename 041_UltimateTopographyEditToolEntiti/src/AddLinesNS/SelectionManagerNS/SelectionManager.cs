@@ -36,8 +36,7 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.SelectionManagerNS
             // Level 0 means no group has been cycled to yet, so only the clicked element counts.
             if (_prehighlightLevel == 0) return new List<Reference> { reference };
             if (_prehighlightedSet == null) return new List<Reference> { reference };
-            return _prehighlightedSet
-                .Select(s => s.Reference)
+            return _preselectionSetManager.GetPrehighlightSet(_preHighlightedElement.Reference)[_prehighlightLevel]
                 .ToList();
         }
 
