@@ -66,9 +66,10 @@ namespace UltimateTopographyEditTool.Entities.CommonTools.SkecthStructure
         public void RemoveLoop(SketchLoop sketchLoop)
         {
             SketchLoop outerLoop = sketchLoop.OuterLoop;
-            outerLoop.RemoveNested(sketchLoop);
-            List<SketchLoop> toAdds = sketchLoop.NestedLoops.SelectMany(s => s.NestedLoops).ToList();
-            outerLoop.AddToNested(toAdds);
+            outerLoop?.RemoveNested(sketchLoop);
+            List<SketchLoop> toAdds = sketchLoop.NestedLoops.ToList();
+            foreach (SketchLoop toAdd in toAdds) toAdd.OuterLoop = outerLoop;
+            outerLoop?.AddToNested(toAdds);
             SketchLoops.Remove(sketchLoop);
         }
         public IList<Curve> GetAllCurves()
