@@ -35,7 +35,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.Cur
 
         /// <summary>
         /// Splits first at whichever point lies earlier by parameter, then splits the remaining
-        /// part at secondPoint.
+        /// part at the other point.
         /// </summary>
         public IList<Curve> Split(Curve curve, XYZ firstPoint, XYZ secondPoint)
         {
@@ -47,7 +47,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.Cur
                 return splittedCurves;
             }
 
-            var appendingCurves = Split(splittedCurves[1], secondPoint);
+            var appendingCurves = Split(splittedCurves[1], ReferenceEquals(majorPoint, firstPoint) ? secondPoint : firstPoint);
             return new List<Curve>() { splittedCurves[0] }.Concat(appendingCurves).ToList();
         }
 
