@@ -27,6 +27,11 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.Vis
             var visiblePoints = points
                 .Where(x => IsVisible(x.Point, viewPoint, curvesTree))
                 .ToList();
+            if (visiblePoints.Count == 0)
+            {
+                return visiblePoints;
+            }
+
             var firstVisiblePoint = visiblePoints.FirstOrDefault();
             // The first visible point defines angle zero, so it sorts first.
             var refDirection = (firstVisiblePoint.Point - viewPoint).Normalize();
