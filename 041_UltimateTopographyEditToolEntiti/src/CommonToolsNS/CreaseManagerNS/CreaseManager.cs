@@ -154,6 +154,8 @@ internal class CreaseManager : ICreaseManager
     public IList<EnvCrease> GetAllCreases()
     {
         var rectangle = _tree.getBounds();
+        if (rectangle is null)
+            return new List<EnvCrease>();
         return _tree.Contains(rectangle);
     }
 
