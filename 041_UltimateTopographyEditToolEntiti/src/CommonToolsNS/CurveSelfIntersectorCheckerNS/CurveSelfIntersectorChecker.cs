@@ -149,9 +149,8 @@ internal  class CurveSelfIntersectorChecker : ICurveSelfIntersectorChecker
         List<Line> lines = new List<Line>();
         for (int i = 0; i < pointsTemp.Count - 1; i+= 1)
         {
-            // The loop count comes from the de-duplicated list, but the segments are built from
-            // the original points.
-            lines.Add(Line.CreateBound(points[i], points[i + 1]));
+            // The loop count and the segments both come from the de-duplicated list.
+            lines.Add(Line.CreateBound(pointsTemp[i], pointsTemp[i + 1]));
         }
         return lines;
     }
