@@ -49,7 +49,7 @@ internal class CurvesEndMerger : ICurvesEndMerger
 
     private Curve CreateCurveFromPoints(List<XYZ> points)
     {
-        // Two points give a straight line. Anything longer is fitted with a periodic Hermite
+        // Two points give a straight line. Anything longer is fitted with an open Hermite
         // spline.
         if (points.Count == 2)
         {
@@ -60,7 +60,7 @@ internal class CurvesEndMerger : ICurvesEndMerger
 
     private Curve CreateHermiteSplineFrompoints(List<XYZ> points)
     {
-        return HermiteSpline.Create(points, true);
+        return HermiteSpline.Create(points, false);
     }
 
     private Curve CreateLineFromPoints(List<XYZ> points)
