@@ -34,8 +34,8 @@ internal class EarClipper
             if (!indexToRemove.HasValue) 
                 break;
         
-            if (GeomUtils.CalculateArea(tempList
-                .Where((x, index) => index != indexToRemove.Value).ToList()) / area < 7)
+            if (area / Math.Abs(area - GeomUtils.CalculateArea(tempList
+                .Where((x, index) => index != indexToRemove.Value).ToList())) >= 7)
                 break;
 
             RemovePoint(indexToRemove.Value, tempList, values);
