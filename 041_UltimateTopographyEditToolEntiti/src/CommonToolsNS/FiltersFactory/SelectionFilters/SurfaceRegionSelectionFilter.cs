@@ -63,7 +63,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory.Selec
             XYZ pointOnSketch = GetPointOnSketch(point);
             // Skipping an unchanged point avoids a regenerate and view refresh on every hover
             // callback.
-            if (AreSameAsLast(pointOnSketch)) return;
+            if (pointOnSketch == null || AreSameAsLast(pointOnSketch)) return;
 
             _lastPoint = pointOnSketch;
             _previewCreator.RebuildPreview(pointOnSketch);
