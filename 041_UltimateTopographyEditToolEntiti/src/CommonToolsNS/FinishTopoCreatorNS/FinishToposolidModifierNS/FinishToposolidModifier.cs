@@ -172,7 +172,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FinishTopoCreatorNS.
 
         private IList<XYZ> GetPointsToChangeElevation(IList<XYZ> finPoints, IList<XYZ> iniPoints, IList<XYZ> pointsToAdd)
         {
-            return _pointsComparer.GetMissed(iniPoints, finPoints, true, ModelConsts.FeetMeterCoefficient).Except(pointsToAdd).ToList();
+            return finPoints.Except(pointsToAdd).ToList();
         }
 
         private void Initialise(ITopoElement topoSolidElement)
