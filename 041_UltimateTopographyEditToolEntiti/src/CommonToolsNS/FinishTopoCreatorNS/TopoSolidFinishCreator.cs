@@ -93,22 +93,27 @@ internal class TopoSolidFinishCreator : IToposolidFinishTopoCreator, IFinishTopo
 
     /// <summary>
     /// Entry point. Returns the id of the created or modified toposolid, or InvalidElementId when
-    /// no usable element results; in that case Finalise is skipped, so the dialog suppressor stays
-    /// active.
+    /// no usable element results; Finalise runs in every case, so the dialog suppressor is always
+    /// switched off.
     /// </summary>
     public ElementId Create(UIApplication uiApp, ReferenceGeometry referenceGeometry)
     {
         Initialise(uiApp);
 
-        Toposolid toposolid = GetFinalToposolid(referenceGeometry);
+        try
+        {
+            Toposolid toposolid = GetFinalToposolid(referenceGeometry);
 
-        bool isElemValid = IsElemValid(toposolid);
-        if (!isElemValid)
-            return ElementId.InvalidElementId;
+            bool isElemValid = IsElemValid(toposolid);
+            if (!isElemValid)
+                return ElementId.InvalidElementId;
 
-        Finalise();
-
-        return toposolid.Id;
+            return toposolid.Id;
+        }
+        finally
+        {
+            Finalise();
+        }
     }
 
     private void Finalise()
@@ -226,12 +231,13 @@ internal class TopoSolidFinishCreator : IToposolidFinishTopoCreator, IFinishTopo
 
             trans.Start("Create topoSolid");
             toposolid = CreateTopoSolidFromLoopsAndPoints(referenceGeometry);
-            // On a reported failure the method returns before Commit, and disposing the
-            // uncommitted transaction rolls the new toposolid back.
+            trans.Commit();
+
+            // Read after Commit because the preprocessor records the failure while the commit is
+            // being processed; on a reported failure no further edits are made.
             bool isFailureOccured = _toposolidFailurePreProcessor.IsSlabShapeEditorFailed;
             if (isFailureOccured)
                 return null;
-            trans.Commit();
 
             // Regeneration is needed before wrapping the element so the wrapper reads the
             // committed geometry; creases and elevations are then applied in their own
@@ -249,9 +255,10 @@ internal class TopoSolidFinishCreator : IToposolidFinishTopoCreator, IFinishTopo
             ElevateCornerPoints(toposolidElement, referenceGeometry);
             trans.Commit();
 
-            // Runs outside any started transaction here; the setter, saver and marker must open
-            // their own if they write to the document.
+            // Runs in its own transaction on the same Transaction object, as on the modify path.
+            trans.Start("SetFinalProperties");
             SetFinalProperties(toposolid, referenceGeometry);
+            trans.Commit();
 
             return toposolid;
         }
