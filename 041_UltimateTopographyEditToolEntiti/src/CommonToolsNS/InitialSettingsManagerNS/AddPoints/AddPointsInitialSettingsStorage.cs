@@ -9,7 +9,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSettingsManag
 {
     internal class AddPointsInitialSettingsStorage
     {
-        private readonly System.Guid _guid = new System.Guid("9F1D8B36-9A82-4C9A-A9B2-3D7D7B5A1C01\0Âéïò\t™Öîô");
+        private readonly System.Guid _guid = new System.Guid("9F1D8B36-9A82-4C9A-A9B2-3D7D7B5A1C01");
 
         /// <summary>
         /// Returns the settings saved in this document, or the defaults when no storage element
