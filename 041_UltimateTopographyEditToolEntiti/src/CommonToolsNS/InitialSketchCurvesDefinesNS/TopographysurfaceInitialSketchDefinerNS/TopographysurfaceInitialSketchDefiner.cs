@@ -130,6 +130,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesD
             st.Start();
             {
                 doc.Delete(dependentElemIds);
+                doc.Regenerate();
                 outputMesh = GetMainMesh(topo);
                 // The mesh is read before the rollback, while the dependents are still deleted;
                 // regenerating after the rollback brings the model geometry back in line with the
@@ -186,6 +187,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesD
                 var j = (i == curvesCopy.Count - 1) ? 0 : i + 1;
                 var firstCurve = curvesCopy[i];
                 var secondCurve = curvesCopy[j];
+                if (secondCurve is null) { continue; }
                 var firstCurveEndPoint = firstCurve.GetEndPoint(1);
                 var secondCurveStartPoint = secondCurve.GetEndPoint(0);
                 // Ends closer than 6 units already count as joined and are left alone. Otherwise
