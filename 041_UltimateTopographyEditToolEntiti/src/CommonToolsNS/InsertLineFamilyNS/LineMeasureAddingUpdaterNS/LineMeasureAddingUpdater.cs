@@ -31,6 +31,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.L
             // The trigger fires on any change to any generic annotation, so Execute must do its
             // own filtering by symbol.
             UpdaterRegistry.AddTrigger(_updater.GetUpdaterId(), new ElementCategoryFilter(BuiltInCategory.OST_GenericAnnotation), Element.GetChangeTypeAny());
+            UpdaterRegistry.AddTrigger(_updater.GetUpdaterId(), new ElementCategoryFilter(BuiltInCategory.OST_GenericAnnotation), Element.GetChangeTypeElementAddition());
         }
 
         public void UnRegister()
@@ -92,7 +93,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.L
                 PastedInstance = ElementId.InvalidElementId;
                 _doc = data.GetDocument();
 
-                var element = data.GetModifiedElementIds()
+                var element = data.GetAddedElementIds()
+                    .Concat(data.GetModifiedElementIds())
                     .Select(_doc.GetElement)
                     .Where(x => x is FamilyInstance)
                     .Cast<FamilyInstance>()
