@@ -571,7 +571,7 @@ internal class InterfaceManager : IInterfaceManager
         var parentCat = categories[BuiltInCategory.OST_GenericModel];
         var subCat = parentCat.SubCategories
             .Cast<Category>()
-            .FirstOrDefault(x => x.Name.Equals(MoveLinePatternName));
+            .FirstOrDefault(x => x.Name.Equals(MoveLineStyleName));
         if (subCat != null)
         {
             return subCat;
