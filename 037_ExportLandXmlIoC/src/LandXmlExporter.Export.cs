@@ -73,15 +73,15 @@ internal sealed partial class LandXmlExporter : ExportWorkerBase
 			}
 			CalculatePathResultMessage();
 		}
-		catch (Exception)
+		catch (Exception ex)
 		{
-			ShowMessageExportCompleted();
+			TaskDialog.Show("Export", ex.Message);
 		}
 	}
 
 	private void CalculatePathResultMessage()
 	{
-		if (_failedElements.Count == _totalUnits)
+		if (_totalUnits == 0)
 		{
 			ShowMessageExportCompleted();
 		}
