@@ -212,8 +212,8 @@ internal static class RevitContext
     public static void InitializeFromUIApplication(UIApplication uiApplication)
     {
         SetUIApplication(uiApplication);
-        // A null UIApplication passes a null UIDocument on, which then fails in
-        // InitializeFromUIDocument at the first use of GetDocument().
+        // A null UIApplication passes a null UIDocument on, which InitializeFromUIDocument
+        // stores before returning early without a document.
         InitializeFromUIDocument(uiApplication?.ActiveUIDocument);
     }
 
@@ -223,6 +223,8 @@ internal static class RevitContext
         // annotation creators read it.
         ActiveUIDocument = uiDocument;
         SetDocument(ActiveUIDocument?.Document);
+        if (GetDocument() is null)
+            return;
         SetApplication(GetDocument().Application);
         SetLanguageType(GetDocument().Application.Language);
         CurveCreator.ConfigureLineCreator(GetDocument(), null);
@@ -296,7 +298,7 @@ internal static class RevitContext
         try
         {
             var e = GetDocument().GetElement(view3D.Id);
-            if (e is not null)
+            if (e is not null && view3D.Document.Equals(GetDocument()))
             {
                 return true;
             }
