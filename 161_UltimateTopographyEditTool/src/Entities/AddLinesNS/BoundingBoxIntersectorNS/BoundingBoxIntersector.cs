@@ -90,10 +90,12 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.BoundingBoxIntersectorN
             var boundingBox = element.get_BoundingBox(view);
             if (boundingBox == null) return false;
             
-            // Takes the Min and Max corners (indices 0 and 1) into view space before rebuilding
-            // the box.
-            var boundingBoxList = Enumerable.Range(0, 2)
-                .Select(boundingBox.get_Bounds)
+            // Takes all eight corners built from Min and Max (indices 0 and 1) into view space
+            // before rebuilding the box.
+            var boundingBoxList = (from i in Enumerable.Range(0, 2)
+                                   from j in Enumerable.Range(0, 2)
+                                   from k in Enumerable.Range(0, 2)
+                                   select new XYZ(boundingBox.get_Bounds(i).X, boundingBox.get_Bounds(j).Y, boundingBox.get_Bounds(k).Z))
                 .Select(transform.OfPoint)
                 .ToList();
             // Rebuilt from min/max because the transform can swap which corner is smaller, and
