@@ -123,10 +123,12 @@ internal class BoundingBoxIntersector : IBoundingBoxIntersector
       return false;
     }
 
-    // Bounds are first moved into the view frame, then min/max are taken again, because a rotation
-    // can swap which corner is smallest on each axis.
-    List<XYZ> boundPoints = Enumerable.Range( 0, 3 ).Select( boundBoxXYZ.get_Bounds ).Select( transform.OfPoint )
-                                      .ToList();
+    // All eight corners are first moved into the view frame, then min/max are taken again, because
+    // a rotation can swap which corner is smallest on each axis.
+    IEnumerable<int> range = Enumerable.Range( 0, 2 );
+    List<XYZ> boundPoints = range.SelectMany( i => range.SelectMany( j => range.Select( k =>
+                                      new XYZ( boundBoxXYZ.get_Bounds( i ).X, boundBoxXYZ.get_Bounds( j ).Y, boundBoxXYZ.get_Bounds( k ).Z ) ) ) )
+                                 .Select( transform.OfPoint ).ToList();
     Rect3D elementRect3D = CreateRect3DForElement( boundPoints );
     return _higlightType.Equals(HiglightType.Intersects)
              ? boundRect3D.IntersectsWith( elementRect3D )
