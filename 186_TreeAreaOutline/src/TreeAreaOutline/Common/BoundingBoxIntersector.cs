@@ -98,9 +98,10 @@ namespace TreeAreaOutline.Common
                 return false;
             }
 
-            // Only the min and max corners are transformed; the axis-aligned box is rebuilt from
-            // those two points in view space.
-            List<XYZ> corners = (from n in Enumerable.Range(0, 2) select bounding.get_Bounds(n) into b select transform.OfPoint(b)).ToList();
+            // All eight corners built from min and max are transformed; the axis-aligned box is
+            // rebuilt from those points in view space.
+            List<XYZ> corners = (from i in Enumerable.Range(0, 2) from j in Enumerable.Range(0, 2) from k in Enumerable.Range(0, 2)
+                                 select transform.OfPoint(new XYZ(bounding.get_Bounds(i).X, bounding.get_Bounds(j).Y, bounding.get_Bounds(k).Z))).ToList();
             Rect3D box = GetRect3DFromBounding(corners);
 
             //if to pick elements by the box, which is included into SelectionRectangle in whole, either just has intersection
