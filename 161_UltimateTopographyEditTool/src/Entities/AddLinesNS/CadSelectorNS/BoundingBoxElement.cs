@@ -76,7 +76,7 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS
 
         private bool IsCategoryVisible(View view)
         {
-            GeometryElement? ge = view.get_Geometry(new Options() { View = view });
+            GeometryElement? ge = _doc.GetElement(Reference).get_Geometry(new Options() { View = view });
 
             if (ge is null)
             {
@@ -91,10 +91,10 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS
             var graphicsStyle = _doc.GetElement(ge.GraphicsStyleId);
             if (!view.CanCategoryBeHidden(graphicsStyle.Id))
             {
-                return false;
+                return true;
             }
 
-            return view.GetCategoryHidden(graphicsStyle.Id);
+            return !view.GetCategoryHidden(graphicsStyle.Id);
         }
 
         private Solid? CreateSolidFromBB(BoundingBoxXYZ bbox)
