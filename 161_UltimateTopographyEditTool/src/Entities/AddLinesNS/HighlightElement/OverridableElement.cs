@@ -142,11 +142,12 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.HighlightElement
 
         public void Highlight()
         {
-            // The points highlighted next are still the previous set; the new set is built
-            // afterwards and is not highlighted here.
+            // Points from an earlier highlight are deleted, then freshly tessellated points are
+            // created and highlighted.
             IoCContainer.InterfaceManager.SetHighlightingSettings(Reference.ElementId);
-            HighlightTopoPoints();
+            if (IsHighlighted) DeleteTopoPoints();
             _topoPoints = CreateTopoPoints();
+            HighlightTopoPoints();
             IsHighlighted = true;
         }
 
