@@ -64,7 +64,7 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.SelectionManagerNS
 
             if (_prehighlightedSet == null) return new List<Reference> { reference };
 
-            return _prehighlightedSet.Select(s => s.Reference).ToList();
+            return _preselectionSetManager.GetPrehighlightSet(_preHighlightedElement.Reference)[_prehighlightLevel].ToList();
         }
 
         public void ProcessHighlightingReferences(IList<Reference> references, HighlightAction highlightAction)
