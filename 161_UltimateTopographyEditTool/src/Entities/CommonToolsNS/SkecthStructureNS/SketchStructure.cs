@@ -91,10 +91,11 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS
         public void RemoveLoop(SketchLoop sketchLoop)
         {
             var outerLoop = sketchLoop.OuterLoop;
-            outerLoop.RemoveNested(sketchLoop);
+            outerLoop?.RemoveNested(sketchLoop);
 
-            var nestedLoops = sketchLoop.NestedLoops.SelectMany(s => s.NestedLoops).ToList();
-            outerLoop.AddToNested(nestedLoops);
+            var nestedLoops = sketchLoop.NestedLoops.ToList();
+            foreach (var nestedLoop in nestedLoops) nestedLoop.OuterLoop = outerLoop;
+            outerLoop?.AddToNested(nestedLoops);
 
             SketchLoops.Remove(sketchLoop);
         }
