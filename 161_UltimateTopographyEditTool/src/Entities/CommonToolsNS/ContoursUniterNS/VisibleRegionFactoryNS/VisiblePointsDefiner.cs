@@ -26,6 +26,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.Vis
         {
             var visiblePoints = points
                 .Where(x => IsVisible(x.Point, viewPoint, curvesTree)).ToList();
+            if (visiblePoints.Count == 0) return visiblePoints;
             var firstPoint = visiblePoints.FirstOrDefault();
             // The first visible point fixes angle zero, so it always sorts first.
             var refDirection = (firstPoint.Point - viewPoint).Normalize();
