@@ -38,10 +38,10 @@ internal class LineMeasureAddingUpdater : ILineMeasureAddingUpdater
             case null:
                 return;
             default:
-                // The trigger must be added with the updater's id; any change type on the category
-                // fires Execute, not only additions.
+                // The trigger must be added with the updater's id; any change on the category and
+                // the addition of an element fire Execute.
                 UpdaterRegistry.RegisterUpdater(_updater);
-                UpdaterRegistry.AddTrigger(_updater.GetUpdaterId(), new ElementCategoryFilter((BuiltInCategory) TopoFamilyNames.MarkedToposolidCategoryId), Element.GetChangeTypeAny());
+                UpdaterRegistry.AddTrigger(_updater.GetUpdaterId(), new ElementCategoryFilter((BuiltInCategory) TopoFamilyNames.MarkedToposolidCategoryId), ChangeType.ConcatenateChangeTypes(Element.GetChangeTypeAny(), Element.GetChangeTypeElementAddition()));
                 break;
         }
     }
@@ -115,9 +115,10 @@ internal class LineMeasureAddingUpdater : ILineMeasureAddingUpdater
 
             _doc = data.GetDocument();
         
-            // Only the first proper instance among the modified ids is kept; further matches in
-            // the same change are ignored.
-            var element = data.GetModifiedElementIds()
+            // Only the first proper instance among the added and modified ids is kept; further
+            // matches in the same change are ignored.
+            var element = data.GetAddedElementIds()
+                .Concat(data.GetModifiedElementIds())
                 .Select(_doc.GetElement)
                 .Where(x => x is FamilyInstance)
                 .Cast<FamilyInstance>()
