@@ -96,14 +96,20 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FinishTopoCreatorNS
         {
             // Each call resets the document and version flag from the given application, so one
             // instance can serve calls on different documents. The dialog suppressor turned on
-            // here is turned off only by Finalise.
+            // here is turned off by Finalise in every case.
             Initialise(uiApp);
-            Toposolid toposolid = GetFinalToposolid(referenceGeometry);
-            // A null or deleted solid returns InvalidElementId instead of an id.
-            if (!IsElemValid(toposolid)) return ElementId.InvalidElementId;
-            Finalise();
+            try
+            {
+                Toposolid toposolid = GetFinalToposolid(referenceGeometry);
+                // A null or deleted solid returns InvalidElementId instead of an id.
+                if (!IsElemValid(toposolid)) return ElementId.InvalidElementId;
 
-            return toposolid.Id;
+                return toposolid.Id;
+            }
+            finally
+            {
+                Finalise();
+            }
         }
 
         private void Finalise()
