@@ -149,6 +149,10 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesD
                 int nextI = i == curvesList.Count - 1 ? 0 : i + 1;
                 Curve currentCurve = curvesList[i];
                 Curve nextCurve = curvesList[nextI];
+                if (nextCurve is null)
+                {
+                    continue;
+                }
                 XYZ currentEndPoint = currentCurve.GetEndPoint(1);
                 XYZ nextEndPoint = nextCurve.GetEndPoint(0);
                 if (currentEndPoint.DistanceTo(nextEndPoint) < CommonDefines.Length_PrecisionMM)
