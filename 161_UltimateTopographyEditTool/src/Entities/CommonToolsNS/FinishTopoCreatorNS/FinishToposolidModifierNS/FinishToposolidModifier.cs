@@ -138,17 +138,16 @@ internal class FinishToposolidModifier : IFinishToposolidModifier
         // initial snapshot.
         IList<XYZ> iniPoints = topoSolidElement.GetPoints();
 
-        _rTreeXyzComparer.InitialiseAndDistinct(iniPoints, Constants.Epsilon);
+        _rTreeXyzComparer.InitialiseAndDistinct(iniPoints, Constants.Epsilon, true);
         List<ITopoPoint> topoPointsToModify = [];
         List<double> elevationsForPoints = [];
 
         foreach (XYZ point in pointsToModifyHeight)
         {
-            // A match must lie strictly within Epsilon; a point with no existing counterpart that
-            // close is skipped and keeps its height.
+            // A match must lie strictly within Epsilon in plan, whatever its height; a point with
+            // no existing counterpart that close is skipped.
             XYZ? closestPoint = _rTreeXyzComparer.Nearest(point, Constants.Epsilon);
             if (closestPoint is null) continue;
-            if (closestPoint.DistanceTo(point) >= Constants.Epsilon) continue;
 
             topoPointsToModify.Add(_topoPointsFactory.GetTopoPoint(_doc, closestPoint));
             elevationsForPoints.Add(point.Z);
