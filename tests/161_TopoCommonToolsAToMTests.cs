@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using RTree;
 using UltimateTopographyEditTool.Common.EnumsNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.VisibleRegionFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.FailureProssorFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.TopoFailurePrePocessorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.ToposolidFailurePreProcessorNS;
@@ -74,6 +78,15 @@ namespace EnvLoader.Tests
             Assert.Same(topo, factory.Get(TopoElemType.Topography));
             Assert.Same(toposolid, factory.Get(TopoElemType.Toposolid));
             Assert.Throws<ArgumentOutOfRangeException>(() => factory.Get(TopoElemType.Triangulation));
+        }
+
+        // A boundary with no points seen from the sketch point gives no visible points.
+        [Fact]
+        public void VisiblePointsDefiner_WithNoPoints_GivesNone()
+        {
+            var definer = new VisiblePointsDefiner(null);
+
+            Assert.Empty(definer.Get(new Document(), new List<VisiblePoint>(), new RTree<Curve>(), XYZ.Zero));
         }
     }
 }
