@@ -38,14 +38,14 @@ internal sealed class FileLocator : PathResolverBase
             else
             {
                 DirectoryInfo[] allDirectories = folder.GetDirectories();
+                versionDirectory = folder;
                 if (allDirectories.Length > 0)
                 {
                     // Without a matching folder the last folder listed is taken as a fallback.
                     versionDirectory = allDirectories.Last();
                 }
             }
-            // Throws if the folder has no subfolders, because versionDirectory is still null, or
-            // if no file matches.
+            // With no subfolders the folder itself is searched; throws if no file matches.
             path = versionDirectory.GetFiles(string.Concat(wildcard, fileName, StringDecoder.Decode(1483168877))).First().FullName;
         }
         else
