@@ -41,7 +41,8 @@ internal sealed class AssemblyPathResolver2 : PathResolverBase
             else
             {
                 // With no matching folder, the last subfolder in enumeration order is used; if
-                // there are no subfolders, versionFolder stays null and the next line throws.
+                // there are no subfolders, the package folder itself is searched.
+                versionFolder = packageFolder;
                 if (packageFolder.GetDirectories().Count() > 0)
                 {
                     versionFolder = packageFolder.GetDirectories().Last();
