@@ -47,7 +47,8 @@ sealed class AssemblyPathResolver3
             }
             else
             {
-                // With no subfolders versionFolder stays null and GetFiles then throws.
+                // With no subfolders the tool folder itself is searched.
+                versionFolder = folder;
                 if (folder.GetDirectories().Count() > 0)
                 {
                     versionFolder = folder.GetDirectories().Last();
