@@ -39,10 +39,11 @@ internal sealed class VersionedPathFinder : PathResolverBase
             }
             else
             {
-                // With no subfolders at all, versionDirectory stays null and GetFiles throws a
-                // NullReferenceException.
+                // With no subfolders at all, the button folder itself is searched.
                 if (folder.GetDirectories().Count() > 0)
                     versionDirectory = folder.GetDirectories().Last();
+                else
+                    versionDirectory = folder;
 
                 result = versionDirectory.GetFiles(string.Concat(StringDecoder.jb(1483168885), resourceName, StringDecoder.jb(1483168877))).First().FullName;
             }
