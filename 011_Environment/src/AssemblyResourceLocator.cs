@@ -39,7 +39,8 @@ sealed class AssemblyResourceLocator : PathResolverBase
             }
             else
             {
-                // With no subfolders, versionFolder stays null and the next GetFiles call throws.
+                // With no subfolders, the tool folder itself is searched.
+                versionFolder = folder;
                 if (folder.GetDirectories().Count() > 0)
                 {
                     versionFolder = folder.GetDirectories().Last();
