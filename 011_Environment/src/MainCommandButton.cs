@@ -70,10 +70,10 @@ internal sealed class MainCommandButton : RibbonButtonBase {
     }
     public override PushButtonData CreateButton(string folder = "", string assemblyName = "Environment.dll") {
         ResourcePathFinder resolver = new ResourcePathFinder();
-        // The VB ordinal comparison returns a positive value only when folder sorts after
-        // "save-air", so such folders are replaced; an empty or earlier-sorting folder passes
+        // The VB ordinal comparison returns zero only when folder is null or empty, so only
+        // such a folder is replaced with "save-air"; any caller-supplied folder passes
         // through unchanged.
-        if (Operators.CompareString(folder, "save-air", false) > 0) {
+        if (Operators.CompareString(folder, "", false) == 0) {
             folder = "save-air";
         }
         // Resolution uses the possibly replaced folder together with the caller's assembly name,
