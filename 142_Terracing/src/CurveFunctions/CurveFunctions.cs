@@ -770,9 +770,9 @@ namespace Terracing.CurveFunctions
                     parameterSum += parameterStep;
                 } while (parameterSum < endParameter);
 
-                // The end point is added unless the last step landed within 0.001 of it in
-                // parameter space.
-                if (System.Math.Abs(parameterSum - endParameter) > 0.001)
+                // The end point is added unless the last returned point lies within 0.001 of it
+                // in parameter space.
+                if (System.Math.Abs(parameterSum - parameterStep - endParameter) > 0.001)
                     yield return curve.GetEndPoint(1);
             }
             else
