@@ -31,9 +31,9 @@ namespace Terracing.Tools
         }
 
         /// <summary>
-        /// Facet entries are added exactly as given; they are not remapped to the indices that
-        /// AddVertex returns. The vertex loop runs once per facet, so its result depends on how
-        /// many facets there are.
+        /// Each facet entry is stored as the index that AddVertex returns for the vertex it
+        /// names. The vertex loop runs once per facet, so its result depends on how many facets
+        /// there are.
         /// </summary>
         public void ConversionVertexesWithFacets(IList<XYZ> vertexes, IList<IList<int>> facets)
         {
@@ -46,7 +46,7 @@ namespace Terracing.Tools
                     var index = Vertices.AddVertex(point);
                 }
                 foreach (var item in facet)
-                    Triangles.Add(item);
+                    Triangles.Add(Vertices.AddVertex(new FactorPoint(vertexes[item])));
             }
         }
 
