@@ -21,8 +21,8 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
         {
             X = interPoint.X;
             Y = interPoint.Y;
-            // Length is the horizontal distance from the start point to the PVI.
-            Length = Math.Abs(jsonVerticalCurve.pvi.x.Value - jsonVerticalCurve.startPoint.x.Value);
+            // Length is the full horizontal run of the symmetric curve, twice the start-to-PVI run.
+            Length = 2 * Math.Abs(jsonVerticalCurve.pvi.x.Value - jsonVerticalCurve.startPoint.x.Value);
         }
         public double X { get; set; }
         public double Y { get; set; }
