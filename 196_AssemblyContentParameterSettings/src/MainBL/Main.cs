@@ -33,7 +33,7 @@ namespace AssemblyContentParameterSettings.MainBL
             foreach (var famlTag in list)
             {
                 // EditFamily opens a separate family document for every tag type, so a family with
-                // several types is opened once per type. The opened document is not closed here.
+                // several types is opened once per type. The opened document is closed after the check.
                 var famlEditDoc = doc.EditFamily(famlTag.Family);
                 var sharedParams = new FilteredElementCollector(famlEditDoc).OfClass(typeof(SharedParameterElement));
 
@@ -49,6 +49,8 @@ namespace AssemblyContentParameterSettings.MainBL
                         break;
                     }
                 }
+
+                famlEditDoc.Close(false);
 
                 if (hasProperParam)
                 {
