@@ -62,6 +62,8 @@ namespace PlantMixParameterSettings.MainBL
                     }
                 }
 
+                docFam.Close(false);
+
                 if (isExistingParameter)
                 {
                     FamilySymb currentFamilySymb = new FamilySymb();
