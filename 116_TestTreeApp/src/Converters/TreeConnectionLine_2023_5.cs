@@ -462,6 +462,10 @@ namespace Converters
 
 		object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
+			if (!true.Equals(value))
+			{
+				return System.Windows.Data.Binding.DoNothing;
+			}
 			if (parameter is string text)
 			{
 				return Enum.Parse(targetType, text);
