@@ -20,12 +20,13 @@ namespace Converters
   }
 
   /// <summary>
-  /// Used by radio buttons: a checked button writes the named member. The value is not checked, so
-  /// an unchecked button writes the same member as a checked one.
+  /// Used by radio buttons: a checked button writes the named member; an unchecked button writes
+  /// nothing.
   /// </summary>
   public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
   {
    var name = parameter as string;
+   if (!true.Equals(value)) return Binding.DoNothing;
    if (name == null) return DependencyProperty.UnsetValue;
    return Enum.Parse(targetType, name);
   }
