@@ -19,10 +19,9 @@ namespace PluginLib.ExtEvents
 
         public void Execute(UIApplication app)
         {
-            // Throws when no document is open, because ActiveUIDocument is then null and its
-            // Document is read.
+            // ActiveUIDocument can be null when no document is open; the function receives it as
+            // is.
             UIDocument uiDocument = app.ActiveUIDocument;
-            Document document = uiDocument.Document;
             if (Function != null)
             {
                 // The returned bool is discarded.
