@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Autodesk.Revit.UI;
 using PluginLib.Utils;
 
@@ -6,6 +7,8 @@ namespace PluginLib.ExtEvents
 {
     public class GeneralEventWithParams : IExternalEventHandler
     {
+        private readonly List<Action<UIApplication>> _requests = new List<Action<UIApplication>>();
+
         private Action<UIDocument, object[]> Function { get; set; }
 
         public Action<UIApplication, object[]> Function2 { get; set; }
@@ -13,29 +16,23 @@ namespace PluginLib.ExtEvents
         public object[] Params { get; set; }
 
         /// <summary>
-        /// Runs whichever function was set last; RunFunc clears the other, so only one runs per
-        /// raise.
+        /// Runs every function asked for since the last run, once each and in order.
         /// </summary>
         public void Execute(UIApplication app)
         {
-            try
+            var requests = _requests.ToArray();
+            _requests.Clear();
+            foreach (var request in requests)
             {
-                // ActiveUIDocument can be null when no document is open; the function receives it
-                // as is.
-                UIDocument uiDocument = app.ActiveUIDocument;
-                if (Function != null)
+                try
                 {
-                    Function?.Invoke(uiDocument, Params);
+                    request(app);
                 }
-                if (Function2 != null)
+                catch (Exception ex)
                 {
-                    Function2?.Invoke(app, Params);
+                    // Exceptions are logged and swallowed so they never reach the host application.
+                    Log.LogError(ex, string.Empty);
                 }
-            }
-            catch (Exception ex)
-            {
-                // Exceptions are logged and swallowed so they never reach the host application.
-                Log.LogError(ex, string.Empty);
             }
         }
 
@@ -45,14 +42,17 @@ namespace PluginLib.ExtEvents
         }
 
         /// <summary>
-        /// Fields are overwritten before raising, so calls made before Execute runs keep only the
-        /// latest function and parameters.
+        /// The fields hold the latest function and parameters; each call is also queued, so calls
+        /// made before Execute runs all run.
         /// </summary>
         public void RunFunc(Action<UIDocument, object[]> function, ExternalEvent runningEvent, params object[] parameters)
         {
             Function = function;
             Function2 = null;
             Params = parameters;
+            // ActiveUIDocument can be null when no document is open; the function receives it as
+            // is.
+            _requests.Add(app => function?.Invoke(app.ActiveUIDocument, parameters));
             runningEvent.Raise();
         }
 
@@ -61,6 +61,7 @@ namespace PluginLib.ExtEvents
             Function2 = function;
             Function = null;
             Params = parameters;
+            _requests.Add(app => function?.Invoke(app, parameters));
             runningEvent.Raise();
         }
     }
