@@ -35,7 +35,7 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void EventWithParams_RunsOnTheHostsIdleMoment_OnlyTheLastActionAskedFor()
+        public void EventWithParams_RunsOnTheHostsIdleMoment_EveryActionAskedFor()
         {
             var doc = new Document();
             var app = new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) };
@@ -47,7 +47,7 @@ namespace EnvLoader.Tests
             Assert.Equal("", ran);
             ExternalEvent.ExecutePending(app);
 
-            Assert.Equal("second", ran);
+            Assert.Equal("firstsecond", ran);
         }
 
         [Fact]
