@@ -51,6 +51,19 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void ExternalEvent_WithNoDocumentOpen_StillRunsTheFunction()
+        {
+            var app = new UIApplication(new Application());
+            var handler = new GeneralExternalEvent();
+            var ran = false;
+
+            handler.RunFunc(uiDocument => ran = uiDocument == null, ExternalEvent.Create(handler));
+            ExternalEvent.ExecutePending(app);
+
+            Assert.True(ran);
+        }
+
+        [Fact]
         public void Log_AppendsErrorsWithTheirMessage_UntilCleared()
         {
             var file = Path.Combine(Log.LogDirectory, "log.txt");
