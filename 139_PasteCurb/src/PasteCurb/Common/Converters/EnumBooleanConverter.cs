@@ -22,13 +22,14 @@ namespace PasteCurb.Common.Converters
         }
 
         /// <summary>
-        /// Ignores the button state and always returns the enum named by the parameter, so the
-        /// binding only sets the value through buttons being checked.
+        /// Returns the enum named by the parameter for a checked button; an unchecked button
+        /// writes nothing.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             string paramString = parameter as string;
             if (paramString == null) return DependencyProperty.UnsetValue;
+            if (!true.Equals(value)) return Binding.DoNothing;
             return Enum.Parse(targetType, paramString);
         }
     }
