@@ -38,6 +38,9 @@ namespace CurveDrawerNS.Entities.MainWindowNS.MVVM.Misc.Converters {
             if (parameterString == null)
                 return DependencyProperty.UnsetValue;
 
+            if (!true.Equals(value))
+                return Binding.DoNothing;
+
             return Enum.Parse(targetType, parameterString);
         }
     }
