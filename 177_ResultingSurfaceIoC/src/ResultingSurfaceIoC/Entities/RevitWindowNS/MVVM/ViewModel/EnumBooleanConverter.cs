@@ -39,6 +39,9 @@ namespace ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.ViewModel
             if (parameterString == null)
                 return DependencyProperty.UnsetValue;
 
+            if (!true.Equals(value))
+                return Binding.DoNothing;
+
             return Enum.Parse(targetType, parameterString);
         }
 
