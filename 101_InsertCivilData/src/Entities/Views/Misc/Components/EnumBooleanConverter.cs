@@ -33,6 +33,8 @@ internal class EnumBooleanConverter : IValueConverter
             return DependencyProperty.UnsetValue;
 
         // Only the checked state is written back; parsing an unknown parameter name throws.
+        if (!true.Equals(value))
+            return Binding.DoNothing;
         return Enum.Parse(targetType, parameterString);
     }
 }
