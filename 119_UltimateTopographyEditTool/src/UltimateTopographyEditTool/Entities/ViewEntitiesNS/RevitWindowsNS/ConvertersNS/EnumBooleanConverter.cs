@@ -34,8 +34,10 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Conv
             if (parameterString == null)
                 return DependencyProperty.UnsetValue;
 
-            // Binding an unchecked button back would also return this enum value, so only checked
-            // states should be sent back.
+            // An unchecked button writes nothing back; only a checked one sends its enum value.
+            if (!true.Equals(value))
+                return Binding.DoNothing;
+
             return Enum.Parse(targetType, parameterString);
         }
     }
