@@ -327,16 +327,16 @@ public class BlocksSelectionHandler : IExternalEventHandler
                 return;
             }
 
-            // The template is detached first, because a template can lock category visibility and
-            // block the change below.
-            view.ViewTemplateId = ElementId.InvalidElementId;
-
             // If generic models are already shown in the view, that view is left as it is.
             bool blocksAreAlreadySelected = !view.GetCategoryHidden(new ElementId(BuiltInCategory.OST_GenericModel));
             if (blocksAreAlreadySelected)
             {
                 return;
             }
+
+            // The template is detached before the change, because a template can lock category
+            // visibility and block the change below.
+            view.ViewTemplateId = ElementId.InvalidElementId;
 
             // The category is turned on, but its existing elements are hidden. This way only
             // outlines created afterwards show up.
