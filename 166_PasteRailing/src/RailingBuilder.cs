@@ -49,10 +49,9 @@ internal sealed partial class RailingBuilder
             wall.FaceLoops       = wall.BuildFaceLoops();
             wall.FaceLoops       = WallFaceExtractor.MergeCollinearSegments(wall.FaceLoops);
             wall.PendingCurves   = wall.BuildTrimmedCurves();
-            // Ellipses are replaced by sampled curves. In joined mode, each piece takes the Z of
-            // its source record's endpoints so the heights stay consistent for chaining.
-            var flag = this.joinRailing;
-            if (flag)
+            // Ellipses are replaced by sampled curves in TrimRecords, which both modes build their
+            // loops from. Each piece takes the Z of its source record's endpoints so the heights
+            // stay consistent for chaining.
             {
                 var list = new List<ValueTuple<XYZ, XYZ, Curve, bool>>();
                 foreach (var valueTuple in wall.TrimRecords)
@@ -76,26 +75,6 @@ internal sealed partial class RailingBuilder
                 }
 
                 wall.TrimRecords = list;
-            }
-            else
-            {
-                var list3 = new List<Curve>();
-                foreach (var curve2 in wall.PendingCurves)
-                {
-                    var ellipse2 = curve2 as Ellipse;
-                    var flag3 = ellipse2 != null;
-                    if (flag3)
-                    {
-                        var list4 = CurveSampler.SampleCurveToLoop(ellipse2);
-                        list3.AddRange(list4);
-                    }
-                    else
-                    {
-                        list3.Add(curve2);
-                    }
-                }
-
-                wall.PendingCurves = list3;
             }
         }
 
@@ -301,7 +280,7 @@ internal sealed partial class RailingBuilder
                     // entirely and only the leftover is carried to the next curve inward. For
                     // example, an offset of 1.0 against a 0.3 line leaves 0.7 to cut from the next
                     // one.
-                    num3 -= num4;
+                    num3 -= curve3 is Arc ? num4 * (curve3 as Arc).Radius : num4;
                     this.Log(StringTable.ik(1298266878), num3);
                     num++;
                 }
@@ -345,7 +324,7 @@ internal sealed partial class RailingBuilder
                         break;
                     }
 
-                    num3 -= num6;
+                    num3 -= curve4 is Arc ? num6 * (curve4 as Arc).Radius : num6;
                     this.Log(StringTable.ik(1298266878), num3);
                     num2--;
                 }
