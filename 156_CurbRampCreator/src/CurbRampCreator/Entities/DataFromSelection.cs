@@ -254,17 +254,18 @@ namespace CurbRampCreator.Entities
                     // checked; a VariableLayerIndex of -1 means none, and the result stays true.
                     if (indx > -1)
                     {
-                        // Unlike the roof branch, the floor limit is the offset parameter alone,
-                        // not added to the level elevation.
+                        // As in the roof branch, the floor limit is the level elevation plus the
+                        // offset parameter.
                         Parameter p = elem.get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM);
                         // A null value string means the parameter has no usable value, so the
                         // elevation check is skipped and the result stays true.
                         if (p.AsValueString() != null)
                         {
-                            double maxZ = p.AsDouble();
+                            Level l = doc.GetElement(floor.LevelId) as Level;
+                            double maxZ = l.ProjectElevation + p.AsDouble();
                             // Fails when either bottom starting point lies below the floor's
-                            // offset parameter value; with maxZ = 2.0 and a left point at Z = 1.5,
-                            // the result is false.
+                            // level elevation plus offset; with maxZ = 2.0 and a left point at
+                            // Z = 1.5, the result is false.
                             if (rampPoints.LeftSide.StartingPointBot.Z < maxZ || rampPoints.RightSide.StartingPointBot.Z < maxZ)
                             {
                                 result = false;
