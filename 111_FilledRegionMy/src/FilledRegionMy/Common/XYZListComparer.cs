@@ -34,6 +34,14 @@ namespace FilledRegionMy.Common
                 }
             }
 
+            foreach (var point in secondList)
+            {
+                if(firstList.Any(x => x.IsAlmostEqualTo(point)) == false)
+                {
+                    return false;
+                }
+            }
+
             return true;
         }
     }
