@@ -142,8 +142,7 @@ namespace PasteCurb.Events.CheckProfileInRailingTypeEventNS
         }
 
         /// <summary>
-        /// The Add calls throw on a duplicate key, so two modified types sharing one profile symbol
-        /// would fail here.
+        /// Two modified types sharing one profile symbol keep one entry in _railingTypesInfoDict.
         /// </summary>
         private Dictionary<ElementId, ProfileInfoPair> GetRailingTypeIdInfoPairsDict(IList<Element> railings)
         {
@@ -170,7 +169,7 @@ namespace PasteCurb.Events.CheckProfileInRailingTypeEventNS
                 var profileInfoPair = new ProfileInfoPair(profileInfo, typeInfo);
 
                 railingTypeIdInfoPairsDict.Add(railing.Id, profileInfoPair);
-                _railingTypesInfoDict.Add(profile, profileInfo);
+                _railingTypesInfoDict[profile] = profileInfo;
                 _railingTypesProfilesDict.Add(railing, profileId);
             }
 
