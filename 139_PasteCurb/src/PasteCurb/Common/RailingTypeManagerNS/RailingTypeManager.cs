@@ -98,7 +98,11 @@ public static class RailingTypeManager
             ? famDoc.FamilyManager.Types.Cast<FamilyType>().First()
             : famDoc.FamilyManager.Types
                 .Cast<FamilyType>().FirstOrDefault(e => e.Name.Equals(RC.ProfileTypeName));
-        if (type == null) return false;
+        if (type == null)
+        {
+            famDoc.Close(false);
+            return false;
+        }
 
         var trans = new Transaction(famDoc);
         bool isSuitable;
@@ -297,7 +301,11 @@ public static class RailingTypeManager
             ? famDoc.FamilyManager.Types.Cast<FamilyType>().First()
             : famDoc.FamilyManager.Types
                 .Cast<FamilyType>().FirstOrDefault(e => e.Name.Equals(RC.ProfileTypeName));
-        if (type == null) return false;
+        if (type == null)
+        {
+            famDoc.Close(false);
+            return false;
+        }
 
         var trans = new Transaction(famDoc);
         bool isPositive;
@@ -344,7 +352,11 @@ public static class RailingTypeManager
             ? famDoc.FamilyManager.Types.Cast<FamilyType>().First()
             : famDoc.FamilyManager.Types
                 .Cast<FamilyType>().FirstOrDefault(e => e.Name.Equals(RC.ProfileTypeName));
-        if (type == null) return 0;
+        if (type == null)
+        {
+            famDoc.Close(false);
+            return 0;
+        }
 
         var trans = new Transaction(famDoc);
         double width;
@@ -362,9 +374,9 @@ public static class RailingTypeManager
         finally
         {
             trans.Dispose();
+            famDoc.Close(false);
         }
 
-        famDoc.Close(false);
         return width;
     }
 
@@ -387,7 +399,11 @@ public static class RailingTypeManager
             ? famDoc.FamilyManager.Types.Cast<FamilyType>().First()
             : famDoc.FamilyManager.Types
                 .Cast<FamilyType>().FirstOrDefault(e => e.Name.Equals(RC.ProfileTypeName));
-        if (type == null) return null;
+        if (type == null)
+        {
+            famDoc.Close(false);
+            return null;
+        }
 
         var trans = new Transaction(famDoc);
         double width;
