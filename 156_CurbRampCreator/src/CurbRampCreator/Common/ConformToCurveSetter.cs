@@ -31,6 +31,9 @@ namespace CurbRampCreator.Common
             foreach (var id in m_elements)
             {
                 var elem = m_document.GetElement(id);
+                if (elem == null)
+                    continue;
+
                 this.Set(elem);
             }
         }
