@@ -21,10 +21,11 @@ namespace PasteCurb.Entities.ConformToCurveSetterNS
         public void ResetToAll()
         {
             // Reapplies the flag to every element ever passed to Set. Init must have been called
-            // first, and ids whose element no longer exists are not skipped.
+            // first, and ids whose element no longer exists are skipped.
             foreach (ElementId id in _ids)
             {
                 Element element = _doc.GetElement(id);
+                if (element == null) continue;
                 Set(element);
             }
         }
