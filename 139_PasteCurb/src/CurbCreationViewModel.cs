@@ -74,13 +74,15 @@ internal sealed class CurbCreationViewModel : INotifyPropertyChanged
 		{
 			this._selectedItem = value;
 			this.RaisePropertyChanged("SelectedItem");
-			// The previous preview is disposed even when the new selection is null, so clearing
-			// the selection also removes the preview.
+			// The previous preview is disposed and its family document closed even when the new
+			// selection is null, so clearing the selection also removes the preview.
 			PreviewControl previewControlInst = this.PreviewControlInst;
 			if (previewControlInst != null)
 			{
 				previewControlInst.Dispose();
 			}
+			this._previewDocument?.Close(false);
+			this._previewDocument = null;
 			if (value == null)
 			{
 				return;
@@ -88,6 +90,7 @@ internal sealed class CurbCreationViewModel : INotifyPropertyChanged
 			// Opens the profile's family document so the preview can show it; the preview uses the
 			// first plan view that is not a template, or a null view id if none exists.
 			Document document = this._doc.EditFamily(value.FamilySymbol.Family);
+			this._previewDocument = document;
 			ViewPlan viewPlan = new FilteredElementCollector(document).OfClass(typeof(ViewPlan)).Cast<ViewPlan>().FirstOrDefault((ViewPlan type) => !type.IsTemplate);
 			PreviewControl previewControl = new PreviewControl(document, viewPlan?.Id);
 			// Zoom to fit waits for Loaded because the UIView is only available once the control
@@ -304,6 +307,8 @@ internal sealed class CurbCreationViewModel : INotifyPropertyChanged
 	private MyProfileType _selectedItem;
 
 	private PreviewControl _previewControlInst;
+
+	private Document _previewDocument;
 
 	private Visibility _previewVisibility;
 
