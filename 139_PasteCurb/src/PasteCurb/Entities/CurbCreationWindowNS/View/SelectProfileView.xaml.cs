@@ -27,11 +27,11 @@ namespace PasteCurb.Entities.CurbCreationWindowNS.View
         /// </summary>
         private void SelectProfileView_Closed(object sender, EventArgs e)
         {
-            // Only a CurbCreationViewModel owns a preview control that must be disposed. Any other
-            // DataContext is left alone.
+            // Only a CurbCreationViewModel owns a preview control and family document that must be
+            // released. Any other DataContext is left alone.
             if (!(DataContext is CurbCreationViewModel viewModel)) return;
 
-            viewModel.PreviewControlInst?.Dispose();
+            viewModel.SelectedItem = null;
         }
     }
 }
