@@ -188,8 +188,9 @@ namespace ResultingSurfaceIoC.Entities.LineNS {
 		/// <returns></returns>
 		private bool sameBoundCase( IRevitLine intersectionLine, double tolerance ) {
 			// Hash is a cheap pre-check: lines that are the same within tolerance can still differ
-			// in hash when an X coordinate lies across an integer boundary.
-			if ( Hash != intersectionLine.Hash ) {
+			// in hash when an X coordinate lies across an integer boundary, by at most
+			// floor(tolerance) + 1 for each end.
+			if ( Math.Abs( (long)Hash - intersectionLine.Hash ) > 2 * ( (long)Math.Floor( tolerance ) + 1 ) ) {
 				return false;
 			}
 			// The comparison ignores orientation: a line matches both its copy and its reversed
