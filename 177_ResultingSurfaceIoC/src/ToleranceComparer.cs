@@ -23,9 +23,8 @@ internal sealed class ToleranceComparer : IEqualityComparer<double>
 
   public int GetHashCode(double fValue)
   {
-    // The hash is the value rounded to an integer. Two values within tolerance that straddle a
-    // rounding boundary, such as 0.4999 and 0.5001, get different hashes and are never compared
-    // with Equals.
-    return Convert.ToInt32(fValue);
+    // Every value gets the same hash, since values within tolerance may lie on either side of
+    // any rounding boundary, such as 0.4999 and 0.5001.
+    return 0;
   }
 }
