@@ -45,7 +45,7 @@ namespace CurbRampCreator.Main
         /// <returns></returns>
         public static List<(Face face, string representation)> GetEdgesByRepresentation(Document doc, List<Face> topFacesFromGeometry)
         {
-            List<(Face face, string representation)> edges = null;
+            List<(Face face, string representation)> edges = new List<(Face face, string representation)>();
             foreach (Face face in topFacesFromGeometry)
             {
                 EdgeArrayArray edgeLoops = face.EdgeLoops;
@@ -53,7 +53,6 @@ namespace CurbRampCreator.Main
                 {
                     foreach (Edge edge in loop)
                     {
-                        // The list is created lazily, so it stays null when no face has any edge.
                         if (edges == null)
                         {
                             edges = new List<(Face face, string representation)>();
@@ -63,8 +62,7 @@ namespace CurbRampCreator.Main
                 }
             }
             // The same edge appears in the loops of both adjacent top faces. Grouping by stable
-            // representation keeps only the first face listed for each edge. This throws if the
-            // input has no faces, because edges is still null.
+            // representation keeps only the first face listed for each edge.
             edges = edges.GroupBy(_ => _.representation).Select(_ => _.First()).ToList(); ;
             return edges;
         }
