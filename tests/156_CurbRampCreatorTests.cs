@@ -131,6 +131,30 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void ElevationCheck_RefusesARampBelowAVariableFloorOnARaisedLevel()
+        {
+            var uiapp = Model();
+            var doc = uiapp.ActiveUIDocument.Document;
+            var structure = CompoundStructure.CreateSimpleCompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer(1, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) });
+            structure.VariableLayerIndex = 0;
+            var type = doc.AddElement(new FloorType { Name = "Slab" });
+            type.SetCompoundStructure(structure);
+            var p = new[] { new XYZ(0, 0, 10), new XYZ(10, 0, 10), new XYZ(10, 10, 10), new XYZ(0, 10, 10) };
+            Floor floor;
+            using (var t = new Transaction(doc))
+            {
+                t.Start();
+                floor = Floor.Create(doc, new List<CurveLoop> { CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])).ToList()) }, type.Id, Level.Create(doc, 10).Id);
+                t.Commit();
+            }
+            var data = new DataFromSelection { PickedHostElement = floor.Id.Value.ToString() };
+            // The floor sits on its level at 10 with no offset: ramp bottoms at 5 lie under it, at 12 above it.
+            RampPoints Bottoms(double z) => new RampPoints { LeftSide = new OneSidePoints { StartingPointBot = new XYZ(1, 0, z) }, RightSide = new OneSidePoints { StartingPointBot = new XYZ(9, 0, z) } };
+            Assert.False(data.CheckIfCanSetElevationForCurrentHostObject(uiapp, Bottoms(5)));
+            Assert.True(data.CheckIfCanSetElevationForCurrentHostObject(uiapp, Bottoms(12)));
+        }
+
+        [Fact]
         public void CurveLoopsBL_ChainsLooseCurvesIntoLoops_OuterCounterclockwiseInnerClockwise()
         {
             Curve[] Square(double a, bool clockwise)
