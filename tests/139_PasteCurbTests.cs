@@ -250,5 +250,33 @@ namespace EnvLoader.Tests
             Assert.True(FiltersFactory.GetHostFilter().PassesFilter(toposolid));
             Assert.False(FiltersFactory.GetHostFilter().PassesFilter(new Wall()));
         }
+
+        // Hosts whose curves were picked get their framework lock back when the pick ends, also after one of them was deleted.
+        [Fact]
+        public void PickedHostsGetTheirLockBack_AlsoWhenOneWasDeleted()
+        {
+            var doc = new Document();
+            Floor Host()
+            {
+                var floor = doc.AddElement(new Floor());
+                floor.AddParameter(new Parameter(new InternalDefinition("Lock", BuiltInParameter.CONSTRUCTION_FRAMEWORK_LOCK), StorageType.Integer));
+                return floor;
+            }
+            var deleted = Host();
+            var kept = Host();
+            var setter = new PasteCurb.Entities.ConformToCurveSetterNS.ConformToCurveSetter();
+            setter.Init(doc);
+            using (var transaction = new Transaction(doc, "Pick"))
+            {
+                transaction.Start();
+                setter.Set(deleted);
+                setter.Set(kept);
+                kept.get_Parameter(BuiltInParameter.CONSTRUCTION_FRAMEWORK_LOCK).Set(0);
+                doc.Delete(deleted.Id);
+                setter.ResetToAll();
+                transaction.Commit();
+            }
+            Assert.Equal(1, kept.get_Parameter(BuiltInParameter.CONSTRUCTION_FRAMEWORK_LOCK).AsInteger());
+        }
     }
 }
