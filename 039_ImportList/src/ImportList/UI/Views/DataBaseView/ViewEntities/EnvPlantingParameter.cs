@@ -266,8 +266,8 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
     
         /// <summary>
         /// Builds a row from a project or shared parameter definition, before any type value
-        /// exists. No value, read-only flag or built-in id is filled in. _builtInParameter keeps
-        /// its default, so a text parameter always becomes a combo box here.
+        /// exists. No value or read-only flag is filled in. _builtInParameter is taken from the
+        /// element's definition before the Type Mark and Type Name tests.
         /// </summary>
         public EnvPlantingParameter(Autodesk.Revit.DB.Document doc, Autodesk.Revit.DB.ParameterElement parameter)
         {
@@ -278,6 +278,7 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
 
             _parameterOldConnectorUnitType = olcApp.GetInternalUnitType(parameter.GetDefinition());
             _parameterDataType = parameter.GetDefinition().GetDataType();
+            _builtInParameter = parameter.GetDefinition().BuiltInParameter;
 
             // определяемся с полем ввода параметра
             _fieldType = DataGridFieldType.TextBox;
@@ -817,8 +818,8 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
 
         /// <summary>
         /// Copies the row. Material and image values are cloned, but the ComboValues list and Doc
-        /// are shared with the original. _oldDoubleValue, _isDouble, _isTempForCreation and
-        /// EnvParameterType are not copied, and no event handlers are carried over.
+        /// are shared with the original. _oldDoubleValue, _isDouble and _isTempForCreation are
+        /// not copied, and no event handlers are carried over.
         /// </summary>
         public EnvPlantingParameter Clone()
         {
@@ -855,6 +856,8 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
                 _comboBoxText = СomboBoxText,
                 _wasModified = WasModified,
                 _value = Value,
+                _parameterOldConnectorUnitType = ParameterOldConnectorUnitType,
+                _entityType = EnvParameterType,
             };
             return p;
         }
