@@ -225,6 +225,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities
             var clOldConnector = new clOldConnector(doc);
             ParameterOldConnectorUnitType = clOldConnector.GetInternalUnitType(parameter.GetDefinition());
             ParameterDataType = parameter.GetDefinition().GetDataType();
+            BuiltInParameter = parameter.GetDefinition().BuiltInParameter;
             FieldType = DataGridFieldType.TextBox;
 
             if (ParameterDataType.NameEquals(SpecTypeId.Reference.Material))
