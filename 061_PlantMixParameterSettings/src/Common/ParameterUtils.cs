@@ -52,10 +52,12 @@ public static partial class ParameterUtils
         List<string>? types = null;
         List<string>? attr = null;
         string? mixParamsString = StorageUtils.GetFromDocument(activeDoc, CustomUIKeys.CustomMixParameterKey);
-        var mixParams = JsonConvert.DeserializeObject<JsonPlantingMixParameter>(mixParamsString);
-        attr = mixParams.Attributes;
-        types = mixParams.Types;
-        fullMixParams = mixParams.Separator;
+        var mixParams = string.IsNullOrEmpty(mixParamsString)
+            ? null
+            : JsonConvert.DeserializeObject<JsonPlantingMixParameter>(mixParamsString);
+        attr = mixParams?.Attributes;
+        types = mixParams?.Types;
+        fullMixParams = mixParams?.Separator;
         var allParams = GetAllParameters();
         // The default separator is a semicolon; a stored separator setting replaces it through
         // DefineSeparatorForLableView.
@@ -443,6 +445,8 @@ public static partial class ParameterUtils
                             break;
                         }
                     }
+
+                    fam.Close(false);
 
                     if (startCheckIfFind)
                     {
