@@ -837,6 +837,8 @@ namespace AssemblyContentParameterSettings.Common
                                 }
                             }
 
+                            famDoc.Close(false);
+
                             if (flagFindProperParameter == true)
                             {
                                 // A tag matches only if its family has the Assembly Content
