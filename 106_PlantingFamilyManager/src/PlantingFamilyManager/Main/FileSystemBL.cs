@@ -880,9 +880,12 @@ namespace PlantingFamilyManager.Main
             if (!File.Exists(element.GeometryImagePath))
             {
                 string tempDirectory = FindFirstFile(Path.GetDirectoryName(element.GeometryImagePath), "*.tiff");
-                File.Move(tempDirectory, element.GeometryImagePath);
-                element.GeometryImage = GetImageFromFile(element.GeometryImagePath);
-                needsToUpdate = true;
+                if (tempDirectory != null)
+                {
+                    File.Move(tempDirectory, element.GeometryImagePath);
+                    element.GeometryImage = GetImageFromFile(element.GeometryImagePath);
+                    needsToUpdate = true;
+                }
             }
 
 
