@@ -32,11 +32,11 @@ namespace prjUE
                 }
                 else
                 {
-                    // With no version match it takes the last subfolder; if there are none, pOri
-                    // stays null and the next line throws.
+                    // With no version match it takes the last subfolder; if there are none, the
+                    // bare name is returned, as for a missing folder.
                     if (pDir.GetDirectories().Count() > 0)
                         pOri = pDir.GetDirectories().Last();
-                    return pOri.GetFiles("*" + sNameDllWitoutNumber + "*.dll").First().FullName;
+                    return pOri != null ? pOri.GetFiles("*" + sNameDllWitoutNumber + "*.dll").First().FullName : sNameDllWitoutNumber;
                 }
             }
             else
