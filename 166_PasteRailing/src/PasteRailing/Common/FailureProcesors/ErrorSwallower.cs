@@ -16,8 +16,8 @@ public class ErrorSwallower : IFailuresPreprocessor
 
         foreach (FailureMessageAccessor f in list)
         {
-            // Severity is read from the accessor as a whole, not per message.
-            FailureSeverity severity = failuresAccessor.GetSeverity();
+            // Severity is read from each message, not from the accessor as a whole.
+            FailureSeverity severity = f.GetSeverity();
             f.GetFailureDefinitionId();
 
             if (severity == FailureSeverity.Warning)
