@@ -23,9 +23,9 @@ namespace RentaVex.FailureProcesors
             foreach (var failure in failuresAccessor.GetFailureMessages())
             {
                 var failureDefinitionId = failure.GetFailureDefinitionId();
-                // The severity comes from the accessor as a whole, not from this message, so every
-                // message in the loop takes the same branch.
-                var failureSeverity = failuresAccessor.GetSeverity();
+                // The severity comes from this message, so warnings and errors in the loop take
+                // their own branch.
+                var failureSeverity = failure.GetSeverity();
                 bool isWarningSeverity = failureSeverity == FailureSeverity.Warning;
                                 
                 if (isWarningSeverity)
