@@ -9,9 +9,9 @@ namespace UltimateTopographyEditTool.Tools
         {
             foreach (FailureMessageAccessor failure in failuresAccessor.GetFailureMessages())
             {
-                // Severity is read from the accessor as a whole, not per message, so every message
-                // in one pass gets the same branch.
-                FailureSeverity failureSeverity = failuresAccessor.GetSeverity();
+                // Severity is read from each message, so warnings and errors in one pass take
+                // their own branch.
+                FailureSeverity failureSeverity = failure.GetSeverity();
                 FailureDefinitionId id = failure.GetFailureDefinitionId();
 
                 if (failureSeverity == FailureSeverity.Warning)
