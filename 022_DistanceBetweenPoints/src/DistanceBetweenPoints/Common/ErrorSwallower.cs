@@ -12,8 +12,8 @@ public class ErrorSwallower : IFailuresPreprocessor
 	{
 		foreach (FailureMessageAccessor failureMessage in failuresAccessor.GetFailureMessages())
 		{
-			// Severity is read from the accessor as a whole, not from each message.
-			if (failuresAccessor.GetSeverity() == FailureSeverity.Warning)
+			// Severity is read from each message.
+			if (failureMessage.GetSeverity() == FailureSeverity.Warning)
 			{
 				failuresAccessor.DeleteWarning(failureMessage);
 				continue;
