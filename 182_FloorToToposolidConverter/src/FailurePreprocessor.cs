@@ -15,9 +15,9 @@ internal sealed class FailurePreprocessor : IFailuresPreprocessor
         //getting warnings!
         foreach (FailureMessageAccessor failureMessageAccessor in failureMessages)
         {
-            // Severity is read from the accessor as a whole, not from the individual message, so
-            // every message in one pass takes the same branch.
-            if (failuresAccessor.GetSeverity().Equals(FailureSeverity.Warning))
+            // Severity is read from the individual message, so warnings and errors in one pass
+            // take their own branch.
+            if (failureMessageAccessor.GetSeverity().Equals(FailureSeverity.Warning))
             {
                 failuresAccessor.DeleteWarning(failureMessageAccessor);
             }
