@@ -141,6 +141,16 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void SetParameterValue_BeforeAnyValueIsChosen_LeavesTheMixParameterAlone()
+        {
+            var project = new Project();
+
+            ParameterUtils.SetParameterValue(project.Doc, Project.MixGuid, false);
+
+            Assert.Null(project.MixParameter.AsString());
+        }
+
+        [Fact]
         public void UpdateAssemblyParameterAttributes_MarksTypeParametersAndIsReadBackByTheMix()
         {
             var project = new Project();
