@@ -25,7 +25,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.IsogypsManagerNS.Iso
                 // category value.
                 var isoPoint = new IsogypsData(contourSettingItem.Start,contourSettingItem.Stop,contourSettingItem.Step,
                     isogypsType,(BuiltInCategory)contourSettingItem.SubCategoryId.Value);
-                var color = document.Settings.Categories[(BuiltInCategory)contourSettingItem.SubCategoryId.Value].LineColor;
+                var color = Category.GetCategory(document, contourSettingItem.SubCategoryId)?.LineColor;
                 result.Add(isoPoint);
             }
 
