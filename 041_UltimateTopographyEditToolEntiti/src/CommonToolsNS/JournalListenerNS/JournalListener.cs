@@ -76,6 +76,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS
 
     private void OnViewActivated(object sender, ViewActivatedEventArgs e)
     {
+      _uiDoc = _uiApp.ActiveUIDocument;
       _uiView = GetUIView();
       _view = e.CurrentActiveView;
     }
@@ -97,7 +98,14 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS
 
     private void Changed(object sender, System.Timers.ElapsedEventArgs e)
     {
-      CheckForZoomToFit();
+      try
+      {
+        CheckForZoomToFit();
+      }
+      catch (Exception)
+      {
+        // A failed check does not end polling; the timer is re-armed below.
+      }
       if (!_isActive)
       {
         return;
