@@ -61,8 +61,9 @@ internal class PublicPointsAlignerMessage : IPublicPointsAlignerMessage
                 fm.SetFailingElements(elementIds);
             }
 
-            // With no elements, fm is still null when it is posted.
-            _doc.PostFailure(fm);
+            // With no elements, fm is still null and nothing is posted.
+            if (fm != null)
+                _doc.PostFailure(fm);
             var res = trans.Commit();
 
             // A failed or rolled-back commit means the validity check below would be meaningless.
