@@ -70,15 +70,11 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.Extrapolate
 
                 doc.PostFailure(fail);
 
-                // Committing hands the posted failure to the host, which shows the dialog and
-                // decides the returned status.
-                var status = trans.Commit();
+                // Committing hands the posted failure to the host, which shows the dialog.
+                trans.Commit();
 
-                if (status.Equals(TransactionStatus.Committed))
-                    return NotCoverResult.FullCovered;
-
-                // The commit did not succeed: if the throwaway element still exists the user did
-                // not take the delete option, giving the partial result; otherwise the full
+                // If the throwaway element still exists the user did not take the delete option,
+                // giving the partial result; otherwise, or when the commit did not succeed, the full
                 // not-covered result.
                 return IsIdValid(doc, id) ? NotCoverResult.NomatchForSomePoints : NotCoverResult.FullNotCovered;
             }
