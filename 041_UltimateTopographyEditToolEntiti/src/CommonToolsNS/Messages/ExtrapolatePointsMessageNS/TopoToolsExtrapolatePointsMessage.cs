@@ -32,7 +32,7 @@ internal class TopoToolsExtrapolatePointsMessage
         var taskDialogResult = taskDialog.Show();
 
         // Each link maps to one result in the order added. Closing the dialog without choosing a
-        // link falls to default and yields RandomPoints, not Cancel.
+        // link yields Cancel.
         switch (taskDialogResult)
         {
             case TaskDialogResult.CommandLink1:
@@ -42,6 +42,8 @@ internal class TopoToolsExtrapolatePointsMessage
             case TaskDialogResult.CommandLink3:
                 return NotCoverResult.OveralPoints;
             case TaskDialogResult.CommandLink4:
+            case TaskDialogResult.Cancel:
+            case TaskDialogResult.Close:
                 return NotCoverResult.Cancel;
             default:
                 return NotCoverResult.RandomPoints;
