@@ -237,7 +237,7 @@ internal class NotEditableTopographyCreator : INotEditableTopographyCreator
             // Every vertex is flattened to the sketch's elevation so the inside test works in one
             // plane; the dictionary maps each flattened point back to the original vertex with its
             // real height, and duplicate flattened points would throw here.
-            var dict = initialVertices.Select(s => s.SetElevation(elevation)).ToDictionary(s => s, s => s);
+            var dict = initialVertices.ToDictionary(s => s.SetElevation(elevation), s => s);
 
             var plainVertices = dict.Select(s => s.Key).ToList();
 
