@@ -72,7 +72,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsToCurveElevato
             }
 
             var result = closestPoints.FirstOrDefault();
-            if (result == null)
+            if (result == null || !result.XYZPointOnFirstCurve.IsAlmostEqualTo(result.XYZPointOnSecondCurve))
             {
                 return null;
             }
