@@ -239,9 +239,9 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ReferenceToposolidCr
             {
                 var convexPoints = IoCContainer.ResolveMain<IConvexHullCreator>().Get(doc, points);
                 var border = GetBorders(convexPoints);
-                // Only the hull points are passed as interior points, so points inside the hull
-                // are not part of this toposolid.
-                return CreateFromLoopsAndPoints(_doc, border, convexPoints);
+                // All survey points are passed as interior points, so points inside the hull
+                // are part of this toposolid.
+                return CreateFromLoopsAndPoints(_doc, border, points);
             }
             catch
             {
@@ -347,15 +347,18 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ReferenceToposolidCr
         private Toposolid CreateIniToposolid(IList<XYZ> points, ToposolidType toposolidType, ElementId levelId)
         {
             Toposolid toposolid = null;
+            Toposolid ini = null;
             try
             {
-                var ini = Toposolid.Create(_doc, points, toposolidType.Id, levelId);
+                ini = Toposolid.Create(_doc, points, toposolidType.Id, levelId);
                 _toposolidMissedPointsAdder.AddMissedPoints(ini, points);
 
                 toposolid = ini;
             }
             catch
             {
+                if (ini != null)
+                    _doc.Delete(ini.Id);
             }
 
             return toposolid;
