@@ -26,7 +26,7 @@ internal class CadElement
         // Combine the import instance's placement with the link's placement. For an import sitting
         // directly in the host, the link part is the identity, so only the instance placement
         // applies.
-        Transform transform = GetInstanceTransform() * GetLinkTransform();
+        Transform transform = GetLinkTransform() * GetInstanceTransform();
 
         Document instanceDoc = GetInstanceDoc();
         Layers = group.ToList()
