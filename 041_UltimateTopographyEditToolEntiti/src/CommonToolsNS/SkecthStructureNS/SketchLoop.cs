@@ -146,7 +146,7 @@ internal class SketchLoop
         
         // Returns the deepest loop holding the point. The first nested loop that matches wins, and
         // this loop is returned when none match.
-        SketchLoop loop = NestedLoops.FirstOrDefault(x => x.IsPointInsideRecursive(point) != null) ?? this;
+        SketchLoop loop = NestedLoops.Select(x => x.IsPointInsideRecursive(point)).FirstOrDefault(x => x != null) ?? this;
         return loop;
     }
 
