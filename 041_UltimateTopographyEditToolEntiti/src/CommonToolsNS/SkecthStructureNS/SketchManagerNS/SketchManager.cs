@@ -398,10 +398,11 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS.Sk
 
             var transform = Autodesk.Revit.DB.Transform.CreateTranslation(XYZ.BasisZ * (elevation - curveArrayZ));
             // TryToCreateCurveLoop returns null when the curves do not form a valid loop. Such a
-            // null reaches the Transform loop below unchecked.
+            // null is dropped before the Transform loop below.
             var profiles = sketchCurves
                 .SelectMany(GeomUtils.OrderCurves2)
                 .Select(TryToCreateCurveLoop)
+                .Where(x => x != null)
                 .ToList();
 
             foreach (var profile in profiles)
@@ -533,10 +534,10 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS.Sk
 
         private Curve CreateCircle(XYZ center)
         {
-            // A full circle with radius 1e-2 feet, drawn as an arc from 0 to 1e-1 radians, is
+            // A full circle with radius 1e-2 feet, drawn as an arc from 0 to 2 * PI radians, is
             // placed at sketch height around each point. The CircleRadius constant is not used
             // here.
-            return Arc.Create(SetSketchElevation(center), 1e-2, 0, 1e-1, XYZ.BasisX, XYZ.BasisY);
+            return Arc.Create(SetSketchElevation(center), 1e-2, 0, 2 * Math.PI, XYZ.BasisX, XYZ.BasisY);
         }
 
         private IList<XYZ> SetElevationToPoints(IList<XYZ> xyzes)
