@@ -253,10 +253,10 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS
         private IList<ElementId> GetWorkPlaneElements()
         {
             // Collects the view's reference lines other than the work plane that can be hidden and
-            // are still visible; _workPlane must not be null here.
+            // are still visible; when _workPlane is null, none is excluded.
             return new FilteredElementCollector(_doc, _viewPlan.Id)
                 .OfCategory(BuiltInCategory.OST_CLines)
-                .Where(x => !x.Id.Equals(_workPlane.Id))
+                .Where(x => _workPlane == null || !x.Id.Equals(_workPlane.Id))
                 .Where(x => x.CanBeHidden(_viewPlan))
                 .Where(x => !x.IsHidden(_viewPlan))
                 .Select(s => s.Id)
