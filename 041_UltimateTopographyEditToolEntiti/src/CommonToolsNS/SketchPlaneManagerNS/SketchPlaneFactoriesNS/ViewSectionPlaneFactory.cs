@@ -30,7 +30,7 @@ internal class ViewSectionPlaneFactory : ISketchPlaneFactory
         // Captured at construction so Reset can put back the plane the view had before activation.
         _iniSketchPlane = view.SketchPlane;
         // The first OST_CLines element depending on the view; may be null, and every method that
-        // uses it except GetWorkPlaneElements checks for that first.
+        // uses it checks for that first.
         _workPlane = GetWorkPlane(view);
     }
 
@@ -139,7 +139,8 @@ internal class ViewSectionPlaneFactory : ISketchPlaneFactory
         // Half circle of radius RevitMaxRadius around the project origin in the vertical plane
         // through the view origin; meeting the up-direction line it yields a point near the top of
         // the allowed range.
-        Arc verArc = Arc.Create(XYZ.Zero, RevitMaxRadius, 0, Math.PI, viewOrigin.Normalize(), XYZ.BasisZ);
+        XYZ verAxis = viewOrigin.IsZeroLength() ? _view.RightDirection.Normalize() : viewOrigin.Normalize();
+        Arc verArc = Arc.Create(XYZ.Zero, RevitMaxRadius, 0, Math.PI, verAxis, XYZ.BasisZ);
         // Half circle of the same radius in the XY plane, from +X through +Y; the right-direction
         // line meets it on that side only.
         Arc horArc = Arc.Create(XYZ.Zero, RevitMaxRadius, 0, Math.PI, XYZ.BasisX, XYZ.BasisY);
@@ -260,13 +261,12 @@ internal class ViewSectionPlaneFactory : ISketchPlaneFactory
 
     public void Reset()
     {
-        // With no original plane nothing is restored, including the grid step and overrides.
-        if (_iniSketchPlane is null)
+        // With no original plane only the view's plane is left as it is; the rest is restored.
+        if (_iniSketchPlane is not null)
         {
-            return;
+            _view.SketchPlane = _iniSketchPlane;
         }
 
-        _view.SketchPlane = _iniSketchPlane;
         _view.HideActiveWorkPlane();
         ResetOvverrideSettings();
         SetIniStep();
@@ -357,7 +357,7 @@ internal class ViewSectionPlaneFactory : ISketchPlaneFactory
     {
         return new FilteredElementCollector(_doc, _view.Id)
             .OfCategory(BuiltInCategory.OST_CLines)
-            .Where(x => !x.Id.Equals(_workPlane.Id))
+            .Where(x => _workPlane is null || !x.Id.Equals(_workPlane.Id))
             .Where(x => x.CanBeHidden(_view))
             .Where(x => !x.IsHidden(_view))
             .Select(s => s.Id)
