@@ -708,10 +708,10 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicTool
                     else
                     {
                         var row = (int)((poin.Y - _topScreenBorder) / CellSize);
-                        // For vertical lines the arguments are passed as (column, row) while
-                        // AddCreaseToArray expects (row, column).
-                        AddCreaseToArray(line.LineIndex, row, envCrease);
-                        AddCreaseToArray(line.LineIndex - 1, row, envCrease);
+                        // For vertical lines the line index is the column, so the arguments are
+                        // passed as (row, column) like AddCreaseToArray expects.
+                        AddCreaseToArray(row, line.LineIndex, envCrease);
+                        AddCreaseToArray(row, line.LineIndex - 1, envCrease);
                     }
                 }
             }
