@@ -22,7 +22,7 @@ internal class TopoPointsStorage : ITopoPointsStorage
     {
         var dataStorage = GetOrCreateDataStorage(document);
         var entity = new Entity(GetOrCreateSchema());
-        entity.Set("Coordiantes", coordiantes, UnitTypeId.Feet);
+        entity.Set("Points", coordiantes, UnitTypeId.Feet);
         dataStorage.SetEntity(entity);
     }
 
@@ -64,7 +64,7 @@ internal class TopoPointsStorage : ITopoPointsStorage
         
         if (!IsValid(entity)) return new List<XYZ>();
         
-        var get = entity.Get<IList<XYZ>>("Coordiantes", UnitTypeId.Feet);
+        var get = entity.Get<IList<XYZ>>("Points", UnitTypeId.Feet);
         return get.ToList();
     }
 
