@@ -380,13 +380,12 @@ internal class TopoManager : ITopoManager
             return false;
         }
 
-        // After the rebuild, the move is applied again and only then is the rebuilt element made
-        // current. The second MovePointsInTopo therefore still works on the element that was
-        // current before the rebuild.
+        // After the rebuild, the rebuilt element is made current and the move is applied to it
+        // again.
         var newTopo = RecreateTopoElem();
 
-        MovePointsInTopo(points, vector);
         SetNewTopoElementAndUnLinkOld(newTopo);
+        MovePointsInTopo(points, vector);
         return true;            
     }
 
@@ -677,7 +676,7 @@ internal class TopoManager : ITopoManager
     public void ChangeElement(int savedId, TopoElemType topoElemType)
     {
         var id = new ElementId(savedId);
-        _topoElem = ResetTopoElement(id, topoElemType);
+        SetNewTopoElementAndUnLinkOld(ResetTopoElement(id, topoElemType));
     }
 
     /// <summary>
