@@ -81,6 +81,7 @@ internal class TopoSolidsAligner : ITopoSolidsAligner {
    }
 
    public IList<XYZ> AlignByEdgeIntersectionPoints(Toposolid initial, Toposolid forEditing) {
+      Initialise(initial);
       var referenceFaces = GetReferenceFaces(initial);
       var referenceCurves = GetFlatEdgeCurvesFromFaces(referenceFaces);
       var forEditingFaces = GetReferenceFaces(forEditing);
@@ -116,6 +117,7 @@ internal class TopoSolidsAligner : ITopoSolidsAligner {
    }
 
    public IList<XYZ> AlignBorderPoints(Toposolid initialToposolid, Toposolid forEditing) {
+      Initialise(initialToposolid);
       var points = GetBorderPoints(initialToposolid);
       var referenceFaces = GetReferenceFaces(forEditing);
       var elevations = GetElevations(points, referenceFaces);
@@ -125,6 +127,7 @@ internal class TopoSolidsAligner : ITopoSolidsAligner {
    }
 
    public IList<XYZ> AlignByEdgeIntersectionPoints(Toposolid initial, ITopoElement forEditing) {
+      Initialise(initial);
       var referenceFaces = GetReferenceFaces(initial);
       var referenceCurves = GetFlatEdgeCurvesFromFaces(referenceFaces);
       var forEditingFaces = forEditing.GetCopyOfTopFaces();
