@@ -159,9 +159,14 @@ internal class ToposolidSketchManager : IToposolidSketchManager
         // Picks the nearest of the four axis and four diagonal directions, comparing the angle
         // both ways round so that it does not depend on direction.
         var axis = axiss.OrderBy(axis => GetMinAngleBetween(axis, line.Direction)).FirstOrDefault();
-        // AngleOnPlaneTo returns radians in [0, 2π), so this value is in radians although the name
-        // says degrees. The 45, 0.1 and 89 limits below are compared against that value.
-        var angleInDegree = line.Direction.AngleOnPlaneTo(axis, XYZ.BasisZ);
+        // AngleOnPlaneTo returns radians in [0, 2π); the value is converted to degrees in
+        // (-180, 180]. The 45, 0.1 and 89 limits below are compared against that value.
+        var angleInDegree = line.Direction.AngleOnPlaneTo(axis, XYZ.BasisZ) * 180 / Math.PI;
+        if (angleInDegree > 180)
+        {
+            angleInDegree -= 360;
+        }
+
         if (angleInDegree > 45)
         {
             angleInDegree -= 90;
