@@ -36,8 +36,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.VisibleContoursColle
 
         private void TryToConnectLastAndFirst(List<IList<VisiblePoint>> result)
         {
-            // Fewer than three chains are left as they are.
-            if (result.Count < 3)
+            // Fewer than two chains are left as they are.
+            if (result.Count < 2)
                 return;
 
             var lastList = result.Last();
