@@ -410,10 +410,10 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.VisualisationManager
             for (int i = 0; i < countOfDataGroups; i++)
             {
                 // Кол-во вершин в данном датасете
-                int countOfVerticesInData = i == (countOfDataGroups - 1) ? vertices.Count % numberOfVertices : numberOfVertices;
+                int countOfVerticesInData = i == (countOfDataGroups - 1) ? vertices.Count - i * numberOfVertices : numberOfVertices;
                 var verticesInData = vertices.GetRange(i * numberOfVertices, countOfVerticesInData);
                 // Кол-во линий (или полигонов) в данном датасете
-                int countOfIndexes = i == (countOfDataGroups - 1) ? vertices.Count % numberOfVertices / 2 : numberOfIndexes;
+                int countOfIndexes = i == (countOfDataGroups - 1) ? (vertices.Count - i * numberOfVertices) / 2 : numberOfIndexes;
                 var indexes2 = indexes.GetRange(i * numberOfIndexes, countOfIndexes);
                 // Indices are rebased to be local to their group. In group 1, the segment built
                 // from global vertices 50000 and 50001 becomes 0 and 1 within that group.
