@@ -80,7 +80,8 @@ namespace UltimateTopographyEditTool.Entities.CurveDrawerEditSketchNS
             // The hide transaction runs only when no edit-sketch session is active yet. A
             // re-entered session does not hide the work planes or restyle the sketch a second
             // time.
-            if (!IsInEditSketchMode())
+            var wasHiddenHere = !IsInEditSketchMode();
+            if (wasHiddenHere)
             {
                 using var t = new Transaction(_doc);
                 t.Start("CurveDrawEditing");
@@ -114,6 +115,14 @@ namespace UltimateTopographyEditTool.Entities.CurveDrawerEditSketchNS
                 // The undo entry is added only after the commit, so it captures the committed
                 // state.
                 _undoRedoManager.AddToUndo();
+            }
+            else if (wasHiddenHere)
+            {
+                using var t2 = new Transaction(_doc);
+                t2.Start("CurveDrawEditing");
+                SetNewSkecthCurves(iniCurves);
+                ShowExpandedWorkingPlanes();
+                t2.Commit();
             }
             SetMainViewSettingsAfter();
             ShowTemporaryGraphicPoints();
