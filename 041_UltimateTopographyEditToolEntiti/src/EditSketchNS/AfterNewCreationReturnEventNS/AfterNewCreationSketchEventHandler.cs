@@ -63,7 +63,7 @@ internal class AfterNewCreationSketchEventHandler : IExternalEventHandler, IAfte
 
 
    private void DisableUpdater() {
-      _updatersManager.SetUpdaterEnable(UpdaterType.Category, false);
+      _updatersManager.SetUpdaterEnable(UpdaterType.CreateNew, false);
    }
 
 
