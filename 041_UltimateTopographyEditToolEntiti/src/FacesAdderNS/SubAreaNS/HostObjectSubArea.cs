@@ -125,7 +125,7 @@ namespace UltimateTopographyEditTool.Entities.FacesAdderNS.SubAreaNS
 
         private DirectShape CreateNew()
         {
-            var dirShape = DirectShape.CreateElement(_doc, new ElementId(BuiltInCategory.OST_PhotoAlbums));
+            var dirShape = DirectShape.CreateElement(_doc, new ElementId(BuiltInCategory.OST_GenericModel));
             IoCContainer.MarkStorage.Set(dirShape);
             _dirShapeId = dirShape.Id;
             return dirShape;
