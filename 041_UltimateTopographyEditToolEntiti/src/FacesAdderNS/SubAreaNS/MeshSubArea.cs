@@ -213,9 +213,9 @@ namespace UltimateTopographyEditTool.Entities.FacesAdderNS.SubAreaNS
         {
             double multiplicator = GetMultiplicator(properties.Density);
 
-            // Density below 1 shrinks the multiplicator, so dividing raises the target vertex
-            // count. For example, density 0.5 gives 0.125, and 400 vertices give a target of 3200.
-            int simplifyTarget = (int)(_mesh.Vertices.Count / multiplicator);
+            // Density below 1 shrinks the multiplicator, so multiplying lowers the target vertex
+            // count. For example, density 0.5 gives 0.125, and 400 vertices give a target of 50.
+            int simplifyTarget = (int)(_mesh.Vertices.Count * multiplicator);
             GeometryObject geomObject = IoCContainer.TopoSimplifier.Simplify(_mesh, simplifyTarget);
             return GetPointsFromGeomObjects(geomObject);
         }
