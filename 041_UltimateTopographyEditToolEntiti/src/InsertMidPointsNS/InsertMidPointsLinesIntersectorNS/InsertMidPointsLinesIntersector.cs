@@ -67,7 +67,7 @@ namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsL
           continue;
 
         if (intersectionResult == null) continue;
-        for (var i = 0; i < intersectionResult.Size; i += 3)
+        for (var i = 0; i < intersectionResult.Size; i++)
         {
           var pt = intersectionResult[i].XYZPoint;
 
