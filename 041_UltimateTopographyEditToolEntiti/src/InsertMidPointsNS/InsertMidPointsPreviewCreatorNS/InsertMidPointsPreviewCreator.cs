@@ -114,7 +114,8 @@ namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsP
 
             // With crossings present, each span receives one fewer inner point than the whole
             // curve would get without them.
-            return CreateMidPointsForInter(mainCurve, doubles, density - 1);
+            IList<double> bounds = new[] { 0.0 }.Concat(doubles).Concat(new[] { 1.0 }).ToList();
+            return CreateMidPointsForInter(mainCurve, bounds, density - 1);
         }
 
         private IList<XYZ> CreateMidPointsForInter(Curve mainCurve, IList<double> doubles, int density)
