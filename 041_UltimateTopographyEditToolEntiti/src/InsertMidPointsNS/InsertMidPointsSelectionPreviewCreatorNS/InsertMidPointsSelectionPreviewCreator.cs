@@ -63,11 +63,11 @@ internal class InsertMidPointsSelectionPreviewCreator : IInsertMidPointsSelectio
 
         double tolerance = GetTolerance();
 
-        // True means the cursor stayed within tolerance of the last stored position, i.e. it has
-        // settled; a move stores the new position and skips the redraw.
-        bool need = _prevPoint.DistanceTo(currPos) < tolerance;
+        // True means the cursor moved at least the tolerance from the last stored position; a move
+        // stores the new position and triggers the redraw.
+        bool need = _prevPoint.DistanceTo(currPos) >= tolerance;
 
-        if (!need)
+        if (need)
             _prevPoint = currPos;
 
         return need;
@@ -110,8 +110,8 @@ internal class InsertMidPointsSelectionPreviewCreator : IInsertMidPointsSelectio
         UIView? uiView = _uiDoc.GetOpenUIViews().FirstOrDefault
             (x => x.ViewId.Equals(_uiDoc.ActiveGraphicalView.Id));
 
-        // With no open view for the active view the tolerance is zero, so no distance is below it
-        // and no redraw happens.
+        // With no open view for the active view the tolerance is zero, so every distance reaches it
+        // and each call redraws.
         if (uiView is null)
             return 0.0;
 
