@@ -137,7 +137,7 @@ namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsS
         private void StartMainLoop()
         {
             // MainCreation returns true only for terminal states (PointHasBeenPicked,
-            // PreviewChanged, MouseIsReleased, or any state not listed), so the loop keeps
+            // MouseIsReleased, or any state not listed), so the loop keeps
             // spinning while handlers return false.
             while (!MainCreation()) { }
         }
@@ -165,7 +165,8 @@ namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsS
                 case PostAction.PointHasBeenPicked:
                     return true;
                 case PostAction.PreviewChanged:
-                    return true;
+                    StartFakePicking();
+                    return false;
                 case PostAction.MouseIsReleased:
                     return true;
                 case PostAction.Redo:
