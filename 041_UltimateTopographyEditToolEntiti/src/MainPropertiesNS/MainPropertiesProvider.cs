@@ -119,6 +119,8 @@ namespace UltimateTopographyEditTool.Entities.MainPropertiesNS
         {
             ToposolidPropertiesBase properties;
 
+            _toposolidPropertiesView.ViewClosing -= SendEscForClosing;
+            _toposolidPropertiesView.EditTypePushed -= SendEscForEditType;
             _toposolidPropertiesView.ViewClosing += SendEscForClosing;
             _toposolidPropertiesView.EditTypePushed += SendEscForEditType;
             properties = GetProperties();
