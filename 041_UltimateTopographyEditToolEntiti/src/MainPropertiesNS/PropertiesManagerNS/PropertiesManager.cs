@@ -97,10 +97,10 @@ internal class PropertiesManager : IPropertiesManager
             .Select(s => s.Name)
             .ToList();
 
-        // The base name only decides between the plain suffix and numbered names. With
-        // "ReferenceToposolidType" present, the candidates are "ReferenceToposolidType1_Designed"
+        // The suffixed name only decides between the plain suffix and numbered names. With
+        // "ReferenceToposolidType_Designed" present, the candidates are "ReferenceToposolidType1_Designed"
         // up to "ReferenceToposolidType70_Designed", and the first one not taken is used.
-        if (!existingNames.Any(x => x.Equals(DefaultToposolidTypeName)))
+        if (!existingNames.Any(x => x.Equals(DefaultToposolidTypeName + "_Designed")))
             return "ReferenceToposolidType_Designed";
 
         return Enumerable.Range(1, 70)
