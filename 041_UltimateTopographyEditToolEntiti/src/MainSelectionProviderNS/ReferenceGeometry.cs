@@ -269,17 +269,13 @@ internal class ReferenceGeometry
         {
             return true;
         }
-        // An empty transaction is committed here, and the commit status decides the result. If the
-        // commit fails, a message listing the failing ids is posted.
+        // A message listing the failing ids is posted inside a transaction, and the openings are
+        // then reported as not rebuildable.
         using var transaction = new Transaction(_doc);
         transaction.Start("Not vertical Planar Paths");
-        var status=transaction.Commit();
-        var isCommitted = status.Equals(TransactionStatus.Committed);
-        if (!isCommitted)
-        {
-            _canNotRebuildOpeningsMessage.Post(_doc, notVerticalIds);
-        }
-        return isCommitted;
+        _canNotRebuildOpeningsMessage.Post(_doc, notVerticalIds);
+        transaction.Commit();
+        return false;
     }
 
     private IList<Curve> GetCurvesWithOpenings(TopoElemType topoElementType)
