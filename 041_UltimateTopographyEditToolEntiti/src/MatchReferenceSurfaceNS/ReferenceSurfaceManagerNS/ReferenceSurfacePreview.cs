@@ -77,25 +77,22 @@ namespace UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS.ReferenceS
         }
 
         /// <summary>
-        /// The old offset points are always removed. If the plain points were showing, they are
-        /// swapped for offset copies. Otherwise the plain points are built again.
+        /// The old offset points and plain points are always removed. A zero offset builds the plain
+        /// points again; any other offset builds offset copies.
         /// </summary>
         public void ChangeOffset(double offset)
         {
             DeleteTopoPoints(_offsetedPoints);
+            _offsetedPoints = new List<ITopoPoint>();
+            DeleteTopoPoints(_topoPoints);
+            _topoPoints = new List<ITopoPoint>();
 
-            if (AreReferencePointsVisible())
-            {
-                DeleteTopoPoints(_topoPoints);
-                CreateOffsetedPointsFromOffset(offset);
-            }
-            else
-                CreateReferenceTopoPoints();
-
-            // With a zero offset the plain points are removed as well. Offset copies made for zero
-            // can stay on, and those are what GetRefSurfacePoints returns.
+            // With a zero offset only the plain points are shown, and those are what
+            // GetRefSurfacePoints returns.
             if (IsZeroOffset(offset))
-                DeleteTopoPoints(_topoPoints);
+                CreateReferenceTopoPoints();
+            else
+                CreateOffsetedPointsFromOffset(offset);
 
         }
 
