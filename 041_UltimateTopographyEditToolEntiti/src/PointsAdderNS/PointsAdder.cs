@@ -323,7 +323,7 @@ namespace UltimateTopographyEditTool.Entities.PointsAdderNS
             catch (Exception e)
             {
                 if (IoCContainer.CurrentState.EscSender.Equals(EscSender.Program) &&
-                    IoCContainer.CurrentState.PostAction.Equals(PostAction.None))
+                    IoCContainer.CurrentState.PostAction.Equals(PostAction.AddPoints))
                 {
                     IoCContainer.CurrentState.EscSender = EscSender.None;
                     IoCContainer.CurrentState.PostAction = PostAction.None;
@@ -430,7 +430,7 @@ namespace UltimateTopographyEditTool.Entities.PointsAdderNS
             _uiDoc = uiApp.ActiveUIDocument;
             _doc = uiApp.ActiveUIDocument.Document;
             _topoPointsCollector.UpdatePoints();
-            IoCContainer.CurrentState.PostAction = PostAction.None;
+            IoCContainer.CurrentState.PostAction = PostAction.AddPoints;
             IoCContainer.CurrentState.EscSender = EscSender.Program;
             IoCContainer.CurrentState.SelectionMode = SelectionMode.None;
 
