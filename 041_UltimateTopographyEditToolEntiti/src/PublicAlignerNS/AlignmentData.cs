@@ -40,10 +40,9 @@ internal class AlignmentData
 
         var levelElevation = GetMinPossibleElevation();
 
-        // An empty list contributes 0, so with only one list populated the minimum is capped at
-        // zero.
-        var minChange = ChangePointsData.Any() ? ChangePointsData.Min(s => s.NewElevation) : 0;
-        var minPoints = NewPoints.Any() ? NewPoints.Min(s => s.Z) : 0;
+        // An empty list contributes nothing to the minimum.
+        var minChange = ChangePointsData.Any() ? ChangePointsData.Min(s => s.NewElevation) : double.PositiveInfinity;
+        var minPoints = NewPoints.Any() ? NewPoints.Min(s => s.Z) : double.PositiveInfinity;
 
         var minNew = Math.Min(minChange, minPoints);
 
