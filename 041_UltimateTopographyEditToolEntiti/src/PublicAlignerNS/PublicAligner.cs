@@ -334,7 +334,7 @@ namespace UltimateTopographyEditTool.Entities.PublicAlignerNS
         /// <summary>
         /// The rectangle query narrows the candidates, then the nearest vertex closer than three
         /// tolerances wins. With the 5-inch tolerance, that cap is 15 inches. Change points with no
-        /// such vertex add nothing to the result.
+        /// such vertex get a null entry, so the result stays in step with the change points.
         /// </summary>
         IList<SlabShapeVertex> GetByTree(AlignmentData alignmentData, IList<SlabShapeVertex> slabShapeVertices)
         {
@@ -349,7 +349,10 @@ namespace UltimateTopographyEditTool.Entities.PublicAlignerNS
                     .OrderBy(x => x.Position.DistanceTo(changeElevationData.CurrentPoint))
                     .FirstOrDefault();
                 if (slabShapeVertex is null)
+                {
+                    result.Add(null);
                     continue;
+                }
                 result.Add(slabShapeVertex);
             }
 
@@ -396,6 +399,8 @@ namespace UltimateTopographyEditTool.Entities.PublicAlignerNS
             for (var index = 0; index < slabShapeVertices.Count; index++)
             {
                 var slabShapeVertex = slabShapeVertices[index];
+                if (slabShapeVertex is null)
+                    continue;
                 slabeShapeEditor.ModifySubElement(slabShapeVertex, finalElevations[index] - baseElevation);
             }
         }
