@@ -165,6 +165,7 @@ namespace UltimateTopographyEditTool.Entities.SlopePathNS
           StartSlopePathCreation();
           return true;
         case PostAction.SelectFirstPoint:
+        case PostAction.StartInsertPoint:
           StartFakePicking();
           return true;
         case PostAction.ChangePreview:
@@ -188,8 +189,7 @@ namespace UltimateTopographyEditTool.Entities.SlopePathNS
           return true;
       }
 
-      // Any state without a case, such as StartInsertPoint set by ChangePreview, ends the loop
-      // just like End or Cancel.
+      // Any state without a case ends the loop just like End or Cancel.
       return false;
     }
 
