@@ -94,7 +94,7 @@ internal class SplitLineSelectionProvider : ISplitLineSelectionProvider
 
             PostAction.SaveToJournal => false,
             PostAction.PrintJournal => false,
-            PostAction.SelectNewPlane => true,
+            PostAction.SelectNewPlane => false,
             _ => false
         };
 
