@@ -92,13 +92,13 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.GetConnectedPointsNS.T
             // 12 at elevation 10.5 gives 0.25. Endpoint hits were already returned above, so z[1]
             // equals z[0] cannot reach here.
             var coeff = (elevation - z[0]) / (z[1] - z[0]);
-            // A crossing within 1% of either end is dropped, since the endpoint itself is the
-            // crossing and is only reported through the 0.01 tolerance check above.
-            if (coeff > 0.99)
+            // A crossing beyond either end of the edge is dropped; endpoints on the level are
+            // only reported through the 0.01 tolerance check above.
+            if (coeff > 1)
             {
                 return new List<XYZ>();
             }
-            if (coeff < 0.01)
+            if (coeff < 0)
             {
                 return new List<XYZ>();
             }
