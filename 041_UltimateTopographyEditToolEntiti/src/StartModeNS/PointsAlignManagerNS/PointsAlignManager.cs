@@ -78,8 +78,8 @@ internal class PointsAlignManager : IPointsAlignManager
 
     private void StartMainSelection()
     {
-        // Loops only while Undo or Redo was handled; both reset PostAction to CheckCurrent, so the
-        // next pass prompts for a face again. Every other state ends the loop.
+        // Loops while a face pick, Undo or Redo was handled; Undo and Redo reset PostAction to
+        // CheckCurrent, so the next pass prompts for a face again. Every other state ends the loop.
         while (StartSingleSelection() is false)
         {
         }
@@ -91,8 +91,8 @@ internal class PointsAlignManager : IPointsAlignManager
 
         switch (postAction)
         {
-            // One pick is handled per call and always returns true, so after an alignment the
-            // session ends unless the state is changed to Undo or Redo elsewhere.
+            // One pick is handled per call and returns false, so the loop re-checks the state and
+            // either prompts again or handles the requested action.
             case PostAction.CheckCurrent:
                 return StartPointsAlignment();
             case PostAction.StartRectangleSelection:
@@ -134,17 +134,17 @@ internal class PointsAlignManager : IPointsAlignManager
         Reference reference = GetReference();
         if (reference == null)
         {
-            return true;
+            return false;
         }
         ProceedReference(reference);
 
-        return true;
+        return false;
     }
 
     private void ProceedReference(Reference reference)
     {
         IList<Face> faces = _alignPointsFaceCollector.GetFaces(reference);
-        // A pick that yields no usable faces ends the selection without changes.
+        // A pick that yields no usable faces is skipped without changes.
         if (faces == null || faces.Any() is false)
         {
             return;
