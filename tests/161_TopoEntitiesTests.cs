@@ -11,6 +11,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.TriangulationColorDefine
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.HighlightActionManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsMouseHookNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsSelectionManagerNS;
+using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.CoordinateTransformerNS;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -131,6 +132,18 @@ namespace EnvLoader.Tests
             Assert.Equal(4, result.Count);
             Assert.All(corners, c => Assert.Contains(result, r => r.IsAlmostEqualTo(c)));
             Assert.Empty(hull.Get(new Document(), new List<XYZ> { XYZ.Zero, new XYZ(1, 1, 0), new XYZ(2, 2, 5) }));
+        }
+
+        [Fact]
+        public void CoordinateTransformer_PlacesAModelPointInTheViewWindowByTheTwoZoomCorners()
+        {
+            var doc = new Document();
+            doc.ActiveView = doc.AddElement(new ViewPlan());
+
+            // The stand-in's window spans 300..1900 by 200..1000 and shows the model from (-50, -25) to (50, 25).
+            var screen = new CoordinateTransformer(null).FromRevitToScreen(new UIDocument(doc), new XYZ(25, 0, 0));
+
+            Assert.Equal(new System.Drawing.Point(1500, 600), screen);
         }
     }
 }

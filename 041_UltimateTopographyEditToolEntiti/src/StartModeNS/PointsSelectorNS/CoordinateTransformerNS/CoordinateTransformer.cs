@@ -50,7 +50,7 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Coord
             //Получаем координаты нижнего левого и верхнего правого углов видимой области
             IList<XYZ> corners = activeUiView.GetZoomCorners();
             XYZ lowerLeft = corners[0];
-            XYZ upperRight = corners[2];
+            XYZ upperRight = corners[1];
 
             //Горизонтальная прямая через нижний левый угол и вертикальная прямая через верхний правый угол видимой области
             Line baseHoriz = Line.CreateUnbound(lowerLeft, activeView.RightDirection);
@@ -90,7 +90,7 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Coord
 
             IList<XYZ> corners = uiview.GetZoomCorners();
             XYZ lowerLeft = corners[0];
-            XYZ upperRight = corners[2];
+            XYZ upperRight = corners[1];
 
             Line baseHoriz = Line.CreateUnbound(lowerLeft, view.RightDirection);
             Line baseVert = Line.CreateUnbound(upperRight, view.UpDirection.Negate());
@@ -132,18 +132,18 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Coord
             transform.BasisY = activeView.UpDirection;
             transform.BasisZ = activeView.ViewDirection;
             transform.Origin = corners[0];
-            // In this frame the lower-left corner is the origin, so revitBasis[2] holds the width
+            // In this frame the lower-left corner is the origin, so revitBasis[1] holds the width
             // and height of the visible area.
             List<XYZ> revitBasis = corners.Select(s => transform.Inverse.OfPoint(s)).ToList();
             var viewPoint = transform.Inverse.OfPoint(point);
 
             // Points left of or below the visible area, or past its far corner, get no screen
             // position.
-            if (viewPoint.X < 0 || viewPoint.X > revitBasis[2].X) return null;
-            var relativePointX = viewPoint.X / revitBasis[2].X;
+            if (viewPoint.X < 0 || viewPoint.X > revitBasis[1].X) return null;
+            var relativePointX = viewPoint.X / revitBasis[1].X;
             if (relativePointX > 1 || relativePointX < 0) return null;
-            if (viewPoint.Y < 0 || viewPoint.Y > revitBasis[2].Y) return null;
-            var relativePointY = viewPoint.Y / revitBasis[2].Y;
+            if (viewPoint.Y < 0 || viewPoint.Y > revitBasis[1].Y) return null;
+            var relativePointY = viewPoint.Y / revitBasis[1].Y;
             if (relativePointY > 1 || relativePointY < 0) return null;
 
             var recatangle = activeUiView.GetWindowRectangle();
