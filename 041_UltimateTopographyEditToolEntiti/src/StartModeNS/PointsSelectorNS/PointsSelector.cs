@@ -275,6 +275,9 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS
                 case PostAction.MoveByPressedButton:
                     MoveByPressedButton();
                     break;
+                case PostAction.StartRectangleSelection:
+                    StartPickRectangularSelection();
+                    break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
@@ -336,6 +339,7 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS
             switch (_currentState.PostAction)
             {
                 case PostAction.StartPickObjectSelection:
+                case PostAction.StartRegularSelection:
                     StartPickObjectSelection();
                     break;
                 case PostAction.ShowFilterWindow:
