@@ -83,15 +83,15 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Regis
         }
 
         /// <summary>
-        /// Reads from VisibilityGraphicsPrint\ProgressPrint\ProgressBarRepeated, not the key
+        /// Reads from Software\IT\MultiSelectionTool, the key
         /// SaveStatus writes.
         /// </summary>
         public bool GetStatus()
         {
             var hkcu = Registry.CurrentUser;
-            var programDataFolder = hkcu.OpenSubKey("VisibilityGraphicsPrint");
-            var progressPrintFolder = programDataFolder?.OpenSubKey("ProgressPrint");
-            var progressBarFolder = progressPrintFolder?.OpenSubKey("ProgressBarRepeated");
+            var programDataFolder = hkcu.OpenSubKey("Software");
+            var progressPrintFolder = programDataFolder?.OpenSubKey(ItFolderName);
+            var progressBarFolder = progressPrintFolder?.OpenSubKey(ExportFolderName);
             var status = progressBarFolder?.GetValue(StatusName);
 
             // A missing or non-integer value counts as restored, so only a stored 0 returns false.
