@@ -34,14 +34,13 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Sound
 
         public void UnMute()
         {
-            // Writes to the .Default event key, not the asterisk key that Mute blanked; a null
-            // path is written as given.
+            // Writes back to the asterisk key that Mute blanked; a null path is written as given.
             SetDefaultAlarmSound(_prevSoundPath);
         }
 
         public void SetDefaultAlarmSound(string path)
         {
-            var key = Registry.CurrentUser.OpenSubKey(@"AppEvents\Schemes\Apps\.Default\.Default\.Current", true);
+            var key = Registry.CurrentUser.OpenSubKey(@"AppEvents\Schemes\Apps\.Default\SystemAsterisk\.Current", true);
             if (key == null)
                 return;
 
