@@ -86,7 +86,7 @@ internal class SketchPlaneCreator(ITopoManager topoManager) : ISketchPlaneCreato
         ElementId levelId = range.GetLevelId(PlanViewPlane.TopClipPlane);
         // With no top clip level the origin falls back to the view's own level elevation, without
         // subtracting SketchPlaneHeight.
-        if (levelId.Equals(ElementId.InvalidElementId)) return GetViewLevelPoint(viewPlan);
+        if (levelId.Equals(ElementId.InvalidElementId) || levelId.Equals(PlanViewRange.Unlimited)) return GetViewLevelPoint(viewPlan);
         double levelElevation = ((Level)_doc.GetElement(levelId)).Elevation;
         double offset = range.GetOffset(PlanViewPlane.TopClipPlane);
         double cutHeight = levelElevation + offset;
@@ -107,6 +107,7 @@ internal class SketchPlaneCreator(ITopoManager topoManager) : ISketchPlaneCreato
         // the view keeps its current plane.
         if (!IsTopoValid()) return null;
         BoundingBoxXYZ? bBox = _doc.GetElement(_topoManager.GetTopoId()).get_BoundingBox(view);
+        if (bBox == null) return null;
         var elementsInside = GetElementsInsideBBox(bBox!, view);
         var maxElevationOnView = GetMaxElevationOnView(view);
         // The box is mutated only after the elements are collected, so raising Max.Z to the
