@@ -135,8 +135,8 @@ namespace UltimateTopographyEditTool.Entities.StoragesNS.CoordinateSystemStorage
 
         public Curve TransformToSystem(Curve line)
         {
-            // Casts to Line, so a non-line curve gives null.
-            return line.CreateTransformed(_transform) as Line;
+            // Returns the transformed curve whatever its type.
+            return line.CreateTransformed(_transform);
         }
     }
 }
