@@ -65,9 +65,12 @@ internal class ToposolidPropertiesStorage : IToposolidPropertiesStorage
         if (!IsValidPhase(demoPhase))
             return ElementId.InvalidElementId;
 
-        // If the created phase is InvalidElementId, GetElement gives null and reading its
-        // parameter throws.
-        var createdPhaseNumber = GetPhaseNumber(doc.GetElement(createdPhaseId));
+        // If the created phase is InvalidElementId, GetElement gives null and there is no
+        // phase to compare against, so the saved demolished phase is kept.
+        var createdPhase = doc.GetElement(createdPhaseId);
+        if (!IsValidPhase(createdPhase))
+            return new ElementId(propertiesDto.PhaseDemolishedId);
+        var createdPhaseNumber = GetPhaseNumber(createdPhase);
 
         if (GetPhaseNumber(demoPhase) < createdPhaseNumber)
             return ElementId.InvalidElementId;
