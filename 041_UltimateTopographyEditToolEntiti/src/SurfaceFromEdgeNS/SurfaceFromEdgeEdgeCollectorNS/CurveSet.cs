@@ -30,12 +30,13 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeE
         
         
         /// <summary>
-        /// This constructor leaves the points deleter unset, so Unhighlight on a set built here
-        /// reaches Delete through a null field.
+        /// This constructor wraps each plain curve in a new HighlightedCurve and resolves the
+        /// points deleter like the other constructor.
         /// </summary>
         public CurveSet(IList<Curve> curves,bool isContours)
         {
             _highlightedCurves = curves.Select(s => new HighlightedCurve(s)).ToList();
+            _topoPointsDeleter = IoCContainer.ResolveMain<ITopoPointsDeleter>();
             IsCountours = isContours;
         }
 
