@@ -356,7 +356,7 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeE
 
         private void DeleteHighlightedCurves()
         {
-            var list = _referenceToCurveSetDict.SelectMany(s => s.Value.SelectMany(x => x.HighlightedCurves)).Where(x=>x.IsHighlighted).ToList();
+            var list = _referenceToCurveSetDict.SelectMany(s => s.Value.SelectMany(x => x.HighlightedCurves)).Where(x=>x.IsHighlighted).Distinct().ToList();
             var points = list.SelectMany(s => s.GetTopoPointsToDelete()).ToList();
             _topoPointsDeleter.Delete(_doc, points);
             
