@@ -287,6 +287,7 @@ namespace UltimateTopographyEditTool.Services.UltimateFacadeNS
                 // The counter is reset on each start so that a value from an earlier session never
                 // carries over.
                 _counter = 0;
+                EnableDisableUpdatersForLaunch();
                 SetIniState(uiapp);
                 // GetTopo never returns null. When nothing is selected, InvalidElementId is passed
                 // on and the selection provider must handle that case itself.
@@ -364,8 +365,7 @@ namespace UltimateTopographyEditTool.Services.UltimateFacadeNS
         }
 
         /// <summary>
-        /// Used only by Restart. In Start the same switch is expected to happen inside the session
-        /// setup.
+        /// Used by Start and Restart to switch the updater groups for the session.
         /// </summary>
         private void EnableDisableUpdatersForLaunch()
         {
@@ -422,8 +422,8 @@ namespace UltimateTopographyEditTool.Services.UltimateFacadeNS
             // Listening stops here. The ActiveViewZoomToFit subscription made at application
             // startup stays in place across sessions.
             _journalListener.StopListening();
-            // Unregister differs from UnregisterHooks above: the hooks are per session, while
-            // Register happens once in ExternalAppActions.
+            // Unregister takes off the mouse and Tab handlers that RegisterHooks adds each session,
+            // so they do not pile up; what Register sets up once in ExternalAppActions stays.
             _temporaryPointsSelectionManager.Unregister();
         }
 
