@@ -90,9 +90,9 @@ internal class NewToposolidUpdater : RevitUpdater
         {
             var toposolid = _doc.GetElement(group.Key) as Toposolid;
             // The group holds only the new pieces; the source solid whose id is the key is
-            // appended so it is rewritten too. Its id comes from the stored mark, and a deleted
-            // source would add null here.
-            FixSplitGroup(group.Append(toposolid).ToList());
+            // appended so it is rewritten too. Its id comes from the stored mark; a source that is
+            // no longer in the document is not appended and only the new pieces are rewritten.
+            FixSplitGroup(toposolid == null ? group.ToList() : group.Append(toposolid).ToList());
         }
     }
 
