@@ -24,7 +24,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
         {
             // Constructing a DefaultTriggerAttribute ahead of InitializeComponent touches the
             // Microsoft.Xaml.Behaviors types before the XAML that uses them is loaded.
-            new DefaultTriggerAttribute(typeof(Trigger), typeof(TriggerBase));
+            new DefaultTriggerAttribute(typeof(Trigger), typeof(Microsoft.Xaml.Behaviors.TriggerBase));
             InitializeComponent();
         }
     }
