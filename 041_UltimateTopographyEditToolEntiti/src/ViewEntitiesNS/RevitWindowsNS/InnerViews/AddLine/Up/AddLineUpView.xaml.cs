@@ -14,7 +14,7 @@ public partial class AddLineUpView
     {
         // Touching these types loads the behaviors assembly before InitializeComponent parses the
         // XAML that may use it.
-        new DefaultTriggerAttribute(typeof(Trigger), typeof(TriggerBase), (object[])null);
+        new DefaultTriggerAttribute(typeof(Trigger), typeof(Microsoft.Xaml.Behaviors.TriggerBase), (object[])null);
         InitializeComponent();
     }
 }
