@@ -300,7 +300,8 @@ internal class SlopePathUpViewModel : INotifyPropertyChanged
             
             Slope = doubleValue;
             
-            if (IoCContainer.CurrentState.SelectionMode == SelectionMode.Command)
+            if (IoCContainer.CurrentState.SelectionMode == SelectionMode.Command
+                && Option != SlopePathFromPointOption.EndElevation)
             {
                 IoCContainer.CurrentState.PostAction = PostAction.Finish;
                 IoCContainer.PressKey.Esc();
@@ -323,9 +324,9 @@ internal class SlopePathUpViewModel : INotifyPropertyChanged
         get { return _arcCurve; }
         set
         {
-            // Steps smaller than 1.0 are ignored here. The plus and minus buttons therefore write
-            // the field directly in SetNewArcValueAndSedEsc.
-            if (Math.Abs(value - _arcCurve) < 1.0)
+            // Changes under 0.001 are ignored here. The plus and minus buttons write the field
+            // directly in SetNewArcValueAndSedEsc.
+            if (Math.Abs(value - _arcCurve) < 0.001)
             {
                 return;
             }
