@@ -287,7 +287,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
             if (isNewOffsetDoubleValue == false)
                 return;
 
-            var newOffsetValue = _absoluteOffset - SelectedElevationTypeElement.BaseElevation + _internalOriginElevation;
+            var newOffsetValue = _absoluteOffset - SelectedElevationTypeElement.BaseElevation;
             OffsetString = ConvertToString(newOffsetValue);
         }
 
