@@ -45,13 +45,13 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            string conform = $"/{Assembly.GetExecutingAssembly().GetName()};" +
+            string conform = $"/{Assembly.GetExecutingAssembly().GetName().Name};" +
                 $"component/Images/InnerViewImages/TypeProperties/ConformToCurveIcon.png";
             Uri conformUri = new Uri(conform, UriKind.RelativeOrAbsolute);
             ImageSource conformIIS = BitmapFrame.Create(conformUri);
             this.itemImageConform.Source = conformIIS;
 
-            string project = $"/{Assembly.GetExecutingAssembly().GetName()};" +
+            string project = $"/{Assembly.GetExecutingAssembly().GetName().Name};" +
                 $"component/Images/InnerViewImages/TypeProperties/ProjectSideIcon.png";
             Uri projectUri = new Uri(project, UriKind.RelativeOrAbsolute);
             ImageSource projectIIS = BitmapFrame.Create(projectUri);
