@@ -572,7 +572,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
             {
                 valid = false;
 
-                if (isCreatedPhase == true)
+                if (isCreatedPhase == false)
                 {
                     // Looked up by the stored demolished id. If that id is 0 (none) it is not
                     // among the created phases, so the invalid fallback is selected instead.
