@@ -26,7 +26,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM
         /// matches.
         /// </summary>
         public static readonly DependencyProperty ModeProperty = DependencyProperty.Register("Mode", typeof(string), typeof(EnvSmallToggleButton), new PropertyMetadata(null, new PropertyChangedCallback(ModeChange)));
-        public static readonly DependencyProperty MainModeProperty = DependencyProperty.Register("MainMode", typeof(MainMode), typeof(EnvSmallToggleButton), new PropertyMetadata(null));
+        public static readonly DependencyProperty MainModeProperty = DependencyProperty.Register("MainMode", typeof(MainMode), typeof(EnvSmallToggleButton), new PropertyMetadata(default(MainMode)));
         public static readonly DependencyProperty MainTextNullProperty = DependencyProperty.Register("MainTextNull", typeof(string), typeof(EnvSmallToggleButton), new PropertyMetadata(null));
         /// <summary>
         /// Defaults to 300 when the hosting XAML does not set a limit, so long translated text
