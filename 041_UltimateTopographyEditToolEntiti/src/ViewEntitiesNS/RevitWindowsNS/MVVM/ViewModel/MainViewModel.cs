@@ -317,10 +317,10 @@ internal class MainViewModel : INotifyPropertyChanged
 
 
     /// <summary>
-    /// The assembly's full display name, including version and culture, is inserted into the pack
+    /// The assembly's simple name, without version or culture, is inserted into the pack
     /// URI.
     /// </summary>
-    public string? IconUri => $"pack://application:,,,/{System.Reflection.Assembly.GetExecutingAssembly().GetName()};component/Images/CopyIcon.PNG";
+    public string? IconUri => $"pack://application:,,,/{System.Reflection.Assembly.GetExecutingAssembly().GetName().Name};component/Images/CopyIcon.PNG";
 
     public bool IsResetSketchEnabled
     {
