@@ -44,6 +44,7 @@ namespace Geometryanakyzer
                 ComputeReferences = false
             };
             GeometryElement geomElement = element.get_Geometry(options);
+            if (geomElement == null) return null;
 
             List<GeometryObject> geometryObjects = geomElement
                 .Where(x => x is GeometryInstance)
