@@ -42,6 +42,17 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void TopProfile_OfASolidBelowLevelZero_IsStillTheMeshOfItsUpwardFaces()
+        {
+            var doc = new Document();
+
+            var profile = new GeometryAnalyzer(Shape(doc, Box(-3, 2))).GetTopProfile();
+
+            Assert.NotNull(profile);
+            Assert.All(profile.Vertices, v => Assert.Equal(-1, v.Z, 9));
+        }
+
+        [Fact]
         public void AnElementWithoutASolidOrMesh_IsNotRecognised_AndGivesNoProfile()
         {
             var doc = new Document();

@@ -51,6 +51,8 @@ public class ProfileAnalizer
         // the build fails.
         var r = BuildMeshFromTriangels(triangles);
 
+        if (highestTriangle == null) return r;
+
         var newVertices = new List<XYZ>();
         var topTriangles = new List<MeshTriangle>();
 
@@ -65,10 +67,10 @@ public class ProfileAnalizer
         var loops = new List<GeometryObject>();
 
         Transaction transaction = new Transaction(_doc);
+        transaction.Start("Draw Top Triangles");
         DirectShape ds =
             DirectShape.CreateElement(_doc, new ElementId(BuiltInCategory.OST_GenericModel));
 
-        transaction.Start("Draw Top Triangles");
         {
             // Each triangle becomes three separate segments, and the a–c segment closes the loop.
             // Edges shared by neighbouring triangles are added once for each triangle.
@@ -125,9 +127,10 @@ public class ProfileAnalizer
 
             TessellatedShapeBuilderResult result = builder.GetBuildResult();
             var outcome = result.Outcome;
-            // Only a Sheet outcome is accepted, which fits an open top surface. Any other outcome,
-            // or an exception, falls through to null.
-            var success = outcome.Equals(TessellatedShapeBuilderOutcome.Sheet);
+            // Only a Sheet or Mesh outcome is accepted, which fits an open top surface. Any other
+            // outcome, or an exception, falls through to null.
+            var success = outcome.Equals(TessellatedShapeBuilderOutcome.Sheet)
+                          || outcome.Equals(TessellatedShapeBuilderOutcome.Mesh);
             if (success)
             {
                 var mesh = result.GetGeometricalObjects().First() as Mesh;

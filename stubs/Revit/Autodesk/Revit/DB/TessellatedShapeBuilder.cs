@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): builds geometry from tessellated faces; each connected face set becomes a solid of its valid faces (a mesh when the target is a mesh, or when a solid is asked for with a mesh to fall back to and the set is open), and a set whose edges do not all border two faces makes the outcome a sheet.
+// Stand-in for the host (Revit API): builds geometry from tessellated faces; each connected face set becomes a solid of its valid faces (a mesh when the target is a mesh, or when a solid is asked for with a mesh to fall back to and the set is open), and a set whose edges do not all border two faces makes the outcome a sheet (a mesh made makes it a mesh).
 using System.Collections.Generic;
 using System.Linq;
 

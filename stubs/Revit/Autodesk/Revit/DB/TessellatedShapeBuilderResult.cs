@@ -1,4 +1,4 @@
-// Stand-in for the host (Revit API): what a shape builder made.
+// Stand-in for the host (Revit API): what a shape builder made; a mesh made gives the outcome Mesh.
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
@@ -26,6 +26,6 @@ namespace Autodesk.Revit.DB
         /// <summary>Some face given to the builder was not valid and was left out.</summary>
         public bool HasInvalidData { get; }
 
-        public TessellatedShapeBuilderOutcome Outcome => _objects.Count == 0 ? TessellatedShapeBuilderOutcome.Nothing : _isSheet ? TessellatedShapeBuilderOutcome.Sheet : TessellatedShapeBuilderOutcome.Solid;
+        public TessellatedShapeBuilderOutcome Outcome => _objects.Count == 0 ? TessellatedShapeBuilderOutcome.Nothing : _objects[0] is Mesh ? TessellatedShapeBuilderOutcome.Mesh : _isSheet ? TessellatedShapeBuilderOutcome.Sheet : TessellatedShapeBuilderOutcome.Solid;
     }
 }
