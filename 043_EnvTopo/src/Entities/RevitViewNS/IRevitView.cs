@@ -12,5 +12,9 @@ namespace EnvTopo.Entities.RevitViewNS
         /// Lets callers check whether the view is already open before they show it.
         /// </summary>
         bool IsShown();
+        /// <summary>
+        /// Whether the view was closed through Finish, not through Cancel or its close button.
+        /// </summary>
+        bool IsFinished();
     }
 }

@@ -33,6 +33,11 @@ namespace EnvTopo.Entities.RevitViewNS
             return _view.IsShown();
         }
 
+        public bool IsFinished()
+        {
+            return ((VIewModel)_view.DataContext).IsFinished();
+        }
+
         private void SetRevitAsFather(RevitWindow mainView, UIApplication uiapp)
         {
             var hWndRevit = new WindowInteropHelper(mainView);

@@ -36,6 +36,11 @@ namespace EnvTopo.Entities.SelectionProviderNS
             {
                 transactionGroup.Start("EnvTopo actions");
                 StartSingleSelectionLoop();
+                if (CurrentState.Action == Action.Cancel || IsWindowShowen() is false && _revitView.IsFinished() is false)
+                {
+                    transactionGroup.RollBack();
+                    return;
+                }
                 DrawMesh();
                 // The original element is deleted only after the refined surface has been drawn,
                 // so the drawing step can still rely on the original geometry.
@@ -65,7 +70,7 @@ namespace EnvTopo.Entities.SelectionProviderNS
         private void StartSingleSelectionLoop()
         {
             // Each pass waits for one pick; the loop ends once the window is closed or its state
-            // reads Cancel or Finish, and both of those still draw the mesh afterwards.
+            // reads Cancel or Finish; a Cancel, or a window closed without Finish, draws nothing.
             while (StartSingleSelection() is false)
             {
             }
@@ -73,8 +78,7 @@ namespace EnvTopo.Entities.SelectionProviderNS
 
         private bool StartSingleSelection()
         {
-            // A closed window counts as finished, so closing it ends the loop even while the state
-            // still asks for a selection.
+            // A closed window ends the loop even while the state still asks for a selection.
             if (IsWindowShowen() is false) return true;
             switch (CurrentState.Action)
             {
