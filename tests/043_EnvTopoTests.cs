@@ -30,6 +30,17 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void EnvMesh_Points_AreKeptByItsPieces_AndGoWithAPointDeletedWithoutFilling()
+        {
+            var mesh = new EnvMesh(Polygon(new XYZ(0, 0, 0), new XYZ(0, 10, 0), new XYZ(10, 10, 0), new XYZ(10, 0, 0)), 0.01);
+
+            var piece = Assert.Single(mesh.Divide(16));
+            Assert.Equal(4, piece.CollectGeomObjects().OfType<Point>().Count());
+            mesh.DeletePointsWithoutFilling(new List<XYZ> { new XYZ(0, 0, 0) });
+            Assert.Equal(3, mesh.CollectGeomObjects().OfType<Point>().Count());
+        }
+
+        [Fact]
         public void EnvMesh_SlopedSurface_DrawsItsContoursAtEachStep_AFlatOneNone()
         {
             var sloped = new EnvMesh(Polygon(new XYZ(0, 0, 0), new XYZ(0, 10, 1), new XYZ(10, 10, 1), new XYZ(10, 0, 0)), 0.01);

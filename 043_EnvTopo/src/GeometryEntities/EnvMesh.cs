@@ -95,6 +95,7 @@ namespace EnvTopo.GeometryEntities
 
             IList<MeshTriangle> connectedTriangles = closestMeshPoint.GetConnectedTriangles();
             RemoveTriangles(connectedTriangles);
+            DeletePointFromLists(closestMeshPoint);
         }
 
         private IList<MeshTriangle> RebuildTriangles(IList<MeshTriangle> meshTriangles,
@@ -120,6 +121,7 @@ namespace EnvTopo.GeometryEntities
                 x.Point,
                 _counter.GetNextPointId(),
                 MinDistanceBetweenPoints));
+            foreach (var p in pointsDict.Values) AddPointToLists(p);
 
             return pointsDict;
         }
@@ -619,6 +621,7 @@ namespace EnvTopo.GeometryEntities
             IList<MeshTriangle> orderTriangles = OrderTrianglesCounterClockWise(directTriangles, meshPoint);
 
             var list = new List<MeshTriangle>();
+            if (orderTriangles.Count < 2) return list;
             for (int counter = 0; counter < orderTriangles.Count; counter++)
             {
                 int index = counter == orderTriangles.Count - 1 ? 0 : counter + 1;
@@ -840,6 +843,7 @@ namespace EnvTopo.GeometryEntities
             MeshTriangle meshTriangle = CreateIniTriangle(selectedPoints);
             if (meshTriangle.IsValid == false) return;
             AddTriangleToStructure(meshTriangle);
+            foreach (var p in _meshPoints.Except(selectedPoints).ToList()) AddPointToTopology(p);
         }
 
         private void AddTrianglesToStructure(IList<MeshTriangle> triangles)
