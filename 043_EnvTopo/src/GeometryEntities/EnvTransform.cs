@@ -220,9 +220,6 @@ namespace EnvTopo.GeometryEntities
 
             transform.Origin = origin;
 
-            // The inverse is taken here, while the bases are still the identity, so it captures
-            // only the move to the plane origin.
-            EnvTransform invertedTransform = transform.Inverse;
             (EnvPoint dBasis, EnvPoint eBasis) = GetBasisByNormal(normal.Normalize());
 
             // A local frame whose Z axis is the plane normal. Mirroring in it just negates the
@@ -230,6 +227,10 @@ namespace EnvTopo.GeometryEntities
             transform.BasisX = dBasis;
             transform.BasisZ = normal;
             transform.BasisY = eBasis;
+
+            // The inverse is taken once the frame is complete, so it captures both the move to the
+            // plane origin and the rotation into the local frame.
+            EnvTransform invertedTransform = transform.Inverse;
 
             EnvTransform reflectionTransform = Identity;
 
@@ -264,8 +265,8 @@ namespace EnvTopo.GeometryEntities
                 .Select((s, index) => (normal[s], index))
                 .FirstOrDefault(x => Math.Abs(x.Item1) > 1e-6).Item2;
 
-            // Sets that component to minus the sum of the others divided by it, leaving the rest
-            // at zero, and then normalizes the vector.
+            // Sets that component to minus the sum of the others divided by it, setting the rest
+            // to one, and then normalizes the vector.
             EnvPoint pointA = GetBasisX(zeroIndex, Enumerable.Range(0, 3).Except(new List<int>() {zeroIndex}).ToList().Sum(s => -normal[s]) / normal[zeroIndex]);
             EnvPoint pointB = normal.CrossProduct(pointA).Normalize();
 
@@ -276,11 +277,11 @@ namespace EnvTopo.GeometryEntities
             switch (notZeroIndex)
             {
                 case 0:
-                    return new EnvPoint(value, 0.0, 0.0).Normalize();
+                    return new EnvPoint(value, 1.0, 1.0).Normalize();
                 case 1:
-                    return new EnvPoint(0.0, value, 0.0).Normalize();
+                    return new EnvPoint(1.0, value, 1.0).Normalize();
                 case 2:
-                    return new EnvPoint(0.0, 0.0, value).Normalize();
+                    return new EnvPoint(1.0, 1.0, value).Normalize();
                 // Only indices 0 to 2 name an axis.
                 default:
                     throw new Exception("Wrong index.");
