@@ -37,11 +37,18 @@ public class MeshBorder
         FlatLine = new EnvLine(startPoint.FlatPoint, endPoint.FlatPoint);
         _id = id;
         _triangles = [];
-        // A zero-length edge gets no Revit line, because Line.CreateBound rejects coincident end
-        // points, so callers must handle a null Line.
-        Line = startPoint.Point.DistanceTo(endPoint.Point) < double.Epsilon
-            ? null
-            : Line.CreateBound(startPoint.Point.ToXYZ(), endPoint.Point.ToXYZ());
+        // An edge too short for Revit gets no Revit line, because Line.CreateBound rejects
+        // coincident or nearly coincident end points, so callers must handle a null Line.
+        try
+        {
+            Line = startPoint.Point.DistanceTo(endPoint.Point) < double.Epsilon
+                ? null
+                : Line.CreateBound(startPoint.Point.ToXYZ(), endPoint.Point.ToXYZ());
+        }
+        catch (Autodesk.Revit.Exceptions.ArgumentsInconsistentException)
+        {
+            Line = null;
+        }
 
         // Must run before the edge is reachable, since GetBorderTo and GetConnectedPoints read
         // each point's border list.
@@ -93,10 +100,10 @@ public class MeshBorder
         var endPointElevation = EndPoint.Elevation;
 
         // Linear fraction along the edge: start 10, end 20, elevation 15 gives 0.5. Equal end
-        // elevations divide by zero, giving infinity or NaN; NaN passes the range test.
+        // elevations divide by zero, giving infinity or NaN; NaN is rejected explicitly.
         var p = (elevation - startPointElevation) / (endPointElevation - startPointElevation);
         // Rejects heights outside the edge's span, allowing only an epsilon margin for rounding.
-        if (p is > 1 + double.Epsilon or < 0 - double.Epsilon) return null;
+        if (double.IsNaN(p) || p is > 1 + double.Epsilon or < 0 - double.Epsilon) return null;
         // Interpolates in plan only; the height is set directly from the requested elevation.
         var pointAtLine = FlatLine.Evaluate(p, true);
         return new EnvPoint(pointAtLine.X, pointAtLine.Y, elevation);

@@ -16,7 +16,7 @@ namespace Autodesk.Revit.DB
         {
             double length = endpoint1.DistanceTo(endpoint2);
             if (length < 1e-9)
-                throw new Autodesk.Revit.Exceptions.ArgumentException("The points are too close to make a line.");
+                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The points are too close to make a line.");
             return new Line(endpoint1, (endpoint2 - endpoint1) / length, 0, length, true);
         }
 
