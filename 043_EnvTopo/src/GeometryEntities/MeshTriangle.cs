@@ -108,11 +108,10 @@ namespace EnvTopo.GeometryEntities
         }
 
         /// <summary>
-        /// Lines are emitted only at multiples of step from the truncated min coefficient up to,
-        /// but not including, the truncated max coefficient. With step 1.0 and elevations 2.4, 3.1
-        /// and 5.7, lines are tried at 2.0, 3.0 and 4.0. Because of the int cast, negative
-        /// elevations truncate toward zero rather than flooring. A null step yields no contour
-        /// lines.
+        /// Lines are emitted only at multiples of step from the floored min coefficient up to and
+        /// including the floored max coefficient. With step 1.0 and elevations 2.4, 3.1 and 5.7,
+        /// lines are tried at 2.0, 3.0, 4.0 and 5.0. Negative elevations are floored as well. A
+        /// null step yields no contour lines.
         /// </summary>
         private List<EnvLine> CalculateIsogyps(double? step)
         {
@@ -120,10 +119,10 @@ namespace EnvTopo.GeometryEntities
             {
                 return new List<EnvLine>();
             }
-            int minCoef = (int)(_points.Min(s => s.Elevation) / step.Value);
-            int maxCoef = (int)(_points.Max(s => s.Elevation) / step.Value);
+            int minCoef = (int)Math.Floor(_points.Min(s => s.Elevation) / step.Value);
+            int maxCoef = (int)Math.Floor(_points.Max(s => s.Elevation) / step.Value);
             List<EnvLine> lines = new List<EnvLine>();
-            for (int i = minCoef; i < maxCoef; i++)
+            for (int i = minCoef; i <= maxCoef; i++)
             {
                 EnvLine line = GetLineAtElevation(i * step.Value);
                 if (line != null)
