@@ -161,10 +161,10 @@ namespace EnvTopo.GeometryEntities.ResultingSurfaceIoC.Utils
         private int GetSign(EnvPoint point)
         {
             var crossProductZValue = CrossProduct(point).Z;
-            // Near-parallel vectors get sign 0, which makes the returned angle 0 even when they
-            // point in opposite directions.
-            if (Math.Abs(crossProductZValue) < 1e-7) crossProductZValue = 0;
-            return Math.Sign(crossProductZValue);
+            // Near-parallel vectors (relative to their lengths) get sign 1, so opposite directions
+            // give pi.
+            if (Math.Abs(crossProductZValue) < 1e-7 * GetLength() * point.GetLength()) crossProductZValue = 0;
+            return crossProductZValue < 0 ? -1 : 1;
         }
 
         /// <summary>
