@@ -198,7 +198,7 @@ namespace EnvTopo.Tools
                 var point2 = (0.5 * (boundaryList[i].GetEndPoint(0) + boundaryList[i].GetEndPoint(1)) - point).Normalize();
                 // The line runs from the point along the negated direction, scaled by the bounding
                 // length.
-                var line = new EnvLine(point, point2.Negate() * dist);
+                var line = new EnvLine(point, point + point2.Negate() * dist);
 
                 var interList = new List<EnvPoint>();
                 for (int j = 0; j < boundaryList.Count; j++)
@@ -309,10 +309,10 @@ namespace EnvTopo.Tools
             // point lies outside them.
             var vertexList = new List<EnvPoint>()
             {
-                new EnvPoint(minx, xlength, 0),
-                new EnvPoint(maxx, xlength, 0),
-                new EnvPoint(maxx, xlength2, 0),
-                new EnvPoint(minx, xlength2, 0),
+                new EnvPoint(xlength, minx, 0),
+                new EnvPoint(xlength, maxx, 0),
+                new EnvPoint(xlength2, maxx, 0),
+                new EnvPoint(xlength2, minx, 0),
             };
             var maxLength = vertexList.Max(s => s.DistanceTo(envPoint));
             // The longer of the two lengths is used, so a ray from any point always crosses every
