@@ -57,9 +57,6 @@ internal sealed partial class FailureHandler
 		foreach (FailureMessageAccessor failureMessageAccessor in failuresAccessor.GetFailureMessages())
 		{
 			FailureHandler.GuidHolder holder = new FailureHandler.GuidHolder();
-			// Called on every message, so every warning is deleted on the first pass regardless of
-			// the lists below.
-			failuresAccessor.DeleteAllWarnings();
 
 			holder.FailureGuid = failureMessageAccessor.GetFailureDefinitionId().Guid;
 
