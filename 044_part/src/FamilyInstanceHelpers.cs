@@ -99,7 +99,10 @@ internal static class FamilyInstanceHelpers
 		{
 			return null;
 		}
-		document.LoadFamilySymbol(text3, message, new FamilyLoadOptions(), out var symbol);
+		if (!document.LoadFamilySymbol(text3, message, new FamilyLoadOptions(), out var symbol) || symbol == null)
+		{
+			return null;
+		}
 		// Inactive symbols cannot be placed, and Regenerate makes the activation take effect
 		// before the symbol is used.
 		if (!symbol.IsActive)
