@@ -13,10 +13,10 @@ internal static partial class GeometryBuilder
 		bool isCapGivenZAnInterval = cap.Any(s => RevitExtensions.Round2(pt.Angle).Equals(RevitExtensions.Round2(s.Angle)));
 		bool isCapGivenZInBasePoint = !isCapGivenZAnInterval;
 		// The loop assumes cap is ordered by ascending Angle; counterK ends at the first entry
-		// whose angle reaches pt.Angle.
+		// whose angle reaches pt.Angle, or at the last entry when none does.
 		if (isCapGivenZInBasePoint)
 		{
-			int counterK = 0;
+			int counterK = cap.Count - 1;
 			int t;
 			for (t = 0; t < cap.Count; t++)
 			{
@@ -124,8 +124,8 @@ internal static partial class GeometryBuilder
 	public static List<CurveLoopInfo> InsertEdgeSorted(CurveLoopInfo edge, List<CurveLoopInfo> edges)
 	{
 		// The edge goes before the first entry with a strictly higher rounded Offset; when none is
-		// higher, insertIndex stays 0 and the edge is put at the front.
-		int insertIndex = 0;
+		// higher, insertIndex stays at the end and the edge is put at the back.
+		int insertIndex = edges.Count;
 		for (int i = 0; i < edges.Count; i++)
 		{
 			bool isLower = RevitExtensions.Round2(edge.Offset) < RevitExtensions.Round2(edges[i].Offset);
