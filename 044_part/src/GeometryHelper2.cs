@@ -276,7 +276,7 @@ internal sealed class GeometryHelper2
 	}
 
 	/// <summary>
-	/// Unlike the overload above, the current point is excluded through reference Except, and
+	/// Unlike the overload above, the current point is excluded by its index in the match list, and
 	/// neighbours are removed by strict distance below the tolerance.
 	/// </summary>
 	public static List<XYZ> RemoveNearbyPoints(List<XYZ> points, double tolerance)
@@ -301,10 +301,8 @@ internal sealed class GeometryHelper2
 				bool flag2 = list.Count > 1;
 				if (flag2)
 				{
-					List<XYZ> list2 = list.Except(new List<XYZ>
-					{
-						points[index]
-					}).ToList<XYZ>();
+					int self = list.IndexOf(points[index]);
+					List<XYZ> list2 = list.Where((xyz, n) => n != self).ToList<XYZ>();
 					for (int j = 0; j < list2.Count; j++)
 					{
 						points.Remove(list2[j]);
