@@ -636,7 +636,7 @@ internal static class RevitExtensions
             var viewPlans = new FilteredElementCollector(RevitSession.ActiveDocument)
                              .OfClass(typeof(ViewPlan))
                              .Cast<ViewPlan>()
-                             .Where(plan => plan != null)
+                             .Where(plan => plan != null && plan.GenLevel != null)
                              .OrderBy(plan => plan.GenLevel.Elevation)
                              .ToList();
             if (!viewPlans.Any())
