@@ -306,7 +306,7 @@ internal sealed partial class SegmentPlanner
     }
 
     /// <summary>
-    /// Returns true when the result is Disjoint. The curve is first moved to the face's height, so
+    /// Returns true when the result is not Disjoint. The curve is first moved to the face's height, so
     /// only its plan position matters.
     /// </summary>
     public static bool FaceIntersectsCurve(Face face, Curve curve)
@@ -314,7 +314,7 @@ internal sealed partial class SegmentPlanner
         double faceHeight = GeometryUtils.GetFaceHeight(face);
         var flatCurve = RevitExtensions.FlattenToHeight(curve.Clone(), faceHeight);
         var comparison = face.Intersect(flatCurve, out IntersectionResultArray intersections);
-        return comparison.Equals(SetComparisonResult.Disjoint);
+        return !comparison.Equals(SetComparisonResult.Disjoint);
     }
 
     private sealed partial class LoopItem
