@@ -490,14 +490,15 @@ internal static class SolidFactory
                     var geomId = brepBuilder.AddFace(geometry, faceInfomation.Item3);
                     var loopId = brepBuilder.AddLoop(geomId);
 
-                    // The loop is flipped only after the face is added, and Flip changes the
-                    // caller's CurveLoop in place. Only the top cap has Item3 = true in
+                    // The loop is flipped only after the face is added, and Flip acts on a copy,
+                    // so the caller's CurveLoop keeps its orientation. Only the top cap has Item3 = true in
                     // ExtrudeSolidWithCaps, so only its loop is turned.
+                    CurveLoop loopToAdd = CurveLoop.CreateViaCopy(faceInfomation.Item2);
                     if (faceInfomation.Item3)
                     {
-                        faceInfomation.Item2.Flip();
+                        loopToAdd.Flip();
                     }
-                    foreach (Curve curveInLoop in faceInfomation.Item2)
+                    foreach (Curve curveInLoop in loopToAdd)
                     {
                         var tupel = pathAandBRepBuilder.FirstOrDefault(x => x.Item1.Evaluate(0.5, true).IsAlmostEqualTo(curveInLoop.Evaluate(0.5, true), 0.001));
                         bool isReverse = !tupel.Item1.GetEndPoint(0).IsAlmostEqualTo(curveInLoop.GetEndPoint(0));
