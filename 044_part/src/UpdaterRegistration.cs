@@ -59,10 +59,12 @@ static class UpdaterRegistration
         {
             try
             {
-                // An updater found in the registry before the unregister loop is not registered
+                // An updater still in the registry after the unregister loop is not registered
                 // again here, so when unregistering fails silently it keeps its old registration
                 // and only gets new triggers.
-                if (!registeredUpdaters.Any(x => x.UpdaterName == updater.GetUpdaterName()))
+                if (doc?.IsValidObject == true
+                        ? !UpdaterRegistry.IsUpdaterRegistered(updater.GetUpdaterId(), doc)
+                        : !UpdaterRegistry.IsUpdaterRegistered(updater.GetUpdaterId()))
                 {
                     if (doc?.IsValidObject == true)
                     {
