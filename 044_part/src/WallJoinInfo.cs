@@ -32,8 +32,8 @@ internal sealed class WallJoinInfo
         IsJoinAllowed = Autodesk.Revit.DB.WallUtils.IsWallJoinAllowedAtEnd(targetWall, end);
         WallJoinType = (targetWall.Location as LocationCurve).get_JoinType(end);
 
-        // Non-wall elements at the join become null through Cast and are dropped, along with the
+        // Non-wall elements at the join are skipped by OfType and are dropped, along with the
         // wall itself.
-        ConnectedWalls = (((targetWall.Location as LocationCurve).get_ElementsAtJoin(end)).Cast<Wall>().Where(joined => joined != null)).Where(joined => joined.Id != targetWall.Id).ToList();
+        ConnectedWalls = (((targetWall.Location as LocationCurve).get_ElementsAtJoin(end)).OfType<Wall>().Where(joined => joined != null)).Where(joined => joined.Id != targetWall.Id).ToList();
     }
 }
