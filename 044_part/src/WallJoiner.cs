@@ -70,9 +70,9 @@ internal sealed class WallJoiner
                     double parameter = baseCurve.Project(RevitExtensions.WithZ(hits.First(), 0d)).Parameter;
 
                     List<(double, XYZ)> paramsB = [.. wparamXB.Select(t => (baseCurve.Project(RevitExtensions.WithZ(t, 0d)).Parameter, t))];
-                    // The insertion index stays 0 when the new parameter is past every existing
-                    // point. In that case the point goes to the front of the list, not the end.
-                    int index = 0;
+                    // The insertion index defaults to the list length when the new parameter is
+                    // past every existing point. In that case the point goes to the end of the list.
+                    int index = paramsB.Count;
                     for (int i = 0; i < paramsB.Count; i++)
                     {
                         if (parameter <= paramsB[i].Item1)
@@ -86,7 +86,7 @@ internal sealed class WallJoiner
                     wparamXB.Insert(index, hits.First());
 
                     List<(double, XYZ)> paramsC = [.. wparamXC.Select(t => (baseCurve.Project(RevitExtensions.WithZ(t, 0d)).Parameter, t))];
-                    index = 0;
+                    index = paramsC.Count;
                     for (int i = 0; i < paramsC.Count; i++)
                     {
                         if (parameter <= paramsC[i].Item1)
@@ -664,8 +664,8 @@ internal sealed class WallJoiner
                                 if (result2 != null && result2.Distance <= PointTolerance)
                                 {
                                     XYZ ch = GetFaceDirection((PlanarFace)item.Face);
-                                    double ch2 = ch.AngleOnPlaneTo(awd2, XYZ.BasisX);
-                                    double ch3 = ch.AngleOnPlaneTo(awd2.Negate(), XYZ.BasisX);
+                                    double ch2 = ch.AngleOnPlaneTo(awd2, XYZ.BasisZ);
+                                    double ch3 = ch.AngleOnPlaneTo(awd2.Negate(), XYZ.BasisZ);
                                     // The face direction is flipped to the side closer in angle to
                                     // the axis normal, so outer and inner stay on consistent
                                     // sides.
@@ -719,8 +719,8 @@ internal sealed class WallJoiner
                                 if (result2 != null && result2.Distance <= PointTolerance)
                                 {
                                     XYZ ch = GetFaceDirection((PlanarFace)item.Face);
-                                    double ch2 = ch.AngleOnPlaneTo(awd2, XYZ.BasisX);
-                                    double ch3 = ch.AngleOnPlaneTo(awd2.Negate(), XYZ.BasisX);
+                                    double ch2 = ch.AngleOnPlaneTo(awd2, XYZ.BasisZ);
+                                    double ch3 = ch.AngleOnPlaneTo(awd2.Negate(), XYZ.BasisZ);
                                     awd2 = ch2 < ch3 ? ch : ch.Negate();
                                     point = RevitExtensions.WithZ(result2.XYZPoint, point.Z);
                                     break;
