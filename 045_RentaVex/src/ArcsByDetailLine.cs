@@ -54,6 +54,9 @@ namespace RentaVex
             // Only each line's start point is collected in the loop, so the last selected line's
             // end point closes the list. Selection order must follow the chain of lines for the
             // points to run in sequence.
+            if (curve == null)
+                return Result.Cancelled;
+
             XYZ? p2 = curve.GetEndPoint(1);
 
             endPoints.Add(p2);
@@ -209,8 +212,6 @@ namespace RentaVex
             Arc pointCircle = Arc.Create(point, radius, 0, 2 * Math.PI, XYZ.BasisX, XYZ.BasisY);
 
             ModelCurve modelLineCircle = document.Create.NewModelCurve(pointCircle, sketchPlane!);
-
-            modelLineCircle = document.Create.NewModelCurve(pointCircle, sketchPlane!);
 
             document.ActiveView.SetElementOverrides(modelLineCircle.Id, overrideSettings);
 
