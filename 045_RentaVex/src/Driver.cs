@@ -41,7 +41,7 @@ namespace RentaVex
                 int stfig_point_index = 0;
                 int edfig_point_index = 0;
 
-                if (first_index < prev_figure.indexes.Count - 1 && last_index > 0)
+                if (first_index >= 0 && first_index < prev_figure.indexes.Count - 1 && last_index > 0)
                 {
                     // figures overlap: split the shared part in half
                     stfig_point_index = last_index / 2;
