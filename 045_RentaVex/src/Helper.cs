@@ -106,8 +106,9 @@ namespace RentaVex
 
             textNoteOptions = new TextNoteOptions();
             textNoteOptions.TypeId = document.GetDefaultElementTypeId(ElementTypeGroup.TextNoteType);
-            // The label is placed at the point itself, and an empty text still creates a note.
-            textNote = TextNote.Create(document, document.ActiveView.Id, point, text, textNoteOptions);
+            // The label is placed at the point itself; an empty text creates no note.
+            if (!string.IsNullOrEmpty(text))
+                textNote = TextNote.Create(document, document.ActiveView.Id, point, text, textNoteOptions);
 
             trans.Commit();
         }
