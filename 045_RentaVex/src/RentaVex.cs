@@ -20,8 +20,8 @@ namespace RentaVex
 
             // These are static, so every new instance overwrites the settings of all earlier ones.
             Opt.maxDeviation_ft = maxDeviation_ft;
-            Opt.cosB = Math.Cos(2 / numberOfSides);
-            Opt.chordMagicTreshold = numberOfSides * Math.Sin(2.0 * (2 / numberOfSides)) / 2;
+            Opt.cosB = Math.Cos(2.0 / numberOfSides);
+            Opt.chordMagicTreshold = numberOfSides * Math.Sin(2.0 * (2.0 / numberOfSides)) / 2;
         }
         /// <summary>
         /// realisation of my algorithm to remove apex curves from curveloop 
