@@ -330,7 +330,7 @@ namespace ArrangeWalls.BL.UIControl
             // Both counters are overwritten on each change and are not added to the previous
             // values.
             SelectWalls(arrangedWalls.Count(el => el is Wall));
-            SelectionRevitLinks(arrangedWalls.Where(el => el is RevitLinkInstance).Count());
+            SelectionRevitLinks(arrangedWalls.Count(el => !(el is Wall)));
         }
 
         private void SelectWalls(int count)
