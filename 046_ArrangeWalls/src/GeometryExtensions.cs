@@ -156,8 +156,9 @@ internal static partial class GeometryExtensions
     {
         // X values within 1e-9 after rounding count as equal and Y decides; for example
         // (1.0000000001, 5) and (1, 2) order as (1, 2) first.
-        bool isOrdered = first.X < second.X
-            || (Math.Round(first.X, 9).Equals(Math.Round(second.X, 9)) && first.Y < second.Y);
+        bool isOrdered = Math.Round(first.X, 9).Equals(Math.Round(second.X, 9))
+            ? first.Y < second.Y
+            : first.X < second.X;
 
         return isOrdered
             ? (first.X, first.Y, second.X, second.Y)
