@@ -95,12 +95,13 @@ sealed class RailingPasteHandler
         }
         foreach (var item in railings)
         {
+            Transaction t = null;
             try
             {
                 List<ElementId> ids = item.Ids.Where(IsValidElement).Select(GetElementId).ToList();
                 // The wall id goes last, after the stored ids that still resolve.
                 ids.Add(wall.Id);
-                Transaction t = new Transaction(doc);
+                t = new Transaction(doc);
                 ErrorSwallower.Set(t);
                 // A transaction is started only when the document is not already modifiable;
                 // otherwise the command runs inside the caller's open transaction and nothing is
@@ -120,6 +121,14 @@ sealed class RailingPasteHandler
             }
             catch (Exception)
             {
+                if (t != null && t.HasStarted() && !t.HasEnded())
+                {
+                    t.RollBack();
+                }
+            }
+            finally
+            {
+                t?.Dispose();
             }
         }
     }
