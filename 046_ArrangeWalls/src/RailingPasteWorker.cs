@@ -122,7 +122,7 @@ internal sealed class RailingPasteWorker
 
                 hostIds.Add(newWall.Id);
 
-                Transaction copyTrans = new Transaction(_doc);
+                using Transaction copyTrans = new Transaction(_doc);
 
                 ErrorSwallower.Set(copyTrans);
 
