@@ -197,10 +197,9 @@ internal sealed partial class WallArranger
                 // from HighestCutLevel that is still at or above the bend. End bends of the bottom
                 // profile rise to the highest step from LowestCutLevel that is still at or below
                 // it. With HighestCutLevel 10, step 2 and a bend at 7.3, the loop stops at 8.
-                if (polyline.IsClosed || (isFlat && HighestCutLevel.HasValue))
+                if ((polyline.IsClosed || isFlat) && HighestCutLevel.HasValue)
                 {
-                    // A flat profile reaches this line only when HighestCutLevel has a value, and
-                    // a top polyline exists only when HighestCutLevel had one in the first pass.
+                    // Either profile reaches this line only when HighestCutLevel has a value.
                     // Otherwise the tops were never stepped.
                     double level = HighestCutLevel.Value;
                     double snapped = HighestCutLevel.Value;
@@ -669,7 +668,7 @@ internal sealed partial class WallArranger
         }
 
         // 상단 높이를 반올림 단위에 맞게 보정합니다.
-        if (arrangeData.StepRoundOff > 0)
+        if (arrangeData.StepRoundOff > 0 && wallData.Any())
         {
             // The first wall's top elevation is rounded up to a multiple of StepRoundOff, and that
             // same difference is added to every wall. For example, top 10.3 with StepRoundOff 0.5
