@@ -369,6 +369,10 @@ internal sealed partial class WallArranger2
                 {
                     RevitLinkInstance linkInstance = this.document.GetElement(linkId) as RevitLinkInstance;
                     Document linkDocument = linkInstance?.GetLinkDocument();
+                    if (linkDocument == null)
+                    {
+                        continue;
+                    }
                     Element linkedElement = linkDocument.GetElement(elementId);
                     Reference reference = new Reference(linkedElement);
                     // Linked elements need a link reference so hits resolve through the link
