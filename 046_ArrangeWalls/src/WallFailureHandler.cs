@@ -24,8 +24,11 @@ internal static class WallFailureHandler
         accessor.DeleteAllWarnings();
         foreach (FailureMessageAccessor failure in accessor.GetFailureMessages())
         {
-            // Every remaining failure gets MoveElements, not only the ids in the list above, and
-            // the commit result is set on each pass.
+            // Only the ids in the list above that offer MoveElements are resolved, and
+            // the commit result is set for each one resolved.
+            if (!wallFailureIds.Contains(failure.GetFailureDefinitionId())
+                || !failure.HasResolutionOfType(FailureResolutionType.MoveElements))
+                continue;
             failure.SetCurrentResolutionType(FailureResolutionType.MoveElements);
             accessor.ResolveFailure(failure);
             failuresArgs.SetProcessingResult(FailureProcessingResult.ProceedWithCommit);
