@@ -46,6 +46,21 @@ namespace EnvLoader.Tests
             Assert.All(sequences, s => Assert.True(s.IsValidObject));
         }
 
+        // Walls that chain w-y-x-z, met in the order x, y, z, w: after y and z join x, w still finds y's free end.
+        [Fact]
+        public void Grouper_JoinsAWallMeetingTheFreeEndOfAnEarlierMerge()
+        {
+            var doc = new Document();
+            var x = Wall(doc, XYZ.Zero, new XYZ(10, 0, 0));
+            var y = Wall(doc, new XYZ(10, 0, 0), new XYZ(10, 10, 0));
+            var z = Wall(doc, new XYZ(0, -10, 0), XYZ.Zero);
+            var w = Wall(doc, new XYZ(10, 10, 0), new XYZ(20, 20, 0));
+
+            var sequences = WallGrouper.BuildSequences(new[] { x, y, z, w });
+
+            Assert.Equal(4, sequences.Single().Sequence.Count);
+        }
+
         // The step profiles' segments meet only where both hold the point; a shared end point counts only when extending.
         [Fact]
         public void Segments_MeetInsideBoth_SharedEndsOnlyWhenExtended()

@@ -42,8 +42,7 @@ internal static class WallGrouper
         // Merges chains that touch end to end even when they lie on different lines, such as two
         // walls meeting at a corner.
         wallGroupsByLine = CombineWalls(wallGroupsByLine);
-        // Rechains the merged groups, because the merge only appends one list to another and
-        // leaves no valid end-to-end order.
+        // Rechains the merged groups so each one is walked end to end from a free end.
         wallGroupsByLine = GatherVertical(wallGroupsByLine);
         #endregion
 
@@ -86,7 +85,15 @@ internal static class WallGrouper
                 {
                     if (ConnectWallGroups(wallGroups[i], wallGroups[j]))
                     {
-                        wallGroups[i].AddRange(wallGroups[j]);
+                        List<Wall> second = wallGroups[j];
+                        if (ConnectWalls(wallGroups[i].Last(), second.First()))
+                            wallGroups[i].AddRange(second);
+                        else if (ConnectWalls(wallGroups[i].Last(), second.Last()))
+                            wallGroups[i].AddRange(Enumerable.Reverse(second));
+                        else if (ConnectWalls(wallGroups[i].First(), second.Last()))
+                            wallGroups[i].InsertRange(0, second);
+                        else
+                            wallGroups[i].InsertRange(0, Enumerable.Reverse(second));
                         wallGroups.RemoveAt(j);
 
                         canProceed = true;
