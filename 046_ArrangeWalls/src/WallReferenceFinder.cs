@@ -125,8 +125,7 @@ internal sealed class WallReferenceFinder
 
     /// <summary>
     /// Builds an OR of category filters in automatic mode, or an OR of type-id equality rules in
-    /// manual mode. With an empty list the filter stays null, and the intersector is created from
-    /// that null filter.
+    /// manual mode. With an empty list the filter stays null, and no intersector is created.
     /// </summary>
     private void CreateFilter(View3D in3DView)
     {
@@ -168,6 +167,7 @@ internal sealed class WallReferenceFinder
 
         // FindReferencesInRevitLinks follows AnalyzeLinks, so ray hits can come from linked
         // documents as well.
+        if (this._filter is null) return;
         this.ReferenceIntersector = new ReferenceIntersector(this._filter, FindReferenceTarget.All, in3DView);
         this.ReferenceIntersector.FindReferencesInRevitLinks = this._data.AnalyzeLinks;
     }
@@ -319,6 +319,7 @@ internal sealed class WallReferenceFinder
     /// </summary>
     public void ComputeHeightRange(Projection projection)
     {
+        if (this.ReferenceIntersector is null) return;
         var reflines = new Dictionary<ElementId, List<Autodesk.Revit.DB.Reference>>();
         foreach (var pnt in projection.LayerPoints)
         {
