@@ -41,14 +41,14 @@ namespace PluginLib.Creators
             // barbs starting 8 units along.
             var pointOnLine = line.Evaluate(0.8, true);
 
-            // The barb offset is perpendicular to the line within the active view's plane, and its
+            // The barb offset is perpendicular to the line within the target view's plane, and its
             // length is 10% of the line length.
             var l2 = Line.CreateBound(line.GetEndPoint(1),
-                pointOnLine._MoveXyzByVector(line.Direction.CrossProduct(_doc.ActiveView.ViewDirection),
+                pointOnLine._MoveXyzByVector(line.Direction.CrossProduct(view.ViewDirection),
                     line.ApproximateLength * 0.1));
             CreateDetailLine(l2, view);
             var l3 = Line.CreateBound(line.GetEndPoint(1), pointOnLine._MoveXyzByVector(
-                line.Direction.CrossProduct(_doc.ActiveView.ViewDirection).Negate(),
+                line.Direction.CrossProduct(view.ViewDirection).Negate(),
                 line.ApproximateLength * 0.1));
             CreateDetailLine(l3, view);
         }
@@ -166,11 +166,11 @@ namespace PluginLib.Creators
             var pointOnLine = line.Evaluate(0.8, true);
 
             var l2 = Line.CreateBound(line.GetEndPoint(1),
-                pointOnLine._MoveXyzByVector(line.Direction.CrossProduct(_doc.ActiveView.ViewDirection),
+                pointOnLine._MoveXyzByVector(line.Direction.CrossProduct((doc ?? _doc).ActiveView.ViewDirection),
                     line.ApproximateLength * 0.1));
             CreateModelLine(l2, doc, null);
             var l3 = Line.CreateBound(line.GetEndPoint(1), pointOnLine._MoveXyzByVector(
-                line.Direction.CrossProduct(_doc.ActiveView.ViewDirection).Negate(),
+                line.Direction.CrossProduct((doc ?? _doc).ActiveView.ViewDirection).Negate(),
                 line.ApproximateLength * 0.1));
             CreateModelLine(l3, doc, null);
         }
