@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.ApplicationServices;
@@ -78,6 +79,17 @@ namespace EnvLoader.Tests
             Assert.Contains($"1{System.Environment.NewLine}2", text);
             Log.ClearLog();
             Assert.False(File.Exists(file));
+        }
+
+        [Fact]
+        public void SortCounture_LowestCornerOnlyEndsCurves_ChainsFromThatCorner()
+        {
+            XYZ a = XYZ.Zero, b = new XYZ(2, 0, 0), c = new XYZ(1, 0, 3);
+            var outline = new List<Curve> { Line.CreateBound(b, a), Line.CreateBound(c, b), Line.CreateBound(c, a) };
+
+            var sorted = CurveExtension.SortCounture(outline);
+
+            Assert.Equal(new[] { (0.0, 2.0), (2.0, 1.0), (1.0, 0.0) }, sorted.Select(l => (l.GetEndPoint(0).X, l.GetEndPoint(1).X)));
         }
     }
 }

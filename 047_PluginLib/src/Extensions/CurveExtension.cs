@@ -146,9 +146,8 @@ namespace PluginLib.Extensions
         }
 
         /// <summary>
-        /// Returns the start point and then points at the parameters 2*paramOne, 3*paramOne and so
-        /// on. The point at paramOne itself is never added, and the curve's end is only included
-        /// when count is not a whole number.
+        /// Returns the start point and then points at the parameters paramOne, 2*paramOne and so
+        /// on; the last is clamped to 1, so the curve's end is always included.
         /// </summary>
         public static List<XYZ> SplitByPoints(this Curve line, double length)
         {
@@ -157,7 +156,7 @@ namespace PluginLib.Extensions
             var paramOne = length / line.ApproximateLength;
             var pt1 = line.GetEndPoint(0);
             rl.Add(pt1);
-            for (int i = 1; i < count; i++)
+            for (int i = 0; i < count; i++)
             {
                 var param = paramOne * (i + 1);
                 if (param > 1)
@@ -231,7 +230,7 @@ namespace PluginLib.Extensions
 
         /// <summary>
         /// For a line, it is first extended by 999999 in both directions so that the projections of
-        /// l2's ends hit the body of the line rather than being clamped at its ends. The smaller of
+        /// the other curve's ends hit the body of the line rather than being clamped at its ends. The smaller of
         /// the two distances is returned, rounded to 10 decimals.
         /// </summary>
         public static double ProjectDistanceBetweenLine(this Curve l1, Curve l2)
@@ -243,9 +242,10 @@ namespace PluginLib.Extensions
                 return l1.DistanceBetweenLine(l2);
             }
 
+            var other = ReferenceEquals(dl, l1) ? l2 : l1;
             var dl1 = dl.ExtendLine(999999);
-            var pt1 = dl1.Project(l2.GetEndPoint(0));
-            var pt2 = dl1.Project(l2.GetEndPoint(1));
+            var pt1 = dl1.Project(other.GetEndPoint(0));
+            var pt2 = dl1.Project(other.GetEndPoint(1));
 
             var rez = Math.Min(pt1.Distance, pt2.Distance);
 
@@ -830,7 +830,7 @@ namespace PluginLib.Extensions
         }
         /// <summary>
         /// Chains curves by exact end point matching within 0.001, starting from the last curve in
-        /// the list. The list passed in is emptied, and at most 1000 curves are joined.
+        /// the list. Joined curves are removed from the list passed in, and at most 1000 curves are joined.
         /// </summary>
         public static List<Curve> SimpleNormilizeCouture(this List<Curve> cont)
         {
@@ -846,13 +846,17 @@ namespace PluginLib.Extensions
                 // test made, so it tells whether the match touches at its end point and must be
                 // reversed.
                 var cn = cont.PopIf(a => a.HavePoint(pt, out flag));
+                if (cn == null)
+                {
+                    break;
+                }
+
                 if (flag == 1)
                 {
                     cn = cn.CreateReversed();
                 }
 
-                // When no curve touches the current end, PopIf returns null, the null is added,
-                // and the next pass throws on it.
+                // When no curve touches the current end, PopIf returns null and the chain stops.
                 result.Add(cn);
                 max++;
             }
@@ -862,8 +866,8 @@ namespace PluginLib.Extensions
 
         /// <summary>
         /// Orders an outline so each curve starts where the previous one ends, flipping curves as
-        /// needed. The start is the curve whose start point is the lowest point of all tessellated
-        /// points, ties broken by smallest X. The list passed in is emptied.
+        /// needed. The start is the curve through the lowest point of all tessellated points, ties
+        /// broken by smallest X, preferring one that starts there. The list passed in is emptied.
         /// </summary>
         public static List<Curve> SortCounture(List<Curve> cont)
         {
@@ -873,9 +877,10 @@ namespace PluginLib.Extensions
                 .ThenBy(a => a.X)
                 .FirstOrDefault();
 
-            // Only a curve whose start point lies at the lowest point is picked, so if that point
-            // is only an end point of every curve, first is null and the next lines throw.
-            var first = cont.FirstOrDefault(a => a.GetEndPoint(0).DistanceTo(f2) < 0.01);
+            // A curve whose start point lies at the lowest point is preferred; otherwise the curve
+            // passing through that point is taken and reversed below.
+            var first = cont.FirstOrDefault(a => a.GetEndPoint(0).DistanceTo(f2) < 0.01)
+                ?? cont.OrderBy(a => a.Tessellate().Min(p => p.DistanceTo(f2))).First();
             cont.Remove(first);
             if (first.GetEndPoint(0).DistanceTo(f2) > 0.01)
             {
@@ -887,10 +892,10 @@ namespace PluginLib.Extensions
             while (cont.Count > 0)
             {
                 var pt = result.Last().GetEndPoint(1);
-                // The next curve is the one whose start point is nearest the current end; it is
-                // then reversed if its end point lies even nearer, so gaps are bridged by nearest
+                // The next curve is the one with an end point nearest the current end; it is
+                // then reversed if its end point is the nearer one, so gaps are bridged by nearest
                 // neighbour rather than checked against a tolerance.
-                var third = cont.OrderBy(a => a.GetEndPoint(0).DistanceTo(pt)).FirstOrDefault();
+                var third = cont.OrderBy(a => Math.Min(a.GetEndPoint(0).DistanceTo(pt), a.GetEndPoint(1).DistanceTo(pt))).FirstOrDefault();
                 var index = cont.IndexOf(third);
                 GeneralExtensions.PopAt(cont, index);
                 if (pt.DistanceTo(third.GetEndPoint(1)) < pt.DistanceTo(third.GetEndPoint(0)))
