@@ -33,10 +33,11 @@ namespace PluginLib.Extensions
 
             // Each inverted category filter rejects one category, so combining them with AND
             // rejects every listed category.
-            LogicalAndFilter filter = new LogicalAndFilter(filterList);
-            var elements = doc.GetCollector()
-                .WhereElementIsNotElementType()
-                .WherePasses(filter).ToList();
+            var collector = doc.GetCollector()
+                .WhereElementIsNotElementType();
+            if (filterList.Count > 0)
+                collector = collector.WherePasses(new LogicalAndFilter(filterList));
+            var elements = collector.ToList();
 
             return elements;
         }
@@ -129,6 +130,9 @@ namespace PluginLib.Extensions
                 ? new FilteredElementCollector(doc, output)
                 : new FilteredElementCollector(doc);
 
+            if (filters.Count == 0)
+                return collector;
+
             // The or flag joins all filters with OR instead of AND.
             var filter = !or
                 ? new LogicalAndFilter(filters)
@@ -181,7 +185,12 @@ namespace PluginLib.Extensions
             var list = new List<object>{ startFilter };
             list.AddRange(filters);
             var collector = GetCollector(doc, or, list.ToArray());
-            return collector.OfClass(typeof(T))
+            var type = typeof(T);
+            if (type.IsSubclassOf(typeof(CurveElement)))
+                type = typeof(CurveElement);
+            if (type.IsSubclassOf(typeof(SpatialElement)))
+                type = typeof(SpatialElement);
+            return collector.OfClass(type)
                 .CastToList<T>();
         }
 
