@@ -239,7 +239,8 @@ namespace PluginLib.Extensions
 
 			var z = Math.Abs((p2.Z.AlmostEqual(0, 0.000001) ? p1.Z.AlmostEqual(0, 0.000001) ? 1 : 999999999 : p1.Z / p2.Z));
 
-			if (x.AlmostEqual(y, toler) && x.AlmostEqual(z, toler))
+			if (x.AlmostEqual(y, toler) && x.AlmostEqual(z, toler)
+				&& Math.Abs(p1.DotProduct(p2)) >= (1 - toler) * p1.GetLength() * p2.GetLength())
 				return true;
 
 			return false;
