@@ -39,7 +39,7 @@ namespace PluginLib
             get
             {
                 // The active UI document is cached on first read, so a later change of UiApp or of
-                // the active document is not picked up here.
+                // the active document is not picked up here until the next Init.
                 if (_uidoc == null)
                 {
                     _uidoc = UiApp?.ActiveUIDocument;
@@ -186,6 +186,7 @@ namespace PluginLib
         {
             DocSet(doc);
             UiApp = uiApp;
+            _uidoc = null;
             App = Doc.Application;
             // Log output then formats elements by name, category and id rather than by the default
             // ToString.
@@ -231,7 +232,7 @@ namespace PluginLib
             try
             {
                 var r = Doc.GetElement(check.Id);
-                if (r != null)
+                if (r != null && check.Document.Equals(Doc))
                 {
                     return true;
                 }
