@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -248,7 +249,10 @@ namespace PluginLib.Utils
         public static List<T> DeleteContains<T>(this IList<T> en, IEnumerable<T> exc)
         {
             foreach (var el in exc)
-                en._PopAt(en.IndexOf(el));
+            {
+                var ind = en.IndexOf(el);
+                if (ind >= 0) en._PopAt(ind);
+            }
             return en.ToList();
         }
         public static List<T> DeleteContains<T>(this IList<T> en, Func<T, string> comparator, IEnumerable<T> exc)
@@ -519,7 +523,7 @@ namespace PluginLib.Utils
         {
             if (list.Count == 0)
                 throw new InvalidOperationException("Список пуст");
-            foreach (var _ in dekInd)
+            foreach (var _ in dekInd.OrderByDescending(a => a))
                 list.RemoveAt(_);
 
         }
@@ -549,7 +553,7 @@ namespace PluginLib.Utils
             {
                 var key = keyExtractor(el);
                 var finalKey = finalDict.Keys.FirstOrDefault(a => keyComparator(a, key));
-                if (finalKey != null) finalDict[finalKey].Add(el);
+                if (finalDict.Keys.Any(a => keyComparator(a, key))) finalDict[finalKey].Add(el);
                 else finalDict[key] = new List<T2> { el };
             }
             return finalDict;
@@ -574,12 +578,12 @@ namespace PluginLib.Utils
                     if (s.Contains("/"))
                     {
                         var ss = s.Split('/');
-                        var first = Convert.ToDouble(ss[0]);
-                        var second = Convert.ToDouble(ss[1]);
+                        var first = Convert.ToDouble(ss[0], CultureInfo.InvariantCulture);
+                        var second = Convert.ToDouble(ss[1], CultureInfo.InvariantCulture);
                         dblResult += first / second;
                     }
                     else
-                        dblResult += Convert.ToDouble(s);
+                        dblResult += Convert.ToDouble(s, CultureInfo.InvariantCulture);
                 }
                 return dblResult;
             }
@@ -647,7 +651,7 @@ namespace PluginLib.Utils
                 else
                 {
                     var sameKey = dict.Keys.FirstOrDefault(keyDict => funk(keyDict, key));
-                    if (sameKey != null)
+                    if (dict.Keys.Any(keyDict => funk(keyDict, key)))
                         dict[sameKey].Add(item);
                     else
                         dict[key] = new List<T1> { item };
