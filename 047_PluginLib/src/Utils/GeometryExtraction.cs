@@ -279,8 +279,8 @@ namespace PluginLib.Utils
             var leveldim = dimVIew.GenLevel.Elevation;
             var viewrange = dimVIew.GetViewRange();
             // Offsets are added to the level elevation; for example a level at 10, a bottom offset
-            // of 2 and a top offset of 3 give down = 8 and up = 13, a height of 5.
-            var down = leveldim - viewrange.GetOffset(PlanViewPlane.BottomClipPlane);
+            // of -2 and a top offset of 3 give down = 8 and up = 13, a height of 5.
+            var down = leveldim + viewrange.GetOffset(PlanViewPlane.BottomClipPlane);
             var up = leveldim + viewrange.GetOffset(PlanViewPlane.TopClipPlane);
             // Each crop loop is moved up by down, the base height, before extrusion.
             var topPlane = dimVIew.GetCropRegionShapeManager().GetCropShape().Select(a => a.CastToList<Curve>()).ToList().Select(a=>a.Select(s=>s.MoveAx(0,0,down )).ToList()).ToList();
