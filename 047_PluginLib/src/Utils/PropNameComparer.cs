@@ -16,7 +16,7 @@ namespace PluginLib.Utils
 
         public int GetHashCode(Parameter obj)
         {
-            return ((obj.Id != null) ? obj.Id.GetHashCode() : 0) * 397 ^ ((obj.Definition.Name != null) ? obj.Definition.Name.GetHashCode() : 0);
+            return (obj.Definition.Name != null) ? obj.Definition.Name.GetHashCode() : 0;
         }
     }
 }
