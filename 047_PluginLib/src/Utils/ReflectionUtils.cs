@@ -71,7 +71,7 @@ public static partial class ReflectionUtils {
 
     /// <summary>
     /// The clone keeps the runtime type of the source. A dictionary is filled through IDictionary,
-    /// and everything else is filled through IList.
+    /// a list is filled through IList, and other collections are filled through their Add method.
     /// </summary>
     static object CloneCollection(IEnumerable source) {
         object Dict;
@@ -80,9 +80,27 @@ public static partial class ReflectionUtils {
             CopyCollection(source, Dict as IDictionary);
         } else {
             Dict = CreateList(source.GetType());
-            CopyCollection(source, Dict as IList);
+            if(Dict != null) {
+                CopyCollection(source, Dict as IList);
+            } else {
+                Dict = CloneByAdd(source);
+            }
         }
         return Dict;
+    }
+
+    static object CloneByAdd(IEnumerable source) {
+        object target = _ConstructElement(source.GetType());
+        MethodInfo add = FindMethod(target, "Add");
+        if(add == null || add.GetParameters().Length != 1) {
+            return source;
+        }
+        var items = new List<object>();
+        CopyCollection(source, items);
+        foreach(var item in items) {
+            add.Invoke(target, new[] { item });
+        }
+        return target;
     }
 
     public static bool _HaveInterface(this object e, Type interfac) {
@@ -255,7 +273,7 @@ public static partial class ReflectionUtils {
         var properties = objType.GetProperties();
         foreach(PropertyInfo info in properties) {
             Type type = info.PropertyType;
-            if(SimpleTypes.Contains(type)) {
+            if(SimpleTypes.Contains(type) || type == typeof(DateTime)) {
                 continue;
             }
             try {
@@ -297,7 +315,7 @@ public static partial class ReflectionUtils {
             foreach(object el in source) {
                 // Strings are excluded because a string is itself an IEnumerable of char and would
                 // otherwise be cloned as a collection.
-                if(el is IEnumerable col && !(el is string)) {
+                if(el is IEnumerable col && !(el is string) && HasDefaultConstructor(el.GetType())) {
                     var collenum = CloneCollection(col);
                     list.Add(collenum);
                     continue;
@@ -318,7 +336,7 @@ public static partial class ReflectionUtils {
                 // Keys are reused by reference, and only the values are deep-copied.
                 foreach(var key in dict.Keys) {
                     object ob = dict[key];
-                    if(ob is IEnumerable enuo && !(ob is string)) {
+                    if(ob is IEnumerable enuo && !(ob is string) && HasDefaultConstructor(ob.GetType())) {
                         var ss = CloneCollection(enuo);
                         dictb[key] = ss;
                         continue;
