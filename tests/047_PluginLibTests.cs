@@ -91,5 +91,16 @@ namespace EnvLoader.Tests
 
             Assert.Equal(new[] { (0.0, 2.0), (2.0, 1.0), (1.0, 0.0) }, sorted.Select(l => (l.GetEndPoint(0).X, l.GetEndPoint(1).X)));
         }
+
+        [Fact]
+        public void SafeMirrorElements_KeepsTheOriginalAndAddsAMirroredCopy()
+        {
+            var doc = new Application().NewProjectDocument(UnitSystem.Metric);
+            var instance = doc.AddElement(new FamilyInstance { Location = new LocationPoint(new XYZ(1, 0, 0)) });
+
+            RevitElementCreator.SafeMirrorElements(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisX, XYZ.Zero), instance);
+
+            Assert.Equal(new[] { 1.0, -1.0 }, doc.Elements.OfType<FamilyInstance>().Select(i => ((LocationPoint)i.Location).Point.X));
+        }
     }
 }

@@ -38,7 +38,7 @@ namespace PluginLib.Utils
             var ds = DirectShape.CreateElement(doc, cateId);
             var geolist = new List<GeometryObject> { solid };
             // The shape is built from this single solid and placed in the generic model category.
-            ds.SetShape(geolist, DirectShapeTargetViewType.DraftingView);
+            ds.SetShape(geolist, DirectShapeTargetViewType.Default);
             ds.Name = shapeName;
             try
             {
@@ -217,9 +217,9 @@ namespace PluginLib.Utils
                 ids = fi
                     .Select(x => x.Id)
                     .ToList();
-                // false means the originals are kept, so the event reports only the mirrored
+                // true means the originals are kept, so the event reports only the mirrored
                 // copies.
-                ElementTransformUtils.MirrorElements(doc, ids, plane, false);
+                ElementTransformUtils.MirrorElements(doc, ids, plane, true);
             }
             doc.Application.DocumentChanged -= Doc_DocumentChanged;
             return _elementIds;
