@@ -15,7 +15,7 @@ namespace PluginLib.Utils
             {
                 // Adds the extension only when the chosen name does not already end with ".ext".
                 // Returns an empty string when the dialog is cancelled.
-                openFileDialog.Filter = $"{fileExt} files | (*.{fileExt})|{fileExt}|All files (*.*)|*.*";
+                openFileDialog.Filter = $"{fileExt} files | (*.{fileExt})|*.{fileExt}|All files (*.*)|*.*";
                 if (openFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     if (openFileDialog.FileName.EndsWith($".{fileExt}"))
@@ -100,7 +100,7 @@ namespace PluginLib.Utils
             string path = string.Empty;
             using (var saveFileDialog = new SaveFileDialog())
             {
-                saveFileDialog.Filter = $"{rvt} files | (*.{rvt})|{rvt}|All files (*.*)|*.*";
+                saveFileDialog.Filter = $"{rvt} files | (*.{rvt})|*.{rvt}|All files (*.*)|*.*";
                 if (saveFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     if (saveFileDialog.FileName.EndsWith($".{rvt}"))
