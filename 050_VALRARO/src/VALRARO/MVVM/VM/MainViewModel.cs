@@ -95,9 +95,10 @@ namespace VALRARO.MVVM.VM
 			// carry over the parent's GroupDescriptions.
 			_verticalScaleElevationBaseLevels = new ListCollectionView(((CollectionView)mainViewModelToClone.VerticalScaleElevationBaseLevels).SourceCollection.Cast<EnvElevationType>().Select(x => x).ToList());
 			((CollectionView)_verticalScaleElevationBaseLevels).GroupDescriptions.Add(new PropertyGroupDescription(nameof(EnvElevationType.GroupName)));
-			// Yields null if the parent's selected base is not in the copied list. The spot
-			// elevation type below falls back to the first entry, but this selection does not.
-			_verticalScaleSelectedElevationBase = ((CollectionView)_verticalScaleElevationBaseLevels).SourceCollection.Cast<EnvElevationType>().Where(p=>p.Id.Equals(mainViewModelToClone.VerticalScaleSelectedElevationBase.Id)).FirstOrDefault();
+			// Falls back to the first entry if the parent's selected base is missing or not in the
+			// copied list, as the spot elevation type below does.
+			_verticalScaleSelectedElevationBase = ((CollectionView)_verticalScaleElevationBaseLevels).SourceCollection.Cast<EnvElevationType>().Where(p=>p.Id.Equals(mainViewModelToClone.VerticalScaleSelectedElevationBase?.Id)).FirstOrDefault()
+				?? ((CollectionView)_verticalScaleElevationBaseLevels).SourceCollection.Cast<EnvElevationType>().FirstOrDefault();
 			_verticalScaleLineStyles = mainViewModelToClone.VerticalScaleLineStyles.Select(x=>x).ToList();
 			_verticalScaleSelectedLineStyle = _verticalScaleLineStyles.Where(p=>p.Id.Equals(mainViewModelToClone.VerticalScaleSelectedLineStyle.Id)).FirstOrDefault();
 			_verticalScaleLeftSpotElevation = mainViewModelToClone.VerticalScaleLeftSpotElevation;
@@ -1140,7 +1141,7 @@ namespace VALRARO.MVVM.VM
 					VerticalScaleStepInternal = storageVerticalScaleData.VerticalScaleStep;
 				}
 
-				VerticalScaleSelectedElevationBase = scaleStepSelectedElevationBases.Where( p => p.Id == storageVerticalScaleData.VertivalScaleElevationBaseLevelId ).FirstOrDefault();
+				VerticalScaleSelectedElevationBase = scaleStepSelectedElevationBases.Where( p => p.Id == storageVerticalScaleData.VertivalScaleElevationBaseLevelId ).FirstOrDefault() ?? scaleStepSelectedElevationBases.FirstOrDefault();
 				VerticalScaleSelectedLineStyle = VerticalScaleLineStyles.Where( p => p.Id.ToString() == storageVerticalScaleData.VerticalScaleLineStyleId ).FirstOrDefault();
 				VerticalScaleLeftSpotElevation = storageVerticalScaleData.VerticalScaleLeftSpotElevation;
 				VerticalScaleRightSpotElevation = storageVerticalScaleData.VerticalScaleRightSpotElevation;
@@ -1262,7 +1263,7 @@ namespace VALRARO.MVVM.VM
 					VerticalScaleStepInternal = storageVerticalScaleData.VerticalScaleStep;
 				}
 
-				VerticalScaleSelectedElevationBase = scaleStepSelectedElevationBases.Where( p => p.Id == storageVerticalScaleData.VertivalScaleElevationBaseLevelId ).FirstOrDefault();
+				VerticalScaleSelectedElevationBase = scaleStepSelectedElevationBases.Where( p => p.Id == storageVerticalScaleData.VertivalScaleElevationBaseLevelId ).FirstOrDefault() ?? scaleStepSelectedElevationBases.FirstOrDefault();
 				VerticalScaleSelectedLineStyle = VerticalScaleLineStyles.Where( p => p.Id.ToString() == storageVerticalScaleData.VerticalScaleLineStyleId ).FirstOrDefault();
 				VerticalScaleLeftSpotElevation = storageVerticalScaleData.VerticalScaleLeftSpotElevation;
 				VerticalScaleRightSpotElevation = storageVerticalScaleData.VerticalScaleRightSpotElevation;
