@@ -8,7 +8,7 @@ namespace TestExtractingScetchLines.Common.TopoElementNS
     {
         private readonly ElementId topoId;
 
-        public ElementId Id => topoId;
+        public ElementId Id => topoId ?? GetElement()?.Id;
         /// <summary>
         /// Revit Element
         /// </summary>
