@@ -50,7 +50,7 @@ namespace TestExtractingScetchLines.Common
         }
 
         /// <summary>
-        /// Posts a single warning for the first terrain group whose lines collect in the view, then
+        /// Posts a single warning for the first terrain group with lines that do not collect in the view, then
         /// stops.
         /// </summary>
         public static void CheckLineVisibility(List<List<CurveElement>> curveListByTopo, View sectionView)
@@ -61,7 +61,7 @@ namespace TestExtractingScetchLines.Common
             foreach (List<CurveElement> curves in curveListByTopo)
             {
                 List<ElementId> elementIds = curves
-                        .Where(curve => elementIdsInView.Contains(curve.Id)).Select(curve => curve.Id).ToList();
+                        .Where(curve => !elementIdsInView.Contains(curve.Id)).Select(curve => curve.Id).ToList();
                 if (elementIds.Any())
                 {
                     FailureMessage failureMessage = new FailureMessage(
