@@ -40,11 +40,11 @@ namespace TestExtractingScetchLines.ExtensibleStorage
         /// </summary>
         public static void SetLines(TopographySurface topo, List<CurveElement> curveElements)
         {
-            // The other methods build the schema when not cached, so Finish may run for a GUID
+            // Building the schema when not cached may run Finish for a GUID
             // that already exists; calling GetSchema first avoids that.
             if (schema == null || !schema.IsValidObject)
             {
-                BuildSchema();
+                GetSchema();
             }
 
             // Replaces any previous list; AddLines keeps it.
@@ -63,7 +63,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
         {
             if (schema == null || !schema.IsValidObject)
             {
-                BuildSchema();
+                GetSchema();
             }
 
             Entity oldStorage = topo.GetEntity(schema);
@@ -89,7 +89,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
         {
             if (schema == null || !schema.IsValidObject)
             {
-                BuildSchema();
+                GetSchema();
             }
 
             Entity entity = topo.GetEntity(schema);
