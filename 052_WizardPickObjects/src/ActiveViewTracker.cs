@@ -39,9 +39,9 @@ internal sealed class ActiveViewTracker
         // Open views are refreshed before subscribers run, so zoom planes use the current window
         // list.
         _marker.RefreshOpenUiViews(_uiApplication.ActiveUIDocument.GetOpenUIViews());
-        // Stores the view being left, not the new one; GetActiveView returns the previous view
+        // Stores the newly active view; GetActiveView returns the current view
         // after a switch.
-        _activeView = e.PreviousActiveView;
+        _activeView = e.CurrentActiveView;
         ViewChanged?.Invoke(e.CurrentActiveView);
     }
     public void SetTracking(bool enabled) => _enabled = enabled;
