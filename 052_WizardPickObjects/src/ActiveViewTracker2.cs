@@ -110,7 +110,7 @@ internal sealed class ActiveViewTracker2
         coorTransform.BasisY = view.UpDirection;
         coorTransform.BasisZ = view.ViewDirection;
 
-        var params2D = uiRect.Select(xyz => coorTransform.OfPoint(xyz)).ToList();
+        var params2D = uiRect.Select(xyz => coorTransform.Inverse.OfPoint(xyz)).ToList();
         var location = coorTransform.Inverse.OfPoint(worldPoint);
 
         // params2D[1] is the upper-right corner in this frame, so its X and Y are the visible
