@@ -232,6 +232,16 @@ sealed class MultiPickSession : ApplicationHost
         }
         catch
         {
+            hookService?.RemoveHook();
+            hookInstaller?.UninstallHook();
+
+            try
+            {
+                uiDocument.Application.ViewActivating -= this.ActiveViewHasBeenChanged;
+            }
+            catch (Exception)
+            {
+            }
         }
     }
 
@@ -613,7 +623,10 @@ sealed class MultiPickSession : ApplicationHost
             {
                 directShape_ = DirectShapeBuilder.CreateTransformedShape(document, element_, filter.CurrentLink.GetTotalTransform(), options.UseSubTransactions);
 
-                linkedInformation?.Add((LinkInstanceId: filter.CurrentLink.Id, LinkedElementId: element_.Id, DirectShapeId: directShape_.Id));
+                if (directShape_ != null)
+                {
+                    linkedInformation?.Add((LinkInstanceId: filter.CurrentLink.Id, LinkedElementId: element_.Id, DirectShapeId: directShape_.Id));
+                }
             }
             else
             {
@@ -706,8 +719,13 @@ sealed class MultiPickSession : ApplicationHost
                 if (linkedInfomation_.LinkedElementId != null)
                 {
                     var linkInstance_ = document.GetElement(linkedInfomation_.LinkInstanceId) as RevitLinkInstance;
-                    var linkDoc_ = linkInstance_.GetLinkDocument();
-                    var element_ = linkDoc_.GetElement(linkedInfomation_.LinkedElementId);
+                    var linkDoc_ = linkInstance_?.GetLinkDocument();
+                    var element_ = linkDoc_?.GetElement(linkedInfomation_.LinkedElementId);
+
+                    if (element_?.IsValidObject != true)
+                    {
+                        continue;
+                    }
 
                     var reference_ = new Reference(element_);
                     reference_ = reference_.CreateLinkReference(linkInstance_);
