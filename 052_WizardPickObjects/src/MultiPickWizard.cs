@@ -566,7 +566,10 @@ internal sealed class MultiPickWizard : ApplicationHost
             if (directShapeId is null)
             {
                 directShape = DirectShapeBuilder.CreateTransformedShape(Doc, element, linkFilter.CurrentLink.GetTotalTransform(), PickProcessorOptions.UseSubTransactions);
-                _directShapesCorrelations?.Add((linkFilter.CurrentLink.Id, element.Id, directShape.Id));
+                if (directShape?.IsValidObject == true)
+                {
+                    _directShapesCorrelations?.Add((linkFilter.CurrentLink.Id, element.Id, directShape.Id));
+                }
             }
             else
             {
