@@ -35,7 +35,7 @@ internal sealed class PickGroupProcessor : PickProcessorBase
         // returned.
         if (pickOnlyOneParam)
         {
-            return listOfLists;
+            return ConvertToHostReferences(reference, listOfLists);
         }
 
         // The start end and the end end are searched separately so each side gives its own set of
@@ -148,7 +148,7 @@ internal sealed class PickGroupProcessor : PickProcessorBase
         bool deleteSelectObjectsByGroups = _options.SelectElementsInGroups is false;
         if (deleteSelectObjectsByGroups)
         {
-            lineElementsToRecursion = lineElementsToRecursion.Where(x => !(x is Group)).ToList();
+            lineElementsToRecursion = lineElementsToRecursion.Where(x => x.GroupId.Equals(ElementId.InvalidElementId)).ToList();
         }
 
         // A dead end closes the chain: the accumulated path becomes one output group.
