@@ -138,5 +138,29 @@ namespace EnvLoader.Tests
             Assert.All(draws, d => Assert.Equal(PrimitiveType.TriangleList, d.PrimitiveType));
             Assert.Empty(((MultiServerService)ExternalServiceRegistry.GetService(ExternalServices.BuiltInExternalServices.DirectContext3DService)).GetActiveServerIds());
         }
+
+        [Fact]
+        public void TabIterationPreviewsTheHoveredCurveThroughTheDirectContextServer()
+        {
+            var (doc, view, _) = NewDocument();
+            var shape = doc.AddElement(new DirectShape { Category = new Category(BuiltInCategory.OST_GenericModel), Location = new LocationCurve(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0))) });
+            shape.SetShape(new List<GeometryObject> { Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)) });
+            PickHighlighter.StyleColors = HighlightHelper.GetHighlightSettings(doc);
+            var highlighter = new PickHighlighter(doc, new PickProcessorOptions { UseSubTransactions = true, IteratingOverElementsByTab = true }) { CurrentElement = shape, PreviousElement = shape };
+            var service = (MultiServerService)ExternalServiceRegistry.GetService(ExternalServices.BuiltInExternalServices.DirectContext3DService);
+            int first = DrawContext.Draws.Count;
+            highlighter.Resume();
+            using (var t = new Transaction(doc))
+            {
+                t.Start();
+                highlighter.UpdateSelection();
+                t.Commit();
+            }
+            foreach (var server in service.GetActiveServerIds().Select(service.GetServer).OfType<IDirectContext3DServer>())
+                server.RenderScene(view, DisplayStyle.Shading);
+            highlighter.Shutdown();
+
+            Assert.NotEmpty(DrawContext.Draws.Skip(first));
+        }
     }
 }

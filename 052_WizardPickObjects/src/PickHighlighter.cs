@@ -802,10 +802,10 @@ internal sealed class PickHighlighter
         }
         else
         {
-            // In curve-server mode the preview is sent only when the surface color's blue channel
-            // is 255. Every other color sends no curves.
+            // In curve-server mode the preview is sent only when every previewed element is still
+            // valid.
             var allCurvesSelected =
-                elements.All(a => StyleColors.surfaceColor.Blue == 0xff);
+                elements.All(a => a.IsValidObject);
             if (allCurvesSelected)
             {
                 // The picked curves, minus the ones being previewed, go to the model layer. The
