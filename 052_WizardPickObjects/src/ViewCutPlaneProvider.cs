@@ -119,11 +119,11 @@ internal sealed class ViewCutPlaneProvider
         if (!(viewPlan is not null))
             return null;
         var viewRange = viewPlan.GetViewRange();
-        var topLevelId = viewRange.GetLevelId(PlanViewPlane.TopClipPlane);
+        var topLevelId = viewRange.GetLevelId(PlanViewPlane.CutPlane);
         var topLevel = view.Document.GetElement(topLevelId) as Level;
-        // A missing top level counts as elevation 0, so the offset alone sets the height.
+        // A missing cut level counts as elevation 0, so the offset alone sets the height.
         double levelElevation = topLevel?.ProjectElevation ?? 0.0;
-        double planeOffset = viewRange.GetOffset(PlanViewPlane.TopClipPlane);
+        double planeOffset = viewRange.GetOffset(PlanViewPlane.CutPlane);
         return levelElevation + planeOffset;
     }
     private double? GetViewPlanCuttingElevation(double viewPlanElevation, View view)
@@ -158,8 +158,8 @@ internal sealed class ViewCutPlaneProvider
         return currentViewPlanes;
     }
     /// <summary>
-    /// Returns six planes, one per box face, built in the box's local coordinates; the box
-    /// Transform is read but not applied.
+    /// Returns six planes, one per box face, built in the box's local coordinates and then
+    /// moved into model space by the box Transform.
     /// </summary>
     private IList<PlanarCurveProjector> GetViewPlanes(BoundingBoxXYZ sectionBox)
     {
@@ -174,11 +174,11 @@ internal sealed class ViewCutPlaneProvider
             new List<XYZ>() { new XYZ(max.X, min.Y, min.Z), new XYZ(max.X, max.Y, min.Z), new XYZ(max.X, max.Y, max.Z), new XYZ(max.X, min.Y, max.Z) },
             new List<XYZ>() { new XYZ(max.X, max.Y, min.Z), new XYZ(min.X, max.Y, min.Z), new XYZ(min.X, max.Y, max.Z), new XYZ(max.X, max.Y, max.Z) },
             new List<XYZ>() { new XYZ(min.X, max.Y, min.Z), new XYZ(min.X, min.Y, min.Z), new XYZ(min.X, min.Y, max.Z), new XYZ(min.X, max.Y, max.Z) },
-            new List<XYZ>() { min, new XYZ(max.X, min.Y, min.Z), new XYZ(max.X, max.Y, min.Z), new XYZ(min.X, max.Y, min.Z) },
+            new List<XYZ>() { min, new XYZ(min.X, max.Y, min.Z), new XYZ(max.X, max.Y, min.Z), new XYZ(max.X, min.Y, min.Z) },
             new List<XYZ>() { new XYZ(min.X, min.Y, max.Z), new XYZ(max.X, min.Y, max.Z), new XYZ(max.X, max.Y, max.Z), new XYZ(min.X, max.Y, max.Z) }
         };
         var viewPlanes = faces
-            .Select(x => GetViewPlane(x))
+            .Select(x => GetViewPlane(x.Select(p => transform.OfPoint(p)).ToList()))
             .ToList();
         return viewPlanes;
     }
