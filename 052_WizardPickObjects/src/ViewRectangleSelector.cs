@@ -185,7 +185,7 @@ internal sealed class ViewRectangleSelector
         // When the frame's Z points opposite the view direction the slab extends to positive Z,
         // otherwise to negative Z, so the slab reaches away from the start point in the direction
         // this test picks.
-        if (transform.BasisZ.IsAlmostEqualTo(
+        if (transform.Inverse.BasisZ.IsAlmostEqualTo(
             _activeUIDocument
                 .ActiveGraphicalView
                 .ViewDirection
