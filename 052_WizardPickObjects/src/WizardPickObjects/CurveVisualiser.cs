@@ -181,9 +181,9 @@ var buffer = new MultiCachedBuffer(visuald, false, primaryColor);
             // requested.
             if (!pcbs.Any()) return curves;
             var list = curves.SelectMany(c => c.Intersect(pcbs)).ToList();
-            // Moves the clipped curves 0.10 units toward the viewer, opposite the view direction,
+            // Moves the clipped curves 0.10 units toward the viewer, along the view direction,
             // so they draw in front of cut geometry.
-            var transform = Transform.CreateTranslation(view.ViewDirection.Negate().Normalize() * 0.10);
+            var transform = Transform.CreateTranslation(view.ViewDirection.Normalize() * 0.10);
             return list.Select(c => c.CreateTransformed(transform)).ToList();
         }
 
