@@ -68,15 +68,15 @@ public class Foundation
 
         // Извлеките фактический уровень стены
         var level = (Level)doc.GetElement(wall.LevelId);
-        _ = level.ProjectElevation;
+        var levelElevation = level.ProjectElevation;
 
-        // The curve ends are moved by the wall's height/depth offset parameter, not by the level
-        // elevation.
+        // The curve ends are placed at the level elevation plus the wall's height/depth offset
+        // parameter.
         var restrictionOffset =
             wall.get_Parameter(BuiltInParameter.WALL_HEIGHT_OR_DEPTH_OFFSET).AsDouble();
 
-        firstCurvePoint = firstCurvePoint.ZUpp(restrictionOffset);
-        secondCurvePoint = secondCurvePoint.ZUpp(restrictionOffset);
+        firstCurvePoint = firstCurvePoint.ZUpp(levelElevation + restrictionOffset);
+        secondCurvePoint = secondCurvePoint.ZUpp(levelElevation + restrictionOffset);
     }
 
 
