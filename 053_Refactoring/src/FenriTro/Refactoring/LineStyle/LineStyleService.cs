@@ -43,18 +43,19 @@ public static class LineStyleService
         var categories = doc.Settings.Categories;
         var category = categories[BuiltInCategory.OST_Lines];
         var name = StyleName;
+        var createdName = name.Replace("BlackDashDot", string.Empty).Replace("BlackDash", string.Empty);
         foreach (Category c in category.SubCategories)
         {
-            // An existing style is matched by the full StyleName and returned as is, so colour and
-            // pattern are not updated.
-            if (c.Name != name) continue;
+            // An existing style is matched by the full StyleName or the name with the tokens removed
+            // and returned as is, so colour and pattern are not updated.
+            if (c.Name != name && c.Name != createdName) continue;
             return c.GetGraphicsStyle(GraphicsStyleType.Projection);
         }
 
-        // The new subcategory takes the name with these tokens removed, so a name containing them
-        // will not match next time and another creation is attempted.
+        // The new subcategory takes the name with these tokens removed, and the lookup above also
+        // checks that name.
         var sub = categories.NewSubcategory(category,
-            name.Replace("BlackDashDot", string.Empty).Replace("BlackDash", string.Empty));
+            createdName);
         sub.SetLineWeight(5, GraphicsStyleType.Projection);
         sub.LineColor = col;
         sub.SetLinePatternId(id, GraphicsStyleType.Projection);
