@@ -17,10 +17,10 @@ namespace FenriTro.Refactoring.Links
                 RevitLinkInstance linkInstance = doc.GetElement(linkStorage.LinkId) as RevitLinkInstance;
                 RevitLinkType revitLinkType = doc.GetElement(linkStorage.LinkTypeId) as RevitLinkType;
                 
-                if (revitLinkType == null) { continue; }
+                if (revitLinkType == null || linkInstance == null) { continue; }
                     
-                // Only the type is null-checked, so a stored LinkId that is not a link instance
-                // fails here.
+                // Both the type and the instance are null-checked above, so a stored LinkId that
+                // is not a link instance is skipped.
                 Document linkedDoc = linkInstance.GetLinkDocument();
                 if (linkedDoc == null) { continue; }
 
