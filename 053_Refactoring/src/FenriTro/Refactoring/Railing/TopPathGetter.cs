@@ -81,10 +81,9 @@ namespace FenriTro.Refactoring.Railing
             }
 
             // Picks the wrapped arc when the inner arc is empty or starts lower than the wrapped
-            // arc ends. The Z test indexes topLine without a count check, so topLine must be
-            // non-empty there.
+            // arc ends. The Z test only runs when topLine is non-empty.
             return underTopLine.Count == 0 ||
-                (underTopLine.Count > 0 && underTopLine[0].GetEndPoint(0).Z < topLine[topLine.Count - 1].GetEndPoint(1).Z) ? topLine : underTopLine;
+                (underTopLine.Count > 0 && topLine.Count > 0 && underTopLine[0].GetEndPoint(0).Z < topLine[topLine.Count - 1].GetEndPoint(1).Z) ? topLine : underTopLine;
         }
 
         /// <summary>
