@@ -57,6 +57,20 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void CleanView_DeletesWhatTheViewOwns_AndKeepsTheModelElementsItShows()
+        {
+            var doc = new Document();
+            var view = doc.AddElement(new ViewSection());
+            var wall = doc.AddElement(new Element { Category = new Category(BuiltInCategory.OST_Walls) });
+            var line = doc.AddElement(new Element { Category = new Category(BuiltInCategory.OST_Lines), OwnerViewId = view.Id, Pinned = true });
+
+            FenriTro.Refactoring.SmallFunction.CommonUtils.CleanView(doc, view);
+
+            Assert.NotNull(doc.GetElement(wall.Id));
+            Assert.Null(doc.GetElement(line.Id));
+        }
+
+        [Fact]
         public void UpdateMaxZForPoints_TakesTheHighestLinkedGround_AndNeverLowersTheOwn()
         {
             var main = new List<EarthPoint> { new EarthPoint(new XYZ(0, 0, 10), true), new EarthPoint(new XYZ(1, 0, 0), false), new EarthPoint(new XYZ(2, 0, 9), true) };

@@ -16,10 +16,11 @@ namespace FenriTro.Refactoring.SmallFunction
             var elements =
             new FilteredElementCollector(doc, elevationView.Id)
             .WhereElementIsNotElementType()
-            .Where(e => e.get_Parameter(BuiltInParameter.ELEM_FAMILY_NAME_PARAM).AsValueString() != "Список проектных документов")
-            .Where(e => e.get_Parameter(BuiltInParameter.ELEM_FAMILY_NAME_PARAM).AsValueString() != "Номер изменения")
-            .Where(e => e.get_Parameter(BuiltInParameter.ELEM_FAMILY_NAME_PARAM).AsValueString() != "Table")
-            .Where(e => e.get_Parameter(BuiltInParameter.ELEM_FAMILY_NAME_PARAM).AsValueString() != "Линия-выноска_ОбщУзл")
+            .Where(e => e.OwnerViewId == elevationView.Id)
+            .Where(e => e.get_Parameter(BuiltInParameter.ELEM_FAMILY_NAME_PARAM)?.AsValueString() != "Список проектных документов")
+            .Where(e => e.get_Parameter(BuiltInParameter.ELEM_FAMILY_NAME_PARAM)?.AsValueString() != "Номер изменения")
+            .Where(e => e.get_Parameter(BuiltInParameter.ELEM_FAMILY_NAME_PARAM)?.AsValueString() != "Table")
+            .Where(e => e.get_Parameter(BuiltInParameter.ELEM_FAMILY_NAME_PARAM)?.AsValueString() != "Линия-выноска_ОбщУзл")
             .Where(e => e.Category.Id.IntegerValue != (int)BuiltInCategory.OST_CurveArray)
             .ToList();
 
