@@ -16,7 +16,10 @@ namespace FenriTro.Refactoring.SmallFunction
 
         public static void RunCurveLoops(List<CurveLoop> crvls)
         {
-            crvls.ForEach(crvl => Run(crvl));
+            for (int i = 0; i < crvls.Count; i++)
+            {
+                crvls[i] = Run(crvls[i]);
+            }
         }
 
         public static List<Curve> RunCurves(List<Curve> curves)
@@ -28,17 +31,20 @@ namespace FenriTro.Refactoring.SmallFunction
         }
 
         /// <summary>
-        /// Only the local variable is reassigned, so the caller's CurveLoop is not replaced.
+        /// Returns the joined loop, or the given one when nothing was joined.
         /// </summary>
-        private static void Run(CurveLoop crvl)
+        private static CurveLoop Run(CurveLoop crvl)
         {
             List<iCurve> icurves = CurveConversion.ToListiCurve(crvl);
-            var isrun = Run(icurves);
+            // Run tells only of the last pair tried; every join drops one curve.
+            var count = icurves.Count;
+            Run(icurves);
 
-            if (isrun)
+            if (icurves.Count < count)
             {
                 crvl = CurveConversion.ToCurveLoop(icurves);
             }
+            return crvl;
         }
 
         private static bool Run(List<iCurve> icurves)
