@@ -15,8 +15,7 @@ namespace FenriTro.Refactoring.SmallFunction
         public DirectShapeCreator(Document doc, string name, GeometryObject[] geometryObjects)
         {
             _doc = doc;
-            // The non-empty check uses the filtered array, but SetShape receives the unfiltered
-            // input.
+            // The non-empty check and SetShape both use the filtered array.
             var geometries = geometryObjects.Where(geometryObject => geometryObject != null).ToArray();
             if (geometries.NotNullOrEmpty())
             {
@@ -26,7 +25,7 @@ namespace FenriTro.Refactoring.SmallFunction
                     // The shape is always put in the Generic Model category.
                     directShape = DirectShape.CreateElement(_doc, new ElementId(BuiltInCategory.OST_GenericModel));
                     directShape.Name = name;
-                    directShape.SetShape(geometryObjects);
+                    directShape.SetShape(geometries);
                     transaction.Commit();
                 }
             }
@@ -51,8 +50,7 @@ namespace FenriTro.Refactoring.SmallFunction
         public void AppendShape(List<GeometryObject> geometryObjects)
         {
             var geometries = geometryObjects.Where(geometryObject => geometryObject != null).ToArray();
-            // Same pattern: nulls are filtered for the check only, and the original list is
-            // appended.
+            // Same pattern: nulls are filtered, and the filtered array is appended.
             if (geometries.NotNullOrEmpty())
             {
                 // Each call opens and commits its own transaction, so it must not run inside an
@@ -60,7 +58,7 @@ namespace FenriTro.Refactoring.SmallFunction
                 using (Transaction transaction = new Transaction(_doc))
                 {
                     transaction.Start("Autodesk Revit RST DirectShape.");
-                    directShape.AppendShape(geometryObjects);
+                    directShape.AppendShape(geometries);
                     transaction.Commit();
                 }
             }
