@@ -304,7 +304,7 @@ internal sealed partial class AddLinesViewModel : INotifyPropertyChanged
     public AddLinesSettings BuildSettings()
     {
         var request = BuildAddLinesRequest();
-        return new AddLinesSettings(MainMode, request.Option, request.Count, request.IsValueValid());
+        return new AddLinesSettings(MainMode, request.Option, request.Count, GetDistance());
     }
 
     public CadSelectionKind CadSelectionMode
