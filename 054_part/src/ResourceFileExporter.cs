@@ -61,8 +61,8 @@ internal sealed class ResourceFileExporter : IAssemblyRessourceUtils
         var pathToWrite = Path.Combine(dirToWrite, outputFileName);
 
 
-        // The token already carries the resource prefix and GetStream adds it again, so the name
-        // requested repeats the prefix.
+        // The token already carries the resource prefix, so GetStream requests the name as
+        // given.
         using (var resourceStream = GetStream(fileName))
         {
             var b = new byte[resourceStream.Length];
@@ -77,7 +77,7 @@ internal sealed class ResourceFileExporter : IAssemblyRessourceUtils
 
     private static Stream GetStream(string fileName)
     {
-        return Assembly.GetExecutingAssembly().GetManifestResourceStream(@"UltimateTopographyEditTool.Resources._" + fileName);
+        return Assembly.GetExecutingAssembly().GetManifestResourceStream(fileName);
     }
 
     private static string GetDirToWriteFile()
