@@ -185,6 +185,16 @@ internal static partial class CurveLoopBuilder
 				}
 				catch
 				{
+					// A closing line too short to draw means vertex i lies on vertex 0: the line
+					// that reached it is drawn to vertex 0 instead, and the loop ends.
+					if (num2 == 0)
+					{
+						if (list2.Count > 0)
+						{
+							list2[list2.Count - 1] = Line.CreateBound(list2[list2.Count - 1].GetEndPoint(0), array[0]);
+						}
+						break;
+					}
 					num++;
 				}
 			}
