@@ -10,12 +10,12 @@ namespace GetOverlappingTopographyTriangles.Geometry
     {
         /// <summary>
         /// Returns false as soon as one checked triangle's normal is more than x degrees from b.
-        /// Only indices 1 to Count-2 are checked, so with two or fewer triangles it always returns
+        /// Indices 1 to Count-1 are checked, so with one triangle or none it always returns
         /// true.
         /// </summary>
         private static bool ShouldRemoveTriangle(List<clTriangle> a, XYZ b, double x)
         { 
-            for (int i = 1; i < a.Count - 1; i++)
+            for (int i = 1; i < a.Count; i++)
             {
                 List<XYZ> curTri = (from e in a[i].listCurve select e.GetEndPoint(0)).ToList();
                 Plane plane = Plane.CreateByThreePoints(curTri[0], curTri[1], curTri[2]);
