@@ -237,7 +237,7 @@ namespace GetOverlappingTopographyTriangles
             {
                 Parallel.ForEach(meshes, d =>
                 {
-                    lock (rTreeMesh) { rTreeMesh.Add(ToRTreeRectangle(d.Vertices.Select(x => x).ToList(), 0.001), d); }
+                    lock (rTreeMesh) { rTreeMesh.Add(ToRTreeRectangle(d.Vertices.Select(x => x.SetZ(0)).ToList(), 0.001), d); }
                 });
 
                 meshesIn3dOBB = rTreeMesh.Intersects(rectangle);
@@ -357,7 +357,7 @@ namespace GetOverlappingTopographyTriangles
                 {
                     lock (rTreeMesh)
                     {
-                        rTreeMesh.Add(ToRTreeRectangle(d.Vertices().Select(x => x.ToXYZ()).ToList(), 0.001), d);
+                        rTreeMesh.Add(ToRTreeRectangle(d.Vertices().Select(x => x.ToXYZ().SetZ(0)).ToList(), 0.001), d);
                     }
                 });
 
