@@ -75,13 +75,14 @@ namespace prjImportTopo
                     Parameter parameter3 = GetParameter(element2, -1150193);
                     // The third parameter's value is negated and used as Z. The whole vector is
                     // then made relative to the base point's bounding box minimum in the active
-                    // view.
+                    // view, or to its position when it has no bounding box in that view.
                     double arg = -1.0 * parameter3.AsDouble();
                     double arg2 = parameter.AsDouble();
                     double arg3 = parameter2.AsDouble();
                     xyz = new XYZ(arg2, arg3, arg);
                     BasePoint basePoint = (BasePoint)element2;
-                    xyz -= basePoint.get_BoundingBox(Document.ActiveView).Min;
+                    BoundingBoxXYZ baseBox = basePoint.get_BoundingBox(Document.ActiveView);
+                    xyz -= baseBox != null ? baseBox.Min : basePoint.Position;
                 }
                 catch (Exception)
                 {
