@@ -34,7 +34,7 @@ internal sealed class ViewVisibilityUpdater : ViewProcessorBase
     }
     void IfViewIsElevationUnHideRevitLinks(View view)
     {
-        Category revitLinkCategory = _document.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel);
+        Category revitLinkCategory = _document.Settings.Categories.get_Item(BuiltInCategory.OST_RvtLinks);
         bool viewCategoryIsHidden = view.GetCategoryHidden(revitLinkCategory.Id);
         // When the category was hidden, it is shown but each of its hideable subcategories is
         // hidden. Only the parent category becomes visible.
