@@ -148,6 +148,7 @@ internal class InterfaceManager : IInterfaceManager
     
     private void RemoveAllFilters(View view)
     {
+        if (!view.AreGraphicsOverridesAllowed()) return;
         var filterIds = view.GetFilters();
         
         foreach (var elemId in filterIds)
