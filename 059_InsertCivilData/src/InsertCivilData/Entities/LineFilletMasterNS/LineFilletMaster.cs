@@ -325,6 +325,8 @@ internal class LineFilletMaster : ILineFilletMaster
 
         var pointC = prevCurve.GetEndPoint(1);
         var normal = (XYZ.BasisY.CrossProduct(prevCurve.Direction)).Normalize();
+        if (normal.DotProduct(nextCurve.Direction) < 0)
+            normal = normal.Negate();
         var cent = pointA + normal * radius;
         // The arc's midpoint lies on the ray from the centre through the intersection point, at
         // radius distance.
