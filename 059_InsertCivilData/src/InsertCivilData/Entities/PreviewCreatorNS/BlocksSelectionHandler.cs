@@ -19,9 +19,15 @@ public class BlocksSelectionHandler : IExternalEventHandler
         _uidoc = uiapp.ActiveUIDocument;
         _doc = _uidoc.Document;
         // PickObject throws when the user cancels, which is the only way out of this loop.
-        while (true)
+        try
         {
-            _uidoc.Selection.PickObject(ObjectType.PointOnElement);
+            while (true)
+            {
+                _uidoc.Selection.PickObject(ObjectType.PointOnElement);
+            }
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        {
         }
     }
 
