@@ -24,9 +24,9 @@ internal class CubicParabolaSpiralFactory : SpiralFactory
         if (radius == null) return points;
         var length = GetLength();
         if (length == null) return points;
-        // This is the only early exit that returns null rather than an empty list.
+        // Like the other early exits, this one returns an empty list.
         var totalX = GetTotalX();
-        if (totalX == null) return null;
+        if (totalX == null) return points;
         const int n = 1000;
         // This is the coefficient in y = x³/(6RL). For example, R=300 and L=60 give 1/108000.
         var length2 = 1.0 / (6.0 * radius.Value * length.Value);
