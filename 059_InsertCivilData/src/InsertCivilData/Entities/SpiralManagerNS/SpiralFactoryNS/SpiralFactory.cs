@@ -159,7 +159,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralFactoryNS
         private IList<XYZ> TransformPoints(IList<XYZ> forwardedPoints)
         {
             var (startPoint, endPoint) = GetStartAndEndPoint();
-            var isNullValue = startPoint == null || endPoint == null;
+            var isNullValue = startPoint == null || endPoint == null || forwardedPoints.Count == 0;
             if (isNullValue)
             {
                 // An empty list means no curve can be built, and CreateCurveFromPoints then yields
