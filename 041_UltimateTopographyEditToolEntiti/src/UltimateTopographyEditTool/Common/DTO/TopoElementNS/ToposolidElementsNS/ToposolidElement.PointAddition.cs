@@ -213,9 +213,9 @@ internal partial class ToposolidElement : ITopoElement
         var allExtendedPoints = _convexHullCreator.Get(Document, allPoints).Select(_sketchManager.ElevatePointToSketchLevel).ToList();
 
         var curveLoops = ConnectPointsToLines(allExtendedPoints);
-        _sketchManager.ModifySketch(curveLoops.ToList());
-
         var iniCreases = GetCreases();
+
+        _sketchManager.ModifySketch(curveLoops.ToList());
 
         var nextAllPoints = GetPoints();
         // Editing the sketch can drop interior points; any original or requested point not found
