@@ -187,7 +187,12 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
                     // Without an index in the message there is no way to tell which point failed,
                     // so the attempt stops.
                     int? index = GetIndexFromException(ex.Message);
-                    if (index == null) return returnPoints;
+                    if (index == null)
+                    {
+                        returnPoints.AddRange(working);
+                        return returnPoints;
+                    }
+                    returnPoints.Add(working[index.Value]);
                     // If the failing point is the last one, nothing is left to retry, so the loop
                     // ends.
                     if (index + 1 > working.Count - 1)
