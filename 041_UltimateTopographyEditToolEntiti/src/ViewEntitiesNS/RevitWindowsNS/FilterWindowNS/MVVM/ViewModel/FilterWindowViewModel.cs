@@ -128,17 +128,19 @@ internal class FilterWindowViewModel : INotifyPropertyChanged
     {
         var elements = new List<ListViewItem>();
 
-        var topoHighlightedElementBorderPoints = CollectBorderPoints(topoHighlightedElements);
+        // These are selected by Type rather than by ITopoPoint, so they are left out of the point
+        // groups below.
+        var pointsNotOnPointCloudCurve = topoHighlightedElements
+            .Where(x => x.Type.Equals(TopoHighlightedElementType.PointNotOnCurve)).ToList();
+
+        var topoHighlightedElementBorderPoints = CollectBorderPoints(topoHighlightedElements
+            .Except(pointsNotOnPointCloudCurve).ToList());
 
         // Border points are removed here so that a point falls under only one kind and the checked
         // total counts it once.
-        var topoHighlightedElementPoints = topoHighlightedElements.OfType<ITopoPoint>()
+        var topoHighlightedElementPoints = topoHighlightedElements.Except(pointsNotOnPointCloudCurve)
+            .OfType<ITopoPoint>()
             .Except(topoHighlightedElementBorderPoints).ToList();
-
-        // These are selected by Type rather than by ITopoPoint, so an element can land in this
-        // group as well as one of the point groups.
-        var pointsNotOnPointCloudCurve = topoHighlightedElements
-            .Where(x => x.Type.Equals(TopoHighlightedElementType.PointNotOnCurve)).ToList();
 
         // Kinds with no elements get no entry, so Items may hold zero to three entries and may be
         // empty.
