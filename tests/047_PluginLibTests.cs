@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PluginLib.ExtEvents;
 using PluginLib.Extensions;
+using PluginLib.FileHelpers;
 using PluginLib.Transact;
 using PluginLib.Utils;
 using Xunit;
@@ -101,6 +102,19 @@ namespace EnvLoader.Tests
             RevitElementCreator.SafeMirrorElements(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisX, XYZ.Zero), instance);
 
             Assert.Equal(new[] { 1.0, -1.0 }, doc.Elements.OfType<FamilyInstance>().Select(i => ((LocationPoint)i.Location).Point.X));
+        }
+
+        [Fact]
+        public void RenameFile_ToItsOwnName_KeepsTheFile()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "plugin-rename.txt");
+            File.WriteAllText(file, "kept");
+
+            var renamed = new FileContent(file).Decorate<FileRenamer>().RenameFile("plugin-rename");
+
+            Assert.Equal(file, renamed.Path);
+            Assert.Equal("kept", File.ReadAllText(file));
+            File.Delete(file);
         }
     }
 }

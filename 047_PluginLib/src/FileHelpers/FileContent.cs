@@ -82,6 +82,8 @@ namespace PluginLib.FileHelpers
 			var text = _file.Decorate<FileGetNameWithoutExtension>().GetFileNameWithoutExtension();
 			var directory = System.IO.Path.GetDirectoryName(Path);
 			var text2 = System.IO.Path.Combine(directory, System.IO.Path.GetFileName(Path).Replace(text, newFileName));
+			if (string.Equals(text2, Path, StringComparison.Ordinal))
+				return new FileContent(text2);
 			if (File.Exists(text2))
 			{
 				File.Delete(text2);
