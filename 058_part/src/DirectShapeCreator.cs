@@ -201,9 +201,9 @@ internal sealed class ViewSketchPlaneHandler : TransactionCommitter {
         }
     }
     private VelveRa.Entities.SketchPlaneManagerNS.SketchPlaneFactoriesNS.ISketchPlaneFactory GetOrCreateFactory(Autodesk.Revit.DB.View view) {
-        // A view cached with a null factory is not found by FindFactory, so it goes back to
-        // CreateAndRegisterFactory. There Dictionary.Add throws on the duplicate key.
-        VelveRa.Entities.SketchPlaneManagerNS.SketchPlaneFactoriesNS.ISketchPlaneFactory factory = this.FindFactory(view) ?? this.CreateAndRegisterFactory(view);
+        // A view cached with a null factory keeps its stored null, so CreateAndRegisterFactory
+        // runs only for views that have no entry yet.
+        VelveRa.Entities.SketchPlaneManagerNS.SketchPlaneFactoriesNS.ISketchPlaneFactory factory = this.factories.ContainsKey(((Autodesk.Revit.DB.Element)view).Id) ? this.FindFactory(view) : this.CreateAndRegisterFactory(view);
         return factory;
     }
     private VelveRa.Entities.SketchPlaneManagerNS.SketchPlaneFactoriesNS.ISketchPlaneFactory CreateAndRegisterFactory(Autodesk.Revit.DB.View view) {
