@@ -501,9 +501,8 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                 .Select(x => x.RhinoObject)
                 .ToList();
 
-            // This line throws when the grid is empty, because FirstOrDefault returns null and its
-            // FilePath is read.
-            FilePath = rhinoObjects.FirstOrDefault().FilePath;
+            // FilePath is read from the first object only when the grid has rows.
+            if (rhinoObjects.Count > 0) FilePath = rhinoObjects.FirstOrDefault().FilePath;
             OnPropertyChanged(nameof(FilePath));
             IsButtonsAvailable = true;
             OnPropertyChanged(nameof(IsButtonsAvailable));
