@@ -274,6 +274,8 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                 if (not_init)
                 {
                     trCreateTopography.Start();
+                    try
+                    {
 
                     // Creation runs inside the transaction because the Revit API allows document
                     // changes only in an open transaction. If this throws, the catch shows the
@@ -285,6 +287,15 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 
 
                     trCreateTopography.Commit();
+                    }
+                    finally
+                    {
+                        if (trCreateTopography.GetStatus() == TransactionStatus.Started)
+                        {
+                            trCreateTopography.RollBack();
+                        }
+                        trCreateTopography.Dispose();
+                    }
 
 
                 }
