@@ -77,6 +77,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS
 
         private void OnViewActivated(object sender, Autodesk.Revit.UI.Events.ViewActivatedEventArgs e)
         {
+            _uiDoc = _uiApp.ActiveUIDocument;
             _uiView = GetUIView();
             _view = e.CurrentActiveView;
         }
@@ -99,7 +100,14 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.JournalListenerNS
 
         private void Changed(object sender, ElapsedEventArgs e)
         {
-            CheckForZoomToFit();
+            try
+            {
+                CheckForZoomToFit();
+            }
+            catch (Exception)
+            {
+                // A failed check does not end polling; the timer is re-armed below.
+            }
             // Once StopListening clears _isActive, the pending tick still runs one last check and
             // then stops re-arming.
             if (!_isActive)
