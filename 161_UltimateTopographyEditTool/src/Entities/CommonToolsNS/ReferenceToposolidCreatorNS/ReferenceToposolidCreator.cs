@@ -252,9 +252,9 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ReferenceToposolidCr
             {
                 var dataCopierConvexHull = IoCContainer.ResolveMain<IConvexHullCreator>().Get(doc, points);
                 var borders = GetBorders(dataCopierConvexHull);
-                // The hull points serve twice: flattened as the boundary, and with their
-                // elevations as interior points.
-                var toposolid = CreateFromLoopsAndPoints(_doc, borders, dataCopierConvexHull);
+                // The hull points, flattened, give the boundary; all survey points, with their
+                // elevations, are the interior points.
+                var toposolid = CreateFromLoopsAndPoints(_doc, borders, points);
                 return toposolid;
             }
             catch
@@ -348,14 +348,17 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ReferenceToposolidCr
         /// </summary>
         private Toposolid CreateIniToposolid(IList<XYZ> points, ToposolidType toposolidType, ElementId levelId)
         {
+            Toposolid toposolid = null;
             try
             {
-                var toposolid = Toposolid.Create(_doc, points, toposolidType.Id, levelId);
+                toposolid = Toposolid.Create(_doc, points, toposolidType.Id, levelId);
                 _toposolidMissedPointsAdder.AddMissedPoints(toposolid, points);
                 return toposolid;
             }
             catch
             {
+                if (toposolid != null)
+                    _doc.Delete(toposolid.Id);
                 return null;
             }
         }
