@@ -23,7 +23,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS
             // Revit applies the right-hand transform first, so points go through the import's own
             // placement and then the link's placement into host coordinates. For an import placed
             // directly in the host, the link part is identity.
-            var transform = instanceTransform * linkTransform;
+            var transform = linkTransform * instanceTransform;
             List<CadGeomElement> cadGeomElements = group.ToList();
             Layers = cadGeomElements.GroupBy(x => x.LayerId).Select(s => new CadLayerGroup(s, instanceDoc, _hostDoc, transform)).ToList();
             DirectcShapesIds = new List<ElementId>();
