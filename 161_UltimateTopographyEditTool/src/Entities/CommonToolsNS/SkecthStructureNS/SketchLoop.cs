@@ -125,7 +125,7 @@ internal class SketchLoop
         if (!IsPointInside(point))
             return null;
         // Returns the deepest loop that holds the point, or this loop if no nested loop does.
-        var result = NestedLoops.FirstOrDefault(x => x.IsPointInsideRecursive(point) != null);
+        var result = NestedLoops.Select(x => x.IsPointInsideRecursive(point)).FirstOrDefault(x => x != null);
         if (result == null)
             result = this;
         return result;
