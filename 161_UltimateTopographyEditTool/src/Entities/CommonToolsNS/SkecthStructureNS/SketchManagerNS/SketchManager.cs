@@ -486,6 +486,7 @@ internal class SketchManager : ISketchManager
 
         var curveLoops = curveProfile.SelectMany(GeomUtils.OrderCurves2)
             .Select(TryToCreateCurveLoop)
+            .Where(x => x != null)
             .ToList();
 
         foreach (var curveLoop in curveLoops)
@@ -671,7 +672,7 @@ internal class SketchManager : ISketchManager
             elevatedCenter,
             CircleRadius,
             0,
-            Math.PI,
+            2 * Math.PI,
             XYZ.BasisX,
             XYZ.BasisY);
 
