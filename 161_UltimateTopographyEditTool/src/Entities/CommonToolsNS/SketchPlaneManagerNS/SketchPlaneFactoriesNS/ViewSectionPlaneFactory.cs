@@ -132,10 +132,12 @@ internal class ViewSectionPlaneFactory : ISketchPlaneFactory
             XYZ.BasisX, XYZ.BasisY);
 
         var verLine = CreateLineByOriginAndDirection(viewOrigin, _view.UpDirection.Normalize());
-        // This circle lies in the vertical plane spanned by the origin direction and Z, so the
-        // vertical line through the view origin meets it at the top and bottom limit.
+        // This circle lies in the vertical plane spanned by the origin direction (the right
+        // direction for an origin at zero) and Z, so the vertical line through the view origin
+        // meets it at the top and bottom limit.
+        var verAxis = viewOrigin.IsZeroLength() ? _view.RightDirection.Normalize() : viewOrigin.Normalize();
         var verArc = Arc.Create(XYZ.Zero, RevitMaxRadius, 0, 2 * Math.PI,
-            viewOrigin.Normalize(), XYZ.BasisZ);
+            verAxis, XYZ.BasisZ);
 
         var horIntersections = GetIntersectionPoints(horLine, horArc);
         var verIntersections = GetIntersectionPoints(verLine, verArc);
@@ -242,11 +244,8 @@ internal class ViewSectionPlaneFactory : ISketchPlaneFactory
 
     public void Reset()
     {
-        // Without a saved plane the method returns before anything else, so the grid step and
-        // overrides are not restored either.
-        if (_iniSketchPlane is null) return;
-
-        _view.SketchPlane = _iniSketchPlane;
+        // Without a saved plane only the view's plane is left as it is; the rest is restored.
+        if (_iniSketchPlane is not null) _view.SketchPlane = _iniSketchPlane;
 
         SetIniStep();
 
