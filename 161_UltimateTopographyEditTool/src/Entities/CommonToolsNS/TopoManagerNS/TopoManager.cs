@@ -626,7 +626,7 @@ internal class TopoManager : ITopoManager
     {
         var elemId = new ElementId(savedId);
 
-        _topoElem = ResetTopoElement(elemId, topoElemType);
+        SetNewTopoElementAndUnLinkOld(ResetTopoElement(elemId, topoElemType));
     }
 
     #endregion
