@@ -4,11 +4,13 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using UltimateTopographyEditTool.Common.EnumsNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.NotEditableTopographyCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Storages.MarkStorageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSelectorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.VisibleContoursCollectorNS;
 using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Tools;
 using Xunit;
@@ -83,6 +85,18 @@ namespace EnvLoader.Tests
 
             Assert.NotEqual(surface.Id, rebuilt.Id);
             Assert.Equal(SurfacePoints.Count, rebuilt.GetPoints().Count(p => SurfacePoints.Any(q => q.IsAlmostEqualTo(p))));
+        }
+
+        [Fact]
+        public void VisibleContoursDefiner_JoinsTheLastRunToTheFirst_WhenTheLoopWrapsBetweenThem()
+        {
+            // Eight points round a loop; the points 0-2 and 5-7 are visible, 7 being next to 0.
+            var ring = Enumerable.Range(0, 8).Select(i => new XYZ(i, i * i, 0)).ToList();
+            var visible = new[] { 0, 1, 2, 5, 6, 7 }.Select(i => new VisiblePoint(ring[i], ring[(i + 7) % 8], ring[(i + 1) % 8], null)).ToList();
+
+            var contours = new VisibleContoursDefiner().Get(visible, new XYZ(0, 0, 10));
+
+            Assert.Equal(new[] { 5, 6, 7, 0, 1, 2 }.Select(i => ring[i]), contours.Single().VisiblePoints.Select(p => p.Point));
         }
     }
 }

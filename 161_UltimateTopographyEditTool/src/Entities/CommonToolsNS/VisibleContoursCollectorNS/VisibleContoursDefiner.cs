@@ -35,11 +35,11 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.VisibleContoursColle
 
         /// <summary>
         /// Joins the last group to the front of the first when the last point connects to the
-        /// first. With fewer than three groups it does nothing.
+        /// first. With fewer than two groups it does nothing.
         /// </summary>
         private void TryToConnectLastAndFirst(List<IList<VisiblePoint>> result)
         {
-            if (result.Count < 3)
+            if (result.Count < 2)
                 return;
 
             var lastSet = result.Last();
