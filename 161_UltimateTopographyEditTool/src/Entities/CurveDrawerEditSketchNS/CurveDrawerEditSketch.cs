@@ -75,7 +75,8 @@ namespace UltimateTopographyEditTool.Entities.CurveDrawerEditSketchNS
             // The hide step runs only when not already in edit-sketch mode; a re-entered session
             // keeps the styles set by the first call instead of opening a second transaction over
             // them.
-            if (!IsInEditSketchMode())
+            var wasHiddenHere = !IsInEditSketchMode();
+            if (wasHiddenHere)
             {
                 using (Transaction trans = new Transaction(_doc))
                 {
@@ -115,6 +116,17 @@ namespace UltimateTopographyEditTool.Entities.CurveDrawerEditSketchNS
                 }
 
                 _undoRedoManager.AddToUndo();
+            }
+            else if (wasHiddenHere)
+            {
+                // A cancelled fresh session puts back the sketch style and work planes it hid.
+                using (Transaction trans = new Transaction(_doc))
+                {
+                    trans.Start(nameof(SetNewSkecthCurves));
+                    SetNewSkecthCurves(iniCurves);
+                    ShowExpandedWorkingPlanes();
+                    trans.Commit();
+                }
             }
             // These restore steps run on every exit, including Canceled, so the main window and
             // markers always come back after drawing.
