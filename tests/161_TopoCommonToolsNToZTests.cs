@@ -7,6 +7,7 @@ using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.NotEditableTopographyCreatorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsToCurveElevatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Storages.MarkStorageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSelectorNS;
@@ -85,6 +86,20 @@ namespace EnvLoader.Tests
 
             Assert.NotEqual(surface.Id, rebuilt.Id);
             Assert.Equal(SurfacePoints.Count, rebuilt.GetPoints().Count(p => SurfacePoints.Any(q => q.IsAlmostEqualTo(p))));
+        }
+
+        [Fact]
+        public void PointsToCurveElevator_GivesTheHeightOfTheCurveAboveThePoint_NotOfACloserOneBesideIt()
+        {
+            var curves = new List<Curve>
+            {
+                Line.CreateBound(new XYZ(0, 0, 10), new XYZ(10, 0, 10)),
+                Line.CreateBound(new XYZ(0, 1, 0), new XYZ(10, 1, 0))
+            };
+
+            var elevations = IoCContainer.ResolveMain<IPointsToCurveElevator>().Elevate(new List<XYZ> { new XYZ(5, 0, 0) }, curves);
+
+            Assert.Equal(10, elevations.Single());
         }
 
         [Fact]

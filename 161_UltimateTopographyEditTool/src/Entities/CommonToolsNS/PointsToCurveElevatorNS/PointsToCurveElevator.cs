@@ -59,7 +59,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsToCurveElevato
                 .OrderBy(x => x.DistanceTo(point))
                 .FirstOrDefault();
 
-            // Null means no curve passes near this point's vertical line.
+            // Null means no curve crosses this point's vertical line.
             if (elevatedPoint == null)
             {
                 return new double?();
@@ -86,7 +86,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PointsToCurveElevato
             // Only the first pair is used; any further closest pairs are ignored.
             var closestPoint = pointsBetween.FirstOrDefault();
 
-            if (closestPoint == null)
+            // A curve that does not meet the test line gives no height.
+            if (closestPoint == null || !closestPoint.XYZPointOnFirstCurve.IsAlmostEqualTo(closestPoint.XYZPointOnSecondCurve))
             {
                 return null;
             }

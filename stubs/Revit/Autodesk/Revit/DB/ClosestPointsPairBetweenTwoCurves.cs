@@ -7,5 +7,7 @@ namespace Autodesk.Revit.DB
         public double Distance { get; set; }
 
         public XYZ XYZPointOnFirstCurve { get; set; }
+
+        public XYZ XYZPointOnSecondCurve { get; set; }
     }
 }

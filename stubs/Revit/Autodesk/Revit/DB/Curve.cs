@@ -29,7 +29,7 @@ namespace Autodesk.Revit.DB
         {
             var mine = Pieces(this, withinFirstCurveBounds);
             var other = Pieces(otherCurve, withinSecondCurveBounds);
-            XYZ best = null;
+            XYZ best = null, bestOther = null;
             double bestDistance = double.MaxValue;
             for (var i = 0; i + 1 < mine.Count; i++)
                 for (var j = 0; j + 1 < other.Count; j++)
@@ -39,11 +39,12 @@ namespace Autodesk.Revit.DB
                     {
                         bestDistance = onP.DistanceTo(onQ);
                         best = onP;
+                        bestOther = onQ;
                     }
                 }
             resultList = new List<ClosestPointsPairBetweenTwoCurves>();
             if (best != null)
-                resultList.Add(new ClosestPointsPairBetweenTwoCurves { Distance = bestDistance, XYZPointOnFirstCurve = best });
+                resultList.Add(new ClosestPointsPairBetweenTwoCurves { Distance = bestDistance, XYZPointOnFirstCurve = best, XYZPointOnSecondCurve = bestOther });
         }
 
         public double ComputeNormalizedParameter(double rawParameter) => (rawParameter - StartParameter) / (EndParameter - StartParameter);
