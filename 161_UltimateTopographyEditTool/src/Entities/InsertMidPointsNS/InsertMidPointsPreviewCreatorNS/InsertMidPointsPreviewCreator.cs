@@ -110,7 +110,8 @@ namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsP
       if (!CheckIsAnyMidPoints(doubles)) return CreateMidPoints(mainCurve, density);
       // The intersection path passes one fewer interior point per span, so each span between
       // crossings gets density - 1 points.
-      return CreateMidPointsForInter(mainCurve, doubles, density -1);
+      var bounds = new[] { 0.0 }.Concat(doubles).Concat(new[] { 1.0 }).ToList();
+      return CreateMidPointsForInter(mainCurve, bounds, density -1);
 
     }
 
