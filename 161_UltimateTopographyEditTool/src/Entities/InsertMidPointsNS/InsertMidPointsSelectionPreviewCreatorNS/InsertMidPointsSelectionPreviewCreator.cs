@@ -63,9 +63,9 @@ internal class InsertMidPointsSelectionPreviewCreator :
         var screenPoint = GetScreenPosition(secondPoint);
         var tolerance = GetTolerance();
 
-        var needToRebuild = _prevPoint.DistanceTo(screenPoint) < tolerance;
+        var needToRebuild = _prevPoint.DistanceTo(screenPoint) >= tolerance;
 
-        if (!needToRebuild) _prevPoint = screenPoint;
+        if (needToRebuild) _prevPoint = screenPoint;
 
         return needToRebuild is true;
     }
@@ -106,7 +106,7 @@ internal class InsertMidPointsSelectionPreviewCreator :
             .FirstOrDefault(x => x.ViewId
                 .Equals(_uiDoc.ActiveGraphicalView.Id));
 
-        // Without a matching open view the tolerance is 0, and no distance is below 0.
+        // Without a matching open view the tolerance is 0, so every call redraws.
         if (uiView is null)
             return 0;
 
