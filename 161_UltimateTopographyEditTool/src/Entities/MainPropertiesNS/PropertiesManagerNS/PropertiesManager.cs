@@ -94,9 +94,9 @@ namespace UltimateTopographyEditTool.Entities.MainPropertiesNS.PropertiesManager
         {
             var names = new FilteredElementCollector(_doc).OfClass(typeof(ToposolidType)).Select(s => s.Name).ToList();
 
-            // The "(duplicate)" name is returned without checking it is free, so a second
-            // reference type created while the base name is absent reuses a taken name.
-            if (!names.Any(x => x.Equals(DefaultToposolidTypeName)))
+            // The "(duplicate)" name is used while it is free; once taken, numbered names are
+            // tried.
+            if (!names.Any(x => x.Equals(DefaultToposolidTypeName + "(duplicate)")))
             {
                 return "ReferenceToposolidType(duplicate)";
             }
