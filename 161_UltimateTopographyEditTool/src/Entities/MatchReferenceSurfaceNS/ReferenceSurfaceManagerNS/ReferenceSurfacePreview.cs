@@ -76,25 +76,20 @@ namespace UltimateTopographyEditTool.Entities.MatchReferenceSurfaceNS.ReferenceS
         }
 
         /// <summary>
-        /// A zero offset shows the halftone points alone, and a nonzero offset shows the offset
-        /// points together with the halftone points. The visibility check runs after the old offset
-        /// points are gone, so it reads the halftone points only.
+        /// The old offset points and halftone points are always removed. A zero offset shows the
+        /// halftone points alone, and a nonzero offset shows the offset points alone.
         /// </summary>
         public void ChangeOffset(double offset)
         {
             DeleteTopoPoints(_offsetedPoints);
-            if(AreReferencePointsVisible())
-                CreateOffsetedPointsFromOffset(offset);
-            else
-                DeleteTopoPoints(_topoPoints);
+            _offsetedPoints = new List<ITopoPoint>();
+            DeleteTopoPoints(_topoPoints);
+            _topoPoints = new List<ITopoPoint>();
 
-            // Any halftone points left from before are not deleted first, so this call replaces
-            // the tracked list with new points.
-            bool showOffsetedPoints = !IsZeroOffset(offset);
-            if(showOffsetedPoints)
+            if (IsZeroOffset(offset))
                 CreateReferenceTopoPoints();
             else
-                DeleteTopoPoints(_topoPoints);
+                CreateOffsetedPointsFromOffset(offset);
         }
 
         private bool AreReferencePointsVisible()
