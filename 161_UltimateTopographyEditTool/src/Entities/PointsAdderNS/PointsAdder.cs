@@ -434,8 +434,8 @@ namespace UltimateTopographyEditTool.Entities.PointsAdderNS
             // exit.
             _sketchPlaneManager.Activate(0);
             IoCContainer.CurrentState.EscSender = EscSender.Revit;
-            // State starts at None, so the loop waits for a UI request before acting.
-            IoCContainer.CurrentState.PostAction = PostAction.None;
+            // State starts at AddPoints, so the loop's first pass offers the point pick.
+            IoCContainer.CurrentState.PostAction = PostAction.AddPoints;
             IoCContainer.CurrentState.SelectionMode = SelectionMode.All;
         }
     }
