@@ -96,13 +96,13 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.GetConnectedPointsNS.T
             // Z 10 and 14 with elevation 11 give 0.25. Endpoints already within 0.02 of the
             // elevation were returned above, so the two Z values differ here.
             var distance = (elevation - zElevation[0]) / (zElevation[1] - zElevation[0]);
-            // Crossings within the first or last 1% of the edge are dropped rather than
-            // interpolated, since they lie next to an endpoint.
-            if (distance<0.01)
+            // Crossings beyond either end of the edge are dropped; endpoints on the level are
+            // only reported through the 0.02 tolerance check above.
+            if (distance<0)
             {
                 return new List<XYZ>();
             }
-            if (distance>0.99)
+            if (distance>1)
             {
                 return new List<XYZ>();
             }
