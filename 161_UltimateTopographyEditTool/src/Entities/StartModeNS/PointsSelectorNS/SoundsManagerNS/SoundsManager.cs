@@ -35,7 +35,7 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Sound
             _prevSoundPath = null;
 
             var registryKey = Registry
-                .CurrentUser.OpenSubKey(@"AppEvents\Schemes\Apps\.Default\.Default\.Current", true);
+                .CurrentUser.OpenSubKey(@"AppEvents\Schemes\Apps\.Default\SystemAsterisk\.Current", true);
 
             if (registryKey is null)
                 return;
@@ -63,8 +63,7 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Sound
         /// <inheritdoc/>
         public void SetDefaultAlarmSound(string path)
         {
-            // This writes to the SystemAsterisk event key, while Mute blanks the .Default event
-            // key.
+            // This writes to the SystemAsterisk event key, the one Mute blanks.
             var registryKey = Registry
                 .CurrentUser.OpenSubKey(@"AppEvents\Schemes\Apps\.Default\SystemAsterisk\.Current", true);
 
