@@ -12,6 +12,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsMouseHookNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsSelectionManagerNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.CoordinateTransformerNS;
+using UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS.SketchPlaneCreatorNS;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -144,6 +145,23 @@ namespace EnvLoader.Tests
             var screen = new CoordinateTransformer(null).FromRevitToScreen(new UIDocument(doc), new XYZ(25, 0, 0));
 
             Assert.Equal(new System.Drawing.Point(1500, 600), screen);
+        }
+
+        [Fact]
+        public void SketchPlaneCreator_TopClipAtLevelAbove_PutsThePlaneAtTheViewsOwnLevel()
+        {
+            var doc = new Document();
+            var plan = ViewPlan.Create(doc, ElementId.InvalidElementId, Level.Create(doc, 3).Id);
+            var range = plan.GetViewRange();
+            range.SetLevelId(PlanViewPlane.TopClipPlane, PlanViewRange.LevelAbove);
+            plan.SetViewRange(range);
+            plan.SketchPlane = null;
+            var creator = new SketchPlaneCreator(null);
+            creator.Reset();
+
+            creator.Set(plan);
+
+            Assert.Equal(3, plan.SketchPlane.GetPlane().Origin.Z, 9);
         }
     }
 }

@@ -120,9 +120,9 @@ internal class SketchPlaneCreator : ISketchPlaneCreator
     {
         var viewRange = viewPlan.GetViewRange();
         var levelId = viewRange.GetLevelId(PlanViewPlane.TopClipPlane);
-        // A top clip plane with no associated level falls back to the view's generating level
-        // elevation.
-        if (levelId.Equals(ElementId.InvalidElementId))
+        // A top clip plane whose id names no level (the invalid id, or a sentinel such as
+        // Unlimited or Level Above) falls back to the view's generating level elevation.
+        if (_doc.GetElement(levelId) is not Level)
         {
             return GetViewLevelPoint(viewPlan);
         }
@@ -151,6 +151,7 @@ internal class SketchPlaneCreator : ISketchPlaneCreator
         }
 
         var bBox = _doc.GetElement(_topoManager.GetTopoId()).get_BoundingBox(view);
+        if (bBox == null) return null;
         var maxElevationOnView = GetMaxElevationOnView(view);
         var elementsInside = GetElementsInsideBBox(bBox, view);
         
