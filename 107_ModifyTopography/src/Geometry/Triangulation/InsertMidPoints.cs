@@ -78,9 +78,11 @@ namespace ModifyTopography.Geometry.Triangulation
         private IList<XYZ> CreateMidPointsForInter(Curve curve, IList<double> doubles)
         {
             var result = new List<XYZ>();
-            // The parameters are sorted, so each consecutive pair bounds one span of the input
-            // line between two crossings. Pairs closer than Tolerance (0.01 of the normalized
-            // length) are skipped as the same crossing.
+            // The parameters are sorted, so with the line's ends added each consecutive pair bounds
+            // one span of the input line, from its start to the first crossing, between two
+            // crossings, and from the last crossing to its end. Pairs closer than Tolerance (0.01
+            // of the normalized length) are skipped as the same crossing.
+            doubles = new[] { 0.0 }.Concat(doubles).Concat(new[] { 1.0 }).ToList();
             for (var i = 1; i < doubles.Count; i++)
             {
                 var start = doubles[i - 1];
