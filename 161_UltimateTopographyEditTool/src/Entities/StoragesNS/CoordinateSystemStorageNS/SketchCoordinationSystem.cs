@@ -114,7 +114,6 @@ internal class SketchCoordinationSystem : ITopoElemCoordinateSystem
 
   public Curve TransformToSystem(Curve line)
   {
-    // The result is null unless the input is a Line.
-    return line.CreateTransformed(_transform) as Line;
+    return line.CreateTransformed(_transform);
   }
 }
