@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
+using UltimateTopographyEditTool.Entities.MainPropertiesNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.ExternalPointsStorageNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.ToposolidPropertiesStorageNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.AddLine.Up;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.ViewModel;
 using UltimateTopographyEditTool.IoC;
@@ -60,6 +62,24 @@ namespace EnvLoader.Tests
             Assert.Equal(new[] { (1.0, 1.0, 1.0) }, storage.GetLocalFormPoints(marked).Select(p => (p.X, p.Y, p.Z)));
             Assert.False(storage.IsMarked(unmarked));
             Assert.Empty(storage.GetGlobalPoints(unmarked));
+        }
+
+        // The saved properties come back though their created phase is gone and the view has no
+        // phase to stand in: the saved demolished phase stays, with nothing to compare it against.
+        [Fact]
+        public void ToposolidPropertiesStorage_CreatedPhaseGoneAndNoViewPhase_KeepsTheSavedDemolishedPhase()
+        {
+            var doc = new Document();
+            doc.ActiveView = doc.AddElement(new View3D());
+            var type = doc.AddElement(new ToposolidType());
+            var phase = doc.AddElement(new Phase());
+            var storage = new ToposolidPropertiesStorage();
+            storage.Save(doc, new ToposolidPropertiesBase(doc) { TypeId = type.Id, PhaseCreated = new ElementId(999), PhaseDemolished = phase.Id });
+
+            var properties = storage.Get(doc);
+
+            Assert.Equal(ElementId.InvalidElementId, properties.PhaseCreated);
+            Assert.Equal(phase.Id, properties.PhaseDemolished);
         }
     }
 }

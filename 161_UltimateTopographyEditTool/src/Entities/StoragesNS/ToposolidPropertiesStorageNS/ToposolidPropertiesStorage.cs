@@ -69,9 +69,15 @@ internal class ToposolidPropertiesStorage : IToposolidPropertiesStorage
             return ElementId.InvalidElementId;
         }
 
-        // If the created phase fell back to an invalid id, GetElement gives null here and reading
-        // its parameter throws.
-        var createdPhaseNumber = GetPhaseNumber(doc.GetElement(createdPhaseId));
+        // If the created phase fell back to an invalid id, there is no phase to compare against,
+        // so the saved demolished phase is kept.
+        var createdPhase = doc.GetElement(createdPhaseId);
+        if (!IsValidPhase(createdPhase))
+        {
+            return new ElementId(propertiesDto.PhaseDemolishedId);
+        }
+
+        var createdPhaseNumber = GetPhaseNumber(createdPhase);
         var demolishedPhaseNumber = GetPhaseNumber(demolishedPhase);
 
         if (demolishedPhaseNumber < createdPhaseNumber)
