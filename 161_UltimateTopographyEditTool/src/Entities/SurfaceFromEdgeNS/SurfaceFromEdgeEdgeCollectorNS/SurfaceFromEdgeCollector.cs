@@ -412,7 +412,7 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeE
         private void DeleteHighlightedCurves()
         {
             IEnumerable<HighlightedCurve> all = _referenceToCurveSetDict.SelectMany(s => s.Value.SelectMany(x => x.HighlightedCurves));
-            var highlightedCurves = all.Where(x => x.IsHighlighted).ToList();
+            var highlightedCurves = all.Where(x => x.IsHighlighted).Distinct().ToList();
 
             var topoPointsToDelete = highlightedCurves.SelectMany(s => s.GetTopoPointsToDelete()).ToList();
             _topoPointsDeleter.Delete(_doc, topoPointsToDelete);
