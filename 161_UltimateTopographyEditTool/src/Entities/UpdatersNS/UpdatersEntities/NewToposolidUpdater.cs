@@ -123,10 +123,11 @@ internal class NewToposolidUpdater : RevitUpdater
         foreach (var group in toSplit.Where(x => x.Key != null).ToList())
         {
             // The original toposolid is resolved by the unique id held in the mark storage; it is
-            // appended to its split pieces so that it is re-filtered alongside them.
+            // appended to its split pieces so that it is re-filtered alongside them. An original no
+            // longer in the document is not appended, and only the pieces are rewritten.
             var first = _doc.GetElement(group.Key) as Toposolid;
 
-            FixSplitGroup(group.Append(first).ToList());
+            FixSplitGroup(first == null ? group.ToList() : group.Append(first).ToList());
         }
     }
 
