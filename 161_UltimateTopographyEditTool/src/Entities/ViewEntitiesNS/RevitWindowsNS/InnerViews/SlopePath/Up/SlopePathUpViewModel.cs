@@ -144,8 +144,8 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
             SetNewArcValueAndSedEsc(rawNewArc);
         }
         /// <summary>
-        /// This writes the backing field directly, which bypasses the setter's 87.5 threshold. The
-        /// value is clamped here instead.
+        /// This writes the backing field directly, which bypasses the setter. The value is clamped
+        /// here instead.
         /// </summary>
         private void SetNewArcValueAndSedEsc(double newValue)
         {
@@ -420,7 +420,9 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
 
                 Slope = doubleValue;
 
-                if (!IoCContainer.CurrentState.SelectionMode.Equals(SelectionMode.Box))
+                // In EndElevation mode the slope is derived from the ends, so it does not redraw.
+                if (!IoCContainer.CurrentState.SelectionMode.Equals(SelectionMode.Box)
+                    && !Option.Equals(SlopePathFromPointOption.EndElevation))
                 {
                     IoCContainer.CurrentState.PostAction = PostAction.ArcFast;
                     IoCContainer.PressKey.Esc();
@@ -442,9 +444,9 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
             }
             set
             {
-                // Changes smaller than one arc step of 87.5 are ignored. This also means that
-                // assigning 0 while the arc is already 0 sends no Esc.
-                if (Math.Abs(value - _arcCurve) < 87.5)
+                // An unchanged value is ignored, so assigning 0 while the arc is already 0 sends no
+                // Esc.
+                if (Math.Abs(value - _arcCurve) < CommonStatics.Tolerance)
                 {
                     return;
                 }
