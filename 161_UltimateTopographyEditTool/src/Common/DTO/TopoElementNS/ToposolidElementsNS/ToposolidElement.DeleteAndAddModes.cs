@@ -192,13 +192,16 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
                 catch (Exception e)
                 {
                     // The host message names the rejected point's position in the list passed to
-                    // AddPoints. If no position can be read from it, the loop stops and returns
-                    // what was collected.
+                    // AddPoints. If no position can be read from it, the loop stops and the points
+                    // still waiting are returned as not added.
                     var index = GetIndexFromException(e.Message);
                     if (index == null)
                     {
+                        pointsWithOutException.AddRange(worker);
                         return pointsWithOutException;
                     }
+
+                    pointsWithOutException.Add(worker[index.Value]);
 
                     // Stop once no point follows the rejected index; when the rejected point is
                     // the last one, nothing is left to retry.
