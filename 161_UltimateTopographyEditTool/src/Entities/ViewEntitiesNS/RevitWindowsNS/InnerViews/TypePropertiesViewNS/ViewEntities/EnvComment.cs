@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS.ViewEntities
 {
-    public class EnvComment
+    public class EnvComment : INotifyPropertyChanged
     {
         private string text;
 
