@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 
 namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.TypePropertiesViewNS.ViewEntities
 {
-    public class EnvElementCategory
+    public class EnvElementCategory : INotifyPropertyChanged
     {
         private ElementId id;
         private string name;
