@@ -7,7 +7,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
     /// <summary>
     /// A level offered in the properties window: its id and name.
     /// </summary>
-    public class EnvLevel
+    public class EnvLevel : INotifyPropertyChanged
     {
         private ElementId id;
         private string name;
