@@ -7,7 +7,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
     /// <summary>
     /// A phase offered in the properties window: its id, name and sequence (OrderIndex; the lists sort by it).
     /// </summary>
-    public class EnvPhase
+    public class EnvPhase : INotifyPropertyChanged
     {
         private ElementId id;
         private string name;
