@@ -8,7 +8,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
     /// <summary>
     /// A toposolid type offered in the properties window: its id, name, family (the list groups by it) and preview picture.
     /// </summary>
-    public class EnvType
+    public class EnvType : INotifyPropertyChanged
     {
         private ElementId id;
         private string name;
