@@ -397,7 +397,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
 
         #region properties
 
-        public string IconUri => $"/{System.Reflection.Assembly.GetExecutingAssembly().GetName()};component/Entities/ViewEntitiesNS/RevitWindowsNS/InnerViews/TypePropertiesViewNS/Assets/EnvironmentToposolidProperties.png";
+        public string IconUri => $"/{System.Reflection.Assembly.GetExecutingAssembly().GetName().Name};component/Entities/ViewEntitiesNS/RevitWindowsNS/InnerViews/TypePropertiesViewNS/Assets/EnvironmentToposolidProperties.png";
 
         private bool isSucceed;
 
