@@ -44,6 +44,8 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.Geometryanakyz
         private Autodesk.Revit.DB.GeometryObject GetGeometry(Autodesk.Revit.DB.Element element)
         {
                 Autodesk.Revit.DB.GeometryElement geometryElement = element.get_Geometry(new Autodesk.Revit.DB.Options() { IncludeNonVisibleObjects = true, ComputeReferences = true });
+                if (geometryElement == null)
+                { return null; }
                 // Solids smaller than 0.001 in volume are dropped as degenerate pieces, but every
                 // mesh inside an instance is kept.
                 var list = geometryElement
