@@ -37,9 +37,6 @@ internal sealed class FailuresHandler
 		FailuresAccessor failuresAccessor = failureArgs.GetFailuresAccessor();
 		foreach (FailureMessageAccessor message in failuresAccessor.GetFailureMessages())
 		{
-			// This runs before each message is classified, so all warnings are removed on the
-			// first iteration and the ignorable branch below acts on messages already gone.
-			failuresAccessor.DeleteAllWarnings();
 			Guid failureGuid = message.GetFailureDefinitionId().Guid;
 			// A new list is built per message; the match is by failure definition Guid.
 			if (GetDeletableFailures().Exists((FailureDefinitionId x) => x.Guid.Equals(failureGuid)))
