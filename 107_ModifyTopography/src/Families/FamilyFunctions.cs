@@ -115,7 +115,7 @@ namespace ModifyTopography.Families
             // found.
             if (!File.Exists(pathFamilyAsset)) return null;
 
-            doc.LoadFamilySymbol(pathFamilyAsset, familyName, new FamilyLoadOptions(), out var familySymbol);
+            if (!doc.LoadFamilySymbol(pathFamilyAsset, familyName, new FamilyLoadOptions(), out var familySymbol) || familySymbol == null) return null;
 
             // A symbol has to be active before instances can be placed from it.
             if (!familySymbol.IsActive)
