@@ -221,7 +221,8 @@ namespace RentaVex
             // settings.
             textNoteOptions.TypeId = document.GetDefaultElementTypeId(ElementTypeGroup.TextNoteType);
 
-            TextNote textNote = TextNote.Create(document, document.ActiveView.Id, point, text, textNoteOptions);
+            if (!string.IsNullOrEmpty(text))
+                TextNote.Create(document, document.ActiveView.Id, point, text, textNoteOptions);
 
             document.ActiveView.SetElementOverrides(modelLineCircle.Id, overrideSettings);
 
