@@ -246,7 +246,8 @@ namespace RentaVex
 
             textNoteOptions = new TextNoteOptions();
             textNoteOptions.TypeId = document.GetDefaultElementTypeId(ElementTypeGroup.TextNoteType);
-            textNote = TextNote.Create(document, document.ActiveView.Id, point, text, textNoteOptions);
+            if (!string.IsNullOrEmpty(text))
+                textNote = TextNote.Create(document, document.ActiveView.Id, point, text, textNoteOptions);
 
             trans.Commit();
         }
