@@ -237,7 +237,8 @@ namespace RentaVex
             // dn TextNote
             TextNoteOptions opts = new();
             opts.TypeId = document.GetDefaultElementTypeId(ElementTypeGroup.TextNoteType);
-            TextNote tn = TextNote.Create(document, document.ActiveView.Id, point, text, opts);
+            if (!string.IsNullOrEmpty(text))
+                TextNote.Create(document, document.ActiveView.Id, point, text, opts);
 
             gr.Commit();
         }
