@@ -46,7 +46,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
         {
             if (_schema == null || _schema.IsValidObject == false)
             {
-                CreateSchema();
+                GetSchema();
             }
 
 
@@ -66,7 +66,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
             Entity ent;
             if (_schema == null || _schema.IsValidObject == false)
             {
-                CreateSchema();
+                GetSchema();
             }
 
             var entity = topo.GetEntity(_schema);
@@ -89,7 +89,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
             
             if (_schema == null || _schema.IsValidObject == false)
             {
-                CreateSchema();
+                GetSchema();
             }
 
             var ent = topo.GetEntity(_schema);
