@@ -145,5 +145,16 @@ namespace EnvLoader.Tests
             Assert.Equal(1500, lon, 6);
             Assert.Equal(-2000, lat, 6);
         }
+
+        [Fact]
+        public void ABasePointWithNoBoxInTheActiveViewIsReadAtItsPosition()
+        {
+            var doc = new Document();
+            doc.AddElement(new BasePoint { Category = new Category(BuiltInCategory.OST_ProjectBasePoint), Position = new XYZ(3, 4, 5) });
+
+            var pbp = MainBL.GetPBPPhysicalCoords(doc);
+
+            Assert.Equal((3.0, 4.0, 5.0), (pbp.EastWest, pbp.NorthSouth, pbp.Elevation));
+        }
     }
 }

@@ -221,7 +221,7 @@ namespace SetProjectBasePoint.ProjectBasePoint
                 Element curElem = isCollected.First<Element>();
 
                 // Получаем положение Base Point
-                XYZ pbpPosition = curElem.get_BoundingBox(doc.ActiveView).Min;
+                XYZ pbpPosition = curElem.get_BoundingBox(doc.ActiveView)?.Min ?? ((BasePoint)curElem).Position;
 
                 // Записываем значения в структуру
                 pbpPhysical = new BasePointLocation { EastWest = pbpPosition.X, NorthSouth = pbpPosition.Y, Elevation = pbpPosition.Z };
