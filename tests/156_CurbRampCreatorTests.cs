@@ -176,5 +176,23 @@ namespace EnvLoader.Tests
             Assert.False(loops[1].IsCounterclockwise(XYZ.BasisZ));
             Assert.Equal(80, loops[0].GetExactLength(), 6);
         }
+
+        [Fact]
+        public void ViewCategoryCleaner_ShowsHiddenLinks_AndKeepsTheGenericModelsOfAViewThatHidThemOutOfSight()
+        {
+            var doc = new Document();
+            var view = doc.AddElement(new View3D());
+            var links = doc.Settings.Categories.get_Item(BuiltInCategory.OST_RvtLinks).Id;
+            var generic = doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel).Id;
+            var shape = doc.AddElement(new DirectShape { Category = new Category(BuiltInCategory.OST_GenericModel) });
+            view.SetCategoryHidden(links, true);
+            view.SetCategoryHidden(generic, true);
+
+            new ViewCategoryCleaner().ApplyToViews(doc, new List<View> { view }, new List<ElementId>());
+
+            Assert.False(view.GetCategoryHidden(links));
+            Assert.False(view.GetCategoryHidden(generic));
+            Assert.True(shape.IsHidden(view));
+        }
     }
 }

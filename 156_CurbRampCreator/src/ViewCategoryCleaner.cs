@@ -31,16 +31,16 @@ internal sealed partial class ViewCategoryCleaner : IOverrideApplier
     }
 
     /// <summary>
-    /// When generic models were hidden, the category is shown and each hideable subcategory is
+    /// When linked models were hidden, the category is shown and each hideable subcategory is
     /// hidden.
     /// </summary>
     private void ShowCategories( View view )
     {
-        var genericModels = _doc.Settings.Categories.get_Item( BuiltInCategory.OST_GenericModel );
-        if( view.GetCategoryHidden( genericModels.Id ) )
+        var revitLinks = _doc.Settings.Categories.get_Item( BuiltInCategory.OST_RvtLinks );
+        if( view.GetCategoryHidden( revitLinks.Id ) )
         {
-            view.SetCategoryHidden( genericModels.Id, false );
-            foreach( Category subCategory in genericModels.SubCategories )
+            view.SetCategoryHidden( revitLinks.Id, false );
+            foreach( Category subCategory in revitLinks.SubCategories )
             {
                 if( view.CanCategoryBeHidden( subCategory.Id ) )
                     view.SetCategoryHidden( subCategory.Id, true );

@@ -61,6 +61,7 @@ namespace Autodesk.Revit.DB
         OST_SketchLines = -2000045,
         OST_Roads = -2001360,
         OST_Roofs = -2000035,
+        OST_RvtLinks = -2001352,
         OST_SpotElevations = -2000263,
         OST_SpecialityEquipment = -2001350,
         OST_Stairs = -2000120,
