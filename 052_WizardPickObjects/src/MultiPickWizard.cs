@@ -210,7 +210,12 @@ internal sealed class MultiPickWizard : ApplicationHost
                 transaction.CommitOrAssimilate();
             }
         }
-        catch { }
+        catch
+        {
+            HookService?.RemoveHook();
+            HookInstaller?.UninstallHook();
+            try { UIDoc.Application.ViewActivating -= UIApplication_ViewActivating; } catch (Exception) { }
+        }
     }
 
     /// <summary>
@@ -662,8 +667,12 @@ internal sealed class MultiPickWizard : ApplicationHost
                 {
                     RevitLinkInstance link = Doc.GetElement(parents.Item1) as RevitLinkInstance;
 
-                    Document linkDoc = link.GetLinkDocument();
-                    Element linkedElement = linkDoc.GetElement(parents.Item2);
+                    Document linkDoc = link?.GetLinkDocument();
+                    Element linkedElement = linkDoc?.GetElement(parents.Item2);
+                    if (linkedElement?.IsValidObject != true)
+                    {
+                        continue;
+                    }
                     Reference reference = new Reference(linkedElement); reference = reference.CreateLinkReference(link);
 
                     // An edge or face reference kept from the pick takes precedence over the
