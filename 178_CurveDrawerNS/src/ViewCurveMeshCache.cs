@@ -138,9 +138,9 @@ internal sealed class ViewCurveMeshCache : IDirectContextVisualiser
         var projectedCurves = originalCurves
             .SelectMany(curve => hiddenElements.SelectMany(element => element.ClipCurve(curve, view.ViewDirection)))
             .ToList();
-        // Moves projected curves 0.1 internal units toward the viewer, against ViewDirection, so
+        // Moves projected curves 0.1 internal units toward the viewer, along ViewDirection, so
         // they are drawn in front of the surface they were projected onto.
-        var translation = Transform.CreateTranslation(view.ViewDirection.Negate().Normalize() * 0.1);
+        var translation = Transform.CreateTranslation(view.ViewDirection.Normalize() * 0.1);
         var translatedCurves = projectedCurves
             .Select(c => c.CreateTransformed(translation))
             .ToList();
