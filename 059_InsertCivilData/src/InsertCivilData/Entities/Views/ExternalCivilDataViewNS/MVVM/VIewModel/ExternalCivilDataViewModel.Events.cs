@@ -328,10 +328,9 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                             {
                                 rObj.FilePath = usercontrol.rhinoFilePath.Text;
                                 rObj.FileName = usercontrol.rhinoFileNameTextBlock.Text;
-                                // The Where result is never null, so this block always runs. When
-                                // no object has the matching id, even is null and the next line
-                                // throws.
-                                if (flatRhinoObjects.Where(x => x.RhinoIds.Contains(rObj.RhinoIds.FirstOrDefault())) != null)
+                                // The block runs only when an old object has the matching id, so
+                                // even is never null inside it.
+                                if (flatRhinoObjects.Where(x => x.RhinoIds.Contains(rObj.RhinoIds.FirstOrDefault())).Any())
                                 {
                                     var even = flatRhinoObjects.Where(x => x.RhinoIds.Contains(rObj.RhinoIds.FirstOrDefault())).FirstOrDefault();
                                     rObj.Visisbility = even.Visisbility;
@@ -430,13 +429,13 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                         element = _doc.GetElement(item.Shapes.FirstOrDefault());
                                     }
 
-                                    // afterItem may still be null here. When the first shape is a
-                                    // FamilyInstance, reading IsSetVisible on it throws.
-                                    if (element != null && element is FamilyInstance && afterItem.IsSetVisible == true)
+                                    // afterItem may still be null here. It is then treated as not
+                                    // set visible.
+                                    if (element != null && element is FamilyInstance && afterItem?.IsSetVisible == true)
                                     {
                                         needApply = item.isApplytransForm;
                                     }
-                                    else if (element != null && element is FamilyInstance && afterItem.IsSetVisible != true)
+                                    else if (element != null && element is FamilyInstance && afterItem?.IsSetVisible != true)
                                     {
                                         needApply = true;
                                     }
