@@ -470,7 +470,7 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
 
             // Parameters not defined in BuiltInParameter, such as project or shared ones, are
             // skipped here. Without this check, Enum.Parse would throw for them.
-            var test = Enum.IsDefined(typeof(BuiltInParameter), param.Value);
+            var test = Enum.IsDefined(typeof(BuiltInParameter), (int)param.Value);
             if (test == true)
             {
                 var builtInParameter = (BuiltInParameter)Enum.Parse(typeof(BuiltInParameter), param.Value.ToString());
@@ -481,7 +481,7 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
         // Temporary elements are created in this transaction only to read their parameters. It is
         // always rolled back, on success and on the fallback failure path, so nothing is left in
         // the model.
-        Transaction A_Transaction = new Transaction(_doc);
+        using Transaction A_Transaction = new Transaction(_doc);
         A_Transaction.Start("Load parameters");
 
         // Reset on every call, so the groups describe only the categories of this call.
@@ -504,7 +504,7 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
                 {
                     var instance = TryCreateFamilyInstance(FamilyId);
 
-                    parameterSet = instance.Parameters;
+                    parameterSet = instance?.Parameters;
                 }
             }
             catch (Autodesk.Revit.Exceptions.ArgumentException e)
@@ -525,6 +525,11 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
                         return new List<RevitParameterInstance>();
                     }
                 }
+            }
+
+            if (parameterSet == null)
+            {
+                continue;
             }
 
             foreach (Parameter roomParam in parameterSet)
