@@ -135,10 +135,9 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
                     Close();
                     return;
                 }
-                else if (result == TaskDialogResult.CommandLink2)
+                else
                     {
-                    DialogResult = false;
-                    // Setting DialogResult here does not close a modal dialog; Focus keeps the
+                    // DialogResult is left unset, so the dialog stays open; Focus keeps the
                     // user in the window to change the selection.
                     Focus();
                     return;
@@ -151,19 +150,16 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
             if(RhinoUnitsCombobox.SelectedItem == null)
             {
                 MessageBox.Show("Rhino units are not defined.", "Rhino Manager", MessageBoxButton.OK);
-                DialogResult = false;
                 Focus();
             }
             else if (string.IsNullOrEmpty(RhinoFileTextbox.Text))
             {
                 MessageBox.Show("Rhino file not defined", "Rhino Manager", MessageBoxButton.OK);
-                DialogResult = false;
                 Focus();
             }
             else if (!File.Exists(RhinoFileTextbox.Text))
             {
                 MessageBox.Show("Rhino file not defined", "Rhino Manager", MessageBoxButton.OK);
-                DialogResult = false;
                 Focus();
 
             }
