@@ -562,7 +562,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
             }
             else
             {
-                if ((long)categoryInstance.BuildInCategory == (long)Autodesk.Revit.DB.BuiltInCategory.OST_Topography)
+                if (categoryInstance != null && (long)categoryInstance.BuildInCategory == (long)Autodesk.Revit.DB.BuiltInCategory.OST_Topography)
                 {
                     topoSolodTextBlock.Visibility = Visibility.Collapsed;
                     TopoSolidTypeCombobox.Visibility = Visibility.Collapsed;
@@ -584,8 +584,11 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
                 }
             }
 
-            SetParameters(categoryInstance.BuildInCategory);
-            GenerateRevitParametersUI();
+            if (categoryInstance != null)
+            {
+                SetParameters(categoryInstance.BuildInCategory);
+                GenerateRevitParametersUI();
+            }
         }
 
         private void SetParameters(Autodesk.Revit.DB.BuiltInCategory selected)
@@ -1195,7 +1198,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
                     AppliedMaterialTextBlock.Visibility = Visibility.Visible;
                     AppliedMaterialsCombobox.Visibility = Visibility.Visible;
 
-                    if (((AppliedMaterialsCombobox.SelectedItem).ToString() == "By Manually"))
+                    if ((AppliedMaterialsCombobox.SelectedItem?.ToString() == "By Manually"))
                     {
                         gbSurfaceColor.Visibility = Visibility.Visible;
                         gbLineColor.Visibility = Visibility.Visible;
@@ -1457,7 +1460,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
                         BindRowPick(typesCombobox, param, nameof(RevitParameterInstance.SelectedWorkset));
 
                         if (param.ElementId != null && param.ElementId != Autodesk.Revit.DB.ElementId.InvalidElementId)
-                            SetParameterComboboxValue(typesCombobox, param.ElementId.Value);
+                            SetParameterComboboxValue(typesCombobox, (int)param.ElementId.Value);
                         else
                         {
                             // Without a stored workset, the document's active workset is
@@ -1572,6 +1575,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.View
                     }
                     else
                     {
+                        value = string.Empty;
                         var valBox = cm as TextBox;
 
                         if (valBox != null)
