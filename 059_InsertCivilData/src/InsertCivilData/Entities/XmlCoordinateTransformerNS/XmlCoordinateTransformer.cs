@@ -111,6 +111,7 @@ internal class XmlCoordinateTransformer : IXmlCoordinateTransformer
     public XYZ GetPlaneCoord(XmlNode node)
     {
         XYZ firstCoord = GetCoordFromNode(node);
+        if (firstCoord is null) return null;
         //swap X and Y
         var point = new XYZ(firstCoord.Y, firstCoord.X, firstCoord.Z);
         XYZ canonical = ToInternalUnits(point);
