@@ -130,7 +130,7 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.Geometryanakyz
                     newList.Add(point);
                 }
             }
-            while ((newList.Last() - newList.First()).GetLength() < _doc.Application.ShortCurveTolerance)
+            while (newList.Count > 1 && (newList.Last() - newList.First()).GetLength() < _doc.Application.ShortCurveTolerance)
                 newList.Remove(newList.Last());
             return newList;
         }
