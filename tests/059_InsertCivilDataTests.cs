@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.ApplicationServices;
@@ -10,6 +11,8 @@ using InsertCivilData.ExternalAppNS;
 using InsertCivilData.IoC;
 using MaterialBrowser.Commands;
 using RhimoImport.ExternalCommands;
+using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls;
+using RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -111,6 +114,33 @@ namespace EnvLoader.Tests
             rhinoObject.UpdateFloorAndToposolid();
 
             Assert.Equal(newType.Id, rhinoObject.TopoSolidTypeId);
+        }
+
+        [Fact]
+        public void SavedLayers_GiveBackTheShapesOfEveryObject_NotOnlyOnePerTopLayer()
+        {
+            var site = new LayerElement("Site");
+            foreach (var (name, shapeId) in new[] { ("Road", 11L), ("Kerb", 12L) })
+            {
+                var rhinoObject = new RhinoObject { Name = name, Category = "Breps", RhinoIds = new List<Guid> { Guid.NewGuid() }, Shapes = new List<ElementId> { new ElementId(shapeId) } };
+                site.Items.Add(new LayerElement(name) { Level = 1, RhinoObject = rhinoObject });
+            }
+
+            var restored = Utilities.DerializeFromJSON(Utilities.SerializeToJSON(new List<LayerElement> { site }));
+
+            var objects = LayerTreeHelper.GetRhinoObjectsFromTree(restored);
+            Assert.Equal(new[] { 11L, 12L }, objects.Select(o => o.Shapes.Single().Value));
+        }
+
+        [Fact]
+        public void LinesCheck_PassesAnObjectWhoseShapeWasDeleted()
+        {
+            var doc = new Document();
+            var gone = new RhinoObject { Shapes = new List<ElementId> { new ElementId(404L) } };
+            var checker = new CanCreateChecker(doc, new List<RhinoObject> { gone });
+
+            Assert.True(checker.CanAllBeInLinesCategory());
+            Assert.True(checker.CanAllBeInLinesCategory(gone));
         }
 
         [Fact]

@@ -69,8 +69,9 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
             foreach (var rhinoObj in _rhinoObjects)
             {
                 Element elem = _doc.GetElement(rhinoObj.Shapes.FirstOrDefault());
-                // Unlike the floor check, a missing element is not skipped here; GetElement
-                // returning null makes this call throw.
+                // As in the floor check, a missing element is skipped and counts as passing.
+                if (elem == null)
+                    continue;
                 GeometryElement gElem = elem.get_Geometry(new Autodesk.Revit.DB.Options());
                 // Solids of zero volume are ignored, so curve-only geometry can still pass; any
                 // mesh at all disqualifies.
@@ -85,6 +86,8 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
         public bool CanAllBeInLinesCategory(RhinoObject rhinoObj)
         {
             Element elem = _doc.GetElement(rhinoObj.Shapes.FirstOrDefault());
+            if (elem == null)
+                return true;
             GeometryElement gElem = elem.get_Geometry(new Autodesk.Revit.DB.Options());
             bool isSolid = gElem.Where(x => x is Autodesk.Revit.DB.Solid).Cast<Autodesk.Revit.DB.Solid>().Any(x => x.Volume > 0);
             int isMeshCount = gElem.Where(x => x is Autodesk.Revit.DB.Mesh).Count();
