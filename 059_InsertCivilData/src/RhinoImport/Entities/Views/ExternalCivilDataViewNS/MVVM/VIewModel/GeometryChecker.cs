@@ -21,6 +21,8 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 
             Document doc = element.Document;
             GeometryElement gElem = element.get_Geometry(new Options());
+            if (gElem == null)
+                return false;
 
             foreach (GeometryObject obj in gElem)
             {
