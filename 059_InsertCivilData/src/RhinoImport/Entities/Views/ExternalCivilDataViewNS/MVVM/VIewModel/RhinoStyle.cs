@@ -33,11 +33,11 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                 .Cast<KnownColor>()
                 .Select(Color.FromKnownColor)
                 .ToLookup(c => c.ToArgb());
-            // When nothing matches, LastOrDefault yields the default Color, whose Name is not
-            // "HtmlDefault", so that case returns that name rather than the RGB text.
+            // When nothing matches, LastOrDefault yields the default Color, which is empty,
+            // so that case returns the RGB text.
             var namedColor = rgbTolor[Color.ToArgb()].ToList().LastOrDefault();
 
-            if (namedColor.Name != "HtmlDefault")
+            if (!namedColor.IsEmpty && namedColor.Name != "HtmlDefault")
             {
                 return namedColor.Name;
             }
