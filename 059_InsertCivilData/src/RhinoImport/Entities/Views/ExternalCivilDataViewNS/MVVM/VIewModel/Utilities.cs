@@ -465,7 +465,7 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                 try
                 {
                     int i = 0;
-                    JToken jsonPropertyName = jsonArray[rhinoObjIndex]["Name"];
+                    JToken jsonPropertyName = rhinoObjIndex < jsonArray.Count ? jsonArray[rhinoObjIndex]["Name"] : null;
                     List<XYZ> xYZs = new List<XYZ>();
 
                     // LocationsX, LocationsY and LocationsZ are paired by index and must have
@@ -561,6 +561,7 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
             // used for both.
             while (i < rhinoObject.Shapes.Count)
             {
+                _GeometriesTransformedValidated = new List<GeometryObject>();
                 Element element = doc.GetElement(rhinoObject.Shapes[index]);
                 // The document is regenerated before each read, so the geometry reflects earlier
                 // changes in this transaction.
@@ -568,12 +569,13 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                 var geom = element.get_Geometry(new Options());
                 GeometryElement transformedGeom = geom.GetTransformed(totalTransform);
 
-                List<GeometryObject> solids = transformedGeom.Where(x => x is Mesh).ToList();
-                List<GeometryObject> curves = transformedGeom.Where(x => x is Solid).ToList();
-                List<GeometryObject> meshes = transformedGeom.Where(x => x is Curve).ToList();
+                List<GeometryObject> solids = transformedGeom.Where(x => x is Solid).ToList();
+                List<GeometryObject> curves = transformedGeom.Where(x => x is Curve).ToList();
+                List<GeometryObject> meshes = transformedGeom.Where(x => x is Mesh).ToList();
 
                 _GeometriesTransformedValidated.AddRange(solids);
                 _GeometriesTransformedValidated.AddRange(curves);
+                _GeometriesTransformedValidated.AddRange(meshes);
                 var category = doc.Settings.Categories[rhinoObject.RevitCategory];
 
                 // A new DirectShape is created in the object's category for each shape, and its id
@@ -1170,6 +1172,7 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
             // The family is loaded before the transaction below starts, so it stays in the project
             // after the rollback.
             var family = (famDoc.LoadFamily(doc, option));
+            _ = famDoc.Close(false);
             var symbol = doc.GetElement(family.GetFamilySymbolIds().FirstOrDefault()) as FamilySymbol;
 
             // This transaction exists only to sample geometry. Setting the category material, the
@@ -2034,8 +2037,8 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 
             _ = doc.IsWorkshared;
 
-            // This reads true whenever the table object exists, not only in a workshared project.
-            bool IsWorkset = worksetTable != null;
+            // This reads true only in a workshared project.
+            bool IsWorkset = doc.IsWorkshared;
 
             return IsWorkset;
         }
