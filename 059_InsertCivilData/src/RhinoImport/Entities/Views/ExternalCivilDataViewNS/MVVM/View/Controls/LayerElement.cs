@@ -244,7 +244,7 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls
                 if (_isExpanded != value)
                 {
                     _isExpanded = value;
-                    OnPropertyChanged(nameof(_isExpanded));
+                    OnPropertyChanged(nameof(IsExpanded));
                 }
             }
         }
