@@ -217,7 +217,7 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.View.Controls
             // The 3dm file is read once, from the first selected object's path, and shared by
             // every object loaded below. An empty path leaves model null.
             Rhino.FileIO.File3dm model = null;
-            if (!string.IsNullOrEmpty(selectedRhinoObjects.FirstOrDefault().FilePath))
+            if (!string.IsNullOrEmpty(selectedRhinoObjects.FirstOrDefault()?.FilePath))
             {
                 model = Rhino.FileIO.File3dm.Read(selectedRhinoObjects.FirstOrDefault().FilePath);
             }
