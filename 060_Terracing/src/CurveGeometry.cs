@@ -189,8 +189,8 @@ internal sealed class CurveGeometry
                 }
 
                 // Near misses under 0.01 are bridged with a straight line from the loop end to the
-                // curve's second tessellated point, which replaces the curve rather than appending
-                // it.
+                // curve's second tessellated point, followed by straight lines through the rest of
+                // its tessellated points.
                 double dist = curves[i].GetEndPoint(0).DistanceTo(lastEndPoint);
                 if (dist < minThresholdDistance)
                 {
@@ -212,6 +212,10 @@ internal sealed class CurveGeometry
                             Curve curveOnCurve = Line.CreateBound(coordinatesOnCurves[0], coordinatesOnCurves[1]);
                             isCurveLoopFind = true;
                             currentCurveLoop.Append(curveOnCurve);
+                            for (var k = 1; k < coordinatesOnCurves.Count - 1; k++)
+                            {
+                                currentCurveLoop.Append(Line.CreateBound(coordinatesOnCurves[k], coordinatesOnCurves[k + 1]));
+                            }
                             break;
                         }
                     }
@@ -651,7 +655,7 @@ internal sealed class CurveGeometry
                 else
                     list.RemoveAt(endIndex);
             }
-            if (points.Count < 3)
+            if (list.Count < 3)
             {
                 return PrimaryLoop;
             }
