@@ -38,30 +38,24 @@ static class FaceMeshReducer
         dmbTerrick.SetActiveMesh(0);
 
         //Создание изначального единого по возможности меша
+        List<int> vertexIds = new List<int>();
+        foreach (XYZ p in mesh.Vertices)
+        {
+            vertexIds.Add(dmbTerrick.AppendVertex(p.X, p.Y, p.Z));
+        }
+
         for (int a = 0; a < mesh.NumTriangles; a++)
         {
             MeshTriangle revitTriangle = mesh.get_Triangle(a);
 
             #region
-            // Vertices are appended per triangle without merging, so triangles that share a corner
-            // get separate vertex ids.
-            int v0 = dmbTerrick.AppendVertex(
-                revitTriangle.get_Vertex(0).X,
-                revitTriangle.get_Vertex(0).Y,
-                revitTriangle.get_Vertex(0).Z
-                );
+            // Vertices are appended once from the shared Revit vertex list, so triangles that share
+            // a corner share the same vertex id.
+            int v0 = vertexIds[(int)revitTriangle.get_Index(0)];
 
-            int v1 = dmbTerrick.AppendVertex(
-                revitTriangle.get_Vertex(1).X,
-                revitTriangle.get_Vertex(1).Y,
-                revitTriangle.get_Vertex(1).Z
-                );
+            int v1 = vertexIds[(int)revitTriangle.get_Index(1)];
 
-            int v2 = dmbTerrick.AppendVertex(
-                revitTriangle.get_Vertex(2).X,
-                revitTriangle.get_Vertex(2).Y,
-                revitTriangle.get_Vertex(2).Z
-                );
+            int v2 = vertexIds[(int)revitTriangle.get_Index(2)];
 
             dmbTerrick.AppendTriangle(v0, v1, v2);
             #endregion
