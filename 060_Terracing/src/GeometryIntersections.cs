@@ -79,7 +79,10 @@ internal static partial class GeometryIntersections
 
         List<TriangleRecord> triangles = GeometryHelpers.BuildTriangleInfos(meshes);
         List<DirectedSegment> segments = new List<DirectedSegment>();
-        List<TriangleRecord> rangeTriangles = GeometryHelpers2.CountValuesInRange(triangles, k1_z, k2_z);
+        // A triangle is kept when a vertex lies in the Z range or when its vertices lie on both
+        // sides of the range, so a triangle spanning the whole band is sliced too.
+        List<TriangleRecord> rangeTriangles = triangles.Where(t => GeometryHelpers2.CountValuesInRange(t.Vertices, k1_z, k2_z) > 0
+            || (t.Vertices.Any(v => v.Z < k1_z) && t.Vertices.Any(v => v.Z > k2_z))).ToList();
         List<TriangleRecord> loops = rangeTriangles.Where(IsLoopTriangle).ToList();
         // Several threads write to the shared segments list here, so CollectLoopSegments must
         // guard its writes to it.
