@@ -29,25 +29,32 @@ namespace Terracing.Commands
             // Сокрытие предопераций при удалении
             // https://stackoverflow.com/a/34345238
             RevitContext.Initialize(commandData);
-            // The suppressor is attached before input is collected and removed after the build
-            // runs, so it only covers this command's work.
-            RevitContext.RevitApplication.FailuresProcessing += new System.EventHandler<FailuresProcessingEventArgs>(FailureWarningSuppressor.OnFailuresProcessing);
+            // The suppressor is attached before input is collected and removed when the command
+            // ends, so it only covers this command's work.
+            var revitApp = RevitContext.RevitApplication;
+            revitApp.FailuresProcessing += new System.EventHandler<FailuresProcessingEventArgs>(FailureWarningSuppressor.OnFailuresProcessing);
 
-            LanguageResources.LoadTranslations();
-
-            bool isRegistered = TerracingSession.TryCollectInput();
-            if (!isRegistered)
+            try
             {
-                // When input collection fails, the context is reset without detaching the
-                // suppressor handler.
-                RevitContext.Reset();
-                return Result.Failed;
+                LanguageResources.LoadTranslations();
+
+                bool isRegistered = TerracingSession.TryCollectInput();
+                if (!isRegistered)
+                {
+                    // When input collection fails, the context is reset and the suppressor
+                    // handler is detached on exit.
+                    RevitContext.Reset();
+                    return Result.Failed;
+                }
+
+                // The object is not kept; its constructor does all the building.
+                new TransactionRunner(TerracingSession.SelectedElements);
+            }
+            finally
+            {
+                revitApp.FailuresProcessing -= new System.EventHandler<FailuresProcessingEventArgs>(FailureWarningSuppressor.OnFailuresProcessing);
             }
 
-            // The object is not kept; its constructor does all the building.
-            new TransactionRunner(TerracingSession.SelectedElements);
-
-            RevitContext.RevitApplication.FailuresProcessing -= new System.EventHandler<FailuresProcessingEventArgs>(FailureWarningSuppressor.OnFailuresProcessing);
             RevitContext.Reset();
 
             return Result.Succeeded;
