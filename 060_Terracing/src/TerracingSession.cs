@@ -87,20 +87,23 @@ static class TerracingSession
             #region
             //шаг террасирования
             double value = 0.0;
-            // The same variable is reused for all four fields, so a field whose text fails to
-            // parse may keep the previous field's value.
+            // The same variable is reused for all four fields and reset before each, so a field
+            // whose text fails to parse gets 0.0.
             RevitContext.Connector.TryParse(windowSettings.txbTerracingStep.Text, RevitContext.Units, default(InternalUnitType), ref value);
             TerracingStep = value;
 
             //округление высоты
+            value = 0.0;
             RevitContext.Connector.TryParse(windowSettings.txbHeightRoundOff.Text, RevitContext.Units, default(InternalUnitType), ref value);
             HeightRoundOff = value;
 
             //отступ от уровня ступени
+            value = 0.0;
             RevitContext.Connector.TryParse(windowSettings.txbOffsetFromStepElevation.Text, RevitContext.Units, default(InternalUnitType), ref value);
             OffsetFromStepElevation = value;
 
             //наложение
+            value = 0.0;
             RevitContext.Connector.TryParse(windowSettings.txbOverlapping.Text, RevitContext.Units, default(InternalUnitType), ref value);
             Overlapping = value;
             #endregion
