@@ -393,9 +393,13 @@ namespace PlantMixParameterSettings.PlantMixParameterWPF
 
         private void fitGui(List<string> attributes, List<string> types, string separator)
         {
-            // With no parameters available the rows and the combo box are left untouched, so no
-            // option is preselected.
-            if (succesfulyForChosenCategoryParamsList.Any())
+            // With no parameters available the rows are left untouched and the first option is
+            // preselected.
+            if (!succesfulyForChosenCategoryParamsList.Any())
+            {
+                ChoiceComboBox.SelectedIndex = 0;
+            }
+            else
             {
                 StackPanel mainStackPanel = ParameterRows.Items[0] as StackPanel;
                 bool gui_fitted = false;
@@ -528,13 +532,16 @@ namespace PlantMixParameterSettings.PlantMixParameterWPF
                     TextBox txtChosenParameterTB = fullStackPanelBorder.Children[0] as TextBox;
                     txtChosenParameterTB.DataContext = famedParameter;
 
-                    // Index 2 is read without a count check, so this default needs at least three
-                    // parameters in the list; with one or two it throws.
-                    FamlParameter typedParameter = succesfulyForChosenCategoryParamsList[2];
-                    Border typeBorder = mainStackPanel.Children[1] as Border;
-                    StackPanel typeStackPanel = typeBorder.Child as StackPanel;
-                    TextBox txtChosenParameter = typeStackPanel.Children[0] as TextBox;
-                    txtChosenParameter.DataContext = typedParameter;
+                    // The second row is filled with index 2 only when at least three parameters
+                    // are in the list; otherwise it stays empty.
+                    if (succesfulyForChosenCategoryParamsList.Count > 2)
+                    {
+                        FamlParameter typedParameter = succesfulyForChosenCategoryParamsList[2];
+                        Border typeBorder = mainStackPanel.Children[1] as Border;
+                        StackPanel typeStackPanel = typeBorder.Child as StackPanel;
+                        TextBox txtChosenParameter = typeStackPanel.Children[0] as TextBox;
+                        txtChosenParameter.DataContext = typedParameter;
+                    }
                 }
                 gui_fitted = false;
                 if (separator != null)
