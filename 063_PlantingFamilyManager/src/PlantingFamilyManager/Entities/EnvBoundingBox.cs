@@ -190,27 +190,27 @@ namespace PlantingFamilyManager.Entities
 				_iniFamilyDoc.Close( false );
 			}
 
-			// The tolerance is read from the last opened document, which is already closed by
-			// then; its Application is still used. If no box was found, all values stay zero.
+			// The tolerance is read from the Application of the document that owns the families,
+			// which stays open. If no box was found, all values stay zero.
 			if( isMaxXSetted && isMinXSetted && isMaxYSetted && isMinYSetted )
 			{
 				_differX = Math.Abs( maxX - minX );
-				if( _differX <= _iniFamilyDoc.Application.ShortCurveTolerance ) _differX = 0;
+				if( _differX <= currDoc.Application.ShortCurveTolerance ) _differX = 0;
 				_differY = Math.Abs( maxY - minY );
-				if( _differY <= _iniFamilyDoc.Application.ShortCurveTolerance ) _differY = 0;
+				if( _differY <= currDoc.Application.ShortCurveTolerance ) _differY = 0;
 				// Example: width 4 and depth 2 give DifferXY 3.
 				_differXY = ( _differX + _differY ) / 2;
 			}
 			else if( isMaxXSetted && isMinXSetted )
 			{
 				_differX = Math.Abs( maxX - minX );
-				if( _differX <= _iniFamilyDoc.Application.ShortCurveTolerance ) _differX = 0;
+				if( _differX <= currDoc.Application.ShortCurveTolerance ) _differX = 0;
 				_differXY = _differX;
 			}
 			else if( isMaxYSetted && isMinYSetted )
 			{
 				_differY = Math.Abs( maxY - minY );
-				if( _differY <= _iniFamilyDoc.Application.ShortCurveTolerance ) _differY = 0;
+				if( _differY <= currDoc.Application.ShortCurveTolerance ) _differY = 0;
 				_differXY = _differY;
 			}
 		}
