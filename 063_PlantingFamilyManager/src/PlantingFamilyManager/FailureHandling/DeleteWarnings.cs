@@ -68,7 +68,8 @@ namespace PlantingFamilyManager.FailureHandling
             List<FailureMessageAccessor> failureMessages = _failAccessor.GetFailureMessages().ToList();
             foreach (FailureMessageAccessor failureMessage in failureMessages)
             {
-                _failAccessor.DeleteWarning(failureMessage);
+                if (failureMessage.GetSeverity() == FailureSeverity.Warning)
+                    _failAccessor.DeleteWarning(failureMessage);
             }
         }
     }
