@@ -63,13 +63,12 @@ namespace PlantingFamilyManager.Main
                 // the collector.
                 familyDocument.Regenerate();
                 var cutBackgroundPatternCollector = new FilteredElementCollector(familyDocument);
-                // The fill pattern is looked up by the material's name, not by
-                // CutBackgroundPatternName, so a pattern created under that name is not found
-                // again on later calls and a new one is created each time.
+                // The fill pattern is looked up by CutBackgroundPatternName, the name it is
+                // created under, so an existing pattern of that name is reused.
                 fillPatternElement = cutBackgroundPatternCollector
                     .OfClass(typeof(FillPatternElement))
                     .Cast<FillPatternElement>()
-                    .Where(x => x.Name.Equals(material.Name)).FirstOrDefault();
+                    .Where(x => x.Name.Equals(material.CutBackgroundPatternName)).FirstOrDefault();
                 // Any failure in creating or assigning the pattern leaves the material's pattern
                 // as it was, without aborting creation of the material.
                 try
@@ -221,8 +220,8 @@ namespace PlantingFamilyManager.Main
                 PropertySetElement structuralAssetElement;
                 familyDocument.Regenerate();
                 var structuralAssetCollector = new FilteredElementCollector(familyDocument);
-                // Structural and thermal assets are both PropertySetElements looked up by the
-                // material's name, so a single matching element is used for both kinds of asset.
+                // Structural and thermal assets are both PropertySetElements; the structural one
+                // is looked up by the material's name and the thermal one by ThermalAssetName.
                 structuralAssetElement = structuralAssetCollector
                     .OfClass(typeof(PropertySetElement))
                     .Cast<PropertySetElement>()
@@ -251,7 +250,7 @@ namespace PlantingFamilyManager.Main
                 thermalAssetElement = thermalAssetCollector
                     .OfClass(typeof(PropertySetElement))
                     .Cast<PropertySetElement>()
-                    .Where(x => x.Name.Equals(material.Name)).FirstOrDefault();
+                    .Where(x => x.Name.Equals(material.ThermalAssetName)).FirstOrDefault();
                 try
                 {
                     if (thermalAssetElement == null)
@@ -346,14 +345,14 @@ namespace PlantingFamilyManager.Main
                 finally
                 {
                     tg.Dispose();
+                    // The original document is reactivated before the copy is closed, because Revit
+                    // cannot close the document that is currently active.
+                    activeUIDocument = (activeUIDocument.Application.OpenAndActivateDocument(document.PathName));
+                    activeUIDocument.ActiveView = oldView;
+                    // The copy is closed without saving so the rolled-back state on disk stays
+                    // unchanged.
+                    clonedFamilyDocument.Document.Close(false);
                 }
-                // The original document is reactivated before the copy is closed, because Revit
-                // cannot close the document that is currently active.
-                activeUIDocument = (activeUIDocument.Application.OpenAndActivateDocument(document.PathName));
-                activeUIDocument.ActiveView = oldView;
-                // The copy is closed without saving so the rolled-back state on disk stays
-                // unchanged.
-                clonedFamilyDocument.Document.Close(false);
             }
             catch (Exception)
             {
@@ -431,12 +430,12 @@ namespace PlantingFamilyManager.Main
                 finally
                 {
                     tg.Dispose();
+                    // Reactivate the original document and restore the view that was active before the
+                    // export, then close the copy without saving.
+                    activeUIDocument = (activeUIDocument.Application.OpenAndActivateDocument(document.PathName));
+                    activeUIDocument.ActiveView = oldView;
+                    clonedFamilyDocument.Document.Close(false);
                 }
-                // Reactivate the original document and restore the view that was active before the
-                // export, then close the copy without saving.
-                activeUIDocument = (activeUIDocument.Application.OpenAndActivateDocument(document.PathName));
-                activeUIDocument.ActiveView = oldView;
-                clonedFamilyDocument.Document.Close(false);
             }
             catch (Exception)
             {
@@ -574,8 +573,10 @@ namespace PlantingFamilyManager.Main
                                     x.GraphicsStyleCategory.BuiltInCategory == lineStyle.LineStyleCategory)
                         .Select(x => x.GraphicsStyleCategory).FirstOrDefault();
 
-                // This throws when no graphics style in the document has the requested built-in
-                // category, because FirstOrDefault then yields null.
+                // When no graphics style in the document has the requested built-in category,
+                // FirstOrDefault yields null and no style is returned.
+                if (subCategory == null)
+                    return gs;
                 subCategoryId = subCategory.Id;
 
                 if (!envPlantingGeometry.HandledStyles.Where(x => x.Item1.Equals(subCategoryId)).Any())
