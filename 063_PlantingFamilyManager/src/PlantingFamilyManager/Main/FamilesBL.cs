@@ -1592,7 +1592,7 @@ namespace PlantingFamilyManager.Main
 			{
 				// Symbol
 				IEnumerable<Element> elements = from e in new FilteredElementCollector(doc).OfClass(typeof(Family))
-												where e.Name.Equals(addedGraphicsFamilies.Where(x => x.FamilyName3D != null).FirstOrDefault().FamilyName3D)
+												where e.Name.Equals(addedGraphicsFamilies.Where(x => x.FamilyName3D != null).FirstOrDefault()?.FamilyName3D)
 												select e;
 
 				Element targetElement = elements.FirstOrDefault();
