@@ -132,13 +132,17 @@ namespace PlantingFamilyManager.Main
 
                         // After the per-type loop the current type can be any type. Resetting it
                         // to the type named "Standard" makes the later Set and SetFormula calls
-                        // act on that type. With a single type the current type is left as it is.
+                        // act on that type. With a single type, or when no type has that name, the
+                        // current type is left as it is.
                         if (familyDoc.FamilyManager.Types.Size > 1)
                         {
-                            familyDoc.FamilyManager.CurrentType = familyDoc.FamilyManager.Types
+                            FamilyType standardType = familyDoc.FamilyManager.Types
                                 .Cast<FamilyType>()
                                 .Where(x => x.Name == "Standard")
                                 .FirstOrDefault();
+
+                            if (standardType != null)
+                                familyDoc.FamilyManager.CurrentType = standardType;
                         }
 
                         t.Commit();
