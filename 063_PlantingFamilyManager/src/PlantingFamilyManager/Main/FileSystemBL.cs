@@ -770,11 +770,14 @@ namespace PlantingFamilyManager.Main
             if (!File.Exists(item.GeometryImagePath))
             {
                 key = FindFirstFile(Path.GetDirectoryName(item.GeometryImagePath), PNGExtensionFilter);
-                File.Move(key, item.GeometryImagePath);
-                // The image is reloaded from its new path, because the one loaded earlier by name
-                // found no file and holds null.
-                item.GeometryImage = GetImageFromFile(item.GeometryImagePath);
-                isStaleEntry = true;
+                if (key != null)
+                {
+                    File.Move(key, item.GeometryImagePath);
+                    // The image is reloaded from its new path, because the one loaded earlier by name
+                    // found no file and holds null.
+                    item.GeometryImage = GetImageFromFile(item.GeometryImagePath);
+                    isStaleEntry = true;
+                }
             }
 
             // The library archive is only rewritten when something was renamed, so untouched
