@@ -50,7 +50,7 @@ public static class ImportDataTableBL
             if (File.Exists(copyFilePath))
             {
                 // The temporary copy is opened read-only. If the copy does not exist or any read
-                // fails, the table comes back partly filled or empty, because the exception is
+                // fails, the table comes back empty, because the exception is
                 // swallowed.
                 using var spreadsheet = SpreadsheetDocument.Open(copyFilePath, false);
                 var workbookPart = spreadsheet.WorkbookPart;
@@ -95,6 +95,7 @@ public static class ImportDataTableBL
         }
         catch (Exception)
         {
+            dataTable = new DataTable();
         }
 
         return dataTable;
@@ -147,7 +148,8 @@ public static class ImportDataTableBL
                     // and 0 or 49 print up to six decimals without trailing zeros; for example,
                     // 2.5 becomes "2.5".
                     if (numberFormatId == 1)
-                        value = Math.Round(numericValue).ToString(CultureInfo.InvariantCulture);
+                        value = Math.Round(numericValue, MidpointRounding.AwayFromZero)
+                            .ToString(CultureInfo.InvariantCulture);
                     else if (numberFormatId == 2)
                         value = numericValue.ToString("0.00", CultureInfo.InvariantCulture);
                     else if (numberFormatId is 49 or 0)
