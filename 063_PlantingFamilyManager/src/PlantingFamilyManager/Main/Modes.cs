@@ -56,7 +56,7 @@ public static class Modes
                                 ApplicationSettings.ViewScheduleNameBeforeOpeningView);
                             uiapp.ActiveUIDocument.ActiveView = ApplicationSettings.ViewBeforeSchedule;
                             uiapp.ActiveUIDocument.RefreshActiveView();
-                            viewSchedule.Close();
+                            viewSchedule?.Close();
                         }
                     }
 
