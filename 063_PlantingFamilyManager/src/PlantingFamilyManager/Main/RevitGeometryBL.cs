@@ -199,10 +199,10 @@ public static class RevitGeometryBL
         }
 
         // Recursion passes the nested instance's total transform, so its curves are placed in the
-        // coordinates of the document being read. Only the transform of the direct instance is
-        // passed, not one combined with the parent transform.
+        // coordinates of the document being read. The transform of the direct instance is
+        // combined with the parent transform.
         GetGeometryFrom2DView(documentToCheck, viewType, viewDetailLevel, envPlantingGeometry, instance.Symbol,
-          instance.GetTotalTransform());
+          instanceTransform != null ? instanceTransform.Multiply(instance.GetTotalTransform()) : instance.GetTotalTransform());
       }
     }
 
@@ -310,7 +310,7 @@ public static class RevitGeometryBL
         }
 
         GetGeometryFrom3DView(documentToCheck, viewType, viewDetailLevel, envPlantingGeometry, instance.Symbol,
-          instance.GetTotalTransform());
+          instanceTransform != null ? instanceTransform.Multiply(instance.GetTotalTransform()) : instance.GetTotalTransform());
       }
     }
 
@@ -661,9 +661,11 @@ public static class RevitGeometryBL
           }
 
           envSweep.SweepPath = TransformBL.TransformCurve(curveToConvert, transform);
-          // PathSketch is read again here without a check, so a sweep whose path has no sketch
-          // fails at this line.
-          envSweep.PathPlane = TransformBL.TransformPlane(sweep.PathSketch.SketchPlane.GetPlane(), transform);
+          // Without a path sketch, the plane is taken from the 3D path curves.
+          var pathPlane = sweep.PathSketch != null!
+            ? sweep.PathSketch.SketchPlane.GetPlane()
+            : CurveLoop.Create(curveToConvert.Cast<Curve>().ToList()).GetPlane();
+          envSweep.PathPlane = TransformBL.TransformPlane(pathPlane, transform);
           envSweep.ProfilePlane = TransformBL.TransformPlane(sweep.ProfileSketch.SketchPlane.GetPlane(), transform);
           envSweep.Profile =
             TransformBL.TransformToXYOrigin(sweep.ProfileSketch.Profile, envSweep.SweepPath[0].GetEndPoint(0),
