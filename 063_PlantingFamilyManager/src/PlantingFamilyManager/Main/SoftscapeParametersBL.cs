@@ -699,8 +699,8 @@ public static class SoftscapeParametersBL
         // Explicitly leave remaining slots empty
         var maxSlots = 100;
         // Slots start after the last written index, so with 3 counts this clears Plant 4 through
-        // Plant 100; an empty list clears all 100.
-        for (int i = plantCounts.Count + 1; i <= maxSlots; i++)
+        // Plant 99; an empty list clears all 99.
+        for (int i = plantCounts.Count + 1; i < maxSlots; i++)
         {
             var guid = GetDynamicCountParameterGUID(i);
             var parameter = hostObject.get_Parameter(guid);
