@@ -35,17 +35,17 @@ namespace PlantingFamilyManager.Main
             // A sentinel equal to the row count closes the last block. With 10 rows and marks at 3
             // and 7, the list is [3, 7, 10].
             specialRows.Add(dataView.Table.Rows.Count);
+            dataView.Sort = string.Empty;
 
-            for (int i = 0; i < specialRows.Count - 1; i++)
+            for (int i = 0; i < specialRows.Count; i++)
             {
                 // The first block starts at row 0, so the rows before the first mark are sorted
                 // too. Each later block starts just after its mark.
                 indexRow = i == 0 ? 0 : specialRows[i - 1] + 1;
-                int lastRow = specialRows[i + 1] - 1;
+                int lastRow = specialRows[i] - 1;
                 var newView = new DataView(dataView.Table);
-                // The query is lazy and reads the same table the loop below overwrites, so rows
-                // may be read after they have been changed.
-                var resultRows = dataView.Table.AsEnumerable().Skip(indexRow).Take(lastRow - indexRow+1).OrderBy(a => a[columnName]);
+                // The values are copied out before the loop below overwrites the same table's rows.
+                var resultRows = dataView.Table.AsEnumerable().Skip(indexRow).Take(lastRow - indexRow+1).OrderBy(a => a[columnName]).Select(a => a.ItemArray).ToList();
 
                 rowIndex = 0;
 
