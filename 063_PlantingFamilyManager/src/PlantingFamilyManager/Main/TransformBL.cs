@@ -96,9 +96,8 @@ namespace PlantingFamilyManager.Main
             var normal = plane.Normal;
             var basisX = XYZ.BasisX;
             var basisY = XYZ.BasisY;
-            // When the normal is +Z, world X and Y are kept. A normal of -Z also fails this test,
-            // and then the cross product with -Z is zero, so Normalize gets a zero vector.
-            if (!normal.IsAlmostEqualTo(XYZ.BasisZ))
+            // When the normal is +Z or -Z, world X and Y are kept.
+            if (!normal.IsAlmostEqualTo(XYZ.BasisZ) && !normal.IsAlmostEqualTo(-XYZ.BasisZ))
             {
                 // For a vertical plane with normal (1,0,0), basisX = (1,0,0)×(0,0,-1) = (0,1,0)
                 // and basisY = (1,0,0)×(0,1,0) = (0,0,1), which gives a right-handed frame.
