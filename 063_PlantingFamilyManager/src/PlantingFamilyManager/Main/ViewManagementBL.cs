@@ -146,10 +146,10 @@ namespace PlantingFamilyManager.Main
 
             ElementId hideAnnotationCategoryGroupId = new ElementId(BuiltInCategory.OST_AnnotationCategories);
 
-            // Passes category ids, not element ids, into HideElements. Any exception is swallowed
-            // by the empty catch.
-            var allCategoriesNotAnnotation = viewToSetup.Document.GetAllElements().Where(p => p.Category != null && p.Category.Id.IntegerValue != hideAnnotationCategoryGroupId.IntegerValue)
-                .Select(p => p.Category?.Id).Where(p => p != null && p.IntegerValue != hideAnnotationCategoryGroupId.IntegerValue).ToList();
+            // Passes the ids of elements that can be hidden in this view into HideElements. Any
+            // exception is swallowed by the empty catch.
+            var allCategoriesNotAnnotation = viewToSetup.Document.GetAllElements().Where(p => p.Category != null && p.Category.Id.IntegerValue != hideAnnotationCategoryGroupId.IntegerValue && p.CanBeHidden(viewToSetup))
+                .Select(p => p.Id).ToList();
 
             if (allCategoriesNotAnnotation.Any())
             {
