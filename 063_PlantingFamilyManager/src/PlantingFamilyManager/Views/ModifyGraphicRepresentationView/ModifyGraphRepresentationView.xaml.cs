@@ -164,7 +164,7 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
                             string newEnvironmentGeometryPath = Path.Combine(directoryPath, newPlantingGeometryName+ geometryExtension);
                             // A file already using the target name is deleted only after the user
                             // says Yes; No or cancel stops the rename and changes nothing.
-                            if (File.Exists(newEnvironmentGeometryPath))
+                            if (File.Exists(newEnvironmentGeometryPath) && !string.Equals(newEnvironmentGeometryPath, envPlantingGeometry.EnvironmentGeometryPath, StringComparison.OrdinalIgnoreCase))
                             {
                                 TaskDialog deleteMsg = new TaskDialog(Localizer.ResourceString("deleteFile"))
                                 {
