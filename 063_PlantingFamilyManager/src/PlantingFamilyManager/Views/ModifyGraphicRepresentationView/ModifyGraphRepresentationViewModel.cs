@@ -1924,6 +1924,11 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
             // An image value with every field null means the parameter has no image.
             var deleteImage = new EnvAssociatedImage() {Name = null, Path=null, ImageSource=null, RelativePath=false, ImageTypeId=null};
 
+            if (SelectedImageParameter == null)
+            {
+                return;
+            }
+
             SelectedImageParameter.ImageValue = deleteImage;
         }
         #endregion
@@ -1941,6 +1946,11 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
 
         public void ChangeImageAction()
         {
+            if (SelectedImageParameter == null)
+            {
+                return;
+            }
+
             var dialog = new Microsoft.Win32.OpenFileDialog
             { Filter = "Image files|*.bmp; *.jpg; *.gif; *.png;*.jpeg; *.tiff| All files|*.*", Multiselect = false, ReadOnlyChecked = true, Title = Localizer.jm("plantingFamilyManager_47") };
 
