@@ -186,6 +186,8 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView.Controls
                             // don't keep empty filter (clear)
                             var columnValueList = envColumnHeaderData.ListOfColumnValues.Skip(1).Where(x => x != null);
                             // if at least one value in list of column values is selected we don't want to keep empty filter (clear)
+                            // Then only the ticked values are passed; with none ticked every value is, since an
+                            // empty IN () list is no valid row filter.
                             if (columnValueList.Any(x => x.IsSelected))
                             {
                                 // we run this hack to mimic a filter that includes nulls. If we select an empty filter without this hack we get no results (instead of all items)
@@ -193,7 +195,7 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView.Controls
                                 {
                                     IsSelected = true,
                                     Value = string.Empty
-                                });
+                                }).Where(x => x.IsSelected);
                             }
 
                             view.RowFilter =
