@@ -465,10 +465,10 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView
                     DataView union = dataRow.DataView;
                     List<DataRowView> list = new List<DataRowView>();
                     int index = 0;
-                    // Find where the ticked row sits in the current view by matching the text of
-                    // column 1. Every row from the top of the view down to and including that one
+                    // Find where the ticked row sits in the current view by matching its data row.
+                    // Every row from the top of the view down to and including that one
                     // gets ticked.
-                    int pos = union.Cast<DataRowView>().ToList().FindIndex(u => dataRow.Row[1].ToString() == u.Row[1].ToString());
+                    int pos = union.Cast<DataRowView>().ToList().FindIndex(u => u.Row == dataRow.Row);
                     // Rows are collected first and written in a second pass. Writing column 1 can
                     // change the order of a sorted view, and then the positions would no longer
                     // point at the same rows.
@@ -632,10 +632,11 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView
                                 if (flag)
                                 {
                                     flag = false;
-                                    // The list of collapsed columns is recreated on the first
-                                    // column hidden in this pass. When nothing is hidden, the
-                                    // previous list is kept.
-                                    this._viewModel.SelectedDatabaseSource.TableFilter.СollapsedColumnsData = new List<(DataGridColumn Column, object DataContext)>();
+                                    // The list of collapsed columns is created on the first
+                                    // column hidden in this pass if none exists yet. Columns
+                                    // already in the list are kept.
+                                    if (this._viewModel.SelectedDatabaseSource.TableFilter.СollapsedColumnsData == null)
+                                        this._viewModel.SelectedDatabaseSource.TableFilter.СollapsedColumnsData = new List<(DataGridColumn Column, object DataContext)>();
                                 }
                                 header.Column.Visibility = Visibility.Collapsed;
                                 // Each hidden column is saved with its header context, because the
