@@ -41,7 +41,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.Converters
     }
 
     /// <summary>
-    /// Appends "%" to a double using the current formatting. Non-double input gives the int 0, not
+    /// Appends "%" to a double using invariant formatting. Non-double input gives the int 0, not
     /// a string.
     /// </summary>
     public class PercentageConverter : IValueConverter
@@ -50,7 +50,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.Converters
         {
             if (value is double d)
             {
-                return $"{d}%"; // Добавляем знак процента
+                return d.ToString(System.Globalization.CultureInfo.InvariantCulture) + "%"; // Добавляем знак процента
             }
             return 0;
         }
