@@ -229,8 +229,7 @@ public partial class PlantingFamilyView : Window
         var vm = DataContext as MainViewModel;
         var mainTabControl = tabControl;
         // remove old control
-        _pc?.Dispose();
-        _pc = null;
+        RequestCleanPreviewContainer();
 
         // find current selected element in TabControl
         var selectedItem = mainTabControl.SelectedItem as TabViewModelBase;
