@@ -365,7 +365,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
                 // PlacingMethod is assigned after GridSize. Its setter then rewrites the copy's
                 // spacings, using GridSize for non-Dense methods.
                 clonedGroup.PlacingMethod = this.PlacingMethod;
-                clonedGroup.FloorRepresentation = this.FloorRepresentation?.Clone();
+                clonedGroup._envFloorRepresentation = this.FloorRepresentation?.Clone();
                 clonedGroup.IsNewlyCreated = this.IsNewlyCreated;
                 // Only real rows are copied. Initialize below subscribes to them, updates
                 // densities and appends a fresh placeholder.
