@@ -761,7 +761,7 @@ public class PlantingFamilyViewModel : TabViewModelBase
 		{
 			ParametersBL.UpdateCurrentTypeNameParameterValue(Doc, SelectedFamilySymbol, envPlantingParameter);
 		}
-		list.ForEach(delegate(EnvPlantingParameter p)
+		list3.ForEach(delegate(EnvPlantingParameter p)
 		{
 			p.OldValue = p.TypeMarkValue.TypeMarkName;
 		});
