@@ -490,7 +490,10 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                 SoftscapeParametersBL.EnsureInstanceParameters(_doc);
                 // Dynamic parameters are created per type, so their number follows how many types
                 // this group has.
-                SoftscapeParametersBL.EnsureDynamicParameters(_doc, EditingGroup.Types.Count);
+                if (EditingGroup != null)
+                {
+                    SoftscapeParametersBL.EnsureDynamicParameters(_doc, EditingGroup.Types.Count);
+                }
 
                 SaveDataToJson();
 
@@ -1062,6 +1065,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
             // The copy gets a new GUID so that saving adds it as a new group instead of
             // overwriting the group it came from.
             newGroup.GuidValue = Guid.NewGuid().ToString();
+            newGroup.ScheduleId = null;
             newGroup.Name = copyName;
             newGroup.FloorRepresentation = selectedFloorRepresentation;
             EditingGroup = newGroup;
@@ -1109,10 +1113,11 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                 ListOfGroups.Add(importedGroup);
                 SelectedGroup = importedGroup;
                 SelectedGroup.AcceptChanges();
+                EditingGroup = importedGroup;
             }
 
-            // EditingGroup here is a clone of the imported group, made when it was selected, so
-            // the schedule setting comes from the imported data.
+            // EditingGroup here is the stored imported group itself, so the schedule setting comes
+            // from the imported data and a new schedule id is kept with the stored group.
             SaveChangesAndReconfigurePreview(EditingGroup.CreateTypeSchedule);
         }
 
