@@ -5,6 +5,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 namespace InsertCivilData.Common
 {
