@@ -14,7 +14,7 @@ namespace InsertCivilData.Common
             switch ( text )
             {
                 case "meter": return new ImportXmlUnit( UnitTypeId.Meters, 1 );
-                case "angstrom": return new ImportXmlUnit( UnitTypeId.Meters, 1000 );
+                case "angstrom": return new ImportXmlUnit( UnitTypeId.Meters, 1e-10 );
                 case "monomile": return new ImportXmlUnit( UnitTypeId.Feet, 5280 );
                 case "centimeter": return new ImportXmlUnit( UnitTypeId.Centimeters, 1 );
                 case "foot": return new ImportXmlUnit( UnitTypeId.Feet, 1 );
