@@ -932,8 +932,8 @@ namespace InsertCivilData.Entities.MainViewItemNS
         protected bool GetItemVisibility(ViewItem item)
         {
             // Link-file nodes stay visible whether folded or unselected. Other nodes are hidden
-            // while this node is folded, and otherwise follow their IsSelected value, with null
-            // shown.
+            // while this node is folded, shown when show-all is on, and otherwise follow their
+            // IsSelected value, with null shown.
             if (item is LinkFile)
             {
                 return true;
@@ -942,6 +942,11 @@ namespace InsertCivilData.Entities.MainViewItemNS
             if (IsFolded)
             {
                 return false;
+            }
+
+            if (ShowAll)
+            {
+                return true;
             }
 
             if (item.IsSelected != null)
