@@ -48,6 +48,9 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
 
             Curve correctedInSpiral = AdjustSpiral(inSpiral, _planeOutLine);
 
+            if (correctedInSpiral == null)
+                return TransitionCreationResult.CreateInvalid();
+
             if (correctedInSpiral.GetEndPoint(0).X < 0)
                 return TransitionCreationResult.CreateInvalid("localizeME угловая точка меньше нуля капец");
 
@@ -90,6 +93,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
         private (Curve spiral, double? currentParameter) FindSpiralForAngleInDiaposon(double length, double angle, double? start, double? end, int stepsCount, SpiralType spiralType, Line planeInLine, Line planeOutLine, out double? newStart, out double? newEnd)
         {
             double? prevValue = null;
+            double? prevAngle = null;
             newStart = null;
             newEnd = null;
 
@@ -122,16 +126,19 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralManagersNS
                 if (Math.Abs(spiralInEndAngle - angle) < 1e-05)
                     return (spiralIn, currentParameter);
 
-                // prevValue holds the previous radius, not an angle, yet it is compared with
-                // angles here.
-                if (IsBetween(prevValue, spiralInEndAngle, angle))
+                // prevValue holds the previous radius and prevAngle the end angle it produced;
+                // the angles are compared here.
+                if (IsBetween(prevValue == null ? null : prevAngle, spiralInEndAngle, angle))
                 {
                     newStart = prevValue;
                     newEnd = currentParameter;
                     return default;
                 }
                 else
+                {
                     prevValue = currentParameter;
+                    prevAngle = spiralInEndAngle;
+                }
             }
 
             return default;
