@@ -87,8 +87,8 @@ namespace InsertCivilData.Entities.Views.AddNewLinkFileViewNS.MVVM.ViewModel.Mis
 
         /// <summary>
         /// Placeholder names come from localized text and are left as they are. A regular entry
-        /// re-reads its name from the current document and gets an empty name if the element no
-        /// longer exists.
+        /// re-reads its name from the current document and gets an empty name if the element or
+        /// category no longer exists.
         /// </summary>
         public void ResetName()
         {
@@ -97,7 +97,7 @@ namespace InsertCivilData.Entities.Views.AddNewLinkFileViewNS.MVVM.ViewModel.Mis
                 return;
             }
             var doc = IoCContainer.ResolveMain<IMainRevitEntities>().Document;
-            Name = doc.GetElement(Id)?.Name ?? string.Empty;
+            Name = doc.GetElement(Id)?.Name ?? Category.GetCategory(doc, Id)?.Name ?? string.Empty;
         }
     }
 }
