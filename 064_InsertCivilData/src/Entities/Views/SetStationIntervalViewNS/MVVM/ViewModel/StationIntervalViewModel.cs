@@ -216,9 +216,9 @@ namespace InsertCivilData.Entities.Views.SetStationIntervalViewNS.MVVM.ViewModel
             {
                 return false;
             }
-            // Both comparisons are strict with a 1e-05 margin, so a start equal to End or to the
-            // absolute start is rejected.
-            return result < End - 1e-05 && result > AbsoluteStartValue + 1e-05;
+            // Both comparisons use a 1e-05 margin, so a start equal to End is rejected, while one
+            // equal to the absolute start is accepted.
+            return result < End - 1e-05 && result > AbsoluteStartValue - 1e-05;
         }
 
         public bool IsOkEnabled
@@ -276,9 +276,9 @@ namespace InsertCivilData.Entities.Views.SetStationIntervalViewNS.MVVM.ViewModel
             {
                 return false;
             }
-            // The check is strict on both sides, so a value equal to Start or to the absolute end
-            // is invalid.
-            return result > Start + 1e-05 && result < AbsoluteEndValue - 1e-05;
+            // A value equal to Start is invalid, while a value equal to the absolute end is
+            // accepted.
+            return result > Start + 1e-05 && result < AbsoluteEndValue + 1e-05;
         }
 
         public string AbsoluteStartString
