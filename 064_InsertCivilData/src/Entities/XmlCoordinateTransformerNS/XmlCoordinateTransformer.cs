@@ -32,7 +32,7 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
         public void Init(Document doc, CoordinateSystem coordinateSystem, XmlDocument xmlDoc, XYZ centerPoint = null)
         {
             _transform = GetTransform(doc, coordinateSystem, centerPoint);
-            var values = xmlDoc.DocumentElement?.ChildNodes;
+            var values = xmlDoc?.DocumentElement?.ChildNodes;
             _importXmlUnit = GetUnits(values, doc);
         }
 
@@ -75,6 +75,10 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
 
         private ImportXmlUnit GetUnitsFromNode(XmlNodeList xmlNodeList)
         {
+            if (xmlNodeList == null)
+            {
+                return null;
+            }
             foreach (XmlNode xmlNode in xmlNodeList)
             {
                 if (!xmlNode.Name.Equals("generalunits"))
@@ -89,7 +93,7 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
                     }
                     // The first length or elevation child that carries a unit decides the unit for
                     // the whole file.
-                    var text = childNode.Attributes?["unit"].InnerText;
+                    var text = childNode.Attributes?["unit"]?.InnerText;
                     if (text != null)
                     {
                         return ImportXmlUnit.GetImportXmlUnit(text);
@@ -169,9 +173,9 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
         /// </summary>
         public IList<XYZ> GetExistedProfilePoints(XmlNode pntsNode)
         {
-            // Runs of spaces are collapsed to one so the text splits into alternating station and
-            // elevation tokens. An odd trailing token is dropped.
-            var list = Regex.Replace(pntsNode.InnerText, @"(?: )+", " ").Split(' ').ToList();
+            // The text is trimmed and runs of whitespace are collapsed to one space so it splits into
+            // alternating station and elevation tokens. An odd trailing token is dropped.
+            var list = Regex.Replace(pntsNode.InnerText.Trim(), @"\s+", " ").Split(' ').ToList();
             if (list.Count % 2 != 0)
             {
                 list = list.GetRange(0, list.Count - 1);
