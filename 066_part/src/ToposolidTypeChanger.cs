@@ -66,7 +66,7 @@ internal sealed class ToposolidTypeChanger : EditToolBase
       return;
     // Each point keeps only its X and Y. Heights are supplied separately from each handle's value.
     List<PointHandle> list = ((IEnumerable<XYZ>) adjustmentContainer.__nf1bd3fa1826a3db08af790bc()).Select<XYZ, PointHandle>((Func<XYZ, PointHandle>) (x => new PointHandle(new Point(x.X, x.Y)))).ToList<PointHandle>();
-    adjustmentContainer.__nf1bd3fa1826a3db08af790bc((IList<PointHandle>) list, (IList<double>) list.Select<PointHandle, double>((Func<PointHandle, double>) (y => y.lxu)).ToList<double>());
+    adjustmentContainer.__nf1bd3fa1826a3db08af790bc((IList<PointHandle>) list, (IList<double>) list.Select<PointHandle, double>((Func<PointHandle, double>) (y => y.lxu + newBaseElevationDelta)).ToList<double>());
   }
 
   /// <summary>
