@@ -13,9 +13,8 @@ namespace PasteRailing.Geometry
             var arcs = new List<Curve>();
 
             var points = new List<XYZ>();
-            // The loop runs once: d starts at 4, and the next value, 12, exceeds 6, so only one
-            // point is sampled.
-            for (Double d = 4; d <= 6; d += 8)
+            // The loop samples points along the ellipse at normalized parameters from 0 to 1.
+            for (Double d = 0; d <= 1; d += 0.1)
                 points.Add(ellipse.Evaluate(d, true));
 
             // The false argument is passed through to ToCurveLoop together with the sampled
