@@ -19,8 +19,8 @@ namespace PasteRailing.Geometry
         /// <returns>Созданный DirectShape</returns>
         public static DirectShape CreateDirectShape(Document doc, IList<GeometryObject> geometryObjects, string defaultName = "Default", BuiltInCategory category = BuiltInCategory.OST_Walls)
         {
-            // Stays null only if CreateElement fails. Any later failure still returns the created
-            // element, possibly without shape or name.
+            // Null if creation fails. Inside the caller's transaction a later failure still returns the
+            // created element, possibly without shape or name.
             DirectShape ds = null;
 
             // A transaction cannot be started while one is already open on the document, so the
@@ -62,8 +62,7 @@ namespace PasteRailing.Geometry
                     // Everything between Start and Commit belongs to this one transaction, so
                     // creation, shape and names land together in a single undo step.
                     t.Start();
-                    // Failures are swallowed here instead of rolling back. If CreateElement
-                    // succeeded before something threw, that element is still committed below.
+                    // A failure rolls back everything created here and returns null.
                     try
                     {
                         ds = DirectShape.CreateElement(doc, new ElementId(category));
@@ -77,10 +76,13 @@ namespace PasteRailing.Geometry
                         }
                         catch { }
                     }
-                    catch { }
+                    catch
+                    {
+                        t.RollBack();
+                        return null;
+                    }
 
-                    // Runs even after a swallowed exception, so whatever was created before the
-                    // failure is kept in the document.
+                    // Reached only when creation and shape succeeded.
                     t.Commit();
                 }
             }
@@ -412,7 +414,7 @@ namespace PasteRailing.Geometry
         /// <returns>Созданный DirectShape</returns>
         public static DirectShape CreateDirectShape(Document doc, Solid solid, string defaultName = "Default", BuiltInCategory category = BuiltInCategory.OST_Walls)
         {
-            // Null only when CreateElement fails.
+            // Null when CreateElement fails, or when a later step fails in this method's own transaction.
             DirectShape ds = null;
 
             if (doc.IsModifiable)
@@ -454,9 +456,13 @@ namespace PasteRailing.Geometry
                         }
                         catch { }
                     }
-                    catch { }
+                    catch
+                    {
+                        t.RollBack();
+                        return null;
+                    }
 
-                    // Commits even if a step above failed and was swallowed.
+                    // Reached only when creation and shape succeeded.
                     t.Commit();
                 }
             }
@@ -474,7 +480,7 @@ namespace PasteRailing.Geometry
         /// <returns>Созданный DirectShape</returns>
         public static DirectShape CreateDirectShape(Document doc, IList<Solid> solids, string defaultName = "Default", BuiltInCategory category = BuiltInCategory.OST_Walls)
         {
-            // Null only when CreateElement fails.
+            // Null when CreateElement fails, or when a later step fails in this method's own transaction.
             DirectShape ds = null;
 
             if (doc.IsModifiable)
@@ -517,9 +523,13 @@ namespace PasteRailing.Geometry
                         }
                         catch { }
                     }
-                    catch { }
+                    catch
+                    {
+                        t.RollBack();
+                        return null;
+                    }
 
-                    // Commits even if a step above failed and was swallowed.
+                    // Reached only when creation and shape succeeded.
                     t.Commit();
                 }
             }
