@@ -199,9 +199,9 @@ namespace PasteRailing.MainLogic
                         log("curve bound at beg", clone.GetEndParameter(0));
                         break;
                     }
-                    // The parameter span is subtracted directly, so for an arc the carried-over
-                    // trim mixes radians with length.
-                    offsetEnd -= offsetDiff;
+                    // The parameter span is converted to a length for an arc before it is
+                    // subtracted, so the carried-over trim stays a length.
+                    offsetEnd -= (clone is Arc) ? offsetDiff * (clone as Arc).Radius : offsetDiff;
                     log("reduced offset:", offsetEnd );
                     ++startIndex;
                 }
@@ -239,7 +239,7 @@ namespace PasteRailing.MainLogic
                         log("curve bound at end", clone.GetEndParameter(1));
                         break;
                     }
-                    offsetEnd -= offsetDiff;
+                    offsetEnd -= (clone is Arc) ? offsetDiff * (clone as Arc).Radius : offsetDiff;
                     log("reduced offset: ", offsetEnd);
                     --i;
                 }
