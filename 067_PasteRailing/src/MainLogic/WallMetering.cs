@@ -502,7 +502,7 @@ internal class WallMetering
                     ? JoinedElementIdsOnEnd0
                     : JoinedElementIdsOnEnd1;
 
-            var joinFaces = topFaces;
+            var joinFaces = new List<Face>(topFaces);
 
             joinElementIdsOnEnd
                 .ForEach(jid =>
