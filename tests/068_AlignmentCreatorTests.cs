@@ -120,6 +120,17 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void Structure_Clone_HasControlLinesOfTheClone()
+        {
+            var structure = new AlignmentStructure(Path(new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(10, 10, 0)));
+
+            var clone = structure.Clone();
+
+            Assert.NotEmpty(clone.ControlLines);
+            Assert.All(clone.ControlLines, line => Assert.Same(clone, line.AlignmentStructure));
+        }
+
+        [Fact]
         public void RebuildCrossSectionGeometry_ASlopeSectionGivesTheSurfaceAndItsOutline()
         {
             var alignment = new EnvAlignment { Structure = new AlignmentStructure(Path(new XYZ(0, 0, 0), new XYZ(20, 0, 0))) };

@@ -289,7 +289,7 @@ namespace AlignmentCreator.Common.AlignmentCreation
                 ControlLine clonedControlLine = new ControlLine
                 {
                     Guid = controlLine.Guid,
-                    AlignmentStructure = controlLine.AlignmentStructure,
+                    AlignmentStructure = clonedAlignmentStructure,
                     FlatLine = controlLine.FlatLine?.Clone() as Line,
                     Lines3d = controlLine.Lines3d.Select(l => l.Clone() as Line).ToList(),
                     Point0 = clonedAlignmentStructure.ControlPoints.FirstOrDefault(cp => cp.Guid == controlLine.Point0.Guid),
