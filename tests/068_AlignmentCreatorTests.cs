@@ -12,6 +12,7 @@ using AlignmentCreator.Storages;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using CurveDrawerNS.Entities.PreviewNS.SequencesManagerNS.Entities.Data;
 using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using Xunit;
 
@@ -128,6 +129,14 @@ namespace EnvLoader.Tests
 
             Assert.NotEmpty(clone.ControlLines);
             Assert.All(clone.ControlLines, line => Assert.Same(clone, line.AlignmentStructure));
+        }
+
+        [Fact]
+        public void Structure_FromPreviewPointsThatMakeNoLine_IsEmpty()
+        {
+            var points = new List<ControlPointData> { new ControlPointData { Position = new XYZ(1, 1, 0) }, new ControlPointData { Position = new XYZ(1, 1, 0) } };
+
+            Assert.Empty(new AlignmentStructure(points).ControlPoints);
         }
 
         [Fact]

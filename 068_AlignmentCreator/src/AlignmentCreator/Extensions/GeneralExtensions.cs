@@ -754,8 +754,8 @@ public static partial class GeneralExtensions
     public static CurveLoop TranslateToZ(this CurveLoop curveLoop, double Z = 0.0)
     {
         // The whole loop is shifted by one vertical offset, chosen so that its first start point
-        // lands on Z. Other points keep their height differences.
-        return CurveLoop.CreateViaTransform(curveLoop, Transform.CreateTranslation(XYZ.BasisZ * (Z - Enumerable.First(curveLoop).GetEndPoint(0).Z)));
+        // lands on Z. Other points keep their height differences; an empty loop stays empty.
+        return CurveLoop.CreateViaTransform(curveLoop, Transform.CreateTranslation(XYZ.BasisZ * (Z - (Enumerable.FirstOrDefault(curveLoop)?.GetEndPoint(0).Z ?? Z))));
     }
 
     public static List<Curve> Split(this Curve curve, XYZ pointOnCurve)

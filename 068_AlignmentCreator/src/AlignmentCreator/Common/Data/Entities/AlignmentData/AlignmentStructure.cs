@@ -337,7 +337,8 @@ namespace AlignmentCreator.Common.Data.Entities.AlignmentData
                     this.ControlPoints.Add(new ControlPoint(tCurve.Curve.GetControlPoint(), tCurve.MultiJSONCurve, tCurve.Curve));
                 }
             }
-            this.ControlPoints.Add(new ControlPoint(this.TrajectoryCurves.Last().Curve.GetEndPoint(1), null, null));
+            if (this.TrajectoryCurves.Any())
+                this.ControlPoints.Add(new ControlPoint(this.TrajectoryCurves.Last().Curve.GetEndPoint(1), null, null));
 
             var removedControlPoints = new List<ControlPoint>();
             // A straight control point that sits within ExtraPointsTolerance of the line through
