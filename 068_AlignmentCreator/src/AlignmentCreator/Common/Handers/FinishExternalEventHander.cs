@@ -111,8 +111,13 @@ public class FinishExternalEventHander : IExternalEventHandler
                 // Alignment".
                 transGroup.Assimilate();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (transGroup.GetStatus() == TransactionStatus.Started)
+                {
+                    transGroup.RollBack();
+                }
+                TaskDialog.Show(GetName(), ex.Message);
             }
         }
         // Runs on every path, including the early return skip… except the return above when there
