@@ -205,9 +205,10 @@ namespace AlignmentCreator.Common.Modes.Core
                     {
                         // Проверка, находится ли часть сегмента альбома Линии по его группам
                         List<Guid> idGuidList = selectedElement.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS)?.AsValueString()
-                            .Split(';').Select(s => Guid.Parse(s)).ToList();
+                            ?.Split(';').Select(s => Guid.TryParse(s, out Guid g) ? (Guid?)g : null)
+                            .Where(g => g.HasValue).Select(g => g.Value).ToList();
                         // Empty when the element has no comments value or the value cannot be
-                        // parsed; a non-Guid entry throws in Guid.Parse rather than being skipped.
+                        // parsed; a non-Guid entry is skipped.
                         if (idGuidList?.Any() ?? false)
                         {
                             // A segment matches when its element UniqueId is among the Guids
