@@ -5,6 +5,7 @@ using AlignmentCreator.Common.AlignmentCreation;
 using AlignmentCreator.Common.Data.Entities.AlignmentData;
 using AlignmentCreator.Common.Data.Enums;
 using AlignmentCreator.Common.Handers;
+using AlignmentCreator.Common.Modes.Core;
 using AlignmentCreator.Common.States.AlignmentStates;
 using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Extensions;
@@ -52,6 +53,24 @@ namespace EnvLoader.Tests
             new DrapePreview(new Document(), null).SimplifyPolyline(points, 0.01);
 
             Assert.Equal(new[] { 0.0, 2.0, 3.0 }, points.Select(p => p.X));
+        }
+
+        [Fact]
+        public void Styler_HighlightElements_MarksTheClickedControlPoint()
+        {
+            var doc = new Document();
+            var point = new AlignmentStructure(CurveLoop.Create(new List<Curve> { Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)) })).ControlPoints.First();
+            using (var t = new Transaction(doc))
+            {
+                t.Start("point");
+                point.Element = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+                t.Commit();
+            }
+            point.DefaultColor = new Color(0, 0, 0);
+
+            new AlignmentStyler(doc, null).HighlightElements(new[] { point });
+
+            Assert.True(point.IsHighlighted);
         }
 
         [Fact]

@@ -121,10 +121,10 @@ namespace AlignmentCreator.Common.Modes.Core
         /// <param name="alignmentElements">Список элементов.</param>
         public void HighlightElements(IEnumerable<IAlignmentElement> alignmentElements)
         {
-            // Only elements whose DefaultColor is null are highlighted. The filter is lazy and is
+            // Only elements that have a DefaultColor are highlighted. The filter is lazy and is
             // evaluated again by Any, Select and foreach, so the flag must not change the result
             // while the loop runs.
-            alignmentElements = alignmentElements.Where(x => ((HighlightElement)x).DefaultColor == null);
+            alignmentElements = alignmentElements.Where(x => ((HighlightElement)x).DefaultColor != null);
             if (!alignmentElements.Any()) return;
             
             var t = new Transaction(_document);
