@@ -53,11 +53,11 @@ namespace AlignmentCreator.Common.Modes.Core
         {
             int hash = 17;
             hash = hash * 23 + CurveType.GetHashCode();
-            // Hashes are taken from the unrounded values, so two objects equal under the rounded
-            // comparison can still get different hashes, for example 1.0000000001 and 1.0.
-            hash = hash * 23 + TransitionCreationOptions.Radius.GetHashCode();
-            hash = hash * 23 + TransitionCreationOptions.SpiralLengthIn.GetHashCode();
-            hash = hash * 23 + TransitionCreationOptions.SpiralLengthOut.GetHashCode();
+            // Hashes are taken from the values rounded to 9 decimals, matching the comparison
+            // in Equals.
+            hash = hash * 23 + Math.Round(TransitionCreationOptions.Radius, 9).GetHashCode();
+            hash = hash * 23 + Math.Round(TransitionCreationOptions.SpiralLengthIn, 9).GetHashCode();
+            hash = hash * 23 + Math.Round(TransitionCreationOptions.SpiralLengthOut, 9).GetHashCode();
             return hash;
         }
     }
