@@ -103,8 +103,8 @@ namespace AlignmentCreator.Common.Modes.Core.Handles
         }
 
         /// <summary>
-        /// Builds the red arrow from the same shaft-and-cone geometry as the top arrow, along Z and
-        /// at the same lift and size.
+        /// Builds the red arrow from the same shaft-and-cone geometry as the top arrow, turned to X
+        /// and at the same lift and size.
         /// </summary>
         public List<GeometryObject> CreateRightGizmoArrow(XYZ point, double sphereRadius, bool isSegment)
         {
@@ -127,14 +127,14 @@ namespace AlignmentCreator.Common.Modes.Core.Handles
 
             // Объединяем
             var allGeometry = new List<GeometryObject>() { (GeometryObject)arrow1 ,(GeometryObject)arrow2}
-            .Select(x => x as Solid).Cast<GeometryObject>().ToList();
+            .Select(x => x is Solid s ? SolidUtils.CreateTransformed(s, Transform.CreateRotationAtPoint(XYZ.BasisY, System.Math.PI / 2, point)) : null).Cast<GeometryObject>().ToList();
 
             // Выводим
             return allGeometry;
         }
 
         /// <summary>
-        /// Builds the green arrow from the same shaft-and-cone geometry as the top arrow, along Z
+        /// Builds the green arrow from the same shaft-and-cone geometry as the top arrow, turned to Y
         /// and at the same lift and size.
         /// </summary>
         public List<GeometryObject> CreateFrontGizmoArrow(XYZ point, double sphereRadius, bool isSegment)
@@ -158,7 +158,7 @@ namespace AlignmentCreator.Common.Modes.Core.Handles
 
             // Объединяем
             var allGeometry = new List<GeometryObject>() { (GeometryObject)arrow1, (GeometryObject)arrow2 }
-            .Select(x => x as Solid).Cast<GeometryObject>().ToList();
+            .Select(x => x is Solid s ? SolidUtils.CreateTransformed(s, Transform.CreateRotationAtPoint(XYZ.BasisX, -System.Math.PI / 2, point)) : null).Cast<GeometryObject>().ToList();
 
             // Выводим
             return allGeometry;
