@@ -701,6 +701,19 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
                         (ObjectType.PointOnElement, new AlignmentSectionSelectionFilter(_alignmentPreview), LocalizationHelper.GetUserMessageByKey($"{System.Reflection.MethodBase.GetCurrentMethod()?.Name}_0")).GlobalPoint;
                 double normalizedParameter = alignment?.Structure?.GetNormalizedParameterByTrajectory(pickedPoint) ?? 0;
 
+                #region Обработка краев
+
+                // Picks within 1% of either end snap to the end. For example, 0.004 becomes 0 and
+                // 0.995 becomes 1. The duplicate check below runs after this snap, so a snapped
+                // section cannot coincide with an existing end section.
+                double rawValue = 0.01;
+                if (normalizedParameter < rawValue)
+                    normalizedParameter = 0;
+                else if (1 - normalizedParameter < rawValue)
+                    normalizedParameter = 1;
+
+                #endregion
+
                 // Two sections may not share a parameter once it is rounded to 9 digits. Throwing
                 // here skips creation and goes straight to the finally block, which re-enables the
                 // window.
@@ -711,19 +724,6 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
                     UIControlHandler.Window?.Enable();
                     throw new Exception();
                 }
-
-                #region Обработка краев
-
-                // Picks within 1% of either end snap to the end. For example, 0.004 becomes 0 and
-                // 0.995 becomes 1. The duplicate check above runs before this snap, so a snapped
-                // section can still coincide with an existing end section.
-                double rawValue = 0.01;
-                if (normalizedParameter < rawValue)
-                    normalizedParameter = 0;
-                else if (1 - normalizedParameter < rawValue)
-                    normalizedParameter = 1;
-
-                #endregion
 
                 // The new section takes its width and slope from the transition calculated at that
                 // point. It is then stored as a plain default profile built from those values, not
@@ -763,11 +763,10 @@ namespace AlignmentCreator.Common.Modes.CrossSectionsMode.Management
 
             CurveLoop? breakPointCurveLoop = null;
 
-            // Neighbours are found in parameter order. A section exactly at the parameter counts
-            // as the left neighbour because of the <= test, so a section compared with its own
-            // position takes itself as the left side.
+            // Neighbours are found in parameter order. A section exactly at the parameter is
+            // neither neighbour, so a section compared with its own position is skipped.
             var profiles = alignment.CrossSections.OrderBy(item => item.NormalizedParameter);
-            CrossSection? leftNeighbour = profiles.LastOrDefault(item => item.NormalizedParameter <= normalizedParameter);
+            CrossSection? leftNeighbour = profiles.LastOrDefault(item => item.NormalizedParameter < normalizedParameter);
             CrossSection? rightNeighbour = profiles.FirstOrDefault(item => item.NormalizedParameter > normalizedParameter);
 
             // With sections on both sides, the shape is interpolated between them and its
