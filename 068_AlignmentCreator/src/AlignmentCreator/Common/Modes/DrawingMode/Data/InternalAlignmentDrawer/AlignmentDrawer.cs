@@ -412,7 +412,7 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Data.InternalAlignmentDrawer
             previewCurves = previewCurves.Where(elt => elt != (Curve)null).ToList();
             try
             {
-                Transaction transaction = new Transaction(document);
+                using Transaction transaction = new Transaction(document);
                 // A transaction is opened only when the document is not already modifiable. It is
                 // committed only if it was started here, so a transaction owned by a caller is
                 // left alone.
