@@ -248,10 +248,10 @@ namespace AlignmentCreator.Common.Modes.DrawingMode.Management
                                         var selectedPoint = selectedElem.GetGeometryObjects()
                                             .OfType<Autodesk.Revit.DB.Point>()
                                             .FirstOrDefault()?.Coord;
-                                        // Picking the point equal to the first end means
+                                        // When both ends are offered, picking the first one means
                                         // continuing from the start. The alignment is reversed so
                                         // the drawer always appends at its last end.
-                                        var isFirstPoint = selectedPoint.IsAlmostEqualTo(endPoints.First());
+                                        var isFirstPoint = endPoints.Count() > 1 && selectedPoint.IsAlmostEqualTo(endPoints.First());
                                         if (isFirstPoint)
                                         {
 
