@@ -715,7 +715,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                                     {
                                         var vertices = _editMode.GetEnvAlignment().Structure.GetUserVertexPointsBetweenBase(vpi.BaseVertexPoints).ToList();
                                         vertices.AddRange(vpi.BaseVertexPoints);
-                                        if (trajectoryCurve.BoundVertexPoints.All(vertices.Contains))
+                                        if (trajectoryCurve != null && trajectoryCurve.BoundVertexPoints.All(vertices.Contains))
                                         {
                                             designAssociatedCurveType = vpi.CurveParameters.CurveType;
                                             currentRadius = vpi.CurveParameters.TransitionCreationOptions.Radius;
