@@ -159,6 +159,17 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void TessellateOnLines_AClosedLoopWithAnArc_GivesAClosedLoopOfLines()
+        {
+            var loop = CurveLoop.Create(new List<Curve> { Line.CreateBound(new XYZ(-1, 0, 0), new XYZ(1, 0, 0)), Arc.Create(new XYZ(1, 0, 0), new XYZ(-1, 0, 0), new XYZ(0, 1, 0)) });
+
+            CurveLoop lines = loop.TessellateOnLines();
+
+            Assert.All(lines, c => Assert.IsType<Line>(c));
+            Assert.False(lines.IsOpen());
+        }
+
+        [Fact]
         public void RebuildCrossSectionGeometry_ASlopeSectionGivesTheSurfaceAndItsOutline()
         {
             var alignment = new EnvAlignment { Structure = new AlignmentStructure(Path(new XYZ(0, 0, 0), new XYZ(20, 0, 0))) };

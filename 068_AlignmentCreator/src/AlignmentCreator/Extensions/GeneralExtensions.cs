@@ -337,7 +337,7 @@ public static partial class GeneralExtensions
             // that fit in the length.
             double num = (endParameter2 - endParameter) / (val.Length / step);
             num *= i;
-            Autodesk.Revit.DB.XYZ item = val.Evaluate(num, true);
+            Autodesk.Revit.DB.XYZ item = val.Evaluate(endParameter + num, false);
             list.Add(item);
         }
         return Enumerable.Reverse(list);
@@ -359,7 +359,7 @@ public static partial class GeneralExtensions
                 // the loop never builds a line too short for Revit to accept.
                 List<XYZ> list2 = DistinctByDistance(item.Tessellate(), GeometrySettings.ShortCurveTolerance);
                 // For an open loop each curve becomes a chain of segments between its own points.
-                // For a closed loop each curve's points are also joined last-to-first.
+                // A closed loop is chained the same way, since its curves already close it.
                 if (curveLoop.IsOpen())
                 {
                     for (int i = 0; i < list2.Count - 1; i++)
@@ -368,9 +368,9 @@ public static partial class GeneralExtensions
                     }
                     continue;
                 }
-                for (int j = 0; j < list2.Count; j++)
+                for (int j = 0; j < list2.Count - 1; j++)
                 {
-                    int index = (j.Equals(list2.Count - 1) ? 0 : (j + 1));
+                    int index = j + 1;
                     list.Add(Line.CreateBound(list2[j], list2[index]));
                 }
             }
@@ -390,6 +390,7 @@ public static partial class GeneralExtensions
     public static double ProjectLinear(this List<Curve> curves, XYZ point)
     {
         Curve curve = Enumerable.First(curves);
+        object sync = new object();
         System.Threading.Tasks.Parallel.ForEach(curves, delegate (Curve c, ParallelLoopState state)
         {
             IntersectionResult val = c.Project(point.Flat(c.GetEndPoint(0).Z));
@@ -397,9 +398,12 @@ public static partial class GeneralExtensions
             {
                 state.Stop();
             }
-            if (val.Distance < curve.Distance(point))
+            lock (sync)
             {
-                curve = c;
+                if (val.Distance < curve.Distance(point))
+                {
+                    curve = c;
+                }
             }
         });
         int num = curves.IndexOf(curve);
@@ -574,7 +578,7 @@ public static partial class GeneralExtensions
         foreach (Curve current in curveLoop)
         {
             IntersectionResult val = current.Project(pointOnCurveLoop);
-            if (val != null)
+            if (val != null && val.Distance <= GeometrySettings.ShortCurveTolerance)
             {
                 double endParameter = current.GetEndParameter(0);
                 double endParameter2 = current.GetEndParameter(1);
@@ -666,7 +670,7 @@ public static partial class GeneralExtensions
         XYZ val = (directShape?.GetPoint(null))?.Coord;
         if (val == null)
         {
-            val = (directShape?.GetCurves(null, toLines: true))?.EvaluateLinear(0.5).First().Item1;
+            val = (directShape?.GetCurves(null, toLines: true))?.EvaluateLinear(0.5)?.First().Item1;
         }
         return val;
     }
@@ -1071,7 +1075,7 @@ public static partial class GeneralExtensions
         // used instead.
         if (val.DistanceTo(val2) <= GeometrySettings.ShortCurveTolerance)
         {
-            return Enumerable.FirstOrDefault(curveLoop.EvaluateLinear(0.5, true)).Item1;
+            return curveLoop.ToLines().EvaluateLinear(0.5, true)?.FirstOrDefault().Item1;
         }
         // A vertical line is dropped from the chord's plan midpoint, starting at the lowest
         // elevation setting. The first curve it meets gives the centre.
