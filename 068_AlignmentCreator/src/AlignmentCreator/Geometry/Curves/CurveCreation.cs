@@ -60,6 +60,9 @@ lines.Add(Line.CreateBound(points[i], points[i + 1]));
 
 fullGuideLines = lines;
 
+if (!lines.Any())
+return null;
+
 // Parallel or antiparallel end guide lines have no offset intersection, so no arc of this radius
 // can touch both.
 if (lines.First().Direction.Normalized(6).IsAlmostEqualTo(lines.Last().Direction.Normalized(6)) ||
