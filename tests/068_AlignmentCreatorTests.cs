@@ -9,6 +9,7 @@ using AlignmentCreator.Common.Modes.Core;
 using AlignmentCreator.Common.States.AlignmentStates;
 using AlignmentCreator.Common.UIController;
 using AlignmentCreator.Extensions;
+using AlignmentCreator.Geometry.Curves;
 using AlignmentCreator.Storages;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
@@ -86,6 +87,14 @@ namespace EnvLoader.Tests
             List<XYZ> ends = loop.SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();
             Assert.All(ends, p => Assert.Equal(1.0, p.Z, 9));
             Assert.Equal(2.0, ends.Max(p => p.X) - ends.Min(p => p.X), 9);
+        }
+
+        [Fact]
+        public void Simplify_JoinsLaterCurvesInLineAfterAPairThatCannotJoin()
+        {
+            var curves = new List<Curve> { Line.CreateBound(new XYZ(0, 0, 0), new XYZ(1, 0, 0)), Line.CreateBound(new XYZ(1, 0, 0), new XYZ(1, 1, 0)), Line.CreateBound(new XYZ(1, 1, 0), new XYZ(1, 2, 0)) };
+
+            Assert.Equal(2, CurveFunctions.Simplify(curves).Count);
         }
     }
 

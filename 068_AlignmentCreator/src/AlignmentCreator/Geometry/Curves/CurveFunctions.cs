@@ -372,7 +372,7 @@ namespace AlignmentCreator.Geometry.Curves
         {
             // Only X and Y are used. lineValue is positive when the point lies to the right of the
             // direction from end 0 to end 1. For the line (0,0)→(1,0) and the point (0,1): A = 0,
-            // B = -1, C = 0, value -1, so the result is false. A point on the line also gives
+            // B = -1, C = 0, value -1, so the result is true. A point on the line gives
             // false.
             double x1 = line.GetEndPoint(0).X;
             double y1 = line.GetEndPoint(0).Y;
@@ -387,10 +387,10 @@ namespace AlignmentCreator.Geometry.Curves
             // Вычисляем значение функции линии для точки
             double lineValue = A * point.X + B * point.Y + C;
 
-            // Если lineValue > 0, точка выше линии
-            // Если lineValue < 0, точка ниже линии
+            // Если lineValue < 0, точка выше линии
+            // Если lineValue > 0, точка ниже линии
             // Если lineValue = 0, точка лежит на линии
-            return lineValue > 0;
+            return lineValue < 0;
         }
 
         /// <summary>
@@ -403,23 +403,26 @@ namespace AlignmentCreator.Geometry.Curves
             foreach (var curve in curves)
             {
                 bool isproj = false;
-                foreach (var pt in points)
+                Curve rest = curve;
+                int restIndex = -1;
+                foreach (var pt in points.OrderBy(p => curve.Project(p)?.Parameter ?? 0))
                 {
-                    IntersectionResult proj = curve.Project(pt);
+                    IntersectionResult proj = rest.Project(pt);
                     // Only points within 1e-6 of the curve split it, since the distance must round
                     // to 0 at six decimals.
                     if (proj != null && Math.Round(proj.Distance, 6).Equals(0))
                     {
                         // A projection onto an end point would produce a zero-length piece, so
                         // such a point is skipped.
-                        if (proj.XYZPoint.IsAlmostEqualTo(curve.GetEndPoint(0)) ||
-                            proj.XYZPoint.IsAlmostEqualTo(curve.GetEndPoint(1))) continue;
-                        var spl_1 = curve.Clone();
+                        if (proj.XYZPoint.IsAlmostEqualTo(rest.GetEndPoint(0)) ||
+                            proj.XYZPoint.IsAlmostEqualTo(rest.GetEndPoint(1))) continue;
+                        var spl_1 = rest.Clone();
                         // If the first half cannot be bounded, this point is skipped.
                         try
                         {
-                            spl_1.MakeBound(curve.GetEndParameter(0), proj.Parameter);
-                            retlist.Add(spl_1);
+                            spl_1.MakeBound(rest.GetEndParameter(0), proj.Parameter);
+                            if (restIndex >= 0) retlist[restIndex] = spl_1;
+                            else retlist.Add(spl_1);
                             isproj = true;
                         }
                         catch
@@ -427,11 +430,13 @@ namespace AlignmentCreator.Geometry.Curves
                             continue;
                         }
 
-                        var spl_2 = curve.Clone();
+                        var spl_2 = rest.Clone();
                         try
                         {
-                            spl_2.MakeBound(proj.Parameter, curve.GetEndParameter(1));
+                            spl_2.MakeBound(proj.Parameter, rest.GetEndParameter(1));
                             retlist.Add(spl_2);
+                            restIndex = retlist.Count - 1;
+                            rest = spl_2;
                             isproj = true;
                         }
                         catch
@@ -650,8 +655,8 @@ namespace AlignmentCreator.Geometry.Curves
         /// </summary>
         public static List<Curve> Simplify(this IEnumerable<Curve> sourceCurves)
         {
-            // Works on a copy. Merging stops at the first pair that cannot be united, and all
-            // later pairs are left as they are.
+            // Works on a copy. A merged curve is compared again with the next one, and pairs
+            // that cannot be united are left as they are.
             var list = sourceCurves.ToList();
             if (list.Count > 1)
             {
@@ -661,9 +666,10 @@ namespace AlignmentCreator.Geometry.Curves
                     {
                         list[i] = curve;
                         list.RemoveAt(i + 1);
+                        i--;
                     }
                     else
-                        break;
+                        continue;
                 }
             }
             return list;
