@@ -240,14 +240,14 @@ namespace AlignmentCreator.Geometry.GeometryCreation
         }
 
         /// <summary>
-        /// Requires exactly two cylindrical and two planar faces. Other face types are not counted.
+        /// Requires exactly two conical and two planar faces. Other face types are not counted.
         /// </summary>
         public static bool IsConus(Solid solid)
         {
             var faces = solid.Faces.Cast<Face>().ToList();
-            var cylinders = faces.Where(face => face is CylindricalFace).ToList();
+            var cones = faces.Where(face => face is ConicalFace).ToList();
             var planes = faces.Where(face => face is PlanarFace).ToList();
-            var isValid = cylinders.Count.Equals(2) && planes.Count.Equals(2);
+            var isValid = cones.Count.Equals(2) && planes.Count.Equals(2);
             return isValid;
         }
 
