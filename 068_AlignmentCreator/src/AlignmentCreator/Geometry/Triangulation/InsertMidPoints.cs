@@ -76,6 +76,7 @@ namespace AlignmentCreator.Geometry.Triangulation
         IList<XYZ> GetPoints(Curve line, IList<double> parameters)
         {
             var pts = new List<XYZ>();
+            parameters = new[] { 0.0 }.Concat(parameters).Concat(new[] { 1.0 }).ToList();
             for (int i = 1; i < parameters.Count; i++)
             {
                 double t1 = parameters[i - 1];
