@@ -126,6 +126,8 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
         {
             if (!_initialized) return;
 
+            if (_crossSectionsMode?.GetSelectedCrossSection()?.Element?.IsValidObject != true) return;
+
             var parseResult = UnitFormatUtils.TryParse(AlignmentSetup.Units, SpecTypeId.Slope, slopeTextBox.Text.Replace(',', '.'), out double result);
             if (!parseResult)
             {
