@@ -90,11 +90,11 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
                 FormatOptions radiusFormatOptions = AlignmentSetup.Units?.GetFormatOptions(SpecTypeId.Length);
                 string name = radiusFormatOptions?.GetUnitTypeId().TypeId.ToLower();
 
-                // Meters is tested before millimeters, and the text "millimeters" also contains
-                // "meters", so a millimeter project also gets 20. A null unit name throws and is
+                // Millimeters is tested before meters, because the text "millimeters" also contains
+                // "meters". A null unit name throws and is
                 // caught, which leaves the radius at 0.
-                if (name.Contains("meters")) radiusValue = 20;
-                else if (name.Contains("millimeters")) radiusValue = 6000;
+                if (name.Contains("millimeters")) radiusValue = 6000;
+                else if (name.Contains("meters")) radiusValue = 20;
                 else if (name.Contains("inches")) radiusValue = 60;
                 else if (name.Contains("feet")) radiusValue = 6;
             }
