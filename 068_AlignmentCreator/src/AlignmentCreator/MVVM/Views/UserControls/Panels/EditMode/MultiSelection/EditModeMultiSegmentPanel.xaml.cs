@@ -68,7 +68,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.EditMode.MultiSelectio
 
                 // Values above the maximum make the field blink and leave both the text and the
                 // controller slope unchanged.
-                if (slopeDegrees <= GeometrySettings.MaximumSlopeInDegrees)
+                if (Math.Abs(slopeDegrees) <= GeometrySettings.MaximumSlopeInDegrees)
                 {
                     slopeStableTxtBox.Text = UnitFormatUtils.Format(
                         AlignmentSetup.Units,
