@@ -56,7 +56,7 @@ namespace AlignmentCreator.ViewsProcessing
 				.Select(x => this.document.GetElement(x))
 				.Where(x => x != null)
 				.Cast<GraphicsStyle>()
-				.Select(x => x.Id)
+				.Select(x => x.GraphicsStyleCategory.Id)
 				.ToList();
 			return ids;
 		}
