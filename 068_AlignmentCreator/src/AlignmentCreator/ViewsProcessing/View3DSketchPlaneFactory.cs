@@ -533,7 +533,7 @@ namespace AlignmentCreator.ViewsProcessing
         private IList<ElementId> GetViewSettings()
         {
             var result = new FilteredElementCollector(document, view.Id).OfCategory(BuiltInCategory.OST_Viewers)
-                .Where(vs => vs.Id.Equals(fadedElement.Id) == false)
+                .Where(vs => fadedElement == null || vs.Id.Equals(fadedElement.Id) == false)
                 .Where(vs => vs.CanBeHidden(view)).Where(vs => vs.IsHidden(view) == false).Select(e => e.Id).ToList();
             return result;
         }
