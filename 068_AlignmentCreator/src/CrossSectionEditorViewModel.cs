@@ -120,7 +120,7 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
                 {
                     ProfileType = AlignmentCreator.Common.Data.Enums.ProfileType.FamilySymbolProfile,
                     FamilySymbolId = crossProfile.SymbolId,
-                    ProfileTypeName = _doc.GetElement(crossProfile.SymbolId).Name,
+                    ProfileTypeName = _doc.GetElement(crossProfile.SymbolId)?.Name ?? "",
                     IconKey = @"TrLine_v12"
                 };
                 ProfileTypes.Add(foundedFamilies);
