@@ -131,8 +131,8 @@ public static partial class FailureEventHandlers
 }
 
 /// <summary>
-/// Equality uses the IsAlmostEqualTo tolerance, but the hash uses exact coordinates. Points within
-/// tolerance but not bit-identical can hash differently, so hashed collections may keep both.
+/// Equality uses the IsAlmostEqualTo tolerance, so the hash is the same for every point. Points
+/// within tolerance always share a bucket, and hashed collections keep only one of them.
 /// </summary>
 internal sealed class XyzComparer : IEqualityComparer<Autodesk.Revit.DB.XYZ>
 {
@@ -145,9 +145,9 @@ internal sealed class XyzComparer : IEqualityComparer<Autodesk.Revit.DB.XYZ>
     {
         unchecked
         {
-            // XOR of the three coordinate hashes gives the same hash for points whose coordinates
-            // are permuted, for example (1,2,3) and (3,2,1).
-            return point.X.GetHashCode() ^ point.Y.GetHashCode() ^ point.Z.GetHashCode();
+            // Tolerance equality cannot be split into buckets by coordinates, so all points share
+            // one hash and Equals decides.
+            return 0;
         }
     }
 }
