@@ -50,9 +50,9 @@ internal sealed partial class SelectionFilters
             if (!IsEnabled) return true;
 
             var referenceElement = editMode?.ModeDocument?.GetElement(reference);
-            // When the mode or selector is missing the comparison is null, not false, so the
-            // element falls through to the geometry check.
-            if (editMode?._selector?.IsSegment(referenceElement) == false)
+            // When the mode or selector is missing the comparison is null, and such an element
+            // is treated like one that is not a segment.
+            if (editMode?._selector?.IsSegment(referenceElement) != true)
                 return true;
 
             // Only inner geometry objects of a segment can be picked: the first and last in the
