@@ -36,9 +36,9 @@ namespace CurveDrawerNS.Entities.Data
             set
             {
                 _curveType = value;
-                InscribedCreationOptions.SpiralType = value.Equals(AssociatedSpiralType.Arc)
+                InscribedCreationOptions.SpiralType = (SpiralType)(value.Equals(AssociatedSpiralType.Arc)
                     ? AssociatedSpiralType.Clothoid
-                    : value;
+                    : value);
             }
         }
 
@@ -60,11 +60,11 @@ namespace CurveDrawerNS.Entities.Data
         /// </summary>
         public CurveSettings Clone()
         {
-            // Arc is mapped through ToSpiralType before building the options; other types pass
-            // through as they are.
+            // Arc becomes Clothoid before building the options; other types are cast to the
+            // spiral type of the same value.
             var spiralType = CurveType.Equals(AssociatedSpiralType.Arc)
-                ? CurveType.ToSpiralType()
-                : CurveType;
+                ? SpiralType.Clothoid
+                : (SpiralType)CurveType;
 
             //Первичная инициализация
             var curveSettings = new CurveSettings()
