@@ -22,11 +22,10 @@ namespace CurveDrawerNS.Entities.MainWindowNS.MVVM.Misc.UserControlsNS
             DependencyProperty.Register("DisableStyle", typeof(Style), typeof(EnvSmallButton), new PropertyMetadata(null));
 
         /// <summary>
-        /// Default metadata is null while the property type is bool, so registering it with a null
-        /// default fails at type load.
+        /// Default metadata is false, matching the bool property type.
         /// </summary>
         public static readonly DependencyProperty IsActiveProperty =
-            DependencyProperty.Register("IsActive", typeof(bool), typeof(EnvSmallButton), new PropertyMetadata(null));
+            DependencyProperty.Register("IsActive", typeof(bool), typeof(EnvSmallButton), new PropertyMetadata(false));
 
         public static readonly DependencyProperty ModeProperty =
             DependencyProperty.Register("Mode", typeof(object), typeof(EnvSmallButton), new PropertyMetadata(null));
