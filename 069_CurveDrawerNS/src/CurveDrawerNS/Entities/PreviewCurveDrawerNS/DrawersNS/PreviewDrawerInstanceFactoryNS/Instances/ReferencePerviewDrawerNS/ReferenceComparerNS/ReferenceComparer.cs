@@ -81,7 +81,7 @@ namespace CurveDrawerNS.Entities.PreviewCurveDrawerNS.DrawersNS.PreviewDrawerIns
                 return false;
 
             Element element = (masterModelElem as RevitLinkInstance)
-                .GetLinkDocument().GetElement(reference.LinkedElementId);
+                .GetLinkDocument()?.GetElement(reference.LinkedElementId);
 
             return element is ImportInstance;
         }
