@@ -19,7 +19,7 @@ namespace GeometryConverter.Geometry
         /// <returns>DirectShape element</returns>
         public static DirectShape CreateDirectShape(Document doc, IList<GeometryObject> geometryObjects, string defaultName = "Default", BuiltInCategory category = BuiltInCategory.OST_GenericModel)
         {
-            // Stays null unless CreateElement returns; this is the only value callers get back,
+            // Stays null unless every step succeeds; this is the only value callers get back,
             // since no exception leaves the method.
             DirectShape ds = null;
             // When the document is already modifiable, a caller's transaction is open, so no
@@ -34,11 +34,15 @@ namespace GeometryConverter.Geometry
                     ds = DirectShape.CreateElement(doc, new ElementId(category));
                     ds.SetShape(geometryObjects);
                     // The name is set after SetShape, so a SetShape exception skips this
-                    // assignment and the element keeps whatever name it was created with.
+                    // assignment and the catch below deletes the element.
                     ds.Name = defaultName;
                 }
                 catch
-                { }
+                {
+                    if (ds != null)
+                        doc.Delete(ds.Id);
+                    ds = null;
+                }
             }
             else
             {
@@ -57,10 +61,13 @@ namespace GeometryConverter.Geometry
                         ds.Name = defaultName;
                     }
                     catch
-                    { }
-                    // Commit runs after the try block whether or not the statements inside it
-                    // succeeded, so anything they completed before an exception is kept.
-                    transaction.Commit();
+                    {
+                        ds = null;
+                    }
+                    // Commit runs only when every statement inside the try block succeeded;
+                    // otherwise disposal discards anything they completed before an exception.
+                    if (ds != null)
+                        transaction.Commit();
                 }
             }
             return ds;
@@ -90,7 +97,11 @@ namespace GeometryConverter.Geometry
                     ds.Name = defaultName;
                 }
                 catch
-                { }
+                {
+                    if (ds != null)
+                        doc.Delete(ds.Id);
+                    ds = null;
+                }
             }
             else
             {
@@ -109,8 +120,11 @@ namespace GeometryConverter.Geometry
                         ds.Name = defaultName;
                     }
                     catch
-                    { }
-                    transaction.Commit();
+                    {
+                        ds = null;
+                    }
+                    if (ds != null)
+                        transaction.Commit();
                 }
             }
             return ds;
