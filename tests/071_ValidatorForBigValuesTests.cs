@@ -41,6 +41,22 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void ZeroAndLengthsUnderAFootOrAnInch_KeepTheirSign_AndAreReadBack()
+        {
+            var doc = new Document();
+            var validator = NewValidator();
+
+            var shown = validator.Format(doc, doc.GetUnits(), -0.5, CurrentLengthUnit.PoundsAndFractionalInches_Foot_Inch, 1 / 192.0, CurrentUnitSymbol.None);
+            Assert.Equal("-0' - 6\"", shown);
+            Assert.True(validator.TryParse(doc, doc.GetUnits(), shown, CurrentLengthUnit.PoundsAndFractionalInches_Foot_Inch, out double feet));
+            Assert.Equal(-0.5, feet, 6);
+            Assert.True(validator.TryParse(doc, doc.GetUnits(), "0", CurrentLengthUnit.PoundsAndFractionalInches_Foot_Inch, out feet));
+            Assert.Equal(0, feet);
+            Assert.True(validator.TryParse(doc, doc.GetUnits(), "1/2\"", CurrentLengthUnit.FractionalInches_Inch, out feet));
+            Assert.Equal(1 / 24.0, feet, 6);
+        }
+
+        [Fact]
         public void CommaProjectsShowACommaAndNegativesRoundLikePositives()
         {
             var doc = new Document();

@@ -219,7 +219,7 @@ namespace ValidatorForBigValues
 
                     double valSecondPart = valInInchFinal - valFirstPart;
 
-                    valFirstPart = valFirstPart * signVal;
+                    string signText = (signVal < 0 && valInInchFinal != 0) ? "-" : string.Empty;
                     // An accuracy of 1 or more cannot produce a fractional part, so only whole
                     // inches are shown.
                     if (currentUnitAccuracy < 1)
@@ -232,17 +232,17 @@ namespace ValidatorForBigValues
                         // rather than printed as "0/1".
                         if (fract.Item1 == 0 || fract.Item2 == 0)
                         {
-                            newTextBoxText = $"{valFirstPart}\"";
+                            newTextBoxText = $"{signText}{valFirstPart}\"";
                         }
 
                         else
                         {
-                            newTextBoxText = $"{valFirstPart} {fract.Item1}/{fract.Item2}\"";
+                            newTextBoxText = $"{signText}{valFirstPart} {fract.Item1}/{fract.Item2}\"";
                         }
                     }
                     else
                     {
-                        newTextBoxText = $"{valFirstPart}\"";
+                        newTextBoxText = $"{signText}{valFirstPart}\"";
                     }
                 }
                 //only feet and inch
@@ -280,7 +280,7 @@ namespace ValidatorForBigValues
 
                         double real_valInchFractFinal = roundedInchPoveterniayaSerda - real_valInchIntFinal;
 
-                        valFirstPart = valFirstPart * signVal;
+                        string signText = (signVal < 0 && (valFirstPart != 0 || roundedInchPoveterniayaSerda != 0)) ? "-" : string.Empty;
 
                         // At a step of one inch or coarser the inch part is already whole, so no
                         // fraction is built.
@@ -290,16 +290,16 @@ namespace ValidatorForBigValues
 
                             if (fract.Item1 == 0 || fract.Item2 == 0)
                             {
-                                newTextBoxText = $"{valFirstPart}' - {real_valInchIntFinal}\"";
+                                newTextBoxText = $"{signText}{valFirstPart}' - {real_valInchIntFinal}\"";
                             }
                             else
                             {
-                                newTextBoxText = $"{valFirstPart}' - {real_valInchIntFinal} {fract.Item1}/{fract.Item2}\"";
+                                newTextBoxText = $"{signText}{valFirstPart}' - {real_valInchIntFinal} {fract.Item1}/{fract.Item2}\"";
                             }
                         }
                         else
                         {
-                            newTextBoxText = $"{valFirstPart}' - {real_valInchIntFinal}\"";
+                            newTextBoxText = $"{signText}{valFirstPart}' - {real_valInchIntFinal}\"";
                         }
                     }
                     else
@@ -1081,9 +1081,9 @@ namespace ValidatorForBigValues
                 // The order of alternatives matters. The single-value form comes first, so "5" is
                 // feet, while "5 6" falls through to the feet-and-inches form and gives 5.5 ft.
                 string pattern =
-                    "^((?<Sign>\\+ *|- *)?(?<SingleVal>(?!0+)\\d*?|(?!0{2,})\\d*?\\.\\d*?){1}(?<SingleUnit>'|\")?)$"
+                    "^((?<Sign>\\+ *|- *)?(?<SingleVal>(?!0+\\d)\\d*?|(?!0{2,})\\d*?\\.\\d*?){1}(?<SingleUnit>'|\")?)$"
                     + "|" +
-                    "^((?<Sign>\\+ *|- *)?(?<DoubleValFoot>(?!0+)\\d+?)' *-? *(?<DoubleValInch>(\\d+?|\\d*?\\.\\d*?))\"?)$"
+                    "^((?<Sign>\\+ *|- *)?(?<DoubleValFoot>(?!0+\\d)\\d+?)' *-? *(?<DoubleValInch>(\\d+?|\\d*?\\.\\d*?))\"?)$"
                     + "|" +
                     "^((?<Sign>\\+ *|- *)?(?<DoubleValFoot>(?!0+)\\d+?) *- *(?<DoubleValInch>(\\d+?|\\d*?\\.\\d*?))\"?)$"
                     + "|" +
@@ -1091,7 +1091,7 @@ namespace ValidatorForBigValues
                     + "|" +
                     "^((?<Sign>\\+ *|- *)?(?<TriplValFoot>((?!0+)|0 )\\d+?)'? +(?<TriplValFractalFirst>(?!0+)\\d+?)/(?<TriplValFractalSecond>(?!0+)\\d+?)\"?)$"
                     + "|" +
-                    "^((?<Sign>\\+ *|- *)?(?<TriplValFoot>((?!0+)|0 )\\d*?)'? *-? *(?<TriplValMiddle>(?!0+)\\d*?) *(?<TriplValFractalFirst>(?!0+)\\d+?)/(?<TriplValFractalSecond>(?!0+)\\d+?)\"?)$";
+                    "^((?<Sign>\\+ *|- *)?(?<TriplValFoot>((?!0+\\d)|0 )\\d*?)'? *-? *(?<TriplValMiddle>(?!0+\\d)\\d*?) *(?<TriplValFractalFirst>(?!0+)\\d+?)/(?<TriplValFractalSecond>(?!0+)\\d+?)\"?)$";
 
                 string temp_Sign = string.Empty;
                 string temp_SingleVal = string.Empty;
@@ -1233,7 +1233,7 @@ namespace ValidatorForBigValues
             try
             {
                 string pattern =
-                    "^((?<Sign>\\+ *|- *)?(?<SingleVal>(?!0+)\\d*?|(?!0{2,})\\d*?\\.\\d*?){1}(?<SingleUnit>'|\")?)$"
+                    "^((?<Sign>\\+ *|- *)?(?<SingleVal>(?!0+\\d)\\d*?|(?!0{2,})\\d*?\\.\\d*?){1}(?<SingleUnit>'|\")?)$"
                     + "|" +
                     "^((?<Sign>\\+ *|- *)?(?<DoubleValFoot>(?!0+)\\d+?)' *-? *(?<DoubleValInch>(\\d+?|\\d*?\\.\\d*?))\"?)$"
                     + "|" +
@@ -1326,7 +1326,8 @@ namespace ValidatorForBigValues
                     }
                     //2 значения + дробь
                     else if ((temp_TriplValFoot != string.Empty
-                              || temp_TriplValMiddle != string.Empty)
+                              || temp_TriplValMiddle != string.Empty
+                              || temp_TriplValFractalFirst != string.Empty)
                           && (temp_TriplValFractalFirst != string.Empty
                               && temp_TriplValFractalSecond != string.Empty))
                     {
@@ -1351,7 +1352,8 @@ namespace ValidatorForBigValues
                                                            CultureInfo.InvariantCulture,
                                                            out valueInFootFourthTest);
                         isDoublParseDone = (isDoublParseDone
-                                            || second)
+                                            || second
+                                            || (temp_TriplValFoot == string.Empty && temp_TriplValMiddle == string.Empty))
                                            && third
                                            && fourth;
 
