@@ -102,7 +102,7 @@ internal static class EnvParameterHelper
 
         var transactionCreateTempInstance = new Transaction(doc);
         // When the document is already modifiable the caller's transaction is used, and the
-        // temporary instance is not rolled back here.
+        // temporary instance is deleted at the end instead of rolled back.
         if (!doc.IsModifiable) transactionCreateTempInstance.Start("remove");
 
         if (!family.IsActive) family.Activate();
@@ -125,8 +125,8 @@ internal static class EnvParameterHelper
         }
 
         var heightParameter = instanceParameterValues.FirstOrDefault(d => d.IsHeightParameter);
-        // Throws if the family has no height parameter, because heightParameter is then null.
-        var heightParameterInTemplate = template.Parameters.Cast<Parameter>().FirstOrDefault(d => d.Id.Equals(heightParameter.Id));
+        // Stays null if the family has no height parameter.
+        var heightParameterInTemplate = template.Parameters.Cast<Parameter>().FirstOrDefault(d => heightParameter != null && d.Id.Equals(heightParameter.Id));
 
         // The X, Y and Z entries reuse the height parameter's unit and type, so coordinates are
         // read and shown in the same length units.
@@ -145,13 +145,18 @@ internal static class EnvParameterHelper
                 EnvParameterType = EnvParameterType.CoordinateParameter,
                 Id = additionalParameter.Item2
             };
-            additionalParameterValue.ParameterDataType = heightParameterInTemplate.Definition.UnitType;
-            additionalParameterValue.ParameterType = heightParameterInTemplate.Definition.ParameterType;
+            if (heightParameterInTemplate != null)
+            {
+                additionalParameterValue.ParameterDataType = heightParameterInTemplate.Definition.UnitType;
+                additionalParameterValue.ParameterType = heightParameterInTemplate.Definition.ParameterType;
+            }
             instanceParameterValues.Add(additionalParameterValue);
         }
 
         if (transactionCreateTempInstance.HasStarted())
             transactionCreateTempInstance.RollBack();
+        else
+            doc.Delete(template.Id);
 
         return instanceParameterValues.Where(d => d.IsCoordinateParameter).ToList();
     }
