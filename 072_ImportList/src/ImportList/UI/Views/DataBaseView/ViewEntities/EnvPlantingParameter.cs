@@ -614,9 +614,9 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
 
                 imageValue = value;
                 wasModified = true;
-                // The notification is raised with the field name "imageValue", not the property
-                // name, so bindings to ImageValue are not told of the change by this call.
-                OnPropertyChanged(nameof(imageValue));
+                // The notification is raised with the property name, so bindings to ImageValue
+                // are told of the change by this call.
+                OnPropertyChanged(nameof(ImageValue));
             }
         }
 
@@ -872,6 +872,11 @@ namespace ImportList.UI.Views.DataBaseView.ViewEntities
                 IsTypeName = IsTypeName,
                 IsScaleFactor = IsScaleFactor,
                 IsSymbolSize = IsSymbolSize,
+                IsTempForCreation = IsTempForCreation,
+                ParameterType = ParameterType,
+                parameterOldConnectorUnitType = ParameterOldConnectorUnitType,
+                OldDoubleValue = OldDoubleValue,
+                envParameterType = EnvParameterType,
                 materialValue = MaterialValue?.Clone(),
                 imageValue = ImageValue?.Clone(),
                 parameterName = Name,
