@@ -93,8 +93,8 @@ sealed partial class SketchPathDrawer : DrawerOptionsStore
     #region Private Methods
 
     /// <summary>
-    /// In single-line mode the end-point marker id gets replaced, so that element is not tracked
-    /// for later deletion.
+    /// In single-line mode the end-point marker id is kept alongside the segment id, so that element
+    /// is tracked for later deletion.
     /// </summary>
     private IList<ElementId> CreatePreview(XYZ point)
     {
@@ -106,7 +106,14 @@ sealed partial class SketchPathDrawer : DrawerOptionsStore
 
         if (_options?.IsSignleLineMode ?? false)
         {
-            ids = CreateLastSegment(point);
+            if (_points.Count == 0)
+            {
+                return ids;
+            }
+            foreach (ElementId id in CreateLastSegment(point))
+            {
+                ids.Add(id);
+            }
         }
         else
         {
