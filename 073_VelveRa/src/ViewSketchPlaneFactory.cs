@@ -46,7 +46,7 @@ sealed partial class ViewSketchPlaneFactory : ISketchPlaneFactory
         // exactly this instance.
         baseSketchPlane = view.SketchPlane;
         // May be null when the view has no dependent sketch-grid element; every later use of
-        // viewRange checks for null except IsNotViewRange.
+        // viewRange checks for null.
         viewRange = GetViewRange(view);
         SetIsActivated(false);
 
@@ -409,8 +409,8 @@ sealed partial class ViewSketchPlaneFactory : ISketchPlaneFactory
 
     bool IsNotViewRange(Element el)
     {
-        // Throws if viewRange is null.
-        return !el.Id.Equals(viewRange.Id);
+        // Every element counts as not the view range when viewRange is null.
+        return viewRange == null || !el.Id.Equals(viewRange.Id);
     }
 
     bool IsHideable(Element el)
