@@ -18,7 +18,8 @@ sealed class CurveChainBuilder : ICurveOrderer {
         _rectangleIndexer = rectangleIndexer;
     }
     public IList<List<Curve>> OrderCurves(IList<Curve> curves, ChainMode direct) {
-        // ChainCurves rebuilds this tree itself. Both modes receive the full set, so the tree
+        // ChainCurves rebuilds this tree itself, and end-to-end chaining rebuilds it from the
+        // unassigned curves for each chain. Both modes receive the full set, so the tree
         // always covers every input curve.
         _rtree = GetTree(curves);
         switch (direct) {
@@ -110,6 +111,7 @@ sealed class CurveChainBuilder : ICurveOrderer {
             var iterList = new List<Curve>();
             var current = curves.First();
             curves.Remove(current);
+            _rtree = GetTree(curves.ToList());
             iterList.Add(current);
             var lastCurve = current;
             var firstCurve = current;
@@ -158,7 +160,9 @@ sealed class CurveChainBuilder : ICurveOrderer {
         var point = curve.GetEndPoint(index);
         var rect = _rectangleIndexer.ComputeBounds(new List<XYZ> { point });
         var list = GetCurveFromTree(rect)
-            .Where(x => !iterList.Contains(x) && AreConnected(curve, x)).ToList();
+            .Where(x => !iterList.Contains(x) && (index == 1
+                ? AreConnected(curve, samedirect ? x.CreateReversed() : x)
+                : AreConnected(samedirect ? x.CreateReversed() : x, curve))).ToList();
         // Which endpoint of the candidate must touch: the opposite index for head-to-tail joins,
         // the same index when the candidate runs reversed.
         var direct = samedirect ? index : index == 0 ? 1 : 0;
