@@ -382,7 +382,10 @@ internal sealed class CurveExtractor : IElementCollector4
         }
 
         return vertices
-            .Select((vertex, index) => new CurveEdge(vertex, vertices[(index + 1) % vertices.Count]))
+            .Select((vertex, index) => new CurveEdge(
+                Line.CreateBound(vertex, vertices[(index + 1) % vertices.Count]),
+                triangle.get_Index(index),
+                triangle.get_Index((index + 1) % vertices.Count)))
             .Where(edge => edge != null);
     }
 }
