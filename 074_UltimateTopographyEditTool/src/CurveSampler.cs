@@ -231,8 +231,8 @@ internal sealed class CurveSampler : ICurveIntersector {
         int localSegments = segments + 1;
 
         var xyzs = Enumerable.Range(0, localSegments - 1)
-            .Select(o => o * step)
-            .Select(o => tempCurve.Evaluate(o, true))
+            .Select(o => tempCurve.GetEndParameter(0) + o * step)
+            .Select(o => tempCurve.Evaluate(o, false))
             .ToList();
 
         // The end point is added exactly instead of being evaluated, so the last sample hits the
