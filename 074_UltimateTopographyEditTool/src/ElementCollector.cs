@@ -122,9 +122,8 @@ internal sealed class ElementCollector : IElementBinder
 
     public void DeleteAll()
     {
-        // When no earlier offset is recorded, the method reports a change and deletes every time.
-        // lastOffsetRequest is only updated inside HasOffsetChanged, after a non-null value is
-        // already set.
+        // When no earlier offset is recorded, the method reports a change and deletes.
+        // lastOffsetRequest is only updated inside HasOffsetChanged.
         if (!HasOffsetChanged())
         {
             return;
@@ -143,6 +142,7 @@ internal sealed class ElementCollector : IElementBinder
     {
         if (lastOffsetRequest == null)
         {
+            lastOffsetRequest = propertyBinderParam.GetValue();
             return true;
         }
 
