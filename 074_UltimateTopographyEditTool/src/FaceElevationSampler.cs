@@ -88,7 +88,7 @@ internal sealed class FaceElevationSampler : ISurfaceFaceLinker
     {
         var bottomPoint = GetVerticalPoint(xyz, _min);
         var topPoint = GetVerticalPoint(xyz, _max);
-        // A bound line from _min up to _max; its intersection parameter is used as the elevation.
+        // A bound line from _min up to _max; the height of its intersection point is used as the elevation.
         var line = Line.CreateBound(bottomPoint, topPoint);
 
         // With several faces hit, the lowest value wins.
@@ -110,7 +110,7 @@ internal sealed class FaceElevationSampler : ISurfaceFaceLinker
 
         return intersectionResults
             .Cast<IntersectionResult>()
-            .Select(x => x.Parameter)
+            .Select(x => x.XYZPoint.Z)
             .OrderBy(x => x)
             .FirstOrDefault();
     }
