@@ -84,10 +84,10 @@ internal sealed class GeometryFaceCollector : IFaceFinder
                 return geometryElement.SelectMany(TryDownCastToFaceTransform).ToList();
             case GeometryInstance geometryInstance:
                 var transform = geometryInstance.Transform;
-                // Transforms are composed inner first: the nested transform is multiplied by the
-                // enclosing instance transform on the way back up.
+                // Transforms are composed inner first: the enclosing instance transform is multiplied
+                // by the nested transform on the way back up.
                 return geometryInstance.GetSymbolGeometry().SelectMany(TryDownCastToFaceTransform)
-                    .Select(i => (i.Face, i.Transform.Multiply(transform)))
+                    .Select(i => (i.Face, transform.Multiply(i.Transform)))
                     .ToList();
             case Solid solid:
                 return solid.Faces.Cast<Face>().Select(i => (i, Transform.Identity)).ToList();
@@ -109,7 +109,7 @@ internal sealed class GeometryFaceCollector : IFaceFinder
             case GeometryInstance geometryInstance:
                 var transform = geometryInstance.Transform;
                 return geometryInstance.GetSymbolGeometry().SelectMany(TryDownCastToMeshTransform)
-                    .Select(i => (i.Mesh, i.Transform.Multiply(transform)))
+                    .Select(i => (i.Mesh, transform.Multiply(i.Transform)))
                     .ToList();
             case Mesh mesh:
                 return new List<(Mesh Mesh, Transform Transform)> {(mesh, Transform.Identity)};
