@@ -59,7 +59,7 @@ internal sealed class HighlightController : IPolylineBuilder
         foreach (XYZ point in points)
         {
             ITopoPoint topSurfacePoint = GetTopSurfacePoint(point);
-            // Positions the point manager cannot resolve are skipped here, unlike the other modes.
+            // Positions the point manager cannot resolve are skipped.
             if (topSurfacePoint != null)
             {
                 if (topSurfacePoint.IsSelected())
@@ -100,8 +100,8 @@ internal sealed class HighlightController : IPolylineBuilder
         {
             ITopoPoint topSurfacePoint = GetTopSurfacePoint(point);
 
-            // No null check: a position with no surface point would reach AddSelection on null.
-            if (!_addedTopSurfacePoints.Contains(topSurfacePoint))
+            // A position with no surface point is skipped.
+            if (topSurfacePoint != null && !_addedTopSurfacePoints.Contains(topSurfacePoint))
             {
                 topSurfacePoint.AddSelection();
                 _addedTopSurfacePoints.Add(topSurfacePoint);
@@ -133,8 +133,11 @@ internal sealed class HighlightController : IPolylineBuilder
         foreach (XYZ point in points)
         {
             ITopoPoint topSurfacePoint = GetTopSurfacePoint(point);
-            topSurfacePoint.AddSelection();
-            _addedTopSurfacePoints.Add(topSurfacePoint);
+            if (topSurfacePoint != null)
+            {
+                topSurfacePoint.AddSelection();
+                _addedTopSurfacePoints.Add(topSurfacePoint);
+            }
         }
     }
 
