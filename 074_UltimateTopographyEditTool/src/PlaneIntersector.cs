@@ -19,19 +19,19 @@ internal sealed class PlaneIntersector : IPlaneConsumer
     }
 
     /// <summary>
-    /// Returns the point where the unbounded line through p1 and p2 meets the plane, or null when
-    /// the line is close to parallel to it.
+    /// Returns the point where the unbounded line through p1 along the direction p2 meets the
+    /// plane, or null when the line is close to parallel to it.
     /// </summary>
     public XYZ? IntersectLine(XYZ p1, XYZ p2)
     {
         var line = Line.CreateUnbound(p1, p2);
 
         // Samples the line at parameters 0 and 1 and maps both points into plane coordinates,
-        // where the plane is Z = 0. Sorting by Z does not change the root of the linear
-        // interpolation.
+        // where the plane is Z = 0. The samples keep their parameter order so the root of the
+        // linear interpolation maps back onto the line.
         var xYZs = Enumerable.Range(0, 2)
             .Select(i => line.Evaluate(i, false)).Select(i => _transform.Inverse.OfPoint(i))
-            .OrderBy(i => i.Z).ToList();
+            .ToList();
 
         if (Math.Abs(xYZs[1].Z - xYZs[0].Z) < 0.00001)
         {
