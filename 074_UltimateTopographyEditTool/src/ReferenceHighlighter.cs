@@ -176,7 +176,7 @@ internal sealed class ReferenceHighlighter : IHighlighter
 
     private void hideHighlightedReferences()
     {
-        foreach (IConsumerActions consumer in highlighted)
+        foreach (IConsumerActions consumer in highlighted ?? Enumerable.Empty<IConsumerActions>())
         {
             consumer.StartConsumer();
         }
