@@ -34,7 +34,8 @@ internal sealed class RegistryPathHandler : IViewOpener
 
     public void Close()
     {
-        // Writes back the value held from the last Disable, which may be null.
+        // Writes back the value held from the last Disable; nothing is written when none is held.
+        if (_savedPath == null) return;
         Enable(_savedPath);
     }
 
