@@ -248,15 +248,14 @@ internal sealed class SectionSketchPlaneFactory : ISketchPlaneFactory
     }
 
     /// <summary>
-    /// Does nothing when the section had no sketch plane at construction. Order: old plane,
-    /// overrides, hide work plane, elevation.
+    /// Skips restoring the old plane when the section had no sketch plane at construction. Order:
+    /// old plane, overrides, hide work plane, elevation.
     /// </summary>
     public void Reset()
     {
-        if (ReferenceEquals(_oldSketchPlane, null)) {
-            return;
+        if (!ReferenceEquals(_oldSketchPlane, null)) {
+            _section.SketchPlane = _oldSketchPlane;
         }
-        _section.SketchPlane = _oldSketchPlane;
         RestorePlaneOverrides();
         _section.HideActiveWorkPlane();
         ResetSectionPlaneElevation();
