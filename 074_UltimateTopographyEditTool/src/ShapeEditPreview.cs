@@ -124,7 +124,7 @@ internal sealed class ShapeEditPreview : IRegionEditor
                 select
                 (
                     vertex,
-                    frame.OfPoint(vertex))
+                    frame.Inverse.OfPoint(vertex))
                 into pair
                 orderby pair.Item2.Z
                 select pair)
