@@ -41,6 +41,9 @@ internal sealed class SketchPlaneFilter : ISelectionFilter {
         }
 
         var correctedXyz = getCorrectXyz(xyz);
+        if(correctedXyz == null) {
+            return;
+        }
 
         // Skips redrawing when the cursor moved less than 1 unit in plan, to avoid a transaction
         // on every small move.
