@@ -35,7 +35,7 @@ internal sealed class SlopeProfileBuilder : ITopoSurfaceBuilder
 
     public double GetCurveLength(Curve onPlaneCurve)
     {
-        Curve slopeCurve = GenerateSlopeCurve(onPlaneCurve);
+        Curve slopeCurve = onPlaneCurve == null ? null : GenerateSlopeCurve(onPlaneCurve);
         return slopeCurve?.Length ?? 0;
     }//-----------------------------------------------------------------
 
