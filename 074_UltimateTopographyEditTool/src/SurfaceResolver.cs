@@ -296,7 +296,7 @@ internal sealed class SurfaceResolver : IPointResolver
                                                  .Where(h => h != null)
                                                  .ToList()
                                                  .SelectMany(h => h.CollectElementIds())
-                                                 .Where(h => h != null)
+                                                 .Where(h => h != null && h != ElementId.InvalidElementId)
                                                  .ToList();
         if (CollectionHelper.HasItems(points))
         {
