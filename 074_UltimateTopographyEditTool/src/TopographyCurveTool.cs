@@ -98,8 +98,8 @@ internal sealed class TopographyCurveTool : ITopoEditor
 		{
 			return this.SampleUniformly(i, x);
 		}
-		// With interior crossings, each span between crossings receives x-1 interior points.
-		return this.SampleBetweenParameters(i, list, x - 1);
+		// With interior crossings, each span between the curve ends and crossings receives x-1 interior points.
+		return this.SampleBetweenParameters(i, new[] { 0.0 }.Concat(list).Concat(new[] { 1.0 }).ToList<double>(), x - 1);
 	}
 
 	private IList<XYZ> SampleBetweenParameters(Curve i, IList<double> x, int y)
