@@ -142,12 +142,12 @@ internal sealed class TopographyEditService : ISurfaceModifier {
     }
     /// <summary>
     /// Binds the old surface before cloning, then runs the point edit on the clone. A failed edit
-    /// on the clone recurses through here again, with no limit on depth.
+    /// on the clone is cancelled and not tried again.
     /// </summary>
     private void ReplaceSurface(TopographySurface surface) {
         surfaceBinder.BindSurface(surface);
         TopographySurface newSurface = surfaceCloner.CreateNewSurface(surface);
-        RecreateSurface(newSurface);
+        EditPoints(newSurface);
     }
     private void CreateSurface() {
         IList<XYZ> points = GetAllPoints();
