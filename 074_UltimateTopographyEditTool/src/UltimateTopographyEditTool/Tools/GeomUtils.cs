@@ -251,7 +251,7 @@ namespace UltimateTopographyEditTool.Tools
         public static double CalculateArea(IList<XYZ> points)
         {
             double area = Math.Abs(points.ToList().Append(points[0])
-                             .Take(points.Count - 1)
+                             .Take(points.Count)
                              .Select((p, i) => (p.X * points[(i + 1) % points.Count].Y - points[(i + 1) % points.Count].X * p.Y))
                              .Sum() / 2);
             return area;
