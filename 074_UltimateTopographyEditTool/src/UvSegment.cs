@@ -64,6 +64,8 @@ sealed class UvSegment {
         var uvLine = GetEnd() - GetStart();
         var uvPoint = point - GetStart();
         var cross = uvLine.CrossProduct(uvPoint);
-        return cross > -1e-10 && cross < uvLine.GetLength() + 1e-10;
+        if (Math.Abs(cross) > 1e-10) return false;
+        var dot = uvLine.DotProduct(uvPoint);
+        return dot > -1e-10 && dot < uvLine.DotProduct(uvLine) + 1e-10;
     }
 }
