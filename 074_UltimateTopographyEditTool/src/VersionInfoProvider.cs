@@ -24,8 +24,8 @@ internal sealed class VersionInfoProvider : ILocalizer
         _version = $"<Application><Version>{shownRevitVersion}";
         // Name and file name are the same string, so the resource name and the unpacked temp file
         // share one name.
-        return LoadResource($"{_version}{DxfFileNames.DxfOnlyVersion}.dxf", 
-            $"{_version}{DxfFileNames.DxfOnlyVersion}.dxf");
+        return LoadResource($"{revitVersion}{DxfFileNames.DxfOnlyVersion}.dxf", 
+            $"{revitVersion}{DxfFileNames.DxfOnlyVersion}.dxf");
     }
 
     /// <summary>
