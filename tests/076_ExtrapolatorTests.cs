@@ -86,6 +86,14 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void Estimators_AtASample_GiveItsHeight()
+        {
+            var samples = new double[,] { { 1, 0, 10 }, { 3, 0, 20 } };
+
+            Assert.Equal(10, Extrapolations.surfaceWeightsInterpolation(samples, 1, 0), 9);
+        }
+
+        [Fact]
         public void PointsOnACurve_KeepEveryStepthTessellationPoint_OrInterpolateTheEndsWhenTooFew()
         {
             var line = Line.CreateBound(XYZ.Zero, new XYZ(4, 0, 0));

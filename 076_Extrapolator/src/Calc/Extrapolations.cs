@@ -22,10 +22,16 @@ namespace Extrapolator.Calc
         {
             // Appends to the log file, so earlier entries are kept; each call opens and closes the
             // file, which fixes the order of entries across calls.
-            using (StreamWriter sw = new StreamWriter("f:\\logs.txt", true, Encoding.Default))
+            try
             {
-                sw.WriteLine("Save ");
-                sw.WriteLine(line);
+                using (StreamWriter sw = new StreamWriter("f:\\logs.txt", true, Encoding.Default))
+                {
+                    sw.WriteLine("Save ");
+                    sw.WriteLine(line);
+                }
+            }
+            catch (IOException)
+            {
             }
 
             return line;
@@ -52,8 +58,9 @@ namespace Extrapolator.Calc
             for (int i = 0; i < n; i++)
             {
                 distance[i] = Math.Sqrt(Math.Pow(x - pointList[i, 0], 2) + Math.Pow(y - pointList[i, 1], 2));
-                // A query point that coincides with a sample gives distance 0 and an infinite
-                // weight, and the result becomes NaN.
+                // A query point that coincides with a sample gives distance 0, so that sample's
+                // height is returned directly.
+                if (distance[i] == 0) return pointList[i, 2];
                 weights[i] = 1.0 / distance[i];
             }
 
@@ -461,7 +468,7 @@ namespace Extrapolator.Calc
             // C[2] = 0 it drops out.
             double dotProduct = directionX * AC_x + directionY * AC_y + directionZ * C[2];
 
-            double directionSquared = directionX * directionX + directionY * directionY + directionZ * directionZ;
+            double directionSquared = directionX * directionX + directionY * directionY;
 
             // Projection factor along AB times the rise of AB gives the height change from A; A
             // and B at the same position divide by zero.
