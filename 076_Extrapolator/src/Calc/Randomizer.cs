@@ -53,7 +53,7 @@ namespace Extrapolator.Calc
 
             // Candidates outside the boundary are discarded and redrawn, so the loop runs until
             // enough points land inside the outline.
-            for (int i = 0; i <= count;)
+            for (int i = 0; i < count;)
             {
                 double x = random.NextDouble() * (maxY - minY) + minY;
                 double y = random.NextDouble() * (maxX - minX) + minX;
