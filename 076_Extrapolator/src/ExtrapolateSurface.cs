@@ -251,7 +251,7 @@ namespace Extrapolator
             if (meshList.Count == 0)
             {
                 meshList.Add(mesh);
-                verticesList = new List<XYZ>(mesh.Vertices);
+                verticesList = new List<XYZ>();
             }
 
             // Объединяем вершины всех сеток в один список
