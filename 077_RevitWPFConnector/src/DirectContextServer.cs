@@ -20,7 +20,19 @@ internal sealed class DirectContextServer : IDirectContext3DServer
     {
         // Bounds come from the view's own box, so drawing is never culled inside that view.
         BoundingBoxXYZ bbox = dBView.get_BoundingBox(null);
-        return new Outline(bbox.Min, bbox.Max);
+        if (bbox == null) return null;
+        Transform t = bbox.Transform;
+        Outline outline = null;
+        for (int i = 0; i < 8; i++)
+        {
+            XYZ p = t.OfPoint(new XYZ(
+                (i & 1) == 0 ? bbox.Min.X : bbox.Max.X,
+                (i & 2) == 0 ? bbox.Min.Y : bbox.Max.Y,
+                (i & 4) == 0 ? bbox.Min.Z : bbox.Max.Z));
+            if (outline == null) outline = new Outline(p, p);
+            else outline.AddPoint(p);
+        }
+        return outline;
     }
     public Guid GetServerId() { return GuidId; }
     public ExternalServiceId GetServiceId() { return ExternalServices.BuiltInExternalServices.DirectContext3DService; }
