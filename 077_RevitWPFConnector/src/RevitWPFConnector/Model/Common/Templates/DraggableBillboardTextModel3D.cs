@@ -38,19 +38,19 @@ namespace RevitWPFConnector.Model.Common.Templates
         /// The drag X property.
         /// </summary>
         public static readonly DependencyProperty DragXProperty =
-            DependencyProperty.Register("DragX", typeof(bool), typeof(DraggableGeometryModel3D), new PropertyMetadata(true));
+            DependencyProperty.Register("DragX", typeof(bool), typeof(DraggableBillboardTextModel3D), new PropertyMetadata(true));
 
         /// <summary>
         /// The drag Y property.
         /// </summary>
         public static readonly DependencyProperty DragYProperty =
-            DependencyProperty.Register("DragY", typeof(bool), typeof(DraggableGeometryModel3D), new PropertyMetadata(true));
+            DependencyProperty.Register("DragY", typeof(bool), typeof(DraggableBillboardTextModel3D), new PropertyMetadata(true));
 
         /// <summary>
         /// The drag Z property.
         /// </summary>
         public static readonly DependencyProperty DragZProperty =
-            DependencyProperty.Register("DragZ", typeof(bool), typeof(DraggableGeometryModel3D), new PropertyMetadata(true));
+            DependencyProperty.Register("DragZ", typeof(bool), typeof(DraggableBillboardTextModel3D), new PropertyMetadata(true));
 
         /// <summary>
         /// Gets or sets a value indicating whether [drag x].
