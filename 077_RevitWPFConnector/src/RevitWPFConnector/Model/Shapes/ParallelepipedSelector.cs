@@ -262,11 +262,15 @@ public class ParallelepipedSelector : RevitWPFConnectorShape
   {
     var rules = handles.Where(h => handlesToKeep.Contains(h.Alignment));
 
-    var dotResult = dotProductFunction.Invoke(Viewport.Camera.LookDirection);
+    var lookDir = Viewport.Camera.LookDirection;
+
+    lookDir.Normalize();
+
+    var dotResult = dotProductFunction.Invoke(lookDir);
 
     // A face handle is hidden when the camera looks along its drag axis to within
-    // orthogonalTolerance, in either direction (dot close to +1 or -1). The result is only exact
-    // for a unit look direction, because the raw LookDirection is passed in without normalising.
+    // orthogonalTolerance, in either direction (dot close to +1 or -1). The look direction is
+    // normalised first, so its length does not affect the result.
     if (Math.Abs(1 - dotResult) <= orthogonalTolerance ||
       Math.Abs(-1 - dotResult) <= orthogonalTolerance)
     {
@@ -324,9 +328,8 @@ public class ParallelepipedSelector : RevitWPFConnectorShape
 
     if (zVal.Equals(1.0))
     {
-      // uiDocument is used here without a null check, even though the constructor accepts a null
-      // UIDocument.
-      if (uiDocument.ActiveGraphicalView is View3D view)
+      // A null UIDocument, which the constructor accepts, falls through to the default angle.
+      if (uiDocument?.ActiveGraphicalView is View3D view)
       {
         var xUpDirVal = Math.Abs(Math.Round(view.GetOrientation().UpDirection.X, 6));
 
@@ -370,7 +373,7 @@ public class ParallelepipedSelector : RevitWPFConnectorShape
 
     if (zVal.Equals(1.0))
     {
-      if (uiDocument.ActiveGraphicalView is View3D view)
+      if (uiDocument?.ActiveGraphicalView is View3D view)
       {
         var xUpDirVal = Math.Abs(Math.Round(view.GetOrientation().UpDirection.X, 6));
 
@@ -421,9 +424,9 @@ public class ParallelepipedSelector : RevitWPFConnectorShape
         return;
       }
 
-      // The hard cast throws if the first model hit is not a DraggableBillboardTextModel3D, for
-      // example when the pointer is over another model in the viewport.
-      moved = (DraggableBillboardTextModel3D)evResults.FirstOrDefault(r => r.ModelHit != null).ModelHit;
+      // If the first model hit is not a DraggableBillboardTextModel3D, for example when the
+      // pointer is over another model in the viewport, moved is null and the event is ignored.
+      moved = evResults.FirstOrDefault(r => r.ModelHit != null).ModelHit as DraggableBillboardTextModel3D;
 
       if (moved == null)
       {
@@ -432,7 +435,7 @@ public class ParallelepipedSelector : RevitWPFConnectorShape
     }
     else
     {
-      moved = (DraggableBillboardTextModel3D)currentEvArg.HitTestResult.ModelHit;
+      moved = currentEvArg.HitTestResult.ModelHit as DraggableBillboardTextModel3D;
     }
 
     if (moved == null)
