@@ -197,17 +197,18 @@ namespace RevitWPFConnector.Model.Shapes
                 {
 
                     // Caps are triangulated only from the bottom ring, and the same triangles are
-                    // reused for the top by offsetting by the bottom count. Both caps therefore
-                    // share one winding, so with back-face culling one of them shows only from the
-                    // opposite side.
+                    // reused for the top by offsetting by the bottom count. The bottom cap's
+                    // triangles are reversed so the two caps have opposite windings and both face
+                    // away from the prism under back-face culling.
                     var earClipping = new PolygonEarCuttingManager(points_bottom);
-                    var earIndices = earClipping.Triangulate().SelectMany(x => x);
+                    var triangles = earClipping.Triangulate().ToList();
+                    var earIndices = triangles.SelectMany(x => x);
 
                     // When ear cutting yields nothing or throws, the prism keeps its side faces
                     // and is drawn without caps.
                     if (earIndices.Any())
                     {
-                        indices.AddRange(earIndices);
+                        indices.AddRange(triangles.SelectMany(x => Enumerable.Reverse(x)));
                         var lastIndices = earIndices.Select(x => x + points_bottom.Count);
                         indices.AddRange(lastIndices);
                     }
