@@ -30,10 +30,9 @@ public class clPhases
         phaseId = doc.ActiveView.get_Parameter(BuiltInParameter.VIEW_PHASE).AsElementId();
         phv = new FilteredElementCollector(doc).OfClass(typeof(PhaseFilter)).Cast<PhaseFilter>().ToList();
         phaseName = doc.ActiveView.get_Parameter(BuiltInParameter.VIEW_PHASE).AsValueString();
-        // The view phase is matched against phase filters by name, so a phase filter only applies
-        // when one shares the exact display name of the view phase.
-        phv = phv.Where(t => t.Name == phaseName).ToList();
-        // With no filter of that name, nothing is reported, not even elements from future phases.
+        // The phase filter assigned to the active view is found by the id stored in the view.
+        phv = phv.Where(t => t.Id == doc.ActiveView.get_Parameter(BuiltInParameter.VIEW_PHASE_FILTER).AsElementId()).ToList();
+        // With no phase filter found, nothing is reported, not even elements from future phases.
         if ((phv.Count == 0))
         {
             return phaseFilteredElementIds;
@@ -45,7 +44,7 @@ public class clPhases
         ICollection<Element> col = a.ToElements();
         // VersionNumber is parsed as an integer; a value that is not all digits makes Convert
         // throw.
-        if (Convert.ToInt32(doc.Application.VersionNumber) >= 24)
+        if (Convert.ToInt32(doc.Application.VersionNumber) >= 2024)
         {
             var toposolidFilter = After24.GetToposolidFilter();
             var toposolids = new FilteredElementCollector(doc).WherePasses(toposolidFilter).ToList();
@@ -57,10 +56,10 @@ public class clPhases
         PhaseStatusPresentation viewWithExistingPhase = phaseFilter.GetPhaseStatusPresentation(ElementOnPhaseStatus.Existing);
         PhaseStatusPresentation viewWithTemporaryPhase = phaseFilter.GetPhaseStatusPresentation(ElementOnPhaseStatus.Temporary);
         PhaseStatusPresentation viewWithDemolishedPhase = phaseFilter.GetPhaseStatusPresentation(ElementOnPhaseStatus.Demolished);
-        // Ids are compared by value, so phases created later in the project are assumed to carry
-        // larger ids than the view phase. Example: view phase id 300, element created in phase id
-        // 350, counts as future and is always collected.
-        var old = col.Where(element => element.CreatedPhaseId > phaseId | element.DemolishedPhaseId != Autodesk.Revit.DB.ElementId.InvalidElementId & element.DemolishedPhaseId < phaseId).ToList().Select(element => element.Id).Cast<ElementId>().ToList();
+        // Phase order is taken from the project phase list: elements created in a phase after the
+        // view phase, or demolished in a phase before it, are always collected.
+        var phasesBefore = listOfPhasesIdBeforeCurrentPhase(doc);
+        var old = col.Where(element => (element.CreatedPhaseId != Autodesk.Revit.DB.ElementId.InvalidElementId & element.CreatedPhaseId != phaseId & !phasesBefore.Contains(element.CreatedPhaseId)) | phasesBefore.Contains(element.DemolishedPhaseId)).ToList().Select(element => element.Id).Cast<ElementId>().ToList();
         if (old.Count > 0) { phaseFilteredElementIds.AddRange(old); }
         // Each status is tested on its own, so an element can appear more than once in the result
         // when rules overlap; the caller receives duplicates as they are.
@@ -104,7 +103,7 @@ public class clPhases
         List<Element> toposolids = null;
         ElementFilter solidFilter;
         List<Element> tp = new List<Element>();
-        if(Convert.ToInt32(doc.Application.VersionNumber) >= 24)
+        if(Convert.ToInt32(doc.Application.VersionNumber) >= 2024)
         {
             solidFilter = After24.GetToposolidFilter();
             toposolids = new FilteredElementCollector(doc)
