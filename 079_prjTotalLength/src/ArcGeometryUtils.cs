@@ -947,7 +947,7 @@ sealed class ArcGeometryUtils
         var categories = document.Settings.Categories;
         string styleName = StringLookup.bu(-1105305905);
         // This value is the built-in Lines category.
-        var linesCategory = document.Settings.Categories[(BuiltInCategory)(-2000150)];
+        var linesCategory = document.Settings.Categories[BuiltInCategory.OST_Lines];
         int suffix = 1;
         while (linesCategory.SubCategories.Contains(styleName + Microsoft.VisualBasic.CompilerServices.Conversions.ToString(suffix)))
         {
@@ -1075,8 +1075,8 @@ sealed class ArcGeometryUtils
     /// </summary>
     public static double ToInternalLength(Document document, double value)
     {
-        document.GetUnits();
-        return UnitUtils.ConvertToInternalUnits(value, SpecTypeId.Length);
+        ForgeTypeId unitTypeId = document.GetUnits().GetFormatOptions(SpecTypeId.Length).GetUnitTypeId();
+        return UnitUtils.ConvertToInternalUnits(value, unitTypeId);
     }
 
     public static double ConvertFromInternalLength(Document document, double value)
