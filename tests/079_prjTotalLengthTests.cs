@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using prjTotalLength;
@@ -23,6 +24,21 @@ namespace EnvLoader.Tests
             string message = string.Empty;
             Assert.Throws<Autodesk.Revit.Exceptions.OperationCanceledException>(() =>
                 ((IExternalCommand)Activator.CreateInstance(command)).Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+        }
+
+        [Fact]
+        public void PathLength_SplitsCrossingLinesAndArcsWhereTheyMeet_AndKeepsEachStretchOnce()
+        {
+            var curves = new List<Curve>
+            {
+                Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), Line.CreateBound(new XYZ(5, -5, 0), new XYZ(5, 5, 0)),
+                Arc.Create(new XYZ(5, 0, 0), new XYZ(-5, 0, 0), new XYZ(0, 5, 0)), Arc.Create(new XYZ(-5, 8, 0), new XYZ(5, 8, 0), new XYZ(0, 3, 0)),
+            };
+
+            var pieces = new ClPathLength().ProcessCurves(curves);
+
+            Assert.Equal(4 + 6, pieces.Count);
+            Assert.Equal(20 + 10 * Math.PI, pieces.Sum(c => c.Length), 1);
         }
 
         [Fact]

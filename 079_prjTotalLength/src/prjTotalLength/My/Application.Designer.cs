@@ -237,6 +237,7 @@ namespace prjTotalLength {
       r_curves.AddRange(curves);
 
       foreach (var b in curves) {
+        r_curves.Remove(b);
         List<Autodesk.Revit.DB.Curve> er = r_curves.Where((Autodesk.Revit.DB.Curve curve) => {
           return curveAinB(curve, b);
         }).ToList();
@@ -267,7 +268,7 @@ namespace prjTotalLength {
     private SetComparisonResult curveSetCompare(Autodesk.Revit.DB.Curve a, Autodesk.Revit.DB.Curve b) {
       SetComparisonResult ff;
       try {
-        MethodInfo mi = typeof(Autodesk.Revit.DB.Curve).GetMethod("SetComparisonResult", new Type[] { typeof(Autodesk.Revit.DB.Curve) });
+        MethodInfo mi = typeof(Autodesk.Revit.DB.Curve).GetMethod("Intersect", new Type[] { typeof(Autodesk.Revit.DB.Curve) });
         if ((mi != null)) {
           ff = (SetComparisonResult)Conversions.ToInteger(mi.Invoke(a, new object[] { b }));
         } else {
@@ -284,7 +285,7 @@ namespace prjTotalLength {
     private List<XYZ> Intersect(Autodesk.Revit.DB.Curve a, Autodesk.Revit.DB.Curve b) {
       List<XYZ> ff = new List<XYZ>();
       try {
-        MethodInfo mi = typeof(Autodesk.Revit.DB.Curve).GetMethod("SetComparisonResult", new Type[] { typeof(Autodesk.Revit.DB.Curve), typeof(IntersectionResultArray).MakeByRefType() });
+        MethodInfo mi = typeof(Autodesk.Revit.DB.Curve).GetMethod("Intersect", new Type[] { typeof(Autodesk.Revit.DB.Curve), typeof(IntersectionResultArray).MakeByRefType() });
         if ((mi != null)) {
           object[] arguments = new object[] { b, null };
           int result = Conversions.ToInteger(mi.Invoke(a, arguments));
@@ -343,7 +344,7 @@ namespace prjTotalLength {
           cs.Add(Autodesk.Revit.DB.Line.CreateBound(p1, p2));
         } else if (so is Autodesk.Revit.DB.Arc) {
           Autodesk.Revit.DB.Arc arc = (Autodesk.Revit.DB.Arc)so;
-          cs.Add(Autodesk.Revit.DB.Arc.Create(p1, p2, arc.Center));
+          cs.Add(Autodesk.Revit.DB.Arc.Create(p1, p2, arc.Evaluate((arc.Project(p1).Parameter + arc.Project(p2).Parameter) / 2, false)));
         }
       }
 
