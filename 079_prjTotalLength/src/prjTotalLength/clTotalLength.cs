@@ -59,7 +59,7 @@ namespace prjTotalLength
             if (Information.IsNothing(currentUserReg)) // 레지스트리가 없을 때
                 currentUserReg = HKCU.CreateSubKey(ArcGeometryUtils.SettingsKeyPath);
             // This stored value picks the branch further down. Only an exact, case-sensitive match
-            // with DBXClass.lanEnglish takes the path that merges overlaps.
+            // with DBXClass.lanEnglish takes the English path.
             text = Conversions.ToString(currentUserReg.GetValue(DBXClass.RegPath));
             // This narrows the selected elements in place. Any element whose type or category
             // fails the single-element check is dropped.
@@ -129,9 +129,8 @@ namespace prjTotalLength
                 // Show Result UI
                 if (Operators.CompareString(text, DBXClass.lanEnglish, false) == 0)
                 {
-                    // Only this branch merges overlapping curves before measuring, so shared
-                    // segments are counted once. The other branch adds up raw lengths, so overlaps
-                    // are counted twice there. This branch also runs when the list is empty.
+                    // Overlapping curves are merged before measuring, so shared segments are
+                    // counted once. This branch also runs when the list is empty.
                     double total2 = CurveJoiner.GetUnionLength(list, 500, 0.00001);
                     var ooldConnector = new clOldConnector(document);
                     total = ooldConnector.ConvertFromInternalUnits(document, total2, InternalUnitType.Length);
@@ -154,11 +153,8 @@ namespace prjTotalLength
                     }
                     else
                     {
-                        for (int a = list.Count - 1; a >= 0; a += -1)
-                        {
-                            // The sum is in internal units and is converted once, after the loop.
-                            total = total + list[a].Length;
-                        }
+                        // The merged length is in internal units and is converted once, below.
+                        total = CurveJoiner.GetUnionLength(list, 500, 0.00001);
                         {
                             var ooldConnector = new clOldConnector(document);
                             total = ooldConnector.ConvertFromInternalUnits(document, total, InternalUnitType.Length);
