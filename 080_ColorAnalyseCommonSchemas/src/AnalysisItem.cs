@@ -20,7 +20,7 @@ internal sealed partial class AnalysisItem
 
         Name = FormatName(elem, caAnalyseRecord);
         DefineAnalysType(caAnalyseRecord.AnalysType);
-        DefineElementId(elem.Id);
+        DefineElementId(elem?.Id ?? ElementId.InvalidElementId);
 
         _caAnalyseRecord = caAnalyseRecord;
 
