@@ -404,6 +404,13 @@ internal sealed partial class EnvironmentRangeViewModel : INotifyPropertyChanged
             // Handlers are attached to the new schema further down; this call runs before
             // _selectedSchema is replaced, while it still holds the previous schema.
             OnApply(_selectedSchema);
+            if (value == null)
+            {
+                _selectedSchema = null;
+                RaisePropertyChanged(StringResources.Get(-203464011));
+                return;
+            }
+
             OnOk(value);
             _selectedSchema = value;
             SelectedElevationBaseItem = ElevationBaseItems.Cast<AnalysisLevelInfo>()
