@@ -39,7 +39,10 @@ namespace InlineTextBlocks
             textBlock.Inlines.Clear();
             // The old inlines are cleared first, so a replacement never leaves stale runs in front
             // of the new ones.
-            textBlock.Inlines.AddRange((ObservableCollection<Inline>)e.NewValue);
+            if (e.NewValue != null)
+            {
+                textBlock.Inlines.AddRange((ObservableCollection<Inline>)e.NewValue);
+            }
         }
     }
 }
