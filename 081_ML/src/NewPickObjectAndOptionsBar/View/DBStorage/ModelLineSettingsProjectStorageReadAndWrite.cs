@@ -387,9 +387,9 @@ namespace ML.NewPickObjectAndOptionsBar.View.DBStorage
 
             var oldSelectedLeveLId = string.Empty;
 
-            // The base id is read from the first note only when every note has a leader, the
-            // opposite test from the type check above.
-            var isOneLineTextNote2 = selectedTextNoteList.All(item => item.HasLeader == true);
+            // The base id is read from the first note only when no note has a leader, the
+            // same test as the type check above.
+            var isOneLineTextNote2 = selectedTextNoteList.All(item => item.HasLeader == false);
             if (isOneLineTextNote2)
             {
                 oldSelectedLeveLId = RevitIsogypsumElevationTextNoteStorage.GetElevationBaseIdFromTextNote(selectedTextNoteList[0]);
