@@ -42,9 +42,19 @@ internal static class FamilyLoader
         sTargetPath = Path.Combine(sTargetPath, familyName + sFamilyExt);
 
         FamilySymbol fam;
-        // fam can be null when the load fails, and IsActive would then throw; EnsureFamilySymbol's
-        // catch absorbs that.
-        doc.LoadFamilySymbol(sTargetPath, familyName, new FamilyLoadOptions(), out fam);
+        // fam can be null when the load fails and the document holds no such symbol, and IsActive
+        // would then throw; EnsureFamilySymbol's catch absorbs that.
+        if (!doc.LoadFamilySymbol(sTargetPath, familyName, new FamilyLoadOptions(), out fam) || fam == null)
+        {
+            foreach (FamilySymbol s in new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)))
+            {
+                if (s.FamilyName == familyName && s.Name == familyName)
+                {
+                    fam = s;
+                    break;
+                }
+            }
+        }
         if (!fam.IsActive)
         {
             // A symbol must be active before instances can be placed; this needs an open
