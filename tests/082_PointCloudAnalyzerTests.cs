@@ -228,6 +228,41 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void SurfaceSlice_KeepsTheHeightsOfTheMeshWhereThePlaneCrossesIt()
+        {
+            // A 3 x 3 grid of the ground, 8 triangles, cut at x = 0.5.
+            var vertices = Enumerable.Range(0, 9).Select(k => new XYZ(k % 3, k / 3, Ground(k % 3, k / 3))).ToList();
+            var triangles = new[] { 0, 1, 3, 4 }.SelectMany(k => new[] { new[] { k, k + 1, k + 4 }, new[] { k, k + 4, k + 3 } }).ToList();
+            var loops = TopographyBuilder2.SliceMesh(new Mesh(vertices, triangles), Plane.CreateByNormalAndOrigin(XYZ.BasisX, new XYZ(0.5, 0, 0)));
+
+            var ends = loops.SelectMany(loop => loop).SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();
+            Assert.NotEmpty(ends);
+            Assert.All(ends, p => Assert.Equal(Ground(0.5, p.Y), p.Z, 9));
+        }
+
+        [Fact]
+        public void ModelCurve_MovedToALevel_StandsAtItsHeight_InAProjectOfTwoPlans()
+        {
+            var doc = new Document();
+            var level = doc.AddElement(new Level { Elevation = 0 });
+            ModelCurve curve;
+            using (var t = new Transaction(doc))
+            {
+                t.Start("plans");
+                for (int i = 0; i < 2; i++)
+                    ViewPlan.Create(doc, ElementId.InvalidElementId, level.Id)
+                        .AddParameter(new Parameter(new InternalDefinition("Top", BuiltInParameter.VIEWER_BOUND_OFFSET_TOP), StorageType.Double));
+                curve = doc.Create.NewModelCurve(Line.CreateBound(new XYZ(0, 0, 3), new XYZ(5, 0, 3)), SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, 3))));
+                t.Commit();
+            }
+
+            var moved = curve.MoveModelCurveToLevel(doc, 10);
+
+            Assert.True(moved.IsValidObject);
+            Assert.Equal(10, moved.GeometryCurve.GetEndPoint(0).Z, 9);
+        }
+
+        [Fact]
         public void Thinner_DropsPointsWithTooFewNeighbours()
         {
             var points = Enumerable.Range(0, 10).Select(i => new XYZ(i * 0.5, 0, 0)).ToList();

@@ -516,6 +516,7 @@ static internal partial class GeometryExtensions
 
             var curveArray = new ModelCurveArray();
             curveArray.Append(a);
+            var geometryCurve = a.GeometryCurve;
             foreach (var viewPlan in VGV)
                 try
                 {
@@ -530,7 +531,7 @@ static internal partial class GeometryExtensions
                             // to c. For example, c = 10 with a start Z of 3 moves the curve up by
                             // 7.
                             var z = c -
-                                    a.GeometryCurve.GetEndPoint(index: 0).Z;
+                                    geometryCurve.GetEndPoint(index: 0).Z;
                             curveArray = b.ConvertDetailToModelCurves(
                                 viewPlan, dc);
                             modelCurve = curveArray[0];
@@ -546,7 +547,7 @@ static internal partial class GeometryExtensions
                                 // Fallback path: the tessellated points are flattened to height c
                                 // and collapsed at 9 decimal places, and the curve is rebuilt
                                 // directly on a sketch plane through those points.
-                                var dvs = a.GeometryCurve.Tessellate()
+                                var dvs = geometryCurve.Tessellate()
                                     .Select(d => d.WithZ(c))
                                     .CollapseByGroup(9)
                                     .ToList();
@@ -587,6 +588,8 @@ static internal partial class GeometryExtensions
                             {
                             }
                         }
+                    if (modelCurve != null)
+                        break;
                 }
                 catch
                 {
