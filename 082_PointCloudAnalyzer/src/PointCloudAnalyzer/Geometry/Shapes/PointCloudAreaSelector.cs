@@ -522,7 +522,7 @@ namespace PointCloudAnalyzer.Geometry.Shapes
                 // The plane faces the viewer and passes through the point cloud center, so the
                 // height pick lands at a depth crossing the cloud rather than on the default work
                 // plane.
-                plane = Plane.CreateByNormalAndOrigin(activeViewDirection, analysis.PointCloudCenter);
+                plane = Plane.CreateByNormalAndOrigin(uiDocument.ActiveGraphicalView.ViewDirection, analysis.PointCloudCenter);
             }
             catch { return; }
 
