@@ -191,7 +191,7 @@ namespace PointCloudAnalyzer.Geometry.Triangulation.PolygonEarCutting
 					CPoint2D C = pg.NextPoint( pointTest );
 
 					for ( int i = this.tempPoints.GetLowerBound( 0 ); 
-						i < this.tempPoints.GetUpperBound( 0 ); ++ i )
+						i <= this.tempPoints.GetUpperBound( 0 ); ++ i )
 					{
 						CPoint2D D = this.tempPoints[ i ];
 						// The corners of the candidate triangle are skipped so they don't count as
@@ -251,7 +251,7 @@ namespace PointCloudAnalyzer.Geometry.Triangulation.PolygonEarCutting
 			ArrayList arrPoints = new ArrayList();
 			for ( int i = 0; i < this.tempPoints.Length; i ++ )
 			{
-				if ( pointTest.EqualsPoint( this.tempPoints[ i ] ) )
+				if ( pointTest.EqualsPoint( this.tempPoints[ i ] ) && arrPoints.Count == i )
 				{
 					CPolygon pg = new CPolygon( this.tempPoints );
 					CPoint2D A = pointTest; // the ear point
@@ -270,8 +270,8 @@ namespace PointCloudAnalyzer.Geometry.Triangulation.PolygonEarCutting
 				}
 			}
 
-			// tempPoints only shrinks when exactly one entry matched. If the point occurs more
-			// than once, ears are recorded but nothing is removed.
+			// Only the first matching entry is recorded as an ear and dropped; later copies of
+			// the same point stay in the ring, so tempPoints shrinks by one.
 			if ( this.tempPoints.Length - arrPoints.Count == 1 )
 			{
 				this.tempPoints = new CPoint2D[ this.tempPoints.Length - 1 ];
