@@ -567,9 +567,9 @@ public class CreateLevelMode : UIMode
             stepRange += _levelStepFoot;
         }
 
-        // After this descending sort the first entry is the highest occupied band, and every other
+        // After this descending sort the first entry is the densest occupied band, and every other
         // band's density is measured against it.
-        stepPoints = stepPoints.OrderByDescending(s => s.Precision).ToList();
+        stepPoints = stepPoints.OrderByDescending(s => s.Points.Count).ToList();
 
         // Keeping the bands whose point count reaches the required share of the first band.
         List<(int Precision, double Range, List<XYZ> Points)> chosenQuantity = new();
