@@ -248,7 +248,7 @@ namespace PointCloudAnalyzer.Modes.TraceLine
         {
             try
             {
-                _createdCurves = _createdCurves.Where(curve => curve != null).ToList();
+                _createdCurves = _createdCurves.Where(curve => curve != null && curve.IsValidObject).ToList();
                 // The snap source is rebuilt from both ends of every remembered curve, collapsed
                 // so that shared endpoints appear once. Any failure leaves the previous snap
                 // points in place.
@@ -351,7 +351,7 @@ namespace PointCloudAnalyzer.Modes.TraceLine
                 {
                     // With no level, the candidate point is replaced by the nearest point-cloud
                     // point. If the analysis finds none, nothing is drawn.
-                    point = this._analysis?.FindNearestPoint(point, true);
+                    point = this._analysis?.FindNearestPoint(this._snapManager.PreSelectedPoint, true);
                 }
             }
             else
@@ -560,7 +560,7 @@ namespace PointCloudAnalyzer.Modes.TraceLine
             {
                 if (points.Count < 3)
                 {
-                    return null;
+                    return result;
                 }
 
                 if (_selectedLevel?.IsValidObject == true && _uiDoc?.ActiveGraphicalView?.IsValidObject == true)
@@ -573,7 +573,7 @@ namespace PointCloudAnalyzer.Modes.TraceLine
                     // remain, there is no arc.
                     if (points.Count < 3)
                     {
-                        return null;
+                        return result;
                     }
 
                     // Arc.Create needs three distinct points. Any pair closer than the tolerance
