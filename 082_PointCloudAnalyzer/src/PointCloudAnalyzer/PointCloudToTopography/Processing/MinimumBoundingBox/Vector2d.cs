@@ -139,11 +139,11 @@ namespace PointCloudAnalyzer.PointCloudToTopography.Processing.MinimumBoundingBo
             // normally gives a different hash.
             var hash = 1;
 
-            // Only the first four bytes of each double's eight-byte form feed the hash, and the
-            // exact bits are used, so vectors that Equals treats as equal through the tolerance
-            // can still hash differently.
-            hash = 31 * hash + BitConverter.ToInt32(BitConverter.GetBytes(X), 0);
-            hash = 31 * hash + BitConverter.ToInt32(BitConverter.GetBytes(Y), 0);
+            // Only the high four bytes of each double's eight-byte form (sign, exponent and leading
+            // mantissa bits) feed the hash, so values differing only in low-order bits hash alike;
+            // values straddling a rounding boundary can still hash differently.
+            hash = 31 * hash + BitConverter.ToInt32(BitConverter.GetBytes(X), 4);
+            hash = 31 * hash + BitConverter.ToInt32(BitConverter.GetBytes(Y), 4);
 
             return hash;
         }
