@@ -469,9 +469,8 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
                             revitCategoryToSet = buildInCategory;
                         }
                         // Only objects that have exactly one stored geometry per shape are
-                        // rebuilt. Count is read before the null check, so a null GeomObjects
-                        // throws instead of skipping.
-                        if (rhinoObj.Shapes.Count != rhinoObj.GeomObjects.Count || rhinoObj.GeomObjects == null || rhinoObj.GeomObjects.Count == 0)
+                        // rebuilt. A null GeomObjects is skipped.
+                        if (rhinoObj.GeomObjects == null || rhinoObj.Shapes.Count != rhinoObj.GeomObjects.Count || rhinoObj.GeomObjects.Count == 0)
                         {
                             continue;
                         }
@@ -828,10 +827,10 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
                                     referencePointBlock.Activate();
                                 FamilyInstance OriginpointInstance = _doc.Create.NewFamilyInstance(createdCentralPointXYZ, referencePointBlock, currentLevel, StructuralType.UnknownFraming);
                                 Parameter heightParam = OriginpointInstance.get_Parameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM);
-                                // The elevation offset is set to the origin's Z, because the level
-                                // placement alone puts the instance at the level height.
+                                // The elevation offset is set to the origin's Z above the level,
+                                // because the level placement alone puts the instance at the level height.
                                 if (!heightParam.IsReadOnly)
-                                    heightParam.Set(createdCentralPointXYZ.Z);
+                                    heightParam.Set(createdCentralPointXYZ.Z - currentLevel.Elevation);
                                 // Переназначение refElement на вставленный референс поинт
                                 refElement = OriginpointInstance;
                                 groupinfamresult.Add(OriginpointInstance.Id);
@@ -999,8 +998,8 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
                     if (rhinoRestoredObjects == null)
                     {
                         // Similar groups are rebuilt only when an old matching group existed and a
-                        // new group was made. If no new group was made, the now-unused old group
-                        // type is deleted.
+                        // new group was made. If no new group was made, the old group type is
+                        // deleted once no instances of it remain.
                         if (groupsToRecreate != null && groupsToRecreate.Count > 0 && group != null)
                         {
                             transaction.Start();
@@ -1009,7 +1008,7 @@ internal partial class ExternalCivilDataViewModel : INotifyPropertyChanged
                         }
                         else
                         {
-                            if (groupType != null)
+                            if (groupType != null && groupType.Groups.IsEmpty)
                             {
                                 transaction.Start();
                                 _doc.Delete(groupType.Id);
