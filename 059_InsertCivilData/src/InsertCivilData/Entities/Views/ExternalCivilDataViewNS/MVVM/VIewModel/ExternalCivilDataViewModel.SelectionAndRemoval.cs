@@ -104,12 +104,12 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                             FamilyInstance referencePoint = Utilities.GetGroupReferencePoint(group);
 
                             // Members are ungrouped before the group is deleted, so deleting the
-                            // group does not also delete its member elements; the type id is read
-                            // first while the group is still valid.
-                            group.UngroupMembers();
+                            // group does not also delete its member elements; the type id and the
+                            // similar groups are read first while the group is still valid.
                             ElementId groupTypeId = group.GroupType.Id;
-
                             Utilities.GetSimilarGroups(group);
+
+                            group.UngroupMembers();
 
                             if (group.IsValidObject)
                             {
@@ -323,8 +323,12 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
             }
             catch (Exception)
             {
-                // If preparing any control fails, the method returns with the file controls
-                // already removed from the list view and the windows still open.
+                // If preparing any control fails, the file controls are put back in the list view
+                // and the method returns with the windows still open.
+                foreach (var rhinoControl in list)
+                {
+                    rhinoStuffWindow.rhinoFilesListView.Items.Add(rhinoControl);
+                }
                 return;
             }
 
