@@ -177,9 +177,11 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                         if (MaterialInFamilyDoc != null)
                         {
                             Transaction tranny2 = new Transaction(_doc);
-                            // LoadFamily is called here while familyDoc still has an open
-                            // transaction, before tranny2 starts.
+                            // The familyDoc transaction is committed around LoadFamily and
+                            // started again afterwards, before tranny2 starts.
+                            tranny.Commit();
                             familyDoc.LoadFamily(_doc, familyOption);
+                            tranny.Start();
                             tranny2.Start("Create The Family");
 
                             _doc.Regenerate();
@@ -393,7 +395,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 
 
                 // Opens the loaded family again so that, for planting, it can be nested. For other
-                // categories the document is returned unused.
+                // categories the document is closed unused.
                 var openedInstanceFamDoc = _doc.EditFamily(family2);
                 if (builtInCategory == BuiltInCategory.OST_Planting)
                 {
@@ -404,6 +406,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                     // Nests the "_Mass" family into a fresh document from the same template. The
                     // outer family is then saved under the plain name.
                     openedInstanceFamDoc.LoadFamily(AdaptiveFamilyDoc);
+                    openedInstanceFamDoc.Close(false);
 
                     saveOptions8.OverwriteExistingFile = true;
                     AdaptiveFamilyDoc.SaveAs(wayAdaptive, saveOptions8);
@@ -461,6 +464,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 
                 else
                 {
+                    openedInstanceFamDoc.Close(false);
                     return fs;
                 }
 
