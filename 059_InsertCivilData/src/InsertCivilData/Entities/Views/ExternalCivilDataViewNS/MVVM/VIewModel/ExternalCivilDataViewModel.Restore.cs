@@ -188,10 +188,10 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                             var rhinoFiles = new ObservableCollection<RhinoObject>();
 
                             var foundObjects = rawRhinoObjects.Where(x => x.FilePath == filename).ToList();
-                            // Throws if the file has no enabled object, because FirstOrDefault
-                            // returns null; the catch below then reports the message and the
-                            // remaining files are not rebuilt.
-                            var element = _doc.GetElement(foundObjects.Where(x => x.IsEnabled).FirstOrDefault().Shapes.FirstOrDefault());
+                            // When the file has no enabled object or shape, no element is looked
+                            // up and the file is treated as not grouped.
+                            var firstShapeId = foundObjects.Where(x => x.IsEnabled).FirstOrDefault()?.Shapes?.FirstOrDefault();
+                            var element = firstShapeId != null ? _doc.GetElement(firstShapeId) : null;
 
                             var groupIds = new List<Guid>();
 
@@ -202,12 +202,8 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                 group = _doc.GetElement(element.GroupId) as Group;
                             }
 
-                            // isGroup is never reset inside the loop, so once one file is grouped
-                            // every file after it also gets the Ungroup menu header.
-                            if (group != null)
-                            {
-                                isGroup = true;
-                            }
+                            // isGroup is set for each file from its own group state.
+                            isGroup = group != null;
 
                             foreach (var item in foundObjects)
                             {
@@ -283,9 +279,8 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                             // A fresh collection per file, so the grid binding of one file does
                             // not share a collection instance with the others.
                             var newlayerData = new ObservableCollection<LayerElement>(layerData);
-                            // The list is cleared here, so the search below never finds a control
-                            // and a new control is always made for each file.
-                            test.Items.Clear();
+                            // Controls added for earlier files stay in the list; a new control is
+                            // made only when none matches this file.
                             RhinoFileControl fileControl = null;
                             foreach (RhinoFileControl control in test.Items)
                             {
@@ -416,8 +411,8 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
             obj?.Close();
         }
         /// <summary>
-        /// Returns the grid of the file control whose path text equals the file name alone, or null
-        /// when none matches.
+        /// Returns the grid of the file control whose path text equals the given path or its file
+        /// name alone, or null when none matches.
         /// </summary>
         DataGrid GetDataGridFromControl(string filepath, object obj)
         {
@@ -428,9 +423,9 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
             RhinoFileControl fileControl = null;
             foreach (RhinoFileControl control in test.Items)
             {
-                // The name without its folder is compared here, while RestoreElements stores the
-                // full path in rhinoFilePath.
-                if (control.rhinoFilePath.Text.ToString() == RhinoFileName)
+                // Both the full path, as stored by RestoreElements, and the name without its
+                // folder are compared here.
+                if (control.rhinoFilePath.Text.ToString() == RhinoFileName || control.rhinoFilePath.Text.ToString() == filepath)
                 {
                     fileControl = control;
                     Button GroupButton = (Button)fileControl.FindName("GroupButton");
