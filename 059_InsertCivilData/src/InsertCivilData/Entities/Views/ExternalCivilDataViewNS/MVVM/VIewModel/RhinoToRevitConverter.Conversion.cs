@@ -61,9 +61,8 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
             List<Rhino.Geometry.GeometryBase> GeomitryObjects = new();
             Rhino.Geometry.GeometryBase Geometry = null;
             bool _isAddNewRhinoObject = false;
-            // Block rotation angles in radians. They are assigned only when a block definition is
-            // first added to the direct shape library, and are never reset. Objects processed
-            // later reuse the last values computed.
+            // Block rotation angles in radians. They are reset to 0 for each object and assigned
+            // only when a block definition is first added to the direct shape library.
             double rotationX = 0, rotationY = 0, rotationZ = 0;
             Rhino.UnitSystem rhinoUnitSystem;
             var progressBar = new ProgessBarForm();
@@ -103,7 +102,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                         rhinoUnitSystem = Rhino.UnitSystem.Millimeters;
                         break;
                     case "mm":
-                        this.Factor = METER_TO_FEET;
+                        this.Factor = METER_TO_FEET * 1000;
                         rhinoUnitSystem = Rhino.UnitSystem.Kilometers;
                         break;
                     case "in":
@@ -224,6 +223,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                         // results from it.
                         GeomitryObjects = new List<Rhino.Geometry.GeometryBase>();
                         _isAddNewRhinoObject = false;
+                        rotationX = 0; rotationY = 0; rotationZ = 0;
                         RotationsTest = new List<double>();
                         RotationsX = new List<double>();
                         RotationsY = new List<double>();
@@ -508,7 +508,8 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                 rhinoObject.isApplytransForm = true;
                                 rhinoObject.IsEnabled = false;
                                 rhinoObject.Visisbility = false;
-                                RhinoObjects.Add(rhinoObject);
+                                if (_isAddNewRhinoObject)
+                                    RhinoObjects.Add(rhinoObject);
                                 _isAddNewRhinoObject = false;
                                 continue;
                             }
@@ -570,7 +571,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                             }
                             else if (curve.IsArc() && !curve.IsClosed && !curve.IsCircle())
                             {
-                                Arc arc = ((ArcCurve)curve).Arc;
+                                curve.TryGetArc(out Arc arc);
                                 lineObj = ConvertArcToRevitArc(arc, Factor);
                             }
                             else if (curve is PolylineCurve)
