@@ -53,16 +53,16 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                         unitSystemrhino = Rhino.UnitSystem.Millimeters;
                         break;
                     case Const._kilometer:
-                        Factor = METER_TO_FEET;
+                        Factor = METER_TO_FEET * 1000;
                         unitSystemrhino = Rhino.UnitSystem.Kilometers;
                         break;
                     case Const._centimeter:
-                        Factor = 0.32808399;
-                        unitSystemrhino = Rhino.UnitSystem.Decimeters;
-                        break;
-                    case "Decimeters":
                         Factor = 0.032808399;
                         unitSystemrhino = Rhino.UnitSystem.Centimeters;
+                        break;
+                    case "Decimeters":
+                        Factor = 0.32808399;
+                        unitSystemrhino = Rhino.UnitSystem.Decimeters;
                         break;
                     case "Feet":
                         unitSystemrhino = Rhino.UnitSystem.Feet;
@@ -97,6 +97,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                     try
                     {
 
+                        int countBefore = geometryObjects.Count;
                         if (!rObject.Attributes.Visible)
                         {
                             continue;
@@ -164,11 +165,11 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                         var shapeElement = _doc.GetElement(_doc.Import(path1, importOptions, plan));
                                         if (shapeElement != null)
                                         {
-                                            geometryObjects = Utilities.GetGeometryObjects(shapeElement, true);
+                                            geometryObjects.AddRange(Utilities.GetGeometryObjects(shapeElement, true));
                                             shapeElement.Pinned = false;
                                             _doc.Delete(shapeElement.Id);
                                         }
-                                        if (geometryObjects?.Any() != true)
+                                        if (geometryObjects.Count == countBefore)
                                         {
                                             if (!string.IsNullOrEmpty(path))
                                             {
@@ -176,7 +177,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                                 {
                                                     using (ShapeImporter shapeImporter = new ShapeImporter())
                                                     {
-                                                        geometryObjects = shapeImporter.Convert(_doc, path).ToList();
+                                                        geometryObjects.AddRange(shapeImporter.Convert(_doc, path));
                                                     }
                                                 }
                                             }
@@ -197,7 +198,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                         {
                                             using (ShapeImporter shapeImporter = new ShapeImporter())
                                             {
-                                                geometryObjects = shapeImporter.Convert(_doc, path).ToList();
+                                                geometryObjects.AddRange(shapeImporter.Convert(_doc, path));
                                             }
                                         }
                                     }
@@ -213,7 +214,7 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                     {
                                         using (ShapeImporter shapeImporter = new ShapeImporter())
                                         {
-                                            geometryObjects = shapeImporter.Convert(_doc, path).ToList();
+                                            geometryObjects.AddRange(shapeImporter.Convert(_doc, path));
                                         }
                                     }
                                 }
@@ -227,12 +228,12 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
                                 {
                                     using (ShapeImporter shapeImporter = new ShapeImporter())
                                     {
-                                        geometryObjects = shapeImporter.Convert(_doc, path).ToList();
+                                        geometryObjects.AddRange(shapeImporter.Convert(_doc, path));
                                     }
                                 }
                             }
                         }
-                        if (geometryObjects?.Any() != true)
+                        if (geometryObjects.Count == countBefore)
                         {
                             // This is the last resort when every other path produced nothing.
                             // Imported solids with area are turned into meshes where possible, and
