@@ -57,8 +57,8 @@ public partial class RhinoToRevitConverter {
         // back to a mesh, since the Fallback is set to Mesh below.
         tessellatedShapeBuilder.OpenConnectedFaceSet (true);
         // Every face gets the material of the wall category, so the mesh's own colours are not
-        // carried over. This cast fails when the walls category has no material set.
-        var materialId =((Autodesk.Revit.DB.Element)Category.GetCategory (_doc, BuiltInCategory.OST_Walls).Material).Id;
+        // carried over. When the walls category has no material set, faces get no material.
+        var materialId =((Autodesk.Revit.DB.Element)Category.GetCategory (_doc, BuiltInCategory.OST_Walls).Material)?.Id ?? ElementId.InvalidElementId;
         foreach (var meshFace in rhinoMesh.Faces) {
                 
             if (meshFace.IsTriangle) {
@@ -171,7 +171,7 @@ public partial class RhinoToRevitConverter {
         var endAngle = arc.EndAngle;
         // Arc.Create takes the end points first and then a point on the arc. So the third argument
         // must be a point lying on the arc.
-        return Autodesk.Revit.DB.Arc.Create (startPoint, endPoint, center);
+        return Autodesk.Revit.DB.Arc.Create (startPoint, endPoint, ConvertPointToRevitXYZ (arc.MidPoint, factor));
     }
     List<Autodesk.Revit.DB.Curve> ConvertPolylineToRevitPolyline (Polyline polyline, double factor) {
         var pointsList = new List<XYZ> ();
