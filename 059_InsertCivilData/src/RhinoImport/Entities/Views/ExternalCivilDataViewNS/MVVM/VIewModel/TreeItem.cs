@@ -25,7 +25,7 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
         }
 
         /// <summary>
-        /// Runs inside a transaction's failure handling. Every failure message is passed to
+        /// Runs inside a transaction's failure handling. Every warning-severity message is passed to
         /// DeleteWarning, so warnings raised while the model is changed are dropped without being
         /// shown to the user.
         /// </summary>
@@ -38,7 +38,8 @@ namespace RhinoImport.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
             {
                 FailureDefinitionId failID = failure.GetFailureDefinitionId();
 
-                failuresAccessor.DeleteWarning(failure);
+                if (failure.GetSeverity() == FailureSeverity.Warning)
+                    failuresAccessor.DeleteWarning(failure);
                
             }
             // Continue lets the transaction go on committing once the warnings are removed.
