@@ -259,14 +259,10 @@ internal sealed partial class DirectContextServer2 : IDirectContext3DServer
 internal sealed class CurveEqualityComparer : IEqualityComparer<Curve>
 {
     private readonly double _epsilon;
-    private readonly double _inverseEpsilon;
 
     public CurveEqualityComparer(double epsilon = 1e-6)
     {
         _epsilon = epsilon;
-        // The hash scales each midpoint coordinate by 1/epsilon and truncates it. With epsilon
-        // 1e-6, an X of 1.2345678 becomes 1234567.
-        _inverseEpsilon = 1 / epsilon;
     }
 
     public bool Equals(Curve x, Curve y)
@@ -288,19 +284,9 @@ internal sealed class CurveEqualityComparer : IEqualityComparer<Curve>
         if (x == null)
             return 0;
 
-        // Generate hash code based on curve position
-        var pos = x.Evaluate(0.5, true);
-        // Two midpoints within epsilon can still truncate into different cells, for example
-        // 0.9999999 and 1.0000001, so they can fall in different hash buckets.
-        var posX = (int)(pos.X * _inverseEpsilon);
-        var posY = (int)(pos.Y * _inverseEpsilon);
-        var posZ = (int)(pos.Z * _inverseEpsilon);
-
-        var hash = 17;
-        hash = hash * 31 + posX;
-        hash = hash * 31 + posY;
-        hash = hash * 31 + posZ;
-
-        return hash;
+        // Equality uses a tolerance, so any grid of positions would split near-equal midpoints
+        // across cell boundaries; a single shared hash keeps all equal curves in one bucket and
+        // leaves the decision to Equals.
+        return 17;
     }
 }
