@@ -23,9 +23,9 @@ public static partial class GeneralExtensions
             }
             while (i < endParam2);
 
-            // The loop never evaluates at endParam2. The end point is added only when the last
-            // step overshoots it by more than 0.001.
-            if (Math.Abs(i - endParam2) > 0.001)
+            // The end point is added unless the last evaluated parameter already lies within
+            // 0.001 of endParam2.
+            if (Math.Abs(i - step - endParam2) > 0.001)
             {
                 yield return curve.GetEndPoint(1);
             }
