@@ -546,7 +546,7 @@ internal sealed class TopographySketchPlaneFactory : ISketchPlaneFactory
 
     private bool IsNotSketchPlane(Element element)
     {
-        return !element.Id.Equals(_sketchPlane.Id);
+        return _sketchPlane == null || !element.Id.Equals(_sketchPlane.Id);
     }
 
     private bool CanBeHidden(Element element)
