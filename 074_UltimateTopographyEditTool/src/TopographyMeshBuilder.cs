@@ -307,8 +307,8 @@ internal sealed partial class TopographyMeshBuilder : IGeometryMatcher
         {
             return new List<Line>();
         }
-        // Pairs each vertex with the next, giving two edges per triangle; the closing edge from
-        // the last vertex back to the first is not produced.
+        // Pairs each vertex with the next, wrapping from the last vertex back to the first, giving
+        // three edges per triangle.
         return from item in vertices.Select(delegate (XYZ vertex, int index)
                {
                    return new
@@ -317,8 +317,8 @@ internal sealed partial class TopographyMeshBuilder : IGeometryMatcher
                        Index = index
                    };
                })
-               where item.Index < vertices.Count - 1
-               select Line.CreateBound(item.EndPoint, vertices[item.Index + 1]);
+               where item.Index < vertices.Count
+               select Line.CreateBound(item.EndPoint, vertices[(item.Index + 1) % vertices.Count]);
     }
     public bool IsShapeValid()
     {
