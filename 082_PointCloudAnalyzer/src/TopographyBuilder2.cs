@@ -131,61 +131,74 @@ internal static class TopographyBuilder2
 
         secondPoints = GeometryExtensions.DistinctRounded(secondPoints, 9);
 
-        // The original surface is deleted before the new ones are built; if creation fails
-        // afterwards the original is already gone.
-        Transaction deleteTransaction = new Transaction(document);
+        // The original surface is deleted before the new ones are built; all steps share one
+        // transaction group, so if creation fails the deletion is rolled back as well.
+        List<Element> surfaces = new List<Element>();
+
+        TransactionGroup splitGroup = new TransactionGroup(document);
 
         try
         {
-            deleteTransaction.Start(ResourceStrings.ok(1498863607));
+            splitGroup.Start(ResourceStrings.ok(1498863607));
 
-            document.Delete(surface.Id);
+            Transaction deleteTransaction = new Transaction(document);
 
-            deleteTransaction.Commit();
+            try
+            {
+                deleteTransaction.Start(ResourceStrings.ok(1498863607));
+
+                document.Delete(surface.Id);
+
+                deleteTransaction.Commit();
+            }
+            finally
+            {
+                deleteTransaction.Dispose();
+            }
+
+            var pointSets = new List<List<XYZ>>
+            {
+                firstPoints,
+
+                secondPoints
+            };
+
+            foreach (var pointSet in pointSets)
+            {
+                bool hasEnoughPoints;
+
+                // A point set with fewer than three points cannot form a surface and is skipped, so
+                // the result may hold zero, one or two surfaces.
+                hasEnoughPoints = pointSet.Count >= 3;
+
+                if (hasEnoughPoints)
+                {
+                    Transaction createTransaction = new Transaction(document);
+
+                    try
+                    {
+                        createTransaction.Start(ResourceStrings.ok(1498863582));
+
+                        TopographySurface created;
+
+                        created = TopographySurface.Create(document, pointSet);
+
+                        surfaces.Add(created);
+
+                        createTransaction.Commit();
+                    }
+                    finally
+                    {
+                        createTransaction.Dispose();
+                    }
+                }
+            }
+
+            splitGroup.Assimilate();
         }
         finally
         {
-            deleteTransaction.Dispose();
-        }
-
-        List<Element> surfaces = new List<Element>();
-
-        var pointSets = new List<List<XYZ>>
-        {
-            firstPoints,
-
-            secondPoints
-        };
-
-        foreach (var pointSet in pointSets)
-        {
-            bool hasEnoughPoints;
-
-            // A point set with fewer than three points cannot form a surface and is skipped, so
-            // the result may hold zero, one or two surfaces.
-            hasEnoughPoints = pointSet.Count >= 3;
-
-            if (hasEnoughPoints)
-            {
-                Transaction createTransaction = new Transaction(document);
-
-                try
-                {
-                    createTransaction.Start(ResourceStrings.ok(1498863582));
-
-                    TopographySurface created;
-
-                    created = TopographySurface.Create(document, pointSet);
-
-                    surfaces.Add(created);
-
-                    createTransaction.Commit();
-                }
-                finally
-                {
-                    createTransaction.Dispose();
-                }
-            }
+            splitGroup.Dispose();
         }
 
         return surfaces;
@@ -215,7 +228,7 @@ internal static class TopographyBuilder2
 
         crossedTriangles = new System.Collections.Concurrent.ConcurrentBag<MeshTriangle>();
 
-        System.Threading.Tasks.Parallel.For(0, mesh.NumTriangles, triangleIndex =>
+        for (int triangleIndex = 0; triangleIndex < mesh.NumTriangles; triangleIndex++)
         {
             var meshTriangle = mesh.get_Triangle(triangleIndex);
 
@@ -249,7 +262,7 @@ internal static class TopographyBuilder2
                     crossedTriangles.Add(meshTriangle);
                 }
             }
-        });
+        }
 
         List<MeshTriangle> triangles;
 
@@ -268,9 +281,9 @@ internal static class TopographyBuilder2
         // consecutive points can be joined into segments.
         points = points.OrderBy(point => sliceLine.Project(point).Parameter).ToList();
 
-        // Z is dropped before the inside test because the triangle test works in plan; the
-        // resulting loops therefore lie at elevation zero.
-        points = points.Select(point => GeometryExtensions.WithZ(point, 0)).ToList();
+        // Z is dropped for the inside test because the triangle test works in plan; the
+        // resulting loops keep the elevations of the hits.
+        var planPoints = points.Select(point => GeometryExtensions.WithZ(point, 0)).ToList();
 
         segments = new List<List<XYZ>>
         {
@@ -289,9 +302,9 @@ internal static class TopographyBuilder2
             }
             else
             {
-                step = points[index + 1].Subtract(points[index]);
+                step = planPoints[index + 1].Subtract(planPoints[index]);
 
-                XYZ midpoint = points[index].Add(step.Normalize() * step.GetLength() / 2);
+                XYZ midpoint = planPoints[index].Add(step.Normalize() * step.GetLength() / 2);
 
                 // A gap whose midpoint falls in no crossed triangle spans a hole or notch in the
                 // surface, so the current segment ends there and a new one starts.
