@@ -722,7 +722,8 @@ public static class SoftscapeParametersBL
             return;
 
         int maxSlots = 100;
-        for (int i = 1; i <= maxSlots; i++)
+        // Plant 100 has no GUID (see GetDynamicCountParameterGUID), so the slots end at 99.
+        for (int i = 1; i < maxSlots; i++)
         {
             var guid = GetDynamicCountParameterGUID(i);
             var parameter = hostObject.get_Parameter(guid);
@@ -806,7 +807,7 @@ public static class SoftscapeParametersBL
         var existing = 0;
         // Counting stops at the first missing or non-instance slot, so a gap makes later existing
         // slots be recreated from that point on.
-        for (int i = 1; i <= 100; i++)
+        for (int i = 1; i < 100; i++)
         {
             var guid = GetDynamicCountParameterGUID(i);
             var parameterElement = SharedParameterElement.Lookup(doc, guid);
