@@ -103,7 +103,7 @@ namespace PlantingFamilyManager.Main
                 fillPatternElement = cutForegroundPatternCollector
                     .OfClass(typeof(FillPatternElement))
                     .Cast<FillPatternElement>()
-                    .Where(x => x.Name.Equals(material.Name)).FirstOrDefault();
+                    .Where(x => x.Name.Equals(material.CutForegroundPatternName)).FirstOrDefault();
                 try
                 {
                     if (fillPatternElement == null)
@@ -134,7 +134,7 @@ namespace PlantingFamilyManager.Main
                 fillPatternElement = surfaceBackgroundPatternCollector
                     .OfClass(typeof(FillPatternElement))
                     .Cast<FillPatternElement>()
-                    .Where(x => x.Name.Equals(material.Name)).FirstOrDefault();
+                    .Where(x => x.Name.Equals(material.SurfaceBackgroundPatternName)).FirstOrDefault();
                 try
                 {
                     if (fillPatternElement == null)
@@ -165,7 +165,7 @@ namespace PlantingFamilyManager.Main
                 fillPatternElement = surfaceForegroundPatternCollector
                     .OfClass(typeof(FillPatternElement))
                     .Cast<FillPatternElement>()
-                    .Where(x => x.Name.Equals(material.Name)).FirstOrDefault();
+                    .Where(x => x.Name.Equals(material.SurfaceForegroundPatternName)).FirstOrDefault();
                 try
                 {
                     if (fillPatternElement == null)
@@ -197,13 +197,13 @@ namespace PlantingFamilyManager.Main
                 appearanceElement = appearanceCollector
                     .OfClass(typeof(AppearanceAssetElement))
                     .Cast<AppearanceAssetElement>()
-                    .Where(x => x.Name.Equals(material.Name)).FirstOrDefault();
+                    .Where(x => x.Name.Equals(material.AppearanceAssetName)).FirstOrDefault();
                 try
                 {
                     if (appearanceElement == null)
                     {
-                        // As with the patterns, the asset is looked up by the material's name but
-                        // created under AppearanceAssetName.
+                        // As with the patterns, the asset is looked up and created under
+                        // AppearanceAssetName.
                         appearanceElement = AppearanceAssetElement.Create(familyDocument, material.AppearanceAssetName, material.AppearanceAsset);
                     }
                     else
@@ -221,11 +221,11 @@ namespace PlantingFamilyManager.Main
                 familyDocument.Regenerate();
                 var structuralAssetCollector = new FilteredElementCollector(familyDocument);
                 // Structural and thermal assets are both PropertySetElements; the structural one
-                // is looked up by the material's name and the thermal one by ThermalAssetName.
+                // is looked up by StructuralAssetName and the thermal one by ThermalAssetName.
                 structuralAssetElement = structuralAssetCollector
                     .OfClass(typeof(PropertySetElement))
                     .Cast<PropertySetElement>()
-                    .Where(x => x.Name.Equals(material.Name)).FirstOrDefault();
+                    .Where(x => x.Name.Equals(material.StructuralAssetName)).FirstOrDefault();
                 try
                 {
                     if (structuralAssetElement == null)
