@@ -52,7 +52,8 @@ namespace PlantingFamilyManager.FailureHandling
             var fml = fa.GetFailureMessages().ToList();
             foreach (var f in fml)
             {
-                fa.DeleteWarning(f);
+                if (f.GetSeverity() == FailureSeverity.Warning)
+                    fa.DeleteWarning(f);
             }
         }
     }
