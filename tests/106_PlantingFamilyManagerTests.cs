@@ -217,5 +217,14 @@ namespace EnvLoader.Tests
             Assert.Equal(("Hatched", "Hatch", 3, false), (kept.Name, kept.ForegroundFillPatternName, kept.LineWeight, kept.WithoutTypeMasking));
             Assert.True(new EnvFilledRegionType(mask).WithoutTypeMasking);
         }
+
+        // A curve's stored line style that the family lacks leaves the curve's own style, instead of aborting the copy.
+        [Fact]
+        public void ALineStyleTheFamilyLacks_GivesNoStyle()
+        {
+            var style = new EnvLineStyle { Name = "Hidden Lines", LineStyleCategory = BuiltInCategory.OST_Lines };
+
+            Assert.Null(CommonRevitBL.GetOrCreateLineStyle(new Document(), new PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewEntities.EnvPlantingGeometry(), style));
+        }
     }
 }

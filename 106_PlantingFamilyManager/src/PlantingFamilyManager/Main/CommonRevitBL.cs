@@ -35,7 +35,7 @@ namespace PlantingFamilyManager.Main
 
                     var collector = new FilteredElementCollector(uiDoc.Document);
                     // First() throws when the family has no elevation view; the outer catch then
-                    // skips the export and the original document is not reactivated.
+                    // skips the export, and the original document is reactivated below.
                     var fpe = collector.OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>()
                         .Where(x => x.ViewType == ViewType.Elevation).First();
 
@@ -69,19 +69,28 @@ namespace PlantingFamilyManager.Main
 
                     envGeometry.GeometryImage = FileSystemBL.GetImageFromFile(imagefilePath);
                 }
-
-                // The original document has to be made active again before the family document is
-                // closed, because Revit does not allow closing the active document through the
-                // API.
-                tempUIDoc = tempUIDoc.Application.OpenAndActivateDocument(doc.PathName);
-                tempUIDoc.ActiveView = selectView;
-                // Closing with false discards anything left in the family document; the
-                // transaction group was already rolled back, so nothing from the preview run is
-                // saved.
-                uiDoc.Document.Close(false);
             }
             catch (Exception)
             {
+            }
+
+            // Once the family document was opened, the original document has to be made active
+            // again before the family document is closed, whether or not the export succeeded,
+            // because Revit does not allow closing the active document through the API.
+            if (uiDoc != tempUIDoc)
+            {
+                try
+                {
+                    tempUIDoc = tempUIDoc.Application.OpenAndActivateDocument(doc.PathName);
+                    tempUIDoc.ActiveView = selectView;
+                    // Closing with false discards anything left in the family document; the
+                    // transaction group was already rolled back, so nothing from the preview run
+                    // is saved.
+                    uiDoc.Document.Close(false);
+                }
+                catch (Exception)
+                {
+                }
             }
 
             // Runs on both success and failure, because the empty catch swallows every exception,
@@ -106,7 +115,7 @@ namespace PlantingFamilyManager.Main
 
                     var collector = new FilteredElementCollector(uiDoc.Document);
                     // First() throws when the family has no floor plan; the outer catch then skips
-                    // the export, leaving the family document active.
+                    // the export, and the original document is reactivated below.
                     var fpe = collector.OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>()
                                        .Where(x => x.ViewType == ViewType.FloorPlan).First();
 
@@ -152,13 +161,22 @@ namespace PlantingFamilyManager.Main
                     transactionGroup.RollBack();
                     envGeometry.GeometryImage = FileSystemBL.GetImageFromFile(imagefilePath);
                 }
-
-                tempUIDoc = tempUIDoc.Application.OpenAndActivateDocument(doc.PathName);
-                tempUIDoc.ActiveView = selectView;
-                uiDoc.Document.Close(false);
             }
             catch (Exception)
             {
+            }
+
+            if (uiDoc != tempUIDoc)
+            {
+                try
+                {
+                    tempUIDoc = tempUIDoc.Application.OpenAndActivateDocument(doc.PathName);
+                    tempUIDoc.ActiveView = selectView;
+                    uiDoc.Document.Close(false);
+                }
+                catch (Exception)
+                {
+                }
             }
 
             ownerViewModel.InitializePreviews();
@@ -215,11 +233,10 @@ namespace PlantingFamilyManager.Main
                     // pattern or asset in this call are seen by the collector.
                     familyDocument.Regenerate();
                     var fillPatternCollector = new FilteredElementCollector(familyDocument);
-                    // The lookup matches fill patterns by the material name, not by the pattern
-                    // name, so an existing pattern is reused only when it shares the material's
-                    // name; otherwise a new one is created under the pattern name.
+                    // The lookup matches fill patterns by the pattern name they are created under,
+                    // so an existing pattern of that name is reused.
                     var cutBackgroundPatternElement = fillPatternCollector.OfClass(typeof(Autodesk.Revit.DB.FillPatternElement)).Cast<Autodesk.Revit.DB.FillPatternElement>()
-                        .Where(x => x.Name == material.Name)
+                        .Where(x => x.Name == material.CutBackgroundPatternName)
                         .FirstOrDefault();
                     
                     // Any failure while creating or naming the pattern leaves this pattern slot of
@@ -256,7 +273,7 @@ namespace PlantingFamilyManager.Main
                     familyDocument.Regenerate();
                     var fillPatternCollector = new FilteredElementCollector(familyDocument);
                     var cutForegroundPatternElement = fillPatternCollector.OfClass(typeof(Autodesk.Revit.DB.FillPatternElement)).Cast<Autodesk.Revit.DB.FillPatternElement>()
-                        .Where(x => x.Name == material.Name)
+                        .Where(x => x.Name == material.CutForegroundPatternName)
                         .FirstOrDefault();
 
                     try
@@ -289,7 +306,7 @@ namespace PlantingFamilyManager.Main
                     familyDocument.Regenerate();
                     var fillPatternCollector = new FilteredElementCollector(familyDocument);
                     var surfaceBackgroundPatternElement = fillPatternCollector.OfClass(typeof(Autodesk.Revit.DB.FillPatternElement)).Cast<Autodesk.Revit.DB.FillPatternElement>()
-                        .Where(x => x.Name == material.Name)
+                        .Where(x => x.Name == material.SurfaceBackgroundPatternName)
                         .FirstOrDefault();
 
                     try
@@ -322,7 +339,7 @@ namespace PlantingFamilyManager.Main
                     familyDocument.Regenerate();
                     var fillPatternCollector = new FilteredElementCollector(familyDocument);
                     var surfaceForegroundPatternElement = fillPatternCollector.OfClass(typeof(Autodesk.Revit.DB.FillPatternElement)).Cast<Autodesk.Revit.DB.FillPatternElement>()
-                        .Where(x => x.Name == material.Name)
+                        .Where(x => x.Name == material.SurfaceForegroundPatternName)
                         .FirstOrDefault();
 
                     try
@@ -354,10 +371,9 @@ namespace PlantingFamilyManager.Main
                 {
                     familyDocument.Regenerate();
                     var appearanceCollector = new FilteredElementCollector(familyDocument);
-                    // Appearance assets are also matched by the material name, so each material
-                    // reuses at most one asset element named like itself.
+                    // Appearance assets are also matched by the name they are created under.
                     var appearanceElement = appearanceCollector.OfClass(typeof(Autodesk.Revit.DB.AppearanceAssetElement)).Cast<Autodesk.Revit.DB.AppearanceAssetElement>()
-                                                               .Where(x => x.Name == material.Name).FirstOrDefault();
+                                                               .Where(x => x.Name == material.AppearanceAssetName).FirstOrDefault();
 
                     try
                     {
@@ -381,10 +397,10 @@ namespace PlantingFamilyManager.Main
                 {
                     familyDocument.Regenerate();
                     var structuralCollector = new FilteredElementCollector(familyDocument);
-                    // Structural and thermal assets share the PropertySetElement class, so both
-                    // lookups can return the same element when its name equals the material name.
+                    // Structural and thermal assets share the PropertySetElement class, so each is
+                    // looked up by its own asset name.
                     var structuralElement = structuralCollector.OfClass(typeof(Autodesk.Revit.DB.PropertySetElement)).Cast<Autodesk.Revit.DB.PropertySetElement>()
-                                .Where(x => x.Name == material.Name).FirstOrDefault();
+                                .Where(x => x.Name == material.StructuralAssetName).FirstOrDefault();
 
                     try
                     {
@@ -410,7 +426,7 @@ namespace PlantingFamilyManager.Main
                     familyDocument.Regenerate();
                     var thermalCollector = new FilteredElementCollector(familyDocument);
                     var thermalElement = thermalCollector.OfClass(typeof(Autodesk.Revit.DB.PropertySetElement)).Cast<Autodesk.Revit.DB.PropertySetElement>()
-                                          .Where(x => x.Name == material.Name).FirstOrDefault();
+                                          .Where(x => x.Name == material.ThermalAssetName).FirstOrDefault();
 
                     try
                     {
@@ -560,7 +576,9 @@ namespace PlantingFamilyManager.Main
                                           .Select(g => g.GraphicsStyleCategory)
                                           .FirstOrDefault();
 
-                // Throws when no graphics style in the document has the requested name.
+                // No graphics style in the document has the requested name: no style is returned.
+                if (targetCategory == null)
+                    return lineGraphicStyle;
                 currentCategoryId = targetCategory.Id;
 
                 if (!envPlantingGeometry.HandledStyles.Where(handleStyle => handleStyle.Item1 == currentCategoryId).Any())
