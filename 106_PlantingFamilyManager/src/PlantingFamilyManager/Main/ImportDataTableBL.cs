@@ -136,11 +136,11 @@ public static class ImportDataTableBL
         }
         catch (Exception e)
         {
-            // ignored
+            dataTable = new DataTable();
         }
 
-        // Any failure during reading is swallowed. The caller then gets whatever was built so far,
-        // which can be an empty or partial table.
+        // Any failure during reading is swallowed. The caller then gets an empty table, never a
+        // partial one.
         return dataTable;
     }
 
@@ -200,11 +200,11 @@ public static class ImportDataTableBL
                     var cellFormat = (CellFormat)stylesheet.CellFormats.ElementAt((int)cell.StyleIndex.Value);
                     numberFormatId = cellFormat.NumberFormatId?.Value ?? 0;
 
-                    // Built-in format 1 is integer display, so the value is rounded. For example,
-                    // 2.6 becomes "3".
+                    // Built-in format 1 is integer display, so the value is rounded half away from
+                    // zero, as the spreadsheet shows it. For example, 2.5 becomes "3".
                     if (numberFormatId == 1)
                     {
-                        value = Math.Round(number)
+                        value = Math.Round(number, MidpointRounding.AwayFromZero)
                             .ToString(CultureInfo.InvariantCulture);
                     }
                     else if (numberFormatId == 2)
