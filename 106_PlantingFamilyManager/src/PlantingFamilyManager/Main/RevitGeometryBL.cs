@@ -202,15 +202,15 @@ namespace PlantingFamilyManager.Main
                     }
 
                     // The recursion goes as deep as the families are nested. Each level passes
-                    // only its own instance's total transform, so a grandchild's geometry is
-                    // placed relative to its parent family, not the top family.
+                    // its own instance's total transform combined with the parent transform, so a
+                    // grandchild's geometry is placed relative to the top family.
                     GetGeometryFromFamilyInElevationView(
                         currentDocument,
                         viewType,
                         viewDetailLevel,
                         envPlantingGeometry,
                         familyInstance.Symbol,
-                        familyInstance.GetTotalTransform());
+                        totalInstanceTransform != null ? totalInstanceTransform.Multiply(familyInstance.GetTotalTransform()) : familyInstance.GetTotalTransform());
                 }
 
             }
@@ -347,7 +347,7 @@ namespace PlantingFamilyManager.Main
                         viewDetailLevel,
                         envPlantingGeometry,
                         familyInstance.Symbol,
-                        familyInstance.GetTotalTransform());
+                        totalInstanceTransform != null ? totalInstanceTransform.Multiply(familyInstance.GetTotalTransform()) : familyInstance.GetTotalTransform());
                 }
 
             }
@@ -650,12 +650,14 @@ namespace PlantingFamilyManager.Main
                         envSweep.IsSolid = sweep.IsSolid;
                         CurveArray path = null;
                         // The path comes from the path sketch when one exists, otherwise from the
-                        // first loop of the 3D path. The PathSketch on the next line, however, is
-                        // dereferenced in both cases.
+                        // first loop of the 3D path, whose curves then give the path plane.
                         if (sweep.PathSketch != null) { path = sweep.PathSketch.Profile[0]; }
                         else path = sweep.Path3d.AllCurveLoops[0];
                         envSweep.SweepPath = TransformBL.TransformCurve(path, koeff);
-                        envSweep.PathPlane = TransformBL.TransformPlane(sweep.PathSketch.SketchPlane.GetPlane(), koeff);
+                        Plane pathPlane = sweep.PathSketch != null
+                            ? sweep.PathSketch.SketchPlane.GetPlane()
+                            : CurveLoop.Create(path.Cast<Curve>().ToList()).GetPlane();
+                        envSweep.PathPlane = TransformBL.TransformPlane(pathPlane, koeff);
                         envSweep.ProfilePlane = TransformBL.TransformPlane(sweep.ProfileSketch.SketchPlane.GetPlane(), koeff);
                         // The profile is placed relative to the start point of the first path
                         // curve. This matches ProfilePlaneLocation.Start when the sweep is
