@@ -39,11 +39,15 @@ namespace PlantingFamilyManager.Main
             // Row count is added as an end marker, so the block after the last header is bounded
             // like the others. Headers at 0 and 4 in seven rows give [0, 4, 7].
             spectialRowIndexList.Add(dataView.Table.Rows.Count);
+            // The rows are written back by position through the view, so it must show the table's
+            // own order.
+            dataView.Sort = string.Empty;
 
-            for (var index = 0; index < spectialRowIndexList.Count - 1; index++)
+            // Each block ends just before its header, so headers are never sorted or moved.
+            for (var index = 0; index < spectialRowIndexList.Count; index++)
             {
                 var upRowIndex = (index == 0) ? 0 : (spectialRowIndexList[index - 1] + 1);
-                var downRowIndex = spectialRowIndexList[index + 1] - 1;
+                var downRowIndex = spectialRowIndexList[index] - 1;
 
                 var twoRowInstance = new DataView(dataView.Table);
 
