@@ -226,5 +226,18 @@ namespace EnvLoader.Tests
 
             Assert.Null(CommonRevitBL.GetOrCreateLineStyle(new Document(), new PlantingFamilyManager.Views.ModifyGraphicRepresentationView.ViewEntities.EnvPlantingGeometry(), style));
         }
+
+        // A sweep's profile sketched on a plane facing down keeps its plan coordinates (a plane facing up keeps the world axes).
+        [Fact]
+        public void AProfileOnAPlaneFacingDown_KeepsItsPlanCoordinates()
+        {
+            var loop = new CurveArray();
+            loop.Append(Line.CreateBound(new XYZ(1, 2, 5), new XYZ(3, 2, 5)));
+
+            var moved = TransformBL.TransformToXYOrigin(new CurveArrArray { loop }, new XYZ(0, 0, 5), Plane.CreateByNormalAndOrigin(-XYZ.BasisZ, new XYZ(0, 0, 5)), null);
+
+            var line = (Line)moved[0][0];
+            Assert.True(line.GetEndPoint(0).IsAlmostEqualTo(new XYZ(1, 2, 0)) && line.GetEndPoint(1).IsAlmostEqualTo(new XYZ(3, 2, 0)));
+        }
     }
 }

@@ -99,9 +99,9 @@ namespace PlantingFamilyManager.Main
             var newBasisX = XYZ.BasisX;
             var newBasisY = XYZ.BasisY;
 
-            // A normal along world Z keeps the world X and Y axes, which also avoids a zero cross
-            // product. A normal of (1,0,0) gives X = (0,1,0) and Y = (0,0,1).
-            if (!planeNormal.IsAlmostEqualTo(XYZ.BasisZ))
+            // A normal along world Z, up or down, keeps the world X and Y axes, which also avoids a
+            // zero cross product. A normal of (1,0,0) gives X = (0,1,0) and Y = (0,0,1).
+            if (!planeNormal.IsAlmostEqualTo(XYZ.BasisZ) && !planeNormal.IsAlmostEqualTo(-XYZ.BasisZ))
             {
                 newBasisX = planeNormal.CrossProduct(-XYZ.BasisZ).Normalize();
                 newBasisY = planeNormal.CrossProduct(newBasisX).Normalize();
