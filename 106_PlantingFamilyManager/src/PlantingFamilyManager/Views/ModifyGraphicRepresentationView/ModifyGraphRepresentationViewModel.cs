@@ -1417,11 +1417,16 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
         }
 
         /// <summary>
-        /// The image is cleared by assigning an empty image object, not null. This requires a
-        /// selected image parameter.
+        /// The image is cleared by assigning an empty image object, not null. Without a selected
+        /// image parameter nothing happens.
         /// </summary>
         public void DeleteImageAction()
         {
+            if (SelectedImageParameter == null)
+            {
+                return;
+            }
+
             EnvAssociatedImage tagImage = new EnvAssociatedImage()
             {
                 Name = null,
@@ -1446,6 +1451,11 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
 
         public void ChangeImageAction()
         {
+            if (SelectedImageParameter == null)
+            {
+                return;
+            }
+
             OpenFileDialog openFileDialog = new OpenFileDialog();
             // Only PNG files are offered. The path is stored as absolute.
             openFileDialog.Filter = "Image Files(.png)|*.PNG";
