@@ -1370,10 +1370,15 @@ public class ModifyGraphRepresentationViewModel : INotifyPropertyChanged
     }
     /// <summary>
     /// Clears the image by giving the selected parameter an empty image value rather than null.
-    /// SelectedImageParameter must not be null here.
+    /// Without a selected image parameter nothing happens.
     /// </summary>
     public void DeleteImageAction()
     {
+        if (SelectedImageParameter == null)
+        {
+            return;
+        }
+
         var newAssociatedImage = new EnvAssociatedImage
         {
             Name = null,
@@ -1398,6 +1403,11 @@ public class ModifyGraphRepresentationViewModel : INotifyPropertyChanged
     }
     public void ChangeImageAction()
     {
+        if (SelectedImageParameter == null)
+        {
+            return;
+        }
+
         var openFileDialog = new OpenFileDialog();
         openFileDialog.Filter = "Image files (*.jpg, *.jpeg, *.jpe, *.jfif, *.png) | *.jpg; *.jpeg; *.jpe; *.jfif; *.png";
         openFileDialog.Multiselect = false;
