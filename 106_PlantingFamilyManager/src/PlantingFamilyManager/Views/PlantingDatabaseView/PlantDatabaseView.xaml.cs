@@ -819,10 +819,10 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView
                                 if (isUpdatingTable)
                                 {
                                     isUpdatingTable = false;
-                                    // The collapsed list is replaced only when at least one
-                                    // inactive column is found, so an earlier list survives a hide
-                                    // pass that finds none.
-                                    plantDatabaseModelView.SelectedDatabaseSource.TableFilter.СollapsedColumnsData = new List<(DataGridColumn, object)>();
+                                    // The collapsed list is created on the first inactive column
+                                    // found if none exists yet; columns already in it are kept.
+                                    if (plantDatabaseModelView.SelectedDatabaseSource.TableFilter.СollapsedColumnsData == null)
+                                        plantDatabaseModelView.SelectedDatabaseSource.TableFilter.СollapsedColumnsData = new List<(DataGridColumn, object)>();
                                 }
 
                                 header.Column.Visibility = System.Windows.Visibility.Collapsed;
@@ -883,9 +883,9 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView
                         }
                     }
 
-                    // This check sits inside the non-null branch, so it is true only for an empty
-                    // list. A non-empty list is kept, and no RowFilter rebuild happens here.
-                    if (plantDatabaseModelView.SelectedDatabaseSource.TableFilter.СollapsedColumnsData.CheckIfCollectionIsNullOrEmpty())
+                    // Once restored, the saved list is emptied (hiding adds to it) and the row filter
+                    // is rebuilt.
+                    if (plantDatabaseModelView.SelectedDatabaseSource.TableFilter.СollapsedColumnsData.Any())
                     {
                         plantDatabaseModelView.SelectedDatabaseSource.TableFilter.СollapsedColumnsData
                             = new List<(DataGridColumn dataGridColumn, object eVMHeader)>();
