@@ -12,14 +12,14 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.Converters
     public class PercentageConverter : IValueConverter
     {
         /// <summary>
-        /// Formats with two decimals in the current culture, e.g. 12.5 gives "12.50%"; non-double
+        /// Formats with two decimals in the invariant culture, e.g. 12.5 gives "12.50%"; non-double
         /// input yields the integer 0, not a string.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value is double doubleValue)
             {
-                return $"{doubleValue:F2}%";
+                return doubleValue.ToString("F2", CultureInfo.InvariantCulture) + "%";
             }
             return 0;
         }
@@ -28,8 +28,8 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.Converters
         {
             string strValue = value?.ToString().Replace("%", string.Empty);
 
-            // Parsing is invariant-culture, so a comma-decimal string shown by Convert may fail to
-            // parse back and become 0; the 0 fallback is an int, not a double.
+            // Parsing is invariant-culture, as Convert's formatting is, so a shown value parses
+            // back to itself; the 0 fallback is an int, not a double.
             if (double.TryParse(strValue, NumberStyles.Any, CultureInfo.InvariantCulture, out double doubleValue))
             {
                 return doubleValue;
