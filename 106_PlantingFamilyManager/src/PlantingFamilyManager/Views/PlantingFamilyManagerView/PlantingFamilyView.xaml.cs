@@ -345,10 +345,10 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView
 
             TabControl mainTabControl = this.MainTabControl;
 
-            // Only one PreviewControl is kept alive at a time. The previous one is disposed before
-            // a new one is built, on every tab switch or update request.
-            _container?.Dispose();
-            _container = null;
+            // Only one PreviewControl is kept alive at a time. The previous one is taken out of its
+            // host, unhooked and disposed before a new one is built, on every tab switch or update
+            // request.
+            PlantingFamilyView_RequestDisposeCurrentPreviewControl();
 
             TabViewModelBase newTab = mainTabControl.SelectedItem as TabViewModelBase;
             if (newTab == null)
