@@ -13,6 +13,7 @@ using PlantingFamilyManager.Handlers;
 using PlantingFamilyManager.Main;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Groups;
+using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels;
 using PlantingFamilyManager.Entities.EnvParameters;
 using PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.JsonEntities;
 using Xunit;
@@ -238,6 +239,20 @@ namespace EnvLoader.Tests
 
             var line = (Line)moved[0][0];
             Assert.True(line.GetEndPoint(0).IsAlmostEqualTo(new XYZ(1, 2, 0)) && line.GetEndPoint(1).IsAlmostEqualTo(new XYZ(3, 2, 0)));
+        }
+
+        // Selecting or copying a listed group edits a copy of it, which keeps the group's floor. (The groups' view model is
+        // taken without its constructor, whose type list is a WPF CompositeCollection.)
+        [Fact]
+        public void AListedGroupsCopy_KeepsItsFloor()
+        {
+            var doc = new Document();
+            var lawn = doc.AddElement(new FloorType { Name = "Lawn" });
+            var groups = (PlantingGroupsViewModel)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(PlantingGroupsViewModel));
+            var group = new EnvPlantingGroup(doc, groups) { FloorRepresentation = new EnvGroupFloor { Id = lawn.Id, Name = lawn.Name } };
+            typeof(PlantingGroupsViewModel).GetProperty(nameof(groups.ListOfGroups)).SetValue(groups, new System.Collections.ObjectModel.ObservableCollection<EnvPlantingGroup> { group });
+
+            Assert.Equal(lawn.Id, group.Clone().FloorRepresentation?.Id);
         }
     }
 }

@@ -296,7 +296,9 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
 				clonedGroup.ScheduleId = this.ScheduleId;
 				clonedGroup.AlignWithOption = this.AlignWithOption;
 				clonedGroup.PlacingMethod = this.PlacingMethod;
-				clonedGroup.FloorRepresentation = this.FloorRepresentation?.Clone();
+				// The floor is copied past the setter, whose one-group-per-floor check would count
+				// this group and reject its own floor.
+				clonedGroup._floorRepresentation = this.FloorRepresentation?.Clone();
 				clonedGroup.IsNewlyCreated = this.IsNewlyCreated;
 				// Only real types are copied. Initialize then attaches the handlers and adds a
 				// single fresh blank row.
