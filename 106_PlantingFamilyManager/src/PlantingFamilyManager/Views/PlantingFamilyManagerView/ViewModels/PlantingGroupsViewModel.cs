@@ -1033,10 +1033,11 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
                 ListOfGroups.Add(importedGroup);
                 SelectedGroup = importedGroup;
                 SelectedGroup.AcceptChanges();
+                EditingGroup = importedGroup;
             }
 
-            // Uses EditingGroup, which the SelectedGroup assignment above has just cloned from the
-            // imported group when not in edit mode.
+            // EditingGroup is the stored imported group itself, as after a save, so a new
+            // ScheduleId is kept with the stored group.
             SaveChangesAndReconfigurePreview(EditingGroup.CreateTypeSchedule);
         }
 
@@ -1066,6 +1067,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewModels
             // A fresh Guid makes save treat the copy as new, so it goes through the duplicate-name
             // check.
             newGroup.GuidValue = Guid.NewGuid().ToString();
+            newGroup.ScheduleId = null;
             newGroup.Name = newName;
 
             // The copy is moved to the first real floor type rather than keeping the source mix's
