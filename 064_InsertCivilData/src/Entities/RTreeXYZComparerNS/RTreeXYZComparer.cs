@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using RTree;
+using Rectangle = RTree.Rectangle;
 
 namespace InsertCivilData.Entities.RTreeXYZComparerNS
 {
