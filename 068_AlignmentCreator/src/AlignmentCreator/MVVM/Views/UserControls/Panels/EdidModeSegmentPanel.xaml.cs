@@ -73,7 +73,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels
 
 			// Written as a negated <= so a NaN result, which fails every comparison, is also
 			// rejected.
-			if(!(dValueInDegrees <= Geometry.GeometrySettings.MaximumSlopeInDegrees))
+			if(!(Math.Abs(dValueInDegrees) <= Geometry.GeometrySettings.MaximumSlopeInDegrees))
 			{
 				Others.WindowTools.BlinkError(segmentSlopeTextBox);
 				return;
