@@ -137,6 +137,8 @@ internal sealed class CurveChainBuilder : ICurveGrouper
         {
             Curve firstTsc = tscs.First();
             tscs.Remove(firstTsc);
+            // Rebuilt from the curves no chain holds yet, so a curve joins one chain only.
+            _tempTscsRtree = GenerateRtreeTscs(tscs.ToList());
             Curve rootTsc = firstTsc;
             Curve touchingTsc = firstTsc;
             List<Curve> forms = new List<Curve> { firstTsc };
