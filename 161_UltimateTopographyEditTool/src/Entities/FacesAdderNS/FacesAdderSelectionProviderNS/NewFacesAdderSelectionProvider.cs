@@ -138,10 +138,13 @@ namespace UltimateTopographyEditTool.Entities.FacesAdderNS.FacesAdderSelectionPr
 		}
 		private bool ArePropertiesChanged()
 		{
-			// With no stored settings this always reports a change, and nothing is stored on this
-			// path, so the later lines are reached only once settings exist.
+			// With no stored settings this reports a change and stores the current ones as the
+			// baseline.
 			if ( _lastProperties == null )
+			{
+				_lastProperties = _viewModelManager.GetAddFaceProperties();
 				return true;
+			}
 			AddFaceProperties currentProperties = _viewModelManager.GetAddFaceProperties();
 			bool              areSame           = _lastProperties.AreEqual( currentProperties );
 			// The current settings become the baseline for the next comparison whether or not they
