@@ -259,8 +259,8 @@ internal sealed class SurfaceElevationProjector : IFaceCalculator, IDisposable
             return null;
         }
 
-        // Takes the smallest line parameter among the intersection results.
-        var firstIntersectionPoint = resultant.Cast<IntersectionResult>().Select(t => t.Parameter).OrderBy(t => t).FirstOrDefault();
+        // Takes the lowest intersection height among the intersection results.
+        var firstIntersectionPoint = resultant.Cast<IntersectionResult>().Select(t => t.XYZPoint.Z).OrderBy(t => t).FirstOrDefault();
 
         return firstIntersectionPoint;
     }
