@@ -221,13 +221,11 @@ internal sealed class ViewSketchPlaneFactory : UltimateTopographyEditTool.Entiti
 
     public void Reset()
     {
-        // Without a backup plane nothing is restored, including the grid spacing.
-        if (backupSketchPlane == null)
+        // Without a backup plane only the view's plane is left as it is; the rest is restored.
+        if (backupSketchPlane != null)
         {
-            return;
+            viewSection.SketchPlane = backupSketchPlane;
         }
-
-        viewSection.SketchPlane = backupSketchPlane;
         ResetCanvas();
         viewSection.HideActiveWorkPlane();
         RestoreWorkPlaneElement();
@@ -305,10 +303,10 @@ internal sealed class ViewSketchPlaneFactory : UltimateTopographyEditTool.Entiti
 
     private IList<ElementId> GetElementsToHideId()
     {
-        // Hides every other sketch grid still visible in the view. This needs workPlaneElement to
-        // be non-null.
+        // Hides every other sketch grid still visible in the view; with no workPlaneElement none
+        // is excluded.
         return new FilteredElementCollector(document, viewSection.Id).OfCategory(BuiltInCategory.OST_IOSSketchGrid)
-            .Where(e => !e.Id.Equals(workPlaneElement.Id))
+            .Where(e => workPlaneElement == null || !e.Id.Equals(workPlaneElement.Id))
             .Where(e => e.CanBeHidden(viewSection))
             .Where(e => !e.IsHidden(viewSection))
             .Select(e => e.Id)
