@@ -547,7 +547,7 @@ internal sealed class SketchPlaneController : ISketchPlaneFactory
 
     private bool IsNotWorkPlane(Element x)
     {
-        return !x.Id.Equals(_WorkPlane.Id);
+        return _WorkPlane is null || !x.Id.Equals(_WorkPlane.Id);
     }
 
     private bool IsAbleToBeHidden(Element x)
