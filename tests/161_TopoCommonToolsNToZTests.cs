@@ -9,6 +9,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.NotEditableTopographyCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsToCurveElevatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS.SketchPlaneFactoriesNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Storages.MarkStorageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSelectorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.VisibleContoursCollectorNS;
@@ -112,6 +113,20 @@ namespace EnvLoader.Tests
             var contours = new VisibleContoursDefiner().Get(visible, new XYZ(0, 0, 10));
 
             Assert.Equal(new[] { 5, 6, 7, 0, 1, 2 }.Select(i => ring[i]), contours.Single().VisiblePoints.Select(p => p.Point));
+        }
+
+        // A 3D view with no work plane level of its own hides the levels it shows, and does not fail on the missing one.
+        [Fact]
+        public void View3DSketchPlaneFactory_WithNoWorkPlaneLevel_HidesTheLevelsTheViewShows()
+        {
+            var doc = new Document();
+            var view = doc.AddElement(new View3D());
+            var level = Level.Create(doc, 0);
+            level.Category = new Category(BuiltInCategory.OST_Levels);
+
+            new View3DSketchPlaneFactory(view).ResetViewSettings();
+
+            Assert.True(level.IsHidden(view));
         }
     }
 }

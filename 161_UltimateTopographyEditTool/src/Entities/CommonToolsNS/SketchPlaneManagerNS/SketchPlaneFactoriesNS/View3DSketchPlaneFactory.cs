@@ -611,7 +611,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS
                 return;
             }
 
-            // Hides every visible, hideable Level in the view except the work plane element.
+            // Hides every visible, hideable Level in the view except the work plane element, if
+            // there is one.
             _view3D.HideElements(workPlaneIds);
         }
 
@@ -619,7 +620,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS
         {
             return new FilteredElementCollector(_doc, _view3D.Id)
                 .OfCategory(BuiltInCategory.OST_Levels)
-                .Where(x => !x.Id.Equals(_workPlane.Id))
+                .Where(x => _workPlane is null || !x.Id.Equals(_workPlane.Id))
                 .Where(x => x.CanBeHidden(_view3D))
                 .Where(x => !x.IsHidden(_view3D))
                 .Select(s => s.Id).ToList();
