@@ -145,7 +145,7 @@ internal class BoxPreviewCreator: IBoxPreviewCreator
         // In plane coordinates, Z is the distance along the normal. The point with the smallest Z
         // is the box corner lowest along the normal. FirstOrDefault on an empty list would give a
         // null Origin.
-        var origin = points.Select(s => (Origin: s, ProjectionPoint:transform.OfPoint(s)))
+        var origin = points.Select(s => (Origin: s, ProjectionPoint:transform.Inverse.OfPoint(s)))
             .OrderBy(s=> s.ProjectionPoint.Z)
             .FirstOrDefault()
             .Origin;
