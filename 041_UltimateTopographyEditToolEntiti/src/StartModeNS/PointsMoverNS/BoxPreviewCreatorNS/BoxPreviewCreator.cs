@@ -173,11 +173,11 @@ internal class BoxPreviewCreator : IBoxPreviewCreator
         tr.BasisY = xyPlane.YVec;
         tr.BasisZ = xyPlane.Normal;
 
-        // Picks the box corner with the lowest Z after the plane-based transform. This fixes the
+        // Picks the box corner lowest along the normal, its Z in plane coordinates. This fixes the
         // plane origin at one side of the box. If there are no points, FirstOrDefault gives a
         // default tuple, and its initial value is null.
         return points
-            .Select(s => (initial: s, axis: tr.OfPoint(s)))
+            .Select(s => (initial: s, axis: tr.Inverse.OfPoint(s)))
             .OrderBy(s => s.axis.Z)
             .FirstOrDefault().initial;
     }
