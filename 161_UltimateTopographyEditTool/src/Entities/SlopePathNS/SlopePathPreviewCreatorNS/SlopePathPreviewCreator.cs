@@ -51,6 +51,8 @@ namespace UltimateTopographyEditTool.Entities.SlopePathNS.SlopePathPreviewCreato
 
         public double GetFlatCurveLength(Curve curve)
         {
+            if (curve == null)
+                return 0.0;
             var flatCurve = FlatCurve(curve);
             return flatCurve == null ? 0.0 : flatCurve.Length;
         }
