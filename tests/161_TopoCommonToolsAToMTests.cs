@@ -12,6 +12,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.Topo
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.ToposolidFailurePreProcessorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.LineMeasureAddingUpdaterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+using UltimateTopographyEditTool.Tools;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -87,6 +88,13 @@ namespace EnvLoader.Tests
             var definer = new VisiblePointsDefiner(null);
 
             Assert.Empty(definer.Get(new Document(), new List<VisiblePoint>(), new RTree<Curve>(), XYZ.Zero));
+        }
+
+        // The area the ear clipper weighs its corners by counts the edge from the last point back to the first.
+        [Fact]
+        public void GeomUtils_CalculateArea_CountsTheClosingEdge()
+        {
+            Assert.Equal(2, GeomUtils.CalculateArea(new List<XYZ> { new XYZ(0, 0, 0), new XYZ(2, 0, 0), new XYZ(2, 2, 0) }), 9);
         }
     }
 }

@@ -384,14 +384,12 @@ public static class GeomUtils
     public static double CalculateArea(IList<XYZ> points)
     {
         // Example: the unit square gives |−2| / 2 = 1. The input must be non-empty, because
-        // points[0] is read. Take(Count - 1) skips the closing edge, so an open vertex list that
-        // does not repeat its first point loses one term.
-        return Math.Abs(points
-            .Append(points[0])
-            .ToList()
-            .Take(points.Count - 1)
+        // points[0] is read. The first point is repeated at the end, so the closing edge counts.
+        var closedPoints = points.Append(points[0]).ToList();
+        return Math.Abs(closedPoints
+            .Take(points.Count)
             .Select((p, i) =>
-                (points[i + 1].X - p.X) * (points[i + 1].Y + p.Y)).Sum()) / 2;
+                (closedPoints[i + 1].X - p.X) * (closedPoints[i + 1].Y + p.Y)).Sum()) / 2;
     }
 
     public static IList<CurveElement> GetSketchCurveElements(this Sketch sketch)
