@@ -26,6 +26,8 @@ namespace Autodesk.Revit.DB
         /// <summary>The 2D cross product (U1·V2 − V1·U2): positive when the other turns left of this.</summary>
         public double CrossProduct(UV source) => U * source.V - V * source.U;
 
+        public double DotProduct(UV source) => U * source.U + V * source.V;
+
         public double U { get; }
 
         public double V { get; }
