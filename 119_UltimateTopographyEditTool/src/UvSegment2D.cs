@@ -80,8 +80,9 @@ internal sealed class Segment2D
         UV direction = GetEnd() - GetStart();
         UV offset = point - GetStart();
         double cross = direction.CrossProduct(offset);
-        // The cross product is compared with a length, so this checks the side of the line and the
-        // distance from it, not whether the point lies between the ends.
-        return cross > -1e-10 && cross < direction.GetLength() + 1e-10;
+        // The point must lie on the line and between the ends.
+        if (Math.Abs(cross) > 1e-10) return false;
+        double dot = direction.DotProduct(offset);
+        return dot > -1e-10 && dot < direction.DotProduct(direction) + 1e-10;
     }
 }
