@@ -11,6 +11,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.TriangulationColorDefine
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.HighlightActionManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsMouseHookNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsSelectionManagerNS;
+using UltimateTopographyEditTool.Entities.FacesAdderNS.FaceSubAreaAnalyserNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.CoordinateTransformerNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS.SketchPlaneCreatorNS;
 using Xunit;
@@ -162,6 +163,17 @@ namespace EnvLoader.Tests
             creator.Set(plan);
 
             Assert.Equal(3, plan.SketchPlane.GetPlane().Origin.Z, 9);
+        }
+
+        // A sub-area's border takes only points on its segment: not one beside it, nor one on its line past an end.
+        [Fact]
+        public void UVLine_IsOnLine_OnlyForPointsOnTheSegment()
+        {
+            var border = new UVLine(new UV(0, 0), new UV(2, 0));
+
+            Assert.True(border.IsOnLine(new UV(1, 0)));
+            Assert.False(border.IsOnLine(new UV(1, -5)));
+            Assert.False(border.IsOnLine(new UV(3, 0)));
         }
     }
 }

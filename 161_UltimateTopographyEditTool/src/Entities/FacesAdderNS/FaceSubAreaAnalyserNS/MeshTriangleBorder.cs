@@ -286,10 +286,12 @@ namespace UltimateTopographyEditTool.Entities.FacesAdderNS.FaceSubAreaAnalyserNS
             var toPoint = uv - this.StartPoint;
             var crossProduct = (this.EndPoint-this.StartPoint).CrossProduct(toPoint);
 
-            if (crossProduct > Tolerance)
+            // The point must lie on the line and between the ends.
+            if (Math.Abs(crossProduct) > Tolerance)
                 return false;
 
-            return crossProduct < (this.EndPoint-this.StartPoint).GetLength() + Tolerance;
+            var dotProduct = (this.EndPoint-this.StartPoint).DotProduct(toPoint);
+            return dotProduct > -Tolerance && dotProduct < (this.EndPoint-this.StartPoint).DotProduct(this.EndPoint-this.StartPoint) + Tolerance;
         }
     }
 }
