@@ -83,14 +83,14 @@ namespace UltimateTopographyEditTool.Entities.FacesAdderNS.FaceSubAreaAnalyserNS
 
             var angleSin = v1.CrossProduct(v2);
 
-            // The cross product is compared with the segment length, so the test checks a
-            // one-sided band next to the line by distance up to one unit.
-            if (angleSin <= -Tolerance)
+            // The point must lie on the line and between the ends.
+            if (Math.Abs(angleSin) > Tolerance)
             {
                 return false;
             }
 
-            return angleSin < v1.GetLength() + Tolerance;
+            var dot = v1.DotProduct(v2);
+            return dot > -Tolerance && dot < v1.DotProduct(v1) + Tolerance;
         }
     }
 }
