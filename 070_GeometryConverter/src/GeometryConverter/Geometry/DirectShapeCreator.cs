@@ -152,7 +152,11 @@ namespace GeometryConverter.Geometry
                     ds.Name = defaultName;
                 }
                 catch
-                { }
+                {
+                    if (ds != null)
+                        doc.Delete(ds.Id);
+                    ds = null;
+                }
             }
             else
             {
@@ -167,8 +171,11 @@ namespace GeometryConverter.Geometry
                         ds.Name = defaultName;
                     }
                     catch
-                    { }
-                    transaction.Commit();
+                    {
+                        ds = null;
+                    }
+                    if (ds != null)
+                        transaction.Commit();
                 }
             }
             return ds;
@@ -196,7 +203,11 @@ namespace GeometryConverter.Geometry
                     ds.Name = defaultName;
                 }
                 catch
-                { }
+                {
+                    if (ds != null)
+                        doc.Delete(ds.Id);
+                    ds = null;
+                }
             }
             else
             {
@@ -210,8 +221,11 @@ namespace GeometryConverter.Geometry
                         ds.Name = defaultName;
                     }
                     catch
-                    { }
-                    transaction.Commit();
+                    {
+                        ds = null;
+                    }
+                    if (ds != null)
+                        transaction.Commit();
                 }
             }
             return ds;
@@ -240,7 +254,11 @@ namespace GeometryConverter.Geometry
                     ds.Name = defaultName;
                 }
                 catch
-                { }
+                {
+                    if (ds != null)
+                        doc.Delete(ds.Id);
+                    ds = null;
+                }
             }
             else
             {
@@ -254,8 +272,11 @@ namespace GeometryConverter.Geometry
                         ds.Name = defaultName;
                     }
                     catch
-                    { }
-                    transaction.Commit();
+                    {
+                        ds = null;
+                    }
+                    if (ds != null)
+                        transaction.Commit();
                 }
             }
             return ds;
@@ -284,7 +305,11 @@ namespace GeometryConverter.Geometry
                     ds.Name = defaultName;
                 }
                 catch
-                { }
+                {
+                    if (ds != null)
+                        doc.Delete(ds.Id);
+                    ds = null;
+                }
             }
             else
             {
@@ -301,8 +326,11 @@ namespace GeometryConverter.Geometry
                         ds.Name = defaultName;
                     }
                     catch
-                    { }
-                    transaction.Commit();
+                    {
+                        ds = null;
+                    }
+                    if (ds != null)
+                        transaction.Commit();
                 }
             }
             return ds;
@@ -329,7 +357,11 @@ namespace GeometryConverter.Geometry
                     ds.Name = defaultName;
                 }
                 catch
-                { }
+                {
+                    if (ds != null)
+                        doc.Delete(ds.Id);
+                    ds = null;
+                }
             }
             else
             {
@@ -343,8 +375,11 @@ namespace GeometryConverter.Geometry
                         ds.Name = defaultName;
                     }
                     catch
-                    { }
-                    transaction.Commit();
+                    {
+                        ds = null;
+                    }
+                    if (ds != null)
+                        transaction.Commit();
                 }
             }
             return ds;
@@ -372,7 +407,11 @@ namespace GeometryConverter.Geometry
                     ds.Name = defaultName;
                 }
                 catch
-                { }
+                {
+                    if (ds != null)
+                        doc.Delete(ds.Id);
+                    ds = null;
+                }
             }
             else
             {
@@ -386,8 +425,11 @@ namespace GeometryConverter.Geometry
                         ds.Name = defaultName;
                     }
                     catch
-                    { }
-                    transaction.Commit();
+                    {
+                        ds = null;
+                    }
+                    if (ds != null)
+                        transaction.Commit();
                 }
             }
             return ds;
@@ -415,7 +457,11 @@ namespace GeometryConverter.Geometry
                     ds.Name = defaultName;
                 }
                 catch
-                { }
+                {
+                    if (ds != null)
+                        doc.Delete(ds.Id);
+                    ds = null;
+                }
             }
             else
             {
@@ -429,8 +475,11 @@ namespace GeometryConverter.Geometry
                         ds.Name = defaultName;
                     }
                     catch
-                    { }
-                    transaction.Commit();
+                    {
+                        ds = null;
+                    }
+                    if (ds != null)
+                        transaction.Commit();
                 }
             }
             return ds;
