@@ -120,7 +120,7 @@ sealed partial class SketchPathDrawer : DrawerOptionsStore
             int count = _points.Count;
             if (count == 0)
             {
-                return new List<ElementId>();
+                return ids;
             }
             // With two or more points the preview closes the loop: the cursor point is joined to
             // both the first and the last picked point.
