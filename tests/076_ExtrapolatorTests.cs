@@ -91,6 +91,8 @@ namespace EnvLoader.Tests
             var samples = new double[,] { { 1, 0, 10 }, { 3, 0, 20 } };
 
             Assert.Equal(10, Extrapolations.surfaceWeightsInterpolation(samples, 1, 0), 9);
+            Assert.Equal(10, Extrapolations.KrigingInterpolation(samples, 1, 0), 9);
+            Assert.Equal(20, Extrapolations.KrigingIDW(samples, 3, 0, 2, 2), 9);
         }
 
         [Fact]

@@ -302,7 +302,7 @@ namespace Extrapolator.Calc
             int n = pointList.GetLength(0);
 
             // Weights fall with the square of distance; nugget is zero, so the estimate reduces to
-            // plain inverse-distance weighting, and a sample at the query point makes it NaN.
+            // plain inverse-distance weighting, and a sample at the query point gives its height.
             double expRange = 2.0;
             double[] weight = new double[n];
             double nugget = 0.0;
@@ -310,6 +310,7 @@ namespace Extrapolator.Calc
             for (int i = 0; i < n; i++)
             {
                 double distance = Math.Sqrt(Math.Pow(x - pointList[i, 0], 2) + Math.Pow(y - pointList[i, 1], 2));
+                if (distance == 0) return pointList[i, 2];
                 weight[i] = 1.0 / Math.Pow(distance, expRange);
             }
 
@@ -356,6 +357,7 @@ namespace Extrapolator.Calc
                 // sums are logged and still divided below.
                 for (int i = 0; i < neighbours; i++)
                 {
+                    if (distance[sortedIndices[i]] == 0) return z[sortedIndices[i]];
                     double weight = 1.0 / Math.Pow(distance[sortedIndices[i]], funcDegree);
                     totalWeight += weight;
                     predictedValue += weight * z[sortedIndices[i]];
@@ -366,8 +368,7 @@ namespace Extrapolator.Calc
                 Save("Kriging IDW Exception:\n" + ex + "\nKriging IDW End\n");
             }
 
-            // A zero-distance sample gives an infinite weight and a NaN result; neighbours of 0
-            // gives 0/0.
+            // A zero-distance sample's height is returned above; neighbours of 0 gives 0/0.
             return predictedValue / totalWeight;
         }
 
