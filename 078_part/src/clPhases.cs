@@ -79,13 +79,13 @@ public class clPhases
         {
             // Existing means created earlier and either never demolished or demolished after the
             // view phase.
-            var oldExisting = col.Where(element => element.CreatedPhaseId < phaseId & (element.DemolishedPhaseId > phaseId | element.DemolishedPhaseId == Autodesk.Revit.DB.ElementId.InvalidElementId)).ToList().Select(element => element.Id).Cast<ElementId>().ToList();
+            var oldExisting = col.Where(element => phasesBefore.Contains(element.CreatedPhaseId) & element.DemolishedPhaseId != phaseId & !phasesBefore.Contains(element.DemolishedPhaseId)).ToList().Select(element => element.Id).Cast<ElementId>().ToList();
             phaseFilteredElementIds.AddRange(oldExisting);
         }
         if (viewWithDemolishedPhase == Autodesk.Revit.DB.PhaseStatusPresentation.DontShow)
         {
             // Demolished means created earlier and demolished in the view phase.
-            var oldDemolished = col.Where(element => element.DemolishedPhaseId == phaseId & element.CreatedPhaseId < phaseId).ToList().Select(element => element.Id).Cast<ElementId>().ToList();
+            var oldDemolished = col.Where(element => element.DemolishedPhaseId == phaseId & phasesBefore.Contains(element.CreatedPhaseId)).ToList().Select(element => element.Id).Cast<ElementId>().ToList();
             phaseFilteredElementIds.AddRange(oldDemolished);
         }
         return phaseFilteredElementIds;
