@@ -54,6 +54,8 @@ namespace EnvLoader.Tests
             Assert.Equal(0, feet);
             Assert.True(validator.TryParse(doc, doc.GetUnits(), "1/2\"", CurrentLengthUnit.FractionalInches_Inch, out feet));
             Assert.Equal(1 / 24.0, feet, 6);
+            Assert.True(validator.TryParse(doc, doc.GetUnits(), "1/2\"", CurrentLengthUnit.PoundsAndFractionalInches_Foot_Inch, out feet));
+            Assert.Equal(1 / 24.0, feet, 6);
         }
 
         [Fact]

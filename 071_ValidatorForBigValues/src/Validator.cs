@@ -1173,7 +1173,8 @@ namespace ValidatorForBigValues
                     }
                     //2 значения + дробь
                     else if ((temp_TriplValFoot != string.Empty
-                              || temp_TriplValMiddle != string.Empty)
+                              || temp_TriplValMiddle != string.Empty
+                              || temp_TriplValFractalFirst != string.Empty)
                           && (temp_TriplValFractalFirst != string.Empty
                               && temp_TriplValFractalSecond != string.Empty))
                     {
@@ -1201,7 +1202,8 @@ namespace ValidatorForBigValues
                         // accepts "3/4\"" or "5' 1/2\"", and the missing part's failed parse
                         // leaves 0.
                         isDoublParseDone = (isDoublParseDone
-                                            || second)
+                                            || second
+                                            || (temp_TriplValFoot == string.Empty && temp_TriplValMiddle == string.Empty))
                                            && third
                                            && fourth;
 
