@@ -26,6 +26,17 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void GetPlaneCoord_OnACoordinateThatWontParse_ReturnsNull()
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml("<LandXML><P>1 2 x</P></LandXML>");
+            var transformer = IoCContainer.ResolveMain<IXmlCoordinateTransformer>();
+            transformer.Init(new Document(), CoordinateSystem.ProjectInternal, xml);
+
+            Assert.Null(transformer.GetPlaneCoord(xml.DocumentElement["P"]));
+        }
+
+        [Fact]
         public void GetExistedProfilePoints_ReadsStationElevationPairsAcrossLineBreaksAndTabs()
         {
             var xml = new XmlDocument();

@@ -105,6 +105,10 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
         public XYZ GetPlaneCoord(XmlNode node)
         {
             var point = GetCoordFromNode(node);
+            if (point is null)
+            {
+                return null;
+            }
             // The file stores northing before easting, so X and Y are swapped before the point is
             // converted and transformed.
             var converted = new XYZ(point.Y, point.X, point.Z);
