@@ -35,7 +35,7 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
         {
             _transform = GetTransform(doc, coordinateSystem, centerPoint);
 
-            var xmlNodeList = xmlDoc.DocumentElement?.ChildNodes;
+            var xmlNodeList = xmlDoc?.DocumentElement?.ChildNodes;
             // File units come from the header; without them the project's length units are used
             // with a multiplier of 1.
             _importXmlUnit = GetUnits(xmlNodeList, doc);
@@ -79,6 +79,10 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
 
         private ImportXmlUnit GetUnitsFromNode(XmlNodeList xmlNodeList)
         {
+            if (xmlNodeList == null)
+            {
+                return null;
+            }
             foreach (XmlNode childNode in xmlNodeList)
             {                
                 if (!childNode.Name.Equals("header"))
@@ -107,6 +111,10 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
         public XYZ GetPlaneCoord(XmlNode node)
         {
             var p = GetCoordFromNode(node);
+            if (p == null)
+            {
+                return null;
+            }
             // The file stores plane points as northing then easting, so X and Y are swapped before
             // conversion.
             var resultP = new XYZ(p.Y, p.X, p.Z);
@@ -174,7 +182,7 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
 
         public IList<XYZ> GetExistedProfilePoints(XmlNode pntsNode)
         {
-            var pntsArray = Regex.Replace(pntsNode.InnerText, @"\s+", " ").Split(' ').ToList();
+            var pntsArray = Regex.Replace(pntsNode.InnerText.Trim(), @"\s+", " ").Split(' ').ToList();
             // An odd trailing value has no partner and is dropped; pairs are station and height.
             if (pntsArray.Count % 2 != 0)
             {
