@@ -50,7 +50,7 @@ namespace Terracing.Commands
             #region Global vars
 
             GlobalVars.Set(commandData);
-            // Attached before the settings dialog; the success path detaches it before
+            // Attached before the settings dialog; the cancel and success paths detach it before
             // GlobalVars.Reset, while App still refers to the application.
             GlobalVars.App.FailuresProcessing += Failures.OnFailuresProcessing;
 
@@ -70,6 +70,7 @@ namespace Terracing.Commands
             bool setSettings = TerracingSettings.SetSettingsByInterface();
             if (!setSettings)
             {
+                GlobalVars.App.FailuresProcessing -= Failures.OnFailuresProcessing;
                 GlobalVars.Reset();
                 return Result.Cancelled;
             }
