@@ -69,19 +69,22 @@ namespace Terracing.Settings
                 // duplicate names the first match wins, whatever its category.
                 ProductType = new FilteredElementCollector(GlobalVars.Doc).WhereElementIsElementType().OfClass(typeof(ElementType)).Cast<ElementType>().Where(x => x.Name.Equals((windowSettings.cbxProductType.SelectedItem as System.Windows.Controls.TextBlock).Text)).First();
 
-                // The same variable is reused for all four fields, so if a parse fails without
-                // writing to it, the field takes the previous field's value.
+                // The same variable is reused for all four fields and reset before each, so a field
+                // whose text fails to parse gets 0.
                 double parseValue = 0;
 
                 GlobalVars.clOldConnector.TryParse(windowSettings.txbTerracingStep.Text, GlobalVars.Units, InternalUnitType.Length, ref parseValue);
                 Step = parseValue;
 
+                parseValue = 0;
                 GlobalVars.clOldConnector.TryParse(windowSettings.txbHeightRoundOff.Text, GlobalVars.Units, InternalUnitType.Length, ref parseValue);
                 HeightRoundOff = parseValue;
 
+                parseValue = 0;
                 GlobalVars.clOldConnector.TryParse(windowSettings.txbOffsetFromStepElevation.Text, GlobalVars.Units, InternalUnitType.Length, ref parseValue);
                 OffsetFromStepElevation = parseValue;
 
+                parseValue = 0;
                 GlobalVars.clOldConnector.TryParse(windowSettings.txbOverlapping.Text, GlobalVars.Units, InternalUnitType.Length, ref parseValue);
                 Overlapping = parseValue;
             }
