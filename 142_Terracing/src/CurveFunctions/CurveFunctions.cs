@@ -188,8 +188,8 @@ namespace Terracing.CurveFunctions
 
                     // A start point within 0.01 of a loop's end, but not almost equal to it, is
                     // snapped to that end. The curve is then replaced by a line from the loop's
-                    // end to its second tessellated point. For a straight line, that is its own
-                    // end point.
+                    // end to its second tessellated point, followed by lines through the rest of
+                    // its tessellated points. For a straight line, that is its own end point.
                     var tolerance = curve.GetEndPoint(0).DistanceTo(pointEnd);
                     if (tolerance < tolerancePointDistance)
                     {
@@ -207,6 +207,10 @@ namespace Terracing.CurveFunctions
                                 var line = Line.CreateBound(pointsCurve[0], pointsCurve[1]);
                                 added = true;
                                 cLoop.Append(line);
+                                for (var k = 1; k < pointsCurve.Count - 1; k++)
+                                {
+                                    cLoop.Append(Line.CreateBound(pointsCurve[k], pointsCurve[k + 1]));
+                                }
                                 break;
                             }
                         }
