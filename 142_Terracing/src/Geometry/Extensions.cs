@@ -23,14 +23,18 @@ namespace Terracing.Geometry
             builder.Meshes.Add(new DMesh3(true, false, false, false)); // Vertex Normals Only
             builder.SetActiveMesh(0);
 
-            // Each triangle appends three new vertices, so shared corners are duplicated rather
-            // than welded.
+            // Vertices are appended once from the mesh's shared vertex list, so triangles that
+            // share a corner share the same vertex id.
+            List<int> vertexIds = new List<int>();
+            foreach (XYZ p in m.Vertices)
+                vertexIds.Add(builder.AppendVertex(p.X, p.Y, p.Z));
+
             for (int i = 0; i < m.NumTriangles; i++)
             {
                 MeshTriangle t = m.get_Triangle(i);
-                int v1 = builder.AppendVertex(t.get_Vertex(0).X, t.get_Vertex(0).Y, t.get_Vertex(0).Z);
-                int v2 = builder.AppendVertex(t.get_Vertex(1).X, t.get_Vertex(1).Y, t.get_Vertex(1).Z);
-                int v3 = builder.AppendVertex(t.get_Vertex(2).X, t.get_Vertex(2).Y, t.get_Vertex(2).Z);
+                int v1 = vertexIds[(int)t.get_Index(0)];
+                int v2 = vertexIds[(int)t.get_Index(1)];
+                int v3 = vertexIds[(int)t.get_Index(2)];
 
                 builder.AppendTriangle(v1, v2, v3);
             }
