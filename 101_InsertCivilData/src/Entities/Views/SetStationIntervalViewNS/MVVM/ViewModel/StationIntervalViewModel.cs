@@ -248,9 +248,9 @@ namespace InsertCivilData.Entities.Views.SetStationIntervalViewNS.MVVM.ViewModel
                 return false;
             }
 
-            // Start must lie strictly between the absolute start and the current End, with a 1e-05
-            // tolerance on both sides.
-            return result < End - 1e-05 && result > AbsoluteStartValue + 1e-05;
+            // Start must lie below the current End and at or above the absolute start, with a
+            // 1e-05 tolerance on both sides.
+            return result < End - 1e-05 && result > AbsoluteStartValue - 1e-05;
         }
 
         public bool IsOkEnabled
@@ -314,9 +314,9 @@ namespace InsertCivilData.Entities.Views.SetStationIntervalViewNS.MVVM.ViewModel
                 return false;
             }
 
-            // End must lie strictly between the current Start and the absolute end, with a 1e-05
+            // End must lie above the current Start and at or below the absolute end, with a 1e-05
             // tolerance.
-            return result > Start + 1e-05 && result < AbsoluteEndValue - 1e-05;
+            return result > Start + 1e-05 && result < AbsoluteEndValue + 1e-05;
         }
 
         public string AbsoluteStartString
