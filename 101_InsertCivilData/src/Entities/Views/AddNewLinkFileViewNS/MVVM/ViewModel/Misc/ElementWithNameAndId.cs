@@ -95,7 +95,8 @@ internal class ElementWithNameAndId
 
     /// <summary>
     /// Refreshes the name of a regular entry from the active document; placeholders keep their
-    /// text. An id no longer found in the document gives an empty name.
+    /// text. An id no longer found in the document as an element or a category gives an empty
+    /// name.
     /// </summary>
     public void ResetName()
     {
@@ -106,6 +107,6 @@ internal class ElementWithNameAndId
         var doc = IoCContainer
             .ResolveMain<IMainRevitEntities>()
             .Document;
-        Name = doc.GetElement(Id)?.Name ?? string.Empty;
+        Name = doc.GetElement(Id)?.Name ?? Category.GetCategory(doc, Id)?.Name ?? string.Empty;
     }
 }
