@@ -17,9 +17,9 @@ namespace PasteRailing.Geometry
     internal static class DirectShapeCreator
     {
         /// <summary>
-        /// Returns null only when element creation itself fails. If naming or SetShape throws
-        /// afterwards, the returned element still exists in the document but may carry no geometry
-        /// and no name.
+        /// Returns null when element creation fails, or when a later step fails in this method's own
+        /// transaction. Inside the caller's transaction, if naming or SetShape throws afterwards, the
+        /// returned element still exists in the document but may carry no geometry and no name.
         /// </summary>
         public static DirectShape CreateDirectShape(Document doc, IList<GeometryObject> geometryObjects, string defaultName = "Default", BuiltInCategory category = BuiltInCategory.OST_Walls)
         {
@@ -65,9 +65,8 @@ namespace PasteRailing.Geometry
                     return shape;
                 }
             }
-            // Reached only when the document is not modifiable. The transaction is committed even
-            // when creation failed partway, so a created but shapeless element is kept in the
-            // model rather than rolled back.
+            // Reached only when the document is not modifiable. A failure rolls back everything
+            // created here and returns null.
             using (Transaction transaction = new Transaction(doc))
             {
                 // The transaction name comes from a shared string resource. Each overload uses a
@@ -92,9 +91,10 @@ namespace PasteRailing.Geometry
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
-                // Commit runs after the swallowed catch, so it always runs once Start has
-                // succeeded, whatever happened inside.
+                // Reached only when creation and shape succeeded.
                 transaction.Commit();
             }
             return shape;
@@ -445,8 +445,9 @@ namespace PasteRailing.Geometry
         }
 
         /// <summary>
-        /// A single solid becomes the element's only geometry. If SetShape rejects it, the element
-        /// keeps its name but has no shape.
+        /// A single solid becomes the element's only geometry. If SetShape rejects it inside the
+        /// caller's transaction, the element keeps its name but has no shape; in this method's own
+        /// transaction it is rolled back and null is returned.
         /// </summary>
         public static DirectShape CreateDirectShape(Document doc, Solid solid, string defaultName = "Default", BuiltInCategory category = BuiltInCategory.OST_Walls)
         {
@@ -504,6 +505,8 @@ namespace PasteRailing.Geometry
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -545,8 +548,8 @@ namespace PasteRailing.Geometry
             }
             else
             {
-                // Entered only when no transaction is open. Commit below runs even if SetShape
-                // failed, so a partial element remains in the model.
+                // Entered only when no transaction is open. Commit below runs only if SetShape
+                // succeeded; a failure rolls back and returns null.
                 using (Transaction transaction = new Transaction(doc))
                 {
                     transaction.Start(PasteRailing.Common.Russian.__Test22);
@@ -572,6 +575,8 @@ namespace PasteRailing.Geometry
                     }
                     catch
                     {
+                        transaction.RollBack();
+                        return null;
                     }
                     transaction.Commit();
                 }
