@@ -136,6 +136,12 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void DirectContextServerHasNoBoundsForAViewWithoutABox()
+        {
+            Assert.Null(new Direct3DServer().GetBoundingBox(new View()));
+        }
+
+        [Fact]
         public void TabReachesItsActionOnlyFromARegisteredWindow()
         {
             var hook = new KeyboardHookManager();

@@ -1,7 +1,9 @@
 using System;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.DirectContext3D;
 using Autodesk.Revit.DB.ExternalService;
+using RevitWPFConnector.Common.Extensions;
 
 /// <summary>
 /// DirectContext3D server that forwards scene rendering to a callback.
@@ -34,9 +36,13 @@ internal sealed class Direct3DServer : IDirectContext3DServer
 
     public Outline GetBoundingBox(View view)
     {
-        // get_BoundingBox(null) can return null, in which case the Outline constructor throws.
+        // get_BoundingBox(null) can return null, in which case there is no outline. The box's
+        // corners are taken through its transform, so the outline is in model coordinates.
         var boundingBox = view.get_BoundingBox(null);
-        var outline = new Outline(boundingBox.Min, boundingBox.Max);
+        if (boundingBox == null) return null;
+        var points = boundingBox.GetPoints(true).ToList();
+        var outline = new Outline(points[0], points[0]);
+        points.ForEach(outline.AddPoint);
         return outline;
     }
 
