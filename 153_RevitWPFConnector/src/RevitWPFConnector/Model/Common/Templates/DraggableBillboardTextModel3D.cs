@@ -39,15 +39,14 @@ namespace RevitWPFConnector.Model.Common.Templates
         }
 
         /// <summary>
-        /// Registered with DraggableGeometryModel3D as owner, not this class; the default for each
-        /// axis is true.
+        /// Registered with this class as owner; the default for each axis is true.
         /// </summary>
         public static readonly DependencyProperty DragXProperty =
-            DependencyProperty.Register("DragX", typeof(bool), typeof(DraggableGeometryModel3D), new PropertyMetadata(true));
+            DependencyProperty.Register("DragX", typeof(bool), typeof(DraggableBillboardTextModel3D), new PropertyMetadata(true));
         public static readonly DependencyProperty DragYProperty =
-           DependencyProperty.Register("DragY", typeof(bool), typeof(DraggableGeometryModel3D), new PropertyMetadata(true));
+           DependencyProperty.Register("DragY", typeof(bool), typeof(DraggableBillboardTextModel3D), new PropertyMetadata(true));
         public static readonly DependencyProperty DragZProperty =
-           DependencyProperty.Register("DragZ", typeof(bool), typeof(DraggableGeometryModel3D), new PropertyMetadata(true));
+           DependencyProperty.Register("DragZ", typeof(bool), typeof(DraggableBillboardTextModel3D), new PropertyMetadata(true));
 
         public bool DragX
         {
