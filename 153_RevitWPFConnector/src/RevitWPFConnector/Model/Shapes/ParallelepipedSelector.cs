@@ -275,7 +275,7 @@ namespace RevitWPFConnector.Model.Shapes
             else
             {
                 //or get handle from model hit
-                hit = (DraggableBillboardTextModel3D) point3DArgs.HitTestResult.ModelHit;
+                hit = point3DArgs.HitTestResult.ModelHit as DraggableBillboardTextModel3D;
             }
 
             if (hit is null)
@@ -366,7 +366,9 @@ namespace RevitWPFConnector.Model.Shapes
             var allHandles = _handleList.Where(x => oppositeHandles.Contains(x.Item1));
 
             //get dot product: will detect attitude of camera relatively to XY plane
-            var product = alignVector(Viewport.Camera.LookDirection);
+            var lookDir = Viewport.Camera.LookDirection;
+            lookDir.Normalize();
+            var product = alignVector(lookDir);
 
             //looks like selection if perpendicular to opposite handles: hide it
             //arrows tend to increase too much when parallelepiped is too small
