@@ -194,5 +194,17 @@ namespace EnvLoader.Tests
             Assert.False(view.GetCategoryHidden(generic));
             Assert.True(shape.IsHidden(view));
         }
+
+        [Fact]
+        public void SketchPlaneFactory_WithNoWorkPlaneGridOfItsOwn_HidesTheGridsTheViewShows()
+        {
+            var doc = new Document();
+            var view = doc.AddElement(new View3D());
+            var grid = doc.AddElement(new DirectShape { Category = new Category(BuiltInCategory.OST_IOSSketchGrid) });
+
+            new SketchPlaneFactory(view).ResetViewSettings();
+
+            Assert.True(grid.IsHidden(view));
+        }
     }
 }

@@ -457,8 +457,8 @@ internal sealed partial class SketchPlaneFactory : ISketchPlaneFactory
 
     private bool IsOtherThanPlaneElement(Element e)
     {
-        // This needs _planeElement to be non-null; the view must own a work plane grid.
-        return e.Id != _planeElement.Id;
+        // Every element counts as other than the plane element when the view owns no work plane grid.
+        return _planeElement == null || e.Id != _planeElement.Id;
     }
 
     private bool CanBeHidden(Element e)
