@@ -58,8 +58,8 @@ public class ReferenceComparer : IReferenceComparer
         var element = _doc.GetElement(reference1) as RevitLinkInstance;
         if (element == null)
             return false;
-        // Throws if the link is unloaded, because GetLinkDocument then returns null.
-        var e = element.GetLinkDocument().GetElement(reference1.LinkedElementId) as ImportInstance;
+        // An unloaded link, whose GetLinkDocument returns null, holds no import instance.
+        var e = element.GetLinkDocument()?.GetElement(reference1.LinkedElementId) as ImportInstance;
         return e != null;
     }
 }
