@@ -59,6 +59,6 @@ public class ReferenceComparer : IReferenceComparer
     if (linkedInstance is null)
       return false;
     
-    return linkedInstance.GetLinkDocument().GetElement(reference1.LinkedElementId) is ImportInstance;
+    return linkedInstance.GetLinkDocument()?.GetElement(reference1.LinkedElementId) is ImportInstance;
   }
 }
