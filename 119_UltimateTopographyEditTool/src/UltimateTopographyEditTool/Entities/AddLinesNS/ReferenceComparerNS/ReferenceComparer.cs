@@ -67,8 +67,8 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS
 
 
         /// <summary>
-        /// True only for a link whose linked element is itself an import instance; GetLinkDocument
-        /// can return null for an unloaded link.
+        /// True only for a link whose linked element is itself an import instance; an unloaded
+        /// link, whose GetLinkDocument returns null, gives false.
         /// </summary>
         private bool RevitLink(Reference reference)
         {
@@ -76,7 +76,7 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.ReferenceComparerNS
             {
                 RevitLinkInstance rl =
                     document.GetElement(reference) as RevitLinkInstance;
-                Element elem = rl.GetLinkDocument().
+                Element elem = rl.GetLinkDocument()?.
                     GetElement(reference.LinkedElementId);
                 return elem is ImportInstance;
             }
