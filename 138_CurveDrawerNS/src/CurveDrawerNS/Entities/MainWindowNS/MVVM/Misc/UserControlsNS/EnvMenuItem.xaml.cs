@@ -12,10 +12,9 @@ public partial class EnvMenuItem : MenuItem {
 	public static readonly DependencyProperty DisableStyleProperty = DependencyProperty.Register(ResourceDecoder.atp(-359538342), typeof(Style), typeof(EnvMenuItem), new PropertyMetadata(null));
 
 	/// <summary>
-	/// The metadata default is null while the getter casts to bool, so IsActive should be set
-	/// before it is read.
+	/// Default metadata is false, matching the bool property type.
 	/// </summary>
-	public static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register(ResourceDecoder.atp(-359538263), typeof(bool), typeof(EnvMenuItem), new PropertyMetadata(null));
+	public static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register(ResourceDecoder.atp(-359538263), typeof(bool), typeof(EnvMenuItem), new PropertyMetadata(false));
 
 	/// <summary>
 	/// Text shown as the item's label.
