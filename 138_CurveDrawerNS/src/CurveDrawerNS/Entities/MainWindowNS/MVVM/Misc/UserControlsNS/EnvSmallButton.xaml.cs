@@ -12,9 +12,9 @@ public partial class EnvSmallButton : Button {
 	public static readonly DependencyProperty DisableStyleProperty = DependencyProperty.Register(ResourceDecoder.atp(-359538342), typeof(Style), typeof(EnvSmallButton), new PropertyMetadata(null));
 
 	/// <summary>
-	/// The default is null while the getter casts to bool, so set IsActive before reading it.
+	/// Default metadata is false, matching the bool property type.
 	/// </summary>
-	public static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register(ResourceDecoder.atp(-359538263), typeof(bool), typeof(EnvSmallButton), new PropertyMetadata(null));
+	public static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register(ResourceDecoder.atp(-359538263), typeof(bool), typeof(EnvSmallButton), new PropertyMetadata(false));
 
 	/// <summary>
 	/// Untyped mode value, such as an enum member, that bindings can compare against.
