@@ -52,7 +52,7 @@ namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
                 .Select(_document.GetElement)
                 .Where(x=>x!=null)
                 .Cast<GraphicsStyle>()
-                .Select(x=>x.Id)
+                .Select(x=>x.GraphicsStyleCategory.Id)
                 .ToList();
             return lineStyles;
         }
