@@ -837,7 +837,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                                     vertexPoints.AddRange(controlPoint1.BaseVertexPoints);
 
-                                    if (trajectoryCurve.BoundVertexPoints.All(a => vertexPoints.Contains(a)))
+                                    if (trajectoryCurve != null && trajectoryCurve.BoundVertexPoints.All(a => vertexPoints.Contains(a)))
                                     {
                                         curveShape =  controlPoint1.CurveParameters.CurveType;
                                         radius = controlPoint1.CurveParameters.TransitionCreationOptions.Radius;   
