@@ -57,7 +57,7 @@ public partial class EditModeMultiSegmentPanel : UserControl
         var valueInDegrees = UnitUtils.ConvertFromInternalUnits(slopeResult, UnitTypeId.SlopeDegrees);
 
         // Check if param result is within the allowed range
-        if (valueInDegrees <= GeometrySettings.MaximumSlopeInDegrees)
+        if (Math.Abs(valueInDegrees) <= GeometrySettings.MaximumSlopeInDegrees)
         {
             slopeTextBox.Text =
                 UnitFormatUtils.Format(AlignmentSetup.Units, SpecTypeId.Slope, slopeResult, true);
