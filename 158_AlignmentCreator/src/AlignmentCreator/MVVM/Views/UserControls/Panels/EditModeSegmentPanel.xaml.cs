@@ -71,8 +71,9 @@ public partial class EditModeSegmentPanel : UserControl
 
         // The limit is checked in degrees whatever slope unit the project displays.
         var resultInDegrees = UnitUtils.ConvertFromInternalUnits(result, UnitTypeId.SlopeDegrees);
-        // A slope exactly at the maximum is accepted; only values above it are rejected.
-        var isWithinLimits = resultInDegrees <= GeometrySettings.MaximumSlopeInDegrees;
+        // A slope exactly at the maximum is accepted; only values steeper than it, up or down, are
+        // rejected.
+        var isWithinLimits = Math.Abs(resultInDegrees) <= GeometrySettings.MaximumSlopeInDegrees;
         if (isWithinLimits)
         {
             segmentSlopeTextBox.Text = UnitFormatUtils.Format(AlignmentSetup.Units, SpecTypeId.Slope, result, true);
