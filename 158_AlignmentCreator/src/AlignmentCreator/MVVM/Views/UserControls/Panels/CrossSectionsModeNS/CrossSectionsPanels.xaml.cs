@@ -158,7 +158,7 @@ public partial class CrossSectionsPanel : UserControl
         // project displays.
         var slopeInDegrees = UnitUtils.ConvertFromInternalUnits(slopeInInternalUnits, UnitTypeId.SlopeDegrees);
 
-        if (slopeInDegrees <= GeometrySettings.MaximumSlopeInDegrees)
+        if (Math.Abs(slopeInDegrees) <= GeometrySettings.MaximumSlopeInDegrees)
         {
             if (DataContext is CrossSectionSettingsViewModel parameters)
             {
