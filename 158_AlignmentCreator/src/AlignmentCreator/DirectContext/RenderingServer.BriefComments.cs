@@ -20,15 +20,10 @@ namespace AlignmentCreator.DirectContext;
 internal sealed class CurveEqualityComparer : IEqualityComparer<Curve>
 {
     private readonly double _tolerance;
-    private readonly double _inverseTolerance; // Для целочисленного хеширования
 
-    /// <summary>
-    /// The tolerance must be non-zero, since its inverse is used to scale coordinates for hashing.
-    /// </summary>
     public CurveEqualityComparer(double tolerance = 1e-06)
     {
         _tolerance = tolerance;
-        _inverseTolerance = 1.0 / tolerance;
     }
 
     public bool Equals(Curve? x, Curve? y)
@@ -52,29 +47,7 @@ internal sealed class CurveEqualityComparer : IEqualityComparer<Curve>
         if (obj is null)
             return 0;
 
-        // Вычисление XYZ средней точки вручную
-        var midPoint = obj.Evaluate(0.5, true);
-
-        // Квантование точки (нормализация координат для хеширования)
-        var hashX = (int)(midPoint.X * _inverseTolerance);
-        // Worked example: a tolerance of 1e-6 gives a scale of 1e6, so X = 2.5 becomes 2500000;
-        // the cast truncates toward zero.
-        var hashY = (int)(midPoint.Y * _inverseTolerance);
-        var hashZ = (int)(midPoint.Z * _inverseTolerance);
-
-        // Составное хеширование
-        unchecked
-        {
-            // 17 and 31 are the usual seed and multiplier; unchecked lets the products wrap
-            // instead of throwing.
-            var hash = 17;
-
-            hash = (hash * 31) + hashX;
-            hash = (hash * 31) + hashY;
-            hash = (hash * 31) + hashZ;
-
-            return hash;
-        }
+        return 17;
     }
 }
 
