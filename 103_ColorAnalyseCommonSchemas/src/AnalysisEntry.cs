@@ -17,14 +17,14 @@ internal sealed class AnalysisEntry
 
     public AnalysisEntry(Autodesk.Revit.DB.Document doc, AnalysisRecord record)
     {
-        // Assumes the record's element still exists: a null element makes GetListItemName and
-        // element.Id throw.
+        // A record whose element no longer exists gets a name without the element's parts and an
+        // invalid element id.
         var element = doc.GetElement(record.ColorAnalyseElementUniqueId);
         // Built once from the element and record here; later changes to the element's comments do
         // not update it.
         Name = GetListItemName(element, record);
         SetAnalysisType(record.AnalysType);
-        SetElementId(element.Id);
+        SetElementId(element?.Id ?? Autodesk.Revit.DB.ElementId.InvalidElementId);
         m_AnalysisRecord = record;
     }
 
@@ -80,14 +80,14 @@ internal sealed class AnalysisEntry
     }
     private string GetElementsCommentsParameterValue(Autodesk.Revit.DB.Element element)
     {
-        var paramValue = element.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
+        var paramValue = element?.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
         return paramValue?.AsString() ?? string.Empty;
     }
 
     private string GetElementUniqueId(Autodesk.Revit.DB.Element element)
     {
         // Uses the numeric ElementId text, not the element's UniqueId.
-        return $@"{element.Id}";
+        return $@"{element?.Id}";
     }
 
     private string GetAnalysTypeShortName(AnalysisRecord record)
