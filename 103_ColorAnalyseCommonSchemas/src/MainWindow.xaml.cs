@@ -644,6 +644,12 @@ internal sealed class ColorSchemeEditorViewModel : INotifyPropertyChanged
 
             _selectedSchema = value;
 
+            if (value == null)
+            {
+                RaisePropertyChanged(nameof(SelectedSchema));
+                return;
+            }
+
             // The elevation base has to be chosen before the range list and the bounds are
             // computed, because both of them subtract its elevation.
             SelectedElevationBaseItem = ElevationBaseItems.Cast<ElevationPoint>()
