@@ -33,7 +33,10 @@ namespace ColorAnalyseCommonSchemas.App.Views
             // Clears first so the new collection replaces the old inlines rather than being
             // appended to them.
             textBlock.Inlines.Clear();
-            textBlock.Inlines.AddRange((ObservableCollection<Inline>)args.NewValue);
+            if (args.NewValue != null)
+            {
+                textBlock.Inlines.AddRange((ObservableCollection<Inline>)args.NewValue);
+            }
         }
     }
 }
