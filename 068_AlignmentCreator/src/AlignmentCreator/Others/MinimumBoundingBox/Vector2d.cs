@@ -71,14 +71,15 @@ public class Vector2d : IComparable
     }
 
     /// <summary>
-    /// Mixes the first four bytes of each coordinate's byte representation.
+    /// Mixes the high four bytes (sign, exponent and leading mantissa bits) of each coordinate's
+    /// byte representation, so values differing only in low-order bits hash alike.
     /// </summary>
     public override int GetHashCode()
     {
         var hash = 1;
 
-        hash = hash * 31 + BitConverter.ToInt32(BitConverter.GetBytes(X), 0);
-        hash = hash * 31 + BitConverter.ToInt32(BitConverter.GetBytes(Y), 0);
+        hash = hash * 31 + BitConverter.ToInt32(BitConverter.GetBytes(X), 4);
+        hash = hash * 31 + BitConverter.ToInt32(BitConverter.GetBytes(Y), 4);
 
         return hash;
     }
