@@ -135,7 +135,7 @@ namespace AlignmentCreator.MVVM.Views.UserControls.Panels.CrossSectionsModeNS
                 return;
             }
             var slopeResult = UnitUtils.ConvertFromInternalUnits(result, UnitTypeId.SlopeDegrees);
-            if (slopeResult <= Geometry.GeometrySettings.MaximumSlopeInDegrees)
+            if (System.Math.Abs(slopeResult) <= Geometry.GeometrySettings.MaximumSlopeInDegrees)
             {
                 if (DataContext is CrossSectionEditorViewModel vm)
                 {
