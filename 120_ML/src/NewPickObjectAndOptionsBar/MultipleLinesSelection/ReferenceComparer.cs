@@ -78,7 +78,7 @@ namespace ML.NewPickObjectAndOptionsBar.MultipleLinesSelection
             }
 
             var linkDocument = linkInstance.GetLinkDocument();
-            var element1 = linkDocument.GetElement(reference.LinkedElementId);
+            var element1 = linkDocument?.GetElement(reference.LinkedElementId);
             var isLinkedImport = element1 is ImportInstance;
             return isLinkedImport;
         }
