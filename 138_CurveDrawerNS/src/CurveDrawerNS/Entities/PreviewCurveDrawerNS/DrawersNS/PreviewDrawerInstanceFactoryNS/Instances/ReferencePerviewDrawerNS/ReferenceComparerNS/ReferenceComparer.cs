@@ -98,11 +98,10 @@ namespace CurveDrawerNS.Entities.PreviewCurveDrawerNS.DrawersNS.PreviewDrawerIns
             // link cad
             if (pickedElem is RevitLinkInstance linkInstance)
             {
-                // GetLinkDocument returns null when the link is unloaded, and the next line would
-                // then throw.
+                // GetLinkDocument returns null when the link is unloaded, which holds no import instance.
                 var linkDoc = linkInstance.GetLinkDocument();
 
-                if (linkDoc.GetElement(reference.LinkedElementId) is ImportInstance)
+                if (linkDoc?.GetElement(reference.LinkedElementId) is ImportInstance)
                     return true;
             }
 
