@@ -365,9 +365,9 @@ class View3DSketchPlaneFactory : ISketchPlaneFactory
 
     private IList<ElementId> GetElementsToHide()
     {
-        // _workPlaneElement.Id is read without a null check, so this query needs the view to have
-        // a dependent sketch grid. Only grids that can be hidden and are still shown get selected.
-        return new FilteredElementCollector(_document, _view3D.Id).OfCategory(BuiltInCategory.OST_IOSSketchGrid).Where(el => !el.Id.Equals(_workPlaneElement.Id)).Where(el => el.CanBeHidden(_view3D)).Where(el => !el.IsHidden(_view3D)).Select(el => el.Id).ToList();
+        // Every grid but the view's own work plane grid, if it has one, is selected. Only grids
+        // that can be hidden and are still shown get selected.
+        return new FilteredElementCollector(_document, _view3D.Id).OfCategory(BuiltInCategory.OST_IOSSketchGrid).Where(el => _workPlaneElement is null || !el.Id.Equals(_workPlaneElement.Id)).Where(el => el.CanBeHidden(_view3D)).Where(el => !el.IsHidden(_view3D)).Select(el => el.Id).ToList();
     }
 
     private Element FindElementInDependentElements()
