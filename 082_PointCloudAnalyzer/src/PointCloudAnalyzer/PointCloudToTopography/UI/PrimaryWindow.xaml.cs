@@ -212,12 +212,12 @@ namespace PointCloudAnalyzer.PointCloudToTopography.UI
         {
             // The pattern matches non-digits, so any input containing a non-digit is blocked;
             // pasted text does not pass through this event.
-            e.Handled = !onlyNumeric.IsMatch(e.Text);
+            e.Handled = onlyNumeric.IsMatch(e.Text);
         }
 
         private void BtnCheckReferences_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult r = MessageBox.Show("referencesWarning", "titleWarning", MessageBoxButton.YesNo);
+            MessageBoxResult r = MessageBox.Show(Localizer.Translate("referencesWarning"), Localizer.Translate("titleWarning"), MessageBoxButton.YesNo);
             if (r == MessageBoxResult.Yes)
             {
                 SessionState.IsDrawingEnabled = true;
