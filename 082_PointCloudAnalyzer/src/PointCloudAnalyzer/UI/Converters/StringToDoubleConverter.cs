@@ -25,8 +25,8 @@ namespace PointCloudAnalyzer.UI.Converters
             {
                 return result;
             }
-            // Unparseable or non-string input falls back to an int zero, not a double.
-            return 0;
+            // Unparseable or non-string input falls back to a double zero.
+            return 0.0;
         }
     }
 }
