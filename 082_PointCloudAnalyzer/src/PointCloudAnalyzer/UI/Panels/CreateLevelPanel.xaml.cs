@@ -25,11 +25,12 @@ namespace PointCloudAnalyzer.UI.Panels
         }
 
         /// <summary>
-        /// The negative lookahead rejects a minus sign at the start of each typed chunk; digits
-        /// with at most one separator pass.
+        /// The offset pattern allows a leading minus sign, while the tolerance pattern's negative
+        /// lookahead rejects a minus sign at the start of each typed chunk; digits with at most
+        /// one separator pass.
         /// </summary>
-        private static readonly Regex _offsetPattern = new Regex(@"^(?!-)\d*[.,]?\d*$");
-        private static readonly Regex _tolerancePattern = new Regex(@"^(?!+)\d*[.,]?\d*$");
+        private static readonly Regex _offsetPattern = new Regex(@"^-?\d*[.,]?\d*$");
+        private static readonly Regex _tolerancePattern = new Regex(@"^(?!-)\d*[.,]?\d*$");
 
         private void SetLevelTypes()
         {
