@@ -32,8 +32,8 @@ namespace PointCloudAnalyzer.UI.Panels
         }
 
         /// <summary>
-        /// Each typed chunk must be digits not starting with 0, so a leading zero cannot be typed
-        /// as a separate keystroke.
+        /// The text that a keystroke would produce must be digits not starting with 0, so a
+        /// leading zero cannot be typed.
         /// </summary>
         private static readonly Regex _pattern = new Regex(@"^(?!0)\d*$");
 
@@ -125,7 +125,9 @@ namespace PointCloudAnalyzer.UI.Panels
 
         private void PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = !_pattern.IsMatch(e.Text);
+            var tb = sender as System.Windows.Controls.TextBox;
+            string text = tb.Text.Substring(0, tb.SelectionStart) + e.Text + tb.Text.Substring(tb.SelectionStart + tb.SelectionLength);
+            e.Handled = !_pattern.IsMatch(text);
         }
 
         /// <summary>
