@@ -65,9 +65,10 @@ namespace PointCloudAnalyzer.UI.ViewModels
             {
                 scanToBIMWindow.HeightPanel.Visibility = System.Windows.Visibility.Visible;
 
-                // In this branch HeightTimesBorder is made visible but its IsEnabled is left as it
-                // was, while the else branch disables it.
+                // In this branch HeightTimesBorder is made visible and enabled, while the else
+                // branch disables it.
                 scanToBIMWindow.HeightTimesBorder.Visibility = System.Windows.Visibility.Visible;
+                scanToBIMWindow.HeightTimesBorder.IsEnabled = true;
             }
             else
             {
