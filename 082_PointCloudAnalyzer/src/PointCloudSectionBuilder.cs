@@ -132,9 +132,12 @@ internal sealed partial class PointCloudSectionBuilder
     catch (Exception ex)
     {
     }
-    // This call sits outside the try block so it runs even after an exception or an early return
-    // on cancel, which is what ends the pick loop in the constructor.
-    WindowHelper.PressEscape(true);
+    finally
+    {
+      // This call sits in a finally block so it runs even after an exception or an early return
+      // on cancel, which is what ends the pick loop in the constructor.
+      WindowHelper.PressEscape(true);
+    }
   }
 
   private void BuildPoints(List<PointCloudAnalyzer.Analysis.Entities.Section> sections)
