@@ -218,13 +218,27 @@ namespace EnvLoader.Tests
 
             var pieces = PointCloudAnalyzer.TopographyBuilder.PartitionPoints(points, 15, 15);
 
-            Assert.InRange(pieces.Count, 3, 5);
+            Assert.InRange(pieces.Count, 5, 7);
             Assert.All(points, p => Assert.Contains(pieces, piece => piece.Any(q => q.IsAlmostEqualTo(p))));
             // The points where the mesh is cut between two pieces go into both.
             Assert.True(pieces.Sum(piece => piece.Count) > points.Count);
             Assert.All(pieces.SelectMany(p => p), p => Assert.Equal(Ground(p.X, p.Y), p.Z, 6));
 
             Assert.Single(PointCloudAnalyzer.TopographyBuilder.PartitionPoints(points, 0, 15));
+        }
+
+        [Fact]
+        public void Partition_CutsTheMeshAtTheSeamBetweenTwoPieces_NotAlongThem()
+        {
+            var points = new List<XYZ>();
+            for (int i = 0; i < 10; i++)
+                for (int j = 0; j < 4; j++)
+                    points.Add(new XYZ(i, j, Ground(i, j)));
+
+            var pieces = PointCloudAnalyzer.TopographyBuilder.PartitionPoints(points, 15, 15);
+
+            // Each piece is a band of the 9 x 3 grid: short of the grid's whole length or width.
+            Assert.All(pieces, piece => Assert.True(piece.Max(p => p.X) - piece.Min(p => p.X) < 9 || piece.Max(p => p.Y) - piece.Min(p => p.Y) < 3));
         }
 
         [Fact]

@@ -166,10 +166,10 @@ internal static class TopographyBuilder
                 else
                 {
                     // At a strip boundary the mesh is sliced by a plane through the current point
-                    // with normal j, and the section points go into both neighbouring strips so
+                    // with normal i, and the section points go into both neighbouring strips so
                     // their edges meet.
                     var q = new Plane3d(
-                        GeometryExtensions.ToVector3d(j), GeometryExtensions.ToVector3d(o));
+                        GeometryExtensions.ToVector3d(i), GeometryExtensions.ToVector3d(o));
                     var r = MeshPlaneSlicer.SectionPoints(f, q).Select(p => GeometryExtensions.ToXyz(p))
                         .ToList();
                     d.Last().AddRange(r);
