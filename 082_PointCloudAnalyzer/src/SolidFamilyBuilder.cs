@@ -355,7 +355,7 @@ internal static class SolidPlacementTool
         }
         catch { }
 
-        SessionState.MainWindow.ChangeSelectionRegionButtonVisibility(true);
+        SessionState.MainWindow?.ChangeSelectionRegionButtonVisibility(true);
 
         ModelCleanup.PurgeModel(true);
 
