@@ -679,7 +679,7 @@ public static class StorageUtils
 
                     // Every plant on the source line is given a link to the copy, using the same
                     // index it has for the source line.
-                    var curTreeUniqueIds = dictPlnts.Keys;
+                    var curTreeUniqueIds = dictPlnts?.Keys ?? new List<string>();
                     var curTrees = curTreeUniqueIds.Select(s => doc.GetElement(s));
                     foreach (var curTree in curTrees)
                     {
