@@ -282,7 +282,7 @@ namespace TestTreeApp.TreeConnection
                 {
                     // Returns only transforming assemblies; plain line-scatter assemblies of these
                     // plants are ignored.
-                    if (assemblyInstance.GetEntity(lineScSchema) is not null)
+                    if (assemblyInstance.GetEntity(lineScSchema).Schema is not null)
                     {
                         var nFld = lineScSchema
                             .GetField(TestTreeApp.Messages.StorageNames.AssemblyStorageField2020Name);
@@ -663,7 +663,7 @@ namespace TestTreeApp.TreeConnection
 
                 // After the rollback above the transaction is no longer started, so Commit is
                 // called only on the paths where it is still open.
-                if (transAsm.HasStarted())
+                if (transAsm.GetStatus() == TransactionStatus.Started)
                 {
                     transAsm.Commit();
                 }
