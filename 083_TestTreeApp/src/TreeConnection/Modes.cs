@@ -230,6 +230,7 @@ namespace TestTreeApp.TreeConnection
                      List<ElementId> removeElems = null;
                      bool lineScatClicked = false;
                      var clickedSingleLineScatElem = false;
+                     List<string> lineScatElements = null;
                      // When the pick is the first element of a line-scatter assembly, the user may
                      // choose to take that whole assembly in its stored order instead of the
                      // single planting.
@@ -266,7 +267,8 @@ namespace TestTreeApp.TreeConnection
                      if (lineScatClicked)
                      {
                         var elements = AssemblyBL.GetTheRightOrderOfLineScatterElements(tx, removeElems);
-                        SelectedElmnts.Trees.AddRange(elements);
+                        lineScatElements = elements.ToList();
+                        SelectedElmnts.Trees.AddRange(lineScatElements);
                      }
                      else
                      {
@@ -330,8 +332,15 @@ namespace TestTreeApp.TreeConnection
                               }
                               else
                               {
-                                 // Delete the last element and wait for PickObject again
-                                 SelectedElmnts.Trees.Remove(NextElmnt.UniqueId);
+                                 // Delete the last added elements and wait for PickObject again
+                                 if (lineScatElements != null)
+                                 {
+                                    SelectedElmnts.Trees.RemoveRange(SelectedElmnts.Trees.Count - lineScatElements.Count, lineScatElements.Count);
+                                 }
+                                 else
+                                 {
+                                    SelectedElmnts.Trees.Remove(NextElmnt.UniqueId);
+                                 }
 
                                  // Delete model or detail group
                                  if (groupId != null)
@@ -1002,6 +1011,8 @@ namespace TestTreeApp.TreeConnection
             }
             else
             {
+               transGr.RollBack();
+               transGr.Dispose();
                CurrentState = RequestId.Wait;
                ApplicationFacade.MyForm.MakeRequest(CurrentState);
                ViewDataModel.IsDefaultPanelIsEnabled = Visibility.Visible;
@@ -1009,6 +1020,8 @@ namespace TestTreeApp.TreeConnection
          }
          else
          {
+            transGr.RollBack();
+            transGr.Dispose();
             CurrentState = RequestId.Wait;
             ApplicationFacade.MyForm.MakeRequest(CurrentState);
             ViewDataModel.IsDefaultPanelIsEnabled = Visibility.Visible;
@@ -1087,7 +1100,7 @@ namespace TestTreeApp.TreeConnection
       {
          Document doc = activeUIDocument.Document;
          // CurSpline is an empty string when nothing was picked in WaitMode.
-         if (CurSpline != string.Empty)
+         if (!string.IsNullOrEmpty(CurSpline))
          {
             ConnectionBL.DeleteWithDialog(
                 doc,
