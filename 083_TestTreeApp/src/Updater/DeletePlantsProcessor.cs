@@ -163,7 +163,7 @@ namespace TestTreeApp.Updater
                 var listElementWithSpline = new FilteredElementCollector(doc)
                     .OfCategory(BuiltInCategory.OST_Lines)
                     .Where(o => o.IsElementHasConnectionLine(entitySpline))
-                    .Where(o => o.IsElementHasConnectionLine(entitySpline))
+                    .Where(o => o.GetEntity(entitySpline).Get<IDictionary<string, int>>(sdPlant).ContainsKey(plant))
                     .ToList();
 
                 foreach (var el in listElementWithSpline)
