@@ -95,7 +95,7 @@ namespace TestTreeApp.Updater
                         var plants = new FilteredElementCollector(doc, view.Id).OfCategory(BuiltInCategory.OST_Lines)
                             .Where(x => x.GetType() == typeof(FamilyInstance))
                             .Where(x => plantStorage.SchemaName == Constants.ParameterSplineGUID)
-                            .Where(x => x.GetEntity(plantStorage).IsValidObject)
+                            .Where(x => x.GetEntity(plantStorage).IsValid())
                             .ToList();
                         if (plants.Any())
                         {
