@@ -205,9 +205,13 @@ namespace TestTreeApp.Updater
                             {
                                 foreach (ElementId eli in last_tree_ids)
                                 {
-                                    // Assumes the stored id still resolves to an element. A
-                                    // deleted tree would make el null.
+                                    // A stored id may no longer resolve to an element. A
+                                    // deleted tree makes el null and is skipped.
                                     Element el = doc.GetElement(eli);
+                                    if (el == null)
+                                    {
+                                        continue;
+                                    }
                                     Field field_family_builder = scheme_trs.GetField(i.em(1474267507));
 
                                     // No need to check if it's tree family. If an element is id of the PR - than it's a tree.
