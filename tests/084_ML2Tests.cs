@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using ML.Common;
 using ML.Entities.CrossLine;
 using ML.Entities.IsogypsumNotes;
 using ML.Entities.Selection;
@@ -55,6 +57,27 @@ namespace EnvLoader.Tests
             {
                 UpdaterRegistry.UnregisterUpdater(launcher.GetUpdaterId());
             }
+        }
+
+        [Fact]
+        public void UnderlyingFilter_OnAPlanUpToTheLevelAbove_KeepsTheCrossingsNoFloorCovers()
+        {
+            var doc = new Document();
+            var level = doc.AddElement(new Level { Elevation = 0 });
+            doc.AddElement(new ViewFamilyType { ViewFamily = ViewFamily.ThreeDimensional });
+            List<CrossLineIntersection> kept = null;
+            InTransaction(doc, () =>
+            {
+                var plan = ViewPlan.Create(doc, ElementId.InvalidElementId, level.Id);
+                var range = plan.GetViewRange();
+                range.SetLevelId(PlanViewPlane.TopClipPlane, PlanViewRange.LevelAbove);
+                plan.SetViewRange(range);
+                doc.ActiveView = plan;
+                var crossing = new CrossLineIntersection(Contour(doc, new XYZ(0, 0, 3), new XYZ(10, 0, 3)), 3, 0.5, new XYZ(5, 0, 3));
+                kept = SubMethods.RemoveUnderLyingIntersections(new List<CrossLineIntersection> { crossing }, plan);
+            });
+
+            Assert.Single(kept);
         }
 
         [Fact]

@@ -76,6 +76,7 @@ namespace ML.Common
             var planViewRange = viewPlan.GetViewRange();
             var topClipHeightId = planViewRange.GetLevelId(PlanViewPlane.TopClipPlane);
             var topClipHeightLevel = (viewPlan.Document.GetElement(topClipHeightId) as Level);
+            if (topClipHeightLevel == null) return double.MaxValue;
             var topClipHeight = topClipHeightLevel.Elevation + planViewRange.GetOffset(PlanViewPlane.TopClipPlane);
             return topClipHeight;
         }
