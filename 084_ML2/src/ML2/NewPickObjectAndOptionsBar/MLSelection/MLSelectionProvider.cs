@@ -129,8 +129,18 @@ namespace ML2.NewPickObjectAndOptionsBar.MLSelection
             }
             finally
             {
-                // The saved overrides are dropped without being written back, so the highlight
-                // colours stay on the view after the pick ends.
+                // The saved overrides are written back, so the highlight colours leave the view
+                // when the pick ends.
+                if (this.originalOverrides.Count > 0)
+                {
+                    using (Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(this.uiDocument.Document))
+                    {
+                        transaction.Start("clear graphics");
+                        foreach (KeyValuePair<ElementId, OverrideGraphicSettings> keyValuePair in this.originalOverrides)
+                            this.uiDocument.ActiveGraphicalView.SetElementOverrides(keyValuePair.Key, keyValuePair.Value);
+                        transaction.Commit();
+                    }
+                }
                 this.originalOverrides.Clear();
                 this.hookOrganiser.Unregister();
             }
@@ -206,7 +216,7 @@ namespace ML2.NewPickObjectAndOptionsBar.MLSelection
                         }
                         transaction.Commit();
                     }
-                    List<string> list1 = list.Select<ElementId, string>((Func<ElementId, string>) (t => t.ToString())).ToList<string>();
+                    List<string> list1 = list.Select<ElementId, string>((Func<ElementId, string>) (t => this.uiDocument.Document.GetElement(t).UniqueId)).ToList<string>();
                     // The stored chain is replaced only if the new chain holds an id that is not
                     // already in it.
                     if (!list1.All<string>(this.IsInCurrentChain))
