@@ -26,9 +26,8 @@ namespace ML2.NewPickObjectAndOptionsBar.Main
             Face face = null;
             Solid solid = null;
             List<CrossLineIntersection> list = null;
-            // The Cast throws if the view holds any curve element that is not a ModelCurve, such
-            // as a detail curve.
-            List<ModelCurve> modelCurves = new FilteredElementCollector(doc, doc.ActiveView.Id).OfClass(typeof(CurveElement)).Where(ce => !(ce is TextNote)).Cast<ModelCurve>().ToList();
+            // Curve elements that are not a ModelCurve, such as detail curves, are skipped.
+            List<ModelCurve> modelCurves = new FilteredElementCollector(doc, doc.ActiveView.Id).OfClass(typeof(CurveElement)).Where(ce => !(ce is TextNote)).OfType<ModelCurve>().ToList();
             XYZ viewDirection = null;
             if (forCreation)
             {
