@@ -60,16 +60,14 @@ namespace ML2.NewPickObjectAndOptionsBar.View
         /// </summary>
         public static void HideOptionsBar()
         {
-            if (currentPresenter == null)
+            if (currentPresenter == null || currentPresenter.Visibility == Visibility.Collapsed)
                 return;
 
             currentPresenter.Content = null;
             currentPresenter.Visibility = Visibility.Collapsed;
             if (ApplicationSettings.GetRevitMajorVersionNumber() < 2027)
                 modelLineStyleBar.Height = 26;
-            // The presenter and its row stay in the grid; the next show adds a further row and
-            // presenter.
-            currentPresenter = null;
+            // The presenter and its row stay in the grid; the next show reuses them.
         }
 
         private static ContentPresenter CreatePresenter()
