@@ -245,7 +245,7 @@ namespace prjSettings
             fillCombo();
             if (IsProjectionline == false)
             {
-                strLineStyle = clReestrParam.GetValue("Style", folderPath, "");
+                strLineStyle = clReestrParam.GetValue("LineStyle", folderPath, "");
             }
             else if ((_strLineStyleValue ?? "") != "")
             {
