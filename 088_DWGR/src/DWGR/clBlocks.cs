@@ -177,14 +177,14 @@ namespace DWGR
 
         /// <summary>
         /// bUse becomes true only when a FamilyInstance in the document has the same id as
-        /// DirectShapeId. DrawBoundingBox stores a DirectShape id there, not a FamilyInstance id.
+        /// InstanceId, which CreateInstance sets to the placed family instance.
         /// </summary>
         public void SetElementIn3DView(Document doc)
         {
             FilteredElementCollector filteredElementCollector = new FilteredElementCollector(doc);
             if (CollectionHelper.IsNotNullOrEmptyList(filteredElementCollector.OfClass(typeof(FamilyInstance)).ToList<Element>().Where<Element>((Autodesk.Revit.DB.Element elem) =>
             {
-                bool flag = elem.Id == DirectShapeId;
+                bool flag = elem.Id == InstanceId;
                 return flag;
             }).ToList()))
             {
