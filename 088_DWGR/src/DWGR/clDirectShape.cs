@@ -80,6 +80,7 @@ namespace DWGR
         {
             dblLineWeight = 1d;
         }
+        ogs.SetSurfaceForegroundPatternId(fpSolid.Id);
         ogs.SetSurfaceForegroundPatternColor(neededColor);
         // Surface transparency is 70 percent, so the block stays visible under the box.
         ogs.SetSurfaceTransparency(70);
