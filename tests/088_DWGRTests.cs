@@ -125,5 +125,23 @@ namespace EnvLoader.Tests
             Assert.Equal(new[] { "A", "B", null }, mapped.Select(b => b.AcadHandle));
             Assert.Null(mapped[2].AcadAttributes);
         }
+
+        [Fact]
+        public void AnAttributeAlreadyBoundForOneCategory_IsWrittenOnAnElementOfAnother()
+        {
+            var doc = new Document();
+            doc.Application.VersionNumber = "2024";
+            var tree = doc.AddElement(new FamilyInstance { Category = new Category(BuiltInCategory.OST_Planting) });
+            var bench = doc.AddElement(new FamilyInstance { Category = new Category(BuiltInCategory.OST_GenericModel) });
+            using (var t = new Transaction(doc))
+            {
+                t.Start("attributes");
+                clParameterManager.SetSharedParameter(tree, "MATERIAL", "Oak", AttrTypes.Str);
+                clParameterManager.SetSharedParameter(bench, "MATERIAL", "Teak", AttrTypes.Str);
+                t.Commit();
+            }
+
+            Assert.Equal(("Oak", "Teak"), (tree.LookupParameter("MATERIAL").AsString(), bench.LookupParameter("MATERIAL")?.AsString()));
+        }
     }
 }

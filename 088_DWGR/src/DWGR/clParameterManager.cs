@@ -219,11 +219,21 @@ namespace DWGR
                 .Cast<ExternalDefinition>().FirstOrDefault<ExternalDefinition>((ExternalDefinition ed) => string.Compare(ed.Name, paramToAdd, true) == default(int));
             // Only the element's own category is bound, unlike the path for new definitions.
             CategorySet categorySetToBind = new CategorySet();
+            BindingMap bindingMap = doc.ParameterBindings;
+            // Categories already bound to this definition are kept alongside the element's one.
+            InstanceBinding existingBinding = bindingMap.get_Item(externalDefinition) as InstanceBinding;
+            if (existingBinding != null)
+            {
+                foreach (Category boundCategory in existingBinding.Categories)
+                    categorySetToBind.Insert(boundCategory);
+            }
             categorySetToBind.Insert(categorySource);
             InstanceBinding instanceBinding = app.Create.NewInstanceBinding(categorySetToBind);
 
-            BindingMap bindingMap = doc.ParameterBindings;
-            bindingMap.Insert(externalDefinition, instanceBinding, BuiltInParameterGroup.PG_IDENTITY_DATA);
+            if (existingBinding != null)
+                bindingMap.ReInsert(externalDefinition, instanceBinding, BuiltInParameterGroup.PG_IDENTITY_DATA);
+            else
+                bindingMap.Insert(externalDefinition, instanceBinding, BuiltInParameterGroup.PG_IDENTITY_DATA);
         }
 
 

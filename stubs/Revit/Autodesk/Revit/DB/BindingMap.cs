@@ -43,6 +43,12 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        /// <summary>The definition's binding, or null where it is not bound.</summary>
+        public Binding get_Item(Definition definition) => definition != null && _bindings.TryGetValue(definition, out var binding) ? binding : null;
+
+        /// <summary>The group as the hosts before group ids name it.</summary>
+        public bool ReInsert(Definition definition, Binding binding, BuiltInParameterGroup parameterGroup) => ReInsert(definition, binding);
+
         /// <summary>Binds the definition anew (its categories replaced), binding it if it was not bound.</summary>
         public bool ReInsert(Definition definition, Binding binding)
         {
