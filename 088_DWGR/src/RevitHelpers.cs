@@ -22,7 +22,7 @@ internal static class RevitHelpers
         // Busca una subcategoría existente con el mismo nombre
         foreach (Category Cat in SubCathsLin.SubCategories)
         {
-            if (string.Equals(Cat.Name, LayerName, StringComparison.CurrentCultureIgnoreCase))
+            if (string.Equals(Cat.Name, LayerName.Replace(".consensys", string.Empty).Replace(".dwg", string.Empty), StringComparison.CurrentCultureIgnoreCase))
             {
                 // An existing subcategory is returned as is; the color and pattern passed in are
                 // not applied to it.
