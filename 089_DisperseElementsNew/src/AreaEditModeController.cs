@@ -251,9 +251,14 @@ internal sealed class AreaEditModeController : IViewAttachable
         // added during it.
         _doc.Application.DocumentChanged += DocumentHasBeenChangedActions;
 
-        pickProcessor?.Start(hostGeometryReferencesForStableRepresentation);
-
-        _doc.Application.DocumentChanged -= DocumentHasBeenChangedActions;
+        try
+        {
+            pickProcessor?.Start(hostGeometryReferencesForStableRepresentation);
+        }
+        finally
+        {
+            _doc.Application.DocumentChanged -= DocumentHasBeenChangedActions;
+        }
 
         var elemsForDeleting = ElementsToDelete?.Where(c => c?.IsValidObject == true).Select(c => c.Id).ToList();
 
