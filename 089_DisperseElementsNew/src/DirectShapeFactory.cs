@@ -20,8 +20,8 @@ internal static partial class DirectShapeFactory
         bool flag = document.IsModifiable;
         if (flag)
         {
-            // Any failure is swallowed here. The caller receives null if CreateElement threw, or a
-            // shape that may lack its geometry or name if a later step threw.
+            // Any failure is swallowed here. The caller receives null, and a shape that was already
+            // created before a later step threw is deleted again.
             try
             {
                 directShape = DirectShape.CreateElement(document, new ElementId(cat));
@@ -30,6 +30,11 @@ internal static partial class DirectShapeFactory
             }
             catch
             {
+                if (directShape != null)
+                {
+                    document.Delete(directShape.Id);
+                }
+                directShape = null;
             }
         }
         else
@@ -40,9 +45,8 @@ internal static partial class DirectShapeFactory
                 // A transaction needs a name before Start. The same name is used by every
                 // overload, so all of them show as one kind of undo entry.
                 transaction.Start(ConstantPool.GetString(469155265));
-                // This inner catch lets Commit run even when creation fails. A failed shape
-                // therefore does not roll back anything else in this transaction, and whatever
-                // part of it was created is kept.
+                // This inner catch rolls the transaction back when creation fails, so no part of
+                // a failed shape is kept and null is returned.
                 try
                 {
                     directShape = DirectShape.CreateElement(document, new ElementId(cat));
@@ -51,6 +55,8 @@ internal static partial class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 // Without this Commit the shape would be discarded when the transaction is
                 // disposed.
