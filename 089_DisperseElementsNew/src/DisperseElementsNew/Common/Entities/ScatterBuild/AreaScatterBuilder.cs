@@ -26,7 +26,10 @@ namespace DisperseElementsNew.Common.Entities.ScatterBuild
 
         List<Element> list = new FilteredElementCollector(doc).WherePasses(logicalOrFilter).Where(e => e != null && e is FamilyInstance || e is AssemblyInstance).ToList();
         if (!list.IsNotEmpty())
+        {
+          ScatterState.Reset();
           return;
+        }
 
         List<Element> list1 = new List<Element>();
         foreach (Element element in list)
