@@ -7,6 +7,7 @@ using DisperseElementsNew.Common;
 using DisperseElementsNew.Common.Entities.Data.Mix.SerializationClasses;
 using DisperseElementsNew.Common.Entities.Data.MultipleFamilies;
 using DisperseElementsNew.Common.Entities.ScatterBuild;
+using DisperseElementsNew.Common.Geometry.PointsPlacement.Hex;
 using DisperseElementsNew.ExtApp;
 using DisperseElementsNew.Messages.GroupCreationMessageNS;
 using Xunit;
@@ -337,6 +338,15 @@ namespace EnvLoader.Tests
             Assert.Equal(new[] { tree.Id }, group.GetMemberIds());
             Assert.True(group.IsValidObject);
             Assert.True(FailureSuppressor.IsEnabled);
+        }
+
+        [Fact]
+        public void TheHexGrid_OverNoPolygon_GivesNoPoint() // as when the offset from the boundary leaves nothing of the area
+        {
+            var result = HexAngleSearch.Run(new List<g3.GeneralPolygon2d>(), 1, 5);
+
+            Assert.Equal(0, result.BestCount);
+            Assert.Empty(result.Circles);
         }
     }
 }

@@ -39,6 +39,17 @@ namespace DisperseElementsNew.Common.Geometry.PointsPlacement.Hex
                 validPolygons.Add(poly);
             }
 
+            if (validPolygons.Count == 0)
+            {
+                return new HexAngleResult
+                {
+                    Radius = radius,
+                    BestAngleDegrees = 0.0,
+                    BestCount = 0,
+                    Circles = new List<Vector2d>()
+                };
+            }
+
             Vector2d unionCenter = union.Center;
 
             // The lattice square is twice the union diagonal, so it still covers the union after
