@@ -75,8 +75,8 @@ namespace DisperseElementsNew.Common
             MaterialManager.doc = doc;
 
             // The cached material is reused unless it has become invalid, for example when its
-            // document is closed.
-            if (CheckRiskMaterial == null || !CheckRiskMaterial.IsValidObject)
+            // document is closed, or it belongs to a different document.
+            if (CheckRiskMaterial == null || !CheckRiskMaterial.IsValidObject || !CheckRiskMaterial.Document.Equals(doc))
                 CheckRiskMaterial = TryGetOrCreateCheckRiskMaterial(doc.Application.VersionNumber);
             return CheckRiskMaterial;
         }
