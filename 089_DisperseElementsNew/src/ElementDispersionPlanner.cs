@@ -76,8 +76,9 @@ internal sealed class ElementDispersionPlanner : ScatterCommandBase {
             var vectorList = angleResult == null
                 ? null
                 : RevitExtensions.DistinctByRounding2d( angleResult.Circles, 3 );
-            points = vectorList.Select( _ => new PlacementPoint( new XYZ( _.x, _.y, 0 ),
-                                                                 multipleFamiliesElements.First().FamilySymbolId ) ).ToList();
+            points = vectorList?.Select( _ => new PlacementPoint( new XYZ( _.x, _.y, 0 ),
+                                                                  multipleFamiliesElements.First().FamilySymbolId ) ).ToList()
+                     ?? new List<PlacementPoint>();
         } else {
             var maxOverlay = multipleFamiliesElements.Max( a => a.NoOverlap );
             var builders = multipleFamiliesElements.Select( a => new CirclePackingPlacer.PackingCircle( a.NoOverlap,
