@@ -348,5 +348,25 @@ namespace EnvLoader.Tests
             Assert.Equal(0, result.BestCount);
             Assert.Empty(result.Circles);
         }
+
+        // A planting area: a shape of the 10 by 10 square, 1 high, marked as one, as the host of the settings.
+        private static void OnAPlantingArea(Document doc, DisperseSettings settings)
+        {
+            var box = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(Square(0, 0, 10)) }, XYZ.BasisZ, 1);
+            var plantingArea = CurveLoopExtractor.CreateDirectShape(doc, new List<GeometryObject> { box }, ScatterState.titleText);
+            settings.SetFamilyNames(new List<string> { new Reference(plantingArea).ConvertToStableRepresentation(doc) });
+        }
+
+        [Fact]
+        public void APlantingAreaShape_IsAHost_ItsOutlineTakesThePoints()
+        {
+            var (doc, _, _, settings) = Site(PlacementType.Rectangular);
+            OnAPlantingArea(doc, settings);
+
+            var points = PlacementGenerator.GeneratePlacements(doc, null, settings);
+
+            Assert.Equal(25, points.Count);
+            Assert.All(points, p => Assert.InRange(p.Position.X, 0, 10));
+        }
     }
 }

@@ -42,14 +42,12 @@ internal sealed class ElementPolygonizer
 
             if (!polygonsSurface.IsInfoCollectionRevitCategory())
             {
-                // Order matters: a DirectShape is a HostObject-independent element, so it reaches
-                // the generic overload only through the HostObject branch's fallthrough to
-                // GetPolygonsSurface(Element) via overload resolution on the static type
-                // HostObject.
+                // A DirectShape is not a HostObject, so it is sent to the generic overload
+                // GetPolygonsSurface(Element) in the same branch as host objects.
                 HostObject fl = ele as HostObject;
-                if (fl != null)
+                if (fl != null || ele is DirectShape)
                 {
-                    polygonsSurface = GetPolygonsSurface(fl);
+                    polygonsSurface = GetPolygonsSurface(ele);
                 }
                 else
                 {
@@ -119,6 +117,7 @@ internal sealed class ElementPolygonizer
 
                 List<CurveLoop> curves = fc
                     .GetEdgesAsCurveLoops()?
+                    .Select(TransformCurveLoopTrs)
                     .ToList();
 
                 if (!curves.IsInfoCollectionRevitCategory())
