@@ -97,9 +97,9 @@ internal sealed class HostReferenceCollector : HostElementCollector
                 {
                     continue;
                 }
-                // Add throws on a duplicate id; ids come from newly created elements, so each one
-                // is new.
-                _sourceElements.Add(newElement.Id, element);
+                // Ids of copies rolled back for an earlier link can be reused, so an existing
+                // entry is replaced.
+                _sourceElements[newElement.Id] = element;
                 ids.Add(newElement.Id);
             }
             transaction.Commit();
