@@ -371,7 +371,7 @@ internal sealed partial class MultipleFamiliesViewModel : INotifyPropertyChanged
         List<RowViewModel> validItems = RowList.Where(p => p.SelectedElement != null).ToList();
         foreach (RowViewModel item in validItems)
         {
-            item.Ratio = Math.Min(1, item.Ratio);
+            item.Ratio = Math.Min(100, item.Ratio);
         }
 
         foreach (RowViewModel item in validItems)
@@ -721,8 +721,8 @@ internal sealed partial class MultipleFamiliesViewModel : INotifyPropertyChanged
             validItems[i].SetAmountSilently(allAmounts[i]);
         }
 
-        NormalizeRatios(null);
         _isAdding = false;
+        NormalizeRatios(null);
     }
 
     /// <summary>
