@@ -368,5 +368,19 @@ namespace EnvLoader.Tests
             Assert.Equal(25, points.Count);
             Assert.All(points, p => Assert.InRange(p.Position.X, 0, 10));
         }
+
+        [Fact]
+        public void WithoutALevel_PointsSitTheOffsetAboveTheHost()
+        {
+            var (doc, _, _, settings) = Site(PlacementType.Rectangular);
+            OnAPlantingArea(doc, settings);
+            settings.SetReferenceLevel(null);
+
+            var points = PlacementGenerator.GeneratePlacements(doc, doc.AddElement(new View3D()), settings);
+
+            double top = new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).Max(e => e.get_BoundingBox(null).Max.Z);
+            Assert.Equal(25, points.Count);
+            Assert.All(points, p => Assert.Equal(top + 0.5, p.Position.Z, 9));
+        }
     }
 }

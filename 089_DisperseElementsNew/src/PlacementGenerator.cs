@@ -216,8 +216,10 @@ internal static class PlacementGenerator
                                 // Host association on: Z = hit Z + offset − level elevation, a
                                 // value relative to the level; e.g. hit 10, offset 0.5, level 3
                                 // gives 7.5. Otherwise Z = level elevation + offset. Both read the
-                                // reference level, so it must not be null here.
-                                double valueOrDefault3 = (!settings.GetKeepHostAssociation()) ? (settings.GetReferenceLevel().ProjectElevation + settings.OffsetFromLevel) : (globalPoint.Z + settings.OffsetFromLevel - settings.GetReferenceLevel().ProjectElevation);
+                                // reference level; without a valid level, Z = hit Z + offset.
+                                var referenceLevel = settings.GetReferenceLevel();
+                                bool hasLevel = referenceLevel != null && referenceLevel.IsValidObject;
+                                double valueOrDefault3 = !hasLevel ? (globalPoint.Z + settings.OffsetFromLevel) : (!settings.GetKeepHostAssociation()) ? (referenceLevel.ProjectElevation + settings.OffsetFromLevel) : (globalPoint.Z + settings.OffsetFromLevel - referenceLevel.ProjectElevation);
                                 item3.Position = CurveSampling.WithZ(item3.Position, valueOrDefault3);
                             }
                         }
