@@ -195,7 +195,7 @@ namespace EnvLoader.Tests
             Assert.Equal(settings.GetFamilyNames(), loaded.GetFamilyNames());
             Assert.Equal(settings.GetReferenceLevel(), loaded.GetReferenceLevel());
             Assert.True(loaded.IsFindMyHost && loaded.IsWidthAndLengthSame && loaded.GetKeepInsideBoundary());
-            Assert.True(loaded.CreateAssembly); // read back as on whenever the view settings are there
+            Assert.False(loaded.CreateAssembly); // read back as stored
             var element = Assert.Single(loaded.GetMultipleFamiliesElements());
             Assert.Equal((oak.Id, 2.0, 3.0, (double?)0.25), (element.FamilySymbolId, element.NoOverlap, element.Amount, element.Percent));
             Assert.Equal("G-1", loaded.GetPlantingGroupName());

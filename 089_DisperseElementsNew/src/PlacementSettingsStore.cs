@@ -88,9 +88,9 @@ internal static class PlacementSettingsStore
             try
             {
                 var additionalInitialViewSettings = AdditionalInitialViewSettingsStorage.GetData(doc);
-                // If this storage read succeeds, CreateAssembly is always set to true here rather
-                // than taken from the stored tuple. On failure it is set to false.
-                result.CreateAssembly = true;
+                // If this storage read succeeds, CreateAssembly is taken from the stored tuple.
+                // On failure it is set to false.
+                result.CreateAssembly = additionalInitialViewSettings.Item2;
                 result.IsWidthAndLengthSame = additionalInitialViewSettings.Item1;
             }
             catch
