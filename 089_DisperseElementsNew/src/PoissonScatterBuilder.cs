@@ -30,7 +30,7 @@ internal sealed partial class PoissonScatterBuilder : ScatterCommandBase
 
         var singleElement = new MultipleFamiliesElement(this.options.GetPlacementFamily().Id, -1, 1, null);
         IEnumerable<MultipleFamiliesElement> sourceElements = this.options.IsMultipleFamilies
-            ? this.options.GetMultipleFamiliesElements()
+            ? this.options.GetMultipleFamiliesElements().Where(x => x.Amount > 0)
             : new List<MultipleFamiliesElement> { singleElement }.Where(x => x.Amount > 0);
         // Record copies via "with" let the Amount and NoOverlap changes below stay off the
         // elements held by the options.
