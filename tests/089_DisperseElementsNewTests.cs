@@ -382,5 +382,19 @@ namespace EnvLoader.Tests
             Assert.Equal(25, points.Count);
             Assert.All(points, p => Assert.Equal(top + 0.5, p.Position.Z, 9));
         }
+
+        [Fact]
+        public void MeasuringAType_InAnOpenTransaction_LeavesNoInstance()
+        {
+            var (doc, _, oak, _) = Site(PlacementType.Rectangular);
+            using (var t = new Transaction(doc))
+            {
+                t.Start("measure");
+                RevitExtensions.GetSymbolWidth(oak);
+                t.Commit();
+            }
+
+            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)));
+        }
     }
 }

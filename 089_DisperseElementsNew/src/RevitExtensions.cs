@@ -361,9 +361,15 @@ internal static partial class RevitExtensions
         Transaction transaction = new Transaction(doc);
         // The temporary instance exists only inside this transaction, which is rolled back below
         // so the model is not changed. If a caller's transaction is already running, the instance
-        // is not rolled back here.
+        // is made inside a sub-transaction that is rolled back instead.
+        SubTransaction subTransaction = null;
         if (!doc.IsModifiable)
             transaction.Start(ConstantPool.adp(469154961));
+        else
+        {
+            subTransaction = new SubTransaction(doc);
+            try { subTransaction.Start(); } catch (Exception) { }
+        }
         try
         {
             if (!symbol.IsActive)
@@ -416,6 +422,8 @@ internal static partial class RevitExtensions
         }
         if (transaction.HasStarted())
             transaction.RollBack();
+        if (subTransaction?.HasStarted() ?? false)
+            subTransaction.RollBack();
         double min_width = UnitConstants.MinimumSize;
         if (boundingBox != null)
         {
