@@ -147,7 +147,7 @@ internal sealed class RowViewModel : INotifyPropertyChanged
 		set
 		{
 			// With exactly one selected row its ratio is forced to 100 whatever is typed.
-			bool all100 = _mainData.RowList.Where(x => x.IsUnselectedItem == false).Count().Equals(1);
+			bool all100 = !IsUnselectedItem && _mainData.RowList.Where(x => x.IsUnselectedItem == false).Count().Equals(1);
 			if (all100) value = 100;
 
 			if (Math.Abs(_ratio - value) > 0.001)
@@ -213,7 +213,7 @@ internal sealed class RowViewModel : INotifyPropertyChanged
 		// SelectedElement.
 		this.Amount = multipleFamiliesData?.Amount ?? 1;
 		this.Percent = multipleFamiliesData?.Percent ?? 0;
-		this.NoOverlap = multipleFamiliesData?.NoOverlap ?? 1;
+		this.NoOverlap = multipleFamiliesData?.NoOverlap ?? NoOverlap;
 	}
 	#endregion
 
