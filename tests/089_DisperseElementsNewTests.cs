@@ -396,5 +396,22 @@ namespace EnvLoader.Tests
 
             Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)));
         }
+
+        [Fact]
+        public void TheHighlight_OfAPickedHostAndOfAllHosts_IsRemovedWhole()
+        {
+            var (doc, _, _, settings) = Site(PlacementType.Rectangular);
+            doc.ActiveView = doc.AddElement(new View3D());
+            Element host = settings.GetBaseElement();
+            int shapes = new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).Count();
+            var highlight = new ScatterElementManager(doc, new List<Element> { host });
+
+            highlight.AddIfValid(host);
+            highlight.RefreshScatteredElements();
+            Assert.Equal(shapes + 2, new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).Count());
+            highlight.DeleteScatteredElements();
+
+            Assert.Equal(shapes, new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).Count());
+        }
     }
 }

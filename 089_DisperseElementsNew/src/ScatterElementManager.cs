@@ -63,9 +63,9 @@ internal sealed class ScatterElementManager
             ts.Start("gr17");
         try
         {
-            // This replaces the tracked list rather than adding to it. Shapes created by earlier
-            // calls stop being tracked, so DeleteScatteredElements can no longer remove them.
-            _deletingElements = _hosts.Select(AddHostGeometry).Where(a => a?.IsValidObject == true).ToList();
+            // This adds to the tracked list rather than replacing it. Shapes created by earlier
+            // calls stay tracked, so DeleteScatteredElements can still remove them.
+            _deletingElements.AddRange(_hosts.Select(AddHostGeometry).Where(a => a?.IsValidObject == true).ToList());
         }
         catch (Exception e)
         {
