@@ -413,5 +413,16 @@ namespace EnvLoader.Tests
 
             Assert.Equal(shapes, new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).Count());
         }
+
+        [Fact]
+        public void ThePanel_ShowsTheSavedLevel_NotTheLowest()
+        {
+            var (doc, _, _, given) = Site(PlacementType.Rectangular);
+            Level.Create(doc, 0);
+
+            var panel = new ScatterViewModel(doc, given);
+
+            Assert.Equal(given.GetReferenceLevel(), panel.SelectedLevelElement.GetLevel());
+        }
     }
 }

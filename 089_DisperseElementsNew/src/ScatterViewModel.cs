@@ -883,7 +883,7 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
         }
         else
         {
-            var level = LevelElements.FirstOrDefault(d => d.GetLevel()?.Id.Equals(settings.GetFamilyNames()) == true);
+            var level = LevelElements.FirstOrDefault(d => d.GetLevel()?.Id.Equals(settings.GetReferenceLevel()?.Id) == true);
             if (level != null)
             {
                 SelectedLevelElement = level;
