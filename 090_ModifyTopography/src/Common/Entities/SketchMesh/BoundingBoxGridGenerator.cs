@@ -40,8 +40,8 @@ namespace ModifyTopography.Common.Entities.SketchMesh
             
             // Rounding up means the last cell may reach past the square rather than leave part of
             // it uncovered.
-            int iXsteps = (int)Math.Ceiling(yLength / cellWidth);
-            int iYsteps = (int)Math.Ceiling(xLength / cellLength);
+            int iXsteps = (int)Math.Ceiling(xLength / cellLength);
+            int iYsteps = (int)Math.Ceiling(yLength / cellWidth);
 
             
             double countX = 0;
@@ -61,8 +61,8 @@ namespace ModifyTopography.Common.Entities.SketchMesh
                     vertices.Add(line.Evaluate(j, false));
                 }
                 this.Vertices.AddRange(vertices);
-                // Vertical lines are spaced by CellLength while their count comes from CellWidth,
-                // so both values must match to give a square grid.
+                // Vertical lines are spaced by CellLength, and their count also comes from
+                // CellLength.
                 countX += CellLength;
             }
             
