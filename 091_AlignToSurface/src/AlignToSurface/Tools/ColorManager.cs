@@ -40,9 +40,12 @@ namespace AlignToSurface.Tools
 
                 asset.SetValueAsColor(color);
                 
-                (connectedAsset
-                    .FindByName(UnifiedBitmap.UnifiedbitmapBitmap) as AssetPropertyString)
-                    .Value = string.Empty;
+                if (connectedAsset != null)
+                {
+                    (connectedAsset
+                        .FindByName(UnifiedBitmap.UnifiedbitmapBitmap) as AssetPropertyString)
+                        .Value = string.Empty;
+                }
 
                 // Commits the edit scope with the flag held in _testRelease, which is true here.
                 editScope.Commit(_testRelease);
