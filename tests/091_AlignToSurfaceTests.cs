@@ -188,6 +188,23 @@ namespace EnvLoader.Tests
             Assert.True(window.Closed);
         }
 
+        // Leaving host finding while nothing is picked takes OK away again.
+        [Fact]
+        public void Window_OkFollowsAChangeOfMode()
+        {
+            Assert.NotNull(Started.Value);
+            var state = IoCContainer.MainResolve<ICurrentState>();
+            state.SelectionMode = SelectionMode.FindMyHost;
+            state.IsHostSelectionStarted = false;
+            var vm = new OffsetViewModel(new Document());
+            vm.Reset(1.5);
+            Assert.True(vm.IsOkEnabled);
+
+            vm.IsFindMyHost = false;
+
+            Assert.False(vm.IsOkEnabled);
+        }
+
         // Points closer than the tolerance in plan become one (the first of them), and the triangles that fold up go.
         [Fact]
         public void TopoSimplifier_MergesPointsWithinTheToleranceAndDropsFoldedTriangles()

@@ -156,6 +156,7 @@ internal sealed class OffsetViewModel : INotifyPropertyChanged
         {
             this.isFindMyHost = value;
             this.currentState.SelectionMode = (this.isFindMyHost ? SelectionMode.FindMyHost : SelectionMode.AlignToSelectedElements);
+            this.UpdateOkEnabled();
             this.currentState.Status = Status.ChangeSelectionMode;
             // If a host pick is running, Esc ends it so the new mode takes effect.
             if (this.currentState.IsHostSelectionStarted)
