@@ -351,48 +351,49 @@ internal sealed class GeometryToolCommand : BaseTask
 
     /// <summary>
     /// Each key sets a mode, then sends Escape to cancel the pick waiting in the old mode. That
-    /// pick's catch sees a changed state and returns null, so the session keeps running. Key codes
-    /// are compared with uppercase letters; other keys are ignored.
+    /// pick's catch sees a changed state and returns null, so the session keeps running. The key of
+    /// the mode already running does nothing. Key codes are compared with uppercase letters; other
+    /// keys are ignored.
     /// </summary>
     private void Handle_KeyDown(int obj)
     {
-        if (obj == 'A')
+        if (obj == 'A' && _context.Session != SessionContext.MakePt)
         {
             _context.Session = SessionContext.MakePt;
             WindowKeySender.SendEscape();
         }
 
-        if (obj == 'D')
+        if (obj == 'D' && _context.Session != SessionContext.PtChangeElev)
         {
             _context.Session = SessionContext.PtChangeElev;
             WindowKeySender.SendEscape();
         }
 
-        if (obj == 'E')
+        if (obj == 'E' && _context.Session != SessionContext.PtElevUp)
         {
             _context.Session = SessionContext.PtElevUp;
             WindowKeySender.SendEscape();
         }
 
-        if (obj == 'F')
+        if (obj == 'F' && _context.Session != SessionContext.TriangleDel)
         {
             _context.Session = SessionContext.TriangleDel;
             WindowKeySender.SendEscape();
         }
 
-        if (obj == 'M')
+        if (obj == 'M' && _context.Session != SessionContext.PtMoveHorizontal)
         {
             _context.Session = SessionContext.PtMoveHorizontal;
             WindowKeySender.SendEscape();
         }
 
-        if (obj == 'R')
+        if (obj == 'R' && _context.Session != SessionContext.DelPt)
         {
             _context.Session = SessionContext.DelPt;
             WindowKeySender.SendEscape();
         }
 
-        if (obj == 'S')
+        if (obj == 'S' && _context.Session != SessionContext.Line)
         {
             _context.Session = SessionContext.Line;
             WindowKeySender.SendEscape();
