@@ -91,6 +91,17 @@ namespace EnvLoader.Tests
             Assert.Equal(6, cdt.GetVertices().Count);
         }
 
+        // A point inside a break line's box but far from the line is added where it is, not moved onto the line.
+        [Fact]
+        public void AddPoint_FarFromABreakLine_StaysWhereItIs()
+        {
+            var cdt = Square();
+            cdt.AddSplitLine(new Point3d(0, 0, 0), new Point3d(10, 10, 10));
+
+            Assert.Equal(new Point3d(2, 4, 7), cdt.AddPoint(new Point3d(2, 4, 7)));
+            Assert.Equal(2, cdt.GetConstraints().Count);
+        }
+
         [Fact]
         public void AddSplitLine_SplitsAtACrossingBreakLine_WithTheHeightInterpolatedAlongIt()
         {

@@ -157,7 +157,7 @@ namespace MeshProcessing.CGAL
 
     /// <summary>
     /// Returns the break line whose closest-point parameter is smallest among those inside [0, 1]
-    /// in the padded box; it picks by parameter, not by distance.
+    /// and within Tolerance of the point; it picks by parameter, not by distance.
     /// </summary>
     private Segment2d? FindSegmentContaining(Point2d p)
     {
@@ -166,9 +166,10 @@ namespace MeshProcessing.CGAL
         .Select(s =>
         {
           s.Closest(p, out var minDist);
-          return (s, minDist);
+          var projected = s.A + (s.B - s.A) * minDist;
+          return (s, minDist, dist: projected.DistanceTo(p));
         })
-        .Where(x => x.minDist >= 0 && x.minDist <= 1)
+        .Where(x => x.minDist >= 0 && x.minDist <= 1 && x.dist < Tolerance)
         .ToList();
       if (!segments.HasAny())
         return null;
