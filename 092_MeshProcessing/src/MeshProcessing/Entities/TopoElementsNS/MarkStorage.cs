@@ -23,7 +23,7 @@ namespace MeshProcessing.Entities.TopoElementsNS
             var builder = new SchemaBuilder(_storageGuid);
             builder.SetReadAccessLevel(AccessLevel.Public);
             builder.SetWriteAccessLevel(AccessLevel.Public);
-            builder.SetSchemaName("TOP DATA SCHEMA");
+            builder.SetSchemaName("TOP_DATA_SCHEMA");
             return builder.Finish();
         }
         #endregion
