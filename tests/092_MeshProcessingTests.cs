@@ -202,6 +202,47 @@ namespace EnvLoader.Tests
             Assert.True(editor.ContainsPoint(new XYZ(10, 10, 0)));
         }
 
+        // A removed point loses its marker, and a moved one has its marker at its new place.
+        [Fact]
+        public void TriangulationEditor_MarkersFollowRemovedAndMovedPoints()
+        {
+            var doc = new Document();
+            var uiApp = Host(doc);
+            var editor = new TriangulationEditor(null, IoCContainer.MainResolve<IDirectContextVisualisator>());
+            editor.UpdateUIDocument(uiApp.ActiveUIDocument);
+
+            using (var t = new Transaction(doc, "edit"))
+            {
+                t.Start();
+                editor.SetPoints(new List<XYZ> { new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(10, 10, 0), new XYZ(0, 10, 0), new XYZ(5, 5, 0) });
+                editor.RemovePoint(new XYZ(5, 5, 0));
+                editor.MovePoints(new List<XYZ> { new XYZ(10, 10, 0) }, new XYZ(2, 2, 0));
+                t.Commit();
+            }
+
+            var markers = TemporaryGraphicsManager.GetTemporaryGraphicsManager(doc).Controls.Values.Select(m => m.Position).ToList();
+            Assert.Equal(4, markers.Count);
+            Assert.Contains(markers, p => p.IsAlmostEqualTo(new XYZ(12, 12, 0)));
+            Assert.DoesNotContain(markers, p => p.IsAlmostEqualTo(new XYZ(5, 5, 0)));
+        }
+
+        // Points and lines saved to a file read back as they were.
+        [Fact]
+        public void PointFileStore_ReadsBackWhatItSaved()
+        {
+            var store = new PointFileStore();
+            var file = System.IO.Path.GetTempFileName();
+
+            store.SaveToFile(file, new List<XYZ> { new XYZ(1.5, -2.25, 3) });
+            var point = Assert.Single(store.ReadFromFile(file));
+            store.SaveToFile(file, new List<Line> { Line.CreateBound(XYZ.Zero, new XYZ(4, 5, 6)) });
+            var line = Assert.Single(store.ReadLinesFromFile(file));
+            System.IO.File.Delete(file);
+
+            Assert.True(point.IsAlmostEqualTo(new XYZ(1.5, -2.25, 3)));
+            Assert.True(line.GetEndPoint(1).IsAlmostEqualTo(new XYZ(4, 5, 6)));
+        }
+
         [Fact]
         public void SelectionFilter_AllowsOnlyMarkedElements_AndOnlyTheirPoints()
         {

@@ -97,9 +97,9 @@ internal sealed class PointFileStore : GeometryStoreBase
 
     private XYZ StringToPoint(string pointString)
     {
-        // Values are split on spaces and parsed with the current culture.
-        List<double> values = pointString.Split(' ')
-            .Select(Convert.ToDouble)
+        // Values are split on semicolons and parsed with the invariant culture.
+        List<double> values = pointString.Split(';')
+            .Select(v => Convert.ToDouble(v, CultureInfo.InvariantCulture))
             .ToList();
 
         return new XYZ(values[0], values[1], values[2]);
