@@ -9,6 +9,7 @@ internal sealed class PointMarker
     private XYZ _point;
     public PointMarker(TemporaryGraphicsManager manager, XYZ point)
     {
+        _point = point;
         var inCanvasControlData = new InCanvasControlData("", point);
         // The returned id is the only handle for removing this control later.
         _controlId = manager.AddControl(inCanvasControlData, ElementId.InvalidElementId);
