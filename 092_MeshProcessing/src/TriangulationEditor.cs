@@ -123,6 +123,7 @@ internal sealed class TriangulationEditor : EditToolBase
         cdt.RemovePoints(points.Select(static x => x.XyzToPoint3d()).ToList());
         UpdateGraphics();
         UpdateConstraints();
+        IdentifyPointsOutsideTIN();
     }
 
     public void AddSplitLine(
@@ -194,6 +195,7 @@ internal sealed class TriangulationEditor : EditToolBase
         cdt.MovePoints(points.Select(static x => x.XyzToPoint3d()).ToList(), (Vector3d)offset.XyzToPoint3d());
         UpdateGraphics();
         UpdateConstraints();
+        IdentifyPointsOutsideTIN();
     }
 
     #endregion Public Methods
