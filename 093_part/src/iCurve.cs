@@ -465,7 +465,7 @@ public class iCurve
                     if (C.GetType() != typeof(Ellipse))
                     {
                         var l = Line.CreateBound(C.GetEndPoint(0), C.GetEndPoint(1));
-                        var lUp = (Line)l.CreateOffset(1, new XYZ(0, 0, 1));
+                        var lUp = (Line)l.CreateOffset(1, GetCurveNormal());
                         // create a sketch plane
                         var plane = Plane.CreateByNormalAndOrigin(GetCurveNormal(), l.Origin);
                         if (Information.IsNothing(pl) == false)
@@ -702,7 +702,7 @@ public class iCurve
             // The vector is the chord turned 90° anticlockwise in XY. An arc bulging that way
             // through the offset point decides the sign.
             XYZ pPerpendicularVecto = new XYZ(-pVector.Y, pVector.X, 0).Normalize();
-            Arc arc = Arc.Create(iCrv.StartPoint(), iCrv.EndPoint(), iCrv.MidPoint() + pPerpendicularVecto * offsetDist);
+            Arc arc = Arc.Create(iCrv.StartPoint(), iCrv.EndPoint(), iCrv.MidPoint() + pPerpendicularVecto * Math.Abs(offsetDist));
             if (NiC(arc).IsClockWise())
             {
                 offsetDist = -offsetDist;
@@ -1503,8 +1503,11 @@ public class iCurve
         {
             Ellipse e1 = (Ellipse)thisIC.C;
             Ellipse e2 = (Ellipse)jCrv.C;
-            functionReturnValue = NiC(Ellipse.CreateCurve(e1.Center, e1.RadiusX, e1.RadiusY, e1.XDirection, e1.YDirection, e1.GetEndParameter(0), e2.GetEndParameter(1)));
-            return functionReturnValue;
+            if (XYZCompare(e1.Center, e2.Center, znak) & (Math.Round(e1.RadiusX, znak) == Math.Round(e2.RadiusX, znak)) & (Math.Round(e1.RadiusY, znak) == Math.Round(e2.RadiusY, znak)))
+            {
+                functionReturnValue = NiC(Ellipse.CreateCurve(e1.Center, e1.RadiusX, e1.RadiusY, e1.XDirection, e1.YDirection, e1.GetEndParameter(0), e2.GetEndParameter(1)));
+                return functionReturnValue;
+            }
         }
 
         functionReturnValue = null;
