@@ -36,7 +36,7 @@ namespace EnvLoader.Tests
 
             Near(new Vector2d(5, 6), spline.SampleT(0));
             Near(new Vector2d(5, 5), spline.SampleT(1));
-            Near(new Vector2d(0, 1), spline.Tangents[0]);
+            Near(new Vector2d(0, -1), spline.Tangents[0]);
         }
 
         [Fact]

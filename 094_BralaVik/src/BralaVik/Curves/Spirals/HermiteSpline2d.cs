@@ -247,8 +247,9 @@ namespace BralaVik.Curves.Spirals
             var p1 = Points[next];
             var d1 = Tangents[next];
 
-            // Derivatives are taken with respect to the local segment parameter, not the global t.
-            var q =  dh00(tSeg) * p0 + dh10(tSeg) * d0 + dh01(tSeg) * p1 + dh11(tSeg) * d1;
+            // The first derivative is scaled by the segment count so it is taken with respect to the global t.
+            int maxSeg = is_closed ? PointsCount : PointsCount - 1;
+            var q = (maxSeg / (mTMax - mTMin)) * (dh00(tSeg) * p0 + dh10(tSeg) * d0 + dh01(tSeg) * p1 + dh11(tSeg) * d1);
 
             return q;
         }
@@ -263,7 +264,9 @@ namespace BralaVik.Curves.Spirals
             var p1 = Points[next];
             var d1 = Tangents[next];
 
-            var q = ddh00(tSeg) * p0 + ddh10(tSeg) * d0 + ddh01(tSeg) * p1 + ddh11(tSeg) * d1;
+            // Scaled by the square of the segment count, as the first derivative is by the count.
+            double scale = (is_closed ? PointsCount : PointsCount - 1) / (mTMax - mTMin);
+            var q = scale * scale * (ddh00(tSeg) * p0 + ddh10(tSeg) * d0 + ddh01(tSeg) * p1 + ddh11(tSeg) * d1);
 
             return q;
         }
@@ -278,7 +281,8 @@ namespace BralaVik.Curves.Spirals
             var p1 = Points[next];
             var d1 = Tangents[next];
 
-            var q = dddh00(tSeg) * p0 + dddh10(tSeg) * d0 + dddh01(tSeg) * p1 + dddh11(tSeg) * d1;
+            double scale = (is_closed ? PointsCount : PointsCount - 1) / (mTMax - mTMin);
+            var q = scale * scale * scale * (dddh00(tSeg) * p0 + dddh10(tSeg) * d0 + dddh01(tSeg) * p1 + dddh11(tSeg) * d1);
 
             return q;
         }
@@ -294,12 +298,14 @@ namespace BralaVik.Curves.Spirals
 
 
         /// <summary>
-        /// Points and tangents are reversed in order, but the tangent vectors keep their direction.
+        /// Points and tangents are reversed in order, and the tangent vectors are negated.
         /// </summary>
         public void Reverse()
         {
             Array.Reverse(Points);
             Array.Reverse(Tangents);
+            for (var i = 0; i < Tangents.Length; i++)
+                Tangents[i] = -Tangents[i];
         }
 
         public IParametricCurve2d Clone()
