@@ -34,7 +34,7 @@ namespace BralaVik.Curves.Spirals.InscribedCurves
 
             var fittedLineIn = (Segment2d)newLineIn.Clone();
             var fittedLineOut = (Segment2d)newLineOut.Clone();
-            // Both lines go into the local frame; a clockwise turn is mirrored in x there, so the
+            // Both lines go into the local frame; a clockwise turn is mirrored in y there, so the
             // spiral code only ever handles one turn direction.
             fittedLineIn.Transform(transformForward);
             fittedLineOut.Transform(transformForward);
@@ -146,7 +146,7 @@ namespace BralaVik.Curves.Spirals.InscribedCurves
             if (flagIsClockwise)
             {
                 _isClockwise = true;
-                transformForward.Scale(new Vector2d(-1.0, 1.0));
+                transformForward.Scale(new Vector2d(1.0, -1.0));
             }
 
             else
@@ -157,7 +157,7 @@ namespace BralaVik.Curves.Spirals.InscribedCurves
             var transformBackward = new TransformSequence2();
 
             if (flagIsClockwise)
-                transformBackward.Scale(new Vector2d(-1.0, 1.0));
+                transformBackward.Scale(new Vector2d(1.0, -1.0));
 
             transformBackward
                 .RotationRad(angleIn, Vector2d.Zero)
@@ -177,7 +177,7 @@ namespace BralaVik.Curves.Spirals.InscribedCurves
             var transform = new TransformSequence2();
 
             if (crossProduct < 0)
-                transform.Scale(new Vector2d(-1.0, 1.0));
+                transform.Scale(new Vector2d(1.0, -1.0));
 
             var angleIn = Math.Atan2(unitVectorIn.y, unitVectorIn.x);
 
@@ -335,12 +335,11 @@ namespace BralaVik.Curves.Spirals.InscribedCurves
             var endOfSpiralInPoint = spiralInTransformed.SampleT(1.0);
             var startOfSpiralOutPoint = spiralOutTransformed.SampleT(1.0);
 
-            // Arc2d runs counterclockwise, so for a mirrored clockwise turn it is built from the
-            // other end and then reversed to keep travel order.
+            // Arc2d runs counterclockwise, and a mirrored clockwise turn already bends
+            // counterclockwise in the local frame, so it is built from the entry end as well.
             if (_isClockwise)
             {
-                arc = new Arc2d(arcCenter, startOfSpiralOutPoint, endOfSpiralInPoint);
-                arc.Reverse();
+                arc = new Arc2d(arcCenter, endOfSpiralInPoint, startOfSpiralOutPoint);
                 return arc;
             }
 
