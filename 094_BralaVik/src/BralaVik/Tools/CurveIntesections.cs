@@ -19,7 +19,7 @@ namespace BralaVik.Tools
             // so there is no single crossing point.
             var d = direction1.x * direction2.y - direction1.y * direction2.x;
 
-            if (Math.Abs(d) < Double.Epsilon)
+            if (Math.Abs(d) <= MathUtil.ZeroTolerance * direction1.Length * direction2.Length)
                 return false;
 
             var distance = point2 - point1;
