@@ -50,10 +50,10 @@ class CubicParabolaSpiral : SpiralBase
         var spline = BuildCurve(points);
         if (spline == null) return null;
 
-        // Horizontal ray at height L going in -x; where it crosses the length-over-x polyline
+        // Horizontal ray at height L going in +x; where it crosses the length-over-x polyline
         // gives the abscissa whose arc length is L.
         var abscissa = new Segment2d(new Vector2d(0.0, Beta),
-            new Vector2d(-1.0, 0.0) * CurveIntesections.InfinityValue);
+            new Vector2d(CurveIntesections.InfinityValue, Beta));
 
         var segments = Enumerable.Range(0, spline.PointsCount - 1).Select(index => new Segment2d(spline.Points[index],
             spline.Points[index + 1])).ToList();
