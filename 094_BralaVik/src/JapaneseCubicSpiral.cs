@@ -32,17 +32,19 @@ class JapaneseCubicSpiral : SpiralBase
     /// <returns></returns>
     private IList<Vector2d> CalculateOrdinatesByLength(double? radius, double length)
     {
-        // The lower bound equals length, so the bisection range is empty and each midpoint is
-        // length itself.
-        var lowerBorder = length * 24.0 / 24.0;
+        // The end abscissa lies between zero and length, since the spline is never shorter than
+        // its end abscissa.
+        var lowerBorder = 0.0;
         var higherBorder = length;
 
-        // Four steps only; unless the spline length matches within 1e-10, the result is an empty
-        // list and the whole fit fails.
-        for (int i = 1; i < 5; i++)
+        // Bisect until the spline length matches within 1e-10 or the range can no longer be
+        // halved; the last ordinates are then the closest fit.
+        IList<Vector2d> ordinates = new List<Vector2d>();
+        for (var calculatedLength = (lowerBorder + higherBorder) * 0.5;
+             calculatedLength > lowerBorder && calculatedLength < higherBorder;
+             calculatedLength = (lowerBorder + higherBorder) * 0.5)
         {
-            var calculatedLength = (lowerBorder + higherBorder) * 0.5;
-            var ordinates = CalculateOrdinatesByRadius(calculatedLength, radius);
+            ordinates = CalculateOrdinatesByRadius(calculatedLength, radius);
             var spline = BuildCurve(ordinates);
 
             if (spline == null) return new List<Vector2d>();
@@ -57,7 +59,7 @@ class JapaneseCubicSpiral : SpiralBase
                 lowerBorder = calculatedLength;
         }
 
-        return new List<Vector2d>();
+        return ordinates;
     }
 
     private HermiteSpline2d BuildCurve(IList<Vector2d> pointToCross)
