@@ -33,8 +33,11 @@ namespace Converters
             if (param == null)
                 return DependencyProperty.UnsetValue;
 
-            // Returns the named member whatever the incoming bool is, so binding should only push
-            // back when a button becomes checked.
+            // Returns the named member only when the button becomes checked; an unchecked button
+            // leaves the source as it is.
+            if (!true.Equals(value))
+                return Binding.DoNothing;
+
             return Enum.Parse(targetType, param);
         }
         
