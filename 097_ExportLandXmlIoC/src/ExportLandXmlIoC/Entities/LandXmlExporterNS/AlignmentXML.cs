@@ -152,9 +152,9 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
                         }
                     default:
                         {
-                            // A curve must be followed by a line; a curve in last position makes
-                            // profData[i + 2] run past the end of the list.
-                            if (profData[i + 2] is not JSONLine followingLine)
+                            // A curve must be followed by a line; a curve in last position has
+                            // no following line and gives up the same way.
+                            if (i + 2 >= profData.Count || profData[i + 2] is not JSONLine followingLine)
                                 return new AlignmentProfileCustom();
 
                             // Skips the curve so the next pass starts at the line that follows it.
