@@ -23,7 +23,7 @@ internal sealed partial class LinkAwareSelectionFilter : ISelectionFilter
             return true;
         }
 
-        return _filterProvider.GetFilter().PassesFilter(elem);
+        return _filterProvider.CreateFilter().AllowElement(elem);
     }
 
     public bool AllowReference(Reference reference, XYZ position)
@@ -42,6 +42,6 @@ internal sealed partial class LinkAwareSelectionFilter : ISelectionFilter
             return false;
         }
 
-        return _filterProvider.GetFilter().PassesFilter(linkedElement) && IsAllowedReference(reference, linkedElement);
+        return _filterProvider.CreateFilter().AllowElement(linkedElement) && IsAllowedReference(reference, linkedElement);
     }
 }
