@@ -96,8 +96,8 @@ namespace SelectSimilar
                         var typeId = element.GetTypeId();
                         var elementsByType = new FilteredElementCollector(_doc)
                             .WhereElementIsNotElementType()
-                            .OfClass(element.GetType())
-                            .Where(x => x.GetTypeId().Equals(typeId))
+                            .OfClass(element is SpatialElement ? typeof(SpatialElement) : element.GetType())
+                            .Where(x => x.GetType() == element.GetType() && x.GetTypeId().Equals(typeId))
                             .Select(s => s.Id).ToList();
                         ids = ids.Concat(elementsByType).ToList();
                         break;
