@@ -120,12 +120,17 @@ namespace InsertCivilData.Entities.CivilElements.CivilTopographySurfaceNS
             // Order matters: merging fills _substitutePositionDictionary, which GetFacets reads to
             // redirect vertices.
             var pointsDict = GetPointsWithIndex(firstNode);
+            if (pointsDict.Count == 0)
+            {
+                return false;
+            }
             var distinctPoints = GetDistinctPointsWithIndex(pointsDict);
             _allPoints = GetPoints(distinctPoints);
             _facets = GetFacets(firstFaces,_allPoints);
-            // Gaps in the index range and merged-away indices stay null in _allPoints; they become
-            // XYZ.Zero here so every facet index is in range, but no kept facet refers to them.
-            _points = SubstituteNulls(_allPoints);
+            // Gaps in the index range and merged-away indices stay null in _allPoints; they are
+            // left out of _points here and facet indices are renumbered to match.
+            _facets = RenumberFacets(_facets, _allPoints);
+            _points = _allPoints.Where(x => x != null).ToList();
 
             return true;
         }
@@ -133,6 +138,19 @@ namespace InsertCivilData.Entities.CivilElements.CivilTopographySurfaceNS
         private IList<XYZ> SubstituteNulls(IList<XYZ> points)
         {
             return points.Select((s, index) => s ?? XYZ.Zero).ToList();
+        }
+
+        private IList<PolymeshFacet> RenumberFacets(IList<PolymeshFacet> facets, IList<XYZ> allPoints)
+        {
+            var newIndices = new int[allPoints.Count];
+            int next = 0;
+            for (int i = 0; i < allPoints.Count; i++)
+            {
+                newIndices[i] = allPoints[i] != null ? next++ : -1;
+            }
+            return facets
+                .Select(f => new PolymeshFacet(newIndices[f.V1], newIndices[f.V2], newIndices[f.V3]))
+                .ToList();
         }
 
         private IList<PolymeshFacet> GetFacets(XmlNode faces,IList<XYZ> points)
@@ -161,7 +179,7 @@ namespace InsertCivilData.Entities.CivilElements.CivilTopographySurfaceNS
                             // leave fewer than three and the face is dropped.
                             if (finVertices.Count == 3)
                             {
-                                List<XYZ> facetPoints = finVertices.Select(s => points[s]).ToList();
+                                List<XYZ> facetPoints = finVertices.Select(s => s < points.Count ? points[s] : null).ToList();
                                 // A null corner means the face refers to an index with no point;
                                 // the plan check drops faces whose corners still sit within
                                 // tolerance of each other.
@@ -190,8 +208,8 @@ namespace InsertCivilData.Entities.CivilElements.CivilTopographySurfaceNS
         private IList<XYZ> GetPoints(IList<PointWithIndex> pointsWithIndex)
         {
             // Array length is the highest index plus one, so indices 0, 2, 5 give six slots with
-            // 1, 3 and 4 null. Max throws on an empty list, which happens when the points node has
-            // no indexed children.
+            // 1, 3 and 4 null. Max throws on an empty list, so the caller only passes a non-empty
+            // one.
             XYZ[] result = new XYZ[pointsWithIndex.Max(s => s.Position) + 1];
             foreach (PointWithIndex item in pointsWithIndex)
             {
@@ -453,7 +471,7 @@ namespace InsertCivilData.Entities.CivilElements.CivilTopographySurfaceNS
             
             try
             {
-                // Uses the null-substituted _points so facet indices match positions.
+                // Uses _points without nulls; facet indices were renumbered to match positions.
                 var topographySurface = TopographySurface.Create(doc, _points, _facets);
                 if (!_matId.Equals(ElementId.InvalidElementId))
                 {
