@@ -152,5 +152,16 @@ namespace EnvLoader.Tests
             // chosen, builds no solid.
             Assert.Empty(station.CrossSectionsForSolidCreation);
         }
+
+        [Fact]
+        public void BaseLine_WithAProfileOfOnePoint_IsInvalid()
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml("<Alignment><CoordGeom><Line><Start>0 0</Start><End>0 100</End></Line></CoordGeom>"
+                + "<Profiles><ProfileAlignDes name=\"P\"><PVI>0 10</PVI></ProfileAlignDes></Profiles></Alignment>");
+            IoCContainer.ResolveMain<IXmlCoordinateTransformer>().Init(new Document(), CoordinateSystem.ProjectInternal, xml);
+
+            Assert.False(new AlignmentBaseLine(xml.DocumentElement, "P").IsValid);
+        }
     }
 }

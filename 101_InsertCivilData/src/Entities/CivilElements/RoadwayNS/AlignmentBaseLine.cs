@@ -72,7 +72,12 @@ namespace InsertCivilData.Entities.CivilElements.RoadwayNS
                 return;
             }
             var planLength = _pathMultiCurve.GetCivilCurves().Sum(s => s.Curve.Length);
-            var profileLength = _profileMultiCurve.GetCivilCurves().LastOrDefault().Curve.GetEndPoint(1).X;
+            var lastProfileCurve = _profileMultiCurve.GetCivilCurves().LastOrDefault();
+            if (lastProfileCurve?.Curve == null)
+            {
+                return;
+            }
+            var profileLength = lastProfileCurve.Curve.GetEndPoint(1).X;
             var correctFactor = planLength / profileLength;
             // A profile end X of zero gives an infinite factor, which also returns here.
             if (Math.Abs(1 - correctFactor) > 1e-5)
