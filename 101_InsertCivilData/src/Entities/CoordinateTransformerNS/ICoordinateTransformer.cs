@@ -6,6 +6,6 @@ namespace InsertCivilData.Entities.CoordinateTransformerNS
 {
     internal interface ICoordinateTransformer
     {
-        Point FromRevitToScreenOnFloorPlans(UIDocument uiDoc, XYZ revitPoint);
+        System.Drawing.Point FromRevitToScreenOnFloorPlans(UIDocument uiDoc, XYZ revitPoint);
     }
 }
