@@ -163,5 +163,18 @@ namespace EnvLoader.Tests
 
             Assert.False(new AlignmentBaseLine(xml.DocumentElement, "P").IsValid);
         }
+
+        [Fact]
+        public void CrossSections_AnOutlineOfSeveralCurvesIsJoinedAtItsLastEnd()
+        {
+            RoadwayCrossSection Section(params XYZ[] points) =>
+                new RoadwayCrossSection(points.Zip(points.Skip(1), (a, b) => (Curve)Line.CreateBound(a, b)).ToList(), Side.Left, null);
+            var first = Section(new XYZ(0, 0, 0), new XYZ(0, 5, 0), new XYZ(0, 9, 0));
+            var second = Section(new XYZ(0, 15, 0), new XYZ(0, 12, 0), new XYZ(0, 9, 0));
+
+            var merged = IoCContainer.ResolveMain<ICrossSectionMerger>().Merge(new List<RoadwayCrossSection> { first, second });
+
+            Assert.Equal(4, Assert.Single(merged).CurveLoop.Count());
+        }
     }
 }

@@ -130,14 +130,14 @@ namespace InsertCivilData.Entities.CrossSectionMergerNS
         }
 
         /// <summary>
-        /// This reads the end of the first curve, not the last, so for a multi-curve outline it
-        /// tests the first curve's end point.
+        /// This reads the end of the last curve, so for a multi-curve outline it tests the
+        /// outline's final end point.
         /// </summary>
         bool IsLastPointClose(RoadwayCrossSection crossSection, XYZ lastPoint)
         {
             // Tolerance is 0.00001 in Revit internal units (feet), so ends must coincide almost
             // exactly.
-            return crossSection.CurveLoop.First().GetEndPoint(1).DistanceTo(lastPoint) < 0.00001;
+            return crossSection.CurveLoop.Last().GetEndPoint(1).DistanceTo(lastPoint) < 0.00001;
         }
 
         bool IsFirstPointClose(RoadwayCrossSection crossSection, XYZ lastPoint)
