@@ -222,6 +222,7 @@ internal class LineFilletMaster : ILineFilletMaster
         var transform = CreateTransformForParabolic(lines[i-1], length * 0.5, evc);
         
         var parabolaCurve = CreateIniCurve(lines, i, length);
+        if (parabolaCurve is null) return null;
         SplitLines(lines, i, length);
         
         return new Entities.MultiCurveNS.VerticalCurve(parabolaCurve.CreateTransformed(transform), _xmlCoordinateTransformer.GetElevationCoord(pointNode));
