@@ -97,7 +97,7 @@ internal class LinkElementComparer : ILinkElementComparer
 		newRoadwayLinkElement.ProfileNames = ToListCollectionView(profileTypes);
 		// Keeps the earlier profile by name when the file still has it, else falls back to the
 		// first design profile, then the first existing one; null if none match.
-		ProfileWithType profileWithType = profileTypes.FirstOrDefault((ProfileWithType x) => x.Name.Equals(newRoadwayLinkElement.ProfileName.Name)) ?? profileTypes.FirstOrDefault((ProfileWithType x) => x.Type.Equals(ProfileType.Design)) ?? profileTypes.FirstOrDefault((ProfileWithType x) => x.Type.Equals(ProfileType.Existed));
+		ProfileWithType profileWithType = profileTypes.FirstOrDefault((ProfileWithType x) => x.Name.Equals(newRoadwayLinkElement.ProfileName?.Name)) ?? profileTypes.FirstOrDefault((ProfileWithType x) => x.Type.Equals(ProfileType.Design)) ?? profileTypes.FirstOrDefault((ProfileWithType x) => x.Type.Equals(ProfileType.Existed));
 		newRoadwayLinkElement.ProfileName = profileWithType;
 		newRoadwayLinkElement.SelectedProfileName = profileWithType;
 	}
