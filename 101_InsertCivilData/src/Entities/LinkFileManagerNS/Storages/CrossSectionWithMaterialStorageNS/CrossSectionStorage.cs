@@ -35,9 +35,9 @@ internal class CrossSectionStorage : ICrossSectionStorage
     {
         if (version == null)
             return "SmartPolylineCrossSectionStorage";
-        // Hosts after 2023 use the ".V2" name; null or 2023 and earlier use the older one.
+        // Hosts after 2023 use the "_V2" name; null or 2023 and earlier use the older one.
         return version > 2023 ?
-            BaseName + ".V2" :
+            BaseName + "_V2" :
             "SmartPolylineCrossSectionStorage";
     }
     
