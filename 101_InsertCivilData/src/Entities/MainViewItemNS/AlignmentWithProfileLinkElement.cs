@@ -84,6 +84,9 @@ namespace InsertCivilData.Entities.MainViewItemNS
 
             ProfileName = source.ProfileName;
             SelectedProfileName = source.SelectedProfileName;
+            AlignmentName = source.AlignmentName;
+            _xmlNodeValuesExtractor = source._xmlNodeValuesExtractor;
+            _revitAlignmentCreator = source._revitAlignmentCreator;
             
         }
         public string AlignmentName { get; }
