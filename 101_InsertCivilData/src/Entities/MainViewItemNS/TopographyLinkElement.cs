@@ -109,6 +109,10 @@ namespace InsertCivilData.Entities.MainViewItemNS
             var linkAction = IoCContainer.ResolveMain<ILinkFileWillBeDeletedMessage>().CheckAndPostMessage(this);
 
             var result = CreateNewTopo(doc);
+            if (result.Equals(ViewResult.NotSucceed))
+            {
+                return result;
+            }
 
             if (linkAction.Equals(RemoveAction.Unload))
             {
