@@ -114,9 +114,9 @@ namespace InsertCivilData.Entities.MaterialChangerNS
             foreach (Solid solid in GetSolids(element))
             {
                 ElementId materialId = GetMaterialToSolid(dictNew, solid,linkElement);
-                // The first solid without a material ends the loop, so later solids stay unpainted
-                // even if they have a mapping.
-                if (materialId.Equals(ElementId.InvalidElementId)) return;
+                // A solid without a material is skipped, so later solids with a mapping are still
+                // painted.
+                if (materialId.Equals(ElementId.InvalidElementId)) continue;
 
                 SetMaterialToSolid(element, solid, materialId);
             }
@@ -140,7 +140,7 @@ namespace InsertCivilData.Entities.MaterialChangerNS
         {
             // The key is the stable representation of the first face, the same form the stored
             // dictionary uses.
-            string referenceString = solid.Faces[0]?.Reference?.ConvertToStableRepresentation(_doc) ?? string.Empty;
+            string referenceString = solid.Faces.IsEmpty ? string.Empty : solid.Faces[0]?.Reference?.ConvertToStableRepresentation(_doc) ?? string.Empty;
 
             // Terrain entries are excluded so a section sharing a terrain entry's name cannot give
             // a solid the terrain material.
