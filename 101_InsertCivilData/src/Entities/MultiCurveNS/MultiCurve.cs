@@ -37,6 +37,11 @@ namespace InsertCivilData.Entities.MultiCurveNS
 
         public IMultiCurve CreateTransformed(Transform transform)
         {
+            if (_civilCurves.Count == 0)
+            {
+                return new MultiCurve(_curves.Select(c => c?.CreateTransformed(transform)).ToList(), Type);
+            }
+
             return new MultiCurve(_civilCurves.Select(s => s.CreateTransformed(transform)).ToList(), Type);
 
         }
