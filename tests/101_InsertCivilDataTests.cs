@@ -13,11 +13,13 @@ using InsertCivilData.Entities.CrossSectionMergerNS;
 using InsertCivilData.Entities.LineFilletMasterNS;
 using InsertCivilData.Entities.MainViewItemNS;
 using InsertCivilData.Entities.MultiCurveNS;
+using InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasses;
 using InsertCivilData.Entities.SpiralManagerNS;
 using InsertCivilData.TransitionCreationFactoryNS;
 using InsertCivilData.Entities.XmlCoordinateTransformerNS;
 using InsertCivilData.IoC;
 using InsertCivilData.TestExternalCommandsNS;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace EnvLoader.Tests
@@ -175,6 +177,15 @@ namespace EnvLoader.Tests
             var merged = IoCContainer.ResolveMain<ICrossSectionMerger>().Merge(new List<RoadwayCrossSection> { first, second });
 
             Assert.Equal(4, Assert.Single(merged).CurveLoop.Count());
+        }
+
+        [Fact]
+        public void JsonPoint_ReadsAWholeNumberOfItsFloat64Group()
+        {
+            var point = JsonConvert.DeserializeObject<EnvJSONPoint>("{\"float64\":{\"x\":3,\"y\":4.5}}");
+
+            Assert.Equal(3, point.x);
+            Assert.Equal(4.5, point.y);
         }
     }
 }

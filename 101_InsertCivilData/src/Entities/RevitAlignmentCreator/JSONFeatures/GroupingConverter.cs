@@ -189,6 +189,8 @@ namespace InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures
                             var intValue = Convert.ToInt32(reader.Value);
                             property.SetValue(instance, Enum.ToObject(property.PropertyType, intValue));
                         }
+                        else if (simpleValueType == typeof(double) && reader.Value is long)
+                            property.SetValue(instance, Convert.ToDouble(reader.Value));
                         else
                             property.SetValue(instance, reader.Value);
                     }
