@@ -132,18 +132,18 @@ namespace InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures.JSONClasse
         public Double GetProfileStart()
         {
             // Station of the first profile point, or 0 when there is no profile curve.
-            return profileGeometry.curves.FirstOrDefault()?.GetCurve().Tessellate().FirstOrDefault()?.X ?? 0;
+            return profileGeometry.curves.FirstOrDefault()?.GetCurve()?.Tessellate().FirstOrDefault()?.X ?? 0;
         }
 
         public Double GetPlanLength()
         {
-            return horizontalGeometry.curves.Sum(s => s.GetCurve().Length);
+            return horizontalGeometry.curves.Sum(s => s.GetCurve()?.Length ?? 0);
         }
 
         public Double GetProfileEnd()
         {
             // Station of the last profile point, or 0 when there is no profile curve.
-            return profileGeometry.curves.LastOrDefault()?.GetCurve().Tessellate().LastOrDefault()?.X ?? 0;
+            return profileGeometry.curves.LastOrDefault()?.GetCurve()?.Tessellate().LastOrDefault()?.X ?? 0;
         }
     }
 }
