@@ -175,7 +175,7 @@ namespace InsertCivilData.Entities.RoadExploderNS
             // References must be computed or the stable-representation lookup has nothing to
             // convert.
             var geomElem = element.get_Geometry(new Options { ComputeReferences = true });
-            return geomElem.Where(x => x is Solid).Cast<Solid>().ToList();
+            return geomElem.Where(x => x is Solid).Cast<Solid>().Where(s => s.Faces.Size > 0).ToList();
         }
 
         private Element GetSolidElement(LinkElement linkElement)
