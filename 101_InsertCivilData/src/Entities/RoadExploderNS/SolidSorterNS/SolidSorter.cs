@@ -14,10 +14,10 @@ namespace InsertCivilData.Entities.RoadExploderNS.SolidSorterNS
     internal class SolidSorter: ISolidSorter
     {
         /// <summary>
-        /// Negative, so each box shrinks by 0.1 on every side; e.g. X from 0 to 10 becomes 0.1 to
-        /// 9.9. Solids that only touch may then fail the box test.
+        /// Positive, so each box grows by 0.1 on every side; e.g. X from 0 to 10 becomes -0.1 to
+        /// 10.1. Solids that only touch then pass the box test.
         /// </summary>
-        private double _tolerance = -0.1;
+        private double _tolerance = 0.1;
 
         public IList<List<Solid>> Sort(IList<Solid> solids)
         {
