@@ -168,6 +168,10 @@ internal class MainSpiralManager : BaseSpiralManager, ISpiralManager
     double value)
   {
     (Line rebasedLineIn, Line rebasedLineOut) = RebaseLines(lineIn.GetCurve() as Line, lineOut.GetCurve() as Line);
+    if (rebasedLineIn == null)
+    {
+      return TransitionCreationResult.CreateInvalid(Strings.Parabola_Is_Invalid);
+    }
     // Rotating a quarter turn about X moves the vertical profile plane (XZ) into XY, where the
     // fillet builder works; the result is rotated back with the inverse.
     Transform transform = Transform.CreateRotation(XYZ.BasisX, Math.PI / 2);
