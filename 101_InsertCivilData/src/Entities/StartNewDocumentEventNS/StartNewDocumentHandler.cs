@@ -30,6 +30,7 @@ internal class StartNewDocumentHandler : IExternalEventHandler
     private Document _tempDoc;
     private View _iniView;
     private string _tempProjectPath;
+    private bool _iniViewCreated;
 
     public StartNewDocumentHandler()
     {
@@ -186,6 +187,11 @@ internal class StartNewDocumentHandler : IExternalEventHandler
 
     private void DeleteTemporaryView()
     {
+        // Only a view that CopyResultingTopos created in the original document is deleted there.
+        if (!_iniViewCreated)
+        {
+            return;
+        }
         using var t = new Transaction(_iniDoc);
         t.Start("InsertCivilData_DeleteTemporaryView");
         _iniDoc.Delete(IoCContainer.ResolveMain<ISplitViewManager>().GetElementId());
@@ -197,14 +203,15 @@ internal class StartNewDocumentHandler : IExternalEventHandler
     {
         // Unsubscribes before closing so the handler runs only once.
         _uiApp.Idling -= CloseTempDoc;
+        var tempPath = _tempDoc.PathName;
         _tempDoc.Close(false);
         var currentState = IoCContainer.ResolveMain<ICurrentState>();
         currentState.IsInAssistantMode = false;
 
-        // Reads PathName after Close; the file is deleted only once Revit has released it.
-        if (File.Exists(_tempDoc.PathName))
+        // Uses the path read before Close; the file is deleted only once Revit has released it.
+        if (File.Exists(tempPath))
         {
-            File.Delete(_tempDoc.PathName);
+            File.Delete(tempPath);
         }
     }
 
@@ -223,6 +230,7 @@ internal class StartNewDocumentHandler : IExternalEventHandler
 
     private void CopyResultingTopos()
     {
+        _iniViewCreated = false;
         // Nothing to bring back means the originals stay untouched and no transactions are opened.
         var tops = CollectTopoIds();
         if (!tops.Any())
@@ -235,6 +243,7 @@ internal class StartNewDocumentHandler : IExternalEventHandler
         using var tg = new TransactionGroup(_iniDoc);
         tg.Start("InsertCivilData_CopyResultingTopos");
         CreateDefaultView(_iniDoc);
+        _iniViewCreated = true;
         var res = CopyNewTopos(tops);
         DeleteIniTopos();
         RemoveUnnecessaryInteriorPoints(res);
