@@ -26,7 +26,7 @@ namespace InsertCivilData.Entities.Views.ChangePathViewNS
             try
             {
                 openFileDlg.Filter =
-                    @"RoadAlignment, SSM, DBI, Superelevation XML files | RoadwayAlignment_Get.xml;SSM_GET.xml;DBI_GET;SE_GET.xml";
+                    @"RoadAlignment, SSM, DBI, Superelevation XML files | RoadwayAlignment_Get.xml;SSM_GET.xml;DBI_GET.xml;SE_GET.xml";
                 // FilterIndex is 1-based, and the filter string defines only one pair, so 2 points
                 // past the last filter.
                 openFileDlg.FilterIndex = 2;
