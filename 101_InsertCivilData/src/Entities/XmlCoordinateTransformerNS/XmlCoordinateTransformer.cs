@@ -166,6 +166,11 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
         public XYZ GetCrossSectCoord(XmlNode node)
         {
             var p = GetCoordFromNode(node);
+            if (p == null)
+            {
+                return null;
+            }
+
             var internalP = ToInternalUnits(p);
             // Cross-section points keep local coordinates with the second and third axes swapped
             // and no project transform.
@@ -176,6 +181,12 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
         public IList<int> GetPositions(XmlNode node)
         {
             var p = GetCoordFromNode(node);
+            // A node that gives no point yields no positions, so the caller skips the face.
+            if (p == null)
+            {
+                return new List<int>();
+            }
+
             // Casting truncates toward zero, e.g. 2.9 becomes 2.
             return new List<int>() { (int)p.X, (int)p.Y, (int)p.Z };
         }
