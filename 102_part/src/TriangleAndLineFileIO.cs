@@ -51,7 +51,7 @@ internal sealed class TriangleAndLineFileIO : FileIoBase
             {
                 // Each line must hold at least three space-separated numbers; a blank or shorter
                 // line throws here, so the file must contain no empty lines.
-                var point = line.Replace(" ", ",").Split(' ').Where(c => !string.IsNullOrEmpty(c)).Select(c => c.Replace(",", " ")).Select(double.Parse).ToList();
+                var point = line.Split(' ').Where(c => !string.IsNullOrEmpty(c)).Select(c => double.Parse(c, CultureInfo.InvariantCulture)).ToList();
                 points.Add(new EnvPoint(point[0], point[1], point[2]) );
                 iter++;
 
@@ -120,7 +120,7 @@ internal sealed class TriangleAndLineFileIO : FileIoBase
             string line;
             while ((line = streamReader.ReadLine()) != null)
             {                    
-                var point = line.Replace(" ", ",").Split(' ').Where(c => !string.IsNullOrEmpty(c)).Select(c => c.Replace(",", " ")).Select(double.Parse).ToList();
+                var point = line.Split(' ').Where(c => !string.IsNullOrEmpty(c)).Select(double.Parse).ToList();
                 points.Add(new EnvPoint(point[0], point[1], point[2]));
                 iter++;
 
@@ -148,15 +148,14 @@ internal sealed class TriangleAndLineFileIO : FileIoBase
 
         File.Create(path).Dispose();
 
-        // First line holds the triangle's points, each rendered by its own ToString;
-        // DeserializeProfilingWallLine expects them separated by '#', so ToString output must end
-        // in or contain that separator for the round trip.
-        File.AppendAllText(path, string.Join(" ", controllingTriangle.Points.Select(point => point.ToString()).ToList()) + Environment.NewLine);
+        // First line holds the triangle's points, each written as "X Y Z" by PointToString and
+        // separated by '#', as DeserializeProfilingWallLine expects.
+        File.AppendAllText(path, string.Join("#", controllingTriangle.Points.Select(point => PointToString(point.ToXYZ())).ToList()) + Environment.NewLine);
         foreach (var line in controllingTriangle.IntersectionLines)
         {
             // Each following line holds one intersection line as its two end points, start then
             // end.
-            File.AppendAllText(path, string.Join(" ", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(point => point.ToString()).ToList()) + Environment.NewLine);
+            File.AppendAllText(path, string.Join("#", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(point => PointToString(point.ToXYZ())).ToList()) + Environment.NewLine);
         }
     }
 
@@ -202,7 +201,7 @@ internal sealed class TriangleAndLineFileIO : FileIoBase
         File.Create(path).Dispose();
         foreach (var line in profilingWallLines)
         {
-            File.AppendAllText(path, string.Join(" ", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(point => point.ToString()).ToList()) + Environment.NewLine);
+            File.AppendAllText(path, string.Join("#", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(point => PointToString(point.ToXYZ())).ToList()) + Environment.NewLine);
         }
     }
 
