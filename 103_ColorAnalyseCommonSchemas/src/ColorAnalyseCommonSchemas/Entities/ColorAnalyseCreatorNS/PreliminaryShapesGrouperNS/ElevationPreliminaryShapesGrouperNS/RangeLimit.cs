@@ -30,8 +30,8 @@ namespace ColorAnalyseCommonSchemas.Entities.ColorAnalyseCreatorNS.PreliminarySh
         #region IEQUATABLE
         /// <summary>
         /// Both ends of this range are shifted up by 1e-5, with missing ends left open. The
-        /// argument's ends are read through .Value, so both must be set or
-        /// InvalidOperationException is thrown. Example: this [0,10] against [10,20] gives true,
+        /// argument's missing ends are likewise treated as open, without the shift.
+        /// Example: this [0,10] against [10,20] gives true,
         /// because 10.00001 lies strictly inside (10,20).
         /// </summary>
         public bool Intersects(RangeLimit rangeLimit)
@@ -41,9 +41,9 @@ namespace ColorAnalyseCommonSchemas.Entities.ColorAnalyseCreatorNS.PreliminarySh
 
             // True when either shifted end of this range lies strictly inside the other range, or
             // when either range lies wholly inside the other.
-            if (IsAnyInside(thisStart, thisEnd, rangeLimit.StartValue.Value, rangeLimit.EndValue.Value) ||
-                AreBothInside(thisStart, thisEnd, rangeLimit.StartValue.Value, rangeLimit.EndValue.Value) ||
-                AreBothInside(rangeLimit.StartValue.Value, rangeLimit.EndValue.Value, thisStart, thisEnd))
+            if (IsAnyInside(thisStart, thisEnd, rangeLimit.GetStartValueDouble(), rangeLimit.GetEndValueDouble()) ||
+                AreBothInside(thisStart, thisEnd, rangeLimit.GetStartValueDouble(), rangeLimit.GetEndValueDouble()) ||
+                AreBothInside(rangeLimit.GetStartValueDouble(), rangeLimit.GetEndValueDouble(), thisStart, thisEnd))
                 return true;
 
             return false;
