@@ -238,5 +238,20 @@ namespace EnvLoader.Tests
             Assert.All(pieces.Take(2).SelectMany(p => p.Points), p => Assert.True(p.Z <= 5 + 1e-9));
             Assert.All(pieces[2].Points, p => Assert.True(p.Z >= 5 - 1e-9));
         }
+
+        // A range whose start and end both cut the triangle gets the part between them: 0.4 of this triangle, between 3 and 7.
+        [Fact]
+        public void GetPointsWithColor_ARangeCutAtBothEnds_GetsOnlyThePartBetweenThem()
+        {
+            StandInColorAnalysis.Load(StandInColorAnalysis.Project());
+            var schema = StandInColorAnalysis.Schema(new List<double> { 3, 7 }, new[] { true, true, true }, A, B, C);
+            var triangle = new List<XYZ> { new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(0, 10, 10) };
+            double Area(IList<XYZ> p) => (p[1] - p[0]).CrossProduct(p[2] - p[0]).GetLength() / 2;
+
+            var middle = schema.GetPointsWithColor(triangle).Where(p => Rgb(p.Color).Equals(Rgb(B))).ToList();
+
+            Assert.Equal(0.4 * Area(triangle), middle.Sum(p => Area(p.Points)), 9);
+            Assert.All(middle.SelectMany(p => p.Points), p => Assert.InRange(p.Z, 3 - 1e-9, 7 + 1e-9));
+        }
     }
 }

@@ -703,11 +703,11 @@ namespace ColorAnalyseCommonSchemas.Entities.RevitWindowsNS.AnalysWindowNS.MVVM.
 				}
 
 				// Both planes cut the triangle: keep both sets of cut points and the vertices
-				// below the end plane.
+				// between the two planes.
 				if (areAnyStart & areAnyEnd)
 				{
 					intersects.AddRange(intersectsEnd);
-					intersects.AddRange(allXYZs.Where(x => x.Z < endValue).ToList());
+					intersects.AddRange(allXYZs.Where(x => x.Z > startValue && x.Z < endValue).ToList());
 					currentXYZs = intersects.Distinct(new XYZComparer(0.00001)).ToList();
 				}
 
