@@ -45,6 +45,8 @@ internal sealed class ElementSelectionFilter:ISelectionFilter
 
         // GetLinkDocument returns null for an unloaded link.
         Document linkedDoc = rli.GetLinkDocument();
+        if (linkedDoc == null)
+            return rootElem;
         Reference rootReference = reference.CreateReferenceInLink();
 
         return linkedDoc.GetElement(rootReference);
