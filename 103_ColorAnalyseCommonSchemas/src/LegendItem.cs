@@ -67,8 +67,7 @@ internal sealed class LegendItem : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// This setter raises no PropertyChanged, so a binding only sees the new value when IsValid
-    /// raises its own notification.
+    /// This setter raises no PropertyChanged; the IsValid setter, which sets it, raises it.
     /// </summary>
     public Visibility ColorVisibility
     {
@@ -118,6 +117,8 @@ internal sealed class LegendItem : INotifyPropertyChanged
             TextVisibility = IsValid ? Visibility.Collapsed : Visibility.Visible;
             _actionChangedValid?.Invoke(IsValid);
             OnPropertyChanged(nameof(IsValid));
+            OnPropertyChanged(nameof(ColorVisibility));
+            OnPropertyChanged(nameof(TextVisibility));
         }
     }
     public bool HasStartValue 
