@@ -862,7 +862,7 @@ internal sealed class ColorSchemeEditorViewModel : INotifyPropertyChanged
     {
         var internalBaseElevation = GetInternalBaseElevation();
 
-        SelectedSchema.SetBaseElevation(SelectedElevationBaseItem.GetUniqueId(), internalBaseElevation);
+        SelectedSchema.SetBaseElevation(SelectedElevationBaseItem?.GetUniqueId() ?? string.Empty, internalBaseElevation);
     }
 
     public bool IsElevationBaseComboBoxAvailable
@@ -974,7 +974,7 @@ internal sealed class ColorSchemeEditorViewModel : INotifyPropertyChanged
 
             // The same scheme selected again is a no-op. The flag checked above blocks re-entrant
             // sets while the confirmation box is open.
-            if (_selectedColorScheme.UniqueId.Equals(value.UniqueId))
+            if (_selectedColorScheme != null && _selectedColorScheme.UniqueId.Equals(value.UniqueId))
                 return;
 
             var cacheColorScheme = _selectedColorScheme;
@@ -983,7 +983,7 @@ internal sealed class ColorSchemeEditorViewModel : INotifyPropertyChanged
             // colours, so the user confirms first. If the user declines, the field is briefly set
             // to the new value and then reverted on the dispatcher, so the combo box sees an
             // actual change back to the old value.
-            if (_selectedColorScheme.IsCustom && !value.IsCustom)
+            if (_selectedColorScheme != null && _selectedColorScheme.IsCustom && !value.IsCustom)
             {
                 _changingMessageBox_ = true;
                 var dialogResult =
