@@ -159,6 +159,10 @@ internal sealed class MaterialsManager : IMaterialsManager
         if (idsToDelete.AnyGoodElement())
         {
             _doc.Delete(idsToDelete);
+            foreach (var key in _materialsDictionary.Where(m => idsToDelete.Contains(m.Value.Id)).Select(m => m.Key).ToList())
+            {
+                _materialsDictionary.Remove(key);
+            }
         }
     }
 
