@@ -41,9 +41,9 @@ internal sealed class SchemaRecordCleaner : ILanguageLoader
     }
     private void УдалитьСтрокуИзСхемыRevit(IList<string> schemeUniqueIds)
     {
-        // Each journal record maps to one element id. GetElement must find every unique id, or .Id
-        // throws.
-        var elementList = schemeUniqueIds.SelectMany(ПолучитьЗаписиПоУникальномуID).Select(a => _analysisRecordsJournal.GetColorAnalysElementUniqueId(a)).Select(e => _document.GetElement(e).Id).ToList();
+        // Each journal record maps to one element id. Unique ids that GetElement cannot find are
+        // skipped.
+        var elementList = schemeUniqueIds.SelectMany(ПолучитьЗаписиПоУникальномуID).Select(a => _analysisRecordsJournal.GetColorAnalysElementUniqueId(a)).Select(e => _document.GetElement(e)).Where(el => el != null).Select(el => el.Id).ToList();
         if (!CollectionHelper.IsNotNullOrEmpty(elementList)) return;
         _selectionHandler.HandleSelection(_uiApplication, elementList);
     }
