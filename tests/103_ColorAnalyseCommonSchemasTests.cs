@@ -253,5 +253,21 @@ namespace EnvLoader.Tests
             Assert.Equal(0.4 * Area(triangle), middle.Sum(p => Area(p.Points)), 9);
             Assert.All(middle.SelectMany(p => p.Points), p => Assert.InRange(p.Z, 3 - 1e-9, 7 + 1e-9));
         }
+
+        // A link whose model is not loaded holds no topography: the pick's filter refuses it, and selected it starts no analysis.
+        [Fact]
+        public void UnloadedLink_IsRefusedByThePickFilter_AndSelectedGivesNoSurface()
+        {
+            var doc = StandInColorAnalysis.Project();
+            var link = doc.AddElement(new RevitLinkInstance(null, Transform.Identity));
+            var uiApp = new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) };
+            uiApp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { link.Id });
+            IoCContainer.ResolveMain<IAnalysisRecordsJournal>().InitFromDocument(doc);
+            var filter = IoCContainer.ResolveMain<ColorAnalyseCommonSchemas.Entities.SelectionFiltersNS.ISelectionFilterProvider>()
+                .CreateSelectionFilter(uiApp, SelectionFilterKind.TopoElemSelectionFilter);
+
+            Assert.False(filter.AllowReference(new Reference(link), XYZ.Zero));
+            Assert.Null(IoCContainer.ResolveMain<IItemProvider>().ProvideItem(uiApp));
+        }
     }
 }

@@ -162,7 +162,7 @@ internal sealed class TopographySurfacePicker : IItemProvider
         foreach (var elementReference in listRef)
         {
             var element = GetElementLinkCorrected(elementReference);
-            if (!composite.PassesFilter(element))
+            if (element == null || !composite.PassesFilter(element))
             {
                 continue;
             }
@@ -193,6 +193,11 @@ internal sealed class TopographySurfacePicker : IItemProvider
         }
 
         var doc = rli.GetLinkDocument();
+        if (doc == null || reference.LinkedElementId == ElementId.InvalidElementId)
+        {
+            return null;
+        }
+
         var newRef = reference.CreateReferenceInLink();
         return doc.GetElement(newRef);
     }
