@@ -69,11 +69,11 @@ internal sealed partial class ViewResetter : ViewConfigurator
         // becomes 0.
         var offset = y - level?.ProjectElevation;
         viewRange.SetOffset(PlanViewPlane.TopClipPlane, offset ?? 0);
-        // Every plane except the top clip plane is unbound from its level, and the view range is
+        // Every plane except the top clip and cut planes is unbound from its level, and the view range is
         // written back only once, at the end.
         foreach (var key in System.Enum
             .GetValues(typeof(PlanViewPlane)).Cast<PlanViewPlane>()
-            .Where(item => item != PlanViewPlane.TopClipPlane).ToList())
+            .Where(item => item != PlanViewPlane.TopClipPlane && item != PlanViewPlane.CutPlane).ToList())
         {
             viewRange.SetLevelId(key, ElementId.InvalidElementId);
         }
