@@ -97,7 +97,7 @@ namespace PasteRailing.Storages.Obsolete
             var dataStorage = GetOrCreateFirstDataStorage(options.Document, schema);
             var entity = new Entity(schema);
             var railingType = options.Document.GetElement(options.RailingTypeUniqueId);
-            var railingTypeInt = railingType?.IsValidObject == true ? railingType.UniqueId : string.Empty;
+            var railingTypeInt = railingType?.IsValidObject == true ? railingType.Id.IntegerValue : ElementId.InvalidElementId.IntegerValue;
             entity.Set("railingTypeUniqueId", railingTypeInt);
             entity.Set("offsetEnd", options.OffsetEnd, DisplayUnitType.DUT_DECIMAL_FEET);
             entity.Set("offsetPath", options.OffsetPath, DisplayUnitType.DUT_DECIMAL_FEET);
