@@ -67,9 +67,9 @@ namespace PasteRailing.Storages.Obsolete
         {
             var schema = GetOrCreateSchema();
             var entity = new Entity(schema);
-            entity.Set("railingId", railing.Id.IntegerValue);
-            entity.Set("railingTypeUniqueId", railing.GetTypeId().IntegerValue);
-            entity.Set("hostId", railing.HostId.IntegerValue);
+            entity.Set("railingId", (long)railing.Id.IntegerValue);
+            entity.Set("railingTypeUniqueId", (long)railing.GetTypeId().IntegerValue);
+            entity.Set("hostId", (long)railing.HostId.IntegerValue);
             entity.Set("offsetEnd", options.OffsetEnd, DisplayUnitType.DUT_DECIMAL_FEET);
             entity.Set("offsetPath", options.OffsetPath, DisplayUnitType.DUT_DECIMAL_FEET);
             entity.Set("joinRailing", options.JoinRailing);
@@ -81,7 +81,7 @@ namespace PasteRailing.Storages.Obsolete
         {
             // The stored type id is turned back into a UniqueId. If the type no longer exists, an
             // empty string is used.
-            var railingTypeInt = entity.Get<int>("railingTypeUniqueId");
+            var railingTypeInt = (int)entity.Get<long>("railingTypeUniqueId");
             var offsetEnd = entity.Get<double>("offsetEnd", DisplayUnitType.DUT_DECIMAL_FEET);
             var offsetBegin = entity.Get<double>("offsetPath", DisplayUnitType.DUT_DECIMAL_FEET);
             var joinRailing = entity.Get<bool>("joinRailing");
@@ -110,22 +110,22 @@ namespace PasteRailing.Storages.Obsolete
         {
             // Builds an ElementId from the stored integer. The element it names may since have
             // been deleted.
-            var railingId = new ElementId(entity.Get<int>("railingId"));
+            var railingId = new ElementId((int)entity.Get<long>("railingId"));
             return railingId;
         }
 
         public static IList<ElementId> GetWallIds(Entity entity)
         {
             // Turns each stored wall id into an ElementId, in stored order.
-            var wallIds = entity.Get<IList<int>>("parentWalls")
-                .Select(x => new ElementId(x))
+            var wallIds = entity.Get<IList<long>>("parentWalls")
+                .Select(x => new ElementId((int)x))
                 .ToList();
             return wallIds;
         }
 
         public static ElementId GetHostId(Entity entity)
         {
-            var hostId = new ElementId(entity.Get<int>("hostId"));
+            var hostId = new ElementId((int)entity.Get<long>("hostId"));
             return hostId;
         }
     }
