@@ -229,9 +229,8 @@ namespace PasteRailing.Storages
             entity.Set<double>("Railing.Offset.End", info.Options.OffsetEnd, DisplayUnitType.DUT_DECIMAL_FEET);
             entity.Set<double>("Railing.Offset.Path", info.Options.OffsetPath, DisplayUnitType.DUT_DECIMAL_FEET);
             entity.Set<bool>("Railing.Join", info.Options.JoinRailing);
-            // Each parent wall id must still resolve to an element here, or p.UniqueId is read
-            // from null; unlike the railing and host, walls get no existence check.
-            IList<string> parentWallIds = info.ParentWallIds.Select(doc.GetElement).Select(p => p.UniqueId).ToList();
+            // Parent wall ids that no longer resolve to a valid element are left out of the list.
+            IList<string> parentWallIds = info.ParentWallIds.Select(doc.GetElement).Where(p => p?.IsValidObject == true).Select(p => p.UniqueId).ToList();
             entity.Set<IList<string>>("Walls.Id.Unique", parentWallIds);
             var host = doc.GetElement(info.HostId);
             // A missing or invalidated host is stored as an empty string rather than failing the
