@@ -27,13 +27,18 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                if (ds != null)
+                {
+                    doc.Delete(ds.Id);
+                }
+                ds = null;
             }
         }
         else
         {
             using (Transaction transaction = new Transaction(doc))
             {
-                // The commit runs even if creation failed, so a half-made element may be kept.
+                // The commit runs only if creation succeeded; otherwise the work is rolled back.
                 transaction.Start("New");
                 try
                 {
@@ -43,8 +48,16 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    ds = null;
                 }
-                transaction.Commit();
+                if (ds != null)
+                {
+                    transaction.Commit();
+                }
+                else
+                {
+                    transaction.RollBack();
+                }
             }
         }
         return ds;
