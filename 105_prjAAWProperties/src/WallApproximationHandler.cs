@@ -79,7 +79,17 @@ internal sealed class WallApproximationHandler : IExtendedExtrenalEventHandler, 
               // Restarting the group after the rollback means each apply replaces the previous
               // result instead of stacking on top of it.
               trGroup.Start();                
-              ReCreateWalls();                
+              try
+              {
+                ReCreateWalls();
+              }
+              catch (Exception)
+              {
+                // A failed rebuild keeps none of its walls: the group starts again from the walls as
+                // they were, and the window stays open for another apply.
+                trGroup.RollBack();
+                trGroup.Start();
+              }
               // The state is reset so the next interruption is not read as another apply.
               ApplicationState.CurrentState = State.Unknown;
               continue;
@@ -142,6 +152,7 @@ internal sealed class WallApproximationHandler : IExtendedExtrenalEventHandler, 
     }
     catch (Exception ex)
     {
+      throw;
     }      
   }
 }
