@@ -35,7 +35,7 @@ internal sealed partial class WallChainBuilder
     {
       Curve trimmedCurve = ExporterIFCUtils.GetWallTrimmedCurve(w);
       // Clones the curve so the stored result does not depend on the returned object.
-      reference = trimmedCurve?.Clone();
+      reference = trimmedCurve?.Clone() ?? reference;
     }
     catch (Exception ex)
     {
