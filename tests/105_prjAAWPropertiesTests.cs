@@ -65,6 +65,17 @@ namespace EnvLoader.Tests
             Assert.Equal("0.00-3.00 2.00-5.00 4.00-7.00 6.00-9.00 8.00-11.00", Spans(overlaps));
         }
 
+        // A path shorter than the shortest chord allowed (short chords joined) stays one chord.
+        [Fact]
+        public void Split_APathShorterThanTheShortestChord_StaysOneChord()
+        {
+            var path = new[] { (Curve)Line.CreateBound(XYZ.Zero, new XYZ(2, 0, 0)) };
+
+            var chord = prjAAWProperties.ApproximateWallPath.Splitter.Splitters.AbstractElementSplitter.SplitCurvesLines(path, 3, 0, true, 3).Single();
+
+            Assert.True(chord.GetEndPoint(0).IsAlmostEqualTo(XYZ.Zero) && chord.GetEndPoint(1).IsAlmostEqualTo(new XYZ(2, 0, 0)));
+        }
+
         [Fact]
         public void Handler_OnFinish_RebuildsOnlyWhenAValueChangedSinceTheLastApply()
         {

@@ -188,7 +188,7 @@ public partial class Splitter
 		}
 		// A final chord shorter than the minimum is merged with the one before it into one line;
 		// at least two lines are needed here.
-		if (((Curve)list.Last()).ApproximateLength < _minLength)
+		if (list.Count > 1 && ((Curve)list.Last()).ApproximateLength < _minLength)
 		{
 			Line line2 = list.Pop();
 			Line item = list.Pop();
