@@ -66,8 +66,8 @@ namespace prjAAWProperties.ApproximateWallPath
 					// Nothing is deleted unless the user answers Yes.
 					var res = MessageBox.Show(LanguageLoader.Localize(StringCache.dr(1194077734)), LanguageLoader.Localize(StringCache.dr(1194077691)), MessageBoxButton.YesNo) == MessageBoxResult.Yes;
 					if(res)
-						foreach(var el in deletingElements)
-							doc.Delete(el.Id);
+						foreach(var id in deletingElements.Select(x => x.Id).Distinct().ToList())
+							doc.Delete(id);
 				}
 			}
 		}
@@ -210,7 +210,7 @@ namespace prjAAWProperties.ApproximateWallPath
 							try
 							{
 								doc.Delete(bv.Id);
-							}catch(Exception){}
+							}catch(Exception ex){ Log.LogError(ex, $"{bv.Id}"); }
 						}
 
 						var isStarted = tr.HasStarted();
@@ -219,12 +219,12 @@ namespace prjAAWProperties.ApproximateWallPath
 							tr.Commit();
 						}
 					}
-				}catch(Exception){}
+				}catch(Exception ex){ Log.LogError(ex, $"{wWalls}"); }
 			}
 
 			MainCleaningMethod(hordeLength, doc, createElements);
 
-			return CleaningMethod(createElements, new[] { hordeLength, secondHordeLength });
+			return CleaningMethod(createElements.Where(e => e.IsValidObject).ToList(), new[] { hordeLength, secondHordeLength });
 		}
 
 		public static List<List<Wall>> GetWallsGroups(List<Wall> walls)
@@ -308,6 +308,8 @@ namespace prjAAWProperties.ApproximateWallPath
 			// profile.
 			points.AddRange(Enumerable.Reverse(topPoints));
 			points = ViewHelpers.RemoveClosePoints(points, ApproximationDefaults.Tolerance).ToList();
+			if(points.Count < 3)
+				return;
 
 			var sketch = w.Document.GetElement(w.SketchId) as Sketch;
 			try
