@@ -254,5 +254,18 @@ namespace EnvLoader.Tests
 
             Assert.Equal(lawn.Id, group.Clone().FloorRepresentation?.Id);
         }
+
+        // A group whose name holds a path separator is still exported.
+        [Fact]
+        public void AGroupNamedWithASlash_IsExported()
+        {
+            var doc = new Document();
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Oak and pine.zip");
+
+            GroupExporter.ExportGroup(new EnvPlantingGroup(doc, null) { Name = "Oak/Pine" }, file, doc);
+
+            Assert.True(System.IO.File.Exists(file));
+            System.IO.File.Delete(file);
+        }
     }
 }

@@ -71,8 +71,8 @@ internal static class GroupExporter {
             string jsonGroup = JsonConvert.SerializeObject(
                 groupObject, 
                 Formatting.Indented);
-            // This file name uses the raw group name, not the sanitized folder name.
-            File.WriteAllText(Path.Combine(tempFolder, group.Name + ".json"), jsonGroup);
+            // This file name uses the sanitized folder name.
+            File.WriteAllText(Path.Combine(tempFolder, folderName + ".json"), jsonGroup);
             // Several group entries may share one type; only the first per ElementId is kept, so
             // each family is saved once.
             var typeRelations = group.Types
@@ -115,7 +115,7 @@ internal static class GroupExporter {
             File.Move(zipRoute, fileName);
         }
         catch (Exception) {
-            throw new Exception();
+            throw;
         }
         finally {
             // Runs on success and on failure, so the temp folder never outlives the call.
