@@ -151,8 +151,8 @@ namespace PlantingFamilyManager.Common
             {
                 result = parent as FrameworkElement;
                 // The cast on the line above gives null for a visual that is not a
-                // FrameworkElement, and reading Tag then throws.
-                if (result.Tag is string && Equals(result.Tag, Properties.Resources.PathBrowserItem)) break;
+                // FrameworkElement, and such a visual is passed over.
+                if (result != null && result.Tag is string && Equals(result.Tag, Properties.Resources.PathBrowserItem)) break;
 
                 var temparent = VisualTreeHelper.GetParent(parent);
 
