@@ -644,7 +644,7 @@ namespace PlantingFamilyManager.Main
                     t.Start(RevitRepository.TransactionNameSpellingCorrecter);
 
                     // An item whose view type is neither ThreeD nor FloorPlan leaves newSymbol
-                    // null, and the get_Parameter call below then throws.
+                    // null, and no visibility value is then set for it.
                     if (viewType.Equals(ViewType.ThreeD))
                     {
                         newSymbol = doc.FamilyCreate.NewFamilyInstance(XYZ.Zero, familySymbolLoaded, StructuralType.NonStructural);
@@ -676,7 +676,7 @@ namespace PlantingFamilyManager.Main
                             parametr.Set(newVisibilityValue);
                         }
                     }
-                    else
+                    else if (newSymbol != null)
                     {
                         int newVisibilityValue = RevitElementVisibilityUtils.GetVisibilityParameterValue(item, true);
                         Parameter parametr = newSymbol.get_Parameter(BuiltInParameter.GEOM_VISIBILITY_PARAM);
