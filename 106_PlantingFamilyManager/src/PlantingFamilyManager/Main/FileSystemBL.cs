@@ -472,19 +472,25 @@ namespace PlantingFamilyManager.Main
 
             //Kreira su nova imena za file u going direktoriju
             string newZipPath = Path.Combine(tempDirectoryPath, newName + ApplicationSettings.IMAGE_EXTENSION);
-            if (File.Exists(newZipPath))
+            if (!string.Equals(existringFamilyPathInTemp, newZipPath, StringComparison.OrdinalIgnoreCase))
             {
-                File.Delete(newZipPath);
+                if (File.Exists(newZipPath))
+                {
+                    File.Delete(newZipPath);
+                }
+                File.Move(existringFamilyPathInTemp, newZipPath);
             }
-            File.Move(existringFamilyPathInTemp, newZipPath);
 
             //Kreira su nova imena za file u unutrasnjem zip fajlu u going direktoriju
             string newImagePath = Path.Combine(tempDirectoryPath, newName + ApplicationSettings.RFA_EXTENSION);
-            if (File.Exists(newImagePath))
+            if (!string.Equals(extractedZipPath, newImagePath, StringComparison.OrdinalIgnoreCase))
             {
-                File.Delete(newImagePath);
+                if (File.Exists(newImagePath))
+                {
+                    File.Delete(newImagePath);
+                }
+                File.Move(extractedZipPath, newImagePath);
             }
-            File.Move(extractedZipPath, newImagePath);
 
             //Smešta se novi zip file unutar trenutne putanje ukoliko je promenjena lokacija fajla 
             existingZipPathInTemp = tempDirectoryPath + ApplicationSettings.ZIP_EXTENSION;
