@@ -499,7 +499,7 @@ public static class ImportDataTableBL
         }
         catch (Exception exception)
         {
-            // ignored
+            throw;
         }
 
         return outputTable;
