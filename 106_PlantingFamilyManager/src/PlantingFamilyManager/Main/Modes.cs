@@ -88,6 +88,10 @@ namespace PlantingFamilyManager.Main
 
                         break;
                     }
+                    if (!(err is Autodesk.Revit.Exceptions.OperationCanceledException))
+                    {
+                        break;
+                    }
                 }
             }
             // Everything started in the shared transaction during this session is discarded on
