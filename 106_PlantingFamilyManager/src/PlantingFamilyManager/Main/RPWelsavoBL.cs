@@ -37,9 +37,9 @@ namespace PlantingFamilyManager.Main
             // final selection below.
             FamilesBL.GetPreviewsForAllRPCs(doc, resultList, _modifyGraphRepresentationView);
 
-            // The returned list keeps only the mappings whose RpcId equals one of the collected
-            // asset names.
-            var fromNodeApi = resultList.Where(a => geoAssetNames.Contains(a.RpcId)).ToList();
+            // The returned list keeps only the mappings whose NewExtensionFullName equals one of the
+            // collected asset names.
+            var fromNodeApi = resultList.Where(a => geoAssetNames.Contains(a.NewExtensionFullName)).ToList();
 
             return fromNodeApi;
         }
