@@ -300,9 +300,10 @@ namespace PlantingFamilyManager.Main
 
                 // This matches the category display name "RPC Family" as text, so a localized
                 // category name will not match. Only the first such element is taken, and
-                // element.Category is assumed to be non-null for every element in the view.
+                // elements without a category are skipped.
                 Element rpcFamily = currentCollector.
                     Where(element =>
+                            element.Category != null &&
                             element.Category.Name.Equals("RPC Family")).
                     FirstOrDefault();
                 if (rpcFamily != null)
@@ -598,11 +599,15 @@ namespace PlantingFamilyManager.Main
                     if (genericForm is Extrusion extrusion)
                     {
                         EnvExtrusion ext = new EnvExtrusion();
-                        ext.EnvPlane = TransformBL.TransformPlane(extrusion.Sketch.SketchPlane.GetPlane(), koeff);
-                        // Abs means depth is kept but direction is lost. For example, offsets 0
-                        // and −3 give a depth of 3 extruded on the positive side of the plane.
+                        Plane extrusionPlane = extrusion.Sketch.SketchPlane.GetPlane();
+                        Transform offsetTransform = Transform.CreateTranslation(
+                            extrusionPlane.Normal * Math.Min(extrusion.StartOffset, extrusion.EndOffset));
+                        if (koeff != null) offsetTransform = koeff.Multiply(offsetTransform);
+                        ext.EnvPlane = TransformBL.TransformPlane(extrusionPlane, offsetTransform);
+                        // The plane and profile are moved to the lower offset, so the depth stays
+                        // positive. For example, offsets 0 and −3 give a depth of 3 from −3 to 0.
                         ext.Offset = Math.Abs(extrusion.EndOffset - extrusion.StartOffset);
-                        ext.Profile = TransformBL.TransformCurve(extrusion.Sketch.Profile, koeff);
+                        ext.Profile = TransformBL.TransformCurve(extrusion.Sketch.Profile, offsetTransform);
                         ext.IsSolid = extrusion.IsSolid;
                         envconvertedGeom = ext;
                     }
@@ -1291,10 +1296,11 @@ namespace PlantingFamilyManager.Main
                 try
                 {
                     // Conversion and deletion can each fail on their own. Their exceptions are
-                    // swallowed, so the original model curves may stay in the family.
+                    // swallowed, so the original model curves may stay in the family. If conversion
+                    // fails, the model curves are kept and not deleted.
                     familyDocument.ConvertModelToSymbolicCurves(elevationView, modelCurveArray);
                 }
-                catch (Exception) { }
+                catch (Exception) { return; }
 
                 try
                 {
