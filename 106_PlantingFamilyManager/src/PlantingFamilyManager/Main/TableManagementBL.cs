@@ -39,8 +39,8 @@ namespace PlantingFamilyManager.Main
             // Row count is added as an end marker, so the block after the last header is bounded
             // like the others. Headers at 0 and 4 in seven rows give [0, 4, 7].
             spectialRowIndexList.Add(dataView.Table.Rows.Count);
-            // The rows are written back by position through the view, so it must show the table's
-            // own order.
+            // The view's sort is cleared. The rows are written back by position into the table
+            // itself, so a row filter on the view does not shift them.
             dataView.Sort = string.Empty;
 
             // Each block ends just before its header, so headers are never sorted or moved.
@@ -60,7 +60,7 @@ namespace PlantingFamilyManager.Main
                 foreach (var sortedRowInstance in sortedByOnlyTheseRows)
                 {
                     for (var i = 0; i < dataView.Table.Columns.Count; i++)
-                        dataView[upRowIndex + rowCounter][i] = sortedRowInstance[i];
+                        dataView.Table.Rows[upRowIndex + rowCounter][i] = sortedRowInstance[i];
 
                     rowCounter++;
                 }
