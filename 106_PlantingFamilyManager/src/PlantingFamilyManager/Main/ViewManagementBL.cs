@@ -141,6 +141,7 @@ namespace PlantingFamilyManager.Main
                             .FirstOrDefault(vt => vt.ViewFamily == ViewFamily.FloorPlan);
 
                         ViewPlan viewPlan = ViewPlan.Create(doc, floorType.Id, lower_level.Id);
+                        view2d = viewPlan;
 
                         viewPlan.Name = _2dViewName;
 
