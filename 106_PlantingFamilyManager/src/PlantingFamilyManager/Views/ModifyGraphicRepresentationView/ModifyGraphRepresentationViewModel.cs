@@ -298,6 +298,7 @@ namespace PlantingFamilyManager.Views.ModifyGraphicRepresentationView
             {
                 _ButtonBrush = value;
                 _RevitColor = Converters.ColorConverter.BrushToRevitColor(_ButtonBrush as SolidColorBrush);
+                OnPropertyChanged(nameof(ButtonBrush));
                 OnPropertyChanged(nameof(RevitColor));
             }
         }
