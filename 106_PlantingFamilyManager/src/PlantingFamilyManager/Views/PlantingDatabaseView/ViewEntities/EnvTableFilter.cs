@@ -233,8 +233,9 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView.ViewEntities
         /// <returns>Выражение фильтра только по строке поиска.</returns>
         public string RemoveAllFilters()
         {
-            // Column filters are dropped from the expression only; _columnFilters is left
-            // untouched, so a later SetColumnFilter or SetSearchText brings them back.
+            // Column filters are dropped from the expression and from _columnFilters, so a
+            // later SetColumnFilter or SetSearchText does not bring them back.
+            _columnFilters.Clear();
             _filterExpression = string.Empty;
             IEnumerable<string> columns = _gridColumns;
             if (_collapsedColumnsData != null)
