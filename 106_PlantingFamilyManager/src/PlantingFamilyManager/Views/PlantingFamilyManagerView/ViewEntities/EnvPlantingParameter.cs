@@ -699,7 +699,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities
                 FieldType == DataGridFieldType.TypeMark)
                 return Value;
             if (FieldType == DataGridFieldType.Material)
-                return MaterialValue.Id;
+                return MaterialValue?.Id;
             if (FieldType == DataGridFieldType.Measurable)
                 return DoubleValue;
 
