@@ -88,7 +88,8 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
                 }
                 else
                 {
-                    RatioAmount = 0;
+                    _ratioAmount = 0;
+                    OnPropertyChanged(nameof(RatioAmount));
                     Spacing = 0;
                     EditablePercent = 0;
                 }
@@ -132,6 +133,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities.Gro
                 _ratioPercent = value;
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(EditablePercent));
+                OnPropertyChanged(nameof(EditablePercentTextForBinding));
             }
         }
         public double EditablePercent
