@@ -82,8 +82,8 @@ namespace ModifyTopography.Common.Entities.SketchMesh
             // Both ranges equal `side`, since the grid is square.
             double rangeX = leftTop.DistanceTo(leftBottom);
             double rangeY = rightBottom.DistanceTo(leftBottom);
-            int cellsX = (int)Math.Ceiling(rangeX / cellWidth);
-            int cellsY = (int)Math.Ceiling(rangeY / cellLength);
+            int cellsX = (int)Math.Ceiling(rangeX / cellLength);
+            int cellsY = (int)Math.Ceiling(rangeY / cellWidth);
             double currentX = 0;
 
             // cellsX + 1 lines, so the last line may fall at or past the far edge when side is not
@@ -104,8 +104,8 @@ namespace ModifyTopography.Common.Entities.SketchMesh
                     points.Add(verticalLine.Evaluate(param, false));
 
                 Vertices.AddRange(points);
-                // Vertical lines step by CellLength while their count uses CellWidth; horizontal
-                // lines do the reverse.
+                // Vertical lines step by CellLength and their count uses CellLength; horizontal
+                // lines use CellWidth for both.
                 currentX += CellLength;
             }
 
