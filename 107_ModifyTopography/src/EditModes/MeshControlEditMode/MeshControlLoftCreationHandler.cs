@@ -3,7 +3,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Windows;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
@@ -82,9 +81,9 @@ namespace ModifyTopography.EditModes.MeshControlEditMode
             EditingSettings.GridSettings.IntersectionBoundaryAndGrid = new List<XYZ>();
 
             var intersectionBoundaryAndGridBag = new ConcurrentBag<XYZ>();
-            // Boundary curves are checked in parallel; results go into a ConcurrentBag since List
-            // is not thread safe.
-            Parallel.For(0, boundaryCurves.Count, (i) =>
+            // Boundary curves are checked one by one on this thread, as the host's geometry API
+            // is single threaded.
+            for (int i = 0; i < boundaryCurves.Count; i++)
             {
                 foreach (var currentSolid in EditingSettings.GridSettings.GridSolids)
                 {
@@ -99,7 +98,7 @@ namespace ModifyTopography.EditModes.MeshControlEditMode
                         }
                     }
                 }
-            });
+            }
 
             // Points are made distinct first in 3D and then in XY, at three decimals, so one XY
             // position keeps only one elevation.
@@ -144,7 +143,7 @@ namespace ModifyTopography.EditModes.MeshControlEditMode
                 t1.RollBack();
             }
 
-            Parallel.For(0, gridPointInstances.Count, (i) =>
+            for (int i = 0; i < gridPointInstances.Count; i++)
             {
                 // The line is unbound along Z, so its start elevation only fixes the XY position;
                 // the loft is hit wherever it lies above or below.
@@ -165,10 +164,10 @@ namespace ModifyTopography.EditModes.MeshControlEditMode
                             var vectorOriginalFace = gridPointInstances[i].OriginalFacePoint.Subtract(gridPointInstances[i].TopographyPoint);
                             var vectorNewFace = gridPointInstances[i].NewFacePoint.Subtract(gridPointInstances[i].OriginalFacePoint);
                             // A zero-length vectorNewFace (new and original faces meet at this
-                            // point) makes the division infinite, which the clamp below turns into
-                            // 1.
+                            // point) makes the division infinite, or NaN when vectorOriginalFace
+                            // is zero too; the clamp below turns either into 1.
                             var lengthRatio = vectorOriginalFace.GetLength() / vectorNewFace.GetLength();
-                            lengthRatio = lengthRatio > 1 ? 1 : lengthRatio;
+                            lengthRatio = lengthRatio > 1 || double.IsNaN(lengthRatio) ? 1 : lengthRatio;
                             // When the original loft is followed, the finish point is the new face
                             // point plus the original offset from terrain to the original face,
                             // scaled by at most 1. A ratio of 1 keeps the full offset; when the
@@ -179,7 +178,7 @@ namespace ModifyTopography.EditModes.MeshControlEditMode
                     }
                 }
 
-            });
+            }
 
             // Points whose vertical line missed the new loft have no FinishPoint and are dropped,
             // so those terrain samples are not moved.
@@ -193,16 +192,16 @@ namespace ModifyTopography.EditModes.MeshControlEditMode
                 // follow-initial-shape blending.
                 boundaryPoints.AddRange(Inflation.GetBoundaryVertices());
 
-                Parallel.For(0, boundaryPoints.Count, (i) =>
+                for (int i = 0; i < boundaryPoints.Count; i++)
                 {
                     var line = Line.CreateUnbound(boundaryPoints[i].Flat(-EditingSettings.GridSettings.ExtremeElevation), XYZ.BasisZ);
                     try
                     {
                         if (newLoftFace.Intersect(line, out IntersectionResultArray ircv).Equals(SetComparisonResult.Overlap))
-                            lock (newPoints) newPoints.Add(ircv[0].XYZPoint);
+                            newPoints.Add(ircv[0].XYZPoint);
                     }
                     catch { }
-                });
+                }
             }
 
             // Dedup again because boundary points can repeat grid points or each other.
