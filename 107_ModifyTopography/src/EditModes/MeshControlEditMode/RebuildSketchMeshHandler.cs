@@ -41,21 +41,25 @@ namespace ModifyTopography.EditModes.MeshControlEditMode
 
             PluginSettings.PrimaryWindow.IsEnabled = false;
 
-            using (var tr = new TransactionGroup(GlobalSettings.Document))
+            try
             {
-                tr.Start("Modify Topography Command");
+                using (var tr = new TransactionGroup(GlobalSettings.Document))
+                {
+                    tr.Start("Modify Topography Command");
 
-                MeshControl.CreateSketchMesh();
+                    MeshControl.CreateSketchMesh();
 
-                // Assimilate merges the inner transactions into one undo entry.
-                tr.Assimilate();
+                    // Assimilate merges the inner transactions into one undo entry.
+                    tr.Assimilate();
+                }
             }
+            finally
+            {
+                PluginSettings.PrimaryWindow.IsEnabled = true;
 
-            PluginSettings.PrimaryWindow.IsEnabled = true;
-
-            // Updaters come back on only after the rebuild, since an exception earlier would skip
-            // this line.
-            UpdaterRegistryManager.RegisterOrEnableUpdaters(GlobalSettings.Document, GlobalSettings.Application);
+                // Updaters come back on after the rebuild, whether or not it completed.
+                UpdaterRegistryManager.RegisterOrEnableUpdaters(GlobalSettings.Document, GlobalSettings.Application);
+            }
         }
     }
 }
