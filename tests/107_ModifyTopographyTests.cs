@@ -9,6 +9,7 @@ using ModifyTopography.Common.Entities;
 using ModifyTopography.Common.Entities.ModifyTopographyEntities;
 using ModifyTopography.Common.Entities.StateController;
 using ModifyTopography.Common.Settings;
+using ModifyTopography.EditModes.SculpturingEditMode;
 using ModifyTopography.Geometry.ToposolidCreation;
 using ModifyTopography.Geometry.Triangulation;
 using ModifyTopography.Geometry.Triangulation.Delaunay;
@@ -267,5 +268,39 @@ public class ModifyTopographyTests
         var row = Assert.Single(rows);
         Assert.All(row.Vertices, v => Assert.Equal(10, v.x, 9));
         Assert.Equal(new double[] { 5, 10, 15 }, row.Vertices.Select(v => System.Math.Round(v.y, 9)).OrderBy(y => y));
+    }
+
+    [Fact]
+    public void SmoothOutPreview_OverANarrowTerrain_TakesTheSpokesThatHitItOnlyPartly()
+    {
+        var doc = new Document();
+        // A strip 20 ft long and 4 ft wide; the brush, 5 ft in radius, reaches past both long sides.
+        var strip = TopographySurface.Create(doc, new List<XYZ> { XYZ.Zero, new XYZ(20, 0, 0), new XYZ(20, 4, 1), new XYZ(0, 4, 1) },
+            new List<PolymeshFacet> { new PolymeshFacet(0, 1, 2), new PolymeshFacet(0, 2, 3) });
+        var view = doc.AddElement(new View3D());
+        GlobalSettings.Document = doc;
+        double extreme = EditingSettings.GridSettings.ExtremeElevation;
+        EditingSettings.GridSettings.ExtremeElevation = 10;
+        EditingSettings.GridSettings.Region = null;
+        EditingSettings.SculpturingSettings.OperationType = SculpturingOperationType.SmoothOut;
+        EditingSettings.SculpturingSettings.ShapeSize = 5;
+        EditingSettings.SculpturingSettings.PointDensity = 4;
+        try
+        {
+            Sculpturing.RedrawPreview(new XYZ(10, 2, 0.5), new ReferenceIntersector(new List<ElementId> { strip.Id }, FindReferenceTarget.Mesh, view));
+
+            Assert.NotEmpty(EditingSettings.SculpturingSettings.PointsForAdding);
+            Assert.All(EditingSettings.SculpturingSettings.PointsForAdding, p => Assert.InRange(p.Y, -1e-9, 4 + 1e-9));
+        }
+        finally
+        {
+            EditingSettings.SculpturingSettings.OperationType = SculpturingOperationType.Gain;
+            EditingSettings.SculpturingSettings.ShapeSize = -1;
+            EditingSettings.SculpturingSettings.PointDensity = 5;
+            EditingSettings.SculpturingSettings.PointsForAdding = new List<XYZ>();
+            EditingSettings.SculpturingSettings.PointsPreview = null;
+            EditingSettings.GridSettings.ExtremeElevation = extreme;
+            GlobalSettings.Document = null;
+        }
     }
 }

@@ -45,7 +45,7 @@ namespace ModifyTopography.EditModes.SculpturingEditMode
             // GainValue. With ShapeSize 2 and GainValue 0.5, a control point (0.4, 0, 1) becomes
             // (0.8, 0, 0.5).
             List<XYZ> ctrlPoints = SculpturingModeManager.EtalonSpline.
-                CtrlPoints.AsParallel().Select(x => new XYZ(x.X * EditingSettings.SculpturingSettings.ShapeSize, 0, x.Z * EditingSettings.SculpturingSettings.GainValue)).ToList();
+                CtrlPoints.AsParallel().AsOrdered().Select(x => new XYZ(x.X * EditingSettings.SculpturingSettings.ShapeSize, 0, x.Z * EditingSettings.SculpturingSettings.GainValue)).ToList();
             List<double> weights = ctrlPoints.Select(x => 1.0).ToList();
             Curve curve = NurbSpline.CreateCurve(ctrlPoints, weights);
 
@@ -181,6 +181,7 @@ namespace ModifyTopography.EditModes.SculpturingEditMode
             foreach (Line currLine in curves)
             {
                 List<XYZ> temp = new List<XYZ>();
+                int centreIndex = -1;
 
                 // Up to 11 samples per spoke. Any sample that misses the ground is dropped, so
                 // positions shift in temp.
@@ -190,14 +191,19 @@ namespace ModifyTopography.EditModes.SculpturingEditMode
                     XYZ previewPO = PointOnTopography(tempPoint);
 
                     if (previewPO != null)
+                    {
+                        if (Math.Abs(d - 0.5) < 0.05)
+                            centreIndex = temp.Count;
                         temp.Add(previewPO);
+                    }
                 }
 
                 previewPoints.AddRange(temp);
 
-                // Index 5 is the centre sample only when all 11 samples hit the ground. Fewer than
-                // 6 hits makes this throw.
-                temp.RemoveAt(5);
+                // The centre sample is removed only if it hit the ground; its index was recorded
+                // when it was added.
+                if (centreIndex >= 0)
+                    temp.RemoveAt(centreIndex);
 
                 Line sideLine = null;
 
