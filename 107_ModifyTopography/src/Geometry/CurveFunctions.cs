@@ -313,6 +313,7 @@ namespace ModifyTopography.Geometry
             // The join tolerance is a sixteenth of 1/12, about 0.0052 feet.
             double tol = 1 / 12.0;
             double dist = tol / 16.0;
+            bool firstReversed = false;
             for (int ii = 0; ii < curves.Count; ii++)
             {
                 bool swapCheck = false;
@@ -354,9 +355,10 @@ namespace ModifyTopography.Geometry
                 // ii-- restarts the pass at zero.
                 if (ii.Equals(0))
                 {
-                    if (!swapCheck)
+                    if (!swapCheck && !firstReversed)
                     {
                         curves[ii] = curves[ii].CreateReversed();
+                        firstReversed = true;
                         ii--;
                     }
                 }
@@ -366,7 +368,9 @@ namespace ModifyTopography.Geometry
 
         public static bool IsPointOnLine(XYZ point, XYZ linePoint1, XYZ linePoint2)
         {
-            // Uses slope-intercept form, so a vertical line divides by zero.
+            // Uses slope-intercept form; a vertical line is compared by X instead.
+            if (linePoint2.X == linePoint1.X)
+                return Math.Abs(point.X - linePoint1.X) < 1e-5;
             double k = (double)(linePoint2.Y - linePoint1.Y) / (double)(linePoint2.X - linePoint1.X);
             double b = linePoint1.Y - k * linePoint1.X;
             double precompt = k * point.X + b;
