@@ -81,17 +81,17 @@ namespace ModifyTopography.Geometry
          var quantityInnerCurves = nurbSpline.Knots.Cast<double>().Count() - nurbSpline.Degree - 1;
          // For a clamped spline the knot count minus degree minus one equals the control point
          // count. The same count is used for the rows across the height, so the control net is
-         // square. For example, 8 knots at degree 3 give 4 rows, each step being a quarter of the
+         // square. For example, 8 knots at degree 3 give 4 rows, each step being a third of the
          // distance.
-         var elevationUpgrade = extrusionDistance / quantityInnerCurves;
+         var elevationUpgrade = extrusionDistance / (quantityInnerCurves - 1);
          
          // ---------------------------------------------------------------------
          // Generate the X (span elements) and Y (equivalent to height descretization) points to BREPSurface
          // ---------------------------------------------------------------------                    
          var pointsBetweenCurveAndExtrusion = new List<List<XYZ>>();
          double currentOffset = 0;
-         // The last row sits at distance times (n-1)/n, not at the full distance, so the top row
-         // does not reach nurbSplineExtruded exactly.
+         // The last row sits at the full distance, so the top row reaches nurbSplineExtruded
+         // exactly.
          for (int i = 0; i < quantityInnerCurves; i++)
          {
             // currentOffset is a length, but it is multiplied by the raw direction. Only a unit
