@@ -117,10 +117,12 @@ static class NonNativeTopographyFunctions
             }
             catch (Exception e)
             {
+                t.RollBack();
+                TopographyFunctions.UpdateTopographyStatistics();
+                return;
             }
 
-            // If creation fails the transaction still commits and the container keeps its old
-            // reference, which the validity check below then tests.
+            // Creation succeeded at this point, so the container holds the new surface.
             t.Commit();
         }
 
@@ -198,8 +200,8 @@ static class NonNativeTopographyFunctions
             MarkStorage.SetMark(ModifyTopographyEntities.TopoContainer.TopographySurface);
         }
         
-        // Statistics are refreshed even when creation failed, so they always match the surface in
-        // the container.
+        // Statistics are refreshed here, as on the failed creation above, so they always match the
+        // surface in the container.
         TopographyFunctions.UpdateTopographyStatistics();
     }
 
