@@ -303,4 +303,24 @@ public class ModifyTopographyTests
             GlobalSettings.Document = null;
         }
     }
+
+    [Fact]
+    public void DistinctPoints_KeepsTheCoordinates_WhereTheDecimalSeparatorIsAComma()
+    {
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        var comma = new System.Globalization.CultureInfo("de-DE");
+        System.Threading.Thread.CurrentThread.CurrentCulture = comma;
+        System.Globalization.CultureInfo.DefaultThreadCurrentCulture = comma;
+        try
+        {
+            var points = PointFunctions.DistinctPoints(new List<XYZ> { new XYZ(1.5, 2.25, 3), new XYZ(1.5, 2.25, 3), new XYZ(4, 5.5, 6.75) });
+
+            Assert.Equal(new[] { (1.5, 2.25, 3.0), (4.0, 5.5, 6.75) }, points.Select(p => (p.X, p.Y, p.Z)));
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null;
+        }
+    }
 }

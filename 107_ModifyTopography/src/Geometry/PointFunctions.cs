@@ -130,7 +130,7 @@ namespace ModifyTopography.Geometry
 
             List<string> xyzs = points
                 .AsParallel()
-                .Select(x => x.ToString()).ToList();
+                .Select(x => string.Format(CultureInfo.InvariantCulture, "({0:R}, {1:R}, {2:R})", x.X, x.Y, x.Z)).ToList();
 
             // Stripping brackets and spaces leaves "x,y,z", which is split on commas; parsing uses
             // the invariant culture, so the text must use a dot decimal separator.
