@@ -961,7 +961,8 @@ namespace ModifyTopography.Geometry
                     GlobalSettings.Document,
                     mesh.Vertices,
                     pf);
-                ModifyTopographyEntities.TopoContainer.TopographySurface.Pinned = true;
+                nreSurface.Pinned = true;
+                ModifyTopographyEntities.TopoContainer.TopographySurface = nreSurface;
                 GlobalSettings.Document.Delete(new List<ElementId>
                 {
                     topographySurface.Id
