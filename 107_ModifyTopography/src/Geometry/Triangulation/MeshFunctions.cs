@@ -537,6 +537,9 @@ namespace ModifyTopography.Geometry.Triangulation
 				}
 
 				RemoveTrianglesInHoles(dMesh, sourceGeometryObject);
+				// The mesh is compacted after the removals, so its ids run without gaps.
+				dMesh = new DMesh3(dMesh, true);
+				dMesh.RebuildFromEdgeRefcounts();
 			}
 
 			return dMesh;
@@ -576,10 +579,6 @@ namespace ModifyTopography.Geometry.Triangulation
 			}
 
 			indexesToRemove.ForEach(x => dMesh.RemoveTriangle(x, true, false));
-			// This reassignment, with compaction, stays local, so the caller's mesh keeps only the
-			// removals and the rebuild below affects just the copy.
-			dMesh = new DMesh3(dMesh, true);
-			dMesh.RebuildFromEdgeRefcounts();
 		}
 
 		public static DMesh3 CutByBoundaries(DMesh3 dMesh, List<CurveLoop> curveLoops)
