@@ -42,7 +42,7 @@ namespace ModifyTopography.Handlers.ExternalEvents.ApplicationHandlers
             int turnOffTransCount = undoRedoListItems.LastIndexOf("Modify Topography Command") + 1;
             if (turnOffTransCount > 0)
             {
-                // Subscribes before the undo so the rollback event raised by that undo is caught.
+                // Subscribes before the undo so the event raised by that undo is caught.
                 GlobalSettings.Application.DocumentChanged += ClosingCommand_DocumentChanged;
                 UIFrameworkServices.QuickAccessToolBarService.performMultipleUndoRedoOperations(true, turnOffTransCount);
             }
@@ -53,15 +53,16 @@ namespace ModifyTopography.Handlers.ExternalEvents.ApplicationHandlers
         /// </summary>
         public static void ClosingCommand_DocumentChanged(object sender, DocumentChangedEventArgs args)
         {
-            // Only a transaction-group rollback counts, which means the multiple undo has reached
-            // a tool group.
-            if (!args.Operation.Equals(UndoOperation.TransactionGroupRolledBack))
+            // Only a transaction-group rollback or an undone transaction counts, which means the
+            // multiple undo has reached a tool group.
+            if (!args.Operation.Equals(UndoOperation.TransactionGroupRolledBack) &&
+                !args.Operation.Equals(UndoOperation.TransactionUndone))
                 return;
             var document = args.GetDocument();
             bool isValid = DocumentChecker.Validator(document);
             if (!isValid) return;
             var transactionNames = args.GetTransactionNames().ToList();
-            // Unsubscribes on the first qualifying rollback so the finish handler is raised only
+            // Unsubscribes on the first qualifying change so the finish handler is raised only
             // once.
             GlobalSettings.Application.DocumentChanged -= ClosingCommand_DocumentChanged;
             PluginSettings.ExternalEventRequest = FinishCommandHandler.Instance.Raise();
