@@ -58,12 +58,19 @@ internal static class SelectionRegionManager
             var viewOrientation =
                 new ViewOrientation3D(origin, XYZ.BasisY, XYZ.BasisZ.Negate());
 
-            try
+            using (var orientTrans = new Transaction(GlobalSettings.Document))
             {
-                (GlobalSettings.Document.ActiveView as View3D).SetOrientation(viewOrientation);
-            }
-            catch
-            {
+                orientTrans.Start("Set 3D view orientation");
+
+                try
+                {
+                    (GlobalSettings.Document.ActiveView as View3D).SetOrientation(viewOrientation);
+                }
+                catch
+                {
+                }
+
+                orientTrans.Commit();
             }
         }
 
