@@ -114,7 +114,8 @@ namespace CreateFilledRegionFromSurface_2019.Command
                 // failures keeps its default result.
                 eventArgs.SetProcessingResult(FailureProcessingResult.ProceedWithCommit);
 
-                failuresAccessor.DeleteWarning(failure);
+                if (failure.GetSeverity() == FailureSeverity.Warning)
+                    failuresAccessor.DeleteWarning(failure);
             }
         }
         private static void CreateFromTopographySurface(Document doc, List<ElementId> viewIds, Element element)
@@ -370,31 +371,30 @@ namespace CreateFilledRegionFromSurface_2019.Command
                             var p2 = triang.get_Vertex(1);
                             var p3 = triang.get_Vertex(2);
 
-                            // Only the first edge with distinct end points is taken from each
-                            // triangle, checked in the order p1-p2, then p2-p3, then p1-p3. If all
-                            // three points coincide, a null edge is added.
-                            TriangleEdge edge = null;
+                            // Every edge with distinct end points is taken from each triangle:
+                            // p1-p2, p2-p3 and p1-p3.
+                            var edges = new List<TriangleEdge>();
                             if (p1.DistanceTo(p2) != 0 && p1 != p2)
-                                edge = new TriangleEdge
+                                edges.Add(new TriangleEdge
                                 {
                                     P1 = p1,
                                     P2 = p2
-                                };
-                            else if (p2 != p3 && p2.DistanceTo(p3) != 0)
-                                edge = new TriangleEdge
+                                });
+                            if (p2 != p3 && p2.DistanceTo(p3) != 0)
+                                edges.Add(new TriangleEdge
                                 {
                                     P1 = p2,
                                     P2 = p3
-                                };
-                            else if (p1 != p3 && p1.DistanceTo(p3) != 0)
-                                edge = new TriangleEdge
+                                });
+                            if (p1 != p3 && p1.DistanceTo(p3) != 0)
+                                edges.Add(new TriangleEdge
                                 {
                                     P1 = p1,
                                     P2 = p3
-                                };
+                                });
                             lock (pts)
                             {
-                                pts.Add(edge);
+                                pts.AddRange(edges);
                             }
                         });
             // An edge shared by two triangles appears twice and is dropped; only edges seen
@@ -429,9 +429,8 @@ namespace CreateFilledRegionFromSurface_2019.Command
         }
         private static Material MaterialsFromRevitSettings(Document doc)
         {
-            // AsString may return null for a material without that asset name, and StartsWith
-            // would then throw.
-            var material = new FilteredElementCollector(doc).OfClass(typeof(Material)).Cast<Material>().FirstOrDefault(a => a.get_Parameter(BuiltInParameter.MATERIAL_ASSET_SURFACE_NAME).AsString().StartsWith(FilledRegionMy.Common.Data.snLRK));
+            // A material without that asset name is skipped.
+            var material = new FilteredElementCollector(doc).OfClass(typeof(Material)).Cast<Material>().FirstOrDefault(a => a.get_Parameter(BuiltInParameter.MATERIAL_ASSET_SURFACE_NAME)?.AsString()?.StartsWith(FilledRegionMy.Common.Data.snLRK) == true);
             return material;
 
         }
