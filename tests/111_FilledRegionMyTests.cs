@@ -130,5 +130,13 @@ namespace EnvLoader.Tests
             Assert.False(old.IsValidObject);
             Assert.Equal(doc.ActiveView.Id, region.OwnerViewId);
         }
+
+        [Fact]
+        public void MaterialList_OfAHostTypeWithoutLayers_IsEmpty()
+        {
+            var (doc, _) = Project();
+
+            Assert.Empty(GetLayer.MaterialList(doc, doc.AddElement(new WallType { Name = "Curtain Wall", Kind = WallKind.Curtain })));
+        }
     }
 }

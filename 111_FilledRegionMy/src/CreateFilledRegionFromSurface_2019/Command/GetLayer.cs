@@ -20,6 +20,7 @@ namespace CreateFilledRegionFromSurface_2019.Command
             HostObjAttributes     att           = elemType as HostObjAttributes;
             if (att == null) return materialList;
             var  compStr = att.GetCompoundStructure();
+            if (compStr == null) return materialList;
             var  categor = document.Settings.Categories;
             // Any host type that is not a floor type is treated as a wall type here.
             var  bic     = (att is FloorType ? BuiltInCategory.OST_Floors : BuiltInCategory.OST_Walls);
