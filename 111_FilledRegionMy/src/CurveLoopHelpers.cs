@@ -33,14 +33,15 @@ static class CurveLoopHelpers
 
             static IEnumerable<Curve> CurveUnicalDrawer(List<Curve> nativeCurves)
             {
-                // The seed must be a Line whose end point matches the picked point exactly in X
-                // and Y. Z is ignored and no tolerance applies.
+                // The seed is a Line whose end point matches the picked point exactly in X
+                // and Y. Z is ignored and no tolerance applies. If none matches, the first
+                // remaining curve is used.
                 var copyCurves = new List<Curve>()
             {
             nativeCurves
                 .FirstOrDefault(n=>n is Line
                 && n.GetEndPoint(1).X == GetNativeXYZ(nativeCurves).X
-                && n.GetEndPoint(1).Y == GetNativeXYZ(nativeCurves).Y)
+                && n.GetEndPoint(1).Y == GetNativeXYZ(nativeCurves).Y) ?? nativeCurves.First()
             };
                 // Each curve taken into a chain is removed from nativeCurves. The outer while loop
                 // depends on this shrinking list to end.
@@ -48,14 +49,14 @@ static class CurveLoopHelpers
 
                 while (true)
                 {
-                    var lastPoint = copyCurves.First().GetEndPoint(0);
+                    var lastPoint = copyCurves.Last().GetEndPoint(1);
                     var nextCurve = nativeCurves.FirstOrDefault(n => n.GetEndPoint(0).IsAlmostEqualTo(lastPoint));
 
                     // The chain grows at one side until no match is found. It then switches to the
                     // other side. It returns once neither side yields a new curve.
                     if (nextCurve == null || copyCurves.Contains(nextCurve))
                     {
-                        var firstPoint = copyCurves.Last().GetEndPoint(1);
+                        var firstPoint = copyCurves.First().GetEndPoint(0);
                         var previousCurve = nativeCurves.FirstOrDefault(n => n.GetEndPoint(1).IsAlmostEqualTo(firstPoint));
 
                         if (previousCurve == null || copyCurves.Contains(previousCurve))
@@ -217,10 +218,10 @@ static class CurveLoopHelpers
             var plane = GetCurvePlane(curve);
             if (plane == null) return null;
 
-            // A transaction is opened only when the document is not already modifiable. The same
-            // condition triggers the rollback, so no model or detail curve is left behind in that
-            // case.
-            var transaction = new Transaction(doc);
+            // A transaction is opened only when the document is not already modifiable. The
+            // rollback runs whenever that transaction was started, so no model or detail curve is
+            // left behind in that case.
+            using var transaction = new Transaction(doc);
             if (!doc.IsModifiable)
                 transaction.Start("Convert to Detail Curves");
 
@@ -228,7 +229,7 @@ static class CurveLoopHelpers
             var viewPlans = new FilteredElementCollector(doc)
                 .OfClass(typeof(ViewPlan))
                 .Cast<ViewPlan>()
-                .Where(vp => vp.ViewType == ViewType.FloorPlan)
+                .Where(vp => vp.ViewType == ViewType.FloorPlan && !vp.IsTemplate)
                 .OrderBy(vp => vp.GenLevel.Elevation)
                 .ToList();
 
@@ -269,7 +270,7 @@ static class CurveLoopHelpers
                     break;
                 }
             }
-            if (!doc.IsModifiable)
+            if (transaction.HasStarted())
                 transaction.RollBack();
         }
         catch { }
@@ -363,11 +364,13 @@ static class CurveLoopHelpers
                 {
                     try
                     {
-                        // Each arc is replaced by two halves on the world X/Y basis, 0..π and
-                        // π..2π, whatever the original arc's start, end or plane. The loop
+                        // Each arc is replaced by two halves on its own basis, split at its
+                        // middle parameter. The loop
                         // iterates a separate list, so changing curves here is allowed.
-                        var arc1 = Arc.Create(arc.Center, arc.Radius, 0, Math.PI, XYZ.BasisX, XYZ.BasisY);
-                        var arc2 = Arc.Create(arc.Center, arc.Radius, Math.PI, 2 * Math.PI, XYZ.BasisX, XYZ.BasisY);
+                        var start = arc.IsBound ? arc.GetEndParameter(0) : 0;
+                        var end = arc.IsBound ? arc.GetEndParameter(1) : 2 * Math.PI;
+                        var arc1 = Arc.Create(arc.Center, arc.Radius, start, (start + end) / 2, arc.XDirection, arc.YDirection);
+                        var arc2 = Arc.Create(arc.Center, arc.Radius, (start + end) / 2, end, arc.XDirection, arc.YDirection);
                         curves.Add(arc1);
                         curves.Add(arc2);
                         curves.Remove(curve);
@@ -380,9 +383,11 @@ static class CurveLoopHelpers
                 {
                     try
                     {
-                        // Length/2 is used as a parameter value.
-                        var ellipse1 = Ellipse.CreateCurve(ellipse.Center, ellipse.RadiusX, ellipse.RadiusY, ellipse.XDirection, ellipse.YDirection, 0, ellipse.Length / 2);
-                        var ellipse2 = Ellipse.CreateCurve(ellipse.Center, ellipse.RadiusX, ellipse.RadiusY, ellipse.XDirection, ellipse.YDirection, ellipse.Length / 2, ellipse.Length);
+                        // The middle parameter value splits the ellipse.
+                        var start = ellipse.IsBound ? ellipse.GetEndParameter(0) : 0;
+                        var end = ellipse.IsBound ? ellipse.GetEndParameter(1) : 2 * Math.PI;
+                        var ellipse1 = Ellipse.CreateCurve(ellipse.Center, ellipse.RadiusX, ellipse.RadiusY, ellipse.XDirection, ellipse.YDirection, start, (start + end) / 2);
+                        var ellipse2 = Ellipse.CreateCurve(ellipse.Center, ellipse.RadiusX, ellipse.RadiusY, ellipse.XDirection, ellipse.YDirection, (start + end) / 2, end);
                         curves.Add(ellipse1);
                         curves.Add(ellipse2);
                         curves.Remove(curve);
