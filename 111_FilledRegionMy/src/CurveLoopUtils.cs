@@ -45,8 +45,8 @@ internal static class CurveLoopUtils
     /// </summary>
     public static bool TryAppendConnectedCurve(List<Curve> curves, List<Curve> chain)
     {
-        // Curves are matched only head-to-tail. A curve that runs the opposite way never joins the
-        // chain, because neither check compares end with end or start with start.
+        // Curves are matched head-to-tail. A curve that runs the opposite way is reversed before it
+        // joins the chain, by also comparing end with end and start with start.
         double distanceToAdd;
         var curveToStart = chain.First();
         var curveToEnd = chain.Last();
@@ -71,6 +71,24 @@ internal static class CurveLoopUtils
             if (distanceToAdd < 0.0001)
             {
                 chain.Insert(0, v);
+                curves.Remove(v);
+                r2 = true;
+                break;
+            }
+
+            distanceToAdd = curveToEnd.GetEndPoint(1).DistanceTo(v.GetEndPoint(1));
+            if (distanceToAdd < 0.0001)
+            {
+                chain.Add(v.CreateReversed());
+                curves.Remove(v);
+                r2 = true;
+                break;
+            }
+
+            distanceToAdd = curveToStart.GetEndPoint(0).DistanceTo(v.GetEndPoint(0));
+            if (distanceToAdd < 0.0001)
+            {
+                chain.Insert(0, v.CreateReversed());
                 curves.Remove(v);
                 r2 = true;
                 break;
