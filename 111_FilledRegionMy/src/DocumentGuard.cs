@@ -34,8 +34,8 @@ internal static class DocumentGuard
                 return true;
             }
 
-            // If no tracker exists one is created, which needs an open transaction; a failure
-            // lands in the catch and reports disabled.
+            // If no tracker exists and the tracker schema is known, one is created, which needs an
+            // open transaction; a failure lands in the catch and reports disabled.
             DataStorage tracker = GetTracker(document);
             bool exist = IsFlagSet(tracker);
             return exist;
@@ -125,7 +125,15 @@ internal static class DocumentGuard
     /// <returns></returns>
     private static DataStorage GetTrackerInternalNew(Document doc)
     {
-        return DataStorage.Create(doc);
+        Schema schema = Schema.Lookup(storageGuid);
+        if (schema == null)
+        {
+            return null;
+        }
+
+        DataStorage storage = DataStorage.Create(doc);
+        storage.SetEntity(new Entity(schema));
+        return storage;
     }
 
     /// <summary>
