@@ -125,9 +125,9 @@ namespace FilledRegionMy.Command
             };
             var result = mainDialog.Show();
             bool dialogResult = result == TaskDialogResult.Yes;
-            // A checked verification box means the whole project is processed. An unchecked box
+            // An unchecked verification box means the whole project is processed. A checked box
             // limits the run to regions owned by the active view.
-            _shouldAddToTransactionGroupParameters = mainDialog.WasVerificationChecked();
+            _shouldAddToTransactionGroupParameters = !mainDialog.WasVerificationChecked();
             return dialogResult;
         }
 
