@@ -626,8 +626,8 @@ namespace FilledRegionMy.Common
         {
             try
             {
-                // Every shared external definition on the region and its type is gathered,
-                // including this add-in's own.
+                // Shared external definitions on the region and its type that share a name with
+                // this add-in's parameters but carry another GUID are gathered.
                 IList<Definition> regionDefinitions = GetElementDefinitions(filledRegion);
 
                 // GetTypeId may give an invalid id, so element can be null; the resulting
@@ -667,6 +667,7 @@ namespace FilledRegionMy.Common
                                      .Cast<Parameter>()
                                      .Where(param => param.IsShared)
                                      .Where(param => param.Definition is ExternalDefinition)
+                                     .Where(param => Data.ParamDefinitions.Any(pd => IsTargetDifferentParam(pd, param)))
                                      .Select(param => param.Definition)
                                      .ToList();
             return definitions;
