@@ -38,7 +38,10 @@ namespace FilledRegionMy.Factories
             FilledRegionType filledRegionType = GetFilledRegionType(elemType.Id, side) ??
                               GetFilledRegionType(id1, material) ?? 
                               GetFilledRegionType(id1, ref isAllertMessageNeeded) ?? 
-                              GetFilledRegionType(elemType, material, ParentType.Wall, side);
+                              GetFilledRegionType(elemType, material,
+                                  elemType is ToposolidType ? ParentType.Toposolid
+                                  : elemType is FloorType ? ParentType.Floor
+                                  : ParentType.Wall, side);
             return filledRegionType;
         }
         
