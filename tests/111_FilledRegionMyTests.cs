@@ -138,5 +138,25 @@ namespace EnvLoader.Tests
 
             Assert.Empty(GetLayer.MaterialList(doc, doc.AddElement(new WallType { Name = "Curtain Wall", Kind = WallKind.Curtain })));
         }
+
+        [Fact]
+        public void DuplicatedFloorType_LosesTheLinkItCopiedFromItsSource()
+        {
+            var (doc, _) = Project();
+            var type = doc.AddElement(new FloorType { Name = "Slab 200" });
+            ElementType copy;
+            using (var t = new Transaction(doc))
+            {
+                t.Start();
+                SchemaStore.SetStoredElementId(type, type.Id);
+                copy = type.Duplicate("Slab 200 2");
+                SchemaStore.SetStoredElementId(copy, type.Id); // the host copies the type's storage with it
+                t.Commit();
+            }
+
+            Run(new FloorTypeDuplicateUpdater(AddIn), doc, new List<ElementId> { copy.Id }, new List<ElementId>(), new List<ElementId>());
+
+            Assert.Equal((type.Id, ElementId.InvalidElementId), (SchemaStore.GetStoredElementId(type), SchemaStore.GetStoredElementId(copy)));
+        }
     }
 }

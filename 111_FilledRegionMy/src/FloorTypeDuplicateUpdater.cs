@@ -88,10 +88,10 @@ internal sealed class FloorTypeDuplicateUpdater : IUpdater
 
         List<Element> listAllKhXhTemplate = new FilteredElementCollector(_doc).OfClass(typeof(FilledRegionType))
             .ToElements().ToList();
-        // Matches other added types with the same type id as the reference, excluding the
+        // Matches added types with the same type id as the reference, including the
         // reference itself.
         List<Element> listAddedFloorType = listElementId.Select(_doc.GetElement).Where(
-                x => (x is FloorType or WallType) && !x.Id.Equals(element.Id) && x.GetTypeId()
+                x => (x is FloorType or WallType) && x.GetTypeId()
                     .Equals(element.GetTypeId())).ToList();
         return listAddedFloorType;
     }
