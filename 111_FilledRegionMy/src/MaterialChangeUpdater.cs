@@ -110,7 +110,10 @@ internal sealed class MaterialChangeUpdater : IUpdater
         // A value of 0 turns pattern and colour syncing off; a missing parameter yields null,
         // which is not 0, so syncing goes ahead.
         if (filledRegionType.LookupParameter(Data.ParamUpdatePatternName)?.AsInteger() == 0)
+        {
+            _invoke = true;
             return;
+        }
 
         filledRegionType.BackgroundPatternId = 
             GetValidPatternId(material.SurfaceBackgroundPatternId);
