@@ -158,5 +158,29 @@ namespace EnvLoader.Tests
 
             Assert.Equal((type.Id, ElementId.InvalidElementId), (SchemaStore.GetStoredElementId(type), SchemaStore.GetStoredElementId(copy)));
         }
+
+        [Fact]
+        public void DeletedMaterial_OnlyTheRegionTypesOfThatMaterialTakeAnother()
+        {
+            var (doc, view) = Project();
+            var hatch = doc.AddElement(new FillPatternElement(new FillPattern("Hatch", FillPatternTarget.Drafting)));
+            var dots = doc.AddElement(new FillPatternElement(new FillPattern("Dots", FillPatternTarget.Drafting)));
+            var concrete = NewMaterial(doc, "Concrete", hatch.Id);
+            doc.Settings.Categories[BuiltInCategory.OST_Floors].Material = NewMaterial(doc, "Floor default", dots.Id);
+            var ids = new List<ElementId> { view.Id };
+            CreateFilledRegionFromSurface_2019Command.CreateFilledRegion(doc, ids, NewFloor(doc, "Slab 200", concrete).Id);
+            CreateFilledRegionFromSurface_2019Command.CreateFilledRegion(doc, ids, NewFloor(doc, "Slab 300", NewMaterial(doc, "Screed", hatch.Id)).Id);
+            using (var t = new Transaction(doc))
+            {
+                t.Start();
+                doc.Delete(concrete.Id);
+                t.Commit();
+            }
+
+            Run(new MaterialUpdater(AddIn), doc, new List<ElementId>(), new List<ElementId>(), new List<ElementId> { concrete.Id });
+
+            ElementId Pattern(string name) => doc.Elements.OfType<FilledRegionType>().Single(t => t.Name == name).ForegroundPatternId;
+            Assert.Equal((dots.Id, hatch.Id), (Pattern("Slab 200"), Pattern("Slab 300")));
+        }
     }
 }

@@ -65,7 +65,9 @@ internal sealed class MaterialUpdater : IUpdater
 
 
 	/// <summary>
-	/// Only types that carry the material storage entity are managed by this add-in.
+	/// Only types that carry the material storage entity are managed by this add-in; of those,
+	/// only the types whose link no longer leads to a material are changed (the host clears a
+	/// stored id when its element is deleted).
 	/// </summary>
 	private List<FilledRegionType> GetTypesToChange()
 	{
@@ -73,7 +75,7 @@ internal sealed class MaterialUpdater : IUpdater
 				.OfClass(typeof(FilledRegionType))
 				.WherePasses(new ExtensibleStorageFilter(new Guid(Data.MaterialStorageGuid)))
 				.Cast<FilledRegionType>()
-				.Where(f => f is not null)
+				.Where(f => f is not null && _document.GetElement(MaterialStorage.GetMaterialId(f)) is not Material)
 				.ToList();
 
 		return types;
