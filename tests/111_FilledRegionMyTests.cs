@@ -182,5 +182,20 @@ namespace EnvLoader.Tests
             ElementId Pattern(string name) => doc.Elements.OfType<FilledRegionType>().Single(t => t.Name == name).ForegroundPatternId;
             Assert.Equal((dots.Id, hatch.Id), (Pattern("Slab 200"), Pattern("Slab 300")));
         }
+
+        [Fact]
+        public void TerrainMaterial_Changed_ItsRegionsTakeTheRegionTypeNamedAfterTheMaterial()
+        {
+            var (doc, view) = Project();
+            var earthType = doc.AddElement(new FilledRegionType { Name = "Earth" });
+            var terrain = Terrain(doc);
+            CreateFilledRegionFromSurface_2019Command.CreateFilledRegion(doc, new List<ElementId> { view.Id }, terrain.Id);
+            terrain.MaterialId = NewMaterial(doc, "Earth", ElementId.InvalidElementId).Id;
+
+            Run(new TopoMaterialChangeUpdater(AddIn), doc, new List<ElementId>(), new List<ElementId> { terrain.Id }, new List<ElementId>());
+
+            Assert.Single(doc.Elements.OfType<FilledRegionType>(), t => t.Name == "Earth");
+            Assert.Equal(earthType.Id, doc.Elements.OfType<FilledRegion>().Single().GetTypeId());
+        }
     }
 }

@@ -139,7 +139,7 @@ internal sealed class TopoMaterialChangeUpdater : IUpdater
     private FilledRegionType GetFilledRegionTypeByMaterialName(Material material)
     {
         var filledRegionType = new FilteredElementCollector(_document).OfClass(typeof(FilledRegionType)).Cast<FilledRegionType>()
-                                                                      .FirstOrDefault(x => x.Name.Equals($"{material.Name}ExternalSideName"));
+                                                                      .FirstOrDefault(x => x.Name.Equals(material.Name));
         return filledRegionType;
     }
 
