@@ -608,7 +608,7 @@ namespace TestTreeApp.Common
                             newEntitySpline.Set(fieldTreesCount, splAndOrdIndOrig.Count);
                             curveA.SetEntity(newEntitySpline);
                         }
-                        var origTreeIds = splAndOrdIndOrig.Keys;
+                        var origTreeIds = splAndOrdIndOrig?.Keys ?? new List<string>();
                         var plants = origTreeIds.Select(doc.GetElement);
                         foreach (var plant in plants)
                         {
