@@ -661,7 +661,7 @@ namespace TestTreeApp.Common
                         }
 
                         // Obtain schema fiels of plants values
-                        var el1 = oldData.Keys.Select(x => doc.GetElement(x)).ToList();
+                        var el1 = (oldData?.Keys ?? new List<string>()).Select(x => doc.GetElement(x)).ToList();
                         foreach (var item1 in el1)
                         {
                             var xEntity = item1.GetEntity(plantSchm);
