@@ -629,7 +629,7 @@ namespace TestTreeApp.TreeConnection
 
             // After the rollback above the transaction is no longer started, so this commit runs
             // only on the normal path.
-            if (transaction.HasStarted())
+            if (transaction.GetStatus() == TransactionStatus.Started)
             {
               transaction.Commit();
             }
