@@ -202,6 +202,7 @@ namespace TestTreeApp.TreeConnection
                                 // removes the tree, as the else branch further down shows.
                                 List<string> foundElementStorage = null;
                                 bool isNeedDoNotShow = false;
+                                List<string> ordedList = null;
                                 // The out values give the stored line-scatter members of the
                                 // picked tree, and whether creating an assembly has to be blocked.
                                 bool isItFirstElementInLineScatterAssembly = AssemblyBL.CheckIfItsFirstPickedElementInLineScAssembly(doc, ApplicationSettings.NextElmnt.UniqueId, ApplicationSettings.SelectedElmnts.Trees, out foundElementStorage, out bool isCreateButtonDisabled);
@@ -232,7 +233,7 @@ namespace TestTreeApp.TreeConnection
                                 // GetTheRightOrderOfLineScatterElements.
                                 if (isNeedDoNotShow)
                                 {
-                                    var ordedList = AssemblyBL.GetTheRightOrderOfLineScatterElements(doc, foundElementStorage);
+                                    ordedList = AssemblyBL.GetTheRightOrderOfLineScatterElements(doc, foundElementStorage);
                                     ApplicationSettings.SelectedElmnts.Trees.AddRange(ordedList);
                                 }
                                 else
@@ -279,11 +280,19 @@ namespace TestTreeApp.TreeConnection
                                             }
                                             else
                                             {
-                                                // When the user rejects the pick, the tree is
-                                                // removed again. A tree created by the message
-                                                // prompt is deleted, and if that delete fails it is
-                                                // rolled back silently.
-                                                ApplicationSettings.SelectedElmnts.Trees.Remove(ApplicationSettings.NextElmnt.UniqueId);
+                                                // When the user rejects the pick, the tree, or the
+                                                // line-scatter trees added with it, are removed
+                                                // again. A tree created by the message prompt is
+                                                // deleted, and if that delete fails it is rolled
+                                                // back silently.
+                                                if (ordedList != null)
+                                                {
+                                                    ApplicationSettings.SelectedElmnts.Trees.RemoveRange(ApplicationSettings.SelectedElmnts.Trees.Count - ordedList.Count, ordedList.Count);
+                                                }
+                                                else
+                                                {
+                                                    ApplicationSettings.SelectedElmnts.Trees.Remove(ApplicationSettings.NextElmnt.UniqueId);
+                                                }
                                                 if (newTreeId != null)
                                                 {
                                                     using (Transaction tr = new Transaction(doc))
@@ -765,8 +774,8 @@ namespace TestTreeApp.TreeConnection
                     tr.Commit();
                 }
 
-                // When none of the found splines could be created in this view, the group is left
-                // started. It is neither rolled back nor assimilated.
+                // When none of the found splines could be created in this view, the group is
+                // rolled back.
                 if (newSplnLst.Count > 0)
                 {
                     TreeSelectionFilter filter = new TreeSelectionFilter(SelectionMode.Spline, newSplnLst);
@@ -843,6 +852,8 @@ namespace TestTreeApp.TreeConnection
                 }
                 else
                 {
+                    transGroup.RollBack();
+                    transGroup.Dispose();
                     ApplicationSettings.CurrentState = RequestId.Wait;
                     ApplicationFacade.MyForm.MakeRequest(ApplicationSettings.CurrentState);
                     ApplicationSettings.ViewDataModel.IsDefaultPanelIsEnabled = Visibility.Visible;
@@ -850,6 +861,8 @@ namespace TestTreeApp.TreeConnection
             }
             else
             {
+                transGroup.RollBack();
+                transGroup.Dispose();
                 ApplicationSettings.CurrentState = RequestId.Wait;
                 ApplicationFacade.MyForm.MakeRequest(ApplicationSettings.CurrentState);
                 ApplicationSettings.ViewDataModel.IsDefaultPanelIsEnabled = Visibility.Visible;
@@ -919,9 +932,9 @@ namespace TestTreeApp.TreeConnection
         {
             Document doc = activeUIDocument.Document;
 
-            // A null CurSpline passes this test. An id that does not resolve makes GetElement
-            // return null, and the next line throws.
-            if (ApplicationSettings.CurSpline != string.Empty)
+            // CurSpline is null or empty when nothing was picked in WaitMode. An id that does not
+            // resolve makes GetElement return null, and the next line throws.
+            if (!string.IsNullOrEmpty(ApplicationSettings.CurSpline))
             {
                 ConnectionBL.DeleteWithDialog(doc, new List<string> { doc.GetElement(ApplicationSettings.CurSpline).UniqueId }, TaskDialogMessages.OneConnection);
             }
