@@ -153,8 +153,20 @@ namespace ML.NewPickObjectAndOptionsBar.MLSelection
             }
             finally
             {
-                // Only the bookkeeping is cleared here; the view keeps the highlight colours set
-                // during the hover.
+                // The saved overrides are written back, so the highlight colours leave the view
+                // when the pick ends.
+                if (mGraphicOverrides.Count > 0)
+                {
+                    using (var tr = new Transaction(mUidoc.Document))
+                    {
+                        tr.Start("Reset previous overrides");
+                        foreach (var graphicOverride in mGraphicOverrides)
+                        {
+                            mUidoc.ActiveGraphicalView.SetElementOverrides(graphicOverride.Key, graphicOverride.Value);
+                        }
+                        tr.Commit();
+                    }
+                }
                 mGraphicOverrides.Clear();
 
                 mHookOrganiser.Unregister();
@@ -253,7 +265,7 @@ namespace ML.NewPickObjectAndOptionsBar.MLSelection
                         tr.Commit();
                     }
 
-                    var elevationsModelLinesIds = connectedElementIds.Select(x => x.ToString()).ToList();
+                    var elevationsModelLinesIds = connectedElementIds.Select(x => mUidoc.Document.GetElement(x).UniqueId).ToList();
 
                     // The stored chain is replaced only when the new one has an id not already
                     // stored, so hovering a subset of the same chain keeps the larger list.
