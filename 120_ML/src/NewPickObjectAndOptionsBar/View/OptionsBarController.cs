@@ -62,18 +62,16 @@ namespace ML.NewPickObjectAndOptionsBar.View
         }
 
         /// <summary>
-        /// Does nothing when no presenter exists, so repeated calls are harmless.
+        /// Does nothing when no presenter is showing, so repeated calls are harmless.
         /// </summary>
         public static void HideOptionsBar()
         {
-            if (_optionsBarPresenter == null) return;
+            if (_optionsBarPresenter == null || _optionsBarPresenter.Visibility == Visibility.Collapsed) return;
             _optionsBarPresenter.Content = null;
             _optionsBarPresenter.Visibility = Visibility.Collapsed;
             if (ApplicationSettings.RevitVersion < 2027)
                 _dialogBarControl!.Height = 26;
-            // The presenter is dropped but its grid row and child stay, so the next show inserts a
-            // further row.
-            _optionsBarPresenter = null;
+            // The presenter and its grid row stay; the next show reuses them.
         }
         
         private static ContentPresenter CreateOptionsBarPresenter()
