@@ -135,7 +135,7 @@ namespace TestTreeApp.Updater
                 Field field = schema.GetField(Labels.GuidTrees);
                 Field guidSplineField = schema.GetField(Labels.GuidSpline);
                 IEnumerable<Element> elementsType = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_Lines).Where(x => x.GetTypeId() == new ElementId(2798536));
-                List<Element> elementIdOutList = elementsType.Where(x => doc.GetElement(x.GetTypeId()) != null).Where(x => x.GetEntity(schema) != null).ToList();
+                List<Element> elementIdOutList = elementsType.Where(x => doc.GetElement(x.GetTypeId()) != null).Where(x => x.GetEntity(schema) != null).Where(x => x.GetEntity(schema).Get<IDictionary<string, int>>(field).ContainsKey(thisLineSplineId)).ToList();
                 List<string> elIdes;
                 foreach (Element el in elementIdOutList)
                 {
