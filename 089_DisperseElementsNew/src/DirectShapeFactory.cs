@@ -93,6 +93,11 @@ internal static partial class DirectShapeFactory
             }
             catch
             {
+                if (directShape != null)
+                {
+                    document.Delete(directShape.Id);
+                }
+                directShape = null;
             }
         }
         else
@@ -112,6 +117,8 @@ internal static partial class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -125,8 +132,8 @@ internal static partial class DirectShapeFactory
 
     /// <summary>
     /// Each XYZ becomes its own Point, so n points give one shape with n point objects. An empty
-    /// list gives a shape with no geometry, unless the setter rejects it, in which case the shape
-    /// stays unnamed.
+    /// list gives a shape with no geometry, unless the setter rejects it, in which case null is
+    /// returned.
     /// </summary>
     public static DirectShape CreateShape(Document document, IList<XYZ> points, string name, BuiltInCategory cat)
     {
@@ -145,6 +152,11 @@ internal static partial class DirectShapeFactory
             }
             catch
             {
+                if (directShape != null)
+                {
+                    document.Delete(directShape.Id);
+                }
+                directShape = null;
             }
         }
         else
@@ -162,6 +174,8 @@ internal static partial class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -190,6 +204,11 @@ internal static partial class DirectShapeFactory
             }
             catch
             {
+                if (directShape != null)
+                {
+                    document.Delete(directShape.Id);
+                }
+                directShape = null;
             }
         }
         else
@@ -209,6 +228,8 @@ internal static partial class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -239,6 +260,11 @@ internal static partial class DirectShapeFactory
             }
             catch
             {
+                if (directShape != null)
+                {
+                    document.Delete(directShape.Id);
+                }
+                directShape = null;
             }
         }
         else
@@ -256,6 +282,8 @@ internal static partial class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -280,14 +308,19 @@ internal static partial class DirectShapeFactory
             try
             {
                 directShape = DirectShape.CreateElement(document, new ElementId(cat));
-                // A null curveLoop throws here, inside the try, so the shape is left created but
-                // unnamed rather than the call failing.
+                // A null curveLoop throws here, inside the try, so the shape is deleted again and
+                // null is returned rather than the call failing.
                 RevitExtensions.SetDirectShapeGeometry(directShape, (from x in curveLoop.ToList<Curve>()
                                       select x).ToList<GeometryObject>(), false);
                 directShape.Name = name;
             }
             catch
             {
+                if (directShape != null)
+                {
+                    document.Delete(directShape.Id);
+                }
+                directShape = null;
             }
         }
         else
@@ -305,6 +338,8 @@ internal static partial class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -318,7 +353,7 @@ internal static partial class DirectShapeFactory
 
     /// <summary>
     /// The solid is passed as given. Whether it is valid shape geometry is left to the setter, and
-    /// a rejection only leaves the shape unnamed.
+    /// a rejection gives null.
     /// </summary>
     public static DirectShape CreateShape(Document document, Solid solid, string name, BuiltInCategory cat)
     {
@@ -337,6 +372,11 @@ internal static partial class DirectShapeFactory
             }
             catch
             {
+                if (directShape != null)
+                {
+                    document.Delete(directShape.Id);
+                }
+                directShape = null;
             }
         }
         else
@@ -356,6 +396,8 @@ internal static partial class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -382,6 +424,11 @@ internal static partial class DirectShapeFactory
             }
             catch
             {
+                if (directShape != null)
+                {
+                    document.Delete(directShape.Id);
+                }
+                directShape = null;
             }
         }
         else
@@ -399,6 +446,8 @@ internal static partial class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -428,6 +477,11 @@ internal static partial class DirectShapeFactory
             }
             catch
             {
+                if (directShape != null)
+                {
+                    document.Delete(directShape.Id);
+                }
+                directShape = null;
             }
         }
         else
@@ -445,6 +499,8 @@ internal static partial class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
