@@ -639,8 +639,8 @@ internal sealed partial class MultipleFamiliesViewModel : INotifyPropertyChanged
             // again.
             sender.SetRatioSilently(Math.Max(0, Math.Min(100, value)));
             sender.SetAmountSilently(Math.Max(1, FamiliesWindow.MinAmountValue));
-            RecalculatePercentages();
             _isAdding = false;
+            RecalculatePercentages();
             return;
         }
 
