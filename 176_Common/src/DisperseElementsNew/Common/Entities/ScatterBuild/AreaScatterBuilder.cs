@@ -27,6 +27,7 @@ public static class AreaScatterBuilder
                 .ToList();
             if (!scatterElements.Any())
             {
+                SharedState.EndSession();
                 return;
             }
 
