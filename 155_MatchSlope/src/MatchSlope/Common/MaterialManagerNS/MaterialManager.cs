@@ -65,7 +65,7 @@ namespace MatchSlope.Common.MaterialManagerNS
             // Rebinds the document each time, so the active document at paint time is the one
             // used.
             _doc = uiApplication.ActiveUIDocument.Document;
-            if (_material == null || !_material.IsValidObject)
+            if (_material == null || !_material.IsValidObject || !_material.Document.Equals(_doc))
             {
                 _material = CreateProvisionalMaterial(uiApplication);
             }
