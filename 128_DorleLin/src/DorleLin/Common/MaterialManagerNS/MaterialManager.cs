@@ -62,8 +62,9 @@ namespace DorleLin.Common.MaterialManagerNS
         private static Material GetMaterial(Document document)
         {
             doc = document;
-            // IsValidObject catches a material deleted or belonging to a closed document.
-            if (material == null || !material.IsValidObject)
+            // IsValidObject catches a material deleted or belonging to a closed document; one of
+            // another open document is made again too.
+            if (material == null || !material.IsValidObject || !material.Document.Equals(document))
             {
                 material = GetMaterial(document.Application.VersionNumber);
             }
