@@ -378,10 +378,18 @@ internal static class GeometryExtensions
         // A transaction is needed to activate the symbol and place the temporary instance; it is
         // rolled back after the box is read, so the document ends unchanged.
         Transaction tr = new Transaction(doc);
+        SubTransaction str = null;
         bool isnotweitingtrans = !doc.IsModifiable;
         if (isnotweitingtrans)
         {
             tr.Start("get symbol box");
+        }
+        else
+        {
+            // Inside an outer transaction the temporary instance is made in a sub-transaction,
+            // which is rolled back below.
+            str = new SubTransaction(doc);
+            try { str.Start(); } catch (Exception) { }
         }
 
         try
@@ -441,9 +449,12 @@ internal static class GeometryExtensions
 
         if (tr.HasStarted())
         {
-            // Only a transaction started here is rolled back; inside an outer transaction the
-            // temporary instance stays in the document.
             tr.RollBack();
+        }
+
+        if (str?.HasStarted() == true)
+        {
+            str.RollBack();
         }
 
         double rt = UnitConstants.MinSpacing;
