@@ -39,7 +39,7 @@ namespace BralaVik.Tools
             
             // Parallel directions give a zero cross product and no unique closest point.
             var n = direction1.Cross(direction2);
-            if (n.Length < Double.Epsilon) return false;
+            if (n.Length <= MathUtil.ZeroTolerance * direction1.Length * direction2.Length) return false;
 
             Vector3d c = point2 - point1;
             var c1c1 = direction1.Dot(direction1);
