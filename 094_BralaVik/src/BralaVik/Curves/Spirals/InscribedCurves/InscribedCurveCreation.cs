@@ -308,9 +308,9 @@ namespace BralaVik.Curves.Spirals.InscribedCurves
             // would have negative sweep and the fit fails.
             if (shiftedSpiralOut.SampleT(1.0).x < spiralIn.SampleT(1.0).x) return false;
 
-            // Casts a ray in -x from the shifted exit spiral start to meet the exit line; sliding
+            // Casts a ray in +x from the shifted exit spiral start to meet the exit line; sliding
             // everything by the hit keeps both spirals tangent to their lines.
-            if (!CurveIntesections.BoundLinesIntersection(shiftedSpiralOut.SampleT(0.0), new Vector2d(-1.0, 0.0) * CurveIntesections.InfinityValue,
+            if (!CurveIntesections.BoundLinesIntersection(shiftedSpiralOut.SampleT(0.0), new Vector2d(CurveIntesections.InfinityValue, shiftedSpiralOut.SampleT(0.0).y),
                     b.PointBetween(0.0), b.PointBetween(1.0), out var intersection)) return false;
 
             transform = new TransformSequence2();
