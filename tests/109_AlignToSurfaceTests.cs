@@ -8,6 +8,7 @@ using AlignToSurface.IoC;
 using AlignToSurface.Tools;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Visual;
 using Autodesk.Revit.UI;
 using Xunit;
 
@@ -89,6 +90,20 @@ namespace EnvLoader.Tests
             Assert.Equal(HighliteMode.RealisticOnly, options.HighlightMode);
             Assert.Equal(new[] { 0, 59, 186 }, new[] { (int)options.Color.Red, options.Color.Green, options.Color.Blue });
             Assert.True(options.IsSemiTransparent);
+        }
+
+        // A template colour with no bitmap still colours the material.
+        [Fact]
+        public void SetAppearanceColor_ColoursTheMaterial_WhenTheTemplateHasNoBitmap()
+        {
+            var doc = new Document();
+            doc.Application.Assets.Add(new Asset("Paint, Enamel, Glossy", new AssetPropertyDoubleArray4d(Generic.GenericDiffuse)));
+            var material = doc.AddElement(new Material());
+
+            ColorManager.SetAppearanceColor(material, new Color(0, 59, 186));
+
+            var asset = ((AppearanceAssetElement)doc.GetElement(material.AppearanceAssetId)).GetRenderingAsset();
+            Assert.Equal(186, ((AssetPropertyDoubleArray4d)asset.FindByName(Generic.GenericDiffuse)).GetValueAsColor().Blue);
         }
 
         // A mesh becomes one thin solid per triangle; a triangle whose corners meet within a millimetre gives none.

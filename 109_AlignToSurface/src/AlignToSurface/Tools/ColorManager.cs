@@ -31,11 +31,12 @@ namespace AlignToSurface.Tools
             using (var assetEditScope = new AppearanceAssetEditScope(appearanceAssetElement.Document))
             {
                 AssetPropertyDoubleArray4d ColorProperty = assetEditScope.Start(appearanceAssetElement.Id).FindByName(Generic.GenericDiffuse) as AssetPropertyDoubleArray4d;
-                // The connected bitmap asset is read before the colour is set, and its bitmap path
-                // is cleared so the flat colour shows instead of a texture.
+                // The connected bitmap asset, if any, is read before the colour is set, and its
+                // bitmap path is cleared so the flat colour shows instead of a texture.
                 Asset renderingAsset = ColorProperty.GetSingleConnectedAsset();
                 ColorProperty.SetValueAsColor(color);
-                (renderingAsset.FindByName(UnifiedBitmap.UnifiedbitmapBitmap) as AssetPropertyString).Value = string.Empty;
+                if (renderingAsset != null)
+                    (renderingAsset.FindByName(UnifiedBitmap.UnifiedbitmapBitmap) as AssetPropertyString).Value = string.Empty;
                 // Commit(true) applies the edits; leaving the scope without committing would
                 // discard them.
                 assetEditScope.Commit(true);
