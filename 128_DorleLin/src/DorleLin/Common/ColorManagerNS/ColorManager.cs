@@ -36,7 +36,8 @@ namespace DorleLin.Common.ColorManagerNS
                 }
                 catch (Exception) { }
 
-                (target.FindByName("unifiedbitmap_Bitmap") as AssetPropertyString).Value = string.Empty;
+                if (target != null)
+                    (target.FindByName("unifiedbitmap_Bitmap") as AssetPropertyString).Value = string.Empty;
                 appearanceAssetEditScope.Commit(true);
             }
             // Assigned after Commit so the material points to the finished asset.
