@@ -159,6 +159,10 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
         public XYZ GetCrossSectCoord(XmlNode node)
         {
             var point = GetCoordFromNode(node);
+            if (point is null)
+            {
+                return null;
+            }
             var xYz = ToInternalUnits(point);
             return new XYZ(xYz.X, xYz.Z, xYz.Y);
         }
@@ -166,9 +170,14 @@ namespace InsertCivilData.Entities.XmlCoordinateTransformerNS
         public IList<int> GetPositions(XmlNode node)
         {
             var point = GetCoordFromNode(node);
+            // A node that does not parse as coordinates gives no positions, so the caller skips
+            // the face.
+            if (point is null)
+            {
+                return new List<int>();
+            }
 
-            // The casts truncate toward zero, and a node that does not parse as coordinates throws
-            // here.
+            // The casts truncate toward zero.
             return new List<int> { (int)point.X, (int)point.Y, (int)point.Z };
         }
 
