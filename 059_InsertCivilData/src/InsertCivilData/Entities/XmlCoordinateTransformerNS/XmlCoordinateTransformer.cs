@@ -150,6 +150,7 @@ internal class XmlCoordinateTransformer : IXmlCoordinateTransformer
     public XYZ GetElevationCoord(XmlNode node)
     {
         XYZ firstCoord = GetCoordFromNode(node);
+        if (firstCoord is null) return null;
         //swap Z and Y
         var point = new XYZ(firstCoord.X, firstCoord.Z, firstCoord.Y);
         XYZ canonical = ToInternalUnits(point);
@@ -170,6 +171,7 @@ internal class XmlCoordinateTransformer : IXmlCoordinateTransformer
     public XYZ GetCrossSectCoord(XmlNode node)
     {
         XYZ firstCoord = GetCoordFromNode(node);
+        if (firstCoord is null) return null;
         XYZ canonical = ToInternalUnits(firstCoord);
         var point = new XYZ(canonical.X, canonical.Z, canonical.Y);
         return point;
@@ -181,6 +183,8 @@ internal class XmlCoordinateTransformer : IXmlCoordinateTransformer
     public IList<int> GetPositions(XmlNode node)
     {
         XYZ firstCoord = GetCoordFromNode(node);
+        // A node that gives no point gives no positions.
+        if (firstCoord is null) return [];
         IList<int> positions = [(int)firstCoord.X, (int)firstCoord.Y, (int)firstCoord.Z];
 
         return positions;
