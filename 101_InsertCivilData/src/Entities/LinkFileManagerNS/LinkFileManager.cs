@@ -45,7 +45,7 @@ internal class LinkFileManager : ILinkFileManager
     }
 
     /// <summary>
-    /// Hosts after 2023 get the ".V2" name; a null version falls back to the older name, same as
+    /// Hosts after 2023 get the "_V2" name; a null version falls back to the older name, same as
     /// 2023 and earlier.
     /// </summary>
     private string GetSchemaName(int? version)
@@ -53,7 +53,7 @@ internal class LinkFileManager : ILinkFileManager
         if (version == null)
             return "SmartPolylineLinkFileManager";
         return version > 2023 ?
-            BaseName + ".V2" :
+            BaseName + "_V2" :
             "SmartPolylineLinkFileManager";
     }
 
