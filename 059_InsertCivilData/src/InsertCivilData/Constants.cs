@@ -24,7 +24,7 @@ namespace InsertCivilData
         public const string RadiusBeginAttributeName = "radiusStart";
         public const string RadiusEndAttributeName = "radiusEnd";
         public const string RotationAttribute = "rot";
-        public const string SaveFileDialogFilter = @"RoadAlignment, SSM, DBI, Superelevation XML files | RoadwayAlignment_Get.xml;SSM_GET.xml;DBI_GET;SE_GET.xml";
+        public const string SaveFileDialogFilter = @"RoadAlignment, SSM, DBI, Superelevation XML files | RoadwayAlignment_Get.xml;SSM_GET.xml;DBI_GET.xml;SE_GET.xml";
         public const string SchemaName = "LinkElementMarkStorage";
         public const string TotalXAttributeName = "totalX";
         public const string UnitsConverterCommandName = "Тип данных не поддерживается";
