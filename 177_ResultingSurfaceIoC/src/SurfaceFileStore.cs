@@ -58,10 +58,10 @@ internal sealed class SurfaceFileStore : ITriangleExporter
 
             while (streamReader.ReadLine() is { } line)
             {
-                var doubles = line.Replace(";", ".").Split(' ')
+                var doubles = line.Split(';')
                     .Where(a => !string.IsNullOrEmpty(a))
                     .Select(a => a.Trim())
-                    .Select(double.Parse)
+                    .Select(a => double.Parse(a, CultureInfo.InvariantCulture))
                     .ToList();
 
                 // A line with fewer than three numbers throws here, so a malformed line aborts the
@@ -129,11 +129,13 @@ internal sealed class SurfaceFileStore : ITriangleExporter
 
             while (streamReader.ReadLine() is { } line)
             {
-                var doubles = line.Replace(";", ".").Split(' ')
+                var doubles = line.Split(';')
                     .Where(a => !string.IsNullOrEmpty(a))
                     .Select(a => a.Trim())
                     .Select(double.Parse)
                     .ToList();
+                // The empty line written after each group holds no point.
+                if (doubles.Count == 0) continue;
 
                 points.Add(new EnvPoint(doubles[0], doubles[1], doubles[2]));
 
@@ -166,10 +168,10 @@ internal sealed class SurfaceFileStore : ITriangleExporter
         File.Create(path).Dispose();
 
 
-        File.AppendAllText(path, string.Join(";", triangle.Points.Select(p => ToString(p.ToXYZ())).ToList() ) + System.Environment.NewLine);
+        File.AppendAllText(path, string.Join("#", triangle.Points.Select(p => ToString(p.ToXYZ())).ToList() ) + System.Environment.NewLine);
         foreach (var line in triangle.IntersectionLines)
         {
-            File.AppendAllText(path, string.Join(";", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(p => ToString(p.ToXYZ())).ToList()) + System.Environment.NewLine );
+            File.AppendAllText(path, string.Join("#", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(p => ToString(p.ToXYZ())).ToList()) + System.Environment.NewLine );
         }
     }
 
@@ -215,7 +217,7 @@ internal sealed class SurfaceFileStore : ITriangleExporter
         
         foreach (var line in lines)
         {
-            File.AppendAllText(path, string.Join(";", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(p => ToString(p.ToXYZ())).ToList()) + System.Environment.NewLine );
+            File.AppendAllText(path, string.Join("#", Enumerable.Range(0, 2).Select(line.GetEndPoint).Select(p => ToString(p.ToXYZ())).ToList()) + System.Environment.NewLine );
         }
     }
 
@@ -341,11 +343,11 @@ internal sealed class SurfaceFileStore : ITriangleExporter
     #region AboveMethodsHelpers
 
     /// <summary>
-    /// Writes "x;y;z", with each coordinate formatted by ToString(double).
+    /// Writes "x y z", with each coordinate formatted by ToString(double), as ReadPoint reads it.
     /// </summary>
     private string ToString(XYZ point)
     {
-        return ToString(point.X) + ";" + ToString(point.Y) + ";" + ToString(point.Z);
+        return ToString(point.X) + " " + ToString(point.Y) + " " + ToString(point.Z);
     }
 
     private string ToString(double value)
