@@ -244,7 +244,7 @@ namespace InsertCivilData.Entities.MaterialChangerNS
 
             GeometryElement geometryElement = dirShape.get_Geometry(options);
 
-            return geometryElement.Where(x => x is Solid).Cast<Solid>().ToList();
+            return geometryElement.Where(x => x is Solid).Cast<Solid>().Where(s => s.Faces.Size > 0).ToList();
         }
         private DirectShape GetDirshape(LinkElement linkElement)
         {
