@@ -275,8 +275,8 @@ namespace InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures
         }
 
         /// <summary>
-        /// Numbers arrive as double or long from the reader and are assigned unconverted, so a
-        /// mismatched property type throws on SetValue.
+        /// Numbers arrive as double or long from the reader; a whole number in the float64 group is
+        /// converted to double, any other value is assigned unconverted.
         /// </summary>
         private void ReadSimpleTypeValues(object instance, JsonReader reader, Type simpleValueType, Type objectType)
         {
@@ -294,6 +294,10 @@ namespace InsertCivilData.Entities.RevitAlignmentCreator.JSONFeatures
                         {
                             int index = Convert.ToInt32(reader.Value);
                             property.SetValue(instance, Enum.ToObject(property.PropertyType, index));
+                        }
+                        else if (simpleValueType == typeof(double) && reader.Value is long)
+                        {
+                            property.SetValue(instance, Convert.ToDouble(reader.Value));
                         }
                         else
                         {
