@@ -22,13 +22,12 @@ namespace ColorAnalyseCommonSchemas.Entities.ColorAnalyseCreatorNS.PreliminarySh
             // 1e-5, so the range 0..10 is tested as 0.00001..10.00001.
             double startValueArea = StartValue.HasValue ? StartValue.Value + 1e-5 : double.MinValue;
             double endValueArea = EndValue.HasValue ? EndValue.Value + 1e-5 : double.MaxValue;
-            // Both ends of the argument are read with .Value, so the argument must have both
-            // bounds set.
-            if (IsAnyValueInRange(startValueArea, endValueArea, rangeLimit.StartValue.Value, rangeLimit.EndValue.Value))
+            // A null bound of the argument is likewise open, without the shift.
+            if (IsAnyValueInRange(startValueArea, endValueArea, rangeLimit.GetStartValueDouble(), rangeLimit.GetEndValueDouble()))
                 return true;
-            if (AreAllValuesInRange(startValueArea, endValueArea, rangeLimit.StartValue.Value, rangeLimit.EndValue.Value))
+            if (AreAllValuesInRange(startValueArea, endValueArea, rangeLimit.GetStartValueDouble(), rangeLimit.GetEndValueDouble()))
                 return true;
-            if (AreAllValuesInRange(rangeLimit.StartValue.Value, rangeLimit.EndValue.Value, startValueArea, endValueArea))
+            if (AreAllValuesInRange(rangeLimit.GetStartValueDouble(), rangeLimit.GetEndValueDouble(), startValueArea, endValueArea))
                 return true;
             return false;
         }
