@@ -62,12 +62,13 @@ internal sealed partial class RangeLabelViewModel : INotifyPropertyChanged
         {
             _isValid = value;
             // Exactly one of the colour swatch and the text is visible at a time; neither
-            // visibility property raises its own change notification, so the view learns of them
-            // only through the IsValid notification.
+            // visibility property raises its own change notification, so it is raised here.
             ColorVisibility = IsValid ? Visibility.Visible : Visibility.Collapsed;
             TextVisibility = !IsValid ? Visibility.Visible : Visibility.Collapsed;
             _isValidChanged?.Invoke(IsValid);
             OnPropertyChanged();
+            OnPropertyChanged(nameof(ColorVisibility));
+            OnPropertyChanged(nameof(TextVisibility));
         }
     }
 
