@@ -614,9 +614,8 @@ internal sealed partial class EnvironmentRangeViewModel : INotifyPropertyChanged
                 return;
             }
 
-            // Assumes both the current and new schemes are non-null; selecting the same scheme
-            // again does nothing.
-            if (_selectedColorScheme.UniqueId.Equals(value.UniqueId))
+            // Assumes the new scheme is non-null; selecting the same scheme again does nothing.
+            if (_selectedColorScheme != null && _selectedColorScheme.UniqueId.Equals(value.UniqueId))
             {
                 return;
             }
@@ -624,7 +623,7 @@ internal sealed partial class EnvironmentRangeViewModel : INotifyPropertyChanged
             ColorScheme previous = _selectedColorScheme;
             // Only a move from a custom scheme to a non-custom one asks first, because custom
             // colours would be lost.
-            if (_selectedColorScheme.IsCustom && !value.IsCustom)
+            if (_selectedColorScheme != null && _selectedColorScheme.IsCustom && !value.IsCustom)
             {
                 _isColorSchemeChangedByUser = true;
                 var dialogResult = System.Windows.MessageBox.Show(_translationManager.
