@@ -96,8 +96,8 @@ public partial class OptionsStorage : IObsoleteStorage {
 		var entity = new Entity(schema);
 
 		var railingType = options.Document.GetElement(options.RailingTypeUniqueId);
-		var railingTypeUniqueId = railingType?.IsValidObject == true ? railingType.UniqueId : string.Empty;
-		entity.Set(fName_RailingTypeUniqueId , railingTypeUniqueId);
+		var railingTypeId = railingType?.IsValidObject == true ? railingType.Id.IntegerValue : ElementId.InvalidElementId.IntegerValue;
+		entity.Set(fName_RailingTypeUniqueId , railingTypeId);
 
 		entity.Set(fName_OffsetEnd , options.OffsetEnd , UnitTypeId.Feet);
 		entity.Set(fName_OffsetPath , options.OffsetPath , UnitTypeId.Feet);
