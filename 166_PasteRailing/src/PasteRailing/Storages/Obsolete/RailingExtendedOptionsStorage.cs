@@ -62,9 +62,9 @@ public partial class RailingExtendedOptionsStorage {
 		var schema = GetSchema();
 		Entity entity = new Entity(schema);
 
-		entity.Set(fName_RailingtId , railing.Id.IntegerValue);
-		entity.Set(fName_RailingTypeUniqueId , railing.GetTypeId().IntegerValue);
-		entity.Set(fName_HostId , railing.HostId.IntegerValue);
+		entity.Set(fName_RailingtId , (long)railing.Id.IntegerValue);
+		entity.Set(fName_RailingTypeUniqueId , (long)railing.GetTypeId().IntegerValue);
+		entity.Set(fName_HostId , (long)railing.HostId.IntegerValue);
 
 		entity.Set(fName_OffsetEnd , options.OffsetEnd , UnitTypeId.Feet);
 		entity.Set(fName_OffsetPath , options.OffsetPath , UnitTypeId.Feet);
@@ -79,7 +79,7 @@ public partial class RailingExtendedOptionsStorage {
 	/// a UniqueId, or to an empty string when the element is missing.
 	/// </summary>
 	public static WallRailingOptions GetOptions(Document doc , Entity entity) {
-		int railingTypeId = entity.Get<int>(fName_RailingTypeUniqueId);
+		int railingTypeId = (int)entity.Get<long>(fName_RailingTypeUniqueId);
 		double offsetEnd = entity.Get<double>(fName_OffsetEnd , UnitTypeId.Feet);
 		double offsetPath = entity.Get<double>(fName_OffsetPath , UnitTypeId.Feet);
 		bool joinRailing = entity.Get<bool>(fName_JoinRailing);
@@ -94,7 +94,7 @@ public partial class RailingExtendedOptionsStorage {
 	}
 
 	public static ElementId GetRailingId(Entity entity) {
-		ElementId railingId = new ElementId(entity.Get<int>(fName_RailingtId));
+		ElementId railingId = new ElementId((int)entity.Get<long>(fName_RailingtId));
 		return railingId;
 	}
 
@@ -102,12 +102,12 @@ public partial class RailingExtendedOptionsStorage {
 	/// Stored wall ids are converted back to ElementIds in their stored order.
 	/// </summary>
 	public static IList<ElementId> GetWallIds(Entity entity) {
-		IList<ElementId> wallIds = entity.Get<IList<int>>(fName_WallIds).Select(id => new ElementId(id)).ToList();
+		IList<ElementId> wallIds = entity.Get<IList<long>>(fName_WallIds).Select(id => new ElementId((int)id)).ToList();
 		return wallIds;
 	}
 
 	public static ElementId GetHostId(Entity entity) {
-		ElementId hostId = new ElementId(entity.Get<int>(fName_HostId));
+		ElementId hostId = new ElementId((int)entity.Get<long>(fName_HostId));
 		return hostId;
 	}
 }
