@@ -50,7 +50,7 @@ namespace PasteRailing.Storages.Obsolete
             var schema = GetOrCreateIdentitiesSchema();
             var entity = GetOrCreateIdentitiesEntity(elem, schema);
 
-            var idsCollection = entity.Get<IList<int>>("Identities").Select(i => new ElementId(i)).ToList();
+            var idsCollection = entity.Get<IList<long>>("Identities").Select(i => new ElementId((int)i)).ToList();
             // Ids already stored are skipped, so adding the same id twice leaves one copy; new ids
             // keep their given order after the old ones.
             var newIdsArray = idsCollection.Concat(ids.Where(id => !idsCollection.Contains(id)));
@@ -70,7 +70,7 @@ namespace PasteRailing.Storages.Obsolete
             IList<ElementId> collection = new List<ElementId>();
             // An element without the entity yields an empty list rather than null.
             if (IsEntityValid(entity))
-                collection = entity.Get<IList<int>>("Identities").Select(i => new ElementId(i)).ToList();
+                collection = entity.Get<IList<long>>("Identities").Select(i => new ElementId((int)i)).ToList();
 
             return collection;
         }
