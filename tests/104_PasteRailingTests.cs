@@ -54,5 +54,19 @@ namespace EnvLoader.Tests
             Assert.Equal(doc.GetElement(railing.GetTypeId()).UniqueId, RailingJournal.CollectAllOptions(doc, new[] { railing.Id }).Single().RailingTypeUniqueId);
             Assert.Equal(new[] { railing.UniqueId }, RailingIdentityStorageV2.Get(wall));
         }
+
+        // The current journal's record of an older one: a wall deleted since is left out of its walls.
+        [Fact]
+        public void CurrentRecordOfAnOlderOne_LeavesOutAWallDeletedSince()
+        {
+            var doc = new Document();
+            var railing = RailingOnWall(doc, out var wall);
+            var deleted = doc.AddElement(new Wall(Line.CreateBound(new XYZ(10, 0, 0), new XYZ(10, 5, 0)), wall.WallType, null, 3));
+            doc.Delete(deleted.Id);
+
+            var record = RailingExtendedOptionsStorageV2.CreateEntityFromInfo(doc, (railing.Id, new WallRailingOptions(0.25, 1, true), new List<ElementId> { wall.Id, deleted.Id }, wall.Id));
+
+            Assert.Equal(new[] { wall.UniqueId }, RailingExtendedOptionsStorageV2.GetWallIds(record));
+        }
     }
 }

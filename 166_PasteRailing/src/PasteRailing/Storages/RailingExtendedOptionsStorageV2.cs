@@ -141,10 +141,10 @@ namespace PasteRailing.Storages
             entity.Set<double>("OffsetEnd", info.Options.OffsetEnd, UnitTypeId.Feet);
             entity.Set<double>("OffsetPath", info.Options.OffsetPath, UnitTypeId.Feet);
             entity.Set<bool>("JoinRailing", info.Options.JoinRailing);
-            // Every parent wall id has to resolve to an element, otherwise reading UniqueId
-            // throws.
+            // Parent wall ids that no longer resolve to a valid element are left out of the list.
             var wallIds = info.ParentWallIds
                 .Select(doc.GetElement)
+                .Where(e => e?.IsValidObject == true)
                 .Select(e => e.UniqueId)
                 .ToList();
             entity.Set<IList<string>>("HostsIds", wallIds);
