@@ -84,6 +84,11 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                if (ds != null)
+                {
+                    doc.Delete(ds.Id);
+                }
+                ds = null;
             }
         }
         else
@@ -102,8 +107,16 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    ds = null;
                 }
-                transaction.Commit();
+                if (ds != null)
+                {
+                    transaction.Commit();
+                }
+                else
+                {
+                    transaction.RollBack();
+                }
             }
         }
         return ds;
@@ -126,6 +139,11 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                if (ds != null)
+                {
+                    doc.Delete(ds.Id);
+                }
+                ds = null;
             }
         }
         else
@@ -141,8 +159,16 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    ds = null;
                 }
-                transaction.Commit();
+                if (ds != null)
+                {
+                    transaction.Commit();
+                }
+                else
+                {
+                    transaction.RollBack();
+                }
             }
         }
         return ds;
@@ -168,6 +194,11 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                if (ds != null)
+                {
+                    doc.Delete(ds.Id);
+                }
+                ds = null;
             }
         }
         else
@@ -186,8 +217,16 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    ds = null;
                 }
-                transaction.Commit();
+                if (ds != null)
+                {
+                    transaction.Commit();
+                }
+                else
+                {
+                    transaction.RollBack();
+                }
             }
         }
         return ds;
@@ -208,6 +247,11 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                if (ds != null)
+                {
+                    doc.Delete(ds.Id);
+                }
+                ds = null;
             }
         }
         else
@@ -223,8 +267,16 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    ds = null;
                 }
-                transaction.Commit();
+                if (ds != null)
+                {
+                    transaction.Commit();
+                }
+                else
+                {
+                    transaction.RollBack();
+                }
             }
         }
         return ds;
@@ -246,6 +298,11 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                if (ds != null)
+                {
+                    doc.Delete(ds.Id);
+                }
+                ds = null;
             }
         }
         else
@@ -261,8 +318,16 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    ds = null;
                 }
-                transaction.Commit();
+                if (ds != null)
+                {
+                    transaction.Commit();
+                }
+                else
+                {
+                    transaction.RollBack();
+                }
             }
         }
         return ds;
@@ -283,6 +348,11 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                if (ds != null)
+                {
+                    doc.Delete(ds.Id);
+                }
+                ds = null;
             }
         }
         else
@@ -298,8 +368,16 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    ds = null;
                 }
-                transaction.Commit();
+                if (ds != null)
+                {
+                    transaction.Commit();
+                }
+                else
+                {
+                    transaction.RollBack();
+                }
             }
         }
         return ds;
@@ -322,6 +400,11 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                if (ds != null)
+                {
+                    doc.Delete(ds.Id);
+                }
+                ds = null;
             }
             // Solid overload only: regenerates so the new geometry is up to date before returning,
             // even when creation failed.
@@ -343,10 +426,18 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    ds = null;
                 }
                 // Regeneration comes before Commit, inside the transaction.
                 doc.Regenerate();
-                transaction.Commit();
+                if (ds != null)
+                {
+                    transaction.Commit();
+                }
+                else
+                {
+                    transaction.RollBack();
+                }
             }
         }
         return ds;
@@ -368,6 +459,11 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                if (ds != null)
+                {
+                    doc.Delete(ds.Id);
+                }
+                ds = null;
             }
         }
         else
@@ -383,8 +479,16 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    ds = null;
                 }
-                transaction.Commit();
+                if (ds != null)
+                {
+                    transaction.Commit();
+                }
+                else
+                {
+                    transaction.RollBack();
+                }
             }
         }
         return ds;
