@@ -47,9 +47,9 @@ namespace EnvironmentTextBox
             while (o != null)
             {
                 t = o as FrameworkElement;
-                // The tag check uses t unguarded, so every element on the path must be a
-                // FrameworkElement.
-                if (t.Tag is string && object.Equals(t.Tag, StringTable.ay(1643401870))) break;
+                // A visual on the path that is not a FrameworkElement gives null and is passed
+                // over.
+                if (t != null && t.Tag is string && object.Equals(t.Tag, StringTable.ay(1643401870))) break;
 
                 DependencyObject p = VisualTreeHelper.GetParent(o);
                 if (p == null) break;
