@@ -1454,8 +1454,8 @@ namespace PlantingFamilyManager.Main
 				{
 					t4.Start("asd");
 
-					// Any view type other than ThreeD or FloorPlan leaves instance null, and the
-					// line after it would then throw.
+					// Any view type other than ThreeD or FloorPlan leaves instance null, and no
+					// visibility value is then set for it.
 					if (viewType.Equals(ViewType.ThreeD))
 					{
 						instance = doc.FamilyCreate.NewFamilyInstance(XYZ.Zero, symbol, StructuralType.NonStructural);
@@ -1490,7 +1490,7 @@ namespace PlantingFamilyManager.Main
 							vparamInstance.Set(visibilityParam);
 						}
 					}
-					else
+					else if (instance != null)
 					{
 						int visibilityParam = RevitElementVisibilityUtils.GetVisibilityParameterValue(toCombineItem, true);
 						Parameter vparamInstance = instance.get_Parameter(VisibilityParameter);
