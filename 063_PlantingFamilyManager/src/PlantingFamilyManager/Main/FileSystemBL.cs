@@ -410,14 +410,20 @@ namespace PlantingFamilyManager.Main
             var currentFullName = Path.Combine(newFolderPath, envPlantingGeometry.FullName);
 
             var newImage = Path.Combine(newFolderPath, newName + PNGFormat);
-            if (File.Exists(newImage)) File.Delete(newImage);
-            // The old entry names come from Name and FullName before they are overwritten below.
-            // The properties are updated only at the end, in this order.
-            File.Move(currentImageName, newImage);
+            if (!string.Equals(currentImageName, newImage, StringComparison.OrdinalIgnoreCase))
+            {
+                if (File.Exists(newImage)) File.Delete(newImage);
+                // The old entry names come from Name and FullName before they are overwritten below.
+                // The properties are updated only at the end, in this order.
+                File.Move(currentImageName, newImage);
+            }
 
             var newFullName = Path.Combine(newFolderPath, newName + FileExtensions.Paremeter);
-            if (File.Exists(newFullName)) File.Delete(newFullName);
-            File.Move(currentFullName, newFullName);
+            if (!string.Equals(currentFullName, newFullName, StringComparison.OrdinalIgnoreCase))
+            {
+                if (File.Exists(newFullName)) File.Delete(newFullName);
+                File.Move(currentFullName, newFullName);
+            }
 
             //Zip a new path
             var currentZipFilePath = newFolderPath + ".zip";
