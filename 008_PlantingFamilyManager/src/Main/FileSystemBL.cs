@@ -519,26 +519,32 @@ namespace PlantingFamilyManager.Main
             //  Thay đổi tên tệp tin hình
             modifiedImage = Path.Combine(tempFolderPath, newName + "_preview.jpg");
             //  Kiểm tra nếu như file này đã tồn tại thì xóa nó
-            bool fileExists3 = File.Exists(modifiedImage);
-            if (fileExists3)
+            if (!string.Equals(tempImagePath, modifiedImage, StringComparison.OrdinalIgnoreCase))
             {
-                File.Delete(modifiedImage);
+                bool fileExists3 = File.Exists(modifiedImage);
+                if (fileExists3)
+                {
+                    File.Delete(modifiedImage);
+                }
+                //  Lưu trữ lại file
+                File.Move(tempImagePath, modifiedImage);
             }
-            //  Lưu trữ lại file
-            File.Move(tempImagePath, modifiedImage);
 
             //  Thay đổi tên tệp tin
             string tempRfaFile = Path.Combine(tempFolderPath, envPlantingGeometry.FullName);
 
             modifiedFile2 = Path.Combine(tempFolderPath, newName + ".rfa");
             //  Kiểm tra nếu như file này đã tồn tại thì xóa nó
-            bool fileExists4 = File.Exists(modifiedFile2);
-            if (fileExists4)
+            if (!string.Equals(tempRfaFile, modifiedFile2, StringComparison.OrdinalIgnoreCase))
             {
-                File.Delete(modifiedFile2);
+                bool fileExists4 = File.Exists(modifiedFile2);
+                if (fileExists4)
+                {
+                    File.Delete(modifiedFile2);
+                }
+                //  Lưu trữ tệp tin tạm
+                File.Move(tempRfaFile, modifiedFile2);
             }
-            //  Lưu trữ tệp tin tạm
-            File.Move(tempRfaFile, modifiedFile2);
             //  Lấy đường dẫn của tệp tin đã nén
             zipFile = tempFolderPath + ".zip";
             //  Kiểm tra nếu tệp tin này đã tồn tại trước đó
