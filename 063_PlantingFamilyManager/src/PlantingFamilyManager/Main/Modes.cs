@@ -39,7 +39,7 @@ public static class Modes
                 ApplicationSettings.TransactionManager.StartOrContinue(uiapp.ActiveUIDocument.Document);
                 uiapp.ActiveUIDocument.Selection.PickObject(ObjectType.Nothing);
             }
-            catch (Exception)
+            catch (Exception err)
             {
                 // A cancelled pick lands here. If the user had been switched to a schedule, the
                 // previous view is restored and the schedule tab is closed.
@@ -71,6 +71,7 @@ public static class Modes
                     if (ApplicationSettings.MainViewModel == null) ApplicationSettings.GlobalType = GlobalType.Exit;
                     break;
                 }
+                if (!(err is Autodesk.Revit.Exceptions.OperationCanceledException)) break;
             }
         }
 
