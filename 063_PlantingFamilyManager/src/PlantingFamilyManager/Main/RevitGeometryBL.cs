@@ -601,11 +601,15 @@ public static class RevitGeometryBL
         if (genericForm is Extrusion extrusion)
         {
           var envExtrusion = new EnvExtrusion();
-          envExtrusion.EnvPlane = TransformBL.TransformPlane(extrusion.Sketch.SketchPlane.GetPlane(), transform);
-          // The depth is the distance between the end offsets, so the rebuilt extrusion always
-          // starts on its sketch plane. For example, offsets of 2 and -1 give a depth of 3.
+          var extrusionPlane = extrusion.Sketch.SketchPlane.GetPlane();
+          var offsetTransform = Transform.CreateTranslation(
+            extrusionPlane.Normal * Math.Min(extrusion.StartOffset, extrusion.EndOffset));
+          if (transform != null) offsetTransform = transform.Multiply(offsetTransform);
+          envExtrusion.EnvPlane = TransformBL.TransformPlane(extrusionPlane, offsetTransform);
+          // The plane and profile are moved to the lower offset, so the depth stays positive.
+          // For example, offsets of 2 and -1 give a depth of 3 from -1 to 2.
           envExtrusion.Offset = Math.Abs(extrusion.EndOffset - extrusion.StartOffset);
-          envExtrusion.Profile = TransformBL.TransformCurve(extrusion.Sketch.Profile, transform);
+          envExtrusion.Profile = TransformBL.TransformCurve(extrusion.Sketch.Profile, offsetTransform);
           envExtrusion.IsSolid = extrusion.IsSolid;
           envGeometryObject = envExtrusion;
         }
@@ -1246,11 +1250,12 @@ public static class RevitGeometryBL
       familyDocument.Regenerate();
       try
       {
-        // A failed conversion is ignored, and the model curves are still deleted below.
+        // If conversion fails, the model curves are kept and not deleted.
         familyDocument.ConvertModelToSymbolicCurves(doc, curveArray);
       }
       catch (Exception)
       {
+        return;
       }
 
       //then delete old geometry
