@@ -53,9 +53,9 @@ namespace PlantingFamilyManager.Main
                 {
                     for (int z = 0; z < dataView.Table.Columns.Count; z++)
                     {
-                        // Values are written by position through the view, so this assumes the
-                        // view's row order matches the table's row order.
-                        dataView[indexRow + rowIndex][z] = item[z];
+                        // Values are written by position into the table itself, so a row filter
+                        // on the view does not shift them.
+                        dataView.Table.Rows[indexRow + rowIndex][z] = item[z];
                     }
 
                     rowIndex++;
