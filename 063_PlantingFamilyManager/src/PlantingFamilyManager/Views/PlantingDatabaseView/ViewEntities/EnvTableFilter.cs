@@ -175,11 +175,12 @@ namespace PlantingFamilyManager.Views.PlantingDatabaseView.ViewEntities
         }
 
         /// <summary>
-        /// Builds only the search clause and skips the column filters. ColumnFilters itself is left
-        /// untouched, so a later rebuild restores them.
+        /// Builds only the search clause and skips the column filters. ColumnFilters is cleared too,
+        /// so a later rebuild does not restore them.
         /// </summary>
         public string RemoveAllFilters()
         {
+            _columnFilters.Clear();
             _filterExpression = string.Empty;
 
             IEnumerable<string> searchableColumns = _gridColumns;
