@@ -603,7 +603,7 @@ public class EnvPlantingParameter : INotifyPropertyChanged
         else if (this.FieldType == Common.DataGridFieldType.TextBox 
             || this.FieldType == Common.DataGridFieldType.TypeName
             || this.FieldType == Common.DataGridFieldType.TypeMark) { return this.Value; }
-        else if (this.FieldType == Common.DataGridFieldType.Material) { return this.MaterialValue.Id; }
+        else if (this.FieldType == Common.DataGridFieldType.Material) { return this.MaterialValue?.Id; }
         else if (this.FieldType == Common.DataGridFieldType.Measurable) { return this.DoubleValue; }
         else { return this.ImageValue.ImageTypeId; }
     }
