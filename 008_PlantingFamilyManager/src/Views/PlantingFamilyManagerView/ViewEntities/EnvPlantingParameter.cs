@@ -846,7 +846,7 @@ namespace PlantingFamilyManager.Views.PlantingFamilyManagerView.ViewEntities
 			}
 			if (FieldType == DataGridFieldType.Material)
 			{
-				return MaterialValue.Id;
+				return MaterialValue?.Id;
 			}
 			if (FieldType == DataGridFieldType.Measurable)
 			{
