@@ -21,7 +21,8 @@ public static class ImportDataTableBL
 {
     /// <summary>
     /// The file type is chosen from the extension, ignoring case. Unknown extensions return null,
-    /// while a failed read returns an empty table, so callers must handle both.
+    /// while a failed read returns an empty table (a failed XML read throws), so callers must
+    /// handle both.
     /// </summary>
     public static DataTable GetTableDataFromTheFile(string srcFilePath)
     {
@@ -385,6 +386,7 @@ public static class ImportDataTableBL
         }
         catch (Exception)
         {
+            throw;
         }
 
         return dataTable;
