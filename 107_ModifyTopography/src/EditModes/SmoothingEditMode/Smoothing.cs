@@ -4,7 +4,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using Autodesk.Revit.DB;
 using ModifyTopography.Common.Entities;
 using ModifyTopography.Common.Settings;
@@ -177,9 +176,10 @@ namespace ModifyTopography.EditModes.SmoothingEditMode
                         }
 
                         var newPointsBag = new ConcurrentBag<XYZ>();
-                        // The results are collected in a concurrent bag because order is lost in
-                        // the parallel loop; points are sorted again further down.
-                        Parallel.For(0, currentGridVertices.Count, i =>
+                        // The lines are made and intersected one by one on this thread, as the
+                        // host's geometry API is single threaded; points are sorted again further
+                        // down.
+                        for (int i = 0; i < currentGridVertices.Count; i++)
                         {
                             // Vertical line through the vertex, unbounded so it meets the spline
                             // at any height.
@@ -195,7 +195,7 @@ namespace ModifyTopography.EditModes.SmoothingEditMode
                                 // over a vertex only one height is used.
                                 newPointsBag.Add(intersectionList.First().XYZPoint);
                             }
-                        });
+                        }
 
                         if (newPointsBag.Any())
                             lists.Add(newPointsBag.ToList());
