@@ -128,9 +128,11 @@ static partial class GeometryHelpers
         bool result = false;
         XYZ p1 = line.GetEndPoint(0);
         XYZ p2 = line.GetEndPoint(1);
-        // Compares the parametric ratios along X and Y only. A line parallel to an axis divides by
-        // zero, giving infinity or NaN, and NaN never equals itself, so the result is false.
-        // Points beyond the endpoints can still return true.
+        // Compares the parametric ratios along X and Y only; a line parallel to an axis, whose
+        // ratio would divide by zero, is compared by that coordinate instead. Points beyond the
+        // endpoints can still return true.
+        if (p2.X == p1.X) return Math.Abs(point.X - p1.X) < 1e-5;
+        if (p2.Y == p1.Y) return Math.Abs(point.Y - p1.Y) < 1e-5;
         if ((Math.Round((point.X - p1.X) / (p2.X - p1.X), 5)) == (Math.Round((point.Y - p1.Y) / (p2.Y - p1.Y), 5))) result = true;
         return result;
     }
