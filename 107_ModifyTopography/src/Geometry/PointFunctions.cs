@@ -130,6 +130,7 @@ namespace ModifyTopography.Geometry
 
             List<string> xyzs = points
                 .AsParallel()
+                .AsOrdered()
                 .Select(x => string.Format(CultureInfo.InvariantCulture, "({0:R}, {1:R}, {2:R})", x.X, x.Y, x.Z)).ToList();
 
             // Stripping brackets and spaces leaves "x,y,z", which is split on commas; parsing uses
