@@ -532,7 +532,7 @@ namespace Terracing.CurveFunctions
         /// </summary>
         public static List<XYZ> DistinctPoints(this List<XYZ> points)
         {
-            var s = points.AsParallel().Select(x => x.ToString()).ToList();
+            var s = points.AsParallel().AsOrdered().Select(x => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0}, {1}, {2})", x.X, x.Y, x.Z)).ToList();
             s = s.Distinct().Select(x => x.Replace("(", string.Empty).Replace(")", string.Empty)).
                 Select(x => x.Replace(" ", string.Empty)).ToList();
 
