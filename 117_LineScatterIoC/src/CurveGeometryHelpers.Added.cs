@@ -4,7 +4,7 @@ namespace LineScatterIoC; // the line scatter tool's own classes: other parts ho
 
 /// <summary>
 /// The point filters and text forms that ThinPointsByDistance and ParsePointStrings name: points are compared by the
-/// host's text of a point, "(x, y, z)", read back without its brackets.
+/// text of a point in the host's form, "(x, y, z)", written in the invariant culture and read back without its brackets.
 /// </summary>
 internal static partial class CurveGeometryHelpers
 {
@@ -12,7 +12,7 @@ internal static partial class CurveGeometryHelpers
 
     private static readonly Func<XYZ, bool> NonZeroLengthFilter = point => point != null;
 
-    private static readonly Func<XYZ, string> PointToStringSelector = point => point.ToString();
+    private static readonly Func<XYZ, string> PointToStringSelector = point => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0}, {1}, {2})", point.X, point.Y, point.Z);
 
     private static readonly Func<string, string> StringTrimmer = text => text.TrimStart('(');
 

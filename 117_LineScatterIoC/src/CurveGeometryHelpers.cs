@@ -60,9 +60,8 @@ internal static partial class CurveGeometryHelpers
 
         points = points.Where(NonZeroLengthFilter).ToList();
 
-        // AsParallel without AsOrdered may reorder the strings, so the output order is not
-        // guaranteed to follow the input.
-        List<string> pointStrings = points.AsParallel().Select(PointToStringSelector).ToList();
+        // AsOrdered keeps the strings, and so the points, in the input order.
+        List<string> pointStrings = points.AsParallel().AsOrdered().Select(PointToStringSelector).ToList();
         pointStrings = pointStrings.Distinct().Select(StringTrimmer).Select(StringTrailingTrimmer).ToList();
 
         List<XYZ> parsedPoints = new List<XYZ>();
