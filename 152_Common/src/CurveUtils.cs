@@ -56,8 +56,8 @@ internal sealed class CurveUtils
         // 0 0 0 형태의 좌표가 아닌 좌표만 필터링
         listFrmPointToCheck = listFrmPointToCheck.Where(o => !o.IsAlmostEqualToNormalized(XYZ.Zero)).ToList();
 
-        // F9 formatting uses the current culture, while parsing below uses InvariantCulture.
-        List<string> strent_point_formatted_short = listFrmPointToCheck.AsParallel().Select(o => $"{o.X:F9}/{o.Y:F9}/{o.Z:F9}").ToList();
+        // F9 formatting uses InvariantCulture, as the parsing below does.
+        List<string> strent_point_formatted_short = listFrmPointToCheck.AsParallel().AsOrdered().Select(o => string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F9}/{1:F9}/{2:F9}", o.X, o.Y, o.Z)).ToList();
         strent_point_formatted_short = strent_point_formatted_short.Distinct().Select(o => o.Trim()).Select(o => o.Trim('/')).ToList();
 
         List<XYZ> listPoint = new List<XYZ>();
