@@ -60,12 +60,17 @@ namespace ModifyTopography.SelectionRegion
                 XYZ eye = center.Flat(bbox.Max.Z) + XYZ.BasisZ * 1;
 
                 var currentView = new ViewOrientation3D(eye, XYZ.BasisY, XYZ.BasisZ.Negate());
-                try { (GlobalSettings.Document.ActiveView as View3D)
-                    .SetOrientation(currentView); }
-                catch
+                using (var t = new Transaction(GlobalSettings.Document))
                 {
-                    // ignored
-                } //SetOrientation can create exception if initial target is set to zero
+                    t.Start("Set 3D view orientation");
+                    try { (GlobalSettings.Document.ActiveView as View3D)
+                        .SetOrientation(currentView); }
+                    catch
+                    {
+                        // ignored
+                    } //SetOrientation can create exception if initial target is set to zero
+                    t.Commit();
+                }
             }
 
             //Unhide generic annotations on active view
