@@ -144,7 +144,8 @@ namespace CreateFilledRegionFromSurface_2019.Command
                 // The result is set again inside the loop. When there are no failure messages, it
                 // is never set at all.
                 failuresArgs.SetProcessingResult(FailureProcessingResult.ProceedWithCommit);
-                fa.DeleteWarning(fma);
+                if (fma.GetSeverity() == FailureSeverity.Warning)
+                    fa.DeleteWarning(fma);
             }
         }
 
