@@ -46,12 +46,15 @@ namespace FilledRegionMy.Factories
             string id = elemType.Name + nEng;
 
             // Order matters: stored element id and side, then name plus assembly code, then name
-            // alone (which raises the alert flag), then a new type. The new type is always tagged
-            // as ParentType.Wall, even for a floor type.
+            // alone (which raises the alert flag), then a new type, tagged with the kind of the
+            // element type.
             return FindByFilledregiontypeId(elemType.Id, side)
                    ?? FindByMaterialName(id, mat)
                    ?? FindByMaterialName(id, ref isAllertMessageNeeded)
-                   ?? FindByMaterialName(elemType, mat, ParentType.Wall, side);
+                   ?? FindByMaterialName(elemType, mat,
+                       elemType is ToposolidType ? ParentType.Toposolid
+                       : elemType is FloorType ? ParentType.Floor
+                       : ParentType.Wall, side);
         }
         
         /// <summary>
