@@ -12,11 +12,11 @@ namespace CreateFilledRegionFromSurface_2018
         {
             IList<Material> materList = new List<Material>();
             CompoundStructure x = f.FloorType.GetCompoundStructure();
+            if (x == null) return materList;
 
             Categories cats = document.Settings.Categories;
             Material genericCat = cats[BuiltInCategory.OST_Floors].Material;
 
-            // Throws when the floor type has no compound structure.
             foreach (CompoundStructureLayer layer in x.GetLayers())
             {
                 Material materialType = document.GetElement(layer.MaterialId) as Material;
