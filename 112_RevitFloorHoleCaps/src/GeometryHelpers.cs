@@ -194,7 +194,7 @@ internal static class GeometryHelpers
         if (curvesQueue.Count < 3) return curvesQueue;
         if (!IsClockwise(curvesQueue))
         {
-            var a = curvesQueue.Select(x => x.Clone()).Reverse().ToList();
+            var a = curvesQueue.Select(x => x.CreateReversed()).Reverse().ToList();
             return a;
         }
 
@@ -216,7 +216,7 @@ internal static class GeometryHelpers
             double e = (d.X - c.X) * (d.Y + c.Y);
             sum += e;
         }
-        return sum < 0;
+        return sum > 0;
     }
 
     public static CurveLoop ToCurveLoop(CurveArray curves)
