@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using RevitFloorHoleCaps;
+using RevitFloorHoleCaps.Entities.CurveSimplifierNS;
 using RevitFloorHoleCaps.Entities.Geometry;
 using RevitFloorHoleCaps.Entities.Holes;
 using RevitFloorHoleCaps.Entities.Selection;
@@ -55,6 +56,19 @@ namespace EnvLoader.Tests
             Assert.True(Enumerable.Range(0, 4).All(i => loop[i].GetEndPoint(1).IsAlmostEqualTo(loop[(i + 1) % 4].GetEndPoint(0))));
             Assert.True(RevitFloorHoleCaps.GeometryHelpers.IsClockwise(RevitFloorHoleCaps.GeometryHelpers.ToClockwise(square)));
             Assert.False(RevitFloorHoleCaps.GeometryHelpers.IsClockwise(RevitFloorHoleCaps.GeometryHelpers.ToCounterClockwise(square)));
+        }
+
+        // A traced run with a doubled point still gives curves that meet end to start, none drawn over another.
+        [Fact]
+        public void CurveSimplifier_DoubledPointGivesCurvesEndToStart()
+        {
+            var points = new[] { new XYZ(0, 0, 0), new XYZ(0, 0, 0), new XYZ(1, 0, 0), new XYZ(2, 0, 0), new XYZ(2, 1, 0), new XYZ(2, 2, 0) };
+
+            var curves = new CurveSimplifier().Simplify(new Document(), points);
+
+            Assert.Equal(2, curves.Count);
+            Assert.True(curves[0].GetEndPoint(1).IsAlmostEqualTo(new XYZ(2, 0, 0)));
+            Assert.True(curves[1].GetEndPoint(0).IsAlmostEqualTo(new XYZ(2, 0, 0)));
         }
 
         // A cap whose solid has no volume left was eaten by an opening; one with volume, or one that failed before, stays as it is.

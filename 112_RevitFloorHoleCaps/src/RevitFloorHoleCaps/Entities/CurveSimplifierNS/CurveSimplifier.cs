@@ -40,13 +40,13 @@
 
                  result.Add(simplifiedCurve);
 
-                 // lastPointIndex counts the points the curve covers; with the loop's own
-                 // increment the next curve starts at this curve's last point, so curves share end
-                 // points. Example: i = 0 and a curve over 5 points gives newIndex 3, then i
-                 // becomes 4.
-                 var newIndex = i + lastPointIndex - 2;
-                 // A curve over only two points gives no jump, and the loop steps to the next
-                 // point.
+                 // lastPointIndex counts the points the curve covers from nextPointIndex on; with
+                 // the loop's own increment the next curve starts at this curve's last point, so
+                 // curves share end points. Example: i = 0, nextPointIndex 1 and a curve over 5
+                 // points gives newIndex 3, then i becomes 4.
+                 var newIndex = nextPointIndex + lastPointIndex - 3;
+                 // A curve over only two adjacent points gives no jump, and the loop steps to the
+                 // next point.
                  if (newIndex > i)
                  {
                      i = newIndex;
