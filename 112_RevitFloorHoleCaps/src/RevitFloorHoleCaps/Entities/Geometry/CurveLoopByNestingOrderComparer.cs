@@ -42,8 +42,8 @@
                  return 1;
              }
 
-             // Never returns 0 for distinct loops, so equal lengths still get a strict order.
-             return x.GetExactLength() < y.GetExactLength() ? 1 : -1;
+             // Shorter loops sort after longer ones; equal lengths compare as equal.
+             return y.GetExactLength().CompareTo(x.GetExactLength());
          }
      }
  }
