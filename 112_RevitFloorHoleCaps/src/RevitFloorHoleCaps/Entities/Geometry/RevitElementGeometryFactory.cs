@@ -17,7 +17,8 @@
 
          public IEnumerable<Solid> GetSolidGeometry(Element element, Options options)
          {
-             return GetSolidGeometry(element.get_Geometry(options));
+             var geometry = element.get_Geometry(options);
+             return geometry != null ? GetSolidGeometry(geometry) : new Solid[0];
          }
 
          /// <summary>
