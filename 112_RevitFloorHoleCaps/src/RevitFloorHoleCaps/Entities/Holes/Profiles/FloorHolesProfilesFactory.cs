@@ -99,7 +99,6 @@ namespace RevitFloorHoleCaps.Entities.Holes.Profiles
             return nestedProfiles
                 .Where(loop => loop.IsSolid()) //отрезаем все дырки не верхнего уровня, т.к. в Revit не может быть отверствий внутри отверстий
                 .Select(loop => loop.CreateHoleProfile()) //создаем отверстия с однуровневыми дырками, при этом мы защищены от дурака: модификация верхнего уровня никак не повлияет на уже созданные отверстия
-                .Select(loop => loop.Transform(translation)) //сдвигаем уровень отверстий в Z координату плиты перекрытия (в опции Elevation)
                 .ToList();
         }
 
@@ -127,7 +126,7 @@ namespace RevitFloorHoleCaps.Entities.Holes.Profiles
             if (bp == null)
                 return false;
 
-            bool isDeeplyNested(CurveLoop loop2) => loop2 == loop || isPointInsideCurveLoop(loop, bp);
+            bool isDeeplyNested(CurveLoop loop2) => loop2 == loop || isPointInsideCurveLoop(loop2, bp);
 
             return boundaries.All(isDeeplyNested);
         }
