@@ -23,7 +23,7 @@ namespace RevitFloorHoleCaps.Entities.Holes.Vertices
             view.IsSectionBoxActive = false;
 
             ClearFilters(view);
-            // Filters and hidden view worksets could otherwise hide the floors that are about to
+            // Filters and hidden user worksets could otherwise hide the floors that are about to
             // be isolated.
             DeactivateWorksetsVisibility(view);
 
@@ -54,12 +54,11 @@ namespace RevitFloorHoleCaps.Entities.Holes.Vertices
             if (!doc.IsWorkshared)
                 return;
 
-            // Only view-kind worksets are hidden here; user worksets keep their visibility so the
-            // floors on them stay shown.
-            var worksets = new FilteredWorksetCollector(doc).OfKind(WorksetKind.ViewWorkset);
+            // User worksets are made visible here so the floors on them are shown in this view.
+            var worksets = new FilteredWorksetCollector(doc).OfKind(WorksetKind.UserWorkset);
             foreach (var workset in worksets)
             {
-                view.SetWorksetVisibility(workset.Id, WorksetVisibility.Hidden);
+                view.SetWorksetVisibility(workset.Id, WorksetVisibility.Visible);
             }
         }
     }
