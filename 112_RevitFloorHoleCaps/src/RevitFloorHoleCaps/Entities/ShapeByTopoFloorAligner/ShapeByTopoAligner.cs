@@ -100,7 +100,7 @@ namespace RevitFloorHoleCaps.Entities.ShapeByTopoFloorAligner
                                       .ToList();
             if (CollectionChecks.HasItems(allIds))
             {
-                _doc.Delete(openingInHost);
+                _doc.Delete(allIds);
                 // The geometry is regenerated so that the top faces read next reflect the
                 // deletion.
                 _doc.Regenerate();
