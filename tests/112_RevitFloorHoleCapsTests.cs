@@ -6,6 +6,7 @@ using RevitFloorHoleCaps;
 using RevitFloorHoleCaps.Entities.CurveSimplifierNS;
 using RevitFloorHoleCaps.Entities.Geometry;
 using RevitFloorHoleCaps.Entities.Holes;
+using RevitFloorHoleCaps.Entities.Holes.Profiles;
 using RevitFloorHoleCaps.Entities.Selection;
 using RevitFloorHoleCaps.Entities.Transactions;
 using Xunit;
@@ -56,6 +57,19 @@ namespace EnvLoader.Tests
             Assert.True(Enumerable.Range(0, 4).All(i => loop[i].GetEndPoint(1).IsAlmostEqualTo(loop[(i + 1) % 4].GetEndPoint(0))));
             Assert.True(RevitFloorHoleCaps.GeometryHelpers.IsClockwise(RevitFloorHoleCaps.GeometryHelpers.ToClockwise(square)));
             Assert.False(RevitFloorHoleCaps.GeometryHelpers.IsClockwise(RevitFloorHoleCaps.GeometryHelpers.ToCounterClockwise(square)));
+        }
+
+        // A side offset draws the cap inside its hole: a 10 x 10 hole gives an 8 x 8 cap at offset 1.
+        [Fact]
+        public void HoleProfile_OffsetDrawsTheCapInsideTheHole()
+        {
+            var outline = new CurveArray();
+            Square(0, 0, 10).ForEach(outline.Append);
+            var hole = new HoleProfile(outline);
+
+            Assert.True(hole.MakeOffset(new Document(), 1));
+            var cap = Assert.Single(Assert.Single(hole.OffsettedHoleProfiles).GetCurveLoopsForElement());
+            Assert.Equal(32, cap.GetExactLength(), 6);
         }
 
         // A traced run with a doubled point still gives curves that meet end to start, none drawn over another.

@@ -51,10 +51,10 @@ internal sealed class VoidCutChecker : ProfileValidator
         try
         {
             var a = BooleanOperationsUtils.ExecuteBooleanOperation(
-            holeSolid, pickedSolid, BooleanOperationsType.Difference).Volume;
+            holeSolid, pickedSolid, BooleanOperationsType.Intersect).Volume;
 
-            // Passes when the difference volume is within 1% of the picked volume. For example,
-            // picked 10.0 and difference 9.95 give 0.005, which passes.
+            // Passes when the intersection volume is within 1% of the picked volume. For example,
+            // picked 10.0 and intersection 9.95 give 0.005, which passes.
             return Math.Abs(a - pickedSolid.Volume) / pickedSolid.Volume < 0.01;
         }
         catch { return false; }
