@@ -108,8 +108,8 @@ namespace TreeAreaOutline.MainBL
 
         /// <summary>
         /// Opens the Revit Type Properties dialog for the selected region type by creating a
-        /// temporary region, selecting it and posting the command. The form stays disabled until
-        /// PickProcessorMode deletes that region.
+        /// temporary region, selecting it and posting the command. Once that region exists, the
+        /// form stays disabled until PickProcessorMode deletes it.
         /// </summary>
         public static void EditFillRegionTypeMode(UIApplication uiapp)
         {
@@ -134,6 +134,10 @@ namespace TreeAreaOutline.MainBL
                 {
                     uiapp.PostCommand(editTypeCommand);
                 }
+            }
+            else
+            {
+                GlobalSettings.MainForm.IsEnabled = true;
             }
             // Returns to whichever pick mode the user was in.
             if (GlobalSettings.ViewDataModel.IsPlantingAndAssembliesPickingMode)
