@@ -429,7 +429,7 @@ namespace TreeAreaOutline.MainBL
 
                     if (ids.Any())
                     {
-                        List<Element> list = ids.Select(Traverse).ToList();
+                        List<Element> list = ids.Select(Traverse).Where(e => e != null).ToList();
 
                         foreach (Element e in list)
                         {
