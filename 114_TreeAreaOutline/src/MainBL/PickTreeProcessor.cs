@@ -42,8 +42,7 @@ namespace TreeAreaOutline.MainBL
             {
                 try
                 {
-                    // Loops until the cancel message matches PickRectangleWasEnded; any other
-                    // exception is swallowed and the pick starts again.
+                    // Loops until the pick is cancelled; any exception ends the loop.
                     List<Element> listElements = uidoc.Selection.PickElementsByRectangle(
                         treeFilter, Resource.PickPoints).ToList();
 
@@ -52,12 +51,9 @@ namespace TreeAreaOutline.MainBL
                         GlobalSettings.ViewDataModel.PickedElementsCountIsVisible = true;
                     }
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
-                    if (exception.Message == Resource.PickRectangleWasEnded)
-                    {
-                        break;
-                    }
+                    break;
                 }
             }
 
