@@ -318,7 +318,8 @@ namespace TreeAreaOutline.PlantingRegionWPF
         {
             // A placeholder entry with InvalidElementId stands for "no type"; applying is skipped
             // then.
-            var fillternotempty = _viewDataModel.SelectedFilledRegionType.Id != ElementId.InvalidElementId;
+            var fillternotempty = _viewDataModel.SelectedFilledRegionType != null
+                && _viewDataModel.SelectedFilledRegionType.Id != ElementId.InvalidElementId;
             if (fillternotempty)
             {
                 var uidoc = new UIApplication(_doc.Application);
