@@ -84,6 +84,24 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void Storage_MovesOldPlantDataToTheNewSchema_DroppingLinesSinceDeleted()
+        {
+            var (doc, placing) = Site();
+            var tree = Tree(doc, 0, 0);
+            var line = doc.Create.NewDetailCurve(doc.ActiveView, Line.CreateBound(XYZ.Zero, XYZ.BasisY));
+            var gone = doc.Create.NewDetailCurve(doc.ActiveView, Line.CreateBound(XYZ.Zero, XYZ.BasisX));
+            var entity = new Entity(StorageUtils.GetStorageIfExist(doc, true, StorageMode.Plant));
+            entity.Set<IDictionary<int, int>>("plantIdAndSplIds", new Dictionary<int, int> { [line.Id.IntegerValue] = 0, [gone.Id.IntegerValue] = 1 });
+            tree.SetEntity(entity);
+            doc.Delete(gone.Id);
+
+            StorageUtils.UpdateSchemasOfPlants(doc, new List<string> { tree.UniqueId });
+            var plantSchema = StorageUtils.GetStorageIfExist(doc, false, StorageMode.NewPlant);
+            Assert.Equal(new[] { line.UniqueId }, tree.GetEntity(plantSchema).Get<IDictionary<string, int>>("plantIdAndSplIds").Keys);
+            placing.Commit();
+        }
+
+        [Fact]
         public void Main_DrawsTheLineThroughThePlants_AndPutsANewTreeBesideItsNearestSegment()
         {
             var (doc, placing) = Site();

@@ -723,10 +723,12 @@ namespace TestTreeApp.Common
                 omapTempRes = new Dictionary<string, int>();
                 // Each old integer key is turned back into an ElementId and resolved in this
                 // document to get its UniqueId. For example, {312:2} becomes {"<uid of element
-                // 312>":2}. A key whose element is gone makes GetElement return null.
+                // 312>":2}. A key whose element is gone is skipped.
                 foreach (var cur in omapOfIdAndSpId)
                 {
                     var crvOrigin = doc.GetElement(new ElementId(cur.Key));
+                    if (crvOrigin == null)
+                        continue;
                     omapTempRes.Add(crvOrigin.UniqueId, cur.Value);
                 }
 
@@ -829,6 +831,8 @@ namespace TestTreeApp.Common
                 foreach (var cur in omapTempRes)
                 {
                     var crvOrigin = doc.GetElement(new ElementId(cur.Key));
+                    if (crvOrigin == null)
+                        continue;
                     omapTemp.Add(crvOrigin.UniqueId, cur.Value);
                 }
 
