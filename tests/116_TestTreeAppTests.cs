@@ -9,6 +9,8 @@ using TestTreeApp;
 using TestTreeApp.Common;
 using TestTreeApp.Handlers;
 using TestTreeApp.Messages;
+using TestTreeApp.SelectionFilters;
+using TestTreeApp.PressKeyNS;
 using TestTreeApp.TreeConnection;
 using Xunit;
 
@@ -102,6 +104,16 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void Assembly_ALineThatHoldsNoPlantsIsInNoAssembly()
+        {
+            var (doc, placing) = Site();
+            StorageUtils.GetStorageIfExist(doc, true, StorageMode.NewSpline);
+            var line = doc.Create.NewDetailCurve(doc.ActiveView, Line.CreateBound(XYZ.Zero, XYZ.BasisY));
+            placing.Commit();
+            Assert.False(AssemblyBL.CheckIfSplineInOneAssembly(doc, line.UniqueId, out _));
+        }
+
+        [Fact]
         public void Main_DrawsTheLineThroughThePlants_AndPutsANewTreeBesideItsNearestSegment()
         {
             var (doc, placing) = Site();
@@ -117,6 +129,46 @@ namespace EnvLoader.Tests
 
             Assert.Equal(new[] { trees[0], trees[1], between, trees[2] }, Main.AddNewTreeToTheRightPosition(doc, trees, between));
             placing.Commit();
+        }
+
+        [Fact]
+        public void Main_RedrawsAGroupWhoseLineWasDeleted_AndAddsATreeToAGroupOfOne()
+        {
+            var (doc, placing) = Site();
+            var trees = new[] { Tree(doc, 0, 0), Tree(doc, 10, 0) }.Select(t => t.UniqueId).ToList();
+            Main.BuildPlantingGroup(doc, trees, null, 0, false);
+            var line = doc.Elements.OfType<CurveElement>().Single();
+            doc.Delete(line.Id);
+
+            Main.BuildPlantingGroup(doc, trees, line.UniqueId, 0, false);
+            Assert.IsType<HermiteSpline>(doc.Elements.OfType<CurveElement>().Single().GeometryCurve);
+
+            var far = Tree(doc, 5, 5).UniqueId;
+            var adding = System.Threading.Tasks.Task.Run(() => Main.AddNewTreeToTheRightPosition(doc, new List<string> { trees[0] }, far));
+            Assert.True(adding.Wait(10000));
+            Assert.Equal(new[] { far, trees[0] }, adding.Result);
+            placing.Commit();
+        }
+
+        [Fact]
+        public void ScreenPoint_MapsOntoTheModelAreaTheViewShows()
+        {
+            var (doc, placing) = Site();
+            placing.Commit();
+            // The middle of the view's window is the middle of its zoom corners, (-50, -25) to (50, 25).
+            Assert.True(WindowCoordinateTransformer.FromScreenToRevit(new UIDocument(doc), new System.Drawing.Point(1100, 600)).IsAlmostEqualTo(XYZ.Zero));
+        }
+
+        [Fact]
+        public void PlaceTag_ThePicksEndWhenTheUserCancels()
+        {
+            var (doc, placing) = Site();
+            placing.Commit();
+            var uidoc = new UIDocument(doc);
+            var filter = new TagPlacingFilter(uidoc, ElementId.InvalidElementId);
+            // The host's picks here are cancelled as by Esc, with the host's own message.
+            var picking = System.Threading.Tasks.Task.Run(() => { PlaceTagBL.GetElbowPoint(uidoc, filter); PlaceTagBL.SetTagHeadPosition(uidoc, filter); });
+            Assert.True(picking.Wait(10000));
         }
 
         [Fact]

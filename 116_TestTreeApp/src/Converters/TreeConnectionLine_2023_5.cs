@@ -356,7 +356,7 @@ internal static partial class GeometryIntersections
 		XYZ result = null;
 		IntersectionResultArray resultArray = null;
 		SetComparisonResult setComparisonResult = curve1.Intersect(curve2, out resultArray);
-		if (setComparisonResult == SetComparisonResult.Disjoint && resultArray != null && resultArray.Size > 0)
+		if (setComparisonResult == SetComparisonResult.Overlap && resultArray != null && resultArray.Size > 0)
 		{
 			result = resultArray[0].XYZPoint;
 		}
@@ -433,7 +433,7 @@ namespace Converters
 			{
 				if (CollectionChecks.fh<EnvPlantingFamilies>(FamilyCollectionKeeper.Families))
 				{
-					result = Enumerable.First(Enumerable.Select(Enumerable.Where<EnvPlantingFamilies>(FamilyCollectionKeeper.Families, new Func<EnvPlantingFamilies, bool>(state.MatchesName)), SelectorCache.familyNameSelector ?? (SelectorCache.familyNameSelector = new Func<EnvPlantingFamilies, string>(SelectorCache.instance.SelectFamilyName))));
+					result = Enumerable.FirstOrDefault(Enumerable.Select(Enumerable.Where<EnvPlantingFamilies>(FamilyCollectionKeeper.Families, new Func<EnvPlantingFamilies, bool>(state.MatchesName)), SelectorCache.familyNameSelector ?? (SelectorCache.familyNameSelector = new Func<EnvPlantingFamilies, string>(SelectorCache.instance.SelectFamilyName)))) ?? string.Empty;
 				}
 			}
 			return result;
