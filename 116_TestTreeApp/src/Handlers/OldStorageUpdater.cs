@@ -47,9 +47,9 @@ namespace TestTreeApp.Handlers
                         // An element counts only if its old entity is present and its "nameId"
                         // field reads non-null.
                         var elements = collector.
-                            Where(i => i.GetEntity(oldPlantStorage) != null).
+                            Where(i => i.GetEntity(oldPlantStorage).IsValid()).
                             Where(i => i.GetEntity(oldPlantStorage).Get<ElementId>(nameField) != null).
-                            Where(i => i.GetEntity(newPlantStorage) == null).
+                            Where(i => !i.GetEntity(newPlantStorage).IsValid()).
                             ToList();
                         if (elements.Any())
                         {
@@ -60,7 +60,7 @@ namespace TestTreeApp.Handlers
                     else
                     {
                         var elements = collector.
-                            Where(i => i.GetEntity(oldPlantStorage) != null).
+                            Where(i => i.GetEntity(oldPlantStorage).IsValid()).
                             Where(i => i.GetEntity(oldPlantStorage).Get<ElementId>(nameField) != null).
                             ToList();
                         if (elements.Any())
@@ -82,9 +82,9 @@ namespace TestTreeApp.Handlers
                         // Same rule as for plants, using the string field "segmentMark" of the old
                         // line schema.
                         var elements = collector.
-                            Where(i => i.GetEntity(oldSplineStorage) != null).
+                            Where(i => i.GetEntity(oldSplineStorage).IsValid()).
                             Where(i => i.GetEntity(oldSplineStorage).Get<string>(segmentField) != null).
-                            Where(i => i.GetEntity(newSplineStorage) == null).
+                            Where(i => !i.GetEntity(newSplineStorage).IsValid()).
                             ToList();
                         if (elements.Any())
                         {
@@ -94,7 +94,7 @@ namespace TestTreeApp.Handlers
                     else
                     {
                         var elements = collector.
-                            Where(i => i.GetEntity(oldSplineStorage) != null).
+                            Where(i => i.GetEntity(oldSplineStorage).IsValid()).
                             Where(i => i.GetEntity(oldSplineStorage).Get<string>(segmentField) != null).
                             ToList();
                         if (elements.Any())
@@ -130,9 +130,9 @@ namespace TestTreeApp.Handlers
                     if (newPlantStorage != null)
                     {
                         var elements = collector.
-                            Where(i => i.GetEntity(oldPlantStorage) != null).
+                            Where(i => i.GetEntity(oldPlantStorage).IsValid()).
                             Where(i => i.GetEntity(oldPlantStorage).Get<ElementId>(nameField) != null).
-                            Where(i => i.GetEntity(newPlantStorage) == null).
+                            Where(i => !i.GetEntity(newPlantStorage).IsValid()).
                             ToList();
                         // Elements are passed by UniqueId, and the list may be empty when nothing
                         // matches.
@@ -144,7 +144,7 @@ namespace TestTreeApp.Handlers
                     else
                     {
                         var elements = collector.
-                            Where(i => i.GetEntity(oldPlantStorage) != null).
+                            Where(i => i.GetEntity(oldPlantStorage).IsValid()).
                             Where(i => i.GetEntity(oldPlantStorage).Get<ElementId>(nameField) != null).
                             ToList();
                         StorageUtils.UpdateSchemasOfPlants(
@@ -161,9 +161,9 @@ namespace TestTreeApp.Handlers
                     if (newSplineStorage != null)
                     {
                         var elements = collector.
-                            Where(i => i.GetEntity(oldSplineStorage) != null).
+                            Where(i => i.GetEntity(oldSplineStorage).IsValid()).
                             Where(i => i.GetEntity(oldSplineStorage).Get<string>(segmentField) != null).
-                            Where(i => i.GetEntity(newSplineStorage) == null).
+                            Where(i => !i.GetEntity(newSplineStorage).IsValid()).
                             ToList();
                         // Lines follow the same path as plants and are handed over by UniqueId to
                         // the line schema update.
@@ -174,7 +174,7 @@ namespace TestTreeApp.Handlers
                     else
                     {
                         var elements = collector.
-                            Where(i => i.GetEntity(oldSplineStorage) != null).
+                            Where(i => i.GetEntity(oldSplineStorage).IsValid()).
                             Where(i => i.GetEntity(oldSplineStorage).Get<string>(segmentField) != null).
                             ToList();
                         StorageUtils.UpdateSchemasOfSplines(
