@@ -347,6 +347,7 @@ namespace TestTreeApp.TreeConnection
         var field = newSplineSchema.GetField("treesIdsAndOrdInds");
 
         ElementId assemblyId = null;
+        result = false;
         var curveElement = doc.GetElement(curSpline) as CurveElement;
         if (curveElement != null)
         {
