@@ -55,10 +55,10 @@ namespace TestTreeApp.TreeConnection
                             if (exist)
                             {
                                 spline.Id = keyValuePair.Key;
-                                // Trees are picked by comparing the instance id with the spline
-                                // key, so the list holds the marks of instances whose id string
-                                // equals that key.
-                                spline.Trees = allFamilyInstances.Where(el => el.Id.ToString() == keyValuePair.Key)
+                                // Trees are picked by checking whether the instance's stored map
+                                // holds the spline key, so the list holds the marks of instances
+                                // linked to that spline.
+                                spline.Trees = allFamilyInstances.Where(el => el.GetEntity(schema).Get<IDictionary<string, int>>(treeId).ContainsKey(keyValuePair.Key))
                                     .Select(el => el.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString()).ToList();
                                 // The tree string is the grouping key below, so splines with equal
                                 // strings fall into one group.
