@@ -116,9 +116,9 @@ namespace TestTreeApp.TreeConnection
             // when it looks only at HermiteSpline lines.
             newSpline = HermiteSpline.Create(xyzList, false);
 
-            if (curDLine != null)
+            if (curDLine != null && doc.GetElement(curDLine) is CurveElement existingCurve)
             {
-                curveElement = doc.GetElement(curDLine) as CurveElement;
+                curveElement = existingCurve;
 
                 (curveElement.Location as LocationCurve).Curve = newSpline;
             }
@@ -249,7 +249,7 @@ namespace TestTreeApp.TreeConnection
             bool isFound = false;
             try
             {
-                while (distance < maxDistance)
+                while (mathStep > 0 && distance < maxDistance)
                 {
                     Curve circle;
                     // At radius 30 000 and above a nearly full arc from GetBigCircle replaces the
