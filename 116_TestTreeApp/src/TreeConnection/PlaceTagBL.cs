@@ -28,9 +28,13 @@ namespace TestTreeApp.TreeConnection
                 {
                     Reference pickedRef = uidoc.Selection.PickObject(ObjectType.Element, tagPlacingFilter, Localizer.Translate("Укажите линию выноски тэга для исправления положения головки тэга"));
                 }
+                catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                {
+                    return;
+                }
                 catch (Exception ex)
                 {
-                    // Cancellation is recognised only by this exact message text, so a different
+                    // Cancellation is also recognised by this exact message text; any other
                     // message makes the loop ask again instead of returning.
                     if (ex.Message == "Операция отменена пользователем")
                     {
@@ -95,6 +99,10 @@ namespace TestTreeApp.TreeConnection
                 try
                 {
                     Reference elbowRef = uidoc.Selection.PickObject(ObjectType.Element, tagPlacingFilter, Localizer.Translate("Укажите линию выноски тэга для переноса её изгиба"));                    
+                }
+                catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                {
+                    return;
                 }
                 catch (Exception ex)
                 {
