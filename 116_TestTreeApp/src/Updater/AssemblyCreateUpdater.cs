@@ -77,9 +77,9 @@ namespace TestTreeApp.Updater
                         if (lineTypeSchemaValue == Resource.LineType_LineScatter)
                         {
                             ICollection<ElementId> modifiedIds = data.GetAddedElementIds();
-                            // Every added element passing the category trigger is cast to
-                            // AssemblyInstance.
-                            List<AssemblyInstance> assemblyInstances = modifiedIds.Select(x => doc.GetElement(x)).Where(x => x != null).Cast<AssemblyInstance>().Where(x => x != null).ToList();
+                            // Only added elements passing the category trigger that are
+                            // AssemblyInstance are kept.
+                            List<AssemblyInstance> assemblyInstances = modifiedIds.Select(x => doc.GetElement(x)).Where(x => x != null).OfType<AssemblyInstance>().Where(x => x != null).ToList();
                             if (assemblyInstances != null)
                             {
                                 if (assemblyInstances.Any())
