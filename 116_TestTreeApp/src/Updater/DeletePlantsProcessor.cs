@@ -63,8 +63,8 @@ namespace TestTreeApp.Updater
             try
             {
                 Document doc = data.GetDocument();
-                // Collects every plant id still stored on a connection line that resolves to a
-                // live element; each line is then processed once per such id.
+                // Collects every plant id still stored on a connection line that no longer
+                // resolves to a live element; each line is then processed once per such id.
                 List<string> planStrings = DataFind(doc);
                 bool? saveReturn = null;
                 List<string> elementIdList;
@@ -104,6 +104,7 @@ namespace TestTreeApp.Updater
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -116,8 +117,8 @@ namespace TestTreeApp.Updater
                 Field field = schema.GetField(Labels.GuidTrees);
                 IEnumerable<Element> elementsType = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_Lines).Where(x => x.GetTypeId() == new ElementId(2798536));
                 // Gathers dictionary keys from every line carrying the spline entity, without
-                // duplicates, keeping only keys that still resolve to elements.
-                elementIdOutList = elementsType.Where(x => doc.GetElement(x.GetTypeId()) != null).Where(x => x.GetTypeId() == new ElementId(2798536)).Select(x => x.GetEntity(schema)).Where(x => x != null).SelectMany(x => x.Get<IDictionary<string, int>>(field).Keys).Distinct().Where(k => doc.GetElement(k) != null).ToList();
+                // duplicates, keeping only keys that no longer resolve to elements.
+                elementIdOutList = elementsType.Where(x => doc.GetElement(x.GetTypeId()) != null).Where(x => x.GetTypeId() == new ElementId(2798536)).Select(x => x.GetEntity(schema)).Where(x => x.IsValid()).SelectMany(x => x.Get<IDictionary<string, int>>(field).Keys).Distinct().Where(k => doc.GetElement(k) == null).ToList();
             }
             return elementIdOutList;
         }
@@ -135,7 +136,7 @@ namespace TestTreeApp.Updater
                 Field field = schema.GetField(Labels.GuidTrees);
                 Field guidSplineField = schema.GetField(Labels.GuidSpline);
                 IEnumerable<Element> elementsType = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_Lines).Where(x => x.GetTypeId() == new ElementId(2798536));
-                List<Element> elementIdOutList = elementsType.Where(x => doc.GetElement(x.GetTypeId()) != null).Where(x => x.GetEntity(schema) != null).Where(x => x.GetEntity(schema).Get<IDictionary<string, int>>(field).ContainsKey(thisLineSplineId)).ToList();
+                List<Element> elementIdOutList = elementsType.Where(x => doc.GetElement(x.GetTypeId()) != null).Where(x => x.GetEntity(schema).IsValid()).Where(x => x.GetEntity(schema).Get<IDictionary<string, int>>(field).ContainsKey(thisLineSplineId)).ToList();
                 List<string> elIdes;
                 foreach (Element el in elementIdOutList)
                 {
