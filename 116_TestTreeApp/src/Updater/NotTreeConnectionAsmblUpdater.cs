@@ -107,7 +107,7 @@ namespace TestTreeApp.Updater
                     var modElmntsOfCurTreeFamilAssembl = ids
                         .Select(d.GetElement)
                         .OfType<AssemblyInstance>()
-                        .Where(x => x.Category.Id == new ElementId(BuiltInCategory.OST_Planting))
+                        .Where(x => x.NamingCategoryId == new ElementId(BuiltInCategory.OST_Planting))
                         .Where(d.IsCurrentProject)
                         .Where(d.GetBoolValue)
                         .Where(d.HasField)
@@ -137,7 +137,7 @@ namespace TestTreeApp.Updater
                         .Where(x => d.GetElement(x) != null)
                         .Select(d.GetElement)
                         .OfType<AssemblyInstance>()
-                        .Where(x => x.Category.Id == new ElementId(BuiltInCategory.OST_Planting))
+                        .Where(x => x.NamingCategoryId == new ElementId(BuiltInCategory.OST_Planting))
                         .Where(d.IsCurrentProject)
                         .Where(x => x.IsValidObject)
                         .Where(x => x.IsPinned == false)
@@ -185,7 +185,7 @@ namespace TestTreeApp.Updater
                     .Select(doc.GetElement)
                     .OfType<AssemblyInstance>()
                     .Where(doc.IsCurrentProject)
-                    .Where(x => x.Category.Id == new ElementId(BuiltInCategory.OST_Planting))
+                    .Where(x => x.NamingCategoryId == new ElementId(BuiltInCategory.OST_Planting))
                     .ToList();
 
                 if (elmntsForPhVals.IsValid())
