@@ -86,7 +86,7 @@ namespace TestTreeApp.Updater
                             Autodesk.Revit.DB.ExtensibleStorage.Field field = storageSpline.GetField(StorageChanged.SplineChanged);
 
                             IEnumerable<Element> newPipes = modifiedElementIds
-                             .Select(document.GetElement).Where(x => x is CurveElement && x.Category.Id.IntegerValue.Equals((int)BuiltInCategory.OST_GenericModel))
+                             .Select(document.GetElement).Where(x => x is CurveElement && x.Category.Id.IntegerValue.Equals((int)BuiltInCategory.OST_Lines))
                              .Where(x => x.GetEntity(storageSpline).IsValid())
                              .Where(x => x.LookupParameter("Растение")?.AsString()?.Length > 0);
                             if (newPipes?.Any() == true)
