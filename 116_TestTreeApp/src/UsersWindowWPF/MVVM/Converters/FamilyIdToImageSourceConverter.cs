@@ -20,14 +20,13 @@ namespace TestTreeApp.UsersWindowWPF.MVVM.Converters
 
             if (FamilyCollectionKeeper.Families != null)
             {
-                // First() throws if no family has this id, so an unmatched id does not give a null
-                // image.
+                // FirstOrDefault() gives a null image when no family has this id.
                 if (CollectionChecks.fh(FamilyCollectionKeeper.Families))
                 {
                     imgSourse = FamilyCollectionKeeper.Families
                         .Where(x => x.SymbId.ToString() == (symbId))
                         .Select(x => x.Picture)
-                        .First();
+                        .FirstOrDefault();
                 }
             }
 
