@@ -42,9 +42,8 @@ static class AppState
         int.TryParse(doc.Application.VersionNumber, out VersionYear);
 
         UnitConstants.Tolerance = doc.Application.ShortCurveTolerance;
-        // Picks the fill pattern whose element id equals the Solid value of FillType; null when no
-        // element has that id.
-        SolidFillPattern = new FilteredElementCollector(doc).OfClass(typeof(FillPatternElement)).Cast<FillPatternElement>().FirstOrDefault(x => x.Id.IntegerValue == (int)FillType.Solid);
+        // Picks the first fill pattern that is a solid fill; null when the document has none.
+        SolidFillPattern = new FilteredElementCollector(doc).OfClass(typeof(FillPatternElement)).Cast<FillPatternElement>().FirstOrDefault(x => x.GetFillPattern().IsSolidFill);
         
         // The external event is created here, so InitializeFromDocument must run before any
         // request is raised.
