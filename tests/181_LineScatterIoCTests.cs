@@ -102,6 +102,26 @@ namespace EnvLoader.Tests
             Assert.Equal(-3, ((LocationPoint)beside.Location).Point.Z, 6);
         }
 
+        // An unloaded link in the view has no document: it is passed over, and the rest of the view is still looked at.
+        [Fact]
+        public void FindMyHost_PassesOverAnUnloadedLink()
+        {
+            var doc = new Document();
+            FamilyInstance beside;
+            using (var t = new Transaction(doc, "link"))
+            {
+                t.Start();
+                doc.AddElement(new RevitLinkInstance(null, Transform.Identity));
+                beside = doc.AddElement(new FamilyInstance { Location = new LocationPoint(new XYZ(20, 5, -3)) });
+                t.Commit();
+            }
+            doc.ActiveView = doc.AddElement(new View3D());
+
+            DependencyContainer.GetSurfaceAlignHandler().OffsetElements(doc, new List<ElementId> { beside.Id }, 0.5);
+
+            Assert.Equal(-3, ((LocationPoint)beside.Location).Point.Z, 6);
+        }
+
         // One instance of the chosen type goes on each point of the path. The whole placement then keeps its settings on
         // the document under the tool's schema, whose id is a hidden string (a key, no GUID): that step fails with its
         // transaction open, so the placement's group cannot even be rolled back, and the host reports it.
@@ -124,6 +144,40 @@ namespace EnvLoader.Tests
             }
 
             Assert.Throws<Autodesk.Revit.Exceptions.InvalidOperationException>(() => AssemblyBuilder.PlaceElements(doc, options, true));
+        }
+
+        // A placement that fails midway (here no type is chosen) is undone whole and reported; no transaction stays open.
+        [Fact]
+        public void PlaceElements_AFailingPlacement_IsUndoneWhole()
+        {
+            var doc = new Document();
+
+            Assert.Empty(AssemblyBuilder.PlaceElements(doc, PathOptions(10, 5), true));
+            Assert.False(doc.IsModifiable);
+            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)));
+        }
+
+        // An in-place reference instance stands by its transform, not a location point: each copy of an in-place type
+        // takes its turn, whether placed plainly or along the path.
+        [Fact]
+        public void PlaceInstances_InPlaceReference_CopiesTakeItsTurn()
+        {
+            var doc = new Document();
+            var symbol = doc.AddElement(new FamilySymbol { Family = doc.AddElement(new Family { IsInPlace = true }) });
+            var options = PathOptions(10, 5);
+            options.SetFamilySymbol(symbol);
+            options.SetFamilyInstance(doc.AddElement(new FamilyInstance { Symbol = symbol, Placement = Transform.CreateRotation(XYZ.BasisZ, 1) }));
+            options.RotateCondition = ScatterOptions.RotationMode.SaveStartAngle;
+            using (var t = new Transaction(doc, "place"))
+            {
+                t.Start();
+                var placer = new ScatterPlacer(doc, options, PointScatterer.ScatterPoints(doc, options));
+                var ids = placer.PlaceInstances();
+                Assert.Equal(new[] { 0, 5, 10.0 }, ids.Select(id => System.Math.Round(((LocationPoint)doc.GetElement(id).Location).Point.X, 6)));
+                Assert.All(ids, id => Assert.Equal(1, ((LocationPoint)doc.GetElement(id).Location).Rotation, 6));
+                Assert.Equal(3, placer.PlaceOriented().Count);
+                t.RollBack();
+            }
         }
 
         // Hosts are the sloped elements: floors, roofs, ceilings, stairs, topography, and ramps by their category.

@@ -20,9 +20,10 @@ internal static class AssemblyBuilder
         using (var t = new Autodesk.Revit.DB.TransactionGroup(_document))
         {
             t.Start("Create assembly - DuplicateWithParameters");
+            Transaction _transaction = null;
             try
             {
-                Transaction _transaction = new Transaction(_document);
+                _transaction = new Transaction(_document);
                 // Starts a transaction only when the document is not already modifiable; the same
                 // pattern recurs in every helper below.
                 bool _started = _document.IsModifiable;
@@ -91,6 +92,8 @@ internal static class AssemblyBuilder
             catch (Exception ex)
             {
                 // Any failure undoes all placement and reports the full exception text.
+                if (_transaction != null && _transaction.GetStatus() == TransactionStatus.Started) _transaction.RollBack();
+                _transaction?.Dispose();
                 t.RollBack();
                 Autodesk.Revit.UI.TaskDialog.Show(FindMyHost.Properties.OtherResources.FindMyHostFindHostErrorTitle, FindMyHost.Properties.OtherResources.FindMyHostFindHostErrorBody + ex.ToString());
                 return new List<ElementId>();
