@@ -47,9 +47,9 @@ internal sealed class AssemblySelectionFilter : Autodesk.Revit.UI.Selection.ISel
             if (element is Autodesk.Revit.DB.AssemblyInstance || element is Autodesk.Revit.DB.Group)
             {
                 Autodesk.Revit.DB.ExtensibleStorage.Schema schema;
-                // If the application schema exists in the session at all, every assembly or group
-                // passes, without checking the element's own data.
-                if (Autodesk.Revit.DB.ExtensibleStorage.Schema.Lookup(rainExtensibleStorageGuid) is object)
+                // An assembly or group holding valid data under the application schema passes.
+                if ((schema = Autodesk.Revit.DB.ExtensibleStorage.Schema.Lookup(rainExtensibleStorageGuid))?.IsValidObject == true
+                    && RevitElementHelper.IsEntityValid(element.GetEntity(schema)))
                 {
                     return true;
                 }
