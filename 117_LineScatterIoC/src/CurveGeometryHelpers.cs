@@ -34,13 +34,12 @@ internal static partial class CurveGeometryHelpers
 
             if (closePoints.Count > 1)
             {
-                // Removes the anchor from the cluster so it survives; List.Remove deletes the
-                // first equal point, which is the later duplicate, since everything before index
-                // is already isolated.
-                closePoints = closePoints.Except(new List<XYZ> { points[index] }).ToList();
+                // Removes the anchor from the cluster so it survives; each other point is taken
+                // out at its last place, so a repeated anchor keeps its first place at index.
+                closePoints.Remove(points[index]);
 
                 for (int j = 0; j < closePoints.Count; j++)
-                    points.Remove(closePoints[j]);
+                    points.RemoveAt(points.LastIndexOf(closePoints[j]));
             }
             else
                 index++;
@@ -160,12 +159,16 @@ internal static partial class CurveGeometryHelpers
         if (curves is null || !curves.Any())
             yield break;
 
-        List<Curve> firstCurveLoopedCurves = new List<Curve>();
-
-        // firstCurveLoopedCurves starts empty and is never reset, so TryGetCurveLoop returns false
-        // on the first call.
-        while (TryGetCurveLoop(curves, firstCurveLoopedCurves, isReversed, tolerance == null ? Tolerance : (double)tolerance))
+        while (curves.Any())
         {
+            // Each chain is seeded with the first remaining curve and grown until nothing attaches.
+            List<Curve> firstCurveLoopedCurves = new List<Curve> { curves[0] };
+            curves.RemoveAt(0);
+
+            while (TryGetCurveLoop(curves, firstCurveLoopedCurves, isReversed, tolerance == null ? Tolerance : (double)tolerance))
+            {
+            }
+
             Curve firstTiedCurve = firstCurveLoopedCurves.FirstOrDefault();
             Curve lastTiedCurve = firstCurveLoopedCurves.LastOrDefault();
 
