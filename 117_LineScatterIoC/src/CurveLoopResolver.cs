@@ -32,8 +32,10 @@ internal sealed class CurveLoopResolver
             // flattened to 0, only the plan position matters.
             basePointPosition = GeometryExtensions.WithZ(bb.Transform.OfPoint(bb.Min).Add(bb.Transform.OfPoint(bb.Max)).Multiply(0.5), 0d);
         }
+        else if (_fmInstanceData.GetFamilyInstance()?.IsValidObject == true && _fmInstanceData.GetFamilyInstance().Location is LocationPoint locationPoint)
+            basePointPosition = GeometryExtensions.WithZ(locationPoint.Point, 0d);
         else
-            basePointPosition = GeometryExtensions.WithZ((_fmInstanceData.GetFamilyInstance().Location as LocationPoint).Point, 0d);
+            return _fmInstanceData.GetPathCurveLoop();
         var projectionResult = splineBuilded.Project(basePointPosition);
         // A base point already lying on the spline within tolerance needs no offset, so the stored
         // loop is kept.
