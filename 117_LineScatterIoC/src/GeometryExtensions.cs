@@ -114,13 +114,14 @@ internal static class GeometryExtensions
         for (int j = 0; j < parameters.Count; j++)
         {
             Curve cur = x.Clone();
+            double nextParam = j + 1 < parameters.Count ? parameters[j + 1] : x.GetEndParameter(1);
             if (prevcur != null)
             {
-                cur.MakeBound(prevcur.GetEndParameter(1), parameters[j]);
+                cur.MakeBound(parameters[j], nextParam);
             }
             else
             {
-                cur.MakeBound(cur.GetEndParameter(0), parameters[j]);
+                cur.MakeBound(parameters[j], nextParam);
             }
 
             double dis = myDistance;
@@ -129,8 +130,8 @@ internal static class GeometryExtensions
                 XYZ pdf = x.ComputeDerivatives(parameters[j + 1], true).Origin;
                 XYZ pds = x.ComputeDerivatives(parameters[j], true).Origin;
                 dis = pdf.DistanceTo(pds);
-                // Half the chord to the next sample (or the curve end), reused as a normalized
-                // parameter on the bounded piece below.
+                // Half the chord to the next sample (or the curve end), compared against y
+                // below.
                 param = dis / 2;
             }
             else
@@ -162,7 +163,7 @@ internal static class GeometryExtensions
             }
             else
             {
-                myPoints.Add(cur.Evaluate(param, true));
+                myPoints.Add(cur.Evaluate(0.5, true));
             }
 
             // On the last sample both curve ends are added so the sampled set always reaches the
