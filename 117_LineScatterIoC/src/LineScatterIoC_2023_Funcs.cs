@@ -26,8 +26,7 @@ internal class ScatterPlacer
 
     /// <summary>
     /// Places one instance per point and returns the ids of those that are still valid. When the
-    /// chosen reference instance is valid, its LocationPoint rotation is copied onto each new
-    /// instance.
+    /// chosen reference instance is valid, its rotation is copied onto each new instance.
     /// </summary>
     public List<ElementId> PlaceInstances()
     {
@@ -64,7 +63,7 @@ internal class ScatterPlacer
                     // The rotation axis runs through the geometry centre, so the copy turns in
                     // place before the move; rotating about the origin instead would swing it away
                     // and the later move would miss the target.
-                    ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(moveVector, XYZ.BasisZ), (options?.GetFamilyInstance().Location as LocationPoint).Rotation);
+                    ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(moveVector, XYZ.BasisZ), GetInstanceRotation(options.GetFamilyInstance()));
                     ElementTransformUtils.MoveElement(document, familyInstance.Id, xyz.Subtract(moveVector));
 
                     document.Regenerate();
@@ -91,7 +90,7 @@ internal class ScatterPlacer
 
                     document.Regenerate();
 
-                    ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(xyz, XYZ.BasisZ), (options.GetFamilyInstance().Location as LocationPoint).Rotation);
+                    ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(xyz, XYZ.BasisZ), GetInstanceRotation(options.GetFamilyInstance()));
                 }
                 else
                 {
@@ -139,7 +138,7 @@ internal class ScatterPlacer
                     BoundingBoxXYZ boundingBoxXYZ = familyInstance.get_BoundingBox(null);
                     XYZ moveVector = GeometryExtensions.WithZ(boundingBoxXYZ.Transform.OfPoint(boundingBoxXYZ.Min).Add(boundingBoxXYZ.Transform.OfPoint(boundingBoxXYZ.Max)).Multiply(0.5), 0);
 
-                    ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(moveVector, XYZ.BasisZ), (options.GetFamilyInstance().Location as LocationPoint).Rotation);
+                    ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(moveVector, XYZ.BasisZ), GetInstanceRotation(options.GetFamilyInstance()));
                     ElementTransformUtils.MoveElement(document, familyInstance.Id, pickedPoint.Subtract(moveVector));
 
                     document.Regenerate();
@@ -189,7 +188,7 @@ internal class ScatterPlacer
 
                     document.Regenerate();
 
-                    ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(pickedPoint, XYZ.BasisZ), (options?.GetFamilyInstance().Location as LocationPoint).Rotation);
+                    ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(pickedPoint, XYZ.BasisZ), GetInstanceRotation(options.GetFamilyInstance()));
 
                     (IntersectionResult, Curve) tuple = CurveGeometryHelpers.ProjectPointOnLoop(options.GetPathLoop(), GeometryExtensions.WithZ(pickedPoint, 0), false, out double angle);
                     if (tuple.Item2 == null) continue;
@@ -258,7 +257,7 @@ internal class ScatterPlacer
         {
             element = document.GetElement(elementId1);
             // Only X and Y are jittered; the instance keeps its Z.
-            moveVector = (element.Location as LocationPoint).Point;
+            moveVector = (element.Location as LocationPoint)?.Point ?? XYZ.Zero;
             XYZ endPoint = new XYZ(moveVector.X + RandomOffset(maxRandomRange), moveVector.Y + RandomOffset(maxRandomRange), moveVector.Z);
 
             ElementTransformUtils.MoveElement(document, elementId1, endPoint.Subtract(moveVector));
@@ -270,6 +269,13 @@ internal class ScatterPlacer
     {
         // NextDouble is in [0, 1), so this maps it to [-range, range).
         return ((random.NextDouble() * 2 - 1) * randomRange);
+    }
+
+    private static double GetInstanceRotation(FamilyInstance instance)
+    {
+        if (instance.Location is LocationPoint locationPoint) return locationPoint.Rotation;
+        Transform transform = instance.GetTransform();
+        return Math.Atan2(transform.BasisX.Y, transform.BasisX.X);
     }
 
     /// <summary>
