@@ -18,10 +18,10 @@ internal static class Localizer
     private static string RootFolderName = "RevitIoC files";
 
     /// <summary>
-    /// The leading backslash makes Path.Combine keep the earlier parts; a rooted second argument
+    /// Relative, so Path.Combine keeps the earlier parts; a rooted second argument
     /// would discard them.
     /// </summary>
-    private static string LangResourcesFileName = @"\Resources\lang.xlsx";
+    private static string LangResourcesFileName = @"Resources\lang.xlsx";
 
     public static void LoadTranslator()
     {
