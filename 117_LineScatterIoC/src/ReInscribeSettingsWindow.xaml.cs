@@ -77,6 +77,12 @@ internal sealed class ViewReferenceCollector : IViewReferenceSource
         tg.Start("Copy scatters");
 
         var linkDocument = link.GetLinkDocument();
+        if (linkDocument is null)
+        {
+            return Enumerable.Empty<Reference>();
+        }
+
+        _linkElements = new Dictionary<ElementId, Element>();
         var totalTransform = link.GetTotalTransform();
 
         var hostLinkElements = GetRvtLinkDocumentElements(linkDocument);
