@@ -47,10 +47,11 @@ internal sealed class ScatterTransactionRunner
 
                 DeleteElements(relatedElementsIds);
 
+                var placedElementsIds = AssemblyBuilder.PlaceElements(_document, options, placeFlag);
                 if (_viewModel != null)
                 {
                     // Remembers the placed ids so the next run can delete them.
-                    _viewModel.RelatedElementsIds = AssemblyBuilder.PlaceElements(_document, options, placeFlag);
+                    _viewModel.RelatedElementsIds = placedElementsIds;
                 }
 
                 if (transactionGroup.HasStarted())
