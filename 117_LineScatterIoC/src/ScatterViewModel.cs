@@ -1298,7 +1298,11 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
             scatterItem = Families.FirstOrDefault(item => item.IsFamilyAndType) ?? Families.FirstOrDefault();
         }
 
+        clearPickOnSelectionChange = false;
+
         SelectFamilyById(scatterItem?.Element?.Id);
+
+        clearPickOnSelectionChange = true;
 
         // The backing field is set directly so no change notification is raised: before loading,
         // preview calculation starts enabled; after loading, it starts disabled.
