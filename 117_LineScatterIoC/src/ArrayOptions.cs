@@ -164,6 +164,7 @@ internal sealed class ArrayOptions
         options.SetItemCount(this.GetItemCount());
         options.SetLevel(this.GetLevel());
         options.SetAssemblyIndex(this.GetAssemblyIndex());
+        options.SetIsEnabled(this.GetIsEnabled());
         // An empty or null path loop becomes null in the copy. SetPathCurveLoop then makes a
         // second, separate copy for the path loop.
         options.SetPathCurveLoop((GetPathCurveLoop()?.Any()).GetValueOrDefault() ? CurveLoop.CreateViaCopy(GetPathCurveLoop()) : null);
