@@ -267,12 +267,12 @@ internal sealed partial class Boundary
     {
         var index1 = GetSketchCurves().IndexOf(GetSCurveAtPoint(point1));
         var index2 = GetSketchCurves().IndexOf(GetSCurveAtPoint(point2));
+        if (index1 < 0 || index2 < 0) return new List<SketchCurve>();
         var indexListOfSubBoundary = new List<int> { index1 };
         // The walk wraps from the last index back to 0 and includes both end curves.
         while (indexListOfSubBoundary.Last() != index2)
         {
-            // If either point lies on no curve, its index is -1 and this loop never reaches
-            // index2.
+            // Both indexes lie on the loop here, so this walk always reaches index2.
             var element = indexListOfSubBoundary.Last() == GetSketchCurves().Count - 1 ? 0 : indexListOfSubBoundary.Last() + 1;
             indexListOfSubBoundary.Add(element);
         }
