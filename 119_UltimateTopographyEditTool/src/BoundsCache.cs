@@ -33,9 +33,8 @@ internal sealed class BoundsCache : IBoundingBoxProvider
 	private BoundingBoxXYZ GetAndWriteToMemory(ElementId vw)
 	{
 		BoundingBoxXYZ boundingBoxForFilter = GetBoundingBoxForFilter(vw);
-		// Add throws if the key is already present; this cannot happen from the path above unless
-		// a null box was stored earlier.
-		filtersBox.Add(vw, boundingBoxForFilter);
+		// Assigning by key overwrites a null box stored earlier for the same view.
+		filtersBox[vw] = boundingBoxForFilter;
 		return boundingBoxForFilter;
 	}
 
