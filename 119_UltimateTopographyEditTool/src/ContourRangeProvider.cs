@@ -25,7 +25,7 @@ internal sealed class ContourRangeProvider : IPointRangeProvider
                 var boundedType = GetBoundedType(item);
                 // The contour item's subcategory id is treated as a built-in category value.
                 var cat = (BuiltInCategory)item.SubCategoryId.Value;
-                var thickness = doc.Settings.Categories[cat].LineColor;
+                var thickness = Category.GetCategory(doc, item.SubCategoryId)?.LineColor;
                 var tr = new ToleranceSet(item.Start, item.Stop, item.Step, boundedType, cat);
                 res.Add(tr);
             }
