@@ -32,7 +32,7 @@ namespace Converters
                 return DependencyProperty.UnsetValue;
             }
 
-            if (!Enum.IsDefined(values[0].GetType(), values[0]))
+            if (!(values[0] is Enum) || !Enum.IsDefined(values[0].GetType(), values[0]))
             {
                 return DependencyProperty.UnsetValue;
             }
