@@ -49,19 +49,16 @@ internal sealed class CreaseLineBuilder : IContourWriter
 		IList<Autodesk.Revit.DB.Face> faces = element.GetFaces();
 		List<Autodesk.Revit.DB.XYZ> startPoints = lines.Select((Autodesk.Revit.DB.Line p) => p.Tessellate()[0]).ToList();
 		IList<double?> elevations = GetElevations(startPoints, faces);
-		return (from s in lines.Where((Autodesk.Revit.DB.Line _, int idx) => elevations[idx] != 0.0 || elevations[idx + 1] != 0.0)
+		return (from s in lines.Where((Autodesk.Revit.DB.Line _, int idx) => elevations[idx] != 0.0 || (idx + 1 < elevations.Count && elevations[idx + 1] != 0.0))
 			select s).ToList();
 	}
 
 	private IList<double?> GetElevations(List<Autodesk.Revit.DB.XYZ> points, IList<Autodesk.Revit.DB.Face> faces)
 	{
 		// The faces call comes first and its result is ignored. The points call then runs on the
-		// same calculator instance before the using block disposes it.
-		using (faceCalculator)
-		{
-			faceCalculator.ComputeElevations(faces);
-			return faceCalculator.ComputeElevations(points);
-		}
+		// same calculator instance, which stays usable for later calls.
+		faceCalculator.ComputeElevations(faces);
+		return faceCalculator.ComputeElevations(points);
 	}
 
 	private IList<Autodesk.Revit.DB.Line> FilterByBoundaries(IList<Autodesk.Revit.DB.Line> lines, IList<Autodesk.Revit.DB.Curve> boundaryCurves)
@@ -82,7 +79,7 @@ internal sealed class CreaseLineBuilder : IContourWriter
 		{
 			item.RebuildIndexes();
 		}
-		if (!CollectionHelper.IsNullOrEmpty(validBoundaries))
+		if (CollectionHelper.IsNullOrEmpty(validBoundaries))
 		{
 			return lines.ToList();
 		}
@@ -177,7 +174,7 @@ internal sealed class CreaseLineBuilder : IContourWriter
 			where point.DistanceTo(p) > 0.001
 			where !IsPointOnCurve(curve, p, 0.001)
 			select p).ToList();
-		if (!CollectionHelper.IsNullOrEmpty(nearbyPoints))
+		if (CollectionHelper.IsNullOrEmpty(nearbyPoints))
 		{
 			return new List<CandidateSegment>();
 		}
