@@ -52,7 +52,7 @@ internal sealed partial class CurveChain
 			.Select(curve => curve.ElementId)
 			.Where(elementId => IsValidElement(document, elementId))
 			.ToList();
-		if (CollectionHelper.IsNullOrEmpty(elementIds))
+		if (!CollectionHelper.IsNullOrEmpty(elementIds))
 		{
 			document.Delete(elementIds);
 		}
