@@ -261,7 +261,7 @@ internal sealed class CurveChainBuilder : ICurveGrouper
         }
         Line tempLine = Line.CreateBound(pointA, pointB);
         var subCoords = contourCoords.Except(new List<XYZ> { pointA, pointB }).ToList();
-        if (!CollectionHelper.IsNullOrEmpty(subCoords))
+        if (CollectionHelper.IsNullOrEmpty(subCoords))
         {
             return true;
         }
