@@ -171,6 +171,10 @@ internal sealed partial class CurveVertexMap
 
         var sid = GetCurves().IndexOf(spc);
         var eid = GetCurves().IndexOf(epc);
+        if (sid < 0 || eid < 0)
+        {
+            return new List<Curve>();
+        }
         var rs = new List<int> { sid };
         // Indices advance and wrap to 0 after the last curve. With 4 curves, sid 2 and eid 0 give
         // 2, 3, 0. When sid equals eid the path is that single curve.
