@@ -259,9 +259,9 @@ internal sealed partial class EditToolController2 : IFlagProvider
 
         var xyz = new XYZ(0, 0, elevation.Value);
 
-        // The result of this projection is discarded, so the elevation never reaches the returned
-        // point.
-        _planeCutter.ProjectOnPlane(XYZ.BasisZ, xyz);
+        // The horizontal plane through the stored elevation is set first, so the projection below
+        // lands on it.
+        _planeCutter.CreatePlane(XYZ.BasisZ, xyz);
 
         return _planeCutter.ProjectOnPlane(point, _uiDocument.ActiveGraphicalView.ViewDirection);
     }
