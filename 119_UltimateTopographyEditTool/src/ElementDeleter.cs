@@ -23,7 +23,7 @@ internal sealed class ElementDeleter : ICurveWriter
             .Where(id => IsValidElement(document, id))
             .ToList();
 
-        if (!CollectionHelper.IsNullOrEmpty(elementIds))
+        if (CollectionHelper.IsNullOrEmpty(elementIds))
         {
             return;
         }
