@@ -14,7 +14,7 @@ internal sealed partial class ElementGrouper : IPointCollectionWriter
         List<Boundary> remaining = boundaries.ToList();
         IList<Boundary> previousLevel = new List<Boundary>();
 
-        while (CollectionHelper.IsNullOrEmpty(remaining))
+        while (!CollectionHelper.IsNullOrEmpty(remaining))
         {
             IList<Boundary> currentLevel = GetOutermostBoundaries(remaining);
             // Except compares by equality, so duplicate boundaries are removed together.
