@@ -54,9 +54,8 @@ internal sealed class ElementsInRegionFilter : IJunctionBuilder
             .Where(element => IsVisible(activeView, element))
             .Select(element => element.Id)
             .ToHashSet();
-        // Crease lines also pass through the HasAllPoints filter, so one that passes appears twice
-        // in the result.
-        return items.Where(item => HasAllPoints(item, visibleIds)).ToList().Concat(creaseLines).ToList();
+        // Crease lines skip the HasAllPoints filter and are appended once to the result.
+        return items.Where(item => !(item is CreaseLine) && HasAllPoints(item, visibleIds)).ToList().Concat(creaseLines).ToList();
     }
 
     private bool HasAllPoints(IEditCommand item, HashSet<ElementId> elementIds)
