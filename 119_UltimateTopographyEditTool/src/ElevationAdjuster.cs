@@ -56,7 +56,7 @@ internal sealed partial class ElevationAdjuster
         double topElevation = this.GetTopElevation();
         // 1E+12 stands for "no points", so an empty list never becomes the minimum. If both lists
         // are empty, lowest stays above the top and the offset is 0.
-        double lowestSegment = !this.GetSegments().Any<ElevatedPoint>() ? 1E+12 : this.GetSegments().Min<ElevatedPoint>(segment => segment.Point.Z);
+        double lowestSegment = !this.GetSegments().Any<ElevatedPoint>() ? 1E+12 : this.GetSegments().Min<ElevatedPoint>(segment => segment.GetPoint().Z);
         double lowestPoint = this.GetPoints().Any<XYZ>() ? this.GetPoints().Min<XYZ>(point => point.Z) : 1E+12;
         double lowest = Math.Min(lowestSegment, lowestPoint);
         // The offset is only ever zero or negative. For example, with a top at 10 and a lowest
