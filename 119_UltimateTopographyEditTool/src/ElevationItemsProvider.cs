@@ -5,7 +5,7 @@ using System.Linq;
 namespace UltimateTopographyEditTool.GlobalNS; // the tool's own global classes, together: other parts hold global classes of the same names
 
 /// <summary>
-/// Lists elevation references: one per ElevationType value except NoElevation, followed by one per
+/// Lists elevation references: one per ElevationType value except NoElevation and Level, followed by one per
 /// Level in the document.
 /// </summary>
 internal sealed class ElevationItemsProvider : IElementListProvider
@@ -47,7 +47,8 @@ internal sealed class ElevationItemsProvider : IElementListProvider
         return Enum
             .GetValues(typeof(UltimateTopographyEditTool.Common.EnumsNS.ElevationType))
             .Cast<UltimateTopographyEditTool.Common.EnumsNS.ElevationType>()
-            .Where(_eltype => _eltype != UltimateTopographyEditTool.Common.EnumsNS.ElevationType.NoElevation)
+            .Where(_eltype => _eltype != UltimateTopographyEditTool.Common.EnumsNS.ElevationType.NoElevation
+                && _eltype != UltimateTopographyEditTool.Common.EnumsNS.ElevationType.Level)
             .Select(_eltype => new ElevationReference(_eltype, document))
             .ToList();
     }
