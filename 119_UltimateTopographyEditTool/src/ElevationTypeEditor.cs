@@ -322,7 +322,6 @@ internal sealed partial class ElevationTypeEditor : INotifyPropertyChanged
         // back to the first base reference, or null when there is none.
         var selectedElevationTypeElement =
             ElevationTypeElements.Cast<ElevationReference>()
-                                 .Where(x => x.IsBase())
                                  .FirstOrDefault(x => Abs(x.GetElevationValue() -
                                                           elevationInfo.Height) <
                                                       2 * 1e-05);
