@@ -42,7 +42,7 @@ internal sealed class FaceGroupResolver : IFaceResolver
 
     private double GetMinDistance(List<Face> list, XYZ point)
     {
-        return list.Select(reference => reference.Project(point).Distance).OrderBy(q => q).FirstOrDefault();
+        return list.Select(reference => reference.Project(point)).Where(r => r != null).Select(r => r.Distance).OrderBy(q => q).DefaultIfEmpty(double.MaxValue).FirstOrDefault();
     }
 
     private IList<List<Face>> GetFaceGroups(Reference reference)
