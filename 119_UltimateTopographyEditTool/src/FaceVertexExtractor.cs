@@ -87,7 +87,7 @@ internal sealed class FaceVertexExtractor : ICurveLoopConverter
 			.Select(CreateClosedCurveLoopOrDefault)
 			.Where(IsClosedCurveLoopOrDefault)
 			.ToList();
-		if (!CollectionHelper.IsNullOrEmpty(list))
+		if (CollectionHelper.IsNullOrEmpty(list))
 		{
 			return existingSlopeLines;
 		}
