@@ -18,7 +18,7 @@ internal sealed partial class FailureWarningPreprocessor : FailureContext, Trans
 	public FailureWarningPreprocessor()
 	{
 		// Failures in this list are treated as expected side effects of surface edits. If any of
-		// them is present, PreprocessFailures returns Continue and does not escalate. One GUID
+		// them is present, PreprocessFailures deletes or resolves it and does not escalate. One GUID
 		// lookup appears twice; Contains matches either entry the same way.
 		this.handledFailureIds = new List<FailureDefinitionId>()
 		{
@@ -86,9 +86,9 @@ internal sealed partial class FailureWarningPreprocessor : FailureContext, Trans
 			return FailureProcessingResult.ProceedWithRollBack;
 		}
 		List<FailureMessageAccessor> list = Enumerable.ToList<FailureMessageAccessor>(Enumerable.Where<FailureMessageAccessor>(failuresAccessor.GetFailureMessages(), new Func<FailureMessageAccessor, bool>(this.IsHandledFailure)));
-		// If any handled failure is present, the method returns Continue at once. The slab-shape
-		// flag, deletion and resolution below then run only when the handled list is empty.
-		if (!CollectionHelper.IsNullOrEmpty<FailureMessageAccessor>(list))
+		// If no handled failure is present, the method returns Continue at once. The slab-shape
+		// flag, deletion and resolution below then run only when the handled list is not empty.
+		if (CollectionHelper.IsNullOrEmpty<FailureMessageAccessor>(list))
 		{
 			return FailureProcessingResult.Continue;
 		}
@@ -102,7 +102,7 @@ internal sealed partial class FailureWarningPreprocessor : FailureContext, Trans
 		{
 			failuresAccessor.DeleteWarning(failureMessageAccessor);
 		}
-		if (CollectionHelper.IsNullOrEmpty<FailureMessageAccessor>(list1))
+		if (!CollectionHelper.IsNullOrEmpty<FailureMessageAccessor>(list1))
 		{
 			failuresAccessor.ResolveFailures(list1);
 		}
