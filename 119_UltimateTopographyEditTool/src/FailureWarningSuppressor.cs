@@ -57,7 +57,7 @@ internal sealed class FailureWarningSuppressor : IFailurePreprocessor, IFailures
         // membership.
         var tofail = failuresAccessor.GetFailureMessages().Where(x => tofailp.Contains(x.GetFailureDefinitionId())).ToList();
 
-        if (!CollectionHelper.IsNullOrEmpty(tofail))
+        if (CollectionHelper.IsNullOrEmpty(tofail))
         {
             return FailureProcessingResult.Continue;
         }
@@ -72,7 +72,7 @@ internal sealed class FailureWarningSuppressor : IFailurePreprocessor, IFailures
             failuresAccessor.DeleteWarning(fma);
         }
 
-        if (CollectionHelper.IsNullOrEmpty(errors))
+        if (!CollectionHelper.IsNullOrEmpty(errors))
         {
             failuresAccessor.ResolveFailures(errors);
         }
@@ -82,7 +82,7 @@ internal sealed class FailureWarningSuppressor : IFailurePreprocessor, IFailures
             return FailureProcessingResult.Continue;
         }
 
-        return FailureProcessingResult.ProceedWithRollBack;
+        return FailureProcessingResult.Continue;
     }
 
     /// <summary>
