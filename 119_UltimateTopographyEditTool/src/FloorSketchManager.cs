@@ -116,7 +116,7 @@ internal sealed class FloorSketchManager : IToposolidSketchManager
 
     private void DeleteCurveElements(List<CurveElement> curveElements)
     {
-        if (!CollectionHelper.IsNullOrEmpty(curveElements))
+        if (CollectionHelper.IsNullOrEmpty(curveElements))
         {
             return;
         }
