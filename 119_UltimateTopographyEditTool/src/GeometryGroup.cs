@@ -58,9 +58,9 @@ internal sealed class GeometryGroup
     public GeometryGroup(IGrouping<Autodesk.Revit.DB.ElementId, SelectionContext> group, IList<Autodesk.Revit.DB.GeometryObject> unionOfServicePlanes, Transform transform, Autodesk.Revit.DB.Document doc)
     {
         id = group.Key;
-        // The id is looked up as a View. For any other element type, or a missing element, this is
-        // null and the preview is built with a null view.
-        var view = doc.GetElement(GetElementId()) as Autodesk.Revit.DB.View;
+        // The id is looked up as a View. For any other element type, or a missing element, the
+        // active view of the document is used instead.
+        var view = doc.GetElement(GetElementId()) as Autodesk.Revit.DB.View ?? doc.ActiveView;
         // The shared planes are given unchanged. Each call here transforms its own copy, because
         // CreateTransformed and GetTransformed return new objects.
         localServicePlanes = unionOfServicePlanes
