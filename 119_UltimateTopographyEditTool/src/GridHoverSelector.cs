@@ -498,6 +498,7 @@ internal sealed class GridHoverSelector : IInitializer2
 
         Point[] startScreenPoints = ToScreenPoints(view, transform, startPoints);
         Point[] endScreenPoints = ToScreenPoints(view, transform, endPoints);
+        if (startScreenPoints.Length < creaseLines.Count || endScreenPoints.Length < creaseLines.Count) return;
 
         for (int index = 0; index < creaseLines.Count; index++)
         {
@@ -547,8 +548,8 @@ internal sealed class GridHoverSelector : IInitializer2
                 else
                 {
                     int row = (int)((intersection.Y - gridTop) / 50.0);
-                    AddToCell(edge.mcl(), row, creaseLine);
-                    AddToCell(edge.mcl() - 1, row, creaseLine);
+                    AddToCell(row, edge.mcl(), creaseLine);
+                    AddToCell(row, edge.mcl() - 1, creaseLine);
                 }
             }
         }
@@ -621,8 +622,7 @@ internal sealed class GridHoverSelector : IInitializer2
     {
         Autodesk.Revit.DB.View revitView = document.GetElement(view.ViewId) as Autodesk.Revit.DB.View;
         // Returns an empty array when graphics overrides are not allowed. IndexPoints then exits
-        // early through the ebu check, and IndexCreaseLines reads these arrays by index for every
-        // crease line.
+        // early through the ebu check, and IndexCreaseLines through its length check.
         if (!revitView.AreGraphicsOverridesAllowed()) return Array.Empty<Point>();
 
         // 図枠に対する比率に変換して、ViewからスクリーンのUIの座標に変換
@@ -724,11 +724,11 @@ internal sealed class GridHoverSelector : IInitializer2
 
         // 消えた図形を削除
         List<ElementId> removedIds = displayedItems.Where(item => !cellItems.Contains(item)).Select(item => item.mcd()).Where(id => id.Value > -1).ToList();
-        if (CollectionHelper.IsNullOrEmpty(removedIds))
+        if (!CollectionHelper.IsNullOrEmpty(removedIds))
         {
             document.Delete(removedIds);
         }
-        if (CollectionHelper.IsNullOrEmpty(addedItems) || CollectionHelper.IsNullOrEmpty(removedIds))
+        if (!CollectionHelper.IsNullOrEmpty(addedItems) || !CollectionHelper.IsNullOrEmpty(removedIds))
         {
             document.Regenerate();
         }
