@@ -367,6 +367,11 @@ internal sealed partial class HighlightManager : IInterfaceManager
 
     private void ApplyProjectionLineWeight(View view, DirectShape shape, int lineWeight)
     {
+        if (!view.AreGraphicsOverridesAllowed())
+        {
+            return;
+        }
+
         var overrides = view.GetElementOverrides(shape.Id);
         overrides.SetProjectionLineWeight(lineWeight);
         view.SetElementOverrides(shape.Id, overrides);
@@ -391,6 +396,11 @@ internal sealed partial class HighlightManager : IInterfaceManager
 
     private void EnsureTransparency(View view, ElementId elementId)
     {
+        if (!view.AreGraphicsOverridesAllowed())
+        {
+            return;
+        }
+
         var overrides = view.GetElementOverrides(elementId);
         // Only a transparency of 0 is raised to 1. Other values are left as they are.
         if (overrides.Transparency != 0)
