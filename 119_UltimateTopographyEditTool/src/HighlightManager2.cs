@@ -320,7 +320,7 @@ internal sealed partial class HighlightManager2 : IFaceCollector
                 .Distinct(new DoubleComparer(1e-05))
                 .ToList();
 
-        System.Boolean flag = CollectionHelper.IsNullOrEmpty(zValuesWithoutNullable);
+        System.Boolean flag = !CollectionHelper.IsNullOrEmpty(zValuesWithoutNullable);
 
         if (flag)
         {
