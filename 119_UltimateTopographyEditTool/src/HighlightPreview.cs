@@ -81,6 +81,8 @@ internal sealed partial class HighlightPreview
         HighlightCoordinatesHigherThanAssociatedBuildingPad(heightIncrement);
         if (!LowerCoordinatesDisplayed()) 
             CreateHighlightedCoordinates();
+        else
+            DisplayGraphics(__highlightedCoordinatesLowerThanBuildingPad);
         if (HeightIncrementEqualToZero(heightIncrement)) 
             HideGraphics(__highlightedCoordinatesLowerThanBuildingPad);
     }
@@ -89,7 +91,7 @@ internal sealed partial class HighlightPreview
     {
         // Calls Display() on the first lower marker and uses its result as the "shown" flag. An
         // empty or null first entry counts as not displayed.
-        return ((IEditCommand)__highlightedCoordinatesLowerThanBuildingPad.FirstOrDefault())?.Display() ?? false;
+        return ((IEditCommand)__highlightedCoordinatesLowerThanBuildingPad?.FirstOrDefault())?.Display() ?? false;
     }
 
     /// <summary>
@@ -149,6 +151,9 @@ internal sealed partial class HighlightPreview
 
     private void HideGraphics(IList<IProfilePoint> highlightedCoordinatesLowerThanBuildingPad)
     {
+        // The lower set is null until it is first built.
+        if (highlightedCoordinatesLowerThanBuildingPad == null)
+            return;
         __graphicsDisplayer.WriteProfilePoints(__document, highlightedCoordinatesLowerThanBuildingPad);
     }
 
