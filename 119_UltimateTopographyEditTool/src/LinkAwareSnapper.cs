@@ -293,7 +293,7 @@ internal sealed class LinkAwareSnapper : IPointPicker2
         System.Collections.Generic.List<IProfilePoint> points = previews.SelectMany(preview => preview.GetSnapPoints()).ToList();
         curveWriter.WriteProfilePoints(document, points);
         System.Collections.Generic.List<Autodesk.Revit.DB.ElementId> ids = previews.Select(preview => preview.GetElementId()).Where(IsExistingElement).ToList();
-        if (CollectionHelper.IsNullOrEmpty(ids))
+        if (!CollectionHelper.IsNullOrEmpty(ids))
         {
             document.Delete(ids);
         }
