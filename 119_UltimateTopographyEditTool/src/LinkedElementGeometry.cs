@@ -18,7 +18,7 @@ internal sealed class LinkedElementGeometry
         Transform bimToTopoConvertTransform = GetCurrentToTopoConvertTransform();
         // Combines the import instance placement with the link placement, so the point groups
         // receive one transform into this document's coordinates.
-        Transform linkTransform = instanceTransform * bimToTopoConvertTransform;
+        Transform linkTransform = bimToTopoConvertTransform * instanceTransform;
         // One style group per source element id, all read from the export document.
         _topoPointGroupList = topoGroup.ToList()
             .GroupBy(t => t.Element.Id)
