@@ -73,7 +73,7 @@ internal sealed class MeshSectionBuilder : ISegmentBuilder
         // An endpoint lying exactly at the height is returned by itself, without interpolating. An
         // empty list goes on to the interpolation below.
         List<XYZ> endPoints = curvePoints.Where(c => c.Z == z).ToList();
-        if (CollectionHelper.IsNullOrEmpty(endPoints))
+        if (!CollectionHelper.IsNullOrEmpty(endPoints))
         {
             return endPoints;
         }
