@@ -35,7 +35,7 @@ internal sealed class OverlappingLineFilter : IPointPairSimplifier
                 .Where(candidate => HaveSameEndPoints(line, candidate))
                 .ToList();
 
-            if (CollectionHelper.IsNullOrEmpty(duplicates))
+            if (!CollectionHelper.IsNullOrEmpty(duplicates))
             {
                 foreach (var duplicate in duplicates)
                 {
