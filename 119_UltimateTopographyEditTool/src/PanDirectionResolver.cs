@@ -15,7 +15,7 @@ sealed class PanDirectionResolver : IPointProjector
             XYZ.BasisZ, XYZ.BasisZ.Negate()
         };
         var axis = GetAxisInAccordanceWithDirection(direction, v);
-        return axises.OrderBy(x => x.AngleTo(axis)).LastOrDefault();
+        return axises.OrderBy(x => x.AngleTo(axis)).FirstOrDefault();
     }
 
     private XYZ GetAxisInAccordanceWithDirection(Direction2 direction, View v)
