@@ -36,7 +36,7 @@ internal sealed class ParameterValueCopier : IParameterCopier
 
             // A value is written only when a target parameter exists and its storage type matches
             // the source, so Set is never given the wrong type.
-            if (GetParameterClonable(elementParam, sharedParameters, originalParams) is Parameter copy && copy.StorageType == elementParam.StorageType)
+            if (GetParameterClonable(elementParam, sharedParameters, originalParams) is Parameter copy && copy.StorageType == elementParam.StorageType && !copy.IsReadOnly)
             {
                 // StorageType.None falls through the switch and is not copied.
                 switch (elementParam.StorageType)
@@ -133,6 +133,7 @@ internal sealed class ParameterValueCopier : IParameterCopier
             .Cast<Autodesk.Revit.DB.Parameter>()
             .Where(parameter => !parameter.IsShared)
             .Where(parameter => parameter.Definition is InternalDefinition)
+            .Where(parameter => ((InternalDefinition)parameter.Definition).BuiltInParameter != BuiltInParameter.INVALID)
             .Where(parameter => parameter.HasValue)
             .ToDictionary(parameter => ((InternalDefinition)parameter.Definition).BuiltInParameter, parameter => parameter);
     }
