@@ -20,23 +20,20 @@ internal sealed class PlaneProjector : IPlaneCutter
 	}
 
 	/// <summary>
-	/// Both ends of the unbound line are mapped into plane coordinates, where the plane is Z = 0,
-	/// and ordered by Z. A Z gap under 1e-5 counts as parallel and gives null. Otherwise the
+	/// The origin and the point one direction step from it are mapped into plane coordinates, where
+	/// the plane is Z = 0. A Z gap under 1e-5 counts as parallel and gives null. Otherwise the
 	/// parameter is interpolated linearly to Z = 0: for Z values -2 and 2 it is 0.5.
 	/// </summary>
 	public XYZ IntersectLine(XYZ origin, XYZ direction)
 	{
-		Line unbound = Line.CreateUnbound(origin, direction);
-		List<XYZ> list = (from point in Enumerable.Range(0, 2).Select((int index) => unbound.GetEndPoint(index))
-			select transform.Inverse.OfPoint(point) into point
-			orderby point.Z
-			select point).ToList();
+		List<XYZ> list = (from point in new XYZ[] { origin, origin + direction }
+			select transform.Inverse.OfPoint(point)).ToList();
 		if (System.Math.Abs(list[1].Z - list[0].Z) < 0.00001)
 		{
 			return null;
 		}
 		double parameter = (0.0 - list[0].Z) / (list[1].Z - list[0].Z);
-		return ((Curve)unbound).Evaluate(parameter, false);
+		return origin + direction * parameter;
 	}
 
 	public void CutWithPlane(Plane cuttingPlane)
