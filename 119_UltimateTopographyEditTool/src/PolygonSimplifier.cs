@@ -120,10 +120,10 @@ internal sealed class PolygonSimplifier
     {
 
         double triangleArea = CalculateAngleFromPoint(currPoint, listPoint);
-        return currentSnapMetric / triangleArea < 0.07;
+        return triangleArea / currentSnapMetric < 0.07;
     }
     /// <summary>
-    /// True when every other polygon vertex lies inside the neighbour triangle or on its edges. If
+    /// True when no other polygon vertex lies inside the neighbour triangle or on its edges. If
     /// the polygon has only these three points, the remaining set is empty and All returns true.
     /// </summary>
     private bool FindErodedPoint(int currPoint, IList<XYZ> listPoint)
@@ -144,7 +144,7 @@ internal sealed class PolygonSimplifier
         return listPoint
             .ToList()
             .Except(shapeListPoint)
-            .All(point => GeometryRayIntersection(point, shape));
+            .All(point => !GeometryRayIntersection(point, shape));
     }
 
     private bool GeometryRayIntersection(XYZ point, IList<Line> shape)
