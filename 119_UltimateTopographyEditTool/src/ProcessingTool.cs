@@ -182,7 +182,7 @@ internal sealed class ProcessingTool : IReferenceHandler
             .SelectMany(p => p.GetElementIds())
             .Where(ElementIdValidForDeletion)
             .ToList();
-        if (CollectionHelper.IsNullOrEmpty(elementIds))
+        if (!CollectionHelper.IsNullOrEmpty(elementIds))
         {
             _document.Delete(elementIds);
         }
