@@ -204,6 +204,11 @@ internal sealed class ReferenceCycleSelector : ISelectionHandler2
 
     private void ResetHighlighted()
     {
+        if (_backupHighlightsForCurve == null)
+        {
+            return;
+        }
+
         foreach (var backupHighlightsForCurve in _backupHighlightsForCurve)
         {
             backupHighlightsForCurve.Execute();
