@@ -18,6 +18,10 @@ internal abstract class ReferenceExportContext
     /// Null until Start runs.
     /// </summary>
     private IList<(Reference, IList<Reference>)> _faces;
+    /// <summary>
+    /// Style references of the element currently being visited; null outside a recorded element.
+    /// </summary>
+    private IList<Reference> _currentReferences;
 
     protected ReferenceExportContext(
         Document activeDocument,
@@ -102,7 +106,8 @@ internal abstract class ReferenceExportContext
         }
 
         var reference = GetReference(element);
-        _faces.Add(new(reference, new List<Reference>()));
+        _currentReferences = new List<Reference>();
+        _faces.Add(new(reference, _currentReferences));
 
         return RenderNodeAction.Proceed;
     }
@@ -145,6 +150,7 @@ internal abstract class ReferenceExportContext
 
     public void OnElementEnd(ElementId elementId)
     {
+        _currentReferences = null;
     }
 
 
@@ -221,13 +227,23 @@ internal abstract class ReferenceExportContext
     {
         // The style is looked up in the current document, linked or host, so the reference matches
         // where the curve came from.
+        if (_currentReferences == null)
+        {
+            return;
+        }
+
         var linkedElement = Document.GetElement(graphicsStyleId);
+
+        if (linkedElement == null)
+        {
+            return;
+        }
 
         var linkedReference = GetReference(linkedElement);
 
-        // Assigned to the element last added; if no element has been added yet, the default tuple
-        // has a null list and Add throws.
-        _faces.LastOrDefault().Item2.Add(linkedReference);
+        // Assigned to the element currently being visited; curves outside a recorded element are
+        // passed over.
+        _currentReferences.Add(linkedReference);
     }
 
 
