@@ -141,8 +141,8 @@ internal sealed partial class ReferenceGrouper : IReferenceGroup
     }
 
     /// <summary>
-    /// Recursive walk along connected curves. A chain is recorded as it stands once it has a
-    /// non-empty set of neighbours or the one-second budget is spent.
+    /// Recursive walk along connected curves. A chain is recorded as it stands once it has an
+    /// empty set of neighbours or the one-second budget is spent.
     /// </summary>
     void AddPossibleRefsInSearchScope(LocationCurve hostLocationCurve, List<Reference> hostRefsInSearchScope,
         List<List<Reference>> validRefLists, List<Reference> refsInSearchScope, EndSelection indexesToProcess, Stopwatch stopwatch)
@@ -154,7 +154,7 @@ internal sealed partial class ReferenceGrouper : IReferenceGroup
             .Where(e => IsNotInHostRefs(e, hostRefsInSearchScope))
             .Where(IsConnectableElement)
             .ToList();
-        if (CollectionHelper.IsNullOrEmpty(intersectingElements) is false || stopwatch.ElapsedMilliseconds > 1000)
+        if (CollectionHelper.IsNullOrEmpty(intersectingElements) || stopwatch.ElapsedMilliseconds > 1000)
         {
             validRefLists.Add(hostRefsInSearchScope);
             return;
