@@ -73,7 +73,7 @@ internal sealed class SketchLineBuilder : ISelectionProvider
 
         _detailCurveIds = new List<ElementId>();
 
-        if (!CollectionHelper.IsNullOrEmpty(elementIds))
+        if (CollectionHelper.IsNullOrEmpty(elementIds))
         {
             return;
         }
