@@ -122,7 +122,7 @@ internal sealed class SketchLineTool : IPointEditor
     {
         var isAvailableSketches = removingSketches.Where(IsSketchElemAvailable).ToList();
 
-        if (!CollectionHelper.IsNullOrEmpty(isAvailableSketches))
+        if (CollectionHelper.IsNullOrEmpty(isAvailableSketches))
         {
             return;
         }
