@@ -150,11 +150,11 @@ internal sealed class SketchLoop
             GetLoop().GetSketchCurves().Remove(curve);
         }
 
-        // After removal, the index may point past the end of the list; it is clamped to the last
-        // position. If the path was empty or missing, IndexOf gives -1 and Insert throws.
-        if (index > GetLoop().GetSketchCurves().Count - 1)
+        // After removal, the index may point past the end of the list; it is clamped to the end of
+        // the list. If the path was empty or missing, IndexOf gives -1 and the lines go at the end.
+        if (index < 0 || index > GetLoop().GetSketchCurves().Count)
         {
-            index = GetLoop().GetSketchCurves().Count - 1;
+            index = GetLoop().GetSketchCurves().Count;
         }
 
         GetLoop().GetSketchCurves().Insert(index, GetFirstCurve());
