@@ -255,7 +255,7 @@ internal sealed class SketchPlaneController : ISketchPlaneFactory
             .GetViewBoundingBoxes(_View3D)
             .Where(x => x != null)
             .ToList();
-        if (!CollectionHelper.IsNullOrEmpty(BBoxCollection))
+        if (CollectionHelper.IsNullOrEmpty(BBoxCollection))
             return null;
         var MaxBoundingBox = BBoxCollection.Aggregate(UnionBoxes);
         return MaxBoundingBox;
@@ -288,7 +288,7 @@ internal sealed class SketchPlaneController : ISketchPlaneFactory
         var BBoxCollection = NearGeoElements.Select(GetBoundingBoxXYZ)
                                             .Where(x => x != null)
                                             .ToList();
-        if (!CollectionHelper.IsNullOrEmpty(BBoxCollection))
+        if (CollectionHelper.IsNullOrEmpty(BBoxCollection))
             return 0d;
         var MaxBBoxZValue = BBoxCollection.Max(x => x.Max.Z);
         return MaxBBoxZValue;
@@ -328,7 +328,7 @@ internal sealed class SketchPlaneController : ISketchPlaneFactory
                                     .Where(x => x != null)
                                     .ToList();
 
-        if (!CollectionHelper.IsNullOrEmpty(BBoxCollection))
+        if (CollectionHelper.IsNullOrEmpty(BBoxCollection))
             return 0d;
 
         return BBoxCollection.Max(x => x.Max.Z) + 1d;
