@@ -37,7 +37,7 @@ internal sealed partial class SketchPlaneSnapFilter : ISelectionFilter
         if(point == null)
             return;
         var projected = ProjectOnSketchPlane(point);
-        if(IsNearLastPoint(projected))
+        if(projected == null || IsNearLastPoint(projected))
             return;
         _lastPoint = projected;
         _pointEditor.EditPoint(projected);
@@ -47,7 +47,10 @@ internal sealed partial class SketchPlaneSnapFilter : ISelectionFilter
 
     private XYZ ProjectOnSketchPlane(XYZ point)
     {
-        var plane = _uiDocument.ActiveGraphicalView.SketchPlane.GetPlane();
+        var sketchPlane = _uiDocument.ActiveGraphicalView.SketchPlane;
+        if(sketchPlane == null)
+            return null;
+        var plane = sketchPlane.GetPlane();
         var transform = ToTransform(plane);
         var toLocal = transform.Inverse;
         // The point and a second point one unit along the view direction form a line. It is
