@@ -99,9 +99,9 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void SlabShapeCreaseCommand_ItsFixedToposolidMissing_Throws()
+        public void SlabShapeCreaseCommand_ItsFixedToposolidMissing_Fails()
         {
-            Assert.Throws<NullReferenceException>(() => Run(new SlabShapeCreaseCommand(), new Document()));
+            Assert.Equal(Result.Failed, Run(new SlabShapeCreaseCommand(), new Document()));
         }
     }
 }

@@ -19,6 +19,11 @@ internal sealed class SlabShapeCreaseCommand : IExternalCommand
 
         // Works on a fixed element id; a missing or non-toposolid element makes sf null.
         Toposolid sf = document.GetElement(new ElementId(3507)) as Toposolid;
+        if (sf == null)
+        {
+            message = "The element is not a toposolid.";
+            return Result.Failed;
+        }
 
         SlabShapeEditor editor = sf.GetSlabShapeEditor();
 
@@ -32,11 +37,18 @@ internal sealed class SlabShapeCreaseCommand : IExternalCommand
                 document.Regenerate();
             }
 
-            // Takes the first crease with two end points; none found throws on EndPoints.
-            List<SlabShapeVertex> vertices = editor.SlabShapeCreases
+            // Takes the first crease with two end points; none found ends the command.
+            SlabShapeCrease firstCrease = editor.SlabShapeCreases
                 .Cast<SlabShapeCrease>()
                 .Where(crease => crease.EndPoints.Count == 2)
-                .FirstOrDefault()
+                .FirstOrDefault();
+            if (firstCrease == null)
+            {
+                tr.RollBack();
+                message = "No crease with two end points.";
+                return Result.Failed;
+            }
+            List<SlabShapeVertex> vertices = firstCrease
                 .EndPoints
                 .Cast<SlabShapeVertex>()
                 .ToList();
