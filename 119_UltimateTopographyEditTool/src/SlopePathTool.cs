@@ -60,7 +60,7 @@ internal sealed class SlopePathTool : IBatchProcessor
     {
         // The length is measured in plan. It is 0 when the curve is null or the spline cannot be
         // built.
-        return CreatePlanarSpline(curve)?.Length ?? 0;
+        return curve == null ? 0 : CreatePlanarSpline(curve)?.Length ?? 0;
     }
 
     public void Execute()
@@ -224,7 +224,8 @@ internal sealed class SlopePathTool : IBatchProcessor
 
         var distancesOnCurve = _intersector.GetIntersectionPoints(topSurface, _curve);
         // The intersection results are normalized parameters; appending 1 makes the last interval
-        // run to the curve's end.
+        // run to the curve's end, and inserting 0 makes the first interval start at the curve's start.
+        distancesOnCurve.Insert(0, 0);
         distancesOnCurve.Add(1);
         return SampleBetween(_curve, distancesOnCurve, count - 1);
     }
