@@ -111,7 +111,7 @@ internal sealed class SpecifySurfaceViewModel : INotifyPropertyChanged
 
     private void OnTopoGetBoundaryClick()
     {
-        ServiceContainer.GetActiveUIDocument().SetCurrentCommand(ToolStatus.RoomTagTopoRetreivalContext);
+        ServiceContainer.GetActiveUIDocument().SetCurrentCommand(CommandId.TopoRetreivalContext);
         ServiceContainer.GetContextManager().NotifyContextChanged();
     }
 
