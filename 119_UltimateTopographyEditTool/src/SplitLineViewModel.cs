@@ -247,7 +247,7 @@ internal sealed partial class SplitLineViewModel : INotifyPropertyChanged
         var offsetIsValid =
                    TryGetDistanceDouble(OffsetString, out var offset);
 
-        if (!offsetIsValid)
+        if (!offsetIsValid || SelectedElevationTypeElement == null)
             return;
 
         var result = _elevationOffset - SelectedElevationTypeElement.GetElevationValue() + _splitLineOffset;
