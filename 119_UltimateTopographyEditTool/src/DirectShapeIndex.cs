@@ -367,7 +367,7 @@ internal sealed class DirectShapeIndex(IElementDataWriter elementDataWriter, ISp
             .Select(static x => x.Id!.Value).ToHashSet();
         var removed = items!.Where(x => !existingIds.Contains(x.Key)).Select(static x => x.Value).ToList();
         var elementIds = removed.Select(static x => new ElementId(x.Id!.Value)).Where(IsExistingElement).ToList();
-        if (CollectionHelper.IsNullOrEmpty(elementIds))
+        if (!CollectionHelper.IsNullOrEmpty(elementIds))
         {
             document!.Delete(elementIds);
         }
