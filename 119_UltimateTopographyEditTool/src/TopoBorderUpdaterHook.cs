@@ -71,9 +71,9 @@ internal sealed partial class TopoBorderUpdaterHook : IUpdaterStarter
             // stale id.
             ControlledApplication_DocumentSynchronizingWithCentral(ElementId.InvalidElementId);
             doc = data.GetDocument();
-            // Every modified element is cast to FamilyInstance, so this assumes the trigger yields
-            // only family instances. The first one CanBe accepts is taken.
-            var anyNewTopo = data.GetModifiedElementIds().Select(doc.GetElement).Where(m => m.IsNotNull() && m.IsValidObject).Cast<FamilyInstance>().FirstOrDefault(CanBe);
+            // Only modified elements that are family instances are considered. The first one CanBe
+            // accepts is taken.
+            var anyNewTopo = data.GetModifiedElementIds().Select(doc.GetElement).Where(m => m.IsNotNull() && m.IsValidObject).OfType<FamilyInstance>().FirstOrDefault(CanBe);
             if (anyNewTopo.IsNull())
                 return;
             // The tool state moves to ChangeModel before the id is stored, so a second trigger in
