@@ -208,8 +208,8 @@ internal sealed partial class TopoSolidEditor : ElementEditBase, IElementIdResol
         var computedElevations = elevations.Select((elevation, index) => (elevation, index))
                                            .Where(pair => pair.elevation.HasValue)
                                            .ToList();
-        // The calls below only run when computedElevations is null or empty.
-        if (!CollectionHelper.IsNullOrEmpty(computedElevations))
+        // The calls below only run when computedElevations has items.
+        if (CollectionHelper.IsNullOrEmpty(computedElevations))
             return;
 
         var profilePoints = computedElevations.Select(pair => facePoints[pair.index])
@@ -233,8 +233,8 @@ internal sealed partial class TopoSolidEditor : ElementEditBase, IElementIdResol
         var topography = CreateTopography(vertexPoints, curveLoops);
 
         var remainingPoints = trimmedPoints.Except(vertexPoints).ToList();
-        // The AddInteriorPoints call below only runs when remainingPoints is null or empty.
-        if (!CollectionHelper.IsNullOrEmpty(remainingPoints))
+        // The AddInteriorPoints call below only runs when remainingPoints has items.
+        if (CollectionHelper.IsNullOrEmpty(remainingPoints))
             return topography;
 
         ((ToposolidSlabEditor)_solidFactory.CreateSolid(_doc, topography, false)).AddInteriorPoints(remainingPoints);
