@@ -42,7 +42,7 @@ internal sealed partial class TopoSurfaceSimplifier : ITopoSimplifier
         if (mesh == null) return null;
         Dictionary<int, int> map = ComputeTopoMesh(mesh, threshold);
         List<TriangleIndices> r_tri = ComputeRedirectionTriangles(mesh, map);
-        if (!CollectionHelper.IsNullOrEmpty(r_tri)) return null;
+        if (CollectionHelper.IsNullOrEmpty(r_tri)) return null;
         return SimplifyFromPolyMesh(mesh.Vertices, r_tri);
     }
 
@@ -109,7 +109,7 @@ internal sealed partial class TopoSurfaceSimplifier : ITopoSimplifier
             RTree.Rectangle vRect = RectFromPoint1(v);
             List<VertexIndexItem> vertices = stree.Intersects(vRect).Concat(stree.Intersects(vRect)).
                 ToList();
-            if (CollectionHelper.IsNullOrEmpty(vertices))
+            if (!CollectionHelper.IsNullOrEmpty(vertices))
                 res.Add(i, vertices.First().Idx());
             else
             {
