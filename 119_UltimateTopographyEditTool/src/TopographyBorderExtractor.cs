@@ -155,7 +155,7 @@ internal sealed class TopographyBorderExtractor : TopographySurfaceCurveProvider
         {
             var currentIndex = i == tempCurve.Count - 1 ? 0 : i + 1;
             var curveA = tempCurve[i];
-            var curveB = tempCurve[currentIndex];
+            var curveB = tempCurve[currentIndex] ?? a[currentIndex];
 
             var endA = curveA.GetEndPoint(1);
             var endB = curveB.GetEndPoint(0);
