@@ -122,7 +122,7 @@ internal sealed partial class TopographyBuilder
 
     public bool HasAnyGeometry()
     {
-        return GetSurfacePoints().Any() || GetWorkingCurves().Any();
+        return (GetSurfacePoints()?.Any() ?? false) || (GetWorkingCurves()?.Any() ?? false);
     }
 
     public bool HasChanges()
@@ -478,7 +478,7 @@ internal sealed partial class TopographyBuilder
     /// </summary>
     public void ApplyEdit(BuildResult nature, IList<XYZ> verticallyProjectedSideOtherVertices)
     {
-        if (!GetWorkingCurves().Any())
+        if (!(GetWorkingCurves()?.Any() ?? false))
         {
             return;
         }
