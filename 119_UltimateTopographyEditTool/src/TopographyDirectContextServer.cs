@@ -30,6 +30,7 @@ internal sealed class TopographyDirectContextServer : IDocumentHandler, IDirectC
 
     public TopographyDirectContextServer()
     {
+        _serverId = Guid.NewGuid();
     }
 
     /// <summary>
