@@ -308,14 +308,14 @@ internal sealed class TopographyEditCommand3 : IStartupHandler
 	private void HandleOutOfBoundaryDrag(CurveChain curveChain)
 	{
 		List<CurvePreview> list = curveChain.GetCurves().Where(IsValidFace).Where((CurvePreview x) => !x.IsHighlighted()).ToList();
-		if (!CollectionHelper.IsNullOrEmpty(list))
+		if (CollectionHelper.IsNullOrEmpty(list))
 		{
 			return;
 		}
 		List<IProfilePoint> points = list.SelectMany((CurvePreview x) => x.TakeMarkers()).ToList();
 		CurveWriter.WriteProfilePoints(LocDoc, points);
 		List<ElementId> elementIds = list.Select((CurvePreview x) => x.GetElementId()).Where(IsValidElement).ToList();
-		if (CollectionHelper.IsNullOrEmpty(elementIds))
+		if (!CollectionHelper.IsNullOrEmpty(elementIds))
 		{
 			LocDoc.Delete(elementIds);
 		}
