@@ -378,7 +378,7 @@ internal sealed partial class TopographyEditor : IProfileEditor
 
     private void AddSurfacePoints(List<XYZ> points)
     {
-        if (!CollectionHelper.IsNullOrEmpty(points))
+        if (CollectionHelper.IsNullOrEmpty(points))
             return;
 
         surface.AddPoints(points);
@@ -682,7 +682,7 @@ internal sealed partial class TopographyEditor : IProfileEditor
 
     private bool HasSurface()
     {
-        return surface.HasValidSurface();
+        return surface?.HasValidSurface() ?? false;
     }
 
     private bool TryRemovePointsDirectly(IList<IProfilePoint> points)
