@@ -73,8 +73,7 @@ internal sealed partial class TopographyEditor2 : IElementFilterRunner
             return HandleNothingToEdit();
         }
 
-        // Null entries are dropped here, after the geometry check has already called into every
-        // entry.
+        // Null entries are dropped here; the geometry check has already skipped them.
         var selectedBuilders = builders.Where(b => b != null).ToList();
 
         ApplyKindChanges(selectedBuilders);
@@ -227,7 +226,7 @@ internal sealed partial class TopographyEditor2 : IElementFilterRunner
 
     private bool NeedsEdit(IList<TopographyBuilder> builders)
     {
-        return builders.Any(b => b.HasAnyGeometry());
+        return builders.Any(b => b != null && b.HasAnyGeometry());
     }
 
     /// <summary>
@@ -243,7 +242,7 @@ internal sealed partial class TopographyEditor2 : IElementFilterRunner
             .Where(p => p.Points != null)
             .ToList();
 
-        if (!CollectionHelper.IsNullOrEmpty(pairs))
+        if (CollectionHelper.IsNullOrEmpty(pairs))
         {
             return true;
         }
