@@ -75,11 +75,13 @@ internal sealed class TopographyFaceExtractor : IFaceProvider
             // Try resolve extrusion
             IEnumerable<Face> solidFaces = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop>() { loop }, XYZ.BasisZ, 1).Faces
                 .Cast<Face>(); // Get faces from solid
-            // A unit extrusion gives top, bottom and side faces; the largest planar face is taken
-            // as the triangle's cap.
+            // A unit extrusion gives top, bottom and side faces; a planar face whose normal matches
+            // the triangle's normal is taken as the triangle's cap.
+            XYZ normal = (points[1] - points[0]).CrossProduct(points[2] - points[0]).Normalize();
             return solidFaces
                 .Where(x => x is PlanarFace)
                 .Cast<PlanarFace>()
+                .Where(x => x.FaceNormal.IsAlmostEqualTo(normal) || x.FaceNormal.IsAlmostEqualTo(normal.Negate()))
                 .OrderBy(x => x.Area)
                 .LastOrDefault();
         }
