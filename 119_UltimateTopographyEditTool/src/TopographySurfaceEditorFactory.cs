@@ -74,8 +74,7 @@ internal sealed class TopographySurfaceEditorFactory : TopographyCreatorBase, IT
     public ITopographyElement CreateFromPoints(Document doc, IList<XYZ> pointsCollection)
     {
         TopographySurface result = CreatePureFromPoints(doc, pointsCollection);
-        // A failed creation gives InvalidElementId, and that id leads to a null surface in
-        // CreateEditorForElement.
+        // A failed creation throws in CreatePureFromPoints, so the error reaches the caller.
         return CreateEditorForElement(doc, result?.Id ?? ElementId.InvalidElementId);
     }
 
@@ -87,7 +86,7 @@ internal sealed class TopographySurfaceEditorFactory : TopographyCreatorBase, IT
         }
         catch
         {
-            return null;
+            throw;
         }
     }
 
