@@ -100,6 +100,7 @@ internal sealed partial class ToposolidBuilder : IToposolidEditor
 
         if (!TopographyPointsCloseEnough(topography, xyzs))
         {
+            document.Delete(topography.Id);
             return null;
         }
 
@@ -172,6 +173,7 @@ internal sealed partial class ToposolidBuilder : IToposolidEditor
     public Toposolid CreateToposolidFromPoints(Document doc, IList<XYZ> xyzsForShapeEditor,
         IList<CurveLoop> curveLoops)
     {
+        document = doc;
         if (!curveLoops.Any())
         {
             return CreateToposolidForShapeEditorXyzs(xyzsForShapeEditor);
