@@ -86,7 +86,7 @@ internal sealed partial class ToposolidBuilder2 : ToposolidBuilderBase, ITopogra
             .OfType<Face>()
             .SelectMany(face => face.EdgeLoops.Cast<EdgeArray>())
             .SelectMany(edges => edges.Cast<Edge>())
-            .GroupBy(edge => edge)
+            .GroupBy(edge => edge.Id)
             .Where(group => group.Count() == 1)
             .Select(group => group.First().AsCurve())
             .SelectMany(curve => curve.Tessellate()).ToList();
