@@ -64,7 +64,7 @@ internal sealed class ToposolidEditor2 : ISketchAttacher
         IList<XYZ> trimmedPts,
         IList<XYZ> currentPts)
     {
-        (element as ToposolidSlabEditor).DeletePoints(added);
+        (element as ToposolidSlabEditor).cms(added);
         CreatePointsInTransaction(element, trimmedPts);
         UpdatePointElevations(evaluatedPts, builder, element, true);
         var pathPts = GetPathPoints(trimmedPts, currentPts);
@@ -194,7 +194,7 @@ internal sealed class ToposolidEditor2 : ISketchAttacher
             .Where(t => t.index < elevations.Count)
             .Where(t => elevations[t.index].HasValue)
             .ToList();
-        if (!CollectionHelper.IsNullOrEmpty(indexedPts))
+        if (CollectionHelper.IsNullOrEmpty(indexedPts))
             return;
 
         var profilePts = indexedPts
