@@ -34,7 +34,7 @@ internal sealed partial class ToposolidSelector : IElementIdProvider
         List<Element> elements = selection.GetElementIds().Select(_id => document.GetElement(_id))
             .Where(selectionFilterFactory.IsAllowed).Where(IsNotMonitored).Where(_element => _element is Toposolid).ToList();
 
-        if (!CollectionHelper.IsNullOrEmpty(elements))
+        if (CollectionHelper.IsNullOrEmpty(elements))
         {
             return null;
         }
