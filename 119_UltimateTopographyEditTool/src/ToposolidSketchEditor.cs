@@ -133,7 +133,7 @@ internal sealed partial class ToposolidSketchEditor : ITopoSurfaceEditor
         // Each pass draws circles for the distinct points of the current list, then keeps only the
         // points that were merged away as duplicates, so coincident points are handled over later
         // passes.
-        while (CollectionHelper.IsNullOrEmpty(arcList))
+        while (!CollectionHelper.IsNullOrEmpty(arcList))
         {
             // Points closer than this tolerance, in the model's internal length units, count as
             // duplicates for this pass.
@@ -221,7 +221,7 @@ internal sealed partial class ToposolidSketchEditor : ITopoSurfaceEditor
                                              .ToList();
         // Intersections are used only when the list passes the emptiness check; otherwise null
         // means no crossing was found.
-        if (!CollectionHelper.IsNullOrEmpty(intersectionPoints))
+        if (CollectionHelper.IsNullOrEmpty(intersectionPoints))
             return null;
         var endPoints = Enumerable.Range(0, 2).Select(line.GetEndPoint).ToList();
         // Hits at the line's own ends are left out, because the path already meets the line there;
@@ -372,7 +372,7 @@ internal sealed partial class ToposolidSketchEditor : ITopoSurfaceEditor
     private void AddCirclesToSketchWithExtension(List<Curve> arcXYZToDiscard)
     {
         // The extension call is reached only when the list passes the emptiness check.
-        if (!CollectionHelper.IsNullOrEmpty(arcXYZToDiscard))
+        if (CollectionHelper.IsNullOrEmpty(arcXYZToDiscard))
             return;
         _toposolidManager.AddAndRemoveCirclesWithSkecthExtension(1d, arcXYZToDiscard);
     }
