@@ -152,7 +152,7 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
         var data = pts.Select((p, i) => (p, i))
             .Where(t => Math.Abs(t.p.__ncdef21ae084d37dc8e89f513().Z - elevations[t.i]) > 0.0032808398950131233)
             .ToList();
-        if (!CollectionHelper.IsNullOrEmpty(data))
+        if (CollectionHelper.IsNullOrEmpty(data))
             return;
 
         var points = data.Select(t => t.p.__ncdef21ae084d37dc8e89f513()).ToList();
@@ -395,6 +395,9 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
         var oldId = _elementId;
         var lines = GetCreases().Select(c => c.Line).ToList();
         CreateToposolid(allPoints);
+        if (_elementId.Equals(oldId))
+            return;
+
         DeleteElement(oldId);
         DrawSplitLines(lines);
     }
@@ -968,6 +971,7 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
         using (var editor = toposolid.GetSlabShapeEditor())
         {
             InitEditor(editor);
+            vertDic = GetVertDic(editor);
             var vertex = GetVertex(pt);
             if (vertex == null) return false;
 
@@ -999,6 +1003,9 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
         var oldId = _elementId;
         var lines = GetCreases().Select(c => c.Line).ToList();
         CreateToposolid(path);
+        if (_elementId.Equals(oldId))
+            return true;
+
         DeleteElement(oldId);
         DrawSplitLines(lines);
         return true;
@@ -1128,6 +1135,7 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
 
         using var editor = toposolid.GetSlabShapeEditor();
         InitEditor(editor);
+        vertDic = GetVertDic(editor);
         var vertex = GetVertex(editingPt);
         return vertex?.Position;
     }
@@ -1424,7 +1432,7 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
             using (var editor = toposolid.GetSlabShapeEditor())
             {
                 InitEditor(editor);
-                var failed = AddStuff(editor, pts);
+                var failed = AddStuff(editor, trimmed);
                 rejected.AddRange(failed);
             }
 
@@ -1448,7 +1456,7 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
         var vectors = points.ToList();
         var problematicPoints = new List<XYZ>();
 
-        while (CollectionHelper.IsNullOrEmpty(vectors))
+        while (!CollectionHelper.IsNullOrEmpty(vectors))
         {
             try
             {
@@ -1460,6 +1468,8 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
                 var indexReached = GetIndex(e.Message);
                 if (indexReached == null)
                     return problematicPoints;
+                if (indexReached.Value >= 0 && indexReached.Value < vectors.Count)
+                    problematicPoints.Add(vectors[indexReached.Value]);
                 if (indexReached.Value + 1 > vectors.Count - 1)
                     return problematicPoints;
                 // Keeps the points from index plus 1 to the end. For example, with 6 points and
@@ -1518,17 +1528,17 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
         var vectorsToBeProessed = vectors.ToList();
         var accelerationsToBeProcessed = accelerations.ToList();
 
-        while (CollectionHelper.IsNullOrEmpty(vectorsToBeProessed))
+        while (!CollectionHelper.IsNullOrEmpty(vectorsToBeProessed))
         {
             var lastIndex =
                 GetLastIndex(vectorsToBeProessed, accelerationsToBeProcessed, elevation);
             vectorsToBeProessed = vectorsToBeProessed.GetRange(lastIndex, vectorsToBeProessed.Count - lastIndex);
             accelerationsToBeProcessed =
                 accelerationsToBeProcessed.GetRange(lastIndex, accelerationsToBeProcessed.Count - lastIndex);
-            if (!CollectionHelper.IsNullOrEmpty(vectorsToBeProessed)) continue;
+            if (lastIndex != 0) continue;
 
-            vectorsToBeProessed.RemoveAt(vectorsToBeProessed.Count - 1);
-            accelerationsToBeProcessed.RemoveAt(accelerationsToBeProcessed.Count - 1);
+            vectorsToBeProessed.RemoveAt(0);
+            accelerationsToBeProcessed.RemoveAt(0);
         }
     }
 
@@ -1632,13 +1642,13 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
             return;
 
         var linesToBeProcessed = lines.ToList();
-        while (CollectionHelper.IsNullOrEmpty(linesToBeProcessed))
+        while (!CollectionHelper.IsNullOrEmpty(linesToBeProcessed))
         {
             var lastIndex = GetLastIndex(linesToBeProcessed, isCutting);
             linesToBeProcessed = linesToBeProcessed.GetRange(lastIndex, linesToBeProcessed.Count - lastIndex);
-            if (!CollectionHelper.IsNullOrEmpty(linesToBeProcessed)) continue;
+            if (lastIndex != 0) continue;
 
-            linesToBeProcessed.RemoveAt(linesToBeProcessed.Count - 1);
+            linesToBeProcessed.RemoveAt(0);
         }
     }
 
@@ -1746,13 +1756,13 @@ internal sealed partial class ToposolidSlabEditor : ITopographyElement
             return;
 
         var ptsToBeProccessed = pts.ToList();
-        while (CollectionHelper.IsNullOrEmpty(ptsToBeProccessed))
+        while (!CollectionHelper.IsNullOrEmpty(ptsToBeProccessed))
         {
             var lastIndex = GetLastIndex(ptsToBeProccessed);
             ptsToBeProccessed = ptsToBeProccessed.GetRange(lastIndex, ptsToBeProccessed.Count - lastIndex);
-            if (!CollectionHelper.IsNullOrEmpty(ptsToBeProccessed)) continue;
+            if (lastIndex != 0) continue;
 
-            ptsToBeProccessed.RemoveAt(ptsToBeProccessed.Count - 1);
+            ptsToBeProccessed.RemoveAt(0);
         }
     }
 
