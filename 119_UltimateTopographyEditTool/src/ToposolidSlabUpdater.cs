@@ -52,7 +52,7 @@ internal sealed class ToposolidSlabUpdater : IPointWriter
         }
 
         var l = extraVertices.ToList();
-        while (CollectionHelper.IsNullOrEmpty(l))
+        while (!CollectionHelper.IsNullOrEmpty(l))
         {
             try
             {
