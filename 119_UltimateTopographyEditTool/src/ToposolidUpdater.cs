@@ -94,9 +94,9 @@ internal sealed class ToposolidUpdater : TopographyUpdater
 			select x).ToList())
 		{
 			Toposolid existingTopo = document.GetElement(item.Key) as Toposolid;
-			// The existing toposolid is appended so it is processed and filtered together with its
-			// copies.
-			ProcessDuplicatedAssociatedToposolids(item.Append(existingTopo).ToList());
+			// The existing toposolid, when present in this document, is appended so it is processed
+			// and filtered together with its copies.
+			ProcessDuplicatedAssociatedToposolids((existingTopo != null ? item.Append(existingTopo) : item).ToList());
 		}
 	}
 
