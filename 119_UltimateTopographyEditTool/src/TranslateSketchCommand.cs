@@ -229,9 +229,9 @@ internal sealed class TranslateSketchCommand : IItemProcessor
                   .Select(creaseLine => creaseLine.Line.CreateTransformed(transform))
                   .OfType<Line>()
                   .ToList();
-            // This returns when the list has items, so the boundary step runs only when no crease
+            // This returns when the list is empty, so the boundary step runs only when crease
             // lines were found.
-            if (!CollectionHelper.IsNullOrEmpty(lines))
+            if (CollectionHelper.IsNullOrEmpty(lines))
                   return;
 
             _profileEditor.TrySetBoundary(lines.Cast<Curve>().ToList(), false);
