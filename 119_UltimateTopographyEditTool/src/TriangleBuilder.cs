@@ -43,10 +43,10 @@ internal sealed class TriangleBuilder
         IList<IndexedPoint> points)
     {
         var direction = (secondPoint.GetFlatPosition() - firstPoint.GetFlatPosition()).Normalize();
-        // Drops points with a zero cross product of their flat position and the direction, then
-        // takes the smallest of each point's larger distance to the two chosen points.
+        // Drops points with a zero cross product of their flat offset from the first point and the
+        // direction, then takes the smallest of each point's larger distance to the two chosen points.
         return points
-            .Where(it => it.GetFlatPosition().CrossProduct(direction).GetLength() != 0.0)
+            .Where(it => (it.GetFlatPosition() - firstPoint.GetFlatPosition()).CrossProduct(direction).GetLength() != 0.0)
             .OrderBy(it => GeometrySketch.GetMaxDistance(it, new List<IndexedPoint>() { firstPoint, secondPoint }))
             .FirstOrDefault();
     }
