@@ -332,7 +332,7 @@ internal sealed partial class TypePropertiesViewModel : INotifyPropertyChanged
         if (Comments.Any())
         {
             var equalComments = Comments.Where(x => x.Text == comment).ToList();
-            if (CollectionHelper.IsNullOrEmpty(equalComments))
+            if (!CollectionHelper.IsNullOrEmpty(equalComments))
             {
                 result = equalComments.First();
                 resultFindComment = true;
