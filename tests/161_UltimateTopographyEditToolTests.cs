@@ -1,5 +1,7 @@
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using UltimateTopographyEditTool.Common.Compareres;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MultilangManagerNS;
 using UltimateTopographyEditTool.TestCommandsNS;
 using Xunit;
@@ -29,6 +31,14 @@ namespace EnvLoader.Tests
             manager.Init();
             // No language file here: the translator gives the key's name back, which is not blank.
             Assert.Equal("TitleMainWindow", manager.GetValue(MultiLangKey.TitleMainWindow));
+        }
+
+        [Fact]
+        public void XYZComparer_MergesPointsWithinToleranceOnEitherSideOfAWholeUnit()
+        {
+            var points = new[] { new XYZ(0.999, 2, 0), new XYZ(1.001, 2, 0), new XYZ(3, 2, 0) };
+
+            Assert.Equal(2, points.Distinct(new XYZComparer(0.01)).Count());
         }
     }
 }

@@ -31,14 +31,12 @@ namespace UltimateTopographyEditTool.Common.Compareres
 
 
         /// <summary>
-        /// Truncating each coordinate to int gives equal hashes to points inside the same unit
-        /// cell.
+        /// All points share one hash code, since tolerance-based equality cannot be split into
+        /// coordinate cells without separating equal points.
         /// </summary>
         public int GetHashCode(XYZ obj)
         {
-            return (int)obj.X +
-                   (int)obj.Y +
-                   (int)obj.Z;
+            return 0;
         }
     }
 }
