@@ -66,7 +66,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.
                     .Where(IsPointNotOnSurfaceFailure)
                     .ToList();
             // With no matching failures, processing continues normally.
-            if (!CollectionHelper.IsNullOrEmpty(failures))
+            if (CollectionHelper.IsNullOrEmpty(failures))
             {
                 return FailureProcessingResult.Continue;
             }
