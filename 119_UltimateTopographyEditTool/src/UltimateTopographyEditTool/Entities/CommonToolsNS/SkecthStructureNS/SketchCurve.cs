@@ -46,11 +46,11 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS
         public IList<ElementId> GetConnectedIds()
         {
             var locationCurve = CurveElement.Location as LocationCurve;
-            // Checks both ends, 0 and 1, keeps only Sketch elements, then removes this element and
+            // Checks both ends, 0 and 1, keeps only curve elements, then removes this element and
             // duplicates.
             return Enumerable.Range(0, 2)
                 .SelectMany(i => locationCurve
-                    .GetConnectedElements(i)).Where(x => x is Sketch)
+                    .GetConnectedElements(i)).Where(x => x is CurveElement)
                 .Select(x => x.Id)
                 .Where(i => !CurveElement.Id.Equals(i)).Distinct().ToList();
         }
