@@ -96,6 +96,14 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Cont
             {
                 // Setting a value equal to the current one raises no property-changed callback,
                 // but the animation still replays and Switched still fires once.
+                if (IsOn != value)
+                {
+                    // A changed value raises the property-changed callback, which re-enters this
+                    // setter with the new value and updates the visuals there.
+                    SetValue(IsOnProperty, value);
+                    return;
+                }
+
                 SetValue(IsOnProperty, value);
 
                 if (value)
