@@ -245,8 +245,8 @@ namespace UltimateTopographyEditTool.Tools
         }
 
         /// <summary>
-        /// Reverses only the list order, not each curve, so the reversed curves' directions no
-        /// longer follow the new order.
+        /// Reverses the list order and each curve, so the reversed curves' directions follow
+        /// the new order.
         /// </summary>
         public static IList<Curve> OrderClockwise(IList<Curve> curveList)
         {
@@ -258,7 +258,7 @@ namespace UltimateTopographyEditTool.Tools
             if (!IsCounterclockwise(curveList))
                 return curveList;
 
-            var result = curveList.Select(p => p).Reverse().ToList();
+            var result = curveList.Select(p => p.CreateReversed()).Reverse().ToList();
             return result;
         }
 
