@@ -136,7 +136,7 @@ internal sealed partial class UndoPlaceholderManager : IViewController
 
 		var toHideElements = new FilteredElementCollector(_revitDocument).WhereElementIsNotElementType().WherePasses(elementFilter).ToList();
 
-		if (!CollectionHelper.IsNullOrEmpty<Element>(toHideElements))
+		if (CollectionHelper.IsNullOrEmpty<Element>(toHideElements))
 		{
 			return;
 		}
@@ -440,7 +440,7 @@ internal sealed partial class UndoPlaceholderManager : IViewController
 
 		var hasTblName = nameCollection.All(name => !name.Contains(newName));
 
-		if (!hasTblName) return newName;
+		if (hasTblName) return newName;
 
 		var generatedName = Enumerable
 			.Range(0, int.MaxValue)
