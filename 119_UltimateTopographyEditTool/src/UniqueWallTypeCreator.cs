@@ -56,7 +56,7 @@ internal sealed class UniqueWallTypeCreator : IElementChecker
 
     private string GetName(string v, List<string> wallNames)
     {
-        if (!wallNames.All(w => w != v))
+        if (wallNames.All(w => w != v))
             return v;
 
         return Enumerable.Range(0, int.MaxValue).Select(i => v + i).FirstOrDefault(n => !wallNames.Contains(n));
