@@ -214,9 +214,8 @@ internal sealed partial class ViewPlanSketchPlaneFactory :
     {
         if (!(originalSketchPlane is null))
         {
-            return;
+            viewPlan.SketchPlane = originalSketchPlane;
         }
-        viewPlan.SketchPlane = originalSketchPlane;
         ResetPlaneInElevation();
         viewPlan.HideActiveWorkPlane();
         ResetOffset();
