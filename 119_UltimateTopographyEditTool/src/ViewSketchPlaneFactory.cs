@@ -95,7 +95,7 @@ internal sealed class ViewSketchPlaneFactory : UltimateTopographyEditTool.Entiti
     {
         return GetReferenceViewPlanePoints()
             .Select(Autodesk.Revit.DB.Point.Create)
-            .Select(p => p.GraphicsStyleId)
+            .Select(p => UltimateTopographyEditTool.IoC.IoCContainer.DirectShapeCreator.Create(new List<GeometryObject> { p }))
             .ToList();
     }
 
