@@ -96,9 +96,9 @@ internal sealed class ViewSolidBuilder
 
     private bool CanUseView(View view)
     {
-        // The view's own geometry is queried with itself as the view option; a null result or a
-        // missing graphics style rejects the view.
-        GeometryElement geometry = view.get_Geometry(new Options { View = view });
+        // The referenced element's geometry is queried in the view; a null result or a missing
+        // graphics style rejects the view.
+        GeometryElement geometry = _document.GetElement(GetReference()).get_Geometry(new Options { View = view });
         if (geometry == null) {
             return false;
         }
@@ -106,8 +106,8 @@ internal sealed class ViewSolidBuilder
             return false;
         }
         var style = _document.GetElement(geometry.GraphicsStyleId);
-        if ((view.CanCategoryBeHidden(style.Id))) {
-            return false;
+        if (!(view.CanCategoryBeHidden(style.Id))) {
+            return true;
         }
         if ((view.GetCategoryHidden(style.Id))) {
             return false;
@@ -155,7 +155,7 @@ internal sealed class ViewSolidBuilder
     {
         var element = _document.GetElement(GetReference());
         var linkInstance = element as RevitLinkInstance;
-        return linkInstance == null ? element.get_Geometry(new Options { View = view }).GetBoundingBox() : linkInstance.GetLinkDocument().GetElement(GetReference().LinkedElementId).get_Geometry(new Options { View = view }).GetBoundingBox();
+        return linkInstance == null ? element.get_Geometry(new Options { View = view })?.GetBoundingBox() : linkInstance.GetLinkDocument().GetElement(GetReference().LinkedElementId).get_Geometry(new Options { View = view })?.GetBoundingBox();
     }
 
     /// <summary>
