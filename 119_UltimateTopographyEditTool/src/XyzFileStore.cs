@@ -86,7 +86,7 @@ internal sealed class XyzFileStore : IFileWriter
     private XYZ DeserializePoint(string line)
     {
         // Parsed with the invariant culture, and fewer than three values throws.
-        var points = line.Split(' ').Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToList();
+        var points = line.Split('/', ' ').Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToList();
         return new XYZ(points[0], points[1], points[2]);
     }
 
