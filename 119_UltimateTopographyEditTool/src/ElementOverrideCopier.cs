@@ -246,12 +246,13 @@ internal sealed class TemporaryGraphicLoader : ILabelProvider
             .FirstOrDefault(x => x.Contains(displayName));
         if (resourceName == null)
             return (string)null;
-        // Drops the first dot-separated segment of the manifest name and joins the rest again.
+        // Drops the three dot-separated namespace prefix segments of the manifest name and joins
+        // the rest again.
         List<string> parts = resourceName.Split(new char[1]
         {
             '.'
         }).ToList();
-        parts.RemoveAt(0);
+        parts.RemoveRange(0, 3);
         return string.Join(StringResolver.Lookup2(-1193608473), parts);
     }
 
