@@ -109,7 +109,7 @@ namespace ML.Entities.Updaters {
         }
 
         /// <summary>
-        /// Collects all elevation notes whose isogypsum identity matches none of the modified
+        /// Collects all elevation notes whose isogypsum identity matches one of the modified
         /// curves; returns nothing when no curve was modified.
         /// </summary>
         private IEnumerable<ElementId> GetIsogypsumIdsOfModifiedTextWithDeletedIsogypsum(UpdaterData data) {
@@ -125,7 +125,7 @@ namespace ML.Entities.Updaters {
 
             var modifiedTextWithNoIsogypsumIds = GetAllTextNotesOfIsogypsumElevations(document)
                 .Cast<TextNote>()
-                .Where(textNote => !modifiedIsogypsumIds.Contains(_elevationTextNoteStorage.GetTextNoteIsogypsumIdentity(textNote)))
+                .Where(textNote => modifiedIsogypsumIds.Contains(_elevationTextNoteStorage.GetTextNoteIsogypsumIdentity(textNote)))
                 .Select(t => t.Id);
 
             return modifiedTextWithNoIsogypsumIds;
