@@ -236,6 +236,24 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void ElevationBaseUpdater_AnyEditedNoteOfABaseGetsItsElevationOverTheBaseBack()
+        {
+            var (doc, view) = Plan();
+            var level = Level.Create(doc, 5);
+            var notes = new[] { 8.0, 9.0 }.Select(z => Note(doc, view, Contour(doc, new XYZ(0, z, z), new XYZ(10, z, z)), new XYZ(5, z, z))).ToList();
+
+            InTransaction(doc, () =>
+            {
+                notes.ForEach(n => RevitIsogypsumElevationTextNoteStorage.SetDataToElevationBaseIdForTextNote(n, level.Id.ToString()));
+                notes[1].Text = "typed";
+                new EnvModelLinesTxtElevationBaseUpdater(AddIn, new RevitIsogypsumElevationTextNoteStorage(), new RevitModelQueryFactory())
+                    .Execute(new UpdaterData(doc, null, new[] { notes[1].Id }, null));
+            });
+
+            Assert.Equal(Length(doc, 4), notes[1].Text);
+        }
+
+        [Fact]
         public void ElementModificationUpdater_ANoteGoneFromAStoredCutLineIsMarkedHandled_WhenTheUserKeepsTheFloors()
         {
             var (doc, view) = Plan();

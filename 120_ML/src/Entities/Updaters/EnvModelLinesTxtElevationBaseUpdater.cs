@@ -46,9 +46,8 @@ namespace ML.Entities.Updaters {
                     .GroupBy(RevitIsogypsumElevationTextNoteStorage.GetElevationBaseIdFromTextNote)
                     .ToDictionary(g => g.Key, g => g.ToList());
 
-            // A group is updated only when its first note was among the modified ones; a change to
-            // any other note in the group triggers nothing.
-            var groupedEnvIsogypsums = modifiedHeightTextsGroupedById.Where(g => textNoteIds.Contains(g.Value[0].Id));
+            // A group is updated when any of its notes was among the modified ones.
+            var groupedEnvIsogypsums = modifiedHeightTextsGroupedById.Where(g => g.Value.Any(t => textNoteIds.Contains(t.Id)));
             // Where never returns null, so only the Any check has effect.
             if(groupedEnvIsogypsums != null) {
                 if(groupedEnvIsogypsums.Any()) {
