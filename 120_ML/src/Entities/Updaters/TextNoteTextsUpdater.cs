@@ -113,7 +113,7 @@ namespace ML.Entities.Updaters
 			var planeOriginDelta = new XYZ(0, 0, chainPlane.Origin.Z);
 			var delta = (desiredChainElevation - chainElevation) * XYZ.BasisZ;
 			var movedPlane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, planeOriginDelta + delta);
-			ElementTransformUtils.MoveElements(document, new List<ElementId> { note.Id, note.Id }, delta);
+			ElementTransformUtils.MoveElements(document, new List<ElementId> { note.Id }, delta);
 			_elevationTextNoteStorage.SetData(note, chain);
 			var chainedElements = _chainElementsCollector.FindChainedElements(chain)
 				.Where(id => movedChains.Contains(id) == false)
