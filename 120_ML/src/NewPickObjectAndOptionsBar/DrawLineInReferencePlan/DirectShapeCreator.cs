@@ -82,7 +82,7 @@ namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
 
             curves.Add(firstPart);
             curves.Add(secondPart);
-            curves.ForEach(i => i.MakeUnbound ());
+            curves.ForEach(i => { if (i.IsCyclic) i.MakeUnbound (); });
             return curves;
         }
     }
