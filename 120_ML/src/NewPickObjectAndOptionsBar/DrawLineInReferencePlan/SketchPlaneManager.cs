@@ -106,7 +106,7 @@ namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
 
         private ISketchPlaneFactory GetCurrentViewFactory()
         {
-            var currentViewFactory = GetExistingViewFactory(_uiDocument.ActiveGraphicalView) ?? AddNewViewFactory(_uiDocument.ActiveGraphicalView);
+            var currentViewFactory = _viewSketchPlanes.ContainsKey(_uiDocument.ActiveGraphicalView.Id) ? GetExistingViewFactory(_uiDocument.ActiveGraphicalView) : AddNewViewFactory(_uiDocument.ActiveGraphicalView);
             return currentViewFactory;
         }
 
@@ -114,7 +114,7 @@ namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
         {
             var viewFactory = GetViewFactory(view);
             // A null factory is stored too, so an unsupported view is not evaluated again. Add
-            // throws if the id is already present, so callers check GetExistingViewFactory first.
+            // throws if the id is already present, so callers check the id is not stored yet.
             _viewSketchPlanes.Add(view.Id, viewFactory);
             return viewFactory;
         }
