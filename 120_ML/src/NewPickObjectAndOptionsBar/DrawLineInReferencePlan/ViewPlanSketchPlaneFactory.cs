@@ -172,7 +172,7 @@ namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
 			// A value of 1 in this parameter selects the view's own crop box; any other value
 			// selects the large diamond of points.
 			var result
-				= (_viewPlan.get_Parameter(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR).AsInteger() == 1);
+				= (_viewPlan.get_Parameter(BuiltInParameter.VIEWER_CROP_REGION).AsInteger() == 1);
 			return result;
 		}
 
