@@ -189,7 +189,7 @@ namespace ML.NewPickObjectAndOptionsBar.MLSelection
             {
                 // The group is assimilated so the reset and highlight transactions become one undo
                 // step.
-                using (var tg = new TransactionGroup(e.Element.Document))
+                using (var tg = new TransactionGroup(mUidoc.Document))
                 {
                     tg.Start("Select an object - highlight the chain");
 
@@ -267,9 +267,9 @@ namespace ML.NewPickObjectAndOptionsBar.MLSelection
 
                     var elevationsModelLinesIds = connectedElementIds.Select(x => mUidoc.Document.GetElement(x).UniqueId).ToList();
 
-                    // The stored chain is replaced only when the new one has an id not already
-                    // stored, so hovering a subset of the same chain keeps the larger list.
-                    if (!elevationsModelLinesIds.All(x => mElevationsModelLinesIds.Contains(x)))
+                    // The stored chain is replaced whenever the new one differs, so it always
+                    // matches the highlighted chain.
+                    if (!elevationsModelLinesIds.SequenceEqual(mElevationsModelLinesIds))
                     {
                         mElevationsModelLinesIds = elevationsModelLinesIds;
                     }
