@@ -298,6 +298,27 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void ChainPick_AfterStepping_ALoneContourGivesItself()
+        {
+            var (doc, _) = Plan();
+            var first = Contour(doc, new XYZ(0, 0, 3), new XYZ(10, 0, 3));
+            var second = Contour(doc, new XYZ(10, 0, 3), new XYZ(10, 10, 3));
+            var third = Contour(doc, new XYZ(10, 0, 3), new XYZ(20, 0, 3));
+            Join(first, third);
+            Join(first, second);
+            ((LocationCurve)first.Location).get_ElementsAtJoin(1).Append(third); // the chain forks where the first contour ends
+            var lone = Contour(doc, new XYZ(0, 20, 3), new XYZ(10, 20, 3));
+            ML.NewPickObjectAndOptionsBar.Handlers.ApplicationSettings.LineSelectionState = new ML.NewPickObjectAndOptionsBar.MultipleLinesSelection.LineSelectionState(new UIDocument(doc).Application);
+            var collector = new ML.NewPickObjectAndOptionsBar.MLSelection.RevitChainElementsCollector();
+
+            collector.FindChainedElements(new Reference(first)).ToList();
+            collector.CalculateNextLevel();
+            collector.CalculateNextLevel(); // the third of the fork's four variants
+
+            Assert.Equal(new[] { lone.Id }, collector.FindChainedElements(new Reference(lone)));
+        }
+
+        [Fact]
         public void Saving_KeepsTheColouredContoursByDefault_AndForgetsTheirLog()
         {
             var (doc, view) = Plan();

@@ -30,8 +30,12 @@ namespace ML.NewPickObjectAndOptionsBar.MLSelection
         {
             mCurrentCollection = CreateOrGetCachedCollection( reference );
 
-            // The level is kept across different picks and is reset only by ResetCurrentSelection,
-            // so it must be below the new collection's count.
+            // The level is kept across different picks, so it wraps to zero when the new
+            // collection has fewer variants.
+            if (mSelectionLevel >= mCurrentCollection.Count)
+            {
+                mSelectionLevel = 0;
+            }
             var references = mCurrentCollection[mSelectionLevel];
             var chainedIds = references.Select(x => x.ElementId);
             return chainedIds;
