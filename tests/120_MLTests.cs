@@ -319,6 +319,19 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void CrossSearch_ALineAtElevationZeroFindsTheContoursItCrosses()
+        {
+            var (doc, _) = Plan();
+            var low = Contour(doc, new XYZ(3, -5, 2), new XYZ(3, 5, 2));
+            var high = Contour(doc, new XYZ(6, -5, 4), new XYZ(6, 5, 4));
+            XYZ direction = null;
+
+            var found = ML.NewPickObjectAndOptionsBar.Main.CrossSearchBL.GetCurvesByCrossing(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), ref direction);
+
+            Assert.Equal(new[] { low.Id, high.Id }, found.Select(i => i.Isogypsum.Id));
+        }
+
+        [Fact]
         public void Saving_KeepsTheColouredContoursByDefault_AndForgetsTheirLog()
         {
             var (doc, view) = Plan();

@@ -64,6 +64,27 @@ namespace ML.NewPickObjectAndOptionsBar.Main
             var scalingFactor = (pointStart.Z - -pointStart.Z) / viewDirection.Z;
             var scaleHeight = Math.Abs(scalingFactor);
 
+            var faceStart = pointStart;
+            var faceEnd = pointEnd;
+
+            // A line at zero elevation gives no depth, so the face is made to span the
+            // elevations of the visible curves on both sides of the line instead.
+            if (scaleHeight == 0)
+            {
+                foreach (var modelCurve in modelCurves)
+                {
+                    var box = modelCurve.get_BoundingBox(null);
+                    if (box != null)
+                    {
+                        var reach = Math.Max(Math.Abs(box.Min.Z), Math.Abs(box.Max.Z)) / Math.Abs(viewDirection.Z);
+                        scaleHeight = Math.Max(scaleHeight, reach);
+                    }
+                }
+
+                faceStart = pointStart - viewDirection * scaleHeight;
+                faceEnd = pointEnd - viewDirection * scaleHeight;
+            }
+
             var pointStart1 = pointStart + viewDirection * scaleHeight;
             var pointEnd1 = pointEnd + viewDirection * scaleHeight;
             
@@ -75,7 +96,7 @@ namespace ML.NewPickObjectAndOptionsBar.Main
             // A single quad swept from the search line along the view direction; curves are
             // intersected with it rather than with the line itself.
             var tesselFace = new TessellatedFace(
-                new List<XYZ> { pointStart, pointEnd, pointEnd1, pointStart1 },
+                new List<XYZ> { faceStart, faceEnd, pointEnd1, pointStart1 },
                 ElementId.InvalidElementId);
             
             builder.OpenConnectedFaceSet(true);
