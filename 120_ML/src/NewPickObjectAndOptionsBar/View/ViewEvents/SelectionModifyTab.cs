@@ -29,7 +29,7 @@ namespace ML.NewPickObjectAndOptionsBar.View.ViewEvents
                 tab.Id == "CustomCtrl_%CustomCtrl_%MODIFY\">TAB_Modify");
         
         /// <summary>
-        /// Holds element UniqueIds, while the comparison below uses ElementId strings.
+        /// Holds element UniqueIds; the comparison below resolves selected ids to UniqueIds.
         /// </summary>
         public static List<string> ElementIdList = new();
         public static Document? cDocument = null;
@@ -99,14 +99,16 @@ namespace ML.NewPickObjectAndOptionsBar.View.ViewEvents
                         if (elementIds.Count() > 0)
                         {
                             // A selection of a different size, or containing other ids, closes the
-                            // bar before it is rebuilt below.
+                            // bar before it is rebuilt below; the same selection keeps the open bar.
                             if (elementIds.Count() != ElementIdList.Count())
                                 OptionsBarController.HideOptionsBar();
                             else
                             {
-                                var bcomparison = elementIds.Select(elementId => elementId.ToString()).All(id => ElementIdList.Contains(id));
+                                var bcomparison = elementIds.Select(elementId => cDocument.GetElement(elementId)?.UniqueId).All(id => id != null && ElementIdList.Contains(id));
                                 if (!bcomparison)
                                     OptionsBarController.HideOptionsBar();
+                                else if (IsEnabled && ML.Common.SubMethods.CompareDocuments(ApplicationSettings.DocPrevious, cDocument))
+                                    return;
                             }
                             SelectedElements = elementIds.Select(id => doc.GetElement(id)).ToList();
                             // Any id that does not resolve in the active document hides the bar.
@@ -119,7 +121,7 @@ namespace ML.NewPickObjectAndOptionsBar.View.ViewEvents
                                 if (SelectedElements.All(element => filterTextNote.PassesFilter(element)))
                                 {
                                     // Returns early so IsEnabled stays true; every other path
-                                    // falls through and resets it.
+                                    // but the kept bar above falls through and resets it.
                                     cDocument = ApplicationSettings.DocPrevious;
                                     ElementIdList = SelectedElements.Select(element => element.UniqueId).ToList();
                                     ViewModelManager =
