@@ -84,7 +84,7 @@ namespace ML.Services.Implementation
         /// <inheritdoc />
         public UpdaterId GetUpdaterId() => _updaterId;
 
-        public ChangePriority GetChangePriority() => ChangePriority.Elevations;
+        public ChangePriority GetChangePriority() => ChangePriority.GridsLevelsReferencePlanes;
 
         private void StopUpdates(object sender, DocumentChangedEventArgs e)
         {
