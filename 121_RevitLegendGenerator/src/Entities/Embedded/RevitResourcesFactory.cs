@@ -9,9 +9,9 @@ namespace RevitLegendGenerator.Entities.Embedded
 
         public string GetSourceLegendFamily(string targetFamilyName)
         {
-            // Family resources are looked up under the "Families" resource name, but the file on
+            // Family resources are looked up under the "Families" resource folder, and the file on
             // disk takes the family name.
-            return ReadFile("Families", targetFamilyName + ".rfa");
+            return ReadFile("Families." + targetFamilyName + ".rfa", targetFamilyName + ".rfa");
         }
 
         public string GetSourceLegendProject()
