@@ -51,8 +51,14 @@ namespace RevitLegendGenerator.Entities.LegendFamily
             }
             // The null-conditional means a symbol without FlipHorizontalVertical is silently left
             // as it is. Vertical layouts set the flag to 1 and others set it to 0.
-            symbol.LookupParameter("FlipHorizontalVertical")?
-                  .Set(creationOptions.TagCreationOptions.TagPosition.IsVerticalLayout()? 1 : 0);
+            using (var transaction = _transactionFactory
+                                     .StartTransaction(document, "Set layout flip according to user choice.", false))
+            {
+                symbol.LookupParameter("FlipHorizontalVertical")?
+                      .Set(creationOptions.TagCreationOptions.TagPosition.IsVerticalLayout()? 1 : 0);
+
+                transaction.Commit();
+            }
 
             //Set thumbnails orientation based on option selected by user.
 
