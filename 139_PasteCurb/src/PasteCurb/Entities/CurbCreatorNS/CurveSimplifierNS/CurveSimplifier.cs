@@ -23,10 +23,10 @@ namespace PasteCurb.Entities.CurbCreatorNS.CurveSimplifierNS
                 var (curvesToAdd, k) = ProcessInitialCurve(firstCurve, points, indexOfCurve);
                 curves.AddRange(curvesToAdd);
 
-                // Each run shares its last point with the next run: k points span indices
-                // i..i+k-1, and the loop's own i++ then lands on i+k-1. Runs of two points leave i
-                // unchanged.
-                int tempI = i + k - 2;
+                // Each run shares its last point with the next run: k points span i and
+                // indexOfCurve..indexOfCurve+k-2, and the loop's own i++ then lands on
+                // indexOfCurve+k-2. Runs of two adjacent points leave i unchanged.
+                int tempI = indexOfCurve + k - 3;
                 if (tempI > i) i = tempI;
             }
 
