@@ -33,9 +33,9 @@ namespace PasteCurb.Entities.CurbCreatorNS.CurveSimplifierNS
                 (IList<Curve> extendedCurve, int k) = ExtendCurve(curve, points, p);
                 curves.AddRange(extendedCurve);
 
-                // k counts points the grown curve covers; the loop jumps past them, keeping the
-                // last covered point as the next start.
-                int step = i + k - 2;
+                // k counts points the grown curve covers from p on; the loop jumps past them,
+                // keeping the last covered point as the next start.
+                int step = p + k - 3;
                 if (step > i)
                     i = step;
             }
