@@ -116,8 +116,8 @@ public static class Modes
     {
         var uidoc = uiapp.ActiveUIDocument;
         var doc = uidoc.Document;
-        // The form stays disabled until PickProcessorMode deletes the temporary region and
-        // re-enables it.
+        // Once the temporary region exists, the form stays disabled until PickProcessorMode
+        // deletes it and re-enables the form.
         GlobalSettings.MainForm.IsEnabled = false;
 
         var tempRegion = Main.CreateTempRegionForEditType(doc, GlobalSettings.ViewDataModel.SelectedFilledRegionType.Id);
@@ -130,6 +130,10 @@ public static class Modes
             var commandId = RevitCommandId.LookupPostableCommandId(PostableCommand.TypeProperties);
             if (commandId != null)
                 uiapp.PostCommand(commandId);
+        }
+        else
+        {
+            GlobalSettings.MainForm.IsEnabled = true;
         }
 
         // Picking resumes in whichever mode was active before, plants and assemblies or filled
