@@ -268,7 +268,7 @@ public class PickProcessor
                 var ids = FilledRegionStorage.GetPlantsFromFilledRegion(_doc, fRegion);
                 if (CollectionChecks.HasItems(ids))
                 {
-                    var plants = ids.Select(GetElementFromThisDocumentById).ToList();
+                    var plants = ids.Select(GetElementFromThisDocumentById).Where(plant => plant != null).ToList();
                     foreach (var plant in plants)
                         if (plant is AssemblyInstance)
                         {
