@@ -25,8 +25,8 @@ namespace TreeAreaOutline.MainBL
             UIDocument uidoc = uiapp.ActiveUIDocument;
             TreeSelectionFilter selFilterObj = new TreeSelectionFilter(request);
 
-            // Keeps the rectangle pick open until Revit refuses the operation, so the user can
-            // drag several rectangles in a row.
+            // Keeps the rectangle pick open until it is cancelled or fails, so the user can drag
+            // several rectangles in a row.
             while (true)
             {
                 try
@@ -39,14 +39,9 @@ namespace TreeAreaOutline.MainBL
                         GlobalSettings.ViewDataModel.PickedElementsCountIsVisible = true;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    // Only this message ends the loop; any other exception is swallowed and
-                    // picking starts again.
-                    if (ex.Message == "This operation is not allowed.")
-                    {
-                        break;
-                    }
+                    break;
                 }
             }
 
