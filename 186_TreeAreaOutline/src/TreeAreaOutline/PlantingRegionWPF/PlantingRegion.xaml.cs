@@ -174,7 +174,8 @@ namespace TreeAreaOutline.PlantingRegionWPF
         private void EditRegionsClick(object sender, RoutedEventArgs e)
         {
             // Editing is skipped when the selected type carries no valid element id.
-            if (m_dataModel.SelectedFilledRegionType.Id != ElementId.InvalidElementId)
+            if (m_dataModel.SelectedFilledRegionType != null
+                && m_dataModel.SelectedFilledRegionType.Id != ElementId.InvalidElementId)
             {
                 UIApplication uiApp = new UIApplication(m_revitDoc.Application);
                 GlobalSettings.CurrentState = RequestId.EditFillRegionType;
