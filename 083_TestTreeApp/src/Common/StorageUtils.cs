@@ -785,6 +785,8 @@ public static class StorageUtils
                         // UniqueId. The index value stays the same. For example, the entry 12345:2
                         // becomes the linked line's UniqueId mapped to 2.
                         Element oldEl = doc.GetElement(ElementId.Parse(item.Key.ToString()));
+                        if (oldEl == null)
+                            continue;
                         dictNew.Add(oldEl.UniqueId, item.Value);
                     }
 
@@ -879,6 +881,8 @@ public static class StorageUtils
                         // The int plant keys are converted to UniqueIds through ElementId.Parse.
                         // The position along the line is kept.
                         Element oldEl = doc.GetElement(ElementId.Parse(item.Key.ToString()));
+                        if (oldEl == null)
+                            continue;
                         dictNew.Add(oldEl.UniqueId, item.Value);
                     }
 
