@@ -762,8 +762,10 @@ namespace TestTreeApp.Common
                         foreach (var item1 in splinesGuid)
                         {
                             // Each key goes int to string to ElementId through Parse. A key whose
-                            // line no longer exists has no element to give a UniqueId.
+                            // line no longer exists is skipped.
                             var el1 = doc.GetElement(ElementId.Parse(item1.Key.ToString()));
+                            if (el1 == null)
+                                continue;
                             str.Add(el1.UniqueId, item1.Value);
                         }
                         entNew.Set<IDictionary<string, int>>(fbSplinesNew, str);
@@ -855,6 +857,8 @@ namespace TestTreeApp.Common
                             // Keys are plant element id values, converted to UniqueIds as in
                             // UpdateSchemasOfPlants.
                             var el1 = doc.GetElement(ElementId.Parse(item1.Key.ToString()));
+                            if (el1 == null)
+                                continue;
                             str.Add(el1.UniqueId, item1.Value);
                         }
                         entNew.Set<IDictionary<string, int>>(fbPlantsNew, str);
