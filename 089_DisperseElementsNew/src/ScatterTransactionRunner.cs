@@ -53,10 +53,11 @@ internal sealed class ScatterTransactionRunner
                     settings.SetTargetElement(settings.GetPlacementFamily());
                 }
 
+                var placedElementsIds = PlacementTools.PlaceFamilies(_doc, settings);
                 if (_viewModel != null)
                 {
                     // The new IDs are stored so the next run can delete this run's elements.
-                    _viewModel.RelatedElementsIds = PlacementTools.PlaceFamilies(_doc, settings);
+                    _viewModel.RelatedElementsIds = placedElementsIds;
                 }
 
                 if (settings.GetBaseElement()?.IsValidObject == true)
