@@ -102,9 +102,8 @@ class SketchPlaneManager : IRampWorkflow
 
     private ISketchPlaneFactory GetSketchPlaneFromDictionary(View view)
     {
-        // A cached null counts as a miss, so views without a factory are looked up again and
-        // Dictionary.Add then throws on the duplicate key.
-        return TryGetSketchPlaneFactoryFromDictionary(view) ?? AddSketchPlaneFactoryToDictionary(view);
+        // A cached null is a hit, so views without a factory are not added again.
+        return _sketchPlaneFactoryDictionary.ContainsKey(view.Id) ? TryGetSketchPlaneFactoryFromDictionary(view) : AddSketchPlaneFactoryToDictionary(view);
     }
 
     private ISketchPlaneFactory AddSketchPlaneFactoryToDictionary(View view)
