@@ -156,7 +156,7 @@ namespace ML2.NewPickObjectAndOptionsBar.MLSelection
             {
                 // The group is assimilated so that clearing and setting the highlight merge into
                 // one undo step for each hover.
-                using (Autodesk.Revit.DB.TransactionGroup transactionGroup = new Autodesk.Revit.DB.TransactionGroup(e.Element.Document))
+                using (Autodesk.Revit.DB.TransactionGroup transactionGroup = new Autodesk.Revit.DB.TransactionGroup(this.uiDocument.Document))
                 {
                     transactionGroup.Start("Highlight elements");
                     this.HighlightChain(e.Element, e.IsFilterPassed);
@@ -217,14 +217,12 @@ namespace ML2.NewPickObjectAndOptionsBar.MLSelection
                         transaction.Commit();
                     }
                     List<string> list1 = list.Select<ElementId, string>((Func<ElementId, string>) (t => this.uiDocument.Document.GetElement(t).UniqueId)).ToList<string>();
-                    // The stored chain is replaced only if the new chain holds an id that is not
-                    // already in it.
-                    if (!list1.All<string>(this.IsInCurrentChain))
+                    // The stored chain is replaced whenever the new one differs, so it always
+                    // matches the highlighted chain.
+                    if (!list1.SequenceEqual<string>(this.chainedElementIds))
                         this.chainedElementIds = (IList<string>) list1;
                 }
             }
         }
-
-        private bool IsInCurrentChain(string id) => this.chainedElementIds.Contains(id);
     }
 }
