@@ -26,8 +26,10 @@ namespace ML2.NewPickObjectAndOptionsBar.MLSelection
         public IEnumerable<ElementId> FindChainedElements(Reference reference)
         {
             this.currentLevels = this.GetChains(reference);
-            // levelIndex is not reset when the reference changes, so it must stay within the new
-            // reference's level count. An empty chain list makes this throw.
+            // levelIndex is kept when the reference changes, so it wraps to zero when the new
+            // reference has fewer levels. An empty chain list makes this throw.
+            if (this.levelIndex >= this.currentLevels.Count)
+                this.levelIndex = 0;
             return this.currentLevels[this.levelIndex].Select<Reference, ElementId>((System.Func<Reference, ElementId>) (rf => rf.ElementId));
         }
 
