@@ -51,10 +51,25 @@ namespace ML2.NewPickObjectAndOptionsBar.Main
             // infinite.
             double num = (startPoint.Z - -startPoint.Z) / viewDirection.Z;
             double distance = Math.Abs(num);
+            XYZ faceStart = startPoint;
+            XYZ faceEnd = endPoint;
+            // A line at zero elevation gives no depth, so the face is made to span the
+            // elevations of the visible curves on both sides of the line instead.
+            if (distance == 0)
+            {
+                foreach (ModelCurve modelCurve in modelCurves)
+                {
+                    BoundingBoxXYZ box = modelCurve.get_BoundingBox(null);
+                    if (box != null)
+                        distance = Math.Max(distance, Math.Max(Math.Abs(box.Min.Z), Math.Abs(box.Max.Z)) / Math.Abs(viewDirection.Z));
+                }
+                faceStart = startPoint - viewDirection * distance;
+                faceEnd = endPoint - viewDirection * distance;
+            }
             XYZ startOffset = startPoint + viewDirection * distance;
             XYZ endOffset = endPoint + viewDirection * distance;
             TessellatedShapeBuilder tessellatedShapeBuilder = new TessellatedShapeBuilder();
-            TessellatedFace tessellatedFace = new TessellatedFace(new List<XYZ> { startPoint, endPoint, endOffset, startOffset }, ElementId.InvalidElementId);
+            TessellatedFace tessellatedFace = new TessellatedFace(new List<XYZ> { faceStart, faceEnd, endOffset, startOffset }, ElementId.InvalidElementId);
             tessellatedShapeBuilder.OpenConnectedFaceSet(isVolumeClosed: true);
             tessellatedShapeBuilder.AddFace(tessellatedFace);
             tessellatedShapeBuilder.CloseConnectedFaceSet();
