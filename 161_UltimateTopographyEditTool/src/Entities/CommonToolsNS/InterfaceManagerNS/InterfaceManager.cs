@@ -249,6 +249,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS
 
         private void SetProjectLineThicknessOverrideOnView(View view, DirectShape directShape, int i)
         {
+            if (!view.AreGraphicsOverridesAllowed())
+                return;
             OverrideGraphicSettings ogs = view.GetElementOverrides(directShape.Id);
             ogs.SetProjectionLineWeight(i);
             view.SetElementOverrides(directShape.Id, ogs);
@@ -267,6 +269,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS
 
         private void SetTransparancyOnView(View view, ElementId elementId)
         {
+            if (!view.AreGraphicsOverridesAllowed())
+                return;
             OverrideGraphicSettings ogs = view.GetElementOverrides(elementId);
             // Only elements with no transparency are changed, to 1, so a larger value set
             // elsewhere is never lowered.
