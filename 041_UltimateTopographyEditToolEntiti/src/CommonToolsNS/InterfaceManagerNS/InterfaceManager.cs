@@ -416,6 +416,10 @@ internal class InterfaceManager : IInterfaceManager
 
     private void SetProjectLineThicknessOverrideOnView(View view, DirectShape directShape, int i)
     {
+        if (!view.AreGraphicsOverridesAllowed())
+        {
+            return;
+        }
         var settings = view.GetElementOverrides(directShape.Id);
         settings.SetProjectionLineWeight(i);
         view.SetElementOverrides(directShape.Id, settings);
@@ -437,12 +441,12 @@ internal class InterfaceManager : IInterfaceManager
         view.SetElementOverrides(directShape.Id, graphicSettings);
     }
 
-    /// <summary>
-    /// Unlike the other per-view helpers this does not check AreGraphicsOverridesAllowed, so the
-    /// caller's views must accept overrides.
-    /// </summary>
     private void SetTransparancyOnView(View view, ElementId elementId)
     {
+        if (!view.AreGraphicsOverridesAllowed())
+        {
+            return;
+        }
         OverrideGraphicSettings graphicSettings = view.GetElementOverrides(elementId);
 
         // Elements that already carry a non-zero transparency keep it; only fully opaque ones are
