@@ -7,6 +7,7 @@ using RTree;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.VisibleRegionFactoryNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.DataSubstitutorManagerNS.ParametersCopierNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.FailureProssorFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.TopoFailurePrePocessorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.ToposolidFailurePreProcessorNS;
@@ -95,6 +96,28 @@ namespace EnvLoader.Tests
         public void GeomUtils_CalculateArea_CountsTheClosingEdge()
         {
             Assert.Equal(2, GeomUtils.CalculateArea(new List<XYZ> { new XYZ(0, 0, 0), new XYZ(2, 0, 0), new XYZ(2, 2, 0) }), 9);
+        }
+
+        // Two project parameters on the copy, both without a built-in id, do not stop the built-in values from being copied.
+        [Fact]
+        public void ParametersCopierWithShared_CopiesBuiltInValues_PastProjectParameters()
+        {
+            var doc = new Document();
+            var t = new Transaction(doc);
+            t.Start();
+            var source = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+            var copy = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+            t.Commit();
+            foreach (var element in new Element[] { source, copy })
+            {
+                element.AddParameter(new Parameter(new InternalDefinition("Comments", BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS), StorageType.String)).Set(element == source ? "a" : "b");
+                element.AddParameter(new Parameter(new InternalDefinition("Phase"), StorageType.String)).Set("p");
+                element.AddParameter(new Parameter(new InternalDefinition("Zone"), StorageType.String)).Set("z");
+            }
+
+            new ParametersCopierWithShared().Copy(source, copy, new BuiltInParameter[0]);
+
+            Assert.Equal("a", copy.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).AsString());
         }
     }
 }

@@ -127,6 +127,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.DataSubstitutorManag
                 .Where(x => !x.IsShared)
                 .Where(x => !x.IsReadOnly)
                 .Where(x => x.Definition is InternalDefinition)
+                .Where(x => ((InternalDefinition)x.Definition).BuiltInParameter != BuiltInParameter.INVALID)
                 .ToDictionary(x => ((InternalDefinition)x.Definition).BuiltInParameter, x => x);
         }
     }
