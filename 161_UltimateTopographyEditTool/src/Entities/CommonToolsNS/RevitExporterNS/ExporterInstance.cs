@@ -16,6 +16,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS
     private RevitLinkInstance? _revitLinkInstance;
 
     private IList<(Reference SurfaceReference, IList<Reference> LayerReferences)>? _referenceToVisibleLayers;
+    private IList<Reference>? _currentLayerReferences;
     public IList<(Reference SurfaceReference, IList<Reference> LayerReferences)> ReferenceToVisibleLayers => _referenceToVisibleLayers!;
 
     protected ExporterInstance(Document doc, ElementFilter elementFilter)
@@ -75,8 +76,10 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS
         return RenderNodeAction.Skip;
 
       var surfaceReference = CreateReference(element);
-      // Opens a new entry; the curve callbacks that follow append their styles to this last entry.
-      _referenceToVisibleLayers!.Add((surfaceReference, new List<Reference>()));
+      // Opens a new entry; the curve callbacks that follow append their styles to it until the
+      // element ends.
+      _currentLayerReferences = new List<Reference>();
+      _referenceToVisibleLayers!.Add((surfaceReference, _currentLayerReferences));
       return RenderNodeAction.Proceed;
     }
 
@@ -107,6 +110,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS
 
     public void OnElementEnd(ElementId elementId)
     {
+      _currentLayerReferences = null;
     }
 
     public RenderNodeAction OnInstanceBegin(InstanceNode node)
@@ -167,10 +171,11 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.RevitExporterNS
     {
       Reference reference;
       var element = GetCurrentDoc().GetElement(graphicsStyleId);
+      // Curves outside a recorded element, or with a style that is not found, are passed over.
+      if (_currentLayerReferences is null || element is null)
+        return;
       reference = CreateReference(element);
-      // Styles go to the last entry; if no entry exists yet, the default tuple has a null list and
-      // this throws.
-      _referenceToVisibleLayers!.LastOrDefault().LayerReferences.Add(reference);
+      _currentLayerReferences.Add(reference);
     }
 
     public RenderNodeAction OnPolyline(PolylineNode node)
