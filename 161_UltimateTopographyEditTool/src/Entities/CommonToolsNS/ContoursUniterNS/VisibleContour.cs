@@ -81,9 +81,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS
                 SketchLoop.SketchCurves.Remove(sketchCurve);
             }
 
-            // If the stretch ran to the end of the list, the index is clamped to the last slot so
-            // Insert stays in range.
-            if(position>SketchLoop.SketchCurves.Count-1) position=SketchLoop.SketchCurves.Count-1;
+            // If the stretch ran past the end of the list, or was empty, the lines go at the end.
+            if(position<0||position>SketchLoop.SketchCurves.Count) position=SketchLoop.SketchCurves.Count;
             // The right line goes before the left line, giving first point, viewpoint, last point
             // in loop order.
             SketchLoop.SketchCurves.Insert(position, RightLine);
