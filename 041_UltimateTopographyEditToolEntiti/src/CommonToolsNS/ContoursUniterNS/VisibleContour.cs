@@ -79,11 +79,11 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS
                 SketchLoop.SketchCurves.Remove(item);
             }
 
-            // After removal the captured index can point past the end; clamping keeps the two
-            // inserts inside the list, though an empty list still leaves -1.
-            if (index > SketchLoop.SketchCurves.Count - 1)
+            // After removal the captured index can point past the end, and an empty stretch gives
+            // -1; either way the two lines go at the end of the list.
+            if (index < 0 || index > SketchLoop.SketchCurves.Count)
             {
-                index = SketchLoop.SketchCurves.Count - 1;
+                index = SketchLoop.SketchCurves.Count;
             }
             // The two lines to the view point take the place of the removed stretch, right line
             // first, so the loop runs first point, view point, last point.
