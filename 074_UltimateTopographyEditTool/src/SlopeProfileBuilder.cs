@@ -185,8 +185,9 @@ internal sealed class SlopeProfileBuilder : ITopoSurfaceBuilder
 
         IList<double> intersectionPointsParameters = _slopePathLineIntersector.GetIntersectionPoints(topographySurface, _curve);
 
-        // Normalized parameter 1 is the curve end, so the last span runs from the last crossing to
-        // the end.
+        // Normalized parameters 0 and 1 are the curve ends, so the first span runs from the start
+        // to the first crossing and the last span from the last crossing to the end.
+        intersectionPointsParameters.Insert(0, 0);
         intersectionPointsParameters.Add(1);
 
         // Passes segments minus one because the callee divides each span into iSegments+1 parts; 5
