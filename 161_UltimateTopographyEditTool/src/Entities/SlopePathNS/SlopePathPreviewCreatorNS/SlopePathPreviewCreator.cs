@@ -203,9 +203,10 @@ namespace UltimateTopographyEditTool.Entities.SlopePathNS.SlopePathPreviewCreato
             var sketchId = _topoManager.GetTopoId();
             var toposolid = _doc.GetElement(sketchId) as TopographySurface;
             var parameters = _lineIntersector.GetIntersectionPoints(toposolid, _mainCurve);
-            // Adds the curve end so the last span reaches it. The list is assumed to already start
-            // at the curve start and be in ascending order; otherwise the first span is lost or
-            // the steps run backwards.
+            // Adds the curve start and end (past the -1 of an unusable topography) so the first
+            // and last spans reach them; the crossings come in ascending order.
+            if (!parameters.Contains(-1))
+                parameters.Insert(0, 0.0);
             parameters.Add(1.0);
             // Passes one less than the requested density because CreateMidPointsForInter adds
             // density + 1 interior samples plus the end, so a request of 30 yields 30 samples per
