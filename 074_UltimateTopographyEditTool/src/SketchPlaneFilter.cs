@@ -67,7 +67,11 @@ internal sealed class SketchPlaneFilter : ISelectionFilter {
     }
 
     private XYZ getCorrectXyz(XYZ xyz) {
-        var plane = _uiDocument.ActiveGraphicalView.SketchPlane.GetPlane();
+        var sketchPlane = _uiDocument.ActiveGraphicalView.SketchPlane;
+        if(sketchPlane == null) {
+            return null;
+        }
+        var plane = sketchPlane.GetPlane();
         var transform = calculatePlaneTransform(plane);
         var tranformedPoints = new List<XYZ> {
             xyz, xyz + _uiDocument.ActiveGraphicalView.ViewDirection
