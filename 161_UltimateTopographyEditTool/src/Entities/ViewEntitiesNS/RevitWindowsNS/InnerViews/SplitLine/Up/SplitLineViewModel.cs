@@ -271,7 +271,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
         {
             var offsetString = IsDouble(OffsetString, out var doubleValue);
 
-            if (offsetString is false)
+            if (offsetString is false || SelectedElevationTypeElement is null)
             {
                 return;
             }
