@@ -277,14 +277,13 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
 
         /// <summary>
         /// This returns early while the current text does not parse, so invalid input is not
-        /// overwritten. Past that check, a selection must be present, because BaseElevation is read
-        /// without a null check. Example: an absolute value of 13, a base of 5 and an origin of 0
-        /// give 8.
+        /// overwritten, or while no selection is present. Example: an absolute value of 13, a base
+        /// of 5 and an origin of 0 give 8.
         /// </summary>
         private void RecalculateOfssetValue()
         {
             var isNewOffsetDoubleValue = IsDouble(OffsetString, out _);
-            if (isNewOffsetDoubleValue == false)
+            if (isNewOffsetDoubleValue == false || SelectedElevationTypeElement == null)
                 return;
 
             var newOffsetValue = _absoluteOffset - SelectedElevationTypeElement.BaseElevation;
