@@ -25,8 +25,8 @@ public class XYZComparer : IEqualityComparer<XYZ>
 
     public int GetHashCode(XYZ obj)
     {
-        // Truncating each coordinate gives nearby points the same hash in most cases, but points
-        // on either side of a whole unit can hash differently while still being within tolerance.
-        return (int)obj.X + (int)obj.Y + (int)obj.Z;
+        // All points share one hash code, since tolerance-based equality cannot be split into
+        // coordinate cells without separating equal points.
+        return 0;
     }
 }
