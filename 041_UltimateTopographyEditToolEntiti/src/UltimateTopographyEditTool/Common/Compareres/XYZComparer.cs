@@ -27,6 +27,6 @@ public class XYZComparer : IEqualityComparer<XYZ>
 
     public int GetHashCode(XYZ obj)
     {
-        return (int)obj.X + (int)obj.Y + (int)obj.Z;
+        return 0;
     }
 }
