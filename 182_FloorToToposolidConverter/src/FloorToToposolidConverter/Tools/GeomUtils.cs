@@ -261,7 +261,7 @@ public static class GeomUtils
 
   /// <summary>
   /// Returns the loop reversed only when it is counterclockwise; loops under three curves are
-  /// returned as given. Only list order changes, each curve keeps its own direction.
+  /// returned as given. The list order and each curve are reversed, so the curves still chain.
   /// </summary>
   public static IList<Curve> OrderClockwise(IList<Curve> curveList)
   {
@@ -272,7 +272,7 @@ public static class GeomUtils
       return curveList;
 
     var invertedCurves
-      = curveList.Select(curve => curve)
+      = curveList.Select(curve => curve.CreateReversed())
                  .Reverse()
                  .ToList();
     return invertedCurves;
