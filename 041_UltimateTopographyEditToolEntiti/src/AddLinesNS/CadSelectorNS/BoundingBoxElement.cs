@@ -115,10 +115,10 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS
         private BoundingBoxXYZ GetBoundingBox(View view)
         {
             Element elem = _doc.GetElement(Reference);
-            if (elem is not RevitLinkInstance linkInstance) return elem.get_Geometry(new Options { View = view }).GetBoundingBox();
+            if (elem is not RevitLinkInstance linkInstance) return elem.get_Geometry(new Options { View = view })?.GetBoundingBox();
             // For a link instance the geometry comes from the linked document's element named by
             // LinkedElementId.
-            return linkInstance.GetLinkDocument().GetElement(Reference.LinkedElementId).get_Geometry(new Options { View = view }).GetBoundingBox();
+            return linkInstance.GetLinkDocument().GetElement(Reference.LinkedElementId).get_Geometry(new Options { View = view })?.GetBoundingBox();
         }
 
         public void Create()
