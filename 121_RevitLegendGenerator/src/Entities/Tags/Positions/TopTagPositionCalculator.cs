@@ -28,7 +28,7 @@ namespace RevitLegendGenerator.Entities.Tags.Positions
             // Half the tag height plus the scaled gap keeps the tag's lower edge above the face.
             var offset = verticalOffset * view.Scale + 0.5 * tagBbox.GetHeight();
             tag.TagHeadPosition = FindTargetPoint(legendComponentFace) + offset * XYZ.BasisY;
-            if (tag.GetTaggedReferences().FirstOrDefault() != null)
+            if (tag.HasLeader && tag.GetTaggedReferences().FirstOrDefault() != null)
             {
                 tag.SetLeaderEnd(tag.GetTaggedReferences().First(), FindTargetPoint(legendComponentFace));
             }
