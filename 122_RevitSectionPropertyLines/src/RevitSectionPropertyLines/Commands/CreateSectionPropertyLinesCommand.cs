@@ -65,7 +65,7 @@ namespace RevitSectionPropertyLines.Commands
       // When no style is stored, the form starts with an empty name.
       return lineStyleId.Equals(ElementId.InvalidElementId)
         ? string.Empty
-        : doc.GetElement(lineStyleId).Name;
+        : doc.GetElement(lineStyleId)?.Name ?? string.Empty;
     }
 
     #endregion
