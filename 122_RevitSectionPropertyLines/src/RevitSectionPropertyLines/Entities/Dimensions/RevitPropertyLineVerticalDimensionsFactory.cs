@@ -22,9 +22,8 @@ namespace RevitSectionPropertyLines.Entities.Dimensions
       IReadOnlyCollection<Grid> grids = FindGrids(view);
       if (grids.Count > 0)
       {
-        Outline outline = grids.Select(g => g.GetExtents())
-          .Aggregate((o1, o2) => new Outline(o1.MinimumPoint, o2.MaximumPoint));
-        return new Range(outline.MinimumPoint.Z, outline.MaximumPoint.Z);
+        List<Outline> outlines = grids.Select(g => g.GetExtents()).ToList();
+        return new Range(outlines.Min(o => o.MinimumPoint.Z), outlines.Max(o => o.MaximumPoint.Z));
       }
 
       BoundingBoxXYZ cropBox = view.CropBox;
