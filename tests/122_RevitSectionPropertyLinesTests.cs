@@ -123,6 +123,25 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void RebuildOnViews_DrawsNoLinesOnAChangedSectionThatHadNone()
+        {
+            var project = new Project();
+            project.DrawLines();
+            var other = project.Doc.AddElement(new ViewSection { CropBox = project.Section.CropBox, ViewDirection = -XYZ.BasisY, UpDirection = XYZ.BasisZ, RightDirection = XYZ.BasisX });
+            other.AddParameter(new Parameter(new InternalDefinition("Far Clip Offset", BuiltInParameter.VIEWER_BOUND_OFFSET_FAR), StorageType.Double)).Set(20.0);
+
+            using (var transaction = new Transaction(project.Doc, "edit"))
+            {
+                transaction.Start();
+                LineStyleStorage.SetToView(other, project.Style.Id);
+                IoCContainer.MainResolve<ISectionLineBuilder>().RebuildOnViews(project.Doc, new List<View> { project.Section, other }, false);
+                transaction.Commit();
+            }
+
+            Assert.All(project.Lines(), l => Assert.Equal(project.Section.Id, l.OwnerViewId));
+        }
+
+        [Fact]
         public void CreatePropertyLines_TheLicenceRefusalIsReportedAndNothingIsDrawn()
         {
             var project = new Project();

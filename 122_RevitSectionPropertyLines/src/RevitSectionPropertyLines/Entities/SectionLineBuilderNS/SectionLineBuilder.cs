@@ -132,8 +132,8 @@ namespace RevitSectionPropertyLines.Entities.SectionLineBuilderNS
         allSectionViews.Select(_ => _.Id).ToHashSet();
       var allSectionLines = FindAllSectionPropertyLines();
       var res = allSectionViews.
-                  Where(_ => allSectionLines.Any(_ => sectionViewWithLineStyleIds.
-                                              Contains(_.OwnerViewId)))
+                  Where(view => allSectionLines.Any(line => sectionViewWithLineStyleIds.
+                                              Contains(line.OwnerViewId) && line.OwnerViewId.Equals(view.Id)))
                 .ToList();
 
       return res;
