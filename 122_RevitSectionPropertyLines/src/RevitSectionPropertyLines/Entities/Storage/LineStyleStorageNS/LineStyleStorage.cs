@@ -137,12 +137,12 @@ public class LineStyleStorage
     }
 
     /// <summary>
-    /// Calls CreateSchema rather than GetOrCreateSchema; the element must still be modifiable,
+    /// Calls GetOrCreateSchema so a registered schema is reused; the element must still be modifiable,
     /// since deleting an entity is a document change.
     /// </summary>
     public static void DeleteEntity(Element element)
     {
-        var schema = CreateSchema();
+        var schema = GetOrCreateSchema();
         element.DeleteEntity(schema);
     }
 }
