@@ -280,6 +280,10 @@ namespace TestTreeApp.Common
                             {
                                 var el = doc.GetElement(item);
                                 var plntsGuidCur = sch.GetField("UsingPlantsGuidAndPosition");
+                                if (el.GetEntity(sch).Schema == null)
+                                {
+                                    continue;
+                                }
                                 var p = el.GetEntity(sch).Get<IDictionary<string, int>>(plntsGuidCur);
                                 // A line with zero or one linked plant never yields an assembly.
                                 if (p.Count > 1)
@@ -688,6 +692,10 @@ namespace TestTreeApp.Common
             var sch = StorageUtils.GetStorageIfExist(doc, false, StorageMode.Plant);
             // Create new schemas
             var schNew = StorageUtils.GetStorageIfExist(doc, true, StorageMode.NewPlant);
+            if (sch == null)
+            {
+                return;
+            }
 
             // Old schemas fields for plants
             var fbSplines = sch.GetField("SplinesConnectedToPlant");
@@ -783,6 +791,10 @@ namespace TestTreeApp.Common
             // Old and new schemas of splines
             var sch = StorageUtils.GetStorageIfExist(doc, false, StorageMode.Spline);
             var schNew = StorageUtils.GetStorageIfExist(doc, true, StorageMode.NewSpline);
+            if (sch == null)
+            {
+                return;
+            }
             Entity entOld, entNew;
 
             var fbPlants = sch.GetField("UsingPlantsGuidAndPosition");
