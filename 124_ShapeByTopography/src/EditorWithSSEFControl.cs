@@ -136,13 +136,13 @@ namespace ShapeByTopography
                 else
                 {
                     // When the bounds are next to each other the search stops. A failed pack gives
-                    // back its prefix that is one item shorter.
+                    // back the prefix of the largest count that worked.
                     if (highIndex - lowIndex == 1)
                     {
                         if(areAdded)
                             return pack;
                         else
-                            return pack.GetRange(0, pack.Count - 1);
+                            return points.GetRange(0, lowIndex);
                     }
                     else
                         count = (int) Math.Round((double) (highIndex + lowIndex) / 2);
@@ -189,6 +189,13 @@ namespace ShapeByTopography
                         return (false, failedPointIndex);
                     }
 
+                }
+                catch
+                {
+                    t.RollBack();
+                    transGroup.RollBack();
+                    transGroup.Dispose();
+                    throw;
                 }
                 finally
                 {
@@ -374,6 +381,13 @@ namespace ShapeByTopography
                     TryAddSplitLines(ssEditor, splitLines, ref result);
 
 
+                }
+                catch
+                {
+                    t.RollBack();
+                    transGroup.RollBack();
+                    transGroup.Dispose();
+                    throw;
                 }
                 finally
                 {
