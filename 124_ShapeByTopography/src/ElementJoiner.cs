@@ -22,10 +22,11 @@ internal sealed class ElementJoiner {
                                 // Each pair gets its own transaction, so every join is committed
                                 // and undoable separately; a failure partway leaves earlier joins
                                 // committed.
-                                Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(document, StringDecoder.fb(-1035159454));
-                                transaction.Start();
-                                Autodesk.Revit.DB.JoinGeometryUtils.JoinGeometry(document, firstElements[firstIndex], secondElements[secondIndex]);
-                                transaction.Commit();
+                                using (Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(document, StringDecoder.fb(-1035159454))) {
+                                    transaction.Start();
+                                    Autodesk.Revit.DB.JoinGeometryUtils.JoinGeometry(document, firstElements[firstIndex], secondElements[secondIndex]);
+                                    transaction.Commit();
+                                }
                             }
                         }
                     }
