@@ -56,6 +56,11 @@ public class SplitLinesDefiner
             // transaction.
             if (editor.IsEnabled == false)
             {
+                // A linked toposolid cannot be changed from this document, so it contributes none.
+                if (topo.Document.IsLinked)
+                {
+                    return lines;
+                }
                 editor.Enable();
                 d.Regenerate();
             }

@@ -229,6 +229,8 @@ namespace Autodesk.Revit.DB
 
         public bool IsFamilyDocument { get; set; }
 
+        public bool IsLinked { get; set; }
+
         public bool IsModifiable => OpenTransaction != null;
 
         public bool IsModified { get; internal set; }
