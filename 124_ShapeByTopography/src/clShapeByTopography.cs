@@ -241,10 +241,22 @@ namespace ShapeByTopography
 
             Transaction transaction2 = new Transaction(doc, "Отключаем ShapeUpdater");
             transaction2.Start();
-            // This updater is disabled before any shape edit and re-enabled only near the end of
-            // the run, so it does not fire while points and split lines are being added. An early
-            // return leaves it disabled.
+            // This updater is disabled before any shape edit and re-enabled near the end of the
+            // run, so it does not fire while points and split lines are being added. The early
+            // exits re-enable it through EnableShapeUpdater.
             UpdaterId id2 = new UpdaterId(UIApp.ActiveAddInId, new Guid("f100b3d8-65f3-4b64-9a4f-9d2ef611222c"));
+            void EnableShapeUpdater()
+            {
+                try
+                {
+                    UpdaterRegistry.EnableUpdater(id2);
+                }
+                catch (Exception exUpd)
+                {
+                    ProjectData.SetProjectError(exUpd);
+                    ProjectData.ClearProjectError();
+                }
+            }
             try
             {
                 UpdaterRegistry.DisableUpdater(id2);
@@ -304,6 +316,7 @@ namespace ShapeByTopography
             {
                 transaction.RollBack();
                 tr.RollBack();
+                EnableShapeUpdater();
                 result = Result.Succeeded;
             }
             else
@@ -329,6 +342,7 @@ namespace ShapeByTopography
                             MultiLangManager.GetValue(Key.MsgCaptionMessageText));
                         transaction.RollBack();
                         tr.RollBack();
+                        EnableShapeUpdater();
                         return Result.Cancelled;
                     }
                 }
@@ -353,6 +367,7 @@ namespace ShapeByTopography
                             MultiLangManager.GetValue(Key.MsgCaptionMessageText));
                         transaction.RollBack();
                         tr.RollBack();
+                        EnableShapeUpdater();
                         return Result.Cancelled;
                     }
                 }
@@ -376,6 +391,7 @@ namespace ShapeByTopography
                 mFunctions.delegFunction func = delegate(Transaction a, TransactionGroup f)
                 {
                     var modalResult = RollbackTransaction(a, f);
+                    EnableShapeUpdater();
                     return (int) modalResult;
                 };
                 var frmProgress = new frmProgress(func, transaction, tr);
@@ -544,9 +560,9 @@ namespace ShapeByTopography
                                     // 2023-02-13
                                     for (int k = lo_lc.Count - 1, i = 0; i <= k; i = unchecked(i + 1))
                                     {
-                                        // lo_lc builds up over all elements, so the opening curves
-                                        // of earlier floors are also added to the boundary of each
-                                        // later one.
+                                        // lo_lc builds up over all elements, so only the opening
+                                        // curves of this element are added to its boundary.
+                                        if (!lo_lc[i].HostId.Equals(_el2.Id)) continue;
                                         for (int j = lo_lc[i].BoundaryCurves.Size - 1, l = 0; l <= j;
                                              l = unchecked(l + 1))
                                         {
@@ -634,7 +650,7 @@ namespace ShapeByTopography
                                                 catch (Exception ex32)
                                                 {
                                                     ProjectData.SetProjectError(ex32);
-                                                    ProjectData.ClearProjectError();
+                                                    throw;
                                                 }
 
                                                 CopyTriangles(lo_tr, triangles);
@@ -1133,7 +1149,12 @@ namespace ShapeByTopography
                     ProjectData.SetProjectError(ex35);
                     new TaskDialog("Include Catch")
                         { MainInstruction = ex35.Message, MainContent = ex35.StackTrace }.Show();
+                    if (transaction.GetStatus() == TransactionStatus.Started) transaction.RollBack();
+                    if (tr.GetStatus() == TransactionStatus.Started) tr.RollBack();
+                    EnableShapeUpdater();
+                    frmProgress.Close();
                     ProjectData.ClearProjectError();
+                    return Result.Failed;
                 }
 
                 result = Result.Succeeded;
