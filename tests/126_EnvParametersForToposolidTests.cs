@@ -133,6 +133,21 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void Calculate_AFailedItemClearsTheVolumesAndWritesTheError()
+        {
+            var (doc, existing, newTopo) = Site();
+            existing.get_Parameter(BuiltInParameter.HOST_COMPARISON_AREAS_ID).Set(ElementId.InvalidElementId);
+            P(newTopo, ParametersBL.EARTHWORKCUTGUID).Set(5.0);
+            var item = new CalculateItem(newTopo, P(newTopo, ParametersBL.EARTHWORKNETGUID), P(newTopo, ParametersBL.EARTHWORKFILLGUID),
+                P(newTopo, ParametersBL.EARTHWORKCUTGUID), P(newTopo, ParametersBL.WARNINGEARTHWORKCALCULATIONGUID), true, null);
+
+            new CalculationClass(new List<CalculateItem> { item }).Calculate(Open(doc));
+
+            Assert.False(P(newTopo, ParametersBL.EARTHWORKCUTGUID).HasValue);
+            Assert.True(P(newTopo, ParametersBL.WARNINGEARTHWORKCALCULATIONGUID).HasValue);
+        }
+
+        [Fact]
         public void ValueUpdater_TurningTheCalculationOffClearsTheVolumes()
         {
             var (doc, _, newTopo) = Site();

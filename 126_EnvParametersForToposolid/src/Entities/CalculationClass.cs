@@ -54,6 +54,7 @@ namespace EnvParametersForToposolid.Entities
                         item.ErrorDescription = calculation.ErrorDescription != String.Empty 
                             ? calculation.ErrorDescription
                             : "ErrorCalculationMassEmpty";
+                        item.IsError = true;
                         didntwork_CutFillTopoParametersCalculation.CutFillTopoParametersCalculation.SendStatistics(uiapp);
                     }
                 }
@@ -62,6 +63,7 @@ namespace EnvParametersForToposolid.Entities
                     // Any exception is reported the same way as an empty-mass failure, and the
                     // loop moves on to the next item.
                     item.ErrorDescription = "ErrorCalculationMassEmpty";
+                    item.IsError = true;
                     didntwork_CutFillTopoParametersCalculation.CutFillTopoParametersCalculation.SendStatistics(uiapp);
                 }
             }
