@@ -33,7 +33,7 @@ namespace EnvParametersForToposolid.Events
                 return;
             }
             // First pass only computes values; a failure on one item is counted in the statistics
-            // and leaves that item's previous values and error flag unchanged.
+            // and marks that item as an error.
             foreach (CalculateItem itemForCalculation in _listOfItemsForCalculation)
             {
                 try
@@ -52,12 +52,14 @@ namespace EnvParametersForToposolid.Events
                     }
                     else
                     {
+                        itemForCalculation.IsError = true;
                         didntwork_CutFillTopoParametersCalculation.CutFillTopoParametersCalculation.SendStatistics(app);
                     }
 
                 }
                 catch (Exception)
                 {
+                    itemForCalculation.IsError = true;
                     didntwork_CutFillTopoParametersCalculation.CutFillTopoParametersCalculation.SendStatistics(app);
                 }
             }
