@@ -148,6 +148,22 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void DeleteLink_KeepsTheOtherStoredSettings()
+        {
+            var (doc, existing, newTopo) = Site();
+            EnvTopoCalculationStorage.StorageLinkedExistingTopoId(doc, newTopo.Id, existing.UniqueId, true);
+            var schema = EnvTopoCalculationStorage.GetStorageIfExist(doc, false);
+            var entity = newTopo.GetEntity(schema);
+            entity.Set("Max_Slope", "30");
+            newTopo.SetEntity(entity);
+
+            EnvTopoCalculationStorage.DeleteLinkedExistingTopoId(doc, newTopo.Id);
+
+            Assert.Equal(string.Empty, EnvTopoCalculationStorage.GetLinkedExistingTopoId(doc, newTopo.Id));
+            Assert.Equal("30", newTopo.GetEntity(schema).Get<string>("Max_Slope"));
+        }
+
+        [Fact]
         public void ValueUpdater_TurningTheCalculationOffClearsTheVolumes()
         {
             var (doc, _, newTopo) = Site();

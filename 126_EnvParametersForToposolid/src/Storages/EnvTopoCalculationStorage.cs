@@ -158,9 +158,12 @@ namespace EnvParametersForToposolid.Storages
                 return;
 
             Field field = schema.GetField("ExistingTopoId");
-            // Replaces the whole entity with a blank one, so all settings on the element are
-            // cleared, not just the link.
-            Entity entity = new Entity(schema);
+            // Clears only the link field on the stored entity, so the other settings on the
+            // element are kept.
+            Entity entity = element.GetEntity(schema);
+            if (entity.Schema == null)
+                return;
+            entity.Set(field, string.Empty);
             element.SetEntity(entity);
         }
 
