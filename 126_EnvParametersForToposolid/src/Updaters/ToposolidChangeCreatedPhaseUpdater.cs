@@ -56,10 +56,9 @@ namespace EnvParametersForToposolid.Updaters
 
             foreach (Element e in modifiedElements)
             {
-                // The WORKSET_ID parameter is read as an element id and then treated as a level; a
-                // missing parameter becomes InvalidElementId, and such elements are skipped
-                // entirely.
-                ElementId? id = e.get_Parameter(BuiltInParameter.WORKSET_ID)?.AsElementId();
+                // The element's level id is read; elements without a level carry
+                // InvalidElementId and are skipped entirely.
+                ElementId? id = e.LevelId;
                 if (id is null) { id = ElementId.InvalidElementId; }
                 ElementId levelId = (ElementId)id;
                 //（1）どのレベルに属するかを確認する
@@ -127,7 +126,7 @@ namespace EnvParametersForToposolid.Updaters
                             if (!(fromLevel is null | fromTopo is null | toLevel is null | toTopo is null))
                             {
                                 // 属性値コピー
-                                ElementId? elementId = x.get_Parameter(BuiltInParameter.WORKSET_ID)?.AsElementId();
+                                ElementId? elementId = x.LevelId;
                                 if (elementId is null) { elementId = ElementId.InvalidElementId; }
                                 ElementId levelElementId = (ElementId)elementId;
                                 //（1）どのレベルに属するかを確認する
@@ -165,10 +164,10 @@ namespace EnvParametersForToposolid.Updaters
                             if (envTopoSchema is not null)
                             {
                                 Field fbExistingTopoId = envTopoSchema.GetField("ExistingTopoId");
-                                // When ExistingTopoId is stored as a String field, the whole
+                                // When ExistingTopoId is not stored as a String field, the whole
                                 // Execute returns here, so items already queued for earlier
                                 // elements are never calculated.
-                                if (fbExistingTopoId.ValueType.Name.Equals("String")) return;
+                                if (!fbExistingTopoId.ValueType.Name.Equals("String")) return;
                                 // Only toposolids that carry an entity of the calculation storage
                                 // schema are searched for links to this element.
                                 List<Element> searchTopoes = new FilteredElementCollector(doc).OfClass(typeof(Toposolid)).WherePasses(new ExtensibleStorageFilter(EnvTopoCalculationStorage.GetStorageGuid())).ToList();
