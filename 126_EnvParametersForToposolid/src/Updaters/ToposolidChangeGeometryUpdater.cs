@@ -94,10 +94,10 @@ namespace EnvParametersForToposolid.Updaters
                             {
                                 var fbExistingTopoId = envTopoSchema.GetField(FieldNames.ExistingTopoId);
 
-                                // If the existing-topo field is declared as a string, the updater
+                                // If the existing-topo field is not declared as a string, the updater
                                 // returns here and skips every remaining modified element, not
                                 // just this one.
-                                if (fbExistingTopoId.ValueType.Name.Equals(typeof(string).Name)) return;
+                                if (!fbExistingTopoId.ValueType.Name.Equals(typeof(string).Name)) return;
                                 var toposolid = new FilteredElementCollector(doc)
                                     .OfClass(typeof(Toposolid))
                                     .WherePasses(new ExtensibleStorageFilter(EnvTopoCalculationStorage.GetStorageGuid()))
