@@ -64,7 +64,7 @@ namespace EnvParametersForToposolid.Updaters
                 .Where(x => doc.GetElement(x) != null)
                 .Select(x => doc.GetElement(x))
                 .Where(x => x.get_Parameter(new Guid(ParameterGetter.SharedParameterGuid.Cut_Volume)) != null)
-                .Where(x => x.get_Parameter(new Guid(ParameterGetter.SharedParameterGuid.Fill_Volume)).HasValue)
+                .Where(x => x.get_Parameter(new Guid(ParameterGetter.SharedParameterGuid.Fill_Volume))?.HasValue == true)
                 .ToList();
 
             foreach (var el in toposolidInSelection)
