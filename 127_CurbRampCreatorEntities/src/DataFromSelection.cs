@@ -142,7 +142,7 @@ namespace CurbRampCreator.Entities
             var i = targetElement.get_Geometry(new Options()).FirstOrDefault(o => o is Solid);
             // Cloning keeps a separate copy, so later edits to the element do not change the
             // stored solid.
-            _pickedTargetSolid = SolidUtils.Clone(i as Solid);
+            _pickedTargetSolid = i is Solid solid ? SolidUtils.Clone(solid) : null;
         }
 
 
@@ -357,7 +357,7 @@ namespace CurbRampCreator.Entities
                     ElementId idLevel = floor.LevelId;
                     Level level = doc.GetElement(idLevel) as Level;
                     _levelElevation = level.ProjectElevation;
-                    Parameter parameter = element.get_Parameter(BuiltInParameter.STRUCTURAL_ELEVATION_AT_TOP);
+                    Parameter parameter = element.get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM);
                     // When the offset has no value, the offset and host elevation keep their
                     // earlier values, which are 0.0 from the constructor. The level elevation is
                     // still updated.
