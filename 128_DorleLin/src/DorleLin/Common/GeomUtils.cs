@@ -161,8 +161,8 @@ namespace DorleLin.Common
         }
         public static View CreateView3D(Document doc)
         {
-            // Takes whichever view family type comes first, not necessarily a 3D one.
-            ViewFamilyType viewFamilyType = new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().FirstOrDefault(v => true);
+            // Takes the first view family type that is a 3D one.
+            ViewFamilyType viewFamilyType = new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().FirstOrDefault(v => v.ViewFamily == ViewFamily.ThreeDimensional);
             return View3D.CreateIsometric(doc, viewFamilyType?.Id);
         }
     }
