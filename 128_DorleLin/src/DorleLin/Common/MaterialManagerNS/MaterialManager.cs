@@ -10,11 +10,11 @@ namespace DorleLin.Common.MaterialManagerNS
     public class MaterialManager
     {
         /// <summary>
-        /// Cached across calls; rebuilt only when missing or deleted from its document.
+        /// Cached across calls; rebuilt only when missing, deleted from its document, or from another document.
         /// </summary>
         private static Material material;
         /// <summary>
-        /// Set only by GetMaterial, so UnpaintFaces uses the document of the last PaintFaces call.
+        /// Set only by GetMaterial, to the document of the last PaintFaces call.
         /// </summary>
         private static Document doc;
 
@@ -32,7 +32,7 @@ namespace DorleLin.Common.MaterialManagerNS
         {
             foreach (Face item in faces)
             {
-                doc.RemovePaint(elem.Id, item);
+                elem.Document.RemovePaint(elem.Id, item);
             }
         }
 
