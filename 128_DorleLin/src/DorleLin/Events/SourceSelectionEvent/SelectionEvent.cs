@@ -84,9 +84,9 @@ namespace DorleLin.Events.SourceSelectionEvent
                 TEXT_STRINGS.ApplyToSelectedItems,
                 doc );
 
-            // A refresh closes the window by setting DialogResult to false.
+            // A refresh closes the window.
             vm.AddRefreshRequested(
-                delegate { view.DialogResult = false; } );
+                delegate { view.Close(); } );
 
             ShapeSettingsFacade.Initialize( vm );
 
