@@ -79,6 +79,8 @@ internal sealed class SurfaceTypeAssigner : IOverrideRegistry
   private ColorKey ResolveColorKey(Autodesk.Revit.DB.Reference reference, bool useCache)
   {
     Autodesk.Revit.DB.Element element = this.document.GetElement(reference);
+    if (this.IsLinked(reference) && element is Autodesk.Revit.DB.RevitLinkInstance linkInstance && linkInstance.GetLinkDocument() != null)
+      element = linkInstance.GetLinkDocument().GetElement(reference.LinkedElementId);
     if (this.IsSlabOrRoof(element))
       return ColorKey.Slab;
     if (this.IsTopography(element))
