@@ -126,6 +126,12 @@ namespace Cls_ChooseGrid
                         t_DefFmlImt.Commit();
                     }
 
+                    if (lfi == null)
+                    {
+                        string familyName = System.IO.Path.GetFileNameWithoutExtension(d);
+                        lfi = new FilteredElementCollector(_Doc_Rvt).OfClass(typeof(Family)).Cast<Family>().FirstOrDefault(f => f.Name == familyName);
+                    }
+
                     c.AddMessage(_List_GridType_Setting.J15, Frm_Setting.C.Number + _List_GridType_Setting.g02);
 
                     // The first grid type in the collector is the source for duplication; with
@@ -154,7 +160,7 @@ namespace Cls_ChooseGrid
                                 newGridType = (GridType)defaultGridType.Duplicate(Frm_Setting.C.Number);
                                 // Points the new type's symbol at the first symbol of the family
                                 // loaded above.
-                                newGridType.get_Parameter(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM).Set(lfi.GetFamilySymbolIds().ElementAtOrDefault(0));
+                                newGridType.get_Parameter(BuiltInParameter.GRID_HEAD_TAG).Set(lfi.GetFamilySymbolIds().ElementAtOrDefault(0));
                             }
                             t.Commit();
                         }
