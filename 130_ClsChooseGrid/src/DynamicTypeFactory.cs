@@ -166,7 +166,7 @@ internal sealed class DynamicTypeFactory
         }
 
         var stringBuilder = new StringBuilder();
-        stringBuilder.Append(returnType.FullName);
+        stringBuilder.Append(returnType != null ? returnType.FullName : null);
         stringBuilder.Append("@");
         var parameterTypes2 = parameterTypes;
         for (var num = 0; num < parameterTypes2.Length; num++)
