@@ -436,7 +436,7 @@ internal static class ToposolidBuilder
                 if( isGetZ ) dMesh3.SetVertex( vertexIndex, GeometryConverter.Round( vertex, value ) );
                 else
                 {
-                    var xyz = safePoints.OrderBy( a => Math.Abs( a.DistanceTo( new XYZ( vertex.x, vertex.y, vertex.z ) ) ) ).FirstOrDefault();
+                    var xyz = safePoints.OrderBy( a => Math.Abs( a.DistanceTo( new XYZ( vertex.x, vertex.y, a.Z ) ) ) ).FirstOrDefault();
                     var isNull = xyz != null;
 
                     if( isNull ) dMesh3.SetVertex( vertexIndex, GeometryConverter.Round( vertex, xyz.Z ) );
@@ -468,7 +468,7 @@ internal static class ToposolidBuilder
 
         for( var i = 0; i < borderPoints.Count; i++ )
         {
-            var minPoint = safePoints.OrderBy( a => Math.Abs( a.DistanceTo( borderPoints[i] ) ) ).FirstOrDefault();
+            var minPoint = safePoints.OrderBy( a => Math.Abs( a.DistanceTo( borderPoints[i].Flat( a.Z ) ) ) ).FirstOrDefault();
             // Each corner takes the height of the nearest surface point, so the border stays close
             // to the local terrain.
             borderPoints[i] = borderPoints[i].Flat( minPoint.Z );
