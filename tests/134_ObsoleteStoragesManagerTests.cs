@@ -120,6 +120,30 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void An_unset_nested_entity_field_is_skipped_and_the_rest_moves()
+        {
+            Guid oldParent = Guid.NewGuid(), newParent = Guid.NewGuid(), oldChild = Guid.NewGuid(), newChild = Guid.NewGuid();
+            Build(oldChild, "Child", b => b.AddSimpleField("Value", typeof(int)));
+            var parentSchema = Build(oldParent, "Parent", b =>
+            {
+                b.AddSimpleField("Name", typeof(string));
+                b.AddSimpleField("Child", typeof(Entity)).SetSubSchemaGUID(oldChild);
+            });
+            var parent = new Entity(parentSchema);
+            parent.Set("Name", "P1");
+            var doc = new Document();
+            var element = doc.AddElement(new Element());
+            element.SetEntity(parent);
+            PairsPlugIn.Pairs = new List<(Guid, Guid)> { (oldParent, newParent), (oldChild, newChild) };
+            var app = new UIControlledApplication();
+            new Manager(PlugIns).Register_24(app);
+
+            app.ControlledApplication.RaiseDocumentOpened(doc);
+
+            Assert.Equal("P1", element.GetEntity(Schema.Lookup(newParent)).Get<string>("Name"));
+        }
+
+        [Fact]
         public void Test_application_cleans_the_fixed_storages_on_open_until_it_shuts_down()
         {
             var fixedGuid = new Guid("291B9838-72C9-443D-8DB1-CE05128BFC75");

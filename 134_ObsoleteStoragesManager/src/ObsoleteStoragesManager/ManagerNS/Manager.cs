@@ -336,6 +336,7 @@ namespace ObsoleteStoragesManager.ManagerNS
                 var oldSchemaFields = oldSchema.ListFields().ToList();
                 var elements = new FilteredElementCollector(doc)
                     .WherePasses(new ExtensibleStorageFilter(oldStorageGuid)).ToList();
+                var copyFailed = false;
                 if (elements.Any())
                 {
                     var newStorageGuid = storageGuids.newGuid;
@@ -407,9 +408,12 @@ namespace ObsoleteStoragesManager.ManagerNS
                                         // assigned directly. Assigning the old entity would tie
                                         // the new field to the old sub-schema.
                                         if (type.Equals(typeof(Entity)))
-                                            newEntity.Set(oldSchemaField.FieldName,
-                                                CopyEntityFromOneToAnother(doc, oldFieldValue as Entity,
-                                                    guidsFromOneProject));
+                                        {
+                                            if (IsValidEntity(oldFieldValue as Entity))
+                                                newEntity.Set(oldSchemaField.FieldName,
+                                                    CopyEntityFromOneToAnother(doc, oldFieldValue as Entity,
+                                                        guidsFromOneProject));
+                                        }
                                         else
                                         {
                                             // The setter is built as SetValueToFieldExecutor<T>
@@ -436,13 +440,13 @@ namespace ObsoleteStoragesManager.ManagerNS
                                                     && x.GetParameters()[1].ParameterType.Equals(typeof(ForgeTypeId)));
                                         var mi = mi0?.MakeGenericMethod(type);
                                         var oldFieldValue = mi?.Invoke(oldEntity,
-                                            new object[] { oldSchemaField.FieldName, UnitTypeId.Feet });
+                                            new object[] { oldSchemaField.FieldName, UnitTypeId.Seconds });
                                         var setValueToFieldExecutor =
                                             Activator.CreateInstance(
                                                 typeof(SetValueToFieldExecutor<>).MakeGenericType(new[] { type })) as
                                                 ISetValueToFieldExecutor;
                                         setValueToFieldExecutor?.Execute(newEntity, oldSchemaField, oldFieldValue,
-                                            UnitTypeId.Feet);
+                                            UnitTypeId.Seconds);
                                     }
                                     else if (oldSchemaField.GetSpecTypeId().TypeId.ToLower().Contains("angle"))
                                     {
@@ -499,13 +503,13 @@ namespace ObsoleteStoragesManager.ManagerNS
                                                     && x.GetParameters()[1].ParameterType.Equals(typeof(ForgeTypeId)));
                                         var mi = mi0?.MakeGenericMethod(type);
                                         var oldFieldValue = mi?.Invoke(oldEntity,
-                                            new object[] { oldSchemaField.FieldName, UnitTypeId.General });
+                                            new object[] { oldSchemaField.FieldName, UnitTypeId.Feet });
                                         var setValueToFieldExecutor =
                                             Activator.CreateInstance(
                                                 typeof(SetValueToFieldExecutor<>).MakeGenericType(new[] { type })) as
                                                 ISetValueToFieldExecutor;
                                         setValueToFieldExecutor?.Execute(newEntity, oldSchemaField, oldFieldValue,
-                                            UnitTypeId.General);
+                                            UnitTypeId.Feet);
                                     }
                                     else if (oldSchemaField.GetSpecTypeId().TypeId.ToLower().Contains("area"))
                                     {
@@ -841,17 +845,18 @@ namespace ObsoleteStoragesManager.ManagerNS
                         }
                         catch (Exception e)
                         {
-                            // ignored
+                            copyFailed = true;
                         }
                     }
                 }
 
                 // This erases the old schema and every entity still using it, across the whole
-                // document. It runs even when the old schema had no elements, and it runs after
-                // elements whose copy threw inside the loop, so their old data is erased here as
-                // well. Any exception in this method makes it return false, and the caller then
+                // document. It runs even when the old schema had no elements, but it is skipped
+                // when any element's copy threw inside the loop, so their old data is kept. Any
+                // exception in this method makes it return false, and the caller then
                 // rolls back the whole transaction for this project.
-                doc.EraseSchemaAndAllEntities(oldSchema);
+                if (!copyFailed)
+                    doc.EraseSchemaAndAllEntities(oldSchema);
                 return true;
             }
             catch
@@ -868,8 +873,8 @@ namespace ObsoleteStoragesManager.ManagerNS
         private Entity CopyEntityFromOneToAnother(
             Document doc, Entity oldEntity, List<(Guid oldGuid, Guid newGuid)> guidsFromOneProject)
         {
-            // oldEntity is dereferenced without a null check. A nested field that holds no entity
-            // therefore throws here, and the exception ends up in the caller's per-element catch.
+            // oldEntity is dereferenced without a null check. Callers skip a nested field that
+            // holds no entity, so that field keeps its default in the new entity.
             var oldEntitySchema = oldEntity.Schema;
             var fields = oldEntitySchema.ListFields().ToList();
             var storageGuid = Guid.Empty;
@@ -897,7 +902,10 @@ namespace ObsoleteStoragesManager.ManagerNS
                         var mi = mi0?.MakeGenericMethod(type);
                         var oldFieldValue = mi?.Invoke(oldEntity, new object[] { field.FieldName });
                         if (type.Equals(typeof(Entity)))
-                            newEntity.Set(field.FieldName, CopyEntityFromOneToAnother(doc, oldFieldValue as Entity, guidsFromOneProject));
+                        {
+                            if (IsValidEntity(oldFieldValue as Entity))
+                                newEntity.Set(field.FieldName, CopyEntityFromOneToAnother(doc, oldFieldValue as Entity, guidsFromOneProject));
+                        }
                         else
                         {
                             var setValueToFieldExecutor =

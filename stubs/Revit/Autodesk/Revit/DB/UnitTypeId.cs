@@ -19,6 +19,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId Millimeters { get; } = new ForgeTypeId("autodesk.unit.unit:millimeters-1.0.1");
         public static ForgeTypeId Radians { get; } = new ForgeTypeId("autodesk.unit.unit:radians-1.0.1");
 
+        public static ForgeTypeId Seconds { get; } = new ForgeTypeId("autodesk.unit.unit:seconds-1.0.1");
         public static ForgeTypeId SlopeDegrees { get; } = new ForgeTypeId("autodesk.unit.unit:slopeDegrees-1.0.1");
 
         public static ForgeTypeId SquareFeet { get; } = new ForgeTypeId("autodesk.unit.unit:squareFeet-1.0.1");
