@@ -11,6 +11,7 @@ internal class CategoryVisibilityManager : IViewElementHider
     private IList<View> _views;
     private Document _document;
     private IList<ElementId> _documentElementIds;
+    private bool _genericModelsHidden;
 
     public void HideInViews(Document document, IList<View> viewDatas, IList<ElementId> categoryIds)
     {
@@ -26,6 +27,7 @@ internal class CategoryVisibilityManager : IViewElementHider
         {
             // Clearing the template first lets the category settings below take effect.
             ResetTemplateForView(view);
+            _genericModelsHidden = view.GetCategoryHidden(_document.Settings.Categories[BuiltInCategory.OST_GenericModel].Id);
             ChangeModelCategoryVisibilityByView(view);
             ShowElementCategories(view);
         }
@@ -63,8 +65,8 @@ internal class CategoryVisibilityManager : IViewElementHider
     {
         Category? genericModels = _document.Settings.Categories[BuiltInCategory.OST_GenericModel];
 
-        // Read before unhiding so we know whether generic models were hidden originally.
-        bool genericModelsShow = view.GetCategoryHidden(genericModels.Id);
+        // Read before any unhiding so we know whether generic models were hidden originally.
+        bool genericModelsShow = _genericModelsHidden;
 
         if (view.CanCategoryBeHidden(genericModels.Id))
             view.SetCategoryHidden(genericModels.Id, false);
