@@ -4,7 +4,7 @@ using Autodesk.Revit.UI.Selection;
 using System.Collections.Generic;
 
 /// <summary>
-/// Allows roof soffits, floors and toposolids; the second argument inverts the category filter.
+/// Allows roof soffits, floors and toposolids; the second argument keeps the category filter uninverted.
 /// </summary>
 internal class FilterProvider : ISelectionFilterFactory
 {
@@ -15,7 +15,7 @@ internal class FilterProvider : ISelectionFilterFactory
                 BuiltInCategory.OST_Floors,
                 BuiltInCategory.OST_Toposolid
             }
-            , true);
+            , false);
 
     public ISelectionFilter CreateSelectionFilter(
         UIDocument uiDocument, IRampCreationContext context)
