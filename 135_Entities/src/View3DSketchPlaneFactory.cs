@@ -173,8 +173,12 @@ class View3DSketchPlaneFactory : ISketchPlaneFactory
         var element = new FilteredElementCollector(_document, _view3D.Id).OfCategory(BuiltInCategory.OST_DetailComponents).FirstOrDefault();
         if (element == null)
         {
-            // FirstOrDefault can return null here, and the following Id access would then throw.
+            // FirstOrDefault can return null here, and then no box is returned.
             element = new FilteredElementCollector(_document).OfCategory(BuiltInCategory.OST_DetailComponents).Where(el => el.IsHidden(_view3D)).FirstOrDefault();
+            if (element == null)
+            {
+                return null;
+            }
             _view3D.UnhideElements(new List<ElementId>() { element.Id });
             element.Document.Regenerate();
             var boundingBoxXYZ = element.get_BoundingBox(_view3D);
@@ -248,6 +252,10 @@ class View3DSketchPlaneFactory : ISketchPlaneFactory
     private IList<XYZ> GetSketchRegionPointsFromDetailComponent()
     {
         var boundingBox = GetRegionCoordinates();
+        if (boundingBox == null)
+        {
+            return GetDefaultSketchRegionPoints();
+        }
         // Both corners are pulled 0.1 ft inward along the diagonal, which keeps the points inside
         // the box.
         var normalizeVector = (boundingBox.Max - boundingBox.Min).Normalize();
@@ -321,7 +329,7 @@ class View3DSketchPlaneFactory : ISketchPlaneFactory
 
     private void ResetWorkplaneElementOverrideSettingsInView()
     {
-        if (_workPlaneElement == null)
+        if (_workPlaneElement == null || _overrideGraphicSettings == null)
         {
             return;
         }
@@ -330,8 +338,6 @@ class View3DSketchPlaneFactory : ISketchPlaneFactory
         {
             return;
         }
-        // If OverrideSettingsForWorkPlane never ran, _overrideGraphicSettings is still null at
-        // this point.
         _view3D.SetElementOverrides(_workPlaneElement.Id, _overrideGraphicSettings);
     }
 
