@@ -210,12 +210,11 @@ internal class WorkPlaneActivator : ISketchPlaneFactory
 
     private void ResetRectsOverrides()
     {
-        if (_referenceLevel == null)
+        if (_referenceLevel == null || _overrideGraphicSettings == null)
             return;
         if (!_viewPlan.AreGraphicsOverridesAllowed())
             return;
-        // Writes back the overrides captured by OverrideSettingsForWorkPlane; those must be
-        // captured first.
+        // Writes back the overrides captured by OverrideSettingsForWorkPlane, if it ran.
         _viewPlan.SetElementOverrides(_referenceLevel.Id, _overrideGraphicSettings);
     }
 
@@ -243,10 +242,10 @@ internal class WorkPlaneActivator : ISketchPlaneFactory
 
     private IList<ElementId> GetElementsIdsToHide()
     {
-        // Collects visible, hideable sketch-grid elements in this view except the reference level.
+        // Collects visible, hideable sketch-grid elements in this view except the reference level, if any.
         return new FilteredElementCollector(_document, _viewPlan.Id)
             .OfCategory(BuiltInCategory.OST_IOSSketchGrid)
-            .Where(element => !element.Id.Equals(_referenceLevel.Id))
+            .Where(element => _referenceLevel == null || !element.Id.Equals(_referenceLevel.Id))
             .Where(element => element.CanBeHidden(_viewPlan))
             .Where(element => !element.IsHidden(_viewPlan))
             .Select(element => element.Id)
