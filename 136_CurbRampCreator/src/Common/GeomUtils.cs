@@ -68,7 +68,7 @@ public static class GeomUtils
             // distance of each other count as connected.
             var connectedList = tree.Intersects(currRect).Union(tree.Contains(currRect)).ToList();
 
-            var nextCurve = connectedList.FirstOrDefault(curve => curve != currCurve);
+            var nextCurve = connectedList.FirstOrDefault(curve => curve != currCurve && !handledSet.Contains(curve));
             if (nextCurve != null)
             {
                 handledSet.Add(nextCurve);
@@ -77,9 +77,9 @@ public static class GeomUtils
             }
             else
             {
-                // Only reached when no neighbour other than currCurve was found, so this match
+                // Only reached when no unhandled neighbour other than currCurve was found, so this match
                 // adds nothing the first search missed.
-                nextCurve = connectedList.FirstOrDefault(curve => curve != currCurve && curve.GetEndPoint(0).IsAlmostEqualTo(currCurve.GetEndPoint(1)));
+                nextCurve = connectedList.FirstOrDefault(curve => curve != currCurve && !handledSet.Contains(curve) && curve.GetEndPoint(0).IsAlmostEqualTo(currCurve.GetEndPoint(1)));
                 if (nextCurve != null)
                 {
                     handledSet.Add(nextCurve);
@@ -140,8 +140,8 @@ public static class GeomUtils
 
     /// <summary>
     /// Peels loops from the outside in: each pass takes every loop that lies inside no other
-    /// remaining loop, reverses its curve order and appends it. A pass that takes nothing ends no
-    /// loop, so mutually nested loops would keep the while running.
+    /// remaining loop, reverses its curve order and appends it. A pass that finds no such loop
+    /// takes all remaining loops at once.
     /// </summary>
     public static List<List<Curve>> ReorderByNesting(Document document, List<List<Curve>> curveLoops)
     {
@@ -166,6 +166,11 @@ public static class GeomUtils
                 loopCandidates.Add(targetLoop);
             }
 
+            if (!loopCandidates.Any())
+            {
+                loopCandidates.AddRange(unsortedLoops);
+            }
+
             if (loopCandidates.Any())
             {
                 // Only the order of curves within a loop is reversed; each curve keeps its own
@@ -185,7 +190,7 @@ public static class GeomUtils
     /// </summary>
     public static bool IsInside(Document document, IList<Curve> curveLoop1, IList<Curve> curveLoop2)
     {
-        var points = curveLoop2.SelectMany(curve => curve.Tessellate()).Select(point => point).ToList();
+        var points = curveLoop2.SelectMany(curve => curve.Tessellate()).Select(point => SetElevation(point)).ToList();
         // The boundary is flattened to Z = 0, so the points are effectively compared in plan; a
         // curve that fails to flatten drops out of the boundary.
         var vertCurveList = curveLoop1.Select(FlatCurve).Where(curve => curve != null).ToList();
