@@ -152,13 +152,14 @@ namespace CurbRampCreator.Entities
 
     /// <summary>
     /// Takes the first Solid in the element's default geometry and clones it, so later edits to the
-    /// document do not change the stored copy; if no solid exists the clone gets null.
+    /// document do not change the stored copy; if no solid exists the stored solid is null.
     /// </summary>
     public void GetSolidForTarget(Document doc, Reference targetReference)
     {
       var targetElement = doc.GetElement(targetReference);
       pickedTargetElement = targetElement.Id.ToString();
-      pickedTargetSolid = SolidUtils.Clone(targetElement.get_Geometry(new Options()).FirstOrDefault(g => g is Solid) as Solid);
+      var targetSolid = targetElement.get_Geometry(new Options()).FirstOrDefault(g => g is Solid) as Solid;
+      pickedTargetSolid = targetSolid != null ? SolidUtils.Clone(targetSolid) : null;
     }
 
     /// <summary>
@@ -284,7 +285,7 @@ namespace CurbRampCreator.Entities
               // check is skipped.
               if (elevationParameterDb.AsValueString() != null)
               {
-                var elevationValue = elevationParameterDb.AsDouble();
+                var elevationValue = (doc.GetElement(floorDb.LevelId) as Level).ProjectElevation + elevationParameterDb.AsDouble();
                 // Example: with a host elevation of 10.0 ft, a left bottom start of 9.5 ft forbids
                 // setting the elevation even when the right side is at 10.2 ft.
                 if (rampPoints.LeftSide.StartingPointBot.Z < elevationValue
@@ -302,7 +303,7 @@ namespace CurbRampCreator.Entities
               Parameter elevationParameterDb = hostElement.get_Parameter(BuiltInParameter.TOPOSOLID_HEIGHTABOVELEVEL_PARAM);
               if (elevationParameterDb.AsValueString() != null)
               {
-                var elevationValue = elevationParameterDb.AsDouble();
+                var elevationValue = (doc.GetElement(toposolidDb.LevelId) as Level).ProjectElevation + elevationParameterDb.AsDouble();
                 if (rampPoints.LeftSide.StartingPointBot.Z < elevationValue
                   || rampPoints.RightSide.StartingPointBot.Z < elevationValue)
                   canSetElevation = false;
