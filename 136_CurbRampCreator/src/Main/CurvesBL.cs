@@ -869,15 +869,15 @@ namespace CurbRampCreator.Main
             builder1.OpenConnectedFaceSet(true);
             builder1.AddFace(tesFace1);
             builder1.CloseConnectedFaceSet();
-            builder1.Target = TessellatedShapeBuilderTarget.Solid;
-            builder1.Fallback = TessellatedShapeBuilderFallback.Abort;
+            builder1.Target = TessellatedShapeBuilderTarget.AnyGeometry;
+            builder1.Fallback = TessellatedShapeBuilderFallback.Mesh;
             builder1.Build();
             TessellatedShapeBuilderResult tessRes1 = builder1.GetBuildResult();
             if (tessRes1.GetNumberOfFaceSets() > 0)
             {
                 var outcome = tessRes1.Outcome;
                 if (outcome != TessellatedShapeBuilderOutcome.Nothing)
-                    face1 = (tessRes1.GetGeometricalObjects().First() as Solid).Faces[0];
+                    face1 = (tessRes1.GetGeometricalObjects().First() as Solid)?.Faces[0];
             }
 
 
@@ -892,15 +892,15 @@ namespace CurbRampCreator.Main
             builder2.OpenConnectedFaceSet(true);
             builder2.AddFace(tesFace2);
             builder2.CloseConnectedFaceSet();
-            builder2.Target = TessellatedShapeBuilderTarget.Solid;
-            builder2.Fallback = TessellatedShapeBuilderFallback.Abort;
+            builder2.Target = TessellatedShapeBuilderTarget.AnyGeometry;
+            builder2.Fallback = TessellatedShapeBuilderFallback.Mesh;
             builder2.Build();
             TessellatedShapeBuilderResult tessRes2 = builder2.GetBuildResult();
             if (tessRes2.GetNumberOfFaceSets() > 0)
             {
                 var outcome = tessRes2.Outcome;
                 if (outcome != TessellatedShapeBuilderOutcome.Nothing)
-                    face2 = (tessRes2.GetGeometricalObjects().First() as Solid).Faces[0];
+                    face2 = (tessRes2.GetGeometricalObjects().First() as Solid)?.Faces[0];
             }
 
             var st = boundaryOfRamp.GetEndParameter(0);
@@ -922,8 +922,9 @@ namespace CurbRampCreator.Main
             }
 
             var bl = boundaryOfRamp.Clone();
-            // The clone is trimmed to the two hits; MakeBound throws if the start is not before
-            // the end, for example when the two faces hit in reverse order.
+            // The clone is trimmed to the two hits; when the two faces hit in reverse order, the
+            // parameters are swapped, since MakeBound needs the start before the end.
+            if (st > end) (st, end) = (end, st);
             bl.MakeBound(st, end);
 
             return bl;
