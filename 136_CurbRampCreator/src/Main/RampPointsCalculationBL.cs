@@ -1099,9 +1099,9 @@ namespace CurbRampCreator.Main
                                 if (searchedTuple.Item2.ParameterOnEdge < searchedTuple.Item1.ParameterOnEdge)
                                 {
                                     if ((parameterMDL >= searchedTuple.Item1.ParameterOnEdge && parameterMDL <= indexEnd))
-                                        parameter = (parameterMDL - searchedTuple.Item1.ParameterOnEdge) / (indexEnd - searchedTuple.Item1.ParameterOnEdge + searchedTuple.Item2.ParameterOnEdge);
+                                        parameter = (parameterMDL - searchedTuple.Item1.ParameterOnEdge) / (indexEnd - searchedTuple.Item1.ParameterOnEdge + searchedTuple.Item2.ParameterOnEdge - indexStart);
                                     else if ((parameterMDL >= indexStart && parameterMDL <= searchedTuple.Item2.ParameterOnEdge))
-                                        parameter = (indexEnd - searchedTuple.Item1.ParameterOnEdge + parameterMDL) / (indexEnd - searchedTuple.Item1.ParameterOnEdge + searchedTuple.Item2.ParameterOnEdge);
+                                        parameter = (indexEnd - searchedTuple.Item1.ParameterOnEdge + parameterMDL - indexStart) / (indexEnd - searchedTuple.Item1.ParameterOnEdge + searchedTuple.Item2.ParameterOnEdge - indexStart);
                                 }
                                 else
                                 {
