@@ -36,8 +36,8 @@ namespace CurbRampCreator.Main.Selection.Highlight
 
             // Joins with a neighbour that starts where this mark ends, or ends where this mark
             // starts; the match is exact, so neighbours that only nearly touch stay separate.
-            double neighbourStart = _highLightedParts.FirstOrDefault(hp => hp.Start == end)?.Start ?? start;
-            double neighbourEnd = _highLightedParts.FirstOrDefault(hp => hp.End == start)?.End ?? end;
+            double neighbourStart = _highLightedParts.FirstOrDefault(hp => hp.End == start)?.Start ?? start;
+            double neighbourEnd = _highLightedParts.FirstOrDefault(hp => hp.Start == end)?.End ?? end;
 
             // Drops marks that are empty, reversed or shorter than the tolerance; nothing is
             // recorded or returned then.
@@ -70,8 +70,8 @@ namespace CurbRampCreator.Main.Selection.Highlight
 
         public void Highlight(double start, double end)
         {
-            double neighbourStart = _highLightedParts.FirstOrDefault(hp => hp.Start == end)?.Start ?? start;
-            double neighbourEnd = _highLightedParts.FirstOrDefault(hp => hp.End == start)?.End ?? end;
+            double neighbourStart = _highLightedParts.FirstOrDefault(hp => hp.End == start)?.Start ?? start;
+            double neighbourEnd = _highLightedParts.FirstOrDefault(hp => hp.Start == end)?.End ?? end;
 
             if (neighbourStart + IntersectionTolerance >= neighbourEnd)
             {
