@@ -75,14 +75,16 @@ namespace CurbRampCreator.SelectionFilters
                     options.View = _document.ActiveView;
                     GeometryElement geometryElement = targetHostObject.get_Geometry(options);
                     List<Face> faces = new List<Face>();
+                    List<Solid> solids = new List<Solid>();
                     foreach (GeometryObject geometryObject in geometryElement)
                     {
                         Solid solid = geometryObject as Solid;
                         if (solid != null)
                         {
                             // When the element holds several solids, the last one found is kept as
-                            // the baseline.
+                            // a fallback baseline.
                             _selectedElementSolidBaseline = solid;
+                            solids.Add(solid);
                             faces.AddRange(solid.Faces.Cast<Face>());
                         }
                     }
@@ -105,6 +107,7 @@ namespace CurbRampCreator.SelectionFilters
                             {
                                 // The solid and a clone are stored so later steps can change the
                                 // clone and keep the original.
+                                _selectedElementSolidBaseline = solids.FirstOrDefault(s => s.Edges.Cast<Edge>().Any(ed => ed.Reference != null && ed.Reference.ConvertToStableRepresentation(_document) == selectedEdgeUUID)) ?? _selectedElementSolidBaseline;
                                 _selectedElementSolid = _selectedElementSolidBaseline;
                                 _selectedElementSolidClone = SolidUtils.Clone(_selectedElementSolidBaseline);
                                 _selectedHostObject = targetElement;
