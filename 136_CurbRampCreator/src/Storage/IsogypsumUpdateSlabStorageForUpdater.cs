@@ -48,9 +48,8 @@ namespace CurbRampCreator.Storage
                     doc.Regenerate();
                 }
                 Autodesk.Revit.DB.ExtensibleStorage.Entity entity2 = new Autodesk.Revit.DB.ExtensibleStorage.Entity(schema);
-                // Looks up a field named EnableUpdater, which differs from the I0 to I9 names
-                // added above.
-                var _s2 = schema.GetField("EnableUpdater");
+                // Looks up the first field, I0, of the I0 to I9 names added above.
+                var _s2 = schema.GetField("I0");
                 // The flag is stored as the text from bool.ToString.
                 entity2.Set<string>(_s2, flag.ToString());
                 dataStorage.SetEntity(entity2);
