@@ -33,7 +33,7 @@ class CurveChainCollector : CurveChainGrouper
             var xyz1 = currentCurve.GetEndPoint(1);
             var contactCurve0 = GetCurveAtExtremes(xyz0, searchTree);
             var contactCurve1 = GetCurveAtExtremes(xyz1, searchTree);
-            var curvesOnExtreme = contactCurve0.Concat(contactCurve1).ToList();
+            var curvesOnExtreme = contactCurve0.Concat(contactCurve1).Distinct().ToList();
             foreach (var curveInQueue in curvesOnExtreme)
             {
               
