@@ -27,6 +27,12 @@ internal sealed class LinkedCurveIndex : CurveResolver
     /// surface's curves.
     /// </summary>
     private Dictionary<Reference, IList<HashSet<Curve>>> curveLoops;
+
+    /// <summary>
+    /// A mapping containing as keys the curves taken from linked models, and as values the link document that owns
+    /// their graphics styles.
+    /// </summary>
+    private Dictionary<Curve, Document> linkedCurveDocuments;
     
     /// <summary>
     /// The document
@@ -59,6 +65,7 @@ internal sealed class LinkedCurveIndex : CurveResolver
         uiDocument = arg;
         surfaceMeshes = new Dictionary<Reference, RTree<Curve>>();
         curveLoops = new Dictionary<Reference, IList<HashSet<Curve>>>();
+        linkedCurveDocuments = new Dictionary<Curve, Document>();
     }
 
     /// <summary>
@@ -69,6 +76,7 @@ internal sealed class LinkedCurveIndex : CurveResolver
     {
         surfaceMeshes = null;
         curveLoops = null;
+        linkedCurveDocuments = null;
     }
     
     public Curve CalcClosestCurveToWorldPoint(Reference reference)
@@ -166,7 +174,8 @@ internal sealed class LinkedCurveIndex : CurveResolver
 
     private bool IsCurveVisible(View viewDirection, Curve curve)
     {
-        var graphicStyle = document.GetElement(curve.GraphicsStyleId) as GraphicsStyle;
+        var styleDocument = linkedCurveDocuments.TryGetValue(curve, out var linkDocument) ? linkDocument : document;
+        var graphicStyle = styleDocument.GetElement(curve.GraphicsStyleId) as GraphicsStyle;
         if (graphicStyle == null)
         {
             return false;
@@ -248,7 +257,12 @@ internal sealed class LinkedCurveIndex : CurveResolver
             var tr = instance.GetTotalTransform();
             // Curves from a link are moved by the instance's total transform, so they share host
             // coordinates with Reference.GlobalPoint.
-            return result.Select(curve => curve.CreateTransformed(tr)).ToList();
+            var transformed = result.Select(curve => curve.CreateTransformed(tr)).ToList();
+            foreach (var curve in transformed)
+            {
+                linkedCurveDocuments[curve] = instance.GetLinkDocument();
+            }
+            return transformed;
         }
         return ExtractCurvesFromElement(element);
     }
