@@ -251,6 +251,20 @@ namespace EnvLoader.Tests
             Assert.False(FiltersFactory.GetHostFilter().PassesFilter(new Wall()));
         }
 
+        // A topography's edges are its triangles' edges less those two triangles share: two triangles over a square give one closed loop of four.
+        [Fact]
+        public void ATopographyGivesItsOutlineAsOneClosedLoop()
+        {
+            var doc = new Document();
+            var p = new List<XYZ> { new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(10, 10, 0), new XYZ(0, 10, 0) };
+            var surface = TopographySurface.Create(doc, p, new List<PolymeshFacet> { new PolymeshFacet(0, 1, 2), new PolymeshFacet(0, 2, 3) });
+
+            var collector = new PasteCurb.Common.EdgeCollectorNS.EdgeCollector(surface);
+
+            Assert.True(collector.IsValid);
+            Assert.Equal(4, Assert.Single(collector.Loops).Count);
+        }
+
         // Hosts whose curves were picked get their framework lock back when the pick ends, also after one of them was deleted.
         [Fact]
         public void PickedHostsGetTheirLockBack_AlsoWhenOneWasDeleted()

@@ -15,8 +15,8 @@ namespace PasteCurb.Common.Comparers.RTreeLineComparerNS
     public class RTreeLineComparer
     {
 	    /// <summary>
-	    /// Keeps the first of overlapping collinear lines and drops later lines that one of them
-	    /// contains.
+	    /// Keeps only lines that lie within no other line: a later line that contains or lies in a
+	    /// kept line removes it and is not added, so an edge shared by two mesh triangles drops out.
 	    /// </summary>
 	    public static IList<Line> Distinct(IList<Line> curveList, Document doc)
         {
@@ -31,11 +31,11 @@ namespace PasteCurb.Common.Comparers.RTreeLineComparerNS
                                       .ToList()
                                       .Where(
                                              xLineExist =>
-                                                 !LineContains(xCurve,
+                                                 LineContains(xCurve,
                                                                xLineExist))
                                       .ToList();
-                // A later line that overlaps but is not contained removes the kept line it meets
-                // and is not added itself.
+                // A later line that is collinear with a kept line it meets, one containing the other,
+                // removes the kept line and is not added itself.
                 if (collection.Any())
                 {
                     collectionToReturn = collectionToReturn.Except(collection)
