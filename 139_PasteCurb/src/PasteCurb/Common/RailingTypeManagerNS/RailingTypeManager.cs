@@ -455,14 +455,14 @@ public static class RailingTypeManager
     }
 
     /// <summary>
-    /// When the type has no usable profile, the lookup yields null and the overload below it
-    /// dereferences profile.
+    /// When the type has no usable profile, the lookup yields null and no info is returned.
     /// </summary>
     public static ProfileInfo GetInfo(RailingType railingType)
     {
         var document = railingType.Document;
         var profileId = GetProfileId(railingType);
         var profileFam = document.GetElement(profileId) as FamilySymbol;
+        if (profileFam == null) return null;
         
         return GetInfo(profileFam);
     }
