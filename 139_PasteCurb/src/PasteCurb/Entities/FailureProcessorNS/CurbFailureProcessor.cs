@@ -145,7 +145,7 @@ public class CurbFailureProcessor : ICurbFailureProcessor, IFailuresPreprocessor
     /// </summary>
     private IList<ElementId> GetFixedIds(IEnumerable<Element> elements)
     => elements.SelectMany(RailingToOpeningIdentityStorageV2.GetLinkedElementsId)
-        .Distinct().Select(GetElement).Select(x => x.Id).ToList();
+        .Distinct().Select(GetElement).Where(x => x != null).Select(x => x.Id).ToList();
 
     private bool IsTarget(FailureMessageAccessor message)
     => _failureDefinitionIds.Any(f => f == message.GetFailureDefinitionId());
