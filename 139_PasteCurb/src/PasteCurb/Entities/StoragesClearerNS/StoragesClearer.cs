@@ -40,6 +40,6 @@ public class StoragesClearer :
     {
         return RailingToOpeningIdentityStorageV2.GetLinkedElementsId(curbOrRailing)
            .Select(curbOrRailing.Document.GetElement)
-           .Any();
+           .Any(e => e != null);
     }
 }
