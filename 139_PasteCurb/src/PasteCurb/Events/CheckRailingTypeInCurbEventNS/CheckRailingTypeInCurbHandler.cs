@@ -127,7 +127,7 @@ namespace PasteCurb.Events.CheckRailingTypeInCurbEventNS
                 .SelectMany(RailingToOpeningIdentityStorageV2.GetLinkedElementsId)
                 .Distinct()
                 .Select(_doc.GetElement)
-                .Where(el => el.Category.Id.IntegerValue == (int)BuiltInCategory.OST_CurtainWallMullions)
+                .Where(el => el != null && el.Category.Id.IntegerValue == (int)BuiltInCategory.OST_CurtainWallMullions)
                 .Select(x => x.Id)
                 .ToList();
 
@@ -225,7 +225,7 @@ namespace PasteCurb.Events.CheckRailingTypeInCurbEventNS
             // openings.
             var oldOpeningsIds = RailingToOpeningIdentityStorageV2.GetLinkedElementsId(curb)
                 .Select(_doc.GetElement)
-                .Where(el => el.Category.IsClassOrSubClassOf(BuiltInCategory.OST_CurtainWallMullions))
+                .Where(el => el != null && el.Category.IsClassOrSubClassOf(BuiltInCategory.OST_CurtainWallMullions))
                 .Select(x => x.Id)
                 .ToList();
 
