@@ -265,6 +265,19 @@ namespace EnvLoader.Tests
             Assert.Equal(4, Assert.Single(collector.Loops).Count);
         }
 
+        // Loops are peeled from the outside in: the outline comes first, counter-clockwise, and the hole in it next, clockwise.
+        [Fact]
+        public void AnOutlineComesBeforeItsHole()
+        {
+            var p = new[] { new XYZ(3, 3, 0), new XYZ(6, 3, 0), new XYZ(6, 6, 0), new XYZ(3, 6, 0) };
+            var hole = Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])).ToList();
+
+            var loops = PasteCurb.Utils.GeomUtilsNS.GeomUtils.ReorderByNesting(new List<List<Curve>> { hole, Square(0).ToList() });
+
+            Assert.Equal(0, loops[0].Min(c => c.GetEndPoint(0).X), 6);
+            Assert.Equal(3, loops[1].Min(c => c.GetEndPoint(0).X), 6);
+        }
+
         // Hosts whose curves were picked get their framework lock back when the pick ends, also after one of them was deleted.
         [Fact]
         public void PickedHostsGetTheirLockBack_AlsoWhenOneWasDeleted()

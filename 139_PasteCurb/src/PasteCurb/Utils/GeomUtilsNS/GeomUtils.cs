@@ -24,7 +24,7 @@ namespace PasteCurb.Utils.GeomUtilsNS
             foreach (Curve curve in curveList)
             {
                 WireframeBuilder wireframeBuilder = new WireframeBuilder();
-                ElementId categoryId = new ElementId(BuiltInCategory.OST_GenericAnnotation);
+                ElementId categoryId = new ElementId(BuiltInCategory.OST_GenericModel);
                 wireframeBuilder.AddCurve(curve);
                 DirectShape.CreateElement(doc, categoryId).SetShape(wireframeBuilder);
             }
@@ -41,7 +41,7 @@ namespace PasteCurb.Utils.GeomUtilsNS
                 return null;
             }
             WireframeBuilder wireframeBuilder = new WireframeBuilder();
-            ElementId categoryId = new ElementId(BuiltInCategory.OST_GenericAnnotation);
+            ElementId categoryId = new ElementId(BuiltInCategory.OST_GenericModel);
             wireframeBuilder.AddCurve(curve);
             DirectShape ds = DirectShape.CreateElement(doc, categoryId);
             ds.SetShape(wireframeBuilder);
@@ -49,7 +49,7 @@ namespace PasteCurb.Utils.GeomUtilsNS
         }
         public static DirectShape CreateDirectShape(Document doc, GeometryObject geometryObject)
         {
-            ElementId categoryId = new ElementId(BuiltInCategory.OST_GenericAnnotation);
+            ElementId categoryId = new ElementId(BuiltInCategory.OST_GenericModel);
             DirectShape ds = DirectShape.CreateElement(doc, categoryId);
             ds.SetShape(new List<GeometryObject>() { geometryObject });
             return ds;
@@ -58,7 +58,7 @@ namespace PasteCurb.Utils.GeomUtilsNS
         {
             if (!curveList.IsNotNullOrEmpty()) return null;
             WireframeBuilder wireframeBuilder = new WireframeBuilder();
-            ElementId categoryId = new ElementId(BuiltInCategory.OST_GenericAnnotation);
+            ElementId categoryId = new ElementId(BuiltInCategory.OST_GenericModel);
             curveList.ForEach((curve) => wireframeBuilder.AddCurve(curve));
             DirectShape ds = DirectShape.CreateElement(doc, categoryId);
             ds.SetShape(wireframeBuilder);
@@ -513,15 +513,14 @@ namespace PasteCurb.Utils.GeomUtilsNS
 
                         if (IsCurveStartEndPartiallyInCurve(curve1, curve2))
                         {
-                            if (edgeCollector.IsCurvePresent(curve1))
+                            if (edgeCollector.IsCurvePresent(curve1) && IsCurveStartEndPartiallyInCurve(curve2, curve1))
                             {
                                 curve1 = result[i2];
                                 curve2 = result[i];
                             }
 
                             curve3 = SplitCurve(curve1, curve2);
-                            // Only the cut piece stays; the rest of the curve is dropped. If
-                            // SplitCurve returned null, a null entry is added.
+                            // Only the cut piece stays; the rest of the curve is dropped.
                             result = result.Except(new List<Curve> { curve1 }).ToList();
                             result.Add(curve3);
                             hasResult = true;
@@ -770,7 +769,10 @@ namespace PasteCurb.Utils.GeomUtilsNS
 
 
                     if (i != -1)
+                    {
                         result.Add(Line.CreateBound(polyLine.GetCoordinate(j), polyLine.GetCoordinate(i)));
+                        j = i - 1;
+                    }
                 }
                 return result;
             }
@@ -862,7 +864,7 @@ namespace PasteCurb.Utils.GeomUtilsNS
                 for (var i = 0; i < timeout.Count; i++)
                 {
                     var curveList = timeout[i];
-                    if (!timeout.Where((_, i2) => i2 != i).Any(curveList2 => IsInside(curveList, curveList2)))
+                    if (!timeout.Where((_, i2) => i2 != i).Any(curveList2 => IsInside(curveList2, curveList)))
                         curvesByNestingLevel.Add(curveList);
                 }
 
