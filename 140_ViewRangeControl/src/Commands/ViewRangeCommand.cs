@@ -31,8 +31,9 @@ namespace ViewRangeControl.Commands {
             ViewRangeSettings.ExternalEvent = ExternalEvent.Create(new ViewRangeExternalHandler());
             ViewRangeSettings.WindowRoot = GetWindowRoot();
             // Disables the main Revit window so the user cannot edit while the view window is
-            // open; this fails if the root window could not be found.
-            ViewRangeSettings.WindowRoot.IsEnabled = false;
+            // open; this is skipped if the root window could not be found.
+            if (ViewRangeSettings.WindowRoot != null)
+                ViewRangeSettings.WindowRoot.IsEnabled = false;
             var wPlan = new WindowViewsUI();
             return Result.Succeeded;
         }
