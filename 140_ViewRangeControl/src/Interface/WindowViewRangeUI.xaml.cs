@@ -168,7 +168,7 @@ namespace ViewRangeControl.Interface
                         .Where(x => x.Tag.ToString().Equals(PlanViewRange.Unlimited.ToString())).FirstOrDefault();
                     ComboBoxTop.SelectedItem = item;
                 }
-                else if (topElem.Equals(new ElementId(-2L)))
+                else if (topElem.Equals(PlanViewRange.LevelAbove))
                 {
                     TextBlock item = ComboBoxTop.Items.Cast<TextBlock>()
                         .Where(x => x.Tag.ToString().Equals(PlanViewRange.LevelAbove.ToString())).FirstOrDefault();
