@@ -62,8 +62,8 @@ namespace NordeZa.TopographyTools.TopoCreationToolsNS.TopoFromFacesNS
 
         /// <summary>
         /// Only the first point in any box-sized neighbourhood is stored, so near duplicates from
-        /// adjacent faces share one index. Points that are not stored still go into the surface's
-        /// point list.
+        /// adjacent faces share one index. CollectPoints drops the same neighbours first, so every
+        /// point in the surface's point list is stored.
         /// </summary>
         private RTree<(XYZ, int)> CreateRTree(IList<XYZ> points)
         {
@@ -82,7 +82,17 @@ namespace NordeZa.TopographyTools.TopoCreationToolsNS.TopoFromFacesNS
 
         private IList<XYZ> CollectPoints(IList<Mesh> meshes)
         {
-            return meshes.SelectMany(s => s.Vertices).ToList();
+            var rTree = new RTree<(XYZ, int)>();
+            var result = new List<XYZ>();
+            foreach (var point in meshes.SelectMany(s => s.Vertices))
+            {
+                var rectangle = CreateRectangleFromPoint(point);
+                if (rTree.Intersects(rectangle).Any()) continue;
+                rTree.Add(rectangle, (point, result.Count));
+                result.Add(point);
+            }
+
+            return result;
         }
 
         private IList<Mesh> CollectMeshes(IList<Face> faces, double level)
