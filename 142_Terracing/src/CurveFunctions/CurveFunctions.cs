@@ -289,7 +289,7 @@ namespace Terracing.CurveFunctions
         /// </summary>
         public static List<CurveLoop> SimplificationCurveLoop(this CurveLoop curveLoop)
         {
-            curveLoop = SimplificationStraightLines(curveLoop);
+            curveLoop = SimplificationStraightLines(curveLoop) ?? curveLoop;
             curveLoop = CurveFunctionsNamespace.CurveFunctions.SimplificationPoints(curveLoop);
 
             var c = Clipper.ClipperCurveLoop.SimplifyPolygon(curveLoop);
