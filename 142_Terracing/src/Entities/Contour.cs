@@ -50,11 +50,11 @@ namespace Terracing.Entities
                         // the other loop; a partial overlap records nothing.
                         if (count.Equals(points.Count)) 
                         { 
-                            if(!contour.ChilredContours.Contains(otherContour.Id)) contour.ChilredContours.Add(otherContour.Id);
-                            otherContour.InsideAnotherContour = true;
+                            if(!otherContour.ChilredContours.Contains(contour.Id)) otherContour.ChilredContours.Add(contour.Id);
+                            contour.InsideAnotherContour = true;
                             // When several loops contain this one, the parent is the last one
                             // visited, not necessarily the innermost.
-                            otherContour.ParentId = contour.Id;
+                            contour.ParentId = otherContour.Id;
                         }
                     } 
                 }
