@@ -131,10 +131,13 @@ namespace Terracing.Geometry
             // Boundary detection relies on TriangleEdge equality and hashing: an edge shared by
             // two triangles must compare equal to its twin regardless of direction, so it forms a
             // group of two. Edges appearing exactly once lie on the mesh outline.
-            var boundaryEdges = edges.GroupBy(x => x)
+            // Vertex indices are local to each mesh, so edges are grouped within their own mesh.
+            var meshIds = meshes.SelectMany((m, k) => Enumerable.Repeat(k, m.NumTriangles * 3)).ToList();
+            var boundaryEdges = edges.Select((x, i) => new { MeshId = meshIds[i], Edge = x })
+                .GroupBy(x => x)
                 .AsParallel()
                 .Where(x => x.Count().Equals(1))
-                .Select(x => x.Key)
+                .Select(x => x.Key.Edge)
                 .ToList();
 
             return boundaryEdges;
