@@ -153,8 +153,8 @@ namespace Terracing.Geometry
         }
 
         /// <summary>
-        /// Turns each face into one TessellatedFace from its boundary points; points from all
-        /// loops, including inner ones, go into one outline.
+        /// Turns each face into one TessellatedFace from its boundary points; each loop,
+        /// including inner ones, becomes its own outline.
         /// </summary>
         public static List<TessellatedFace> CreateTessellatedFaces(List<Face> faces)
         {
@@ -166,7 +166,7 @@ namespace Terracing.Geometry
             {
                 List<CurveLoop> curveLoops = face.GetEdgesAsCurveLoops().ToList();
                 
-                List<XYZ> allPoints = new List<XYZ>();
+                List<IList<XYZ>> allLoops = new List<IList<XYZ>>();
 
                 foreach (CurveLoop curveLoop in curveLoops)
                 {
@@ -175,12 +175,15 @@ namespace Terracing.Geometry
                     foreach (Curve curve in curveLoop)
                     {
                         List<XYZ> curvePoints = curve.Tessellate().ToList();
-                        allPoints.AddRange(curvePoints);
+                        curveLoopPoints.AddRange(curvePoints);
                     }
+
+                    allLoops.Add(curveLoopPoints);
                 }
 
                 // удаление слишком близких точек
 
+                foreach (IList<XYZ> allPoints in allLoops)
                 for(int i = 0; i < allPoints.Count; )
                 {
                     int next = i == allPoints.Count - 1 ? 0 : i + 1;
@@ -204,7 +207,7 @@ namespace Terracing.Geometry
                     }
                 }
 
-                TessellatedFace tessellatedFace = new TessellatedFace(allPoints, ElementId.InvalidElementId);
+                TessellatedFace tessellatedFace = new TessellatedFace(allLoops, ElementId.InvalidElementId);
 
                 tessellatedFaces.Add(tessellatedFace);
             }
