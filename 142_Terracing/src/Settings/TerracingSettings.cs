@@ -66,8 +66,8 @@ namespace Terracing.Settings
                 ProductCategory = (ProductCategory)windowSettings.cbxCategory.SelectedIndex;
                 // The type is matched by name only, across every element type in the document.
                 // First() throws if nothing matches, and that is handled by the catch. With
-                // duplicate names the first match wins, whatever its category.
-                ProductType = new FilteredElementCollector(GlobalVars.Doc).WhereElementIsElementType().OfClass(typeof(ElementType)).Cast<ElementType>().Where(x => x.Name.Equals((windowSettings.cbxProductType.SelectedItem as System.Windows.Controls.TextBlock).Text)).First();
+                // duplicate names a type whose class matches the chosen category is preferred.
+                ProductType = new FilteredElementCollector(GlobalVars.Doc).WhereElementIsElementType().OfClass(typeof(ElementType)).Cast<ElementType>().Where(x => x.Name.Equals((windowSettings.cbxProductType.SelectedItem as System.Windows.Controls.TextBlock).Text)).OrderBy(x => x.GetType().Name == ProductCategory.ToString() + "Type" ? 0 : 1).First();
 
                 // The same variable is reused for all four fields and reset before each, so a field
                 // whose text fails to parse gets 0.
