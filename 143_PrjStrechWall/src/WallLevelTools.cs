@@ -120,8 +120,10 @@ internal static class WallLevelTools
                     if (parameter.IsReadOnly)
                     {
                         // The wall gets a level top, so the new top offset is the old unconnected
-                        // height plus base offset plus input. For example, 10 + 1 + 2 gives 13.
-                        num2 = (element.get_Parameter(UnconnectedHeightParameter).AsDouble() + element.get_Parameter(BaseOffsetParameter).AsDouble()) + num2;
+                        // height plus base offset plus input, shifted by the elevation of the base
+                        // level above the chosen level. For example, with the chosen level at the
+                        // base level, 10 + 1 + 2 gives 13.
+                        num2 = (element.get_Parameter(UnconnectedHeightParameter).AsDouble() + element.get_Parameter(BaseOffsetParameter).AsDouble()) + num2 + (((Level)curDoc.GetElement(element.LevelId)).Elevation - chooseLevel.Elevation);
                         // The top constraint is set before the top offset, because the offset was
                         // read-only until the wall had a level top.
                         element.get_Parameter(TopConstraintParameter).Set(chooseLevel.Id);
@@ -135,11 +137,15 @@ internal static class WallLevelTools
                 }
                 if (exHigh_input_Din != 0.0)
                 {
-                    // This runs after the offset step. For a wall that was just tied to a level,
-                    // it reads the height as it stands after that change.
+                    // This runs after the offset step. For a wall with a level top, including one
+                    // just tied to a level, the height is read-only, so the amount goes to its top offset.
                     Parameter parameter = element.get_Parameter(UnconnectedHeightParameter);
+                    if (parameter.IsReadOnly)
+                    {
+                        parameter = element.get_Parameter(TopOffsetParameter);
+                    }
                     double num2 = exHigh_input_Din;
-                    num2 = element.get_Parameter(UnconnectedHeightParameter).AsDouble() + num2;
+                    num2 = parameter.AsDouble() + num2;
                     parameter.Set(num2);
                 }
             }
