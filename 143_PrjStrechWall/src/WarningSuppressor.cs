@@ -11,12 +11,13 @@ internal sealed class WarningSuppressor : IFailuresPreprocessor
     {
         IList<FailureMessageAccessor> ls =
             fail.GetFailureMessages();
-        // Every failure message is passed to DeleteWarning, regardless of its definition id; the
+        // Every warning-severity failure message is passed to DeleteWarning, regardless of its definition id; the
         // id lookup result is unused.
         foreach (FailureMessageAccessor current in ls)
         {
             current.GetFailureDefinitionId();
-            fail.DeleteWarning(current);
+            if (current.GetSeverity() == FailureSeverity.Warning)
+                fail.DeleteWarning(current);
         }
         // Continue lets the transaction commit once the warnings are removed.
         return FailureProcessingResult.Continue;
