@@ -10,7 +10,7 @@ internal sealed class NoSelectionFilter : ISelectionFilter
     private readonly IPointDragHandler progressBar;
     public bool AllowElement(Element element)
     {
-        if (progressBar.EndDrag())
+        if (progressBar != null && progressBar.EndDrag())
         {
             progressBar.EndDrag();
         }
