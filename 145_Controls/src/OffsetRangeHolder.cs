@@ -5,12 +5,13 @@ internal sealed partial class OffsetRangeHolder
     private double offset;
 
     /// <summary>
-    /// Both inputs are validated, but neither is copied into the fields, so the fields keep their
-    /// default values.
+    /// Both inputs are validated and then copied into the fields.
     /// </summary>
     public OffsetRangeHolder(PointBaseKind pointBaseKind, double offset)
     {
         ValidateInput(pointBaseKind);
         ValidateInput(offset);
+        this.pointBaseKind = pointBaseKind;
+        this.offset = offset;
     }
 }
