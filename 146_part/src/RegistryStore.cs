@@ -261,7 +261,7 @@ internal sealed class RegistryStore
 
     /// <summary>
     /// The key must already exist when the handle is opened. If it is created inside this call, the
-    /// earlier null handle is still the one used.
+    /// handle is opened again before the value is written.
     /// </summary>
     public static bool WriteValue(string keyPath, string valueName, string value)
     {
@@ -298,6 +298,8 @@ internal sealed class RegistryStore
                 registryKey2.Close();
                 return result;
             }
+
+            registryKey2 = (Microsoft.Win32.RegistryKey)NewLateBinding.LateGet(registryKey, null, text, new object[] { keyPath, true }, null, null, null);
         }
 
         registryKey2.SetValue(valueName, value);
