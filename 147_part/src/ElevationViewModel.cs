@@ -93,7 +93,7 @@ internal sealed class ElevationViewModel : INotifyPropertyChanged
             // ignored
         }
 
-        if (isLightTheme)
+        if (!isLightTheme)
         {
             var bc = new BrushConverter();
             BackgroundColor = (Brush)bc.ConvertFrom("#1D1D1D");
@@ -103,7 +103,7 @@ internal sealed class ElevationViewModel : INotifyPropertyChanged
 
         var bc2 = new BrushConverter();
 
-        BackgroundColor = (Brush)bc2.ConvertFrom("#343434");
+        BackgroundColor = (Brush)bc2.ConvertFrom("#EDEDED");
 
 
     }
