@@ -72,7 +72,11 @@ namespace PlantMixParameterSettings.Common
             string separator;
 
             var parameterSettings = StorageUtils.GetFromDocument(activeDoc, JsonDataKeys.PlantingMixParameterKey);
+            if (string.IsNullOrEmpty(parameterSettings))
+                return;
             var jsonData = JsonConvert.DeserializeObject<JsonPlantingMixParameter>(parameterSettings);
+            if (jsonData == null)
+                return;
 
             attributeNames = jsonData.Attributes;
             types = jsonData.Types;
@@ -761,6 +765,7 @@ namespace PlantMixParameterSettings.Common
                                 break;
                             }
                         }
+                        editDoc.Close(false);
                         if (prmFound)
                         {
                             // Types of other tag families that also hold the parameter are passed
