@@ -52,6 +52,7 @@ public static class Main
                     break;
                 }
             }
+            editDoc.Close(false);
             if (exist)
             {
                 FamilySymb famlSymb = new FamilySymb();
@@ -230,7 +231,7 @@ public static class Main
 
     /// <summary>
     /// On first use, creates the parameter, the default attributes (Coverage and Type with ", "
-    /// omitted as separator text), and the default tag, all in one transaction group so they undo
+    /// as separator text), and the default tag, all in one transaction group so they undo
     /// as a single step.
     /// </summary>
     public static void SilentCreatingDefaultSettings(Document doc)
@@ -262,9 +263,8 @@ public static class Main
                         BuiltInName = (BuiltInParameter)(-1002001)
                     }
                 };
-                // The third argument is stored as the separator, so the saved separator here is
-                // this transaction text.
-                UpdateAssemblyParameterAttributes(doc, editingParameters, "Auto-assembly: Select Plant parameter.");
+                // The third argument is stored as the separator.
+                UpdateAssemblyParameterAttributes(doc, editingParameters, ", ");
 
             }
             else
@@ -290,7 +290,7 @@ public static class Main
                         BuiltInName = (BuiltInParameter)(-1002001)
                     }
                 };
-                    UpdateAssemblyParameterAttributes(doc, editingParameters, "Auto-assembly: Select Plant parameter.");
+                    UpdateAssemblyParameterAttributes(doc, editingParameters, ", ");
                 }
             }
             //set tag file
