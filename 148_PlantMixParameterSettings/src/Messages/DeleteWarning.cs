@@ -33,7 +33,8 @@ public static class DeleteWarning
         List<FailureMessageAccessor> failMsgAccessors = failAss.GetFailureMessages().ToList();
         foreach (FailureMessageAccessor failMsgAccess in failMsgAccessors)
         {
-            failAss.DeleteWarning(failMsgAccess);
+            if (failMsgAccess.GetSeverity() == FailureSeverity.Warning)
+                failAss.DeleteWarning(failMsgAccess);
         }
     }
 }
