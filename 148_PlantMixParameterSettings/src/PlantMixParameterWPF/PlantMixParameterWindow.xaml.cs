@@ -737,7 +737,7 @@ namespace PlantMixParameterSettings.PlantMixParameterWPF
 
       Dispatcher.BeginInvoke(new ThreadStart(() =>
       {
-        currentTextBox.DataContext = null;
+        if (choosedParam != null) currentTextBox.DataContext = choosedParam;
       }));
 
     }
