@@ -95,6 +95,8 @@ internal sealed class MouseHook
 
     private async Task RaiseMouseMoveAsync(MouseEventArgs args) 
     {
+        try
+        {
         if (mouseMoveHandlers != null)
         {
             Delegate[] array = mouseMoveHandlers.GetInvocationList();
@@ -140,10 +142,17 @@ internal sealed class MouseHook
             if (!focusedFound)
                 MouseHookHelper.EnsureHookRemoved();
         }
-
+        }
+        catch (Exception ex)
+        {
+            System.Diagnostics.Debug.WriteLine(ex);
+        }
+        finally
+        {
         // Clearing this lets the next mouse move start a new dispatch.
         pendingMove?.SetResult(true);
         pendingMove = null;
+        }
     }
 
     public void UninstallHook()
