@@ -28,7 +28,7 @@ internal sealed class BoundingBoxCache {
     private BoundingBoxXYZ Add(ElementId id)
     {
         var bounds = GetUnionBox(id);
-        _dictionary.Add(id, bounds);
+        if (bounds != null) _dictionary.Add(id, bounds);
         return bounds;
     }
     
