@@ -99,6 +99,18 @@ namespace EnvLoader.Tests
             Assert.All(primary, n => Assert.Equal(1.0, CurveLoopGeometry.GetLoopArea(n.GetOutline()), 6));
         }
 
+        // A loop too small to keep is left out of the merge of offset loops; the others still merge by their own places.
+        [Fact]
+        public void MergeOffsetLoops_ALoopTooSmallToKeep_LeavesTheOthersWhole()
+        {
+            var group = Guid.NewGuid();
+
+            var loops = SoftscapeArea.CurveLoopOffsetter.MergeOffsetLoops(new List<LoopNode> { Square(0, 0, 1e-7, group), Square(0, 0, 1, group), Square(3, 0, 1, group) }, null);
+
+            Assert.Equal(2, loops.Count);
+            Assert.All(loops, l => Assert.Equal(1.0, CurveLoopGeometry.GetLoopArea(l), 3));
+        }
+
         // The start: the command sets the session up and raises the tool's event; at the host's idle moment its handler
         // creates the window's controller and view model on the document (the four boundary styles, the free sketch chosen)
         // and shows the window, which does not open under Mono: the handler reports it in its error dialog and closes the tool.

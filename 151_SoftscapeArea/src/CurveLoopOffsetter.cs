@@ -44,7 +44,7 @@ internal static class CurveLoopOffsetter
                 var entry = new PolygonEntry();
                 // The entry stores its list index, which serves as the union-find key for
                 // grouping.
-                entry.Depth2(i);
+                entry.Depth2(overLappableLoops.Count);
                 entry.Outline2(path64);
                 entry.Area2(extendedOffset);
                 overLappableLoops.Add(entry);
