@@ -341,7 +341,7 @@ internal partial class HighlightController
         var pos_x = viewWindown.Left + u_UV * width;
         // Y is measured from Bottom, the same way as for both points compared, so distances
         // between them stay consistent.
-        var pos_y = viewWindown.Bottom + v_UV * height;
+        var pos_y = viewWindown.Bottom - v_UV * height;
 
         return new System.Windows.Point(pos_x, pos_y);
     }
