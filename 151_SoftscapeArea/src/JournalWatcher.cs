@@ -111,8 +111,8 @@ sealed class JournalWatcher
         // FileShare.ReadWrite lets the host keep writing the journal while it is open here.
         using (var fileStream = new FileStream(_recordingPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             _streamPos = fileStream.Length;
-        // Null when no open UIView shows the active graphical view; _CheckFile then throws on
-        // GetWindowRectangle.
+        // Null when no open UIView shows the active graphical view; _CheckFile then skips the
+        // tick.
         _currView = _FindCurrentUIView();
         _currentView = _uiDoc.ActiveGraphicalView;
         _runningFlag = true;
@@ -191,7 +191,8 @@ sealed class JournalWatcher
             // Journal growth is ignored while the cursor is outside the view window, and
             // _streamPos is not advanced, so those lines are read on the next tick the cursor is
             // inside.
-            if(!_HasMouseOnView(System.Windows.Forms.Cursor.Position, _currView.GetWindowRectangle()))
+            var view = _currView;
+            if(view == null || !_HasMouseOnView(System.Windows.Forms.Cursor.Position, view.GetWindowRectangle()))
                 return;
         }
         using (var fileStream = new FileStream(_recordingPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
