@@ -240,6 +240,10 @@ internal sealed partial class LoopNode
 		clipperD.AddSubject(ToPath(GetOutline()));
 		for (int i = 0; i < list3.Count; i++)
 		{
+			if (list3[i].IsClip())
+			{
+				continue;
+			}
 			clipperD.AddSubject(ToPath(list3[i].GetOutline()));
 		}
 		for (int j = 0; j < list.Count; j++)
