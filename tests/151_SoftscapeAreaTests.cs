@@ -111,6 +111,16 @@ namespace EnvLoader.Tests
             Assert.All(loops, l => Assert.Equal(1.0, CurveLoopGeometry.GetLoopArea(l), 3));
         }
 
+        // A group whose floor type alone was changed counts as changed, so its host is made again (IsSameData).
+        [Fact]
+        public void IsSameData_AGroupWhoseFloorTypeAloneChanged_IsAChange()
+        {
+            var stored = new BoundaryDescriptor { GuidValue = "mix", Name = "Lawn", FloorId = "lawn-type" };
+
+            Assert.True(PlantingGroupBuilder.IsSameData(new BoundaryDescriptor { GuidValue = "mix", Name = "Lawn", FloorId = "lawn-type" }, stored));
+            Assert.False(PlantingGroupBuilder.IsSameData(new BoundaryDescriptor { GuidValue = "mix", Name = "Lawn", FloorId = "shrub-type" }, stored));
+        }
+
         // The start: the command sets the session up and raises the tool's event; at the host's idle moment its handler
         // creates the window's controller and view model on the document (the four boundary styles, the free sketch chosen)
         // and shows the window, which does not open under Mono: the handler reports it in its error dialog and closes the tool.

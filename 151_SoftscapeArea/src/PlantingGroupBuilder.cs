@@ -501,10 +501,10 @@ internal static class PlantingGroupBuilder
             {
                 // Each boundary gets at most one element. Boundaries whose center cannot be
                 // computed are never matched.
-                if (result.ContainsKey(boundary) || !boundaryLocations.ContainsKey(boundary))
+                if (result.ContainsKey(boundary) || !boundaryLocations.ContainsKey(boundary) || boundary.GetElements() == null)
                     continue;
 
-                foreach (var elementId in boundary.GetElements().Where(id => boundaryIds.Contains(id)))
+                foreach (var elementId in boundary.GetElements().Where(id => boundaryIds.Contains(id) && !usedElementIds.Contains(id)))
                 {
                     if (!elementLocations.ContainsKey(elementId))
                         continue;
@@ -525,8 +525,8 @@ internal static class PlantingGroupBuilder
 
             // Record the match and mark the element as used
             result[bestMatchBoundary] = bestMatchElementId;
-            // usedElementIds is filled but never read, so one element can still be assigned to
-            // several boundaries.
+            // Used elements are skipped on later passes, so each element is assigned to at most
+            // one boundary.
             usedElementIds.Add(bestMatchElementId);
         }
 
@@ -697,7 +697,7 @@ internal static class PlantingGroupBuilder
                 GuidValue = plantingData.GuidValue,
                 Name = plantingData.Name,
                 GridSize = plantingData.GridSize,
-                FloorId = shapeHost.Item1.Document.GetElement(plantingData.FloorRepresentation.Id)?.UniqueId,
+                FloorId = plantingData.FloorRepresentation == null ? null : shapeHost.Item1.Document.GetElement(plantingData.FloorRepresentation.Id)?.UniqueId,
                 AlignWith = plantingData.AlignWithOption.RealName,
                 PlacingMethod = plantingData.PlacingMethod.RealName,
                 CreateTypeSchedule = plantingData.CreateTypeSchedule,
@@ -890,7 +890,7 @@ internal static class PlantingGroupBuilder
                 GuidValue = plantingData.GuidValue,
                 Name = plantingData.Name,
                 GridSize = plantingData.GridSize,
-                FloorId = doc.GetElement(plantingData.FloorRepresentation.Id)?.UniqueId,
+                FloorId = plantingData.FloorRepresentation == null ? null : doc.GetElement(plantingData.FloorRepresentation.Id)?.UniqueId,
                 AlignWith = plantingData.AlignWithOption.RealName,
                 PlacingMethod = plantingData.PlacingMethod.RealName,
                 CreateTypeSchedule = plantingData.CreateTypeSchedule,
@@ -921,6 +921,12 @@ internal static class PlantingGroupBuilder
             return false;
 
         if (n.GuidValue != old.GuidValue)
+            return false;
+
+        if (n.FloorId != old.FloorId)
+            return false;
+
+        if (n.Name != old.Name)
             return false;
 
         if (n.AlignWith != old.AlignWith)
