@@ -1311,10 +1311,9 @@ internal sealed partial class RequestController
                     hitPoint = reference.GlobalPoint;
                     // When the highlighter snapped to an endpoint or midpoint request, its origin
                     // replaces the raw pick point. This lets the split land exactly on the snapped
-                    // location. A null target gives a null here, GetValueOrDefault reads that as
-                    // false, and the snap branch runs.
+                    // location. A null target gives a null here, and the raw pick point is kept.
                     bool? unsnapped = highlighter?.currentTarget?.GetMode().Equals(ItemKey.Unsnapped);
-                    if (!unsnapped.GetValueOrDefault())
+                    if (unsnapped == false)
                     {
                         hitPoint = highlighter.currentTarget.GetOrigin();
                     }
