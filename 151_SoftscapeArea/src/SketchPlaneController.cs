@@ -362,7 +362,7 @@ internal sealed partial class SketchPlaneController : ISketchPlaneFactory
         // section box element itself.
         return new FilteredElementCollector(_document, _view.Id)
             .OfCategory(BuiltInCategory.OST_IOSSketchGrid)
-            .Where(element => !element.Id.Equals(_sectionBoxElement.Id)
+            .Where(element => (_sectionBoxElement == null || !element.Id.Equals(_sectionBoxElement.Id))
                 && element.CanBeHidden(_view)
                 && !element.IsHidden(_view))
             .Select(element => element.Id)
