@@ -460,7 +460,7 @@ public class SoftscapeViewModel : ViewModelBase
     internal EnvPlantingSettings CaptureSnapshot()
     {
         // The snapshot keeps a clone of the group rather than the selected instance.
-        return new EnvPlantingSettings(this.SelectedPlantingGroup.Clone(), this.SelectedBoundaryStyle.BoundaryName.RealName, this.BoundaryGap);
+        return new EnvPlantingSettings(this.SelectedPlantingGroup?.Clone(), this.SelectedBoundaryStyle.BoundaryName.RealName, this.BoundaryGap);
     }
 
     private void DrawRegions()
@@ -559,7 +559,7 @@ public class SoftscapeViewModel : ViewModelBase
         // schema key to match them back to the lists it rebuilds.
         var jsonData = JsonConvert.SerializeObject(new BoundarySettings()
         {
-            MixGuid = this.SelectedPlantingGroup.GuidValue,
+            MixGuid = this.SelectedPlantingGroup?.GuidValue ?? default,
             BoundaryGap = this.BoundaryGap,
             BoundaryStyle = this.SelectedBoundaryStyle.BoundaryName.RealName
         });
