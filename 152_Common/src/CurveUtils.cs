@@ -139,6 +139,7 @@ internal sealed class CurveUtils
 
         // One sixteenth of an inch expressed in feet: 1/12/16 ≈ 0.0052.
         double nRevitFootFLK = (1.0 / 12.0) / 16.0;
+        bool bFirstReversed = false;
         for (int i = 0; i < listCurveInDicOriginFiltered.Count; i++)
         {
             bool bSort = false;
@@ -180,11 +181,12 @@ internal sealed class CurveUtils
             }
 
             // If the first curve has no successor, it is reversed and retried once from its other
-            // end; a second failure would flip it back and loop again.
+            // end; a second failure leaves it as is and moves on.
             if (i.Equals(0))
             {
-                if (!bSort)
+                if (!bSort && !bFirstReversed)
                 {
+                    bFirstReversed = true;
                     listCurveInDicOriginFiltered[i] = listCurveInDicOriginFiltered[i].CreateReversed();
                     i--; continue;
                 }
