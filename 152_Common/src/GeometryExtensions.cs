@@ -297,12 +297,14 @@ internal static partial class GeometryExtensions
     public static IEnumerable<XYZ> SampleCurvePoints(this Curve sc, double offset)
     {
         double interval = 0.0;
+        int step = 0;
         while (interval < 1.0)
         {
             double p = sc.GetEndParameter(0) * (1 - interval) + sc.GetEndParameter(1) * interval;
             XYZ pp = sc.Evaluate(p, false);
             yield return pp;
-            interval = interval + offset;
+            step++;
+            interval = step * offset;
         }
     }
 
@@ -321,7 +323,7 @@ internal static partial class GeometryExtensions
 
             List<ViewPlan> viewPlanlist = (from m in new FilteredElementCollector(doc).OfClass(typeof(ViewPlan)).Cast<ViewPlan>()
                                            where m.IsTemplate.Equals(false)
-                                           orderby Math.Abs(m.SketchPlane.GetPlane().Origin.Z - plane.Origin.Z)
+                                           orderby m.SketchPlane == null ? double.MaxValue : Math.Abs(m.SketchPlane.GetPlane().Origin.Z - plane.Origin.Z)
                                            select m).ToList();
             if (!CollectionChecks.rg(viewPlanlist))
             {
