@@ -36,6 +36,19 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void WallProfileBuilder_OnFourWallsClosingARectangle_GroupsEachStraightWall()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var corners = new[] { new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(10, 6, 0), new XYZ(0, 6, 0) };
+            var walls = corners.Select((c, i) => doc.AddElement(new Wall(Line.CreateBound(c, corners[(i + 1) % 4]), type, null, 10))).ToList();
+
+            var builder = new WallProfileBuilder(walls);
+
+            Assert.Equal(4, builder.Groups.Count);
+        }
+
+        [Fact]
         public void DistinctPointsByDistance_KeepsTheEdgePointOfACloseNeighbourPair_AndTheEarlierOfTwoInnerOnes()
         {
             var points = new List<(bool, XYZ)> { (false, new XYZ(1, 0, 0)), (true, new XYZ(1.001, 0, 0)), (false, new XYZ(5, 0, 0)), (false, new XYZ(5.001, 0, 0)) };

@@ -66,9 +66,9 @@ internal sealed class ProfileLoop : Autodesk.Revit.DB.CurveLoop
 		if (Spans.All((CurveProfile x) => x.BaseCurve is Autodesk.Revit.DB.Line))
 		{
 			List<Autodesk.Revit.DB.Line> list = Spans.Select((CurveProfile x) => x.BaseCurve.Clone() as Autodesk.Revit.DB.Line).ToList();
-			// Lines are joined into one straight line only when every line's end meets some line's
-			// start.
-			if (list.All((Autodesk.Revit.DB.Line e) => list.Any((Autodesk.Revit.DB.Line x) => x?.GetEndPoint(0).IsAlmostEqualTo(e.GetEndPoint(1)) ?? false)))
+			// Lines are joined into one straight line only when each line's end meets the next
+			// line's start and all lines run in the same direction.
+			if (Enumerable.Range(0, list.Count - 1).All((int i) => list[i].GetEndPoint(1).IsAlmostEqualTo(list[i + 1].GetEndPoint(0)) && list[i].Direction.IsAlmostEqualTo(list[i + 1].Direction)))
 			{
 				FittedCurve = Autodesk.Revit.DB.Line.CreateBound(list.First().GetEndPoint(0), list.Last().GetEndPoint(1));
 				return;
