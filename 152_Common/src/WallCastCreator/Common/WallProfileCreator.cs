@@ -101,9 +101,10 @@ public class WallProfileCreator
         }
 
         pointsOnEdges.AddRange(junctionsPoints);
-        // Ordering by X assumes the wall runs mainly along X. DistinctPointsByDistance only
-        // compares neighbours in this order.
-        pointsOnEdges = pointsOnEdges.OrderBy(x=>x.Item2.X).ToList();
+        // Points are ordered along the direction from the start to the end of the centre curve.
+        // DistinctPointsByDistance only compares neighbours in this order.
+        var alongWall = center.GetEndPoint(1) - center.GetEndPoint(0);
+        pointsOnEdges = pointsOnEdges.OrderBy(x=>x.Item2.DotProduct(alongWall)).ToList();
         // 0.016404199475065617 ft is 5 mm, a looser merge than the 1 mm used elsewhere.
         pointsOnEdges = DistinctPointsByDistance(pointsOnEdges, 0.016404199475065617);
         
@@ -133,13 +134,13 @@ public class WallProfileCreator
             if (Bottom.Any())
             {
                 bottomPointsFinal.AddRange(Bottom);
-                bottomPointsFinal = bottomPointsFinal.OrderBy(x => x.X).ToList();
+                bottomPointsFinal = bottomPointsFinal.OrderBy(x => x.DotProduct(alongWall)).ToList();
             }
 
             if (Top.Any())
             {
                 topPointsFinal.AddRange(Top);
-                topPointsFinal = topPointsFinal.OrderBy(x => x.X).ToList();
+                topPointsFinal = topPointsFinal.OrderBy(x => x.DotProduct(alongWall)).ToList();
             }
         }
 
