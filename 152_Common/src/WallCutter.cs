@@ -63,7 +63,7 @@ internal sealed class WallCutter
 		}
 		// Stored ids are cast to walls directly, so an id of any other element type throws.
 		list = (from x in entity.Get<System.Collections.Generic.IList<Autodesk.Revit.DB.ElementId>>(Strings.ki(1198406002))
-			select (Autodesk.Revit.DB.Wall)document.GetElement(x)).ToList();
+			select (Autodesk.Revit.DB.Wall)document.GetElement(x)).Where((Autodesk.Revit.DB.Wall w) => w != null).ToList();
 		return list;
 	}
 }
