@@ -61,7 +61,7 @@ internal sealed class WallProfileBuilder
             // check always uses 3°.
             if (!Profile.SourceLoop.IsOpen() && Groups.Count > 1)
             {
-                double angle = GetAngleBetween(Groups.Last().Segments.Last().Location.Curve, Groups.First().Segments.First().Location.Curve);
+                double angle = GetAngleBetween(FindCurve(Groups.Last().Segments.Last()), FindCurve(Groups.First().Segments.First()));
                 if (angle < 3.0 || 180.0 - angle < 3.0)
                 {
                     ProfileGroup lastGroup = Groups.Last();
