@@ -284,6 +284,10 @@ internal sealed class WallSectionBuilder
                 face = solid.Faces.Cast<Face>().FirstOrDefault();
             }
         }
+        if (face == null)
+        {
+            return null;
+        }
         if (face.Intersect(f, out Curve curve) == FaceIntersectionFaceResult.Intersecting)
         {
             // The intersection curve is dropped to ground level. If the faces do not intersect,
