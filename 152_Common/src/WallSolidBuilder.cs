@@ -487,18 +487,15 @@ internal sealed class WallSolidBuilder
 						origin4
 						};
 
-				TessellatedShapeBuilder tessellateComposite = new TessellatedShapeBuilder();
-				TessellatedFace tessellatedFace = new TessellatedFace(points, ElementId.InvalidElementId);
+				// The quad is given a thin thickness on both sides so it forms a closed solid.
+				var normal = dir.CrossProduct(XYZ.BasisZ).Normalize();
+				var tolerance = this._doc.Application.ShortCurveTolerance;
+				var quadLoop = CurveLoop.Create(points
+					.Select((p, i) => (Curve)Line.CreateBound(p, points[(i + 1) % points.Count]))
+					.ToList());
+				quadLoop.Transform(Transform.CreateTranslation(normal.Negate() * tolerance));
 
-				tessellateComposite.Fallback = TessellatedShapeBuilderFallback.Salvage;
-				tessellateComposite.Target = TessellatedShapeBuilderTarget.Solid;
-				tessellateComposite.OpenConnectedFaceSet(true);
-
-				tessellateComposite.AddFace(tessellatedFace);
-				tessellateComposite.CloseConnectedFaceSet();
-				tessellateComposite.Build();
-
-				var solidX = tessellateComposite.GetBuildResult().GetGeometricalObjects().OfType<Solid>().FirstOrDefault();
+				var solidX = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop>() { quadLoop }, normal, 2 * tolerance);
 
 				var flag = false;
 				foreach (var solid in solids)
