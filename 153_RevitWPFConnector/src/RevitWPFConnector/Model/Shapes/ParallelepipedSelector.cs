@@ -446,7 +446,7 @@ namespace RevitWPFConnector.Model.Shapes
             else
                 ang = (float) Math.Atan2(lookDir.Y, lookDir.X);
 
-            var arrows = ShowHandles(x => (float) x.Y, new[] { HandleAlignment.Front, HandleAlignment.Back });
+            var arrows = ShowHandles(x => (float) x.X, new[] { HandleAlignment.Front, HandleAlignment.Back });
             foreach (var h in arrows)
                 ((BillboardSingleImage3D) ((GeometryModel3D) h.Handle).Geometry).Angle = ang;
         }
@@ -490,7 +490,7 @@ namespace RevitWPFConnector.Model.Shapes
                 ang = -(float) Math.Atan2(lookDir.X, lookDir.Y);
             }
 
-            var arrows = ShowHandles(x => (float) x.X, new[] { HandleAlignment.Left, HandleAlignment.Right });
+            var arrows = ShowHandles(x => (float) x.Y, new[] { HandleAlignment.Left, HandleAlignment.Right });
             foreach (var h in arrows)
                 ((BillboardSingleImage3D) ((GeometryModel3D) h.Handle).Geometry).Angle = ang;
         }
