@@ -8,6 +8,6 @@ namespace CurbRampCreator.Common
     public static class Data
     {
         public static string LineStyleName => "<Centre>";
-        public static BuiltInCategory DirectShapeCategory => BuiltInCategory.OST_GenericAnnotation;
+        public static BuiltInCategory DirectShapeCategory => BuiltInCategory.OST_GenericModel;
     }
 }
