@@ -37,8 +37,8 @@ namespace CurbRampCreator.Common
             }
 
             var wireframeBuilder = new WireframeBuilder();
-            // Shapes are placed in the generic annotation category.
-            var directShapeCategoryId = new ElementId(BuiltInCategory.OST_GenericAnnotation);
+            // Shapes are placed in the generic model category.
+            var directShapeCategoryId = new ElementId(BuiltInCategory.OST_GenericModel);
             wireframeBuilder.AddCurve(curve);
 
             var ds = DirectShape.CreateElement(doc, directShapeCategoryId);
@@ -54,7 +54,7 @@ namespace CurbRampCreator.Common
         /// <returns></returns>
         public static DirectShape CreateDirectShape(Document doc, GeometryObject geometryObject)
         {
-            var ds = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericAnnotation));
+            var ds = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
             ds.SetShape(new List<GeometryObject>
             {
                 geometryObject
@@ -77,7 +77,7 @@ namespace CurbRampCreator.Common
             }
 
             var wireframeBuilder = new WireframeBuilder();
-            var directShapeCategoryId = new ElementId(BuiltInCategory.OST_GenericAnnotation);
+            var directShapeCategoryId = new ElementId(BuiltInCategory.OST_GenericModel);
             curveList.ForEach(curve => { wireframeBuilder.AddCurve(curve); });
 
             var ds = DirectShape.CreateElement(doc, directShapeCategoryId);
