@@ -38,7 +38,7 @@ namespace CurbRampCreator.Common
             try
             {
                 var wireFrame = new WireframeBuilder();
-                var catId = new ElementId(BuiltInCategory.OST_GenericAnnotation);
+                var catId = new ElementId(BuiltInCategory.OST_GenericModel);
 
                 foreach (var curve in curves)
                 {
