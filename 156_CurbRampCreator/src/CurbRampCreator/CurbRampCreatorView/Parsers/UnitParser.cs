@@ -29,7 +29,7 @@ namespace CurbRampCreator.CurbRampCreatorView.Parsers
 
                 foreach (var culture in cultures)
                 {
-                    if (double.TryParse(stringToConvert, NumberStyles.Any, culture, out var result))
+                    if (double.TryParse(stringToConvert, NumberStyles.Any & ~NumberStyles.AllowThousands, culture, out var result))
                     {
                         if (result >= 0 && result <= 100)
                         {
@@ -51,7 +51,7 @@ namespace CurbRampCreator.CurbRampCreatorView.Parsers
 
                 foreach (var culture in cultures)
                 {
-                    if (double.TryParse(stringToConvert, NumberStyles.Any, culture, out var result))
+                    if (double.TryParse(stringToConvert, NumberStyles.Any & ~NumberStyles.AllowThousands, culture, out var result))
                     {
                         if (result >= 0 && result <= 100)
                         {
