@@ -683,10 +683,10 @@ namespace CurbRampCreator.Main
 			{
 				point1Top1Side, point1Top2Side, point1Bottom2Side, point1Bottom1Side
 			}, ElementId.InvalidElementId);
-			builder1.OpenConnectedFaceSet(true);
+			builder1.OpenConnectedFaceSet(false);
 			builder1.AddFace(tessFace1);
 			builder1.CloseConnectedFaceSet();
-			builder1.Target = TessellatedShapeBuilderTarget.Solid;
+			builder1.Target = TessellatedShapeBuilderTarget.AnyGeometry;
 			builder1.Fallback = TessellatedShapeBuilderFallback.Abort;
 			builder1.Build();
 			var builderResult1 = builder1.GetBuildResult();
@@ -714,10 +714,10 @@ namespace CurbRampCreator.Main
 			{
 				point2Top1Side, point2Top2Side, point2Bottom2Side, point2Bottom1Side
 			}, ElementId.InvalidElementId);
-			builder2.OpenConnectedFaceSet(true);
+			builder2.OpenConnectedFaceSet(false);
 			builder2.AddFace(tessFace2);
 			builder2.CloseConnectedFaceSet();
-			builder2.Target = TessellatedShapeBuilderTarget.Solid;
+			builder2.Target = TessellatedShapeBuilderTarget.AnyGeometry;
 			builder2.Fallback = TessellatedShapeBuilderFallback.Abort;
 			builder2.Build();
 			var builderResult2 = builder2.GetBuildResult();
@@ -765,7 +765,13 @@ namespace CurbRampCreator.Main
 			
 			var c = boundaryOfRamp.Clone();
 			// MakeBound needs minParam below maxParam. If the left face meets the curve after the
-			// right face does, the order is reversed.
+			// right face does, the two parameters are swapped.
+			if (minParam > maxParam)
+			{
+				var tmpParam = minParam;
+				minParam = maxParam;
+				maxParam = tmpParam;
+			}
 			c.MakeBound(minParam, maxParam);
 			return c;
 
