@@ -589,13 +589,13 @@ namespace CurbRampCreator.Main
                     }
                 }
                 //intersect the side bodies with the target
-                Solid partForSearchingLeft = BooleanOperationsUtils.ExecuteBooleanOperation(solidLeftSide, dataFromSelection.PickedTargetSolid, BooleanOperationsType.Intersect);
-                Solid partForSearchingRight = BooleanOperationsUtils.ExecuteBooleanOperation(solidRightSide, dataFromSelection.PickedTargetSolid, BooleanOperationsType.Intersect);
+                Solid partForSearchingLeft = solidLeftSide != null ? BooleanOperationsUtils.ExecuteBooleanOperation(solidLeftSide, dataFromSelection.PickedTargetSolid, BooleanOperationsType.Intersect) : null;
+                Solid partForSearchingRight = solidRightSide != null ? BooleanOperationsUtils.ExecuteBooleanOperation(solidRightSide, dataFromSelection.PickedTargetSolid, BooleanOperationsType.Intersect) : null;
 
-                // A zero surface area means the probe missed the target. In that case
-                // StartingPointBot stays unset, and AddPointsToElement reports the starting-point
-                // error.
-                if (partForSearchingLeft.SurfaceArea > 0 && partForSearchingRight.SurfaceArea > 0)
+                // A missing probe or a zero surface area means the probe missed the target. In
+                // that case StartingPointBot stays unset, and AddPointsToElement reports the
+                // starting-point error.
+                if (partForSearchingLeft != null && partForSearchingRight != null && partForSearchingLeft.SurfaceArea > 0 && partForSearchingRight.SurfaceArea > 0)
                 {
                     List<XYZ> allPointsFromSolidLeft = SolidBL.GetAllPointsFromSolid(partForSearchingLeft);
                     List<XYZ> allPointsFromSolidRight = SolidBL.GetAllPointsFromSolid(partForSearchingRight);
