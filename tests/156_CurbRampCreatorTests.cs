@@ -10,6 +10,7 @@ using CurbRampCreator.Common;
 using CurbRampCreator.CurbRampCreatorView;
 using CurbRampCreator.Entities;
 using CurbRampCreator.Handlers;
+using CurbRampCreator.Main.Selection.Highlight;
 using CurbRampCreator.Storage;
 using Xunit;
 
@@ -205,6 +206,18 @@ namespace EnvLoader.Tests
             new SketchPlaneFactory(view).ResetViewSettings();
 
             Assert.True(grid.IsHidden(view));
+        }
+
+        [Fact]
+        public void HighlightedCurve_GivesAStretchThatLiesBeforeOneAlreadyTaken()
+        {
+            var edge = new HighlightedCurve(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), new ElementId(1));
+            edge.CreateCurveBetweenPoints(0.5, 0.7, true);
+
+            var stretch = edge.CreateCurveBetweenPoints(0.1, 0.3, true);
+
+            Assert.NotNull(stretch);
+            Assert.Equal(2, stretch.Length, 6);
         }
     }
 }

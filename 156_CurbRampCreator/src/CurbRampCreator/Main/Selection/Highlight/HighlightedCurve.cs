@@ -36,11 +36,10 @@ namespace CurbRampCreator.Main.Selection.Highlight
         {
             Curve result = null;
 
-            // Both ends are normalized parameters. The start snaps to the first existing part
-            // starting at or after it, and the end to the first part ending at or before it; with
-            // no match the requested value is kept.
-            var start_ = this._parts.FirstOrDefault(it => it.Start >= start)?.Start ?? start;
-            var end_ = this._parts.FirstOrDefault(it => it.End <= end)?.End ?? end;
+            // Both ends are normalized parameters. An end that lies in an existing part snaps to
+            // that part's start or end; with no match the requested value is kept.
+            var start_ = this._parts.FirstOrDefault(it => it.Start <= start && it.End >= start)?.Start ?? start;
+            var end_ = this._parts.FirstOrDefault(it => it.Start <= end && it.End >= end)?.End ?? end;
 
             // Reject empty or inverted ranges, with a 1e-10 tolerance so equal endpoints count as
             // empty.
@@ -61,6 +60,11 @@ namespace CurbRampCreator.Main.Selection.Highlight
             var removing = this._parts.Where(part.IsSurround).ToList();
             this._parts = this._parts.Except(removing).ToList();
             this._parts.Add(part);
+            foreach (var highlightedPart in removing)
+            {
+                highlightedPart.DeleteDirShape();
+            }
+
             result = curve;
 
             return result;
@@ -68,8 +72,8 @@ namespace CurbRampCreator.Main.Selection.Highlight
 
         public void Highlight(double start, double end)
         {
-            var start_ = this._parts.FirstOrDefault(it => it.Start >= start)?.Start ?? start;
-            var end_ = this._parts.FirstOrDefault(it => it.End <= end)?.End ?? end;
+            var start_ = this._parts.FirstOrDefault(it => it.Start <= start && it.End >= start)?.Start ?? start;
+            var end_ = this._parts.FirstOrDefault(it => it.Start <= end && it.End >= end)?.End ?? end;
 
             if (!(start_ + 1e-10 < end_))
             {
