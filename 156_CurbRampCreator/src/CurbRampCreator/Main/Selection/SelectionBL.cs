@@ -97,6 +97,8 @@ namespace CurbRampCreator.Main.Selection
             {
                 // Returns null when the host set is invalid.
                 model = _selectionManager.GetDataForBuildingRamp(doc, firstPickedElementRef);
+                if (model == null)
+                    return null;
 
                 Reference secondPickedElementRef = null;
                 // The second filter keeps its own temporary data, which is merged into the model
