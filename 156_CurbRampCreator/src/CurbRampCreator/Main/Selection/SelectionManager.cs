@@ -62,8 +62,7 @@ namespace CurbRampCreator.Main.Selection
         }
 
         /// <summary>
-        /// Called without a cache check, so a second valid call for the same element throws on the
-        /// duplicate key.
+        /// Dictionary.Add throws on a duplicate id, so this is only reached after a cache miss.
         /// </summary>
         private HighlightedSet CreateObject(Document doc, Element e)
         {
@@ -105,7 +104,7 @@ namespace CurbRampCreator.Main.Selection
         {
             HighlightedLoop model = null;
 
-            var highlightedSet = CreateObject(doc, element);
+            var highlightedSet = _cache.ContainsKey(element.Id) ? _cache[element.Id] : CreateObject(doc, element);
             if (!highlightedSet.IsValid)
                 return null;
 
