@@ -61,7 +61,7 @@ namespace CurbRampCreator.Storage
                     }
 
                     Entity entity = new Entity(schema);
-                    Field f = schema.GetField("enableDraw");
+                    Field f = schema.GetField("enableDraw0");
                     // The flag is stored as the text of the bool, not as a bool field.
                     entity.Set(f, flag.ToString());
                     dataStorage.SetEntity(entity);
