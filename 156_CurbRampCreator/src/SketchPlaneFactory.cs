@@ -250,6 +250,9 @@ internal sealed partial class SketchPlaneFactory : ISketchPlaneFactory
                 .Where(IsHiddenInView)
                 .FirstOrDefault();
 
+            if (elementWithBoundBox == null)
+                return null;
+
             _view3D.UnhideElements(new List<ElementId> { elementWithBoundBox.Id });
 
             // Regeneration is needed after unhiding and again after hiding so that the bounding
@@ -314,6 +317,8 @@ internal sealed partial class SketchPlaneFactory : ISketchPlaneFactory
     private IList<XYZ> GetHelperClipPoints()
     {
         var sectionBox = GetBoundingBox();
+        if (sectionBox == null)
+            return GetDefaultClipPoints();
         // This is a unit diagonal, so each corner moves 0.1 inward along it, whatever the size of
         // the box.
         var dif = (sectionBox.Max - sectionBox.Min).Normalize();
