@@ -550,7 +550,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
 
                 // The stored grab offset keeps the element from jumping so its centre sits under
                 // the cursor.
-                cursorRevitPoint = cursorRevitPoint.Add(CursorOffset);
+                cursorRevitPoint = cursorRevitPoint?.Add(CursorOffset);
             }
             else
             {
@@ -881,12 +881,13 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             bool verticalMoveControlPoint = false, bool isMouseMove = false, bool updateGizmo = true,
             bool updateUI = true)
         {
+            Transaction transaction = null;
             try
             {
                 if (envAlignment is null)
                     return;
 
-                var transaction = new Transaction(Doc);
+                transaction = new Transaction(Doc);
 
                 if (!Doc.IsModifiable)
                     transaction.Start(ResourceStrings.Get(102795743));
@@ -999,7 +1000,8 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             }
             catch
             {
-                // ignore
+                if (transaction?.GetStatus() == TransactionStatus.Started)
+                    transaction.RollBack();
             }
         }
 
@@ -1107,6 +1109,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             {
                 _editModePanel?.EnableRemoveVertexPointOperation();
                 AlignmentData.EnvAlignment? envAlignment = null;
+                Transaction transaction = null;
 
                 try
                 {
@@ -1126,7 +1129,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     if (outputVertexPoint is null)
                         return;
 
-                    var transaction = new Transaction(Doc);
+                    transaction = new Transaction(Doc);
 
                     if (!Doc.IsModifiable)
                         transaction.Start(ResourceStrings.Get(102796020));
@@ -1157,6 +1160,9 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 }
                 finally
                 {
+                    if (transaction?.GetStatus() == TransactionStatus.Started)
+                        transaction.RollBack();
+
                     _controller.SelectedDirectShape = null;
 
                     _editModePanel?.ResetOperation();
