@@ -145,7 +145,7 @@ public partial class CrossSectionsPanel : UserControl
 
     private void OnSlopeLostFocus(object a, RoutedEventArgs b)
     {
-        if (!_isInit) return;
+        if (!_isInit || _crossSectionsMode?.GetCrossSection()?.Element?.IsValidObject != true) return;
 
         var isNumber = UnitFormatUtils.TryParse(AlignmentSetup.Units, SpecTypeId.Slope, SlopeTextBox.Text.Replace(',', '.'), out var slopeInInternalUnits);
         if (!isNumber)
