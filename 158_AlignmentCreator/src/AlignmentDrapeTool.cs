@@ -72,10 +72,9 @@ sealed class AlignmentDrapeTool
         {
             if (curve.IsLine)
             {
-                // A line gives two samples: its origin and the point one unit along its direction
-                // from the origin.
+                // A line gives two samples: its origin and its end point.
                 AddDropped(collectedPoints, curve.Line.Origin + upDirection);
-                AddDropped(collectedPoints, curve.Line.Origin + curve.Line.Direction + upDirection);
+                AddDropped(collectedPoints, curve.Line.GetEndPoint(1) + upDirection);
             }
             else
             {
@@ -89,9 +88,9 @@ sealed class AlignmentDrapeTool
 
         List<XYZ> vertices = AlignmentCreator.Extensions.GeneralExtensions.DistinctXYZ(collectedPoints, 9);
         List<Curve> curves = this.editMode?.GetEnvAlignment().Structure.TrajectoryCurves.Select(p => p.DrawableElement).ToList();
-        // Sorting by Z gives the simplification a fixed order, since the bag's order varies
-        // between runs.
-        vertices = vertices.OrderBy(item => item.Z).ToList();
+        // Sorting by position along the path gives the simplification a fixed order, since the
+        // bag's order varies between runs.
+        vertices = vertices.OrderBy(item => PositionAlongPath(curves, item)).ToList();
         this.SimplifyPolyline(vertices, angleDelta);
 
         ConcurrentBag<XYZ> points = new ConcurrentBag<XYZ>();
@@ -202,7 +201,7 @@ sealed class AlignmentDrapeTool
                     // Samples are lifted one unit before dropping. Here the offset is applied only
                     // after de-duplication.
                     AddDropped(points, curve.Line.Origin + XYZ.BasisZ);
-                    AddDropped(points, curve.Line.Origin + curve.Line.Direction + XYZ.BasisZ);
+                    AddDropped(points, curve.Line.GetEndPoint(1) + XYZ.BasisZ);
                 }
                 else
                 {
@@ -219,7 +218,7 @@ sealed class AlignmentDrapeTool
 
             List<Curve> curves = this.editMode?.GetEnvAlignment().Structure.TrajectoryCurves.Select(p => p.DrawableElement)
                 .ToList();
-            drapedPoints = drapedPoints.OrderBy(item => item.Z).ToList();
+            drapedPoints = drapedPoints.OrderBy(item => PositionAlongPath(curves, item)).ToList();
             this.SimplifyPolyline(drapedPoints, angleDelta);
 
             foreach (XYZ thisPoint in drapedPoints)
@@ -252,6 +251,22 @@ sealed class AlignmentDrapeTool
         catch (Exception)
         {
         }
+    }
+
+    private static double PositionAlongPath(List<Curve> curves, XYZ point)
+    {
+        double start = 0, position = 0, nearest = double.MaxValue;
+        foreach (Curve curve in curves)
+        {
+            IntersectionResult result = curve.Project(point);
+            if (result != null && result.Distance < nearest)
+            {
+                nearest = result.Distance;
+                position = start + curve.ComputeNormalizedParameter(result.Parameter) * curve.Length;
+            }
+            start += curve.Length;
+        }
+        return position;
     }
 
     /// <summary>
