@@ -358,6 +358,7 @@ internal static class AlignmentSetup
 		{
 			transaction.Start(ResourceStrings.rg(102798759));
 		}
+		NamedMaterials.Clear();
 		try
 		{
 			NamedMaterials.Add(new ValueTuple<string, Autodesk.Revit.DB.Material>(ResourceStrings.rg(102798733), CreateMaterial(doc, new Autodesk.Revit.DB.Color(byte.MaxValue, 0, 0), 0)));
