@@ -167,7 +167,7 @@ internal sealed partial class CrossProfileBuilder
                     aLast = AcceptChange.Cancel;
                 else
                     aLast = AcceptChange.NoQuestion;
-                UIControlHandler.Window.Enable();
+                UIControlHandler.Window?.Enable();
             }
 
             newCrossProfile = ApplyChanges(curveLoops, aCrossSection.Profile.Width, targetStation);
