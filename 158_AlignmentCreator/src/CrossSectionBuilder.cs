@@ -317,19 +317,20 @@ internal sealed class CrossSectionBuilder
         var intersecting = rTree.Intersects(cutRect);
         if (!intersecting.Any()) { return; }
 
-        // 3) Process only the intersecting geometry in parallel
+        // 3) Process only the intersecting geometry on the calling thread
         var outputs = new ConcurrentBag<(GeometryObject original, List<GeometryObject> output)>();
-        Parallel.ForEach(intersecting, original =>
+        foreach (var original in intersecting)
         {
-            // Meshes are passed as null Solid here. The later `as Solid` cast depends on this path
-            // not throwing.
+            // Meshes are not cut; only solids go through the half-space cut.
+            if (original is not Solid)
+                continue;
             var output = GetSolidsAfterHalfSpaceCut(original as Solid, direction, false);
             if (!output.Any())
-                return;
+                continue;
 
             // Collect original + result for a single-thread merge
             outputs.Add((original, output));
-        });
+        }
 
         // The merge runs single-threaded because ReferenceSurfaceGeometry is a plain list and not
         // safe for concurrent changes.
