@@ -356,13 +356,14 @@ internal sealed class CrossSectionSettingsViewModel : INotifyPropertyChanged
             // (normalized parameter exactly 0 or 1).
             crossSectionProfileType.IsEnabled = this.crossSectionsMode.bzt().NormalizedParameter.Equals(0.0) || this.crossSectionsMode.bzt().NormalizedParameter.Equals(1.0);
             // The guard stays off only for the list refresh so the selection is not rewritten; the
-            // empty catch swallows any refresh failure.
+            // catch swallows any refresh failure and turns the guard back on.
             this.isSelectionChangeAllowed = false;
             this.crossSectionsMode?.bzp?.dli?.Items?.Refresh();
             this.isSelectionChangeAllowed = true;
         }
         catch
         {
+            this.isSelectionChangeAllowed = true;
         }
     }
 
