@@ -146,7 +146,7 @@ internal sealed partial class CrossSectionSolidBuilder
                 // plus the projected parameter on it. This is then divided by the whole path
                 // length to give a 0..1 value.
                 double length = curves.GetRange(0, index).Sum(curve => curve.Length);
-                double parameter = hit.Item1.Project(hit.Item2).Parameter;
+                double parameter = hit.Item1.ComputeNormalizedParameter(hit.Item1.Project(hit.Item2).Parameter) * hit.Item1.Length;
                 length += parameter;
                 double normalized = length / path.GetExactLength();
                 result.Add(normalized);
@@ -231,9 +231,9 @@ internal sealed partial class CrossSectionSolidBuilder
         ConcurrentBag<GeometryObject> transitionGeometry = new ConcurrentBag<GeometryObject>();
         ConcurrentBag<GeometryObject> solids = new ConcurrentBag<GeometryObject>();
         int failedFlag = 0;
-        // Each task lofts one pair of neighbouring profiles, idx and idx + 1. That is why the
+        // Each iteration lofts one pair of neighbouring profiles, idx and idx + 1. That is why the
         // range stops at Count - 1.
-        Parallel.For(0, profiles.Count - 1, delegate(int idx)
+        for (int idx = 0; idx < profiles.Count - 1; idx++)
         {
             AlignmentCreator.Common.Modes.CrossSectionsMode.Data.StationProfile current = profiles[idx];
             AlignmentCreator.Common.Modes.CrossSectionsMode.Data.StationProfile next = profiles[idx + 1];
@@ -249,8 +249,7 @@ internal sealed partial class CrossSectionSolidBuilder
                     List<GeometryObject> transition = this.BuildTransitionGeometry(current, next, out failed);
                     if (failed)
                     {
-                        // Several tasks may report failure at once. Any one of them sets the flag
-                        // to 1, and it never goes back to 0.
+                        // Any failed pair sets the flag to 1, and it never goes back to 0.
                         Interlocked.CompareExchange(ref failedFlag, 1, 0);
                     }
 
@@ -296,7 +295,7 @@ internal sealed partial class CrossSectionSolidBuilder
                     }
                 }
             }
-        });
+        }
 
         // hasTransitions is also true when a transition failed, not only when transition geometry
         // was produced.
@@ -470,8 +469,8 @@ internal sealed partial class CrossSectionSolidBuilder
                     b.CornerProfile.Last<Curve>().GetEndPoint(1)
                 }.DistinctByDistance(GeometrySettings.ShortCurveTolerance);
                 faces.Add(sideFace);
-                Line lineA = Line.CreateUnbound(a.Profile.Last<Curve>().GetEndPoint(1).Flat(0.0), a.CornerProfile.First<Curve>().GetEndPoint(0).Flat(0.0).Subtract(a.Profile.First<Curve>().GetEndPoint(0).Flat(0.0)).Normalize());
-                Line lineB = Line.CreateUnbound(b.Profile.Last<Curve>().GetEndPoint(1).Flat(0.0), b.CornerProfile.First<Curve>().GetEndPoint(0).Flat(0.0).Subtract(b.Profile.First<Curve>().GetEndPoint(0).Flat(0.0)).Normalize());
+                Line lineA = Line.CreateUnbound(a.Profile.Last<Curve>().GetEndPoint(1).Flat(0.0), a.CornerProfile.Last<Curve>().GetEndPoint(1).Flat(0.0).Subtract(a.Profile.Last<Curve>().GetEndPoint(1).Flat(0.0)).Normalize());
+                Line lineB = Line.CreateUnbound(b.Profile.Last<Curve>().GetEndPoint(1).Flat(0.0), b.CornerProfile.Last<Curve>().GetEndPoint(1).Flat(0.0).Subtract(b.Profile.Last<Curve>().GetEndPoint(1).Flat(0.0)).Normalize());
                 SetComparisonResult setComparisonResult = CurveIntersectionExtensions.Intersect(lineA, lineB, out IntersectionResultArray intersections);
                 if (!setComparisonResult.Equals(SetComparisonResult.Disjoint))
                 {
