@@ -238,7 +238,11 @@ internal sealed class CurveSettingsEditor : INotifyPropertyChanged
 			isUpdating = false;
 			// Sets the combo box to the chosen type without applying, then applies once below with
 			// the dialog settings.
-			SelectedAssociatedCurveType = AssociatedCurveTypes.FirstOrDefault((AssociatedCurveTypeItem item) => item.CurveType == curveSettings.CurveType);
+			AssociatedCurveTypeItem matchingCurveType = AssociatedCurveTypes.FirstOrDefault((AssociatedCurveTypeItem item) => item.CurveType == curveSettings.CurveType);
+			if (matchingCurveType != null)
+			{
+				SelectedAssociatedCurveType = matchingCurveType;
+			}
 			isUpdating = true;
 			ApplyCurveSettings(segment, controlPoint);
 		}
