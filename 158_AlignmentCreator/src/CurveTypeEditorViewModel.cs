@@ -117,7 +117,7 @@ internal sealed class CurveTypeEditorViewModel : INotifyPropertyChanged
                 var controlPoint = _editMode?.GetEnvAlignment().Structure.ControlPoints.FirstOrDefault(s => s.Element.Id.Equals(_editMode._controller.SelectedDirectShape.Id));
                 // Boundary points keep their curve. The selection still changes in the UI, but
                 // nothing is written.
-                if (controlPoint?.IsBoundary is true)
+                if (controlPoint is null || controlPoint.IsBoundary)
                     return;
                 // Keeps the point's current radius and spiral lengths, so only the curve type
                 // changes. The spiral values are reset to zero.
@@ -176,7 +176,7 @@ internal sealed class CurveTypeEditorViewModel : INotifyPropertyChanged
         if (_editMode?._controller?.SelectedDirectShape?.IsValidObject != true)
                 return;
         var controlPoint = _editMode?.GetEnvAlignment().Structure.ControlPoints.FirstOrDefault(s => s.Element.Id.Equals(_editMode._controller.SelectedDirectShape.Id));
-        if (controlPoint.IsBoundary)
+        if (controlPoint is null || controlPoint.IsBoundary)
             return;
 
         try
