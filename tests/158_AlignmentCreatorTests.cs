@@ -93,5 +93,25 @@ namespace EnvLoader.Tests
             Assert.Contains(mesh.Vertices(), v => v.x == 1 && v.y == 1 && v.z == 5);
             Assert.Null(AlignmentCreator.GeometryConverter.ToDmesh3OnlyVertices(new PointSet(points.Take(2))));
         }
+
+        // The terrain builder's constrained triangulation: flips that make a diagonal other than the outline edge
+        // leave it free.
+        [Fact]
+        public void Triangulate_ACombOutline_FlagsOnlyItsOutlineEdges()
+        {
+            var outline = new List<Point2> { new Point2(0, 0, 1, false), new Point2(12, 0, 1, false) };
+            for (int i = 6; i >= 1; i--)
+                outline.AddRange(new[] { new Point2(2 * i, 10, 1, false), new Point2(2 * i - 1, 10, 1, false), new Point2(2 * i - 1.2, 0.3, 1, false) });
+            outline[outline.Count - 1] = new Point2(0, 10, 1, false);
+            var filter = new ItemFilter();
+            filter.SetEnabled(false);
+            filter.SetItems(new List<PolylineBuilder> { new PolylineBuilder(outline) });
+
+            var triangles = new DelaunayMesher().Triangulate(filter).GetTriangles();
+
+            var flagged = triangles.SelectMany(t => Enumerable.Range(0, 3).Where(j => t.EdgeFlags[j])
+                .Select(j => (Math.Min(t.VertexIndices[j], t.VertexIndices[(j + 1) % 3]), Math.Max(t.VertexIndices[j], t.VertexIndices[(j + 1) % 3]))));
+            Assert.Equal(outline.Count, flagged.Distinct().Count());
+        }
     }
 }

@@ -1040,7 +1040,11 @@ internal sealed partial class DelaunayMesher
 						return;
 					}
 					this.FlipEdge(triIndex, i);
-					this.MarkConstrained(triIndex, 0);
+					// Only a new diagonal that is the constraint itself is flagged.
+					if (this.triangles[triIndex].IndexOfEdge(edge.First, edge.Second) == 0 || this.triangles[triIndex].IndexOfEdge(edge.Second, edge.First) == 0)
+					{
+						this.MarkConstrained(triIndex, 0);
+					}
 					this.LegalizeEdges();
 					// The flip changed the topology, so the search starts again from this triangle
 					// with a clean visited set.
