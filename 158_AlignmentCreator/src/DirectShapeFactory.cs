@@ -54,8 +54,10 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
-                // Runs even after a swallowed error, so any element that was created stays in the
+                // Only reached when no error occurred, so a partly built element is never kept in the
                 // model.
                 transaction.Commit();
             }
@@ -101,6 +103,8 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -144,6 +148,8 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -186,6 +192,8 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -229,6 +237,8 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -273,6 +283,8 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -315,6 +327,8 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -358,6 +372,8 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
@@ -401,6 +417,8 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    transaction.RollBack();
+                    return null;
                 }
                 transaction.Commit();
             }
