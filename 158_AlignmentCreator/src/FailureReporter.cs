@@ -26,37 +26,39 @@ internal static class FailureReporter
 		}
 		try
 		{
-			var val = new TransactionGroup(document)
+			using (var val = new TransactionGroup(document)
 			{
 				IsFailureHandlingForcedModal = false
-			};
-			var transaction = new Transaction(document);
-			// When the document is already modifiable, a transaction is open elsewhere and
-			// starting another would throw, so the failure joins the open one.
-			if (!document.IsModifiable)
+			})
+			using (var transaction = new Transaction(document))
 			{
-				FailureHandlingOptions failureHandlingOptions = transaction.GetFailureHandlingOptions();
-				// Non-modal handling lets the warning show without blocking the user.
-				failureHandlingOptions.SetForcedModalHandling(false);
-				transaction.SetFailureHandlingOptions(failureHandlingOptions);
-				val.Start(ResourceStrings.Get(102798056));
-				transaction.Start(ResourceStrings.Get(102798069));
-			}
-			var failureMessage = new FailureMessage(failureId);
-			if (AlignmentFlags.SelectedElement?.IsValidObject ?? false)
-			{
-				failureMessage?.SetFailingElement(AlignmentFlags.SelectedElement.Id);
-			}
-			document.PostFailure(failureMessage);
-			// Commit and assimilate only what this method started, inner transaction before its
-			// group.
-			if (transaction.HasStarted())
-			{
-				transaction.Commit();
-			}
-			if (val.HasStarted())
-			{
-				val.Assimilate();
+				// When the document is already modifiable, a transaction is open elsewhere and
+				// starting another would throw, so the failure joins the open one.
+				if (!document.IsModifiable)
+				{
+					FailureHandlingOptions failureHandlingOptions = transaction.GetFailureHandlingOptions();
+					// Non-modal handling lets the warning show without blocking the user.
+					failureHandlingOptions.SetForcedModalHandling(false);
+					transaction.SetFailureHandlingOptions(failureHandlingOptions);
+					val.Start(ResourceStrings.Get(102798056));
+					transaction.Start(ResourceStrings.Get(102798069));
+				}
+				var failureMessage = new FailureMessage(failureId);
+				if (AlignmentFlags.SelectedElement?.IsValidObject ?? false)
+				{
+					failureMessage?.SetFailingElement(AlignmentFlags.SelectedElement.Id);
+				}
+				document.PostFailure(failureMessage);
+				// Commit and assimilate only what this method started, inner transaction before its
+				// group.
+				if (transaction.HasStarted())
+				{
+					transaction.Commit();
+				}
+				if (val.HasStarted())
+				{
+					val.Assimilate();
+				}
 			}
 		}
 		catch (Exception)
