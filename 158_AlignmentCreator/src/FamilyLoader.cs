@@ -53,7 +53,7 @@ internal static class FamilyLoader
     {
         string path;
         FamilySymbol symbol;
-        var familyRelativePath = "\\CivilConnectorRevitAddon\\BranchPointType\\";
+        var familyRelativePath = "CivilConnectorRevitAddon\\BranchPointType\\";
         var appAssem = Assembly.GetExecutingAssembly();
         string thisAssemblyLocation = Path.GetDirectoryName(
                                appAssem.Location);
