@@ -273,14 +273,10 @@ internal static class GeometryHelpers2
             List<XYZ> PointsToBeRemoved = new List<XYZ>(); // Create list of XYZ poins to be delted
             for (int i = 1; i < CurvePoints.Count - 1; i++)
             {
-                // 57.29577951308232 converts radians to degrees. Each segment's angle from +Z is
-                // its slope, so a 45° climb reads 45.
-                double directionChangeZX = 57.29577951308232 * CurvePoints[i].Subtract(CurvePoints[i - 1]).Normalize().AngleTo(XYZ.BasisZ);
-                double directionChangeZX2 = 57.29577951308232 * CurvePoints[i + 1].Subtract(CurvePoints[i]).Normalize().AngleTo(XYZ.BasisZ);
-                // Only the change in slope angle is compared. A turn in plan at the same grade,
-                // such as two flat segments at 90° and 90°, gives a diff of 0 and drops the middle
-                // point.
-                double diff = Math.Abs(directionChangeZX - directionChangeZX2);
+                // 57.29577951308232 converts radians to degrees. The full angle between the two
+                // segment directions is compared, so a turn in plan at the same grade also keeps the
+                // middle point.
+                double diff = 57.29577951308232 * CurvePoints[i].Subtract(CurvePoints[i - 1]).Normalize().AngleTo(CurvePoints[i + 1].Subtract(CurvePoints[i]).Normalize());
                 if (diff <= AlignmentCreator.Geometry.GeometrySettings.ElevationTolerance)
                 {
                     PointsToBeRemoved.Add(CurvePoints[i]); // If the angle change is within the tolerance, add it to the list of points to be deleted
