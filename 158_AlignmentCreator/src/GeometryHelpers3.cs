@@ -96,7 +96,7 @@ internal static class GeometryHelpers3
         }
         catch
         {
-
+            throw;
         }
         return plane;
     }
