@@ -65,8 +65,12 @@ internal static class RevitContext2
     /// </summary>
     public static void SubscribeTabChanges()
     {
-        // Throws if the tab was never found, because unlike UnsubscribeTabChanges this does not
-        // look the tab up again; each call adds one more handler.
+        // Looks the tab up again if it was not found earlier, as UnsubscribeTabChanges does;
+        // each call adds one more handler.
+        if (ptRibbonTab == null)
+        {
+            ptRibbonTab = ComponentManager.Ribbon.Tabs.FirstOrDefault(t => t.Id == "Modify_Alignment_Tab");
+        }
         ptRibbonTab.PropertyChanged += OnTabPropertyChanged;
         IsSubscribed = true;
     }
