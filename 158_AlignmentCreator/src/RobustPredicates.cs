@@ -69,9 +69,9 @@ internal sealed class RobustPredicates
 
         double det = (acx * bcy - acy * bcx) * (aclength - bclength);
 
-        // The fast value is returned only when it clears the bound scaled by the cross term. When
-        // that term is 0, both sides are 0, so the refined path is taken.
-        if (System.Math.Abs(det) > InCircleErrorBoundA * System.Math.Abs(acx * bcy - acy * bcx))
+        // The fast value is returned only when it clears the bound scaled by the magnitudes of the
+        // cross products and the squared lengths. When that term is 0, both sides are 0, so the refined path is taken.
+        if (System.Math.Abs(det) > InCircleErrorBoundA * (System.Math.Abs(acx * bcy) + System.Math.Abs(acy * bcx)) * (aclength + bclength))
             return det;
 
         // 回退到精确计算
@@ -102,20 +102,20 @@ internal sealed class RobustPredicates
         // 初步符号判断
         double det = acx * bcy - acy * bcx;
         double s = det * diff;
-        // Second filter with the tighter InCircleErrorBoundB. Only values that fail it go on to
+        // Second filter, scaled like the first. Only values that fail it go on to
         // expansion arithmetic.
-        if (System.Math.Abs(s) > InCircleErrorBoundB * System.Math.Abs(det))
+        if (System.Math.Abs(s) > InCircleErrorBoundA * (System.Math.Abs(acx * bcy) + System.Math.Abs(acy * bcx)) * (aclength + bclength))
             return s;
 
         // 完全精确计算
         double[] temp16_1 = new double[4];
         double[] temp16_2 = new double[4];
-        ProductDifference(acx, acx, acy, acy, temp16_1);
-        ProductDifference(bcx, bcx, bcy, bcy, temp16_2);
+        ProductDifference(acx, acx, -acy, acy, temp16_1);
+        ProductDifference(bcx, bcx, -bcy, bcy, temp16_2);
         double[] fin1 = new double[8];
         int finnum = ExpansionSum(4, temp16_1, 4, Negate(temp16_2), fin1);
 
-        double[] temp32 = new double[8];
+        double[] temp32 = new double[16];
         finnum = ScaleExpansion(finnum, fin1, acx * bcy - acy * bcx, temp32);
         return Estimate(finnum, temp32);
     }
@@ -220,7 +220,7 @@ internal sealed class RobustPredicates
 
     /// <summary>
     /// Multiplies an expansion of len &gt;= 1 components, stored in increasing magnitude, by b.
-    /// Zero components are dropped, so h receives at most len + 1 entries.
+    /// Zero components are dropped, so h receives at most 2 * len entries.
     /// </summary>
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     private int ScaleExpansion(int len, double[] a, double b, double[] h)
@@ -241,6 +241,8 @@ internal sealed class RobustPredicates
             R = er + (E - t);
             if (R != 0) h[count++] = R;
             Q = T + S;
+            R = S - (Q - T);
+            if (R != 0) h[count++] = R;
         }
 
         // Q is written even when it is zero if nothing else was, so callers can always read
@@ -387,8 +389,13 @@ internal sealed class RobustPredicates
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     private double EstimateFromParts(double a, double b, double c, double[] t)
     {
-        t[0] = a; t[1] = b; t[2] = c;
-        double sum = a + b + c;
+        double x1 = b + c;
+        double y1 = TwoDiffTail(b, -c, x1);
+        double x2 = a + y1;
+        double y2 = TwoDiffTail(a, -y1, x2);
+        double sum = x2 + x1;
+        double y3 = TwoDiffTail(x2, -x1, sum);
+        t[0] = 0.0; t[1] = y2; t[2] = y3;
         t[3] = sum;
         return Estimate(4, t);
     }
@@ -400,12 +407,13 @@ internal sealed class RobustPredicates
         double ab = TwoProduct(a, b, out double abTail);
         double cd = TwoProduct(c, d, out double cdTail);
         double tailDiff = abTail - cdTail;
+        t[0] = TwoDiffTail(abTail, cdTail, tailDiff);
         double sum = ab + tailDiff;
-        double rest = sum - cd;
-        t[0] = tailDiff - (sum - ab);
-        t[1] = rest - (sum - cd);
+        double low = TwoDiffTail(ab, -tailDiff, sum);
+        double rest = low - cd;
+        t[1] = TwoDiffTail(low, cd, rest);
         double top = sum + rest;
-        t[2] = top - sum;
+        t[2] = TwoDiffTail(sum, -rest, top);
         t[3] = top;
         return 4;
     }
