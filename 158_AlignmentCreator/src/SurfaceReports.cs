@@ -1,6 +1,7 @@
 using HomogeneousPoint = Point2; // 068's Point2 (X, Y, weight, break flag), the same point
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 /// <summary>
@@ -34,7 +35,7 @@ internal static class SurfaceReports
         var range = (double)(svgSize - 2 * margin) / Math.Max(maxX - minX, maxY - minY);
         var svg = new StringBuilder(@"<svg width=""");
         svg.Append(svgSize);
-        svg.Append(" ");
+        svg.Append(@""" height=""");
         svg.Append(svgSize);
         svg.Append(@""" xmlns=""http://www.w3.org/2000/svg"">");
 
@@ -50,7 +51,7 @@ internal static class SurfaceReports
                 (double rX, double rY) = CalculatePoint(rVertex.X, rVertex.Y);
                 string color = PickColor(triangle.Tags);
                 // Each triangle is filled with the averaged color of its tags.
-                svg.Append(string.Format(@"<path d=""M{0},{1} L{2},{3} L{4},{5} Z"" style=""fill:{6};""/>", pX, pY, qX, qY, rX, rY, color));
+                svg.Append(string.Format(CultureInfo.InvariantCulture, @"<path d=""M{0},{1} L{2},{3} L{4},{5} Z"" style=""fill:{6};""/>", pX, pY, qX, qY, rX, rY, color));
             }
         }
         else
@@ -73,7 +74,7 @@ internal static class SurfaceReports
                     var qVertex = mesh.GetPoints()[q];
                     (double pX, double pY) = CalculatePoint(pVertex.X, pVertex.Y);
                     (double qX, double qY) = CalculatePoint(qVertex.X, qVertex.Y);
-                    svg.Append(string.Format(@"<line x1=""{0}"" y1=""{1}"" x2=""{2}"" y2=""{3}""/>", pX, pY, qX, qY));
+                    svg.Append(string.Format(CultureInfo.InvariantCulture, @"<line x1=""{0}"" y1=""{1}"" x2=""{2}"" y2=""{3}""/>", pX, pY, qX, qY));
                 }
             }
             svg.Append(ResourceStrings.Get(102801239));
@@ -100,7 +101,7 @@ internal static class SurfaceReports
                     var qVertex = mesh.GetPoints()[q];
                     (double pX, double pY) = CalculatePoint(pVertex.X, pVertex.Y);
                     (double qX, double qY) = CalculatePoint(qVertex.X, qVertex.Y);
-                    svg.Append(string.Format(@"<line x1=""{0}"" y1=""{1}"" x2=""{2}"" y2=""{3}""/>", pX, pY, qX, qY));
+                    svg.Append(string.Format(CultureInfo.InvariantCulture, @"<line x1=""{0}"" y1=""{1}"" x2=""{2}"" y2=""{3}""/>", pX, pY, qX, qY));
                 }
             }
             svg.Append("</g>");
@@ -113,7 +114,7 @@ internal static class SurfaceReports
                 (double vX, double vY) = CalculatePoint(triangle.Mesh.centerX, triangle.Mesh.centerY);
                 // The circle radius is the square root of Mesh.Z scaled by the same factor as the
                 // coordinates.
-                svg.Append(string.Format(@"<circle cx=""{0}"" cy=""{1}"" r=""{2}""/>", vX, vY, Math.Sqrt(triangle.Mesh.radiusSquared) * range));
+                svg.Append(string.Format(CultureInfo.InvariantCulture, @"<circle cx=""{0}"" cy=""{1}"" r=""{2}""/>", vX, vY, Math.Sqrt(triangle.Mesh.radiusSquared) * range));
             }
         }
 
@@ -195,7 +196,7 @@ internal static class SurfaceReports
         }
 
         int red = (int)((r + m) * 255), green = (int)((g + m) * 255), blue = (int)((b + m) * 255);
-        string color = string.Format("rgb({0}, {1}, {2})", red, green, blue);
+        string color = string.Format("#{0:X2}{1:X2}{2:X2}", red, green, blue);
         return color;
     }
 }
