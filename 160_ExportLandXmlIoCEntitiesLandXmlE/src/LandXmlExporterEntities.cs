@@ -56,8 +56,7 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
             var jsonCurves = root.CoreComponent.curveGeometry.horizontalGeometry.curves;
 
             // The converter returns null for anything that is not a circle or a line. Such curves
-            // stay as null entries in the list, and the snapping loop below would fail on them
-            // with a null reference.
+            // stay as null entries in the list, and the snapping loop below skips them.
             var XmlCurves = jsonCurves.Select(ConvertLineArcCurveToAlignmentCurveXMLJson).ToList();
 
             // Order matters here. The start points are snapped before the PI is computed, and the
@@ -75,6 +74,10 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
             {
                 var currXml = XmlCurves[i];
                 var nextXml = XmlCurves[i + 1];
+                if (currXml == null || nextXml == null)
+                {
+                    continue;
+                }
                 // Chains each curve onto the previous one: when the gap between the current end
                 // and the next start is at most 0.0032808398950131233 (the decimal value of one
                 // millimetre in feet), the next start takes the exact current end object, so both
@@ -473,8 +476,8 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
     {
         public Imperial()
         {
-            // The linear unit is "meter", the same as in Metric.
-            linearUnit = "meter";
+            // The linear unit is "foot".
+            linearUnit = "foot";
         }
     }
 
@@ -723,9 +726,9 @@ namespace ExportLandXmlIoC.Entities.LandXmlExporterNS
             X = interPoint.X;
             Y = interPoint.Y;
 
-            // The length here is only the tangent from the start to the PVI along x. The
+            // The length here is the full curve length from the start to the end along x. The
             // constructor is reached only when both sides are equal within 1e-5.
-            Length = Math.Abs(jsonVerticalCurve.pvi.x.Value - jsonVerticalCurve.startPoint.x.Value);
+            Length = Math.Abs(jsonVerticalCurve.endPoint.x.Value - jsonVerticalCurve.startPoint.x.Value);
         }
         public System.Xml.Schema.XmlSchema GetSchema()
         {
