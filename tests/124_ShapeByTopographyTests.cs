@@ -141,6 +141,16 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void RtreeXYZComparer_FlatKeepsOnePointOfAStackWhateverItsHeights()
+        {
+            var points = new List<XYZ> { new XYZ(1, 2, 0), new XYZ(1, 2, 5) };
+
+            IList<XYZ> kept = new RtreeXYZComparer().InitialiseAndDistinct(points, 5.0 / 304.8, true);
+
+            Assert.Same(points[0], Assert.Single(kept));
+        }
+
+        [Fact]
         public void OutsidePerimeterPointsDeleter_KeepsOnlyPointsInsideTheFloorBoundary()
         {
             var perimeter = Square(10);

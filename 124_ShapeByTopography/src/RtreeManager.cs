@@ -177,7 +177,7 @@ namespace ShapeByTopography
             {
                 var xyz = points[i];
                 
-                box = rt.GetRectangleFromPoints(new List<XYZ> { xyz }, tolerance);
+                box = rt.GetRectangleFromPoints(new List<XYZ> { FlattenIfNeeded(xyz, isFlat) }, tolerance);
                 // The query box is padded by the tolerance, so any stored point close enough to
                 // count as a duplicate lies inside it. The exact distance test below then filters
                 // out the box's corners.
