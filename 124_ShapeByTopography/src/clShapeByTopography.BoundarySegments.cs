@@ -56,12 +56,11 @@ namespace ShapeByTopography
                 {
                     Autodesk.Revit.DB.XYZ p = _oldPoints[i];
                     RTree.Rectangle rectangle = rTreeManager.GetRectangle(GeometryHelpers.SetZ(p, 0.0), 0.1);
-                    List<LineSegment> list = rtree.Intersects(rectangle).ToList();
+                    List<LineSegment> list = rtree.Intersects(rectangle).Where(k => vertexSLs_dict.ContainsKey(k)).ToList();
                     int num = 0;
-                    // The loop stops one short of the list end, so the last segment returned by
-                    // the R-tree is never tested, and a point with only one nearby segment splits
-                    // nothing.
-                    while (num < list.Count - 1)
+                    // Every segment returned by the R-tree that has not already been split is
+                    // tested.
+                    while (num < list.Count)
                     {
                         LineSegment cs2 = list[num];
                         iCurve iCurve = vertexSLs_dict[cs2];
@@ -91,12 +90,12 @@ namespace ShapeByTopography
                             }
                             if (flag)
                             {
-                                // The index comes from the dictionary built before the loop, so it
-                                // is the segment's original position. Removal happens after the
-                                // two halves are appended at the end, which leaves earlier indices
-                                // unchanged for this removal.
-                                int index = dictIndexOf[cs2];
+                                // The index is looked up in the current list, since earlier
+                                // removals shift positions. The split segment is dropped from the
+                                // lookup so it is not split again.
+                                int index = VertexSLs.IndexOf(cs2);
                                 VertexSLs.RemoveAt(index);
+                                vertexSLs_dict.Remove(cs2);
                                 // After one segment is split, the remaining candidates for this
                                 // point are skipped, so each point splits at most one segment.
                                 break;
