@@ -33,6 +33,10 @@ namespace ShapeByTopography
         /// </summary>
         public void AddSplitLine(Document doc, List<Line> vertSplitLine, ref Floor f, ProgressBar prb)
         {
+            RTree<SlabShapeVertex> rtreeSlabShapeVertex = new RtreeManager().CreateRTreeFromSlabVertices(
+                f.SlabShapeEditor.SlabShapeVertices.Cast<SlabShapeVertex>().ToList(),
+                0.006
+            );
             checked
             {
                 for (
@@ -44,11 +48,11 @@ namespace ShapeByTopography
                     List<XYZ> points = new List<XYZ>();
                     points.Add(vertSplitLine[verticalIndexLineSplit].GetEndPoint(0));
                     points.Add(vertSplitLine[verticalIndexLineSplit].GetEndPoint(1));
-                    // A null tree is passed here. The lookup in XYZToSlabShapeVertex queries the
-                    // tree directly, so this path depends on how that call behaves with no tree.
+                    // The tree built above from the floor's shape vertices is queried for each
+                    // endpoint by XYZToSlabShapeVertex.
                     List<SlabShapeVertex> slabShapeVertices = XYZToSlabShapeVertex(
                         points,
-                        null
+                        rtreeSlabShapeVertex
                     );
                     // Runs over consecutive pairs only. With two endpoints that gives at most one
                     // split line, and none if fewer than two vertices matched.
