@@ -133,12 +133,11 @@ public partial class clShapeByTopography : IExternalCommand, IExternalCommandAva
             {
                 var crv = e.AsCurve();
                 // An ellipse whose radii differ by less than 0.00001 is rebuilt as an arc through
-                // its ends and its second-to-last tessellation point. The test is signed, so
-                // RadiusX smaller than RadiusY also passes.
+                // its ends and its second-to-last tessellation point.
                 if (e.AsCurve().NiC().isEllipse())
                 {
                     var el = e.AsCurve().NiC().ToEllipse();
-                    if (el.RadiusX - el.RadiusY < 0.00001)
+                    if (Math.Abs(el.RadiusX - el.RadiusY) < 0.00001)
                     {
                         crv = Arc.Create(((Curve)el).NiC().StartPoint(), ((Curve)el).NiC().EndPoint(),
                             ((Curve)el).Tessellate()[((Curve)el).Tessellate().Count-2]);
@@ -183,9 +182,13 @@ public partial class clShapeByTopography : IExternalCommand, IExternalCommandAva
         if (iCrv.isArc()) result = Arc.Create(p0, p1, iCrv.Tessellate()[1]).NiC();
 
         iCrv.isEllipse();
-        // A Hermite spline is changed in place by adding p1 as a control point, and the same
-        // object is returned.
-        if (iCrv.isHermiteSpline()) ((HermiteSpline)iCrv.C).ControlPoints.Add(p1);
+        // A Hermite spline is rebuilt from its control points with p1 added at the end.
+        if (iCrv.isHermiteSpline())
+        {
+            var pts = new List<XYZ>(((HermiteSpline)iCrv.C).ControlPoints);
+            pts.Add(p1);
+            result = HermiteSpline.Create(pts, false).NiC();
+        }
 
         return result;
     }
