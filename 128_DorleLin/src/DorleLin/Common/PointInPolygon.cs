@@ -31,6 +31,7 @@ namespace DorleLin.Common
         {
             int totalIntersections = 0;
             int levelIntersections = 0;
+            XYZ reference = null;
             // 1000000 feet stands in for an endless ray.
             Line line = Line.CreateBound(origin, origin + 1000000 * direction);
             foreach (Curve curve in curveLoop)
@@ -41,10 +42,16 @@ namespace DorleLin.Common
                     foreach (IntersectionResult item in iRA)
                     {
                         // Hits within 1 mm of a curve end fall on a shared vertex and are seen by
-                        // both adjacent curves, so they are counted apart and halved below.
+                        // both adjacent curves, so each curve counts only when its far end lies on
+                        // the reference side of the ray.
                         if (Enumerable.Range(0, 2).Select(curve.GetEndPoint).Any(p => item.XYZPoint.DistanceTo(p) < 1.0 / 304.8))
                         {
-                            levelIntersections++;
+                            XYZ other = item.XYZPoint.DistanceTo(curve.GetEndPoint(0)) < item.XYZPoint.DistanceTo(curve.GetEndPoint(1)) ? curve.GetEndPoint(1) : curve.GetEndPoint(0);
+                            XYZ side = direction.CrossProduct(other - origin);
+                            if (reference == null && !side.IsZeroLength())
+                                reference = side;
+                            if (reference != null && side.DotProduct(reference) > 0)
+                                levelIntersections++;
                         }
                         else
                         {
@@ -55,9 +62,9 @@ namespace DorleLin.Common
                 else
                     return Inside.Boundary;
             }
-            // Odd crossing count means inside, e.g. 1 clean hit plus 2 vertex hits gives 1 + 1 =
-            // 2, so outside.
-            if (((totalIntersections + levelIntersections / 2) & 1) == 1)
+            // Odd crossing count means inside; a vertex adds one crossing only when the ray
+            // passes through it rather than touching it.
+            if (((totalIntersections + levelIntersections) & 1) == 1)
                 return Inside.Yes;
             return Inside.No;
         }
