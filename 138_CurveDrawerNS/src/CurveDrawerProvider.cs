@@ -364,6 +364,13 @@ internal sealed class CurveEndpointComparer : IEqualityComparer<Curve>
 internal sealed class SingleCurveFilter : ISelectionFilter
 {
     private readonly IRevitDocumentAggregateDataProvider _aggregateDataProvider;
+    public SingleCurveFilter()
+    {
+    }
+    public SingleCurveFilter(IRevitDocumentAggregateDataProvider aggregateDataProvider)
+    {
+        _aggregateDataProvider = aggregateDataProvider;
+    }
     public bool AllowElement(Element x)
     {
         return true;
