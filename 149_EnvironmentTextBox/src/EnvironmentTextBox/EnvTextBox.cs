@@ -313,9 +313,9 @@ namespace EnvironmentTextBox
         {
             MouseHookHelper.EnsureHookRemoved();
 
-            // The root is looked up again because the stored one may have been replaced by
-            // Form_MouseLeave.
-            _rootElement = CommonTools.FindRootParent((TextBox)sender);
+            // The stored root is used, because the box is already detached and a new lookup may
+            // not find the root the handlers were attached to.
+            _rootElement = _rootElement ?? CommonTools.FindRootParent((TextBox)sender);
             if (_rootElement == null)
                 return;
 
@@ -464,7 +464,7 @@ namespace EnvironmentTextBox
                     if(envTextBox.AdditionalActions != null)
                         canParse = envTextBox.AdditionalActions.ExecuteWithResult(internalValue);
                     else if (envTextBox.AdditionalActionsSender != null)
-                        canParse = envTextBox.AdditionalActionsSender.ExecuteWithResult((this, internalValue));
+                        canParse = envTextBox.AdditionalActionsSender.ExecuteWithResult(((object)this, internalValue));
                 }
             }
 
