@@ -85,14 +85,12 @@ internal static class UpdaterRegistrar
 
     public static void DisableUpdater(IUpdater updater)
     {
-        if (!UpdaterRegistry.IsUpdaterEnabled(updater.GetUpdaterId()))
-            return;
-
         // Exceptions from the registry are swallowed so that disabling can run over the whole list
         // without stopping.
         try
         {
-            UpdaterRegistry.DisableUpdater(updater.GetUpdaterId());
+            if (UpdaterRegistry.IsUpdaterEnabled(updater.GetUpdaterId()))
+                UpdaterRegistry.DisableUpdater(updater.GetUpdaterId());
         }
         catch
         {
