@@ -94,6 +94,24 @@ namespace EnvLoader.Tests
             Assert.Null(AlignmentCreator.GeometryConverter.ToDmesh3OnlyVertices(new PointSet(points.Take(2))));
         }
 
+        // The finish handler's rebuild of the alignment element: the profile is written to the JSON, not changed. (The
+        // JSON root asks 059's container for a curve factory that it does not register, so the rebuild ends there.)
+        [Fact]
+        public void CreateAlignmentElement_LeavesTheAlignmentsProfileAsItWas()
+        {
+            var alignment = new AlignmentCreator.Common.Data.Entities.AlignmentData.EnvAlignment
+            {
+                Structure = new AlignmentCreator.Common.Data.Entities.AlignmentData.AlignmentStructure(CurveLoop.Create(new List<Curve> { Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)) }))
+            };
+            List<double> Profile() => alignment.Structure.VerticalCurves.Select(c => c.Curve.GetEndPoint(0).Z).ToList();
+            List<double> before = Profile();
+
+            Record.Exception(() => AlignmentElementBuilder.CreateAlignmentElement(new Document(), alignment));
+
+            Assert.NotEmpty(before);
+            Assert.Equal(before, Profile());
+        }
+
         // The terrain builder's constrained triangulation: flips that make a diagonal other than the outline edge
         // leave it free.
         [Fact]

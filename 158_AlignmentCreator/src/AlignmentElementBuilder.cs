@@ -54,16 +54,14 @@ internal static class AlignmentElementBuilder
             }
 
             //vertical
-            alignment.Structure.VerticalCurves.ForEach(vs =>
-                vs.Curve = Line.CreateBound(new XYZ(vs.Curve.GetEndPoint(0).X, vs.Curve.GetEndPoint(0).Y,
-                    vs.Curve.GetEndPoint(0).Z + 0.1), vs.Curve.GetEndPoint(1)));
-
             var jsonVerticalCurves = new List<JSONFeatures.JSONClasses.JSONCurve>();
             foreach (var curve in alignment.Structure.VerticalCurves)
             {
                 if (curve.Curve is Line verticalLine)
                 {
-                    jsonVerticalCurves.Add(new JSONFeatures.JSONClasses.JSONLine(verticalLine));
+                    jsonVerticalCurves.Add(new JSONFeatures.JSONClasses.JSONLine(Line.CreateBound(
+                        new XYZ(verticalLine.GetEndPoint(0).X, verticalLine.GetEndPoint(0).Y,
+                            verticalLine.GetEndPoint(0).Z + 0.1), verticalLine.GetEndPoint(1))));
                     continue;
                 }
 
