@@ -505,6 +505,8 @@ internal sealed class XyzComparer : IEqualityComparer<XYZ>
 
     public int GetHashCode(XYZ obj)
     {
-        return obj.X.GetHashCode() ^ obj.Y.GetHashCode() ^ obj.Z.GetHashCode();
+        // Tolerance-based equality is not transitive, so no coordinate-based hash can stay
+        // consistent with it; every point shares one hash code.
+        return 0;
     }
 }
