@@ -364,7 +364,18 @@ internal sealed class DeflateHelper
 
         internal void ReadRaw(byte[] buffer, int offset, int count)
         {
-            int read = stream.Read(buffer, offset, count);
+            int read = 0;
+            while (read < count)
+            {
+                int chunk = stream.Read(buffer, offset + read, count - read);
+                if (chunk <= 0)
+                {
+                    break;
+                }
+
+                read += chunk;
+            }
+
             Position += read << 3;
         }
     }
