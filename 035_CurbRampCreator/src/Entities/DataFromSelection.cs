@@ -275,8 +275,8 @@ namespace CurbRampCreator.Entities
 
             // Only the first Solid in the element's default geometry is used. The clone gives this
             // object its own copy for later Boolean and placement work.
-            pickedTargetSolid = SolidUtils.Clone(neededElement.get_Geometry(new Options())
-                                .FirstOrDefault(x => x is Solid) as Solid);                                                                
+            pickedTargetSolid = neededElement.get_Geometry(new Options())
+                                .FirstOrDefault(x => x is Solid) is Solid solid ? SolidUtils.Clone(solid) : null;                                                                
         }
 
         /// <summary>
