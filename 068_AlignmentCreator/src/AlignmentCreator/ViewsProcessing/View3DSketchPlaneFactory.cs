@@ -488,7 +488,7 @@ namespace AlignmentCreator.ViewsProcessing
 
         private void ResetGraphicsSettings()
         {
-            if (fadedElement == null)
+            if (fadedElement == null || initialOverrides == null)
             {
                 return;
             }
@@ -498,8 +498,6 @@ namespace AlignmentCreator.ViewsProcessing
                 return;
             }
 
-            // initialOverrides is set only by OverrideSettingsForWorkPlane. If that was never
-            // called, this passes null.
             view.SetElementOverrides(fadedElement.Id, initialOverrides);
         }
 
