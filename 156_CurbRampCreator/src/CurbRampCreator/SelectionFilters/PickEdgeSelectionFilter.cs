@@ -105,8 +105,8 @@ namespace CurbRampCreator.SelectionFilters
                         var solid = geoObject as Solid;
                         if (solid != null)
                         {
-                            // When the geometry holds several solids, the last one is kept as the
-                            // picked solid.
+                            // When the geometry holds several solids, the last one is kept as a
+                            // fallback.
                             _firstSolid = solid;
                             faces.AddRange(solid.Faces.Cast<Face>());
                         }
@@ -135,10 +135,10 @@ namespace CurbRampCreator.SelectionFilters
                                     {
                                         // State is stored on every accepted hover, so after the
                                         // pick these hold the last accepted edge.
-                                        _solid = _firstSolid;
+                                        _solid = geoElement.OfType<Solid>().FirstOrDefault(s => s.Edges.Cast<Edge>().Any(ed => ed.Reference?.ConvertToStableRepresentation(_doc) == referencePicked)) ?? _firstSolid;
                                         // The clone stays usable for later geometry work separate
                                         // from the element's own solid.
-                                        _clonedSolid = SolidUtils.Clone(_firstSolid);
+                                        _clonedSolid = SolidUtils.Clone(_solid);
                                         _hostObject = hostObj;
                                         _firstEdge = edge.AsCurve();
                                         return true;
