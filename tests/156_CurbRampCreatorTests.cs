@@ -179,6 +179,18 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void WorkPlaneManager_OnAPlanWithNoWorkPlaneGridOfItsOwn_HidesTheGridsTheViewShows()
+        {
+            var doc = new Document();
+            var view = doc.AddElement(new ViewPlan());
+            var grid = doc.AddElement(new DirectShape { Category = new Category(BuiltInCategory.OST_IOSSketchGrid) });
+
+            new WorkPlaneManager(view).ResetViewSettings();
+
+            Assert.True(grid.IsHidden(view));
+        }
+
+        [Fact]
         public void ViewCategoryCleaner_ShowsHiddenLinks_AndKeepsTheGenericModelsOfAViewThatHidThemOutOfSight()
         {
             var doc = new Document();

@@ -140,7 +140,7 @@ internal sealed partial class WorkPlaneManager : ISketchPlaneFactory
 
     private void RestoreWorkPlaneOverrides()
     {
-        if( WorkPlaneElement == null )
+        if( WorkPlaneElement == null || _workPlaneOverrideGraphicSettings == null )
             return;
         // Views that do not allow graphics overrides are left as they are.
         if( !_planView.AreGraphicsOverridesAllowed() )
@@ -166,7 +166,7 @@ internal sealed partial class WorkPlaneManager : ISketchPlaneFactory
     }
 
     /// <summary>
-    /// Each filter uses WorkPlaneElement.Id, so the view needs an existing indicator.
+    /// The indicator, if the view has one, is left out.
     /// </summary>
     private IList<ElementId> GetSketchPlaneIds() =>
         new FilteredElementCollector( _doc, _planView.Id )
@@ -177,7 +177,7 @@ internal sealed partial class WorkPlaneManager : ISketchPlaneFactory
             .Select( info => info.Id )
             .ToList();
 
-    private bool WhereNotWorkPlaneInds( Element x ) => !x.Id.Equals( WorkPlaneElement.Id );
+    private bool WhereNotWorkPlaneInds( Element x ) => WorkPlaneElement == null || !x.Id.Equals( WorkPlaneElement.Id );
     private bool WhereAvailableForHide( Element x ) => x.CanBeHidden( _planView );
     private bool WhereVisible( Element x ) => !x.IsHidden( _planView );
 
