@@ -261,7 +261,7 @@ namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
 
 		private void ResetSketchPlanOverrides()
 		{
-			if (_element == null)
+			if (_element == null || _overrideGraphicSettings == null)
 			{
 				return;
 			}
@@ -270,8 +270,6 @@ namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
 			{
 				return;
 			}
-			// Only valid after OverrideSettingsForWorkPlane has stored the settings; otherwise the
-			// stored value is null.
 			_viewPlan.SetElementOverrides(_element.Id, _overrideGraphicSettings);
 		}
 
@@ -302,11 +300,10 @@ namespace ML.NewPickObjectAndOptionsBar.DrawLineInReferencePlan
 
 		private IList<ElementId> GetElementIdToHide()
 		{
-			// Hides every other visible, hideable elevation mark in this view. This dereferences
-			// _element, so it requires a found mark.
+			// Hides every other visible, hideable elevation mark in this view.
 			var result = new FilteredElementCollector(_doc, _viewPlan.Id)
 				.OfCategory(BuiltInCategory.OST_ElevationMarks)
-				.Where(element => !element.Id.Equals(_element.Id))
+				.Where(element => _element == null || !element.Id.Equals(_element.Id))
 				.Where(element => element.CanBeHidden(_viewPlan))
 				.Where(element => !element.IsHidden(_viewPlan))
 				.Select(element => element.Id)
