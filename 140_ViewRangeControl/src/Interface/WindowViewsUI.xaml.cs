@@ -293,7 +293,8 @@ namespace ViewRangeControl.Interface
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            ViewRangeSettings.WindowRoot.IsEnabled = true;
+            if (ViewRangeSettings.WindowRoot != null)
+                ViewRangeSettings.WindowRoot.IsEnabled = true;
             GlobalVars.Reset();
             ViewRangeSettings.Reset();
         }
