@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
 /// <summary>
-/// Deletes every failure message as a warning and continues, so a transaction using this commits
+/// Deletes every warning and continues, so a transaction using this commits
 /// without warning dialogs.
 /// </summary>
 internal sealed class WarningSuppressor : IFailuresPreprocessor
@@ -12,7 +12,8 @@ internal sealed class WarningSuppressor : IFailuresPreprocessor
         IList<FailureMessageAccessor> failures = failuresAccessor.GetFailureMessages();
         foreach (FailureMessageAccessor failure in failures)
         {
-            failuresAccessor.DeleteWarning(failure);
+            if (failure.GetSeverity() == FailureSeverity.Warning)
+                failuresAccessor.DeleteWarning(failure);
         }
         return FailureProcessingResult.Continue;
     }
