@@ -78,8 +78,7 @@ internal sealed class TopographyBuilder : ITopoFromFaces
         {
             var point = list[index];
             var rTreeValue = Create(point);
-            // Only the first point in each neighbourhood is indexed; later nearby points stay in
-            // the list but no facet will refer to them.
+            // Only the first point in each neighbourhood is indexed; the list holds no other.
             if (!rTreeForVertexIndex.Intersects(rTreeValue).Any())
             {
                 rTreeForVertexIndex.Add(rTreeValue, (point, index));
@@ -91,7 +90,18 @@ internal sealed class TopographyBuilder : ITopoFromFaces
 
     private IList<XYZ> Create(IList<Mesh> list)
     {
-        return list.SelectMany(a => a.Vertices).ToList();
+        // Near-duplicate points (shared corners of adjacent faces) are dropped by the same box
+        // rule as the index, so the surface gets each point once.
+        var rTree = new RTree<(XYZ, int)>();
+        var result = new List<XYZ>();
+        foreach (var point in list.SelectMany(a => a.Vertices))
+        {
+            if (rTree.Intersects(Create(point)).Any()) continue;
+            rTree.Add(Create(point), (point, result.Count));
+            result.Add(point);
+        }
+
+        return result;
     }
 
     private IList<Mesh> Create(IList<Face> faceList, double cellSize)
