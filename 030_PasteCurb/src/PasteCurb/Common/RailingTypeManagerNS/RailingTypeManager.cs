@@ -797,14 +797,14 @@ namespace PasteCurb.Common.RailingTypeManagerNS
         }
 
         /// <summary>
-        /// An invalid id yields a null symbol, and GetInfo(FamilySymbol) then throws on its first
-        /// member access.
+        /// An invalid id yields a null symbol, and then no info is returned.
         /// </summary>
         public static ProfileInfo GetInfo(RailingType railingType)
         {
             var oDoc = railingType.Document;
             var profileId = GetProfileId(railingType);
-            return GetInfo(oDoc.GetElement(profileId) as FamilySymbol);
+            var profile = oDoc.GetElement(profileId) as FamilySymbol;
+            return profile == null ? null : GetInfo(profile);
         }
     }
 }
