@@ -182,7 +182,7 @@ public class CurbFailureProcessor : ICurbFailureProcessor, IFailuresPreprocessor
         // Linked ids from several failing elements are merged without duplicates before being
         // turned back into element ids.
         return _elements.SelectMany(RailingToOpeningIdentityStorageV2.GetLinkedElementsId).Distinct().Select(GetElem)
-            .Select(e => e.Id).ToList();
+            .Where(e => e != null).Select(e => e.Id).ToList();
     }
 
     #endregion
