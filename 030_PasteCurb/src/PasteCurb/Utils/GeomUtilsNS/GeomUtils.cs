@@ -799,8 +799,8 @@ public static class GeomUtils
                 var length = polyLine.GetCoordinate(pairIndex).DistanceTo(polyLine.GetCoordinate(i));
 
                 // Points closer than 1 mm to point i are skipped by pairing i with a later
-                // coordinate; if none is far enough, no line starts at i. Skipped points still
-                // start their own lines later, so lines may overlap.
+                // coordinate; if none is far enough, no line starts at i. The next line starts
+                // where this one ends.
                 while (length < UnitUtils.ConvertToInternalUnits(1, UnitTypeId.Millimeters))
                 {
                     pairIndex++;
@@ -819,6 +819,7 @@ public static class GeomUtils
                     continue;
                 }
                 curveList.Add(Line.CreateBound(polyLine.GetCoordinate(i), polyLine.GetCoordinate(pairIndex)));
+                i = pairIndex - 1;
             }
             return curveList;
         }
@@ -925,7 +926,7 @@ public static class GeomUtils
                 // A loop is taken in this pass only if no other remaining loop contains it;
                 // removing these exposes the next nesting level on the following pass.
                 if (!bucket.Where((cv, ind) => ind != i)
-                    .Any(anotherLoop => IsInside(curLoop, anotherLoop)))
+                    .Any(anotherLoop => IsInside(anotherLoop, curLoop)))
                 {
                     outLoop.Add(curLoop);
                 }
