@@ -16,7 +16,7 @@ internal sealed partial class ExtensibleStorageSelectionFilter : ISelectionFilte
 
     public bool AllowElement(Element element)
     {
-        if (progressBar.EndDrag())
+        if (progressBar != null && progressBar.EndDrag())
         {
             progressBar.EndDrag();
         }
