@@ -28,8 +28,8 @@ namespace PlantMixParameterSettings.Messages
         }
 
         /// <summary>
-        /// Deletes every message while this handler is attached. DeleteWarning applies to warnings,
-        /// not to errors.
+        /// Deletes every warning while this handler is attached; errors are left to normal
+        /// processing.
         /// </summary>
         public static void EditFamilyWarnings(object sender, FailuresProcessingEventArgs e)
         {
@@ -37,7 +37,8 @@ namespace PlantMixParameterSettings.Messages
             List<FailureMessageAccessor> fmas = failuresAccessor.GetFailureMessages().ToList();
             foreach (FailureMessageAccessor fma in fmas)
             {
-                failuresAccessor.DeleteWarning(fma);
+                if (fma.GetSeverity() == FailureSeverity.Warning)
+                    failuresAccessor.DeleteWarning(fma);
             }
         }
     }
