@@ -509,8 +509,7 @@ namespace AssemblyContentParameterSettings.Common
 
                         foreach (var fsym in symbolFamList)
                         {
-                            // This opens a family document for every tag type that is checked. The
-                            // opened documents are not closed here.
+                            // This opens a family document for every tag type that is checked.
                             var docf = doc.EditFamily(fsym.Family);
                             var collector = new FilteredElementCollector(docf)
                             .OfClass(typeof(SharedParameterElement));
@@ -525,6 +524,7 @@ namespace AssemblyContentParameterSettings.Common
                                     break;
                                 }
                             }
+                            docf.Close(false);
                             if (paramIsExist)
                             {
                                 var isCorrectTag = (fsym.FamilyName == tagsettings1) && (fsym.Name == tagsettings2);
