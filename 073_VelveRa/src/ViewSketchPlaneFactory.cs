@@ -231,10 +231,12 @@ sealed partial class ViewSketchPlaneFactory : ISketchPlaneFactory
         if (section_box == null)
         {
             // When the view shows no section box element, a hidden one is briefly unhidden so its
-            // bounding box can be read, then hidden again; throws if none is hidden.
+            // bounding box can be read, then hidden again; null if none is hidden.
             section_box = new FilteredElementCollector(doc)
                          .OfCategory(BuiltInCategory.OST_SectionBox)
                          .Where(IsHided).FirstOrDefault();
+            if (section_box == null)
+                return null;
             View.UnhideElements(new List<ElementId>() { section_box.Id });
             // Regenerate after each visibility change so get_BoundingBox reflects the current
             // state.
@@ -320,6 +322,8 @@ sealed partial class ViewSketchPlaneFactory : ISketchPlaneFactory
     IList<XYZ> GetPointlistFromSectionBox()
     {
         var sectionBoxBoundingBox = GetSectionBoxBoundingBox();
+        if (sectionBoxBoundingBox == null)
+            return GetDefaultPointlist();
         // Unit vector along the box diagonal; both corners move 0.1 inward along it, keeping the
         // points strictly inside the box.
         var direction = (sectionBoxBoundingBox.Max - sectionBoxBoundingBox.Min).Normalize();
