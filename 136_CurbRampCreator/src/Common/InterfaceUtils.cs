@@ -27,7 +27,7 @@ namespace CurbRampCreator.Common {
                 return ElementId.InvalidElementId;
             try {
                 var builder = new WireframeBuilder();
-                ElementId catId = new ElementId(BuiltInCategory.OST_GenericAnnotation);
+                ElementId catId = new ElementId(BuiltInCategory.OST_GenericModel);
                 foreach (var curve in curves) {
                     // This changes the style on the caller's curve objects, not on copies.
                     curve.SetGraphicsStyleId(GraphicStylesBL.LineStyle.Id);
