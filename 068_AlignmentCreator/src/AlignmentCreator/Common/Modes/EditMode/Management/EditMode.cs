@@ -1340,7 +1340,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     alignmentElement = _controller._vertexPointInstance;
                 }
 
-                cursorRevitPoint += _controlPointStartDragMousePosition;
+                cursorRevitPoint = cursorRevitPoint?.Add(_controlPointStartDragMousePosition);
             }
             else
             {
@@ -1655,6 +1655,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
         /// </summary>
         public void Update(EnvAlignment envAlignment, XYZ newPosition, IAlignmentElement alignmentElement, AlignmentGeometryOperations operation, bool verticalMoveControlPoint = false, bool isMouseMove = false, bool updateGizmo = true, bool updateUI = true)
         {
+            Transaction tr = null;
             try
             {
                 if (envAlignment == null)
@@ -1662,7 +1663,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                     return;
                 }
 
-                Transaction tr = new(ModeDocument);
+                tr = new(ModeDocument);
                 if (!ModeDocument.IsModifiable)
                 {
                     tr.Start(LanguageResource.TransactionName);
@@ -1767,6 +1768,8 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             }
             catch
             {
+                if (tr?.GetStatus() == TransactionStatus.Started)
+                    tr.RollBack();
             }
         }
 
@@ -1865,6 +1868,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
             for (int attempt = 0; attempt < _operationRepeatCount; attempt++)
             {
                 _editModePanel?.EnableRemoveVertexPointOperation();
+                Transaction tr = null;
 
                 try
                 {
@@ -1879,7 +1883,7 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                         return;
                     }
 
-                    Transaction tr = new(ModeDocument);
+                    tr = new(ModeDocument);
 
                     if (!ModeDocument.IsModifiable)
                     {
@@ -1913,6 +1917,9 @@ namespace AlignmentCreator.Common.Modes.EditMode.Management
                 }
                 finally
                 {
+                    if (tr?.GetStatus() == TransactionStatus.Started)
+                        tr.RollBack();
+
                     _controller.SelectedDirectShape = null;
                     _editModePanel?.ResetOperation();
                     OverlayController?.ClearTemporaryGraphics();
