@@ -279,6 +279,7 @@ internal sealed partial class CrossSectionEditorViewModel : INotifyPropertyChang
         }
         catch
         {
+            _isFirstRunning = true;
         }
     }
 
