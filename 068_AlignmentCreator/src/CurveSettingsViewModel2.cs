@@ -181,7 +181,9 @@ internal sealed partial class CurveSettingsViewModel2 : INotifyPropertyChanged
             _curveSettings = chosen;
             // Sets the combo box to the chosen type without applying, then applies once below.
             SuppressNotifications = false;
-            SelectedAssociatedCurveType = AssociatedCurveTypes.FirstOrDefault(item => item.CurveType == _curveSettings.CurveType);
+            var matchingCurveType = AssociatedCurveTypes.FirstOrDefault(item => item.CurveType == _curveSettings.CurveType);
+            if (matchingCurveType != null)
+                SelectedAssociatedCurveType = matchingCurveType;
             SuppressNotifications = true;
             ApplyCurveSettings(segment, controlPoint);
         }
