@@ -44,8 +44,8 @@ internal sealed class DrapePreview
             return;
         XYZ upDirection = XYZ.BasisZ * offset;
 
-        // Sorting by Z gives the simplification a fixed order.
-        List<XYZ> vertices = DropVertically(meshes, SamplePoints(structure).Select(p => p + upDirection)).DistinctXYZ(9).OrderBy(p => p.Z).ToList();
+        // Sorting by station puts the points in their order along the path for the simplification.
+        List<XYZ> vertices = DropVertically(meshes, SamplePoints(structure).Select(p => p + upDirection)).DistinctXYZ(9).OrderBy(p => structure.GetStationByPoint(p, out _)).ToList();
         SimplifyPolyline(vertices, angleDelta);
 
         List<XYZ> points = DropVertically(meshes, structure.BaseVertexPoints.Select(v => v.Position + upDirection));
@@ -95,7 +95,7 @@ internal sealed class DrapePreview
         }
 
         List<XYZ> drapedPoints = DropVertically(meshes, SamplePoints(_editMode.GetEnvAlignment().Structure).Select(p => p + XYZ.BasisZ))
-            .DistinctXYZ(9).Select(p => p + XYZ.BasisZ * offset).OrderBy(p => p.Z).ToList();
+            .DistinctXYZ(9).Select(p => p + XYZ.BasisZ * offset).OrderBy(p => _editMode.GetEnvAlignment().Structure.GetStationByPoint(p, out _)).ToList();
         SimplifyPolyline(drapedPoints, angleDelta);
 
         foreach (XYZ point in drapedPoints)
@@ -138,8 +138,7 @@ internal sealed class DrapePreview
     }
 
     /// <summary>
-    /// A line gives its origin and the point one unit along its direction; other curves give
-    /// their tessellation points.
+    /// A line gives its origin and its end point; other curves give their tessellation points.
     /// </summary>
     private static IEnumerable<XYZ> SamplePoints(AlignmentStructure structure)
     {
@@ -148,7 +147,7 @@ internal sealed class DrapePreview
             if (trajectoryCurve.Curve is Line line)
             {
                 yield return line.Origin;
-                yield return line.Origin + line.Direction;
+                yield return line.GetEndPoint(1);
             }
             else
             {
