@@ -19,7 +19,7 @@ public static class GeomUtils
     {
         if (curve == null) return null;
         var wireframeBuilder = new WireframeBuilder();
-        var categoryId = new ElementId(BuiltInCategory.OST_GenericAnnotation);
+        var categoryId = new ElementId(BuiltInCategory.OST_GenericModel);
         wireframeBuilder.AddCurve(curve);
         var directShape = DirectShape.CreateElement(doc, categoryId);
         directShape.SetShape(wireframeBuilder);
@@ -28,7 +28,7 @@ public static class GeomUtils
 
     public static DirectShape CreateDirectShape(Document doc, GeometryObject geometryObject)
     {
-        var categoryId = new ElementId(BuiltInCategory.OST_GenericAnnotation);
+        var categoryId = new ElementId(BuiltInCategory.OST_GenericModel);
         var directShape = DirectShape.CreateElement(doc, categoryId);
         directShape.SetShape(new List<GeometryObject> { geometryObject });
         return directShape;
@@ -38,7 +38,7 @@ public static class GeomUtils
     {
         if (!curveList.Any()) return null;
         var wireframeBuilder = new WireframeBuilder();
-        var categoryId = new ElementId(BuiltInCategory.OST_GenericAnnotation);
+        var categoryId = new ElementId(BuiltInCategory.OST_GenericModel);
         curveList.ForEach(curve => wireframeBuilder.AddCurve(curve));
         var directShape = DirectShape.CreateElement(doc, categoryId);
         directShape.SetShape(wireframeBuilder);
