@@ -97,6 +97,7 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -211,9 +212,9 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
             var creases = GetCreases();
             var creaseLines = creases.Select(s => s.Line).ToList();
             DeleteById(id);
-            // Crease lines are inserted before the terrain is recreated from all points.
-            InsertLinesAsCreases(creaseLines);
+            // Crease lines are inserted after the terrain is recreated from all points.
             TryToCreateNewElemFromPoints(allPoints);
+            InsertLinesAsCreases(creaseLines);
         }
 
         private void AddPointsByModify(
@@ -247,8 +248,12 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
             var iniCreases = GetCreases();
             _sketchManager.ModifySketch(sketchCurves.ToList());
 
+            // The new points are re-added, and so are the points that the sketch change dropped.
             var missedPoints = _pointsComparer.GetMissed(iniPoints2, pointsNew,
                 true, Tolerance.MicroscopicLength);
+            var pointsAfterSketch = GetPoints();
+            missedPoints = missedPoints.Concat(_pointsComparer.GetMissed(pointsAfterSketch, iniPoints2,
+                true, Tolerance.MicroscopicLength)).ToList();
 
             // Creases are restored before the missed points are re-added inside.
             FindAndReinsertMissedCreases(missedPoints, iniCreases);
