@@ -77,10 +77,10 @@ internal partial class ToposolidElement : ITopoElement
 
         foreach (var edge in allEdges)
         {
-            // An edge has faces only at indices 0 and 1; index 2 gives null, which is never in the
-            // set, so every edge fails this check and all edges are returned as border curves.
+            // An edge has faces only at indices 0 and 1; it is a border curve when either of them
+            // lies outside the set of top faces.
             var allFacesInEdgeAreInCommon = Enumerable
-                .Range(0, 3)
+                .Range(0, 2)
                 .Select(edge.GetFace)
                 .All(topFacesSet.Contains);
             if (!allFacesInEdgeAreInCommon)
