@@ -101,9 +101,9 @@ internal sealed class DynamicMethodBuilder {
         using (MemoryStream mstream = new MemoryStream())
         using (BinaryWriter writer = new BinaryWriter(mstream)) {
             // write exception handlers
-            if (handlers.Length < 21 && !forceFat) {
+            if (handlers.Length < 21 && !forceFat && FitsSmallFormat(handlers)) {
                 writer.Write((byte)0x01); // small exception handler section
-                writer.Write((byte)(handlers.Length * 12 + 2)); // section data size
+                writer.Write((byte)(handlers.Length * 12 + 4)); // section data size
                 writer.Write(new byte[2]); // pad
 
                 foreach (var eh in handlers) {
@@ -127,9 +127,17 @@ internal sealed class DynamicMethodBuilder {
         }
     }
 
+    private static bool FitsSmallFormat(ExceptionHandlerInfo[] handlers) {
+        foreach (var eh in handlers) {
+            if (eh.TryOffset > 0xFFFF || eh.TryLength > 0xFF || eh.HandlerOffset > 0xFFFF || eh.HandlerLength > 0xFF)
+                return false;
+        }
+        return true;
+    }
+
     static void WriteSmallExceptionHandler(DynamicILInfo il, BinaryWriter writer, ExceptionHandlerInfo handler) {
-        // In the small form, offsets are 2 bytes and lengths are 1 byte, so larger values are cut
-        // off.
+        // In the small form, offsets are 2 bytes and lengths are 1 byte; it is used only when every
+        // value fits.
         writer.Write((ushort)handler.Kind);
         writer.Write((ushort)handler.TryOffset);
         writer.Write((byte)handler.TryLength);
