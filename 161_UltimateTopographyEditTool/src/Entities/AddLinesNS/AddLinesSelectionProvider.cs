@@ -669,7 +669,7 @@ internal class AddLinesSelectionProvider : IAddLinesSelectionProvider
 
             _currentState.PostAction = PostAction.CheckCurrent;
         }
-        catch (InvalidOperationException)
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
         {
             _logger.Append($"Start Pick object selection. OperationCanceledException. Pick object cycle {_currentState.PickObjectCycleNumber}");
             _currentState.PickObjectCycleNumber++;
