@@ -145,9 +145,9 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.BoundingBoxIntersectorN
                 ? (-50, 120)
                 : (120, -50);
 
-            (XYZ pointMin, XYZ pointMax) = (new(xMin, yMin, z1), new(xMax, yMax, z2));
+            (XYZ pointMin, XYZ pointMax) = (new(xMin, yMin, Math.Min(z1, z2)), new(xMax, yMax, Math.Max(z1, z2)));
 
-            // Size Z is z2 - z1; in the else branch that is -170, a negative size.
+            // Size Z is the larger of z1/z2 minus the smaller, so it is never negative.
             Rect3D rect3D = new(pointMin.X, pointMin.Y, pointMin.Z, pointMax.X - pointMin.X, pointMax.Y - pointMin.Y, pointMax.Z - pointMin.Z);
 
             return rect3D;
