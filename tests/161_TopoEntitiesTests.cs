@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using System.Linq;
 using System.Windows.Forms;
+using UltimateTopographyEditTool.Common.DTO;
 using UltimateTopographyEditTool.Common.EnumsNS;
+using UltimateTopographyEditTool.Entities.AddLinesNS.CurveTesselatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ConvexHullNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesDefinesNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.IsogypsManagerNS.IsogypsDataFactoryNS;
@@ -11,6 +14,9 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.TriangulationColorDefine
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.HighlightActionManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsMouseHookNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicToolsNS.TemporaryPointsSelectionManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS.TopoPointsFactoryNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Entities.FacesAdderNS.FaceSubAreaAnalyserNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.CoordinateTransformerNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS.SketchPlaneCreatorNS;
@@ -23,6 +29,20 @@ namespace EnvLoader.Tests
     /// </summary>
     public class TopoEntitiesTests
     {
+        // A point spacing more than twice the curve's length still puts a point at each end of the curve.
+        [Fact]
+        public void CurveTessellator_SpacingBeyondTwiceTheLength_KeepsBothEnds()
+        {
+            IoCContainer.CurrentState.Document = new Document();
+            var tessellator = new CurveTessellator(null, new RTreeXYZComparer(), null, new TemporaryGraphicTopoPointsFactory());
+
+            var points = tessellator.Tessellate(Line.CreateBound(XYZ.Zero, new XYZ(1, 0, 0)),
+                new AddLinesTesselationSettings(AddLinesTesCurveOption.DistanceBetweenPoints, 5, 0, true));
+
+            Assert.Equal(2, points.Count);
+            Assert.Contains(points, p => p.XYZPoint.IsAlmostEqualTo(XYZ.Zero));
+        }
+
         [Fact]
         public void InitialSketchCurvesDefines_GivesTwoEmptyLists_ForAnInvalidIdAndForAnElementThatIsNoTerrain()
         {

@@ -252,6 +252,6 @@ internal class CurveTessellator(IInsertMidPointsLinesIntersector intersector, IR
         var points = Enumerable.Range(finalNumber, 3).ToList();
         int ind = points.FindIndex(x => Math.Abs(x - stepCounts) < .5);
 
-        return ind != -1 ? points[ind] : finalNumber + 1;
+        return Math.Max(1, ind != -1 ? points[ind] : finalNumber + 1);
     }
 }
