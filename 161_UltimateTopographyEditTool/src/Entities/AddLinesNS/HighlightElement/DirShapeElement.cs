@@ -22,10 +22,9 @@ internal class DirShapeElement : IHighlightElement
     {
         _doc = IoCContainer.CurrentState.Document;
         _topoPointsDeleter = IoCContainer.ResolveMain<ITopoPointsDeleter>();
-        // This must run after Reference is assigned, because GetTransform reads it; as written
-        // Reference is still null here.
-        var transform = GetTransform();
+        // This must run after Reference is assigned, because GetTransform reads it.
         Reference = reference;
+        var transform = GetTransform();
         var element = GetElement();
         // The geometry is read in the active view and moved by the link's total transform, so
         // linked elements appear at host coordinates.
@@ -155,10 +154,10 @@ internal class DirShapeElement : IHighlightElement
     public void RecalculatePoints()
     {
         DeleteTopoPoints();
-        // When highlighted, the old points are deleted and the same list is highlighted again,
-        // without re-tessellating.
+        // When highlighted, the old points are deleted and new points are tessellated and highlighted.
         if (IsHighlighted)
         {
+            _topoPoints = CreateTopoPoints();
             HighlightTopoPoints();
         }
         else
