@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using RTree;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.VisibleRegionFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.DataSubstitutorManagerNS.ParametersCopierNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.FailureProssorFactoryNS;
@@ -23,6 +24,16 @@ namespace EnvLoader.Tests
     /// </summary>
     public class TopoCommonToolsAToMTests
     {
+        // A crease too short to be valid ignores a prehighlight, as it ignores a highlight.
+        [Fact]
+        public void EnvCrease_TooShort_IgnoresPreHighlight()
+        {
+            var crease = new EnvCrease(new Document(), XYZ.Zero, new XYZ(0.0005, 0, 0), 1, ElementId.InvalidElementId);
+
+            Assert.False(crease.IsValid);
+            crease.PreHighlight();
+        }
+
         // The line-measure updater registers under its fixed id with a trigger on annotations, and keeps nothing while no id pick runs.
         [Fact]
         public void LineMeasureAddingUpdater_WatchesAnnotations_AndKeepsNothingOutsideTheIdPick()

@@ -220,6 +220,9 @@ internal class EnvCrease : IHighlightElement
 
     public void PreHighlight()
     {
+        if (!IsValid)
+            return;
+
         _interfaceManager.SetLineStyle(_curveToShow, InnerLineStyle.CreaseLocationLineHighlighted);
 
         List<GeometryObject> shape = new List<GeometryObject> { _curveToShow };
