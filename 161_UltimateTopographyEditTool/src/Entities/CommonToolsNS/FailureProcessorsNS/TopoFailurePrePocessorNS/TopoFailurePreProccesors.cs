@@ -73,6 +73,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.
                 .SelectMany(s => s.GetFailingElementIds())
                 .Select(_doc.GetElement)
                 .Select(s => s.get_Geometry(new Options()))
+                .Where(s => s != null)
                 .SelectMany(s => s.ToList())
                 .Where(x => x is Point)
                 .Cast<Point>()
