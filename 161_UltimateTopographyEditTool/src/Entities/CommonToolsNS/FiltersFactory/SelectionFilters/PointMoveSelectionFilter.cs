@@ -58,7 +58,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory.Selec
       
       // The position is projected onto the move plane along the view direction before the preview
       // is moved to it.
-      _pointMovePlaneManager.ProjectOnPlane(position, _uiDoc.ActiveView.ViewDirection);
+      position = _pointMovePlaneManager.ProjectOnPlane(position, _uiDoc.ActiveView.ViewDirection);
 
       MovePreviewToPoint(position);
       
