@@ -53,14 +53,14 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory.Selec
 
     /// <summary>
     /// Must run before any element reaches AllowElement, since the checks there read the direct
-    /// shape's id. Setting the flag blocks the triangle update until a later pass clears it.
+    /// shape's id. Clearing the flag lets the next pass build the triangle mesh.
     /// </summary>
     public void CreateDirectShape()
     {
       _directShape = DirectShape.CreateElement(_doc, 
                                                new ElementId(BuiltInCategory.OST_GenericModel));         
 
-      _wasSetShape = true;
+      _wasSetShape = false;
     }
 
     public bool AllowElement(Element elem)
