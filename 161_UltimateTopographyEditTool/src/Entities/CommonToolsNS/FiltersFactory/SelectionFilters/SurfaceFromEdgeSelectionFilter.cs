@@ -85,7 +85,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory.Selec
       {
         // Grid mode allows the excluded classes and surface-from-edge marked elements; any other
         // element passes only if it carries the topo point mark.
-        if (!_filter.PassesFilter(elem) && !_selectionDirectShapeFilter.PassesFilter(elem))
+        if (_filter.PassesFilter(elem) && !_selectionDirectShapeFilter.PassesFilter(elem))
           return _topoPointsFilter.PassesFilter(elem);
         
         return true;
