@@ -148,7 +148,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.InitialSketchCurvesD
             {
                 int nextI = i == curvesList.Count - 1 ? 0 : i + 1;
                 Curve currentCurve = curvesList[i];
-                Curve nextCurve = curvesList[nextI];
+                Curve nextCurve = curvesList[nextI] ?? curvesList.FirstOrDefault(x => x != null);
                 if (nextCurve is null)
                 {
                     continue;
