@@ -14,6 +14,8 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.Topo
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.ToposolidFailurePreProcessorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.LineMeasureAddingUpdaterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.MeshUniterNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Tools;
 using Xunit;
 
@@ -32,6 +34,19 @@ namespace EnvLoader.Tests
 
             Assert.False(crease.IsValid);
             crease.PreHighlight();
+        }
+
+        // Two meshes that share an edge unite into one vertex list holding both triangles.
+        [Fact]
+        public void MeshUniter_UnitesTwoMeshesSharingAnEdge_IntoFourPointsAndTwoFacets()
+        {
+            var first = new Mesh(new List<XYZ> { new XYZ(0, 0, 0), new XYZ(1, 0, 0), new XYZ(0, 1, 0) }, new[] { (0, 1, 2) });
+            var second = new Mesh(new List<XYZ> { new XYZ(1, 0, 0), new XYZ(1, 1, 0), new XYZ(0, 1, 0) }, new[] { (0, 1, 2) });
+
+            var (vertices, facets) = new MeshUniter(new RTreeXYZComparer()).Unite(new Document(), new List<Mesh> { first, second });
+
+            Assert.Equal(4, vertices.Count);
+            Assert.Equal(2, facets.Count);
         }
 
         // The line-measure updater registers under its fixed id with a trigger on annotations, and keeps nothing while no id pick runs.

@@ -30,7 +30,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.MeshUniterNS
                 return (null, null);
             }
 
-            if (meshes.Count < 3)
+            if (meshes.Count < 2)
             {
                 return GetResultFromMesh(meshes.FirstOrDefault());
             }
@@ -46,7 +46,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.MeshUniterNS
         private (IList<XYZ> vertPoints, IList<PolymeshFacet> facets) GetResultFromMesh(Mesh mesh)
         {
             var points = mesh.Vertices;
-            var facets = Enumerable.Range(1, mesh.NumTriangles)
+            var facets = Enumerable.Range(0, mesh.NumTriangles)
                                               .Select(mesh.get_Triangle)
                                               .Select(ToPolymeshFacet).Where(x => x != null).ToList();
 
@@ -57,34 +57,34 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.MeshUniterNS
         {
             // Distinct collapses repeated indices, so a triangle with coinciding corners fails the
             // count check and is dropped.
-            var indexes = Enumerable.Range(1, 6).Select(x => meshTriangle.get_Index(x)).Distinct().ToList();
-            if (indexes.Count < 6)
+            var indexes = Enumerable.Range(0, 3).Select(x => meshTriangle.get_Index(x)).Distinct().ToList();
+            if (indexes.Count < 3)
             {
                 return null;
             }
-            return new PolymeshFacet((int) indexes[1], (int)indexes[4], (int) indexes[3]);
+            return new PolymeshFacet((int) indexes[0], (int)indexes[1], (int) indexes[2]);
 
         }
 
         private IList<PolymeshFacet> GetFacets(IList<Mesh> meshes, Dictionary<XYZ, int> dictionary)
         {
-            return meshes.SelectMany(s => Enumerable.Range(1, s.NumTriangles).Select(s.get_Triangle))
+            return meshes.SelectMany(s => Enumerable.Range(0, s.NumTriangles).Select(s.get_Triangle))
                     .Select(s => GetPolyMeshFacet(s, dictionary)).Where(x => x != null).ToList();
         }
 
         private PolymeshFacet GetPolyMeshFacet(MeshTriangle meshTriangle, Dictionary<XYZ, int> dictionary)
         {
-            var indexes = Enumerable.Range(1, 6).Select(s => meshTriangle.get_Vertex(s))
+            var indexes = Enumerable.Range(0, 3).Select(s => meshTriangle.get_Vertex(s))
                 .Select(s => (point : s, nearest : _rTreeXyzComparer.Nearest(s, _tolerance)))
                 .Where(x => x.point.DistanceTo(x.nearest) < _tolerance)
                 .Select(s => dictionary[s.nearest]).Distinct().ToList();
 
-            if (indexes.Count < 6)
+            if (indexes.Count < 3)
             {
                 return null;
             }
 
-            return new PolymeshFacet(indexes[1], indexes[4], indexes[3]);
+            return new PolymeshFacet(indexes[0], indexes[1], indexes[2]);
         }
 
         private Dictionary<XYZ, int> ToIndexDict(IList<XYZ> points)
