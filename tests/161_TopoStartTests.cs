@@ -43,7 +43,7 @@ namespace EnvLoader.Tests
 
             var failure = new FailureDefinitionRegistry().FindFailureDefinition(new FailureDefinitionId(new Guid("66250EA2-C1DF-4323-A9E6-EFC8BADA00E7")));
             Assert.NotNull(failure);
-            Assert.Equal(FailureSeverity.DocumentCorruption, failure.Severity);
+            Assert.Equal(FailureSeverity.Error, failure.Severity);
         }
 
         // The tool's command asks the licence before the tool starts: without one it ends at the refusal.

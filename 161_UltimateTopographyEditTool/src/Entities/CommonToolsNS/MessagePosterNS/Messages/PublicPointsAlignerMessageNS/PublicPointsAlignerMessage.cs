@@ -19,7 +19,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.MessagePosterNS.Mess
         public void Init()
         {
             IMultiLangManager lang = IoCContainer.ResolveMain<IMultiLangManager>();
-            FailureDefinition.CreateFailureDefinition(new FailureDefinitionId(_guid), FailureSeverity.DocumentCorruption, lang.GetValue(MultiLangKey.InvalidElevationsErrorMessage))
+            FailureDefinition.CreateFailureDefinition(new FailureDefinitionId(_guid), FailureSeverity.Error, lang.GetValue(MultiLangKey.InvalidElevationsErrorMessage))
     .AddResolutionType(FailureResolutionType.DeleteElements, lang.GetValue(MultiLangKey.InvalidElevationsEraseBrokenObjects), typeof(DeleteElements));
         }
 
@@ -49,7 +49,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.MessagePosterNS.Mess
                     new FailureMessage(new FailureDefinitionId(_guid));
 
                 // Deleting the aligned elements is the only resolution offered for this
-                // document-corruption failure.
+                // error failure.
                 failure.AddResolution(FailureResolutionType.DeleteElements, DeleteElements.Create(_doc, ids));
 
                 // Failing elements are set only when there are ids, so an empty list still posts
