@@ -67,10 +67,10 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.CreasesWill
                 var resstatus = t.GetStatus();
 
 
-                // The status is read before Commit because the failure dialog runs during Commit;
-                // the result is true only if the transaction had started.
-                t.Commit();
-                result = resstatus.Equals(TransactionStatus.Started);
+                // The status returned by Commit reflects the choice made in the failure dialog that
+                // runs during Commit; the result is true only if the transaction committed.
+                resstatus = t.Commit();
+                result = resstatus.Equals(TransactionStatus.Committed);
             }
             return result;
         }
