@@ -14,6 +14,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.Topo
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.ToposolidFailurePreProcessorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.LineMeasureAddingUpdaterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.ToposolidNewPointsWillBeAddedMessageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MeshUniterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Tools;
@@ -34,6 +35,13 @@ namespace EnvLoader.Tests
 
             Assert.False(crease.IsValid);
             crease.PreHighlight();
+        }
+
+        // The question before points are added to a toposolid offers OK, so the user can go on.
+        [Fact]
+        public void ToposolidNewPointsWillBeAddedMessage_AnsweredWithItsDefault_LetsTheUserGoOn()
+        {
+            Assert.True(new ToposolidNewPointsWillBeAddedMessage().Post());
         }
 
         // Two meshes that share an edge unite into one vertex list holding both triangles.

@@ -21,6 +21,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.ToposolidNe
             TaskDialog taskDialog = new TaskDialog("UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.ToposolidNewPointsWillBeAddedMessageNS.ToposolidNewPointsWillBeAddedMessage")
             {
                 MainInstruction = mainInstruction,
+                CommonButtons = TaskDialogCommonButtons.Ok | TaskDialogCommonButtons.Cancel,
                 Id = "38586"
             };
 
