@@ -23,6 +23,9 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS
         [DllImport("user32.dll", SetLastError = true)]
         private static extern void keybd_event(byte bVk, byte bScan, int dwFlags, int dwExtraInfo);
 
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        private static extern short VkKeyScan(char ch);
+
         /// <summary>
         /// Инициализация. Запускается 1 раз на старте плагина
         /// </summary>
@@ -101,14 +104,19 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS
         /// <param name="text"></param>
         public void SendString(string text)
         {
-            // Each ASCII byte is sent directly as a key code, one press and release per character;
-            // empty text sends nothing.
+            // Each ASCII character is mapped to its key code for the current layout, one press and
+            // release per character (with Shift when needed); empty text sends nothing.
             byte[] bytes = Encoding.ASCII.GetBytes(text);
             for (int i = 0; i < bytes.Length; i++)
             {
-                byte letter = bytes[i];
+                short vk = VkKeyScan((char)bytes[i]);
+                if (vk == -1) continue;
+                byte letter = (byte)(vk & 0xFF);
+                bool shift = (vk & 0x100) != 0;
+                if (shift) Push((byte)VK_LSHIFT);
                 keybd_event(letter, 0x00, 0x0000, 0x00);
-                keybd_event(letter, 0x00, 0x0002, 0x00);              
+                keybd_event(letter, 0x00, 0x0002, 0x00);
+                if (shift) Release((byte)VK_LSHIFT);
             }
         }
     }
