@@ -8,6 +8,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FiltersFactory;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.NotEditableTopographyCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.PointsToCurveElevatorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS.SketchPlaneFactoriesNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Storages.MarkStorageNS;
@@ -113,6 +114,18 @@ namespace EnvLoader.Tests
             var contours = new VisibleContoursDefiner().Get(visible, new XYZ(0, 0, 10));
 
             Assert.Equal(new[] { 5, 6, 7, 0, 1, 2 }.Select(i => ring[i]), contours.Single().VisiblePoints.Select(p => p.Point));
+        }
+
+        // The box of a mesh triangle spans its three corners.
+        [Fact]
+        public void RectangleCreator_BoundsAMeshTriangleByItsThreeCorners()
+        {
+            var mesh = new Mesh(new List<XYZ> { new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(0, 5, 0) }, new[] { (0, 1, 2) });
+
+            var box = IoCContainer.ResolveMain<IRectangleCreator>().GetRectangle(mesh.get_Triangle(0));
+
+            Assert.InRange(box.Max[0], 9.9f, 10.1f);
+            Assert.InRange(box.Max[1], 4.9f, 5.1f);
         }
 
         // A 3D view with no work plane level of its own hides the levels it shows, and does not fail on the missing one.

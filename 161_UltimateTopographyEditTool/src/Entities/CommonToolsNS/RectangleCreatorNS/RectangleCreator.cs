@@ -34,9 +34,9 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS
 
         public RTree.Rectangle GetRectangle(MeshTriangle meshTriangle)
         {
-            // Vertices are read with indices 1 through 6, six calls, so the box covers whatever
+            // Vertices are read with indices 0 through 2, three calls, so the box covers whatever
             // get_Vertex returns for each of those indices.
-            var points = Enumerable.Range(1, 6).Select(meshTriangle.get_Vertex).ToList();
+            var points = Enumerable.Range(0, 3).Select(meshTriangle.get_Vertex).ToList();
             return CreateRectangleFromPoints(points);
         }
 
