@@ -40,7 +40,7 @@ internal class SketchLoopsCollector : ISketchLoopsCollector
             var ids = curve.GetConnectedIds();
             // Only curves in the remaining list are matched by id, so connections to curves
             // outside the input are not followed.
-            var connectedCruves = ids.Select(s => list.FirstOrDefault(x => x.Id.Equals(s))).Where(x => !set.Contains(x)).ToList();
+            var connectedCruves = ids.Select(s => list.FirstOrDefault(x => x.Id.Equals(s))).Where(x => x != null && !set.Contains(x)).ToList();
             foreach (var con in connectedCruves)
             {
                 stack.Push(con);
