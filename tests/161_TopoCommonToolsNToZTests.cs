@@ -128,6 +128,21 @@ namespace EnvLoader.Tests
             Assert.InRange(box.Max[1], 4.9f, 5.1f);
         }
 
+        // Reset gives a plan view back the sketch plane it had before the tool set its own.
+        [Fact]
+        public void ViewPlanSketchPlaneFactory_Reset_GivesTheViewBackItsOwnSketchPlane()
+        {
+            var doc = new Document();
+            var view = ViewPlan.Create(doc, ElementId.InvalidElementId, ElementId.InvalidElementId);
+            var own = view.SketchPlane;
+            var factory = new ViewPlanSketchPlaneFactory(view);
+            view.SketchPlane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, 5)));
+
+            factory.Reset();
+
+            Assert.Same(own, view.SketchPlane);
+        }
+
         // A 3D view with no work plane level of its own hides the levels it shows, and does not fail on the missing one.
         [Fact]
         public void View3DSketchPlaneFactory_WithNoWorkPlaneLevel_HidesTheLevelsTheViewShows()

@@ -193,8 +193,8 @@ internal class ViewPlanSketchPlaneFactory : ISketchPlaneFactory
 
     public void Reset()
     {
-        if (_iniSketchPlane != null) return;
-        _viewPlan.SketchPlane = _iniSketchPlane;
+        if (_iniSketchPlane != null)
+            _viewPlan.SketchPlane = _iniSketchPlane;
         ResetOvverrideSettings();
         _viewPlan.HideActiveWorkPlane();
         SetIniStep();
