@@ -69,8 +69,9 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicTool
         /// events return at once, so StartSelection can wait for the running handler and then read
         /// a stable result.
         /// </summary>
-        private bool _isCalculating;
-        private bool _isWaitingCalculation;
+        private volatile bool _isCalculating;
+        private volatile bool _isWaitingCalculation;
+        private readonly object _calculationLock = new object();
         private IList<EnvCrease> _allCreases;
         /// <summary>
         /// These two are not applied here. They are exposed through GetElementsToChangePrehighlight
@@ -310,8 +311,13 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicTool
         private void OnMoveRectangle(Point? pushPosition, Point? currentPosition)
         {
             // StartSelection is collecting results, so this event is ignored.
-            if (_isWaitingCalculation)
-                return;
+            lock (_calculationLock)
+            {
+                if (_isWaitingCalculation)
+                    return;
+
+                _isCalculating = true;
+            }
 
             // Kept so that GetElementsThrowSolidIntersector can reuse the last drag rectangle.
             _pushRectanglePosition = pushPosition;
@@ -457,8 +463,13 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicTool
         /// </summary>
         private void OnMove(Point? point)
         {
-            if (_isWaitingCalculation)
-                return;
+            lock (_calculationLock)
+            {
+                if (_isWaitingCalculation)
+                    return;
+
+                _isCalculating = true;
+            }
             
             try
             {
@@ -1073,7 +1084,10 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicTool
                         .ToList();
 
                 Thread.Sleep(70);
-                _isWaitingCalculation = true;
+                lock (_calculationLock)
+                {
+                    _isWaitingCalculation = true;
+                }
                 // Spins until the current OnMove or OnMoveRectangle clears _isCalculating. New
                 // events are already rejected by _isWaitingCalculation.
                 while (_isCalculating)
