@@ -78,8 +78,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS
         {
             int n;
             Dictionary<int, int> substituteDictionary;
-            // Repeats until fewer than pointsCount points survive; if pointsCount is zero or
-            // negative the count never drops below it and the loop does not end.
+            // Repeats until fewer than pointsCount points survive, or until at most one point
+            // survives, since the count cannot drop further than that.
             do
             {
                 substituteDictionary = CreateSubstituteDictionary(mesh, out var counter);
@@ -88,7 +88,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSimplifierNS
                 // step larger than the one that built the returned dictionary. Starting at 0.001
                 // it goes 0.003, 0.009, 0.027 and so on.
                 _tolerance *= 3;
-            } while (n >= pointsCount);
+            } while (n >= pointsCount && n > 1);
 
             return substituteDictionary;
         }
