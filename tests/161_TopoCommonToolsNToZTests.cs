@@ -12,6 +12,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.RectangleCreatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS.SketchPlaneFactoriesNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Storages.MarkStorageNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopographyTopFacesDefinerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSelectorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.VisibleContoursCollectorNS;
 using UltimateTopographyEditTool.IoC;
@@ -141,6 +142,18 @@ namespace EnvLoader.Tests
             factory.Reset();
 
             Assert.Same(own, view.SketchPlane);
+        }
+
+        // Each triangle of a terrain mesh gives one face.
+        [Fact]
+        public void TopographyTopFacesDefiner_GivesAFaceForEachTriangleOfTheMesh()
+        {
+            var vertices = new List<XYZ> { new XYZ(0, 0, 0), new XYZ(10, 0, 1), new XYZ(10, 10, 2), new XYZ(0, 10, 1) };
+            var mesh = new Mesh(vertices, new List<int[]> { new[] { 0, 1, 2 }, new[] { 0, 2, 3 } });
+
+            var faces = IoCContainer.ResolveMain<ITopographyTopFacesDefiner>().Get(mesh);
+
+            Assert.Equal(2, faces.Count);
         }
 
         // A 3D view with no work plane level of its own hides the levels it shows, and does not fail on the missing one.

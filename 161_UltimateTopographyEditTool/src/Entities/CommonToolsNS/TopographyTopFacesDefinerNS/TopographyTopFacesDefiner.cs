@@ -40,7 +40,7 @@ internal class TopographyTopFacesDefiner : ITopographyTopFacesDefiner
     {
         // Any triangle that fails to convert comes back as null and is dropped, so the result can
         // hold fewer faces than the mesh has triangles.
-        var faces = Enumerable.Range(1, mesh.NumTriangles).Select(mesh.get_Triangle).Select(ToFace);
+        var faces = Enumerable.Range(0, mesh.NumTriangles).Select(mesh.get_Triangle).Select(ToFace);
         return faces.Where(x => x != null).ToList();
     }
 
@@ -49,17 +49,17 @@ internal class TopographyTopFacesDefiner : ITopographyTopFacesDefiner
         Face? result;
         try
         {
-            var points = Enumerable.Range(1, 6).Select(meshTriangle.get_Vertex).ToList();
+            var points = Enumerable.Range(0, 3).Select(meshTriangle.get_Vertex).ToList();
 
             // Points that coincide are merged before counting, so a collapsed triangle yields no
             // face instead of a degenerate loop.
-            if (_rTreeXyzComparer.InitialiseAndDistinct(points, 5, true).Count < 6) return null;
+            if (_rTreeXyzComparer.InitialiseAndDistinct(points, 5, true).Count < 3) return null;
             CurveLoop crvLoop = new CurveLoop();
-            for (int index = 1; index < points.Count; index += 4)
+            for (int index = 0; index < points.Count; index++)
             {
                 // Once index reaches the last step, the segment is closed back to the first point,
                 // so the loop ends where it starts.
-                int num = index == points.Count - 4 ? 1 : index + 4;
+                int num = index == points.Count - 1 ? 0 : index + 1;
                 crvLoop.Append( Line.CreateBound(points[index],points[num]));
             }
 
