@@ -14,6 +14,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS.Ske
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Storages.MarkStorageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopographyTopFacesDefinerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoSelectorNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.ToposolidSketchManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.VisibleContoursCollectorNS;
 using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Tools;
@@ -154,6 +155,28 @@ namespace EnvLoader.Tests
             var faces = IoCContainer.ResolveMain<ITopographyTopFacesDefiner>().Get(mesh);
 
             Assert.Equal(2, faces.Count);
+        }
+
+        // A floor's sketch takes new curves: the manager set up from a floor holds what the edit needs.
+        [Fact]
+        public void ToposolidSketchManager_InitWithAFloor_AddsTheCurvesToItsSketch()
+        {
+            var doc = new Document();
+            var p = new[] { new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(10, 10, 0), new XYZ(0, 10, 0) };
+            Floor floor;
+            using (var t = new Transaction(doc, "floor"))
+            {
+                t.Start();
+                floor = Floor.Create(doc, new List<CurveLoop> { CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])).ToList()) },
+                    ElementId.InvalidElementId, ElementId.InvalidElementId);
+                t.Commit();
+            }
+            var manager = IoCContainer.ResolveMain<IToposolidSketchManager>();
+            manager.Init(floor);
+
+            manager.ModifySketch(new List<ElementId>(), new List<Curve> { Line.CreateBound(new XYZ(2, 2, 0), new XYZ(5, 2, 0)) });
+
+            Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).ToElements());
         }
 
         // A 3D view with no work plane level of its own hides the levels it shows, and does not fail on the missing one.

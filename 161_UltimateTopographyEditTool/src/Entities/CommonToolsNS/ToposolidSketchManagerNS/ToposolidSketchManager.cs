@@ -37,8 +37,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ToposolidSketchManag
 		}
 
 		/// <summary>
-		/// This overload does not resolve the failure preprocessor, so methods that use it need the
-		/// Toposolid overload called first.
+		/// This overload also resolves the failure preprocessor, like the Toposolid overload.
 		/// </summary>
 		public void Init(Floor toposolid)
 		{
@@ -48,6 +47,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ToposolidSketchManag
 			}
 			_doc = toposolid.Document;
 			_sketch = _doc.GetElement(toposolid.SketchId) as Sketch;
+			_toposolidFailurePreProcessor = IoCContainer.ResolveMain<IToposolidFailurePreProcessor>();
 		}
 
 		public void ModifySketch(IList<ElementId> idsToDelete, IList<Curve> curvesToAdd)
@@ -98,8 +98,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ToposolidSketchManag
 				.Cast<CurveElement>()
 				.ToList();
 			
-			// With IsSlightlyOfAxis returning false for every element, all requested curves land
-			// here and are deleted, and the skewed list stays empty.
+			// Curves that are not slightly skewed from an axis land here and are deleted; skewed
+			// lines go to the other list.
 			var elementsOnAxis = allElementsOnPlacement
 				.Where(x => !IsSlightlyOfAxis(x))
 				.ToList();
@@ -165,19 +165,19 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ToposolidSketchManag
 				new XYZ(-1, -1, 0).Normalize(),
 				new XYZ(1, -1, 0).Normalize(),
 				new XYZ(1, 1, 0).Normalize(),
-				new XYZ(1, 1, 0).Normalize()
+				new XYZ(-1, 1, 0).Normalize()
 			};
 			var axis = axises.OrderBy(axis => GetMinAngleBetween(axis, line.Direction)).FirstOrDefault();
-			double angleFromZeroX = line.Direction.AngleOnPlaneTo(axis, XYZ.BasisZ);
-			// AngleOnPlaneTo returns radians in [0, 2π), so this test against 89 only passes for
-			// turns above 89 radians; in practice the value stays as returned.
-			if (angleFromZeroX > 89)
+			double angleFromZeroX = line.Direction.AngleOnPlaneTo(axis, XYZ.BasisZ) * 180 / Math.PI;
+			// AngleOnPlaneTo returns [0, 2π); converted to degrees, turns above 180 are taken as
+			// negative deviations from the axis.
+			if (angleFromZeroX > 180)
 			{
-				angleFromZeroX -= 90;
+				angleFromZeroX -= 360;
 			}
-			// A value above 45 can never also be below 1, so this always yields false whenever the
-			// line is a Line; only non-line curves short-circuit earlier with false too.
-			return Math.Abs(angleFromZeroX) > 45
+			// A line is slightly skewed when it deviates from the nearest axis by more than the
+			// angle tolerance but less than one degree; non-line curves return false earlier.
+			return Math.Abs(angleFromZeroX) > _doc.Application.AngleTolerance * 180 / Math.PI
 				? Math.Abs(angleFromZeroX) < 1
 				: false;
 		}

@@ -13,6 +13,9 @@ namespace Autodesk.Revit.ApplicationServices
 
         public AddInId ActiveAddInId { get; set; } = new AddInId(new System.Guid("6d1f1c2a-0000-4000-8000-000000000082"));
 
+        /// <summary>The angle below which the host takes two directions as the same, in radians (0.1 degree).</summary>
+        public double AngleTolerance => 0.00174532925199433;
+
         /// <summary>Stand-in only: the rendering assets the host ships.</summary>
         public IList<Asset> Assets { get; } = new List<Asset>();
 
