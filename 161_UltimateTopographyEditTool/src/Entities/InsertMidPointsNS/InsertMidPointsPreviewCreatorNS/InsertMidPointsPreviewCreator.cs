@@ -59,9 +59,9 @@ namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsP
     {
       DeletePreviousPoints();
 
-      HighlightTopoPoints();
-
       _topoPoints = CreateNewPoints(density);
+
+      HighlightTopoPoints();
     }
 
 
@@ -132,6 +132,7 @@ namespace UltimateTopographyEditTool.Entities.InsertMidPointsNS.InsertMidPointsP
           .Select(s => mainCurve.Evaluate(s, true)).ToList();
         // Range stops before the span end, so the end is evaluated separately to close each span.
         pointsRange.Add(mainCurve.Evaluate(doubleValue, true));
+        if (points.Count > 0 && points[points.Count - 1].IsAlmostEqualTo(pointsRange[0])) pointsRange.RemoveAt(0);
         points.AddRange(pointsRange);
       }
 
