@@ -111,7 +111,7 @@ internal class EditTypePostMaster: IEditTypePostMaster, IExternalEventHandler
 
     private void LaunchPostCommand()
     {
-        RevitCommandId myPostableCommandId = RevitCommandId.LookupPostableCommandId(PostableCommand.AreaFilledRegion);
+        RevitCommandId myPostableCommandId = RevitCommandId.LookupPostableCommandId(PostableCommand.TypeProperties);
         _uiApp.PostCommand(myPostableCommandId);
     }
         
