@@ -116,11 +116,13 @@ namespace UltimateTopographyEditTool.Entities.MainPropertiesNS
 
         private void ShowPropertiesWindow()
         {
-            // Handlers are added on every Start; each run adds them again.
+            // Handlers are removed before being added, so each run keeps a single subscription.
+            _toposolidPropertiesView.ViewClosing -= SendEscForClosing;
             _toposolidPropertiesView.ViewClosing += SendEscForClosing;
 
             ToposolidPropertiesBase toposolidProperties = GetProperties();
             _toposolidPropertiesView.Show(toposolidProperties.ToViewProperties());
+            _toposolidPropertiesView.EditTypePushed -= SendEscForEditType;
             _toposolidPropertiesView.EditTypePushed += SendEscForEditType;
         }
 
