@@ -353,10 +353,10 @@ internal partial class MainSelectionProvider : IMainSelectionProvider
     }
 
     /// <summary>
-    /// These are the two modes that end the session by committing and handing over to a later step,
+    /// These are the three modes that end the session by committing and handing over to a later step,
     /// rather than finishing.
     /// </summary>
-    private bool IsEndedWithRestart() => _currentState.MainMode.Equals(MainMode.RestartWithRooms) || _currentState.MainMode.Equals(MainMode.EditSketch);
+    private bool IsEndedWithRestart() => _currentState.MainMode.Equals(MainMode.RestartWithRooms) || _currentState.MainMode.Equals(MainMode.EditSketch) || _currentState.MainMode.Equals(MainMode.EditToposolidType);
 
     /// <summary>
     /// A failed session yields an invalid geometry instead of querying the element, which may be in
@@ -365,7 +365,7 @@ internal partial class MainSelectionProvider : IMainSelectionProvider
     private ReferenceGeometry GetReferenceGeometry(bool isSucceed) => isSucceed ? _topoManager.GetReferenceGeometry(_initialElementId) : ReferenceGeometry.GetInvalid();
 
     /// <summary>
-    /// Returns true when the session failed. An initialisation failure returns true immediately,
+    /// Returns false when the session failed. An initialisation failure returns false immediately,
     /// after posting its message, without entering the tool loop.
     /// </summary>
     private bool StartMain(ElementId topoElementId)
@@ -377,7 +377,7 @@ internal partial class MainSelectionProvider : IMainSelectionProvider
             if (!isSucceed)
             {
                 PostInitialisationFailedMessage(failureReason);
-                return true;
+                return false;
             }
         }
         else
