@@ -94,9 +94,9 @@ namespace UltimateTopographyEditTool.Entities.SplitLineNS.SplitLinePreviewCreato
             var curveId = _directShapeCreator.Create(curve, false);
             _previewCurveIds.Add(curveId);
 
-            // In Spline mode the next segment restarts from the second buffered point, not the
-            // last; this assumes at least two buffered points, otherwise indexing [1] throws.
-            var lastPreviewPoint = splitLineDrawingMode.Equals(SplitLineDrawMode.Spline)
+            // For a three-point arc the second buffered point is the arc's end, because Arc.Create
+            // takes the ends first; other modes, the spline included, restart from the last point.
+            var lastPreviewPoint = splitLineDrawingMode.Equals(SplitLineDrawMode.ArcByThreePoints)
                 ? _previewPoints[1]
                 : _previewPoints.LastOrDefault();
             // Only the end point carries over, cloned so the committed curve and the new segment
