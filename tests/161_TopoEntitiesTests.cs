@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Linq;
@@ -18,6 +19,9 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS.TopoPointsFa
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Entities.FacesAdderNS.FaceSubAreaAnalyserNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.TopoPointNS;
+using UltimateTopographyEditTool.Entities.StartModeNS.PathAnalyserNS.MinimalDistanceAnalyserNS;
+using UltimateTopographyEditTool.Entities.StartModeNS.PointsMoverNS.PointMovePlaneManagerNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.CoordinateTransformerNS;
 using UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS.SketchPlaneCreatorNS;
 using Xunit;
@@ -194,6 +198,33 @@ namespace EnvLoader.Tests
             Assert.True(border.IsOnLine(new UV(1, 0)));
             Assert.False(border.IsOnLine(new UV(1, -5)));
             Assert.False(border.IsOnLine(new UV(3, 0)));
+        }
+
+        // On a closed chain, a route past the chain's start takes the curve that leaves the start too.
+        [Fact]
+        public void MinimalDistanceAnalyser_ShortestRoutePastTheStartOfAClosedChain_TakesBothCurves()
+        {
+            var doc = new Document();
+            var xyz = new[] { new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(10, 10, 0), new XYZ(0, 1, 0) };
+            var points = xyz.Select(x => (ITopoPoint)new TopoPoint(doc, x, false)).ToList();
+            points.Add(points[0]);
+            var curves = Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(xyz[i], xyz[(i + 1) % 4])).ToList();
+
+            var route = new MinimalDistanceAnalyser().GetPoints(points[3], points[1], points, curves, PreliminaryPath.Shortest);
+
+            Assert.Equal(11, route.curves.Sum(c => c.Length), 9);
+        }
+
+        // A point moved along a direction lands where that line crosses the plane.
+        [Fact]
+        public void PointMovePlaneManager_ProjectOnPlane_GivesWhereTheLineCrossesThePlane()
+        {
+            var manager = new PointMovePlaneManager();
+            manager.CreatePlane(XYZ.BasisZ, new XYZ(0, 0, 2));
+
+            var projected = manager.ProjectOnPlane(new XYZ(1, 2, 7), XYZ.BasisZ.Negate());
+
+            Assert.True(projected.IsAlmostEqualTo(new XYZ(1, 2, 2)), projected.ToString());
         }
     }
 }

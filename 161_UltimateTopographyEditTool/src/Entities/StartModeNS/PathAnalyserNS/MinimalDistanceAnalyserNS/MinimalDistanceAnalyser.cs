@@ -77,9 +77,9 @@ internal class MinimalDistanceAnalyser : IMinimalDistanceAnalyser
         var current = firstIndex;
         while (current != secondIndex)
         {
-            // Wraps to index 1, not 0, because the last entry repeats the first; with 5 entries,
-            // index 4 is followed by 1.
-            var next = current == set.Count - 1 ? 1 : current + 1;
+            // Wraps to index 0 after the second-last entry, because the last entry repeats the first;
+            // with 5 entries, index 3 is followed by 0.
+            var next = current == set.Count - 2 ? 0 : current + 1;
             // Curve i joins point i to point i+1; indexes beyond the curve list add a point but no
             // curve.
             var curve = GetCurve(allCurves, current);
