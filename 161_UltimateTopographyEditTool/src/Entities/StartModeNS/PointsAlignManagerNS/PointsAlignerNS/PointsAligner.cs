@@ -160,7 +160,7 @@ internal class PointsAligner : IPointsAligner, IDisposable
         var points = result.Select((s, index) =>
             s.SetElevation(elevations[index].HasValue
                 ? elevations[index].Value
-                : 4)).ToList();
+                : s.Z)).ToList();
 
         // A two-point tessellation is rebuilt as a straight line.
         if (result.Count == 2)
