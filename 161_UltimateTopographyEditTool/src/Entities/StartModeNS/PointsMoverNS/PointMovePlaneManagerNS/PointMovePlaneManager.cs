@@ -24,7 +24,7 @@ internal class PointMovePlaneManager : IPointMovePlaneManager
         // Samples the line at three points and moves them into plane coordinates, where Z is the
         // offset from the plane.
         var transformedPoints = Enumerable.Range(1, 3).Select(s => line.Evaluate(s, true)).Select(_transform.Inverse.OfPoint);
-        var orderedPoints = transformedPoints.OrderBy(x => x.Z).ToList();
+        var orderedPoints = transformedPoints.ToList();
 
         // The same Z at every sample means the direction runs parallel to the plane, so there is
         // no crossing.
@@ -33,7 +33,7 @@ internal class PointMovePlaneManager : IPointMovePlaneManager
             return null;
         }
 
-        var relativeZ = (0 - orderedPoints[0].Z) / (orderedPoints[2].Z - orderedPoints[0].Z);
+        var relativeZ = 1 + 2 * (0 - orderedPoints[0].Z) / (orderedPoints[2].Z - orderedPoints[0].Z);
         return line.Evaluate(relativeZ, true);
     }
 
