@@ -936,13 +936,19 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS
 
                 using var transaction = new Transaction(_doc);
 
-                transaction.Start(Main.HighlightAllTransName);
+                var wasModifiable = _doc.IsModifiable;
+
+                if (!wasModifiable)
+                    transaction.Start(Main.HighlightAllTransName);
                 _highlightedTopoElementsManager
                     .ProcessReferences(references, _currentState.MainSelectionMode.Equals(MainSelectionMode.PointsOnly)
                         ? HighlightAction.AddPoints
                         : _currentState.HighlightAction);
 
-                transaction.Commit();
+                _doc.Regenerate();
+
+                if (!wasModifiable)
+                    transaction.Commit();
 
                 _currentState.PostAction = PostAction.None;
             }
