@@ -73,12 +73,12 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS
             _specifySurfaceMouseHook.Register(uiapp);
             SetSkecthPlane();
             _temporaryPointsStorage.UpdateAll();
-            SetTopViewOrientation();
 
             using(Transaction transaction = new Transaction(_doc))
             {
                 _temporaryPointsStorage.SetTemporaryMode(true);
                 transaction.Start(MultiLangRekitHelper.btUGMsDmURrk(9901));
+                SetTopViewOrientation();
                 // MainCreation returns false to ask for another pick and true to end the loop, so
                 // the loop runs until a pick fails in a way not traced to the keyboard.
                 while (MainCreation() == false)
@@ -139,13 +139,13 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS
 
             var viewOrientation = view3D.GetOrientation();
             
-            // The eye position is kept, with up set to +Y and forward set to +Z, so the user picks
+            // The eye position is kept, with up set to +Y and forward set to -Z, so the user picks
             // in a plan-like view.
             view3D.SetOrientation(
                 new ViewOrientation3D(
                     viewOrientation.EyePosition,
                     new XYZ(0,1,0),
-                    new XYZ(0,0,1)
+                    new XYZ(0,0,-1)
                     )
                 );
             
