@@ -67,9 +67,9 @@ internal class SpecifySurfaceRegionManager : ISpecifySurfaceRegionManager
 
   private bool AreBordersValid(IList<XYZ> borderPoints)
   {
-    // Anything under four points, or no list at all, counts as an unfinished border, so the caller
+    // Anything under three points, or no list at all, counts as an unfinished border, so the caller
     // clears the preview and stops without highlighting.
-    return !(borderPoints is null) && borderPoints.Count > 3;
+    return !(borderPoints is null) && borderPoints.Count > 2;
   }
 
   private IList<XYZ> GetBorders(UIApplication uiApplication)
