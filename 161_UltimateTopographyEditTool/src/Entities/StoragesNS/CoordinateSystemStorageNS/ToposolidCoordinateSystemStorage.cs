@@ -136,7 +136,7 @@ namespace UltimateTopographyEditTool.Entities.StoragesNS.CoordinateSystemStorage
                 return new List<SketchCoordinationPoint>();
             }
             IList<double> param = entityData.Get<IList<double>>(Field.Param.ToString(), UnitTypeId.General);
-            var types = entityData.Get<IList<int>>(Field.Type.ToString(), UnitTypeId.General).Select(s=>(SketchPointType)s).ToList();
+            var types = entityData.Get<IList<int>>(Field.Type.ToString()).Select(s=>(SketchPointType)s).ToList();
             // Types are indexed by the param index, so an entity whose Type array is shorter than
             // Param would throw here when enumerated.
             return param.Select((s,index) => new SketchCoordinationPoint(curveElem,s,elevation)
