@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.MainPropertiesNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.CreaseInTopoElemStorageNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.ExternalPointsStorageNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.ToposolidPropertiesStorageNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.AddLine.Up;
@@ -80,6 +81,19 @@ namespace EnvLoader.Tests
 
             Assert.Equal(ElementId.InvalidElementId, properties.PhaseCreated);
             Assert.Equal(phase.Id, properties.PhaseDemolished);
+        }
+
+        // A saved crease shorter than 5 feet comes back on reading.
+        [Fact]
+        public void CreaseInTopoElemStorage_ShortCrease_ComesBackAfterSaving()
+        {
+            var doc = new Document();
+            var element = doc.AddElement(new FamilyInstance { Name = "Topo" });
+            var storage = new CreaseInTopoElemStorage(null);
+
+            storage.Save(element, new List<Line> { Line.CreateBound(new XYZ(1, 1, 0), new XYZ(3, 1, 0)) });
+
+            Assert.Single(storage.GetSavedCreases(element));
         }
     }
 }

@@ -93,8 +93,8 @@ internal class CreaseInTopoElemStorage : ICreaseInTopoElemStorage
     {
       XYZ start = points[i];
       end = points[i + 1];
-      // Pairs closer than 5 feet are dropped, so short creases are not restored after saving.
-      if (start.DistanceTo(end) < 5.0)
+      // Pairs whose points coincide are dropped, as they cannot form a line.
+      if (start.IsAlmostEqualTo(end))
       {
         continue;
       }
