@@ -5,8 +5,10 @@ using Autodesk.Revit.DB;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.MainPropertiesNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.CreaseInTopoElemStorageNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.CurvesStorageNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.ExternalPointsStorageNS;
 using UltimateTopographyEditTool.Entities.StoragesNS.ToposolidPropertiesStorageNS;
+using UltimateTopographyEditTool.Entities.StoragesNS.TopographyCoordinateSystemStorageNS;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.InnerViews.AddLine.Up;
 using UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM.ViewModel;
 using UltimateTopographyEditTool.IoC;
@@ -94,6 +96,21 @@ namespace EnvLoader.Tests
             storage.Save(element, new List<Line> { Line.CreateBound(new XYZ(1, 1, 0), new XYZ(3, 1, 0)) });
 
             Assert.Single(storage.GetSavedCreases(element));
+        }
+
+        // A saved curve whose tessellation gives four points comes back on reading.
+        [Fact]
+        public void CurvesStorage_CurveOfFourPoints_ComesBackAfterSaving()
+        {
+            var doc = new Document();
+            var element = doc.AddElement(new FamilyInstance { Name = "Topo" });
+            var system = new TopographyCoordinateSystem(new PointWithIndex(XYZ.Zero, 0), new PointWithIndex(XYZ.BasisX, 1), new PointWithIndex(XYZ.BasisY, 2));
+            var storage = new CurvesStorage();
+            var spline = HermiteSpline.Create(new List<XYZ> { new XYZ(1, 1, 0), new XYZ(2, 2, 0), new XYZ(3, 1, 0), new XYZ(4, 2, 0) }, false);
+
+            storage.Save(element, new List<Curve> { spline }, system);
+
+            Assert.Single(storage.Get(element, system));
         }
     }
 }

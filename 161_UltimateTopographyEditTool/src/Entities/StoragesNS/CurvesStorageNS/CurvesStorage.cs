@@ -214,8 +214,8 @@ namespace UltimateTopographyEditTool.Entities.StoragesNS.CurvesStorageNS
 
         private Curve CreateArcOrHermite(List<XYZ> points)
         {
-            // Three to five points return null here, so such curves are lost on reading.
-            if (points.Count < 6)
+            // Fewer than three points cannot form an arc or a spline.
+            if (points.Count < 3)
             {
                 return null;
             }
