@@ -316,6 +316,11 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeC
             for (int i = 0; i < points.Count - 1; i += 1)
             {
                 XYZ point = points[i];
+                if (i > 0 && points[i - 1].DistanceTo(point) <= 0.00001)
+                {
+                    continue;
+                }
+
                 var nextPoint = GetNextPoint(i, points);
                 if (nextPoint == null)
                 {
