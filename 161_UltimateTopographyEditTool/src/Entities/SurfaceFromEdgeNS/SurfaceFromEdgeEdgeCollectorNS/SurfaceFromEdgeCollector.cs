@@ -234,13 +234,17 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeE
             
 
             // For a Toposolid, cached contour sets are swapped for freshly built ones, so contours
-            // follow the current surface while the other curve sets stay cached.
+            // follow the current surface while the other curve sets, and contour sets holding a
+            // highlighted curve, stay cached ahead of them.
             if (IsToposolid(pair.Key.ElementId) == false)
                 return pair.Value;
 
             var newContourCurves = _curveSetFactory.GetContourCurveSets(_doc.GetElement(pair.Key.ElementId));
 
-            return pair.Value.Where(x => x.IsCountours == false).Concat(newContourCurves).ToList();
+            IList<CurveSet> updatedCurveSets = pair.Value.Where(x => x.IsCountours == false || x.HighlightedCurves.Any(c => c.IsHighlighted)).Concat(newContourCurves).ToList();
+            _referenceToCurveSetDict[pair.Key] = updatedCurveSets;
+
+            return updatedCurveSets;
         }
 
         private bool AreSame(Reference reference1, Reference reference2)
