@@ -421,7 +421,7 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeS
             try
             {
                 IoCContainer.CurrentState.EscSender = EscSender.SurfaceFromEdgeCommand;
-                while (pointRef == null && topoPoint == null)
+                while (topoPoint == null)
                 {
                     pointRef = _selection.PickObject(ObjectType.Edge, _filtersFactory.GetSurfaceFromEdgeSelectionFilter(_topoManager.GetTopoId(), _uiDoc));
                     topoPoint = _edgeCollector.GetPoint(pointRef.GlobalPoint);
