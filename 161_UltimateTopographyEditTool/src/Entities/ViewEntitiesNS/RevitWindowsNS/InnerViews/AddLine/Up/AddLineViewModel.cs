@@ -289,9 +289,14 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
 
         private bool CheckIsAddLinesButtonActive()
         {
-            // The text box value is only validated in StandardOptions mode. In other modes, an
-            // invalid value does not disable the add button.
-            if (MainMode.Equals(AddLinesMainMode.StandardOptions))
+            // Both counts must be at least 2. For example, 2 lines with 3 points enables the
+            // button, while 1 line disables it whatever the point count.
+            if (NumberOfLines <= 1) return false;
+            if (NumberOfPoints <= 1) return false;
+
+            // The text box value is only validated outside StandardOptions mode. In StandardOptions
+            // mode, the value is not used and does not disable the add button.
+            if (!MainMode.Equals(AddLinesMainMode.StandardOptions))
             {
                 var isTextBoxValueValid = IsTextBoxValueValid();
                 if (!isTextBoxValueValid)
@@ -300,10 +305,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
                 }
             }
 
-            // Both counts must be at least 2. For example, 2 lines with 3 points enables the
-            // button, while 1 line disables it whatever the point count.
-            if (NumberOfLines <= 1) return false;
-            return NumberOfPoints > 1;
+            return true;
         }
 
         #endregion
