@@ -130,12 +130,13 @@ internal class AddPointsUpViewModel : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// This is the inverse of SetElevationString: shown 8, base 3 and origin 1 give a stored 10. It
-    /// expects SelectedItem to be set.
+    /// This is the inverse of SetElevationString: shown 8, base 3 and origin 1 give a stored 10. With
+    /// no selection nothing is stored.
     /// </summary>
     private void ResetElevationValues(double result)
     {
-        var val = result + SelectedItem!.BaseElevation - _internalOriginElevation;
+        if (SelectedItem is null) return;
+        var val = result + SelectedItem.BaseElevation - _internalOriginElevation;
         if (SelectedItem.ElevationType.Equals(ElevationType.RelativeInternalOrigin))
         {
             _relativeAbsoluteValue = val;
