@@ -214,10 +214,10 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
             Option = initialSettings.SlopePathFromPointOption;
             // This runs before the elevations are set, so no path is drawn during construction.
             ArcCurve = 0;
+            ElevationTypeElements = CollectElevationTypeElements();
             _internalOriginElevation = GetInternalOriginElevation();
             SetStartElevation(0);
             SetSlope(0);
-            ElevationTypeElements = CollectElevationTypeElements();
             SetEndElevation(0);
             // The reference is selected last, after the strings exist, because its setter converts
             // the start and end values.
@@ -544,7 +544,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
             double flatLength = length * Slope;
             // The start elevation is converted back to a displayed value against the selected
             // reference before it is formatted.
-            double newEndElevation = _startElevation + flatLength - SelectedElevationTypeElement.BaseElevation + _internalOriginElevation;
+            double newEndElevation = _startElevation + flatLength - GetBaseElevation() + _internalOriginElevation;
             SetEndElevation(newEndElevation);
         }
 
@@ -580,7 +580,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
 
         private double GetBaseElevation()
         {
-            return SelectedElevationTypeElement.BaseElevation;
+            return SelectedElevationTypeElement == null ? CommonStatics.InternalOriginElevation : SelectedElevationTypeElement.BaseElevation;
         }
 
         public double CalculateEndElevation(double flatLength)
@@ -609,7 +609,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
             // The option and reference type are saved to seed the next session.
             return new SlopePathInitialSettings(
                 Option, 
-                SelectedElevationTypeElement.ElevationType);
+                SelectedElevationTypeElement == null ? ElevationType.InternalOrigin : SelectedElevationTypeElement.ElevationType);
         }
 
         /// <summary>
@@ -631,9 +631,9 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Inne
 
             // A displayed 0 means the reference base, so both stored elevations become that base
             // in internal terms.
-            _startElevation = SelectedElevationTypeElement.BaseElevation - _internalOriginElevation;
+            _startElevation = GetBaseElevation() - _internalOriginElevation;
 
-            _endElevation = SelectedElevationTypeElement.BaseElevation - _internalOriginElevation;
+            _endElevation = GetBaseElevation() - _internalOriginElevation;
 
             Slope = 0;
         }
