@@ -71,7 +71,7 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM
 
 
         /// <summary>
-        /// Runs only when Mode changes, so the converter's ConvMode tracks the latest Mode string.
+        /// Runs only when Mode changes, so the converter's ConvMode tracks the latest non-empty Mode string.
         /// Mode must name a MainMode member exactly, because Enum.Parse is case-sensitive here. An
         /// unknown name throws instead of leaving ConvMode unchanged.
         /// </summary>
@@ -81,6 +81,8 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM
             // button gets its own converter instance. Setting ConvMode therefore affects only this
             // button.
             var instance = d as EnvSmallToggleButton;
+            if (string.IsNullOrEmpty(instance.Mode))
+                return;
             (instance.Resources["BooleanAndConverter"] as EnumBooleanMultiConverter).ConvMode = (MainMode) Enum.Parse(typeof (MainMode), instance.Mode);
         }
 
