@@ -38,10 +38,10 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS
             SetRevitAsFather(_mainView, uiapp);
             SetStartupLocation(_mainView, uiapp);
 
-            // Only FromRevit builds a new view model from the active document; in XAMLTestMode the
-            // one from the previous opening is reused, so the window comes back with the same
-            // state.
-            _viewModel = _currentState.StartMode == StartMode.FromRevit ? new MainViewModel(uiapp.ActiveUIDocument.Document) : _viewModel;
+            // FromRevit, or a first opening with no view model yet, builds a new view model from
+            // the active document; otherwise in XAMLTestMode the one from the previous opening is
+            // reused, so the window comes back with the same state.
+            _viewModel = _currentState.StartMode == StartMode.FromRevit || _viewModel == null ? new MainViewModel(uiapp.ActiveUIDocument.Document) : _viewModel;
 
             _mainView.DataContext = _viewModel;
             _mainViewModelManager.Set(_viewModel);
