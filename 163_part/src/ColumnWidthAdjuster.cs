@@ -33,7 +33,7 @@ internal sealed class ColumnWidthAdjuster : IScheduleProcessor
         // Empty or failing cells measure -1. A column with no measurable cell gets -1 and keeps
         // its width.
         var columnWidth = Enumerable.Range(tableData.FirstRowNumber, tableData.LastRowNumber - tableData.FirstRowNumber + 1)
-            .Max(row => MeasureCellWidth(row, column, tableData, graphics));
+            .Select(row => MeasureCellWidth(row, column, tableData, graphics)).DefaultIfEmpty(-1).Max();
         if (columnWidth < 0) return;
 
         tableData.SetColumnWidthInPixels(column, columnWidth);
