@@ -81,6 +81,18 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void AMixWithADeletedType_StillGetsItsScheduleAndRecord()
+        {
+            var project = new Project(2);
+            var mix = project.Mix("Shade mix", "Fern", "Grass");
+            mix.Types[1].TypeId = "a type since deleted";
+
+            var schedule = Assert.Single(project.MixScheduleBuilder().CreateSchedules(Open(project.Doc), new List<string> { mix.GuidValue }));
+
+            Assert.Equal("Fern", project.Records[schedule.Id].ScheduleFieldHeaders[0]);
+        }
+
+        [Fact]
         public void NoMixSchedule_WhenAMixNeedsATypeParameterThatIsMissing_OrNoStoredMixIsListed()
         {
             var project = new Project(2);
@@ -147,6 +159,30 @@ namespace EnvLoader.Tests
             Assert.True(body.GetColumnWidthInPixels(0) > body.GetColumnWidthInPixels(1) + 50);
             Assert.True(body.GetColumnWidthInPixels(1) < 100);
             Assert.Equal(100, body.GetColumnWidthInPixels(2));
+        }
+
+        [Fact]
+        public void PointsWithinTheTolerance_OnEitherSideOfAWholeNumber_AreMerged()
+        {
+            var points = new[] { new XYZ(0.9999, 2, 0), new XYZ(1.0001, 2, 0) };
+
+            Assert.Single(points.Distinct(new XyzToleranceComparer(0.001)));
+        }
+
+        [Fact]
+        public void ALayerMaterialWhoseNameTheDefinitionDocumentHolds_AsksForAnUpdate()
+        {
+            var doc = new Document();
+            var material = doc.AddElement(new Material { Name = "Soil" });
+            var type = doc.AddElement(new FloorType { Name = "Bed" });
+            type.SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer(0.5, MaterialFunctionAssignment.Structure, material.Id) }));
+            var definitions = new Document();
+            definitions.AddElement(new Material { Name = "Soil" });
+
+            var operation = new MaterialOperation();
+            operation.Initialize(doc, new ElementType[] { type }, definitions);
+
+            Assert.True(operation.IsUpdateRequired());
         }
 
         [Fact]

@@ -39,7 +39,7 @@ internal sealed class MaterialOperation : ITypeCopier
     {
         // Set when a collected material's name already exists in the definition document, meaning
         // a rename is needed.
-        return m_elements.Where( sub => sub is ElementType ).Any( IsNeedToUpdateMaterial );
+        return m_elements.Where( sub => sub is Material ).Any( IsNeedToUpdateMaterial );
     }
 
     private bool IsNeedUpdateMaterialForElementType( ElementType[] elementTypes )
