@@ -131,15 +131,15 @@ internal sealed class PlantMixScheduleUpdater : IMessagePresenter
     {
         // Finds the highest field index among existing type columns 1..fieldCount, so new columns
         // follow them. If none exist, it falls back to one before the last field. fields must be
-        // non-empty, and fieldCount at least 1, or Max throws.
-        var previousFieldsIndex = Enumerable.Range(1, fieldCount).Max(num =>
+        // non-empty in that case, or Max throws.
+        var previousFieldsIndex = Enumerable.Range(1, fieldCount).Select(num =>
         {
             var mixTypeField = _mixComponent.GetScheduleRowId(num);
             if (mixTypeField.Equals(Autodesk.Revit.DB.ElementId.InvalidElementId)) { return -1; }
             var existField = fields.FirstOrDefault(field => field.ParameterId.Equals(mixTypeField));
             if (existField == null) { return -1; }
             return existField.FieldIndex;
-        });
+        }).DefaultIfEmpty(-1).Max();
         if (previousFieldsIndex != -1) { return previousFieldsIndex; }
         else { return fields.Max(field => field.FieldIndex) - 1; }
     }
