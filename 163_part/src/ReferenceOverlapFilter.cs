@@ -104,9 +104,17 @@ internal sealed class ReferenceOverlapFilter : ExtractorBase
             var subElemRef = reference.CreateReferenceInLink();
             var bbox = GetBoundingBox(linkDoc, view, subElemRef);
             if (bbox is null) return null;
-            // Only Transform is set, while ToRectangle reads Min and Max directly, so the
-            // rectangle keeps the link's own coordinates.
-            bbox.Transform = linkInstance.GetTotalTransform();
+            // Min and Max are moved into host coordinates, because ToRectangle reads them
+            // directly; the box's own Transform is then left as identity.
+            var t = linkInstance.GetTotalTransform().Multiply(bbox.Transform);
+            var pts = new[] { bbox.Min.X, bbox.Max.X }
+                .SelectMany(px => new[] { bbox.Min.Y, bbox.Max.Y }
+                    .SelectMany(py => new[] { bbox.Min.Z, bbox.Max.Z }
+                        .Select(pz => t.OfPoint(new XYZ(px, py, pz)))))
+                .ToList();
+            bbox.Transform = Transform.Identity;
+            bbox.Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z));
+            bbox.Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z));
 
             return bbox;
         }
