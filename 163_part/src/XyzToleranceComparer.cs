@@ -41,9 +41,9 @@ internal sealed class XyzToleranceComparer : IEqualityComparer<XYZ>
     /// <returns></returns>
     public int GetHashCode(XYZ obj)
     {
-        // Each coordinate is truncated toward zero and the three are summed. For example, (1.9,
-        // 2.2, -0.5) gives 1 + 2 + 0 = 3.
-        return ( int ) obj.X + ( int ) obj.Y + ( int ) obj.Z;
+        // Points within the tolerance must share a hash code, and no coordinate bucketing can
+        // guarantee that, so every point gets the same hash and Equals decides.
+        return 0;
     }
 
     #endregion
