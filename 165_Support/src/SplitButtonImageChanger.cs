@@ -104,7 +104,8 @@ public class SplitButtonImageChanger
                 return;
             }
             // The panel image is set later, from SizeChanged, once the window is known. Each pass
-            // that gets this far adds the handler.
+            // that gets this far keeps exactly one handler attached.
+            mainWindow.SizeChanged -= OnSizeChanged;
             mainWindow.SizeChanged += OnSizeChanged;
             List<Visual> buttons = new List<Visual>();
             FindVisuals(mainWindow, ButtonVisualTypeName, buttons);
