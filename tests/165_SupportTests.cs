@@ -26,7 +26,7 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void Feedback_NeedsAnAddress_NoTagsInTopicOrBody_AndRussianOrEnglish()
+        public void Feedback_NeedsAnAddress_NoTagsInTopicOrBody_AndRussianEnglishOrUkrainian()
         {
             Assert.Matches(Check("CheckEmail"), "user.name@mail.example.com");
             Assert.DoesNotMatch(Check("CheckEmail"), "user@localhost");
@@ -38,7 +38,7 @@ namespace EnvLoader.Tests
 
             Assert.Matches(Check("CheckLang"), "ru");
             Assert.Matches(Check("CheckLang"), "en");
-            Assert.DoesNotMatch(Check("CheckLang"), "uk-UA");
+            Assert.Matches(Check("CheckLang"), "uk-UA");
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Support.View
         /// Регулярное выражение для проверки кода языка
         /// </summary>
         private static readonly Regex
-            CheckLang = new Regex(@"^(ru|en)$", RegexOptions.Compiled);
+            CheckLang = new Regex(@"^(ru|en|uk|uk-UA)$", RegexOptions.Compiled);
         
         /// <summary>
         /// Текущий язык
@@ -73,6 +73,8 @@ namespace Support.View
                     this.langCode = "uk-UA";
                 else
                     this.langCode = "uk";
+            if (!CheckLang.IsMatch(this.langCode))
+                this.langCode = "en";
         }
         
         /// <summary>
@@ -122,8 +124,7 @@ namespace Support.View
                     "Not sent", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            // Only "ru" or "en" pass. Any other UI language, including both Ukrainian forms, stops
-            // sending here.
+            // Only "ru", "en", "uk" or "uk-UA" pass. Other UI languages are sent as "en".
             if (!CheckLang.IsMatch(langCode))
             {
                 MessageBox.Show($"Invalid lang code: '{langCode}'", "Not sent", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -186,8 +187,12 @@ namespace Support.View
             }
             catch (HttpRequestException error)
             {
-                // Only HttpRequestException is caught here. Other exceptions leave this async void
+                // Network errors and timeouts are caught here. Other exceptions leave this async void
                 // handler on the UI dispatcher.
+                MessageBox.Show($"Error sending-network: {error.Message}", "Error sending", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            catch (System.Threading.Tasks.TaskCanceledException error)
+            {
                 MessageBox.Show($"Error sending-network: {error.Message}", "Error sending", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
