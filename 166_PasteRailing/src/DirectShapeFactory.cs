@@ -27,8 +27,7 @@ internal static class DirectShapeFactory
                 // and the method returns null.
                 result = DirectShape.CreateElement(document, new ElementId(builtInCategory));
                 // Geometry SetShape rejects throws here; the element created above remains in the
-                // document with no shape, yet result is reset only on success paths, so it may
-                // still be returned.
+                // document with no shape, and result is reset to null in the catch below.
                 result.SetShape(geometryObjects); 
                 result.Name = title;
                 try
@@ -47,6 +46,7 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                result = null;
             }
         }
         else
@@ -77,6 +77,7 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    result = null;
                 }
 
                 // Committed even when creation failed, so a partial element from a failed SetShape
@@ -118,6 +119,7 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                result = null;
             }
         }
         else
@@ -145,6 +147,7 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    result = null;
                 }
 
                 transaction.Commit();
@@ -182,6 +185,7 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                result = null;
             }
         }
         else
@@ -209,6 +213,7 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    result = null;
                 }
 
                 transaction.Commit();
@@ -246,6 +251,7 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                result = null;
             }
         }
         else
@@ -273,6 +279,7 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    result = null;
                 }
 
                 transaction.Commit();
@@ -311,6 +318,7 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                result = null;
             }
         }
         else
@@ -338,6 +346,7 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    result = null;
                 }
 
                 transaction.Commit();
@@ -376,6 +385,7 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                result = null;
             }
         }
         else
@@ -403,6 +413,7 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    result = null;
                 }
 
                 transaction.Commit();
@@ -441,6 +452,7 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                result = null;
             }
         }
         else
@@ -468,6 +480,7 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    result = null;
                 }
 
                 transaction.Commit();
@@ -505,6 +518,7 @@ internal static class DirectShapeFactory
             }
             catch
             {
+                result = null;
             }
         }
         else
@@ -532,6 +546,7 @@ internal static class DirectShapeFactory
                 }
                 catch
                 {
+                    result = null;
                 }
 
                 transaction.Commit();
