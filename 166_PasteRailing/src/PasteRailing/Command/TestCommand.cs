@@ -36,8 +36,10 @@ public class TestCommand : IExternalCommand
             TranslationLoader.LoadTranslator();
             MainCommand();
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            message = e.Message;
+            return Result.Failed;
         }
 
         return Result.Succeeded;
@@ -160,6 +162,7 @@ public class TestCommand : IExternalCommand
         // Old railings are deleted only after the combined railing exists, so their walls could
         // still be read from the journal.
         List<ElementId> toDelete = toCombine.Where(ValidName).Select(NameToId).ToList();
+        RailingJournalV2.Delete(doc, toCombine);
         if (toDelete.Any()) doc.Delete(toDelete);
 
         if (newPasteRailings.warning_overlay_railings.Any())
