@@ -196,7 +196,7 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void IdentityStorage_AddKeepsTheOrderAndDropsRepeats_RemoveEmptiesTheListButKeepsTheTag()
+        public void IdentityStorage_AddKeepsTheOrderAndDropsRepeats_RemoveEmptiesTheListAndDropsTheTag()
         {
             var doc = Project(out _);
             var wall = Wall(doc, XYZ.Zero, new XYZ(10, 0, 0));
@@ -208,7 +208,7 @@ namespace EnvLoader.Tests
 
             RailingIdentityStorageV2.Remove(new List<Element> { wall });
             Assert.Empty(RailingIdentityStorageV2.Get(wall));
-            Assert.True(RailingIdentityStorageV2.IsRailingWallPluginElement(wall));
+            Assert.False(RailingIdentityStorageV2.IsRailingWallPluginElement(wall));
         }
 
         // The plug-in that the storage manager finds: options saved in the older schema (104's) move to the current

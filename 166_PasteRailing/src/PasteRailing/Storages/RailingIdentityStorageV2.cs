@@ -97,10 +97,9 @@ namespace PasteRailing.Storages
             var schema = GetRailingIdentifiersSchema();
             elems.ToList().ForEach(e =>
             {
-                // Writing an empty entity resets the list to empty, but the element still carries
-                // the schema and so still passes IsRailingWallPluginElement.
-                var entity = new Entity(schema);
-                e.SetEntity(entity);
+                // Deleting the entity removes the schema from the element, so it no longer
+                // passes IsRailingWallPluginElement.
+                e.DeleteEntity(schema);
             });
         }
         public static bool IsRailingWallPluginElement(Element elem)
