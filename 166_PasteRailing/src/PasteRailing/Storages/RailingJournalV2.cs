@@ -291,11 +291,10 @@ namespace PasteRailing.Storages
         {
             IList<string> wallsId = GetWallsConnectedToRailings(doc, new List<string> { railingId });
 
-            // A missing element or a railing with no host can make GetElement or UniqueId throw
-            // before the empty-string fallback is reached.
-            string hostId = doc
-                .GetElement((doc.GetElement(railingId) as Railing)?.HostId)
-                .UniqueId ?? string.Empty;
+            // A missing element or a railing with no host falls back to the empty string.
+            ElementId railingHostId = (doc.GetElement(railingId) as Railing)?.HostId;
+            string hostId = (railingHostId == null ? null : doc.GetElement(railingHostId))
+                ?.UniqueId ?? string.Empty;
 
             bool isRailingHostValid = wallsId.Any(w => w.Equals(hostId));
 
