@@ -17,9 +17,10 @@ internal static class WallFaceExtractor
         var solids = ((Element)wall).get_Geometry(geomOptions)
             .OfType<Solid>();
         // Only the solid with the largest surface area is searched; if the wall yields no solid
-        // this is null and the next line throws.
+        // this is null and no faces are returned.
         var largestFace = solids.OrderByDescending(x => x.SurfaceArea)
             .FirstOrDefault();
+        if (largestFace == null) return new List<Face>();
         var extFaces = largestFace.Faces.Cast<Face>().ToList();
         var intFaces = new List<ShellLayerType> { ShellLayerType.Exterior, ShellLayerType.Interior }
             .SelectMany(x => HostObjectUtils.GetSideFaces(wall, x)
