@@ -19,9 +19,9 @@ public static class ControlExtensions
 		try
 		{
 			Uri uri = new Uri(baseUri, UriKind.Relative);
-			Stream stream = ((PackagePart)typeof(Application).GetMethod("GetResourceStream", BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[1] { uri })).GetStream();
+			Stream stream = ((System.Windows.Resources.StreamResourceInfo)typeof(Application).GetMethod("GetResourceStream", BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[1] { uri })).Stream;
 			// Relative references inside the markup resolve against the application pack base URI.
-			Uri packUri = new Uri((Uri)typeof(BaseUriHelper).GetProperty("PackAppBaseUri", BindingFlags.Static | BindingFlags.Public).GetValue(null, null), uri);
+			Uri packUri = new Uri((Uri)typeof(BaseUriHelper).GetProperty("PackAppBaseUri", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null), uri);
 			ParserContext parserContext = new ParserContext
 			{
 				BaseUri = packUri
