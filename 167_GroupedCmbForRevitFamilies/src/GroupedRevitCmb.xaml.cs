@@ -573,14 +573,14 @@ namespace GroupedCmbForRevitFamilies
             // The selected item must be a FamilyToPlace. With no selection, item is null.
             var item = cmb.SelectedItem as FamilyToPlace;
             // Returns the integer form of the type id for the selected entry.
-            return item.SymbId.IntegerValue;
+            return item?.SymbId.IntegerValue ?? ElementId.InvalidElementId.IntegerValue;
         }
 
         public ElementId GetSelectedItemId()
         {
             var cmb = (Content as Grid).Children[0] as ComboBox;
             var item = cmb.SelectedItem as FamilyToPlace;
-            return item.SymbId;
+            return item?.SymbId ?? ElementId.InvalidElementId;
         }
 
         //Get source of Data of Cmb
