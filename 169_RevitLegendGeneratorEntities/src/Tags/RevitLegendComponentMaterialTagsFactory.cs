@@ -81,6 +81,7 @@ public class RevitLegendComponentMaterialTagsFactory : ILegendComponentMaterialT
         // The leader end is set only when there is a leader and a tagged reference to attach it
         // to.
         if (tag.HasLeader && tag.GetTaggedReferences().FirstOrDefault() != null) {
+            tag.LeaderEndCondition = LeaderEndCondition.Free;
             tag.SetLeaderEnd(tag.GetTaggedReferences().First(), targetPoint);
         }
 
