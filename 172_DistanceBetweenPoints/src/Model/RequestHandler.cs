@@ -214,7 +214,7 @@ namespace DistanceBetweenPoints.Model
         }
         /// <summary>
         /// Each pass places markers, draws a line, reports the distance and deletes the markers; it
-        /// stops once a marker is still present after a pass, which happens when placement was
+        /// stops once the placed markers do not match the mode's count or placement was
         /// cancelled.
         /// </summary>
         private void PromptForFamilyInstanceLoop()
@@ -230,6 +230,10 @@ namespace DistanceBetweenPoints.Model
                     break;
                 }
                 PromptForFamilyInstanceAttempt();
+                if (!FamilyInstanceCollection(out List<FamilyInstance> placedInstances))
+                {
+                    break;
+                }
                 FamilyInstanceCollection();
                 AddLine(pointA, pointB);
                 this.ViewModel.CalculateDistanceBPoints(pointA, pointB);
