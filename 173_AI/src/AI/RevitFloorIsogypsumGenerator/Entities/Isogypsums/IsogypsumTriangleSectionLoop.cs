@@ -115,7 +115,7 @@ namespace AI.RevitFloorIsogypsumGenerator.Entities.Isogypsums
 
             else if (_sections
                 .Select(section => section.StartPoint)
-                .IsEmpty(point => point.IsZeroLength()))
+                .IsEmpty(point => !point.IsZeroLength()))
             {
                 result = CreateIsogypsums(
                     HermiteSpline.Create(points, false));
