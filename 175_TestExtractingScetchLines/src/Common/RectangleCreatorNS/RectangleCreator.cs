@@ -25,9 +25,9 @@ namespace TestExtractingScetchLines.Common.RectangleCreatorNS
 
         public Rectangle GetRectangle(MeshTriangle meshTriangle)
         {
-            // Reads vertex indices 0 through 6 from the triangle, and every index read feeds the
+            // Reads vertex indices 0 through 2 from the triangle, and every index read feeds the
             // min/max bounds.
-            var points = Enumerable.Range(0, 7).Select(meshTriangle.get_Vertex)
+            var points = Enumerable.Range(0, 3).Select(meshTriangle.get_Vertex)
                 .ToList();
 
             return CreateRectangleFromPoints(points);
