@@ -42,11 +42,11 @@ namespace TestExtractingScetchLines.ExtensibleStorage
 
         public static void SetTopo(CurveElement curveElement, Element topo)
         {
-            // Uses the cached schema without a lookup. A new one is built only when none is cached
-            // or the cached one is invalid.
+            // Uses the cached schema without a lookup. When none is cached or the cached one is
+            // invalid, the registered schema is looked up and one is built only if none exists.
             if (_schema == null || !_schema.IsValidObject)
             {
-                CreateSchema();
+                GetSchema();
             }
             var entity = new Entity(_schema);
 
