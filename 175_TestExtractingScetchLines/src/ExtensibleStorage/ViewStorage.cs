@@ -75,7 +75,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
         {
             if (_schema == null || !_schema.IsValidObject)
             {
-                CreateSchema();
+                GetSchema();
             }
 
             // A fresh entity replaces whatever list the view held, so earlier ids are discarded.
@@ -93,7 +93,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
         {
             if (_schema == null || !_schema.IsValidObject)
             {
-                CreateSchema();
+                GetSchema();
             }
 
             // GetEntity returns an entity without a schema when the view has none, which the check
@@ -123,7 +123,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
         {
             if (_schema == null || !_schema.IsValidObject)
             {
-                CreateSchema();
+                GetSchema();
             }
 
             var entity = view.GetEntity(_schema);
