@@ -72,5 +72,28 @@ namespace EnvLoader.Tests
             new TopoDeleteUpdater(new UIControlledApplication()).Execute(new UpdaterData(doc, null, null, new[] { topo.Id }));
             Assert.False(profile.IsValidObject);
         }
+
+        // Two toposolids profiled in one run: each profile stays tied to its own surface.
+        [Fact]
+        public void CreateDetailLines_TiesEachProfileToItsOwnSurface()
+        {
+            var doc = new Document();
+            var type = doc.AddElement(new ToposolidType(1.0, false));
+            var section = doc.AddElement(new ViewSection { ViewDirection = -XYZ.BasisY, UpDirection = XYZ.BasisZ, Origin = new XYZ(0, -5, 0) });
+            section.AddParameter(new Parameter(new InternalDefinition("View Template", BuiltInParameter.VIEW_TEMPLATE), StorageType.ElementId));
+            doc.AddElement(new GraphicsStyle { Name = "Profile", GraphicsStyleType = GraphicsStyleType.Projection });
+            new Transaction(doc).Start();
+            var topos = new[] { 0.0, 20.0 }.Select(x =>
+            {
+                var p = new[] { new XYZ(x, 0, 0), new XYZ(x + 10, 0, 0), new XYZ(x + 10, 10, 0), new XYZ(x, 10, 0) };
+                var loop = CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])).ToList());
+                return Toposolid.Create(doc, new List<CurveLoop> { loop }, type.Id, ElementId.InvalidElementId);
+            }).ToList();
+
+            var profiles = ExtractLines.CreateDetailLineandSaveDataToTheSchema(section, topos.Select(t => new TopoElementFactory().Get(t)).ToList(),
+                new List<string> { "Profile" }, new Options { View = section }, new List<List<CurveElement>> { new List<CurveElement>(), new List<CurveElement>() });
+
+            Assert.Equal(topos[0].Id, LineStorage.GetTopo(profiles[0].Single()).Id);
+        }
     }
 }

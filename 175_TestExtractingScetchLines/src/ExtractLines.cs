@@ -315,6 +315,10 @@ namespace TestExtractingScetchLines
             {
                 var matchedCurve = curves.Where((x, index) => !indexes.Contains(index))
                     .FirstOrDefault(x => currentCurve != null && x.GetEndPoint(0).IsAlmostEqualTo(currentCurve.GetEndPoint(1)));
+                if (matchedCurve != null)
+                {
+                    indexes.Add(curves.IndexOf(matchedCurve));
+                }
 
                 if (matchedCurve == null)
                 {
@@ -323,12 +327,17 @@ namespace TestExtractingScetchLines
                     matchedCurve = curves.Where((x, index) => !indexes.Contains(index))
                         .FirstOrDefault(x => currentCurve != null && x.GetEndPoint(1).IsAlmostEqualTo(currentCurve.GetEndPoint(1)));
                     // The index is recorded before the null check, so when nothing matches, -1 is
-                    // added and a null entry is appended to the result.
+                    // added and the chain ends there.
                     indexes.Add(curves.IndexOf(matchedCurve));
                     if (matchedCurve != null)
                     {
                         matchedCurve = matchedCurve.CreateReversed();
                     }
+                }
+
+                if (matchedCurve == null)
+                {
+                    break;
                 }
 
                 sortedCurves.Add(matchedCurve);
@@ -427,9 +436,8 @@ namespace TestExtractingScetchLines
                     }
                     curveElementByTopo.Add(curveElementList);
 
-                    // The links are passed every line created so far in this call, not only this
-                    // surface's lines.
-                    var list = curveElementByTopo.SelectMany(x => x).ToList();
+                    // The links are passed only this surface's lines.
+                    var list = curveElementList.ToList();
                     LineStorage.SetTopo(list, topoSurface.GetElement());
                     TopoStorage.AddLines(topoSurface.GetElement(), curveElementList);
                     ViewStorage.AddTopo(sectionView, new List<Element> { topoSurface.GetElement() });
