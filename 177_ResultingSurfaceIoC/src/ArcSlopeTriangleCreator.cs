@@ -117,9 +117,10 @@ internal sealed class ArcSlopeTriangleCreator : ITriangleCreator
         EnvPoint edge2 = (ePoint1 - ePoint3).Normalize();
 
         var translateToSlope2 = EnvTransform.CreateTranslation(EnvPoint.BasisZ.CrossProduct(edge2).Normalize() * l);
-        new List<EnvPoint> { ePoint1, ePoint3 }.Select(x => translateToSlope2.OfPoint(x)).Select(envSurface.OnPlane).ToList();
+        List<EnvPoint> basePoints2 = new List<EnvPoint> { ePoint1, ePoint3 }.Select(x => translateToSlope2.OfPoint(x)).Select(envSurface.OnPlane).ToList();
         IList<XYZ> edgeOfCircle = offsettedCurve.Tessellate();
-        new SurfaceTriangle(new List<EnvPoint> { ePoint2, edgeOfCircle[0].ToEnvPoint(), basePoints1[1] });
+        triangles1.Add(new SurfaceTriangle(new List<EnvPoint> { ePoint2, edgeOfCircle[0].ToEnvPoint(), basePoints1[1] }));
+        triangles1.Add(new SurfaceTriangle(new List<EnvPoint> { ePoint3, basePoints2[1], edgeOfCircle.LastOrDefault().ToEnvPoint() }));
 
         List<ITriangle> triangles = triangles1.ToList();
         foreach (ITriangle tri in triangles)
