@@ -28,8 +28,8 @@ internal sealed class Circumcircle
         var centerX = ((acY * abD) - (abY * acD)) / d;
         var centerY = ((abX * acD) - (acX * abD)) / d;
         circumcenter = new EnvPoint(centerX, centerY, 0);
-        // The radius is measured in XY only, since the centre's Z is always 0.
-        circumradius = circumcenter.DistanceTo(a);
+        // The radius is measured in XY only, ignoring the points' elevation.
+        circumradius = Math.Sqrt(((centerX - a.X) * (centerX - a.X)) + ((centerY - a.Y) * (centerY - a.Y)));
     }
 
     public EnvPoint GetCenter()
