@@ -172,5 +172,21 @@ namespace EnvLoader.Tests
             Assert.Equal(2, viewModel.CategoryElements.Count);
             Assert.Equal(new[] { shapes[0].Id, shapes[2].Id, shapes[3].Id }, picker.GetSelectedIds(doc, ids));
         }
+
+        // Ear clipping cuts an ordinary (clockwise) rectangle, whose corners turn by a quarter turn, into two triangles.
+        [Fact]
+        public void EarClipping_CutsARectangle_InTwoTriangles()
+        {
+            var corners = new List<ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint>
+            {
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0, 0, 0), new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0, 1, 0),
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(2, 1, 0), new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(2, 0, 0)
+            };
+
+            var triangles = new ResultingSurfaceIoC.EarClippingTriangulator(new Document()).TriangulateLines(corners);
+
+            Assert.Equal(2, triangles.Count);
+            Assert.Equal(2, triangles.Sum(t => t.Area), 6);
+        }
     }
 }

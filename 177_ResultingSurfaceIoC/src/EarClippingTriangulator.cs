@@ -55,8 +55,8 @@ internal sealed class EarClippingTriangulator
         // triangles in all.
         for (int i = 0; i < xLen - 3; ++i)
         {
-            // Corners with a turn of at most 0.1 rad are tried first. If there are none, only
-            // corners with a turn of exactly zero are tried.
+            // Corners with a non-negative turn are candidates. Those within 0.1 rad of a reversal
+            // are preferred first; the second call applies no such preference.
             int? index = SelectVertex(angles, points, 0.1, true) ?? SelectVertex(angles, points, 0, true);
             if (index == null)
             {
@@ -145,7 +145,7 @@ internal sealed class EarClippingTriangulator
             .index;
     }
     /// <summary>
-    /// Picks among corners whose signed turn lies in [0, angle]. If isAngle is set, it prefers
+    /// Picks among corners whose signed turn lies in [0, pi]. If isAngle is set, it prefers
     /// those whose absolute turn is within angle of pi. The winner is the candidate with the
     /// largest recomputed turn. Returns null when nothing qualifies.
     /// </summary>
@@ -154,7 +154,7 @@ internal sealed class EarClippingTriangulator
         var candidates = angles
             .Select((r, i) => (angle: r, index: (int?)i))
             .Where(r => r.angle >= 0)
-            .Where(r => r.angle <= angle)
+            .Where(r => r.angle <= Math.PI)
             .ToList();
         var exactCandidates = isAngle
             ? candidates
