@@ -141,11 +141,15 @@ internal sealed class EdgeNode : SplitNode
     /// </summary>
     public EnvLine GetRemainingLine()
     {
+        if (startNode == null || endNode == null)
+        {
+            return null;
+        }
         bool endLineAtStart = Touches(endLine, startNode.ReferencePoint);
         bool endLineAtEnd = Touches(endLine, endNode.ReferencePoint);
         bool startLineAtStart = Touches(startLine, startNode.ReferencePoint);
         bool startLineAtEnd = Touches(startLine, endNode.ReferencePoint);
-        if (endLineAtStart && !endLineAtEnd || startLineAtStart && !startLineAtEnd)
+        if (endLineAtStart != endLineAtEnd || startLineAtStart != startLineAtEnd)
         {
             return new EnvLine(startNode.ReferencePoint, endNode.ReferencePoint);
         }
@@ -154,7 +158,7 @@ internal sealed class EdgeNode : SplitNode
 
     private bool Touches(EnvLine line, EnvPoint point)
     {
-        return ReferenceEquals(line.StartPoint, point) || ReferenceEquals(line.EndPoint, point);
+        return line != null && (ReferenceEquals(line.StartPoint, point) || ReferenceEquals(line.EndPoint, point));
     }
 
     /// <summary>
