@@ -92,7 +92,7 @@ internal sealed class FilledRegionCreator : IElementExtractor
     /// </summary>
     private String _GetProperName(string oldName, List<string> SkeipedNames)
     {
-        if (!SkeipedNames.All(_ => _ != oldName))
+        if (SkeipedNames.All(_ => _ != oldName))
             return oldName;
 
         String name = Enumerable
