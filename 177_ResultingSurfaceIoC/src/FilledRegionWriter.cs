@@ -146,9 +146,9 @@ internal sealed class FilledRegionWriter : IVisibilityController
                 .ToList();
 
         List<ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint> nurbsPoints = twoDimensionPoints.SelectMany(p => p).ToList();
-        // The last sampled point is added a second time, so the spline ends on the same point
-        // twice.
-        nurbsPoints.Add(twoDimensionPoints.Last().Last());
+        // A point that repeats the one before it, such as an end shared by two segments, is
+        // dropped so the spline gets no coincident points.
+        nurbsPoints = nurbsPoints.Where((p, i) => i == 0 || !p.ToXYZ().IsAlmostEqualTo(nurbsPoints[i - 1].ToXYZ())).ToList();
 
         // The spline is open, so the loop only closes if the closing line meets both of its ends.
         var hermiteSpline = HermiteSpline.Create(nurbsPoints.Select(p => p.ToXYZ()).ToList(), false);
