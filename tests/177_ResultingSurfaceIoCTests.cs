@@ -188,5 +188,103 @@ namespace EnvLoader.Tests
             Assert.Equal(2, triangles.Count);
             Assert.Equal(2, triangles.Sum(t => t.Area), 6);
         }
+
+        // A point beside a split line parallel to X goes to the side the line's own direction test gives: the line runs from its right end to its left end, so below is right.
+        [Fact]
+        public void LineSideClassifier_OnALineAlongX_PutsAPointBelowOnTheRight_AndAboveOnTheLeft()
+        {
+            var line = new ResultingSurfaceIoC.Entities.LineNS.EnvLine(new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(1, 0, 0), new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0, 0, 0));
+            var classifier = new ResultingSurfaceIoC.LineSideClassifier(line) { leftNeighbor = new ResultingSurfaceIoC.EdgeNode(), rightNeighbor = new ResultingSurfaceIoC.EdgeNode() };
+
+            Assert.Same(classifier.rightNeighbor, classifier.FindNeighborFor(new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0.5, 0, 0), new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0, -1, 0)));
+            Assert.Same(classifier.rightNeighbor, classifier.FindNeighborFor(new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0.5, -1, 0), null));
+            Assert.Same(classifier.leftNeighbor, classifier.FindNeighborFor(new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0.5, 1, 0), null));
+        }
+
+        private static List<ResultingSurfaceIoC.Entities.LineNS.IRevitLine> Outline(params (double X, double Y)[] corners) =>
+            corners.Select((c, i) => (ResultingSurfaceIoC.Entities.LineNS.IRevitLine)new ResultingSurfaceIoC.Entities.LineNS.EnvLine(
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(c.X, c.Y, 0),
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(corners[(i + 1) % corners.Length].X, corners[(i + 1) % corners.Length].Y, 0))).ToList();
+
+        // A counter-clockwise square (the unit square of the shoelace comment) comes back turned clockwise.
+        [Fact]
+        public void GeometryHelpers_OrientedLines_TurnACounterClockwiseSquareClockwise()
+        {
+            var square = Outline((0, 0), (1, 0), (1, 1), (0, 1));
+
+            var oriented = new ResultingSurfaceIoC.GeometryHelpers().GetOrientedLines(square).ToList();
+
+            Assert.Equal(new[] { (0d, 0d), (0d, 1d), (1d, 1d), (1d, 0d) }, oriented.Select(l => (l.StartPoint.X, l.StartPoint.Y)));
+        }
+
+        // Two outlines whose boxes each hold lines of the other are both given back.
+        [Fact]
+        public void MeshLineExtractor_WithTwoInterleavedOutlines_GivesBothBack()
+        {
+            var first = Outline((0, 0), (5, 0), (10, 0), (10, 5), (10, 10), (5, 10), (0, 10), (0, 5));
+            var second = Outline((4, 4), (9, 4), (14, 4), (14, 9), (14, 14), (9, 14), (4, 14), (4, 9));
+            var extractor = new ResultingSurfaceIoC.MeshLineExtractor(new ResultingSurfaceIoC.SpatialIndexBuilder());
+
+            var outlines = extractor.ExtractMeshLines(new Document(), new List<IList<ResultingSurfaceIoC.Entities.LineNS.IRevitLine>> { first, second });
+
+            Assert.Equal(2, outlines.Count);
+        }
+
+        // A plain right triangle with legs of 10 has no edge shorter than 0.01: each edge is measured against the corner off it.
+        [Fact]
+        public void SurfaceTriangle2_OfAPlainTriangle_HasNoEdgeShorterThanASmallLength()
+        {
+            var a = new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0, 0, 0);
+            var b = new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(10, 0, 0);
+            var c = new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0, 10, 0);
+            var lines = new List<ResultingSurfaceIoC.Entities.LineNS.IRevitLine>
+            {
+                new ResultingSurfaceIoC.Entities.LineNS.EnvLine(a, b),
+                new ResultingSurfaceIoC.Entities.LineNS.EnvLine(b, c),
+                new ResultingSurfaceIoC.Entities.LineNS.EnvLine(c, a)
+            };
+
+            var triangle = new ResultingSurfaceIoC.SurfaceTriangle2(lines, new ResultingSurfaceIoC.SequenceCounter());
+
+            Assert.True(triangle.IsConstructed());
+            Assert.False(triangle.HasEdgeShorterThan(0.01));
+        }
+
+        // A segment wholly above a flat triangle does not meet it, though its extension would pass through the triangle.
+        [Fact]
+        public void SurfaceTriangle_Intersect_ASegmentAboveTheTriangle_GivesNoPoint()
+        {
+            var triangle = new ResultingSurfaceIoC.SurfaceTriangle(new List<ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint>
+            {
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0, 0, 0),
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(10, 0, 0),
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0, 10, 0)
+            });
+            var above = new ResultingSurfaceIoC.Entities.LineNS.EnvLine(
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(1, 1, 1),
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(1, 1, 2));
+
+            Assert.Null(triangle.Intersect(above));
+        }
+
+        // The back slope of a line runs away from it: its outer corners lie beside the line's ends, not shifted along the line.
+        [Fact]
+        public void TriangleGenerator_BackSlope_RunsAwayFromTheLine()
+        {
+            var selection = new ResultingSurfaceIoC.SurfaceSelection(null, new ResultingSurfaceIoC.SlopeConnectionSettings(), new List<ElementId>(), ElementId.InvalidElementId, false);
+            var session = new ResultingSurfaceIoC.LineLookupCache();
+            session.Flush();
+            var generator = new ResultingSurfaceIoC.TriangleGenerator();
+            generator.SetSink(session);
+            var line = new ResultingSurfaceIoC.Entities.LineNS.EnvLine(
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0, 0, -1),
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(10, 0, -1));
+
+            var backSlope = generator.GenerateTriangles(line, selection)
+                .Where(t => t.Type == ResultingSurfaceIoC.TriType.BackwardSlope).SelectMany(t => t.Points).ToList();
+
+            Assert.NotEmpty(backSlope);
+            Assert.All(backSlope, p => Assert.True(System.Math.Abs(p.X) < 1e-9 || System.Math.Abs(p.X - 10) < 1e-9));
+        }
     }
 }

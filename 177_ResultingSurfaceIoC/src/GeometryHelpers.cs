@@ -598,7 +598,7 @@ internal sealed partial class GeometryHelpers
         // joined.
         var env = polygon.Where(x => x is EnvLine).ToList();
         var connected = ConnectLineEnds(env);
-        // The shoelace sum here counts as clockwise when negative. Counter-clockwise input is kept
+        // The shoelace sum here counts as clockwise when positive. Counter-clockwise input is kept
         // as it is, and clockwise input is reversed by flipping each line and the order of the
         // lines.
         var reversTest = IsClockwiseLines(connected);
@@ -658,7 +658,7 @@ internal sealed partial class GeometryHelpers
         }
 
         // A sum of zero, from a degenerate or empty polygon, counts as not clockwise.
-        return count < 0;
+        return count > 0;
     }
 
 
@@ -795,7 +795,7 @@ internal sealed partial class GeometryHelpers
     }
 
     public IList<ElementId> CreateTriangleShapes(Document doc, IList<ITriangle> triangles,
-        double scale = 0)
+        double scale = 1)
     {
         bool flag = false;
         using (Transaction tx = new Transaction(doc))
