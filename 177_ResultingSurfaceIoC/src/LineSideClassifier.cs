@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using ResultingSurfaceIoC.Entities.LineNS;
 using ResultingSurfaceIoC.Utils;
@@ -56,8 +57,13 @@ internal sealed class LineSideClassifier : SplitNode
     {
         var lineDot = _projectionLine.Project(p1).Item1;
 
-        // Side is decided only by X against the projected point, so on a line parallel to X both
-        // neighbors are reached only through the left branch.
+        // Side is decided by X against the projected point; on a line parallel to X, where both
+        // share the same X, Y decides instead: such a line runs from its right end to its left
+        // end, so, as in the cross-product test above, a point below it is on the right.
+        if (Math.Abs(p1.X - lineDot.X) < 0.000001)
+        {
+            return p1.Y < lineDot.Y;
+        }
         return p1.X > lineDot.X;
     }
 
