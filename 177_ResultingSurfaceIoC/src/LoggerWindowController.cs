@@ -98,6 +98,7 @@ internal sealed class LoggerWindowController : INewLogger
         // Closing the window by hand signals release, which the processing steps poll to stop
         // early.
         _releasable.Release();
+        ((Window)sender).Dispatcher.BeginInvokeShutdown(System.Windows.Threading.DispatcherPriority.Background);
     }
 
     private void InitEmptyValues(UIApplication uiApplication, int newLoggerView)
