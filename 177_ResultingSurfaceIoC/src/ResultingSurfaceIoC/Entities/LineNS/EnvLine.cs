@@ -131,6 +131,7 @@ namespace ResultingSurfaceIoC.Entities.LineNS {
 			this.startPoint = startPoint;
 			this.endPoint = endPoint;
 			InitHashAndDirectionAndLengthIfBound();
+			line = null;
 		}
 
 		/// <summary>Вычисляет нормализованный параметр</summary>
