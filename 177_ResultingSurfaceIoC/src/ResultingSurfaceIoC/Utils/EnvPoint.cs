@@ -180,7 +180,7 @@ namespace ResultingSurfaceIoC.Utils
                 // turns the angle into 0 unless the branch below catches the opposite case.
                 var signAngle = WhichWay(point);
                 // Opposite vectors have a sign of 0, so this returns π instead of 0.
-                if (signAngle == 0 && Math.Abs(cosPhi + 1f) < double.Epsilon)
+                if (signAngle == 0 && Math.Abs(cosPhi + 1f) < 1e-9)
                     return Math.PI;
                 return Math.Acos(cosPhi) * signAngle;
             }
