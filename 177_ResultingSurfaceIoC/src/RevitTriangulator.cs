@@ -118,7 +118,7 @@ internal sealed class RevitTriangulator : ITriangulator
         var allPoints = outputTriangles.SelectMany(x => x.Points).ToHashSet();
         var points = allPoints.OrderBy(x => x.Y).ToList();
         var y0points = allPoints.OrderBy(x => x.X).ToList();
-        var diagonalPoints = new List<EnvPoint>() { points.First(), points.Last(), y0points.Last() };
+        var diagonalPoints = new List<EnvPoint>() { points.First(), points.Last(), y0points.First(), y0points.Last() };
         return outputTriangles.Where(x => !x.Points.Any(y => diagonalPoints.Contains(y))).ToList();
     }
 
