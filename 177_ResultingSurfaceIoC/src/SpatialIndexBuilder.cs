@@ -95,7 +95,7 @@ internal sealed class SpatialIndexBuilder : ISpatialIndexBuilder
         // ToHashSet removes duplicates by the item's equality, so a repeated line is indexed once.
         foreach (var intersection in p.ToHashSet())
         {
-            var rect = ComputeBounds(intersection);
+            var rect = ComputeBounds(intersection, extend);
             tree.Add(rect, intersection);
 
 
