@@ -138,7 +138,7 @@ internal sealed partial class SurfaceCreator : SurfaceCreatorBase, ISurfaceBuild
         IList<ElementId> trackedIds = elementTracker.GetTrackedIds();
         // Reads the tracker again after the rebuild; ids tracked during the nested build are
         // dropped from the kept list as well.
-        return elements.Where(e => !trackedIds.Contains(e.Id)).ToList();
+        return elements.Where(e => e != null && !trackedIds.Contains(e.Id)).ToList();
     }
 
     private IList<Element> RunBuilder(IList<IList<ITriangle>> triangleGroups, SelectionResult selectionResult,
@@ -156,7 +156,7 @@ internal sealed partial class SurfaceCreator : SurfaceCreatorBase, ISurfaceBuild
         IList<ElementId> allIds = elementTracker.GetTrackedIds();
         List<int> newIndexes = elements
             .Select((element, index) => (element: element, index: index))
-            .Where(t => allIds.Contains(t.element.Id))
+            .Where(t => t.element == null || allIds.Contains(t.element.Id))
             .Select(t => t.index)
             .ToList();
         // Example: elements at positions 1 and 3 are tracked, so only triangleGroups[1] and [3]
