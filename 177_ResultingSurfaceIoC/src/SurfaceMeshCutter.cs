@@ -134,7 +134,7 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
         {
             // The loop stops before the last vertex, so this test is never true and no closing
             // segment is added. A curve tessellated into n points gives n-1 open segments here,
-            // unlike the closed ring built in GetPointsSegment.
+            // like the open chain built in GetPointsSegment.
             var nextIndex = i == vertices.Count - 1 ? 0 : i + 1;
             envLines.Add(new EnvLine(vertices[i], vertices[nextIndex]));
         }
@@ -244,11 +244,11 @@ internal sealed partial class SurfaceMeshCutter : IMeshCutter
         var points = new List<(EnvPoint, EnvPoint)>();
         var vertices = c.Tessellate();
            
-        for (var i = 0; i < vertices.Count; i++)
+        for (var i = 0; i < vertices.Count - 1; i++)
         {
-            // The last vertex wraps back to index 0, so each tessellated curve gives a closed
-            // ring. Three vertices A, B, C give segments A-B, B-C and C-A, which is one vertical
-            // wall per segment, including the closing one.
+            // The loop stops before the last vertex, so no segment wraps back to index 0 and each
+            // tessellated curve gives an open chain. Three vertices A, B, C give segments A-B and
+            // B-C, which is one vertical wall per segment.
             var nextIndex = i == vertices.Count - 1 ? 0 : i + 1;
             points.Add(new(new(vertices[i]), new(vertices[nextIndex])));
         }
