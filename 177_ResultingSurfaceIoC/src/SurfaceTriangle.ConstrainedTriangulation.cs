@@ -45,7 +45,7 @@ internal sealed partial class SurfaceTriangle : ITriangle
         }
 
         var pointsToMake = Points.Except(new List<EnvPoint> { pointToUnion }).ToList();
-        pointsToMake.Add(toDeletePoint);
+        pointsToMake.Add(unionPoint);
 
         // Dispose and Initialize rebuild the cached geometry from the new point set. The disposed
         // flag is reset afterwards so the rebuilt triangle stays usable.
