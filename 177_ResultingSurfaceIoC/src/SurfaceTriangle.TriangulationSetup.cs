@@ -26,10 +26,10 @@ internal sealed partial class SurfaceTriangle : ITriangle
         double gridSizeY = maxY - minY + 1d;
         // In FixedCount mode the row and column values are taken as point counts directly;
         // otherwise the count comes from the spacing distance.
-        int numPointsX = entry.GetItem().Equals(GridSpacingMode.FixedCount) ? entry.GetRow() : CellCount(gridSizeX, entry.GetDistance());
-        int numPointsY = entry.GetItem().Equals(GridSpacingMode.FixedCount) ? entry.GetColumn() : CellCount(gridSizeY, entry.GetDistance());
+        int numPointsX = Math.Max(2, entry.GetItem().Equals(GridSpacingMode.FixedCount) ? entry.GetRow() : CellCount(gridSizeX, entry.GetDistance()));
+        int numPointsY = Math.Max(2, entry.GetItem().Equals(GridSpacingMode.FixedCount) ? entry.GetColumn() : CellCount(gridSizeY, entry.GetDistance()));
         // Grid spacing is span over gaps: with numPointsX = 5 and gridSizeX = 11, cellSizeX = 11 /
-        // 4 = 2.75. A count of 1 divides by zero and gives an infinite cell size.
+        // 4 = 2.75. Each axis keeps at least two points, so there is always at least one gap.
         double cellSizeX = gridSizeX / (numPointsX - 1);
         double cellSizeY = gridSizeY / (numPointsY - 1);
         var gridPoints = new EnvPoint[numPointsX, numPointsY];
