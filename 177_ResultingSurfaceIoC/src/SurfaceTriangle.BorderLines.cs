@@ -204,10 +204,9 @@ internal sealed partial class SurfaceTriangle : ITriangle
         var expandedBoundingBox=boundsCalculator.ComputeBounds(line,0.001,false);
         var intersectedSegments=triangleIndex2.Intersects(expandedBoundingBox);
         var intersectedLines = intersectedSegments.SelectMany(t => t.GetBoundaryLines()).Distinct().ToList();
-        // A border touching an existing triangle edge at an endpoint is treated as having nothing
-        // to cross, so no connection is attempted.
-        if (intersectedLines.Any(l => ShareEndpoint(l, line)))
-            return new List<IRevitLine>();
+        // Triangle edges touching the border at an endpoint do not cross it, so they are left
+        // out of the candidates.
+        intersectedLines = intersectedLines.Where(l => !ShareEndpoint(l, line)).ToList();
         var linePoints=Enumerable.Range(0,2).Select(line.GetEndPoint)
         .ToList();
         var intervenedLines=intersectedLines
