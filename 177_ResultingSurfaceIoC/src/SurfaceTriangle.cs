@@ -518,9 +518,9 @@ internal sealed partial class SurfaceTriangle : ITriangle
 
             SortByHeight(ptLineInPlane);
 
-            // Only X is tested here: if both ends lie before the first corner or past maxX in
+            // Only X is tested here: if both ends lie before minX or past maxX in
             // plane coordinates, the line cannot reach the triangle.
-            if (ptLineInPlane.All(t_ => t_.X < 0 - baseTolerance) ||
+            if (ptLineInPlane.All(t_ => t_.X < minX - baseTolerance) ||
                 ptLineInPlane.All(t_ => t_.X > maxX + baseTolerance))
             {
                 return null;
@@ -533,9 +533,15 @@ internal sealed partial class SurfaceTriangle : ITriangle
                 return null;
             }
 
+            // A segment with both ends on one side of the plane (beyond the tolerance) cannot
+            // reach it.
+            if (ptLineInPlane[0].Z > baseTolerance || ptLineInPlane[1].Z < -baseTolerance)
+            {
+                return null;
+            }
+
             // This is the fraction along the sorted segment where the plane height reaches zero.
-            // For ends at Z = -2 and Z = 3 it is 0.4. Values outside 0 to 1 mean the crossing lies
-            // beyond the segment ends.
+            // For ends at Z = -2 and Z = 3 it is 0.4; values outside 0 to 1 were rejected above.
             var shift = (0.0d - ptLineInPlane[0].Z) / (ptLineInPlane[1].Z - ptLineInPlane[0].Z);
             var result = ptLineInPlane[0] + (ptLineInPlane[1] - ptLineInPlane[0]).Normalize() *
                 ptLineInPlane[0].DistanceTo(ptLineInPlane[1]) * shift;
@@ -578,6 +584,11 @@ internal sealed partial class SurfaceTriangle : ITriangle
         }
 
         if (Math.Abs(ptLineInPlane[1].Z - ptLineInPlane[0].Z) < 0.001)
+        {
+            return null;
+        }
+
+        if (ptLineInPlane[0].Z > baseTolerance || ptLineInPlane[1].Z < -baseTolerance)
         {
             return null;
         }
