@@ -237,9 +237,9 @@ internal sealed class SurfaceTriangle2 : IEnumerable<EnvPoint>
     }
     public EnvPoint FindVertexOnLine(IRevitLine l)
     {
-        // Returns the first vertex within 1e-10 of either end of the line, or null if none
+        // Returns the first vertex farther than 1e-10 from both ends of the line, or null if none
         // matches.
-        return GetVertices().FirstOrDefault(p => p.DistanceTo(l.StartPoint) < 1e-10 || p.DistanceTo(l.EndPoint) < 1e-10);
+        return GetVertices().FirstOrDefault(p => p.DistanceTo(l.StartPoint) > 1e-10 && p.DistanceTo(l.EndPoint) > 1e-10);
     }
     public IRevitLine FindSharedEdge(SurfaceTriangle2 convex)
     {
@@ -259,6 +259,7 @@ internal sealed class SurfaceTriangle2 : IEnumerable<EnvPoint>
         if (commonLine == null) { return new List<SurfaceTriangle2>(); }
 
         IRevitLine diagonal = GetFirstLine(x, commonLine);
+        if (diagonal == null) { return new List<SurfaceTriangle2>(); }
 
         List<EnvPoint> commonPoints = Enumerable.Range(0, 2)
             .Select(commonLine.GetEndPoint)
@@ -398,8 +399,8 @@ internal sealed class SurfaceTriangle2 : IEnumerable<EnvPoint>
 
             remainingLines.Remove(matchingLine);
             SurfaceTriangle2 convex = new SurfaceTriangle2(new List<IRevitLine>() { l, matchingLine, commonLine }, _sequenceCounter);
-            // These triangles are added without the IsConstructed check used elsewhere.
-            output.Add(convex);
+            // Triangles that fail to build are dropped.
+            if (convex.IsConstructed()) { output.Add(convex); }
         }
 
         return output;
