@@ -253,9 +253,9 @@ internal sealed partial class SurfaceTriangleBuilder : ITriangleOffsetter
 
         var distLine = needTuple.Item1.Distance(envPoint);
 
-        // Double Equals is exact, so only bit-identical distances pass. A triangle with no other
-        // borders always passes.
-        return otherLines.All(otherLine => otherLine.Distance(envPoint).Equals(distLine));
+        // Distances count as equal when they differ by less than MinLineLength. A triangle with no
+        // other borders always passes.
+        return otherLines.All(otherLine => System.Math.Abs(otherLine.Distance(envPoint) - distLine) < GlobalTolerance.MinLineLength);
     }
 
     private bool IsPointBorder(
