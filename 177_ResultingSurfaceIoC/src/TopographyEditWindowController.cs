@@ -90,10 +90,13 @@ internal sealed class TopographyEditWindowController : HighlightSettings
         double b = _main.Top + _main.Height;
 
         Point point = forms.Cursor.Position;
+        System.Windows.Point p = new System.Windows.Point(point.X, point.Y);
+        PresentationSource source = PresentationSource.FromVisual(_main);
+        if (source?.CompositionTarget != null)
+            p = source.CompositionTarget.TransformFromDevice.Transform(p);
         // Strict comparisons, so a cursor exactly on the border counts as outside. The cursor
-        // position is in screen pixels and the bounds are in WPF units, so the test can be off on
-        // scaled displays.
-        return point.X > l && point.X < r && point.Y > t && point.Y < b;
+        // position is converted from screen pixels to WPF units before the test.
+        return p.X > l && p.X < r && p.Y > t && p.Y < b;
     }
 
     /// <summary>
