@@ -63,7 +63,7 @@ internal sealed class TriangleGenerator : TriangleBuilderBase
 
 
         var rightSidePoints = leftSidePoints.Select(x => backOffsetTransform.OfPoint(x)).ToList()
-            .Select(x => Transfrom(x, selection, normalDir))
+            .Select(x => Transfrom(x, selection, backNormal))
             .ToList();
 
         return CreateTriangleFromRevitData(leftSidePoints.Concat(rightSidePoints).ToList(), TriType.BackwardSlope);
@@ -76,7 +76,7 @@ internal sealed class TriangleGenerator : TriangleBuilderBase
 
     /// <summary>
     /// The horizontal run comes from the height left to the upper bound, and the result is placed
-    /// exactly at that bound. Here the shift is along the line direction.
+    /// exactly at that bound. Here the shift is along the given horizontal direction.
     /// </summary>
     private EnvPoint Transfrom(EnvPoint pointWidthOffset, SurfaceSelection selection, EnvPoint dir)
     {
