@@ -86,7 +86,7 @@ internal sealed class TriangleMeshConverter : IMeshConverter
 
     private Mesh ReadonlyCreateMesh(Document doc, List<XYZ> xyzPoints, IList<PolymeshFacet> polymeshFacets)
     {
-        using (var transaction = new Transaction(doc))
+        using (var transaction = new Transaction(doc, "Temporary terrain mesh"))
         {
             transaction.Start();
             // The terrain element exists only long enough to read its mesh, and the rollback
