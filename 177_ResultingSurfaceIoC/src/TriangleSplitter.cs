@@ -113,12 +113,12 @@ internal sealed class TriangleSplitter : ITriangleNeighborFinder
                 }
             }
         }
-        // Only triangles already marked as seen are reprocessed here, limited to the box around
+        // Only triangles not yet marked as seen are processed here, limited to the box around
         // the plane and its border strips.
         var intersectionPoints = GetBoundingBox(trianglesAdded.Append(planeCopy).ToList());
         var toProcess = tree
             .Intersects(intersectionPoints).ToList()
-            .Where(x => savedIntersectingTriangles.Contains(x)).ToList();
+            .Where(x => !savedIntersectingTriangles.Contains(x)).ToList();
         using (_triangleFilter)
         {
             // The filter is loaded with the plane raised by 0.001 so that points lying exactly on
