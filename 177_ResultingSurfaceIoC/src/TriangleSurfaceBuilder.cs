@@ -434,6 +434,7 @@ internal sealed partial class TriangleSurfaceBuilder : ITriangulationService
     /// </summary>
     public IList<SurfaceLoop> HealSourceTree(Document doc, IList<SurfaceLoop> surfaces, IList<SurfaceLoop> others)
     {
+        SetDefaultState(doc);
         IList<SurfaceLoop> overlappingLoops = GetOverlappingLoops(others, surfaces);
         if (!overlappingLoops.Any())
         {
