@@ -123,8 +123,8 @@ internal sealed partial class TriangleSurfaceCalculator : ITriangleMerger
             return 0;
         }
 
-        // Unlike the other overloads, the direction is not normalised here and the document is not
-        // set. The loop path therefore uses whatever document an earlier call stored.
+        // Unlike the other overloads, the direction is not normalised here.
+        SetDocument(x);
         EnvTransform transform = GetTransform(y, z);
         IList<ITriangle> yNl = TransformIfIsNotIdentity(y, transform);
 
@@ -253,7 +253,7 @@ internal sealed partial class TriangleSurfaceCalculator : ITriangleMerger
         double num = -f.Sum(m => x[m]) / coordinates[y];
 
         List<double> ss = Enumerable.Range(0, 3)
-            .Select((m, count) => count == y ? num : x[y]).ToList();
+            .Select((m, count) => count == y ? num : 1.0).ToList();
 
         EnvPoint basisX = new EnvPoint(ss[0], ss[1], ss[2]);
 
