@@ -353,14 +353,15 @@ internal sealed partial class VerticalBorder : IVerticalBorder
             .ToList();
 
         List<EnvPoint> allPnts = highPntsLeftWall.Concat(highPntsRightWall).ToList();
-        // Corners alternate low and high: both low points come from the left triangle, the high
-        // points from the left then right triangle.
+        // Corners go low, low, high, high around the outline: both low points come from the left
+        // triangle, and the high point nearer the second low point follows it.
+        bool keepOrder = allPnts[1].DistanceTo(lowPntsLeftWall[1]) <= allPnts[0].DistanceTo(lowPntsLeftWall[1]);
         return new List<EnvPoint>
         {
             lowPntsLeftWall[0],
-            allPnts[0],
             lowPntsLeftWall[1],
-            allPnts[1]
+            keepOrder ? allPnts[1] : allPnts[0],
+            keepOrder ? allPnts[0] : allPnts[1]
         };
     }
 
