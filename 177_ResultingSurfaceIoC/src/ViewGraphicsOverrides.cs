@@ -31,9 +31,9 @@ internal sealed class ViewGraphicsOverrides : IViewColorizer
         OverrideGraphicSettings overrideGraphicSettings = view.GetElementOverrides(elementId);
         Color RevitColor = ColorExt.ToRevitColor(color);
         overrideGraphicSettings.SetSurfaceForegroundPatternColor(RevitColor);
-        // The background pattern is set to the solid fill found in Initialize; if the document has
+        // The foreground pattern is set to the solid fill found in Initialize; if the document has
         // none, this is the invalid id.
-        overrideGraphicSettings.SetSurfaceBackgroundPatternId(_solidFillPatternElementId);
+        overrideGraphicSettings.SetSurfaceForegroundPatternId(_solidFillPatternElementId);
         //применяем сплошной образец линий проекции
         overrideGraphicSettings.SetProjectionLinePatternId(Autodesk.Revit.DB.LinePatternElement.GetSolidPatternId());
         overrideGraphicSettings.SetProjectionLineColor(RevitColor);
