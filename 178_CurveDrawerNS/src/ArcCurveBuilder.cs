@@ -160,9 +160,9 @@ internal sealed class ArcCurveBuilder
         XYZ direction;
 
         // make the circle from the center and radius
-        var chkNormal = this.transform.OfPoint(this.circlePoint);
-        direction = (chkNormal - this.center).Normalize();
-        var normal = this.transform.BasisZ.CrossProduct(direction);
+        var chkNormal = this.ProjectToPlane(this.transform, this.circlePoint);
+        direction = (chkNormal - this.ProjectToPlane(this.transform, this.center)).Normalize();
+        var normal = this.transform.BasisZ.CrossProduct(direction).Normalize();
         IList<Curve> result;
         
         try
