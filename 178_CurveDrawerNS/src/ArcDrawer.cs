@@ -148,8 +148,8 @@ internal sealed class ArcDrawer : CurveDimensionGraphic
 
     /// <summary>
     /// Returns the signed angle between the view X axis and the perpendicular to the
-    /// centre-to-point direction within the view plane. The sign comes from the world Z of their
-    /// cross product.
+    /// centre-to-point direction within the view plane. The sign comes from the view normal
+    /// component of their cross product.
     /// </summary>
     double GetAngle(XYZ vectorOriginToPoint1, XYZ matrixedPoint, Transform matrix)
     {
@@ -158,7 +158,7 @@ internal sealed class ArcDrawer : CurveDimensionGraphic
         var dirOriginToPoint1Cross = dirOriginToPoint1.CrossProduct(matrix.BasisZ);
         var angleX = dirOriginToPoint1Cross.AngleTo(matrix.BasisX);
 
-        int sign = System.Math.Sign(matrix.BasisX.CrossProduct(dirOriginToPoint1Cross).Z);
+        int sign = System.Math.Sign(matrix.BasisX.CrossProduct(dirOriginToPoint1Cross).DotProduct(matrix.BasisZ));
 
         double result = angleX * sign;
 
