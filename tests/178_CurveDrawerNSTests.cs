@@ -195,5 +195,17 @@ namespace EnvLoader.Tests
             Assert.True(filter.AllowElement(line));
             Assert.False(filter.AllowElement(arc));
         }
+
+        // A line 3 ft beside a parallel reference moves onto the reference's line, not one foot towards it.
+        [Fact]
+        public void AlignCalculator_MovesAParallelLineOntoTheReferenceLine()
+        {
+            var reference = Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0));
+            var target = Line.CreateBound(new XYZ(2, 3, 0), new XYZ(5, 3, 0));
+
+            var aligned = new CurveAlignmentCalculator().GetTransformedCurve(new Document(), reference, target);
+
+            Assert.Equal(0, aligned.GetEndPoint(0).Y, 4);
+        }
     }
 }

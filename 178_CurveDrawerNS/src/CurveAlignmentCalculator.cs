@@ -46,9 +46,8 @@ sealed class CurveAlignmentCalculator : AlignTransformCalculator
 
         var result = lineBig1.Project(l2.GetEndPoint(0)).XYZPoint;
 
-        // The offset is normalised, so the shift is always one foot towards l1's line, whatever
-        // the real distance.
-        var vector = (result - l2.GetEndPoint(0)).Normalize();
+        // The offset is the full distance from l2's start to its projection on l1's line.
+        var vector = result - l2.GetEndPoint(0);
 
         var tr0 = Transform.CreateTranslation(vector);
 
@@ -95,8 +94,9 @@ sealed class CurveAlignmentCalculator : AlignTransformCalculator
     }
     bool IsCurveOnTheSameLine(Line l1, Line l2)
     {
-        // A dot product near zero means the directions are perpendicular.
-        bool result = Math.Abs(l1.Direction.DotProduct(l2.Direction)) < 1e-05;
+        // Parallel directions with l2's start on l1's unbounded line mean the lines are collinear.
+        bool result = Math.Abs(Math.Abs(l1.Direction.DotProduct(l2.Direction)) - 1) < 1e-05
+            && Line.CreateUnbound(l1.Origin, l1.Direction).Distance(l2.GetEndPoint(0)) < 1e-05;
 
         return result;
     }
