@@ -417,10 +417,10 @@ internal sealed partial class CurveDrawCommand : IReferenceConsumer
                 }
             }
 
-            // The drawn-element ids are removed only when the split step returned references.
+            // The ids returned by the split step are removed only when it returned any.
             if (origRefs.Any())
             {
-                _elementRemover.RemoveElements(_doc, drawnElementsIds);
+                _elementRemover.RemoveElements(_doc, origRefs);
             }
 
             var status = ot.Commit();
