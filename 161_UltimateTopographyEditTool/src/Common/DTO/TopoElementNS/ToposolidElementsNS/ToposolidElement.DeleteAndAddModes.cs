@@ -159,9 +159,8 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
                     // Shape editing is enabled on the editor before any points are added.
                     Enable(tree);
 
-                    // All points are sent to the editor here, not only the ones found inside the
-                    // outline.
-                    var pointsWithOutException = AddPluralPointsWithTryCatch(tree, xyzes);
+                    // Only the points found inside the outline are sent to the editor here.
+                    var pointsWithOutException = AddPluralPointsWithTryCatch(tree, points);
 
                     result.AddRange(pointsWithOutException);
                 }
