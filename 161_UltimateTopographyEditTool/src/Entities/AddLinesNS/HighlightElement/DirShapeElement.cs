@@ -73,9 +73,10 @@ internal class DirShapeElement : IHighlightElement
 
         IoCContainer.MarkStorage.Set(_doc.GetElement(_dirShapeId));
 
+        // Points are rebuilt on every highlight; the points from an earlier highlight are deleted
+        // first.
+        if (IsHighlighted) DeleteTopoPoints();
         IsHighlighted = true;
-        // Points are rebuilt on every highlight, and the points from any earlier highlight are not
-        // deleted first.
         _topoPoints = CreateTopoPoints();
         // Lifts the shape 0.01 feet (internal units) above the source geometry so it is not hidden
         // by coincident faces.
