@@ -88,13 +88,13 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS
                 return false;
             }
 
-            var graphicsStyle = _doc.GetElement(ge.GraphicsStyleId);
-            if (!view.CanCategoryBeHidden(graphicsStyle.Id))
+            var graphicsStyle = (GraphicsStyle)_doc.GetElement(ge.GraphicsStyleId);
+            if (!view.CanCategoryBeHidden(graphicsStyle.GraphicsStyleCategory.Id))
             {
                 return true;
             }
 
-            return !view.GetCategoryHidden(graphicsStyle.Id);
+            return !view.GetCategoryHidden(graphicsStyle.GraphicsStyleCategory.Id);
         }
 
         private Solid? CreateSolidFromBB(BoundingBoxXYZ bbox)
@@ -161,14 +161,14 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS
                 .get_Geometry(new()
                 {
                     View = view
-                }).GetBoundingBox();
+                })?.GetBoundingBox();
             }
             else
             {
                 return element.get_Geometry(new()
                 {
                     View = view
-                }).GetBoundingBox();
+                })?.GetBoundingBox();
             }
         }
 
