@@ -135,6 +135,7 @@ namespace ModifyTopography.Events
                     .SelectMany(s => s.GetFailingElementIds())                               // Get IDs of the failing element
                     .Select(_doc.GetElement)                                                 // get the Element
                     .Select(s => s.get_Geometry(new Options()))                              // get geometry
+                    .Where(s => s != null)                                                   // skip elements without geometry
                     .SelectMany(s => s.ToList())                                             // Convert to List of GeometryObject
                     .Where(x => x is Autodesk.Revit.DB.Point)                                // Filter Points
                     .Cast<Autodesk.Revit.DB.Point>()                                         // change type
