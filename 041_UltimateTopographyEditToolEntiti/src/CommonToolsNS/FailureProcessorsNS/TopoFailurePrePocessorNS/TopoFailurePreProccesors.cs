@@ -65,7 +65,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.
         private IList<XYZ> GetFailingPoints(List<FailureMessageAccessor> pointNotInSurfaceMessage)
         {
             return pointNotInSurfaceMessage.SelectMany(s => s.GetFailingElementIds()).Select(this._doc.GetElement)
-                .Select(s => s.get_Geometry(new Options())).SelectMany(s => s.ToList()).Where(x => x is Point)
+                .Select(s => s.get_Geometry(new Options())).Where(s => s != null).SelectMany(s => s.ToList()).Where(x => x is Point)
                 .Cast<Point>().Select(s => s.Coord).ToList();
         }
     }

@@ -92,6 +92,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.
                         .Select(_doc
                             .GetElement))
                 .Select(x => x.get_Geometry(new Options()))
+                .Where(x => x != null)
                 .SelectMany(x => x)
                 .Where(x => x is Point)
                 .Cast<Point>()
