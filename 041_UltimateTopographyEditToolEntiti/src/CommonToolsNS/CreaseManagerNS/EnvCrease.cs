@@ -213,6 +213,9 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS
 
         public void PreHighlight()
         {
+            if (!IsValid)
+                return;
+
             _interfaceManager.SetLineStyle(_curveToShow, InnerLineStyle.Presel2);
             var visibleElements = new List<GeometryObject> { _curveToShow };
             _directShapeCreator.SetShapeForAbsoluteVisibility(_doc.GetElement(_dirShapeId) as DirectShape,
