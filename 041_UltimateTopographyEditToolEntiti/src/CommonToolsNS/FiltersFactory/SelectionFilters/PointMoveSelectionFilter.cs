@@ -62,9 +62,9 @@ internal class PointMoveSelectionFilter : ISelectionFilter
             return true;
         }
 
-        // The position is passed to the plane manager before the preview moves, relative to the
-        // active view direction.
-        _pointMovePlaneManager.ProjectOnPlane(position, _uiDoc.ActiveView.ViewDirection);
+        // The position is projected onto the move plane along the active view direction before the
+        // preview moves.
+        position = _pointMovePlaneManager.ProjectOnPlane(position, _uiDoc.ActiveView.ViewDirection);
         MovePreviewToPoint(position);
         return true;
     }
