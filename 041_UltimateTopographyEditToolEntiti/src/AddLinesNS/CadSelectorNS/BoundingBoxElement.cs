@@ -72,7 +72,7 @@ namespace UltimateTopographyEditTool.Entities.AddLinesNS.CadSelectorNS
             GeometryElement geoElement = _doc.GetElement(Reference).get_Geometry(new Options{View = view});
             if (geoElement == null) return false;
             if (geoElement.GraphicsStyleId.Equals(ElementId.InvalidElementId)) return false;
-            var subCategory = _doc.GetElement(geoElement.GraphicsStyleId);
+            var subCategory = ((GraphicsStyle)_doc.GetElement(geoElement.GraphicsStyleId)).GraphicsStyleCategory;
             // Categories that cannot be hidden in the view are always treated as visible; otherwise
             // the view's hidden state decides.
             if (!view.CanCategoryBeHidden(subCategory.Id)) return true;
