@@ -679,7 +679,7 @@ internal class AddLinesSelectionProvider : IAddLinesSelectionProvider
                     : highlightAction);
             _currentState.PostAction = PostAction.None;
         }
-        catch (InvalidOperationException)
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
         {
             _logger.Append($"Pick canceled {_currentState.PickObjectCycleNumber}");
             _currentState.PickObjectCycleNumber++;
