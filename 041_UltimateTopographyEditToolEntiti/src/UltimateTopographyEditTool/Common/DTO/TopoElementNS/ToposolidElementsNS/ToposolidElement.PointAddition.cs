@@ -90,7 +90,7 @@ internal partial class ToposolidElement : ITopoElement
         }
         catch (Exception)
         {
-            // ignored
+            throw;
         }
     }
 
