@@ -79,6 +79,19 @@ namespace EnvLoader.Tests
             Assert.Equal(20, loop.TessellateCurves(TessellationMode.Precise).Count);
         }
 
+        // Split at two points, one of them off the loop: the loop is split at the other one only.
+        [Fact]
+        public void SketchLoop_SplitAtTwoPointsOneOffTheLoop_SplitsAtTheOtherOnly()
+        {
+            var corners = new[] { new XYZ(0, 0, 0), new XYZ(4, 0, 0), new XYZ(4, 4, 0), new XYZ(0, 4, 0) };
+            var curves = Enumerable.Range(0, 4).Select(i => new SketchCurve(Line.CreateBound(corners[i], corners[(i + 1) % 4]))).ToList();
+            var loop = new SketchLoop(new Document(), curves);
+
+            loop.Split(new XYZ(2, 0, 0), new XYZ(20, 20, 0));
+
+            Assert.Equal(5, loop.GetCurves().Count);
+        }
+
         [Fact]
         public void NotEditableTopographyCreator_WithNoSketch_RebuildsTheSurfaceFromItsMesh()
         {

@@ -234,6 +234,13 @@ internal class SketchLoop
     {
         var firstCurve = GetCurveByPoint(firstPoint);
         var secondCurve = GetCurveByPoint(secondPoint);
+        // A point on no curve of the loop is not split; the other point is still split alone.
+        if (firstCurve is null || secondCurve is null)
+        {
+            Split(firstPoint);
+            Split(secondPoint);
+            return;
+        }
         // When both points fall on the same curve, it is split once at both points. Splitting it
         // twice in a row would mean the second lookup has to find a curve that has already been
         // replaced.
