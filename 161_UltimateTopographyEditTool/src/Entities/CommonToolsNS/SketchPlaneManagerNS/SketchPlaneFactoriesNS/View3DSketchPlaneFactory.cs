@@ -644,6 +644,9 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.SketchPlaneManagerNS
             }
 
             _doc.Delete(_fakeElementIds);
+
+            // The deleted ids are forgotten, so a later call does not delete them again.
+            _fakeElementIds = null;
         }
     }
 }
