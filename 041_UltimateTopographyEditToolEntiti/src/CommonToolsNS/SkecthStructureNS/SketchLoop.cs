@@ -252,6 +252,14 @@ internal class SketchLoop
         SketchCurve firstCurve = GetCurveByPoint(firstPoint);
         SketchCurve secondCurve = GetCurveByPoint(secondPoint);
 
+        // A point on no curve of the loop is not split; the other point is still split alone.
+        if (firstCurve == null || secondCurve == null)
+        {
+            Split(firstPoint);
+            Split(secondPoint);
+            return;
+        }
+
         // Both points fall on one curve, so they are split in a single pass. Splitting twice would
         // search for the second point on a curve that no longer exists.
         if (firstCurve == secondCurve)
