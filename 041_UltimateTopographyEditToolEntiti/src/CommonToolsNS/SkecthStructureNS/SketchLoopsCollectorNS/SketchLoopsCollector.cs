@@ -48,7 +48,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS.Sk
 
                 var connectedToEl = el.GetConnectedIds()
                     .Select(s => list.FirstOrDefault(x => x.Id.Equals(s)))
-                    .Where(x => !set.Contains(x))
+                    .Where(x => x != null && !set.Contains(x))
                     .ToList();
 
                 foreach (var connected in connectedToEl)
