@@ -68,12 +68,13 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicTool
         /// Set while a mouse handler is rebuilding highlight state. StartSelection spins on this
         /// flag before it reads the highlight lists.
         /// </summary>
-        private bool _isCalculating;
+        private volatile bool _isCalculating;
         /// <summary>
         /// Set by StartSelection once picking ends, so that mouse callbacks arriving late return at
         /// once and leave the lists alone while the result is assembled.
         /// </summary>
-        private bool _isWaitingCalculation;
+        private volatile bool _isWaitingCalculation;
+        private readonly object _calculationLock = new object();
         private IList<TemporaryGraphicTopoPoint> _prehighlightedRectangularPoints;
         private IList<EnvCrease> _allCreases;
         private IHighlightElement _prehighlightedElement;
@@ -308,8 +309,13 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicTool
         /// </summary>
         private void OnMoveRectangle(Point? pushPosition, Point? currentPosition)
         {
-            if (_isWaitingCalculation)
-                return;
+            lock (_calculationLock)
+            {
+                if (_isWaitingCalculation)
+                    return;
+
+                _isCalculating = true;
+            }
             _pushRectanglePosition = pushPosition;
             _secondRectanglePosition = currentPosition;
             try
@@ -437,8 +443,13 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicTool
         private void OnMove(Point? point)
         {
             IHighlightElement elementForPrehighlight = null;
-            if (_isWaitingCalculation)
-                return;
+            lock (_calculationLock)
+            {
+                if (_isWaitingCalculation)
+                    return;
+
+                _isCalculating = true;
+            }
             try
             {
                 if (!WindowRectangleSame(_activeUiView.GetWindowRectangle(), _lastRectangleForPointsCalculation))
@@ -975,7 +986,10 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TemporaryGraphicTool
                 // The busy wait then lets any running calculation finish before the lists are
                 // read.
                 Thread.Sleep(70);
-                _isWaitingCalculation = true;
+                lock (_calculationLock)
+                {
+                    _isWaitingCalculation = true;
+                }
                 while (_isCalculating)
                 { }
                 var prehighlighted = _prehighlightedRectangularPoints.Concat(eltomodelCreases).ToList();
