@@ -25,6 +25,9 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS
         [System.Runtime.InteropServices.DllImport("user32.dll", SetLastError = true)]
         private static extern void keybd_event(byte bVk, byte bScan, int dwFlags, int dwExtraInfo);
 
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        private static extern short VkKeyScan(char ch);
+
         /// <summary>
         /// Shared by all instances, so the last Init call decides which window Esc posts to.
         /// </summary>
@@ -87,20 +90,25 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.PressKeyNS
         }
 
         /// <summary>
-        /// Each byte is sent as a virtual-key code, so only characters whose ASCII value matches a
-        /// key code type as expected.
+        /// Each ASCII character is mapped to its key code for the current layout, with Shift when
+        /// needed.
         /// </summary>
         public void SendString(string text)
         {
             var bytes = Encoding.ASCII.GetBytes(text);
             for (var i = 0; i < bytes.Length; i++)
             {
-                var b = bytes[i];
+                short vk = VkKeyScan((char)bytes[i]);
+                if (vk == -1) continue;
+                var b = (byte)vk;
+                bool shift = (vk & 0x100) != 0;
+                if (shift) Push(VK_LSHIFT);
                 // key down
                 keybd_event(b, 0, 0, 0);
 
                 // key up
                 keybd_event(b, 0, KEYEVENTF_KEYUP, 0);
+                if (shift) Release(VK_LSHIFT);
             }
         }
     }
