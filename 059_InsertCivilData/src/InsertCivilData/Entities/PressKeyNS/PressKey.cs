@@ -27,16 +27,24 @@ namespace InsertCivilData.Entities.PressKeyNS
         [DllImport("user32.dll", SetLastError = true)]
         static extern void keybd_event(byte bVk,
             byte bScan, int dwFlags, int dwExtraInfo);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        static extern short VkKeyScan(char ch);
         
         public void SendString(string text)
         {
-            // Each ASCII byte is sent as a virtual-key code, which matches only for characters
-            // such as digits and capital letters.
+            // Each ASCII character is mapped to its key code for the current layout, with Shift
+            // when needed.
             var charbuf = Encoding.ASCII.GetBytes(text);
             foreach (var ch in charbuf)
             {
-                keybd_event(ch, 0, 0, 0);
-                keybd_event(ch, 0, KEYEVENTF_KEYUP , 0);
+                short vk = VkKeyScan((char)ch);
+                if (vk == -1) continue;
+                bool shift = (vk & 0x100) != 0;
+                if (shift) keybd_event(0xA0, 0, 0, 0);
+                keybd_event((byte)vk, 0, 0, 0);
+                keybd_event((byte)vk, 0, KEYEVENTF_KEYUP , 0);
+                if (shift) keybd_event(0xA0, 0, KEYEVENTF_KEYUP, 0);
             }
         }
 
