@@ -23,6 +23,9 @@ internal class PressKey : IPressKey
     [DllImport("user32.dll", SetLastError = true)]
     private static extern void keybd_event(byte bVk, byte bScan, int dwFlags, int dwExtraInfo);
 
+    [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+    private static extern short VkKeyScan(char ch);
+
     public void Init(Autodesk.Revit.UI.UIApplication uiapp)
     {
         _handle = uiapp.MainWindowHandle;
@@ -30,13 +33,18 @@ internal class PressKey : IPressKey
 
     public void SendString(string text)
     {
-        // ASCII encoding turns every non-ASCII character into '?'. Each byte is sent as a
-        // virtual-key code, so only letters and digits map to the matching key.
+        // ASCII encoding turns every non-ASCII character into '?'. Each character is mapped to
+        // its key code for the current layout, with Shift when needed.
         var chars = System.Text.Encoding.ASCII.GetBytes(text);
         foreach (var character in chars)
         {
-            keybd_event(character, 0, 0, 0);
-            keybd_event(character, 0, KEYEVENTF_KEYUP, 0);
+            short vk = VkKeyScan((char)character);
+            if (vk == -1) continue;
+            bool shift = (vk & 0x100) != 0;
+            if (shift) keybd_event(0xA0, 0, 0, 0);
+            keybd_event((byte)vk, 0, 0, 0);
+            keybd_event((byte)vk, 0, KEYEVENTF_KEYUP, 0);
+            if (shift) keybd_event(0xA0, 0, KEYEVENTF_KEYUP, 0);
         }
     }
 
