@@ -19,6 +19,9 @@ internal class PressKey : IPressKey
     [DllImport("user32.dll", SetLastError = true)]
     private static extern void keybd_event(byte bVk, byte bScan, int dwFlags, int dwExtraInfo);
 
+    [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+    private static extern short VkKeyScan(char ch);
+
     private const int WM_CHAR = 0x0102;
     private const uint WmKeydown = 0x0100;
     private const uint WM_KEYUP = 0x0101;
@@ -38,15 +41,19 @@ internal class PressKey : IPressKey
 
     public void SendString(string text)
     {
-        // Each ASCII byte is sent as a virtual-key code, so only characters whose code matches
-        // their key (upper-case letters, digits) type as expected; non-ASCII characters become
-        // '?'.
+        // Each ASCII character is mapped to its key code for the current layout, with Shift when
+        // needed; non-ASCII characters become '?'.
         var characterArray = Encoding.ASCII.GetBytes(text);
 
         foreach (var character in characterArray)
         {
-            keybd_event(character, 0, 0, 0);
-            keybd_event(character, 0, KEYEVENTF_KEYUP, 0);
+            short vk = VkKeyScan((char)character);
+            if (vk == -1) continue;
+            bool shift = (vk & 0x100) != 0;
+            if (shift) keybd_event(0xA0, 0, 0, 0);
+            keybd_event((byte)vk, 0, 0, 0);
+            keybd_event((byte)vk, 0, KEYEVENTF_KEYUP, 0);
+            if (shift) keybd_event(0xA0, 0, KEYEVENTF_KEYUP, 0);
         }
     }
 
