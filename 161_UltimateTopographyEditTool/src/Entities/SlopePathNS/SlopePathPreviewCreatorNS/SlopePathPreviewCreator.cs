@@ -65,10 +65,9 @@ namespace UltimateTopographyEditTool.Entities.SlopePathNS.SlopePathPreviewCreato
             using (var trans = new Transaction(_doc))
             {
                 trans.Start("Create Line Preview");
-                // Reads _mainCurve before CreateMainCurve replaces it, so the points follow the
-                // curve from the previous call. On the first call _mainCurve is still null.
-                CreateTopoPoints();
+                // The new _mainCurve is built first, so the points follow the curve of this call.
                 CreateMainCurve(endPoints);
+                CreateTopoPoints();
                 _temporaryPointsStorage.UpdateAll();
                 trans.Commit();
             }
@@ -200,13 +199,18 @@ namespace UltimateTopographyEditTool.Entities.SlopePathNS.SlopePathPreviewCreato
 
         private IList<XYZ> GetMidPoints(int density)
         {
+            // With no curve built there is nothing to place points on.
+            if (_mainCurve == null)
+                return new List<XYZ>();
             var sketchId = _topoManager.GetTopoId();
             var toposolid = _doc.GetElement(sketchId) as TopographySurface;
             var parameters = _lineIntersector.GetIntersectionPoints(toposolid, _mainCurve);
-            // Adds the curve start and end (past the -1 of an unusable topography) so the first
-            // and last spans reach them; the crossings come in ascending order.
-            if (!parameters.Contains(-1))
-                parameters.Insert(0, 0.0);
+            // The -1 of an unusable topography gives no crossings, so the whole curve is one span.
+            if (parameters.Contains(-1))
+                parameters = new List<double>();
+            // Adds the curve start and end so the first and last spans reach them; the crossings
+            // come in ascending order.
+            parameters.Insert(0, 0.0);
             parameters.Add(1.0);
             // Passes one less than the requested density because CreateMidPointsForInter adds
             // density + 1 interior samples plus the end, so a request of 30 yields 30 samples per
@@ -235,6 +239,7 @@ namespace UltimateTopographyEditTool.Entities.SlopePathNS.SlopePathPreviewCreato
                 var subRes = Enumerable.Range(0, density + 1).Select(s => start + (step * s))
                    .Select(s => mainCurve.Evaluate(s, true)).ToList();
                 subRes.Add(mainCurve.Evaluate(end, true));
+                if (result.Count > 0 && result[result.Count - 1].IsAlmostEqualTo(subRes[0])) subRes.RemoveAt(0);
                 result.AddRange(subRes);
             }
             return result;
