@@ -61,11 +61,11 @@ namespace AlignToSurface.Entities.TopoSimplifierNS
         {
             Dictionary<int, int> map;
             // Repeats the whole clustering with a doubled tolerance until fewer than pointsCount
-            // vertices remain; pointsCount of 0 or less never ends the loop.
+            // vertices remain, or at most one, since the count cannot drop further than that.
             while (true)
             {
                 map = this.GetVertexIndexDictionary(mesh, out var vertexCount);
-                if(vertexCount < pointsCount)
+                if(vertexCount < pointsCount || vertexCount <= 1)
                 {
                     break;
                 }
