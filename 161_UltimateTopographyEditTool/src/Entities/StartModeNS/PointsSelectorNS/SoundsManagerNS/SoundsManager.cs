@@ -42,7 +42,17 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Sound
 
             // The key's default (unnamed) value holds the sound file path; it is saved to the
             // registry before blanking so it survives a restart of the application.
-            _prevSoundPath = registryKey.GetValue(string.Empty) as string;
+            var currentPath = registryKey.GetValue(string.Empty) as string;
+
+            // A blank value means an earlier Mute (of this or another instance) already blanked
+            // the sound, so the path it saved is kept rather than overwritten with the blank.
+            if (currentPath == string.Empty)
+            {
+                _prevSoundPath = _registryManager.GetPath();
+                return;
+            }
+
+            _prevSoundPath = currentPath;
 
             _registryManager.SavePath(_prevSoundPath);
             _registryManager.SaveStatus(true);
@@ -55,7 +65,10 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Sound
         public void UnMute()
         {
             // Restores only what the last Mute in this instance captured; if Mute found no key,
-            // null is written.
+            // nothing is written.
+            if (_prevSoundPath is null)
+                return;
+
             SetDefaultAlarmSound(_prevSoundPath);
         }
 
