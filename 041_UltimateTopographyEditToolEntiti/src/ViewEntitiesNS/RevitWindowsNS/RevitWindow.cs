@@ -45,10 +45,10 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS
             SetRevitAsFather(_mainView, uiapp);
             SetStartupLocation(_mainView, uiapp);
 
-            // Only Normal start builds a new view model; Reset keeps the previous one, so Reset
-            // before any Normal start leaves it null and the next line throws.
+            // Normal start, or a first opening with no view model yet, builds a new view model;
+            // otherwise Reset keeps the previous one.
             this._viewModel =
-                (_currentState.StartMode.Equals(StartMode.Normal))
+                (_currentState.StartMode.Equals(StartMode.Normal) || this._viewModel == null)
                     ? new MainViewModel(uiapp.ActiveUIDocument.Document)
                     : this._viewModel;
             // Closing from the view model closes this window, which runs the window's Closed
