@@ -54,10 +54,12 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.MVVM
         /// </summary>
         private static void ModeChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // Mode must be the exact name of a MainMode member, or Enum.Parse throws. The
-            // control's Resources must hold an EnumBooleanMultiConverter under the key
-            // "MainModeConverter".
+            // An empty or cleared Mode leaves ConvMode as it is; any other Mode must be the exact
+            // name of a MainMode member, or Enum.Parse throws. The control's Resources must hold
+            // an EnumBooleanMultiConverter under the key "MainModeConverter".
             EnvSmallToggleButton bigTool = d as EnvSmallToggleButton;
+            if (string.IsNullOrEmpty(bigTool.Mode))
+                return;
             (bigTool.Resources["MainModeConverter"] as EnumBooleanMultiConverter).ConvMode = (MainMode)Enum.Parse(typeof(MainMode), bigTool.Mode);
         }
         public string Mode
