@@ -26,7 +26,16 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Sound
             if (key == null)
                 return;
 
-            _prevSoundPath = key.GetValue(string.Empty) as string;
+            var currentPath = key.GetValue(string.Empty) as string;
+            // A blank value means an earlier Mute already blanked the sound, so the path it saved
+            // is kept rather than overwritten with the blank.
+            if (currentPath == string.Empty)
+            {
+                _prevSoundPath = _registryManager.GetPath();
+                return;
+            }
+
+            _prevSoundPath = currentPath;
             _registryManager.SavePath(_prevSoundPath);
             key.SetValue(string.Empty, string.Empty);
             _registryManager.SaveStatus(false);
@@ -34,7 +43,11 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.PointsSelectorNS.Sound
 
         public void UnMute()
         {
-            // Writes back to the asterisk key that Mute blanked; a null path is written as given.
+            // Writes back to the asterisk key that Mute blanked; with no path captured nothing is
+            // written.
+            if (_prevSoundPath == null)
+                return;
+
             SetDefaultAlarmSound(_prevSoundPath);
         }
 
