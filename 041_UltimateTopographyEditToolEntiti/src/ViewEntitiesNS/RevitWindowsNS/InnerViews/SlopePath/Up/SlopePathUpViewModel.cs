@@ -450,9 +450,9 @@ internal class SlopePathUpViewModel : INotifyPropertyChanged
         }
 
         double heightDifference = length * Slope;
-        // Convert the internal end height back to a number relative to the selected reference.
-        // This needs SelectedElevationTypeElement to be non-null.
-        double newEndElevation = _startElevation + heightDifference - SelectedElevationTypeElement.BaseElevation
+        // Convert the internal end height back to a number relative to the selected reference,
+        // or to 0 with none selected.
+        double newEndElevation = _startElevation + heightDifference - GetBaseElevation()
                                  + _internalOriginElevation;
         SetEndElevation(newEndElevation);
     }
@@ -487,7 +487,7 @@ internal class SlopePathUpViewModel : INotifyPropertyChanged
 
     private double GetBaseElevation()
     {
-        return SelectedElevationTypeElement.BaseElevation;
+        return SelectedElevationTypeElement?.BaseElevation ?? 0;
     }
 
     /// <summary>
@@ -519,7 +519,7 @@ internal class SlopePathUpViewModel : INotifyPropertyChanged
 
     public SlopePathInitialSettings GetSlopePathInitialSettings()
     {
-        return new SlopePathInitialSettings(Option, SelectedElevationTypeElement.ElevationType);
+        return new SlopePathInitialSettings(Option, SelectedElevationTypeElement?.ElevationType ?? ElevationType.InternalOrigin);
     }
 
     public void ResetValues()
@@ -529,8 +529,8 @@ internal class SlopePathUpViewModel : INotifyPropertyChanged
         _startString = IoCContainer.UnitsConverter.Format(0.0, InternalUnitType.Length);
         OnPropertyChanged(nameof(StartString));
         // Both ends start at the selected reference's zero, expressed internally.
-        _startElevation = SelectedElevationTypeElement.BaseElevation - _internalOriginElevation;
-        _endElevation = SelectedElevationTypeElement.BaseElevation - _internalOriginElevation;
+        _startElevation = GetBaseElevation() - _internalOriginElevation;
+        _endElevation = GetBaseElevation() - _internalOriginElevation;
         _endString = IoCContainer.UnitsConverter.Format(0.0, InternalUnitType.Length);
         OnPropertyChanged(nameof(EndString));
         ArcCurve = 0.0;
