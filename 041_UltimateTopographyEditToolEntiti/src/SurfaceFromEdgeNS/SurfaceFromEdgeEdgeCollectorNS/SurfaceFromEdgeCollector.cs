@@ -196,10 +196,13 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeE
                 return pair.Value;
             }
 
-            // Toposolid contour sets are rebuilt on every lookup. The cached non-contour sets are
-            // kept and the cached contour sets are replaced by the fresh ones.
+            // Toposolid contour sets are rebuilt on every lookup. The cached non-contour sets, and
+            // contour sets holding a highlighted curve, are kept; the other cached contour sets are
+            // replaced by the fresh ones, and the result is cached.
             var toposolidCurveSet = _curveSetFactory.GetContourCurveSets(_doc.GetElement(pair.Key.ElementId));
-            return pair.Value.Where(x => !x.IsCountours).Concat(toposolidCurveSet).ToList();
+            IList<CurveSet> curveSets = pair.Value.Where(x => !x.IsCountours || x.HighlightedCurves.Any(c => c.IsHighlighted)).Concat(toposolidCurveSet).ToList();
+            _referenceToCurveSetDict[pair.Key] = curveSets;
+            return curveSets;
         }
 
         private bool AreSame(Reference reference1, Reference reference2)
