@@ -343,6 +343,9 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeS
                     _selection.PickObject(ObjectType.Element,
                         _filtersFactory.GetSurfaceFromEdgeSelectionFilter(_topoManager.GetTopoId(), _uiDoc));
                 topoPoint = _edgeCollector.GetPoint(pickObject.GlobalPoint);
+                if (topoPoint is null)
+                    return;
+
                 // Picking a highlighted point again removes it, so each pick toggles the point.
                 if (topoPoint.IsHighlighted)
                 {
