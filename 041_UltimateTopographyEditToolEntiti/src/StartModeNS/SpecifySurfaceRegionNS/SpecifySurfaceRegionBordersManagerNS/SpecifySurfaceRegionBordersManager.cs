@@ -72,7 +72,6 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS
         public IList<XYZ> GetBorders(UIApplication uiapp)
         {
             Init(uiapp);
-            SetTopViewOrientation();
             SetSkecthPlane();
             // Refreshed before temporary mode is switched on, so the points shown come from the
             // current model state.
@@ -81,6 +80,8 @@ namespace UltimateTopographyEditTool.Entities.StartModeNS.SpecifySurfaceRegionNS
             {
                 _temporaryPointsStorage.SetTemporaryMode(true);
                 transaction.Start("EtTemp");
+                // Inside the transaction, so the rollback below also restores the user's view.
+                SetTopViewOrientation();
                 // MainCreation returns false only after a point was added from an empty-space
                 // click, so picking resumes; any other way out of the pick loop ends the session.
                 while (!MainCreation()) { }
