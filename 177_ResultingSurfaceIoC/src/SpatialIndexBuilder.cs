@@ -129,7 +129,7 @@ internal sealed class SpatialIndexBuilder : ISpatialIndexBuilder
         var tree = new RTree.RTree<Curve>();
         foreach (var curve in p)
         {
-            var rect = ComputeBounds(curve);
+            var rect = ComputeBounds(curve, extend);
             tree.Add(rect, curve);
 
 
@@ -146,7 +146,7 @@ internal sealed class SpatialIndexBuilder : ISpatialIndexBuilder
         var tree = new RTree.RTree<XYZ>();
         foreach (var pt in p)
         {
-            var rect = ComputeBounds(pt);
+            var rect = ComputeBounds(pt, extend);
             tree.Add(rect, pt);
 
 
