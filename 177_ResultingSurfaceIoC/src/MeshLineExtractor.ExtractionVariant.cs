@@ -80,9 +80,10 @@ internal sealed partial class MeshLineExtractor : IMeshLineExtractor
             }
 
             // If every remaining chain encloses another, no progress is possible. The loop stops
-            // and those chains are left out of the result.
+            // and those chains are added to the result as they are.
             if (!CollectionChecks.HasItems(currentRecs))
             {
+                allRecs.AddRange(residualLines.Select(t => t.ToList()).ToList());
                 break;
             }
 
