@@ -222,8 +222,8 @@ internal sealed class PlantingScheduleBuilder2 : IScheduleFinder
     }
 
     /// <summary>
-    /// Assumes every type id still resolves to an element; a deleted type makes GetElement return
-    /// null and Name throws.
+    /// A deleted type has no name, so its id is recorded in its place; the id never occurs in a
+    /// heading, so a later header update leaves that column as it is.
     /// </summary>
-    private string GetTypeName(TypeRatio typeRatio) => this.document.GetElement(typeRatio.TypeId).Name;
+    private string GetTypeName(TypeRatio typeRatio) => this.document.GetElement(typeRatio.TypeId)?.Name ?? typeRatio.TypeId;
 }
