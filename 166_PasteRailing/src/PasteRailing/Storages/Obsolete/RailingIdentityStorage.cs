@@ -145,8 +145,9 @@ namespace PasteRailing.Storages.Obsolete
 
         private IList<string> GetStringIdCollection(Document doc, IList<ElementId> ids)
         {
-            // Element ids are converted to unique ids, which is the form the newer storage keeps.
-            var idsStr = ids.Select(doc.GetElement).Select(e => e.UniqueId).ToList(); 
+            // Element ids are converted to unique ids, which is the form the newer storage keeps;
+            // ids of deleted elements are left out.
+            var idsStr = ids.Select(doc.GetElement).Where(e => e != null).Select(e => e.UniqueId).ToList(); 
             return idsStr;
         }
 
