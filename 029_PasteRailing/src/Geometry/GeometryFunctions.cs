@@ -18,6 +18,7 @@ namespace PasteRailing.Geometry
                 IncludeNonVisibleObjects = true
             }).OfType<Solid>();
             var mainSolid = solids.OrderByDescending(x => x.Volume).FirstOrDefault();
+            if (mainSolid == null) return new List<Face>();
 
             List<Face> faces1 = mainSolid.Faces.Cast<Face>().ToList();
             List<Face> faces2 = new List<ShellLayerType> { ShellLayerType.Interior, ShellLayerType.Exterior }
