@@ -19,6 +19,7 @@ internal static class GeometryFunctions
             .OfType<Solid>()
             .OrderByDescending(x => x.Volume)
             .FirstOrDefault();
+        if (solid == null) return new List<Face>();
 
         var sideFaces = new List<ShellLayerType>
         {
