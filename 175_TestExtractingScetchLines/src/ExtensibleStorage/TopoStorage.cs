@@ -56,7 +56,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
             // This overwrites any stored list; an empty input stores an empty array rather than
             // deleting the entity.
             var idList = curveElements.Select(s => s.UniqueId).ToList();
-            ent.Set("LinesId", idList);
+            ent.Set<IList<string>>("LinesId", idList);
             topo.SetEntity(ent);
 
         }
@@ -80,7 +80,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
             // adding the same line twice stores it twice.
             var idList = oldIds.Concat(curveElements.Select(s => s.UniqueId)).ToList();
             ent = new Entity(_schema);
-            ent.Set("LinesId", idList);
+            ent.Set<IList<string>>("LinesId", idList);
             topo.SetEntity(ent);
         }
 
@@ -164,7 +164,7 @@ namespace TestExtractingScetchLines.ExtensibleStorage
             // When the last id is removed the entity is deleted instead of saving an empty array.
             if (idList.Any())
             {
-                ent.Set("LinesId", idList);
+                ent.Set<IList<string>>("LinesId", idList);
                 topo.SetEntity(ent);
             }
             else
