@@ -78,6 +78,7 @@ namespace RevitLegendGenerator.Entities.Tags
             // the head moves.
             if (tag.HasLeader && tag.GetTaggedReferences().FirstOrDefault() != null)
             {
+                tag.LeaderEndCondition = LeaderEndCondition.Free;
                 tag.SetLeaderEnd(tag.GetTaggedReferences().First(), targetPoint);
             }
 
