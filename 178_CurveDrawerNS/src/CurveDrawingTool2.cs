@@ -95,6 +95,7 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
             _remoteLine = GetRemoteLine( _remoteLine ,
                 curveOffset.GetCurve() as Line ,
                 curveOffset.GetElement() ) ;
+            if ( _remoteLine == null ) { return false ; }
         }
 
         // A clone is stored so that later edits to the panel's current settings do not change the
