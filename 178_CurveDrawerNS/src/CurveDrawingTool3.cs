@@ -147,10 +147,10 @@ internal class CurveDrawingTool3
 	{
 		List<CurvesChangedArgs> changes = new List<CurvesChangedArgs>();
 
-		// Non-direct-shape elements are dropped here but not from curves, so shapes and curves can
-		// differ in length; newCurves is indexed by shape position.
+		// Non-direct-shape elements are dropped from shapes and curves alike, so newCurves is
+		// indexed by shape position.
 		List<DirectShape> shapes = references.Select( document.GetElement ).OfType<DirectShape>().ToList();
-		List<Curve> curves = references.Select( directShapeManager.FindCurve ).ToList();
+		List<Curve> curves = shapes.Select( ds => directShapeManager.GetCurve( ds.Id ) ).ToList();
 
 		Transform transform = viewProjector.Project8();
 
