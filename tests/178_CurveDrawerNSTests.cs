@@ -207,5 +207,13 @@ namespace EnvLoader.Tests
 
             Assert.Equal(0, aligned.GetEndPoint(0).Y, 4);
         }
+
+        // Rebuilding an arc of radius 2 through (-1,0,0) and (1,0,0) keeps the arc nearer the given point.
+        [Fact]
+        public void ArcTool_KeepsTheArcNearerThePoint()
+        {
+            var third = new CurveDrawingTool4(null).BuildArcFromPoints(new XYZ(-1, 0, 0), new XYZ(1, 0, 0), 2, XYZ.BasisZ, new XYZ(0, -3.7, 0));
+            Assert.Equal(-2 - System.Math.Sqrt(3), third.Y, 4);
+        }
     }
 }

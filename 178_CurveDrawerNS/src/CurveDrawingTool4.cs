@@ -333,7 +333,7 @@ internal sealed class CurveDrawingTool4 : IElementSelectionFilter
         double dist2 = ptOnArc.DistanceTo(arc1ClosestPoint);
         var arc2ClosestPoint = arc2.Project(ptOnArc).XYZPoint;
         double dis2 = ptOnArc.DistanceTo(arc2ClosestPoint);
-        if (dist2 > dis2)
+        if (dist2 < dis2)
             return arc1;
         return arc2;
     }
