@@ -173,6 +173,7 @@ internal sealed class CurveGeometryBuilder : IGeometryBuilder
     private IList<(XYZ startPoint, XYZ endPoint)> GetDottedLine(Curve curve, double length, double space, double width)
     {
         var spline = GetHermiteSpline(curve);
+        if (spline == null) return new List<(XYZ, XYZ)>();
         var firstPoint = spline.GetEndPoint(0);
         var distance = 0.0;
 
