@@ -178,7 +178,7 @@ internal sealed class CurvePlanarizer : ICurveProjector
         return result;
     }
     /// <summary>
-    /// Finds the first point whose direction from the origin differs from the given direction.
+    /// Finds the first point that does not lie on the line through the origin along the given direction.
     /// </summary>
     /// <param name="points">The list of points to search.</param>
     /// <param name="origin">The origin point.</param>
@@ -189,9 +189,8 @@ internal sealed class CurvePlanarizer : ICurveProjector
         foreach (var point in points)
         {
             var diff = (point - origin).Normalize();
-            // Only the exact same direction is skipped; a point behind the origin on the same line
-            // gives the negated direction and is still accepted.
-            var aligned = diff.IsAlmostEqualTo(direction);
+            // Points on the same line are skipped, whether they lie ahead of or behind the origin.
+            var aligned = diff.IsAlmostEqualTo(direction) || diff.IsAlmostEqualTo(direction.Negate());
             if (aligned) continue;	// 整合としていればスキップ
 
             return point;
@@ -294,6 +293,7 @@ internal sealed class CurvePlanarizer : ICurveProjector
         // The point farthest from the first point sets the axis direction, so a nearby second
         // point cannot skew it.
         var point = list.Aggregate((c, n) => c.DistanceTo(startPoint) > n.DistanceTo(startPoint) ? c : n);
+        if (point.IsAlmostEqualTo(startPoint)) return null;
         var axis = Line.CreateUnbound(startPoint, (point - startPoint).Normalize());
 
         // 投影した結果、XY座標が直線とならない可能性を模索できない場合
