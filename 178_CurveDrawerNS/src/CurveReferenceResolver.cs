@@ -21,10 +21,12 @@ internal sealed class CurveReferenceResolver : IReferenceAligner
     /// </summary>
     public void AlignReferences(UIApplication uiApp, IList<Reference> references, XYZ point, DrawOptions options)
     {
-        CurveDrawingTool3 tool = GetTool(references, options, point);
+        IList<Reference> filteredReferences = FilterReferences(references, point, options);
+        if (filteredReferences.Count == 0)
+            return;
+        CurveDrawingTool3 tool = GetTool(filteredReferences, options, point);
         if (tool == null)
             return;
-        IList<Reference> filteredReferences = FilterReferences(references, point, options);
         tool.Execute(uiApp, filteredReferences, point, options);
     }
 
