@@ -215,5 +215,36 @@ namespace EnvLoader.Tests
             var third = new CurveDrawingTool4(null).BuildArcFromPoints(new XYZ(-1, 0, 0), new XYZ(1, 0, 0), 2, XYZ.BasisZ, new XYZ(0, -3.7, 0));
             Assert.Equal(-2 - System.Math.Sqrt(3), third.Y, 4);
         }
+
+        // An unbound line trimmed by a circle is bounded at its two crossings.
+        [Fact]
+        public void Trimmer_BoundsAnUnboundLineAtItsTwoCrossings()
+        {
+            var circle = Arc.Create(new XYZ(10, 0, 0), 1, 0, 2 * System.Math.PI, XYZ.BasisX, XYZ.BasisY);
+            var trimmed = new CurveTrimmer(new Document(), circle).TrimCurveWithFallback(Line.CreateUnbound(XYZ.Zero, XYZ.BasisX), new XYZ(10, 0, 0), new XYZ(10, 0, 0));
+            Assert.Equal(9, trimmed.GetEndPoint(0).X, 4);
+            Assert.Equal(11, trimmed.GetEndPoint(1).X, 4);
+        }
+
+        // A line picked in a model linked 100 ft east lands 100 ft east in the host.
+        [Fact]
+        public void CurveResolver_MovesALinkedCurveByTheLinkTransform()
+        {
+            var doc = DocumentOnAPlan();
+            new AppGuidProvider().Setup(doc);
+            var linkDoc = new Document();
+            DirectShape shape;
+            using (var t = new Transaction(linkDoc, "shape"))
+            {
+                t.Start();
+                shape = DirectShape.CreateElement(linkDoc, new ElementId(BuiltInCategory.OST_GenericModel));
+                t.Commit();
+            }
+            var link = doc.AddElement(new RevitLinkInstance(linkDoc, Transform.CreateTranslation(new XYZ(100, 0, 0))));
+            var resolver = new CurveResolver();
+            resolver.Resolve(CommandData(doc).Application);
+            var curve = Assert.Single(resolver.Resolve(new Reference(shape, Line.CreateBound(XYZ.Zero, XYZ.BasisX)).CreateLinkReference(link)));
+            Assert.Equal(100, curve.GetEndPoint(0).X, 4);
+        }
     }
 }

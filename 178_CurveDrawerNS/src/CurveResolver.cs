@@ -97,7 +97,7 @@ internal sealed partial class CurveResolver : ICurveResolver
     }
     /// <summary>
     /// Recurses into the linked document for a link reference. Curves found there are already
-    /// projected and transformed, and then have the inverse of the link's total transform applied.
+    /// projected and transformed, and then have the link's total transform applied.
     /// </summary>
     private IList<Curve> ResolveCurves(Document sourceDocument, Reference reference)
     {
@@ -111,7 +111,7 @@ internal sealed partial class CurveResolver : ICurveResolver
             LinkTransformHolder holder = new LinkTransformHolder();
             Document linkDocument = linkInstance.GetLinkDocument();
             IList<Curve> linkCurves = ResolveCurves(linkDocument, reference.CreateReferenceInLink());
-            holder.Transform = linkInstance.GetTotalTransform().Inverse;
+            holder.Transform = linkInstance.GetTotalTransform();
             result = linkCurves.Select(holder.TransformCurve).ToList();
         }
         else

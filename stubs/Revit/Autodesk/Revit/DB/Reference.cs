@@ -14,17 +14,18 @@ namespace Autodesk.Revit.DB
             GeometryObject = geometryObject;
         }
 
-        private Reference(ElementId elementId, ElementId linkedElementId)
+        private Reference(ElementId elementId, ElementId linkedElementId, GeometryObject geometryObject = null)
         {
             ElementId = elementId;
             LinkedElementId = linkedElementId;
+            GeometryObject = geometryObject;
         }
 
         /// <summary>A reference through the link instance to the element this reference points at inside the link.</summary>
-        public Reference CreateLinkReference(RevitLinkInstance revitLinkInstance) => new Reference(revitLinkInstance.Id, ElementId);
+        public Reference CreateLinkReference(RevitLinkInstance revitLinkInstance) => new Reference(revitLinkInstance.Id, ElementId, GeometryObject);
 
         /// <summary>The reference inside the linked document of a reference through a link instance.</summary>
-        public Reference CreateReferenceInLink() => new Reference(LinkedElementId, ElementId.InvalidElementId);
+        public Reference CreateReferenceInLink() => new Reference(LinkedElementId, ElementId.InvalidElementId, GeometryObject);
 
         public string ConvertToStableRepresentation(Document document) => $"{ElementId.Value}:{GeometryIndex}";
         public ElementId ElementId { get; }
