@@ -408,7 +408,7 @@ class CurveShape : RevitWPFConnectorShape
         // Screen cursor position is the fallback, used only when no point is passed in.
         var p = System.Windows.Forms.Cursor.Position;
 
-        IList<HitTestResult> hitTestResults = Viewport.FindHits(x ?? new System.Windows.Point(p.X, p.Y));
+        IList<HitTestResult> hitTestResults = Viewport.FindHits(x ?? Viewport.PointFromScreen(new System.Windows.Point(p.X, p.Y)));
         // When HitType is set, a hit of exactly that runtime type wins, even if it belongs to
         // another shape. Otherwise the first hit inside this shape's group is used. Subclasses of
         // HitType do not match, because the type check is exact.
