@@ -96,7 +96,7 @@ internal sealed partial class CurveTrimmer
     private Curve cut(Ellipse refCurve, XYZ xyz, XYZ xyz2)
     {
         List<XYZ> intersections = getRelatedPoints(refCurve).Where(it =>
-            refCurve.Project(it).Parameter > refCurve.GetEndParameter(0) + 0.00001 ||
+            refCurve.Project(it).Parameter > refCurve.GetEndParameter(0) + 0.00001 &&
             refCurve.Project(it).Parameter < refCurve.GetEndParameter(1) - 0.00001).ToList();
 
         bool hasInsideIntersection = ListHelper.IsNotEmpty(intersections);
@@ -286,8 +286,11 @@ internal sealed partial class CurveTrimmer
         // their real ends as the outer cut limits.
         bool hasEndParameter = curve.IsBound && curve is not Line;
         List<double> list2 = list.Select(it => curve.Project(it).Parameter).ToList();
-        list2.Add(hasEndParameter ? curve.GetEndParameter(0) : 0);
-        list2.Add(hasEndParameter ? curve.GetEndParameter(1) : 2 * Math.PI);
+        if (curve is not Line)
+        {
+            list2.Add(hasEndParameter ? curve.GetEndParameter(0) : 0);
+            list2.Add(hasEndParameter ? curve.GetEndParameter(1) : 2 * Math.PI);
+        }
         List<double> parameters = list2
             .Distinct(new ToleranceComparer(0.00001))
             .OrderBy(it => it).ToList();
@@ -296,8 +299,8 @@ internal sealed partial class CurveTrimmer
         for (int i = 0; i < parameters.Count - 1; i++)
         {
             // This picks the first span whose upper limit is at or after the projected pick, which
-            // is the piece that contains the pick.
-            if (target <= parameters[i + 1])
+            // is the piece that contains the pick. A line has only the one span between its crossings.
+            if (target <= parameters[i + 1] || curve is Line)
             {
                 Curve curve2 = curve.Clone();
                 // On a closed unbound curve the first and last spans are one span across the seam,
