@@ -159,10 +159,16 @@ internal sealed class EllipseGuideView : CurveShape
         }
         else
         {
-            // Only the centres are updated here; visibility and IsActive are not set back, so
-            // markers hidden for a closed ellipse stay hidden until changed elsewhere.
+            // The centres are updated and the markers switched back on, in case a closed ellipse
+            // hid them earlier; they show only while the axis markers do, so a hidden tool stays
+            // hidden.
             _startPointLogic.SetCenter(VectorExtensions.ToVector3(ellipse.GetEndPoint(0)));
             _endPointLogic.SetCenter(VectorExtensions.ToVector3(ellipse.GetEndPoint(1)));
+            _startPointLogic.IsActive = true;
+            _endPointLogic.IsActive = true;
+            Visibility shown = _xPosEndPointLogic.IsVisible() ? Visibility.Visible : Visibility.Hidden;
+            _startPointLogic.SetVisibility(shown);
+            _endPointLogic.SetVisibility(shown);
         }
     }
 
