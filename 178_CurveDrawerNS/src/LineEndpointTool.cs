@@ -106,7 +106,7 @@ internal sealed class LineEndpointTool : CurveDrawingTool3
         {
             // The fixed end becomes the anchor: the end point when moving the start, the start
             // point otherwise.
-            XYZ firstPoint = options.Equals(DrawOptions.Start) ?
+            XYZ firstPoint = GetMovedEnd(firstCurve, reference, options).Equals(DrawOptions.Start) ?
                                     firstCurve.GetEndPoint(1) :
                                     firstCurve.GetEndPoint(0);
 
