@@ -54,10 +54,10 @@ internal sealed class LineFilletSpiralTool : IElementSelectionFilter
 
     public bool AllowSelection(CurveEndpoint endpoint)
     {
-        // The result is dereferenced with "!" below, so a null host or a
-        // non-AlignmentPanelViewModel result throws here rather than returning false.
+        // A null host or a non-AlignmentPanelViewModel result makes this return false
+        // rather than throw.
         var plugin = _pluginHost?.Configure(null, Plugin.Ultimate) as AlignmentPanelViewModel;
-        if (plugin!.AlignmentToolsViewModel is null) return false;
+        if (plugin?.AlignmentToolsViewModel is null) return false;
         plugin.AlignmentToolsViewModel.IsEnabled = true;
         plugin.AlignmentToolsViewModel.IsEnabledRadius = false;
         var prevReference = GetReferenceLine(0);
