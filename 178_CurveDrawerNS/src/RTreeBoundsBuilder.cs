@@ -52,9 +52,7 @@ class RTreeBoundsBuilder : IRTreeBuilder
         var tree = new RTree<Curve>();
         foreach (var curve in curves)
         {
-            // Uses the default tolerance and flat setting; the tolerance argument of this overload
-            // is not passed on.
-            var rectangle = BuildIndex(curve);
+            var rectangle = BuildIndex(curve, tolerance);
             tree.Add(rectangle, curve);
         }
         return tree;
@@ -64,7 +62,7 @@ class RTreeBoundsBuilder : IRTreeBuilder
         var tree = new RTree<XYZ>();
         foreach (var point in points)
         {
-            var rectangle = BuildIndex(point);
+            var rectangle = BuildIndex(point, tolerance);
             tree.Add(rectangle, point);
         }
         return tree;
