@@ -41,6 +41,13 @@ sealed class RadialArcCommand : CurveShape
         // For example, with parameters 0 to 2 it is at 0.5.
         if (!CurveExtensions.IsClosedCurve(firstOrDefault))
         {
+            // The end handles come back with the middle handle's visibility, so a hidden tool stays
+            // hidden.
+            var shown = this.pArc.IsVisible() ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
+            this.pLeft.SetVisibility(shown);
+            this.pRight.SetVisibility(shown);
+            this.pLeft.IsActive = true;
+            this.pRight.IsActive = true;
             this.pLeft.SetCenter(firstOrDefault.GetEndPoint(0).ToVector3());
             this.pRight.SetCenter(firstOrDefault.GetEndPoint(1).ToVector3());
             double num = firstOrDefault.GetEndParameter(0) + (firstOrDefault.GetEndParameter(1) - firstOrDefault.GetEndParameter(0)) * 0.25;
