@@ -211,7 +211,7 @@ internal sealed class RegionBuilder : IElementAnalyzer
         {
             var rectangle = rTreeBuilder.BuildIndex(curve, 0.001, false);
             var candidates = (from c in y.Intersects(rectangle)
-                where c != null
+                where c != curve
                 select c
             ).ToList();
             var crosses = candidates.Any(curve2 => CrossesAwayFromEndpoints(curve, curve2));
