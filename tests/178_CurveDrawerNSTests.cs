@@ -246,5 +246,18 @@ namespace EnvLoader.Tests
             var curve = Assert.Single(resolver.Resolve(new Reference(shape, Line.CreateBound(XYZ.Zero, XYZ.BasisX)).CreateLinkReference(link)));
             Assert.Equal(100, curve.GetEndPoint(0).X, 4);
         }
+
+        // A view whose work plane is the drawer's tilted plane suits the drawer.
+        [Fact]
+        public void Projector_AcceptsAViewOnTheSameTiltedPlane()
+        {
+            var plane = Plane.CreateByNormalAndOrigin(new XYZ(1, 0, 1).Normalize(), new XYZ(1, 2, 3));
+            var projector = new SketchPlaneProjector(null);
+            projector.Project3(null, plane);
+            var doc = DocumentOnAPlan();
+            doc.ActiveView.SketchPlane = SketchPlane.Create(doc, plane);
+
+            Assert.True(projector.Project4(doc.ActiveView));
+        }
     }
 }

@@ -78,7 +78,7 @@ internal sealed class SketchPlaneProjector : IViewProjector
         if ((viewplanPlane == null)) return false;
         // The view plane must share the stored plane's normal exactly in direction; a flipped
         // normal counts as unsuitable.
-        if (!viewplanPlane.Normal.IsAlmostEqualTo(_directShapeToScreenTransform.BasisZ)) return false;
+        if (!viewplanPlane.Normal.IsAlmostEqualTo(_directShapeToScreenTransform.Inverse.BasisZ)) return false;
         var originProjectionOnHProjectionSketchPlane = Project2(viewplanPlane.Origin);
         if ((originProjectionOnHProjectionSketchPlane == null)) return false;
         var distanceTo = originProjectionOnHProjectionSketchPlane.DistanceTo(viewplanPlane.Origin);
@@ -302,8 +302,8 @@ internal sealed class SketchPlaneProjector : IViewProjector
     {
         originVector = XYZ.Zero;
         if(plane == null)return false;
-        if (!_directShapeToScreenTransform.BasisZ.IsAlmostEqualTo(plane.Normal) &&
-            !_directShapeToScreenTransform.BasisZ.Negate().IsAlmostEqualTo(plane.Normal)) return false;
+        if (!_directShapeToScreenTransform.Inverse.BasisZ.IsAlmostEqualTo(plane.Normal) &&
+            !_directShapeToScreenTransform.Inverse.BasisZ.Negate().IsAlmostEqualTo(plane.Normal)) return false;
         // The shift vector moves the curve's plane origin onto the working plane.
         originVector = Project2(plane.Origin) - plane.Origin;
         return true;
