@@ -259,5 +259,18 @@ namespace EnvLoader.Tests
 
             Assert.True(projector.Project4(doc.ActiveView));
         }
+
+        // A view without a work plane grid still gets the new work plane.
+        [Fact]
+        public void SketchPlaneResetter_AlignsAViewWithoutASketchGrid()
+        {
+            var doc = DocumentOnAPlan();
+            doc.ActiveView.SketchPlane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero));
+            ServiceLocator.Get<IGeometryAssigner>().AssignGeometry(doc);
+
+            new SketchPlaneResetter().AlignToPlane(doc.ActiveView, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, 5)));
+
+            Assert.Equal(5, doc.ActiveView.SketchPlane.GetPlane().Origin.Z, 6);
+        }
     }
 }

@@ -30,11 +30,14 @@ internal sealed partial class SketchPlaneResetter : IViewPlaneAligner
     {
         using (Transaction transaction = new Transaction(document))
         {
-            // FindSketchGrid may return null, and ClearParameter handles that. Draw is still
-            // called with the grid's Id first.
+            // FindSketchGrid may return null, and ClearParameter handles that. Draw is
+            // called with the grid's Id first when a grid exists.
             transaction.Start(StringCache.Get(1629213374));
             Element sketchGrid = FindSketchGrid(view);
-            lineDrawer.Draw(sketchGrid.Id, view);
+            if (sketchGrid != null)
+            {
+                lineDrawer.Draw(sketchGrid.Id, view);
+            }
             ClearParameter(sketchGrid);
             transaction.Commit();
         }
