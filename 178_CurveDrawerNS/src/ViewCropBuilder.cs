@@ -160,7 +160,7 @@ internal sealed class ViewCropBuilder : IViewActivator
             new List<XYZ>
                 { new XYZ(min.X, max.Y, min.Z), new XYZ(min.X, min.Y, min.Z), new XYZ(min.X, min.Y, max.Z), new XYZ(min.X, max.Y, max.Z) },
             new List<XYZ>
-                { min, new XYZ(max.X, min.Y, min.Z), new XYZ(max.X, max.Y, min.Z), new XYZ(min.X, max.Y, min.Z) },
+                { min, new XYZ(min.X, max.Y, min.Z), new XYZ(max.X, max.Y, min.Z), new XYZ(max.X, min.Y, min.Z) },
             new List<XYZ>
                 { new XYZ(min.X, min.Y, max.Z), new XYZ(max.X, min.Y, max.Z), new XYZ(max.X, max.Y, max.Z), new XYZ(min.X, max.Y, max.Z) }
         }.Select(corners => CreatePlane(corners.Select(transform.OfPoint).ToList())).ToList();
