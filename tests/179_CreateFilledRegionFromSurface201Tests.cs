@@ -37,6 +37,19 @@ namespace EnvLoader.Tests
             Assert.Equal(32, region.GetBoundaries().Single().Sum(c => c.Length), 6);
         }
 
+        // A terrain without material gets a fill material of its own; the project's other materials keep their names.
+        [Fact]
+        public void Command_FillsATerrainWithoutMaterial_AndRenamesNoOtherMaterial()
+        {
+            var (doc, view) = Project();
+            var concrete = NewMaterial(doc, "Concrete", ElementId.InvalidElementId);
+
+            Assert.Equal(Result.Succeeded, Run(doc, "2018", Terrain(doc)));
+
+            Assert.Single(doc.Elements.OfType<FilledRegion>());
+            Assert.Equal("Concrete", concrete.Name);
+        }
+
         [Fact]
         public void Command_OnALaterHost_RefusesAndDrawsNothing()
         {

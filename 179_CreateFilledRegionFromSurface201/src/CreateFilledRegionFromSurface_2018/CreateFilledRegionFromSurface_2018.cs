@@ -115,15 +115,17 @@ namespace CreateFilledRegionFromSurface_2018
                                     transSR.Start();
 
                                     ElementId idMat = new ElementId(-1);
-                                    // With no material, the first material in the document is
-                                    // renamed and restyled inside this transaction, which changes
-                                    // that material for the whole project.
+                                    // With no material, a dedicated fill material is reused by
+                                    // name or created and styled inside this transaction.
                                     if (siteMat == null)
                                     {
-                                        siteMat = m_doc.GetElement(FilledRegionMatCollectorSR.First().Id) as Material;
-                                        siteMat.Name = "Material para región relleno";
-                                        siteMat.SurfacePatternId = allLay.First().Id;
-                                        siteMat.SurfacePatternColor = new Autodesk.Revit.DB.Color(255, 255, 255);
+                                        siteMat = FilledRegionMatCollectorSR.Cast<Material>().FirstOrDefault(m => m.Name == "Material para región relleno");
+                                        if (siteMat == null)
+                                        {
+                                            siteMat = m_doc.GetElement(Material.Create(m_doc, "Material para región relleno")) as Material;
+                                            siteMat.SurfacePatternId = allLay.First().Id;
+                                            siteMat.SurfacePatternColor = new Autodesk.Revit.DB.Color(255, 255, 255);
+                                        }
                                     }
 
                                     FilledRegionType frt;
@@ -286,13 +288,12 @@ namespace CreateFilledRegionFromSurface_2018
                                         // The Z of each end point is dropped so the lines lie flat
                                         // in the plan view; an edge shorter than the tolerance
                                         // makes CreateBound throw.
-                                        m_doc.Create.NewDetailCurve(m_doc.ActiveView,
+                                        DetailCurve created = m_doc.Create.NewDetailCurve(m_doc.ActiveView,
                                             Line.CreateBound(new XYZ(c.GetEndPoint(0).X, c.GetEndPoint(0).Y, 0), new XYZ(c.GetEndPoint(1).X, c.GetEndPoint(1).Y, 0)));
 
-                                        // The curve just created is taken as the last element the
-                                        // view collector returns, which depends on collector
-                                        // order.
-                                        Element test = new FilteredElementCollector(m_doc, m_doc.ActiveView.Id).Last();
+                                        // The curve just created is recorded directly from the
+                                        // creation call.
+                                        Element test = created;
 
                                         idL.Add(test.Id);
                                     }
@@ -331,10 +332,13 @@ namespace CreateFilledRegionFromSurface_2018
                                 ElementId idMat2 = new ElementId(-1);
                                 if (surfaceMat == null)
                                 {
-                                    surfaceMat = m_doc.GetElement(FilledRegionMatCollector.First().Id) as Material;
-                                    surfaceMat.Name = "Material para región relleno";
-                                    surfaceMat.SurfacePatternId = allLay2.First().Id;
-                                    surfaceMat.SurfacePatternColor = new Autodesk.Revit.DB.Color(255, 255, 255);
+                                    surfaceMat = FilledRegionMatCollector.Cast<Material>().FirstOrDefault(m => m.Name == "Material para región relleno");
+                                    if (surfaceMat == null)
+                                    {
+                                        surfaceMat = m_doc.GetElement(Material.Create(m_doc, "Material para región relleno")) as Material;
+                                        surfaceMat.SurfacePatternId = allLay2.First().Id;
+                                        surfaceMat.SurfacePatternColor = new Autodesk.Revit.DB.Color(255, 255, 255);
+                                    }
                                 }
 
                                 FilledRegionType frt2;
@@ -375,8 +379,8 @@ namespace CreateFilledRegionFromSurface_2018
                             Floor flr = el as Floor;
 
                             // An invalid id is the fallback when the floor has no layer material
-                            // or the lookup throws; GetElement then returns null and the renamed
-                            // default material is used.
+                            // or the lookup throws; GetElement then returns null and the dedicated
+                            // fill material is used.
                             ElementId boundsId = new ElementId(-1);
 
                             try
@@ -414,10 +418,13 @@ namespace CreateFilledRegionFromSurface_2018
                                     ElementId idMat = new ElementId(-1);
                                     if (surfaceMat == null)
                                     {
-                                        surfaceMat = m_doc.GetElement(FilledRegionMatCollectorF.First().Id) as Material;
-                                        surfaceMat.Name = "Material para región relleno";
-                                        surfaceMat.SurfacePatternId = allLay.First().Id;
-                                        surfaceMat.SurfacePatternColor = new Autodesk.Revit.DB.Color(255, 255, 255);
+                                        surfaceMat = FilledRegionMatCollectorF.Cast<Material>().FirstOrDefault(m => m.Name == "Material para región relleno");
+                                        if (surfaceMat == null)
+                                        {
+                                            surfaceMat = m_doc.GetElement(Material.Create(m_doc, "Material para región relleno")) as Material;
+                                            surfaceMat.SurfacePatternId = allLay.First().Id;
+                                            surfaceMat.SurfacePatternColor = new Autodesk.Revit.DB.Color(255, 255, 255);
+                                        }
                                     }
 
                                     FilledRegionType frt;
