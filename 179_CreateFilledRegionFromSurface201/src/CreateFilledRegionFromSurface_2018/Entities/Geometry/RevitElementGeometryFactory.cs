@@ -7,7 +7,7 @@ namespace CreateFilledRegionFromSurface_2018.Entities.Geometry
     /// <summary>
     /// Reads an element's geometry and keeps only solids that have both faces and edges.
     /// </summary>
-    public class RevitElementGeometryFactory : IElementGeometryFactory
+    public partial class RevitElementGeometryFactory : IElementGeometryFactory
     {
         public IEnumerable<Solid> GetSolidGeometry(Element element)
         {
