@@ -29,9 +29,9 @@ namespace CreateFilledRegionFromSurface_2018
             if (curveIds.Count > 0)
             {
                 IList<CurveElement> curvess = Curves(document, curveIds.First());
-                // curveLoops is never cleared, so loops from earlier calls remain in the returned
-                // list.
-                curveLoops.Add(curLoop(document, curvess));
+                // curveLoops is refilled by the innermost call, so only this call's loops are
+                // returned.
+                var loop = curLoop(document, curvess);
                 foreach (CurveElement curve in curvess)
                 {
                     curveIds.Remove(curve.Id);
@@ -41,9 +41,15 @@ namespace CreateFilledRegionFromSurface_2018
                 {
                     curveLoopsList(document, curveIds);
                 }
+                else
+                {
+                    curveLoops.Clear();
+                }
+                curveLoops.Insert(0, loop);
             }
             else
             {
+                curveLoops.Clear();
                 return curveLoops;
             }
             return curveLoops;
@@ -144,11 +150,12 @@ namespace CreateFilledRegionFromSurface_2018
         }
 
         /// <summary>
-        /// Appends to the shared static curveLoop, so repeated calls keep extending the same loop.
+        /// Builds a new loop in the shared static curveLoop on each call.
         /// </summary>
         public static CurveLoop cLoop(Document doc, CurveArray curveArray)
         {
             IList<Curve> curveL = new List<Curve>();
+            curveLoop = new CurveLoop();
             foreach (var curve in curveArray)
                 curveL.Add(curve as Curve);
             curveLoop.Append(curveL.First());
@@ -160,6 +167,7 @@ namespace CreateFilledRegionFromSurface_2018
 
         public static void convertCurveArray(Document doc, IList<Curve> curves)
         {
+            int countBefore = curves.Count;
             for (int i = 0; i < curves.Count; i++)
             {
                 // A curve whose two endpoints both match the last curve's endpoints duplicates it
@@ -175,7 +183,7 @@ namespace CreateFilledRegionFromSurface_2018
 
                 if (curveLoop.Last().GetEndPoint(1).IsAlmostEqualTo(curves[i].GetEndPoint(0)))
                 {
-                    var addCurve = Line.CreateBound(curves[i].GetEndPoint(0), curves[i].GetEndPoint(1));
+                    var addCurve = curves[i];
                     curveLoop.Append(addCurve);
                     curves.Remove(curves[i]);
                     continue;
@@ -184,14 +192,14 @@ namespace CreateFilledRegionFromSurface_2018
                 {
                     // A curve that meets by its end is rebuilt reversed so the loop stays head to
                     // tail.
-                    var addCurve = Line.CreateBound(curves[i].GetEndPoint(1), curves[i].GetEndPoint(0));
+                    var addCurve = curves[i].CreateReversed();
                     curveLoop.Append(addCurve);
                     curves.Remove(curves[i]);
                 }
             }
-            // Recurses until every curve is placed. A curve that never connects makes this recurse
-            // without end.
-            if (curves.Count > 0)
+            // Recurses while curves are still being placed. Curves that never connect are left
+            // out of the loop.
+            if (curves.Count > 0 && curves.Count < countBefore)
                 convertCurveArray(doc, curves);
         }
     }
