@@ -17,7 +17,7 @@ namespace prjUE
                     var failId = f.GetFailureDefinitionId();
                     // DeleteWarning handles warnings only, so errors are not dismissed by this
                     // loop.
-                    failuresAccessor.DeleteWarning(f);
+                    if (f.GetSeverity() == FailureSeverity.Warning) failuresAccessor.DeleteWarning(f);
                 }
                 return FailureProcessingResult.Continue;
             }
