@@ -246,10 +246,10 @@ namespace prjUE
             int i = 0;
             double Tolerance = mFunction.AllowableGap;
             double iMin = 0.1;
-            // The bound is Count - 2 and is read on every pass, so the pair formed by the last two
-            // curves is never checked. An inserted bridge shifts the next curve to i+2, and the
+            // The bound is Count - 1 and is read on every pass, so the pair formed by the last two
+            // curves is also checked. An inserted bridge shifts the next curve to i+2, and the
             // extra i++ steps past the bridge.
-            for (; i < LoCrvCopy.Count - 2; i++)
+            for (; i < LoCrvCopy.Count - 1; i++)
             {
                 double distance = LoCrvCopy[i].GetEndPoint(1).DistanceTo(LoCrvCopy[i + 1].GetEndPoint(0));
                 if (distance < Tolerance && distance >= iMin)
@@ -320,6 +320,11 @@ namespace prjUE
                                 break;
                             }
                         }
+                    if (!isFoundEnd && lLine.Length >= Tolerance)
+                    {
+                        isOk = false;
+                        isFoundEnd = true;
+                    }
                     // The direction starts unit length, so the probe lengths run 1, 200, 40000 and
                     // so on. This means only the first probe can be shorter than the tolerance.
                     dir = dir * 200;
@@ -359,6 +364,11 @@ namespace prjUE
                                 break;
                             }
                         }
+                    if (!isFoundStart && lLine.Length >= Tolerance)
+                    {
+                        isOk = false;
+                        isFoundStart = true;
+                    }
                     dir = dir * 200;
                 }
             }
@@ -450,6 +460,7 @@ namespace prjUE
                             lXYZ.Add(ll[i]);
                     if (lXYZ.Count > 0)
                     {
+                        mGr = new clGrid();
                         mGr.Id = g.Id;
                         mGr.lstPoint = lXYZ;
                         w.lGrid.Add(mGr);
