@@ -260,7 +260,8 @@ public class clCurveLoop
                 else if (type == typeof(HermiteSpline))
                 {
                     var newPointsList = new List<XYZ>();
-                    newPointsList.Add(CurveLoop1lst[prevInd1].GetEndPoint(1));
+                    if (!mFunction.XYZCompare(CurveLoop1lst[prevInd1].GetEndPoint(1), crv.Tessellate()[0], 5))
+                        newPointsList.Add(CurveLoop1lst[prevInd1].GetEndPoint(1));
                     newPointsList.AddRange(crv.Tessellate());
                     crv = HermiteSpline.Create(newPointsList, false);
                 }
