@@ -114,10 +114,10 @@ namespace prjUE
         public List <XYZ> GetPointsCurveListInsideOtherCurveList(List<Curve> Sublst, List<Curve> MainLst)
         {
             List<XYZ> lsrResultPoints = new List<XYZ>();
-            // The ray's far end lies one unit below the lowest Y of either list, yet it is used as
-            // an X coordinate; the ray runs from p along X with Y and Z held.
-            double MinyX = MainLst.Min(f => Math.Min(f.GetEndPoint(0).Y, f.GetEndPoint(1).Y)) - 1;
-            double MinyY = Sublst.Min(f => Math.Min(f.GetEndPoint(0).Y, f.GetEndPoint(1).Y)) - 1;
+            // The ray's far end lies one unit left of the lowest X of either list; the ray runs
+            // from p along X with Y and Z held.
+            double MinyX = MainLst.Min(f => Math.Min(f.GetEndPoint(0).X, f.GetEndPoint(1).X)) - 1;
+            double MinyY = Sublst.Min(f => Math.Min(f.GetEndPoint(0).X, f.GetEndPoint(1).X)) - 1;
             MinyX = Math.Min(MinyX, MinyY);
             foreach (Curve ff in Sublst)
             {
@@ -331,10 +331,11 @@ namespace prjUE
                     // Создаем лист Курвлупов из курвлупов грани : каждая грань это же совокупность нескольких фейсов
                     for (int i = 0; i <= face.GetEdgesAsCurveLoops().Count - 1; i++)
                     {
-                        // Every pass adds the same splitter for the whole face, so the count
-                        // equals the number of edge loops.
+                        // The splitter covers the whole face with all its edge loops, so it is
+                        // added once.
                         clBIGFaceSplitter clSpl = new clBIGFaceSplitter(face, face.GetEdgesAsCurveLoops().ToList());
                         PaintFrames.Add(clSpl);
+                        break;
                     }
 
                 }
