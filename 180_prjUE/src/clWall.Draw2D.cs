@@ -540,7 +540,7 @@ namespace prjUE
                             Mat.Color.Green,
                             Mat.Color.Blue);
 
-                        BGColor.Set(newColor);
+                        FGColor.Set(newColor2);
                     }
                     else
                     {
