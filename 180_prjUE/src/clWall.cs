@@ -177,7 +177,7 @@ public bool SetFrontEarthAllRight()
     // test below then only passes if every endpoint is distinct.
     List<XYZ> inBaseFrame = this.ForwardEarth.Select(f => f.GetEndPoint(1))
         .Union(this.ForwardEarth.Select(f => f.GetEndPoint(0)))
-        .Where(f => Math.Round(f.Z, 4) < Math.Round(ZBaseFrameMax, 4) || Math.Round(f.Z, 4) > Math.Round(ZBaseFrameMin, 4)).ToList();
+        .Where(f => Math.Round(f.Z, 4) < Math.Round(ZBaseFrameMin, 4)).ToList();
     // Example: three segments give six endpoints; if consecutive segments share joints, Union
     // leaves four points, and the test 4 == 6 fails.
     if (inBaseFrame.Any() && inBaseFrame.Count == this.ForwardEarth.Count * 2)
@@ -265,10 +265,9 @@ public bool SetFrontEarthAllRight()
         }
     if (!isIntersection2)
     {
-        // Unlike the forward search, the direction is not scaled by AllowableGap here, so the
-        // first probe is one unit long and the 1.001 test below passes only if AllowableGap is at
-        // least about one unit.
+        // As in the forward search, the first probe is exactly AllowableGap long.
         XYZ VectToIntersection = (oCrv.GetEndPoint(0) - oCrv.GetEndPoint(1)).Normalize();
+        VectToIntersection *= mFunction.AllowableGap;
         bool isExtended = false;
         while (true)
         {
