@@ -366,9 +366,9 @@ namespace prjUE
             fc.WherePasses(pf);
             var lsFamily = fc.ToList().Cast<Family>().ToList();
 
-            // Families are matched by the category name "Detail Items". null is returned, not an
+            // Families are matched by the built-in Detail Items category. null is returned, not an
             // empty list, when no family has the given name.
-            var ls = lsFamily.Where(f => !(f.FamilyCategory is null) && f.FamilyCategory.Name == "Detail Items").ToList();
+            var ls = lsFamily.Where(f => !(f.FamilyCategory is null) && f.FamilyCategory.Id.Equals(new ElementId(BuiltInCategory.OST_DetailComponents))).ToList();
             var lcrv = ls.Where(f => f.Name == sName);
             if (lcrv.Any())
 
@@ -988,8 +988,8 @@ namespace prjUE
             double i = 0;
             List<Curve> c;
 
-            // After a removal, i still advances, so the loop that follows the removed loop is not
-            // checked in this pass.
+            // After a removal, i is stepped back, so the loop that moves into the removed slot is
+            // checked next.
             while (i <= checked(Main.Count - 1))
             {
                 if (Main.Count == 0)
@@ -1023,6 +1023,7 @@ namespace prjUE
                         if (bRes)
                         {
                             Main.RemoveAt(checked((int)Math.Round(i)));
+                            i = i - 1;
                             break;
                         }
                     }
@@ -1743,11 +1744,11 @@ namespace prjUE
             if (crvz0.IsCyclic)
             {
                 p0 = ProjectionPointOnCurve(doc, p0, crvz0);
-                // A 100-unit ray along +X from the projected centre is intersected with the path.
+                // A circle of radius rad around the projected centre is intersected with the path.
                 // The opposite rectangle side is then placed by mirroring that hit through p0.
                 var lineR = Line.CreateBound(p0, p0 + new XYZ(100, 0, 0));
                 List<XYZ> interPoints = new List<XYZ>();
-                IsIntersectionWithCircle(doc, lineR, crvz0, 0.05, ref interPoints);
+                IsIntersectionWithCircle(doc, lineR, crvz0, rad, ref interPoints);
                 pX = interPoints[0];
                 var cX = pX - p0;
                 pXP = p0 + cX.Negate();
@@ -1820,7 +1821,7 @@ namespace prjUE
                 }
                 else
                 {
-
+                    p2 = ZUp(crv.Project(p).XYZPoint, zDou);
                 }
 
 
@@ -1878,11 +1879,11 @@ namespace prjUE
             Document doc = el.Document;
             ElementId elId = el.Id;
 
-            // The partition-parameter equality rule plus the category filter narrow the view
+            // The id-parameter equality rule plus the category filter narrow the view
             // collector to this one element. The result is true only if the view would collect it.
             FilterRule hostFilterRule
               = ParameterFilterRuleFactory.CreateEqualsRule(
-                new ElementId(BuiltInParameter.ELEM_PARTITION_PARAM),
+                new ElementId(BuiltInParameter.ID_PARAM),
                 elId);
             ElementParameterFilter filter = new ElementParameterFilter(
               hostFilterRule);
