@@ -250,6 +250,19 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void ParseCurve_SplitsASplineInTwoAtTheCutPoint_OnAControlPointOrBetweenTwo()
+        {
+            var spline = HermiteSpline.Create(new List<XYZ> { XYZ.Zero, new XYZ(2, 1, 0), new XYZ(4, 0, 0), new XYZ(6, 1, 0), new XYZ(8, 0, 0) }, false);
+            foreach (var cut in new[] { new XYZ(4, 0, 0), new XYZ(3, 0.5, 0) })
+            {
+                var pieces = mRecurs.ParseCurve(spline, cut);
+                Assert.Equal(2, pieces.Count);
+                Assert.True(pieces[0].GetEndPoint(0).IsAlmostEqualTo(XYZ.Zero) && pieces[0].GetEndPoint(1).IsAlmostEqualTo(cut));
+                Assert.True(pieces[1].GetEndPoint(0).IsAlmostEqualTo(cut) && pieces[1].GetEndPoint(1).IsAlmostEqualTo(new XYZ(8, 0, 0)));
+            }
+        }
+
+        [Fact]
         public void FilledRegionFactory_IsCalledByName_WithTheOverloadForAMaterial()
         {
             var (doc, _) = FilledRegionMyTests.Project();

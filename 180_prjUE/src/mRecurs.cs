@@ -159,12 +159,12 @@ namespace prjUE{
                             if (tmpWamp.Any())
                             {
                                 List<clSection> tmpResQueue = new List<clSection>();
-                                // tmpidx is an index into tmpWamp, yet it is used on WAMp just
-                                // below. The ids from the queue are mapped back to WAMp by
+                                // tmpidx is an index into tmpWamp. The ids from the queue are
+                                // mapped back to WAMp by
                                 // matching endpoints at precision 10 and IsCyclic.
                                 int tmpidx = tmpWamp.FindIndex(t =>
                                     mFunction.XYCompare(t.CrvZ0.GetEndPoint(0), curWamp.CrvZ0.GetEndPoint(0), 10) & mFunction.XYCompare(t.CrvZ0.GetEndPoint(1), curWamp.CrvZ0.GetEndPoint(1), 10));
-                                if (WAMp[tmpidx].isDone)
+                                if (tmpWamp[tmpidx].isDone)
                                     continue;
                                 tmpResQueue = GetQUEUE(tmpidx, tmpWamp,Epsilon);
                                 foreach (clSection allResQueueItem in tmpResQueue)
@@ -1218,10 +1218,12 @@ namespace prjUE{
             bool lic3 = ipt.DistanceTo(crvz0.GetEndPoint(0)) < 0.1;
             bool lic4 = ipt.DistanceTo(crvz0.GetEndPoint(1)) < 0.1;
             bool lic12 = lic1 | lic2 | lic3 | lic4;
-            // A cut point near either end keeps the whole curve, but the code below still runs, so
-            // more curves can be added after it.
+            // A cut point near either end keeps the whole curve.
             if (lic12)
+            {
                 ret.Add(crvz0);
+                return ret;
+            }
             // The cut point is flattened to Z = 0 before the plan comparisons against the
             // tessellated points.
             ipt = ipt.Z0();
@@ -1230,8 +1232,7 @@ namespace prjUE{
             List<XYZ> pts_lst = (List<XYZ>)pts;
             int ptsi = -1;
             // The running minimum is held as a rounded integer, so distances are compared at
-            // whole-unit resolution; a curve shorter than half a unit starts at zero and no point
-            // can ever beat it.
+            // whole-unit resolution; the first point is always taken as a starting candidate.
             int minmaxDis = (int)Math.Round(crvz0.Length);
             for (int i = 1; i <= pts_lst.Count - 1; i++)
             {
@@ -1243,13 +1244,13 @@ namespace prjUE{
                     pts_lst.CopyTo(0, pts_arr, 0, i + 1);
                     HermiteSpline hs1 = HermiteSpline.Create(pts_arr.ToList(), false);
                     ret.Add(hs1);
-                    XYZ[] pts_arr2 = new XYZ[pts_lst.Count - i + 1];
+                    XYZ[] pts_arr2 = new XYZ[pts_lst.Count - i];
 
                     // Overflow checking covers only the offset and count arithmetic of the copy
                     // for the second piece.
                     checked
                     {
-                        pts_lst.CopyTo(0, pts_arr2, i + 1, pts_lst.Count - i);
+                        pts_lst.CopyTo(i, pts_arr2, 0, pts_lst.Count - i);
                     }
 
                     HermiteSpline hs2 = HermiteSpline.Create(pts_arr2.ToList(), false);
@@ -1259,7 +1260,7 @@ namespace prjUE{
                 else
                 {
                     double d4m = pts_lst[i].DistanceTo(ipt);
-                    if (d4m < minmaxDis)
+                    if (ptsi == -1 || d4m < minmaxDis)
                     {
                         minmaxDis = (int)Math.Round(d4m);
                         ptsi = i;
@@ -1268,18 +1269,19 @@ namespace prjUE{
             }
 
             // Chooses which side of the nearest tessellation point the cut point goes on, by
-            // comparing distances to the points before and after it; ptsi is -1 when no point came
-            // closer than the rounded curve length.
+            // comparing distances to the points before and after it.
             if (ptsi == 0 || ptsi == pts_lst.Count - 1 || ipt.DistanceTo(pts_lst[ptsi - 1]) < ipt.DistanceTo(pts_lst[ptsi + 1]))
             {
                 XYZ[] pts_arr3 = new XYZ[ptsi + 1];
                 pts_lst.CopyTo(0, pts_arr3, 0, ptsi);
                 pts_arr3[ptsi] = ipt;
                 HermiteSpline hs1 = HermiteSpline.Create(pts_arr3.ToList(), false);
+                ret.Add(hs1);
                 XYZ[] pts_arr2 = new XYZ[pts_lst.Count - ptsi + 1];
+                pts_arr2[0] = ipt;
                 checked
                 {
-                    pts_lst.CopyTo(0, pts_arr2, ptsi + 1, pts_lst.Count - ptsi);
+                    pts_lst.CopyTo(ptsi, pts_arr2, 1, pts_lst.Count - ptsi);
                 }
 
                 HermiteSpline hs2 = HermiteSpline.Create(pts_arr2.ToList(), false);
@@ -1292,10 +1294,12 @@ namespace prjUE{
                 pts_lst.CopyTo(0, pts_arr3, 0, ptsi + 1);
                 pts_arr3[ptsi + 1] = ipt;
                 HermiteSpline hs1 = HermiteSpline.Create(pts_arr3.ToList(), false);
-                XYZ[] pts_arr2 = new XYZ[pts_lst.Count - ptsi + 1];
+                ret.Add(hs1);
+                XYZ[] pts_arr2 = new XYZ[pts_lst.Count - ptsi];
+                pts_arr2[0] = ipt;
                 checked
                 {
-                    pts_lst.CopyTo(0, pts_arr2, ptsi + 1, pts_lst.Count - ptsi);
+                    pts_lst.CopyTo(ptsi + 1, pts_arr2, 1, pts_lst.Count - ptsi - 1);
                 }
 
                 HermiteSpline hs2 = HermiteSpline.Create(pts_arr2.ToList(), false);
