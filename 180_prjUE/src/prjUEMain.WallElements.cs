@@ -267,7 +267,7 @@ namespace prjUE
                 if (element.Category.Id.ToString() == "-2000180") // Пандус
                 {
                     var RampsIds = GetRampIds(doc, element);
-                    int max1 = RampsIds.Count - 1;
+                    int max1 = (RampsIds?.Count ?? 0) - 1;
                     for (int i1 = 0; i1 <= max1; i1 = checked(i1 + 1))
                     {
                         // Only the model lines among the dependent elements become ramp outline
