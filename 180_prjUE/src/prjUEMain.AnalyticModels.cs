@@ -64,8 +64,8 @@ namespace prjUE
             lstRes = LoAM.SelectMany(lo => lo.lWall.Where(x => x.CR.CorrectWLC != null).Select(w => mGeometricG.NiC(w.CR.CorrectWLC).iCurveUp(0, "").C)).ToList();
 
             // Merge pass: each curve is joined with any later curve whose end it touches. After a
-            // join, i is reset to 0 and the for-increment makes it 1, so index 0 is not rechecked
-            // after the first merge.
+            // join, i is reset to -1 and the for-increment makes it 0, so the pass restarts from
+            // the first curve.
             for (int i = 0; i < (lstRes.Count - 1); i++)
             {
                 int ii = (i + 1);
@@ -93,7 +93,7 @@ namespace prjUE
                         // The removed curve sits after i, so lstRes[i] keeps holding the merged
                         // result while the list shrinks.
                         lstRes.RemoveAt(ii);
-                        i = 0;
+                        i = -1;
                         break;
                     }
 
@@ -178,9 +178,9 @@ namespace prjUE
                     {
                         lstRes[i] = sjEnd.C;
                         lstRes.RemoveAt(ii);
-                        // Same reset as in getSumOfWallLocationCurves: i becomes 1 on the next
-                        // pass, not 0.
-                        i = 0;
+                        // Same reset as in getSumOfWallLocationCurves: i becomes 0 on the next
+                        // pass.
+                        i = -1;
                         break;
                     }
 
