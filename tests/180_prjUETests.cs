@@ -263,6 +263,16 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void RailingOffsetCheck_PassesASketchedRailingWithoutAHost()
+        {
+            var doc = new Document();
+            var railing = doc.AddElement(new Autodesk.Revit.DB.Architecture.Railing());
+            railing.AddParameter(new Parameter(new InternalDefinition("Offset", BuiltInParameter.LEVEL_OFFSET_PARAM), StorageType.Double)).Set(5.0);
+
+            Assert.True(prjUEMain.CheckRailingOnOffset(doc, new List<ElementId> { railing.Id }));
+        }
+
+        [Fact]
         public void FilledRegionFactory_IsCalledByName_WithTheOverloadForAMaterial()
         {
             var (doc, _) = FilledRegionMyTests.Project();

@@ -180,7 +180,7 @@ namespace prjUE
                     double rOffset = r.get_Parameter(BuiltInParameter.LEVEL_OFFSET_PARAM).AsDouble();
 
                     // Railings hosted on anything other than a Wall are not checked.
-                    if (doc.GetElement(r.HostId).GetType() == typeof(Wall))
+                    if (doc.GetElement(r.HostId)?.GetType() == typeof(Wall))
                     {
                         Wall w = (Wall)doc.GetElement(r.HostId);
                         if (rOffset > w.Width / 2)
