@@ -872,7 +872,7 @@ public class prjUEUpdateCommand : IExternalCommand, IExternalCommandAvailability
 
                     // Foundations and railings for each wall are drawn in a separate transaction
                     // that shares the failure options that suppress warnings.
-                    Transaction tr = new Transaction(doc, "Draw");
+                    using Transaction tr = new Transaction(doc, "Draw");
 
                     tr.SetFailureHandlingOptions(failOpt);
 
@@ -893,6 +893,7 @@ public class prjUEUpdateCommand : IExternalCommand, IExternalCommandAvailability
                         {
                             if (prjUEMain.FunctionResult == Result.Cancelled)
                             {
+                                tr.RollBack();
                                 return Result.Cancelled;
                             }
 
