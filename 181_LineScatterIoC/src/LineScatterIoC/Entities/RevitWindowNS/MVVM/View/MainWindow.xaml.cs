@@ -121,7 +121,7 @@ public partial class MainWindow {
     /// Для реализации математических действий
     /// </summary>
     private void TextBox_PreviewTextInput_Math(object sender, System.Windows.Input.TextCompositionEventArgs e) =>
-        e.Handled = !System.Text.RegularExpressions.Regex.IsMatch(e.Text, "[^1-9-]+");
+        e.Handled = System.Text.RegularExpressions.Regex.IsMatch(e.Text, "[^0-9-]+");
 
     /// <summary>
     /// Разрешаем вводить только цифры
