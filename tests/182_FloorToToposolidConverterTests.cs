@@ -84,6 +84,19 @@ public class FloorToToposolidConverterTests
     }
 
     [Fact]
+    public void FloorOpenings_AnOpeningWithoutASketchIsNoPlanOpeningAndBreaksNothing()
+    {
+        var doc = new Document();
+        var floor = doc.AddElement(new Floor());
+        var flat = Opening.Create(doc, floor, Square(2, 0).ToList(), XYZ.BasisZ);
+        var sketchless = doc.AddElement(new Opening { Host = floor });
+        var resolver = IoCContainer.MainResolve<IDependencyResolver>();
+
+        Assert.Contains(sketchless.Id, resolver.GetRelatedIds(floor));
+        Assert.Equal(new[] { flat }, resolver.GetFloorOpenings(floor));
+    }
+
+    [Fact]
     public void TypeDuplicator_ReusesAMatchingTypeAndNamesNewOnesFreely()
     {
         var doc = new Document();

@@ -43,6 +43,7 @@ internal sealed class OpeningCutHandler : IDependencyResolver
     public IList<Opening> GetFloorOpenings(Floor floor)
     {
         return GetOpenings((Element)floor)
+            .Where(op => op.SketchId != ElementId.InvalidElementId)
             .Where(IsValidOpening)
             .ToList();
     }
@@ -88,6 +89,7 @@ internal sealed class OpeningCutHandler : IDependencyResolver
     private IList<ElementId> GetVoidIds(Element floor)
     {
         return GetOpenings(floor)
+            .Where(op => op.SketchId != ElementId.InvalidElementId)
             .Where(IsInvalidOpening)
             .Select(fi => fi.Id)
             .ToList();
