@@ -46,12 +46,13 @@ namespace TreeAreaOutline.MainBL
             else
             {
                 // Stored ids that are null or invalid are dropped before lookup; an id of a
-                // deleted plant still resolves to null in doc.GetElement and reaches later steps.
+                // deleted plant resolves to null in doc.GetElement and is dropped after lookup.
                 var plantIds = StorageUtils.FilledRegionStorage.GetPlantsFromFilledRegion(doc, regionToEdit)
                     .Where(x => x != null && x != ElementId.InvalidElementId);
 
                 listOfElements = GetAllElementsAsMembersOfAssemblies(doc,
                     plantIds.Select(doc.GetElement)
+                    .Where(x => x != null)
                     .ToList());
 
                 // A choice made in the dialog wins over the flag stored on the region being
@@ -411,7 +412,7 @@ namespace TreeAreaOutline.MainBL
                     {
                         commentPar.Set(string.Empty);
                     }
-                    else if (strCommTypeNameFromStorage == "AssemblyName")
+                    else if (strCommTypeNameFromStorage == "AssemblyName" && asmblInstance != null)
                     {
                         commentPar.Set(asmblInstance.Name);
                     }
@@ -1129,10 +1130,8 @@ namespace TreeAreaOutline.MainBL
                     }
                 }
 
-                // Deduplication is by assembly id text, so all plain plants share InvalidElementId
-                // and collapse to the first one; only one pair per assembly and one plain plant
-                // survive.
-                lstElemId = lstElemId.GroupBy(x => x.Item2.ToString()).Select(x => x.First()).ToList();
+                // Deduplication is by plant id text, so each plant keeps a single pair.
+                lstElemId = lstElemId.GroupBy(x => x.Item1.Id.ToString()).Select(x => x.First()).ToList();
 
                 if (typeId != null)
                 {
