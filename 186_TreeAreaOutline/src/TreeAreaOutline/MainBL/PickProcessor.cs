@@ -485,7 +485,8 @@ public class PickProcessor
         }
         catch (Exception)
         {
-            GlobalSettings.SelectionMode = SelectionMode.Intermediate;
+            if (!GlobalSettings.SelectionMode.Equals(SelectionMode.SelectAllRegions))
+                GlobalSettings.SelectionMode = SelectionMode.Intermediate;
 
             GlobalSettings.PostAction = PostAction.StartPickObjectSelection;
         }
