@@ -62,5 +62,22 @@ namespace EnvLoader.Tests
                 }
             });
         }
+
+        // Every box, label and the check box lie inside the frame, and the buttons below it inside the window.
+        [Fact]
+        public void TheWindowShowsEveryBoxAndItsButtons()
+        {
+            Updtr.Tests.UiThread.Run(() =>
+            {
+                using (var form = new frmChooseRailing(MillimetreProject("900 mm")))
+                {
+                    form.Show();
+                    foreach (System.Windows.Forms.Control box in form.gbLenght.Controls)
+                        Assert.True(box.Bottom <= form.gbLenght.Height, box.Name);
+                    Assert.True(form.gbLenght.Bottom <= form.btOk.Top && form.btOk.Bottom <= form.ClientSize.Height);
+                    form.Close();
+                }
+            });
+        }
     }
 }

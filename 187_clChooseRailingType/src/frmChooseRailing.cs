@@ -133,7 +133,7 @@ namespace clChooseRailingType
             gbLenght.Margin = new Padding(4);
             gbLenght.Name = "gbLenght";
             gbLenght.Padding = new Padding(4);
-            gbLenght.Size = new Size(353, 52);
+            gbLenght.Size = new Size(353, 186);
             gbLenght.TabIndex = 0;
             gbLenght.TabStop = false;
             // 
@@ -246,7 +246,7 @@ namespace clChooseRailingType
             // 
             btOk.DialogResult = DialogResult.OK;
             btOk.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, Convert.ToByte(204));
-            this.btOk.Location = new System.Drawing.Point(267, 67);
+            this.btOk.Location = new System.Drawing.Point(267, 201);
             btOk.Margin = new Padding(4);
             btOk.Name = "btOk";
             btOk.Size = new Size(98, 24);
@@ -258,7 +258,7 @@ namespace clChooseRailingType
             // 
             btCancel.DialogResult = DialogResult.Cancel;
             btCancel.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, Convert.ToByte(204));
-            this.btCancel.Location = new System.Drawing.Point(12, 67);
+            this.btCancel.Location = new System.Drawing.Point(12, 201);
             btCancel.Margin = new Padding(4);
             btCancel.Name = "btCancel";
             btCancel.Size = new Size(98, 24);
@@ -272,7 +272,7 @@ namespace clChooseRailingType
             this.AutoScaleDimensions = new SizeF(8f, 16f);
             this.AutoScaleMode = AutoScaleMode.Font;
             CancelButton = btCancel;
-            this.ClientSize = new System.Drawing.Size(372, 103);
+            this.ClientSize = new System.Drawing.Size(372, 237);
             this.Controls.Add(btCancel);
             this.Controls.Add(btOk);
             this.Controls.Add(gbLenght);
