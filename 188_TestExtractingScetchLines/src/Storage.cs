@@ -42,7 +42,7 @@ internal sealed class LineStorage
         if (_schema == null
             || !_schema.IsValidObject)
         {
-            CreateSchema();
+            GetSchema();
         }
 
         // The schema must exist before an entity is built, so this call is made before creating
@@ -139,7 +139,7 @@ internal sealed class ViewStorage
         if (_schema == null
             || !_schema.IsValidObject)
         {
-            CreateSchema();
+            GetSchema();
         }
 
         // This replaces any list already on the view instead of adding to it.
@@ -154,7 +154,7 @@ internal sealed class ViewStorage
     {
         if (_schema == null || !_schema.IsValidObject)
         {
-            CreateSchema();
+            GetSchema();
         }
         var currEntity = activeView.GetEntity(_schema);
 
@@ -175,7 +175,7 @@ internal sealed class ViewStorage
     {
         if (_schema == null || !_schema.IsValidObject)
         {
-            CreateSchema();
+            GetSchema();
         }
         var entity = activeView.GetEntity(_schema);
         if(entity == null || !entity.IsValidObject || entity.Schema == null) return new List<Element>();
