@@ -10,7 +10,7 @@ namespace TestExtractingScetchLines.Common.TopoElementNS
     public abstract class TopoElement
     {
         private readonly ElementId _id;
-        public ElementId Id => _id;
+        public ElementId Id => _id ?? GetElement()?.Id;
         public abstract Element GetElement();
         public abstract List<List<Curve>> GetTopLoops(Options opt);
     }
