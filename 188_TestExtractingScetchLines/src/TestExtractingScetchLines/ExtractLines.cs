@@ -249,9 +249,9 @@ namespace TestExtractingScetchLines
 			if (lastOne is null) { return result; }
 			firstOne = lastOne;
 
-			// If another curve ends where the start curve begins, the start curve points inward,
+			// If another curve starts or ends where the start curve begins, the start curve points inward,
 			// so it is reversed to make the chain run away from the open end.
-			if (curves.Where((crv, idx) => !idxs.Contains(idx)).Any(crv => firstOne!.GetEndPoint(0).IsAlmostEqualTo(crv.GetEndPoint(1))))
+			if (curves.Where((crv, idx) => !idxs.Contains(idx)).Any(crv => firstOne!.GetEndPoint(0).IsAlmostEqualTo(crv.GetEndPoint(1)) || firstOne!.GetEndPoint(0).IsAlmostEqualTo(crv.GetEndPoint(0))))
 			{
 				firstOne = firstOne.CreateReversed();
 			}
