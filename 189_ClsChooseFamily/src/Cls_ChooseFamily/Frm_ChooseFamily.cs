@@ -757,7 +757,7 @@ namespace Cls_ChooseFamily
                     // affected.
                     RevitVer = "2017";
                     DirectoryInfo directoryInfo2 = new DirectoryInfo(myDocumentsPath + "\\MELREREL_components_Revit" + "_" + RevitVer);
-                    FileInfo[] files = directoryInfo2.GetFiles("*.rfa");
+                    FileInfo[] files = directoryInfo2.Exists ? directoryInfo2.GetFiles("*.rfa") : new FileInfo[0];
                     foreach (FileInfo fileInfo in files)
                     {
                         if (!File.Exists(directoryInfo.FullName + "\\" + fileInfo.Name))
