@@ -31,7 +31,7 @@ internal sealed partial class RegistryHelper
     {
         bool ret = false;
         RegistryKey key = Registry.CurrentUser.OpenSubKey(subkey, false);
-        ret = RegistryKeyExists(subkey);
+        ret = RegistryKeyExists(subkey) && key.GetValue(name) != null;
         // The key is opened before the existence check, so key is non-null whenever ret is true,
         // barring deletion in between.
         if (ret && key.GetValue(name) != null)
