@@ -52,8 +52,8 @@ internal static class CurveLengths
                             if (!GeometryHelpers.WrapCurve(reference).isHermiteSpline())
                             {
                                 // Straight reference: the along-distance is the plain distance
-                                // from the reference start to the point flattened to Z = 0.
-                                distance = reference.Tessellate()[0].DistanceTo(GeometryHelpers.ProjectToZeroPlane(points[index]));
+                                // from the reference start to the point, both flattened to Z = 0.
+                                distance = GeometryHelpers.ProjectToZeroPlane(reference.Tessellate()[0]).DistanceTo(GeometryHelpers.ProjectToZeroPlane(points[index]));
                             }
                             else
                             {
