@@ -18,6 +18,7 @@ internal static class CurveChainer
         // The join tolerance is one sixteenth of an inch in Revit's internal feet: 1/12 ft ÷ 16 ≈
         // 0.0052 ft.
         double num = 0.08333333333333333 / 16.0;
+        bool firstReversed = false;
 
         for (int i = 0; i < edges.Count; i++)
         {
@@ -65,9 +66,10 @@ internal static class CurveChainer
             }
 
             // If nothing joins the end of the first edge, the chain may continue from its start.
-            // The first edge is reversed and i is reset so the search runs again from 0.
-            if (i.Equals(0) && !flag)
+            // The first edge is reversed once and i is reset so the search runs again from 0.
+            if (i.Equals(0) && !flag && !firstReversed)
             {
+                firstReversed = true;
                 edges[i] = edges[i].CreateReversed();
                 i--;
             }
