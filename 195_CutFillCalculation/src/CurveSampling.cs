@@ -97,8 +97,8 @@ internal static partial class CurveSampling
         var bbx = solid.GetBoundingBox();
         // Widens the box by one foot in X and Y so the extrusion fully covers the solid's
         // footprint.
-        bbx.Min -= new XYZ(1, 1, 0);
-        bbx.Max += new XYZ(1, 1, 0);
+        bbx.Min = bbx.Transform.OfPoint(bbx.Min) - new XYZ(1, 1, 0);
+        bbx.Max = bbx.Transform.OfPoint(bbx.Max) + new XYZ(1, 1, 0);
         // Extrusion depth runs from the cut height to one foot above the box top, e.g. top 20 and
         // height 5 gives 16.
         var h = Math.Abs((bbx.Max.Z + 1) - height);
@@ -214,7 +214,7 @@ internal static partial class CurveSampling
 
         for (var p = self.GetEndParameter(0); p <= self.GetEndParameter(1); p += step_val)
         {
-            yield return self.Evaluate(p, true);
+            yield return self.Evaluate(p, false);
         }
     }
 
