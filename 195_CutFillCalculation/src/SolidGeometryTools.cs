@@ -96,6 +96,7 @@ internal static class SolidGeometryTools
                     lofts.Add((loop, loft));
                 } catch (Exception)
                 {
+                    if (loop == loopGroup[0]) break;
                 }
             }
 
@@ -108,7 +109,7 @@ internal static class SolidGeometryTools
                 return new List<Solid>();
             }
 
-            Solid result = lofts.First().Item2;
+            Solid result = validLofts[0];
 
             for (int i = 1; i < validLofts.Count; i++)
             {
