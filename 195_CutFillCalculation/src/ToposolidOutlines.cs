@@ -149,6 +149,7 @@ internal static class ToposolidOutlines
         }
         catch (Exception)
         {
+            throw;
         }
         return final;
     }
