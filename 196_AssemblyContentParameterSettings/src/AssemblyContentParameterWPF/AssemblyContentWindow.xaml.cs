@@ -297,6 +297,10 @@ namespace AssemblyContentParameterSettings.AssemblyContentParameterWPF
                             SetCurrentStateForComponents();
                         }
                     }
+                    else
+                    {
+                        SetCurrentStateForComponents();
+                    }
                     Close();
                 }
             }
