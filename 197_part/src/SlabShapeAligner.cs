@@ -236,7 +236,7 @@ internal sealed partial class SlabShapeAligner : IAlignmentRunner
             catch (Exception e)
             {
                 //Получение индекса проблемной точки
-                var errorIndex = GetErrorIndex(e.Message);
+                var errorIndex = GetErrorIndex((e.InnerException ?? e).Message);
                 // Without a parsable index from the message there is no way to shrink the list, so
                 // adding stops rather than looping.
                 if (errorIndex == null) break;
@@ -278,9 +278,8 @@ internal sealed partial class SlabShapeAligner : IAlignmentRunner
         IList<SlabShapeVertex> vertices)
     {
         var floorElevation = item.GetFloorElevation();
-        // When index matching is not available, position matching skips records with no vertex
-        // within tolerance. The result can then be shorter than the heights list, and the two
-        // lists can stop lining up.
+        // When index matching is not available, position matching keeps a null entry for records
+        // with no vertex within tolerance, so the result still lines up with the heights list.
         var matchedVertices = MatchVertices(item, vertices);
         var heights = item.GetVertices().Select(x => x.Value).ToList();
         ModifyVertices(editor, matchedVertices, heights, floorElevation);
@@ -310,7 +309,11 @@ internal sealed partial class SlabShapeAligner : IAlignmentRunner
                 .Where(x => x.Position.DistanceTo(record.GetPosition()) <= _tolerance)
                 .OrderBy(x => x.Position.DistanceTo(record.GetPosition()))
                 .FirstOrDefault();
-            if (matchedVertex == null) continue;
+            if (matchedVertex == null)
+            {
+                matchedVertices.Add(null);
+                continue;
+            }
             matchedVertices.Add(matchedVertex);
         }
 
@@ -354,6 +357,7 @@ internal sealed partial class SlabShapeAligner : IAlignmentRunner
         for (var i = 0; i < vertices.Count; i++)
         {
             var vertex = vertices[i];
+            if (vertex == null) continue;
             editor.ModifySubElement(vertex,
                 heights[i] - floorElevation);
         }
