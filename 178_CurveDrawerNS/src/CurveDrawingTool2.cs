@@ -56,7 +56,7 @@ internal sealed partial class CurveDrawingTool2 : IElementSelectionFilter {
         // Returns false when the panel has no alignment tools view model; the panel is asked for
         // with a null document and the Ultimate plugin.
         AlignmentPanelViewModel appSettingViewModel = (AlignmentPanelViewModel) _appsetting?.Configure( (Document) null , Plugin.Ultimate ) ;
-        if ( appSettingViewModel.AlignmentToolsViewModel == null ) { return false ; }
+        if ( appSettingViewModel?.AlignmentToolsViewModel == null ) { return false ; }
         // The alignment tools stay enabled only while the remote point is being picked and are
         // disabled again once a point is obtained. On a failed pick this method returns early and
         // leaves them enabled.
