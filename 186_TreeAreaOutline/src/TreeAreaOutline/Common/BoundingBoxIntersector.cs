@@ -135,16 +135,16 @@ namespace TreeAreaOutline.Common
             double yMax = list.Max(x => x.Y);
 
             double zMin, zMax;
-            // The depth slab extends one million units behind or in front of the view plane,
-            // whichever side faces away from the viewer, so depth never limits the selection.
+            // The depth slab extends one million units both behind and in front of the view
+            // plane, so depth never limits the selection.
             if (!transform.BasisZ.IsAlmostEqualTo(view.ViewDirection.Negate().Normalize()))
             {
                 zMin = -1000000.0;
-                zMax = 0.0;
+                zMax = 1000000.0;
             }
             else
             {
-                zMin = 0.0;
+                zMin = -1000000.0;
                 zMax = 1000000.0;
             }
 
