@@ -98,5 +98,22 @@ namespace EnvLoader.Tests
 
             Assert.Equal("2 Oak", region.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).AsString());
         }
+
+        [Fact]
+        public void KeepingTheStoredKind_ARegionShowingTheNameOfAnAssemblySinceDeletedKeepsItsComment()
+        {
+            var (doc, view, type, placing) = Site();
+            var assembly = AssemblyInstance.Create(doc, new List<ElementId> { Tree(doc, 0, 3).Id }, new ElementId(BuiltInCategory.OST_GenericModel));
+            var region = FilledRegion.Create(doc, type.Id, view.Id, new List<CurveLoop> { TreeAreaOutline.GeomUtils.SplineUtils.CreateTempCurveLoop(doc, 1) });
+            region.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).Set(assembly.Name);
+            FilledRegionStorage.StorageAssemblyToFilledRegion(doc, region, assembly.Id, new EnvCommentType { CommentTypeName = CommentTypeName.AssemblyName }.ToStringName(), string.Empty, true);
+            doc.Delete(assembly.Id);
+            placing.Commit();
+
+            Main.UpdateRegionsStorageWithAssemblyAndSetParameter(Open(doc), new List<(FilledRegion, List<(Element, ElementId)>)> { (region, new List<(Element, ElementId)>()) },
+                new EnvCommentType { CommentTypeName = CommentTypeName.Empty }, string.Empty);
+
+            Assert.Equal(assembly.Name, region.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).AsString());
+        }
     }
 }

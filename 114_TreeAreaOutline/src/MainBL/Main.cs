@@ -493,9 +493,8 @@ namespace TreeAreaOutline.MainBL
                     {
                         curByn.Set(string.Empty);
                     }
-                    else if (typeArg == "AssemblyName")
+                    else if (typeArg == "AssemblyName" && createdAssembly != null)
                     {
-                        // For the AssemblyName type, createdAssembly must not be null here.
                         curByn.Set(createdAssembly.Name);
                     }
                     else if (typeArg == "Assembly.Content.")
