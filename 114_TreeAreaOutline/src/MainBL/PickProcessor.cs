@@ -730,7 +730,8 @@ namespace TreeAreaOutline.MainBL
             }
             catch (Exception)
             {
-                GlobalSettings.SelectionMode = SelectionMode.Intermediate;
+                if (!GlobalSettings.SelectionMode.Equals(SelectionMode.SelectAllRegions))
+                    GlobalSettings.SelectionMode = SelectionMode.Intermediate;
                 GlobalSettings.PostAction = PostAction.StartPickObjectSelection;
             }
         }
