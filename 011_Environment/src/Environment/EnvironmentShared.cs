@@ -84,8 +84,8 @@ namespace Environment
         }
 
         /// <summary>
-        /// Returns true whenever the key exists, even if the named value is absent. In that case
-        /// value keeps whatever the caller passed in.
+        /// Returns false when the key or the named value is absent. In that case value keeps
+        /// whatever the caller passed in.
         /// </summary>
         public static bool TryReadRegistryValue(string keyPath, string valueName, ref string value)
         {
@@ -100,7 +100,7 @@ namespace Environment
 
             // Existence is checked separately from the opened handle, so subKey is only read when
             // the key is known to be there.
-            bool found = RegistryKeyExists(keyPath);
+            bool found = RegistryKeyExists(keyPath) && !Information.IsNothing(RuntimeHelpers.GetObjectValue(subKey.GetValue(valueName)));
             if (found && !Information.IsNothing(RuntimeHelpers.GetObjectValue(subKey.GetValue(valueName))))
             {
                 value = Conversions.ToString(subKey.GetValue(valueName));
