@@ -89,7 +89,7 @@ internal sealed class RegistryHelper2
 			RegistryKey registryKey = (RegistryKey)obj;
 			// The key is opened a second time to test that it exists, and that second handle is
 			// closed before the value is read from the first.
-			flag = RegistryHelper2.KeyExists(maId);
+			flag = RegistryHelper2.KeyExists(maId) && !Information.IsNothing(RuntimeHelpers.GetObjectValue(registryKey.GetValue(maValueName)));
 			bool flag2 = flag;
 			if (flag2)
 			{
