@@ -155,8 +155,8 @@ namespace AssemblyContentParameterSettings.MainBL
             List<ElementId> ids = (from Element e in scanList
                                    where e.get_Parameter(guid)?.AsString() != null
                                    where e.get_Parameter(guid)?.AsString() != string.Empty
-                                   where !e.GetEntity(lineAsmblStorage).IsValid() || e.GetEntity(lineAsmblStorage).Schema == null
-                                   where !e.GetEntity(areaAsmblStorage).IsValid() || e.GetEntity(areaAsmblStorage).Schema == null
+                                   where lineAsmblStorage == null || !e.GetEntity(lineAsmblStorage).IsValid() || e.GetEntity(lineAsmblStorage).Schema == null
+                                   where areaAsmblStorage == null || !e.GetEntity(areaAsmblStorage).IsValid() || e.GetEntity(areaAsmblStorage).Schema == null
                                    select e.Id).ToList();
 
             // One TransactionGroup wraps all writes so the whole apply shows as a single undo
@@ -213,12 +213,12 @@ namespace AssemblyContentParameterSettings.MainBL
                         }
                         else
                         {
-                            // In this branch lineAsmblStorage is null, so the filter passes a null
-                            // schema to GetEntity. Any element matching the first condition is
-                            // counted as plain.
+                            // In this branch lineAsmblStorage is null, so the first condition holds
+                            // for every element and each one is counted as plain.
                             asmblInstancesList = (from AssemblyInstance e in
                                                      scanList.Where
-                                                    ((Element e) => !e.GetEntity(lineAsmblStorage).IsValid()
+                                                    ((Element e) => lineAsmblStorage == null
+                                                    || !e.GetEntity(lineAsmblStorage).IsValid()
                                                     || e.GetEntity(lineAsmblStorage).Schema == null
                                                     || !e.GetEntity(areaAsmblStorage).IsValid()
 
@@ -357,9 +357,9 @@ namespace AssemblyContentParameterSettings.MainBL
                         // here, and the string values are ignored.
                         Entity entity = assmbl.GetEntity(plantingRegionAssmblName);
                         List<ElementId> plantingRegionAllId = null;
-                        // Get is called on the entity without checking it is valid, so an assembly
-                        // without this schema's entity depends on how Get behaves there.
-                        IDictionary<ElementId, string> plantingRegionAll = entity.Get<IDictionary<ElementId, string>>(entityId);
+                        // Get is called only on a valid entity, so an assembly without this
+                        // schema's entity has no region ids.
+                        IDictionary<ElementId, string> plantingRegionAll = entity.IsValid() ? entity.Get<IDictionary<ElementId, string>>(entityId) : null;
 
                         if (plantingRegionAll != null)
                         {
@@ -377,6 +377,10 @@ namespace AssemblyContentParameterSettings.MainBL
                                 {
                                     //перебираем id элементов областей посева
                                     Element plantingRegion = doc.GetElement(plantingRegId);
+                                    if (plantingRegion == null)
+                                    {
+                                        continue;
+                                    }
                                     
                                     // The field is fetched per region although it does not depend
                                     // on the region. A null field skips the region silently.
