@@ -306,6 +306,10 @@ namespace AssemblyContentParameterSettings.MainBL
                 foreach (var id in ids)
                 {
                   var el = doc.GetElement(id);
+                  if (el == null)
+                  {
+                    continue;
+                  }
 
                   var plntRgnschFld = plntgRgionSchema.GetField(FieldName.WhoDominates);
 
