@@ -268,7 +268,7 @@ namespace UltimateTopographyEditTool.Entities.PublicAlignerNS
                     // it. For example, with 10 points and a failure reported at index 3, the next
                     // call gets points 4 to 9 (6 points); the points before the failing one are
                     // not re-sent.
-                    var index = GetIndexFromException(e.Message);
+                    var index = GetIndexFromException((e.InnerException ?? e).Message);
                     // When the message gives no index, or the failing point is the last one,
                     // adding stops and the remaining points are left out.
                     if (index is null)
