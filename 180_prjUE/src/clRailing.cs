@@ -60,7 +60,7 @@ namespace prjUE
 				// back at the end of the constructor.
 				if (DrawRailingWithBigOffset && num != 0.0)
 				{
-					railing.get_Parameter((BuiltInParameter)(-1152300L)).Set(0);
+					railing.get_Parameter((BuiltInParameter)(-1152300L)).Set(0.0);
 					doc.Regenerate();
 				}
 				bNeedDraw = hasRailing((List<Curve>)railing.GetPath(), halfWeightOfWall);
@@ -91,6 +91,11 @@ namespace prjUE
 				// railing.
 				if (Information.IsNothing(geometry))
 				{
+					if (DrawRailingWithBigOffset)
+					{
+						railing.get_Parameter((BuiltInParameter)(-1152300L)).Set(num);
+						doc.Regenerate();
+					}
 					return;
 				}
 				int num2 = geometry.Count - 1;
@@ -331,8 +336,8 @@ namespace prjUE
 						if (TopWall.Count - 1 - num2 > 0)
 						{
 							TopWall.RemoveRange(num2 + 1, TopWall.Count - 1 - num2);
-							return;
 						}
+						return;
 					}
 					else
 					{
@@ -518,13 +523,13 @@ namespace prjUE
 			Railing railing = (Railing)doc.GetElement(id);
 			List<Curve> list = (List<Curve>)railing.GetPath();
 			List<Curve> list2;
-			Wall wall = (Wall)doc.GetElement(railing.HostId);
+			Wall wall = doc.GetElement(railing.HostId) as Wall;
 			if (railing.HostId != ElementId.InvalidElementId)
 			{
 				// For a hosted railing the top path comes from the host wall when it is the wall
 				// in question. Otherwise it comes from WW, using that wall's own bounding box and
 				// location curve.
-				list2 = ((!(((Element)WW).Id == ((Element)wall).Id)) ? TopPathGetter.Run(doc, BaseFrame3d, ((Element)WW).get_BoundingBox(doc.ActiveView), new iCurve((Element)WW).C) : TopPathGetter.Run(doc, BaseFrame3d, ((Element)wall).get_BoundingBox(doc.ActiveView), crv));
+				list2 = ((wall == null || !(((Element)WW).Id == ((Element)wall).Id)) ? TopPathGetter.Run(doc, BaseFrame3d, ((Element)WW).get_BoundingBox(doc.ActiveView), new iCurve((Element)WW).C) : TopPathGetter.Run(doc, BaseFrame3d, ((Element)wall).get_BoundingBox(doc.ActiveView), crv));
 			}
 			else
 			{
@@ -808,10 +813,9 @@ namespace prjUE
 		{
 			List<XYZ> list = (List<XYZ>)hm.ControlPoints;
 			int num = -1;
-			// The running best distance starts at the spline length rounded to an int, and each
-			// better candidate is rounded too. For example, distances 2.4 and 2.2 both become 2,
-			// so the later one does not replace the earlier.
-			int num2 = checked((int)Math.Round(hm.Length));
+			// The running best distance starts at the spline length, and each closer candidate
+			// replaces it.
+			double num2 = hm.Length;
 			int num3 = list.Count - 1;
 			for (int i = 1; i <= num3; i++)
 			{
@@ -825,7 +829,7 @@ namespace prjUE
 				double num4 = mFunction.ZUp(list[i]).DistanceTo(p);
 				if (num4 < num2)
 				{
-					num2 = checked((int)Math.Round(num4));
+					num2 = num4;
 					num = i;
 				}
 			}
@@ -1200,8 +1204,8 @@ namespace prjUE
 				GeometryElement instanceGeometry = geometryInstance.GetInstanceGeometry();
 				foreach (GeometryObject geometryObject in instanceGeometry)
 				{
-					// The direct cast throws for non-solid geometry inside the instance.
-					Solid solid = (Solid)geometryObject;
+					// Non-solid geometry inside the instance is skipped.
+					Solid solid = geometryObject as Solid;
 					if (solid == null)
 					{
 						continue;
@@ -1455,7 +1459,10 @@ namespace prjUE
 				{
 					symbol.Activate();
 				}
-				FamilyInstance familyInstance = document.FamilyCreate.NewFamilyInstance(pInsertRailing, symbol, obj);
+				View view2 = (View)(from M in new FilteredElementCollector(document).OfClass(typeof(View)).ToList()
+					where M.GetType().Equals(typeof(ViewPlan))
+					select M).FirstOrDefault();
+				FamilyInstance familyInstance = document.FamilyCreate.NewFamilyInstance(pInsertRailing, symbol, view2);
 				familyManager.AssociateElementParameterToFamilyParameter(familyInstance.get_Parameter((BuiltInParameter)(-1006205L)), parameter);
 				transaction3.Commit();
 				return document;
