@@ -8,7 +8,7 @@ public class WarningSwallower : IFailuresPreprocessor
     public WarningSwallower() { }
 
     /// <summary>
-    /// Every failure message is deleted as a warning, then processing continues.
+    /// Every warning is deleted, then processing continues.
     /// </summary>
     public FailureProcessingResult PreprocessFailures(FailuresAccessor a)
     {
@@ -18,7 +18,7 @@ public class WarningSwallower : IFailuresPreprocessor
         {
             // The id is read but not used.
             FailureDefinitionId id = f.GetFailureDefinitionId();
-            a.DeleteWarning(f);
+            if (f.GetSeverity() == FailureSeverity.Warning) a.DeleteWarning(f);
         }
         return FailureProcessingResult.Continue;
     }
