@@ -507,7 +507,7 @@ namespace prjUE
         /// </summary>
         public bool IsCurveListInsideOtherCurveList(List<Curve> Sublst, List<Curve> MainLst)
         {
-            var minY = MainLst.Select(f => Math.Min(f.GetEndPoint(0).Y, f.GetEndPoint(1).Y)).Min() - 1;
+            var minY = MainLst.Select(f => Math.Min(f.GetEndPoint(0).X, f.GetEndPoint(1).X)).Min() - 1;
 
             int Count = 0;
 
