@@ -688,7 +688,7 @@ namespace prjUE
                         ex.ToString();
                     }
 
-                    Transaction tr = new Transaction(doc, "Draw");
+                    using Transaction tr = new Transaction(doc, "Draw");
 
                     tr.SetFailureHandlingOptions(failOpt);
 
@@ -709,6 +709,7 @@ namespace prjUE
                         {
                             if (FunctionResult == Result.Cancelled)
                             {
+                                tr.RollBack();
                                 return Result.Cancelled;
                             }
 
