@@ -43,7 +43,7 @@ namespace updtr.CommonNS
             try
             {
                 WebClient webClient = new WebClient();
-                res = webClient.DownloadString(@"http://downloads.example/actual_version_to_number.php");
+                res = webClient.DownloadString(@"https://downloads.example/actual_version_to_number.php");
 
                 if (res.IndexOf(ParamerterName) != -1)
                 {
@@ -72,7 +72,7 @@ namespace updtr.CommonNS
             RegisterParameterPercentageName = "percentageValue";
             RegisterParameterDownloadFolderName = "downloadFolder";
             ErrorValue = "9997";
-            MSIWebPath = "http://downloads.example/";
+            MSIWebPath = "https://downloads.example/";
             Hundred100Value = "100";
             RegisterParameterBytesRecievedName = "bytesReceived";
 
