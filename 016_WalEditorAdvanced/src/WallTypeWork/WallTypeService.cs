@@ -47,7 +47,6 @@ namespace WalEditorAdvanced.WallTypeWork
             // Duplicate throws if newName is already used, so callers pass a name from
             // FindUniqueWallTypeName.
             newType = wallType.Duplicate(newName) as WallType;
-            transaction.Commit();
 
 
 
@@ -68,9 +67,9 @@ namespace WalEditorAdvanced.WallTypeWork
 
 
 
-            // Changes the new type after the transaction has committed, so withTransaction false
-            // expects the caller to hold an open transaction.
+            // withTransaction false expects the caller to hold an open transaction.
             newType.SetCompoundStructure(compoundStructure);
+            transaction.Commit();
 
 
 
