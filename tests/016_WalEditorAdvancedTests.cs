@@ -395,6 +395,29 @@ namespace EnvLoader.Tests
             Assert.Equal(UpdaterState.Working, WalEditorAdvanced.Transmitter.listUpdaterController.GetState(doc));
         }
 
+        private class CountingHandler : IExternalEventHandler
+        {
+            public int Runs;
+            public void Execute(UIApplication app) => Runs++;
+            public string GetName() => nameof(CountingHandler);
+        }
+
+        [Fact]
+        public void ExternalEventRunner_RunsAFinishedEventNoMore_WhenTheNextOneIsRun()
+        {
+            var uiapp = new UIApplication(new Document().Application);
+            var first = new CountingHandler();
+            var second = new CountingHandler();
+
+            ExternalEventRunner.Run(ExternalEvent.Create(first));
+            ExternalEvent.ExecutePending(uiapp);
+            ExternalEventRunner.Run(ExternalEvent.Create(second));
+            ExternalEvent.ExecutePending(uiapp);
+
+            Assert.Equal(1, first.Runs);
+            Assert.Equal(1, second.Runs);
+        }
+
         [Fact]
         public void ChainBreakHandler_SplitsAtTheMovedWall_AndResetsTheLaterPiecesInstanceIds()
         {

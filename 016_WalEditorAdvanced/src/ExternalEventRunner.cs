@@ -9,13 +9,13 @@ public static class ExternalEventRunner
     public static void Run(ExternalEvent eventToRun)
     {
         // The lock keeps a pending event from being replaced mid-raise when calls overlap. A
-        // previous event that is no longer pending is raised once more before the new one takes
-        // its place.
+        // previous event that is no longer pending is disposed before the new one takes its
+        // place.
         lock (_lock)
         {
             if (_eventToRun != null && !_eventToRun.IsPending)
             {
-                _eventToRun.Raise();
+                _eventToRun.Dispose();
             }
 
             _eventToRun = eventToRun;
