@@ -169,6 +169,16 @@ namespace Updtr.Tests
         }
 
         [Fact]
+        public void LaunchingTheDownloaderStopsTheOneRunning()
+        {
+            string running = Path.Combine(folder, "updtrexec-old");
+            File.Copy("/bin/sleep", running, true);
+            var old = System.Diagnostics.Process.Start(running, "30");
+            Runner.RunUpdtrExec(Path.Combine(folder, "download"), false);
+            Assert.True(old.WaitForExit(10000));
+        }
+
+        [Fact]
         public void DownloadRecordedFailedRestartsDownloaderAndShowsErrorState()
         {
             RegistryQ.SetPercentage(Transmitter.ErrorValue);

@@ -19,7 +19,7 @@ namespace updtr
 			var urlMSI = Transmitter.MSIFullWebName;
 
 			try {
-				Other.KillProcess("updtrexec.exe");              
+				Other.KillProcess("updtrexec");              
              
 				var psiProcess = new Process();              
                 
@@ -49,7 +49,7 @@ namespace updtr
 
 			try
 			{
-				Other.KillProcess("updtrexec.exe");
+				Other.KillProcess("updtrexec");
 
 				var psiProcess = new Process();
                 
@@ -74,7 +74,7 @@ namespace updtr
 			var urlMSI = Transmitter.MSIFullWebName;
 
 			try {
-				Other.KillProcess("updtrexec.exe");
+				Other.KillProcess("updtrexec");
 
 				var psiProcess = new Process();
                 
@@ -107,7 +107,7 @@ namespace updtr
                 if (isUACShow)
                     psiProcess.StartInfo.Verb = "runas";
 
-                Other.KillProcess("updtrexec.exe");
+                Other.KillProcess("updtrexec");
 
 				psiProcess.Start();
 			}
