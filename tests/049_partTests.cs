@@ -179,6 +179,16 @@ namespace Updtr.Tests
         }
 
         [Fact]
+        public void LaunchedDownloaderIsGivenTheInstallerFileInTheDownloadFolder()
+        {
+            Assert.True(Runner.RunUpdtrExec(false));
+            Wait(() => File.Exists(restarted) && File.ReadAllText(restarted).Length > 0);
+            string file = File.ReadAllText(restarted).Split(' ')[0];
+            Assert.Equal(Other.GetMSIName(), Path.GetFileName(file));
+            Assert.Equal(Transmitter.DonwnloadFolder, Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(file))));
+        }
+
+        [Fact]
         public void DownloadRecordedFailedRestartsDownloaderAndShowsErrorState()
         {
             RegistryQ.SetPercentage(Transmitter.ErrorValue);

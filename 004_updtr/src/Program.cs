@@ -41,9 +41,9 @@ namespace updtr
 		{
 			var tempFolder = CommonFn.GetCorrectTempPath();
 
-			tempFolder = Path.Combine(tempFolder, Transmitter.MSIName);
-			tempFolder = Path.Combine(tempFolder, DateTime.Now.ToString(ResourceTable.LookupString(28101)));
 			tempFolder = Path.Combine(tempFolder, Transmitter.DonwnloadFolder);
+			tempFolder = Path.Combine(tempFolder, DateTime.Now.ToString(ResourceTable.LookupString(28101)));
+			tempFolder = Path.Combine(tempFolder, Transmitter.MSIName);
 
 			var urlMSI = Transmitter.MSIFullWebName;
 
