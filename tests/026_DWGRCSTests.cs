@@ -70,6 +70,22 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void DuplicateFamilyType_ABlockThatNamesNoFamilyType_DoesNotStopTheBlocksAfterIt()
+        {
+            var doc = new Document();
+            doc.ActiveView = doc.AddElement(new ViewPlan());
+            var family = doc.AddElement(new Family { Name = "Trees" });
+            doc.AddElement(new FamilySymbol { Name = "OAK", Family = family });
+            var blockType = doc.AddElement(new FamilySymbol { Name = "OAK_OAK", Family = family });
+            ViewModelManager.SetViewModel((MainViewModel)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MainViewModel)), doc);
+            MainViewModel.lstRes = new List<clBlocks> { new clBlocks { Name = "PINE" }, new clBlocks { Name = "OAK" } };
+
+            new DuplicateFamilyTypeHandler().Execute(new UIApplication(new Application()) { ActiveUIDocument = new UIDocument(doc) });
+
+            Assert.Equal(blockType.Id, MainViewModel.lstRes[1].FamilyId);
+        }
+
+        [Fact]
         public void SharedParameterFile_IsSwappedForAnEmptyOneAndRestored_OrLeftWhenNoneWasSet()
         {
             var app = new Application { SharedParametersFilename = "/projects/shared.txt" };

@@ -142,7 +142,7 @@ namespace DWGRCS.RequestHandlers
 
                         var type_ = (FamilySymbol)types_.FirstOrDefault();
 
-                        if (type_.IsActive == true)
+                        if (type_?.IsActive == true)
                         {
                             type_.Activate();
                         }
