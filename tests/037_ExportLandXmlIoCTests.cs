@@ -59,6 +59,25 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void APreviewWhoseShapeIsNotCreatedIsQuietlyNotShown()
+        {
+            var doc = new Document();
+            TopographySurface topography;
+            using (var transaction = new Transaction(doc, "Topography"))
+            {
+                transaction.Start();
+                topography = TopographySurface.Create(doc, new List<XYZ> { new XYZ(0, 0, 1), new XYZ(10, 0, 2), new XYZ(0, 20, 3) }, new List<PolymeshFacet> { new PolymeshFacet(0, 1, 2) });
+                transaction.Commit();
+            }
+            var preview = new FloorElement(doc, new SurfaceReference(doc, new Reference(topography), FloorFace.Top));
+
+            // Outside a transaction the shape factory creates nothing and answers the invalid id.
+            preview.Show();
+
+            Assert.False(preview.IsShown);
+        }
+
+        [Fact]
         public void CommandEndsAtTheLicenceRefusal()
         {
             var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()) { ActiveUIDocument = new UIDocument(new Document()) };

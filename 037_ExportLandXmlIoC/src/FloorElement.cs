@@ -155,7 +155,8 @@ internal sealed class FloorElement : PickItem
         // A failed shape creation leaves the item not shown, and StartPreview then does not count
         // it.
         SetShown(!_shapeId.Equals(ElementId.InvalidElementId));
-        MoveShape();
+        if (IsShown)
+            MoveShape();
         if (IsShown)
             DependencyContainer.GetHighlighter().Highlight(_shapeId);
     }
