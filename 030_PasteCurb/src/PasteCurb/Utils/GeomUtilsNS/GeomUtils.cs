@@ -514,7 +514,7 @@ public static class GeomUtils
                     {
                         // The curve already present in the edge collector is kept as the splitter,
                         // so the other curve is the one trimmed.
-                        if (edgeCollector.IsCurvePresent(curve1))
+                        if (edgeCollector.IsCurvePresent(curve1) && AreCurvesIntersect(curve2, curve1))
                         {
                             curve1 = curveList[j];
                             curve2 = curveList[i];
