@@ -8,14 +8,14 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.Vis
         private Document _doc;
         
         /// <summary>
-        /// Contours are connected before being added to loops, so each one already knows its
-        /// neighbour when added.
+        /// Contours are added to loops before being connected, so each one already has the lines
+        /// and directions that connecting reads and removes.
         /// </summary>
         public void Unite(Document doc, IList<VisibleContour> visibleContours)
         {
             Initialise(doc);
-            ConnectVisibleContours(visibleContours);
             AddVisibleContourToLoop(visibleContours);
+            ConnectVisibleContours(visibleContours);
         }
 
         private void Initialise(Document doc)
