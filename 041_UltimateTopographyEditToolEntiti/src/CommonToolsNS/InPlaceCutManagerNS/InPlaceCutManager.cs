@@ -69,8 +69,8 @@ internal class InPlaceCutManager : IInPlaceCutManager
                           var id = new FailureDefinitionId(_guid);
                           var message = new FailureMessage(id);
                           message.SetFailingElements(unsupportedElems);
-                          t.Commit();
                           doc.PostFailure(message);
+                          t.Commit();
                     }
                 // Rolling back discards the empty transaction.
                 tg.RollBack();
