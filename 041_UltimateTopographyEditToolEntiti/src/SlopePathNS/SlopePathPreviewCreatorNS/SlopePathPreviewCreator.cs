@@ -72,11 +72,10 @@ namespace UltimateTopographyEditTool.Entities.SlopePathNS.SlopePathPreviewCreato
             {
                 t.Start(Language.GetFunctionLocalName(new Wrap()));
                 _temporaryPointsStorage.UpdateAll();
-                // Topo points are created from _mainCurve before CreateMainCurve replaces it, so
-                // they follow the curve of the previous call, and on the first call _mainCurve is
-                // still unset.
-                CreateTopoPoints();
+                // The new _mainCurve is built first, so the topo points follow the curve of this
+                // call.
                 CreateMainCurve(points);
+                CreateTopoPoints();
                 t.Commit();
             }
 
