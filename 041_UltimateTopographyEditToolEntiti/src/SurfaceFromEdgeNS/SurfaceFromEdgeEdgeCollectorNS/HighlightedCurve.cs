@@ -52,10 +52,9 @@ namespace UltimateTopographyEditTool.Entities.SurfaceFromEdgeNS.SurfaceFromEdgeE
             // Set from the marker shape made by the previous call, so a first call gives false.
             IsHighlighted = IsValid();
             RecreateNewTopoPointsAndHighlight(offset);
-            // Passes the previous marker shape, which is null on the first call, before a new one
-            // replaces the id.
-            IoCContainer.SurfaceFromEdgeMarkStorage.Set(_doc.GetElement(_dirShapeId));
+            // The new marker shape is made first, so the mark goes on the shape just created.
             _dirShapeId = IoCContainer.DirectShapeCreator.Create(new List<GeometryObject> {Curve});
+            IoCContainer.SurfaceFromEdgeMarkStorage.Set(_doc.GetElement(_dirShapeId));
         }
 
         private void HighlightTopoPoints()
