@@ -187,9 +187,9 @@ namespace UltimateTopographyEditTool.Common.DTO.TopoElementNS.ToposolidElementsN
             // them.
             var oldPoints = GetPoints();
             var curves1 = GetCreases();
+            _sketchManager.ModifySketch(newSketchCurves);
             var points = GetPoints();
             var missedPoints = _pointsComparer.GetMissed(points, oldPoints);
-            _sketchManager.ModifySketch(newSketchCurves);
             // Missed points are kept only if they lie inside or on the new outline, with their
             // elevation adjusted.
             var pointsAfterProcessing = _isPointInsideDefiner.GetPointsInsideOrOnBorderWithPointChangeElevation(missedPoints, newSketchCurves);
