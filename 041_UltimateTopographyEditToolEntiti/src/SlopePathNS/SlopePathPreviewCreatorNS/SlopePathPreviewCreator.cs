@@ -220,10 +220,12 @@ namespace UltimateTopographyEditTool.Entities.SlopePathNS.SlopePathPreviewCreato
             var topo = _doc.GetElement(_topoManager.GetTopoId()) as TopographySurface;
             var doubles = _lineIntersector.GetIntersectionPoints(topo, _mainCurve);
             // The intersector yields only the crossings, so 0.0 opens the first span at the curve
-            // start (past the -1 of an unusable topography) and 1.0 closes the final span at the
-            // curve end; normalized evaluation means the values run 0 to 1.
-            if (!doubles.Contains(-1))
-                doubles.Insert(0, 0.0);
+            // start (the -1 of an unusable topography gives no crossings, so the whole curve is one
+            // span) and 1.0 closes the final span at the curve end; normalized evaluation means the
+            // values run 0 to 1.
+            if (doubles.Contains(-1))
+                doubles.Clear();
+            doubles.Insert(0, 0.0);
             doubles.Add(1.0);
             // One is subtracted because CreateMidPointsForInter places density + 1 points per
             // span, so each span yields the configured preview count.
