@@ -7,6 +7,7 @@ using RTree;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.VisibleContourUniterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.VisibleRegionFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.DataSubstitutorManagerNS.ParametersCopierNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.FailureProssorFactoryNS;
@@ -16,6 +17,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.LineM
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.ToposolidNewPointsWillBeAddedMessageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MeshUniterNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
 using UltimateTopographyEditTool.Tools;
 using Xunit;
@@ -123,6 +125,23 @@ namespace EnvLoader.Tests
             var definer = new VisiblePointsDefiner(null);
 
             Assert.Empty(definer.Get(new Document(), new List<VisiblePoint>(), new RTree<Curve>(), XYZ.Zero));
+        }
+
+        // Two stretches of a notched outline seen from a point below it are joined through that point, cutting off the notch between them.
+        [Fact]
+        public void VisibleContourUniter_JoinsTwoStretchesThroughTheViewPoint()
+        {
+            var corners = new[] { new XYZ(0, 0, 0), new XYZ(0, 10, 0), new XYZ(10, 10, 0), new XYZ(10, 0, 0), new XYZ(8, 0, 0), new XYZ(6, 0, 0), new XYZ(6, 5, 0), new XYZ(4, 5, 0), new XYZ(4, 0, 0), new XYZ(2, 0, 0) };
+            var loop = new SketchLoop(new Document(), Enumerable.Range(0, 10).Select(i => new SketchCurve(Line.CreateBound(corners[i], corners[(i + 1) % 10]))).ToList());
+            var viewPoint = new XYZ(5, -20, 0);
+            VisibleContour Stretch(double x) => new VisibleContour(new[] { x, x - 1, x - 2 }.Select(p => new VisiblePoint(new XYZ(p, 0, 0), new XYZ(p + 1, 0, 0), new XYZ(p - 1, 0, 0), loop)).ToList(), viewPoint);
+
+            new VisibleContourUniter().Unite(new Document(), new List<VisibleContour> { Stretch(9), Stretch(3) });
+
+            var expected = new[] { corners[0], corners[1], corners[2], corners[3], new XYZ(9, 0, 0), viewPoint, new XYZ(1, 0, 0) };
+            Assert.True(loop.IsValid());
+            Assert.Equal(expected.Length, loop.SketchCurves.Count);
+            Assert.True(expected.Zip(loop.GetCornerPoints(), (e, a) => e.IsAlmostEqualTo(a, 1e-6)).All(x => x));
         }
 
         // The area the ear clipper weighs its corners by counts the edge from the last point back to the first.

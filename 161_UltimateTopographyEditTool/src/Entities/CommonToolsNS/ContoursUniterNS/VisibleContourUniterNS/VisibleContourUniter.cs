@@ -8,14 +8,14 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.Vis
         private Document _doc;
 
         /// <summary>
-        /// Connecting must run before adding to the loop, so each contour is already linked to its
-        /// neighbour when it joins the loop.
+        /// Adding to the loop must run before connecting, so each contour already has the lines
+        /// and directions that connecting reads and removes.
         /// </summary>
         public void Unite(Document doc, IList<VisibleContour> visibleContours)
         {
             Initialise(doc);
-            ConnectVisibleContours(visibleContours);
             AddVisibleContourToLoop(visibleContours);
+            ConnectVisibleContours(visibleContours);
         }
 
         private void Initialise(Document doc)
