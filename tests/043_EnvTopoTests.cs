@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using EnvTopo.Entities.TrianglesVisualiserNS;
 using EnvTopo.GeometryEntities;
 using EnvTopo.GeometryEntities.ResultingSurfaceIoC.Utils;
 using EnvTopo.Tools;
@@ -57,6 +58,23 @@ namespace EnvLoader.Tests
             }
             Assert.Contains(contours, l => System.Math.Abs(l.GetEndPoint(0).Z - 0.03280839895013123 - 0.4) < 1e-6);
             Assert.Empty(flat.CollectGeomObjects().OfType<Line>());
+        }
+
+        // Each triangle is drawn as a shape named by the triangle's number.
+        [Fact]
+        public void TrianglesVisualiser_DrawsEachTriangle_AsAShapeNamedByItsId()
+        {
+            var doc = new Document();
+            var points = new[] { new EnvPoint(0, 0, 0), new EnvPoint(10, 0, 1), new EnvPoint(0, 10, 2) }
+                .Select((p, i) => new MeshPoint(p, (uint)i, 0.01)).ToList();
+            var triangle = new EnvTopo.GeometryEntities.MeshTriangle(points, new EnvMesh(0.01));
+            var visualiser = new TrianglesVisualiser();
+            visualiser.Init(doc);
+
+            visualiser.Visualise(new List<EnvTopo.GeometryEntities.MeshTriangle> { triangle });
+
+            var shape = Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).Cast<DirectShape>());
+            Assert.Equal(triangle.Id.ToString(), shape.Name);
         }
 
         [Fact]

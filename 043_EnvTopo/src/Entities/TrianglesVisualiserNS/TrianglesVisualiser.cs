@@ -85,13 +85,12 @@ namespace EnvTopo.Entities.TrianglesVisualiserNS
             facesList = facesList.Where(x => x != null).ToList();
             // Salvage lets the build keep whatever faces can be used rather than failing outright.
             builder.Fallback = TessellatedShapeBuilderFallback.Salvage;
+            // The faces go into one face set; the true argument marks that set as possibly closed.
+            builder.OpenConnectedFaceSet(true);
             facesList.ForEach(x => builder.AddFace(x));
             if (!lineStyleId.Equals(ElementId.InvalidElementId))
                 builder.GraphicsStyleId = lineStyleId;
-            // Closes the builder's current face set and opens a new one; the true argument marks
-            // that set as possibly closed.
             builder.CloseConnectedFaceSet();
-            builder.OpenConnectedFaceSet(true);
             builder.Target = TessellatedShapeBuilderTarget.AnyGeometry;
             builder.Build();
             var result = builder.GetBuildResult();
