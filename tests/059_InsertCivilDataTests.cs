@@ -144,6 +144,19 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void DuplicateSegments_CoversTheWholeCurve_OnAUnitDomain()
+        {
+            var curve = new Rhino.Geometry.LineCurve(new Rhino.Geometry.Point3d(0, 0, 0), new Rhino.Geometry.Point3d(10, 0, 0));
+            curve.Domain = new Rhino.Geometry.Interval(0, 1);
+
+            var segments = new RhinoToRevitConverter(new Document()).DuplicateSegments(curve, 2.5);
+
+            Assert.Equal(0, segments.First().PointAtStart.X, 6);
+            Assert.Equal(10, segments.Last().PointAtEnd.X, 6);
+            Assert.Equal(10, segments.Sum(s => s.PointAtStart.DistanceTo(s.PointAtEnd)), 6);
+        }
+
+        [Fact]
         public void MaterialBrowser_KeepsTheMaterialMadeThere_AndHandsBackAtTheNextIdleMoment()
         {
             var doc = new Document();

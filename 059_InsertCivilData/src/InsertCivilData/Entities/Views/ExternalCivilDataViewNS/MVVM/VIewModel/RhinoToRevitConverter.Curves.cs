@@ -422,7 +422,6 @@ namespace InsertCivilData.Entities.Views.ExternalCivilDataViewNS.MVVM.VIewModel
 
 				var line = new LineCurve(startPoint, endPoint);
 				segments.Add(line);
-				start = line.Domain.Max;
 			}
 			return segments.ToArray();
 		}
