@@ -410,10 +410,7 @@ internal sealed partial class ToposolidSurfaceBuilder : ToposolidBuilderBase
       IList<XYZ> source = this.GetMissingPoints(existing, points);
       if (!source.Any<XYZ>())
         return;
-      // Points are added twice: once through the build-dependent path and then again
-      // unconditionally.
       this.AddPoints(slabShapeEditor, source);
-      slabShapeEditor.AddPoints(source);
     }
   }
 
