@@ -45,10 +45,10 @@ namespace AlignmentCreator.Geometry.Triangulation
             return lines.ToList();
         }
 
-        public void Insert(IList<Line> lines)
+        public List<XYZ> Insert(IList<Line> lines)
         {
             if (!lines.Any())
-                return;
+                return new List<XYZ>();
             var newPoints = new List<XYZ>();
             foreach (var line in lines)
             {
@@ -59,7 +59,7 @@ namespace AlignmentCreator.Geometry.Triangulation
                 IList<XYZ> pnts = HasOverlaps(parameters) ? GetPoints(line, parameters) : GetPoints(line);
                 newPoints.AddRange(pnts.Select(p => new XYZ(p.X, p.Y, p.Z)));
             }
-            newPoints = newPoints.Where(n=>!n.IsAlmostEqualTo(new XYZ(-29.039 / GeneralData.FeetToMM, 125.671 / GeneralData.FeetToMM, 13.242 / GeneralData.FeetToMM ),9))
+            return newPoints.Where(n=>!n.IsAlmostEqualTo(new XYZ(-29.039 / GeneralData.FeetToMM, 125.671 / GeneralData.FeetToMM, 13.242 / GeneralData.FeetToMM ),9))
                 .DistinctXYZ(9).DistinctXY(3).ToList();
         }
         IList<XYZ> GetPoints(Curve line)
