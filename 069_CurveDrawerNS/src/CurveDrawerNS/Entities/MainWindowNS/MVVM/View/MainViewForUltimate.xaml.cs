@@ -47,10 +47,10 @@ namespace CurveDrawerNS.Entities.MainWindowNS.MVVM.View
             }
 
             // Window top, height, left and width are pushed into these view model paths.
-            buildOneBinding(viewModel, window, "Translate.CurveDrawerVisibility", Window.TopProperty);
-            buildOneBinding(viewModel, window, "CurrentTemplateHeight", FrameworkElement.HeightProperty);
-            buildOneBinding(viewModel, window, "Translate.CurveValuesVisibility", Window.LeftProperty);
-            buildOneBinding(viewModel, window, "CurrentTemplateWidth", FrameworkElement.WidthProperty);
+            buildOneBinding(viewModel, window, "Top", Window.TopProperty);
+            buildOneBinding(viewModel, window, "Height", FrameworkElement.HeightProperty);
+            buildOneBinding(viewModel, window, "Left", Window.LeftProperty);
+            buildOneBinding(viewModel, window, "Width", FrameworkElement.WidthProperty);
         }
 
         private void buildOneBinding(MainWindowViewModel innerViewModel, Window window,
