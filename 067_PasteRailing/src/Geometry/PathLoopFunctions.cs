@@ -163,15 +163,15 @@ internal static class PathLoopFunctions
                     // Append can throw, and the catch then skips that candidate. The path only
                     // counts as grown if its curve count changed.
                     int num = pathLoop.path.Count();
-                    // The end point and the host are recorded before the append is checked, so a
-                    // candidate that fails or is skipped still leaves them in the lists.
-                    pathLoop.end1.Add(item.end1);
-                    pathLoop.hosts.Add(item.wallId);
+                    // The end point and the host are recorded only once the path has grown, so a
+                    // candidate that fails or is skipped leaves the lists as they were.
                     pathLoop.path.Append(item.path);
                     bool isGrown = num != pathLoop.path.Count();
                     if (!isGrown)
                         continue;
 
+                    pathLoop.end1.Add(item.end1);
+                    pathLoop.hosts.Add(item.wallId);
                     fragments.Remove(item);
                     flag = true;
                     break;
@@ -202,13 +202,13 @@ internal static class PathLoopFunctions
                         return false;
 
                     int num2 = pathLoop.path.Count();
-                    pathLoop.end1.Add(item2.end0);
-                    pathLoop.hosts.Add(item2.wallId);
                     pathLoop.path.Append(curve);
                     bool isGrown = num2 != pathLoop.path.Count();
                     if (!isGrown)
                         continue;
 
+                    pathLoop.end1.Add(item2.end0);
+                    pathLoop.hosts.Add(item2.wallId);
                     fragments.Remove(item2);
                     flag = true;
                     break;
