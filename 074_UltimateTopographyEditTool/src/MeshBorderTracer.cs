@@ -186,10 +186,10 @@ internal sealed class MeshBorderTracer : ITopoBordersAnalyser
 
             #region Add the previous line to the result list
 
-            ip = lastResultItem.GetEndPoint(0);
+            ip = resultItem.First().GetEndPoint(0);
             bb = GetBoundingBox(new List<XYZ> { ip }, 0.003);
             residual = tree.Intersects(bb).Where(temp.Contains).ToList();
-            foundedLine = residual.FirstOrDefault(c => c.GetEndPoint(0).IsAlmostEqualTo(ip));
+            foundedLine = residual.FirstOrDefault(c => c.GetEndPoint(1).IsAlmostEqualTo(ip));
 
             if (foundedLine != null)
             {
@@ -198,7 +198,7 @@ internal sealed class MeshBorderTracer : ITopoBordersAnalyser
                 continue;
             }
 
-            foundedLine = residual.FirstOrDefault(c => c.GetEndPoint(1).IsAlmostEqualTo(ip));
+            foundedLine = residual.FirstOrDefault(c => c.GetEndPoint(0).IsAlmostEqualTo(ip));
 
             if (foundedLine != null)
             {
