@@ -172,7 +172,7 @@ internal class TopoBordersAnalyser : ITopoBordersAnalyser
                 continue;
             }
 
-            point = last.GetEndPoint(0);
+            point = curves.First().GetEndPoint(0);
             curvesList =
                 rect.Intersects(GetRectangleFromPoints(new List<XYZ> {point}, 0.003)).Where(curvesHashSet.Contains).ToList();
             nextCurve = curvesList.FirstOrDefault(x => x.GetEndPoint(1).DistanceTo(point) < 0.003);
