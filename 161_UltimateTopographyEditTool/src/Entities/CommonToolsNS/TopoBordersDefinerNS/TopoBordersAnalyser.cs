@@ -186,15 +186,14 @@ internal class TopoBordersAnalyser:ITopoBordersAnalyser
             }
             #endregion
 
-            // The chain then grows backward from the start of the last curve, which is the same as
-            // the chain's head only while the chain is one curve long.
-            point = cut.GetEndPoint(0);
+            // The chain then grows backward from the start of its first curve.
+            point = currentCurveList.First().GetEndPoint(0);
 
             rect = GetRectangleFromPoints(new List<XYZ> { point }, _tolerance);
 
             intersectsItems = rtree.Intersects(rect).Where(iniCurve.Contains).ToList();
 
-            #region Получить кривую, конечная точка которой равна cut.Start
+            #region Получить кривую, конечная точка которой равна началу цепочки
             currentCurve = intersectsItems.FirstOrDefault(x => x.GetEndPoint(1).DistanceTo(point) < _tolerance);
 
             if (currentCurve != null)
@@ -205,7 +204,7 @@ internal class TopoBordersAnalyser:ITopoBordersAnalyser
             }
             #endregion
 
-            #region Получить кривую, начальная точка которой равна cut.Start
+            #region Получить кривую, начальная точка которой равна началу цепочки
             currentCurve = intersectsItems.FirstOrDefault(x => x.GetEndPoint(0).DistanceTo(point) < _tolerance);
 
             if (currentCurve != null)
