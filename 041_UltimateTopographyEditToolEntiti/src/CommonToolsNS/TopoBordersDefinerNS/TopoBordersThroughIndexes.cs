@@ -260,7 +260,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS
                     continue;
                 }
 
-                var theMostTop = lastSet.Item1;
+                var theMostTop = curves.First().Item1;
                 rectangle = IoCContainer.RectangleCreator.CreateRectangleFromPoints(new List<XYZ> { theMostTop });
                 curveByNextPoint = tree.Intersects(rectangle).Where(pointsStorage.Contains).ToList();
                 var theMostTopCurveOnASecond = curveByNextPoint.FirstOrDefault(x => x.Item2.DistanceTo(theMostTop) < 0.01);
