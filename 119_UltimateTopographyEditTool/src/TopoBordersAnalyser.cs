@@ -224,17 +224,16 @@ internal sealed class TopoBordersAnalyser : ITopoBordersAnalyser
                 .Where(linesToSeek.Contains)
                 .ToList();
 
-            match = allMatchedCurves.FirstOrDefault(i => i.GetEndPoint(0).DistanceTo(point) < 1e-6);
+            match = allMatchedCurves.FirstOrDefault(i => i.GetEndPoint(1).DistanceTo(point) < 1e-6);
             if (match != null)
             {
-                // Curves inserted at the head must end at the current start point. Only the second
-                // branch reverses, so this branch can add a curve that points the wrong way.
+                // Curves inserted at the head must end at the current start point.
                 currentBorderLines.Insert(0, match);
                 linesToSeek.Remove(match);
                 continue;
             }
 
-            match = allMatchedCurves.FirstOrDefault(i => i.GetEndPoint(1).DistanceTo(point) < 1e-6);
+            match = allMatchedCurves.FirstOrDefault(i => i.GetEndPoint(0).DistanceTo(point) < 1e-6);
             if (match != null)
             {
                 currentBorderLines.Insert(0, match.CreateReversed());
