@@ -734,13 +734,13 @@ namespace TestTreeApp.TreeConnection
         /// </summary>
         public static bool CheckIfElementsInOtherAssemblies(Document doc, List<string> trees, AssemblyInstance existingAssembly)  
         {
-            // With an assembly given, this is true when any tree already belongs to that same
-            // assembly; without one, it is true when any tree belongs to any assembly at all.
+            // With an assembly given, this is true when any tree belongs to another assembly;
+            // without one, it is true when any tree belongs to any assembly at all.
             if (existingAssembly != null)
             {
                 return trees.Select(doc.GetElement).Where(el => el != null).Where(el => el.AssemblyInstanceId != null).Any(
                     el => !el.AssemblyInstanceId.Equals(ElementId.InvalidElementId)
-                    && el.AssemblyInstanceId.Equals(existingAssembly.Id));
+                    && !el.AssemblyInstanceId.Equals(existingAssembly.Id));
             }
             else
             {
