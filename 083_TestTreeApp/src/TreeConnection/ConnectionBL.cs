@@ -77,10 +77,10 @@ namespace TestTreeApp.TreeConnection
                     );
                     foreach (var spline in groupedSplines)
                     {
-                        List<Element> validSplines = spline.SplinesById.Select(doc.GetElement).Where(x => x != null).ToList();
-                        // Every kept line already resolved, so this branch never fires and the
-                        // method always returns an empty list.
-                        if (validSplines.Count == 0) //if don't have such spline in doc
+                        List<Element> validSplines = spline.SplinesById.Select(doc.GetElement).Where(x => x != null && x.OwnerViewId.Equals(viewId)).ToList();
+                        // A group none of whose lines is drawn in this view is reported by its
+                        // first line.
+                        if (validSplines.Count == 0) //if don't have such spline in this view
                         {
                             result.Add(spline.SplinesById.First());
                         }
