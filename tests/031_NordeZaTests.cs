@@ -28,4 +28,13 @@ public class NordeZaTests
         var surface = TopoCreationTools.TopoFromFaces.Create(new Document(), faces, 1.0);
         Assert.Equal(4, surface.Geometry.OfType<Mesh>().Single().NumTriangles);
     }
+
+    [Fact]
+    public void BordersAnalyser_GrowsAChainBackFromItsFirstLine()
+    {
+        // The second triangle's corner (0.0015, 0.0015) leaves a gap in the border at (0, 0); the edge (1,0)-(1,1) comes first.
+        var mesh = new Mesh(new List<XYZ> { new XYZ(1, 0, 0), new XYZ(1, 1, 0), new XYZ(0, 0, 0), new XYZ(0.0015, 0.0015, 0), new XYZ(0, 1, 0) },
+            new List<int[]> { new[] { 0, 1, 2 }, new[] { 3, 1, 4 } });
+        Assert.Equal(4, Assert.Single(new TopographyBordersAnalyser().BuildBorderLoops(mesh)).Count);
+    }
 }

@@ -179,8 +179,8 @@ internal sealed class TopographyBordersAnalyser : ITopoBordersAnalyser
             }
 
             // When nothing continues forward, the chain is extended backward from the start point
-            // of its last line.
-            cenrtalPoint = curCurveList.Last().GetEndPoint(0);
+            // of its first line.
+            cenrtalPoint = curCurveList.First().GetEndPoint(0);
             centralPointRectangle = GetRectangleFromPointsList(new List<XYZ> { cenrtalPoint }, 0.003);
             curvesRelatedToCurrentPoint = rTree.Intersects(centralPointRectangle).Where(uniqCuvesHash.Contains).ToList();
             connectedLine = curvesRelatedToCurrentPoint.FirstOrDefault(x => x.GetEndPoint(1).DistanceTo(cenrtalPoint) < 0.001);
