@@ -203,5 +203,23 @@ namespace EnvLoader.Tests
             Assert.Null(elementId);
             Assert.Single(doc.PostedFailures);
         }
+
+        [Fact]
+        public void FindExisting_ReportsALineThatTheViewDoesNotShow()
+        {
+            var (doc, placing) = Site();
+            var trees = new[] { Tree(doc, 0, 0), Tree(doc, 10, 0) };
+            foreach (var t in trees)
+                t.AddParameter(new Parameter(new InternalDefinition("Mark", BuiltInParameter.ALL_MODEL_MARK), StorageType.String));
+            var ids = trees.Select(t => t.UniqueId).ToList();
+            Main.BuildPlantingGroup(doc, ids, null, 0, false);
+            placing.Commit();
+            var line = doc.Elements.OfType<CurveElement>().Single().UniqueId;
+            StorageUtils.SetStorage(doc, line, ids, true);
+            var other = doc.AddElement(new ViewPlan { Name = "Copy of site plan" });
+
+            Assert.Empty(ConnectionBL.GetAllSplinesFindExisting(doc, doc.ActiveView.Id));
+            Assert.Equal(new[] { line }, ConnectionBL.GetAllSplinesFindExisting(doc, other.Id));
+        }
     }
 }

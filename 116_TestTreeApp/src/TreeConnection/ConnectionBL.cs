@@ -24,8 +24,8 @@ namespace TestTreeApp.TreeConnection
         /// <returns> Возвращает список идентификаторов существующих сплайнов.</returns>
         public static List<string> GetAllSplinesFindExisting(Document doc, ElementId viewId)
         {
-            // Holds one id per group of splines that share the same tree list and have no element
-            // left in the document. Empty when the schema is missing.
+            // Holds one id per group of splines that share the same tree list and have no spline
+            // drawn in the given view. Empty when the schema is missing.
             var existingSpline = new List<string>();
             var allSplines = new AllSplines();
             // Without the plant schema there is no stored data to read, so the method returns an
@@ -86,9 +86,8 @@ namespace TestTreeApp.TreeConnection
                         });
                     foreach (var groupSplines in groupSplinesWithSameTrees)
                     {
-                        // Every id kept above resolved through GetElement, so this count is zero
-                        // only if the elements are gone by now.
-                        var notConsistOnActiveView = groupSplines.Ids.Select(el => doc.GetElement(el)).Where(el => el != null).Count() == 0;
+                        // A group none of whose splines is drawn in this view counts.
+                        var notConsistOnActiveView = groupSplines.Ids.Select(el => doc.GetElement(el)).Where(el => el != null && el.OwnerViewId.Equals(viewId)).Count() == 0;
 
                         if (notConsistOnActiveView)
                         {
