@@ -143,6 +143,17 @@ namespace EnvLoader.Tests
             Assert.InRange(box.Max[1], 4.9f, 5.1f);
         }
 
+        // Two triangles that meet at one corner give border loops that each run end to start.
+        [Fact]
+        public void TopoBordersThroughIndexes_KeepsEachLoopEndToStart_WhereTwoTrianglesMeetAtACorner()
+        {
+            var mesh = new Mesh(new List<XYZ> { new XYZ(0, 0, 0), new XYZ(1, 0, 0), new XYZ(1, 1, 0), new XYZ(2, 1, 0), new XYZ(2, 2, 0) }, new[] { (0, 1, 2), (2, 3, 4) });
+
+            var loops = IoCContainer.ResolveMain<UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS.ITopoBordersAnalyser>().GetBorders(mesh);
+
+            Assert.All(loops, l => Assert.True(Enumerable.Range(0, l.Count).All(i => l[i].GetEndPoint(1).IsAlmostEqualTo(l[(i + 1) % l.Count].GetEndPoint(0)))));
+        }
+
         // Reset gives a plan view back the sketch plane it had before the tool set its own.
         [Fact]
         public void ViewPlanSketchPlaneFactory_Reset_GivesTheViewBackItsOwnSketchPlane()

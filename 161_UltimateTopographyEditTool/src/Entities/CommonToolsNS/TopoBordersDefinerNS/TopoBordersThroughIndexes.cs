@@ -192,9 +192,9 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS
                     }
                     else
                     {
-                        var rectFirst = IoCContainer.RectangleCreator.CreateRectangleFromPoints(new List<XYZ> { last.Item1 });
+                        var rectFirst = IoCContainer.RectangleCreator.CreateRectangleFromPoints(new List<XYZ> { resCurves.First().Item1 });
                         var rtreeItemsEnd = _rTree.Intersects(rectFirst).Where(curves.Contains).ToList();
-                        (XYZ, XYZ) itemEnd = rtreeItemsEnd.FirstOrDefault(x => x.Item2.DistanceTo(last.Item1) < 0.01);
+                        (XYZ, XYZ) itemEnd = rtreeItemsEnd.FirstOrDefault(x => x.Item2.DistanceTo(resCurves.First().Item1) < 0.01);
                         if (itemEnd.Item1 != null)
                         {
                             resCurves.Insert(0, itemEnd);
@@ -202,7 +202,7 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoBordersDefinerNS
                         }
                         else
                         {
-                            itemEnd = rtreeItemsEnd.FirstOrDefault(x => x.Item1.DistanceTo(last.Item1) < 0.01);
+                            itemEnd = rtreeItemsEnd.FirstOrDefault(x => x.Item1.DistanceTo(resCurves.First().Item1) < 0.01);
                             if (itemEnd.Item1 != null)
                             {
                                 // The edge is reversed here as well, so the chain keeps one
