@@ -160,7 +160,7 @@ namespace InsertCivilData.Entities.TopoBordersDefinerNS
 
                 // When nothing continues the tail, the chain is grown backwards from its first
                 // point instead.
-                point = lastEl.point1;
+                point = curveGroup.First().point1;
                 r = _rectangleCreator.GetRectangleFromPoints(point, 0.01);
                 intersects = rtree.Intersects(r).Where(allCurves.Contains).ToList();
 
