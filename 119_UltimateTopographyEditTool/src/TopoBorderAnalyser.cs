@@ -190,7 +190,7 @@ internal sealed partial class TopoBorderAnalyser : ITopoBordersAnalyser
                 }
 
                 // Reached only when the end cannot be extended, so the start is tried next.
-                startPoint = last.Item1;
+                startPoint = current.First().Item1;
             }
 
             {
