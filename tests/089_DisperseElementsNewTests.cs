@@ -424,5 +424,18 @@ namespace EnvLoader.Tests
 
             Assert.Equal(given.GetReferenceLevel(), panel.SelectedLevelElement.GetLevel());
         }
+
+        [Fact]
+        public void DeletingThePreviewShapes_LeavesEveryOtherShape()
+        {
+            var (doc, _, _, settings) = Site(PlacementType.Rectangular);
+            var box = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(Square(0, 0, 10)) }, XYZ.BasisZ, 1);
+            var preview = CurveLoopExtractor.CreateDirectShape(doc, new List<GeometryObject> { box }, ScatterState.captionText);
+
+            new ScatterViewModel(doc, settings).DeleteDirectShapes();
+
+            Assert.False(preview.IsValidObject);
+            Assert.True(settings.GetBaseElement().IsValidObject);
+        }
     }
 }

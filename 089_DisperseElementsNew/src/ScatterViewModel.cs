@@ -1493,10 +1493,10 @@ internal sealed partial class ScatterViewModel : INotifyPropertyChanged
 
     public void DeleteDirectShapes()
     {
-        // All DirectShapes in the document are collected, not only the ones created by this panel.
+        // Only the preview shapes that this panel created (named by CreatePreviewDirectShape) are collected.
         var result = new FilteredElementCollector(document)
                         .OfClass(typeof(DirectShape))
-                        .Where(d => d.IsValidObject).ToList();
+                        .Where(d => d.IsValidObject && d.Name == ScatterState.captionText).ToList();
         if (result.Any())
         {
             var transaction = new Transaction(document);
