@@ -437,5 +437,24 @@ namespace EnvLoader.Tests
             Assert.False(preview.IsValidObject);
             Assert.True(settings.GetBaseElement().IsValidObject);
         }
+
+        [Fact]
+        public void TheSuppressor_DeletesTheWarningsOfACommit()
+        {
+            var doc = new Document();
+            var warning = new FailureDefinitionId(Guid.NewGuid());
+            FailureDefinition.CreateFailureDefinition(warning, FailureSeverity.Warning, "warning");
+            int left = -1;
+            doc.Application.FailuresProcessing += FailureSuppressor.OnFailuresProcessing;
+            doc.Application.FailuresProcessing += (s, e) => left = e.GetFailuresAccessor().GetFailureMessages().Count;
+            using (var t = new Transaction(doc, "place"))
+            {
+                t.Start();
+                doc.PostFailure(new FailureMessage(warning));
+                Assert.Equal(TransactionStatus.Committed, t.Commit());
+            }
+
+            Assert.Equal(0, left);
+        }
     }
 }

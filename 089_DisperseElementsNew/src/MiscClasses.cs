@@ -74,8 +74,11 @@ internal static class FailureSuppressor
 
 			foreach (var failureMessageAccessor in failureMessageAccessorList)
 			{
-				// Sets ProceedWithCommit once per message. With no messages, the result is left
-				// unchanged, so the default processing applies.
+				// Each warning is deleted and the commit goes on without it. Errors, or no messages,
+				// leave the result unchanged, so the default processing applies to them.
+				if (failureMessageAccessor.GetSeverity() != FailureSeverity.Warning)
+					continue;
+				failuresAccessor.DeleteWarning(failureMessageAccessor);
 				failuresProcessingEventArgs.SetProcessingResult(FailureProcessingResult.ProceedWithCommit);
 			}
 		}
