@@ -456,5 +456,25 @@ namespace EnvLoader.Tests
 
             Assert.Equal(0, left);
         }
+
+        [Fact]
+        public void TheAligner_SetsAnElementOnTheHostSurface_PlusTheOffset()
+        {
+            var doc = new Document();
+            var p = new[] { new XYZ(0, 0, 8), new XYZ(10, 0, 8), new XYZ(10, 10, 8), new XYZ(0, 10, 8) };
+            Floor floor;
+            using (var t = new Transaction(doc, "floor"))
+            {
+                t.Start();
+                floor = Floor.Create(doc, new List<CurveLoop> { CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])).ToList()) },
+                    ElementId.InvalidElementId, ElementId.InvalidElementId);
+                t.Commit();
+            }
+            var tree = doc.AddElement(new FamilyInstance { Symbol = Plant(doc, "Oak"), Location = new LocationPoint(new XYZ(5, 5, 20)) });
+
+            new SurfaceAligner().Align(doc, new List<Element> { tree }, new List<Reference> { new Reference(floor) }, 0.5);
+
+            Assert.Equal(8.5, ((LocationPoint)tree.Location).Point.Z, 9);
+        }
     }
 }

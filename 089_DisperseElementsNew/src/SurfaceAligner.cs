@@ -238,9 +238,9 @@ internal sealed class SurfaceAligner : ISurfaceAligner
         // Proximity is the distance from the start along +Z, so the largest value is the highest
         // surface hit. The element is moved by the target height minus its current Z, plus
         // angleTolerance as an extra vertical offset. For example, a probe at Z=-1, a hit with
-        // proximity 11 and an element at Z=3 gives a move of 10 + angleTolerance. That lands at
-        // the height equal to the proximity value, not probe height plus proximity.
-        var height = references.Max(reference => reference.Proximity);
+        // proximity 11 and an element at Z=3 gives a move of 7 + angleTolerance. That lands at
+        // the probe height plus the proximity, the height of the surface hit.
+        var height = (double)minHeight + references.Max(reference => reference.Proximity);
         ElementTransformUtils.MoveElement(doc, el.Id, XYZ.BasisZ * (height - lp.Point.Z + angleTolerance));
     }
 
