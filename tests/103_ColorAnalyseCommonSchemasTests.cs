@@ -214,6 +214,19 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void MergeRanges_GivesTheStoredSchemeOfTheSameIdThatTheEditChanged()
+        {
+            StandInColorAnalysis.Load(StandInColorAnalysis.Project());
+            var edited = StandInColorAnalysis.Schema(new List<double> { 0 }, new[] { true, true }, A, B);
+            var stored = new EnvRangeSchema("Test", AnalysType.Elevation, new List<double> { 5 }, new[] { A, B }, new List<Color>(), new[] { true, true }, edited.Guid, string.Empty, "land", 2, 1, SchemaCreationRule.NumberOfRanges);
+            var unchanged = StandInColorAnalysis.Schema(new List<double> { 0 }, new[] { true, true }, A, B);
+
+            var changed = new RangeSchemaDiffer().MergeRanges(new[] { edited, unchanged }, new[] { stored, unchanged });
+
+            Assert.Same(stored, Assert.Single(changed));
+        }
+
+        [Fact]
         public void RangeLimit_TouchingRangesMeet_OpenEndsReachEverything_AndSeparateRangesDoNot()
         {
             Assert.True(new RangeLimit(0, 10).Intersects(new RangeLimit(10, 20)));

@@ -261,7 +261,7 @@ internal sealed class RangeSchemaDiffer : IRangeMerger
 
         foreach (var schemaMain in listRangeSchemaMain)
         {
-            var schemaInProject = listRangeSchemaIn.FirstOrDefault(schemIn => schemIn.AreEqual(schemaMain));
+            var schemaInProject = listRangeSchemaIn.FirstOrDefault(schemIn => schemIn.Guid == schemaMain.Guid);
             if (schemaInProject != null && !schemaInProject.AreEqual(schemaMain))
             {
                 list.Add(schemaInProject);
