@@ -46,6 +46,20 @@ namespace EnvLoader.Tests
             Assert.Equal(expectedSymbol, connector.GetCurrentUnitSymbolForLength(doc.GetUnits()));
         }
 
+        public static TheoryData<ForgeTypeId, CurrentLengthUnit> OldUnits => new TheoryData<ForgeTypeId, CurrentLengthUnit>
+        {
+            { UnitTypeId.Meters, CurrentLengthUnit.Meters },
+            { UnitTypeId.Millimeters, CurrentLengthUnit.Millimeters },
+            { UnitTypeId.FeetFractionalInches, CurrentLengthUnit.FeetFractionalInches },
+        };
+
+        [Theory]
+        [MemberData(nameof(OldUnits))]
+        public void OldHostsReportTheLengthUnitOfTheDisplayUnits(ForgeTypeId unit, CurrentLengthUnit expected)
+        {
+            Assert.Equal(expected, FunctionD21.GetCurrentUnitForLength(Doc("2021", unit, null).GetUnits()));
+        }
+
         [Fact]
         public void AReleaseThatIsNoNumberIsRefused()
         {

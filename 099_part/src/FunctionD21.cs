@@ -27,7 +27,7 @@ public class FunctionD21
         // DisplayUnitType and not on its member names.
         int used = (int)du;
 
-        // Several integers, including 0, 7 and 8, deliberately map to Others, so Others does not
+        // Several integers, including 7 and 8, deliberately map to Others, so Others does not
         // identify a single unit.
         switch (used)
         {
@@ -45,13 +45,13 @@ public class FunctionD21
                 break;
             // 默认
             case 0:
-                resultValue = CurrentLengthUnit.Others;
-                break;
-            case 2:
                 resultValue = CurrentLengthUnit.Meters;
                 break;
-            case 4:
+            case 2:
                 resultValue = CurrentLengthUnit.Millimeters;
+                break;
+            case 4:
+                resultValue = CurrentLengthUnit.FeetFractionalInches;
                 break;
             case 5:
                 resultValue = CurrentLengthUnit.FractionalInches;
