@@ -129,6 +129,20 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void SpiralManager_BuildsAJapaneseCubicSpiralOfItsLength_WhenTheNodeGivesNoTotalX()
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml("<LandXML><generalunits><length unit=\"foot\"/></generalunits>"
+                + "<Spiral spiType=\"japaneseCubic\" length=\"60\" radiusStart=\"INF\" radiusEnd=\"300\" rot=\"ccw\"><Start>0 0</Start><End>0 60</End></Spiral></LandXML>");
+            IoCContainer.ResolveMain<IXmlCoordinateTransformer>().Init(new Document(), CoordinateSystem.ProjectInternal, xml);
+
+            var spiral = IoCContainer.ResolveMain<ISpiralManager>().GetCivilCurve(xml.DocumentElement.LastChild);
+
+            Assert.Equal(SpiralType.JapaneseCubic, Assert.IsType<SpiralCurve>(spiral).SpiralType);
+            Assert.Equal(60, spiral.Length, 6);
+        }
+
+        [Fact]
         public void Station_ReadsItsOutlinesAcrossTheAxis_DropsALinkLyingOnAShape_AndKeepsUnselectedShapesFromSolids()
         {
             var xml = new XmlDocument();

@@ -15,6 +15,7 @@ namespace InsertCivilData.Entities.SpiralManagerNS.SpiralFactoryNS
       _radius = GetRadius();
       if (!_radius.HasValue)
         return;
+      _length = GetLength();
       _totalX = GetTotalX();
     }
 
