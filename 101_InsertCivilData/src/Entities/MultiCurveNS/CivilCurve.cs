@@ -55,7 +55,7 @@ namespace InsertCivilData.Entities.MultiCurveNS
 
         public virtual void AdjustEndPoint(XYZ newEndPoint)
         {
-            Curve = AdjustLastPointOfCurve(newEndPoint);
+            SetCurve(AdjustLastPointOfCurve(newEndPoint));
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace InsertCivilData.Entities.MultiCurveNS
             return new CurvePiCalculator().Calculate(curve);
         }
 
-        public void SetCurve(Curve curve)
+        public virtual void SetCurve(Curve curve)
         {
             Curve = curve;
         }
