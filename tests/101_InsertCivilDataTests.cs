@@ -57,6 +57,27 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void CivilArc_WithItsEndMoved_KeepsTheNewEndWhenTransformed()
+        {
+            var arc = new CivilArc(new XYZ(10, 0, 0), new XYZ(0, 10, 0), XYZ.Zero, new XYZ(10, 10, 0), new XYZ(Math.Sqrt(50), Math.Sqrt(50), 0));
+
+            arc.AdjustEndPoint(new XYZ(-6, 8, 0));
+            var moved = arc.CreateTransformed(Transform.CreateTranslation(XYZ.BasisZ));
+
+            Assert.True(moved.Curve.GetEndPoint(1).IsAlmostEqualTo(new XYZ(-6, 8, 1)));
+        }
+
+        [Fact]
+        public void CivilArc_OfAProfile_IsTurnedIntoThePlan()
+        {
+            var arc = new CivilArc(new XYZ(-6, 0, 8), new XYZ(6, 0, 8), XYZ.Zero, new XYZ(0, 0, 10));
+
+            var turned = arc.CreateTransformed(Transform.CreateRotation(XYZ.BasisX, -Math.PI * 0.5));
+
+            Assert.True(turned.Curve.GetEndPoint(1).IsAlmostEqualTo(new XYZ(6, 8, 0)));
+        }
+
+        [Fact]
         public void SpiralTestCommand_DrawsTheTwoSpiralsBetweenTheAxisLines()
         {
             var doc = new Document();

@@ -47,7 +47,8 @@ namespace InsertCivilData.Entities.MultiCurveNS
 
             XYZ newCenter = transform.OfPoint(Center);
 
-            XYZ newPI = transform.OfPoint(PI);
+            // PI is null where the end tangents do not meet in plan, as on a profile's arc.
+            XYZ newPI = PI == null ? null : transform.OfPoint(PI);
 
             // The midpoint parameter gives an interior point, so the transformed arc keeps its
             // bulge direction.
@@ -58,6 +59,18 @@ namespace InsertCivilData.Entities.MultiCurveNS
             XYZ thirdPoint = transform.OfPoint(thirdPointOriginal);
 
             return new CivilArc(newStart, newEnd, newCenter, newPI, thirdPoint);
+        }
+
+        /// <summary>
+        /// The stored ends, center and PI follow the new arc, so CreateTransformed rebuilds it.
+        /// </summary>
+        public override void SetCurve(Curve curve)
+        {
+            base.SetCurve(curve);
+            StartPoint = curve.GetEndPoint(0);
+            EndPoint = curve.GetEndPoint(1);
+            Center = ((Arc)curve).Center;
+            PI = CalculatePI(curve);
         }
     }
 }
