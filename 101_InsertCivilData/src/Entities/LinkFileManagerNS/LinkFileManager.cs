@@ -72,22 +72,24 @@ internal class LinkFileManager : ILinkFileManager
 
     private Schema GetOrCreateSchema()
     {
+        // Sub-schemas are ensured on every call, including when this schema already existed, so
+        // the storages they belong to can build entities afterwards; they come first because this
+        // schema's array field names the link-file schema.
+        CheckSubSchemas();
+
         var schema = Schema.Lookup(_guid);
         if (schema == null || !schema.IsValidObject)
             schema = CreateSchema();
-
-        // Sub-schemas are ensured on every call, including when this schema already existed, so
-        // the storages they belong to can build entities afterwards.
-        CheckSubSchemas();
 
         return schema;
     }
 
     private void CheckSubSchemas()
     {
+        // Each before the schema that names it: cross-section, link element, link file.
+        _crossSectionStorage.GetOrCreateSchema();
         _linkElementStorage.GetOrCreateSchema();
         _linkFileStorage.GetOrCreateSchema();
-        _crossSectionStorage.GetOrCreateSchema();
     }
 
     private Schema CreateSchema()
