@@ -58,22 +58,22 @@ internal class LinkFileManager : ILinkFileManager {
 		version > 2023 ? _guid2024 : _guid2023;
 
 	/// <summary>
-	/// Sub-schemas are ensured every call because the array field below refers to the link-file
-	/// schema by GUID.
+	/// Sub-schemas are ensured every call, and first, because the array field below refers to the
+	/// link-file schema by GUID.
 	/// </summary>
 	private Schema GetOrCreateSchema() {
+		CheckSubSchemas();
 		var schema = Schema.Lookup( _guid );
 		if( schema is null || !schema.IsValidObject ) {
 			schema = CreateSchema();
 		}
-		CheckSubSchemas();
 		return schema;
 	}
 
 	private void CheckSubSchemas() {
+		_crossSectionStorage.GetOrCreateSchema();
 		_linkElementStorage.GetOrCreateSchema();
 		_linkFileStorage.GetOrCreateSchema();
-		_crossSectionStorage.GetOrCreateSchema();
 	}
 
 	private Schema CreateSchema() {
