@@ -15,8 +15,19 @@ if [ $# -gt 0 ]; then
   xvfb-run -a mono "$runner" $tests -noshadow -parallel none -xml tests/TestResults/results.xml "$@"
   exit
 fi
+# Mono can deadlock unloading the tests' domain after the last test, when it aborts the domain's timer thread
+# in the middle of a sort and the runner's handler exits the process from that thread. Such a run has written
+# no results: it is stopped and run once more.
+run() {
+  for try in 1 2; do
+    xvfb-run -a timeout -k 10 900 mono "$runner" $tests -noshadow "$@"; r=$?
+    [ $r -ne 124 ] && [ $r -ne 137 ] && return $r
+    echo "The test run hung and was stopped (try $try)."
+  done
+  return $r
+}
 # The updater's tests time its polling form: they run in a process of their own, before the rest.
 rm -f tests/TestResults/*.xml
-xvfb-run -a mono "$runner" $tests -noshadow -class Updtr.Tests.UpdaterTests -xml tests/TestResults/updater.xml; rc=$?
-xvfb-run -a mono "$runner" $tests -noshadow -parallel none -noclass Updtr.Tests.UpdaterTests -xml tests/TestResults/results.xml || rc=1
+run -class Updtr.Tests.UpdaterTests -xml tests/TestResults/updater.xml; rc=$?
+run -parallel none -noclass Updtr.Tests.UpdaterTests -xml tests/TestResults/results.xml || rc=1
 exit $rc
