@@ -127,7 +127,7 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
-        public void Validation_RefusesASegmentUnder22Centimetres_AndASpacingBackBeyondTheSegment()
+        public void Validation_RefusesASegmentUnder22Centimetres_AndASpacingBackBeyondTheSegment_ReadingACommaAsADecimalPoint()
         {
             var (doc, _) = WallProject(10);
             var viewModel = new ViewModel(doc) { MaximumWallLength = "0.5", SecondHordeLength = "-2", RotateAngle = "0" };
@@ -135,6 +135,8 @@ namespace EnvLoader.Tests
             Assert.Equal("Incorrect value", viewModel[nameof(ViewModel.MaximumWallLength)]);
             Assert.Same(System.Windows.Media.Brushes.PaleVioletRed, viewModel.MaximumWallLengthBrush);
             viewModel.MaximumWallLength = "1";
+            Assert.Equal(string.Empty, viewModel[nameof(ViewModel.MaximumWallLength)]);
+            viewModel.MaximumWallLength = "1,5";
             Assert.Equal(string.Empty, viewModel[nameof(ViewModel.MaximumWallLength)]);
             Assert.Equal("The spacing may not be shorter than minus the segment length", viewModel[nameof(ViewModel.SecondHordeLength)]);
         }

@@ -624,7 +624,7 @@ public class ViewModel : INotifyPropertyChanged, IDataErrorInfo
 
         double myValue = 0;
         clOldConnector man = new clOldConnector(_doc);
-        man.TryParse(changeStr,
+        man.TryParse(changeStr.Replace(',', '.'),
             _doc.GetUnits(), (InternalUnitType)myUnit, ref myValue);
 
         if (value == errorValue)
@@ -641,11 +641,11 @@ public class ViewModel : INotifyPropertyChanged, IDataErrorInfo
 
         if (value == nameof(SecondHordeLength))
         {
-            man.TryParse(MaximumWallLength,
+            man.TryParse(MaximumWallLength.Replace(',', '.'),
                 _doc.GetUnits(), (InternalUnitType)myUnit, ref myValue);
 
             double myValue2 = 0;
-            man.TryParse(SecondHordeLength,
+            man.TryParse(SecondHordeLength.Replace(',', '.'),
                 _doc.GetUnits(), (InternalUnitType)myUnit, ref myValue2);
 
             // A negative spacing is allowed only while its absolute value is at most the maximum
