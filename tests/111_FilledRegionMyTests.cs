@@ -64,16 +64,27 @@ namespace EnvLoader.Tests
             Assert.Empty(IdentityStorage.GetHostedElements(region));
         }
 
+        // Only the regions of the deleted host are unlinked; another floor's region keeps its link.
         [Fact]
         public void DeletedHost_ItsRegionsStay_WhenTheQuestionIsAnsweredNo()
         {
             var (doc, floor) = DrawnFloor(1);
             var region = doc.Elements.OfType<FilledRegion>().Single();
+            var other = NewFloor(doc, "Slab 300", NewMaterial(doc, "Stone", ElementId.InvalidElementId));
+            CreateFilledRegionFromSurface_2019Command.CreateFilledRegion(doc, new List<ElementId> { doc.ActiveView.Id }, other.Id);
+            var otherRegion = doc.Elements.OfType<FilledRegion>().Single(r => r.Id != region.Id);
+            using (var t = new Transaction(doc))
+            {
+                t.Start();
+                doc.Delete(floor.Id);
+                t.Commit();
+            }
 
             Run(new ElementDeleteUpdater(AddIn), doc, new List<ElementId>(), new List<ElementId>(), new List<ElementId> { floor.Id });
 
             Assert.True(region.IsValidObject);
-            Assert.Empty(IdentityStorage.GetHostedElements(region));
+            Assert.Null(region.GetEntity(IdentityStorage.GetIdentitySchema()).Schema);
+            Assert.Same(other, IdentityStorage.GetHostedElements(otherRegion).Single());
         }
 
         [Fact]

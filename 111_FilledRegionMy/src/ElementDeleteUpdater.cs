@@ -39,8 +39,8 @@ class ElementDeleteUpdater : IUpdater
             if (!data.GetDeletedElementIds().Any())
                 return;
 
-            // This collects every region with identity storage in the document, not only those
-            // linked to the deleted ids.
+            // Only regions whose linked host no longer resolves, that is whose host was deleted,
+            // are collected.
             var deleted = GetDeleted();
 
             if (!deleted.Any())
@@ -61,7 +61,7 @@ class ElementDeleteUpdater : IUpdater
         List<Element> list = new FilteredElementCollector(m_doc)
             .OfClass(typeof(FilledRegion))
             .WherePasses(new ExtensibleStorageFilter(new Guid(Data.IdentityStorageGuid)))
-            .Where(x => x is FilledRegion)
+            .Where(x => x is FilledRegion && !IdentityStorage.GetHostedElements(x).Any())
             .ToList();
         return list;
     }
