@@ -102,6 +102,25 @@ namespace EnvLoader.Tests
                 check.Check(doc, new FloorHoleCapCreationResult(empty.Id, ElementId.InvalidElementId, FloorHoleCapCreationStatus.FailedToCreateShape)).Status);
         }
 
+        // One cap is made over a hole with no topography to align to, and its result is handed back.
+        [Fact]
+        public void CapsFactory_CreateCap_ReturnsTheCapMadeOverTheHole()
+        {
+            var doc = new Document();
+            var floor = FloorOf(doc, Square(0, 0, 10));
+            var outline = new CurveArray();
+            Square(4, 4, 2).ForEach(outline.Append);
+            var flags = new RevitFloorHoleCaps.RevitVersionReader();
+            var factory = new FloorHoleCapsFactory(null, new RevitFloorHoleCaps.Entities.ShapeByTopoFloorAligner.ShapeByTopoAligner(), new FloorHoleCapsElementCreator(new CurveSimplifier(), flags), flags);
+            var options = new FloorHoleCapsCreationOptions(doc.AddElement(new FloorType { Name = "Cap" }).Id, doc.AddElement(new Level()).Id, 0, 0, true, -1);
+
+            var result = factory.CreateCap(doc, new RevitFloorHoleCaps.Entities.FloorsFactory(new RevitElementGeometryFactory(), null).Create(floor), new HoleProfile(outline), options);
+
+            Assert.Equal(FloorHoleCapCreationStatus.Success, result.Status);
+            Assert.Equal(floor.Id, result.SourceFloorId);
+            Assert.IsType<Floor>(doc.GetElement(result.CapId));
+        }
+
         // A loop inside another sorts after it; of two loops apart, the longer comes first.
         [Fact]
         public void NestingOrder_PutsOuterAndLongerLoopsFirst()

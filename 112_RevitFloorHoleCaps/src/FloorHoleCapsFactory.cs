@@ -41,8 +41,7 @@ internal sealed class FloorHoleCapsFactory : IFloorHoleCapsFactory
                                                                       FloorHoleCapsCreationOptions floorHoleCapsCreationOptions)
     {
         var holesProfiles = m_FloorHolesProfilesFactory.FindHoleProfiles(floor);
-        // No topography reference is passed here, so alignment receives a list holding a single
-        // null reference.
+        // No topography reference is passed here, so the caps are aligned to no topography.
         return CreateCaps(null, document, floor, holesProfiles, floorHoleCapsCreationOptions,null);
     }
 
@@ -100,6 +99,7 @@ internal sealed class FloorHoleCapsFactory : IFloorHoleCapsFactory
                 AddCapGeometryToCanvasAndRegenerate(cap);
 
                 allChanges.Add(cap);
+                result.Add(new FloorHoleCapCreationResult(cap.Id, floor.Id, FloorHoleCapCreationStatus.Success));
                 
                 if (helpObject == null)
                 {
@@ -115,17 +115,16 @@ internal sealed class FloorHoleCapsFactory : IFloorHoleCapsFactory
         // caps then align to the helpers as well.
         if (CollectionChecks.HasItems(capHostObjects))
         {
-            m_FloorAligner.AlignCaps(application, capHostObjects, new List<Reference>{topo}, 0, floorHoleCapsCreationOptions.IncludeInteriotPoints);
+            m_FloorAligner.AlignCaps(application, capHostObjects, new List<Reference>{topo}.Where(r => r != null).ToList(), 0, floorHoleCapsCreationOptions.IncludeInteriotPoints);
         }
 
         // Caps align to the topography plus every helper slab, using the user offset.
-        var currentAlightningTop = new List<Reference> { topo }.Concat(capHostObjects.Select(h => new Reference(h))).ToList();
+        var currentAlightningTop = new List<Reference> { topo }.Where(r => r != null).Concat(capHostObjects.Select(h => new Reference(h))).ToList();
         m_FloorAligner.AlignCaps(application,allChanges,currentAlightningTop,floorHoleCapsCreationOptions.Offset, floorHoleCapsCreationOptions.IncludeInteriotPoints);
        
         // Helper slabs exist only as alignment targets and are removed once the caps have been
         // aligned.
         DeleteHelpObjects(document, capHostObjects);
-        // The result list is never filled, so callers always receive an empty collection.
         return result;
     }
 
