@@ -121,6 +121,16 @@ namespace EnvLoader.Tests
             Assert.IsType<Floor>(doc.GetElement(result.CapId));
         }
 
+        // A point outside an outline away from the origin is outside, and a corner at the origin is no hindrance.
+        [Fact]
+        public void PointInPolygon_TellsOutsideFromInside_AnywhereInTheModel()
+        {
+            var inPolygon = new PointInPolygon();
+
+            Assert.False(inPolygon.IsInside(new XYZ(20, 10, 0), CurveLoop.Create(Square(5, 5, 10))));
+            Assert.True(inPolygon.IsInside(new XYZ(5, 5, 0), CurveLoop.Create(Square(0, 0, 10))));
+        }
+
         // A loop inside another sorts after it; of two loops apart, the longer comes first.
         [Fact]
         public void NestingOrder_PutsOuterAndLongerLoopsFirst()

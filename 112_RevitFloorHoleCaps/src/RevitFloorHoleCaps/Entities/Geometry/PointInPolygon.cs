@@ -11,7 +11,9 @@
          }
 
          /// <summary>
-         /// Takes a majority vote over rays cast toward each curve's start point.
+         /// Takes a majority vote over rays cast from the point toward each curve's midpoint. A ray
+         /// toward a corner would touch it even where it only grazes the outline, which the vote
+         /// counts as a crossing.
          /// </summary>
          public bool IsInside(XYZ point, CurveLoop curveLoop)
          {
@@ -21,7 +23,7 @@
          public bool IsInside(XYZ point, IReadOnlyCollection<Curve> curveLoop)
          {
              var curveIntersectionPoints = curveLoop
-                 .Select(c => c.GetEndPoint(0))
+                 .Select(c => c.Evaluate(0.5, true) - point)
                  .Select(c => GetIntersectionResult(point, c, curveLoop))
                  .Where(r => r != Containment.NoIntersections)
                  .ToList();
@@ -52,7 +54,7 @@
              var crossings = 0;
              var endPointHits = 0;
 
-             // The ray is scaled from the point's coordinates, used as a direction; it acts as
+             // The ray runs through the curve's midpoint and on far beyond it; it acts as
              // "infinite" only when the outline lies well within this length.
              var ray = Line.CreateBound(point, point + 1_000_000 * direction);
 
