@@ -131,6 +131,25 @@ namespace EnvLoader.Tests
             Assert.True(inPolygon.IsInside(new XYZ(5, 5, 0), CurveLoop.Create(Square(0, 0, 10))));
         }
 
+        // A hole that the sketch lists before its boundary is still a hole, not a second outline.
+        [Fact]
+        public void SketchFactory_AHoleListedBeforeItsBoundary_IsNoOuterLoop()
+        {
+            var doc = new Document();
+            Floor floor;
+            using (var t = new Transaction(doc, "floor"))
+            {
+                t.Start();
+                floor = Floor.Create(doc, new List<CurveLoop> { CurveLoop.Create(Square(4, 4, 2)), CurveLoop.Create(Square(0, 0, 10)) }, ElementId.InvalidElementId, ElementId.InvalidElementId);
+                t.Commit();
+            }
+            doc.GetElement(floor.SketchId).AddParameter(new Parameter(new InternalDefinition("Host", BuiltInParameter.HOST_ID_PARAM), StorageType.ElementId)).Set(floor.Id);
+
+            var sketch = new RevitFloorHoleCaps.Entities.Sketches.RevitFloorSketchFactory(new PointInPolygon()).Create(floor);
+
+            Assert.Equal(40, Assert.Single(sketch.OuterLoops).GetExactLength(), 6);
+        }
+
         // A loop inside another sorts after it; of two loops apart, the longer comes first.
         [Fact]
         public void NestingOrder_PutsOuterAndLongerLoopsFirst()

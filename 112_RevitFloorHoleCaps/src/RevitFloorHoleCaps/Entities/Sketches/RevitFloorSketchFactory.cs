@@ -16,22 +16,23 @@ namespace RevitFloorHoleCaps.Entities.Sketches
         }
         /// <summary>
         /// Sorts the sketch profile loops into outer and inner by testing whether each loop's start
-        /// point lies inside any loop not yet taken.
+        /// point lies inside any other loop.
         /// </summary>
         public IFloorSketch Create(Element floor) ///Raw Multi-Loop Geometry
         {
             var sk = GetSketch(floor);
             var result = new RevitFloorSketch(sk.SketchPlane.GetPlane().Origin.Z);
 
-            var curveLoopsWork = sk.Profile.Cast<CurveArray>().Select(GeometryHelpers.ToCurveLoop).ToList();
+            var curveLoops = sk.Profile.Cast<CurveArray>().Select(GeometryHelpers.ToCurveLoop).ToList();
+            var curveLoopsWork = curveLoops.ToList();
             while (curveLoopsWork.Count > 0)
             {
-                // Takes loops from the end; a loop is tested only against loops still in the list,
-                // so the result depends on profile order.
+                // Takes loops from the end; each loop is tested against every other loop, so a hole
+                // listed before its boundary is still found inside it.
                 var loop = curveLoopsWork[curveLoopsWork.Count-1];
                 curveLoopsWork.Remove(loop);
                 var startPoint = loop.First().GetEndPoint(0);
-                if(curveLoopsWork.Any(cl=> pointInPolygon.IsInside(startPoint, cl)))
+                if(curveLoops.Any(cl=> cl != loop && pointInPolygon.IsInside(startPoint, cl)))
                 {
                     result.AddInner(loop);
                 }
