@@ -151,6 +151,21 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void Update_RedrawsTheLineOfAMovedTreeAtTheTreesHeight()
+        {
+            var (doc, placing) = Site();
+            var trees = new[] { Tree(doc, 0, 0), Tree(doc, 10, 0) };
+            var ids = trees.Select(t => t.UniqueId).ToList();
+            Main.BuildPlantingGroup(doc, ids, null, 0, false);
+            placing.Commit();
+            StorageUtils.SetStorage(doc, doc.Elements.OfType<CurveElement>().Single().UniqueId, ids, true);
+
+            trees[1].Location.Move(new XYZ(5, 0, 0));
+            TestTreeApp.Updater.UpdateElements.UpdatePlanting(doc, trees[1], null);
+            Assert.Equal(0, doc.Elements.OfType<CurveElement>().Single().GeometryCurve.GetEndPoint(1).Z, 9);
+        }
+
+        [Fact]
         public void ScreenPoint_MapsOntoTheModelAreaTheViewShows()
         {
             var (doc, placing) = Site();

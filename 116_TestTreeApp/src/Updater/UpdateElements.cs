@@ -75,9 +75,9 @@ namespace TestTreeApp.Updater
                                         {
                                             // Every key must resolve to an element with a point
                                             // location, or this throws.
-                                            double maxWorkPntX = plantKeys.Select(a => doc.GetElement(a)).Select(a => a.Location).Cast<LocationPoint>().Select(a => a.Point).Select(a => a.X).Max();
+                                            double maxWorkPntZ = plantKeys.Select(a => doc.GetElement(a)).Select(a => a.Location).Cast<LocationPoint>().Select(a => a.Point).Select(a => a.Z).Max();
 
-                                            Main.BuildPlantingGroup(doc, plantKeys, crv.UniqueId, maxWorkPntX, false);
+                                            Main.BuildPlantingGroup(doc, plantKeys, crv.UniqueId, maxWorkPntZ, false);
                                             // Regenerates so the rebuilt curve geometry is current
                                             // before its start point is read.
                                             doc.Regenerate();
