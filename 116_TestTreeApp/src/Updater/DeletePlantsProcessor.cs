@@ -151,13 +151,13 @@ namespace TestTreeApp.Updater
                     TreeConnection.TreeGroup modelFamily = new TreeConnection.TreeGroup();
                     modelFamily.Trees = elIdes;
                     // A connection needs at least two plants; with more than one, the group is
-                    // rebuilt at the highest Y among the remaining points and storage is
+                    // rebuilt at the highest Z among the remaining points and storage is
                     // rewritten.
                     if (elIdes.Count > 1)
                     {
                         // Assumes every remaining plant has a point location; the cast fails
                         // otherwise.
-                        double height = elIdes.Select(x => doc.GetElement(x)).Select(x => x.Location).Cast<LocationPoint>().Select(x => x.Point).Select(x => x.Y).Max();
+                        double height = elIdes.Select(x => doc.GetElement(x)).Select(x => x.Location).Cast<LocationPoint>().Select(x => x.Point).Select(x => x.Z).Max();
                         TreeConnection.Main.BuildPlantingGroup(doc, elIdes, el.UniqueId, height, false);
                         StorageUtils.StorageSpline(doc, el.UniqueId, elIdes, false);
                         StorageUtils.StoragePlants(doc, el.UniqueId, elIdes, false);
