@@ -98,10 +98,10 @@ namespace TestTreeApp.Updater
                         }
                         if (ApplicationSettings.SelectedElmnts.Trees.Count > 1)
                         {
-                            // Takes the largest X of all selected tree points as the group's end
-                            // offset. For example, with trees at X = 2, 7 and 5, it passes 7. The
+                            // Takes the largest Z of all selected tree points as the group's
+                            // height. For example, with trees at Z = 2, 7 and 5, it passes 7. The
                             // cast throws if any tree has no point location.
-                            double lastOffSet = ApplicationSettings.SelectedElmnts.Trees.Select(n => document.GetElement(n)).Select(e => e.Location).Cast<LocationPoint>().Select(lp => lp.Point).Select(xyz => xyz.X).Max();
+                            double lastOffSet = ApplicationSettings.SelectedElmnts.Trees.Select(n => document.GetElement(n)).Select(e => e.Location).Cast<LocationPoint>().Select(lp => lp.Point).Select(xyz => xyz.Z).Max();
                             // Reuses the first item of the current spline tuple and replaces the
                             // whole tuple with the rebuilt group.
                             ApplicationSettings.CurSpl = TestTreeApp.TreeConnection.Main.BuildPlantingGroup(document, ApplicationSettings.SelectedElmnts.Trees, ApplicationSettings.CurSpl.Item1, lastOffSet, true);
