@@ -73,7 +73,7 @@ internal sealed class ChainFinder : IReferenceGroup
          var lineChains = new Dictionary<int, IList<LineChain>>();
 
          Stack<LineChain> stack = new Stack<LineChain>();
-         var initialChain = new LineChain() ;
+         var initialChain = new LineChain( this._spot2DEditor ) ;
          var firstStartData = new ChainLink( End.Start, Direction.Forward, preSelectedLine ) ;
          initialChain.Append( firstStartData) ;
          stack.Push( initialChain );
@@ -239,17 +239,22 @@ internal sealed class ChainFinder : IReferenceGroup
     /// </summary>
     private sealed class LineChain
     {
-        private IList<Line> _lines;
-        private RTree.RTree<Line> _lineRtree;
-        private HashSet<CreaseLine> _ids ;
+        private IList<Line> _lines = new List<Line>();
+        private RTree.RTree<Line> _lineRtree = new RTree.RTree<Line>();
+        private HashSet<CreaseLine> _ids = new HashSet<CreaseLine>();
         private ISpatialIndexer _spot2DEditor;
 
+        public LineChain( ISpatialIndexer spot2DEditor )
+        {
+            _spot2DEditor = spot2DEditor;
+        }
+
         /// <summary>
-        /// Copies the lines, the ids and the spatial index, but leaves the indexer unset.
+        /// Copies the lines, the ids, the spatial index and the indexer.
         /// </summary>
         public LineChain Clone()
         {
-            return new LineChain()
+            return new LineChain( _spot2DEditor )
             {
                 _lines = _lines.ToList(),
                 _lineRtree = BuildLineRTree( _lineRtree ),
