@@ -45,7 +45,7 @@ internal sealed partial class CurveDrawingCommand : IAppHost
     this.SetApplication(application);
     this.HideToolView();
     // The existing curves are read before drawing starts so that they can be restored when the
-    // drawing ends other than by Done or Escape.
+    // drawing ends other than by Done.
     IList<Curve> existingCurves = this.GetExistingCurves();
     Plane sketchPlane = this.CreateSketchPlane();
     // When the app is already in sketch edit mode the style change and work-plane hiding are
@@ -63,8 +63,8 @@ internal sealed partial class CurveDrawingCommand : IAppHost
     this.ShowAllOptions();
     this.commandHandler.__n3de52263aa14089cebe5bed1();
     CurveDrawingResult result = this.curveDrawerManager.CurveDrawerSelectionProvider.Start(application, existingCurves, sketchPlane);
-    // On Escape, nothing is written and the work planes are left hidden; only the tool view and
-    // options are restored.
+    // On Escape, the drawn curves are dropped: the original curves are set back in their sketch
+    // line style and the work planes are shown again, in the else branch below.
     if (!result.ExitType.Equals((object) CurveDrawerNS.Misc.ExitType.ByEscape))
     {
       this.innerLineSetter.__nfb6fa0a3d09dc47fe505c587(true);
@@ -80,6 +80,16 @@ internal sealed partial class CurveDrawingCommand : IAppHost
         transaction.Commit();
       }
       this.viewController.__n2205157a783e2b295281dc6a();
+    }
+    else
+    {
+      using (Transaction transaction = new Transaction(this.document))
+      {
+        transaction.Start(StringResolver.Lookup2(-1193607806));
+        this.ApplyCurves(existingCurves);
+        this.ShowWorkPlanes();
+        transaction.Commit();
+      }
     }
     // RefreshSurface is never reached, because ShouldRefreshSurface always returns false.
     if (this.ShouldRefreshSurface())
