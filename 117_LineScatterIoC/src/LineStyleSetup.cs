@@ -256,9 +256,7 @@ internal sealed partial class LineStyleSetup : IElementVisitor
         if (m_tmpGraphicStyle == null || !m_tmpGraphicStyle.IsValidObject) return;
 
         m_tmpCategory = ImportGraphicStyleCategory(m_tmpGraphicStyle.GraphicsStyleCategory);
-        modelCurv.LineStyle = new FilteredElementCollector(m_doc)
-                .OfClass(typeof(GraphicsStyle))
-                .FirstOrDefault(item => item.Id == m_tmpCategory.Id);
+        modelCurv.LineStyle = m_tmpCategory.GetGraphicsStyle(GraphicsStyleType.Projection);
     }
 
     public void VisitDocument(Document document)
