@@ -161,5 +161,20 @@ namespace EnvLoader.Tests
             Assert.True(run[0].GetEndPoint(1).IsAlmostEqualTo(run[1].GetEndPoint(0)));
             Assert.True(run.Last().GetEndPoint(1).IsAlmostEqualTo(new XYZ(2, 0, 0)) || run.First().GetEndPoint(0).IsAlmostEqualTo(new XYZ(2, 0, 0)));
         }
+
+        // A run that cannot grow forward grows at its head: a curve starting there is turned, one ending there kept.
+        [Fact]
+        public void OrderCurves_GrowsRunBackwardInChain()
+        {
+            var a = Line.CreateBound(new XYZ(1, 0, 0), new XYZ(2, 0, 0));
+            var b = Line.CreateBound(new XYZ(1, 0, 0), new XYZ(0, 0, 0));
+            var c = Line.CreateBound(new XYZ(-1, 0, 0), new XYZ(0, 0, 0));
+
+            var run = Assert.Single(GeomUtils.OrderCurves2(new List<Curve> { a, b, c }));
+
+            Assert.Equal(3, run.Count);
+            Assert.True(run[0].GetEndPoint(1).IsAlmostEqualTo(run[1].GetEndPoint(0)));
+            Assert.True(run[1].GetEndPoint(1).IsAlmostEqualTo(run[2].GetEndPoint(0)));
+        }
     }
 }

@@ -126,7 +126,9 @@ namespace MatchSlope.Common
                         result = resList.Where(x => x.GetEndPoint(0).IsAlmostEqualTo(eP, 0.003)).OrderBy(x => (eP - x.GetEndPoint(0)).GetLength()).FirstOrDefault();
                         if (result != null)
                         {
-                            boundary.Insert(0, result);
+                            // A curve starting at the run's first point is reversed so it ends
+                            // there.
+                            boundary.Insert(0, result.CreateReversed());
                             cSet.Remove(result);
                             continue;
                         }
@@ -135,7 +137,7 @@ namespace MatchSlope.Common
                             result = resList.Where(x => x.GetEndPoint(1).IsAlmostEqualTo(eP, 0.003)).OrderBy(x => (eP - x.GetEndPoint(1)).GetLength()).FirstOrDefault();
                             if (result != null)
                             {
-                                boundary.Insert(0, result.CreateReversed());
+                                boundary.Insert(0, result);
                                 cSet.Remove(result);
                                 continue;
                             }
