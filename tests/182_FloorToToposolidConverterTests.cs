@@ -139,4 +139,19 @@ public class FloorToToposolidConverterTests
         Assert.True(GeomUtils.IsPointInsideBoundaries(new XYZ(3, 4, 0), tree));
         Assert.False(GeomUtils.IsPointInsideBoundaries(new XYZ(13, 4, 0), tree));
     }
+
+    // A chain that cannot grow at its tail grows at its head: a curve starting there is turned, one ending there kept.
+    [Fact]
+    public void OrderCurves_GrowsChainBackwardHeadToTail()
+    {
+        var a = Line.CreateBound(new XYZ(1, 0, 0), new XYZ(2, 0, 0));
+        var b = Line.CreateBound(new XYZ(1, 0, 0), new XYZ(0, 0, 0));
+        var c = Line.CreateBound(new XYZ(-1, 0, 0), new XYZ(0, 0, 0));
+
+        var chain = Assert.Single(GeomUtils.OrderCurves2(new List<Curve> { a, b, c }));
+
+        Assert.Equal(3, chain.Count);
+        Assert.True(chain[0].GetEndPoint(1).IsAlmostEqualTo(chain[1].GetEndPoint(0)));
+        Assert.True(chain[1].GetEndPoint(1).IsAlmostEqualTo(chain[2].GetEndPoint(0)));
+    }
 }

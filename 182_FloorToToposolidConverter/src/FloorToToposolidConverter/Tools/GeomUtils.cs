@@ -132,7 +132,8 @@ public static class GeomUtils
                             .FirstOrDefault();
       if (curveToAdd != null)
       {
-        tempCurveList.Insert(0, curveToAdd);
+        // Reversed so the curve ends at the chain's head.
+        tempCurveList.Insert(0, curveToAdd.CreateReversed());
         iniCurvesDic.Remove(curveToAdd);
         continue;
       }
@@ -143,7 +144,7 @@ public static class GeomUtils
                             .FirstOrDefault();
       if (curveToAdd != null)
       {
-        tempCurveList.Insert(0, curveToAdd.CreateReversed());
+        tempCurveList.Insert(0, curveToAdd);
         iniCurvesDic.Remove(curveToAdd);
         continue;
       }
