@@ -99,13 +99,15 @@ namespace EnvLoader.Tests
             return doc;
         }
 
-        // The drawer's application starts its version check through the drawer's container.
+        // The drawer's application starts its version check through the drawer's container: a 2026 host whose build
+        // string has the date-and-time form gets the new intersection method.
         [Fact]
         public void ExternalApp_StartsTheVersionCheckThroughTheContainer()
         {
             var app = new CurveDrawerNS.ExternalAppNS.ExternalApp();
-            Assert.Equal(Result.Succeeded, app.OnStartup(new UIControlledApplication()));
-            Assert.NotNull(ServiceLocator.Get<IVersionChecker>());
+            var host = new ControlledApplication { VersionNumber = "2026", VersionBuild = "20250306_1515(x64)" };
+            Assert.Equal(Result.Succeeded, app.OnStartup(new UIControlledApplication(host)));
+            Assert.True(ServiceLocator.Get<IVersionChecker>().IsNewCurveIntersectionMethodAvailable());
         }
 
         // The coordinate transformer test asks for a point; the host's cancelled pick ends it as cancelled.

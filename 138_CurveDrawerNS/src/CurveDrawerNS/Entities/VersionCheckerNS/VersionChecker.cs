@@ -27,13 +27,6 @@ public class VersionChecker: IVersionChecker
             return;
         }
             
-        // The build string only has to contain a parsable second dot-separated part; its value
-        // plays no part in the decision.
-        var versionBuild = GetVersionBuild(uiApplication);
-        if (versionBuild is null) {
-            return;
-        }
-            
         _isNewCurveIntersectionMethodAvailable = IsNewCurveIntersectionMethodAvailable(buildNumber.Value);
     }
     
@@ -65,7 +58,7 @@ public class VersionChecker: IVersionChecker
         string buildNumberStr = uiApplication.ControlledApplication.VersionBuild;
         string[] splittedBuildNumber = buildNumberStr.Split('.');
         int? result = null;
-        // A string without a dot yields null, and Init then keeps the older method.
+        // A string without a dot, such as the date-and-time form above, yields null.
         if (splittedBuildNumber.Length >= 2)
         {
             bool hasDesiredResult = int.TryParse(splittedBuildNumber[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out int versionBuild);
