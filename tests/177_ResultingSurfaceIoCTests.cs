@@ -286,5 +286,15 @@ namespace EnvLoader.Tests
             Assert.NotEmpty(backSlope);
             Assert.All(backSlope, p => Assert.True(System.Math.Abs(p.X) < 1e-9 || System.Math.Abs(p.X - 10) < 1e-9));
         }
+
+        // A 2026 host whose build string has the date-and-time form passes both version gates.
+        [Fact]
+        public void VersionGate_OpensOnA2026HostWithADateBuild()
+        {
+            var gate = new ResultingSurfaceIoC.RevitVersionGate();
+            gate.Run(new UIApplication(new Autodesk.Revit.ApplicationServices.Application { VersionNumber = "2026", VersionBuild = "20250306_1515(x64)" }));
+            Assert.True(gate.Run());
+            Assert.True(gate.IsAvailable());
+        }
     }
 }

@@ -43,13 +43,9 @@ internal sealed class RevitVersionGate : IRevitCommandState
             return;
         }
 
+        // A build string without a readable second part counts as build 0.
         var build = GetBuildRevision(uiApplication);
-        if (!build.HasValue)
-        {
-            return;
-        }
-
-        IsNewInstance(IsNewInstance(majorVersion.Value, build.Value));
+        IsNewInstance(IsNewInstance(majorVersion.Value, build ?? 0));
         IsNewDocument(IsNewDocument(majorVersion.Value));
     }
 
