@@ -138,6 +138,7 @@ namespace EnvLoader.Tests
             Assert.True(Plural("2024", "24.2.0"));
             Assert.True(Plural("2025", "25.0.0"));
             Assert.False(Plural("2024", "24"));
+            Assert.True(Plural("2025", "20250306_1515(x64)"));
         }
 
         [Fact]

@@ -11,8 +11,8 @@ public class VersionChecker
     public bool IsSlabShapeEditorDisposable;
 
     /// <summary>
-    /// All flags stay false when the version year or the update number in the build string cannot
-    /// be parsed.
+    /// All flags stay false when the version year cannot be parsed; an update number in the build
+    /// string that cannot be parsed counts as 0.
     /// </summary>
     public VersionChecker(UIApplication uiApp)
     {
@@ -23,13 +23,9 @@ public class VersionChecker
         }
         string[] buildParts = uiApp.Application.VersionBuild.Split('.');
         int update = 0;
-        // The update is the second dot-separated part of the build string; fewer than two parts
-        // counts as a parse failure.
-        bool updateParsed = buildParts.Length >= 2 && int.TryParse(buildParts[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out update);
-        if (updateParsed == false)
-        {
-            return;
-        }
+        // The update is the second dot-separated part of the build string; fewer than two parts,
+        // as in the date-and-time form, leave it 0.
+        if (buildParts.Length >= 2) int.TryParse(buildParts[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out update);
 
         IsEditSketchPropertyExist = year >= 2022;
         IsPluralAddingAvailable = CheckIsPluralAddingAvailable(year, update);
