@@ -19,8 +19,8 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.VersionCheckerNS
 
 
         /// <summary>
-        /// All flags reset to false first, so a version or build that fails to parse leaves every
-        /// feature off.
+        /// All flags reset to false first, so a version that fails to parse leaves every feature
+        /// off; a build that fails to parse counts as 0.
         /// </summary>
         public void Init(UIControlledApplication uiApplication)
         {
@@ -33,17 +33,13 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.VersionCheckerNS
                 return;
             }
 
-            int? buildNumber = GetBuildNumber(uiApplication);
-            if (buildNumber == null)
-            {
-                return;
-            }
+            int buildNumber = GetBuildNumber(uiApplication) ?? 0;
 
             _isDeleteAvailable = IsDeleteThrowAPIAvailable(versionNumber.Value,
-                buildNumber.Value);
+                buildNumber);
             _isPluralAddingPointsAvailable =
                 IsPluralAddingPointsAvailable(versionNumber.Value,
-                buildNumber.Value);
+                buildNumber);
             _isNewCurveIntersectionFeatureAvailable = IsNewCurveIntersectionMethodAvailable(versionNumber.Value);
         }
 
