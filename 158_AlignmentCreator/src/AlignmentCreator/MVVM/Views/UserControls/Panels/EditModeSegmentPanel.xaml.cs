@@ -151,11 +151,11 @@ public partial class EditModeSegmentPanel : UserControl
             if (modelSegment is null)
                 return;
 
-            // The control point is matched by the segment's element id, then made the selection
-            // before the radius is assigned to it.
+            // The control point is the one on one of the segment's vertex points; it is made the
+            // selection before the radius is assigned to it.
             var controlPoint =
                 _editMode.GetEnvAlignment()
-                    .Structure.ControlPoints.FirstOrDefault(item => item.Element.Id.Equals(modelSegment.Element.Id));
+                    .Structure.ControlPoints.FirstOrDefault(item => item.BaseVertexPoints.Any(vp => modelSegment.BaseGuids.Contains(vp.Guid)));
 
             if (!(controlPoint?.Element?.IsValidObject ?? false))
                 return;
