@@ -58,7 +58,12 @@ internal sealed class DirectContextServer : IDirectContext3DServer
         {
             bb = view3d.GetSectionBox();
         }
-        return new Outline(bb.Min, bb.Max);
+        // The box's corners are in its own coordinates, so the outline is grown over all eight corners
+        // taken through its transform; a moved or rotated box is then bounded where it stands.
+        var outline = new Outline(bb.Transform.OfPoint(bb.Min), bb.Transform.OfPoint(bb.Min));
+        for (int i = 1; i < 8; i++)
+            outline.AddPoint(bb.Transform.OfPoint(new XYZ((i & 1) == 0 ? bb.Min.X : bb.Max.X, (i & 2) == 0 ? bb.Min.Y : bb.Max.Y, (i & 4) == 0 ? bb.Min.Z : bb.Max.Z)));
+        return outline;
     }
     string IExternalServer.GetDescription() => "Description šy";
     string IExternalServer.GetName() => "Name šy";
