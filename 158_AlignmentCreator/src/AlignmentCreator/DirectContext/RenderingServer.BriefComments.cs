@@ -123,7 +123,11 @@ internal sealed partial class RenderingServer : IDirectContext3DServer, IExterna
             boundingBoxXYZ = viewInSectionBox.GetSectionBox();
         }
 
-        var outline = new Outline(boundingBoxXYZ.Min, boundingBoxXYZ.Max);
+        // The box's corners are in its own coordinates, so the outline is grown over all eight corners
+        // taken through its transform; a moved or rotated box is then bounded where it stands.
+        var outline = new Outline(boundingBoxXYZ.Transform.OfPoint(boundingBoxXYZ.Min), boundingBoxXYZ.Transform.OfPoint(boundingBoxXYZ.Min));
+        for (int i = 1; i < 8; i++)
+            outline.AddPoint(boundingBoxXYZ.Transform.OfPoint(new XYZ((i & 1) == 0 ? boundingBoxXYZ.Min.X : boundingBoxXYZ.Max.X, (i & 2) == 0 ? boundingBoxXYZ.Min.Y : boundingBoxXYZ.Max.Y, (i & 4) == 0 ? boundingBoxXYZ.Min.Z : boundingBoxXYZ.Max.Z)));
         return outline;
     }
 
