@@ -86,7 +86,12 @@ internal sealed partial class DirectContextServer2 : IDirectContext3DServer
         if (dBView is View3D view3D && view3D.IsSectionBoxActive)
             box = view3D.GetSectionBox();
 
-        return new Outline(box.Min, box.Max);
+        // The box's corners are in its own coordinates, so the outline is grown over all eight corners
+        // taken through its transform; a moved or rotated box is then bounded where it stands.
+        var outline = new Outline(box.Transform.OfPoint(box.Min), box.Transform.OfPoint(box.Min));
+        for (int i = 1; i < 8; i++)
+            outline.AddPoint(box.Transform.OfPoint(new XYZ((i & 1) == 0 ? box.Min.X : box.Max.X, (i & 2) == 0 ? box.Min.Y : box.Max.Y, (i & 4) == 0 ? box.Min.Z : box.Max.Z)));
+        return outline;
     }
 
     string IExternalServer.GetDescription()     { return "AcadVisualizeHatch"; }
