@@ -75,6 +75,19 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void DrawingServers_BoundAMovedAndTurnedSectionBoxWhereItStands()
+        {
+            var view = new View3D { IsSectionBoxActive = true };
+            view.SetSectionBox(new BoundingBoxXYZ { Min = XYZ.Zero, Max = new XYZ(2, 1, 1), Transform = Transform.CreateTranslation(new XYZ(10, 0, 0)) * Transform.CreateRotation(XYZ.BasisZ, System.Math.PI / 2) });
+
+            foreach (var outline in new[] { new DirectContextServer(new Document()).GetBoundingBox(view), new AlignmentCreator.DirectContextServer2(new Document()).GetBoundingBox(view) })
+            {
+                Assert.True(outline.MinimumPoint.IsAlmostEqualTo(new XYZ(9, 0, 0)));
+                Assert.True(outline.MaximumPoint.IsAlmostEqualTo(new XYZ(10, 2, 1)));
+            }
+        }
+
+        [Fact]
         public void CreateTransitionShape_HalfwayBetweenSections_BlendsTheirHeights()
         {
             CrossSection Section(double parameter, double z) => new CrossSection(parameter, new CrossProfile

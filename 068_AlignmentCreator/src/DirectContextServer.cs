@@ -47,7 +47,12 @@ internal sealed partial class DirectContextServer : IDirectContext3DServer, IExt
             boundingBox = view3D.GetSectionBox();
         }
 
-        return new Outline(boundingBox.Min, boundingBox.Max);
+        // The box's corners are in its own coordinates, so the outline is grown over all eight corners
+        // taken through its transform; a moved or rotated box is then bounded where it stands.
+        var outline = new Outline(boundingBox.Transform.OfPoint(boundingBox.Min), boundingBox.Transform.OfPoint(boundingBox.Min));
+        for (int i = 1; i < 8; i++)
+            outline.AddPoint(boundingBox.Transform.OfPoint(new XYZ((i & 1) == 0 ? boundingBox.Min.X : boundingBox.Max.X, (i & 2) == 0 ? boundingBox.Min.Y : boundingBox.Max.Y, (i & 4) == 0 ? boundingBox.Min.Z : boundingBox.Max.Z)));
+        return outline;
     }
 
     string IExternalServer.GetDescription() => "Description šy";
