@@ -81,19 +81,19 @@ internal sealed class ElevationSettingsViewModel : INotifyPropertyChanged
         elementBases.ForEach(AddToElevationBaseCollection);
         SelectedElevationBase = ElevationBases.FirstOrDefault(x => x.ElevationType.Type.Equals(AlignmentCreatorSettings
             .Instance.EditMode.ElevationType));
-        // Only items whose IsVisible is false are taken into the list.
+        // Only items whose IsVisible is true are taken into the list.
         AssociatedCurveTypes = new ObservableCollection<AssociatedCurveTypeItem>(
-            AllAssociatedCurveTypes.CurveTypes.Where(x => x.IsVisible == false));
+            AllAssociatedCurveTypes.CurveTypes.Where(x => x.IsVisible));
         FilteredItems = CollectionViewSource.GetDefaultView(AssociatedCurveTypes);
-        // The view shows only items with IsVisible false. Toggling IsVisible on an item takes
+        // The view shows only items with IsVisible true. Toggling IsVisible on an item takes
         // effect only after a Refresh.
-        FilteredItems.Filter = x => ((AssociatedCurveTypeItem)x).IsVisible == false;
+        FilteredItems.Filter = x => ((AssociatedCurveTypeItem)x).IsVisible;
+        _curveSettings = new CurveSettings();
         // isInitializing is false only while this first selection is made. Any curve update it
         // triggers therefore passes false for isTypeComboBox.
         isInitializing = false;
         SelectedAssociatedCurveType = AssociatedCurveTypes?.FirstOrDefault();
         isInitializing = true;
-        _curveSettings = new CurveSettings();
     }
 
     #endregion
