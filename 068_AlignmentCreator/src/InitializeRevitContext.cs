@@ -522,13 +522,13 @@ internal sealed partial class MultiVertexViewModel : System.ComponentModel.INoti
         FilteredItems.Filter = cb => ((AlignmentCreator.Common.Data.Entities.CurveSettingsData
             .AssociatedCurveTypeItem)cb).IsVisible;
 
+        _curveSettings = new AlignmentCreator.Common.Data.Entities.CurveSettings();
+
         // The first item is selected while NotifySelectionChanges is false.
         // ApplyCurveTypeOnSelection is still true here, so UpdateCurveType still runs.
         NotifySelectionChanges = false;
         SelectedAssociatedCurveType = AssociatedCurveTypes?.FirstOrDefault();
         NotifySelectionChanges = true;
-
-        _curveSettings = new AlignmentCreator.Common.Data.Entities.CurveSettings();
     }
 
     public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
