@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.UI;
 using RTree;
 using UltimateTopographyEditTool.Common.EnumsNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.CreaseManagerNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.DirectContextVisualisatorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.VisibleContourUniterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.ContoursUniterNS.VisibleRegionFactoryNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.DataSubstitutorManagerNS.ParametersCopierNS;
@@ -19,6 +21,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.ToposolidNewPoi
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MeshUniterNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.SkecthStructureNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.XYZComparerNS;
+using UltimateTopographyEditTool.IoC;
 using UltimateTopographyEditTool.Tools;
 using Xunit;
 
@@ -103,6 +106,23 @@ namespace EnvLoader.Tests
             Assert.Equal("ED volume line", ((GraphicsStyle)doc.GetElement(line.GraphicsStyleId)).GraphicsStyleCategory.Name);
             manager.SetLineStyle(line, InnerLineStyle.PrehighlightCrease);
             Assert.Equal("ED modification line", ((GraphicsStyle)doc.GetElement(line.GraphicsStyleId)).GraphicsStyleCategory.Name);
+        }
+
+        // The overlay's draw server is added to the draw service before it is made active, so a session's start draws it.
+        [Fact]
+        public void DirectContextVisualisator_Start_MakesItsServerActive()
+        {
+            var service = (MultiServerService)ExternalServiceRegistry.GetService(ExternalServices.BuiltInExternalServices.DirectContext3DService);
+            var visualisator = IoCContainer.ResolveMain<IDirectContextVisualisator>();
+            try
+            {
+                visualisator.Start(new UIDocument(new Document()));
+                Assert.Contains(((IExternalServer)visualisator).GetServerId(), service.GetActiveServerIds());
+            }
+            finally
+            {
+                visualisator.Stop();
+            }
         }
 
         // A topography surface and a toposolid each commit through their own failure preprocessor; other kinds have none.

@@ -41,13 +41,13 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.DirectContextVisuali
             // If the service is not a multi-server service, nothing is registered and no overlay
             // is drawn.
             if (ExternalServiceRegistry.GetService(BuiltInExternalServices.DirectContext3DService) is not MultiServerService externalDirectContext3DService) return;
+            externalDirectContext3DService.AddServer(this);
             //get a list of the current active servers
             var activeServerIds = externalDirectContext3DService.GetActiveServerIds();
             //add our server id to the list
             activeServerIds.Add(GetServerId());
             //set the new list to active
             externalDirectContext3DService.SetActiveServers(activeServerIds);
-            externalDirectContext3DService.AddServer(this);
         }
 
         public void Stop()
