@@ -16,6 +16,7 @@ using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.Fail
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.TopoFailurePrePocessorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.FailureProcessorsNS.ToposolidFailurePreProcessorNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InsertLineFamilyNS.LineMeasureAddingUpdaterNS;
+using UltimateTopographyEditTool.Entities.CommonToolsNS.IniViewStateProviderNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.InterfaceManagerNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.Messages.ToposolidNewPointsWillBeAddedMessageNS;
 using UltimateTopographyEditTool.Entities.CommonToolsNS.MeshUniterNS;
@@ -123,6 +124,21 @@ namespace EnvLoader.Tests
             {
                 visualisator.Stop();
             }
+        }
+
+        // A view's template is taken off before its line categories are shown, as the template would lock them.
+        [Fact]
+        public void IniViewStateProvider_ViewWithATemplate_ShowsItsHiddenLines()
+        {
+            var doc = new Document();
+            var view = doc.AddElement(new ViewPlan());
+            var lines = doc.Settings.Categories[BuiltInCategory.OST_Lines];
+            view.SetCategoryHidden(lines.Id, true);
+            view.ViewTemplateId = doc.AddElement(new ViewPlan { IsTemplate = true }).Id;
+
+            IoCContainer.ResolveMain<IIniViewStateProvider>().SetViews(doc, new List<View> { view }, new List<ElementId> { lines.Id }, new ElementId(BuiltInCategory.OST_Toposolid));
+
+            Assert.False(view.GetCategoryHidden(lines.Id));
         }
 
         // A topography surface and a toposolid each commit through their own failure preprocessor; other kinds have none.

@@ -105,9 +105,9 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.IniViewStateProvider
         {
             foreach (var view in _views)
             {
-                GetLineCatVisible(view);
-
                 RemoveTemplate(view);
+
+                GetLineCatVisible(view);
 
 
                 GetDirShapeCategoryVisible(view);
