@@ -64,6 +64,7 @@ internal class CadSelector : ICadSelector
         using (var trans = new Transaction(_doc))
         {
             trans.Start("Восстановление CAD под Toposolid&Mesh");
+            CreateBoxes();
             var result = StartSelection();
             // The view state is saved before the rollback and restored after it, so the user is
             // left looking at the same view.
@@ -74,9 +75,6 @@ internal class CadSelector : ICadSelector
             trans.RollBack();
             _viewNavigator.Restore();
             reference = result;
-            // The rollback removed the boxes, so they are rebuilt from the cached list; a later
-            // Select call reuses this list and finds the boxes present again.
-            CreateBoxes();
         }
 
         return reference;
