@@ -65,16 +65,16 @@ internal class CutManager : ICutManager
     {
         try
         {
-            // The mirror-shaft updater is switched on only for the probe so that shaft deletions
+            // The shaft updater is switched on only for the probe so that shaft deletions
             // are recorded; the finally block turns it off again even when a probe throws.
-            _updatersManager.SetUpdaterEnable(UpdaterType.UpdaterHostWallCutMirrorShaft, true);
+            _updatersManager.SetUpdaterEnable(UpdaterType.CheckShaftAffectedElementsUpdater, true);
             return GetShaftOpenings(elem)
                 .Where(x => IntersectsElem(x, elem))
                 .ToList();
         }
         finally
         {
-            _updatersManager.SetUpdaterEnable(UpdaterType.UpdaterHostWallCutMirrorShaft, false);
+            _updatersManager.SetUpdaterEnable(UpdaterType.CheckShaftAffectedElementsUpdater, false);
         }
     }
 
@@ -278,13 +278,13 @@ internal class CutManager : ICutManager
         {
             // Same enable/disable bracket as the list variant; Any stops at the first shaft that
             // touches elem, so later shafts are never deleted and rolled back.
-            _updatersManager.SetUpdaterEnable(UpdaterType.UpdaterHostWallCutMirrorShaft, true);
+            _updatersManager.SetUpdaterEnable(UpdaterType.CheckShaftAffectedElementsUpdater, true);
             return GetShaftOpenings(elem)
                 .Any(x => IntersectsElem(x, elem));
         }
         finally
         {
-            _updatersManager.SetUpdaterEnable(UpdaterType.UpdaterHostWallCutMirrorShaft, false);
+            _updatersManager.SetUpdaterEnable(UpdaterType.CheckShaftAffectedElementsUpdater, false);
         }
     }
 
@@ -305,16 +305,19 @@ internal class CutManager : ICutManager
 
     /// <summary>
     /// Reports whether deleting this shaft modified elem, read from the updaters manager after the
-    /// delete and before commit; the commit is undone by the caller's rollback.
+    /// commit, when the updater has recorded the delete; the commit is undone by the caller's
+    /// rollback.
     /// </summary>
     private bool DeleteShaft(Opening opening, Element elem)
     {
         using (var t = new Transaction(elem.Document, "ts"))
         {
             t.Start();
+            // The ids of an earlier probe are dropped, so a delete that changes no toposolid reads none.
+            _updatersManager.GetShaftDeleteModifiedElements().Clear();
             elem.Document.Delete(opening.Id);
-            var result = _updatersManager.GetShaftDeleteModifiedElements().Any(x => x.Equals(elem.Id));
             t.Commit();
+            var result = _updatersManager.GetShaftDeleteModifiedElements().Any(x => x.Equals(elem.Id));
             return result;
         }
     }
