@@ -39,9 +39,8 @@ public class ChangeSketchTestCommand : IExternalCommand
                 trans.Start();
                 // The old curves go first so the new loop does not overlap them.
                 DeleteCurrentCurves(doc, curveElements);
-                trans.Commit();
-                // Runs after the inner transaction has committed, outside any open transaction.
                 CreateNewCurves(sketch, newCurves);
+                trans.Commit();
             }
 
             // The preprocessor continues past every warning, so warnings do not block the commit.
