@@ -39,7 +39,7 @@ namespace UltimateTopographyEditTool.Entities.UpdatersNS.UpdatersEntities
         {
             get
             {
-                return UpdaterType.ElementAddition;
+                return UpdaterType.SketchIntermediateToposolidCreationUpdater;
             }
         }
         /// <summary>
