@@ -292,10 +292,10 @@ internal class RevitApplicationFacade : IRevitApplicationFacade
             // An invalid id, never null, is passed on when no surface is selected, so the
             // selection provider does not need a null check.
             var topoId = GetTopo(uiapp);
-            // The window and selection provider start before SetIniState; _uiApp is only assigned
-            // inside SetIniState.
-            StartViewAndSelectionProvider(uiapp, topoId);
+            // The session's state, hooks and _uiApp are set before the window and the selection
+            // provider, which runs the session, start.
             SetIniState(uiapp);
+            StartViewAndSelectionProvider(uiapp, topoId);
         }
         catch (Exception e)
         {
