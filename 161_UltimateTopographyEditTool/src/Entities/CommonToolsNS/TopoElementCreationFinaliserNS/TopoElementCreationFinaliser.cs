@@ -239,16 +239,15 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoElementCreationF
         }
 
         /// <summary>
-        /// The empty transaction still produces a committed step inside the group before settings
-        /// are saved.
+        /// The settings are saved in this transaction, one committed step inside the group.
         /// </summary>
         private void CommonFinalActions()
         {
             using var trans = new Transaction(_doc);
             {
                 trans.Start("all other final actions");
-                trans.Commit();
                 SaveInitialSettings();
+                trans.Commit();
             }
         }
 
@@ -405,9 +404,9 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoElementCreationF
             ElementId initialElementId,
             TopoElemType topoElemType)
         {
-            // The deletion of the reference surface type runs under the type-specific failure
-            // processor. The steps after Commit open their own transactions or rely on the
-            // caller's state.
+            // The deletion of the reference surface type, the data substitution, the deletion of
+            // the old element and the saved properties run in this transaction, under the
+            // type-specific failure processor.
             using var postFinalActionsTrans = new Transaction(_doc);
             {
                 SetFailureProcessor(postFinalActionsTrans, topoElemType);
@@ -415,11 +414,11 @@ namespace UltimateTopographyEditTool.Entities.CommonToolsNS.TopoElementCreationF
 
                 DeleteReferenceSurfaceType();
 
-                postFinalActionsTrans.Commit();
                 SubstituteData(initialElementId, finalElemId);
                 // Must follow SubstituteData, which still reads the old element.
                 DeleteInitialElement(finalElemId, initialElementId);
                 SaveToposolidProperties(initialElementId);
+                postFinalActionsTrans.Commit();
             }
         }
 
