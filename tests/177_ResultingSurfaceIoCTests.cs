@@ -287,6 +287,26 @@ namespace EnvLoader.Tests
             Assert.All(backSlope, p => Assert.True(System.Math.Abs(p.X) < 1e-9 || System.Math.Abs(p.X - 10) < 1e-9));
         }
 
+        private sealed class ThrowingJob : ResultingSurfaceIoC.INamed
+        {
+            public int Runs;
+            public string Name => "job";
+            public ResultingSurfaceIoC.StatusMessage Execute() { Runs++; throw new System.InvalidOperationException("failed"); }
+        }
+
+        // A throwing job runs once and comes back as a failed message, so the batch goes on with the next job.
+        [Fact]
+        public void ExportBatchRunner_AThrowingJob_RunsOnce_AndBecomesAFailedMessage()
+        {
+            var job = new ThrowingJob();
+            var runItem = typeof(ResultingSurfaceIoC.ExportBatchRunner).GetMethod("RunItem", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            var message = (ResultingSurfaceIoC.StatusMessage)runItem.Invoke(new ResultingSurfaceIoC.ExportBatchRunner(null), new object[] { job });
+
+            Assert.Equal(1, job.Runs);
+            Assert.Equal(ResultingSurfaceIoC.ClauseResult.NotSucceed, message.GetLevel());
+        }
+
         // A 2026 host whose build string has the date-and-time form passes both version gates.
         [Fact]
         public void VersionGate_OpensOnA2026HostWithADateBuild()

@@ -80,10 +80,6 @@ internal sealed class ExportBatchRunner : IApplicationInitializer
         {
             return new StatusMessage(ex.Message, ClauseResult.NotSucceed);
         }
-        finally
-        {
-            item.Execute();
-        }
     }
 
     private IEnumerable<INamed> CreateItems()
