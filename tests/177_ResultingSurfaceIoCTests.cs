@@ -307,6 +307,21 @@ namespace EnvLoader.Tests
             Assert.Equal(ResultingSurfaceIoC.ClauseResult.NotSucceed, message.GetLevel());
         }
 
+        // Points nearer than the minimum line length to the last kept one are skipped, and the loop goes on after the point that is kept.
+        [Fact]
+        public void SurfaceLoop_SkipsNearDuplicatePoints_AndKeepsTheCornerOrder()
+        {
+            var minimum = ResultingSurfaceIoC.Services.Common.GlobalTolerance.MinLineLength;
+            ResultingSurfaceIoC.Services.Common.GlobalTolerance.MinLineLength = 0.01;
+            try
+            {
+                var face = new ResultingSurfaceIoC.SurfaceLoop(Outline((0, 0), (0.005, 0), (0.009, 0), (10, 0), (10, 10), (0, 10)));
+
+                Assert.Equal(new[] { (0d, 0d), (10d, 0d), (10d, 10d), (0d, 10d) }, face.GetLoops().Single().Select(l => (l.StartPoint.X, l.StartPoint.Y)));
+            }
+            finally { ResultingSurfaceIoC.Services.Common.GlobalTolerance.MinLineLength = minimum; }
+        }
+
         // A 2026 host whose build string has the date-and-time form passes both version gates.
         [Fact]
         public void VersionGate_OpensOnA2026HostWithADateBuild()

@@ -185,7 +185,7 @@ internal sealed partial class SurfaceLoop
             var lastPoint = result.Last();
             // Points closer than MinLineLength to the last kept point are skipped; a null means no
             // later point is far enough and the rest of the loop is discarded.
-            var nextPoint = GetNextPoint(x, i, lastPoint);
+            var nextPoint = GetNextPoint(x, ref i, lastPoint);
             if (nextPoint == null)
                 break;
             result.Add(nextPoint);
@@ -198,11 +198,11 @@ internal sealed partial class SurfaceLoop
         return result;
     }
 
-    private EnvPoint GetNextPoint(IList<EnvPoint> x, int startIndex, EnvPoint lastPoint)
+    private EnvPoint GetNextPoint(IList<EnvPoint> x, ref int index, EnvPoint lastPoint)
     {
-        for (var j = startIndex; j < x.Count; ++j)
+        for (; index < x.Count; ++index)
         {
-            var nextPoint = x[j];
+            var nextPoint = x[index];
             if (lastPoint.DistanceTo(nextPoint) >= GlobalTolerance.MinLineLength)
                 return nextPoint;
         }
