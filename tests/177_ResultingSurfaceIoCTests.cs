@@ -322,6 +322,20 @@ namespace EnvLoader.Tests
             finally { ResultingSurfaceIoC.Services.Common.GlobalTolerance.MinLineLength = minimum; }
         }
 
+        // The lines are taken into the plane's own frame with their points: a square away from the origin starts at the frame's origin.
+        [Fact]
+        public void RevitTriangulator_TakesTheLinesIntoTheFrameOfTheirPoints()
+        {
+            var getTriangles = typeof(ResultingSurfaceIoC.RevitTriangulator).GetMethods(BindingFlags.NonPublic | BindingFlags.Instance)
+                .Single(m => m.Name == "GetTriangles" && m.GetParameters().Length == 7);
+            var arguments = new object[] { Outline((5, 5), (15, 5), (15, 15), (5, 15)), null, null, null, ResultingSurfaceIoC.TriangulationMode.GroupOfTriangles, false, false };
+
+            getTriangles.Invoke(new ResultingSurfaceIoC.RevitTriangulator(new ResultingSurfaceIoC.PointProximityIndex()), arguments);
+
+            Assert.Equal(new[] { (0d, 0d), (10d, 0d), (10d, 10d), (0d, 10d) },
+                ((IList<ResultingSurfaceIoC.Entities.LineNS.IRevitLine>)arguments[1]).Select(l => (System.Math.Round(l.StartPoint.X, 9), System.Math.Round(l.StartPoint.Y, 9))));
+        }
+
         // A 2026 host whose build string has the date-and-time form passes both version gates.
         [Fact]
         public void VersionGate_OpensOnA2026HostWithADateBuild()

@@ -203,7 +203,7 @@ internal sealed class RevitTriangulator : ITriangulator
     }
     IList<IRevitLine> GetTransformedLines(IList<IRevitLine> inputs, EnvTransform transform)
     {
-        return inputs.Select(x => x).Select(y => y).ToList();
+        return inputs.Select(x => (IRevitLine)new EnvLine(transform.OfPoint(x.StartPoint), transform.OfPoint(x.EndPoint))).ToList();
     }
 
     IList<EnvPoint> GetPoints(IList<IRevitLine> inputs)
