@@ -336,6 +336,28 @@ namespace EnvLoader.Tests
                 ((IList<ResultingSurfaceIoC.Entities.LineNS.IRevitLine>)arguments[1]).Select(l => (System.Math.Round(l.StartPoint.X, 9), System.Math.Round(l.StartPoint.Y, 9))));
         }
 
+        // A small triangle inside a larger one, taken after it, falls in the larger one's group.
+        [Fact]
+        public void TriangleGrouper_PutsASmallTriangleInsideALargerOne_InItsGroup()
+        {
+            var large = new ResultingSurfaceIoC.SurfaceTriangle(new List<ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint>
+            {
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0, 0, 0),
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(10, 0, 0),
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(0, 10, 0)
+            });
+            var small = new ResultingSurfaceIoC.SurfaceTriangle(new List<ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint>
+            {
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(1, 1, 0),
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(2, 1, 0),
+                new ResultingSurfaceIoC.Utils.ResultingSurfaceIoC.Utils.EnvPoint(1, 2, 0)
+            });
+
+            var groups = new ResultingSurfaceIoC.TriangleGrouper(new ResultingSurfaceIoC.SpatialIndexBuilder()).GroupConnected(new List<ResultingSurfaceIoC.Entities.TriangleCreators.Interfaces.ITriangle> { large, small });
+
+            Assert.Equal(2, groups.Single().Count);
+        }
+
         // A 2026 host whose build string has the date-and-time form passes both version gates.
         [Fact]
         public void VersionGate_OpensOnA2026HostWithADateBuild()

@@ -54,7 +54,7 @@ internal sealed class TriangleGrouper : LoopBuilder
             RemoveFromTree(tree, new List<ITriangle> { triangle });
             RemoveFromList(trianglesHashSet, new List<ITriangle> { triangle });
 
-            // A triangle counts as touching when any of its corner points lies inside a candidate;
+            // A triangle counts as touching when any corner point of the one lies inside the other;
             // candidates come only from bounding boxes that intersect its own.
             var neigbours = GetNeigbours(triangle, tree);
 
@@ -123,7 +123,8 @@ internal sealed class TriangleGrouper : LoopBuilder
     private bool IsInsideTriangle(ITriangle triangle, ITriangle targetTriangles)
     {
         return triangle.Points
-            .Any(point => targetTriangles.IsPointInsideTriangle(point));
+            .Any(point => targetTriangles.IsPointInsideTriangle(point))
+            || targetTriangles.Points.Any(point => triangle.IsPointInsideTriangle(point));
     }
 
     private RTree<ITriangle> CreateRTreeOfTriangles(IList<ITriangle> triangles)
