@@ -358,6 +358,17 @@ namespace EnvLoader.Tests
             Assert.Equal(2, groups.Single().Count);
         }
 
+        // A 10 by 10 square widened by 1 keeps every point of its outline: the ends of the four sides and nine more on each rounded corner.
+        [Fact]
+        public void RevitLineOffsetter_WidenedSquare_KeepsEveryPointOfItsRoundedOutline()
+        {
+            var offsetter = new ResultingSurfaceIoC.RevitLineOffsetter(new ResultingSurfaceIoC.MeshLineExtractor(new ResultingSurfaceIoC.SpatialIndexBuilder()), new ResultingSurfaceIoC.PointProximityIndex(), new ResultingSurfaceIoC.SpatialIndexBuilder());
+
+            var outlines = offsetter.SubdivideGroups(new Document(), new List<IList<ResultingSurfaceIoC.Entities.LineNS.IRevitLine>> { Outline((0, 0), (10, 0), (10, 10), (0, 10)) }, 1);
+
+            Assert.Equal(44, outlines.Single().Count);
+        }
+
         // A 2026 host whose build string has the date-and-time form passes both version gates.
         [Fact]
         public void VersionGate_OpensOnA2026HostWithADateBuild()

@@ -79,14 +79,15 @@ internal sealed class RevitLineOffsetter : IGroupSubdivider
     }
 
     /// <summary>
-    /// The box search only narrows candidates. The exact distance decides, and a point exactly at
-    /// the distance is kept.
+    /// The box search only narrows candidates. The exact distance decides, and a point at the
+    /// distance is kept: Clipper rounds the loops it takes and the points it gives to two decimals,
+    /// so a widened point may lie up to about 0.015 under the distance, within the 0.02 allowed.
     /// </summary>
     private bool IsFarFromLines(EnvPoint point, RTree.RTree<IRevitLine> linesIndex, double eps)
     {
         RTree.Rectangle searchArea = spatialIndexBuilder.ComputeBounds(point, eps, false);
         // A point with no candidate lines counts as far, since All is true for an empty sequence.
-        return linesIndex.Intersects(searchArea).All(line => line.Distance(point) >= eps);
+        return linesIndex.Intersects(searchArea).All(line => line.Distance(point) >= eps - 0.02);
     }
 
     private void SetDocument(Autodesk.Revit.DB.Document doc)
