@@ -30,8 +30,8 @@ namespace ResultingSurfaceIoC.Entities.RevitWindowNS.MVVM.ViewModel
         }
 
         /// <summary>
-        /// Ignores the incoming bool and always returns the member named by the parameter, so a
-        /// false from an unchecked button still writes that member back.
+        /// Returns the member named by the parameter when the incoming bool is true; a false from
+        /// an unchecked button writes nothing back.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
