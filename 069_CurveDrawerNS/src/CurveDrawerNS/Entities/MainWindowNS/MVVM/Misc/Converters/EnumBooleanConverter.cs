@@ -20,11 +20,13 @@ namespace CurveDrawerNS.Entities.MainWindowNS.MVVM.Misc.Converters
         }
 
         /// <summary>
-        /// Parses the parameter into the target enum, whatever the incoming boolean is.
+        /// Parses the parameter into the target enum when the incoming boolean is true; a false
+        /// from an unchecked button writes nothing back.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter,
             CultureInfo culture)
         {
+            if (!true.Equals(value)) return Binding.DoNothing;
             return parameter is not string singleParameter ? DependencyProperty.UnsetValue : Enum
             .Parse(targetType, singleParameter);
         }
