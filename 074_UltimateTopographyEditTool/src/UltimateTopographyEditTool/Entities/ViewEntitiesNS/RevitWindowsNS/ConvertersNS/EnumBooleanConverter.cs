@@ -28,8 +28,11 @@ namespace UltimateTopographyEditTool.Entities.ViewEntitiesNS.RevitWindowsNS.Conv
         {
             var parameterString = parameter as string;
 
-            // Setting this back to false still returns the parameter's member, so it fits radio
-            // buttons, where only the checked one writes back.
+            // Only a checked button writes its member back; an unchecked one writes nothing, so it
+            // cannot overwrite the member just checked in its group.
+            if (!true.Equals(value))
+                return Binding.DoNothing;
+
             return parameterString == null ? DependencyProperty.UnsetValue : Enum.Parse(targetType, parameterString);
         }
     }
