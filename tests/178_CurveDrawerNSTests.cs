@@ -110,6 +110,26 @@ namespace EnvLoader.Tests
             Assert.True(ServiceLocator.Get<IVersionChecker>().IsNewCurveIntersectionMethodAvailable());
         }
 
+        // With an offset of 1 ft, a segment whose offset line ends on the previous line leaves nothing once trimmed: it is refused.
+        [Fact]
+        public void LineTool_RefusesASegmentThatTrimmingLeavesEmpty()
+        {
+            var doc = DocumentOnAPlan();
+            var uiApp = CommandData(doc).Application;
+            ServiceLocator.Get<IElementProcessor>().Process(uiApp);
+            ServiceLocator.Get<IViewProjector>().Project3(null, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero));
+            ServiceLocator.Get<IUnitFormatter>().Convert(doc);
+            ServiceLocator.Get<ICurveTypeSelector>().Apply(ModifyMode.DrawCurve);
+            var panel = (AlignmentPanelViewModel)ServiceLocator.Get<IPluginHost>().Configure(doc, Plugin.Ultimate);
+            panel.OffsetVisibility = System.Windows.Visibility.Visible;
+            panel.OffsetString = "1";
+            var previous = new CurveEndpoint(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)));
+            previous.SetElement(doc.ActiveView);
+            doc.PickedPoints.Enqueue(new XYZ(10 + System.Math.Sqrt(0.5), System.Math.Sqrt(0.5), 0));
+
+            Assert.False(new CurveDrawingTool(uiApp).AllowSelection(previous));
+        }
+
         // The coordinate transformer test asks for a point; the host's cancelled pick ends it as cancelled.
         [Fact]
         public void CoordinateTransformerTest_EndsCancelledWhenThePickIsCancelled()

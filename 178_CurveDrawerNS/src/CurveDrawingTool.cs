@@ -96,6 +96,8 @@ internal sealed partial class CurveDrawingTool : IElementSelectionFilter
         // needs cutting back to the intersection.
         if (Math.Abs(offset) > OffsetTolerance)
             lineWS = TrimToPrevious(lineWS, endpoint.GetCurve() as Line, endpoint.GetElement());
+        if (lineWS == null)
+            return false;
         double? filletRadius = pluginHost.GetRadiusValue();
         if (filletRadius.HasValue)
             offsetCurve = MakeFillet(endpoint, filletRadius.Value);

@@ -3,6 +3,8 @@ namespace System.Windows.Media
 {
     public static class Brushes
     {
+        public static SolidColorBrush Azure { get; } = new SolidColorBrush(new Color { A = 255, R = 240, G = 255, B = 255 });
+
         public static SolidColorBrush Black { get; } = new SolidColorBrush(Colors.Black);
 
         public static SolidColorBrush Coral { get; } = new SolidColorBrush(new Color { A = 255, R = 255, G = 127, B = 80 });
