@@ -16,11 +16,21 @@ internal sealed class CurveSnapTool : CurveDrawingTool3
         previewEnabled = true;
     }
 
+    /// <summary>
+    /// The preview shows the snap distance as its dimension, whose typed value ComputePoint takes.
+    /// </summary>
+    protected override CurveShape CreateDrawer(DrawOptions offsetCurvePlane)
+    {
+        CurveShape drawer = new CurveShape(uiApplication);
+        _dimensionGraphic = ServiceLocator.Get<ICurveFactory>().Create(CurveKind.Linear, uiApplication.MainWindowHandle);
+        drawer.Controller.SetDefaultCamera(_dimensionGraphic);
+        return drawer;
+    }
+
     /// <inheritdoc />
     public override IList<Curve> TransformCurves(IList<Curve> curves, XYZ pickedPoint, XYZ pickedPointCurveHoz, DrawOptions offsetCurvePlane, Transform installCurveInclination)
     {
-        // _dimensionGraphic is never assigned in this class, so it must be set before this runs,
-        // or the call throws.
+        // The dimension is the one CreateDrawer made for the preview.
         _dimensionGraphic.SetPoints(pickedPoint, pickedPointCurveHoz);
         return curves.Select(curve => ctr_get_TransformedCurve(curve, pickedPoint, pickedPointCurveHoz, offsetCurvePlane, installCurveInclination)).ToList();
     }
