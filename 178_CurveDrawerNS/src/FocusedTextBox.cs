@@ -270,7 +270,7 @@ sealed partial class FocusedTextBox
 
     public void RegisterWithFocusManager()
     {
-        this.connectorHost.Detach(this.textBox);
+        this.connectorHost.Attach(this.textBox);
     }
 
     public void SelectAllText()
