@@ -6,11 +6,11 @@ namespace FilledRegionMy.Entities.Transactions
     {
         private readonly Transaction _transaction;
 
-        public RevitTransaction(Document document, string name)
+        public RevitTransaction(Document document, string name, bool swallowAllWarnings)
         {
             _transaction = new Transaction(document, name);
             // Failure options must be set before Start.
-            ConfigureWarningHandling();
+            ConfigureWarningHandling(swallowAllWarnings);
             _transaction.Start();
         }
 
@@ -29,10 +29,11 @@ namespace FilledRegionMy.Entities.Transactions
             _transaction.Dispose();
         }
 
-        private void ConfigureWarningHandling()
+        private void ConfigureWarningHandling(bool swallowAllWarnings)
         {
             var failureHandlingOptions = _transaction.GetFailureHandlingOptions();
-            failureHandlingOptions.SetFailuresPreprocessor(new FailureHandler());
+            if (swallowAllWarnings)
+                failureHandlingOptions.SetFailuresPreprocessor(new FailureHandler());
             // Clears failure messages after a rollback.
             failureHandlingOptions.SetClearAfterRollback(true);
             _transaction.SetFailureHandlingOptions(failureHandlingOptions);
