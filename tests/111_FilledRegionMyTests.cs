@@ -142,6 +142,24 @@ namespace EnvLoader.Tests
             Assert.Equal(doc.ActiveView.Id, region.OwnerViewId);
         }
 
+        // A top-level transaction started with the default flag keeps the warnings posted in it for the host to show.
+        [Fact]
+        public void Transaction_WithTheDefaultFlag_KeepsItsWarnings()
+        {
+            var doc = new Document();
+            var warning = new FailureDefinitionId(System.Guid.NewGuid());
+            FailureDefinition.CreateFailureDefinition(warning, FailureSeverity.Warning, "warning");
+            int left = -1;
+            doc.Application.FailuresProcessing += (s, e) => left = e.GetFailuresAccessor().GetFailureMessages().Count;
+            using (var t = new FilledRegionMy.Entities.Transactions.RevitTransactionFactory().StartTransaction(doc, "regions"))
+            {
+                doc.PostFailure(new FailureMessage(warning));
+                t.Commit();
+            }
+
+            Assert.Equal(1, left);
+        }
+
         [Fact]
         public void MaterialList_OfAHostTypeWithoutLayers_IsEmpty()
         {

@@ -10,7 +10,7 @@ namespace FilledRegionMy.Entities.Transactions
 
         /// <summary>
         /// Opens a sub-transaction when a transaction is already running, otherwise a new top-level
-        /// one; the warning flag is ignored.
+        /// one, which deletes its warnings only when swallowAllWarnings is set.
         /// </summary>
         public ITransaction StartTransaction(Document document, string name, bool swallowAllWarnings = false)
         {
@@ -22,7 +22,7 @@ namespace FilledRegionMy.Entities.Transactions
             }
             else
             {
-                newTransaction = new RevitTransaction(document, name);
+                newTransaction = new RevitTransaction(document, name, swallowAllWarnings);
             }
 
             return newTransaction;
