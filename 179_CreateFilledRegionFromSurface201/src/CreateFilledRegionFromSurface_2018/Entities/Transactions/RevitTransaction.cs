@@ -10,10 +10,10 @@ namespace CreateFilledRegionFromSurface_2018.Entities.Transactions
     {
         private readonly Transaction _transaction;
 
-        public RevitTransaction(Document document, string name)
+        public RevitTransaction(Document document, string name, bool swallowAllWarnings)
         {
             _transaction = new Transaction(document, name);
-            SetTransactionOptions();
+            SetTransactionOptions(swallowAllWarnings);
             _transaction.Start();
         }
 
@@ -32,12 +32,13 @@ namespace CreateFilledRegionFromSurface_2018.Entities.Transactions
             _transaction.Dispose();
         }
 
-        private void SetTransactionOptions()
+        private void SetTransactionOptions(bool swallowAllWarnings)
         {
             var options = _transaction.GetFailureHandlingOptions();
-            // Deletes every warning so they never interrupt the user. Errors still go through
-            // normal failure handling.
-            options.SetFailuresPreprocessor(new WarningDismisser());
+            // With the flag set, deletes every warning so they never interrupt the user. Errors
+            // still go through normal failure handling.
+            if (swallowAllWarnings)
+                options.SetFailuresPreprocessor(new WarningDismisser());
             // Clears failure messages after rollback so no stale failures are posted.
             options.SetClearAfterRollback(true);
             _transaction.SetFailureHandlingOptions(options);
