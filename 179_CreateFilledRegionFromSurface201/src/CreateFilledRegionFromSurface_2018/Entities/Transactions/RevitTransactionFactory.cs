@@ -6,13 +6,13 @@ namespace CreateFilledRegionFromSurface_2018.Entities.Transactions
     {
         /// <summary>
         /// An open transaction cannot contain another transaction, so nesting uses a
-        /// sub-transaction. The swallowAllWarnings flag is not read.
+        /// sub-transaction. A top-level one deletes its warnings only when swallowAllWarnings is set.
         /// </summary>
         public ITransaction StartTransaction(Document document, string name, bool swallowAllWarnings = false)
         {
             return document.IsModifiable
                 ? new RevitSubTransaction(document)
-                : (ITransaction) new RevitTransaction(document, name);
+                : (ITransaction) new RevitTransaction(document, name, swallowAllWarnings);
         }
 
         public ITransaction StartTransactionGroup(Document document, string name)
