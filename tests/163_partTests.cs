@@ -227,6 +227,19 @@ namespace EnvLoader.Tests
             Assert.Equal(PromptChoice.Undefined, store.ReadStoredMode());
         }
 
+        [Fact]
+        public void CopyingTypesToANewFile_ReportsTheCopiedTypes_WhenAnIdDoesNotResolve()
+        {
+            var doc = new Document();
+            var fern = doc.AddElement(new FamilySymbol { Name = "Fern", Category = new Category(BuiltInCategory.OST_Floors) });
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".rvt");
+            var copier = new ElementTypeCopier(new TextAccumulator(), new ElementTypeMapper(new MapStore()), new TypeScheduleCleaner(new VersionChecker()), new MaterialOperation());
+
+            var result = copier.CopyTypesToNewDocument(doc, new List<string> { fern.UniqueId, "a type since deleted" }, path);
+
+            Assert.Equal(new[] { "Fern" }, result.GetCopiedUniqueIds());
+        }
+
         private static void Update(Project project, PlantingSettings mix)
         {
             using (var t = new Transaction(project.Doc))
@@ -327,6 +340,15 @@ namespace EnvLoader.Tests
             public bool HasFamilyThumbnail(Element element) => throw new NotSupportedException();
             public void CopyParameters(Element source, Element target, IList<ElementId> elementIds) => throw new NotSupportedException();
             public void ResolveThumbnailParameter(Document doc) => throw new NotSupportedException();
+        }
+
+        // The type map, as SettingsMapStorage keeps it in the project.
+        private sealed class MapStore : IKeyValueStore
+        {
+            private IDictionary<string, string> _map = new Dictionary<string, string>();
+
+            public void SaveSettings(Document doc, IDictionary<string, string> settings) => _map = settings;
+            public IDictionary<string, string> LoadSettings(Document doc) => _map;
         }
 
         // The stored mixes, as ExtensibleStorageRepository reads them from the project.

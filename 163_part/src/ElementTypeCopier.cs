@@ -95,9 +95,8 @@ internal sealed class ElementTypeCopier
                 ids,
                 newElementTypeStubs,
                 sourceRevitDocument);
-            // A null slot in newElementTypeStubs, from a skipped or failed copy, makes the Name
-            // selector throw. The outer catch then turns this into an empty result.
-            return new ElementTypeCopierResult(newElementTypeStubs.Select(z => z.Name).ToList(), _logger.GetText());
+            // A null slot in newElementTypeStubs, from a skipped or failed copy, is left out.
+            return new ElementTypeCopierResult(newElementTypeStubs.Where(z => z != null).Select(z => z.Name).ToList(), _logger.GetText());
         }
         finally
         {
@@ -348,7 +347,7 @@ internal sealed class ElementTypeCopier
                 newRevitDocument,
                 typeElements,
                 targetDocument);
-            return new ElementTypeCopierResult(typeStubs.Select(z => z.Name).ToList(), _logger.GetText());
+            return new ElementTypeCopierResult(typeStubs.Where(z => z != null).Select(z => z.Name).ToList(), _logger.GetText());
         }
         finally
         {
