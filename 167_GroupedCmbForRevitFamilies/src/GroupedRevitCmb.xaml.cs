@@ -483,13 +483,16 @@ namespace GroupedCmbForRevitFamilies
             // Removes only the first entry whose id matches. Duplicates added earlier stay in
             // place.
             var cmb = (Content as Grid).Children[0] as ComboBox;
+            // This control's own entries: the list under its view, which the constructors and the
+            // add methods fill. The shared static list holds the entries of the last control built.
+            var families = (cmb.ItemsSource as ListCollectionView)?.SourceCollection as List<FamilyToPlace>;
 
             //Обработка внутреннего списка
-            if (FamilyCollectionKeeper.Families != null && FamilyCollectionKeeper.Families.Any())
+            if (families != null && families.Any())
             {
                 var existedElementIndex = -1;
-                for (var i = 0; i < FamilyCollectionKeeper.Families.Count; i++)
-                    if (FamilyCollectionKeeper.Families[i].SymbId == new ElementId(symbId))
+                for (var i = 0; i < families.Count; i++)
+                    if (families[i].SymbId == new ElementId(symbId))
                     {
                         existedElementIndex = i;
                         break;
@@ -497,15 +500,17 @@ namespace GroupedCmbForRevitFamilies
 
                 //Удаляем элемент из списка
                 if (existedElementIndex >= 0)
-                    FamilyCollectionKeeper.Families.RemoveAt(existedElementIndex);
+                {
+                    FamilyCollectionKeeper.Families?.Remove(families[existedElementIndex]);
+                    families.RemoveAt(existedElementIndex);
+                }
             }
 
-            // The view is rebuilt from the static list, not edited in place. That list therefore
-            // has to hold every entry the combo box shows.
-            if (FamilyCollectionKeeper.Families.Any())
+            // The view is rebuilt from the control's own list, not edited in place.
+            if (families != null && families.Any())
             {
                 //Обновление комбобокса
-                var collection = new ListCollectionView(FamilyCollectionKeeper.Families);
+                var collection = new ListCollectionView(families);
                 //Группировка по имени семейства
                 collection.GroupDescriptions.Add(new PropertyGroupDescription("Family.Name"));
                 //Сортировка по имени семейства
@@ -529,13 +534,14 @@ namespace GroupedCmbForRevitFamilies
         {
             // Same as the integer overload, comparing ElementId values directly.
             var cmb = (Content as Grid).Children[0] as ComboBox;
+            var families = (cmb.ItemsSource as ListCollectionView)?.SourceCollection as List<FamilyToPlace>;
 
             //Обработка внутреннего списка
-            if (FamilyCollectionKeeper.Families != null && FamilyCollectionKeeper.Families.Any())
+            if (families != null && families.Any())
             {
                 var existedElementIndex = -1;
-                for (var i = 0; i < FamilyCollectionKeeper.Families.Count; i++)
-                    if (FamilyCollectionKeeper.Families[i].SymbId == symbId)
+                for (var i = 0; i < families.Count; i++)
+                    if (families[i].SymbId == symbId)
                     {
                         existedElementIndex = i;
                         break;
@@ -543,13 +549,16 @@ namespace GroupedCmbForRevitFamilies
 
                 //Удаляем элемент из списка
                 if (existedElementIndex >= 0)
-                    FamilyCollectionKeeper.Families.RemoveAt(existedElementIndex);
+                {
+                    FamilyCollectionKeeper.Families?.Remove(families[existedElementIndex]);
+                    families.RemoveAt(existedElementIndex);
+                }
             }
 
-            if (FamilyCollectionKeeper.Families.Any())
+            if (families != null && families.Any())
             {
                 //Обновление комбобокса
-                var collection = new ListCollectionView(FamilyCollectionKeeper.Families);
+                var collection = new ListCollectionView(families);
                 //Группировка по имени семейства
                 collection.GroupDescriptions.Add(new PropertyGroupDescription("Family.Name"));
                 //Сортировка по имени семейства
