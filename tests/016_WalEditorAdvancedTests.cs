@@ -395,6 +395,26 @@ namespace EnvLoader.Tests
             Assert.Equal(UpdaterState.Working, WalEditorAdvanced.Transmitter.listUpdaterController.GetState(doc));
         }
 
+        [Fact]
+        public void ThiknessRunner_WhenTheProfilesCannotBeRead_ClosesItsProgressForm_AndRestartsTheUpdater()
+        {
+            var doc = new Document();
+            var uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            WalEditorAdvanced.Transmitter.listUpdaterController.Controllers.Add(new UpdaterController(doc));
+            var type = doc.AddElement(new WallType { Name = "Generic 200", Width = 0.66 });
+            var wall = doc.AddElement(new Wall(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, null, 3));
+            var manager = new CuttingManager();
+            manager.Add(new Cutting());
+            manager.listCutting[0].wallAndFis.Add((wall, new List<FamilyInstance>()));
+            doc.Delete(wall.Id);
+            var forms = System.Windows.Forms.Application.OpenForms.Count;
+
+            Assert.ThrowsAny<Exception>(() => WalEditorAdvanced.Updaters.WallChangeUpdater.RunMetamorphose.ThiknessRunner.Run(uiapp, doc, manager));
+
+            Assert.Equal(forms, System.Windows.Forms.Application.OpenForms.Count);
+            Assert.Equal(UpdaterState.Working, WalEditorAdvanced.Transmitter.listUpdaterController.GetState(doc));
+        }
+
         private class CountingHandler : IExternalEventHandler
         {
             public int Runs;
