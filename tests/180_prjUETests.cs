@@ -284,6 +284,16 @@ namespace EnvLoader.Tests
         }
 
         [Fact]
+        public void ForLinkElementIdVisible_GivesTheIdsOfTheElementsSeenInThe3DView()
+        {
+            var doc = new Document();
+            doc.AddElement(new View3D());
+            var floor = doc.AddElement(new Floor { Category = new Category(BuiltInCategory.OST_Floors) });
+
+            Assert.Equal(new[] { floor.Id }, CommonUtils.ForLinkElementIdVisible(doc, typeof(Floor)).Select(e => e.ElementId));
+        }
+
+        [Fact]
         public void Start_SetsTheLanguageFilePaths_TextsComeFromTheResourcesWithoutAFile_AndTheFrontLineWarningPosts()
         {
             new clApplication().OnStartup(null);

@@ -170,7 +170,7 @@ namespace prjUE
                 {
                     // Each element runs its own view-scoped collector, so the cost grows with the
                     // number of collected elements.
-                    lstElmtIdBeforeCurPhase = collectelements.Where(t => CommonUtils.IsElementVisibleInView(View3D, t)).Select(t => new LinkElement()).ToList();
+                    lstElmtIdBeforeCurPhase = collectelements.Where(t => CommonUtils.IsElementVisibleInView(View3D, t)).Select(t => new LinkElement() { ElementId = t.Id }).ToList();
                 }
             }
             return lstElmtIdBeforeCurPhase;
@@ -191,7 +191,7 @@ namespace prjUE
             {
                 if (collectelements != null && collectelements.Count > 0)
                 {
-                    lstElmtIdBeforeCurPhase = collectelements.Where(t => CommonUtils.IsElementVisibleInView(View3D, t)).Select(t => new LinkElement()).ToList();
+                    lstElmtIdBeforeCurPhase = collectelements.Where(t => CommonUtils.IsElementVisibleInView(View3D, t)).Select(t => new LinkElement() { ElementId = t.Id }).ToList();
                 }
             }
             return lstElmtIdBeforeCurPhase;
@@ -218,7 +218,7 @@ namespace prjUE
                 {
                     if (collectelements != null && collectelements.Count > 0)
                     {
-                        lstTemp = collectelements.Where(t => CommonUtils.IsElementVisibleInView(View3D, t)).Select(t => new LinkElement()).ToList();
+                        lstTemp = collectelements.Where(t => CommonUtils.IsElementVisibleInView(View3D, t)).Select(t => new LinkElement() { ElementId = t.Id }).ToList();
                         if (lstTemp != null && lstTemp.Count > 0) lstElmtIdBeforeCurPhase.AddRange(lstTemp);
                     }
                 }
