@@ -39,7 +39,7 @@ internal sealed partial class ViewCategoryColors
 
     private Color _regionColor;
     private IColorResolver _normalizer;
-    private readonly FloorTypeProvider _floorType;
+    private FloorTypeProvider _floorType;
 
     private readonly Color _colorForInvalidRevitEdge;
 
